@@ -1,0 +1,92 @@
+using System;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.CodeItRight.Sdk.Core.Reflection;
+
+namespace TalreLio.CodeItRight.Sdk.Reflection
+{
+	/// <summary>
+	/// All fields are NonSerialized, so a deserialized instance has a null comment, index 0 and a
+	/// null project file.
+	/// </summary>
+	[Serializable]
+	public class XmlCommentElementInfo : ElementInfo, IXmlCommentElementInfo
+	{
+		#region Variables
+
+		[NonSerialized]
+		private IComment _comment;
+		[NonSerialized]
+		private int _index;
+		[NonSerialized]
+		private IProjectFile _projectFile;
+
+		#endregion
+
+		#region Properties
+
+		public IComment Comment
+		{
+			get
+			{
+				return _comment;
+			}
+			set
+			{
+				_comment = value;
+			}
+		}
+
+		public int Index
+		{
+			get
+			{
+				return _index;
+			}
+			set
+			{
+				_index = value;
+			}
+		}
+
+		public IProjectFile ProjectFile
+		{
+			get
+			{
+				return _projectFile;
+			}
+			set
+			{
+				_projectFile = value;
+			}
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// The project file is compared by reference. A non-matching element type returns 0, so it
+		/// counts as equal.
+		/// </summary>
+		protected override int CompareTo(IElementInfo elementInfo)
+		{
+			IXmlCommentElementInfo xmlCommentElementInfo = elementInfo as IXmlCommentElementInfo;
+
+			if(xmlCommentElementInfo != null)
+			{
+				if(_projectFile != xmlCommentElementInfo.ProjectFile)
+				{
+					return -1;
+				}
+				if(_index != xmlCommentElementInfo.Index)
+				{
+					return -1;
+				}
+			}
+
+			return 0;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+
+using TalreLio.CodeObjectModel.Reflection;
+
+namespace TalreLio.CodeItRight.Sdk.Core.Reflection
+{
+	/// <summary>
+	/// Kinds of type declarations; SystemClass and Module sit beside the ordinary declaration
+	/// kinds.
+	/// </summary>
+	public enum ClassInfoType
+	{
+		Class,
+		Enum,
+		Interface,
+		Struct,
+		Delegate,
+		SystemClass,
+		Module
+	}
+}

@@ -1,0 +1,40 @@
+namespace DocumentationMaintenance
+{
+    using System;
+    using System.Reflection;
+    using System.Runtime.CompilerServices;
+    
+    /// <summary>
+    /// Reflection handles for EnumDeclarationSyntax, each looked up once and then kept in a static
+    /// field.
+    /// </summary>
+    internal static class CSharpEnumDeclarationSyntaxReflection
+    {
+        
+        private static Type nodeType;
+        
+        private static PropertyInfo membersProperty;
+        
+        [System.Runtime.CompilerServices.SpecialNameAttribute()]
+        public static Type NodeType()
+        {
+            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            {
+                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.EnumDeclarationSyntax");
+            }
+            return nodeType;
+        }
+        
+        [System.Runtime.CompilerServices.SpecialNameAttribute()]
+        public static PropertyInfo MembersProperty()
+        {
+            if (IronEasel.IsReferenceEqual(membersProperty, null))
+            {
+                // Members is a separated list struct, so reading it through this PropertyInfo
+                // returns a boxed copy.
+                membersProperty = PropertyLookup.GetProperty2(NodeType(), "Members");
+            }
+            return membersProperty;
+        }
+    }
+}

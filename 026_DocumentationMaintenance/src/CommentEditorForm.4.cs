@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Windows.Forms;
+
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.ExceptionHandling;
+using TalreLio.Core.Services;
+
+namespace DocumentationMaintenance
+{
+    internal partial class CommentEditorForm :Form
+    {
+        /// <summary>
+        /// Builds the XML documentation comment from the editor's sections in a fixed order:
+        /// summary, typeparam, param, returns, value, permission, exception, remarks, example, then
+        /// the source reference. Returns an empty string when there is no tag editor, browser or
+        /// document.
+        /// </summary>
+        private string BuildDocumentationXml(string source, NoteTagData noteTag)
+        {
+            HtmlEditor tagEditor = DocumentService.GetTagEditor();
+            if (tagEditor == null || tagEditor.GetBrowser() == null)
+                return string.Empty;
+
+            mshtml.HTMLDocument htmlDocument = tagEditor.GetBrowser().GetDocument();
+            if (htmlDocument != null)
+            {
+                UnhandledExceptionManager.LogHandler("GetUpdatedXML htmlDocument != null");
+
+                StringBuilder sb = new StringBuilder();
+                IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
+                // The wrap settings are read once, so every section is wrapped with the same line
+                // mode and character limit.
+                bool keepSingleLine = InstanceHolder119.GetChecked(KeepSingleLineCheckBox);
+                int singleLineChars = SingletonHolder1192.ToInt32(DecimalReader.GetValue(SingleLineCharsUpDown));
+                // One builder is reused for every section. Each section has to clear it after
+                // writing, or its text would carry into the next section.
+                StringBuilder text = GlyphMarker94.CreateBuilder(ApplyRegexRules(GetElementText(htmlDocument, "div_summary")) ?? string.Empty);
+                AppendCodeBlocks(htmlDocument, "div_summary", source, noteTag, text);
+                // The summary element is always written, even when both its text and its code
+                // blocks are empty.
+                AppendWrappedText("<summary>", "</summary>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
+                Holder1042.Append2(sb, SingletonHolder1144.GetNewLine());
+                Singleton027.Clear(text);
+                List<Tuple<string, string>> typeParams = GetNamedDivPairs(htmlDocument, "div", "div_typeparam", "typeparamname");
+                if (typeParams != null && GlyphMarker30.GetCount(typeParams) > 0)
+                {
+
+                    foreach (Tuple<string, string> typeParam in typeParams)
+                    {
+                        // An empty description still writes the element, leaving it with an empty
+                        // body.
+                        if (!InstanceHolder025.IsNullOrEmpty(TupleFirst.Get(typeParam)))
+                        {
+                            Holder1042.Append2(text, ApplyRegexRules(TupleFirst.Get(typeParam)));
+                        }
+
+                        AppendWrappedText(SelfHolder002.Concat("<typeparam name=\"", StaticHolder17.Get(typeParam), "\">"),"</typeparam>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
+                        Holder1042.Append2(sb, SingletonHolder1144.GetNewLine());
+                        Singleton027.Clear(text);
+                    }
+                }
+
+                List<Tuple<string, string>> parameters = GetNamedDivPairs(htmlDocument, "div", "div_param", "paramname");
+                if (parameters != null && GlyphMarker30.GetCount(parameters) > 0)
+                {
+                    foreach (Tuple<string, string> parameter in parameters)
+                    {
+                        if (!InstanceHolder025.IsNullOrEmpty(TupleFirst.Get(parameter)))
+                        {
+                            Holder1042.Append2(text, ApplyRegexRules(TupleFirst.Get(parameter)));
+                        }
+
+                        AppendWrappedText(SelfHolder002.Concat("<param name=\"", StaticHolder17.Get(parameter), "\">"),"</param>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
+                        Singleton027.Clear(text);
+                        Holder1042.Append2(sb, SingletonHolder1144.GetNewLine());
+                    }
+                }
+
+                Holder1042.Append2(text, ApplyRegexRules(GetElementText(htmlDocument, "div_returns")) ?? string.Empty);
+                // Returns, value and remarks are written only when their text is non-empty. Their
+                // code blocks are appended after the check, so code blocks alone never make these
+                // sections appear.
+                if (SingletonHolder0373.GetLength(text) > 0)
+                {
+                    AppendCodeBlocks(htmlDocument, "div_returns", source, noteTag, text);
+                    AppendWrappedText("<returns>","</returns>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
+                    Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
+                    Singleton027.Clear(text);
+                }
+
+                Holder1042.Append2(text, ApplyRegexRules(GetElementText(htmlDocument, "div_value")) ?? string.Empty);
+                if (SingletonHolder0373.GetLength(text) > 0)
+                {
+                    AppendCodeBlocks(htmlDocument, "div_value", source, noteTag, text);
+                    AppendWrappedText("<value>","</value>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
+                    Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
+                    Singleton027.Clear(text);
+                }
+
+                List<string> permissionRefs = GetNamedDivValues(htmlDocument, "div", "div_permission_ref");
+                List<string> permissions = GetNamedDivValues(htmlDocument, "div", "div_permission");
+                // Descriptions and cref names are paired by index. If the two lists differ in
+                // count, every permission is dropped, not just the unmatched ones.
+                if (permissions != null && InstanceHolder86.GetCount(permissions) > 0 && permissionRefs != null && InstanceHolder86.GetCount(permissions) == InstanceHolder86.GetCount(permissionRefs))
+                {
+                    for (int index = 0; index < InstanceHolder86.GetCount(permissions); index++)
+                    {
+                        string description = InstanceHolder1303.GetAt(permissions, index);
+                        string referenceName = InstanceHolder1303.GetAt(permissionRefs, index);
+                        Holder1042.Append2(text, ApplyRegexRules(description) ?? string.Empty);
+                        // A missing cref name gives an empty cref attribute rather than skipping
+                        // the element.
+                        AppendWrappedText(SelfHolder002.Concat("<permission cref=\"", referenceName ?? string.Empty, "\">"),"</permission>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
+                        Singleton027.Clear(text);
+                        Holder1042.Append2(sb, SingletonHolder1144.GetNewLine());
+                    }
+                }
+
+                List<string> exceptionRefs = GetNamedDivValues(htmlDocument, "div", "div_exception_ref");
+                List<string> exceptions = GetNamedDivValues(htmlDocument, "div", "div_exception");
+                // As with permissions, a count mismatch between descriptions and cref names drops
+                // every exception.
+                if (exceptions != null && InstanceHolder86.GetCount(exceptions) > 0 && exceptionRefs != null && InstanceHolder86.GetCount(exceptions) == InstanceHolder86.GetCount(exceptionRefs))
+                {
+                    for (int index = 0; index < InstanceHolder86.GetCount(exceptions); index++)
+                    {
+                        string description = InstanceHolder1303.GetAt(exceptions, index);
+                        string referenceName = InstanceHolder1303.GetAt(exceptionRefs, index);
+                        Holder1042.Append2(text, ApplyRegexRules(description) ?? string.Empty);
+                        AppendWrappedText(SelfHolder002.Concat("<exception cref=\"", referenceName ?? string.Empty, "\">"),"</exception>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
+                        Singleton027.Clear(text);
+                        Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
+                    }
+                }
+
+                Holder1042.Append2(text, ApplyRegexRules(GetElementText(htmlDocument, "div_remarks")) ?? string.Empty);
+                if (SingletonHolder0373.GetLength(text) > 0)
+                {
+                    AppendCodeBlocks(htmlDocument, "div_remarks", source, noteTag, text);
+                    AppendWrappedText("<remarks>","</remarks>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
+                    Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
+                    Singleton027.Clear(text);
+                }
+
+                Holder1042.Append2(text, ApplyRegexRules(GetElementText(htmlDocument, "div_example")) ?? string.Empty);
+                // Here code blocks are appended before the length check, unlike returns, value and
+                // remarks. An example made only of code blocks is still written.
+                AppendCodeBlocks(htmlDocument, "div_example", source, noteTag, text);
+                if (SingletonHolder0373.GetLength(text) > 0)
+                {
+                    AppendWrappedText("<example>","</example>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
+                    Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
+                    Singleton027.Clear(text);
+                }
+
+                // The source reference comes last, with no newline after it. It is only added when
+                // set to a non-empty value.
+                if (!InstanceHolder025.IsNullOrEmpty(SourceFileUrl))
+                {
+                    Holder1042.Append2(sb,SourceFileUrl);
+                }
+
+                return InstanceHolder0463.ToText(sb);
+            }
+            return string.Empty;
+        }
+    }
+}

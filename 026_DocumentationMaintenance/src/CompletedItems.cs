@@ -1,0 +1,360 @@
+using System.Collections.Generic;
+using TalreLio.CodeObjectModel.Reflection;
+
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Adapts a delegate from one of three code models into the return type, type parameters and
+    /// parameter rule arguments that the delegate documentation rules need.
+    /// </summary>
+    internal class DelegateAdapter : CodeTypeElement
+    {
+        #region Constructors
+
+        public DelegateAdapter(ProjectFileContext a, TalreLio.CodeObjectModel.Reflection.IDelegate ti, bool preserveWhitespace, bool conditionalCompilation) : base(a, ti, preserveWhitespace, conditionalCompilation)
+        {
+            // Runs even when InvokeMethod is null, so GetReturnTypeName receives a null method in
+            // that case.
+            this.m_returnType = GetReturnTypeName(ti.ReturnType, ti.InvokeMethod);
+            if (ti.InvokeMethod != null)
+            {
+                typeParameterNames = HelpTopicWriter.GetTypeParameterNames(ti.InvokeMethod);
+                if (ti.InvokeMethod.ReturnType != null)
+                {
+                    m_returnTypeNullable = ti.InvokeMethod.ReturnType.IsNullable;
+                }
+            }
+            // Starts as an empty array so that a delegate with no invoke method or no parameter
+            // collection still yields an empty array, not null.
+            this.parameters = new TalreLio.GhostDoc.ParameterRuleArgs[0];
+            if (ti.InvokeMethod != null)
+            {
+                TalreLio.CodeObjectModel.Reflection.ParameterCollection pc = ti.InvokeMethod.Parameters;
+                if (pc != null)
+                {
+                    int length = pc.Count;
+                    this.parameters = new TalreLio.GhostDoc.ParameterRuleArgs[length];
+                    for (int j = 0; j < length; ++j)
+                    {
+                        TalreLio.CodeObjectModel.Reflection.IParameter pi = pc[j];
+
+                        bool nullable = false;
+                        if (pi.ReturnType != null)
+                        {
+                            nullable = pi.ReturnType.IsNullable;
+                        }
+
+                        this.parameters[j] = new TalreLio.GhostDoc.ParameterRuleArgs(Rules(), GetReturnTypeName(pi.ReturnType, ti.InvokeMethod), nullable, pi.Name, (int) pi.Modifier, language2);
+                    }
+                }
+            }
+        }
+
+        public DelegateAdapter(ProjectFileContext a, EnvDTE.CodeDelegate cd, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, cd, cl, SingletonHolder1045.GetName(cd), OptionGroup140.GetFullName(cd), Holder138.GetDocComment(cd), preserveWhitespace, conditionalCompilation)
+        {
+            EnvDTE.CodeElements cpc = PortBinder.GetParameters(cd);
+            this.parameters = new TalreLio.GhostDoc.ParameterRuleArgs[SingletonHolder0294.GetCount(cpc)];
+            for (int j = 0; j < SingletonHolder0294.GetCount(cpc); ++j)
+            {
+                // EnvDTE collections are 1-based, so item j + 1 fills array slot j.
+                EnvDTE.CodeParameter cp = (EnvDTE.CodeParameter) SelfHolder022.GetItem(cpc, j + 1);
+
+                string type = CodeDomHelper.GetTypeName(ParameterNameReader.GetTypeRef(cp));
+
+                string name = Singleton053.GetName(cp);
+                this.parameters[j] = new TalreLio.GhostDoc.ParameterRuleArgs(Rules(), type, CodeDomHelper.IsNullableType(ParameterNameReader.GetTypeRef(cp)), name, CodeDomHelper.GetParameterModifiers(cp, cl), cl);
+            }
+
+            this.typeParameterNames = CodeDomHelper.GetGenericParameters(cd, cl);
+
+            this.m_returnType = CodeDomHelper.GetTypeName(HarborBeacon.GetTypeRef(cd));
+            this.m_returnTypeNullable = CodeDomHelper.IsNullableType(HarborBeacon.GetTypeRef(cd));
+        }
+
+        public DelegateAdapter(ProjectFileContext a, object obj, object cc, TalreLio.GhostDoc.CodeLanguage tpc, bool isVb) : base(a, obj, cc, tpc, isVb)
+        {
+            if (codeElement != null)
+            {
+                ApiTopicWriter natToDomConverter = (ApiTopicWriter) TalreLio.Core.Services.ServiceManager.Services.GetService(typeof (ApiTopicWriter));
+                // Only a named type fills the fields. For any other element, GetParameters and
+                // GetReturnType return null, not an empty array.
+                if (InstanceHolder0763.IsTypeOf(NamedTypeReflection.NamedTypeType(), SingletonHolder0193.GetObjectType(codeElement)))
+                {
+                    this.typeParameterNames = natToDomConverter.ToStringArray(MemberInvoker.GetValue(NamedTypeReflection.TypeParametersProperty(), codeElement, null));
+
+                    object method = MemberInvoker.GetValue(NamedTypeReflection.DelegateInvokeMethodProperty(), codeElement, null);
+                    if (method != null)
+                    {
+                        object returntype = MemberInvoker.GetValue(MethodSymbolAccessor.ReturnTypeProperty(), method, null);
+                        if (returntype != null)
+                        {
+                            this.m_returnType = InstanceHolder0463.ToText(returntype);
+                            this.m_returnTypeNullable = natToDomConverter.IsNullableType(returntype);
+                        }
+
+                        System.Collections.IEnumerable parameters = MemberInvoker.GetValue(MethodSymbolAccessor.ParametersProperty(), method, null) as System.Collections.IEnumerable;
+                        if (parameters != null)
+                        {
+                            // The array is sized from the reflected Length property, so the
+                            // parameters object must expose Length. The enumerator then fills
+                            // slots in enumeration order.
+                            this.parameters = new TalreLio.GhostDoc.ParameterRuleArgs[(int) TalreLio.Core.Utils.ReflectionUtility.GetProperty("Length", parameters)];
+                            int j = 0;
+                            System.Collections.IEnumerator ie = parameters.GetEnumerator();
+                            while (ie.MoveNext())
+                            {
+                                object param = ie.Current;
+
+                                // The variable names are swapped relative to their content: the
+                                // symbol name goes in as the parameter name and prefix carries the
+                                // trimmed type name. This keeps the argument order of the other
+                                // two constructors.
+                                string parameterType = (string) MemberInvoker.GetValue(SymbolReflection.NameProperty(), param, null);
+                                string prefix = string.Empty;
+
+                                object paramReturnType = MemberInvoker.GetValue(ParameterSymbolReflection.GetSymbolType(), param, null);
+                                if (paramReturnType != null)
+                                {
+                                    // Stays empty when the parameter symbol has no type.
+                                    prefix = natToDomConverter.GetTrimmedName(paramReturnType);
+                                }
+
+                                this.parameters[j++] = new TalreLio.GhostDoc.ParameterRuleArgs(Rules(), prefix, natToDomConverter.IsNullableType(paramReturnType), parameterType, natToDomConverter.GetParameterModifiers(param), tpc);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        #region Properties
+
+        public TalreLio.GhostDoc.ParameterRuleArgs[] GetParameters() => this.parameters;
+
+        public string GetReturnType() => this.m_returnType;
+
+        public bool GetReturnsNullable() => this.m_returnTypeNullable;
+
+        #endregion
+
+        public override string GetSummaryTemplate()
+        {
+            // Non-blank separator text takes precedence over every rule, exclusion and existing
+            // tag check below.
+            if (!InstanceHolder025.IsBlank(ContentSeparator()))
+            {
+                return ContentSeparator();
+            }
+
+            if (this.sourceText == null)
+            {
+                return null;
+            }
+
+            TalreLio.GhostDoc.DelegateRuleArgs r = SingletonHolder056.Create(Rules(), lineIndex, this.m_returnType, this.m_returnTypeNullable, sourceText, this.typeParameterNames, this.parameters, generatedComment, language2);
+            // The rule lookup comes before the exclude and inheritdoc checks. A missing default
+            // rule therefore throws even for elements that would be skipped.
+            TalreLio.GhostDoc.DelegateRule rule = Holder118.GetRule(SingletonHolder1262.GetDelegateRules(Rules()), r);
+            if (rule == null)
+            {
+                throw Singleton089.Create("No default rule for delegate found.");
+            }
+
+            // An existing exclude or inheritdoc tag in the generated comment suppresses any new
+            // text.
+            if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment))
+            {
+                return null;
+            }
+            
+            // An excluded delegate is still documented only when its rule uses the specific rule
+            // alone.
+            if (IsExcluded())
+            {
+                if (!InstanceHolder0284.UsesSpecificRuleOnly(rule))
+                {
+                    return null;
+                }
+            }
+
+            string ruleText = string.Empty;
+            // When the owner is a comment target, the builder gets this adapter as context rather
+            // than the owner.
+            if (IsCommentTarget(this.owner2))
+            {
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.GhostDoc.DelegateRuleArgs>(this.element, rule, r, (object) this);
+            }
+            else
+            {
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.GhostDoc.DelegateRuleArgs>(this.element, rule, r, this.owner2);
+            }
+
+            return ruleText;
+        }
+
+        /// <summary>
+        /// Returns null without touching the file when no template is produced. Otherwise the same
+        /// text that was inserted is returned.
+        /// </summary>
+        public override string GetMemberTemplate(bool back_off)
+        {
+            string s = this.GetSummaryTemplate();
+            if (s == null)
+            {
+                return null;
+            }
+
+            DocCommentUpdater.InsertDocComment(this.element, language2, this.owner2, s, generatedComment, projectFile, region, isInline, back_off);
+
+            return s;
+        }
+
+        /// <summary>
+        /// Always inserts the exclude markup, with no rule lookup.
+        /// </summary>
+        public override string GetTypeTemplate(bool back_off)
+        {
+            string s = CommentGeneratorBase.ExcludeMarkup;
+            DocCommentUpdater.InsertDocComment(this.element, language2, this.owner2, s, generatedComment, projectFile, region, isInline, back_off);
+            return s;
+        }
+
+        public override void InsertComment(EnvDTE.TextSelection ts)
+        {
+            // Class content and comment targets toggle at the current selection. Any other owner
+            // is toggled at the end of its header.
+            if (this.owner2 is TalreLio.CodeObjectModel.Reflection.IClassContent || IsCommentTarget(this.owner2))
+            {
+                CommentToggler.ToggleComment(ts, true);
+            }
+            else
+            {
+                // Here owner2 must be an EnvDTE.CodeDelegate, or the cast throws
+                // InvalidCastException.
+                CommentToggler.ToggleCommentAt(ts, true, OptionGroup80.GetEndPoint((EnvDTE.CodeDelegate) this.owner2, EnvDTE.vsCMPart.vsCMPartHeader));
+            }
+        }
+        
+        #region Fields
+
+        string m_returnType;
+        TalreLio.GhostDoc.ParameterRuleArgs[] parameters;
+        bool m_returnTypeNullable;
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Follows the same template flow as DelegateAdapter but has no return type or parameters, so
+    /// all three constructors pass straight to the base.
+    /// </summary>
+    internal class EnumAdapter : CodeTypeElement
+    {
+        #region Constructors
+
+        public EnumAdapter(ProjectFileContext a, TalreLio.CodeObjectModel.Reflection.IEnum me, bool preserveWhitespace, bool conditionalCompilation): base(a, me, preserveWhitespace, conditionalCompilation)
+        {
+        }
+
+        public EnumAdapter(ProjectFileContext a, EnvDTE.CodeEnum ce, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, ce, cl, InstanceHolder69.GetName(ce), InstanceHolder1184.GetFullName(ce), GlyphMarker18.GetDocComment(ce), preserveWhitespace, conditionalCompilation)
+        {
+        }
+
+        public EnumAdapter(ProjectFileContext a, object obj, object cc, TalreLio.GhostDoc.CodeLanguage tpc, bool isVb) : base(a, obj, cc, tpc, isVb)
+        {
+        }
+
+        #endregion
+
+        public override string GetSummaryTemplate()
+        {
+            // Non-blank separator text takes precedence over every rule, exclusion and existing
+            // tag check below.
+            if (!InstanceHolder025.IsBlank(ContentSeparator()))
+            {
+                return ContentSeparator();
+            }
+
+            if (sourceText == null)
+            {
+                return null;
+            }
+
+            TalreLio.GhostDoc.EnumRuleArgs r = DefaultHolder15.Create(Rules(), lineIndex, sourceText, generatedComment, language2);
+            // The rule lookup comes before the exclude and inheritdoc checks, so a missing default
+            // rule throws even for skipped enums.
+            TalreLio.GhostDoc.EnumRule rule = GlyphMarker37.GetRule(Marker047.GetEnumRules(Rules()), r);
+            if (rule == null)
+            {
+                throw Singleton089.Create(@"No default rule for enum found.");
+            }
+
+            if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment))
+            {
+                return null;
+            }
+            
+            // An excluded enum is still documented only when its rule uses the specific rule
+            // alone.
+            if (IsExcluded())
+            {
+                if (!InstanceHolder0284.UsesSpecificRuleOnly(rule))
+                {
+                    return null;
+                }
+            }
+
+            string ruleText = string.Empty;
+            // When the owner is a comment target, the builder gets this adapter as context rather
+            // than the owner.
+            if (IsCommentTarget(this.owner2))
+            {
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.GhostDoc.EnumRuleArgs>(this.element, rule, r, (object) this);
+            }
+            else
+            {
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.GhostDoc.EnumRuleArgs>(this.element, rule, r, this.owner2);
+            }
+
+            return ruleText;
+        }
+
+        public override string GetMemberTemplate(bool back_off)
+        {
+            string s = this.GetSummaryTemplate();
+            if (s == null)
+            {
+                return null;
+            }
+
+            DocCommentUpdater.InsertDocComment(this.element, language2, this.owner2, s, generatedComment, projectFile, region, isInline, back_off);
+
+            return s;
+        }
+
+        /// <summary>
+        /// Always inserts the exclude markup, with no rule lookup.
+        /// </summary>
+        public override string GetTypeTemplate(bool back_off)
+        {
+            string s = CommentGeneratorBase.ExcludeMarkup;
+            DocCommentUpdater.InsertDocComment(this.element, language2, this.owner2, s, generatedComment, projectFile, region, isInline, back_off);
+            return s;
+        }
+
+        public override void InsertComment(EnvDTE.TextSelection ts)
+        {
+            if (this.owner2 is TalreLio.CodeObjectModel.Reflection.IClassContent || IsCommentTarget(this.owner2))
+            {
+                CommentToggler.ToggleComment(ts, true);
+            }
+            else
+            {
+                // Here owner2 must be an EnvDTE.CodeEnum, or the cast throws InvalidCastException.
+                CommentToggler.ToggleCommentAt(ts, true, SelfHolder008.GetEndPoint((EnvDTE.CodeEnum) this.owner2, EnvDTE.vsCMPart.vsCMPartHeader));
+            }
+        }
+    }
+}

@@ -1,0 +1,445 @@
+using System;
+using System.Text;
+using TalreLio.Core.Deployment;
+using TalreLio.Core.Wrappers;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using TalreLio.GhostDoc;
+using TalreLio.GhostDoc.Configuration;
+using TalreLio.GhostDoc.Parser;
+using Microsoft.VisualStudio.OLE.Interop;
+using TalreLio.Core.ExceptionHandling;
+
+namespace DocumentationMaintenance
+{
+	/// <summary>
+	/// Command that inserts a documentation header into the active source file. It reuses the
+	/// selection and documenting steps of DocumentThisCommand, but begins at the first line of the
+	/// file.
+	/// </summary>
+	internal class DocumentHeaderCommand :
+		DocumentThisCommand
+	{
+		#region Constructors
+
+		public DocumentHeaderCommand()
+		{
+			// AbstractCommand
+			commandId = 8246U;
+		}
+
+		protected internal static StringBuilder LargeStringBuffer =
+			Holder0702.CreateStringBuilder(2097152);
+
+		#endregion
+
+		#region Public Methods
+
+		/// <summary>
+		/// The command is always reported as supported, and enabled only when the active window is
+		/// a document that is not a script language. Each failure, including an exception while
+		/// reading the active document, leaves it visible but disabled instead of throwing out of
+		/// the status query.
+		/// </summary>
+		public override OLECMDF CommandFlags()
+		{
+			if (ApplicationObject() == null)
+			{
+				return OLECMDF.OLECMDF_SUPPORTED;
+			}
+
+			if (WindowHelper.GetWindowType(
+				DTEWrapper.GetActiveWindow(ApplicationObject())) !=
+				EnvDTE.vsWindowType.vsWindowTypeDocument)
+			{
+				return OLECMDF.OLECMDF_SUPPORTED;
+			}
+
+			try
+			{
+				if (DTEWrapper.GetActiveDocument(ApplicationObject()) == null)
+				{
+					return OLECMDF.OLECMDF_SUPPORTED;
+				}
+			}
+			catch
+			{
+				return OLECMDF.OLECMDF_SUPPORTED;
+			}
+
+			try
+			{
+				if (IsScriptLanguage(
+					DTEWrapper.GetActiveDocument(ApplicationObject()),
+					DocumentLanguageReader.GetLanguage(
+						DTEWrapper.GetActiveDocument(ApplicationObject()))))
+				{
+					return OLECMDF.OLECMDF_SUPPORTED;
+				}
+			}
+			catch
+			{
+				return OLECMDF.OLECMDF_SUPPORTED;
+			}
+
+			return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
+		}
+
+		public override void HandleCommand(IntPtr variantIn, IntPtr variantOut)
+		{
+			IsRunning = false;
+
+			UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run...");
+
+			// Each check below shows a warning and returns before the editor is touched. They run
+			// in order because each later check uses the object the earlier one confirmed.
+			if (SolutionEventListener.GetInstance().IsLoadPending())
+			{
+				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: solution loading...");
+				((GrowlMessageService)ServiceManager.Services
+					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+					typeof(GrowlMessageService).TypeHandle)))
+					.ShowWarningMessage("The action cannot be performed at this time - Visual Studio still loading the project.");
+				return;
+			}
+
+			if (ApplicationObject() == null)
+			{
+				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application is null");
+				((GrowlMessageService)ServiceManager.Services
+					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+					typeof(GrowlMessageService).TypeHandle)))
+					.ShowWarningMessage("Environment Integration error - Application object is not accessible.");
+				return;
+			}
+
+			if (DTEWrapper.GetActiveWindow(ApplicationObject()) == null)
+			{
+				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application ActiveWindow is null");
+				((GrowlMessageService)ServiceManager.Services
+					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+					typeof(GrowlMessageService).TypeHandle)))
+					.ShowWarningMessage("Environment Integration error - ActiveWindow object is not accessible.");
+				return;
+			}
+			if (WindowHelper.GetWindowType(DTEWrapper.GetActiveWindow(ApplicationObject()))
+				!= EnvDTE.vsWindowType.vsWindowTypeDocument)
+			{
+				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application ActiveWindow type is not a document");
+				((GrowlMessageService)ServiceManager.Services
+					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+					typeof(GrowlMessageService).TypeHandle)))
+					.ShowWarningMessage("Environment Integration error - ActiveWindow type is not a document.");
+				return;
+			}
+
+			if (!ValidateActiveDocument(ApplicationObject()))
+			{
+				return;
+			}
+
+			EnvDTE.Document document;
+			CodeLanguage codeLanguage;
+			// A missing file here stops the command and shows the About dialog. Any other failure
+			// is only logged, and the command goes on.
+			try
+			{
+				LookupTables.IsReady();
+			}
+			catch (System.IO.FileNotFoundException)
+			{
+				using (AboutDialog infobox = new AboutDialog())
+				{
+					OptionGroup102.ShowDialog(
+						infobox, GetWinWrapper());
+				}
+				return;
+			}
+			catch (Exception ex)
+			{
+				SingletonHolder1184.LogError(
+					"DocumentHeaderCommand", ex);
+			}
+			document = DocumentLocator.FindPeekDocument(ApplicationObject());
+			codeLanguage = CodeLanguage.Unknown;
+			string languageName = DocumentLanguageReader.GetLanguage(document);
+			// Only C#, C++ and VB are documented. Any other language returns here, and only script
+			// languages get a warning first.
+			if (HarborPulley.Equals2(languageName, CSharpLanguageName))
+			{
+				codeLanguage = CodeLanguage.CSharp;
+			}
+			else if (HarborPulley.Equals2(languageName, CppLanguageName))
+			{
+				codeLanguage = CodeLanguage.CPP;
+			}
+			else if (HarborPulley.Equals2(languageName, BasicLanguageName))
+			{
+				codeLanguage = CodeLanguage.VBDotNet;
+			}
+			else
+			{
+				if (IsScriptLanguage(
+					document,
+					DocumentLanguageReader.GetLanguage(
+						document)))
+				{
+					((GrowlMessageService)ServiceManager.Services
+						.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+						typeof(GrowlMessageService).TypeHandle)))
+						.ShowWarningMessage("Environment Integration error - Document Type not supported in JavaScript.");
+				}
+				return;
+			}
+
+			if (codeLanguage == CodeLanguage.JavaScript)
+			{
+				if (IsMinifiedScript())
+				{
+					GrowlMessageService x =
+						(GrowlMessageService)ServiceManager.Services
+							.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+								typeof(GrowlMessageService).TypeHandle));
+					if (x != null)
+					{
+						if (!x.AskQuestion(
+							"It looks like this file is minified - are you sure you want to continue and generate the XML Comment template?",
+							TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
+						{
+							return;
+						}
+					}
+				}
+			}
+
+			LoadMscorlibReferences();
+
+			EnvDTE.TextSelection textSelection = null;
+			object[] scriptReplacements = null;
+			try
+			{
+				textSelection = CodeDomHelper.GetCurrentTextSelection();
+			}
+			catch (Exception ex)
+			{
+				SingletonHolder1184.LogError(
+					"Error determining the selection in the active window", ex);
+				((GrowlMessageService)ServiceManager.Services
+					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+					typeof(GrowlMessageService).TypeHandle)))
+					.ShowWarningMessage("Environment Integration error - Selection in the active window is empty.");
+				return;
+			}
+
+			string preTransformedOutput;
+			// Messages are suppressed inside TryGetSelection. The returned message is shown here,
+			// and only when it is non-null and non-empty.
+			if (!TryGetSelection(ApplicationObject(),
+				textSelection, codeLanguage, out scriptReplacements, out preTransformedOutput, false))
+			{
+				if (preTransformedOutput != null)
+				{
+					if (LumenMarker.GetLength(preTransformedOutput) > 0)
+					{
+						((GrowlMessageService)ServiceManager.Services
+							.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+							typeof(GrowlMessageService).TypeHandle)))
+							.ShowWarningMessage(preTransformedOutput);
+					}
+				}
+				return;
+			}
+
+			SingletonHolder0452.Activate(
+				DTEWrapper.GetActiveWindow(ApplicationObject()));
+			SingletonHolder104.GotoLine(textSelection, 1, false);
+			EnvDTE.TextPoint activePoint = Marker087.GetActivePoint(textSelection);
+			PaneShower.TryToShow(
+				activePoint, EnvDTE.vsPaneShowHow.vsPaneShowTop, null);
+			InstanceHolder50.MoveToPoint(
+				textSelection, activePoint, false);
+
+			// Pending window messages from the activation and caret move are processed before and
+			// after a 100 ms pause, so the edit starts on a settled editor.
+			Singleton103.DoEvents();
+			ThreadSleeper.Sleep(100);
+			Singleton103.DoEvents();
+
+			// If an undo context is already open, this command joins it and neither opens nor
+			// closes it. Otherwise it opens its own, so the whole header edit is one undo step.
+			bool flag = (DTEWrapper.GetUndoContext(ApplicationObject()) != null) &&
+				UndoContextChecker.IsOpen(DTEWrapper.GetUndoContext(ApplicationObject()));
+			try
+			{
+				IntPtr mainWindowHandle = WindowWrapper.GetHWnd(
+					WindowHandleProvider.GetMainWindow(ApplicationObject()));
+				// Screen updates of the main window are suppressed during the edit. The finally
+				// block always releases the lock, including on the early return below.
+				bool windowLocked =
+					WindowHelper2.LockWindowUpdate(SingletonHolder1405.ToInt32(ref mainWindowHandle));
+				if (!flag)
+				{
+					if (DTEWrapper.GetUndoContext(ApplicationObject()) != null)
+					{
+						SelfInstanceHolder027.Open(
+							DTEWrapper.GetUndoContext(ApplicationObject()),
+							"GhostDoc Action: Document File Header", false);
+					}
+				}
+
+				if (codeLanguage == CodeLanguage.JavaScript ||
+					codeLanguage == CodeLanguage.TypeScript)
+				{
+					// For JavaScript and TypeScript, only project files with a ".js" extension
+					// (any letter case) are documented. Others return here, and the finally block
+					// still closes the undo context.
+					if (Holder1052.Compare(
+						GlyphMarker43.GetExtension(
+							ActiveCodeDocument.CurrentProjectFile.FullName),
+						".js", StringComparison.InvariantCultureIgnoreCase) != 0)
+					{
+						return;
+					}
+				}
+				ProjectFileContext templateSource =
+					new ProjectFileContext(
+						ActiveCodeDocument.CurrentProjectFile);
+				DocumentMember(
+					templateSource, textSelection, ActiveCodeDocument.CurrentProjectFile,
+					codeLanguage, false);
+			}
+			catch (CorruptedConfigurationException ex)
+			{
+				((GrowlMessageService)ServiceManager.Services
+					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+					typeof(GrowlMessageService).TypeHandle)))
+					.ShowErrorMessage(StringConcatenator.Concat(
+					SingletonHolder0653.GetMessage(ex),
+					SingletonHolder0343.Format(@"
+
+Please exit all instances of Visual Studio and create a backup
+copy of the file ""Configuration.gdc"" in the directory
+""{0}"".
+
+Then delete the "".gdc"" file and start Visual Studio again
+(a new "".gdc"" file will now be created automatically).
+
+After that, you can compare the new file and your backup,
+copy changes over the new file by importing the backup, etc.",
+					ValueHolder31.GetDirectory())));
+			}
+			catch (DocCommentFormatException ex)
+			{
+				// The inner exception's message is appended after a colon and a newline, e.g. "Bad
+				// format:" + newline + "Unexpected tag".
+				string text = SingletonHolder0653.GetMessage(ex);
+				if (SelfInstanceHolder127.GetInnerException(ex) != null)
+				{
+					text = StringConcatenator.Concat(text, ":");
+					text = StringConcatenator.Concat(text, SingletonHolder1144.GetNewLine());
+					text = StringConcatenator.Concat(
+						text, SingletonHolder0653.GetMessage(SelfInstanceHolder127.GetInnerException(ex)));
+				}
+
+				((GrowlMessageService)ServiceManager.Services
+					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+					typeof(GrowlMessageService).TypeHandle)))
+					.ShowErrorMessage(text);
+			}
+			catch (System.IO.FileNotFoundException ex)
+			{
+				// Null file names and fusion logs become empty strings so the report always
+				// formats. The document name slot is always empty.
+				ValueHolder07.ReportError(
+					"Error documenting {0}:\n{1}\n\nStack trace:{2}\n\nFile Name:{3}\n\nFusionLog:{4}\n",
+					new object[]
+					{
+						"", // documentName
+						SingletonHolder0653.GetMessage(ex),
+						SelfInstanceHolder133.GetStackTrace(ex),
+						FusionLogReader.GetFileName(ex) == null ?
+							"" :
+							FusionLogReader.GetFileName(ex),
+						SingletonHolder015.GetFusionLog(ex) == null ?
+							"" :
+							SingletonHolder015.GetFusionLog(ex)
+					});
+			}
+			catch (Exception ex)
+			{
+				ValueHolder07.ReportError(
+					"Error documenting {0}:\n{1}\n\nStack trace:{2}",
+					new object[]
+					{
+						"",// documentName
+						SingletonHolder0653.GetMessage(ex),
+						SelfInstanceHolder133.GetStackTrace(ex)
+					});
+			}
+			finally
+			{
+				// The undo context is closed only under the same conditions that opened it, so an
+				// outer context that was already open is left to its owner.
+				if (!flag)
+				{
+					if (DTEWrapper.GetUndoContext(ApplicationObject()) != null)
+					{
+						SingletonHolder21.Close(
+							DTEWrapper.GetUndoContext(ApplicationObject()));
+					}
+				}
+				bool windowUnlocked =
+					WindowHelper2.LockWindowUpdate(0);
+			}
+		}
+
+		/// <summary>
+		/// Returns true only when a current project file is known after locating the code element
+		/// under the cursor. On false, message holds the first reason recorded, or stays empty.
+		/// </summary>
+		protected internal override bool TryGetSelection(EnvDTE._DTE application, EnvDTE.TextSelection selection,
+			CodeLanguage language, out object[] replacements, out string message, bool showMessages)
+		{
+			bool noElement = false;
+			replacements = null;
+			message = string.Empty;
+			if (selection == null)
+			{
+				UnhandledExceptionManager.LogHandler("TextSelection is null.");
+				SetMessageIfEmpty(ref message,
+					"Environment Integration error - Selection in the active window is empty.");
+				return false;
+			}
+
+			Singleton102.GetTopLine(selection);
+			try
+			{
+				bool found = GetObjectUnderCursor(false, out message);
+				if (ActiveCodeDocument.CurrentProjectFile == null)
+				{
+					noElement = true;
+				}
+				if (!noElement)
+				{
+					return true;
+				}
+				SelfInstanceHolder003.Trace(
+					"There is no code element selected in active window.", new object[0]);
+			}
+			catch (Exception ex)
+			{
+				SingletonHolder1184.LogError(
+					"Error determining the current code element", ex);
+				// SetMessageIfEmpty keeps any message already set by GetObjectUnderCursor, so the
+				// earlier, more specific reason wins over this generic one.
+				SetMessageIfEmpty(ref message, StringConcatenator.Concat(
+					"Environment Integration error - Error occurred when determining selected code element: ",
+					SingletonHolder0653.GetMessage(ex)));
+			}
+
+			return false;
+		}
+
+		#endregion
+	}
+}

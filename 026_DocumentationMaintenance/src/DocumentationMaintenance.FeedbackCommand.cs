@@ -1,0 +1,96 @@
+using System;
+using System.Runtime.CompilerServices;
+using TalreLio.Core.ExceptionHandling;
+using System.Security.Cryptography;
+using System.Diagnostics;
+using Microsoft.VisualStudio.OLE.Interop;
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Opens the feedback page in the browser. It is always enabled because it needs no solution or
+    /// document.
+    /// </summary>
+    internal class FeedbackCommand : AddinAbstractCommand
+    {
+        public FeedbackCommand()
+        {
+            commandId = 8227u;
+        }
+        #region QueryStatus() Method
+
+        [SpecialName]
+        public override OLECMDF CommandFlags()
+        {
+            return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
+        }
+        #endregion
+
+        #region Execute() Method
+
+        #region Execute Method
+
+        public override void HandleCommand(IntPtr a, IntPtr d)
+        {
+            try
+            {
+                string version = InstanceHolder0463.ToText(GroupRegistry.GetVersion(InstanceHolder0110.GetName(StaticHolder119.GetAssembly())));
+                if (version != null)
+                {
+                    if (LumenMarker.GetLength(version) > 0)
+                    {
+                        // Only the text before the first dot is kept, so "5.2.1" becomes "5".
+                        version = StringSlicer.Slice(version, 0, CharIndexFinder.IndexOfChar(version, '.'));
+                    }
+                }
+                // This stays true unless the check reports inactive. Any failure, including a
+                // missing file, leaves it true.
+                bool isEvaluation = true;
+                try
+                {
+                    PageCatalog.IsBlocked();
+                    if (!PageCatalog.IsActive())
+                    {
+                        isEvaluation = false;
+                    }
+                }
+                catch (System.IO.FileNotFoundException)
+                {
+                }
+                catch (Exception)
+                {
+                }
+                TimeSpan offset = UtcOffsetCalculator.GetUtcOffset(TimeZoneProvider.GetCurrent(), Marker133.GetNow());
+                int hours = StaticHolder56.GetHours(ref offset);
+                string timeZoneText = InstanceHolder0653.ToText(ref hours);
+                // Only zero and positive hours get a "+", because negative hours already carry
+                // "-". An offset of 3 gives "GMT+3" and -5 gives "GMT-5". Any minutes in the
+                // offset are dropped.
+                if (hours >= 0)
+                {
+                    timeZoneText = StringConcatenator.Concat("+", timeZoneText);
+                }
+                ProcessStartInfo processStartInfo = Marker021.CreateStartInfo();
+                // Shell execute lets the system open the URL in the default browser.
+                ProcessShellExecuteSetter.SetUseShellExecute(processStartInfo, true);
+                SingletonHolder57.SetFileName(processStartInfo, StringFormatter.Format(CultureInfoProvider.GetCulture(), "http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}", new object[]
+				{
+					BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob050), 
+					version, 
+					isEvaluation, 
+					timeZoneText
+				}
+				));
+                SingletonHolder0063.SetWindowStyle(processStartInfo, ProcessWindowStyle.Normal);
+                Process p = Marker054.StartProcess(processStartInfo);
+            }
+            catch (Exception ex)
+            {
+                // Failures are logged only and never reach the user.
+                UnhandledExceptionManager.LogExceptionHandler(ex);
+            }
+        }
+        #endregion
+
+        #endregion
+    }
+}

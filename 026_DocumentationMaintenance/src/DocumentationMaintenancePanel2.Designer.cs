@@ -1,0 +1,68 @@
+namespace DocumentationMaintenance
+{
+    internal partial class DocumentationMaintenancePanel2 : System.Windows.Forms.UserControl
+    {
+        private void OnFindMissingDocumentationClick(object sender, Infragistics.Win.UltraWinToolbars.ToolClickEventArgs e)
+        {
+            var propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPropertyService));
+
+            bool value = (findMissingToolbarsManager.Toolbars[0].Tools["Public"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("FindMissingDocumentationPublic", ref value);
+            
+            value = (findMissingToolbarsManager.Toolbars[0].Tools["Internal"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("FindMissingDocumentationInternal", ref value);
+
+            value = (findMissingToolbarsManager.Toolbars[0].Tools["Protected"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("FindMissingDocumentationProtected", ref value);
+
+            value = (findMissingToolbarsManager.Toolbars[0].Tools["Private"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("FindMissingDocumentationPrivate", ref value);
+
+            value = (findMissingToolbarsManager.Toolbars[0].Tools["Inherited"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("FindMissingDocumentationInherited", ref value);
+
+            if (refreshTimer != null)
+            {
+                try
+                {
+                    refreshTimer.Stop();
+                    refreshTimer.Start();
+                }
+                catch (System.Exception)
+                { }
+            }
+        }
+
+        private void OnSyncWithMemberSignatureClick(object sender, Infragistics.Win.UltraWinToolbars.ToolClickEventArgs e)
+        {
+            var propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPropertyService));
+
+            bool value = (dockToolbarsManager.Toolbars[0].Tools["Public"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("SyncWithMemberSignaturePublic", ref value);
+
+            value = (dockToolbarsManager.Toolbars[0].Tools["Internal"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("SyncWithMemberSignatureInternal", ref value);
+
+            value = (dockToolbarsManager.Toolbars[0].Tools["Protected"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("SyncWithMemberSignatureProtected", ref value);
+
+            value = (dockToolbarsManager.Toolbars[0].Tools["Private"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("SyncWithMemberSignaturePrivate", ref value);
+
+            value = (dockToolbarsManager.Toolbars[0].Tools["Inherited"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
+            propertyService.SetProperty("SyncWithMemberSignatureInherited", ref value);
+
+            if (refreshTimer != null)
+            {
+                try
+                {
+                    refreshTimer.Stop();
+                    refreshTimer.Start();
+                }
+                catch (System.Exception)
+                { }
+            }
+        }
+
+    }
+}

@@ -1,0 +1,597 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using EnvDTE;
+using EnvDTE80;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using TalreLio.GhostDoc;
+
+namespace DocumentationMaintenance
+{
+    static partial class HelpTopicWriter
+    {
+        #region Private methods
+
+        static string GetCrefTypeName(IReturnType returnType, string[] typeArguments, string[] methodTypeArguments, CodeLanguage language)
+        {
+            CodeClass2 codeClass = returnType as CodeClass2;
+            if (codeClass != null)
+            {
+                // Code-model names always go through the C++ cleanup in ToCrefName, whatever the
+                // caller's language. That cleanup turns "::" into "." and strips '^', '&', '`' and
+                // '\''.
+                return ToCrefName(SelfHolder052.GetFullName(codeClass), CodeLanguage.Cpp);
+            }
+            else
+            {
+                CodeInterface2 codeInterface = returnType as CodeInterface2;
+                if (codeInterface != null)
+                {
+                    return ToCrefName(Holder011.GetFullName(codeInterface), CodeLanguage.Cpp);
+                }
+                else
+                {
+                    CodeStruct2 codeStruct = returnType as CodeStruct2;
+                    if (codeStruct != null)
+                    {
+                        return ToCrefName(StaticHolder101.GetFullName(codeStruct), CodeLanguage.Cpp);
+                    }
+                }
+            }
+            string name = returnType != null ? returnType.Name : string.Empty;
+            if (returnType.ArrayCount > 0)
+            {
+                if (LumenMarker.GetLength(name) > 0)
+                {
+                    if (SingletonHolder1205.EndsWith(name, ArraySuffix))
+                    {
+                        // The slice drops exactly two characters, so this relies on ArraySuffix
+                        // being two characters long.
+                        name = StringSlicer.Slice(name, 0, LumenMarker.GetLength(name) - (2));
+                    }
+                }
+            }
+            int position = -1;
+            if (methodTypeArguments != null)
+            {
+                // Method type parameters are searched before the type's own, so a name present in
+                // both lists resolves to its method position. With methodTypeArguments {"TKey",
+                // "TValue"}, "TValue" becomes "`1".
+                if ((position = System.Array.IndexOf(methodTypeArguments, name)) >= 0)
+                {
+                    return "`" + position;
+                }
+            }
+            if (typeArguments != null)
+            {
+                if ((position = System.Array.IndexOf(typeArguments, name)) >= 0)
+                {
+                    return "`" + position;
+                }
+            }
+            return ToCrefName(returnType.FullyQualifiedName, language);
+        }
+
+        static StringBuilder AppendCrefTarget(StringBuilder builder, object target, CodeLanguage language)
+        {
+            IType type = target as IType;
+            if (type != null)
+            {
+                string typeName = ToCrefName(type.FullyQualifiedName, language);
+                return Holder1042.Append2(builder, typeName);
+            }
+            else
+            {
+                IMember member = target as IMember;
+                if (member != null)
+                {
+                    string memberName = ToCrefName(member.FullyQualifiedName, language);
+                    return Holder1042.Append2(builder, memberName);
+                }
+                else
+                {
+                    CodeEnum codeEnum = target as CodeEnum;
+                    if (codeEnum != null)
+                    {
+                        string enumName = ToCrefName(GlyphMarker18.GetFullName(codeEnum), CodeLanguage.Cpp);
+                        return Holder1042.Append2(builder, enumName);
+                    }
+                    else
+                    {
+                        CodeClass2 codeClass = target as CodeClass2;
+                        if (codeClass != null)
+                        {
+                            string fullName = SelfHolder052.GetFullName(codeClass);
+                            // The class's generic argument list is cut at the first '<', so
+                            // "N.List<T>" becomes "N.List". A '<' at index 0 is left alone.
+                            // Interfaces and structs below keep their full names.
+                            if (SingletonHolder1163.IndexOfCharacter(fullName, '<') > 0)
+                            {
+                                fullName = StringSlicer.Slice(fullName, 0, SingletonHolder1163.IndexOfCharacter(fullName, '<'));
+                            }
+                            string className = ToCrefName(fullName, CodeLanguage.Cpp);
+                            return Holder1042.Append2(builder, className);
+                        }
+                        else
+                        {
+                            CodeDelegate2 codeDelegate = target as CodeDelegate2;
+                            if (codeDelegate != null)
+                            {
+                                string delegateName = ToCrefName(DelegateNameReader.GetFullName(codeDelegate), CodeLanguage.Cpp);
+                                return Holder1042.Append2(builder, delegateName);
+                            }
+                            else
+                            {
+                                CodeInterface2 codeInterface = target as CodeInterface2;
+                                if (codeInterface != null)
+                                {
+                                    string interfaceName = ToCrefName(Holder011.GetFullName(codeInterface), CodeLanguage.Cpp);
+                                    return Holder1042.Append2(builder, interfaceName);
+                                }
+                                else
+                                {
+                                    CodeStruct2 codeStruct = target as CodeStruct2;
+                                    if (codeStruct != null)
+                                    {
+                                        string structName = ToCrefName(StaticHolder101.GetFullName(codeStruct), CodeLanguage.Cpp);
+                                        return Holder1042.Append2(builder, structName);
+                                    }
+                                    else
+                                    {
+                                        string text = target as string;
+                                        if (text != null)
+                                        {
+                                            string textName = ToCrefName(text, language);
+                                            return Holder1042.Append2(builder, textName);
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // A null target or an unrecognised kind leaves the builder unchanged.
+            return builder;
+        }
+
+        static StringBuilder AppendTypeRef(StringBuilder builder, CodeTypeRef typeRef)
+        {
+            // Nested-type '+' separators in the full name become '.'.
+            return Holder1042.Append2(builder, CharReplacer.Replace(TypeNameProvider.GetFullName(typeRef), '+', '.'));
+        }
+
+        static StringBuilder AppendElementParameters(StringBuilder builder, CodeElements parameters, string[] typeArguments, string[] methodTypeArguments, CodeLanguage language)
+        {
+            IEnumerator enumerator = InstanceHolder0523.GetEnumerator(parameters);
+            try
+            {
+                while (InstanceHolder081.MoveNext(enumerator))
+                {
+                    // The cast throws if an element is not a CodeParameter2. The finally block
+                    // below still disposes the enumerator.
+                    CodeParameter2 parameter = (CodeParameter2)InstanceHolder482.Current(enumerator);
+                    Holder1042.Append2(builder, GetTypeRefName(SingletonHolder019.GetParameterType(parameter), typeArguments, methodTypeArguments, language));
+                    try
+                    {
+                        // Only parameters whose language matches this GUID get the '@' out marker.
+                        // If the code model throws NotImplementedException for the language or
+                        // kind query, the marker is skipped and the parameter is still written.
+                        if (OptionGroup35.AreEqual(SingletonHolder0313.GetLanguage(parameter), "{B5E9BD32-6D3E-4B5D-925E-8A43B79820B4}"))
+                        {
+                            switch (SingletonHolder0273.GetParameterKind(parameter))
+                            {
+                                case vsCMParameterKind.vsCMParameterKindOut:
+                                {
+                                    LastCharRemover.AppendChar(builder, '@');
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                    catch (NotImplementedException)
+                    {
+                    }
+                    AppendParameterModifiers(builder, SingletonHolder019.GetParameterType(parameter), SingletonHolder0313.GetLanguage(parameter));
+                    LastCharRemover.AppendChar(builder, ',');
+                }
+            }
+            finally
+            {
+                System.IDisposable disposable = enumerator as System.IDisposable;
+                if (disposable != null)
+                {
+                    ObjectDisposer.Dispose(disposable);
+                }
+            }
+            // Each parameter is followed by a ',' and this drops the last one. The drop is
+            // unconditional, so the list is expected to hold at least one parameter; otherwise the
+            // character before the list is removed.
+            StaticHolder121.SetLength(builder, SingletonHolder0373.GetLength(builder) - (1));
+            return builder;
+        }
+
+        static void AppendParameterModifiers(StringBuilder builder, CodeTypeRef typeRef, string languageGuid)
+        {
+            if (InstanceHolder182.GetTypeKind(typeRef) == vsCMTypeRef.vsCMTypeRefArray)
+            {
+                try
+                {
+                    int rank = InstanceHolder0794.GetRank(typeRef);
+                    if (rank == 1)
+                    {
+                        InstanceHolder0893.Substring(builder, 0, ArraySuffix);
+                    }
+                    else
+                    {
+                        // Rank n writes n - 1 ArrayRankMarker entries between the brackets, so
+                        // rank 3 gets two markers.
+                        SingletonHolder10.InsertChar(OptionGroup42.InsertRepeated(InstanceHolder0893.Substring(SingletonHolder10.InsertChar(builder, 0, ']'), 0, ArrayCloseBracket), 0, ArrayRankMarker, rank - (1)), 0, '[');
+                    }
+                }
+                catch (System.Exception)
+                {
+                    // If the rank query throws, the parameter is written as a one-dimensional
+                    // array.
+                    InstanceHolder0893.Substring(builder, 0, ArraySuffix);
+                }
+            }
+            if (HarborPulley.Equals2(languageGuid, "{B5E9BD32-6D3E-4B5D-925E-8A43B79820B4}"))
+            {
+                if (SingletonHolder1252.GetCodeType(typeRef) != null)
+                {
+                    // The pointer, code-type, other and variant bits must all be set before the
+                    // type name is checked for a trailing '&'.
+                    if (((int)(InstanceHolder182.GetTypeKind(typeRef) & (vsCMTypeRef.vsCMTypeRefPointer))) == (int)vsCMTypeRef.vsCMTypeRefPointer)
+                    {
+                        if (((int)(InstanceHolder182.GetTypeKind(typeRef) & (vsCMTypeRef.vsCMTypeRefCodeType))) == (int)vsCMTypeRef.vsCMTypeRefCodeType)
+                        {
+                            if (((int)(InstanceHolder182.GetTypeKind(typeRef) & (vsCMTypeRef.vsCMTypeRefOther))) == (int)vsCMTypeRef.vsCMTypeRefOther)
+                            {
+                                if (((int)(InstanceHolder182.GetTypeKind(typeRef) & (vsCMTypeRef.vsCMTypeRefVariant))) == (int)vsCMTypeRef.vsCMTypeRefVariant)
+                                {
+                                    string typeName = TypeNameProvider.GetFullName(typeRef);
+                                    if (typeName != null)
+                                    {
+                                        // Requiring more than one character keeps a name that is
+                                        // only "&" from getting the modifier.
+                                        if (LumenMarker.GetLength(typeName) > 1)
+                                        {
+                                            if (SingletonHolder1205.EndsWith(typeName, "&"))
+                                            {
+                                                Holder1042.Append2(builder, "*!System.Runtime.CompilerServices.IsImplicitlyDereferenced");
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        static StringBuilder AppendParameterCollection(StringBuilder builder, ParameterCollection parameters, string[] typeArguments, string[] methodTypeArguments, CodeLanguage language)
+        {
+            if (parameters != null)
+            {
+                for (int count = parameters.Count, index = 0; index < count; index++)
+                {
+                    IParameter parameter = parameters[index];
+                    Holder1042.Append2(builder, GetCrefTypeName(parameter.ReturnType, typeArguments, methodTypeArguments, language));
+                    if (parameter.IsOut)
+                    {
+                        // '@' goes right after the type name, before any array or pointer markers
+                        // are added.
+                        LastCharRemover.AppendChar(builder, '@');
+                    }
+                    if (parameter.ReturnType != null)
+                    {
+                        if (parameter.ReturnType.ArrayCount > 0)
+                        {
+                            int arrayCount = parameter.ReturnType.ArrayCount;
+                            if (arrayCount == 1)
+                            {
+                                InstanceHolder0893.Substring(builder, 0, ArraySuffix);
+                            }
+                            else
+                            {
+                                SingletonHolder10.InsertChar(OptionGroup42.InsertRepeated(InstanceHolder0893.Substring(SingletonHolder10.InsertChar(builder, 0, ']'), 0, ArrayCloseBracket), 0, ArrayRankMarker, arrayCount - 1), 0, '[');
+                            }
+                        }
+                    }
+                    if (parameter.ReturnType.PointerNestingLevel > 0)
+                    {
+                        // A single '*' is inserted whatever PointerNestingLevel is.
+                        SingletonHolder10.InsertChar(builder, 0, '*');
+                    }
+                    LastCharRemover.AppendChar(builder, ',');
+                }
+            }
+            // The trailing ',' is dropped here even when parameters is null or empty, so callers
+            // are expected to pass a non-empty collection.
+            StaticHolder121.SetLength(builder, SingletonHolder0373.GetLength(builder) - (1));
+            return builder;
+        }
+
+        static string[] ParseTypeArguments(string text, CodeLanguage language)
+        {
+            // C# writes generic arguments in angle brackets. Every other language is parsed with
+            // parentheses, as in VB's "(Of T)".
+            char open = language == CodeLanguage.CSharp ? '<' : '(';
+            char close = language == CodeLanguage.CSharp ? '>' : ')';
+            int openIndex = SingletonHolder1163.IndexOfCharacter(text, open);
+            // A name without both an opening and a closing bracket counts as not generic, and null
+            // is returned.
+            if (openIndex == -1)
+            {
+                return null;
+            }
+            int closeIndex = CharIndexFinder.IndexOfChar(text, close);
+            if (closeIndex == -1)
+            {
+                return null;
+            }
+            string arguments = StringSlicer.Slice(text, openIndex + (1), closeIndex - (openIndex + (1)));
+            if (language == CodeLanguage.VBNet)
+            {
+                arguments = SingletonHolder005.Trim(arguments);
+                // "Of" is removed only when whitespace follows it, so an argument such as "Offset"
+                // is kept. "(Of TKey, TValue)" yields "TKey, TValue".
+                if (SingletonHolder0953.StartsWith(arguments, "Of", StringComparison.OrdinalIgnoreCase))
+                {
+                    if (LumenMarker.GetLength(arguments) > 2)
+                    {
+                        if (WhitespaceTester.IsWhiteSpace(CharAtReader.GetChar(arguments, 2)))
+                        {
+                            arguments = SingletonHolder005.Trim(SingletonHolder0873.Tail(arguments, 2));
+                        }
+                    }
+                }
+            }
+            return SplitArguments(arguments, language);
+        }
+
+        /// <summary>
+        /// Splits only at top-level commas; nested bracket sections are skipped whole. "K,
+        /// List&lt;V&gt;" gives {"K", "List&lt;V&gt;"}. Null or empty text gives an empty array,
+        /// not null.
+        /// </summary>
+        static string[] SplitArguments(string text, CodeLanguage language)
+        {
+            char open = language == CodeLanguage.CSharp ? '<' : '(';
+            char close = language == CodeLanguage.CSharp ? '>' : ')';
+            int start = 0;
+            List<string> arguments = StaticHolder94.CreateList();
+            if (text != null)
+            {
+                if (LumenMarker.GetLength(text) > 0)
+                {
+                    int index = 0;
+                    for (; index < LumenMarker.GetLength(text); )
+                    {
+                        char current = CharAtReader.GetChar(text, index);
+                        // Only one whitespace character is skipped here, before the bracket and
+                        // comma checks.
+                        if (WhitespaceTester.IsWhiteSpace(current))
+                        {
+                            current = CharAtReader.GetChar(text, index = index + 1);
+                        }
+                        if (current == open)
+                        {
+                            if (language == CodeLanguage.VBNet)
+                            {
+                                index = SkipOptionalOfKeyword(text, index);
+                            }
+                            index = SkipDelimitedSection(open, close, text, index, language);
+                            // A nested section that runs to the end stops the scan. The text from
+                            // start on is still added as the last argument after the loop.
+                            if (index >= LumenMarker.GetLength(text))
+                            {
+                                break;
+                            }
+                            current = CharAtReader.GetChar(text, index);
+                        }
+                        if (current == ',')
+                        {
+                            SingletonHolder0283.Add(arguments, SingletonHolder005.Trim(StringSlicer.Slice(text, start, index - start)));
+                            current = CharAtReader.GetChar(text, index = index + 1);
+                            start = index;
+                        }
+                        if (SingletonHolder1325.IsLetterOrDigit(current))
+                        {
+                            index = SkipToDelimiter(text, index, open, close);
+                            if (index >= LumenMarker.GetLength(text))
+                            {
+                                break;
+                            }
+                            current = CharAtReader.GetChar(text, index);
+                            while (WhitespaceTester.IsWhiteSpace(current))
+                            {
+                                current = CharAtReader.GetChar(text, index = index + 1);
+                            }
+                            // A name not followed by an opening bracket leaves index on the
+                            // delimiter, so the next pass handles the comma or closing bracket.
+                            if (current != open)
+                            {
+                                continue;
+                            }
+                            if (language == CodeLanguage.VBNet)
+                            {
+                                index = SkipOptionalOfKeyword(text, index);
+                            }
+                            index = SkipDelimitedSection(open, close, text, index, language);
+                            if (index < LumenMarker.GetLength(text))
+                            {
+                                continue;
+                            }
+                            break;
+                        }
+                        // Any character that is not a bracket, comma, letter or digit is stepped
+                        // over one at a time.
+                        current = CharAtReader.GetChar(text, index = index + 1);
+                    }
+                    // Adds the argument after the last comma, or the only argument when there is
+                    // no comma.
+                    SingletonHolder0283.Add(arguments, SingletonHolder005.Trim(StringSlicer.Slice(text, start, index - start)));
+                }
+            }
+            return RegionCodeMapper.ToArray(arguments);
+        }
+
+        static string[] GetTypeArguments(object element, CodeLanguage language)
+        {
+            // ITypeParameters is tested before the code-model element types. Any other element
+            // yields null.
+            ITypeParameters typeParameters = element as ITypeParameters;
+            if (typeParameters != null)
+            {
+                return GetTypeParameterNames(typeParameters);
+            }
+            else
+            {
+                CodeClass2 codeClass = element as CodeClass2;
+                if (codeClass != null)
+                {
+                    return GetClassTypeArguments(codeClass, language);
+                }
+                else
+                {
+                    CodeInterface2 codeInterface = element as CodeInterface2;
+                    if (codeInterface != null)
+                    {
+                        return GetInterfaceTypeArguments(codeInterface, language);
+                    }
+                    else
+                    {
+                        CodeStruct2 codeStruct = element as CodeStruct2;
+                        if (codeStruct != null)
+                        {
+                            return GetStructTypeArguments(codeStruct, language);
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+
+        static string[] GetFunctionTypeArguments(CodeFunction2 function, CodeLanguage language)
+        {
+            // Non-generic functions return null without parsing the full name.
+            if (!SelfInstanceHolder052.IsGeneric(function))
+            {
+                return null;
+            }
+            return ParseTypeArguments(SelfHolder019.GetFullName(function), language);
+        }
+
+        static string[] GetClassTypeArguments(CodeClass2 codeClass, CodeLanguage language)
+        {
+            if (!SingletonHolder1110.IsGeneric(codeClass))
+            {
+                return null;
+            }
+            // Parsing starts at the position located from the class's short name within its full
+            // name, not at the start of the full name.
+            return ParseTypeArguments(SingletonHolder0873.Tail(SelfHolder052.GetFullName(codeClass), MarkerLocatorAfter.IndexOf(SelfHolder052.GetFullName(codeClass), SingletonHolder1033.GetName(codeClass))), language);
+        }
+
+        static string[] GetInterfaceTypeArguments(CodeInterface2 codeInterface, CodeLanguage language)
+        {
+            if (!EmberDial.IsGeneric(codeInterface))
+            {
+                return null;
+            }
+            return ParseTypeArguments(SingletonHolder0873.Tail(Holder011.GetFullName(codeInterface), MarkerLocatorAfter.IndexOf(Holder011.GetFullName(codeInterface), Holder0972.GetName(codeInterface))), language);
+        }
+
+        static string[] GetStructTypeArguments(CodeStruct2 codeStruct, CodeLanguage language)
+        {
+            if (!InstanceHolder088.IsGeneric(codeStruct))
+            {
+                return null;
+            }
+            return ParseTypeArguments(SingletonHolder0873.Tail(StaticHolder101.GetFullName(codeStruct), MarkerLocatorAfter.IndexOf(StaticHolder101.GetFullName(codeStruct), StaticHolder140.GetName(codeStruct))), language);
+        }
+
+        static string[] GetMethodTypeArguments(IMethod method, CodeLanguage language)
+        {
+            // The direct cast throws InvalidCastException if the method does not implement
+            // ITypeParameters.
+            return GetTypeParameterNames((ITypeParameters)method);
+        }
+
+        static string ToCrefName(string name, CodeLanguage language)
+        {
+            // With CodeLanguage.Unknown the name is returned unchanged.
+            if (language != CodeLanguage.Unknown)
+            {
+                if (LumenMarker.GetLength(name) > 0)
+                {
+                    if (SingletonHolder1163.IndexOfCharacter(name, '<') > 0)
+                    {
+                        string source = name;
+                        // C# and VB names both contain '<' at this point and are parsed with the
+                        // C# parser; every other language uses the C++ parser. If parsing returns
+                        // null, C++ names fall through to the text cleanup and others come back as
+                        // given.
+                        switch (language)
+                        {
+                            case CodeLanguage.CSharp:
+                            case CodeLanguage.VBNet:
+                            {
+                                IReturnType parsed = ParseReturnTypeSafe(source, ProjectLanguage.CSharp);
+                                if (parsed != null)
+                                {
+                                    return parsed.FullyQualifiedName;
+                                }
+                                break;
+                            }
+                            default:
+                            {
+                                IReturnType parsed = ParseReturnTypeSafe(source, ProjectLanguage.CPP);
+                                if (parsed != null)
+                                {
+                                    return parsed.FullyQualifiedName;
+                                }
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+            if (language == CodeLanguage.Cpp)
+            {
+                // "System::String^" becomes "System.String".
+                name = StringReplacer.Replace(name, "::", ".");
+                name = SingletonHolder005.Trim(StringReplacer.Replace(name, "^", ""));
+                name = SingletonHolder005.Trim(StringReplacer.Replace(name, "&", ""));
+                name = StringReplacer.Replace(name, "`", string.Empty);
+                name = StringReplacer.Replace(name, "'", string.Empty);
+                IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+                // The service is looked up on every call. "anonymous-namespace.Foo" becomes
+                // "global.Foo" unless the GlobalNamespaceAlias property is set.
+                name = StringReplacer.Replace(name, "anonymous-namespace.", StringConcatenator.Concat(propertyService.GetProperty("GlobalNamespaceAlias", "global"), "."));
+                return name;
+            }
+            return name;
+        }
+
+        /// <summary>
+        /// Returns the index of the first open, close or ',' at or after index, or the text length
+        /// if there is none. "List&lt;int&gt;" from 0 gives 4.
+        /// </summary>
+        static int SkipToDelimiter(string text, int index, char open, char close)
+        {
+            while (index < LumenMarker.GetLength(text) && (CharAtReader.GetChar(text, index) != open && (CharAtReader.GetChar(text, index) != close && CharAtReader.GetChar(text, index) != ',')))
+            {
+                index++;
+            }
+            return index;
+        }
+
+        #endregion
+    }
+}

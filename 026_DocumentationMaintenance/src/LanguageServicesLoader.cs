@@ -1,0 +1,30 @@
+namespace DocumentationMaintenance {
+    using System.Reflection;
+    using TalreLio.Core.ExceptionHandling;
+    using TalreLio.Core.Services;
+    using TalreLio.GhostDoc.Platform.Services;
+
+    static class LanguageServicesLoader {
+        static Assembly languageServicesAssembly;
+        /// <summary>
+        /// Cached after the first successful load. If the file is missing, the field stays null, so
+        /// each later call checks the path again and logs again.
+        /// </summary>
+        public static Assembly LanguageServicesAssembly() {
+            if(AssemblyIsNull.IsEqual(languageServicesAssembly, null)) {
+                // The path is built relative to the IDE folder, so it depends on that folder's
+                // layout.
+                string a = PathCombiner.Combine(FileUtilityService.IdePath, "CommonExtensions\\Microsoft\\ManagedLanguages\\VBCSharp\\LanguageServices\\Microsoft.VisualStudio.LanguageServices.dll"); 
+                if(SingletonHolder24.Exists(a)) {
+                    languageServicesAssembly = 
+                        SingletonHolder0362.Load(ValueHolder19.Read(a));
+                }
+                else {
+                    UnhandledExceptionManager.LogHandler(SelfHolder002.Concat("Loading LanguageServicesAssembly. The \"", a, "\" does not exist."));    
+                }
+            }
+            
+            return languageServicesAssembly;
+        }
+    }
+}

@@ -1,0 +1,672 @@
+using System;
+using Microsoft.Win32;
+using Microsoft.Win32.SafeHandles;
+
+namespace DocumentationMaintenance
+{
+	internal partial class MachineRegistry
+	{
+		private static string softwareKeyPath;
+
+		public MachineRegistry()
+		{
+		}
+
+		/// <summary>
+		/// One shared instance, created by the static initializer, is what GetInstance returns.
+		/// </summary>
+		private static MachineRegistry instance = new MachineRegistry();
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public static MachineRegistry GetInstance()
+		{
+			return instance;
+		}
+
+		public string GetCompanyId()
+		{
+			return ReadLocalMachineValue("CID", string.Empty);
+		}
+
+		public void EnsureCompanyId()
+		{
+			// A missing CID and an unreadable one both read back as empty, so either case leads to
+			// a new GUID being written.
+			if (LumenMarker.GetLength(ReadLocalMachineValue("CID", string.Empty)) == 0)
+			{
+				SetLocalMachineValue("CID", GuidFactory.NewGuid()
+				                                 .ToString());
+			}
+		}
+
+		/// <summary>
+		/// With software path S and company C, this reads S\WOW6432node\C, then S\C when the first
+		/// key cannot be opened. Missing keys, missing values and read errors all return
+		/// defaultValue.
+		/// </summary>
+		public static string ReadLocalMachineValue(string name, string defaultValue)
+		{
+			RegistryKey key = null;
+			try
+			{
+				key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+				                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+				                                                           "{0}\\WOW6432node\\{1}",
+				                                                           new object[]
+				                                                           {
+				                                                           	GetSoftwareKeyPath(),
+				                                                           	InstanceHolder052.GetCompanyName()
+				                                                           }),
+				                                    false);
+			}
+			catch (Exception ex)
+			{
+				SingletonHolder1184.LogError("GetLocalMachineCompanyValue", ex);
+			}
+			if (key == null)
+			{
+				try
+				{
+					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+					                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+					                                                           "{0}\\{1}",
+					                                                           new object[]
+					                                                           {
+					                                                           	GetSoftwareKeyPath(),
+					                                                           	InstanceHolder052.GetCompanyName()
+					                                                           }),
+					                                    false);
+				}
+				catch (Exception ex)
+				{
+					SingletonHolder1184.LogError("GetLocalMachineCompanyValue", ex);
+				}
+			}
+			if (key != null)
+			{
+				object value = null;
+				try
+				{
+					value = SingletonHolder0523.GetValue(key, name);
+					if (value != null)
+					{
+						// A value stored with another type fails this cast, is logged, and also
+						// ends in defaultValue.
+						return (string)value;
+					}
+				}
+				catch (Exception ex)
+				{
+					SingletonHolder1184.LogError("GetLocalMachineCompanyValue", ex);
+				}
+			}
+			return defaultValue;
+		}
+
+		/// <summary>
+		/// Tries four steps in order: open the existing company key in the 32-bit view, open it in
+		/// the plain view, then create it under WOW6432node, then create it under the software key
+		/// itself. Each failure is logged and the next step runs. If all of them fail, nothing is
+		/// written and nothing is thrown.
+		/// </summary>
+		public static void SetLocalMachineValue(string name, string value)
+		{
+			RegistryKey key = null;
+			try
+			{
+				key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+				                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+				                                                           "{0}\\WOW6432node\\{1}",
+				                                                           new object[]
+				                                                           {
+				                                                           	GetSoftwareKeyPath(),
+				                                                           	InstanceHolder052.GetCompanyName()
+				                                                           }),
+				                                    true);
+			}
+			catch (Exception ex)
+			{
+				// A null value is shown as empty only in this log message; the write below still
+				// gets the original value. The numbered tags 1 to 5 show which step failed.
+				string format = "SetLocalMachineCompanyValue1->({0},{1}) ";
+				string arg = name;
+				string text = value;
+				if (value == null)
+				{
+					text = string.Empty;
+				}
+				SingletonHolder1184.LogError(SingletonHolder118.Format(format,
+				                                                       arg, text), ex);
+			}
+			if (key == null)
+			{
+				try
+				{
+					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+					                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+					                                                           "{0}\\{1}",
+					                                                           new object[]
+					                                                           {
+					                                                           	GetSoftwareKeyPath(),
+					                                                           	InstanceHolder052.GetCompanyName()
+					                                                           }),
+					                                    true);
+				}
+				catch (Exception ex)
+				{
+					string arg2 = "SetLocalMachineCompanyValue2->({0},{1}) ";
+					string arg3 = name;
+					string text2 = value;
+					if (value == null)
+					{
+						text2 = string.Empty;
+					}
+					SingletonHolder1184.LogError(
+					                             SingletonHolder118.Format
+					                             	(arg2, arg3, text2), ex);
+				}
+			}
+			// Neither company key could be opened, so it is created here, first beneath
+			// WOW6432node.
+			if (key == null)
+			{
+				try
+				{
+					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+					                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+					                                                           "{0}\\WOW6432node",
+					                                                           new object[]
+					                                                           {
+					                                                           	GetSoftwareKeyPath()
+					                                                           }), true);
+					if (key != null)
+					{
+						// The key now refers to the new company key, not to WOW6432node.
+						key = SubKeyOpener.CreateSubKey(key,
+						                                InstanceHolder052.GetCompanyName());
+					}
+				}
+				catch (Exception ex)
+				{
+					string arg4 = "SetLocalMachineCompanyValue3->({0},{1}) ";
+					string arg5 = name;
+					string text3 = value;
+					if (value == null)
+					{
+						text3 = string.Empty;
+					}
+					SingletonHolder1184.LogError(
+					                             SingletonHolder118.Format
+					                             	(arg4, arg5, text3), ex);
+				}
+			}
+			// Last resort: create the company key directly under the software key.
+			if (key == null)
+			{
+				try
+				{
+					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+					                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+					                                                           "{0}",
+					                                                           new object[]
+					                                                           {
+					                                                           	GetSoftwareKeyPath()
+					                                                           }), true);
+					if (key != null)
+					{
+						key = SubKeyOpener.CreateSubKey(key,
+						                                InstanceHolder052.GetCompanyName());
+					}
+				}
+				catch (Exception ex)
+				{
+					string arg6 = "SetLocalMachineCompanyValue4->({0},{1}) ";
+					string arg7 = name;
+					string text4 = value;
+					if (value == null)
+					{
+						text4 = string.Empty;
+					}
+					SingletonHolder1184.LogError(
+					                             SingletonHolder118.Format
+					                             	(arg6, arg7, text4), ex);
+				}
+			}
+			if (key != null)
+			{
+				try
+				{
+					SingletonHolder1403.SetValue(key, name, value);
+				}
+				catch (Exception ex)
+				{
+					string arg8 = "SetLocalMachineCompanyValue5->({0},{1}) ";
+					string arg9 = name;
+					string text5 = value;
+					if (value == null)
+					{
+						text5 = string.Empty;
+					}
+					SingletonHolder1184.LogError(
+					                             SingletonHolder118.Format
+					                             	(arg8, arg9, text5), ex);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads only S\C\product, with no 32-bit view attempt, unlike ReadLocalMachineValue. A
+		/// null or empty company name returns defaultValue without touching the registry.
+		/// </summary>
+		public static string GetGlobalStringValue(string name, string defaultValue)
+		{
+			if (InstanceHolder052.GetCompanyName() != null)
+			{
+				if (
+					LumenMarker.GetLength(
+					                      InstanceHolder052.GetCompanyName()) > 0)
+				{
+					RegistryKey key = null;
+					if (key == null)
+					{
+						try
+						{
+							key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+							                                    StringFormatter.Format(
+							                                    	CultureInfoProvider.GetCulture(),
+							                                    	"{0}\\{1}\\{2}",
+							                                    	new object[]
+							                                    	{
+							                                    		GetSoftwareKeyPath(),
+							                                    		InstanceHolder052.GetCompanyName(),
+							                                    		TalreLio.LorvoLor.Platform.LorvoLor
+							                                    		.VersionIndependentNameShort
+							                                    	}), false);
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("GetGlobalStringRegistryValue1",
+							                             ex);
+						}
+					}
+					if (key != null)
+					{
+						object value = null;
+						try
+						{
+							value = SingletonHolder0523.GetValue(key, name);
+							if (value != null)
+							{
+								return (string)value;
+							}
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("GetGlobalStringRegistryValue2",
+							                             ex);
+						}
+					}
+				}
+			}
+			return defaultValue;
+		}
+
+		/// <summary>
+		/// Writes under LocalMachine. Nothing is written and nothing is thrown when the company
+		/// name is null or empty, or when no key can be opened or created.
+		/// </summary>
+		public void SetGlobalStringValue(string name, string value)
+		{
+			if (InstanceHolder052.GetCompanyName() != null)
+			{
+				if (
+					LumenMarker.GetLength(
+					                      InstanceHolder052.GetCompanyName()) > 0)
+				{
+					RegistryKey key = null;
+					if (key == null)
+					{
+						try
+						{
+							key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+							                                    StringFormatter.Format(
+							                                    	CultureInfoProvider.GetCulture(),
+							                                    	"{0}\\{1}\\{2}",
+							                                    	new object[]
+							                                    	{
+							                                    		GetSoftwareKeyPath(),
+							                                    		InstanceHolder052.GetCompanyName(),
+							                                    		TalreLio.LorvoLor.Platform.LorvoLor
+							                                    		.VersionIndependentNameShort
+							                                    	}), true);
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("SetGlobalStringRegistryValue2",
+							                             ex);
+						}
+					}
+					// The full key is missing, so the product key is created under the existing
+					// company key.
+					if (key == null)
+					{
+						try
+						{
+							key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+							                                    StringFormatter.Format(
+							                                    	CultureInfoProvider.GetCulture(),
+							                                    	"{0}\\{1}",
+							                                    	new object[]
+							                                    	{
+							                                    		GetSoftwareKeyPath(),
+							                                    		InstanceHolder052.GetCompanyName()
+							                                    	}), true);
+							if (key != null)
+							{
+								key = SubKeyOpener.CreateSubKey(key,
+								                                TalreLio.LorvoLor.Platform.
+								                                	LorvoLor.
+								                                	VersionIndependentNameShort);
+							}
+							else
+							{
+								// The company key is missing as well, so it is created under the
+								// software key, and the product key is then created beneath it.
+								RegistryKey rk = InstanceHolder1034.
+								                 	OpenSubKey(Registry.LocalMachine,
+								                 	           GetSoftwareKeyPath(), true);
+								if (rk != null)
+								{
+									key = SubKeyOpener.CreateSubKey(rk,
+									                                InstanceHolder052.GetCompanyName());
+									key = SubKeyOpener.CreateSubKey(key,
+									                                TalreLio.LorvoLor.Platform.
+									                                	LorvoLor.
+									                                	VersionIndependentNameShort);
+								}
+							}
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("SetGlobalStringRegistryValue4",
+							                             ex);
+						}
+					}
+					if (key != null)
+					{
+						try
+						{
+							SingletonHolder1403.SetValue(key, name, value);
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("SetGlobalStringRegistryValue5",
+							                             ex);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Per-user counterpart of SetGlobalStringValue, except that only the product key is
+		/// created here. When the company key is missing under CurrentUser, the value is not
+		/// written.
+		/// </summary>
+		public void SetUserStringValue(string name, string value)
+		{
+			if (InstanceHolder052.GetCompanyName() != null)
+			{
+				if (
+					LumenMarker.GetLength(
+					                      InstanceHolder052.GetCompanyName()) > 0)
+				{
+					RegistryKey key = null;
+					if (key == null)
+					{
+						try
+						{
+							key = InstanceHolder1034.OpenSubKey(Registry.CurrentUser,
+							                                    StringFormatter.Format(
+							                                    	CultureInfoProvider.GetCulture(),
+							                                    	"{0}\\{1}\\{2}",
+							                                    	new object[]
+							                                    	{
+							                                    		GetSoftwareKeyPath(),
+							                                    		InstanceHolder052.GetCompanyName(),
+							                                    		TalreLio.LorvoLor.Platform.LorvoLor
+							                                    		.VersionIndependentNameShort
+							                                    	}), true);
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("SetStringRegistryValue2", ex);
+						}
+					}
+					if (key == null)
+					{
+						try
+						{
+							key = InstanceHolder1034.OpenSubKey(Registry.CurrentUser,
+							                                    StringFormatter.Format(
+							                                    	CultureInfoProvider.GetCulture(),
+							                                    	"{0}\\{1}",
+							                                    	new object[]
+							                                    	{
+							                                    		GetSoftwareKeyPath(),
+							                                    		InstanceHolder052.GetCompanyName()
+							                                    	}), true);
+							if (key != null)
+							{
+								key = SubKeyOpener.CreateSubKey(key,
+								                                TalreLio.LorvoLor.Platform.
+								                                	LorvoLor.
+								                                	VersionIndependentNameShort);
+							}
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("SetStringRegistryValue4", ex);
+						}
+					}
+					if (key != null)
+					{
+						try
+						{
+							SingletonHolder1403.SetValue(key, name, value);
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("SetStringRegistryValue5", ex);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Returns -1 when the company name is null or empty, when the product key is found in
+		/// neither view, or when the stored version has no parsable major part.
+		/// </summary>
+		internal int GetMajorVersion()
+		{
+			if (InstanceHolder052.GetCompanyName() != null)
+			{
+				if (
+					LumenMarker.GetLength(
+					                      InstanceHolder052.GetCompanyName()) > 0)
+				{
+					RegistryKey rk = null;
+					try
+					{
+						rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+						                                   StringFormatter.Format(
+						                                   	CultureInfoProvider.GetCulture(),
+						                                   	"{0}\\WOW6432node\\{1}\\{2}",
+						                                   	new object[]
+						                                   	{
+						                                   		GetSoftwareKeyPath(),
+						                                   		InstanceHolder052.GetCompanyName(),
+						                                   		TalreLio.LorvoLor.Platform.
+						                                   		LorvoLor.VersionIndependentNameShort
+						                                   	}), false);
+					}
+					catch (Exception ex)
+					{
+						SingletonHolder1184.LogError("GetVersion", ex);
+					}
+					// Same order as ReadLocalMachineValue: the 32-bit view first, then the plain
+					// path.
+					if (rk == null)
+					{
+						try
+						{
+							rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+							                                   StringFormatter.Format(
+							                                   	CultureInfoProvider.GetCulture(),
+							                                   	"{0}\\{1}\\{2}",
+							                                   	new object[]
+							                                   	{
+							                                   		GetSoftwareKeyPath(),
+							                                   		InstanceHolder052.GetCompanyName(),
+							                                   		TalreLio.LorvoLor.Platform.
+							                                   		LorvoLor.VersionIndependentNameShort
+							                                   	}), false);
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("GetVersion", ex);
+						}
+					}
+					if (rk != null)
+					{
+						// The value name comes from an encoded blob turned into a hex digest. A
+						// missing value yields the empty default, which ends in -1.
+						string text = (string)InstanceHolder17.GetValue(rk,
+						                                                BinaryDataUtility
+						                                                	.ToHexDigest(
+						                                                	BinaryDataUtility
+						                                                		.EncodedBlobs
+						                                                		.ResourceBlob063),
+						                                                string.Empty);
+						if (text != null)
+						{
+							if (LumenMarker.GetLength(text) > 0)
+							{
+								// Only text with a dot after at least one character is parsed, and
+								// only the part before the first dot counts. "12.3.1" gives 12,
+								// while "12" or ".5" give -1.
+								if (SingletonHolder1163.IndexOfCharacter(text, '.') > 0)
+								{
+									int result;
+									if (KestrelLedger.TryParseInt(
+										StringSlicer.Slice(text, 0,
+										                   SingletonHolder1163
+										                   	.IndexOfCharacter(text, '.')), out result))
+									{
+										return result;
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// Walks S, then C, then the product key one level at a time under CurrentUser. Unlike the
+		/// other members, errors from opening are not caught and reach the caller.
+		/// </summary>
+		public bool HasUserRegistryKey()
+		{
+			RegistryKey rk =
+				InstanceHolder1034.OpenSubKey(Registry.CurrentUser,
+				                              GetSoftwareKeyPath(), false);
+			if (rk != null)
+			{
+				RegistryKey rk2 =
+					InstanceHolder1034.OpenSubKey(rk,
+					                              InstanceHolder052.GetCompanyName(), false);
+				if (rk2 != null)
+				{
+					if (InstanceHolder1034.OpenSubKey(rk2,
+					                                  TalreLio.LorvoLor.Platform.LorvoLor.
+					                                  	VersionIndependentNameShort, false) != null)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// True when the product key exists in either the 32-bit or the plain view. Open errors are
+		/// logged and count as the key being absent.
+		/// </summary>
+		public bool HasGlobalRegistryKey()
+		{
+			if (InstanceHolder052.GetCompanyName() != null)
+			{
+				if (
+					LumenMarker.GetLength(
+					                      InstanceHolder052.GetCompanyName()) > 0)
+				{
+					RegistryKey rk = null;
+					try
+					{
+						rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+						                                   StringFormatter.Format(
+						                                   	CultureInfoProvider.GetCulture(),
+						                                   	"{0}\\WOW6432node\\{1}\\{2}",
+						                                   	new object[]
+						                                   	{
+						                                   		GetSoftwareKeyPath(),
+						                                   		InstanceHolder052.GetCompanyName(),
+						                                   		TalreLio.LorvoLor.Platform.
+						                                   		LorvoLor.VersionIndependentNameShort
+						                                   	}), false);
+					}
+					catch (Exception ex)
+					{
+						SingletonHolder1184.LogError("IsGlobalRegistryKeyExist", ex);
+					}
+					// A hit in the 32-bit view is enough; the plain view is checked only when it
+					// is missing.
+					if (rk != null)
+					{
+						return true;
+					}
+					if (rk == null)
+					{
+						try
+						{
+							rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
+							                                   StringFormatter.Format(
+							                                   	CultureInfoProvider.GetCulture(),
+							                                   	"{0}\\{1}\\{2}",
+							                                   	new object[]
+							                                   	{
+							                                   		GetSoftwareKeyPath(),
+							                                   		InstanceHolder052.GetCompanyName(),
+							                                   		TalreLio.LorvoLor.Platform.
+							                                   		LorvoLor.VersionIndependentNameShort
+							                                   	}), false);
+						}
+						catch (Exception ex)
+						{
+							SingletonHolder1184.LogError("IsGlobalRegistryKeyExist", ex);
+						}
+					}
+					if (rk != null)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,91 @@
+using TalreLio.GhostDoc.Platform.Core.WinForms;
+using  TalreLio.CodeObjectModel.Reflection;
+using  TalreLio.Core.Services;
+using  TalreLio.GhostDoc.Platform;
+using Microsoft.VisualStudio.OLE.Interop;
+using System;
+using System.Diagnostics;
+using TalreLio.GhostDoc.Platform.IO;
+
+namespace DocumentationMaintenance
+{
+	/// <summary>
+	/// Command that opens the application directory in Windows Explorer. It is always enabled.
+	/// </summary>
+	internal class OpenApplicationFolderCommand :
+		AddinAbstractCommand
+	{
+
+		#region Constructors
+
+		/// <summary>
+		/// Initializes a new instance of the 
+		/// <see cref="OpenApplicationFolderCommand" /> class.
+		/// </summary>
+		public OpenApplicationFolderCommand()
+		{
+			// AbstractCommand
+			commandId = 8260U;
+		}
+
+		#endregion
+
+		#region Public Methods
+
+
+		/// <copydoc cref="AddinAbstractCommand.CommandFlags" />
+		public override OLECMDF CommandFlags()
+		{
+			return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
+		}
+
+		/// <copydoc cref="AddinAbstractCommand.HandleCommand" />
+		public override void HandleCommand(IntPtr variantIn, IntPtr variantOut)
+		{
+			OpenFolderInExplorer(TalreLio.Core.Constants.ApplicationDirectory);
+		}
+
+		#endregion
+
+		#region Private Methods
+
+		/// <summary>
+		/// Opens the specified folder in explorer.
+		/// </summary>
+		/// <param name="folder">The folder to be opened in explorer.</param>
+		private void OpenFolderInExplorer(string folder)
+		{
+			try
+			{
+				ProcessStartInfo processStartInfo =
+					Marker021.Create();
+				SingletonHolder57.SetFileName(
+					processStartInfo, "explorer");
+				GlyphMarker63.SetArguments(
+					processStartInfo, SingletonHolder0343.Format("/root,\"{0}\"", folder));
+				ProcessShellExecuteSetter.Set(processStartInfo, true);
+
+				Process process = GossipPeerList.Create();
+				SelfInstanceHolder008.SetStartInfo(process, processStartInfo);
+				bool started = SingletonHolder0774.Start(process);
+			}
+			catch (Exception ex)
+			{
+				// A start failure is reported through the message service when one is registered.
+				// Otherwise it is swallowed, so the command never throws.
+				IMessageService messageService =
+					(IMessageService)ServiceManager.Services
+						.GetService(ArchiveStorageGateway.GetTypeFromHandle(
+						typeof(IMessageService).TypeHandle));
+				if (messageService != null)
+				{
+					messageService.ShowExclamation(
+						SingletonHolder0653.GetMessage(ex),
+						GhostDoc.VersionIndependentName);
+				}
+			}
+		}
+
+		#endregion
+	}
+}

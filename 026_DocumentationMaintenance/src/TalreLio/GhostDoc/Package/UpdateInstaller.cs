@@ -1,0 +1,85 @@
+using System.Collections;
+using System.ComponentModel;
+using System.Configuration.Install;
+
+
+namespace TalreLio.GhostDoc.Package
+{
+    /// <summary>
+    /// RunInstaller(true) lets installer tools such as InstallUtil and setup custom actions find
+    /// and run this class; without it Install and Uninstall are never called.
+    /// </summary>
+    [RunInstaller(true)]
+    public class UpdateInstaller : Installer
+    {
+        private IContainer components;
+
+        public UpdateInstaller()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Performs the installation of GhostDoc
+        /// </summary>
+        /// <param name="parameters">Installation parameters</param>
+        public override void Install(IDictionary parameters)
+        {
+            // The parameters dictionary is the installer's saved state; values stored in it here
+            // are persisted and handed back to Uninstall.
+            DocumentationMaintenance.SingletonHolder182.Default.Invoke(this, parameters);
+        }
+
+        public override void Uninstall(IDictionary parameters)
+        {
+            // Uninstall receives the state saved during Install, so any keys it reads must match
+            // those written there.
+            DocumentationMaintenance.RoleMatrix.Default.Invoke(this, parameters);
+        }
+
+        private void ReconfigureConfigurationDirectory(IDictionary savedState, string targetDir, bool needPrompt)
+        {
+            DocumentationMaintenance.OptionGroup135.Empty.Invoke(this, savedState, targetDir, needPrompt);
+        }
+
+        private void InitializeConfiguration(IDictionary savedState, string targetDir)
+        {
+            DocumentationMaintenance.SingletonHolder1235.SharedInstance.Invoke(this, savedState, targetDir);
+        }
+
+        private static void MoveCustomConfigurations(string customConfigDir, string backupDir)
+        {
+            DocumentationMaintenance.SingletonHolder465.Default.Invoke(customConfigDir, backupDir);
+        }
+
+        private void UpdateCustomConfigurations(IDictionary savedState, string targetDir, string backupDirBase, string configurationDir)
+        {
+            DocumentationMaintenance.GlyphMarker67.Primary.Invoke(this, savedState, targetDir, backupDirBase, configurationDir);
+        }
+
+        private void DisableRemovedPlugins(IDictionary parameters)
+        {
+            DocumentationMaintenance.InstanceHolder0812.Shared.Invoke(this, parameters);
+        }
+
+        private bool CheckSavedState(IDictionary savedState, string name)
+        {
+            return DocumentationMaintenance.SingletonHolder0872.DefaultInstance.Invoke(this, savedState, name);
+        }
+
+        internal static void InitializeStatics()
+        {
+            DocumentationMaintenance.SingletonHolder15.Default.Invoke();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            DocumentationMaintenance.SingletonHolder41.DefaultValue41.Invoke(this, disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            DocumentationMaintenance.Marker127.Fallback.Invoke(this);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Caches NamespaceBlockSyntax and its NamespaceStatement property.
+    /// </summary>
+    internal static class NamespaceBlockReflector
+    {
+        private static System.Type syntaxType;
+        private static System.Reflection.PropertyInfo namespaceStatementProperty;
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Type SyntaxType()
+        {
+            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
+                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.NamespaceBlockSyntax");
+            return syntaxType;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Reflection.PropertyInfo NamespaceStatement()
+        {
+            // This property yields the namespace statement node, whose Name property is cached by
+            // NamespaceStatementReflector.
+            if (IronEasel.IsReferenceEqual(namespaceStatementProperty, null))
+                namespaceStatementProperty = PropertyLookup.GetProperty2(SyntaxType(), "NamespaceStatement");
+            return namespaceStatementProperty;
+        }
+    }
+}

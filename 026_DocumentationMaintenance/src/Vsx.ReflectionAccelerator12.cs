@@ -1,0 +1,29 @@
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Caches NamespaceStatementSyntax and its Name property.
+    /// </summary>
+    internal static class NamespaceStatementReflector
+    {
+        private static System.Type syntaxType;
+        private static System.Reflection.PropertyInfo nameProperty;
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Type SyntaxType()
+        {
+            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
+                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.NamespaceStatementSyntax");
+            return syntaxType;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Reflection.PropertyInfo Name()
+        {
+            // Read from the node returned by NamespaceBlockReflector's NamespaceStatement
+            // property.
+            if (IronEasel.IsReferenceEqual(nameProperty, null))
+                nameProperty = PropertyLookup.GetProperty2(SyntaxType(), "Name");
+            return nameProperty;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Caches ObjectCreationExpressionSyntax with its Type and ArgumentList properties.
+    /// </summary>
+    internal static class ObjectCreationReflector
+    {
+        private static System.Type syntaxType;
+        private static System.Reflection.PropertyInfo typeProperty;
+        private static System.Reflection.PropertyInfo argumentListProperty;
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Type SyntaxType()
+        {
+            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
+                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.ObjectCreationExpressionSyntax");
+            return syntaxType;
+        }
+
+        /// <summary>
+        /// Inside this class the simple name Type binds to this method, which is why fields and
+        /// return types spell out System.Type.
+        /// </summary>
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Reflection.PropertyInfo Type()
+        {
+            // The string must equal the member name on the syntax class.
+            if (IronEasel.IsReferenceEqual(typeProperty, null))
+                typeProperty = PropertyLookup.GetProperty2(SyntaxType(), "Type");
+            return typeProperty;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Reflection.PropertyInfo ArgumentList()
+        {
+            if (IronEasel.IsReferenceEqual(argumentListProperty, null))
+                argumentListProperty = PropertyLookup.GetProperty2(SyntaxType(), "ArgumentList");
+            return argumentListProperty;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Caches TypeBlockSyntax and its Begin and Members properties.
+    /// </summary>
+    internal static class TypeBlockReflector
+    {
+        private static System.Type syntaxType;
+        private static System.Reflection.PropertyInfo beginProperty;
+        private static System.Reflection.PropertyInfo membersProperty;
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Type SyntaxType()
+        {
+            // The type is loaded at most once while it resolves to non-null; later calls return
+            // the stored reference.
+            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
+                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.TypeBlockSyntax");
+            return syntaxType;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Reflection.PropertyInfo Begin()
+        {
+            // Begin and Members sit in separate fields, so asking for one does not look up the
+            // other.
+            if (IronEasel.IsReferenceEqual(beginProperty, null))
+                beginProperty = PropertyLookup.GetProperty2(SyntaxType(), "Begin");
+            return beginProperty;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Reflection.PropertyInfo Members()
+        {
+            if (IronEasel.IsReferenceEqual(membersProperty, null))
+                membersProperty = PropertyLookup.GetProperty2(SyntaxType(), "Members");
+            return membersProperty;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Only the AccessorStatementSyntax type is held; this class reads no properties of it.
+    /// </summary>
+    internal static class AccessorStatementReflector
+    {
+        private static System.Type syntaxType;
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Type SyntaxType()
+        {
+            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
+                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.AccessorStatementSyntax");
+            return syntaxType;
+        }
+    }
+}

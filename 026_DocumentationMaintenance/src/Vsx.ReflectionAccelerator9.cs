@@ -1,0 +1,29 @@
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Caches EnumStatementSyntax and its AttributeLists property.
+    /// </summary>
+    internal static class EnumStatementReflector
+    {
+        private static System.Type syntaxType;
+        private static System.Reflection.PropertyInfo attributeListsProperty;
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Type SyntaxType()
+        {
+            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
+                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.EnumStatementSyntax");
+            return syntaxType;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static System.Reflection.PropertyInfo AttributeLists()
+        {
+            // Bound to EnumStatementSyntax; the AttributeLists found for other syntax classes are
+            // not shared with this one.
+            if (IronEasel.IsReferenceEqual(attributeListsProperty, null))
+                attributeListsProperty = PropertyLookup.GetProperty2(SyntaxType(), "AttributeLists");
+            return attributeListsProperty;
+        }
+    }
+}

@@ -1,0 +1,132 @@
+namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
+{
+    using System;
+
+    using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
+    using TalreLio.CodeItRight.Sdk.Core.Exceptions;
+    using TalreLio.CodeItRight.Sdk.Core.Reflection;
+
+    /// <summary>
+    /// Defines a rule violation correction for StyleCop rule SA1018.
+    /// </summary>
+    [Serializable]
+    public sealed class SA1018NullableTypeSymbolsMustNotBePrecededBySpace : SpacingRulesCorrectBase
+    {
+        #region Public Constructors and Destructors
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SA1018NullableTypeSymbolsMustNotBePrecededBySpace" /> class.
+        /// </summary>
+        /// <param name="parentRule">
+        /// The parent rule.
+        /// </param>
+        public SA1018NullableTypeSymbolsMustNotBePrecededBySpace(ViolationRule parentRule)
+            : base(parentRule)
+        {
+        }
+
+        #endregion
+
+        #region Fields
+
+        /// <summary>
+        /// The nullable type symbol for csharp.
+        /// </summary>
+        const string StrQuestion = @"?";
+
+        /// <summary>
+        /// Nullable type symbol correction option for StyleCop.
+        /// </summary>
+        private const string StrCorrectionOption = "Remove space before the nullable type symbol";
+
+        /// <summary>
+        /// Nullable type symbol correction description for StyleCop.
+        /// </summary>
+        private const string StrCorrectionDescription = "Remove a space before the nullable type symbol.";
+        #endregion
+
+        #region Public Properties
+
+        /// <summary>
+        /// Gets the number of auto correction options.
+        /// </summary>
+        /// <returns>
+        /// Returns the available auto correction options.
+        /// </returns>
+        public override string[] AutoCorrectionOptions
+        {
+            get
+            {
+                return new[] { StrCorrectionOption };
+            }
+        }
+
+        /// <summary>
+        /// Gets the description of the rule violation correction.
+        /// </summary>
+        public override string CorrectDescription
+        {
+            get
+            {
+                return StrCorrectionDescription;
+            }
+        }
+        #endregion
+
+        #region Public Methods
+
+        /// <summary>
+        /// Corrects a parse tree using rule SA1018.
+        /// </summary>
+        /// <param name="correctionOptionIndex">The index of the selected correction option.</param>
+        public override bool Correct(int correctionOptionIndex)
+        {
+            if (ParentRule != null)
+            {
+                IProjectFileInfo projectFile;
+                IRegionInfo regionInfo;
+                GetProjectFileAndLocation(ParentRule, out projectFile, out regionInfo);
+                if (projectFile != null)
+                {
+                    // The region is cloned before widening so the rule's own location is left
+                    // unchanged.
+                    IRegionInfo region = (IRegionInfo)regionInfo.Clone();
+                    region.EndColumn += 1;
+                    region.EndOffset += 1;
+                    var lineText = projectFile.GetLineText(region);
+                    var startIndex = region.StartColumn;
+                    var endIndex = region.EndColumn;
+                    if (lineText != null)
+                    {
+                        if (lineText.Length >= endIndex - 1)
+                        {
+                            // Is the text selection correct (cannot always remove newlines so check)?
+                            if (lineText.Substring(startIndex - 1, 1).Equals(StrQuestion))
+                            {
+                                // Only the space before the symbol matters for this rule; the text
+                                // after it is never touched.
+                                if (HasCharacterBefore(lineText, startIndex, new[] { @" " }))
+                                {
+                                    RemoveCharacterBefore(projectFile, lineText, region);
+                                    return true;
+                                }
+
+                                // False means no space precedes the question mark.
+                                return false;
+                            }
+                        }
+                    }
+
+                    // Reached when the line is missing, too short or lacks the question mark at
+                    // the start column.
+                    throw new CirCorrectException("Internal error - The nullable type symbol not found.");
+                }
+
+                throw new CirCorrectException("Internal error - The element location not found.");
+            }
+
+            return false;
+        }
+        #endregion
+    }
+}

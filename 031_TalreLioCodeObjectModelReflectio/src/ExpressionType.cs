@@ -1,0 +1,111 @@
+using System;
+
+namespace TalreLio.CodeObjectModel.Reflection
+{
+	/// <summary>
+	/// Kind of a parsed expression node; used when searching expressions by type.
+	/// </summary>
+	public enum ExpressionType
+	{
+        Unknown,
+
+		TypeArgumentList,
+
+        TypeArgument,
+
+        GlobalAccess,
+
+		AnonymousMethodInvocation,
+
+        MemberInitializer,
+
+        QueryFrom,
+
+        ArgumentList,
+
+		Argument,
+
+        NamedArgument,
+
+		Assignment,
+
+		Primary,
+
+		SimpleName,
+
+		Parenthesized,
+
+		MemberAccess,
+
+		Invocation,
+
+		ElementAccess,
+
+		ExpressionList,
+
+		ThisAccess,
+
+		BaseAccess,
+
+        DefaultValueAccess,
+
+		Creation,
+
+		ArrayCreation,
+
+        ArrayInitializer,
+
+        Unary,
+
+		Typeof,
+
+		Sizeof,
+
+        Checked,
+
+        Unchecked,
+
+		Cast,
+
+		Type,
+
+        My,
+
+        Relational,
+
+        Literal,
+
+        CastOrPrimary,
+
+        Expression,
+
+        Conditional,
+
+        XmlLiteral,
+
+        XMLMemberAccess,
+
+        Query,
+
+        Equality,
+
+        NotEquality,
+
+        /// <summary>
+        /// Distinct from Literal, so an empty string literal can be matched on its own.
+        /// </summary>
+        EmptyStringLiteral,
+
+	    Await,
+        
+	    Nameof,
+        
+	    NullConditional,
+
+        InterpolatedString,
+        
+        Throw,
+        
+        TupleLiteral
+	}
+}

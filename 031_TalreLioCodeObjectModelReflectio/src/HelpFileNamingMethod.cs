@@ -1,0 +1,15 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// How generated help topic names are formed from members.
+    /// </summary>
+    public enum HelpFileNamingMethod
+    {
+        MemberName,
+
+        /// <summary>
+        /// Uses a hash of the member name instead of the plain name.
+        /// </summary>
+        HashedMemberName
+    }
+}

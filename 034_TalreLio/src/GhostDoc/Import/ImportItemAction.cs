@@ -1,0 +1,13 @@
+namespace TalreLio.GhostDoc.Import
+{
+  /// <summary>
+  /// Action to take on an item during import.
+  /// </summary>
+  public enum ImportItemAction
+  {
+    None,
+    Add,
+    Remove,
+    Update
+  }
+}

@@ -1,0 +1,574 @@
+using System;
+using System.Collections.Generic;
+using TalreLio.CodeItRight.Gui;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.ExceptionHandling;
+using TalreLio.Core.Services;
+
+namespace Singletons
+{
+	internal sealed class ViewControlHost : FramedViewControl
+	{
+		public ViewControlHost(ManagedResource resource, System.Drawing.Color backColor)
+			: base(backColor)
+		{
+			var service = (ResourceService)ServiceManager.Services.GetService(typeof(ResourceService));
+			if ((object)service != null)
+			{
+				ManagedResource control;
+				service.Register(control = resource);
+				base.Control = (System.Windows.Forms.Control)control;
+			}
+		}
+	}
+
+	internal sealed class GlyphImageCache
+	{
+		public GlyphImageCache()
+		{
+			// The three status bitmaps are looked up once here, and CreateGlyphImage only picks
+			// among them afterwards.
+			infoBitmap = GetStatusBitmap(StatusKind.Idle);
+			pauseBitmap = GetStatusBitmap(StatusKind.Active);
+			forwardBitmap = GetStatusBitmap(StatusKind.Closed);
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public static GlyphImageCache GetInstance()
+		{
+			// The instance is created on first use with no locking, so two threads arriving
+			// together could each build one; callers on the UI thread share one.
+			if ((object)instance == null)
+			{
+				instance = new GlyphImageCache();
+			}
+
+			return instance;
+		}
+
+		public System.Windows.Controls.Image CreateGlyphImage(StatusKind status)
+		{
+			System.Drawing.Bitmap bitmap = null;
+			System.Windows.Media.Imaging.BitmapImage bitmapImage;
+			System.Windows.Controls.Image image;
+			switch (status)
+			{
+				case StatusKind.Active:
+				bitmap = pauseBitmap;
+				break;
+				case StatusKind.Closed:
+				bitmap = forwardBitmap;
+				break;
+				// Any status other than Active or Closed, including Idle, falls back to the info
+				// bitmap.
+				default:
+				bitmap = infoBitmap;
+				break;
+			}
+
+			bitmapImage = BitmapImageFactory.Invoke();
+			WizardPageHost.Call(bitmapImage);
+			// The image is decoded at 16 pixels and shown at 16 by 16, so it lines up with the
+			// glyph canvas.
+			ThemeColorMapper.Call(bitmapImage, 16);
+			StaticHolder86.Call(bitmapImage, 16);
+			InstanceHolder0113.Call(bitmapImage, ToImageStream(bitmap));
+			BitmapImageFinisher.Call(bitmapImage);
+			image = Holder076.Invoke();
+			InstanceHolder1105.Call(image, 16d);
+			NimbusBox.Call(image, 16d);
+			SlotHolder113.Call(image, bitmapImage);
+			return image;
+		}
+
+		private System.Drawing.Bitmap GetStatusBitmap(StatusKind status)
+		{
+			switch (status)
+			{
+				case StatusKind.Active:
+				return MarkerImages.Pause;
+				case StatusKind.Closed:
+				return MarkerImages.Forward;
+				default:
+				return MarkerImages.Info;
+			}
+
+		}
+
+		/// <summary>
+		/// Loading with OnLoad caching reads the whole frame before the stream is closed in the
+		/// finally block.
+		/// </summary>
+		private static System.Windows.Media.Imaging.BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
+		{
+			System.IO.MemoryStream stream = InstanceHolder1194.Invoke();
+			try
+			{
+				InstanceHolder21.Call(bitmap, stream, InstanceHolder0202.Invoke());
+				SingletonHolder127.Call(stream, (long)0);
+				var frame = InstanceHolder052.Invoke(stream, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
+				InstanceHolder050.Call(frame);
+				return frame;
+			}
+			finally
+			{
+				if (stream != null)
+				{
+					KnollStore.Call(stream);
+				}
+
+			}
+
+		}
+
+		/// <summary>
+		/// The returned stream is left open and rewound to position 0, because the bitmap image
+		/// reads from it after this returns.
+		/// </summary>
+		private static System.IO.Stream ToImageStream(System.Drawing.Bitmap bitmap)
+		{
+			System.IO.MemoryStream stream = InstanceHolder1194.Invoke();
+			InstanceHolder21.Call(bitmap, stream, InstanceHolder0202.Invoke());
+			SingletonHolder127.Call(stream, (long)0);
+			return stream;
+		}
+
+		private static GlyphImageCache instance;
+
+		private System.Drawing.Bitmap infoBitmap;
+
+		private System.Drawing.Bitmap pauseBitmap;
+
+		private System.Drawing.Bitmap forwardBitmap;
+	}
+
+	internal sealed class ViolationMarkData : IDisposable
+	{
+		public ViolationMarkData()
+		{
+			MarkType = ActivationState.Active;
+			FileName = string.Empty;
+		}
+
+		public ViolationMarkData(string fileName, EnvDTE.EditPoint point, TalreLio.CodeItRight.Sdk.Core.Rules.IRule violation, ActivationState markType)
+		{
+			Violation = violation;
+			MarkType = markType;
+			FileName = fileName;
+			Point = point;
+		}
+
+		public ViolationMarkData(string fileName, Microsoft.VisualStudio.TextManager.Interop.IVsTextLineMarker textMarker, TalreLio.CodeItRight.Sdk.Core.Rules.IRule violation, ActivationState markType)
+		{
+			Violation = violation;
+			MarkType = markType;
+			FileName = fileName;
+			TextMarker = textMarker;
+		}
+
+		public TalreLio.CodeItRight.Sdk.Core.Rules.IRule Violation
+		{
+			get
+			{
+				return violation;
+			}
+
+			set
+			{
+				violation = value;
+			}
+		}
+
+		public ActivationState MarkType
+		{
+			get
+			{
+				return markType;
+			}
+
+			set
+			{
+				markType = value;
+			}
+		}
+
+		public string FileName
+		{
+			get
+			{
+				return fileName;
+			}
+
+			set
+			{
+				fileName = value;
+			}
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public int GetLineNumber()
+		{
+			if ((object)TextMarker != null)
+			{
+				var spans = new Microsoft.VisualStudio.TextManager.Interop.TextSpan[1];
+				int result = DebugBreakpointMarker.Call(TextMarker, spans);
+				// TextSpan lines and indexes are zero-based, so one is added to give a one-based
+				// line; a marker at the top of the file reports line 1.
+				return spans[0].iStartLine + 1;
+			}
+
+			// Without a text marker the position is 0, so two marks that only have an edit point
+			// compare equal on line and column.
+			return 0;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public int GetColumnNumber()
+		{
+			if ((object)TextMarker != null)
+			{
+				var spans = new Microsoft.VisualStudio.TextManager.Interop.TextSpan[1];
+				int result = DebugBreakpointMarker.Call(TextMarker, spans);
+				// Same one-based shift as the line: a marker starting at index 4 reports column 5.
+				return spans[0].iStartIndex + 1;
+			}
+
+			return 0;
+		}
+
+		public EnvDTE.EditPoint Point
+		{
+			get
+			{
+				return point;
+			}
+
+			set
+			{
+				point = value;
+			}
+		}
+
+		public Microsoft.VisualStudio.TextManager.Interop.IVsTextLineMarker TextMarker
+		{
+			get
+			{
+				return textMarker;
+			}
+
+			set
+			{
+				textMarker = value;
+			}
+		}
+
+		public override bool Equals(object obj)
+		{
+			var other = obj as ViolationMarkData;
+			if ((object)other != null)
+			{
+				if ((object)other.Violation != null)
+				{
+					if ((object)Violation != null)
+					{
+						// The cheaper check on the names runs first, then the full string
+						// comparison; both names must be present, so a mark without a violation
+						// never equals anything, not even itself.
+						if (SelfInstanceHolder097.Call(other.Violation.Name) == SelfInstanceHolder097.Call(Violation.Name))
+						{
+							if (StringEqualityChecker.Invoke(other.Violation.Name, Violation.Name))
+							{
+								if (SelfInstanceHolder097.Call(other.FileName) == SelfInstanceHolder097.Call(FileName))
+								{
+									// File names are compared ignoring case in the current
+									// culture, so the same path written with different casing
+									// counts as the same mark.
+									var comparison = InstanceHolder1115.Invoke(other.FileName, FileName, System.StringComparison.CurrentCultureIgnoreCase);
+									if (0 == comparison)
+									{
+										if (other.GetLineNumber() == GetLineNumber())
+										{
+											if (other.GetColumnNumber() == GetColumnNumber())
+											{
+												return true;
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+
+			return false;
+		}
+
+		/// <summary>
+		/// Violation is read without a null check, so hashing a mark built with the parameterless
+		/// constructor throws; such marks never compare equal anyway.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			string name, file;
+			int line = GetLineNumber();
+			string lineText = Holder092.Invoke(ref line);
+			int column = GetColumnNumber();
+			// The hash is built from name, file, line and column, the same fields Equals compares;
+			// the file name here keeps its casing while Equals ignores it.
+			return LineMapper.Call(Holder1313.Invoke(name = Violation.Name, file = FileName, lineText, Holder092.Invoke(ref column)));
+		}
+
+		/// <summary>
+		/// Disposing clears the rule's edit point but leaves the text marker and the edit point
+		/// held here untouched.
+		/// </summary>
+		public void Dispose()
+		{
+			if ((object)Violation != null)
+			{
+				Violation.ClearRuleEditPoint();
+			}
+
+		}
+
+		private TalreLio.CodeItRight.Sdk.Core.Rules.IRule violation;
+
+		private ActivationState markType;
+
+		private string fileName;
+
+		private EnvDTE.EditPoint point;
+
+		private Microsoft.VisualStudio.TextManager.Interop.IVsTextLineMarker textMarker;
+	}
+
+	internal sealed partial class ViolationMarkGlyph : System.Windows.Controls.UserControl
+	{
+		public ViolationMarkGlyph()
+		{
+			InitializeComponent();
+		}
+
+		public ViolationMarkGlyph(Microsoft.VisualStudio.Text.Editor.IWpfTextView view, ViolationMarkData mark)
+			: this()
+		{
+			ViolationMark = mark;
+			// Default bar offset used when StyleCop rules are not included; with them on, StyleCop
+			// marks sit lower and shorter (offset 9, height 5) and other marks sit higher and
+			// taller (offset -1, height 8), so both kinds can share a line.
+			var barOffset = 1;
+			if ((object)mark.Violation != null)
+			{
+				var propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+				if (propertyService.GetProperty("InstantReviewIncludeStyleCopRules", false))
+				{
+					if (mark.Violation.IsStyleCopRule)
+					{
+						barOffset = 9;
+						barHeight = 5;
+					}
+					else
+					{
+						barOffset = -1;
+						barHeight = 8;
+					}
+
+				}
+
+				var markerService = (DocumentMarkerService)ServiceManager.Services.GetService(typeof(DocumentMarkerService));
+				if ((object)markerService != null)
+				{
+					this.InitializeColors(view, markerService.GetSeverityBackground(mark.Violation.Severity));
+				}
+
+			}
+
+			// A mark type of 0 shows a status image only. Any other type draws three 2-wide bars
+			// at x 0, 2 and 4 and is the only kind that reacts to the mouse.
+			if ((int)mark.MarkType != 0)
+			{
+				InstanceHolder1.Call(TextFormatter.Call(GlyphCanvas));
+				System.Windows.Shapes.Rectangle firstBar;
+				NimbusBox.Call(firstBar = new System.Windows.Shapes.Rectangle(), 2d);
+				InstanceHolder1105.Call(firstBar, (double)barHeight);
+				InstanceHolder1354.Call(firstBar, GetCachedBrush(SlotHolder084.Invoke(), InstanceHolder0523.Invoke(), InstanceHolder0523.Invoke(), firstBar));
+				SelfInstanceHolder049.Invoke(firstBar, (double)barOffset);
+				InstanceHolder0543.Invoke(firstBar, (double)0);
+				System.Windows.Shapes.Rectangle secondBar;
+				NimbusBox.Call(secondBar = new System.Windows.Shapes.Rectangle(), 2d);
+				InstanceHolder1105.Call(secondBar, (double)barHeight);
+				// The severity brush from the marker style takes priority; the cached colour brush
+				// is used only when no style brush was set.
+				if ((object)severityBrush != null)
+				{
+					InstanceHolder1354.Call(secondBar, severityBrush);
+				}
+				else
+				{
+					InstanceHolder1354.Call(secondBar, GetCachedBrush(baseColor, baseMediaColor, backgroundColor, secondBar));
+				}
+
+				SelfInstanceHolder049.Invoke(secondBar, (double)barOffset);
+				InstanceHolder0543.Invoke(secondBar, (double)2);
+				System.Windows.Shapes.Rectangle thirdBar;
+				NimbusBox.Call(thirdBar = new System.Windows.Shapes.Rectangle(), 2d);
+				InstanceHolder1105.Call(thirdBar, (double)barHeight);
+				InstanceHolder1354.Call(thirdBar, GetCachedBrush(SlotHolder084.Invoke(), InstanceHolder0523.Invoke(), InstanceHolder0523.Invoke(), thirdBar));
+				SelfInstanceHolder049.Invoke(thirdBar, (double)barOffset);
+				InstanceHolder0543.Invoke(thirdBar, (double)4);
+				int firstIndex = StaticHolder126.Call(TextFormatter.Call(this.GlyphCanvas), firstBar);
+				int secondIndex = StaticHolder126.Call(TextFormatter.Call(this.GlyphCanvas), secondBar);
+				int thirdIndex = StaticHolder126.Call(TextFormatter.Call(this.GlyphCanvas), thirdBar);
+				MouseDownHandlerAttacher.Invoke(this, new System.Windows.Input.MouseButtonEventHandler(this.ViolationMarkGlyph_MouseLeftButtonDown));
+				MouseEnterHandlerAttacher.Invoke(this, new System.Windows.Input.MouseEventHandler(this.ViolationMarkGlyph_MouseEnter));
+				Holder008.Invoke(this, new System.Windows.Input.MouseEventHandler(this.ViolationMarkGlyph_MouseLeave));
+			}
+			else
+			{
+				this.UpdateTotalImage(StatusKind.Active);
+			}
+
+		}
+
+		public ViolationMarkGlyph(Microsoft.VisualStudio.Text.Editor.IWpfTextView view, ViolationMarkData mark, MarkerStore store)
+			: this(view, mark)
+		{
+			markerStore = store;
+		}
+
+		private static object lockObject = SingletonHolder0232.Invoke();
+
+		private static Dictionary<int, System.Windows.Media.SolidColorBrush> brushCache = SourceMapResolver.Invoke();
+
+		public ViolationMarkData ViolationMark
+		{
+			get
+			{
+				return violationMark;
+			}
+
+			set
+			{
+				violationMark = value;
+			}
+		}
+
+		internal void UpdateTotalImage(StatusKind status)
+		{
+			// If the lock cannot be taken, the image is not updated and only a log entry is
+			// written.
+			if (SlotHolder041.Invoke(lockObject))
+			{
+				try
+				{
+					InstanceHolder1.Call(TextFormatter.Call(GlyphCanvas));
+					System.Windows.Controls.Image image = GlyphImageCache.GetInstance().CreateGlyphImage(status);
+					// The status image is placed at -1, 3 so the 16 by 16 image fits inside the
+					// 20-unit glyph.
+					SelfInstanceHolder049.Invoke(image, -1d);
+					InstanceHolder0543.Invoke(image, 3d);
+					var index = StaticHolder126.Call(TextFormatter.Call(GlyphCanvas), image);
+				}
+				finally
+				{
+					Holder0743.Invoke(lockObject);
+				}
+			}
+			else
+			{
+				UnhandledExceptionManager.LogHandler("UpdateTotalImage-> _lockObject lock failed.");
+			}
+
+		}
+
+		private void ViolationMarkGlyph_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+		{
+			SingletonHolder0222.Invoke(this, TemplateRegistry.Invoke());
+		}
+
+		private void ViolationMarkGlyph_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+		{
+			SingletonHolder0222.Invoke(this, RowanHolder.Invoke());
+		}
+
+		/// <summary>
+		/// Errors while navigating are logged instead of thrown, so a failed jump cannot bring down
+		/// the editor's event handling.
+		/// </summary>
+		private void ViolationMarkGlyph_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			try
+			{
+				// markerStore is set only by the three-argument constructor; with the two-argument
+				// one it stays null, so the resulting exception ends up in the catch below.
+				markerStore.NavigateToMarker(ViolationMark);
+			}
+			catch (System.Exception ex)
+			{
+				UnhandledExceptionManager.LogExceptionHandler(ex);
+			}
+
+		}
+
+		/// <summary>
+		/// Brushes are cached by the drawing colour's key, so the first brush made for a colour is
+		/// reused even if a later call passes a different media colour; the focused colour and the
+		/// bar are not used.
+		/// </summary>
+		private static System.Windows.Media.Brush GetCachedBrush(System.Drawing.Color color, System.Windows.Media.Color mediaColor, System.Windows.Media.Color focusedColor, System.Windows.Shapes.Rectangle bar)
+		{
+			var key = InstanceHolder0702.Invoke(color);
+			System.Windows.Media.SolidColorBrush brush;
+			if (!InstanceHolder1382.Call(brushCache, key, out brush))
+			{
+				brush = SelfInstanceHolder058.Invoke(mediaColor);
+				IvyHolder.Call(brushCache, key, brush);
+			}
+
+			return brush;
+		}
+
+		private void InitializeColors(Microsoft.VisualStudio.Text.Editor.IWpfTextView view, System.Drawing.Color color)
+		{
+			// When the view background is not a solid colour brush, the fallback colour chosen
+			// here stays in place.
+			backgroundColor = Holder125.Invoke();
+			var background = ViewBackgroundReader.Call(view) as System.Windows.Media.SolidColorBrush;
+			if ((object)background != null)
+			{
+				backgroundColor = InstanceHolder992.Call(background);
+			}
+
+			// With a violation present the style brush is taken and the method returns early, so
+			// baseColor and baseMediaColor stay at their defaults.
+			if ((object)ViolationMark.Violation != null)
+			{
+				MarkerStyleProvider.MarkerStyle style = MarkerStyleProvider.Instance().GetStyle(ViolationMark.Violation.Severity);
+				severityBrush = style.BackBrush;
+				return;
+			}
+
+			baseColor = color;
+			baseMediaColor = LagoonSlot.Invoke(InstanceHolder112.Invoke(ref color), InstanceHolder064.Invoke(ref color), SingletonHolder091.Invoke(ref color), SelfInstanceHolder106.Invoke(ref color));
+		}
+
+		public const double GlyphSize = 20d;
+
+		private const int MinMarkers = 2;
+
+		private System.Drawing.Color baseColor;
+
+		private System.Windows.Media.Color baseMediaColor;
+
+		private System.Windows.Media.Brush severityBrush;
+
+		private System.Windows.Media.Color backgroundColor;
+
+		private MarkerStore markerStore;
+
+		private ViolationMarkData violationMark;
+
+		private int barHeight = 10;
+	}
+}

@@ -1,0 +1,243 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace Metadata {
+    /// <summary>
+    /// Holds one property's qualified name, accessor traits, read/write state, attributes and type
+    /// name for binary output.
+    /// </summary>
+    internal sealed class PropertyMetadata : IBinaryWritable {
+        /// <summary>
+        /// These bits are added to the traits in Serialize; trait values must stay below 0x20000000
+        /// so they do not collide.
+        /// </summary>
+        private const uint CanReadBit = 0x20000000u;
+
+        private const uint CanWriteBit = 0x40000000u;
+
+        private string fullName = string.Empty;
+
+        private EntryTraits traits =
+            EntryTraits.None2;
+
+        private TypeNameNode typeName;
+
+        private bool canRead;
+
+        private bool canWrite;
+
+        private AttributeList attributes = new AttributeList();
+
+        public PropertyMetadata() {
+        }
+
+        /// <summary>
+        /// Builds the record from reflection. Accessors are read including non-public ones, so
+        /// properties with only private accessors still get traits.
+        /// </summary>
+        public PropertyMetadata(PropertyInfo property) : this() {
+            if (!ReferenceEquals(property, null)) {
+                fullName = SingletonHolder89.Call(
+                    SingletonHolder54.Invoke(
+                        MemberOwner.Invoke(property)), ".",
+                    MemberNames.Invoke(property));
+                // Nested type names use "+" between owner and nested type; every "+" is turned
+                // into "." so all names use one separator. For example, Outer+Inner.Prop becomes
+                // Outer.Inner.Prop.
+                if (SingletonHolder42.Invoke(fullName, '+') >=
+                    0) {
+                    fullName = TextReplacer.Invoke(
+                        fullName, "+", ".");
+                }
+                try {
+                    typeName =
+                        new TypeNameNode(PropertyTypeReader.Invoke(property));
+                } catch (Exception) {
+                    typeName = new TypeNameNode();
+                }
+                MethodInfo accessor = null;
+                try {
+                    accessor = GetterReader.Invoke(property, true);
+                } catch (Exception) {
+                }
+                // Traits come from the getter when there is one; otherwise the setter is used.
+                if (accessor == null) {
+                    try {
+                        accessor = SetterReader.Invoke(property, true);
+                    } catch (Exception) {
+                    }
+                }
+                if (!ReferenceEquals(accessor, null)) {
+                    if (StaticMethodTest.Invoke(accessor)) {
+                        traits |= EntryTraits.Final;
+                    }
+                    if (VirtualMethodTest.Invoke(accessor)) {
+                        traits |= EntryTraits.HasSetter;
+                    }
+                    if (AbstractMethodTest.Invoke(accessor)) {
+                        // Only the first matching test in this chain adds its traits; the last
+                        // test adds two traits.
+                        traits |= EntryTraits.HasGetter;
+                    } else if (PrivateMethodTest.Invoke(accessor)) {
+                        traits |= EntryTraits.ClassFlag;
+                    } else if (FamilyMethodTest.Invoke(accessor)) {
+                        traits |= EntryTraits.DelegateFlag;
+                    } else if (AssemblyMethodTest.Invoke(accessor)) {
+                        traits |= EntryTraits.ArrayFlag;
+                    } else if (SingletonHolder09.Invoke(accessor)) {
+                        traits |= EntryTraits.ClassFlag;
+                        traits |= EntryTraits.HasSetter;
+                    }
+                    if (SpecialNameTest.Invoke(accessor)) {
+                        traits |= EntryTraits.IsSpecialName;
+                    }
+                    if (StaticMemberTest.Invoke(accessor)) {
+                        traits |= EntryTraits.IsStatic;
+                    }
+                } else {
+                    // With no readable accessor, any traits already set are replaced by this
+                    // single value instead of being combined with it.
+                    traits = EntryTraits.DelegateFlag;
+                }
+                // For static entries, read and write come from the trait bits; for others they
+                // come from the property itself. So these lines must run after the traits are
+                // final.
+                canRead = !IsStaticFlagSet()
+                              ? ReadableTest.Invoke(property)
+                              : IsInitOnlyFlagSet();
+                canWrite = !IsStaticFlagSet()
+                               ? WritableTest.Invoke(property)
+                               : IsVirtualFlagSet();
+            }
+        }
+
+        /// <summary>
+        /// Code-model counterpart of the reflection constructor; the traits are worked out in the
+        /// same order so both sources give the same record.
+        /// </summary>
+        public PropertyMetadata(ICustomAttributes property) : this() {
+            if (property != null) {
+                fullName = SingletonHolder89.Call(
+                    property.Source().GetFullName(), ".", property.Caption());
+                if (SingletonHolder42.Invoke(fullName, '+') >=
+                    0) {
+                    fullName = TextReplacer.Invoke(
+                        fullName, "+", ".");
+                }
+                try {
+                    typeName = new TypeNameNode(property.GetPropertyType());
+                } catch (Exception) {
+                    typeName = new TypeNameNode();
+                }
+                // As with reflection, the getter comes first and the setter is the fallback.
+                IArchiveGroup accessor = property.GetGetter() ?? property.GetSetter();
+                if (accessor != null) {
+                    if (accessor.MarksFinal()) {
+                        traits |= EntryTraits.Final;
+                    }
+                    if (accessor.MarksSetter()) {
+                        traits |= EntryTraits.HasSetter;
+                    }
+                    if (accessor.IsGetterFlagSet()) {
+                        traits |= EntryTraits.HasGetter;
+                    } else if (accessor.MarksClass()) {
+                        traits |= EntryTraits.ClassFlag;
+                    } else if (accessor.MarksDelegate()) {
+                        traits |= EntryTraits.DelegateFlag;
+                    } else if (accessor.MarksArray()) {
+                        traits |= EntryTraits.ArrayFlag;
+                    } else if (accessor.MarksClassAndSetter()) {
+                        traits |= EntryTraits.ClassFlag;
+                        traits |= EntryTraits.HasSetter;
+                    }
+                    if (accessor.MarksSpecialName()) {
+                        traits |= EntryTraits.IsSpecialName;
+                    }
+                    if (accessor.IsStaticFlagSet()) {
+                        traits |= EntryTraits.IsStatic;
+                    }
+                } else {
+                    traits = EntryTraits.DelegateFlag;
+                }
+                object[] values = null;
+                // If reading attribute values fails, the property is recorded with no attributes.
+                try {
+                    values = property.GetValues();
+                } catch (Exception) {
+                }
+                if (values != null && values.Length > 0) {
+                    attributes.AddRange(new SerializableList(values));
+                }
+                canRead = !IsStaticFlagSet()
+                              ? property.CanRead()
+                              : IsInitOnlyFlagSet();
+                canWrite = !IsStaticFlagSet()
+                               ? property.CanWrite()
+                               : IsVirtualFlagSet();
+            }
+        }
+
+        [SpecialName]
+        public bool IsGetterFlagSet() {
+            return (traits & EntryTraits.HasGetter) ==
+                   EntryTraits.HasGetter;
+        }
+
+        [SpecialName]
+        public bool IsSetterFlagSet() {
+            return (traits & EntryTraits.HasSetter) ==
+                   EntryTraits.HasSetter;
+        }
+
+        [SpecialName]
+        private bool IsStaticFlagSet() {
+            return (traits & EntryTraits.IsStatic) ==
+                   EntryTraits.IsStatic;
+        }
+
+        [SpecialName]
+        private bool IsInitOnlyFlagSet() {
+            return (traits & EntryTraits.InitOnly) ==
+                   EntryTraits.InitOnly;
+        }
+
+        [SpecialName]
+        private bool IsVirtualFlagSet() {
+            return (traits & EntryTraits.IsVirtual) ==
+                   EntryTraits.IsVirtual;
+        }
+
+        /// <summary>
+        /// Same layout as the parameter record, except the name is the qualified name and the flags
+        /// are a 32-bit word.
+        /// </summary>
+        public void Serialize(BinaryWriter writer) {
+            if (writer != null) {
+                StringWriter.Invoke(writer, fullName);
+                // Traits, read bit and write bit are added rather than OR-ed. This equals OR only
+                // while the traits leave bits 29 and 30 clear; otherwise the sum carries into
+                // other bits. For example, traits 0x5 with both accessors give 0x60000005.
+                UIntWriter.Invoke(writer,
+                                  (uint)
+                                  ((int) traits +
+                                   (canRead ? 0x20000000 : 0) +
+                                   (canWrite
+                                        ? 0x40000000
+                                        : 0)));
+                int count = attributes.GetCount();
+                UIntWriter.Invoke(writer, (uint) count);
+                for (int index = 0; index < count; index++) {
+                    IBinaryWritable item = attributes.GetItem(index);
+                    item.Serialize(writer);
+                }
+                if (typeName != null) {
+                    typeName.WriteTo(writer);
+                } else {
+                    new TypeNameNode().WriteTo(writer);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,426 @@
+namespace Metadata
+{
+   
+    internal sealed class PropertyDescriptor : IBinaryWritable
+    {
+        //--Fields 
+        private string fullName;                                       // fProp.NameFullName
+        private EntryTraits flags;                                     // fProp.Flags
+        private TypeNameNode returnType;                               // fProp.ReturnType
+        private AttributeList parameters;                              // fProp.Parameters
+        private AttributeList attributes;                              // fProp.Attributes
+
+        //--Constructor: Default 
+        public PropertyDescriptor()
+        {
+            fullName = string.Empty;
+            flags = EntryTraits.Unset;
+            parameters = new AttributeList();
+            attributes = new AttributeList();
+        }
+
+        //--Constructor From ReflectionData 
+        public PropertyDescriptor(System.Reflection.PropertyInfo a) : this()
+        {
+            if (a != null)
+            {
+                // The name is owner name, a dot, then member name; nested type separators '+' are
+                // then turned into dots, so "Outer+Inner.Item" becomes "Outer.Inner.Item".
+                fullName = SingletonHolder89.Apply(SingletonHolder54.Invoke(MemberOwner.Invoke(a)), ".", MemberNames.Invoke(a));
+                if (SingletonHolder42.Invoke(fullName, '+') >= 0)
+                {
+                    fullName = TextReplacer.Invoke(fullName, "+", ".");
+                }
+
+                returnType = new TypeNameNode(PropertyTypeReader.Invoke(a));
+
+                // Flags
+                System.Reflection.MethodInfo accessor = null;
+                try { accessor = PrimaryAccessorLookup.Invoke(a, true); }
+                catch (System.Exception) { }
+                // If the primary accessor lookup throws or returns null, the fallback accessor is
+                // tried; either failure is swallowed so a bad accessor never aborts the
+                // descriptor.
+                if (accessor == null) { try { accessor = FallbackAccessorLookup.Invoke(a, true); } catch (System.Exception) { } }
+                if (accessor != null)
+                {
+                    // Static, virtual and abstract flags come from the accessor, because a
+                    // property carries no such flags of its own.
+                    if (StaticMethodTest.Invoke(accessor)) { flags |= EntryTraits.Octary; }
+                    if (VirtualMethodTest.Invoke(accessor)) { flags |= EntryTraits.Quaternary; }
+                    // Only the first matching access test adds its bits, so at most one access
+                    // category is recorded per descriptor.
+                    if (AbstractMethodTest.Invoke(accessor)) { flags |= EntryTraits.Quinary; }
+                    else if (PrivateMethodTest.Invoke(accessor)) { flags |= EntryTraits.Tertiary; }
+                    else if (FamilyMethodTest.Invoke(accessor)) { flags |= EntryTraits.Secondary; }
+                    else if (AssemblyMethodTest.Invoke(accessor)) { flags |= EntryTraits.Quindenary; }
+                    else if (SingletonHolder09.Invoke(accessor)) { flags |= EntryTraits.Tertiary | EntryTraits.Quaternary; }
+                }
+                else
+                {
+                    // With no usable accessor the flags are replaced outright, dropping anything
+                    // set before, and the property is recorded with just this one bit.
+                    flags = EntryTraits.Secondary;
+                }
+
+                // fParams
+                System.Reflection.ParameterInfo[] pms = null;
+                // Index parameter lookup failures are swallowed; a non-indexed property yields an
+                // empty list, so nothing is added.
+                try { pms = IndexParameterReader.Invoke(a); }
+                catch (System.Exception) { }
+                if (pms != null && pms.Length > 0)
+                {
+                    for (int pmIndex = pms.Length, v = 0; v < pmIndex; v++)
+                    {
+                        System.Reflection.ParameterInfo pm = pms[v];
+                        parameters.Add(new ParameterMetadata(pm));
+                    }
+                }
+            }
+        }
+
+        //--Constructor From Data 
+        public PropertyDescriptor(ICustomAttributes a) : this()
+        {
+            if (a != null)
+            {
+                fullName = SingletonHolder89.Apply(a.Source().QualifiedName(), ".", a.Caption());
+                if (SingletonHolder42.Invoke(fullName, '+') >= 0)
+                {
+                    fullName = TextReplacer.Invoke(fullName, "+", ".");
+                }
+
+                returnType = new TypeNameNode(a.ValueType());
+                // The primary accessor wins when present; the fallback is only used when it is
+                // null.
+                IArchiveGroup member = a.PrimaryAccessor() == null ? a.FallbackAccessor() : a.PrimaryAccessor();
+                if (member != null)
+                {
+                    if (member.IsFinal()) { flags |= EntryTraits.Octary; }
+                    if (member.IsOverridable()) { flags |= EntryTraits.Quaternary; }
+                    if (member.IsStatic()) { flags |= EntryTraits.Quinary; }
+                    else if (member.IsFamily()) { flags |= EntryTraits.Tertiary; }
+                    else if (member.IsPrivate()) { flags |= EntryTraits.Secondary; }
+                    else if (member.IsAssembly()) { flags |= EntryTraits.Quindenary; }
+                    else if (member.IsFamilyOrAssembly()) { flags |= EntryTraits.Tertiary | EntryTraits.Quaternary; }
+                }
+                else
+                {
+                    // As in the reflection path, a missing accessor leaves only this single bit in
+                    // the flags.
+                    flags = EntryTraits.Secondary;
+                }
+
+                // fAttr 
+                object[] atts = null;
+                // Attribute values that fail to load are skipped rather than failing the whole
+                // property.
+                try { atts = a.GetValues(); }
+                catch (System.Exception) { }
+                // All attributes go in as one list entry, so the serialized attribute count is 0
+                // or 1 for this path.
+                if (atts != null && atts.Length > 0) { attributes.Add(new SerializableList(atts)); }
+
+                // fParams
+                IParameterInfo[] pms = a.GetIndexParameters();
+                // Unlike the reflection path this result is not null-checked, so a null array here
+                // throws.
+                for (int pmsCount = pms.Length, index = 0; index < pmsCount; index++)
+                {
+                    parameters.Add(new ParameterMetadata(pms[index]));
+                }
+            }
+        }
+
+        //--Logic 
+        [System.Runtime.CompilerServices.SpecialName()] public bool IsStatic() { return (flags & EntryTraits.Quinary) == EntryTraits.Quinary; }
+        [System.Runtime.CompilerServices.SpecialName()] public bool IsVirtual() { return (flags & EntryTraits.Quaternary) == EntryTraits.Quaternary; }
+
+        /// <summary>
+        /// Field order written here is the binary layout: name, flags, attribute count and items,
+        /// return type, parameter count and items. A reader must consume them in the same order.
+        /// </summary>
+        public void Serialize(System.IO.BinaryWriter a)
+        {
+            if (a != null)
+            {
+                StringWriter.Invoke(a, fullName);
+                UIntWriter.Invoke(a, (uint)flags);
+
+                int atCount = attributes.Count();
+                UIntWriter.Invoke(a, (uint)atCount);
+                int i;
+                IBinaryWritable rf;
+                for (i = 0; i < atCount; i++)
+                {
+                    rf = attributes.GetItem(i);
+                    rf.Serialize(a);
+                }
+
+                // A null return type still writes an empty type node, keeping the stream layout
+                // fixed for readers.
+                if (returnType != null) { returnType.WriteTo(a); }
+                else { new TypeNameNode().WriteTo(a); }
+
+                int pcCount = parameters.Count();
+                UIntWriter.Invoke(a, (uint)pcCount);
+                for (int x = 0; x < pcCount; x++)
+                {
+                    // The cast assumes every parameter entry is ParameterMetadata; anything else
+                    // throws here.
+                    ParameterMetadata pc = (ParameterMetadata)parameters.GetItem(x);
+                    pc.Serialize(a);
+                }
+            }
+        }
+    }
+
+    // ===================================================================================================================================================================
+
+    internal sealed class MethodDescriptor : IBinaryWritable
+    { 
+        //--Consts 
+        private const string ConstructorName = "#ctor";                        // Hard coded internal member name for .Net constructors
+        private const string ExtensionAttributeName = "System.Runtime.CompilerServices.ExtensionAttribute";
+
+        //--Fields 
+        private string fullName;                                       // fProp.NameFullName
+        private EntryTraits flags;                                     // fProp.Flags
+        private TypeNameNode returnType;                               // fProp.ReturnType
+        private AttributeList parameters;                              // fProp.Parameters
+        private AttributeList attributes;                              // fProp.Attributes
+        private System.Collections.Specialized.StringCollection genericTypeArguments;   // fProp.GenericTypeArguments
+
+        //--Constructor: Default 
+        public MethodDescriptor() : base()
+        {
+            fullName = string.Empty;
+            flags = EntryTraits.Unset;
+            parameters = new AttributeList();
+            attributes = new AttributeList();
+            genericTypeArguments = new System.Collections.Specialized.StringCollection();
+        }
+
+        //--Constructor: FromReflectionData 
+        public MethodDescriptor(System.Reflection.MethodBase a) : this()
+        {
+            if (a != null)
+            {
+                string itemName = MemberNames.Invoke(a);
+                // Constructors are written under the fixed name "#ctor" instead of their reflected
+                // name, so all constructors of a type share one full name and differ only by
+                // parameters.
+                if (a is System.Reflection.ConstructorInfo) { itemName = ConstructorName; }   // Constructors all use #ctor for their name
+                fullName = SingletonHolder89.Apply(SingletonHolder54.Invoke(MemberOwner.Invoke(a)), ".", itemName);
+                if (SingletonHolder42.Invoke(fullName, '+') >= 0)
+                {
+                    fullName = TextReplacer.Invoke(fullName, "+", ".");
+                }
+
+                // Flags
+                if (StaticMethodTest.Invoke(a)) { flags |= EntryTraits.Octary; }
+                if (VirtualMethodTest.Invoke(a)) { flags |= EntryTraits.Quaternary; }
+
+                // The access tests form an else-if chain, so only the first match contributes
+                // bits.
+                if (AbstractMethodTest.Invoke(a)) { flags |= EntryTraits.Quinary; }
+                else if (PrivateMethodTest.Invoke(a)) { flags |= EntryTraits.Tertiary; }
+                else if (FamilyMethodTest.Invoke(a)) { flags |= EntryTraits.Secondary; }
+                else if (AssemblyMethodTest.Invoke(a)) { flags |= EntryTraits.Quindenary; }
+                else if (SingletonHolder09.Invoke(a)) { flags |= EntryTraits.Tertiary | EntryTraits.Quaternary; }
+
+                if (DenaryMethodTest.Invoke(a)) { flags |= EntryTraits.Denary; }
+                if (SenaryMethodTest.Invoke(a)) { flags |= EntryTraits.Senary; }
+
+                // fParams
+                System.Reflection.ParameterInfo[] likelyLameArgs = null;
+                // Parameter read failures are swallowed and leave the list empty.
+                try { likelyLameArgs = SingletonHolder66.Invoke(a); }
+                catch (System.Exception) { }
+                if (likelyLameArgs != null)
+                {
+                    if (likelyLameArgs.Length > 0)
+                    {
+                        for (int cx = likelyLameArgs.Length, i = 0; i < cx; i++)
+                        {
+                            System.Reflection.ParameterInfo rp = likelyLameArgs[i];
+                            parameters.Add(new ParameterMetadata(rp));
+                        }
+                    }
+                }
+
+                // Return data type
+                System.Reflection.MethodInfo mi = a as System.Reflection.MethodInfo;
+                // Only MethodInfo carries a return type; for constructors returnType stays null
+                // and Serialize writes an empty type node instead.
+                if (mi != null)
+                {
+                    try { returnType = new TypeNameNode(ReturnTypeReader.Invoke(mi)); }
+                    catch (System.Exception) { returnType = new TypeNameNode(); }  // Default normal data item
+                }
+            }
+        }
+
+        //--Constructor: FromItemData 
+        public MethodDescriptor(IArchiveGroup a) : this()
+        {
+            if (a != null)
+            {
+                SetFullName(a);
+
+                // Flags
+                if (a.IsFinal()) { flags |= EntryTraits.Octary; }
+                if (a.IsOverridable()) { flags |= EntryTraits.Quaternary; }
+
+                if (a.IsStatic()) { flags |= EntryTraits.Quinary; }
+                else if (a.IsFamily()) { flags |= EntryTraits.Tertiary; }
+                else if (a.IsPrivate()) { flags |= EntryTraits.Secondary; }
+                else if (a.IsAssembly()) { flags |= EntryTraits.Quindenary; }
+                else if (a.IsFamilyOrAssembly()) { flags |= EntryTraits.Tertiary | EntryTraits.Quaternary; }
+
+                if (a.IsSpecialName()) { flags |= EntryTraits.Denary; }
+                if (a.IsAbstract()) { flags |= EntryTraits.Senary; }
+
+                // fAttr/fParam
+                IParameterInfo[] likelyLameArgs = null;
+                try { likelyLameArgs = a.GetParameters(); }
+                catch (System.Exception) { }
+                object[] atts = null;
+                try { atts = a.GetValues(); }
+                catch (System.Exception) { }
+                if (atts != null)
+                {
+                    int aCount = atts.Length;
+                    if (aCount > 0)
+                    {
+                        attributes.Add(new SerializableList(atts));
+                        for (int index = 0; index < aCount; index++)
+                        {
+                            // Attribute names are compared ignoring case against the extension
+                            // attribute's full name; the first hit sets the flag and stops the
+                            // scan.
+                            if (TextEquality.Invoke(VersionFormatter.Invoke(atts[index]), ExtensionAttributeName, System.StringComparison.OrdinalIgnoreCase))
+                            {
+                                flags |= EntryTraits.Bit8388608;  // fMethd.IsExtensionMethod
+                                break;
+                            }
+                        }
+                    }
+                }
+                if (likelyLameArgs != null && likelyLameArgs.Length > 0)
+                {
+                    for (int cx = likelyLameArgs.Length, i = 0; i < cx; i++)
+                    {
+                        IParameterInfo np = likelyLameArgs[i];
+                        parameters.Add(new ParameterMetadata(np));
+                    }
+                }
+
+                // Return data type
+                if (a.IsConstructor()) { returnType = new TypeNameNode(); }     // Constructor
+                else
+                {
+                    try { returnType = new TypeNameNode(a.Root()); }
+                    catch (System.Exception) { returnType = new TypeNameNode(); }  // Default normal data item
+                }
+
+                // Generic Type Arguments
+                if (a.IsGeneric())
+                {
+                    ITypeInfo[] types = a.GetGenericArguments();
+                    if (types != null && types.Length > 0)
+                    {
+                        int gCount = types.Length;
+                        // The prefix is the full name plus a backtick and the argument count, e.g.
+                        // "N.T.M" with 2 arguments gives "N.T.M`2", and each argument is stored as
+                        // "N.T.M`2.TArg".
+                        string targetAssyName = SingletonHolder89.Apply(fullName, "`", IntFormatter.Apply(ref gCount));
+                        for (int i = 0; i < gCount; i++)
+                        {
+                            // The add result is not used; only the collection side effect matters.
+                            int ww = SingletonHolder65.Invoke(genericTypeArguments, SingletonHolder89.Apply(targetAssyName, ".", types[i].Caption()));
+                        }
+
+                        // Reset names for Generics
+                        SetFullName(a);
+                    }
+                }
+            }
+        }
+
+        //--Logic 
+        [System.Runtime.CompilerServices.SpecialName()] public bool IsStatic() { return (flags & EntryTraits.Quinary) == EntryTraits.Quinary; }
+        [System.Runtime.CompilerServices.SpecialName()] public bool IsVirtual() { return (flags & EntryTraits.Quaternary) == EntryTraits.Quaternary; }
+
+        private void SetFullName(IArchiveGroup a)
+        {
+            // fProp.NameFullName
+            string itemName = a.Caption();
+            // Generic methods get a backtick and argument count appended, e.g. "Map" with 2
+            // arguments becomes "Map`2", before the owner name is prefixed.
+            if (a.IsGeneric())
+            {
+                ITypeInfo[] types = a.GetGenericArguments();
+                if (types != null && types.Length > 0)
+                {
+                    int gCount = types.Length;
+                    itemName = SingletonHolder89.Apply(itemName, "`", IntFormatter.Apply(ref gCount));
+                }
+            }
+            // This check runs after the generic suffix, so a constructor name is always plain
+            // "#ctor", with no suffix.
+            if (a.IsConstructor()) { itemName = ConstructorName; }   // Constructors all use #ctor for their name
+            fullName = SingletonHolder89.Apply(a.Source().QualifiedName(), ".", itemName);
+            if (SingletonHolder42.Invoke(fullName, '+') >= 0)
+            {
+                fullName = TextReplacer.Invoke(fullName, "+", ".");
+            }
+        }
+
+        /// <summary>
+        /// Layout matches the property writer except that generic argument names come between the
+        /// attributes and the return type; readers depend on this order.
+        /// </summary>
+        public void Serialize(System.IO.BinaryWriter a)
+        {
+            if (a != null)
+            {
+                StringWriter.Invoke(a, fullName);
+                UIntWriter.Invoke(a, (uint)flags);
+
+                int atCount = attributes.Count();
+                UIntWriter.Invoke(a, (uint)atCount);
+                int i;
+                IBinaryWritable rf;
+                for (i = 0; i < atCount; i++)
+                {
+                    rf = attributes.GetItem(i);
+                    rf.Serialize(a);
+                }
+
+                int gCount = SingletonHolder17.Invoke(genericTypeArguments);
+                UIntWriter.Invoke(a, (uint)gCount);
+                for (i = 0; i < gCount; i++)
+                {
+                    StringWriter.Invoke(a, SingletonHolder16.Invoke(genericTypeArguments, i));
+                }
+
+                // Here the return type is written through IBinaryWritable.Serialize, while the
+                // null case uses WriteTo on an empty node.
+                if (returnType != null) { ((IBinaryWritable)returnType).Serialize(a); }
+                else { new TypeNameNode().WriteTo(a); }
+
+                // The count is written from the full list, but non-ParameterMetadata entries are
+                // skipped below, so the count can exceed the items written if such entries ever
+                // get in.
+                UIntWriter.Invoke(a, (uint)parameters.Count());
+                for (int pcCount = parameters.Count(), x = 0; x < pcCount; x++)
+                {
+                    ParameterMetadata pc = parameters.GetItem(x) as ParameterMetadata;
+                    if (pc != null) { pc.Serialize(a); }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.IO;
+using System.Reflection;
+
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+
+namespace CodeParsing
+{
+	/// <summary>
+	/// This class is used to load a system assembly member file
+	/// from the database.
+	/// </summary>
+	internal sealed class EventRecord : EventMemberBase
+	{
+		#region Constructors
+		
+		/// <summary>
+		/// Visibility comes from the add accessor, or from the raise accessor if there is no add
+		/// accessor; with neither, the event is recorded as Assembly only.
+		/// </summary>
+		public EventRecord(IType declaringType, EventInfo eventInfo)
+		{
+			if (eventInfo != null)
+			{
+				this.fullName = eventInfo.DeclaringType.FullName
+					+ "." + eventInfo.Name;
+
+				// for internal classes
+				if (this.fullName.IndexOf((char)'+') >= 0)
+				{
+					this.fullName =
+						this.fullName.Replace("+", ".");
+				}
+
+				this.declaringType = declaringType;
+				
+				IProjectService parserService =
+					(IProjectService)ServiceManager.Services.GetService(
+						typeof(IProjectService));
+
+				this.projectFile = parserService.CreateProjectFile();
+
+				MethodInfo method = null;
+
+				// Accessor lookup can throw when a referenced assembly cannot be resolved; that is
+				// treated like a missing accessor, but out of memory is rethrown.
+				try
+				{
+					method = eventInfo.GetAddMethod(true);
+				}
+				catch (OutOfMemoryException)
+				{
+					throw;
+				}
+				catch
+				{
+				}
+
+				if (method == null)
+				{
+					try
+					{
+						method = eventInfo.GetRaiseMethod(true);
+					}
+					catch (OutOfMemoryException)
+					{
+						throw;
+					}
+					catch
+					{
+					}
+				}
+
+				if (method != null)
+				{
+					if (method.IsPublic)
+					{
+						this.memberModifiers |= MemberModifiers.Public;
+					}
+						
+					if (method.IsFamily)
+					{
+						this.memberModifiers |= MemberModifiers.Family;
+					}
+					else if (method.IsAssembly)
+					{
+						this.memberModifiers |= MemberModifiers.Assembly;
+					}
+					else if (method.IsFamilyAndAssembly)
+					{
+						// Family-and-assembly has no own flag here and is stored as Private plus
+						// FamilyOrAssembly.
+						this.memberModifiers |= MemberModifiers.Private;
+						this.memberModifiers |= MemberModifiers.FamilyOrAssembly;
+					}				
+					else if (method.IsFamilyOrAssembly)
+					{
+						this.memberModifiers |= MemberModifiers.FamilyOrAssembly;
+					}				
+					else if (method.IsPrivate)
+					{
+						this.memberModifiers |= MemberModifiers.Private;
+					}
+				}
+				else
+				{
+					this.memberModifiers = MemberModifiers.Assembly;
+				}
+
+				this.handlerType = new TypeReference2(eventInfo.EventHandlerType);
+			}
+		}
+
+		/// <summary>
+		/// Reads name, modifiers, attribute count and attributes, then handler type; a stored
+		/// handler with a null name means no handler type.
+		/// </summary>
+		public EventRecord(IType declaringType, BinaryReader reader) 
+		{
+			if (reader != null)
+			{
+				this.fullName = reader.ReadString();
+				this.memberModifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
+				this.declaringType = declaringType;
+
+				uint count = reader.ReadUInt32();
+
+				for(uint i = 0; i < count; i++)
+				{
+					this.Attributes.Add(new AttributeCollection2(reader));
+				}
+
+				IProjectService parserService =
+					(IProjectService)ServiceManager.Services.GetService(
+						typeof(IProjectService));
+
+				this.projectFile = parserService.CreateProjectFile();
+				this.handlerType = new TypeReference2(reader);
+
+				if (this.handlerType.Name == null)
+				{
+					this.handlerType = null;
+				}
+			}
+		}
+
+		#endregion
+
+		#region IMember Implementation
+
+		/// <summary>
+		/// Writes no attribute count or attributes, while the reading constructor expects them
+		/// after the modifiers.
+		/// </summary>
+		public void Serialize6(BinaryWriter writer)
+		{
+			if (writer != null)
+			{
+				writer.Write(this.fullName);
+				writer.Write((uint)this.memberModifiers);
+
+				if (this.handlerType != null)
+				{
+					((TypeReference2)this.handlerType).Serialize10(writer);
+				}
+				else
+				{
+					(new TypeReference2()).Serialize10(writer);
+				}
+			}
+		}
+
+		#endregion
+	}
+}

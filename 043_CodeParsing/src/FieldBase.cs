@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using System.IO;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using TalreLio.CodeItRight.PaserHelpers;
+
+namespace CodeParsing
+{
+	internal abstract class FieldBase : ReflectionMemberBase, IConstant
+	{
+		#region Constructors
+		protected FieldBase()
+		{
+		}
+		#endregion
+
+		protected IExpression initExpression;
+
+		#region Helper methods
+
+		#region IConstant members
+		/// <summary>
+		/// A new collection is built on each read: the declared name, then return type identifiers,
+		/// then those in the initializer when present.
+		/// </summary>
+		public override IdentifierCollection Identifiers
+		{
+			get
+			{
+				IdentifierCollection identifiers = new IdentifierCollection();
+				identifiers.Add(this.DeclarationIdentifierStore);
+				if(null != this.ReturnTypeStore)
+					identifiers.AddRange(ReturnTypeStore.GetAllIdentifiers());
+				if(null != initExpression)
+				{
+					identifiers.AddRange(GetExpressionIdentifiers(initExpression));
+				}
+
+				return identifiers;
+			}
+		}
+
+		#region IInitExpression implementation
+		public virtual IExpression InitExpression
+		{
+			get { return this.initExpression; }
+			set { this.initExpression = value; }
+		}
+		#endregion
+		#endregion
+
+		#endregion
+
+		#region IComparable members
+		/// <summary>
+		/// Evaluates this instance with the parameter instance, and returns an output.
+		/// </summary>
+		/// <param name="other"></param>
+		/// <returns></returns>
+		public virtual int CompareTo4(IField other)
+		{
+			// A null argument sorts after this instance, so the result is -1 and never 0.
+			if(null != other)
+			{
+				int result = base.CompareTo(other);
+				if(0 != result)
+				{
+					return result;
+				}
+				// Compare full name
+				bool caseSensitive = false;
+				// Case sensitivity comes from this project, or else from the other field's
+				// project; with neither it is case-insensitive.
+				if(null != ProjectFileStore.Project)
+				{
+					caseSensitive = ProjectFileStore.Project.CaseSensitive;
+				}
+				else if(null != other.ProjectFile.Project)
+				{
+					caseSensitive = other.ProjectFile.Project.CaseSensitive;
+				}
+				result = string.Compare(this.FullyQualifiedName, other.FullyQualifiedName, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
+				if(0 != result)
+				{
+					return result;
+				}
+
+				// Compare return type
+				if(null != this.ReturnType)
+				{
+					// Return types are compared only when this field has one; a missing one here
+					// does not make the fields differ.
+					result = ReturnType.CompareTo(other, other.ReturnType, caseSensitive);
+					if(0 != result)
+					{
+						return result;
+					}
+				}
+				return 0;
+			}
+			return -1;
+		}
+
+		int IComparable.CompareTo(object obj)
+		{
+			// A non-field object becomes null and so compares as -1.
+			return this.CompareTo4(obj as IField);
+		}
+		#endregion
+
+		#region ICleanable implementation
+		public override void Cleanup()
+		{
+			IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
+			// When optimizing for speed, cleanup is skipped entirely so parsed data is kept.
+			if(parserService.Optimization == OptimizeFor.Speed)
+				return;
+
+			base.Cleanup();
+
+			if(null != initExpression)
+				initExpression.PartialCleanup();
+		}
+		#endregion
+
+		#region ISerializable members
+		/// <summary>
+		/// Serialize complete instance.
+		/// </summary>
+		public override void Serialize()
+		{
+			using (BinaryWriter writer = AssemblyFactories.BinaryWriterFactory(AssemblyFactories.RawStreamFactory()))
+			{
+				base.SerializeChildren(writer);
+			}
+		}
+		#endregion
+
+		#region IIdentifiable implementation
+		public override string ReflectionName
+		{
+			get
+			{
+				if(null != parentType)
+				{
+					// With a parent type the ID is built from its full name plus this name, e.g.
+					// "F:" followed by the reflection string of "Ns.Type.Field".
+					return "F:" + VS2005XmlHelper.GenerateReflectionString(((IClassContent)parentType).FullyQualifiedName + "." + Name);
+				}
+				return "F:" + VS2005XmlHelper.GenerateReflectionString(FullyQualifiedName);
+			}
+		}
+		#endregion
+
+		#region IWriteAble implementation
+		public override void WriteReflectionInfo(System.Collections.Hashtable fileNameHashtable, HelpFileNamingMethod method, XmlWriter writer)
+		{
+			VS2005XmlHelper.WriteXmlAttribute(writer, "id", this.ReflectionName);
+			VS2005XmlHelper.WriteXmlStartElement(writer, "topicdata");
+			VS2005XmlHelper.WriteXmlAttribute(writer, "group", "api");
+			VS2005XmlHelper.WriteXmlEndElement(writer);
+
+			VS2005XmlHelper.WriteXmlStartElement(writer,"apidata");
+			VS2005XmlHelper.WriteXmlAttribute(writer, "name", this.Name);
+			VS2005XmlHelper.WriteXmlAttribute(writer, "group", "member");
+			VS2005XmlHelper.WriteXmlAttribute(writer, "subgroup", "field");
+			VS2005XmlHelper.WriteXmlEndElement(writer);
+
+			VS2005XmlHelper.WriteXmlStartElement(writer, "memberdata");
+			VS2005XmlHelper.WriteXmlAttribute(writer, "static", "true");
+			// Visibility is the lowercased access-modifier name.
+			VS2005XmlHelper.WriteXmlAttribute(writer, "visibility", this.accessModifier.ToString().ToLower());
+			VS2005XmlHelper.WriteXmlEndElement(writer);
+
+			VS2005XmlHelper.WriteXmlStartElement(writer, "fielddata");
+			VS2005XmlHelper.WriteXmlAttribute(writer, "literal", "true");
+			VS2005XmlHelper.WriteXmlAttribute(writer, "initonly", this.IsReadonly.ToString());
+			VS2005XmlHelper.WriteXmlAttribute(writer, "serialized", this.GetIsSerialized());
+			VS2005XmlHelper.WriteXmlEndElement(writer);
+
+			// return type
+			if(null != this.ReturnType)
+			{
+				VS2005XmlHelper.WriteXmlStartElement(writer, "returns");
+				this.ReturnType.WriteReflectionInfo(writer, this, this.parentType as ITypeParameters, true);
+				VS2005XmlHelper.WriteXmlEndElement(writer);
+			}
+
+			base.WriteReflectionInfo(fileNameHashtable, method, writer);
+		}
+
+		private string GetIsSerialized()
+		{
+			// Serialized is the inverse of having the NonSerialized attribute: "false" from the
+			// lookup gives "true", anything else gives "false".
+			string index = ReflectionMemberBase.HasNamedAttribute(this, "System.NonSerializedAttribute");
+			if(ComparisonHelpers.IsEqual(index, "false"))
+			{
+				return "true";
+			}
+			return "false";
+		}
+		#endregion
+	}
+}

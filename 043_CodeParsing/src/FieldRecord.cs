@@ -1,0 +1,156 @@
+using System;
+using System.IO;
+using System.Reflection;
+
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+
+namespace CodeParsing
+{
+	/// <summary>
+	/// This class is used to load a system assembly member file
+	/// from the database.
+	/// </summary>
+	internal sealed class FieldRecord : FieldMemberBase
+	{
+		#region Constructors
+
+		/// <summary>
+		/// Modifiers are taken straight from the field; SpecialName and Static are added on top of
+		/// the visibility flags.
+		/// </summary>
+		public FieldRecord(IType declaringType, System.Reflection.FieldInfo fieldInfo)
+		{
+			if (fieldInfo != null)
+			{
+				this.fullName = fieldInfo.DeclaringType.FullName
+					+ "." + fieldInfo.Name;
+
+				// for internal classes
+				if (this.fullName.IndexOf((char)'+') >= 0)
+				{
+					this.fullName =
+						this.fullName.Replace("+", ".");
+				}
+
+				this.declaringType = declaringType;
+
+				IProjectService parserService =
+					(IProjectService)ServiceManager.Services.GetService(
+						typeof(IProjectService));
+
+				this.projectFile = parserService.CreateProjectFile();
+
+				if (fieldInfo.IsSpecialName)
+				{
+					this.memberModifiers |= MemberModifiers.SpecialName;
+				}
+
+				if (fieldInfo.IsPublic)
+				{
+					this.memberModifiers |= MemberModifiers.Public;
+				}
+				
+				if (fieldInfo.IsFamily)
+				{
+					this.memberModifiers |= MemberModifiers.Family;
+				}
+				else if (fieldInfo.IsAssembly)
+				{
+					this.memberModifiers |= MemberModifiers.Assembly;
+				}
+				else if (fieldInfo.IsFamilyAndAssembly)
+				{
+					// Family-and-assembly is stored as Private plus FamilyOrAssembly, as for
+					// events and properties.
+					this.memberModifiers |= MemberModifiers.Private;
+					this.memberModifiers |= MemberModifiers.FamilyOrAssembly;
+				}				
+				else if (fieldInfo.IsFamilyOrAssembly)
+				{
+					this.memberModifiers |= MemberModifiers.FamilyOrAssembly;
+				}				
+				else if (fieldInfo.IsPrivate)
+				{
+					this.memberModifiers |= MemberModifiers.Private;
+				}
+				
+				if (fieldInfo.IsStatic)
+				{
+					this.memberModifiers |= MemberModifiers.Static;
+				}
+	
+				// If the field type's assembly cannot be found, an empty type reference is used so
+				// the field is still catalogued.
+				try
+				{
+					this.fieldType = new TypeReference2(fieldInfo.FieldType);
+				}
+				catch (FileNotFoundException)
+				{
+					this.fieldType = new TypeReference2();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Layout is name, modifiers, attribute count and attributes, then field type; a stored
+		/// type with a null name is read back as null.
+		/// </summary>
+		public FieldRecord(IType declaringType, BinaryReader reader)
+		{
+			if (reader != null)
+			{
+				this.fullName = reader.ReadString();
+				this.memberModifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
+				this.declaringType = declaringType;
+
+				uint count = reader.ReadUInt32();
+
+				for(uint i = 0; i < count; i++)
+				{
+					this.Attributes.Add(new AttributeCollection2(reader));
+				}
+
+				IProjectService parserService =
+					(IProjectService)ServiceManager.Services.GetService(
+						typeof(IProjectService));
+
+				this.projectFile = parserService.CreateProjectFile();
+
+				this.fieldType = new TypeReference2(reader);
+
+				if (this.fieldType.Name == null)
+				{
+					this.fieldType = null;
+				}
+			}
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Writes no attribute count or attributes, while the reading constructor reads them after
+		/// the modifiers.
+		/// </summary>
+		public void Serialize7(BinaryWriter writer)
+		{
+			if (writer != null)
+			{
+				writer.Write(this.fullName);
+				writer.Write((uint)this.memberModifiers);
+
+				if (this.fieldType != null)
+				{
+					((TypeReference2)this.fieldType).Serialize10(writer);
+				}
+				else
+				{
+					// A null field type is written as an empty reference so the record keeps a
+					// fixed layout.
+					new TypeReference2().Serialize10(writer);
+				}
+			}
+		}
+	}
+}

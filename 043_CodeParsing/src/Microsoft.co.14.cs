@@ -1,0 +1,38 @@
+namespace CodeParsing
+{
+    using TalreLio.CodeObjectModel;
+    using TalreLio.CodeObjectModel.Reflection;
+    /// <summary>
+    /// Represents one member of an enum. All of its values are passed in, and only its identifier
+    /// region is read from the token stream.
+    /// </summary>
+    internal sealed class EnumMemberParser : FieldDocBase
+    {
+        public EnumMemberParser(ICompilationUnit unit, IRegion region, IEnum owner, AttributeSectionCollection attributes, string qualifiedName, string name, IReturnType returnType)
+        {
+            RegionStore = region;
+            FullyQualifiedNameStore = qualifiedName;
+            parentType = owner;
+            CompilationUnitStore = unit;
+            ProjectFileStore = unit.ProjectFile;
+            ReturnTypeStore = returnType;
+            // The modifier value is fixed for every enum member, whatever modifiers appear in the
+            // source.
+            ModifiersStore = (MemberModifiers)(130);
+            if ((object)(attributes) != null)
+            {
+                if (SingletonHolder139.GetCount(attributes) > 0)
+                {
+                    AttributesStore = attributes;
+                    if ((object)(AttributesStore) != null)
+                    {
+                        AttributesStore.SetParent(this);
+                    }
+                }
+            }
+            // The identifier region comes from the current next token, so the object must be built
+            // while the parser is still on the member's name.
+            DeclarationIdentifierStore = IdentifierFactory.Create(name, CompilationUnitStore.NextToken.Region.Clone(), this, (IdentifierType)1);
+        }
+    }
+}

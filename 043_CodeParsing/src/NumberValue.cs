@@ -1,0 +1,12 @@
+namespace CodeParsing {
+    internal sealed class NumberValue : Token3 {
+        public readonly double Number;
+
+        /// <summary>
+        /// Stores the number as a double; the token kind is always Kind6.
+        /// </summary>
+        public NumberValue(double number, Bounds span) : base(TokenKind.Kind6, span) {
+            Number = number;
+        }
+    }
+}

@@ -1,0 +1,271 @@
+using System;
+using System.Xml;
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+namespace CodeParsing{
+ class StructTopic:ClassModelBase,IStruct,
+IClassInterface,
+IClassBase,
+IDecoration,
+System.IComparable,
+IType,
+IClassContent,
+ITypeParameters{
+
+ public StructTopic(
+  IRegion region,
+  INamespaceDeclaration namespaceDeclaration,
+  IType parentType,
+  ICompilationUnit compilationUnit,
+  AttributeSectionCollection attributes,
+  MemberModifiers modifiers,
+  IRegion modifiersRegion
+ ){
+  // A database type record is only created when the SQL service is enabled; otherwise the database
+  // id stays unset.
+  if(SqlService.UseDB){
+   DatabaseId=SqlService.CreateTypeRecord(string.Empty);
+  }
+  CurrentDeclaration=new TypeDeclarationModel(compilationUnit,this);
+  ((IScope)CurrentDeclaration).Region=region;
+  CurrentDeclaration.NamespaceDeclaration=namespaceDeclaration;
+  CurrentDeclaration.Modifiers=modifiers;
+  CurrentDeclaration.ModifiersRegion=modifiersRegion;
+  ParentType=parentType;
+  Unit=compilationUnit;
+  ModifierFlags=modifiers;
+  // The kind is fixed to Structure here, and both writers always report the subgroup as
+  // "structure".
+  TypeKind=ClassType.Structure;
+  if(attributes!=null){
+   // Attribute sections are only kept and reparented when the collection has entries; a null or
+   // empty collection leaves the existing sections untouched.
+   if(SingletonHolder139.GetCount(attributes)>0){
+    AttributeSections=attributes;
+    AttributeSections.SetParent(this);
+   }
+  }
+ }
+
+ public override void WriteReflectionInfo(
+  HelpFileNamingMethod method, 
+  XmlWriter writer,
+  bool documentInheritedMembers
+  ){
+   XmlReaderPool.WriteAttribute(writer,
+"id",
+get_ReflectionName()
+   );
+   UnitCell.WriteStartElement(
+writer,"topicdata"
+   );
+   XmlReaderPool.WriteAttribute(writer,
+"group",
+"api"
+   );
+   // The all-members topic id is only written when the structure has at least one inner member, so
+   // a null or empty member list leaves the attribute out.
+   if(get_InnerMembers()!=null){
+    if(get_InnerMembers().Count>0){
+     XmlReaderPool.WriteAttribute(writer,"allMembersTopicId",
+      ReferenceIdBuilder.Concat("AllMembers.",get_ReflectionName())
+     );
+    }
+   }
+   SingletonHolder043.WriteEndElement(writer);
+  UnitCell.WriteStartElement(
+writer,"apidata"
+  );
+  // Generic names carry a backtick arity suffix; only the part before the first backtick is
+  // written. For example, "Pair`2" is written as "Pair". A name with no backtick, or one starting
+  // with a backtick (index 0 or below), is written whole.
+  XmlReaderPool.WriteAttribute(writer,
+"name",
+  CharIndexFinder.IndexOf(
+get_Name(),
+'`'
+  )>0 ?
+  StringRangeHelper.Substring(
+get_Name(),
+0,
+  CharIndexFinder.IndexOf(
+get_Name(),
+'`'
+  )
+  ):
+  get_Name()
+  );
+  XmlReaderPool.WriteAttribute(writer,
+"group",
+"type"
+  );
+  XmlReaderPool.WriteAttribute(writer,
+"subgroup",
+"structure"
+  );
+  SingletonHolder043.WriteEndElement(writer);
+  UnitCell.WriteStartElement(
+writer,"typedata"
+  );  
+  XmlReaderPool.WriteAttribute(writer,"visibility",
+ClassCore.GetVisibility(
+ModifierFlags
+  ));
+  // These typedata values are written as constants for every structure and are not read from the
+  // declaration.
+  XmlReaderPool.WriteAttribute(writer,"sealed","true");
+  XmlReaderPool.WriteAttribute(writer,"serializable",
+ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
+  XmlReaderPool.WriteAttribute(writer,"layout","sequential");
+  XmlReaderPool.WriteAttribute(writer,"format","ansi");
+  SingletonHolder043.WriteEndElement(writer);
+  bool isDeclaration=this is StructDeclaration2;
+  IParserService parserService=(IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(ServiceTypeHelper.GetTypeFromHandle(typeof(IParserService).TypeHandle));
+  // Base classes are refreshed before they are written, so the output reflects the parser's
+  // current view rather than whatever was cached at construction.
+  parserService.UpdateBaseClasses(this,isDeclaration);
+  if(get_BaseClasses()!=null){
+   get_BaseClasses().WriteReflectionInfo(
+writer,
+ this,
+ get_BaseTypes(),
+ true
+   );
+  }
+  // The templates element is only emitted for a non-empty type parameter list, so a non-generic
+  // structure gets no empty element.
+  if(get_TypeParameters()!=null){
+   if(get_TypeParameters().Count>0){
+    UnitCell.WriteStartElement(
+writer,"templates"
+    );
+    get_TypeParameters().WriteReflectionInfo(
+method,
+writer,
+false
+    );
+    SingletonHolder043.WriteEndElement(writer);
+   }
+  }
+  // The base writer runs last, after the topicdata, apidata, typedata and templates for this
+  // structure have been written.
+  base.WriteReflectionInfo(method,writer,
+documentInheritedMembers);
+ }
+
+
+ public override void WriteMembersReflectionInfo(
+  HelpFileNamingMethod method,
+  XmlWriter writer,
+  string prefix,
+  string subgroup,
+  MemberCollection members,
+  MemberCollection inheritedMembers,
+  bool documentInheritedMembers){
+  XmlReaderPool.WriteAttribute(writer,
+"id",
+ReferenceIdBuilder.Concat(prefix,get_ReflectionName())
+  );
+  UnitCell.WriteStartElement(
+writer,"topicdata"
+  );
+  XmlReaderPool.WriteAttribute(writer,
+"name",
+  CharIndexFinder.IndexOf(
+get_Name(),
+'`'
+  )>0 ?
+  StringRangeHelper.Substring(
+get_Name(),
+0,
+  CharIndexFinder.IndexOf(
+get_Name(),
+'`'
+  )
+  ):
+  get_Name()
+  );
+  XmlReaderPool.WriteAttribute(writer,
+"group",
+"list"
+  );
+  XmlReaderPool.WriteAttribute(writer,
+"subgroup",
+subgroup
+  );
+  // The list topic points back to the type topic through the same reflection name that the type
+  // topic uses as its id.
+  XmlReaderPool.WriteAttribute(writer,
+"typeTopicId",
+get_ReflectionName()
+  );
+  SingletonHolder043.WriteEndElement(writer);
+  UnitCell.WriteStartElement(
+writer,"apidata"
+  );
+  XmlReaderPool.WriteAttribute(writer,
+"name",
+  CharIndexFinder.IndexOf(
+get_Name(),
+'`'
+  )>0 ?
+  StringRangeHelper.Substring(
+get_Name(),
+0,
+  CharIndexFinder.IndexOf(
+get_Name(),
+'`'
+  )
+  ):
+  get_Name()
+  );
+  XmlReaderPool.WriteAttribute(writer,
+"group",
+"type"
+  );
+  XmlReaderPool.WriteAttribute(writer,
+"subgroup",
+"structure"
+  );
+  SingletonHolder043.WriteEndElement(writer);
+  UnitCell.WriteStartElement(
+writer,"typedata"
+  );  
+  XmlReaderPool.WriteAttribute(writer,"visibility",
+ClassCore.GetVisibility(
+ModifierFlags
+  ));
+  XmlReaderPool.WriteAttribute(writer,"sealed","true");
+  XmlReaderPool.WriteAttribute(writer,"serializable",
+ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
+  XmlReaderPool.WriteAttribute(writer,"layout","sequential");
+  XmlReaderPool.WriteAttribute(writer,"format","ansi");
+  SingletonHolder043.WriteEndElement(writer);
+  if(get_TypeParameters()!=null){
+   if(get_TypeParameters().Count>0){
+    UnitCell.WriteStartElement(
+writer,"templates"
+    );
+    get_TypeParameters().WriteReflectionInfo(
+method,
+writer,
+false
+    );
+    SingletonHolder043.WriteEndElement(writer);
+   }
+  }
+  base.WriteMembersReflectionInfo(
+   method,
+   writer,
+   prefix,
+   subgroup,
+   members,
+   inheritedMembers,
+   documentInheritedMembers
+  );
+ }
+
+}
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Xml;
+using TalreLio.Core.Services;
+using TalreLio.CodeObjectModel.Reflection;
+
+namespace CodeParsing
+{
+	/// <summary>
+	/// Type declaration that writes its help-documentation reflection data as XML.
+	/// </summary>
+	internal abstract class ReflectedType : ClassModelBase, IModule, IClassInterface, IClassBase, IDecoration, IComparable, IType, IClassContent, ITypeParameters
+	{
+		public ReflectedType(IRegion region, INamespaceDeclaration namespaceDeclaration, IType parentType, ICompilationUnit compilationUnit, AttributeSectionCollection attributes, MemberModifiers modifiers, IRegion modifiersRegion)
+		{
+			// In database mode a type record is created first, so DatabaseId is set before
+			// anything else uses it.
+			if (SqlService.UseDB)
+			{
+				DatabaseId = SqlService.CreateTypeRecord(string.Empty);
+			}
+			// The declaration model is built before the type fields so the region, namespace and
+			// modifiers attach to it.
+			CurrentDeclaration = (new TypeDeclarationModel(compilationUnit, this));
+			((IScope)CurrentDeclaration).Region = region;
+			CurrentDeclaration.NamespaceDeclaration = namespaceDeclaration;
+			CurrentDeclaration.Modifiers = modifiers;
+			CurrentDeclaration.ModifiersRegion = modifiersRegion;
+			
+			ParentType = parentType;
+			Unit = compilationUnit;
+			ModifierFlags = modifiers;
+			TypeKind = ClassType.Module;
+			
+			// An empty attribute collection is not stored, leaving AttributeSections at its
+			// default.
+			if (attributes != null)
+			{
+				if (attributes.Count > 0)
+				{
+					AttributeSections = attributes;
+					AttributeSections.SetParent(this);
+				}
+			}
+		}
+		#region WriteReflectionInfo
+
+		/// <summary>
+		/// Writes the topicdata, apidata and typedata sections in that order, each closed by
+		/// SingletonHolder043 before the next opens, then appends the base class output.
+		/// </summary>
+		public override void WriteReflectionInfo(HelpFileNamingMethod method, XmlWriter writer, Boolean documentInheritedMembers)
+		{
+			XmlReaderPool.Invoke(writer, "id", ReflectionName);
+			UnitCell.Invoke(writer, "topicdata");
+			XmlReaderPool.Invoke(writer, "group", "api");
+			// The all-members topic id is written only when the type has inner members.
+			if ( InnerMembers != null)
+			{
+				if (InnerMembers.Count > 0)
+				{
+				
+					XmlReaderPool.Invoke(writer, "allMembersTopicId", ReferenceIdBuilder.Call("AllMembers.", ReflectionName));
+				}
+			}
+			SingletonHolder043.Invoke(writer);
+			
+			UnitCell.Invoke(writer, "apidata");
+			// A generic arity suffix is cut at the backtick, e.g. List`1 becomes List; a name
+			// starting with a backtick is kept whole.
+			XmlReaderPool.Invoke(writer, "name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
+			XmlReaderPool.Invoke(writer, "group", "type");
+			XmlReaderPool.Invoke(writer, "subgroup", "class");
+				
+			SingletonHolder043.Invoke(writer);
+
+			UnitCell.Invoke(writer, "typedata");
+			XmlReaderPool.Invoke(writer, "visibility", ClassCore.GetVisibility(ModifierFlags));
+			XmlReaderPool.Invoke(writer, "serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
+			// Abstract and sealed are always written as true for this type kind, regardless of
+			// ModifierFlags.
+			XmlReaderPool.Invoke(writer, "abstract", "true");
+			XmlReaderPool.Invoke(writer, "sealed", "true");
+			XmlReaderPool.Invoke(writer, "layout", "auto");
+			XmlReaderPool.Invoke(writer, "format", "ansi");
+			
+			SingletonHolder043.Invoke(writer);
+			base.WriteReflectionInfo(method, writer, documentInheritedMembers);	
+		}
+
+		
+		/// <summary>
+		/// Member-list topic: the id takes the given prefix and typeTopicId links back to the type
+		/// topic, while apidata and typedata repeat the type topic's values.
+		/// </summary>
+		public override void WriteMembersReflectionInfo(HelpFileNamingMethod method, XmlWriter writer, string prefix, string subgroup, MemberCollection members, MemberCollection inheritedMembers, Boolean documentInheritedMembers)
+		{
+			XmlReaderPool.Invoke(writer, "id", ReferenceIdBuilder.Call(prefix, ReflectionName));
+			UnitCell.Invoke(writer, "topicdata");
+			XmlReaderPool.Invoke(writer, "name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
+			XmlReaderPool.Invoke(writer, "group", "list");
+			XmlReaderPool.Invoke(writer, "subgroup", subgroup);
+			XmlReaderPool.Invoke(writer, "typeTopicId", ReflectionName);
+			SingletonHolder043.Invoke(writer);
+			
+			
+			UnitCell.Invoke(writer, "apidata");
+			XmlReaderPool.Invoke(writer, "name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
+			XmlReaderPool.Invoke(writer, "group", "type");
+			XmlReaderPool.Invoke(writer, "subgroup", "class");
+			SingletonHolder043.Invoke(writer);
+			
+			UnitCell.Invoke(writer, "typedata");
+			XmlReaderPool.Invoke(writer, "visibility", ClassCore.GetVisibility(ModifierFlags));
+			XmlReaderPool.Invoke(writer, "serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
+			XmlReaderPool.Invoke(writer, "abstract", "true");
+			XmlReaderPool.Invoke(writer, "sealed", "true");
+			XmlReaderPool.Invoke(writer, "layout", "auto");
+			XmlReaderPool.Invoke(writer, "format", "ansi");
+			SingletonHolder043.Invoke(writer);
+			base.WriteMembersReflectionInfo(method, writer, prefix, subgroup, members, inheritedMembers, documentInheritedMembers);
+		}
+
+		#endregion
+	}
+}

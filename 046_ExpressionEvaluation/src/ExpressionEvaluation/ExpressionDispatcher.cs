@@ -1,0 +1,139 @@
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using TalreLio.Refactoring.ExpressionEvaluator;
+
+namespace ExpressionEvaluation
+{
+    /// <summary>
+    /// Routes each parsed expression to the resolver for its kind; kinds with no resolver are left
+    /// unevaluated, and unknown kinds are logged rather than thrown.
+    /// </summary>
+    internal sealed class ExpressionDispatcher
+    {
+        /// <summary>
+        /// only_declaration is passed unchanged to every resolver and to recursive calls.
+        /// </summary>
+        internal static void Evaluate(IExpression expression, bool only_declaration)
+        {
+            // Fetched before the switch although only the default branch uses it.
+            IHandledExceptionService log = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
+
+            switch (expression.ExpressionType)
+            {
+                // Evaluates the single inner expression first, then copies its Value and
+                // ReturnType up, so the outer node resolves like its contents.
+                case ExpressionType.PARENTHESIZED_EXPRESSION :
+                        ExpressionDispatcher.Evaluate(expression.InnerExpressions[0], only_declaration);
+                        expression.Value = expression.InnerExpressions[0].Value;
+						expression.ReturnType = expression.InnerExpressions[0].ReturnType;
+                    return;
+
+                case ExpressionType.ARRAY_CREATION_EXPRESSION :
+                case ExpressionType.OBJECT_CREATION_EXPRESSION :
+                    CreationExpression.Evaluate(expression, only_declaration);
+                    return;
+
+                case ExpressionType.MEMBER_ACCESS_EXPRESSION :
+                    SimpleNameResolver.ResolveSimpleName(expression, only_declaration);
+                    // Falls out of the switch with break, unlike the other resolver branches,
+                    // which return; both reach the end of the method.
+                    break;
+
+                case ExpressionType.POINTER_MEMBER_ACCESS_EXPRESSION :
+                case ExpressionType.CASTED_MEMBER_ACCESS_EXPRESSION :
+                case ExpressionType.CASTED_POINTER_ACCESS_EXPRESSION :
+                    ParenthesizedExpressionEvaluator.EvaluateParenthesized(expression, only_declaration);
+                    return;
+
+                case ExpressionType.ELEMENT_ACCESS_EXPRESSION :
+                    MyNamespaceResolver.ResolveMemberAccess(expression, only_declaration);
+                    return;
+
+                case ExpressionType.INVOCATION_EXPRESSION :
+                    InvocationExpression.Evaluate(expression, only_declaration);
+                    return;
+
+                case ExpressionType.POINTER_INDIRECTION_EXPRESSION :
+                    ElementAccessEvaluator.Evaluate(expression, only_declaration);
+                    return;
+
+                case ExpressionType.SIZEOF :
+                    TypeValueAssigner.AssignTypeValue(expression, only_declaration);
+                    return;
+
+                case ExpressionType.TYPEOF :
+                    // No second argument is supplied here; null is passed in its place.
+                    IdentifierResolver2.ResolveIdentifier(expression, null, only_declaration);
+                    return;
+
+                case ExpressionType.MY_EXPRESSION :
+                    MyExpressionResolver.ResolveMyExpression(expression, only_declaration);
+                    return;
+
+                case ExpressionType.NAMESPACE :
+                    NamespaceResolver.ResolveNamespace(expression, only_declaration);
+                    return;
+
+                case ExpressionType.XML_MEMBER_ACCESS :
+                    XmlMemberAccessBinder.BindXmlMemberAccess(expression, only_declaration);
+                    return;
+
+                case ExpressionType.SYSTEM_TYPE :
+                    SystemTypeResolver.ResolveSystemType(expression, only_declaration);
+                    return;
+
+                case ExpressionType.INT32_EXPRESSION :
+                    Int32TypeResolver.AssignInt32Type(expression, only_declaration);
+                    return;
+
+                case ExpressionType.CAST_EXPRESSION :
+                    CastExpressionResolver.ResolveCastType(expression, only_declaration);
+                    return;
+
+                case ExpressionType.UNARY_EXPRESSION :
+                    UnaryExpressionEvaluator.EvaluateUnaryExpression(expression, only_declaration);
+                    return;
+
+                case ExpressionType.CLASS_CONSTANT_REFERENCE :
+					// This kind always gets the System.String class as its value, whatever its
+					// contents, and no ReturnType is set.
+					IParserService ps = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
+					expression.Value = ps.GetSystemClass("System.String", true);
+                    return;
+
+                case ExpressionType.CHECKED :
+				    LiteralValueBinder.BindLiteralValue(expression, only_declaration);
+					return;
+
+				case ExpressionType.ARGLIST :
+					// Every inner expression is evaluated, but only the first one's Value and
+					// ReturnType are copied up; an empty list throws on index 0.
+					int count = expression.InnerExpressions.Count;
+
+					for (int i = 0; i < count; i++)
+					{
+						Evaluate(expression.InnerExpressions[i], only_declaration);
+					}
+
+					expression.Value = expression.InnerExpressions[0].Value;
+					expression.ReturnType = expression.InnerExpressions[0].ReturnType;
+					return;
+
+                // These kinds are accepted without evaluation, so they keep whatever Value they
+                // already have and are not logged.
+                case ExpressionType.METHOD_INVOCATION:
+                case ExpressionType.NAME :
+                case ExpressionType.GENERIC_TYPE_NAME :
+                case ExpressionType.GENERIC_TYPE_MEMBER :
+                case ExpressionType.ARGLIST_ACCESS:
+                    break;
+
+                // Unknown kinds are logged and evaluation carries on; the expression's Value is
+                // left untouched.
+                default :
+                    log.LogExceptionHandler(new ExpressionException(expression, "error: invalid inner primary expression type"));
+                    break;
+            }
+        }
+    }
+}

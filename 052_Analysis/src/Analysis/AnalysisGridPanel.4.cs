@@ -1,0 +1,431 @@
+using System;
+using System.Windows.Forms;
+using Infragistics.Win;
+using Infragistics.Win.UltraWinGrid;
+using TalreLio.Core.Services;
+
+namespace Analysis
+{
+	internal sealed partial class AnalysisGridPanel : RuleGridBase
+	{
+		/// <summary>
+		/// Column sizing runs only on the first call, because isReadOnly is set afterwards.
+		/// HandleSeverityChanged runs on every call.
+		/// </summary>
+		public override void OnLoadCompleted()
+		{
+			if (!isReadOnly)
+			{
+				SingletonHolder0062.Invoke(ActiveRowsGetter.Get(this), true);
+				int projectGroupIndex = Gateway.Invoke(InstanceHolder0593.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "Project", false, true);
+				int fileGroupIndex = Gateway.Invoke(InstanceHolder0593.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "File", false, true);
+				// Columns are sized to the visible rows only, so rows loaded later can be wider
+				// than the computed width.
+				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "LineNumber"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "ItemType"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "Category"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "CanCorrect"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				// Severity is sized only when GlyphHolder returns false for its column, while
+				// SeverityImage is always sized.
+				if (!GlyphHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "Severity")))
+				{
+					WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "Severity"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				}
+				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "SeverityImage"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				isReadOnly = true;
+			}
+			HandleSeverityChanged(this, System.EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// This sets the value to the opposite of what JitterMarker currently reports, so each call
+		/// flips it.
+		/// </summary>
+		internal void SetActionVisibility()
+		{
+			InletHolder.Invoke(DeltaHolder2.Invoke(GridAccessor.Get(this)), !JitterMarker.Invoke(DeltaHolder2.Invoke(GridAccessor.Get(this))));
+		}
+
+		/// <summary>
+		/// IsRefreshing is set for the whole batch, and the finally block clears it and recomputes
+		/// the correction state even if marking or the refresh throws.
+		/// </summary>
+		internal void MarkSelectedRowsCorrectable()
+		{
+			InstanceHolder0753.CheckAbort();
+			IsRefreshing = true;
+			try
+			{
+				// This call and the one in the finally block bracket the batch, so the second runs
+				// on every exit path.
+				SelfHolder110.Get(NullUndoState.Get());
+				Infragistics.Win.UltraWinGrid.UltraGridRow[] rows = SingletonHolder0602.Invoke(ActiveRowsGetter.Get(this));
+				if (rows != null)
+				{
+					for (int i = 0; i < rows.Length; i++)
+					{
+						MarkRowCorrectable(rows[i]);
+					}
+				}
+				// The violation view is refreshed once after all rows change, not once per row.
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+				gridService.RefreshViolations();
+			}
+			finally
+			{
+				IsRefreshing = false;
+				ComputeCorrectionState();
+				SelfHolder110.Get(UnitCellHolder.Get());
+			}
+		}
+
+		/// <summary>
+		/// If a group row is selected, "File" groups mark their direct children and "Project"
+		/// groups descend one level into child groups. Any other group kind changes nothing. The
+		/// selected-row collection is used only when no group row is selected.
+		/// </summary>
+		internal void MarkSelectedGroupRowsCorrectable()
+		{
+			InstanceHolder0753.CheckAbort();
+			IsRefreshing = true;
+			try
+			{
+				SelfHolder110.Get(NullUndoState.Get());
+				Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow = InsetHolder.Get(this) as Infragistics.Win.UltraWinGrid.UltraGridGroupByRow;
+				Infragistics.Win.UltraWinGrid.Selected selected;
+				if (groupRow != null)
+				{
+					if (StaticHolder064.Get(SingletonHolder018.Invoke(SingletonHolder1212.Invoke(NimbusHolder.Invoke(groupRow))), "File"))
+					{
+						MarkGroupRowsCorrectable(groupRow);
+					}
+					else if (StaticHolder064.Get(SingletonHolder018.Invoke(SingletonHolder1212.Invoke(NimbusHolder.Invoke(groupRow))), "Project"))
+					{
+						MarkGroupChildrenCorrectable(groupRow);
+					}
+				}
+				else
+				{
+					selected = SingletonHolder0482.Get(this);
+					if (selected != null)
+					{
+						MarkSelectedRowCollectionCorrectable(InstanceHolder0794.Invoke(selected));
+					}
+				}
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+				gridService.RefreshViolations();
+			}
+			finally
+			{
+				IsRefreshing = false;
+				ComputeCorrectionState();
+				SelfHolder110.Get(UnitCellHolder.Get());
+			}
+		}
+
+		/// <summary>
+		/// Child group rows, such as file groups under a project, are handled as whole groups, and
+		/// plain rows are marked directly. Only one level of nesting is walked.
+		/// </summary>
+		private void MarkGroupChildrenCorrectable(Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow)
+		{
+			Infragistics.Win.UltraWinGrid.UltraGridRow row = ChildRowAccessor.Invoke(groupRow, Infragistics.Win.UltraWinGrid.ChildRow.First);
+			Infragistics.Win.UltraWinGrid.UltraGridRow nextRow;
+			for (; row != null; row = nextRow)
+			{
+				Infragistics.Win.UltraWinGrid.UltraGridGroupByRow childGroupRow = row as Infragistics.Win.UltraWinGrid.UltraGridGroupByRow;
+				if (childGroupRow != null)
+				{
+					MarkGroupRowsCorrectable(childGroupRow);
+				}
+				else
+				{
+					MarkRowCorrectable(row);
+				}
+				// The next sibling is read after the current row is handled and is null after the
+				// last child, which ends the loop.
+				nextRow = SingletonHolder085.Invoke(row, Infragistics.Win.UltraWinGrid.SiblingRow.Next);
+			}
+		}
+
+		private void MarkGroupRowsCorrectable(Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow)
+		{
+			Infragistics.Win.UltraWinGrid.UltraGridRow row = ChildRowAccessor.Invoke(groupRow, Infragistics.Win.UltraWinGrid.ChildRow.First);
+			Infragistics.Win.UltraWinGrid.UltraGridRow nextRow;
+			for (; row != null; row = nextRow)
+			{
+				MarkRowCorrectable(row);
+				nextRow = SingletonHolder085.Invoke(row, Infragistics.Win.UltraWinGrid.SiblingRow.Next);
+			}
+		}
+
+		private void MarkSelectedRowCollectionCorrectable(Infragistics.Win.UltraWinGrid.SelectedRowsCollection rows)
+		{
+			if (rows != null)
+			{
+				int count = SingletonHolder0603.Invoke(rows);
+				for (int i = 0; i < count; i++)
+				{
+					Infragistics.Win.UltraWinGrid.UltraGridRow row = SelectedRowAt.Invoke(rows, i);
+					MarkRowCorrectable(row);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A row is marked only if every check passes: it carries an IRule, its activation is not
+		/// NoEdit, RowStateChecker reports false, the rule is Active, the rule's CanCorrect is
+		/// still false, the row has a SelectedCorrectionIndex cell whose value list holds at least
+		/// one item, the rule is not SkipOnCheckAll, and IsCorrectableRow agrees. Failing any check
+		/// leaves the row unchanged.
+		/// </summary>
+		private void MarkRowCorrectable(Infragistics.Win.UltraWinGrid.UltraGridRow row)
+		{
+			TalreLio.CodeItRight.Sdk.Core.Rules.IRule rule = ZoneHolder.Invoke(row) as TalreLio.CodeItRight.Sdk.Core.Rules.IRule;
+			if (rule != null)
+			{
+				if (RowActivationGetter.Invoke(row) != Infragistics.Win.UltraWinGrid.Activation.NoEdit)
+				{
+					if (!RowStateChecker.Invoke(row))
+					{
+						if (rule.Status == TalreLio.CodeItRight.Sdk.Core.Rules.ActiveStatus.Active)
+						{
+							if (!rule.CanCorrect)
+							{
+								if (InstanceHolder0282.Invoke(InstanceHolder0912.Invoke(row), "SelectedCorrectionIndex"))
+								{
+									Infragistics.Win.ValueList valueList = SingletonHolder129.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "SelectedCorrectionIndex")) as Infragistics.Win.ValueList;
+									if (valueList != null)
+									{
+										if (NoticeHolder.Invoke(valueList) != null)
+										{
+											int itemCount = InstanceHolder0774.Invoke(NoticeHolder.Invoke(valueList));
+											if (itemCount > 0)
+											{
+												// Rules flagged SkipOnCheckAll are left out of bulk
+												// marking even when a correction is available.
+												if (rule.SkipOnCheckAll)
+												{
+													return;
+												}
+												if (IsCorrectableRow(row))
+												{
+													// suppressEvents stays set only while the CanCorrect
+													// cell is written, so this programmatic change is
+													// set apart from a user edit.
+													suppressEvents = true;
+													CellValueSetter.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CanCorrect"), true);
+													suppressEvents = false;
+												}
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The same refresh and state bracketing as in marking applies here, so the flag and the
+		/// correction state are restored even on failure.
+		/// </summary>
+		internal void ClearSelectedRowsCorrectable()
+		{
+			InstanceHolder0753.CheckAbort();
+			IsRefreshing = true;
+			try
+			{
+				SelfHolder110.Get(NullUndoState.Get());
+				Infragistics.Win.UltraWinGrid.UltraGridRow[] rows = SingletonHolder0602.Invoke(ActiveRowsGetter.Get(this));
+				if (rows != null)
+				{
+					for (int i = 0; i < rows.Length; i++)
+					{
+						ClearRowCorrectable(rows[i]);
+					}
+				}
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+				gridService.RefreshViolations();
+			}
+			finally
+			{
+				IsRefreshing = false;
+				ComputeCorrectionState();
+				SelfHolder110.Get(UnitCellHolder.Get());
+			}
+		}
+
+		/// <summary>
+		/// This mirrors MarkSelectedGroupRowsCorrectable: "File" groups clear their direct rows,
+		/// "Project" groups descend one level, and the selection is used only without a group row.
+		/// </summary>
+		internal void ClearSelectedGroupRowsCorrectable()
+		{
+			InstanceHolder0753.CheckAbort();
+			IsRefreshing = true;
+			try
+			{
+				SelfHolder110.Get(NullUndoState.Get());
+				Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow = InsetHolder.Get(this) as Infragistics.Win.UltraWinGrid.UltraGridGroupByRow;
+				Infragistics.Win.UltraWinGrid.Selected selected;
+				if (groupRow != null)
+				{
+					if (StaticHolder064.Get(SingletonHolder018.Invoke(SingletonHolder1212.Invoke(NimbusHolder.Invoke(groupRow))), "File"))
+					{
+						ClearGroupRowsCorrectable(groupRow);
+					}
+					else if (StaticHolder064.Get(SingletonHolder018.Invoke(SingletonHolder1212.Invoke(NimbusHolder.Invoke(groupRow))), "Project"))
+					{
+						ClearGroupChildrenCorrectable(groupRow);
+					}
+				}
+				else
+				{
+					selected = SingletonHolder0482.Get(this);
+					if (selected != null)
+					{
+						ClearSelectedRowCollectionCorrectable(InstanceHolder0794.Invoke(selected));
+					}
+				}
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+				gridService.RefreshViolations();
+			}
+			finally
+			{
+				IsRefreshing = false;
+				ComputeCorrectionState();
+				SelfHolder110.Get(UnitCellHolder.Get());
+			}
+		}
+
+		private void ClearGroupChildrenCorrectable(Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow)
+		{
+			Infragistics.Win.UltraWinGrid.UltraGridRow row = ChildRowAccessor.Invoke(groupRow, Infragistics.Win.UltraWinGrid.ChildRow.First);
+			Infragistics.Win.UltraWinGrid.UltraGridRow nextRow;
+			for (; row != null; row = nextRow)
+			{
+				Infragistics.Win.UltraWinGrid.UltraGridGroupByRow childGroupRow = row as Infragistics.Win.UltraWinGrid.UltraGridGroupByRow;
+				if (childGroupRow != null)
+				{
+					ClearGroupRowsCorrectable(childGroupRow);
+				}
+				else
+				{
+					ClearRowCorrectable(row);
+				}
+				nextRow = SingletonHolder085.Invoke(row, Infragistics.Win.UltraWinGrid.SiblingRow.Next);
+			}
+		}
+
+		private void ClearGroupRowsCorrectable(Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow)
+		{
+			Infragistics.Win.UltraWinGrid.UltraGridRow row = ChildRowAccessor.Invoke(groupRow, Infragistics.Win.UltraWinGrid.ChildRow.First);
+			Infragistics.Win.UltraWinGrid.UltraGridRow nextRow;
+			for (; row != null; row = nextRow)
+			{
+				ClearRowCorrectable(row);
+				nextRow = SingletonHolder085.Invoke(row, Infragistics.Win.UltraWinGrid.SiblingRow.Next);
+			}
+		}
+
+		private void ClearSelectedRowCollectionCorrectable(Infragistics.Win.UltraWinGrid.SelectedRowsCollection rows)
+		{
+			if (rows != null)
+			{
+				int count = SingletonHolder0603.Invoke(rows);
+				for (int i = 0; i < count; i++)
+				{
+					Infragistics.Win.UltraWinGrid.UltraGridRow row = SelectedRowAt.Invoke(rows, i);
+					ClearRowCorrectable(row);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Unlike marking, clearing has no NoEdit or SkipOnCheckAll check. It acts only when both
+		/// the rule and the row's CanCorrect cell are already true.
+		/// </summary>
+		private void ClearRowCorrectable(Infragistics.Win.UltraWinGrid.UltraGridRow row)
+		{
+			TalreLio.CodeItRight.Sdk.Core.Rules.IRule rule = ZoneHolder.Invoke(row) as TalreLio.CodeItRight.Sdk.Core.Rules.IRule;
+			if (rule != null)
+			{
+				if (!RowStateChecker.Invoke(row))
+				{
+					if (rule.Status == TalreLio.CodeItRight.Sdk.Core.Rules.ActiveStatus.Active)
+					{
+						if (rule.CanCorrect)
+						{
+							// The cell value is cast to bool directly, so the CanCorrect cell must
+							// hold a boolean here.
+							if ((bool)SingletonHolder0452.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CanCorrect")))
+							{
+								if (InstanceHolder0282.Invoke(InstanceHolder0912.Invoke(row), "SelectedCorrectionIndex"))
+								{
+									Infragistics.Win.ValueList valueList = SingletonHolder129.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "SelectedCorrectionIndex")) as Infragistics.Win.ValueList;
+									if (valueList != null)
+									{
+										if (NoticeHolder.Invoke(valueList) != null)
+										{
+											int itemCount = InstanceHolder0774.Invoke(NoticeHolder.Invoke(valueList));
+											if (itemCount > 0)
+											{
+												suppressEvents = true;
+												CellValueSetter.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CanCorrect"), false);
+												suppressEvents = false;
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Calls from other threads re-post this method to the UI thread and return at once, so the
+		/// reset runs later and not before this call returns.
+		/// </summary>
+		internal void ResetEditorState()
+		{
+			if (InvokeRequiredChecker.Get(this))
+			{
+				InvokeOnUiThread(new System.Windows.Forms.MethodInvoker(ResetEditorState));
+				return;
+			}
+			// Nothing is reset unless the third ancestor up from this panel is an
+			// AnalyzeFilesPanel.
+			AnalyzeFilesPanel filesPanel = OpalHolder2.Invoke(OpalHolder2.Invoke(OpalHolder2.Get(this))) as AnalyzeFilesPanel;
+			if (filesPanel != null)
+			{
+				// Window updates on the files panel grid are locked while the controls change, so
+				// they redraw once. The finally block always releases the lock by passing
+				// IntPtr.Zero.
+				bool locked = NativeMethods.LockWindowUpdate(GridHandleProvider.Invoke(filesPanel));
+				try
+				{
+					InstanceHolder0093.Invoke(clearAllButton, false);
+					InstanceHolder0093.Invoke(addButton, false);
+					InstanceHolder0093.Invoke(applyAllButton, false);
+					InstanceHolder0093.Invoke(categoryEditor, false);
+					ThemeHolder.Invoke(analysisLabel, false);
+					SelfHolder136.Invoke(this, string.Empty);
+					ColumnDefaultableSetter.Invoke(GridAccessor.Get(this), Infragistics.Win.DefaultableBoolean.False);
+					// The abort check runs before the analysis state change is raised, so an abort
+					// stops it from being announced.
+					InstanceHolder0753.CheckAbort();
+					OnAnalysisStateChanged(false);
+				}
+				finally
+				{
+					bool unlocked = NativeMethods.LockWindowUpdate(System.IntPtr.Zero);
+				}
+			}
+		}
+	}
+}

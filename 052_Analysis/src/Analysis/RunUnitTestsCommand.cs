@@ -1,0 +1,194 @@
+using System;
+using System.Windows.Forms;
+using EnvDTE;
+using Microsoft.VisualStudio.OLE.Interop;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using Constants = TalreLio.Core.Constants;
+
+namespace Analysis
+{
+    internal sealed class RunUnitTestsCommand : GridRuleHandlerBase
+    {
+        /// <summary>
+        /// Always reports the command as enabled and supported.
+        /// </summary>
+        public override OLECMDF CommandStatus()
+        {
+            return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
+        }
+
+        public override void ProcessMessage(IntPtr a, IntPtr c)
+        {
+            try
+            {
+                if (BuildSolution())
+                {
+                    InstanceHolder0753.CheckAbort();
+
+                    // Pauses a second between steps so work started by the previous command can
+                    // settle before the next command runs.
+                    ThreadDelay.Invoke(1000);
+
+                    // Same command ID that CorrectAll looks up; both must stay in step.
+                    uint correctAllCommandId = 0x2222;
+                    var commandRegistry = (CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService));
+                    var correctAllCommand = commandRegistry.FindCommand(correctAllCommandId) as CorrectAllCommand;
+                    var analyzeService = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
+
+                    RunAnalysis();
+
+                    // Keeps looping while the solution reads as empty or while Correct All is
+                    // enabled and supported; it ends only once no corrections are offered, so a
+                    // rule that keeps producing fixes keeps this loop running.
+                    while (analyzeService.get_IsEmptySolution() || correctAllCommand.CommandStatus() == (OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED))
+                    {
+                        CorrectAll();
+
+                        // A failed rebuild after corrections leaves without clearing undo or
+                        // reporting, so the corrections stay undoable in the editor.
+                        if (!BuildSolution())
+                            return;
+
+                        InstanceHolder0753.CheckAbort();
+
+                        ThreadDelay.Invoke(1000);
+
+                        RunAnalysis();
+                    }
+
+                    ClearUndoStack();
+
+                    MessageDialogShower.Invoke(ApplicationWrapper(), "Unit Testing completed successfully.", Constants.ApplicationShortName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    var violationViewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
+                    violationViewGridService.UpdateSolutionView();
+                    InstanceHolder0753.CheckAbort();
+                }
+            }
+            catch (Exception exception)
+            {
+                var ihandler =
+                    (IHandledExceptionService)
+                    ServiceManager.Services.GetService(typeof(IHandledExceptionService));
+                ihandler.HandledExceptionHandler(exception);
+            }
+        }
+
+        private static void RunAnalysis()
+        {
+            var commandRegistry =
+                (CommandRegistryService)
+                ServiceManager.Services.GetService(typeof(CommandRegistryService));
+
+            uint analyzeCommandId = 0x2203;
+            var analyzeCommand =
+                commandRegistry.FindCommand(analyzeCommandId) as AnalyzeSolutionCommand;
+
+            analyzeCommand.ProcessMessage(IntPtr.Zero, IntPtr.Zero);
+
+            InstanceHolder0753.CheckAbort();
+
+            ThreadDelay.Invoke(1000);
+        }
+
+        private static void CorrectAll()
+        {
+            var commandRegistry =
+                (CommandRegistryService)
+                ServiceManager.Services.GetService(typeof(CommandRegistryService));
+
+            uint correctAllCommandId = 0x2222;
+
+            var correctAllCommand =
+                commandRegistry.FindCommand(correctAllCommandId) as CorrectAllCommand;
+
+            correctAllCommand.ProcessMessage(IntPtr.Zero, IntPtr.Zero);
+
+            // The correction pass does not finish before ProcessMessage returns, so this polls
+            // each second until IsCorrecting turns false; CheckAbort is the only way out while a
+            // correction is still running.
+            while (correctAllCommand.IsCorrecting())
+            {
+                InstanceHolder0753.CheckAbort();
+                ThreadDelay.Invoke(1000);
+            }
+        }
+
+        private static bool BuildSolution()
+        {
+            var ambienceaddinservice =
+                (IAmbienceAddInService)
+                ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
+
+            IndexMarker.Invoke(StaticHolder071.Invoke(ambienceaddinservice.ApplicationObject));
+            InstanceHolder0753.CheckAbort();
+
+            ThreadDelay.Invoke(1000);
+
+            SolutionBuild cmdSolutionBuild = Rim.Invoke(InstanceHolder0752.Invoke(ambienceaddinservice.ApplicationObject));
+
+            InstanceHolder079.Invoke(cmdSolutionBuild, true);
+            InstanceHolder0753.CheckAbort();
+
+            ThreadDelay.Invoke(1000);
+
+            InstanceHolder1292.Invoke(cmdSolutionBuild, false);
+
+            // Polls the build state once a second until it reads done, because the build request
+            // returns without waiting for the build to finish.
+            while (!ObjectComparer.Invoke(SingletonHolder0413.Invoke(cmdSolutionBuild),
+                (object)vsBuildState.vsBuildStateDone))
+            {
+                InstanceHolder0753.CheckAbort();
+
+                ThreadDelay.Invoke(1000);
+            }
+
+            // Any build error makes the result false, and in that case the reference is not
+            // dropped and ComCleanup is not called.
+            if (BuildErrorCounter.Invoke(cmdSolutionBuild) > 0)
+                return false;
+
+            cmdSolutionBuild = null;
+
+            ComCleanup.Invoke();
+
+            return true;
+        }
+
+        private static void ClearUndoStack()
+        {
+            var violationViewGridService =
+                (ViolationViewGridService)
+                ServiceManager.Services.GetService(typeof(ViolationViewGridService));
+
+            var cmdOutputPane = (CrdataEditorPane)OpalHolder2.Invoke(OpalHolder2.Invoke(OpalHolder2.Invoke(OpalHolder2.Invoke(violationViewGridService.SolutionView()))));
+
+            // Sets one state before clearing and restores another in the finally block, so the
+            // pane is reset even if clearing the undo stack throws.
+            ContextToken.Invoke(cmdOutputPane, NullUndoState.Invoke());
+
+            try
+            {
+                IOleUndoManager undoManager = cmdOutputPane.GetUndoManager();
+                // Pops entries until the pop throws, which ends the loop once the undo stack is
+                // exhausted; other failures end it the same way.
+                while (true)
+                {
+                    try
+                    {
+                        UndoStackPopper.Invoke(undoManager, null);
+                    }
+                    catch
+                    {
+                        break;
+                    }
+                }
+            }
+            finally
+            {
+                ContextToken.Invoke(cmdOutputPane, UnitCellHolder.Invoke());
+            }
+        }
+    }
+}

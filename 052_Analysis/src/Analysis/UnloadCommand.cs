@@ -1,0 +1,104 @@
+using EnvDTE;
+using Microsoft.VisualStudio.OLE.Interop;
+using TalreLio.CodeItRight;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core;
+using TalreLio.Core.ExceptionHandling;
+using TalreLio.Core.Services;
+using System;
+using System.Collections;
+
+namespace Analysis
+{
+	internal sealed class UnloadCommand : GridRuleHandlerBase
+	{
+		public UnloadCommand()
+		{
+			windowHandleValue = 8785;
+		}
+
+		public override OLECMDF CommandStatus()
+		{
+			return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
+		}
+
+		/// <summary>
+		/// Version 9.0 and later is handled through the package and its stored "Load" property;
+		/// older versions disconnect the add-in through the AddIns collection.
+		/// </summary>
+		public override void ProcessMessage(IntPtr pvaIn, IntPtr pvaOut)
+		{
+			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(IAmbienceAddInService).TypeHandle));
+			if (ambienceAddInService != null)
+			{
+				_DTE dTE = ambienceAddInService.ApplicationObject;
+				if (dTE != null)
+				{
+					// Both checks must pass to reach the package path; failing either falls
+					// through to the add-in enumeration below.
+					if (InstanceHolder0664.Invoke(TalreLio.Core.Constants.Version, "8.0"))
+					{
+						if (InstanceHolder0664.Invoke(TalreLio.Core.Constants.Version, "9.0"))
+						{
+							IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(IPropertyService).TypeHandle));
+							bool flag = false;
+							// The property is written first and the service unloaded and reloaded
+							// before the package flag is cleared, so the reloaded service sees the
+							// new value.
+							propertyService.SetProperty("Load", SingletonHolder0803.Invoke(ref flag));
+							((IService)propertyService).UnloadService();
+							propertyService.ReloadService();
+							IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(IPackageService).TypeHandle));
+							((VsPackage)packageService.ServiceProvider).Loaded = false;
+							return;
+						}
+					}
+					AddIns addins = SelfHolder111.Invoke(dTE);
+					if (addins != null)
+					{
+						// Assumes the assembly carries an AssemblyProductAttribute; that product
+						// name is what identifies this add-in in the list.
+						object[] array = SingletonHolder105.Invoke(AssemblyAccessor.Invoke(), NibHolder.GetTypeFromHandle2(typeof(System.Reflection.AssemblyProductAttribute).TypeHandle), false);
+						string text = SingletonHolder1232.Invoke((System.Reflection.AssemblyProductAttribute)array[0]);
+						IEnumerator enumerator = AddInsEnumerator.Invoke(addins);
+						try
+						{
+							while (EnumeratorMoveNext.Invoke(enumerator))
+							{
+								AddIn addIn = (AddIn)EnumeratorCurrentGetter.Invoke(enumerator);
+								UnhandledExceptionManager.LogHandler(SingletonHolder0832.Invoke("UnloadCommand: enumerate addIns: ", AddInNameGetter.Invoke(addIn)));
+								if (StaticHolder064.Invoke(AddInNameGetter.Invoke(addIn), text))
+								{
+									// Only a connected matching add-in is disconnected, and the
+									// loop stops at the first one.
+									if (AddInConnectionChecker.Invoke(addIn))
+									{
+										UnhandledExceptionManager.LogHandler("UnloadCommand: disconnect from CodeIt.Right add-in.");
+										AddInConnectionSetter.Invoke(addIn, false);
+										break;
+									}
+								}
+							}
+						}
+						finally
+						{
+							// The enumerator is disposed even when the loop exits early or throws.
+							IDisposable disposable = enumerator as IDisposable;
+							if (disposable != null)
+							{
+								SingletonHolder087.Invoke(disposable);
+							}
+						}
+						SingletonHolder0883.Invoke(addins);
+						return;
+					}
+					UnhandledExceptionManager.LogHandler("UnloadCommand: dte.AddIns is Null");
+					return;
+				}
+				UnhandledExceptionManager.LogHandler("UnloadCommand: dte is Null");
+				return;
+			}
+			UnhandledExceptionManager.LogHandler("UnloadCommand: ambienceAddInService is Null");
+		}
+	}
+}

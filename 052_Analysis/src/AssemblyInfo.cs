@@ -1,0 +1,25 @@
+using System.Reflection;
+
+
+
+#region Assembly Attributes
+
+// General Information about an assembly is controlled through the following 
+// set of attributes. Change these attribute values to modify the information
+// associated with an assembly.
+[assembly: AssemblyTitle("Shared Code It Right Package")]
+[assembly: AssemblyDescription("Provides services and objects that can be shared across multiple packages")]
+[assembly: AssemblyConfiguration("")]
+[assembly: AssemblyCompany("TalreLio")]
+[assembly: AssemblyProduct("Shared Code It Right Package")]
+[assembly: AssemblyCopyright("Copyright © TalreLio 2006")]
+[assembly: AssemblyTrademark("")]
+[assembly: AssemblyCulture("")]
+
+// The assembly version has the format "{Major}.{Minor}.{Build}.{Revision}".        
+// The form "{Major}.{Minor}.*" will automatically update the build and revision, 
+// and "{Major}.{Minor}.{Build}.*" will update just the revision.
+
+[assembly: AssemblyVersion("3.3.*")]
+
+#endregion

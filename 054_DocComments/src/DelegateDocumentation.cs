@@ -1,0 +1,202 @@
+using System;
+using EnvDTE;
+using EnvDTE80;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.GhostDoc;
+using CodeElements = EnvDTE.CodeElements;
+
+namespace DocComments
+{
+	/// <summary>
+	/// Collects the return type, its nullability, the parameters and the type parameters used to
+	/// render delegate comments.
+	/// </summary>
+	internal class DelegateDocumentation : TypeDocumentation
+	{
+		// fields
+		private string returnType;
+		private ParameterRuleArgs[] parameters;
+		private bool returnTypeIsNullable;
+
+		/// <summary>
+		/// Parser path. The invoke method supplies the signature. Without it the delegate has no
+		/// parameters and a non-nullable return type, and the type parameter names from the base
+		/// stay in place.
+		/// </summary>
+		public DelegateDocumentation(CommentContext package, IDelegate type, bool isUpdate, bool useParser) : base(package, (IClassBase)type, isUpdate, useParser)
+		{
+			returnType = GetTypeName(type.ReturnType, type.InvokeMethod);
+
+			if (type.InvokeMethod != null)
+			{
+				typeParameterNames = TopicWriter.GetTypeParameterNames((ITypeParameters)type.InvokeMethod);
+				
+				if (type.InvokeMethod.ReturnType != null)
+				{
+					returnTypeIsNullable = type.InvokeMethod.ReturnType.IsNullable;
+				}
+			}
+
+			// Starts as an empty array so the rule arguments always receive a list, never null.
+			parameters = new ParameterRuleArgs[0];
+			if (type.InvokeMethod != null)
+			{
+				var parameterCollection = type.InvokeMethod.Parameters;
+				if (parameterCollection != null)
+				{
+					int count = parameterCollection.Count;
+					parameters = new ParameterRuleArgs[count];
+					for (int i = 0; i < count; i++)
+					{
+						IParameter parameter = parameterCollection[i];
+
+						bool isNullable = false;
+						// A parameter without a return type is treated as non-nullable.
+						if (parameter.ReturnType != null)
+						{
+							isNullable = parameter.ReturnType.IsNullable;
+						}
+
+						parameters[i] = new ParameterRuleArgs(
+							GetLanguagePreferences(),
+							GetTypeName(parameter.ReturnType, type.InvokeMethod),
+							isNullable,
+							parameter.Name,
+							(int)parameter.Modifier,
+							language);
+					}
+				}
+			}
+		}
+		public DelegateDocumentation(CommentContext package, CodeDelegate type, CodeLanguage language, bool isUpdate, bool useParser) 
+			: base(package, type, language, type.Access, type.DocComment, type.FullName, isUpdate, useParser)
+		{
+			// read parameters
+			CodeElements elements = type.Children;
+			parameters = new ParameterRuleArgs[elements.Count];
+			for (int i = 0; i < elements.Count; ++i)
+			{
+				// EnvDTE collections are 1-based, so child i is read at i + 1. For example, the
+				// first of two parameters is Item(1). Every child is cast to CodeParameter.
+				var element = (CodeParameter) elements.Item(i + 1);
+
+				string type2 = CodeModelHelper.GetTypeName(element.Type);
+				string name = element.Name;
+				var rule = CodeModelHelper.GetParameterModifiers(element, language);
+
+			    parameters[i] = new ParameterRuleArgs(GetLanguagePreferences(),
+					type2,
+			        CodeModelHelper.IsNullableType(element.Type),
+					name,
+					rule,
+					language);
+			}
+
+			// The code-model base constructor does not set type parameter names, so this is their
+			// only source on this path.
+			typeParameterNames = CodeModelHelper.GetDelegateTypeParameters(type, language);
+
+			// read invokable method info
+			returnType = CodeModelHelper.GetTypeName(type.Type);
+			returnTypeIsNullable = CodeModelHelper.IsNullableType(type.Type);
+		}
+
+		public ParameterRuleArgs[] GetParameterArgs()
+		{
+			return (this.parameters);
+		}
+
+		public string GetReturnTypeName()
+		{
+			return (this.returnType);
+		}
+
+		public bool IsReturnNullable()
+		{
+			return returnTypeIsNullable;
+		}
+
+		public override string CreateDefaultComment()
+		{
+			if (!string.IsNullOrEmpty(GetLanguageSpecificFileName()))
+				return GetLanguageSpecificFileName();
+
+			if (name == null)
+			{
+				return null;
+			}
+
+			var renderArgs = DelegateRuleArgs.Create(GetLanguagePreferences(),
+				modifiers,
+				returnType,
+				returnTypeIsNullable,
+				name,
+				typeParameterNames,
+				parameters,
+				existingComment,
+				language);
+
+			DelegateRule rule = GetLanguagePreferences().DelegateRules.GetMatchingRule(renderArgs);
+			if (rule == null)
+			{
+				throw new InvalidOperationException("No default rule for delegate found.");
+			}
+
+			// Delegate rendering does not take the project settings key, unlike the class and enum
+			// builders.
+			string comment = XmlDocBuilder.BuildForDelegate(rule, renderArgs);
+			return comment;
+		}
+
+		public override string GenerateComment(bool forParentNode)
+		{
+			string comment = CreateDefaultComment();
+			if (comment == null)
+			{
+				return null;
+			}
+
+			DocCommentInserter.InsertDocComment(package,
+				language,
+				codeObj,
+				comment,
+				existingComment,
+				activePrjSettingsKey,
+				region,
+				isUpdate,
+				forParentNode);
+
+			return comment;
+		}
+
+		public override string GenerateEmptyComment(bool forParentNode)
+		{
+			string comment = SeparatorComment;
+			DocCommentInserter.InsertDocComment(package,
+				language,
+				codeObj,
+				comment,
+				existingComment,
+				activePrjSettingsKey,
+				region,
+				isUpdate,
+				forParentNode);
+
+			return comment;
+		}
+
+		public override void InsertComment(TextSelection selection)
+		{
+			if (codeObj is IClassContent)
+			{
+				// Passes true here, where the class writer passes false.
+				CommentWriter.ScrollToBeginning(selection, true);
+			}
+			else
+			{
+				CommentWriter.ScrollToBeginning(selection, true, ((CodeDelegate)codeObj).GetStartPoint(
+					vsCMPart.vsCMPartHeader));
+			}
+		}
+	}
+}

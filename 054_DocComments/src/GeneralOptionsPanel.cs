@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace DocComments
+{
+    internal partial class GeneralOptionsPanel : UserControl, ILabeled
+    {
+    }
+}

@@ -1,0 +1,67 @@
+using EnvDTE;
+using Microsoft.VisualStudio.OLE.Interop;
+
+
+namespace DocComments {
+	/// <summary>
+	/// Refreshes generated documentation in the active document, passing false as the last argument
+	/// to ViewGeneratedXml.
+	/// </summary>
+	internal class
+		SyncContentCommand
+		:
+			CursorCodeResolver {
+		#region Constructors
+		public SyncContentCommand () => commandId = 0x2020;
+
+		#endregion
+		/// <summary>
+		/// Enabled only when the active window resolves to a document window. Any other result,
+		/// including an exception from the automation model, leaves the command supported but
+		/// disabled.
+		/// </summary>
+		[System.Runtime.CompilerServices.SpecialName]
+		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetCommandStatus () {
+			if (GetApplication () == null)
+				return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
+			try {
+				if (MantleHolder.CallVirtual (GetApplication ()) ==
+				null)
+					return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
+				if (InstanceHolder105
+					.CallVirtual (
+							MantleHolder
+								.CallVirtual (
+										GetApplication ())) ==
+				null ||
+				InstanceHolder006
+					.CallVirtual (
+							InstanceHolder105.CallVirtual (
+									MantleHolder
+										.CallVirtual (
+												GetApplication ()))) !=
+				EnvDTE.vsWindowType.vsWindowTypeDocument)
+					return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
+			} catch (System.Exception) {
+				return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
+			}
+			return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED |
+				Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED;
+		}
+
+		public override void Execute (System.IntPtr inArgs, System.IntPtr outArgs) {
+			try {
+				ViewGeneratedXmlCommand command = new ViewGeneratedXmlCommand ();
+				command.ViewGeneratedXml (
+						GetApplication (),
+						false,
+						false);
+			} catch (System.Exception ex) {
+				DefaultHolder041
+					.Call (
+							"SyncContentCommandImplementation -> Execute exception",
+							ex);
+			}
+		}
+	}
+}
