@@ -24,11 +24,6 @@ def save(ex):
         out.append('    <Compile Remove="%s" /> <!-- AUTO %s -->'%(f,r[:110]))
     out+=['  </ItemGroup>','</Project>','']
     txt='\n'.join(out)
-    # keep manual sections
-    if os.path.exists(props):
-        old=open(props).read()
-        m=re.search(r'<!-- MANUAL -->.*?<!-- /MANUAL -->',old,re.S)
-        if m: txt=txt.replace('</Project>','  '+m.group(0)+'\n</Project>')
     open(props,'w').write(txt)
 ex=collections.OrderedDict()
 for l in (open(props) if os.path.exists(props) else []):
