@@ -7,7 +7,7 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// <summary>
     /// Common base for classes, interfaces, structs, enums and delegates.
     /// </summary>
-    public interface IClassBase : IType
+    public interface IClassBase : IType, IDecoration
     {
         /// <summary>
         /// Base types as written in the declaration.

@@ -1,15 +1,17 @@
 using System;
 using System.IO;
+using TalreLio.CodeObjectModel.Serialization;
 
 namespace TalreLio.CodeObjectModel.Reflection
 {
   /// <summary>
   /// A name reference found in parsed code. It is comparable, cloneable and has a source region.
   /// </summary>
-  public interface IIdentifier: IComparable, IScope, ICloneable
+  public interface IIdentifier: IComparable, IScope, ICloneable, ISerializable
   {
     IdentifierType Type { get; set; }
     string Name { get; set; }
+    string NameSpace { get; }
     object Definition { get; set; }
     object Parent { get; set; }
 

@@ -1,0 +1,9 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A constant member of a type.
+    /// </summary>
+    public interface IConstant : IField
+    {
+    }
+}

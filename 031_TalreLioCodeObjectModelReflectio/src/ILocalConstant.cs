@@ -1,0 +1,9 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A constant declared in a statement.
+    /// </summary>
+    public interface ILocalConstant : IVariable, IDecoration
+    {
+    }
+}

@@ -1,0 +1,16 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A statement of a member body with the expressions, variables and constants it holds.
+    /// </summary>
+    public interface IStatement : IBlock, IRoutine
+    {
+        ExpressionCollection Expressions { get; }
+
+        IdentifierCollection Identifiers { get; }
+
+        IRegion StartRegion { get; set; }
+
+        IRegion EndRegion { get; set; }
+    }
+}

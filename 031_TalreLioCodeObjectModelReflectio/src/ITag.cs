@@ -1,0 +1,23 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A tag of a markup file (ASP.NET, HTML or XAML).
+    /// </summary>
+    public interface ITag : IScope, IDeclarationIdentifier
+    {
+        string Name { get; }
+
+        string FullyQualifiedName { get; }
+
+        /// <summary>
+        /// The kind code (see <see cref="TagType"/>).
+        /// </summary>
+        int Type { get; }
+
+        TagAttributeCollection Attributes { get; }
+
+        IProjectFile ProjectFile { get; }
+
+        bool RunAtServer { get; }
+    }
+}

@@ -1,0 +1,24 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A token of the source text; tokens compare equal by kind and value.
+    /// </summary>
+    public interface IToken
+    {
+        /// <summary>
+        /// The kind code (see <see cref="TokenType"/>).
+        /// </summary>
+        int Type { get; }
+
+        object Value { get; }
+
+        /// <summary>
+        /// The text as written in the source.
+        /// </summary>
+        string OriginalValue { get; set; }
+
+        IRegion Region { get; }
+
+        bool IsLiteral();
+    }
+}

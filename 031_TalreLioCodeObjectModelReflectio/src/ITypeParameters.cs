@@ -1,0 +1,10 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A generic declaration: it has type parameters.
+    /// </summary>
+    public interface ITypeParameters
+    {
+        TypeParameterCollection TypeParameters { get; }
+    }
+}

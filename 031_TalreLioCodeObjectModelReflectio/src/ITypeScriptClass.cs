@@ -1,0 +1,9 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A TypeScript class.
+    /// </summary>
+    public interface ITypeScriptClass : ITypeScriptType
+    {
+    }
+}

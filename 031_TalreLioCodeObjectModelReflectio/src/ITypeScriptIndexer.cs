@@ -1,0 +1,10 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A TypeScript index signature.
+    /// </summary>
+    public interface ITypeScriptIndexer : ITypeScriptMember
+    {
+        TypeScriptParameterCollection Parameters { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A TypeScript interface.
+    /// </summary>
+    public interface ITypeScriptInterface : ITypeScriptType
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// A TypeScript field of a class.
+    /// </summary>
+    public interface ITypeScriptMemberVariable : ITypeScriptMember
+    {
+    }
+}

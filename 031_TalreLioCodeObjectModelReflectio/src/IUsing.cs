@@ -1,0 +1,30 @@
+namespace TalreLio.CodeObjectModel.Reflection
+{
+    /// <summary>
+    /// The using (Imports) directives of one scope: a file or a namespace declaration.
+    /// </summary>
+    public interface IUsing : IScope
+    {
+        /// <summary>
+        /// Imported namespaces, keyed by name.
+        /// </summary>
+        UsingMemberListDictionary Usings { get; }
+
+        /// <summary>
+        /// Aliases, keyed by alias name.
+        /// </summary>
+        UsingMemberListDictionary Aliases { get; }
+
+        IRegion AttributeRegion { get; set; }
+
+        IUsing EmptyClone();
+
+        IUsingMember GetUsingMember(IUsing parent, string fullQualifiedName);
+
+        IUsingMember SearchAlias(string name, bool isCaseSensitive);
+
+        ClassBaseCollection GetTypesFromImports();
+
+        void PartialCleanup();
+    }
+}
