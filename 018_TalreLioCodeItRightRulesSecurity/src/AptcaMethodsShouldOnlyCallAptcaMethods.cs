@@ -364,9 +364,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 			ProjectLanguage projectLanguage = ProjectLanguage.CSharp;
 			if (expressionMember != null && expressionMember.ProjectFile != null
 			    && expressionMember.ProjectFile.Project != null
-			    && expressionMember.ProjectFile.Project.Language == ProjectLanguage.VisualBasicNet)
+			    && expressionMember.ProjectFile.Project.Language == ProjectLanguage.VisualBasic)
 			{
-				projectLanguage = ProjectLanguage.VisualBasicNet;
+				projectLanguage = ProjectLanguage.VisualBasic;
 			}
 			
 			IType parentType = ExpressionCommonProxy.GetExpressionType(expression);

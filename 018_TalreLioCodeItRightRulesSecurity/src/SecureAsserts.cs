@@ -147,7 +147,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 					if (methodInfo.ProjectFile.Project == null)
 					{
 						IMethod method = CodeElementFactory.GetMethod(methodInfo);
-						if ((method != null) && (method.ProjectFile != null) && (method.ProjectFile.Project != null) && (method.ProjectFile.Project.Language == ProjectLanguage.VbNet))
+						if ((method != null) && (method.ProjectFile != null) && (method.ProjectFile.Project != null) && (method.ProjectFile.Project.Language == ProjectLanguage.VisualBasic))
 						{
 							language = ProjectInfoLanguage.VbNet;
 						}

@@ -261,7 +261,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 
                     // VB catch clauses with a When filter carry expressions and are never
                     // reported.
-                    if (language == ProjectLanguage.VB && statement.Expressions != null && statement.Expressions.Count > 0)
+                    if (language == ProjectLanguage.VisualBasic && statement.Expressions != null && statement.Expressions.Count > 0)
                     {
                         // This is a Visual Basic catch-statement like:
                         // Try

@@ -254,7 +254,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 
             if (statement != null)
             {
-                if (statement.StatementType == StatementType.ThrowStatement)
+                if (statement.StatementType == StatementType.Throw)
                 {
                     IMethod method = statement.Member as IMethod;
                     if (method != null)

@@ -119,7 +119,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
             // Only a throw nested at some depth under a catch statement counts; catchStatement
             // stays null for a throw outside any catch.
             if (statement == null ||
-                statement.StatementType != StatementType.ThrowStatement ||
+                statement.StatementType != StatementType.Throw ||
                 !IsInsideCatchStatement(statement, out catchStatement))
 			{
 				return false; // Rule is not met
@@ -395,7 +395,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
             
             // A catch statement is counted as inside itself, but catchStatement stays null in that
             // case.
-            if (statement.StatementType == StatementType.CatchStatement)
+            if (statement.StatementType == StatementType.Catch)
             {
                 return true;
             }
@@ -405,7 +405,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
             IStatement parentStatement = statement.Parent;
             while (parentStatement != null)
             {
-                if (parentStatement.StatementType == StatementType.CatchStatement)
+                if (parentStatement.StatementType == StatementType.Catch)
                 {
                     catchStatement = parentStatement;
                     return true;

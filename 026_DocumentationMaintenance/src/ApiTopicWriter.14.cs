@@ -25,7 +25,7 @@ namespace DocumentationMaintenance
 
             string name = project != null ? project.Name : string.Empty;
             string kind = project != null ?
-                project.OutputType == ProjectOutputType.ClassLibrary || !isLibrary
+                project.OutputType == ProjectOutputType.Library || !isLibrary
                     ? "DynamicallyLinkedLibrary" : "WindowsApplication"
                 : string.Empty;
 

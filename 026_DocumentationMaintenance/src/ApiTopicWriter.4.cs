@@ -125,7 +125,7 @@ namespace DocumentationMaintenance
                                     "Shadows",
                                     StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                i |= MemberModifiers.VisualBasic_Shadows;
+                                i |= MemberModifiers.New;
                             }
                         }
                     }
@@ -177,7 +177,7 @@ namespace DocumentationMaintenance
                                     "Shadows",
                                     StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                i |= MemberModifiers.VisualBasic_Shadows;
+                                i |= MemberModifiers.New;
                             }
                         }
                     }
@@ -240,7 +240,7 @@ namespace DocumentationMaintenance
                                     "Shadows",
                                     StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                i |= MemberModifiers.VisualBasic_Shadows;
+                                i |= MemberModifiers.New;
                             }
                         }
                     }

@@ -27,7 +27,7 @@ namespace DocumentationMaintenance
 			string assemblyName = reflectionProject != null ? reflectionProject.Name : string.Empty;
 			// No project gives an empty kind. Otherwise the kind is a library when the project
 			// builds one or the member has no elements, and an application in all other cases.
-			string moduleName = reflectionProject != null ? ((reflectionProject.OutputType == ProjectOutputType.DynamicallyLinkedLibrary || !hasElements) ? "DynamicallyLinkedLibrary" : "WindowsApplication") : string.Empty;
+			string moduleName = reflectionProject != null ? ((reflectionProject.OutputType == ProjectOutputType.Library || !hasElements) ? "DynamicallyLinkedLibrary" : "WindowsApplication") : string.Empty;
 			object assembly = SymbolReflection.ContainingAssemblyProperty().GetValue(member, null);
 
 			if (assembly != null)
@@ -123,7 +123,7 @@ namespace DocumentationMaintenance
 
 			bool hasElements = HasElements(type);
 			string assemblyName = reflectionProject != null ? reflectionProject.Name : string.Empty;
-			string moduleName = reflectionProject != null ? ((reflectionProject.OutputType == ProjectOutputType.DynamicallyLinkedLibrary || !hasElements) ? "DynamicallyLinkedLibrary" : "WindowsApplication") : string.Empty;
+			string moduleName = reflectionProject != null ? ((reflectionProject.OutputType == ProjectOutputType.Library || !hasElements) ? "DynamicallyLinkedLibrary" : "WindowsApplication") : string.Empty;
 			object assembly = SymbolReflection.ContainingAssemblyProperty().GetValue(type, null);
 
 			if (assembly != null)

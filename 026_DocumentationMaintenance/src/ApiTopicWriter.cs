@@ -315,7 +315,7 @@ namespace DocumentationMaintenance
 
 				if ((bool)ParameterSymbolReflection.GetIsParams().GetValue(parameter, null))
 				{
-					modifier |= ParameterModifier.Paramarray;
+					modifier |= ParameterModifier.Params;
 				}
 			}
 

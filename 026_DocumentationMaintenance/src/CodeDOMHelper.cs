@@ -1541,7 +1541,7 @@ namespace DocumentationMaintenance
 				case vsCMAccess.vsCMAccessProjectOrProtected:
 				// Both protected-internal forms map to ProtectedOrInternal.
 				case vsCMAccess.vsCMAccessAssemblyOrFamily:
-					modifiers = MemberModifiers.ProtectedOrInternal;
+					modifiers = MemberModifiers.ProtectedInternal;
 					break;
 			}
 
@@ -2137,7 +2137,7 @@ namespace DocumentationMaintenance
 				}
 				else if (fullName.IndexOf("(Of") > 0)
 				{
-					returnType = HelpTopicWriter.ParseReturnTypeSafe(fullName, ProjectLanguage.VBNet);
+					returnType = HelpTopicWriter.ParseReturnTypeSafe(fullName, ProjectLanguage.VisualBasic);
 				}
 
 				if (returnType != null)

@@ -54,7 +54,7 @@ namespace DocumentationMaintenance
       {
         language2 = CodeLanguage.CSharp;
       }
-      else if ( doc_model_instance.Language == ProjectLanguage.Basic )
+      else if ( doc_model_instance.Language == ProjectLanguage.VisualBasic )
       {
         language2 = CodeLanguage.VisualBasic;
       }

@@ -112,7 +112,7 @@ namespace DocumentationMaintenance
                             if (string.Equals(s, "vb") || string.Equals(s, "vbnet") || string.Equals(s, "VisualBasic"))
                                 s = null;
                             break;
-                        case ProjectLanguage.CPlusPlusCLI:
+                        case ProjectLanguage.CPlusPlus:
                             if (string.Equals(s, "cpp") || string.Equals(s, "ManagedCPlusPlus"))
                                 s = null;
                             break;

@@ -478,7 +478,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
           case ProjectLanguage.TypeScript:
             language = CodeLanguage.TypeScript;
             break;
-          case ProjectLanguage.VBNET:
+          case ProjectLanguage.VisualBasic:
             language = CodeLanguage.VBNET;
             break;
         }
@@ -902,7 +902,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
         // InternalOrProtected counts under both switches. A protected internal member is dropped
         // if either internals or protected members are turned off.
         if ((MemberModifiers.Internal == (modifiers & MemberModifiers.Internal)) ||
-            (MemberModifiers.InternalOrProtected == (modifiers & MemberModifiers.InternalOrProtected)))
+            (MemberModifiers.ProtectedInternal == (modifiers & MemberModifiers.ProtectedInternal)))
         {
           return false;
         }
@@ -911,7 +911,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
       if (!documentProtected)
       {
         if ((MemberModifiers.Protected == (modifiers & MemberModifiers.Protected)) ||
-            (MemberModifiers.InternalOrProtected == (modifiers & MemberModifiers.InternalOrProtected)))
+            (MemberModifiers.ProtectedInternal == (modifiers & MemberModifiers.ProtectedInternal)))
         {
           return false;
         }

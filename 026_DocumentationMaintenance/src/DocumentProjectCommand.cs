@@ -493,11 +493,11 @@ namespace DocumentationMaintenance
                             language = CodeLanguage.VisualBasic;
                             break;
 
-                        case ProjectLanguage.Cpp:
+                        case ProjectLanguage.CPlusPlus:
                             language = CodeLanguage.Cpp;
                             break;
 
-                        case ProjectLanguage.JScript:
+                        case ProjectLanguage.JavaScript:
                             language = CodeLanguage.JScript;
                             break;
                     }
@@ -875,7 +875,7 @@ namespace DocumentationMaintenance
                     // A protected-internal member is excluded when either internals or protected
                     // members are turned off. With internals off and protected on, it is still
                     // skipped.
-                    if ((access & MemberModifiers.Internal) == MemberModifiers.Internal || (access & MemberModifiers.ProtectedAndInternal) == MemberModifiers.ProtectedAndInternal)
+                    if ((access & MemberModifiers.Internal) == MemberModifiers.Internal || (access & MemberModifiers.ProtectedPrivate) == MemberModifiers.ProtectedPrivate)
                     {
                         return false;
                     }
@@ -884,7 +884,7 @@ namespace DocumentationMaintenance
                 if (!documentProtected)
                 {
                     if ((access & MemberModifiers.Protected) == MemberModifiers.Protected ||
-                        (access & MemberModifiers.ProtectedAndInternal) == MemberModifiers.ProtectedAndInternal)
+                        (access & MemberModifiers.ProtectedPrivate) == MemberModifiers.ProtectedPrivate)
                     {
                         return false;
                     }

@@ -187,7 +187,7 @@ namespace DocumentationMaintenance
 						projectLanguage = CodeLanguage.CSharp;
 						if (project != null)
 						{
-							if (project.Language == TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VBNet)
+							if (project.Language == TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic)
 							{
 								projectLanguage = CodeLanguage.VBNet;
 							}

@@ -134,7 +134,7 @@ namespace DocumentationMaintenance
                 xml.WriteStartElement("library");
                 xml.WriteAttributeString("assembly", assemblyInfo.Name);
                 xml.WriteAttributeString("module", assemblyInfo.Name);
-                if (assemblyInfo.OutputType==ProjectOutputType.Dll)
+                if (assemblyInfo.OutputType==ProjectOutputType.Library)
                 {
                     xml.WriteAttributeString("kind", "DynamicallyLinkedLibrary");
                 }
@@ -215,7 +215,7 @@ namespace DocumentationMaintenance
                 xml.WriteStartElement("library");
                 xml.WriteAttributeString("assembly", assemblyInfo.Name);
                 xml.WriteAttributeString("module", assemblyInfo.Name);
-                if (assemblyInfo.OutputType==ProjectOutputType.Dll)
+                if (assemblyInfo.OutputType==ProjectOutputType.Library)
                 {
                     xml.WriteAttributeString("kind", "DynamicallyLinkedLibrary");
                 }

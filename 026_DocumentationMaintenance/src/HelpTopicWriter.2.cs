@@ -283,7 +283,7 @@ namespace DocumentationMaintenance
                     // as CSharp.
                     retval = parserService.ParseReturnType(typeName + " ", 
                                                             language == ProjectLanguage.CSharp 
-                                                                ? ProjectLanguage.VBNet 
+                                                                ? ProjectLanguage.VisualBasic 
                                                                 : ProjectLanguage.CSharp);
 				}
 		    }

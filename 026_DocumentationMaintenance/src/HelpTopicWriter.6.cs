@@ -551,7 +551,7 @@ namespace DocumentationMaintenance
                             }
                             default:
                             {
-                                IReturnType parsed = ParseReturnTypeSafe(source, ProjectLanguage.CPP);
+                                IReturnType parsed = ParseReturnTypeSafe(source, ProjectLanguage.CPlusPlus);
                                 if (parsed != null)
                                 {
                                     return parsed.FullyQualifiedName;

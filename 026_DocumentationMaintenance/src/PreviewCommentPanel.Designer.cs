@@ -88,7 +88,7 @@ namespace DocumentationMaintenance
 				else
 				if (doctypeString == "#ManagedCPlusPlus")
 				{
-					curentLanguage = ProjectLanguage.ManagedCPlusPlus;
+					curentLanguage = ProjectLanguage.CPlusPlus;
 				}
 			}
 
@@ -118,7 +118,7 @@ namespace DocumentationMaintenance
 					}
 					break;
 
-				case ProjectLanguage.ManagedCPlusPlus:
+				case ProjectLanguage.CPlusPlus:
 					{
 						csharpElement.Style = "display:none";
 						visualBasicElement.Style = "display:none";

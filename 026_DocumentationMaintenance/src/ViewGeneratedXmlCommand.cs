@@ -124,7 +124,7 @@ namespace DocumentationMaintenance {
 				{
 					// C++ projects resolve the object through the code model further down, so a
 					// null object is traced only for other languages.
-					if (CurrentProjectFile != null && CurrentProjectFile.Project != null && CurrentProjectFile.Project.Language != ProjectLanguage.Cpp)
+					if (CurrentProjectFile != null && CurrentProjectFile.Project != null && CurrentProjectFile.Project.Language != ProjectLanguage.CPlusPlus)
 						SelfInstanceHolder003.TraceDebug("ViewGeneratedXmlCommand->Execute, _currentObjectUnderCursor is null.", new object[0]);
 				}
 
@@ -159,7 +159,7 @@ namespace DocumentationMaintenance {
 					ObjectUnderCursor = this.GetClassDeclaration((IClassBase)ObjectUnderCursor);
 				}
 
-				if (CurrentProjectFile.Project.Language == ProjectLanguage.Cpp) {
+				if (CurrentProjectFile.Project.Language == ProjectLanguage.CPlusPlus) {
 					string currentClass = string.Empty;
 					// C++ needs a second lookup through the code model; if it fails, nothing is
 					// previewed.
@@ -321,7 +321,7 @@ namespace DocumentationMaintenance {
 					// when the unit has no project; the C++ preview is built from the project file
 					// instead.
 					if (CurrentProjectFile.Project != null) {
-						if (CurrentProjectFile.Project.Language == ProjectLanguage.Cpp) {
+						if (CurrentProjectFile.Project.Language == ProjectLanguage.CPlusPlus) {
 							string xml = documentationBuilder.BuildHelpFile(dte, ObjectUnderCursor, CurrentProjectFile, progressMonitor, asPreview,
 							                                                 false, _CanAutoComment, new ApiTopicWriter.MemberSource(ObjectUnderCursor, LastSelectionResult));
 
@@ -344,7 +344,7 @@ namespace DocumentationMaintenance {
 
 							IVsWindowFrame frame = cptw.Frame as IVsWindowFrame;
 							ErrorHandler.ThrowOnFailure(frame.Show());
-							cptw.ShowComment(ProjectLanguage.Cpp, xml);
+							cptw.ShowComment(ProjectLanguage.CPlusPlus, xml);
 							return;
 						}
 					}

@@ -119,7 +119,7 @@ namespace DocumentationMaintenance
                 // through the code model further down.
                 if (ActiveCodeDocument.ObjectUnderCursor == null)
                 {
-                    if (ActiveCodeDocument.CurrentProjectFile.Project.Language != Languages.CPlusPlus)
+                    if (ActiveCodeDocument.CurrentProjectFile.Project.Language != Languages.Cpp)
                     {
                         messageService.ShowWarningMessage("There is no code element under cursor.");
                         SelfInstanceHolder003.Log("WYSIWYGCommand->Execute, _currentObjectUnderCursor is null.");
@@ -151,7 +151,7 @@ namespace DocumentationMaintenance
                 {
                     ActiveCodeDocument.ObjectUnderCursor = GetTypeDeclaration((IClassBase)ActiveCodeDocument.ObjectUnderCursor);
                 }
-                if (ActiveCodeDocument.CurrentProjectFile.Project.Language == Languages.CPlusPlus)
+                if (ActiveCodeDocument.CurrentProjectFile.Project.Language == Languages.Cpp)
                 {
                     string codeElementText = string.Empty;
                     if (!GetCodeElementUnderCursor(false, CodeLanguage.CPlusPlus, ref codeElementText))

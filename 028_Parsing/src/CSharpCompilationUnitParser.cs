@@ -623,16 +623,16 @@ namespace Parsing
 			int keyword = (int)t.Value;
 			switch (keyword)
 			{
-				case 4: return MemberModifiers.Shadows;
+				case 4: return MemberModifiers.New;
 				case 68: return MemberModifiers.Private;
 				case 69: return MemberModifiers.Protected;
 				case 71: return MemberModifiers.Internal;
 				case 70: return MemberModifiers.Public;
-				case 59: return MemberModifiers.MustOverride;
-				case 65: return MemberModifiers.NotOverridable;
+				case 59: return MemberModifiers.Abstract;
+				case 65: return MemberModifiers.Sealed;
 				case 66: return MemberModifiers.Static;
-				case 64: return MemberModifiers.Overridable;
-				case 67: return MemberModifiers.Overrides;
+				case 64: return MemberModifiers.Virtual;
+				case 67: return MemberModifiers.Override;
 				case 63: return MemberModifiers.Const;
 				case 62: return MemberModifiers.ReadOnly;
 				case 31: return MemberModifiers.Unsafe;

@@ -317,7 +317,7 @@ namespace Parsing
 			IToken token = CurrentToken;
 			if (token.Equals(TokenKinds.EqualsEquals)) 
 			{
-				CreateInnerExpression(PreprocessingExpressionType.EqualsExpression);
+				CreateInnerExpression(PreprocessingExpressionType.EqualityExpression);
 				ExpectToken(TokenKinds.EqualsEquals);
 				
 				ConditionEvaluator innerExpression = new ConditionEvaluator(fileUnit, tlTokenList);
@@ -345,7 +345,7 @@ namespace Parsing
 			} 
 			else if (token.Equals(TokenKinds.ExclamationEquals)) 
 			{
-				CreateInnerExpression(PreprocessingExpressionType.EqualsExpression);
+				CreateInnerExpression(PreprocessingExpressionType.EqualityExpression);
 
 				ExpectToken(TokenKinds.ExclamationEquals);
 				

@@ -111,7 +111,7 @@ namespace Parsing
             // For, If, local declaration or Return statement.
             if ((rightSide != null) 
                 && (rightSide.ParentMember != null) 
-                && rightSide.ParentMember.ProjectFile.Project.Language.Equals(ProjectLanguage.VB) 
+                && rightSide.ParentMember.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic) 
                 && !IsInPlainStatement(rightSide))
             {
                 return null;
@@ -176,7 +176,7 @@ namespace Parsing
                 if (statement != null)
                 {
                     if (statement.StatementType.Equals(StatementType.Expression) || statement.StatementType.Equals(StatementType.For) || statement.StatementType.Equals(StatementType.If)
-                        || statement.StatementType.Equals(StatementType.LocalField) || statement.StatementType.Equals(StatementType.LocalVariable) || statement.StatementType.Equals(StatementType.Return))
+                        || statement.StatementType.Equals(StatementType.LocalField) || statement.StatementType.Equals(StatementType.VariableDeclaration) || statement.StatementType.Equals(StatementType.Return))
                     {
                         return true;
                     }

@@ -155,7 +155,7 @@ namespace Parsing
         private void ApplyLanguageTags(IProjectFile projectFile,
             Languages languages)
         {
-            if (0 != (Languages.Javascript &
+            if (0 != (Languages.JavaScript &
                 languages))
             {
                 projectFile.Tags = new TagCollection();

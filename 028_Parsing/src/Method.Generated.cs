@@ -614,7 +614,7 @@ namespace Parsing
         {
             // All of this only runs when the parser service is set to optimize for memory; under
             // any other setting the body stays in memory and Cleanup does nothing.
-            if (((TalreLio.CodeObjectModel.Reflection.IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IParserService))).Optimization == TalreLio.CodeObjectModel.Reflection.OptimizeFor.MemoryConsumption)
+            if (((TalreLio.CodeObjectModel.Reflection.IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IParserService))).Optimization == TalreLio.CodeObjectModel.Reflection.OptimizeFor.Memory)
             {
                 base.Cleanup();
                 if ((this.BlockValue != null))
@@ -668,7 +668,7 @@ namespace Parsing
 
         public override void Deserialize()
         {
-            if (((TalreLio.CodeObjectModel.Reflection.IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IParserService))).Optimization == TalreLio.CodeObjectModel.Reflection.OptimizeFor.MemoryConsumption)
+            if (((TalreLio.CodeObjectModel.Reflection.IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IParserService))).Optimization == TalreLio.CodeObjectModel.Reflection.OptimizeFor.Memory)
             {
                 // Nothing is reloaded unless a body region was kept by an earlier Cleanup or
                 // Serialize and the method still belongs to a project.

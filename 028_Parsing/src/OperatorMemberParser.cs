@@ -61,14 +61,14 @@ namespace Parsing
 			if (parser.NextToken.Equals(LexToken.Widening))
 			{
 				parser.Step(LexToken.Widening);
-				castKind = OperatorConversion.Widening;
+				castKind = OperatorConversion.Implicit;
 				this.operatorText = OperatorMemberParser.IMPLICIT_OPERATOR_NAME;
 				name = OperatorMemberParser.IMPLICIT_OPERATOR_NAME;
 			}
 			else if (parser.NextToken.Equals(LexToken.Narrowing))
 			{
 				parser.Step(LexToken.Narrowing);
-				castKind = OperatorConversion.Narrowing;
+				castKind = OperatorConversion.Explicit;
 				this.operatorText = OperatorMemberParser.EXPLICIT_OPERATOR_NAME;
 				name = OperatorMemberParser.EXPLICIT_OPERATOR_NAME;
 			}

@@ -264,7 +264,7 @@ namespace Parsing
                         ProjectFileParser projectFileParser = new ProjectFileParser();
                         compilationUnit = projectFileParser.ParseWithTokenizer(projectFile, lexer);
                     }
-                    else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+                    else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
                     {
                         PreprocessingLexer2 lexer = new PreprocessingLexer2(codeReader);
                         lexer.SetReaderPoint(codeLine, codeColumn, codeReader.Offset);
@@ -434,7 +434,7 @@ namespace Parsing
             ICompilationUnit compilationUnit = null;
             if (projectLanguage.Equals(ProjectLanguage.CSharp))
                 compilationUnit = new CSharpCompilationUnitParser(projectFile, analyzer);
-            else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+            else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
                 compilationUnit = new VbCodeParser(projectFile, analyzer);
 
             IParserService parserService = (IParserService)ServiceManager.Services.
@@ -522,7 +522,7 @@ namespace Parsing
                 cclass = new ClassTypeDeclaration(attributeNameRegion, namespaceDeclaration, null, compilationUnit, null,
                     MemberModifiers.Protected, null);
             }
-            else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+            else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
             {
                 cclass = new ModuleBuilder(attributeNameRegion, namespaceDeclaration, null, compilationUnit, null,
                     MemberModifiers.Protected, null);
@@ -621,7 +621,7 @@ namespace Parsing
                     null, MemberModifiers.Protected, null);
                 block = new CSharpMethodBlock(method, compilationUnit);
             }
-            else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+            else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
             {
                 method = new VbMethod(RegionFactory.Create(-1, -1, -1, -1, -1, -1), classInterface, compilationUnit,
                     null, MemberModifiers.Protected, null);
@@ -879,7 +879,7 @@ namespace Parsing
                     inheritanceReader = new StringTextReader(targetFullyQualifiedName);
                     inheritanceAnalyzer = new PreprocessingLexer(inheritanceReader);
                 }
-                else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+                else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
                 {
                     targetFullyQualifiedName = targetFullyQualifiedName + Environment.NewLine;
                     inheritanceReader = new StringTextReader(targetFullyQualifiedName);
@@ -928,7 +928,7 @@ namespace Parsing
             IReturnType returnType = null;
             if (projectLanguage.Equals(ProjectLanguage.CSharp))
                 returnType = new ParsedReturnType(baseTypeName);
-            else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+            else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
                 returnType = new TypeReference2(baseTypeName);
 
             IdentifierCollectionList identifierCollectionList = null;
@@ -1073,7 +1073,7 @@ namespace Parsing
 
                             ((PreprocessingLexer)codeAnalyzer).IsAspEnabled = false;
                         }
-                        else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+                        else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
                         {
                             codeAnalyzer = new PreprocessingLexer2(tempReader);
                             ((PreprocessingLexer2)codeAnalyzer).AspMode = true;
@@ -1208,7 +1208,7 @@ namespace Parsing
                         if (lastTag.Attributes["src"] == null)
                         {
                             ProjectLanguage scriptLanguage = projectLanguage;
-                            if (scriptLanguage == ProjectLanguage.CSharp || scriptLanguage == ProjectLanguage.VBNet)
+                            if (scriptLanguage == ProjectLanguage.CSharp || scriptLanguage == ProjectLanguage.VisualBasic)
                             {
                                 IReader newReader = localFileReader.GetReader();
                                 int currentColumn = localFileReader.Column;
@@ -1221,7 +1221,7 @@ namespace Parsing
                                 {
                                     plainTextAnalyzer = new PreprocessingLexer(newReader);
                                 }
-                                else if (scriptLanguage.Equals(ProjectLanguage.VBNet))
+                                else if (scriptLanguage.Equals(ProjectLanguage.VisualBasic))
                                 {
                                     plainTextAnalyzer = new PreprocessingLexer2(newReader);
                                 }
@@ -1239,7 +1239,7 @@ namespace Parsing
                                 {
                                     if (localCompilationUnit.Analyzer != null)
                                     {
-                                        if (scriptLanguage.Equals(ProjectLanguage.VBNet))
+                                        if (scriptLanguage.Equals(ProjectLanguage.VisualBasic))
                                             oldIsResultBool = ((PreprocessingLexer2)localCompilationUnit.Analyzer).AspMode;
                                         else if (scriptLanguage.Equals(ProjectLanguage.CSharp))
                                             oldIsResultBool = ((PreprocessingLexer)localCompilationUnit.Analyzer).IsAspEnabled;
@@ -1251,7 +1251,7 @@ namespace Parsing
 
                                     // This restore applies to whatever analyzer the unit holds
                                     // after parsing, which is the script analyzer set above.
-                                    if (scriptLanguage.Equals(ProjectLanguage.VBNet))
+                                    if (scriptLanguage.Equals(ProjectLanguage.VisualBasic))
                                         ((PreprocessingLexer2)localCompilationUnit.Analyzer).AspMode = oldIsResultBool;
                                     else if (scriptLanguage.Equals(ProjectLanguage.CSharp))
                                         ((PreprocessingLexer)localCompilationUnit.Analyzer).IsAspEnabled = oldIsResultBool;
@@ -1404,7 +1404,7 @@ namespace Parsing
                                     }
                                     else if (languageValue.Equals("vb") || languageValue.Equals("visualbasic"))
                                     {
-                                        localFileReader.ProjectLanguage = ProjectLanguage.VBNet;
+                                        localFileReader.ProjectLanguage = ProjectLanguage.VisualBasic;
                                     }
                                 }
                             }
@@ -1521,7 +1521,7 @@ namespace Parsing
                 return;
             }
 
-            if (projectLanguage.Equals(ProjectLanguage.VBNet))
+            if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
             {
                 ModuleBuilder.ParseUntilTypeMember(compilationUnit, classInterface, namespaceDeclaration);
             }
@@ -1610,7 +1610,7 @@ namespace Parsing
                 if (memberType.ToLowerInvariant().Equals("asp:contentplaceholder"))
                 {
                     aspField = new CSharpControlField(compilation, tagRegion, cclass, null,
-                        MemberModifiers.Public | MemberModifiers.Final,
+                        MemberModifiers.Public | MemberModifiers.Sealed,
                         null,
                         iReturnType, idContent, identifierCollection);
 
@@ -1619,7 +1619,7 @@ namespace Parsing
                     compilation.TypeMembersTable.Add(aspField);
                 }
             }
-            else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+            else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
             {
                 iReturnType = new TypeReference2(memberType);
                 if (identifierCollection != null)
@@ -1634,7 +1634,7 @@ namespace Parsing
                 if (memberType.ToLowerInvariant().Equals("asp:contentplaceholder"))
                 {
                     aspField = new VbControlField(compilation, tagRegion, (IType)cclass, (AttributeSectionCollection)null,
-                        MemberModifiers.Public | MemberModifiers.Final,
+                        MemberModifiers.Public | MemberModifiers.Sealed,
                         (IRegion)null,
                         iReturnType, idContent, identifierCollection);
 
@@ -1738,7 +1738,7 @@ namespace Parsing
                 statement = new StatementParser2(method, compilationUnit, null);
                 expression = new ExpressionParser(compilationUnit, statement);
             }
-            else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+            else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
             {
                 statement = new StatementParser(method, compilationUnit, null);
                 expression = new ExpressionParser2(compilationUnit, statement);
@@ -1810,7 +1810,7 @@ namespace Parsing
                 statement = new StatementParser2(method, compilationUnit, null);
                 expression = new ExpressionParser(compilationUnit, statement);
             }
-            else if (projectLanguage.Equals(ProjectLanguage.VBNet))
+            else if (projectLanguage.Equals(ProjectLanguage.VisualBasic))
             {
                 statement = new StatementParser(method, compilationUnit, null);
                 expression = new ExpressionParser2(compilationUnit, statement);

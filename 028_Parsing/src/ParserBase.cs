@@ -921,7 +921,7 @@ namespace Parsing {
                                 // analyzer.
                                 if (language == ProjectLanguage.CSharp) {
                                     analyzer = new PreprocessingLexer(reader);
-                                } else if (language == ProjectLanguage.VBNet) {
+                                } else if (language == ProjectLanguage.VisualBasic) {
                                     analyzer = new PreprocessingLexer2(reader);
                                 }
                                 for (int j = 0; j < memberCount; j++) {

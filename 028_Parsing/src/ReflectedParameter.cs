@@ -49,7 +49,7 @@ namespace Parsing
           {
             if (param.IsDefined(typeof(System.ParamArrayAttribute), true))
             {
-              this.parameterModifier |= ParameterModifier.ParamArray;
+              this.parameterModifier |= ParameterModifier.Params;
             }
           }
         }
@@ -58,7 +58,7 @@ namespace Parsing
         // therefore carries both Out and ByRef.
         if (paramType.Name.EndsWith("&", System.StringComparison.Ordinal))
         {
-          this.parameterModifier |= ParameterModifier.ByRef;
+          this.parameterModifier |= ParameterModifier.Ref;
         }
       }
     }

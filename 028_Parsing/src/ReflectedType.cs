@@ -833,7 +833,7 @@ namespace Parsing
         public void Cleanup(IProjectFile fileToSkip)
         {
             if (((IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService))).Optimization ==
-            OptimizeFor.CPUPerformance)
+            OptimizeFor.Speed)
             {
                 return;
             }
@@ -882,7 +882,7 @@ namespace Parsing
         public void Deserialize(IProjectFile fileToSkip)
         {
             if (((IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService))).Optimization ==
-            OptimizeFor.CPUPerformance)
+            OptimizeFor.Speed)
             {
                 return;
             }

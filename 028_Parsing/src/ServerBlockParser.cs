@@ -618,7 +618,7 @@ namespace Parsing {
 				IStatement statement = null;
 				// m_unit must be set whenever m_class is set, because every parsing branch below
 				// uses it.
-				ProjectLanguage	lang = (m_class is ClassTypeDeclaration) ? ProjectLanguage.CSharp : ProjectLanguage.VBNet;
+				ProjectLanguage	lang = (m_class is ClassTypeDeclaration) ? ProjectLanguage.CSharp : ProjectLanguage.VisualBasic;
 				char ch = m_rdr.Peek();
 				// is a comment
 				if (ch == '-') {
@@ -670,7 +670,7 @@ namespace Parsing {
 						(exp as ExpressionParser).ParseConditionalExpression();
 						(org as PreprocessingLexer).DecodeEntities = false;
 						(org as PreprocessingLexer).IsAspEnabled = oldParse;
-					} else if (lang.Equals(ProjectLanguage.VBNet)) {
+					} else if (lang.Equals(ProjectLanguage.VisualBasic)) {
 						if (statement == null) {
 							statement = new StatementParser(m_method, m_unit, null);
 							(statement as IBlock).StatementType = StatementType.OtherStatements;
@@ -732,7 +732,7 @@ namespace Parsing {
 						}
 
 						(org as PreprocessingLexer).IsAspEnabled = oldParse;
-					} else if (lang.Equals(ProjectLanguage.VBNet)) {
+					} else if (lang.Equals(ProjectLanguage.VisualBasic)) {
 						org = new PreprocessingLexer2(m_rdr);
 						(org as PreprocessingLexer2).AspMode = true;
 						org.SetReaderPoint(m_line, m_column, m_rdr.Offset);

@@ -51,7 +51,7 @@ namespace Parsing
             this.member = member;
             this.compilationUnit = compilationUnit;
             this.parentStatement = parentStatement;
-            this.Type = StatementType.BlockStatement;
+            this.Type = StatementType.Block;
         }
 
         /// <summary>Checks a token type against a token kind.</summary>
@@ -70,7 +70,7 @@ namespace Parsing
             this.commentCount++;
             IToken startToken = this.compilationUnit.NextToken;
             this.compilationUnit.SetStartToken(startToken);
-            this.Type = StatementType.IfStatement;
+            this.Type = StatementType.If;
             this.headerRegion = this.StartRegion.Clone();
             this.compilationUnit.Step(LexToken.If);
 
@@ -113,7 +113,7 @@ namespace Parsing
 
                 if (!this.compilationUnit.IsStatementTerminator())
                 {
-                    this.Type = StatementType.SingleLineIfStatement;
+                    this.Type = StatementType.If;
 
                     // A single-line If body runs until the line terminator, an Else, or a point
                     // where the previous token already ended a statement. That look-back stops the
@@ -189,7 +189,7 @@ namespace Parsing
         private void ReadElseIfStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ElseIfStatement;
+            this.Type = StatementType.ElseIf;
             this.headerRegion = this.StartRegion.Clone();
 
             if (this.compilationUnit.NextToken.Equals(LexToken.ElseIf))
@@ -234,7 +234,7 @@ namespace Parsing
         private void ReadElseStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ElseStatement;
+            this.Type = StatementType.Else;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.Else);
@@ -259,7 +259,7 @@ namespace Parsing
         private void ReadSelectStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.SwitchStatement;
+            this.Type = StatementType.Switch;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.Select);
@@ -305,7 +305,7 @@ namespace Parsing
         private void ReadCaseStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.CaseStatement;
+            this.Type = StatementType.Case;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.Case);
@@ -370,7 +370,7 @@ namespace Parsing
         private void ReadCaseElseStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.CaseStatement;
+            this.Type = StatementType.Case;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.Case);
@@ -395,7 +395,7 @@ namespace Parsing
         private void ReadWhileStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.WhileStatement;
+            this.Type = StatementType.While;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.While);
@@ -425,7 +425,7 @@ namespace Parsing
         private void ReadDoStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.DoStatement;
+            this.Type = StatementType.Do;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.Do);
@@ -485,7 +485,7 @@ namespace Parsing
         private void ReadForStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ForStatement;
+            this.Type = StatementType.For;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.For);
@@ -570,7 +570,7 @@ namespace Parsing
         private void ReadForEachStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ForeachStatement;
+            this.Type = StatementType.ForEach;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.For);
@@ -684,7 +684,7 @@ namespace Parsing
                     break;
                 case EndKeywordValue:
                 case StopKeywordValue:
-                    this.Type = StatementType.ExpressionStatement;
+                    this.Type = StatementType.Expression;
                     this.compilationUnit.Step();
                     break;
             }
@@ -709,7 +709,7 @@ namespace Parsing
         private void ReadReturnStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ReturnStatement;
+            this.Type = StatementType.Return;
 
             this.compilationUnit.Step(LexToken.Return);
 
@@ -730,7 +730,7 @@ namespace Parsing
         private void ReadResumeStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ResumeStatement;
+            this.Type = StatementType.Resume;
 
             this.compilationUnit.Step(LexToken.Resume);
 
@@ -752,7 +752,7 @@ namespace Parsing
         private void ReadThrowStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ThrowStatement;
+            this.Type = StatementType.Throw;
 
             this.compilationUnit.Step(LexToken.Throw);
 
@@ -770,7 +770,7 @@ namespace Parsing
         private void ReadTryStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.TryStatement;
+            this.Type = StatementType.Try;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.Try);
@@ -812,7 +812,7 @@ namespace Parsing
         private void ReadCatchStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.CatchStatement;
+            this.Type = StatementType.Catch;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.Catch);
@@ -867,7 +867,7 @@ namespace Parsing
         private void ReadFinallyStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.FinallyStatement;
+            this.Type = StatementType.Finally;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.Finally);
@@ -891,7 +891,7 @@ namespace Parsing
         private void ReadErrorStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ExpressionStatement;
+            this.Type = StatementType.Expression;
 
             this.compilationUnit.Step(LexToken.Error);
 
@@ -904,7 +904,7 @@ namespace Parsing
         private void ReadOnErrorStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.OnErrorStatement;
+            this.Type = StatementType.OnError;
 
             this.compilationUnit.Step(LexToken.On);
             this.compilationUnit.Step(LexToken.Error);
@@ -934,7 +934,7 @@ namespace Parsing
         private void ReadGoToStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.GotoStatement;
+            this.Type = StatementType.GoTo;
 
             this.compilationUnit.Step(LexToken.GoTo);
 
@@ -953,7 +953,7 @@ namespace Parsing
         private void ReadExitStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.BreakStatement;
+            this.Type = StatementType.Break;
 
             this.compilationUnit.Step(LexToken.Exit);
 
@@ -972,7 +972,7 @@ namespace Parsing
         private void ReadContinueStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ContinueStatement;
+            this.Type = StatementType.Continue;
 
             this.compilationUnit.Step(LexToken.Continue);
 
@@ -991,7 +991,7 @@ namespace Parsing
         private void ReadReDimStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ExpressionStatement;
+            this.Type = StatementType.Expression;
 
             this.compilationUnit.Step(LexToken.ReDim);
 
@@ -1018,7 +1018,7 @@ namespace Parsing
         private void ReadEraseStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ExpressionStatement;
+            this.Type = StatementType.Expression;
 
             this.compilationUnit.Step(LexToken.Erase);
 
@@ -1039,7 +1039,7 @@ namespace Parsing
         private void ReadWithStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.WithStatement;
+            this.Type = StatementType.With;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.With);
@@ -1079,7 +1079,7 @@ namespace Parsing
         private void ReadSyncLockStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.LockStatement;
+            this.Type = StatementType.Lock;
             this.headerRegion = this.StartRegion.Clone();
 
             this.compilationUnit.Step(LexToken.SyncLock);
@@ -1110,7 +1110,7 @@ namespace Parsing
         private void ReadEventStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ExpressionStatement;
+            this.Type = StatementType.Expression;
 
             ExpressionParser2 eventExpression = new ExpressionParser2(this.compilationUnit, this);
 
@@ -1169,7 +1169,7 @@ namespace Parsing
         private void ReadCallStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.ExpressionStatement;
+            this.Type = StatementType.Expression;
 
             if (this.compilationUnit.NextToken.Equals(LexToken.Call))
             {
@@ -1185,7 +1185,7 @@ namespace Parsing
         private void ReadUsingStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.UsingStatement;
+            this.Type = StatementType.Using;
 
             this.compilationUnit.Step(LexToken.Using);
 
@@ -1229,7 +1229,7 @@ namespace Parsing
         private void ReadAwaitStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.AwaitStatement;
+            this.Type = StatementType.Await;
 
             this.compilationUnit.Step(LexToken.Await);
 
@@ -1249,7 +1249,7 @@ namespace Parsing
         private void ReadYieldStatement()
         {
             this.commentCount++;
-            this.Type = StatementType.YieldStatement;
+            this.Type = StatementType.Yield;
 
             this.compilationUnit.Step(LexToken.Yield);
 
@@ -1264,7 +1264,7 @@ namespace Parsing
         private void ReadDeclaration()
         {
             this.commentCount++;
-            this.Type = StatementType.DeclarationStatement;
+            this.Type = StatementType.VariableDeclaration;
 
             // Const declarations use a separate reader from Dim and Static ones.
             if (this.compilationUnit.NextToken.Equals(LexToken.Const))
@@ -1422,13 +1422,13 @@ namespace Parsing
             {
                 // Any other statement is read as an expression. It is promoted to an assignment
                 // statement when the parsed expression is an assignment.
-                this.Type = StatementType.ExpressionStatement;
+                this.Type = StatementType.Expression;
                 ExpressionParser2 expression = new ExpressionParser2(this.compilationUnit, this);
                 expression.Parse();
                 this.Expressions.Add(expression);
                 if (expression.ExpressionType.Equals(ExpressionType.Assignment))
                 {
-                    this.Type = StatementType.AssignmentStatement;
+                    this.Type = StatementType.Assignment;
                 }
 
                 this.commentCount++;

@@ -39,7 +39,7 @@ namespace Parsing
 		private void ParseIfStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.ifStmt;
+			this.statementType = StatementType.If;
 			// headerRegion starts where the statement starts and is closed at the last header
 			// token stepped, so it covers the keyword through Colon and not the body.
 			this.headerRegion = this.region.Clone();
@@ -88,7 +88,7 @@ namespace Parsing
 		{
 			// Else, catch and finally nodes leave statementCount unchanged; only the statement
 			// that owns them counts.
-			this.statementType = StatementType.elseStmt;
+			this.statementType = StatementType.Else;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.ElseKeyword);
 			if (this.compilationUnit.CurrentToken != null)
@@ -108,7 +108,7 @@ namespace Parsing
 		private void ParseSwitchStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.switchStmt;
+			this.statementType = StatementType.Switch;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.SwitchKeyword);
 			this.compilationUnit.Step(TokenKinds.Identifier);
@@ -133,7 +133,7 @@ namespace Parsing
 		private void ParseWhileStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.whileStmt;
+			this.statementType = StatementType.While;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.WhileKeyword);
 			this.compilationUnit.Step(TokenKinds.Identifier);
@@ -158,7 +158,7 @@ namespace Parsing
 		private void ParseDoStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.doStmt;
+			this.statementType = StatementType.Do;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.DoKeyword);
 			if (this.compilationUnit.CurrentToken != null)
@@ -190,7 +190,7 @@ namespace Parsing
 		private void ParseForeachStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.foreachStmt;
+			this.statementType = StatementType.ForEach;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.ForeachKeyword);
 			this.compilationUnit.Step(TokenKinds.Identifier);
@@ -283,7 +283,7 @@ namespace Parsing
 		private void ParseBreakStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.breakStmt;
+			this.statementType = StatementType.Break;
 			this.compilationUnit.Step();
 			// Extending with NextToken before stepping it puts the Semicolon inside the region.
 			// Every jump statement uses this order.
@@ -294,7 +294,7 @@ namespace Parsing
 		private void ParseContinueStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.continueStmt;
+			this.statementType = StatementType.Continue;
 			this.compilationUnit.Step();
 			this.compilationUnit.NextToken.UpdateEndOfRegion(this.region);
 			this.compilationUnit.Step(TokenKinds.Semicolon);
@@ -303,7 +303,7 @@ namespace Parsing
 		private void ParseGotoStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.gotoStmt;
+			this.statementType = StatementType.GoTo;
 			this.compilationUnit.Step();
 			// goto takes a Type 1 target, CaseKeyword with an expression, or DefaultKeyword. With
 			// anything else, only the Semicolon is expected next.
@@ -335,7 +335,7 @@ namespace Parsing
 		private void ParseYieldStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.yieldStmt;
+			this.statementType = StatementType.Yield;
 			this.compilationUnit.Step(TokenKinds.YieldKeyword);
 			// Value is unboxed to int, so the token after yield must carry an int. Value 19, the
 			// one ParseJumpStatement sends to ParseBreakStatement, steps one token with no
@@ -363,7 +363,7 @@ namespace Parsing
 		private void ParseReturnStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.returnStmt;
+			this.statementType = StatementType.Return;
 			this.compilationUnit.Step(TokenKinds.ReturnKeyword);
 			// The expression is optional; it is parsed only when Semicolon is not next.
 			if (!this.compilationUnit.NextToken.Equals(TokenKinds.Semicolon))
@@ -379,7 +379,7 @@ namespace Parsing
 		private void ParseThrowStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.throwStmt;
+			this.statementType = StatementType.Throw;
 			this.compilationUnit.Step();
 			// A throw with no expression is accepted the same way.
 			if (!this.compilationUnit.NextToken.Equals(TokenKinds.Semicolon))
@@ -395,7 +395,7 @@ namespace Parsing
 		private void ParseTryStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.tryStmt;
+			this.statementType = StatementType.Try;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.TryKeyword);
 			if (this.compilationUnit.CurrentToken != null)
@@ -438,7 +438,7 @@ namespace Parsing
 		/// </summary>
 		private bool ParseCatchBlock()
 		{
-			this.statementType = StatementType.catchStmt;
+			this.statementType = StatementType.Catch;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.CatchKeyword);
 			if (!this.compilationUnit.NextToken.Equals(TokenKinds.Identifier))
@@ -496,7 +496,7 @@ namespace Parsing
 
 		private void ParseFinallyBlock()
 		{
-			this.statementType = StatementType.finallyStmt;
+			this.statementType = StatementType.Finally;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.FinallyKeyword);
 			if (this.compilationUnit.CurrentToken != null)
@@ -516,7 +516,7 @@ namespace Parsing
 		private void ParseCheckedStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.checkedStmt;
+			this.statementType = StatementType.Checked;
 			this.compilationUnit.Step(TokenKinds.CheckedKeyword);
 			CSharpMethodBlock block = new CSharpMethodBlock(this.member, this.compilationUnit, this);
 			block.Parse(this.region);
@@ -530,7 +530,7 @@ namespace Parsing
 		private void ParseUncheckedStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.uncheckedStmt;
+			this.statementType = StatementType.Unchecked;
 			this.compilationUnit.Step(TokenKinds.UncheckedKeyword);
 			CSharpMethodBlock block = new CSharpMethodBlock(this.member, this.compilationUnit, this);
 			block.Parse(this.region);
@@ -542,7 +542,7 @@ namespace Parsing
 		private void ParseLockStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.lockStmt;
+			this.statementType = StatementType.Lock;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.LockKeyword);
 			this.compilationUnit.Step(TokenKinds.Identifier);
@@ -567,7 +567,7 @@ namespace Parsing
 		private void ParseFixedStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.fixedStmt;
+			this.statementType = StatementType.Fixed;
 			this.headerRegion = this.region.Clone();
 			this.compilationUnit.Step(TokenKinds.FixedKeyword);
 			this.compilationUnit.Step(TokenKinds.Identifier);
@@ -637,7 +637,7 @@ namespace Parsing
 		private void ParseUnsafeStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.unsafeStmt;
+			this.statementType = StatementType.Unsafe;
 			this.compilationUnit.Step(TokenKinds.UnsafeKeyword);
 			CSharpMethodBlock block = new CSharpMethodBlock(this.member, this.compilationUnit, this);
 			block.Parse(this.region);
@@ -649,7 +649,7 @@ namespace Parsing
 		private void ParseLabeledStatement()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.labeledStmt;
+			this.statementType = StatementType.Labeled;
 			this.headerRegion = this.region.Clone();
 			// The labelled statement is a child parsed with ParseStatementCore, so a declaration
 			// may follow a label.
@@ -666,7 +666,7 @@ namespace Parsing
 
 		private void ParseExpression()
 		{
-			this.statementType = StatementType.exprStmt;
+			this.statementType = StatementType.Expression;
 			ExpressionParser expression = new ExpressionParser(this.compilationUnit, this);
 			expression.ParseConditionalExpression();
 			base.Expressions.Add(expression);
@@ -683,7 +683,7 @@ namespace Parsing
 		private void ParseConstantDeclaration()
 		{
 			this.statementCount++;
-			this.statementType = StatementType.varStmt;
+			this.statementType = StatementType.VariableDeclaration;
 			// The region is replaced by the const token's region, whatever the constructor took.
 			this.region = this.compilationUnit.NextToken.Region;
 			this.compilationUnit.Step(TokenKinds.ConstKeyword);
@@ -808,7 +808,7 @@ namespace Parsing
 		/// </summary>
 		internal void ParseSwitchSectionBody()
 		{
-			this.statementType = StatementType.switchSection;
+			this.statementType = StatementType.Case;
 			StatementParser2 label = new StatementParser2(this.member, this.compilationUnit, this);
 			label.ParseCatchClause();
 			base.Statements.Add(label);
@@ -842,7 +842,7 @@ namespace Parsing
 		/// </summary>
 		internal void ParseCatchClause()
 		{
-			this.statementType = StatementType.switchLabel;
+			this.statementType = StatementType.Case;
 			if (this.compilationUnit.NextToken.Equals(TokenKinds.CaseKeyword) || this.compilationUnit.NextToken.Equals(TokenKinds.DefaultKeyword))
 			{
 				if (this.compilationUnit.NextToken.Equals(TokenKinds.CaseKeyword))
@@ -942,7 +942,7 @@ namespace Parsing
 		/// </summary>
 		internal void ParseBlock()
 		{
-			this.statementType = StatementType.switchBlock;
+			this.statementType = StatementType.Switch;
 			this.compilationUnit.Step(TokenKinds.Keyword);
 			while (!this.compilationUnit.NextToken.Equals(TokenKinds.EndOfStatement) && (this.compilationUnit.NextToken.Equals(TokenKinds.CaseKeyword) || this.compilationUnit.NextToken.Equals(TokenKinds.DefaultKeyword)))
 			{
@@ -961,7 +961,7 @@ namespace Parsing
 		internal void ParseDeclaratorList(IRegion declarationRegion, IReturnType returnType)
 		{
 			this.statementCount++;
-			this.statementType = StatementType.varStmt;
+			this.statementType = StatementType.VariableDeclaration;
 			this.region = declarationRegion;
 			this.ParseVariableDeclarator(returnType);
 			while (this.compilationUnit.NextToken.Equals(TokenKinds.OpenBracket))
@@ -976,7 +976,7 @@ namespace Parsing
 		/// </summary>
 		internal void ParseExpressionList()
 		{
-			this.statementType = StatementType.exprListStmt;
+			this.statementType = StatementType.ExpressionList;
 			this.ParseExpression();
 			while (this.compilationUnit.NextToken.Equals(TokenKinds.OpenBracket))
 			{
@@ -989,9 +989,9 @@ namespace Parsing
 		{
 			// none becomes embeddedStmt before dispatch. The branches that set their own kind
 			// overwrite it, while the empty statement and the Keyword block keep it.
-			if (this.statementType.Equals(StatementType.none))
+			if (this.statementType.Equals(StatementType.None))
 			{
-				this.statementType = StatementType.embeddedStmt;
+				this.statementType = StatementType.Embedded;
 			}
 			// The tag goes to the page parser. A start token built from the parser's current
 			// region is then installed, and dispatch goes on from it.
@@ -1007,9 +1007,9 @@ namespace Parsing
 			}
 			if (this.compilationUnit.NextToken.Equals(TokenKinds.Keyword))
 			{
-				if (this.statementType.Equals(StatementType.none))
+				if (this.statementType.Equals(StatementType.None))
 				{
-					this.statementType = StatementType.blockStmt;
+					this.statementType = StatementType.Block;
 				}
 				this.headerRegion = this.compilationUnit.NextToken.Region;
 				this.statementCount++;
@@ -1109,7 +1109,7 @@ namespace Parsing
 																	// it.
 																	this.statementCount++;
 																	new BlockParser(this.compilationUnit, this).ParseBlock();
-																	this.statementType = StatementType.usingStmt;
+																	this.statementType = StatementType.Using;
 																}
 																else
 																{
@@ -1120,7 +1120,7 @@ namespace Parsing
 																		// parsed exactly as a plain one.
 																		this.compilationUnit.Step(TokenKinds.AwaitKeyword);
 																		new BlockParser(this.compilationUnit, this).ParseBlock();
-																		this.statementType = StatementType.usingStmt;
+																		this.statementType = StatementType.Using;
 																	}
 																	else
 																	{
@@ -1317,7 +1317,7 @@ namespace Parsing
 					queryExpression.ParseQueryExpression();
 					base.Expressions.Add(queryExpression);
 					this.compilationUnit.CurrentToken.UpdateEndOfRegion(this.region);
-					this.statementType = StatementType.exprStmt;
+					this.statementType = StatementType.Expression;
 					return;
 				}
 				if (firstToken.Equals(TokenKinds.AwaitKeyword))
@@ -1332,7 +1332,7 @@ namespace Parsing
 					awaitExpression.ParseOperand3();
 					base.Expressions.Add(awaitExpression);
 					this.compilationUnit.CurrentToken.UpdateEndOfRegion(this.region);
-					this.statementType = StatementType.exprStmt;
+					this.statementType = StatementType.Expression;
 					return;
 				}
 				// A Type 1 token followed by Arrow2 is a label.
@@ -1341,7 +1341,7 @@ namespace Parsing
 					this.ParseLabeledStatement();
 					return;
 				}
-				this.statementType = StatementType.exprStmt;
+				this.statementType = StatementType.Expression;
 				// With Arrow after the first token, OpenBracket or Dot right after Arrow makes a
 				// declaration of an array type. Anything else is an expression statement.
 				if (followingToken.Equals(TokenKinds.Arrow))
@@ -1577,7 +1577,7 @@ namespace Parsing
 						rightOperand.ParseConditionalExpression();
 						infixExpression.InnerExpressions.Add(rightOperand);
 						base.Expressions.Add(infixExpression);
-						this.statementType = StatementType.assignStmt;
+						this.statementType = StatementType.Assignment;
 						if (this.compilationUnit.CurrentToken != null)
 						{
 							this.compilationUnit.CurrentToken.UpdateEndOfRegion(infixExpression.Region);

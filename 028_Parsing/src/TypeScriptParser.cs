@@ -71,7 +71,7 @@ namespace Parsing
         {
             // This overload passes a fixed set of language flags. The three-argument Parse it
             // calls does not read them.
-            return Parse(projectFile, fileContent, (Languages.CSharp | Languages.VisualBasic | Languages.Cpp | Languages.JScript | Languages.FSharp | Languages.CSharpWeb));
+            return Parse(projectFile, fileContent, (Languages.CSharp | Languages.VisualBasic | Languages.Cpp | Languages.JavaScript | Languages.FSharp | Languages.CSharpWeb));
         }
         public ICompilationUnit Parse(IProjectFile projectFile, string fileContent, Languages languages)
         {

@@ -72,8 +72,8 @@ namespace Parsing
                 // For, foreach and declare-variable statements keep their own start; any other
                 // statement is widened to begin at the type.
                 if (!type.StatementType.Equals(StatementType.For) &&
-                    !type.StatementType.Equals(StatementType.Foreach) &&
-                    !type.StatementType.Equals(StatementType.DeclareVariable))
+                    !type.StatementType.Equals(StatementType.ForEach) &&
+                    !type.StatementType.Equals(StatementType.VariableDeclaration))
                 {
                     type.Region.StartLine = endRegion.StartLine;
                     type.Region.StartColumn = endRegion.StartColumn;

@@ -630,7 +630,7 @@ namespace Parsing
 					case 92:
 						return MemberModifiers.Sealed;
 					case 93:
-						return MemberModifiers.Readonly;
+						return MemberModifiers.ReadOnly;
 					case 91:
 						return MemberModifiers.Fixed;
 					case 100:

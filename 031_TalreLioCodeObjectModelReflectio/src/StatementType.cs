@@ -27,6 +27,7 @@ namespace TalreLio.CodeObjectModel.Reflection
         ForIncrement,
         ForEach,
         Break,
+        Exit,
         Continue,
         GoTo,
         Return,

@@ -656,7 +656,7 @@ namespace Singletons
 				break;
 			case EnvDTE.vsCMAccess.vsCMAccessProjectOrProtected:
 			case EnvDTE.vsCMAccess.vsCMAccessAssemblyOrFamily:
-				memberModifiers = MemberModifiers.InternalProtected;
+				memberModifiers = MemberModifiers.ProtectedInternal;
 				break;
 			case EnvDTE.vsCMAccess.vsCMAccessDefault:
 				memberModifiers = MemberModifiers.Private;

@@ -185,7 +185,7 @@ namespace Singletons
 						ProjectLanguage currentLanguage = project.Language;
 						// The language service decision is made once, before the loop, on the same
 						// C#/VB and version 15 condition that later picks the resolver path.
-						if (currentLanguage == ProjectLanguage.CSharp || currentLanguage == ProjectLanguage.VBNet)
+						if (currentLanguage == ProjectLanguage.CSharp || currentLanguage == ProjectLanguage.VisualBasic)
 						{
 							if (TalreLio.Core.Constants.VersionAsInt >= 15)
 							{
@@ -214,7 +214,7 @@ namespace Singletons
 							// For C# and VB projects at version 15 and above, a file whose parse
 							// reports compile errors is routed to the resolver path below instead
 							// of the compilation-unit path.
-							if (currentLanguage == ProjectLanguage.CSharp || currentLanguage == ProjectLanguage.VBNet)
+							if (currentLanguage == ProjectLanguage.CSharp || currentLanguage == ProjectLanguage.VisualBasic)
 							{
 								if (TalreLio.Core.Constants.VersionAsInt >= 15)
 								{
@@ -245,7 +245,7 @@ namespace Singletons
 							 
 							if (isThrownException)
 							{
-								if (currentLanguage == ProjectLanguage.CSharp || currentLanguage == ProjectLanguage.VBNet)
+								if (currentLanguage == ProjectLanguage.CSharp || currentLanguage == ProjectLanguage.VisualBasic)
 								{
 									if (file != null)
 									{
@@ -628,15 +628,15 @@ copy changes over the new file by importing the backup, etc.", Win32.GetApplicat
 							language = CodeLanguage.CSharp;
 							break;
 
-						case ProjectLanguage.VBNet:
+						case ProjectLanguage.VisualBasic:
 							language = CodeLanguage.VBNet;
 							break;
 
-						case ProjectLanguage.JS:
+						case ProjectLanguage.JavaScript:
 							language = CodeLanguage.JavaScript;
 							break;
 
-						case ProjectLanguage.XAML:
+						case ProjectLanguage.Xaml:
 							language = CodeLanguage.XAML;
 							break;
 					}

@@ -119,7 +119,7 @@ namespace Singletons
                     {
                         bool isHandled = false;
                         if (_projectFile.Project.Language == ProjectLanguage.CSharp ||
-                            _projectFile.Project.Language == ProjectLanguage.VB)
+                            _projectFile.Project.Language == ProjectLanguage.VisualBasic)
                         {
                             // The untracked-file fallback is tried only for C# and VB, and only
                             // when VersionAsInt is at least 15. Otherwise the null object is just

@@ -871,15 +871,15 @@ namespace Singletons
 					return true;
 				}
 				else if (!parseInternals && !parseProtected
-					&& ((modifiers & (MemberModifiers.Assembly | MemberModifiers.Family)) == (MemberModifiers.Assembly | MemberModifiers.Family)))
+					&& ((modifiers & (MemberModifiers.Internal | MemberModifiers.Protected)) == (MemberModifiers.Internal | MemberModifiers.Protected)))
 				{
 					return true;
 				}
-				else if (!parseInternals && ((modifiers & MemberModifiers.Assembly) == MemberModifiers.Assembly))
+				else if (!parseInternals && ((modifiers & MemberModifiers.Internal) == MemberModifiers.Internal))
 				{
 					return true;
 				}
-				else if (!parseProtected && ((modifiers & MemberModifiers.Family) == MemberModifiers.Family))
+				else if (!parseProtected && ((modifiers & MemberModifiers.Protected) == MemberModifiers.Protected))
 				{
 					return true;
 				}
@@ -1923,16 +1923,16 @@ namespace Singletons
 									{
 										isDocumented = false;
 									}
-									else if ((modifiers & (MemberModifiers.Assembly | MemberModifiers.Family)) == (MemberModifiers.Assembly | MemberModifiers.Family)
+									else if ((modifiers & (MemberModifiers.Internal | MemberModifiers.Protected)) == (MemberModifiers.Internal | MemberModifiers.Protected)
 										&& !isInternalDocumented && !isProtectedDocumented)
 									{
 										isDocumented = false;
 									}
-									else if ((modifiers & MemberModifiers.Assembly) == MemberModifiers.Assembly && !isInternalDocumented)
+									else if ((modifiers & MemberModifiers.Internal) == MemberModifiers.Internal && !isInternalDocumented)
 									{
 										isDocumented = false;
 									}
-									else if ((modifiers & MemberModifiers.Family) == MemberModifiers.Family && !isProtectedDocumented)
+									else if ((modifiers & MemberModifiers.Protected) == MemberModifiers.Protected && !isProtectedDocumented)
 									{
 										isDocumented = false;
 									}
@@ -2047,21 +2047,21 @@ namespace Singletons
 										isDocumented = false;
 									}
 								}
-								else if ((modifiers & (MemberModifiers.Assembly | MemberModifiers.Family)) == (MemberModifiers.Assembly | MemberModifiers.Family))
+								else if ((modifiers & (MemberModifiers.Internal | MemberModifiers.Protected)) == (MemberModifiers.Internal | MemberModifiers.Protected))
 								{
 									if (!isInternalDocumented && !isProtectedDocumented)
 									{
 										isDocumented = false;
 									}
 								}
-								else if ((modifiers & MemberModifiers.Assembly) == MemberModifiers.Assembly)
+								else if ((modifiers & MemberModifiers.Internal) == MemberModifiers.Internal)
 								{
 									if (!isInternalDocumented)
 									{
 										isDocumented = false;
 									}
 								}
-								else if ((modifiers & MemberModifiers.Family) == MemberModifiers.Family)
+								else if ((modifiers & MemberModifiers.Protected) == MemberModifiers.Protected)
 								{
 									if (!isProtectedDocumented)
 									{
@@ -2184,16 +2184,16 @@ namespace Singletons
 							{
 								isDocumented = false;
 							}
-							else if ((modifiers & (MemberModifiers.Assembly | MemberModifiers.Family)) == (MemberModifiers.Assembly | MemberModifiers.Family)
+							else if ((modifiers & (MemberModifiers.Internal | MemberModifiers.Protected)) == (MemberModifiers.Internal | MemberModifiers.Protected)
 								&& !isInternalDocumented && !isProtectedDocumented)
 							{
 								isDocumented = false;
 							}
-							else if ((modifiers & MemberModifiers.Assembly) == MemberModifiers.Assembly && !isInternalDocumented)
+							else if ((modifiers & MemberModifiers.Internal) == MemberModifiers.Internal && !isInternalDocumented)
 							{
 								isDocumented = false;
 							}
-							else if ((modifiers & MemberModifiers.Family) == MemberModifiers.Family && !isProtectedDocumented)
+							else if ((modifiers & MemberModifiers.Protected) == MemberModifiers.Protected && !isProtectedDocumented)
 							{
 								isDocumented = false;
 							}
@@ -2298,21 +2298,21 @@ namespace Singletons
 									isDocumented = false;
 								}
 							}
-							else if ((modifiers & (MemberModifiers.Assembly | MemberModifiers.Family)) == (MemberModifiers.Assembly | MemberModifiers.Family))
+							else if ((modifiers & (MemberModifiers.Internal | MemberModifiers.Protected)) == (MemberModifiers.Internal | MemberModifiers.Protected))
 							{
 								if (!isInternalDocumented && !isProtectedDocumented)
 								{
 									isDocumented = false;
 								}
 							}
-							else if ((modifiers & MemberModifiers.Assembly) == MemberModifiers.Assembly)
+							else if ((modifiers & MemberModifiers.Internal) == MemberModifiers.Internal)
 							{
 								if (!isInternalDocumented)
 								{
 									isDocumented = false;
 								}
 							}
-							else if ((modifiers & MemberModifiers.Family) == MemberModifiers.Family)
+							else if ((modifiers & MemberModifiers.Protected) == MemberModifiers.Protected)
 							{
 								if (!isProtectedDocumented)
 								{

@@ -427,7 +427,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
 			// VisualBasic implements the For statement as a block statement 
 			if (language == ProjectInfoLanguage.VB &&
 						statement.Statements != null &&
-						statement.Statements.Count == 1 && statement.Statements[0].StatementType == StatementType.Local)
+						statement.Statements.Count == 1 && statement.Statements[0].StatementType == StatementType.VariableDeclaration)
 			{
 				return statement;
 			}

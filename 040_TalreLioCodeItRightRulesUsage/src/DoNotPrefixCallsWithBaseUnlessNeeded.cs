@@ -330,9 +330,9 @@ namespace TalreLio.CodeItRight.Rules.Usage
             // says so.
             ProjectLanguage language = ProjectLanguage.CSharp;
             if (expressionMember != null && expressionMember.ProjectFile != null && expressionMember.ProjectFile.Project != null 
-                && expressionMember.ProjectFile.Project.Language == ProjectLanguage.VB)
+                && expressionMember.ProjectFile.Project.Language == ProjectLanguage.VisualBasic)
             {
-                language = ProjectLanguage.VB;
+                language = ProjectLanguage.VisualBasic;
             }
 
             IType expressionType = ExpressionCommonProxy.GetExpressionType(expression);

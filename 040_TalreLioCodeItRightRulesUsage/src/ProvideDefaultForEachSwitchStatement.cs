@@ -339,7 +339,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
 
 					}
 					//For VB, we should assume that the first nested block we'll find should be the SELECT block
-					else if (statement.Statements[0].StatementType == StatementType.Select && language == ProjectInfoLanguage.VisualBasic)
+					else if (statement.Statements[0].StatementType == StatementType.Switch && language == ProjectInfoLanguage.VisualBasic)
 					{
 						defaultBlockFound		=	FindDefaultBlock(statement.Statements, language);
 					}
@@ -379,7 +379,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
 				if(statement.Statements != null)
 				{
 					//For VB, we should check CASE ELSE
-					if(language == ProjectInfoLanguage.VisualBasic && statement.StatementType == StatementType.Select && statement.Expressions.Count == 0)
+					if(language == ProjectInfoLanguage.VisualBasic && statement.StatementType == StatementType.Switch && statement.Expressions.Count == 0)
 					{
 						return true;
 					}

@@ -314,7 +314,7 @@ namespace CodeParsing
 						FileParser ns2 = new FileParser();
 						compilationUnit = ns2.ParseTokens(projectFile, r2);
 					}
-					else if (projectLanguage == ProjectLanguage.VBNet)
+					else if (projectLanguage == ProjectLanguage.VisualBasic)
 					{
 						PreprocessingLexer2 r2 = new PreprocessingLexer2(reader);
 						r2.SetReaderPoint(line, col, reader.Offset);
@@ -470,7 +470,7 @@ namespace CodeParsing
 			{
 				unit = new CSharpParser(projectFile, analyzer);
 			}
-			else if (projectLanguage == ProjectLanguage.VBNet)
+			else if (projectLanguage == ProjectLanguage.VisualBasic)
 			{
 				unit = new VisualBasicParser(projectFile, analyzer);
 			}
@@ -567,7 +567,7 @@ namespace CodeParsing
 				isIgnoreCase = true;
 				aspNetClass = new ClassDeclaration2(region, namespaceDeclaration, null, compilationUnit, null, MemberModifiers.Partial, null);
 			}
-			else if (projectLanguage == ProjectLanguage.VBNet)
+			else if (projectLanguage == ProjectLanguage.VisualBasic)
 			{
 				aspNetClass = new ClassDeclarationParser(region, namespaceDeclaration, null, compilationUnit, null, MemberModifiers.Partial, null);
 			}
@@ -849,7 +849,7 @@ namespace CodeParsing
 					findReader = new StringTextReader(inheritedClassName);
 					analyzer = new PreprocessingLexer(findReader);
 				}
-				else if (projectLanguage == ProjectLanguage.VBNet)
+				else if (projectLanguage == ProjectLanguage.VisualBasic)
 				{
 					inheritedClassName = inheritedClassName + Environment.NewLine;
 					findReader = new StringTextReader(inheritedClassName);
@@ -1032,7 +1032,7 @@ namespace CodeParsing
 
 							((PreprocessingLexer)nextAnalyzer).AspDirectiveMode = false;
 						}
-						else if (projectLanguage == ProjectLanguage.VBNet)
+						else if (projectLanguage == ProjectLanguage.VisualBasic)
 						{
 							nextAnalyzer = new PreprocessingLexer2(reader);
 							((PreprocessingLexer2)nextAnalyzer).AspDirectiveMode = true;
@@ -1186,7 +1186,7 @@ namespace CodeParsing
 							// Inline script is parsed only for C# and VB pages. Other languages
 							// leave no analyzer to set up.
 							if (scriptLanguage == ProjectLanguage.CSharp ||
-								scriptLanguage == ProjectLanguage.VBNet)
+								scriptLanguage == ProjectLanguage.VisualBasic)
 							{
 								IReader nextReader = parseInformation.GetReader();
 								int nextColumn = parseInformation.Column;
@@ -1199,7 +1199,7 @@ namespace CodeParsing
 								{
 									nextAnalyzer = new PreprocessingLexer(nextReader);
 								}
-								else if (scriptLanguage == ProjectLanguage.VBNet)
+								else if (scriptLanguage == ProjectLanguage.VisualBasic)
 								{
 									nextAnalyzer = new PreprocessingLexer2(nextReader);
 								}
@@ -1215,7 +1215,7 @@ namespace CodeParsing
 								{
 									if (compilationUnit.Analyzer != null)
 									{
-										if (scriptLanguage == ProjectLanguage.VBNet)
+										if (scriptLanguage == ProjectLanguage.VisualBasic)
 											savedDirectiveMode = ((PreprocessingLexer2)compilationUnit.Analyzer).AspDirectiveMode;
 										else if (scriptLanguage == ProjectLanguage.CSharp)
 											savedDirectiveMode = ((PreprocessingLexer)compilationUnit.Analyzer).AspDirectiveMode;
@@ -1225,7 +1225,7 @@ namespace CodeParsing
 
 									ParseScriptBlockMembers(projectLanguage, compilationUnit, aspClass, namespaceDeclaration);
 
-									if (scriptLanguage == ProjectLanguage.VBNet)
+									if (scriptLanguage == ProjectLanguage.VisualBasic)
 										((PreprocessingLexer2)compilationUnit.Analyzer).AspDirectiveMode = savedDirectiveMode;
 									else if (scriptLanguage == ProjectLanguage.CSharp)
 										((PreprocessingLexer)compilationUnit.Analyzer).AspDirectiveMode = savedDirectiveMode;
@@ -1369,7 +1369,7 @@ namespace CodeParsing
 											break;
 										case "vb":
 										case "visualbasic":
-											parseInformation.Language = ProjectLanguage.VBNet;
+											parseInformation.Language = ProjectLanguage.VisualBasic;
 											break;
 									}
 								}
@@ -1658,7 +1658,7 @@ namespace CodeParsing
 					return;
 				}
 			}
-			else if (projectLanguage == ProjectLanguage.VBNet)
+			else if (projectLanguage == ProjectLanguage.VisualBasic)
 			{
 				rt = new TypeReference(instanceTypeName);
 
@@ -1715,7 +1715,7 @@ namespace CodeParsing
 			{
 				baseType = new ReturnTypeParser(baseTypeName);
 			}
-			else if (projectLanguage == ProjectLanguage.VBNet)
+			else if (projectLanguage == ProjectLanguage.VisualBasic)
 			{
 				baseType = new TypeReference(baseTypeName);
 			}
@@ -1746,7 +1746,7 @@ namespace CodeParsing
 				return;
 			}
 
-			if (projectLanguage == ProjectLanguage.VBNet)
+			if (projectLanguage == ProjectLanguage.VisualBasic)
 			{
 				ClassDeclarationParser.SkipToNextMemberStart(compilationUnit, aspClass, namespaceDeclaration);
 			}
@@ -1791,7 +1791,7 @@ namespace CodeParsing
 				aspClassInitMethodImplementation = new ConstructorDeclaration(RegionFactory.CreateRegion(-1, -1, -1, -1, -1, -1), aspNetClass, compilationUnit, null, MemberModifiers.Partial, null);
 				codeBlock = new BlockParser((IMember)aspClassInitMethodImplementation, compilationUnit);
 			}
-			else if (projectLanguage == ProjectLanguage.VBNet)
+			else if (projectLanguage == ProjectLanguage.VisualBasic)
 			{
 				aspClassInitMethodImplementation = new ConstructorParser(RegionFactory.CreateRegion(-1, -1, -1, -1, -1, -1), aspNetClass, compilationUnit, null, MemberModifiers.Partial, null);
 				codeBlock = new BlockParser3((IMember)aspClassInitMethodImplementation, compilationUnit);
@@ -1928,7 +1928,7 @@ namespace CodeParsing
 				statement = new ParsedStatement(method, compilationUnit, null);
 				statementExpression = new ExpressionNode3(compilationUnit, statement);
 			}
-			else if (projectLanguage == ProjectLanguage.VBNet)
+			else if (projectLanguage == ProjectLanguage.VisualBasic)
 			{
 				statement = new StatementParser(method, compilationUnit, null);
 				statementExpression = new ExpressionNode2(compilationUnit, statement);
@@ -2024,7 +2024,7 @@ namespace CodeParsing
 				methodInvocationStatement = new ParsedStatement(method, compilationUnit, null);
 				methodInvocationStatementExpression = new ExpressionNode3(compilationUnit, methodInvocationStatement);
 			}
-			else if (projectLanguage == ProjectLanguage.VBNet)
+			else if (projectLanguage == ProjectLanguage.VisualBasic)
 			{
 				methodInvocationStatement = new StatementParser(method, compilationUnit, null);
 				methodInvocationStatementExpression = new ExpressionNode2(compilationUnit, methodInvocationStatement);

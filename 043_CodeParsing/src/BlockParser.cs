@@ -20,7 +20,7 @@ namespace CodeParsing
             ownerMember = member;
             parentStatement = parent;
             compilationUnit = tokenList;
-            this.statementKind = StatementType.BlockStatement;
+            this.statementKind = StatementType.Block;
         }
 
         public BlockParser(IMember member, ICompilationUnit tokenList)
@@ -29,7 +29,7 @@ namespace CodeParsing
             ownerMember = member;
             parentStatement = null;
             compilationUnit = tokenList;
-            this.statementKind = StatementType.BlockStatement;
+            this.statementKind = StatementType.Block;
         }
 
         internal void ParseBlock(IRegion regionin)

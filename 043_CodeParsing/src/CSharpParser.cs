@@ -622,7 +622,7 @@ namespace CodeParsing
 				case KeywordOverride: return MemberModifiers.Override;
 				case KeywordStatic: return MemberModifiers.Static;
 				case KeywordVirtual: return MemberModifiers.Virtual;
-				case KeywordReadonly: return MemberModifiers.Readonly;
+				case KeywordReadonly: return MemberModifiers.ReadOnly;
 				case KeywordSealed: return MemberModifiers.Sealed;
 				case KeywordExtern: return MemberModifiers.Extern;
 				case KeywordConst: return MemberModifiers.Const;

@@ -351,15 +351,15 @@ namespace CodeParsing
 				case TokenKind.Char:
 					return LiteralType.Char;
 				case TokenKind.Int:
-					return LiteralType.Int;
+					return LiteralType.Integer;
 				case TokenKind.UInt:
-					return LiteralType.UInt;
+					return LiteralType.UnsignedInteger;
 				case TokenKind.Long:
 					return LiteralType.Long;
 				case TokenKind.ULong:
-					return LiteralType.ULong;
+					return LiteralType.UnsignedLong;
 				case TokenKind.Float:
-					return LiteralType.Float;
+					return LiteralType.Single;
 				case TokenKind.Double:
 					return LiteralType.Double;
 				case TokenKind.Decimal:
@@ -369,15 +369,15 @@ namespace CodeParsing
 					// Keyword values 7 and 8 map to Bool and 75 to Null, matching the extra
 					// literal keywords accepted by IsLiteral.
 					if(val == 7 || val == 8) {
-						return LiteralType.Bool;
+						return LiteralType.Boolean;
 					}
 					if(val == 75) {
 						return LiteralType.Null;
 					}
 					// Any other keyword is not a literal, just as IsLiteral returns false for it.
-					return LiteralType.None; 
+					return LiteralType.Unknown; 
 				default:
-					return LiteralType.None;
+					return LiteralType.Unknown;
 			}
 		}
 		

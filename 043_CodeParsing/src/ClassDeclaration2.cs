@@ -459,7 +459,7 @@ namespace CodeParsing
                                 break;
                             case 54:
                                 // implicit operator
-                                OperatorDeclaration2 l = new OperatorDeclaration2(a, e, b, f, h, g, TalreLio.CodeObjectModel.Reflection.OperatorConversion.IMPLICIT);
+                                OperatorDeclaration2 l = new OperatorDeclaration2(a, e, b, f, h, g, TalreLio.CodeObjectModel.Reflection.OperatorConversion.Implicit);
                                 b.Operators.Add(l);
                                 b.InnerMembers.Add(l);
                                 a.TypeMembersTable.Add(l);
@@ -467,7 +467,7 @@ namespace CodeParsing
                                 break;
                             case 53:
                                 // explicit operator
-                                OperatorDeclaration2 m = new OperatorDeclaration2(a, e, b, f, h, g, TalreLio.CodeObjectModel.Reflection.OperatorConversion.EXPLICIT);
+                                OperatorDeclaration2 m = new OperatorDeclaration2(a, e, b, f, h, g, TalreLio.CodeObjectModel.Reflection.OperatorConversion.Explicit);
                                 b.Operators.Add(m);
                                 b.InnerMembers.Add(m);
                                 a.TypeMembersTable.Add(m);

@@ -30,7 +30,7 @@ namespace CodeParsing
 
         internal void ParseParenthesized()
         {
-            this.AddChildToParent(PreprocessingExpressionType.Parenthesis);
+            this.AddChildToParent(PreprocessingExpressionType.ParenthesizedExpression);
             this.ExpectToken(Token2.Punctuation2);
 
             // The nested expression reads from the same token list, so the closing token is
@@ -230,7 +230,7 @@ namespace CodeParsing
         {
             if (this.CurrentToken.Equals(Token2.Operator17))
             {
-                this.AddChildToParent(PreprocessingExpressionType.Or);
+                this.AddChildToParent(PreprocessingExpressionType.OrExpression);
                 this.ExpectToken(Token2.Operator17);
 
                 ConditionalExpression inner = new ConditionalExpression(
@@ -261,7 +261,7 @@ namespace CodeParsing
         {
             if (this.CurrentToken.Equals(Token2.Operator16))
             {
-                this.AddChildToParent(PreprocessingExpressionType.And);
+                this.AddChildToParent(PreprocessingExpressionType.AndExpression);
                 this.ExpectToken(Token2.Operator16);
 
                 ConditionalExpression inner = new ConditionalExpression(
@@ -290,7 +290,7 @@ namespace CodeParsing
         {
             if (this.CurrentToken.Equals(Token2.Operator20))
             {
-                this.AddChildToParent(PreprocessingExpressionType.Equality);
+                this.AddChildToParent(PreprocessingExpressionType.EqualityExpression);
                 this.ExpectToken(Token2.Operator20);
 
                 ConditionalExpression inner = new ConditionalExpression(
@@ -315,7 +315,7 @@ namespace CodeParsing
             }
             else if (this.CurrentToken.Equals(Token2.Operator21))
             {
-                this.AddChildToParent(PreprocessingExpressionType.Equality);
+                this.AddChildToParent(PreprocessingExpressionType.EqualityExpression);
                 this.ExpectToken(Token2.Operator21);
 
                 ConditionalExpression inner = new ConditionalExpression(

@@ -328,7 +328,7 @@ namespace CodeParsing
 		{
 			if( this.CurrentToken.Equals( Token.KeywordCode89 ) )
 			{
-				this.ProcessSubExpressionBegin( PreprocessingExpressionType.ORExpression );
+				this.ProcessSubExpressionBegin( PreprocessingExpressionType.OrExpression );
 				this.ExpectToken( Token.KeywordCode89 );
 
 				ConditionalExpression2 expression = new ConditionalExpression2( this.unit, this.tokens );
@@ -353,7 +353,7 @@ namespace CodeParsing
 		{
 			if( this.CurrentToken.Equals( Token.KeywordCode3 ) )
 			{
-				this.ProcessSubExpressionBegin( PreprocessingExpressionType.ANDExpression );
+				this.ProcessSubExpressionBegin( PreprocessingExpressionType.AndExpression );
 				this.ExpectToken( Token.KeywordCode3 );
 
 				ConditionalExpression2 expression = new ConditionalExpression2( this.unit, this.tokens );

@@ -18,7 +18,7 @@ namespace CodeParsing
 			ReturnTypeStore = returnType;
 
 			// implicitly public readonly static
-			Modifiers = MemberModifiers.Public | MemberModifiers.Readonly | MemberModifiers.Static;
+			Modifiers = MemberModifiers.Public | MemberModifiers.ReadOnly | MemberModifiers.Static;
 
 			// A null or empty collection leaves Attributes unset, so the member gets no
 			// parent-linked attribute list.

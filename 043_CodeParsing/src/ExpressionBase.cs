@@ -512,7 +512,7 @@ namespace CodeParsing
             IMember m = this.ParentMember;
             IStatement parentStatement = this.GetEnclosingStatement();
             IStatement st = ElementFactory.CreateStatement(m, CompilationUnit, parentStatement);
-            ((IBlock)st).StatementType = StatementType.AnnonymousMethodBlock;
+            ((IBlock)st).StatementType = StatementType.AnonymousMethod;
             if (parentStatement != null)
             {
                 if (st == null)

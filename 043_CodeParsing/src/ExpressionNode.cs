@@ -146,7 +146,7 @@ namespace CodeParsing {
                     return;
                 }
                 if ((token is UnaryNode)) {
-                    this.expressionType = ScriptExpressionType.ParenExpression;
+                    this.expressionType = ScriptExpressionType.InnerExpression;
                     this.SetRegion(token);
                     UnaryNode unaryNode = ((UnaryNode)(token));
                     this.operation = unaryNode.Kind;
@@ -177,7 +177,7 @@ namespace CodeParsing {
                     // The member name is set to empty rather than null, and the only child is a
                     // FunctionParamsQueue node with one entry per span in the list.
                     if ((token is SpanListNode)) {
-                        this.expressionType = ScriptExpressionType.FunctionInvoke;
+                        this.expressionType = ScriptExpressionType.FunctionCall;
                         this.SetRegion(token);
                         SpanListNode spanList = ((SpanListNode)(token));
                         this.operation = token.Kind;
@@ -208,7 +208,7 @@ namespace CodeParsing {
                     // and the identifier is built after SetRegion so it receives this node's
                     // region.
                     if ((token is ReferenceValue)) {
-                        this.expressionType = ScriptExpressionType.BooleanExp;
+                        this.expressionType = ScriptExpressionType.Boolean;
                         this.SetRegion(token);
                         ReferenceValue reference = ((ReferenceValue)(token));
                         this.operation = reference.Kind;
@@ -218,7 +218,7 @@ namespace CodeParsing {
                         return;
                     }
                     if ((token is KeyValueNode)) {
-                        this.expressionType = ScriptExpressionType.StringExp;
+                        this.expressionType = ScriptExpressionType.String;
                         this.SetRegion(token);
                         KeyValueNode keyValue = ((KeyValueNode)(token));
                         this.operation = keyValue.Kind;
@@ -226,7 +226,7 @@ namespace CodeParsing {
                         return;
                     }
                     if ((token is TextNode)) {
-                        this.expressionType = ScriptExpressionType.NumberExp;
+                        this.expressionType = ScriptExpressionType.Number;
                         this.SetRegion(token);
                         TextNode textNode = ((TextNode)(token));
                         this.operation = textNode.Kind;
@@ -236,7 +236,7 @@ namespace CodeParsing {
                     // Same left-then-right child layout as the BinaryToken branch, with a
                     // different expression type.
                     if ((token is BinaryNode2)) {
-                        this.expressionType = ScriptExpressionType.UnaryExp;
+                        this.expressionType = ScriptExpressionType.UnaryOperator;
                         this.SetRegion(token);
                         BinaryNode2 binaryNode = ((BinaryNode2)(token));
                         this.operation = binaryNode.Kind;
@@ -250,7 +250,7 @@ namespace CodeParsing {
                     }
                     // The three children keep the token's order: first, second, third.
                     if ((token is TernaryNode)) {
-                        this.expressionType = ScriptExpressionType.ConditionalExpr;
+                        this.expressionType = ScriptExpressionType.ConditionalExpression;
                         this.SetRegion(token);
                         TernaryNode ternary = ((TernaryNode)(token));
                         this.operation = ternary.Kind;
@@ -333,7 +333,7 @@ namespace CodeParsing {
                         /// in which case that child stays an empty node.
                         /// </summary>
                         private void BuildParameter(Span span, ParseContext context) {
-                            this.expressionType = ScriptExpressionType.TernaryExp;
+                            this.expressionType = ScriptExpressionType.ConditionalExpression;
                             ExpressionNode start = new ExpressionNode(this.script, this);
                             start.Build(span.Start, context);
                             this.innerExpressions.Add(start);

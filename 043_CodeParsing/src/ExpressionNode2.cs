@@ -1072,7 +1072,7 @@ namespace CodeParsing
 					    || statementType == StatementType.ElseIf
 					    || statementType == StatementType.While
 					    || statementType == StatementType.Do
-					    || statementType == StatementType.Loop)
+					    || statementType == StatementType.Do)
 					{
 						return false;
 					}

@@ -53,22 +53,22 @@ namespace CodeParsing
 				
 				if (fieldInfo.IsFamily)
 				{
-					this.memberModifiers |= MemberModifiers.Family;
+					this.memberModifiers |= MemberModifiers.Protected;
 				}
 				else if (fieldInfo.IsAssembly)
 				{
-					this.memberModifiers |= MemberModifiers.Assembly;
+					this.memberModifiers |= MemberModifiers.Internal;
 				}
 				else if (fieldInfo.IsFamilyAndAssembly)
 				{
 					// Family-and-assembly is stored as Private plus FamilyOrAssembly, as for
 					// events and properties.
 					this.memberModifiers |= MemberModifiers.Private;
-					this.memberModifiers |= MemberModifiers.FamilyOrAssembly;
+					this.memberModifiers |= MemberModifiers.ProtectedInternal;
 				}				
 				else if (fieldInfo.IsFamilyOrAssembly)
 				{
-					this.memberModifiers |= MemberModifiers.FamilyOrAssembly;
+					this.memberModifiers |= MemberModifiers.ProtectedInternal;
 				}				
 				else if (fieldInfo.IsPrivate)
 				{

@@ -296,10 +296,10 @@ namespace CodeParsing
                 IStatement statement = current as IStatement;
                 if (statement != null)
                 {
-                    if (statement.StatementType == StatementType.UsingVar || 
+                    if (statement.StatementType == StatementType.Using || 
                         statement.StatementType == StatementType.Parameter ||
                         statement.StatementType == StatementType.Property || 
-                        statement.StatementType == StatementType.LocalVariable ||
+                        statement.StatementType == StatementType.VariableDeclaration ||
                         statement.StatementType == StatementType.GlobalVariable ||
                         statement.StatementType == StatementType.Field)
                         return true;

@@ -188,13 +188,13 @@ namespace CodeParsing
                     return new RankedTypeReference("System.String", null, 0);
                 case LiteralType.Char:
                     return new RankedTypeReference("System.Char", null, 0);
-                case LiteralType.Int32:
+                case LiteralType.Integer:
                     return new RankedTypeReference("System.Int32", null, 0);
-                case LiteralType.UInt32:
+                case LiteralType.UnsignedInteger:
                     return new RankedTypeReference("System.UInt32", null, 0);
-                case LiteralType.Int64:
+                case LiteralType.Long:
                     return new RankedTypeReference("System.Int64", null, 0);
-                case LiteralType.UInt64:
+                case LiteralType.UnsignedLong:
                     return new RankedTypeReference("System.UInt64", null, 0);
                 case LiteralType.Single:
                     return new RankedTypeReference("System.Single", null, 0);
@@ -223,13 +223,13 @@ namespace CodeParsing
                     return svc.GetSystemClass("System.String", true);
                 case LiteralType.Char:
                     return svc.GetSystemClass("System.Char", true);
-                case LiteralType.Int32:
+                case LiteralType.Integer:
                     return svc.GetSystemClass("System.Int32", true);
-                case LiteralType.UInt32:
+                case LiteralType.UnsignedInteger:
                     return svc.GetSystemClass("System.UInt32", true);
-                case LiteralType.Int64:
+                case LiteralType.Long:
                     return svc.GetSystemClass("System.Int64", true);
-                case LiteralType.UInt64:
+                case LiteralType.UnsignedLong:
                     return svc.GetSystemClass("System.UInt64", true);
                 case LiteralType.Single:
                     return svc.GetSystemClass("System.Single", true);

@@ -819,8 +819,8 @@ namespace CodeParsing
                 // The language comes only from the runtime type of currentClass. Any class other
                 // than ClassDeclaration2 is treated as VB, so Language is not used here.
                 TalreLio.CodeObjectModel.Reflection.ProjectLanguage programLanguage1 =
-                    currentClass is ClassDeclaration2 ? TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Cs :
-                    TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Vb;
+                    currentClass is ClassDeclaration2 ? TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp :
+                    TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic;
 
                 char __ch = reader.Peek();
                 
@@ -864,12 +864,12 @@ namespace CodeParsing
                     currentExpressionBlock = currentStatement;
                     bool collectRelController = false;
 
-                    if (programLanguage1.Equals(TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Cs))
+                    if (programLanguage1.Equals(TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp))
                     {
                         if (currentExpressionBlock == null)
                         {
                             currentExpressionBlock = new ParsedStatement(currentMethod, compilationUnit, null);
-                            ((TalreLio.CodeObjectModel.Reflection.IBlock)currentExpressionBlock).StatementType = TalreLio.CodeObjectModel.Reflection.StatementType.ExplicitBlock;
+                            ((TalreLio.CodeObjectModel.Reflection.IBlock)currentExpressionBlock).StatementType = TalreLio.CodeObjectModel.Reflection.StatementType.Block;
                         }
                         currentExpression = new ExpressionNode3(compilationUnit, currentExpressionBlock);
                         analyzerXhtml = new PreprocessingLexer(reader);
@@ -901,12 +901,12 @@ namespace CodeParsing
                         ((PreprocessingLexer)analyzerXhtml).DecodeHtmlEntities = false;
                         ((PreprocessingLexer)analyzerXhtml).AspDirectiveMode = collectRelController;
                     }
-                    else if (programLanguage1.Equals(TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Vb))
+                    else if (programLanguage1.Equals(TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic))
                     {
                         if (currentExpressionBlock == null)
                         {
                             currentExpressionBlock = new StatementParser(currentMethod, compilationUnit, null);
-                            ((TalreLio.CodeObjectModel.Reflection.IBlock)currentExpressionBlock).StatementType = TalreLio.CodeObjectModel.Reflection.StatementType.ExplicitBlock;
+                            ((TalreLio.CodeObjectModel.Reflection.IBlock)currentExpressionBlock).StatementType = TalreLio.CodeObjectModel.Reflection.StatementType.Block;
                         }
                         currentExpression = new ExpressionNode2(compilationUnit, currentExpressionBlock);
                         analyzerXhtml = new PreprocessingLexer2(reader);
@@ -964,7 +964,7 @@ namespace CodeParsing
 
                     bool collectRelController = false;
 
-                    if (programLanguage1.Equals(TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Cs))
+                    if (programLanguage1.Equals(TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp))
                     {
                         analyzerXhtml = new PreprocessingLexer(reader);
                         ((PreprocessingLexer)analyzerXhtml).AspDirectiveMode = true;
@@ -997,7 +997,7 @@ namespace CodeParsing
 
                         ((PreprocessingLexer)analyzerXhtml).AspDirectiveMode = collectRelController;
                     }
-                    else if (programLanguage1.Equals(TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Vb))
+                    else if (programLanguage1.Equals(TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic))
                     {
                         analyzerXhtml = new PreprocessingLexer2(reader);
                         ((PreprocessingLexer2)analyzerXhtml).AspDirectiveMode = true;

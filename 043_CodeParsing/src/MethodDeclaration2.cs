@@ -657,12 +657,12 @@ namespace CodeParsing {
 		/// <summary>
 		/// Frees the method body, locals and constants to save memory, keeping the body's source
 		/// region in SerializedRegion. Does nothing when the parser service is set to
-		/// OptimizeFor.Nothing, so bodies stay in memory in that mode.
+		/// OptimizeFor.None, so bodies stay in memory in that mode.
 		/// </summary>
 		public override void Cleanup()
 		{
 			IParserService ps = (IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService));
-			if(OptimizeFor.Nothing == ps.Optimization)
+			if(OptimizeFor.None == ps.Optimization)
 			{
 				return;
 			}
@@ -684,7 +684,7 @@ namespace CodeParsing {
 					// For Visual Basic a stored end that falls inside a line is moved to column 1
 					// of the next line, so the re-parsed range takes in the whole last line; for
 					// example, an end at line 40, column 12 becomes line 41, column 1.
-					if(language.Equals(ProjectLanguage.VisualBasicDotNet))
+					if(language.Equals(ProjectLanguage.VisualBasic))
 					{
 						if(this.SerializedRegion.EndColumn != 1)
 						{
@@ -732,7 +732,7 @@ namespace CodeParsing {
 		public override void Deserialize()
 		{
 			IParserService ps = (IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService));
-			if(OptimizeFor.Nothing == ps.Optimization)
+			if(OptimizeFor.None == ps.Optimization)
 			{
 				return;
 			}
@@ -1271,7 +1271,7 @@ namespace CodeParsing {
 			Boolean caseSensitive = true;
 			if(CompilationUnitStore != null)
 			{
-				caseSensitive = (CompilationUnitStore.Language != ProjectLanguage.VisualBasicDotNet);
+				caseSensitive = (CompilationUnitStore.Language != ProjectLanguage.VisualBasic);
 			}
 
 			MemberCollection members = ((IClassInterface)this.parentType).InnerMembers.Filter(this, caseSensitive);

@@ -261,7 +261,7 @@ namespace CodeParsing
 		private void ParseGoto()
 		{
 			this.statementCount++;
-			this.statementKind = StatementType.Goto;
+			this.statementKind = StatementType.GoTo;
 			this.unit.Step();
 			// A Type 1 token after goto is a label name. Otherwise goto must be followed by
 			// Token2.Keyword13 and an expression, or by Token2.Keyword21.
@@ -672,7 +672,7 @@ namespace CodeParsing
 		}
 		internal void ParseSwitchSection()
 		{
-			this.statementKind = StatementType.SwitchSection;
+			this.statementKind = StatementType.Case;
 			ParsedStatement label = new ParsedStatement(this.ownerMember, this.unit, this);
 			label.ParseCaseSection();
 			this.Statements.Add(label);
@@ -713,7 +713,7 @@ namespace CodeParsing
 		}
 		internal void ParseCaseSection()
 		{
-			this.statementKind = StatementType.SwitchLabel;
+			this.statementKind = StatementType.Case;
 			if (this.unit.NextToken.Equals(Token2.Keyword13) || this.unit.NextToken.Equals(Token2.Keyword21))
 			{
 				if (this.unit.NextToken.Equals(Token2.Keyword13))
@@ -756,7 +756,7 @@ namespace CodeParsing
 		}
 		internal void ParseSwitchBody()
 		{
-			this.statementKind = StatementType.SwitchBlock;
+			this.statementKind = StatementType.Switch;
 			bool b = this.unit.Step(Token2.Punctuation0);
 			// Only case and default labels start sections. Any other token stops the loop before
 			// the closing brace is expected.

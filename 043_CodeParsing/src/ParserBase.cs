@@ -871,7 +871,7 @@ namespace CodeParsing
 								// is null.
 								if (projectLanguage == ProjectLanguage.CSharp) {
 									sourceAnalyzer = new PreprocessingLexer(reader);
-								} else if (projectLanguage == ProjectLanguage.VBNet) {
+								} else if (projectLanguage == ProjectLanguage.VisualBasic) {
 									sourceAnalyzer = new PreprocessingLexer2(reader);
 								}
 								for (int j = 0; j < l; j++) {

@@ -99,21 +99,21 @@ namespace CodeParsing
 						
 					if (method.IsFamily)
 					{
-						this.memberModifiers |= MemberModifiers.Family;
+						this.memberModifiers |= MemberModifiers.Protected;
 					}
 					else if (method.IsAssembly)
 					{
-						this.memberModifiers |= MemberModifiers.Assembly;
+						this.memberModifiers |= MemberModifiers.Internal;
 					}
 					else if (method.IsFamilyAndAssembly)
 					{
 						// Family-and-assembly is stored as Private plus FamilyOrAssembly.
 						this.memberModifiers |= MemberModifiers.Private;
-						this.memberModifiers |= MemberModifiers.FamilyOrAssembly;
+						this.memberModifiers |= MemberModifiers.ProtectedInternal;
 					}				
 					else if (method.IsFamilyOrAssembly)
 					{
-						this.memberModifiers |= MemberModifiers.FamilyOrAssembly;
+						this.memberModifiers |= MemberModifiers.ProtectedInternal;
 					}				
 					else if (method.IsPrivate)
 					{
@@ -122,7 +122,7 @@ namespace CodeParsing
 				}
 				else
 				{
-					this.memberModifiers = MemberModifiers.Assembly;
+					this.memberModifiers = MemberModifiers.Internal;
 				}
 		
 				ParameterInfo[] piarray = null;

@@ -1157,7 +1157,7 @@ namespace CodeParsing
                         {
                             an = new PreprocessingLexer(reader);
                         }
-                        else if (language == ProjectLanguage.VBNET)
+                        else if (language == ProjectLanguage.VisualBasic)
                         {
                             an = new PreprocessingLexer2(reader);
                         }

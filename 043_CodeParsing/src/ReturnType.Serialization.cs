@@ -476,7 +476,7 @@ namespace CodeParsing
 			{
 				if (member.ProjectFile.Project != null)
 				{
-					if (member.ProjectFile.Project.Language == ProjectLanguage.VbDotNet)
+					if (member.ProjectFile.Project.Language == ProjectLanguage.VisualBasic)
 					{
 						return true;
 					}

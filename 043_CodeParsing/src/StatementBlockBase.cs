@@ -67,7 +67,7 @@ namespace CodeParsing
                         case StatementType.If:
                         case StatementType.Switch:
                         case StatementType.Catch:
-                        case StatementType.EmbeddedStatement:
+                        case StatementType.Embedded:
                             // Each branching statement adds one, plus the complexity of its first
                             // expression; for example an if whose condition expression reports 1
                             // contributes 2.

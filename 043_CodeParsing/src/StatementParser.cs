@@ -85,7 +85,7 @@ namespace CodeParsing
                 // child statements sit directly under this node, and no End is expected.
                 if (!this.compilationUnit.IsStatementTerminator())
                 {
-                    this.statementKind = StatementType.LineIf;
+                    this.statementKind = StatementType.If;
                     while (!this.compilationUnit.IsStatementTerminator() && !this.compilationUnit.NextToken.Equals(Token.KeywordCode39))
                     {
                         // A category-12 token just before this point stops the loop. Without this
@@ -223,7 +223,7 @@ namespace CodeParsing
         private void ParseSelect()
         {
             this.statementCount++;
-            this.statementKind = StatementType.Select;
+            this.statementKind = StatementType.Switch;
             this.startRegion = this.sourceRegion.Clone();
             this.compilationUnit.Step(Token.KeywordCode105);
             // KeywordCode11 is optional after Select, so both spellings are accepted.
@@ -978,7 +978,7 @@ namespace CodeParsing
         private void ParseSyncLock()
         {
             this.statementCount++;
-            this.statementKind = StatementType.SyncLock;
+            this.statementKind = StatementType.Lock;
             this.startRegion = this.sourceRegion.Clone();
             this.compilationUnit.Step(Token.KeywordCode117);
             ExpressionNode2 ltExpression = new ExpressionNode2(this.compilationUnit, this);
@@ -1141,7 +1141,7 @@ namespace CodeParsing
         private void ParseLocalDeclaration()
         {
             this.statementCount++;
-            this.statementKind = StatementType.LocalDeclaration;
+            this.statementKind = StatementType.VariableDeclaration;
             if (this.compilationUnit.NextToken.Equals(Token.KeywordCode24))
             {
                 this.ParseLocalConstant();

@@ -19,7 +19,7 @@ namespace CodeParsing
 internal void ParseStatement()
 {
     
-    statement.StatementType = StatementType.StIterationFor;
+    statement.StatementType = StatementType.For;
     statement.StartRegion = 
         statement.Region.Clone();
 
@@ -35,7 +35,7 @@ internal void ParseStatement()
         HandleIterationFor_1(exp);
 
         {
-            exp.StatementType = StatementType.StIterationForInit;
+            exp.StatementType = StatementType.ForInit;
             // The end of the initializer region is taken from the next token, before the separator
             // is stepped over.
             mouse.NextToken.UpdateEndOfRegion(
@@ -54,7 +54,7 @@ internal void ParseStatement()
         HandleIterationFor_2(exp);
 
         {
-            exp.StatementType = StatementType.StIterationForCondition;
+            exp.StatementType = StatementType.ForCondition;
             mouse.NextToken.UpdateEndOfRegion(
                 exp.Region);
 
@@ -73,7 +73,7 @@ internal void ParseStatement()
         exp.ParseExpressionList();
 
         {
-            exp.StatementType = StatementType.StIterationForIncrement;
+            exp.StatementType = StatementType.ForIncrement;
             // Unlike the other two parts, the end comes from the current token, because the
             // expression list has already consumed its last token.
             mouse.CurrentToken.UpdateEndOfRegion(

@@ -400,11 +400,11 @@ namespace CodeParsing
 		private static ICompilationUnit CreateCompilationUnit(IProjectFile projectFileLocal, IAnalyzer analyzerLocal, ProjectLanguage language)
 		{
 			ICompilationUnit compilationUnit = null;
-			if (language == ProjectLanguage.Cs)
+			if (language == ProjectLanguage.CSharp)
 			{
 				compilationUnit = new CSharpParser(projectFileLocal, analyzerLocal);
 			}
-			else if (language == ProjectLanguage.VbNet)
+			else if (language == ProjectLanguage.VisualBasic)
 			{
 				compilationUnit = new VisualBasicParser(projectFileLocal, analyzerLocal);
 			}
@@ -437,13 +437,13 @@ namespace CodeParsing
 			AddUsings(compilationUnitLocal, tagAttributeCollectionLocal, namespaceDeclaration);
 			IClass @class = null;
 			bool staticClass = false;
-			if (language == ProjectLanguage.Cs)
+			if (language == ProjectLanguage.CSharp)
 			{
 				// The staticClass flag passed to GetClass is true only for C#.
 				staticClass = true;
 				@class = new ClassDeclaration2(identifierRegion, namespaceDeclaration, null, compilationUnitLocal, null, MemberModifiers.Partial, null);
 			}
-			else if (language == ProjectLanguage.VbNet)
+			else if (language == ProjectLanguage.VisualBasic)
 			{
 				@class = new ClassDeclarationParser(identifierRegion, namespaceDeclaration, null, compilationUnitLocal, null, MemberModifiers.Partial, null);
 			}
@@ -474,7 +474,7 @@ namespace CodeParsing
 				if (compilationUnitLocal != null)
 				{
 					// The root tag's base type is added only for VB.
-					if (compilationUnitLocal.Language == ProjectLanguage.VbNet && baseType != null)
+					if (compilationUnitLocal.Language == ProjectLanguage.VisualBasic && baseType != null)
 					{
 						if (baseType.Length > 0)
 						{
@@ -653,14 +653,14 @@ namespace CodeParsing
 		{
 			IMethod method = null;
 			IBlock block = null;
-			if (language == ProjectLanguage.Cs)
+			if (language == ProjectLanguage.CSharp)
 			{
 				// The constructor is implicit and has no position in the source, so every region
 				// coordinate is -1.
 				method = new ConstructorDeclaration(RegionFactory.CreateRegion(-1, -1, -1, -1, -1, -1), cls, compilationUnitLocal, null, MemberModifiers.Partial, null);
 				block = new BlockParser(method, compilationUnitLocal);
 			}
-			else if (language == ProjectLanguage.VbNet)
+			else if (language == ProjectLanguage.VisualBasic)
 			{
 				method = new ConstructorParser(RegionFactory.CreateRegion(-1, -1, -1, -1, -1, -1), cls, compilationUnitLocal, null, MemberModifiers.Partial, null);
 				block = new BlockParser3(method, compilationUnitLocal);

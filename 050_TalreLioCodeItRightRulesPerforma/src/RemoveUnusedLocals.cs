@@ -96,12 +96,12 @@ namespace TalreLio.CodeItRight.Rules.Performance
 							
 							// Only declarations with no nested statements are considered, which
 							// rules out declarations that contain other statements.
-							if ((statement != null) && (statement.StatementType == StatementType.Declaration)) {
+							if ((statement != null) && (statement.StatementType == StatementType.VariableDeclaration)) {
 								
 								if ((statement.Statements == null) || (statement.Statements.Count == 0)) {
 									
 									// Determine if the file is a VB file and if the variable is a field.
-									if ((methodBase.ProjectFile.Project.Language == ProjectLanguage.Vb) && (statement.Parent != null) && ((statement.Parent.StatementType == StatementType.Type) || (statement.Parent.StatementType == StatementType.Module))) {
+									if ((methodBase.ProjectFile.Project.Language == ProjectLanguage.VisualBasic) && (statement.Parent != null) && ((statement.Parent.StatementType == StatementType.Type) || (statement.Parent.StatementType == StatementType.Module))) {
 										
 										// This case already treated by VisualBasicFieldNotUsed rule.
 										continue;

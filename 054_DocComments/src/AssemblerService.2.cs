@@ -122,7 +122,7 @@ namespace DocComments
 					{
 						if (compilationUnit.Project != null)
 						{
-							if (compilationUnit.Project.Language == ProjectLanguage.VBNet)
+							if (compilationUnit.Project.Language == ProjectLanguage.VisualBasic)
 							{
 								language = CodeLanguage.VisualBasic;
 							}

@@ -130,7 +130,7 @@ namespace DocComments
 
                     // Only VB projects switch the language. Every other project is treated as C#.
                     CodeLanguage language = CodeLanguage.CSharp;
-                    if (compilationUnit.Project != null && compilationUnit.Project.Language == ProjectLanguage.VB)
+                    if (compilationUnit.Project != null && compilationUnit.Project.Language == ProjectLanguage.VisualBasic)
                     {
                         language = CodeLanguage.VbNet;
                     }

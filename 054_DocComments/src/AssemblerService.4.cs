@@ -148,7 +148,7 @@ namespace DocComments
 								if ((project != null)) {
 									if (project.Language == ProjectLanguage.VisualBasic) {
 										codeLanguage = CodeLanguage.VisualBasic;
-									} else if (project.Language == ProjectLanguage.CPP) {
+									} else if (project.Language == ProjectLanguage.CPlusPlus) {
 										codeLanguage = CodeLanguage.CPlusPlus;
 									}
 								}

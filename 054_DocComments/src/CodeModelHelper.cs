@@ -1697,7 +1697,7 @@ namespace DocComments
                             }
                             else if (fullName.IndexOf("(Of") > 0)
                             {
-                                returnType = TopicWriter.ParseReturnType(fullName, ProjectLanguage.VBNet);
+                                returnType = TopicWriter.ParseReturnType(fullName, ProjectLanguage.VisualBasic);
                             }
                             if ((returnType != null) && (returnType.FullyQualifiedName == typeName))
                             {

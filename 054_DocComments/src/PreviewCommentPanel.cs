@@ -96,7 +96,7 @@ namespace DocComments
                         pl = ProjectLanguage.VisualBasic;
                         break;
                     case "#ManagedCPlusPlus":
-                        pl = ProjectLanguage.ManagedCPlusPlus;
+                        pl = ProjectLanguage.CPlusPlus;
                         break;
                 }
             }
@@ -120,7 +120,7 @@ namespace DocComments
                     vbTab.Style = "background:white;border-bottom-color:White";
                     managedCplusplusTab.Style = "background:#dfedfe;border-top:solid 1px #bbb;border-bottom:solid 2px #d0d2d2";
                     break;
-                case ProjectLanguage.ManagedCPlusPlus:
+                case ProjectLanguage.CPlusPlus:
                     csharp.Style = "display:none";
                     vb.Style = "display:none";
                     managedCplusplus.Style = "display:block";

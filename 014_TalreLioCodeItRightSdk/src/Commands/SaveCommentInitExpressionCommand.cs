@@ -59,7 +59,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 				{
 						region = field.DeclarationIdentifier.Region;
 					}
-					else if (language == ProjectLanguage.VB)
+					else if (language == ProjectLanguage.VisualBasic)
 					{
 						region = field.DeclarationIdentifier.Region;
 						// In VB the declared type follows the name, as in "Dim x As Integer = 5",
@@ -146,7 +146,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 						_ambienceAddInService.InsertTextInTextDocument(startPoint, "/*");
 						_ambienceAddInService.InsertTextInTextDocument(endPoint, "*/");
 					}
-					else if (language == ProjectLanguage.VB)
+					else if (language == ProjectLanguage.VisualBasic)
 					{
 						// A VB line comment would also swallow any later field declared on the
 						// same line, so the fix is refused in that case.

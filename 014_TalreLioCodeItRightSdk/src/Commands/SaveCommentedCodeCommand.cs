@@ -52,7 +52,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                 if (routine != null && routine.Member is IMethod && projectFile.Project != null)
                 {
                     // A method body holding only an empty statement is commented as a whole block.
-                    if (routine.Statements != null && routine.Statements.Count == 1 && routine.Statements[0].StatementType == StatementType.EmptyStatement)
+                    if (routine.Statements != null && routine.Statements.Count == 1 && routine.Statements[0].StatementType == StatementType.Empty)
                     {
                         region = routine.Region;
                     }
@@ -80,7 +80,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                         // signature's header, the region is cut back to end at the last
                         // expression. The header line then ends there, and loop and branch blocks
                         // fall through to their full region.
-                        if (routine.Region != null && statement != null && statement.Expressions != null && statement.Expressions.Count > 0 && statement.StatementType != StatementType.ElseIf && statement.StatementType != StatementType.Else && statement.StatementType != StatementType.For && statement.StatementType != StatementType.Do && statement.StatementType != StatementType.AnonymousMethod && statement.StatementType != StatementType.Foreach && statement.StatementType != StatementType.While)
+                        if (routine.Region != null && statement != null && statement.Expressions != null && statement.Expressions.Count > 0 && statement.StatementType != StatementType.ElseIf && statement.StatementType != StatementType.Else && statement.StatementType != StatementType.For && statement.StatementType != StatementType.Do && statement.StatementType != StatementType.AnonymousMethod && statement.StatementType != StatementType.ForEach && statement.StatementType != StatementType.While)
                         {
                             region = routine.Region.Clone();
                             IExpression lastExpression = statement.Expressions[statement.Expressions.Count - 1];

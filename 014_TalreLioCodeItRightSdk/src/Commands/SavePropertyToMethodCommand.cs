@@ -808,11 +808,11 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 					// Only the nearest enclosing statement is checked. The walk stops at the first
 					// statement, or at a non-expression parent.
 					if (statement.StatementType.Equals(StatementType.Return) ||
-						statement.StatementType.Equals(StatementType.IfElse) ||
-						statement.StatementType.Equals(StatementType.ElseIfSection) ||
-						statement.StatementType.Equals(StatementType.Foreach) ||
+						statement.StatementType.Equals(StatementType.If) ||
+						statement.StatementType.Equals(StatementType.ElseIf) ||
+						statement.StatementType.Equals(StatementType.ForEach) ||
 						statement.StatementType.Equals(StatementType.Lock) ||
-						statement.StatementType.Equals(StatementType.YieldStatement))
+						statement.StatementType.Equals(StatementType.Yield))
 					{
 						return true;
 					}

@@ -138,7 +138,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 						}
 					}
 				}
-				else if (language.Equals (ProjectLanguage.VisualBasicNet))
+				else if (language.Equals (ProjectLanguage.VisualBasic))
 				{
 					region.StartColumn = 1;
 				}

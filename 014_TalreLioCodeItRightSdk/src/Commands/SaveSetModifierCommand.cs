@@ -69,7 +69,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 				else if (projectFile != null && projectFile.Project != null)
 				{
 					// In VB a Private plus Protected combination is reduced to Protected alone.
-					if (projectFile.Project.Language == ProjectLanguage.VisualBasicNet)
+					if (projectFile.Project.Language == ProjectLanguage.VisualBasic)
 					{
 						if ((_modifiers & MemberModifiers.Private) == MemberModifiers.Private &&
 							(_modifiers & MemberModifiers.Protected) == MemberModifiers.Protected)

@@ -114,7 +114,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 				{
 					return "try" + Environment.NewLine + "{" + Environment.NewLine;
 				}
-				else if(_projectFile.Project.Language == ProjectLanguage.VB)
+				else if(_projectFile.Project.Language == ProjectLanguage.VisualBasic)
 				{
 					return "Try" + Environment.NewLine;
 				}
@@ -132,7 +132,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 					// When rethrow is off, the catch body is empty.
 					return Environment.NewLine + "}" + Environment.NewLine + "catch(" + _exceptionTypeFullName + ")" + Environment.NewLine + "{" + Environment.NewLine + ((_onlyRethrow)?"\t throw;":string.Empty) + Environment.NewLine+ "}";
 				}
-				else if(_projectFile.Project.Language == ProjectLanguage.VB)
+				else if(_projectFile.Project.Language == ProjectLanguage.VisualBasic)
 				{
 					return Environment.NewLine + "Catch ex As " + _exceptionTypeFullName + Environment.NewLine + ((_onlyRethrow)?"\t Throw":string.Empty) + Environment.NewLine + "End Try";
 				}

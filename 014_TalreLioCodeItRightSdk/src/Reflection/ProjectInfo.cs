@@ -509,7 +509,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 					// template folder.
 					String defaultAssemblyInfoFileName = "AssemblyInfo.cs";
 					String projectItemTemplatesSubdirectory = "CSharp";
-					if (project.Language == ProjectLanguage.VBNet)
+					if (project.Language == ProjectLanguage.VisualBasic)
 					{
 						defaultAssemblyInfoFileName = "AssemblyInfo.vb";
 						projectItemTemplatesSubdirectory = "VisualBasic";

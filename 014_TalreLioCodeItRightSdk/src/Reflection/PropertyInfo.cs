@@ -73,7 +73,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
         if (((IMember) property)
           .ProjectFile
           .Project
-          .Language.Equals(ProjectLanguage.VBNET) == true && 
+          .Language.Equals(ProjectLanguage.VisualBasic) == true && 
           ((IPropertyBase)property).GetModifiers != MemberModifiers.None) {
         
           memberModifiers = ((IPropertyBase) property).GetModifiers;
@@ -115,14 +115,14 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
 
         memberModifiers = property.Modifiers;
         // Readonly is cleared for the setter because the new method must be able to assign.
-        if ((memberModifiers&MemberModifiers.Readonly) == MemberModifiers.Readonly) {
-          memberModifiers = memberModifiers ^ MemberModifiers.Readonly;
+        if ((memberModifiers&MemberModifiers.ReadOnly) == MemberModifiers.ReadOnly) {
+          memberModifiers = memberModifiers ^ MemberModifiers.ReadOnly;
         }
 
         if (((IMember)property)
           .ProjectFile
           .Project
-          .Language.Equals(ProjectLanguage.VBNET) == true && 
+          .Language.Equals(ProjectLanguage.VisualBasic) == true && 
           ((IPropertyBase)property).SetModifiers != MemberModifiers.None) {
         
           memberModifiers = ((IPropertyBase) property).SetModifiers;

@@ -2094,12 +2094,12 @@ namespace TalreLio.CodeItRight.Sdk.Rules
                                 projectFile.Project.Language ==
                                 ProjectLanguage.VisualBasic
                                 && statement.StatementType != (StatementType.Try)
-                                && statement.StatementType != (StatementType.Select)
-                                && statement.StatementType != (StatementType.DoLoop)
+                                && statement.StatementType != (StatementType.Switch)
+                                && statement.StatementType != (StatementType.Do)
                                 && statement.StatementType != (StatementType.For)
                                 && statement.StatementType != (StatementType.ForEach)
                                 && statement.StatementType != (StatementType.With)
-                                && statement.StatementType != (StatementType.TryCatch)
+                                && statement.StatementType != (StatementType.Try)
                                 )
                             {
                                 // for the other statements,
@@ -2123,7 +2123,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
                                 }
                             }
                             else if ((statement.StatementType ==
-                                        StatementType.Select)
+                                        StatementType.Switch)
                                         && statement.Region != null &&
                                             statement.Expressions != null &&
                                                 statement.Expressions.Count == 0)

@@ -1051,8 +1051,8 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					IStatement statement = statements[i];
 					// Only top-level if and expression statements are scanned. Assignments nested
 					// inside loops, try blocks or inner blocks are not seen.
-					if (statement.StatementType.Equals(StatementType.IfStatement) ||
-						statement.StatementType.Equals(StatementType.ExpressionStatement))
+					if (statement.StatementType.Equals(StatementType.If) ||
+						statement.StatementType.Equals(StatementType.Expression))
 					{
 						ExpressionCollection expressions = statement.Expressions;
 						int expressionCount = expressions.Count;
@@ -3381,7 +3381,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						expr = expr.InnerExpressions[0];
 						// VB.NET can nest one more base access level, so it is unwrapped once more
 						// before the identifier is read.
-						if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.VBNet))
+						if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 						{
 							if (expr.ExpressionType.Equals(ExpressionType.BaseAccessExpression) &&
 							expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
@@ -3470,7 +3470,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			// expression statement inside the block is returned. In every other case the unwrapped
 			// statement is returned unchanged.
 			IStatement firstStatement = statements[0];
-			if (firstStatement.StatementType.Equals(StatementType.BlockStatement) &&
+			if (firstStatement.StatementType.Equals(StatementType.Block) &&
 				((IBlockContent)firstStatement).Statements != null
 				&& ((IBlockContent)firstStatement).Statements.Count > 0)
 			{
@@ -3478,7 +3478,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				{
 					statements = ((IBlockContent)firstStatement).Statements;
 					firstStatement = statements[0];
-					if (firstStatement.StatementType.Equals(StatementType.TryStatement) &&
+					if (firstStatement.StatementType.Equals(StatementType.Try) &&
 						((IBlockContent)firstStatement).Statements != null
 						&& ((IBlockContent)firstStatement).Statements.Count > 0)
 					{
@@ -3489,7 +3489,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				{
 					statements = ((IBlockContent)firstStatement).Statements;
 					firstStatement = statements[0];
-					if (firstStatement.StatementType.Equals(StatementType.ExpressionStatement))
+					if (firstStatement.StatementType.Equals(StatementType.Expression))
 					{
 						return firstStatement;
 					}
@@ -3501,7 +3501,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		private static IStatement GetSecondValidStatement(StatementCollection statements)
 		{
 			IStatement firstStatement = statements[0];
-			if (firstStatement.StatementType.Equals(StatementType.BlockStatement) &&
+			if (firstStatement.StatementType.Equals(StatementType.Block) &&
 				((IBlockContent)firstStatement).Statements != null
 				&& ((IBlockContent)firstStatement).Statements.Count > 0)
 			{
@@ -3513,7 +3513,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				statements = ((IBlockContent)statements[statements.Count - 1]).Statements;
 				if (statements != null && statements.Count > 0)
 				{
-					if (statements[0].StatementType.Equals(StatementType.ExpressionStatement))
+					if (statements[0].StatementType.Equals(StatementType.Expression))
 					{
 						return statements[0];
 					}

@@ -70,7 +70,7 @@ namespace ErrorReporting
                 case "AssemblyName":
                     return _assemblyName;
                 case "RootNamespace":
-                    if (this.Language == ProjectLanguage.VBNet)
+                    if (this.Language == ProjectLanguage.VisualBasic)
                         return _rootNamespace;
                     if (this.Language == ProjectLanguage.CSharp)
                         return _rootNamespaceSymbol;
@@ -244,7 +244,7 @@ namespace ErrorReporting
             }
 
             _referencedAssemblies.Add(new ProjectReference(this.MscorlibAssemblyName, version));
-            if (this.Language.Equals(ProjectLanguage.VBNet))
+            if (this.Language.Equals(ProjectLanguage.VisualBasic))
             {
                 _referencedAssemblies.Add(new ProjectReference(this.MsVBAssemblyName, version));
             }
@@ -279,7 +279,7 @@ namespace ErrorReporting
             }
 
             _referencedAssemblies.Add(new ProjectReference(this.MscorlibAssemblyName, version));
-            if (this.Language.Equals(ProjectLanguage.VBNet))
+            if (this.Language.Equals(ProjectLanguage.VisualBasic))
             {
                 _referencedAssemblies.Add(new ProjectReference(this.MsVBAssemblyName, version));
             }
@@ -314,7 +314,7 @@ namespace ErrorReporting
             node = document.DocumentElement.SelectSingleNode("ns:PropertyGroup/ns:RootNamespace", xmlNameSpaceManger);
             if (node != null)
             {
-                if (this.Language == ProjectLanguage.VBNet)
+                if (this.Language == ProjectLanguage.VisualBasic)
                     _rootNamespace = node.InnerText;
                 else if (this.Language == ProjectLanguage.CSharp)
                     _rootNamespaceSymbol = node.InnerText;
@@ -325,7 +325,7 @@ namespace ErrorReporting
 
             // The Option values are read only for VB. Other languages keep the defaults "Binary",
             // "On", "Off" and "Off".
-            if (this.Language == ProjectLanguage.VBNet)
+            if (this.Language == ProjectLanguage.VisualBasic)
             {
                 node = document.DocumentElement.SelectSingleNode("ns:PropertyGroup/ns:OptionCompare", xmlNameSpaceManger);
                 if (node != null)
@@ -355,10 +355,10 @@ namespace ErrorReporting
                             _outputType = ProjectOutputType.Library;
                             break;
                         case "WinExe":
-                            _outputType = ProjectOutputType.WinForms;
+                            _outputType = ProjectOutputType.WinExe;
                             break;
                         case "Exe":
-                            _outputType = ProjectOutputType.Console;
+                            _outputType = ProjectOutputType.Exe;
                             break;
                         default:
                             _outputType = ProjectOutputType.Unknown;
@@ -448,7 +448,7 @@ namespace ErrorReporting
             }
 
             _referencedAssemblies.Add(new ProjectReference(this.MscorlibAssemblyName, version));
-            if (this.Language.Equals(ProjectLanguage.VBNet))
+            if (this.Language.Equals(ProjectLanguage.VisualBasic))
             {
                 _referencedAssemblies.Add(new ProjectReference(this.MsVBAssemblyName, version));                
             }
@@ -567,7 +567,7 @@ namespace ErrorReporting
         private void LoadConfigurationsUsingMsBuild2015(MsBuildProjectHelper loader)
         {
 
-            if (this.Language == ProjectLanguage.VC)
+            if (this.Language == ProjectLanguage.CPlusPlus)
             {
                 _unsupported = true;
                 return;
@@ -596,7 +596,7 @@ namespace ErrorReporting
         private void LoadConfigurationsUsingMsBuild(MsBuildProjectHelper loader)
         {
             
-            if (this.Language == ProjectLanguage.VC)
+            if (this.Language == ProjectLanguage.CPlusPlus)
             {
                 _unsupported = true;
                 return;
@@ -664,7 +664,7 @@ namespace ErrorReporting
                 {
                     if (Language == ProjectLanguage.CSharp && p is MutableLanguageAddInProject)
                     {
-                        (p as MutableLanguageAddInProject).SetLanguage(ProjectLanguage.VBNet);
+                        (p as MutableLanguageAddInProject).SetLanguage(ProjectLanguage.VisualBasic);
                     }
                 }
                 ProjectFile projectFile1 = new ProjectFile(this, pjbase, fullName);
@@ -684,7 +684,7 @@ namespace ErrorReporting
         {
             this._referencedAssemblies = new ProjectReferencesArray();
             this._referencedAssemblies.Add(new ProjectReference(this.MscorlibAssemblyName, (uint)(0x00020000)));
-            if (this.Language.Equals(ProjectLanguage.VBNet))
+            if (this.Language.Equals(ProjectLanguage.VisualBasic))
             {
                 this._referencedAssemblies.Add(new ProjectReference(this.MsVBAssemblyName, (uint)(0x00020000)));
             }
@@ -773,7 +773,7 @@ namespace ErrorReporting
               
             try
             {
-                if (this.Language == ProjectLanguage.VBNet)
+                if (this.Language == ProjectLanguage.VisualBasic)
                 {
                     if (loader != null)
                     {
@@ -818,10 +818,10 @@ namespace ErrorReporting
                             _outputType = ProjectOutputType.Library;
                             break;
                         case "WinExe":
-                            _outputType = ProjectOutputType.WinForms;
+                            _outputType = ProjectOutputType.WinExe;
                             break;
                         case "Exe":
-                            _outputType = ProjectOutputType.Console;
+                            _outputType = ProjectOutputType.Exe;
                             break;
                         default:
                             _outputType = ProjectOutputType.Unknown;
@@ -833,7 +833,7 @@ namespace ErrorReporting
             {
                 _outputType = ProjectOutputType.Library;
             }
-            if (this.Language == ProjectLanguage.VBNet)
+            if (this.Language == ProjectLanguage.VisualBasic)
             {
                 try
                 {
@@ -907,7 +907,7 @@ namespace ErrorReporting
 
             try
             {
-                if (this.Language == ProjectLanguage.VBNet)
+                if (this.Language == ProjectLanguage.VisualBasic)
                 {
                     if (loader != null)
                     {
@@ -950,10 +950,10 @@ namespace ErrorReporting
                             _outputType = ProjectOutputType.Library;
                             break;
                         case "WinExe":
-                            _outputType = ProjectOutputType.WinForms;
+                            _outputType = ProjectOutputType.WinExe;
                             break;
                         case "Exe":
-                            _outputType = ProjectOutputType.Console;
+                            _outputType = ProjectOutputType.Exe;
                             break;
                         default:
                             _outputType = ProjectOutputType.Unknown;
@@ -965,7 +965,7 @@ namespace ErrorReporting
             {
                 _outputType = ProjectOutputType.Library;
             }
-            if (this.Language == ProjectLanguage.VBNet)
+            if (this.Language == ProjectLanguage.VisualBasic)
             {
                 try
                 {
@@ -1103,7 +1103,7 @@ namespace ErrorReporting
          string xmlNameSpaceName = document.DocumentElement.GetAttribute("xmlns");
          XmlNamespaceManager xmlNameSpaceManger = new XmlNamespaceManager(document.NameTable);
          xmlNameSpaceManger.AddNamespace("ns", xmlNameSpaceName);
-            if (this.Language == ProjectLanguage.VC)
+            if (this.Language == ProjectLanguage.CPlusPlus)
             {
                 this._unsupported = true;
                 return;

@@ -16,7 +16,7 @@ namespace ErrorReporting
 
 		public override ProjectLanguage Language
 		{
-			get { return ProjectLanguage.Cpp; }
+			get { return ProjectLanguage.CPlusPlus; }
 		}
 	}
 }

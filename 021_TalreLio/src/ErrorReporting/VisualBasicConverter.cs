@@ -195,7 +195,7 @@ namespace ErrorReporting {
 				result.Append(" WriteOnly");
 			}
 
-			if ((modifier & MemberModifiers.NotOverridable) == MemberModifiers.NotOverridable) {
+			if ((modifier & MemberModifiers.Sealed) == MemberModifiers.Sealed) {
 				result.Append(" NotOverridable");
 			}
 

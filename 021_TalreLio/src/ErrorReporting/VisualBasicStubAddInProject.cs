@@ -16,7 +16,7 @@ namespace ErrorReporting
 
 		public override ProjectLanguage Language
 		{
-			get { return ProjectLanguage.VB; }
+			get { return ProjectLanguage.VisualBasic; }
 		}
 	}
 }

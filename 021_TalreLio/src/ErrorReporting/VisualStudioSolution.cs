@@ -77,7 +77,7 @@ namespace ErrorReporting
                 IProject result = CreateProject(projectName, projectGuid, projectFullPath, solutionName, language);
                 // The project is returned whatever its language, but only C# and Visual Basic
                 // projects are kept in the solution's list.
-                if (result.Language == ProjectLanguage.CSharp || result.Language == ProjectLanguage.VBNet)
+                if (result.Language == ProjectLanguage.CSharp || result.Language == ProjectLanguage.VisualBasic)
                 {
                     _projects.Add(result);
                 }

@@ -96,7 +96,7 @@ namespace ExpressionEvaluatorSupport
                         // member.
                         if (identifier.ToLower().Equals(STR_INVALID_SYNTAX))
                         {
-							if (expression.Unit.Project.Language.Equals(ProjectLanguage.VB))
+							if (expression.Unit.Project.Language.Equals(ProjectLanguage.VisualBasic))
                             {
                                 identifier = STR_CONSTRUCTOR_IDENTIFIER;
                             }
@@ -108,7 +108,7 @@ namespace ExpressionEvaluatorSupport
 					if (definition == null)
 					{
 						//in VB automatically generated Event-Methods are not contained in ClassContent property
-						if (expression.Unit.Project.Language.Equals(ProjectLanguage.VB))
+						if (expression.Unit.Project.Language.Equals(ProjectLanguage.VisualBasic))
 						{
 							// In VB a name such as "ClickEvent" that is not found is retried as
 							// "Click"; the length check keeps a bare "Event" from becoming an
@@ -265,7 +265,7 @@ namespace ExpressionEvaluatorSupport
 			// given type as the value as it stands.
 			if (expression.Identifiers.Count == 0)
 			{
-                if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.VB))
+                if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 				{
 					expression.Value = (object)type;
 					return;

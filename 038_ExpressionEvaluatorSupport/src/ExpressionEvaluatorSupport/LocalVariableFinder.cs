@@ -107,7 +107,7 @@ namespace ExpressionEvaluatorSupport
             // This WHILE is a special case for VB.Net, as only the highest block may declare variables.
             // If there is a block above the current block and this belongs to a VB.Net projectfile, find the variable declaration block above.
             if (member != null && member.ProjectFile != null && member.ProjectFile.Project != null &&
-                member.ProjectFile.Project.Language == ProjectLanguage.VisualBasicNet)
+                member.ProjectFile.Project.Language == ProjectLanguage.VisualBasic)
             {
                 // For VB.Net the search climbs over switch blocks until one declares variables,
                 // and isInVariableBlock then stops the outer loop after a single pass.

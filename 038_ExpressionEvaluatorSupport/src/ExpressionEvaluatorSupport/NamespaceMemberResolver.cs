@@ -45,7 +45,7 @@ namespace ExpressionEvaluatorSupport
 				return;
 			}
 			string asTypeName = string.Empty;
-			if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.CS))
+			if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.CSharp))
 			{
 				// C# "x as T" must carry exactly one inner expression (x) and a type name in its
 				// identifiers; VB takes the target type name from Value instead.

@@ -1029,7 +1029,7 @@ namespace ExpressionEvaluation
       // Only Dim locals backed by a query expression are claimed. Query range variables are
       // resolved by name through SimpleNameResolver.
       ILocalVariable l = parentValue as ILocalVariable;
-      if (l != null && l.Statement != null && l.Statement.StatementType == StatementType.Dim)
+      if (l != null && l.Statement != null && l.Statement.StatementType == StatementType.VariableDeclaration)
       {
         IMember m = parent.ParentMember;
         object o = ExpressionLookup.CreateLocalVariable(parent, name, m, caseSensitive);

@@ -108,7 +108,7 @@ namespace ExpressionEvaluation
 			}
 
             //search for param in the destructor in managed C++
-            if (_currentProjectFile.Project.Language == ProjectLanguage.ManagedCPP)
+            if (_currentProjectFile.Project.Language == ProjectLanguage.CPlusPlus)
             {
                 // Params parameters and usage-only searches skip the call-site search.
                 if (!_sourceParameter.IsParams && !_findUsageOnly)

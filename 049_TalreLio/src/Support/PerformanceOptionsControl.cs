@@ -157,11 +157,11 @@ namespace Support
 
             if(performanceRadioButton.Checked)
             {
-                parserService.Optimization = OptimizeFor.Performance;
+                parserService.Optimization = OptimizeFor.Speed;
             }
             else if(memoryUseRadioButton.Checked)
             {
-                parserService.Optimization = OptimizeFor.MemoryUse;
+                parserService.Optimization = OptimizeFor.Memory;
             }
         }
         #endregion

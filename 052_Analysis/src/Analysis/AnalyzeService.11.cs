@@ -231,7 +231,7 @@ namespace Analysis
             IParserService serv = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
             // The prompt appears only while the parser is set for memory usage and the WOW6432Node
             // key is absent.
-            if(serv.Optimization == OptimizeFor.MemoryUsage)
+            if(serv.Optimization == OptimizeFor.Memory)
             {
                 //ask
                 if(!IsWow64RegistryPresent())
@@ -253,7 +253,7 @@ namespace Analysis
                         {
                             // A Yes answer switches the parser to speed and sets ShowMemoryPrompt
                             // to false.
-                            serv.Optimization = OptimizeFor.PerformanceSpeed;
+                            serv.Optimization = OptimizeFor.Speed;
                             ShowMemoryPrompt = false;
                         }
                     }

@@ -426,7 +426,7 @@ namespace Analysis
                 // Declaration statements are treated as IRoutine. Only the first declared
                 // variable's initializer is examined, and only when the member's unit is SQL.
                 // Other variables in the same declaration are not analyzed here.
-                if (a.StatementType == StatementType.Declaration)
+                if (a.StatementType == StatementType.VariableDeclaration)
                 {
                     IRoutine routine = (IRoutine)a;
                     VariableCollection variables = routine.Variables;

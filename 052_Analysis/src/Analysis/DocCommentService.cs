@@ -1400,7 +1400,7 @@ namespace Analysis
                     case ProjectLanguage.CSharp:
                         cl = CodeLanguage.CSharp;
                         break;
-                    case ProjectLanguage.VB:
+                    case ProjectLanguage.VisualBasic:
                         cl = CodeLanguage.Vb;
                         break;
                 }

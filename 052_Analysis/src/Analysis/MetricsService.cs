@@ -227,7 +227,7 @@ namespace Analysis
                                                                                 {
                                                                                     // In VB.NET projects, methods named Select in any
                                                                                     // casing are left out.
-                                                                                    if ((prjFile.Project != null) && (prjFile.Project.Language == ProjectLanguage.VBNet))
+                                                                                    if ((prjFile.Project != null) && (prjFile.Project.Language == ProjectLanguage.VisualBasic))
                                                                                     {
                                                                                         if (string.Compare(member.Name, "Select", StringComparison.OrdinalIgnoreCase) == 0)
                                                                                         {
@@ -378,7 +378,7 @@ namespace Analysis
                                                                             {
                                                                                 if ((member is IMethod) == true)
                                                                                 {
-                                                                                    if ((prjFile.Project != null) && (prjFile.Project.Language == ProjectLanguage.VBNet))
+                                                                                    if ((prjFile.Project != null) && (prjFile.Project.Language == ProjectLanguage.VisualBasic))
                                                                                     {
                                                                                         if (string.Compare(member.Name, "Select", StringComparison.OrdinalIgnoreCase) == 0)
                                                                                         {

@@ -567,9 +567,9 @@ namespace App.PropertyFiles
                     switch (node.InnerText)
                     {
                         case "Library": this._outputType = ProjectOutputType.Library; break;
-                        case "WinExe": this._outputType = ProjectOutputType.WinApp; break;
+                        case "WinExe": this._outputType = ProjectOutputType.WinExe; break;
                         case "Exe": this._outputType = ProjectOutputType.Exe; break;
-                        default: this._outputType = ProjectOutputType.Unknow; break;
+                        default: this._outputType = ProjectOutputType.Unknown; break;
                     }
                 }
                 catch
@@ -716,9 +716,9 @@ namespace App.PropertyFiles
                     switch (engine.GetCachedProperty("OutputType"))
                     {
                         case "Library": this._outputType = ProjectOutputType.Library; break;
-                        case "WinExe": this._outputType = ProjectOutputType.WinApp; break;
+                        case "WinExe": this._outputType = ProjectOutputType.WinExe; break;
                         case "Exe": this._outputType = ProjectOutputType.Exe; break;
-                        default: this._outputType = ProjectOutputType.Unknow; break;
+                        default: this._outputType = ProjectOutputType.Unknown; break;
                     }
                 }
             }
@@ -848,9 +848,9 @@ namespace App.PropertyFiles
                     switch (engine.GetFinalPropertyValue("OutputType"))
                     {
                         case "Library": this._outputType = ProjectOutputType.Library; break;
-                        case "WinExe": this._outputType = ProjectOutputType.WinApp; break;
+                        case "WinExe": this._outputType = ProjectOutputType.WinExe; break;
                         case "Exe": this._outputType = ProjectOutputType.Exe; break;
-                        default: this._outputType = ProjectOutputType.Unknow; break;
+                        default: this._outputType = ProjectOutputType.Unknown; break;
                     }
                 }
             }

@@ -58,7 +58,7 @@ namespace App.PropertyFiles {
 				IProject project = CreateProject(friendlyName, guid, location, defaultNamespace);
 				// Projects in other languages are still created and returned to the caller but are
 				// not kept in the solution's list.
-				if(project.Language == ProjectLanguage.CSharp || project.Language == ProjectLanguage.VBNet) {
+				if(project.Language == ProjectLanguage.CSharp || project.Language == ProjectLanguage.VisualBasic) {
 					_projects.Add(project);
 				}
 				return project;

@@ -177,7 +177,7 @@ namespace App.PropertyFiles
 				sb.Append(" Shared");
 			}
 
-			if ((modifier & MemberModifiers.Readonly) == MemberModifiers.Readonly) {
+			if ((modifier & MemberModifiers.ReadOnly) == MemberModifiers.ReadOnly) {
 				sb.Append(" ReadOnly");
 			}
 
@@ -213,7 +213,7 @@ namespace App.PropertyFiles
 				sb.Append(" WriteOnly");
 			}
 
-			if ((modifier & MemberModifiers.Final)  == MemberModifiers.Final) {
+			if ((modifier & MemberModifiers.Sealed)  == MemberModifiers.Sealed) {
 				sb.Append(" NotOverridable");
 			}
 

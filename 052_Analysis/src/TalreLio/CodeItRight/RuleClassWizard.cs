@@ -80,7 +80,7 @@ namespace TalreLio.CodeItRight
                         // These are the CodeModel language GUIDs for C# and VB. Any other language
                         // leaves ProjLanguage unchanged.
                         if (String.Compare(proj.CodeModel.Language, "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}", true) == 0)
-                            ProjLanguage = TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Csharp;
+                            ProjLanguage = TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp;
                         else if (String.Compare(proj.CodeModel.Language, "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}", true) == 0)
                             ProjLanguage = TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic;
 
@@ -155,7 +155,7 @@ namespace TalreLio.CodeItRight
                         // The language is taken from the file extension because no project is
                         // opened here. An unknown extension leaves ProjLanguage unchanged.
                         if (String.Compare(Path.GetExtension(fileName), ".cs", true) == 0)
-                            ProjLanguage = TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Csharp;
+                            ProjLanguage = TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp;
                         else if (String.Compare(Path.GetExtension(fileName), ".vb", true) == 0)
                             ProjLanguage = TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic;
 

@@ -150,7 +150,7 @@ namespace TalreLio.CodeItRight
             StringBuilder sb = new StringBuilder(); ;
             string correctMethod = string.Empty;
 
-            if (ProjLanguage == TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Csharp)
+            if (ProjLanguage == TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp)
             {
                 correctMethod = Environment.NewLine
                     + "private bool Correct_[#](IElementInfo member)" + Environment.NewLine
@@ -190,7 +190,7 @@ namespace TalreLio.CodeItRight
             StringBuilder sb = new StringBuilder();
             string callSnippet = string.Empty;
 
-            if (ProjLanguage == TalreLio.CodeObjectModel.Reflection.ProjectLanguage.Csharp)
+            if (ProjLanguage == TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp)
             {
                 callSnippet = Environment.NewLine
                     + "case [#]:  " + Environment.NewLine

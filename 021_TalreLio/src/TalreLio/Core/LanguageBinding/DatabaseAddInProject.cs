@@ -39,7 +39,7 @@ namespace TalreLio.Core.LanguageBinding
 					}
 				}
 				// When project.Object is null, _language keeps its default value.
-				_language = ProjectLanguage.VB;
+				_language = ProjectLanguage.VisualBasic;
 			}
 		}
 

@@ -19,7 +19,7 @@ namespace TalreLio.Core.LanguageBinding
 
 		public override ProjectLanguage Language
 		{
-			get { return ProjectLanguage.Cpp; }
+			get { return ProjectLanguage.CPlusPlus; }
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace TalreLio.Core.LanguageBinding
 				// Ordinal, case-sensitive match on the code model language GUID.
 				if (string.Equals(codeModel.Language, "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}"))
 				{
-					_language = ProjectLanguage.VB;
+					_language = ProjectLanguage.VisualBasic;
 				}
 			}
 			else
@@ -69,7 +69,7 @@ namespace TalreLio.Core.LanguageBinding
 							// Exact, case-sensitive match; any other value keeps C#.
 							if (string.Equals(lang, "Visual Basic"))
 							{
-								_language = ProjectLanguage.VB;
+								_language = ProjectLanguage.VisualBasic;
 							}
 						}
 					}

@@ -43,7 +43,7 @@ namespace TalreLio.Core.Project
     protected bool _caseSensitive = false;
 
     protected string _assemblyName = string.Empty;
-    protected ProjectOutputType _outputType = ProjectOutputType.None;
+    protected ProjectOutputType _outputType = ProjectOutputType.Unknown;
     protected ArrayList _configurations = new ArrayList();
     protected ISolution _solution = null;
     protected ProjectFileListDictionary _projectFiles = new ProjectFileListDictionary();
@@ -237,7 +237,7 @@ namespace TalreLio.Core.Project
       get
       {
         // An unset output type is reported as, and stored as, Library from the first read on.
-        if (_outputType == ProjectOutputType.None)
+        if (_outputType == ProjectOutputType.Unknown)
         {
           _outputType = ProjectOutputType.Library;
         }

@@ -72,7 +72,7 @@ namespace TalreLio.Core.Project
 
 				// Only Visual Basic reads DefaultNamespace, so every other language always falls
 				// through to the parser's global namespace below.
-				if (Language == ProjectLanguage.VisualBasicNet) {
+				if (Language == ProjectLanguage.VisualBasic) {
 					_rootNamespace = NativeMethods.GetProperty(projectHierarcy,
 						NativeMethods.VSITEMID_ROOT, __VSHPROPID.VSHPROPID_DefaultNamespace);
 				}
@@ -100,7 +100,7 @@ namespace TalreLio.Core.Project
 				try {
 					// Imports are not read for C++ or ASP.NET 5 projects; _imports then stays as
 					// it was.
-					if (Language != ProjectLanguage.VisualCpp &&
+					if (Language != ProjectLanguage.CPlusPlus &&
 						!(this is WebvNextASPNET5AddInProject)) {
 						LoadImports(project);
 					}
@@ -213,7 +213,7 @@ namespace TalreLio.Core.Project
 				}
 			} else {
 				if (outputType == null) {
-					if (Language == ProjectLanguage.VisualCpp) {
+					if (Language == ProjectLanguage.CPlusPlus) {
 						if (_configurations != null) {
 							// A C++ project takes its output type from the first loaded
 							// configuration, and defaults to Exe when that one is Unknown.
@@ -241,7 +241,7 @@ namespace TalreLio.Core.Project
 				_assemblyName = assemblyName.ToString();
 			}
 			try {
-				if (Language.Equals(ProjectLanguage.VisualCpp)) {
+				if (Language.Equals(ProjectLanguage.CPlusPlus)) {
 					LoadVCReferences(project);
 				}
 			} catch (System.Exception ex) {
@@ -265,7 +265,7 @@ namespace TalreLio.Core.Project
 					// the project system references. These use the fixed 262149 value, not the
 					// target framework detected in LoadReferences.
 					_referencedAssemblies.Add(new ProjectReference(MscorlibAssemblyName, 262149u));
-					if (Language.Equals(ProjectLanguage.VisualBasicNet)) {
+					if (Language.Equals(ProjectLanguage.VisualBasic)) {
 						_referencedAssemblies.Add(new ProjectReference(MsVBAssemblyName, 262149u));
 					}
 					LoadReferencesDotNet(projectHierarcy);
@@ -1452,7 +1452,7 @@ namespace TalreLio.Core.Project
 											// Visual C++ configurations are never marked active
 											// here, so for C++ _activeConfiguration stays as set
 											// elsewhere.
-											if (Language != ProjectLanguage.VisualCpp) {
+											if (Language != ProjectLanguage.CPlusPlus) {
 												if (configuration.Equals(confMgr.ActiveConfiguration)) {
 													_activeConfiguration = conf;
 												}
@@ -1661,7 +1661,7 @@ namespace TalreLio.Core.Project
 						_referencedAssemblies.Add(new ProjectReference(MscorlibAssemblyName,
 							uiTargetPlatformVer));
 
-						if (Language.Equals(ProjectLanguage.VisualBasicNet)) {
+						if (Language.Equals(ProjectLanguage.VisualBasic)) {
 							_referencedAssemblies.Add(new ProjectReference(MsVBAssemblyName,
 								uiTargetPlatformVer));
 						}
@@ -1859,7 +1859,7 @@ namespace TalreLio.Core.Project
 									MscorlibAssemblyName,
 									262144u));
 							ProjectLanguage projectLanguage = Language;
-							if (projectLanguage.Equals(ProjectLanguage.VisualBasicNet)) {
+							if (projectLanguage.Equals(ProjectLanguage.VisualBasic)) {
 								_referencedAssemblies.Add(
 									new ProjectReference(
 										MsVBAssemblyName,

@@ -197,7 +197,7 @@ namespace TalreLio.Core.Project
             // DefineDebug and DefineTrace are read only for VB projects, and only when
             // DefineConstants did not already supply the symbol, so an explicit constant takes
             // precedence.
-            if (language.Equals(ProjectLanguage.VBDotNET))
+            if (language.Equals(ProjectLanguage.VisualBasic))
             {
                 if (!_defineConstants.ContainsKey("Debug"))
                 {
@@ -295,7 +295,7 @@ namespace TalreLio.Core.Project
                 //ignore error
             }
 
-            if (language.Equals(ProjectLanguage.VBDotNET))
+            if (language.Equals(ProjectLanguage.VisualBasic))
             {
                 try
                 {

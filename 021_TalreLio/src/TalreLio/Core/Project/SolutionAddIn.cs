@@ -71,7 +71,7 @@ namespace TalreLio.Core.Project
                 project2 = this.LoadProject(projectName, project);
                 // Only VB.NET, C# and F# projects enter the cache; other languages are still
                 // returned to the caller but not tracked.
-                if ((project2 != null) && (((project2.Language == ProjectLanguage.VBNet) || (project2.Language == ProjectLanguage.CSharp)) || (project2.Language == ProjectLanguage.FSharp)))
+                if ((project2 != null) && (((project2.Language == ProjectLanguage.VisualBasic) || (project2.Language == ProjectLanguage.CSharp)) || (project2.Language == ProjectLanguage.FSharp)))
                 {
                     // The first cached project fills in solution name, location and root path when
                     // the solution itself did not supply them.
@@ -97,7 +97,7 @@ namespace TalreLio.Core.Project
             if (File.Exists(str))
             {
                 project2 = this.LoadProject(projectName, project);
-                if ((project2 != null) && (((project2.Language == ProjectLanguage.VBNet) || (project2.Language == ProjectLanguage.CSharp)) || (project2.Language == ProjectLanguage.FSharp)))
+                if ((project2 != null) && (((project2.Language == ProjectLanguage.VisualBasic) || (project2.Language == ProjectLanguage.CSharp)) || (project2.Language == ProjectLanguage.FSharp)))
                 {
                     if (this._projects.Count == 0)
                     {
@@ -116,7 +116,7 @@ namespace TalreLio.Core.Project
             if ((str.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || str.StartsWith("https://", StringComparison.OrdinalIgnoreCase)) || str.StartsWith("ftp://", StringComparison.OrdinalIgnoreCase))
             {
                 project2 = this.LoadProject(projectName, project);
-                if ((project2 != null) && (((project2.Language == ProjectLanguage.VBNet) || (project2.Language == ProjectLanguage.CSharp)) || (project2.Language == ProjectLanguage.FSharp)))
+                if ((project2 != null) && (((project2.Language == ProjectLanguage.VisualBasic) || (project2.Language == ProjectLanguage.CSharp)) || (project2.Language == ProjectLanguage.FSharp)))
                 {
                     if (this._projects.Count == 0)
                     {

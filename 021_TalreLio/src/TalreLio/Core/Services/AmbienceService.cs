@@ -62,7 +62,7 @@ namespace TalreLio.Core.Services
 					{
 						ambient = new AmbienceReflectionDecorator(new ErrorReporting.CSharpCodeGenerator());
 					}
-					else if (fi.Language.Equals(ProjectLanguage.VBNet))
+					else if (fi.Language.Equals(ProjectLanguage.VisualBasic))
 					{
 						ambient = new AmbienceReflectionDecorator(new ErrorReporting.VisualBasicConverter());
 					}

@@ -1398,7 +1398,7 @@ namespace TalreLio.Core.Utils
                             if (statementObject.Member.ProjectFile != null)
                                 if (statementObject.Member.ProjectFile.Project != null)
                                     if (statementObject.Member.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
-                                        if (statementObject.StatementType == StatementType.SwitchCase && statementObject.Parent != null)
+                                        if (statementObject.StatementType == StatementType.Case && statementObject.Parent != null)
                                             GetSiblingStatementsIncludingOptionalSubStatements(statementObject.Parent, statements);
                                         else
                                             GetSiblingStatementsIncludingOptionalSubStatements(statementObject, statements);
@@ -1473,7 +1473,7 @@ namespace TalreLio.Core.Utils
             // Allow an or Else (but not a Case) statement to use the Try Case or the
             // Switch statement because the scope includes all within the Try Case or
             // Select Case statement.
-            if (statementObject.StatementType == StatementType.TryCatch || statementObject.StatementType == StatementType.SwitchOtherwise)
+            if (statementObject.StatementType == StatementType.Try || statementObject.StatementType == StatementType.Default)
                 statementObject = statementObject.Parent;
             // The statement itself is included, so locals declared in it are in scope.
             statements.Add(statementObject);

@@ -114,7 +114,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 				// AllLanguages is false while Language is AllLanguages, so GetFilters still emits
 				// a Language entry after a reset.
 				this.AllLanguages = false;
-				this.Language = Languages.AllLanguages;
+				this.Language = Languages.All;
 			}
 
 			public static RuleFilter Load()

@@ -30,7 +30,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
         private UltraPopupControlContainer _parentContainer;
         private Container components = null;
 
-        private Languages _value = Languages.Any;
+        private Languages _value = Languages.All;
 
         public event EventHandler ValueChanged
         {
@@ -83,7 +83,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
         }
 
         /// <summary>
-        /// Reports the Any box itself, which can differ from whether Value equals Languages.Any.
+        /// Reports the Any box itself, which can differ from whether Value equals Languages.All.
         /// </summary>
         public bool CheckedAll
         {
@@ -291,7 +291,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
             if (allCheckBox.Checked)
             {
                 // A ticked Any box wins outright; the individual boxes are not read.
-                _value = Languages.Any;
+                _value = Languages.All;
             }
             else
             {
@@ -324,7 +324,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
             if (_parentContainer != null)
             {
                 // Unlike UpdateValue, this ignores the Any box and ORs the ticked languages, so
-                // all five ticked gives their combined flags rather than Languages.Any.
+                // all five ticked gives their combined flags rather than Languages.All.
                 _value = Languages.None;
                 for (int i = 0, count = mainPanel.Controls.Count; i < count; i++)
                 {

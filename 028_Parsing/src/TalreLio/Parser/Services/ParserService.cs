@@ -302,7 +302,7 @@ namespace TalreLio.Parser.Services
 						{
 							case ProjectLanguage.CSharp:
 								return CSharpCompilationUnitParser.IsReservedWord(word);
-							case ProjectLanguage.VBNET:
+							case ProjectLanguage.VisualBasic:
 								return VbCodeParser.IsKeyword(word);
 						}
 						return false;
@@ -323,7 +323,7 @@ namespace TalreLio.Parser.Services
 							return parser.ParseSource(miscFile, content);
 						}
 
-						if (language == ProjectLanguage.VBNET)
+						if (language == ProjectLanguage.VisualBasic)
 						{
 							VbCodeBehindParser parser = new VbCodeBehindParser();
 							return parser.ParseSource(miscFile, content);
@@ -2536,7 +2536,7 @@ namespace TalreLio.Parser.Services
 								}
 							}
 						}
-						if ((languages & Languages.VBNET) == Languages.VBNET)
+						if ((languages & Languages.VisualBasic) == Languages.VisualBasic)
 						{
 							if (ext.Length == 3)
 							{
@@ -2547,7 +2547,7 @@ namespace TalreLio.Parser.Services
 								}
 							}
 						}
-						if ((languages & Languages.XML) == Languages.XML)
+						if ((languages & Languages.Xml) == Languages.Xml)
 						{
 							if (ext.Length == 5)
 							{
@@ -2561,8 +2561,8 @@ namespace TalreLio.Parser.Services
 						// Web pages can hold C#, VB or script code, so any of those language flags
 						// selects the page parser for the web extensions.
 						if ((languages & Languages.CSharp) == Languages.CSharp ||
-							(languages & Languages.VBNET) == Languages.VBNET ||
-							(languages & Languages.Javascript) == Languages.Javascript
+							(languages & Languages.VisualBasic) == Languages.VisualBasic ||
+							(languages & Languages.JavaScript) == Languages.JavaScript
 							|| (languages & Languages.Unity) == Languages.Unity)
 						{
 							// The web page extensions are checked before the JavaScript ones, so
@@ -2572,7 +2572,7 @@ namespace TalreLio.Parser.Services
 								return parsers[2];
 							}
 						}
-						if ((languages & Languages.Javascript) == Languages.Javascript
+						if ((languages & Languages.JavaScript) == Languages.JavaScript
 							|| (languages & Languages.Unity) == Languages.Unity)
 						{
 							if (projectService.JavascriptSupportedExtensions.Contains(ext))
@@ -3119,7 +3119,7 @@ namespace TalreLio.Parser.Services
 					{
 						// Lookups default to C# and VB, so other file types are not parsed by this
 						// overload.
-						return GetCompilationUnitFromProjectFile(projectFile, Languages.CSharp | Languages.VBNET);
+						return GetCompilationUnitFromProjectFile(projectFile, Languages.CSharp | Languages.VisualBasic);
 					}
 
 					/// <summary>

@@ -134,7 +134,7 @@ namespace TalreLio.Refactoring.Commands
 				{
 					// VB compares attribute names case-sensitively here and other languages do
 					// not; the flag is passed straight to FindAttributesByName.
-					bool caseSensitive = project.Language == ProjectLanguage.VB;
+					bool caseSensitive = project.Language == ProjectLanguage.VisualBasic;
 		
 					Hashtable assemblyAttributes = project.AssemblyAttributes;
 		
@@ -163,7 +163,7 @@ namespace TalreLio.Refactoring.Commands
 											{
 												if (internalsVisibleToAttributes.Count > 0)
 												{
-													return MemberModifiers.Friend;
+													return MemberModifiers.Internal;
 												}
 											}
 										}
@@ -213,7 +213,7 @@ namespace TalreLio.Refactoring.Commands
         {
 			// Expressions of a using block are not collected; its nested statements are still
 			// walked below.
-			if (statement.StatementType != StatementType.UsingBlock)
+			if (statement.StatementType != StatementType.Using)
 			{
 	        	PopulateIdentifiersFromExpressions(statement.Expressions);
 			}

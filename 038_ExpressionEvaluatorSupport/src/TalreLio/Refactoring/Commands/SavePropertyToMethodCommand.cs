@@ -417,7 +417,7 @@ namespace TalreLio.Refactoring.Commands
                                 // with the same name (compared case-insensitively) is replaced by
                                 // the getter name without parentheses, and the rest of this
                                 // region's handling is skipped.
-                                if (projectFile.Project.Language == ProjectLanguage.VisualBasicNet)
+                                if (projectFile.Project.Language == ProjectLanguage.VisualBasic)
                                 {
                                     IExpression variableExpression = identifier.Parent as IExpression;
 
@@ -777,7 +777,7 @@ namespace TalreLio.Refactoring.Commands
                         newCode = string.Format(CultureInfo.InvariantCulture, "private {0} {1};{2}", fieldType,
                             backingFieldName, Environment.NewLine + Environment.NewLine);
                     }
-                    else if (projectFile.Project.Language == ProjectLanguage.VisualBasicNet)
+                    else if (projectFile.Project.Language == ProjectLanguage.VisualBasic)
                     {
                         newCode = string.Format(CultureInfo.InvariantCulture, "Private {1} As {0}{2}", fieldType,
                             backingFieldName, Environment.NewLine + Environment.NewLine);
@@ -871,7 +871,7 @@ namespace TalreLio.Refactoring.Commands
                     // members. When there is no getter, the code starts with a line break.
                     if (newCode.Length > 0)
                     {
-                        if (projectFile.Project.Language == ProjectLanguage.VisualBasicNet)
+                        if (projectFile.Project.Language == ProjectLanguage.VisualBasic)
                         {
                             if (!property.InterfaceContent)
                             {
@@ -948,7 +948,7 @@ namespace TalreLio.Refactoring.Commands
                 }
 
                 // Visual Basic output always ends with an extra line break.
-                if (projectFile.Project.Language == ProjectLanguage.VisualBasicNet)
+                if (projectFile.Project.Language == ProjectLanguage.VisualBasic)
                 {
                     newCode = newCode + Environment.NewLine;
                 }
@@ -1039,10 +1039,10 @@ namespace TalreLio.Refactoring.Commands
                 MemberModifiers getModifiers = property.Modifiers;
                 if (property.IsReadonly)
                 {
-                    getModifiers = getModifiers ^ MemberModifiers.Readonly;
+                    getModifiers = getModifiers ^ MemberModifiers.ReadOnly;
                 }
 
-                if (property.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasicNet))
+                if (property.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
                 {
                     if (property.GetModifiers != MemberModifiers.None)
                     {
@@ -1085,12 +1085,12 @@ namespace TalreLio.Refactoring.Commands
                 MemberModifiers setModifiers = property.Modifiers;
                 // Writeonly is tested before the XOR, so the XOR can only clear the flag and never
                 // add it.
-                if ((setModifiers & MemberModifiers.Writeonly) == MemberModifiers.Writeonly)
+                if ((setModifiers & MemberModifiers.WriteOnly) == MemberModifiers.WriteOnly)
                 {
-                    setModifiers = setModifiers ^ MemberModifiers.Writeonly;
+                    setModifiers = setModifiers ^ MemberModifiers.WriteOnly;
                 }
 
-                if (property.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasicNet))
+                if (property.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
                 {
                     if (property.SetModifiers != MemberModifiers.None)
                     {
@@ -1132,7 +1132,7 @@ namespace TalreLio.Refactoring.Commands
                 IMember parentMember = GetParentMember(memberReferenceExpression);
                 if (parentMember != null)
                 {
-                    if (parentMember.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasicNet))
+                    if (parentMember.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
                     {
                         // In Visual Basic, a write found inside a Return, For, ForEach, While,
                         // switch section or Lock statement is not treated as an assignment. The
@@ -1262,7 +1262,7 @@ namespace TalreLio.Refactoring.Commands
                         statement.StatementType.Equals(StatementType.ForEach) ||
                         statement.StatementType.Equals(StatementType.For) ||
                         statement.StatementType.Equals(StatementType.While) ||
-                         statement.StatementType.Equals(StatementType.SwitchSection) ||
+                         statement.StatementType.Equals(StatementType.Case) ||
                             statement.StatementType.Equals(StatementType.Lock))
                     {
                         return true;

@@ -81,7 +81,7 @@ namespace TalreLio.Refactoring.Commands
             // In VB a variable declared as the first statement of a Select or Using block, or as a
             // Break statement, can be referenced by the parent statement's expressions, so those
             // are searched as well.
-            if (_currentVariable.Statement.Member.ProjectFile.Project.Language.Equals(ProjectLanguage.VB))
+            if (_currentVariable.Statement.Member.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
             {
                 IStatement parentStatement = currentStatement.Parent;
 
@@ -89,7 +89,7 @@ namespace TalreLio.Refactoring.Commands
                 {
                     if (parentStatement != null)
                     {
-                        if (parentStatement.StatementType == StatementType.Select ||
+                        if (parentStatement.StatementType == StatementType.Switch ||
                             parentStatement.StatementType == StatementType.Using)
                         {
                             // Only the first statement of the block is checked, because that is

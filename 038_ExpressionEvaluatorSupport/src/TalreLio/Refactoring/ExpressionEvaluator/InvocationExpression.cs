@@ -662,7 +662,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 							// For an array-typed value, Visual Basic parentheses mean element
 							// access, while in other languages the value is kept with no return
 							// type.
-							if (callerExpression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasicDotNet))
+							if (callerExpression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 							{
 								ElementAccessEvaluator.EvaluateElementAccess(expression, isCaseSensitive);
 							}
@@ -695,7 +695,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					{
 						if (valueReturnType.ArrayCount > 0)
 						{
-							if (callerExpression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasicDotNet))
+							if (callerExpression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 							{
 								ElementAccessEvaluator.EvaluateElementAccess(expression, isCaseSensitive);
 							}
@@ -727,9 +727,9 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 						// Default properties and indexers through parentheses are only handled for
 						// Visual Basic; for other languages this branch returns false.
-						if (callerExpression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasicDotNet))
+						if (callerExpression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 						{
-							if (callerExpression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasicDotNet))
+							if (callerExpression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 							{
 								if (classInterface.Indexers.Count > 0)
 								{

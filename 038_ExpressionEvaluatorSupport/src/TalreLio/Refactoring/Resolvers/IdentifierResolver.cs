@@ -905,7 +905,7 @@ namespace TalreLio.Refactoring.Resolvers
 
                         // For VB projects the name is also tried under the parser's global
                         // namespace prefix.
-                        if (unit.Project.Language.Equals(ProjectLanguage.VB))
+                        if (unit.Project.Language.Equals(ProjectLanguage.VisualBasic))
                         {
                             fullName = parser.GlobalNamespace + "." + searchName;
                             classBase = parser.ResolveTypeByName(project != null ? project.Name : null, fullName);

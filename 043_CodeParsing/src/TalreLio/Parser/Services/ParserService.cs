@@ -220,7 +220,7 @@ namespace TalreLio.Parser.Services
             {
                 case ProjectLanguage.CSharp:
                     return CSharpParser.IsReservedKeyword(word);
-                case ProjectLanguage.VBNet:
+                case ProjectLanguage.VisualBasic:
                     return VisualBasicParser.IsReservedWord(word);
             }
             return false;
@@ -237,7 +237,7 @@ namespace TalreLio.Parser.Services
                 FileParser csParser = new FileParser();
                 return csParser.ParseContent(projectFile, content);
             }
-            else if (language == ProjectLanguage.VBNet)
+            else if (language == ProjectLanguage.VisualBasic)
             {
                 CodeParser vbParser = new CodeParser();
                 return vbParser.ParseType(projectFile, content);
@@ -1932,7 +1932,7 @@ namespace TalreLio.Parser.Services
                     }
                 }
             }
-            if ((languages & Languages.VBNet) == Languages.VBNet)
+            if ((languages & Languages.VisualBasic) == Languages.VisualBasic)
             {
                 if (fileExt.Length == 3)
                 {
@@ -1954,7 +1954,7 @@ namespace TalreLio.Parser.Services
             }
             // ASP.NET pages mix markup, script and code, so any of the C#, VB, ASP.NET or
             // JavaScript flags selects that parser.
-            if ((languages & Languages.CSharp) == Languages.CSharp || (languages & Languages.VBNet) == Languages.VBNet
+            if ((languages & Languages.CSharp) == Languages.CSharp || (languages & Languages.VisualBasic) == Languages.VisualBasic
                 || (languages & Languages.AspNet) == Languages.AspNet || (languages & Languages.JavaScript) == Languages.JavaScript)
             {
                 if (ps.AspNetSupportedExtensions.Contains(fileExt))
@@ -2404,7 +2404,7 @@ namespace TalreLio.Parser.Services
         {
             // The default language set is C# and VB. Through GetParser this also covers ASP.NET
             // pages, but not XAML or stand-alone script files.
-            return GetCompilationUnitFromProjectFile(projectFile, Languages.CSharp | Languages.VBNet);
+            return GetCompilationUnitFromProjectFile(projectFile, Languages.CSharp | Languages.VisualBasic);
         }
 
         public ICompilationUnit GetCompilationUnitFromProjectFile(IProjectFile projectFile, Languages languages)

@@ -312,7 +312,7 @@ namespace TalreLio.Refactoring.Commands
           // The && and || operators give C++ the condition "at the start of a method" and C# the
           // condition "not on a closing brace and newline insertion allowed". Any other language
           // never gets the extra line break.
-          if (_projectFile.Project.Language == ProjectLanguage.CPP &&
+          if (_projectFile.Project.Language == ProjectLanguage.CPlusPlus &&
             DTEHelper.IsStartOfMethodEditPoint(ep) ||
             _projectFile.Project.Language == ProjectLanguage.CSharp &&
             (!DTEHelper.IsClosingBraceEditPoint(ep) &&

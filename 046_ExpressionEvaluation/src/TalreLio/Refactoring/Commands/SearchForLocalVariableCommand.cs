@@ -75,7 +75,7 @@ namespace TalreLio.Refactoring.Commands
 			// Searching for additional statements for
 			// VB.NET language.
 			IStatement declaration;
-			if (currentStatement.Member.ProjectFile.Project.Language == ProjectLanguage.VBNet)
+			if (currentStatement.Member.ProjectFile.Project.Language == ProjectLanguage.VisualBasic)
 			{
 				// When searching for variables declared inside a Using block
 				// Dim a as New [class] ... _
@@ -87,7 +87,7 @@ namespace TalreLio.Refactoring.Commands
 				// In VB.NET, when the declaration is the first statement inside a Using or With
 				// block, the block's own expressions can also refer to the variable, so they are
 				// scanned too.
-				if (currentStatement.StatementType == StatementType.Declaration &&
+				if (currentStatement.StatementType == StatementType.VariableDeclaration &&
 					declaration != null)
 				{
 					if (declaration.StatementType == StatementType.Using ||
@@ -105,7 +105,7 @@ namespace TalreLio.Refactoring.Commands
 					return;
 				}
 
-				if (currentStatement.StatementType == StatementType.StatementGroup &&
+				if (currentStatement.StatementType == StatementType.Block &&
 					declaration != null)
 				{
 					PopulateIdentifiersFromExpressions(declaration.Expressions);
@@ -115,7 +115,7 @@ namespace TalreLio.Refactoring.Commands
 			{
 				// For other languages, a statement group with no expressions of its own takes its
 				// expressions from the parent statement.
-				if (currentStatement.StatementType == StatementType.StatementGroup)
+				if (currentStatement.StatementType == StatementType.Block)
 				{
 					if (currentStatement.Expressions != null)
 					{

@@ -843,7 +843,7 @@ namespace TalreLio.Refactoring.Resolvers
 
 						// Visual Basic has a real Global namespace, so the name is also tried
 						// below it there. Other languages skip this step.
-						if (compilationUnit.Project.Language == ProjectLanguage.VB)  // Important
+						if (compilationUnit.Project.Language == ProjectLanguage.VisualBasic)  // Important
 						{
 							// The Global namespace is a valid namespace in VB.NET but has no special meaning in C#
 

@@ -126,7 +126,7 @@ namespace TalreLio.Core.Project
                     }
                     break;
                 case prjReferenceType.prjReferenceTypeActiveX:
-                    _type = ReferenceType.COMReference;
+                    _type = ReferenceType.Com;
                     break;
                 default:
                     break;
@@ -217,7 +217,7 @@ namespace TalreLio.Core.Project
             }
             else if (_guid != null && _guid.Length > 0)
             {
-                _type = ReferenceType.COMReference;
+                _type = ReferenceType.Com;
                 _refPath = this.ResolveCOMReferencePath();
                 _version = this.GetVersionFromRefPath(_refPath);
             }
@@ -343,7 +343,7 @@ namespace TalreLio.Core.Project
             }
             else if (_guid != null && _guid.Length > 0)
             {
-                _type = ReferenceType.COMReference;
+                _type = ReferenceType.Com;
                 _refPath = this.ResolveCOMReferencePath();
                 _version = this.GetVersionFromRefPath(_refPath);
             }
@@ -1030,7 +1030,7 @@ namespace TalreLio.Core.Project
                     && _versionMinor != null && _versionMinor.Length > 0
                     && _lcid != null && _lcid.Length > 0)
                 {
-                    _type = ReferenceType.COMReference;
+                    _type = ReferenceType.Com;
                     this._refPath = ResolveCOMReferencePath();
                     if (File.Exists(_refPath))
                     {

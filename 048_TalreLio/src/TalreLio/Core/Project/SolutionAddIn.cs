@@ -78,7 +78,7 @@ namespace TalreLio.Core.Project
 					IProject newProject = this.CreateIProjectFromSolutionProject(projectName, project);
 					if (newProject != null) {
 						if (newProject.Language == ProjectLanguage.CSharp || 
-							newProject.Language == ProjectLanguage.VB) {
+							newProject.Language == ProjectLanguage.VisualBasic) {
 							
 							// The first project added sets the solution name, location and root
 							// path only if they are still empty, so a loose project without a
@@ -105,7 +105,7 @@ namespace TalreLio.Core.Project
 					IProject newProject = this.CreateIProjectFromSolutionProject(projectName, project);
 					if (newProject != null) {
 						if (newProject.Language == ProjectLanguage.CSharp || 
-							newProject.Language == ProjectLanguage.VB) {
+							newProject.Language == ProjectLanguage.VisualBasic) {
 							
 							if (_projects.Count == 0) {
 								if (_name == null || _name.Length == 0) {
@@ -127,7 +127,7 @@ namespace TalreLio.Core.Project
 					IProject newProject = this.CreateIProjectFromSolutionProject(projectName, project);
 					if (newProject != null) {
 						if (newProject.Language == ProjectLanguage.CSharp || 
-							newProject.Language == ProjectLanguage.VB) {
+							newProject.Language == ProjectLanguage.VisualBasic) {
 							
 							if (_projects.Count == 0) {
 								if (_name == null || _name.Length == 0) {

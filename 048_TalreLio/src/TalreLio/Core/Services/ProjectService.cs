@@ -1936,7 +1936,7 @@ namespace TalreLio.Core.Services
         private void InternalParseSolution()
         {
             IThreadService threadService = (IThreadService)ServiceManager.Services.GetService(typeof(IThreadService));
-            threadService.RunSolutionLoadThread(_openSolution, TalreLio.CodeObjectModel.Reflection.Languages.CSharp | TalreLio.CodeObjectModel.Reflection.Languages.VBNet | TalreLio.CodeObjectModel.Reflection.Languages.Cpp);
+            threadService.RunSolutionLoadThread(_openSolution, TalreLio.CodeObjectModel.Reflection.Languages.CSharp | TalreLio.CodeObjectModel.Reflection.Languages.VisualBasic | TalreLio.CodeObjectModel.Reflection.Languages.Cpp);
         }
 
         private void InternalTerminateThreads()

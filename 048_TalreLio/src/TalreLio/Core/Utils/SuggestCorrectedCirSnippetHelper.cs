@@ -1707,7 +1707,7 @@ namespace TalreLio.Core.Utils
                                 if (lvStatement.Member.ProjectFile.Project != null)
                                 {
                                     // only Visual Basic
-                                    if (lvStatement.Member.ProjectFile.Project.Language == ProjectLanguage.Basic)
+                                    if (lvStatement.Member.ProjectFile.Project.Language == ProjectLanguage.VisualBasic)
                                     {
                                         isBasicProject = true;
 

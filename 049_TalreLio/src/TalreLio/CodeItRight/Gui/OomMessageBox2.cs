@@ -131,10 +131,10 @@ namespace TalreLio.CodeItRight.Gui
                 TalreLio.Core.Services.ServiceManager.Services.GetService(typeof (TalreLio.CodeObjectModel.Reflection.IParserService));
 
             // Only Performance is switched. Any other current setting is left unchanged.
-            if (parserService.Optimization == TalreLio.CodeObjectModel.Reflection.OptimizeFor.Performance)
+            if (parserService.Optimization == TalreLio.CodeObjectModel.Reflection.OptimizeFor.Speed)
             {
                 // Change optimization to lower memory use.
-                parserService.Optimization = TalreLio.CodeObjectModel.Reflection.OptimizeFor.MemoryUse;
+                parserService.Optimization = TalreLio.CodeObjectModel.Reflection.OptimizeFor.Memory;
             }
         }
 

@@ -165,7 +165,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             {
                 if (_checkedStatements.Count > 0)
                 {
-                    StatementType _statementType = StatementType.Unknown;
+                    StatementType _statementType = StatementType.None;
                     // Any other keyword stays Unknown and is still passed to the search.
                     switch (statementType)
                     {

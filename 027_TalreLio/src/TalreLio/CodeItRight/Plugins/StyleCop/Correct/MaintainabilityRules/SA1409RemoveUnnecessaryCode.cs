@@ -214,22 +214,22 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                 if (statements.Count > 0)
                 {
                     // Get the statement type
-                    StatementType type = StatementType.UnKnownObject;
+                    StatementType type = StatementType.None;
                     // Only finally, unsafe, try and catch are mapped. Any other keyword stays
                     // UnKnownObject and matches only statements of that type.
                     switch (statementType)
                     {
                         case "finally":
-                            type = StatementType.FinallyStatement;
+                            type = StatementType.Finally;
                             break;
                         case "unsafe":
-                            type = StatementType.UnsafeStatement;
+                            type = StatementType.Unsafe;
                             break;
                         case "try":
-                            type = StatementType.TryStatement;
+                            type = StatementType.Try;
                             break;
                         case "catch":
-                            type = StatementType.CatchStatement;
+                            type = StatementType.Catch;
                             break;
                     }
                     // Get the statement

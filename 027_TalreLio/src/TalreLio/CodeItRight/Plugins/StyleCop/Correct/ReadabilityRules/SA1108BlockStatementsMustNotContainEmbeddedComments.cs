@@ -261,9 +261,9 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                     // several lines.
                     while (true)
                     {
-                        if (tempStatement.StatementType == StatementType.ExpressionStatement
+                        if (tempStatement.StatementType == StatementType.Expression
                             && tempStatement.Parent != null
-                            && tempStatement.Parent.StatementType == StatementType.MethodInvocation)
+                            && tempStatement.Parent.StatementType == StatementType.MethodInvoke)
                         {
                             tempStatement = tempStatement.Parent;
                         }
@@ -273,7 +273,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                         {
                             tempStatement = tempStatement.Parent;
                         }
-                        else if (tempStatement.StatementType == StatementType.MethodInvocation)
+                        else if (tempStatement.StatementType == StatementType.MethodInvoke)
                         {
                             // A MethodInvocation with no parent yields null here, and the
                             // following Region access would then throw.
