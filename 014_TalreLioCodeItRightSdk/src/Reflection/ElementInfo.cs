@@ -366,7 +366,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
         bool IElementInfo.IsInScope(RuleScopes scopes)
         {
             // all
-            if (scopes == RuleScopes.Any)
+            if (scopes == RuleScopes.All)
             {
                 return true;
             }

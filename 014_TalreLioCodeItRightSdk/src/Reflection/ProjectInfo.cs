@@ -96,7 +96,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 				IProject project = CodeElementFactory.GetProject(this);
 				if (project != null)
 				{
-					return project.Language;
+					return (ProjectInfoLanguage)project.Language;
 				}
 				return (ProjectInfoLanguage)ProjectLanguage.Unknown;
 			}
@@ -109,7 +109,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 				IProject project = CodeElementFactory.GetProject(this);
 				if (project != null)
 				{
-					return project.OutputType;
+					return (OutputTypeInfo)project.OutputType;
 				}
 				return (OutputTypeInfo)ProjectOutputType.Other;
 			}

@@ -750,32 +750,31 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			// When the new modifier includes any restricted access flag, every existing access
 			// flag is cleared before the new one is ORed in. A public modifier, for example, is
 			// simply added to whatever is already set.
-			if (((accessibilityModifier & MemberInfoModifiers.AccessPrivate) == MemberInfoModifiers.AccessPrivate) ||
-				((accessibilityModifier & MemberInfoModifiers.AccessProtected) == MemberInfoModifiers.AccessProtected) ||
-				((accessibilityModifier & MemberInfoModifiers.AccessProtectedAndInternal) == MemberInfoModifiers.AccessProtectedAndInternal) ||
-				((accessibilityModifier & MemberInfoModifiers.AccessProtectedOrInternal) == MemberInfoModifiers.AccessProtectedOrInternal) ||
-				((accessibilityModifier & MemberInfoModifiers.AccessInternal) == MemberInfoModifiers.AccessInternal))
+			if (((accessibilityModifier & MemberInfoModifiers.Private) == MemberInfoModifiers.Private) ||
+				((accessibilityModifier & MemberInfoModifiers.Protected) == MemberInfoModifiers.Protected) ||
+				((accessibilityModifier & MemberInfoModifiers.ProtectedAndInternal) == MemberInfoModifiers.ProtectedAndInternal) ||
+				((accessibilityModifier & MemberInfoModifiers.ProtectedInternal) == MemberInfoModifiers.ProtectedInternal) ||
+				((accessibilityModifier & MemberInfoModifiers.Internal) == MemberInfoModifiers.Internal))
 			{
 				// Each flag is tested before the XOR, so the XOR only ever clears a bit that is
 				// set. An unconditional XOR would turn a cleared bit on.
-				if ((modifiers & MemberInfoModifiers.AccessPrivate) == MemberInfoModifiers.AccessPrivate)
+				if ((modifiers & MemberInfoModifiers.Private) == MemberInfoModifiers.Private)
 				{
-					modifiers ^= MemberInfoModifiers.AccessPrivate;
+					modifiers ^= MemberInfoModifiers.Private;
 				}
-				if ((modifiers & MemberInfoModifiers.AccessProtected) == MemberInfoModifiers.AccessProtected)
+				if ((modifiers & MemberInfoModifiers.Protected) == MemberInfoModifiers.Protected)
 				{
-					modifiers ^= MemberInfoModifiers.AccessProtected;
+					modifiers ^= MemberInfoModifiers.Protected;
 				}
-				if ((modifiers & MemberInfoModifiers.AccessProtectedAndInternal) == MemberInfoModifiers.AccessProtectedAndInternal)
+				if ((modifiers & MemberInfoModifiers.ProtectedAndInternal) == MemberInfoModifiers.ProtectedAndInternal)
 				{
-					modifiers ^= MemberInfoModifiers.AccessProtectedAndInternal;
+					modifiers ^= MemberInfoModifiers.ProtectedAndInternal;
 				}
-				// There is no separate clear for AccessProtectedOrInternal. If its bits overlap
-				// the protected and internal flags, it is cleared through those; if not, an
-				// existing value of it survives.
-				if ((modifiers & MemberInfoModifiers.AccessInternal) == MemberInfoModifiers.AccessInternal)
+				// There is no separate clear for ProtectedInternal: its bits are the
+				// protected and internal flags, so it is cleared through those.
+				if ((modifiers & MemberInfoModifiers.Internal) == MemberInfoModifiers.Internal)
 				{
-					modifiers ^= MemberInfoModifiers.AccessInternal;
+					modifiers ^= MemberInfoModifiers.Internal;
 				}
 			}
 

@@ -53,7 +53,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			}
 			else
 			{
-				if (projectLanguage.Equals(ProjectInfoLanguage.VB))
+				if (projectLanguage.Equals(ProjectInfoLanguage.VBNet))
 				{
 					return FindFinalizeMethod(typeInfo);
 				}

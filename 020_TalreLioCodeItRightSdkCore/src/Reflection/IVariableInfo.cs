@@ -1,0 +1,11 @@
+using System;
+using System.Collections;
+using TalreLio.CodeObjectModel.Reflection;
+
+namespace TalreLio.CodeItRight.Sdk.Core.Reflection
+{
+    public interface IVariableInfo : ILocalVariableInfo, ICodeElementInfo, IElementInfo, IComparable
+    {
+
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace TalreLio.CodeItRight.Sdk.Core.Reflection
+{
+    /// <summary>
+    /// The output type of a project. Values follow the code object model's ProjectOutputType,
+    /// which ProjectInfo casts to this type.
+    /// </summary>
+    public enum OutputTypeInfo
+    {
+        Exe = 0,
+        Library = 1,
+        Other = 2
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace TalreLio.CodeItRight.Sdk.Core.Rules {
+  /// <summary>
+  /// How serious a violation is. A higher value is more severe: the analysis keeps the highest
+  /// severity and the severity threshold filters out lower values. Profiles and reports store the
+  /// name; the Element attribute gives the displayed text and colour.
+  /// </summary>
+  public enum SeverityLevel {
+    [Element("None", "Black")]
+    None = 0,
+    [Element("Information", "Blue")]
+    Information = 1,
+    [Element("Warning", "Olive")]
+    Warning = 2,
+    [Element("Critical Warning", "DarkOrange")]
+    CriticalWarning = 3,
+    [Element("Error", "Red")]
+    Error = 4,
+    [Element("Critical Error", "DarkRed")]
+    CriticalError = 5
+  }
+}
