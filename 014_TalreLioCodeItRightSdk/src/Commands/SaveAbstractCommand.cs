@@ -5,7 +5,6 @@ using EnvDTE80;
 using TalreLio.Core.Utils;
 using TalreLio.Core.Services;
 using TalreLio.Core.Commands;
-using TalreLio.CodeItRight.Core;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeObjectModel.Project;

@@ -1,8 +1,5 @@
 using EnvDTE;
 
-using TalreLio.Misc;
-using TalreLio.Options;
-using TalreLio.Globals;
 using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel.Reflection;
 

@@ -1,9 +1,6 @@
 using System;
 using EnvDTE;
 
-using TalreLio.Misc;
-using TalreLio.Options;
-using TalreLio.Globals;
 using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel.Reflection;
 

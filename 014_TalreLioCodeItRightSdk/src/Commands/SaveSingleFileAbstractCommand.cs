@@ -1,5 +1,4 @@
 using TalreLio.Core.Utils;  
-using TalreLio.CodeItRight.Core;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeObjectModel.Reflection;

@@ -3,7 +3,6 @@ using System.Text;
 
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
-using TalreLio.CodeItRight.Sdk.Core.Operations;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 
 using TalreLio.Core.Services;

@@ -48,7 +48,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 			}
 
 			_projectFile = projectFileInfo;
-			_modifiers = member.Modifiers;
+			_modifiers = (MemberInfoModifiers)member.Modifiers;
 			
 			// A return type that cannot be resolved is logged rather than thrown, so the snapshot
 			// is still created with a null return type.

@@ -14,7 +14,6 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 
     using TalreLio.Core.ExceptionHandling;
 
-    using Modifiers = CodeItRight.Core.Reflection.Modifiers;
 
     /// <summary>
     /// Snapshot of a method; parameters and constructor/destructor flags are captured at
@@ -40,7 +39,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 
         bool IMethodInfo.IsAsync
         {
-            get { return (Modifiers & CodeObjectModel.Reflection.MemberModifiers.Async) == CodeObjectModel.Reflection.MemberModifiers.Async; }
+            get { return (Modifiers & MemberInfoModifiers.Async) == MemberInfoModifiers.Async; }
         }
 
         public override string DisplayName

@@ -2,8 +2,6 @@ using System;
 using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.CodeItRight.Core;
-using TalreLio.CodeItRight.Core.Logging;
 using TalreLio.CodeItRight.Sdk.Commands;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;

@@ -3,14 +3,11 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Runtime.Serialization;
 using TalreLio.Core.Services;
-using TalreLio.CodeItRight.Core;
-using TalreLio.CodeItRight.Core.Logging;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeObjectModel.CodeDom;
-using TalreLio.NRefactory.Ast;
 using TalreLio.CodeItRight.Sdk.Commands;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 
@@ -249,7 +246,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
         {
             get
             {
-                return _modifiers;
+                return (MemberInfoModifiers)_modifiers;
             }
         }
 

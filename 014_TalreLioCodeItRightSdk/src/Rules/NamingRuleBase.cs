@@ -9,7 +9,6 @@ using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeItRight.Sdk.Core; 
-using TalreLio.CodeItRight.Core;
 using TalreLio.Core.Services;
 
 namespace TalreLio.CodeItRight.Sdk.Rules

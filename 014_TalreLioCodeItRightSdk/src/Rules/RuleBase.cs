@@ -1,6 +1,5 @@
 using System;
 
-using TalreLio.CodeItRight.Core;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;

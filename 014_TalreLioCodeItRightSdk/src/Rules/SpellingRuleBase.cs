@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using NetSpell.SpellChecker;
 using TalreLio.Core.Utils;
-using TalreLio.CodeItRight.Core;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Rules;

@@ -6,11 +6,9 @@ using System.Xml;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Sdk.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.CodeIssueProviders;
 using TalreLio.Core.Services;
 
 using TalreLio.CodeItRight.Sdk.Commands;
-using TalreLio.CodeItRight.Sdk.Xml;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.T4;
 

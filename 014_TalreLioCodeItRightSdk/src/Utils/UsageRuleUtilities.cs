@@ -2,18 +2,11 @@ using System;
 using System.Collections;
 using System.ComponentModel.Design;
 
-using TalreLio.CodeItRight.Core.CodeEditor;
-using TalreLio.CodeItRight.Core.Options;
-using TalreLio.CodeItRight.Core.Reflection;
-using TalreLio.CodeItRight.Core.Reflection.Save;
-using TalreLio.CodeItRight.Core.RuleResources;
-using TalreLio.CodeItRight.Core.VisualStudio;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using CoreReflection = TalreLio.CodeItRight.Sdk.Core.Reflection;
 using CoreUtils = TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.CodeItRight.Extensibility;
 
 namespace TalreLio.CodeItRight.Sdk.Utils
 {

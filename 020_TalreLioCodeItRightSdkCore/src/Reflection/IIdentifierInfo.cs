@@ -7,7 +7,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
     /// <summary>
     /// An identifier usage, with its definition and parent as untyped objects.
     /// </summary>
-    public interface IIdentifierInfo
+    public interface IIdentifierInfo : IComparable
     {
         IdentifierType Type { get; }
         string Name { get; }

@@ -4,7 +4,7 @@ using TalreLio.CodeObjectModel.Reflection;
 
 namespace TalreLio.CodeItRight.Sdk.Core.Reflection
 {
-    public interface IRegionInfo
+    public interface IRegionInfo : ICloneable, IComparable
     {
         int StartLine { get; set; }
         int StartColumn { get; set; }

@@ -25,6 +25,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
         Extern = 0x1000,
         Overloads = 0x2000,
         ProtectedAndInternal = 0x4000,
+        Async = 0x8000,
         ProtectedInternal = Protected | Internal
     }
 }

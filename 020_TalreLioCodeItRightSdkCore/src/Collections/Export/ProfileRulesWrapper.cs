@@ -3,9 +3,6 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections.Export
    using System;
    using System.Xml.Serialization;
    using EnvDTE;
-   using TalreLio.CodeItRight.CodeObjectModel;
-   using TalreLio.CodeItRight.Core;
-   using TalreLio.CodeItRight.Refactoring;
    /// <summary>
    /// Root type for an exported profile. XmlSerializer needs the public parameterless constructor,
    /// and it writes every public field.

@@ -1,7 +1,6 @@
 namespace TalreLio.CodeItRight.Sdk.Core.Collections.Export
 {
    using System.Xml.Serialization;
-   using TalreLio.CodeItRight.Core;
    [System.Xml.Serialization.XmlRoot("RuleInstanceProperty")]
    public sealed class RuleInstancePropertyWrapper
    {

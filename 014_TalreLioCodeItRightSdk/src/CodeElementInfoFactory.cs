@@ -1,4 +1,4 @@
-namespace TalreLio.GarvaVel.Sdk
+namespace TalreLio.CodeItRight.Sdk
 {
 	#region Using Directives
 
@@ -7,8 +7,8 @@ namespace TalreLio.GarvaVel.Sdk
 
 	using TalreLio.Core.Services;
 	using TalreLio.CodeObjectModel.Reflection;
-	using TalreLio.GarvaVel.Sdk.Reflection;
-	using TalreLio.GarvaVel.Sdk.Core.Reflection;
+	using TalreLio.CodeItRight.Sdk.Reflection;
+	using TalreLio.CodeItRight.Sdk.Core.Reflection;
 
 	#endregion
 
