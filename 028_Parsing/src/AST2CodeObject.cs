@@ -6,6 +6,8 @@ using System.Linq;
 using System.Text;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Parser.TypeScript.TSObjectModel;
+using CommentBase = CodeParsing.CommentBase;
+using SimpleRegion = CodeParsing.SimpleRegion;
 
 #endregion
 
@@ -16,7 +18,7 @@ namespace Parsing
     /// <summary>
     ///     JsDoc.
     /// </summary>
-    internal sealed class JsDocComment : Comment2
+    internal sealed class JsDocComment : CommentBase
     {
         #region Private Fields
 
@@ -47,10 +49,10 @@ namespace Parsing
             // Only the start offset (pos + 1) and an end offset are filled in, and the line and
             // column slots stay -1. The end offset is based on the normalized summary length, so
             // entities such as "&lt;" make it longer than the raw text. The Text getter compares
-            // StartLine and EndLine of these regions, so the padding depends on what SourceRegion
+            // StartLine and EndLine of these regions, so the padding depends on what SimpleRegion
             // derives from these values.
             m_SummaryRegion =
-                new SourceRegion(-1,
+                new SimpleRegion(-1,
                                  -1,
                                  jsDoc.pos + 1,
                                  -1,
@@ -61,7 +63,7 @@ namespace Parsing
             // The whole-comment region spans pos + 1 to end + 1. The summary region covers only
             // the leading comment text.
             sourceRegion =
-                new SourceRegion(-1,
+                new SimpleRegion(-1,
                                  -1,
                                  jsDoc.pos + 1,
                                  -1,
@@ -129,7 +131,7 @@ namespace Parsing
                                    TagName = tagName,
                                    Name = name,
                                    Comment = comment,
-                                   Region = new SourceRegion(
+                                   Region = new SimpleRegion(
                                        -1,
                                        -1,
                                        tagInfo.pos + 1,

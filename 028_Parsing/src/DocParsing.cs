@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Parser.TypeScript.TSObjectModel;
+using MemoryIdentifier = CodeParsing.MemoryIdentifier;
+using SimpleRegion = CodeParsing.SimpleRegion;
 
 namespace Parsing
 {
@@ -248,22 +250,22 @@ namespace Parsing
                 {
                     if (decoratorCtx.expression != null)
                     {
-                        decoratorDeclarations.Add(new SourceRegion(-1, -1, decoratorCtx.expression.pos + 1, -1, -1, decoratorCtx.end + 1));
+                        decoratorDeclarations.Add(new SimpleRegion(-1, -1, decoratorCtx.expression.pos + 1, -1, -1, decoratorCtx.end + 1));
                     }
                     else
                     {
-                        decoratorDeclarations.Add(new SourceRegion(-1, -1, decoratorCtx.pos + 1, -1, -1, decoratorCtx.end + 1));
+                        decoratorDeclarations.Add(new SimpleRegion(-1, -1, decoratorCtx.pos + 1, -1, -1, decoratorCtx.end + 1));
                     }
                 }
             }
 
             // The whole declaration range uses the same +1 shift on pos and end, stored in the
-            // third and sixth SourceRegion slots. The other slots are -1.
-            regionValue = new SourceRegion(-1, -1, ctx.pos + 1, -1, -1, ctx.end + 1);
+            // third and sixth SimpleRegion slots. The other slots are -1.
+            regionValue = new SimpleRegion(-1, -1, ctx.pos + 1, -1, -1, ctx.end + 1);
             // The identifier range comes from ctx.name with the same +1 shift, so ctx.name must be
             // non-null here.
-            DeclarationIdentifier = new NamedIdentifier(declaredName,
-                                                   new SourceRegion(-1, -1, ctx.name.pos + 1, -1, -1, ctx.name.end + 1),
+            DeclarationIdentifier = new MemoryIdentifier(declaredName,
+                                                   new SimpleRegion(-1, -1, ctx.name.pos + 1, -1, -1, ctx.name.end + 1),
                                                    this,
                                                    IdentifierType.Value);
 
@@ -335,13 +337,12 @@ namespace Parsing
         }
 
         /// <summary>
-        /// Sets only the name and the range. The range uses unshifted pos and end, placed in the
-        /// first and fourth SourceRegion slots, unlike the +1 layout used by LoadFromStatement.
+        /// Sets only the name and the range, in the same +1 offset layout as LoadFromStatement.
         /// </summary>
         public void LoadFromTypeParameter(TypeParameter ctx)
         {
             declaredName = ctx.name?.escapedText ?? ctx.name?.text;
-            regionValue = new SourceRegion(ctx.pos, -1, -1, ctx.end, -1, -1);
+            regionValue = new SimpleRegion(-1, -1, ctx.pos + 1, -1, -1, ctx.end + 1);
         }
     }
 }

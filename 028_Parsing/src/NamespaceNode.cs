@@ -2,6 +2,7 @@ using System.Linq;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Parser.TypeScript.TSObjectModel;
 using System.Xml.Serialization;
+using SimpleRegion = CodeParsing.SimpleRegion;
 
 namespace Parsing
 {
@@ -157,7 +158,7 @@ namespace Parsing
             }
             // Only the start and end offsets are known from the statement; the -1 values mark line
             // and column as not given.
-            this.region = new SourceRegion(n.pos, -1, -1, n.end, -1, -1);
+            this.region = new SimpleRegion(-1, -1, n.pos + 1, -1, -1, n.end + 1);
             if (n.body != null && n.body.statements != null)
             {
                 // Child statements are built with this node as their scope, so the name and full

@@ -1,4 +1,4 @@
-namespace Parsing
+namespace CodeParsing
 {
     /// <summary>
     /// Immutable after construction: fields are assigned only in the constructor and exposed

@@ -6,14 +6,14 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
 using TalreLio.Core.Services;
 
-namespace Parsing
+namespace CodeParsing
 {
-	#region ReflectedClass
+	#region DatabaseRecord
 
 	/// <summary>
 	/// Represents a class.
 	/// </summary>
-	internal class ReflectedClass : ReflectedClass2, ISystemClass, IClassInterface
+	internal class DatabaseRecord : ClassModelBase, ISystemClass, IClassInterface
 	{
 		#region Fields
 
@@ -37,7 +37,7 @@ namespace Parsing
 		/// <summary>
 		/// Initializes an empty instance.
 		/// </summary>
-		public ReflectedClass()
+		public DatabaseRecord()
 		{
 		}
 
@@ -46,7 +46,7 @@ namespace Parsing
 		/// </summary>
 		/// <param name="type">The type for which to create an instance.</param>
 		/// <param name="innerClassCollection">The class collection in which to add all inner classes.</param>
-		public ReflectedClass(Type type, ClassListDictionary innerClassCollection)
+		public DatabaseRecord(Type type, ClassListDictionary innerClassCollection)
 		{
 			c_bindingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 			if(type == null)
@@ -60,8 +60,8 @@ namespace Parsing
 			string typeName = type.FullName.Replace('+', '.');
 			FullyQualifiedName = typeName;
 
-			ITypeDeclaration c = new TypeDeclaration2(null, this);
-			c.NamespaceDeclaration = new SystemTypeResolver(type.Namespace);
+			ITypeDeclaration c = new TypeDeclarationModel(null, this);
+			c.NamespaceDeclaration = new TypeResolver(type.Namespace);
 
 			isGenericDefinition = type.IsGenericTypeDefinition;
 
@@ -75,7 +75,7 @@ namespace Parsing
 				// The signature of Invoke is the delegate's own signature, so it is the single
 				// method that describes a delegate.
 				MethodInfo mi = type.GetMethod("Invoke");
-				IMethod m = new ReflectedMethod(this, mi);
+				IMethod m = new MethodAdapter(this, mi);
 				Methods.Add(m);
 			}
 			else if ( type.IsEnum)
@@ -99,7 +99,7 @@ namespace Parsing
 			{}
 			if (attrs != null && attrs.Length > 0)
 			{
-				int r = Attributes.Add(new AttributeSectionReader(attrs));
+				int r = Attributes.Add(new AttributeCollection2(attrs));
 				// Only plain classes are checked, because a module is always a class.
 				if (classKind == ClassType.Class)
 				{
@@ -125,11 +125,11 @@ namespace Parsing
 				if (Attributes.Count == 0) // build a new attribute section
 				{
 					object[] attrsSerializable = new object[] {typeof (SerializableAttribute)};
-					int r = Attributes.Add(new AttributeSectionReader(attrsSerializable));
+					int r = Attributes.Add(new AttributeCollection2(attrsSerializable));
 				}
 				else // add the attribute to the existing list
 				{
-					IAttribute attrSerializable = new Attribute(typeof (SerializableAttribute));
+					IAttribute attrSerializable = new AttributeWrapper(typeof (SerializableAttribute));
 					// When custom attributes exist, exactly one section was added above, so the
 					// last section is that one and Serializable joins it.
 					Attributes[Attributes.Count - 1].Attributes.Add(attrSerializable);
@@ -184,7 +184,7 @@ namespace Parsing
 			{
 				// Base types are kept by full name only. System.Object and interfaces have no
 				// BaseType and add nothing here.
-				baseTypeList.Add(new ParsedReturnType(type.BaseType.FullName));
+				baseTypeList.Add(new ReturnTypeParser(type.BaseType.FullName));
 			}
 
 			// Delegates keep only the Invoke method recorded above; their base types other than
@@ -209,7 +209,7 @@ namespace Parsing
 					for (int i = 0; i < implementsArray.Length; ++i)
 					{
 						Type implementsType = implementsArray[i];
-						baseTypeList.Add(new ParsedReturnType(implementsType.FullName));
+						baseTypeList.Add(new ReturnTypeParser(implementsType.FullName));
 					}
 				}
 
@@ -240,7 +240,7 @@ namespace Parsing
 									// The recursive call builds the nested type's own members and
 									// nested types. The result is registered both under this class
 									// and in the shared flat collection.
-									var nested = new ReflectedClass(nestedType, innerClassCollection);
+									var nested = new DatabaseRecord(nestedType, innerClassCollection);
 									InnerClasses.Add(nested);
 									innerClassCollection.Add(nested);
 								}
@@ -307,7 +307,7 @@ namespace Parsing
 						// property is then treated as plain.
 						if (parameters == null || parameters.Length == 0)
 						{
-							IProperty propertyInterface = new Property(this, prop);
+							IProperty propertyInterface = new PropertyModel(this, prop);
 							if (propertyInterface.IsInternal == false)
 							{
 								if (propertyInterface.IsPrivate == false)
@@ -367,7 +367,7 @@ namespace Parsing
 						// are skipped. Accessors already appear through their property or event.
 						if (method.IsSpecialName == false)
 						{
-							IMethod methodInterface = new ReflectedMethod(this, method);
+							IMethod methodInterface = new MethodAdapter(this, method);
 							if (methodInterface.IsInternal == false)
 							{
 								if (methodInterface.IsPrivate == false)
@@ -398,7 +398,7 @@ namespace Parsing
 					for (int i = 0; i < constructos.Length; ++i)
 					{
 						ConstructorInfo constructor = constructos[i];
-						IMethod methodInterface = new ReflectedMethod(this, constructor);
+						IMethod methodInterface = new MethodAdapter(this, constructor);
 						if (methodInterface.IsInternal == false)
 						{
 							if (methodInterface.IsPrivate == false)
@@ -452,7 +452,7 @@ namespace Parsing
 		/// </summary>
 		/// <param name="parent">The parent node in the tree hierarchy.</param>
 		/// <param name="reader">The binary stream from which to construct the instance.</param>
-		public ReflectedClass(IType parent, BinaryReader reader)
+		public DatabaseRecord(IType parent, BinaryReader reader)
 		{
 			c_bindingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 			// With a null reader the instance stays empty, like the parameterless constructor.
@@ -461,8 +461,8 @@ namespace Parsing
 
 			string ns = reader.ReadString();
 			// declaration:
-			ITypeDeclaration c = new TypeDeclaration2(null, this);
-			c.NamespaceDeclaration = new SystemTypeResolver(ns);
+			ITypeDeclaration c = new TypeDeclarationModel(null, this);
+			c.NamespaceDeclaration = new TypeResolver(ns);
 			declarations.Add(c);
 
 			// fullyQualifiedName:
@@ -483,14 +483,14 @@ namespace Parsing
 			// items, so any reordering on either side shifts every later read.
 			for (uint i = 0; i < counter; ++i)
 			{
-				Attributes.Add(new AttributeSectionReader(reader));
+				Attributes.Add(new AttributeCollection2(reader));
 			}
 
 			// BaseTypes:
 			counter = reader.ReadUInt32();
 			for (uint i = 0; i < counter; ++i)
 			{
-				baseTypeList.Add(new MemberBody(reader));
+				baseTypeList.Add(new TypeReference2(reader));
 			}
 
 			// innerClasses:
@@ -500,7 +500,7 @@ namespace Parsing
 				// Nested classes are stored inline and read recursively, each with this instance
 				// as parent, so a nested record's whole body comes before the next list of the
 				// outer class.
-				InnerClasses.Add(new ReflectedClass(this, reader));
+				InnerClasses.Add(new DatabaseRecord(this, reader));
 			}
 
 			// TypeParameters:
@@ -523,7 +523,7 @@ namespace Parsing
 			counter = reader.ReadUInt32();
 			for (uint i = 0; i < counter; ++i)
 			{
-				IProperty propertiy = new Property(this, reader);
+				IProperty propertiy = new PropertyModel(this, reader);
 				Properties.Add(propertiy);
 				innerMembersStore.Add(propertiy);
 			}
@@ -532,7 +532,7 @@ namespace Parsing
 			counter = reader.ReadUInt32();
 			for (uint i = 0; i < counter; ++i)
 			{
-				IMethod method = new ReflectedMethod(this, reader);
+				IMethod method = new MethodAdapter(this, reader);
 				Methods.Add(method);
 				innerMembersStore.Add(method);
 			}
@@ -560,7 +560,7 @@ namespace Parsing
 		/// Initializes an instance from a <see cref="Type"/> object without reflecting its members.
 		/// </summary>
 		/// <param name="type">The type for which to create an instance.</param>
-		public ReflectedClass(Type type)
+		public DatabaseRecord(Type type)
 		{
 			c_bindingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 			ServiceManager.Services.GetService(typeof(IParserService));
@@ -570,8 +570,8 @@ namespace Parsing
 			// fullyQualifiedName:
 			FullyQualifiedName = TypeNameHelper.GetTypeName(type);
 
-			ITypeDeclaration c = new TypeDeclaration2(null, this);
-			c.NamespaceDeclaration = new SystemTypeResolver(type.Namespace);
+			ITypeDeclaration c = new TypeDeclarationModel(null, this);
+			c.NamespaceDeclaration = new TypeResolver(type.Namespace);
 
 			isGenericDefinition = type.IsGenericTypeDefinition;
 
@@ -583,7 +583,7 @@ namespace Parsing
 			{
 				classKind = ClassType.Delegate;
 				MethodInfo mi = type.GetMethod("Invoke");
-				IMethod m = new ReflectedMethod(this, mi);
+				IMethod m = new MethodAdapter(this, mi);
 				Methods.Add(m);
 				innerMembersStore.Add(m);
 			}
@@ -606,7 +606,7 @@ namespace Parsing
 			{}
 			if (attrs != null && attrs.Length > 0)
 			{
-				int r = Attributes.Add(new AttributeSectionReader(attrs));
+				int r = Attributes.Add(new AttributeCollection2(attrs));
 				if (classKind == ClassType.Class)
 				{
 					int count = attrs.Length;
@@ -627,11 +627,11 @@ namespace Parsing
 				if (Attributes.Count == 0) // build a new attribute section
 				{
 					object[] attrsSerializable = new object[] {typeof (SerializableAttribute)};
-					int r = Attributes.Add(new AttributeSectionReader(attrsSerializable));
+					int r = Attributes.Add(new AttributeCollection2(attrsSerializable));
 				}
 				else // add the attribute to the existing list
 				{
-					IAttribute attrSerializable = new Attribute(typeof (SerializableAttribute));
+					IAttribute attrSerializable = new AttributeWrapper(typeof (SerializableAttribute));
 					Attributes[Attributes.Count - 1].Attributes.Add(attrSerializable);
 				}
 			}
@@ -712,7 +712,7 @@ namespace Parsing
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((AttributeSectionReader) Attributes[i]).WriteToDatabase(writer);
+				((AttributeCollection2) Attributes[i]).WriteToDatabase(writer);
 			}
 
 			// BaseTypes:
@@ -730,7 +730,7 @@ namespace Parsing
 			// of each class.
 			for (int i = 0; i < counter; ++i)
 			{
-				((ReflectedClass) InnerClasses[i]).WriteToDatabase(writer);
+				((DatabaseRecord) InnerClasses[i]).WriteToDatabase(writer);
 			}
 
 			// Fields:
@@ -754,7 +754,7 @@ namespace Parsing
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((ReflectedMethod) Methods[i]).Serialize2(writer);
+				((MethodAdapter) Methods[i]).Serialize2(writer);
 			}
 
 			// Events:

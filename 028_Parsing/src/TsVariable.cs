@@ -6,6 +6,8 @@ using TalreLio.CodeObjectModel.Reflection;
 
 using Parser = TalreLio.Parser.TypeScript;
 using TSObjectModel = TalreLio.Parser.TypeScript.TSObjectModel;
+using MemoryIdentifier = CodeParsing.MemoryIdentifier;
+using SimpleRegion = CodeParsing.SimpleRegion;
 
 namespace Parsing
 {
@@ -319,8 +321,8 @@ namespace Parsing
 			name = declarator.name != null ? (declarator.name.escapedText ?? declarator.name.text) : null;
 			// Both the start and end parser offsets are shifted by one in the same way. The
 			// declaration identifier's region on the next line follows the same rule.
-			region = new SourceRegion(-1, -1, declarator.pos + 1, -1, -1, declarator.end + 1);
-			DeclarationIdentifier = new NamedIdentifier(name, new SourceRegion(-1, -1, declarator.name.pos + 1, -1, -1, declarator.name.end + 1), this, IdentifierType.Variable);
+			region = new SimpleRegion(-1, -1, declarator.pos + 1, -1, -1, declarator.end + 1);
+			DeclarationIdentifier = new MemoryIdentifier(name, new SimpleRegion(-1, -1, declarator.name.pos + 1, -1, -1, declarator.name.end + 1), this, IdentifierType.Variable);
 			if (declarator.type != null)
 			{
 				returnType = new ReturnTypeInfo(declarator.type);

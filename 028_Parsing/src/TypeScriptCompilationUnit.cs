@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Parser.TypeScript.TSObjectModel;
+using ParserBase = CodeParsing.ParserBase;
 
 namespace Parsing {
     internal sealed class TypeScriptCompilationUnit : ParserBase, ITypeScriptCompilationUnit, ICompilationUnit, ICompilationUnitBase {

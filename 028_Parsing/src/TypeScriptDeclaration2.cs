@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Parser.TypeScript;
 using TalreLio.Parser.TypeScript.TSObjectModel;
+using MemoryIdentifier = CodeParsing.MemoryIdentifier;
+using SimpleRegion = CodeParsing.SimpleRegion;
 
 namespace Parsing
 {
@@ -138,11 +140,11 @@ namespace Parsing
                     // When the decorator has an expression its region starts at the expression,
                     // otherwise at the decorator node itself; both end at the node end.
                     if (node.expression != null)
-                        decorators.Add(new SourceRegion(-1, -1,
+                        decorators.Add(new SimpleRegion(-1, -1,
                                                                 node.expression.pos + 1, -1, -1,
                                                                 node.end + 1));
                     else
-                        decorators.Add(new SourceRegion(-1, -1,
+                        decorators.Add(new SimpleRegion(-1, -1,
                                                                 node.pos + 1, -1, -1,
                                                                 node.end + 1));
 
@@ -151,14 +153,14 @@ namespace Parsing
 
             // Only the start and end offsets are filled and each is shifted by one, e.g. pos 10
             // and end 25 give 11 and 26; the -1 slots are left unset.
-            sourceRegion = new SourceRegion(-1, -1,
+            sourceRegion = new SimpleRegion(-1, -1,
                                               n.pos + 1, -1, -1,
                                               n.end + 1);
 
             if (n.name != null)
             {
-                DeclarationIdentifier = new NamedIdentifier(declaredName,
-                                                                      new SourceRegion(-1, -1,
+                DeclarationIdentifier = new MemoryIdentifier(declaredName,
+                                                                      new SimpleRegion(-1, -1,
                                                                                                n.name.pos + 1, -1,
                                                                                                -1, n.name.end + 1),
                                                                       this, IdentifierType.Declaration);
@@ -201,7 +203,7 @@ namespace Parsing
                     {
                         // Each doc block is added to the unit's comment list; Unit must be set,
                         // which the parameterless constructor does not do.
-                        var comment = new JsDocComment(doc.comment, this);
+                        var comment = new JsDocComment(doc, this);
                         Unit.Comments.Add(comment);
                     }
                 }
@@ -230,11 +232,11 @@ namespace Parsing
                 foreach (var node in n.decorators)
                 {
                     if (node.expression != null)
-                        decorators.Add(new SourceRegion(-1, -1,
+                        decorators.Add(new SimpleRegion(-1, -1,
                                                                 node.expression.pos + 1, -1, -1,
                                                                 node.end + 1));
                     else
-                        decorators.Add(new SourceRegion(-1, -1,
+                        decorators.Add(new SimpleRegion(-1, -1,
                                                                 node.pos + 1, -1, -1,
                                                                 node.end + 1));
 
@@ -242,14 +244,14 @@ namespace Parsing
             }
 
             // Start and end offsets shifted by one, as for statements.
-            sourceRegion = new SourceRegion(-1, -1,
+            sourceRegion = new SimpleRegion(-1, -1,
                                               n.pos + 1, -1, -1,
                                               n.end + 1);
 
             if (n.name != null)
             {
-                DeclarationIdentifier = new NamedIdentifier(declaredName,
-                                                                      new SourceRegion(-1, -1,
+                DeclarationIdentifier = new MemoryIdentifier(declaredName,
+                                                                      new SimpleRegion(-1, -1,
                                                                                                n.name.pos + 1, -1,
                                                                                                -1, n.name.end + 1),
                                                                       this, IdentifierType.Declaration);
@@ -287,7 +289,7 @@ namespace Parsing
                 {
                     foreach (var doc in n.jsDoc)
                     {
-                        var comment = new JsDocComment(doc.comment, this);
+                        var comment = new JsDocComment(doc, this);
                         Unit.Comments.Add(comment);
                     }
                 }

@@ -1,6 +1,7 @@
 using System;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Parser.TypeScript.TSObjectModel;
+using SimpleRegion = CodeParsing.SimpleRegion;
 
 namespace Parsing
 {
@@ -73,9 +74,9 @@ namespace Parsing
         {
             // Escaped name preferred over raw text; null when the node has no name.
             name = n.name == null ? null : n.name.escapedText ?? n.name.text;
-            // Unlike declarations, the offsets are stored unshifted and in the first and fourth
-            // slots.
-            region = new SourceRegion(n.pos, -1, -1, n.end, -1, -1);
+            // Offsets go in the offset slots, shifted by one like declarations, so the unit can
+            // turn them into lines and columns.
+            region = new SimpleRegion(-1, -1, n.pos + 1, -1, -1, n.end + 1);
             returnType = new ReturnTypeInfo(n.type);
         }
     }

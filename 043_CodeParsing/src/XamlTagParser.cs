@@ -274,9 +274,9 @@ namespace CodeParsing
         private IRegion ConvertRegion(int beginLine, int beginColumn, int endLine, int endColumn)
         {
             Point source = _markupTable[beginLine - 1];
-            int beginln = source.GetY() + beginColumn;
+            int beginln = source.Y + beginColumn;
             source = _markupTable[endLine - 1];
-            int endln = source.GetY() + endColumn;
+            int endln = source.Y + endColumn;
 
             return RegionFactory.CreateRegion(beginLine, beginColumn, beginln, endLine, endColumn, endln);
         }
