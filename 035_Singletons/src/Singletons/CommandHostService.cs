@@ -1,7 +1,7 @@
 using System;
 
 using TalreLio.Core.Services;
-using TalreLio.Core.Constants;
+using static TalreLio.Core.Constants;
 
 namespace Singletons
 {

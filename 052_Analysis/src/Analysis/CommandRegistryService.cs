@@ -1,6 +1,6 @@
 namespace Analysis
 {
-    using TalreLio.Core.Constants;
+    using static TalreLio.Core.Constants;
     using TalreLio.Core.Services;
 
     #region CommandRegistryService

@@ -8,7 +8,7 @@ using System.Xml;
 
 using TalreLio.References;
 using TalreLio.Core.Services;
-using TalreLio.Core.Constants;
+using static TalreLio.Core.Constants;
 using TalreLio.Core.ExceptionHandling;
 
 using TalreLio.CodeItRight.Sdk.Core.Rules;
