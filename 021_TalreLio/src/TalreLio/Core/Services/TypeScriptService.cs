@@ -365,7 +365,7 @@ namespace TalreLio.Core.Services
         {
             if (this.m_NodeJSServerProcess != null)
             {
-                if (this.m_NodeJSServerProcess.ExitEventFired())
+                if (this.m_NodeJSServerProcess.ExitEventFired)
                 {
                     return;
                 }
@@ -375,7 +375,7 @@ namespace TalreLio.Core.Services
             {
                 if (this.m_NodeJSServerProcess != null)
                 {
-                    if (this.m_NodeJSServerProcess.ExitEventFired())
+                    if (this.m_NodeJSServerProcess.ExitEventFired)
                     {
                         return;
                     }
@@ -478,6 +478,12 @@ namespace TalreLio.Core.Services
             {
                 executableFileName = programFiles;
             }
+            else
+            {
+                // The bare name is resolved from the PATH, and without an extension it also finds
+                // a node that has none.
+                executableFileName = "node";
+            }
 
             UnhandledExceptionManager.LogHandler("Find node.exe at \"" + executableFileName + "\"");
 
@@ -505,6 +511,24 @@ namespace TalreLio.Core.Services
             UnhandledExceptionManager.LogHandler("Find npm.cmd at \"" + executableFileName + "\"");
 
             return executableFileName;
+        }
+
+        /// <summary>
+        /// Runs the server script with "node -e" in the folder that holds the typescript package,
+        /// with all three streams redirected: the output reader reads stdout and stderr, and
+        /// closing stdin stops the server.
+        /// </summary>
+        private ProcessStartInfo CreateProcessInfo(string serverScript)
+        {
+            ProcessStartInfo processInfo = new ProcessStartInfo(this.FindNode(), "-e \"" + this.EncodeString(serverScript) + "\"");
+            processInfo.WorkingDirectory = this.m_NodeTypeScriptPath;
+            processInfo.UseShellExecute = false;
+            processInfo.CreateNoWindow = true;
+            processInfo.RedirectStandardInput = true;
+            processInfo.RedirectStandardOutput = true;
+            processInfo.RedirectStandardError = true;
+
+            return processInfo;
         }
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
@@ -535,7 +559,7 @@ namespace TalreLio.Core.Services
         {
             if (this.m_NodeJSServerProcess != null)
             {
-                if (!this.m_NodeJSServerProcess.ExitEventFired())
+                if (!this.m_NodeJSServerProcess.ExitEventFired)
                 {
                     if (data.StartsWith(CEvent))
                     {
