@@ -3,7 +3,7 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// <summary>
     /// A constant member of a type.
     /// </summary>
-    public interface IConstant : IField
+    public interface IConstant : IMember, IInitExpression
     {
     }
 }

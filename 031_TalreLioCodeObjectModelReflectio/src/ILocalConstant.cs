@@ -3,7 +3,7 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// <summary>
     /// A constant declared in a statement.
     /// </summary>
-    public interface ILocalConstant : IVariable, IDecoration
+    public interface ILocalConstant : ILocalVariable
     {
     }
 }

@@ -3,11 +3,11 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// <summary>
     /// A tag of a markup file (ASP.NET, HTML or XAML).
     /// </summary>
-    public interface ITag : IScope, IDeclarationIdentifier
+    public interface ITag
     {
         string Name { get; }
 
-        string FullyQualifiedName { get; }
+        IRegion Region { get; }
 
         /// <summary>
         /// The kind code (see <see cref="TagType"/>).

@@ -3,7 +3,7 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// <summary>
     /// An attribute of a markup tag.
     /// </summary>
-    public interface ITagAttribute : IScope
+    public interface ITagAttribute
     {
         string Name { get; }
 

@@ -5,6 +5,6 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// </summary>
     public interface ITypeParameters
     {
-        TypeParameterCollection TypeParameters { get; }
+        ClassBaseCollection TypeParameters { get; }
     }
 }

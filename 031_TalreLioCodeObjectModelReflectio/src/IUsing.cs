@@ -8,14 +8,12 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// <summary>
         /// Imported namespaces, keyed by name.
         /// </summary>
-        UsingMemberListDictionary Usings { get; }
+        UsingMemberCollection Usings { get; }
 
         /// <summary>
         /// Aliases, keyed by alias name.
         /// </summary>
         UsingMemberListDictionary Aliases { get; }
-
-        IRegion AttributeRegion { get; set; }
 
         IUsing EmptyClone();
 
