@@ -223,7 +223,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                 Array.Copy(items, index + 1, temp, index, length - index - 1);
             }
 
-            Clear();
+            Erase();
 
             items = temp;
             count--;

@@ -25,11 +25,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         }
 
         /// <summary>
-        /// Adds a name; a name already present throws, as in <see cref="Hashtable.Add"/>.
+        /// Adds a name; a name already present is pointed at the new index.
         /// </summary>
         public void Add(string key, int index)
         {
-            Dictionary.Add(key, index);
+            Dictionary[key] = index;
         }
 
         public bool Contains(string key)
