@@ -169,13 +169,13 @@ namespace TalreLio.CodeItRight.Rules.Globalization
         public override bool Check(IElementInfo element)
         {
             IExpression expression = GetExpressionFromElement(element);
-            if (expression != null && expression.ExpressionType == ExpressionType.InvocationExpression)
+            if (expression != null && expression.ExpressionType == ExpressionType.Invocation)
             {
                 // The project's case sensitivity decides how names are matched, since some .NET
                 // languages ignore case in identifiers.
                 bool caseSensitive = expression.Unit.Project.CaseSensitive;
                 // Retrieve the identifier for the called member
-                IExpression calledMemberIdentifierExpression = expression.FindByType(ExpressionType.PrimaryExpression);
+                IExpression calledMemberIdentifierExpression = expression.FindByType(ExpressionType.Primary);
                 if (calledMemberIdentifierExpression != null)
                 {
                     IdentifierCollection methodIdentifiers = calledMemberIdentifierExpression.Identifiers;
@@ -244,7 +244,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                                                 argumentsExpression.InnerExpressions.Count == 1)
                                             {
                                                 IExpression argumentExpression = argumentsExpression.InnerExpressions[0];
-                                                IExpression cultureInfoPrimaryExpression = argumentExpression.FindByType(ExpressionType.PrimaryExpression);
+                                                IExpression cultureInfoPrimaryExpression = argumentExpression.FindByType(ExpressionType.Primary);
                                                 if (cultureInfoPrimaryExpression != null &&
                                                     cultureInfoPrimaryExpression.Identifiers != null &&
                                                     cultureInfoPrimaryExpression.Identifiers.Count > 0)

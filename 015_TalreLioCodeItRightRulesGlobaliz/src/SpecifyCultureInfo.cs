@@ -119,7 +119,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                 bool caseSensitive = expression.Unit.Project.CaseSensitive;
 
                 TalreLio.CodeObjectModel.Reflection.IExpression expr = expression.FindByType(
-                    TalreLio.CodeObjectModel.Reflection.ExpressionType.Identifier);
+                    TalreLio.CodeObjectModel.Reflection.ExpressionType.SimpleName);
 
                 if (expr != null)
                 {
@@ -345,7 +345,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 
                 TalreLio.CodeObjectModel.Reflection.IExpression argsExpression = null;
                 //specicified type
-                if (expression.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.TypeCast)
+                if (expression.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.Cast)
                 {
                     // For a type cast, the first inner expression stands in as the argument list.
                     argsExpression = expression.InnerExpressions != null && expression.InnerExpressions.Count > 0 ?
@@ -685,7 +685,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
         private bool IsStringType(TalreLio.CodeObjectModel.Reflection.IExpression expression)
         {
             TalreLio.CodeObjectModel.Reflection.IExpression prmsExpression = expression.FindByType(
-                TalreLio.CodeObjectModel.Reflection.ExpressionType.TypeReferenceExpression);
+                TalreLio.CodeObjectModel.Reflection.ExpressionType.Type);
 
             if (prmsExpression != null)
             {
@@ -836,7 +836,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 
                         //find reference (identifier of type System.StringComparison)
                         TalreLio.CodeObjectModel.Reflection.IExpression paramType = 
-                            param.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.Identifier);
+                            param.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.SimpleName);
 
                         if (paramType != null)
                         {
@@ -937,7 +937,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                 {
                     //a.ToString()
                     TalreLio.CodeObjectModel.Reflection.IExpression identifierExpression = expression.FindByType(
-                        TalreLio.CodeObjectModel.Reflection.ExpressionType.Identifier);
+                        TalreLio.CodeObjectModel.Reflection.ExpressionType.SimpleName);
 
                     if (identifierExpression != null && identifierExpression.Identifiers != null && identifierExpression.Identifiers.Count == 1)
                     {

@@ -100,7 +100,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 											// Only an argument holding an assignment can name
 											// CharSet; plain positional arguments such as the
 											// library name yield null here and are skipped.
-											IExpression namedExp = exp.FindByType(ExpressionType.AssignmentExpression);
+											IExpression namedExp = exp.FindByType(ExpressionType.Assignment);
 											if (namedExp != null)
 											{
 												// The assignment must split into exactly a target
@@ -293,7 +293,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                     for (int j = expressions.Length, k = 0; k < j; k++)
 					{
 						IExpression exp = expressions[k];
-						IExpression namedExp = exp.FindByType(ExpressionType.AssignmentExpression);
+						IExpression namedExp = exp.FindByType(ExpressionType.Assignment);
 						if (namedExp != null)
 						{
 							if (namedExp.InnerExpressions != null &&

@@ -66,7 +66,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 			IExpression expression = GetExpressionFromElement(element);
 			if (expression != null)
 			{
-				if (expression.ExpressionType == ExpressionType.MethodInvocation)
+				if (expression.ExpressionType == ExpressionType.Invocation)
 				{
 					// A named argument in the argument list would make appending a positional
 					// comparison mode produce an invalid call, so such invocations are not

@@ -82,7 +82,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 			
 			if (ei != null )
 			{
-				if (ei.ExpressionType == ExpressionType.ExpressionInvocation || ei.ExpressionType== ExpressionType.ExpressionObjectCreate)
+				if (ei.ExpressionType == ExpressionType.ExpressionInvocation || ei.ExpressionType== ExpressionType.Creation)
 				{
 					bool isCaseSensitive = ei.Unit.Project.CaseSensitive;
 
@@ -569,7 +569,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
         {
             IExpression ei = GetExpressionFromElement(element);
             
-            if (ei != null && ei.ExpressionType == ExpressionType.ExpressionObjectCreate)
+            if (ei != null && ei.ExpressionType == ExpressionType.Creation)
             {
                 bool isCaseSensitive = ei.Unit.Project.CaseSensitive;
             
@@ -655,7 +655,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 			if (exprInfo != null && !String.IsNullOrEmpty(_varOrFieldName))
 			{
                 IExpression expression = GetExpressionFromElement(elementInfo);
-                if (expression != null && expression.ExpressionType == ExpressionType.ExpressionObjectCreate)
+                if (expression != null && expression.ExpressionType == ExpressionType.Creation)
                 {
                     // $var.Locale = System.Globalization.CultureInfo.InvariantCulture;
                     IStatement baseStmt = expression.ParentBlock as IStatement;

@@ -65,7 +65,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 			var expression = GetExpressionFromElement(element);
 			if (expression != null)
 			{
-				if (expression.ExpressionType == ExpressionType.MethodCallExpression)
+				if (expression.ExpressionType == ExpressionType.Invocation)
 				{
 					var prj = expression.Unit.Project;
 					bool isCaseSensitive = prj.CaseSensitive;

@@ -232,7 +232,7 @@ namespace TalreLio.CodeItRight.Rules.Async
                 return false;
             }
              string expr = invocation.ToString();
-            var operand = invocation.FindByType(ExpressionType.MemberSelect);
+            var operand = invocation.FindByType(ExpressionType.MemberAccess);
             if (operand != null)
             {
                 string operandstr = operand.ToString();
@@ -273,9 +273,9 @@ namespace TalreLio.CodeItRight.Rules.Async
         {
             // The expression itself counts when it is an await; otherwise any await nested inside
             // it counts.
-            var awaiter = expression.ExpressionType == ExpressionType.AwaitExpression 
+            var awaiter = expression.ExpressionType == ExpressionType.Await 
                             ? expression 
-                            : expression.FindByType(ExpressionType.AwaitExpression);
+                            : expression.FindByType(ExpressionType.Await);
             return awaiter != null;
            
         }
@@ -304,7 +304,7 @@ namespace TalreLio.CodeItRight.Rules.Async
         {
             // Only the first member selection in the expression is checked. For example, in
             // "Task.WhenAll(t)" that selection has to yield "WhenAll" as its first identifier.
-            var memberCall = expression.FindByType(ExpressionType.MemberSelect);
+            var memberCall = expression.FindByType(ExpressionType.MemberAccess);
             if (memberCall != null &&
                 memberCall.Identifiers != null &&
                 memberCall.Identifiers.Count > 0)

@@ -112,7 +112,7 @@ namespace TalreLio.CodeItRight.Rules.Async
                         IStatement variableState = null;     
                         if (variable.InitExpression != null)
                         {
-                            var instanceCreation = variable.InitExpression.FindByType(ExpressionType.InstanceCreation);
+                            var instanceCreation = variable.InitExpression.FindByType(ExpressionType.Creation);
                             if (instanceCreation != null && 
                                 instanceCreation.Identifiers != null && 
                                 instanceCreation.Identifiers.Count > 0)
@@ -253,10 +253,10 @@ namespace TalreLio.CodeItRight.Rules.Async
                         var assign = expr.FindByType(ExpressionType.Invocation);
                         if (assign != null)
                         {
-                            var method = assign.FindByType(ExpressionType.MemberSelect);
+                            var method = assign.FindByType(ExpressionType.MemberAccess);
                             // The first member selection and the first identifier are compared on
                             // their own, without checking that they belong to the same receiver.
-                            var variable = assign.FindByType(ExpressionType.Identifier);
+                            var variable = assign.FindByType(ExpressionType.SimpleName);
 
                             var argumentsExpression = GetArgumentsExpression(assign);
                             if (method != null &&

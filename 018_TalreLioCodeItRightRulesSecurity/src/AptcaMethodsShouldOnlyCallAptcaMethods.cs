@@ -129,7 +129,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 					TalreLio.CodeObjectModel.Reflection.IMethod thisMethod = CodeElementFactory.GetMethod( aptcaMethod );
 					if ( thisMethod != null)
 					{
-						ExpressionCollection methodExpressions = thisMethod.GetExpressions(ExpressionType.Identifier | ExpressionType.PathIdentifier);
+						ExpressionCollection methodExpressions = thisMethod.GetExpressions(ExpressionType.SimpleName | ExpressionType.PathIdentifier);
 						if (methodExpressions != null)
 						{
 							// The count is stored once before the loop. The first offending

@@ -329,7 +329,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 		/// <returns>Whether the reset security method was called in expression.</returns>
 		private bool SearchForResetSecurityMethodCallInExpression(IExpression expression, bool isCaseSensitive)
 		{
-			if( expression.ExpressionType == ExpressionType.Identifier && expression.Identifiers != null && expression.Identifiers.Count > 0 )
+			if( expression.ExpressionType == ExpressionType.SimpleName && expression.Identifiers != null && expression.Identifiers.Count > 0 )
 			{
 				IIdentifier identifier = expression.Identifiers[0];
 

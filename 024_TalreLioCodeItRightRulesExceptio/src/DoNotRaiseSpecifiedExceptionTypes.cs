@@ -461,7 +461,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 
         private IExpression SearchForRaiseExceptionInExpression(IMember member, IExpression expression, bool isCaseSensitive)
         {
-            if ((expression.ExpressionType == ExpressionType.New) && 
+            if ((expression.ExpressionType == ExpressionType.Creation) && 
                 (expression.Identifiers != null) && 
                 (expression.Identifiers.Count > 0))
             {

@@ -273,7 +273,7 @@ namespace DocumentationMaintenance
                             // code-model lookup below is then skipped.
                             if ((systemClass = parserService.GetSystemClass(fullName, true)) != null)
                             {
-                                if (systemClass.ClassType == ClassType.structure)
+                                if (systemClass.ClassType == ClassType.Struct)
                                 {
                                     GlyphMarker75.Add(interfaces, baseElement);
                                 }

@@ -233,13 +233,13 @@ namespace DocumentationMaintenance
 		private static string GetValueFromThrowInnerExpression( IExpression expression ) {
 			StringBuilder result = new StringBuilder();
 			if( expression != null ) {
-				if( expression.ExpressionType == ExpressionType.NewInstance ) {
+				if( expression.ExpressionType == ExpressionType.Creation ) {
 					ExpressionCollection ieCol = expression.InnerExpressions;
 					if( ieCol != null ) {
 						for( int count = ieCol.Count, i = 0; i < count; i++ ) {
 							IExpression ie = ieCol[i];
 							if( ie.ExpressionType == ExpressionType.MethodParameter ) {
-								IExpression oie = ie.FindByType( ExpressionType.ObjectInitializer );
+								IExpression oie = ie.FindByType( ExpressionType.MemberInitializer );
 								if( oie != null ) {
 									IExpression uie = ie.FindByType( ExpressionType.UnknownValue );
 									if( uie != null ) {

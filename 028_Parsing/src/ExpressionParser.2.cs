@@ -168,7 +168,7 @@ namespace Parsing
             {
                 this.compilationUnit.Step(TokenKinds.AnonymousKeyword);
             }
-            this.expressionType = ExpressionType.Anonymous;
+            this.expressionType = ExpressionType.AnonymousMethod;
             IMember obj = this.ParentMember;
             IMember tempMember = obj;
             while (tempMember is IAnonymousMethod)
@@ -200,7 +200,7 @@ namespace Parsing
 
         internal void ParseUnaryExpression()
         {
-            this.expressionType = ExpressionType.UnaryOperator;
+            this.expressionType = ExpressionType.Unary;
             // The operator token is consumed without a kind check, so any token at this position
             // is taken as the operator.
             this.compilationUnit.Step();
@@ -228,7 +228,7 @@ namespace Parsing
 
         internal void ParseTypeOfExpression()
         {
-            this.expressionType = ExpressionType.TypeOf;
+            this.expressionType = ExpressionType.Typeof;
             this.compilationUnit.Step(TokenKinds.TypeOfKeyword);
             this.compilationUnit.Step(TokenKinds.Identifier);
 
@@ -243,7 +243,7 @@ namespace Parsing
 
         internal void ParseQualifiedName()
         {
-            this.expressionType = ExpressionType.QualifiedName;
+            this.expressionType = ExpressionType.CompoundName;
             // Skips exactly one token of whatever kind before the identifier is expected.
             this.compilationUnit.Step(1);
             this.compilationUnit.Step(TokenKinds.Identifier);

@@ -150,8 +150,8 @@ namespace Parsing
         /// </summary>
         internal void ParseAssignmentTarget()
         {
-            if (!(expressionType.Equals(ExpressionType.QualifiedIdentifier) ||
-                expressionType.Equals(ExpressionType.Identifier)))
+            if (!(expressionType.Equals(ExpressionType.CompoundName) ||
+                expressionType.Equals(ExpressionType.SimpleName)))
             {
                 WrapExpression(ExpressionType.MemberAccess);
             }
@@ -163,11 +163,11 @@ namespace Parsing
             {
                 if (compilationUnit.NextToken.Equals(TokenKinds.CloseParen))
                 {
-                    ParseIdentifier(TokenKinds.CloseParen, IdentifierType.None);
+                    ParseIdentifier(TokenKinds.CloseParen, IdentifierType.Undefined);
                 }
                 else
                 {
-                    ParseIdentifier(TokenKinds.Keyword2, IdentifierType.None);
+                    ParseIdentifier(TokenKinds.Keyword2, IdentifierType.Undefined);
                 }
                 // The position starts at zero for the lookahead. A type argument list is parsed
                 // only when that lookahead succeeds.
@@ -182,11 +182,11 @@ namespace Parsing
             }
             else if (compilationUnit.NextToken.Equals(TokenKinds.CloseParen))
             {
-                ParseIdentifier(TokenKinds.CloseParen, IdentifierType.None);
+                ParseIdentifier(TokenKinds.CloseParen, IdentifierType.Undefined);
             }
             else
             {
-                ParseIdentifier(TokenKinds.Keyword2, IdentifierType.None);
+                ParseIdentifier(TokenKinds.Keyword2, IdentifierType.Undefined);
             }
             // The access becomes a primary so that further postfix operators chain onto it.
             WrapExpression(ExpressionType.Primary);
@@ -288,8 +288,8 @@ namespace Parsing
         /// </summary>
         internal void ParseCastOperand2()
         {
-            if (expressionType.Equals(ExpressionType.QualifiedIdentifier) ||
-                expressionType.Equals(ExpressionType.Identifier))
+            if (expressionType.Equals(ExpressionType.CompoundName) ||
+                expressionType.Equals(ExpressionType.SimpleName))
             {
                 WrapExpression(ExpressionType.Primary);
             }
@@ -335,7 +335,7 @@ namespace Parsing
         /// </summary>
         internal void ParseOperand3()
         {
-            expressionType = ExpressionType.UnaryOperation;
+            expressionType = ExpressionType.Unary;
             if (compilationUnit.NextToken.Equals(TokenKinds.UnaryPrefix))
             {
                 compilationUnit.Step(TokenKinds.UnaryPrefix);
@@ -366,8 +366,8 @@ namespace Parsing
         /// </summary>
         internal void ParseElementAccess()
         {
-            if (expressionType.Equals(ExpressionType.QualifiedIdentifier) ||
-                expressionType.Equals(ExpressionType.Identifier))
+            if (expressionType.Equals(ExpressionType.CompoundName) ||
+                expressionType.Equals(ExpressionType.SimpleName))
             {
                 WrapExpression(ExpressionType.Primary);
             }

@@ -15,7 +15,7 @@ namespace Parsing
         /// </summary>
         internal void ParseOperand()
         {
-            expressionType = ExpressionType.PrimaryExpression;
+            expressionType = ExpressionType.Primary;
             IToken NToken = compilationUnit.NextToken;
             if (NToken.Equals(TokenKinds.Identifier))
             {
@@ -203,7 +203,7 @@ namespace Parsing
         /// </summary>
         internal void ParsePrefix()
         {
-            expressionType = ExpressionType.UnaryExpression;
+            expressionType = ExpressionType.Unary;
             IToken NToken = compilationUnit.NextToken;
             if (IsModifierToken(NToken))
             {

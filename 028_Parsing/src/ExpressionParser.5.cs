@@ -12,7 +12,7 @@ namespace Parsing
         internal void ParseMemberChain()
         {
             var qualifiedName = new ExpressionParser(compilationUnit, this);
-            qualifiedName.ExpressionType = ExpressionType.QualifiedNameExpression;
+            qualifiedName.ExpressionType = ExpressionType.CompoundName;
             InnerExpressions.Add(qualifiedName);
             if (compilationUnit.NextToken.Equals(TokenKinds.Comma))
             {

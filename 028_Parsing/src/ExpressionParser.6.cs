@@ -13,7 +13,7 @@ namespace Parsing
 				// The last parsed operand is retyped as an equality node and then fetched again,
 				// because addType may replace the entry in InnerExpressions.
 				IExpression operandBranch = InnerExpressions[InnerExpressions.Count - 1];
-				addType(operandBranch, ExpressionType.EqualityExpression);
+				addType(operandBranch, ExpressionType.Equality);
 
 				operandBranch = InnerExpressions[InnerExpressions.Count - 1];
 				ExpressionParser operand = new ExpressionParser(compilationUnit, operandBranch);
@@ -29,7 +29,7 @@ namespace Parsing
 				bool success = compilationUnit.Step(TokenKinds.NotEqual);
 
 				IExpression operandBranch = InnerExpressions[InnerExpressions.Count - 1];
-				addType(operandBranch, ExpressionType.InequalityExpression);
+				addType(operandBranch, ExpressionType.NotEquality);
 
 				operandBranch = InnerExpressions[InnerExpressions.Count - 1];
 				ExpressionParser operand = new ExpressionParser(compilationUnit, operandBranch);

@@ -510,7 +510,7 @@ namespace Parsing
                 }
                 
                 innerType1 = new ExpressionParser(compilationUnit, owner);
-                innerType1.ExpressionType = ExpressionType.Lambda;
+                innerType1.ExpressionType = ExpressionType.AnonymousMethod;
                 if(!hasSelect)
                 {
                     owner = variableData.QueryExpression;
@@ -521,7 +521,7 @@ namespace Parsing
                 }
                 
                 innerType2 = new ExpressionParser(compilationUnit, owner);
-                innerType2.ExpressionType = ExpressionType.Lambda;
+                innerType2.ExpressionType = ExpressionType.AnonymousMethod;
                 SetVariableInnerType(variableData, innerType1, localVariableDisposable.QueryExpression);
                 if(hasSelect)
                 {
@@ -566,7 +566,7 @@ namespace Parsing
             ExpressionParser localVariablesEnumeration = new ExpressionParser(compilationUnit, this);
             localVariablesEnumeration.ParseConditionalExpression();
             IExpression localVariable2 = new ExpressionParser(compilationUnit, this);
-            localVariable2.ExpressionType = ExpressionType.Lambda;
+            localVariable2.ExpressionType = ExpressionType.AnonymousMethod;
             IVariable variable = designerVariable as IVariable;
             if(variable != null)
             {

@@ -298,7 +298,7 @@ namespace Parsing
         internal void ParseCallArguments()
         {
             this.expressionType =
-                ExpressionType.LambdaExpression;
+                ExpressionType.AnonymousMethod;
             // With Arrow the parameter list is read up to Dot, and an empty list is allowed;
             // without it a single identifier is taken as the only parameter.
             if (this.compilationUnit.NextToken.Equals(TokenKinds.Arrow))
@@ -405,7 +405,7 @@ namespace Parsing
         internal void ParseConditionalExpression()
         {
             this.expressionType =
-                ExpressionType.ConditionalExpression;
+                ExpressionType.Conditional;
             ExpressionParser expression =
                 new ExpressionParser(this.compilationUnit, this);
             // The prefix part is parsed into its own child, then ParseExpression continues on this
@@ -430,7 +430,7 @@ namespace Parsing
             // read as a simple identifier.
             if (Logger.IsApprovedType(ref tokenType, 1) && this.compilationUnit.LookUpToken(1).Equals(TokenKinds.OpenAngle))
             {
-                this.ParseIdentifier(null, IdentifierType.None);
+                this.ParseIdentifier(null, IdentifierType.Undefined);
                 int index = 0;
                 bool isGeneric;
                 // TryParseTypeReference only probes from index 0; the type argument list is parsed
@@ -447,7 +447,7 @@ namespace Parsing
                 return;
             }
 
-            this.ParseIdentifier(null, IdentifierType.None);
+            this.ParseIdentifier(null, IdentifierType.Undefined);
         }
 
         internal void ParseDeclarationIdentifiers()
@@ -470,7 +470,7 @@ namespace Parsing
         internal void ParseSubscript()
         {
             this.expressionType =
-                ExpressionType.ParenthesizedExpression;
+                ExpressionType.Parenthesized;
             this.compilationUnit.Step(TokenKinds.Identifier);
             ExpressionParser expression =
                 new ExpressionParser(this.compilationUnit, this);

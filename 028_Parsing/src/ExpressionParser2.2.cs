@@ -214,7 +214,7 @@ namespace Parsing {
         }
 
         internal void ParseSizeOf() {
-            this._type = ExpressionType.SizeOf;
+            this._type = ExpressionType.Sizeof;
             bool skip = Context.Step();
             skip = Context.Step(LexToken.OpenParenthesis);
             TypeReference2 returnType = new TypeReference2();
@@ -333,13 +333,13 @@ namespace Parsing {
                 Context.LookUpToken(1).Equals(LexToken.ExclamationMark)) {
                 ParseNameExpression();
             } else {
-                ChangeType(ExpressionType.UnaryOperator);
+                ChangeType(ExpressionType.Unary);
 
                 AddIdentifier(LexToken.ExclamationMark, IdentifierType.NotNull);
 
                 Context.CurrentToken.UpdateEndOfRegion(CurrentScope);
 
-                ChangeType(ExpressionType.TernaryOperator);
+                ChangeType(ExpressionType.Conditional);
 
                 ParseTrailingOperators();
             }

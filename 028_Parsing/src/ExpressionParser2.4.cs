@@ -13,7 +13,7 @@ namespace Parsing
         /// </summary>
         internal void ParsePrimaryExpression()
         {
-            expressionType = ExpressionType.PrimaryExpression;
+            expressionType = ExpressionType.Primary;
 
             IToken token = Parser2.NextToken;
             if (IsQueryStartAhead())
@@ -286,7 +286,7 @@ namespace Parsing
         /// </summary>
         internal void ParseUnaryExpression()
         {
-            expressionType = ExpressionType.UnaryExpression;
+            expressionType = ExpressionType.Unary;
 
             if (IsUnaryOperatorNext())
             {

@@ -13,7 +13,7 @@ namespace Parsing
     {
         internal void ParseBody3()
         {
-            this.expressionType = ExpressionType.Lambda;
+            this.expressionType = ExpressionType.AnonymousMethod;
 
             bool hadFunction = this.parser.Step(LexToken.Function);
             bool hadSub = this.parser.Step(LexToken.Sub);
@@ -161,7 +161,7 @@ namespace Parsing
 
         internal void ParseObjectCreation2()
         {
-            this.expressionType = ExpressionType.ObjectCreation;
+            this.expressionType = ExpressionType.Creation;
             
             if (this.parser.NextToken.Value != null)
             {
@@ -211,7 +211,7 @@ namespace Parsing
 
         private void ParseSpecialMethod()
         {
-            this.ExpressionType = ExpressionType.LinqQuery;
+            this.ExpressionType = ExpressionType.Query;
             
             ((VbCodeParser)this.parser).SkipNewLines();
 

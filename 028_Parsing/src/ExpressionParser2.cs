@@ -195,17 +195,17 @@ internal void ParseParameterList() {
 			bool closeParen = m_CompilationUnit.Step(LexToken.CloseParen);}
 
 internal void ParseReturnType() {
-			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.TypeReference;
+			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.Type;
 			TalreLio.CodeObjectModel.Reflection.IToken token = m_CompilationUnit.NextToken;
 			TalreLio.CodeObjectModel.Reflection.IReturnType returnType = new TypeReference2();
 			((TypeReference2) returnType).Parse(m_CompilationUnit, true, true);
 			m_ReturnType = returnType;
 			TalreLio.CodeObjectModel.Reflection.IdentifierCollection identifiers = returnType.GetAllIdentifiers();
 			identifiers.SetIdentifierParent(this);
-			identifiers.SetIdentifierType(TalreLio.CodeObjectModel.Reflection.IdentifierType.TypeReference);
+			identifiers.SetIdentifierType(TalreLio.CodeObjectModel.Reflection.IdentifierType.Type);
 			// The last identifier of a type reference is also flagged as the type name. In
 			// "A.B.C", C gets both flags. Nothing is flagged when the collection is empty.
-			if(identifiers.LastItem != null) identifiers.LastItem.Type |= TalreLio.CodeObjectModel.Reflection.IdentifierType.TypeName;
+			if(identifiers.LastItem != null) identifiers.LastItem.Type |= TalreLio.CodeObjectModel.Reflection.IdentifierType.Type;
 			Identifiers.AddRange(identifiers);
 			m_CompilationUnit.CurrentToken.UpdateEndOfRegion(m_Region);}
 
@@ -252,13 +252,13 @@ internal void ParseCastOrCall() {
 				// parenthesis is left to the caller.
 				if (m_CompilationUnit.LookUpToken(1).Equals(LexToken.OpenParen)) {
 					if (m_CompilationUnit.LookUpToken(2).Equals(LexToken.Of)) {
-						AddIdentifier(null, TalreLio.CodeObjectModel.Reflection.IdentifierType.None);
+						AddIdentifier(null, TalreLio.CodeObjectModel.Reflection.IdentifierType.Undefined);
 						ExpressionParser2 typeArguments = 
 						new ExpressionParser2(m_CompilationUnit, this);
 						typeArguments.ParseParameterList();
 						InnerExpressions.Add(typeArguments);
 						return;}}}
-			AddIdentifier(null,TalreLio.CodeObjectModel.Reflection.IdentifierType.None);}
+			AddIdentifier(null,TalreLio.CodeObjectModel.Reflection.IdentifierType.Undefined);}
 
 internal void ParseDeclaration() {
 			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.Declaration;
@@ -298,12 +298,12 @@ internal void ParseReturn() {
 			bool closeParen = m_CompilationUnit.Step(LexToken.CloseParen);}}
 
 internal void ParseNewExpression() {
-			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.ObjectCreation;
+			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.Creation;
 			// Steps over the current token without checking which keyword it is.
 			m_CompilationUnit.Step();
 			if (m_CompilationUnit.NextToken.Equals(LexToken.Dot)) {
 				AddIdentifier(LexToken.Dot,
-				TalreLio.CodeObjectModel.Reflection.IdentifierType.None);
+				TalreLio.CodeObjectModel.Reflection.IdentifierType.Undefined);
 			}
 			ParseInnerExpression(TalreLio.CodeObjectModel.Reflection.ExpressionType.MemberAccess);
 			ParseTrailingOperators();}
@@ -312,12 +312,12 @@ internal void ParseKeywordExpression() {
 			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.KeywordExpression;
 			bool keyword = m_CompilationUnit.Step(LexToken.GetTypeKeyword);
 			AddIdentifier(LexToken.Dot,
-			TalreLio.CodeObjectModel.Reflection.IdentifierType.None);
+			TalreLio.CodeObjectModel.Reflection.IdentifierType.Undefined);
 			ParseInnerExpression(TalreLio.CodeObjectModel.Reflection.ExpressionType.MemberAccess);
 			ParseTrailingOperators();}
 
 internal void ParseDelegate() {
-			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.DelegateExpression;
+			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.AnonymousMethod;
 			// AddressOf is optional, and the operand is parsed either way.
 			if (m_CompilationUnit.NextToken.Equals(LexToken.AddressOf)){
 				bool addressOf = m_CompilationUnit.Step(LexToken.AddressOf);}
@@ -329,19 +329,19 @@ internal void ParseDelegate() {
 
 private
 		void ParseTypeOf() {
-			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.TypeOf;
+			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.Typeof;
 			bool typeOf = m_CompilationUnit.Step(LexToken.TypeOfKeyword);
 			AddIdentifier(LexToken.Dot,
-			TalreLio.CodeObjectModel.Reflection.IdentifierType.None);
+			TalreLio.CodeObjectModel.Reflection.IdentifierType.Undefined);
 			ParseInnerExpression(TalreLio.CodeObjectModel.Reflection.ExpressionType.MemberAccess);
 			ParseTrailingOperators();}
 
 private
 		void ParseAttribute() {
 			m_ExpressionType = TalreLio.CodeObjectModel.Reflection.ExpressionType.Attribute;
-			AddIdentifier(null, TalreLio.CodeObjectModel.Reflection.IdentifierType.None);
+			AddIdentifier(null, TalreLio.CodeObjectModel.Reflection.IdentifierType.Undefined);
 			AddIdentifier(LexToken.Dot,
-			TalreLio.CodeObjectModel.Reflection.IdentifierType.None);
+			TalreLio.CodeObjectModel.Reflection.IdentifierType.Undefined);
 			ParseInnerExpression(TalreLio.CodeObjectModel.Reflection.ExpressionType.MemberAccess);
 			ParseTrailingOperators();}
 #endregion

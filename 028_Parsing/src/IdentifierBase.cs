@@ -77,7 +77,7 @@ namespace Parsing
         {
             IExpression obj = this.parent as IExpression;
 
-            for (; (obj != null) && !obj.ExpressionType.Equals(ExpressionType.InvocationExpression); obj = obj.Parent as IExpression)
+            for (; (obj != null) && !obj.ExpressionType.Equals(ExpressionType.Invocation); obj = obj.Parent as IExpression)
             {
             }
             return obj;
@@ -126,7 +126,7 @@ namespace Parsing
         /// </summary>
         private IExpression GetObjectCreateExpression(IExpression rightSide, bool allowCompoundAssignment)
         {
-            bool isAssignment = (rightSide != null) && rightSide.ExpressionType.Equals(ExpressionType.Assign);
+            bool isAssignment = (rightSide != null) && rightSide.ExpressionType.Equals(ExpressionType.Assignment);
 
             // Only an Assign (or, when allowed, AssignAdd or AssignSubtract) parent qualifies;
             // anything else yields null at once.
@@ -143,7 +143,7 @@ namespace Parsing
             if ((obj != null) && obj.ExpressionType.Equals(ExpressionType.Argument))
             {
                 obj = obj.Parent as IExpression;
-                if ((obj != null) && obj.ExpressionType.Equals(ExpressionType.ObjectInitializer))
+                if ((obj != null) && obj.ExpressionType.Equals(ExpressionType.MemberInitializer))
                 {
                     IExpression expression2 = obj.Parent as IExpression;
 
@@ -155,7 +155,7 @@ namespace Parsing
                     }
                     IExpression expression3 = obj.Parent as IExpression;
 
-                    if ((expression3 != null) && expression3.ExpressionType.Equals(ExpressionType.ObjectCreate) && ObjectModelUtility.ExpressionListContains(expression3.InnerExpressions[0], obj))
+                    if ((expression3 != null) && expression3.ExpressionType.Equals(ExpressionType.Creation) && ObjectModelUtility.ExpressionListContains(expression3.InnerExpressions[0], obj))
                     {
                         return expression3;
                     }

@@ -570,7 +570,7 @@ namespace Parsing
                         // An undotted name is created as a single type identifier. No lexing is
                         // needed.
                         typeDeclaration.DeclarationIdentifier = IdentifierFactory.CreateTypeIdentifier(fullyQualifiedName,
-                            className, attributeNameRegion, IdentifierType.TypeName, cclass);
+                            className, attributeNameRegion, IdentifierType.Type, cclass);
                     }
                 }
                 else
@@ -900,7 +900,7 @@ namespace Parsing
                 {
                     IdentifierCollection identifierCollection = identifierCollectionList[index];
                     identifierCollection.SetIdentifierType(IdentifierType.ReturnType);
-                    identifierCollection.LastItem.Type |= IdentifierType.TypeName;
+                    identifierCollection.LastItem.Type |= IdentifierType.Type;
                     identifierCollection.SetIdentifierParent(identifierParent);
                     index++;
                 }
@@ -1700,15 +1700,15 @@ namespace Parsing
                     if (attribute.NameRegion != null)
                     {
                         identifierExpression = (IExpression)template.Clone();
-                        identifierExpression.ExpressionType = ExpressionType.Identifier;
+                        identifierExpression.ExpressionType = ExpressionType.SimpleName;
                         identifier = IdentifierFactory2.CreateIdentifier(controlId,
-                            RegionFactory.Create(-1, -1, -1, -1, -1, -1), identifierExpression, IdentifierType.None);
+                            RegionFactory.Create(-1, -1, -1, -1, -1, -1), identifierExpression, IdentifierType.Undefined);
                         identifierExpression.Identifiers.Add(identifier);
 
                         memberAccessExpression = (IExpression)template.Clone();
                         memberAccessExpression.ExpressionType = ExpressionType.MemberAccess;
                         identifier = IdentifierFactory2.CreateIdentifier(attribute.Name, attribute.NameRegion,
-                            memberAccessExpression, IdentifierType.None);
+                            memberAccessExpression, IdentifierType.Undefined);
                         memberAccessExpression.Identifiers.Add(identifier);
                         identifierExpression.Parent = memberAccessExpression;
                         memberAccessExpression.InnerExpressions.Add(identifierExpression);
@@ -1780,9 +1780,9 @@ namespace Parsing
                         template.Region = attribute.ValueRegion;
 
                         identifierExpression = (IExpression)template.Clone();
-                        identifierExpression.ExpressionType = ExpressionType.Identifier;
+                        identifierExpression.ExpressionType = ExpressionType.SimpleName;
                         identifier = IdentifierFactory2.CreateIdentifier(attribute.Value, attribute.ValueRegion,
-                            identifierExpression, IdentifierType.None);
+                            identifierExpression, IdentifierType.Undefined);
                         identifierExpression.Identifiers.Add(identifier);
 
                         primaryExpression = (IExpression)template.Clone();

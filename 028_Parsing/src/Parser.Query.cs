@@ -35,14 +35,14 @@ namespace Parsing
                 compilationUnit, this);
 
             keyExpressionSelectorExpression.ExpressionType =
-                ExpressionType.QueryExpression;
+                ExpressionType.Query;
 
             // Element Selector Expression
             IExpression elementSelectorExpression =
                 new ExpressionParser(compilationUnit, this);
 
             elementSelectorExpression.ExpressionType =
-                ExpressionType.QueryExpression;
+                ExpressionType.Query;
 
 
             // Every clause needs the current range variable set by the preceding from, join, let
@@ -94,7 +94,7 @@ namespace Parsing
             IExpression expression = new ExpressionParser(
                 compilationUnit, local.QueryExpression);
 
-            expression.ExpressionType = ExpressionType.QueryExpression;
+            expression.ExpressionType = ExpressionType.Query;
 
 
             IExpression createdByExpression = CreateExpression(
@@ -134,7 +134,7 @@ namespace Parsing
             IExpression expression = new ExpressionParser(
                 compilationUnit, local.QueryExpression);
 
-            expression.ExpressionType = ExpressionType.QueryExpression;
+            expression.ExpressionType = ExpressionType.Query;
 
             AddReference(local, expression, p);
 
@@ -238,14 +238,14 @@ namespace Parsing
                     resultSelectorParser == null ? local.QueryExpression : this);
 
             outerKeySelectorExpression.ExpressionType =
-                ExpressionType.QueryExpression;
+                ExpressionType.Query;
 
             IExpression innerKeySelectorExpression =
                 new ExpressionParser(compilationUnit,
                     resultSelectorParser == null ? local.QueryExpression : this);
 
             innerKeySelectorExpression.ExpressionType =
-                ExpressionType.QueryExpression;
+                ExpressionType.Query;
 
 
             IExpression resultSelectorExpression =
@@ -253,7 +253,7 @@ namespace Parsing
                     resultSelectorParser == null ? local.QueryExpression : this);
 
             resultSelectorExpression.ExpressionType =
-                ExpressionType.QueryExpression;
+                ExpressionType.Query;
 
             // The result is built from the into variable when there is one, else from the join
             // variable.
@@ -329,7 +329,7 @@ namespace Parsing
             IExpression expression = new ExpressionParser(
                 compilationUnit, local.QueryExpression);
 
-            expression.ExpressionType = ExpressionType.QueryExpression;
+            expression.ExpressionType = ExpressionType.Query;
 
             AddReference(local, expression, p);
 
@@ -391,7 +391,7 @@ namespace Parsing
             IExpression expression = new ExpressionParser(
                 compilationUnit, local.QueryExpression);
 
-            expression.ExpressionType = ExpressionType.QueryExpression;
+            expression.ExpressionType = ExpressionType.Query;
 
             AddReference(local, expression, p);
 

@@ -1346,7 +1346,7 @@ namespace Parsing
 						attributeInitlization.ExpressionType = ExpressionType.MemberInitialization;
 
 						ExpressionParser2 fieldInitialization = new ExpressionParser2(this, attributeInitlization);
-						fieldInitialization.ExpressionType = ExpressionType.Identifier;
+						fieldInitialization.ExpressionType = ExpressionType.SimpleName;
 						fieldInitialization.Identifiers.Add(new NamedIdentifier(this.NextToken.OriginalValue, this.NextToken.Region, fieldInitialization, IdentifierType.FieldReference));
 						attributeInitlization.InnerExpressions.Add(fieldInitialization);
 

@@ -106,6 +106,13 @@ namespace TalreLio.CodeObjectModel.Reflection
         
         Throw,
         
-        TupleLiteral
+        TupleLiteral,
+        AnonymousMethod,
+        CompoundName,
+        Variable,
+        CollectionInitializer,
+        Field,
+        Decoration,
+        ExpressionEvaluatorOper
 	}
 }

@@ -13,7 +13,23 @@ namespace TalreLio.CodeObjectModel.Reflection
 		Local		= 0x02,
 		Private		= 0x04,
 		Public		= 0x08,
-		Evaluated	= 0x10
+		Evaluated	= 0x10,
+		Type	= 0x20,
+		Class	= 0x40,
+		Struct	= 0x80,
+		Interface	= 0x100,
+		Namespace	= 0x200,
+		Declaration	= 0x400,
+		Definition	= 0x800,
+		Reference	= 0x1000,
+		Assignment	= 0x2000,
+		NamedArgument	= 0x4000,
+		ReturnType	= 0x8000,
+		Method	= 0x10000,
+		MethodInvocation	= 0x20000,
+		Variable	= 0x40000,
+		TypeParameter	= 0x80000,
+		GenericArgument	= 0x100000
 	} 
 
 	#endregion // IdentifierType enumeration

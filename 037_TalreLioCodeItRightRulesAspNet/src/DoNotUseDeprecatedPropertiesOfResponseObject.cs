@@ -189,7 +189,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 			// Only field references are examined; a deprecated name in a method call or another
 			// expression kind is never reported.
 			if (expr != null 
-				&& expr.ExpressionType == ExpressionType.FieldReference)
+				&& expr.ExpressionType == ExpressionType.MemberAccess)
 			{
 				bool caseSensitive = expr.Unit.Project.CaseSensitive;
 				IType parentType = expr.ParentType;

@@ -100,13 +100,13 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 			}
 
 			if (expr != null 
-				&& expr.ExpressionType == ExpressionType.MethodCall)
+				&& expr.ExpressionType == ExpressionType.Invocation)
 			{
 				bool caseSensitive = expr.Unit.Project.CaseSensitive;
 				IType parentType = expr.ParentType;
 				// Takes the first field-reference sub-expression of the call as the callee; for a
 				// call like file.SaveAs(path) its last identifier is expected to be SaveAs.
-				IExpression fExpr = expr.FindByType(ExpressionType.FieldReference);
+				IExpression fExpr = expr.FindByType(ExpressionType.MemberAccess);
 
 				if (fExpr != null)
 				{

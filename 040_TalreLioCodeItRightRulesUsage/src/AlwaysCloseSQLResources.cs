@@ -319,11 +319,11 @@ namespace TalreLio.CodeItRight.Rules.Usage
         {
             // Only the first method call in the initialiser is examined, and it must be named
             // ExecuteReader or ExecuteReaderAsync.
-            IExpression callExpression = variable.InitExpression.FindByType(ExpressionType.MethodCall);
+            IExpression callExpression = variable.InitExpression.FindByType(ExpressionType.Invocation);
             if (callExpression != null)
             {
-                IExpression identifierExpression = callExpression.FindByType(ExpressionType.Identifier);
-                IExpression itemExpression = callExpression.FindByType(ExpressionType.MemberRef);
+                IExpression identifierExpression = callExpression.FindByType(ExpressionType.SimpleName);
+                IExpression itemExpression = callExpression.FindByType(ExpressionType.MemberAccess);
                 if (itemExpression != null && identifierExpression != null && identifierExpression.Identifiers != null &&
                     identifierExpression.Identifiers.Count == 1 &&
                     FindInArray(_executeReaderMethods, identifierExpression.Identifiers[0].Name, methodInfo.CaseSensitive) != -1)
@@ -364,7 +364,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
         {
             // Only the first object creation in the initialiser decides whether the variable is a
             // connection.
-            IExpression objectCreateExpression = variable.InitExpression.FindByType(ExpressionType.ObjectCreate);
+            IExpression objectCreateExpression = variable.InitExpression.FindByType(ExpressionType.Creation);
             if (objectCreateExpression != null && objectCreateExpression.Identifiers != null && objectCreateExpression.Identifiers.Count > 0)
             {
                 try
@@ -433,11 +433,11 @@ namespace TalreLio.CodeItRight.Rules.Usage
                         {
                             IExpression expression = statement.Expressions[e];
                             {
-                                IExpression methodCallExpression = expression.FindByType(ExpressionType.MethodCall);
+                                IExpression methodCallExpression = expression.FindByType(ExpressionType.Invocation);
                                 if (methodCallExpression != null)
                                 {
-                                    IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.Identifier);
-                                    IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.MemberRef);
+                                    IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
+                                    IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
                                     if (identifierExpression != null && memberReferenceExpression != null &&
                                         identifierExpression.Identifiers != null && identifierExpression.Identifiers.Count == 1 &&
                                         methodCallExpression.InnerExpressions.Count == 2 &&
@@ -449,7 +449,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
                                         {
                                             // Only a single-identifier member reference in an
                                             // argument is compared with the variable name.
-                                            IExpression blockArgExpression = argumentExpression.InnerExpressions[a].FindByType(ExpressionType.MemberRef);
+                                            IExpression blockArgExpression = argumentExpression.InnerExpressions[a].FindByType(ExpressionType.MemberAccess);
                                             if (blockArgExpression != null && blockArgExpression.Identifiers != null && blockArgExpression.Identifiers.Count == 1)
                                             {
                                                 string blockArgValue = blockArgExpression.Identifiers[0].Name;
@@ -485,11 +485,11 @@ namespace TalreLio.CodeItRight.Rules.Usage
                     for (int e = 0; e < expressionsCount; ++e)
                     {
                         IExpression expression = statement.Expressions[e];
-                        IExpression methodCallExpression = expression.FindByType(ExpressionType.MethodCall);
+                        IExpression methodCallExpression = expression.FindByType(ExpressionType.Invocation);
                         if (methodCallExpression != null)
                         {
-                            IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.Identifier);
-                            IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.MemberRef);
+                            IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
+                            IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
                             // The call name alone is matched; the receiver is not compared with
                             // variableName, so an Open on any object counts.
                             if (identifierExpression != null && memberReferenceExpression != null &&
@@ -527,11 +527,11 @@ namespace TalreLio.CodeItRight.Rules.Usage
                     for (int e = 0; e < expressionsCount; ++e)
                     {
                         IExpression expression = statement.Expressions[e];
-                        IExpression methodCallExpression = expression.FindByType(ExpressionType.MethodCall);
+                        IExpression methodCallExpression = expression.FindByType(ExpressionType.Invocation);
                         if (methodCallExpression != null)
                         {
-                            IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.Identifier);
-                            IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.MemberRef);
+                            IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
+                            IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
                             // As with Open, any Close or Dispose call counts regardless of which
                             // object it is called on.
                             if (identifierExpression != null && memberReferenceExpression != null &&

@@ -342,7 +342,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
         /// </summary>
         private void CheckIfInstantiated(IMethodInfo methodInfo, IVariable variable, ref IStatement variableStatement, ref string typeName)
         {
-            var newExpression = variable.InitExpression.FindByType(ExpressionType.New);
+            var newExpression = variable.InitExpression.FindByType(ExpressionType.Creation);
             if (newExpression != null && newExpression.Identifiers != null &&
                 newExpression.Identifiers.Count > 0)
             {

@@ -229,7 +229,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
         {
             if (variable != null && variable.InitExpression != null)
             {
-                var newExpression = variable.InitExpression.FindByType(ExpressionType.New);
+                var newExpression = variable.InitExpression.FindByType(ExpressionType.Creation);
                 if (newExpression != null && newExpression.Identifiers != null && newExpression.Identifiers.Count > 0)
                 {
                     try
@@ -272,7 +272,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
                     for (int i = 0; i < expressionCount; i++)
                     {
                         var expression = expressions[i];
-                        if (expression.ExpressionType == ExpressionType.Assign)
+                        if (expression.ExpressionType == ExpressionType.Assignment)
                         {
                             var memberAccessExpression = expression.FindByType(ExpressionType.MemberAccess);
                             if (memberAccessExpression != null && memberAccessExpression.Identifiers != null &&

@@ -254,13 +254,13 @@ namespace TalreLio.CodeItRight.Rules.Usage
         {
             // A nested invocation also counts, so a console call inside a larger expression is
             // still found.
-            IExpression methodInvocationExpression = expression.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.MethodInvocationExpression ? expression : expression.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.MethodInvocationExpression);
+            IExpression methodInvocationExpression = expression.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.Invocation ? expression : expression.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.Invocation);
             if (methodInvocationExpression != null)
             {
                 // The type and name are searched from the outer expression, not from the
                 // invocation found above, so they may come from different parts of a compound
                 // expression.
-                IExpression typeExpression = expression.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.TypeReferenceExpression);
+                IExpression typeExpression = expression.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.Type);
                 IExpression methodNameExpression = expression.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.IdentifierExpression);
                 // Only single-identifier references qualify, so a fully qualified
                 // "System.Console.Write" is not matched here.

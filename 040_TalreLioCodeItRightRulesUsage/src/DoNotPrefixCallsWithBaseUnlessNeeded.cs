@@ -200,7 +200,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
             {
                 // Only a base reference with exactly one identifier is considered, such as
                 // base.Foo. Longer chains and other expression kinds are never reported.
-                if (expression.ExpressionType == ExpressionType.BaseReference && expression.Identifiers != null && expression.Identifiers.Count == 1)
+                if (expression.ExpressionType == ExpressionType.BaseAccess && expression.Identifiers != null && expression.Identifiers.Count == 1)
                 {
                     // A static member reached through base is not reported.
                     IMember expressionMember = ExpressionCommonProxy.GetExpressionMember(expression);
@@ -254,10 +254,10 @@ namespace TalreLio.CodeItRight.Rules.Usage
                 // The correction re-resolves the expression and requires the single identifier to
                 // still match the cached name. This keeps a name cached by a different Check from
                 // rewriting unrelated code.
-                if (expressionInfo != null && expressionInfo.ExpressionType == ExpressionType.BaseReference)
+                if (expressionInfo != null && expressionInfo.ExpressionType == ExpressionType.BaseAccess)
                 {
                     IExpression expression = CodeElementFactory.GetExpression(expressionInfo);
-                    if (expression != null && expression.ExpressionType == ExpressionType.BaseReference && expression.Identifiers != null)
+                    if (expression != null && expression.ExpressionType == ExpressionType.BaseAccess && expression.Identifiers != null)
                     {
                         if (expression.Identifiers.Count == 1)
                         {

@@ -447,8 +447,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
                 // The expression itself is used if it is a member reference; otherwise the first
                 // member reference inside it is used. Only a single-identifier name is accepted.
                 // Anything else yields an empty string, which callers treat as no lock.
-                IExpression nameExpression = expression.ExpressionType == ExpressionType.MemberReference ? expression : 
-                    expression.FindByType(ExpressionType.MemberReference);
+                IExpression nameExpression = expression.ExpressionType == ExpressionType.MemberAccess ? expression : 
+                    expression.FindByType(ExpressionType.MemberAccess);
                 if (nameExpression != null && nameExpression.Identifiers != null && nameExpression.Identifiers.Count == 1)
                 {
                     simpleNameExpression = nameExpression;

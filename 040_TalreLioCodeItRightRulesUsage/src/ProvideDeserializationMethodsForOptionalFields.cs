@@ -911,7 +911,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
                 TalreLio.CodeObjectModel.Reflection.IExpression parentExpr = expression.Parent as TalreLio.CodeObjectModel.Reflection.IExpression;
                 while (parentExpr != null)
                 {
-                    if (parentExpr.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.AssignmentExpression)
+                    if (parentExpr.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.Assignment)
                     {
                         return true;
                     }

@@ -1879,12 +1879,12 @@ namespace CodeParsing
 						identifierExpression.ExpressionType = ExpressionType.IdentifierExpression;
 						// The control identifier gets a region of all -1 because only the
 						// attribute name has a real position in the file.
-						identifier = IdentifierFactory.CreateIdentifier(instancePointer, RegionFactory.CreateRegion(-1, -1, -1, -1, -1, -1), identifierExpression, IdentifierType.None);
+						identifier = IdentifierFactory.CreateIdentifier(instancePointer, RegionFactory.CreateRegion(-1, -1, -1, -1, -1, -1), identifierExpression, IdentifierType.Undefined);
 						identifierExpression.Identifiers.Add(identifier);
 
 						memberExpression = (IExpression)((ICloneable)expression).Clone();
-						memberExpression.ExpressionType = ExpressionType.MemberReferenceExpression;
-						identifier = IdentifierFactory.CreateIdentifier(attribute.Name, attribute.NameRegion, memberExpression, IdentifierType.None);
+						memberExpression.ExpressionType = ExpressionType.MemberAccess;
+						identifier = IdentifierFactory.CreateIdentifier(attribute.Name, attribute.NameRegion, memberExpression, IdentifierType.Undefined);
 						memberExpression.Identifiers.Add(identifier);
 
 						// The tree is built as Expression, then Primary, then MemberReference over
@@ -1893,7 +1893,7 @@ namespace CodeParsing
 						memberExpression.InnerExpressions.Add(identifierExpression);
 
 						primaryExpression = (IExpression)((ICloneable)expression).Clone();
-						primaryExpression.ExpressionType = ExpressionType.PrimaryExpression;
+						primaryExpression.ExpressionType = ExpressionType.Primary;
 						memberExpression.Parent = primaryExpression;
 						primaryExpression.InnerExpressions.Add(memberExpression);
 
@@ -1979,12 +1979,12 @@ namespace CodeParsing
 						toCreateAssignAttributeValueToIndentifierExpression.ExpressionType = ExpressionType.IdentifierExpression;
 						
 						identifier = IdentifierFactory.CreateIdentifier(attribute.Value, attribute.ValueRegion, 
-								toCreateAssignAttributeValueToIndentifierExpression, IdentifierType.None);
+								toCreateAssignAttributeValueToIndentifierExpression, IdentifierType.Undefined);
 						
 						toCreateAssignAttributeValueToIndentifierExpression.Identifiers.Add(identifier);
 						
 						toCreateAssignAttributeValueToLiteralExpression = (IExpression)((ICloneable)expression).Clone();
-						toCreateAssignAttributeValueToLiteralExpression.ExpressionType = ExpressionType.PrimaryExpression;
+						toCreateAssignAttributeValueToLiteralExpression.ExpressionType = ExpressionType.Primary;
 						
 						toCreateAssignAttributeValueToIndentifierExpression.Parent = 
 							toCreateAssignAttributeValueToLiteralExpression;
@@ -2048,7 +2048,7 @@ namespace CodeParsing
 					{
 						IExpression assignExpressionToTarget = (IExpression)((ICloneable)methodInvocationStatementExpression).Clone();
 
-						assignExpressionToTarget.ExpressionType = ExpressionType.AssignExpression;
+						assignExpressionToTarget.ExpressionType = ExpressionType.Assignment;
 						
 						toCreateAssignAttributeValueExpression.Parent = assignExpressionToTarget;
 						assignExpressionToTarget.InnerExpressions.Add(toCreateAssignAttributeValueExpression);

@@ -217,7 +217,7 @@ namespace CodeParsing
 
             if (expression != null && expression.InnerExpressions != null && expression.InnerExpressions.Count > 0)
             {
-                IExpression identExpr = expression.InnerExpressions[0].FindByType(ExpressionType.Identifier);
+                IExpression identExpr = expression.InnerExpressions[0].FindByType(ExpressionType.SimpleName);
                 if (identExpr != null && identExpr.Identifiers != null && identExpr.Identifiers.LastItem != null)
                 {
                     IIdentifier lastIdent = identExpr.Identifiers.LastItem;
@@ -538,8 +538,8 @@ namespace CodeParsing
 
             // Must get the fundamental expression, otherwise we end up
             // with something like a = a
-            while (newRhs != null && (newRhs.ExpressionType == ExpressionType.PrimaryExpression ||
-                newRhs.ExpressionType == ExpressionType.ParenthesizedExpression ||
+            while (newRhs != null && (newRhs.ExpressionType == ExpressionType.Primary ||
+                newRhs.ExpressionType == ExpressionType.Parenthesized ||
                 newRhs.ExpressionType == ExpressionType.SimpleName))
             {
                 if (newRhs.InnerExpressions != null && newRhs.InnerExpressions.Count > 0)
@@ -602,7 +602,7 @@ namespace CodeParsing
                 // Each WrapExpression call clones query into a child and turns query itself into
                 // the new node type, so after the second call the tree is QueryStandardOperator >
                 // QueryExpression > unwrapped query, and query still refers to the outermost node.
-                this.WrapExpression(query, ExpressionType.QueryExpression);
+                this.WrapExpression(query, ExpressionType.Query);
 
                 query.Identifiers.Add(IdentifierFactory.CreateIdentifier(methodName, null, query, IdentifierType.Method));
                 query.Parent = qryParent;
@@ -663,7 +663,7 @@ namespace CodeParsing
 
             // Add lambda method invocation
             IExpression invocationExpr = ElementFactory.CreateExpression(CompilationUnit, resultExpr);
-            invocationExpr.ExpressionType = ExpressionType.MethodInvocation;
+            invocationExpr.ExpressionType = ExpressionType.Invocation;
 
             // Create the left and right hand side
             IExpression lhs = ElementFactory.CreateExpression(CompilationUnit, invocationExpr);

@@ -198,7 +198,7 @@ namespace CodeParsing {
                         this.memberName = ((binding.Mode != null) 
                                     && (binding.Mode.Text != null)) 
                                     ? binding.Mode.Text : null;
-                        this.identifier = new MemoryIdentifier(this.memberName, this.Region, this, IdentifierType.None);
+                        this.identifier = new MemoryIdentifier(this.memberName, this.Region, this, IdentifierType.Undefined);
                         ExpressionNode target = new ExpressionNode(this.script, this);
                         target.Build(binding.Target, context);
                         this.innerExpressions.Add(target);
@@ -214,7 +214,7 @@ namespace CodeParsing {
                         this.operation = reference.Kind;
                         this.value = reference.Variable.Text;
                         this.identifier = new MemoryIdentifier(reference.Variable.Text, 
-                                    this.Region, this, IdentifierType.None);
+                                    this.Region, this, IdentifierType.Undefined);
                         return;
                     }
                     if ((token is KeyValueNode)) {

@@ -239,7 +239,7 @@ namespace CodeParsing
 
 		internal void ParseTypeExpression()
 		{
-			ExpressionKind = ExpressionType.TypeName;
+			ExpressionKind = ExpressionType.Type;
 
 			IReturnType returnType = new TypeReference();
 			((TypeReference)returnType).Parse(CompilationUnit, true, true);
@@ -247,11 +247,11 @@ namespace CodeParsing
 
 			IdentifierCollection ids = returnType.GetAllIdentifiers();
 			ids.SetIdentifierParent(this);
-			ids.SetIdentifierType(IdentifierType.TypeReference);
+			ids.SetIdentifierType(IdentifierType.Type);
 			// Every identifier in the type is marked as TypeReference, and the last one also
 			// receives TypeName.
 			if (ids.LastItem != null)
-				ids.LastItem.Type |= IdentifierType.TypeName;
+				ids.LastItem.Type |= IdentifierType.Type;
 			Identifiers.AddRange(ids);
 
 			CompilationUnit.CurrentToken.UpdateEndOfRegion(SourceRegion);
@@ -302,19 +302,19 @@ namespace CodeParsing
 			    && CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode2)
 			    && CompilationUnit.LookUpToken(2).Equals(Token.KeywordCode136))
 			{
-				ParseIdentifier(null, IdentifierType.None);
+				ParseIdentifier(null, IdentifierType.Undefined);
 				ExpressionNode2 typeArguments = new ExpressionNode2(CompilationUnit, this);
 				typeArguments.ParseArgumentList();
 				InnerExpressions.Add(typeArguments);
 				return;
 			}
 
-			ParseIdentifier(null, IdentifierType.None);
+			ParseIdentifier(null, IdentifierType.Undefined);
 		}
 
 		internal void ParseDeclarationExpression()
 		{
-			ExpressionKind = ExpressionType.TypeReference;
+			ExpressionKind = ExpressionType.Type;
 
 			IReturnType returnType = new TypeReference();
 			((TypeReference)returnType).Parse(CompilationUnit);
@@ -324,7 +324,7 @@ namespace CodeParsing
 
 		internal void ParseParenthesizedExpression()
 		{
-			ExpressionKind = ExpressionType.ParenthesizedExpression;
+			ExpressionKind = ExpressionType.Parenthesized;
 			CompilationUnit.Step(Token.SeparatorCode2);
 			ParseExpression();
 			SkipEndOfLines();
@@ -339,15 +339,15 @@ namespace CodeParsing
 
 		internal void ParseQualifiedName()
 		{
-			ExpressionKind = ExpressionType.MeReference;
+			ExpressionKind = ExpressionType.ThisAccess;
 			CompilationUnit.Step();
 
 			if (CompilationUnit.NextToken.Equals(Token.SeparatorCode4))
 			{
-				ParseIdentifier(Token.SeparatorCode4, IdentifierType.None);
+				ParseIdentifier(Token.SeparatorCode4, IdentifierType.Undefined);
 			}
 
-			WrapExpression(ExpressionType.PrimaryExpression);
+			WrapExpression(ExpressionType.Primary);
 			ParsePostfixOperators();
 		}
 
@@ -355,15 +355,15 @@ namespace CodeParsing
 		{
 			ExpressionKind = ExpressionType.MyBaseReference;
 			CompilationUnit.Step(Token.KeywordCode76);
-			ParseIdentifier(Token.SeparatorCode4, IdentifierType.None);
-			WrapExpression(ExpressionType.PrimaryExpression);
+			ParseIdentifier(Token.SeparatorCode4, IdentifierType.Undefined);
+			WrapExpression(ExpressionType.Primary);
 			ParsePostfixOperators();
 		}
 
 		internal void ParseTypeOfExpression()
 		{
 			// The leading await token is optional, and exactly one operand is parsed after it.
-			ExpressionKind = ExpressionType.AwaitExpression;
+			ExpressionKind = ExpressionType.Await;
 
 			if (CompilationUnit.NextToken.Equals(Token.AwaitIdentifier))
 			{
@@ -380,14 +380,14 @@ namespace CodeParsing
 		{
 			ExpressionKind = ExpressionType.GlobalReference;
 			CompilationUnit.Step(Token.GlobalIdentifier);
-			ParseIdentifier(Token.SeparatorCode4, IdentifierType.None);
-			WrapExpression(ExpressionType.PrimaryExpression);
+			ParseIdentifier(Token.SeparatorCode4, IdentifierType.Undefined);
+			WrapExpression(ExpressionType.Primary);
 			ParsePostfixOperators();
 		}
 
 		internal IReturnType ParseObjectCreation()
 		{
-			ExpressionKind = ExpressionType.ObjectCreation;
+			ExpressionKind = ExpressionType.Creation;
 			IReturnType returnType = new TypeReference();
 
 			if (CompilationUnit.NextToken.Equals(Token.KeywordCode79))
@@ -548,7 +548,7 @@ namespace CodeParsing
 
 		internal void ParseTypeTest()
 		{
-			ExpressionKind = ExpressionType.TypeOfExpression;
+			ExpressionKind = ExpressionType.Typeof;
 			CompilationUnit.Step(Token.KeywordCode123);
 			ParseExpression();
 
@@ -582,7 +582,7 @@ namespace CodeParsing
 
 		internal void ParseNameofExpression()
 		{
-			ExpressionKind = ExpressionType.NameOfExpression;
+			ExpressionKind = ExpressionType.Nameof;
 			CompilationUnit.Step();
 			CompilationUnit.Step(Token.SeparatorCode2);
 
@@ -597,7 +597,7 @@ namespace CodeParsing
 
 		internal void ParseCastExpression()
 		{
-			ExpressionKind = ExpressionType.CastExpression;
+			ExpressionKind = ExpressionType.Cast;
 			IToken token = CompilationUnit.NextToken;
 
 			// Token.KeywordCode35, Token.KeywordCode149 and Token.KeywordCode28 take an operand
@@ -668,15 +668,15 @@ namespace CodeParsing
 			}
 
 			WrapExpression(ExpressionType.MemberAccess);
-			ParseIdentifier(Token.SeparatorCode4, IdentifierType.None);
+			ParseIdentifier(Token.SeparatorCode4, IdentifierType.Undefined);
 			CompilationUnit.CurrentToken.UpdateEndOfRegion(SourceRegion);
-			WrapExpression(ExpressionType.PrimaryExpression);
+			WrapExpression(ExpressionType.Primary);
 			ParsePostfixOperators();
 		}
 
 		internal void ParseVerbatimIdentifier()
 		{
-			WrapExpression(ExpressionType.XmlMemberAccess);
+			WrapExpression(ExpressionType.XMLMemberAccess);
 
 			// Repeated Token.SeparatorCode4 tokens are consumed, which allows forms with two
 			// separators. The end-of-file check stops the loop on truncated input.
@@ -701,11 +701,11 @@ namespace CodeParsing
 			}
 			else
 			{
-				ParseIdentifier(null, IdentifierType.None);
+				ParseIdentifier(null, IdentifierType.Undefined);
 			}
 
 			CompilationUnit.CurrentToken.UpdateEndOfRegion(SourceRegion);
-			WrapExpression(ExpressionType.PrimaryExpression);
+			WrapExpression(ExpressionType.Primary);
 			ParsePostfixOperators();
 		}
 
@@ -768,7 +768,7 @@ namespace CodeParsing
 			InnerExpressions.Add(arguments);
 
 			CompilationUnit.CurrentToken.UpdateEndOfRegion(SourceRegion);
-			WrapExpression(ExpressionType.PrimaryExpression);
+			WrapExpression(ExpressionType.Primary);
 			ParsePostfixOperators();
 		}
 
@@ -810,7 +810,7 @@ namespace CodeParsing
 
 		internal void ParseUnaryExpression()
 		{
-			ExpressionKind = ExpressionType.PrimaryExpression;
+			ExpressionKind = ExpressionType.Primary;
 			IToken token = CompilationUnit.NextToken;
 
 			// The "Async" and "Iterator" modifiers count as starting a lambda only when
@@ -886,7 +886,7 @@ namespace CodeParsing
 					if (withExpression != null)
 					{
 						IExpression target = withExpression;
-						if (withExpression.ExpressionType != ExpressionType.ObjectCreation
+						if (withExpression.ExpressionType != ExpressionType.Creation
 						    && withExpression.InnerExpressions != null
 						    && withExpression.InnerExpressions.Count > 0)
 						{
@@ -897,7 +897,7 @@ namespace CodeParsing
 						{
 							ExpressionKind = target.ExpressionType;
 							Identifiers.AddRange(target.Identifiers);
-							if (withExpression.ExpressionType != ExpressionType.ObjectCreation)
+							if (withExpression.ExpressionType != ExpressionType.Creation)
 							{
 								InnerExpressions.AddRange(target.InnerExpressions);
 							}
@@ -1024,7 +1024,7 @@ namespace CodeParsing
 
 		internal void ParseBinaryExpression()
 		{
-			ExpressionKind = ExpressionType.UnaryExpression;
+			ExpressionKind = ExpressionType.Unary;
 
 			if (IsUnaryOperatorToken())
 			{
@@ -1170,7 +1170,7 @@ namespace CodeParsing
 					// entry of InnerExpressions. Any reference taken beforehand would point at the
 					// old, unwrapped node.
 					IExpression left = InnerExpressions[InnerExpressions.Count - 1];
-					WrapExpression(left, ExpressionType.EqualityExpression);
+					WrapExpression(left, ExpressionType.Equality);
 					left = InnerExpressions[InnerExpressions.Count - 1];
 
 					ExpressionNode2 right = new ExpressionNode2(CompilationUnit, left);
@@ -1184,7 +1184,7 @@ namespace CodeParsing
 					SkipEndOfLines();
 
 					IExpression left = InnerExpressions[InnerExpressions.Count - 1];
-					WrapExpression(left, ExpressionType.ComparisonExpression);
+					WrapExpression(left, ExpressionType.Relational);
 					left = InnerExpressions[InnerExpressions.Count - 1];
 
 					ExpressionNode2 right = new ExpressionNode2(CompilationUnit, left);
@@ -1475,7 +1475,7 @@ namespace CodeParsing
 		{
 			// This node records the kind TypeOfExpression and holds only the identifiers of the
 			// parsed type, with no child expressions.
-			ExpressionKind = ExpressionType.TypeOfExpression;
+			ExpressionKind = ExpressionType.Typeof;
 			CompilationUnit.Step(Token.KeywordCode54);
 			CompilationUnit.Step(Token.SeparatorCode2);
 
@@ -1656,7 +1656,7 @@ namespace CodeParsing
 
 		private void ParseQueryExpression()
 		{
-			ExpressionType = ExpressionType.QueryExpression;
+			ExpressionType = ExpressionType.Query;
 			SkipEndOfLines();
 
 			IToken token = CompilationUnit.NextToken;
@@ -2165,7 +2165,7 @@ namespace CodeParsing
 
 		internal void ParseTupleExpression()
 		{
-			ExpressionKind = ExpressionType.TernaryExpression;
+			ExpressionKind = ExpressionType.Conditional;
 			CompilationUnit.Step(Token.KeywordCode58);
 			CompilationUnit.Step(Token.SeparatorCode2);
 

@@ -103,7 +103,7 @@ namespace CodeParsing
                 bool tokenIsLastToken = CompilationUnit.Step(Token2.ContextualAsync);
             } 
             
-            ExpressionKind = ExpressionType.MethodCallExpression;
+            ExpressionKind = ExpressionType.Invocation;
             
             IMember mbr = get_ParentMember();
             
@@ -161,7 +161,7 @@ namespace CodeParsing
 
         internal void ParseIsExpression()
         {           
-            ExpressionKind = ExpressionType.TypeOf;
+            ExpressionKind = ExpressionType.Typeof;
             bool tokenIsLastToken21 = CompilationUnit.Step(Token2.Keyword5);
             bool tokenIsLastToken22 = CompilationUnit.Step(Token2.Punctuation2);
             IReturnType returnType4 = new ReturnTypeParser();
@@ -208,7 +208,7 @@ namespace CodeParsing
 
         internal void ParseCheckedExpression()
         {            
-            ExpressionKind = ExpressionType.SizeOf;
+            ExpressionKind = ExpressionType.Sizeof;
             
             bool tokenIsLastToken32 = CompilationUnit.Step(Token2.Keyword28);
             

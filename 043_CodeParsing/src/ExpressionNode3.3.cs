@@ -151,11 +151,11 @@ namespace CodeParsing
             {
                 if (CompilationUnit.NextToken.Equals(Token2.Punctuation6))
                 {
-                    ParseIdentifier(Token2.Punctuation6, IdentifierType.None);
+                    ParseIdentifier(Token2.Punctuation6, IdentifierType.Undefined);
                 }
                 else
                 {
-                    ParseIdentifier(Token2.Operator35, IdentifierType.None);
+                    ParseIdentifier(Token2.Operator35, IdentifierType.Undefined);
                 }
                 // stepValue starts at zero and is passed by reference to TryParseTypeArguments.
                 // Its value afterwards is not read here.
@@ -171,11 +171,11 @@ namespace CodeParsing
             }
             else if (CompilationUnit.NextToken.Equals(Token2.Punctuation6))
             {
-                ParseIdentifier(Token2.Punctuation6, IdentifierType.None);
+                ParseIdentifier(Token2.Punctuation6, IdentifierType.Undefined);
             }
             else
             {
-                ParseIdentifier(Token2.Operator35, IdentifierType.None);
+                ParseIdentifier(Token2.Operator35, IdentifierType.Undefined);
             }
 
             WrapExpression(ExpressionType.MemberAccess);

@@ -11,7 +11,7 @@ namespace CodeParsing
 			ExpressionNode3 expr = new ExpressionNode3(CompilationUnit, this);
 			expr.ParseBlock();
 			IExpression expressionLamda = new ExpressionNode3(CompilationUnit, this);
-			expressionLamda.ExpressionType = ExpressionType.LambdaExpression;
+			expressionLamda.ExpressionType = ExpressionType.AnonymousMethod;
 
 			if (ValueObject is IVariable)
 			{
@@ -34,9 +34,9 @@ namespace CodeParsing
 			ExpressionNode3 expr2 = new ExpressionNode3(CompilationUnit, this);
 			expr2.ParseBlock();
 			IExpression expressionLambda1 = new ExpressionNode3(CompilationUnit, this);
-			expressionLambda1.ExpressionType = ExpressionType.LambdaExpression;
+			expressionLambda1.ExpressionType = ExpressionType.AnonymousMethod;
 			IExpression expressionLambda2 = new ExpressionNode3(CompilationUnit, this);
-			expressionLambda2.ExpressionType = ExpressionType.LambdaExpression;
+			expressionLambda2.ExpressionType = ExpressionType.AnonymousMethod;
 
 			if (ValueObject is IVariable)
 			{
@@ -64,7 +64,7 @@ namespace CodeParsing
 				// The lambda is parented to the range variable's query expression so it chains
 				// after the earlier clauses.
 				IExpression expressionLambda = new ExpressionNode3(CompilationUnit, ((IVariable)ValueObject).QueryExpression);
-				expressionLambda.ExpressionType = ExpressionType.LambdaExpression;
+				expressionLambda.ExpressionType = ExpressionType.AnonymousMethod;
 				IExpression expr = BuildVariablePairExpression((IVariable)ValueObject, letvar);
 				BindSingleArgument((IVariable)ValueObject, expressionLambda, expr);
 
@@ -87,7 +87,7 @@ namespace CodeParsing
 			if (ValueObject is IVariable)
 			{
 				IExpression expressionLambda = new ExpressionNode3(CompilationUnit, ((IVariable)ValueObject).QueryExpression);
-				expressionLambda.ExpressionType = ExpressionType.LambdaExpression;
+				expressionLambda.ExpressionType = ExpressionType.AnonymousMethod;
 				BindSingleArgument((IVariable)ValueObject, expressionLambda, expr);
 
 				IVariable var = CreateTemporaryVariable((IVariable)ValueObject);
@@ -157,11 +157,11 @@ namespace CodeParsing
 				// hang off the range variable's query expression so later clauses keep chaining on
 				// it.
 				IExpression expression1Lambda = new ExpressionNode3(CompilationUnit, (selectExpr != null ? this : varRef.QueryExpression));
-				expression1Lambda.ExpressionType = ExpressionType.LambdaExpression;
+				expression1Lambda.ExpressionType = ExpressionType.AnonymousMethod;
 				IExpression expression2Lambda = new ExpressionNode3(CompilationUnit, (selectExpr != null ? this : varRef.QueryExpression));
-				expression2Lambda.ExpressionType = ExpressionType.LambdaExpression;
+				expression2Lambda.ExpressionType = ExpressionType.AnonymousMethod;
 				IExpression expression3Lambda = new ExpressionNode3(CompilationUnit, (selectExpr != null ? this : varRef.QueryExpression));
-				expression3Lambda.ExpressionType = ExpressionType.LambdaExpression;
+				expression3Lambda.ExpressionType = ExpressionType.AnonymousMethod;
 				// The result selector pairs the range variable with the "into" variable when there
 				// is one, otherwise with the joined variable.
 				IExpression expr = BuildVariablePairExpression(varRef, (querygroupvar != null ? querygroupvar : joinvar));
@@ -218,7 +218,7 @@ namespace CodeParsing
 			if (ValueObject is IVariable)
 			{
 				IExpression expressionLambda = new ExpressionNode3(CompilationUnit, ((IVariable)ValueObject).QueryExpression);
-				expressionLambda.ExpressionType = ExpressionType.LambdaExpression;
+				expressionLambda.ExpressionType = ExpressionType.AnonymousMethod;
 				BindSingleArgument((IVariable)ValueObject, expressionLambda, expr);
 
 				IVariable var = CreateTemporaryVariable((IVariable)ValueObject);
@@ -259,7 +259,7 @@ namespace CodeParsing
 			if (ValueObject is IVariable)
 			{
 				IExpression expressionLambda = new ExpressionNode3(CompilationUnit, ((IVariable)ValueObject).QueryExpression);
-				expressionLambda.ExpressionType = ExpressionType.LambdaExpression;
+				expressionLambda.ExpressionType = ExpressionType.AnonymousMethod;
 				BindSingleArgument((IVariable)ValueObject, expressionLambda, expr);
 
 				IVariable var = CreateTemporaryVariable((IVariable)ValueObject);
@@ -271,7 +271,7 @@ namespace CodeParsing
 
 		internal void ParseParenthesizedList()
 		{
-			ExpressionKind = ExpressionType.QueryExpression;
+			ExpressionKind = ExpressionType.Query;
 			CompilationUnit.Step(Token2.Punctuation2);
 
 			// Skips one token per element without parsing it; a comma after an element is stepped

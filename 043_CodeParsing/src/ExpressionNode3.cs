@@ -202,8 +202,8 @@ internal   void ParseReturnType() {
     IdentifierCollection identifiers=returnType.GetAllIdentifiers();
 
     identifiers.SetIdentifierParent(this);
-    identifiers.SetIdentifierType(IdentifierType.TypeReference);
-    identifiers.LastItem.Type|=IdentifierType.TypeName;
+    identifiers.SetIdentifierType(IdentifierType.Type);
+    identifiers.LastItem.Type|=IdentifierType.Type;
 
     Identifiers.AddRange(identifiers);
 
@@ -374,7 +374,7 @@ internal   void ParseQualified() {
     // Otherwise the node holds just the identifier.
     if (DefaultHolder07.IsInGroup(ref nextTokenType, 1) && CompilationUnit.LookUpToken(1).Equals(Token2.Operator11))
     {
-        ParseIdentifier(null,IdentifierType.None);
+        ParseIdentifier(null,IdentifierType.Undefined);
         int typeArgumentIndex=0;
         if (TryParseTypeArguments(CompilationUnit,ref typeArgumentIndex))
         {
@@ -384,7 +384,7 @@ internal   void ParseQualified() {
         }
     }
     else
-        ParseIdentifier(null,IdentifierType.None);
+        ParseIdentifier(null,IdentifierType.Undefined);
 
 }
 #endregion
@@ -393,7 +393,7 @@ internal   void ParseIdentifierDeclaration() {
 
 
 
-    ExpressionKind=ExpressionType.TypeName;
+    ExpressionKind=ExpressionType.Type;
 
     IReturnType returnType=new ReturnTypeParser();
     ((ReturnTypeParser) returnType).ParseTypeName(CompilationUnit);
@@ -490,7 +490,7 @@ internal   void ParseConversion() {
 
 
 
-    ExpressionKind=ExpressionType.TypeOf;
+    ExpressionKind=ExpressionType.Typeof;
 
     bool skippedKeyword=CompilationUnit.Step(Token2.Keyword21 );
 

@@ -258,7 +258,7 @@ namespace CodeParsing
         private IExpression FindAssignmentExpression(IExpression expression, bool allowMemberAccess)
         {
 
-            if (expression != null && (expression.ExpressionType == ExpressionType.SimpleName || (allowMemberAccess && (expression.ExpressionType == ExpressionType.MemberReference || expression.ExpressionType == ExpressionType.ArrayIndex))))
+            if (expression != null && (expression.ExpressionType == ExpressionType.SimpleName || (allowMemberAccess && (expression.ExpressionType == ExpressionType.MemberAccess || expression.ExpressionType == ExpressionType.ElementAccess))))
             {
                 IExpression assignExpr = Parent as IExpression;
                 if (assignExpr != null && assignExpr.ExpressionType == ExpressionType.IndexerCall)
@@ -274,7 +274,7 @@ namespace CodeParsing
                         // the enclosing array creation.
                         IExpression outerExpr = assignExpr.Parent as IExpression;
                         if (outerExpr != null)
-                            if (outerExpr.ExpressionType == ExpressionType.Assign)
+                            if (outerExpr.ExpressionType == ExpressionType.Assignment)
                                 if (outerExpr.InnerExpressions[0] == assignExpr)
                                     return outerExpr;
                     }

@@ -38,7 +38,7 @@ ITypeParameters{
   ModifierFlags=modifiers;
   // The kind is fixed to Structure here, and both writers always report the subgroup as
   // "structure".
-  TypeKind=ClassType.Structure;
+  TypeKind=ClassType.Struct;
   if(attributes!=null){
    // Attribute sections are only kept and reparented when the collection has entries; a null or
    // empty collection leaves the existing sections untouched.

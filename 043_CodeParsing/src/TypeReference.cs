@@ -294,7 +294,7 @@ namespace CodeParsing
         {
           if (compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode4))
           {
-            Identifiers.Add(TypeIdentifierFactory.Create(string.Empty, string.Empty, compilationUnit.NextToken.Region, IdentifierType.GlobalNamespace, null));
+            Identifiers.Add(TypeIdentifierFactory.Create(string.Empty, string.Empty, compilationUnit.NextToken.Region, IdentifierType.Global, null));
             bool gotToken = compilationUnit.Step(Token.GlobalIdentifier);
             bool gotDot = compilationUnit.Step(Token.SeparatorCode4);
           }

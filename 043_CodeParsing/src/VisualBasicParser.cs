@@ -675,7 +675,7 @@ namespace CodeParsing
 							
 							if (identifierColl != null) {
 								if (identifierColl.Count > 0) {
-									if (identifierColl[0].Type == IdentifierType.GlobalNameSpace) {
+									if (identifierColl[0].Type == IdentifierType.Global) {
 										isGlobalNS = false;
 									}
 								}
@@ -695,7 +695,7 @@ namespace CodeParsing
 								}
 							}
 							
-							identifierColl.SetIdentifierType(IdentifierType.NamespaceDeclaration);
+							identifierColl.SetIdentifierType(IdentifierType.Namespace);
 							INamespaceDeclaration ns = new NamespaceResolver(currentProjectFile, memberRegion, currentNamespaceDeclaration, nsName, this, identifierColl);
 							identifierColl.SetIdentifierParent(ns);
 							// LastItem is dereferenced here, so this relies on the resolved name
@@ -1125,7 +1125,7 @@ namespace CodeParsing
 						ExpressionNode2 assignment = new ExpressionNode2(this, parent ?? attribute);
 						assignment.ExpressionType = ExpressionType.Assignment;
 						ExpressionNode2 nameExpression = new ExpressionNode2(this, assignment);
-						nameExpression.ExpressionType = ExpressionType.Identifier;
+						nameExpression.ExpressionType = ExpressionType.SimpleName;
 						nameExpression.Identifiers.Add(new MemoryIdentifier(this.NextToken.OriginalValue, this.NextToken.Region, nameExpression, IdentifierType.NamedArgument));
 						assignment.InnerExpressions.Add(nameExpression);
 						this.IdentifierOrKeyword();

@@ -460,7 +460,7 @@ namespace App
                 IExpression expression = literal.Expression;
                 if (expression != null)
                 {
-                    IExpression callExpression = FindParentExpression(expression, ExpressionType.MethodCall);
+                    IExpression callExpression = FindParentExpression(expression, ExpressionType.Invocation);
                     if (callExpression != null)
                     {
                         IExpression memberExpression = callExpression.FindByType(ExpressionType.MemberAccess);

@@ -90,7 +90,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 				// For an assignment with exactly two operands, the comment starts at the enclosing
 				// block, so the whole assignment statement is commented out and not just its
 				// right-hand side.
-				if(parentExpression != null && parentExpression.ExpressionType == ExpressionType.AssignmentExpression && parentExpression.InnerExpressions != null && parentExpression.InnerExpressions.Count == 2)
+				if(parentExpression != null && parentExpression.ExpressionType == ExpressionType.Assignment && parentExpression.InnerExpressions != null && parentExpression.InnerExpressions.Count == 2)
 				{
 					IBlock expressionBlock = ExpressionCommonProxy.GetExpressionBlock(expression);
 					if(expressionBlock != null)

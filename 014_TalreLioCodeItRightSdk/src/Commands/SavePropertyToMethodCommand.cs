@@ -218,7 +218,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 								IRegion valueRegion = null;
 								
 								string templateValue = string.Empty;
-								if (expression.ExpressionType == ExpressionType.AssignmentExpression)
+								if (expression.ExpressionType == ExpressionType.Assignment)
 								{
 									if (expression.InnerExpressions != null && expression.InnerExpressions.Count > 1)
 									{
@@ -752,7 +752,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 				}
 				if (parentExpression.ExpressionType.Equals(ExpressionType.GenericType) ||
 					parentExpression.ExpressionType.Equals(ExpressionType.Invocation) ||
-					(checkForThisOrBaseAccess && (parentExpression.ExpressionType.Equals(ExpressionType.BaseReference) || parentExpression.ExpressionType.Equals(ExpressionType.ThisReference))))
+					(checkForThisOrBaseAccess && (parentExpression.ExpressionType.Equals(ExpressionType.BaseAccess) || parentExpression.ExpressionType.Equals(ExpressionType.ThisAccess))))
 				{
 					parentExpression = parentExpression.Parent as IExpression;
 					if (parentExpression != null && parentExpression.ExpressionType.Equals(ExpressionType.DirectionExpression))
@@ -770,7 +770,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 							}
 						}
 						newParentExpression = parentExpression.Parent as IExpression;
-						if (newParentExpression != null && newParentExpression.ExpressionType.Equals(ExpressionType.ParenthesizedExpression))
+						if (newParentExpression != null && newParentExpression.ExpressionType.Equals(ExpressionType.Parenthesized))
 						{
 							parentExpression = newParentExpression;
 							newParentExpression = parentExpression.Parent as IExpression;
@@ -783,7 +783,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 						}
 						// Only when the climbed-to node is the left side of an assignment is this
 						// a write; reads return null.
-						if (newParentExpression != null && newParentExpression.ExpressionType.Equals(ExpressionType.AssignmentExpression) && newParentExpression.InnerExpressions[0].Equals(parentExpression))
+						if (newParentExpression != null && newParentExpression.ExpressionType.Equals(ExpressionType.Assignment) && newParentExpression.InnerExpressions[0].Equals(parentExpression))
 						{
 							return newParentExpression;
 						}
@@ -856,7 +856,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 		private static IRegion GetAssignedStringRegion(IProjectFile projectFile, IExpression	expression)
 		{
 			IRegion region = null;
-			if (expression.ExpressionType == ExpressionType.AssignmentExpression)
+			if (expression.ExpressionType == ExpressionType.Assignment)
 			{
 				if (expression.InnerExpressions != null && expression.InnerExpressions.Count > 1)
 				{

@@ -244,7 +244,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 					if (innerExpr.InnerExpressions != null && innerExpr.InnerExpressions.Count > 0)
 					{
 						innerExpr = innerExpr.InnerExpressions[0];
-						if (innerExpr.ExpressionType.Equals(ExpressionType.MemberReferenceExpression))
+						if (innerExpr.ExpressionType.Equals(ExpressionType.MemberAccess))
 						{
 							if (innerExpr.InnerExpressions != null && innerExpr.InnerExpressions.Count > 0)
 							{
@@ -260,7 +260,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 						}
 					}
 				}
-				else if (innerExpr.ExpressionType.Equals(ExpressionType.FieldReferenceExpression))
+				else if (innerExpr.ExpressionType.Equals(ExpressionType.MemberAccess))
 				{
 					if (innerExpr.InnerExpressions != null && innerExpr.InnerExpressions.Count > 0)
 					{

@@ -2681,7 +2681,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
 			if (expression != null)
 			{
-				if (expression.ExpressionType == ExpressionType.CreationExpression)
+				if (expression.ExpressionType == ExpressionType.Creation)
 				{
 					// This assumes the expression has a unit with a project attached. There is no
 					// null check along that chain.
@@ -3141,8 +3141,8 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						// The current expression is used when it is itself an invocation.
 						// Otherwise the first invocation found inside it is used, so only one
 						// invocation per expression is checked.
-						IExpression candidate = currentExpression.ExpressionType == ExpressionType.InvocationExpression ?
-							currentExpression : currentExpression.FindByType(ExpressionType.InvocationExpression);
+						IExpression candidate = currentExpression.ExpressionType == ExpressionType.Invocation ?
+							currentExpression : currentExpression.FindByType(ExpressionType.Invocation);
 
 						if (candidate != null)
 						{
@@ -3355,7 +3355,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			// This matches assignments whose left side has the form base.field, or Me.field or
 			// MyBase.field in VB.NET. The left side may also be wrapped in a typed expression. A
 			// bare field name without a base access does not match.
-			if (expr.ExpressionType.Equals(ExpressionType.AssignmentExpression) && expr.InnerExpressions != null &&
+			if (expr.ExpressionType.Equals(ExpressionType.Assignment) && expr.InnerExpressions != null &&
 				expr.InnerExpressions.Count > 0)
 			{
 				expr = expr.InnerExpressions[0];
@@ -3372,7 +3372,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 				{
 					expr = expr.InnerExpressions[0];
-					if (expr.ExpressionType.Equals(ExpressionType.BaseAccessExpression) &&
+					if (expr.ExpressionType.Equals(ExpressionType.BaseAccess) &&
 						expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 					{
 						expr = expr.InnerExpressions[0];
@@ -3380,7 +3380,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						// before the identifier is read.
 						if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 						{
-							if (expr.ExpressionType.Equals(ExpressionType.BaseAccessExpression) &&
+							if (expr.ExpressionType.Equals(ExpressionType.BaseAccess) &&
 							expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 							{
 								expr = expr.InnerExpressions[0];
@@ -3388,7 +3388,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						}
 
 						if (expr.ExpressionType.Equals(ExpressionType.IdentifierExpression) ||
-							expr.ExpressionType.Equals(ExpressionType.IndexerExpression))
+							expr.ExpressionType.Equals(ExpressionType.ElementAccess))
 						{
 							if (expr.Identifiers != null && expr.Identifiers.Count > 0)
 							{

@@ -380,7 +380,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (member != null)
             {
-                ExpressionCollection expressions = member.GetExpressions(ExpressionType.ConstructObject);
+                ExpressionCollection expressions = member.GetExpressions(ExpressionType.Creation);
 
                 if (expressions != null)
                 {
@@ -826,7 +826,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.ConstructObject &&
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Creation &&
                 IsSecurityActionExpression(parentExpression.InnerExpressions[0]))
             {
                 parentExpression = parentExpression.InnerExpressions[0];
@@ -906,7 +906,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.ConstructObject &&
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Creation &&
                 IsSecurityActionExpression(parentExpression.InnerExpressions[0]))
             {
                 parentExpression = parentExpression.InnerExpressions[0];
@@ -953,7 +953,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.ConstructObject)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Creation)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
 

@@ -1379,7 +1379,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 									// For C# it is the first child of the extra CompoundName
 									// level.
 									exp = exp.InnerExpressions[0];
-									if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression))
+									if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 									{
 										if (exp.InnerExpressions != null)
 										{
@@ -1393,7 +1393,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 														if (exp.InnerExpressions.Count > 0)
 														{
 															exp = exp.InnerExpressions[0];
-															if (exp.ExpressionType.Equals(ExpressionType.MethodInvoke))
+															if (exp.ExpressionType.Equals(ExpressionType.Invocation))
 															{
 																// A null methodName accepts any invocation of this
 																// shape, whatever the called name.
@@ -1495,7 +1495,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
 						// When the optional inner CompoundName level was not present, this tests
 						// the node reached after the CodeElementStatement step directly.
-						if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression))
+						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 						{
 							if (exp.InnerExpressions != null)
 							{
@@ -1536,7 +1536,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 																					if (exp.InnerExpressions.Count > 0)
 																					{
 																						exp = exp.InnerExpressions[0];
-																						if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.FieldReferenceExpression))
+																						if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 																						{
 																							if (exp.Identifiers != null)
 																							{
@@ -1621,7 +1621,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					if (exp.InnerExpressions.Count > 0)
 					{
 						exp = exp.InnerExpressions[0];
-						if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression))
+						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 						{
 							if (exp.InnerExpressions != null)
 							{
@@ -1720,7 +1720,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 							}
 						}
 
-						if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression))
+						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 						{
 							if (exp.InnerExpressions != null)
 							{
@@ -1737,7 +1737,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 												// Unlike the member-access form, this compares the
 												// receiver's name (simple or field reference)
 												// against methodName, not the called method's name.
-												if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.FieldReferenceExpression))
+												if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 												{
 													if (exp.Identifiers != null)
 													{
@@ -1996,7 +1996,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						// An AddValue call has exactly two parts here: the method reference first
 						// and the argument list second. Any other count is not treated as an
 						// AddValue call.
-						if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression) && exp.InnerExpressions != null && (exp.InnerExpressions.Count == 2))
+						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess) && exp.InnerExpressions != null && (exp.InnerExpressions.Count == 2))
 						{
 							IExpression memberRef_do = exp.InnerExpressions[0];
 							IExpression memberReference2_do = exp.InnerExpressions[1];
@@ -2092,7 +2092,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
 																											// A simple name or a field reference both count, so
 																											// both count and this.count match the field.
-																											if (memberReference2_do.ExpressionType.Equals(ExpressionType.SimpleName) || memberReference2_do.ExpressionType.Equals(ExpressionType.FieldReferenceExpression))
+																											if (memberReference2_do.ExpressionType.Equals(ExpressionType.SimpleName) || memberReference2_do.ExpressionType.Equals(ExpressionType.MemberAccess))
 																											{
 																												if (memberReference2_do.Identifiers != null)
 																												{

@@ -233,7 +233,7 @@ namespace ErrorReporting {
 					case ClassType.Class:
 						result.Append("Class");
 						break;
-					case ClassType.Structure:
+					case ClassType.Struct:
 						result.Append("Structure");
 						break;
 					case ClassType.Interface:

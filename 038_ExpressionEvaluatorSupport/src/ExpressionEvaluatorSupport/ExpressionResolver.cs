@@ -44,7 +44,7 @@ namespace ExpressionEvaluatorSupport
 				// takes this path; any other shape falls through to identifier resolution.
 				if (innerExpressions != null && innerExpressions.Count == 1)
 				{
-					if (innerExpressions[0].ExpressionType.Equals(ExpressionType.Indexer))
+					if (innerExpressions[0].ExpressionType.Equals(ExpressionType.ElementAccess))
 					{
                         IIndexer indexer = IndexerLookup.FindApplicableIndexer(cls,
                             innerExpressions[0], useCache);

@@ -24,7 +24,7 @@ namespace ExpressionEvaluatorSupport
 					case ExpressionType.Primary:
 						PrimaryExpressionEvaluator.Evaluate(inner, isCaseSensitive);
 						break;
-					case ExpressionType.TypeReference:
+					case ExpressionType.Type:
 						TypeReferenceResolver.Evaluate(inner, isCaseSensitive);
 						break;
 					case ExpressionType.Parenthesized:

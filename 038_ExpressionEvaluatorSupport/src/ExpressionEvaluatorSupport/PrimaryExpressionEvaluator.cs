@@ -26,7 +26,7 @@ namespace ExpressionEvaluatorSupport
                 // A parenthesized expression takes on whatever its single inner expression
                 // evaluates to; it assumes at least one inner expression, otherwise the index
                 // throws.
-                case ExpressionType.PAREN_EXPR:
+                case ExpressionType.Parenthesized:
                     {
                         // The inner expression must be evaluated first, because its Value and
                         // ReturnType are copied straight after.

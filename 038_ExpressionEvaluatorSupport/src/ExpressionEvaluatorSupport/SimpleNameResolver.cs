@@ -75,7 +75,7 @@ namespace ExpressionEvaluatorSupport
 				// holds the evaluated ReturnTypeCollection.
 				ExpressionEvaluator.Evaluate(e.InnerExpressions[0], caseSensitive);
 				identifierGenericArguments = e.InnerExpressions[0].Value as ReturnTypeCollection;
-				IExpression invokeExpression = e.FindByTypeFromParent(ExpressionType.InvokeExpression);
+				IExpression invokeExpression = e.FindByTypeFromParent(ExpressionType.Invocation);
 				// Explicit type arguments on a method call are kept on the enclosing invoke
 				// expression so that overload resolution there can use them. Arguments already
 				// recorded for that invoke are never overwritten.
@@ -177,13 +177,13 @@ namespace ExpressionEvaluatorSupport
 					parentExpression = parentExpression.Parent as IExpression;
 					if (parentExpression != null)
 					{
-						if (parentExpression.ExpressionType == ExpressionType.MemberAccessName)
+						if (parentExpression.ExpressionType == ExpressionType.MemberAccess)
 						{
 							parentExpression = parentExpression.Parent as IExpression;
 							if (parentExpression != null)
 							{
-								if (parentExpression.ExpressionType == ExpressionType.PrimaryExpression ||
-									parentExpression.ExpressionType == ExpressionType.QueryExpression)
+								if (parentExpression.ExpressionType == ExpressionType.Primary ||
+									parentExpression.ExpressionType == ExpressionType.Query)
 								{
 									string parentExpressionName = ExpressionEvaluator.JointIdentifier(parentExpression.Identifiers);
 									IType parentExpressionType = parentExpression.ParentType;

@@ -25,7 +25,7 @@ namespace ExpressionEvaluatorSupport
 		{
 			switch (expression.ExpressionType) 
 			{
-				case ExpressionType.Null:
+				case ExpressionType.Literal:
 					break;
 
 				case ExpressionType.Primary:
@@ -36,7 +36,7 @@ namespace ExpressionEvaluatorSupport
 					NamespaceMemberResolver.ResolveNamespaceMember(expression,searchForward);
 					break;
 
-				case ExpressionType.ParenthesizedExpression:
+				case ExpressionType.Parenthesized:
 				case ExpressionType.Cast:
 				case ExpressionType.Unary:
 				{

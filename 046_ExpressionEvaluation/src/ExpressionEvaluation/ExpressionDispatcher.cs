@@ -22,7 +22,7 @@ namespace ExpressionEvaluation
             {
                 // Evaluates the single inner expression first, then copies its Value and
                 // ReturnType up, so the outer node resolves like its contents.
-                case ExpressionType.PARENTHESIZED_EXPRESSION :
+                case ExpressionType.Parenthesized :
                         ExpressionDispatcher.Evaluate(expression.InnerExpressions[0], only_declaration);
                         expression.Value = expression.InnerExpressions[0].Value;
 						expression.ReturnType = expression.InnerExpressions[0].ReturnType;
@@ -57,11 +57,11 @@ namespace ExpressionEvaluation
                     ElementAccessEvaluator.Evaluate(expression, only_declaration);
                     return;
 
-                case ExpressionType.SIZEOF :
+                case ExpressionType.Sizeof :
                     TypeValueAssigner.AssignTypeValue(expression, only_declaration);
                     return;
 
-                case ExpressionType.TYPEOF :
+                case ExpressionType.Typeof :
                     // No second argument is supplied here; null is passed in its place.
                     IdentifierResolver2.ResolveIdentifier(expression, null, only_declaration);
                     return;

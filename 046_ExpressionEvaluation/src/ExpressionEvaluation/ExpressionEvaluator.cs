@@ -427,7 +427,7 @@ namespace ExpressionEvaluation
             IExpression invocationExpression = expression.Parent as IExpression;
             for (; invocationExpression != null &&
                 (invocationExpression.ExpressionType != ExpressionType.Invocation && 
-                    invocationExpression.ExpressionType != ExpressionType.ObjectCreation); 
+                    invocationExpression.ExpressionType != ExpressionType.Creation); 
                 invocationExpression = invocationExpression.Parent as IExpression) { }
             return invocationExpression;
         }

@@ -35,24 +35,24 @@ namespace ExpressionEvaluation
 						}
 						break;
 					
-					case ExpressionType.PrimaryType:
+					case ExpressionType.Type:
 						ExpressionDispatcher.Evaluate(innerExpression, memberScope);
 						break;
 					
-					case ExpressionType.UnaryExpression:
+					case ExpressionType.Unary:
 						UnaryExpressionEvaluator.EvaluateUnaryExpression(innerExpression, memberScope);
 						break;
 					
-					case ExpressionType.CastExpression:
+					case ExpressionType.Cast:
 						CastExpressionEvaluator.EvaluateCast(innerExpression, memberScope);
 						break;
 					
-					case ExpressionType.AssignmentExpression:
+					case ExpressionType.Assignment:
 						Evaluate(innerExpression, memberScope);
 						break;
 					
-					case ExpressionType.RelationalExpression:
-					case ExpressionType.EqualityExpression:
+					case ExpressionType.Relational:
+					case ExpressionType.Equality:
 						// Comparisons evaluate their operands for side effects, but the result is
 						// always System.Boolean.
 						for(int i = expression.InnerExpressions.Count, j = 0; j < i; j++)

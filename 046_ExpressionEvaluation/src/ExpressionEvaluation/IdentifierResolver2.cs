@@ -27,7 +27,7 @@ namespace ExpressionEvaluation
 			// An identifier with a single indexer operand resolves to the indexer's return type;
 			// nothing else is tried, even when no indexer is found.
 			if(parentClass != null && innerExpressions != null && innerExpressions.Count == 1 &&
-			   innerExpressions[0].ExpressionType == ExpressionType.Indexer)
+			   innerExpressions[0].ExpressionType == ExpressionType.ElementAccess)
 			{
 				IIndexer indexer = IndexerResolver.FindIndexer(parentClass, innerExpressions[0], isCaseSensitive);
 

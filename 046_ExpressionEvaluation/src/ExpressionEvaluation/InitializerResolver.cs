@@ -27,10 +27,10 @@ namespace ExpressionEvaluation
 			IExpression parent = expression.Parent as IExpression;
 			if (parent != null) {
 			IType initializedType        = null;
-			if (parent.ExpressionType == ExpressionType.CreationExpression) {
+			if (parent.ExpressionType == ExpressionType.Creation) {
 			IExpression creation      = parent.Parent as IExpression;
 			if (creation != null) {
-			if (creation.ExpressionType == ExpressionType.ObjectCreationExpression && creation.ReturnType != null)
+			if (creation.ExpressionType == ExpressionType.Creation && creation.ReturnType != null)
 			{
 							CreationExpression.Evaluate(creation, ignoreCase);
 
@@ -74,7 +74,7 @@ namespace ExpressionEvaluation
 		static IExpression FindEnclosingInitializer(IExpression expression)
 		{
 			var current = expression.Parent as IExpression;
-			for (; current != null && current.ExpressionType != ExpressionType.AssignmentExpression; current = current.Parent as
+			for (; current != null && current.ExpressionType != ExpressionType.Assignment; current = current.Parent as
 		IExpression) {
 			}
 			return current;

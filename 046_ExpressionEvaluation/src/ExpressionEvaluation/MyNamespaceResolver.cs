@@ -103,7 +103,7 @@ namespace ExpressionEvaluation
         { // for arrays and generics methods...
           ExpressionEvaluator.Evaluate(ex.InnerExpressions[1], caseSensitive);
           _parentRtc = ex.InnerExpressions[1].Value as ReturnTypeCollection;
-          IExpression mg = ex.FindByTypeFromParent(ExpressionType.MethodInvocation);
+          IExpression mg = ex.FindByTypeFromParent(ExpressionType.Invocation);
           if (mg != null && _parentRtc != null)
           {
             if (_parentRtc.Count > 0)

@@ -87,7 +87,7 @@ namespace ExpressionEvaluation
                 // ReturnTypeCollection; later readers test for null.
                 _tempGenArgs = exp.InnerExpressions[0].Value as ReturnTypeCollection;
 
-                IExpression targetMethodExp = exp.FindByTypeFromParent(ExpressionType.MethodInvoke);
+                IExpression targetMethodExp = exp.FindByTypeFromParent(ExpressionType.Invocation);
                 // Generic arguments are recorded for the enclosing method call only when some were
                 // actually found.
                 if (targetMethodExp != null && _tempGenArgs != null && _tempGenArgs.Count > 0)
@@ -200,7 +200,7 @@ namespace ExpressionEvaluation
             // Walks up to the nearest Invoke; any other ancestor chain returns false.
             while (pExpression != null)
             {
-                if (pExpression.ExpressionType == ExpressionType.Invoke)
+                if (pExpression.ExpressionType == ExpressionType.Invocation)
                     break;
 
                 pExpression = pExpression.Parent as IExpression;
@@ -208,7 +208,7 @@ namespace ExpressionEvaluation
 
             if (pExpression != null)
             {
-                if (pExpression.ExpressionType == ExpressionType.Invoke)
+                if (pExpression.ExpressionType == ExpressionType.Invocation)
                 {
                     pExpression = pExpression.Parent as IExpression;
                     if (pExpression != null)

@@ -10,7 +10,7 @@ namespace ExpressionEvaluation
 			switch ( expression.ExpressionType )
 			{
 				// Nothing is evaluated for typeof.
-				case ExpressionType.TypeOf:
+				case ExpressionType.Typeof:
 					break;
                 case ExpressionType.Unary:
 					ExpressionDispatcher.Evaluate( expression, ignoreCase );
@@ -28,7 +28,7 @@ namespace ExpressionEvaluation
 					expression.Value = expression.InnerExpressions[0].Value;
 					expression.ReturnType = expression.InnerExpressions[0].ReturnType;
 					break;
-				case ExpressionType.Parenthesis:
+				case ExpressionType.Parenthesized:
 				    // when getting the expression (i + 2) we are loosing the return type
 				    // so evaluate again
 				    for( int i = expression.InnerExpressions.Count, j = 0; j < i; j++ )

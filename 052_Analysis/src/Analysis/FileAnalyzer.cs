@@ -378,7 +378,7 @@ namespace Analysis
 								analyzedRegion = innerExpressions[0].Region;
 							break;
 						case ExpressionType.Constructor:
-						case ExpressionType.Call:
+						case ExpressionType.Invocation:
 							analyzedRegion = OffsetRegion(projectFiles[0], analyzedRegion);
 							break;
 					}

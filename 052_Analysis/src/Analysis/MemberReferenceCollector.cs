@@ -87,7 +87,7 @@ namespace Analysis
                     {
                         // Because && binds tighter than ||, this reads as (in a catch block) or
                         // (inside an invocation); a throw matching neither is skipped.
-                        if (exp.ParentBlock != null &&  exp.ParentBlock.StatementType == StatementType.Catch || exp.FindByTypeFromParent(ExpressionType.InvocationExpression) != null)
+                        if (exp.ParentBlock != null &&  exp.ParentBlock.StatementType == StatementType.Catch || exp.FindByTypeFromParent(ExpressionType.Invocation) != null)
                         {
                             // Resolution through the type system comes first; identifiers are only
                             // the fallback when it gives nothing.
@@ -213,7 +213,7 @@ namespace Analysis
             {
                 // Only object creations give a message; a rethrow of a variable yields an empty
                 // string.
-                if (exp.ExpressionType == ExpressionType.ObjectCreation)
+                if (exp.ExpressionType == ExpressionType.Creation)
                 {
                     ExpressionCollection innerExps = exp.InnerExpressions;
                     if (innerExps != null)

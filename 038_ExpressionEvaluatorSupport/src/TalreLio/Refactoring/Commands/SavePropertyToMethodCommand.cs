@@ -1185,7 +1185,7 @@ namespace TalreLio.Refactoring.Commands
                     (expression.ExpressionType.Equals(ExpressionType.Variable) ||
                     (allowRefactoredVar &&
                     (expression.ExpressionType.Equals(ExpressionType.Constant) ||
-                    expression.ExpressionType.Equals(ExpressionType.ObjectCreation)))))
+                    expression.ExpressionType.Equals(ExpressionType.Creation)))))
                 {
                     expression = expression.Parent as IExpression;
                     if (expression != null)

@@ -301,7 +301,7 @@ namespace TalreLio.Refactoring.Commands
 
             // Anonymous method bodies within an expression are searched for the variable as well,
             // since closures can capture it.
-            if (expression.ExpressionType == ExpressionType.Anonymous)
+            if (expression.ExpressionType == ExpressionType.AnonymousMethod)
             {
                 IAnonymousMethod method = expression.AnonymousMethod;
 

@@ -298,7 +298,7 @@ namespace TalreLio.Refactoring.Commands
 					(!string.Equals(_typeName, identifierName, stringComparison)))
 					continue;
 
-				ExpressionType expressionType = ExpressionType.None;
+				ExpressionType expressionType = ExpressionType.Unknown;
 				// resolve the identifier
 				INamespaceDeclaration namespaceDeclaration = expression.ParentType.TypeDeclarations[expression.ProjectFile.FullName].NamespaceDeclaration;
 
@@ -311,10 +311,10 @@ namespace TalreLio.Refactoring.Commands
 					TypeIdentifierResolver typeIdentifierResolver = new TypeIdentifierResolver(namespaceDeclaration, cb, 
 						_currentType);
 
-					if ((expression.ExpressionType.Equals(ExpressionType.ObjectCreateExpression)) && 
+					if ((expression.ExpressionType.Equals(ExpressionType.Creation)) && 
 						(typeIdentifierResolver.ResolveIdentifierFromExpression(identifier, expression)))
 					{
-						expressionType = ExpressionType.ObjectCreateExpression;							
+						expressionType = ExpressionType.Creation;							
 					}
 				}
 				else
@@ -323,13 +323,13 @@ namespace TalreLio.Refactoring.Commands
 
 					if (memberIdentifierResolver.ResolveIdentifierFromExpression(identifier, expression))
 					{
-						expressionType = ExpressionType.InvocationExpression;
+						expressionType = ExpressionType.Invocation;
 					}
 					else if (_isSearchOverloads)  // if assembly resolver reports that these overloads can be related
 					{
 						if (IsSearchedMember(memberIdentifierResolver, identifier))
 						{
-							expressionType = ExpressionType.InvocationExpression;
+							expressionType = ExpressionType.Invocation;
 						}
 					}
 				}
@@ -341,12 +341,12 @@ namespace TalreLio.Refactoring.Commands
 				}
 
 				// if not no expression to handle!
-				if( expressionType != ExpressionType.None )
+				if( expressionType != ExpressionType.Unknown )
 				{					
 					IExpression currentExpression = expression;
 
 					// for an object creation get the object creation expression that holds the identifier
-					if( expressionType.Equals(ExpressionType.ObjectCreateExpression) )
+					if( expressionType.Equals(ExpressionType.Creation) )
 					{
 						// Climbs from the matched expression to the nearest enclosing object
 						// creation. If none is found, currentExpression ends as null and nothing
@@ -361,12 +361,12 @@ namespace TalreLio.Refactoring.Commands
 						IExpression temp = identifier.Parent as IExpression;
 
 						if (( temp != null ) && 
-							( (temp.ExpressionType.Equals(ExpressionType.MethodInvokeExpression)) || 
+							( (temp.ExpressionType.Equals(ExpressionType.Invocation)) || 
 							(temp.ExpressionType.Equals(ExpressionType.IdentifierExpression) ) ))
 						{							
 							currentExpression = temp;
 
-							expressionType = ExpressionType.MethodInvokeExpression;			
+							expressionType = ExpressionType.Invocation;			
 
 							// cover member references that are invoked with an argument list
 							if (currentExpression.Parent is IExpression)
@@ -379,10 +379,10 @@ namespace TalreLio.Refactoring.Commands
 									if (currentExpression.Parent is IExpression)
 									{
 										currentExpressionType = ((IExpression)currentExpression.Parent).ExpressionType;
-										if (currentExpressionType.Equals(ExpressionType.InvocationExpression))
+										if (currentExpressionType.Equals(ExpressionType.Invocation))
 										{
 											currentExpression = currentExpression.Parent as IExpression;
-											expressionType = ExpressionType.InvocationExpression;
+											expressionType = ExpressionType.Invocation;
 										}
 									}
 								}
@@ -390,7 +390,7 @@ namespace TalreLio.Refactoring.Commands
 
 							// When no enclosing invocation was found, the identifier's parent
 							// expression itself is used, and no argument list is taken from it.
-							if (expressionType == ExpressionType.MethodInvokeExpression)						
+							if (expressionType == ExpressionType.Invocation)						
 								currentExpression = identifier.Parent as IExpression;
 						}
 						else
@@ -410,16 +410,16 @@ namespace TalreLio.Refactoring.Commands
 										if (currentExpression.Parent is IExpression)
 										{
 											currentExpressionType = ((IExpression)currentExpression.Parent).ExpressionType;
-											if (currentExpressionType.Equals(ExpressionType.MethodInvokeExpression))
+											if (currentExpressionType.Equals(ExpressionType.Invocation))
 											{
-												expressionType = ExpressionType.MethodInvokeExpression;												
+												expressionType = ExpressionType.Invocation;												
 											}
 										}
 									}
 								}
 							}
 
-							if (expressionType == ExpressionType.MethodInvokeExpression)
+							if (expressionType == ExpressionType.Invocation)
 							{
 								currentExpression = identifier.Parent as IExpression;
 							}
@@ -445,11 +445,11 @@ namespace TalreLio.Refactoring.Commands
 							// expression. For other invocations it is the second, since the first
 							// holds the invoked target. For a method invoke expression no argument
 							// list is taken.
-							if (expressionType == ExpressionType.ObjectCreateExpression)
+							if (expressionType == ExpressionType.Creation)
 							{
 								argumentsExpression = currentExpression.InnerExpressions[0];
 							}
-							else if (expressionType != ExpressionType.MethodInvokeExpression)
+							else if (expressionType != ExpressionType.Invocation)
 							{
 								argumentsExpression = currentExpression.InnerExpressions[1];
 							}
@@ -497,8 +497,8 @@ namespace TalreLio.Refactoring.Commands
 							if (argumentsExpression == null)
 							{
 								// to match ()
-								if (((expressionType == ExpressionType.ObjectCreateExpression) || 
-									(expressionType == ExpressionType.MethodInvokeExpression)) && 
+								if (((expressionType == ExpressionType.Creation) || 
+									(expressionType == ExpressionType.Invocation)) && 
 									((isOptional && _parameterCount > 0) ||
 									(isParamArray && _parameterCount > 0) ||
 									(!isParamArray && !isOptional && _parameterCount == 0)))
@@ -555,8 +555,8 @@ namespace TalreLio.Refactoring.Commands
 				idexpr = capexpr.Parent as IExpression;
 				// This only happens in two conditions
 				if (idexpr != null && 
-					(idexpr.ExpressionType == ExpressionType.ObjectCreateExpression || 
-					idexpr.ExpressionType == ExpressionType.InvocationExpression)) 
+					(idexpr.ExpressionType == ExpressionType.Creation || 
+					idexpr.ExpressionType == ExpressionType.Invocation)) 
 				{
 					// Defaults to case-sensitive evaluation when the expression has no project.
 					bool isCaseSensitive = true;
@@ -626,14 +626,14 @@ namespace TalreLio.Refactoring.Commands
 			// constructor calls through a base or an identifier reference
 			if (_method.IsConstructor)
 			{
-				if (expression.ExpressionType.Equals(ExpressionType.InvocationExpression))
+				if (expression.ExpressionType.Equals(ExpressionType.Invocation))
 				{
 					// Assumes the invocation has a target with at least one inner expression.
 					// Otherwise the indexer may throw.
 					IExpression expr = expression.InnerExpressions[0].InnerExpressions[0];
 					if (expr != null) 
 					{
-						if (expr.ExpressionType.Equals(ExpressionType.BaseReferenceExpression) || 
+						if (expr.ExpressionType.Equals(ExpressionType.BaseAccess) || 
 							expr.ExpressionType.Equals(ExpressionType.IdentifierExpression))
 						{
 							ExpressionEvaluator.InvocationExpression.Evaluate(expression, 

@@ -78,7 +78,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 							// Dummy entries are placeholders and contribute no property.
 							if (assign.ExpressionType != ExpressionType.Dummy) {
 								ExpressionEvaluator.Evaluate(assign, isCaseSensitive);
-								if (assign.FindExpression(ExpressionType.Assign) != null) {
+								if (assign.FindExpression(ExpressionType.Assignment) != null) {
 									// Relies on the member resolved by the Evaluate call just
 									// above. A field is wrapped so that every member appears as a
 									// property.
@@ -91,7 +91,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 									if (field != null) {
 										classAnonymousType.Properties.Add(parserService.CreateAnonymousTypeProperty(field));
 									}
-								} else if (assign.FindExpression(ExpressionType.Identifier) != null) {
+								} else if (assign.FindExpression(ExpressionType.SimpleName) != null) {
 									// A bare identifier, as in new { x }, takes its property from
 									// the variable's last definition.
 									IVariable variable = SimpleNameResolver.GetLastDefinition() as IVariable;

@@ -349,7 +349,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 								}
 								if (callExpression != null)
 								{
-									if (callExpression.ExpressionType == ExpressionType.ParenthesizedExpression)
+									if (callExpression.ExpressionType == ExpressionType.Parenthesized)
 									{
 										callExpression = callExpression.InnerExpressions[0];
 										argumentExpressions.InnerExpressions.Insert(callExpression, 0);
@@ -410,7 +410,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					}
 					if (targetVariableExpression != null)
 					{
-						if (targetVariableExpression.ExpressionType.Equals(ExpressionType.Identifier))
+						if (targetVariableExpression.ExpressionType.Equals(ExpressionType.SimpleName))
 						{
 							if (targetVariableExpression.Identifiers != null)
 							{

@@ -148,7 +148,7 @@ namespace TalreLio.Refactoring.Resolvers
                     // not in isolation.
                     parent = current.Parent as IExpression;
 
-                    while (parent != null && !parent.ExpressionType.Equals(ExpressionType.MemberInvocation) && !parent.ExpressionType.Equals(ExpressionType.IndexAccess))
+                    while (parent != null && !parent.ExpressionType.Equals(ExpressionType.MemberInvocation) && !parent.ExpressionType.Equals(ExpressionType.ElementAccess))
                     {
                         current = parent;
                         parent = current.Parent as IExpression;

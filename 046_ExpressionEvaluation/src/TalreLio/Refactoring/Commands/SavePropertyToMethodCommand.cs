@@ -348,7 +348,7 @@ namespace TalreLio.Refactoring.Commands
                                     // Only a plain Assign with at least two inner expressions
                                     // yields both sides; compound forms leave the sides null and
                                     // only the name is replaced.
-                                    if (assignmentExpression.ExpressionType == ExpressionType.Assign)
+                                    if (assignmentExpression.ExpressionType == ExpressionType.Assignment)
                                     {
                                         if (assignmentExpression.InnerExpressions != null)
                                         {
@@ -558,7 +558,7 @@ namespace TalreLio.Refactoring.Commands
                             IRegion leftInner = null;
                             IRegion rightInner = null;
 
-                            if (assignmentExpression.ExpressionType == ExpressionType.Assign)
+                            if (assignmentExpression.ExpressionType == ExpressionType.Assignment)
                             {
                                 if (assignmentExpression.InnerExpressions != null)
                                 {
@@ -1299,7 +1299,7 @@ namespace TalreLio.Refactoring.Commands
                 if (expression != null)
                 {
                     // An invocation wrapper is stepped into first so its target is examined.
-                    if (expression.ExpressionType == ExpressionType.MethodInvocation)
+                    if (expression.ExpressionType == ExpressionType.Invocation)
                     {
                         if (expression.InnerExpressions != null)
                         {
@@ -1313,7 +1313,7 @@ namespace TalreLio.Refactoring.Commands
 
                 #endregion
 
-                if (expression.ExpressionType == ExpressionType.Identifier ||
+                if (expression.ExpressionType == ExpressionType.SimpleName ||
                     expression.ExpressionType == ExpressionType.Dot ||
                     ((findAssignment)
                     && (expression.ExpressionType == ExpressionType.AddHandler
@@ -1325,7 +1325,7 @@ namespace TalreLio.Refactoring.Commands
                     {
                         // Only an access wrapped in a method invocation is checked; a bare
                         // identifier or dot whose parent is the assignment returns null here.
-                        if (expression.ExpressionType == ExpressionType.MethodInvocation)
+                        if (expression.ExpressionType == ExpressionType.Invocation)
                         {
                             IExpression upperExpression = null;
 
@@ -1337,7 +1337,7 @@ namespace TalreLio.Refactoring.Commands
                                 upperExpression = expression.Parent as IExpression;
                                 if (upperExpression != null)
                                 {
-                                    if (upperExpression.ExpressionType == ExpressionType.MethodInvocation)
+                                    if (upperExpression.ExpressionType == ExpressionType.Invocation)
                                     {
                                         expression = upperExpression;
                                         upperExpression = expression.Parent as IExpression;
@@ -1348,7 +1348,7 @@ namespace TalreLio.Refactoring.Commands
                             upperExpression = expression.Parent as IExpression;
                             if (upperExpression != null)
                             {
-                                if (upperExpression.ExpressionType == ExpressionType.TypeReference)
+                                if (upperExpression.ExpressionType == ExpressionType.Type)
                                 {
                                     expression = upperExpression;
                                     upperExpression = expression.Parent as IExpression;
@@ -1366,7 +1366,7 @@ namespace TalreLio.Refactoring.Commands
 
                             if (upperExpression != null)
                             {
-                                if (upperExpression.ExpressionType == ExpressionType.Assign)
+                                if (upperExpression.ExpressionType == ExpressionType.Assignment)
                                 {
                                     // The expression must be the left side of the assignment
                                     if (object.Equals(upperExpression.InnerExpressions[0], expression))
@@ -1463,7 +1463,7 @@ namespace TalreLio.Refactoring.Commands
         private static IRegion FindAssignmentStatementRightInnerExpressionRegion(IProjectFile projectFile, IExpression assignmentExpression)
         {
             IRegion regionToInsert = null;
-            if (assignmentExpression.ExpressionType == ExpressionType.Assign)
+            if (assignmentExpression.ExpressionType == ExpressionType.Assignment)
             {
                 if (assignmentExpression.InnerExpressions != null)
                 {

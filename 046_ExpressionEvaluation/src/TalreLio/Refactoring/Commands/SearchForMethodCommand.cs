@@ -290,7 +290,7 @@ namespace TalreLio.Refactoring.Commands
                         continue;
                     }
                 }
-                ExpressionType resolve = ExpressionType.None;
+                ExpressionType resolve = ExpressionType.Unknown;
                 INamespaceDeclaration nsd = expression.ParentType.TypeDeclarations[expression.ProjectFile.FullName].NamespaceDeclaration;
                 IClassBase cb = (expression.ParentType) as IClassBase;
                 bool isTypeNameReference = false;
@@ -305,10 +305,10 @@ namespace TalreLio.Refactoring.Commands
                     {
                         TypeIdentifierResolver tidr = new TypeIdentifierResolver(nsd, cb, 
                             this._currentType);
-                        if (expression.ExpressionType == ExpressionType.ObjectCreateExpression
+                        if (expression.ExpressionType == ExpressionType.Creation
                             && tidr.ResolveIdentifierFromExpression(id, expression))
                         {
-                            resolve = ExpressionType.ObjectCreateExpression;
+                            resolve = ExpressionType.Creation;
                         }
                         isTypeNameReference = true;
                     }
@@ -318,13 +318,13 @@ namespace TalreLio.Refactoring.Commands
                     ExpressionIdentifierResolver midr = new ExpressionIdentifierResolver(nsd, cb, this.eventMethod);
                     if (midr.ResolveIdentifierFromExpression(id, expression))
                     {
-                        resolve = ExpressionType.InvocationExpression;
+                        resolve = ExpressionType.Invocation;
                     }
                     else if (_isSearchOverloads)
                     {
                         if (IsSearchedMember(midr, id))
                         {
-                            resolve = ExpressionType.InvocationExpression;
+                            resolve = ExpressionType.Invocation;
                         }
                     }
                 }
@@ -337,14 +337,14 @@ namespace TalreLio.Refactoring.Commands
                 {
                     throw new ExpressionException(expression, "The method used as AddressOf argument");
                 }
-                if (resolve != ExpressionType.None)
+                if (resolve != ExpressionType.Unknown)
                 {
                     IExpression invocation = expression;
                     IExpression invocationTarget = null;
 
                     // for an object creation the enclosing object creation
                     // expression holds the arguments
-                    if (resolve == ExpressionType.ObjectCreateExpression)
+                    if (resolve == ExpressionType.Creation)
                     {
                         // Climbs to the nearest enclosing object creation, which holds the
                         // arguments. If there is none, invocation ends up null and nothing is
@@ -370,23 +370,23 @@ namespace TalreLio.Refactoring.Commands
                         // the enclosing invocation is used instead.
                         if (exprParent != null
                             && (exprParent.ExpressionType == ExpressionType.ConstructorReferenceExpression
-                            || exprParent.ExpressionType == ExpressionType.BaseReferenceExpression))
+                            || exprParent.ExpressionType == ExpressionType.BaseAccess))
                         {
                             invocation = exprParent;
                             resolve = ExpressionType.ConstructorReferenceExpression;
                             if (invocation.Parent is IExpression)
                             {
                                 if (((IExpression)invocation.Parent).ExpressionType 
-                                        == ExpressionType.FieldReferenceExpression)
+                                        == ExpressionType.MemberAccess)
                                 {
                                     invocation = invocation.Parent as IExpression;
                                     if (invocation.Parent is IExpression)
                                     {
                                         if (((IExpression)invocation.Parent).ExpressionType
-                                            == ExpressionType.InvocationExpression)
+                                            == ExpressionType.Invocation)
                                         {
                                             invocation = invocation.Parent as IExpression;
-                                            resolve = ExpressionType.InvocationExpression;
+                                            resolve = ExpressionType.Invocation;
                                         }
                                     }
                                 }
@@ -402,13 +402,13 @@ namespace TalreLio.Refactoring.Commands
                         {
                             if (exprParent != null)
                             {
-                                if (exprParent.ExpressionType == ExpressionType.TypeReferenceExpression)
+                                if (exprParent.ExpressionType == ExpressionType.Type)
                                 {
                                     invocation = exprParent;
                                     if (invocation.Parent is IExpression)
                                     {
                                         if (((IExpression)invocation.Parent).ExpressionType
-                                                == ExpressionType.FieldReferenceExpression)
+                                                == ExpressionType.MemberAccess)
                                         {
                                             invocation = invocation.Parent as IExpression;
                                             if (invocation.Parent is IExpression)
@@ -448,7 +448,7 @@ namespace TalreLio.Refactoring.Commands
                     {
                         if (invocation.InnerExpressions.Count > 0)
                         {
-                            if (resolve == ExpressionType.ObjectCreateExpression)
+                            if (resolve == ExpressionType.Creation)
                             {
                                 invocationTarget = invocation.InnerExpressions[0];
                             }
@@ -501,7 +501,7 @@ namespace TalreLio.Refactoring.Commands
                         }
                         if (invocationTarget == null)
                         {
-                            if (resolve == ExpressionType.ObjectCreateExpression || resolve == ExpressionType.ConstructorReferenceExpression)
+                            if (resolve == ExpressionType.Creation || resolve == ExpressionType.ConstructorReferenceExpression)
                             {
                                 // Here there is no argument list at all. It is only recorded when
                                 // the signature accepts zero arguments: a parameterless method, or
@@ -557,8 +557,8 @@ namespace TalreLio.Refactoring.Commands
                 exprParent = objectCreation.Parent as IExpression;
                 if (exprParent != null)
                 {
-                    if (exprParent.ExpressionType == ExpressionType.ObjectCreateExpression
-                        || exprParent.ExpressionType == ExpressionType.InvocationExpression)
+                    if (exprParent.ExpressionType == ExpressionType.Creation
+                        || exprParent.ExpressionType == ExpressionType.Invocation)
                     {
                         // When the expression has no project file or project, matching defaults to
                         // case sensitive.
@@ -639,13 +639,13 @@ namespace TalreLio.Refactoring.Commands
             }
             if (eventMethod.IsConstructor)
             {
-                if (expression.ExpressionType == ExpressionType.InvocationExpression)
+                if (expression.ExpressionType == ExpressionType.Invocation)
                 {
                     IExpression subexpr = expression.InnerExpressions[0].InnerExpressions[0];
                     if (subexpr != null)
                     {
-                        if (subexpr.ExpressionType == ExpressionType.ThisReferenceExpression 
-                            || subexpr.ExpressionType == ExpressionType.BaseReferenceExpression)
+                        if (subexpr.ExpressionType == ExpressionType.ThisAccess 
+                            || subexpr.ExpressionType == ExpressionType.BaseAccess)
                         {
                             ExpressionEvaluator.InvocationExpression.Evaluate(expression, 
                                 expression.ProjectFile.Project.CaseSensitive);

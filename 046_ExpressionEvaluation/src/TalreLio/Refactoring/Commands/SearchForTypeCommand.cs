@@ -804,7 +804,7 @@ namespace TalreLio.Refactoring.Commands
 
 				// Anonymous method bodies are statements, not inner expressions, so they need
 				// their own walk.
-				if (expression.ExpressionType == ExpressionType.AnonymousMethodExpression)
+				if (expression.ExpressionType == ExpressionType.AnonymousMethod)
 				{
 					IAnonymousMethod anonymousMethod = expression.AnonymousMethod;
 					if (anonymousMethod != null)

@@ -82,7 +82,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 							IExpression innerExpr = exprs[i];
 							
 							// Placeholder entries carry no member and are skipped.
-							if(innerExpr.ExpressionType == ExpressionType.None)
+							if(innerExpr.ExpressionType == ExpressionType.Unknown)
 								continue;
 							
 							// Inner evaluation must run first, because the last resolved member or

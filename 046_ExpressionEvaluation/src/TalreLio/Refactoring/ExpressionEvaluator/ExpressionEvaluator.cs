@@ -27,7 +27,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 			{
 				// Inner and checked expressions evaluate every child first; a checked expression
 				// then takes its result from the first child.
-				case ExpressionType.InnerExpression:
+				case ExpressionType.Parenthesized:
 				case ExpressionType.Checked:
 
 					for (int i = 0, Len = expression.InnerExpressions.Count;  i < Len; ++i)
@@ -73,11 +73,11 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					CastExpressionResolver.ResolveCastType(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.TypeReference:
+				case ExpressionType.Type:
 					IdentifierResolver2.ResolveIdentifier(expression, null, isCaseSensitive);
 					break;
 
-				case ExpressionType.ObjectCreation:
+				case ExpressionType.Creation:
 				case ExpressionType.ArrayCreation:
 					CreationExpression.Evaluate(expression, isCaseSensitive);
 					break;
@@ -102,11 +102,11 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					SimpleNameResolver.ResolveSimpleName(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.SizeOf:
+				case ExpressionType.Sizeof:
 					Int32TypeResolver.AssignInt32Type(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.TypeOf:
+				case ExpressionType.Typeof:
 					TypeValueAssigner.AssignTypeValue(expression, isCaseSensitive);
 					break;
 
@@ -118,7 +118,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					LiteralValueBinder.BindLiteralValue(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.ObjectInitializer:
+				case ExpressionType.MemberInitializer:
 					InitializerResolver.ResolveInitializerMember(expression, isCaseSensitive);
 					break;
 

@@ -286,7 +286,7 @@ namespace TalreLio.Refactoring.Utils
                 {
                     IClassInterface item = classesList[i];
                     if (item.ClassType == ClassType.Class ||
-                        item.ClassType == ClassType.Structure ||
+                        item.ClassType == ClassType.Struct ||
                         item.ClassType == ClassType.Enum)
                     {
                         parserService.UpdateBaseClasses(item, isCaseSensitive);
