@@ -12,5 +12,7 @@ namespace TalreLio.CodeObjectModel.Reflection
         IScriptFunction ParentFunction { get; }
 
         IScriptStatement ParentStatement { get; }
+
+        IScriptExpression InitExpression { get; }
     }
 }

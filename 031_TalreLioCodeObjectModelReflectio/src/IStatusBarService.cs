@@ -1,3 +1,5 @@
+using System;
+
 namespace TalreLio.CodeObjectModel.Reflection
 {
     /// <summary>
@@ -5,6 +7,18 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// </summary>
     public interface IStatusBarService
     {
+        event EventHandler StartProgress;
+
+        event EventHandler Progress;
+
+        event EventHandler FinishProgress;
+
+        event EventHandler TotalStartProgress;
+
+        event EventHandler TotalProgress;
+
+        event EventHandler TotalFinishProgress;
+
         IDoubleProgressMonitor ProgressMonitor { get; }
 
         string Message { get; set; }

@@ -16,6 +16,11 @@ namespace TalreLio.CodeObjectModel.Reflection
 
         TagAttributeCollection Attributes { get; }
 
+        /// <summary>
+        /// The code blocks (&lt;% %&gt;) inside the tag.
+        /// </summary>
+        TagCollection CodeBlocks { get; }
+
         IProjectFile ProjectFile { get; }
 
         bool RunAtServer { get; }

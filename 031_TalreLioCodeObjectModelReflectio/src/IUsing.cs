@@ -15,6 +15,8 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// </summary>
         UsingMemberListDictionary Aliases { get; }
 
+        ICompilationUnit Unit { get; }
+
         IUsing EmptyClone();
 
         IUsingMember GetUsingMember(IUsing parent, string fullQualifiedName);
@@ -22,6 +24,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         IUsingMember SearchAlias(string name, bool isCaseSensitive);
 
         ClassBaseCollection GetTypesFromImports();
+
+        /// <summary>
+        /// Extension methods of that name in the imported namespaces.
+        /// </summary>
+        MethodCollection SearchExtensionMethod(string methodName, bool isCaseSensitive);
 
         void PartialCleanup();
     }
