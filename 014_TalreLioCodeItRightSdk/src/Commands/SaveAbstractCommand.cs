@@ -7,7 +7,6 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Commands;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeItRight.Sdk.Core;
-using TalreLio.CodeObjectModel.Project;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;

@@ -4,6 +4,8 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 
     using CodeObjectModel.Reflection;
 
+    using Core.Reflection;
+
     /// <summary>
     /// A local constant carries nothing beyond a local variable, so it reuses that state and
     /// comparison unchanged.

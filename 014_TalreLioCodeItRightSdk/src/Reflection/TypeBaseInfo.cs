@@ -7,7 +7,6 @@ using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.CodeObjectModel.CodeDom;
 using TalreLio.CodeItRight.Sdk.Commands;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 

@@ -290,7 +290,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
                 SpellCheckerManager sm = SpellCheckerManager.Instance;
                 // When no checker exists for the dictionary the word is not added, yet success is
                 // still returned.
-                Spelling spell = sm.GetSpellChecker(_dictionaryName);
+                NetSpell.SpellChecker.Spelling spell = sm.GetSpellChecker(_dictionaryName);
                 if (spell != null)
                     spell.AddWord(_invalidWord);
 				return true;
@@ -298,7 +298,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 			else if(IsAdmin() && correctionOptionIndex == _userCorrectOptions.Count + 1)
 			{
                 SpellCheckerManager sm = SpellCheckerManager.Instance;
-                Spelling spell = sm.GetSpellChecker(_dictionaryName);
+                NetSpell.SpellChecker.Spelling spell = sm.GetSpellChecker(_dictionaryName);
                 if (spell != null)
                     spell.AddWordToShared(_invalidWord);
 				return true;

@@ -768,8 +768,9 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				{
 					modifiers ^= MemberInfoModifiers.ProtectedAndInternal;
 				}
-				// There is no separate clear for ProtectedInternal: its bits are the
-				// protected and internal flags, so it is cleared through those.
+				// There is no separate clear for ProtectedInternal. If its bits overlap
+				// the protected and internal flags, it is cleared through those; if not, an
+				// existing value of it survives.
 				if ((modifiers & MemberInfoModifiers.Internal) == MemberInfoModifiers.Internal)
 				{
 					modifiers ^= MemberInfoModifiers.Internal;

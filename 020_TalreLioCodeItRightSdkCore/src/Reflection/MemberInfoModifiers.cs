@@ -4,28 +4,28 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
 {
     /// <summary>
     /// Modifiers of a type or member. Flags, with the values of the code object model's
-    /// MemberModifiers (FieldInfo casts one to the other).
+    /// MemberModifiers: the Info wrappers cast one to the other.
     /// </summary>
     [Flags]
-    public enum MemberInfoModifiers
+    public enum MemberInfoModifiers : long
     {
         None = 0,
-        Private = 0x1,
-        Internal = 0x2,
-        Protected = 0x4,
-        Public = 0x8,
-        Abstract = 0x10,
-        Sealed = 0x20,
-        Static = 0x40,
-        Virtual = 0x80,
-        Override = 0x100,
-        ReadOnly = 0x200,
-        Const = 0x400,
-        New = 0x800,
-        Extern = 0x1000,
-        Overloads = 0x2000,
-        ProtectedAndInternal = 0x4000,
-        Async = 0x8000,
-        ProtectedInternal = Protected | Internal
+        Public = 1L << 0,
+        Protected = 1L << 1,
+        Private = 1L << 2,
+        Internal = 1L << 3,
+        ProtectedInternal = 1L << 4,
+        ProtectedAndInternal = 1L << 5,
+        Static = 1L << 6,
+        Abstract = 1L << 7,
+        Sealed = 1L << 8,
+        Virtual = 1L << 9,
+        Override = 1L << 10,
+        New = 1L << 11,
+        Extern = 1L << 12,
+        ReadOnly = 1L << 13,
+        Const = 1L << 15,
+        Async = 1L << 17,
+        Overloads = 1L << 23
     }
 }

@@ -8,8 +8,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
     /// </summary>
     public enum OutputTypeInfo
     {
-        Exe = 0,
         Library = 1,
-        Other = 2
+        Exe = 2,
+        Other = 5
     }
 }

@@ -3,8 +3,8 @@ using System;
 namespace TalreLio.CodeItRight.Sdk.Core.Reflection
 {
     /// <summary>
-    /// The language of a project. Values follow the code object model's ProjectLanguage, which
-    /// ProjectInfo casts to this type.
+    /// The language of a project. Values follow the code object model's ProjectLanguage (VBNet is its
+    /// VisualBasic), which ProjectInfo casts to this type.
     /// </summary>
     public enum ProjectInfoLanguage
     {

@@ -28,9 +28,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Utils
             
             if (crrAmbience != null)
             {
-                // Relies on an implicit conversion from MemberInfoModifiers to the MemberModifiers
-                // the ambience expects.
-                MemberModifiers convertedModifierType = modifiersInfo;
+                // MemberInfoModifiers has the values of the MemberModifiers the ambience expects.
+                MemberModifiers convertedModifierType = (MemberModifiers)modifiersInfo;
                 
                 return crrAmbience.ConvertModifiers(convertedModifierType);
             }
@@ -43,7 +42,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Utils
             IAmbience crrAmbience = AmbienceService.CurrentAmbience(projectFile);
             if (crrAmbience != null)
             {
-                MemberModifiers convertedModifierType = modifiersInfo;
+                MemberModifiers convertedModifierType = (MemberModifiers)modifiersInfo;
 
                 return crrAmbience.ConvertModifiers(convertedModifierType);
             }

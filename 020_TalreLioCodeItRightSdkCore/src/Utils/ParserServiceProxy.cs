@@ -22,8 +22,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Utils
             string fullyQualifiedName,
             int hasGetOrSet)
         {
-            // Implicit conversion from the SDK modifier type to the parser's modifier type.
-            MemberModifiers modifiers = modifiersInfo;
+            // The SDK modifier type has the values of the parser's modifier type.
+            MemberModifiers modifiers = (MemberModifiers)modifiersInfo;
 
             IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
 
