@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Xml;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
+using TalreLio.CodeObjectModel.Reflection;
 
 namespace TalreLio.CodeItRight.Sdk.Core.Rules {
   /// <summary>
@@ -23,6 +24,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     RuleScopes Scopes { get; set; }
     RuleTargets Targets { get; set; }
     RuleTargets AvailableTargets { get; }
+    Languages Languages { get; set; }
     ActiveStatus Status { get; set; }
     Note ExclusionNote { get; set; }
     string[] AutoCorrectionOptions { get; }
