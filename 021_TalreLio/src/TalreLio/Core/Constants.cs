@@ -190,13 +190,19 @@ namespace TalreLio.Core
         }
 
         /// <summary>
-        /// "GhostDoc"
+        /// "GhostDoc" for the documentation packages, "CodeIt.Right" for the analyser in the
+        /// shared library; decided by the assembly that asks.
         /// </summary>
         public static string ApplicationShortName
         {
             // Used both in ApplicationName and in the product description text.
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
+                if (!IsDocumentationAssembly(Assembly.GetCallingAssembly()))
+                {
+                    return AnalyserApplicationShortName;
+                }
                 return "GhostDoc";
             }
         }
@@ -206,8 +212,13 @@ namespace TalreLio.Core
         /// </summary>
         public static string ApplicationName
         {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
+                if (!IsDocumentationAssembly(Assembly.GetCallingAssembly()))
+                {
+                    return AnalyserApplicationName;
+                }
                 switch (VersionAsInt)
                 {
                     case 8:

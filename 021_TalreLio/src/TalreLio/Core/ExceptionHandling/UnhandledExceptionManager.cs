@@ -22,6 +22,7 @@ namespace TalreLio.Core.ExceptionHandling
     using TalreLio.Core.Services;
     using TalreLio.Core.Utils;
     using TalreLio.References;
+    using RemoteLoader = TalreLio.References.RemoteLoader;
     using IVsPackage = Microsoft.VisualStudio.Shell.Interop.IVsPackage;
     using IVsShell = Microsoft.VisualStudio.Shell.Interop.IVsShell;
 
@@ -228,6 +229,18 @@ namespace TalreLio.Core.ExceptionHandling
             // so this must run before any form is made.
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
             _isConsoleApp = blnConsoleApp;
+        }
+
+        /// <summary>
+        /// Start of a program without a message loop: the defaults are set and exceptions that
+        /// escape every thread are logged.
+        /// </summary>
+        public static void InitUnhandledExceptionManager()
+        {
+            initVariables();
+            initEntryAssembly();
+            AppDomain.CurrentDomain.UnhandledException -= new UnhandledExceptionEventHandler(onUnhandledException);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(onUnhandledException);
         }
 
         public static void RemoveHandler()

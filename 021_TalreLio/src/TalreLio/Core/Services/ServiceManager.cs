@@ -1,7 +1,9 @@
 using System;
 using System.Text;
+using System.Windows.Forms;
 
 using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Utils;
 
 namespace TalreLio.Core.Services
 {
@@ -27,6 +29,23 @@ namespace TalreLio.Core.Services
 			get
 			{
 				return servicesInstance;
+			}
+		}
+
+		/// <summary>
+		/// The IDE main window, as owner of the add-in's dialogs; without the ambience service the
+		/// dialogs get no owner.
+		/// </summary>
+		public static IWin32Window MainWindow
+		{
+			get
+			{
+				WinWrapper mainWindow = new WinWrapper();
+				IAmbienceAddInService ambience = (IAmbienceAddInService)servicesInstance.GetService(typeof(IAmbienceAddInService));
+				if (ambience != null) {
+					mainWindow.applicationObject = ambience.ApplicationObject;
+				}
+				return mainWindow;
 			}
 		}
 		

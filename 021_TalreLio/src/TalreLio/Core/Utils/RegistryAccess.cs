@@ -1000,5 +1000,24 @@ namespace TalreLio.Core.Utils
             }
             return null;
         }
+
+        /// <summary>
+        /// The root every company key hangs under, in both hives.
+        /// </summary>
+        private static string GetKeyPathRoot()
+        {
+            return "SOFTWARE";
+        }
+
+        /// <summary>
+        /// The start gate of the package and the command line: they start only on 3415. The value
+        /// is read under the product key, but what opens the gate is not part of this build, so
+        /// no value, key or date stored here opens it.
+        /// </summary>
+        public static int CheckForFooValue()
+        {
+            string stored = GetStringRegistryValue("Foo", string.Empty);
+            return stored.Length > 0 ? 1 : 0;
+        }
     }
 }

@@ -2,7 +2,7 @@
 
 using System;
 using TalreLio.CodeObjectModel.Reflection;
-using IService = TalreLio.Core.ServiceManager.IService;
+using IService = TalreLio.CodeObjectModel.Reflection.IService;
 
 #endregion
 

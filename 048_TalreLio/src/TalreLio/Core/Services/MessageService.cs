@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using EnvDTE80;
 using TalreLio.Core.Utils;
 using TalreLio.CodeObjectModel.Reflection;
-using IService = TalreLio.Core.ServiceManager.IService;
+using IService = TalreLio.CodeObjectModel.Reflection.IService;
 
 #endregion
 
@@ -241,6 +241,104 @@ namespace TalreLio.Core.Services
         {
             return MessageBox.Show(Wrapper, message, caption, buttons,
                                    MessageBoxIcon.Exclamation);
+        }
+
+        /// <summary>
+        /// A passing warning that needs no answer.
+        /// </summary>
+        public void ShowGrowlWarning(string message)
+        {
+            MessageBox.Show(Wrapper, message, Constants.ApplicationShortName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        }
+
+        /// <summary>
+        /// A message box with a "do not show this again" box; showAgain is false when the user
+        /// ticked it. A question is answered Yes or No.
+        /// </summary>
+        public DialogResult ShowCustomMessageBox(string message, MessageBoxIcon icon, int messageHeight, out bool showAgain)
+        {
+            showAgain = true;
+            MessageBoxButtons buttons = icon == MessageBoxIcon.Question ? MessageBoxButtons.YesNo : MessageBoxButtons.OK;
+            return ShowCustomMessageBox(message, icon, messageHeight, ref showAgain, buttons);
+        }
+
+        /// <summary>
+        /// messageHeight is the height in pixels of the message text.
+        /// </summary>
+        public DialogResult ShowCustomMessageBox(string message, MessageBoxIcon icon, int messageHeight, ref bool showAgain,
+                                                 MessageBoxButtons buttons)
+        {
+            DialogResult[] results;
+            switch (buttons)
+            {
+                case MessageBoxButtons.OKCancel:
+                    results = new[] { DialogResult.OK, DialogResult.Cancel };
+                    break;
+                case MessageBoxButtons.YesNo:
+                    results = new[] { DialogResult.Yes, DialogResult.No };
+                    break;
+                case MessageBoxButtons.YesNoCancel:
+                    results = new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel };
+                    break;
+                case MessageBoxButtons.RetryCancel:
+                    results = new[] { DialogResult.Retry, DialogResult.Cancel };
+                    break;
+                case MessageBoxButtons.AbortRetryIgnore:
+                    results = new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore };
+                    break;
+                default:
+                    results = new[] { DialogResult.OK };
+                    break;
+            }
+
+            System.Drawing.Icon picture = null;
+            switch (icon)
+            {
+                case MessageBoxIcon.Question:
+                    picture = System.Drawing.SystemIcons.Question;
+                    break;
+                case MessageBoxIcon.Information:
+                    picture = System.Drawing.SystemIcons.Information;
+                    break;
+                case MessageBoxIcon.Warning:
+                    picture = System.Drawing.SystemIcons.Warning;
+                    break;
+                case MessageBoxIcon.Error:
+                    picture = System.Drawing.SystemIcons.Error;
+                    break;
+            }
+
+            using (Form form = new Form())
+            {
+                form.Text = Constants.ApplicationShortName;
+                form.FormBorderStyle = FormBorderStyle.FixedDialog;
+                form.StartPosition = FormStartPosition.CenterParent;
+                form.MinimizeBox = false;
+                form.MaximizeBox = false;
+                form.ShowInTaskbar = false;
+                form.ClientSize = new System.Drawing.Size(440, messageHeight + 84);
+                if (picture != null)
+                {
+                    form.Controls.Add(new PictureBox { Image = picture.ToBitmap(), Bounds = new System.Drawing.Rectangle(12, 12, 32, 32) });
+                }
+                form.Controls.Add(new Label { Text = message, Bounds = new System.Drawing.Rectangle(56, 12, 372, messageHeight) });
+                CheckBox dontShowAgain = new CheckBox { Text = "Do not show this message again", Checked = !showAgain, AutoSize = true, Location = new System.Drawing.Point(56, messageHeight + 20) };
+                form.Controls.Add(dontShowAgain);
+                for (int i = 0; i < results.Length; i++)
+                {
+                    Button button = new Button { Text = results[i].ToString(), DialogResult = results[i], Size = new System.Drawing.Size(80, 26) };
+                    button.Location = new System.Drawing.Point(form.ClientSize.Width - (results.Length - i) * 88, messageHeight + 48);
+                    form.Controls.Add(button);
+                    if (i == 0)
+                    {
+                        form.AcceptButton = button;
+                    }
+                }
+
+                DialogResult result = form.ShowDialog(Wrapper);
+                showAgain = !dontShowAgain.Checked;
+                return result;
+            }
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using EnvDTE;
 using IDisposable = System.IDisposable;
 using TalreLio.Core.Win32;
 using TalreLio.CodeObjectModel.Reflection;
-using IService = TalreLio.Core.ServiceManager.IService;
+using IService = TalreLio.CodeObjectModel.Reflection.IService;
 
 namespace TalreLio.Core.Services
 {
