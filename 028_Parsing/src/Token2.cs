@@ -1,19 +1,19 @@
 using System;
 using TalreLio.CodeObjectModel.Reflection;
 
-namespace Parsing
+namespace CodeParsing
 {
 	/// <summary>
 	/// Base class for any token
 	/// </summary>
-	internal abstract class Token2
+	internal abstract class TokenBase
 		: IToken
 	{
 		public abstract bool Equals(IToken t);
 		public abstract bool IsLiteral();
 		public abstract LiteralType GetLiteralType();
 
-		protected Token2()
+		protected TokenBase()
 		{
 		}
 

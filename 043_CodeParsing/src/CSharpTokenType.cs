@@ -60,8 +60,8 @@ namespace CodeParsing
 		/// </summary>
 		public Token2(int type, object val)
 		{
-			_Type  = type;
-			_Value = val;
+			tokenType  = type;
+			tokenValue = val;
 		}
 
 
@@ -71,11 +71,11 @@ namespace CodeParsing
 		/// </summary>
 		public Token2(int type, object val, int lin, int col, int len, int nl, int nc, int sl) : this(type, val)
 		{
-			_Range = new SimpleRegion(col, lin, len, nc, nl, sl);
+			tokenRegion = new SimpleRegion(col, lin, len, nc, nl, sl);
 			// A null value skips the text lookup, since GetStrValue would call ToString on it;
-			// _StrValue is then left unset.
+			// originalText is then left unset.
 			if(val != null) {
-				_StrValue = GetStrValue();
+				originalText = GetStrValue();
 			}
 		}
 
@@ -86,7 +86,7 @@ namespace CodeParsing
 		/// </summary>
 		public Token2(int type, object val, int lin, int col, int len, int nl, int nc, int sl, string sval) : this(type, val, lin, col, len, nl, nc, sl)
 		{
-			_StrValue = sval;
+			originalText = sval;
 		}
 
 
@@ -416,15 +416,15 @@ namespace CodeParsing
 		/// </summary>
 		string GetStrValue()
 		{
-			switch(_Type) {
+			switch(tokenType) {
 				case TokenKind.Keyword:
-					return KeywordNames2.GetKeywordText((int)_Value);
+					return KeywordNames2.GetKeywordText((int)tokenValue);
 				case TokenKind.Operator:
-					return OperatorTokens.GetOperatorText((int)_Value);
+					return OperatorTokens.GetOperatorText((int)tokenValue);
 				case TokenKind.Punctuation:
-					return PunctuatorTokens.GetPunctuatorText((int)_Value);
+					return PunctuatorTokens.GetPunctuatorText((int)tokenValue);
 				default:
-					return _Value.ToString();
+					return tokenValue.ToString();
 			}
 		}
 	}

@@ -31,7 +31,7 @@ namespace CodeParsing
 		public abstract object Clone();
 		#endregion abstract members
 		
-		public int CyclomaticComplexity
+		public int CC
 		{
 			get{ return ComplexityScore;}
 		}

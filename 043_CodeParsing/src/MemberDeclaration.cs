@@ -1,5 +1,5 @@
 using System;
-using Acme.CodeObjectModel.Reflection;
+using TalreLio.CodeObjectModel.Reflection;
 
 namespace CodeParsing
 {
@@ -15,9 +15,9 @@ namespace CodeParsing
 
         public MemberDeclaration()
         {
-            if (Acme.Core.Services.SqlService.UseDB)
+            if (TalreLio.Core.Services.SqlService.UseDB)
             {
-                RecordId = Acme.Core.Services.SqlService
+                RecordId = TalreLio.Core.Services.SqlService
                     .CreateMemberRecord(string.Empty);
             }
             else

@@ -20,7 +20,7 @@ namespace CodeParsing
         private const int EofType = 13;
 
         /// <summary>
-        /// This short form sets no source region and no ValueMetadata. It is used for the shared
+        /// This short form sets no source region and no originalText. It is used for the shared
         /// static tokens, which serve as patterns for Equals comparisons, not as positioned tokens.
         /// </summary>
         public Token(int type, object value)
@@ -35,22 +35,22 @@ namespace CodeParsing
             tokenValue = value;
             // SimpleRegion receives column before line and endColumn after index, so the argument
             // order differs from this constructor's parameter order.
-            Context = new SimpleRegion(column, line, endLine, index, endColumn, length);
+            tokenRegion = new SimpleRegion(column, line, endLine, index, endColumn, length);
 
-            // ValueMetadata is filled only when there is a value, because GetTokenValueString
+            // originalText is filled only when there is a value, because GetTokenValueString
             // calls ToString on it in the default case and would throw on null.
             if (value != null)
-                ValueMetadata = GetTokenValueString();
+                originalText = GetTokenValueString();
         }
 
         /// <summary>
-        /// The chained constructor runs first and may set ValueMetadata from the value. The
+        /// The chained constructor runs first and may set originalText from the value. The
         /// explicit valueMetadata then overwrites it, even when it is null.
         /// </summary>
         public Token(int type, object value, int line, int column, int endLine, int endColumn, int index, int length, string valueMetadata) :
              this(type, value, line, column, endLine, endColumn, index, length)
         {
-            ValueMetadata = valueMetadata;
+            originalText = valueMetadata;
         }
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace CodeParsing
         }
 
         /// <summary>
-        /// This builds the default ValueMetadata. Keyword, operator and separator codes are
+        /// This builds the default originalText. Keyword, operator and separator codes are
         /// translated to their text, and any other value uses its own ToString. The caller must
         /// make sure the value is not null.
         /// </summary>

@@ -108,7 +108,7 @@ namespace CodeParsing
 		/// </summary>
 		public char GetNext() 
 		{
-			if (this.IsEndOfString())
+			if (this.Eos())
 			{
 				throw new ParserException(ParserErrorMessages.NextCharOutOfRange);
 			}
@@ -133,7 +133,7 @@ namespace CodeParsing
 				while (this.content[this.curBackPos] == '\t' || 
 					   this.content[this.curBackPos] == '\n' || 
 					   this.content[this.curBackPos] == '\r' || 
-					   this.content[this.curBackPos] == ' ' || this.IsBeginningOfString())
+					   this.content[this.curBackPos] == ' ' || this.Bos())
 				{ 
 					if (this.content[this.curBackPos] == '\n')
 					{
@@ -177,7 +177,7 @@ namespace CodeParsing
 			// the result is false. An offset of 0 returns false at once.
 			this.curBackPos = offset - 1; 
 
-			while (!this.IsBeginningOfString() && 
+			while (!this.Bos() && 
 				   this.content[this.curBackPos] != '\n' && 
 				   this.content[this.curBackPos] != '\r')
 			{
@@ -197,7 +197,7 @@ namespace CodeParsing
 		/// </summary>
 		public char Peek() 
 		{
-			if (this.IsEndOfString())
+			if (this.Eos())
 			{
 				throw new ParserException(ParserErrorMessages.NextCharOutOfRange);
 			}
@@ -223,7 +223,7 @@ namespace CodeParsing
 		/// <summary>
 		/// Gets if end of string.
 		/// </summary>
-		public bool IsEndOfString()
+		public bool Eos()
 		{
 			// >= rather than == so that an Offset set past the end still counts as the end.
 			return this.textPos >= this.totalLen; 
@@ -232,7 +232,7 @@ namespace CodeParsing
 		/// <summary>
 		/// Checks if begin of string.
 		/// </summary>
-		public bool IsBeginningOfString()
+		public bool Bos()
 		{
 			// Only the backward scans in UpdateLeftEndOfRegion and IsLettersBeforeExists move
 			// curBackPos, so this is meaningful only during or after them.
@@ -317,7 +317,7 @@ namespace CodeParsing
 		/// </summary>
 		public char GetNext() 
 		{
-			if (this.IsEndOfString())
+			if (this.Eos())
 			{
 				throw new ParserException(ParserErrorMessages.NextCharOutOfRange);
 			}
@@ -339,7 +339,7 @@ namespace CodeParsing
 				while (this.content[this.curBackPos] == '\t' || 
 					   this.content[this.curBackPos] == '\n' || 
 					   this.content[this.curBackPos] == '\r' || 
-					   this.content[this.curBackPos] == ' ' || this.IsBeginningOfString())
+					   this.content[this.curBackPos] == ' ' || this.Bos())
 				{ 
 					if (this.content[this.curBackPos] == '\n')
 					{
@@ -371,7 +371,7 @@ namespace CodeParsing
 		{
 			this.curBackPos = offset - 1; 
 
-			while (!this.IsBeginningOfString() && 
+			while (!this.Bos() && 
 				   this.content[this.curBackPos] != '\n' && 
 				   this.content[this.curBackPos] != '\r')
 			{
@@ -391,7 +391,7 @@ namespace CodeParsing
 		/// </summary>
 		public char Peek() 
 		{
-			if (this.IsEndOfString())
+			if (this.Eos())
 			{
 				throw new ParserException(ParserErrorMessages.NextCharOutOfRange);
 			}
@@ -415,7 +415,7 @@ namespace CodeParsing
 		/// <summary>
 		/// Gets if end of string.
 		/// </summary>
-		public bool IsEndOfString()
+		public bool Eos()
 		{
 			return this.textPos >= this.totalLen; 
 		}
@@ -423,7 +423,7 @@ namespace CodeParsing
 		/// <summary>
 		/// Checks if begin of string.
 		/// </summary>
-		public bool IsBeginningOfString()
+		public bool Bos()
 		{
 			return this.curBackPos < 0;
 		}

@@ -17,6 +17,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.Core.Win32;
 using CodeParsing;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
 namespace TalreLio.Parser.Services
 {
