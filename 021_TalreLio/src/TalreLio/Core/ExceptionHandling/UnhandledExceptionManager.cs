@@ -1286,7 +1286,7 @@ namespace TalreLio.Core.ExceptionHandling
             }
             try
             {
-                form.IsSubmitting(true);
+                form.IsSubmitting = true;
                 BugReporting bugReporting = new BugReporting();
                 bugReporting.Proxy = ProxyHelper.GetProxy();
                 IAsyncResult result = bugReporting.BeginSend(BUG_REPORT_ID, emailFrom, Constants.ApplicationName, _reportText, attachment, null, null);
@@ -1295,9 +1295,9 @@ namespace TalreLio.Core.ExceptionHandling
                 while (!result.IsCompleted)
                 {
                     Application.DoEvents();
-                    if (form.CancelRequested())
+                    if (form.CancelRequested)
                     {
-                        form.IsSubmitting(false);
+                        form.IsSubmitting = false;
                         form.DialogResult = DialogResult.Cancel;
                         form.Close();
                         return;
@@ -1306,11 +1306,11 @@ namespace TalreLio.Core.ExceptionHandling
                 // After a cancel, EndSend is never called. Only a WebException is caught here;
                 // other errors go back to the caller.
                 bugReporting.EndSend(result);
-                form.IsSubmitting(false);
+                form.IsSubmitting = false;
             }
             catch (WebException)
             {
-                form.IsSubmitting(false);
+                form.IsSubmitting = false;
                 form.DialogResult = DialogResult.Cancel;
                 form.Close();
             }

@@ -358,7 +358,7 @@ namespace TalreLio.Core.Services
         /// Gets the full name of the project file.
         /// </summary>
         /// <param name="projectIDE"></param>
-        public string GetIDEProjectFileName(Project projectIDE)
+        public string GetIDEProjectFileName(EnvDTE.Project projectIDE)
         {
             string fileName = null;
             try
@@ -665,7 +665,7 @@ namespace TalreLio.Core.Services
         /// </summary>
         /// <param name="currentProjectDTE"></param>
         /// <param name="filePath"></param>
-        public ProjectItem AddProjectItemFromFile(Project currentProjectDTE, string filePath)
+        public ProjectItem AddProjectItemFromFile(EnvDTE.Project currentProjectDTE, string filePath)
         {
             ProjectItem projectItem = null;
             if (currentProjectDTE != null)

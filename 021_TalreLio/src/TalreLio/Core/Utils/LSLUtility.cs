@@ -6,6 +6,7 @@ namespace TalreLio.Core.Utils
     using TalreLio.CodeObjectModel.Reflection;
     using TalreLio.Core.ExceptionHandling;
     using TalreLio.Core.Services;
+    using Constants = TalreLio.Core.Constants;
 
     /// <summary>
     /// Utility class for LSL-related tasks.

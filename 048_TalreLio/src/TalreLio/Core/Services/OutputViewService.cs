@@ -118,7 +118,7 @@ namespace TalreLio.Core.Services
 				DTE2 app = ambienceAddInService.ApplicationObject;
                 if (app != null)
                 {
-                    Windows win = null;
+                    EnvDTE.Windows win = null;
                     Window window = null;
                     OutputWindow outputWindow = null;
                     try
@@ -202,7 +202,7 @@ namespace TalreLio.Core.Services
                 }
 
                 DTE2 app = ambienceAddInService.ApplicationObject;
-                Windows windows = null;
+                EnvDTE.Windows windows = null;
                 TaskList taskList = null;
                 Window win = null;
 
@@ -275,7 +275,7 @@ namespace TalreLio.Core.Services
                 }
 
                 DTE2 app = ambienceAddInService.ApplicationObject;
-                Windows windows = null;
+                EnvDTE.Windows windows = null;
                 TaskList taskList = null;
                 Window win = null;
                 TaskItems tasks = null;
@@ -355,7 +355,7 @@ namespace TalreLio.Core.Services
             if (OutputView != null && ambienceAddInService != null)
             {
                 DTE2 app = ambienceAddInService.ApplicationObject;
-                Windows windows = null;
+                EnvDTE.Windows windows = null;
                 Window win = null;
                 OutputWindow outputWindow = null;
                 try
