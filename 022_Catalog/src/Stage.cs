@@ -1,24 +1,26 @@
-namespace Catalog {
+namespace Metadata {
     using System.Runtime.CompilerServices;
     
     
-    internal enum Stage {
+    /// <summary>
+    /// The kind of a type in the data file (TypeNode). Joined from the twin's Stage enum, renamed to
+    /// the names TypeNode uses.
+    /// </summary>
+    internal enum TypeKind {
         
         /// <summary>
-        /// Initial is 0, so default(Stage) and any unassigned field start here.
+        /// Struct2 is 0, so default(TypeKind) and any unassigned field start here.
         /// </summary>
-        Initial = 0,
+        Struct2 = 0,
         
-        Loading = 1,
+        Interface2 = 1,
         
-        Ready = 2,
+        Class = 2,
         
-        Running = 3,
+        Enum = 3,
         
-        Paused = 4,
+        Delegate2 = 4,
         
-        Stopping = 5,
-        
-        Closed = 6,
+        Module = 6,
     }
 }

@@ -88,7 +88,7 @@ ITypeInfo[] lExternalModuleFiles = modules[i].ChildNodes();
 lArray.AddRange(lExternalModuleFiles);
 int lExternalModuleFilesLength = lExternalModuleFiles.Length;
 for (int j = 0; j < lExternalModuleFilesLength; j++) {
-cache.Add(lExternalModuleFiles[j].Name(), lExternalModuleFiles[j]);
+cache.Add(lExternalModuleFiles[j].FullName(), lExternalModuleFiles[j]);
 }
 }
 //7) convert list of external assembly files to array
@@ -214,7 +214,7 @@ else if (GetImage().GetTableId(lRes.Length) == 0x26) {
 int index1 = GetImage().GetRowIndex(lRes.Length);
 
 MetadataRecord lRef = GetImage().Tables().GetFileRows()[index1];
-ResourceEntry lNameInfo = new ResourceEntry(this, GetImage().ReadString(lRef.Name), ResourceKind.Linked);
+ResourceEntry lNameInfo = new ResourceEntry(this, GetImage().ReadString(lRef.NameIndex), ResourceKind.Linked);
 return lNameInfo;
 
 }
@@ -253,7 +253,7 @@ return null;
 
 public AssemblyDescriptor[] GetAncestors() {
 if (references == null) {
-ManifestRecord[] lResources = GetImage().Tables().GetAssemblyRefRows(); //Get All Resources
+ManifestRecord[] lResources = GetImage().Tables().AssemblyRefs(); //Get All Resources
 int lResourcesCount = lResources.Length; //get count
 references = new AssemblyDescriptor[lResourcesCount]; //declere embedded resource array
 //now add all resources from all sub modules and assemblies (and their subs)
@@ -381,7 +381,7 @@ return descriptor;
  lResultTemp = new SymbolType(lResult, lRealtiveName);
  }
  // Results are cached by name so FindChild returns them without parsing the path again.
- cache.Add(lResultTemp.Name(), lResultTemp);
+ cache.Add(lResultTemp.FullName(), lResultTemp);
  return lResultTemp;
  }
  return null;

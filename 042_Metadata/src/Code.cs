@@ -247,7 +247,7 @@ namespace Metadata
         /// </summary>
         private void TouchBody()
         {
-            Hashtable pSemantics = GetModule().Provider().Tables().GetPropertySemantics();
+            Hashtable pSemantics = GetModule().Provider().Tables().GetSemantics();
             ArrayList pAccessors = pSemantics[Level()] as ArrayList;
             for (int iIndex = 0, iLoop = (pAccessors == null) ? 0 : pAccessors.Count; iIndex < iLoop; iIndex++)
             {
@@ -389,7 +389,7 @@ namespace Metadata
             {
                 string[] xt = new string[6];
                 xt[0] = "ERROR0004: ";
-                xt[1] = Source().Name();
+                xt[1] = Source().FullName();
                 xt[2] = ", ";
                 xt[3] = Caption();
                 xt[4] = ", ";

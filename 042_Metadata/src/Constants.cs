@@ -166,19 +166,19 @@ namespace Metadata
         public const int Code102 = 102;
         public const int Code103 = 103;
         public const int Code112 = 112;
-        private static int[] tables64;
-        private static int[] tables65;
-        private static int[] tables66;
-        private static int[] tables67;
-        private static int[] tables68;
-        private static int[] tables69;
-        private static int[] tables70;
-        private static int[] tables71;
-        private static int[] tables72;
-        private static int[] tables73;
-        private static int[] tables80;
-        private static int[] tables81;
-        private static int[] tables82;
+        private static int[] tables64 = { 2, 1, 27 };
+        private static int[] tables65 = { 4, 8, 23 };
+        private static int[] tables66 = { 112, 112, 6, 10, 112 };
+        private static int[] tables67 = { 20, 23 };
+        private static int[] tables68 = { 0, 26, 35, 1 };
+        private static int[] tables69 = { 4, 8 };
+        private static int[] tables70 = { 2, 6, 32 };
+        private static int[] tables71 = { 2, 1, 26, 6, 27 };
+        private static int[] tables72 = { 6, 10 };
+        private static int[] tables73 = { 4, 6 };
+        private static int[] tables80 = { 38, 35, 39 };
+        private static int[] tables81 = { 6, 4, 1, 2, 8, 9, 10, 0, 14, 23, 20, 17, 26, 27, 32, 35, 38, 39, 40, 42, 44, 43 };
+        private static int[] tables82 = { 2, 6 };
 
         /// <summary>
         /// Only codes 64 to 73 and 80 to 82 have a layout; plain table codes fall to the default
@@ -217,7 +217,7 @@ namespace Metadata
                 // Any code without a layout throws instead of returning an empty array, so callers
                 // never receive a table for an unknown code.
                 default:
-                    throw MetadataException.Create("ERROR0039");
+                    throw new MetadataException("ERROR0039");
             }
         }
     }

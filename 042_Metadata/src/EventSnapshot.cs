@@ -34,11 +34,11 @@ namespace Metadata
         public EventSnapshot(EventInfo ina) : this()
         {
             // A null event leaves the defaults from the parameterless constructor: empty name,
-            // Unset flags, no attributes and no type node, so Serialize writes an empty
+            // Unset flags, no attributes and no type node, so WriteTo writes an empty
             // TypeNameNode in its place.
             if (ina != null)
             {
-                mstrFullName = SingletonHolder89.Concat(SingletonHolder54.Invoke(MemberOwner.Invoke(ina)), ".", MemberNames.Invoke(ina));
+                mstrFullName = SingletonHolder89.Concat(SingletonHolder54.Invoke(MemberOwner.Invoke(ina)), ".", ina.Name);
                 // Nested type names use '+' between outer and inner type; rewriting it to '.'
                 // keeps nested and top-level names in the same dotted form for the index.
                 if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
@@ -162,11 +162,11 @@ namespace Metadata
                 }
                 if (info != null)
                 {
-                    if (info.IsStaticMember())
+                    if (info.IsStatic())
                     {
                         mflags |= EntryTraits.Octary;
                     }
-                    if (info.IsVirtualMember())
+                    if (info.IsVirtual())
                     {
                         mflags |= EntryTraits.Quaternary;
                     }
@@ -255,7 +255,7 @@ namespace Metadata
         /// Write this object to a binary writer
         /// </summary>
         /// <param name="writer">The writer</param>
-        public void Serialize(BinaryWriter writer)
+        public void WriteTo(BinaryWriter writer)
         {
             // A null writer writes nothing and does not throw.
             if (writer != null)
@@ -266,18 +266,18 @@ namespace Metadata
                 UIntWriter.Invoke(writer, (uint)mflags);
                 // The count is written before the items so a reader knows how many attribute
                 // records follow.
-                int count = mAttributes.Count();
+                int count = mAttributes.Count;
                 UIntWriter.Invoke(writer, (uint)count);
                 for (int i = 0; i < count; i++)
                 {
-                    IBinaryWritable item = mAttributes.GetAt(i);
-                    item.Serialize(writer);
+                    IBinaryWritable item = mAttributes[i];
+                    item.WriteTo(writer);
                 }
                 // A type node is always written, even for an empty snapshot, so every record ends
                 // with the same kind of entry.
                 if (mType != null)
                 {
-                    ((IBinaryWritable)mType).Serialize(writer);
+                    ((IBinaryWritable)mType).WriteTo(writer);
                     return;
                 }
                 new TypeNameNode().WriteTo(writer);

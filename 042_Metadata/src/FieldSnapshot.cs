@@ -37,7 +37,7 @@ namespace Metadata
             // node.
             if (ina != null)
             {
-                mstrFullName = SingletonHolder89.Concat(SingletonHolder54.Invoke(MemberOwner.Invoke(ina)), ".", MemberNames.Invoke(ina));
+                mstrFullName = SingletonHolder89.Concat(SingletonHolder54.Invoke(MemberOwner.Invoke(ina)), ".", ina.Name);
                 // Nested type names use '+' between outer and inner type; rewriting it to '.'
                 // gives the same dotted form as the event records.
                 if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
@@ -127,42 +127,42 @@ namespace Metadata
                 //
                 // Copy flags
                 //
-                if (ina.IsInitOnly())
+                if (ina.HasInitOnlyFlag())
                 {
                     mflags |= EntryTraits.Nonary;
                 }
-                if (ina.IsStaticMember())
+                if (ina.HasLiteralFlag())
                 {
                     mflags |= EntryTraits.Octary;
                 }
-                if (ina.IsVirtualMember())
+                if (ina.HasStaticFlag())
                 {
                     mflags |= EntryTraits.Quaternary;
                 }
                 // IsStatic here leads the else-if chain, so when it holds none of the access bits
                 // below are added.
-                if (ina.IsStatic())
+                if (ina.HasLiteralFlag())
                 {
                     mflags |= EntryTraits.Quinary;
                 }
-                else if (ina.IsPrivate())
+                else if (ina.HasPrivateAccess())
                 {
                     mflags |= EntryTraits.Tertiary;
                 }
-                else if (ina.IsFamily())
+                else if (ina.HasFamilyAccess())
                 {
                     mflags |= EntryTraits.Secondary;
                 }
-                else if (ina.IsAssembly())
+                else if (ina.HasAssemblyAccess())
                 {
                     mflags |= EntryTraits.Quindenary;
                 }
-                else if (ina.IsFamilyAndAssembly())
+                else if (ina.HasFamilyOrAssemblyAccess())
                 {
                     mflags |= EntryTraits.Tertiary;
                     mflags |= EntryTraits.Quaternary;
                 }
-                if (ina.IsNotSerialized())
+                if (ina.HasSpecialNameFlag())
                 {
                     mflags |= EntryTraits.Sexdenary;
                 }
@@ -192,7 +192,7 @@ namespace Metadata
                 //
                 try
                 {
-                    mType = new TypeNameNode(ina.FieldType());
+                    mType = new TypeNameNode(ina.GetFieldDeclaringType());
                 }
                 catch (Exception)
                 {
@@ -225,7 +225,7 @@ namespace Metadata
         /// Write this object to a binary writer
         /// </summary>
         /// <param name="writer">The writer</param>
-        public void Serialize(BinaryWriter writer)
+        public void WriteTo(BinaryWriter writer)
         {
             // A null writer writes nothing and does not throw.
             if (writer != null)
@@ -234,12 +234,12 @@ namespace Metadata
                 // type node.
                 StringWriter.Invoke(writer, mstrFullName);
                 UIntWriter.Invoke(writer, (uint)mflags);
-                int count = mAttributes.Count();
+                int count = mAttributes.Count;
                 UIntWriter.Invoke(writer, (uint)count);
                 for (int i = 0; i < count; i++)
                 {
-                    IBinaryWritable item = mAttributes.GetAt(i);
-                    item.Serialize(writer);
+                    IBinaryWritable item = mAttributes[i];
+                    item.WriteTo(writer);
                 }
                 // A type node is always written, so a reader can expect one at the end of every
                 // record.

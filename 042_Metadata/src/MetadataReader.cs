@@ -119,19 +119,19 @@ namespace Metadata
 				return 1;
 			}
 			this.peHeaders = new Container(this.buffer);
-			if (this.peHeaders.Extended().DirectoryCount() != 16u)
+			if (this.peHeaders.Extended.Value21 != 16u)
 			{
 				return 2;
 			}
-			FileHeader2 fileHeader = this.peHeaders.Header();
-			SingletonHolder14.Invoke(this.buffer, (long)((ulong)(fileHeader.Start() + fileHeader.Count())));
-			int num = fileHeader.Revision();
+			FileHeader2 fileHeader = this.peHeaders.Header;
+			SingletonHolder14.Invoke(this.buffer, (long)((ulong)(fileHeader.Start + fileHeader.Count)));
+			int num = fileHeader.Revision;
 			this.sections = new NamedHeader[num];
 			for (int i = 0; i < num; i++)
 			{
 				this.sections[i] = new NamedHeader(this.buffer);
 			}
-			uint cliHeaderOffset = this.RvaToOffset(this.peHeaders.Entries()[14].VirtualAddress());
+			uint cliHeaderOffset = this.RvaToOffset(this.peHeaders.Entries[14].VirtualAddress());
 			if (cliHeaderOffset == 0u)
 			{
 				return 3;
@@ -145,15 +145,15 @@ namespace Metadata
 			}
 			SingletonHolder14.Invoke(this.buffer, (long)((ulong)this.metadataOffset));
 			this.metadataRoot = new HeaderBlock(this.buffer);
-			if (this.metadataRoot.FileSize() != 1112167234u)
+			if (this.metadataRoot.FileSize != 1112167234u)
 			{
 				return 4;
 			}
-			num = this.metadataRoot.Entries().Length;
+			num = this.metadataRoot.Entries.Length;
 			for (int j = 0; j < num; j++)
 			{
-				StringRecord streamHeader = this.metadataRoot.Entries()[j];
-				string streamName = streamHeader.Name();
+				StringRecord streamHeader = this.metadataRoot.Entries[j];
+				string streamName = streamHeader.Name;
 				if (streamName != null)
 				{
 					if (StringEquality.Call(streamName, "#-") || StringEquality.Call(streamName, "#~"))
@@ -162,9 +162,9 @@ namespace Metadata
 						{
 							return 5;
 						}
-						SingletonHolder14.Invoke(this.buffer, streamHeader.First() + this.metadataOffset);
+						SingletonHolder14.Invoke(this.buffer, streamHeader.First + this.metadataOffset);
 						this.tables = new MetadataTables(this.buffer);
-						this.uncompressedTables = StringEquality.Call(streamHeader.Name(), "#-");
+						this.uncompressedTables = StringEquality.Call(streamHeader.Name, "#-");
 					}
 					else if (StringEquality.Call(streamName, "#Strings"))
 					{
@@ -220,9 +220,9 @@ namespace Metadata
 			for (int i = 0; i < num; i++)
 			{
 				NamedHeader section = this.sections[i];
-				if (section.Number2() <= off && section.Number2() + section.Number3() > off)
+				if (section.Number2 <= off && section.Number2 + section.Number3 > off)
 				{
-					return section.Number4() + (off - section.Number2());
+					return section.Number4 + (off - section.Number2);
 				}
 			}
 			return 0u;
@@ -232,13 +232,13 @@ namespace Metadata
 		{
 			if (this.stringsHeap == null)
 			{
-				throw MetadataException.Call("ERROR0006");
+				throw new MetadataException("ERROR0006");
 			}
-			if (index >= (long)((ulong)this.stringsHeap.get_Length()))
+			if (index >= (long)((ulong)this.stringsHeap.Length))
 			{
-				throw MetadataException.Call("ERROR0007");
+				throw new MetadataException("ERROR0007");
 			}
-			SingletonHolder14.Invoke(this.buffer, this.metadataOffset + this.stringsHeap.First() + index);
+			SingletonHolder14.Invoke(this.buffer, this.metadataOffset + this.stringsHeap.First + index);
 			return this.buffer.ReadModifiedUtf8String();
 		}
 
@@ -298,13 +298,13 @@ namespace Metadata
 		{
 			if (this.blobHeap == null)
 			{
-				throw MetadataException.Call("ERROR0008");
+				throw new MetadataException("ERROR0008");
 			}
-			if (index >= (long)((ulong)this.blobHeap.get_Length()))
+			if (index >= (long)((ulong)this.blobHeap.Length))
 			{
-				throw MetadataException.Call("ERROR0009");
+				throw new MetadataException("ERROR0009");
 			}
-			SingletonHolder14.Invoke(this.buffer, this.metadataOffset + this.blobHeap.First() + index);
+			SingletonHolder14.Invoke(this.buffer, this.metadataOffset + this.blobHeap.First + index);
 			int count = this.ReadCompressedUInt(this.buffer);
 			this.EnsureAvailable(this.buffer, count, "ERROR0009");
 			return this.buffer.ReadBytes(count);
@@ -314,7 +314,7 @@ namespace Metadata
 		{
 			if (count < 0 || count > StreamLength.Invoke(br) - UIntConverter.Invoke(br))
 			{
-				throw MetadataException.Call(error);
+				throw new MetadataException(error);
 			}
 		}
 
@@ -387,14 +387,14 @@ namespace Metadata
 			int num = this.GetRowIndex(coded_index);
 			if (this.GetTableId(coded_index) != 26)
 			{
-				throw MetadataException.Call("ERROR0010");
+				throw new MetadataException("ERROR0010");
 			}
 			ModuleRefRow moduleRef = this.tables.ModuleRefs()[num];
 			string text = this.ReadString(moduleRef.Name);
-			ResourceDirectory directory = this.Assembly().Module().FindLink(text);
+			ResourceDirectory directory = this.Assembly().Owner().FindLink(text);
 			if (directory == null)
 			{
-				throw MetadataException.Call(MessageBuilder.Call("ERROR0011: ", text));
+				throw new MetadataException(MessageBuilder.Call("ERROR0011: ", text));
 			}
 			return directory;
 		}
@@ -404,12 +404,12 @@ namespace Metadata
 			int num = this.GetTableId(coded_index);
 			if (num != 35)
 			{
-				throw MetadataException.Call("ERROR0012");
+				throw new MetadataException("ERROR0012");
 			}
 			int num2 = this.GetRowIndex(coded_index);
 			ManifestRecord record = this.Tables().AssemblyRefs()[num2];
 			System.Globalization.CultureInfo culture = (record.Culture == 0) ? InvariantCulture.Call() : CultureFactory.Call(this.ReadString((int)record.Culture));
-			byte[] binSig = (record.PublicKey == 0) ? null : this.GetBlob((int)record.PublicKey);
+			byte[] binSig = (record.PublicKeyOrToken == 0) ? null : this.GetBlob((int)record.PublicKeyOrToken);
 			AssemblyDescriptor result = new AssemblyDescriptor(this.ReadString((int)record.Name), VersionFactory.Call((int)record.MajorVersion, (int)record.MinorVersion, (int)record.BuildNumber, (int)record.RevisionNumber), binSig, culture);
 			return result;
 		}
@@ -423,7 +423,7 @@ namespace Metadata
 			int num = this.GetTableId(coded_index);
 			if (num != 35)
 			{
-				throw MetadataException.Call("ERROR0013");
+				throw new MetadataException("ERROR0013");
 			}
 			int num2 = this.GetRowIndex(coded_index);
 			if (this.assemblyRefCache[num2] == null)
@@ -449,13 +449,13 @@ namespace Metadata
 				case 0:
 				{
 					int num3 = this.GetRowIndex(typeRef.ResolutionScope);
-					ResourceDirectory directory = this.Assembly().Module().GetLinks()[num3];
+					ResourceDirectory directory = this.Assembly().Owner().GetLinks()[num3];
 					string namespaceFromFullName = this.ReadString((int)typeRef.Namespace);
 					if (StringLength.Invoke(namespaceFromFullName) != 0)
 					{
-						namespaceFromFullName = SingletonHolder75.Call(namespaceFromFullName, (object)MemberNames.NameSeparator());
+						namespaceFromFullName = SingletonHolder75.Call(namespaceFromFullName, (object)MemberNames.NameSeparator);
 					}
-					this.typeRefCache[num] = directory.FindChild(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
+					this.typeRefCache[num] = directory.FindNodeByName(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
 					break;
 				}
 				case 1:
@@ -463,7 +463,7 @@ namespace Metadata
 					ITypeInfo parentType = this.GetTypeDef(typeRef.ResolutionScope);
 					if (parentType == null)
 					{
-						throw MetadataException.Call("ERROR0014");
+						throw new MetadataException("ERROR0014");
 					}
 					string name = this.ReadString((int)typeRef.Name);
 					if (parentType.Module() == null)
@@ -482,9 +482,9 @@ namespace Metadata
 					string namespaceFromFullName = this.ReadString((int)typeRef.Namespace);
 					if (StringLength.Invoke(namespaceFromFullName) != 0)
 					{
-						namespaceFromFullName = SingletonHolder75.Call(namespaceFromFullName, (object)MemberNames.NameSeparator());
+						namespaceFromFullName = SingletonHolder75.Call(namespaceFromFullName, (object)MemberNames.NameSeparator);
 					}
-					this.typeRefCache[num] = directory.FindChild(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
+					this.typeRefCache[num] = directory.FindNodeByName(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
 					break;
 				}
 				case 35:
@@ -499,14 +499,14 @@ namespace Metadata
 					{
 						if (StringLength.Invoke(namespaceFromFullName) != 0)
 						{
-							namespaceFromFullName = SingletonHolder75.Call(namespaceFromFullName, (object)MemberNames.NameSeparator());
+							namespaceFromFullName = SingletonHolder75.Call(namespaceFromFullName, (object)MemberNames.NameSeparator);
 						}
 						this.typeRefCache[num] = assemblyNode.FindChild(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
 					}
 					break;
 				}
 				default:
-					throw MetadataException.Call("ERROR0015");
+					throw new MetadataException("ERROR0015");
 				}
 			}
 			return this.typeRefCache[num];
@@ -514,7 +514,7 @@ namespace Metadata
 
 		private ITypeInfo ResolveLocalType(int coded_index)
 		{
-			return this.assembly.ResolveToken(coded_index);
+			return this.assembly.GetNodeAt(coded_index);
 		}
 
 		public ITypeInfo GetSignatureType(int index)
@@ -532,7 +532,7 @@ namespace Metadata
 				ITypeInfo type = this.ReadTypeSignature(binSig);
 				if (type == null)
 				{
-					throw MetadataException.Call("ERROR0016");
+					throw new MetadataException("ERROR0016");
 				}
 				this.typeSpecCache[num] = type;
 			}
@@ -558,7 +558,7 @@ namespace Metadata
 			{
 				return this.GetSignatureType(coded_index);
 			}
-			throw MetadataException.Call("ERROR0017");
+			throw new MetadataException("ERROR0017");
 		}
 
 		private int ReadTypeDefOrRefEncoded(BufferedByteStream br)
@@ -616,11 +616,11 @@ namespace Metadata
 				ITypeInfo pointedType = this.ReadTypeSignature(sig);
 				if (pointedType == null)
 				{
-					throw MetadataException.Call("ERROR0018");
+					throw new MetadataException("ERROR0018");
 				}
 				if (pointedType.Module() != null && pointedType.Assembly() != null)
 				{
-					return pointedType.Assembly().FindChild(MessageBuilder.Call(pointedType.Name(), "*"));
+					return pointedType.Assembly().FindChild(MessageBuilder.Call(pointedType.FullName(), "*"));
 				}
 				return new SymbolType(pointedType, "*");
 			}
@@ -629,11 +629,11 @@ namespace Metadata
 				ITypeInfo referencedType = this.ReadTypeSignature(sig);
 				if (referencedType == null)
 				{
-					throw MetadataException.Call("ERROR0019");
+					throw new MetadataException("ERROR0019");
 				}
 				if (referencedType.Module() != null && referencedType.Assembly() != null)
 				{
-					return referencedType.Assembly().FindChild(MessageBuilder.Call(referencedType.Name(), "&"));
+					return referencedType.Assembly().FindChild(MessageBuilder.Call(referencedType.FullName(), "&"));
 				}
 				return new SymbolType(referencedType, "&");
 			}
@@ -643,7 +643,7 @@ namespace Metadata
 				int num = this.ReadTypeDefOrRefEncoded(sig);
 				if (num == -1)
 				{
-					throw MetadataException.Call("ERROR0020");
+					throw new MetadataException("ERROR0020");
 				}
 				return this.ResolveToken(num);
 			}
@@ -657,7 +657,7 @@ namespace Metadata
 				ITypeInfo arrayElementType = this.ReadTypeSignature(sig);
 				if (arrayElementType == null)
 				{
-					throw MetadataException.Call("ERROR0022");
+					throw new MetadataException("ERROR0022");
 				}
 				int rank = this.ReadCompressedUInt(sig);
 				int sizeCount = this.ReadCompressedUInt(sig);
@@ -720,7 +720,7 @@ namespace Metadata
 				}
 				if (arrayElementType.Module() != null && arrayElementType.Assembly() != null)
 				{
-					return arrayElementType.Assembly().FindChild(MessageBuilder.Call(arrayElementType.Name(), VersionFormatter.Invoke(stringBuilder)));
+					return arrayElementType.Assembly().FindChild(MessageBuilder.Call(arrayElementType.FullName(), VersionFormatter.Invoke(stringBuilder)));
 				}
 				return new SymbolType(arrayElementType, VersionFormatter.Invoke(stringBuilder));
 			}
@@ -773,11 +773,11 @@ namespace Metadata
 				ITypeInfo itemType = this.ReadTypeSignature(sig);
 				if (itemType == null)
 				{
-					throw MetadataException.Call("ERROR0023");
+					throw new MetadataException("ERROR0023");
 				}
 				if (itemType.Module() != null && itemType.Assembly() != null)
 				{
-					return itemType.Assembly().FindChild(MessageBuilder.Call(itemType.Name(), "[]"));
+					return itemType.Assembly().FindChild(MessageBuilder.Call(itemType.FullName(), "[]"));
 				}
 				return new SymbolType(itemType, "[]");
 			}
@@ -798,12 +798,12 @@ namespace Metadata
 				int num = this.ReadTypeDefOrRefEncoded(sig);
 				if (num == -1)
 				{
-					throw MetadataException.Call("ERROR0021");
+					throw new MetadataException("ERROR0021");
 				}
 				return this.ResolveToken(num);
 			}
 			default:
-				throw MetadataException.Call("ERROR0024");
+				throw new MetadataException("ERROR0024");
 			}
 		}
 
@@ -912,7 +912,7 @@ namespace Metadata
 					}
 				}
 			}
-			throw MetadataException.Call("ERROR0025");
+			throw new MetadataException("ERROR0025");
 		}
 
 		private IPropertySource GetEvent(int coded_index)
@@ -926,7 +926,7 @@ namespace Metadata
 			{
 				PropertyDefinition eventRow = this.tables.Events()[num];
 				ITypeInfo declaringType = this.FindDeclaringType(coded_index);
-				IArchiveItem member = declaringType.GetEvent(this.ReadString((int)eventRow.Name));
+				IArchiveItem member = declaringType.GetEvent(this.ReadString((int)eventRow.NameIndex));
 				this.eventCache[num] = ((object)member as IPropertySource);
 			}
 			return this.eventCache[num];
@@ -937,14 +937,14 @@ namespace Metadata
 			BufferedByteStream reader = new BufferedByteStream(sig);
 			if (this.ReadCompressedUInt(reader) != 6)
 			{
-				throw MetadataException.Call("ERROR0026");
+				throw new MetadataException("ERROR0026");
 			}
 			ITypeInfo fieldType = this.ReadTypeSignature(reader);
 			if (fieldType == null)
 			{
-				throw MetadataException.Call("ERROR0027");
+				throw new MetadataException("ERROR0027");
 			}
-			return (object)fieldType == (object)expected.FieldType();
+			return (object)fieldType == (object)expected.GetFieldDeclaringType();
 		}
 
 		private bool MatchesMethodSignature(INodeFlags expected, byte[] sig)
@@ -956,9 +956,9 @@ namespace Metadata
 			int num3 = (int)(b & 15);
 			if (num3 > 5)
 			{
-				throw MetadataException.Call("ERROR0028");
+				throw new MetadataException("ERROR0028");
 			}
-			ArchiveSeverity callingFlags = expected.CallingFlags();
+			ArchiveSeverity callingFlags = expected.Flags();
 			if (num2 == 64 && (callingFlags & ArchiveSeverity.Lenient) == (ArchiveSeverity)0)
 			{
 				return false;
@@ -975,7 +975,7 @@ namespace Metadata
 			{
 				return false;
 			}
-			IParameterInfo[] array = expected.Parameters();
+			IParameterInfo[] array = expected.GetChildren();
 			if (num != array.Length)
 			{
 				return false;
@@ -994,7 +994,7 @@ namespace Metadata
 				for (int i = 0; i < num; i++)
 				{
 					ITypeInfo parameterType = this.ReadTypeSignature(reader);
-					if (!AttributeUtil.Invoke(array[i].ParameterType(), parameterType))
+					if (!AttributeUtil.Invoke(array[i].DeclaringType(), parameterType))
 					{
 						return false;
 					}
@@ -1009,12 +1009,12 @@ namespace Metadata
 			IFieldSource field = (object)member as IFieldSource;
 			if (field != null)
 			{
-				array = field.Signature();
+				array = field.GetSignatureBlob();
 			}
 			INodeFlags method = (object)member as INodeFlags;
 			if (method != null)
 			{
-				array = method.Signature();
+				array = method.RawData();
 			}
 			if (array == null)
 			{
@@ -1068,7 +1068,7 @@ namespace Metadata
 			}
 			if (klass != null)
 			{
-				IArchiveItem[] array = klass.GetMembers(name);
+				IArchiveItem[] array = klass.GetMember(name);
 				int num2 = array.Length;
 				for (int i = 0; i < num2; i++)
 				{
@@ -1102,9 +1102,9 @@ namespace Metadata
 				string str = name;
 				if (klass != null)
 				{
-					str = SingletonHolder43.Call(klass.Name(), (object)MemberNames.NameSeparator(), str);
+					str = SingletonHolder43.Call(klass.FullName(), (object)MemberNames.NameSeparator, str);
 				}
-				throw MetadataException.Call(MessageBuilder.Call("ERROR0029: ", str));
+				throw new MetadataException(MessageBuilder.Call("ERROR0029: ", str));
 			}
 			return member;
 		}
@@ -1120,7 +1120,7 @@ namespace Metadata
 			{
 				ITypeInfo klass = this.FindDeclaringType(coded_index);
 				PropertyRow property = this.tables.Properties()[num];
-				IArchiveItem member = this.ResolveMember(klass, this.ReadString((int)property.Name), this.GetBlob((int)property.Blob));
+				IArchiveItem member = this.ResolveMember(klass, this.ReadString((int)property.NameIndex), this.GetBlob((int)property.SignatureIndex));
 				this.propertyCache[num] = ((object)member as ICustomAttributes);
 			}
 			return this.propertyCache[num];
@@ -1137,13 +1137,13 @@ namespace Metadata
 			{
 				FieldDefinition fieldRow = this.tables.Fields()[num];
 				ITypeInfo klass = this.FindDeclaringType(coded_index);
-				string text = this.ReadString((int)fieldRow.Name);
+				string text = this.ReadString((int)fieldRow.NameIndex);
 				string name = this.GetOriginalName(klass.Assembly(), coded_index);
 				if (SingletonHolder88.Call(name, string.Empty))
 				{
 					text = name;
 				}
-				IArchiveItem member = this.ResolveMember(klass, text, this.GetBlob((int)fieldRow.Signature));
+				IArchiveItem member = this.ResolveMember(klass, text, this.GetBlob((int)fieldRow.SignatureIndex));
 				this.fieldCache[num] = ((object)member as IFieldSource);
 			}
 			return this.fieldCache[num];
@@ -1158,20 +1158,20 @@ namespace Metadata
 			int num = this.GetTableId(coded_index);
 			if (num != 6)
 			{
-				throw MetadataException.Call("ERROR0030");
+				throw new MetadataException("ERROR0030");
 			}
 			int num2 = this.GetRowIndex(coded_index);
 			if (this.methodCache[num2] == null)
 			{
 				NodeDescriptor methodRow = this.tables.Methods()[num2];
 				ITypeInfo klass = this.FindDeclaringType(coded_index);
-				string text = this.ReadString((int)methodRow.Name);
+				string text = this.ReadString((int)methodRow.NameIndex);
 				string name = this.GetOriginalName(klass.Assembly(), coded_index);
 				if (SingletonHolder88.Call(name, string.Empty))
 				{
 					text = name;
 				}
-				IArchiveItem member = this.ResolveMember(klass, text, this.GetBlob((int)methodRow.Signature));
+				IArchiveItem member = this.ResolveMember(klass, text, this.GetBlob((int)methodRow.SignatureIndex));
 				this.methodCache[num2] = ((object)member as INodeFlags);
 			}
 			return this.methodCache[num2];
@@ -1185,17 +1185,17 @@ namespace Metadata
 			int num3 = this.GetTableId(num2);
 			if (num3 == 0)
 			{
-				throw MetadataException.Call("ERROR0031");
+				throw new MetadataException("ERROR0031");
 			}
 			if (num3 != 1 && num3 != 2)
 			{
 				if (num3 == 6)
 				{
-					throw MetadataException.Call("ERROR0032");
+					throw new MetadataException("ERROR0032");
 				}
 				if (num3 != 27)
 				{
-					throw MetadataException.Call("ERROR0033");
+					throw new MetadataException("ERROR0033");
 				}
 				return null;
 			}
@@ -1239,7 +1239,7 @@ namespace Metadata
 			case 23:
 				return this.GetProperty(coded_index);
 			default:
-				throw MetadataException.Call(MessageBuilder.Call("ERROR0034: ", SingletonHolder37.Call(ref coded_index, "X8", InvariantCulture.Call())));
+				throw new MetadataException(MessageBuilder.Call("ERROR0034: ", SingletonHolder37.Call(ref coded_index, "X8", InvariantCulture.Call())));
 			}
 		}
 
@@ -1280,7 +1280,7 @@ namespace Metadata
 			case 17:
 				return null;
 			default:
-				throw MetadataException.Call(MessageBuilder.Call("ERROR0035: ", SingletonHolder37.Call(ref coded_index, "X8", InvariantCulture.Call())));
+				throw new MetadataException(MessageBuilder.Call("ERROR0035: ", SingletonHolder37.Call(ref coded_index, "X8", InvariantCulture.Call())));
 			}
 		}
 
@@ -1367,7 +1367,7 @@ namespace Metadata
 					{
 						return null;
 					}
-					ITypeInfo resolvedType = this.Assembly().FindType(text);
+					ITypeInfo resolvedType = this.Assembly().FindNodeByName(text);
 					if (resolvedType == null)
 					{
 						char[] separators = new char[]
@@ -1379,14 +1379,14 @@ namespace Metadata
 					}
 					return resolvedType;
 				}
-				if (StringEquality.Call(type.Name(), "System.Object"))
+				if (StringEquality.Call(type.FullName(), "System.Object"))
 				{
 					long value = UIntConverter.Invoke(br);
 					ElementType elementType = (ElementType)this.ReadCompressedUInt(br);
 					if (elementType == ElementType.TypeDefOrRef)
 					{
 						string typeName = (string)this.ReadAttributeValue(AttributeKinds.StringType(), br);
-						ITypeInfo boxedType = this.Assembly().FindType(typeName);
+						ITypeInfo boxedType = this.Assembly().FindNodeByName(typeName);
 						if (boxedType == null)
 						{
 							boxedType = AttributeKinds.FindType(typeName);
@@ -1419,7 +1419,7 @@ namespace Metadata
 			ushort num = reader.ReadUInt16();
 			if (num != 1)
 			{
-				throw MetadataException.Call(MessageBuilder.Call("ERROR0036: ", HexFormatter.Call(ref index, "x8")));
+				throw new MetadataException(MessageBuilder.Call("ERROR0036: ", HexFormatter.Call(ref index, "x8")));
 			}
 			object obj = this.ReadAttributeValue(AttributeKinds.StringType(), reader);
 			if (obj != null)
@@ -1471,7 +1471,7 @@ namespace Metadata
 			int typeRef_idx = (int)method.Level();
 			typeRef_idx = this.MapFromPointerIndex(typeRef_idx);
 			int num = this.GetRowIndex(typeRef_idx);
-			if ((this.tables.Methods()[num].Flags & NodeKind.EightKilo) == NodeKind.EightKilo)
+			if ((this.tables.Methods()[num].Attributes & NodeKind.EightKilo) == NodeKind.EightKilo)
 			{
 				ImplMapRow[] array = this.tables.ImplMaps();
 				int num2 = array.Length;
@@ -1539,7 +1539,7 @@ namespace Metadata
 					}
 				}
 			}
-			if ((this.tables.Methods()[num].ImplFlags & AccessOptions.PreserveSig) == AccessOptions.PreserveSig)
+			if ((this.tables.Methods()[num].ImplFlags & AccessOptions.Normal) == AccessOptions.Normal)
 			{
 				ArrayListAdder.Invoke(arrayList, new CustomAttribute(AttributeKinds.FindType(TypeHandleResolver.Call(typeof(System.Runtime.InteropServices.PreserveSigAttribute).TypeHandle)), (object)method, new AttributeArguments(), true));
 			}
@@ -1884,7 +1884,7 @@ namespace Metadata
 		private System.Collections.ArrayList GetParameterAttributes(IParameterInfo param)
 		{
 			System.Collections.ArrayList arrayList = ArrayListFactory.Call();
-			int typeRef_idx = (int)param.Level();
+			int typeRef_idx = (int)param.Index();
 			typeRef_idx = this.MapFromPointerIndex(typeRef_idx);
 			if (typeRef_idx < 0)
 			{

@@ -61,51 +61,51 @@ public NodeKind Kind()
 {
 return descriptor.Attributes;
 }
-public bool IsPlain()
+public bool IsPrivate()
 {
 return (descriptor.Attributes & NodeKind.TypeMask) == NodeKind.Plain;
 }
-public bool IsSeparator()
+public bool IsFamilyAndAssembly()
 {
 return (descriptor.Attributes & NodeKind.TypeMask) == NodeKind.Separator;
 }
-public bool IsFolder()
+public bool IsAssembly()
 {
 return (descriptor.Attributes & NodeKind.TypeMask) == NodeKind.Folder;
 }
-public bool IsLink()
+public bool IsFamily()
 {
 return (descriptor.Attributes & NodeKind.TypeMask) == NodeKind.Link;
 }
-public bool IsHeader()
+public bool IsFamilyOrAssembly()
 {
 return (descriptor.Attributes & NodeKind.TypeMask) == NodeKind.Header;
 }
-public bool IsGroup()
+public bool IsPublic()
 {
 return (descriptor.Attributes & NodeKind.TypeMask) == NodeKind.Group;
 }
-public bool IsVisible()
+public bool IsStatic()
 {
 return !((descriptor.Attributes & NodeKind.Visible) == 0);
 }
-public bool IsEnabled()
+public bool IsFinal()
 {
 return !((descriptor.Attributes & NodeKind.Enabled) == 0);
 }
-public bool IsSelected()
+public bool IsVirtual()
 {
 return !((descriptor.Attributes & NodeKind.Selected) == 0);
 }
-public bool IsChecked()
+public bool IsHideBySig()
 {
 return !((descriptor.Attributes & NodeKind.Checked) == 0);
 }
-public bool IsExpanded()
+public bool IsAbstract()
 {
 return !((descriptor.Attributes & NodeKind.Expanded) == 0);
 }
-public bool HasChildren()
+public bool IsSpecialName()
 {
 return !((descriptor.Attributes & NodeKind.HasChildrenFlag) == 0);
 }
@@ -121,14 +121,14 @@ return new ITypeInfo[0];
 }
 return ElementTypes;
 }
-public bool HasChildNodes()
+public bool IsConstructor()
 {
 if (!((descriptor.Attributes & NodeKind.HasChildrenFlag) == 0))
 {
 // With the flag set, only constructor or static constructor names return true.
-if (!(this.Caption() == MemberNames.ConstructorName()))
+if (!(this.Caption() == MemberNames.ConstructorName))
 {
-return this.Caption() == MemberNames.StaticConstructorName();
+return this.Caption() == MemberNames.StaticConstructorName;
 }
 return true;
 }
@@ -159,7 +159,7 @@ if ((signatureFlags & ArchiveSeverity.Strict) != 0)
 {
 childrenLoaded = true;
 genericCount = reader.ReadCompressedUInt(input);
-ElementTypes = GetModule().Provider().ReadGenericArguments(Level(), Source().Namespace(), (RuntimeTypeInfo)null, (IArchiveGroup)this, genericCount);
+ElementTypes = GetModule().Provider().GetGenericParameters(Level(), Source().Namespace(), (RuntimeTypeInfo)null, (IArchiveGroup)this, genericCount);
 }
 int parameterCount = reader.ReadCompressedUInt(input);
 returnType = ResolveGenericType(reader.ReadTypeSignature(input));
@@ -167,9 +167,9 @@ parameters = new IParameterInfo[parameterCount];
 int paramRow = reader.GetRowIndex(descriptor.ParamList);
 if (parameterCount > 0)
 {
-if (paramRow < reader.Tables().GetParams().Length)
+if (paramRow < reader.Tables().Params().Length)
 {
-NodeOffset first = reader.Tables().GetParams()[paramRow];
+NodeOffset first = reader.Tables().Params()[paramRow];
 // A first parameter row with sequence 0 describes the return value, so parameter rows begin one
 // later.
 if (first.Sequence == 0)

@@ -59,7 +59,7 @@ namespace Metadata {
                 // By-reference parameters are detected by "&" in the type's name, compared
                 // ordinally.
                 if (SingletonHolder77.Invoke(
-                    MemberNames.Invoke(parameterType),
+                    parameterType.Name,
                     "&", StringComparison.Ordinal)) {
                     flags |= ParameterFlags.IsByRef;
                 }
@@ -72,7 +72,7 @@ namespace Metadata {
         /// </summary>
         public ParameterMetadata(IParameterInfo parameter) : this() {
             if (parameter != null) {
-                name = parameter.Caption();
+                name = parameter.Name();
                 if (name == null) {
                     name = string.Empty;
                 }
@@ -80,24 +80,24 @@ namespace Metadata {
                 // Failure to read attribute values is ignored, so the parameter is recorded with
                 // no attributes.
                 try {
-                    values = parameter.GetValues();
+                    values = parameter.GetParameters();
                 } catch (Exception) {
                 }
                 if (values != null && values.Length > 0) {
-                    attributes.AddRange(new SerializableList(values));
+                    attributes.Add(new SerializableList(values));
                 }
                 try {
-                    typeName = new TypeNameNode(parameter.GetParameterType());
+                    typeName = new TypeNameNode(parameter.DeclaringType());
                 } catch (Exception) {
                     typeName = new TypeNameNode();
                 }
-                if (parameter.IsOut()) {
+                if (parameter.IsVirtual()) {
                     flags |= ParameterFlags.IsOut;
                 }
-                if (parameter.IsIn()) {
+                if (parameter.IsStatic()) {
                     flags |= ParameterFlags.IsIn;
                 }
-                ITypeInfo parameterType = parameter.GetParameterType();
+                ITypeInfo parameterType = parameter.DeclaringType();
                 if (parameterType.IsArray()) {
                     if (!AttributeUtil.Invoke(
                         parameterType, typeof(Array))) {
@@ -131,16 +131,16 @@ namespace Metadata {
         /// Record layout: name, flags as one byte, attribute count, each attribute, then the type
         /// name. A null writer writes nothing.
         /// </summary>
-        public void Serialize(BinaryWriter writer) {
+        public void WriteTo(BinaryWriter writer) {
             if (writer != null) {
                 StringWriter.Invoke(writer, name);
                 ByteWriter.Invoke(writer,
                                   (byte) (int) flags);
-                int count = attributes.GetCount();
+                int count = attributes.Count;
                 UIntWriter.Invoke(writer, (uint) count);
                 for (int index = 0; index < count; index++) {
-                    IBinaryWritable item = attributes.GetItem(index);
-                    item.Serialize(writer);
+                    IBinaryWritable item = attributes[index];
+                    item.WriteTo(writer);
                 }
                 // The type name is always written, so readers can rely on the field being present.
                 if (typeName != null) {

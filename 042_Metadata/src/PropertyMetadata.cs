@@ -10,7 +10,7 @@ namespace Metadata {
     /// </summary>
     internal sealed class PropertyMetadata : IBinaryWritable {
         /// <summary>
-        /// These bits are added to the traits in Serialize; trait values must stay below 0x20000000
+        /// These bits are added to the traits in WriteTo; trait values must stay below 0x20000000
         /// so they do not collide.
         /// </summary>
         private const uint CanReadBit = 0x20000000u;
@@ -20,7 +20,7 @@ namespace Metadata {
         private string fullName = string.Empty;
 
         private EntryTraits traits =
-            EntryTraits.None2;
+            EntryTraits.Unset;
 
         private TypeNameNode typeName;
 
@@ -42,7 +42,7 @@ namespace Metadata {
                 fullName = SingletonHolder89.Call(
                     SingletonHolder54.Invoke(
                         MemberOwner.Invoke(property)), ".",
-                    MemberNames.Invoke(property));
+                    property.Name);
                 // Nested type names use "+" between owner and nested type; every "+" is turned
                 // into "." so all names use one separator. For example, Outer+Inner.Prop becomes
                 // Outer.Inner.Prop.
@@ -71,35 +71,35 @@ namespace Metadata {
                 }
                 if (!ReferenceEquals(accessor, null)) {
                     if (StaticMethodTest.Invoke(accessor)) {
-                        traits |= EntryTraits.Final;
+                        traits |= EntryTraits.Octary;
                     }
                     if (VirtualMethodTest.Invoke(accessor)) {
-                        traits |= EntryTraits.HasSetter;
+                        traits |= EntryTraits.Quaternary;
                     }
                     if (AbstractMethodTest.Invoke(accessor)) {
                         // Only the first matching test in this chain adds its traits; the last
                         // test adds two traits.
-                        traits |= EntryTraits.HasGetter;
+                        traits |= EntryTraits.Quinary;
                     } else if (PrivateMethodTest.Invoke(accessor)) {
-                        traits |= EntryTraits.ClassFlag;
+                        traits |= EntryTraits.Tertiary;
                     } else if (FamilyMethodTest.Invoke(accessor)) {
-                        traits |= EntryTraits.DelegateFlag;
+                        traits |= EntryTraits.Secondary;
                     } else if (AssemblyMethodTest.Invoke(accessor)) {
-                        traits |= EntryTraits.ArrayFlag;
+                        traits |= EntryTraits.Quindenary;
                     } else if (SingletonHolder09.Invoke(accessor)) {
-                        traits |= EntryTraits.ClassFlag;
-                        traits |= EntryTraits.HasSetter;
+                        traits |= EntryTraits.Tertiary;
+                        traits |= EntryTraits.Quaternary;
                     }
                     if (SpecialNameTest.Invoke(accessor)) {
-                        traits |= EntryTraits.IsSpecialName;
+                        traits |= EntryTraits.Denary;
                     }
                     if (StaticMemberTest.Invoke(accessor)) {
-                        traits |= EntryTraits.IsStatic;
+                        traits |= EntryTraits.Senary;
                     }
                 } else {
                     // With no readable accessor, any traits already set are replaced by this
                     // single value instead of being combined with it.
-                    traits = EntryTraits.DelegateFlag;
+                    traits = EntryTraits.Secondary;
                 }
                 // For static entries, read and write come from the trait bits; for others they
                 // come from the property itself. So these lines must run after the traits are
@@ -120,46 +120,46 @@ namespace Metadata {
         public PropertyMetadata(ICustomAttributes property) : this() {
             if (property != null) {
                 fullName = SingletonHolder89.Call(
-                    property.Source().GetFullName(), ".", property.Caption());
+                    property.Source().FullName(), ".", property.Caption());
                 if (SingletonHolder42.Invoke(fullName, '+') >=
                     0) {
                     fullName = TextReplacer.Invoke(
                         fullName, "+", ".");
                 }
                 try {
-                    typeName = new TypeNameNode(property.GetPropertyType());
+                    typeName = new TypeNameNode(property.ResolvedType());
                 } catch (Exception) {
                     typeName = new TypeNameNode();
                 }
                 // As with reflection, the getter comes first and the setter is the fallback.
-                IArchiveGroup accessor = property.GetGetter() ?? property.GetSetter();
+                IArchiveGroup accessor = property.Getter() ?? property.Setter();
                 if (accessor != null) {
-                    if (accessor.MarksFinal()) {
-                        traits |= EntryTraits.Final;
+                    if (accessor.IsStatic()) {
+                        traits |= EntryTraits.Octary;
                     }
-                    if (accessor.MarksSetter()) {
-                        traits |= EntryTraits.HasSetter;
+                    if (accessor.IsVirtual()) {
+                        traits |= EntryTraits.Quaternary;
                     }
-                    if (accessor.IsGetterFlagSet()) {
-                        traits |= EntryTraits.HasGetter;
-                    } else if (accessor.MarksClass()) {
-                        traits |= EntryTraits.ClassFlag;
-                    } else if (accessor.MarksDelegate()) {
-                        traits |= EntryTraits.DelegateFlag;
-                    } else if (accessor.MarksArray()) {
-                        traits |= EntryTraits.ArrayFlag;
-                    } else if (accessor.MarksClassAndSetter()) {
-                        traits |= EntryTraits.ClassFlag;
-                        traits |= EntryTraits.HasSetter;
+                    if (accessor.IsAbstract()) {
+                        traits |= EntryTraits.Quinary;
+                    } else if (accessor.IsPrivate()) {
+                        traits |= EntryTraits.Tertiary;
+                    } else if (accessor.IsFamily()) {
+                        traits |= EntryTraits.Secondary;
+                    } else if (accessor.IsAssembly()) {
+                        traits |= EntryTraits.Quindenary;
+                    } else if (accessor.IsFamilyAndAssembly()) {
+                        traits |= EntryTraits.Tertiary;
+                        traits |= EntryTraits.Quaternary;
                     }
-                    if (accessor.MarksSpecialName()) {
-                        traits |= EntryTraits.IsSpecialName;
+                    if (accessor.IsSpecialName()) {
+                        traits |= EntryTraits.Denary;
                     }
-                    if (accessor.IsStaticFlagSet()) {
-                        traits |= EntryTraits.IsStatic;
+                    if (accessor.IsStatic()) {
+                        traits |= EntryTraits.Senary;
                     }
                 } else {
-                    traits = EntryTraits.DelegateFlag;
+                    traits = EntryTraits.Secondary;
                 }
                 object[] values = null;
                 // If reading attribute values fails, the property is recorded with no attributes.
@@ -168,52 +168,52 @@ namespace Metadata {
                 } catch (Exception) {
                 }
                 if (values != null && values.Length > 0) {
-                    attributes.AddRange(new SerializableList(values));
+                    attributes.Add(new SerializableList(values));
                 }
                 canRead = !IsStaticFlagSet()
-                              ? property.CanRead()
+                              ? property.HasGetter()
                               : IsInitOnlyFlagSet();
                 canWrite = !IsStaticFlagSet()
-                               ? property.CanWrite()
+                               ? property.HasSetter()
                                : IsVirtualFlagSet();
             }
         }
 
         [SpecialName]
         public bool IsGetterFlagSet() {
-            return (traits & EntryTraits.HasGetter) ==
-                   EntryTraits.HasGetter;
+            return (traits & EntryTraits.Quinary) ==
+                   EntryTraits.Quinary;
         }
 
         [SpecialName]
         public bool IsSetterFlagSet() {
-            return (traits & EntryTraits.HasSetter) ==
-                   EntryTraits.HasSetter;
+            return (traits & EntryTraits.Quaternary) ==
+                   EntryTraits.Quaternary;
         }
 
         [SpecialName]
         private bool IsStaticFlagSet() {
-            return (traits & EntryTraits.IsStatic) ==
-                   EntryTraits.IsStatic;
+            return (traits & EntryTraits.Senary) ==
+                   EntryTraits.Senary;
         }
 
         [SpecialName]
         private bool IsInitOnlyFlagSet() {
-            return (traits & EntryTraits.InitOnly) ==
-                   EntryTraits.InitOnly;
+            return (traits & EntryTraits.Nonary) ==
+                   EntryTraits.Nonary;
         }
 
         [SpecialName]
         private bool IsVirtualFlagSet() {
-            return (traits & EntryTraits.IsVirtual) ==
-                   EntryTraits.IsVirtual;
+            return (traits & EntryTraits.Quaternary) ==
+                   EntryTraits.Quaternary;
         }
 
         /// <summary>
         /// Same layout as the parameter record, except the name is the qualified name and the flags
         /// are a 32-bit word.
         /// </summary>
-        public void Serialize(BinaryWriter writer) {
+        public void WriteTo(BinaryWriter writer) {
             if (writer != null) {
                 StringWriter.Invoke(writer, fullName);
                 // Traits, read bit and write bit are added rather than OR-ed. This equals OR only
@@ -226,11 +226,11 @@ namespace Metadata {
                                    (canWrite
                                         ? 0x40000000
                                         : 0)));
-                int count = attributes.GetCount();
+                int count = attributes.Count;
                 UIntWriter.Invoke(writer, (uint) count);
                 for (int index = 0; index < count; index++) {
-                    IBinaryWritable item = attributes.GetItem(index);
-                    item.Serialize(writer);
+                    IBinaryWritable item = attributes[index];
+                    item.WriteTo(writer);
                 }
                 if (typeName != null) {
                     typeName.WriteTo(writer);

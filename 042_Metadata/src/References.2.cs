@@ -26,7 +26,7 @@ namespace Metadata
             {
                 // The name is owner name, a dot, then member name; nested type separators '+' are
                 // then turned into dots, so "Outer+Inner.Item" becomes "Outer.Inner.Item".
-                fullName = SingletonHolder89.Apply(SingletonHolder54.Invoke(MemberOwner.Invoke(a)), ".", MemberNames.Invoke(a));
+                fullName = SingletonHolder89.Apply(SingletonHolder54.Invoke(MemberOwner.Invoke(a)), ".", a.Name);
                 if (SingletonHolder42.Invoke(fullName, '+') >= 0)
                 {
                     fullName = TextReplacer.Invoke(fullName, "+", ".");
@@ -85,20 +85,20 @@ namespace Metadata
         {
             if (a != null)
             {
-                fullName = SingletonHolder89.Apply(a.Source().QualifiedName(), ".", a.Caption());
+                fullName = SingletonHolder89.Apply(a.Source().FullName(), ".", a.Caption());
                 if (SingletonHolder42.Invoke(fullName, '+') >= 0)
                 {
                     fullName = TextReplacer.Invoke(fullName, "+", ".");
                 }
 
-                returnType = new TypeNameNode(a.ValueType());
+                returnType = new TypeNameNode(a.ResolvedType());
                 // The primary accessor wins when present; the fallback is only used when it is
                 // null.
-                IArchiveGroup member = a.PrimaryAccessor() == null ? a.FallbackAccessor() : a.PrimaryAccessor();
+                IArchiveGroup member = a.Getter() == null ? a.Setter() : a.Getter();
                 if (member != null)
                 {
                     if (member.IsFinal()) { flags |= EntryTraits.Octary; }
-                    if (member.IsOverridable()) { flags |= EntryTraits.Quaternary; }
+                    if (member.IsVirtual()) { flags |= EntryTraits.Quaternary; }
                     if (member.IsStatic()) { flags |= EntryTraits.Quinary; }
                     else if (member.IsFamily()) { flags |= EntryTraits.Tertiary; }
                     else if (member.IsPrivate()) { flags |= EntryTraits.Secondary; }
@@ -123,7 +123,7 @@ namespace Metadata
                 if (atts != null && atts.Length > 0) { attributes.Add(new SerializableList(atts)); }
 
                 // fParams
-                IParameterInfo[] pms = a.GetIndexParameters();
+                IParameterInfo[] pms = a.GetGenericArguments();
                 // Unlike the reflection path this result is not null-checked, so a null array here
                 // throws.
                 for (int pmsCount = pms.Length, index = 0; index < pmsCount; index++)
@@ -141,21 +141,21 @@ namespace Metadata
         /// Field order written here is the binary layout: name, flags, attribute count and items,
         /// return type, parameter count and items. A reader must consume them in the same order.
         /// </summary>
-        public void Serialize(System.IO.BinaryWriter a)
+        public void WriteTo(System.IO.BinaryWriter a)
         {
             if (a != null)
             {
                 StringWriter.Invoke(a, fullName);
                 UIntWriter.Invoke(a, (uint)flags);
 
-                int atCount = attributes.Count();
+                int atCount = attributes.Count;
                 UIntWriter.Invoke(a, (uint)atCount);
                 int i;
                 IBinaryWritable rf;
                 for (i = 0; i < atCount; i++)
                 {
-                    rf = attributes.GetItem(i);
-                    rf.Serialize(a);
+                    rf = attributes[i];
+                    rf.WriteTo(a);
                 }
 
                 // A null return type still writes an empty type node, keeping the stream layout
@@ -163,14 +163,14 @@ namespace Metadata
                 if (returnType != null) { returnType.WriteTo(a); }
                 else { new TypeNameNode().WriteTo(a); }
 
-                int pcCount = parameters.Count();
+                int pcCount = parameters.Count;
                 UIntWriter.Invoke(a, (uint)pcCount);
                 for (int x = 0; x < pcCount; x++)
                 {
                     // The cast assumes every parameter entry is ParameterMetadata; anything else
                     // throws here.
-                    ParameterMetadata pc = (ParameterMetadata)parameters.GetItem(x);
-                    pc.Serialize(a);
+                    ParameterMetadata pc = (ParameterMetadata)parameters[x];
+                    pc.WriteTo(a);
                 }
             }
         }
@@ -207,7 +207,7 @@ namespace Metadata
         {
             if (a != null)
             {
-                string itemName = MemberNames.Invoke(a);
+                string itemName = a.Name;
                 // Constructors are written under the fixed name "#ctor" instead of their reflected
                 // name, so all constructors of a type share one full name and differ only by
                 // parameters.
@@ -253,7 +253,7 @@ namespace Metadata
                 // Return data type
                 System.Reflection.MethodInfo mi = a as System.Reflection.MethodInfo;
                 // Only MethodInfo carries a return type; for constructors returnType stays null
-                // and Serialize writes an empty type node instead.
+                // and WriteTo writes an empty type node instead.
                 if (mi != null)
                 {
                     try { returnType = new TypeNameNode(ReturnTypeReader.Invoke(mi)); }
@@ -271,7 +271,7 @@ namespace Metadata
 
                 // Flags
                 if (a.IsFinal()) { flags |= EntryTraits.Octary; }
-                if (a.IsOverridable()) { flags |= EntryTraits.Quaternary; }
+                if (a.IsVirtual()) { flags |= EntryTraits.Quaternary; }
 
                 if (a.IsStatic()) { flags |= EntryTraits.Quinary; }
                 else if (a.IsFamily()) { flags |= EntryTraits.Tertiary; }
@@ -284,7 +284,7 @@ namespace Metadata
 
                 // fAttr/fParam
                 IParameterInfo[] likelyLameArgs = null;
-                try { likelyLameArgs = a.GetParameters(); }
+                try { likelyLameArgs = a.GetChildren(); }
                 catch (System.Exception) { }
                 object[] atts = null;
                 try { atts = a.GetValues(); }
@@ -326,9 +326,9 @@ namespace Metadata
                 }
 
                 // Generic Type Arguments
-                if (a.IsGeneric())
+                if (a.ChildrenLoaded())
                 {
-                    ITypeInfo[] types = a.GetGenericArguments();
+                    ITypeInfo[] types = a.GetChildNodes();
                     if (types != null && types.Length > 0)
                     {
                         int gCount = types.Length;
@@ -359,9 +359,9 @@ namespace Metadata
             string itemName = a.Caption();
             // Generic methods get a backtick and argument count appended, e.g. "Map" with 2
             // arguments becomes "Map`2", before the owner name is prefixed.
-            if (a.IsGeneric())
+            if (a.ChildrenLoaded())
             {
-                ITypeInfo[] types = a.GetGenericArguments();
+                ITypeInfo[] types = a.GetChildNodes();
                 if (types != null && types.Length > 0)
                 {
                     int gCount = types.Length;
@@ -371,7 +371,7 @@ namespace Metadata
             // This check runs after the generic suffix, so a constructor name is always plain
             // "#ctor", with no suffix.
             if (a.IsConstructor()) { itemName = ConstructorName; }   // Constructors all use #ctor for their name
-            fullName = SingletonHolder89.Apply(a.Source().QualifiedName(), ".", itemName);
+            fullName = SingletonHolder89.Apply(a.Source().FullName(), ".", itemName);
             if (SingletonHolder42.Invoke(fullName, '+') >= 0)
             {
                 fullName = TextReplacer.Invoke(fullName, "+", ".");
@@ -382,21 +382,21 @@ namespace Metadata
         /// Layout matches the property writer except that generic argument names come between the
         /// attributes and the return type; readers depend on this order.
         /// </summary>
-        public void Serialize(System.IO.BinaryWriter a)
+        public void WriteTo(System.IO.BinaryWriter a)
         {
             if (a != null)
             {
                 StringWriter.Invoke(a, fullName);
                 UIntWriter.Invoke(a, (uint)flags);
 
-                int atCount = attributes.Count();
+                int atCount = attributes.Count;
                 UIntWriter.Invoke(a, (uint)atCount);
                 int i;
                 IBinaryWritable rf;
                 for (i = 0; i < atCount; i++)
                 {
-                    rf = attributes.GetItem(i);
-                    rf.Serialize(a);
+                    rf = attributes[i];
+                    rf.WriteTo(a);
                 }
 
                 int gCount = SingletonHolder17.Invoke(genericTypeArguments);
@@ -406,19 +406,19 @@ namespace Metadata
                     StringWriter.Invoke(a, SingletonHolder16.Invoke(genericTypeArguments, i));
                 }
 
-                // Here the return type is written through IBinaryWritable.Serialize, while the
+                // Here the return type is written through IBinaryWritable.WriteTo, while the
                 // null case uses WriteTo on an empty node.
-                if (returnType != null) { ((IBinaryWritable)returnType).Serialize(a); }
+                if (returnType != null) { ((IBinaryWritable)returnType).WriteTo(a); }
                 else { new TypeNameNode().WriteTo(a); }
 
                 // The count is written from the full list, but non-ParameterMetadata entries are
                 // skipped below, so the count can exceed the items written if such entries ever
                 // get in.
-                UIntWriter.Invoke(a, (uint)parameters.Count());
-                for (int pcCount = parameters.Count(), x = 0; x < pcCount; x++)
+                UIntWriter.Invoke(a, (uint)parameters.Count);
+                for (int pcCount = parameters.Count, x = 0; x < pcCount; x++)
                 {
-                    ParameterMetadata pc = parameters.GetItem(x) as ParameterMetadata;
-                    if (pc != null) { pc.Serialize(a); }
+                    ParameterMetadata pc = parameters[x] as ParameterMetadata;
+                    if (pc != null) { pc.WriteTo(a); }
                 }
             }
         }

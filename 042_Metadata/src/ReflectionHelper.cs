@@ -15,7 +15,7 @@ namespace Metadata
         /// </summary>
         public static bool IsSerializable(ITypeInfo type)
         {
-            if (type.HasAttribute(AttributeKinds.Serializable()))
+            if (AttributeUtil.HasAttribute(type, AttributeKinds.Serializable()))
             {
                 return !AttributeUtil.HasAttribute(type, AttributeKinds.NonSerialized());
             }
@@ -30,10 +30,10 @@ namespace Metadata
             ITypeInfo[] result = new ITypeInfo[0];
             if (type != null)
             {
-                ArrayList members = new ArrayList(type.GetAllMembers());
-                if (type.Base() != null)
+                ArrayList members = new ArrayList(type.GetInterfaces());
+                if (type.BaseType() != null)
                 {
-                    foreach (ITypeInfo member in type.Base().GetAllMembers())
+                    foreach (ITypeInfo member in type.BaseType().GetInterfaces())
                     {
                         if (members.Contains(member))
                         {
@@ -41,9 +41,9 @@ namespace Metadata
                         }
                     }
                 }
-                foreach (ITypeInfo member in type.GetAllMembers())
+                foreach (ITypeInfo member in type.GetInterfaces())
                 {
-                    foreach (ITypeInfo inner in member.GetAllMembers())
+                    foreach (ITypeInfo inner in member.GetInterfaces())
                     {
                         if (members.Contains(inner))
                         {
@@ -64,9 +64,9 @@ namespace Metadata
         public static ITypeInfo[] GetFlattenedMembers(ITypeInfo type)
         {
             ArrayList members = new ArrayList();
-            if (type.Base() != null)
+            if (type.BaseType() != null)
             {
-                members.Add(type.Base());
+                members.Add(type.BaseType());
             }
             members.AddRange(GetAllMembers(type));
             ITypeInfo[] result = new ITypeInfo[members.Count];
@@ -89,7 +89,7 @@ namespace Metadata
             {
                 return string.Concat(GetFullName(type.Source()), Type.Delimiter, type.Caption());
             }
-            return type.Name();
+            return type.FullName();
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace Metadata
         {
             if (type != null)
             {
-                return string.Concat(type.Name(), ",", type.Owner().Name());
+                return string.Concat(type.FullName(), ",", type.Assembly().Identifier());
             }
             return string.Empty;
         }
@@ -110,34 +110,34 @@ namespace Metadata
         /// </summary>
         public static IArchiveGroup ResolveOverride(IArchiveGroup member)
         {
-            ITypeInfo baseType = member.Source().Base();
-            IParameterInfo[] parameters = member.Parameters();
-            // Parameter types are kept in declaration order because FindMethod matches by
+            ITypeInfo baseType = member.Source().BaseType();
+            IParameterInfo[] parameters = member.GetChildren();
+            // Parameter types are kept in declaration order because GetMethod matches by
             // position.
             ITypeInfo[] parameterTypes = new ITypeInfo[parameters.Length];
             int index = 0;
             foreach (IParameterInfo parameter in parameters)
             {
-                parameterTypes[index++] = parameter.ParameterType();
+                parameterTypes[index++] = parameter.DeclaringType();
             }
             ArrayList baseTypes = new ArrayList();
             while (baseType != null)
             {
                 baseTypes.Add(baseType);
-                baseType = baseType.Base();
+                baseType = baseType.BaseType();
             }
             baseTypes.Sort();
             foreach (ITypeInfo type in baseTypes)
             {
-                IArchiveGroup found = type.FindMethod(member.Caption(), parameterTypes, (BitSet[])null);
+                IArchiveGroup found = type.GetMethod(member.Caption(), parameterTypes, (BitSet[])null);
                 if (found != null)
                 {
                     return found;
                 }
             }
-            foreach (ITypeInfo type in member.Source().GetAllMembers())
+            foreach (ITypeInfo type in member.Source().GetInterfaces())
             {
-                IArchiveGroup found = type.FindMethod(member.Caption(), parameterTypes, (BitSet[])null);
+                IArchiveGroup found = type.GetMethod(member.Caption(), parameterTypes, (BitSet[])null);
                 if (found != null)
                 {
                     return found;

@@ -68,17 +68,17 @@ namespace Metadata
 
 	internal interface IArchiveNode
 	{
-		string DisplayName { get; }
-		string Description { get; }
-		string Identifier { get; }
+		string DisplayName();
+		string Description();
+		string Identifier();
 		ITypeInfo[] GetChildren();
 		ITypeInfo FindChild(string name);
-		AssemblyDescriptor Parent { get; }
+		AssemblyDescriptor Parent();
 		AssemblyDescriptor[] GetAncestors();
 		CustomAttribute[] GetAttributes();
 		ResourceDirectory[] GetLinks();
 		ResourceDirectory FindLink(string name);
-		IArchiveGroup Owner { get; }
+		IArchiveGroup Owner();
 		string[] GetTags();
 		ResourceEntry OpenEntry(string name);
 		Stream OpenStream(string name);
@@ -86,7 +86,7 @@ namespace Metadata
 
 	internal interface IArchiveGroup : INodeFlags, IArchiveItem
 	{
-		ITypeInfo Root { get; }
+		ITypeInfo Root();
 		IArchiveGroup Clone();
 	}
 
@@ -155,9 +155,9 @@ namespace Metadata
 
 	internal interface IArchiveItem
 	{
-		string Caption { get; }
-		int Level { get; }
-		ITypeInfo Source { get; }
+		string Caption();
+		int Level();
+		ITypeInfo Source();
 		CustomAttribute[] GetValues();
 	}
 

@@ -126,7 +126,7 @@ namespace Metadata
   /// The instance takes the definition's caption, module, namespace, full name and raw row, and
   /// stores the given arguments as its own.
   /// </summary>
-  internal RuntimeTypeInfo(RuntimeTypeInfo definition, ITypeInfo[] arguments) : base(definition.Caption(), (SiteNodeBase)(object)definition.ParentType())
+  internal RuntimeTypeInfo(RuntimeTypeInfo definition, ITypeInfo[] arguments) : base(definition.Caption(), (SiteNodeBase)(object)definition.Module())
   {
    this.genericTypeDefinition = definition;
    this.genericArguments = arguments;
@@ -135,13 +135,13 @@ namespace Metadata
    this.rawInfo = definition.RawInfo();
   }
   [System.Runtime.CompilerServices.SpecialName]
-  public ResourceDirectory ParentType()
+  public ResourceDirectory Module()
   {
    return this.GetModule();
   }
 
   [System.Runtime.CompilerServices.SpecialName]
-  public IArchiveNode ParentTypeInfo()
+  public IArchiveNode Assembly()
   {
    return this.GetModule().Owner();
   }
@@ -183,7 +183,7 @@ namespace Metadata
    return this.namespaceName;
   }
   [System.Runtime.CompilerServices.SpecialName]
-  public ITypeInfo DeclaringTypeInfo()
+  public ITypeInfo BaseType()
   {
    if (this.baseType == null)
    {
@@ -201,10 +201,10 @@ namespace Metadata
   /// one whose parameter types are the same object references as types, in order. The modifiers are
   /// ignored.
   /// </summary>
-  public IArchiveGroup FindMethod(ITypeInfo[] types, BitSet[] modifiers)
+  public IArchiveGroup GetConstructor(ITypeInfo[] types, BitSet[] modifiers)
   {
    int length = types.Length;
-   IArchiveGroup[] methods = GetConstructorInfos();
+   IArchiveGroup[] methods = GetConstructors();
    for (int i = 0, iCount = methods.Length; i<iCount; i++)
    {
     IParameterInfo[] pars = methods[i].GetChildren();
@@ -215,7 +215,7 @@ namespace Metadata
      bool isSameParamList = false;
      for (int j = 0; j < length; j++)
      {
-      if ((object)pars[j].ParameterType() != (object)types[j])
+      if ((object)pars[j].DeclaringType() != (object)types[j])
       {
        isSameParamList = true;
        break;
@@ -229,7 +229,7 @@ namespace Metadata
    }
    return null;
   }
-  public IArchiveGroup[] GetConstructorInfos()
+  public IArchiveGroup[] GetConstructors()
   {
    if (this.constructors == null)
    {
@@ -244,7 +244,7 @@ namespace Metadata
   public IArchiveGroup GetMethod(string name, ITypeInfo[] types, BitSet[] modifiers)
   {
    int length = types.Length;
-   IArchiveGroup[] methods = GetMethodInfos();
+   IArchiveGroup[] methods = GetMethods();
    for (int i = 0, iCount = methods.Length; i < iCount; i++)
    {
     if (methods[i].Caption() == name)
@@ -255,7 +255,7 @@ namespace Metadata
       bool isSameParamList = false;
       for (int j = 0; j < length; j++)
       {
-       if ((object)pars[j].ParameterType() != (object)types[j])
+       if ((object)pars[j].DeclaringType() != (object)types[j])
        {
         isSameParamList = true;
         break;
@@ -272,7 +272,7 @@ namespace Metadata
   }
   public IArchiveGroup GetMethod(string name)
   {
-   IArchiveGroup[] methods = GetMethodInfos();
+   IArchiveGroup[] methods = GetMethods();
    for (int i = 0, iCount = methods.Length; i < iCount; i++)
    {
     if (methods[i].Caption() == name)
@@ -282,7 +282,7 @@ namespace Metadata
    }
    return null;
   }
-  public IArchiveGroup[] GetMethodInfos()
+  public IArchiveGroup[] GetMethods()
   {
    if (this.methods == null)
    {
@@ -290,9 +290,9 @@ namespace Metadata
    }
    return this.methods;
   }
-  public IFieldSource FindFieldByName(string name)
+  public IFieldSource GetField(string name)
   {
-   IFieldSource[] fields = GetFieldInfos();
+   IFieldSource[] fields = GetFields();
    for (int i = 0, iCount = fields.Length; i < iCount;i++)
    {
     if (fields[i].Caption() == name)
@@ -302,7 +302,7 @@ namespace Metadata
    }
    return null;
   }
-  public IFieldSource[] GetFieldInfos()
+  public IFieldSource[] GetFields()
   {
    if (this.fields == null)
    {
@@ -310,9 +310,9 @@ namespace Metadata
    }
    return this.fields;
   }
-  public ITypeInfo FindNestedTypeByName(string name)
+  public ITypeInfo GetInterface(string name)
   {
-   ITypeInfo[] templates = this.GetNestedTypeInfos();
+   ITypeInfo[] templates = this.GetNestedTypes();
    // The cache stays null when the module is null, so this null check is needed.
    if (templates != null)
    {
@@ -326,7 +326,7 @@ namespace Metadata
    }
    return null;
   }
-  public ITypeInfo[] GetNestedTypeInfos()
+  public ITypeInfo[] GetNestedTypes()
   {
    if (this.nestedTypes == null)
    {
@@ -348,9 +348,9 @@ namespace Metadata
    }
    return this.nestedTypes;
   }
-  public ITypeInfo FindInterfaceByName(string name)
+  public ITypeInfo GetNestedType(string name)
   {
-   ITypeInfo[] templates = this.GetInterfaceInfos();
+   ITypeInfo[] templates = this.GetInterfaces();
    for (int i = 0, iCount = templates.Length; i < iCount; i++)
    {
     if (templates[i].Caption() == name)
@@ -360,14 +360,14 @@ namespace Metadata
    }
    return null;
   }
-  public IArchiveItem GetInterfaceInfosByToken(int token)
+  public IArchiveItem GetMemberAt(int token)
   {
    this.EnsureMembersLoaded();
    return (IArchiveItem)this.members[token];
   }
-  public IPropertySource FindPropertyByName(string name)
+  public IPropertySource GetEvent(string name)
   {
-   IPropertySource[] events = GetPropertyInfos();
+   IPropertySource[] events = GetEvents();
    for (int i = 0, iCount = events.Length; i < iCount; i++)
    {
     if (events[i].Caption() == name)
@@ -377,14 +377,14 @@ namespace Metadata
    }
    return null;
   }
-  public IPropertySource[] GetPropertyInfos()
+  public IPropertySource[] GetEvents()
   {
    // The events field holds property objects, and GetEventInfos fills properties from the property
    // map, so these names are swapped. Callers go by the return types.
    if (this.events == null)
    {
     MetadataReader ilBasedMetadataDecoder = this.GetModule().Provider();
-    EventMapRow[] ecs = ilBasedMetadataDecoder.Tables().GetEventMapRows();
+    EventMapRow[] ecs = ilBasedMetadataDecoder.Tables().EventMaps();
     for (int i = 0, icount = ecs.Length; i < icount; i++)
     {
      if (ecs[i].Parent == this.Level())
@@ -393,14 +393,14 @@ namespace Metadata
       // This type's rows run from its EventList up to the next map row's EventList. The last map
       // row has no next row, so the end is a token built from the table row count with table
       // number 20.
-      int endRowNo = ilBasedMetadataDecoder.MakeToken(20, ilBasedMetadataDecoder.Tables().GetEventRows().Length);
+      int endRowNo = ilBasedMetadataDecoder.MakeToken(20, ilBasedMetadataDecoder.Tables().Events().Length);
       if (i != icount - 1)
       {
        endRowNo = ecs[i + 1].EventList;
       }
       startRowNo = ilBasedMetadataDecoder.GetRowIndex(startRowNo);
       endRowNo = ilBasedMetadataDecoder.GetRowIndex(endRowNo);
-      PropertyDefinition[] cs = ilBasedMetadataDecoder.Tables().GetEventRows();
+      PropertyDefinition[] cs = ilBasedMetadataDecoder.Tables().Events();
       // The tokens are turned into row indexes before the array is sized, so the length is the row
       // count of this type's range.
       this.events = new IPropertySource[endRowNo - startRowNo];
@@ -417,10 +417,10 @@ namespace Metadata
    }
    return this.events;
   }
-  public ICustomAttributes[] FindEventsByName(string name)
+  public ICustomAttributes[] GetPropertiesByName(string name)
   {
    ArrayList temps = new ArrayList();
-   ICustomAttributes[] properties = this.GetEventInfos();
+   ICustomAttributes[] properties = this.GetProperties();
    for (int i = 0, iCount = properties.Length; i < iCount; i++)
    {
     string caption = properties[i].Caption();
@@ -431,12 +431,12 @@ namespace Metadata
    }
    return (ICustomAttributes[])temps.ToArray(typeof(ICustomAttributes));
   }
-  public ICustomAttributes[] GetEventInfos()
+  public ICustomAttributes[] GetProperties()
   {
    if (this.properties == null)
    {
     MetadataReader ilBasedMetadataDecoder = this.GetModule().Provider();
-    PropertyMapRow[] pms = ilBasedMetadataDecoder.Tables().GetPropertyMapRows();
+    PropertyMapRow[] pms = ilBasedMetadataDecoder.Tables().PropertyMaps();
     for (int i = 0, icount = pms.Length; i < icount; i++)
     {
      if (pms[i].Parent == this.Level())
@@ -444,14 +444,14 @@ namespace Metadata
       int startRowNo = pms[i].PropertyList;
       // Same range scheme as in GetPropertyInfos: table 23, ending at the next map row's
       // PropertyList, or at the row count for the last map row.
-      int endRowNo = ilBasedMetadataDecoder.MakeToken(23, ilBasedMetadataDecoder.Tables().GetPropertyRows().Length);
+      int endRowNo = ilBasedMetadataDecoder.MakeToken(23, ilBasedMetadataDecoder.Tables().Properties().Length);
       if (i != pms.Length - 1)
       {
        endRowNo = pms[i + 1].PropertyList;
       }
       startRowNo = ilBasedMetadataDecoder.GetRowIndex(startRowNo);
       endRowNo = ilBasedMetadataDecoder.GetRowIndex(endRowNo);
-      PropertyRow[] ps = ilBasedMetadataDecoder.Tables().GetPropertyRows();
+      PropertyRow[] ps = ilBasedMetadataDecoder.Tables().Properties();
       this.properties = new ICustomAttributes[endRowNo - startRowNo];
       for (int j = startRowNo; j < endRowNo; j++)
       {
@@ -464,7 +464,7 @@ namespace Metadata
    }
    return this.properties;
   }
-  public ITypeInfo[] GetInterfaceInfos()
+  public ITypeInfo[] GetInterfaces()
   {
    if (this.interfaces == null)
    {
@@ -531,7 +531,7 @@ namespace Metadata
    return new IArchiveItem[0];
   }
   [System.Runtime.CompilerServices.SpecialName]
-  public TypeFlags Attributes()
+  public TypeFlags Flags()
   {
    return this.attributes;
   }
@@ -673,7 +673,7 @@ namespace Metadata
    ITypeInfo p;
    // The walk starts at the underlying type; for an enum that is value__'s declaring type, and for
    // other types it is the type itself.
-   for (p = this.GetUnderlyingType(); p != null; p = p.DeclaringTypeInfo())
+   for (p = this.GetUnderlyingType(); p != null; p = p.BaseType())
    {
     if (p.FullName() == typeof(System.Enum).FullName || p.FullName() == typeof(System.Delegate).FullName)
      {
@@ -766,16 +766,16 @@ namespace Metadata
     return ((ITypeInfo)this).IsSubclassOf(typeof(System.MarshalByRefObject));
   }
   [System.Runtime.CompilerServices.SpecialName]
-  public bool IsGenericDefinition()
+  public bool IsSecurityCritical()
   {
    return this.isGenericDefinition;
   }
   [System.Runtime.CompilerServices.SpecialName]
-  public int GenericParameterPosition()
+  public int ElementSize()
   {
    return this.genericParameterPosition;
   }
-  public ITypeInfo GetEnclosingTypeInfo()
+  public ITypeInfo GetElementType()
   {
     return this.genericTypeDefinition;
   }
@@ -788,7 +788,7 @@ namespace Metadata
    return this.genericArguments;
   }
   [System.Runtime.CompilerServices.SpecialName]
-  public IArchiveGroup GenericDefinition()
+  public IArchiveGroup DeclaringMethod()
   {
    return this.declaringMethod;
   }
@@ -797,7 +797,7 @@ namespace Metadata
   {
    if (this.IsEnum())
    {
-    foreach (IFieldSource field in this.GetFieldInfos())
+    foreach (IFieldSource field in this.GetFields())
     {
      if (field.HasRuntimeSpecialName())
      {
@@ -817,15 +817,15 @@ namespace Metadata
    return new ArrayShapeFactory();
   }
   [System.Runtime.CompilerServices.SpecialName]
-  public ITypeInfo ReflectedTypeSelf()
+  public ITypeInfo GetWrappedType()
   {
    return this;
   }
-  public ITypeInfo[] GetNoInterfaces()
+  public ITypeInfo[] GetGenericParameters()
   {
    return new ITypeInfo[0];
   }
-  public ITypeInfo GetNoBaseType()
+  public ITypeInfo GetEnclosingType()
   {
    return null;
   }
@@ -840,7 +840,7 @@ namespace Metadata
     }
     while (!p.Equals(type))
     {
-      p = p.DeclaringTypeInfo();
+      p = p.BaseType();
       if (null == p)
       {
         return false;
@@ -861,7 +861,7 @@ namespace Metadata
         return false;
       }
     }
-    for (p = p.DeclaringTypeInfo(); p != null; p = p.DeclaringTypeInfo())
+    for (p = p.BaseType(); p != null; p = p.BaseType())
     {
       if (p.FullName().Length == name.Length)
       {
@@ -909,19 +909,19 @@ namespace Metadata
    // The method range ends where the next TypeDef row's MethodList begins. For the last TypeDef
    // the clamp makes endIndex equal index, and the whole method table length is used as the end.
    int endIndex = index + 1;
-   endIndex = this.GetModule().Provider().Tables().GetTypeDefRows().Length - 1 > endIndex ? endIndex : this.GetModule().Provider().Tables().GetTypeDefRows().Length - 1;
-   NodeTableEntry t = this.GetModule().Provider().Tables().GetTypeDefRows()[endIndex];
-   int nextFieldListIndex = endIndex == index ? this.GetModule().Provider().Tables().GetMethodRows().Length : this.GetModule().Provider().GetRowIndex(t.MethodList);
+   endIndex = this.GetModule().Provider().Tables().TypeDefs().Length - 1 > endIndex ? endIndex : this.GetModule().Provider().Tables().TypeDefs().Length - 1;
+   NodeTableEntry t = this.GetModule().Provider().Tables().TypeDefs()[endIndex];
+   int nextFieldListIndex = endIndex == index ? this.GetModule().Provider().Tables().Methods().Length : this.GetModule().Provider().GetRowIndex(t.MethodList);
    int fieldListIndex = this.GetModule().Provider().GetRowIndex(this.rawInfo.MethodList);
-   NodeDescriptor[] fs = this.GetModule().Provider().Tables().GetMethodRows();
+   NodeDescriptor[] fs = this.GetModule().Provider().Tables().Methods();
    ArrayList temps = new ArrayList();
    ArrayList temps2 = new ArrayList();
    for (int i = fieldListIndex; i < nextFieldListIndex; i++)
    {
     IArchiveGroup fm = new NodeEntry(this, fs[i], this.GetModule().Provider().MakeToken(6, i));
-    // Methods that have child nodes go into the constructor list; all others go into the method
-    // list. FindMethod searches the first group.
-    if (fm.HasChildNodes())
+    // Constructors go into the constructor list; all others go into the method
+    // list. GetConstructor searches the first group.
+    if (fm.IsConstructor())
     {
      int forwardindex = temps2.Add(fm);
     }
@@ -943,11 +943,11 @@ namespace Metadata
    int index = this.GetModule().Provider().GetRowIndex(this.Level());
    int endIndex = index + 1;
    // Same end-of-range clamp as LoadMethods, using FieldList and the field table.
-   endIndex = this.GetModule().Provider().Tables().GetTypeDefRows().Length - 1 > endIndex ? endIndex : this.GetModule().Provider().Tables().GetTypeDefRows().Length - 1;
-   NodeTableEntry t = this.GetModule().Provider().Tables().GetTypeDefRows()[endIndex];
-   int nextFieldListIndex = endIndex == index ? this.GetModule().Provider().Tables().GetFieldRows().Length : this.GetModule().Provider().GetRowIndex(t.FieldList);
+   endIndex = this.GetModule().Provider().Tables().TypeDefs().Length - 1 > endIndex ? endIndex : this.GetModule().Provider().Tables().TypeDefs().Length - 1;
+   NodeTableEntry t = this.GetModule().Provider().Tables().TypeDefs()[endIndex];
+   int nextFieldListIndex = endIndex == index ? this.GetModule().Provider().Tables().Fields().Length : this.GetModule().Provider().GetRowIndex(t.FieldList);
    int fieldListIndex = this.GetModule().Provider().GetRowIndex(this.rawInfo.FieldList);
-   FieldDefinition[] fs = this.GetModule().Provider().Tables().GetFieldRows();
+   FieldDefinition[] fs = this.GetModule().Provider().Tables().Fields();
    ArrayList temps = new ArrayList();
    for (int i = fieldListIndex; i < nextFieldListIndex; i++)
    {
@@ -984,11 +984,11 @@ namespace Metadata
      if (runtimeType.FullName != FullName()) 
       return false;
     }
-    if (ParentType() != null)
+    if (Module() != null)
     {
-     if (ParentTypeInfo() != null && (object)runtimeType != null)
+     if (Assembly() != null && (object)runtimeType != null)
      {
-      if (runtimeType.Assembly.GetName().Name != ParentTypeInfo().Description())
+      if (runtimeType.Assembly.GetName().Name != Assembly().Description())
        return false;
      }
     }
@@ -997,13 +997,13 @@ namespace Metadata
    {
     if (a.FullName() != FullName()) 
      return false;
-    // Owners are compared only when the other type has a module and owner. ParentTypeInfo() of
+    // Owners are compared only when the other type has a module and owner. Assembly() of
     // this type is then used without a null check.
-    if (a.ParentType() != null)
+    if (a.Module() != null)
     {
-     if (a.ParentTypeInfo() != null)
+     if (a.Assembly() != null)
      {
-      if (a.ParentTypeInfo().Description() != ParentTypeInfo().Description())
+      if (a.Assembly().Description() != Assembly().Description())
        return false;
      }
     }
@@ -1014,7 +1014,7 @@ namespace Metadata
   {
    // The hash joins the full name with the owner's identifier, so types with the same name in
    // different assemblies usually get different hashes.
-   return FullName().GetHashCode() ^ ParentTypeInfo().Identifier().GetHashCode();
+   return FullName().GetHashCode() ^ Assembly().Identifier().GetHashCode();
   }
   public void AppendGenericArgumentNames(RuntimeTypeInfo other)
   {

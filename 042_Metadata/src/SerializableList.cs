@@ -33,20 +33,20 @@ namespace Metadata
             get { return items; }
         }
 
-        public void Write(BinaryWriter writer)
+        public void WriteTo(BinaryWriter writer)
         {
             if (writer != null)
             {
                 // The count is taken once so the written prefix and the number of items written
                 // always agree.
-                int count = items.Count();
+                int count = items.Count;
                 // The count is written as an unsigned 32-bit prefix so a reader knows how many
                 // values follow; zero items writes just this prefix.
                 writer.Write((uint)count);
                 for (int i = 0; i < count; i++)
                 {
-                    IBinaryWritable item = items.GetItem(i);
-                    item.Write(writer);
+                    IBinaryWritable item = items[i];
+                    item.WriteTo(writer);
                 }
             }
         }

@@ -21,14 +21,14 @@ namespace Metadata
                 CustomAttribute attribute = source as CustomAttribute;
                 if (attribute != null)
                 {
-                    value = VersionFormatter.Format(attribute);
+                    value = VersionFormatter.Invoke(attribute);
                     return;
                 }
-                value = VersionFormatter.Format(source);
+                value = VersionFormatter.Invoke(source);
             }
         }
 
-        public void Write(BinaryWriter writer)
+        public void WriteTo(BinaryWriter writer)
         {
             // A null writer writes nothing and raises no error.
             if (writer != null)

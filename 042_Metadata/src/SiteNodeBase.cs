@@ -44,7 +44,7 @@ if (Provider() == null)
 // check is not repeated.
 return children = new ITypeInfo[0];
 }
-NodeTableEntry[] rows = Provider().Tables().GetTypeDefinitions();
+NodeTableEntry[] rows = Provider().Tables().TypeDefs();
 int count = rows.Length;
 children = new ITypeInfo[count];
 int index, token;

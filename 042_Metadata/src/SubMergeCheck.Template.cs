@@ -633,7 +633,7 @@ namespace Metadata
         {
             get
             {
-                return member.Name;
+                return member.Caption();
             }
         }
 
@@ -641,7 +641,7 @@ namespace Metadata
         {
             get
             {
-                return member.HasSetter;
+                return member.HasSetter();
             }
         }
 
@@ -649,7 +649,7 @@ namespace Metadata
         {
             get
             {
-                return member.HasGetter;
+                return member.HasGetter();
             }
         }
 
@@ -657,7 +657,7 @@ namespace Metadata
         {
             get
             {
-                return member.Primary;
+                return member.ResolvedType();
             }
         }
 
@@ -665,7 +665,7 @@ namespace Metadata
         {
             get
             {
-                return member.ResolvedType;
+                return member.ResolvedType();
             }
         }
 

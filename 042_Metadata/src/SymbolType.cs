@@ -103,11 +103,11 @@ namespace Metadata {
             return wrappedType.Assembly ();
         }
         [System.Runtime.CompilerServices.SpecialName()]
-        public string Name ()
+        public string FullName ()
         {
             // The suffix is appended to the wrapped type's name, so two forms of the same type
             // differ in Name only by their suffixes.
-            return MessageBuilder.Call (wrappedType.Name (), suffix);
+            return MessageBuilder.Call (wrappedType.FullName (), suffix);
         }
         [System.Runtime.CompilerServices.SpecialName()]
         public string Namespace ()
@@ -235,10 +235,10 @@ namespace Metadata {
             }
             return null;
         }
-        IArchiveItem[] ITypeInfo.GetMemberAt(string name)
+        IArchiveItem[] ITypeInfo.GetMember(string name)
         {
             if (isArray) {
-                return AttributeKinds.GetArrayBase ().GetMemberAt (name);
+                return AttributeKinds.GetArrayBase ().GetMember (name);
             }
             return null;
         }
@@ -337,7 +337,7 @@ namespace Metadata {
             // The ValueType and Enum types themselves are not value types, even though they sit in
             // that hierarchy.
             ITypeInfo self = this;
-            if (StringEquality.Call (self.Name (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.ValueType).TypeHandle))) || StringEquality.Call (self.Name (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Enum).TypeHandle)))) {
+            if (StringEquality.Call (self.FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.ValueType).TypeHandle))) || StringEquality.Call (self.FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Enum).TypeHandle)))) {
                 return false;
             }
             // The IsSubclassOf(Type) overload in this class always returns false, so as shown this
@@ -359,7 +359,7 @@ namespace Metadata {
         {
             // Only an exact name match gives true. The subclass test that follows always returns
             // false in this class.
-            if (StringEquality.Call (Name (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Enum).TypeHandle)))) {
+            if (StringEquality.Call (FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Enum).TypeHandle)))) {
                 return true;
             }
             return ((ITypeInfo)this).IsSubclassOf (TypeResolver.Call (typeof (System.Enum).TypeHandle));
@@ -386,7 +386,7 @@ namespace Metadata {
             for (ITypeInfo current = GetUnderlyingType (); current != null; current = current.BaseType ()) {
                 // Types are matched by name only, so any type whose Name equals that of Enum or
                 // Delegate also ends the walk with true.
-                if (StringEquality.Call (current.Name (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Enum).TypeHandle))) || StringEquality.Call (current.Name (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Delegate).TypeHandle)))) {
+                if (StringEquality.Call (current.FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Enum).TypeHandle))) || StringEquality.Call (current.FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Delegate).TypeHandle)))) {
                     return true;
                 }
             }
@@ -428,7 +428,7 @@ namespace Metadata {
         {
             // A wrapped type named like System.Array with an empty suffix would count as an array
             // here even though isArray stays false.
-            if (StringEquality.Call (Name (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Array).TypeHandle)))) {
+            if (StringEquality.Call (FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Array).TypeHandle)))) {
                 return true;
             }
             return isArray;

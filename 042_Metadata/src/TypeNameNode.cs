@@ -82,23 +82,23 @@ namespace Metadata
             if (representation != null)
             {
                 // Taken even when no collaborating name is given, so it is written out as is.
-                refersToContainerIndex = representation.ReferToIndexInAssemblyContainer();
+                refersToContainerIndex = representation.ElementSize();
                 ITypeInfo collabed = representation;
-                if (representation.CollaborateTo() != null)
+                if (representation.FullName() != null)
                 {
-                    if (representation.CollaborateTo().Length > 0)
+                    if (representation.FullName().Length > 0)
                     {
-                        ITypeInfo defined = representation.CollaboratingType();
+                        ITypeInfo defined = representation.GetElementType();
                         if (defined != null)
                         {
                             // When a defining type exists, it is written as a nested referred-to
                             // node and this node takes the generic name.
                             refersTo = new TypeNameNode(defined);
-                            name = representation.CollaboratorGenericTyepIfAvailable();
+                            name = representation.FullName();
                         }
                         else
                         {
-                            name = representation.CollaborateTo();
+                            name = representation.FullName();
                         }
                         {
                             // Strips trailing array and pointer characters; the length check stops
@@ -139,7 +139,7 @@ namespace Metadata
                 {
                     ranks = (int[])rankList.ToArray(typeof(int));
                 }
-                var collaboratingTypeParameters = representation.CollaboratingTypeParameters();
+                var collaboratingTypeParameters = representation.GetGenericArguments();
                 if (collaboratingTypeParameters != null && collaboratingTypeParameters.Length > 0)
                 {
                     int m = collaboratingTypeParameters.Length;
@@ -148,7 +148,7 @@ namespace Metadata
                         ITypeInfo g = collaboratingTypeParameters[n];
                         // Each generic argument becomes a child node in argument order, which
                         // WriteTo keeps.
-                        containerChild.Append(new TypeNameNode(g));
+                        containerChild.Add(new TypeNameNode(g));
                     }
                 }
             }
@@ -189,13 +189,13 @@ namespace Metadata
                     bw.Write((UInt32)1);
                     refersTo.WriteTo(bw);
                 }
-                int c0 = containerChild.Count();
+                int c0 = containerChild.Count;
                 bw.Write((UInt32)c0);
                 // A child that is not a TypeNameNode is skipped, yet it was counted above, so the
                 // count can exceed the nodes written.
                 for (int i = 0; i < c0; i++)
                 {
-                    TypeNameNode rep = containerChild.GetAt(i) as TypeNameNode;
+                    TypeNameNode rep = containerChild[i] as TypeNameNode;
                     if (rep != null)
                     {
                         rep.WriteTo(bw);
@@ -221,11 +221,11 @@ namespace Metadata
         }
         private void AppendIfArray(ITypeInfo t)
         {
-            if ( t.IsArrayRepresentation())
+            if ( t.IsArray())
             {
-                if (string.Compare(t.CollaborateTo(), "System.Array", StringComparison.Ordinal) != 0)
+                if (string.Compare(t.FullName(), "System.Array", StringComparison.Ordinal) != 0)
                 {
-                    AppendIfArray(t.GetCollaboratingElementType());
+                    AppendIfArray(t.GetWrappedType());
                     rankList.Insert(0, t.GetArrayShape().GetCollaboratingTypeRank());
                 }
             }
@@ -241,9 +241,9 @@ namespace Metadata
         }
         private void AppendRank(ITypeInfo t)
         {
-            if (t.ArrayRepresentation())
+            if (t.IsArray())
             {
-                AppendRank(t.GetCollaboratingElementType());
+                AppendRank(t.GetWrappedType());
                 ++this.countChild;
             }
         }

@@ -44,7 +44,7 @@ namespace Metadata
         /// Writes the full node. A null writer writes nothing and does not throw, so a caller gets
         /// no sign that the node was skipped.
         /// </summary>
-        public void WriteNode(BinaryWriter bw)
+        public void WriteTo(BinaryWriter bw)
         {
             if (bw != null)
             {
@@ -68,7 +68,7 @@ namespace Metadata
                 for (Int32 index = 0; index < length; index++)
                 {
                     IBinaryWritable attribute = this.attributes[index];
-                    attribute.WriteNode(bw);
+                    attribute.WriteTo(bw);
                 }
 
                 length = this.baseTypes.Count;
@@ -76,7 +76,7 @@ namespace Metadata
                 for (Int32 index = 0; index < length; index++)
                 {
                     IBinaryWritable baseType = this.baseTypes[index];
-                    baseType.WriteNode(bw);
+                    baseType.WriteTo(bw);
                 }
 
                 // Nested types are written recursively, each as a full node with its own lists, so
@@ -86,7 +86,7 @@ namespace Metadata
                 for (Int32 index = 0; index < length; index++)
                 {
                     IBinaryWritable nested = this.nested[index];
-                    nested.WriteNode(bw);
+                    nested.WriteTo(bw);
                 }
 
                 // Imports are filled only by the metadata-model constructor; nodes built from
@@ -103,7 +103,7 @@ namespace Metadata
                 for (Int32 index = 0; index < length; index++)
                 {
                     IBinaryWritable field = this.fields[index];
-                    field.WriteNode(bw);
+                    field.WriteTo(bw);
                 }
 
                 length = this.properties.Count;
@@ -111,7 +111,7 @@ namespace Metadata
                 for (Int32 index = 0; index < length; index++)
                 {
                     IBinaryWritable property = this.properties[index];
-                    property.WriteNode(bw);
+                    property.WriteTo(bw);
                 }
 
                 length = this.methods.Count;
@@ -119,7 +119,7 @@ namespace Metadata
                 for (Int32 index = 0; index < length; index++)
                 {
                     IBinaryWritable method = this.methods[index];
-                    method.WriteNode(bw);
+                    method.WriteTo(bw);
                 }
 
                 length = this.events.Count;
@@ -127,7 +127,7 @@ namespace Metadata
                 for (Int32 index = 0; index < length; index++)
                 {
                     IBinaryWritable anEvent = this.events[index];
-                    anEvent.WriteNode(bw);
+                    anEvent.WriteTo(bw);
                 }
 
                 length = this.propertiesIndexed.Count;
@@ -135,7 +135,7 @@ namespace Metadata
                 for (Int32 index = 0; index < length; index++)
                 {
                     IBinaryWritable propertyIndexed = this.propertiesIndexed[index];
-                    propertyIndexed.WriteNode(bw);
+                    propertyIndexed.WriteTo(bw);
                 }
             }
         }
@@ -164,7 +164,7 @@ namespace Metadata
         #region Construction Support
 
         /// <summary>
-        /// Every list starts empty and the names start as empty strings, so WriteNode never meets a
+        /// Every list starts empty and the names start as empty strings, so WriteTo never meets a
         /// null list, even when a constructor below stops early after an exception.
         /// </summary>
         public TypeNode()
@@ -378,7 +378,7 @@ namespace Metadata
                                     // excluded. The declaring-type check keeps only fields
                                     // declared on this type, because the flags include inherited
                                     // members.
-                                    if (!fieldSnapshot.IsVirtual && (!fieldSnapshot.IsStatic))
+                                    if (!fieldSnapshot.IsVirtual() && (!fieldSnapshot.IsStatic()))
                                     {
                                         if (field.DeclaringType == type)
                                             this.fields.Add(fieldSnapshot);
@@ -427,7 +427,7 @@ namespace Metadata
                                     if ((parameters == null) || (parameters.Length == 0))
                                     {
                                         PropertyMetadata propertyMetadata = new PropertyMetadata(property);
-                                        if (!propertyMetadata.IsSetterFlagSet && (!propertyMetadata.IsGetterFlagSet))
+                                        if (!propertyMetadata.IsSetterFlagSet() && (!propertyMetadata.IsGetterFlagSet()))
                                         {
                                             if (property.DeclaringType == type)
                                                 this.properties.Add(propertyMetadata);
@@ -436,7 +436,7 @@ namespace Metadata
                                     else
                                     {
                                         PropertyDescriptor propertyDescriptor = new PropertyDescriptor(property);
-                                        if (!propertyDescriptor.IsVirtual && (!propertyDescriptor.IsStatic))
+                                        if (!propertyDescriptor.IsVirtual() && (!propertyDescriptor.IsStatic()))
                                         {
                                             if (property.DeclaringType == type)
                                                 this.propertiesIndexed.Add(propertyDescriptor);
@@ -462,7 +462,7 @@ namespace Metadata
                                 if (!method.IsSpecialName)
                                 {
                                     MethodDescriptor methodDescriptor = new MethodDescriptor(method);
-                                    if (!methodDescriptor.IsVirtual && (!methodDescriptor.IsStatic))
+                                    if (!methodDescriptor.IsVirtual() && (!methodDescriptor.IsStatic()))
                                     {
                                         if (method.DeclaringType == type)
                                             this.methods.Add(methodDescriptor);
@@ -487,7 +487,7 @@ namespace Metadata
                                 // Constructors share the method list, so the serialized method
                                 // section holds methods followed by constructors.
                                 MethodDescriptor constructorDescriptor = new MethodDescriptor(constructor);
-                                if (!constructorDescriptor.IsVirtual && (!constructorDescriptor.IsStatic))
+                                if (!constructorDescriptor.IsVirtual() && (!constructorDescriptor.IsStatic()))
                                 {
                                     if (constructor.DeclaringType == type)
                                         this.methods.Add(constructorDescriptor);
@@ -511,7 +511,7 @@ namespace Metadata
                                 if (!anEvent.IsSpecialName)
                                 {
                                     EventSnapshot eventSnapshot = new EventSnapshot(anEvent);
-                                    if (!eventSnapshot.IsVirtual && (!eventSnapshot.IsStatic))
+                                    if (!eventSnapshot.IsVirtual() && (!eventSnapshot.IsStatic()))
                                     {
                                         if (anEvent.DeclaringType == type)
                                             this.events.Add(eventSnapshot);
@@ -537,11 +537,11 @@ namespace Metadata
             {
                 if (typeReference != null)
                 {
-                    this.fullName = typeReference.FullName;
+                    this.fullName = typeReference.FullName();
                     if (this.fullName.IndexOf('+') >= 0)
                         this.fullName = this.fullName.Replace("+", ".");
 
-                    this.name = typeReference.Name;
+                    this.name = typeReference.FullName();
 
                     IArchiveGroup invokeMethod = null;
                     if (IsDelegate(typeReference))
@@ -553,11 +553,11 @@ namespace Metadata
                         invokeMethod = typeReference.GetMethod("Invoke");
                         this.methods.Add(new MethodDescriptor(invokeMethod));
                     }
-                    else if (typeReference.IsInterface)
+                    else if (typeReference.IsInterface())
                         this.type = TypeKind.Interface2;
-                    else if (typeReference.IsValueType)
+                    else if (typeReference.IsValueType())
                         this.type = TypeKind.Struct2;
-                    else if (typeReference.IsEnum)
+                    else if (typeReference.IsEnum())
                         this.type = TypeKind.Enum;
                     else
                         this.type = TypeKind.Class;
@@ -601,7 +601,7 @@ namespace Metadata
                         }
                     }
 
-                    if (typeReference.IsSerializable)
+                    if (typeReference.IsSerializable())
                     {
                         if (this.attributes.Count == 0)
                         {
@@ -615,43 +615,43 @@ namespace Metadata
                         }
                     }
 
-                    if (typeReference.IsNotPublic)
+                    if (typeReference.IsNotPublic())
                         this.flags |= EntryTraits.Quaternary;
-                    if (typeReference.IsAbstract)
+                    if (typeReference.IsAbstract())
                         this.flags |= EntryTraits.Septenary;
-                    if (typeReference.IsSealed)
+                    if (typeReference.IsSealed())
                         this.flags |= EntryTraits.Senary;
-                    if (typeReference.IsAbstract && typeReference.IsSealed)
+                    if (typeReference.IsAbstract() && typeReference.IsSealed())
                         this.flags |= EntryTraits.Octary;
 
-                    if (typeReference.IsNestedPrivate)
+                    if (typeReference.IsNestedPrivate())
                         this.flags |= EntryTraits.Quinary;
-                    else if (typeReference.IsNestedFamily)
+                    else if (typeReference.IsNestedFamily())
                         this.flags |= EntryTraits.Tertiary;
-                    else if (typeReference.IsNestedPublic || typeReference.IsPublic)
+                    else if (typeReference.IsNestedPublic() || typeReference.IsPublic())
                         this.flags |= EntryTraits.Secondary;
-                    else if (typeReference.IsNestedAssembly)
+                    else if (typeReference.IsNestedAssembly())
                         this.flags |= EntryTraits.Quaternary;
-                    else if (typeReference.IsNestedFamANDAssem)
+                    else if (typeReference.IsNestedFamANDAssem())
                         this.flags |= EntryTraits.Quindenary;
-                    else if (typeReference.IsNestedFamORAssem)
+                    else if (typeReference.IsNestedFamORAssem())
                     {
                         this.flags |= EntryTraits.Tertiary;
                         this.flags |= EntryTraits.Quaternary;
                     }
 
                     if (typeReference.BaseType != null)
-                        this.baseTypes.Add(new TypeNameNode(typeReference.BaseType));
+                        this.baseTypes.Add(new TypeNameNode(typeReference.BaseType()));
 
                     // Unlike the other lookups, GetImports is not wrapped in its own try, so a
                     // failure here reaches the outer catch and leaves every member list empty.
                     // Import names get the same plus-to-dot rewrite.
-                    ITypeInfo[] importedTypes = typeReference.GetImports();
+                    ITypeInfo[] importedTypes = typeReference.GetInterfaces();
                     if (importedTypes != null)
                     {
                         for (Int32 index = importedTypes.Length, indexLocal = 0; indexLocal < index; indexLocal++)
                         {
-                            String importName = importedTypes[indexLocal].FullName;
+                            String importName = importedTypes[indexLocal].FullName();
                             if (importName.IndexOf('+') >= 0)
                                 importName = importName.Replace("+", ".");
 
@@ -694,7 +694,7 @@ namespace Metadata
 
                                 if (nestedType != null)
                                 {
-                                    if (nestedType.IsNestedPublic)
+                                    if (nestedType.IsNestedPublic())
                                     {
                                         if (Object.Equals(nestedType.Source, typeReference))
                                         {
@@ -715,7 +715,7 @@ namespace Metadata
                             for (Int32 index = fields.Length, indexLocal = 0; indexLocal < index; indexLocal++)
                             {
                                 IFieldSource field = fields[indexLocal];
-                                if (!field.IsSpecialName && (!field.IsStatic) && (!field.IsPrivate) && (!field.IsAssembly))
+                                if (!field.HasRuntimeSpecialName() && (!field.HasLiteralFlag()) && (!field.HasPrivateAccess()) && (!field.HasAssemblyAccess()))
                                 {
                                     if (Object.Equals(field.Source, typeReference))
                                         this.fields.Add(new FieldSnapshot(field));
@@ -740,14 +740,14 @@ namespace Metadata
                                 // Accessibility is judged by the getter, or by the setter when
                                 // there is no getter. A property with neither accessor passes
                                 // these checks unfiltered.
-                                IArchiveGroup accessor = (property.Getter == null) ? property.Setter : property.Getter;
+                                IArchiveGroup accessor = (property.Getter() == null) ? property.Setter() : property.Getter();
                                 if (accessor != null)
                                 {
-                                    if (accessor.IsStatic)
+                                    if (accessor.IsStatic())
                                         continue;
-                                    if (accessor.IsPrivate)
+                                    if (accessor.IsPrivate())
                                         continue;
-                                    if (accessor.IsAssembly)
+                                    if (accessor.IsAssembly())
                                         continue;
                                 }
 
@@ -757,7 +757,7 @@ namespace Metadata
 
                                     try
                                     {
-                                        parameters = property.GetIndexParameters();
+                                        parameters = property.GetGenericArguments();
                                     }
                                     catch (System.Exception) { }
 
@@ -782,7 +782,7 @@ namespace Metadata
                             for (Int32 index = methods.Length, indexLocal = 0; indexLocal < index; indexLocal++)
                             {
                                 IArchiveGroup method = methods[indexLocal];
-                                if (!method.IsSpecialName && (!method.IsStatic) && (!method.IsPrivate) && (!method.IsAssembly))
+                                if (!method.IsSpecialName() && (!method.IsStatic()) && (!method.IsPrivate()) && (!method.IsAssembly()))
                                 {
                                     if (Object.Equals(method.Source, typeReference))
                                         this.methods.Add(new MethodDescriptor(method));
@@ -803,7 +803,7 @@ namespace Metadata
                             for (Int32 index = constructors.Length, indexLocal = 0; indexLocal < index; indexLocal++)
                             {
                                 IArchiveGroup constructor = constructors[indexLocal];
-                                if (!constructor.IsStatic && (!constructor.IsPrivate) && (!constructor.IsAssembly))
+                                if (!constructor.IsStatic() && (!constructor.IsPrivate()) && (!constructor.IsAssembly()))
                                 {
                                     if (Object.Equals(constructor.Source, typeReference))
                                         this.methods.Add(new MethodDescriptor(constructor));
@@ -830,9 +830,9 @@ namespace Metadata
                                 if (!anEvent.IsSpecialName)
                                 {
                                     EventSnapshot eventSnapshot = new EventSnapshot(anEvent);
-                                    if (!eventSnapshot.IsVirtual && (!eventSnapshot.IsStatic))
+                                    if (!eventSnapshot.IsVirtual() && (!eventSnapshot.IsStatic()))
                                     {
-                                        if (Object.Equals(anEvent.Source, typeReference))
+                                        if (Object.Equals(anEvent.Source(), typeReference))
                                             this.events.Add(eventSnapshot);
                                     }
                                 }
@@ -871,7 +871,7 @@ namespace Metadata
                 // The model is checked against both delegate bases, and MulticastDelegate is
                 // excluded by its full name, since the model's types are not runtime Type objects.
                 if (typeReference.IsSubclassOf(typeof(Delegate)) || typeReference.IsSubclassOf(typeof(MulticastDelegate)))
-                    return (typeReference.FullName != "System.MulticastDelegate");
+                    return (typeReference.FullName() != "System.MulticastDelegate");
 
                 return false;
             }

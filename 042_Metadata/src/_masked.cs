@@ -19,9 +19,9 @@ namespace Metadata
             // The row index can point past the table; such a member gets an empty name and None2
             // flags instead of failing.
             int row = owner.GetModule().Provider().GetRowIndex(index);
-            if (row < owner.GetModule().Provider().Tables().Rows().Length)
+            if (row < owner.GetModule().Provider().Tables().Params().Length)
             {
-                NodeOffset entry = owner.GetModule().Provider().Tables().Rows()[row];
+                NodeOffset entry = owner.GetModule().Provider().Tables().Params()[row];
                 name = this.owner.GetModule().Provider().ReadString(entry.NameIndex);
                 attributes = entry.Flags;
             }
@@ -30,9 +30,9 @@ namespace Metadata
                 name = "";
                 attributes = MemberAttributes.None2;
             }
-            // Separator, link and header owners never carry custom attributes, so the site is not
+            // Family-and-assembly, family and family-or-assembly owners never carry custom attributes, so the site is not
             // asked for them.
-            if (owner.IsSeparator() || (owner.IsLink() || owner.IsHeader()))
+            if (owner.IsFamilyAndAssembly() || (owner.IsFamily() || owner.IsFamilyOrAssembly()))
             {
                 customAttributes = new CustomAttribute[0];
             }
@@ -139,7 +139,7 @@ namespace Metadata
         {
             for (int i = 0; i < primitiveNames.Length; i++)
             {
-                if (StringEquality.Invoke(primitiveNames[i], type.Name()))
+                if (StringEquality.Invoke(primitiveNames[i], type.FullName()))
                 {
                     return true;
                 }
@@ -264,12 +264,12 @@ namespace Metadata
             {
                 string[] parts = new string[6];
                 parts[0] = "ERROR0005: ";
-                parts[1] = Source().Name();
+                parts[1] = Source().FullName();
                 parts[2] = ", ";
                 parts[3] = Caption();
                 parts[4] = ", ";
                 parts[5] = IntToText.Invoke(ref callingConvention);
-                throw MetadataException.Invoke(StringConcat.Invoke(parts));
+                throw new MetadataException(StringConcat.Invoke(parts));
             }
             // The count read here is the number of index parameters, so zero means an ordinary
             // property and non-zero an indexer.
@@ -333,14 +333,14 @@ namespace Metadata
                 for (int count = ListCounter.Invoke(entries), i = 0; i < count; i++)
                 {
                     SemanticEntry entry = (SemanticEntry)ListItemAccessor.Invoke(entries, i);
-                    IArchiveGroup method = (IArchiveGroup)Source().GetMemberAt(entry.Index);
+                    IArchiveGroup method = (IArchiveGroup)Source().GetMemberAt(entry.MethodIndex);
                     // If several entries share a kind, the last one wins for getter or setter, but
                     // every method, whatever its kind, is added to accessors.
-                    if (entry.Kind == PropertySemantics.Setter)
+                    if (entry.Semantics == PropertySemantics.Setter)
                     {
                         this.setter = method;
                     }
-                    if (entry.Kind == PropertySemantics.Getter)
+                    if (entry.Semantics == PropertySemantics.Getter)
                     {
                         this.getter = method;
                     }

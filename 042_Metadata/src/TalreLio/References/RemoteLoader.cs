@@ -94,7 +94,7 @@ namespace TalreLio.References
 			AssemblyResources assembly
 				= GetMetadataAssembly(assemblyFileName) as AssemblyResources;
 
-			return assembly != null ? assembly.Identifier : String.Empty;
+			return assembly != null ? assembly.Identifier() : String.Empty;
 		}
 		
 		public string GetAssemblyVersion(string assemblyFileName, string logFilePath)
@@ -107,7 +107,7 @@ namespace TalreLio.References
 
 			if (assembly != null)
 			{
-				return assembly.Parent.Version.ToString();
+				return assembly.Parent().Version().ToString();
 			}
 			Logger.WriteLine(logFilePath, "GetAssemblyVersion: assembly is null.");
 			return string.Empty;
@@ -122,7 +122,7 @@ namespace TalreLio.References
 
 			if (assembly != null)
 			{
-				return assembly.Parent.GetPublicKeyToken();
+				return assembly.Parent().GetPublicKeyToken();
 			}
 			return null;
 		}
@@ -154,9 +154,9 @@ namespace TalreLio.References
 					ITypeInfo metadataInterface
 						= sdkCoreMetadataInterfaces[i1];
 
-					if (metadataInterface.IsPublic)
+					if (metadataInterface.IsPublic())
 					{
-						if (string.Equals(metadataInterface.FullName
+						if (string.Equals(metadataInterface.FullName()
 							, RuleInterfaceFullName, StringComparison.Ordinal))
 						{
 							iRuleMetaData = metadataInterface;
@@ -200,8 +200,8 @@ namespace TalreLio.References
 							ITypeInfo oldRuleType
 								= (ITypeInfo)oldRuleTypes[i2];
 							
-							if (string.Compare(ruleType.FullName
-								, oldRuleType.FullName
+							if (string.Compare(ruleType.FullName()
+								, oldRuleType.FullName()
 								, false, CultureInfo.InvariantCulture) == 0)
 							{
 								DateTime oldRuleModificationDate 
@@ -492,14 +492,14 @@ namespace TalreLio.References
 
 				// Only a zero result is treated as success; any other value leaves the catalog
 				// unset.
-				int assembliesCount = file.ReadAssemblies();
+				int assembliesCount = file.Load();
 				if (assembliesCount == 0)
 				{
 					int count = 0;
 
 					ITypeInfo[] types = null;
 					
-					types = file.Sections;
+					types = file.Sections();
 					
 					if(types != null)
 					{
@@ -517,7 +517,7 @@ namespace TalreLio.References
 								ITypeInfo type = types[i];
 								if (type != null)
 								{
-									if (type.IsPublicClass || type.IsPublicInterface)
+									if (type.IsPublic() && (type.IsClass() || type.IsInterface()))
 									{
 										TypeNode sourceClass 
 											= new TypeNode(type
@@ -644,13 +644,13 @@ namespace TalreLio.References
                                         for (int j = 0; j < methodsCount; j++)
                                         {
                                             IEntryWriter method = refClass[j];
-                                            // The position is read before WriteNode, so each
+                                            // The position is read before WriteTo, so each
                                             // header holds the start offset of its own node in the
                                             // data file.
                                             method.WriteHeader(binaryWriterCache
                                                 , (uint)binaryWriterData.BaseStream.Position);
 
-                                            method.WriteNode(binaryWriterData);
+                                            method.WriteTo(binaryWriterData);
                                         }
                                     }
                                 }
@@ -836,9 +836,9 @@ namespace TalreLio.References
 					{
 						ITypeInfo intf = intfs[i];
 						// Only public, non-abstract classes can be instantiated as rules.
-						if (intf.IsPublicClass)
+						if (intf.IsPublic() && intf.IsClass())
 						{
-							if (!intf.IsAbstract)
+							if (!intf.IsAbstract())
 							{
 								if (HasParentInterface(interfaces
 									, sdkInterfaces, intf))
@@ -869,11 +869,11 @@ namespace TalreLio.References
 
 				// The boolean passed here differs from GetMetadataAssembly; returns null when the
 				// file cannot be read or the reader reports a nonzero result.
-				int assembliesCount = file.ReadAssemblies(true);
+				int assembliesCount = file.Load(true);
 
 				if (assembliesCount == 0)
 				{
-					return file.Sections;
+					return file.Sections();
 				}
 			}
 			catch (Exception ex)
@@ -912,13 +912,13 @@ namespace TalreLio.References
                 data = new BufferedByteStream(fileStream);
                 MetadataReader file = new MetadataReader(data, assemblyFileName);
 
-                int assembliesCount = file.ReadAssemblies(false);
+                int assembliesCount = file.Load(false);
 
                 if (assembliesCount == 0)
                 {
                     // The returned module holds no reference to the closed streams in the finally
                     // block only if the reader has already read what callers need.
-                    return file.Module;
+                    return file.Module();
                 }
             }
             catch (Exception ex)
@@ -952,7 +952,7 @@ namespace TalreLio.References
 		{
 			DateTime tempDateTime = DateTime.MinValue;
 
-			CustomAttribute[] cAttributes = ruleType.GetCustomAttributes();
+			CustomAttribute[] cAttributes = ruleType.GetValues();
 			if (cAttributes != null)
 			{
 				int count = cAttributes.Length;
@@ -961,14 +961,14 @@ namespace TalreLio.References
 				{
 					CustomAttribute metadataCustomAttribute = cAttributes[i];
 
-					if (string.Equals(metadataCustomAttribute.GetNamedInterface().FullName
+					if (string.Equals(metadataCustomAttribute.AttributeType().FullName()
 						, ModDateAttrFullName, StringComparison.Ordinal))
 					{
 						RuntimeTypeInfo metadataClass = ruleType as RuntimeTypeInfo;
 						if (metadataClass != null)
 						{
-							string data = metadataClass.GetModule().GetImage().ReadUtf8Name(
-													metadataCustomAttribute.ValueData);
+							string data = metadataClass.GetModule().Provider().ReadUtf8Name(
+													metadataCustomAttribute.ValueData());
 							if (data != null)
 							{
 								return DateTime.ParseExact(data, "MM/dd/yyyy"
@@ -984,7 +984,7 @@ namespace TalreLio.References
 
 		private static string GetRuleCategory(ITypeInfo ruleType)
 		{
-			CustomAttribute[] cAttributes = ruleType.GetCustomAttributes();
+			CustomAttribute[] cAttributes = ruleType.GetValues();
 
 			if (cAttributes != null)
 			{
@@ -993,14 +993,14 @@ namespace TalreLio.References
 				{
 					CustomAttribute metadataCustomAttribute = cAttributes[i];
 
-					if (string.Equals(metadataCustomAttribute.GetNamedInterface().FullName
+					if (string.Equals(metadataCustomAttribute.AttributeType().FullName()
 						, CategoryAttrFullName, StringComparison.Ordinal))
 					{
 						RuntimeTypeInfo metadataClass = ruleType as RuntimeTypeInfo;
 						if (metadataClass != null)
 						{
-							string data = metadataClass.GetModule().GetImage().ReadUtf8Name(
-													metadataCustomAttribute.ValueData);
+							string data = metadataClass.GetModule().Provider().ReadUtf8Name(
+													metadataCustomAttribute.ValueData());
 							if (data != null)
 							{
                                 // The namespace prefix is stripped only when something follows it,
@@ -1040,10 +1040,10 @@ namespace TalreLio.References
 			bool local = false;
 			bool sdk = false;
 
-			while (intf != null && intf.HasMetadataInterfaces)
+			while (intf != null && intf.IsClass())
 			{
 				ITypeInfo metadataInterface 
-                    = intf.FindNestedTypeByName(RuleInterfaceFullName);
+                    = intf.GetInterface(RuleInterfaceFullName);
 
 				if (metadataInterface != null)
 				{
@@ -1052,27 +1052,27 @@ namespace TalreLio.References
 
 				if (!local)
 				{
-					if (intf.DeclaringTypeInfo == null)
+					if (intf.BaseType == null)
 					{
 						local = true;
 						intf = FindInterface(parentAssemblyInterfaces
-							, intf.FullName);
+							, intf.FullName());
 
 						continue;
 					}
 				}
 				else if (local && !sdk)
 				{
-					if (intf.DeclaringTypeInfo == null)
+					if (intf.BaseType == null)
 					{
 						sdk = true;
-						intf = FindInterface(assemblyInterfaces, intf.FullName);
+						intf = FindInterface(assemblyInterfaces, intf.FullName());
 
 						continue;
 					}
 				}
 
-				intf = intf.DeclaringTypeInfo;
+				intf = intf.BaseType();
 			}
 
 			return false;
@@ -1092,7 +1092,7 @@ namespace TalreLio.References
 				{
 					ITypeInfo metadataInterface = assemblyInterfaces[i];
 
-					if (string.Equals(metadataInterface.FullName
+					if (string.Equals(metadataInterface.FullName()
 						, fullName, StringComparison.Ordinal))
 					{
 						return metadataInterface;

@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+
+namespace Metadata
+{
+    /// <summary>
+    /// Stands for a plain framework call at its call sites.
+    /// </summary>
+    internal static class ArrayListFactory
+    {
+        public static ArrayList Call()
+        {
+            return new ArrayList();
+        }
+
+        public static ArrayList Invoke()
+        {
+            return new ArrayList();
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+
+namespace Metadata
+{
+    /// <summary>
+    /// Stands for a plain framework call at its call sites.
+    /// </summary>
+    internal static class SingletonHolder89
+    {
+        public static string Concat(string first, string second, string third)
+        {
+            return string.Concat(first, second, third);
+        }
+
+        public static string Apply(string first, string second, string third)
+        {
+            return string.Concat(first, second, third);
+        }
+
+        public static string Call(string first, string second, string third)
+        {
+            return string.Concat(first, second, third);
+        }
+    }
+}

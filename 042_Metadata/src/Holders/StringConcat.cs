@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+
+namespace Metadata
+{
+    /// <summary>
+    /// Stands for a plain framework call at its call sites.
+    /// </summary>
+    internal static class StringConcat
+    {
+        public static string Invoke(string[] parts)
+        {
+            return string.Concat(parts);
+        }
+    }
+}

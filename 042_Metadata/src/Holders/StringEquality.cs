@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+
+namespace Metadata
+{
+    /// <summary>
+    /// Stands for a plain framework call at its call sites.
+    /// </summary>
+    internal static class StringEquality
+    {
+        public static bool Call(string first, string second)
+        {
+            return string.Equals(first, second);
+        }
+
+        public static bool Invoke(string first, string second)
+        {
+            return string.Equals(first, second);
+        }
+    }
+}
