@@ -129,7 +129,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 					TalreLio.CodeObjectModel.Reflection.IMethod thisMethod = CodeElementFactory.GetMethod( aptcaMethod );
 					if ( thisMethod != null)
 					{
-						ExpressionCollection methodExpressions = thisMethod.GetExpressions(ExpressionType.Identifier | ExpressionType.PathIdentifier);
+						ExpressionCollection methodExpressions = thisMethod.GetExpressions(ExpressionType.SimpleName | ExpressionType.PathIdentifier);
 						if (methodExpressions != null)
 						{
 							// The count is stored once before the loop. The first offending
@@ -364,9 +364,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 			ProjectLanguage projectLanguage = ProjectLanguage.CSharp;
 			if (expressionMember != null && expressionMember.ProjectFile != null
 			    && expressionMember.ProjectFile.Project != null
-			    && expressionMember.ProjectFile.Project.Language == ProjectLanguage.VisualBasicNet)
+			    && expressionMember.ProjectFile.Project.Language == ProjectLanguage.VisualBasic)
 			{
-				projectLanguage = ProjectLanguage.VisualBasicNet;
+				projectLanguage = ProjectLanguage.VisualBasic;
 			}
 			
 			IType parentType = ExpressionCommonProxy.GetExpressionType(expression);

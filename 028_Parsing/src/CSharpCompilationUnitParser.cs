@@ -623,16 +623,16 @@ namespace Parsing
 			int keyword = (int)t.Value;
 			switch (keyword)
 			{
-				case 4: return MemberModifiers.Shadows;
+				case 4: return MemberModifiers.New;
 				case 68: return MemberModifiers.Private;
 				case 69: return MemberModifiers.Protected;
 				case 71: return MemberModifiers.Internal;
 				case 70: return MemberModifiers.Public;
-				case 59: return MemberModifiers.MustOverride;
-				case 65: return MemberModifiers.NotOverridable;
+				case 59: return MemberModifiers.Abstract;
+				case 65: return MemberModifiers.Sealed;
 				case 66: return MemberModifiers.Static;
-				case 64: return MemberModifiers.Overridable;
-				case 67: return MemberModifiers.Overrides;
+				case 64: return MemberModifiers.Virtual;
+				case 67: return MemberModifiers.Override;
 				case 63: return MemberModifiers.Const;
 				case 62: return MemberModifiers.ReadOnly;
 				case 31: return MemberModifiers.Unsafe;
@@ -770,7 +770,7 @@ namespace Parsing
 							if (!(string.Equals(currentNamespaceDeclaration.FullyQualifiedName, fullNSName)))
 								if (!(string.Equals(currentNamespaceDeclaration.FullyQualifiedName, (project != null) ? project.RootNamespace : parserService.GlobalNamespace)))
 									fullNSName = currentNamespaceDeclaration.FullyQualifiedName + "." + fullNSName;
-							identifiers.SetIdentifierType(IdentifierType.NamespaceDeclaration);
+							identifiers.SetIdentifierType(IdentifierType.Namespace);
 							INamespaceDeclaration ns = new NamespaceDeclaration(projectFile, region, currentNamespaceDeclaration, fullNSName, this, identifiers);
 							identifiers.SetIdentifierParent(ns);
 							if(identifiers.LastItem != null)

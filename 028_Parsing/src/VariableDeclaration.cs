@@ -53,7 +53,7 @@ namespace Parsing
                 this._region = parser.NextToken.Region.Clone();
 
             DeclarationIdentifier = IdentifierFactory2.Create(
-                string.Empty, this._region, this, IdentifierType.ClassName);
+                string.Empty, this._region, this, IdentifierType.Class);
 
             parser.NextToken.UpdateEndOfRegion(this._region);
 
@@ -72,8 +72,8 @@ namespace Parsing
                 // For, foreach and declare-variable statements keep their own start; any other
                 // statement is widened to begin at the type.
                 if (!type.StatementType.Equals(StatementType.For) &&
-                    !type.StatementType.Equals(StatementType.Foreach) &&
-                    !type.StatementType.Equals(StatementType.DeclareVariable))
+                    !type.StatementType.Equals(StatementType.ForEach) &&
+                    !type.StatementType.Equals(StatementType.VariableDeclaration))
                 {
                     type.Region.StartLine = endRegion.StartLine;
                     type.Region.StartColumn = endRegion.StartColumn;
@@ -106,7 +106,7 @@ namespace Parsing
                     FullyQualifiedName = fullyQualifiedName;
 
                     this.DeclarationIdentifier = IdentifierFactory2.Create(fullyQualifiedName,
-                        this._parser.NextToken.Region, this, IdentifierType.ClassName);
+                        this._parser.NextToken.Region, this, IdentifierType.Class);
 
                     this._parser.Step(1);
                 }

@@ -59,7 +59,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 				{
 						region = field.DeclarationIdentifier.Region;
 					}
-					else if (language == ProjectLanguage.VB)
+					else if (language == ProjectLanguage.VisualBasic)
 					{
 						region = field.DeclarationIdentifier.Region;
 						// In VB the declared type follows the name, as in "Dim x As Integer = 5",
@@ -90,7 +90,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 				// For an assignment with exactly two operands, the comment starts at the enclosing
 				// block, so the whole assignment statement is commented out and not just its
 				// right-hand side.
-				if(parentExpression != null && parentExpression.ExpressionType == ExpressionType.AssignmentExpression && parentExpression.InnerExpressions != null && parentExpression.InnerExpressions.Count == 2)
+				if(parentExpression != null && parentExpression.ExpressionType == ExpressionType.Assignment && parentExpression.InnerExpressions != null && parentExpression.InnerExpressions.Count == 2)
 				{
 					IBlock expressionBlock = ExpressionCommonProxy.GetExpressionBlock(expression);
 					if(expressionBlock != null)
@@ -146,7 +146,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 						_ambienceAddInService.InsertTextInTextDocument(startPoint, "/*");
 						_ambienceAddInService.InsertTextInTextDocument(endPoint, "*/");
 					}
-					else if (language == ProjectLanguage.VB)
+					else if (language == ProjectLanguage.VisualBasic)
 					{
 						// A VB line comment would also swallow any later field declared on the
 						// same line, so the fix is refused in that case.

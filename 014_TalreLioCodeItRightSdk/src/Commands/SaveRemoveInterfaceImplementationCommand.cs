@@ -1,9 +1,6 @@
 using System;
 using EnvDTE;
 
-using TalreLio.Misc;
-using TalreLio.Options;
-using TalreLio.Globals;
 using TalreLio.Core.Services;
 
 using TalreLio.CodeObjectModel.Reflection;
@@ -138,7 +135,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 						}
 					}
 				}
-				else if (language.Equals (ProjectLanguage.VisualBasicNet))
+				else if (language.Equals (ProjectLanguage.VisualBasic))
 				{
 					region.StartColumn = 1;
 				}

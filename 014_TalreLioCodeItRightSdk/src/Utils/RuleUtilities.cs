@@ -6,11 +6,9 @@ using System.Xml;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Sdk.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.CodeIssueProviders;
 using TalreLio.Core.Services;
 
 using TalreLio.CodeItRight.Sdk.Commands;
-using TalreLio.CodeItRight.Sdk.Xml;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.T4;
 
@@ -750,32 +748,31 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			// When the new modifier includes any restricted access flag, every existing access
 			// flag is cleared before the new one is ORed in. A public modifier, for example, is
 			// simply added to whatever is already set.
-			if (((accessibilityModifier & MemberInfoModifiers.AccessPrivate) == MemberInfoModifiers.AccessPrivate) ||
-				((accessibilityModifier & MemberInfoModifiers.AccessProtected) == MemberInfoModifiers.AccessProtected) ||
-				((accessibilityModifier & MemberInfoModifiers.AccessProtectedAndInternal) == MemberInfoModifiers.AccessProtectedAndInternal) ||
-				((accessibilityModifier & MemberInfoModifiers.AccessProtectedOrInternal) == MemberInfoModifiers.AccessProtectedOrInternal) ||
-				((accessibilityModifier & MemberInfoModifiers.AccessInternal) == MemberInfoModifiers.AccessInternal))
+			if (((accessibilityModifier & MemberInfoModifiers.Private) == MemberInfoModifiers.Private) ||
+				((accessibilityModifier & MemberInfoModifiers.Protected) == MemberInfoModifiers.Protected) ||
+				((accessibilityModifier & MemberInfoModifiers.ProtectedAndInternal) == MemberInfoModifiers.ProtectedAndInternal) ||
+				((accessibilityModifier & MemberInfoModifiers.ProtectedInternal) == MemberInfoModifiers.ProtectedInternal) ||
+				((accessibilityModifier & MemberInfoModifiers.Internal) == MemberInfoModifiers.Internal))
 			{
 				// Each flag is tested before the XOR, so the XOR only ever clears a bit that is
 				// set. An unconditional XOR would turn a cleared bit on.
-				if ((modifiers & MemberInfoModifiers.AccessPrivate) == MemberInfoModifiers.AccessPrivate)
+				if ((modifiers & MemberInfoModifiers.Private) == MemberInfoModifiers.Private)
 				{
-					modifiers ^= MemberInfoModifiers.AccessPrivate;
+					modifiers ^= MemberInfoModifiers.Private;
 				}
-				if ((modifiers & MemberInfoModifiers.AccessProtected) == MemberInfoModifiers.AccessProtected)
+				if ((modifiers & MemberInfoModifiers.Protected) == MemberInfoModifiers.Protected)
 				{
-					modifiers ^= MemberInfoModifiers.AccessProtected;
+					modifiers ^= MemberInfoModifiers.Protected;
 				}
-				if ((modifiers & MemberInfoModifiers.AccessProtectedAndInternal) == MemberInfoModifiers.AccessProtectedAndInternal)
+				if ((modifiers & MemberInfoModifiers.ProtectedAndInternal) == MemberInfoModifiers.ProtectedAndInternal)
 				{
-					modifiers ^= MemberInfoModifiers.AccessProtectedAndInternal;
+					modifiers ^= MemberInfoModifiers.ProtectedAndInternal;
 				}
-				// There is no separate clear for AccessProtectedOrInternal. If its bits overlap
-				// the protected and internal flags, it is cleared through those; if not, an
-				// existing value of it survives.
-				if ((modifiers & MemberInfoModifiers.AccessInternal) == MemberInfoModifiers.AccessInternal)
+				// There is no separate clear for ProtectedInternal: its bits are the
+				// protected and internal flags, so it is cleared through those.
+				if ((modifiers & MemberInfoModifiers.Internal) == MemberInfoModifiers.Internal)
 				{
-					modifiers ^= MemberInfoModifiers.AccessInternal;
+					modifiers ^= MemberInfoModifiers.Internal;
 				}
 			}
 
@@ -1051,8 +1048,8 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					IStatement statement = statements[i];
 					// Only top-level if and expression statements are scanned. Assignments nested
 					// inside loops, try blocks or inner blocks are not seen.
-					if (statement.StatementType.Equals(StatementType.IfStatement) ||
-						statement.StatementType.Equals(StatementType.ExpressionStatement))
+					if (statement.StatementType.Equals(StatementType.If) ||
+						statement.StatementType.Equals(StatementType.Expression))
 					{
 						ExpressionCollection expressions = statement.Expressions;
 						int expressionCount = expressions.Count;
@@ -2684,7 +2681,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
 			if (expression != null)
 			{
-				if (expression.ExpressionType == ExpressionType.CreationExpression)
+				if (expression.ExpressionType == ExpressionType.Creation)
 				{
 					// This assumes the expression has a unit with a project attached. There is no
 					// null check along that chain.
@@ -3144,8 +3141,8 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						// The current expression is used when it is itself an invocation.
 						// Otherwise the first invocation found inside it is used, so only one
 						// invocation per expression is checked.
-						IExpression candidate = currentExpression.ExpressionType == ExpressionType.InvocationExpression ?
-							currentExpression : currentExpression.FindByType(ExpressionType.InvocationExpression);
+						IExpression candidate = currentExpression.ExpressionType == ExpressionType.Invocation ?
+							currentExpression : currentExpression.FindByType(ExpressionType.Invocation);
 
 						if (candidate != null)
 						{
@@ -3358,7 +3355,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			// This matches assignments whose left side has the form base.field, or Me.field or
 			// MyBase.field in VB.NET. The left side may also be wrapped in a typed expression. A
 			// bare field name without a base access does not match.
-			if (expr.ExpressionType.Equals(ExpressionType.AssignmentExpression) && expr.InnerExpressions != null &&
+			if (expr.ExpressionType.Equals(ExpressionType.Assignment) && expr.InnerExpressions != null &&
 				expr.InnerExpressions.Count > 0)
 			{
 				expr = expr.InnerExpressions[0];
@@ -3375,15 +3372,15 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 				{
 					expr = expr.InnerExpressions[0];
-					if (expr.ExpressionType.Equals(ExpressionType.BaseAccessExpression) &&
+					if (expr.ExpressionType.Equals(ExpressionType.BaseAccess) &&
 						expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 					{
 						expr = expr.InnerExpressions[0];
 						// VB.NET can nest one more base access level, so it is unwrapped once more
 						// before the identifier is read.
-						if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.VBNet))
+						if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 						{
-							if (expr.ExpressionType.Equals(ExpressionType.BaseAccessExpression) &&
+							if (expr.ExpressionType.Equals(ExpressionType.BaseAccess) &&
 							expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 							{
 								expr = expr.InnerExpressions[0];
@@ -3391,7 +3388,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						}
 
 						if (expr.ExpressionType.Equals(ExpressionType.IdentifierExpression) ||
-							expr.ExpressionType.Equals(ExpressionType.IndexerExpression))
+							expr.ExpressionType.Equals(ExpressionType.ElementAccess))
 						{
 							if (expr.Identifiers != null && expr.Identifiers.Count > 0)
 							{
@@ -3470,7 +3467,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			// expression statement inside the block is returned. In every other case the unwrapped
 			// statement is returned unchanged.
 			IStatement firstStatement = statements[0];
-			if (firstStatement.StatementType.Equals(StatementType.BlockStatement) &&
+			if (firstStatement.StatementType.Equals(StatementType.Block) &&
 				((IBlockContent)firstStatement).Statements != null
 				&& ((IBlockContent)firstStatement).Statements.Count > 0)
 			{
@@ -3478,7 +3475,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				{
 					statements = ((IBlockContent)firstStatement).Statements;
 					firstStatement = statements[0];
-					if (firstStatement.StatementType.Equals(StatementType.TryStatement) &&
+					if (firstStatement.StatementType.Equals(StatementType.Try) &&
 						((IBlockContent)firstStatement).Statements != null
 						&& ((IBlockContent)firstStatement).Statements.Count > 0)
 					{
@@ -3489,7 +3486,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				{
 					statements = ((IBlockContent)firstStatement).Statements;
 					firstStatement = statements[0];
-					if (firstStatement.StatementType.Equals(StatementType.ExpressionStatement))
+					if (firstStatement.StatementType.Equals(StatementType.Expression))
 					{
 						return firstStatement;
 					}
@@ -3501,7 +3498,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		private static IStatement GetSecondValidStatement(StatementCollection statements)
 		{
 			IStatement firstStatement = statements[0];
-			if (firstStatement.StatementType.Equals(StatementType.BlockStatement) &&
+			if (firstStatement.StatementType.Equals(StatementType.Block) &&
 				((IBlockContent)firstStatement).Statements != null
 				&& ((IBlockContent)firstStatement).Statements.Count > 0)
 			{
@@ -3513,7 +3510,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				statements = ((IBlockContent)statements[statements.Count - 1]).Statements;
 				if (statements != null && statements.Count > 0)
 				{
-					if (statements[0].StatementType.Equals(StatementType.ExpressionStatement))
+					if (statements[0].StatementType.Equals(StatementType.Expression))
 					{
 						return statements[0];
 					}

@@ -2,18 +2,11 @@ using System;
 using System.Collections;
 using System.ComponentModel.Design;
 
-using TalreLio.CodeItRight.Core.CodeEditor;
-using TalreLio.CodeItRight.Core.Options;
-using TalreLio.CodeItRight.Core.Reflection;
-using TalreLio.CodeItRight.Core.Reflection.Save;
-using TalreLio.CodeItRight.Core.RuleResources;
-using TalreLio.CodeItRight.Core.VisualStudio;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using CoreReflection = TalreLio.CodeItRight.Sdk.Core.Reflection;
 using CoreUtils = TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.CodeItRight.Extensibility;
 
 namespace TalreLio.CodeItRight.Sdk.Utils
 {
@@ -53,7 +46,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			}
 			else
 			{
-				if (projectLanguage.Equals(ProjectInfoLanguage.VB))
+				if (projectLanguage.Equals(ProjectInfoLanguage.VBNet))
 				{
 					return FindFinalizeMethod(typeInfo);
 				}
@@ -1386,7 +1379,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 									// For C# it is the first child of the extra CompoundName
 									// level.
 									exp = exp.InnerExpressions[0];
-									if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression))
+									if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 									{
 										if (exp.InnerExpressions != null)
 										{
@@ -1400,7 +1393,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 														if (exp.InnerExpressions.Count > 0)
 														{
 															exp = exp.InnerExpressions[0];
-															if (exp.ExpressionType.Equals(ExpressionType.MethodInvoke))
+															if (exp.ExpressionType.Equals(ExpressionType.Invocation))
 															{
 																// A null methodName accepts any invocation of this
 																// shape, whatever the called name.
@@ -1502,7 +1495,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
 						// When the optional inner CompoundName level was not present, this tests
 						// the node reached after the CodeElementStatement step directly.
-						if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression))
+						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 						{
 							if (exp.InnerExpressions != null)
 							{
@@ -1543,7 +1536,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 																					if (exp.InnerExpressions.Count > 0)
 																					{
 																						exp = exp.InnerExpressions[0];
-																						if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.FieldReferenceExpression))
+																						if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 																						{
 																							if (exp.Identifiers != null)
 																							{
@@ -1628,7 +1621,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					if (exp.InnerExpressions.Count > 0)
 					{
 						exp = exp.InnerExpressions[0];
-						if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression))
+						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 						{
 							if (exp.InnerExpressions != null)
 							{
@@ -1727,7 +1720,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 							}
 						}
 
-						if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression))
+						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 						{
 							if (exp.InnerExpressions != null)
 							{
@@ -1744,7 +1737,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 												// Unlike the member-access form, this compares the
 												// receiver's name (simple or field reference)
 												// against methodName, not the called method's name.
-												if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.FieldReferenceExpression))
+												if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 												{
 													if (exp.Identifiers != null)
 													{
@@ -2003,7 +1996,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						// An AddValue call has exactly two parts here: the method reference first
 						// and the argument list second. Any other count is not treated as an
 						// AddValue call.
-						if (exp.ExpressionType.Equals(ExpressionType.MemberReferenceExpression) && exp.InnerExpressions != null && (exp.InnerExpressions.Count == 2))
+						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess) && exp.InnerExpressions != null && (exp.InnerExpressions.Count == 2))
 						{
 							IExpression memberRef_do = exp.InnerExpressions[0];
 							IExpression memberReference2_do = exp.InnerExpressions[1];
@@ -2099,7 +2092,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
 																											// A simple name or a field reference both count, so
 																											// both count and this.count match the field.
-																											if (memberReference2_do.ExpressionType.Equals(ExpressionType.SimpleName) || memberReference2_do.ExpressionType.Equals(ExpressionType.FieldReferenceExpression))
+																											if (memberReference2_do.ExpressionType.Equals(ExpressionType.SimpleName) || memberReference2_do.ExpressionType.Equals(ExpressionType.MemberAccess))
 																											{
 																												if (memberReference2_do.Identifiers != null)
 																												{

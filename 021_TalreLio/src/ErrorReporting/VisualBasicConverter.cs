@@ -195,7 +195,7 @@ namespace ErrorReporting {
 				result.Append(" WriteOnly");
 			}
 
-			if ((modifier & MemberModifiers.NotOverridable) == MemberModifiers.NotOverridable) {
+			if ((modifier & MemberModifiers.Sealed) == MemberModifiers.Sealed) {
 				result.Append(" NotOverridable");
 			}
 
@@ -233,7 +233,7 @@ namespace ErrorReporting {
 					case ClassType.Class:
 						result.Append("Class");
 						break;
-					case ClassType.Structure:
+					case ClassType.Struct:
 						result.Append("Structure");
 						break;
 					case ClassType.Interface:

@@ -103,7 +103,7 @@ namespace ExpressionEvaluation
         { // for arrays and generics methods...
           ExpressionEvaluator.Evaluate(ex.InnerExpressions[1], caseSensitive);
           _parentRtc = ex.InnerExpressions[1].Value as ReturnTypeCollection;
-          IExpression mg = ex.FindByTypeFromParent(ExpressionType.MethodInvocation);
+          IExpression mg = ex.FindByTypeFromParent(ExpressionType.Invocation);
           if (mg != null && _parentRtc != null)
           {
             if (_parentRtc.Count > 0)
@@ -1029,7 +1029,7 @@ namespace ExpressionEvaluation
       // Only Dim locals backed by a query expression are claimed. Query range variables are
       // resolved by name through SimpleNameResolver.
       ILocalVariable l = parentValue as ILocalVariable;
-      if (l != null && l.Statement != null && l.Statement.StatementType == StatementType.Dim)
+      if (l != null && l.Statement != null && l.Statement.StatementType == StatementType.VariableDeclaration)
       {
         IMember m = parent.ParentMember;
         object o = ExpressionLookup.CreateLocalVariable(parent, name, m, caseSensitive);

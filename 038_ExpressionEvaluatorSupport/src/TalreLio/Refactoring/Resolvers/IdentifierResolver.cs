@@ -148,7 +148,7 @@ namespace TalreLio.Refactoring.Resolvers
                     // not in isolation.
                     parent = current.Parent as IExpression;
 
-                    while (parent != null && !parent.ExpressionType.Equals(ExpressionType.MemberInvocation) && !parent.ExpressionType.Equals(ExpressionType.IndexAccess))
+                    while (parent != null && !parent.ExpressionType.Equals(ExpressionType.MemberInvocation) && !parent.ExpressionType.Equals(ExpressionType.ElementAccess))
                     {
                         current = parent;
                         parent = current.Parent as IExpression;
@@ -905,7 +905,7 @@ namespace TalreLio.Refactoring.Resolvers
 
                         // For VB projects the name is also tried under the parser's global
                         // namespace prefix.
-                        if (unit.Project.Language.Equals(ProjectLanguage.VB))
+                        if (unit.Project.Language.Equals(ProjectLanguage.VisualBasic))
                         {
                             fullName = parser.GlobalNamespace + "." + searchName;
                             classBase = parser.ResolveTypeByName(project != null ? project.Name : null, fullName);

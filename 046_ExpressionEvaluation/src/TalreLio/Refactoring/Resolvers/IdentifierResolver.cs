@@ -82,7 +82,7 @@ namespace TalreLio.Refactoring.Resolvers
 				{
 					// Type identifiers that are referenced names or namespaces skip expression
 					// evaluation. They are resolved through the type and alias search instead.
-					if ((identifier.Type & IdentifierType.ReferencedName) == IdentifierType.ReferencedName ||
+					if ((identifier.Type & IdentifierType.Reference) == IdentifierType.Reference ||
 						(identifier.Type & IdentifierType.Namespace) == IdentifierType.Namespace)
 					{
 						return ResolveTypeIdentifier(identifier);
@@ -731,7 +731,7 @@ namespace TalreLio.Refactoring.Resolvers
 
 					// The class search runs only for referenced names, or for names that are not
 					// an existing namespace in the project.
-					if ((identifier.Type & IdentifierType.ReferencedName) == IdentifierType.ReferencedName ||
+					if ((identifier.Type & IdentifierType.Reference) == IdentifierType.Reference ||
 						!parserService.NamespaceExists(typeIdentifier.FullyQualifiedName, project, caseSensitive))
 					{
 						String fullQualifiedTypeName = String.Empty;
@@ -843,7 +843,7 @@ namespace TalreLio.Refactoring.Resolvers
 
 						// Visual Basic has a real Global namespace, so the name is also tried
 						// below it there. Other languages skip this step.
-						if (compilationUnit.Project.Language == ProjectLanguage.VB)  // Important
+						if (compilationUnit.Project.Language == ProjectLanguage.VisualBasic)  // Important
 						{
 							// The Global namespace is a valid namespace in VB.NET but has no special meaning in C#
 
@@ -989,7 +989,7 @@ namespace TalreLio.Refactoring.Resolvers
 				int count = classes.Count;
 				if (count > 0)
 				{
-					identifier.Type = IdentifierType.ReferencedName;
+					identifier.Type = IdentifierType.Reference;
 					identifier.Definition = classes;
 				}
 			}
