@@ -11,7 +11,6 @@ namespace TalreLio.CodeObjectModel.Reflection
   {
     IdentifierType Type { get; set; }
     string Name { get; set; }
-    string NameSpace { get; }
     object Definition { get; set; }
     object Parent { get; set; }
 

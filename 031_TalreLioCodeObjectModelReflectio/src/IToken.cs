@@ -20,10 +20,5 @@ namespace TalreLio.CodeObjectModel.Reflection
         IRegion Region { get; }
 
         bool IsLiteral();
-
-        /// <summary>
-        /// The token as text for messages; useOriginalValue asks for the text as written.
-        /// </summary>
-        string GetStringRepresentation(bool useOriginalValue);
     }
 }
