@@ -218,12 +218,12 @@ namespace TalreLio.CodeItRight.Sdk
             {
                 switch (typeInfo.ClassType)
                 {
-                    case typeCore.ClassInfoType.PrimitiveType:
+                    case typeCore.ClassInfoType.SystemClass:
                         typeCe = parserService.GetSystemClass(typeInfo.FullyQualifiedName, caseSensitive);
                         break;
 
                     case typeCore.ClassInfoType.Class:
-                    case typeCore.ClassInfoType.Structure:
+                    case typeCore.ClassInfoType.Struct:
                     case typeCore.ClassInfoType.Interface:
                     // Annotation types are looked up through the class lookup, the same as
                     // classes, structures and interfaces.

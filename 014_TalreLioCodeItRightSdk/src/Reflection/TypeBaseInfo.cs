@@ -108,7 +108,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
             }
             else if (type is IStruct)
             {
-                _classType = ClassInfoType.Structure;
+                _classType = ClassInfoType.Struct;
             }
             else if (type is IInterface)
             {

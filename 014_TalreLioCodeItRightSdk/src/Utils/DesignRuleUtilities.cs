@@ -62,7 +62,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					}
 
 					string uniqueName = SuggestCorrectedCirSnippetHelperProxy.GetUniqueName(name, field);
-                    MemberInfoModifiers modifiers = field.Modifiers;
+                    MemberInfoModifiers modifiers = (MemberInfoModifiers)field.Modifiers;
                     bool isReadonly = field.IsReadonly;
 					bool shouldCreateBackingField = false;
 					string backingName = field.Name;

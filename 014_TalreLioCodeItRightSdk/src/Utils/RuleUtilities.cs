@@ -2495,7 +2495,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				// Only the first base type is used, and only when it is a class, which skips
 				// interfaces listed as bases.
 				ITypeMembersInfo baseMembers = baseTypes[0] as ITypeMembersInfo;
-				if (baseMembers != null && baseMembers.ClassType == ClassInfoType.ClassInfo)
+				if (baseMembers != null && baseMembers.ClassType == ClassInfoType.Class)
 				{
 					return baseMembers.SearchMember(methodName, false);
 				}

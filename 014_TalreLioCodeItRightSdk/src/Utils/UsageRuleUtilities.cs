@@ -488,7 +488,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					if (baseClass != null)
 					{
 						// Struct base entries are skipped.
-						if (baseClass.ClassType != ClassInfoType.CodeClass2Struct)
+						if (baseClass.ClassType != ClassInfoType.Struct)
 						{
 							IMemberInfo[] members = baseClass.SearchMember("Finalize");
 							if (members != null)
@@ -530,7 +530,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					IClassInfo baseClass = baseTypes[i] as IClassInfo;
 					if (baseClass != null)
 					{
-						if (baseClass.ClassType != ClassInfoType.CodeClass2Struct)
+						if (baseClass.ClassType != ClassInfoType.Struct)
 						{
 							// A destructor is looked up by its C# member name, the tilde plus the
 							// class name, for example "~Widget".
@@ -573,7 +573,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					IClassInfo baseClass = baseTypes[i] as IClassInfo;
 					if (baseClass != null)
 					{
-						if (baseClass.ClassType != ClassInfoType.CodeClass2Struct)
+						if (baseClass.ClassType != ClassInfoType.Struct)
 						{
 							IMemberInfo[] members = baseClass.GetMembers();
 							if (members != null)
@@ -624,7 +624,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			{
 				// Structs are excluded, so this returns null for a struct even if it declares such
 				// a constructor.
-				if (typeMembersInfo.ClassType != ClassInfoType.CodeClass2Struct)
+				if (typeMembersInfo.ClassType != ClassInfoType.Struct)
 				{
 					IMemberInfo[] members = typeMembersInfo.GetMembers();
 					if (members != null)
@@ -1126,7 +1126,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					{
 						// The first base entry that is not an interface is taken as the base
 						// class, and the rest are ignored.
-						if (baseClass.ClassType != ClassInfoType.CodeInterface)
+						if (baseClass.ClassType != ClassInfoType.Interface)
 						{
 							classBase = baseClass;
 							break;

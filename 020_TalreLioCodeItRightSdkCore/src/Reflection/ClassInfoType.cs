@@ -16,6 +16,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
 		Struct,
 		Delegate,
 		SystemClass,
-		Module
+		Module,
+		Annotation
 	}
 }
