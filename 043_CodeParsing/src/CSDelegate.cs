@@ -113,7 +113,7 @@ namespace CodeParsing
             writer.WriteEndElement();
             
             writer.WriteStartElement("typedata");
-            writer.WriteAttributeString("visibility", ClassCore.VisbilityFromMemberModifiers(this.m_Modifiers));
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.m_Modifiers));
             // Delegates are always reported as sealed with auto layout and ansi format; these
             // values are fixed here, not read from the source.
             writer.WriteAttributeString("sealed", "true");

@@ -56,7 +56,7 @@ namespace CodeParsing
 
 			Unit = compilationUnit;
 
-			ModifierFlags = modifiers;
+			Modifiers = modifiers;
 
 			// Set this class type:
 			TypeKind = TalreLio.CodeObjectModel.Reflection.ClassType.Class;
@@ -126,7 +126,7 @@ namespace CodeParsing
             writer.WriteStartElement("typedata");
 
             // Visibiility
-            writer.WriteAttributeString("visibility", ModifierFlags.ToXmlString());
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(Modifiers));
 
 			// Abstract
             if (IsAbstract || IsStatic)
@@ -263,7 +263,7 @@ namespace CodeParsing
 			writer.WriteStartElement("typedata");
 
 			// Visibiility
-            writer.WriteAttributeString("visibility", ModifierFlags.ToXmlString());
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(Modifiers));
 
 			// Abstract
             if (IsAbstract || IsStatic)

@@ -112,7 +112,7 @@ internal sealed class EnumDeclaration2 : EnumDeclaration3
             CurrentDeclaration.ModifiersRegion = Unit.NextToken.Region;
         }
 
-        ModifierFlags |= Unit.ParseModifier(ref modifier, CurrentDeclaration.ModifiersRegion);
+        Modifiers |= Unit.ParseModifier(ref modifier, CurrentDeclaration.ModifiersRegion);
         CurrentDeclaration.Modifiers |= modifier;
 
         // Consumes the enum keyword, so the next token is the type name.

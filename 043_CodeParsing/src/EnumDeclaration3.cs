@@ -107,7 +107,7 @@ namespace CodeParsing
             writer.WriteEndElement();
             
             writer.WriteStartElement("typedata");
-            writer.WriteAttributeString("visibility", ClassCore.VisbilityFromMemberModifiers(this.m_Modifiers));
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.m_Modifiers));
             writer.WriteAttributeString("sealed", "true");
             writer.WriteAttributeString("serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
             writer.WriteAttributeString("layout", "auto");

@@ -398,7 +398,7 @@ namespace CodeParsing {
             writer.WriteAttributeString("subgroup", "event");
             writer.WriteEndElement();
             writer.WriteStartElement("memberdata");
-            writer.WriteAttributeString("visibility", VisibilityFormatter.VisibilityToString(VisibilityStore));
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(VisibilityStore));
             if (IsStatic) {
                 writer.WriteAttributeString("static", "true");
             }
@@ -467,7 +467,7 @@ namespace CodeParsing {
             writer.WriteAttributeString("subgroup", "event");
             writer.WriteEndElement();
             writer.WriteStartElement("memberdata");
-            writer.WriteAttributeString("visibility", VisibilityFormatter.VisibilityToString(VisibilityStore));
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(VisibilityStore));
             if (IsStatic) {
                 writer.WriteAttributeString("static", "true");
             }

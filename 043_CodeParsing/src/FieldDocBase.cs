@@ -67,7 +67,7 @@ namespace CodeParsing
 
 			//======================== <memberdata> ===============================
 			writer.WriteStartElement("memberdata");
-			writer.WriteAttributeString("visibility", ReflectionElementBase.ReflectionMemberModifiers(Modifiers));
+			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(Modifiers));
 			// Enum members are always reported as static and literal, whatever Modifiers holds.
 			writer.WriteAttributeString("static", "true");
 			writer.WriteEndElement();

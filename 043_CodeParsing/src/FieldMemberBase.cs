@@ -190,7 +190,7 @@ namespace CodeParsing
 			{
 				XmlReaderPool.WriteAttribute(writer, "static", "true");
 			}
-			XmlReaderPool.WriteAttribute(writer, "visibility", ClassCore.GetVisibility(modifiers));
+			XmlReaderPool.WriteAttribute(writer, "visibility", ClassCore.GetAccessText(modifiers));
 			SingletonHolder043.WriteEnd(writer);
 			UnitCell.WriteStart(writer, "fielddata");
 			// Always written as "false", even for const fields.
@@ -226,7 +226,7 @@ namespace CodeParsing
 			{
 				XmlReaderPool.WriteAttribute(writer, "static", "true");
 			}
-			XmlReaderPool.WriteAttribute(writer, "visibility", ClassCore.GetVisibility(modifiers));
+			XmlReaderPool.WriteAttribute(writer, "visibility", ClassCore.GetAccessText(modifiers));
 			SingletonHolder043.WriteEnd(writer);
 			UnitCell.WriteStart(writer, "fielddata");
 			XmlReaderPool.WriteAttribute(writer, "literal", "false");

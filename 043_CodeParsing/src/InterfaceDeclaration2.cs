@@ -127,7 +127,7 @@ internal class InterfaceDeclaration2 : ClassModelBase, IInterface, IClassInterfa
 
         writer.WriteStartElement("typedata");
 
-        writer.WriteAttributeString("visibility", ClassCore.GetTextForVisibility(this.ModifierFlags));
+        writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.ModifierFlags));
 
         // Interfaces are always written as abstract, non-serializable, auto layout and ANSI
         // format, whatever the parsed modifiers say.
@@ -210,7 +210,7 @@ internal class InterfaceDeclaration2 : ClassModelBase, IInterface, IClassInterfa
 
         writer.WriteStartElement("typedata");
 
-        writer.WriteAttributeString("visibility", ClassCore.GetTextForVisibility(this.ModifierFlags));
+        writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.ModifierFlags));
 
         writer.WriteAttributeString("abstract", "true");
 

@@ -197,7 +197,7 @@ namespace CodeParsing
 			
 			writer.WriteStartElement("memberdata");
 			
-			writer.WriteAttributeString("visibility", ReflectionElementBase.GetReflectionInfo(this.Modifier));
+			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.Modifier));
 			
 			if(this.IsStatic)
 			{
@@ -364,7 +364,7 @@ namespace CodeParsing
 			
 			writer.WriteStartElement("memberdata");
 			
-			writer.WriteAttributeString("visibility", ReflectionElementBase.GetReflectionInfo(this.Modifier));
+			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.Modifier));
 			
 			if(this.IsStatic)
 			{

@@ -11,7 +11,7 @@ using TalreLio.Core.Utils;
 
 namespace CodeParsing
 {
-    internal abstract class ReflectionMemberBase : ReflectionElementBase, IMember, IDecoration, IComparable, IClassContent, IReturnTypeContent, IDeclarationIdentifier, IScope
+    internal abstract class ReflectionMemberBase : ClassCore, IMember, IDecoration, IComparable, IClassContent, IReturnTypeContent, IDeclarationIdentifier, IScope
     {
         #region private members
         protected IRegion DeclarationRegionStore;

@@ -35,7 +35,7 @@ ITypeParameters{
   CurrentDeclaration.ModifiersRegion=modifiersRegion;
   ParentType=parentType;
   Unit=compilationUnit;
-  ModifierFlags=modifiers;
+  Modifiers=modifiers;
   // The kind is fixed to Structure here, and both writers always report the subgroup as
   // "structure".
   TypeKind=ClassType.Structure;
@@ -110,8 +110,8 @@ get_Name(),
 writer,"typedata"
   );  
   XmlReaderPool.WriteAttribute(writer,"visibility",
-ClassCore.GetVisibility(
-ModifierFlags
+ClassCore.GetAccessText(
+Modifiers
   ));
   // These typedata values are written as constants for every structure and are not read from the
   // declaration.
@@ -234,8 +234,8 @@ get_Name(),
 writer,"typedata"
   );  
   XmlReaderPool.WriteAttribute(writer,"visibility",
-ClassCore.GetVisibility(
-ModifierFlags
+ClassCore.GetAccessText(
+Modifiers
   ));
   XmlReaderPool.WriteAttribute(writer,"sealed","true");
   XmlReaderPool.WriteAttribute(writer,"serializable",

@@ -28,7 +28,7 @@ namespace CodeParsing
 			
 			ParentType = parentType;
 			Unit = compilationUnit;
-			ModifierFlags = modifiers;
+			Modifiers = modifiers;
 			TypeKind = ClassType.Module;
 			
 			// An empty attribute collection is not stored, leaving AttributeSections at its
@@ -74,10 +74,10 @@ namespace CodeParsing
 			SingletonHolder043.Invoke(writer);
 
 			UnitCell.Invoke(writer, "typedata");
-			XmlReaderPool.Invoke(writer, "visibility", ClassCore.GetVisibility(ModifierFlags));
+			XmlReaderPool.Invoke(writer, "visibility", ClassCore.GetAccessText(Modifiers));
 			XmlReaderPool.Invoke(writer, "serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
 			// Abstract and sealed are always written as true for this type kind, regardless of
-			// ModifierFlags.
+			// Modifiers.
 			XmlReaderPool.Invoke(writer, "abstract", "true");
 			XmlReaderPool.Invoke(writer, "sealed", "true");
 			XmlReaderPool.Invoke(writer, "layout", "auto");
@@ -110,7 +110,7 @@ namespace CodeParsing
 			SingletonHolder043.Invoke(writer);
 			
 			UnitCell.Invoke(writer, "typedata");
-			XmlReaderPool.Invoke(writer, "visibility", ClassCore.GetVisibility(ModifierFlags));
+			XmlReaderPool.Invoke(writer, "visibility", ClassCore.GetAccessText(Modifiers));
 			XmlReaderPool.Invoke(writer, "serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
 			XmlReaderPool.Invoke(writer, "abstract", "true");
 			XmlReaderPool.Invoke(writer, "sealed", "true");

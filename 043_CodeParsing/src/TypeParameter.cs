@@ -28,7 +28,7 @@ namespace CodeParsing
 		{
 			if (writer != null)
 			{
-				global::StringWriter.Invoke((BinaryWriter)writer, qualifiedName);
+				((BinaryWriter)writer).Write(qualifiedName);
 			}
 		}
 	}

@@ -13,7 +13,7 @@ namespace CodeParsing
 
     public TypeParameterDeclaration() : base()
     {
-      ModifierFlags = MemberModifiers.Public;
+      Modifiers = MemberModifiers.Public;
     }
 
     #endregion

@@ -175,7 +175,7 @@ namespace CodeParsing
 		{
 			if (writer != null)
 			{
-				global::StringWriter.Invoke((BinaryWriter)writer, FullNameText);
+				((BinaryWriter)writer).Write(FullNameText);
 				SingletonHolder075.Invoke((BinaryWriter)writer, (int)PointerLevel);
 				if (ArrayDimensions == null)
 				{
