@@ -645,7 +645,7 @@ namespace TalreLio.Core.Services
                         parserService.RemoveProjectFileFromParseInformation(item);
 
                         outputViewService.AddRow(string.Format(CultureInfo.CurrentCulture, "  Restoring project file '{0}' ...\n", item.FullName));
-                        FileUtilityService.WriteFileContentToProject(temporaryFileName, item);
+                        FileUtilityService.SaveFileContentToProject(temporaryFileName, item);
 
                         if (fileName == activeDocumentFileName)
                         {
@@ -722,7 +722,7 @@ namespace TalreLio.Core.Services
 
                             if (newProjectFile != null)
                             {
-                                FileUtilityService.WriteFileContentToProject(temporaryFileName, newProjectFile);
+                                FileUtilityService.SaveFileContentToProject(temporaryFileName, newProjectFile);
                             }
                             else
                             {

@@ -836,7 +836,7 @@ namespace TalreLio.Core.Services
                 // file.
                 if (solutionFileName.Length > 0)
                 {
-                    if (FileUtilityService.IsNotNullOrEmpty(solutionFileName))
+                    if (FileUtilityService.IsExistingFile(solutionFileName))
                     {
                         _openSolutionFileName = solutionFileName;
                     }
@@ -916,14 +916,14 @@ namespace TalreLio.Core.Services
                 CloseSolution();
             }
 
-            if (!FileUtilityService.IsNotNullOrEmpty(fileName))
+            if (!FileUtilityService.IsExistingFile(fileName))
             {
                 throw new FileNotFoundException(SWB_EXCEPTION_MESSAGE, fileName);
             }
 
             if (fileName.Length > 0)
             {
-                if (FileUtilityService.IsNotNullOrEmpty(fileName))
+                if (FileUtilityService.IsExistingFile(fileName))
                 {
                     _openSolutionFileName = fileName;
                 }
@@ -1955,7 +1955,7 @@ namespace TalreLio.Core.Services
         /// </summary>
         private void OpenSln(string fileName, string projectConfiguration, string msBuildFolder, bool consoleDetailed)
         {
-            if (!FileUtilityService.IsNotNullOrEmpty(fileName))
+            if (!FileUtilityService.IsExistingFile(fileName))
             {
                 return;
             }

@@ -6,7 +6,7 @@ namespace TalreLio.CodeItRight.Cmd
     /// The protected constructor lets serialization rebuild the exception across boundaries.
     /// </summary>
     [Serializable()]
-    internal class CommandLineArgumentException: ArgumentException
+    public class CommandLineArgumentException: ArgumentException
     {
         public CommandLineArgumentException() { }
         public CommandLineArgumentException(string message): base(message) { }

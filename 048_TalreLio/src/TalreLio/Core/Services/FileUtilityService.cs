@@ -21,7 +21,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Utils;
 
 namespace TalreLio.Core.Services {
-    public sealed class FileUtilityService : AbstractService {
+    public sealed partial class FileUtilityService : AbstractService {
         private static readonly char[] pathSeparatorChars = {Path.DirectorySeparatorChar, Path.VolumeSeparatorChar};
         /// <summary>
         /// Accepts only drive-rooted paths ("C:\...") or UNC paths ("\\..."). Rooted paths without

@@ -61,11 +61,11 @@ namespace TalreLio.Core.Threading
             bool isStopAcknowleged = false;
             if (_baseThread != null)
             {
-                bool isStopSignalSucceeded = _baseThread.SignalStopRequest();
+                bool isStopSignalSucceeded = _baseThread.SignalStopRequest.Set();
                 if (isStopSignalSucceeded)
                 {
                     // wait until thread acknowleges shutdown
-                    if (_baseThread.SignalStopAcknowledge((uint)timeoutMs, false) == true)
+                    if (_baseThread.SignalStopAcknowledge.WaitOne(timeoutMs, false) == true)
                     {
                         isStopAcknowleged = true;
                     }
