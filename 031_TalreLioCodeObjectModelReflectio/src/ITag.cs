@@ -3,11 +3,11 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// <summary>
     /// A tag of a markup file (ASP.NET, HTML or XAML).
     /// </summary>
-    public interface ITag : IScope, IDeclarationIdentifier
+    public interface ITag
     {
         string Name { get; }
 
-        string FullyQualifiedName { get; }
+        IRegion Region { get; }
 
         /// <summary>
         /// The kind code (see <see cref="TagType"/>).
@@ -15,6 +15,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         int Type { get; }
 
         TagAttributeCollection Attributes { get; }
+
+        /// <summary>
+        /// The code blocks (&lt;% %&gt;) inside the tag.
+        /// </summary>
+        TagCollection CodeBlocks { get; }
 
         IProjectFile ProjectFile { get; }
 

@@ -8,14 +8,14 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// <summary>
         /// Imported namespaces, keyed by name.
         /// </summary>
-        UsingMemberListDictionary Usings { get; }
+        UsingMemberCollection Usings { get; }
 
         /// <summary>
         /// Aliases, keyed by alias name.
         /// </summary>
         UsingMemberListDictionary Aliases { get; }
 
-        IRegion AttributeRegion { get; set; }
+        ICompilationUnit Unit { get; }
 
         IUsing EmptyClone();
 
@@ -24,6 +24,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         IUsingMember SearchAlias(string name, bool isCaseSensitive);
 
         ClassBaseCollection GetTypesFromImports();
+
+        /// <summary>
+        /// Extension methods of that name in the imported namespaces.
+        /// </summary>
+        MethodCollection SearchExtensionMethod(string methodName, bool isCaseSensitive);
 
         void PartialCleanup();
     }
