@@ -30,7 +30,7 @@ namespace Metadata
             assemblyName.Name = simpleName;
             assemblyName.Version = version;
             assemblyName.CultureInfo = culture;
-            assemblyName.SetPublicKeyToken(publicKeyToken);
+            assemblyName.SetPublicKeyToken(publicKeyToken ?? new byte[0]);
             return assemblyName.FullName;
         }
 

@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 using System.Globalization;
 
 namespace Metadata {
-	internal sealed class AssemblyResources : IArchiveNode { private const int PublicKeyTokenLength = 8;private static byte[] knownPublicKey;private static byte[] knownPublicKeyToken;
+	internal sealed class AssemblyResources : IArchiveNode { private const int PublicKeyTokenLength = 8;private static byte[] knownPublicKey = { 0, 0, 0, 0, 0, 0, 0, 0, 4, 0, 0, 0, 0, 0, 0, 0 };private static byte[] knownPublicKeyToken = { 0xb7, 0x7a, 0x5c, 0x56, 0x19, 0x34, 0xe0, 0x89 };
  private BufferedByteStream buffer;
  private MetadataReader reader;
  private string filePath;

@@ -124,7 +124,7 @@ namespace Metadata
 				return 2;
 			}
 			FileHeader2 fileHeader = this.peHeaders.Header;
-			SingletonHolder14.Invoke(this.buffer, (long)((ulong)(fileHeader.Start + fileHeader.Count)));
+			SingletonHolder14.Invoke(this.buffer, (long)((ulong)(fileHeader.End + fileHeader.Count)));
 			int num = fileHeader.Revision;
 			this.sections = new NamedHeader[num];
 			for (int i = 0; i < num; i++)

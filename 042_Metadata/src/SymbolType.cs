@@ -12,7 +12,7 @@ namespace Metadata {
         private bool isPointer;
         private bool isByRef;
         private TypeFlags flags;
-        internal static char[] DescriptorChars;
+        internal static char[] DescriptorChars = { '[', ']', '&', '+', ',', '*' };
         private ArrayShapeFactory arrayShape = new ArrayShapeFactory ();
         internal SymbolType(ITypeInfo wrapped, string suffixText)
         {
