@@ -17,6 +17,7 @@ namespace TalreLio.Spelling.Parsers
         InSourceSymbol = 32,
         EmailAddress = 64,
         Url = 128,
-        DoNotBreak = 256
+        DoNotBreak = 256,
+        HasApostrophe = 512
     }
 }

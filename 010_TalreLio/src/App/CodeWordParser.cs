@@ -117,7 +117,7 @@ namespace App
                                 for (int index = 0; index < comments.Count; index++)
                                 {
                                     IComment comment = comments[index];
-                                    ParseText(unit, null, text, ((IScope) comment).Region, null, words, minimumWordLength, ParsedWordFlags.Comment, unit.Language);
+                                    ParseText(unit, null, text, ((IScope) comment).Region, null, words, minimumWordLength, ParsedWordFlags.InComment, unit.Language);
                                 }
                             }
 
@@ -127,7 +127,7 @@ namespace App
                                 for (int index = 0; index < comments.Count; index++)
                                 {
                                     IComment comment = comments[index];
-                                    ParseText(unit, null, text, ((IScope) comment).Region, null, words, minimumWordLength, ParsedWordFlags.XmlComment, unit.Language);
+                                    ParseText(unit, null, text, ((IScope) comment).Region, null, words, minimumWordLength, ParsedWordFlags.InXmlComment, unit.Language);
                                 }
                             }
                         }
@@ -250,7 +250,7 @@ namespace App
                 {
                     for (int x = 0; x < comments.Count; x++)
                     {
-                        ParseText(unit, null, text, ((IScope) comments[x]).Region, region, words, minimumWordLength, ParsedWordFlags.Comment, unit.Language);
+                        ParseText(unit, null, text, ((IScope) comments[x]).Region, region, words, minimumWordLength, ParsedWordFlags.InComment, unit.Language);
                     }
                 }
             }
@@ -261,7 +261,7 @@ namespace App
                 {
                     for (int x = 0; x < comments.Count; x++)
                     {
-                        ParseText(unit, null, text, ((IScope) comments[x]).Region, region, words, minimumWordLength, ParsedWordFlags.XmlComment, unit.Language);
+                        ParseText(unit, null, text, ((IScope) comments[x]).Region, region, words, minimumWordLength, ParsedWordFlags.InXmlComment, unit.Language);
                     }
                 }
             }
@@ -396,7 +396,7 @@ namespace App
             // can apply the literal-specific filters.
             if (literal.Type == LiteralType.String)
             {
-                ParseText(unit, literal, text, ((IScope) literal).Region, region, words, minimumWordLength, ParsedWordFlags.StringLiteral, unit.Language);
+                ParseText(unit, literal, text, ((IScope) literal).Region, region, words, minimumWordLength, ParsedWordFlags.InStringLiteral, unit.Language);
             }
         }
 
@@ -597,7 +597,7 @@ namespace App
                         string lineText = textLines[y];
                         uint column;
                         uint lineNumber;
-                        if (flags == ParsedWordFlags.XmlComment)
+                        if (flags == ParsedWordFlags.InXmlComment)
                         {
                             // blank out the cref attribute values so that they are not checked
                             System.Text.RegularExpressions.Regex crefRegex = new System.Text.RegularExpressions.Regex("\\s*cref\\s*=\\s*\\x22(?<crefAttribute>[^\\x22|$]+)+(\\x22|$)");
@@ -703,7 +703,7 @@ namespace App
                     {
                         if (textLines.Count == 1)
                         {
-                            words.AddWord(new Word((uint) (region.StartLine - 1), (uint) (region.StartColumn - 1), name, textLines[0], ParsedWordFlags.Identifier));
+                            words.AddWord(new Word((uint) (region.StartLine - 1), (uint) (region.StartColumn - 1), name, textLines[0], ParsedWordFlags.InSourceSymbol));
                         }
                     }
                 }

@@ -35,7 +35,7 @@ namespace TalreLio.Spelling
             _projectSpeller.AddChanged(OnItemsChanged);
 
             _solutionService = (SolutionPropertyService)ServiceManager.Services.GetService(typeof (SolutionPropertyService));
-            _solutionService.AddChanged(OnItemsChanged);
+            _solutionService.SettingsChanged += OnItemsChanged;
 
             // The engine calls back into IsWordIgnored, so the same two dictionaries also filter
             // what the engine itself reports.
@@ -266,6 +266,15 @@ namespace TalreLio.Spelling
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// True for the name of an HTML character entity, such as "nbsp" of "&amp;nbsp;".
+        /// </summary>
+        private static bool IsHtmlEntityName(string word)
+        {
+            string entity = "&" + word + ";";
+            return System.Net.WebUtility.HtmlDecode(entity) != entity;
         }
 
         private void OnItemsChanged()

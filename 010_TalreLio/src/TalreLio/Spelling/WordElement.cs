@@ -9,6 +9,17 @@ namespace TalreLio.Spelling
     private SourceLine sourceLine;
     private ParsedWordFlags flags;
 
+    /// <summary>
+    /// The element ends where the word's text ends on its line.
+    /// </summary>
+    public WordElement(SourcePosition start, string word, SourceLine sourceLine, ParsedWordFlags flags)
+      : base(start, new SourcePosition(start.Line, start.Column + (uint) word.Length, start.SourceFile))
+    {
+      this.word = word;
+      this.sourceLine = sourceLine;
+      this.flags = flags;
+    }
+
     public string Word
     {
       get
