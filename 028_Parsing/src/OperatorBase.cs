@@ -512,7 +512,7 @@ namespace Parsing
 
             // Under the hash naming method the name is always derived from ReflectionName's hash
             // code, without using the table.
-            if (method == HelpFileNamingMethod.Fullname)
+            if (method == HelpFileNamingMethod.MemberName)
             {
                 // get file name
                 String fileName = this.BuildReflectionId();
@@ -542,7 +542,7 @@ namespace Parsing
                                                                            Constants.Property.HashedMethodNameDefaultLength))
                         {
                             // switch to hashed method because the name is too long
-                            method = HelpFileNamingMethod.Hash;
+                            method = HelpFileNamingMethod.HashedMemberName;
                         }
                     }
                 }

@@ -876,7 +876,7 @@ namespace CodeParsing
 			writer.WriteEndElement();
 			ReflectionMemberBase.WriteAttributesInfo(writer, this);
 			writer.WriteStartElement("file");
-			if (method == TalreLio.CodeObjectModel.Reflection.HelpFileNamingMethod.UseReflectionNames)
+			if (method == TalreLio.CodeObjectModel.Reflection.HelpFileNamingMethod.MemberName)
 			{
 				// Full paths of 260 characters or more fall back to a numeric file name. This
 				// matches the classic Windows MAX_PATH limit, measured against a temp-folder html
@@ -958,7 +958,7 @@ namespace CodeParsing
 			}
 			writer.WriteEndElement();
 			writer.WriteStartElement("file");
-			if (method == TalreLio.CodeObjectModel.Reflection.HelpFileNamingMethod.UseReflectionNames)
+			if (method == TalreLio.CodeObjectModel.Reflection.HelpFileNamingMethod.MemberName)
 			{
 				if (Path.Combine(Path.GetTempPath(), string.Format("TalreLio.GhostDoc`XX\\html\\{0}.htm", ReflectionUtility.GetReflectionFileName(reflectionName))).Length >= 260)
 				{

@@ -513,7 +513,7 @@ namespace CodeParsing
 			// write <file parameter
 			writer.WriteStartElement("file");
 			
-			if(method == HelpFileNamingMethod.UseDisambiguatedReflectionInfo)
+			if(method == HelpFileNamingMethod.MemberName)
 			{
 				string fileName = GetInternalReflectionName();
 	
@@ -535,7 +535,7 @@ namespace CodeParsing
 						// variant for this member.
 						if(fileName.Length > property.GetProperty("UseHashedMethodNameIfExceeds", Constants.Property.HashedMethodNameDefaultLength))
 						{
-							method = HelpFileNamingMethod.UseDisambiguatedReflectionInfoWithHashCode;
+							method = HelpFileNamingMethod.HashedMemberName;
 						}
 					}
 				}

@@ -430,11 +430,11 @@ namespace CodeParsing
         {
             // Compatible naming uses the internal reflection name, and any other method uses
             // ReflectionName.
-            string name = (method == HelpFileNamingMethod.Compatible) ? GetInternalReflectionName() : ReflectionName;
+            string name = (method == HelpFileNamingMethod.MemberName) ? GetInternalReflectionName() : ReflectionName;
 
             // Only methods under Compatible naming get a unique suffix, because overloads share
             // one name. Other members pass the name through unchanged.
-            if (this is TalreLio.CodeObjectModel.Reflection.IMethod && method == HelpFileNamingMethod.Compatible)
+            if (this is TalreLio.CodeObjectModel.Reflection.IMethod && method == HelpFileNamingMethod.MemberName)
             {
                 if (fileNameHashtable != null)
                 {
@@ -450,7 +450,7 @@ namespace CodeParsing
                         // If the suffixed name grows past the configured length, this member
                         // switches to hashed file naming. The name is still recorded below.
                         if (name.Length > propertyService.GetProperty("UseHashedMethodNameIfExceeds", TalreLio.Core.Constants.Property.HashedMethodNameDefaultLength))
-                            method = HelpFileNamingMethod.Hashtable;
+                            method = HelpFileNamingMethod.HashedMemberName;
                     }
                 }
 
@@ -508,7 +508,7 @@ namespace CodeParsing
 
             // file reference
             writer.WriteStartElement("file");
-            if (method == HelpFileNamingMethod.Compatible)
+            if (method == HelpFileNamingMethod.MemberName)
             {
                 // Windows paths are limited to 260 characters.
                 if (Path.Combine(Application.StartupPath, String.Format(@"TalreLio.GhostDoc`XX\html\{0}.htm", ReflectionUtility.GetReflectionFileName(name))).Length >= 260)

@@ -353,7 +353,7 @@ namespace CodeParsing
             // Readable file names are used only when the resulting html path stays under 260
             // characters; longer paths, and every other naming method, use a name made from the
             // hashed reflection name.
-            if (method == HelpFileNamingMethod.FileName)
+            if (method == HelpFileNamingMethod.MemberName)
             {
                 if (SingletonHolder088.Invoke(SingletonHolder061.Invoke(SingletonHolder077.Invoke(),
                     string.Format("TalreLio.GhostDoc`XX\\html\\{0}.htm", TalreLio.Core.Utils.ReflectionUtility.GetReflectionFileName(ReflectionName)))) >= 260)

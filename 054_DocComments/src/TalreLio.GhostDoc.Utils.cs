@@ -197,7 +197,7 @@ namespace DocComments
                                     (IPropertyService) ServiceManager.Services.GetService(typeof (IPropertyService));
 
                                 if (fname.Length > propService.GetProperty("UseHashedMethodNameIfExceeds", Property.HashedMethodNameDefaultLength))
-                                    naming = HelpFileNamingMethod.Hashed;
+                                    naming = HelpFileNamingMethod.HashedMemberName;
                             }
                         }
 

@@ -80,7 +80,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             // Fully qualified names are switched on only while member text is generated, so the
             // generated signatures spell out types in full; the finally block below switches them
             // off again even if a conversion throws.
-            ambience.Conversions |= Conversions.ChangeToFullyQualifiedName;
+            ambience.Conversions |= Conversions.UseFullyQualifiedNames;
 
             // Implement events
             EventCollection interfaceEvents = _interfaceType.Events;
@@ -187,7 +187,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             // XOR clears the flag only because the try block always sets it first; if the ambience
             // already had ChangeToFullyQualifiedName set before this command ran, the flag ends up
             // cleared rather than left as it was.
-            ambience.Conversions ^= Conversions.ChangeToFullyQualifiedName;
+            ambience.Conversions ^= Conversions.UseFullyQualifiedNames;
          }
 
          // If there is something to implement create a region with implementation of the interface

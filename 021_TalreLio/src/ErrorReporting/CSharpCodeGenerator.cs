@@ -1411,7 +1411,7 @@ namespace ErrorReporting
             text.Append(Environment.NewLine);
             // The interface-content flag is set while the members are converted, so they are
             // written as bodiless interface members. It is toggled back afterwards.
-            Conversions |= Conversions.InterfaceContent;
+            Conversions |= Conversions.UseForInterfaceDeclaration;
             if (null != members)
             {
                 int memberCount = members.Count;
@@ -1457,7 +1457,7 @@ namespace ErrorReporting
                     }
                 }
             }
-            Conversions ^= Conversions.InterfaceContent;
+            Conversions ^= Conversions.UseForInterfaceDeclaration;
             text.Append("}");
             text.Append(Environment.NewLine);
 
@@ -1536,7 +1536,7 @@ namespace ErrorReporting
                     // interface-content flag for this one call does not leak into later
                     // conversions.
                     Conversions conversions = Conversions;
-                    Conversions |= Conversions.InterfaceContent;
+                    Conversions |= Conversions.UseForInterfaceDeclaration;
                     text.Append(indentText);
                     text.Append(Convert(method));
                     Conversions = conversions;

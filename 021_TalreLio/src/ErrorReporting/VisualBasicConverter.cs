@@ -1135,7 +1135,7 @@ namespace ErrorReporting {
 			result.Append(Environment.NewLine);
 
 			//Members
-			this.Conversions |= Conversions.ToInterface;
+			this.Conversions |= Conversions.UseForInterfaceDeclaration;
 
 			if (members != null) {
 				int count = members.Count;
@@ -1177,7 +1177,7 @@ namespace ErrorReporting {
 				}
 			}
 
-			this.Conversions ^= Conversions.ToInterface;
+			this.Conversions ^= Conversions.UseForInterfaceDeclaration;
 			
 			result.Append("End Interface");
 			result.Append(Environment.NewLine);
@@ -1269,7 +1269,7 @@ namespace ErrorReporting {
 					// The caller's conversion flags are saved and restored, so the interface form
 					// applies only to this one method.
 					Conversions saveCon = this.Conversions;
-					this.Conversions |= Conversions.ToInterface;
+					this.Conversions |= Conversions.UseForInterfaceDeclaration;
 					
 					result.Append(indentText);
 					result.Append(Convert(method));

@@ -1272,7 +1272,7 @@ namespace App.PropertyFiles
 
             // Members of a generated interface are printed by their short names. The flag is set
             // for the whole member loop and then toggled back after it.
-            this.Conversions |= Conversions.ShowNameWithoutQualification;
+            this.Conversions |= Conversions.UseForInterfaceDeclaration;
 
             if (members != null)
             {
@@ -1327,7 +1327,7 @@ namespace App.PropertyFiles
             }
             // XOR flips the bit rather than clearing it. This only restores the earlier state when
             // the flag was not already set on entry.
-            this.Conversions = this.Conversions ^ Conversions.ShowNameWithoutQualification;
+            this.Conversions = this.Conversions ^ Conversions.UseForInterfaceDeclaration;
             builder.Append("}");
             builder.Append(Environment.NewLine);
             if (namespaceDeclaration != null)
@@ -1384,7 +1384,7 @@ namespace App.PropertyFiles
                         // short-name setting applies only to this interface member. The caller's
                         // settings are left untouched.
                         Conversions saveConversion = this.Conversions;
-                        this.Conversions |= Conversions.ShowNameWithoutQualification;
+                        this.Conversions |= Conversions.UseForInterfaceDeclaration;
                         builder.Append(indentText);
                         builder.Append(Convert(method));
                         this.Conversions = saveConversion;

@@ -1483,7 +1483,7 @@ namespace App.PropertyFiles
 			sb.Append(Environment.NewLine);
 
 			// format the method/property convert specific for this object
-			Conversions |= Conversions.CurrentInterface;
+			Conversions |= Conversions.UseForInterfaceDeclaration;
 
 			// convert properties first
 			if (members != null) {
@@ -1535,7 +1535,7 @@ namespace App.PropertyFiles
 			}
 
 			// clear conversion flag
-			Conversions ^= Conversions.CurrentInterface;
+			Conversions ^= Conversions.UseForInterfaceDeclaration;
 
 			sb.Append("End Interface");
 			sb.Append(Environment.NewLine);
@@ -1658,7 +1658,7 @@ namespace App.PropertyFiles
 				// restored afterwards, so a caller's own CurrentInterface flag survives.
 				if (method != null && method.Parent is IInterface) {
 					Conversions oldConversions = Conversions;
-					Conversions |= Conversions.CurrentInterface;
+					Conversions |= Conversions.UseForInterfaceDeclaration;
 
 					sb.Append(indentText);
 					sb.Append(Convert(method));

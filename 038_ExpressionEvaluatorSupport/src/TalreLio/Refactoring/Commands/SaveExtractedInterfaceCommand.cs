@@ -85,7 +85,7 @@ namespace TalreLio.Refactoring.Commands
             // The backup is taken before any file is created or edited. This lets UndoAndPop in
             // either catch block restore every file that holds part of the class, and drop the
             // added interface file.
-            backupService.Backup(projectFiles, this.interfaceFilePath, TalreLio.CodeObjectModel.Reflection.HistoryItemOperation.Add);
+            backupService.Backup(projectFiles, this.interfaceFilePath, TalreLio.CodeObjectModel.Reflection.HistoryItemOperation.ExtractInterface);
             try
             {
                 // create the new file with the generated interface

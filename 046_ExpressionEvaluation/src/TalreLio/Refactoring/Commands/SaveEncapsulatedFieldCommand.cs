@@ -113,7 +113,7 @@ namespace TalreLio.Refactoring.Commands
 			IBackupService backupService = (IBackupService)ServiceManager.Services.GetService(typeof(IBackupService));
 			// The backup is taken before any document is touched, so UndoAndPop in the catch
 			// blocks can restore every listed file.
-			backupService.Backup(projectFileOfExecution, projectFileIdentifierList, HistoryItemOperation.Refactoring);
+			backupService.Backup(projectFileOfExecution, projectFileIdentifierList, HistoryItemOperation.EncapsulateField);
 
 			IAmbienceAddInService ambienceAddInService =
 				(IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
