@@ -513,8 +513,8 @@ namespace DocComments
                 // under the cursor was found.
                 if (currentObjectUnderCursor is IField)
                 {
-                    if ((((IField) currentObjectUnderCursor).Modifiers & TalreLio.CodeObjectModel.Reflection.Modifiers.Constant) ==
-                        TalreLio.CodeObjectModel.Reflection.Modifiers.Constant)
+                    if ((((IField) currentObjectUnderCursor).Modifiers & TalreLio.CodeObjectModel.Reflection.MemberModifiers.Const) ==
+                        TalreLio.CodeObjectModel.Reflection.MemberModifiers.Const)
                         hookObjects = true;
                 }
                 if (!hookObjects)
