@@ -592,7 +592,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 						}
 
 						// Check for if ei is in a initializer
-						IExpression objectInitializer = ei.FindByTypeInAllExpressions(ExpressionType.ExpressionStatement);
+						IExpression objectInitializer = ei.FindByTypeInAllExpressions(ExpressionType.Expression);
 						if (objectInitializer != null && objectInitializer.InnerExpressions != null)
 						{
 							for (int i = 0; i < objectInitializer.InnerExpressions.Count; i++)

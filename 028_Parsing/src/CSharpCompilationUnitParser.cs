@@ -408,7 +408,7 @@ namespace Parsing
 					if (NextToken.Equals(TokenKinds.Plus))
 					{
 						tmp = Step(TokenKinds.Plus);
-						identifiers.SetIdentifierType(IdentifierType.Identifier);
+						identifiers.SetIdentifierType(IdentifierType.Name);
 						IdentifierCollection ns = new IdentifierCollection();
 						IUsingMember usemember = new UsingMember(ret, ResolveNamespaceOrTypeFullName(ns, true), lastAlias);
 						ns.SetIdentifierParent(usemember);

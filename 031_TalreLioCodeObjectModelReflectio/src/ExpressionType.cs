@@ -113,6 +113,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         CollectionInitializer,
         Field,
         Decoration,
-        ExpressionEvaluatorOper
+        ExpressionEvaluatorOper,
+        Binary,
+        AnonymousType,
+        IdentifierList,
+        Body,
+        CompilationUnit
 	}
 }

@@ -10,6 +10,8 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// </summary>
         object Parent { get; }
 
+        ScriptExpressionType ExpressionType { get; }
+
         ScriptExpressionCollection InnerExpressions { get; }
 
         IIdentifier Identifier { get; }

@@ -12,6 +12,11 @@ namespace TalreLio.CodeObjectModel.Reflection
 
         string TagPrefix { get; }
 
+        /// <summary>
+        /// Full name of the control's type.
+        /// </summary>
+        string TypeName { get; }
+
         bool IsUserControl { get; }
 
         /// <summary>

@@ -20,5 +20,10 @@ namespace TalreLio.CodeObjectModel.Reflection
         IRegion Region { get; }
 
         bool IsLiteral();
+
+        /// <summary>
+        /// Copies the end of this token's region to the given region.
+        /// </summary>
+        void UpdateEndOfRegion(IRegion region);
     }
 }

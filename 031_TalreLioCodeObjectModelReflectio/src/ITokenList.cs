@@ -10,6 +10,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// </summary>
         IToken Lookup(int i);
 
+        /// <summary>
+        /// Consumes and returns the next token.
+        /// </summary>
+        IToken GetNext();
+
         void SetStartToken(IToken token);
 
         void Clear();

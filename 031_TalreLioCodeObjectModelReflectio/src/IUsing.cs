@@ -26,6 +26,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         ClassBaseCollection GetTypesFromImports();
 
         /// <summary>
+        /// A member of an imported module (Visual Basic) reachable by its plain name.
+        /// </summary>
+        IMember SearchModuleMember(string memberName, bool isCaseSensitive);
+
+        /// <summary>
         /// Extension methods of that name in the imported namespaces.
         /// </summary>
         MethodCollection SearchExtensionMethod(string methodName, bool isCaseSensitive);

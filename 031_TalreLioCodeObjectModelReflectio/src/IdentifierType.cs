@@ -29,7 +29,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 		MethodInvocation	= 0x20000,
 		Variable	= 0x40000,
 		TypeParameter	= 0x80000,
-		GenericArgument	= 0x100000
+		GenericArgument	= 0x100000,
+		Field	= 0x200000,
+		Value	= 0x400000,
+		Name	= 0x800000
 	} 
 
 	#endregion // IdentifierType enumeration

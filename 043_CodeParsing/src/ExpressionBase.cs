@@ -242,7 +242,7 @@ namespace CodeParsing
 				if( projectFile != null )
 				{
 					string expStr = FileUtilityService.GetProjectFileRegionContent( projectFile, SourceRegion );
-					if( ExpressionKind == ExpressionType.StringLiteral ||
+					if( ExpressionKind == ExpressionType.Literal ||
 					    ExpressionKind == ExpressionType.StringConcatenation ||
 					    ExpressionKind == ExpressionType.Parameter )
 					{

@@ -12,7 +12,7 @@ namespace CodeParsing
         /// </summary>
         internal void ParseQualifiedName()
         {
-            ExpressionKind = ExpressionType.ExpressionStatement;
+            ExpressionKind = ExpressionType.Expression;
             CompilationUnit.Step(Token2.Punctuation2);
             // Kept so the fallback branch can rewind to the token right after Punctuation2 and
             // reparse from there as a block.

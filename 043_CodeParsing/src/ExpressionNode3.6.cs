@@ -47,7 +47,7 @@ namespace CodeParsing
 								// The type test consumes the operand already parsed by the shift
 								// expression, so it must be the last entry in InnerExpressions.
 								IExpression leftExpression = InnerExpressions[InnerExpressions.Count - 1];
-								WrapExpression(leftExpression, ExpressionType.TypeCheck);
+								WrapExpression(leftExpression, ExpressionType.Relational);
 								bool isTypeTest = CompilationUnit.NextToken.Equals(Token2.Keyword3);
 								CompilationUnit.Step();
 								bool parseAsBlock = false;

@@ -74,7 +74,7 @@ namespace CodeParsing
 			var className = string.Empty;
 			// Identifier tokens carry the name in Value, while other tokens fall back to their
 			// source text.
-			if (unit.NextToken.Type == (int) IdentifierType.Identifier)
+			if (unit.NextToken.Type == (int) IdentifierType.Name)
 			{
 				className = (string) unit.NextToken.Value;
 			}
@@ -99,7 +99,7 @@ namespace CodeParsing
 			{
 				qualifiedName = currentType.FullyQualifiedName + "." + className;
 			}
-			declaration.DeclarationIdentifier = new DeclarationIdentifier(className, classRegion, this, IdentifierType.Identifier);
+			declaration.DeclarationIdentifier = new DeclarationIdentifier(className, classRegion, this, IdentifierType.Name);
 
 			unit.Step();
 		}

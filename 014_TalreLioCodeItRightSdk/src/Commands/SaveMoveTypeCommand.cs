@@ -139,7 +139,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             IIdentifier innerIdentifier = null;
             while (innerExpr != null && innerExpr.InnerExpressions.Count == 1 &&
                 (innerExpr.InnerExpressions[0].ExpressionType.Equals(ExpressionType.MemberAccess) ||
-                innerExpr.InnerExpressions[0].ExpressionType.Equals(ExpressionType.FieldAccess)))
+                innerExpr.InnerExpressions[0].ExpressionType.Equals(ExpressionType.MemberAccess)))
             {
                 IExpression innerExpr1 = innerExpr.InnerExpressions[0];
                 innerIdentifier = innerExpr1.Identifiers[0];

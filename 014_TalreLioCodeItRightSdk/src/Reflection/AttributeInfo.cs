@@ -239,7 +239,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 					}
 				}
 			
-				if (innerExpr.ExpressionType.Equals(ExpressionType.SimpleNameReferenceExpression))
+				if (innerExpr.ExpressionType.Equals(ExpressionType.SimpleName))
 				{
 					if (innerExpr.InnerExpressions != null && innerExpr.InnerExpressions.Count > 0)
 					{

@@ -812,7 +812,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.MethodArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
@@ -892,7 +892,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.MethodArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
@@ -939,7 +939,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.MethodArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }

@@ -1776,7 +1776,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		{
 			// Callers use this to decide whether to step into InnerExpressions[0] first. A false
 			// result leaves the expression as it is, so matching starts at the outer node.
-			if (expression.ExpressionType.Equals(ExpressionType.ExpressionStatement))
+			if (expression.ExpressionType.Equals(ExpressionType.Expression))
 				return true;
 
 			// A raw expression type equal to OldExpressionType counts the same as

@@ -61,7 +61,7 @@ namespace ExpressionEvaluatorSupport
 					{
 						// For constructors, climb until the parent is a new-object or initializer
 						// expression, so evaluation covers the whole creation.
-						while (iExpression2 != null && (!iExpression2.ExpressionType.Equals(TalreLio.CodeObjectModel.Reflection.ExpressionType.NewObject) && !iExpression2.ExpressionType.Equals(TalreLio.CodeObjectModel.Reflection.ExpressionType.MemberInitializer) && !iExpression2.ExpressionType.Equals(TalreLio.CodeObjectModel.Reflection.ExpressionType.CollectionInitializer)))
+						while (iExpression2 != null && (!iExpression2.ExpressionType.Equals(TalreLio.CodeObjectModel.Reflection.ExpressionType.Creation) && !iExpression2.ExpressionType.Equals(TalreLio.CodeObjectModel.Reflection.ExpressionType.MemberInitializer) && !iExpression2.ExpressionType.Equals(TalreLio.CodeObjectModel.Reflection.ExpressionType.CollectionInitializer)))
 						{
 							iExpression = iExpression2;
 							iExpression2 = iExpression.Parent as IExpression;

@@ -42,7 +42,7 @@ namespace ExpressionEvaluatorSupport
 							expression.ReturnType = expression.InnerExpressions[0].ReturnType;
 						}
 						break;
-					case ExpressionType.LogicalAnd:
+					case ExpressionType.Binary:
 					case ExpressionType.LogicalOr:
 						int operandCount = expression.InnerExpressions.Count;
 						for (int j = 0; j < operandCount; j++) {

@@ -58,7 +58,7 @@ TalreLio.CodeObjectModel.Reflection.IAnonymousMethod anonymousMethod = lambdaExp
 TalreLio.CodeObjectModel.Reflection.IExpression invocation = FindInvocationExpression(expression);
 if (invocation != null)
 {
-if (invocation.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.ExpressionInvocationExpression)
+if (invocation.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.Invocation)
 {
 TalreLio.CodeObjectModel.Reflection.IMethod method = TalreLio.Refactoring.ExpressionEvaluator.InvocationExpression.EvaluatedMethod;
 TalreLio.CodeObjectModel.Reflection.ParameterCollection parameters = TalreLio.Refactoring.ExpressionEvaluator.InvocationExpression.GetEvaluatedParameters();
@@ -460,7 +460,7 @@ private static TalreLio.CodeObjectModel.Reflection.IExpression FindInvocationExp
 TalreLio.CodeObjectModel.Reflection.IExpression current = expression.Parent as TalreLio.CodeObjectModel.Reflection.IExpression;
 // Stops at the nearest invocation or initializer; for an initializer the caller skips delegate
 // matching and sets no type.
-for (; current != null && (current.ExpressionType != TalreLio.CodeObjectModel.Reflection.ExpressionType.ExpressionInvocationExpression && current.ExpressionType != TalreLio.CodeObjectModel.Reflection.ExpressionType.ExpressionInitializerOper); current = current.Parent as TalreLio.CodeObjectModel.Reflection.IExpression)
+for (; current != null && (current.ExpressionType != TalreLio.CodeObjectModel.Reflection.ExpressionType.Invocation && current.ExpressionType != TalreLio.CodeObjectModel.Reflection.ExpressionType.ExpressionInitializerOper); current = current.Parent as TalreLio.CodeObjectModel.Reflection.IExpression)
 {
 } //: for parent expressions
 return current;

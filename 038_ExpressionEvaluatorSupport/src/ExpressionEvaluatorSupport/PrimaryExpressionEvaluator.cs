@@ -35,7 +35,7 @@ namespace ExpressionEvaluatorSupport
                         expression.ReturnType = expression.InnerExpressions[0].ReturnType;
                         break;
                     }
-                case ExpressionType.ARRAY_CREATION_EXPR:
+                case ExpressionType.ArrayCreation:
                 case ExpressionType.OBJECT_CREATION_EXPR:
                     {
                         TalreLio.Refactoring.ExpressionEvaluator.CreationExpression.Evaluate(expression, label);

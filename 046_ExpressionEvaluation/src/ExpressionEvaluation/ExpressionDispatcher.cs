@@ -28,7 +28,7 @@ namespace ExpressionEvaluation
 						expression.ReturnType = expression.InnerExpressions[0].ReturnType;
                     return;
 
-                case ExpressionType.ARRAY_CREATION_EXPRESSION :
+                case ExpressionType.ArrayCreation :
                 case ExpressionType.OBJECT_CREATION_EXPRESSION :
                     CreationExpression.Evaluate(expression, only_declaration);
                     return;

@@ -19,7 +19,7 @@ using TalreLio.Core.Services;
 			// Only these expression types are checked against the rules. Expressions of any other
 			// type are not checked themselves, but their inner expressions are still visited
 			// below.
-			if( expression.ExpressionType == ExpressionType.AnonymousMethod || expression.ExpressionType == ExpressionType.ElementReference
+			if( expression.ExpressionType == ExpressionType.AnonymousMethod || expression.ExpressionType == ExpressionType.ElementAccess
 				|| expression.ExpressionType == ExpressionType.ImplicitStyleArray || expression.ExpressionType == ExpressionType.MultiDimensionalArray
 				|| expression.ExpressionType == ExpressionType.Creation || expression.ExpressionType == ExpressionType.Parse || expression.ExpressionType == ExpressionType.Set )
 			{

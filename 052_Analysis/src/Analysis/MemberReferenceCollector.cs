@@ -222,7 +222,7 @@ namespace Analysis
                         for (int i = 0; i < innerExCount; i++)
                         {
                             IExpression inEx = innerExps[i];
-                            if (inEx.ExpressionType == ExpressionType.ConstructorCall)
+                            if (inEx.ExpressionType == ExpressionType.Creation)
                             {
                                 IExpression precon = inEx.FindByType(ExpressionType.Argument);
                                 if (precon != null)
