@@ -118,6 +118,7 @@ namespace TalreLio.CodeObjectModel.Reflection
         AnonymousType,
         IdentifierList,
         Body,
-        CompilationUnit
+        CompilationUnit,
+        Namespace
 	}
 }

@@ -31,6 +31,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         IMember SearchModuleMember(string memberName, bool isCaseSensitive);
 
         /// <summary>
+        /// A type of an imported module (Visual Basic) reachable by its plain name.
+        /// </summary>
+        IType SearchModuleType(string memberName, bool isCaseSensitive);
+
+        /// <summary>
         /// Extension methods of that name in the imported namespaces.
         /// </summary>
         MethodCollection SearchExtensionMethod(string methodName, bool isCaseSensitive);

@@ -353,7 +353,7 @@ namespace CodeParsing
 
 		internal void ParseSimpleName()
 		{
-			ExpressionKind = ExpressionType.MyBaseReference;
+			ExpressionKind = ExpressionType.BaseAccess;
 			CompilationUnit.Step(Token.KeywordCode76);
 			ParseIdentifier(Token.SeparatorCode4, IdentifierType.Undefined);
 			WrapExpression(ExpressionType.Primary);

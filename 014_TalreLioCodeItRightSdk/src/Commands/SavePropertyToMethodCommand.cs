@@ -745,7 +745,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 			{
 				// Step into a direction expression's first inner expression before checking what
 				// kind of node holds the property.
-				if (parentExpression != null && parentExpression.ExpressionType.Equals(ExpressionType.DirectionExpression) && parentExpression.InnerExpressions != null && parentExpression.InnerExpressions.Count > 0)
+				if (parentExpression != null && parentExpression.ExpressionType.Equals(ExpressionType.Argument) && parentExpression.InnerExpressions != null && parentExpression.InnerExpressions.Count > 0)
 				{
 					//C# specific
 					parentExpression = parentExpression.InnerExpressions[0];
@@ -755,7 +755,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 					(checkForThisOrBaseAccess && (parentExpression.ExpressionType.Equals(ExpressionType.BaseAccess) || parentExpression.ExpressionType.Equals(ExpressionType.ThisAccess))))
 				{
 					parentExpression = parentExpression.Parent as IExpression;
-					if (parentExpression != null && parentExpression.ExpressionType.Equals(ExpressionType.DirectionExpression))
+					if (parentExpression != null && parentExpression.ExpressionType.Equals(ExpressionType.Argument))
 					{
 						//C# specific
 						IExpression newParentExpression = null;
@@ -763,7 +763,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 						if (parentExpression.Unit.Project.Language == ProjectLanguage.CSharp)
 						{
 							newParentExpression = parentExpression.Parent as IExpression;
-							if (newParentExpression != null && newParentExpression.ExpressionType.Equals(ExpressionType.DirectionExpression))
+							if (newParentExpression != null && newParentExpression.ExpressionType.Equals(ExpressionType.Argument))
 							{
 								parentExpression = newParentExpression;
 								newParentExpression = parentExpression.Parent as IExpression;

@@ -819,7 +819,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.AttributeArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
@@ -899,7 +899,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.AttributeArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
@@ -946,7 +946,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.AttributeArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }

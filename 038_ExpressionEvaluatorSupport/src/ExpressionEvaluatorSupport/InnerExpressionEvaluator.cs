@@ -43,7 +43,7 @@ namespace ExpressionEvaluatorSupport
 						}
 						break;
 					case ExpressionType.Binary:
-					case ExpressionType.LogicalOr:
+					case ExpressionType.Binary:
 						int operandCount = expression.InnerExpressions.Count;
 						for (int j = 0; j < operandCount; j++) {
 							EvaluateInnerExpressions(expression.InnerExpressions[j], isCaseSensitive);

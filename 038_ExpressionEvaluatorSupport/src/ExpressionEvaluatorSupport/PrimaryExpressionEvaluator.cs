@@ -36,7 +36,7 @@ namespace ExpressionEvaluatorSupport
                         break;
                     }
                 case ExpressionType.ArrayCreation:
-                case ExpressionType.OBJECT_CREATION_EXPR:
+                case ExpressionType.Creation:
                     {
                         TalreLio.Refactoring.ExpressionEvaluator.CreationExpression.Evaluate(expression, label);
                         break;

@@ -131,7 +131,7 @@ namespace ExpressionEvaluatorSupport
                 // dispose.
                 base.Dispose(disposing);
 
-                currentOperation = HistoryItemOperation.Undefined;
+                currentOperation = HistoryItemOperation.Unknown;
                 outputWindowService = null;
                 projectFileMemberRegionsDictionary = null;
             }

@@ -29,7 +29,7 @@ namespace ExpressionEvaluation
                     return;
 
                 case ExpressionType.ArrayCreation :
-                case ExpressionType.OBJECT_CREATION_EXPRESSION :
+                case ExpressionType.Creation :
                     CreationExpression.Evaluate(expression, only_declaration);
                     return;
 

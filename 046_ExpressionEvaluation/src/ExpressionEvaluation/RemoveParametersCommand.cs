@@ -110,8 +110,8 @@ namespace ExpressionEvaluation
             {
                 base.Dispose(disposing);
 
-                // Resets the operation to Update, so a later Run prints nothing.
-                _removeOperation = HistoryItemOperation.Update;
+                // Resets the operation to Unknown, so a later Run prints nothing.
+                _removeOperation = HistoryItemOperation.Unknown;
                 _output = null;
                 _projectFileRegionsListDict = null;
             }

@@ -22,7 +22,7 @@ namespace ExpressionEvaluation
 				// be empty. The operands are evaluated first so that their ReturnType is
 				// populated.
 				case ExpressionType.Binary:
-				case ExpressionType.Substraction:
+				case ExpressionType.Binary:
 				    for( int i = expression.InnerExpressions.Count, j = 0; j < i; j++ )
 				        EvaluateUnaryExpression( expression.InnerExpressions[j], ignoreCase );
 					expression.Value = expression.InnerExpressions[0].Value;

@@ -20,7 +20,7 @@ using TalreLio.Core.Services;
 			// type are not checked themselves, but their inner expressions are still visited
 			// below.
 			if( expression.ExpressionType == ExpressionType.AnonymousMethod || expression.ExpressionType == ExpressionType.ElementAccess
-				|| expression.ExpressionType == ExpressionType.ImplicitStyleArray || expression.ExpressionType == ExpressionType.MultiDimensionalArray
+				|| expression.ExpressionType == ExpressionType.ArrayCreation || expression.ExpressionType == ExpressionType.MultiDimensionalArray
 				|| expression.ExpressionType == ExpressionType.Creation || expression.ExpressionType == ExpressionType.Parse || expression.ExpressionType == ExpressionType.Set )
 			{
 				LogUnhandledException( "AnalyzeService -> AnalyzeExpression -> expression, type:" + expression.ExpressionType + ", line: " + ( expression.Region ==

@@ -61,7 +61,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				}
 
 				case ExpressionType.Unary:
-				case ExpressionType.Postfix:
+				case ExpressionType.Unary:
 					UnaryExpressionEvaluator.EvaluateUnaryExpression(expression, isCaseSensitive);
 					break;
 
@@ -165,7 +165,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 				// No child is evaluated here; the result is System.String whatever the operands
 				// are.
-				case ExpressionType.StringConcatenation:
+				case ExpressionType.Binary:
 					expression.Value = parserService.GetSystemClass("System.String", true);
 					break;
 
