@@ -4,7 +4,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.UpdateCheck
     using System.IO;
     using ICSharpCode.SharpZipLib.Zip;
     using TalreLio.Core.ExceptionHandling;
-    using TalreLio.Core.Constants;
+    using static TalreLio.Core.Constants;
     using TalreLio.Core.Services;
 
     /// <summary>
