@@ -1641,10 +1641,9 @@ namespace CodeParsing
 			}
 			else if (current.Type == KeywordTokenType)
 			{
-				// Keywords used as names are recorded under the keyword name that TokenBuffer
-				// looks up from the lower-cased invariant value.
+				// Keywords used as names are recorded under the keyword's text.
 				identifier = IdentifierFactory.CreateIdentifier(
-					TokenBuffer.GetKeywordName(current.Value.ToString().ToLower(CultureInfo.InvariantCulture)),
+					KeywordNames.GetKeywordText((int)current.Value),
 					current.Region, this, identifierType);
 			}
 

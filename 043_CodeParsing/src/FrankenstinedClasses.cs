@@ -332,7 +332,7 @@ namespace CodeParsing
 
         public virtual object Clone()
         {
-            return ObjectCloner.Clone(this);
+            return this.MemberwiseClone();
         }
 
         protected void CollapseEndLine()
@@ -438,7 +438,7 @@ namespace CodeParsing
             // The memberwise clone carries the same recordId. When the database is in use, the
             // clone gets its own record, seeded from the current Name and Type, so edits to one do
             // not reach the other.
-            IIdentifier id = (IIdentifier)ObjectCloner.Clone(this);
+            IIdentifier id = (IIdentifier)this.MemberwiseClone();
             if (SqlService.UseDB)
                 ((DatabaseIdentifierBase)id).CreateDatabaseRecord();
             return id;

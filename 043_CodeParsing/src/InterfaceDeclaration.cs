@@ -160,7 +160,7 @@ namespace CodeParsing
 			int		type = Unit.NextToken.Type;
 			// An identifier token supplies its value as the name. Any other token falls back to
 			// its original source text.
-			if (DefaultHolder07.IsTokenType(ref type, IdentifierTokenType))
+			if (DefaultHolder07.Matches(ref type, IdentifierTokenType))
 				fullTypeName = (string) Unit.NextToken.Value;
 			else
 				fullTypeName = Unit.NextToken.OriginalValue;
@@ -197,7 +197,7 @@ namespace CodeParsing
 			while (!Unit.NextToken.Equals(Token2.Punctuation1))
 			{
 				int tokenType = Unit.NextToken.Type;
-				if (DefaultHolder07.IsTokenType(ref tokenType, EndOfFileTokenType))
+				if (DefaultHolder07.Matches(ref tokenType, EndOfFileTokenType))
 					break;
 				ParseInterfaceMemberDeclaration();
 			}
@@ -366,7 +366,7 @@ namespace CodeParsing
 			IdentifierCollection identifiers;
 			
 			int tokenType = Unit.NextToken.Type;
-			if (DefaultHolder07.IsTokenType(ref tokenType, KeywordTokenType))
+			if (DefaultHolder07.Matches(ref tokenType, KeywordTokenType))
 			{
 				// The only keywords accepted as a base are the object and void keywords. Any other
 				// keyword, such as int, is rejected.

@@ -982,7 +982,7 @@ namespace CodeParsing
                             if (!compilationUnit.NextToken.Equals(Token2.Terminator))
                             {
                                 int __type = compilationUnit.NextToken.Type;
-                                if (DefaultHolder07.IsKind(ref __type, 15))
+                                if (DefaultHolder07.Matches(ref __type, 15))
                                     break;
                             }
                             else
@@ -1012,7 +1012,7 @@ namespace CodeParsing
                             if (!compilationUnit.NextToken.Equals(Token.Terminator))
                             {
                                 int __type = compilationUnit.NextToken.Type;
-                                if (DefaultHolder07.IsKind(ref __type, 13))
+                                if (DefaultHolder07.Matches(ref __type, 13))
                                     break;
                             }
                             else

@@ -15,7 +15,7 @@ namespace CodeParsing {
         public override object Clone() {
             // The clone shares the source's recordId, so writes through it would change the
             // original's stored names until a new record is created below.
-            TalreLio.CodeObjectModel.Reflection.IIdentifier clone = (TalreLio.CodeObjectModel.Reflection.IIdentifier)ObjectCloner.Clone(this);
+            TalreLio.CodeObjectModel.Reflection.IIdentifier clone = (TalreLio.CodeObjectModel.Reflection.IIdentifier)this.MemberwiseClone();
             // With the store disabled the clone keeps the copied recordId unchanged.
             if (TalreLio.Core.Services.SqlService.UseDB) {
                 ((DatabaseIdentifierBase)clone).CreateDatabaseRecord();

@@ -103,7 +103,7 @@ namespace CodeParsing
                         // listed keywords. Checking only the one-token look-ahead keeps an inner
                         // "End If" style line inside the body, since its second keyword is not in
                         // this set.
-                        if (DefaultHolder07.IsEqual(ref tokenType, 13) || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) && (lookAhead.Equals(Token.KeywordCode116) || lookAhead.Equals(Token.KeywordCode52) || lookAhead.Equals(Token.KeywordCode137) || lookAhead.Equals(Token.KeywordCode21) || lookAhead.Equals(Token.KeywordCode115) || lookAhead.Equals(Token.KeywordCode64) || lookAhead.Equals(Token.KeywordCode73))))
+                        if (DefaultHolder07.Matches(ref tokenType, 13) || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) && (lookAhead.Equals(Token.KeywordCode116) || lookAhead.Equals(Token.KeywordCode52) || lookAhead.Equals(Token.KeywordCode137) || lookAhead.Equals(Token.KeywordCode21) || lookAhead.Equals(Token.KeywordCode115) || lookAhead.Equals(Token.KeywordCode64) || lookAhead.Equals(Token.KeywordCode73))))
                         {
                             break;
                         }
@@ -272,7 +272,7 @@ namespace CodeParsing
                 if (32 != ((int)ModifiersStore & 32) && !isDeclare)
                 {
                     tokenType = CompilationUnitStore.NextToken.Type;
-                    if (DefaultHolder07.IsEqual(ref tokenType, 12))
+                    if (DefaultHolder07.Matches(ref tokenType, 12))
                     {
                         CompilationUnitStore.Step(12);
                     }
@@ -281,7 +281,7 @@ namespace CodeParsing
                     while (true)
                     {
                         tokenType = CompilationUnitStore.NextToken.Type;
-                        if (DefaultHolder07.IsEqual(ref tokenType, 13) || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) && (lookAhead.Equals(Token.KeywordCode116) || lookAhead.Equals(Token.KeywordCode52) || lookAhead.Equals(Token.KeywordCode137) || lookAhead.Equals(Token.KeywordCode21) || lookAhead.Equals(Token.KeywordCode115) || lookAhead.Equals(Token.KeywordCode64) || lookAhead.Equals(Token.KeywordCode73))))
+                        if (DefaultHolder07.Matches(ref tokenType, 13) || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) && (lookAhead.Equals(Token.KeywordCode116) || lookAhead.Equals(Token.KeywordCode52) || lookAhead.Equals(Token.KeywordCode137) || lookAhead.Equals(Token.KeywordCode21) || lookAhead.Equals(Token.KeywordCode115) || lookAhead.Equals(Token.KeywordCode64) || lookAhead.Equals(Token.KeywordCode73))))
                         {
                             break;
                         }
@@ -334,7 +334,7 @@ namespace CodeParsing
             // Only an identifier token (type 1) seeds the name builder. The first identifier is
             // still created from whatever the builder holds, so with any other token its name is
             // built from an empty builder.
-            if (DefaultHolder07.IsEqual(ref tokenType, 1))
+            if (DefaultHolder07.Matches(ref tokenType, 1))
             {
                 SingletonHolder012.Append(nameBuilder,
                     InstanceAndDefaultHolder01.AsString(CompilationUnitStore

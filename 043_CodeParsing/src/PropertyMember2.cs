@@ -237,7 +237,7 @@ namespace CodeParsing
         {
             int tokenType = CompilationUnitStore.NextToken.Type;
 
-            if (DefaultHolder07.IsEqual(ref tokenType, 12))
+            if (DefaultHolder07.Matches(ref tokenType, 12))
             {
                 CompilationUnitStore.Step(12);
             }
@@ -388,7 +388,7 @@ namespace CodeParsing
                 while (true)
                 {
                     int tokenType = CompilationUnitStore.NextToken.Type;
-                    if (DefaultHolder07.IsEqual(ref tokenType, 13)
+                    if (DefaultHolder07.Matches(ref tokenType, 13)
                         || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41)
                             && CompilationUnitStore.LookUpToken(1).Equals(Token.KeywordCode53)))
                         break;
@@ -484,7 +484,7 @@ namespace CodeParsing
                 {
                     int tokenType = CompilationUnitStore.NextToken.Type;
                     // Stops at token type 13 or End Set.
-                    if (DefaultHolder07.IsEqual(ref tokenType, 13)
+                    if (DefaultHolder07.Matches(ref tokenType, 13)
                         || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41)
                             && CompilationUnitStore.LookUpToken(1).Equals(Token.KeywordCode106)))
                         break;

@@ -215,7 +215,7 @@ namespace CodeParsing
 
             // The name is taken from Value for this token category and from OriginalValue for any
             // other.
-            if (DefaultHolder07.IsTokenType(ref tempValue, 1)) typeId = (string) Unit.NextToken.Value;
+            if (DefaultHolder07.Matches(ref tempValue, 1)) typeId = (string) Unit.NextToken.Value;
             else
                 typeId = Unit.NextToken.OriginalValue;
 
@@ -277,7 +277,7 @@ namespace CodeParsing
             {
                 int tokenType = Unit.NextToken.Type;
 
-                if (DefaultHolder07.IsTokenType(ref tokenType, 15)) break;
+                if (DefaultHolder07.Matches(ref tokenType, 15)) break;
 
                 ParseTypeMember();
             }

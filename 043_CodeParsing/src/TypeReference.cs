@@ -77,11 +77,11 @@ namespace CodeParsing
       // Token category 2 is taken as a keyword; a built-in type keyword is mapped to its C# type
       // name and resolved in one step.
       int currentTokenFirstLetter = compilationUnit.NextToken.Type;
-      if (DefaultHolder07.IsTokenCategory(ref currentTokenFirstLetter, 2)) 
+      if (DefaultHolder07.Matches(ref currentTokenFirstLetter, 2)) 
       {
         if (compilationUnit.Analyzer.Keywords.IsType((int)compilationUnit.NextToken.Value))
         {
-          currTypeName = TokenBuffer.ConvertToCSharpType(compilationUnit.NextToken.Value.ToString().ToLower(CultureInfo.CurrentCulture));
+          currTypeName = KeywordNames.GetKeywordText((int)compilationUnit.NextToken.Value);
           fullTypeName = compilationUnit.GetFullTypeName(currTypeName);
           this.FullyQualifiedName = fullTypeName;
           Identifiers.Add(TypeIdentifierFactory.Create(fullTypeName, currTypeName, identifierRegion, IdentifierType.DataType, null));
@@ -96,7 +96,7 @@ namespace CodeParsing
       else
       {
         int nextTokenType = compilationUnit.NextToken.Type;
-        if (DefaultHolder07.IsTokenCategory(ref nextTokenType, 1)) 
+        if (DefaultHolder07.Matches(ref nextTokenType, 1)) 
         {
           HandleIdentifier(compilationUnit, Identifiers, parseGenericArguments);
         }
@@ -282,9 +282,9 @@ namespace CodeParsing
       string identifier = string.Empty;
 
       int nextTokenType = compilationUnit.NextToken.Type;
-      if (DefaultHolder07.IsTokenCategory(ref nextTokenType, 2))
+      if (DefaultHolder07.Matches(ref nextTokenType, 2))
       {
-        identifier = TokenBuffer.ConvertToCSharpType(compilationUnit.NextToken.Value.ToString().ToLower(CultureInfo.CurrentCulture));
+        identifier = KeywordNames.GetKeywordText((int)compilationUnit.NextToken.Value);
       }
       else
       {

@@ -246,7 +246,7 @@ namespace CodeParsing
 		{
 			IKeyWord keys = null;
 			try {
-				keys = new TokenBuffer();
+				keys = new KeywordNames();
 				return keys.IsKeyWord(word);
 			}
 			finally {
@@ -258,7 +258,7 @@ namespace CodeParsing
 		{
 			IKeyWord keys = null;
 			try {
-				keys = new TokenBuffer();
+				keys = new KeywordNames();
 				return keys.IsKeyWord(word);
 			}
 			finally {
