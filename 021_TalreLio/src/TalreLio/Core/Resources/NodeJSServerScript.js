@@ -36,9 +36,10 @@ var server = http.createServer(function (req, res) {
 
 server.listen(0, '127.0.0.1', function () {
     var address = server.address();
+    // The service's output reader delivers a line that ends in a NUL character as one message.
     // TypeScriptService.GetUrl skips the five characters after the marker, turns the space before
     // "port = " into the port separator and stops at the closing bracket.
-    console.log('[{E44ABC63-F3C8-4618-8B0B-67E16A6DDF80} host=' + address.address + ' port = ' + address.port + ']');
+    console.log('[{E44ABC63-F3C8-4618-8B0B-67E16A6DDF80} host=' + address.address + ' port = ' + address.port + ']' + String.fromCharCode(0));
 });
 
 // The service owns this process: when it closes our input, stop.
