@@ -312,7 +312,7 @@ namespace Metadata
   }
   public ITypeInfo GetInterface(string name)
   {
-   ITypeInfo[] templates = this.GetNestedTypes();
+   ITypeInfo[] templates = this.GetInterfaces();
    // The cache stays null when the module is null, so this null check is needed.
    if (templates != null)
    {
@@ -350,7 +350,7 @@ namespace Metadata
   }
   public ITypeInfo GetNestedType(string name)
   {
-   ITypeInfo[] templates = this.GetInterfaces();
+   ITypeInfo[] templates = this.GetNestedTypes();
    for (int i = 0, iCount = templates.Length; i < iCount; i++)
    {
     if (templates[i].Caption() == name)
@@ -469,7 +469,11 @@ namespace Metadata
    if (this.interfaces == null)
    {
     // Interfaces are the InterfaceImpl rows whose Class is this type; Source() reads the same
-    // table the other way round.
+    // table the other way round. A type without a module (a reference) keeps a null cache.
+    if (this.GetModule() == null)
+    {
+     return null;
+    }
     InterfaceImplRow[] gps = this.GetModule().Provider().Tables().GetInterfaceImplRows();
     int igpslength = gps.Length;
     ArrayList temps = new ArrayList();

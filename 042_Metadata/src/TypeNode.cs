@@ -541,7 +541,7 @@ namespace Metadata
                     if (this.fullName.IndexOf('+') >= 0)
                         this.fullName = this.fullName.Replace("+", ".");
 
-                    this.name = typeReference.FullName();
+                    this.name = typeReference.Caption();
 
                     IArchiveGroup invokeMethod = null;
                     if (IsDelegate(typeReference))
@@ -696,7 +696,7 @@ namespace Metadata
                                 {
                                     if (nestedType.IsNestedPublic())
                                     {
-                                        if (Object.Equals(nestedType.Source, typeReference))
+                                        if (Object.Equals(nestedType.Source(), typeReference))
                                         {
                                             TypeNode typeNode = new TypeNode(nestedType, referencesTypes);
                                             this.nested.Add(typeNode);
@@ -717,7 +717,7 @@ namespace Metadata
                                 IFieldSource field = fields[indexLocal];
                                 if (!field.HasRuntimeSpecialName() && (!field.HasLiteralFlag()) && (!field.HasPrivateAccess()) && (!field.HasAssemblyAccess()))
                                 {
-                                    if (Object.Equals(field.Source, typeReference))
+                                    if (Object.Equals(field.Source(), typeReference))
                                         this.fields.Add(new FieldSnapshot(field));
                                 }
                             }
@@ -751,7 +751,7 @@ namespace Metadata
                                         continue;
                                 }
 
-                                if (Object.Equals(property.Source, typeReference))
+                                if (Object.Equals(property.Source(), typeReference))
                                 {
                                     IParameterInfo[] parameters = null;
 
@@ -784,7 +784,7 @@ namespace Metadata
                                 IArchiveGroup method = methods[indexLocal];
                                 if (!method.IsSpecialName() && (!method.IsStatic()) && (!method.IsPrivate()) && (!method.IsAssembly()))
                                 {
-                                    if (Object.Equals(method.Source, typeReference))
+                                    if (Object.Equals(method.Source(), typeReference))
                                         this.methods.Add(new MethodDescriptor(method));
                                 }
                             }
@@ -805,7 +805,7 @@ namespace Metadata
                                 IArchiveGroup constructor = constructors[indexLocal];
                                 if (!constructor.IsStatic() && (!constructor.IsPrivate()) && (!constructor.IsAssembly()))
                                 {
-                                    if (Object.Equals(constructor.Source, typeReference))
+                                    if (Object.Equals(constructor.Source(), typeReference))
                                         this.methods.Add(new MethodDescriptor(constructor));
                                 }
                             }

@@ -11,8 +11,8 @@ using Xunit;
 namespace TalreLio.Tests
 {
     // RemoteLoader reads assemblies of this build through the metadata reader (042 joined with 022).
-    // No rule type of the rule assemblies compiles yet, so the rule listing is checked against
-    // reflection on whatever the built rule assembly holds.
+    // No rule type of the rule assemblies compiles yet, so the rule listing runs on a rule assembly
+    // the test compiles against the built SDK (TalreLio.dll).
     public class RemoteLoaderTests : IDisposable
     {
         private readonly string log = Path.GetTempFileName();
@@ -58,21 +58,48 @@ namespace TalreLio.Tests
                 loader.GetManifestResourceStream(typeof(RemoteLoaderTests).Assembly.Location, "ReaderResource.txt", log));
         }
 
+        private static string TypeName(Type type)
+        {
+            return type == typeof(void) ? "void" : "global::" + (type.IsByRef ? type.GetElementType() : type).FullName.Replace('+', '.');
+        }
+
+        // Builds a rule assembly: an abstract base implementing IRule, RuleA (category, given date),
+        // RuleB (no category) and the abstract RuleC.
+        private static string CompileRules(string ruleADate)
+        {
+            var source = new System.Text.StringBuilder("namespace Fixture { public abstract class Base : global::TalreLio.CodeItRight.Sdk.Core.Rules.IRule {");
+            foreach (Type i in new[] { typeof(IRule) }.Concat(typeof(IRule).GetInterfaces()))
+            {
+                foreach (PropertyInfo p in i.GetProperties())
+                    source.Append(TypeName(p.PropertyType) + " " + TypeName(i) + "." + p.Name + " {" + (p.CanRead ? " get { throw null; }" : "") + (p.CanWrite ? " set { }" : "") + " }");
+                foreach (MethodInfo m in i.GetMethods().Where(m => !m.IsSpecialName))
+                    source.Append(TypeName(m.ReturnType) + " " + TypeName(i) + "." + m.Name + "(" + string.Join(", ", m.GetParameters().Select(a => (a.IsOut ? "out " : "") + TypeName(a.ParameterType) + " " + a.Name)) + ") { throw null; }");
+            }
+            source.Append("} [global::TalreLio.CodeItRight.Sdk.Core.Rules.Category(\"TalreLio.Naming\"), global::TalreLio.CodeItRight.Sdk.Core.Rules.ModificationDate(\"" + ruleADate + "\")] public class RuleA : Base { }");
+            source.Append(" [global::TalreLio.CodeItRight.Sdk.Core.Rules.ModificationDate(\"01/01/2019\")] public class RuleB : Base { } public abstract class RuleC : Base { } }");
+            var options = new System.CodeDom.Compiler.CompilerParameters(new[] { Sdk, "System.dll", "System.Xml.dll" }, Path.GetTempFileName() + ".dll");
+            var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, source.ToString());
+            Assert.Empty(result.Errors);
+            return options.OutputAssembly;
+        }
+
         [Fact]
         public void ListsTheRuleTypesWithTheirCategories()
         {
             ArrayList duplicates;
-            Hashtable found = loader.FindUpdateRuleTypes(Sdk, Sdk, new ArrayList(), new ArrayList { RuleAssembly }, log, out duplicates);
-
-            var expected = Assembly.LoadFrom(RuleAssembly).GetExportedTypes()
-                .Where(t => t.IsClass && !t.IsAbstract && typeof(IRule).IsAssignableFrom(t)).ToList();
-            Assert.Equal(expected.Count, found.Count);
-            foreach (Type rule in expected)
-            {
-                var category = (CategoryAttribute)Attribute.GetCustomAttribute(rule, typeof(CategoryAttribute));
-                Assert.Equal(category == null ? "Other" : category.Category.Substring("TalreLio.".Length), found[rule.FullName]);
-            }
+            Hashtable found = loader.FindUpdateRuleTypes(Sdk, Sdk, new ArrayList(), new ArrayList { CompileRules("05/01/2020") }, log, out duplicates);
+            Assert.Equal(2, found.Count);
+            Assert.Equal("Naming", found["Fixture.RuleA"]);
+            Assert.Equal("Other", found["Fixture.RuleB"]);
             Assert.Empty(duplicates);
+        }
+
+        [Fact]
+        public void OnlyARuleWithANewerModificationDateIsAnUpdate()
+        {
+            ArrayList duplicates;
+            Hashtable found = loader.FindUpdateRuleTypes(Sdk, Sdk, new ArrayList { CompileRules("01/01/2019") }, new ArrayList { CompileRules("05/01/2020") }, log, out duplicates);
+            Assert.Equal(new[] { "Fixture.RuleA" }, found.Keys.Cast<string>());
         }
 
         [Fact]

@@ -220,23 +220,23 @@ namespace TalreLio.References
 
 								// Only the first matching old rule is consulted; the break below
 								// stops the scan whether or not the name was added.
-								if (!updateRuleTypes.ContainsKey(ruleType.FullName))
+								if (!updateRuleTypes.ContainsKey(ruleType.FullName()))
 								{
-									updateRuleTypes.Add(ruleType.FullName
+									updateRuleTypes.Add(ruleType.FullName()
 										, ruleCategory);
 
 									break;
 								}
 								else
 								{
-                                    if (ruleDuplicates.Contains(ruleType.FullName))
+                                    if (ruleDuplicates.Contains(ruleType.FullName()))
 									{
 										//rule with such FullName is alredy added
 										break;
 									}
 									Logger.WriteLine(m_logFilePath, "FindUpdateRuleTypes-> duplicate rule name found: " 
-                                        + ruleType.FullName);
-								    int NewDuplicateIndex = ruleDuplicates.Add(ruleType.FullName);
+                                        + ruleType.FullName());
+								    int NewDuplicateIndex = ruleDuplicates.Add(ruleType.FullName());
 								}
 
 								break;
@@ -249,17 +249,17 @@ namespace TalreLio.References
 						{
 							string ruleCategory = GetRuleCategory(ruleType);
 
-							if (!updateRuleTypes.ContainsKey(ruleType.FullName))
+							if (!updateRuleTypes.ContainsKey(ruleType.FullName()))
 							{
-								updateRuleTypes.Add(ruleType.FullName, ruleCategory);
+								updateRuleTypes.Add(ruleType.FullName(), ruleCategory);
 							}
 							else
 							{
-                                if (!ruleDuplicates.Contains(ruleType.FullName))
+                                if (!ruleDuplicates.Contains(ruleType.FullName()))
 								{
 									Logger.WriteLine(m_logFilePath, "FindUpdateRuleTypes-> duplicate rule name found: " 
-                                        + ruleType.FullName);
-								    int NewDuplicateIndex = ruleDuplicates.Add(ruleType.FullName);
+                                        + ruleType.FullName());
+								    int NewDuplicateIndex = ruleDuplicates.Add(ruleType.FullName());
 								}
 							}
 						}
