@@ -1,10 +1,4 @@
-using System;
-using System.Collections;
-using System.Collections.Specialized;
-using System.Globalization;
-using System.IO;
 using System.Reflection;
-using System.Text;
 
 namespace Metadata
 {
