@@ -406,7 +406,7 @@ break;
 }
 }
 if (lEquals) {
-lResult = new byte[knownPublicKey.Length];
+lResult = new byte[knownPublicKeyToken.Length];
 knownPublicKeyToken.CopyTo(lResult, 0);
 return lResult;
 }

@@ -52,6 +52,13 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void GivesTheStandardTokenForTheEcmaKey()
+        {
+            string corlib = typeof(object).Assembly.Location;
+            Assert.Equal(new byte[] { 0xb7, 0x7a, 0x5c, 0x56, 0x19, 0x34, 0xe0, 0x89 }, loader.GetAssemblyPublicKeyToken(corlib, log));
+        }
+
+        [Fact]
         public void ReturnsAnEmbeddedResource()
         {
             Assert.Equal("Embedded text the metadata reader returns.",
@@ -133,19 +140,13 @@ namespace TalreLio.Tests
         }
 
         [Fact]
-        public void AFileThatIsNotAnAssemblyGivesNothing()
+        public void AModuleWithoutAManifestGivesTheReadersOwnError()
         {
-            string text = Path.GetTempFileName();
-            File.WriteAllText(text, "not an assembly");
-            try
-            {
-                Assert.Equal(string.Empty, loader.GetAssemblyFullName(text, log));
-                Assert.Contains("RemoteLoader->Loading assembly '" + text + "'", File.ReadAllText(log));
-            }
-            finally
-            {
-                File.Delete(text);
-            }
+            var options = new System.CodeDom.Compiler.CompilerParameters { OutputAssembly = Path.GetTempFileName() + ".netmodule", CompilerOptions = "-target:module" };
+            var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, "public class M { }");
+            Assert.Empty(result.Errors);
+            Assert.Equal(string.Empty, loader.GetAssemblyFullName(options.OutputAssembly, log));
+            Assert.Contains("ERROR0001: " + options.OutputAssembly, File.ReadAllText(log));
         }
     }
 }
