@@ -353,7 +353,7 @@ namespace CodeParsing
 
 		internal void ParseSimpleName()
 		{
-			ExpressionKind = ExpressionType.MyBaseReference;
+			ExpressionKind = ExpressionType.BaseAccess;
 			CompilationUnit.Step(Token.KeywordCode76);
 			ParseIdentifier(Token.SeparatorCode4, IdentifierType.Undefined);
 			WrapExpression(ExpressionType.Primary);
@@ -1641,10 +1641,9 @@ namespace CodeParsing
 			}
 			else if (current.Type == KeywordTokenType)
 			{
-				// Keywords used as names are recorded under the keyword name that TokenBuffer
-				// looks up from the lower-cased invariant value.
+				// Keywords used as names are recorded under the keyword's text.
 				identifier = IdentifierFactory.CreateIdentifier(
-					TokenBuffer.GetKeywordName(current.Value.ToString().ToLower(CultureInfo.InvariantCulture)),
+					KeywordNames.GetKeywordText((int)current.Value),
 					current.Region, this, identifierType);
 			}
 

@@ -28,8 +28,8 @@ namespace ExpressionEvaluation
 						expression.ReturnType = expression.InnerExpressions[0].ReturnType;
                     return;
 
-                case ExpressionType.ARRAY_CREATION_EXPRESSION :
-                case ExpressionType.OBJECT_CREATION_EXPRESSION :
+                case ExpressionType.ArrayCreation :
+                case ExpressionType.Creation :
                     CreationExpression.Evaluate(expression, only_declaration);
                     return;
 
