@@ -11,7 +11,7 @@ using VSLangProj;
 using Microsoft.VisualStudio.Shell.Interop;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
-using Constants = TalreLio.CodeObjectModel.Reflection.Constants;
+using Constants = TalreLio.Core.Constants;
 using EnumLanguages = TalreLio.CodeObjectModel.Reflection.Languages;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.LanguageBinding;

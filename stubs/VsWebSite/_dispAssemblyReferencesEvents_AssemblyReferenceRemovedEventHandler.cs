@@ -1,0 +1,6 @@
+// Stand-in for VsWebSite.Interop (the IDE's web-site project automation, not served on NuGet).
+// Only the members the project calls; the IDE supplies the real objects.
+namespace VsWebSite
+{
+    public delegate void _dispAssemblyReferencesEvents_AssemblyReferenceRemovedEventHandler(AssemblyReference AssemblyRef);
+}
