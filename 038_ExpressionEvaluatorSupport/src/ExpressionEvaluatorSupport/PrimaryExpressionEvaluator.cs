@@ -35,8 +35,8 @@ namespace ExpressionEvaluatorSupport
                         expression.ReturnType = expression.InnerExpressions[0].ReturnType;
                         break;
                     }
-                case ExpressionType.ARRAY_CREATION_EXPR:
-                case ExpressionType.OBJECT_CREATION_EXPR:
+                case ExpressionType.ArrayCreation:
+                case ExpressionType.Creation:
                     {
                         TalreLio.Refactoring.ExpressionEvaluator.CreationExpression.Evaluate(expression, label);
                         break;
