@@ -12,8 +12,13 @@ using Xunit;
 
 namespace TalreLio.Tests
 {
-    public class SourceWordParserTests
+    public class SourceWordParserTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+        }
+
         /// <summary>
         /// A C# file no project holds is read by its extension: the words of its comments, XML
         /// comment content, strings and identifiers (split at capitals) come out; keywords, XML

@@ -19,8 +19,13 @@ namespace TalreLio.Tests
     /// The spell-check kernel over the en_US dictionary on a C# file read without a code model
     /// (no project holds it), with the filters the documentation package chains by default.
     /// </summary>
-    public class SpellCheckKernelTests
+    public class SpellCheckKernelTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+        }
+
         private static readonly string SampleFile = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Data", "SpellingSample.cs.txt");
 
         private static SourceSpellCheckKernel CreateKernel()
