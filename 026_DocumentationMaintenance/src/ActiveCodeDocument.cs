@@ -310,7 +310,7 @@ namespace DocumentationMaintenance
                         var projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
                         if (projectService.CurrentOpenSolution != null)
                         {
-                            referenceService.LoadSolutionReferences(projectService.CurrentOpenSolution, null, new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Worked, 0));
+                            referenceService.LoadSolutionReferences(projectService.CurrentOpenSolution, null, new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Executing, 0));
                         }
                     }
                 }

@@ -119,6 +119,7 @@ namespace TalreLio.CodeObjectModel.Reflection
         IdentifierList,
         Body,
         CompilationUnit,
-        Namespace
+        Namespace,
+        Parameter
 	}
 }

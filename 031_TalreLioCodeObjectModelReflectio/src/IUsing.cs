@@ -28,6 +28,8 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// <summary>
         /// A member of an imported module (Visual Basic) reachable by its plain name.
         /// </summary>
+        INamespace SearchNamespace(string partialNamespaceName, bool isCaseSensitive);
+
         IMember SearchModuleMember(string memberName, bool isCaseSensitive);
 
         /// <summary>

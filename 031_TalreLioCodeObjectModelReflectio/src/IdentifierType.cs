@@ -33,7 +33,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 		Field	= 0x200000,
 		Value	= 0x400000,
 		Name	= 0x800000,
-		Incremented	= 0x1000000
+		Incremented	= 0x1000000,
+
 	} 
 
 	#endregion // IdentifierType enumeration

@@ -26,6 +26,14 @@ namespace TalreLio.CodeObjectModel.Reflection
       Caching,
       Executing,
       Stopped,
+      Started,
+      Stopping,
+      Finished,
+      JoiningWithMainThread,
+      Ready,
+      Pulse,
+      SolutionLoading,
+      OutOfRange,
     }
     #endregion
 

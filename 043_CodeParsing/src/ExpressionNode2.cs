@@ -378,7 +378,7 @@ namespace CodeParsing
 
 		private void ParseGlobalReference()
 		{
-			ExpressionKind = ExpressionType.GlobalReference;
+			ExpressionKind = ExpressionType.GlobalAccess;
 			CompilationUnit.Step(Token.GlobalIdentifier);
 			ParseIdentifier(Token.SeparatorCode4, IdentifierType.Undefined);
 			WrapExpression(ExpressionType.Primary);

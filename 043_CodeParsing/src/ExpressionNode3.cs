@@ -219,7 +219,7 @@ private   void ParseHeader() {
 
 
 
-    ExpressionKind=ExpressionType.GlobalNamespace;
+    ExpressionKind=ExpressionType.GlobalAccess;
 
     bool skippedGlobal=CompilationUnit.Step(Token2.ContextualGlobal );
     bool skippedQualifier=CompilationUnit.Step(Token2.Operator35 );

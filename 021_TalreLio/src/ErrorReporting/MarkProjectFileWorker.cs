@@ -38,7 +38,7 @@ namespace ErrorReporting
       try
       {
         // first thread state
-        FireStatusTick(StatusTickEventArgs.ThreadState.Running);
+        FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 
         Document document = null;
         // Any COM or service failure here is swallowed, so the worker still reports Ended and
@@ -74,10 +74,10 @@ namespace ErrorReporting
         }
 
         // after the thread ended without exceptions, fire terminated
-        FireStatusTick(StatusTickEventArgs.ThreadState.Ended);
+        FireStatusTick(StatusTickEventArgs.ThreadState.Finished);
       }
       catch (StopRequestException)
-      { FireStatusTick(StatusTickEventArgs.ThreadState.Ended); }
+      { FireStatusTick(StatusTickEventArgs.ThreadState.Finished); }
     }
     #endregion
   }

@@ -32,17 +32,17 @@ namespace ErrorReporting
     {
       try
       {
-        FireStatusTick(StatusTickEventArgs.ThreadState.Running);
+        FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 
         // The result is discarded; the call is made only for its effect inside the parser service.
         IParseInformation parseInformation = parserService.ParseFile(null, fileName);
 
         // Ended is fired only on success or a stop request; any other exception leaves this
         // controller listed as Running.
-        FireStatusTick(StatusTickEventArgs.ThreadState.Ended);
+        FireStatusTick(StatusTickEventArgs.ThreadState.Finished);
       }
       catch (StopRequestException)
-      { FireStatusTick(StatusTickEventArgs.ThreadState.Ended); }
+      { FireStatusTick(StatusTickEventArgs.ThreadState.Finished); }
     }
     #endregion
   }

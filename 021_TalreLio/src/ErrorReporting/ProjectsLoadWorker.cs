@@ -63,12 +63,12 @@ namespace ErrorReporting
         // A null collection skips both phases and goes straight to Ended.
         if (projects != null)
         {
-          FireStatusTick(StatusTickEventArgs.ThreadState.Running);
+          FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 
           foreach (IProject project in projects)
           { parserService.ParseProject(project, languages, progressMonitor, placeText); }
 
-          FireStatusTick(StatusTickEventArgs.ThreadState.Processing);
+          FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 
           foreach (var project in projects)
           {
@@ -80,13 +80,13 @@ namespace ErrorReporting
         }
 
         // after the thread ended without exceptions, fire terminated
-        FireStatusTick(StatusTickEventArgs.ThreadState.Ended);
+        FireStatusTick(StatusTickEventArgs.ThreadState.Finished);
       }
       catch (StopRequestException)
       {
         // A stop request still reports Ended, so the thread service removes the controller just as
         // it does after a normal finish.
-        FireStatusTick(StatusTickEventArgs.ThreadState.Ended);
+        FireStatusTick(StatusTickEventArgs.ThreadState.Finished);
       }
       finally
       {

@@ -32,7 +32,7 @@ namespace App.PropertyFiles
 		{
 			try 
 			{
-				FireStatusTick(StatusTickEventArgs.ThreadState.Start);
+				FireStatusTick(StatusTickEventArgs.ThreadState.Started);
 
 				parserService.RemoveProjectFileFromParseInformation(fileInformation);
 

@@ -76,7 +76,7 @@ namespace App.PropertyFiles
                     _parserService.ParseProject(_project, _languages, _progressMonitor, outputMessages);
 
                     // update status
-                    this.FireStatusTick(StatusTickEventArgs.ThreadState.Running);
+                    this.FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 
                     // parse all project references
                     if (outputMessages == true)

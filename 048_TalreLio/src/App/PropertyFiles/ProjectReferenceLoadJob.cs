@@ -47,7 +47,7 @@ namespace App.PropertyFiles
 				bool mutexWaitOne = parseMutex.WaitOne(); 
 				if (reference != null)
 				{
-					FireStatusTick(StatusTickEventArgs.ThreadState.Working);
+					FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 
 					if (parseMsg)
 					{

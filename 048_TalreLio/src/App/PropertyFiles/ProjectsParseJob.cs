@@ -53,13 +53,13 @@ namespace App.PropertyFiles
 				bool mutexWaitOne = parseMutex.WaitOne(); 
 				if (projects != null)
 				{
-					FireStatusTick(StatusTickEventArgs.ThreadState.Start);
+					FireStatusTick(StatusTickEventArgs.ThreadState.Started);
 
 					// first: parse the files from the projects
 					foreach (IProject project in projects)
 						parserService.ParseProject(project, language, (IProgressMonitor)monitor, parseMsg);
 
-					FireStatusTick(StatusTickEventArgs.ThreadState.Working);
+					FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 
 					// second: load all references; files are "preparsed" now through parser service
 					foreach (IProject project in projects)

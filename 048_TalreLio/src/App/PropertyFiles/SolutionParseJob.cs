@@ -51,12 +51,12 @@ namespace App.PropertyFiles
 				bool mutexWaitOne = parseMutex.WaitOne(); 
 				if (solution != null)
 				{
-					FireStatusTick(StatusTickEventArgs.ThreadState.Start);
+					FireStatusTick(StatusTickEventArgs.ThreadState.Started);
 
 					// first: parse the files from the solution
 					bool parseOk = parserService.ParseSolution(solution, language, (IProgressMonitor)monitor, parseMsg);
 					
-					FireStatusTick(StatusTickEventArgs.ThreadState.Working);
+					FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 
 					// second: load all references; files are "preparsed" now through parser service
 					if (parseMsg)

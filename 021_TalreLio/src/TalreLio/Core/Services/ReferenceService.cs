@@ -262,7 +262,7 @@ namespace TalreLio.Core.Services
                         {
                             // A stop request ends this project's loop between references; the
                             // solution loop still moves on to the next project.
-                            if (status.State == StatusTickEventArgs.ThreadState.Stop)
+                            if (status.State == StatusTickEventArgs.ThreadState.Stopping)
                                 return;
                         }
                         IProjectReference reference = refs[i];
@@ -694,7 +694,7 @@ namespace TalreLio.Core.Services
                             // A stop request returns true without adding anything; statusStop
                             // keeps the finally block from storing the half-read cache or deleting
                             // the files.
-                            if (status.State.Equals(StatusTickEventArgs.ThreadState.Stop))
+                            if (status.State.Equals(StatusTickEventArgs.ThreadState.Stopping))
                             {
                                 statusStop = true;
                                 return true;

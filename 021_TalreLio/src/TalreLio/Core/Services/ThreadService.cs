@@ -54,7 +54,7 @@ namespace TalreLio.Core.Services
           {
             TalreLio.Core.Threading.ThreadController thread = (TalreLio.Core.Threading.ThreadController)threads[i];
 
-            if (thread != null && thread.LastStatus.State == StatusTickEventArgs.ThreadState.Processing)
+            if (thread != null && thread.LastStatus.State == StatusTickEventArgs.ThreadState.Executing)
               return true;
           }
         }
@@ -75,7 +75,7 @@ namespace TalreLio.Core.Services
           {
             TalreLio.Core.Threading.ThreadController thread = (TalreLio.Core.Threading.ThreadController)threads[i];
 
-            if (thread != null && thread.LastStatus.State == StatusTickEventArgs.ThreadState.Running)
+            if (thread != null && thread.LastStatus.State == StatusTickEventArgs.ThreadState.Executing)
               return true;
           }
         }
@@ -188,7 +188,7 @@ namespace TalreLio.Core.Services
     {
       // Only Ended unhooks the handler and drops the controller; other states just update what
       // Busy, Parsing and Caching see.
-      if (e.State == StatusTickEventArgs.ThreadState.Ended)
+      if (e.State == StatusTickEventArgs.ThreadState.Finished)
       {
         TalreLio.Core.Threading.ThreadController thread = (TalreLio.Core.Threading.ThreadController)sender;
         thread.EventStatusTick -= new StatusTickEventHandler(OnThreadController_StatusTick);
@@ -213,7 +213,7 @@ namespace TalreLio.Core.Services
 
           if (thread != null)
           {
-            if (thread.LastStatus.State != StatusTickEventArgs.ThreadState.Ended)
+            if (thread.LastStatus.State != StatusTickEventArgs.ThreadState.Finished)
             {
               // Each stop waits up to 1000 ms, so with several live workers this call can block
               // for several seconds.

@@ -13,7 +13,7 @@ namespace TalreLio.Core.Threading
     public volatile bool RequestStop;
     public volatile ManualResetEvent SignalStopRequest = new ManualResetEvent(false);
     public volatile ManualResetEvent SignalStopAcknowledge = new ManualResetEvent(false);
-    private volatile StatusTickEventArgs _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Neutral);
+    private volatile StatusTickEventArgs _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Unknown);
     private StatusTickEventHandler EventStatusTick_;
 
     protected ThreadBase()
@@ -67,13 +67,13 @@ namespace TalreLio.Core.Threading
     {
       try
       {
-        _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Running);
+        _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Executing);
         this.Run();
-        _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Terminated);
+        _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Finished);
       }
       catch (StopRequestException)
       {
-        _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Terminated);
+        _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Finished);
       }
       catch (ThreadAbortException)
       {
@@ -81,7 +81,7 @@ namespace TalreLio.Core.Threading
         // abort rethrown at the end of the catch.
         Thread.ResetAbort();
 
-        _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Terminated);
+        _LastStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Finished);
       }
     }
 

@@ -69,7 +69,7 @@ namespace TalreLio.Core.Services
                         {
                             // Only the Running state counts as caching here; a thread that last
                             // reported Parsing is counted by the Parsing property instead.
-                            if(td.LastStatus.State == StatusTickEventArgs.ThreadState.Running)
+                            if(td.LastStatus.State == StatusTickEventArgs.ThreadState.Executing)
                             {
                                 return true;
                             }

@@ -12,7 +12,7 @@ namespace TalreLio.Core.Threading
     {
         #region Variables
         // status ticks
-        private volatile StatusTickEventArgs _tickStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.InitializingThread);
+        private volatile StatusTickEventArgs _tickStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Started);
         #endregion Variables
 
         // Protected constructors
@@ -68,7 +68,7 @@ namespace TalreLio.Core.Threading
             {
                 // This overwrites any status set before start, so Running is always the first
                 // state observed once the thread begins.
-                _tickStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Running);
+                _tickStatus = new StatusTickEventArgs(StatusTickEventArgs.ThreadState.Executing);
                 Run();
                 // Set directly rather than fired, so subscribers get only the tick that Run itself
                 // fires.

@@ -95,7 +95,7 @@ namespace TalreLio.Core.Threading
                 do
                 {
                     Thread.Sleep(100);
-                    isStopAcknowleged = _baseThread.LastStatus.State == StatusTickEventArgs.ThreadState.Closed;
+                    isStopAcknowleged = _baseThread.LastStatus.State == StatusTickEventArgs.ThreadState.Finished;
                     elapsedMs = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
                 } while (!isStopAcknowleged && elapsedMs - stopStartMs < (long)timeoutMs);
             }
