@@ -1461,7 +1461,7 @@ namespace TalreLio.CodeItRight.Sdk
                         {
                             IMember item = memberSubCol[i];
 
-                            if (item != null && memberInfo != null && item.Modifiers == memberInfo.Modifiers)
+                            if (item != null && memberInfo != null && item.Modifiers == (MemberModifiers)memberInfo.Modifiers)
                             {
                                 tmpMemberCol.Add(item);
                             }

@@ -159,7 +159,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 
                     try
                     {
-                        item = projectService.AddProjectItemFromFile(project, snkFilePath)
+                        item = projectService.AddProjectItemFromFile(project, snkFilePath, false)
                             as ProjectItem;
                     }
                     catch (Exception)
@@ -339,7 +339,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 					start.Arguments       = "-k \"" + filePath + "\"";
 					start.WindowStyle     = ProcessWindowStyle.Hidden;
 
-					Process snExecuteProcess = new Process(); 
+					System.Diagnostics.Process snExecuteProcess = new System.Diagnostics.Process(); 
 					snExecuteProcess.StartInfo = start;
 					snExecuteProcess.Start();
 					snExecuteProcess.WaitForExit();

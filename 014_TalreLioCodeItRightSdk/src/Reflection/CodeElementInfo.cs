@@ -506,7 +506,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 
 			if (decoration != null)
 			{
-				using (SaveSetModifierCommand setModifierCommand = new SaveSetModifierCommand(decoration, projectFile, newModifier))
+				using (SaveSetModifierCommand setModifierCommand = new SaveSetModifierCommand(decoration, projectFile, (MemberModifiers)newModifier))
 				{
 					setModifierCommand.Run();
 				}

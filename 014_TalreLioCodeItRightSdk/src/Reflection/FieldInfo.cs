@@ -28,11 +28,11 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
       {
          get
          {
-            IField field = CodeElementFactory.GetField(this);
+            IField @field = CodeElementFactory.GetField(this);
 
-            if ((field != null) && (field.InitExpression != null))
+            if ((@field != null) && (@field.InitExpression != null))
             {
-               return (CodeElementInfoFactory.GetExpressionInfo(field.InitExpression));
+               return (CodeElementInfoFactory.GetExpressionInfo(@field.InitExpression));
             }
 
             return (null);
@@ -72,8 +72,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
             // A read-only request gives only a getter; otherwise the property also gets a setter.
             IVirtualProperty virtualProperty = parserService.CreateVirtualProperty(field.ProjectFile, field.Parent, (MemberModifiers)modifiers, 
                                                                                    field.ReturnType, propertyName, 
-                                                                                   isReadOnly ? MemberModifiers.Public 
-                                                                                              : (MemberModifiers.Public | MemberModifiers.Set));
+                                                                                   isReadOnly ? 1 : 4);
             using (SaveEncapsulatedFieldCommand command = new SaveEncapsulatedFieldCommand(newFieldName, field, virtualProperty, 
                                                                                            updateLocalReferences, references))
             {

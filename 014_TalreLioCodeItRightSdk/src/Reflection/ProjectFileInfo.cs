@@ -150,7 +150,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 						while (parsedProjFile == null && num < 5) {
 							num++;
 							Application.DoEvents();
-							Thread.Sleep(500);
+							System.Threading.Thread.Sleep(500);
 							parsedProjFile = projectService.GetProjectFileByFileName(_projectName, newPath);
 						}
 						if (parsedProjFile != null) {

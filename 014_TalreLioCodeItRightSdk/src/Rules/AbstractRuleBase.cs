@@ -2951,38 +2951,38 @@ namespace TalreLio.CodeItRight.Sdk.Rules
                 {
                     switch (tagInfo.Type)
                     {
-                        case HtmlTagType.GenericOpenTag:
+                        case TagType.OpenTag:
                             return "HTML: Open tag";
 
-                        case HtmlTagType.XHtmlText:
+                        case TagType.GeneralText:
                             return "HTML: text";
 
-                        case HtmlTagType.XHtmlCodeSection:
+                        case TagType.CodeTag:
                             return "HTML: code tag";
 
-                        case HtmlTagType.BindingTag:
+                        case TagType.DataBindingTag:
                             return "HTML: binding tag";
 
-                        case HtmlTagType.Script:
+                        case TagType.ServerSourceText:
                             return "HTML: script";
 
-                        case HtmlTagType.ScriptTag:
+                        case TagType.ServerScriptTag:
                             return "HTML: script tag";
 
-                        case HtmlTagType.NativeExpression:
+                        case TagType.CodeExpression:
                             return "HTML: expression";
 
-                        case HtmlTagType.ControlTag:
+                        case TagType.ControlTag:
                             return "HTML: control tag";
 
-                        case HtmlTagType.ScriptingExpression:
+                        case TagType.AspNetExpression:
                             return "HTML: expression";
 
-                        case HtmlTagType.CDATA:
-                        case HtmlTagType.DeclarationCDATA:
+                        case TagType.CdataTag:
+                        case TagType.XmlCdataOpenTag:
                             return "HTML: CDATA";
 
-                        case HtmlTagType.Tag:
+                        case TagType.EmptyTag:
                             return "HTML: tag";
                     }
                 }

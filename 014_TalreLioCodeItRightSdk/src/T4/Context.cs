@@ -408,7 +408,7 @@ namespace TalreLio.CodeItRight.Sdk.T4
 					_ruleConfiguration = ghostDocService.GetRuleConfiguration();
 
 					// get exceptions
-					_exceptions = ghostDocService.GetRuleArgsExceptions(_ruleArgs, ref _exceptionsDictionary);
+					_exceptions = ghostDocService.GetRuleArgsExceptions(_ruleArgs, out _exceptionsDictionary);
 				}
 			
 				// File-header values are read only for project-file elements. Each flag must be

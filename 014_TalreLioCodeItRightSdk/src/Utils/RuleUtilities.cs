@@ -9,6 +9,7 @@ using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.Core.Services;
 
 using TalreLio.CodeItRight.Sdk.Commands;
+using TalreLio.CodeItRight.Sdk.Xml;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.T4;
 
@@ -1117,16 +1118,18 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		///			IRegion region = null;
 		///			IUsing import = null;
 		///            bool isNamespaceImported1 = RuleUtilities.IsNamespaceImported(typeDeclaration,
-		///				"TestCompanyPrj", ref region, ref import);
+		///				"TestCompanyPrj", out region, out import);
 		///            bool isNamespaceImported2 = RuleUtilities.IsNamespaceImported(typeDeclaration,
-		///				"TestCompanyPrj1", ref region, ref import);
+		///				"TestCompanyPrj1", out region, out import);
 		///        }
 		///    }
 		/// }
 		/// </example>
 		public static bool IsNamespaceImported(ITypeDeclaration typeDeclaration, string namespaceFullName,
-			ref IRegion region, ref IUsing import)
+			out IRegion region, out IUsing import)
 		{
+			region = null;
+			import = null;
 			if (namespaceFullName != null)
 			{
 				IProjectFile projectFile = typeDeclaration.ProjectFile;
@@ -1194,16 +1197,18 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		///			IRegion region = null;
 		///			IUsing import = null;
 		///            bool isNamespaceImported1 = RuleUtilities.IsNamespaceImported(namespaceDeclaration,
-		///				"System", ref region, ref import);
+		///				"System", out region, out import);
 		///            bool isNamespaceImported2 = RuleUtilities.IsNamespaceImported(namespaceDeclaration,
-		///				"System1", ref region, ref import);
+		///				"System1", out region, out import);
 		///        }
 		///    }
 		/// }
 		/// </example>
 		public static bool IsNamespaceImported(INamespaceDeclaration rootNamespaceDeclaration, string namespaceFullName,
-			ref IRegion region, ref IUsing import)
+			out IRegion region, out IUsing import)
 		{
+			region = null;
+			import = null;
 			if (namespaceFullName != null)
 			{
 				return UsingHelperProxy.IsNamespaceExistInProjectFile(rootNamespaceDeclaration,

@@ -212,7 +212,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
                     // IsNamespaceImported reports, through region and usingNode, where a new
                     // directive would go and what it would contain; these outputs are read only
                     // when the namespace is absent.
-                    if (!RuleUtilities.IsNamespaceImported(typeDeclaration, namespaceName, ref region, ref usingNode))
+                    if (!RuleUtilities.IsNamespaceImported(typeDeclaration, namespaceName, out region, out usingNode))
                     {
                         // now we should add this using node.
                         if (region == null)

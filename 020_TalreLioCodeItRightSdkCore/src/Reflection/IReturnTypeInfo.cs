@@ -4,7 +4,7 @@ using TalreLio.CodeObjectModel.Reflection;
 
 namespace TalreLio.CodeItRight.Sdk.Core.Reflection
 {
-    public interface IReturnTypeInfo
+    public interface IReturnTypeInfo : IComparable
     {
         string Name { get; }
         string FullyQualifiedName { get; }
