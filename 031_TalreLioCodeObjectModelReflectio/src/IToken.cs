@@ -22,8 +22,8 @@ namespace TalreLio.CodeObjectModel.Reflection
         bool IsLiteral();
 
         /// <summary>
-        /// The token as text for messages; useOriginalValue asks for the text as written.
+        /// Copies the end of this token's region to the given region.
         /// </summary>
-        string GetStringRepresentation(bool useOriginalValue);
+        void UpdateEndOfRegion(IRegion region);
     }
 }
