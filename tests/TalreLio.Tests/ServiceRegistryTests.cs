@@ -10,6 +10,7 @@ namespace TalreLio.Tests
 {
     // The core's service registry and property service, started as the update check program
     // starts them: register, initialize, look up by interface, unload.
+    [Collection("ServiceManager")]
     public class ServiceRegistryTests : IDisposable
     {
         private readonly string propertyFile = Path.GetTempFileName();
@@ -56,6 +57,15 @@ namespace TalreLio.Tests
             properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             Assert.True(properties.GetProperty("TurnOffAutoUpdate", false));
             Assert.Equal(7, properties.GetProperty("NotStored", 7));
+        }
+
+        [Fact]
+        public void UnreadablePropertyFileStartsWithDefaults()
+        {
+            File.WriteAllText(propertyFile, "<not a property file");
+            Start(propertyFile);
+            var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            Assert.False(properties.GetProperty("TurnOffAutoUpdate", false));
         }
     }
 }

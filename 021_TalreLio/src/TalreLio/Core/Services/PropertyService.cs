@@ -179,6 +179,19 @@ namespace TalreLio.Core.Services {
 			return defaultvalue;
 		}
 		
+		/// <summary>
+		/// The stored text converted to T; defaultvalue when the key is missing or does not
+		/// convert.
+		/// </summary>
+		public virtual T GetProperty<T>(string key, T defaultvalue)
+		{
+			try {
+				return (T)Convert.ChangeType(GetProperty(key, (object)defaultvalue), typeof(T));
+			} catch (Exception) {
+				return defaultvalue;
+			}
+		}
+		
 		public virtual object GetProperty(string key)
 		{
 			return GetProperty(key, (object)null);
