@@ -70,7 +70,7 @@ namespace Parsing
                                  -1,
                                  jsDoc.end + 1);
 
-            this.parser = parser;
+            this.parentObject = parser;
 
             m_Tags =
                 new List <JsDocTag>

@@ -267,7 +267,7 @@ namespace Parsing
             DeclarationIdentifier = new MemoryIdentifier(declaredName,
                                                    new SimpleRegion(-1, -1, ctx.name.pos + 1, -1, -1, ctx.name.end + 1),
                                                    this,
-                                                   IdentifierType.Value);
+                                                   IdentifierType.Declaration);
 
             if (ctx.heritageClauses != null)
             {

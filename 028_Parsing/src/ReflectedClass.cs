@@ -63,15 +63,15 @@ namespace CodeParsing
 			ITypeDeclaration c = new TypeDeclarationModel(null, this);
 			c.NamespaceDeclaration = new TypeResolver(type.Namespace);
 
-			isGenericDefinition = type.IsGenericTypeDefinition;
+			GenericDefinitionFlag = type.IsGenericTypeDefinition;
 
 			// declaration:
-			declarations.Add(c);
+			Declarations.Add(c);
 
 			// classType:
 			if (IsDelegateType(type))
 			{
-				classKind = ClassType.Delegate;
+				TypeKind = ClassType.Delegate;
 				// The signature of Invoke is the delegate's own signature, so it is the single
 				// method that describes a delegate.
 				MethodInfo mi = type.GetMethod("Invoke");
@@ -79,13 +79,13 @@ namespace CodeParsing
 				Methods.Add(m);
 			}
 			else if ( type.IsEnum)
-				classKind = ClassType.Enum;
+				TypeKind = ClassType.Enum;
 			else if (type.IsValueType)
-				classKind = ClassType.Struct;
+				TypeKind = ClassType.Struct;
 			else if (type.IsInterface)
-				classKind = ClassType.Interface;
+				TypeKind = ClassType.Interface;
 			else
-				classKind = ClassType.Class;
+				TypeKind = ClassType.Class;
 
 			// Check for Module
 			object[] attrs = null;
@@ -101,7 +101,7 @@ namespace CodeParsing
 			{
 				int r = Attributes.Add(new AttributeCollection2(attrs));
 				// Only plain classes are checked, because a module is always a class.
-				if (classKind == ClassType.Class)
+				if (TypeKind == ClassType.Class)
 				{
 					int count = attrs.Length;
 					for (int i = 0; i < count; i++)
@@ -110,7 +110,7 @@ namespace CodeParsing
 						// Visual Basic assembly is needed.
 						if (attrs[i].GetType().FullName == c_StandardModuleAttr)
 						{
-							classKind = ClassType.Module;
+							TypeKind = ClassType.Module;
 							break;
 						}
 					}
@@ -189,7 +189,7 @@ namespace CodeParsing
 
 			// Delegates keep only the Invoke method recorded above; their base types other than
 			// the direct base, nested types and other members are not reflected.
-			if (classKind != ClassType.Delegate)
+			if (TypeKind != ClassType.Delegate)
 			{
 				// Implements
 				Type[] implementsArray = null;
@@ -463,7 +463,7 @@ namespace CodeParsing
 			// declaration:
 			ITypeDeclaration c = new TypeDeclarationModel(null, this);
 			c.NamespaceDeclaration = new TypeResolver(ns);
-			declarations.Add(c);
+			Declarations.Add(c);
 
 			// fullyQualifiedName:
 			FullyQualifiedName = reader.ReadString();
@@ -472,9 +472,9 @@ namespace CodeParsing
 			modifiers = (MemberModifiers) reader.ReadUInt32();
 
 			// classType:
-			classKind = (ClassType) reader.ReadInt16();
+			TypeKind = (ClassType) reader.ReadInt16();
 
-			parentType = parent;
+			ParentType = parent;
 
 			// Attributes:
 			uint counter = reader.ReadUInt32();
@@ -573,28 +573,28 @@ namespace CodeParsing
 			ITypeDeclaration c = new TypeDeclarationModel(null, this);
 			c.NamespaceDeclaration = new TypeResolver(type.Namespace);
 
-			isGenericDefinition = type.IsGenericTypeDefinition;
+			GenericDefinitionFlag = type.IsGenericTypeDefinition;
 
 			// declaration:
-			declarations.Add(c);
+			Declarations.Add(c);
 
 			// classType:
 			if (IsDelegateType(type))
 			{
-				classKind = ClassType.Delegate;
+				TypeKind = ClassType.Delegate;
 				MethodInfo mi = type.GetMethod("Invoke");
 				IMethod m = new MethodAdapter(this, mi);
 				Methods.Add(m);
 				innerMembersStore.Add(m);
 			}
 			else if (type.IsEnum)
-				classKind = ClassType.Enum;
+				TypeKind = ClassType.Enum;
 			else if (type.IsValueType)
-				classKind = ClassType.Struct;
+				TypeKind = ClassType.Struct;
 			else if (type.IsInterface)
-				classKind = ClassType.Interface;
+				TypeKind = ClassType.Interface;
 			else
-				classKind = ClassType.Class;
+				TypeKind = ClassType.Class;
 
 			// Check for Module
 			object[] attrs = null;
@@ -607,14 +607,14 @@ namespace CodeParsing
 			if (attrs != null && attrs.Length > 0)
 			{
 				int r = Attributes.Add(new AttributeCollection2(attrs));
-				if (classKind == ClassType.Class)
+				if (TypeKind == ClassType.Class)
 				{
 					int count = attrs.Length;
 					for (int i = 0; i < count; i++)
 					{
 						if (attrs[i].GetType().FullName == c_StandardModuleAttr)
 						{
-							classKind = ClassType.Module;
+							TypeKind = ClassType.Module;
 							break;
 						}
 					}
@@ -694,7 +694,7 @@ namespace CodeParsing
 				return;
 
 			// NamespaceName:
-			writer.Write(declarations[string.Empty].NamespaceDeclaration.FullyQualifiedName);
+			writer.Write(Declarations[string.Empty].NamespaceDeclaration.FullyQualifiedName);
 
 			// fullyQualifiedName:
 			writer.Write(FullyQualifiedName);
@@ -703,7 +703,7 @@ namespace CodeParsing
 			writer.Write((uint) modifiers);
 
 			// classType:
-			writer.Write((short) classKind);
+			writer.Write((short) TypeKind);
 
 			// Attributes:
 			int counter = Attributes.Count;

@@ -14,7 +14,7 @@ namespace Parsing {
         /// the project null.
         /// </summary>
         public TypeScriptCompilationUnit(IProjectFile file, TSSourceFile sourceFile, List<int> lineOffsets) {
-            projectFile = file;
+            currentProjectFile = file;
             IProject fileProject;
             if (file != null) {
                 fileProject = file.Project;
@@ -22,8 +22,8 @@ namespace Parsing {
             else {
                 fileProject = null;
             }
-            project = fileProject;
-            language = ProjectLanguage.TypeScript;
+            currentProject = fileProject;
+            projectLanguage = ProjectLanguage.TypeScript;
             if (sourceFile != null) {
                 BuildStatements(sourceFile.statements, null, null, null);
                 // lineOffsets must be non-empty and ascending whenever sourceFile is non-null,
