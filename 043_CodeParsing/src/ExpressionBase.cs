@@ -242,8 +242,8 @@ namespace CodeParsing
 				if( projectFile != null )
 				{
 					string expStr = FileUtilityService.GetProjectFileRegionContent( projectFile, SourceRegion );
-					if( ExpressionKind == ExpressionType.StringLiteral ||
-					    ExpressionKind == ExpressionType.StringConcatenation ||
+					if( ExpressionKind == ExpressionType.Literal ||
+					    ExpressionKind == ExpressionType.Binary ||
 					    ExpressionKind == ExpressionType.Parameter )
 					{
 						if( !string.IsNullOrEmpty( expStr )  )
