@@ -89,9 +89,10 @@ namespace Metadata
                     if (representation.FullName().Length > 0)
                     {
                         ITypeInfo defined = representation.GetElementType();
-                        if (defined != null)
+                        if (defined != null && !ReferenceEquals(defined, representation))
                         {
-                            // When a defining type exists, it is written as a nested referred-to
+                            // When a defining type exists (a generic definition is its own and is
+                            // not referred to again), it is written as a nested referred-to
                             // node and this node takes the generic name.
                             refersTo = new TypeNameNode(defined);
                             name = representation.FullName();
@@ -241,7 +242,8 @@ namespace Metadata
         }
         private void AppendRank(ITypeInfo t)
         {
-            if (t.IsArray())
+            // System.Array counts as an array but wraps itself, so it ends the walk as in AppendIfArray.
+            if (t.IsArray() && string.Compare(t.FullName(), "System.Array", StringComparison.Ordinal) != 0)
             {
                 AppendRank(t.GetWrappedType());
                 ++this.countChild;

@@ -124,11 +124,11 @@ namespace TalreLio.Tests
             File.Delete(cache);
             try
             {
-                loader.LoadAssembly(RuleAssembly, data, cache, log);
+                loader.LoadAssembly(Sdk, data, cache, log);
                 Assert.True(new FileInfo(data).Length > 0);
                 using (var reader = new BinaryReader(File.OpenRead(cache)))
                 {
-                    Assert.Equal(File.GetLastWriteTime(RuleAssembly), DateTime.FromBinary(reader.ReadInt64()));
+                    Assert.Equal(File.GetLastWriteTime(Sdk), DateTime.FromBinary(reader.ReadInt64()));
                     Assert.True(reader.ReadUInt32() > 0);
                 }
             }
