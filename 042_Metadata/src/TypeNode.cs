@@ -640,7 +640,7 @@ namespace Metadata
                         this.flags |= EntryTraits.Quaternary;
                     }
 
-                    if (typeReference.BaseType != null)
+                    if (typeReference.BaseType() != null)
                         this.baseTypes.Add(new TypeNameNode(typeReference.BaseType()));
 
                     // Unlike the other lookups, GetImports is not wrapped in its own try, so a

@@ -70,9 +70,16 @@ namespace TalreLio.Tests
             return type == typeof(void) ? "void" : "global::" + (type.IsByRef ? type.GetElementType() : type).FullName.Replace('+', '.');
         }
 
-        // Builds a rule assembly: an abstract base implementing IRule, RuleA (category, given date),
-        // RuleB (no category) and the abstract RuleC.
-        private static string CompileRules(string ruleADate)
+        private static string Compile(string source, params string[] references)
+        {
+            var options = new System.CodeDom.Compiler.CompilerParameters(references.Concat(new[] { "System.dll", "System.Xml.dll" }).ToArray(), Path.GetTempFileName() + ".dll");
+            var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, source);
+            Assert.Empty(result.Errors);
+            return options.OutputAssembly;
+        }
+
+        // A rule SDK as the real one is built: an abstract base implementing IRule, and Mid under it.
+        private static readonly Lazy<string> RuleSdk = new Lazy<string>(() =>
         {
             var source = new System.Text.StringBuilder("namespace Fixture { public abstract class Base : global::TalreLio.CodeItRight.Sdk.Core.Rules.IRule {");
             foreach (Type i in new[] { typeof(IRule) }.Concat(typeof(IRule).GetInterfaces()))
@@ -82,19 +89,23 @@ namespace TalreLio.Tests
                 foreach (MethodInfo m in i.GetMethods().Where(m => !m.IsSpecialName))
                     source.Append(TypeName(m.ReturnType) + " " + TypeName(i) + "." + m.Name + "(" + string.Join(", ", m.GetParameters().Select(a => (a.IsOut ? "out " : "") + TypeName(a.ParameterType) + " " + a.Name)) + ") { throw null; }");
             }
-            source.Append("} [global::TalreLio.CodeItRight.Sdk.Core.Rules.Category(\"TalreLio.Naming\"), global::TalreLio.CodeItRight.Sdk.Core.Rules.ModificationDate(\"" + ruleADate + "\")] public class RuleA : Base { }");
-            source.Append(" [global::TalreLio.CodeItRight.Sdk.Core.Rules.ModificationDate(\"01/01/2019\")] public class RuleB : Base { } public abstract class RuleC : Base { } }");
-            var options = new System.CodeDom.Compiler.CompilerParameters(new[] { Sdk, "System.dll", "System.Xml.dll" }, Path.GetTempFileName() + ".dll");
-            var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, source.ToString());
-            Assert.Empty(result.Errors);
-            return options.OutputAssembly;
+            return Compile(source.Append("} public abstract class Mid : Base { } }").ToString(), Sdk);
+        });
+
+        // A rule assembly deriving from the rule SDK: RuleA (category, given date), RuleB (no
+        // category) and the abstract RuleC.
+        private static string CompileRules(string ruleADate)
+        {
+            const string Rules = "global::TalreLio.CodeItRight.Sdk.Core.Rules.";
+            return Compile("namespace Fixture { [" + Rules + "Category(\"TalreLio.Naming\"), " + Rules + "ModificationDate(\"" + ruleADate + "\")] public class RuleA : Mid { }"
+                + " [" + Rules + "ModificationDate(\"01/01/2019\")] public class RuleB : Mid { } public abstract class RuleC : Mid { } }", Sdk, RuleSdk.Value);
         }
 
         [Fact]
         public void ListsTheRuleTypesWithTheirCategories()
         {
             ArrayList duplicates;
-            Hashtable found = loader.FindUpdateRuleTypes(Sdk, Sdk, new ArrayList(), new ArrayList { CompileRules("05/01/2020") }, log, out duplicates);
+            Hashtable found = loader.FindUpdateRuleTypes(RuleSdk.Value, Sdk, new ArrayList(), new ArrayList { CompileRules("05/01/2020") }, log, out duplicates);
             Assert.Equal(2, found.Count);
             Assert.Equal("Naming", found["Fixture.RuleA"]);
             Assert.Equal("Other", found["Fixture.RuleB"]);
@@ -105,7 +116,7 @@ namespace TalreLio.Tests
         public void OnlyARuleWithANewerModificationDateIsAnUpdate()
         {
             ArrayList duplicates;
-            Hashtable found = loader.FindUpdateRuleTypes(Sdk, Sdk, new ArrayList { CompileRules("01/01/2019") }, new ArrayList { CompileRules("05/01/2020") }, log, out duplicates);
+            Hashtable found = loader.FindUpdateRuleTypes(RuleSdk.Value, Sdk, new ArrayList { CompileRules("01/01/2019") }, new ArrayList { CompileRules("05/01/2020") }, log, out duplicates);
             Assert.Equal(new[] { "Fixture.RuleA" }, found.Keys.Cast<string>());
         }
 

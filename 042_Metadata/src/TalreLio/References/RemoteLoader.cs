@@ -1052,7 +1052,7 @@ namespace TalreLio.References
 
 				if (!local)
 				{
-					if (intf.BaseType == null)
+					if (intf.BaseType() == null)
 					{
 						local = true;
 						intf = FindInterface(parentAssemblyInterfaces
@@ -1063,7 +1063,7 @@ namespace TalreLio.References
 				}
 				else if (local && !sdk)
 				{
-					if (intf.BaseType == null)
+					if (intf.BaseType() == null)
 					{
 						sdk = true;
 						intf = FindInterface(assemblyInterfaces, intf.FullName());
