@@ -812,14 +812,14 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.MethodArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.AttributeArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
@@ -892,14 +892,14 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.MethodArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.AttributeArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
@@ -939,14 +939,14 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.MethodArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
 
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.AttributeArgument)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.Argument)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
             }
