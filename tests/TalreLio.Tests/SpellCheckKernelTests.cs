@@ -24,11 +24,14 @@ namespace TalreLio.Tests
         public void Dispose()
         {
             ServiceManager.Services.UnloadAllServices();
+            File.Delete(propertyFile);
         }
 
         private static readonly string SampleFile = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Data", "SpellingSample.cs.txt");
 
-        private static SourceSpellCheckKernel CreateKernel()
+        private readonly string propertyFile = Path.GetTempFileName();
+
+        private SourceSpellCheckKernel CreateKernel()
         {
             ServiceManager services = ServiceManager.Services;
             if (services.GetService(typeof(IProjectService)) == null)
@@ -38,7 +41,9 @@ namespace TalreLio.Tests
             }
             if (services.GetService(typeof(IPropertyService)) == null)
             {
-                services.AddService(new PropertyService());
+                PropertyService properties = new PropertyService(propertyFile);
+                properties.InitializeService();
+                services.AddService(properties);
             }
             if (services.GetService(typeof(IHandledExceptionService)) == null)
             {
@@ -75,6 +80,18 @@ namespace TalreLio.Tests
             WordElement wrnog = words.Single(w => w.WordContent == "wrnog").Positions.Single();
             Assert.Equal(1u, wrnog.StartPosition.Line);
             Assert.Equal(22u, wrnog.StartPosition.Column);
+        }
+
+        [Fact]
+        public void ChecksWordsAsShortAsTheMinimumLengthSetting()
+        {
+            SourceSpellCheckKernel kernel = CreateKernel();
+            ((IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService))).SetProperty("MinimumWordLength", "3");
+
+            string[] found = Check(kernel).Select(w => w.WordContent).ToArray();
+
+            Assert.Contains("Teh", found);
+            Assert.Contains("qwx", found);
         }
 
         [Fact]
