@@ -120,6 +120,14 @@ namespace TalreLio.CodeObjectModel.Reflection
         Body,
         CompilationUnit,
         Namespace,
-        Parameter
+        Parameter,
+        InnerExpression,
+        Postfix,
+        Addition,
+        Substraction,
+        LogicalAnd,
+        LogicalOr,
+        StringConcatenation,
+        Operator
 	}
 }

@@ -243,7 +243,7 @@ namespace CodeParsing
 				{
 					string expStr = FileUtilityService.GetProjectFileRegionContent( projectFile, SourceRegion );
 					if( ExpressionKind == ExpressionType.Literal ||
-					    ExpressionKind == ExpressionType.Binary ||
+					    ExpressionKind == ExpressionType.StringConcatenation ||
 					    ExpressionKind == ExpressionType.Parameter )
 					{
 						if( !string.IsNullOrEmpty( expStr )  )

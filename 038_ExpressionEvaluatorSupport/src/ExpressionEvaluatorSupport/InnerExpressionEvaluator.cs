@@ -42,8 +42,8 @@ namespace ExpressionEvaluatorSupport
 							expression.ReturnType = expression.InnerExpressions[0].ReturnType;
 						}
 						break;
-					case ExpressionType.Binary:
-					case ExpressionType.Binary:
+					case ExpressionType.LogicalAnd:
+					case ExpressionType.LogicalOr:
 						int operandCount = expression.InnerExpressions.Count;
 						for (int j = 0; j < operandCount; j++) {
 							EvaluateInnerExpressions(expression.InnerExpressions[j], isCaseSensitive);

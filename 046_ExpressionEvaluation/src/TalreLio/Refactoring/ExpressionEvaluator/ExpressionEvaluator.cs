@@ -27,7 +27,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 			{
 				// Inner and checked expressions evaluate every child first; a checked expression
 				// then takes its result from the first child.
-				case ExpressionType.Parenthesized:
+				case ExpressionType.InnerExpression:
 				case ExpressionType.Checked:
 
 					for (int i = 0, Len = expression.InnerExpressions.Count;  i < Len; ++i)
@@ -61,7 +61,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				}
 
 				case ExpressionType.Unary:
-				case ExpressionType.Unary:
+				case ExpressionType.Postfix:
 					UnaryExpressionEvaluator.EvaluateUnaryExpression(expression, isCaseSensitive);
 					break;
 
@@ -165,7 +165,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 				// No child is evaluated here; the result is System.String whatever the operands
 				// are.
-				case ExpressionType.Binary:
+				case ExpressionType.StringConcatenation:
 					expression.Value = parserService.GetSystemClass("System.String", true);
 					break;
 

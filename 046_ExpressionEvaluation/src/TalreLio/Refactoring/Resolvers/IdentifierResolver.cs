@@ -108,7 +108,7 @@ namespace TalreLio.Refactoring.Resolvers
 					// than on its own.
 					while (topParentTwo != null &&
 						(topParentTwo.ExpressionType != ExpressionType.Body &&
-						 topParentTwo.ExpressionType != ExpressionType.Binary))
+						 topParentTwo.ExpressionType != ExpressionType.Operator))
 					{
 						topParent = topParentTwo;
 						topParentTwo = topParent.Parent as IExpression;
