@@ -629,7 +629,7 @@ namespace Parsing
 				case 71: return MemberModifiers.Internal;
 				case 70: return MemberModifiers.Public;
 				case 59: return MemberModifiers.Abstract;
-				case 65: return MemberModifiers.Sealed;
+				case 65: return MemberModifiers.NotOverridable;
 				case 66: return MemberModifiers.Static;
 				case 64: return MemberModifiers.Virtual;
 				case 67: return MemberModifiers.Override;

@@ -1610,7 +1610,7 @@ namespace Parsing
                 if (memberType.ToLowerInvariant().Equals("asp:contentplaceholder"))
                 {
                     aspField = new CSharpControlField(compilation, tagRegion, cclass, null,
-                        MemberModifiers.Public | MemberModifiers.Sealed,
+                        MemberModifiers.Public | MemberModifiers.NotOverridable,
                         null,
                         iReturnType, idContent, identifierCollection);
 
@@ -1634,7 +1634,7 @@ namespace Parsing
                 if (memberType.ToLowerInvariant().Equals("asp:contentplaceholder"))
                 {
                     aspField = new VbControlField(compilation, tagRegion, (IType)cclass, (AttributeSectionCollection)null,
-                        MemberModifiers.Public | MemberModifiers.Sealed,
+                        MemberModifiers.Public | MemberModifiers.NotOverridable,
                         (IRegion)null,
                         iReturnType, idContent, identifierCollection);
 

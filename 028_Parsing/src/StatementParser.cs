@@ -113,7 +113,7 @@ namespace Parsing
 
                 if (!this.compilationUnit.IsStatementTerminator())
                 {
-                    this.Type = StatementType.If;
+                    this.Type = StatementType.LineIf;
 
                     // A single-line If body runs until the line terminator, an Else, or a point
                     // where the previous token already ended a statement. That look-back stops the

@@ -808,7 +808,7 @@ namespace Parsing
 		/// </summary>
 		internal void ParseSwitchSectionBody()
 		{
-			this.statementType = StatementType.Case;
+			this.statementType = StatementType.SwitchSection;
 			StatementParser2 label = new StatementParser2(this.member, this.compilationUnit, this);
 			label.ParseCatchClause();
 			base.Statements.Add(label);
@@ -842,7 +842,7 @@ namespace Parsing
 		/// </summary>
 		internal void ParseCatchClause()
 		{
-			this.statementType = StatementType.Case;
+			this.statementType = StatementType.SwitchLabel;
 			if (this.compilationUnit.NextToken.Equals(TokenKinds.CaseKeyword) || this.compilationUnit.NextToken.Equals(TokenKinds.DefaultKeyword))
 			{
 				if (this.compilationUnit.NextToken.Equals(TokenKinds.CaseKeyword))
@@ -942,7 +942,7 @@ namespace Parsing
 		/// </summary>
 		internal void ParseBlock()
 		{
-			this.statementType = StatementType.Switch;
+			this.statementType = StatementType.SwitchBlock;
 			this.compilationUnit.Step(TokenKinds.Keyword);
 			while (!this.compilationUnit.NextToken.Equals(TokenKinds.EndOfStatement) && (this.compilationUnit.NextToken.Equals(TokenKinds.CaseKeyword) || this.compilationUnit.NextToken.Equals(TokenKinds.DefaultKeyword)))
 			{

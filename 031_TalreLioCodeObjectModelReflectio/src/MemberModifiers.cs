@@ -59,6 +59,8 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// <summary>VB Declare statement.</summary>
         Declare = 1L << 44,
         DocuLoaded = 1L << 45,
-        RecordClass = 1L << 46
+        RecordClass = 1L << 46,
+        /// <summary>An override that derived types cannot override again (VB NotOverridable, C# sealed override).</summary>
+        NotOverridable = 1L << 47
     }
 }

@@ -672,7 +672,7 @@ namespace CodeParsing
 		}
 		internal void ParseSwitchSection()
 		{
-			this.statementKind = StatementType.Case;
+			this.statementKind = StatementType.SwitchSection;
 			ParsedStatement label = new ParsedStatement(this.ownerMember, this.unit, this);
 			label.ParseCaseSection();
 			this.Statements.Add(label);
@@ -713,7 +713,7 @@ namespace CodeParsing
 		}
 		internal void ParseCaseSection()
 		{
-			this.statementKind = StatementType.Case;
+			this.statementKind = StatementType.SwitchLabel;
 			if (this.unit.NextToken.Equals(Token2.Keyword13) || this.unit.NextToken.Equals(Token2.Keyword21))
 			{
 				if (this.unit.NextToken.Equals(Token2.Keyword13))
@@ -756,7 +756,7 @@ namespace CodeParsing
 		}
 		internal void ParseSwitchBody()
 		{
-			this.statementKind = StatementType.Switch;
+			this.statementKind = StatementType.SwitchBlock;
 			bool b = this.unit.Step(Token2.Punctuation0);
 			// Only case and default labels start sections. Any other token stops the loop before
 			// the closing brace is expected.

@@ -85,7 +85,7 @@ namespace CodeParsing
                 // child statements sit directly under this node, and no End is expected.
                 if (!this.compilationUnit.IsStatementTerminator())
                 {
-                    this.statementKind = StatementType.If;
+                    this.statementKind = StatementType.LineIf;
                     while (!this.compilationUnit.IsStatementTerminator() && !this.compilationUnit.NextToken.Equals(Token.KeywordCode39))
                     {
                         // A category-12 token just before this point stops the loop. Without this

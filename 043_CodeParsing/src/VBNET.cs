@@ -253,7 +253,7 @@ namespace CodeParsing
 		/// <value></value>
 		public bool IsLiteral {
 			get {
-				return (modifiers & MemberModifiers.Const) == MemberModifiers.Const;
+				return (modifiers & MemberModifiers.Literal) == MemberModifiers.Literal;
 			}
 		}
 		/// <summary>

@@ -488,7 +488,7 @@ namespace CodeParsing
 					case 83:
 						return MemberModifiers.Sealed;
 					case 84:
-						return MemberModifiers.Sealed;
+						return MemberModifiers.NotOverridable;
 					case 91:
 						return MemberModifiers.Overloads;
 					case 92:

@@ -121,7 +121,7 @@ namespace ErrorReporting
             text.Append(GetAccessModifierText(modifier).Trim());
             // const is written only when both Const and Literal are set. It replaces static,
             // because a C# constant is implicitly static and cannot be marked so.
-            if ((modifier & (MemberModifiers.Const | MemberModifiers.Const)) == (MemberModifiers.Const | MemberModifiers.Const))
+            if ((modifier & (MemberModifiers.Const | MemberModifiers.Literal)) == (MemberModifiers.Const | MemberModifiers.Literal))
             {
                 text.Append(" const");
             }

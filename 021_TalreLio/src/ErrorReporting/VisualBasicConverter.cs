@@ -195,7 +195,7 @@ namespace ErrorReporting {
 				result.Append(" WriteOnly");
 			}
 
-			if ((modifier & MemberModifiers.Sealed) == MemberModifiers.Sealed) {
+			if ((modifier & MemberModifiers.NotOverridable) == MemberModifiers.NotOverridable) {
 				result.Append(" NotOverridable");
 			}
 

@@ -87,7 +87,7 @@ namespace App.PropertyFiles
             builder.Append(GetAccessModifierString(modifier).TrimEnd());
             // A member that is both Static and Literal prints as "const" only, because C#
             // constants are implicitly static and may not also say "static".
-            if ((modifier & (MemberModifiers.Static | MemberModifiers.Const)) == (MemberModifiers.Static | MemberModifiers.Const)) {
+            if ((modifier & (MemberModifiers.Static | MemberModifiers.Literal)) == (MemberModifiers.Static | MemberModifiers.Literal)) {
                 builder.Append(" const");
             } else if ((modifier & MemberModifiers.Static) == MemberModifiers.Static) {
                 builder.Append(" static");

@@ -213,7 +213,7 @@ namespace App.PropertyFiles
 				sb.Append(" WriteOnly");
 			}
 
-			if ((modifier & MemberModifiers.Sealed)  == MemberModifiers.Sealed) {
+			if ((modifier & MemberModifiers.NotOverridable)  == MemberModifiers.NotOverridable) {
 				sb.Append(" NotOverridable");
 			}
 

@@ -1262,7 +1262,7 @@ namespace TalreLio.Refactoring.Commands
                         statement.StatementType.Equals(StatementType.ForEach) ||
                         statement.StatementType.Equals(StatementType.For) ||
                         statement.StatementType.Equals(StatementType.While) ||
-                         statement.StatementType.Equals(StatementType.Case) ||
+                         statement.StatementType.Equals(StatementType.SwitchSection) ||
                             statement.StatementType.Equals(StatementType.Lock))
                     {
                         return true;

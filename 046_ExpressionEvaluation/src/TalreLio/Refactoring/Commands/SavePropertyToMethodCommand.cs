@@ -1207,9 +1207,9 @@ namespace TalreLio.Refactoring.Commands
                 TalreLio.CodeObjectModel.Reflection.MemberModifiers modifiers = property.Modifiers;
 
                 // Final is cleared only when it is set, so XOR here always removes it.
-                if ((modifiers & MemberModifiers.Sealed) == MemberModifiers.Sealed)
+                if ((modifiers & MemberModifiers.NotOverridable) == MemberModifiers.NotOverridable)
                 {
-                    modifiers = modifiers ^ MemberModifiers.Sealed;
+                    modifiers = modifiers ^ MemberModifiers.NotOverridable;
                 }
 
                 if (property.ProjectFile.Project.Language == ProjectLanguage.VisualBasic)
