@@ -242,7 +242,7 @@ namespace TalreLio.CodeItRight.Rules.Async
 
         private string DetermineCallingType(IExpression invocationExpression, bool isCaseSensetive)
         {
-            var expression = invocationExpression.FindByType(ExpressionType.Type);
+            var expression = invocationExpression.FindByType(ExpressionType.TypeReference);
             if (expression != null)
             {
                 try

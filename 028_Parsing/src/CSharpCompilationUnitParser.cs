@@ -770,7 +770,7 @@ namespace Parsing
 							if (!(string.Equals(currentNamespaceDeclaration.FullyQualifiedName, fullNSName)))
 								if (!(string.Equals(currentNamespaceDeclaration.FullyQualifiedName, (project != null) ? project.RootNamespace : parserService.GlobalNamespace)))
 									fullNSName = currentNamespaceDeclaration.FullyQualifiedName + "." + fullNSName;
-							identifiers.SetIdentifierType(IdentifierType.Namespace);
+							identifiers.SetIdentifierType(IdentifierType.NamespaceDeclaration);
 							INamespaceDeclaration ns = new NamespaceDeclaration(projectFile, region, currentNamespaceDeclaration, fullNSName, this, identifiers);
 							identifiers.SetIdentifierParent(ns);
 							if(identifiers.LastItem != null)

@@ -570,7 +570,7 @@ namespace Parsing
                         // An undotted name is created as a single type identifier. No lexing is
                         // needed.
                         typeDeclaration.DeclarationIdentifier = IdentifierFactory.CreateTypeIdentifier(fullyQualifiedName,
-                            className, attributeNameRegion, IdentifierType.Type, cclass);
+                            className, attributeNameRegion, IdentifierType.TypeName, cclass);
                     }
                 }
                 else
@@ -900,7 +900,7 @@ namespace Parsing
                 {
                     IdentifierCollection identifierCollection = identifierCollectionList[index];
                     identifierCollection.SetIdentifierType(IdentifierType.ReturnType);
-                    identifierCollection.LastItem.Type |= IdentifierType.Type;
+                    identifierCollection.LastItem.Type |= IdentifierType.TypeName;
                     identifierCollection.SetIdentifierParent(identifierParent);
                     index++;
                 }

@@ -107,7 +107,7 @@ namespace Parsing
 			else
 				this._fullyQualifiedName = StringJoiner.Concat(type.FullyQualifiedName, ".", value);
 
-			TypeDeclaration.DeclarationIdentifier = IdentifierFactory2.Create(value, region, this, IdentifierType.Class);
+			TypeDeclaration.DeclarationIdentifier = IdentifierFactory2.Create(value, region, this, IdentifierType.ClassName);
 
 			// Consumes the name token; the parser must still be on it here.
 			parser.Step();

@@ -53,7 +53,7 @@ namespace Parsing
                 this._region = parser.NextToken.Region.Clone();
 
             DeclarationIdentifier = IdentifierFactory2.Create(
-                string.Empty, this._region, this, IdentifierType.Class);
+                string.Empty, this._region, this, IdentifierType.ClassName);
 
             parser.NextToken.UpdateEndOfRegion(this._region);
 
@@ -106,7 +106,7 @@ namespace Parsing
                     FullyQualifiedName = fullyQualifiedName;
 
                     this.DeclarationIdentifier = IdentifierFactory2.Create(fullyQualifiedName,
-                        this._parser.NextToken.Region, this, IdentifierType.Class);
+                        this._parser.NextToken.Region, this, IdentifierType.ClassName);
 
                     this._parser.Step(1);
                 }

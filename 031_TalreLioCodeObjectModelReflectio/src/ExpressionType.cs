@@ -128,6 +128,8 @@ namespace TalreLio.CodeObjectModel.Reflection
         LogicalAnd,
         LogicalOr,
         StringConcatenation,
-        Operator
+        Operator,
+        TypeName,
+        TypeReference
 	}
 }

@@ -34,7 +34,14 @@ namespace TalreLio.CodeObjectModel.Reflection
 		Value	= 0x400000,
 		Name	= 0x800000,
 		Incremented	= 0x1000000,
-
+		TypeName	= 0x2000000,
+		TypeReference	= 0x4000000,
+		NamespaceDeclaration	= 0x8000000,
+		NamespaceQualifier	= 0x10000000,
+		ResolvedNamespace	= 0x20000000,
+		ClassName	= 0x40000000,
+		ReferencedName	= 0x80000000,
+		DeclarationExpression	= 0x100000000
 	} 
 
 	#endregion // IdentifierType enumeration

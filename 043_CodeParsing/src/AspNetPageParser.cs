@@ -870,7 +870,7 @@ namespace CodeParsing
 					IdentifierCollection inheritedClassIdentifiers = baseNodes[i];
 					// Each base name is marked as namespace qualifiers with the last part also
 					// marked as a class. For example, in "A.B.Page", "Page" is both.
-					inheritedClassIdentifiers.SetIdentifierType(IdentifierType.Namespace);
+					inheritedClassIdentifiers.SetIdentifierType(IdentifierType.NamespaceQualifier);
 					inheritedClassIdentifiers.LastItem.Type |= IdentifierType.Class;
 					inheritedClassIdentifiers.SetIdentifierParent(currentParent);
 				}

@@ -239,7 +239,7 @@ namespace CodeParsing
 
 		internal void ParseTypeExpression()
 		{
-			ExpressionKind = ExpressionType.Type;
+			ExpressionKind = ExpressionType.TypeName;
 
 			IReturnType returnType = new TypeReference();
 			((TypeReference)returnType).Parse(CompilationUnit, true, true);
@@ -247,11 +247,11 @@ namespace CodeParsing
 
 			IdentifierCollection ids = returnType.GetAllIdentifiers();
 			ids.SetIdentifierParent(this);
-			ids.SetIdentifierType(IdentifierType.Type);
+			ids.SetIdentifierType(IdentifierType.TypeReference);
 			// Every identifier in the type is marked as TypeReference, and the last one also
 			// receives TypeName.
 			if (ids.LastItem != null)
-				ids.LastItem.Type |= IdentifierType.Type;
+				ids.LastItem.Type |= IdentifierType.TypeName;
 			Identifiers.AddRange(ids);
 
 			CompilationUnit.CurrentToken.UpdateEndOfRegion(SourceRegion);
@@ -314,7 +314,7 @@ namespace CodeParsing
 
 		internal void ParseDeclarationExpression()
 		{
-			ExpressionKind = ExpressionType.Type;
+			ExpressionKind = ExpressionType.TypeReference;
 
 			IReturnType returnType = new TypeReference();
 			((TypeReference)returnType).Parse(CompilationUnit);

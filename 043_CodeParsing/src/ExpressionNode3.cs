@@ -202,8 +202,8 @@ internal   void ParseReturnType() {
     IdentifierCollection identifiers=returnType.GetAllIdentifiers();
 
     identifiers.SetIdentifierParent(this);
-    identifiers.SetIdentifierType(IdentifierType.Type);
-    identifiers.LastItem.Type|=IdentifierType.Type;
+    identifiers.SetIdentifierType(IdentifierType.TypeReference);
+    identifiers.LastItem.Type|=IdentifierType.TypeName;
 
     Identifiers.AddRange(identifiers);
 
@@ -393,7 +393,7 @@ internal   void ParseIdentifierDeclaration() {
 
 
 
-    ExpressionKind=ExpressionType.Type;
+    ExpressionKind=ExpressionType.TypeName;
 
     IReturnType returnType=new ReturnTypeParser();
     ((ReturnTypeParser) returnType).ParseTypeName(CompilationUnit);

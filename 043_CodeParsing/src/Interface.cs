@@ -62,7 +62,7 @@ namespace CodeParsing
             }
             FullyQualifiedName = Unit.PrepareTypeFullName(this, id);
 
-            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateDeclarationIdentifier(id, Unit.NextToken.Region, this, IdentifierType.Declaration);
+            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateDeclarationIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
             // Consumes the identifier token whose region was just given to the declaration
             // identifier.
             Unit.Step();
@@ -172,7 +172,7 @@ namespace CodeParsing
             }
             FullyQualifiedName = Unit.PrepareTypeFullName(this, id);
 
-            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateDeclarationIdentifier(id, Unit.NextToken.Region, this, IdentifierType.Declaration);
+            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateDeclarationIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
             Unit.Step();
             // Type parameters are parsed only when SeparatorCode2 is directly followed by
             // KeywordCode136. Any other SeparatorCode2 is left for MatchStatementTerminator.
@@ -332,7 +332,7 @@ namespace CodeParsing
                 // Every identifier in a base name is marked as part of a fully qualified name, and
                 // only the last one also as a declaration expression.
                 baseCollection.SetIdentifierType(IdentifierType.FullyQualifiedName);
-                baseCollection.LastItem.Type |= IdentifierType.Declaration;
+                baseCollection.LastItem.Type |= IdentifierType.DeclarationExpression;
                 baseCollection.SetIdentifierParent(this);
                 i++;
             }

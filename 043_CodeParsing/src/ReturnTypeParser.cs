@@ -463,7 +463,7 @@ namespace CodeParsing
             }
             ITypeIdentifier typePart = null;
             typeNameBuilder.Append(typeName);
-            typePart = TypeIdentifierFactory.Create(typeNameBuilder.ToString(), typeName, parser.NextToken.Region, IdentifierType.Type, null);
+            typePart = TypeIdentifierFactory.Create(typeNameBuilder.ToString(), typeName, parser.NextToken.Region, IdentifierType.TypeReference, null);
             Identifiers.Add((IIdentifier)typePart);
 
             // Must run after the identifier is created so that NextToken still refers to this

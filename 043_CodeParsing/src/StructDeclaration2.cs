@@ -254,7 +254,7 @@ namespace CodeParsing
                 {
                     var item = idList[i];
                     item.SetIdentifierType(IdentifierType.BaseType);
-                    item.LastItem.Type |= IdentifierType.Type;
+                    item.LastItem.Type |= IdentifierType.TypeName;
                     item.SetIdentifierParent(this);
                 }
 

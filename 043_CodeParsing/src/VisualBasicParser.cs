@@ -695,7 +695,7 @@ namespace CodeParsing
 								}
 							}
 							
-							identifierColl.SetIdentifierType(IdentifierType.Namespace);
+							identifierColl.SetIdentifierType(IdentifierType.NamespaceDeclaration);
 							INamespaceDeclaration ns = new NamespaceResolver(currentProjectFile, memberRegion, currentNamespaceDeclaration, nsName, this, identifierColl);
 							identifierColl.SetIdentifierParent(ns);
 							// LastItem is dereferenced here, so this relies on the resolved name

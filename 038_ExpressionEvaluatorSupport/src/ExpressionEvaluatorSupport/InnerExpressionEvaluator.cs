@@ -24,7 +24,7 @@ namespace ExpressionEvaluatorSupport
 					case ExpressionType.Primary:
 						PrimaryExpressionEvaluator.Evaluate(inner, isCaseSensitive);
 						break;
-					case ExpressionType.Type:
+					case ExpressionType.TypeReference:
 						TypeReferenceResolver.Evaluate(inner, isCaseSensitive);
 						break;
 					case ExpressionType.Parenthesized:

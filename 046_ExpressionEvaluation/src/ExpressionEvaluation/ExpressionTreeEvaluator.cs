@@ -35,7 +35,7 @@ namespace ExpressionEvaluation
 						}
 						break;
 					
-					case ExpressionType.Type:
+					case ExpressionType.TypeReference:
 						ExpressionDispatcher.Evaluate(innerExpression, memberScope);
 						break;
 					

@@ -1348,7 +1348,7 @@ namespace TalreLio.Refactoring.Commands
                             upperExpression = expression.Parent as IExpression;
                             if (upperExpression != null)
                             {
-                                if (upperExpression.ExpressionType == ExpressionType.Type)
+                                if (upperExpression.ExpressionType == ExpressionType.TypeReference)
                                 {
                                     expression = upperExpression;
                                     upperExpression = expression.Parent as IExpression;

@@ -402,7 +402,7 @@ namespace TalreLio.Refactoring.Commands
                         {
                             if (exprParent != null)
                             {
-                                if (exprParent.ExpressionType == ExpressionType.Type)
+                                if (exprParent.ExpressionType == ExpressionType.TypeReference)
                                 {
                                     invocation = exprParent;
                                     if (invocation.Parent is IExpression)

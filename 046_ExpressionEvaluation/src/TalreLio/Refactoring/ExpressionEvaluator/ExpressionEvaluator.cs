@@ -73,7 +73,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					CastExpressionResolver.ResolveCastType(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.Type:
+				case ExpressionType.TypeReference:
 					IdentifierResolver2.ResolveIdentifier(expression, null, isCaseSensitive);
 					break;
 

@@ -82,7 +82,7 @@ namespace TalreLio.Refactoring.Resolvers
 				{
 					// Type identifiers that are referenced names or namespaces skip expression
 					// evaluation. They are resolved through the type and alias search instead.
-					if ((identifier.Type & IdentifierType.Reference) == IdentifierType.Reference ||
+					if ((identifier.Type & IdentifierType.ReferencedName) == IdentifierType.ReferencedName ||
 						(identifier.Type & IdentifierType.Namespace) == IdentifierType.Namespace)
 					{
 						return ResolveTypeIdentifier(identifier);
@@ -731,7 +731,7 @@ namespace TalreLio.Refactoring.Resolvers
 
 					// The class search runs only for referenced names, or for names that are not
 					// an existing namespace in the project.
-					if ((identifier.Type & IdentifierType.Reference) == IdentifierType.Reference ||
+					if ((identifier.Type & IdentifierType.ReferencedName) == IdentifierType.ReferencedName ||
 						!parserService.NamespaceExists(typeIdentifier.FullyQualifiedName, project, caseSensitive))
 					{
 						String fullQualifiedTypeName = String.Empty;
@@ -989,7 +989,7 @@ namespace TalreLio.Refactoring.Resolvers
 				int count = classes.Count;
 				if (count > 0)
 				{
-					identifier.Type = IdentifierType.Reference;
+					identifier.Type = IdentifierType.ReferencedName;
 					identifier.Definition = classes;
 				}
 			}
