@@ -129,8 +129,8 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 					{
 						// Both COM edit points are released even when insertion or formatting
 						// throws.
-						editPoint = MemoryUtilProxy.ReleaseComObject<EditPoint>(ref editPoint);
-						startEditPoint = MemoryUtilProxy.ReleaseComObject<EditPoint>(ref startEditPoint);
+						MemoryUtilProxy.ReleaseComObject<EditPoint>(ref editPoint);
+						MemoryUtilProxy.ReleaseComObject<EditPoint>(ref startEditPoint);
 					}
 					this._outputStrings.Add(OutputViewService.PrepareOutputText("  Adding code into the member ...\n", this._projectFile.FullName, startLine, startColumn));
 				}

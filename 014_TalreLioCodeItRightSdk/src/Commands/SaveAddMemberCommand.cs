@@ -116,8 +116,8 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 					}
 					finally
 					{
-						editPoint = MemoryUtilProxy.ReleaseComObject<EditPoint>(ref editPoint);
-						startEditPoint = MemoryUtilProxy.ReleaseComObject<EditPoint>(ref startEditPoint);
+						MemoryUtilProxy.ReleaseComObject<EditPoint>(ref editPoint);
+						MemoryUtilProxy.ReleaseComObject<EditPoint>(ref startEditPoint);
 					}
 					outputStrings.Add(OutputViewService.PrepareOutputText("  Adding new member ...\n", projectFile.FullName, startLine, startColumn));
 				}

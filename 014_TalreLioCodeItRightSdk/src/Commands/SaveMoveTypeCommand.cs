@@ -349,7 +349,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             if (typeDeclaration != null &&
                 !UsingHelperProxy.IsNamespaceExistInProjectFile(
                     namespaceDeclaration, newFullNamespaceName, typeDeclaration, projectFile,
-                    out namespaceRegion, out usingInserted))
+                    ref namespaceRegion, ref usingInserted))
             {
                 InsertTextInIDEDocument(textDocument, _currentAmbience.Convert(usingInserted), projectFile, namespaceRegion);
                 return true;
@@ -553,7 +553,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                         "  Insert type reference in file '{0}' at line {1}, col {2} ...",
                         projectFile, region);
                 SaveDocumentIDEHelperDecoratorProxy.InsertTextInRegion(textDocument, newText, region.StartLine,
-                        region.StartColumn, out _documentWasChanged);
+                        region.StartColumn, ref _documentWasChanged);
             }
         }
 
@@ -571,7 +571,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                             "  Replaced type reference in file '{0}' at line {1}, col {2} ...",
                             projectFile, region1);
                 SaveDocumentIDEHelperDecoratorProxy.ReplaceTextInRegion(textDocument, newText, region.StartLine,
-                                            region.StartColumn, region.EndLine, region.EndColumn, out _documentWasChanged);
+                                            region.StartColumn, region.EndLine, region.EndColumn, ref _documentWasChanged);
             }
         }
 
@@ -586,7 +586,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             if (regionToDelete != null)
                 SaveDocumentIDEHelperDecoratorProxy.DeleteTextInRegion(textDocument, regionToDelete.StartLine,
                                             regionToDelete.StartColumn, regionToDelete.EndLine,
-                                            regionToDelete.EndColumn, out _documentWasChanged);
+                                            regionToDelete.EndColumn, ref _documentWasChanged);
         }
 
         /// <summary>
@@ -600,11 +600,11 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             string endingNamespaceContent = _currentAmbience.ConvertToEndNamespaceDeclaration();
             SaveDocumentIDEHelperDecoratorProxy.InsertTextInRegion(textDocument,
                                 endingNamespaceContent, regionToInsert.EndLine, regionToInsert.EndColumn,
-                                out _documentWasChanged);
+                                ref _documentWasChanged);
 
             string beginingNamespaceContent = _currentAmbience.ConvertToStartNamespaceDeclaration(_newNamespaceName);
             SaveDocumentIDEHelperDecoratorProxy.InsertTextInRegion(textDocument,
-                                beginingNamespaceContent, regionToInsert.StartLine, 1, out _documentWasChanged);
+                                beginingNamespaceContent, regionToInsert.StartLine, 1, ref _documentWasChanged);
 
             IRegion outputRegion = regionToInsert.Clone();
             outputRegion.EndLine = outputRegion.StartLine;
@@ -637,16 +637,16 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             SaveDocumentIDEHelperDecoratorProxy.ReplaceTextInRegion(textDocument, _newNamespaceName,
                                     namespaceDeclarationRegion.StartLine, namespaceDeclarationRegion.StartColumn,
                                     namespaceDeclarationRegion.EndLine, namespaceDeclarationRegion.EndColumn,
-                                    out _documentWasChanged);
+                                    ref _documentWasChanged);
         }
 
         private void ClearNamespaceDeclarationInIDEDocument(TextDocument textDocument)
         {
             SaveDocumentIDEHelperProxy.DeleteLine(textDocument, _currentTypeDeclaration.NamespaceDeclaration.Region.EndLine,
-                out _documentWasChanged);
+                ref _documentWasChanged);
 
             SaveDocumentIDEHelperProxy.DeleteLine(textDocument, _currentTypeDeclaration.NamespaceDeclaration.Region.StartLine,
-                out _documentWasChanged);
+                ref _documentWasChanged);
         }
 
         /// <summary>
