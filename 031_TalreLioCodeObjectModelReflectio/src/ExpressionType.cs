@@ -119,6 +119,17 @@ namespace TalreLio.CodeObjectModel.Reflection
         IdentifierList,
         Body,
         CompilationUnit,
-        Namespace
+        Namespace,
+        Parameter,
+        InnerExpression,
+        Postfix,
+        Addition,
+        Substraction,
+        LogicalAnd,
+        LogicalOr,
+        StringConcatenation,
+        Operator,
+        TypeName,
+        TypeReference
 	}
 }

@@ -202,8 +202,8 @@ internal   void ParseReturnType() {
     IdentifierCollection identifiers=returnType.GetAllIdentifiers();
 
     identifiers.SetIdentifierParent(this);
-    identifiers.SetIdentifierType(IdentifierType.Type);
-    identifiers.LastItem.Type|=IdentifierType.Type;
+    identifiers.SetIdentifierType(IdentifierType.TypeReference);
+    identifiers.LastItem.Type|=IdentifierType.TypeName;
 
     Identifiers.AddRange(identifiers);
 
@@ -219,7 +219,7 @@ private   void ParseHeader() {
 
 
 
-    ExpressionKind=ExpressionType.GlobalNamespace;
+    ExpressionKind=ExpressionType.GlobalAccess;
 
     bool skippedGlobal=CompilationUnit.Step(Token2.ContextualGlobal );
     bool skippedQualifier=CompilationUnit.Step(Token2.Operator35 );
@@ -393,7 +393,7 @@ internal   void ParseIdentifierDeclaration() {
 
 
 
-    ExpressionKind=ExpressionType.Type;
+    ExpressionKind=ExpressionType.TypeName;
 
     IReturnType returnType=new ReturnTypeParser();
     ((ReturnTypeParser) returnType).ParseTypeName(CompilationUnit);
