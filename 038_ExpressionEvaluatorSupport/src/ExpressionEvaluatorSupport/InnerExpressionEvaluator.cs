@@ -24,7 +24,7 @@ namespace ExpressionEvaluatorSupport
 					case ExpressionType.Primary:
 						PrimaryExpressionEvaluator.Evaluate(inner, isCaseSensitive);
 						break;
-					case ExpressionType.Type:
+					case ExpressionType.TypeReference:
 						TypeReferenceResolver.Evaluate(inner, isCaseSensitive);
 						break;
 					case ExpressionType.Parenthesized:
@@ -42,8 +42,8 @@ namespace ExpressionEvaluatorSupport
 							expression.ReturnType = expression.InnerExpressions[0].ReturnType;
 						}
 						break;
-					case ExpressionType.Binary:
-					case ExpressionType.Binary:
+					case ExpressionType.LogicalAnd:
+					case ExpressionType.LogicalOr:
 						int operandCount = expression.InnerExpressions.Count;
 						for (int j = 0; j < operandCount; j++) {
 							EvaluateInnerExpressions(expression.InnerExpressions[j], isCaseSensitive);
