@@ -130,6 +130,7 @@ namespace TalreLio.CodeObjectModel.Reflection
         StringConcatenation,
         Operator,
         TypeName,
-        TypeReference
+        TypeReference,
+
 	}
 }

@@ -30,6 +30,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// </summary>
         INamespace SearchNamespace(string partialNamespaceName, bool isCaseSensitive);
 
+        /// <summary>
+        /// A referenced-assembly type reachable through the imported namespaces.
+        /// </summary>
+        IClassBase SearchSystemType(string partialTypeName, bool isCaseSensitive);
+
         IMember SearchModuleMember(string memberName, bool isCaseSensitive);
 
         /// <summary>

@@ -41,7 +41,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 		ResolvedNamespace	= 0x20000000,
 		ClassName	= 0x40000000,
 		ReferencedName	= 0x80000000,
-		DeclarationExpression	= 0x100000000
+		DeclarationExpression	= 0x100000000,
+
 	} 
 
 	#endregion // IdentifierType enumeration

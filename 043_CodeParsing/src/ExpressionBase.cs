@@ -611,7 +611,7 @@ namespace CodeParsing
                 // method-name region below.
                 query.InnerExpressions[0].Region = expressionRegion;
 
-                this.WrapExpression(query, ExpressionType.QueryStandardOperator);
+                this.WrapExpression(query, ExpressionType.Query);
                 // =======================================================
                 query.Region = region;
                 // =======================================================

@@ -238,7 +238,7 @@ internal   void ParseSequence() {
 
 
 
-    ExpressionKind=ExpressionType.ArgumentSequence;
+    ExpressionKind=ExpressionType.ArgumentList;
 
     ExpressionNode3 firstArgument=new ExpressionNode3(CompilationUnit,this);
     firstArgument.ParseParameter();

@@ -72,7 +72,7 @@ namespace CodeParsing
                 FullyQualifiedName,
                 nameRegion,
                 this,
-                IdentifierType.TYPE);
+                IdentifierType.Type);
             IdentifierValue.Definition = this;
             CompilationUnit2.Step();
 

@@ -33,7 +33,7 @@ namespace ExpressionEvaluation
                     CreationExpression.Evaluate(expression, only_declaration);
                     return;
 
-                case ExpressionType.MEMBER_ACCESS_EXPRESSION :
+                case ExpressionType.MemberAccess :
                     SimpleNameResolver.ResolveSimpleName(expression, only_declaration);
                     // Falls out of the switch with break, unlike the other resolver branches,
                     // which return; both reach the end of the method.
