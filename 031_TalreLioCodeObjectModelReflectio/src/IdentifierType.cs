@@ -6,7 +6,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 {
 	#region IdentifierType enumeration
 
-	public enum IdentifierType 
+	public enum IdentifierType : long
 	{
 		Undefined 	= 0x00,
 		Global		= 0x01,
