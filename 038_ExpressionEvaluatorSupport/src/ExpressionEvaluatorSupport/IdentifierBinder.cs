@@ -375,7 +375,7 @@ namespace ExpressionEvaluatorSupport
 				((IHandledExceptionService)ServiceManager.Services.
 					GetService(typeof(IHandledExceptionService))).
 						LogExceptionHandler(
-							new IdentifierException(
+							new IdentifierErrorException(
 								identifier, "error: identifier type absent"));
 				
 
@@ -467,7 +467,7 @@ namespace ExpressionEvaluatorSupport
 			((IHandledExceptionService)ServiceManager.Services.
 				GetService(typeof(IHandledExceptionService))).
 					LogExceptionHandler(
-						new IdentifierException(
+						new IdentifierErrorException(
 							identifier, "error: identifier type not found"));
 
 			return null;

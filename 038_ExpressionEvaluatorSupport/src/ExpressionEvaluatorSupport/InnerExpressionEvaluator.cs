@@ -42,8 +42,8 @@ namespace ExpressionEvaluatorSupport
 							expression.ReturnType = expression.InnerExpressions[0].ReturnType;
 						}
 						break;
-					case ExpressionType.LogicalAnd:
-					case ExpressionType.LogicalOr:
+					case ExpressionType.Unknown:
+					case ExpressionType.Unknown:
 						int operandCount = expression.InnerExpressions.Count;
 						for (int j = 0; j < operandCount; j++) {
 							EvaluateInnerExpressions(expression.InnerExpressions[j], isCaseSensitive);
@@ -57,7 +57,7 @@ namespace ExpressionEvaluatorSupport
 						IHandledExceptionService exceptionService = ((IHandledExceptionService)(ServiceManager.Services.GetService(typeof(IHandledExceptionService))));
 						// An unknown kind is logged rather than thrown, so evaluation continues
 						// with the remaining expressions.
-						exceptionService.LogHandler(new ExpressionException(expression, "error: invalid expression").Message);
+						exceptionService.LogExceptionHandler(new ExpressionException(expression, "error: invalid expression").Message);
 						break;
 				}
 			}

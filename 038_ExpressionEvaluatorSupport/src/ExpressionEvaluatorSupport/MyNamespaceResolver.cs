@@ -112,7 +112,7 @@ namespace ExpressionEvaluatorSupport
                     // list, and exactly one identifier. Anything else is logged and skipped
                     // without touching expression.Value.
                     IHandledExceptionService handledException = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
-                    handledException.LogHandler(new ExpressionException(
+                    handledException.LogExceptionHandler(new ExpressionException(
                         expression,
                         "error: invalid member access expression"));
                     return;

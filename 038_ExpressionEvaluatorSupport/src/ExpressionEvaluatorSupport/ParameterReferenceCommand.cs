@@ -281,7 +281,7 @@ namespace ExpressionEvaluatorSupport {
 					IExpression expression = identifier.Parent as IExpression;
 					if ( expression != null ) {
 						expression = expression.Parent as IExpression;
-						while ( expression != null && ! expression.ExpressionType.Equals( ExpressionType.MemberChain ) ) expression = expression.Parent as IExpression;
+						while ( expression != null && ! expression.ExpressionType.Equals( ExpressionType.MemberAccess ) ) expression = expression.Parent as IExpression;
 						if ( expression != null ) {
 							if ( expression.InnerExpressions.Count == 2 ) expression = expression.InnerExpressions[ 1 ];
 						}

@@ -35,86 +35,86 @@ namespace ExpressionEvaluatorSupport
                         expression.ReturnType = expression.InnerExpressions[0].ReturnType;
                         break;
                     }
-                case ExpressionType.ARRAY_CREATION_EXPR:
-                case ExpressionType.OBJECT_CREATION_EXPR:
+                case ExpressionType.ArrayCreation:
+                case ExpressionType.Creation:
                     {
                         TalreLio.Refactoring.ExpressionEvaluator.CreationExpression.Evaluate(expression, label);
                         break;
                     }
-                case ExpressionType.CAST_EXPR:
+                case ExpressionType.Cast:
                     {
                         SimpleNameResolver.Resolve(expression, label);
                         break;
                     }
-                case ExpressionType.CHAR_LITERAL:
-                case ExpressionType.HEX_LITERAL:
-                case ExpressionType.REGULAR_LITERAL:
+                case ExpressionType.Literal:
+                case ExpressionType.Literal:
+                case ExpressionType.Literal:
                     {
                         ParenthesizedExpressionEvaluator.Evaluate(expression, label);
                         break;
                     }
-                case ExpressionType.DOUBLE_COLON_PRIM_EXPR:
+                case ExpressionType.Unknown:
                     {
                         MyNamespaceResolver.ResolveExpression(expression, label);
                         break;
                     }
-                case ExpressionType.INVOCATION_EXPR:
+                case ExpressionType.Invocation:
                     {
                         TalreLio.Refactoring.ExpressionEvaluator.InvocationExpression.Evaluate(expression, label);
                         break;
                     }
-                case ExpressionType.INVOCATION_EXPR_PRIM_EXPR:
+                case ExpressionType.Invocation:
                     {
                         ElementAccessEvaluator.EvaluateElementAccess(expression, label);
                         break;
                     }
-                case ExpressionType.MEMBER_ACCESS_PRIM_EXPR:
+                case ExpressionType.MemberAccess:
                     {
                         ParentTypeAssigner.AssignParentType(expression, label);
                         break;
                     }
-                case ExpressionType.NEW_PRIM_EXPR:
+                case ExpressionType.Creation:
                     {
                         ExpressionResolver.ResolveExpression(expression, null, label);
                         break;
                     }
-                case ExpressionType.POINTER_ACCESS_PRIM_EXPR:
+                case ExpressionType.Unknown:
                     {
                         MyExpressionEvaluator.Evaluate(expression, label);
                         break;
                     }
-                case ExpressionType.SIMPLE_NAME_PRIM_EXPR:
+                case ExpressionType.SimpleName:
                     {
                         LiteralEvaluator.Evaluate(expression, label);
                         break;
                     }
-                case ExpressionType.THIS_PRIM_EXPR:
+                case ExpressionType.ThisAccess:
                     {
                         XmlElementResolver.ResolveXmlMemberAccess(expression, label);
                         break;
                     }
-                case ExpressionType.TYPEOF_PRIM_EXPR:
+                case ExpressionType.Typeof:
                     {
                         TypeOfResolver.ResolveTypeOf(expression, label);
                         break;
                     }
-                case ExpressionType.UNCHECKED_PRIM_EXPR:
+                case ExpressionType.Unchecked:
                     {
                         Int32TypeAssigner.AssignInt32Type(expression, label);
                         break;
                     }
-                case ExpressionType.PRIM_ARRAY_CREATION_EXPR:
+                case ExpressionType.ArrayCreation:
                     {
                         NamespaceMemberResolver.ResolveNamespaceMember(expression, label);
                         break;
                     }
-                case ExpressionType.POINTER_MEMBER_ACCESS_PRIM_EXPR:
+                case ExpressionType.Unknown:
                     {
                         UnaryExpressionEvaluator.Evaluate(expression, label);
                         break;
                     }
                 // Only Value is set here; ReturnType is left as it was.
-                case ExpressionType.STRING_LITERAL:
+                case ExpressionType.Literal:
                     {
                         IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
                         // The second argument is passed as true on every call made from this
@@ -122,7 +122,7 @@ namespace ExpressionEvaluatorSupport
                         expression.Value = parserService.GetSystemClass("System.String", true);
                         break;
                     }
-                case ExpressionType.BOOLEAN_LITERAL:
+                case ExpressionType.Literal:
                     {
                         LiteralResolver.ResolveLiteral(expression, label);
                         break;
@@ -130,7 +130,7 @@ namespace ExpressionEvaluatorSupport
                 // Every inner expression is evaluated so nested parts get their values, but only
                 // the first one gives the result. An empty list throws at the index after the
                 // loop.
-                case ExpressionType.ELVIS_PRIM_EXPR:
+                case ExpressionType.Unknown:
                     {
                         Int32 count = expression.InnerExpressions.Count;
                         for (Int32 i = 0; i < count; i++)
@@ -143,11 +143,11 @@ namespace ExpressionEvaluatorSupport
                     }
                 // These kinds are accepted and deliberately left unresolved, so they neither reach
                 // a handler nor get logged as invalid.
-                case ExpressionType.BOOLEAN_EXPR:
-                case ExpressionType.PRIM_PTR_ARRAY_CREATION_EXPR:
-                case ExpressionType.SYSTEM_COLLECTION_CREATION_EXPR:
-                case ExpressionType.NO_ARRAY_CREATION_EXPR_PRIM_EXPR:
-                case ExpressionType.ARRAY_EXPR:
+                case ExpressionType.Equality:
+                case ExpressionType.ArrayCreation:
+                case ExpressionType.ArrayCreation:
+                case ExpressionType.ArrayCreation:
+                case ExpressionType.ElementAccess:
                     {
                         break;
                     }

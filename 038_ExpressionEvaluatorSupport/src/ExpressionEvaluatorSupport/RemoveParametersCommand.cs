@@ -64,7 +64,7 @@ namespace ExpressionEvaluatorSupport
                                 if (memberRegionsCollection != null)
                                 {
                                     if (memberRegionsCollection.Count > 0 &&
-                                        currentOperation == HistoryItemOperation.RemoveMethodParameters)
+                                        currentOperation == HistoryItemOperation.RemoveParameters)
                                     {
                                         PrintOutputRemove(projectFile, memberRegionsCollection);
                                     }
@@ -76,7 +76,7 @@ namespace ExpressionEvaluatorSupport
 
                 // The completion note depends only on the operation, not on whether any rows were
                 // printed, so it also appears when nothing was listed.
-                if (currentOperation == HistoryItemOperation.RemoveMethodParameters)
+                if (currentOperation == HistoryItemOperation.RemoveParameters)
                 {
                     outputWindowService.AddRow(
                         "\n  ---------------------- Done ----------------------\n" +
@@ -131,7 +131,7 @@ namespace ExpressionEvaluatorSupport
                 // dispose.
                 base.Dispose(disposing);
 
-                currentOperation = HistoryItemOperation.Undefined;
+                currentOperation = HistoryItemOperation.Unknown;
                 outputWindowService = null;
                 projectFileMemberRegionsDictionary = null;
             }

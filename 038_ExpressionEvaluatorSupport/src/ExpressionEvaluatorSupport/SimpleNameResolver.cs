@@ -166,13 +166,13 @@ namespace ExpressionEvaluatorSupport
 			// not qualified and the method returns false.
 			while (parentExpression != null)
 			{
-				if (parentExpression.ExpressionType == ExpressionType.PrimaryExpressionPart)
+				if (parentExpression.ExpressionType == ExpressionType.Unknown)
 					break;
 				parentExpression = parentExpression.Parent as IExpression;
 			}
 			if (parentExpression != null)
 			{
-				if (parentExpression.ExpressionType == ExpressionType.PrimaryExpressionPart)
+				if (parentExpression.ExpressionType == ExpressionType.Unknown)
 				{
 					parentExpression = parentExpression.Parent as IExpression;
 					if (parentExpression != null)

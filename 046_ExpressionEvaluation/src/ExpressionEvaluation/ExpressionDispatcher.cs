@@ -28,33 +28,23 @@ namespace ExpressionEvaluation
 						expression.ReturnType = expression.InnerExpressions[0].ReturnType;
                     return;
 
-                case ExpressionType.ARRAY_CREATION_EXPRESSION :
-                case ExpressionType.OBJECT_CREATION_EXPRESSION :
+                case ExpressionType.ArrayCreation :
+                case ExpressionType.Creation :
                     CreationExpression.Evaluate(expression, only_declaration);
                     return;
 
-                case ExpressionType.MEMBER_ACCESS_EXPRESSION :
+                case ExpressionType.MemberAccess :
                     SimpleNameResolver.ResolveSimpleName(expression, only_declaration);
                     // Falls out of the switch with break, unlike the other resolver branches,
                     // which return; both reach the end of the method.
                     break;
 
-                case ExpressionType.POINTER_MEMBER_ACCESS_EXPRESSION :
-                case ExpressionType.CASTED_MEMBER_ACCESS_EXPRESSION :
-                case ExpressionType.CASTED_POINTER_ACCESS_EXPRESSION :
-                    ParenthesizedExpressionEvaluator.EvaluateParenthesized(expression, only_declaration);
-                    return;
-
-                case ExpressionType.ELEMENT_ACCESS_EXPRESSION :
+                case ExpressionType.ElementAccess :
                     MyNamespaceResolver.ResolveMemberAccess(expression, only_declaration);
                     return;
 
-                case ExpressionType.INVOCATION_EXPRESSION :
+                case ExpressionType.Invocation :
                     InvocationExpression.Evaluate(expression, only_declaration);
-                    return;
-
-                case ExpressionType.POINTER_INDIRECTION_EXPRESSION :
-                    ElementAccessEvaluator.Evaluate(expression, only_declaration);
                     return;
 
                 case ExpressionType.Sizeof :
@@ -66,46 +56,31 @@ namespace ExpressionEvaluation
                     IdentifierResolver2.ResolveIdentifier(expression, null, only_declaration);
                     return;
 
-                case ExpressionType.MY_EXPRESSION :
+                case ExpressionType.My :
                     MyExpressionResolver.ResolveMyExpression(expression, only_declaration);
                     return;
 
-                case ExpressionType.NAMESPACE :
-                    NamespaceResolver.ResolveNamespace(expression, only_declaration);
-                    return;
-
-                case ExpressionType.XML_MEMBER_ACCESS :
+                case ExpressionType.XMLMemberAccess :
                     XmlMemberAccessBinder.BindXmlMemberAccess(expression, only_declaration);
                     return;
 
-                case ExpressionType.SYSTEM_TYPE :
+                case ExpressionType.Type :
                     SystemTypeResolver.ResolveSystemType(expression, only_declaration);
                     return;
 
-                case ExpressionType.INT32_EXPRESSION :
-                    Int32TypeResolver.AssignInt32Type(expression, only_declaration);
-                    return;
-
-                case ExpressionType.CAST_EXPRESSION :
+                case ExpressionType.Cast :
                     CastExpressionResolver.ResolveCastType(expression, only_declaration);
                     return;
 
-                case ExpressionType.UNARY_EXPRESSION :
+                case ExpressionType.Unary :
                     UnaryExpressionEvaluator.EvaluateUnaryExpression(expression, only_declaration);
                     return;
 
-                case ExpressionType.CLASS_CONSTANT_REFERENCE :
-					// This kind always gets the System.String class as its value, whatever its
-					// contents, and no ReturnType is set.
-					IParserService ps = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
-					expression.Value = ps.GetSystemClass("System.String", true);
-                    return;
-
-                case ExpressionType.CHECKED :
+                case ExpressionType.Checked :
 				    LiteralValueBinder.BindLiteralValue(expression, only_declaration);
 					return;
 
-				case ExpressionType.ARGLIST :
+				case ExpressionType.ArgumentList :
 					// Every inner expression is evaluated, but only the first one's Value and
 					// ReturnType are copied up; an empty list throws on index 0.
 					int count = expression.InnerExpressions.Count;
@@ -121,11 +96,7 @@ namespace ExpressionEvaluation
 
                 // These kinds are accepted without evaluation, so they keep whatever Value they
                 // already have and are not logged.
-                case ExpressionType.METHOD_INVOCATION:
-                case ExpressionType.NAME :
-                case ExpressionType.GENERIC_TYPE_NAME :
-                case ExpressionType.GENERIC_TYPE_MEMBER :
-                case ExpressionType.ARGLIST_ACCESS:
+                case ExpressionType.SimpleName :
                     break;
 
                 // Unknown kinds are logged and evaluation carries on; the expression's Value is

@@ -45,7 +45,7 @@ namespace ExpressionEvaluation
 					if(expression.Identifiers.Count == 0 || expression.InnerExpressions.Count != 1)
 						throw new ExpressionException(expression, "error: invalid cast expression");
 					
-					typeName = expression.Identifiers.Join();
+					typeName = expression.Identifiers.ToString();
 				}
 				else
 				{

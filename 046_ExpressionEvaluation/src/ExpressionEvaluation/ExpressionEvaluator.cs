@@ -410,7 +410,7 @@ namespace ExpressionEvaluation
             if (pexpression != null)
             {
                 IExpression argumentsExpression = pexpression.Parent as IExpression;
-                if (argumentsExpression.ExpressionType == ExpressionType.InvocationArguments)
+                if (argumentsExpression.ExpressionType == ExpressionType.ArgumentList)
                 {
                     int index = argumentsExpression.InnerExpressions.IndexOf(pexpression);
                     return index;

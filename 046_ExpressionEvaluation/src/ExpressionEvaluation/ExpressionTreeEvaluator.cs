@@ -67,7 +67,7 @@ namespace ExpressionEvaluation
 						// An unknown kind is logged rather than thrown, so the remaining inner
 						// expressions are still evaluated.
 						IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
-						handledExceptionService.LogHandler(new ExpressionException(expression, "error: invalid expression"));
+						handledExceptionService.LogExceptionHandler(new ExpressionException(expression, "error: invalid expression"));
 						break;
 				}
 			}

@@ -223,9 +223,9 @@ namespace ExpressionEvaluation
 				        {
 					        // Only type parameters that belong to this method are recorded. A
 					        // class type parameter with the same shape is left alone.
-					        if ( method.TypeParameters.IndexOf( parameterTypeParameter ) >= 0 )
+					        if ( method.TypeParameters.IndexOf( parameterTypeParameter as IClassBase ) >= 0 )
 					        {
-						        int index = method.TypeParameters.IndexOf( parameterTypeParameter );
+						        int index = method.TypeParameters.IndexOf( parameterTypeParameter as IClassBase );
 						        if ( index >= 0 )
 						        {
 							        IParserService parser = ( IParserService )ServiceManager.Services.GetService( typeof( IParserService ) );
@@ -605,9 +605,9 @@ namespace ExpressionEvaluation
 			{
 				if ( method.TypeParameters != null )
 				{
-					if ( method.TypeParameters.IndexOf( typeParameter ) >= 0 )
+					if ( method.TypeParameters.IndexOf( typeParameter as IClassBase ) >= 0 )
 					{
-						int pos = method.TypeParameters.IndexOf( typeParameter );
+						int pos = method.TypeParameters.IndexOf( typeParameter as IClassBase );
 						if ( pos >= 0 )
 						{
                             IParserService parserService = (IParserService)ServiceManager.Services.GetService( typeof( IParserService ) );

@@ -71,7 +71,7 @@ namespace ExpressionEvaluation
 				{
 					continue;
 				}
-				if(StringCompareHelper.Compare(name, variableName, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) != 0)
+				if(String.Compare(name, variableName, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) != 0)
 				{
 					continue;
 				}
@@ -96,7 +96,7 @@ namespace ExpressionEvaluation
 				{
 					continue;
 				}
-				if(StringCompareHelper.Compare(name, constantName, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) != 0)
+				if(String.Compare(name, constantName, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) != 0)
 				{
 					continue;
 				}

@@ -317,7 +317,7 @@ namespace ExpressionEvaluation
 						if (q == null || !(q is IField) && !(q is IProperty))
 						{
 							IHandledExceptionService hEx = (IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IHandledExceptionService));
-							hEx.LogHandler(new ResolutionFailureException(type, memberName, "error: the member lookup ambiguous"));
+							hEx.LogExceptionHandler(new ResolutionFailureException(type, memberName, "error: the member lookup ambiguous"));
 							return null;
 						}
 					}
@@ -686,7 +686,7 @@ namespace ExpressionEvaluation
 					for ( int c = 0 ; c < btc; c++)
 					{
 						IClassBase type = baseTypes[c];
-						if (Dictionary.ContainsKey(type))
+						if (Dictionary.Contains(type))
 						{
 							Dictionary.Remove(type);
 							r = true;
@@ -714,7 +714,7 @@ namespace ExpressionEvaluation
 					for (int c = 0; c < btc; c++)
 					{
 						IClassBase type = baseTypes[c];
-						if (Dictionary.ContainsKey(type))
+						if (Dictionary.Contains(type))
 						{
 							// Removing an item invalidates the ArrayList enumerator, so the
 							// enumeration restarts from the beginning after each removal.
@@ -757,7 +757,7 @@ namespace ExpressionEvaluation
 					for (int c = 0; c < btc; c++)
 					{
 						IClassBase type = baseTypes[c];
-						if (Dictionary.ContainsKey(type))
+						if (Dictionary.Contains(type))
 						{
 							ArrayList value = Dictionary[type] as ArrayList;
 							IEnumerator enumerator = value.GetEnumerator();
@@ -979,7 +979,7 @@ namespace ExpressionEvaluation
 			// transitively and InternalGetMemberInType recurses into each of them, so a deep base
 			// is reached several times; this guard keeps it in the dictionary once. A null name
 			// yields no entry.
-			if (m.ContainsKey(testClass) || memberName == null)
+			if (m.Contains(testClass) || memberName == null)
 			{
 				return;
 			}

@@ -75,7 +75,7 @@ namespace ExpressionEvaluation
         if (ex.InnerExpressions.Count > 2 || ex.Identifiers.Count != 1)
         {
           IHandledExceptionService es = TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IHandledExceptionService)) as IHandledExceptionService;
-          es.LogHandler(new ExpressionException(ex, "error: invalid member access expression"));
+          es.LogExceptionHandler(new ExpressionException(ex, "error: invalid member access expression"));
           return;
         }
 

@@ -125,7 +125,7 @@ namespace ExpressionEvaluation
             if (foundNamespace != null)
             {
                 // set definition
-                identifier.Type = IdentifierType.ResolvedNamespace;
+                identifier.Type = IdentifierType.Namespace;
                 identifier.Definition = foundNamespace;
             }
         }

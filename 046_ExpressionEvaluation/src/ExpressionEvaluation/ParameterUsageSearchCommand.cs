@@ -384,7 +384,7 @@ namespace ExpressionEvaluation
 							// Only identifiers located after the parameter's declaration region
 							// are resolved, so the declaration itself is not added twice; it is
 							// added separately in Run.
-							if (RegionBase.CompareLocations(((IScope)identifier).Region, _sourceRegion) > 0)
+							if (((IComparable)((IScope)identifier).Region).CompareTo(_sourceRegion) > 0)
 							{
 								IType parentType = expression.ParentType;
 								
@@ -511,7 +511,7 @@ namespace ExpressionEvaluation
 						{
 							expr = expr.Parent as IExpression;
 
-							while (expr != null && expr.ExpressionType != ExpressionType.Member)
+							while (expr != null && expr.ExpressionType != ExpressionType.MemberAccess)
 							{
 								expr = expr.Parent as IExpression;
 							}

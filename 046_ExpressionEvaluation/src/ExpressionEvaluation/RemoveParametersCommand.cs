@@ -54,7 +54,7 @@ namespace ExpressionEvaluation
                                     // the output panes.
                                     switch (_removeOperation)
                                     {
-                                        case HistoryItemOperation.Delete:
+                                        case HistoryItemOperation.RemoveParameters:
                                             {
                                                 OptimizePropertiesWithParameters(projectFile, memberRegions);
                                             }
@@ -68,7 +68,7 @@ namespace ExpressionEvaluation
 
                 switch (_removeOperation)
                 {
-                    case HistoryItemOperation.Delete:
+                    case HistoryItemOperation.RemoveParameters:
                         {
                             _output.AddRow("\n  ---------------------- Done ----------------------\n  Remove parameters operation was done successfully.\n");
                         }
@@ -111,7 +111,7 @@ namespace ExpressionEvaluation
                 base.Dispose(disposing);
 
                 // Resets the operation to Update, so a later Run prints nothing.
-                _removeOperation = HistoryItemOperation.Update;
+                _removeOperation = HistoryItemOperation.Unknown;
                 _output = null;
                 _projectFileRegionsListDict = null;
             }

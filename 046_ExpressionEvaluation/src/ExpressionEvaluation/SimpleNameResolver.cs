@@ -4,7 +4,6 @@ using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.Refactoring.ExpressionEvaluator;
-using TalreLio.Search;
 
 namespace ExpressionEvaluation
 {
@@ -213,17 +212,17 @@ namespace ExpressionEvaluation
                     pExpression = pExpression.Parent as IExpression;
                     if (pExpression != null)
                     {
-                        if (pExpression.ExpressionType == ExpressionType.TryExpression)
+                        if (pExpression.ExpressionType == ExpressionType.Unknown)
                         {
                             pExpression = pExpression.Parent as IExpression;
                             if (pExpression != null)
                             {
-                                if (pExpression.ExpressionType == ExpressionType.VariableDeclaration ||
-                                    pExpression.ExpressionType == ExpressionType.VariableQuery)
+                                if (pExpression.ExpressionType == ExpressionType.Unknown ||
+                                    pExpression.ExpressionType == ExpressionType.Unknown)
                                 {
                                     // The declared type's name with generic decoration removed, so
                                     // it can be matched by plain name.
-                                    string typeName = NameUtil.UndecorateGenericName(pExpression.Identifiers);
+                                    string typeName = pExpression.Identifiers.ToString();
                                     IType t = pExpression.ParentType;
                                     IClassInterface parentTypeInterface = t as IClassInterface;
                                     ITypeDeclaration tDecl = t.TypeDeclarations[pExpression.ProjectFile.FullName];

@@ -622,7 +622,7 @@ namespace TalreLio.Refactoring.Commands
 					}
 				}
 				editor.SelectedView.Selection.StartOffset = 
-					document.GetOffsetFromPosition(new Position(startLine - 1, startColumn - 1));
+					document.ConvertPositionToOffset(new Position(startLine - 1, startColumn - 1));
 					
 				// The field shared a declaration with siblings, so the private field is written on
 				// a new line of its own. Otherwise it replaces the start of the emptied line.

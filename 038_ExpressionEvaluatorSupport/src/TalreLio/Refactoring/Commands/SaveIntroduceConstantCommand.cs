@@ -434,12 +434,12 @@ namespace TalreLio.Refactoring.Commands
 
                 Position indexPosition = new Position(memberRegion.StartLine - 1, 0);
                 
-                int memberStartIndex = document.PositionToOffset(indexPosition);
+                int memberStartIndex = document.ConvertPositionToOffset(indexPosition);
 
                 // This takes the text from the start of the member's line up to the member itself,
                 // so the preview constant gets the same leading text. For example, a member at
                 // column 9 gives 8 characters.
-                string memberText = document.GetSubText(memberStartIndex, -1 + memberRegion.StartColumn);
+                string memberText = document.GetText(memberStartIndex, -1 + memberRegion.StartColumn);
 
                 IAmbience ambience = AmbienceService.CurrentAmbience(this.constant.ProjectFile);
 

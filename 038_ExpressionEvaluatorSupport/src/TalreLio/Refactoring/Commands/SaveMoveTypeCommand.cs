@@ -212,11 +212,11 @@ namespace TalreLio.Refactoring.Commands
         // can restore every file.
         if (this.newNamespaceFilePath.Length > 0)
         {
-          backupService.Backup(this.projectFileRegions, this.newNamespaceFilePath, HistoryItemOperation.Edit);
+          backupService.Backup(this.projectFileRegions, this.newNamespaceFilePath, HistoryItemOperation.MoveType);
         }
         else
         {
-          backupService.Backup(this.currentProjectFile, this.projectFileRegions, HistoryItemOperation.Edit);
+          backupService.Backup(this.currentProjectFile, this.projectFileRegions, HistoryItemOperation.MoveType);
         }
 
         int count = this.projectFileRegions.Count;
@@ -425,7 +425,7 @@ namespace TalreLio.Refactoring.Commands
       // The chain is followed only while each level has exactly one inner expression of kind Debit
       // or Type. Each step puts one more qualifier in front, so walking "A", then "B", then "C"
       // gives "C.B.A".
-      while (childExpression != null && childExpression.InnerExpressions.Count == 1 && (childExpression.InnerExpressions[0].ExpressionType.Equals(ExpressionType.Debit) || childExpression.InnerExpressions[0].ExpressionType.Equals(ExpressionType.Type)))
+      while (childExpression != null && childExpression.InnerExpressions.Count == 1 && (childExpression.InnerExpressions[0].ExpressionType.Equals(ExpressionType.Unknown) || childExpression.InnerExpressions[0].ExpressionType.Equals(ExpressionType.Type)))
       {
         IExpression newChildExpression = childExpression.InnerExpressions[0];
         result = newChildExpression.Identifiers[0].Name + "." + result;

@@ -962,7 +962,7 @@ namespace TalreLio.Refactoring.Commands
                 this.localVariable = null;
                 this.localVariableRegion = null;
                 this.projectFile = null;
-                this.operation = HistoryItemOperation.None;
+                this.operation = HistoryItemOperation.Unknown;
                 this.ambienceAddInService = null;
                 this.fileUtilityService = null;
                 this.outputService = null;

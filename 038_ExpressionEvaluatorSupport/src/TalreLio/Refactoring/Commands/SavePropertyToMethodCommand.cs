@@ -692,8 +692,8 @@ namespace TalreLio.Refactoring.Commands
             // The preview takes the indentation from the start of the property's line up to its
             // column. The generated methods are indented to match.
             Position linePosition = new Position(property.Region.StartLine - 1, 0);
-            int offset = document.PositionToOffset(linePosition);
-            string curNameSpaceIndend = document.GetSubstring(offset, property.Region.StartColumn - 1);
+            int offset = document.ConvertPositionToOffset(linePosition);
+            string curNameSpaceIndend = document.GetText(offset, property.Region.StartColumn - 1);
 
             int addedRowsCount = 0;
             string newCode = CreateMethodsCodeForProperty(null, curNameSpaceIndend, property.ProjectFile,
@@ -1181,10 +1181,10 @@ namespace TalreLio.Refactoring.Commands
                     }
                 }
                 //this is set in cases of property.x and x
-                if (expression.ExpressionType.Equals(ExpressionType.CallMember) ||
+                if (expression.ExpressionType.Equals(ExpressionType.Invocation) ||
                     (expression.ExpressionType.Equals(ExpressionType.Variable) ||
                     (allowRefactoredVar &&
-                    (expression.ExpressionType.Equals(ExpressionType.Constant) ||
+                    (expression.ExpressionType.Equals(ExpressionType.Literal) ||
                     expression.ExpressionType.Equals(ExpressionType.Creation)))))
                 {
                     expression = expression.Parent as IExpression;
@@ -1222,7 +1222,7 @@ namespace TalreLio.Refactoring.Commands
 
                             if (parentExpr != null)
                             {
-                                if (parentExpr.ExpressionType.Equals(ExpressionType.Statement))
+                                if (parentExpr.ExpressionType.Equals(ExpressionType.Unknown))
                                 {
                                     expression = parentExpr;
                                     parentExpr = expression.Parent as IExpression;

@@ -616,7 +616,7 @@ namespace TalreLio.Refactoring.Commands
 						while (parentArrCreateExpression != null)
 						{
 							if (parentArrCreateExpression.ExpressionType.Equals(
-								ExpressionType.ArrayCreateExpression))
+								ExpressionType.ArrayCreation))
 							{
 								break;
 							}

@@ -362,7 +362,7 @@ namespace TalreLio.Refactoring.Commands
 
 						if (( temp != null ) && 
 							( (temp.ExpressionType.Equals(ExpressionType.Invocation)) || 
-							(temp.ExpressionType.Equals(ExpressionType.IdentifierExpression) ) ))
+							(temp.ExpressionType.Equals(ExpressionType.SimpleName) ) ))
 						{							
 							currentExpression = temp;
 
@@ -372,7 +372,7 @@ namespace TalreLio.Refactoring.Commands
 							if (currentExpression.Parent is IExpression)
 							{
 								ExpressionType currentExpressionType = ((IExpression)currentExpression.Parent).ExpressionType;
-								if (currentExpressionType.Equals(ExpressionType.MethodReferenceExpression))
+								if (currentExpressionType.Equals(ExpressionType.Unknown))
 								{
 									currentExpression = currentExpression.Parent as IExpression;
 		
@@ -404,7 +404,7 @@ namespace TalreLio.Refactoring.Commands
 								if (currentExpression.Parent is IExpression)
 								{
 									ExpressionType currentExpressionType = ((IExpression)currentExpression.Parent).ExpressionType;
-									if( currentExpressionType.Equals( ExpressionType.MethodReferenceExpression ) )
+									if( currentExpressionType.Equals( ExpressionType.Unknown ) )
 									{
 										currentExpression = currentExpression.Parent as IExpression;
 										if (currentExpression.Parent is IExpression)
@@ -539,7 +539,7 @@ namespace TalreLio.Refactoring.Commands
 			IExpression idexpr = identifier.Parent as IExpression;
 			// Walks up from the identifier to the nearest AddressOf expression. Only its
 			// grandparent is then checked as a delegate creation or an invocation.
-			while (idexpr != null && !idexpr.ExpressionType.Equals(ExpressionType.AddressOfExpression)) 
+			while (idexpr != null && !idexpr.ExpressionType.Equals(ExpressionType.Unknown)) 
 			{
 				idexpr = idexpr.Parent as IExpression;
 			}
@@ -634,7 +634,7 @@ namespace TalreLio.Refactoring.Commands
 					if (expr != null) 
 					{
 						if (expr.ExpressionType.Equals(ExpressionType.BaseAccess) || 
-							expr.ExpressionType.Equals(ExpressionType.IdentifierExpression))
+							expr.ExpressionType.Equals(ExpressionType.SimpleName))
 						{
 							ExpressionEvaluator.InvocationExpression.Evaluate(expression, 
 								expression.ProjectFile.Project.CaseSensitive);

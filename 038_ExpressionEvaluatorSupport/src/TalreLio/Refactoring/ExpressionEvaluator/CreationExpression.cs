@@ -76,7 +76,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 							IExpression assign= members[i];
 							
 							// Dummy entries are placeholders and contribute no property.
-							if (assign.ExpressionType != ExpressionType.Dummy) {
+							if (assign.ExpressionType != ExpressionType.Unknown) {
 								ExpressionEvaluator.Evaluate(assign, isCaseSensitive);
 								if (assign.FindExpression(ExpressionType.Assignment) != null) {
 									// Relies on the member resolved by the Evaluate call just

@@ -213,7 +213,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					// expression.
 					if (expression.InnerExpressions != null)
 						if (expression.InnerExpressions.Count == 1)
-							if (expression.InnerExpressions[0].ExpressionType == ExpressionType.UnmanagedType)
+							if (expression.InnerExpressions[0].ExpressionType == ExpressionType.Unknown)
 								continue;
 					ResolveArgumentExpressionType(expression, isCaseSensitive);
 				}

@@ -136,7 +136,7 @@ namespace TalreLio.Refactoring.Resolvers
                 // Member pointer expressions are evaluated on their own, without climbing to a
                 // parent.
                 IExpression current = expression.Parent as IExpression, parent = null;
-                if (expression.ExpressionType.Equals(ExpressionType.MemberPointer))
+                if (expression.ExpressionType.Equals(ExpressionType.Unknown))
                 {
                     ExpressionEvaluator.ExpressionEvaluator.Evaluate(expression, caseSensitive);
                 }
@@ -148,7 +148,7 @@ namespace TalreLio.Refactoring.Resolvers
                     // not in isolation.
                     parent = current.Parent as IExpression;
 
-                    while (parent != null && !parent.ExpressionType.Equals(ExpressionType.MemberInvocation) && !parent.ExpressionType.Equals(ExpressionType.ElementAccess))
+                    while (parent != null && !parent.ExpressionType.Equals(ExpressionType.Invocation) && !parent.ExpressionType.Equals(ExpressionType.ElementAccess))
                     {
                         current = parent;
                         parent = current.Parent as IExpression;
@@ -173,7 +173,7 @@ namespace TalreLio.Refactoring.Resolvers
                         // direct child of it on the path from the expression.
                         current = expression.Parent as IExpression;
                         parent = expression;
-                        while (current != null && !current.ExpressionType.Equals(ExpressionType.AssignmentExpressionStatement))
+                        while (current != null && !current.ExpressionType.Equals(ExpressionType.Assignment))
                         {
                             parent = current;
                             current = current.Parent as IExpression;

@@ -43,8 +43,8 @@ namespace TalreLio.Refactoring.Utils
         {
             // Editor positions are zero-based while the region coordinates passed in are
             // one-based, hence the -1 on line and column.
-            int beginOffset = document.PositionToOffset(new Position(beginLine - 1, beginColumn - 1));
-            int endOffset = document.PositionToOffset(new Position(endLine - 1, endColumn - 1));
+            int beginOffset = document.ConvertPositionToOffset(new Position(beginLine - 1, beginColumn - 1));
+            int endOffset = document.ConvertPositionToOffset(new Position(endLine - 1, endColumn - 1));
   
             // The old range is deleted first and the new text is inserted at the same start
             // offset. This gives two separate modifications: a Delete and then a Custom insert.
@@ -61,8 +61,8 @@ namespace TalreLio.Refactoring.Utils
             Position end = new Position(endLine - 1, endColumn - 1);
             // Both positions are turned into offsets before any edit, so the end offset still
             // refers to the unchanged text.
-            int beginOffset = document.PositionToOffset(begin);
-            int endOffset = document.PositionToOffset(end);
+            int beginOffset = document.ConvertPositionToOffset(begin);
+            int endOffset = document.ConvertPositionToOffset(end);
             document.DeleteText(DocumentModificationType.Delete, beginOffset, endOffset - beginOffset);
         }
 
@@ -244,10 +244,10 @@ namespace TalreLio.Refactoring.Utils
             Position positionNewRegion = new Position(aux.EndLine - 1, aux.EndColumn - 1);
 
             // Get Offset Scope.
-            int offsetScope = document.PositionToOffset(positionScope);
+            int offsetScope = document.ConvertPositionToOffset(positionScope);
 
             // Get Offset newRegion.
-            int offsetNewRegion = document.PositionToOffset(positionNewRegion);
+            int offsetNewRegion = document.ConvertPositionToOffset(positionNewRegion);
 
             // Remove.
             document.DeleteText(DocumentModificationType.Delete, offsetScope, offsetNewRegion - offsetScope);
@@ -355,7 +355,7 @@ namespace TalreLio.Refactoring.Utils
         internal static void InsertTextAtPosition(Document document, string text, int line, int column)
         {
             Position position = new Position(line - 1, column - 1);
-            int offsetOld = document.PositionToOffset(position);
+            int offsetOld = document.ConvertPositionToOffset(position);
             document.ReplaceText(DocumentModificationType.Custom, offsetOld, 0, text);
         }
 
@@ -492,7 +492,7 @@ namespace TalreLio.Refactoring.Utils
 
             // Uses the editor's caret commands to find where the line's text starts after
             // indentation and where it ends. This moves the selection as a side effect.
-            syntaxEditor.SelectedView.Selection.StartOffset = document.PositionToOffset(position);
+            syntaxEditor.SelectedView.Selection.StartOffset = document.ConvertPositionToOffset(position);
             syntaxEditor.SelectedView.RaiseEditCommand(new MoveToLineStartAfterIndentationCommand());
             int startOffset = syntaxEditor.SelectedView.Selection.StartOffset;
 
@@ -500,7 +500,7 @@ namespace TalreLio.Refactoring.Utils
             int endOffset = syntaxEditor.SelectedView.Selection.StartOffset;
 
             // Whitespace left between indentation and line end still counts as blank.
-            if (document.GetSubstring(startOffset, endOffset - startOffset).Trim().Length > 0)
+            if (document.GetText(startOffset, endOffset - startOffset).Trim().Length > 0)
                 return false;
 
             return true;
@@ -520,14 +520,14 @@ namespace TalreLio.Refactoring.Utils
             Document document = syntaxEditor.Document;
 
             // Moves to the end of the previous line.
-            syntaxEditor.SelectedView.Selection.StartOffset = document.PositionToOffset(new Position(line - 1 - 1, 0));
+            syntaxEditor.SelectedView.Selection.StartOffset = document.ConvertPositionToOffset(new Position(line - 1 - 1, 0));
             // Starting at the end of the previous line makes the deletion include the line break
             // before the target line. For line 1 this position would be -1.
             syntaxEditor.SelectedView.RaiseEditCommand(new MoveToLineEndCommand());
             int startOffset = syntaxEditor.SelectedView.Selection.StartOffset;
 
             // Moves to the end of the line itself.
-            syntaxEditor.SelectedView.Selection.StartOffset = document.PositionToOffset(new Position(line - 1, 0));
+            syntaxEditor.SelectedView.Selection.StartOffset = document.ConvertPositionToOffset(new Position(line - 1, 0));
             // The deletion ends before the target line's own break, so the following line moves up
             // onto the previous line.
             syntaxEditor.SelectedView.RaiseEditCommand(new MoveToLineEndCommand());

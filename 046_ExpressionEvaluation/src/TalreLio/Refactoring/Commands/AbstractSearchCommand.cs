@@ -139,7 +139,7 @@ namespace TalreLio.Refactoring.Commands
                             // Each value under the assembly target is expected to be an
                             // AttributeSectionCollection. Other values are skipped by the "as"
                             // cast below rather than throwing.
-                            IEnumerator targets = ((AttributeSectionTable)assemblyAttributes[AttributeTarget.Assembly]).Values.GetEnumerator();
+                            IEnumerator targets = ((Hashtable)assemblyAttributes[AttributeTarget.Assembly]).Values.GetEnumerator();
                             if (targets != null)
                             {
                                 while (targets.MoveNext())
@@ -245,7 +245,7 @@ namespace TalreLio.Refactoring.Commands
                 return;
             }
 
-            type.Cleanup(_currentProjectFile);
+            type.Cleanup();
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace TalreLio.Refactoring.Commands
                 return;
             }
 
-            type.Deserialize(_currentProjectFile);
+            type.Deserialize();
         }
 
         #endregion

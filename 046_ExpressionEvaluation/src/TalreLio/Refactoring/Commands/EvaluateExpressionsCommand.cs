@@ -79,7 +79,7 @@ namespace TalreLio.Refactoring.Commands
                     // The result is not kept, so any effect comes from the evaluation itself. Case
                     // sensitivity follows the project that owns the expression's file, not the
                     // current project.
-                    ExpressionResult result = ExpressionEvaluator.ExpressionEvaluator.Evaluate(expression, expression.ProjectFile.Project.CaseSensitive);
+                    ExpressionEvaluator.ExpressionEvaluator.Evaluate(expression, expression.ProjectFile.Project.CaseSensitive);
 				}
 				catch(Exception exp)
 				{

@@ -113,7 +113,7 @@ namespace TalreLio.Refactoring.Commands
 			IBackupService backupService = (IBackupService)ServiceManager.Services.GetService(typeof(IBackupService));
 			// The backup is taken before any document is touched, so UndoAndPop in the catch
 			// blocks can restore every listed file.
-			backupService.Backup(projectFileOfExecution, projectFileIdentifierList, HistoryItemOperation.Refactoring);
+			backupService.Backup(projectFileOfExecution, projectFileIdentifierList, HistoryItemOperation.EncapsulateField);
 
 			IAmbienceAddInService ambienceAddInService =
 				(IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
@@ -373,7 +373,7 @@ namespace TalreLio.Refactoring.Commands
 			Position position = new Position();
 			// Position lines are 0-based while region lines are 1-based, hence the -1.
 			position.Set(fieldDeclarationRegion.StartLine - 1, 0);
-			int offset = document.GetOffsetFromPosition(position);
+			int offset = document.ConvertPositionToOffset(position);
 			// Leading whitespace of the declaration line. StartColumn is 1-based, so the length is
 			// StartColumn - 1; for example, column 9 gives 8 characters.
 			string ws = document.GetText(offset, fieldDeclarationRegion.StartColumn - 1);
@@ -719,13 +719,13 @@ namespace TalreLio.Refactoring.Commands
 
 				// Position takes 0-based line and column while regions are 1-based, hence the -1
 				// on both.
-				editor.SelectedView.Selection.StartOffset = document.GetOffsetFromPosition(new Position(
+				editor.SelectedView.Selection.StartOffset = document.ConvertPositionToOffset(new Position(
 					line - 1, column - 1));
 
 				if (writeFieldEndCommentLine)
 				{
 					editor.SelectedView.RaiseEditAction(new ActiproSoftware.SyntaxEditor.EditActions.MoveUpAction());
-					document.ReplaceText((DocumentModificationType)9,
+					document.ApplyModification(DocumentModificationType.TextReplace,
 						editor.SelectedView.Selection.StartOffset, 0, Environment.NewLine);
 					lineFeedInserted = true;
 				}
@@ -737,7 +737,7 @@ namespace TalreLio.Refactoring.Commands
 				// fieldText is the preview's property text, which already carries its own leading
 				// line breaks.
 				ws = fieldText + ws + " " + ambience.ConvertToComment() + END_OF_LINE_IDENTIFIER;
-				document.ReplaceText((DocumentModificationType)9,
+				document.ApplyModification(DocumentModificationType.TextReplace,
 					editor.SelectedView.Selection.StartOffset, 0, ws);
 			}
 		}

@@ -80,7 +80,7 @@ namespace TalreLio.Refactoring.Commands
 
     protected virtual HistoryItemOperation CurrentOperation
     {
-      get { return HistoryItemOperation.Refactor; }
+      get { return HistoryItemOperation.ExtractMethod; }
     }
 
     protected virtual string OutputMessageStart

@@ -87,7 +87,7 @@ namespace TalreLio.Refactoring.Commands
 			}
             // The backup must be taken before the interface file is written so that UndoAndPop can
             // restore every declaring file and remove the new interface file on failure.
-            backupService.Backup(pfc, this.interfaceFilePath, HistoryItemOperation.Edit);
+            backupService.Backup(pfc, this.interfaceFilePath, HistoryItemOperation.ExtractInterface);
 
             try
 			{

@@ -186,7 +186,7 @@ namespace TalreLio.Refactoring.Commands
 		/// registers nothing for undo. Errors are logged and swallowed, so the preview may be left
 		/// partly applied.
 		/// </summary>
-		public void RunForPreview(Document document, IProjectFile projectFile, RegionListDictionary regionList)
+		public void RunForPreview(ActiproSoftware.SyntaxEditor.Document document, IProjectFile projectFile, RegionListDictionary regionList)
 		{
 			try
 			{

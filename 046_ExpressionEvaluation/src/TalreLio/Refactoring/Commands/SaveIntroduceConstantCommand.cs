@@ -6,7 +6,6 @@ namespace TalreLio.Refactoring.Commands
 	using ActiproSoftware.SyntaxEditor;
 	using Core;
 	using Core.Commands;
-	using Core.Refactoring;
 	using Core.Services;
 	using Core.Win32;
 	using CodeObjectModel.Reflection;
@@ -729,8 +728,8 @@ namespace TalreLio.Refactoring.Commands
 				// indentation onto the previewed declaration.
 				Position pos = new Position(region.StartLine - 1, 0);
 				// get line offset in current document
-				int lineOffset = document.PositionToOffset(pos);
-				string prefixString = document.GetSubstring(lineOffset, region.StartColumn - 1);
+				int lineOffset = document.ConvertPositionToOffset(pos);
+				string prefixString = document.GetText(lineOffset, region.StartColumn - 1);
 				// get ambience object
 				IAmbience ambience =
 					AmbienceService.CurrentAmbience(constant.ProjectFile);

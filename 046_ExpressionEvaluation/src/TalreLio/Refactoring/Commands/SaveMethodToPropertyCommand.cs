@@ -88,7 +88,7 @@ namespace TalreLio.Refactoring.Commands
             IBackupService backupService = (IBackupService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IBackupService));
             // The backup has to be taken before any document is touched. Both failure paths hand
             // it back to UndoAndPop to roll the files back.
-            backupService.Backup(mainProjectFile, this.projectFileRegionsList, HistoryItemOperation.ConvertMethodToProperty);
+            backupService.Backup(mainProjectFile, this.projectFileRegionsList, HistoryItemOperation.MethodToProperty);
 
             IParserService parserService = (IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService));
             IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
@@ -381,8 +381,8 @@ namespace TalreLio.Refactoring.Commands
         {
             // read the text in front of the method on its first line, so the property gets the same indentation
             ActiproSoftware.SyntaxEditor.Position position = new ActiproSoftware.SyntaxEditor.Position(method.Region.StartLine - 1, 0);
-            int offset = document.PositionToOffset(position);
-            string insertLine = document.GetSubstring(offset, method.Region.StartColumn - 1);
+            int offset = document.ConvertPositionToOffset(position);
+            string insertLine = document.GetText(offset, method.Region.StartColumn - 1);
             // The property text is built again here with the real indentation. Because of that,
             // the line count below has to be taken after this call.
             SetInsertedPropertyContents(insertLine);

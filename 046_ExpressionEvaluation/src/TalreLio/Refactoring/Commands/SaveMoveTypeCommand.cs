@@ -407,8 +407,8 @@ namespace TalreLio.Refactoring.Commands
 				IIdentifier identif = null;
 				while ((innerExpression != null) &&
 				       (innerExpression.InnerExpressions.Count == 1) &&
-				       (ExpressionType.ExpressionAccess == innerExpression.InnerExpressions[0].ExpressionType ||
-				        ExpressionType.ExpressionIndexerAccess == innerExpression.InnerExpressions[0].ExpressionType)) {
+				       (ExpressionType.MemberAccess == innerExpression.InnerExpressions[0].ExpressionType ||
+				        ExpressionType.ElementAccess == innerExpression.InnerExpressions[0].ExpressionType)) {
 
 					IExpression tempExpression = innerExpression.InnerExpressions[0];
 					identif = tempExpression.Identifiers[0];

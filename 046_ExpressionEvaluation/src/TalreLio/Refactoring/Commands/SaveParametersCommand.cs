@@ -1352,7 +1352,7 @@ namespace TalreLio.Refactoring.Commands
                 this.localVariable = null;
                 this.localVariableRegion = null;
                 this.localVariableProjectFile = null;
-                this.historyOperation = HistoryItemOperation.None;
+                this.historyOperation = HistoryItemOperation.Unknown;
                 this.ambienceAddin = null;
                 this.fileUtilityService = null;
                 this.outputViewPane = null;

@@ -298,7 +298,7 @@ namespace TalreLio.Refactoring.Commands
                                 // instead of a call.
                                 if (identifier.Parent is IProperty)
                                 {
-                                    if (identifier.Type == IdentifierType.ReadOnly)
+                                    if (identifier.Type == IdentifierType.Declaration)
                                     {
                                         IProperty identifierCachedProperty = null;
                                         IMethod identifierCachedGetAccessorMethod = null;
@@ -487,7 +487,7 @@ namespace TalreLio.Refactoring.Commands
                             // The declaration region is turned into the accessor methods by
                             // ProcessIdentifier and logged there, so the generic replace and log
                             // below are skipped.
-                            if (identifier.Type == IdentifierType.ReadOnly)
+                            if (identifier.Type == IdentifierType.Declaration)
                             {
                                 IProperty identifierCachedProperty = null;
                                 IMethod identifierCachedGetAccessorMethod = null;
@@ -525,7 +525,7 @@ namespace TalreLio.Refactoring.Commands
                                 IExpression parentDotExpression = identifier.Parent as IExpression;
                                 if (parentDotExpression != null)
                                 {
-                                    if (parentDotExpression.ExpressionType == ExpressionType.Dot)
+                                    if (parentDotExpression.ExpressionType == ExpressionType.MemberAccess)
                                     {
                                         IMember expressionParentMember = assignmentExpression.ParentMember;
                                         if (expressionParentMember != null &&
@@ -809,8 +809,8 @@ namespace TalreLio.Refactoring.Commands
             // as indent for every generated line.
             ActiproSoftware.SyntaxEditor.Position propertyStartPosition = new ActiproSoftware.SyntaxEditor.Position(identifierCachedProperty.Region.StartLine - 1, 0);
 
-            int currentLineOffset = document.PositionToOffset(propertyStartPosition);
-            string insertContent = document.GetSubstring(currentLineOffset, identifierCachedProperty.Region.StartColumn - 1);
+            int currentLineOffset = document.ConvertPositionToOffset(propertyStartPosition);
+            string insertContent = document.GetText(currentLineOffset, identifierCachedProperty.Region.StartColumn - 1);
 
             int identifierCachedPropertyAccessorMethodsEndLineDif = 0;
             string accessorMethodsCode = CreateAccessorMethodsCode(null, insertContent, identifierCachedProperty.ProjectFile, identifierCachedProperty,
@@ -1314,10 +1314,10 @@ namespace TalreLio.Refactoring.Commands
                 #endregion
 
                 if (expression.ExpressionType == ExpressionType.SimpleName ||
-                    expression.ExpressionType == ExpressionType.Dot ||
+                    expression.ExpressionType == ExpressionType.MemberAccess ||
                     ((findAssignment)
-                    && (expression.ExpressionType == ExpressionType.AddHandler
-                    || expression.ExpressionType == ExpressionType.AddressOf))
+                    && (expression.ExpressionType == ExpressionType.Unknown
+                    || expression.ExpressionType == ExpressionType.Unknown))
                     )
                 {
                     expression = expression.Parent as IExpression;
@@ -1357,7 +1357,7 @@ namespace TalreLio.Refactoring.Commands
 
                             if (upperExpression != null)
                             {
-                                if (upperExpression.ExpressionType == ExpressionType.GenericMethodInvocation)
+                                if (upperExpression.ExpressionType == ExpressionType.Invocation)
                                 {
                                     expression = upperExpression;
                                     upperExpression = expression.Parent as IExpression;

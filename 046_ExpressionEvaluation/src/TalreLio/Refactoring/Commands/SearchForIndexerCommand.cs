@@ -1,7 +1,6 @@
 using ExpressionEvaluation;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
-using TalreLio.Refactoring.Common;
 using TalreLio.Refactoring.Utils;
 
 namespace TalreLio.Refactoring.Commands
@@ -132,7 +131,7 @@ namespace TalreLio.Refactoring.Commands
             {
                 // The total here must equal the number of Worked calls made by the loops below, or
                 // the progress bar ends short or runs over.
-                _pm.BeginProgress(Localizer.Shared.MessageStrings.GettingTypeReferences, _searchForConstants ? searchCount * 2 : searchCount);
+                _pm.BeginProgress("Getting type references", _searchForConstants ? searchCount * 2 : searchCount);
             }
 
             // should be at least in the _currentFile
@@ -645,7 +644,7 @@ namespace TalreLio.Refactoring.Commands
                         // Walks up to the nearest enclosing IndexerInitializer. A matched
                         // identifier with no such ancestor records nothing.
                         IExpression me = expr.Parent as IExpression;
-                        while (me != null && me.ExpressionType != ExpressionType.IndexerInitializer)
+                        while (me != null && me.ExpressionType != ExpressionType.MemberInitializer)
                         {
                             me = me.Parent as IExpression;
                         }

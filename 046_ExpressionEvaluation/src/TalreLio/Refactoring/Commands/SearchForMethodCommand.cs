@@ -8,7 +8,6 @@ using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel;
 
 using TalreLio.Refactoring;
-using TalreLio.Refactoring.Reflection;
 using TalreLio.Refactoring.Resolvers;
 using TalreLio.Refactoring.ExpressionEvaluator;
 
@@ -369,11 +368,11 @@ namespace TalreLio.Refactoring.Commands
                         // it is followed by a field reference that is itself invoked. In that case
                         // the enclosing invocation is used instead.
                         if (exprParent != null
-                            && (exprParent.ExpressionType == ExpressionType.ConstructorReferenceExpression
+                            && (exprParent.ExpressionType == ExpressionType.ThisAccess
                             || exprParent.ExpressionType == ExpressionType.BaseAccess))
                         {
                             invocation = exprParent;
-                            resolve = ExpressionType.ConstructorReferenceExpression;
+                            resolve = ExpressionType.ThisAccess;
                             if (invocation.Parent is IExpression)
                             {
                                 if (((IExpression)invocation.Parent).ExpressionType 
@@ -393,7 +392,7 @@ namespace TalreLio.Refactoring.Commands
                             }
                             // A plain constructor reference is anchored on the identifier's direct
                             // parent, undoing the climb above.
-                            if (resolve == ExpressionType.ConstructorReferenceExpression)
+                            if (resolve == ExpressionType.ThisAccess)
                             {
                                 invocation = id.Parent as IExpression;
                             }
@@ -414,9 +413,9 @@ namespace TalreLio.Refactoring.Commands
                                             if (invocation.Parent is IExpression)
                                             {
                                                 if (((IExpression)invocation.Parent).ExpressionType
-                                                    == ExpressionType.ConstructorReferenceExpression)
+                                                    == ExpressionType.ThisAccess)
                                                 {
-                                                    resolve = ExpressionType.ConstructorReferenceExpression;
+                                                    resolve = ExpressionType.ThisAccess;
                                                 }
                                             }
                                         }
@@ -429,7 +428,7 @@ namespace TalreLio.Refactoring.Commands
                             // constructor reference.
                             invocation = id.Parent as IExpression;
 
-                            if (resolve != ExpressionType.ConstructorReferenceExpression)
+                            if (resolve != ExpressionType.ThisAccess)
                             {
                                 // get the first expression of the resolved type
                                 for (; invocation != null; 
@@ -452,7 +451,7 @@ namespace TalreLio.Refactoring.Commands
                             {
                                 invocationTarget = invocation.InnerExpressions[0];
                             }
-                            else if (resolve != ExpressionType.ConstructorReferenceExpression)
+                            else if (resolve != ExpressionType.ThisAccess)
                             {
                                 // For an invocation, inner expression 0 is the target and inner
                                 // expression 1 holds the arguments. For an object creation, inner
@@ -501,7 +500,7 @@ namespace TalreLio.Refactoring.Commands
                         }
                         if (invocationTarget == null)
                         {
-                            if (resolve == ExpressionType.Creation || resolve == ExpressionType.ConstructorReferenceExpression)
+                            if (resolve == ExpressionType.Creation || resolve == ExpressionType.ThisAccess)
                             {
                                 // Here there is no argument list at all. It is only recorded when
                                 // the signature accepts zero arguments: a parameterless method, or
@@ -540,7 +539,7 @@ namespace TalreLio.Refactoring.Commands
             IExpression exprParent = identifier.Parent as IExpression;
             while (exprParent != null)
             {
-                if (exprParent.ExpressionType == ExpressionType.AddressOfExpression)
+                if (exprParent.ExpressionType == ExpressionType.Unknown)
                 {
                     break;
                 }

@@ -89,7 +89,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 							// definition is read back from the resolvers right after it.
 							ExpressionEvaluator.Evaluate(innerExpr, isCaseSensitive);
 							
-							if(ExpressionLookup.FindExpressionOfType(innerExpr, ExpressionType.IdentifierList) != null)
+							if(ExpressionLookup.FindExpressionOfType(innerExpr, ExpressionType.Unknown) != null)
 							{
 								IProperty prop = MyNamespaceResolver.GetLastResolvedMember() as IProperty;
 								
@@ -173,7 +173,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					}
 					else
 					{
-						string typeName = expression.Identifiers.Join();
+						string typeName = expression.Identifiers.ToString();
 
 						IClassInterface parentClass = parentType as IClassInterface;
 						

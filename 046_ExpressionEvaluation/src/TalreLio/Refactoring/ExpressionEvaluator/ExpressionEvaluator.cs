@@ -27,7 +27,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 			{
 				// Inner and checked expressions evaluate every child first; a checked expression
 				// then takes its result from the first child.
-				case ExpressionType.Parenthesized:
+				case ExpressionType.Unchecked:
 				case ExpressionType.Checked:
 
 					for (int i = 0, Len = expression.InnerExpressions.Count;  i < Len; ++i)
@@ -42,7 +42,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					}
 					break;
 
-				case ExpressionType.Binary:
+				case ExpressionType.Cast:
 					CastExpressionEvaluator.EvaluateCast(expression, isCaseSensitive);
 					break;
 
@@ -61,7 +61,6 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				}
 
 				case ExpressionType.Unary:
-				case ExpressionType.Postfix:
 					UnaryExpressionEvaluator.EvaluateUnaryExpression(expression, isCaseSensitive);
 					break;
 
@@ -69,7 +68,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					ExpressionDispatcher.Evaluate(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.ThisOrBase:
+				case ExpressionType.CastOrPrimary:
 					CastExpressionResolver.ResolveCastType(expression, isCaseSensitive);
 					break;
 
@@ -94,10 +93,6 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					MyNamespaceResolver.ResolveMemberAccess(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.Group:
-					ParenthesizedExpressionEvaluator.EvaluateParenthesized(expression, isCaseSensitive);
-					break;
-
 				case ExpressionType.SimpleName:
 					SimpleNameResolver.ResolveSimpleName(expression, isCaseSensitive);
 					break;
@@ -110,10 +105,6 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					TypeValueAssigner.AssignTypeValue(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.PredefinedType:
-					SystemTypeResolver.ResolveSystemType(expression, isCaseSensitive);
-					break;
-
 				case ExpressionType.Literal:
 					LiteralValueBinder.BindLiteralValue(expression, isCaseSensitive);
 					break;
@@ -124,7 +115,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 				// Collects the return type of each type argument in order, so two arguments give a
 				// two-element collection stored as Value.
-				case ExpressionType.TypeArguments:
+				case ExpressionType.TypeArgumentList:
 					int countTypes = expression.InnerExpressions.Count;
 					ReturnTypeCollection returnTypes = new ReturnTypeCollection(countTypes);
 					for (int i = 0; i < countTypes; ++i)
@@ -153,8 +144,8 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 				// Children are still evaluated so their own results get bound, although the
 				// outcome is always System.Boolean.
-				case ExpressionType.Is:
-				case ExpressionType.Logical:
+				case ExpressionType.Relational:
+				case ExpressionType.Equality:
 				{
 					int countArgs = expression.InnerExpressions.Count;
 					for (int i = 0; i < countArgs; i++)
@@ -165,7 +156,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 				// No child is evaluated here; the result is System.String whatever the operands
 				// are.
-				case ExpressionType.StringConcatenation:
+				case ExpressionType.Unknown:
 					expression.Value = parserService.GetSystemClass("System.String", true);
 					break;
 
@@ -174,7 +165,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				default:
 					IHandledExceptionService handledExceptionService;
 					handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
-					handledExceptionService.LogHandler(
+					handledExceptionService.LogExceptionHandler(
 						new ExpressionException(
 							expression, "error: invalid expression"));
 					break;

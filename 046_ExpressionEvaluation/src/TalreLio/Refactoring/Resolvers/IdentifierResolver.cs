@@ -107,8 +107,8 @@ namespace TalreLio.Refactoring.Resolvers
 					// its start. In a.b.c, for example, c is resolved in the context of a.b rather
 					// than on its own.
 					while (topParentTwo != null &&
-						(topParentTwo.ExpressionType != ExpressionType.Body &&
-						 topParentTwo.ExpressionType != ExpressionType.Operator))
+						(topParentTwo.ExpressionType != ExpressionType.Unknown &&
+						 topParentTwo.ExpressionType != ExpressionType.Unknown))
 					{
 						topParent = topParentTwo;
 						topParentTwo = topParent.Parent as IExpression;
@@ -138,7 +138,7 @@ namespace TalreLio.Refactoring.Resolvers
 						// under it. That child tells whether the identifier is on the left or the
 						// right side.
 						while (topParent != null &&
-							topParent.ExpressionType != ExpressionType.AssignmentOperator)
+							topParent.ExpressionType != ExpressionType.Assignment)
 						{
 							topParentExpression = topParent;
 							topParent = topParent.Parent as IExpression;
@@ -324,7 +324,7 @@ namespace TalreLio.Refactoring.Resolvers
 				// For a collection initialization, only the overload chosen by overload resolution
 				// on InnerExpressions[1] may match. If no overload applies, the result is false,
 				// even when the searched method is in the group.
-				if (expression.ExpressionType == ExpressionType.CollectionInitialization)
+				if (expression.ExpressionType == ExpressionType.CollectionInitializer)
 				{
 					IMethod method = OverloadResolution.ApplicableFunctionMethod(methodCollection, expression.InnerExpressions[1]);
 					if (method != null)

@@ -207,7 +207,7 @@ namespace TalreLio.Refactoring.Utils
             TextMarkerService marker = (TextMarkerService)ServiceManager.Services.GetService(typeof(TextMarkerService));
             if (marker != null)
             {
-              marker.AddTextMarker(documentFile, textView, spn, markerType);
+              marker.AddTextMarker(documentFile, textView, spn, (int)markerType);
             }
           }
         }

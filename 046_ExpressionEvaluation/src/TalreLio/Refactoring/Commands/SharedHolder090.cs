@@ -1,0 +1,18 @@
+using System;
+
+namespace TalreLio.Refactoring.Commands
+{
+	/// <summary>
+	/// Holder for disposing a command that may not have been created.
+	/// </summary>
+	internal static class SharedHolder090
+	{
+		public static void Dispose(IDisposable disposable)
+		{
+			if (disposable != null)
+			{
+				disposable.Dispose();
+			}
+		}
+	}
+}

@@ -1,0 +1,73 @@
+// Stand-in for ActiproSoftware SyntaxEditor (a code editor control; not served on NuGet for net48 here).
+// Only the members the project calls.
+using System;
+using System.Text;
+
+namespace ActiproSoftware.SyntaxEditor
+{
+    /// <summary>
+    /// The text of an editor; offsets count characters from the start, lines end at "\n".
+    /// </summary>
+    public class Document
+    {
+        private readonly SyntaxEditor editor;
+        private string text = String.Empty;
+
+        public Document()
+        {
+        }
+
+        internal Document(SyntaxEditor editor)
+        {
+            this.editor = editor;
+        }
+
+        public string Text
+        {
+            get { return text; }
+            set
+            {
+                text = value ?? String.Empty;
+                if (editor != null)
+                {
+                    editor.Text = text;
+                }
+            }
+        }
+
+        public int ConvertPositionToOffset(Position position)
+        {
+            int offset = 0;
+            for (int line = 0; line < position.Line; line++)
+            {
+                int next = text.IndexOf('\n', offset);
+                if (next < 0)
+                {
+                    return text.Length;
+                }
+
+                offset = next + 1;
+            }
+
+            return Math.Min(offset + position.Character, text.Length);
+        }
+
+        public string GetText(int offset, int length)
+        {
+            return text.Substring(offset, length);
+        }
+
+        public void ApplyModification(DocumentModificationType type, int offset, int length)
+        {
+            ApplyModification(type, offset, length, String.Empty);
+        }
+
+        public void ApplyModification(DocumentModificationType type, int offset, int length, string newText)
+        {
+            StringBuilder builder = new StringBuilder(text);
+            builder.Remove(offset, length);
+            builder.Insert(offset, newText ?? String.Empty);
+            Text = builder.ToString();
+        }
+    }
+}
