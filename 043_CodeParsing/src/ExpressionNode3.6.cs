@@ -47,7 +47,7 @@ namespace CodeParsing
 								// The type test consumes the operand already parsed by the shift
 								// expression, so it must be the last entry in InnerExpressions.
 								IExpression leftExpression = InnerExpressions[InnerExpressions.Count - 1];
-								WrapExpression(leftExpression, ExpressionType.TypeCheck);
+								WrapExpression(leftExpression, ExpressionType.Relational);
 								bool isTypeTest = CompilationUnit.NextToken.Equals(Token2.Keyword3);
 								CompilationUnit.Step();
 								bool parseAsBlock = false;
@@ -124,7 +124,7 @@ namespace CodeParsing
 									if (isTypeTest)
 									{
 										int tokenType = nameToken.Type;
-										if (DefaultHolder07.HasFlag(ref tokenType, 1))
+										if (DefaultHolder07.Matches(ref tokenType, 1))
 										{
 											// Inside a query expression, query keywords such as
 											// "where" or "select" after the type are clauses, not

@@ -61,6 +61,10 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				}
 
 				case ExpressionType.Unary:
+<<<<<<< HEAD
+=======
+				case ExpressionType.Unary:
+>>>>>>> issue3
 					UnaryExpressionEvaluator.EvaluateUnaryExpression(expression, isCaseSensitive);
 					break;
 
@@ -156,7 +160,11 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 				// No child is evaluated here; the result is System.String whatever the operands
 				// are.
+<<<<<<< HEAD
 				case ExpressionType.Unknown:
+=======
+				case ExpressionType.Binary:
+>>>>>>> issue3
 					expression.Value = parserService.GetSystemClass("System.String", true);
 					break;
 
