@@ -42,13 +42,7 @@ namespace ExpressionEvaluatorSupport
 							expression.ReturnType = expression.InnerExpressions[0].ReturnType;
 						}
 						break;
-<<<<<<< HEAD
-					case ExpressionType.Unknown:
-					case ExpressionType.Unknown:
-=======
 					case ExpressionType.Binary:
-					case ExpressionType.Binary:
->>>>>>> issue3
 						int operandCount = expression.InnerExpressions.Count;
 						for (int j = 0; j < operandCount; j++) {
 							EvaluateInnerExpressions(expression.InnerExpressions[j], isCaseSensitive);

@@ -67,8 +67,8 @@ namespace ExpressionEvaluation
                         // compilation unit or namespace, so the whole member-access chain is
                         // evaluated at once.
                         while (grandParent != null && grandParent.ExpressionType != ExpressionType.Variable &&
-                            grandParent.ExpressionType != ExpressionType.Unknown &&
-                            grandParent.ExpressionType != ExpressionType.Unknown)
+                            grandParent.ExpressionType != ExpressionType.CompilationUnit &&
+                            grandParent.ExpressionType != ExpressionType.Namespace)
                         {
                             parent = grandParent;
                             grandParent = parent.Parent as IExpression;
@@ -79,8 +79,8 @@ namespace ExpressionEvaluation
                         // For constructors the climb stops at the enclosing type instead of a
                         // variable.
                         while (grandParent != null && grandParent.ExpressionType != ExpressionType.Type &&
-                            grandParent.ExpressionType != ExpressionType.Unknown &&
-                            grandParent.ExpressionType != ExpressionType.Unknown)
+                            grandParent.ExpressionType != ExpressionType.CompilationUnit &&
+                            grandParent.ExpressionType != ExpressionType.Namespace)
                         {
                             parent = grandParent;
                             grandParent = parent.Parent as IExpression;

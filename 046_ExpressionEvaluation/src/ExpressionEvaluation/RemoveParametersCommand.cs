@@ -110,11 +110,7 @@ namespace ExpressionEvaluation
             {
                 base.Dispose(disposing);
 
-<<<<<<< HEAD
-                // Resets the operation to Update, so a later Run prints nothing.
-=======
                 // Resets the operation to Unknown, so a later Run prints nothing.
->>>>>>> issue3
                 _removeOperation = HistoryItemOperation.Unknown;
                 _output = null;
                 _projectFileRegionsListDict = null;

@@ -21,12 +21,7 @@ namespace ExpressionEvaluation
 				// Takes the value and type of the first operand only, so InnerExpressions must not
 				// be empty. The operands are evaluated first so that their ReturnType is
 				// populated.
-<<<<<<< HEAD
-				case ExpressionType.Unknown:
-=======
 				case ExpressionType.Binary:
-				case ExpressionType.Binary:
->>>>>>> issue3
 				    for( int i = expression.InnerExpressions.Count, j = 0; j < i; j++ )
 				        EvaluateUnaryExpression( expression.InnerExpressions[j], ignoreCase );
 					expression.Value = expression.InnerExpressions[0].Value;

@@ -89,7 +89,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 							// definition is read back from the resolvers right after it.
 							ExpressionEvaluator.Evaluate(innerExpr, isCaseSensitive);
 							
-							if(ExpressionLookup.FindExpressionOfType(innerExpr, ExpressionType.Unknown) != null)
+							if(ExpressionLookup.FindExpressionOfType(innerExpr, ExpressionType.IdentifierList) != null)
 							{
 								IProperty prop = MyNamespaceResolver.GetLastResolvedMember() as IProperty;
 								

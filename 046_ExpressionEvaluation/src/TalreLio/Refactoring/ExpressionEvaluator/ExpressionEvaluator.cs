@@ -61,10 +61,6 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				}
 
 				case ExpressionType.Unary:
-<<<<<<< HEAD
-=======
-				case ExpressionType.Unary:
->>>>>>> issue3
 					UnaryExpressionEvaluator.EvaluateUnaryExpression(expression, isCaseSensitive);
 					break;
 
@@ -160,11 +156,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 				// No child is evaluated here; the result is System.String whatever the operands
 				// are.
-<<<<<<< HEAD
-				case ExpressionType.Unknown:
-=======
 				case ExpressionType.Binary:
->>>>>>> issue3
 					expression.Value = parserService.GetSystemClass("System.String", true);
 					break;
 

@@ -107,13 +107,8 @@ namespace TalreLio.Refactoring.Resolvers
 					// its start. In a.b.c, for example, c is resolved in the context of a.b rather
 					// than on its own.
 					while (topParentTwo != null &&
-<<<<<<< HEAD
-						(topParentTwo.ExpressionType != ExpressionType.Unknown &&
-						 topParentTwo.ExpressionType != ExpressionType.Unknown))
-=======
 						(topParentTwo.ExpressionType != ExpressionType.Body &&
 						 topParentTwo.ExpressionType != ExpressionType.Binary))
->>>>>>> issue3
 					{
 						topParent = topParentTwo;
 						topParentTwo = topParent.Parent as IExpression;
