@@ -1,0 +1,140 @@
+using System;
+using Moq;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using TalreLio.Refactoring.Commands;
+using TalreLio.Refactoring.Services;
+using Xunit;
+
+namespace TalreLio.Tests.Refactoring
+{
+    // The parser does not build C# files yet, so the code model objects it would hand over are
+    // given here as mocks; the refactoring code runs as the program runs it.
+    public class RefactoringTests : IDisposable
+    {
+        public RefactoringTests()
+        {
+            ServiceManager.Services.AddService(new HandledExceptionService());
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+        }
+
+        private static IRegion Region(int line)
+        {
+            Mock<IRegion> region = new Mock<IRegion>();
+            region.SetupGet(r => r.StartLine).Returns(line);
+            region.Setup(r => r.CompareTo(It.IsAny<object>())).Returns((object o) => line - ((IRegion)o).StartLine);
+            return region.Object;
+        }
+
+        private static IProjectFile File(bool caseSensitive)
+        {
+            Mock<IProject> project = new Mock<IProject>();
+            project.SetupGet(p => p.CaseSensitive).Returns(caseSensitive);
+            Mock<IProjectFile> file = new Mock<IProjectFile>();
+            file.SetupGet(f => f.Project).Returns(project.Object);
+            file.SetupGet(f => f.FullName).Returns("Sample.cs");
+            return file.Object;
+        }
+
+        private static ILiteral Literal(string value, int line, IMember parent)
+        {
+            Mock<ILiteral> literal = new Mock<ILiteral>();
+            literal.SetupGet(l => l.Value).Returns(value);
+            literal.SetupGet(l => l.Region).Returns(Region(line));
+            literal.SetupGet(l => l.Parent).Returns(parent);
+            return literal.Object;
+        }
+
+        // class C { string F = "abc"; void M() { Use("abc"); Use("ABC"); Use("xyz"); } }
+        private static ILiteral SearchedLiteralIn(bool caseSensitive, out IProjectFile projectFile)
+        {
+            projectFile = File(caseSensitive);
+            Mock<IClassInterface> type = new Mock<IClassInterface>();
+            Mock<IField> field = new Mock<IField>();
+            Mock<IMethod> method = new Mock<IMethod>();
+            foreach (Mock<IMember> member in new Mock<IMember>[] { field.As<IMember>(), method.As<IMember>() })
+            {
+                member.SetupGet(m => m.Parent).Returns(type.Object);
+                member.SetupGet(m => m.ProjectFile).Returns(projectFile);
+            }
+
+            LiteralCollection fieldLiterals = new LiteralCollection();
+            fieldLiterals.Add(Literal("abc", 1, field.Object));
+            LiteralCollection methodLiterals = new LiteralCollection();
+            ILiteral searched = Literal("abc", 2, method.Object);
+            methodLiterals.Add(searched);
+            methodLiterals.Add(Literal("ABC", 3, method.Object));
+            methodLiterals.Add(Literal("xyz", 4, method.Object));
+            field.SetupGet(f => f.Literals).Returns(fieldLiterals);
+            method.SetupGet(m => m.Literals).Returns(methodLiterals);
+
+            FieldCollection fields = new FieldCollection();
+            fields.Add(field.Object);
+            MethodCollection methods = new MethodCollection();
+            methods.Add(method.Object);
+            type.SetupGet(t => t.Fields).Returns(fields);
+            type.SetupGet(t => t.Methods).Returns(methods);
+            type.SetupGet(t => t.Constants).Returns(new ConstantCollection());
+            type.SetupGet(t => t.Properties).Returns(new PropertyCollection());
+            type.SetupGet(t => t.Operators).Returns(new OperatorCollection());
+            type.SetupGet(t => t.Events).Returns(new EventCollection());
+            type.SetupGet(t => t.Indexers).Returns(new IndexerCollection());
+            return searched;
+        }
+
+        private static int[] FoundLines(bool caseSensitive)
+        {
+            IProjectFile projectFile;
+            ILiteral searched = SearchedLiteralIn(caseSensitive, out projectFile);
+            SearchForLiteralsCommand command = new SearchForLiteralsCommand(projectFile, searched, null, true);
+            command.Run();
+
+            RegionCollection regions = command.ProjectFileSortedRegions["Sample.cs"].SortedRegions;
+            int[] lines = new int[regions.Count];
+            for (int i = 0; i < lines.Length; i++)
+            {
+                lines[i] = regions[i].StartLine;
+            }
+            Array.Sort(lines);
+            return lines;
+        }
+
+        [Fact]
+        public void SearchForLiteralsFindsEveryEqualLiteralOfTheType()
+        {
+            Assert.Equal(new[] { 1, 2 }, FoundLines(true));
+        }
+
+        [Fact]
+        public void SearchForLiteralsIgnoresCaseInACaseInsensitiveProject()
+        {
+            Assert.Equal(new[] { 1, 2, 3 }, FoundLines(false));
+        }
+
+        [Fact]
+        public void AnIdentifierThatResolvesToNothingGivesTheResolversResult()
+        {
+            IProjectFile projectFile = File(true);
+            Mock<ITypeDeclaration> declaration = new Mock<ITypeDeclaration>();
+            declaration.SetupGet(d => d.NamespaceDeclaration).Returns(new Mock<INamespaceDeclaration>().Object);
+            Mock<IExpression> expression = new Mock<IExpression>();
+            expression.SetupGet(e => e.ProjectFile).Returns(projectFile);
+            expression.SetupGet(e => e.ParentType).Returns(new Mock<IClassBase>().Object);
+            expression.SetupGet(e => e.ParentTypeDeclaration).Returns(declaration.Object);
+            expression.SetupGet(e => e.ExpressionType).Returns(ExpressionType.Unknown);
+            expression.SetupGet(e => e.Region).Returns(Region(5));
+            Mock<IIdentifier> identifier = new Mock<IIdentifier>();
+            identifier.SetupGet(i => i.Name).Returns("missing");
+            identifier.SetupProperty(i => i.Definition, "left over from an earlier search");
+
+            object definition = new ExpressionEvaluatorService().ResolveIdentifierDefinition(identifier.Object, expression.Object);
+
+            Assert.Null(definition);
+            Assert.Null(identifier.Object.Definition);
+        }
+    }
+}
