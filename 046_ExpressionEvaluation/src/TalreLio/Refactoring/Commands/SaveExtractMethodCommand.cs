@@ -195,7 +195,7 @@ namespace TalreLio.Refactoring.Commands
       catch (SaveCanceledException ex)
       {
         IMessageService messageService = (IMessageService)ServiceManager.Services.GetService(typeof(IMessageService));
-        messageService.ShowExclamation(ex.Message, Constants.ApplicationName);
+        messageService.ShowExclamation(ex.Message, TalreLio.Core.Constants.ApplicationName);
         _outputService.AddRow(string.Format(CultureInfo.CurrentCulture, "  warning: {0}\n", ex.Message));
 
         // codeInserted tells the backup service whether the document text was touched, so the

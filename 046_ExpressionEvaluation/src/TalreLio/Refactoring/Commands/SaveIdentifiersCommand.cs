@@ -130,7 +130,7 @@ namespace TalreLio.Refactoring.Commands
 			catch (SaveCanceledException ex)
 			{
                 IMessageService messageService = (IMessageService)ServiceManager.Services.GetService(typeof(IMessageService));
-				messageService.ShowExclamation(ex.Message, Constants.ApplicationName);
+				messageService.ShowExclamation(ex.Message, TalreLio.Core.Constants.ApplicationName);
 				
 				outputView.AddRow(string.Format(CultureInfo.CurrentCulture, "  warning: {0}" + "\n", ex.Message));
 				// A cancelled save always triggers a rollback. Other exceptions roll back only

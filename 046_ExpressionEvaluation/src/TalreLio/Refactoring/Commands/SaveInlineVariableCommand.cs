@@ -174,7 +174,7 @@ namespace TalreLio.Refactoring.Commands
             catch (SaveCanceledException ex)
             {
                 IMessageService messageService = (IMessageService)ServiceManager.Services.GetService(typeof(IMessageService));
-                messageService.ShowExclamation(ex.Message, Constants.ApplicationName);
+                messageService.ShowExclamation(ex.Message, TalreLio.Core.Constants.ApplicationName);
                 outputService.AddRow(String.Format(System.Globalization.CultureInfo.CurrentCulture, "  warning: {0}\n", ex.Message));
                 backupService.UndoAndPop(undoBackup);
                 outputService.AddRow("\n  ---------------------- Done ----------------------\n  Inline variable operation failed\n");
