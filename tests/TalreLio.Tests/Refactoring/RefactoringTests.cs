@@ -4,6 +4,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.Refactoring.Commands;
 using TalreLio.Refactoring.Services;
+using ActiproSoftware.SyntaxEditor;
 using Xunit;
 
 namespace TalreLio.Tests.Refactoring
@@ -27,6 +28,18 @@ namespace TalreLio.Tests.Refactoring
             Mock<IRegion> region = new Mock<IRegion>();
             region.SetupGet(r => r.StartLine).Returns(line);
             region.Setup(r => r.CompareTo(It.IsAny<object>())).Returns((object o) => line - ((IRegion)o).StartLine);
+            return region.Object;
+        }
+
+        private static IRegion Region(int line, int startColumn, int endColumn)
+        {
+            Mock<IRegion> region = new Mock<IRegion>();
+            region.SetupAllProperties();
+            region.Object.StartLine = region.Object.EndLine = line;
+            region.Object.StartColumn = startColumn;
+            region.Object.EndColumn = endColumn;
+            region.Setup(r => r.CompareTo(It.IsAny<object>())).Returns((object o) => region.Object.StartColumn - ((IRegion)o).StartColumn);
+            region.Setup(r => r.Clone()).Returns(() => Region(line, region.Object.StartColumn, region.Object.EndColumn));
             return region.Object;
         }
 
@@ -135,6 +148,28 @@ namespace TalreLio.Tests.Refactoring
 
             Assert.Null(definition);
             Assert.Null(identifier.Object.Definition);
+        }
+    
+
+        [Fact]
+        public void RenameIdentifiersChangesEveryUseInTheEditorDocument()
+        {
+            IProjectFile projectFile = File(true);
+            RegionCollection regions = new RegionCollection();
+            regions.Add(Region(1, 1, 4));
+            regions.Add(Region(1, 7, 10));
+            ProjectFileSortedRegionsDictionary found = new ProjectFileSortedRegionsDictionary();
+            found.Add("Sample.cs", new ProjectFileSortedRegions(projectFile, regions));
+            SyntaxEditor editor = new SyntaxEditor();
+            editor.Document.Text = "abc = abc + 1;";
+
+            // The preview shows the same regions highlighted; they follow the renamed text.
+            RegionListDictionary highlighted = new RegionListDictionary();
+            highlighted.AddRange(regions);
+
+            new SaveIdentifiersCommand(found, "total").RunForPreview(editor.Document, projectFile, highlighted);
+
+            Assert.Equal("total = total + 1;", editor.Document.Text);
         }
     }
 }

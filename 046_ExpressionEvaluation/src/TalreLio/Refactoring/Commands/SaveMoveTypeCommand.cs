@@ -129,9 +129,9 @@ namespace TalreLio.Refactoring.Commands
 			string rootNamespace = projectFile.Project.RootNamespace;
 			if (rootNamespace.Length > 0) {
 				// check if namespace is hosted in start
-				if (NamespaceHelper.IsNamespaceHostedInStart(namespaceName, rootNamespace)) {
+				if (namespaceName.StartsWith(rootNamespace)) {
 					// check if namespace is equals to namespace
-					if (!StringHelper.IsEquals(namespaceName, rootNamespace)) {
+					if (namespaceName != rootNamespace) {
 						// remove root namespace
 						this.newNamespaceName = namespaceName.Substring(rootNamespace.Length + 1);
 					}
@@ -336,7 +336,7 @@ namespace TalreLio.Refactoring.Commands
 								
 
 								// check if namespace is already changed
-								if (!StringHelper.IsEquals(theNamespace, identifier.Name)) {
+								if (theNamespace != identifier.Name) {
 									// replace or remove namespace
 									if (System.String.Compare(theNamespace, this.currentClass.FullyQualifiedName, this.currentProjectFileCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0) {
 										// replace namespace
@@ -1077,7 +1077,7 @@ namespace TalreLio.Refactoring.Commands
 				
 				// With root "Root", "Sub" becomes "Root.Sub", an empty name becomes "Root", and
 				// "Root.Sub" is returned unchanged.
-				if (!NamespaceHelper.IsNamespaceHostedInStart(namespaceToInsert, rootNamespace)) {
+				if (!namespaceToInsert.StartsWith(rootNamespace)) {
 					if (namespaceToInsert.Length > 0) {
 						return projectFile.Project.RootNamespace + "." + namespaceToInsert;
 					} else {
@@ -1108,7 +1108,7 @@ namespace TalreLio.Refactoring.Commands
 				if (namespaceName.Length > 0) {
 					// The trailing dot makes the match respect name boundaries. For example,
 					// "Root.Sub" becomes "Sub", while "RootX.Sub" is kept as is.
-					if (NamespaceHelper.IsNamespaceHostedInStart(namespaceName, rootNamespace + ".")) {
+					if (namespaceName.StartsWith(rootNamespace + ".")) {
 						return namespaceName.Substring(rootNamespace.Length + 1);
 					}
 				}

@@ -683,7 +683,7 @@ namespace TalreLio.Refactoring.Commands
                                     // edited.
                                     if (sameProjectFile && !logged)
                                     {
-                                        if (memberRegion.LessThanOrEquals(localVariableRegion) < 0)
+                                        if (memberRegion.CompareTo(localVariableRegion) < 0)
                                         {
                                             if (commentVariableDeclaration)
                                             {
@@ -813,7 +813,7 @@ namespace TalreLio.Refactoring.Commands
                             // cannot shift it.
                             if (sameProjectFile && !logged)
                             {
-                                if (memberRegion.LessThanOrEquals(localVariableRegion) < 0)
+                                if (memberRegion.CompareTo(localVariableRegion) < 0)
                                 {
                                     if (this.commentVariableDeclaration)
                                     {
@@ -887,7 +887,7 @@ namespace TalreLio.Refactoring.Commands
             try
             {
                 string documentText = string.Empty;
-                FileUtilityService.GetProjectItemContent(projectFile, ref documentText);
+                FileUtilityService.GetProjectItemContent(projectFile, out documentText);
 
                 MemberRegionCollection projectFileRegions = GetMemberRegionCollection(projectFile);
 
@@ -978,7 +978,7 @@ namespace TalreLio.Refactoring.Commands
             ref bool saveDocument)
         {
             string documentText = string.Empty;
-            FileUtilityService.GetProjectItemContent(projectFile, ref documentText);
+            FileUtilityService.GetProjectItemContent(projectFile, out documentText);
 
             TextPoint documentStartPoint = null;
             

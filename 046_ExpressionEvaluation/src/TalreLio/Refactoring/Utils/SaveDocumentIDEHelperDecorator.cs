@@ -304,7 +304,7 @@ namespace TalreLio.Refactoring.Utils
       {
         try
         {
-          Boolean retValue = LockWindowUpdate(new IntPtr(ambienceService.ApplicationObject.MainWindow.HWnd));
+          Boolean retValue = LockWindowUpdate(ambienceService.ApplicationObject.MainWindow.HWnd);
         }
         catch (Exception ex)
         {
@@ -371,10 +371,10 @@ namespace TalreLio.Refactoring.Utils
       if (textManager != null)
       {
         int isDirty, isReadOnly;
-        int result = textManager.GetReadOnlyState(fileName, out isDirty, out isReadOnly);
+        int result = textManager.GetBufferSccStatus2(fileName, out isDirty, out isReadOnly);
 
         // Only a dirty document whose read-only state has the 0x100 bit set goes through the save
-        // query; every other case, including a failed GetReadOnlyState call, falls through and
+        // query; every other case, including a failed GetBufferSccStatus2 call, falls through and
         // allows the edit.
         if (result == 0 && isDirty != 0 && (isReadOnly & 0x100) == 0x100)
         {
@@ -384,9 +384,9 @@ namespace TalreLio.Refactoring.Utils
           uint verdict;
           uint moreInfo;
 
-          // 64u is passed as the QuerySaveFile flags for the single file in the array; a zero
+          // 64u is passed as the QueryEditFiles flags for the single file in the array; a zero
           // result with a zero verdict means saving may go ahead.
-          result = queryEditQuerySave.QuerySaveFile(64u, 1, files, null, null, out verdict, out moreInfo);
+          result = queryEditQuerySave.QueryEditFiles(64u, 1, files, null, null, out verdict, out moreInfo);
           if (result == 0 && verdict == 0u)
           {
             return true;
