@@ -48,6 +48,7 @@ namespace TalreLio.Refactoring.Commands
             _currentProjectFile = member.ProjectFile;
             _sourceName = member.DeclarationIdentifier != null ? member.DeclarationIdentifier.Name : member.Name;
             _isCaseSensitive = _currentProjectFile.Project.CaseSensitive;
+            _referencedExpressions = new ExpressionCollection(10);
         }
 
         #endregion // Constructors
@@ -165,12 +166,8 @@ namespace TalreLio.Refactoring.Commands
             _projectFileRegions.Add(projectFile.FullName, new ProjectFileSortedRegions(projectFile, regions));
 
             IExpression expression = parent as IExpression;
-            if (expression != null)
+            if (expression != null && _referencedExpressions != null)
             {
-                if (_referencedExpressions == null)
-                {
-                    _referencedExpressions = new ExpressionCollection();
-                }
                 _referencedExpressions.Add(expression);
             }
 
