@@ -570,7 +570,7 @@ namespace Parsing
                         // An undotted name is created as a single type identifier. No lexing is
                         // needed.
                         typeDeclaration.DeclarationIdentifier = IdentifierFactory.CreateTypeIdentifier(fullyQualifiedName,
-                            className, attributeNameRegion, IdentifierType.Type, cclass);
+                            className, attributeNameRegion, IdentifierType.TypeName, cclass);
                     }
                 }
                 else
@@ -900,7 +900,7 @@ namespace Parsing
                 {
                     IdentifierCollection identifierCollection = identifierCollectionList[index];
                     identifierCollection.SetIdentifierType(IdentifierType.ReturnType);
-                    identifierCollection.LastItem.Type |= IdentifierType.Type;
+                    identifierCollection.LastItem.Type |= IdentifierType.TypeName;
                     identifierCollection.SetIdentifierParent(identifierParent);
                     index++;
                 }
@@ -1610,7 +1610,7 @@ namespace Parsing
                 if (memberType.ToLowerInvariant().Equals("asp:contentplaceholder"))
                 {
                     aspField = new CSharpControlField(compilation, tagRegion, cclass, null,
-                        MemberModifiers.Public | MemberModifiers.Sealed,
+                        MemberModifiers.Public | MemberModifiers.NotOverridable,
                         null,
                         iReturnType, idContent, identifierCollection);
 
@@ -1634,7 +1634,7 @@ namespace Parsing
                 if (memberType.ToLowerInvariant().Equals("asp:contentplaceholder"))
                 {
                     aspField = new VbControlField(compilation, tagRegion, (IType)cclass, (AttributeSectionCollection)null,
-                        MemberModifiers.Public | MemberModifiers.Sealed,
+                        MemberModifiers.Public | MemberModifiers.NotOverridable,
                         (IRegion)null,
                         iReturnType, idContent, identifierCollection);
 

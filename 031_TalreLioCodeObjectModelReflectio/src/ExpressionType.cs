@@ -128,6 +128,9 @@ namespace TalreLio.CodeObjectModel.Reflection
         LogicalAnd,
         LogicalOr,
         StringConcatenation,
-        Operator
+        Operator,
+        TypeName,
+        TypeReference,
+
 	}
 }
