@@ -42,7 +42,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					}
 					break;
 
-				case ExpressionType.Binary:
+				case ExpressionType.Cast:
 					CastExpressionEvaluator.EvaluateCast(expression, isCaseSensitive);
 					break;
 
@@ -69,7 +69,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					ExpressionDispatcher.Evaluate(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.ThisOrBase:
+				case ExpressionType.CastOrPrimary:
 					CastExpressionResolver.ResolveCastType(expression, isCaseSensitive);
 					break;
 
@@ -94,10 +94,6 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					MyNamespaceResolver.ResolveMemberAccess(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.Group:
-					ParenthesizedExpressionEvaluator.EvaluateParenthesized(expression, isCaseSensitive);
-					break;
-
 				case ExpressionType.SimpleName:
 					SimpleNameResolver.ResolveSimpleName(expression, isCaseSensitive);
 					break;
@@ -110,10 +106,6 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					TypeValueAssigner.AssignTypeValue(expression, isCaseSensitive);
 					break;
 
-				case ExpressionType.PredefinedType:
-					SystemTypeResolver.ResolveSystemType(expression, isCaseSensitive);
-					break;
-
 				case ExpressionType.Literal:
 					LiteralValueBinder.BindLiteralValue(expression, isCaseSensitive);
 					break;
@@ -124,7 +116,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 				// Collects the return type of each type argument in order, so two arguments give a
 				// two-element collection stored as Value.
-				case ExpressionType.TypeArguments:
+				case ExpressionType.TypeArgumentList:
 					int countTypes = expression.InnerExpressions.Count;
 					ReturnTypeCollection returnTypes = new ReturnTypeCollection(countTypes);
 					for (int i = 0; i < countTypes; ++i)
@@ -153,8 +145,8 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 
 				// Children are still evaluated so their own results get bound, although the
 				// outcome is always System.Boolean.
-				case ExpressionType.Is:
-				case ExpressionType.Logical:
+				case ExpressionType.Relational:
+				case ExpressionType.Equality:
 				{
 					int countArgs = expression.InnerExpressions.Count;
 					for (int i = 0; i < countArgs; i++)
@@ -174,7 +166,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				default:
 					IHandledExceptionService handledExceptionService;
 					handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
-					handledExceptionService.LogHandler(
+					handledExceptionService.LogExceptionHandler(
 						new ExpressionException(
 							expression, "error: invalid expression"));
 					break;
