@@ -1,6 +1,7 @@
 using ExpressionEvaluation;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
+using TalreLio.Refactoring.Common;
 using TalreLio.Refactoring.Utils;
 
 namespace TalreLio.Refactoring.Commands
@@ -131,7 +132,7 @@ namespace TalreLio.Refactoring.Commands
             {
                 // The total here must equal the number of Worked calls made by the loops below, or
                 // the progress bar ends short or runs over.
-                _pm.BeginProgress("Getting type references", _searchForConstants ? searchCount * 2 : searchCount);
+                _pm.BeginProgress(Localizer.Shared.MessageStrings.GettingTypeReferences, _searchForConstants ? searchCount * 2 : searchCount);
             }
 
             // should be at least in the _currentFile
