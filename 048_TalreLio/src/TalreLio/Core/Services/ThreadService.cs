@@ -5,6 +5,7 @@ using EnvDTE;
 using TalreLio.Core.Threading;
 
 using TalreLio.CodeObjectModel.Reflection;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 using TalreLio.Core.Services;
 
 using App.PropertyFiles;
