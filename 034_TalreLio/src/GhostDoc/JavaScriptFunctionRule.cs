@@ -1,4 +1,4 @@
-using TalreLio.GhostDoc.CodeObjectModel.JavaScript;
+using TalreLio.LorvoLor;
 
 namespace TalreLio.GhostDoc
 {

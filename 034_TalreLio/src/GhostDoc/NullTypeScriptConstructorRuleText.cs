@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 namespace TalreLio.GhostDoc {
 	/// <summary>
 	/// Base class for TypeScript constructor rules. The tags listed in the constructor are the ones

@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 namespace TalreLio.GhostDoc {
 	/// <summary>
 	/// Base class for TypeScript interface rules. It adds nothing to TypeRule beyond the category

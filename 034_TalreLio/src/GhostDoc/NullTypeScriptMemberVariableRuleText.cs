@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 namespace TalreLio.GhostDoc {
 	/// <summary>
 	/// Base class for TypeScript member-variable rules. Only summary, author and remarks tags are

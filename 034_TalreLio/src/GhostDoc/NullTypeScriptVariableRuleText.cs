@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 namespace TalreLio.GhostDoc {
 	/// <summary>
 	/// Base class for TypeScript variable rules. It shares FieldRuleArgs with member-variable

@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 namespace TalreLio.GhostDoc {
 	/// <summary>
 	/// Builds "X of the Y" phrases from name words, so "Get", "Item", "Count" can read "Count of

@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 using System.ComponentModel;
 using TalreLio.CodeObjectModel.Reflection;
 
@@ -72,7 +73,7 @@ namespace TalreLio.GhostDoc
             {
                 // Tests only the This bit, so other modifier flags on the same parameter do not
                 // change the result.
-                return (_modifiers & (int)ParameterModifiers.This) == (int)ParameterModifiers.This;
+                return (_modifiers & (int)ParameterModifier.This) == (int)ParameterModifier.This;
             }
         }
 

@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 namespace TalreLio.GhostDoc
 {
   /// <summary>Represents the method that will handle the 

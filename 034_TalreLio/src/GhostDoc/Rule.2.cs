@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 using System;
 using System.ComponentModel;
 using System.Text.RegularExpressions;
@@ -490,9 +491,9 @@ namespace TalreLio.GhostDoc {
 				// "newLine" and "blankLine" are matched exactly and with case, before any
 				// trimming; every other macro goes through expression evaluation.
 				if (innerText == "newLine") {
-					sb.Append(Constants.NewLineMacro);
+					sb.Append(Environment.NewLine);
 				} else if (innerText == "blankLine") {
-					sb.Append(Constants.BlankLineMacro);
+					sb.Append(Environment.NewLine + Environment.NewLine);
 				} else {
 					sb.Append(GetExpressionText(instance, args, innerText));
 				}

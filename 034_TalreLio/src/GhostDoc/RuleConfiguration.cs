@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 namespace TalreLio.GhostDoc
 {
 	using System;
@@ -11,7 +12,6 @@ namespace TalreLio.GhostDoc
 	using CoreConstants = TalreLio.Core.Constants;
 	using UnhandledExceptionManager = TalreLio.Core.ExceptionHandling.UnhandledExceptionManager;
 
-	using Import = TalreLio.GhostDoc.Import;
 
 	/// <summary>
 	/// This class represents GhostDoc configuration. 

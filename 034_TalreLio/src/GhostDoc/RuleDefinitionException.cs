@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 using System;
 using System.Runtime.Serialization;
 

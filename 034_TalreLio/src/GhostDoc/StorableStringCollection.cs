@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 using System.Collections.Specialized;
 using System.IO;
 using System.Text;

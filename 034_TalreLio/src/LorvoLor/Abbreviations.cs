@@ -1,3 +1,4 @@
+using TalreLio.GhostDoc;
 using System;
 using System.Collections.Specialized;
 using System.Xml;

@@ -1,3 +1,4 @@
+using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
 
 namespace TalreLio.LorvoLor

@@ -1,3 +1,4 @@
+using TalreLio.GhostDoc;
 using System.Collections.ObjectModel;
 
 namespace TalreLio.LorvoLor

@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 using System;
 
 namespace TalreLio.GhostDoc.Import {
@@ -89,7 +90,7 @@ namespace TalreLio.GhostDoc.Import {
 				}
 
 				// If priorities are equal, and we have a secondary priority...
-				if(priorityComparisonResult == RulePriority.Equal && secondPriority != null) {
+				if(priorityComparisonResult == RulePriority.Unknown && secondPriority != null) {
 					// ... is the secondary priority higher?
 					if(secondPriority.CompareTo(targetRule) == RulePriority.HigherPriority) {
 						break;

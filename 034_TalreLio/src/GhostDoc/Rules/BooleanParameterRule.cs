@@ -1,6 +1,6 @@
+using TalreLio.LorvoLor;
 using System;
 using System.ComponentModel;
-using TalreLio.GhostDoc.CodeObjectModel;
 
 namespace TalreLio.GhostDoc.Rules
 {

@@ -1,7 +1,7 @@
+using TalreLio.LorvoLor;
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing.Design;
-using TalreLio.GhostDoc.CodeObjectModel;
 
 namespace TalreLio.GhostDoc.Rules
 {

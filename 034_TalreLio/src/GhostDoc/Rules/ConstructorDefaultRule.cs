@@ -1,6 +1,7 @@
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.LorvoLor;
 using System.ComponentModel;
 
-using TalreLio.GhostDoc.CodeObjectModel;
 
 namespace TalreLio.GhostDoc.Rules
 {
@@ -25,14 +26,14 @@ namespace TalreLio.GhostDoc.Rules
     {
       // The static check runs first, so a static constructor always takes the static template,
       // whatever its parameters.
-      if ((args.MemberModifiers & CodeModifiers.Static) == CodeModifiers.Static)
+      if ((args.MemberModifiers & MemberModifiers.Static) == MemberModifiers.Static)
       {
         return Rule.GetText(this, args, m_strSummaryTemplateStatic);
       }
 
       // Only a private constructor with no parameters gets the private template; a private one
       // with parameters falls through to the general template.
-      if ((args.MemberModifiers & CodeModifiers.Private) == CodeModifiers.Private &&
+      if ((args.MemberModifiers & MemberModifiers.Private) == MemberModifiers.Private &&
           args.Parameters.Count == 0)
       {
         return Rule.GetText(this, args, m_strSummaryTemplatePrivate);

@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 #region Using directives
 
 using System.Drawing.Design;

@@ -1,3 +1,5 @@
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.LorvoLor;
 using System;
 using System.ComponentModel;
 

@@ -1,5 +1,5 @@
+using TalreLio.LorvoLor;
 using System.ComponentModel;
-using TalreLio.GhostDoc.CodeObjectModel;
 
 namespace TalreLio.GhostDoc.Rules
 {

@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 using System.Drawing.Design;
 using System.ComponentModel;
 

@@ -1,7 +1,7 @@
+using TalreLio.LorvoLor;
 using System;
 using System.ComponentModel;
 using System.Collections;
-using TalreLio.GhostDoc.CodeObjectModel;
 
 namespace TalreLio.GhostDoc.Rules
 {

@@ -1,3 +1,4 @@
+using TalreLio.LorvoLor;
 using System.ComponentModel;
 using System.Drawing.Design;
 

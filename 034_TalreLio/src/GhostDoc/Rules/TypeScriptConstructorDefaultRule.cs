@@ -1,8 +1,9 @@
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.LorvoLor;
 using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Xml.XPath;
-using TalreLio.GhostDoc.CodeObjectModel;
 
 namespace TalreLio.GhostDoc.Rules
 {
@@ -46,11 +47,11 @@ namespace TalreLio.GhostDoc.Rules
 		{
 			// The mask test keeps any other modifier bits set at the same time from affecting the
 			// check.
-			if ((args.MemberModifiers & Modifiers.Static) == Modifiers.Static)
+			if ((args.MemberModifiers & MemberModifiers.Static) == MemberModifiers.Static)
 			{
 				return Rule.GetText(this, args, m_strSummaryTemplateStatic);
 			}
-			else if ((args.MemberModifiers & Modifiers.Private) == Modifiers.Private &&
+			else if ((args.MemberModifiers & MemberModifiers.Private) == MemberModifiers.Private &&
 				args.Parameters.Count == 0)
 			{
 				// The private template applies only to a private constructor with no parameters; a

@@ -1,8 +1,8 @@
+using TalreLio.LorvoLor;
 using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Xml.XPath;
-using TalreLio.GhostDoc.CodeObjectModel;
 
 namespace TalreLio.GhostDoc.Rules
 {

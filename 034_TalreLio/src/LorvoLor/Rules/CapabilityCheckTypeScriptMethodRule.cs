@@ -1,8 +1,8 @@
+using TalreLio.GhostDoc;
 using System;
 using System.ComponentModel;
 using System.Collections;
 using System.Drawing.Design;
-using TalreLio.LorvoLor.CodeObjectModel;
 
 namespace TalreLio.LorvoLor.Rules
 {

@@ -1,3 +1,4 @@
+using TalreLio.GhostDoc;
 using System.ComponentModel;
 
 namespace TalreLio.LorvoLor.Rules

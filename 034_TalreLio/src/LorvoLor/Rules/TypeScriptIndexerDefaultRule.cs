@@ -1,4 +1,4 @@
-using TalreLio.LorvoLor.CodeObjectModel;
+using TalreLio.GhostDoc;
 using System.ComponentModel;
 using System.Drawing.Design;
 

@@ -1,0 +1,20 @@
+using TalreLio.LorvoLor;
+using System;
+using System.Runtime.Serialization;
+
+namespace TalreLio.GhostDoc
+{
+	/// <summary>
+	/// Thrown when a configuration file holds a tag where another one was expected.
+	/// </summary>
+	[Serializable]
+	public class InvalidTagException : FileFormatException
+	{
+		public InvalidTagException(string foundTagName) : base("Invalid tag \"" + foundTagName + "\".") { }
+
+		public InvalidTagException(string expectedTagName, string foundTagName)
+			: base("Invalid tag \"" + foundTagName + "\", expected \"" + expectedTagName + "\".") { }
+
+		protected InvalidTagException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+	}
+}
