@@ -1,5 +1,6 @@
 using TalreLio.LorvoLor;
 using System;
+using System.Collections;
 using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
@@ -56,12 +57,54 @@ namespace TalreLio.GhostDoc
 			get
 			{
 				object value = Value;
-				return value == null ? string.Empty : TypeDescriptor.GetConverter(m_objProperty.PropertyType).ConvertToInvariantString(value);
+				if (value == null)
+				{
+					return string.Empty;
+				}
+				// Word lists are stored comma-separated; conditions through their own ToString/FromString.
+				IList list = value as IList;
+				if (list != null)
+				{
+					string[] items = new string[list.Count];
+					list.CopyTo(items, 0);
+					return string.Join(",", items);
+				}
+				if (FromStringMethod != null)
+				{
+					return value.ToString();
+				}
+				return TypeDescriptor.GetConverter(m_objProperty.PropertyType).ConvertToInvariantString(value);
 			}
 			set
 			{
-				Value = m_objProperty.PropertyType == typeof(string) ? value : TypeDescriptor.GetConverter(m_objProperty.PropertyType).ConvertFromInvariantString(value);
+				Type type = m_objProperty.PropertyType;
+				if (type == typeof(string))
+				{
+					Value = value;
+				}
+				else if (typeof(IList).IsAssignableFrom(type))
+				{
+					IList list = (IList)Value;
+					list.Clear();
+					foreach (string item in value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+					{
+						list.Add(item);
+					}
+				}
+				else if (FromStringMethod != null)
+				{
+					Value = FromStringMethod.Invoke(null, new object[] { value });
+				}
+				else
+				{
+					Value = TypeDescriptor.GetConverter(type).ConvertFromInvariantString(value);
+				}
 			}
+		}
+
+		private MethodInfo FromStringMethod
+		{
+			get { return m_objProperty.PropertyType.GetMethod("FromString", BindingFlags.Public | BindingFlags.Static, null, new Type[] { typeof(string) }, null); }
 		}
 
 		/// <summary>

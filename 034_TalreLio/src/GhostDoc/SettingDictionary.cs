@@ -88,7 +88,7 @@ namespace TalreLio.GhostDoc
 				Setting target = this[setting.Name];
 				if (target != null)
 				{
-					target.Value = setting.Value;
+					target.Text = setting.Text;
 				}
 			}
 		}
