@@ -113,6 +113,12 @@ namespace TalreLio.CodeObjectModel.Reflection
         CollectionInitializer,
         Field,
         Decoration,
-        ExpressionEvaluatorOper
+        ExpressionEvaluatorOper,
+        Binary,
+        AnonymousType,
+        IdentifierList,
+        Body,
+        CompilationUnit,
+        Namespace
 	}
 }
