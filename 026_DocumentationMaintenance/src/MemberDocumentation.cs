@@ -408,7 +408,7 @@ namespace DocumentationMaintenance
 				ConstructorRuleArgs crca = new ConstructorRuleArgs(
 					Rules, ParentKind, ParentFullName, TypeParameters, lineIndex, _parameters,
 					generatedComment, defaultText, language2, ExtraTags);
-				ConstructorRule cr = Rules.Constructors.GetRule(crca);
+				ConstructorRule cr = Rules.ConstructorRules.FindMatchingRule(crca);
 
 				if(cr == null)
 				{
@@ -450,7 +450,7 @@ namespace DocumentationMaintenance
 					Rules, ParentKind, ParentFullName, TypeParameters, lineIndex,
 					ReturnType, IsReturnNullable, sourceText, _genericParameters,
 					_parameters, generatedComment, defaultText, language2, ExtraTags);
-				MethodRule mr = Rules.Methods.GetRule(mrca);
+				MethodRule mr = Rules.MethodRules.FindMatchingRule(mrca);
 				if(mr == null)
 				{
 					throw new Exception("No default rule for methods found.");

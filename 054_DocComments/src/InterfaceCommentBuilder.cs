@@ -51,7 +51,7 @@ namespace DocComments
 				formattingOptions,
 				Language);
 
-			InterfaceRule rule = GetSettings().InterfaceRules.GetRule(args);
+			InterfaceRule rule = GetSettings().InterfaceRules.FindMatchingRule(args);
 
 			// A configuration with no interface rule matching these arguments fails with an
 			// exception rather than yielding an empty comment.

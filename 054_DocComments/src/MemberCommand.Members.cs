@@ -235,7 +235,7 @@ namespace DocComments {
 
                 // Settings are expected to always hold a fallback indexer rule; without a match
                 // this throws instead of returning empty text.
-                IndexerRule rule = GetSettings().IndexerRules.GetRule(args);
+                IndexerRule rule = GetSettings().IndexerRules.FindMatchingRule(args);
                 if (rule == null)
                     throw new ApplicationException("No default rule for indexers found.");
 
@@ -259,7 +259,7 @@ namespace DocComments {
                                                              Language,
                                                              AttributeMap);
 
-                PropertyRule rule = GetSettings().PropertyRules.GetRule(args);
+                PropertyRule rule = GetSettings().PropertyRules.FindMatchingRule(args);
                 if (rule == null)
                     throw new ApplicationException("No default rule for properties found.");
 
@@ -346,7 +346,7 @@ namespace DocComments {
                                                    Language,
                                                    null);
 
-            JavaScriptVariableRule rule = GetSettings().JSVariableRules.GetRule(args);
+            JavaScriptVariableRule rule = GetSettings().JavaScriptVarialbeRules.FindMatchingRule(args);
             // A missing fallback rule in the settings throws rather than producing no comment.
             if (rule == null)
                 throw new ApplicationException("No default rule for javascript variable found.");

@@ -77,7 +77,7 @@ namespace DocComments
 													 Language,
 													 AttributeMap);
 
-			JavaScriptFunctionRule rule = GetSettings().JSFunctionRules.GetRule(args);
+			JavaScriptFunctionRule rule = GetSettings().JavaScriptFunctionRules.FindMatchingRule(args);
 			if (rule == null)
 				throw new ApplicationException("No default rule for javascript function found.");
 

@@ -52,7 +52,7 @@ namespace DocComments
 				this.formattingOptions,
 				this.Language);
 
-			StructRule rule = GetSettings().StructRules.GetRule(args);
+			StructRule rule = GetSettings().StructRules.FindMatchingRule(args);
 
 			// Settings with no matching struct rule are a configuration fault, reported by
 			// exception instead of an empty comment.

@@ -30,7 +30,7 @@ internal static class XmlDocBuilder
 			"summary",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
@@ -38,12 +38,12 @@ internal static class XmlDocBuilder
 		// option string must not be null.
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -51,7 +51,7 @@ internal static class XmlDocBuilder
 			"author",
 			builder,
 			rule.GetAuthor(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -59,7 +59,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -95,7 +95,7 @@ internal static class XmlDocBuilder
 			"summary",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
@@ -145,19 +145,19 @@ internal static class XmlDocBuilder
 				"returns",
 				builder,
 				rule.GetReturns(args),
-				args.Settings.Options,
+				args.Configuration.Options,
 				args.LanguageAfterFix,
 				true );
 		}
 		
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -165,7 +165,7 @@ internal static class XmlDocBuilder
 			"author",
 			builder,
 			rule.GetAuthor(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -173,7 +173,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -208,7 +208,7 @@ internal static class XmlDocBuilder
 			"summary",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
@@ -231,7 +231,7 @@ internal static class XmlDocBuilder
 					"value",
 					builder,
 					value,
-					args.Settings.Options,
+					args.Configuration.Options,
 					args.LanguageAfterFix,
 					false );
 			}
@@ -263,19 +263,19 @@ internal static class XmlDocBuilder
 				"returns",
 				builder,
 				rule.GetReturns(args),
-				args.Settings.Options,
+				args.Configuration.Options,
 				args.LanguageAfterFix,
 				true );
 		}
 		
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -285,7 +285,7 @@ internal static class XmlDocBuilder
 			"author",
 			builder,
 			rule.GetAuthor(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -293,7 +293,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -328,7 +328,7 @@ internal static class XmlDocBuilder
 			"summary",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
@@ -349,7 +349,7 @@ internal static class XmlDocBuilder
 					"value",
 					builder,
 					value,
-					args.Settings.Options,
+					args.Configuration.Options,
 					args.LanguageAfterFix,
 					false );
 			}
@@ -357,12 +357,12 @@ internal static class XmlDocBuilder
 		
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -372,7 +372,7 @@ internal static class XmlDocBuilder
 			"author",
 			builder,
 			rule.GetAuthor(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -380,7 +380,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -415,7 +415,7 @@ internal static class XmlDocBuilder
 			"summary",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
@@ -439,12 +439,12 @@ internal static class XmlDocBuilder
 		
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -454,7 +454,7 @@ internal static class XmlDocBuilder
 			"author",
 			builder,
 			rule.GetAuthor(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -462,7 +462,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -497,7 +497,7 @@ internal static class XmlDocBuilder
 			"summary",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
@@ -545,19 +545,19 @@ internal static class XmlDocBuilder
 				"returns",
 				builder,
 				rule.GetReturns(args),
-				args.Settings.Options,
+				args.Configuration.Options,
 				args.LanguageAfterFix,
 				true );
 		}
 		
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -579,7 +579,7 @@ internal static class XmlDocBuilder
 			"author",
 			builder,
 			rule.GetAuthor(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -587,7 +587,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -758,18 +758,18 @@ internal static class XmlDocBuilder
 			"summary",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -777,7 +777,7 @@ internal static class XmlDocBuilder
 			"author",
 			builder,
 			rule.GetAuthor(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -785,7 +785,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -820,18 +820,18 @@ internal static class XmlDocBuilder
 			"summary",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -841,7 +841,7 @@ internal static class XmlDocBuilder
 			"author",
 			builder,
 			rule.GetAuthor(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -849,7 +849,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -981,7 +981,7 @@ internal static class XmlDocBuilder
 			"summary",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
@@ -1009,18 +1009,18 @@ internal static class XmlDocBuilder
 			"returns",
 			builder,
 			rule.GetReturns(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -1028,7 +1028,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		
@@ -1055,31 +1055,31 @@ internal static class XmlDocBuilder
 		builder.Append("<doc>");
 		builder.Append(Environment.NewLine);
 		
-		bool lines = args.Settings.Options.SingleLine; // Store lines value
+		bool lines = args.Configuration.Options.SingleLine; // Store lines value
 		
 		// The settings object is shared, so forcing SingleLine here would otherwise carry over to
 		// the remarks tag below and to later builds. A var tag still goes multiline when it is too
 		// long or is one of the marker strings.
-		args.Settings.Options.SingleLine = true;
+		args.Configuration.Options.SingleLine = true;
 		
 		AppendTag(
 			"var",
 			builder,
 			rule.GetSummary(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			true );
 		
-		args.Settings.Options.SingleLine = lines; // Restore retrieved lines value
+		args.Configuration.Options.SingleLine = lines; // Restore retrieved lines value
 		
 		if ( args.TypeInfo == null )
 		{
-			if ( args.Settings.Options.Ellipse.Length > 0)
+			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Settings.Options.Ellipse) );
+					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
 			}
 		}
 		
@@ -1087,7 +1087,7 @@ internal static class XmlDocBuilder
 			"remarks",
 			builder,
 			rule.GetRemarks(args),
-			args.Settings.Options,
+			args.Configuration.Options,
 			args.LanguageAfterFix,
 			false );
 		

@@ -226,7 +226,7 @@ namespace TalreLio.GhostDoc
 							{
 								_ruleConfigFile.Watch = false;
 								_ruleConfigFile.RefreshError -= new RefreshErrorEventHandler(OnRefreshError);
-								_ruleConfigFile.Reloading -= new CancelEventHandler(OnReloading);
+								_ruleConfigFile.FileHasChanged -= new CancelEventHandler(OnReloading);
 							}
 						}
 						catch (Exception exc)
@@ -649,7 +649,7 @@ namespace TalreLio.GhostDoc
 				}
 
 				_ruleConfigFile.RefreshError += new RefreshErrorEventHandler(OnRefreshError);
-				_ruleConfigFile.Reloading += new CancelEventHandler(OnReloading);
+				_ruleConfigFile.FileHasChanged += new CancelEventHandler(OnReloading);
 
 				// Start watching for in disk configuration file changes
 				_ruleConfigFile.Watch = true;

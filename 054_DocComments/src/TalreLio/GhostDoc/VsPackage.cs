@@ -450,9 +450,9 @@ namespace TalreLio.GhostDoc
                     if (!File.Exists(configurationFilePath))
                     {
                         this.LoadConfiguration();
-                        this.configuration.AutoRefresh = false;
+                        this.configuration.AutomaticRefreshEnabled = false;
                         this.configuration.Document.Save(configurationFilePath);
-                        this.configuration.AutoRefresh = true;
+                        this.configuration.AutomaticRefreshEnabled = true;
                     }
                     else if (!CodePlex1222.ReplaceSharePoint2010Mapping(configurationFilePath))
                     {
@@ -476,7 +476,7 @@ namespace TalreLio.GhostDoc
                 this.configuration.Cancelling += new System.ComponentModel.CancelEventHandler(configuration_Cancelling);
 
                 // Now that we've told it how to reload, make it reload.
-                this.configuration.AutoRefresh = true;
+                this.configuration.AutomaticRefreshEnabled = true;
 
                 var propertyService =
                     (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
@@ -746,7 +746,7 @@ namespace TalreLio.GhostDoc
                     {
                         if (this.configuration != null)
                         {
-                            this.configuration.AutoRefresh = false;
+                            this.configuration.AutomaticRefreshEnabled = false;
                             this.configuration.RefreshError -= new
                                 RefreshErrorEventHandler(configuration_RefreshError);
                             this.configuration.Cancelling -= new
