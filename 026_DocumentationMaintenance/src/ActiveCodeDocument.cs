@@ -119,11 +119,11 @@ namespace DocumentationMaintenance
             }
             else if (string.Equals(languageStr, CppLanguageName))
             {
-                language = CodeLanguage.Cpp;
+                language = CodeLanguage.CPlusPlus;
             }
             else if (string.Equals(languageStr, BasicLanguageName))
             {
-                language = CodeLanguage.VisualBasic;
+                language = CodeLanguage.Basic;
             }
             else if (string.Equals(languageStr, TypeScriptLanguageName))
             {
@@ -345,7 +345,7 @@ namespace DocumentationMaintenance
         /// </summary>
         protected internal bool GetCodeElementUnderCursor(bool ignoreMemberType, CodeLanguage language, ref string invalidDocumentationMessage)
         {
-            if (language == CodeLanguage.Cpp)
+            if (language == CodeLanguage.CPlusPlus)
             {
                 invalidDocumentationMessage = string.Empty;
             }

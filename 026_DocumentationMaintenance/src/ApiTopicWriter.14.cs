@@ -243,7 +243,7 @@ namespace DocumentationMaintenance
                             }
                         }
                     }
-                    else if (language == CodeLanguage.VisualBasic)
+                    else if (language == CodeLanguage.Basic)
                     {
                         // A VB statement holds no body itself, so the body is taken from its
                         // parent block, and only when the parent is exactly the block type.

@@ -145,7 +145,7 @@ namespace DocumentationMaintenance
 					}
 				}
 			}
-			else if (language == CodeLanguage.VbNet)
+			else if (language == CodeLanguage.Basic)
 			{
 				// The VB input must be an enumerable of nodes. All throws in it are gathered
 				// before any call is followed.

@@ -234,7 +234,7 @@ namespace DocumentationMaintenance
 								// C# or VB leaves every line untouched.
 								lines[index] = line.Substring(3).Trim();
 								continue;
-							case CodeLanguage.VBNet:
+							case CodeLanguage.Basic:
 								{
 									if (line.Length > 3)
 									{

@@ -41,7 +41,7 @@ namespace DocumentationMaintenance
                 var parameters = method.GetParameters();
                 if(parameters != null && parameters.Length == 3)
                 {
-                    return method.Invoke(renderer, new[] { commentData, commentPadding, lang == CodeLanguage.VisualBasic }) as IEnumerable;
+                    return method.Invoke(renderer, new[] { commentData, commentPadding, lang == CodeLanguage.Basic }) as IEnumerable;
                 }
             }
             return null;
@@ -63,7 +63,7 @@ namespace DocumentationMaintenance
                 var parameters = method.GetParameters();
                 if (parameters != null && parameters.Length == 3)
                 {
-                    return method.Invoke(renderer, new[] { commentData, commentPadding, lang == CodeLanguage.VisualBasic }) as IEnumerable;
+                    return method.Invoke(renderer, new[] { commentData, commentPadding, lang == CodeLanguage.Basic }) as IEnumerable;
                 }
             }
             return null;
@@ -113,7 +113,7 @@ namespace DocumentationMaintenance
                         }
                     }
 
-                    var documentableNodes2 = InvokeCommentProvider(activeProjectFile.FullName, filePath, isCSharp ? CodeLanguage.CSharp : CodeLanguage.VisualBasic);
+                    var documentableNodes2 = InvokeCommentProvider(activeProjectFile.FullName, filePath, isCSharp ? CodeLanguage.CSharp : CodeLanguage.Basic);
                     if (documentableNodes2 != null)
                     {
                         foreach (var node in documentableNodes2)
@@ -154,7 +154,7 @@ namespace DocumentationMaintenance
                     // Only the first trivia whose raw kind matches the given language is used.
                     // Values from the other language never match, so a node with no matching
                     // trivia yields an empty string.
-                    if (lang == CodeLanguage.CSharp && (kind == 8543 || kind == 8544 || kind == 8545) || lang == CodeLanguage.VisualBasic && (kind == 734 || kind == 710))
+                    if (lang == CodeLanguage.CSharp && (kind == 8543 || kind == 8544 || kind == 8545) || lang == CodeLanguage.Basic && (kind == 734 || kind == 710))
                     {
                         var syntaxTree = SyntaxNodeAccessor.SyntaxTreeProperty().GetValue(semanticNode, null);
                         var span = SyntaxTriviaAccessor.SpanProperty().GetValue(trivia, null);
@@ -188,7 +188,7 @@ namespace DocumentationMaintenance
                     var trivia = enumerator.Current;
                     int kind = (int)SyntaxTriviaAccessor.RawKindProperty().GetValue(trivia, null);
 
-                    if (lang == CodeLanguage.CSharp && (kind == 8543 || kind == 8544 || kind == 8545) || lang == CodeLanguage.VisualBasic && (kind == 734 || kind == 710))
+                    if (lang == CodeLanguage.CSharp && (kind == 8543 || kind == 8544 || kind == 8545) || lang == CodeLanguage.Basic && (kind == 734 || kind == 710))
                     {
                         var syntaxTree = SyntaxNodeAccessor.SyntaxTreeProperty().GetValue(semanticNode, null);
                         var span = SyntaxTriviaAccessor.SpanProperty().GetValue(trivia, null);
@@ -219,7 +219,7 @@ namespace DocumentationMaintenance
                                                 lines[i] = line.Substring(3).Trim();
                                             }
                                             break;
-                                        case CodeLanguage.VisualBasic:
+                                        case CodeLanguage.Basic:
                                             if (line.Length > 3 && line.StartsWith("'''"))
                                             {
                                                 lines[i] = line.Substring(3).Trim();

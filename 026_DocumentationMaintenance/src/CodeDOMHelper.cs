@@ -278,7 +278,7 @@ namespace DocumentationMaintenance
 
 				try
 				{
-					if (language != CodeLanguage.Cpp)
+					if (language != CodeLanguage.CPlusPlus)
 					{
 						parameterKind = parameter2.ParameterKind;
 					}
@@ -1686,7 +1686,7 @@ namespace DocumentationMaintenance
 			// VB writes "(Of T, U)". After trimming, the leading "Of" is dropped only when
 			// whitespace follows it, so "Of T, U" becomes ["T", "U"] while a parameter named
 			// "Offset" is kept.
-			if (language == CodeLanguage.VisualBasicNet)
+			if (language == CodeLanguage.Basic)
 			{
 				parameters = parameters.Trim();
 

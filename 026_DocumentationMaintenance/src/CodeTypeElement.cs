@@ -56,7 +56,7 @@ namespace DocumentationMaintenance
       }
       else if ( doc_model_instance.Language == ProjectLanguage.VisualBasic )
       {
-        language2 = CodeLanguage.VisualBasic;
+        language2 = CodeLanguage.Basic;
       }
 
       try

@@ -307,11 +307,11 @@ namespace DocumentationMaintenance
             }
             else if (testLang.Equals("C/C++"))
             {
-                language = CodeLanguage.Cpp;
+                language = CodeLanguage.CPlusPlus;
             }
             else if (testLang.Equals("Basic"))
             {
-                language = CodeLanguage.VB;
+                language = CodeLanguage.Basic;
             }
             else
             {

@@ -456,7 +456,7 @@ namespace DocumentationMaintenance
 
 				if (region.StartLine <= jumpIn)
 				{
-					if (lang == CodeLanguage.VisualBasic)
+					if (lang == CodeLanguage.Basic)
 					{
 						if (!string.IsNullOrEmpty(comment))
 						{
@@ -478,7 +478,7 @@ namespace DocumentationMaintenance
 						if (comment.Length > 2)
 						{
 							var trimmedCommentText = comment.TrimStart();
-							if (lang == CodeLanguage.VisualBasic)
+							if (lang == CodeLanguage.Basic)
 							{
 								// Any other Visual Basic "'" comment is skipped unless it carries
 								// an exclude or inheritdoc tag.

@@ -100,12 +100,12 @@ namespace DocumentationMaintenance
         {
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp && e.Language != CodeLanguage.JScript)
+            if (e.Language != CodeLanguage.CSharp && e.Language != CodeLanguage.Javascript)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
             }
-            if (e.Language == CodeLanguage.JScript)
+            if (e.Language == CodeLanguage.Javascript)
             {
                 builder.Append("/**");
                 builder.Append(Environment.NewLine);
@@ -123,7 +123,7 @@ namespace DocumentationMaintenance
             // one, because block lines must each be complete before the next " * " line.
             for (int i = 0; i < e.TypeParameters.Count; i++)
             {
-                if (e.Language != CodeLanguage.JScript)
+                if (e.Language != CodeLanguage.Javascript)
                 {
                     builder.Append(Environment.NewLine);
                     builder.Append(
@@ -141,7 +141,7 @@ namespace DocumentationMaintenance
 
             // Code-viewable text, see-also links and the author tag are XML-only and are skipped
             // for JScript.
-            if (e.Language != CodeLanguage.JScript)
+            if (e.Language != CodeLanguage.Javascript)
             {
                 if (e.XmlFile == null)
                 {
@@ -153,12 +153,12 @@ namespace DocumentationMaintenance
                 }
             }
 
-            if (e.Language != CodeLanguage.JScript)
+            if (e.Language != CodeLanguage.Javascript)
             {
                 AppendSeeAlso(builder, file, e);
             }
 
-            if (e.Language != CodeLanguage.JScript)
+            if (e.Language != CodeLanguage.Javascript)
             {
                 AppendRegularizedContent(
                     "author",
@@ -182,18 +182,18 @@ namespace DocumentationMaintenance
                 builder.Append(Environment.NewLine);
                 builder.Append(documentation);
 
-                if (e.Language == CodeLanguage.JScript)
+                if (e.Language == CodeLanguage.Javascript)
                 {
                     builder.Append(Environment.NewLine);
                 }
             }
 
-            if (e.Language != CodeLanguage.CSharp && e.Language != CodeLanguage.JScript)
+            if (e.Language != CodeLanguage.CSharp && e.Language != CodeLanguage.Javascript)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
             }
-            else if (e.Language == CodeLanguage.JScript)
+            else if (e.Language == CodeLanguage.Javascript)
             {
                 builder.Append(" */");
                 // Only the JScript block is unencoded and given " * " line prefixes. The XML forms
@@ -1670,18 +1670,18 @@ namespace DocumentationMaintenance
                 // Only languages other than C# and JScript get a line break before a tag with
                 // visible content. C# and JScript output relies on the line breaks the callers
                 // append.
-                if (language != CodeLanguage.CSharp && language != CodeLanguage.JScript && content.Trim().Length > 0)
+                if (language != CodeLanguage.CSharp && language != CodeLanguage.Javascript && content.Trim().Length > 0)
                 {
                     builder.Append(Environment.NewLine);
                 }
 
                 // JScript never gets XML tags, so both the opening and closing tag writes are
                 // guarded by the language.
-                if (!String.IsNullOrWhiteSpace(tagName) && language != CodeLanguage.JScript)
+                if (!String.IsNullOrWhiteSpace(tagName) && language != CodeLanguage.Javascript)
                 {
                     builder.Append("<" + tagName + ">");
                 }
-                else if (language == CodeLanguage.JScript)
+                else if (language == CodeLanguage.Javascript)
                 {
                     // In JScript only these four tag names become "@" tags. Every other name, such
                     // as "summary" or "var", gives a bare " * " line prefix with the content after
@@ -1698,7 +1698,7 @@ namespace DocumentationMaintenance
 
                 // For JScript, multiline content stays on the " * " line itself. Only the trailing
                 // line break below is added.
-                if (multiline && language != CodeLanguage.JScript)
+                if (multiline && language != CodeLanguage.Javascript)
                 {
                     builder.Append(Environment.NewLine);
                 }
@@ -1710,18 +1710,18 @@ namespace DocumentationMaintenance
                     builder.Append(Environment.NewLine);
                 }
 
-                if (!String.IsNullOrWhiteSpace(tagName) && language != CodeLanguage.JScript)
+                if (!String.IsNullOrWhiteSpace(tagName) && language != CodeLanguage.Javascript)
                 {
                     builder.Append("</" + tagName + ">");
                 }
             }
             else if (appendIfEmpty)
             {
-                if (!String.IsNullOrWhiteSpace(tagName) && language != CodeLanguage.JScript)
+                if (!String.IsNullOrWhiteSpace(tagName) && language != CodeLanguage.Javascript)
                 {
                     builder.Append("<" + tagName + ">");
                 }
-                else if (language == CodeLanguage.JScript)
+                else if (language == CodeLanguage.Javascript)
                 {
                     // For an empty JScript tag, the four "@" names still get their prefix. Any
                     // other name, such as summary, gets only a line break.
@@ -1741,14 +1741,14 @@ namespace DocumentationMaintenance
                     builder.Append(Environment.NewLine);
                 }
 
-                if (!String.IsNullOrWhiteSpace(tagName) && language != CodeLanguage.JScript)
+                if (!String.IsNullOrWhiteSpace(tagName) && language != CodeLanguage.Javascript)
                 {
                     builder.Append("</" + tagName + ">");
                 }
 
                 // Only the empty summary is followed by a line break. Other empty tags rely on the
                 // next append starting with its own line break.
-                if (tagName == "summary" && language != CodeLanguage.JScript)
+                if (tagName == "summary" && language != CodeLanguage.Javascript)
                 {
                     builder.Append(Environment.NewLine);
                 }

@@ -37,7 +37,7 @@ namespace DocumentationMaintenance
                 return string.Empty;
             }
             builder.Append(text);
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.VisualBasic)
+            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Basic)
             {
                 // Strips every trailing line break, so "text\r\n\r\n" becomes "text". The loop
                 // stops once the builder is two characters or shorter.
@@ -56,7 +56,7 @@ namespace DocumentationMaintenance
         public static string BuildDocComment(ProjectFileContext context, TalreLio.GhostDoc.NamespaceRule rule, TalreLio.GhostDoc.NamespaceRuleArgs arguments, object codeElement)
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.VisualBasic)
+            if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.Basic)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -79,7 +79,7 @@ namespace DocumentationMaintenance
             text = text.Replace("/// <", "<");
             text = Unindent(text);
             builder.Append(text);
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.VisualBasic)
+            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Basic)
             {
                 while (builder.Length > 2 && builder.ToString().EndsWith(Environment.NewLine))
                 {
@@ -93,7 +93,7 @@ namespace DocumentationMaintenance
             }
             // Entities are unescaped only after the wrapper and trimming are done, so the
             // replacements cover the whole result.
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.JavaScript)
+            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 builder.Replace("&amp;", "&");
                 builder.Replace("&lt;", "<");
@@ -109,9 +109,9 @@ namespace DocumentationMaintenance
         public static string BuildDocComment<TArgs>(ProjectFileContext context, TalreLio.GhostDoc.TypeRule<TArgs> rule, TArgs arguments, object codeElement) where TArgs : TalreLio.GhostDoc.TypeRuleArgs
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.VisualBasic)
+            if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.Basic)
             {
-                if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.JavaScript)
+                if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.Javascript)
                 {
                     builder.Append("<doc>");
                     builder.Append(Environment.NewLine);
@@ -129,7 +129,7 @@ namespace DocumentationMaintenance
             }
             text = text.Replace("/// <", "<");
             text = Unindent(text);
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.JavaScript)
+            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 if ((text != null))
                 {
@@ -165,7 +165,7 @@ namespace DocumentationMaintenance
             builder.Append(text);
             // Visual Basic and JavaScript get no wrapper, so their trailing breaks are trimmed
             // instead of being followed by "</doc>".
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.VisualBasic || arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.JavaScript)
+            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Basic || arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 while (builder.Length > 2 && builder.ToString().EndsWith(Environment.NewLine))
                 {
@@ -177,7 +177,7 @@ namespace DocumentationMaintenance
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
             }
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.JavaScript)
+            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 builder.Replace("&amp;", "&");
                 builder.Replace("&lt;", "<");
@@ -209,7 +209,7 @@ namespace DocumentationMaintenance
             }
             text = text.Replace("/// <", "<");
             text = Unindent(text);
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.VisualBasic)
+            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Basic)
             {
                 if ((text != null))
                 {
@@ -225,7 +225,7 @@ namespace DocumentationMaintenance
                     }
                 }
             }
-            else if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.JavaScript)
+            else if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 if ((text != null))
                 {
@@ -267,7 +267,7 @@ namespace DocumentationMaintenance
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
             }
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.JavaScript)
+            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 builder.Replace("&amp;", "&");
                 builder.Replace("&lt;", "<");

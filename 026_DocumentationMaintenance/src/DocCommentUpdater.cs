@@ -116,7 +116,7 @@ namespace DocumentationMaintenance
 				}
 
 			}
-			else if (codeLanguage == CodeLanguage.JavaScript)
+			else if (codeLanguage == CodeLanguage.Javascript)
 			{
 				if (String.IsNullOrEmpty(completeObjectName))
 				{
@@ -225,7 +225,7 @@ namespace DocumentationMaintenance
 				}
 			}
 
-			if ((codeLanguage == CodeLanguage.VisualBasic) || (codeLanguage == CodeLanguage.CPlusPlus))
+			if ((codeLanguage == CodeLanguage.Basic) || (codeLanguage == CodeLanguage.CPlusPlus))
 			{
 				var tp = CodeDomHelper.GetStartPoint(type, clickElement);
 				if (existingComment != null && existingComment.Length > 0)
@@ -583,7 +583,7 @@ namespace DocumentationMaintenance
 					{
 						if (line.StartsWith(" "))
 						{
-							if (codeLanguage == CodeLanguage.VisualBasic)
+							if (codeLanguage == CodeLanguage.Basic)
 							{
 								commentLines[i] = "''' " + line.Substring(1);
 							}
@@ -595,7 +595,7 @@ namespace DocumentationMaintenance
 						}
 					}
 
-					if (codeLanguage == CodeLanguage.VisualBasic)
+					if (codeLanguage == CodeLanguage.Basic)
 					{
 						commentLines[i] = "''' " + line;
 					}
@@ -620,7 +620,7 @@ namespace DocumentationMaintenance
 						"$(CodeElementName)", GetCodeName(clickElement));
 
 					comment = comment + (
-						codeLanguage == CodeLanguage.VisualBasic ? "'''" : "///")
+						codeLanguage == CodeLanguage.Basic ? "'''" : "///")
 						+ " " + todoText + Environment.NewLine;
 				}
 			}

@@ -470,7 +470,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
             language = CodeLanguage.CSS;
             break;
           case ProjectLanguage.JavaScript:
-            language = CodeLanguage.JavaScript;
+            language = CodeLanguage.Javascript;
             break;
           case ProjectLanguage.CPlusPlus:
             language = CodeLanguage.CPlusPlus;
@@ -479,7 +479,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
             language = CodeLanguage.TypeScript;
             break;
           case ProjectLanguage.VisualBasic:
-            language = CodeLanguage.VBNET;
+            language = CodeLanguage.Basic;
             break;
         }
       }
@@ -698,7 +698,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
   {
     // JavaScript and TypeScript files get a header only with a ".js" extension. For example,
     // "app.ts" gets none.
-    if (fileLanguage == CodeLanguage.JavaScript || fileLanguage == CodeLanguage.TypeScript)
+    if (fileLanguage == CodeLanguage.Javascript || fileLanguage == CodeLanguage.TypeScript)
     {
       if (!string.Equals(Path.GetExtension(fileWithHeader.GetProjectFile().FullName), ".js",
             StringComparison.InvariantCultureIgnoreCase))
@@ -798,7 +798,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
               }
 
               // JavaScript constructors are left out. Every other accessible member is added once.
-              if (!(fileLanguage == CodeLanguage.JavaScript && member is IMethod && ((IMethod)member).IsConstructor))
+              if (!(fileLanguage == CodeLanguage.Javascript && member is IMethod && ((IMethod)member).IsConstructor))
               {
                 if (!resultMember.ContainsKey(member))
                 {
@@ -853,7 +853,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
       }
 
       // For JavaScript only the members are collected, not the type declaration.
-      if (fileLanguage != CodeLanguage.JavaScript)
+      if (fileLanguage != CodeLanguage.Javascript)
       {
         if (!resultMember.ContainsKey(fileTypeDcl))
         {
@@ -981,7 +981,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
     // This check reads ActiveCodeDocument.CurrentProjectFile, not the file passed in.
     if (mbr is IProjectFile)
     {
-      if (fileLanguage == CodeLanguage.JavaScript || fileLanguage == CodeLanguage.TypeScript)
+      if (fileLanguage == CodeLanguage.Javascript || fileLanguage == CodeLanguage.TypeScript)
       {
         if (!string.Equals(Path.GetExtension(ActiveCodeDocument.CurrentProjectFile.FullName), ".js",
               StringComparison.InvariantCultureIgnoreCase))

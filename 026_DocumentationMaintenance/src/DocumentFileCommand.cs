@@ -124,17 +124,17 @@ namespace DocumentationMaintenance
 				else if (text == CppLanguageName)
 					fileLanguage = TalreLio.GhostDoc.CodeLanguage.C;
 				else if (text == BasicLanguageName)
-					fileLanguage = TalreLio.GhostDoc.CodeLanguage.VisualBasic;
+					fileLanguage = TalreLio.GhostDoc.CodeLanguage.Basic;
 				else if (text == TypeScriptLanguageName)
 					fileLanguage = TalreLio.GhostDoc.CodeLanguage.TypeScript;
 				else if (IsScriptLanguage(document, document.Language))
-					fileLanguage = TalreLio.GhostDoc.CodeLanguage.JavaScript;
+					fileLanguage = TalreLio.GhostDoc.CodeLanguage.Javascript;
 				else
 					return;
 				// Only JavaScript is checked for minification. If the message service is
 				// unavailable, the pattern match fails and processing continues without asking.
 				// Declining returns before any undo context is opened.
-				if (fileLanguage == TalreLio.GhostDoc.CodeLanguage.JavaScript && IsMinifiedScript() && (GrowlMessageService) ServiceManager.Services.GetService(typeof(GrowlMessageService)) is GrowlMessageService userInterfaceService && !userInterfaceService.AskQuestion("It looks like this file is minified - are you sure you want to continue and generate the XML Comment template?", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
+				if (fileLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript && IsMinifiedScript() && (GrowlMessageService) ServiceManager.Services.GetService(typeof(GrowlMessageService)) is GrowlMessageService userInterfaceService && !userInterfaceService.AskQuestion("It looks like this file is minified - are you sure you want to continue and generate the XML Comment template?", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
 					return;
 				LoadMscorlibReferences();
 				TextSelection textSelection = null;
@@ -456,7 +456,7 @@ namespace DocumentationMaintenance
 		{
 			// For JavaScript and TypeScript, the file itself is documented only when its extension
 			// is ".js", compared case-insensitively. A ".ts" file is skipped.
-			if ((fileLanguage == TalreLio.GhostDoc.CodeLanguage.JavaScript ||
+			if ((fileLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript ||
 			     fileLanguage == TalreLio.GhostDoc.CodeLanguage.TypeScript) &&
 			    StringComparer.InvariantCultureIgnoreCase.Compare(
 				    Path.GetExtension(ActiveCodeDocument.CurrentProjectFile.FullName), ".js") != 0)

@@ -171,11 +171,11 @@ namespace DocumentationMaintenance
 			}
 			else if (HarborPulley.Equals2(languageName, CppLanguageName))
 			{
-				codeLanguage = CodeLanguage.CPP;
+				codeLanguage = CodeLanguage.CPlusPlus;
 			}
 			else if (HarborPulley.Equals2(languageName, BasicLanguageName))
 			{
-				codeLanguage = CodeLanguage.VBDotNet;
+				codeLanguage = CodeLanguage.Basic;
 			}
 			else
 			{
@@ -192,7 +192,7 @@ namespace DocumentationMaintenance
 				return;
 			}
 
-			if (codeLanguage == CodeLanguage.JavaScript)
+			if (codeLanguage == CodeLanguage.Javascript)
 			{
 				if (IsMinifiedScript())
 				{
@@ -287,7 +287,7 @@ namespace DocumentationMaintenance
 					}
 				}
 
-				if (codeLanguage == CodeLanguage.JavaScript ||
+				if (codeLanguage == CodeLanguage.Javascript ||
 					codeLanguage == CodeLanguage.TypeScript)
 				{
 					// For JavaScript and TypeScript, only project files with a ".js" extension

@@ -490,15 +490,15 @@ namespace DocumentationMaintenance
                             break;
 
                         case ProjectLanguage.VisualBasic:
-                            language = CodeLanguage.VisualBasic;
+                            language = CodeLanguage.Basic;
                             break;
 
                         case ProjectLanguage.CPlusPlus:
-                            language = CodeLanguage.Cpp;
+                            language = CodeLanguage.CPlusPlus;
                             break;
 
                         case ProjectLanguage.JavaScript:
-                            language = CodeLanguage.JScript;
+                            language = CodeLanguage.Javascript;
                             break;
                     }
                 }
@@ -693,7 +693,7 @@ namespace DocumentationMaintenance
         {
             // For JScript, a file header is written only to files with a .js extension, compared
             // case-insensitively.
-            if (language == CodeLanguage.JScript)
+            if (language == CodeLanguage.Javascript)
             {
                 if (String.Compare(FileUtility.GetExtension(ghostDoc.GetProjectFile().FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
                 {
@@ -772,7 +772,7 @@ namespace DocumentationMaintenance
                                     {
                                         // For JScript, constructors are never collected. All other
                                         // members pass.
-                                        if (language != CodeLanguage.JScript || !(m is IMethod) || !((IMethod)m).IsConstructor)
+                                        if (language != CodeLanguage.Javascript || !(m is IMethod) || !((IMethod)m).IsConstructor)
                                         {
                                             if (!itemsToDocument.ContainsKey(m))
                                             {
@@ -832,7 +832,7 @@ namespace DocumentationMaintenance
                 }
 
                 // The type declaration itself is documented for every language except JScript.
-                if (language != CodeLanguage.JScript)
+                if (language != CodeLanguage.Javascript)
                 {
                     if (!itemsToDocument.ContainsKey(typeDeclaration))
                     {
@@ -959,7 +959,7 @@ namespace DocumentationMaintenance
             {
                 // For a project file in JScript, nothing is generated unless the active code
                 // document has a .js extension.
-                if (language == CodeLanguage.JScript)
+                if (language == CodeLanguage.Javascript)
                 {
                     if (String.Compare(FileUtility.GetExtension(ActiveCodeDocument.CurrentProjectFile.FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
                     {

@@ -128,7 +128,7 @@ namespace DocumentationMaintenance
             // inserted.
             if (objectUnderCursor is IProjectFile)
             {
-                if (codeLanguageOfShellItem == CodeLanguage.JavaScript
+                if (codeLanguageOfShellItem == CodeLanguage.Javascript
  ||
 codeLanguageOfShellItem == CodeLanguage.TypeScript
 )
@@ -230,7 +230,7 @@ FeatureFlags.Enabled
         
             Document actDoc = DocumentLocator.FindPeekDocument(ApplicationObject);
             var activeDocumentLanguage = 
- CodeLanguage.NotSpecified;
+ CodeLanguage.Unknown;
 
 
             var activeDocumentLanguageInVs = actDoc.Language;
@@ -242,7 +242,7 @@ FeatureFlags.Enabled
  CodeLanguage.CPlusPlus;
             else if (activeDocumentLanguageInVs == BasicLanguageName)
                 activeDocumentLanguage = 
- CodeLanguage.VisualBasicDotNet;
+ CodeLanguage.Basic;
             else if (activeDocumentLanguageInVs == TypeScriptLanguageName)
                 activeDocumentLanguage =
  CodeLanguage.TypeScript;
@@ -348,7 +348,7 @@ FeatureFlags.Enabled
 
 
             Document actDoc = DocumentLocator.FindPeekDocument(ApplicationObject);
-            var activeDocumentLanguage = CodeLanguage.NotSpecified;
+            var activeDocumentLanguage = CodeLanguage.Unknown;
             
             var activeDocumentLanguageInVs = actDoc.Language;
             // Exact language names are checked before the script test. Any other language ends Run
@@ -361,18 +361,18 @@ FeatureFlags.Enabled
  CodeLanguage.CPlusPlus;
             else if (activeDocumentLanguageInVs == BasicLanguageName)
                 activeDocumentLanguage = 
- CodeLanguage.VisualBasicDotNet;
+ CodeLanguage.Basic;
             else if (activeDocumentLanguageInVs == TypeScriptLanguageName)
                 activeDocumentLanguage = 
  CodeLanguage.TypeScript;
             else if (IsScriptLanguage(actDoc, actDoc.Language))
                 activeDocumentLanguage = 
- CodeLanguage.JavaScript;
+ CodeLanguage.Javascript;
             else
                 return;
 
 
-            if (activeDocumentLanguage == CodeLanguage.JavaScript)
+            if (activeDocumentLanguage == CodeLanguage.Javascript)
             {
                 //If the JavaScript file is minified, then the user needs to be asked whether he wants to proceed or not.
                 if (IsMinifiedScript())
@@ -402,7 +402,7 @@ FeatureFlags.Enabled
 
                 if (activeDocumentLanguage == CodeLanguage.CSharp
                     ||
-activeDocumentLanguage == CodeLanguage.VisualBasicDotNet
+activeDocumentLanguage == CodeLanguage.Basic
                     )
 
 

@@ -206,7 +206,7 @@ namespace DocumentationMaintenance
       }
       else if (docLang == BasicLanguageName)
       {
-        lang = CodeLanguage.VisualBasic;
+        lang = CodeLanguage.Basic;
       }
       else if (docLang == TypeScriptLanguageName)
       {
@@ -223,7 +223,7 @@ namespace DocumentationMaintenance
         return;
       }
 
-      if (lang == CodeLanguage.JavaScript)
+      if (lang == CodeLanguage.Javascript)
       {
         if (IsMinifiedScript())
         {
@@ -891,7 +891,7 @@ namespace DocumentationMaintenance
                   {
                     // For JavaScript, constructors are not collected as separate members.
                     if (
-                      !(language == CodeLanguage.JavaScript 
+                      !(language == CodeLanguage.Javascript 
                         && current2 is IMethod 
                         && ((IMethod)current2).IsConstructor))
                     {
@@ -957,7 +957,7 @@ namespace DocumentationMaintenance
 
         // The type declaration itself is added after its members, but not for JavaScript. Its
         // position in the map still comes from the comparer.
-        if (language != CodeLanguage.JavaScript)
+        if (language != CodeLanguage.Javascript)
         {
           if (!members.ContainsKey(typeDeclaration))
           {

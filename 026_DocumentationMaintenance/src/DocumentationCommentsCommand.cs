@@ -136,15 +136,15 @@ namespace DocumentationMaintenance
             string documentLanguageName = document.Language;
             if (String.Equals(documentLanguageName, this.CSharpLanguageName))
             {
-                documentLanguage = CodeLanguage.Cs;
+                documentLanguage = CodeLanguage.CSharp;
             }
             else if (String.Equals(documentLanguageName, this.CppLanguageName))
             {
-                documentLanguage = CodeLanguage.Cpp;
+                documentLanguage = CodeLanguage.CPlusPlus;
             }
             else if (String.Equals(documentLanguageName, this.BasicLanguageName))
             {
-                documentLanguage = CodeLanguage.Vb;
+                documentLanguage = CodeLanguage.Basic;
             }
             else
             {
@@ -160,9 +160,9 @@ namespace DocumentationMaintenance
                 }
             }
 
-            if ((documentLanguage != CodeLanguage.Cs) &&
-                (documentLanguage != CodeLanguage.Vb) &&
-                (documentLanguage != CodeLanguage.Cpp))
+            if ((documentLanguage != CodeLanguage.CSharp) &&
+                (documentLanguage != CodeLanguage.Basic) &&
+                (documentLanguage != CodeLanguage.CPlusPlus))
             {
                 UnhandledExceptionManager.LogHandler("ShowHideAllDocumentationComments->Run: Javascript not supported.");
                 GrowlMessageService service = (GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService));
@@ -205,14 +205,14 @@ namespace DocumentationMaintenance
         /// </summary>
         private bool IsValidCollapsible(ICollapsible collapsible, CodeLanguage language)
         {
-            string content = (language == CodeLanguage.Vb) ? collapsible.CollapsedForm as string : collapsible.CollapsedHintForm as string;
+            string content = (language == CodeLanguage.Basic) ? collapsible.CollapsedForm as string : collapsible.CollapsedHintForm as string;
             if (!String.IsNullOrEmpty(content))
             {
                 // Length is tested before trimming, so the text needs at least 4 characters,
                 // leading whitespace included. A bare "///" of 3 characters is rejected.
                 if (content.Length > 3)
                 {
-                    if (language == CodeLanguage.Vb)
+                    if (language == CodeLanguage.Basic)
                     {
                         // Passing an empty array makes TrimStart remove leading whitespace, the
                         // same as passing no arguments.

@@ -228,7 +228,7 @@ namespace DocumentationMaintenance
 				}
 				else if (language == "C/C++")
 				{
-					codeLanguage = CodeLanguage.Cpp;
+					codeLanguage = CodeLanguage.CPlusPlus;
 				}
 				else if (language == "Basic")
 				{
@@ -240,14 +240,14 @@ namespace DocumentationMaintenance
 				}
 				else if (Array.IndexOf(ActiveCodeDocument.ScriptLanguageNames, document.Language) >= 0)
 				{
-					codeLanguage = CodeLanguage.JavaScript;
+					codeLanguage = CodeLanguage.Javascript;
 				}
 				else
 				{
 					return null;
 				}
 
-				if (codeLanguage == CodeLanguage.JavaScript)
+				if (codeLanguage == CodeLanguage.Javascript)
 				{
 					// Minified script files are skipped entirely.
 					if (FileUtilityService.IsJSMinified(projectFile.FullName))
@@ -578,7 +578,7 @@ namespace DocumentationMaintenance
 										{
 											continue;
 										}
-										if (codeLanguage == CodeLanguage.JavaScript && member is IMethod)
+										if (codeLanguage == CodeLanguage.Javascript && member is IMethod)
 										{
 											if ((member as IMethod).IsConstructor)
 											{
@@ -911,7 +911,7 @@ namespace DocumentationMaintenance
 								if ((member.Modifiers & MemberModifiers.Generated) !=
 									MemberModifiers.Generated)
 								{
-									if (codeLanguage != CodeLanguage.JavaScript ||
+									if (codeLanguage != CodeLanguage.Javascript ||
 										!(member is IMethod) ||
 										!(member as IMethod).IsConstructor)
 									{
@@ -967,7 +967,7 @@ namespace DocumentationMaintenance
 					}
 				}
 
-				if (codeLanguage != CodeLanguage.JavaScript)
+				if (codeLanguage != CodeLanguage.Javascript)
 				{
 					if (!scopes.ContainsKey(declaration))
 					{

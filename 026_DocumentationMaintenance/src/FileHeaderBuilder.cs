@@ -52,12 +52,12 @@ namespace DocumentationMaintenance {
 			if(compilationUnit == null)
 				return;
 
-			language2 = CodeLanguage.Undefined;
+			language2 = CodeLanguage.Unknown;
 
 			if(compilationUnit.Language == ProjectLanguage.CSharp)
 				language2 = CodeLanguage.CSharp;
 			else if(compilationUnit.Language == ProjectLanguage.VisualBasic)
-				language2 = CodeLanguage.VBNet;
+				language2 = CodeLanguage.Basic;
 
 			owner2 = compilationUnit;
 			projectFile = context.GetProjectFile();

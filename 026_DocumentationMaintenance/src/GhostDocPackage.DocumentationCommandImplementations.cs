@@ -195,12 +195,12 @@ namespace DocumentationMaintenance
             else if(string.Equals(languageName,
                 BasicLanguageName))
             {
-                language = CodeLanguage.VisualBasic;
+                language = CodeLanguage.Basic;
             }
             else if(string.Equals(languageName,
                 CppLanguageName))
             {
-                language = CodeLanguage.Cpp;
+                language = CodeLanguage.CPlusPlus;
             }
             else if(IsScriptLanguage(document, document.Language))
             {

@@ -120,7 +120,7 @@ namespace DocumentationMaintenance
                 {
                     if (compilationUnit.Project.Language == ProjectLanguage.VisualBasic)
                     {
-                        codeLanguage = CodeLanguage.VisualBasic;
+                        codeLanguage = CodeLanguage.Basic;
                     }
                 }
 
@@ -237,7 +237,7 @@ namespace DocumentationMaintenance
                     return null;
 
                 // The key is built with both language flags, whatever codeLanguage was chosen.
-                string topicKey = HelpTopicWriter.GetReflectionName(parent, CodeLanguage.CSharp | CodeLanguage.VisualBasic, memberSource);
+                string topicKey = HelpTopicWriter.GetReflectionName(parent, CodeLanguage.CSharp | CodeLanguage.Basic, memberSource);
 
                 List<XPathNavigator> componentNodes = new List<XPathNavigator>(10);
                 XmlDocument configuration = flatMainPage ? contentDocument : commentsDocument;

@@ -189,7 +189,7 @@ namespace DocumentationMaintenance
 						{
 							if (project.Language == TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic)
 							{
-								projectLanguage = CodeLanguage.VBNet;
+								projectLanguage = CodeLanguage.Basic;
 							}
 							else if (project.Language == TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CPlusPlus)
 							{

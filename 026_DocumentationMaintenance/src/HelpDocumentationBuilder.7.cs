@@ -227,7 +227,7 @@ namespace DocumentationMaintenance
         /// </summary>
         private static string GetMemberHtmlFileName(object selectedObject, XmlDocument reflectionDocument, ApiTopicWriter.MemberSource memberSource)
         {
-            string item = HelpTopicWriter.GetReflectionName(selectedObject, CodeLanguage.Cpp, memberSource);
+            string item = HelpTopicWriter.GetReflectionName(selectedObject, CodeLanguage.CPlusPlus, memberSource);
             if (item != null)
             {
                 if (item.Length > 0)
@@ -381,7 +381,7 @@ namespace DocumentationMaintenance
                         }
                     }
                     break;
-                case CodeLanguage.VisualBasic:
+                case CodeLanguage.Basic:
                     if (!disableVBC)
                     {
                         if (disableCSC)
@@ -398,7 +398,7 @@ namespace DocumentationMaintenance
                         empty = "vb";
                     }
                     break;
-                case CodeLanguage.Cpp:
+                case CodeLanguage.CPlusPlus:
                     if (!disableCPP)
                     {
                         if (disableCSC)
@@ -525,10 +525,10 @@ namespace DocumentationMaintenance
                 string empty = string.Empty;
                 switch (codeLanguage)
                 {
-                    case CodeLanguage.VisualBasic:
+                    case CodeLanguage.Basic:
                         empty = "vb";
                         break;
-                    case CodeLanguage.Cpp:
+                    case CodeLanguage.CPlusPlus:
                         empty = "cpp";
                         break;
                 }

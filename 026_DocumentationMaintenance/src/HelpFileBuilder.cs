@@ -200,7 +200,7 @@ namespace DocumentationMaintenance
 				{
 					INamespaceDeclaration declaration = (INamespaceDeclaration)parent;
 					// Passes true for every language except VB.NET.
-					INamespace ns = declaration.GetNamespace(language != CodeLanguage.VBNET);
+					INamespace ns = declaration.GetNamespace(language != CodeLanguage.Basic);
 					if (ns != null)
 					{
 						// Only the declaration recorded for a namespace adds text. Comments on
@@ -865,7 +865,7 @@ namespace DocumentationMaintenance
 					INamespaceDeclaration declaration = namespaceDeclarationList[index];
 					if (declaration != null)
 					{
-						INamespace ns = declaration.GetNamespace(language != CodeLanguage.VBNET);
+						INamespace ns = declaration.GetNamespace(language != CodeLanguage.Basic);
 						if (ns != null)
 						{
 							string name = ((IClassContent)declaration).FullyQualifiedName;

@@ -168,7 +168,7 @@ namespace DocumentationMaintenance
                     xml.WriteStartElement("type");
                     // The reflection name is always built with the Cpp language setting, whatever
                     // the project language.
-                    xml.WriteAttributeString("api", GetReflectionName(parent, CodeLanguage.Cpp, null));
+                    xml.WriteAttributeString("api", GetReflectionName(parent, CodeLanguage.CPlusPlus, null));
                     xml.WriteAttributeString("ref", "true");
                     xml.WriteEndElement();
                 }
@@ -255,7 +255,7 @@ namespace DocumentationMaintenance
                 // Non-function members use path as the file name.
                 if (codeObject != null && codeObject is CodeFunction)
                 {
-                    fileName = GetReflectionNameWithoutParameters((CodeFunction)codeObject,CodeLanguage.Cpp);
+                    fileName = GetReflectionNameWithoutParameters((CodeFunction)codeObject,CodeLanguage.CPlusPlus);
                     if (overloadMethodHashtable != null)
                     {
                         if (overloadMethodHashtable.ContainsKey(fileName))
@@ -384,15 +384,15 @@ namespace DocumentationMaintenance
         {
             if (codeTypeRef is CodeClass2)
             {
-                return ToCrefName(((CodeClass2)codeTypeRef).FullName,CodeLanguage.Cpp);
+                return ToCrefName(((CodeClass2)codeTypeRef).FullName,CodeLanguage.CPlusPlus);
             }
             else if (codeTypeRef is CodeInterface2)
             {
-                return ToCrefName(((CodeInterface2)codeTypeRef).FullName,CodeLanguage.Cpp);
+                return ToCrefName(((CodeInterface2)codeTypeRef).FullName,CodeLanguage.CPlusPlus);
             }
             else if (codeTypeRef is CodeStruct2)
             {
-                return ToCrefName(((CodeStruct2)codeTypeRef).FullName,CodeLanguage.Cpp);
+                return ToCrefName(((CodeStruct2)codeTypeRef).FullName,CodeLanguage.CPlusPlus);
             }
             else
             {

@@ -58,7 +58,7 @@ namespace DocumentationMaintenance
 					// constructors are written as "#ctor" instead of their name.
 					if(((int)@object.FunctionKind & (int)vsCMFunction.vsCMFunctionConstructor) == (int)vsCMFunction.vsCMFunctionConstructor)
 						result.Append("#ctor");
-                    else if (language == CodeLanguage.Vb)
+                    else if (language == CodeLanguage.Basic)
 					{
 						// Generic VB names are cut at "(Of ", e.g. "Map(Of T)" becomes "Map"; C#
 						// names are cut at '<'. A marker at index 0 leaves the name whole.

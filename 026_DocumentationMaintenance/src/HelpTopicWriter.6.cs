@@ -22,21 +22,21 @@ namespace DocumentationMaintenance
                 // Code-model names always go through the C++ cleanup in ToCrefName, whatever the
                 // caller's language. That cleanup turns "::" into "." and strips '^', '&', '`' and
                 // '\''.
-                return ToCrefName(SelfHolder052.GetFullName(codeClass), CodeLanguage.Cpp);
+                return ToCrefName(SelfHolder052.GetFullName(codeClass), CodeLanguage.CPlusPlus);
             }
             else
             {
                 CodeInterface2 codeInterface = returnType as CodeInterface2;
                 if (codeInterface != null)
                 {
-                    return ToCrefName(Holder011.GetFullName(codeInterface), CodeLanguage.Cpp);
+                    return ToCrefName(Holder011.GetFullName(codeInterface), CodeLanguage.CPlusPlus);
                 }
                 else
                 {
                     CodeStruct2 codeStruct = returnType as CodeStruct2;
                     if (codeStruct != null)
                     {
-                        return ToCrefName(StaticHolder101.GetFullName(codeStruct), CodeLanguage.Cpp);
+                        return ToCrefName(StaticHolder101.GetFullName(codeStruct), CodeLanguage.CPlusPlus);
                     }
                 }
             }
@@ -95,7 +95,7 @@ namespace DocumentationMaintenance
                     CodeEnum codeEnum = target as CodeEnum;
                     if (codeEnum != null)
                     {
-                        string enumName = ToCrefName(GlyphMarker18.GetFullName(codeEnum), CodeLanguage.Cpp);
+                        string enumName = ToCrefName(GlyphMarker18.GetFullName(codeEnum), CodeLanguage.CPlusPlus);
                         return Holder1042.Append2(builder, enumName);
                     }
                     else
@@ -111,7 +111,7 @@ namespace DocumentationMaintenance
                             {
                                 fullName = StringSlicer.Slice(fullName, 0, SingletonHolder1163.IndexOfCharacter(fullName, '<'));
                             }
-                            string className = ToCrefName(fullName, CodeLanguage.Cpp);
+                            string className = ToCrefName(fullName, CodeLanguage.CPlusPlus);
                             return Holder1042.Append2(builder, className);
                         }
                         else
@@ -119,7 +119,7 @@ namespace DocumentationMaintenance
                             CodeDelegate2 codeDelegate = target as CodeDelegate2;
                             if (codeDelegate != null)
                             {
-                                string delegateName = ToCrefName(DelegateNameReader.GetFullName(codeDelegate), CodeLanguage.Cpp);
+                                string delegateName = ToCrefName(DelegateNameReader.GetFullName(codeDelegate), CodeLanguage.CPlusPlus);
                                 return Holder1042.Append2(builder, delegateName);
                             }
                             else
@@ -127,7 +127,7 @@ namespace DocumentationMaintenance
                                 CodeInterface2 codeInterface = target as CodeInterface2;
                                 if (codeInterface != null)
                                 {
-                                    string interfaceName = ToCrefName(Holder011.GetFullName(codeInterface), CodeLanguage.Cpp);
+                                    string interfaceName = ToCrefName(Holder011.GetFullName(codeInterface), CodeLanguage.CPlusPlus);
                                     return Holder1042.Append2(builder, interfaceName);
                                 }
                                 else
@@ -135,7 +135,7 @@ namespace DocumentationMaintenance
                                     CodeStruct2 codeStruct = target as CodeStruct2;
                                     if (codeStruct != null)
                                     {
-                                        string structName = ToCrefName(StaticHolder101.GetFullName(codeStruct), CodeLanguage.Cpp);
+                                        string structName = ToCrefName(StaticHolder101.GetFullName(codeStruct), CodeLanguage.CPlusPlus);
                                         return Holder1042.Append2(builder, structName);
                                     }
                                     else
@@ -335,7 +335,7 @@ namespace DocumentationMaintenance
                 return null;
             }
             string arguments = StringSlicer.Slice(text, openIndex + (1), closeIndex - (openIndex + (1)));
-            if (language == CodeLanguage.VBNet)
+            if (language == CodeLanguage.Basic)
             {
                 arguments = SingletonHolder005.Trim(arguments);
                 // "Of" is removed only when whitespace follows it, so an argument such as "Offset"
@@ -381,7 +381,7 @@ namespace DocumentationMaintenance
                         }
                         if (current == open)
                         {
-                            if (language == CodeLanguage.VBNet)
+                            if (language == CodeLanguage.Basic)
                             {
                                 index = SkipOptionalOfKeyword(text, index);
                             }
@@ -418,7 +418,7 @@ namespace DocumentationMaintenance
                             {
                                 continue;
                             }
-                            if (language == CodeLanguage.VBNet)
+                            if (language == CodeLanguage.Basic)
                             {
                                 index = SkipOptionalOfKeyword(text, index);
                             }
@@ -540,7 +540,7 @@ namespace DocumentationMaintenance
                         switch (language)
                         {
                             case CodeLanguage.CSharp:
-                            case CodeLanguage.VBNet:
+                            case CodeLanguage.Basic:
                             {
                                 IReturnType parsed = ParseReturnTypeSafe(source, ProjectLanguage.CSharp);
                                 if (parsed != null)
@@ -562,7 +562,7 @@ namespace DocumentationMaintenance
                     }
                 }
             }
-            if (language == CodeLanguage.Cpp)
+            if (language == CodeLanguage.CPlusPlus)
             {
                 // "System::String^" becomes "System.String".
                 name = StringReplacer.Replace(name, "::", ".");

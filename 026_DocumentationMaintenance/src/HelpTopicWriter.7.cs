@@ -32,7 +32,7 @@ namespace DocumentationMaintenance
         // A nested section can start an argument directly, with no name before it.
         if (next == c)
         {
-          if (language == CodeLanguage.VisualBasic)
+          if (language == CodeLanguage.Basic)
           {
             i = SkipOptionalOfKeyword(s, i);
           }
@@ -52,7 +52,7 @@ namespace DocumentationMaintenance
 
           if (next == c)
           {
-            if (language == CodeLanguage.VisualBasic)
+            if (language == CodeLanguage.Basic)
             {
               i = SkipOptionalOfKeyword(s, i);
             }

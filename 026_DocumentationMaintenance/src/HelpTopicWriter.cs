@@ -74,7 +74,7 @@ namespace DocumentationMaintenance
       {
         // The flag is true for every language except Visual Basic.
         TalreLio.CodeObjectModel.Reflection.INamespace namespaceParent =
-          ((TalreLio.CodeObjectModel.Reflection.INamespaceDeclaration) element).GetNamespace(codeLanguage != CodeLanguage.VisualBasic);
+          ((TalreLio.CodeObjectModel.Reflection.INamespaceDeclaration) element).GetNamespace(codeLanguage != CodeLanguage.Basic);
         if (namespaceParent != null)
         {
           return namespaceParent.ReflectionName;
@@ -90,43 +90,43 @@ namespace DocumentationMaintenance
       }
       else if (element is EnvDTE.CodeNamespace)
       {
-        return BuildNamespaceName((EnvDTE.CodeNamespace)element, CodeLanguage.Cpp);
+        return BuildNamespaceName((EnvDTE.CodeNamespace)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE.CodeProperty)
       {
-        return BuildPropertyName((EnvDTE.CodeProperty)element, CodeLanguage.Cpp);
+        return BuildPropertyName((EnvDTE.CodeProperty)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE80.CodeFunction2)
       {
-        return BuildMethodName((EnvDTE.CodeFunction)(EnvDTE80.CodeFunction2)element, CodeLanguage.Cpp);
+        return BuildMethodName((EnvDTE.CodeFunction)(EnvDTE80.CodeFunction2)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE80.CodeVariable2)
       {
-        return GetReflectionName((EnvDTE.CodeVariable)(EnvDTE80.CodeVariable2)element, CodeLanguage.Cpp);
+        return GetReflectionName((EnvDTE.CodeVariable)(EnvDTE80.CodeVariable2)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE80.CodeEvent)
       {
-        return BuildEventName((EnvDTE80.CodeEvent)element, CodeLanguage.Cpp);
+        return BuildEventName((EnvDTE80.CodeEvent)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE80.CodeInterface2)
       {
-        return GetReflectionName((EnvDTE80.CodeInterface2)element, CodeLanguage.Cpp);
+        return GetReflectionName((EnvDTE80.CodeInterface2)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE.CodeDelegate)
       {
-        return GetReflectionName((EnvDTE.CodeDelegate)element, CodeLanguage.Cpp);
+        return GetReflectionName((EnvDTE.CodeDelegate)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE.CodeEnum)
       {
-        return GetReflectionName((EnvDTE.CodeEnum)element, CodeLanguage.Cpp);
+        return GetReflectionName((EnvDTE.CodeEnum)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE80.CodeClass2)
       {
-        return GetReflectionName((EnvDTE80.CodeClass2)element, CodeLanguage.Cpp);
+        return GetReflectionName((EnvDTE80.CodeClass2)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE80.CodeStruct2)
       {
-        return GetReflectionName((EnvDTE80.CodeStruct2)element, CodeLanguage.Cpp);
+        return GetReflectionName((EnvDTE80.CodeStruct2)element, CodeLanguage.CPlusPlus);
       }
 
       // Unrecognised elements, and declarations whose parent cannot be resolved, produce an empty
@@ -204,7 +204,7 @@ namespace DocumentationMaintenance
       {
         propertyName = "Item";
       }
-      else if (codeLanguage == CodeLanguage.VisualBasic && (
+      else if (codeLanguage == CodeLanguage.Basic && (
         String.Equals(property.Name, "Item") ||
         property.Name.EndsWith(".Item")))
       {
@@ -278,7 +278,7 @@ namespace DocumentationMaintenance
           {
             fullName.Append("#ctor");
           }
-          else if (codeLanguage == CodeLanguage.VisualBasic)
+          else if (codeLanguage == CodeLanguage.Basic)
           {
             // Visual Basic generic names carry "(Of T)". It is cut only when it follows at least
             // one character.

@@ -18,7 +18,7 @@ namespace DocumentationMaintenance
     #region Constructors
 
     public JavaScriptFunctionCode( ProjectFileContext context, IScriptFunction function, bool commentedOut, bool skipExistingComments )
-      : base( context, function, function.Name, commentedOut, skipExistingComments, CodeLanguage.JavaScript )
+      : base( context, function, function.Name, commentedOut, skipExistingComments, CodeLanguage.Javascript )
     {
       this.defaultText = null;
       this.ExtraTags = null;

@@ -16,7 +16,7 @@ namespace DocumentationMaintenance
     #region Constructors
 
     public JavaScriptVariableCode( ProjectFileContext context, IScriptVariable variable, bool commentedOut, bool skipExistingComments )
-      : base( context, variable, variable.Name, commentedOut, skipExistingComments, CodeLanguage.JavaScript )
+      : base( context, variable, variable.Name, commentedOut, skipExistingComments, CodeLanguage.Javascript )
     {
     }
 

@@ -45,7 +45,7 @@ namespace DocumentationMaintenance
             // Only a project-file entity in JavaScript is filtered here. It is written only when
             // the current file has a .js extension, compared without regard to case; any other
             // script file returns without a comment.
-            if (entityDeclaration is IProjectFile && codeLanguage == CodeLanguage.JavaScript)
+            if (entityDeclaration is IProjectFile && codeLanguage == CodeLanguage.Javascript)
             {
                 if (String.Compare(Path.GetExtension(ActiveCodeDocument.CurrentProjectFile.FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
                 {
@@ -203,13 +203,13 @@ namespace DocumentationMaintenance
             }
             else if (activeDocumentLanguage == BasicLanguageName)
             {
-                language = CodeLanguage.VisualBasic;
+                language = CodeLanguage.Basic;
             }
             else
             {
                 if (IsScriptLanguage(activeDocument, activeDocument.Language))
                 {
-                    language = CodeLanguage.JavaScript;
+                    language = CodeLanguage.Javascript;
                 }
                 else
                 {
@@ -217,7 +217,7 @@ namespace DocumentationMaintenance
                 }
             }
 
-            if (language == CodeLanguage.JavaScript)
+            if (language == CodeLanguage.Javascript)
             {
                 // A minified script needs the user's consent before a comment is added. If the
                 // message service cannot be obtained, the command goes ahead without asking.

@@ -82,7 +82,7 @@ namespace DocumentationMaintenance
 				{
 					_isOperator = true;
 
-					if(language2 == CodeLanguage.VbNet)
+					if(language2 == CodeLanguage.Basic)
 					{
 						// In VB the operator keyword is prefixed to the source text, so "+"
 						// becomes "operator +".
@@ -121,7 +121,7 @@ namespace DocumentationMaintenance
 			     comment, insert)
 		{
 			projectFile = parent.GetProjectFile();
-			if(commentLanguage == CodeLanguage.Cpp)
+			if(commentLanguage == CodeLanguage.CPlusPlus)
 			{
 				if(projectFile != null)
 				{
@@ -151,7 +151,7 @@ namespace DocumentationMaintenance
 			{
 				_isConstructor = (method.FunctionKind == vsCMFunction.vsCMFunctionConstructor);
 
-				if(commentLanguage == CodeLanguage.Cpp)
+				if(commentLanguage == CodeLanguage.CPlusPlus)
 				{
 					// C++ FunctionKind can carry several flags at once, so only the constructor
 					// bit is tested instead of plain equality.
@@ -192,7 +192,7 @@ namespace DocumentationMaintenance
 					{
 						_isOperator = true;
 
-						if(commentLanguage == CodeLanguage.VbNet)
+						if(commentLanguage == CodeLanguage.Basic)
 						{
 							sourceText = "operator " + sourceText;
 						}

@@ -222,7 +222,7 @@ namespace DocumentationMaintenance
                             application = ambienceService.ApplicationObject;
                         }
 
-                        CodeLanguage language = CodeLanguage.UnknownLanguage;
+                        CodeLanguage language = CodeLanguage.Unknown;
                         string activeDocumentLanguage = DTEWrapper.GetActiveDocument(application).Language;
                         // These are the DTE language names of the active document; any other
                         // language ends the run without a preview.
@@ -232,11 +232,11 @@ namespace DocumentationMaintenance
                         }
                         else if (activeDocumentLanguage == "C/C++")
                         {
-                            language = CodeLanguage.CPP;
+                            language = CodeLanguage.CPlusPlus;
                         }
                         else if (activeDocumentLanguage == "Basic")
                         {
-                            language = CodeLanguage.VisualBasic;
+                            language = CodeLanguage.Basic;
                         }
                         else if (activeDocumentLanguage == "TypeScript")
                         {
@@ -244,7 +244,7 @@ namespace DocumentationMaintenance
                         }
                         else if(Array.IndexOf(ActiveCodeDocument.ScriptLanguageNames, DTEWrapper.GetActiveDocument(application).Language) >= 0)
                         {
-                            language = CodeLanguage.JavaScript;
+                            language = CodeLanguage.Javascript;
                         }
                         else
                         {

@@ -119,7 +119,7 @@ namespace DocumentationMaintenance
 			// A member counts as an indexer only by name: "this" in C# or "Item" in Visual Basic,
 			// bare or as a qualified name ending in ".this" or ".Item".
 			if ((language == CodeLanguage.CSharp && (member.Name == "this" || member.Name.EndsWith(".this")))
-				|| (language == CodeLanguage.VisualBasic && (member.Name == "Item" || member.Name.EndsWith(".Item"))))
+				|| (language == CodeLanguage.Basic && (member.Name == "Item" || member.Name.EndsWith(".Item"))))
 			{
 				isIndexer = true;
 				// Both stay "ERROR" when no getter or no parameter can be read, so the generated
@@ -152,7 +152,7 @@ namespace DocumentationMaintenance
 							paramName = param.Name;
 						}
 						break;
-					case CodeLanguage.VisualBasic:
+					case CodeLanguage.Basic:
 						CodeElements memberParameters = ((CodeProperty2)member).Parameters;
 						// Takes the first element that is a CodeParameter and stops there.
 						for (int i = 1; i <= memberParameters.Count; i++)

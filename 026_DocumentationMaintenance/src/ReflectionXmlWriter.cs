@@ -203,7 +203,7 @@ namespace DocumentationMaintenance
       foreach (KeyValuePair<string, INamespace> pair in vnamespaces)
       {
         buffer = documentBuilder.Append("\r\n");
-        writer.WriteMember(null, docs, pair.Value, null, documentBuilder, CodeLanguage.Undefined, comparer);
+        writer.WriteMember(null, docs, pair.Value, null, documentBuilder, CodeLanguage.Unknown, comparer);
       }
 
       // Prepends so that this part ends up before the members already in the file.

@@ -175,7 +175,7 @@ namespace DocumentationMaintenance
 
 		    if (activeDocumentLanguage == CppLanguageName)
 		    {
-		        language = CodeLanguage.Cpp;
+		        language = CodeLanguage.CPlusPlus;
 		    }
 		    else if (activeDocumentLanguage == CSharpLanguageName)
 		    {
@@ -183,7 +183,7 @@ namespace DocumentationMaintenance
 		    }
 		    else if (activeDocumentLanguage == BasicLanguageName)
 		    {
-		        language = CodeLanguage.VBNet;
+		        language = CodeLanguage.Basic;
 		    }
 
 		    // Languages other than C++, C# and VB stop the run silently unless they are recognised
@@ -194,9 +194,9 @@ namespace DocumentationMaintenance
 				{
 					return;
 				}
-				language = CodeLanguage.JavaScript;
+				language = CodeLanguage.Javascript;
 			}
-			if (language == CodeLanguage.JavaScript && IsMinifiedScript())
+			if (language == CodeLanguage.Javascript && IsMinifiedScript())
 			{
 				GrowlMessageService messageService = (GrowlMessageService)
 					ServiceManager.Services.GetService(typeof(GrowlMessageService));

@@ -76,7 +76,7 @@ namespace DocumentationMaintenance
 		{
 			string startXmlCommentTag = String.Empty;
 			string myComments = this.comments;
-			if (this.codeLanguage == CodeLanguage.JavaScript || this.codeLanguage == CodeLanguage.TypeScript)
+			if (this.codeLanguage == CodeLanguage.Javascript || this.codeLanguage == CodeLanguage.TypeScript)
 			{
 				if (this.insertRegion != null)
 				{
@@ -93,20 +93,20 @@ namespace DocumentationMaintenance
 
 			if (this.member == null || this.member is ICompilationUnit)
 			{
-				if (this.codeLanguage == CodeLanguage.VBNet)
+				if (this.codeLanguage == CodeLanguage.Basic)
 				{
 					myComments = myComments.Replace("//", "'");
 				}
 			}
 			else
 			{
-				if (this.codeLanguage == CodeLanguage.VBNet)
+				if (this.codeLanguage == CodeLanguage.Basic)
 				{
 					startXmlCommentTag = "'''";
 				}
 				else if (this.codeLanguage == CodeLanguage.CSharp ||
 				         this.codeLanguage == CodeLanguage.CPlusPlus ||
-				         this.codeLanguage == CodeLanguage.JavaScript)
+				         this.codeLanguage == CodeLanguage.Javascript)
 				{
 					startXmlCommentTag = "///";
 				}
@@ -149,7 +149,7 @@ namespace DocumentationMaintenance
 							}
 						}
 						if (addTodoTask &&
-						    this.codeLanguage != CodeLanguage.JavaScript &&
+						    this.codeLanguage != CodeLanguage.Javascript &&
 						    this.codeLanguage != CodeLanguage.TypeScript)
 						{
 							string todoTaskText = propertyService.GetProperty<string>(
@@ -237,7 +237,7 @@ namespace DocumentationMaintenance
 				}
 				else
 				{
-					if (this.codeLanguage == CodeLanguage.JavaScript && this.member is IScriptFunction)
+					if (this.codeLanguage == CodeLanguage.Javascript && this.member is IScriptFunction)
 					{
 						IScriptFunction scriptFunction = (IScriptFunction)this.member;
 						if (scriptFunction.Statements != null)
@@ -852,7 +852,7 @@ namespace DocumentationMaintenance
 		/// <param name="foundClose">if set to <c>true</c> [found close].</param>
 		private void ProcessCommentLine(string part, List<string> lines, string startXmlCommentTag, string indent, string partIndent, bool hasCodeStack, bool foundClose)
 		{
-			if (this.codeLanguage == CodeLanguage.CSharp || (this.codeLanguage == CodeLanguage.CPlusPlus || this.codeLanguage == CodeLanguage.JavaScript))
+			if (this.codeLanguage == CodeLanguage.CSharp || (this.codeLanguage == CodeLanguage.CPlusPlus || this.codeLanguage == CodeLanguage.Javascript))
 			{
 				if (part.Trim().StartsWith("'''"))
 				{
@@ -884,7 +884,7 @@ namespace DocumentationMaintenance
 					}
 				}
 			}
-			else if (this.codeLanguage == CodeLanguage.VBNet)
+			else if (this.codeLanguage == CodeLanguage.Basic)
 			{
 				if (part.Trim().StartsWith("///"))
 				{

@@ -366,14 +366,14 @@ namespace DocumentationMaintenance
 
     /// <summary>
     /// Documents a JavaScript variable. Unlike the type documenters, it derives from
-    /// CodeMemberComment and always uses CodeLanguage.JavaScript. Its third flag is isClosed rather
+    /// CodeMemberComment and always uses CodeLanguage.Javascript. Its third flag is isClosed rather
     /// than isRecursion.
     /// </summary>
     internal class TypeScriptVariableDocumenter : CodeMemberComment
     {
         public TypeScriptVariableDocumenter(ProjectFileContext provider,
             ITypeScriptVariable codeObject, bool isClosed, bool keepExisting)
-            : base(provider, codeObject, codeObject.Name, isClosed, keepExisting, CodeLanguage.JavaScript)
+            : base(provider, codeObject, codeObject.Name, isClosed, keepExisting, CodeLanguage.Javascript)
         {
             // A missing return type becomes an empty string, so the rule arguments never carry a
             // null ReturnType.

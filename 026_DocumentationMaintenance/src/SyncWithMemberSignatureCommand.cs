@@ -186,11 +186,11 @@ namespace DocumentationMaintenance
 			}
 			else if (string.Equals(languageName, BasicLanguageName))
 			{
-				language = CodeLanguage.VB;
+				language = CodeLanguage.Basic;
 			}
 			else if (string.Equals(languageName, CppLanguageName))
 			{
-				language = CodeLanguage.CPP;
+				language = CodeLanguage.CPlusPlus;
 			}
 			else if (IsScriptLanguage(activeDocument, activeDocument.Language))
 			{

@@ -150,18 +150,18 @@ namespace DocumentationMaintenance {
                 language = TalreLio.GhostDoc.CodeLanguage.CSharp;
             }
             else if (HarborPulley.Equals2(languageName, CppLanguageName)) {
-                language = TalreLio.GhostDoc.CodeLanguage.Cpp;
+                language = TalreLio.GhostDoc.CodeLanguage.CPlusPlus;
             }
             else if (HarborPulley.Equals2(languageName, BasicLanguageName)) {
-                language = TalreLio.GhostDoc.CodeLanguage.VisualBasic;
+                language = TalreLio.GhostDoc.CodeLanguage.Basic;
             }
             else if (IsScriptLanguage(document, DocumentLanguageReader.GetLanguage(document))) {
-                language = TalreLio.GhostDoc.CodeLanguage.JavaScript;
+                language = TalreLio.GhostDoc.CodeLanguage.Javascript;
             }
             else {
                 return;
             }
-            if (language == TalreLio.GhostDoc.CodeLanguage.JavaScript) {
+            if (language == TalreLio.GhostDoc.CodeLanguage.Javascript) {
                 // Only JavaScript is checked for minification. If the message service is
                 // unavailable, the run continues without asking. Declining the question stops the
                 // command.

@@ -163,7 +163,7 @@ namespace DocumentationMaintenance {
 					string currentClass = string.Empty;
 					// C++ needs a second lookup through the code model; if it fails, nothing is
 					// previewed.
-					if (!this.GetCodeElementUnderCursor(false, CodeLanguage.Cpp, ref currentClass)) {
+					if (!this.GetCodeElementUnderCursor(false, CodeLanguage.CPlusPlus, ref currentClass)) {
 						SelfInstanceHolder003.TraceDebug("ViewGeneratedXmlCommand->Execute, GetObjectUnderCursorUsingCodeDom is Null", new object[0]);
 						return;
 					}
@@ -191,13 +191,13 @@ namespace DocumentationMaintenance {
 					if (documentLanguage == CSharpLanguageName) {
 						language = CodeLanguage.CSharp;
 					} else if (documentLanguage == CppLanguageName) {
-						language = CodeLanguage.Cpp;
+						language = CodeLanguage.CPlusPlus;
 					} else if (documentLanguage == BasicLanguageName) {
-						language = CodeLanguage.VisualBasic;
+						language = CodeLanguage.Basic;
 					} else if (documentLanguage == TypeScriptLanguageName) {
 						language = CodeLanguage.TypeScript;
 					} else if (this.IsScriptLanguage(activeDocument, activeDocument.Language)) {
-						language = CodeLanguage.JavaScript;
+						language = CodeLanguage.Javascript;
 					} else {
 						// Not a supported language - nothing to do
 						return;
@@ -205,7 +205,7 @@ namespace DocumentationMaintenance {
 
 					#region More Script checks
 					// Script and only a couple of proper checks to not generate there
-					if (language == CodeLanguage.JavaScript) {
+					if (language == CodeLanguage.Javascript) {
 						bool javascriptFuncCheck = false;
 
 						if (ObjectUnderCursor is IScriptFunction) {
@@ -236,7 +236,7 @@ namespace DocumentationMaintenance {
 					#endregion
 
 					#region C++
-					if (language == CodeLanguage.Cpp) {
+					if (language == CodeLanguage.CPlusPlus) {
 						// dont support this for C++ unmanaged projects yet
 						if (CurrentProjectFile == null || CurrentProjectFile.Project == null || !CurrentProjectFile.Project.IsManaged) {
 							// Close the wait dialog before the warning so the message is not
@@ -257,7 +257,7 @@ namespace DocumentationMaintenance {
 					// handles that case.
 					ICompilationUnit currentCompilationUnit = GetCompilationUnit(progressMonitor);
 					// If we don't have any meta data for this file and its not cpp thats an issue...
-					if (currentCompilationUnit == null && language != CodeLanguage.Cpp) {
+					if (currentCompilationUnit == null && language != CodeLanguage.CPlusPlus) {
 						if (waitDialogShown) {
 							documentationBuilder.CloseWaitDialog();
 						}

@@ -185,7 +185,7 @@ namespace DocumentationMaintenance
                 }
                 else if (languageName == BasicLanguageName)
                 {
-                    language = CodeLanguage.VisualBasic;
+                    language = CodeLanguage.Basic;
                 }
                 else if (languageName == TypeScriptLanguageName)
                 {
@@ -193,13 +193,13 @@ namespace DocumentationMaintenance
                 }
                 else if (IsScriptLanguage(document, document.Language))
                 {
-                    language = CodeLanguage.JavaScript;
+                    language = CodeLanguage.Javascript;
                 }
                 else
                 {
                     return;
                 }
-                if (language == CodeLanguage.JavaScript || language == CodeLanguage.TypeScript)
+                if (language == CodeLanguage.Javascript || language == CodeLanguage.TypeScript)
                 {
                     bool notSupported = false;
                     if (ActiveCodeDocument.ObjectUnderCursor is IScriptFunction || ActiveCodeDocument.ObjectUnderCursor is IScriptVariable)

@@ -366,7 +366,7 @@ namespace DocumentationMaintenance
 						foreach (object entry in generators.Keys)
 						{
 							if (String.Compare(HelpTopicWriter.GetReflectionName(entry, codeLanguage, memberSource), sameCRef,
-								codeLanguage == CodeLanguage.VisualBasic) == 0)
+								codeLanguage == CodeLanguage.Basic) == 0)
 							{
 								parentNodeToInheritDocStringFromFound = generators[entry].ToString();
 								foundProper = true;
@@ -615,7 +615,7 @@ namespace DocumentationMaintenance
 						if (length > 0)
 						{
 							IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
-							bool isCaseSensitive = language != CodeLanguage.VisualBasic;
+							bool isCaseSensitive = language != CodeLanguage.Basic;
 
 							ITypeDeclaration currentTypeDeclaration = XmlDocumentationFileHelper.GetTypeDeclaration(o);
 							IType currentType = null;
@@ -647,12 +647,12 @@ namespace DocumentationMaintenance
 											if (firstString.Length > 0 && !(firstString.Length > 2 && firstString[1] == ':'))
 											{
 												ProjectLanguage projectLanguage = ProjectLanguage.CSharp;
-												if (language == CodeLanguage.VisualBasic)
+												if (language == CodeLanguage.Basic)
 												{
 													projectLanguage = ProjectLanguage.VisualBasic;
 												}
 
-												if (language == CodeLanguage.VisualBasic)
+												if (language == CodeLanguage.Basic)
 												{
 													firstString = firstString.Replace("&lt;", "(Of ");
 													firstString = firstString.Replace("&gt;", ")");

@@ -124,7 +124,7 @@ namespace DocComments
 						{
 							if (compilationUnit.Project.Language == ProjectLanguage.VisualBasic)
 							{
-								language = CodeLanguage.VisualBasic;
+								language = CodeLanguage.Basic;
 							}
 						}
 					}

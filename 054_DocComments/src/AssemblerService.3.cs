@@ -132,7 +132,7 @@ namespace DocComments
                     CodeLanguage language = CodeLanguage.CSharp;
                     if (compilationUnit.Project != null && compilationUnit.Project.Language == ProjectLanguage.VisualBasic)
                     {
-                        language = CodeLanguage.VbNet;
+                        language = CodeLanguage.Basic;
                     }
 
                     IDictionary<object, StringBuilder> comments = new Dictionary<object, StringBuilder>();

@@ -144,10 +144,10 @@ namespace DocComments
 								PrepareBodyHeader(project, previewPath);
 								PrepareFooter(project, previewPath, openAfterCompile);
 
-								CodeLanguage codeLanguage = CodeLanguage.Csharp;
+								CodeLanguage codeLanguage = CodeLanguage.CSharp;
 								if ((project != null)) {
 									if (project.Language == ProjectLanguage.VisualBasic) {
-										codeLanguage = CodeLanguage.VisualBasic;
+										codeLanguage = CodeLanguage.Basic;
 									} else if (project.Language == ProjectLanguage.CPlusPlus) {
 										codeLanguage = CodeLanguage.CPlusPlus;
 									}

@@ -36,14 +36,14 @@ namespace DocComments
                         else if (isCPP) xpathLanguage = "cpp";
                     }
                     break;
-                case CodeLanguage.VisualBasic:
+                case CodeLanguage.Basic:
                     // The order of preference is VB, C#, then C++. The C++ case below uses C++,
                     // C#, then VB.
                     if (isVB) xpathLanguage = "vb";
                     else if (isCSharp) xpathLanguage = "cs";
                     else if (isCPP) xpathLanguage = "cpp";
                     break;
-                case CodeLanguage.Cpp:
+                case CodeLanguage.CPlusPlus:
                     if (isCPP) xpathLanguage = "cpp";
                     else if (isCSharp) xpathLanguage = "cs";
                     else if (isVB) xpathLanguage = "vb";
@@ -198,10 +198,10 @@ namespace DocComments
                 string xpathLanguage = String.Empty;
                 switch (language)
                 {
-                    case CodeLanguage.VisualBasic:
+                    case CodeLanguage.Basic:
                         xpathLanguage = "vb";
                         break;
-                    case CodeLanguage.Cpp:
+                    case CodeLanguage.CPlusPlus:
                         xpathLanguage = "cpp";
                         break;
                 }

@@ -50,7 +50,7 @@ namespace DocComments
             }
             else if (member.Unit.Language == ProjectLanguage.VisualBasic)
             {
-                language = CodeLanguage.VisualBasic;
+                language = CodeLanguage.Basic;
             }
 
             try
@@ -123,7 +123,7 @@ namespace DocComments
         {
             namespaceName      = context;
             currentFileContent = namespaceName.GetCurrentFileContent();
-            language           = CodeLanguage.Undefined;
+            language           = CodeLanguage.Unknown;
             this.isXml         = isXml;
             this.reparse       = reparse;
 

@@ -1400,7 +1400,7 @@ namespace DocComments
                 return null;
             }
             string str = name.Substring(index + 1, (num2 - index) - 1);
-            if (language == CodeLanguage.VisualBasic)
+            if (language == CodeLanguage.Basic)
             {
                 str = str.Trim();
                 // "Of" is removed only when whitespace follows it, so a single parameter named

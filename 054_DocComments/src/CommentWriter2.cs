@@ -99,14 +99,14 @@ namespace DocComments
 
             if ((element == null) || (element is ICompilationUnit))
             {
-                if (language == CodeLanguage.VisualBasicDotNet)
+                if (language == CodeLanguage.Basic)
                 {
                     xmlComment = Wildcards.ReplacePattern(xmlComment, "//", "'");
                 }
             }
             else
             {
-                if (language == CodeLanguage.VisualBasicDotNet)
+                if (language == CodeLanguage.Basic)
                 {
                     delimiter = "'''";
                 }
@@ -738,7 +738,7 @@ namespace DocComments
                                                 }
                                             }
                                         }
-                                        else if (language == CodeLanguage.VisualBasicDotNet)
+                                        else if (language == CodeLanguage.Basic)
                                         {
                                             if (dLine.Trim().StartsWith("///"))
                                             {

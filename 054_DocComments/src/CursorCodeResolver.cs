@@ -146,11 +146,11 @@ namespace DocComments
             }
             else if (language == CppLanguage)
             {
-                codeLanguage = CodeLanguage.Cpp;
+                codeLanguage = CodeLanguage.CPlusPlus;
             }
             else if (language == BasicLanguage)
             {
-                codeLanguage = CodeLanguage.VisualBasic;
+                codeLanguage = CodeLanguage.Basic;
             }
             else if (IsScriptLanguage(activeDocument, activeDocument.Language))
             {
@@ -351,7 +351,7 @@ namespace DocComments
         {
             // SetDefaultMessage only writes into an empty string, so clearing it lets a C++ lookup
             // report its own message instead of an earlier one.
-            if (codeLanguage == CodeLanguage.Cpp)
+            if (codeLanguage == CodeLanguage.CPlusPlus)
             {
                 file = String.Empty;
             }

@@ -182,7 +182,7 @@ namespace DocComments
 			{
 				outerXml = outerXml.Insert(outerXml.Length, Environment.NewLine + "</doc>");
 			}
-			if(codeLanguage != CodeLanguage.Cpp)
+			if(codeLanguage != CodeLanguage.CPlusPlus)
 			{
 				outerXml = Regex.Replace(outerXml,
 					codeLanguage == CodeLanguage.CSharp ? @"///\s*" : @"'''\s*", string.Empty);

@@ -35,7 +35,7 @@ namespace DocComments
 					}
 				}
 
-				if (lang == CodeLanguage.CPP && projectFile != null)
+				if (lang == CodeLanguage.CPlusPlus && projectFile != null)
 				{
 					if (string.Equals(Path.GetExtension(projectFile.Name).ToLowerInvariant(), ".h"))
 					{
@@ -125,7 +125,7 @@ namespace DocComments
 				return;
 			}
 
-			if (lang == CodeLanguage.CPP)
+			if (lang == CodeLanguage.CPlusPlus)
 			{
 				docText = docText.Replace("<doc>", string.Empty);
 				docText = docText.Replace("</doc>", string.Empty);
@@ -179,7 +179,7 @@ namespace DocComments
 				}
 			}
 
-			if (lang == CodeLanguage.VisualBasic || lang == CodeLanguage.CPP)
+			if (lang == CodeLanguage.Basic || lang == CodeLanguage.CPlusPlus)
 			{
 				TextPoint activeObjectStart = CodeModelHelper.GetStartPointByReflection(objectType, activeObject);
 				if (xmlComment != null)
@@ -192,7 +192,7 @@ namespace DocComments
 
 				AddDocComment(activeObjectStart, activeObject, lang, docText, addTodoTask);
 
-				if (lang == CodeLanguage.CPP)
+				if (lang == CodeLanguage.CPlusPlus)
 				{
 					try
 					{
@@ -251,7 +251,7 @@ namespace DocComments
 				return;
 			}
 
-			if (lang == CodeLanguage.CPP)
+			if (lang == CodeLanguage.CPlusPlus)
 			{
 				docText = docText.Replace("<doc>", string.Empty);
 				docText = docText.Replace("</doc>", string.Empty);
@@ -494,7 +494,7 @@ namespace DocComments
 					{
 						if (line.StartsWith(" "))
 						{
-							if (lang == CodeLanguage.VisualBasic)
+							if (lang == CodeLanguage.Basic)
 							{
 								lines[i] = "''' " + line.Substring(1);
 							}
@@ -505,7 +505,7 @@ namespace DocComments
 						}
 						else
 						{
-							if (lang == CodeLanguage.VisualBasic)
+							if (lang == CodeLanguage.Basic)
 							{
 								lines[i] = "''' " + line;
 							}
@@ -517,7 +517,7 @@ namespace DocComments
 					}
 					else
 					{
-						if (lang == CodeLanguage.VisualBasic)
+						if (lang == CodeLanguage.Basic)
 						{
 							lines[i] = "''' " + line;
 						}
@@ -540,7 +540,7 @@ namespace DocComments
 						"TODO Edit XML Comment Template for $(CodeElementName)");
 					todoTask = todoTask.Replace("$(CodeElementName)",
 						GetCodeElementNameForTODOTask(activeObject));
-					docText += (lang == CodeLanguage.VisualBasic ? "'''" : "///") +
+					docText += (lang == CodeLanguage.Basic ? "'''" : "///") +
 						" " + todoTask + Environment.NewLine;
 				}
 			}

@@ -135,7 +135,7 @@ namespace DocComments
                 // The extension is read from projectFile, not from memberObj. For JavaScript,
                 // anything other than ".js", compared ignoring case, skips the member: "app.JS" is
                 // processed and "page.html" is not.
-                if (language == CodeLanguage.JavaScript)
+                if (language == CodeLanguage.Javascript)
                 {
                     string extension = Path.GetExtension(projectFile.FullName);
                     if (string.Compare(extension, ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
@@ -198,16 +198,16 @@ namespace DocComments
             if (Application == null || (Application.ActiveWindow == null || Application.ActiveWindow.Type != vsWindowType.vsWindowTypeDocument || !IsActiveDocumentSupported(Application)))
                 return false;
 
-            CodeLanguage language = CodeLanguage.Unset;
+            CodeLanguage language = CodeLanguage.Unknown;
             string documentLanguage = Application.ActiveDocument.Language;
             if (documentLanguage != null)
             {
                 if (documentLanguage == CSharpLanguage)
                     language = CodeLanguage.CSharp;
                 else if (documentLanguage == CppLanguage)
-                    language = CodeLanguage.Cpp;
+                    language = CodeLanguage.CPlusPlus;
                 else if (documentLanguage == BasicLanguage)
-                    language = CodeLanguage.VB;
+                    language = CodeLanguage.Basic;
             }
 
             TextSelection     textSelection = null;
@@ -274,20 +274,20 @@ namespace DocComments
             if (!IsActiveDocumentSupported(Application))
                 return;
 
-            CodeLanguage language = CodeLanguage.Unset;
+            CodeLanguage language = CodeLanguage.Unknown;
             string documentLanguage = Application.ActiveDocument.Language;
             if (documentLanguage == CSharpLanguage)
                 language = CodeLanguage.CSharp;
             else if (documentLanguage == CppLanguage)
-                language = CodeLanguage.Cpp;
+                language = CodeLanguage.CPlusPlus;
             else if (documentLanguage == BasicLanguage)
-                language = CodeLanguage.VB;
+                language = CodeLanguage.Basic;
             else if (IsScriptLanguage(Application.ActiveDocument, documentLanguage))
-                language = CodeLanguage.JavaScript;
+                language = CodeLanguage.Javascript;
             else
                 return;
             
-            if (language == CodeLanguage.JavaScript)
+            if (language == CodeLanguage.Javascript)
             {
                 if (IsMinifiedScript())
                 {

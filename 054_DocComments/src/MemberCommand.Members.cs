@@ -94,9 +94,9 @@ namespace DocComments {
             // Indexers are recognised by name. In C# that is "this" or an explicit implementation
             // such as "IList.this"; in VB it is "Item" or a name ending ".Item". && binds tighter
             // than ||, so each language is paired only with its own names.
-            if (language == CodeLanguage.CS &&
+            if (language == CodeLanguage.CSharp &&
                 (member.Name == "this" || member.Name.EndsWith(".this")) ||
-                language == CodeLanguage.VB &&
+                language == CodeLanguage.Basic &&
                 (member.Name == "Item" || member.Name.EndsWith(".Item")))
             {
                 _indexer = true;
@@ -113,8 +113,8 @@ namespace DocComments {
                 bool nullable = false;
                 switch (language)
                 {
-                    case CodeLanguage.CS:
-                    case CodeLanguage.CPP:
+                    case CodeLanguage.CSharp:
+                    case CodeLanguage.CPlusPlus:
                         {
                             if (func != null)
                             {
@@ -127,7 +127,7 @@ namespace DocComments {
                             }
                         }
                         break;
-                    case CodeLanguage.VB:
+                    case CodeLanguage.Basic:
                         {
                             // Takes the first entry that is a CodeParameter, reading its type,
                             // name, modifier and nullability, then stops. If none qualifies, the

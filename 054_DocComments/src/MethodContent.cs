@@ -130,7 +130,7 @@ namespace DocComments
 
 			// In a C++ header without its own comment, the code-model comment is used, but only
 			// when none was found already.
-			if (language == CodeLanguage.Cpp)
+			if (language == CodeLanguage.CPlusPlus)
 			{
 				if (projectFile != null)
 				{
@@ -157,7 +157,7 @@ namespace DocComments
 			try
 			{
 				isConstructor = method.FunctionKind == vsCMFunction.vsCMFunctionConstructor;
-				if (language == CodeLanguage.Cpp)
+				if (language == CodeLanguage.CPlusPlus)
 				{
 					// In C++ the kind can carry several flags, so equality would miss a
 					// constructor whose kind has another flag set; the mask test still finds it.

@@ -126,7 +126,7 @@ namespace DocComments
             foreach (KeyValuePair<string, INamespace> pair in this.reflectionNamespaces)
             {
                 documentBuilder.Append(Environment.NewLine);
-                topicWriter.WriteTopic(null, comments, pair.Value, null, documentBuilder, CodeLanguage.Undefined);
+                topicWriter.WriteTopic(null, comments, pair.Value, null, documentBuilder, CodeLanguage.Unknown);
             }
             // Member topics are already in the file from CollectProject, so the XML header,
             // assembly list, opening apis tag and reflection namespace topics are put in front of

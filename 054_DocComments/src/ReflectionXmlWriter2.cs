@@ -56,7 +56,7 @@ namespace DocComments
                 xmlWriter.WriteStartElement("api");
 
                 TopicWriter.WriteNamespaceTopic(namingMethod, path, namespaces, 
-                    xmlWriter, CodeLanguage.Unspecified);
+                    xmlWriter, CodeLanguage.Unknown);
 
                 xmlWriter.WriteEndElement();
             }
@@ -521,22 +521,22 @@ namespace DocComments
 
                 InsertCodeModelAsync(namingMethod, sb, "AllMembers.",
                     "members", typeElement, className, allMembers, 
-                    project, CodeLanguage.Unspecified);
+                    project, CodeLanguage.Unknown);
                 InsertCodeModelAsync(namingMethod, sb, "Methods.", 
                     "Methods", typeElement, className, methods, 
-                    project, CodeLanguage.Unspecified);
+                    project, CodeLanguage.Unknown);
                 InsertCodeModelAsync(namingMethod, sb, "Operators.", 
                     "Operators", typeElement, className, operators, 
-                    project, CodeLanguage.Unspecified);
+                    project, CodeLanguage.Unknown);
                 InsertCodeModelAsync(namingMethod, sb, "Properties.", 
                     "Properties", typeElement, className, properties, 
-                    project, CodeLanguage.Unspecified);
+                    project, CodeLanguage.Unknown);
                 InsertCodeModelAsync(namingMethod, sb, "Events.", 
                     "Events", typeElement, className, events, 
-                    project, CodeLanguage.Unspecified);
+                    project, CodeLanguage.Unknown);
                 InsertCodeModelAsync(namingMethod, sb, "Fields.", 
                     "Fields", typeElement, className, fields, 
-                    project, CodeLanguage.Unspecified);
+                    project, CodeLanguage.Unknown);
 
                 foreach (string memberShortName in shortNames.Keys)
                 {
@@ -556,7 +556,7 @@ namespace DocComments
 
                             TopicWriter.WriteOverloadTopic(namingMethod, 
                                 xmlWriter, typeElement, elementsColl, 
-                                project, CodeLanguage.Unspecified, reference);
+                                project, CodeLanguage.Unknown, reference);
 
                             xmlWriter.WriteEndElement();
                         }

@@ -80,7 +80,7 @@ namespace DocComments
                     (element is CodeStruct))
                 {
                     writer.WriteStartElement("type");
-                    writer.WriteAttributeString("api", GetReflectionName(element, CodeLanguage.Csharp));
+                    writer.WriteAttributeString("api", GetReflectionName(element, CodeLanguage.CSharp));
                     writer.WriteAttributeString("ref", "true");
                     writer.WriteEndElement();
                 }
@@ -182,7 +182,7 @@ namespace DocComments
                     {
                         // Overloads share this parameterless name, so a collision with an earlier
                         // method is resolved by bumping the suffix.
-                        fname = GetReflectionNameWithoutParameters((CodeFunction) element, CodeLanguage.Csharp);
+                        fname = GetReflectionNameWithoutParameters((CodeFunction) element, CodeLanguage.CSharp);
 
                         if (submittedMethods != null)
                         {
@@ -317,15 +317,15 @@ namespace DocComments
             // passed in.
             if (typeRef is CodeClass2)
             {
-                return NormalizeTypeName(((CodeClass2) typeRef).FullName, CodeLanguage.Csharp);
+                return NormalizeTypeName(((CodeClass2) typeRef).FullName, CodeLanguage.CSharp);
             }
             else if (typeRef is CodeInterface2)
             {
-                return NormalizeTypeName(((CodeInterface2) typeRef).FullName, CodeLanguage.Csharp);
+                return NormalizeTypeName(((CodeInterface2) typeRef).FullName, CodeLanguage.CSharp);
             }
             else if (typeRef is CodeStruct2)
             {
-                return NormalizeTypeName(((CodeStruct2) typeRef).FullName, CodeLanguage.Csharp);
+                return NormalizeTypeName(((CodeStruct2) typeRef).FullName, CodeLanguage.CSharp);
             }
             else
             {
@@ -381,15 +381,15 @@ namespace DocComments
         {
             if (type is CodeClass2)
             {
-                return NormalizeTypeName(((CodeClass2)type).FullName, CodeLanguage.Csharp);
+                return NormalizeTypeName(((CodeClass2)type).FullName, CodeLanguage.CSharp);
             }
             else if (type is CodeInterface2)
             {
-                return NormalizeTypeName(((CodeInterface2)type).FullName, CodeLanguage.Csharp);
+                return NormalizeTypeName(((CodeInterface2)type).FullName, CodeLanguage.CSharp);
             }
             else if (type is CodeStruct2)
             {
-                return NormalizeTypeName(((CodeStruct2)type).FullName, CodeLanguage.Csharp);
+                return NormalizeTypeName(((CodeStruct2)type).FullName, CodeLanguage.CSharp);
             }
             else
             {
@@ -459,7 +459,7 @@ namespace DocComments
 
             if (eenum != null)
             {
-                strEnum = NormalizeTypeName(eenum.FullName, CodeLanguage.Csharp);
+                strEnum = NormalizeTypeName(eenum.FullName, CodeLanguage.CSharp);
                 return sb.Append(strEnum);
             }
 
@@ -475,7 +475,7 @@ namespace DocComments
                 if (name.IndexOf('<') > 0)
                     name = name.Substring(0, name.IndexOf('<'));
 
-                strClass = NormalizeTypeName(name, CodeLanguage.Csharp);
+                strClass = NormalizeTypeName(name, CodeLanguage.CSharp);
                 return sb.Append(strClass);
             }
 
@@ -484,7 +484,7 @@ namespace DocComments
 
             if (eDelegate != null)
             {
-                strDelegate = NormalizeTypeName(eDelegate.FullName, CodeLanguage.Csharp);
+                strDelegate = NormalizeTypeName(eDelegate.FullName, CodeLanguage.CSharp);
                 return sb.Append(strDelegate);
             }
 
@@ -493,7 +493,7 @@ namespace DocComments
 
             if (eInterface != null)
             {
-                strInterface = NormalizeTypeName(eInterface.FullName, CodeLanguage.Csharp);
+                strInterface = NormalizeTypeName(eInterface.FullName, CodeLanguage.CSharp);
                 return sb.Append(strInterface);
             }
 
@@ -502,7 +502,7 @@ namespace DocComments
 
             if (eStruct != null)
             {
-                strStruct = NormalizeTypeName(eStruct.FullName, CodeLanguage.Csharp);
+                strStruct = NormalizeTypeName(eStruct.FullName, CodeLanguage.CSharp);
                 return sb.Append(strStruct);
             }
  

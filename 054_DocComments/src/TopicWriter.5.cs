@@ -127,7 +127,7 @@ namespace DocComments
                 return null;
             }
             string arguments = typeName.Substring(openIndex + 1, closeIndex - openIndex - 1);
-            if (language == CodeLanguage.Vb)
+            if (language == CodeLanguage.Basic)
             {
                 arguments = arguments.Trim();
                 if (arguments.StartsWith("Of", StringComparison.OrdinalIgnoreCase))
@@ -171,7 +171,7 @@ namespace DocComments
                         }
                         if (current == openBracket)
                         {
-                            if (language == CodeLanguage.Vb)
+                            if (language == CodeLanguage.Basic)
                             {
                                 index = SkipOfPrefix(arguments, index);
                             }
@@ -204,7 +204,7 @@ namespace DocComments
                             {
                                 continue;
                             }
-                            if (language == CodeLanguage.Vb)
+                            if (language == CodeLanguage.Basic)
                             {
                                 index = SkipOfPrefix(arguments, index);
                             }
@@ -303,7 +303,7 @@ namespace DocComments
 
         private static string NormalizeTypeName(string typeName, CodeLanguage language)
         {
-            if (language != CodeLanguage.NotSpecified)
+            if (language != CodeLanguage.Unknown)
             {
                 if (typeName.Length > 0)
                 {
@@ -317,7 +317,7 @@ namespace DocComments
                         switch (language)
                         {
                             case CodeLanguage.CSharp:
-                            case CodeLanguage.Cpp:
+                            case CodeLanguage.CPlusPlus:
                                 projectLanguage = ProjectLanguage.CSharp;
                                 break;
                             default:
@@ -334,7 +334,7 @@ namespace DocComments
                     }
                 }
             }
-            if (language == CodeLanguage.Cpp)
+            if (language == CodeLanguage.CPlusPlus)
             {
                 // "::" becomes "." before the anonymous-namespace replacement below, which matches
                 // only the dotted form. Example: "System::String ^" becomes "System.String".
@@ -380,7 +380,7 @@ namespace DocComments
                 }
                 if (current == openBracket)
                 {
-                    if (language == CodeLanguage.Vb)
+                    if (language == CodeLanguage.Basic)
                     {
                         index = SkipOfPrefix(text, index);
                     }
@@ -397,7 +397,7 @@ namespace DocComments
                     }
                     if (current == openBracket)
                     {
-                        if (language == CodeLanguage.Vb)
+                        if (language == CodeLanguage.Basic)
                         {
                             index = SkipOfPrefix(text, index);
                         }

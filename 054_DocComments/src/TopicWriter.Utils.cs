@@ -53,7 +53,7 @@ namespace DocComments
                     {
                         sb.Append("#ctor");
                     }
-                    else if (language == CodeLanguage.VB)
+                    else if (language == CodeLanguage.Basic)
                     {
                         // This trims the generic part of the name. Example: "Foo(Of T)" becomes
                         // "Foo". A marker at position 0 is not trimmed.

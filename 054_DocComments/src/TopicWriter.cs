@@ -59,7 +59,7 @@ namespace DocComments {
             }
             else if (element is INamespaceDeclaration)
             {
-                namespace2 = ((INamespaceDeclaration) element).GetNamespace(language != CodeLanguage.VisualBasic);
+                namespace2 = ((INamespaceDeclaration) element).GetNamespace(language != CodeLanguage.Basic);
                 if (namespace2 != null)
                 {
                     return namespace2.ReflectionName;
@@ -153,7 +153,7 @@ namespace DocComments {
             string name = element.Name;
             // C# indexers ("this", "@this", or an explicit interface name ending in ".this") and
             // the Visual Basic default property are all written as "Item".
-            if (((language == CodeLanguage.CSharp) && (((name == "this") || (name == "@this")) || (name ?? "").EndsWith(".this"))) || ((language == CodeLanguage.VisualBasic) && ((name == "Item") || (name ?? "").EndsWith(".Item"))))
+            if (((language == CodeLanguage.CSharp) && (((name == "this") || (name == "@this")) || (name ?? "").EndsWith(".this"))) || ((language == CodeLanguage.Basic) && ((name == "Item") || (name ?? "").EndsWith(".Item"))))
             {
                 name = "Item";
             }
@@ -201,7 +201,7 @@ namespace DocComments {
                     {
                         builder.Append("#ctor");
                     }
-                    else if (language == CodeLanguage.VisualBasic)
+                    else if (language == CodeLanguage.Basic)
                     {
                         // Generic method names are cut at their type-parameter list, so "Map(Of
                         // T)" and "Map<T>" both become "Map". A name that begins with '<' is kept

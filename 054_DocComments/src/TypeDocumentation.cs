@@ -41,7 +41,7 @@ namespace DocComments
 			}
 			else if (unit.Language == ProjectLanguage.VisualBasic)
 			{
-				language = CodeLanguage.VisualBasic;
+				language = CodeLanguage.Basic;
 			}
 
 			// read existing comment

@@ -143,16 +143,16 @@ class ViewGeneratedXmlCommand : CursorCodeResolver {
 				} else if (documentLanguage == CppLanguage) {
 					cookie = CodeLanguage.CPlusPlus;
 				} else if (documentLanguage == BasicLanguage) {
-					cookie = CodeLanguage.VisualBasic;
+					cookie = CodeLanguage.Basic;
 				} else if (IsScriptLanguage(GetDte().ActiveDocument, GetDte().ActiveDocument.Language)) {
-					cookie = CodeLanguage.JavaScript;
+					cookie = CodeLanguage.Javascript;
 				} else {
 					return;
 				}
 
 				// For script documents, preview is refused for script functions, script variables,
 				// and unnamed constructors without parameters. The user gets a warning instead.
-				if (cookie == CodeLanguage.JavaScript) {
+				if (cookie == CodeLanguage.Javascript) {
 					bool funcVarNotAllowed = false;
 					if (currentObjectUnderCursor is TalreLio.CodeObjectModel.Reflection.IScriptFunction ||
 						currentObjectUnderCursor is TalreLio.CodeObjectModel.Reflection.IScriptVariable) {

@@ -19,7 +19,7 @@ internal static class XmlDocBuilder
 		
 		// Visual Basic output has no doc wrapper. This check must match the one that writes the
 		// closing tag.
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -72,7 +72,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -85,7 +85,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -185,7 +185,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -198,7 +198,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -305,7 +305,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -318,7 +318,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -392,7 +392,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -405,7 +405,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -474,7 +474,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -487,7 +487,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -599,7 +599,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -748,7 +748,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -797,7 +797,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -810,7 +810,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -861,7 +861,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.VisualBasic)
+		if ( args.LanguageAfterFix != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -915,7 +915,7 @@ internal static class XmlDocBuilder
 				
 				// For languages other than Visual Basic, the newline before the opening tag is
 				// added only when the text has non-whitespace content.
-				if (language != CodeLanguage.VisualBasic)
+				if (language != CodeLanguage.Basic)
 				{
 					if (text.Trim().Length > 0)
 					{

@@ -1401,7 +1401,7 @@ namespace Analysis
                         cl = CodeLanguage.CSharp;
                         break;
                     case ProjectLanguage.VisualBasic:
-                        cl = CodeLanguage.Vb;
+                        cl = CodeLanguage.Basic;
                         break;
                 }
             }

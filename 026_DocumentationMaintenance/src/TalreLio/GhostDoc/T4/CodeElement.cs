@@ -1649,7 +1649,7 @@ namespace TalreLio.GhostDoc.T4
 					break;
 				}
 
-				case (CodeLanguage.VBNET):
+				case (CodeLanguage.Basic):
 				{
 					if (getter != null)
 					{
@@ -1949,7 +1949,7 @@ namespace TalreLio.GhostDoc.T4
 			string result = fullName.Substring(i + 1, j - i - 1);
 			// VB.NET lists start with "Of". It is dropped only when whitespace follows, so "Of
 			// TKey, TValue" becomes " TKey, TValue" while a name such as "Offset" stays whole.
-			if (codeLanguage == CodeLanguage.VBNET)
+			if (codeLanguage == CodeLanguage.Basic)
 			{
 				result = result.Trim();
 				if (result.StartsWith("Of", StringComparison.OrdinalIgnoreCase))

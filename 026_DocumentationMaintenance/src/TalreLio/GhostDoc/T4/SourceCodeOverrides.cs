@@ -299,7 +299,7 @@ namespace TalreLio.GhostDoc.T4
                     {
                         // Visual Basic parameters always report In here, whatever the code model
                         // says.
-                        if (language != CodeLanguage.VisualBasic)
+                        if (language != CodeLanguage.Basic)
                         {
                             _kind = parameter2.ParameterKind;
                         }
