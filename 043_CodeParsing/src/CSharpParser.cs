@@ -22,10 +22,10 @@ namespace CodeParsing
 		private const int TokenTypeEndOfFile = 15;
 
 		// Keyword values
-		private const int KeywordAbstract = 4;
-		private const int KeywordVolatile = 30;
-		private const int KeywordConst = 31;
-		private const int KeywordNew = 59;
+		private const int KeywordAbstract = 59;
+		private const int KeywordVolatile = 76;
+		private const int KeywordConst = 60;
+		private const int KeywordNew = 4;
 		private const int KeywordExtern = 62;
 		private const int KeywordSealed = 63;
 		private const int KeywordVirtual = 64;
@@ -36,7 +36,7 @@ namespace CodeParsing
 		private const int KeywordProtected = 69;
 		private const int KeywordInternal = 70;
 		private const int KeywordPublic = 71;
-		private const int KeywordUnsafe = 76;
+		private const int KeywordUnsafe = 31;
 
 		// Lookup table for C# aliases
 		private readonly static string[,] csharpKeywords = new string[,] {
@@ -319,7 +319,7 @@ namespace CodeParsing
 			IKeyWord isKeyword = null;
 			try
 			{
-				isKeyword = new LineTracker();
+				isKeyword = new KeywordNames2();
 				return isKeyword.IsKeyWord(word);
 			}
 			finally
@@ -338,7 +338,7 @@ namespace CodeParsing
 			IKeyWord isKeyword = null;
 			try
 			{
-				isKeyword = new LineTracker();
+				isKeyword = new KeywordNames2();
 				return isKeyword.IsKeyWord(word);
 			}
 			finally

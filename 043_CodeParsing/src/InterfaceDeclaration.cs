@@ -12,7 +12,7 @@ namespace CodeParsing
 		private const int EndOfFileTokenType = 15;
 		private const int ObjectKeyword = 50;
 		private const int VoidKeyword = 51;
-		private const int NewKeyword = 52;
+		private const int NewKeyword = 4;
 		private const int EventKeyword = 61;
 
 		public InterfaceDeclaration(

@@ -17,7 +17,7 @@ namespace CodeParsing
 		public PreprocessingLexer(IReader source)
 		{
 			this.reader = source;
-			this.keywords = new LineTracker();
+			this.keywords = new KeywordNames2();
 			this.conditionalStack = new PreprocessingConditionalStack();
 			this.tokenBuilder = new RegionStack();
 			this.stateStack = new Stack<StateEntry>();
@@ -59,7 +59,7 @@ namespace CodeParsing
 						// ends.
 						if (this.isEvaluatingExpression)
 						{
-							this.lastToken = new Token2(CSTokenKind.EOL, "\n", 
+							this.lastToken = new Token2(TokenKind.Other, "\n", 
 								line, offset, 1, 
 								this.column, 
 								this.line, 
@@ -83,7 +83,7 @@ namespace CodeParsing
 						var tokenValue = this.ReadIdentifier(c);
 						if (this.Keywords.IsKeyWord(tokenValue))
 						{
-							this.lastToken = new Token2(CSTokenKind.KeyWord, 
+							this.lastToken = new Token2(TokenKind.Keyword, 
 								this.Keywords.GetKeyWord(tokenValue),
 								line, state, offset, 
 								this.column, 
@@ -95,7 +95,7 @@ namespace CodeParsing
 						}
 						else
 						{
-							this.lastToken = new Token2(CSTokenKind.Literal, 
+							this.lastToken = new Token2(TokenKind.Identifier, 
 								tokenValue, 
 								line, state, offset, 
 								this.column, 
@@ -125,7 +125,7 @@ namespace CodeParsing
 						int offset = this.reader.Offset - 1 - this.startLine;
 						this.startLine = 0;
 
-						this.lastToken = new Token2(CSTokenKind.Interpolation, c, 
+						this.lastToken = new Token2(TokenKind.SingleChar, c, 
 							line, this.line, offset, 
 							this.column, 
 							this.line, 
@@ -140,7 +140,7 @@ namespace CodeParsing
 						int offset = this.reader.Offset - 1 - this.startLine;
 						this.startLine = 0;
 
-						this.lastToken = new Token2(CSTokenKind.Interpolation, c, 
+						this.lastToken = new Token2(TokenKind.SingleChar, c, 
 							line, this.line, offset, 
 							this.column, 
 							this.line, 
@@ -176,7 +176,7 @@ namespace CodeParsing
 						bool escapeBackSlash = (this.stateStack.Count <= 0 || this.lastToken == null ||
 							!this.lastToken.Equals(Token2.DollarChar));
 						string strVal = this.ReadString(escapeBackSlash, false);
-						this.lastToken = new Token2(CSTokenKind.StringLiteral, strVal, line, this.line, offset, 
+						this.lastToken = new Token2(TokenKind.String, strVal, line, this.line, offset, 
 							this.column, 
 							this.line, 
 							this.reader.Offset);
@@ -192,7 +192,7 @@ namespace CodeParsing
 						this.startLine = 0;
 						
 						c = this.ReadCharLiteral();
-						this.lastToken = new Token2(CSTokenKind.CharLiteral, c, 
+						this.lastToken = new Token2(TokenKind.Char, c, 
 							line, this.line, offset, 
 							this.column, 
 							this.line, 
@@ -263,7 +263,7 @@ namespace CodeParsing
 									}
 								}
 								string strValEl = this.ReadVerbatimString(false);
-								this.lastToken = new Token2(CSTokenKind.StringLiteral, strValEl, 
+								this.lastToken = new Token2(TokenKind.String, strValEl, 
 									cline, cstate, offset, 
 									this.column, 
 									this.line, 
@@ -275,7 +275,7 @@ namespace CodeParsing
 							else if (IsDecimalDigit(c) || IsLetter(c))
 							{
 								int offset = this.reader.Offset - 1;
-								this.lastToken = new Token2(CSTokenKind.Literal, this.ReadIdentifier(c), 
+								this.lastToken = new Token2(TokenKind.Identifier, this.ReadIdentifier(c), 
 									cline, cstate, offset, 
 									this.column, 
 									this.line, 
@@ -293,7 +293,7 @@ namespace CodeParsing
 
 			int endOfleLine = this.column;
 			int endOfstate = this.line;
-			return new Token2(CSTokenKind.EOF, null, 
+			return new Token2(TokenKind.EndOfFile, null, 
 				endOfleLine, endOfstate, this.reader.Offset, endOfleLine, endOfstate, this.reader.Offset);
 		}
 		//---------------------------------------------------------
@@ -654,7 +654,7 @@ namespace CodeParsing
                     ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number),
                     f, out flt))
                 {
-                    return new Token2(CSTokenKind.FloatLiteral, 
+                    return new Token2(TokenKind.Float, 
                         flt, tokenColumn, line, offset, 
                         this.column, 
                         this.line, 
@@ -672,7 +672,7 @@ namespace CodeParsing
                     ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number),
                     f, out dcml))
                 {
-                    return new Token2(CSTokenKind.DecimalLiteral, 
+                    return new Token2(TokenKind.Decimal, 
                         dcml, tokenColumn, line, offset, 
                         this.column, 
                         this.line, 
@@ -685,7 +685,7 @@ namespace CodeParsing
 
             if (isDoubleValue)
             {
-                return new Token2(CSTokenKind.DoubleLiteral, 
+                return new Token2(TokenKind.Double, 
                     double.Parse(literalVal, NumberStyles.Any, f), 
                     tokenColumn, line, offset, 
                     this.column, 
@@ -705,7 +705,7 @@ namespace CodeParsing
                         ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number),
                         CultureInfo.InvariantCulture, out uvl))
                     {
-                        return new Token2(CSTokenKind.ULongLiteral, 
+                        return new Token2(TokenKind.ULong, 
                             ulong.Parse(literalVal, ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number), CultureInfo.InvariantCulture), 
                             tokenColumn, line, offset, 
                             this.column, 
@@ -714,7 +714,7 @@ namespace CodeParsing
                             scratchBuffer.ToString());
                     }
 
-                    return new Token2(CSTokenKind.DoubleLiteral, 
+                    return new Token2(TokenKind.Double, 
                         double.Parse(literalVal, NumberStyles.Any, f), 
                         tokenColumn, line, offset, 
                         this.column, 
@@ -728,7 +728,7 @@ namespace CodeParsing
                     ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number),
                     CultureInfo.InvariantCulture, out lVal))
                 {
-                    return new Token2(CSTokenKind.LongLiteral, 
+                    return new Token2(TokenKind.Long, 
                         long.Parse(literalVal, ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number), CultureInfo.InvariantCulture), 
                         tokenColumn, line, offset, 
                         this.column, 
@@ -737,7 +737,7 @@ namespace CodeParsing
                         scratchBuffer.ToString());
                 }
 
-                return new Token2(CSTokenKind.DoubleLiteral, 
+                return new Token2(TokenKind.Double, 
                     double.Parse(literalVal, NumberStyles.Any, f), 
                     tokenColumn, line, offset, 
                     this.column,
@@ -756,7 +756,7 @@ namespace CodeParsing
                     ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number),
                     CultureInfo.InvariantCulture, out uintVal))
                 {
-                    return new Token2(CSTokenKind.IntLiteral, 
+                    return new Token2(TokenKind.Int, 
                         uintVal, tokenColumn, line, offset, 
                         this.column,
                         this.line,
@@ -768,7 +768,7 @@ namespace CodeParsing
                     ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number),
                     CultureInfo.InvariantCulture, out ulongVal))
                 {
-                    return new Token2(CSTokenKind.LongLiteral, 
+                    return new Token2(TokenKind.Long, 
                         ulongVal, tokenColumn, line, offset, 
                         this.column, 
                         this.line, 
@@ -776,7 +776,7 @@ namespace CodeParsing
                         scratchBuffer.ToString());
                 }
 
-                return new Token2(CSTokenKind.DoubleLiteral, 
+                return new Token2(TokenKind.Double, 
                     double.Parse(literalVal, NumberStyles.Any, f), 
                     tokenColumn, line, offset, 
                     this.column, 
@@ -796,7 +796,7 @@ namespace CodeParsing
                 try
                 {
                     intVal = Convert.ToInt32(literalVal, 2);
-                    tok = new Token2(CSTokenKind.IntLiteral, 
+                    tok = new Token2(TokenKind.Int, 
                         intVal, tokenColumn, line, offset, 
                         this.column, 
                         this.line, 
@@ -806,7 +806,7 @@ namespace CodeParsing
                 catch (Exception)
                 {
                     longVal = Convert.ToInt64(literalVal, 2);
-                    tok = new Token2(CSTokenKind.LongLiteral, 
+                    tok = new Token2(TokenKind.Long, 
                         longVal, tokenColumn, line, offset, 
                         this.column, 
                         this.line, 
@@ -818,7 +818,7 @@ namespace CodeParsing
                 ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number),
                 CultureInfo.InvariantCulture, out intVal))
             {
-                return new Token2(CSTokenKind.IntLiteral, 
+                return new Token2(TokenKind.Int, 
                     intVal, tokenColumn, line, offset, 
                     this.column, 
                     this.line, 
@@ -829,7 +829,7 @@ namespace CodeParsing
                 ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number),
                 CultureInfo.InvariantCulture, out longVal))
             {
-                return new Token2(CSTokenKind.LongLiteral, 
+                return new Token2(TokenKind.Long, 
                     longVal, tokenColumn, line, offset, 
                     this.column, 
                     this.line, 
@@ -840,7 +840,7 @@ namespace CodeParsing
                 ((isHexValue) ? NumberStyles.HexNumber : NumberStyles.Number),
                 CultureInfo.InvariantCulture, out ulongVal2))
             {
-                return new Token2(CSTokenKind.ULongLiteral, 
+                return new Token2(TokenKind.ULong, 
                     ulongVal2, tokenColumn, line, offset, 
                     this.column, 
                     this.line, 
@@ -849,7 +849,7 @@ namespace CodeParsing
             }
             else
             {
-                return new Token2(CSTokenKind.DoubleLiteral, 
+                return new Token2(TokenKind.Double, 
                     double.Parse(literalVal, NumberStyles.Any, f), 
                     tokenColumn, line, offset, 
                     this.column, 
@@ -1320,11 +1320,11 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.MulEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.MulEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Mul, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Mul, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '%':
@@ -1335,17 +1335,17 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.ModEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.ModEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '>':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
 								// "%>" is returned as its own operator so the end of an ASP code
 								// block can be detected in embedded pages.
-								return new Token2(CSTokenKind.Operator, COperator.AspBlockEnd, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.AspBlockEnd, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Mod, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Mod, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '^':
@@ -1356,15 +1356,15 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.BitXorEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.BitXorEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.BitXor, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.BitXor, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '~':
-					return new Token2(CSTokenKind.Operator, COperator.BitNot, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Operator, COperator.BitNot, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '=':
 					{
 						char ae = this.ReadDecodedChar();
@@ -1373,11 +1373,11 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Eq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Eq, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Assign, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Assign, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '<':
@@ -1396,24 +1396,24 @@ namespace CodeParsing
 										// width of the third char.
 										this.column += 2 + prevCharCount + this.startLine;
 										this.startLine = 0;
-										return new Token2(CSTokenKind.Operator, COperator.LeftShiftEq, line, state, offset, this.column, this.line, this.reader.Offset);
+										return new Token2(TokenKind.Operator, COperator.LeftShiftEq, line, state, offset, this.column, this.line, this.reader.Offset);
 									}
 									else
 									{
 										this.column += prevCharCount + 1;
 										this.UnreadChar();
 										this.startColumn = 0;
-										return new Token2(CSTokenKind.Operator, COperator.LeftShift, line, this.line, offset, this.column, this.line, this.reader.Offset);
+										return new Token2(TokenKind.Operator, COperator.LeftShift, line, this.line, offset, this.column, this.line, this.reader.Offset);
 									}
 								}
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.LessThanEq, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.LessThanEq, line, this.line, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.LessThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.LessThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '>':
@@ -1429,7 +1429,7 @@ namespace CodeParsing
 									{
 										this.column += 2 + prevCharCount + this.startLine;
 										this.startLine = 0;
-										return new Token2(CSTokenKind.Operator, COperator.RightShiftEq, line, state, offset, this.column, this.line, this.reader.Offset);
+										return new Token2(TokenKind.Operator, COperator.RightShiftEq, line, state, offset, this.column, this.line, this.reader.Offset);
 									}
 									else
 									{
@@ -1440,17 +1440,17 @@ namespace CodeParsing
 										this.UnreadChar();
 										this.UnreadChar();
 										this.startColumn = 0;
-										return new Token2(CSTokenKind.Operator, COperator.GreaterThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
+										return new Token2(TokenKind.Operator, COperator.GreaterThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
 									}
 								}
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.GreaterThanEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.GreaterThanEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.GreaterThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.GreaterThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case ':':
@@ -1461,7 +1461,7 @@ namespace CodeParsing
 							case ':':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.ScopeColon, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.ScopeColon, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
@@ -1480,11 +1480,11 @@ namespace CodeParsing
 							case '?':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.NullCoalescing, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.NullCoalescing, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Cond, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Cond, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '&':
@@ -1495,15 +1495,15 @@ namespace CodeParsing
 							case '&':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.BoolAnd, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.BoolAnd, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.BitAndEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.BitAndEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.BitAnd, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.BitAnd, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '|':
@@ -1514,15 +1514,15 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.BitOrEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.BitOrEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '|':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.BoolOr, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.BoolOr, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.BitOr, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.BitOr, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '+':
@@ -1533,15 +1533,15 @@ namespace CodeParsing
 							case '+':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Increment, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Increment, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.AddEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.AddEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Add, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Add, line, state, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '-':
@@ -1552,19 +1552,19 @@ namespace CodeParsing
 							case '-':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Decrement, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Decrement, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.SubEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.SubEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '>':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Pointer, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Pointer, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Sub, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Sub, line, state, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '/':
@@ -1575,11 +1575,11 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.DivEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.DivEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.Div, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.Div, line, state, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '!':
@@ -1590,11 +1590,11 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(CSTokenKind.Operator, COperator.NotEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.NotEq, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(CSTokenKind.Operator, COperator.BoolNot, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, COperator.BoolNot, line, state, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				default:
@@ -1619,23 +1619,23 @@ namespace CodeParsing
 			switch (ch)
 			{
 				case ';':
-					return new Token2(CSTokenKind.Punctuator, CPunctuations.SemiColon, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, CPunctuations.SemiColon, line, state, offset, this.column, this.line, this.reader.Offset);
 				case ':':
-					return new Token2(CSTokenKind.Punctuator, CPunctuations.Colon, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, CPunctuations.Colon, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '{':
-					return new Token2(CSTokenKind.Punctuator, CPunctuations.OBra, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, CPunctuations.OBra, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '}':
-					return new Token2(CSTokenKind.Punctuator, CPunctuations.CBra, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, CPunctuations.CBra, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '(':
-					return new Token2(CSTokenKind.Punctuator, CPunctuations.OParan, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, CPunctuations.OParan, line, state, offset, this.column, this.line, this.reader.Offset);
 				case ')':
-					return new Token2(CSTokenKind.Punctuator, CPunctuations.CParan, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, CPunctuations.CParan, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '[':
-					return new Token2(CSTokenKind.Punctuator, CPunctuations.OBracket, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, CPunctuations.OBracket, line, state, offset, this.column, this.line, this.reader.Offset);
 				case ']':
-					return new Token2(CSTokenKind.Punctuator, CPunctuations.CBracket, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, CPunctuations.CBracket, line, state, offset, this.column, this.line, this.reader.Offset);
 				case ',':
-					return new Token2(CSTokenKind.Punctuator, CPunctuations.Comma, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, CPunctuations.Comma, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '.':
 					if (IsDecimalDigit(this.reader.Peek()))
 					{
@@ -1652,7 +1652,7 @@ namespace CodeParsing
 					}
 					else
 					{
-						return new Token2(CSTokenKind.Punctuator, CPunctuations.Dot, line, state, offset, this.column, this.line, this.reader.Offset);
+						return new Token2(TokenKind.Punctuation, CPunctuations.Dot, line, state, offset, this.column, this.line, this.reader.Offset);
 					}
 				default:
 					// The same rollback as in ReadOperator, so Next can try the '@' branch with
@@ -1817,7 +1817,7 @@ namespace CodeParsing
 			}
 			// The expression is read through a TokenList that pulls tokens from this lexer and
 			// starts from lastToken.
-			tokenList = new TokenList(this, new Token2(CSTokenKind.EOF, null), this.lastToken);
+			tokenList = new TokenList(this, new Token2(TokenKind.EndOfFile, null), this.lastToken);
 			bool oldSkipPreference = false;
 			try
 			{

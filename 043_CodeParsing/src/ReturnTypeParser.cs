@@ -254,7 +254,7 @@ namespace CodeParsing
                 // is culture-invariant so the lookup does not depend on the machine's locale.
                 if (parser.Analyzer.Keywords.IsType((int)parser.NextToken.Value))
                 {
-                    string typeName = KeywordNames2.GetTypeName(parser.NextToken.Value.ToString().ToLower(CultureInfo.InvariantCulture));
+                    string typeName = KeywordNames2.GetTypeName(parser.NextToken.ToString());
                     string fullTypeName = parser.GetFullTypeName(typeName);
                     this.FullyQualifiedName = fullTypeName;
                     Identifiers.Add((IIdentifier)TypeIdentifierFactory.Create(fullTypeName, typeName, region, IdentifierType.Type, null));
@@ -262,9 +262,9 @@ namespace CodeParsing
                 }
                 else if (object.Equals(parser.NextToken.Value, ArrayKeyword))
                 {
-                    string valueText = parser.NextToken.Value.ToString();
-                    // Upper-cases only the first character, e.g. a value text "array" becomes
-                    // "Array", before resolving the full name.
+                    string valueText = parser.NextToken.ToString();
+                    // Upper-cases only the first character, e.g. the keyword "string" becomes
+                    // "String", before resolving the full name.
                     string typeName = char.ToUpper(valueText[0], CultureInfo.InvariantCulture) + valueText.Substring(1);
                     string fullTypeName = parser.GetFullTypeName(typeName);
                     this.FullyQualifiedName = fullTypeName;
@@ -455,7 +455,7 @@ namespace CodeParsing
             string typeName = String.Empty;
             if (parser.NextToken.Type == KeywordTokenType)
             {
-                typeName = KeywordNames2.GetTypeName(parser.NextToken.Value.ToString().ToLower(CultureInfo.InvariantCulture));
+                typeName = KeywordNames2.GetTypeName(parser.NextToken.ToString());
             }
             else
             {

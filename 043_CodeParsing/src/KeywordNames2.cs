@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using TalreLio.CodeObjectModel.Reflection;
+
+namespace CodeParsing
+{
+    /// <summary>
+    /// The C# keyword table: a keyword token's value is its index here. The codes are the ones the
+    /// parser's shared keyword tokens (Token2.KeywordN), its modifier switch and its literal checks
+    /// (true 7, false 8, null 75) use. Contextual words (get, set, add, remove, partial, where,
+    /// yield, async, await, global, alias) are not in it: the lexer hands them on as identifiers.
+    /// </summary>
+    internal sealed class KeywordNames2 : IKeyWord
+    {
+        private static readonly string[] words =
+        {
+            "this", "base", "as", "is", "new", "typeof", "sizeof", "true", "false", "stackalloc",
+            "else", "if", "switch", "case", "do", "for", "foreach", "in", "while", "break",
+            "continue", "default", "goto", "return", "try", "throw", "catch", "finally", "checked", "unchecked",
+            "fixed", "unsafe", "bool", "byte", "char", "decimal", "double", "enum", "float", "int",
+            "long", "sbyte", "short", "interface", "uint", "ulong", "ushort", "class", "struct", "delegate",
+            "object", "void", "string", "implicit", "explicit", "operator", "params", "ref", "out", "abstract",
+            "const", "event", "extern", "sealed", "virtual", "override", "static", "readonly", "private", "protected",
+            "internal", "public", "namespace", "using", "lock", "null", "volatile"
+        };
+
+        // The built-in type keywords a declaration may start with; string (52) is read through its
+        // own branch of the type-name parser.
+        private static readonly int[] typeKeywords = { 32, 33, 34, 35, 36, 38, 39, 40, 41, 42, 44, 45, 46, 50, 51 };
+
+        private static readonly string[] typeNames =
+        {
+            "bool", "Boolean", "byte", "Byte", "char", "Char", "decimal", "Decimal", "double", "Double",
+            "float", "Single", "int", "Int32", "long", "Int64", "sbyte", "SByte", "short", "Int16",
+            "uint", "UInt32", "ulong", "UInt64", "ushort", "UInt16", "object", "Object", "void", "Void",
+            "string", "String"
+        };
+
+        private static readonly Dictionary<string, int> codes = CreateCodes();
+
+        private static Dictionary<string, int> CreateCodes()
+        {
+            Dictionary<string, int> result = new Dictionary<string, int>(StringComparer.Ordinal);
+            for (int i = 0; i < words.Length; i++)
+            {
+                result[words[i]] = i;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The text of a keyword code; an unknown code gives an empty string.
+        /// </summary>
+        public static string GetKeywordText(int code)
+        {
+            return code >= 0 && code < words.Length ? words[code] : string.Empty;
+        }
+
+        /// <summary>
+        /// The framework type name a built-in type keyword stands for (int gives Int32); any other
+        /// word is given back unchanged.
+        /// </summary>
+        public static string GetTypeName(string keyword)
+        {
+            for (int i = 0; i < typeNames.Length; i += 2)
+            {
+                if (typeNames[i] == keyword)
+                {
+                    return typeNames[i + 1];
+                }
+            }
+            return keyword;
+        }
+
+        /// <summary>
+        /// C# keywords are case-sensitive.
+        /// </summary>
+        public bool IsKeyWord(string word)
+        {
+            return word != null && codes.ContainsKey(word);
+        }
+
+        public int GetKeyWord(string word)
+        {
+            int code;
+            return word != null && codes.TryGetValue(word, out code) ? code : -1;
+        }
+
+        public bool IsType(int word)
+        {
+            return Array.IndexOf(typeKeywords, word) >= 0;
+        }
+
+        public void Clear()
+        {
+        }
+    }
+}
