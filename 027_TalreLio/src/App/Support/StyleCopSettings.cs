@@ -21,7 +21,7 @@ namespace App.Support
 			{
 				// Combines the install folder with the settings key; a null folder makes
 				// Path.Combine return only the key.
-				return Path.Combine(Title, StyleCopSettingKey);
+				return Path.Combine(Title ?? string.Empty, StyleCopSettingKey);
 			}
 		}
 

@@ -78,7 +78,7 @@ namespace App.Support
                                 typeof(IComment)
                             };
             this.ruleRunner = ruleRunner;
-            this.isUnitTestsMode = ApplicationContext.GetInstance().IsUnitTesting;
+            this.isUnitTestsMode = ApplicationContext.Instance.IsUnitTesting;
         }
 
         static ViolationRuleMapper()

@@ -45,7 +45,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop
 
 		public bool IsValid
 		{
-			get { return _styleCopManager.IsEnabled(); }
+			get { return _styleCopManager.IsEnabled; }
 		}
 
 		public RulesCollection Run(IProjectFile projectFile, int startLine, int endLine)

@@ -7,7 +7,7 @@ using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 
 using TalreLio.Core.ExceptionHandling;
 
-using Microsoft.StyleCop;
+using StyleCop;
 
 #endregion
 

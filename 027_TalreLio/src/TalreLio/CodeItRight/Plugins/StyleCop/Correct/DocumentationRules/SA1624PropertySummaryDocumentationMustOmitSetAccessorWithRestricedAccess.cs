@@ -4,7 +4,7 @@ using System;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 
-using Microsoft.StyleCop;
+using StyleCop;
 
 #endregion
 

@@ -9,7 +9,7 @@ using TalreLio.CodeItRight.Sdk.Core.Reflection;
 
 using TalreLio.Core.ExceptionHandling;
 
-using Microsoft.StyleCop;
+using StyleCop;
 
 #endregion
 

@@ -10,7 +10,7 @@ using TalreLio.CodeItRight.Sdk.Core.Reflection;
 
 using TalreLio.Core.ExceptionHandling;
 
-using Microsoft.StyleCop;
+using StyleCop;
 
 #endregion
 
