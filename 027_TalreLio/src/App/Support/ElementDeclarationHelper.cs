@@ -24,7 +24,7 @@ namespace App.Support
     /// An index at or past the end of the text counts as an empty line, so the second length check
     /// never returns false.
     /// </summary>
-    public static bool EmptyLine(string text, int index)
+    public static bool IsEndOfLine(string text, int index)
     {
       if (index >= text.Length)
         return true;
@@ -82,7 +82,7 @@ namespace App.Support
       return String.Empty;
     }
 
-    public static bool IsFirstColumn(int column)
+    public static bool IsLineStart(int column)
     {
       return column == 1;
     }
@@ -91,7 +91,7 @@ namespace App.Support
     /// The index is 1-based: text from index - 1 onward must start with one of the words and be
     /// strictly longer than it. Every argument must be a string, or the foreach cast throws.
     /// </summary>
-    public static bool IsPreviousText(string text, int index, params object[] nextWord)
+    public static bool IsFollowedBy(string text, int index, params object[] nextWord)
     {
       if (nextWord == null) 
         return false;
@@ -149,7 +149,7 @@ namespace App.Support
     /// Checks that the text before the 1-based index ends with one of the words and is strictly
     /// longer than it.
     /// </summary>
-    public static bool IsNextText(string text, int index, params object[] prevWord)
+    public static bool IsPrecededBy(string text, int index, params object[] prevWord)
     {
       if (prevWord == null) return false;
 
@@ -189,13 +189,13 @@ namespace App.Support
         Environment.NewLine + spaceText, true);
     }
 
-    public static void InsertTextBeforeGivenRegion(IProjectFileInfo projectFile, IRegionInfo region)
+    public static void AddSpaceBefore(IProjectFileInfo projectFile, IRegionInfo region)
     {
       region.EndColumn = region.StartColumn;
       projectFile.ReplaceCodeBlock(region, " ");
     }
 
-    public static void InsertTextAfterGivenRegion(IProjectFileInfo projectFile, IRegionInfo region)
+    public static void AddSpaceAfter(IProjectFileInfo projectFile, IRegionInfo region)
     {
       region.StartColumn = region.EndColumn;
       projectFile.ReplaceCodeBlock(region, " ");
@@ -206,7 +206,7 @@ namespace App.Support
     /// left of the new start. Removes the one character before the region plus any whitespace run
     /// before it.
     /// </summary>
-    public static void RemoveBeforeSpaces(IProjectFileInfo projectFile, string lineText, IRegionInfo region)
+    public static void RemoveSpaceBefore(IProjectFileInfo projectFile, string lineText, IRegionInfo region)
     {
       region.EndColumn = region.StartColumn;
       region.StartColumn = region.StartColumn - 1;
@@ -223,7 +223,7 @@ namespace App.Support
     /// lineText[EndColumn - 1] is the character at the new end column, so the region grows over the
     /// first character after the old end plus any whitespace that follows.
     /// </summary>
-    public static void RemoveAfterSpaces(IProjectFileInfo projectFile, string lineText, IRegionInfo region)
+    public static void RemoveSpaceAfter(IProjectFileInfo projectFile, string lineText, IRegionInfo region)
     {
       region.StartColumn = region.EndColumn;
       region.EndColumn = region.EndColumn + 1;
@@ -445,6 +445,26 @@ namespace App.Support
       }
 
       return false;
+    }
+
+    public static bool IsEmptyOrWhitespace(string text)
+    {
+      return String.IsNullOrWhiteSpace(text);
+    }
+
+    public static bool HasContent(string text)
+    {
+      return !String.IsNullOrWhiteSpace(text);
+    }
+
+    public static int GetTrailingWhitestace(string text)
+    {
+      return text.Length - text.TrimEnd().Length;
+    }
+
+    public static int GetLastNonSpaceIndex(string text)
+    {
+      return text.TrimEnd().Length - 1;
     }
 
     #endregion
