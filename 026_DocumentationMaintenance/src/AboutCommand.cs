@@ -55,7 +55,7 @@ namespace DocumentationMaintenance
             }
             catch (Exception exception)
             {
-                UnhandledExceptionManager.LogException("AboutCommandImplementation -> Execute exception", exception);
+                UnhandledExceptionManager.LogExceptionHandler("AboutCommandImplementation -> Execute exception", exception);
             }
         }
 

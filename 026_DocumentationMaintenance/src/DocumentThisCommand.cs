@@ -463,7 +463,7 @@ activeDocumentLanguage == CodeLanguage.Basic
 
                 // An empty name is taken to mean no shortcut is bound to Document This, so the
                 // user is offered Ctrl+Shift+D.
-                if (StringUtility.IsNullOrWhitespace(appName))
+                if (StringUtility.IsNullOrWhiteSpace(appName))
                 {
                     {
                         if (((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).AskQuestion(
@@ -522,7 +522,7 @@ Environment.NewLine,
                                         // the scope name were found.
                                         if (commandObj != null)
                                         {
-                                            if (!StringUtility.IsNullOrWhitespace(kb))
+                                            if (!StringUtility.IsNullOrWhiteSpace(kb))
                                                 commandObj.Bindings = kb + "::Ctrl+Shift+D";
                                         }
                                     }
@@ -755,7 +755,7 @@ new object[] { "", ex.Message, ex.StackTrace, ex.FileName ?? "", ex.FusionLog ??
                         // up here and skips every fallback below.
                         if (publishErrorIfAny)
                         {
-                            if (StringUtility.IsNullOrWhitespace(errorText))
+                            if (StringUtility.IsNullOrWhiteSpace(errorText))
                                 return false;
                         }
 

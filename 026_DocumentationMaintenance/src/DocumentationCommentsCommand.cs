@@ -125,7 +125,7 @@ namespace DocumentationMaintenance
             }
             catch (Exception exception)
             {
-                UnhandledExceptionManager.LogException("ShowHideAllDocumentationComments", exception);
+                UnhandledExceptionManager.LogExceptionHandler("ShowHideAllDocumentationComments", exception);
             }
 
 

@@ -108,7 +108,7 @@ namespace Singletons
 			}
 			catch(Exception ex)
 			{
-				UnhandledExceptionManager.LogException("DocumentProjectCommandImplementation", ex);
+				UnhandledExceptionManager.LogExceptionHandler("DocumentProjectCommandImplementation", ex);
 			}
 
 			if (!messageService.AskQuestion(GetApplicationWindow(), string.Format(SG_QuestionMessageMessageFormat, project.Name), TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))

@@ -187,7 +187,7 @@ namespace Singletons
 			}
 			catch (Exception exception2)
 			{
-				UnhandledExceptionManager.LogException("DocumentThisCommandImplementation", exception2);
+				UnhandledExceptionManager.LogExceptionHandler("DocumentThisCommandImplementation", exception2);
 			}
 			Document activeDocument = DocumentHelper.GetActiveDocument(GetApplication());
 			CodeLanguage codeLanguage = CodeLanguage.Other;
@@ -242,7 +242,7 @@ namespace Singletons
 			}
 			catch (Exception ex3)
 			{
-				UnhandledExceptionManager.LogException("Error determining the selection in the active window", ex3);
+				UnhandledExceptionManager.LogExceptionHandler("Error determining the selection in the active window", ex3);
 				((IMessageService2)ServiceManager.Services.GetService(typeof(IMessageService2))).ShowMessage("Environment Integration error - Selection in the active window is empty.");
 				return;
 			}
@@ -498,7 +498,7 @@ namespace Singletons
 			}
 			catch (Exception ex)
 			{
-				UnhandledExceptionManager.LogException("Error determining the current code element", ex);
+				UnhandledExceptionManager.LogExceptionHandler("Error determining the current code element", ex);
 				SetErrorMessage(ref errorMessage, "Environment Integration error - Error occurred when determining selected code element: " + ex.Message);
 			}
 			return false;

@@ -66,7 +66,7 @@ namespace DocComments
         /// <returns>The comment or <c>null</c></returns>
         public override string BuildComment()
         {
-            if (!StringUtility.IsNullOrWhitespace(GetPresetComment()))
+            if (!StringUtility.IsNullOrWhiteSpace(GetPresetComment()))
             {
                 return GetPresetComment();
             }

@@ -45,7 +45,7 @@ namespace DocComments
         public override string BuildComment()
         {
             // A non-blank preset comment bypasses rule evaluation completely.
-            if (!StringUtility.IsNullOrWhitespace(GetPresetComment()))
+            if (!StringUtility.IsNullOrWhiteSpace(GetPresetComment()))
             {
                 return GetPresetComment();
             }

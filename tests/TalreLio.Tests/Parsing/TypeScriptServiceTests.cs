@@ -1,5 +1,5 @@
 using System;
-using System.Reflection;
+using Microsoft.Win32;
 using System.Threading.Tasks;
 using TalreLio.Core.Services;
 using Xunit;
@@ -8,14 +8,16 @@ namespace TalreLio.Tests.Parsing
 {
     // TypeScriptParser hands a .ts file's text to TypeScriptService, which runs its node server
     // script in the folder where .ci/run installs the typescript package and returns the syntax
-    // tree as JSON. The service looks for node beside the IDE folder, so the IDE path the program
-    // would have is set first.
+    // tree as JSON. The service looks for node beside the IDE folder, which outside the IDE comes
+    // from the InstallDir the machine registry gives for the IDE (see the README's core section).
     public class TypeScriptServiceTests
     {
         private static string Ask(Func<TypeScriptService, string> call)
         {
-            typeof(FileUtilityService).GetField("idePath", BindingFlags.NonPublic | BindingFlags.Static)
-                .SetValue(null, "/opt/ide/Common7/IDE/");
+            using (RegistryKey vs = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0"))
+            {
+                vs.SetValue("InstallDir", AppDomain.CurrentDomain.BaseDirectory);
+            }
             TypeScriptService service = new TypeScriptService();
             try
             {
