@@ -4,7 +4,6 @@ using AddInCore = global::TalreLio.Core;
 
 using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.Core.Diagnostic;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
