@@ -10,6 +10,11 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// <summary>
         /// Uses a hash of the member name instead of the plain name.
         /// </summary>
-        HashedMemberName
+        HashedMemberName,
+
+        /// <summary>
+        /// Names each topic by a new GUID.
+        /// </summary>
+        GUID
     }
 }

@@ -10,6 +10,11 @@ namespace TalreLio.CodeObjectModel.Reflection
     object GetProperty(string key, object defaultvalue);
     object GetProperty(string key);
 
+    /// <summary>
+    /// The stored value converted to T, or defaultvalue when the key is missing.
+    /// </summary>
+    T GetProperty<T>(string key, T defaultvalue);
+
     int GetProperty(string key, int defaultvalue);
 
     bool GetProperty(string key, bool defaultvalue);

@@ -12,5 +12,10 @@ namespace TalreLio.CodeObjectModel.Reflection
         IRegion StartRegion { get; set; }
 
         IRegion EndRegion { get; set; }
+
+        /// <summary>
+        /// The innermost expression of this statement that holds the given position, or null.
+        /// </summary>
+        IExpression FindExpressionByLineColumn(int line, int column);
     }
 }

@@ -25,5 +25,12 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// Copies the end of this token's region to the given region.
         /// </summary>
         void UpdateEndOfRegion(IRegion region);
+
+        /// <summary>
+        /// Compares kind and value, not the position.
+        /// </summary>
+        bool Equals(IToken token);
+
+        string GetStringRepresentation(bool original);
     }
 }
