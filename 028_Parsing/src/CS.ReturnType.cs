@@ -122,7 +122,7 @@ namespace Parsing
                     string name = string.Intern(unit.NextToken.Value.ToString().ToLower(CultureInfo.InvariantCulture));
                     string fqn = unit.GetFullTypeName(name);
                     this.FullyQualifiedName = fqn;
-                    identifiers.Add(IdentifierFactory.Create(fqn, name, start, IdentifierType.Keyword, null));
+                    identifiers.Add(IdentifierFactory.CreateIdentifier(fqn, name, start, IdentifierType.Keyword, null));
 
                     unit.IdentifierOrKeyword();
                 }
@@ -324,7 +324,7 @@ namespace Parsing
                 {
                     if (unit.LookUpToken(1).Equals(LexToken.Dot))
                     {
-                        identifiers.Add(IdentifierFactory.Create(string.Empty, string.Empty, unit.NextToken.Region, IdentifierType.Global, null));
+                        identifiers.Add(IdentifierFactory.CreateIdentifier(string.Empty, string.Empty, unit.NextToken.Region, IdentifierType.Global, null));
                         unit.Step(LexToken.Global);
                         unit.Step(LexToken.Dot);
                     }
@@ -334,7 +334,7 @@ namespace Parsing
             }
 
             currentName.Append(nameOfIdentifier);
-            ITypeIdentifier currentIdentifier = IdentifierFactory.Create(currentName.ToString(), nameOfIdentifier, unit.NextToken.Region, IdentifierType.Namespace, null);
+            ITypeIdentifier currentIdentifier = IdentifierFactory.CreateIdentifier(currentName.ToString(), nameOfIdentifier, unit.NextToken.Region, IdentifierType.Namespace, null);
             identifiers.Add(currentIdentifier);
             unit.IdentifierOrKeyword();
 

@@ -545,7 +545,7 @@ namespace Parsing
                 Interfaces.Add(new ParsedReturnType(token));
 
                 heritanceTypeFQN = new IdentifierCollection();
-                heritanceTypeFQN.Add(IdentifierFactory.Create(token, token, endRegion, IdentifierType.Class, this));
+                heritanceTypeFQN.Add(IdentifierFactory.CreateIdentifier(token, token, endRegion, IdentifierType.Class, this));
                 TypeDeclaration.BaseIdentifiers.Add(heritanceTypeFQN);
 
                 Parser2.Step();

@@ -309,7 +309,7 @@ namespace Parsing
                     string name = KeywordTable.GetTypeName(cu.NextToken.Value.ToString().ToLower(CultureInfo.InvariantCulture));
                     string fqn  = cu.GetFullTypeName(name);
                     this.FullyQualifiedName = fqn;
-                    this.Identifiers.Add((IIdentifier)IdentifierFactory.Create(fqn, name, region, IdentifierType.ReturnType, null));
+                    this.Identifiers.Add((IIdentifier)IdentifierFactory.CreateIdentifier(fqn, name, region, IdentifierType.ReturnType, null));
                     cu.Step(TokenType.Predefined);
                 }
                 else if(cu.NextToken.Value.Equals(Keyword.Dynamic))
@@ -321,7 +321,7 @@ namespace Parsing
                     string name   = string.Concat(first.ToString(), strVal.Substring(1));
                     string fqn    = cu.GetFullTypeName(name);
                     this.FullyQualifiedName = fqn;
-                    this.Identifiers.Add((IIdentifier)IdentifierFactory.Create(fqn, name, region, IdentifierType.ReturnType, null));
+                    this.Identifiers.Add((IIdentifier)IdentifierFactory.CreateIdentifier(fqn, name, region, IdentifierType.ReturnType, null));
                     cu.Step(TokenType.Predefined);
                 }
             }
@@ -448,7 +448,7 @@ namespace Parsing
                     {
                         // A global-qualified name starts with an empty marker identifier carrying
                         // the token's region, ahead of the name segments.
-                        identifiers.Add((IIdentifier)IdentifierFactory.Create(string.Empty, string.Empty, cu.NextToken.Region, IdentifierType.OpenGenericArgumentListDelimiter, null));
+                        identifiers.Add((IIdentifier)IdentifierFactory.CreateIdentifier(string.Empty, string.Empty, cu.NextToken.Region, IdentifierType.OpenGenericArgumentListDelimiter, null));
                         cu.Step(TokenKinds.Global);
                         cu.Step(TokenKinds.Keyword2);
                     }
@@ -534,7 +534,7 @@ namespace Parsing
             ITypeIdentifier strIdent = null;
 
             partialTypeName.Append(strVal);
-            strIdent = IdentifierFactory.Create(partialTypeName.ToString(), strVal, cu.NextToken.Region, IdentifierType.Class, null);
+            strIdent = IdentifierFactory.CreateIdentifier(partialTypeName.ToString(), strVal, cu.NextToken.Region, IdentifierType.Class, null);
             this.Identifiers.Add((IIdentifier)strIdent);
 
             cu.IdentifierOrKeyword();

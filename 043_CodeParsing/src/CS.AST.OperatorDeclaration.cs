@@ -49,10 +49,10 @@ namespace CodeParsing
                 }
             }
             
-			this.attributes			= attributes;
-            if (this.attributes != null)
+			this.attributeSections			= attributes;
+            if (this.attributeSections != null)
             {
-                this.attributes.SetParent(this);
+                this.attributeSections.SetParent(this);
             }
             modifiers = modifier;
             // The flag is added whatever modifier is passed, so conversion and overloaded
@@ -89,10 +89,10 @@ namespace CodeParsing
                 }
             }
 
-            this.attributes = attributes;
-            if (this.attributes != null)
+            this.attributeSections = attributes;
+            if (this.attributeSections != null)
             {
-                this.attributes.SetParent(this);
+                this.attributeSections.SetParent(this);
             }
             modifiers = modifier;
             ModifiersRegionStore = operationRegion;

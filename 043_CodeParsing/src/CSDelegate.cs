@@ -48,18 +48,18 @@ namespace CodeParsing
 			
 			Unit = compilationUnit;
 			
-			m_Modifiers = modifiers;
+			this.modifiers = modifiers;
             
 			TypeKind = ClassType.Delegate;			
 			
-			// An empty attribute collection is not stored and not reparented, so m_Attributes
+			// An empty attribute collection is not stored and not reparented, so the attribute field
 			// keeps whatever value the base class gives it.
 			if (attributes != null)
 			{
 				if (attributes.Count > 0)
 				{
-					m_Attributes = attributes;
-					m_Attributes.SetParent(this);	
+					this.attributeSections = attributes;
+					this.attributeSections.SetParent(this);	
 				}
 			}			
 		}		
@@ -113,7 +113,7 @@ namespace CodeParsing
             writer.WriteEndElement();
             
             writer.WriteStartElement("typedata");
-            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.m_Modifiers));
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.modifiers));
             // Delegates are always reported as sealed with auto layout and ansi format; these
             // values are fixed here, not read from the source.
             writer.WriteAttributeString("sealed", "true");
@@ -209,7 +209,7 @@ namespace CodeParsing
 
 			// Modifiers parsed here are ORed into both stored sets, keeping those passed to the
 			// constructor.
-			m_Modifiers |= Unit.ParseModifier(ref modifiers, CurrentDeclaration.ModifiersRegion);
+			this.modifiers |= Unit.ParseModifier(ref modifiers, CurrentDeclaration.ModifiersRegion);
 			ITypeDeclaration declaration = CurrentDeclaration;
 			declaration.Modifiers |= modifiers;
 
@@ -235,7 +235,7 @@ namespace CodeParsing
 			// ReturnType shares the Invoke method's return type object instead of parsing it a
 			// second time.
 			invokeReturnType = invokeDeclaration.ReturnType;
-			((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.Create(name, region, this, IdentifierType.Type);
+			((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name, region, this, IdentifierType.Type);
 
 			Unit.Step();
 

@@ -1137,7 +1137,7 @@ namespace CodeParsing
                 
 				// The constrained name is recorded as a TypeParameter identifier, even when no
 				// matching type parameter is found.
-				identifierCollection.Add(IdentifierFactory.Create(valueAsString, nextTokenRegion, parent, IdentifierType.TypeParameter));
+				identifierCollection.Add(IdentifierFactory.CreateIdentifier(valueAsString, nextTokenRegion, parent, IdentifierType.TypeParameter));
                 
 				Step();
 				bool r1 = Step(Token2.Punctuation8);

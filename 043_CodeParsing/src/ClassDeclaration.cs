@@ -34,7 +34,7 @@ internal void ParseHeader()
 	}
 	// headerModifiers collects the parsed flags, which are merged into the declaration's modifiers
 	// below.
-	this.declaredModifiers |= this.Unit.ParseModifier(ref headerModifiers, this.CurrentDeclaration.ModifiersRegion);
+	this.modifiers |= this.Unit.ParseModifier(ref headerModifiers, this.CurrentDeclaration.ModifiersRegion);
 	this.CurrentDeclaration.Modifiers |= headerModifiers;
 	this.Unit.Step(Token.KeywordCode73);
 	string name = string.Empty;

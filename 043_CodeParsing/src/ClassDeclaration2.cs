@@ -246,7 +246,7 @@ namespace CodeParsing
             // The fully qualified name is computed before type parameters are parsed, so it holds
             // the simple name only.
             FullyQualifiedName = Unit.PrepareTypeFullName(this, d);
-            CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.Create(d, c, this, TalreLio.CodeObjectModel.Reflection.IdentifierType.SIMPLE);
+            CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(d, c, this, TalreLio.CodeObjectModel.Reflection.IdentifierType.SIMPLE);
             Unit.Step();
             // Operator11 after the name starts a type parameter list. It is read here so the body
             // parser sees the base list or the opening brace next.

@@ -52,7 +52,7 @@ namespace CodeParsing
 			
 			Unit = compilationUnit;
 			
-			m_Modifiers = modifiers;
+			this.modifiers = modifiers;
 			
 			TypeKind = ClassType.Enum;
 			
@@ -61,8 +61,8 @@ namespace CodeParsing
 			{
 				if (attributes.Count > 0)
 				{
-					m_Attributes = attributes;
-                    m_Attributes.SetParent(this);
+					this.attributeSections = attributes;
+                    this.attributeSections.SetParent(this);
 				}
 			}			
 		}		
@@ -107,7 +107,7 @@ namespace CodeParsing
             writer.WriteEndElement();
             
             writer.WriteStartElement("typedata");
-            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.m_Modifiers));
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.modifiers));
             writer.WriteAttributeString("sealed", "true");
             writer.WriteAttributeString("serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
             writer.WriteAttributeString("layout", "auto");

@@ -34,11 +34,11 @@ namespace CodeParsing
 			// without attributes.
 			if (attributes != null && attributes.Count > 0)
 			{
-				this.attributes = attributes;
+				this.attributeSections = attributes;
 				
-				if (this.attributes != null)
+				if (this.attributeSections != null)
 				{
-					this.attributes.SetParent(this);
+					this.attributeSections.SetParent(this);
 				}
 			}
 			
@@ -70,11 +70,11 @@ namespace CodeParsing
 			
 			if (attributes != null && attributes.Count > 0)
 			{
-				this.attributes = attributes;
+				this.attributeSections = attributes;
 				
-				if (this.attributes != null)
+				if (this.attributeSections != null)
 				{
-					this.attributes.SetParent(this);
+					this.attributeSections.SetParent(this);
 				}
 			}
 			

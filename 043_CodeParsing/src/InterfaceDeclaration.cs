@@ -151,7 +151,7 @@ namespace CodeParsing
 			MemberModifiers	classModifiers = MemberModifiers.None;
 			if (CurrentDeclaration.ModifiersRegion == null)
 				CurrentDeclaration.ModifiersRegion = Unit.NextToken.Region;
-			this.TypeDeclarationModifiers    |= Unit.ParseModifier(ref	classModifiers, CurrentDeclaration.ModifiersRegion);
+			this.modifiers    |= Unit.ParseModifier(ref	classModifiers, CurrentDeclaration.ModifiersRegion);
 			((ITypeDeclaration)CurrentDeclaration).Modifiers |= classModifiers;
 			
 			Unit.Step(Token2.Keyword48);			
@@ -166,7 +166,7 @@ namespace CodeParsing
 				fullTypeName = Unit.NextToken.OriginalValue;
 			
 			this.FullyQualifiedName = Unit.PrepareTypeFullName(this, fullTypeName);
-			((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.Create(fullTypeName, region, this, IdentifierType.Declaration);
+			((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(fullTypeName, region, this, IdentifierType.Declaration);
 			
 			// This consumes the name token before the optional '<' type parameter list is checked.
 			Unit.Step();

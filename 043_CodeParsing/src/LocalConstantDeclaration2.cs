@@ -31,7 +31,7 @@ namespace CodeParsing
                 }
             }
             StatementBody = statement;
-            Identifier = IdentifierFactory.Create(strFullyQualifiedName, cu.NextToken.Region, this, IdentifierType.Constant);
+            Identifier = IdentifierFactory.CreateIdentifier(strFullyQualifiedName, cu.NextToken.Region, this, IdentifierType.Constant);
         }
 
         /// <summary>

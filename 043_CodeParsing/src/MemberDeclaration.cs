@@ -68,7 +68,7 @@ namespace CodeParsing
                 : (string)CompilationUnit2.NextToken.Value;
 
             FullyQualifiedName = name;
-            IdentifierValue = IdentifierFactory.Create(
+            IdentifierValue = IdentifierFactory.CreateIdentifier(
                 FullyQualifiedName,
                 nameRegion,
                 this,

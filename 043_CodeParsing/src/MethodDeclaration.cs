@@ -38,12 +38,12 @@ namespace CodeParsing
 				// An empty attribute collection is not stored and gets no parent.
 				if(attributes.Count > 0)
 				{
-					this.AttributesStore  = attributes;
-					if(this.AttributesStore != null)
-						this.AttributesStore.SetParent(this);
+					this.attributeSections  = attributes;
+					if(this.attributeSections != null)
+						this.attributeSections.SetParent(this);
 				}
 			}
-			this.ModifiersStore = modifiers;
+			this.modifiers = modifiers;
 			this.ModifiersRegionStore = modifierRegion;
 		}
 
@@ -60,12 +60,12 @@ namespace CodeParsing
 			{
 				if(attributes.Count > 0)
 				{
-					this.AttributesStore  = attributes;
-					if(this.AttributesStore != null)
-						this.AttributesStore.SetParent(this);
+					this.attributeSections  = attributes;
+					if(this.attributeSections != null)
+						this.attributeSections.SetParent(this);
 				}
 			}
-			this.ModifiersStore = modifiers;
+			this.modifiers = modifiers;
 			this.ModifiersRegionStore = modifierRegion;
 			this.ReturnTypeStore = implementInterface;
 			this.FullyQualifiedNameStore = name;
@@ -113,7 +113,7 @@ namespace CodeParsing
 			if(ModifiersRegionStore == null)
 				ModifiersRegionStore = CompilationUnitStore.NextToken.Region;
 			// OR keeps any modifiers passed to the constructor and adds the parsed ones.
-			this.ModifiersStore = this.ModifiersStore | CompilationUnitStore.ParseModifier(ModifiersRegionStore);
+			this.modifiers = this.modifiers | CompilationUnitStore.ParseModifier(ModifiersRegionStore);
 			this.ReturnTypeStore = new ReturnTypeParser();
 			((ReturnTypeParser)ReturnTypeStore).ParseTypeName(CompilationUnitStore);
 			ResolveMethodFullName(this);

@@ -13,16 +13,16 @@ namespace CodeParsing
             RegionStore = region;
             CompilationUnitStore = unit;
             parentType = owner;
-            ModifiersStore = modifiers;
+            this.modifiers = modifiers;
             ModifiersRegionStore = modifiersRegion;
             if ((object)(attributes) != null)
             {
                 if (SingletonHolder139.GetCount(attributes) > 0)
                 {
-                    AttributesStore = attributes;
-                    if ((object)(AttributesStore) != null)
+                    this.attributeSections = attributes;
+                    if ((object)(this.attributeSections) != null)
                     {
-                        AttributesStore.SetParent(this);
+                        this.attributeSections.SetParent(this);
                     }
                 }
             }

@@ -18,21 +18,21 @@ namespace CodeParsing
             ReturnTypeStore = returnType;
             // The modifier value is fixed for every enum member, whatever modifiers appear in the
             // source.
-            ModifiersStore = (MemberModifiers)(130);
+            this.modifiers = (MemberModifiers)(130);
             if ((object)(attributes) != null)
             {
                 if (SingletonHolder139.GetCount(attributes) > 0)
                 {
-                    AttributesStore = attributes;
-                    if ((object)(AttributesStore) != null)
+                    this.attributeSections = attributes;
+                    if ((object)(this.attributeSections) != null)
                     {
-                        AttributesStore.SetParent(this);
+                        this.attributeSections.SetParent(this);
                     }
                 }
             }
             // The identifier region comes from the current next token, so the object must be built
             // while the parser is still on the member's name.
-            DeclarationIdentifierStore = IdentifierFactory.Create(name, CompilationUnitStore.NextToken.Region.Clone(), this, (IdentifierType)1);
+            DeclarationIdentifierStore = IdentifierFactory.CreateIdentifier(name, CompilationUnitStore.NextToken.Region.Clone(), this, (IdentifierType)1);
         }
     }
 }

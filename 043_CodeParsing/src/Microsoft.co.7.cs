@@ -59,16 +59,16 @@ namespace CodeParsing
                     {
                         // Attributes on the return type are appended to any already present, so
                         // earlier attributes are kept.
-                        if ((object)(AttributesStore) != null)
+                        if ((object)(this.attributeSections) != null)
                         {
-                            AttributesStore.AddRange(CompilationUnitStore.ParseAttributes(this));
+                            this.attributeSections.AddRange(CompilationUnitStore.ParseAttributes(this));
                         } else
                         {
-                            AttributesStore = CompilationUnitStore.ParseAttributes(this);
+                            this.attributeSections = CompilationUnitStore.ParseAttributes(this);
                         }
-                        if ((object)(AttributesStore) != null)
+                        if ((object)(this.attributeSections) != null)
                         {
-                            AttributesStore.SetParent(this);
+                            this.attributeSections.SetParent(this);
                         }
                     }
                     ReturnTypeStore = new TypeReference();

@@ -27,15 +27,15 @@ namespace CodeParsing
             {
                 if (SingletonHolder139.GetCount(attributes) > 0)
                 {
-                    AttributesStore = attributes;
-                    if ((object)(AttributesStore) != null)
+                    this.attributeSections = attributes;
+                    if ((object)(this.attributeSections) != null)
                     {
-                        AttributesStore.SetParent(this);
+                        this.attributeSections.SetParent(this);
                     }
                 }
             }
             // Modifiers are ORed in, so any flags already set by the base are kept.
-            ModifiersStore = (MemberModifiers)((int)ModifiersStore | (int)modifiers);
+            this.modifiers = (MemberModifiers)((int)this.modifiers | (int)modifiers);
             ModifiersRegionStore = modifiersRegion;
         }
 
@@ -53,7 +53,7 @@ namespace CodeParsing
                 CompilationUnitStore.Step(Token.SeparatorCode5);
                 // Each extra declarator after a separator shares the attributes, modifiers and
                 // modifier region of the first one.
-                next = new FieldParser(CompilationUnitStore, parentType, AttributesStore, ModifiersStore, ModifiersRegionStore);
+                next = new FieldParser(CompilationUnitStore, parentType, this.attributeSections, this.modifiers, ModifiersRegionStore);
                 next.ParseConstantName();
                 constants.Add(next);
             }
@@ -91,7 +91,7 @@ namespace CodeParsing
         {
             IRegion nameRegion = CompilationUnitStore.NextToken.Region;
             FullyQualifiedNameStore = (string)(CompilationUnitStore.NextToken.Value);
-            DeclarationIdentifierStore = IdentifierFactory.Create(FullyQualifiedNameStore, nameRegion, this, (IdentifierType)1);
+            DeclarationIdentifierStore = IdentifierFactory.CreateIdentifier(FullyQualifiedNameStore, nameRegion, this, (IdentifierType)1);
             CompilationUnitStore.Step(1);
             if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode5))
             {

@@ -31,9 +31,9 @@ namespace CodeParsing
             if (attributes != null)
                 if (attributes.Count > 0)
                 {
-                    this.attributes = attributes;
-                    if (this.attributes != null)
-                        this.attributes.SetParent(this);
+                    this.attributeSections = attributes;
+                    if (this.attributeSections != null)
+                        this.attributeSections.SetParent(this);
                 }
             this.modifiers = modifiers;
             ModifiersRegionStore = biggerRegion;

@@ -91,13 +91,12 @@ namespace CodeParsing
                 case (int)OperatorTokens.GreaterOrEqual:
                     return ">=";
 
-                // Codes 24 and 25 map to "+>" and "-<", which are not standard C# operators; keep
-                // this text in step with whatever produces these codes.
+                // The lexer gives codes 24 and 25 to "+=" and "-=".
                 case (int)OperatorTokens.PlusGreater:
-                    return "+>";
+                    return "+=";
 
                 case (int)OperatorTokens.MinusLess:
-                    return "-<";
+                    return "-=";
 
                 case (int)OperatorTokens.StarAssign:
                     return "*=";

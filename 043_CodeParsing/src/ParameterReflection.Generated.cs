@@ -450,7 +450,7 @@ namespace CodeParsing {
                 parameterName = ((IClassContent)ReturnTypeValue).FullyQualifiedName;
                 FullyQualifiedName = parameterName;
                 ReturnTypeValue = new ReturnTypeParser();
-                IdentifierValue = IdentifierFactory.Create(parameterName, CompilationUnit2.CurrentToken.Region, this, IdentifierType.Declaration);
+                IdentifierValue = IdentifierFactory.CreateIdentifier(parameterName, CompilationUnit2.CurrentToken.Region, this, IdentifierType.Declaration);
                 IdentifierValue.Definition = this;
                 CompilationUnit2.CurrentToken.UpdateEndOfRegion(RegionValue);
                 return;
@@ -482,7 +482,7 @@ namespace CodeParsing {
                 identifierName = CompilationUnit2.NextToken.OriginalValue;
             }
             FullyQualifiedName = identifierName;
-            IdentifierValue = IdentifierFactory.Create(identifierName, identifierRegion, this, IdentifierType.Declaration);
+            IdentifierValue = IdentifierFactory.CreateIdentifier(identifierName, identifierRegion, this, IdentifierType.Declaration);
             IdentifierValue.Definition = this;
             // The name token is consumed only after the identifier is built, because its region is
             // read from NextToken first.

@@ -66,7 +66,7 @@ namespace CodeParsing
 				TalreLio.CodeObjectModel.Reflection.IRegion region = CompilationUnitStore.NextToken.Region;
 				string name = InstanceAndDefaultHolder01.ToText((object)CompilationUnitStore.NextToken.Value);
 				TalreLio.CodeObjectModel.Reflection.IdentifierCollection identifierCollection = new TalreLio.CodeObjectModel.Reflection.IdentifierCollection();
-				identifierCollection.Add(IdentifierFactory.Create(name, region, this, IdentifierType.Definition));
+				identifierCollection.Add(IdentifierFactory.CreateIdentifier(name, region, this, IdentifierType.Definition));
 				field = new ParsedField(CompilationUnitStore, region.Clone(), parentType, attributeSections, modifiers, ModifiersRegionStore, ReturnTypeStore, name, identifierCollection);
 				TalreLio.CodeObjectModel.Reflection.IClassInterface classInterface = parentType as TalreLio.CodeObjectModel.Reflection.IClassInterface;
 				if (classInterface != null)

@@ -37,7 +37,7 @@ namespace CodeParsing
 			// When the embedded code ends after the then-branch (an ASP.NET page), the page tag is
 			// processed before looking for else, so an else in a later code block can still
 			// attach.
-			if (this.unit.NextToken.Equals(Token2.EmbeddedCodeEnd))
+			if (this.unit.NextToken.Equals(Token2.Operator38))
 			{
 				ParserBase parserBase = this.unit as ParserBase;
 				if (null != parserBase.GetActiveParser())
@@ -804,7 +804,7 @@ namespace CodeParsing
 			{
 				this.statementKind = StatementType.Embedded;
 			}
-			if (this.unit.NextToken.Equals(Token2.EmbeddedCodeEnd))
+			if (this.unit.NextToken.Equals(Token2.Operator38))
 			{
 				ParserBase parserBase = this.unit as ParserBase;
 				if (null != parserBase.GetActiveParser())
@@ -960,7 +960,7 @@ namespace CodeParsing
 		internal void ParseDeclaration()
 		{
 			IToken nextToken = this.unit.NextToken;
-			if (nextToken.Equals(Token2.EmbeddedCodeEnd))
+			if (nextToken.Equals(Token2.Operator38))
 			{
 				ParserBase parserBase = this.unit as ParserBase;
 				if (null != parserBase.GetActiveParser())

@@ -21,9 +21,9 @@ namespace CodeParsing
 			if(attributes != null)
 				if(attributes.Count > 0)
 				{
-					this.attributes = attributes;
-					if(this.attributes != null)
-						this.attributes.SetParent(this);
+					this.attributeSections = attributes;
+					if(this.attributeSections != null)
+						this.attributeSections.SetParent(this);
 				}
 			
 			// The passed modifiers are OR-ed into any flags already set, never replacing them;
@@ -46,9 +46,9 @@ namespace CodeParsing
 			if(attributes != null)
 				if(attributes.Count > 0)
 				{
-					this.attributes = attributes;
-					if(this.attributes != null)
-						this.attributes.SetParent(this);
+					this.attributeSections = attributes;
+					if(this.attributeSections != null)
+						this.attributeSections.SetParent(this);
 				}
 
 			this.modifiers = (this.modifiers | modifiers);
@@ -101,7 +101,7 @@ namespace CodeParsing
 			{
 				CompilationUnitStore.Step(Token2.Punctuation7);
 				IRegion region = CompilationUnitStore.CurrentToken.Region;
-				cmember = new FieldDeclaration(CompilationUnitStore, region, this.parentType, this.attributes, this.modifiers, this.ModifiersRegionStore, this.ReturnTypeStore);
+				cmember = new FieldDeclaration(CompilationUnitStore, region, this.parentType, this.attributeSections, this.modifiers, this.ModifiersRegionStore, this.ReturnTypeStore);
 				cmember.ParseName();
 				
 				IClassInterface parent = this.parentType as IClassInterface;
@@ -152,9 +152,9 @@ namespace CodeParsing
 			if(attributes != null)
 				if(attributes.Count > 0)
 				{
-					this.attributes = attributes;
-					if(this.attributes != null)
-						this.attributes.SetParent(this);
+					this.attributeSections = attributes;
+					if(this.attributeSections != null)
+						this.attributeSections.SetParent(this);
 				}
 		}
 
@@ -305,9 +305,9 @@ namespace CodeParsing
 			if(attributes != null)
 				if(attributes.Count > 0)
 				{
-					this.attributes = attributes;
-					if(this.attributes != null)
-						this.attributes.SetParent(this);
+					this.attributeSections = attributes;
+					if(this.attributeSections != null)
+						this.attributeSections.SetParent(this);
 				}
 		}
 

@@ -1320,11 +1320,11 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.MulEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.StarAssign, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.Mul, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Star, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '%':
@@ -1335,17 +1335,17 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.ModEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.PercentAssign, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '>':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
 								// "%>" is returned as its own operator so the end of an ASP code
 								// block can be detected in embedded pages.
-								return new Token2(TokenKind.Operator, COperator.AspBlockEnd, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Unassigned38, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.Mod, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Percent, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '^':
@@ -1356,15 +1356,15 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.BitXorEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.CaretAssign, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.BitXor, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Caret, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '~':
-					return new Token2(TokenKind.Operator, COperator.BitNot, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Operator, OperatorTokens.Tilde, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '=':
 					{
 						char ae = this.ReadDecodedChar();
@@ -1373,11 +1373,11 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.Eq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Equal, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.Assign, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Assign, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '<':
@@ -1396,24 +1396,24 @@ namespace CodeParsing
 										// width of the third char.
 										this.column += 2 + prevCharCount + this.startLine;
 										this.startLine = 0;
-										return new Token2(TokenKind.Operator, COperator.LeftShiftEq, line, state, offset, this.column, this.line, this.reader.Offset);
+										return new Token2(TokenKind.Operator, OperatorTokens.ShiftLeftAssign, line, state, offset, this.column, this.line, this.reader.Offset);
 									}
 									else
 									{
 										this.column += prevCharCount + 1;
 										this.UnreadChar();
 										this.startColumn = 0;
-										return new Token2(TokenKind.Operator, COperator.LeftShift, line, this.line, offset, this.column, this.line, this.reader.Offset);
+										return new Token2(TokenKind.Operator, OperatorTokens.ShiftLeft, line, this.line, offset, this.column, this.line, this.reader.Offset);
 									}
 								}
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.LessThanEq, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.LessOrEqual, line, this.line, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.LessThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.LessThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '>':
@@ -1429,7 +1429,7 @@ namespace CodeParsing
 									{
 										this.column += 2 + prevCharCount + this.startLine;
 										this.startLine = 0;
-										return new Token2(TokenKind.Operator, COperator.RightShiftEq, line, state, offset, this.column, this.line, this.reader.Offset);
+										return new Token2(TokenKind.Operator, OperatorTokens.ShiftRightAssign, line, state, offset, this.column, this.line, this.reader.Offset);
 									}
 									else
 									{
@@ -1440,17 +1440,17 @@ namespace CodeParsing
 										this.UnreadChar();
 										this.UnreadChar();
 										this.startColumn = 0;
-										return new Token2(TokenKind.Operator, COperator.GreaterThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
+										return new Token2(TokenKind.Operator, OperatorTokens.GreaterThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
 									}
 								}
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.GreaterThanEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.GreaterOrEqual, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.GreaterThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.GreaterThan, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case ':':
@@ -1461,7 +1461,7 @@ namespace CodeParsing
 							case ':':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.ScopeColon, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.DoubleColon, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
@@ -1480,11 +1480,11 @@ namespace CodeParsing
 							case '?':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.NullCoalescing, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.NullCoalesce, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.Cond, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Question, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '&':
@@ -1495,15 +1495,15 @@ namespace CodeParsing
 							case '&':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.BoolAnd, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.LogicalAnd, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.BitAndEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.AmpersandAssign, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.BitAnd, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Ampersand, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '|':
@@ -1514,15 +1514,15 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.BitOrEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.PipeAssign, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '|':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.BoolOr, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.LogicalOr, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.BitOr, line, this.line, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Pipe, line, this.line, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '+':
@@ -1533,15 +1533,15 @@ namespace CodeParsing
 							case '+':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.Increment, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Increment, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.AddEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.PlusGreater, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.Add, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Plus, line, state, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '-':
@@ -1552,19 +1552,19 @@ namespace CodeParsing
 							case '-':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.Decrement, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Decrement, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.SubEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.MinusLess, line, state, offset, this.column, this.line, this.reader.Offset);
 							case '>':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.Pointer, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Arrow, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.Sub, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Minus, line, state, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '/':
@@ -1575,11 +1575,11 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.DivEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.SlashAssign, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.Div, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Slash, line, state, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				case '!':
@@ -1590,11 +1590,11 @@ namespace CodeParsing
 							case '=':
 								this.column += 1 + this.startLine;
 								this.startLine = 0;
-								return new Token2(TokenKind.Operator, COperator.NotEq, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.NotEqual, line, state, offset, this.column, this.line, this.reader.Offset);
 							default:
 								this.UnreadChar();
 								this.startColumn = 0;
-								return new Token2(TokenKind.Operator, COperator.BoolNot, line, state, offset, this.column, this.line, this.reader.Offset);
+								return new Token2(TokenKind.Operator, OperatorTokens.Bang, line, state, offset, this.column, this.line, this.reader.Offset);
 						}
 					}
 				default:
@@ -1619,23 +1619,23 @@ namespace CodeParsing
 			switch (ch)
 			{
 				case ';':
-					return new Token2(TokenKind.Punctuation, CPunctuations.SemiColon, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, PunctuatorTokens.Semicolon, line, state, offset, this.column, this.line, this.reader.Offset);
 				case ':':
-					return new Token2(TokenKind.Punctuation, CPunctuations.Colon, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, PunctuatorTokens.Colon, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '{':
-					return new Token2(TokenKind.Punctuation, CPunctuations.OBra, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, PunctuatorTokens.LeftBrace, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '}':
-					return new Token2(TokenKind.Punctuation, CPunctuations.CBra, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, PunctuatorTokens.RightBrace, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '(':
-					return new Token2(TokenKind.Punctuation, CPunctuations.OParan, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, PunctuatorTokens.LeftParen, line, state, offset, this.column, this.line, this.reader.Offset);
 				case ')':
-					return new Token2(TokenKind.Punctuation, CPunctuations.CParan, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, PunctuatorTokens.RightParen, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '[':
-					return new Token2(TokenKind.Punctuation, CPunctuations.OBracket, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, PunctuatorTokens.LeftBracket, line, state, offset, this.column, this.line, this.reader.Offset);
 				case ']':
-					return new Token2(TokenKind.Punctuation, CPunctuations.CBracket, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, PunctuatorTokens.RightBracket, line, state, offset, this.column, this.line, this.reader.Offset);
 				case ',':
-					return new Token2(TokenKind.Punctuation, CPunctuations.Comma, line, state, offset, this.column, this.line, this.reader.Offset);
+					return new Token2(TokenKind.Punctuation, PunctuatorTokens.Comma, line, state, offset, this.column, this.line, this.reader.Offset);
 				case '.':
 					if (IsDecimalDigit(this.reader.Peek()))
 					{
@@ -1652,7 +1652,7 @@ namespace CodeParsing
 					}
 					else
 					{
-						return new Token2(TokenKind.Punctuation, CPunctuations.Dot, line, state, offset, this.column, this.line, this.reader.Offset);
+						return new Token2(TokenKind.Punctuation, PunctuatorTokens.Dot, line, state, offset, this.column, this.line, this.reader.Offset);
 					}
 				default:
 					// The same rollback as in ReadOperator, so Next can try the '@' branch with

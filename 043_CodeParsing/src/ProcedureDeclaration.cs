@@ -43,10 +43,10 @@ namespace CodeParsing
             {
                 if (SingletonHolder139.GetCount(attributeSections) > 0)
                 {
-                    AttributeSectionStore = attributeSections;
-                    if ((object)AttributeSectionStore != null)
+                    this.attributeSections = attributeSections;
+                    if ((object)this.attributeSections != null)
                     {
-                        AttributeSectionStore.SetParent(this);
+                        this.attributeSections.SetParent(this);
                     }
                     // Extension methods are only recognized inside modules. The module itself is
                     // flagged too, so lookups can tell that it contains extension methods.
@@ -58,7 +58,7 @@ namespace CodeParsing
                             // Both the full attribute name and the short form are matched, because
                             // source may write either.
                             string[] attributeNames = new string[] {"System.Runtime.CompilerServices.ExtensionAttribute", "Extension"};
-                            var extensionAttributes = AttributeSectionStore.FindAttributesByName(attributeNames, false);
+                            var extensionAttributes = this.attributeSections.FindAttributesByName(attributeNames, false);
                             if ((object)extensionAttributes != null)
                             {
                                 if (extensionAttributes.Count > 0)
@@ -71,7 +71,7 @@ namespace CodeParsing
                     }
                 }
             }
-            ModifiersStore = modifiers;
+            this.modifiers = modifiers;
             ModifiersRegionStore = modifiersRegion;
             // Sub is the default return type. A Function overwrites it in the header: with its As
             // clause, or with System.Object when the clause is absent.
@@ -91,7 +91,7 @@ namespace CodeParsing
                 // external Declare has a body to parse. Interface members are excluded above for
                 // the same reason, and both cases fall straight through to the statement
                 // terminator.
-                if (32 != ((int)ModifiersStore & 32) && !isDeclare)
+                if (32 != ((int)this.modifiers & 32) && !isDeclare)
                 {
                     CompilationUnitStore.Step(12);
                     blockParser = new BlockParser3(this, CompilationUnitStore);
@@ -138,7 +138,7 @@ namespace CodeParsing
             // check.
             if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode31))
             {
-                ModifiersStore = ModifiersStore | DeclareModifier;
+                this.modifiers = this.modifiers | DeclareModifier;
                 isDeclare = true;
                 CompilationUnitStore.Step(Token.KeywordCode31);
                 var charsetToken = CompilationUnitStore.NextToken;
@@ -214,17 +214,17 @@ namespace CodeParsing
                     // to this method.
                     if (CompilationUnitStore.NextToken.Equals(Token.OperatorCode18))
                     {
-                        if ((object)AttributeSectionStore != null)
+                        if ((object)this.attributeSections != null)
                         {
-                            AttributeSectionStore.AddRange(CompilationUnitStore.ParseAttributes(this));
+                            this.attributeSections.AddRange(CompilationUnitStore.ParseAttributes(this));
                         }
                         else
                         {
-                            AttributeSectionStore = CompilationUnitStore.ParseAttributes(this);
+                            this.attributeSections = CompilationUnitStore.ParseAttributes(this);
                         }
-                        if ((object)AttributeSectionStore != null)
+                        if ((object)this.attributeSections != null)
                         {
-                            AttributeSectionStore.SetParent(this);
+                            this.attributeSections.SetParent(this);
                         }
                     }
                     ReturnTypeStore = new TypeReference();
@@ -269,7 +269,7 @@ namespace CodeParsing
                 // Token 12 is optional here because the header may already have been stepped past,
                 // and the region is cloned so statements cannot move this member's own
                 // RegionStore.
-                if (32 != ((int)ModifiersStore & 32) && !isDeclare)
+                if (32 != ((int)this.modifiers & 32) && !isDeclare)
                 {
                     tokenType = CompilationUnitStore.NextToken.Type;
                     if (DefaultHolder07.Matches(ref tokenType, 12))
@@ -340,7 +340,7 @@ namespace CodeParsing
                     InstanceAndDefaultHolder01.AsString(CompilationUnitStore
                         .NextToken.Value));
             }
-            identifiers.Add(IdentifierFactory.Create(
+            identifiers.Add(IdentifierFactory.CreateIdentifier(
                 InstanceAndDefaultHolder01.AsString(nameBuilder),
                 CompilationUnitStore.NextToken.Region, this, PlainIdentifierType));
             CompilationUnitStore.IdentifierOrKeyword();
@@ -354,7 +354,7 @@ namespace CodeParsing
                 PathCursor.Append(nameBuilder, '.');
                 string namePart = InstanceAndDefaultHolder01.AsString(CompilationUnitStore.NextToken.Value);
                 SingletonHolder012.Append(nameBuilder, namePart);
-                identifiers.Add(IdentifierFactory.Create(namePart,
+                identifiers.Add(IdentifierFactory.CreateIdentifier(namePart,
                     CompilationUnitStore.NextToken.Region, this, PlainIdentifierType));
                 CompilationUnitStore.IdentifierOrKeyword();
             }

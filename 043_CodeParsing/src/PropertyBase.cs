@@ -119,7 +119,7 @@ namespace CodeParsing
 			writer.WriteStartElement("memberdata");
 			// The visibility value comes from the modifier enum's name, so renaming enum members
 			// changes the XML.
-			writer.WriteAttributeString("visibility", this.modifier.ToString());
+			writer.WriteAttributeString("visibility", this.modifiers.ToString());
 			if (IsStatic)
 				writer.WriteAttributeString("static", "true");
 			writer.WriteEndElement(); //memberdata
@@ -199,7 +199,7 @@ namespace CodeParsing
 
 			#region memberdata
 			writer.WriteStartElement("memberdata");
-			writer.WriteAttributeString("visibility", this.modifier.ToString());
+			writer.WriteAttributeString("visibility", this.modifiers.ToString());
 			if (IsStatic)
 				writer.WriteAttributeString("static", "true");
 			writer.WriteEndElement(); //memberdata

@@ -30,12 +30,12 @@ namespace CodeParsing
 			if (attributes!=null)
 				if (attributes.Count>0)
 				{
-					this.attributeSectionCollection = attributes;
-					if (attributeSectionCollection!=null)
-						attributeSectionCollection.SetParent(this);
+					this.attributeSections = attributes;
+					if (this.attributeSections!=null)
+						this.attributeSections.SetParent(this);
 				}
 
-			this.modifier                   = modifier;
+			this.modifiers                   = modifier;
 			this.ModifiersRegionStore       = modifierRegions;
 			this.ReturnTypeStore            = returnType;
 			this.FullyQualifiedNameStore    = fullname;

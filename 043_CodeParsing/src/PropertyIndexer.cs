@@ -31,11 +31,11 @@ namespace CodeParsing
       FullyQualifiedNameStore = ((IClassContent)parentType).FullyQualifiedName + ".this";
       this.modifiers = modifiers;
       ModifiersRegionStore = methodStart;
-      this.attributes = attributes;
+      this.attributeSections = attributes;
 
-      if (this.attributes != null)
+      if (this.attributeSections != null)
       {
-        this.attributes.SetParent(this);
+        this.attributeSections.SetParent(this);
       }
 
       ReturnTypeStore = returnType;
@@ -63,11 +63,11 @@ namespace CodeParsing
       FullyQualifiedNameStore = ((IClassContent)parentType).FullyQualifiedName + ".this";
       this.modifiers = modifiers;
       ModifiersRegionStore = methodStart;
-      this.attributes = attributes;
+      this.attributeSections = attributes;
 
-      if (this.attributes != null)
+      if (this.attributeSections != null)
       {
-        this.attributes.SetParent(this);
+        this.attributeSections.SetParent(this);
       }
 
       ReturnTypeStore = returnType;

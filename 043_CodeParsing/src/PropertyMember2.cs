@@ -27,20 +27,20 @@ namespace CodeParsing
 
             if (attributes != null)
             {
-                // An empty attribute collection is not stored, so AttributeSectionsStore stays
+                // An empty attribute collection is not stored, so the attribute field stays
                 // null and the parse code below creates it.
                 if (SingletonHolder139.GetCount(attributes) > 0)
                 {
-                    AttributeSectionsStore = attributes;
+                    this.attributeSections = attributes;
 
-                    if (AttributeSectionsStore != null)
+                    if (this.attributeSections != null)
                     {
-                        AttributeSectionsStore.SetParent(this);
+                        this.attributeSections.SetParent(this);
                     }
                 }
             }
 
-            ModifiersStore = modifiers;
+            this.modifiers = modifiers;
             ModifiersRegionStore = modifiersRegion;
 
             // A Default property is added to the parent's DefaultProperties only when the parent
@@ -109,18 +109,18 @@ namespace CodeParsing
                 {
                     // Attributes on the return type are merged with any header attributes rather
                     // than replacing them.
-                    if (AttributeSectionsStore != null)
+                    if (this.attributeSections != null)
                     {
-                        AttributeSectionsStore.AddRange(CompilationUnitStore.ParseAttributes(this));
+                        this.attributeSections.AddRange(CompilationUnitStore.ParseAttributes(this));
                     }
                     else
                     {
-                        AttributeSectionsStore = CompilationUnitStore.ParseAttributes(this);
+                        this.attributeSections = CompilationUnitStore.ParseAttributes(this);
                     }
 
-                    if (AttributeSectionsStore != null)
+                    if (this.attributeSections != null)
                     {
-                        AttributeSectionsStore.SetParent(this);
+                        this.attributeSections.SetParent(this);
                     }
                 }
 
@@ -180,7 +180,7 @@ namespace CodeParsing
 
             // Only a body-bearing property expects End Property, and it is consumed only when both
             // tokens follow.
-            if (!interfaceContentFlag && MemberModifiers.Abstract != (ModifiersStore & MemberModifiers.Abstract))
+            if (!interfaceContentFlag && MemberModifiers.Abstract != (this.modifiers & MemberModifiers.Abstract))
             {
                 if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41))
                 {
@@ -194,7 +194,7 @@ namespace CodeParsing
 
             // Properties without a body end where the declaration ends; the others end at the last
             // consumed token.
-            if (interfaceContentFlag || MemberModifiers.Abstract == (ModifiersStore & MemberModifiers.Abstract))
+            if (interfaceContentFlag || MemberModifiers.Abstract == (this.modifiers & MemberModifiers.Abstract))
             {
                 if (RegionStore != null && DeclarationRegionStore != null)
                 {

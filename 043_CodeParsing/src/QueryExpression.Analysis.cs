@@ -95,7 +95,7 @@ namespace CodeParsing
             int currentType = current.Type;
             if (DefaultHolder07.Matches(ref currentType, 1))
             {
-                vars = IdentifierFactory.Create(InstanceAndDefaultHolder01.ToText(current.Value), current.Region, this, kind);
+                vars = IdentifierFactory.CreateIdentifier(InstanceAndDefaultHolder01.ToText(current.Value), current.Region, this, kind);
             }
             else
             {
@@ -104,7 +104,7 @@ namespace CodeParsing
                 // identifier name.
                 if (DefaultHolder07.Matches(ref currentType2, 2))
                 {
-                    vars = IdentifierFactory.Create(LineTracker.Join(DefaultHolder06.Transform(InstanceAndDefaultHolder01.ToText(current.Value), MessageEnvelope.Create())), current.Region, this, kind);
+                    vars = IdentifierFactory.CreateIdentifier(LineTracker.Join(DefaultHolder06.Transform(InstanceAndDefaultHolder01.ToText(current.Value), MessageEnvelope.Create())), current.Region, this, kind);
                 }
             }
 

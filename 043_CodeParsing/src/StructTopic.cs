@@ -43,8 +43,8 @@ ITypeParameters{
    // Attribute sections are only kept and reparented when the collection has entries; a null or
    // empty collection leaves the existing sections untouched.
    if(SingletonHolder139.GetCount(attributes)>0){
-    AttributeSections=attributes;
-    AttributeSections.SetParent(this);
+    this.attributeSections=attributes;
+    this.attributeSections.SetParent(this);
    }
   }
  }

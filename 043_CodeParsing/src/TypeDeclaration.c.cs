@@ -37,8 +37,8 @@ namespace CodeParsing
 			{
 				if (attributes.Count > 0)
 				{
-					AttributeSections = attributes;
-					AttributeSections.SetParent(this);
+					this.attributeSections = attributes;
+					this.attributeSections.SetParent(this);
 				}
 			}
 		}
