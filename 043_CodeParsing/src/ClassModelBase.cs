@@ -1011,7 +1011,7 @@ namespace CodeParsing
 			// A null other sorts after this instance, giving -1.
 			if (other != null)
 			{
-				int index = base.CompareTo(other);
+				int index = base.CompareDecorations(other);
 				if (index != 0)
 				{
 					return index;

@@ -34,10 +34,10 @@ namespace CodeParsing
             {
                 if (SingletonHolder139.GetSize(attribute) > 0)
                 {
-                    m_attributes = attribute;
-                    if (m_attributes != null)
+                    this.attributeSections = attribute;
+                    if (this.attributeSections != null)
                     {
-                        m_attributes.SetParent(this);
+                        this.attributeSections.SetParent(this);
                     }
                 }
             }
@@ -91,7 +91,7 @@ namespace CodeParsing
                 CompilationUnitStore.Step(Token.SeparatorCode5);
                 FieldDeclaration2 statement =
                     new FieldDeclaration2(
-                        CompilationUnitStore, RegionStore.Clone(), parentType, m_attributes, m_modifier, ModifiersRegionStore);
+                        CompilationUnitStore, RegionStore.Clone(), parentType, this.attributeSections, m_modifier, ModifiersRegionStore);
                 ParseDefaultValue(statement);
                 declarationList.Add(statement);
             }

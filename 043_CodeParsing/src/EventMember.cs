@@ -115,7 +115,7 @@ namespace CodeParsing
 			// variable list.
 			if (CompilationUnitStore.NextToken.Equals(Token2.Punctuation0)) 
 			{
-				addRegion = CompilationUnitStore.NextToken.Region;
+				AddRegionSlot = CompilationUnitStore.NextToken.Region;
 
 				CompilationUnitStore.Step(Token2.Punctuation0);
 
@@ -175,7 +175,7 @@ namespace CodeParsing
 
 				if (CompilationUnitStore.NextToken.Equals(Token2.ContextualRemove)) 
 				{
-					removeRegion = startLocation.Clone();
+					RemoveRegionSlot = startLocation.Clone();
 					CompilationUnitStore.Step(Token2.ContextualRemove);
 
 					removeAttributes = subAttributes;
@@ -201,9 +201,9 @@ namespace CodeParsing
 					setMethod.ParseBlock(RegionStore);
 					removeAccessor = setMethod;
 										
-					removeRegion.EndLine   = setMethod.Region.EndLine;
-					removeRegion.EndColumn = setMethod.Region.EndColumn;
-					removeRegion.EndOffset = setMethod.Region.EndOffset;
+					RemoveRegionSlot.EndLine   = setMethod.Region.EndLine;
+					RemoveRegionSlot.EndColumn = setMethod.Region.EndColumn;
+					RemoveRegionSlot.EndOffset = setMethod.Region.EndOffset;
 				}
 
 				// The accessor blocks may appear in either order: this third probe catches an add
@@ -251,9 +251,9 @@ namespace CodeParsing
 				// The end of the accessor block's region is copied from the event's region, which
 				// is first extended to the closing brace.
 				CompilationUnitStore.NextToken.UpdateEndOfRegion(RegionStore);
-				addRegion.EndLine   = RegionStore.EndLine;
-				addRegion.EndColumn = RegionStore.EndColumn;
-				addRegion.EndOffset = RegionStore.EndOffset;
+				AddRegionSlot.EndLine   = RegionStore.EndLine;
+				AddRegionSlot.EndColumn = RegionStore.EndColumn;
+				AddRegionSlot.EndOffset = RegionStore.EndOffset;
 
 				CompilationUnitStore.Step(Token2.Punctuation1);
 				return;
@@ -361,16 +361,16 @@ namespace CodeParsing
 
 				if (CompilationUnitStore.NextToken.Equals(Token2.ContextualRemove))
 				{
-					removeRegion = startLocation.Clone();
+					RemoveRegionSlot = startLocation.Clone();
 					CompilationUnitStore.Step(Token2.ContextualRemove);
 
 					BlockParser setMethod = new BlockParser(this, CompilationUnitStore);
 					setMethod.ParseBlock(RegionStore.Clone());
 					removeAccessor = setMethod;
 					
-					removeRegion.EndLine   = setMethod.Region.EndLine;
-					removeRegion.EndColumn = setMethod.Region.EndColumn;
-					removeRegion.EndOffset = setMethod.Region.EndOffset;
+					RemoveRegionSlot.EndLine   = setMethod.Region.EndLine;
+					RemoveRegionSlot.EndColumn = setMethod.Region.EndColumn;
+					RemoveRegionSlot.EndOffset = setMethod.Region.EndOffset;
 				}
 
 				startLocation = CompilationUnitStore.NextToken.Region;

@@ -287,7 +287,7 @@ namespace CodeParsing {
                 int returnValue;
                 // The member-level comparison from the base class is checked first, and only a tie
                 // there moves on to the qualified name and then the type.
-                if ((returnValue = base.CompareToMember(a)) != 0) {
+                if ((returnValue = base.CompareDecorations(a)) != 0) {
                     return returnValue;
                 }
                 bool csharp = false;

@@ -64,7 +64,7 @@ namespace CodeParsing
 			// A null argument sorts after this instance, so the result is -1 and never 0.
 			if(null != other)
 			{
-				int result = base.CompareTo(other);
+				int result = base.CompareDecorations(other);
 				if(0 != result)
 				{
 					return result;

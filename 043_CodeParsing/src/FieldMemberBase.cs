@@ -93,7 +93,7 @@ namespace CodeParsing
 		{
 			if (field != null)
 			{
-				int num = base.CompareMembers(field);
+				int num = base.CompareDecorations(field);
 				if (num != 0)
 				{
 					return num;

@@ -25,11 +25,11 @@ namespace CodeParsing
       get
       {
         StringBuilder sb = new StringBuilder();
-        if (ParentType != null)
+        if (parentType != null)
         {
           // The fully qualified name goes through ConvertApiRefSyntax before use, so the id uses
           // its output rather than the raw source name.
-          sb.Append("P:" + ConvertApiRefSyntax(((IClassContent)ParentType).FullyQualifiedName) + ".Item");
+          sb.Append("P:" + ConvertApiRefSyntax(((IClassContent)parentType).FullyQualifiedName) + ".Item");
         }
         else
         {
@@ -90,12 +90,12 @@ namespace CodeParsing
 
       writer.WriteStartElement("proceduredata");
       // Interface members are reported abstract and virtual even without those modifiers.
-      if (IsAbstract || ParentType is IInterface)
+      if (IsAbstract || parentType is IInterface)
       {
         writer.WriteAttributeString("abstract", "true");
       }
       writer.WriteAttributeString("virtual", (IsVirtual ||
-        ParentType is IInterface).ToString().ToLower());
+        parentType is IInterface).ToString().ToLower());
       writer.WriteEndElement();
 
       writer.WriteStartElement("propertydata");
@@ -134,7 +134,7 @@ namespace CodeParsing
         if (!((IClassContent)ReturnType).FullyQualifiedName.Equals("System.Void"))
         {
           writer.WriteStartElement("returns");
-          ReturnType.WriteReflectionInfo(writer, this, ParentType as ITypeParameters, true);
+          ReturnType.WriteReflectionInfo(writer, this, parentType as ITypeParameters, true);
           writer.WriteEndElement();
         }
       }
@@ -171,12 +171,12 @@ namespace CodeParsing
       writer.WriteEndElement();
 
       writer.WriteStartElement("proceduredata");
-      if (IsAbstract || ParentType is IInterface)
+      if (IsAbstract || parentType is IInterface)
       {
         writer.WriteAttributeString("abstract", "true");
       }
       writer.WriteAttributeString("virtual", (IsVirtual ||
-        ParentType is IInterface).ToString().ToLower());
+        parentType is IInterface).ToString().ToLower());
       writer.WriteEndElement();
 
       writer.WriteStartElement("propertydata");
@@ -214,7 +214,7 @@ namespace CodeParsing
         if (!((IClassContent)ReturnType).FullyQualifiedName.Equals("System.Void"))
         {
           writer.WriteStartElement("returns");
-          ReturnType.WriteReflectionInfo(writer, this, ParentType as ITypeParameters, true);
+          ReturnType.WriteReflectionInfo(writer, this, parentType as ITypeParameters, true);
           writer.WriteEndElement();
         }
       }

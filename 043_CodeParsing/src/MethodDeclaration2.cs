@@ -533,7 +533,7 @@ namespace CodeParsing {
 			if(method != null)
 			{
 				Int32 result;
-				if((result = base.CompareTo5(method)) != 0)
+				if((result = base.CompareDecorations(method)) != 0)
 				{
 					return result;
 				}

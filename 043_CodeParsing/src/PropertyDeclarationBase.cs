@@ -315,7 +315,7 @@ namespace CodeParsing
 				int number;
 				// The base member comparison runs first, so any difference it finds wins over
 				// name, type and accessors.
-				if ((number = base.CompareTo(a)) != 0)
+				if ((number = base.CompareDecorations(a)) != 0)
 					return number;
 
 				bool caseSensitive = false;

@@ -49,7 +49,7 @@ namespace CodeParsing
                 }
             }
 
-            memberModifiers = modifiers;
+            this.modifiers = modifiers;
             ModifiersRegionStore = modifiersRegion;
             
             this.parseAccessors = parseAccessors;

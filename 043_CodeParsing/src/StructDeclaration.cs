@@ -33,7 +33,7 @@ namespace CodeParsing
 
             // Modifiers are collected both into the local value and into the field shared with the
             // base class; only the local value reaches the declaration.
-            modifier |= Unit.ParseModifier(ref tmpModifier, CurrentDeclaration.ModifiersRegion);
+            this.modifiers |= Unit.ParseModifier(ref tmpModifier, CurrentDeclaration.ModifiersRegion);
 
             CurrentDeclaration.Modifiers |= tmpModifier;
 

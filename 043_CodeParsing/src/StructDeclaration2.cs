@@ -203,7 +203,7 @@ namespace CodeParsing
             // token.
             if (CurrentDeclaration.ModifiersRegion == null) CurrentDeclaration.ModifiersRegion = Unit.NextToken.Region;
 
-            typeModifiers |= Unit.ParseModifier(ref modifiers, CurrentDeclaration.ModifiersRegion);
+            this.modifiers |= Unit.ParseModifier(ref modifiers, CurrentDeclaration.ModifiersRegion);
 
             ((ITypeDeclaration) CurrentDeclaration).Modifiers |= modifiers;
 
