@@ -629,7 +629,7 @@ namespace Parsing
 				case 71: return MemberModifiers.Internal;
 				case 70: return MemberModifiers.Public;
 				case 59: return MemberModifiers.Abstract;
-				case 65: return MemberModifiers.Sealed;
+				case 65: return MemberModifiers.NotOverridable;
 				case 66: return MemberModifiers.Static;
 				case 64: return MemberModifiers.Virtual;
 				case 67: return MemberModifiers.Override;
@@ -770,7 +770,7 @@ namespace Parsing
 							if (!(string.Equals(currentNamespaceDeclaration.FullyQualifiedName, fullNSName)))
 								if (!(string.Equals(currentNamespaceDeclaration.FullyQualifiedName, (project != null) ? project.RootNamespace : parserService.GlobalNamespace)))
 									fullNSName = currentNamespaceDeclaration.FullyQualifiedName + "." + fullNSName;
-							identifiers.SetIdentifierType(IdentifierType.Namespace);
+							identifiers.SetIdentifierType(IdentifierType.NamespaceDeclaration);
 							INamespaceDeclaration ns = new NamespaceDeclaration(projectFile, region, currentNamespaceDeclaration, fullNSName, this, identifiers);
 							identifiers.SetIdentifierParent(ns);
 							if(identifiers.LastItem != null)

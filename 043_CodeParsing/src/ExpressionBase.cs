@@ -243,7 +243,7 @@ namespace CodeParsing
 				{
 					string expStr = FileUtilityService.GetProjectFileRegionContent( projectFile, SourceRegion );
 					if( ExpressionKind == ExpressionType.Literal ||
-					    ExpressionKind == ExpressionType.Binary ||
+					    ExpressionKind == ExpressionType.StringConcatenation ||
 					    ExpressionKind == ExpressionType.Parameter )
 					{
 						if( !string.IsNullOrEmpty( expStr )  )
@@ -611,7 +611,7 @@ namespace CodeParsing
                 // method-name region below.
                 query.InnerExpressions[0].Region = expressionRegion;
 
-                this.WrapExpression(query, ExpressionType.QueryStandardOperator);
+                this.WrapExpression(query, ExpressionType.Query);
                 // =======================================================
                 query.Region = region;
                 // =======================================================

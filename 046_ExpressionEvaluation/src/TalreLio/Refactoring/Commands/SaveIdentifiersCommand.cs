@@ -130,7 +130,7 @@ namespace TalreLio.Refactoring.Commands
 			catch (SaveCanceledException ex)
 			{
                 IMessageService messageService = (IMessageService)ServiceManager.Services.GetService(typeof(IMessageService));
-				messageService.ShowExclamation(ex.Message, Constants.ApplicationName);
+				messageService.ShowExclamation(ex.Message, TalreLio.Core.Constants.ApplicationName);
 				
 				outputView.AddRow(string.Format(CultureInfo.CurrentCulture, "  warning: {0}" + "\n", ex.Message));
 				// A cancelled save always triggers a rollback. Other exceptions roll back only
@@ -186,7 +186,7 @@ namespace TalreLio.Refactoring.Commands
 		/// registers nothing for undo. Errors are logged and swallowed, so the preview may be left
 		/// partly applied.
 		/// </summary>
-		public void RunForPreview(Document document, IProjectFile projectFile, RegionListDictionary regionList)
+		public void RunForPreview(ActiproSoftware.SyntaxEditor.Document document, IProjectFile projectFile, RegionListDictionary regionList)
 		{
 			try
 			{

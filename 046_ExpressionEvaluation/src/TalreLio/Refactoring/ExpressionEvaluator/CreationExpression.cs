@@ -173,7 +173,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					}
 					else
 					{
-						string typeName = expression.Identifiers.Join();
+						string typeName = expression.Identifiers.ToString();
 
 						IClassInterface parentClass = parentType as IClassInterface;
 						
