@@ -1,0 +1,81 @@
+// Stand-in for Infragistics.Win.Appearance (Infragistics NetAdvantage, not served by any registry): colours, image, alignment and font of an element.
+namespace Infragistics.Win
+{
+    using System.Drawing;
+    using System.Windows.Forms;
+
+    public class Appearance
+    {
+        public Appearance()
+        {
+            this.BackColor = Color.Empty;
+            this.ForeColor = Color.Empty;
+            this.BorderColor = Color.Empty;
+            this.FontData = new FontData();
+        }
+
+        public Color BackColor { get; set; }
+
+        public Color ForeColor { get; set; }
+
+        public Color ForeColorDisabled { get; set; }
+
+        public Color BorderColor { get; set; }
+
+        public object Image { get; set; }
+
+        public HAlign TextHAlign { get; set; }
+
+        public VAlign TextVAlign { get; set; }
+
+        public HAlign ImageHAlign { get; set; }
+
+        public VAlign ImageVAlign { get; set; }
+
+        public Alpha BackColorAlpha { get; set; }
+
+        public Alpha BorderAlpha { get; set; }
+
+        public Alpha ThemedElementAlpha { get; set; }
+
+        public GradientStyle BackGradientStyle { get; set; }
+
+        public FontData FontData { get; private set; }
+
+        public void ResetBackColor()
+        {
+            this.BackColor = Color.Empty;
+        }
+
+        /// <summary>Shows these settings on <paramref name="control"/> (called before it paints); settings left empty keep the control's own.</summary>
+        public void ApplyTo(Control control)
+        {
+            if (!this.BackColor.IsEmpty && !(control is TextBoxBase && (this.BackColorAlpha == Alpha.Transparent || this.BackColor.A < 255)))
+            {
+                control.BackColor = this.BackColorAlpha == Alpha.Transparent ? Color.Transparent : this.BackColor;
+            }
+
+            if (!this.ForeColor.IsEmpty)
+            {
+                control.ForeColor = this.ForeColor;
+            }
+
+            if (this.FontData.Bold != DefaultableBoolean.Default || this.FontData.Underline != DefaultableBoolean.Default || this.FontData.Strikeout != DefaultableBoolean.Default || this.FontData.Name != null || this.FontData.SizeInPoints > 0)
+            {
+                control.Font = this.FontData.ApplyTo(control.Font);
+            }
+
+            ButtonBase button = control as ButtonBase;
+            if (button != null && this.Image is Image)
+            {
+                button.Image = (Image)this.Image;
+            }
+
+            Label label = control as Label;
+            if (label != null && this.Image is Image)
+            {
+                label.Image = (Image)this.Image;
+            }
+        }
+    }
+}
