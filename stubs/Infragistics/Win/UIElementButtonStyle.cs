@@ -11,6 +11,7 @@ namespace Infragistics.Win
         Office,
         PopupBorderless,
         WindowsVista,
-        WindowsVistaButton
+        WindowsVistaButton,
+        Button3D
     }
 }

@@ -30,6 +30,12 @@ namespace Infragistics.Win.Misc
 
         public bool AcceptsFocus { get; set; } = true;
 
+        public bool Selectable
+        {
+            get { return this.GetStyle(ControlStyles.Selectable); }
+            set { this.SetStyle(ControlStyles.Selectable, value); }
+        }
+
         public DefaultableBoolean UseOsThemes { get; set; }
 
         public Size ImageSize { get; set; } = new Size(16, 16);
