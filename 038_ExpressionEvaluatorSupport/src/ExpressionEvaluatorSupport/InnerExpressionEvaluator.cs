@@ -57,7 +57,7 @@ namespace ExpressionEvaluatorSupport
 						IHandledExceptionService exceptionService = ((IHandledExceptionService)(ServiceManager.Services.GetService(typeof(IHandledExceptionService))));
 						// An unknown kind is logged rather than thrown, so evaluation continues
 						// with the remaining expressions.
-						exceptionService.LogHandler(new ExpressionException(expression, "error: invalid expression").Message);
+						exceptionService.LogExceptionHandler(new ExpressionException(expression, "error: invalid expression").Message);
 						break;
 				}
 			}

@@ -645,7 +645,7 @@ namespace TalreLio.Refactoring.Commands
                         // Walks up to the nearest enclosing IndexerInitializer. A matched
                         // identifier with no such ancestor records nothing.
                         IExpression me = expr.Parent as IExpression;
-                        while (me != null && me.ExpressionType != ExpressionType.IndexerInitializer)
+                        while (me != null && me.ExpressionType != ExpressionType.MemberInitializer)
                         {
                             me = me.Parent as IExpression;
                         }
