@@ -558,6 +558,27 @@ namespace TalreLio.Core
             public Folder()
             {
             }
+
+            /// <summary>
+            /// Shared folder for checking for update: the user's value, else the machine's.
+            /// </summary>
+            public static string SharedFolder
+            {
+                get
+                {
+                    string temp =
+                        TalreLio.Core.Utils.RegistryAccess.GetStringRegistryValue(
+                        Constants.Property.SharedFolder, string.Empty);
+                    if (temp == null || temp.Length == 0)
+                    {
+                        temp =
+                            TalreLio.Core.Utils.RegistryAccess.GetGlobalStringRegistryValue(
+                            Constants.Property.SharedFolder, string.Empty);
+                    }
+
+                    return temp;
+                }
+            }
         }
 
         /// <summary>

@@ -13,6 +13,21 @@ namespace TalreLio.Core
             return bool.TryParse(value, out result);
         }
 
+        public static bool IsNotEmpty(string value)
+        {
+            return !string.IsNullOrEmpty(value);
+        }
+
+        public static string ToLower(string value)
+        {
+            return value.ToLowerInvariant();
+        }
+
+        public static int LastIndexOf(string value, string part)
+        {
+            return value.LastIndexOf(part, StringComparison.Ordinal);
+        }
+
         /// <summary>
         /// Escapes the five XML special characters, for text written into an attribute.
         /// </summary>

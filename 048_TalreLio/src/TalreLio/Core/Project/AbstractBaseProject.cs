@@ -887,7 +887,7 @@ namespace TalreLio.Core.Project
 	            LoadWebSiteImportsVS2005namespaces(document, _imports);
 
 	            // read also from <path>/config/web.config
-	            string location = Path.Combine(Path.Combine(FileUtility.ApplicationRootPath, "Config"), "web.config");
+	            string location = Path.Combine(Path.Combine(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory(), "Config"), "web.config");
 	            if (location != null)
                 if (File.Exists(location))
                 {

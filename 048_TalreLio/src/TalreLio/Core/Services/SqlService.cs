@@ -722,7 +722,7 @@ namespace TalreLio.Core.Services
 
 			// The resource bytes are the empty database template; copying them over the file made
 			// by GetTempFileName gives a database that already has the tables the commands use.
-			MemoryStream file = new MemoryStream(App.PropertyFiles.Resources.EmptyDb);
+			MemoryStream file = new MemoryStream(ErrorReporting.ResourceStrings.EmptyDb);
 
 			// OpenOrCreate together with a template at least as long as the zero-length temp file
 			// means the whole file is replaced by the template bytes.
