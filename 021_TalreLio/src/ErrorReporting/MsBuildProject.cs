@@ -243,10 +243,10 @@ namespace ErrorReporting
                 
             }
 
-            _referencedAssemblies.Add(new ProjectReference(this.MscorlibAssemblyName, version));
+            _referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MscorlibAssemblyName, version));
             if (this.Language.Equals(ProjectLanguage.VisualBasic))
             {
-                _referencedAssemblies.Add(new ProjectReference(this.MsVBAssemblyName, version));
+                _referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MsVBAssemblyName, version));
             }
 
             loader.AddEvaluatedReferences(this, _referencedAssemblies, _referencedProjects, "Reference");
@@ -278,10 +278,10 @@ namespace ErrorReporting
 
             }
 
-            _referencedAssemblies.Add(new ProjectReference(this.MscorlibAssemblyName, version));
+            _referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MscorlibAssemblyName, version));
             if (this.Language.Equals(ProjectLanguage.VisualBasic))
             {
-                _referencedAssemblies.Add(new ProjectReference(this.MsVBAssemblyName, version));
+                _referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MsVBAssemblyName, version));
             }
 
             loader.AddItemReferences(this, _referencedAssemblies, _referencedProjects, "Reference");
@@ -447,10 +447,10 @@ namespace ErrorReporting
                 }
             }
 
-            _referencedAssemblies.Add(new ProjectReference(this.MscorlibAssemblyName, version));
+            _referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MscorlibAssemblyName, version));
             if (this.Language.Equals(ProjectLanguage.VisualBasic))
             {
-                _referencedAssemblies.Add(new ProjectReference(this.MsVBAssemblyName, version));                
+                _referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MsVBAssemblyName, version));                
             }
             // The pattern "//" searches the whole document, so items in every ItemGroup are
             // included, whatever their condition.
@@ -683,10 +683,10 @@ namespace ErrorReporting
         private void LoadWebSiteReferencesVS2005(XmlDocument document)
         {
             this._referencedAssemblies = new ProjectReferencesArray();
-            this._referencedAssemblies.Add(new ProjectReference(this.MscorlibAssemblyName, (uint)(0x00020000)));
+            this._referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MscorlibAssemblyName, (uint)(0x00020000)));
             if (this.Language.Equals(ProjectLanguage.VisualBasic))
             {
-                this._referencedAssemblies.Add(new ProjectReference(this.MsVBAssemblyName, (uint)(0x00020000)));
+                this._referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MsVBAssemblyName, (uint)(0x00020000)));
             }
                 this._referencedAssemblies.Add(new ProjectReference("System", (uint)(0x00020000)));
                 this._referencedAssemblies.Add(new ProjectReference("System.Configuration", (uint)(0x00020000)));

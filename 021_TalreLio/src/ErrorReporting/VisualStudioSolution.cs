@@ -4,7 +4,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
-using TalreLio.CodeDom;
 using TalreLio.Core;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Project;

@@ -216,7 +216,7 @@ namespace TalreLio.Core.Services
                 // Undo needs at least one applied entry; for example with 3 entries and a cursor
                 // of 3, all are applied and undo is possible.
                 return (backupFileName != null && backupFileData != null &&
-                    backupFileData.Count() > 0 &&
+                    backupFileData.Count > 0 &&
                     backupFileData.Cursor > 0);
             }
         }
@@ -231,9 +231,9 @@ namespace TalreLio.Core.Services
                 // Redo needs an entry at the cursor; with 3 entries, a cursor of 0 to 2 allows
                 // redo and 3 does not.
                 return (backupFileName != null && backupFileData != null &&
-                    backupFileData.Count() > 0 &&
+                    backupFileData.Count > 0 &&
                     backupFileData.Cursor >= 0 &&
-                    backupFileData.Cursor <= backupFileData.Count() - 1);
+                    backupFileData.Cursor <= backupFileData.Count - 1);
             }
         }
 
@@ -379,7 +379,7 @@ namespace TalreLio.Core.Services
                 RestoreFiles(currentElement, false);
 
                 // resotre to previous version
-                if (element.Count() > 0)
+                if (element.Count > 0)
                 {
                     backupFileData[backupFileData.Cursor] = element;
                     // The operation of the replaced entry is carried over, so undo and redo labels
@@ -443,7 +443,7 @@ namespace TalreLio.Core.Services
                 RestoreFiles(currentElement, false);
 
                 // keep the current version for a redo operation
-                if (element.Count() > 0)
+                if (element.Count > 0)
                 {
                     backupFileData[backupFileData.Cursor] = element;
                     backupFileData[backupFileData.Cursor].Operation = historyOperation;   // restore operation (context)
@@ -481,7 +481,7 @@ namespace TalreLio.Core.Services
             HistoryEntry element = backupFileData[backupFileData.Cursor];
 
             operation = element.Operation;      // preserve the operation (context)
-            int elementCount = element.Count();
+            int elementCount = element.Count;
             HistoryEntry restoredElement = new HistoryEntry(elementCount);
 
             // the current versions of the available project files are backed up;
@@ -557,7 +557,7 @@ namespace TalreLio.Core.Services
             string activeDocumentFileName = activeDocument == null ? string.Empty : activeDocument.FullName;
 
             // restore all elements
-            for (int i = 0; i < element.Count(); i++)
+            for (int i = 0; i < element.Count; i++)
             {
                 try
                 {
@@ -775,7 +775,7 @@ namespace TalreLio.Core.Services
                     }
 
                     // No entry is recorded when every file was null.
-                    if (projectFilesData.Count() > 0)
+                    if (projectFilesData.Count > 0)
                     {
                         PerformBackup(projectFilesData, operation);
                         SaveBackupFile();
@@ -828,7 +828,7 @@ namespace TalreLio.Core.Services
                     }
                 }
 
-                if (projectFilesData.Count() > 0)
+                if (projectFilesData.Count > 0)
                 {
                     PerformBackup(projectFilesData, operation);
                     SaveBackupFile();
@@ -860,7 +860,7 @@ namespace TalreLio.Core.Services
                         SaveProjectFileXml(projectFilesData, projectFileRegions[i].ProjectFile);
                     }
 
-                    if (projectFilesData.Count() > 0)
+                    if (projectFilesData.Count > 0)
                     {
                         PerformBackup(projectFilesData, operation);
                         SaveBackupFile();
@@ -1089,7 +1089,7 @@ namespace TalreLio.Core.Services
                     // trailing bytes after the new data, which LoadBackupFile never reads because
                     // it stops after the counts it read first.
                     writer = new BinaryWriter(new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None));
-                    int historyCount = backupFile.Count();
+                    int historyCount = backupFile.Count;
 
                     writer.Write(historyCount);
                     writer.Write(backupFile.Cursor);
@@ -1097,7 +1097,7 @@ namespace TalreLio.Core.Services
                     for (int i = 0; i < historyCount; i++)
                     {
                         HistoryEntry history = backupFile[i];
-                        int projectFilesCount = history.Count();
+                        int projectFilesCount = history.Count;
 
                         // Operations and targets are written as 16-bit values, so their enum
                         // values must fit in a short for the round trip through LoadBackupFile to
