@@ -11,6 +11,7 @@ namespace Infragistics.Win
         FixedSingle,
         Raised,
         RaisedSoft,
-        Rounded
+        Rounded,
+        Rounded4
     }
 }
