@@ -1,0 +1,23 @@
+// Stand-in for Infragistics.Win.UltraWinDataSource.UltraDataSource (Infragistics NetAdvantage, not served by any registry): an in-memory source of rows in bands
+// (a root band and its child bands) that grids show.
+namespace Infragistics.Win.UltraWinDataSource
+{
+    using System.ComponentModel;
+
+    public class UltraDataSource : Component
+    {
+        public UltraDataSource()
+        {
+            this.Band = new UltraDataBand("Band 0");
+            this.Rows = new UltraDataRowsCollection(this.Band, null);
+        }
+
+        public UltraDataBand Band { get; private set; }
+
+        public UltraDataRowsCollection Rows { get; private set; }
+
+        public bool AllowAdd { get; set; } = true;
+
+        public bool AllowDelete { get; set; } = true;
+    }
+}
