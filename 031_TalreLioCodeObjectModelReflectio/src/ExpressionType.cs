@@ -132,5 +132,10 @@ namespace TalreLio.CodeObjectModel.Reflection
         TypeName,
         TypeReference,
 
+        /// <summary>
+        /// The parameters of a lambda, as a query clause builds them.
+        /// </summary>
+        LambdaParameterList,
+
 	}
 }

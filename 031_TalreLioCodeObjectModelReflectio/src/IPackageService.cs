@@ -12,5 +12,10 @@ namespace TalreLio.CodeObjectModel.Reflection
     object GetService(Type serviceType);
 
     Microsoft.VisualStudio.OLE.Interop.IServiceProvider ServiceProvider { get; }
+
+    /// <summary>
+    /// The host package the add-in runs in.
+    /// </summary>
+    object Package { get; }
   }
 }

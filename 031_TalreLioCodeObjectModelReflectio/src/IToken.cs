@@ -21,6 +21,13 @@ namespace TalreLio.CodeObjectModel.Reflection
 
         bool IsLiteral();
 
+        LiteralType GetLiteralType();
+
+        /// <summary>
+        /// The literal the lexer read inside this token, or null.
+        /// </summary>
+        IToken LiteralToken { get; }
+
         /// <summary>
         /// Copies the end of this token's region to the given region.
         /// </summary>

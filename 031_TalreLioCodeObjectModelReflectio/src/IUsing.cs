@@ -26,15 +26,27 @@ namespace TalreLio.CodeObjectModel.Reflection
         ClassBaseCollection GetTypesFromImports();
 
         /// <summary>
-        /// A member of an imported module (Visual Basic) reachable by its plain name.
+        /// A namespace reachable through the aliases and imported namespaces.
         /// </summary>
         INamespace SearchNamespace(string partialNamespaceName, bool isCaseSensitive);
+
+        /// <summary>
+        /// A type reachable through the aliases and imported namespaces.
+        /// </summary>
+        IClassBase SearchType(string partialTypeName, bool isCaseSensitive);
+
+        IClassBase SearchDelegate(string partialTypeName, bool isCaseSensitive);
+
+        IClassBase SearchEnum(string partialTypeName, bool isCaseSensitive);
 
         /// <summary>
         /// A referenced-assembly type reachable through the imported namespaces.
         /// </summary>
         IClassBase SearchSystemType(string partialTypeName, bool isCaseSensitive);
 
+        /// <summary>
+        /// A member of an imported module (Visual Basic) reachable by its plain name.
+        /// </summary>
         IMember SearchModuleMember(string memberName, bool isCaseSensitive);
 
         /// <summary>

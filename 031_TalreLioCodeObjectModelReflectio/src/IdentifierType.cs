@@ -42,6 +42,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 		ClassName	= 0x40000000,
 		ReferencedName	= 0x80000000,
 		DeclarationExpression	= 0x100000000,
+		Constant	= 0x200000000,
+		Operator	= 0x400000000,
 
 	} 
 
