@@ -169,7 +169,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
                     }
                     finally
                     {
-                        item.ReleaseComObject();
+                        MemoryUtilProxy.ReleaseComObject(ref item);
                     }
                 }
             }

@@ -25,6 +25,8 @@ namespace TalreLio.Refactoring.Commands
         protected bool _isSearchMembersOverloads;
         protected MemberCollection _overloadMembers = new MemberCollection();
         protected bool _isCaseSensitive = true;
+        protected bool _searchInEnclosingType = true;
+        protected bool _usedInRefOutArguments;
 
         #endregion // Protected fields
 
@@ -53,6 +55,29 @@ namespace TalreLio.Refactoring.Commands
 
         #endregion // Constructors
 
+        /// <summary>
+        /// Whether the declaring type itself is searched too (its local references).
+        /// </summary>
+        public bool SearchInEnclosingType
+        {
+            get { return _searchInEnclosingType; }
+            set { _searchInEnclosingType = value; }
+        }
+
+        public bool SearchForEncapsulateField
+        {
+            get { return _searchForEncapsulateField; }
+            set { _searchForEncapsulateField = value; }
+        }
+
+        /// <summary>
+        /// Set by Run when a found reference is passed as a ref or out argument.
+        /// </summary>
+        public bool UsedInRefOutArguments
+        {
+            get { return _usedInRefOutArguments; }
+        }
+
         protected virtual IMember CurrentMember
         {
             get { return _member; }
@@ -77,7 +102,10 @@ namespace TalreLio.Refactoring.Commands
             {
                 ch.GetClassesFromSolution(project.Solution, project, _currentType, allClasses, false);
             }
-            allClasses.Add(_currentType);
+            if (_searchInEnclosingType)
+            {
+                allClasses.Add(_currentType);
+            }
 
             for (int i = 0; i < allClasses.Count && !_stop; i++)
             {
@@ -169,6 +197,11 @@ namespace TalreLio.Refactoring.Commands
             if (expression != null && _referencedExpressions != null)
             {
                 _referencedExpressions.Add(expression);
+            }
+
+            if (expression != null && (expression.ArgumentModifier == ParameterModifier.Ref || expression.ArgumentModifier == ParameterModifier.Out))
+            {
+                _usedInRefOutArguments = true;
             }
 
             if (_isSearchForPreview && !_memberRegionTable.ContainsKey(identifier.Region))
