@@ -41,7 +41,7 @@ namespace CodeParsing
                     }
                 }
             }
-            m_modifier = modifier;
+            this.modifiers = modifier;
             ModifiersRegionStore = memberModifierRegion;
         }
 
@@ -91,7 +91,7 @@ namespace CodeParsing
                 CompilationUnitStore.Step(Token.SeparatorCode5);
                 FieldDeclaration2 statement =
                     new FieldDeclaration2(
-                        CompilationUnitStore, RegionStore.Clone(), parentType, this.attributeSections, m_modifier, ModifiersRegionStore);
+                        CompilationUnitStore, RegionStore.Clone(), parentType, this.attributeSections, this.modifiers, ModifiersRegionStore);
                 ParseDefaultValue(statement);
                 declarationList.Add(statement);
             }
@@ -150,7 +150,7 @@ namespace CodeParsing
                 // declarators created later in the same list.
                 if (modifier != 0)
                 {
-                    m_modifier |= modifier;
+                    this.modifiers |= modifier;
                     ModifiersRegionStore = region;
                 }
             }

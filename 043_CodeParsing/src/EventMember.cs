@@ -133,7 +133,7 @@ namespace CodeParsing
 
 				if (CompilationUnitStore.NextToken.Equals(Token2.ContextualAdd)) 
 				{
-					addAccessorRegion = startLocation.Clone();
+					AddRegionSlot = startLocation.Clone();
 					CompilationUnitStore.Step(Token2.ContextualAdd);
 
 					addAttributes = subAttributes;
@@ -161,9 +161,9 @@ namespace CodeParsing
 					getMethod.ParseBlock(RegionStore);
 					addAccessor = getMethod;
 					
-					addAccessorRegion.EndLine   = getMethod.Region.EndLine;
-					addAccessorRegion.EndColumn = getMethod.Region.EndColumn;
-					addAccessorRegion.EndOffset = getMethod.Region.EndOffset;
+					AddRegionSlot.EndLine   = getMethod.Region.EndLine;
+					AddRegionSlot.EndColumn = getMethod.Region.EndColumn;
+					AddRegionSlot.EndOffset = getMethod.Region.EndOffset;
 				}
 
 				startLocation = CompilationUnitStore.NextToken.Region;
@@ -218,7 +218,7 @@ namespace CodeParsing
 
 				if (CompilationUnitStore.NextToken.Equals(Token2.ContextualAdd)) 
 				{
-					addAccessorRegion = startLocation.Clone();
+					AddRegionSlot = startLocation.Clone();
 					CompilationUnitStore.Step(Token2.ContextualAdd);
 
 					addAttributes = subAttributes;
@@ -243,9 +243,9 @@ namespace CodeParsing
 					removeMethod.ParseBlock(RegionStore);
 					addAccessor = removeMethod;
 
-					addAccessorRegion.EndLine   = removeMethod.Region.EndLine;
-					addAccessorRegion.EndColumn = removeMethod.Region.EndColumn;
-					addAccessorRegion.EndOffset = removeMethod.Region.EndOffset;
+					AddRegionSlot.EndLine   = removeMethod.Region.EndLine;
+					AddRegionSlot.EndColumn = removeMethod.Region.EndColumn;
+					AddRegionSlot.EndOffset = removeMethod.Region.EndOffset;
 				}
 
 				// The end of the accessor block's region is copied from the event's region, which
@@ -340,16 +340,16 @@ namespace CodeParsing
 				
 				if (CompilationUnitStore.NextToken.Equals(Token2.ContextualAdd))
 				{
-					addAccessorRegion = startLocation.Clone();
+					AddRegionSlot = startLocation.Clone();
 					CompilationUnitStore.Step(Token2.ContextualAdd);
 
 					BlockParser getMethod = new BlockParser(this, CompilationUnitStore);
 					getMethod.ParseBlock(RegionStore.Clone());
 					addAccessor = getMethod;
 					
-					addAccessorRegion.EndLine   = getMethod.Region.EndLine;
-					addAccessorRegion.EndColumn = getMethod.Region.EndColumn;
-					addAccessorRegion.EndOffset = getMethod.Region.EndOffset;
+					AddRegionSlot.EndLine   = getMethod.Region.EndLine;
+					AddRegionSlot.EndColumn = getMethod.Region.EndColumn;
+					AddRegionSlot.EndOffset = getMethod.Region.EndOffset;
 				}
 
 				startLocation = CompilationUnitStore.NextToken.Region;
@@ -381,16 +381,16 @@ namespace CodeParsing
 
 				if (CompilationUnitStore.NextToken.Equals(Token2.ContextualAdd))
 				{
-					addAccessorRegion = startLocation.Clone();
+					AddRegionSlot = startLocation.Clone();
 					CompilationUnitStore.Step(Token2.ContextualAdd);
 
 					BlockParser removeMethod = new BlockParser(this, CompilationUnitStore);
 					removeMethod.ParseBlock(RegionStore.Clone());
 					addAccessor = removeMethod;
 
-					addAccessorRegion.EndLine   = removeMethod.Region.EndLine;
-					addAccessorRegion.EndColumn = removeMethod.Region.EndColumn;
-					addAccessorRegion.EndOffset = removeMethod.Region.EndOffset;
+					AddRegionSlot.EndLine   = removeMethod.Region.EndLine;
+					AddRegionSlot.EndColumn = removeMethod.Region.EndColumn;
+					AddRegionSlot.EndOffset = removeMethod.Region.EndOffset;
 				}
 			}
 		}

@@ -23,14 +23,14 @@ namespace CodeParsing
 		{
 			if (eventInfo != null)
 			{
-				this.fullName = eventInfo.DeclaringType.FullName
+				this.FullyQualifiedNameStore = eventInfo.DeclaringType.FullName
 					+ "." + eventInfo.Name;
 
 				// for internal classes
-				if (this.fullName.IndexOf((char)'+') >= 0)
+				if (this.FullyQualifiedNameStore.IndexOf((char)'+') >= 0)
 				{
-					this.fullName =
-						this.fullName.Replace("+", ".");
+					this.FullyQualifiedNameStore =
+						this.FullyQualifiedNameStore.Replace("+", ".");
 				}
 
 				this.declaringType = declaringType;
@@ -120,7 +120,7 @@ namespace CodeParsing
 		{
 			if (reader != null)
 			{
-				this.fullName = reader.ReadString();
+				this.FullyQualifiedNameStore = reader.ReadString();
 				this.memberModifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
 				this.declaringType = declaringType;
 
@@ -157,7 +157,7 @@ namespace CodeParsing
 		{
 			if (writer != null)
 			{
-				writer.Write(this.fullName);
+				writer.Write(this.FullyQualifiedNameStore);
 				writer.Write((uint)this.memberModifiers);
 
 				if (this.handlerType != null)

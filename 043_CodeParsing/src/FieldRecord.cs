@@ -23,14 +23,14 @@ namespace CodeParsing
 		{
 			if (fieldInfo != null)
 			{
-				this.fullName = fieldInfo.DeclaringType.FullName
+				this.FullyQualifiedNameStore = fieldInfo.DeclaringType.FullName
 					+ "." + fieldInfo.Name;
 
 				// for internal classes
-				if (this.fullName.IndexOf((char)'+') >= 0)
+				if (this.FullyQualifiedNameStore.IndexOf((char)'+') >= 0)
 				{
-					this.fullName =
-						this.fullName.Replace("+", ".");
+					this.FullyQualifiedNameStore =
+						this.FullyQualifiedNameStore.Replace("+", ".");
 				}
 
 				this.declaringType = declaringType;
@@ -101,7 +101,7 @@ namespace CodeParsing
 		{
 			if (reader != null)
 			{
-				this.fullName = reader.ReadString();
+				this.FullyQualifiedNameStore = reader.ReadString();
 				this.memberModifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
 				this.declaringType = declaringType;
 
@@ -137,7 +137,7 @@ namespace CodeParsing
 		{
 			if (writer != null)
 			{
-				writer.Write(this.fullName);
+				writer.Write(this.FullyQualifiedNameStore);
 				writer.Write((uint)this.memberModifiers);
 
 				if (this.fieldType != null)

@@ -24,14 +24,14 @@ namespace CodeParsing
 		{
 			if (propertyInfo != null)
 			{
-				this.fullName = propertyInfo.DeclaringType.FullName
+				this.FullyQualifiedNameStore = propertyInfo.DeclaringType.FullName
 					+ "." + propertyInfo.Name;
 
 				// for internal classes
-				if (this.fullName.IndexOf((char)'+') >= 0)
+				if (this.FullyQualifiedNameStore.IndexOf((char)'+') >= 0)
 				{
-					this.fullName =
-						this.fullName.Replace("+", ".");
+					this.FullyQualifiedNameStore =
+						this.FullyQualifiedNameStore.Replace("+", ".");
 				}
 
 				this.declaringType = declaringType;
@@ -161,7 +161,7 @@ namespace CodeParsing
 		{
 			if (reader != null)
 			{
-				this.fullName = reader.ReadString();
+				this.FullyQualifiedNameStore = reader.ReadString();
 				this.memberModifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
 				this.declaringType = declaringType;
 
@@ -206,7 +206,7 @@ namespace CodeParsing
 		{
 			if (writer != null)
 			{
-				writer.Write(this.fullName);
+				writer.Write(this.FullyQualifiedNameStore);
 				writer.Write((uint)this.memberModifiers);
 
 				if (this.propertyType != null)
