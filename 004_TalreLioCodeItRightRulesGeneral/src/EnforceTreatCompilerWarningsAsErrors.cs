@@ -22,13 +22,7 @@ namespace TalreLio.CodeItRight.Rules.General
 		private const string TITLE = @"Enable Treat Compiler Warnings As Errors option";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		private const RuleScopes SCOPES =
-			RuleScopes.ProjectItemCSharpCode |
-			RuleScopes.ProjectItemVisualBasicCode |
-			RuleScopes.ProjectItemCSharpDesigner |
-			RuleScopes.ProjectItemVisualBasicDesigner |
-			RuleScopes.ProjectItemCSharpForm |
-			RuleScopes.ProjectItemVisualBasicForm |
-			RuleScopes.ProjectItemXmlSchema;
+			RuleScopes.All;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
 
 		#region Properties

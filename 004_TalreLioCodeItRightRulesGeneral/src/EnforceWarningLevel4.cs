@@ -22,13 +22,7 @@ namespace TalreLio.CodeItRight.Rules.General
 		private const string TITLE = @"Enforce Warning Level 4";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		private const RuleScopes SCOPES =
-			RuleScopes.ProjectItemCSharpCode |
-			RuleScopes.ProjectItemVisualBasicCode |
-			RuleScopes.ProjectItemCSharpDesigner |
-			RuleScopes.ProjectItemVisualBasicDesigner |
-			RuleScopes.ProjectItemCSharpForm |
-			RuleScopes.ProjectItemVisualBasicForm |
-			RuleScopes.ProjectItemXmlSchema;
+			RuleScopes.All;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
 
 		#region Properties

@@ -31,14 +31,8 @@ namespace TalreLio.CodeItRight.Rules.General
 		private Hashtable _excludedHash = new Hashtable(StringComparer.CurrentCultureIgnoreCase);
 		private const SeverityLevel SEVERITY = SeverityLevel.Information;
 		private const RuleScopes SCOPES =
-			RuleScopes.ProjectItemCSharpCode |
-			RuleScopes.ProjectItemVisualBasicCode |
-			RuleScopes.ProjectItemCSharpDesigner |
-			RuleScopes.ProjectItemVisualBasicDesigner |
-			RuleScopes.ProjectItemCSharpForm |
-			RuleScopes.ProjectItemVisualBasicForm |
-			RuleScopes.ProjectItemXmlSchema;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.SourceFile;
+			RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
 		#region Properties
 

@@ -34,14 +34,8 @@ namespace TalreLio.CodeItRight.Rules.General
 		private const string TITLE = @"Source file should have a header";
 		private const SeverityLevel SEVERITY = SeverityLevel.Information;
 		private const RuleScopes SCOPES =
-			RuleScopes.ProjectItemCSharpCode |
-			RuleScopes.ProjectItemVisualBasicCode |
-			RuleScopes.ProjectItemCSharpDesigner |
-			RuleScopes.ProjectItemVisualBasicDesigner |
-			RuleScopes.ProjectItemCSharpForm |
-			RuleScopes.ProjectItemVisualBasicForm |
-			RuleScopes.ProjectItemXmlSchema;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.SourceFile;
+			RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
 		private int _minHeaderLinesCount = MinHeaderLines;
 		private string _template;

@@ -8,13 +8,9 @@ using TalreLio.CodeObjectModel ;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeItRight.Sdk.Core.Events;
-using TalreLio.CodeItRight.Sdk.Core.Reflection.Builders;
-using TalreLio.CodeItRight.Sdk.Core.Interfaces;
+using CategoryAttribute = TalreLio.CodeItRight.Sdk.Core.Rules.CategoryAttribute;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Utils;
-using TalreLio.CodeItRight.Sdk.Perspectives;
-using TalreLio.CodeItRight.Rules.General.Properties;
 
 namespace TalreLio.CodeItRight.Rules.General
 {
@@ -30,8 +26,8 @@ namespace TalreLio.CodeItRight.Rules.General
 	{
 		private const string TITLE = "Source file name should match public type name";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.File;
+		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
 		/// <summary>
 		/// Set by Check when a violation is found; the descriptions, options and corrections all
@@ -277,8 +273,8 @@ namespace TalreLio.CodeItRight.Rules.General
 	{
 		private const string TITLE = "Source file should contain only one public type";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.File;
+		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
 		private ITypeInfo _typeInfo;
         /// <summary>
@@ -516,7 +512,7 @@ namespace TalreLio.CodeItRight.Rules.General
 			{
 				fileExt = ".cs";
 			}
-			else if (_language == ProjectInfoLanguage.VisualBasic)
+			else if (_language == ProjectInfoLanguage.VBNet)
 			{
 				fileExt = ".vb";
 			}
@@ -538,8 +534,8 @@ namespace TalreLio.CodeItRight.Rules.General
 	public class EnforceOptionCompare : TalreLioGeneralRuleBase 
 	{
 		private const string TITLE = "Enforce Option Compare";
-		private const SeverityLevel SEVERITY = SeverityLevel.Suggestion;
-		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
+		private const SeverityLevel SEVERITY = SeverityLevel.Information;
+		private const RuleScopes SCOPES = RuleScopes.All;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
 
 		#region Parameters
@@ -599,7 +595,7 @@ namespace TalreLio.CodeItRight.Rules.General
 
 			if (projectInfo != null)
 			{
-				if (projectInfo.Language.Equals(ProjectInfoLanguage.VisualBasic))
+				if (projectInfo.Language.Equals(ProjectInfoLanguage.VBNet))
 				{
 					object optionCompare = projectInfo.GetProperty("OptionCompare");
 
@@ -738,8 +734,8 @@ namespace TalreLio.CodeItRight.Rules.General
 	public class EnforceOptionExplicit : TalreLioGeneralRuleBase 
 	{
 		private const string TITLE = "Enforce Option Explicit";
-		private const SeverityLevel SEVERITY = SeverityLevel.Suggestion;
-		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
+		private const SeverityLevel SEVERITY = SeverityLevel.Information;
+		private const RuleScopes SCOPES = RuleScopes.All;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
 		#region Parameters
 		/// <summary>
@@ -795,7 +791,7 @@ namespace TalreLio.CodeItRight.Rules.General
 
 			if (projectInfo != null)
 			{
-				if (projectInfo.Language.Equals(ProjectInfoLanguage.VisualBasic))
+				if (projectInfo.Language.Equals(ProjectInfoLanguage.VBNet))
 				{
 					object optionExplicit = projectInfo.GetProperty("OptionExplicit");
 
@@ -933,8 +929,8 @@ namespace TalreLio.CodeItRight.Rules.General
 	public class EnforceOptionStrict : TalreLioGeneralRuleBase 
 	{
 		private const string TITLE = "Enforce Option Strict";
-		private const SeverityLevel SEVERITY = SeverityLevel.Suggestion;
-		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
+		private const SeverityLevel SEVERITY = SeverityLevel.Information;
+		private const RuleScopes SCOPES = RuleScopes.All;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
 		
 		#region Parameters
@@ -991,7 +987,7 @@ namespace TalreLio.CodeItRight.Rules.General
 
 			if (projectInfo != null)
 			{
-				if (projectInfo.Language.Equals(ProjectInfoLanguage.VisualBasic))
+				if (projectInfo.Language.Equals(ProjectInfoLanguage.VBNet))
 				{
 					object optionStrict = projectInfo.GetProperty("OptionStrict");
 

@@ -24,8 +24,7 @@ namespace TalreLio.CodeItRight.Rules.General
         #region Constants
         private const string TITLE = "Externally visible types and members should have XML comments";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.ClassElement |
-            RuleScopes.InterfaceElement;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = (RuleTargets)3663840L;
         #endregion Constants
 

@@ -21,22 +21,11 @@ namespace TalreLio.CodeItRight.Rules.Spelling
 		private const string TITLE = "Identifiers should be spelled correctly";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		private const RuleScopes SCOPES =
-			RuleScopes.NamedTypes |
-			RuleScopes.Member |
-			RuleScopes.Method |
-			RuleScopes.Property |
-			RuleScopes.Field |
-			RuleScopes.Event |
-			RuleScopes.Constructor |
-			RuleScopes.Parameter |
-			RuleScopes.LocalVariable |
-			RuleScopes.CatchVariable |
-			RuleScopes.GenericTypeArgument |
-			RuleScopes.Local;
+			RuleScopes.All;
 		private const RuleTargets AVAILABLE_TARGETS =
 			RuleTargets.Class |
 			RuleTargets.Delegate |
-			RuleTargets.Enum |
+			RuleTargets.Enumeration |
 			RuleTargets.Event |
 			RuleTargets.Field |
 			RuleTargets.Interface |
@@ -231,7 +220,7 @@ namespace TalreLio.CodeItRight.Rules.Spelling
 				{
 					SpellCheckerManager manager = SpellCheckerManager.Instance;
 
-					Spelling spaller = manager.GetSpellChecker(_dictionaryName);
+					NetSpell.SpellChecker.Spelling spaller = manager.GetSpellChecker(_dictionaryName);
 					if (spaller != null)
 					{
 						// Suggestions are produced once per instance; a non-empty array stops
@@ -271,7 +260,7 @@ namespace TalreLio.CodeItRight.Rules.Spelling
 			// Make sure the given word is not spelled correctly
 			// so we can generate suggestions
 			SpellCheckerManager manager = SpellCheckerManager.Instance;
-			Spelling spaller = manager.GetSpellChecker(_dictionaryName);
+			NetSpell.SpellChecker.Spelling spaller = manager.GetSpellChecker(_dictionaryName);
 
 			if (spaller != null)
 			{
@@ -285,7 +274,7 @@ namespace TalreLio.CodeItRight.Rules.Spelling
 		}
 
 		private void PopulateSuggestions(ICodeElementInfo codeElement,
-			Spelling spelling, string word)
+			NetSpell.SpellChecker.Spelling spelling, string word)
 		{
 			spelling.Suggest();
 

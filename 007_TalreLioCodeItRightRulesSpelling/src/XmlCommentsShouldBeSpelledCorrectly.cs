@@ -46,19 +46,7 @@ namespace TalreLio.CodeItRight.Rules.Spelling
 		private const string TITLE = "XML Comments should be spelled correctly";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		private const RuleScopes SCOPES = 
-			RuleScopes.Package |
-			RuleScopes.Module |
-			RuleScopes.Library |
-			RuleScopes.Class |
-			RuleScopes.Structure |
-			RuleScopes.Interface |
-			RuleScopes.Enum |
-			RuleScopes.Field |
-			RuleScopes.Enumitem |
-			RuleScopes.Method |
-			RuleScopes.LocalVariable |
-			RuleScopes.Parameter |
-			RuleScopes.Property;
+			RuleScopes.All;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.XmlComment;
 
 

@@ -17,7 +17,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
         private const string TITLE = "Do not hardcode locale specific strings";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
         private const RuleScopes SCOPES = RuleScopes.All;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ElementReference;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Statement;
 
         /// <summary>
         /// This table is static and filled once in the type initializer, so every instance shares

@@ -29,7 +29,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
         private const string TITLE = "Normalize strings to uppercase";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
         private const RuleScopes SCOPES = RuleScopes.All;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.MethodCallExpressions;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Expression;
 
         private IMemberInfo _parentMemberInfo;
         private string _methodName;

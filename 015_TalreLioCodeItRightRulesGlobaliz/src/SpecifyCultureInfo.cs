@@ -46,7 +46,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 
         private const string TITLE = "Specify ";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.ClassContent | RuleScopes.ClassContentBody | RuleScopes.ClassContentGetBody | RuleScopes.ClassContentSetBody | RuleScopes.NamespaceContent | RuleScopes.NamespaceContentBody | RuleScopes.NamespaceContentGetBody | RuleScopes.NamespaceContentSetBody;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Expression;
 
         private string _typeName;

@@ -32,7 +32,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 		private string _parameterName;
 		private const string TITLE = "Specify marshaling for P/Invoke string arguments";
 		private const SeverityLevel SEVERITY = SeverityLevel.CriticalWarning;
-		private const RuleScopes SCOPES = RuleScopes.Method;
+		private const RuleScopes SCOPES = RuleScopes.All;
 		
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 

@@ -36,7 +36,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 		
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		
-		private const RuleScopes SCOPES = RuleScopes.Question | RuleScopes.Method | RuleScopes.Class | RuleScopes.Namespace | RuleScopes.Property | RuleScopes.TypeDeclaration | RuleScopes.File | RuleScopes.Project | RuleScopes.Solution;
+		private const RuleScopes SCOPES = RuleScopes.All;
 		
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Expression;
 
@@ -539,15 +539,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
         
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
         
-        private const RuleScopes SCOPES = RuleScopes.Question |
-                                          RuleScopes.Method |
-                                          RuleScopes.Class |
-                                          RuleScopes.Namespace |
-                                          RuleScopes.Property |
-                                          RuleScopes.TypeDeclaration |
-                                          RuleScopes.File |
-                                          RuleScopes.Project |
-                                          RuleScopes.Solution;
+        private const RuleScopes SCOPES = RuleScopes.All;
         
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Expression;
         

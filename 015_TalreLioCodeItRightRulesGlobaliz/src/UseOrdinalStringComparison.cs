@@ -199,7 +199,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 		                                                   };
 		private const string TITLE = "Use ordinal StringComparison";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		private const RuleScopes SCOPES = RuleScopes.Expression;
+		private const RuleScopes SCOPES = RuleScopes.All;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Expression;
 
 		private string _cultureInfoName;

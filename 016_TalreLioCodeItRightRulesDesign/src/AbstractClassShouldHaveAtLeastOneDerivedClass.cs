@@ -4,19 +4,11 @@ using System.Globalization;
 using System.Reflection;
 
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
-using TalreLio.CodeItRight.Sdk.Extensibility.Rules;
-using TalreLio.CodeItRight.Core.Utils;
-using TalreLio.CodeItRight.Sdk.Core.Managers;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeItRight.Sdk.Core.TextBuffer;
 using TalreLio.CodeItRight.Sdk.Utils;
-using TalreLio.CodeItRight.CodeObjectModel.CodeModelUtils;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.CodeItRight.CodeObjectModel.ReflectionUtils;
-using TalreLio.CodeItRight.Sdk.Extensibility.CodeWriterMappings;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
-using TalreLio.CodeItRight.Sdk.Core.Formatting;
 
 namespace TalreLio.CodeItRight.Rules.Design
 {

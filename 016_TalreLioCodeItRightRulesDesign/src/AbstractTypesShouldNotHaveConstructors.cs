@@ -24,17 +24,17 @@ namespace TalreLio.CodeItRight.Rules.Design
 		/// <summary>
 		/// Represents the severity of the current rule.
 		/// </summary>
-		private const SeverityLevel SEVERITY = SeverityLevel.Recommendation;
+		private const SeverityLevel SEVERITY = SeverityLevel.Information;
 
 		/// <summary>
 		/// Represents the element comparison scope of the current rule.
 		/// </summary>
-		private const RuleScopes SCOPES = RuleScopes.AtClassLevel;
+		private const RuleScopes SCOPES = RuleScopes.All;
 
 		/// <summary>
 		/// Represents the available targets that the current rule can support.
 		/// </summary>
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Type;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
 
 		/// <summary>
 		/// Initializes a new instance of <see cref="AbstractTypesShouldNotHaveConstructors"/> class.
@@ -62,7 +62,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 		/// <returns>The targets that the rule can correct.</returns>
 		public override RuleTargets AvailableTargets
 		{
-			get { return RuleTargets.Type; }
+			get { return RuleTargets.AllTypes; }
 		}
 
 		/// <summary>

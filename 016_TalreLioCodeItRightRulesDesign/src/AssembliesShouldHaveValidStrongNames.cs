@@ -30,7 +30,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 		/// <summary>
 		/// Represents the element comparison scope of the current rule.
 		/// </summary>
-		private const RuleScopes SCOPES = RuleScopes.FileLevel;
+		private const RuleScopes SCOPES = RuleScopes.All;
 
 		/// <summary>
 		/// Represents the available targets that the current rule can support.

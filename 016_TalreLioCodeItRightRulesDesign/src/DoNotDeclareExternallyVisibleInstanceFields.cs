@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Core.Resources;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Utils;
@@ -29,7 +28,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 
         private const string TITLE = "Do not declare externally visible instance fields";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
-        private const RuleScopes SCOPES = RuleScopes.Project | RuleScopes.Namespace | RuleScopes.Type;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
 
         #endregion
@@ -232,7 +231,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                 {
                     if (fieldInfo.IsPublic || fieldInfo.IsProtected)
                     {
-                        if ((fieldInfo.Modifiers & MemberInfoModifiers.Constant) == MemberInfoModifiers.Constant)
+                        if ((fieldInfo.Modifiers & MemberInfoModifiers.Const) == MemberInfoModifiers.Const)
                         {
                             return false;
                         }

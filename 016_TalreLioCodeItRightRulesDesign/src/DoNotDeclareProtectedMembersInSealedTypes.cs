@@ -2,7 +2,6 @@ using System;
 
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Core.Resources;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Utils;
@@ -16,10 +15,10 @@ namespace TalreLio.CodeItRight.Rules.Design
     public class DoNotDeclareProtectedMembersInSealedTypes : TalreLioDesignRuleBase
     {
         private const string TITLE = "Do not declare protected members in sealed types";
-        private const SeverityLevel SEVERITY = SeverityLevel.MessageWarning;
-        private const RuleScopes SCOPES = RuleScopes.SelectedElement;
+        private const SeverityLevel SEVERITY = SeverityLevel.Warning;
+        private const RuleScopes SCOPES = RuleScopes.All;
 
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Type;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
 
         #region Properties
 
@@ -79,7 +78,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                         {
                             memberInfo = memberInfos[i];
 
-                            if (memberInfo != null && (memberInfo.Modifiers & MemberInfoModifiers.Constant) != MemberInfoModifiers.Constant)
+                            if (memberInfo != null && (memberInfo.Modifiers & MemberInfoModifiers.Const) != MemberInfoModifiers.Const)
                             {
                                 methodInfo = memberInfo as IMethodInfo;
 

@@ -27,7 +27,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 		private StringCollection _userCorrectOptions = new StringCollection();
 		private const string TITLE = "Do not hide base class methods";
 		private const SeverityLevel SEVERITY = SeverityLevel.Error;
-		private const RuleScopes SCOPES = (RuleScopes.Method | RuleScopes.Property | RuleScopes.Indexer | RuleScopes.Event);
+		private const RuleScopes SCOPES = (RuleScopes.All);
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 		// Set while ShowRenameDialog changes SelectedCorrectionIndex itself, so the index-changed
 		// handler does not open the dialog again.
@@ -500,7 +500,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 
 		private const string TITLE = "Do not override operator equals on reference types";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		private const RuleScopes SCOPES = RuleScopes.Class;
+		private const RuleScopes SCOPES = RuleScopes.All;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 		// Check only ever sets CommentOutEqualsOperator. The other values are still handled by the
 		// option, description and correction code.

@@ -22,7 +22,7 @@ namespace TalreLio.CodeItRight.Rules.Design
       #region Constants
       private const string TITLE = "Do not place assembly attributes outside of AssemblyInfo file";
       private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-      private const RuleScopes SCOPES = RuleScopes.DesignLogical;
+      private const RuleScopes SCOPES = RuleScopes.All;
       private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
       #endregion
       #region Properties

@@ -19,8 +19,8 @@ namespace TalreLio.CodeItRight.Rules.Design
 	{
         private const string TITLE = "Enum underlying type should be System.Int32 or one of the CLS-compliant integral types.";
 		private const SeverityLevel SEVERITY = RuleFactory.DEFAULT_RULE_SEVERITY;
-		private const RuleScopes SCOPES = RuleScopes.Default;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Enum;
+		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Enumeration;
 		private const string CorrectOptionPattern = "Change the enumeration member type to {0}";
 
 		private StringCollection _userCorrectOptions = new StringCollection(); 

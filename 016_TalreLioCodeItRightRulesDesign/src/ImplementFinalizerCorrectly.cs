@@ -20,7 +20,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 	{
 		private const string TITLE = "Implement Finalizer Correctly";
 		private const SeverityLevel SEVERITY = RuleFactory.DEFAULT_RULE_SEVERITY;
-		private const RuleScopes SCOPES = RuleScopes.Default;
+		private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class; 
 
         // Check sets this field and the option, description and correction members read it, so
@@ -101,7 +101,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                             return true;
                         }
                     }
-                    else if (language.Equals(ProjectInfoLanguage.VB))
+                    else if (language.Equals(ProjectInfoLanguage.VBNet))
                     {
                         // Get finalizer of base class
                         IMethodInfo baseFinalizer = UsageRuleUtilities.GetBaseClassFinalizeMethod(classInfo);
@@ -128,7 +128,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                         {
                             this._options = CorrectOptions.ModifyFinalizerCallDispose;
                         }
-                        else if (language.Equals(ProjectInfoLanguage.VB))
+                        else if (language.Equals(ProjectInfoLanguage.VBNet))
                         {
                             this._options = CorrectOptions.ModifyFinalizerCallDisposeAndBaseFinalize;
                         }
@@ -202,7 +202,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                 
                 if (
                     finalizer.ProjectFile != null && finalizer.ProjectFile.Project != null &&
-                    finalizer.ProjectFile.Project.Language.Equals(ProjectInfoLanguage.VB))
+                    finalizer.ProjectFile.Project.Language.Equals(ProjectInfoLanguage.VBNet))
                     codeToInsert += Environment.NewLine;
                 
                 if (codeToInsert != null && codeToInsert.Length > 0 && finalizer.Block != null)
@@ -332,7 +332,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                     // finalizer body.
                     return "\t\t" + manager.GetString("DisposedBoolMethodCallCSharpString");
                 }
-                if (finalizerMethodInfo.ProjectFile.Project.Language.Equals(ProjectInfoLanguage.VB))
+                if (finalizerMethodInfo.ProjectFile.Project.Language.Equals(ProjectInfoLanguage.VBNet))
                 {
                     return "\t\t" + manager.GetString("FinalizeBodyCallVBString");
                 }

@@ -23,11 +23,9 @@ namespace TalreLio.CodeItRight.Rules.Design
 
 		private const string TITLE = "Implement IDisposable Correctly";
 
-		private const SeverityLevel SEVERITY = SeverityLevel.High;
+		private const SeverityLevel SEVERITY = SeverityLevel.CriticalWarning;
 
-		private const RuleScopes SCOPES = RuleScopes.Package
-										| RuleScopes.ProjectFile
-										| RuleScopes.ClassType;
+		private const RuleScopes SCOPES = RuleScopes.All;
 
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 
@@ -407,7 +405,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 						// Visual Basic needs a trailing line break so the inserted statements end
 						// before "End Sub".
 						if (disposeMethodInfo.ProjectFile != null && disposeMethodInfo.ProjectFile.Project != null && 
-							disposeMethodInfo.ProjectFile.Project.Language.Equals(ProjectInfoLanguage.VisualBasic))
+							disposeMethodInfo.ProjectFile.Project.Language.Equals(ProjectInfoLanguage.VBNet))
                         {
 							code += Environment.NewLine;
                         }
@@ -480,7 +478,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 					modifiers ^= MemberInfoModifiers.Override;
 					MemberInfoModifiers newModifier = MemberInfoModifiers.New;
 
-					if (language.Equals(ProjectInfoLanguage.VisualBasic))
+					if (language.Equals(ProjectInfoLanguage.VBNet))
 					{
 						newModifier |= MemberInfoModifiers.Overloads;
 					}
@@ -544,7 +542,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 				{
 					return "\t\t" + resourceManager.GetString("DisposeMethodBodyCSharpString");
 				}
-				else if (language.Equals(ProjectInfoLanguage.VisualBasic))
+				else if (language.Equals(ProjectInfoLanguage.VBNet))
                 {
 					return "\t\t" + resourceManager.GetString("DisposeMethodBodyVBString");
 				}
@@ -555,7 +553,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 
 		private static MemberInfoModifiers GetAddedMemberModifiers(IMethodInfo disposeBoolMethodInfo, ref MemberInfoModifiers modifier)
 		{
-			var added = MemberInfoModifiers.UnDefined;
+			var added = MemberInfoModifiers.None;
 
 			// Protected is only added when the declaring type can be inherited; in a sealed type
 			// protected has no effect.

@@ -4,7 +4,6 @@ using System.Resources;
 using System.Text;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core;
-using TalreLio.CodeItRight.Sdk.Core.Editor;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
@@ -26,7 +25,7 @@ namespace TalreLio.CodeItRight.Rules.Design
         private const string DisposeFullName = "System.IDisposable.Dispose";
         private const string TITLE = "Interface methods should be callable by child types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.Method;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method | RuleTargets.Property;
 
         #endregion
@@ -69,7 +68,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                                                    String.Format(CultureInfo.InvariantCulture,
                                                                  "Change the type modifier to {0}",
                                                                  AmbienceProxy.ConvertModifiers(projectFileInfo,
-                                                                                                MemberInfoModifiers.IsSealed)),
+                                                                                                MemberInfoModifiers.Sealed)),
                                                    String.Format(CultureInfo.InvariantCulture,
                                                                  "Add a new '{0}' {1} which is visible to derived types",
                                                                  memberInfo.DisplayName, ELEMENT_TYPE)
@@ -82,7 +81,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                                                    String.Format(CultureInfo.InvariantCulture,
                                                                  "Change the type modifier to {0}",
                                                                  AmbienceProxy.ConvertModifiers(projectFileInfo,
-                                                                                                MemberInfoModifiers.IsSealed)),
+                                                                                                MemberInfoModifiers.Sealed)),
                                                    String.Format(CultureInfo.InvariantCulture,
                                                                  "Change the {0} modifier to Protected Overridable",
                                                                  ELEMENT_TYPE)
@@ -274,7 +273,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                     MemberInfoModifiers parentModifiers = parentTypeInfo.Modifiers;
                     // The sealed flag is merged into the existing modifiers rather than replacing
                     // them.
-                    RuleUtilities.SetAccessibilityModifiers(ref parentModifiers, MemberInfoModifiers.IsSealed);
+                    RuleUtilities.SetAccessibilityModifiers(ref parentModifiers, MemberInfoModifiers.Sealed);
                     parentTypeInfo.SetModifier(parentModifiers);
                     IMemberInfo[] parentMemberInfos = parentTypeInfo.GetMembers();
                     if (parentMemberInfos != null)
@@ -288,7 +287,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                             {
                                 if ((parentMemberInfo.IsVirtual))
                                 {
-                                    parentMemberInfo.SetModifier(parentMemberInfo.Modifiers ^ MemberInfoModifiers.IsVirtual);
+                                    parentMemberInfo.SetModifier(parentMemberInfo.Modifiers ^ MemberInfoModifiers.Virtual);
                                 }
                             }
                         }
@@ -351,7 +350,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                     {
                         // For languages other than C# the existing member itself is changed to
                         // protected and overridable instead of adding a new one.
-                        RuleUtilities.SetAccessibilityModifiers(ref modifiers, MemberInfoModifiers.IsVirtual | MemberInfoModifiers.IsProtected);
+                        RuleUtilities.SetAccessibilityModifiers(ref modifiers, MemberInfoModifiers.Virtual | MemberInfoModifiers.Protected);
                         memberInfo.SetModifier(modifiers);
                         return true;
                     }
@@ -412,14 +411,14 @@ namespace TalreLio.CodeItRight.Rules.Design
                                     return GetDesignRulesFixDescription(0, 
                                         memberInfo.Parent.FullyQualifiedName,
                                         memberInfo.DisplayName,
-                                        AmbienceProxy.ConvertModifiers(projectFileInfo, MemberInfoModifiers.IsSealed),
+                                        AmbienceProxy.ConvertModifiers(projectFileInfo, MemberInfoModifiers.Sealed),
                                         ELEMENT_TYPE);
                                 }
                                 else
                                 {
                                     return GetDesignRulesFixDescription(1,
                                         memberInfo.Parent.FullyQualifiedName,
-                                        AmbienceProxy.ConvertModifiers(projectFileInfo, MemberInfoModifiers.IsSealed),
+                                        AmbienceProxy.ConvertModifiers(projectFileInfo, MemberInfoModifiers.Sealed),
                                         ELEMENT_TYPE,
                                         memberInfo.DisplayName);
                                 }
@@ -621,7 +620,7 @@ namespace TalreLio.CodeItRight.Rules.Design
         private static string GetModifierString(IProjectFileInfo projectFileInfo, IMemberInfo memberInfo)
         {
             MemberInfoModifiers newModifiers = memberInfo.Modifiers;
-            RuleUtilities.SetAccessibilityModifiers(ref newModifiers, MemberInfoModifiers.IsVirtual | MemberInfoModifiers.IsProtected);
+            RuleUtilities.SetAccessibilityModifiers(ref newModifiers, MemberInfoModifiers.Virtual | MemberInfoModifiers.Protected);
             return AmbienceProxy.ConvertModifiers(projectFileInfo, newModifiers);
         }
 

@@ -21,7 +21,7 @@ namespace TalreLio.CodeItRight.Rules.Design
       #region Constants
       private const string TITLE = "Interface should have an implementation";
       private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-      private const RuleScopes SCOPES = RuleScopes.DesignLogical;
+      private const RuleScopes SCOPES = RuleScopes.All;
       private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Interface;
       #endregion
       #region Properties

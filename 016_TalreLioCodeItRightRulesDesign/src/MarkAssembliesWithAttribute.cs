@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Core.Validation;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
 using System.Globalization;
@@ -25,7 +24,7 @@ namespace TalreLio.CodeItRight.Rules.Design
         private const string MarkAssemblyOptionPattern = "Mark assembly with \"{0}{1}\" attribute";
         private const string TITLE = "Mark assembly with a specified attribute";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.SourceCode;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
         #endregion
 

@@ -1,6 +1,5 @@
 using System;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Core.Validation;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 
 namespace TalreLio.CodeItRight.Rules.Design
@@ -17,13 +16,12 @@ namespace TalreLio.CodeItRight.Rules.Design
         #region Constants
         private const string FlagsAttributeName = "System.FlagsAttribute";
         private const string TITLE = "Mark enums with flags attribute";
-        private const SeverityLevel SEVERITY = SeverityLevel.Hint;
+        private const SeverityLevel SEVERITY = SeverityLevel.Information;
         /// <summary>
         /// Applies to all source files in both Visual Basic .NET and C#.
         /// </summary>
-        private const RuleScopes SCOPES = RuleScopes.AllSourceCodeFiles | RuleScopes.Language_VBdotNET |
-                RuleScopes.Language_CSharp;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Enum;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Enumeration;
         #endregion
 
         #region Properties

@@ -37,12 +37,12 @@ namespace TalreLio.CodeItRight.Rules.Design
         /// <summary>
         /// Scopes.
         /// </summary>
-        private const RuleScopes SCOPES = RuleScopes.Type;
+        private const RuleScopes SCOPES = RuleScopes.All;
 
         /// <summary>
         /// Available targets.
         /// </summary>
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Type;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
 
         #endregion Constants
 

@@ -22,7 +22,7 @@ namespace TalreLio.CodeItRight.Rules.Design
       private const string AssemblyInfoFileName = "AssemblyInfo";
       private const string TITLE = "Project should have AssemblyInfo file";
       private const SeverityLevel SEVERITY = SeverityLevel.CriticalWarning;
-      private const RuleScopes SCOPES = RuleScopes.DesignLogical;
+      private const RuleScopes SCOPES = RuleScopes.All;
       private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
       #endregion
       #region Fields

@@ -35,13 +35,9 @@ namespace TalreLio.CodeItRight.Rules.Design
         private const String TITLE = "Type that contains only static members should be sealed (NotInheritable)";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 
-        private const RuleScopes SCOPES = RuleScopes.Types
-                                        | RuleScopes.Interfaces
-                                        | RuleScopes.Structures
-                                        | RuleScopes.Enums
-                                        | RuleScopes.Delegates;
+        private const RuleScopes SCOPES = RuleScopes.All;
 
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.CSharp;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 
         #endregion
 

@@ -22,13 +22,9 @@ namespace TalreLio.CodeItRight.Rules.Design
         private const String TITLE = "Type that contains only static members should not have public or protected constructors";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
 
-        private const RuleScopes SCOPES = RuleScopes.Types
-                                        | RuleScopes.Interfaces
-                                        | RuleScopes.Structures
-                                        | RuleScopes.Enums
-                                        | RuleScopes.Delegates;
+        private const RuleScopes SCOPES = RuleScopes.All;
 
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.CSharp;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 
         #endregion
 
@@ -232,9 +228,9 @@ namespace TalreLio.CodeItRight.Rules.Design
                             RuleUtilities.SetAccessibilityModifiers(ref modifiers, MemberInfoModifiers.Private);
                             // Final is cleared with XOR only after testing that it is set, because
                             // XOR on an unset bit would turn it on.
-                            if ((modifiers & MemberInfoModifiers.Final) == MemberInfoModifiers.Final)
+                            if ((modifiers & MemberInfoModifiers.Sealed) == MemberInfoModifiers.Sealed)
                             {
-                                modifiers ^= MemberInfoModifiers.Final;
+                                modifiers ^= MemberInfoModifiers.Sealed;
                             }
                             methodInfo.SetModifier(modifiers);
                             continue;

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Globalization;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
-using TalreLio.CodeItRight.Sdk.Core.Settings;
 using TalreLio.CodeItRight.Rules.Design.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
@@ -23,7 +22,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 		const String TITLE = "Types that own disposable fields should be disposable";
 
 		const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		const RuleScopes SCOPES = RuleScopes.Scope_SourceCode;
+		const RuleScopes SCOPES = RuleScopes.All;
 		const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 
 		#endregion
@@ -440,7 +439,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 												resourceManager.GetString("FieldDisposeCallCSharpPattern"),
 												fieldInfo.Name) + Environment.NewLine);
 
-									else if (language.Equals(ProjectInfoLanguage.VisualBasic))
+									else if (language.Equals(ProjectInfoLanguage.VBNet))
 										codebuilder.Append(String.Format(
 												CultureInfo.InvariantCulture,
 												resourceManager.GetString("FieldDisposeCallVBPattern"),

@@ -1,7 +1,6 @@
 using System;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeItRight.Sdk.Core.Settings;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Rules.Design.Utils;
 using TalreLio.CodeItRight.Sdk.Utils;
@@ -19,7 +18,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 		const String TITLE = "Types that own unmanaged resources should be disposable";
 
 		const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		const RuleScopes SCOPES = RuleScopes.Scope_SourceCode;
+		const RuleScopes SCOPES = RuleScopes.All;
 		const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 
 		#endregion
@@ -149,7 +148,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 			if(language.Equals(ProjectInfoLanguage.CSharp))
 				isDeclared = typeInfo.FindDestructor() != null;
 
-			else if(language.Equals(ProjectInfoLanguage.VisualBasic))
+			else if(language.Equals(ProjectInfoLanguage.VBNet))
 				isDeclared = typeInfo.FindFinalizeMethod() != null;
 
 
@@ -159,7 +158,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 				representativeCode = TypeShouldBeDisposableHelper.GetFinalizerCodeToInsert(typeInfo, language);
 
 				// Runs before the empty check, so Visual Basic code is never empty at that check.
-				if(language.Equals(ProjectInfoLanguage.VisualBasic))
+				if(language.Equals(ProjectInfoLanguage.VBNet))
 					representativeCode += Environment.NewLine;
 
 				if (representativeCode != null && representativeCode.Length > 0)

@@ -202,7 +202,7 @@ namespace TalreLio.CodeItRight.Rules.Async
 							returnTypeName += "<" + methodInfo.ReturnType.FullyQualifiedName + ">";
 						}
 						break;
-					case ProjectInfoLanguage.Vb:
+					case ProjectInfoLanguage.VBNet:
 						{
 							returnTypeName += "(Of " + methodInfo.ReturnType.FullyQualifiedName + ")";
 						}

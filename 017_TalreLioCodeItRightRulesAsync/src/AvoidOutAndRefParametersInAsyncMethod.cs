@@ -22,8 +22,8 @@ namespace TalreLio.CodeItRight.Rules.Async
         #region Fields
 
         private const string TITLE = "Avoid \"out\" and \"ref\" parameters in async method";
-        private const SeverityLevel SEVERITY = SeverityLevel.Hint;
-        private const RuleScopes SCOPES = RuleScopes.WholeSolution | RuleScopes.WholeProject | RuleScopes.Class | RuleScopes.Structure | RuleScopes.Method;
+        private const SeverityLevel SEVERITY = SeverityLevel.Information;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
         #endregion

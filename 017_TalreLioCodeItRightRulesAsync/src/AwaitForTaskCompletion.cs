@@ -26,8 +26,8 @@ namespace TalreLio.CodeItRight.Rules.Async
         private IMethodInfo _methodInfo;
 
         private const string TITLE = "Await for completion of an API which returns a Task";
-        private const SeverityLevel SEVERITY = SeverityLevel.Hint;
-        private const RuleScopes SCOPES = RuleScopes.WholeSolution | RuleScopes.WholeProject | RuleScopes.Class | RuleScopes.Structure | RuleScopes.Method;
+        private const SeverityLevel SEVERITY = SeverityLevel.Information;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
         #endregion

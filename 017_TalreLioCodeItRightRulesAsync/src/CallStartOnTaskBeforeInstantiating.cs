@@ -22,8 +22,8 @@ namespace TalreLio.CodeItRight.Rules.Async
         private static readonly string _methodName = "Start"; 
 
         private const string TITLE = "Call Start on the Task object before instantiating";
-        private const SeverityLevel SEVERITY = SeverityLevel.Hint;
-        private const RuleScopes SCOPES = RuleScopes.WholeSolution | RuleScopes.WholeProject | RuleScopes.Class | RuleScopes.Structure | RuleScopes.Method;
+        private const SeverityLevel SEVERITY = SeverityLevel.Information;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
         private string _problemVariableName;
 

@@ -25,7 +25,7 @@ namespace TalreLio.CodeItRight.Rules.Async
     {
         private const string TITLE = @"Do not call specified await method in async method";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
-        private const RuleScopes SCOPES = RuleScopes.AllClasses | RuleScopes.AllDelegates | RuleScopes.AllEnums | RuleScopes.AllInterfaces | RuleScopes.AllMethods | RuleScopes.AllStructs | RuleScopes.AssemblyApplicationFramework | RuleScopes.AssemblyClass | RuleScopes.AssemblyPrivate | RuleScopes.AssemblyPublic | RuleScopes.AssemblyWindowsForms | RuleScopes.AssemblyWindowsPresentationFramework | RuleScopes.ClassInternal | RuleScopes.ClassPrivate | RuleScopes.ClassProtected | RuleScopes.ClassProtectedInternal | RuleScopes.ClassPublic;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
         /// <summary>
         /// These fields are filled by Check through MethodBodyContainsCallToAvoid, and the

@@ -21,7 +21,7 @@ namespace TalreLio.CodeItRight.Rules.Async
     {
         private const string TITLE = @"Do not create async Sub method";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.AllClasses | RuleScopes.AllDelegates | RuleScopes.AllEnums | RuleScopes.AllInterfaces | RuleScopes.AllMethods | RuleScopes.AllStructs | RuleScopes.AssemblyApplicationFramework | RuleScopes.AssemblyClass | RuleScopes.AssemblyPrivate | RuleScopes.AssemblyPublic | RuleScopes.AssemblyWindowsForms | RuleScopes.AssemblyWindowsPresentationFramework | RuleScopes.ClassInternal | RuleScopes.ClassPrivate | RuleScopes.ClassProtected | RuleScopes.ClassProtectedInternal | RuleScopes.ClassPublic;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
         public override string[] AutoCorrectionOptions
@@ -38,9 +38,9 @@ namespace TalreLio.CodeItRight.Rules.Async
                         var methodLanguage = GetMethodLanguage();
                         switch (methodLanguage)
                         {
-                            case ProjectInfoLanguage.CS:
+                            case ProjectInfoLanguage.CSharp:
                                 return new[] { String.Format(CultureInfo.InvariantCulture, @"Specify Task or Task<T> return type") };
-                            case ProjectInfoLanguage.VB:
+                            case ProjectInfoLanguage.VBNet:
                                 return new[] { String.Format(CultureInfo.InvariantCulture, @"Specify Task or Task<T> return type manually" )};
                         }
                     }
@@ -58,7 +58,7 @@ namespace TalreLio.CodeItRight.Rules.Async
             get
             {
                 var methodLanguage = GetMethodLanguage();
-                if (methodLanguage == ProjectInfoLanguage.VB)
+                if (methodLanguage == ProjectInfoLanguage.VBNet)
                 {
                     return true;
                 }
@@ -73,7 +73,7 @@ namespace TalreLio.CodeItRight.Rules.Async
                 // Ties the result to the project language, so for C# any value written through the
                 // setter is never returned.
                 var methodLanguage = GetMethodLanguage();
-                if (methodLanguage == ProjectInfoLanguage.VB)
+                if (methodLanguage == ProjectInfoLanguage.VBNet)
                 {
                     return false;
                 }
@@ -103,7 +103,7 @@ namespace TalreLio.CodeItRight.Rules.Async
                 && UsageRuleUtilities.IsReturnTypeEqualsSpecifiedType(methodInfo.ReturnType, @"System.Void", methodInfo.CaseSensitive))
             {
                 var methodLanguage = GetMethodLanguage();
-                if (methodLanguage == ProjectInfoLanguage.VB)
+                if (methodLanguage == ProjectInfoLanguage.VBNet)
                 {
                     // VB violations are still reported but cannot be corrected.
                     _canCorrect = false;
@@ -176,9 +176,9 @@ namespace TalreLio.CodeItRight.Rules.Async
                         var methodLanguage = GetMethodLanguage();
                         switch (methodLanguage)
                         {
-                            case ProjectInfoLanguage.CS:
+                            case ProjectInfoLanguage.CSharp:
                                 return GetAsyncRulesFixDescription(0, methodInfo.DisplayName);
-                            case ProjectInfoLanguage.VB:
+                            case ProjectInfoLanguage.VBNet:
                                 return GetAsyncRulesFixDescription(1, methodInfo.DisplayName);
                         }
                     }
@@ -206,7 +206,7 @@ namespace TalreLio.CodeItRight.Rules.Async
         /// </summary>
         private ProjectInfoLanguage GetMethodLanguage()
         {
-            var result = ProjectInfoLanguage.CS;
+            var result = ProjectInfoLanguage.CSharp;
             var methodInfo = Element as IMethodInfo;
             if (methodInfo != null && methodInfo.ProjectFile != null && methodInfo.ProjectFile.Project != null)
             {

@@ -7,7 +7,6 @@ using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Core.CodeVisitor;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Sdk;
 
@@ -86,7 +85,7 @@ namespace TalreLio.CodeItRight.Rules.Async
 			{
 				var parameter = parameters[i];
 				// Any parameter carrying the out/ref modifier bit is enough.
-				if ((parameter.Modifier & ParameterInfoModifiers.OutRef) != 0)
+				if (parameter.IsOut || parameter.IsRef)
 				{
 					return true;
 				}

@@ -6,9 +6,6 @@ using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Core.VsShell;
-using TalreLio.CodeItRight.Sdk.Core.Configuration;
-using TalreLio.CodeItRight.Sdk.Core.Reflection.Activation;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 
@@ -26,8 +23,7 @@ namespace TalreLio.CodeItRight.Rules.Async
 	{	
 		private const string TITLE = "TAP method parameters should be the same";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		private const RuleScopes SCOPES = (RuleScopes.Commands | RuleScopes.IDE2012_2013_2015 | RuleScopes.IDE2010 |
-			  RuleScopes.Premium | RuleScopes.Professional | RuleScopes.Enterprise | RuleScopes.EnterprisePlus);
+		private const RuleScopes SCOPES = (RuleScopes.All);
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 		
 		public override string[] AutoCorrectionOptions
@@ -213,7 +209,7 @@ namespace TalreLio.CodeItRight.Rules.Async
 					
 					// The index bound lets a shorter async list pass: with 3 sync and 2 async
 					// parameters, only the first 2 positions are compared.
-					if (((firstParam.Modifier & (ParameterModifiers.Ref | ParameterModifiers.Out)) == 0) && j < rightParams.Length &&  !comparer.Equals(firstParam, rightParams[j]))
+					if ((!firstParam.IsRef && !firstParam.IsOut) && j < rightParams.Length &&  !comparer.Equals(firstParam, rightParams[j]))
 						return false;
 				}
 			}

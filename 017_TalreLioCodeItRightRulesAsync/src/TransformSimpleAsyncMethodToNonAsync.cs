@@ -4,9 +4,6 @@ using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Core.VsShell;
-using TalreLio.CodeItRight.Sdk.Core.Configuration;
-using TalreLio.CodeItRight.Sdk.Core.Reflection.Activation;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 
@@ -22,9 +19,8 @@ namespace TalreLio.CodeItRight.Rules.Async
     public class TransformSimpleAsyncMethodToNonAsync : TalreLioAsyncRuleBase
 	{
 		private const string TITLE = "Transform simple async method to non-async";
-		private const SeverityLevel SEVERITY = SeverityLevel.MinorWarning;
-		private const RuleScopes SCOPES = (RuleScopes.Commands | RuleScopes.IDE2012_2013_2015 | RuleScopes.IDE2010 |
-			  RuleScopes.Premium | RuleScopes.Professional | RuleScopes.Enterprise | RuleScopes.EnterprisePlus);
+		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
+		private const RuleScopes SCOPES = (RuleScopes.All);
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		public override string[] AutoCorrectionOptions

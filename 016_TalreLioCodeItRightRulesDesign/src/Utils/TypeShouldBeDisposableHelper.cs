@@ -76,7 +76,7 @@ namespace TalreLio.CodeItRight.Rules.Design.Utils
                                          AmbienceProxy.ConvertModifiers(projectFiles[0], modifiers))
                         + Environment.NewLine;
                 }
-                else if (language.Equals(ProjectInfoLanguage.VisualBasic))
+                else if (language.Equals(ProjectInfoLanguage.VBNet))
                 {
                     return string.Format(CultureInfo.InvariantCulture,
                                          rm.GetString("FieldDisposedDeclarationVBPattern"),
@@ -114,7 +114,7 @@ namespace TalreLio.CodeItRight.Rules.Design.Utils
                 // converted.
                 return methodCallDispose + Environment.NewLine + suppressFinalize;
             }
-            else if (language.Equals(ProjectInfoLanguage.VisualBasic))
+            else if (language.Equals(ProjectInfoLanguage.VBNet))
             {
                 methodCallDispose = rm.GetString("DisposedBoolMethodCallTrueVBString");
                 suppressFinalize = rm.GetString("SuppressFinalizeCallVBString");
@@ -187,7 +187,7 @@ namespace TalreLio.CodeItRight.Rules.Design.Utils
 
                     return bodyPattern;
                 }
-                else if (language.Equals(ProjectInfoLanguage.VisualBasic))
+                else if (language.Equals(ProjectInfoLanguage.VBNet))
                 {
                     // Visual Basic requires the Overloads modifier when another Dispose member
                     // exists on the type; C# has no equivalent, so only this branch checks for it.
@@ -240,7 +240,7 @@ namespace TalreLio.CodeItRight.Rules.Design.Utils
                                                      typeInfo.Name);
                 return finalizerBoday;
             }
-            else if (language.Equals(ProjectInfoLanguage.VisualBasic))
+            else if (language.Equals(ProjectInfoLanguage.VBNet))
             {
                 finalizerBoday = rm.GetString("FinalizerVBString");
                 return finalizerBoday;
