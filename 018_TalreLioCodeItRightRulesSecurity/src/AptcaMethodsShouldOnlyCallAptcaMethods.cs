@@ -26,21 +26,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 		#region Constants
 		
 		private const string TITLE = "Aptca methods should only call aptca methods";
-		private const SeverityLevel SEVERITY = SeverityLevel.High;
-		private const RuleScopes SCOPES = RuleScopes.EntireNamespace |
-		                                  RuleScopes.EntireProject |
-		                                  RuleScopes.EntireSolution |
-		                                  RuleScopes.Class |
-		                                  RuleScopes.Delegate |
-		                                  RuleScopes.Interface |
-		                                  RuleScopes.Module |
-		                                  RuleScopes.Structure |
-		                                  RuleScopes.Method |
-		                                  RuleScopes.Constructor |
-		                                  RuleScopes.Destructor |
-		                                  RuleScopes.Operator |
-		                                  RuleScopes.Property;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.TalreLioAptcaMethodsShouldOnlyCallAptcaMethods;
+		private const SeverityLevel SEVERITY = SeverityLevel.Error;
+		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 		
 		/// <summary>
 		/// This holds the resolved callee from the last Check and is read later by the

@@ -18,8 +18,8 @@ namespace TalreLio.CodeItRight.Rules.Security
     {
         private const string TITLE = "Aptca types should only extend aptca base types";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
-        private const RuleScopes SCOPES = RuleScopes.Assembly;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.TypeInfo;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
 
         /// <summary>
         /// Set by Check and read later by the description, option and correction members, so those

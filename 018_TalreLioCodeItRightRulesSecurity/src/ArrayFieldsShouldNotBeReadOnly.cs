@@ -28,11 +28,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 		#region Constants
 
 		private const string TITLE = "Array fields should not be read only";
-		private const SeverityLevel SEVERITY = SeverityLevel.Medium;
-		private const RuleScopes SCOPES = RuleScopes.EntireNamespace |
-		                                  RuleScopes.EntireProject |
-		                                  RuleScopes.EntireSolution;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.TalreLioPrivateArrayClone;
+		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
+		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
 
 		#endregion
 

@@ -9,6 +9,7 @@ namespace TalreLio.CodeItRight.Rules.Security
     using TalreLio.CodeItRight.Sdk.Core.Rules;
     using TalreLio.CodeItRight.Sdk.Core.Utils;
     using TalreLio.CodeItRight.Sdk.Utils;
+    using CategoryAttribute = TalreLio.CodeItRight.Sdk.Core.Rules.CategoryAttribute;
 
     /// <summary>
     /// A visible method or type declares a publicly visible read-only field whose type is mutable (the type does
@@ -30,9 +31,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 
         // Rule static info
         private const string TITLE = @"Do not declare read only mutable reference types";
-        private const SeverityLevel SEVERITY = SeverityLevel.Medium;
-        private const RuleScopes SCOPES = RuleScopes.ObjectModel | RuleScopes.AssemblyVersioning;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Fields;
+        private const SeverityLevel SEVERITY = SeverityLevel.Warning;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
 
         /// <summary>
         /// A null value means nothing is excluded. The list is parsed again on every Check.

@@ -22,9 +22,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 		#region Constants
 
 		private const String TITLE = "Do not indirectly expose methods with link demands";
-		private const SeverityLevel SEVERITY = SeverityLevel.Critical;
-		private const RuleScopes SCOPES = RuleScopes.Methods | RuleScopes.Delegates | RuleScopes.Lambdas | RuleScopes.Accessors;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Base | RuleTargets.Projects;
+		private const SeverityLevel SEVERITY = SeverityLevel.CriticalError;
+		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		#endregion
 

@@ -23,12 +23,12 @@ namespace TalreLio.CodeItRight.Rules.Security
 
         // Rule static info
         private const string TITLE = @"Seal methods that satisfy private interfaces";
-        private const SeverityLevel SEVERITY = SeverityLevel.Medium;
+        private const SeverityLevel SEVERITY = SeverityLevel.Warning;
         /// <summary>
         /// The rule is scoped only to internality and binary compatibility.
         /// </summary>
-        private const RuleScopes SCOPES = RuleScopes.InternalityBinaryCompatibility;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ClassType | RuleTargets.ValueType;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class | RuleTargets.Structure;
 
         private IMethodInfo _methodInfo;
         #endregion

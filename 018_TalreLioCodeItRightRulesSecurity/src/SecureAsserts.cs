@@ -22,10 +22,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 		#region Constants
 
 		private const String TITLE = "Secure asserts";
-		private const SeverityLevel SEVERITY = SeverityLevel.Critical;
-		private const RuleScopes SCOPES = RuleScopes.Ambiences | RuleScopes.Methods | RuleScopes.Delegates | RuleScopes.Constructors |
-			RuleScopes.Destructors | RuleScopes.Lambdas | RuleScopes.Accessors | RuleScopes.AnonymousMethods;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Base | RuleTargets.Projects;
+		private const SeverityLevel SEVERITY = SeverityLevel.CriticalError;
+		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		#endregion
 

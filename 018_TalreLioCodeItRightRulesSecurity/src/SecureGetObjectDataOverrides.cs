@@ -22,13 +22,13 @@ namespace TalreLio.CodeItRight.Rules.Security
 
         // Rule static info
         private const string TITLE = @"Secure GetObjectData overrides";
-        private const SeverityLevel SEVERITY = SeverityLevel.High;
+        private const SeverityLevel SEVERITY = SeverityLevel.Error;
         /// <summary>
         /// The scope mask is every scope except Security and Accessibility, built by clearing those
         /// two bits from All.
         /// </summary>
-        private const RuleScopes SCOPES = RuleScopes.All & ~(RuleScopes.Security | RuleScopes.Accessibility);
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ClassType | RuleTargets.ValueType;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class | RuleTargets.Structure;
 
         // Method info
         private IMethodInfo _methodInfo;

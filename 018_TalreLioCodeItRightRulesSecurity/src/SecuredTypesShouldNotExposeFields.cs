@@ -25,9 +25,9 @@ namespace TalreLio.CodeItRight.Rules.Security{
         private const string CorrectOptionPattern="Create {0} property \"{1}\", rename field to \"{2}\" and mark it as read-only";
         private const string CorrectOptionLastMessage= "Create property from the field...";
         private const string TITLE= "Secured types should not expose fields";
-        private const SeverityLevel SEVERITY= SeverityLevel.Informational;
-        private const RuleScopes SCOPES=RuleScopes.FxCopRule;
-        private const RuleTargets AVAILABLE_TARGETS=RuleTargets.UnitScope;
+        private const SeverityLevel SEVERITY= SeverityLevel.Information;
+        private const RuleScopes SCOPES=RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS=RuleTargets.Field;
         #endregion
 
         /// <summary>

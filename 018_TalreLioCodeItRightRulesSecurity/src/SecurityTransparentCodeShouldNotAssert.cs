@@ -20,12 +20,11 @@ namespace TalreLio.CodeItRight.Rules.Security
 		#region Constants
 
 		private const String TITLE = "Security transparent code should not assert";
-		private const SeverityLevel SEVERITY = SeverityLevel.Critical;
-		private const RuleScopes SCOPES = RuleScopes.Ambiences | RuleScopes.Methods | RuleScopes.Delegates | RuleScopes.Constructors |
-			RuleScopes.Destructors | RuleScopes.Lambdas | RuleScopes.Accessors | RuleScopes.AnonymousMethods;
+		private const SeverityLevel SEVERITY = SeverityLevel.CriticalError;
+		private const RuleScopes SCOPES = RuleScopes.All;
 		// Includes types as targets because Check and Correct_0 handle ITypeInfo as well as
 		// methods.
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.SourceFiles | RuleTargets.Types | RuleTargets.Base | RuleTargets.Projects | RuleTargets.Solutions;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method | RuleTargets.AllTypes;
 
 		#endregion
 

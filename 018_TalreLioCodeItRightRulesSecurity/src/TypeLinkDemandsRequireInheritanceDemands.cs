@@ -18,9 +18,9 @@ namespace TalreLio.CodeItRight.Rules.Security{
     public class TypeLinkDemandsRequireInheritanceDemands : TalreLioSecurityRuleBase{
         #region constants
         private const string TITLE="Type link demands require inheritance demands";
-        private const SeverityLevel SEVERITY=SeverityLevel.Informational;
-        private const RuleScopes SCOPES=RuleScopes.Solution | RuleScopes.FxCopRule;
-        private const RuleTargets AVAILABLE_TARGETS=RuleTargets.Type;
+        private const SeverityLevel SEVERITY=SeverityLevel.Information;
+        private const RuleScopes SCOPES=RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS=RuleTargets.AllTypes;
         #endregion
 
         /// <summary>

@@ -36,10 +36,9 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
         private const string TITLE = "Do not catch general exception types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 
-        private const RuleScopes SCOPES = RuleScopes.Methods | RuleScopes.Properties | 
-            RuleScopes.Constructors | RuleScopes.Indexers | RuleScopes.Events | RuleScopes.Destructors;
+        private const RuleScopes SCOPES = RuleScopes.All;
 
-        private const RuleTargets  AVAILABLE_TARGETS = RuleTargets.CSharp | RuleTargets.VisualBasic;
+        private const RuleTargets  AVAILABLE_TARGETS = RuleTargets.Statement;
 
         /// <summary>
         /// Static tables are shared by every instance and rebuilt from the current instance's

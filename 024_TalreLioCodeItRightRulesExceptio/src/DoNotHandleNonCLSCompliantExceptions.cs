@@ -47,15 +47,13 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
     /// This is the default scopes that the rule supports.
     /// </summary>
     private const RuleScopes SCOPES =
-        RuleScopes.UserGenerated |
-        RuleScopes.Designer |
-        RuleScopes.Test;
+        RuleScopes.All;
 
     /// <summary>
     /// This is the default targets that the rule supports.
     /// </summary>
     private const RuleTargets AVAILABLE_TARGETS =
-        RuleTargets.Catch;
+        RuleTargets.Statement;
     #endregion
 
     /// <summary>

@@ -17,6 +17,7 @@ using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
+using CategoryAttribute = TalreLio.CodeItRight.Sdk.Core.Rules.CategoryAttribute;
 
 namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 {
@@ -35,8 +36,8 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
         private const string CorrectOptionPattern = "Change type of the exception to the type \"{0}\"";
         private const string CorrectOptionLastMessage = "Change type of the exception to the specified type...";
-        private const RuleScopes SCOPES = RuleScopes.StatementRule;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.SourceFile;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Statement;
 
         private static readonly Hashtable _exceptionHash = new Hashtable();
         private static readonly Hashtable _exceptionHashInsensitive = new CaseInsensitiveDictionary();

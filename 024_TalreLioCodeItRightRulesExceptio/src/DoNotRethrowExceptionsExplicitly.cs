@@ -2,9 +2,7 @@ using System;
 using System.Globalization;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core;
-using TalreLio.CodeItRight.Sdk.Core.Diagnostics;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
-using TalreLio.CodeItRight.Sdk.Core.Localization;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
@@ -28,9 +26,9 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
         #region -Constants-
 
         private const string TITLE = "Do not re-throw exceptions explicitly";
-        private const SeverityLevel SEVERITY = SeverityLevel.Suggestion;
-        private const RuleScopes SCOPES = UsageScopes;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ThrowStatementToken;  
+        private const SeverityLevel SEVERITY = SeverityLevel.Information;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Statement;  
 
         #endregion -Constants-
 

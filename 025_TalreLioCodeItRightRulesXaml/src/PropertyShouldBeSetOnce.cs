@@ -21,9 +21,9 @@ namespace TalreLio.CodeItRight.Rules.Xaml
 		#region Constants and Variables
 		
 		private const string TITLE = "Property should be set once";
-		private const SeverityLevel SEVERITY = SeverityLevel.Minor;
+		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		private const RuleScopes SCOPES = (RuleScopes)1417215;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Xaml;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 		
 		// Check sets at most one of these two; the description getters and AutoCorrectionOptions
 		// read the attribute first and fall back to the tag, so they rely on Check having returned

@@ -9,6 +9,7 @@ using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
+using CategoryAttribute = TalreLio.CodeItRight.Sdk.Core.Rules.CategoryAttribute;
 
 namespace TalreLio.CodeItRight.Rules.Xaml
 {
@@ -30,8 +31,8 @@ namespace TalreLio.CodeItRight.Rules.Xaml
 
         private const string TITLE = "Xaml member should not be empty";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.File;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.File;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
         #endregion // Constants
 

@@ -19,9 +19,9 @@ namespace TalreLio.CodeItRight.Rules.Xaml
 		#region Constants and Variables
 		
 		private const string TITLE = "Xaml should be well-formed";
-		private const SeverityLevel SEVERITY = SeverityLevel.Minor;
+		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		private const RuleScopes SCOPES = (RuleScopes)1417215;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Xaml;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 		private string _errorMessage;
 		
 		#endregion

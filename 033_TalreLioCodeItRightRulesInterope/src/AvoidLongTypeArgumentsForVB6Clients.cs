@@ -5,7 +5,6 @@ using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Reader;
 using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeObjectModel.Reflection;
@@ -30,8 +29,8 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
         
         private const string TITLE = "Avoid Long type arguments for VB6 clients";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.Methods;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Csharp| RuleTargets.Vb;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
         private const string COM_VISIBLE_ATTRIBUTE = "System.Runtime.InteropServices.ComVisibleAttribute";
 
         #endregion

@@ -4,7 +4,6 @@ using System.Globalization;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Reader;
 using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeObjectModel.Reflection;
@@ -24,8 +23,8 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
 
         private const string TITLE = "Avoid non-public fields in ComVisible value types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.Structs;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Csharp | RuleTargets.Vb;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
         private const string COM_VISIBLE_ATTRIBUTE = "System.Runtime.InteropServices.ComVisibleAttribute";
 
         #endregion

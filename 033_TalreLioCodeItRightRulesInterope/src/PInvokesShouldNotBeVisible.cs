@@ -21,9 +21,9 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
     public class PInvokesShouldNotBeVisible : TalreLioInteroperabilityRuleBase
     {
         private const string TITLE = "PInvokes should not be visible";
-        private const SeverityLevel SEVERITY = SeverityLevel.Info;
-        private const RuleScopes SCOPES = RuleScopes.Method;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.CodeElement;
+        private const SeverityLevel SEVERITY = SeverityLevel.Information;
+        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
         /// <summary>
         /// Gets the possible corrections.

@@ -19,11 +19,11 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 
         private const string TITLE = "Avoid the DataBinder.Eval method";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.Solution | RuleScopes.Project | RuleScopes.ProjectFolder | RuleScopes.SourceFile | RuleScopes.SourceType;
+        private const RuleScopes SCOPES = RuleScopes.All;
         /// <summary>
         /// Targets attributes in page markup, which is where data-binding expressions appear.
         /// </summary>
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AspAttributes;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Expression;
 
         private IExpressionInfo _expressionInfo;
 

@@ -26,8 +26,8 @@ namespace TalreLio.CodeItRight.Rules.AspNet
         private const string CorrectOptionPattern = "Set \"{0}\" directive value to \"{1}\"";
         private const string TITLE	= "Directive is set on certain page";
         private const SeverityLevel SEVERITY	= SeverityLevel.Warning;
-        private const RuleScopes  SCOPES		= RuleScopes.File;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFile;
+        private const RuleScopes  SCOPES		= RuleScopes.All;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
         /// <summary>
         /// Both fields stay null until configured; a derived rule that never sets them compares

@@ -28,10 +28,10 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 
         private const string TITLE	= "Enable request validation in MVC controller action";
         private const SeverityLevel SEVERITY	= SeverityLevel.Warning;
-		private const RuleScopes  SCOPES		= RuleScopes.File;
+		private const RuleScopes  SCOPES		= RuleScopes.All;
         // Limits the rule to controller actions, which Check relies on when it casts the element
         // to a method.
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.MVCControllerAction;	
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;	
 
         #endregion
 

@@ -17,16 +17,12 @@ namespace TalreLio.CodeItRight.Rules.AspNet
     public class MarkVerbHandlersWithValidateAntiforgeryTokenAttribute : TalreLioAspNetRuleBase
     {
         private const string TITLE = "Use ValidateAntiforgeryTokenAttribute to protect against potential CSRF attacks in MVC controller action";
-        private const SeverityLevel SEVERITY = SeverityLevel.SuggestionWarning;
+        private const SeverityLevel SEVERITY = SeverityLevel.Warning;
         private const RuleScopes SCOPES =
-            RuleScopes.Assembly
-            | RuleScopes.Class
-            | RuleScopes.InstanceMethod
-            | RuleScopes.StaticMethod;
+            RuleScopes.All;
 
         private const RuleTargets AVAILABLE_TARGETS =
-            RuleTargets.Csharp
-            | RuleTargets.VisualBasic;
+            RuleTargets.Method;
 
         /// <summary>
         /// Set by Check and read by the description, option and correction members, so those are
