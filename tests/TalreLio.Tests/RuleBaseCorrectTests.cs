@@ -4,6 +4,9 @@ using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Reflection;
 using TalreLio.CodeItRight.Sdk.Rules;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using Moq;
 using Xunit;
 
 namespace TalreLio.Tests
@@ -25,6 +28,11 @@ namespace TalreLio.Tests
         [Fact]
         public void CorrectThrowsWhenTheElementNoLongerViolates()
         {
+            // The analysis runs with the host's project service registered.
+            if (ServiceManager.Services.GetService(typeof(IProjectService)) == null)
+            {
+                ServiceManager.Services.AddService(new Mock<IProjectService>().As<IService>().Object);
+            }
             var rule = new SampleRule { Scopes = RuleScopes.All };
             rule.Element = new VisualStudioInfo();
 
