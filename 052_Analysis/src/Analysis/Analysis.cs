@@ -22,7 +22,7 @@ namespace Analysis {
 	/// </summary>
 	sealed class ServiceRegistrar {
 		bool layoutShutDown;
-		TalreLio.CodeItRight.Package package;
+		TalreLio.CodeItRight.VsPackage package;
 		
 		/// <summary>
 		/// With this constructor package stays null, so AddPackageService (reached only through
@@ -36,7 +36,7 @@ namespace Analysis {
 		/// With this constructor layoutShutDown stays false, so Initialize registers the full
 		/// interface set and creates the output window.
 		/// </summary>
-		public ServiceRegistrar(TalreLio.CodeItRight.Package package) {
+		public ServiceRegistrar(TalreLio.CodeItRight.VsPackage package) {
 			this.package = package;
 		}
 		

@@ -114,7 +114,7 @@ namespace Analysis {
         }
 
         /// <summary>
-        /// Holds 0 until an analysis has stored its duration.
+        /// Holds 0 until an analysis has stored its duration, in seconds (PerformanceTimer.GetTime).
         /// </summary>
         public double LastAnalysisDuration {
             get {

@@ -262,12 +262,12 @@ namespace Analysis
                                             {
                                                 // Zero or negative durations leave the time empty.
                                                 // Only hours, minutes and seconds are written, so
-                                                // 90061000 ms (one day, one hour, one minute, one
+                                                // 90061 s (one day, one hour, one minute, one
                                                 // second) prints as 01h:01m:01s and the day is
                                                 // dropped.
                                                 if (analyzeService.LastAnalysisDuration > 0)
                                                 {
-                                                    TimeSpan ts = TimeSpan.FromMilliseconds(analyzeService.LastAnalysisDuration);
+                                                    TimeSpan ts = TimeSpan.FromSeconds(analyzeService.LastAnalysisDuration);
                                                     executionTime = String.Format("{0:D2}h:{1:D2}m:{2:D2}s", ts.Hours, ts.Minutes, ts.Seconds);
                                                 }
                                             }

@@ -75,12 +75,13 @@ namespace Analysis
         /// Zero means no command flags are set; subclasses override this to enable or show the
         /// command.
         /// </summary>
-        public virtual OLECMDF CommandStatus
+        public virtual OLECMDF CommandStatus()
         {
-            get
-            {
-                return 0;
-            }
+            return 0;
+        }
+
+        public virtual void ProcessMessage(System.IntPtr pvaIn, System.IntPtr pvaOut)
+        {
         }
 
         protected TalreLio.CodeItRight.Sdk.Core.Rules.IRule ResolveRuleFromRow(Infragistics.Win.UltraWinGrid.UltraGridRow row)

@@ -13,6 +13,7 @@ using TalreLio.Core.Win32;
 
 using TalreLio.CodeObjectModel.Reflection;
 using Microsoft.VisualStudio.Shell.Interop;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
 namespace Analysis
 {

@@ -135,7 +135,7 @@ namespace App.Services
 		public RuleConfiguration(IRule rule)
 		{
 			Type ruleType = rule.GetType();
-			_name = ruleType.Name;
+			_name = ruleType.FullName;
 			_settings = new Hashtable();
 			PropertyInfo[] properties = ruleType.GetProperties(BindingFlags.Instance | BindingFlags.Public);
 			int num = properties.Length;

@@ -243,7 +243,7 @@ namespace TalreLio.CodeItRight
                 if ((service != null) && service.HasCommand(cmdID))
                 {
                     GridRuleHandlerBase command = service.FindCommand(cmdID);
-                    command.ObjectHandle(pCmdText);
+                    command.ObjectHandle = pCmdText;
                     flags = command.CommandStatus();
                 }
                 else if ((cmdID >= 0x2520) && (cmdID < 0x3220))
@@ -330,7 +330,7 @@ namespace TalreLio.CodeItRight
                             }
                         }
                     }
-                    else if ((service != null) && (service.Count() == 0) && (cmdID == 0x2250))
+                    else if ((service != null) && (service.Count == 0) && (cmdID == 0x2250))
                     {
                         GridRuleHandlerBase command2 = new LoadCommand();
                         try

@@ -2,7 +2,6 @@ using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
 using TalreLio.Core.ExceptionHandling;
-using TalreLio.Core.Metrics;
 using TalreLio.Core.Services;
 using System;
 namespace TalreLio.CodeItRight.AddInCommands

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using App.Services;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
-using TalreLio.CodeItRight.Sdk.Core.Helpers;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;

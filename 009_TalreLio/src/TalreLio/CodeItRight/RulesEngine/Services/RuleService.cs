@@ -14,7 +14,6 @@ using App.Services;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeItRight.Sdk.Core.Services;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 
 #pragma warning disable 1591		// Warning CS1591: Missing XML comment for publicly visible
@@ -281,7 +280,7 @@ namespace TalreLio.CodeItRight.RulesEngine.Services
 						break;
 					}
 
-					if (ruleEquivalent.Status != ActiveStatus.Off)
+					if (ruleEquivalent.Status != ActiveStatus.Inactive)
 					{
 						if (ContainsCategory(ruleEquivalent.Category, "Naming"))
 						{
@@ -623,7 +622,7 @@ namespace TalreLio.CodeItRight.RulesEngine.Services
 		{
 			if(element is IFieldInfo)
 			{
-				if((((IFieldInfo)element).Modifiers & TalreLio.CodeObjectModel.Reflection.ElementModifiers.Assigned) == TalreLio.CodeObjectModel.Reflection.ElementModifiers.Assigned)
+				if((((IFieldInfo)element).Modifiers & MemberInfoModifiers.Assigned) == MemberInfoModifiers.Assigned)
 				{
 					if(ContainsCategory(strCategory, "Naming") || ContainsCategory(strCategory, "Spelling"))
 					{
