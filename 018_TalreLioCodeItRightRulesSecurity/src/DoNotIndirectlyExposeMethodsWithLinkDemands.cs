@@ -6,7 +6,6 @@ using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Properties;
 using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
 

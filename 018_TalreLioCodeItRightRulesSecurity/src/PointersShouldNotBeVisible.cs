@@ -4,7 +4,6 @@ using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
-using TalreLio.CodeItRight.Sdk.Core.Options;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;

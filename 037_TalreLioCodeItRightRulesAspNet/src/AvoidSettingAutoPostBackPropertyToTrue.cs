@@ -3,20 +3,16 @@ using System;
 using TalreLio.Core.Services;
 
 using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Configuration;
 using TalreLio.CodeItRight.Sdk.Core.Diagnostics.Unit;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
-using TalreLio.CodeItRight.Sdk.Core.Instructions;
 using TalreLio.CodeItRight.Sdk.Reflection;
 using TalreLio.CodeItRight.Sdk.Utils;
 
 using TalreLio.CodeObjectModel.Reflection;
 using CodeObjectModel = TalreLio.CodeObjectModel.Reflection;
-using TalreLio.CodeItRight.Core.CodeGenerator;
 
-using TalreLio.CodeItRight.Sdk.Exceptions;
 using TalreLio.CodeItRight.Sdk.Rules;
 
 namespace TalreLio.CodeItRight.Rules.AspNet

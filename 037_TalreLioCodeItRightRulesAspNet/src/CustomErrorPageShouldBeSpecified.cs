@@ -7,15 +7,10 @@ using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeItRight.Sdk.ComponentModel;
-using TalreLio.CodeItRight.Sdk.Core.Configuration;
-using TalreLio.CodeItRight.Sdk.Core.Messaging;
-using TalreLio.CodeItRight.Sdk.Messaging;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 
-using TalreLio.Core.Configuration;
 using CategoryAttribute = TalreLio.CodeItRight.Sdk.Core.Rules.CategoryAttribute;
 
 namespace TalreLio.CodeItRight.Rules.AspNet

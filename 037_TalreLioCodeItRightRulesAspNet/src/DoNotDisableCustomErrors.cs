@@ -5,13 +5,9 @@ using System.Xml;
 using System.Globalization;
 
 using TalreLio.Core.Services;
-using TalreLio.Core.Configuration;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Core.Configuration;
-using TalreLio.CodeItRight.Sdk.Core.Messaging;
-using TalreLio.CodeItRight.Sdk.ComponentModel;
 using TalreLio.CodeItRight.Sdk.Utils;
 using CategoryAttribute = TalreLio.CodeItRight.Sdk.Core.Rules.CategoryAttribute;
 

@@ -5,15 +5,10 @@ using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeItRight.Sdk.ComponentModel;
-using TalreLio.CodeItRight.Sdk.Core.Configuration;
-using TalreLio.CodeItRight.Sdk.Core.Messaging;
-using TalreLio.CodeItRight.Sdk.Messaging;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 
-using TalreLio.Core.Configuration;
 using TalreLio.Core.Services;
 using CategoryAttribute = TalreLio.CodeItRight.Sdk.Core.Rules.CategoryAttribute;
 

@@ -1,11 +1,8 @@
 using System;
 using System.ComponentModel;
 
-using TalreLio.Core.Configuration;
 using TalreLio.Core.Services;
 using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.ComponentModel;
-using TalreLio.CodeItRight.Sdk.Core.Configuration;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Reflection;
