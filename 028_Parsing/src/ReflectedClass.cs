@@ -184,7 +184,7 @@ namespace CodeParsing
 			{
 				// Base types are kept by full name only. System.Object and interfaces have no
 				// BaseType and add nothing here.
-				baseTypeList.Add(new ReturnTypeParser(type.BaseType.FullName));
+				BaseTypeList.Add(new ReturnTypeParser(type.BaseType.FullName));
 			}
 
 			// Delegates keep only the Invoke method recorded above; their base types other than
@@ -209,7 +209,7 @@ namespace CodeParsing
 					for (int i = 0; i < implementsArray.Length; ++i)
 					{
 						Type implementsType = implementsArray[i];
-						baseTypeList.Add(new ReturnTypeParser(implementsType.FullName));
+						BaseTypeList.Add(new ReturnTypeParser(implementsType.FullName));
 					}
 				}
 
@@ -265,7 +265,7 @@ namespace CodeParsing
 								if (fi.ReflectedType == type)
 								{
 									Fields.Add(field);
-									innerMembersStore.Add(field);
+									innerMemberCollection.Add(field);
 								}
 							}
 						}
@@ -315,7 +315,7 @@ namespace CodeParsing
 									if (prop.ReflectedType == type)
 									{
 										Properties.Add(propertyInterface);
-										innerMembersStore.Add(propertyInterface);
+										innerMemberCollection.Add(propertyInterface);
 									}
 								}
 							}
@@ -340,7 +340,7 @@ namespace CodeParsing
 									if (prop.ReflectedType == type)
 									{
 										Indexers.Add(indexer);
-										innerMembersStore.Add(indexer);
+										innerMemberCollection.Add(indexer);
 									}
 								}
 							}
@@ -375,7 +375,7 @@ namespace CodeParsing
 									if (method.ReflectedType == type)
 									{
 										Methods.Add(methodInterface);
-										innerMembersStore.Add(methodInterface);
+										innerMemberCollection.Add(methodInterface);
 									}
 								}
 							}
@@ -406,7 +406,7 @@ namespace CodeParsing
 								if (constructor.ReflectedType == type)
 								{
 									Methods.Add(methodInterface);
-									innerMembersStore.Add(methodInterface);
+									innerMemberCollection.Add(methodInterface);
 								}
 							}
 						}
@@ -437,7 +437,7 @@ namespace CodeParsing
 									if (evt.ReflectedType == type)
 									{
 										Events.Add(eventInterface);
-										innerMembersStore.Add(eventInterface);
+										innerMemberCollection.Add(eventInterface);
 									}
 								}
 							}
@@ -490,7 +490,7 @@ namespace CodeParsing
 			counter = reader.ReadUInt32();
 			for (uint i = 0; i < counter; ++i)
 			{
-				baseTypeList.Add(new TypeReference2(reader));
+				BaseTypeList.Add(new TypeReference2(reader));
 			}
 
 			// innerClasses:
@@ -516,7 +516,7 @@ namespace CodeParsing
 			{
 				IField field = new FieldRecord(this, reader);
 				Fields.Add(field);
-				innerMembersStore.Add(field);
+				innerMemberCollection.Add(field);
 			}
 
 			// Properties:
@@ -525,7 +525,7 @@ namespace CodeParsing
 			{
 				IProperty propertiy = new PropertyModel(this, reader);
 				Properties.Add(propertiy);
-				innerMembersStore.Add(propertiy);
+				innerMemberCollection.Add(propertiy);
 			}
 
 			// Methods:
@@ -534,7 +534,7 @@ namespace CodeParsing
 			{
 				IMethod method = new MethodAdapter(this, reader);
 				Methods.Add(method);
-				innerMembersStore.Add(method);
+				innerMemberCollection.Add(method);
 			}
 
 			// Events:
@@ -543,7 +543,7 @@ namespace CodeParsing
 			{
 				IEvent evt = new EventRecord(this, reader);
 				Events.Add(evt);
-				innerMembersStore.Add(evt);
+				innerMemberCollection.Add(evt);
 			}
 
 			// Indexers:
@@ -552,7 +552,7 @@ namespace CodeParsing
 			{
 				IIndexer indexer = new PropertyRecord(this, reader);
 				Indexers.Add(indexer);
-				innerMembersStore.Add(indexer);
+				innerMemberCollection.Add(indexer);
 			}
 		}
 
@@ -585,7 +585,7 @@ namespace CodeParsing
 				MethodInfo mi = type.GetMethod("Invoke");
 				IMethod m = new MethodAdapter(this, mi);
 				Methods.Add(m);
-				innerMembersStore.Add(m);
+				innerMemberCollection.Add(m);
 			}
 			else if (type.IsEnum)
 				TypeKind = ClassType.Enum;
@@ -716,11 +716,11 @@ namespace CodeParsing
 			}
 
 			// BaseTypes:
-			counter = baseTypeList.Count;
+			counter = BaseTypeList.Count;
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((MemberBody) baseTypeList[i]).WriteToDatabase(writer);
+				((MemberBody) BaseTypeList[i]).WriteToDatabase(writer);
 			}
 
 			// innerClasses:

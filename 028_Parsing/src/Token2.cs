@@ -53,6 +53,16 @@ namespace CodeParsing
 		}
 
 		/// <summary>
+		/// Gets the source text of the token when asked for the original and it is known, else its printed form
+		/// </summary>
+		public string GetStringRepresentation(bool original)
+		{
+			if (original && originalText != null)
+				return originalText;
+			return ToString();
+		}
+
+		/// <summary>
 		/// Gets and sets original value
 		/// </summary>
 		public string OriginalValue

@@ -628,7 +628,7 @@ namespace CodeParsing
 				{
 					if (String.Compare(tempClass.Key, ((IType)aspNetClass).Key, isIgnoreCase ? StringComparison.InvariantCultureIgnoreCase : StringComparison.InvariantCulture) == 0)
 					{
-						tempClass.AttachDeclaration(aspNetClassTypeDeclaration, ((IDecoration)aspNetClass).Attributes, ((IType)aspNetClass).Parent, compilationUnit);
+						tempClass.AddDeclaration(aspNetClassTypeDeclaration, ((IDecoration)aspNetClass).Attributes, ((IType)aspNetClass).Parent, compilationUnit);
 						tempClass.TypeDeclarations.Add(aspNetClassTypeDeclaration);
 						aspNetClass = (IClass)tempClass;
 					}

@@ -254,7 +254,7 @@ namespace CodeParsing
 			}
 			catch(ParserException ex)
 			{
-				GetExceptionService().LogExceptionHandler(new ParserException(ex));
+				GetExceptionService().LogExceptionHandler(ex);
 				// The original error is logged first. A generic "invalid type" error is then
 				// thrown, naming the type of the token where parsing stopped.
 				throw new ParserException(String.Format(CultureInfo.CurrentCulture, "error: invalid type '{0}'", Token2.TypeName(NextToken.Type)), this);
@@ -696,7 +696,7 @@ namespace CodeParsing
 				{
 					// On a syntax error the parser skips to the closing bracket, so the next
 					// section or declaration is parsed from a known position.
-					GetExceptionService().LogExceptionHandler(new ParserException(ex));
+					GetExceptionService().LogExceptionHandler(ex);
 					StepToTokens(Token2.Punctuation5);
 				}
 
@@ -896,15 +896,15 @@ namespace CodeParsing
 						// to end of file. Later namespaces in the same file are therefore not
 						// modeled after the first error.
 						SetErrorFlag();
-						ex.InnerCallStack = ex.CallStack != null ? new VariantObject<ParserException>(ex.CallStack) : new VariantObject<ParserException>(ex);
+						ex.InnerCallStack = ex.InnerException != null ? ex.InnerException.StackTrace : ex.StackTrace;
 						GetExceptionService().LogExceptionHandler(ex);
 						StepToTokens(TokenTypeEndOfFile);
 					}
 					catch (Exception ex)
 					{
 						SetErrorFlag();
-						ParserException pe = new ParserException(ex, this);
-						pe.InnerCallStack = new VariantObject<Exception>(ex);
+						ParserException pe = new ParserException(ex.Message, this);
+						pe.InnerCallStack = ex.StackTrace;
 						GetExceptionService().LogExceptionHandler(pe);
 						StepToTokens(TokenTypeEndOfFile);
 					}
@@ -1213,7 +1213,7 @@ namespace CodeParsing
 			}
 			catch (ParserException ex)
 			{
-				GetExceptionService().LogExceptionHandler(new ParserException(ex));
+				GetExceptionService().LogExceptionHandler(ex);
 
 			}
 		}
@@ -1221,7 +1221,7 @@ namespace CodeParsing
 
 		public override void StepToLineEnd(ParserException ex, IRegion region)
 		{
-			GetExceptionService().LogExceptionHandler(new ParserException(ex));
+			GetExceptionService().LogExceptionHandler(ex);
 			StepToTokens(Token2.Punctuation9);
 			if (region != null)
 				CurrentToken.UpdateEndOfRegion(region);

@@ -208,6 +208,7 @@ namespace CodeParsing
 		static public readonly Token2 Operator38         = new Token2(TokenKind.Operator, 38);
 		static public readonly Token2 ContextualAsync    = new Token2(TokenKind.Identifier, "async");
 		static public readonly Token2 ContextualAwait    = new Token2(TokenKind.Identifier, "await");
+		static public readonly Token2 EndOfFile          = new Token2(TokenKind.EndOfFile, null);
 		/// <summary>
 		/// SingleChar tokens compare by char value in Equals, so these match any scanned single
 		/// character with the same value.

@@ -291,7 +291,7 @@ namespace CodeParsing
 		{
 			get
 			{
-				return string.Concat("T:", ToReflectionName(FullyQualifiedName));
+				return string.Concat("T:", DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName));
 			}
 		}
 		/// <summary>
@@ -312,7 +312,7 @@ namespace CodeParsing
 		/// declaration at an equal region, the old one is removed first. This keeps a re-parse of
 		/// that file from counting its attributes and modifiers twice.
 		/// </summary>
-		public void AttachDeclaration(ITypeDeclaration declaration, AttributeSectionCollection attributeSections, IType parent, ICompilationUnit unit)
+		public void AddDeclaration(ITypeDeclaration declaration, AttributeSectionCollection attributeSections, IType parent, ICompilationUnit unit)
 		{
 			string currentName;
 			string parentName;
@@ -862,7 +862,7 @@ namespace CodeParsing
 				if (declaration.NamespaceDeclaration != null)
 				{
 					writer.WriteStartElement("namespace");
-					writer.WriteAttributeString("api", string.Concat("N:", ToReflectionName(declaration.NamespaceDeclaration.FullyQualifiedName)));
+					writer.WriteAttributeString("api", string.Concat("N:", DocReflectionUtility.EscapeReflectionTypeName(declaration.NamespaceDeclaration.FullyQualifiedName)));
 					writer.WriteEndElement();
 				}
 			}
@@ -944,7 +944,7 @@ namespace CodeParsing
 				if (declaration.NamespaceDeclaration != null)
 				{
 					writer.WriteStartElement("namespace");
-					writer.WriteAttributeString("api", string.Concat("N:", ToReflectionName(declaration.NamespaceDeclaration.FullyQualifiedName)));
+					writer.WriteAttributeString("api", string.Concat("N:", DocReflectionUtility.EscapeReflectionTypeName(declaration.NamespaceDeclaration.FullyQualifiedName)));
 					writer.WriteEndElement();
 				}
 			}

@@ -37,7 +37,7 @@ namespace CodeParsing
 				this.FullyQualifiedName = reader.ReadString();
 				this.offset = reader.ReadUInt32();
 				this.modifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
-				this.classType = (ClassType)reader.ReadInt16();
+				this.TypeKind = (ClassType)reader.ReadInt16();
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace CodeParsing
 
 				this.FullyQualifiedName = iInterface.FullyQualifiedName;
 				this.modifiers = ((IDecoration)iInterface).Modifiers;
-				this.classType = ((IClassBase)iInterface).ClassType;
+				this.TypeKind = ((IClassBase)iInterface).ClassType;
 			}
 		}
 		
@@ -93,7 +93,7 @@ namespace CodeParsing
 				writer.Write(this.FullyQualifiedName);
 				writer.Write(this.offset);
 				writer.Write((uint)this.modifiers);
-				writer.Write((short)this.classType);
+				writer.Write((short)this.TypeKind);
 			}
 		}
 		#endregion

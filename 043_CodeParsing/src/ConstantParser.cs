@@ -158,10 +158,10 @@ namespace CodeParsing
             ResolveMemberFullName(memberVariable);
             
             bool nullable = false;
-            if (CompilationUnitStore.NextToken.Equals(Token.Nullable))
+            if (CompilationUnitStore.NextToken.Equals(Token.SeparatorCode12))
             {
                 nullable = true;
-                CompilationUnitStore.Step(Token.Nullable);
+                CompilationUnitStore.Step(Token.SeparatorCode12);
             }
             
             // Array bounds written after the name are read into a scratch type first, because the
@@ -356,10 +356,10 @@ namespace CodeParsing
             bool result = Unit.Step(1);
             
             bool nullable = false;
-            if (Unit.NextToken.Equals(Token.Nullable))
+            if (Unit.NextToken.Equals(Token.SeparatorCode12))
             {
                 nullable = true;
-                Unit.Step(Token.Nullable);
+                Unit.Step(Token.SeparatorCode12);
             }
             
             if (Unit.NextToken.Equals(Token.KeywordCode5))

@@ -142,24 +142,24 @@ namespace CodeParsing
 					// merged set is re-parented so every section points at this member.
 					if (addAttributes != null)
 					{
-						if (attributes != null)
+						if (attributeSections != null)
 						{
-							attributes.AddRange(addAttributes);
+							attributeSections.AddRange(addAttributes);
 						}
 						else
 						{
-							attributes = addAttributes;
+							attributeSections = addAttributes;
 						}
 					}
 
-					if (attributes != null)
+					if (attributeSections != null)
 					{
-					    attributes.SetParent(this);
+					    attributeSections.SetParent(this);
 					}
 
 					BlockParser getMethod = new BlockParser(this, CompilationUnitStore);
 					getMethod.ParseBlock(RegionStore);
-					addAccessor = getMethod;
+					AddBlockSlot = getMethod;
 					
 					AddRegionSlot.EndLine   = getMethod.Region.EndLine;
 					AddRegionSlot.EndColumn = getMethod.Region.EndColumn;
@@ -182,24 +182,24 @@ namespace CodeParsing
 
 					if (removeAttributes != null)
 					{
-						if (attributes != null)
+						if (attributeSections != null)
 						{
-							attributes.AddRange(removeAttributes);
+							attributeSections.AddRange(removeAttributes);
 						}
 						else
 						{
-							attributes = removeAttributes;
+							attributeSections = removeAttributes;
 						}
 					}
 
-					if (attributes != null)
+					if (attributeSections != null)
 					{
-					    attributes.SetParent(this);
+					    attributeSections.SetParent(this);
 					}
 
 					BlockParser setMethod = new BlockParser(this, CompilationUnitStore);
 					setMethod.ParseBlock(RegionStore);
-					removeAccessor = setMethod;
+					RemoveBlockSlot = setMethod;
 										
 					RemoveRegionSlot.EndLine   = setMethod.Region.EndLine;
 					RemoveRegionSlot.EndColumn = setMethod.Region.EndColumn;
@@ -224,24 +224,24 @@ namespace CodeParsing
 					addAttributes = subAttributes;
 					if (addAttributes != null)
 					{
-						if (attributes != null)
+						if (attributeSections != null)
 						{
-							attributes.AddRange(addAttributes);
+							attributeSections.AddRange(addAttributes);
 						}
 						else
 						{
-							attributes = addAttributes;
+							attributeSections = addAttributes;
 						}
 					}
 
-					if (attributes != null)
+					if (attributeSections != null)
 					{
-					    attributes.SetParent(this);
+					    attributeSections.SetParent(this);
 					}
 
 					BlockParser removeMethod = new BlockParser(this, CompilationUnitStore);
 					removeMethod.ParseBlock(RegionStore);
-					addAccessor = removeMethod;
+					AddBlockSlot = removeMethod;
 
 					AddRegionSlot.EndLine   = removeMethod.Region.EndLine;
 					AddRegionSlot.EndColumn = removeMethod.Region.EndColumn;
@@ -261,17 +261,17 @@ namespace CodeParsing
 			else if (CompilationUnitStore.NextToken.Equals(Token2.Operator10))
 			{			
 				CompilationUnitStore.Step(Token2.Operator10);
-				initExpression					= new ExpressionNode3(CompilationUnitStore, this);
+				InitExpressionSlot					= new ExpressionNode3(CompilationUnitStore, this);
 				
 				if (CompilationUnitStore.NextToken.Equals(Token2.Punctuation0))
 				{
 					// A brace after the equals sign is read as an array initializer; anything else
 					// is read as an expression.
-					CompilationUnitStore.ArrayInitializer(initExpression, this);
+					CompilationUnitStore.ArrayInitializer(InitExpressionSlot, this);
 				}
 				else
 				{
-					((ExpressionNode3)initExpression).ParseBlock();
+					((ExpressionNode3)InitExpressionSlot).ParseBlock();
 				}
 			}
 			
@@ -287,7 +287,7 @@ namespace CodeParsing
 				IRegion region			= CompilationUnitStore.CurrentToken.Region;
 				// The new variable's region starts at the token just consumed, the comma, and is
 				// extended below to the token that follows its initializer.
-				EventMember eventVariable	= new EventMember(CompilationUnitStore, region, parentType, attributes, modifiers, ModifiersRegionStore, ReturnTypeStore);
+				EventMember eventVariable	= new EventMember(CompilationUnitStore, region, parentType, attributeSections, modifiers, ModifiersRegionStore, ReturnTypeStore);
 				
 				ResolveMemberFullName(eventVariable);
 
@@ -345,7 +345,7 @@ namespace CodeParsing
 
 					BlockParser getMethod = new BlockParser(this, CompilationUnitStore);
 					getMethod.ParseBlock(RegionStore.Clone());
-					addAccessor = getMethod;
+					AddBlockSlot = getMethod;
 					
 					AddRegionSlot.EndLine   = getMethod.Region.EndLine;
 					AddRegionSlot.EndColumn = getMethod.Region.EndColumn;
@@ -366,7 +366,7 @@ namespace CodeParsing
 
 					BlockParser setMethod = new BlockParser(this, CompilationUnitStore);
 					setMethod.ParseBlock(RegionStore.Clone());
-					removeAccessor = setMethod;
+					RemoveBlockSlot = setMethod;
 					
 					RemoveRegionSlot.EndLine   = setMethod.Region.EndLine;
 					RemoveRegionSlot.EndColumn = setMethod.Region.EndColumn;
@@ -386,7 +386,7 @@ namespace CodeParsing
 
 					BlockParser removeMethod = new BlockParser(this, CompilationUnitStore);
 					removeMethod.ParseBlock(RegionStore.Clone());
-					addAccessor = removeMethod;
+					AddBlockSlot = removeMethod;
 
 					AddRegionSlot.EndLine   = removeMethod.Region.EndLine;
 					AddRegionSlot.EndColumn = removeMethod.Region.EndColumn;

@@ -33,13 +33,13 @@ namespace CodeParsing
 						this.FullyQualifiedNameStore.Replace("+", ".");
 				}
 
-				this.declaringType = declaringType;
+				this.parentType = declaringType;
 				
 				IProjectService parserService =
 					(IProjectService)ServiceManager.Services.GetService(
 						typeof(IProjectService));
 
-				this.projectFile = parserService.CreateProjectFile();
+				this.ProjectFileStore = parserService.CreateProjectFile();
 
 				MethodInfo method = null;
 
@@ -76,39 +76,39 @@ namespace CodeParsing
 				{
 					if (method.IsPublic)
 					{
-						this.memberModifiers |= MemberModifiers.Public;
+						this.modifiers |= MemberModifiers.Public;
 					}
 						
 					if (method.IsFamily)
 					{
-						this.memberModifiers |= MemberModifiers.Protected;
+						this.modifiers |= MemberModifiers.Protected;
 					}
 					else if (method.IsAssembly)
 					{
-						this.memberModifiers |= MemberModifiers.Internal;
+						this.modifiers |= MemberModifiers.Internal;
 					}
 					else if (method.IsFamilyAndAssembly)
 					{
 						// Family-and-assembly has no own flag here and is stored as Private plus
 						// FamilyOrAssembly.
-						this.memberModifiers |= MemberModifiers.Private;
-						this.memberModifiers |= MemberModifiers.ProtectedInternal;
+						this.modifiers |= MemberModifiers.Private;
+						this.modifiers |= MemberModifiers.ProtectedInternal;
 					}				
 					else if (method.IsFamilyOrAssembly)
 					{
-						this.memberModifiers |= MemberModifiers.ProtectedInternal;
+						this.modifiers |= MemberModifiers.ProtectedInternal;
 					}				
 					else if (method.IsPrivate)
 					{
-						this.memberModifiers |= MemberModifiers.Private;
+						this.modifiers |= MemberModifiers.Private;
 					}
 				}
 				else
 				{
-					this.memberModifiers = MemberModifiers.Internal;
+					this.modifiers = MemberModifiers.Internal;
 				}
 
-				this.handlerType = new TypeReference2(eventInfo.EventHandlerType);
+				this.ReturnTypeStore = new TypeReference2(eventInfo.EventHandlerType);
 			}
 		}
 
@@ -121,8 +121,8 @@ namespace CodeParsing
 			if (reader != null)
 			{
 				this.FullyQualifiedNameStore = reader.ReadString();
-				this.memberModifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
-				this.declaringType = declaringType;
+				this.modifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
+				this.parentType = declaringType;
 
 				uint count = reader.ReadUInt32();
 
@@ -135,12 +135,12 @@ namespace CodeParsing
 					(IProjectService)ServiceManager.Services.GetService(
 						typeof(IProjectService));
 
-				this.projectFile = parserService.CreateProjectFile();
-				this.handlerType = new TypeReference2(reader);
+				this.ProjectFileStore = parserService.CreateProjectFile();
+				this.ReturnTypeStore = new TypeReference2(reader);
 
-				if (this.handlerType.Name == null)
+				if (this.ReturnTypeStore.Name == null)
 				{
-					this.handlerType = null;
+					this.ReturnTypeStore = null;
 				}
 			}
 		}
@@ -158,11 +158,11 @@ namespace CodeParsing
 			if (writer != null)
 			{
 				writer.Write(this.FullyQualifiedNameStore);
-				writer.Write((uint)this.memberModifiers);
+				writer.Write((uint)this.modifiers);
 
-				if (this.handlerType != null)
+				if (this.ReturnTypeStore != null)
 				{
-					((TypeReference2)this.handlerType).Serialize10(writer);
+					((TypeReference2)this.ReturnTypeStore).Serialize10(writer);
 				}
 				else
 				{

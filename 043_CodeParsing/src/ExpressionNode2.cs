@@ -777,11 +777,11 @@ namespace CodeParsing
 			// The question-mark token is consumed when a member access or call follows it. The
 			// third test is outside the && group, so a following Token.SeparatorCode9 also
 			// triggers Step, and that Step is done whatever the current token is.
-			if (CompilationUnit.NextToken.Equals(Token.QuestionMark)
+			if (CompilationUnit.NextToken.Equals(Token.SeparatorCode12)
 			    && (CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode4) || CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode2))
 			    || CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode9))
 			{
-				CompilationUnit.Step(Token.QuestionMark);
+				CompilationUnit.Step(Token.SeparatorCode12);
 			}
 
 			if (CompilationUnit.NextToken.Equals(Token.SeparatorCode4))
@@ -952,9 +952,9 @@ namespace CodeParsing
 				typeName.ParseTypeReference();
 				InnerExpressions.Add(typeName);
 
-				if (CompilationUnit.NextToken.Equals(Token.QuestionMark) && CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode4))
+				if (CompilationUnit.NextToken.Equals(Token.SeparatorCode12) && CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode4))
 				{
-					CompilationUnit.Step(Token.QuestionMark);
+					CompilationUnit.Step(Token.SeparatorCode12);
 				}
 			}
 			else if (token.Equals(Token.SeparatorCode0))
@@ -1131,7 +1131,7 @@ namespace CodeParsing
 
 			// Inside an XML embedded expression the end token must end the operator loop.
 			// Otherwise it would reach the checks below and be taken as an operand or skipped.
-			if (CompilationUnit.NextToken.Equals(Token.EmbeddedExpressionEnd))
+			if (CompilationUnit.NextToken.Equals(Token.SeparatorCode14))
 			{
 				return false;
 			}
@@ -1299,9 +1299,9 @@ namespace CodeParsing
 
 				while (true)
 				{
-					if (CompilationUnit.NextToken.Equals(Token.QuestionMark) && CompilationUnit.LookUpToken(1).Equals(Token.OperatorCode17))
+					if (CompilationUnit.NextToken.Equals(Token.SeparatorCode12) && CompilationUnit.LookUpToken(1).Equals(Token.OperatorCode17))
 					{
-						CompilationUnit.Step(Token.QuestionMark);
+						CompilationUnit.Step(Token.SeparatorCode12);
 						CompilationUnit.Step(Token.OperatorCode17);
 						if (elements.Count > 0)
 						{
@@ -1329,11 +1329,11 @@ namespace CodeParsing
 						elements.Push(Token.OperatorCode18);
 					}
 
-					if (CompilationUnit.NextToken.Equals(Token.OperatorCode18) && CompilationUnit.LookUpToken(1).Equals(Token.QuestionMark))
+					if (CompilationUnit.NextToken.Equals(Token.OperatorCode18) && CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode12))
 					{
 						CompilationUnit.Step(Token.OperatorCode18);
-						CompilationUnit.Step(Token.QuestionMark);
-						elements.Push(Token.QuestionMark);
+						CompilationUnit.Step(Token.SeparatorCode12);
+						elements.Push(Token.SeparatorCode12);
 					}
 					else if (CompilationUnit.NextToken.Type == OperatorTokenType
 					    && CompilationUnit.NextToken.Value != null
@@ -1355,10 +1355,10 @@ namespace CodeParsing
 						CompilationUnit.Step(Token.SeparatorCode9);
 						elements.Push(Token.SeparatorCode9);
 					}
-					else if (CompilationUnit.NextToken.Equals(Token.EmbeddedExpressionStart))
+					else if (CompilationUnit.NextToken.Equals(Token.SeparatorCode13))
 					{
-						CompilationUnit.Step(Token.EmbeddedExpressionStart);
-						// The "%" entry is popped again when Token.EmbeddedExpressionEnd is
+						CompilationUnit.Step(Token.SeparatorCode13);
+						// The "%" entry is popped again when Token.SeparatorCode14 is
 						// reached. The embedded expression is parsed as an ordinary child node, so
 						// TryParseBinaryOperator has to stop at that end token.
 						elements.Push("%");
@@ -1395,17 +1395,17 @@ namespace CodeParsing
 						CompilationUnit.Step(Token.OperatorCode18);
 						elements.Push(Token.OperatorCode18);
 					}
-					else if (CompilationUnit.NextToken.Equals(Token.EmbeddedExpressionEnd))
+					else if (CompilationUnit.NextToken.Equals(Token.SeparatorCode14))
 					{
-						CompilationUnit.Step(Token.EmbeddedExpressionEnd);
+						CompilationUnit.Step(Token.SeparatorCode14);
 						if (elements.Count > 0)
 						{
 							elements.Pop();
 						}
 					}
-					else if (CompilationUnit.NextToken.Type == EndOfLineTokenType && CompilationUnit.LookUpToken(1).Equals(Token.EmbeddedExpressionEnd))
+					else if (CompilationUnit.NextToken.Type == EndOfLineTokenType && CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode14))
 					{
-						CompilationUnit.Step(Token.EmbeddedExpressionEnd);
+						CompilationUnit.Step(Token.SeparatorCode14);
 						if (elements.Count > 0)
 						{
 							elements.Pop();
@@ -1496,9 +1496,9 @@ namespace CodeParsing
 			operand.ParseExpression();
 			InnerExpressions.Add(operand);
 
-			if (CompilationUnit.NextToken.Equals(Token.QuestionMark))
+			if (CompilationUnit.NextToken.Equals(Token.SeparatorCode12))
 			{
-				CompilationUnit.Step(Token.QuestionMark);
+				CompilationUnit.Step(Token.SeparatorCode12);
 			}
 		}
 
@@ -1510,9 +1510,9 @@ namespace CodeParsing
 			operand.ParseExpression();
 			InnerExpressions.Add(operand);
 
-			if (CompilationUnit.NextToken.Equals(Token.QuestionMark))
+			if (CompilationUnit.NextToken.Equals(Token.SeparatorCode12))
 			{
-				CompilationUnit.Step(Token.QuestionMark);
+				CompilationUnit.Step(Token.SeparatorCode12);
 			}
 		}
 

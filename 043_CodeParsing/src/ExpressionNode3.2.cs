@@ -31,7 +31,7 @@ namespace CodeParsing
                         // type name.
                         returnType2.DeclarationIdentifiers.SetIdentifierParent(this);
                         IdentifierCollection ids = returnType2.GetAllIdentifiers();
-                        this.get_Identifiers().AddRange(ids);
+                        this.Identifiers.AddRange(ids);
                     }
             }
 
@@ -55,13 +55,13 @@ namespace CodeParsing
 
                 ExpressionNode3 expression1 = new ExpressionNode3(CompilationUnit, this);
                 expression1.ParseDeclarationList();
-                this.get_InnerExpressions().Add(expression1);
+                this.InnerExpressions.Add(expression1);
 
                 if (CompilationUnit.NextToken.Equals(Token2.Punctuation0))
                 {
                     ExpressionNode3 expression2 = new ExpressionNode3(CompilationUnit, this);
                     expression2.ParseArgumentList();
-                    this.get_InnerExpressions().Add(expression2);
+                    this.InnerExpressions.Add(expression2);
                 }
             } else if (CompilationUnit.NextToken.Equals(Token2.Punctuation4))
             {
@@ -69,7 +69,7 @@ namespace CodeParsing
                 
                 ExpressionNode3 arrayDimsExpression = new ExpressionNode3(CompilationUnit, this);
                 arrayDimsExpression.ParseArrayInitializer();
-                this.get_InnerExpressions().Add(arrayDimsExpression);                                 
+                this.InnerExpressions.Add(arrayDimsExpression);                                 
                 
                 // An array creation with no type name before the dimensions still needs a return
                 // type to carry the dimensions, so an empty one is created here.
@@ -79,12 +79,12 @@ namespace CodeParsing
                 }
                 // The dimensions come from the return type of the parsed initializer, so the
                 // initializer must be parsed before this line.
-                ReturnTypeRef.SetArrayDimensions(arrayDimsExpression.get_ReturnType().GetArrayDimensions());
+                ReturnTypeRef.SetArrayDimensions(arrayDimsExpression.ReturnType.GetArrayDimensions());
             } else if (CompilationUnit.NextToken.Equals(Token2.Punctuation0))
             {
                 ExpressionNode3 expression2 = new ExpressionNode3(CompilationUnit, this);
                 expression2.ParseArgumentList();
-                this.get_InnerExpressions().Add(expression2);
+                this.InnerExpressions.Add(expression2);
             } else
             {
                 // Any other token after the optional type name ends parsing with an error, so
@@ -105,7 +105,7 @@ namespace CodeParsing
             
             ExpressionKind = ExpressionType.Invocation;
             
-            IMember mbr = get_ParentMember();
+            IMember mbr = ParentMember;
             
             IMember mbr2 = mbr;
             // Walks up through nested anonymous methods, so the new method is attached to the
@@ -143,7 +143,7 @@ namespace CodeParsing
             CompilationUnit.Step();
             ExpressionNode3 expression = new ExpressionNode3(CompilationUnit, this);
             expression.ParseBlock();
-            this.get_InnerExpressions().Add(expression);
+            this.InnerExpressions.Add(expression);
         }
 
         internal void ParseCastType()
@@ -155,7 +155,7 @@ namespace CodeParsing
             ((ReturnTypeParser)returnType3).ParseTypeName(CompilationUnit);
             returnType3.DeclarationIdentifiers.SetIdentifierParent(this);
             IdentifierCollection ids2 = returnType3.GetAllIdentifiers();
-            this.get_Identifiers().AddRange(ids2);
+            this.Identifiers.AddRange(ids2);
             bool tokenIsLastToken20 = CompilationUnit.Step(Token2.Punctuation3);
         }
 
@@ -168,7 +168,7 @@ namespace CodeParsing
             ((ReturnTypeParser)returnType4).ParseTypeName(CompilationUnit);
             returnType4.DeclarationIdentifiers.SetIdentifierParent(this);
             IdentifierCollection ids3 = returnType4.GetAllIdentifiers();
-            this.get_Identifiers().AddRange(ids3);
+            this.Identifiers.AddRange(ids3);
             bool tokenIsLastToken23 = CompilationUnit.Step(Token2.Punctuation3);
         }
 
@@ -202,7 +202,7 @@ namespace CodeParsing
             ((ReturnTypeParser)returnType4).ParseTypeName(CompilationUnit);
             returnType4.DeclarationIdentifiers.SetIdentifierParent(this);
             IdentifierCollection ids3 = returnType4.GetAllIdentifiers();
-            this.get_Identifiers().AddRange(ids3);
+            this.Identifiers.AddRange(ids3);
             bool tokenIsLastToken31 = CompilationUnit.Step(Token2.Punctuation3);
         }
 

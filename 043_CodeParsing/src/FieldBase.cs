@@ -147,9 +147,9 @@ namespace CodeParsing
 				{
 					// With a parent type the ID is built from its full name plus this name, e.g.
 					// "F:" followed by the reflection string of "Ns.Type.Field".
-					return "F:" + VS2005XmlHelper.GenerateReflectionString(((IClassContent)parentType).FullyQualifiedName + "." + Name);
+					return "F:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType).FullyQualifiedName + "." + Name);
 				}
-				return "F:" + VS2005XmlHelper.GenerateReflectionString(FullyQualifiedName);
+				return "F:" + DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName);
 			}
 		}
 		#endregion

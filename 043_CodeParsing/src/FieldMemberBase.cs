@@ -156,7 +156,7 @@ namespace CodeParsing
 		/// <summary>
 		/// With a parent type, the id is "F:" plus the parent's full name, a dot and the simple
 		/// name. For example, a field Count in type N.C gives "F:N.C.Count" before
-		/// FormatReflectionName is applied.
+		/// EscapeReflectionTypeName is applied.
 		/// </summary>
 		public override string ReflectionName
 		{
@@ -164,9 +164,9 @@ namespace CodeParsing
 			{
 				if (parentType != null)
 				{
-					return ReferenceIdBuilder.Concat("F:", FormatReflectionName(DefaultHolder17.Concat(((TalreLio.CodeObjectModel.Reflection.IClassContent)parentType).FullyQualifiedName, ".", Name)));
+					return ReferenceIdBuilder.Concat("F:", DocReflectionUtility.EscapeReflectionTypeName(DefaultHolder17.Concat(((TalreLio.CodeObjectModel.Reflection.IClassContent)parentType).FullyQualifiedName, ".", Name)));
 				}
-				return ReferenceIdBuilder.Concat("F:", FormatReflectionName(FullyQualifiedName));
+				return ReferenceIdBuilder.Concat("F:", DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName));
 			}
 		}
 

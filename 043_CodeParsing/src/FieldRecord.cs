@@ -33,62 +33,62 @@ namespace CodeParsing
 						this.FullyQualifiedNameStore.Replace("+", ".");
 				}
 
-				this.declaringType = declaringType;
+				this.parentType = declaringType;
 
 				IProjectService parserService =
 					(IProjectService)ServiceManager.Services.GetService(
 						typeof(IProjectService));
 
-				this.projectFile = parserService.CreateProjectFile();
+				this.ProjectFileStore = parserService.CreateProjectFile();
 
 				if (fieldInfo.IsSpecialName)
 				{
-					this.memberModifiers |= MemberModifiers.SpecialName;
+					this.modifiers |= MemberModifiers.SpecialName;
 				}
 
 				if (fieldInfo.IsPublic)
 				{
-					this.memberModifiers |= MemberModifiers.Public;
+					this.modifiers |= MemberModifiers.Public;
 				}
 				
 				if (fieldInfo.IsFamily)
 				{
-					this.memberModifiers |= MemberModifiers.Protected;
+					this.modifiers |= MemberModifiers.Protected;
 				}
 				else if (fieldInfo.IsAssembly)
 				{
-					this.memberModifiers |= MemberModifiers.Internal;
+					this.modifiers |= MemberModifiers.Internal;
 				}
 				else if (fieldInfo.IsFamilyAndAssembly)
 				{
 					// Family-and-assembly is stored as Private plus FamilyOrAssembly, as for
 					// events and properties.
-					this.memberModifiers |= MemberModifiers.Private;
-					this.memberModifiers |= MemberModifiers.ProtectedInternal;
+					this.modifiers |= MemberModifiers.Private;
+					this.modifiers |= MemberModifiers.ProtectedInternal;
 				}				
 				else if (fieldInfo.IsFamilyOrAssembly)
 				{
-					this.memberModifiers |= MemberModifiers.ProtectedInternal;
+					this.modifiers |= MemberModifiers.ProtectedInternal;
 				}				
 				else if (fieldInfo.IsPrivate)
 				{
-					this.memberModifiers |= MemberModifiers.Private;
+					this.modifiers |= MemberModifiers.Private;
 				}
 				
 				if (fieldInfo.IsStatic)
 				{
-					this.memberModifiers |= MemberModifiers.Static;
+					this.modifiers |= MemberModifiers.Static;
 				}
 	
 				// If the field type's assembly cannot be found, an empty type reference is used so
 				// the field is still catalogued.
 				try
 				{
-					this.fieldType = new TypeReference2(fieldInfo.FieldType);
+					this.ReturnTypeStore = new TypeReference2(fieldInfo.FieldType);
 				}
 				catch (FileNotFoundException)
 				{
-					this.fieldType = new TypeReference2();
+					this.ReturnTypeStore = new TypeReference2();
 				}
 			}
 		}
@@ -102,8 +102,8 @@ namespace CodeParsing
 			if (reader != null)
 			{
 				this.FullyQualifiedNameStore = reader.ReadString();
-				this.memberModifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
-				this.declaringType = declaringType;
+				this.modifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
+				this.parentType = declaringType;
 
 				uint count = reader.ReadUInt32();
 
@@ -116,13 +116,13 @@ namespace CodeParsing
 					(IProjectService)ServiceManager.Services.GetService(
 						typeof(IProjectService));
 
-				this.projectFile = parserService.CreateProjectFile();
+				this.ProjectFileStore = parserService.CreateProjectFile();
 
-				this.fieldType = new TypeReference2(reader);
+				this.ReturnTypeStore = new TypeReference2(reader);
 
-				if (this.fieldType.Name == null)
+				if (this.ReturnTypeStore.Name == null)
 				{
-					this.fieldType = null;
+					this.ReturnTypeStore = null;
 				}
 			}
 		}
@@ -138,11 +138,11 @@ namespace CodeParsing
 			if (writer != null)
 			{
 				writer.Write(this.FullyQualifiedNameStore);
-				writer.Write((uint)this.memberModifiers);
+				writer.Write((uint)this.modifiers);
 
-				if (this.fieldType != null)
+				if (this.ReturnTypeStore != null)
 				{
-					((TypeReference2)this.fieldType).Serialize10(writer);
+					((TypeReference2)this.ReturnTypeStore).Serialize10(writer);
 				}
 				else
 				{

@@ -27,9 +27,9 @@ namespace CodeParsing
         StringBuilder sb = new StringBuilder();
         if (parentType != null)
         {
-          // The fully qualified name goes through ConvertApiRefSyntax before use, so the id uses
+          // The fully qualified name goes through EscapeReflectionTypeName before use, so the id uses
           // its output rather than the raw source name.
-          sb.Append("P:" + ConvertApiRefSyntax(((IClassContent)parentType).FullyQualifiedName) + ".Item");
+          sb.Append("P:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType).FullyQualifiedName) + ".Item");
         }
         else
         {

@@ -325,7 +325,7 @@ namespace CodeParsing
 				else if (Unit.NextToken.Equals(Token2.Punctuation2) || 
 					Unit.NextToken.Equals(Token2.Operator11))
 				{
-					MethodDeclaration interfaceMethod = new MethodDeclaration(Unit, attributesRegion, this, attributes, modifiers, ModifierRegion, returnType1, InstanceAndDefaultHolder01.GetString(returnTypeName), returnType2, returnType3, methodGenericConstraints);
+					MethodDeclaration interfaceMethod = new MethodDeclaration(Unit, attributesRegion, this, attributes, modifiers, ModifierRegion, returnType1, InstanceAndDefaultHolder01.ToText(returnTypeName), returnType2, returnType3, methodGenericConstraints);
 					this.Methods.Add(interfaceMethod);
 					innerMemberCollection.Add(interfaceMethod);
 					Unit.TypeMembersTable.Add(interfaceMethod);
@@ -343,7 +343,7 @@ namespace CodeParsing
 						modifiers, 
 						ModifierRegion, 
 						returnType1, 
-						InstanceAndDefaultHolder01.GetString(returnTypeName), 
+						InstanceAndDefaultHolder01.ToText(returnTypeName), 
 						returnType2, 
 						returnType3);
 					this.Properties.Add(interfaceProperty);
@@ -373,7 +373,7 @@ namespace CodeParsing
 				if ((int) Unit.NextToken.Value != ObjectKeyword 
 				    && (int) Unit.NextToken.Value != VoidKeyword)
 					throw new ParserException("error: interface type expected", Unit);
-				name = InstanceAndDefaultHolder01.GetString(Unit.NextToken.Value);
+				name = InstanceAndDefaultHolder01.ToText(Unit.NextToken.Value);
 				CurrentDeclaration.BaseTypes.Add(new ReturnTypeParser(name));
 				BaseTypeList.Add(new ReturnTypeParser(name));
 				identifiers = new IdentifierCollection();

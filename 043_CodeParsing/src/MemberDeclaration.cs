@@ -78,10 +78,10 @@ namespace CodeParsing
 
             bool isNullable = false;
 
-            if (CompilationUnit2.NextToken.Equals(Token.QuestionMark))
+            if (CompilationUnit2.NextToken.Equals(Token.SeparatorCode12))
             {
                 isNullable = true;
-                CompilationUnit2.Step(Token.QuestionMark);
+                CompilationUnit2.Step(Token.SeparatorCode12);
             }
 
             // Array sizes may follow the name ("a(3)"), before the type is known, so they are read

@@ -853,7 +853,7 @@ namespace CodeParsing {
 			sb.Append(typeName);
 			sb.Append(methodName);
 			
-			return NormalizeReflectionName(sb.ToString());
+			return DocReflectionUtility.EscapeReflectionTypeName(sb.ToString());
 		}
 
 		/// <summary>
@@ -937,7 +937,7 @@ namespace CodeParsing {
 					}
 				}
 				
-				return NormalizeReflectionName(sb.ToString());
+				return DocReflectionUtility.EscapeReflectionTypeName(sb.ToString());
 			}
 		}
 		#endregion

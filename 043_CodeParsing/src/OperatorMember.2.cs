@@ -84,10 +84,10 @@ namespace CodeParsing
                 {
                     // Attributes found here are added without a following SetParent call, unlike
                     // in ParseOperatorDeclaration.
-                    if (attributes != null)
-                        attributes.AddRange(CompilationUnitStore.ParseAttributes(this));
+                    if (attributeSections != null)
+                        attributeSections.AddRange(CompilationUnitStore.ParseAttributes(this));
                     else
-                        attributes = CompilationUnitStore.ParseAttributes(this);
+                        attributeSections = CompilationUnitStore.ParseAttributes(this);
                 }
 
                 ReturnTypeStore = new TypeReference();
@@ -164,14 +164,14 @@ namespace CodeParsing
                 {
                     // Attributes on the return type are appended to any given to the constructor,
                     // so both end up in one collection.
-                    if (attributes != null)
-                        attributes.AddRange(CompilationUnitStore.ParseAttributes(this));
+                    if (attributeSections != null)
+                        attributeSections.AddRange(CompilationUnitStore.ParseAttributes(this));
                     else
-                        attributes = CompilationUnitStore.ParseAttributes(this);
+                        attributeSections = CompilationUnitStore.ParseAttributes(this);
                     // SetParent runs again because newly parsed attributes, or a freshly created
                     // collection, would otherwise have no parent.
-                    if (attributes != null)
-                        attributes.SetParent(this);
+                    if (attributeSections != null)
+                        attributeSections.SetParent(this);
                 }
 
                 ReturnTypeStore = new TypeReference();

@@ -337,11 +337,11 @@ namespace CodeParsing
             if (DefaultHolder07.Matches(ref tokenType, 1))
             {
                 SingletonHolder012.Append(nameBuilder,
-                    InstanceAndDefaultHolder01.AsString(CompilationUnitStore
+                    InstanceAndDefaultHolder01.ToText(CompilationUnitStore
                         .NextToken.Value));
             }
             identifiers.Add(IdentifierFactory.CreateIdentifier(
-                InstanceAndDefaultHolder01.AsString(nameBuilder),
+                InstanceAndDefaultHolder01.ToText(nameBuilder),
                 CompilationUnitStore.NextToken.Region, this, PlainIdentifierType));
             CompilationUnitStore.IdentifierOrKeyword();
 
@@ -352,7 +352,7 @@ namespace CodeParsing
                 // Each part is recorded as its own identifier with its own region, while the
                 // builder keeps a dotted path of all the parts.
                 PathCursor.Append(nameBuilder, '.');
-                string namePart = InstanceAndDefaultHolder01.AsString(CompilationUnitStore.NextToken.Value);
+                string namePart = InstanceAndDefaultHolder01.ToText(CompilationUnitStore.NextToken.Value);
                 SingletonHolder012.Append(nameBuilder, namePart);
                 identifiers.Add(IdentifierFactory.CreateIdentifier(namePart,
                     CompilationUnitStore.NextToken.Region, this, PlainIdentifierType));

@@ -215,8 +215,8 @@ namespace CodeParsing
                     // Case rules come from the current project, or else from the other property's
                     // project. With neither, the comparison ignores case.
                     bool caseSensitive = false;
-                    if (ProjectHolder.Project != null)
-                        caseSensitive = ProjectHolder.Project.CaseSensitive;
+                    if (this.ProjectFile.Project != null)
+                        caseSensitive = this.ProjectFile.Project.CaseSensitive;
                     else if (property.ProjectFile.Project != null)
                         caseSensitive = property.ProjectFile.Project.CaseSensitive;
 
@@ -259,8 +259,8 @@ namespace CodeParsing
                 {
 
                     bool caseSensitive = false;
-                    if (ProjectHolder.Project != null)
-                        caseSensitive = ProjectHolder.Project.CaseSensitive;
+                    if (this.ProjectFile.Project != null)
+                        caseSensitive = this.ProjectFile.Project.CaseSensitive;
                     else if (property.ProjectFile.Project != null)
                         caseSensitive = property.ProjectFile.Project.CaseSensitive;
 
@@ -283,7 +283,7 @@ namespace CodeParsing
 
 				if (this.ReturnType != null)
 				{
-					if ((number = this.ReturnType.CompareTo(property, property.ReturnType, ProjectHolder.Project.CaseSensitive)) != 0)
+					if ((number = this.ReturnType.CompareTo(property, property.ReturnType, this.ProjectFile.Project.CaseSensitive)) != 0)
 						return number;
 				}
 
@@ -319,8 +319,8 @@ namespace CodeParsing
 					return number;
 
 				bool caseSensitive = false;
-				if (ProjectHolder.Project != null)
-					caseSensitive = ProjectHolder.Project.CaseSensitive;
+				if (this.ProjectFile.Project != null)
+					caseSensitive = this.ProjectFile.Project.CaseSensitive;
 				else if (a.ProjectFile.Project != null)
 					caseSensitive = a.ProjectFile.Project.CaseSensitive;
 
@@ -334,7 +334,7 @@ namespace CodeParsing
 
 				if (this.ReturnType != null)
 				{
-					if ((number = this.ReturnType.CompareTo(a, a.ReturnType, ProjectHolder.Project.CaseSensitive)) != 0)
+					if ((number = this.ReturnType.CompareTo(a, a.ReturnType, this.ProjectFile.Project.CaseSensitive)) != 0)
 						return number;
 				}
 

@@ -34,32 +34,32 @@ namespace CodeParsing
 						this.FullyQualifiedNameStore.Replace("+", ".");
 				}
 
-				this.declaringType = declaringType;
+				this.parentType = declaringType;
 				
 				IProjectService ParserService =
 					(IProjectService)ServiceManager.Services.GetService(
 						typeof(IProjectService));
 
-				this.projectFile = ParserService.CreateProjectFile();
+				this.ProjectFileStore = ParserService.CreateProjectFile();
 				if (propertyInfo.CanRead)
 				{
-					this.getterSpan = RegionFactory.CreateRegion(0, 0, 0, 0, -1, -1);
+					this.GetterRegionValue = RegionFactory.CreateRegion(0, 0, 0, 0, -1, -1);
 				}
 				else
 				{
-					this.getterSpan = null;
+					this.GetterRegionValue = null;
 				}
 
 				if (propertyInfo.CanWrite)
 				{
-					this.setterSpan = RegionFactory.CreateRegion(0, 0, 0, 0, -1, -1);
+					this.SetterRegionValue = RegionFactory.CreateRegion(0, 0, 0, 0, -1, -1);
 				}
 				else
 				{
-					this.setterSpan = null;
+					this.SetterRegionValue = null;
 				}
 				
-				this.propertyType = new TypeReference2(propertyInfo.PropertyType);
+				this.ReturnTypeStore = new TypeReference2(propertyInfo.PropertyType);
 				
 				MethodInfo method = null;
 
@@ -94,35 +94,35 @@ namespace CodeParsing
 				{
 					if (method.IsPublic)
 					{
-						this.memberModifiers |= MemberModifiers.Public;
+						this.modifiers |= MemberModifiers.Public;
 					}
 						
 					if (method.IsFamily)
 					{
-						this.memberModifiers |= MemberModifiers.Protected;
+						this.modifiers |= MemberModifiers.Protected;
 					}
 					else if (method.IsAssembly)
 					{
-						this.memberModifiers |= MemberModifiers.Internal;
+						this.modifiers |= MemberModifiers.Internal;
 					}
 					else if (method.IsFamilyAndAssembly)
 					{
 						// Family-and-assembly is stored as Private plus FamilyOrAssembly.
-						this.memberModifiers |= MemberModifiers.Private;
-						this.memberModifiers |= MemberModifiers.ProtectedInternal;
+						this.modifiers |= MemberModifiers.Private;
+						this.modifiers |= MemberModifiers.ProtectedInternal;
 					}				
 					else if (method.IsFamilyOrAssembly)
 					{
-						this.memberModifiers |= MemberModifiers.ProtectedInternal;
+						this.modifiers |= MemberModifiers.ProtectedInternal;
 					}				
 					else if (method.IsPrivate)
 					{
-						this.memberModifiers |= MemberModifiers.Private;
+						this.modifiers |= MemberModifiers.Private;
 					}
 				}
 				else
 				{
-					this.memberModifiers = MemberModifiers.Internal;
+					this.modifiers = MemberModifiers.Internal;
 				}
 		
 				ParameterInfo[] piarray = null;
@@ -162,8 +162,8 @@ namespace CodeParsing
 			if (reader != null)
 			{
 				this.FullyQualifiedNameStore = reader.ReadString();
-				this.memberModifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
-				this.declaringType = declaringType;
+				this.modifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)reader.ReadUInt32();
+				this.parentType = declaringType;
 
 				uint count = reader.ReadUInt32();
 
@@ -176,14 +176,14 @@ namespace CodeParsing
 					(IProjectService)ServiceManager.Services.GetService(
 						typeof(IProjectService));
 
-				this.projectFile = parserService.CreateProjectFile();
-				this.propertyType = new
+				this.ProjectFileStore = parserService.CreateProjectFile();
+				this.ReturnTypeStore = new
 					TypeReference2(reader);
 
 				// An empty stored type reference stands for no property type.
-				if (this.propertyType.Name == null)
+				if (this.ReturnTypeStore.Name == null)
 				{
-					this.propertyType = null;
+					this.ReturnTypeStore = null;
 				}
 
 				count = reader.ReadUInt32();
@@ -207,11 +207,11 @@ namespace CodeParsing
 			if (writer != null)
 			{
 				writer.Write(this.FullyQualifiedNameStore);
-				writer.Write((uint)this.memberModifiers);
+				writer.Write((uint)this.modifiers);
 
-				if (this.propertyType != null)
+				if (this.ReturnTypeStore != null)
 				{
-					((TypeReference2)this.propertyType).Serialize10(writer);
+					((TypeReference2)this.ReturnTypeStore).Serialize10(writer);
 				}
 				else
 				{

@@ -56,7 +56,7 @@ ITypeParameters{
   ){
    XmlReaderPool.WriteAttribute(writer,
 "id",
-get_ReflectionName()
+ReflectionName
    );
    UnitCell.WriteStartElement(
 writer,"topicdata"
@@ -67,10 +67,10 @@ writer,"topicdata"
    );
    // The all-members topic id is only written when the structure has at least one inner member, so
    // a null or empty member list leaves the attribute out.
-   if(get_InnerMembers()!=null){
-    if(get_InnerMembers().Count>0){
+   if(InnerMembers!=null){
+    if(InnerMembers.Count>0){
      XmlReaderPool.WriteAttribute(writer,"allMembersTopicId",
-      ReferenceIdBuilder.Concat("AllMembers.",get_ReflectionName())
+      ReferenceIdBuilder.Concat("AllMembers.",ReflectionName)
      );
     }
    }
@@ -84,18 +84,18 @@ writer,"apidata"
   XmlReaderPool.WriteAttribute(writer,
 "name",
   CharIndexFinder.IndexOf(
-get_Name(),
+Name,
 '`'
   )>0 ?
   StringRangeHelper.Substring(
-get_Name(),
+Name,
 0,
   CharIndexFinder.IndexOf(
-get_Name(),
+Name,
 '`'
   )
   ):
-  get_Name()
+  Name
   );
   XmlReaderPool.WriteAttribute(writer,
 "group",
@@ -126,22 +126,22 @@ ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
   // Base classes are refreshed before they are written, so the output reflects the parser's
   // current view rather than whatever was cached at construction.
   parserService.UpdateBaseClasses(this,isDeclaration);
-  if(get_BaseClasses()!=null){
-   get_BaseClasses().WriteReflectionInfo(
+  if(BaseClasses!=null){
+   BaseClasses.WriteReflectionInfo(
 writer,
  this,
- get_BaseTypes(),
+ BaseTypes,
  true
    );
   }
   // The templates element is only emitted for a non-empty type parameter list, so a non-generic
   // structure gets no empty element.
-  if(get_TypeParameters()!=null){
-   if(get_TypeParameters().Count>0){
+  if(TypeParameters!=null){
+   if(TypeParameters.Count>0){
     UnitCell.WriteStartElement(
 writer,"templates"
     );
-    get_TypeParameters().WriteReflectionInfo(
+    TypeParameters.WriteReflectionInfo(
 method,
 writer,
 false
@@ -166,7 +166,7 @@ documentInheritedMembers);
   bool documentInheritedMembers){
   XmlReaderPool.WriteAttribute(writer,
 "id",
-ReferenceIdBuilder.Concat(prefix,get_ReflectionName())
+ReferenceIdBuilder.Concat(prefix,ReflectionName)
   );
   UnitCell.WriteStartElement(
 writer,"topicdata"
@@ -174,18 +174,18 @@ writer,"topicdata"
   XmlReaderPool.WriteAttribute(writer,
 "name",
   CharIndexFinder.IndexOf(
-get_Name(),
+Name,
 '`'
   )>0 ?
   StringRangeHelper.Substring(
-get_Name(),
+Name,
 0,
   CharIndexFinder.IndexOf(
-get_Name(),
+Name,
 '`'
   )
   ):
-  get_Name()
+  Name
   );
   XmlReaderPool.WriteAttribute(writer,
 "group",
@@ -199,7 +199,7 @@ subgroup
   // topic uses as its id.
   XmlReaderPool.WriteAttribute(writer,
 "typeTopicId",
-get_ReflectionName()
+ReflectionName
   );
   SingletonHolder043.WriteEndElement(writer);
   UnitCell.WriteStartElement(
@@ -208,18 +208,18 @@ writer,"apidata"
   XmlReaderPool.WriteAttribute(writer,
 "name",
   CharIndexFinder.IndexOf(
-get_Name(),
+Name,
 '`'
   )>0 ?
   StringRangeHelper.Substring(
-get_Name(),
+Name,
 0,
   CharIndexFinder.IndexOf(
-get_Name(),
+Name,
 '`'
   )
   ):
-  get_Name()
+  Name
   );
   XmlReaderPool.WriteAttribute(writer,
 "group",
@@ -243,12 +243,12 @@ ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
   XmlReaderPool.WriteAttribute(writer,"layout","sequential");
   XmlReaderPool.WriteAttribute(writer,"format","ansi");
   SingletonHolder043.WriteEndElement(writer);
-  if(get_TypeParameters()!=null){
-   if(get_TypeParameters().Count>0){
+  if(TypeParameters!=null){
+   if(TypeParameters.Count>0){
     UnitCell.WriteStartElement(
 writer,"templates"
     );
-    get_TypeParameters().WriteReflectionInfo(
+    TypeParameters.WriteReflectionInfo(
 method,
 writer,
 false

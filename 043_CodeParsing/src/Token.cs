@@ -223,6 +223,11 @@ namespace CodeParsing
         /// These tokens use kind 14, which has no named constant and no text in GetTypeName.
         /// ToString returns "unknown" for them.
         /// </summary>
+        /// <summary>
+        /// The end-of-file pattern; all EOF tokens are equal, so this matches the lexer's last token.
+        /// </summary>
+        public static readonly Token EndOfFile = new Token(EofType, null);
+
         public static readonly Token DollarChar = new Token(14, '$');
         public static readonly Token OpenBraceChar = new Token(14, '{');
         public static readonly Token CloseBraceChar = new Token(14, '}');

@@ -111,9 +111,9 @@ namespace CodeParsing
       {
         // The nullable mark is read before array dimensions, so "Integer?()" is an array of
         // nullable values.
-        if (compilationUnit.NextToken.Equals(Token.QuestionMark))
+        if (compilationUnit.NextToken.Equals(Token.SeparatorCode12))
         {
-          bool gotQuestionMark = compilationUnit.Step(Token.QuestionMark);
+          bool gotQuestionMark = compilationUnit.Step(Token.SeparatorCode12);
           NullableFlag = true;
         }
       }

@@ -103,9 +103,9 @@ namespace CodeParsing {
             bool isNullable = false;
             // The nullable marker comes before the type, so it is noted now and applied only after
             // the return type exists.
-            if (Unit.NextToken.Equals(Token.NullableMarker)) {
+            if (Unit.NextToken.Equals(Token.SeparatorCode12)) {
                 isNullable = true;
-                Unit.Step(Token.NullableMarker);
+                Unit.Step(Token.SeparatorCode12);
             }
             // Array bounds written on the name are parsed into a separate type holder and later
             // moved onto the real return type.

@@ -467,7 +467,7 @@ namespace CodeParsing
 				ClassModel existingClass = (ClassModel)parserService.GetClass(projectName, xamlClass, staticClass);
 				if (existingClass != null)
 				{
-					existingClass.AttachDeclaration(currentTypeDeclaration, @class.Attributes, @class.Parent, compilationUnitLocal);
+					existingClass.AddDeclaration(currentTypeDeclaration, @class.Attributes, @class.Parent, compilationUnitLocal);
 					existingClass.TypeDeclarations.Add(currentTypeDeclaration);
 					@class = (IClass)existingClass;
 				}
