@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 
-using TalreLio.CodeItRight.CodeAnalysis.CodeObjectModel;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Parser;

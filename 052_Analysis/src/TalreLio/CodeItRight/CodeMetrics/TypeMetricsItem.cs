@@ -1,7 +1,6 @@
 using System;
 using TalreLio.CodeObjectModel.Formatting;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.CodeItRight.Core;
 
 namespace TalreLio.CodeItRight.CodeMetrics
 {
