@@ -1,0 +1,521 @@
+// Stand-in for Infragistics.Win.UltraWinGrid.UltraGrid (Infragistics NetAdvantage, not served by any registry): a control listing the objects of its DataSource
+// (a list, a list source such as a DataTable, or an UltraDataSource) as rows with a column per property, sorted and grouped as the top band says; it draws the
+// header and rows, selects and activates the row clicked, and raises the events the code handles where the grid would raise them.
+namespace Infragistics.Win.UltraWinGrid
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.Windows.Forms;
+    using Infragistics.Win.UltraWinDataSource;
+
+    public class UltraGrid : Control
+    {
+        private const int RowHeight = 20;
+
+        private object dataSource;
+
+        private bool suspendRefresh;
+
+        private UltraGridRow activeRow;
+
+        private int firstVisibleRow;
+
+        public UltraGrid()
+        {
+            this.DisplayLayout = new UltraGridLayout(this);
+            this.Rows = new RowsCollection(this, null);
+            this.Selected = new Selected(this);
+            this.SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
+        }
+
+        public event InitializeLayoutEventHandler InitializeLayout;
+
+        public event InitializeRowEventHandler InitializeRow;
+
+        public event InitializeGroupByRowEventHandler InitializeGroupByRow;
+
+        public event AfterSelectChangeEventHandler AfterSelectChange;
+
+        public event DoubleClickRowEventHandler DoubleClickRow;
+
+        public event CellEventHandler ClickCellButton;
+
+        public event CancelableRowEventHandler BeforeRowExpanded;
+
+        public event CancelableRowEventHandler BeforeRowCollapsed;
+
+        public event RowEventHandler AfterRowExpanded;
+
+        public event RowEventHandler AfterRowCollapsed;
+
+        public event EventHandler AfterRowActivate;
+
+        public event EventHandler AfterCellActivate;
+
+        public event CancelEventHandler BeforeEnterEditMode;
+
+        public event BeforeRowFilterDropDownEventHandler BeforeRowFilterDropDown;
+
+        public UltraGridLayout DisplayLayout { get; private set; }
+
+        public RowsCollection Rows { get; private set; }
+
+        public Selected Selected { get; private set; }
+
+        public string DataMember { get; set; }
+
+        public bool SyncWithCurrencyManager { get; set; }
+
+        public DefaultableBoolean UseFlatMode { get; set; }
+
+        public DefaultableBoolean UseOsThemes { get; set; }
+
+        public bool UseAppStyling { get; set; } = true;
+
+        public string StyleLibraryName { get; set; }
+
+        public string StyleSetName { get; set; }
+
+        public bool IsInEditMode { get; private set; }
+
+        /// <summary>The list the grid shows; setting it lists its objects as rows and raises InitializeLayout and InitializeRow.</summary>
+        public object DataSource
+        {
+            get { return this.dataSource; }
+            set { this.dataSource = value; this.DataBind(); }
+        }
+
+        /// <summary>While true the grid does not repaint; setting it false repaints.</summary>
+        public bool SuspendRefresh
+        {
+            get
+            {
+                return this.suspendRefresh;
+            }
+
+            set
+            {
+                this.suspendRefresh = value;
+                if (!value)
+                {
+                    this.Invalidate();
+                }
+            }
+        }
+
+        public UltraGridRow ActiveRow
+        {
+            get
+            {
+                return this.activeRow;
+            }
+
+            set
+            {
+                if (value != this.activeRow)
+                {
+                    this.activeRow = value;
+                    this.ActiveCell = null;
+                    this.ScrollIntoView(value);
+                    EventHandler handler = this.AfterRowActivate;
+                    if (handler != null)
+                    {
+                        handler(this, EventArgs.Empty);
+                    }
+                }
+            }
+        }
+
+        public UltraGridCell ActiveCell { get; set; }
+
+        /// <summary>Lists the objects of the DataSource again.</summary>
+        public void DataBind()
+        {
+            UltraGridBand band = this.DisplayLayout.Bands[0];
+            band.Columns.Clear();
+            List<UltraGridRow> rows = new List<UltraGridRow>();
+            UltraDataSource ultraData = this.dataSource as UltraDataSource;
+            IList list = ultraData != null ? ultraData.Rows : this.dataSource == null ? null : ListBindingHelper.GetList(this.dataSource, this.DataMember) as IList;
+            if (ultraData != null)
+            {
+                foreach (UltraDataColumn column in ultraData.Band.Columns)
+                {
+                    band.Columns.AddBound(new UltraDataColumnDescriptor(column));
+                }
+            }
+            else if (list != null)
+            {
+                foreach (PropertyDescriptor property in ListBindingHelper.GetListItemProperties(list))
+                {
+                    band.Columns.AddBound(property);
+                }
+            }
+
+            this.activeRow = null;
+            this.Selected.Rows.Clear();
+            this.OnInitializeLayout(new InitializeLayoutEventArgs(this.DisplayLayout));
+            if (list != null)
+            {
+                foreach (object item in list)
+                {
+                    rows.Add(new UltraGridRow(this, band, null, item));
+                }
+            }
+
+            this.Rows.Load(rows);
+            foreach (UltraGridRow row in rows)
+            {
+                this.RaiseInitializeRow(row, false);
+            }
+        }
+
+        /// <summary>Does <paramref name="action"/> and tells whether it could.</summary>
+        public bool PerformAction(UltraGridAction action)
+        {
+            switch (action)
+            {
+                case UltraGridAction.EnterEditMode:
+                    CancelEventArgs e = new CancelEventArgs();
+                    this.OnBeforeEnterEditMode(e);
+                    this.IsInEditMode = !e.Cancel && this.ActiveCell != null;
+                    return this.IsInEditMode;
+                case UltraGridAction.ExitEditMode:
+                    bool was = this.IsInEditMode;
+                    this.IsInEditMode = false;
+                    return was;
+                case UltraGridAction.AboveCell:
+                case UltraGridAction.BelowCell:
+                    return this.MoveRow(action == UltraGridAction.BelowCell ? SiblingRow.Next : SiblingRow.Previous);
+                default:
+                    return this.MoveCell(action == UltraGridAction.NextCellByTab ? 1 : -1);
+            }
+        }
+
+        internal void ScrollIntoView(UltraGridRow row)
+        {
+            List<UltraGridRow> shown = this.ShownRows();
+            int index = shown.IndexOf(row);
+            int visible = Math.Max(1, (this.ClientSize.Height / RowHeight) - 1);
+            if (index >= 0 && (index < this.firstVisibleRow || index >= this.firstVisibleRow + visible))
+            {
+                this.firstVisibleRow = Math.Max(0, index - visible + 1);
+            }
+
+            this.Invalidate();
+        }
+
+        internal void RaiseInitializeRow(UltraGridRow row, bool reInitialize)
+        {
+            this.OnInitializeRow(new InitializeRowEventArgs(row, reInitialize));
+        }
+
+        internal void RaiseInitializeGroupByRow(UltraGridGroupByRow row)
+        {
+            InitializeGroupByRowEventHandler handler = this.InitializeGroupByRow;
+            if (handler != null)
+            {
+                handler(this, new InitializeGroupByRowEventArgs(row, false));
+            }
+        }
+
+        internal void RaiseAfterSelectChange(Type type)
+        {
+            this.OnAfterSelectChange(new AfterSelectChangeEventArgs(type));
+            this.Invalidate();
+        }
+
+        /// <summary>Raises BeforeRowExpanded or BeforeRowCollapsed; false when a handler cancels.</summary>
+        internal bool RaiseExpansion(UltraGridRow row, bool expanding)
+        {
+            CancelableRowEventHandler handler = expanding ? this.BeforeRowExpanded : this.BeforeRowCollapsed;
+            CancelableRowEventArgs e = new CancelableRowEventArgs(row);
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+
+            return !e.Cancel;
+        }
+
+        internal void RaiseExpanded(UltraGridRow row, bool expanded)
+        {
+            RowEventHandler handler = expanded ? this.AfterRowExpanded : this.AfterRowCollapsed;
+            if (handler != null)
+            {
+                handler(this, new RowEventArgs(row));
+            }
+
+            this.Invalidate();
+        }
+
+        protected virtual void OnInitializeLayout(InitializeLayoutEventArgs e)
+        {
+            InitializeLayoutEventHandler handler = this.InitializeLayout;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnInitializeRow(InitializeRowEventArgs e)
+        {
+            InitializeRowEventHandler handler = this.InitializeRow;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnAfterSelectChange(AfterSelectChangeEventArgs e)
+        {
+            AfterSelectChangeEventHandler handler = this.AfterSelectChange;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnBeforeEnterEditMode(CancelEventArgs e)
+        {
+            CancelEventHandler handler = this.BeforeEnterEditMode;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnDoubleClickRow(DoubleClickRowEventArgs e)
+        {
+            DoubleClickRowEventHandler handler = this.DoubleClickRow;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnClickCellButton(CellEventArgs e)
+        {
+            CellEventHandler handler = this.ClickCellButton;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        /// <summary>Activates and selects the row under the mouse (a group-by row toggles open); a button cell raises ClickCellButton.</summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            this.Focus();
+            UltraGridRow row = this.RowAt(e.Y);
+            if (row != null)
+            {
+                if (row.IsGroupByRow && e.Button == MouseButtons.Left)
+                {
+                    row.Expanded = !row.Expanded;
+                }
+
+                if ((Control.ModifierKeys & Keys.Control) == 0)
+                {
+                    this.Selected.Rows.Clear();
+                }
+
+                this.ActiveRow = row;
+                row.Selected = true;
+                UltraGridColumn column = this.ColumnAt(e.X);
+                if (column != null && !row.IsGroupByRow)
+                {
+                    this.ActiveCell = row.Cells[column];
+                    EventHandler handler = this.AfterCellActivate;
+                    if (handler != null)
+                    {
+                        handler(this, EventArgs.Empty);
+                    }
+
+                    if (column.Style == ColumnStyle.Button)
+                    {
+                        this.OnClickCellButton(new CellEventArgs(this.ActiveCell));
+                    }
+                }
+            }
+
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            UltraGridRow row = this.RowAt(e.Y);
+            if (row != null && !row.IsGroupByRow)
+            {
+                this.OnDoubleClickRow(new DoubleClickRowEventArgs(row));
+            }
+
+            base.OnMouseDoubleClick(e);
+        }
+
+        protected override void OnMouseWheel(MouseEventArgs e)
+        {
+            this.firstVisibleRow = Math.Max(0, Math.Min(this.ShownRows().Count - 1, this.firstVisibleRow - (e.Delta / 40)));
+            this.Invalidate();
+            base.OnMouseWheel(e);
+        }
+
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return keyData == Keys.Up || keyData == Keys.Down || base.IsInputKey(keyData);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (!e.Handled && (e.KeyCode == Keys.Up || e.KeyCode == Keys.Down))
+            {
+                e.Handled = this.PerformAction(e.KeyCode == Keys.Down ? UltraGridAction.BelowCell : UltraGridAction.AboveCell);
+            }
+        }
+
+        /// <summary>Draws the column headers and the rows in view: group-by rows by their description, data rows by their cells' text.</summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            this.DisplayLayout.Appearance.ApplyTo(this);
+            e.Graphics.Clear(this.BackColor);
+            if (this.suspendRefresh)
+            {
+                return;
+            }
+
+            List<UltraGridColumn> columns = this.ShownColumns();
+            int x = 0;
+            foreach (UltraGridColumn column in columns)
+            {
+                Rectangle cell = new Rectangle(x, 0, column.Width, RowHeight);
+                ControlPaint.DrawButton(e.Graphics, cell, ButtonState.Flat);
+                TextRenderer.DrawText(e.Graphics, column.Header.Caption, this.Font, cell, this.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+                x += column.Width;
+            }
+
+            List<UltraGridRow> rows = this.ShownRows();
+            int y = RowHeight;
+            for (int i = this.firstVisibleRow; i < rows.Count && y < this.ClientSize.Height; i++, y += RowHeight)
+            {
+                UltraGridRow row = rows[i];
+                bool selected = row.Selected;
+                if (selected)
+                {
+                    e.Graphics.FillRectangle(SystemBrushes.Highlight, 0, y, this.ClientSize.Width, RowHeight);
+                }
+
+                Color fore = selected ? SystemColors.HighlightText : this.ForeColor;
+                if (row.IsGroupByRow)
+                {
+                    string text = (row.Expanded ? "- " : "+ ") + row.Description;
+                    TextRenderer.DrawText(e.Graphics, text, this.Font, new Rectangle(0, y, this.ClientSize.Width, RowHeight), fore, TextFormatFlags.VerticalCenter);
+                    continue;
+                }
+
+                x = 0;
+                foreach (UltraGridColumn column in columns)
+                {
+                    Rectangle cell = new Rectangle(x, y, column.Width, RowHeight);
+                    TextRenderer.DrawText(e.Graphics, row.GetCellText(column), this.Font, cell, fore, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+                    x += column.Width;
+                }
+            }
+        }
+
+        private List<UltraGridColumn> ShownColumns()
+        {
+            List<UltraGridColumn> columns = new List<UltraGridColumn>();
+            foreach (UltraGridColumn column in this.DisplayLayout.Bands[0].Columns)
+            {
+                if (!column.Hidden)
+                {
+                    columns.Add(column);
+                }
+            }
+
+            columns.Sort((a, b) => a.Header.VisiblePosition.CompareTo(b.Header.VisiblePosition));
+            return columns;
+        }
+
+        /// <summary>The rows in display order: top rows, and the rows of expanded group-by rows under them.</summary>
+        private List<UltraGridRow> ShownRows()
+        {
+            List<UltraGridRow> shown = new List<UltraGridRow>();
+            this.AddShown(this.Rows, shown);
+            return shown;
+        }
+
+        private void AddShown(RowsCollection rows, List<UltraGridRow> shown)
+        {
+            foreach (UltraGridRow row in rows)
+            {
+                if (!row.Hidden)
+                {
+                    shown.Add(row);
+                    if (row.Expanded && row.HasChild())
+                    {
+                        this.AddShown(row.ChildRows, shown);
+                    }
+                }
+            }
+        }
+
+        private UltraGridRow RowAt(int y)
+        {
+            List<UltraGridRow> rows = this.ShownRows();
+            int index = y < RowHeight ? -1 : this.firstVisibleRow + ((y - RowHeight) / RowHeight);
+            return index >= 0 && index < rows.Count ? rows[index] : null;
+        }
+
+        private UltraGridColumn ColumnAt(int x)
+        {
+            foreach (UltraGridColumn column in this.ShownColumns())
+            {
+                if (x < column.Width)
+                {
+                    return column;
+                }
+
+                x -= column.Width;
+            }
+
+            return null;
+        }
+
+        private bool MoveRow(SiblingRow direction)
+        {
+            List<UltraGridRow> rows = this.ShownRows();
+            int index = rows.IndexOf(this.activeRow) + (direction == SiblingRow.Next ? 1 : -1);
+            if (this.activeRow == null || index < 0 || index >= rows.Count)
+            {
+                return false;
+            }
+
+            this.Selected.Rows.Clear();
+            this.ActiveRow = rows[index];
+            this.activeRow.Selected = true;
+            return true;
+        }
+
+        private bool MoveCell(int step)
+        {
+            if (this.activeRow == null || this.activeRow.IsGroupByRow)
+            {
+                return false;
+            }
+
+            List<UltraGridColumn> columns = this.ShownColumns().FindAll(c => c.TabStop);
+            int index = this.ActiveCell == null ? (step > 0 ? 0 : columns.Count - 1) : columns.IndexOf(this.ActiveCell.Column) + step;
+            if (index < 0 || index >= columns.Count)
+            {
+                return false;
+            }
+
+            this.ActiveCell = this.activeRow.Cells[columns[index]];
+            return true;
+        }
+    }
+}

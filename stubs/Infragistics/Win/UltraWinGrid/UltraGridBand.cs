@@ -1,0 +1,38 @@
+// Stand-in for Infragistics.Win.UltraWinGrid.UltraGridBand (Infragistics NetAdvantage, not served by any registry): a level of rows in the grid with its columns,
+// sort order and settings.
+namespace Infragistics.Win.UltraWinGrid
+{
+    public class UltraGridBand
+    {
+        internal UltraGridBand(UltraGridLayout layout, string key, int index)
+        {
+            this.Layout = layout;
+            this.Key = key;
+            this.Index = index;
+            this.Columns = new ColumnsCollection(this);
+            this.SortedColumns = new SortedColumnsCollection(this);
+        }
+
+        public string Key { get; private set; }
+
+        public int Index { get; private set; }
+
+        public UltraGridLayout Layout { get; private set; }
+
+        public ColumnsCollection Columns { get; private set; }
+
+        public SortedColumnsCollection SortedColumns { get; private set; }
+
+        public UltraGridOverride Override { get; } = new UltraGridOverride();
+
+        public Appearance Header { get; } = new Appearance();
+
+        public bool ColHeadersVisible { get; set; } = true;
+
+        public int ColHeaderLines { get; set; } = 1;
+
+        public RowLayoutStyle RowLayoutStyle { get; set; }
+
+        public bool Hidden { get; set; }
+    }
+}

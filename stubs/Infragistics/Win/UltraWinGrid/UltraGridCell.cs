@@ -1,0 +1,47 @@
+// Stand-in for Infragistics.Win.UltraWinGrid.UltraGridCell (Infragistics NetAdvantage, not served by any registry): the value of a row in a column, read from and
+// written to the listed object (bound column) or held by the row (unbound column).
+namespace Infragistics.Win.UltraWinGrid
+{
+    public class UltraGridCell
+    {
+        internal UltraGridCell(UltraGridRow row, UltraGridColumn column)
+        {
+            this.Row = row;
+            this.Column = column;
+        }
+
+        public UltraGridRow Row { get; private set; }
+
+        public UltraGridColumn Column { get; private set; }
+
+        public object Value
+        {
+            get { return this.Row.GetCellValue(this.Column); }
+            set { this.Row.SetCellValue(this.Column, value); }
+        }
+
+        public string Text
+        {
+            get { return this.Row.GetCellText(this.Column); }
+        }
+
+        public Activation Activation { get; set; }
+
+        public Appearance Appearance { get; set; } = new Appearance();
+
+        public ColumnStyle Style { get; set; }
+
+        public object ValueList { get; set; }
+
+        public bool Selected
+        {
+            get { return this.Row.Grid.Selected.Cells.Contains(this); }
+            set { this.Row.Grid.Selected.Cells.Set(this, value); }
+        }
+
+        public void Activate()
+        {
+            this.Row.Grid.ActiveCell = this;
+        }
+    }
+}

@@ -1,0 +1,95 @@
+// Stand-in for Infragistics.Win.UltraWinGrid.UltraGridColumn (Infragistics NetAdvantage, not served by any registry): a column of a band, keyed, bound to a
+// property of the listed objects or unbound, with its header and how its cells look and act.
+namespace Infragistics.Win.UltraWinGrid
+{
+    using System;
+    using System.ComponentModel;
+
+    public class UltraGridColumn
+    {
+        internal UltraGridColumn(UltraGridBand band, string key, PropertyDescriptor property)
+        {
+            this.Band = band;
+            this.Key = key;
+            this.Property = property;
+            this.Header = new ColumnHeader(this);
+            this.Width = 100;
+        }
+
+        public string Key { get; private set; }
+
+        public UltraGridBand Band { get; private set; }
+
+        public ColumnHeader Header { get; private set; }
+
+        public int Index
+        {
+            get { return this.Band.Columns.IndexOf(this); }
+        }
+
+        public bool IsBound
+        {
+            get { return this.Property != null; }
+        }
+
+        public bool IsReadOnly
+        {
+            get { return this.Property != null && this.Property.IsReadOnly; }
+        }
+
+        public Type DataType
+        {
+            get { return this.Property != null ? this.Property.PropertyType : typeof(object); }
+        }
+
+        public Appearance CellAppearance { get; set; } = new Appearance();
+
+        public bool Hidden { get; set; }
+
+        public ExcludeFromColumnChooser ExcludeFromColumnChooser { get; set; }
+
+        public string ColumnChooserCaption { get; set; }
+
+        public int Width { get; set; }
+
+        public int MinWidth { get; set; }
+
+        public ColumnAutoSizeMode AutoSizeMode { get; set; }
+
+        public Activation CellActivation { get; set; }
+
+        public CellClickAction CellClickAction { get; set; }
+
+        public bool TabStop { get; set; } = true;
+
+        public AutoCompleteMode AutoCompleteMode { get; set; }
+
+        public ColumnStyle Style { get; set; }
+
+        public ButtonDisplayStyle ButtonDisplayStyle { get; set; }
+
+        public SortIndicator SortIndicator { get; set; }
+
+        public object ValueList { get; set; }
+
+        public object Tag { get; set; }
+
+        internal PropertyDescriptor Property { get; private set; }
+
+        /// <summary>Widens or narrows the column to the longest text of its header and of its cells in the rows the grid lists.</summary>
+        public void PerformAutoResize(PerformAutoSizeType type)
+        {
+            int longest = this.Header.Caption.Length;
+            UltraGrid grid = this.Band.Layout.Grid;
+            if (grid != null)
+            {
+                foreach (UltraGridRow row in grid.Rows.GetAllNonGroupByRows())
+                {
+                    longest = Math.Max(longest, row.GetCellText(this).Length);
+                }
+            }
+
+            this.Width = Math.Max(this.MinWidth, (longest * 7) + 10);
+        }
+    }
+}

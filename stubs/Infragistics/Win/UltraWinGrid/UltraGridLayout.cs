@@ -1,0 +1,97 @@
+// Stand-in for Infragistics.Win.UltraWinGrid.UltraGridLayout (Infragistics NetAdvantage, not served by any registry): the bands and settings of a grid; Save and
+// Load keep the columns' width, order and hidden state.
+namespace Infragistics.Win.UltraWinGrid
+{
+    using System.Drawing;
+    using System.IO;
+
+    public class UltraGridLayout
+    {
+        internal UltraGridLayout(UltraGrid grid)
+        {
+            this.Grid = grid;
+            this.Bands = new BandsCollection(this);
+            this.ActiveRowScrollRegion = new RowScrollRegion(grid);
+        }
+
+        public UltraGrid Grid { get; private set; }
+
+        public BandsCollection Bands { get; private set; }
+
+        public UltraGridOverride Override { get; } = new UltraGridOverride();
+
+        public GroupByBox GroupByBox { get; } = new GroupByBox();
+
+        public RowScrollRegion ActiveRowScrollRegion { get; private set; }
+
+        public Appearance Appearance { get; set; } = new Appearance();
+
+        public Appearance CaptionAppearance { get; set; } = new Appearance();
+
+        public DefaultableBoolean CaptionVisible { get; set; }
+
+        public DefaultableBoolean UseOptimizedDataResetMode { get; set; }
+
+        public ScrollStyle ScrollStyle { get; set; }
+
+        public Scrollbars Scrollbars { get; set; }
+
+        public TabNavigation TabNavigation { get; set; }
+
+        public ViewStyle ViewStyle { get; set; }
+
+        public ViewStyleBand ViewStyleBand { get; set; }
+
+        public RowConnectorStyle RowConnectorStyle { get; set; }
+
+        public Color RowConnectorColor { get; set; }
+
+        public AutoFitStyle AutoFitStyle { get; set; }
+
+        public LoadStyle LoadStyle { get; set; }
+
+        public UIElementBorderStyle BorderStyle { get; set; }
+
+        public int MaxRowScrollRegions { get; set; }
+
+        public int MaxColScrollRegions { get; set; }
+
+        public int InterBandSpacing { get; set; }
+
+        /// <summary>Writes each column's band, key, width, position and hidden state.</summary>
+        public void Save(Stream stream, PropertyCategories categories)
+        {
+            StreamWriter writer = new StreamWriter(stream);
+            foreach (UltraGridBand band in this.Bands)
+            {
+                foreach (UltraGridColumn column in band.Columns)
+                {
+                    writer.WriteLine("{0}\t{1}\t{2}\t{3}\t{4}", band.Index, column.Key, column.Width, column.Header.VisiblePosition, column.Hidden);
+                }
+            }
+
+            writer.Flush();
+        }
+
+        /// <summary>Reads back what <see cref="Save"/> wrote, for the columns the bands still have.</summary>
+        public void Load(Stream stream, PropertyCategories categories)
+        {
+            StreamReader reader = new StreamReader(stream);
+            string line;
+            while ((line = reader.ReadLine()) != null)
+            {
+                string[] fields = line.Split('\t');
+                int band;
+                if (fields.Length == 5 && int.TryParse(fields[0], out band) && band < this.Bands.Count && this.Bands[band].Columns.Exists(fields[1]))
+                {
+                    UltraGridColumn column = this.Bands[band].Columns[fields[1]];
+                    column.Width = int.Parse(fields[2]);
+                    column.Header.VisiblePosition = int.Parse(fields[3]);
+                    column.Hidden = bool.Parse(fields[4]);
+                }
+            }
+
+            this.Grid.Invalidate();
+        }
+    }
+}
