@@ -4,7 +4,6 @@ using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
-using TalreLio.CodeItRight.Sdk.Core.Options;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
@@ -18,7 +17,7 @@ namespace TalreLio.CodeItRight.Rules.Security {
 
         private const string TITLE = "Pointers should not be visible";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
-        private const RuleScopes SCOPES = RuleScopes.Method | RuleScopes.Property;
+        private const RuleScopes SCOPES = RuleScopes.All;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
 
         public override string[] AutoCorrectionOptions {

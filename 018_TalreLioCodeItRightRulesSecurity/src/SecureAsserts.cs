@@ -6,7 +6,6 @@ using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Properties;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeObjectModel.Reflection;
 
@@ -22,10 +21,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 		#region Constants
 
 		private const String TITLE = "Secure asserts";
-		private const SeverityLevel SEVERITY = SeverityLevel.Critical;
-		private const RuleScopes SCOPES = RuleScopes.Ambiences | RuleScopes.Methods | RuleScopes.Delegates | RuleScopes.Constructors |
-			RuleScopes.Destructors | RuleScopes.Lambdas | RuleScopes.Accessors | RuleScopes.AnonymousMethods;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Base | RuleTargets.Projects;
+		private const SeverityLevel SEVERITY = SeverityLevel.CriticalError;
+		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		#endregion
 

@@ -41,7 +41,7 @@ namespace CodeParsing
                     }
                 }
             }
-            m_modifier = modifier;
+            this.modifiers = modifier;
             ModifiersRegionStore = memberModifierRegion;
         }
 
@@ -91,7 +91,7 @@ namespace CodeParsing
                 CompilationUnitStore.Step(Token.SeparatorCode5);
                 FieldDeclaration2 statement =
                     new FieldDeclaration2(
-                        CompilationUnitStore, RegionStore.Clone(), parentType, this.attributeSections, m_modifier, ModifiersRegionStore);
+                        CompilationUnitStore, RegionStore.Clone(), parentType, this.attributeSections, this.modifiers, ModifiersRegionStore);
                 ParseDefaultValue(statement);
                 declarationList.Add(statement);
             }
@@ -150,7 +150,7 @@ namespace CodeParsing
                 // declarators created later in the same list.
                 if (modifier != 0)
                 {
-                    m_modifier |= modifier;
+                    this.modifiers |= modifier;
                     ModifiersRegionStore = region;
                 }
             }
@@ -158,10 +158,10 @@ namespace CodeParsing
             ResolveMemberFullName(memberVariable);
             
             bool nullable = false;
-            if (CompilationUnitStore.NextToken.Equals(Token.Nullable))
+            if (CompilationUnitStore.NextToken.Equals(Token.SeparatorCode12))
             {
                 nullable = true;
-                CompilationUnitStore.Step(Token.Nullable);
+                CompilationUnitStore.Step(Token.SeparatorCode12);
             }
             
             // Array bounds written after the name are read into a scratch type first, because the
@@ -356,10 +356,10 @@ namespace CodeParsing
             bool result = Unit.Step(1);
             
             bool nullable = false;
-            if (Unit.NextToken.Equals(Token.Nullable))
+            if (Unit.NextToken.Equals(Token.SeparatorCode12))
             {
                 nullable = true;
-                Unit.Step(Token.Nullable);
+                Unit.Step(Token.SeparatorCode12);
             }
             
             if (Unit.NextToken.Equals(Token.KeywordCode5))
