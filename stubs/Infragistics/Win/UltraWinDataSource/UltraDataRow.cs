@@ -44,6 +44,11 @@ namespace Infragistics.Win.UltraWinDataSource
             }
         }
 
+        public object GetCellValue(string key)
+        {
+            return this[key];
+        }
+
         /// <summary>The rows of the child band <paramref name="bandKey"/> under this row, or null when the band has no such child band.</summary>
         public UltraDataRowsCollection GetChildRows(string bandKey)
         {

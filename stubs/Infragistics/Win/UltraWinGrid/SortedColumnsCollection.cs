@@ -31,6 +31,12 @@ namespace Infragistics.Win.UltraWinGrid
         public UltraGridColumn Add(string key, bool descending, bool groupBy)
         {
             UltraGridColumn column = this.band.Columns[key];
+            UltraGrid grid = this.band.Layout.Grid;
+            if (grid != null && !grid.RaiseBeforeSortChange(this.band))
+            {
+                return column;
+            }
+
             this.columns.Remove(column);
             this.GroupByColumns.Remove(column);
             column.SortIndicator = descending ? SortIndicator.Descending : SortIndicator.Ascending;
@@ -67,6 +73,11 @@ namespace Infragistics.Win.UltraWinGrid
             if (grid != null && this.band.Index == 0)
             {
                 grid.Rows.Regroup();
+            }
+
+            if (grid != null)
+            {
+                grid.RaiseAfterSortChange(this.band);
             }
         }
     }

@@ -11,7 +11,7 @@ namespace Infragistics.Win.UltraWinGrid
     using System.Windows.Forms;
     using Infragistics.Win.UltraWinDataSource;
 
-    public class UltraGrid : Control
+    public class UltraGrid : Control, ISupportInitialize
     {
         private const int RowHeight = 20;
 
@@ -22,6 +22,10 @@ namespace Infragistics.Win.UltraWinGrid
         private UltraGridRow activeRow;
 
         private int firstVisibleRow;
+
+        private UIElement hoverElement;
+
+        private int updateDepth;
 
         public UltraGrid()
         {
@@ -58,6 +62,28 @@ namespace Infragistics.Win.UltraWinGrid
         public event CancelEventHandler BeforeEnterEditMode;
 
         public event BeforeRowFilterDropDownEventHandler BeforeRowFilterDropDown;
+
+        public event BeforeRowFilterChangedEventHandler BeforeRowFilterChanged;
+
+        public event AfterRowFilterChangedEventHandler AfterRowFilterChanged;
+
+        public event BeforeColumnChooserDisplayedEventHandler BeforeColumnChooserDisplayed;
+
+        public event AfterColPosChangedEventHandler AfterColPosChanged;
+
+        public event BeforeSortChangeEventHandler BeforeSortChange;
+
+        public event BandEventHandler AfterSortChange;
+
+        public event BeforeCellUpdateEventHandler BeforeCellUpdate;
+
+        public event CellEventHandler AfterCellUpdate;
+
+        public event CellEventHandler CellChange;
+
+        public event UIElementEventHandler MouseEnterElement;
+
+        public event UIElementEventHandler MouseLeaveElement;
 
         public UltraGridLayout DisplayLayout { get; private set; }
 
@@ -130,6 +156,30 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         public UltraGridCell ActiveCell { get; set; }
+
+        void ISupportInitialize.BeginInit()
+        {
+            this.BeginUpdate();
+        }
+
+        void ISupportInitialize.EndInit()
+        {
+            this.EndUpdate();
+        }
+
+        /// <summary>Stops repainting until the matching EndUpdate.</summary>
+        public void BeginUpdate()
+        {
+            this.updateDepth++;
+        }
+
+        public void EndUpdate()
+        {
+            if (this.updateDepth > 0 && --this.updateDepth == 0)
+            {
+                this.Invalidate();
+            }
+        }
 
         /// <summary>Lists the objects of the DataSource again.</summary>
         public void DataBind()
@@ -205,6 +255,73 @@ namespace Infragistics.Win.UltraWinGrid
             }
 
             this.Invalidate();
+        }
+
+        /// <summary>The elements in view: a row element per shown row with a cell element per shown column (a check box inside for true/false values).</summary>
+        internal UIElement BuildElements()
+        {
+            UIElement root = new UIElement(null, this.ClientRectangle, this) { Control = this };
+            List<UltraGridColumn> columns = this.ShownColumns();
+            List<UltraGridRow> rows = this.ShownRows();
+            int y = RowHeight;
+            for (int i = this.firstVisibleRow; i < rows.Count && y < this.ClientSize.Height; i++, y += RowHeight)
+            {
+                UltraGridRow row = rows[i];
+                RowUIElement rowElement = new RowUIElement(root, new Rectangle(0, y, this.ClientSize.Width, RowHeight), row);
+                int x = 0;
+                foreach (UltraGridColumn column in row.IsGroupByRow ? new List<UltraGridColumn>() : columns)
+                {
+                    UltraGridCell cell = row.Cells[column];
+                    Rectangle area = new Rectangle(x, y, column.Width, RowHeight);
+                    CellUIElement cellElement = new CellUIElement(rowElement, area, cell);
+                    if (row.GetCellValue(column) is bool)
+                    {
+                        new CheckBoxUIElement(cellElement, new Rectangle(area.X + 2, area.Y + 3, 14, 14), cell);
+                    }
+
+                    x += column.Width;
+                }
+            }
+
+            return root;
+        }
+
+        internal bool RaiseBeforeCellUpdate(UltraGridCell cell, object newValue)
+        {
+            BeforeCellUpdateEventArgs e = new BeforeCellUpdateEventArgs(cell, newValue);
+            if (this.BeforeCellUpdate != null)
+            {
+                this.BeforeCellUpdate(this, e);
+            }
+
+            return !e.Cancel;
+        }
+
+        internal void RaiseAfterCellUpdate(UltraGridCell cell)
+        {
+            if (this.AfterCellUpdate != null)
+            {
+                this.AfterCellUpdate(this, new CellEventArgs(cell));
+            }
+        }
+
+        internal bool RaiseBeforeSortChange(UltraGridBand band)
+        {
+            BeforeSortChangeEventArgs e = new BeforeSortChangeEventArgs(band);
+            if (this.BeforeSortChange != null)
+            {
+                this.BeforeSortChange(this, e);
+            }
+
+            return !e.Cancel;
+        }
+
+        internal void RaiseAfterSortChange(UltraGridBand band)
+        {
+            if (this.AfterSortChange != null)
+            {
+                this.AfterSortChange(this, new BandEventArgs(band));
+            }
         }
 
         internal void RaiseInitializeRow(UltraGridRow row, bool reInitialize)
@@ -355,6 +472,29 @@ namespace Infragistics.Win.UltraWinGrid
             base.OnMouseDoubleClick(e);
         }
 
+        /// <summary>Raises MouseLeaveElement and MouseEnterElement as the mouse moves from one cell or row to another.</summary>
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            UIElement element = this.BuildElements().ElementFromPoint(e.Location);
+            object context = element == null ? null : element.GetContext(typeof(object), false);
+            object last = this.hoverElement == null ? null : this.hoverElement.GetContext(typeof(object), false);
+            if (!Equals(context, last))
+            {
+                if (this.hoverElement != null && this.MouseLeaveElement != null)
+                {
+                    this.MouseLeaveElement(this, new UIElementEventArgs(this.hoverElement));
+                }
+
+                this.hoverElement = element;
+                if (element != null && this.MouseEnterElement != null)
+                {
+                    this.MouseEnterElement(this, new UIElementEventArgs(element));
+                }
+            }
+
+            base.OnMouseMove(e);
+        }
+
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             this.firstVisibleRow = Math.Max(0, Math.Min(this.ShownRows().Count - 1, this.firstVisibleRow - (e.Delta / 40)));
@@ -381,7 +521,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             this.DisplayLayout.Appearance.ApplyTo(this);
             e.Graphics.Clear(this.BackColor);
-            if (this.suspendRefresh)
+            if (this.suspendRefresh || this.updateDepth > 0)
             {
                 return;
             }

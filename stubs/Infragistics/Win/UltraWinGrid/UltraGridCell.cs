@@ -17,7 +17,14 @@ namespace Infragistics.Win.UltraWinGrid
         public object Value
         {
             get { return this.Row.GetCellValue(this.Column); }
-            set { this.Row.SetCellValue(this.Column, value); }
+            set
+            {
+                if (this.Row.Grid.RaiseBeforeCellUpdate(this, value))
+                {
+                    this.Row.SetCellValue(this.Column, value);
+                    this.Row.Grid.RaiseAfterCellUpdate(this);
+                }
+            }
         }
 
         public string Text
@@ -37,6 +44,12 @@ namespace Infragistics.Win.UltraWinGrid
         {
             get { return this.Row.Grid.Selected.Cells.Contains(this); }
             set { this.Row.Grid.Selected.Cells.Set(this, value); }
+        }
+
+        /// <summary>The element showing this cell, or null when it is out of view.</summary>
+        public UIElement GetUIElement()
+        {
+            return this.Row.Grid.BuildElements().GetDescendant(typeof(CellUIElement), this);
         }
 
         public void Activate()

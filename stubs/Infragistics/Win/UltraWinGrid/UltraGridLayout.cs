@@ -24,6 +24,12 @@ namespace Infragistics.Win.UltraWinGrid
 
         public RowScrollRegion ActiveRowScrollRegion { get; private set; }
 
+        /// <summary>The elements the grid shows now, to hit-test points.</summary>
+        public UIElement UIElement
+        {
+            get { return this.Grid.BuildElements(); }
+        }
+
         public Appearance Appearance { get; set; } = new Appearance();
 
         public Appearance CaptionAppearance { get; set; } = new Appearance();

@@ -142,6 +142,17 @@ namespace Infragistics.Win.UltraWinGrid
             return this.unboundValues.TryGetValue(column, out value) ? value : null;
         }
 
+        /// <summary>The element showing this row, or null when it is out of view.</summary>
+        public UIElement GetUIElement(bool ensureInView)
+        {
+            if (ensureInView)
+            {
+                this.Grid.ScrollIntoView(this);
+            }
+
+            return this.Grid.BuildElements().GetDescendant(typeof(RowUIElement), this);
+        }
+
         public void Activate()
         {
             this.Grid.ActiveRow = this;
