@@ -6,7 +6,6 @@ namespace Analysis
 
 	using TalreLio.CodeItRight;
 	using TalreLio.CodeItRight.Gui;
-	using TalreLio.CodeItRight.Core;
 	using TalreLio.CodeItRight.Sdk.Core;
     using TalreLio.CodeItRight.Sdk.AddInManagerService;
 	using TalreLio.CodeItRight.Sdk.Core.Configuration;

@@ -22,7 +22,7 @@ namespace Analysis {
 	/// </summary>
 	sealed class ServiceRegistrar {
 		bool layoutShutDown;
-		TalreLio.CodeItRight.VsPackage package;
+		TalreLio.CodeItRight.Package package;
 		
 		/// <summary>
 		/// With this constructor package stays null, so AddPackageService (reached only through
@@ -36,7 +36,7 @@ namespace Analysis {
 		/// With this constructor layoutShutDown stays false, so Initialize registers the full
 		/// interface set and creates the output window.
 		/// </summary>
-		public ServiceRegistrar(TalreLio.CodeItRight.VsPackage package) {
+		public ServiceRegistrar(TalreLio.CodeItRight.Package package) {
 			this.package = package;
 		}
 		
@@ -628,11 +628,11 @@ namespace Analysis {
 			windowHandleValue = 8726u;
 		}
 
-		public override OLECMDF CommandStatus
+		public override OLECMDF CommandStatus()
 		{
 			// Always reported as supported and enabled, whether or not a project exists. A missing
 			// project surfaces only when the command runs.
-			get { return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
+			{ return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
 		}
 
 		public override void ProcessMessage(IntPtr inArgPtr, IntPtr outArgPtr)

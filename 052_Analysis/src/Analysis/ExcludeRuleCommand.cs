@@ -24,9 +24,8 @@ namespace Analysis
             this.windowHandleValue = 8746;
         }
 
-        public override OLECMDF CommandStatus
+        public override OLECMDF CommandStatus()
         {
-            get
             {
                 ViolationViewGridService taskService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 

@@ -32,9 +32,8 @@ namespace Analysis
 		/// <summary>
 		/// Gets the command status in the IDE.
 		/// </summary>
-		public override OLECMDF CommandStatus
+		public override OLECMDF CommandStatus()
 		{
-			get
 			{
 				ViolationViewGridService violationViewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 

@@ -36,9 +36,8 @@ namespace Analysis
 		/// <summary>
 		/// Gets the command status in the IDE.
 		/// </summary>
-		public override OLECMDF CommandStatus
+		public override OLECMDF CommandStatus()
 		{
-			get
 			{
 				CommandRegistryService commandRegistryService = (CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService));
 				// Command id of CorrectAllCommand, looked up so export can be blocked while a

@@ -64,11 +64,10 @@ namespace Analysis
         /// <returns>
         /// Combination of zero or more values from the enumeration.
         /// </returns>
-        public override OLECMDF CommandStatus
+        public override OLECMDF CommandStatus()
         {
             // Order matters: the correcting check runs first, so while fixes are being applied the
             // command stays visible but disabled whatever the grid shows.
-            get
             {
                 // Can't export while the violations are being corrected
                 CommandRegistryService commandRegistry =

@@ -19,9 +19,8 @@ namespace Analysis
 			windowHandleValue = 8720;
 		}
 
-		public override OLECMDF CommandStatus
+		public override OLECMDF CommandStatus()
 		{
-			get
 			{
 				var gridService = ServiceManager.Services.GetService<ViolationViewGridService>();
 				if (gridService != null)

@@ -27,9 +27,8 @@ namespace Analysis
             this.windowHandleValue = 8753;
         }
 
-        public override OLECMDF CommandStatus
+        public override OLECMDF CommandStatus()
         {
-            get
             {
                 ViolationViewGridService taskService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 
@@ -194,9 +193,8 @@ namespace Analysis
             this.windowHandleValue = 8774;
         }
 
-        public override OLECMDF CommandStatus
+        public override OLECMDF CommandStatus()
         {
-            get
             {
                 IPropertyService properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
                 // AllowBatchCorrectionAction defaults to false, so without the setting the command
@@ -305,9 +303,8 @@ namespace Analysis
             this.windowHandleValue = 8769;
         }
 
-        public override OLECMDF CommandStatus
+        public override OLECMDF CommandStatus()
         {
-            get
             {
                 ViolationViewGridService taskService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 
@@ -420,9 +417,8 @@ namespace Analysis
             this.windowHandleValue = 8754;
         }
 
-        public override OLECMDF CommandStatus
+        public override OLECMDF CommandStatus()
         {
-            get
             {
                 return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
             }

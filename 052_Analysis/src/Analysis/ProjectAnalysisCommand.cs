@@ -17,8 +17,8 @@ namespace Analysis {
         /// Opposite to the show-window command: this one is enabled only while an analysis is
         /// running, and shown disabled otherwise.
         /// </summary>
-        public override OLECMDF CommandStatus {
-            get {
+        public override OLECMDF CommandStatus() {
+            {
                 var commandRegistry = (CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService));
                 uint commandId = 8738;
                 // Command 8738 is the same correct-all command checked by the show-window command;

@@ -21,9 +21,8 @@ namespace Analysis
             windowHandleValue = 8776u;
         }
 
-        public override OLECMDF CommandStatus
+        public override OLECMDF CommandStatus()
         {
-            get
             {
                 IPackageService vsPackage = ServiceManager.Services.GetService(typeof(IPackageService)) as IPackageService;
                 if (vsPackage != null)

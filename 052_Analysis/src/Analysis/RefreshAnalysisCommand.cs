@@ -12,8 +12,8 @@ namespace Analysis {
             windowHandleValue = 8714;
         }
 
-        public override OLECMDF CommandStatus {
-            get { return default(OLECMDF); }
+        public override OLECMDF CommandStatus() {
+            { return default(OLECMDF); }
         }
 
         public override void ProcessMessage(IntPtr input, IntPtr output) {

@@ -21,9 +21,9 @@ namespace Analysis
 			windowHandleValue = 8743;
 		}
 
-		public override OLECMDF CommandStatus
+		public override OLECMDF CommandStatus()
 		{
-			get { return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED; }
+			{ return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED; }
 		}
 
 		public override void ProcessMessage(System.IntPtr pvaIn, System.IntPtr pvaOut)

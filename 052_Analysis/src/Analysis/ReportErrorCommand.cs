@@ -21,9 +21,8 @@ namespace Analysis
         /// <summary>
         /// Always supported and enabled, so the command can be used whatever state the host is in.
         /// </summary>
-        public override OLECMDF CommandStatus
+        public override OLECMDF CommandStatus()
         {
-            get
             {
                 return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
             }

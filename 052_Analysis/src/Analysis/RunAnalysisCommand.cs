@@ -38,9 +38,8 @@ namespace Analysis
         /// <returns>
         /// Combination of zero or more values from the enumeration.
         /// </returns>
-        public override OLECMDF CommandStatus
+        public override OLECMDF CommandStatus()
         {
-            get
             {
                 // While correct-all is running, copying stays visible but disabled, so the grid is
                 // not read while fixes change it.

@@ -19,9 +19,9 @@ namespace Analysis
 			windowHandleValue = 8728u;
 		}
 		
-		public override OLECMDF CommandStatus
+		public override OLECMDF CommandStatus()
 		{
-			get { return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
+			{ return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
 		}
 		
 		public override void ProcessMessage(IntPtr variantIn, IntPtr variantOut)

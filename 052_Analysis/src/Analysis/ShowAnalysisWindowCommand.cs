@@ -22,8 +22,8 @@ namespace Analysis {
         /// count property is above zero, projects are loaded and no analysis is running; a missing
         /// analyze service yields no flags at all.
         /// </summary>
-        public override OLECMDF CommandStatus {
-            get {
+        public override OLECMDF CommandStatus() {
+            {
                 var commandRegistry = (CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService));
                 uint commandId = 8738;
                 // Looks up command 8738 in the registry; the "as" cast gives null when it is

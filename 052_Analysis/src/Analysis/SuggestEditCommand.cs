@@ -18,9 +18,9 @@ namespace Analysis
 			windowHandleValue = 8744;
 		}
 
-		public override OLECMDF CommandStatus
+		public override OLECMDF CommandStatus()
 		{
-			get { return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED; }
+			{ return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED; }
 		}
 
 		public override void ProcessMessage(IntPtr pvaIn, IntPtr pvaOut)

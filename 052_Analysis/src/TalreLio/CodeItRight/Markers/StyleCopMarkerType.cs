@@ -1,5 +1,4 @@
 using System;
-using TalreLio.CodeItRight.Core;
 
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
