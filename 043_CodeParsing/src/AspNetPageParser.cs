@@ -1035,7 +1035,7 @@ namespace CodeParsing
 						else if (projectLanguage == ProjectLanguage.VisualBasic)
 						{
 							nextAnalyzer = new PreprocessingLexer2(reader);
-							((PreprocessingLexer2)nextAnalyzer).AspDirectiveMode = true;
+							((PreprocessingLexer2)nextAnalyzer).AspMode = true;
 							nextAnalyzer.SetReaderPoint(nextLine, nextColumn, reader.Offset);
 							compilationUnit.SetAnalyzer(nextAnalyzer);
 
@@ -1054,7 +1054,7 @@ namespace CodeParsing
 								((IBlockContent)m_method.Block).Statements.Add(codeStatement);
 							}
 
-							((PreprocessingLexer2)nextAnalyzer).AspDirectiveMode = false;
+							((PreprocessingLexer2)nextAnalyzer).AspMode = false;
 						}
 					}
 					else
@@ -1216,7 +1216,7 @@ namespace CodeParsing
 									if (compilationUnit.Analyzer != null)
 									{
 										if (scriptLanguage == ProjectLanguage.VisualBasic)
-											savedDirectiveMode = ((PreprocessingLexer2)compilationUnit.Analyzer).AspDirectiveMode;
+											savedDirectiveMode = ((PreprocessingLexer2)compilationUnit.Analyzer).AspMode;
 										else if (scriptLanguage == ProjectLanguage.CSharp)
 											savedDirectiveMode = ((PreprocessingLexer)compilationUnit.Analyzer).AspDirectiveMode;
 									}
@@ -1226,7 +1226,7 @@ namespace CodeParsing
 									ParseScriptBlockMembers(projectLanguage, compilationUnit, aspClass, namespaceDeclaration);
 
 									if (scriptLanguage == ProjectLanguage.VisualBasic)
-										((PreprocessingLexer2)compilationUnit.Analyzer).AspDirectiveMode = savedDirectiveMode;
+										((PreprocessingLexer2)compilationUnit.Analyzer).AspMode = savedDirectiveMode;
 									else if (scriptLanguage == ProjectLanguage.CSharp)
 										((PreprocessingLexer)compilationUnit.Analyzer).AspDirectiveMode = savedDirectiveMode;
 								}

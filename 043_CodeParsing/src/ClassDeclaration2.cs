@@ -225,7 +225,7 @@ namespace CodeParsing
             {
                 CurrentDeclaration.ModifiersRegion = Unit.NextToken.Region;
             }
-            ParsedModifiers = (ParsedModifiers | Unit.ParseModifier(ref b, CurrentDeclaration.ModifiersRegion));
+            modifiers = (modifiers | Unit.ParseModifier(ref b, CurrentDeclaration.ModifiersRegion));
             CurrentDeclaration.Modifiers = (CurrentDeclaration.Modifiers | b);
             // The class keyword is consumed here. Attributes and modifiers must already have been
             // read, because they come before it in the source.
@@ -344,7 +344,7 @@ namespace CodeParsing
                 // the type name itself, is also flagged as a data type. A chain with no last item
                 // is left without that flag.
                 d.SetIdentifierType(TalreLio.CodeObjectModel.Reflection.IdentifierType.NULLABLE);
-                if ((d.LastItem != default(TalreLio.CodeObjectModel.Reflection.Identifier)))
+                if ((d.LastItem != null))
                 {
                     d.LastItem.Type = (d.LastItem.Type | TalreLio.CodeObjectModel.Reflection.IdentifierType.DATA_TYPE);
                 }
@@ -571,7 +571,7 @@ namespace CodeParsing
                 // qualifying type through aa. The last identifier is then marked simple because it
                 // is the member name.
                 string ab = ((CSharpParser)a).ResolveOuterTypeName(y, b, out aa, z, c);
-                if ((y.LastItem != default(TalreLio.CodeObjectModel.Reflection.Identifier)))
+                if ((y.LastItem != null))
                 {
                     y.LastItem.Type = TalreLio.CodeObjectModel.Reflection.IdentifierType.SIMPLE;
                 }

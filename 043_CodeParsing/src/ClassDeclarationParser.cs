@@ -77,7 +77,7 @@ namespace CodeParsing
 			// the name token before Step moves past it. A keyword used as a name falls back to its
 			// original source text.
 			FullyQualifiedName = Unit.PrepareTypeFullName(this, name);
-			((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.AddIdentifier(name, Unit.NextToken.Region, this, IdentifierType.Class);
+			((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name, Unit.NextToken.Region, this, IdentifierType.Class);
 
 			Unit.Step();
 

@@ -771,9 +771,9 @@ namespace CodeParsing
 					units[index].Cleanup();
 				}
 			}
-			if (PartialCleanable != null)
+			if (attributeSections != null)
 			{
-				PartialCleanable.PartialCleanup();
+				attributeSections.PartialCleanup();
 			}
 			IClassInterface classInterface = this as IClassInterface;
 			if (classInterface != null)

@@ -68,8 +68,8 @@ namespace CodeParsing
 			{
 				if (attributes.Count > 0)
 				{
-					AttributeSections = attributes;
-					AttributeSections.SetParent(this);
+					attributeSections = attributes;
+					attributeSections.SetParent(this);
 				}
 			}
 		}

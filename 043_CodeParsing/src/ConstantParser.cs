@@ -350,7 +350,7 @@ namespace CodeParsing
         {
             constant.FullyQualifiedName = (string)Unit.NextToken.Value;
             constant.DeclarationIdentifier =
-                IdentifierFactory.CreateDeclarationIdentifier(
+                IdentifierFactory.CreateIdentifier(
                     constant.FullyQualifiedName, Unit.NextToken.Region, constant, IdentifierType.Method);
             constant.DeclarationIdentifier.Definition = constant;
             bool result = Unit.Step(1);

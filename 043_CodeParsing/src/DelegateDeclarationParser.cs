@@ -83,7 +83,7 @@ namespace CodeParsing
                 // The name region is cloned, so the delegate identifier does not share one region
                 // object with the Invoke identifier.
                 IRegion delegateNameRegion = ((IDeclarationIdentifier)invokeDeclaration).DeclarationIdentifier.Region.Clone();
-                ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.AddIdentifier(name, delegateNameRegion, this, IdentifierType.NewInstance);
+                ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name, delegateNameRegion, this, IdentifierType.NewInstance);
             }
 
 			Unit.CurrentToken.UpdateEndOfRegion(((IScope)CurrentDeclaration).Region);

@@ -136,7 +136,7 @@ internal sealed class EnumDeclaration2 : EnumDeclaration3
         // The full name must exist before ParseBody, because every member's name is built from it.
         this.FullyQualifiedName = Unit.PrepareTypeFullName(this, name);
 
-        ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = new MemberDeclarationIdentifier(
+        ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(
            name, start, this, IdentifierType.Type);
        
         Unit.Step(); //Parses identifier, but does not set the identifier
@@ -210,7 +210,7 @@ internal sealed class EnumDeclaration2 : EnumDeclaration3
                   this.returnType);
 
             ((IDeclarationIdentifier)enumMember).DeclarationIdentifier =
-                new MemberDeclarationIdentifier(
+                IdentifierFactory.CreateIdentifier(
                     name, region.Clone(), enumMember, IdentifierType.Type);
 
             this.memberList.Add(enumMember);

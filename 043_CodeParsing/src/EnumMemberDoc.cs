@@ -26,7 +26,7 @@ namespace CodeParsing
 			{
 				if (attributes.Count > 0)
 				{
-					this.Attributes = attributes;
+					this.attributeSections = attributes;
 					if (this.Attributes != null)
 						this.Attributes.SetParent(this);
 				}

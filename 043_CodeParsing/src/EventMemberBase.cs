@@ -381,9 +381,9 @@ namespace CodeParsing {
                 // plus Name, such as "E:" + "NS.Widget.Changed". Otherwise the event's own
                 // qualified name is used.
                 if (parentType != null) {
-                    return "E:" + GetValidXmlString(((IClassContent)parentType).FullyQualifiedName + '.' + Name);
+                    return "E:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType).FullyQualifiedName + '.' + Name);
                 }
-                return "E:" + GetValidXmlString(FullyQualifiedName);
+                return "E:" + DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName);
             }
         }
 
@@ -398,7 +398,7 @@ namespace CodeParsing {
             writer.WriteAttributeString("subgroup", "event");
             writer.WriteEndElement();
             writer.WriteStartElement("memberdata");
-            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(VisibilityStore));
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(modifiers));
             if (IsStatic) {
                 writer.WriteAttributeString("static", "true");
             }
@@ -467,7 +467,7 @@ namespace CodeParsing {
             writer.WriteAttributeString("subgroup", "event");
             writer.WriteEndElement();
             writer.WriteStartElement("memberdata");
-            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(VisibilityStore));
+            writer.WriteAttributeString("visibility", ClassCore.GetAccessText(modifiers));
             if (IsStatic) {
                 writer.WriteAttributeString("static", "true");
             }

@@ -12,7 +12,7 @@ namespace CodeParsing
             this.ExpressionKind = ExpressionType.MemberAccess;
             IToken token = this.CompilationUnit.NextToken;
 
-            if (this.IsBinaryOperatorToken(token))
+            if (IsBinaryOperatorToken(token))
             {
                 this.CompilationUnit.Step();
                 ExpressionNode3 memberAccess = new ExpressionNode3(this.CompilationUnit, this);

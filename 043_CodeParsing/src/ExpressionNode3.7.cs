@@ -117,7 +117,7 @@ namespace CodeParsing
                 // the scan at the end of the input.
                 end = 3;
                 while (CompilationUnit.LookUpToken(end).Equals(Token2.Operator2) &&
-                    CompilationUnit.LookUpToken(end).Type != TokenType.EndOfFile)
+                    CompilationUnit.LookUpToken(end).Type != TokenKind.EndOfFile)
                 {
                     end++;
                 }
@@ -242,7 +242,7 @@ namespace CodeParsing
                         }
 
                         while (!CompilationUnit.LookUpToken(index).Equals(Token2.Punctuation5) &&
-                            CompilationUnit.LookUpToken(index).Type != TokenType.EndOfFile)
+                            CompilationUnit.LookUpToken(index).Type != TokenKind.EndOfFile)
                         {
                             index++;
                         }

@@ -17,7 +17,7 @@ namespace CodeParsing
 			{
 				BindSingleArgument((IVariable)ValueObject, expressionLamda, expr);
 
-				CreateExpression((IVariable)ValueObject, (IVariable)ValueObject, region, "Select", true, new IExpression[] { expressionLamda });
+				translateQuery((IVariable)ValueObject, (IVariable)ValueObject, region, "Select", true, new IExpression[] { expressionLamda });
 			}
 			else
 				throw new ParserException("error: invalid query 'select' clause", CompilationUnit);
@@ -46,7 +46,7 @@ namespace CodeParsing
 				BindSingleArgument((IVariable)ValueObject, expressionLambda1, expr2);
 				BindSingleArgument((IVariable)ValueObject, expressionLambda2, expr1);
 
-				CreateExpression((IVariable)ValueObject, (IVariable)ValueObject, region, "GroupBy", true, new IExpression[] { expressionLambda1, expressionLambda2 });
+				translateQuery((IVariable)ValueObject, (IVariable)ValueObject, region, "GroupBy", true, new IExpression[] { expressionLambda1, expressionLambda2 });
 			}
 			else
 				throw new ParserException("error: invalid query 'group' clause", CompilationUnit);
@@ -71,7 +71,7 @@ namespace CodeParsing
 				// Each clause that chains makes a temporary variable from the current one, so the
 				// next clause binds to the new result.
 				IVariable var = CreateTemporaryVariable((IVariable)ValueObject);
-				CreateExpression(var, (IVariable)ValueObject, region, "Select", new IExpression[] { expressionLambda });
+				translateQuery(var, (IVariable)ValueObject, region, "Select", new IExpression[] { expressionLambda });
 			}
 			else
 				throw new ParserException("error: invalid query 'let' clause", CompilationUnit);
@@ -91,7 +91,7 @@ namespace CodeParsing
 				BindSingleArgument((IVariable)ValueObject, expressionLambda, expr);
 
 				IVariable var = CreateTemporaryVariable((IVariable)ValueObject);
-				CreateExpression(var, (IVariable)ValueObject, region, "Where", new IExpression[] { expressionLambda });
+				translateQuery(var, (IVariable)ValueObject, region, "Where", new IExpression[] { expressionLambda });
 			}
 			else
 				throw new ParserException("error: invalid query 'where' clause", CompilationUnit);
@@ -175,12 +175,12 @@ namespace CodeParsing
 				if (querygroupvar == null)
 				{
 					IVariable var = CreateTemporaryVariable(varRef);
-					CreateExpression(var, varRef, region, "Join", selectExpr != null, new IExpression[] { joinvar.QueryExpression, expression1Lambda, expression2Lambda, expression3Lambda });
+					translateQuery(var, varRef, region, "Join", selectExpr != null, new IExpression[] { joinvar.QueryExpression, expression1Lambda, expression2Lambda, expression3Lambda });
 				}
 				else
 				{
 					IVariable var = CreateTemporaryVariable(varRef);
-					CreateExpression(var, varRef, region, "GroupJoin", selectExpr != null, new IExpression[] { joinvar.QueryExpression, expression1Lambda, expression2Lambda, expression3Lambda });
+					translateQuery(var, varRef, region, "GroupJoin", selectExpr != null, new IExpression[] { joinvar.QueryExpression, expression1Lambda, expression2Lambda, expression3Lambda });
 				}
 
 				// A continuation is only checked after a select, since without one the query goes
@@ -222,7 +222,7 @@ namespace CodeParsing
 				BindSingleArgument((IVariable)ValueObject, expressionLambda, expr);
 
 				IVariable var = CreateTemporaryVariable((IVariable)ValueObject);
-				CreateExpression(var, (IVariable)ValueObject, region, isDescendem ? "OrderByDescending" : "OrderBy", new IExpression[] { expressionLambda });
+				translateQuery(var, (IVariable)ValueObject, region, isDescendem ? "OrderByDescending" : "OrderBy", new IExpression[] { expressionLambda });
 			}
 			else
 				throw new ParserException("error: invalid query 'orderby' clause", CompilationUnit);
@@ -263,7 +263,7 @@ namespace CodeParsing
 				BindSingleArgument((IVariable)ValueObject, expressionLambda, expr);
 
 				IVariable var = CreateTemporaryVariable((IVariable)ValueObject);
-				CreateExpression(var, (IVariable)ValueObject, region, isDescendem ? "ThenByDescending" : "ThenBy", new IExpression[] { expressionLambda });
+				translateQuery(var, (IVariable)ValueObject, region, isDescendem ? "ThenByDescending" : "ThenBy", new IExpression[] { expressionLambda });
 			}
 			else
 				throw new ParserException("error: invalid query 'thenby' clause", CompilationUnit);

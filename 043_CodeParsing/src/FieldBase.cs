@@ -171,7 +171,7 @@ namespace CodeParsing
 			VS2005XmlHelper.WriteXmlStartElement(writer, "memberdata");
 			VS2005XmlHelper.WriteXmlAttribute(writer, "static", "true");
 			// Visibility is the lowercased access-modifier name.
-			VS2005XmlHelper.WriteXmlAttribute(writer, "visibility", this.accessModifier.ToString().ToLower());
+			VS2005XmlHelper.WriteXmlAttribute(writer, "visibility", this.modifiers.ToString().ToLower());
 			VS2005XmlHelper.WriteXmlEndElement(writer);
 
 			VS2005XmlHelper.WriteXmlStartElement(writer, "fielddata");

@@ -28,9 +28,9 @@ namespace CodeParsing
 				// With a parent, the identifier is built from the parent's fully qualified name
 				// plus this member's Name, so nested members get the full path.
 				if (parentType != null)
-					return "F:" + FormatFieldName(((IClassContent)parentType).FullyQualifiedName + "." + Name);
+					return "F:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType).FullyQualifiedName + "." + Name);
 				// Without a parent, the stored fully qualified name is used on its own.
-				return "F:" + FormatFieldName(FullyQualifiedName);
+				return "F:" + DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName);
 			}
 		}
 

@@ -62,7 +62,7 @@ namespace CodeParsing
             }
             FullyQualifiedName = Unit.PrepareTypeFullName(this, id);
 
-            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateDeclarationIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
+            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
             // Consumes the identifier token whose region was just given to the declaration
             // identifier.
             Unit.Step();
@@ -172,7 +172,7 @@ namespace CodeParsing
             }
             FullyQualifiedName = Unit.PrepareTypeFullName(this, id);
 
-            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateDeclarationIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
+            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
             Unit.Step();
             // Type parameters are parsed only when SeparatorCode2 is directly followed by
             // KeywordCode136. Any other SeparatorCode2 is left for MatchStatementTerminator.

@@ -67,7 +67,7 @@ internal class InterfaceDeclaration2 : ClassModelBase, IInterface, IClassInterfa
         
         // ModifierFlags mirrors the modifiers so visibility text in the reflection output comes
         // from the same value.
-        this.ModifierFlags = modifiers;
+        this.modifiers = modifiers;
         
         TypeKind = ClassType.Interface;
         
@@ -77,8 +77,8 @@ internal class InterfaceDeclaration2 : ClassModelBase, IInterface, IClassInterfa
         {
             if (attributes.Count > 0)
             {
-                m_list_attribute = attributes;
-                m_list_attribute.SetParent(this);
+                attributeSections = attributes;
+                attributeSections.SetParent(this);
             }
         }
     }
@@ -127,7 +127,7 @@ internal class InterfaceDeclaration2 : ClassModelBase, IInterface, IClassInterfa
 
         writer.WriteStartElement("typedata");
 
-        writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.ModifierFlags));
+        writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.modifiers));
 
         // Interfaces are always written as abstract, non-serializable, auto layout and ANSI
         // format, whatever the parsed modifiers say.
@@ -210,7 +210,7 @@ internal class InterfaceDeclaration2 : ClassModelBase, IInterface, IClassInterfa
 
         writer.WriteStartElement("typedata");
 
-        writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.ModifierFlags));
+        writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.modifiers));
 
         writer.WriteAttributeString("abstract", "true");
 

@@ -912,24 +912,24 @@ namespace CodeParsing
                         analyzerXhtml = new PreprocessingLexer2(reader);
 
                         if (__ch == '#')
-                            ((PreprocessingLexer2)analyzerXhtml).DecodeHtmlEntities = true;
+                            ((PreprocessingLexer2)analyzerXhtml).DecodeEntities = true;
 
-                        ((PreprocessingLexer2)analyzerXhtml).AspDirectiveMode = true;
+                        ((PreprocessingLexer2)analyzerXhtml).AspMode = true;
 
                         //save current position.
                         analyzerXhtml.SetReaderPoint(line, column, reader.Offset);
 
                         //dont push. current tokens need when return.
                         if (compilationUnit.Analyzer != null)
-                            collectRelController = ((PreprocessingLexer2)compilationUnit.Analyzer).AspDirectiveMode;
+                            collectRelController = ((PreprocessingLexer2)compilationUnit.Analyzer).AspMode;
 
                         compilationUnit.SetAnalyzer(analyzerXhtml);
 
                         ((ExpressionNode2)currentExpression).ParseExpression();
 
                         //return old..
-                        ((PreprocessingLexer2)analyzerXhtml).DecodeHtmlEntities = false;
-                        ((PreprocessingLexer2)analyzerXhtml).AspDirectiveMode = collectRelController;
+                        ((PreprocessingLexer2)analyzerXhtml).DecodeEntities = false;
+                        ((PreprocessingLexer2)analyzerXhtml).AspMode = collectRelController;
                     }
 
                     currentExpressionBlock.Expressions.Add(currentExpression);
@@ -979,7 +979,7 @@ namespace CodeParsing
                         // 15 for C#, 13 for VB) ends the block.
                         while (true)
                         {
-                            if (!compilationUnit.NextToken.Equals(Token2.Terminator))
+                            if (!compilationUnit.NextToken.Equals(Token2.Operator38))
                             {
                                 int __type = compilationUnit.NextToken.Type;
                                 if (DefaultHolder07.Matches(ref __type, 15))
@@ -1000,16 +1000,16 @@ namespace CodeParsing
                     else if (programLanguage1.Equals(TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic))
                     {
                         analyzerXhtml = new PreprocessingLexer2(reader);
-                        ((PreprocessingLexer2)analyzerXhtml).AspDirectiveMode = true;
+                        ((PreprocessingLexer2)analyzerXhtml).AspMode = true;
                         analyzerXhtml.SetReaderPoint(line, column, reader.Offset);
                         if (compilationUnit.Analyzer != null)
-                            collectRelController = ((PreprocessingLexer2)compilationUnit.Analyzer).AspDirectiveMode;
+                            collectRelController = ((PreprocessingLexer2)compilationUnit.Analyzer).AspMode;
 
                         compilationUnit.SetAnalyzer(analyzerXhtml);
 
                         while (true)
                         {
-                            if (!compilationUnit.NextToken.Equals(Token.Terminator))
+                            if (!compilationUnit.NextToken.Equals(Token.SeparatorCode14))
                             {
                                 int __type = compilationUnit.NextToken.Type;
                                 if (DefaultHolder07.Matches(ref __type, 13))
@@ -1025,7 +1025,7 @@ namespace CodeParsing
                             ((TalreLio.CodeObjectModel.Reflection.IBlockContent)currentMethod.Block).Statements.Add(currentExpressionBlock);
                         }
 
-                        ((PreprocessingLexer2)analyzerXhtml).AspDirectiveMode = collectRelController;
+                        ((PreprocessingLexer2)analyzerXhtml).AspMode = collectRelController;
                     }
 
                     // As in the expression branch, the position is resynced from the lexer and the

@@ -987,7 +987,7 @@ namespace CodeParsing {
 			
 			writer.WriteStartElement("memberdata");
 			
-			writer.WriteAttributeString("visibility", this.VisibilityStore.ToString());
+			writer.WriteAttributeString("visibility", this.modifiers.ToString());
 
 			if(this.IsStatic)
 			{
@@ -1135,7 +1135,7 @@ namespace CodeParsing {
 			
 			writer.WriteStartElement("memberdata");
 			
-			writer.WriteAttributeString("visibility", this.VisibilityStore.ToString());
+			writer.WriteAttributeString("visibility", this.modifiers.ToString());
 
 			if(this.IsStatic)
 			{

@@ -41,7 +41,7 @@ namespace CodeParsing
             // type.
             ReturnTypeStore = new TypeReference(@"System.Void");
             // The name starts empty; the parse methods set the real identifier.
-            DeclarationIdentifierStore = IdentifierFactory.CreateName(string.Empty, declaringRegion, this, IdentifierType.Operator);
+            DeclarationIdentifierStore = IdentifierFactory.CreateIdentifier(string.Empty, declaringRegion, this, IdentifierType.Operator);
         }
 
         internal void ParseConversionOperator()
@@ -129,7 +129,7 @@ namespace CodeParsing
         {
             bool advanced = CompilationUnitStore.Step(Token.KeywordCode137);
             string text = OperatorIdentifier = CompilationUnitStore.NextToken.OriginalValue;
-            DeclarationIdentifierStore = IdentifierFactory.CreateName(text, RegionStore, this, IdentifierType.Operator);
+            DeclarationIdentifierStore = IdentifierFactory.CreateIdentifier(text, RegionStore, this, IdentifierType.Operator);
             string nameFormat = NameFormat;
             object[] objArray = new object[2] { ((IClassContent)parentType).FullyQualifiedName, text };
             // An operator's full name is the declaring type's name, a dot, then the symbol text,

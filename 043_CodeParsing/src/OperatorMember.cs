@@ -66,7 +66,7 @@ namespace CodeParsing
 			// the operator identifier.
 			if ((this.Cast == OperatorConversion.Implicit) || (this.Cast == OperatorConversion.Explicit)) {
 				string fnnop = String.Format(CultureInfo.InvariantCulture, RefOperatorNonDisambiguated, ((IClassContent)parentType).FullyQualifiedName, OperatorIdentifier);
-				return CtoVB(fnnop);
+				return DocReflectionUtility.EscapeReflectionTypeName(fnnop);
 			}else{
 				StringBuilder converter = new StringBuilder(50);
 				
@@ -77,7 +77,7 @@ namespace CodeParsing
 				
 				string fileName = converter.ToString();
 				
-				return CtoVB(fileName);
+				return DocReflectionUtility.EscapeReflectionTypeName(fileName);
 			}		
 		}
 		
@@ -115,7 +115,7 @@ namespace CodeParsing
 						}
 					}
 					string fqn = String.Format(CultureInfo.InvariantCulture, RefOperator, ((IClassContent)parentType).FullyQualifiedName, OperatorIdentifier, parameters.ToString(), ((IClassContent)ReturnTypeStore).FullyQualifiedName);
-					return CtoVB(fqn);
+					return DocReflectionUtility.EscapeReflectionTypeName(fqn);
 				}
 				
 				StringBuilder builder = new StringBuilder();
@@ -146,7 +146,7 @@ namespace CodeParsing
 					}
 				}
 
-				return CtoVB(builder.ToString());
+				return DocReflectionUtility.EscapeReflectionTypeName(builder.ToString());
 			}
 		}
 		
@@ -197,7 +197,7 @@ namespace CodeParsing
 			
 			writer.WriteStartElement("memberdata");
 			
-			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.Modifier));
+			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.modifiers));
 			
 			if(this.IsStatic)
 			{
@@ -284,7 +284,7 @@ namespace CodeParsing
 							// write <namespace parameter
 							writer.WriteStartElement("namespace");
 							
-							writer.WriteAttributeString("api", "N:" + CtoVB(((IClassContent)parentType.TypeDeclarations[0].NamespaceDeclaration).FullyQualifiedName));
+							writer.WriteAttributeString("api", "N:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType.TypeDeclarations[0].NamespaceDeclaration).FullyQualifiedName));
 							
 							writer.WriteEndElement();
 						}
@@ -364,7 +364,7 @@ namespace CodeParsing
 			
 			writer.WriteStartElement("memberdata");
 			
-			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.Modifier));
+			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(this.modifiers));
 			
 			if(this.IsStatic)
 			{
@@ -485,7 +485,7 @@ namespace CodeParsing
 							// write <namespace parameter
 							writer.WriteStartElement("namespace");
 							
-							writer.WriteAttributeString("api", "N:" + CtoVB(((IClassContent)parentType.TypeDeclarations[0].NamespaceDeclaration).FullyQualifiedName));
+							writer.WriteAttributeString("api", "N:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType.TypeDeclarations[0].NamespaceDeclaration).FullyQualifiedName));
 							
 							writer.WriteEndElement();
 						}

@@ -94,9 +94,9 @@ namespace CodeParsing
 				// short name. Without a parent, the property's own fully qualified name is used.
 				// In both cases the value is escaped and given the "P:" prefix.
 				if (parentType != null)
-					return 	"P:" + XMLProcessing.EscapeValue(parentType.FullyQualifiedName + "." + Name);
+					return 	"P:" + DocReflectionUtility.EscapeReflectionTypeName(parentType.FullyQualifiedName + "." + Name);
 				else
-					return 	"P:" + XMLProcessing.EscapeValue(FullyQualifiedName);
+					return 	"P:" + DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName);
 			}
 		}
 

@@ -187,7 +187,7 @@ namespace CodeParsing
 		{
 			if (writer != null)
 			{
-				global::StringWriter.Invoke((BinaryWriter)writer, FullyQualifiedNameStore);
+				((BinaryWriter)writer).Write(FullyQualifiedNameStore);
 				// Packs modifiers with bit 29 for a getter and bit 30 for a setter; for example
 				// modifiers 5 with both accessors gives 5 + 536870912 + 1073741824. Attributes are
 				// not written here, so the attribute count is not produced by this method.

@@ -396,7 +396,7 @@ namespace CodeParsing
                 // A clause can change the expression kind, for instance a nested "from" that ends
                 // in "into"; once it is no longer a query call the remaining clauses belong to
                 // that continuation and parsing stops here.
-                if (this.currentExpressionType != ExpressionType.QueryCall)
+                if (this.ExpressionKind != ExpressionType.QueryCall)
                 {
                     return;
                 }
@@ -479,7 +479,7 @@ namespace CodeParsing
         {
             // The kind is set before anything is parsed so that ParseQueryContinuation sees
             // QueryCall unless a later clause changes it.
-            this.currentExpressionType = ExpressionType.QueryCall;
+            this.ExpressionKind = ExpressionType.QueryCall;
             // Steps over the "from" keyword itself.
             this.CompilationUnit.Step();
 
@@ -509,7 +509,7 @@ namespace CodeParsing
             // ValueObject holds the most recent range variable; every later "from" clause chains
             // onto it and throws when it is not an IVariable.
             this.ValueObject = fromInit;
-            this.declaredReturnType = ((IReturnTypeContent)fromInit).ReturnType;
+            this.ReturnTypeRef = ((IReturnTypeContent)fromInit).ReturnType;
         }
 
         /// <summary>
@@ -574,7 +574,7 @@ namespace CodeParsing
                     // value.
                     this.BindTwoArguments(lastVar, fromInit, expr2, query);
 
-                    this.AddLinqExtensionMethodInvoke(lastVar, lastVar, startRegion, "SelectMany", true, new IExpression[] { expr, expr2 });
+                    this.translateQuery(lastVar, lastVar, startRegion, "SelectMany", true, new IExpression[] { expr, expr2 });
                     current = this.CompilationUnit.NextToken;
                     tokenValue = current.OriginalValue;
                     int indB = current.Type;
@@ -594,7 +594,7 @@ namespace CodeParsing
                     IExpression from = this.BuildVariablePairExpression(lastVar, fromInit);
                     this.BindTwoArguments(lastVar, fromInit, expr2, from);
                     IVariable newVar = this.CreateTemporaryVariable(lastVar);
-                    this.AddLinqExtensionMethodInvoke(newVar, lastVar, startRegion, "SelectMany", new IExpression[] { expr, expr2 });
+                    this.translateQuery(newVar, lastVar, startRegion, "SelectMany", new IExpression[] { expr, expr2 });
                     return;
                 }
             }

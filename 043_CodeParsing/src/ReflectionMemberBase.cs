@@ -281,8 +281,8 @@ namespace CodeParsing
                 }
                 // we can't remove this information but we can remove the
                 // pointers to other types.
-                if (PartialCleanable != null)
-                    PartialCleanable.PartialCleanup();
+                if (attributeSections != null)
+                    attributeSections.PartialCleanup();
 
                 // do the same for the return type
                 if (ReturnTypeStore != null)
@@ -384,7 +384,7 @@ namespace CodeParsing
                 && parentType.TypeDeclarations[0].NamespaceDeclaration != null)
             {
                 // assembly and module names should be the same
-                string ns = FirstLetterToUpper(parentType.TypeDeclarations[0].NamespaceDeclaration.FullyQualifiedName);
+                string ns = DocReflectionUtility.EscapeReflectionTypeName(parentType.TypeDeclarations[0].NamespaceDeclaration.FullyQualifiedName);
                 writer.WriteAttributeString("assembly", ns);
                 writer.WriteAttributeString("module", ns);
             }
@@ -404,7 +404,7 @@ namespace CodeParsing
                 && parentType.TypeDeclarations[0].NamespaceDeclaration != null)
             {
                 writer.WriteStartElement("namespace");
-                writer.WriteAttributeString("api", "N:" + FirstLetterToUpper(parentType.TypeDeclarations[0].NamespaceDeclaration.FullyQualifiedName));
+                writer.WriteAttributeString("api", "N:" + DocReflectionUtility.EscapeReflectionTypeName(parentType.TypeDeclarations[0].NamespaceDeclaration.FullyQualifiedName));
                 writer.WriteEndElement();
             }
 
@@ -412,7 +412,7 @@ namespace CodeParsing
             writer.WriteStartElement("type");
             // Parent must be set here, because there is no null check before FullyQualifiedName is
             // read.
-            writer.WriteAttributeString("api", "T:" + FirstLetterToUpper(Parent.FullyQualifiedName));
+            writer.WriteAttributeString("api", "T:" + DocReflectionUtility.EscapeReflectionTypeName(Parent.FullyQualifiedName));
             // "ref" is "true" for every parent that is not a struct, because bool.ToString gives
             // "True" and ToLower turns it into "true".
             writer.WriteAttributeString("ref", (!(Parent is IStruct)).ToString().ToLower());
@@ -489,13 +489,13 @@ namespace CodeParsing
                 && parentType.TypeDeclarations[0].NamespaceDeclaration != null)
             {
                 writer.WriteStartElement("namespace");
-                writer.WriteAttributeString("api", "N:" + FirstLetterToUpper(parentType.TypeDeclarations[0].NamespaceDeclaration.FullyQualifiedName));
+                writer.WriteAttributeString("api", "N:" + DocReflectionUtility.EscapeReflectionTypeName(parentType.TypeDeclarations[0].NamespaceDeclaration.FullyQualifiedName));
                 writer.WriteEndElement();
             }
 
             // type
             writer.WriteStartElement("type");
-            writer.WriteAttributeString("api", "T:" + FirstLetterToUpper(Parent.FullyQualifiedName));
+            writer.WriteAttributeString("api", "T:" + DocReflectionUtility.EscapeReflectionTypeName(Parent.FullyQualifiedName));
             writer.WriteAttributeString("ref", (!(Parent is IStruct)).ToString().ToLower());
             writer.WriteEndElement();
 

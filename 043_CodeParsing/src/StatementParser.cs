@@ -433,7 +433,7 @@ namespace CodeParsing
             else
             {
                 int ltNextType = this.compilationUnit.NextToken.Type;
-                ltIsDeclaration = DefaultHolder07.Matches(ref ltNextType, 1) && this.compilationUnit.LookUpToken(1).Equals(Token.DeclaratorModifier) && this.compilationUnit.LookUpToken(2).Equals(Token.KeywordCode5);
+                ltIsDeclaration = DefaultHolder07.Matches(ref ltNextType, 1) && this.compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode12) && this.compilationUnit.LookUpToken(2).Equals(Token.KeywordCode5);
             }
             if (ltIsDeclaration)
             {
@@ -518,7 +518,7 @@ namespace CodeParsing
             else
             {
                 int ltNextType = this.compilationUnit.NextToken.Type;
-                ltIsDeclaration = DefaultHolder07.Matches(ref ltNextType, 1) && this.compilationUnit.LookUpToken(1).Equals(Token.DeclaratorModifier) && this.compilationUnit.LookUpToken(2).Equals(Token.KeywordCode5);
+                ltIsDeclaration = DefaultHolder07.Matches(ref ltNextType, 1) && this.compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode12) && this.compilationUnit.LookUpToken(2).Equals(Token.KeywordCode5);
             }
             if (ltIsDeclaration)
             {

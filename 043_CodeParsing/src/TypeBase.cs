@@ -368,7 +368,7 @@ namespace CodeParsing
 		{
 			get
 			{
-				return GetSimpleReflectionName(Name);
+				return DocReflectionUtility.EscapeReflectionTypeName(Name);
 			}
 		}
 

@@ -99,7 +99,7 @@ namespace CodeParsing
 			{
 				qualifiedName = currentType.FullyQualifiedName + "." + className;
 			}
-			declaration.DeclarationIdentifier = new DeclarationIdentifier(className, classRegion, this, IdentifierType.Name);
+			declaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(className, classRegion, this, IdentifierType.Name);
 
 			unit.Step();
 		}

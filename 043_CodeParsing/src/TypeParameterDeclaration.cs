@@ -108,7 +108,7 @@ namespace CodeParsing
       else
         qualifiedName = parentClass.FullyQualifiedName + "." + typeIdentifierName;
 
-      ((IDeclarationIdentifier)declaration).DeclarationIdentifier = IdentifierFactory.CreateInstance(typeIdentifierName, identifierRegion, this, IdentifierType.PolymorphicOrGeneric);
+      ((IDeclarationIdentifier)declaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(typeIdentifierName, identifierRegion, this, IdentifierType.PolymorphicOrGeneric);
       compilationUnit.Step();
       // the polymorphic contract
       if (compilationUnit.NextToken.Equals(Token.KeywordCode5))

@@ -76,7 +76,7 @@ namespace CodeParsing
 		/// </summary>
 		internal void ParseDeclaration()
 		{
-			String valueStr = Unit.NextToken.Value;
+			String valueStr = (String)Unit.NextToken.Value;
 			FullyQualifiedName = valueStr;
 			Identifier = IdentifierFactory.CreateIdentifier( valueStr, Unit.NextToken.Region, this, IdentifierType.Declaration );
 

@@ -198,7 +198,7 @@ namespace CodeParsing
 				throw;
 			}
 			catch (ParserException ex) {
-				GetExceptionService().LogExceptionHandler(new ParserException(ex));
+				GetExceptionService().LogExceptionHandler(ex);
 				throw new ParserException(string.Format(CultureInfo.CurrentUICulture, "error: invalid type '{0}'", Token.GetTypeName(this.NextToken.Type)), this);
 			}
 			catch (Exception ex) {
@@ -584,7 +584,7 @@ namespace CodeParsing
 					this.SkipEndOfLines();
 				}
 				catch (ParserException ex) {
-					GetExceptionService().LogExceptionHandler(new ParserException(ex));
+					GetExceptionService().LogExceptionHandler(ex);
 					this.StepToTokens(Token.OperatorCode17, EndOfLineTokenType);
 					this.NextToken.UpdateEndOfRegion(result.AttributeRegion);
 					this.Step();
@@ -623,7 +623,7 @@ namespace CodeParsing
 					}
 				}
 				catch (ParserException ex) {
-					GetExceptionService().LogExceptionHandler(new ParserException(ex));
+					GetExceptionService().LogExceptionHandler(ex);
 					this.StepToTokens(EndOfLineTokenType);
 				}
 			}
@@ -668,7 +668,7 @@ namespace CodeParsing
 							// the parent is the project root namespace. The root prefix is handled
 							// by the check further down.
 							if (!currentNamespaceDeclaration.FullyQualifiedName.Equals(nsName)) {
-								if (!currentNamespaceDeclaration.FullyQualifiedName.Equals((currentProject != null ? currentProject.RootNamespace : NamespaceConstants.GlobalNamespace))) {
+								if (!currentNamespaceDeclaration.FullyQualifiedName.Equals((currentProject != null ? currentProject.RootNamespace : TalreLio.Parser.Services.ParserService.globalNamespace))) {
 									nsName = currentNamespaceDeclaration.FullyQualifiedName + "." + nsName;
 								}
 							}
@@ -688,7 +688,7 @@ namespace CodeParsing
 							if (isGlobalNS && currentProject != null) {
 								if (currentProject.RootNamespace.Length > 0) {
 									if (!nsName.StartsWith(currentProject.RootNamespace)) {
-										if (!currentProject.RootNamespace.Equals(NamespaceConstants.GlobalNamespace)) {
+										if (!currentProject.RootNamespace.Equals(TalreLio.Parser.Services.ParserService.globalNamespace)) {
 											nsName = currentProject.RootNamespace + "." + nsName;
 										}
 									}
@@ -853,7 +853,7 @@ namespace CodeParsing
 				IProjectFile projectFile = this.currentProjectFile;
 				string rootNamespace;
 				if (this.currentProject == null) {
-					rootNamespace = NamespaceConstants.GlobalNamespace;
+					rootNamespace = TalreLio.Parser.Services.ParserService.globalNamespace;
 				} else {
 					rootNamespace = this.currentProject.RootNamespace;
 				}
@@ -916,7 +916,7 @@ namespace CodeParsing
 			return (t.Type == EndOfLineTokenType)
 				|| t.Equals(Token.SeparatorCode6)
 				|| t.Type == EndOfFileTokenType
-				|| t.Equals(Token.StatementEndToken);
+				|| t.Equals(Token.SeparatorCode14);
 		}
 		
 		public override void MatchStatementTerminator()
@@ -1046,7 +1046,7 @@ namespace CodeParsing
 				}
 			}
 			catch (ParserException ex) {
-				GetExceptionService().LogExceptionHandler(new ParserException(ex));
+				GetExceptionService().LogExceptionHandler(ex);
 			}
 		}
 		

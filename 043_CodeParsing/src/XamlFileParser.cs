@@ -204,7 +204,7 @@ namespace CodeParsing
 			{
 				this.projectFile = projectFileLocal;
 			}
-			ProjectLanguage language = currentScannerLocal.Language();
+			ProjectLanguage language = currentScannerLocal.Language;
 			// Only C# and VB get a code model; an unknown project language yields null before any
 			// tag is read.
 			if (language == ProjectLanguage.Unknown)
@@ -229,14 +229,14 @@ namespace CodeParsing
 				// Reads tags until EndDocument, giving each one its parent through a stack of open
 				// Begin tags.
 				xamlTag = this.currentScanner.ReadNextTag();
-				while (xamlTag.Type != TagType.EndDocument)
+				while (xamlTag.Type != TagType.EOF)
 				{
 					xamlTag.Parent = parentTag;
 					if (!rootTagRead)
 					{
 						// Only the first Begin or SelfEnded tag is treated as the root; tags
 						// before it, such as declarations, are skipped for this purpose.
-						if (xamlTag.Type == TagType.Begin || xamlTag.Type == TagType.SelfEnded)
+						if (xamlTag.Type == TagType.OpenTag || xamlTag.Type == TagType.EmptyTag)
 						{
 							if (string.Equals(xamlTag.Name, "ResourceDictionary", StringComparison.OrdinalIgnoreCase))
 							{
@@ -264,12 +264,12 @@ namespace CodeParsing
 							xamlTag.SetNamespace(namespaceUri, xmlNamespaces);
 						}
 					}
-					if (xamlTag.Type == TagType.Begin)
+					if (xamlTag.Type == TagType.OpenTag)
 					{
 						parentTags.Push(parentTag);
 						parentTag = xamlTag;
 					}
-					else if (xamlTag.Type == TagType.End)
+					else if (xamlTag.Type == TagType.CloseTag)
 					{
 						// A stray End tag with nothing open keeps the current parent rather than
 						// popping an empty stack.
@@ -314,7 +314,7 @@ namespace CodeParsing
 				}
 				this.methodAnonymous = this.CreateConstructor(language, result, classLocal);
 				currentScannerLocal.SetContext(classLocal, this.methodAnonymous);
-				currentScannerLocal.SetUnit(result);
+				currentScannerLocal.CompilationUnit = result;
 			}
 			return result;
 		}

@@ -23,7 +23,7 @@ namespace TalreLio.Parser.Services
 {
     public class ParserService : AbstractService, IParserService
     {
-        const string globalNamespace = "{AC73DC61-9991-4A15-B844-2532DE42AB8D}";
+        internal const string globalNamespace = "{AC73DC61-9991-4A15-B844-2532DE42AB8D}";
 
         IParser[] parsers;
         bool isBusy = false;
