@@ -131,7 +131,7 @@ namespace CodeParsing
 		/// </summary>
 		public override void Serialize()
 		{
-			using (BinaryWriter writer = AssemblyFactories.BinaryWriterFactory(AssemblyFactories.RawStreamFactory()))
+			using (BinaryWriter writer = new BinaryWriter(new MemoryStream()))
 			{
 				base.SerializeChildren(writer);
 			}
