@@ -112,7 +112,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 
             TalreLio.CodeObjectModel.Reflection.IExpression expression = GetExpressionFromElement(element);
             if (expression != null && expression.ExpressionType ==
-                TalreLio.CodeObjectModel.Reflection.ExpressionType.InvokeCallExpression)
+                TalreLio.CodeObjectModel.Reflection.ExpressionType.Invocation)
             {
                 // Case sensitivity comes from the project language and is used for member lookup
                 // and type-name comparison below.
@@ -351,7 +351,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                     argsExpression = expression.InnerExpressions != null && expression.InnerExpressions.Count > 0 ?
                         expression.InnerExpressions[0] : null;                        
                 }
-                else if (expression.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.InvokeCallExpression)
+                else if (expression.ExpressionType == TalreLio.CodeObjectModel.Reflection.ExpressionType.Invocation)
                 {
                     //always at pos 1
                     argsExpression = expression.InnerExpressions[1];                    
@@ -757,7 +757,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                         //CA1305
                         //Named argument - violation
                         TalreLio.CodeObjectModel.Reflection.IExpression namedArg = arg.FindByType(
-                           TalreLio.CodeObjectModel.Reflection.ExpressionType.NamedArgumentExpression);
+                           TalreLio.CodeObjectModel.Reflection.ExpressionType.NamedArgument);
                         // A named first argument is treated as not supplying a provider.
                         if (namedArg != null)
                             return false;
@@ -827,7 +827,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                     {
                         //CA1310
                         TalreLio.CodeObjectModel.Reflection.IExpression namedArg = param.FindByType(
-                            TalreLio.CodeObjectModel.Reflection.ExpressionType.NamedArgumentExpression);
+                            TalreLio.CodeObjectModel.Reflection.ExpressionType.NamedArgument);
 
                         // A named last argument also returns the count, but Check has already left
                         // on named arguments before calling this method.

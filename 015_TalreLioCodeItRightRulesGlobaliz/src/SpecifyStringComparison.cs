@@ -77,7 +77,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 					}
 					bool isCaseSensitive = expression.Unit.Project.CaseSensitive;
 
-					IExpression reference = expression.FindByType(ExpressionType.Reference);
+					IExpression reference = expression.FindByType(ExpressionType.Primary);
 					if (reference != null)
 					{
 						IType locationType = reference.ParentType;
@@ -418,7 +418,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 		{
 			// An assignment operator anywhere inside the argument list is taken to mean a named
 			// argument.
-			IExpression retValue = expression.FindByType(ExpressionType.AssignOperator);
+			IExpression retValue = expression.FindByType(ExpressionType.Assignment);
 			return !(retValue == null);
 		}
 

@@ -82,7 +82,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 			
 			if (ei != null )
 			{
-				if (ei.ExpressionType == ExpressionType.ExpressionInvocation || ei.ExpressionType== ExpressionType.Creation)
+				if (ei.ExpressionType == ExpressionType.Invocation || ei.ExpressionType== ExpressionType.Creation)
 				{
 					bool isCaseSensitive = ei.Unit.Project.CaseSensitive;
 
@@ -95,9 +95,9 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 						{
 							IExpression expr = invokeExpression.InnerExpressions[nChild];
 						
-							if (expr.ExpressionType == ExpressionType.ExpressionPrimitive)
+							if (expr.ExpressionType == ExpressionType.Primary)
 							{
-								IExpression literalStringExpression = expr.FindByType(ExpressionType.ExpressionLiteralString);
+								IExpression literalStringExpression = expr.FindByType(ExpressionType.Literal);
 								if (literalStringExpression != null)
 								{
 									// Literals anywhere inside a type derived from
@@ -235,7 +235,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
             parameter = null;
             IMethod execMethod = null;
 
-            if (expression.ExpressionType == ExpressionType.ExpressionInvocation)
+            if (expression.ExpressionType == ExpressionType.Invocation)
             {
                 execMethod = ExpressionEvaluatorProxy.EvaluateInvocation(expression, isCaseSensitive);
             }
@@ -467,7 +467,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 
             if (parameter.InitExpression != null)
             {
-                IExpression literalStringExpression = parameter.InitExpression.FindByType(ExpressionType.ExpressionLiteralString);
+                IExpression literalStringExpression = parameter.InitExpression.FindByType(ExpressionType.Literal);
                 if (literalStringExpression != null)
                 {
                     // Make sure the parameter's InitExpression contains the StringLiteral. A 
@@ -573,7 +573,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 					if (field != null)
 					{
 						// Locale property of DataTable/DataSet => CultureInfo (C# = System.Globalization.CultureInfo)
-						IExpression localeNode = ei.FindByType(ExpressionType.ExpressionMember);
+						IExpression localeNode = ei.FindByType(ExpressionType.MemberAccess);
 						// A Locale member access found inside the creation expression itself means
 						// the locale is already set.
 						if (localeNode != null &&
@@ -590,7 +590,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 							for (int i = 0; i < objectInitializer.InnerExpressions.Count; i++)
 							{
 								IExpression expression = objectInitializer.InnerExpressions[i];
-								if (expression.ExpressionType == ExpressionType.ExpressionMember &&
+								if (expression.ExpressionType == ExpressionType.MemberAccess &&
 									string.Compare(expression.Identifiers[0].Name, LocaleProperty, !isCaseSensitive) == 0)
 								{
 									// nothing to check anymore
@@ -613,7 +613,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 								{
 									IExpression expr = references[n];
 									
-									IExpression memberExpr = expr.FindByTypeFromParent(ExpressionType.ExpressionAssignment);
+									IExpression memberExpr = expr.FindByTypeFromParent(ExpressionType.Assignment);
 									if (memberExpr != null && memberExpr.Identifiers != null &&
 										memberExpr.Identifiers.Count == 1 && string.Compare(memberExpr.Identifiers[0].Name, LocaleProperty, !isCaseSensitive) == 0)
 									{

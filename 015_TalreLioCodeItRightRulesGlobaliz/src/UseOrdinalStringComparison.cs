@@ -80,7 +80,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 						return false;
 					}
 
-					var targetExpression = expression.FindByType(ExpressionType.MethodReferenceExpression);
+					var targetExpression = expression.FindByType(ExpressionType.Primary);
 					if (targetExpression != null)
 					{
 						var parentType = targetExpression.ParentType;

@@ -305,13 +305,13 @@ namespace TalreLio.CodeItRight.Rules.Async
                 var argExpr = invocationExpr.InnerExpressions[1];
                 if (argExpr != null)
                 {
-                    if (argExpr.ExpressionType == ExpressionType.Arguments)
+                    if (argExpr.ExpressionType == ExpressionType.ArgumentList)
                     {
                         return argExpr;
                     }
                     else
                     {
-                        return argExpr.FindByType(ExpressionType.Arguments);
+                        return argExpr.FindByType(ExpressionType.ArgumentList);
                     }
                 }
             }
