@@ -31,7 +31,13 @@ namespace TalreLio.CodeItRight.Rules.General
 		private Hashtable _excludedHash = new Hashtable(StringComparer.CurrentCultureIgnoreCase);
 		private const SeverityLevel SEVERITY = SeverityLevel.Information;
 		private const RuleScopes SCOPES =
-			RuleScopes.All;
+			RuleScopes.ProjectItemCSharpCode |
+			RuleScopes.ProjectItemVisualBasicCode |
+			RuleScopes.ProjectItemCSharpDesigner |
+			RuleScopes.ProjectItemVisualBasicDesigner |
+			RuleScopes.ProjectItemCSharpForm |
+			RuleScopes.ProjectItemVisualBasicForm |
+			RuleScopes.ProjectItemXmlSchema;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
 		#region Properties

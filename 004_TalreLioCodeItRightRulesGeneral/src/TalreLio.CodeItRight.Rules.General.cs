@@ -26,7 +26,7 @@ namespace TalreLio.CodeItRight.Rules.General
 	{
 		private const string TITLE = "Source file name should match public type name";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
 		/// <summary>
@@ -273,7 +273,7 @@ namespace TalreLio.CodeItRight.Rules.General
 	{
 		private const string TITLE = "Source file should contain only one public type";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
 		private ITypeInfo _typeInfo;
@@ -535,7 +535,7 @@ namespace TalreLio.CodeItRight.Rules.General
 	{
 		private const string TITLE = "Enforce Option Compare";
 		private const SeverityLevel SEVERITY = SeverityLevel.Information;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
 
 		#region Parameters
@@ -735,7 +735,7 @@ namespace TalreLio.CodeItRight.Rules.General
 	{
 		private const string TITLE = "Enforce Option Explicit";
 		private const SeverityLevel SEVERITY = SeverityLevel.Information;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
 		#region Parameters
 		/// <summary>
@@ -930,7 +930,7 @@ namespace TalreLio.CodeItRight.Rules.General
 	{
 		private const string TITLE = "Enforce Option Strict";
 		private const SeverityLevel SEVERITY = SeverityLevel.Information;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Assembly | RuleScopes.Code | RuleScopes.Design | RuleScopes.References | RuleScopes.Solution | RuleScopes.UI | RuleScopes.Files | RuleScopes.File;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
 		
 		#region Parameters

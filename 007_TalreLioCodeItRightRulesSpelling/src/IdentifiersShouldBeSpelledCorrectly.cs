@@ -21,7 +21,18 @@ namespace TalreLio.CodeItRight.Rules.Spelling
 		private const string TITLE = "Identifiers should be spelled correctly";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		private const RuleScopes SCOPES =
-			RuleScopes.All;
+			RuleScopes.NamedTypes |
+			RuleScopes.Member |
+			RuleScopes.Method |
+			RuleScopes.Property |
+			RuleScopes.Field |
+			RuleScopes.Event |
+			RuleScopes.Constructor |
+			RuleScopes.Parameter |
+			RuleScopes.LocalVariable |
+			RuleScopes.CatchVariable |
+			RuleScopes.GenericTypeArgument |
+			RuleScopes.Local;
 		private const RuleTargets AVAILABLE_TARGETS =
 			RuleTargets.Class |
 			RuleTargets.Delegate |

@@ -32,7 +32,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 
 		private const string TITLE = @"Specify StringComparison";
 		private const SeverityLevel SEVERITY = SeverityLevel.Error;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.MethodOperator | RuleScopes.FieldInitializer | RuleScopes.PropertyInitializer | RuleScopes.LocalVariableInitializer | RuleScopes.ForLoop | RuleScopes.ForeachLoop | RuleScopes.WhileLoop | RuleScopes.DoWhileLoop | RuleScopes.IfStatement | RuleScopes.SwitchStatement | RuleScopes.SwitchCaseStatement | RuleScopes.BinaryOperatorStatement | RuleScopes.LockStatement | RuleScopes.UsingStatement | RuleScopes.ReturnStatement | RuleScopes.FieldAssignment | RuleScopes.LocalVariableAssignment;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Statement;
 		private IExpressionInfo _expressionInfo = null;
 		private String _overloadName = null;
@@ -77,7 +77,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 					}
 					bool isCaseSensitive = expression.Unit.Project.CaseSensitive;
 
-					IExpression reference = expression.FindByType(ExpressionType.Reference);
+					IExpression reference = expression.FindByType(ExpressionType.Primary);
 					if (reference != null)
 					{
 						IType locationType = reference.ParentType;
@@ -418,7 +418,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 		{
 			// An assignment operator anywhere inside the argument list is taken to mean a named
 			// argument.
-			IExpression retValue = expression.FindByType(ExpressionType.AssignOperator);
+			IExpression retValue = expression.FindByType(ExpressionType.Assignment);
 			return !(retValue == null);
 		}
 

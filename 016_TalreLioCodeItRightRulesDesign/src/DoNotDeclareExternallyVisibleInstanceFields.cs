@@ -28,7 +28,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 
         private const string TITLE = "Do not declare externally visible instance fields";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Project | RuleScopes.Namespace | RuleScopes.Type;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
 
         #endregion

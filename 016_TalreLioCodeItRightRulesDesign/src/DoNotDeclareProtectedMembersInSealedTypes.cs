@@ -16,7 +16,7 @@ namespace TalreLio.CodeItRight.Rules.Design
     {
         private const string TITLE = "Do not declare protected members in sealed types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.SelectedElement;
 
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
 

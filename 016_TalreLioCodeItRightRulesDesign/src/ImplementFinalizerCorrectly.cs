@@ -20,7 +20,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 	{
 		private const string TITLE = "Implement Finalizer Correctly";
 		private const SeverityLevel SEVERITY = RuleFactory.DEFAULT_RULE_SEVERITY;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Default;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class; 
 
         // Check sets this field and the option, description and correction members read it, so

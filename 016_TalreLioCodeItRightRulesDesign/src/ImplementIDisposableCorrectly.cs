@@ -25,7 +25,9 @@ namespace TalreLio.CodeItRight.Rules.Design
 
 		private const SeverityLevel SEVERITY = SeverityLevel.CriticalWarning;
 
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Package
+										| RuleScopes.ProjectFile
+										| RuleScopes.ClassType;
 
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 

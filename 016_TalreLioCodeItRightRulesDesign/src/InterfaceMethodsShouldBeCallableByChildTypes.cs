@@ -25,7 +25,7 @@ namespace TalreLio.CodeItRight.Rules.Design
         private const string DisposeFullName = "System.IDisposable.Dispose";
         private const string TITLE = "Interface methods should be callable by child types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Method;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method | RuleTargets.Property;
 
         #endregion

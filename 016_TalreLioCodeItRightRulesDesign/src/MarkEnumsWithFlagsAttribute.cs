@@ -20,7 +20,8 @@ namespace TalreLio.CodeItRight.Rules.Design
         /// <summary>
         /// Applies to all source files in both Visual Basic .NET and C#.
         /// </summary>
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.AllSourceCodeFiles | RuleScopes.Language_VBdotNET |
+                RuleScopes.Language_CSharp;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Enumeration;
         #endregion
 

@@ -37,7 +37,7 @@ namespace TalreLio.CodeItRight.Rules.Design
         /// <summary>
         /// Scopes.
         /// </summary>
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Type;
 
         /// <summary>
         /// Available targets.

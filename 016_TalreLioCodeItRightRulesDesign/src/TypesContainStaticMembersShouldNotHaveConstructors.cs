@@ -22,7 +22,11 @@ namespace TalreLio.CodeItRight.Rules.Design
         private const String TITLE = "Type that contains only static members should not have public or protected constructors";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
 
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Types
+                                        | RuleScopes.Interfaces
+                                        | RuleScopes.Structures
+                                        | RuleScopes.Enums
+                                        | RuleScopes.Delegates;
 
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 

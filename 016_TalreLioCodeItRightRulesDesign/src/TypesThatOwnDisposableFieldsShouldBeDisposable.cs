@@ -22,7 +22,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 		const String TITLE = "Types that own disposable fields should be disposable";
 
 		const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		const RuleScopes SCOPES = RuleScopes.All;
+		const RuleScopes SCOPES = RuleScopes.Scope_SourceCode;
 		const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 
 		#endregion

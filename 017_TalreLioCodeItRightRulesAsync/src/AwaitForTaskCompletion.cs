@@ -27,7 +27,7 @@ namespace TalreLio.CodeItRight.Rules.Async
 
         private const string TITLE = "Await for completion of an API which returns a Task";
         private const SeverityLevel SEVERITY = SeverityLevel.Information;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.WholeSolution | RuleScopes.WholeProject | RuleScopes.Class | RuleScopes.Structure | RuleScopes.Method;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
         #endregion

@@ -23,7 +23,7 @@ namespace TalreLio.CodeItRight.Rules.Async
 
         private const string TITLE = "Call Start on the Task object before instantiating";
         private const SeverityLevel SEVERITY = SeverityLevel.Information;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.WholeSolution | RuleScopes.WholeProject | RuleScopes.Class | RuleScopes.Structure | RuleScopes.Method;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
         private string _problemVariableName;
 
@@ -305,13 +305,13 @@ namespace TalreLio.CodeItRight.Rules.Async
                 var argExpr = invocationExpr.InnerExpressions[1];
                 if (argExpr != null)
                 {
-                    if (argExpr.ExpressionType == ExpressionType.Arguments)
+                    if (argExpr.ExpressionType == ExpressionType.ArgumentList)
                     {
                         return argExpr;
                     }
                     else
                     {
-                        return argExpr.FindByType(ExpressionType.Arguments);
+                        return argExpr.FindByType(ExpressionType.ArgumentList);
                     }
                 }
             }

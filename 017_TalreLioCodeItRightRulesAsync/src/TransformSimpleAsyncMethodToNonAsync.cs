@@ -20,7 +20,8 @@ namespace TalreLio.CodeItRight.Rules.Async
 	{
 		private const string TITLE = "Transform simple async method to non-async";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		private const RuleScopes SCOPES = (RuleScopes.All);
+		private const RuleScopes SCOPES = (RuleScopes.Commands | RuleScopes.IDE2012_2013_2015 | RuleScopes.IDE2010 |
+			  RuleScopes.Premium | RuleScopes.Professional | RuleScopes.Enterprise | RuleScopes.EnterprisePlus);
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		public override string[] AutoCorrectionOptions
