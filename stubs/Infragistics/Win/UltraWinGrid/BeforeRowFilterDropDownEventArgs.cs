@@ -5,10 +5,13 @@ namespace Infragistics.Win.UltraWinGrid
 
     public class BeforeRowFilterDropDownEventArgs : CancelEventArgs
     {
-        public BeforeRowFilterDropDownEventArgs(UltraGridColumn column)
+        public BeforeRowFilterDropDownEventArgs(UltraGridColumn column, ValueList valueList)
         {
             this.Column = column;
+            this.ValueList = valueList;
         }
+
+        public ValueList ValueList { get; private set; }
 
         public UltraGridColumn Column { get; private set; }
     }

@@ -27,6 +27,14 @@ namespace Infragistics.Win.UltraWinGrid
 
         private int updateDepth;
 
+        private int synchronizationDepth;
+
+        private bool rowsOutOfDate;
+
+        private IBindingList boundList;
+
+        private ToolTip cellTip;
+
         public UltraGrid()
         {
             this.DisplayLayout = new UltraGridLayout(this);
@@ -181,12 +189,26 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
+        /// <summary>Stops following changes of the bound list until the matching ResumeRowSynchronization.</summary>
+        public void SuspendRowSynchronization()
+        {
+            this.synchronizationDepth++;
+        }
+
+        /// <summary>Lists the bound objects again when the list changed while suspended.</summary>
+        public void ResumeRowSynchronization()
+        {
+            if (this.synchronizationDepth > 0 && --this.synchronizationDepth == 0 && this.rowsOutOfDate)
+            {
+                this.LoadRows();
+            }
+        }
+
         /// <summary>Lists the objects of the DataSource again.</summary>
         public void DataBind()
         {
             UltraGridBand band = this.DisplayLayout.Bands[0];
             band.Columns.Clear();
-            List<UltraGridRow> rows = new List<UltraGridRow>();
             UltraDataSource ultraData = this.dataSource as UltraDataSource;
             IList list = ultraData != null ? ultraData.Rows : this.dataSource == null ? null : ListBindingHelper.GetList(this.dataSource, this.DataMember) as IList;
             if (ultraData != null)
@@ -204,22 +226,25 @@ namespace Infragistics.Win.UltraWinGrid
                 }
             }
 
-            this.activeRow = null;
-            this.Selected.Rows.Clear();
-            this.OnInitializeLayout(new InitializeLayoutEventArgs(this.DisplayLayout));
-            if (list != null)
+            if (this.boundList != null)
             {
-                foreach (object item in list)
-                {
-                    rows.Add(new UltraGridRow(this, band, null, item));
-                }
+                this.boundList.ListChanged -= this.OnListChanged;
             }
 
-            this.Rows.Load(rows);
-            foreach (UltraGridRow row in rows)
+            this.boundList = list as IBindingList;
+            if (this.boundList != null)
             {
-                this.RaiseInitializeRow(row, false);
+                this.boundList.ListChanged += this.OnListChanged;
             }
+
+            this.OnInitializeLayout(new InitializeLayoutEventArgs(this.DisplayLayout));
+            this.LoadRows();
+        }
+
+        /// <summary>Does <paramref name="action"/> as if pressed with Shift and Ctrl as given (the stand-in's actions do not depend on them).</summary>
+        public bool PerformAction(UltraGridAction action, bool shift, bool control)
+        {
+            return this.PerformAction(action);
         }
 
         /// <summary>Does <paramref name="action"/> and tells whether it could.</summary>
@@ -241,6 +266,47 @@ namespace Infragistics.Win.UltraWinGrid
                     return this.MoveRow(action == UltraGridAction.BelowCell ? SiblingRow.Next : SiblingRow.Previous);
                 default:
                     return this.MoveCell(action == UltraGridAction.NextCellByTab ? 1 : -1);
+            }
+        }
+
+        /// <summary>Makes a row for each object of the bound list, raising InitializeRow for each.</summary>
+        private void LoadRows()
+        {
+            this.rowsOutOfDate = false;
+            this.activeRow = null;
+            this.ActiveCell = null;
+            this.Selected.Rows.Clear();
+            List<UltraGridRow> rows = new List<UltraGridRow>();
+            UltraDataSource ultraData = this.dataSource as UltraDataSource;
+            IList list = ultraData != null ? ultraData.Rows : this.dataSource == null ? null : ListBindingHelper.GetList(this.dataSource, this.DataMember) as IList;
+            if (list != null)
+            {
+                foreach (object item in list)
+                {
+                    rows.Add(new UltraGridRow(this, this.DisplayLayout.Bands[0], null, item));
+                }
+            }
+
+            this.Rows.Load(rows);
+            foreach (UltraGridRow row in rows)
+            {
+                this.RaiseInitializeRow(row, false);
+            }
+        }
+
+        private void OnListChanged(object sender, ListChangedEventArgs e)
+        {
+            if (e.ListChangedType == ListChangedType.ItemChanged)
+            {
+                this.Invalidate();
+            }
+            else if (this.synchronizationDepth > 0)
+            {
+                this.rowsOutOfDate = true;
+            }
+            else
+            {
+                this.LoadRows();
             }
         }
 
@@ -490,6 +556,10 @@ namespace Infragistics.Win.UltraWinGrid
                 {
                     this.MouseEnterElement(this, new UIElementEventArgs(element));
                 }
+
+                UltraGridCell cell = context as UltraGridCell;
+                this.cellTip = this.cellTip ?? new ToolTip();
+                this.cellTip.SetToolTip(this, cell == null ? null : cell.ToolTipText);
             }
 
             base.OnMouseMove(e);

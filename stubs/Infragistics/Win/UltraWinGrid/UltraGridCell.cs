@@ -40,6 +40,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public object ValueList { get; set; }
 
+        public string ToolTipText { get; set; }
+
         public bool Selected
         {
             get { return this.Row.Grid.Selected.Cells.Contains(this); }

@@ -74,6 +74,9 @@ namespace Infragistics.Win.UltraWinGrid
 
         public object Tag { get; set; }
 
+        /// <summary>The format the cells' values are shown in (for values that take a format).</summary>
+        public string Format { get; set; }
+
         internal PropertyDescriptor Property { get; private set; }
 
         /// <summary>Widens or narrows the column to the longest text of its header and of its cells in the rows the grid lists.</summary>

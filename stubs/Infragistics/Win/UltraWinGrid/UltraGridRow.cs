@@ -126,9 +126,14 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
+        /// <summary>The value of the cell as shown: its value list's text for it, else the value in the column's format.</summary>
         public string GetCellText(UltraGridColumn column)
         {
-            return Convert.ToString(this.GetCellValue(column));
+            object value = this.GetCellValue(column);
+            ValueList list = (this.Cells[column].ValueList ?? column.ValueList) as ValueList;
+            string text = list == null ? null : list.GetText(value);
+            IFormattable formattable = value as IFormattable;
+            return text ?? (formattable != null && column.Format != null ? formattable.ToString(column.Format, null) : Convert.ToString(value));
         }
 
         public object GetCellValue(UltraGridColumn column)

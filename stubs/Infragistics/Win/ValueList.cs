@@ -1,0 +1,23 @@
+// Stand-in for Infragistics.Win.ValueList (Infragistics NetAdvantage, not served by any registry): a list of values with their texts that a grid cell or column
+// offers and shows its value by.
+namespace Infragistics.Win
+{
+    public class ValueList
+    {
+        public ValueListItemsCollection ValueListItems { get; } = new ValueListItemsCollection();
+
+        /// <summary>The text of the entry holding <paramref name="dataValue"/>, or null when none does.</summary>
+        public string GetText(object dataValue)
+        {
+            foreach (ValueListItem item in this.ValueListItems)
+            {
+                if (Equals(item.DataValue, dataValue))
+                {
+                    return item.ToString();
+                }
+            }
+
+            return null;
+        }
+    }
+}
