@@ -4,6 +4,8 @@ namespace Infragistics.Win
 {
     public class ValueList
     {
+        public string Key { get; set; }
+
         public ValueListItemsCollection ValueListItems { get; } = new ValueListItemsCollection();
 
         /// <summary>The text of the entry holding <paramref name="dataValue"/>, or null when none does.</summary>

@@ -109,6 +109,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public bool UseAppStyling { get; set; } = true;
 
+        public bool SupportThemes { get; set; } = true;
+
         public string StyleLibraryName { get; set; }
 
         public string StyleSetName { get; set; }

@@ -34,5 +34,7 @@ namespace Infragistics.Win.UltraWinGrid
         public RowLayoutStyle RowLayoutStyle { get; set; }
 
         public bool Hidden { get; set; }
+
+        public bool UseRowLayout { get; set; }
     }
 }

@@ -2,8 +2,13 @@
 // written to the listed object (bound column) or held by the row (unbound column).
 namespace Infragistics.Win.UltraWinGrid
 {
+    using System.Drawing;
+    using System.Windows.Forms;
+
     public class UltraGridCell
     {
+        private ContextMenuStrip dropDown;
+
         internal UltraGridCell(UltraGridRow row, UltraGridColumn column)
         {
             this.Row = row;
@@ -52,6 +57,39 @@ namespace Infragistics.Win.UltraWinGrid
         public UIElement GetUIElement()
         {
             return this.Row.Grid.BuildElements().GetDescendant(typeof(CellUIElement), this);
+        }
+
+        /// <summary>Setting it true drops down the cell's value list under the cell; picking an entry sets the cell's value.</summary>
+        public bool DroppedDown
+        {
+            get
+            {
+                return this.dropDown != null && this.dropDown.Visible;
+            }
+
+            set
+            {
+                ValueList list = (this.ValueList ?? this.Column.ValueList) as ValueList;
+                UIElement element = this.GetUIElement();
+                if (!value || list == null || element == null)
+                {
+                    if (this.dropDown != null)
+                    {
+                        this.dropDown.Close();
+                    }
+
+                    return;
+                }
+
+                this.dropDown = new ContextMenuStrip();
+                foreach (ValueListItem item in list.ValueListItems)
+                {
+                    ValueListItem picked = item;
+                    this.dropDown.Items.Add(item.ToString(), null, (s, e) => this.Value = picked.DataValue);
+                }
+
+                this.dropDown.Show(this.Row.Grid, new Point(element.Rect.Left, element.Rect.Bottom));
+            }
         }
 
         public void Activate()

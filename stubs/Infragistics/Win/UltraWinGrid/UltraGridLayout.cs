@@ -22,6 +22,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public GroupByBox GroupByBox { get; } = new GroupByBox();
 
+        public ValueListsCollection ValueLists { get; } = new ValueListsCollection();
+
         public RowScrollRegion ActiveRowScrollRegion { get; private set; }
 
         /// <summary>The elements the grid shows now, to hit-test points.</summary>
