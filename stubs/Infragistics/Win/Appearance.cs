@@ -38,6 +38,11 @@ namespace Infragistics.Win
 
         public Alpha ThemedElementAlpha { get; set; }
 
+        public Alpha ImageBackgroundAlpha { get; set; }
+
+        /// <summary>The mouse pointer over the element, or null for the control's own.</summary>
+        public Cursor Cursor { get; set; }
+
         public GradientStyle BackGradientStyle { get; set; }
 
         public FontData FontData { get; private set; }

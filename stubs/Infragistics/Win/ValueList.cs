@@ -6,6 +6,8 @@ namespace Infragistics.Win
     {
         public string Key { get; set; }
 
+        public ValueListDisplayStyle DisplayStyle { get; set; }
+
         public ValueListItemsCollection ValueListItems { get; } = new ValueListItemsCollection();
 
         /// <summary>The text of the entry holding <paramref name="dataValue"/>, or null when none does.</summary>

@@ -28,13 +28,14 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal List<UltraGridColumn> GroupByColumns { get; } = new List<UltraGridColumn>();
 
-        public UltraGridColumn Add(string key, bool descending, bool groupBy)
+        /// <summary>Sorts by the column <paramref name="key"/> after the columns already sorted by; returns its place among them.</summary>
+        public int Add(string key, bool descending, bool groupBy)
         {
             UltraGridColumn column = this.band.Columns[key];
             UltraGrid grid = this.band.Layout.Grid;
             if (grid != null && !grid.RaiseBeforeSortChange(this.band))
             {
-                return column;
+                return this.columns.IndexOf(column);
             }
 
             this.columns.Remove(column);
@@ -47,10 +48,10 @@ namespace Infragistics.Win.UltraWinGrid
 
             this.columns.Add(column);
             this.Changed();
-            return column;
+            return this.columns.IndexOf(column);
         }
 
-        public UltraGridColumn Add(string key, bool descending)
+        public int Add(string key, bool descending)
         {
             return this.Add(key, descending, false);
         }

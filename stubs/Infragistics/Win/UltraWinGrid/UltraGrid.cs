@@ -560,6 +560,7 @@ namespace Infragistics.Win.UltraWinGrid
                 }
 
                 UltraGridCell cell = context as UltraGridCell;
+                this.Cursor = cell == null ? null : cell.Column.CellAppearance.Cursor;
                 this.cellTip = this.cellTip ?? new ToolTip();
                 this.cellTip.SetToolTip(this, cell == null ? null : cell.ToolTipText);
             }

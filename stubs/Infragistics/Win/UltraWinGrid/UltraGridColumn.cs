@@ -54,11 +54,20 @@ namespace Infragistics.Win.UltraWinGrid
 
         public int MinWidth { get; set; }
 
+        public int MaxWidth { get; set; }
+
         public ColumnAutoSizeMode AutoSizeMode { get; set; }
 
         public Activation CellActivation { get; set; }
 
         public CellClickAction CellClickAction { get; set; }
+
+        /// <summary>The same setting as <see cref="CellActivation"/>, under the name some callers use.</summary>
+        public Activation Activation
+        {
+            get { return this.CellActivation; }
+            set { this.CellActivation = value; }
+        }
 
         public bool TabStop { get; set; } = true;
 
@@ -92,7 +101,8 @@ namespace Infragistics.Win.UltraWinGrid
                 }
             }
 
-            this.Width = Math.Max(this.MinWidth, (longest * 7) + 10);
+            int width = Math.Max(this.MinWidth, (longest * 7) + 10);
+            this.Width = this.MaxWidth > 0 ? Math.Min(this.MaxWidth, width) : width;
         }
     }
 }
