@@ -65,6 +65,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public event EventHandler AfterRowActivate;
 
+        public event CancelableCellEventHandler BeforeCellActivate;
+
         public event EventHandler AfterCellActivate;
 
         public event CancelEventHandler BeforeEnterEditMode;
@@ -510,9 +512,15 @@ namespace Infragistics.Win.UltraWinGrid
                 this.ActiveRow = row;
                 row.Selected = true;
                 UltraGridColumn column = this.ColumnAt(e.X);
-                if (column != null && !row.IsGroupByRow)
+                CancelableCellEventArgs before = column == null || row.IsGroupByRow ? null : new CancelableCellEventArgs(row.Cells[column]);
+                if (before != null && this.BeforeCellActivate != null)
                 {
-                    this.ActiveCell = row.Cells[column];
+                    this.BeforeCellActivate(this, before);
+                }
+
+                if (before != null && !before.Cancel)
+                {
+                    this.ActiveCell = before.Cell;
                     EventHandler handler = this.AfterCellActivate;
                     if (handler != null)
                     {
