@@ -750,7 +750,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 					//C# specific
 					parentExpression = parentExpression.InnerExpressions[0];
 				}
-				if (parentExpression.ExpressionType.Equals(ExpressionType.GenericType) ||
+				if (parentExpression.ExpressionType.Equals(ExpressionType.SimpleName) ||
 					parentExpression.ExpressionType.Equals(ExpressionType.Invocation) ||
 					(checkForThisOrBaseAccess && (parentExpression.ExpressionType.Equals(ExpressionType.BaseAccess) || parentExpression.ExpressionType.Equals(ExpressionType.ThisAccess))))
 				{

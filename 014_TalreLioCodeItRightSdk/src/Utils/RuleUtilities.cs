@@ -3374,7 +3374,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					}
 				}
 
-				if (expr.ExpressionType.Equals(ExpressionType.PropertyOrFieldAccessExpression) &&
+				if (expr.ExpressionType.Equals(ExpressionType.MemberAccess) &&
 					expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 				{
 					expr = expr.InnerExpressions[0];
@@ -3393,7 +3393,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 							}
 						}
 
-						if (expr.ExpressionType.Equals(ExpressionType.IdentifierExpression) ||
+						if (expr.ExpressionType.Equals(ExpressionType.SimpleName) ||
 							expr.ExpressionType.Equals(ExpressionType.ElementAccess))
 						{
 							if (expr.Identifiers != null && expr.Identifiers.Count > 0)
@@ -3555,7 +3555,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
 			if (constructor != null)
 			{
-				ExpressionCollection expressions = constructor.GetExpressions(ExpressionType.IdentifierExpression);
+				ExpressionCollection expressions = constructor.GetExpressions(ExpressionType.SimpleName);
 				if (expressions != null)
 				{
 					int expressionCount = expressions.Count;
@@ -3713,7 +3713,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			bool isCaseSensetive, IStatement currentStatement, IExpression invocationExpression)
 		{
 			IExpression candidateExpression =
-				invocationExpression.FindByType(ExpressionType.InvocationExpressionOnlyName);
+				invocationExpression.FindByType(ExpressionType.MemberAccess);
 			if (candidateExpression != null)
 			{
 				if (candidateExpression.Identifiers != null)
@@ -3726,7 +3726,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						if (string.Compare(candidateExpression.Identifiers[0].Name, methodName, !isCaseSensetive) == 0)
 						{
 							IExpression processedExpression =
-								invocationExpression.FindByType(ExpressionType.IdentifierExpression);
+								invocationExpression.FindByType(ExpressionType.SimpleName);
 							if (processedExpression != null)
 							{
 								// Evaluate the type since this is a type member call and we can provide

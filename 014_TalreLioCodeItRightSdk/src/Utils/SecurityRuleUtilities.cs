@@ -975,7 +975,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
             // instead of the original ones.
             if (parentExpression != null && parentExpression.InnerExpressions != null &&
                 parentExpression.InnerExpressions.Count > 0 &&
-                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.ArrayReference)
+                parentExpression.InnerExpressions[0].ExpressionType == ExpressionType.ElementAccess)
             {
                 parentExpression = parentExpression.InnerExpressions[0];
 

@@ -1287,9 +1287,9 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			// The expected shape is CodeElementStatement, then CompoundName, then SimpleName with
+			// The expected shape is Primary, then CompoundName, then SimpleName with
 			// at least one identifier. Anything else leaves the out value null.
-			if (exp.ExpressionType.Equals(ExpressionType.CodeElementStatement))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1346,7 +1346,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.CodeElementStatement))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1464,7 +1464,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.CodeElementStatement))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1494,7 +1494,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						}
 
 						// When the optional inner CompoundName level was not present, this tests
-						// the node reached after the CodeElementStatement step directly.
+						// the node reached after the Primary step directly.
 						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 						{
 							if (exp.InnerExpressions != null)
@@ -1512,7 +1512,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 												// The method reference holds the called name. Its
 												// own first child leads to the field the call is
 												// made on.
-												if (exp.ExpressionType.Equals(ExpressionType.MethodReferenceExpression))
+												if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 												{
 													if (exp.Identifiers != null)
 													{
@@ -1603,7 +1603,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.CodeElementStatement))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1637,7 +1637,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 												exp = exp.InnerExpressions[0];
 												// Only the called method's name is checked here. The
 												// object it is called on can be any expression.
-												if (exp.ExpressionType.Equals(ExpressionType.MethodReferenceExpression))
+												if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
 												{
 													if (exp.Identifiers != null)
 													{
@@ -1689,7 +1689,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.CodeElementStatement))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1823,7 +1823,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 											}
 										}
 										
-										if (expression.ExpressionType.Equals(ExpressionType.CodeElementStatement))
+										if (expression.ExpressionType.Equals(ExpressionType.Primary))
 										{
 											if (expression.InnerExpressions != null)
 											{
@@ -1975,7 +1975,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.CodeElementStatement))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -2008,7 +2008,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 									if (memberRef_do.InnerExpressions.Count > 0)
 									{
 										memberRef_do = memberRef_do.InnerExpressions[0];
-										if (memberRef_do.ExpressionType.Equals(ExpressionType.MethodReferenceExpression))
+										if (memberRef_do.ExpressionType.Equals(ExpressionType.MemberAccess))
 										{
 											// Only the first identifier of the method reference is
 											// compared with AddValue.
@@ -2058,7 +2058,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 																						}
 																					}
 
-																					if (memberReference2_do.ExpressionType.Equals(ExpressionType.CodeElementStatement))
+																					if (memberReference2_do.ExpressionType.Equals(ExpressionType.Primary))
 																					{
 																						if (memberReference2_do.InnerExpressions != null)
 																						{

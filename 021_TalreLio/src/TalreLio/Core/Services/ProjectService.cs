@@ -1914,7 +1914,7 @@ namespace TalreLio.Core.Services
         {
             IThreadService services = (IThreadService)ServiceManager.Services.GetService(typeof(IThreadService));
 
-            services.RunSolutionLoadThread(_openSolution, EnumLanguages.Default);
+            services.RunSolutionLoadThread(_openSolution, EnumLanguages.All);
         }
 
         private void TerminateAllThreads()
