@@ -27,7 +27,19 @@ namespace TalreLio.CodeItRight.Rules.Security
 		
 		private const string TITLE = "Aptca methods should only call aptca methods";
 		private const SeverityLevel SEVERITY = SeverityLevel.Error;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.EntireNamespace |
+		                                  RuleScopes.EntireProject |
+		                                  RuleScopes.EntireSolution |
+		                                  RuleScopes.Class |
+		                                  RuleScopes.Delegate |
+		                                  RuleScopes.Interface |
+		                                  RuleScopes.Module |
+		                                  RuleScopes.Structure |
+		                                  RuleScopes.Method |
+		                                  RuleScopes.Constructor |
+		                                  RuleScopes.Destructor |
+		                                  RuleScopes.Operator |
+		                                  RuleScopes.Property;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 		
 		/// <summary>

@@ -18,7 +18,7 @@ namespace TalreLio.CodeItRight.Rules.Security
     {
         private const string TITLE = "Aptca types should only extend aptca base types";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Assembly;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
 
         /// <summary>

@@ -29,7 +29,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 
 		private const string TITLE = "Array fields should not be read only";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.EntireNamespace |
+		                                  RuleScopes.EntireProject |
+		                                  RuleScopes.EntireSolution;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
 
 		#endregion

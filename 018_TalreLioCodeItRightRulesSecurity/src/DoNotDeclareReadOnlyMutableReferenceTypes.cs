@@ -32,7 +32,7 @@ namespace TalreLio.CodeItRight.Rules.Security
         // Rule static info
         private const string TITLE = @"Do not declare read only mutable reference types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.ObjectModel | RuleScopes.AssemblyVersioning;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 
 		private const String TITLE = "Do not indirectly expose methods with link demands";
 		private const SeverityLevel SEVERITY = SeverityLevel.CriticalError;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Methods | RuleScopes.Delegates | RuleScopes.Lambdas | RuleScopes.Accessors;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		#endregion

@@ -24,7 +24,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 		#region Constants
 		private const string TITLE						= "Method security should be a superset of type";
 		private const SeverityLevel SEVERITY		    = SeverityLevel.Information;
-		private const RuleScopes SCOPES				    = RuleScopes.All;
+		private const RuleScopes SCOPES				    = RuleScopes.EntireProject;
 		private const RuleTargets AVAILABLE_TARGETS     = RuleTargets.Project;
 		#endregion
 

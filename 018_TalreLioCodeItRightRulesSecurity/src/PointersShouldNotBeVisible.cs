@@ -17,7 +17,7 @@ namespace TalreLio.CodeItRight.Rules.Security {
 
         private const string TITLE = "Pointers should not be visible";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Method | RuleScopes.Property;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
 
         public override string[] AutoCorrectionOptions {

@@ -30,7 +30,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 		private const SeverityLevel SEVERITY = SeverityLevel.Error;
 		// Only internal and private methods are scanned; the scope flags are combined, so a method
 		// matching either one is checked.
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.InternalMember | RuleScopes.PrivateMember;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		#endregion

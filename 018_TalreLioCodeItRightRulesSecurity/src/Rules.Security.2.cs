@@ -23,7 +23,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 		private const string TITLE = "Review deny and permit only usage";
 		// Reported as an error, whereas the value-type demand rule reports only a warning.
 		private const SeverityLevel SEVERITY = SeverityLevel.Error;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Project | RuleScopes.Assembly |
+                                          RuleScopes.Namespace | RuleScopes.Module |
+                                          RuleScopes.Type | RuleScopes.Method;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
  
         private CorrectOptions _options;

@@ -24,7 +24,7 @@ namespace TalreLio.CodeItRight.Rules.Security
     {
         private const string TITLE = "Review declarative security on value types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Project | RuleScopes.Assembly;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Structure;
 
         // Set by Check and read by AutoCorrectionOptions, CorrectDescription and Correct, so Check

@@ -27,7 +27,7 @@ namespace TalreLio.CodeItRight.Rules.Security
         /// <summary>
         /// The rule is scoped only to internality and binary compatibility.
         /// </summary>
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.InternalityBinaryCompatibility;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class | RuleTargets.Structure;
 
         private IMethodInfo _methodInfo;

@@ -22,7 +22,8 @@ namespace TalreLio.CodeItRight.Rules.Security
 
 		private const String TITLE = "Secure asserts";
 		private const SeverityLevel SEVERITY = SeverityLevel.CriticalError;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Ambiences | RuleScopes.Methods | RuleScopes.Delegates | RuleScopes.Constructors |
+			RuleScopes.Destructors | RuleScopes.Lambdas | RuleScopes.Accessors | RuleScopes.AnonymousMethods;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		#endregion

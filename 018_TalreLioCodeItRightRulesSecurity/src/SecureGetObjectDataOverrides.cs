@@ -27,7 +27,7 @@ namespace TalreLio.CodeItRight.Rules.Security
         /// The scope mask is every scope except Security and Accessibility, built by clearing those
         /// two bits from All.
         /// </summary>
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.All & ~(RuleScopes.Security | RuleScopes.Accessibility);
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class | RuleTargets.Structure;
 
         // Method info

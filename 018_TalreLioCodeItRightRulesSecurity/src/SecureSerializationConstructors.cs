@@ -28,7 +28,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 
 		private const string TITLE = "Secure serialization constructors";
 		private const SeverityLevel SEVERITY = SeverityLevel.Error;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.InternalMember | RuleScopes.PrivateMember | 
+			RuleScopes.ProtectedAndInternalMember | RuleScopes.ProtectedMember | RuleScopes.ProtectedOrInternalMember |
+			RuleScopes.PublicMember;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 
 		#endregion

@@ -26,7 +26,7 @@ namespace TalreLio.CodeItRight.Rules.Security{
         private const string CorrectOptionLastMessage= "Create property from the field...";
         private const string TITLE= "Secured types should not expose fields";
         private const SeverityLevel SEVERITY= SeverityLevel.Information;
-        private const RuleScopes SCOPES=RuleScopes.All;
+        private const RuleScopes SCOPES=RuleScopes.FxCopRule;
         private const RuleTargets AVAILABLE_TARGETS=RuleTargets.Field;
         #endregion
 

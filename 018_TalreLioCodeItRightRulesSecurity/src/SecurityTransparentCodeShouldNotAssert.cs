@@ -20,7 +20,8 @@ namespace TalreLio.CodeItRight.Rules.Security
 
 		private const String TITLE = "Security transparent code should not assert";
 		private const SeverityLevel SEVERITY = SeverityLevel.CriticalError;
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = RuleScopes.Ambiences | RuleScopes.Methods | RuleScopes.Delegates | RuleScopes.Constructors |
+			RuleScopes.Destructors | RuleScopes.Lambdas | RuleScopes.Accessors | RuleScopes.AnonymousMethods;
 		// Includes types as targets because Check and Correct_0 handle ITypeInfo as well as
 		// methods.
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method | RuleTargets.AllTypes;

@@ -19,7 +19,7 @@ namespace TalreLio.CodeItRight.Rules.Security{
         #region constants
         private const string TITLE="Type link demands require inheritance demands";
         private const SeverityLevel SEVERITY=SeverityLevel.Information;
-        private const RuleScopes SCOPES=RuleScopes.All;
+        private const RuleScopes SCOPES=RuleScopes.Solution | RuleScopes.FxCopRule;
         private const RuleTargets AVAILABLE_TARGETS=RuleTargets.AllTypes;
         #endregion
 

@@ -36,7 +36,8 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
         private const string TITLE = "Do not catch general exception types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Methods | RuleScopes.Properties | 
+            RuleScopes.Constructors | RuleScopes.Indexers | RuleScopes.Events | RuleScopes.Destructors;
 
         private const RuleTargets  AVAILABLE_TARGETS = RuleTargets.Statement;
 

@@ -47,7 +47,9 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
     /// This is the default scopes that the rule supports.
     /// </summary>
     private const RuleScopes SCOPES =
-        RuleScopes.All;
+        RuleScopes.UserGenerated |
+        RuleScopes.Designer |
+        RuleScopes.Test;
 
     /// <summary>
     /// This is the default targets that the rule supports.

@@ -36,7 +36,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
         private const string CorrectOptionPattern = "Change type of the exception to the type \"{0}\"";
         private const string CorrectOptionLastMessage = "Change type of the exception to the specified type...";
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.StatementRule;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Statement;
 
         private static readonly Hashtable _exceptionHash = new Hashtable();

@@ -27,7 +27,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 
         private const string TITLE = "Do not re-throw exceptions explicitly";
         private const SeverityLevel SEVERITY = SeverityLevel.Information;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = UsageScopes;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Statement;  
 
         #endregion -Constants-

@@ -31,7 +31,7 @@ namespace TalreLio.CodeItRight.Rules.Xaml
 
         private const string TITLE = "Xaml member should not be empty";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.File;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
         #endregion // Constants

@@ -32,7 +32,7 @@ namespace TalreLio.CodeItRight.Rules.Xaml
         // configured member at all; emptiness is checked by the other rule.
         private const string TITLE = "Xaml object should contain specified member";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.File;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
         #endregion // Constants

@@ -29,7 +29,7 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
         
         private const string TITLE = "Avoid Long type arguments for VB6 clients";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Methods;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
         private const string COM_VISIBLE_ATTRIBUTE = "System.Runtime.InteropServices.ComVisibleAttribute";
 

@@ -23,7 +23,7 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
 
         private const string TITLE = "Avoid non-public fields in ComVisible value types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Structs;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Field;
         private const string COM_VISIBLE_ATTRIBUTE = "System.Runtime.InteropServices.ComVisibleAttribute";
 

@@ -35,7 +35,7 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
 
         private const string TITLE = "Avoid static members in ComVisible types";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Project;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
     {
         private const string TITLE = "Com visible types should be creatable";
         private const SeverityLevel SEVERITY = SeverityLevel.Error;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Project;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
 
         public override string[] AutoCorrectionOptions

@@ -22,7 +22,7 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
     {
         private const string TITLE = "PInvokes should not be visible";
         private const SeverityLevel SEVERITY = SeverityLevel.Information;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Method;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 
         private const string TITLE = "Always define a global error handler";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Solution | RuleScopes.Project | RuleScopes.ProjectFolder | RuleScopes.SourceFile | RuleScopes.SourceType;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.AllTypes;
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 
         private const string TITLE = "Avoid the DataBinder.Eval method";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Solution | RuleScopes.Project | RuleScopes.ProjectFolder | RuleScopes.SourceFile | RuleScopes.SourceType;
         /// <summary>
         /// Targets attributes in page markup, which is where data-binding expressions appear.
         /// </summary>

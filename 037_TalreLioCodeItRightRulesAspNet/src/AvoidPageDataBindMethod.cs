@@ -37,7 +37,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 		/// <summary>
 		/// Change rule's runtime scopes
 		/// </summary>
-		private const RuleScopes SCOPES					= RuleScopes.All;
+		private const RuleScopes SCOPES					= ((RuleScopes.Files | RuleScopes.Solution) | RuleScopes.Project);
 		
 		private const RuleTargets AVAILABLE_TARGETS		= RuleTargets.Expression;
 

@@ -38,7 +38,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 		/// <summary>
 		/// Change rule's runtime scopes
 		/// </summary>
-		private const RuleScopes SCOPES = RuleScopes.All;
+		private const RuleScopes SCOPES = ((RuleScopes.Files | RuleScopes.Solution) | RuleScopes.Project);
 		/// <summary>
 		/// Only expressions are visited, so Check receives expression elements and never whole
 		/// statements or members.

@@ -26,7 +26,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
         private const string CorrectOptionPattern = "Set \"{0}\" directive value to \"{1}\"";
         private const string TITLE	= "Directive is set on certain page";
         private const SeverityLevel SEVERITY	= SeverityLevel.Warning;
-        private const RuleScopes  SCOPES		= RuleScopes.All;
+        private const RuleScopes  SCOPES		= RuleScopes.File;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.ProjectFiles;
 
         /// <summary>

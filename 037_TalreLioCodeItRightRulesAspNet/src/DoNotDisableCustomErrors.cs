@@ -31,7 +31,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
         /// </summary>
         private const string TITLE				= "Do not disable custom errors";
         private const SeverityLevel SEVERITY	= SeverityLevel.Warning;
-		private const RuleScopes  SCOPES	= RuleScopes.All;
+		private const RuleScopes  SCOPES	= RuleScopes.File;
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;			
 
         #endregion

@@ -68,7 +68,11 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 		private const string TITLE		= 
 			"Do not use deprecated properties of Response object";
 		private const SeverityLevel SEVERITY	= SeverityLevel.Information;
-		private const RuleScopes SCOPES		= RuleScopes.All;
+		private const RuleScopes SCOPES		= RuleScopes.AllProjects | 
+			RuleScopes.EntireSolution | RuleScopes.Class | RuleScopes.ClassContent | 
+			RuleScopes.Expression | RuleScopes.Field | RuleScopes.File | RuleScopes.Member | 
+			RuleScopes.Method | RuleScopes.Project | RuleScopes.Statement | 
+			RuleScopes.SelectedClassContent | RuleScopes.Solution | RuleScopes.Variable;
 
 		private const RuleTargets AVAILABLE_TARGETS		= RuleTargets.Expression;
 		private IExpressionInfo	_expressionInfo;

@@ -25,7 +25,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 
         private const string TITLE	= "Enable request validation in MVC controller action";
         private const SeverityLevel SEVERITY	= SeverityLevel.Warning;
-		private const RuleScopes  SCOPES		= RuleScopes.All;
+		private const RuleScopes  SCOPES		= RuleScopes.File;
         // Limits the rule to controller actions, which Check relies on when it casts the element
         // to a method.
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;	

@@ -19,7 +19,10 @@ namespace TalreLio.CodeItRight.Rules.AspNet
         private const string TITLE = "Use ValidateAntiforgeryTokenAttribute to protect against potential CSRF attacks in MVC controller action";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
         private const RuleScopes SCOPES =
-            RuleScopes.All;
+            RuleScopes.Assembly
+            | RuleScopes.Class
+            | RuleScopes.InstanceMethod
+            | RuleScopes.StaticMethod;
 
         private const RuleTargets AVAILABLE_TARGETS =
             RuleTargets.Method;

@@ -27,7 +27,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 
         private const string TITLE = "Property is set in web.config";
         private const SeverityLevel SEVERITY = SeverityLevel.Warning;
-        private const RuleScopes SCOPES = RuleScopes.All;
+        private const RuleScopes SCOPES = RuleScopes.Solution | RuleScopes.Project | RuleScopes.File | RuleScopes.Class | RuleScopes.Method | RuleScopes.Property;
 
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
 
