@@ -736,7 +736,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
         private bool CurrentTypeReferencesParentType()
         {
             IClassBase currentClass = _currentClass;
-            BaseTypeCollection baseTypes = currentClass.BaseTypes;
+            ReturnTypeCollection baseTypes = currentClass.BaseTypes;
 
             if (IsDeclaredInParentType(currentClass.BaseTypes))
             {
