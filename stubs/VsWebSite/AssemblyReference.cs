@@ -12,5 +12,9 @@ namespace VsWebSite
         string StrongName { get; }
 
         EnvDTE.Project ReferencedProject { get; }
+
+        EnvDTE.Project Project { get; }
+
+        string HintPath { get; }
     }
 }

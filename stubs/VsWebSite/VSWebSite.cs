@@ -9,6 +9,8 @@ namespace VsWebSite
 
         AssemblyReferences References { get; }
 
+        AssemblyReferences AssemblyReferences { get; }
+
         VSWebSiteEvents VSWebSiteEvents { get; }
     }
 }

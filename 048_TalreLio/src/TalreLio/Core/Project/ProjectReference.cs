@@ -311,7 +311,7 @@ namespace TalreLio.Core.Project
         /// GetMetadataValue and UnevaluatedInclude instead of GetMetadata and Include. Only Name
         /// and Project switch APIs. The other metadata always use GetMetadata.
         /// </summary>
-        public ProjectReference(IProject aProject, object aReference, MsBuildProjectHelper aBuildEngine, bool aNewStructureType)
+        public ProjectReference(IProject aProject, object aReference, ErrorReporting.MsBuildProjectHelper aBuildEngine, bool aNewStructureType)
         {
             _referenceResolved = true;
             _project = aProject;
@@ -323,7 +323,7 @@ namespace TalreLio.Core.Project
             {
                 _name = aNewStructureType?
                     ReflectionUtility.GetProperty("UnevaluatedInclude", aReference) as string:
-                    aBuildEngine.GetReflectionProperty("Include", aReference) as string;
+                    aBuildEngine.GetProperty("Include", aReference) as string;
             }
 
             _hintPath = aBuildEngine.InvokeMethod("GetMetadata", aReference, new object[] { "HintPath" }) as string;
