@@ -51,5 +51,44 @@ namespace TalreLio.Core.Wrappers
         {
             return dte.Windows;
         }
+
+        internal sealed class DispReferencesEvents
+        {
+            private static System.Type _typeoftype;
+
+            private static System.Reflection.EventInfo _referenceaddedevent;
+
+            private static System.Reflection.EventInfo _referenceremovedevent;
+
+            public static System.Type ReferencesEventsType()
+            {
+                if (_typeoftype is null)
+                {
+                    _typeoftype = ErrorReporting.VsLangProjAssembly.GetAssembly().GetType("VSLangProj._dispReferencesEvents_Event");
+                }
+
+                return _typeoftype;
+            }
+
+            public static System.Reflection.EventInfo ReferenceAddedEvent()
+            {
+                if (_referenceaddedevent is null)
+                {
+                    _referenceaddedevent = ReferencesEventsType().GetEvent("ReferenceAdded", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+                }
+
+                return _referenceaddedevent;
+            }
+
+            public static System.Reflection.EventInfo ReferenceRemovedEvent()
+            {
+                if (_referenceremovedevent is null)
+                {
+                    _referenceremovedevent = ReferencesEventsType().GetEvent("ReferenceRemoved", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+                }
+
+                return _referenceremovedevent;
+            }
+        }
     }
 }

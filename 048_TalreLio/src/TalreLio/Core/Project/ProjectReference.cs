@@ -571,7 +571,7 @@ namespace TalreLio.Core.Project
                         VSProject proj = (VSProject)project.Object;
                         if (proj != null)
                         {
-                            References refs = proj.References;
+                            VSLangProj.References refs = proj.References;
                             if (refs != null)
                             {
                                 // The lookup tries Identity first and falls back to Name. Identity
