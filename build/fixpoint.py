@@ -6,13 +6,6 @@ import re,subprocess,sys,os,collections
 proj=os.path.abspath(sys.argv[1]); props=os.path.abspath(sys.argv[2]); maxit=60
 pdir=os.path.dirname(proj)
 err=re.compile(r'^(/[^(]*)\((\d+),(\d+)\): error (CS\d+): (.*?) \[(.*)\]$')
-def load():
-    if not os.path.exists(props): return collections.OrderedDict(),[]
-    ex=collections.OrderedDict(); keep=[]
-    for l in open(props):
-        m=re.search(r'<Compile Remove="([^"]+)" />\s*<!-- (.*) -->',l)
-        if m and 'AUTO' in l: ex[m.group(1)]=m.group(2)
-    return ex
 def save(ex):
     out=['<Project>','  <!-- Files not yet in the build: each failed to compile (first error given). The list shrinks as parts come in. -->','  <ItemGroup Label="Not yet in the build (AUTO)">']
     last=None
