@@ -601,6 +601,32 @@ namespace TalreLio.GhostDoc {
 		private SettingDictionary p_dicSettings;
 
 		/// <summary>
+		/// The T4 template set for this rule; null when none was set.
+		/// </summary>
+		protected string m_strT4Template;
+
+		/// <summary>
+		/// Gets or sets the T4 template that generates the text of this rule.
+		/// </summary>
+		public virtual string T4Template {
+			get {
+				return this.m_strT4Template;
+			}
+			set {
+				this.m_strT4Template = value;
+			}
+		}
+
+		/// <summary>
+		/// Gets the T4 template the rule uses when none was set.
+		/// </summary>
+		public virtual string DefaultT4Template {
+			get {
+				return null;
+			}
+		}
+
+		/// <summary>
 		/// Returns the name of the rule, which is the name of its type.
 		/// </summary>
 		public string Name {

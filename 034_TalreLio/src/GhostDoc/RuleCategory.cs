@@ -32,5 +32,6 @@ namespace TalreLio.GhostDoc
         TypeScriptMethod,
         TypeScriptMemberVariable,
         TypeScriptVariable,
+        File,
     }
 }

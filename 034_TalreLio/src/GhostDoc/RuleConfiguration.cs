@@ -188,6 +188,11 @@ namespace TalreLio.GhostDoc
 		private TypeScriptVariableRuleCollection m_colTypeScriptVariableRules;
 
 		/// <summary>
+		/// File rules node model.
+		/// </summary>
+		private FileRuleCollection m_colFileRules;
+
+		/// <summary>
 		/// 'Of the' words node model.
 		/// </summary>
 		private StorableStringCollection m_colOfTheWords;
@@ -247,6 +252,7 @@ namespace TalreLio.GhostDoc
 			var temp_colTypeScriptMethodRules = new TypeScriptMethodRuleCollection(this);
 			var temp_colTypeScriptMemberVariableRules = new TypeScriptMemberVariableRuleCollection(this);
 			var temp_colTypeScriptVariableRules = new TypeScriptVariableRuleCollection(this);
+			var temp_colFileRules = new FileRuleCollection(this);
 			var temp_colOfTheWords = new StorableStringCollection("OfTheWords", "Word");
 			var temp_colOfTheWordAdjectives = new StorableStringCollection("OfTheWordAdjectives", "Word");
 			var temp_colNoTheWords = new StorableStringCollection("NoTheWords", "Word");
@@ -435,6 +441,10 @@ namespace TalreLio.GhostDoc
 							temp_colTypeScriptVariableRules.Read(xmlReader);
 							break;
 
+						case "Files":
+							temp_colFileRules.Read(xmlReader);
+							break;
+
 						case "OfTheWords":
 							temp_colOfTheWords.Read(xmlReader);
 							break;
@@ -511,6 +521,7 @@ namespace TalreLio.GhostDoc
 				temp_colTypeScriptMethodRules.CopyTo(m_colTypeScriptMethodRules);
 				temp_colTypeScriptMemberVariableRules.CopyTo(m_colTypeScriptMemberVariableRules);
 				temp_colTypeScriptVariableRules.CopyTo(m_colTypeScriptVariableRules);
+				temp_colFileRules.CopyTo(m_colFileRules);
 			}
 		}
 
@@ -567,6 +578,7 @@ namespace TalreLio.GhostDoc
 			m_colTypeScriptMethodRules.Write(xmlWriter);
 			m_colTypeScriptMemberVariableRules.Write(xmlWriter);
 			m_colTypeScriptVariableRules.Write(xmlWriter);
+			m_colFileRules.Write(xmlWriter);
 			m_colOfTheWords.Write(xmlWriter);
 			m_colOfTheWordAdjectives.Write(xmlWriter);
 			m_colNoTheWords.Write(xmlWriter);
@@ -738,6 +750,14 @@ namespace TalreLio.GhostDoc
 		public TypeScriptVariableRuleCollection TypeScriptVariableRules
 		{
 			get { return m_colTypeScriptVariableRules; }
+		}
+
+		/// <summary>
+		/// Gets file rules node model.
+		/// </summary>
+		public FileRuleCollection FileRules
+		{
+			get { return m_colFileRules; }
 		}
 
 		/// <summary>
@@ -1064,6 +1084,7 @@ namespace TalreLio.GhostDoc
 			m_colTypeScriptMethodRules.Clear();
 			m_colTypeScriptMemberVariableRules.Clear();
 			m_colTypeScriptVariableRules.Clear();
+			m_colFileRules.Clear();
 		}
 		#endregion
 
@@ -1125,6 +1146,8 @@ namespace TalreLio.GhostDoc
 					return m_colTypeScriptMemberVariableRules;
 				case RuleCategory.TypeScriptVariable:
 					return m_colTypeScriptVariableRules;
+				case RuleCategory.File:
+					return m_colFileRules;
 				default:
 					throw new InvalidOperationException(string.Format("Unsupported rule category {0}", ruleCategory));
 			}
@@ -1171,6 +1194,7 @@ namespace TalreLio.GhostDoc
 			m_colTypeScriptMethodRules = new TypeScriptMethodRuleCollection(this);
 			m_colTypeScriptMemberVariableRules = new TypeScriptMemberVariableRuleCollection(this);
 			m_colTypeScriptVariableRules = new TypeScriptVariableRuleCollection(this);
+			m_colFileRules = new FileRuleCollection(this);
 
 			// init with native version
 			m_objFormatVersion = NativeVersion;
