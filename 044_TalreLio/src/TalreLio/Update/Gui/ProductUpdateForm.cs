@@ -445,10 +445,10 @@ namespace TalreLio.Update.Gui
 
 				try
 				{
-					ProductUpdate pu = new ProductUpdate();
+					WebReferences.ProductUpdate pu = new WebReferences.ProductUpdate();
 					pu.Proxy = ProxyHelper.GetProxy();
 					pu.CheckVersionCompleted += new CheckVersionCompletedEventHandler(pu_CheckVersionCompleted);
-					pu.CheckVersionAsync(System.Reflection.Assembly.GetExecutingAssembly().GetName().Name, wsParameters);
+					pu.CheckVersionAsync(System.Text.Encoding.Unicode.GetBytes(wsParameters), System.Reflection.Assembly.GetExecutingAssembly().GetName().Name);
 
 					while (!updateCheckFinished)
 					{
