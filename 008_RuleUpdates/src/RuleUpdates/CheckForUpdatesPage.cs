@@ -270,7 +270,7 @@ namespace RuleUpdates
 
                 if (System.IO.File.Exists(tempFile))
                 {
-                    TalreLio.Core.Services.FileUtilityService.GetContentFromFile(tempFile, ref xml);
+                    TalreLio.Core.Services.FileUtilityService.GetContentFromFile(tempFile, out xml);
                     if (xml == null)
                     {
                         UpdateCheckProgram.LogMessage("UpdateCheck xml = null");
@@ -804,7 +804,7 @@ namespace RuleUpdates
 
             if (System.IO.File.Exists(tempFile))
             {
-                TalreLio.Core.Services.FileUtilityService.GetContentFromFile(tempFile, ref xml);
+                TalreLio.Core.Services.FileUtilityService.GetContentFromFile(tempFile, out xml);
                 if (xml == null)
                 {
                     UpdateCheckProgram.LogMessage("UpdateCheck xml = null");

@@ -20,6 +20,7 @@ using TalreLio.Core;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
+using Constants = TalreLio.Core.Constants;
 
 using ICSharpCode.SharpZipLib.Zip;
 
@@ -519,7 +520,7 @@ namespace RuleUpdates
                     {
                         if (wizardForm.UpdateInfo != null)
                         {
-                            startInfo.FileName = wizardForm.UpdateInfo.DownloadUrl;
+                            startInfo.FileName = wizardForm.UpdateInfo.GetUrl();
                         }
                     }
                 }
@@ -579,9 +580,9 @@ namespace RuleUpdates
 
                 this.webSiteUpdateLink.Tag = (wizardForm.NewRuleUpdate != null) ? wizardForm.NewRuleUpdate.UpdateUrl : string.Empty;
                 
-                string downloadUrl = (wizardForm.UpdateInfo != null) ? wizardForm.UpdateInfo.DownloadUrl : string.Empty;
-                string version     = (wizardForm.UpdateInfo != null) ? wizardForm.UpdateInfo.Version : string.Empty;
-                string decsription = (wizardForm.UpdateInfo != null) ? wizardForm.UpdateInfo.Description : string.Empty;
+                string downloadUrl = (wizardForm.UpdateInfo != null) ? wizardForm.UpdateInfo.GetUrl() : string.Empty;
+                string version     = (wizardForm.UpdateInfo != null) ? wizardForm.UpdateInfo.GetVersion() : string.Empty;
+                string decsription = (wizardForm.UpdateInfo != null) ? wizardForm.UpdateInfo.GetWarning() : string.Empty;
                 
                 wizardForm.CancelButtonVisible  = false;
                 wizardForm.PrevButtonVisible    = false;
@@ -615,16 +616,16 @@ namespace RuleUpdates
                                 {
                                     if (wizardForm.UpdateInfo != null)
                                     {
-                                        if (wizardForm.UpdateInfo.UpdateDetails != null)
+                                        if (wizardForm.UpdateInfo.GetUpdateDetails() != null)
                                         {
-                                            if (wizardForm.UpdateInfo.UpdateDetails.Length > 0)
+                                            if (wizardForm.UpdateInfo.GetUpdateDetails().Length > 0)
                                             {
                                                 this.whatsNewLabel.Visible   = true;
                                                 this.webBrowser.Visible      = true;
 
                                                 Application.DoEvents();
 
-                                                this.webBrowser.Tag          = wizardForm.UpdateInfo.UpdateDetails;
+                                                this.webBrowser.Tag          = wizardForm.UpdateInfo.GetUpdateDetails();
 
                                                 this.webBrowser.Navigate("about:blank");
                                             }
@@ -738,7 +739,7 @@ namespace RuleUpdates
                         }
                     }
 
-                    modifedRulesCollection = CheckCachedArtifacts(
+                    modifedRulesCollection = SyncRuleUpdateCollection(
                         this.servicePackCollection, 
                         wizardForm.FindForm(), 
                         false);

@@ -225,9 +225,9 @@ namespace TalreLio.CodeItRight.UpdateCheck
 
                     if (xmlNode4 != null && xmlNode5 != null)
                     {
-                        if (String.Compare(str1, str3, true, Resources.CurrentCulture) == 0)
+                        if (String.Compare(str1, str3, true, System.Globalization.CultureInfo.CurrentCulture) == 0)
                         {
-                            if (String.Compare(str2, str4, true, Resources.CurrentCulture) == 0)
+                            if (String.Compare(str2, str4, true, System.Globalization.CultureInfo.CurrentCulture) == 0)
                             {
                                 return xmlNode3;
                             }
