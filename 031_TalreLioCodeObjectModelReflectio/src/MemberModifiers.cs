@@ -61,6 +61,8 @@ namespace TalreLio.CodeObjectModel.Reflection
         DocuLoaded = 1L << 45,
         RecordClass = 1L << 46,
         /// <summary>An override that derived types cannot override again (VB NotOverridable, C# sealed override).</summary>
-        NotOverridable = 1L << 47
+        NotOverridable = 1L << 47,
+        /// <summary>An assigned field (IField.IsAssigned).</summary>
+        Assigned = 1L << 48
     }
 }

@@ -26,6 +26,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
         ReadOnly = 1L << 13,
         Const = 1L << 15,
         Async = 1L << 17,
-        Overloads = 1L << 23
+        Overloads = 1L << 23,
+        /// <summary>An assigned field (IField.IsAssigned).</summary>
+        Assigned = 1L << 48
     }
 }

@@ -315,9 +315,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections.Export
                 string[] enumDescriptions = EnumDescriptionConverter.GetEnumDescriptions(enumType);
                 Array scopeValues = EnumDescriptionConverter.GetEnumValues(enumType);
                 int index = 0;
-                // Convert.ToInt32 throws OverflowException if the flag value exceeds the Int32
-                // range.
-                int scopes = Convert.ToInt32(enumObject);
+                long scopes = Convert.ToInt64(enumObject);
 
                 foreach (object enumValue in scopeValues)
                 {
