@@ -60,7 +60,7 @@ namespace TalreLio.GhostDoc.Gui
 
       // This must be the first image so that it lands at defaultImageIndex 0; the disabled copy
       // added next is then at index 1, matching disabledImageIndex.
-      int ind = _imlRules.Images.Add(TalreLioImages.Rule, Color.Lime);
+      int ind = _imlRules.Images.Add(Properties.Resources.Rule, Color.Lime);
       // use the default image
       // the image must be added AFTER the default image because
       // the transparent color is resolved when the image is added

@@ -42,7 +42,7 @@ public sealed class CustomMessageBoxWithLinkLabel : Form
         // Tag carries the address that the click handler opens.
         WarningLabel2.Tag = url;
         Text = Platform.GhostDoc.VersionIndependentName;
-        Icon = Resources.App;
+        Icon = Properties.Resources.App;
 
         // Must run after the texts are set, because the layout is measured from them.
         SizeForm();

@@ -583,7 +583,7 @@ public sealed class ParameterConditionEditorDialog : EmptySecondaryDialogTemplat
 
         // The type test text is wrapped in a TypeName built from the test rule configuration,
         // while the name test text is matched directly.
-        var typeMatch = TypeName.IsMatch(new TypeName(ruleConfiguration, c_txtTypeTestText.Text), condition.FirstCondition);
+        var typeMatch = TypeName.IsMatch(new TypeName(ruleConfiguration, c_txtTypeTestText.Text, false, CodeLanguage.CSharp), condition.FirstCondition);
 
         UpdateMatchLabel(c_lblTypeMatchIndicator, nameMatches, typeMatch);
         UpdateMatchLabel(c_lblNameMatchIndicator, typeMatches, condition.SecondCondition.Match(c_txtNameTestText.Text));

@@ -152,13 +152,13 @@ namespace TalreLio.GhostDoc.Gui
             // ClosedFolderImageIndex, OpenFolderImageIndex and DefaultRuleImageIndex. Lime pixels
             // are treated as transparent.
             var closedFolderImageIndex = imageList.Images.Add(
-                GuiResources.ClosedFolder, Color.Lime);
+                Properties.Resources.ClosedFolder, Color.Lime);
 
             var openFolderImageIndex = imageList.Images.Add(
-                GuiResources.OpenFolder, Color.Lime);
+                Properties.Resources.OpenFolder, Color.Lime);
 
             var ruleImageIndex = imageList.Images.Add(
-                GuiResources.Rule, Color.Lime);
+                Properties.Resources.Rule, Color.Lime);
 
             // Add starts disabled. UpdateCommands never changes it, so both the Insert key and the
             // Add menu item do nothing while it stays off.

@@ -333,9 +333,9 @@ namespace TalreLio.GhostDoc.Gui
 			InitializeComponent();
 			// The order of these adds sets the indexes: closed folder 0, open folder 1, rule 2.
 			// Index 2 is DefaultRuleImageIndex.
-			int imageIndex = imageList.Images.Add(Resources.ClosedFolder, System.Drawing.Color.Lime);
-			int imageIndex2 = imageList.Images.Add(Resources.OpenFolder, System.Drawing.Color.Lime);
-			int imageIndex3 = imageList.Images.Add(Resources.Rule, System.Drawing.Color.Lime);
+			int imageIndex = imageList.Images.Add(Properties.Resources.ClosedFolder, System.Drawing.Color.Lime);
+			int imageIndex2 = imageList.Images.Add(Properties.Resources.OpenFolder, System.Drawing.Color.Lime);
+			int imageIndex3 = imageList.Images.Add(Properties.Resources.Rule, System.Drawing.Color.Lime);
 			// The default output is the Personal folder, with the placeholder kept in the name.
 			OutputFileTextBox.TextBox.Text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "{LibraryName}.templates.gdp.xml");
 			AuthorTextBox.TextBox.Text = GetGlobalProperty("UserName");

@@ -19,7 +19,7 @@ namespace TalreLio.GhostDoc.Gui
             // plain.
             WarningLabel.LinkArea = new LinkArea(0, 12);
             Text = Constants.ApplicationName;
-            Icon = TalreLioImages.App;
+            Icon = Properties.Resources.App;
             // Must run after the text is set: positions below depend on the AutoSize height of
             // WarningLabel, and that height depends on the text.
             AdjustSizeAndSpotsForDpi();

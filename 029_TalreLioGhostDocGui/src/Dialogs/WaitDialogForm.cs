@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 
-using Images = TalreLio.GhostDoc.Gui.Resources.Images;
+using Images = TalreLio.GhostDoc.Gui.Properties.Resources;
 using TalreLio.Core.Win32;
 
 namespace TalreLio.GhostDoc.Gui.Dialogs

@@ -26,17 +26,17 @@ namespace TalreLio.GhostDoc.Gui.Growls
 			{
 				case MessageBoxIcon.Exclamation:
 					{
-						this._balloonImage.Image = Resources.BalloonWarning;
+						this._balloonImage.Image = Properties.Resources.BalloonWarning;
 						break;
 					}
 				case MessageBoxIcon.Information:
 					{
-						this._balloonImage.Image = Resources.BalloonInfo;
+						this._balloonImage.Image = Properties.Resources.BalloonInfo;
 						break;
 					}
 				case MessageBoxIcon.Error:
 					{
-						this._balloonImage.Image = Resources.BalloonError;
+						this._balloonImage.Image = Properties.Resources.BalloonError;
 						break;
 					}
 			}
@@ -44,7 +44,7 @@ namespace TalreLio.GhostDoc.Gui.Growls
 			// The same image for all three states, so the close button does not change on hover or
 			// press.
 			this.CloseButtonPressed = this.CloseButtonNormal = 
-				this.CloseButtonHot = Resources.BalloonClose;
+				this.CloseButtonHot = Properties.Resources.BalloonClose;
 
 			this.SetSizeBasedOnText();
 		}

@@ -24,10 +24,10 @@ namespace TalreLio.GhostDoc.Gui.Growls
 			this.AlertAnimation = eAlertAnimation.BottomToTop;
 			this.AlertAnimationDuration = 300;
 			
-			var picture = Resources.Get.BalloonWarning;
+			var picture = Properties.Resources.BalloonWarning;
 			this.balloonImage.Image = picture;
 
-			var closeImage = Resources.Get.BalloonClose;
+			var closeImage = Properties.Resources.BalloonClose;
 			this.CloseButtonPressed = this.CloseButtonHot = this.CloseButtonNormal = closeImage;
 		}
 
