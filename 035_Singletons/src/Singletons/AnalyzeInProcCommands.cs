@@ -6,7 +6,7 @@ using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
-using MessageService = TalreLio.CodeItRight.Services.MessageService;
+using MessageService = TalreLio.Core.Services.MessageService;
 
 namespace Singletons
 {

@@ -15,7 +15,7 @@ namespace Analysis
     {
         protected uint windowHandleValue;
 
-        protected TalreLio.CodeItRight.Services.MessageService messageService;
+        protected TalreLio.Core.Services.MessageService messageService;
 
         protected System.IntPtr objectHandleValue;
 
@@ -26,7 +26,7 @@ namespace Analysis
         public GridRuleHandlerBase()
         {
             objectHandleValue = System.IntPtr.Zero;
-            messageService = (TalreLio.CodeItRight.Services.MessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.Services.MessageService));
+            messageService = (TalreLio.Core.Services.MessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.Core.Services.MessageService));
         }
 
         internal TalreLio.Core.Utils.WinWrapper ApplicationWrapper

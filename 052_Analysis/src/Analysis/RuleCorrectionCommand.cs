@@ -243,7 +243,7 @@ namespace Analysis {
 													}
 													
 													if (!isBatch) {
-														var messageService = (TalreLio.CodeItRight.Services.MessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.Services.MessageService));
+														var messageService = (TalreLio.Core.Services.MessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.Core.Services.MessageService));
 														messageService.ShowGrowlError(errorMessage);
 													} else {
 														// Batch mode counts a stale element as cancelled
@@ -318,7 +318,7 @@ namespace Analysis {
 												outputViewService.AddRow(statusMessage);
 												
 												if (!isBatch) {
-													var ms = (TalreLio.CodeItRight.Services.MessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.Services.MessageService));
+													var ms = (TalreLio.Core.Services.MessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.Core.Services.MessageService));
 													ms.ShowGrowlError(errorMessage);
 												}
 											} catch (TalreLio.Core.Services.SaveCanceledException sce) {
