@@ -886,14 +886,14 @@ namespace Metadata
    {
      if(GetModule()!=null)
      {
-      InterfaceImplRow[] generics = GetModule().Provider().Tables().GetInterfaceImplRows();
+      NestedClassRow[] generics = GetModule().Provider().Tables().GetNestedClassRows();
       for (int i = 0, iCount = generics.Length; i < iCount; i++)
       {
-       // The source is the first InterfaceImpl row whose Interface is this type; the type in that
-       // row's Class column is taken.
-       if (generics[i].Interface == this.Level())
+       // The source is the enclosing type: the Parent of the NestedClass row whose Nested is
+       // this type.
+       if (generics[i].Nested == this.Level())
        {
-         this.source = GetModule().GetNodeAt(generics[i].Class);
+         this.source = GetModule().GetNodeAt(generics[i].Parent);
          break;
        }
       }

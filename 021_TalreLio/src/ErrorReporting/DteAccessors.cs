@@ -24,7 +24,7 @@ namespace ErrorReporting
             return source.Documents;
         }
 
-        public static Windows GetWindows(_DTE source)
+        public static EnvDTE.Windows GetWindows(_DTE source)
         {
             return source.Windows;
         }
@@ -59,8 +59,7 @@ namespace ErrorReporting
 
             public static IntPtr GetHandle(Window window)
             {
-                // HWnd is an int, so the handle is widened into IntPtr.
-                return new IntPtr(window.HWnd);
+                return window.HWnd;
             }
         }
     }

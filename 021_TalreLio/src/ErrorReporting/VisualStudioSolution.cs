@@ -188,7 +188,7 @@ namespace ErrorReporting
                     IProject project = LoadProject(projectName, projectGuid, fullPath, Name, Language);
 
                     if (showSolutionGuid)
-                        MessageService.ShowMessage(string.Format("Loaded project \"{0}\"", projectName));
+                        Console.WriteLine(string.Format("Loaded project \"{0}\"", projectName));
                 }
             }
 
@@ -197,7 +197,8 @@ namespace ErrorReporting
                 _projects.Sort();
             if (progress != null)
                 progress.Done();
-            StatusBarService.SetMessage();
+            if (this.statusBarService != null)
+                this.statusBarService.Message = string.Empty;
         }
         #endregion
     }

@@ -322,6 +322,58 @@ namespace TalreLio.Core.Project
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="Configuration"/> class from an IDE
+        /// configuration; a value the configuration's properties lack is read from the project
+        /// file through the hierarchy.
+        /// </summary>
+        public Configuration(AbstractProjectAddIn owner, ProjectLanguage language, EnvDTE.Project project, IVsHierarchy hierarchy, EnvDTE.Configuration configuration)
+        {
+            _name = configuration.ConfigurationName;
+            _platformName = configuration.PlatformName;
+            _outputPath = GetIdeProperty(configuration, hierarchy, "OutputPath") ?? String.Empty;
+            string constants = GetIdeProperty(configuration, hierarchy, "DefineConstants");
+            if (!String.IsNullOrEmpty(constants))
+            {
+                foreach (string constant in constants.Split(new char[] { ';' }))
+                {
+                    if (!_defineConstants.ContainsKey(constant))
+                    {
+                        _defineConstants.Add(constant, true);
+                    }
+                }
+            }
+            if (language.Equals(ProjectLanguage.VisualBasic))
+            {
+                bool value;
+                if (!_defineConstants.ContainsKey("Debug") && bool.TryParse(GetIdeProperty(configuration, hierarchy, "DefineDebug"), out value))
+                {
+                    _defineConstants.Add("Debug", value);
+                }
+                if (!_defineConstants.ContainsKey("Trace") && bool.TryParse(GetIdeProperty(configuration, hierarchy, "DefineTrace"), out value))
+                {
+                    _defineConstants.Add("Trace", value);
+                }
+                IsMyProject(project, language);
+            }
+        }
+
+        private string GetIdeProperty(EnvDTE.Configuration configuration, IVsHierarchy hierarchy, string propertyName)
+        {
+            try
+            {
+                object value = configuration.Properties.Item(propertyName).Value;
+                if (value != null)
+                {
+                    return value.ToString();
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return GetPropertyFromProjectInterface(hierarchy, _name + "|" + _platformName, propertyName, true);
+        }
+
+        /// <summary>
         /// Gets or sets the type of the output.
         /// </summary>
         /// <value>The type of the output.</value>

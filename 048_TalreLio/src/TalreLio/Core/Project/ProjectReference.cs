@@ -1056,7 +1056,7 @@ namespace TalreLio.Core.Project
             string tempPath = String.Empty;
             if (String.Equals(_wrapperTool, "primary"))
             {
-                tempPath = ResolveAssemblyReferencePath(new ComReferenceResolver().CreatePrimaryInteropAssemblyName(_guid), String.Empty, true);
+                tempPath = ResolveAssemblyReferencePath(new ErrorReporting.InteropNameResolver().GetPrimaryInteropAssemblyName(_guid), String.Empty, true);
             }
             if (tempPath == null || tempPath.Length == 0)
             {
@@ -1071,7 +1071,7 @@ namespace TalreLio.Core.Project
                     string rootIL = FileUtilityService.RelativeToAbsolutePath(_project.BaseDirectory, "obj\\" + configuration.Name);
                     try
                     {
-                        tempPath = new ComReferenceResolver().ResolveComImportReferencePath(_project, _name, _guid, _wrapperTool, outputFullPath, rootIL);
+                        tempPath = new ErrorReporting.InteropNameResolver().FindInteropAssemblyPath(_project, _name, _guid, _wrapperTool, outputFullPath, rootIL);
                     }
                     catch
                     {}

@@ -23,7 +23,7 @@ namespace TalreLio.Core.Utils
         static readonly Guid ReferenceSchemeGuid = new Guid("2ec93463-b0c3-45e1-8364-327e96aea856");
 
         [DllImport("fusion.dll", CharSet = CharSet.Auto)]
-        static extern int CreateAssemblyCache(out IAssemblyCache ppAsmCache, uint reserved);
+        internal static extern int CreateAssemblyCache(out IAssemblyCache ppAsmCache, uint reserved);
         [DllImport("fusion.dll", SetLastError = true, PreserveSig = false)]
         static extern void CreateAssemblyEnum(out IAssemblyEnum ppEnum, IntPtr pUnkReserved, IAssemblyName pName, AssemblyCacheType flags, IntPtr pvReserved);
         [DllImport("fusion.dll", CharSet = CharSet.Auto)]
