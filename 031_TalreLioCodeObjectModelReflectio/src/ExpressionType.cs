@@ -136,6 +136,30 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// The parameters of a lambda, as a query clause builds them.
         /// </summary>
         LambdaParameterList,
+		ArrayInitialization,
+		AsExpression,
+		CheckedExpression,
+		ConstStatement,
+		DefaultExpression,
+		Delegate,
+		FieldInitializer,
+		FixedStatement,
+		FromClause,
+		GenericName,
+		GetXmlNamespace,
+		IdentifierExpression,
+		IndexerCall,
+		IntoQueryExpression,
+		IsExpression,
+		IsTypeof,
+		LockStatement,
+		QueryCall,
+		StaticStatement,
+		Sum,
+		ThrowStatement,
+		Tuple,
+		UncheckedStatement,
+
 
 	}
 }

@@ -5,6 +5,6 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// </summary>
     public interface ITypeIdentifier : IIdentifier
     {
-        string FullyQualifiedName { get; }
+        string FullyQualifiedName { get; set; }
     }
 }

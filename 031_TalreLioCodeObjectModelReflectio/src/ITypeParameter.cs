@@ -5,7 +5,7 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// <summary>
     /// A type parameter of a generic type or method.
     /// </summary>
-    public interface ITypeParameter : IType, IDecoration
+    public interface ITypeParameter : IClassBase, IType, IDecoration
     {
         /// <summary>
         /// The generic type or method that declares the parameter.

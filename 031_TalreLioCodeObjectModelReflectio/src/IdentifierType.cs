@@ -44,6 +44,22 @@ namespace TalreLio.CodeObjectModel.Reflection
 		DeclarationExpression	= 0x100000000,
 		Constant	= 0x200000000,
 		Operator	= 0x400000000,
+		Alias	= 0x800000000,
+		AnonymousTypeMember	= 0x1000000000,
+		BaseType	= 0x2000000000,
+		BaseTypeName	= 0x4000000000,
+		ClassVariable	= 0x8000000000,
+		ConstructorInstance	= 0x10000000000,
+		DataType	= 0x20000000000,
+		DeclarationVariable	= 0x40000000000,
+		DictionaryKey	= 0x80000000000,
+		Extern	= 0x100000000000,
+		FullyQualifiedName	= 0x200000000000,
+		Function	= 0x400000000000,
+		GenericType	= 0x800000000000,
+		NULLABLE	= 0x1000000000000,
+		NewInstance	= 0x2000000000000,
+		PolymorphicOrGeneric	= 0x4000000000000,
 
 	} 
 

@@ -37,7 +37,7 @@ namespace CodeParsing
             // Consumes the opening brace, so parsing must begin positioned on it.
             compilationUnit.Step(Token2.Punctuation0);
 
-            if (compilationUnit.NextToken.Equals(Token2.ServerTag))
+            if (compilationUnit.NextToken.Equals(Token2.Operator38))
             {
                 ParseServerTag();
             }
@@ -47,7 +47,7 @@ namespace CodeParsing
             {
                 while (true)
                 {
-                    if (compilationUnit.NextToken.Equals(Token2.ServerTag))
+                    if (compilationUnit.NextToken.Equals(Token2.Operator38))
                     {
                         ParseServerTag();
                     }

@@ -57,7 +57,7 @@ namespace CodeParsing
 			// A type keyword is read as a declaration; when Punctuation6 follows, an expression is
 			// parsed and added first, and a declaration is still parsed afterwards.
 			if (_unit.NextToken.Type == TokenType.Keyword) {
-				if (_unit.Analyzer.Keywords.IsType(_unit.NextToken.Value)) {
+				if (_unit.Analyzer.Keywords.IsType((int)_unit.NextToken.Value)) {
 					if (_unit.LookUpToken(1).Equals(Token2.Punctuation6)) {
 						ExpressionNode3 expressionParser = new ExpressionNode3(_unit, _method);
 						expressionParser.ParseBlock();

@@ -418,12 +418,12 @@ namespace CodeParsing
 					if (NextToken.Equals(Token2.Operator10))
 					{
 						bool r2 = Step(Token2.Operator10);
-						identifierList.SetIdentifierType(IdentifierType.UsingAlias);
+						identifierList.SetIdentifierType(IdentifierType.Name);
 						
 						IdentifierCollection pI = new IdentifierCollection();
 						IUsingMember um1 = new UsingMember(u, ResolveNamespaceOrTypeFullName(pI, true), fullQualifiedName);
 						pI.SetIdentifierParent(um1);
-						pI.SetIdentifierType(IdentifierType.Unknown);
+						pI.SetIdentifierType(IdentifierType.Namespace);
 						um1.DeclarationIdentifiers.AddRange(pI);
 						identifierList.AddRange(pI);
 						u.Aliases.Add(fullQualifiedName, um1);
@@ -432,7 +432,7 @@ namespace CodeParsing
 					{
 						IUsingMember um2 = new UsingMember(u, fullQualifiedName);
 						identifierList.SetIdentifierParent(um2);
-						identifierList.SetIdentifierType(IdentifierType.Unknown);
+						identifierList.SetIdentifierType(IdentifierType.Namespace);
 						um2.DeclarationIdentifiers.AddRange(identifierList);
 						u.Usings.Add(um2);
 					}

@@ -246,7 +246,7 @@ namespace CodeParsing
             // The fully qualified name is computed before type parameters are parsed, so it holds
             // the simple name only.
             FullyQualifiedName = Unit.PrepareTypeFullName(this, d);
-            CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(d, c, this, TalreLio.CodeObjectModel.Reflection.IdentifierType.SIMPLE);
+            CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(d, c, this, TalreLio.CodeObjectModel.Reflection.IdentifierType.Class);
             Unit.Step();
             // Operator11 after the name starts a type parameter list. It is read here so the body
             // parser sees the base list or the opening brace next.
@@ -346,7 +346,7 @@ namespace CodeParsing
                 d.SetIdentifierType(TalreLio.CodeObjectModel.Reflection.IdentifierType.NULLABLE);
                 if ((d.LastItem != null))
                 {
-                    d.LastItem.Type = (d.LastItem.Type | TalreLio.CodeObjectModel.Reflection.IdentifierType.DATA_TYPE);
+                    d.LastItem.Type = (d.LastItem.Type | TalreLio.CodeObjectModel.Reflection.IdentifierType.DataType);
                 }
                 d.SetIdentifierParent(this);
                 c = (c + 1);
@@ -573,7 +573,7 @@ namespace CodeParsing
                 string ab = ((CSharpParser)a).ResolveOuterTypeName(y, b, out aa, z, c);
                 if ((y.LastItem != null))
                 {
-                    y.LastItem.Type = TalreLio.CodeObjectModel.Reflection.IdentifierType.SIMPLE;
+                    y.LastItem.Type = TalreLio.CodeObjectModel.Reflection.IdentifierType.Class;
                 }
                 // A fixed field is also followed by Punctuation4. It must be checked before the
                 // indexer test below, or it would be parsed as an indexer.

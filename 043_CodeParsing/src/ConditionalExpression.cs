@@ -65,8 +65,8 @@ namespace CodeParsing
             {
                 // The identifier is recorded for the tree before the token is consumed, while
                 // CurrentToken still points at it.
-                this.identifier = new Identifier(token.Value.ToString(), null, null,
-                    IdentifierType.CodeObject);
+                this.identifier = IdentifierFactory.CreateIdentifier(token.Value.ToString(), null, null,
+                    IdentifierType.Undefined);
 
                 this.ExpectTokenType(IdentifierTokenType);
 

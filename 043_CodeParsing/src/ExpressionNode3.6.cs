@@ -247,9 +247,9 @@ namespace CodeParsing
 
 		private void ParseMultiplicativeOperators()
 		{
-			// A MultiplicativeGuard token ends the multiplicative chain before any operator is
+			// A server-tag close (Operator38) ends the multiplicative chain before any operator is
 			// examined.
-			if (CompilationUnit.NextToken.Equals(Token2.MultiplicativeGuard))
+			if (CompilationUnit.NextToken.Equals(Token2.Operator38))
 			{
 				return;
 			}

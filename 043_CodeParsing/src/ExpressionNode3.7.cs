@@ -60,7 +60,7 @@ namespace CodeParsing
                     flag = true;
                 }
             }
-            else if (this.IsForEachWithVarStatement(token, token2))
+            else if (this.MayBeLambdaParameters(token, token2))
             {
                 flag = true;
             }

@@ -291,7 +291,7 @@ internal   void ParseBracketedList() {
 
            bool skippedClose=CompilationUnit.Step(Token2.Punctuation5 );
     }
-    else     ParseIdentifier(null,IdentifierType.MemberInitializer);
+    else     ParseIdentifier(null,IdentifierType.Reference);
 
     // When the token after the assignment is the operator followed by the block opener, the block
     // is parsed by BlockParser and no value child is added.

@@ -377,7 +377,7 @@ namespace CodeParsing
 				CurrentDeclaration.BaseTypes.Add(new ReturnTypeParser(name));
 				BaseTypeList.Add(new ReturnTypeParser(name));
 				identifiers = new IdentifierCollection();
-				identifiers.Add(TypeIdentifierFactory.Create(name, name, identifierRegion, IdentifierType.BaseIntrinsic, this));
+				identifiers.Add(TypeIdentifierFactory.Create(name, name, identifierRegion, IdentifierType.Class, this));
 				CurrentDeclaration.BaseIdentifiers.Add(identifiers);
 				Unit.Step();
 				// When a keyword base is not followed by ',', it is the only base and parsing ends
@@ -405,7 +405,7 @@ namespace CodeParsing
 			for (int i = 0; i < identifierCollectionList.Count; i++)
 			{
 				IdentifierCollection	coll = identifierCollectionList[i];
-				coll.SetIdentifierType(IdentifierType.BaseDeclaration);
+				coll.SetIdentifierType(IdentifierType.Interface);
 				coll.LastItem.Type |= IdentifierType.BaseTypeName;
 				coll.SetIdentifierParent(this);
 			}

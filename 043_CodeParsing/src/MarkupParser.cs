@@ -786,6 +786,147 @@ namespace CodeParsing
             return ch;
         }
 
+        /// <summary>
+        /// Reads the next piece of the page and returns it as a tag whose Type is a TagType code:
+        /// text, an element, a closing tag, a comment, a directive, a server block or EOF. A code
+        /// block ("&lt;%" without '@', '=', '#', ':' or '$') is returned as CodeTagOpen with the
+        /// reader just past "&lt;%", so the caller can lex the code; a server script element leaves
+        /// the reader just past its opening tag.
+        /// </summary>
+        public TalreLio.CodeObjectModel.Reflection.ITag ReadNextTag()
+        {
+            int startLine = line, startColumn = column, startOffset = reader.Offset;
+            int type;
+            string name = string.Empty;
+            TalreLio.CodeObjectModel.Reflection.TagAttributeCollection attributes = null;
+            TalreLio.CodeObjectModel.Reflection.TagCollection codeBlocks = null;
+            System.Text.StringBuilder buffer = new System.Text.StringBuilder();
+
+            if (reader.Eos())
+            {
+                type = TalreLio.CodeObjectModel.Reflection.TagType.EOF;
+            }
+            else if (reader.GetNext() != '<' || reader.Eos())
+            {
+                reader.UnGet();
+                SkipToTagStart();
+                type = TalreLio.CodeObjectModel.Reflection.TagType.GeneralText;
+            }
+            else if (reader.Peek() == '%')
+            {
+                reader.GetNext();
+                column += 2;
+                char ch = reader.Peek();
+                if (ch == '@')
+                {
+                    reader.GetNext();
+                    ++column;
+                    SkipWhiteSpace();
+                    reader.UnGet();
+                    --column;
+                    name = ReadTagName(buffer).ToLowerInvariant();
+                    attributes = ReadAttributes(buffer, ref codeBlocks);
+                    ReadUntil(new char[] { '%', '>' });
+                    type = TalreLio.CodeObjectModel.Reflection.TagType.DirectiveTag;
+                }
+                else if (ch == '-')
+                {
+                    reader.GetNext();
+                    ++column;
+                    if (reader.Peek() == '-')
+                    {
+                        reader.GetNext();
+                        ++column;
+                        SkipComment();
+                    }
+                    else
+                    {
+                        ReadUntil(new char[] { '%', '>' });
+                    }
+                    type = TalreLio.CodeObjectModel.Reflection.TagType.ServerCommentTag;
+                }
+                else if (ch == '=' || ch == '#' || ch == ':' || ch == '$')
+                {
+                    reader.UnGet();
+                    reader.UnGet();
+                    column -= 2;
+                    type = ParseServerCode(true);
+                }
+                else
+                {
+                    type = TalreLio.CodeObjectModel.Reflection.TagType.CodeTagOpen;
+                }
+            }
+            else if (reader.Peek() == '!')
+            {
+                reader.UnGet();
+                string start = ReadChars(4);
+                if (start == "<!--")
+                {
+                    ReadUntil(buffer, new char[] { '-', '-', '>' });
+                    type = TalreLio.CodeObjectModel.Reflection.TagType.HtmlCommentTag;
+                }
+                else
+                {
+                    ReadUntil(buffer);
+                    type = TalreLio.CodeObjectModel.Reflection.TagType.DocTypeTag;
+                }
+            }
+            else if (reader.Peek() == '/')
+            {
+                reader.GetNext();
+                column += 2;
+                name = ReadTagName(buffer);
+                ReadUntil(buffer);
+                type = TalreLio.CodeObjectModel.Reflection.TagType.CloseTag;
+            }
+            else
+            {
+                ++column;
+                name = ReadTagName(buffer);
+                attributes = ReadAttributes(buffer, ref codeBlocks);
+                ReadUntil(buffer);
+                type = buffer.ToString().EndsWith("/>") ? TalreLio.CodeObjectModel.Reflection.TagType.EmptyTag : TalreLio.CodeObjectModel.Reflection.TagType.OpenTag;
+                if (attributes.FindAttribute("runat", "server") != null)
+                {
+                    if (string.Compare(name, "script", System.StringComparison.OrdinalIgnoreCase) == 0)
+                    {
+                        type = TalreLio.CodeObjectModel.Reflection.TagType.ServerScriptTag;
+                    }
+                    else
+                    {
+                        int colon = name.IndexOf(':');
+                        TalreLio.CodeObjectModel.Reflection.IRegion nameRegion = RegionFactory.CreateRegion(startLine, startColumn + 1, startOffset + 1, startLine, startColumn + 1 + name.Length, startOffset + 1 + name.Length);
+                        TalreLio.CodeObjectModel.Reflection.ITypeIdentifier typeIdentifier = TypeIdentifierFactory.Create(name.Substring(colon + 1), name.Substring(colon + 1), nameRegion, TalreLio.CodeObjectModel.Reflection.IdentifierType.Type, null);
+                        tag = new ServerControlTag(TalreLio.CodeObjectModel.Reflection.TagType.ControlTag, name, RegionFactory.CreateRegion(startLine, startColumn, startOffset, line, column, reader.Offset), projectFile, compilationUnit, attributes, codeBlocks, typeIdentifier, colon > 0 ? name.Substring(0, colon) : string.Empty);
+                        return tag;
+                    }
+                }
+            }
+
+            tag = new MarkupTag(type, name, RegionFactory.CreateRegion(startLine, startColumn, startOffset, line, column, reader.Offset), projectFile, compilationUnit, attributes, codeBlocks);
+            return tag;
+        }
+
+        /// <summary>
+        /// Skips the rest of a server comment, up to and including its closing "--%&gt;".
+        /// Server blocks inside the comment are not parsed.
+        /// </summary>
+        private void SkipComment()
+        {
+            int matched = 0;
+            char[] terminator = new char[] { '-', '-', '%', '>' };
+            while (!reader.Eos() && matched < terminator.Length)
+            {
+                char ch = reader.GetNext();
+                if (HandleNewLine(ch) == 0)
+                {
+                    ++column;
+                    matched = ch == terminator[matched] ? matched + 1 : (ch == '-' ? 1 : 0);
+                }
+            }
+        }
+
         private int ParseServerCode()
         {
             return ParseServerCode(false);

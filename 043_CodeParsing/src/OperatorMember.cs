@@ -533,7 +533,7 @@ namespace CodeParsing
 						// Only a renamed, collision-resolved name is measured here; if it grew
 						// past the configured length, the naming method switches to the hashed
 						// variant for this member.
-						if(fileName.Length > property.GetProperty("UseHashedMethodNameIfExceeds", Constants.Property.HashedMethodNameDefaultLength))
+						if(fileName.Length > property.GetProperty("UseHashedMethodNameIfExceeds", TalreLio.Core.Constants.Property.HashedMethodNameDefaultLength))
 						{
 							method = HelpFileNamingMethod.HashedMemberName;
 						}

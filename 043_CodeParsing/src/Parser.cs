@@ -36,9 +36,9 @@ namespace CodeParsing {
             this.region = region;
             this.parent = parent;
             this.recordId = TalreLio.Core.Services.SqlService.CreateRecord(fullyQualifiedName, name, type);
-            // All bits of IdentifierType.Types must be set, not just one, for the parent to count
+            // When the Definition flag is set, the parent is recorded
             // as the definition.
-            if ((type & TalreLio.CodeObjectModel.Reflection.IdentifierType.Types) == TalreLio.CodeObjectModel.Reflection.IdentifierType.Types) {
+            if ((type & TalreLio.CodeObjectModel.Reflection.IdentifierType.Definition) == TalreLio.CodeObjectModel.Reflection.IdentifierType.Definition) {
                 this.definition = parent;
             }
 

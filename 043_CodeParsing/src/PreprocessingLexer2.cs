@@ -48,6 +48,16 @@ namespace CodeParsing
             }
         }
 
+        /// <summary>
+        /// Leaves any open XML literal or interpolation context, so the next token is read
+        /// as ordinary code.
+        /// </summary>
+        internal void ResetAnalyzer()
+        {
+            this.stateStack.Clear();
+            this.xmlLiteralContext = false;
+        }
+
         public bool AspMode
         {
             get

@@ -82,7 +82,7 @@ namespace CodeParsing
                 {
                     return accessorState == 2 || accessorState == 4;
                 }
-                return IsWritable();
+                return !IsReadonly;
             }
         }
 

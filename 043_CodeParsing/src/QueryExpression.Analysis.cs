@@ -557,10 +557,10 @@ namespace CodeParsing
                 // attached.
                 IExpression expr = new ExpressionNode3(this.CompilationUnit, select ? this : lastVar.QueryExpression);
 
-                expr.ExpressionType = ExpressionType.StatementClosure;
+                expr.ExpressionType = ExpressionType.AnonymousMethod;
                 IExpression expr2 = new ExpressionNode3(this.CompilationUnit, select ? this : lastVar.QueryExpression);
 
-                expr2.ExpressionType = ExpressionType.StatementClosure;
+                expr2.ExpressionType = ExpressionType.AnonymousMethod;
                 // The first closure maps the previous range variable to this clause's source
                 // collection.
                 this.BindSingleArgument(lastVar, expr, fromInit.QueryExpression);

@@ -301,13 +301,13 @@ namespace CodeParsing
 				}
 			}
 			
-			// Every recorded part is marked PointerType except the last, which becomes
-			// TypeArgument, so the type set by earlier code is replaced here.
+			// Every recorded part is marked a class reference except the last, which becomes
+			// a generic argument reference, so the type set by earlier code is replaced here.
 			if (this.Identifiers != null && this.Identifiers.Count > 0) 
 			{
 				this.Identifiers.SetIdentifierParent(this);
-				this.Identifiers.SetIdentifierType(IdentifierType.PointerType);
-				this.Identifiers.LastItem.Type = IdentifierType.TypeArgument;
+				this.Identifiers.SetIdentifierType(IdentifierType.Class | IdentifierType.Reference);
+				this.Identifiers.LastItem.Type = IdentifierType.GenericArgument | IdentifierType.Reference;
 			}
 			
 			if (bParseArrayRank)

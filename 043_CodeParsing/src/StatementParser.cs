@@ -1191,7 +1191,7 @@ namespace CodeParsing
             // An inline web page tag is handed to the active page parser first. The start token is
             // cleared and the terminator is consumed, so ltNext is re-read and the statement after
             // the tag is parsed as usual.
-            if (ltNext.Equals(Token.ServerTagToken))
+            if (ltNext.Equals(Token.SeparatorCode14))
             {
                 ltParser = this.compilationUnit as ParserBase;
                 if (ltParser.GetActiveParser() != null)

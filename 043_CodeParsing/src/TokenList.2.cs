@@ -230,7 +230,7 @@ namespace CodeParsing
                 // An inline markup tag at the start of the block goes to the active page parser
                 // instead of the normal statement loop. When no active parser exists, the tag
                 // falls through to ordinary statement parsing.
-                if (CompilationUnit.NextToken.Equals(Token.InlineTag))
+                if (CompilationUnit.NextToken.Equals(Token.SeparatorCode14))
                 {
                     ParserBase parser = CompilationUnit as ParserBase;
                     if (parser.GetActiveParser() != null)

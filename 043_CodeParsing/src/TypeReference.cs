@@ -124,8 +124,8 @@ namespace CodeParsing
         // which names the type itself.
         if (Identifiers.Count > 0)
         {
-          Identifiers.SetIdentifierType(IdentifierType.ResolvedType);
-          Identifiers.LastItem.Type = IdentifierType.NamedType;
+          Identifiers.SetIdentifierType(IdentifierType.Namespace);
+          Identifiers.LastItem.Type = IdentifierType.Type;
         }
       }
 
@@ -306,7 +306,7 @@ namespace CodeParsing
       // Same builder as parentIdentifierSB, so the arity suffix appended below also reaches
       // identifierItem's name.
       StringBuilder currentFullyQualifiedName = parentIdentifierSB.Append(identifier);
-      ITypeIdentifier identifierItem = TypeIdentifierFactory.Create(parentIdentifierSB.ToString(), identifier, compilationUnit.NextToken.Region, IdentifierType.ResolvedType, null);
+      ITypeIdentifier identifierItem = TypeIdentifierFactory.Create(parentIdentifierSB.ToString(), identifier, compilationUnit.NextToken.Region, IdentifierType.Namespace, null);
       Identifiers.Add(identifierItem);
 
       compilationUnit.IdentifierOrKeyword();
@@ -345,7 +345,7 @@ namespace CodeParsing
             this.FullyQualifiedName = this.ResolveFullName() + "`" + this.GenericArguments.Count;
 
             identifierItem.FullyQualifiedName = parentIdentifierSB.ToString();
-            identifierItem.Type = IdentifierType.NamedType;
+            identifierItem.Type = IdentifierType.Type;
           }
         }
       }

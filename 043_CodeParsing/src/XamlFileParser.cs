@@ -221,14 +221,14 @@ namespace CodeParsing
 			TagCollection tagCollection = new TagCollection();
 			IXamlTag parentTag = null;
 			Stack parentTags = new Stack();
-			IXamlTag xamlTag = null;
+			XamlTag xamlTag = null;
 			bool hasXmlError = false;
 			string xmlErrorMessage = string.Empty;
 			try
 			{
 				// Reads tags until EndDocument, giving each one its parent through a stack of open
 				// Begin tags.
-				xamlTag = this.currentScanner.ReadNextTag();
+				xamlTag = (XamlTag)this.currentScanner.ReadNextTag();
 				while (xamlTag.Type != TagType.EOF)
 				{
 					xamlTag.Parent = parentTag;
@@ -282,7 +282,7 @@ namespace CodeParsing
 						xamlTag.Parent = parentTag;
 					}
 					tagCollection.Add(xamlTag);
-					xamlTag = this.currentScanner.ReadNextTag();
+					xamlTag = (XamlTag)this.currentScanner.ReadNextTag();
 				}
 			}
 			catch (XmlException ex)

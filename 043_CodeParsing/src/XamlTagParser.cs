@@ -79,7 +79,7 @@ namespace CodeParsing
         /// </summary>
         public IXamlTag ReadNextTag()
         {
-            IXamlTag tag = null;
+            XamlTag tag = null;
             int tagType = 20;
             string tagValue = string.Empty;
             TagAttributeCollection tagAttributes = null;
