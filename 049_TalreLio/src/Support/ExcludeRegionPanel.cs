@@ -37,9 +37,12 @@ namespace Support
 			Load();
 		}
 		
-		public string Title()
+		public string Title
 		{
-			return ExcludeRegionPanel.panelName;
+			get
+			{
+				return ExcludeRegionPanel.panelName;
+			}
 		}
 		
 		protected override void Dispose(bool disposing)

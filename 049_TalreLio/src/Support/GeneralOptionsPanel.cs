@@ -586,10 +586,13 @@ namespace Support
         /// Gets the name of the property group.
         /// </summary>
         /// <returns>Name of the property group.</returns>
-        public string Title()
+        public string Title
         {
-            // The title doubles as the property group name "General".
-            return PropertyGroupName;
+            get
+            {
+                // The title doubles as the property group name "General".
+                return PropertyGroupName;
+            }
         }
 
         #endregion

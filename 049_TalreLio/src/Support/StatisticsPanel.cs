@@ -35,9 +35,12 @@ namespace Support
 			LoadProperties();
 		}
 
-		public string Title()
+		public string Title
 		{
-			return PanelTitle;
+			get
+			{
+				return PanelTitle;
+			}
 		}
 		
 		/// <summary>

@@ -36,9 +36,12 @@ namespace Support
       SetupPanel();
 		}
 
-    public string Title()
+    public string Title
     {
-      return panelName;
+      get
+      {
+        return panelName;
+      }
     }
 
 		/// <summary>

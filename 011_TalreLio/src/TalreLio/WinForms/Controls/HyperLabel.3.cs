@@ -22,25 +22,25 @@ namespace TalreLio.WinForms.Controls
                 if (IsTag(ref node.TagStr)) {
                     // Processed is set before any attribute is read, so a node stays marked as
                     // processed even when a conversion below throws partway through.
-                    node.Processed = true;
+                    node.IsTag = true;
 
                     // Tag名
                     string TagName = GetTagName(ref node.TagStr);
 
                     if (TagName == "HEAD") {
-                        node.Mode = ItemState.TagHEAD;
+                        node.Mode = ItemState.HeadStart;
 
                     } else if (TagName == "/HEAD") {
-                        node.Mode = ItemState.Tag_HEAD;
+                        node.Mode = ItemState.HeadEnd;
 
                     } else if (TagName == "TITLE") {
-                        node.Mode = ItemState.TagTITLE;
+                        node.Mode = ItemState.InternalTitle;
 
                     } else if (TagName == "/TITLE") {
                         node.Mode = ItemState.Tag_TITLE;
 
                     } else if (TagName == "BODY" || TagName == "NOFRAMES") {
-                        node.Mode = ItemState.TagBODY;
+                        node.Mode = ItemState.Body;
 
                         // Attributes are read only when ExtractTagAttributes reports at least one.
                         // Otherwise BODY changes nothing beyond its mode.
@@ -109,7 +109,7 @@ namespace TalreLio.WinForms.Controls
                         node.Mode = ItemState.Tag_BODY;
 
                     } else if (TagName == "!--") {
-                        node.Mode = ItemState.TagComment;
+                        node.Mode = ItemState.Comment;
 
                         // ■TagComment end
                     } else if (TagName == "--") {
@@ -117,76 +117,76 @@ namespace TalreLio.WinForms.Controls
 
                         // ■TagSTRONG
                     } else if (TagName == "STRONG" || TagName == "B") {
-                        node.Mode = ItemState.TagSTRONG;
+                        node.Mode = ItemState.BoldStart;
 
                         // ■Tag_STRONG
                     } else if (TagName == "/STRONG" || TagName == "/B") {
-                        node.Mode = ItemState.Tag_STRONG;
+                        node.Mode = ItemState.BoldEnd;
                         // ■TagEm
                     } else if (TagName == "EM" || TagName == "I") {
-                        node.Mode = ItemState.TagEM;
+                        node.Mode = ItemState.ItalicStart;
                         // ■Tag_Em
                     } else if (TagName == "/EM" || TagName == "/I") {
-                        node.Mode = ItemState.Tag_EM;
+                        node.Mode = ItemState.ItalicEnd;
                         // ■TagU
                     } else if (TagName == "U") {
-                        node.Mode = ItemState.TagU;
+                        node.Mode = ItemState.UnderlineStart;
                         // ■Tag_U
                     } else if (TagName == "/U") {
-                        node.Mode = ItemState.Tag_U;
+                        node.Mode = ItemState.UnderlineEnd;
 
                         // ■TagP
                     } else if (TagName == "P") {
-                        node.Mode = ItemState.TagP;
+                        node.Mode = ItemState.ParagraphStart;
 
                         // ■Tag_P
                     } else if (TagName == "/P") {
-                        node.Mode = ItemState.Tag_P;
+                        node.Mode = ItemState.ParagraphEnd;
 
                         // ■TagBR
                     } else if (TagName == "BR") {
-                        node.Mode = ItemState.TagBR;
+                        node.Mode = ItemState.LineBreak;
 
                         // ■TagHR
                     } else if (TagName == "HR") {
-                        node.Mode = ItemState.TagHR;
+                        node.Mode = ItemState.HorizontalRule;
 
                         // ■TagUL
                     } else if (TagName == "UL") {
-                        node.Mode = ItemState.TagUL;
+                        node.Mode = ItemState.UnorderedListStart;
 
                         // ■Tag_UL
                     } else if (TagName == "/UL") {
-                        node.Mode = ItemState.Tag_UL;
+                        node.Mode = ItemState.UnorderedListEnd;
 
                         // ■TagOL
                     } else if (TagName == "OL") {
-                        node.Mode = ItemState.TagOL;
+                        node.Mode = ItemState.OrderedListStart;
 
                         // ■Tag_OL
                     } else if (TagName == "/OL") {
-                        node.Mode = ItemState.Tag_OL;
+                        node.Mode = ItemState.OrderedListEnd;
 
                         // ■TagLI
                     } else if (TagName == "LI") {
-                        node.Mode = ItemState.TagLI;
+                        node.Mode = ItemState.ListItem;
 
                         // ■TagBLOCKQUOTE
                     } else if (TagName == "BLOCKQUOTE") {
-                        node.Mode = ItemState.TagBLOCKQUOTE;
+                        node.Mode = ItemState.BlockquoteStart;
 
                         // ■Tag_BLOCKQUOTE
                     } else if (TagName == "/BLOCKQUOTE") {
-                        node.Mode = ItemState.Tag_BLOCKQUOTE;
+                        node.Mode = ItemState.BlockquoteEnd;
 
                         // ■TagTABLE
                     } else if (TagName == "TABLE") {
-                        node.Mode = ItemState.TagTABLE;
+                        node.Mode = ItemState.TableStart;
 
                         // ■パラメータ初期化
-                        node.TableCellSpacing = 2;
-                        node.TableCellPadding = 2;
-                        node.TableWidth = 1.0F;
+                        node.CellSpacing = 2;
+                        node.CellPadding = 2;
+                        node.WidthPercent = 1.0F;
 
 
                         if (ExtractTagAttributes(ref node.TagStr) > 0) {
@@ -199,32 +199,32 @@ namespace TalreLio.WinForms.Controls
                                             // plain value stays in pixels: "300" gives 300. The
                                             // same field therefore holds both scales, told apart
                                             // only by size, and "1" would read like 100%.
-                                            node.TableWidth = (float)(Conversions.ToDouble(Strings.Replace(tagAttributeValues[I], "%", "", 1, -1, CompareMethod.Binary)) / 100.0);
+                                            node.WidthPercent = (float)(Conversions.ToDouble(Strings.Replace(tagAttributeValues[I], "%", "", 1, -1, CompareMethod.Binary)) / 100.0);
                                         } else {
                                             // Unlike the cell WIDTH, a "px" suffix is not removed
                                             // here, so a value such as "300px" fails the
                                             // conversion and lands in the catch below.
-                                            node.TableWidth = Conversions.ToSingle(tagAttributeValues[I]);
+                                            node.WidthPercent = Conversions.ToSingle(tagAttributeValues[I]);
                                         }
 
                                         break;
                                     case "BORDER":
                                         // BORDER is shared by TABLE and IMG through the same
                                         // BorderWidth field.
-                                        node.BorderWidth = Conversions.ToShort(tagAttributeValues[I]);
+                                        node.Border = Conversions.ToShort(tagAttributeValues[I]);
 
                                         break;
                                     case "CELLPADDING":
-                                        node.TableCellPadding = Conversions.ToShort(tagAttributeValues[I]);
+                                        node.CellPadding = Conversions.ToShort(tagAttributeValues[I]);
 
                                         break;
                                     case "CELLSPACING":
-                                        node.TableCellSpacing = Conversions.ToShort(tagAttributeValues[I]);
+                                        node.CellSpacing = Conversions.ToShort(tagAttributeValues[I]);
 
                                         break;
                                     case "ALIGN":
                                         if (Strings.UCase(tagAttributeValues[I]) == "CENTER") {
-                                            node.CenterTable = true;
+                                            node.Centered = true;
                                         }
 
                                         break;
@@ -234,7 +234,7 @@ namespace TalreLio.WinForms.Controls
 
                         // ■Tag_Table
                     } else if (TagName == "/TABLE") {
-                        node.Mode = ItemState.Tag_TABLE;
+                        node.Mode = ItemState.TableEnd;
 
                         // ■TagTHEAD
                     } else if (TagName == "THEAD") {
@@ -263,17 +263,17 @@ namespace TalreLio.WinForms.Controls
 
                         // ■TagTR
                     } else if (TagName == "TR") {
-                        node.Mode = ItemState.TagTR;
+                        node.Mode = ItemState.RowStart;
 
                         // ■Tag_TR
                     } else if (TagName == "/TR") {
-                        node.Mode = ItemState.Tag_TR;
+                        node.Mode = ItemState.RowEnd;
 
                         // ■TagTD_TH
                     } else if (TagName == "TD" || TagName == "TH") {
-                        node.Mode = ItemState.TagTDTH;
+                        node.Mode = ItemState.CellStart;
                         // ■パラメータ初期化
-                        node.CellColSpan = 1;
+                        node.ColSpan = 1;
                         node.CellWidth = 1.0F;
 
 
@@ -292,16 +292,16 @@ namespace TalreLio.WinForms.Controls
 
                                         break;
                                     case "COLSPAN":
-                                        node.CellColSpan = Conversions.ToShort(tagAttributeValues[I]);
+                                        node.ColSpan = Conversions.ToShort(tagAttributeValues[I]);
 
                                         break;
                                     case "ALIGN":
                                         if (Strings.UCase(tagAttributeValues[I]) == "CENTER") {
-                                            node.CenterTable = true;
+                                            node.Centered = true;
                                         }
 
                                         if (Strings.UCase(tagAttributeValues[I]) == "RIGHT") {
-                                            node.RightTable = true;
+                                            node.RightAligned = true;
                                         }
 
                                         break;
@@ -311,14 +311,14 @@ namespace TalreLio.WinForms.Controls
 
                         //■Tag_TD_TH
                     } else if (TagName == "/TD" || TagName == "/TH") {
-                        node.Mode = ItemState.Tag_TDTH;
+                        node.Mode = ItemState.CellEnd;
 
                         // ■TagFONT
                     } else if (TagName == "FONT") {
-                        node.Mode = ItemState.TagFONT;
+                        node.Mode = ItemState.FontStart;
                         // カレント文字属性の保存
                         node.FontName = defaultFontName;
-                        node.FontColor = contentWidth;
+                        node.TextColor = contentWidth;
                         node.FontSize = defaultFontSize;
 
 
@@ -345,9 +345,9 @@ namespace TalreLio.WinForms.Controls
                                         // '16進カラーの確認
                                         isHexColor = IsHexColor(colorName);
                                         if (isHexColor) {
-                                            node.FontColor = Information.RGB(Conversions.ToInteger("&H" + Strings.Left(colorName, 2)), Conversions.ToInteger("&H" + Strings.Mid(colorName, 3, 2)), Conversions.ToInteger("&H" + Strings.Right(colorName, 2)));
+                                            node.TextColor = Information.RGB(Conversions.ToInteger("&H" + Strings.Left(colorName, 2)), Conversions.ToInteger("&H" + Strings.Mid(colorName, 3, 2)), Conversions.ToInteger("&H" + Strings.Right(colorName, 2)));
                                         } else {
-                                            node.FontColor = ParseColorName(ref tagAttributeValues[I]);
+                                            node.TextColor = ParseColorName(ref tagAttributeValues[I]);
                                         }
 
                                         break;
@@ -371,12 +371,12 @@ namespace TalreLio.WinForms.Controls
                         }
                         // ■Tag_FONT
                     } else if (TagName == "/FONT") {
-                        node.Mode = ItemState.Tag_FONT;
+                        node.Mode = ItemState.FontEnd;
 
 
                     } else if (TagName == "H1" || TagName == "H2" || TagName == "H3" || TagName == "H4" || TagName == "H5" || TagName == "H6") {
                         // All six heading levels share one mode. Only FontSize records the level.
-                        node.Mode = ItemState.Tagh6;
+                        node.Mode = ItemState.HeadingStart;
 
                         // The digit after "H" sets the size at 1.2 points per step from level 7.
                         // H1 gives 7 - 1 = 6, so default + 7.2, and H6 gives default + 1.2.
@@ -384,11 +384,11 @@ namespace TalreLio.WinForms.Controls
 
 
                     } else if (TagName == "/H1" || TagName == "/H2" || TagName == "/H3" || TagName == "/H4" || TagName == "/H5" || TagName == "/H6") {
-                        node.Mode = ItemState.Tag_h6;
+                        node.Mode = ItemState.HeadingEnd;
 
                         // ■TagBIG
                     } else if (TagName == "BIG") {
-                        node.Mode = ItemState.TagBIG;
+                        node.Mode = ItemState.SubHeadingStart;
 
                         // BIG and SMALL move one point from the default, not from the size
                         // currently in effect.
@@ -396,17 +396,17 @@ namespace TalreLio.WinForms.Controls
 
                         // ■Tag_BIG
                     } else if (TagName == "/BIG") {
-                        node.Mode = ItemState.Tag_BIG;
+                        node.Mode = ItemState.SubHeadingEnd;
 
                         // ■TagSMALL
                     } else if (TagName == "SMALL") {
-                        node.Mode = ItemState.TagSMALL;
+                        node.Mode = ItemState.MinorHeadingStart;
 
                         node.FontSize = (float)(defaultFontSize - 1.0F);
 
                         // ■Tag_SMALL
                     } else if (TagName == "/SMALL") {
-                        node.Mode = ItemState.Tag_SMALL;
+                        node.Mode = ItemState.MinorHeadingEnd;
 
                         // ■TagSUP
                     } else if (TagName == "SUP") {
@@ -426,7 +426,7 @@ namespace TalreLio.WinForms.Controls
 
                         // ■TagA
                     } else if (TagName == "A") {
-                        node.Mode = ItemState.TagA;
+                        node.Mode = ItemState.AnchorStart;
 
 
                         if (ExtractTagAttributes(ref node.TagStr) > 0) {
@@ -437,11 +437,11 @@ namespace TalreLio.WinForms.Controls
                                         // HREF is entity-decoded, so "&amp;" in a link becomes
                                         // "&". ID and NAME both write LinkAnchor, so when both are
                                         // present the later one wins.
-                                        node.HRef = DecodeEntities(tagAttributeValues[I]);
+                                        node.Href = DecodeEntities(tagAttributeValues[I]);
                                         break;
                                     case "ID":
                                     case "NAME":
-                                        node.LinkAnchor = tagAttributeValues[I];
+                                        node.Name = tagAttributeValues[I];
                                         break;
                                     case "TITLE":
                                         node.LinkTitle = tagAttributeValues[I];
@@ -450,54 +450,54 @@ namespace TalreLio.WinForms.Controls
                             }
                         }
                         // リンク属性の保存　＆　(新たにｾｯﾄされるまで)使用しない
-                        node.lcT = -1;
-                        node.lcB = -1;
-                        node.lcL = -1;
-                        node.lcR = -1;
+                        node.Top = -1;
+                        node.Bottom = -1;
+                        node.Left = -1;
+                        node.Right = -1;
 
 
                         // ■Tag_A
                     } else if (TagName == "/A") {
-                        node.Mode = ItemState.Tag_A;
+                        node.Mode = ItemState.AnchorEnd;
 
 
                         // ■TagIMG
                     } else if (TagName == "IMG") {
-                        node.Mode = ItemState.tagIMG;
+                        node.Mode = ItemState.Image;
                         // Image spacing defaults to 2 before attributes, so HSPACE and VSPACE of 0
                         // must be given explicitly to remove it. WIDTH and HEIGHT are converted as
                         // integers, so "50%" or "50px" throws and lands in the catch.
-                        node.ImgHSpace = 2;
-                        node.ImgVSpace = 2;
+                        node.HSpace = 2;
+                        node.VSpace = 2;
 
                         if (ExtractTagAttributes(ref node.TagStr) > 0) {
                             int loopTo5 = Information.UBound(imageSources, 1);
                             for (I = 0; I <= loopTo5; I++) {
                                 switch (imageSources[I]) {
                                     case "SRC":
-                                        node.ImgSrc = DecodeEntities(tagAttributeValues[I]);
+                                        node.Source = DecodeEntities(tagAttributeValues[I]);
 
                                         break;
                                     case "ALT":
-                                        node.ImgAlt = DecodeEntities(tagAttributeValues[I]);
+                                        node.AltText = DecodeEntities(tagAttributeValues[I]);
 
                                         break;
                                     case "WIDTH":
-                                        node.ImgWidth = Conversions.ToInteger(tagAttributeValues[I]);
+                                        node.ImageWidth = Conversions.ToInteger(tagAttributeValues[I]);
 
                                         break;
                                     case "HEIGHT":
-                                        node.ImgHeight = Conversions.ToInteger(tagAttributeValues[I]);
+                                        node.ImageHeight = Conversions.ToInteger(tagAttributeValues[I]);
 
                                         break;
                                     case "HSPACE":
-                                        node.ImgHSpace = Conversions.ToShort(tagAttributeValues[I]);
+                                        node.HSpace = Conversions.ToShort(tagAttributeValues[I]);
                                         break;
                                     case "VSPACE":
-                                        node.ImgVSpace = Conversions.ToShort(tagAttributeValues[I]);
+                                        node.VSpace = Conversions.ToShort(tagAttributeValues[I]);
                                         break;
                                     case "BORDER":
-                                        node.BorderWidth = Conversions.ToShort(tagAttributeValues[I]);
+                                        node.Border = Conversions.ToShort(tagAttributeValues[I]);
 
                                         break;
                                 }
@@ -505,10 +505,10 @@ namespace TalreLio.WinForms.Controls
                         }
                         // ■TagCENTER
                     } else if (TagName == "CENTER") {
-                        node.Mode = ItemState.TagCENTER;
+                        node.Mode = ItemState.CenterStart;
                         // ■Tag_CENTER
                     } else if (TagName == "/CENTER") {
-                        node.Mode = ItemState.Tag_CENTER;
+                        node.Mode = ItemState.CenterEnd;
                         // ■TagFORM
                     } else if (TagName == "FORM") {
                         node.Mode = ItemState.TagFORM;
@@ -517,16 +517,16 @@ namespace TalreLio.WinForms.Controls
                         node.Mode = ItemState.Tag_FORM;
                         // ■TagSCRIPT
                     } else if (TagName == "SCRIPT") {
-                        node.Mode = ItemState.TagSCRIPT;
+                        node.Mode = ItemState.ScriptStart;
                         // ■Tag_SCRIPT
                     } else if (TagName == "/SCRIPT") {
-                        node.Mode = ItemState.Tag_SCRIPT;
+                        node.Mode = ItemState.ScriptEnd;
                         // ■TagSTYLE
                     } else if (TagName == "STYLE") {
-                        node.Mode = ItemState.TagSTYLE;
+                        node.Mode = ItemState.StyleStart;
                         // ■Tag_STYLE
                     } else if (TagName == "/STYLE") {
-                        node.Mode = ItemState.Tag_STYLE;
+                        node.Mode = ItemState.StyleEnd;
                         // ■OtherTag
                     } else {
                         // Any tag not listed, including ones in lower case if GetTagName does not
@@ -539,11 +539,11 @@ namespace TalreLio.WinForms.Controls
                     // b" yields "a", "" and "b", so an empty word can appear. Tabs and newlines
                     // stay inside words.
                     if (Strings.InStr(DecodeEntities(node.TagStr), " ", CompareMethod.Binary) > 0) {
-                        node.CurrentWord = Strings.Split(DecodeEntities(node.TagStr), " ", -1, CompareMethod.Binary);
+                        node.Words = Strings.Split(DecodeEntities(node.TagStr), " ", -1, CompareMethod.Binary);
                     } else {
                         // Text with no space becomes a one-word array, so CurrentWord is always
                         // set for text nodes.
-                        node.CurrentWord = new[] {DecodeEntities(node.TagStr)};
+                        node.Words = new[] {DecodeEntities(node.TagStr)};
                     }
                 }
             } catch (Exception e) {

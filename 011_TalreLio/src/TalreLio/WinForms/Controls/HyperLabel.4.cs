@@ -20,7 +20,7 @@ namespace TalreLio.WinForms.Controls
                 while (index <= last)
                 {
                     ParseTag(ref nodes[(int) index]);
-                    if (enableAnchors && (nodes[(int) index].State == ItemState.Anchor))
+                    if (enableAnchors && (nodes[(int) index].Mode == ItemState.AnchorStart))
                     {
                         // Array grows by exactly one slot per anchor, so lineBreaks.Length always
                         // equals lineCount after each append.

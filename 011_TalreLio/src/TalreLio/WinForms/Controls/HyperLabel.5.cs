@@ -96,7 +96,7 @@ namespace TalreLio.WinForms.Controls
 
             // Everything before the body node is skipped. If no body node exists, index stops at
             // nodeCount and the main loop does nothing.
-            while (nodes[index].Kind != ItemState.Body)
+            while (nodes[index].Mode != ItemState.Body)
             {
                 index++;
                 if (index == nodeCount)
@@ -112,7 +112,7 @@ namespace TalreLio.WinForms.Controls
             {
                 while (nodes[index].Bottom < scrollOffset)
                 {
-                    switch (nodes[index].Kind)
+                    switch (nodes[index].Mode)
                     {
                         case ItemState.FontStart:
                             SetFont(nodes[index].FontName, nodes[index].FontSize);
@@ -172,7 +172,7 @@ namespace TalreLio.WinForms.Controls
                     // Style, margin and indent state carries across nodes, so the order of tag
                     // nodes must match the markup order. An end tag reached without its start
                     // still changes state.
-                    switch (nodes[index].Kind)
+                    switch (nodes[index].Mode)
                     {
                         case ItemState.Comment:
                             break;
@@ -972,7 +972,7 @@ namespace TalreLio.WinForms.Controls
 
                 // Every non-comment node records its bottom and right edge during layout. The
                 // scroll skip step and link hit-testing read these later.
-                if (renderText & nodes[index].Kind != ItemState.Comment)
+                if (renderText & nodes[index].Mode != ItemState.Comment)
                 {
                     nodes[index].Bottom = y + lineheight + 4;
                     nodes[index].Right = anchorRight;

@@ -226,7 +226,7 @@ namespace TalreLio.WinForms.Controls
             {
                 // Skip leading children that are not rows. If no row exists there is nothing to
                 // size.
-                while (rows[0].State != ItemState.TableRow)
+                while (rows[0].Mode != ItemState.RowStart)
                 {
                     if (!this.TryGetNextSibling(ref rows[0], ref rows[0]))
                     {
@@ -258,7 +258,7 @@ namespace TalreLio.WinForms.Controls
                 do
                 {
                     rows[0] = rows[1];
-                    if (rows[0].State == ItemState.TableRow)
+                    if (rows[0].Mode == ItemState.RowStart)
                     {
                         uniformRow = rows[0];
                         uniformRowFound = true;
@@ -288,18 +288,18 @@ namespace TalreLio.WinForms.Controls
                     do
                     {
                         cells[0] = cells[1];
-                        if (cells[0].State == ItemState.TableCell)
+                        if (cells[0].Mode == ItemState.CellStart)
                         {
                             // A requested width below 1 is a fraction of the available width,
                             // above 1 it is pixels, and exactly 1 (the unset case) means auto.
-                            if (cells[0].RequestedWidth < 1f)
+                            if (cells[0].CellWidth < 1f)
                             {
-                                columnWidths[column] = cells[0].RequestedWidth * availableWidth;
+                                columnWidths[column] = cells[0].CellWidth * availableWidth;
                                 totalWidth += columnWidths[column];
                             }
-                            else if (cells[0].RequestedWidth > 1f)
+                            else if (cells[0].CellWidth > 1f)
                             {
-                                columnWidths[column] = cells[0].RequestedWidth;
+                                columnWidths[column] = cells[0].CellWidth;
                                 totalWidth += columnWidths[column];
                             }
                             else
@@ -346,7 +346,7 @@ namespace TalreLio.WinForms.Controls
             // The table is widened only when its width was given explicitly and the columns ask
             // for more than it has. A narrower total is instead scaled up so that the columns fill
             // the available width.
-            if (totalWidth > 1f & table.SpecifiedWidth > 1f & totalWidth > table.Width)
+            if (totalWidth > 1f & table.WidthPercent > 1f & totalWidth > table.Width)
             {
                 this.nodes[(int)table.Index].Width = checked((int)Math.Round(totalWidth));
             }
@@ -365,7 +365,7 @@ namespace TalreLio.WinForms.Controls
                 do
                 {
                     rows[0] = rows[1];
-                    if (rows[0].State == ItemState.TableRow)
+                    if (rows[0].Mode == ItemState.RowStart)
                     {
                         column = 0;
                         if (this.TryGetFirstChild(ref rows[0], ref cells[1]))
@@ -373,7 +373,7 @@ namespace TalreLio.WinForms.Controls
                             do
                             {
                                 cells[0] = cells[1];
-                                if (cells[0].State == ItemState.TableCell)
+                                if (cells[0].Mode == ItemState.CellStart)
                                 {
                                     span = cells[0].ColSpan;
                                     // A cell spanning several columns also takes the padding and

@@ -185,6 +185,7 @@ namespace TalreLio.WinForms.Controls
                     html = Strings.Replace(Strings.Replace(Strings.Replace(html, "  ", " ", 1, -1, CompareMethod.Binary), "  ", " ", 1, -1, CompareMethod.Binary), "  ", " ", 1, -1, CompareMethod.Binary);
                     ClearCurrentLink();
                     htmlSource = "";
+                    SplitHtml();
                     CollectMatchingIndexes();
                     BuildHierarchy();
                     // Without a parent there is no surface to paint on, so drawing is left to the
@@ -239,9 +240,9 @@ namespace TalreLio.WinForms.Controls
                     // 32767 nodes.
                     for (i = 0; (i <= Information.UBound(nodes, 1) - 1); i++)
                     {
-                        if ((nodes[i].Type == ItemState.InternalTitle))
+                        if ((nodes[i].Mode == ItemState.InternalTitle))
                         {
-                            FunctionReturnValue = DecodeEntities(nodes[i + 1].Value);
+                            FunctionReturnValue = DecodeEntities(nodes[i + 1].TagStr);
                             break;
                         }
                     }

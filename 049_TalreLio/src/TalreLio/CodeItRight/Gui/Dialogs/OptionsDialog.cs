@@ -293,7 +293,7 @@ namespace TalreLio.CodeItRight.Gui.Dialogs {
             this.tvOptions.Nodes.Add(cir);
             foreach (ITitled panel in controls) {
                 ((Control)panel).Dock = DockStyle.Fill;
-                TreeNode newNode = new TreeNode(panel.Title(), 0, 0);
+                TreeNode newNode = new TreeNode(panel.Title, 0, 0);
                 newNode.NodeFont = treeViewFont;
                 newNode.Tag = panel;
                 cir.Nodes.Add(newNode);
