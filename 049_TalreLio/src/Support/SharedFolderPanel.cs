@@ -6,14 +6,11 @@ using System.Drawing;
 using System.IO;
 
 using TalreLio.Core;
-using TalreLio.Core.Constants;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
-using TalreLio.Core.CodeGenerators;
 
 using TalreLio.CodeObjectModel.Reflection;
 
-using TalreLio.CodeItRight.Core;
 using TalreLio.CodeItRight.Gui;
 using Infragistics.Win.Misc;
 

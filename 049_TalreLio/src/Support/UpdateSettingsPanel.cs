@@ -5,11 +5,7 @@ using System.Windows.Forms;
 using Infragistics.Win.Misc;
 
 using TalreLio.CodeItRight.Gui;
-using TalreLio.CodeItRight.Gui.CodeGeneratorPanels;
-using TalreLio.Core.Constants;
 using TalreLio.Core.Utils;
-using TalreLio.Core.Xml;
-using TalreLio.Options;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Support

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
-using TalreLio.CodeItRight.WinForms.Controls;
 using System;
 
 namespace TalreLio.CodeItRight.Gui

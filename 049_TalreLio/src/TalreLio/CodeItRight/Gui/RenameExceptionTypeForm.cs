@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Windows.Forms;
-using TalreLio.CodeItRight.Core;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using Support;
