@@ -19,11 +19,6 @@ using TalreLio.CodeItRight.RulesEngine;
 
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 
-using TalreLio.CodeItRight.Sdk.Core.References.Dependencies;
-
-using TalreLio.CodeItRight.Sdk.Core.References;
-
-using TalreLio.CodeItRight.Sdk.Core.References.Dependencies.AddIn;
 
 
 
