@@ -66,13 +66,10 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 	///    }
 	/// }
 	/// </example>
-	public sealed class RuleUtilities
+	public static class RuleUtilities
 	{
 		#region Constructor
 
-		private RuleUtilities()
-		{
-		}
 
 		#endregion //Constructor
 		
@@ -529,7 +526,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		///    }
 		/// }
 		/// </example>
-		public static bool HasAttribute(IElementInfo elementInfo, string attributeFullName, bool isCaseSensitive)
+		public static bool HasAttribute(this IElementInfo elementInfo, string attributeFullName, bool isCaseSensitive)
 		{
 			return (GetAttribute(elementInfo, attributeFullName, isCaseSensitive) != null);
 		}
@@ -585,7 +582,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		///    }
 		/// }
 		/// </example>
-		public static IAttributeInfo GetAttribute(IElementInfo elementInfo, string attributeFullName, bool isCaseSensitive)
+		public static IAttributeInfo GetAttribute(this IElementInfo elementInfo, string attributeFullName, bool isCaseSensitive)
 		{
 			if (elementInfo != null)
 			{
@@ -2122,7 +2119,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// <param name="value">A <i>bool</i> value that specifies the value to be checked.</param>
 		/// <returns>(<i>true</i>) the ComVisible attribute value matches the specified value;
 		/// (<i>false</i>), otherwise.</returns>
-		public static bool IsComVisibleSetAndEqualToSpecifiedValue(IElementInfo elementInfo, bool value)
+		public static bool IsComVisibleSetAndEqualToSpecifiedValue(this IElementInfo elementInfo, bool value)
 		{
 			if (elementInfo == null)
 			{
@@ -2319,7 +2316,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// the wrapper that is to be checked.</param>
 		/// <returns>(<i>true</i>) the code member is used outside of its containing type;
 		/// (<i>false</i>), otherwise.</returns>
-		public static bool IsMemberUsedOutsideParentType(IMemberInfo memberInfo)
+		public static bool IsMemberUsedOutsideParentType(this IMemberInfo memberInfo)
 		{
 			TalreLio.CodeItRight.Sdk.Core.Reflection.ITypeInfo typeInfo = memberInfo.Parent;
 			IType nest = CodeElementFactory.GetType(typeInfo);
@@ -2971,7 +2968,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// <param name="methodInfo">An <i>IMethodInfo</i> CodeItRight SDK type representing
 		/// the wrapper that is to be checked.</param>
 		/// <returns>(<i>true</i>) the code member is the Main method; (<i>false</i>), otherwise.</returns>		
-		public static bool IsMainMethod(IMethodInfo methodInfo)
+		public static bool IsMainMethod(this IMethodInfo methodInfo)
 		{
 			if (methodInfo.IsStatic)
 			{

@@ -13,18 +13,12 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 	/// <summary>
 	/// Rule utilities.
 	/// </summary>
-	public sealed class UsageRuleUtilities
+	public static class UsageRuleUtilities
 	{
 		private const int OldExpressionType = 33;
 		
 		#region Constructors
 
-		/// <summary>
-		/// Default constructor.
-		/// </summary>
-		private UsageRuleUtilities()
-		{
-		}
 
 		#endregion
 
@@ -59,7 +53,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="typeInfo">A type.</param>
 		/// <returns></returns>
-		public static bool CanOverrideDisposeBool(ITypeMembersInfo typeInfo)
+		public static bool CanOverrideDisposeBool(this ITypeMembersInfo typeInfo)
 		{
 			// The type's own Dispose(bool) is checked before the base classes. Either one is
 			// enough.
@@ -372,7 +366,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="methodInfo">A method.</param>
 		/// <returns></returns>
-		public static bool IsDisposeMethod(IMethodInfo methodInfo)
+		public static bool IsDisposeMethod(this IMethodInfo methodInfo)
 		{
 			if (!methodInfo.IsStatic)
 			{
@@ -663,7 +657,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="typeInfo">A class.</param>
 		/// <returns></returns>
-		public static bool HasBaseClassDisposeBoolMethod(ITypeInfo typeInfo)
+		public static bool HasBaseClassDisposeBoolMethod(this ITypeInfo typeInfo)
 		{
 			ITypeInfo[] baseTypes = typeInfo.GetBaseTypes();
 			if (baseTypes != null)
@@ -701,7 +695,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="typeInfo">A class.</param>
 		/// <returns></returns>
-		public static bool HasBaseClassDisposeBoolField(ITypeInfo typeInfo)
+		public static bool HasBaseClassDisposeBoolField(this ITypeInfo typeInfo)
 		{
 			ITypeInfo[] baseTypes = typeInfo.GetBaseTypes();
 			if (baseTypes != null)
@@ -739,7 +733,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="typeInfo">A class.</param>
 		/// <returns></returns>
-		public static IMethodInfo FindDisposeMethod(ITypeMembersInfo typeInfo)
+		public static IMethodInfo FindDisposeMethod(this ITypeMembersInfo typeInfo)
 		{
 			// This overload accepts an abstract Dispose as well.
 			return FindDisposeMethod(typeInfo, false);
@@ -751,7 +745,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// <param name="typeInfo">A class.</param>
 		/// <param name="includeBaseTypeMembers">Only accept a non-abstract method.</param>
 		/// <returns></returns>
-		public static IMethodInfo FindDisposeMethod(ITypeMembersInfo typeInfo, bool includeBaseTypeMembers)
+		public static IMethodInfo FindDisposeMethod(this ITypeMembersInfo typeInfo, bool includeBaseTypeMembers)
 		{
 			if (typeInfo != null)
 			{
@@ -795,7 +789,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="typeInfo">A class.</param>
 		/// <returns></returns>
-		public static IMethodInfo FindDisposeBoolMethod(ITypeMembersInfo typeInfo)
+		public static IMethodInfo FindDisposeBoolMethod(this ITypeMembersInfo typeInfo)
 		{
 			// Only the type's own members named Dispose are searched. Use CanOverrideDisposeBool
 			// to include base classes.
@@ -825,7 +819,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="typeInfo">A class.</param>
 		/// <returns></returns>
-		public static IFieldInfo FindDisposeBoolField(ITypeMembersInfo typeInfo)
+		public static IFieldInfo FindDisposeBoolField(this ITypeMembersInfo typeInfo)
 		{
 			IMemberInfo[] members = typeInfo.SearchMember("disposed");
 			if (members != null)
@@ -853,7 +847,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="typeInfo">A class.</param>
 		/// <returns></returns>
-		public static IMethodInfo FindFinalizeMethod(ITypeMembersInfo typeInfo)
+		public static IMethodInfo FindFinalizeMethod(this ITypeMembersInfo typeInfo)
 		{
 			IMemberInfo[] members = typeInfo.SearchMember("Finalize");
 			if (members != null)
@@ -881,7 +875,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="typeInfo">The type.</param>
 		/// <returns></returns>
-		public static IMethodInfo FindDestructor(ITypeMembersInfo typeInfo)
+		public static IMethodInfo FindDestructor(this ITypeMembersInfo typeInfo)
 		{
 			IMemberInfo[] members = typeInfo.GetMembers();
 			if (members != null)
@@ -996,7 +990,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// </summary>
 		/// <param name="disposeMethod">the dispose bool method.</param>
 		/// <returns></returns>
-		public static IStatementInfo GetDisposingIfBlockStatement(IMethodInfo disposeMethod)
+		public static IStatementInfo GetDisposingIfBlockStatement(this IMethodInfo disposeMethod)
 		{
 			IMethod method = CodeElementFactory.GetMethod(disposeMethod);
 			if (method != null)

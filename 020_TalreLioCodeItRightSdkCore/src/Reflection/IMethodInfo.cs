@@ -17,7 +17,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
         IVariableInfo[] GetVariables();
         void InsertBaseMethodCall(string code);
         void InsertCodeBlockAtStart(string code, IStatementInfo parentStatementInfo);
-        void InsertCodeBlockAtEnd(string code, IStatementInfo parentStatementInfo);
+        void InsertCodeBlockAtEnd(string code, IStatementInfo parentStatementInfo = null);
         void InsertCodeBlockBeforeStatement(string code, IStatementInfo statementInfoToInsertBefore);
         void InsertCodeBlockAfterStatement(string code, IStatementInfo statementInfoToInsertAfter);
         void InsertCodeBlockAt(string code, IStatementInfo parentStatementInfo, IStatementInfo statementInfoToInsertBefore, IStatementInfo statementInfoToInsertAfter, bool insertAtStart, bool insertAtEnd);

@@ -28,6 +28,13 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
         Async = 1L << 17,
         Overloads = 1L << 23,
         /// <summary>An assigned field (IField.IsAssigned).</summary>
-        Assigned = 1L << 48
+        Assigned = 1L << 48,
+        // The modifiers under the names of their keywords, as the rules pass them to
+        // AmbienceProxy.ConvertModifiers and SetModifier.
+        InternalKeyword = Internal,
+        NewKeyword = New,
+        ReadonlyKeyword = ReadOnly,
+        Readonly = ReadOnly,
+        SealedKeyword = Sealed
     }
 }

@@ -3,10 +3,12 @@ using System;
 namespace TalreLio.CodeItRight.Sdk.Core.Rules {
   /// <summary>
   /// The kinds of code elements a rule checks (AbstractRuleBase.GetTypeTargets maps each to its
-  /// Info interface). Flags: a rule's targets are combined with |.
+  /// Info interface). Flags: a rule's targets are combined with |. The members after AllMembers
+  /// are the other spellings the rules give these targets, then the targets the rules name that no
+  /// Info interface stands for (each its own bit).
   /// </summary>
   [Flags]
-  public enum RuleTargets {
+  public enum RuleTargets : long {
     None = 0,
     Expression = 0x1,
     Statement = 0x2,
@@ -40,6 +42,46 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     JavaScriptGlobalVariable = 0x20000000,
     JavaScriptVariable = 0x40000000,
     AllTypes = Class | Enumeration | Interface | Delegate | Structure | Module,
-    AllMembers = Method | Event | Property | Indexer | EnumMemberDeclaration | Constant | Field
+    AllMembers = Method | Event | Property | Indexer | EnumMemberDeclaration | Constant | Field,
+    Enum = Enumeration,
+    Struct = Structure,
+    Structures = Structure,
+    RuleElementTypeStructure = Structure,
+    Methods = Method,
+    MethodDeclaration = Method,
+    MethodDefinition = Method,
+    MethodRuleTarget = Method,
+    RuleElementTypeMethod = Method,
+    Fields = Field,
+    FieldDefinition = Field,
+    RuleElementTypeField = Field,
+    ClassRuleTarget = Class,
+    RuleElementTypeClass = Class,
+    Type = AllTypes,
+    Types = AllTypes,
+    TypeDeclaration = AllTypes,
+    Expressions = Expression,
+    Operator = 1L << 31,
+    Constructor = 1L << 32,
+    ReturnValue = 1L << 33,
+    InternalClass = 1L << 34,
+    MemberCall = 1L << 35,
+    EventHandler = 1L << 36,
+    CompoundStatement = 1L << 37,
+    File = 1L << 38,
+    Code = 1L << 39,
+    IElementInfo = 1L << 40,
+    TalreLioUsageProperty = 1L << 41,
+    TalreLioUsageExpression = 1L << 42,
+    C = 1L << 43,
+    VisualBasic = 1L << 44,
+    VB6 = 1L << 45,
+    Html = 1L << 46,
+    Css = 1L << 47,
+    JavaScript = 1L << 48,
+    XmlDoc = 1L << 49,
+    AllLanguages = 1L << 50,
+    /// <summary>Every type and member, operators included (rules take some out with &amp; ~).</summary>
+    CodeObjects = AllTypes | AllMembers | Operator
   }
 }

@@ -18,6 +18,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     [Element("Error", "Red")]
     Error = 4,
     [Element("Critical Error", "DarkRed")]
-    CriticalError = 5
+    CriticalError = 5,
+    /// <summary>The top level under its short name (the summary counts it as a critical error).</summary>
+    Critical = CriticalError
   }
 }

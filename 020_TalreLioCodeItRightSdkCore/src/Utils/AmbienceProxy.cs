@@ -9,13 +9,9 @@ namespace TalreLio.CodeItRight.Sdk.Core.Utils
     /// Formats code elements in the language of the project file. Every overload returns an empty
     /// string when no ambience is available for that file.
     /// </summary>
-    public sealed class AmbienceProxy
+    public static class AmbienceProxy
     {
-        private AmbienceProxy()
-        {
-        }
-
-        public static string ConvertModifiers(IProjectFileInfo projectFileInfo,
+        public static string ConvertModifiers(this IProjectFileInfo projectFileInfo,
                             MemberInfoModifiers modifiersInfo)
         {
             // A file outside any project passes a null project name and is looked up by file name

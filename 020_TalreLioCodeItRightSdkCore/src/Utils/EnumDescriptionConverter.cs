@@ -1,11 +1,14 @@
 using System;
+using System.Collections;
 using System.ComponentModel;
 using System.Reflection;
 
 namespace TalreLio.CodeItRight.Sdk.Core.Utils
 {
     /// <summary>
-    /// The texts shown for enum values: a member's Description attribute, or else its name.
+    /// The texts shown for enum values: a member's Description attribute, or else its name. A value
+    /// that several members share (another spelling of one member) counts once, under the member
+    /// declared first.
     /// </summary>
     public static class EnumDescriptionConverter
     {
@@ -25,13 +28,31 @@ namespace TalreLio.CodeItRight.Sdk.Core.Utils
 
         public static Array GetEnumValues(Type enumType)
         {
-            return Enum.GetValues(enumType);
+            ArrayList values = new ArrayList();
+            foreach (FieldInfo member in enumType.GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                object value = member.GetValue(null);
+                if (!values.Contains(value))
+                {
+                    values.Add(value);
+                }
+            }
+            return values.ToArray(enumType);
         }
 
         public static string GetDescription(Enum value)
         {
             string name = value.ToString();
             FieldInfo field = value.GetType().GetField(name);
+            foreach (FieldInfo member in value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                if (value.Equals(member.GetValue(null)))
+                {
+                    field = member;
+                    name = member.Name;
+                    break;
+                }
+            }
             if (field != null)
             {
                 DescriptionAttribute description =

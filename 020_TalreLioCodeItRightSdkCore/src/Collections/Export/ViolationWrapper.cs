@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Collections;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -167,7 +168,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections.Export
         /// <summary>
         /// For a [Flags] enum, this lists the names of all set positive members, joined with ", ".
         /// For example, 5 with A=1, B=2, C=4 gives "A, C". Zero-valued members are never listed, so
-        /// a value of 0 gives an empty string. Any other enum gives its ToString().
+        /// a value of 0 gives an empty string. A value several members share (another spelling)
+        /// is listed once, under the member declared first. Any other enum gives its ToString().
         /// </summary>
         private static string ConvertToFormattedString(Enum enumtype)
         {
@@ -178,23 +180,19 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections.Export
             object[] customAttributes = type.GetCustomAttributes(typeof(FlagsAttribute), false);
             if (customAttributes.Length > 0)
             {
-                var array = type.GetEnumNames();
-                var values = type.GetEnumValues();
-                var index = 0;
-                // The value is read as Int32. A flags enum with a wider underlying type whose
-                // value does not fit in Int32 would throw here.
-                var num3 = Convert.ToInt32(enumtype);
+                var listed = new ArrayList();
+                var num3 = Convert.ToInt64(enumtype);
 
-                foreach (var obj2 in values)
+                foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static))
                 {
-                    var num4 = Convert.ToInt64(obj2);
+                    var num4 = Convert.ToInt64(field.GetValue(null));
                     // Composite members are listed too when all their bits are set. For example, a
                     // member AB=3 appears alongside A and B.
-                    if ((num4 > 0L) && ((num3 & num4) == num4))
+                    if ((num4 > 0L) && ((num3 & num4) == num4) && !listed.Contains(num4))
                     {
-                        list.Add(array[index]);
+                        list.Add(field.Name);
+                        listed.Add(num4);
                     }
-                    index++;
                 }
             }
             else
