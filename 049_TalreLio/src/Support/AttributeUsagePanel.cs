@@ -203,21 +203,21 @@ namespace Support
 		{
 			// store the values into the propertyService service
 			propertyService.SetProperty("ExcludeDesignerFiles",
-				checkBoxExcludeDesignerFiles.Checked);
+				checkBoxExcludeDesignerFiles.Checked.ToString());
 			// Each key string here must match the one read in ApplyDefaultSettings exactly; a
 			// mismatch silently saves to one key and loads the default from another.
 			propertyService.SetProperty("PreserveWSInterface",
-				checkBoxPreserveWSInterface.Checked);
+				checkBoxPreserveWSInterface.Checked.ToString());
 			propertyService.SetProperty("UseSuppressMessageToExclude",
-				checkBoxSuppressMessageAttributeUsage.Checked);
+				checkBoxSuppressMessageAttributeUsage.Checked.ToString());
 			propertyService.SetProperty("UseCompilerGeneratedToExclude",
-				checkBoxCompilerGeneratedAttributeUsage.Checked);
+				checkBoxCompilerGeneratedAttributeUsage.Checked.ToString());
 			propertyService.SetProperty("UseGeneratedCodeToExclude",
-				checkBoxGeneratedCodeAttributeUsage.Checked);
+				checkBoxGeneratedCodeAttributeUsage.Checked.ToString());
 			// This key is saved last but read with a default of false, unlike the other five which
 			// default to true, so a fresh install starts with exclusion comments not required.
 			propertyService.SetProperty("RequireExcludeComments",
-				checkBoxRequireExcludeComments.Checked);
+				checkBoxRequireExcludeComments.Checked.ToString());
 		}
 
 		/// <summary>

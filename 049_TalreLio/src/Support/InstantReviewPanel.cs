@@ -196,9 +196,9 @@ namespace Support {
 		/// displayed text, which is empty when nothing is selected.
 		/// </summary>
 		public void Refresh() {
-			_propertyService.SetProperty("InstantReview", InstantReviewCheckBox.Checked);
+			_propertyService.SetProperty("InstantReview", InstantReviewCheckBox.Checked.ToString());
 			_propertyService.SetProperty("InstantReviewProfile", ProfileComboBox.Text);
-			_propertyService.SetProperty("KeepIROnDemandProfilesSync", KeepIROnDemandProfilesSyncCheckBox.Checked);
+			_propertyService.SetProperty("KeepIROnDemandProfilesSync", KeepIROnDemandProfilesSyncCheckBox.Checked.ToString());
 		}
 
 		private void ReadControlValues() {

@@ -93,7 +93,7 @@ namespace Support
 		{	
 			// This writes under the same key that LoadProperties reads, so the saved state is what
 			// the page shows next time.
-			propertyService.SetProperty("SendStatistics", StatisticsCheckBox.Checked);
+			propertyService.SetProperty("SendStatistics", StatisticsCheckBox.Checked.ToString());
 		}
 		
 		void LoadProperties()
