@@ -10,8 +10,10 @@ namespace ActiproSoftware.SyntaxEditor
     /// </summary>
     public class Document
     {
-        private readonly SyntaxEditor editor;
+        private SyntaxEditor editor;
         private string text = String.Empty;
+        private bool updatingEditor;
+        private string languageFile;
 
         public Document()
         {
@@ -22,6 +24,39 @@ namespace ActiproSoftware.SyntaxEditor
             this.editor = editor;
         }
 
+        /// <summary>Shows this document in <paramref name="owner"/>; the editor's text becomes the document's.</summary>
+        internal void Attach(SyntaxEditor owner)
+        {
+            editor = owner;
+            Text = text;
+        }
+
+        /// <summary>Takes over text typed into the editor.</summary>
+        internal void OnEditorTextChanged(string editorText)
+        {
+            if (!updatingEditor)
+            {
+                text = editorText ?? String.Empty;
+            }
+        }
+
+        /// <summary>The syntax definition file last loaded (the stand-in colours nothing).</summary>
+        public string LanguageFile
+        {
+            get { return languageFile; }
+        }
+
+        public void LoadLanguageFromXml(string path, int encryptionKey)
+        {
+            languageFile = path;
+        }
+
+        /// <summary>The text with every line end written as <paramref name="lineEndStyle"/> gives.</summary>
+        public string ToString(LineEndStyle lineEndStyle)
+        {
+            return text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
+        }
+
         public string Text
         {
             get { return text; }
@@ -30,7 +65,15 @@ namespace ActiproSoftware.SyntaxEditor
                 text = value ?? String.Empty;
                 if (editor != null)
                 {
-                    editor.Text = text;
+                    updatingEditor = true;
+                    try
+                    {
+                        editor.Text = text;
+                    }
+                    finally
+                    {
+                        updatingEditor = false;
+                    }
                 }
             }
         }

@@ -1,13 +1,15 @@
 // Stand-in for ActiproSoftware SyntaxEditor (a code editor control; not served on NuGet for net48 here).
 // Only the members the project calls.
 // The editor derives from TextBox: it holds its text in Document and shows it.
+using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace ActiproSoftware.SyntaxEditor
 {
     public class SyntaxEditor : TextBox
     {
-        private readonly Document document;
+        private Document document;
         private readonly EditorView selectedView;
 
         public SyntaxEditor()
@@ -20,6 +22,29 @@ namespace ActiproSoftware.SyntaxEditor
         public Document Document
         {
             get { return document; }
+            set
+            {
+                document = value ?? new Document();
+                document.Attach(this);
+            }
+        }
+
+        public Font LineNumberMarginFont { get; set; }
+
+        public bool LineNumberMarginVisible { get; set; }
+
+        public int SelectionMarginWidth { get; set; }
+
+        public SyntaxEditorSplitType SplitType { get; set; }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            if (document != null)
+            {
+                document.OnEditorTextChanged(Text);
+            }
+
+            base.OnTextChanged(e);
         }
 
         public EditorView SelectedView

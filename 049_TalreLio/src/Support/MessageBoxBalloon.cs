@@ -50,7 +50,7 @@ namespace Support
                     break;
             }
 
-            CloseButtonImage = CloseButtonImageHover = CloseButtonImagePressed = ImageResources.BalloonClose;
+            CloseButtonNormal = CloseButtonHot = CloseButtonPressed = ImageResources.BalloonClose;
 
             Recalculate();
         }

@@ -6,7 +6,15 @@ namespace Infragistics.Shared
 
     public class ResourceCustomizer
     {
+        private static readonly ResourceCustomizer current = new ResourceCustomizer();
+
         private readonly Dictionary<string, string> strings = new Dictionary<string, string>();
+
+        /// <summary>The customizer the controls read their texts from.</summary>
+        public static ResourceCustomizer Current
+        {
+            get { return current; }
+        }
 
         public void SetCustomizedString(string name, string value)
         {

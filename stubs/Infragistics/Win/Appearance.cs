@@ -16,6 +16,9 @@ namespace Infragistics.Win
 
         public Color BackColor { get; set; }
 
+        /// <summary>Second colour of a gradient background.</summary>
+        public Color BackColor2 { get; set; }
+
         public Color ForeColor { get; set; }
 
         public Color ForeColorDisabled { get; set; }

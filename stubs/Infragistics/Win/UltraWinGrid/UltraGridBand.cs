@@ -25,7 +25,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UltraGridOverride Override { get; } = new UltraGridOverride();
 
-        public Appearance Header { get; } = new Appearance();
+        public BandHeader Header { get; } = new BandHeader();
 
         public bool ColHeadersVisible { get; set; } = true;
 

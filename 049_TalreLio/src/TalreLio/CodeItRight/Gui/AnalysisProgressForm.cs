@@ -396,7 +396,7 @@ namespace TalreLio.CodeItRight.Gui {
     void AnalysisStatusServiceApplyTheme() {
       // The theme is applied only for these host versions. Otherwise the default colours stay and
       // mThemeBorderColor remains Color.Empty.
-      if (Constants.Version == "11.0" || Constants.Version == "12.0" || Constants.Version == "14.0" || Constants.Version == "15.0") {
+      if (TalreLio.Core.Constants.Version == "11.0" || TalreLio.Core.Constants.Version == "12.0" || TalreLio.Core.Constants.Version == "14.0" || TalreLio.Core.Constants.Version == "15.0") {
         IThemeService themeService = (IThemeService)ServiceManager.Services.GetService(typeof(IThemeService));
         this.ForeColor = themeService.GetPlainTextForeColor();
         this.BackColor = themeService.GetThemedColor("WindowBackColor", SystemColors.Control);

@@ -32,7 +32,7 @@ namespace TalreLio.CodeItRight.Gui
         InitializeComponent();
         infoPictureBox.Image = oomImageList.Images[3];
         label1.Text = Message;
-        Text = Constants.ApplicationShortName;
+        Text = TalreLio.Core.Constants.ApplicationShortName;
         Icon = ImageResources.App;
         LocalizeDialog();
     }

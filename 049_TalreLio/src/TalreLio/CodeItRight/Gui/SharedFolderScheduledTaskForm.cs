@@ -43,7 +43,7 @@ namespace TalreLio.CodeItRight.Gui
 			
 			// Runs after InitializeComponent so the resource text from the designer is loaded;
 			// that text is a format string whose {0} takes the application short name.
-			this.InfoLabel.Text = String.Format(this.InfoLabel.Text, Constants.ApplicationShortName);
+			this.InfoLabel.Text = String.Format(this.InfoLabel.Text, TalreLio.Core.Constants.ApplicationShortName);
 			this.Icon = ImageResources.App;
 		}
 

@@ -116,7 +116,7 @@ namespace TalreLio.CodeItRight.Gui
             Form f = FindForm();
             
             // Only Yes replaces the text; No and Cancel both leave the current template untouched.
-            if (CommonMessageBox.Show(f, c_RestoreDefaultWarningMessage, Constants.ApplicationShortName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.Yes)
+            if (CommonMessageBox.Show(f, c_RestoreDefaultWarningMessage, TalreLio.Core.Constants.ApplicationShortName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 // user wants to proceed
                 if (_defaultTemplate != null)
@@ -158,7 +158,7 @@ namespace TalreLio.CodeItRight.Gui
             try
             {
                 ValidateTemplate();
-                DialogResult result = CommonMessageBox.Show(FindForm(), c_TemplateCompilationSuccessMessage, Constants.ApplicationShortName,
+                DialogResult result = CommonMessageBox.Show(FindForm(), c_TemplateCompilationSuccessMessage, TalreLio.Core.Constants.ApplicationShortName,
                     MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             catch (Exception exc)

@@ -206,7 +206,7 @@ namespace TalreLio.CodeItRight.Gui
             this.Name = "T4ErrorMessageBox";
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = Constants.ApplicationShortName;
+            this.Text = TalreLio.Core.Constants.ApplicationShortName;
             this.TopMost = true;
             this.ResumeLayout(false);
         }

@@ -44,12 +44,12 @@ namespace TalreLio.CodeItRight.Gui.Dialogs {
             this.controls.Add(new SolutionIgnoreListPanel());
             // The shared-folder and proxy pages exist only for administrators. Without them, the
             // tree has two fewer children.
-            if (Constants.Property.IsAdmin()) {
+            if (TalreLio.Core.Constants.Property.IsAdmin()) {
                 this.controls.Add(new SharedFolderPanel());
             }
             this.controls.Add(new GlobalPropertiesPanel());
             this.controls.Add(new StatisticsPanel());
-            if (Constants.Property.IsAdmin()) {
+            if (TalreLio.Core.Constants.Property.IsAdmin()) {
                 this.controls.Add(new ProxySettingsPanel());
             }
             this.controls.Add(new UpdateSettingsPanel(showHelp));
@@ -288,7 +288,7 @@ namespace TalreLio.CodeItRight.Gui.Dialogs {
         }
         private void UpdateTreeViewMember() {
             this.tvOptions.Nodes.Clear();
-            TreeNode cir = new TreeNode(Constants.ApplicationShortName, 0, 0);
+            TreeNode cir = new TreeNode(TalreLio.Core.Constants.ApplicationShortName, 0, 0);
             cir.NodeFont = treeViewFont;
             this.tvOptions.Nodes.Add(cir);
             foreach (ITitled panel in controls) {
