@@ -341,7 +341,7 @@ namespace TalreLio.GhostDoc.Gui
         // mark the rule as disabled if the rule is single instanced
         // and an instance for this specific rule type already exists
         if (_existingRules.Contains(cur.Type) &&
-          cur.Multiplicity == Multiplicity.Single)
+          cur.Multiplicity == Multiplicity.SingleInstance)
         {
           // Greyed nodes get no Tag, so they can never yield a rule.
           newImage = stringToDisabledImageIndex(cur.Type.Assembly, cur.Icon, disabledImageIndex);

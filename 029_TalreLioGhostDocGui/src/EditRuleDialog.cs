@@ -5,7 +5,6 @@ namespace TalreLio.GhostDoc.Gui
     using System.Drawing.Design;
     using System.Windows.Forms;
 
-    using TalreLio.GhostDoc.Core;
     using TalreLio.GhostDoc.MetaInfo;
 
     /// <summary>

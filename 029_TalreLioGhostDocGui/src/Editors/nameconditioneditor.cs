@@ -1,6 +1,5 @@
 using System.Drawing.Design;
 using System.Windows.Forms;
-using TalreLio.GhostDoc.CodeObjectModel;
 
 namespace TalreLio.GhostDoc.Gui.Editors
 {
