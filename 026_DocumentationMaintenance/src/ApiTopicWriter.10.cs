@@ -332,17 +332,17 @@ namespace DocumentationMaintenance
         public void WriteTypeReference(XmlWriter writer,
                 object member, bool addReference)
         {
-            if (ArrayTypeSymbolReflection.get_ArrayTypeSymbolType().IsAssignableFrom(
+            if (ArrayTypeSymbolReflection.ArrayTypeSymbolType.IsAssignableFrom(
                 member.GetType()))
             {
                 // An array of arrays yields nested arrayOf elements, each with its own rank.
                 writer.WriteStartElement("arrayOf");
                 writer.WriteAttributeString("rank",
-                    ((int)ArrayTypeSymbolReflection.get_RankProperty()
+                    ((int)ArrayTypeSymbolReflection.RankProperty
                         .GetValue(member, null))
                         .ToString());
                 WriteTypeReference(writer,
-                    ArrayTypeSymbolReflection.get_ElementTypeProperty()
+                    ArrayTypeSymbolReflection.ElementTypeProperty
                         .GetValue(member, null), addReference);
                 writer.WriteEndElement();
                 return;

@@ -240,7 +240,7 @@ namespace DocumentationMaintenance
         foreach (object attribute in attributes)
         {
           object attributeType = AttributeDataReflection
-            .get_AttributeClassProperty().GetValue(attribute, null);
+            .AttributeClassProperty.GetValue(attribute, null);
 
           if (attributeType != null)
           {

@@ -89,7 +89,7 @@ namespace DocumentationMaintenance
             {
                 foreach (object attribute in attributes)
                 {
-                    object attributeClass = AttributeDataReflection.get_AttributeClassProperty().GetValue(attribute, null);
+                    object attributeClass = AttributeDataReflection.AttributeClassProperty.GetValue(attribute, null);
 
                     if (attributeClass != null)
                     {
@@ -120,7 +120,7 @@ namespace DocumentationMaintenance
             {
                 foreach (object attribute in attributes)
                 {
-                    object attributeClass = AttributeDataReflection.get_AttributeClassProperty().GetValue(attribute, null);
+                    object attributeClass = AttributeDataReflection.AttributeClassProperty.GetValue(attribute, null);
 
                     if (attributeClass != null)
                     {

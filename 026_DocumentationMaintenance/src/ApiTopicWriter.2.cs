@@ -96,7 +96,7 @@ namespace DocumentationMaintenance
                 var assembly = CompilationReflection.GetAssembly().GetValue(compilation, null);
                 if (assembly != null)
                 {
-                    typeSymbol = AssemblySymbolReflection.get_GetTypeByMetadataNameMethod().Invoke(assembly, new object[] { filePath });
+                    typeSymbol = AssemblySymbolReflection.GetTypeByMetadataNameMethod.Invoke(assembly, new object[] { filePath });
                     if (typeSymbol != null)
                     {
                         return typeSymbol;

@@ -13,9 +13,9 @@ namespace DocumentationMaintenance
         public string BuildFullName(object symbol)
         {
             var type = symbol.GetType();
-            if (ArrayTypeSymbolReflection.get_ArrayTypeSymbolType().IsAssignableFrom(type))
+            if (ArrayTypeSymbolReflection.ArrayTypeSymbolType.IsAssignableFrom(type))
             {
-                symbol = ArrayTypeSymbolReflection.get_ElementTypeProperty().GetValue(symbol, null);
+                symbol = ArrayTypeSymbolReflection.ElementTypeProperty.GetValue(symbol, null);
             }
 
             if (NamespaceReflection.NamespaceType().IsAssignableFrom(type))
@@ -248,7 +248,7 @@ namespace DocumentationMaintenance
         public string BuildReturnTypeName(object symbol)
         {
             var type = symbol.GetType();
-            if (ArrayTypeSymbolReflection.get_ArrayTypeSymbolType().IsAssignableFrom(type))
+            if (ArrayTypeSymbolReflection.ArrayTypeSymbolType.IsAssignableFrom(type))
             {
                 // Array symbols are returned as their own ToString text, without the
                 // generic-argument formatting below.

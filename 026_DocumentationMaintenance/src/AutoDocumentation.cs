@@ -22,7 +22,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(SemanticModelAccessor.cachedType, null))
             {
-                SemanticModelAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.SemanticModel");
+                SemanticModelAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SemanticModel");
             }
             return SemanticModelAccessor.cachedType;
         }
@@ -73,7 +73,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(DiagnosticAccessor.cachedType, null))
             {
-                DiagnosticAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.Diagnostic");
+                DiagnosticAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.Diagnostic");
             }
             return DiagnosticAccessor.cachedType;
         }
@@ -101,7 +101,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(SyntaxTokenAccessor.cachedType, null))
             {
-                SyntaxTokenAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.SyntaxToken");
+                SyntaxTokenAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxToken");
             }
             return SyntaxTokenAccessor.cachedType;
         }
@@ -144,7 +144,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(SyntaxNodeAccessor.cachedType, null))
             {
-                SyntaxNodeAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.SyntaxNode");
+                SyntaxNodeAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxNode");
             }
             return SyntaxNodeAccessor.cachedType;
         }
@@ -252,7 +252,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(SyntaxTriviaAccessor.cachedType, null))
             {
-                SyntaxTriviaAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.SyntaxTrivia");
+                SyntaxTriviaAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxTrivia");
             }
             return SyntaxTriviaAccessor.cachedType;
         }
@@ -300,7 +300,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(SyntaxTreeAccessor.cachedType, null))
             {
-                SyntaxTreeAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.SyntaxTree");
+                SyntaxTreeAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxTree");
             }
             return SyntaxTreeAccessor.cachedType;
         }
@@ -355,7 +355,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(FileLinePositionSpanAccessor.cachedType, null))
             {
-                FileLinePositionSpanAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.FileLinePositionSpan");
+                FileLinePositionSpanAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.FileLinePositionSpan");
             }
             return FileLinePositionSpanAccessor.cachedType;
         }
@@ -392,7 +392,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(LinePositionAccessor.cachedType, null))
             {
-                LinePositionAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.Text.LinePosition");
+                LinePositionAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.Text.LinePosition");
             }
             return LinePositionAccessor.cachedType;
         }

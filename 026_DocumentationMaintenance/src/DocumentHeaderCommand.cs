@@ -5,7 +5,7 @@ using TalreLio.Core.Wrappers;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 using TalreLio.GhostDoc.Parser;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.Core.ExceptionHandling;

@@ -15,7 +15,7 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
 using TalreLio.GhostDoc.Common;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.GhostDoc.Parser;
 using TalreLio.GhostDoc.Parser.XmlFormatter;

@@ -1,3 +1,4 @@
+using Singletons;
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;

@@ -1,5 +1,6 @@
 namespace DocumentationMaintenance
 {
+    using Singletons;
     using System;
     using System.Collections.Generic;
     using System.Drawing;

@@ -1,7 +1,7 @@
 namespace DocumentationMaintenance
 {
     #region using directives
-
+    using Singletons;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Windows.Forms;

@@ -14,7 +14,7 @@ namespace DocumentationMaintenance
         public static Type EventSymbolType()
         {
             if (_type is null)
-                _type = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.IEventSymbol");
+                _type = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.IEventSymbol");
             return _type;
         }
 

@@ -14,7 +14,7 @@ namespace DocumentationMaintenance
         public static Type FieldSymbolType()
         {
             if (_type is null)
-                _type = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.IFieldSymbol");
+                _type = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.IFieldSymbol");
             return _type;
         }
 

@@ -2,11 +2,11 @@ namespace DocumentationMaintenance {
 	using System.Windows.Forms;
 	using TalreLio.Core.ExceptionHandling;
 	using TalreLio.Core.Services;
-	using TalreLio.GhostDoc.CodeObjectModel;
+	using TalreLio.CodeObjectModel.Reflection;
 	using TalreLio.GhostDoc.Gui;
 	using TalreLio.GhostDoc.Gui.Growls;
 	using TalreLio.GhostDoc.Package.Services;
-	using TalreLio.GhostDoc.Platform.Services;
+	using TalreLio.Core.Services;
 
 	class GrowlMessageService : MessageService {
 		

@@ -2,7 +2,7 @@ namespace DocumentationMaintenance {
     using System.Reflection;
     using TalreLio.Core.ExceptionHandling;
     using TalreLio.Core.Services;
-    using TalreLio.GhostDoc.Platform.Services;
+    using TalreLio.Core.Services;
 
     static class LanguageServicesLoader {
         static Assembly languageServicesAssembly;

@@ -14,7 +14,7 @@ namespace DocumentationMaintenance
         public static Type LocationType()
         {
             if (_type is null)
-                _type = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.Location");
+                _type = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.Location");
             return _type;
         }
 

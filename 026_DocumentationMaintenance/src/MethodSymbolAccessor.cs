@@ -16,7 +16,7 @@ namespace DocumentationMaintenance
             // If GetType finds nothing here, every getter below calls GetProperty on null and
             // throws NullReferenceException.
             if (_type is null)
-                _type = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.IMethodSymbol");
+                _type = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.IMethodSymbol");
             return _type;
         }
 

@@ -51,7 +51,7 @@ namespace DocumentationMaintenance
             {
                 // The type is cached after the first non-null result. The assembly must be
                 // available, since there is no null check here, unlike in NamespaceReflection.
-                namedTypeType = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.INamedTypeSymbol");
+                namedTypeType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.INamedTypeSymbol");
             }
             return namedTypeType;
         }

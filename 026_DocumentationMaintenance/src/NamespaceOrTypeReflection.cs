@@ -41,7 +41,7 @@ namespace DocumentationMaintenance
             // each call, and the assembly must be non-null.
             if ((namespaceOrTypeType == null))
             {
-                namespaceOrTypeType = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.INamespaceOrTypeSymbol");
+                namespaceOrTypeType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.INamespaceOrTypeSymbol");
             }
             return namespaceOrTypeType;
         }

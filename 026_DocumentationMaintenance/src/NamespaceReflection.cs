@@ -32,7 +32,7 @@ namespace DocumentationMaintenance
             // called twice on the non-null path.
             if ((namespaceType == null))
             {
-                namespaceType = (CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly() != null) ? CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.INamespaceSymbol") : null;
+                namespaceType = (CodeAnalysisAssemblyLoader.CodeAnalysisAssembly != null) ? CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.INamespaceSymbol") : null;
             }
             return namespaceType;
         }

@@ -14,7 +14,7 @@ namespace DocumentationMaintenance
         public static Type PropertySymbolType()
         {
             if (_type is null)
-                _type = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.IPropertySymbol");
+                _type = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.IPropertySymbol");
             return _type;
         }
 

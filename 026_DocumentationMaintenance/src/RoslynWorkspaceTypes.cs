@@ -23,7 +23,7 @@ namespace DocumentationMaintenance
                 // Solution, Project and Document come from the Workspaces assembly. The other
                 // types here come from the core compiler assembly. A type name paired with the
                 // wrong loader is never found.
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisWorkspacesAssemblyLoader.get_CodeAnalysisWorkspacesAssembly(), "Microsoft.CodeAnalysis.Solution");
+                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly, "Microsoft.CodeAnalysis.Solution");
             }
             return cachedType;
         }
@@ -64,7 +64,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.Text.TextSpan");
+                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.Text.TextSpan");
             }
             return cachedType;
         }
@@ -95,7 +95,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisWorkspacesAssemblyLoader.get_CodeAnalysisWorkspacesAssembly(), "Microsoft.CodeAnalysis.Project");
+                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly, "Microsoft.CodeAnalysis.Project");
             }
             return cachedType;
         }
@@ -150,7 +150,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisWorkspacesAssemblyLoader.get_CodeAnalysisWorkspacesAssembly(), "Microsoft.CodeAnalysis.Document");
+                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly, "Microsoft.CodeAnalysis.Document");
             }
             return cachedType;
         }
@@ -216,7 +216,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.Compilation");
+                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.Compilation");
             }
             return cachedType;
         }
@@ -316,7 +316,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.SymbolInfo");
+                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SymbolInfo");
             }
             return cachedType;
         }
@@ -346,7 +346,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.ModelExtensions");
+                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.ModelExtensions");
             }
             return cachedType;
         }
@@ -392,7 +392,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.IParameterSymbol");
+                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.IParameterSymbol");
             }
             return cachedType;
         }
@@ -461,7 +461,7 @@ namespace DocumentationMaintenance
         {
             if (GlyphMarker05.IsReferenceEqual(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), "Microsoft.CodeAnalysis.SyntaxReference");
+                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxReference");
             }
             return cachedType;
         }

@@ -4,12 +4,12 @@ namespace DocumentationMaintenance {
 	using System.Runtime.CompilerServices;
 	using TalreLio.Core.ExceptionHandling;
 	using TalreLio.Core.Services;
-	using TalreLio.GhostDoc.CodeObjectModel;
-	using TalreLio.GhostDoc.Configuration;
+	using TalreLio.CodeObjectModel.Reflection;
+	using TalreLio.LorvoLor;
 	using TalreLio.GhostDoc.Gui;
 	using TalreLio.GhostDoc.Package.Services;
 	using TalreLio.GhostDoc.Parser.Interfaces.Implementations;
-	using TalreLio.GhostDoc.Platform.Services;
+	using TalreLio.Core.Services;
 
 	/// <summary>
 	/// Together with the SpecialName GetItem, this exposes the service as an indexer over command

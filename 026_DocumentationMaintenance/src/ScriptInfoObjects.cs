@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.CodeObjectModel;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.LorvoLor;
 using TalreLio.GhostDoc.Logic.RuleManagement;
 
 namespace DocumentationMaintenance

@@ -12,7 +12,7 @@ using TalreLio.Util;
 using TalreLio.Core.Services;
 using TalreLio.Core.Extensions;
 using TalreLio.CodeObjectModel;
-using TalreLio.GhostDoc.CodeObjectModel;
+using TalreLio.CodeObjectModel.Reflection;
 
 namespace DocumentationMaintenance
 {

@@ -78,7 +78,7 @@ namespace DocumentationMaintenance
                 // Shows what the spell checker already holds when the view is created, so the list
                 // is not empty until the next result arrives.
                 this.DisplaySpellerResults(
-                    spellCheckerService.get_Storage(),
+                    spellCheckerService.Storage,
                     null
                 );
             }

@@ -419,8 +419,8 @@ namespace DocumentationMaintenance
                         RemoveFirstWorker();
                         return;
                     }
-                    string fileName = worker.get_FileName();
-                    TalreLio.CodeObjectModel.Reflection.IProjectFile projectFile = worker.get_CurrentFile();
+                    string fileName = worker.FileName;
+                    TalreLio.CodeObjectModel.Reflection.IProjectFile projectFile = worker.CurrentFile;
                     if (projectFile == null)
                     {
                         RemoveFirstWorker();
@@ -471,7 +471,7 @@ namespace DocumentationMaintenance
 
                     // The worker is dequeued before it runs, including when its text is unchanged.
                     // Only changed or new text reaches RunSafely.
-                    if (!worker.get_IsRunning())
+                    if (!worker.IsRunning())
                     {
                         RemoveFirstWorker();
                         if (changed)
@@ -572,10 +572,10 @@ namespace DocumentationMaintenance
                     {
                         foreach (SpellingWorker worker in spellingWorkers)
                         {
-                            if (System.String.Compare(worker.get_FileName(), fileName,
+                            if (System.String.Compare(worker.FileName, fileName,
                                 System.StringComparison.CurrentCultureIgnoreCase) == 0)
                             {
-                                if (worker.get_Regions() == null)
+                                if (worker.Regions == null)
                                 {
                                     return true;
                                 }

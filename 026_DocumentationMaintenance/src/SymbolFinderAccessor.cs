@@ -12,7 +12,7 @@ namespace DocumentationMaintenance
             // Loaded from the workspaces assembly, not the compiler assembly the other accessors
             // use.
             if (_type is null)
-                _type = CodeAnalysisWorkspacesAssemblyLoader.get_CodeAnalysisWorkspacesAssembly().GetType("Microsoft.CodeAnalysis.FindSymbols.SymbolFinder");
+                _type = CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly.GetType("Microsoft.CodeAnalysis.FindSymbols.SymbolFinder");
             return _type;
         }
 

@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
                 // Assembly.GetType(string) returns null rather than throwing when the name is not
                 // found, and the name match is case-sensitive. A null result leaves the field
                 // null, so the search repeats on every call.
-                symbolType = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.ISymbol");
+                symbolType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.ISymbol");
             }
             return symbolType;
         }

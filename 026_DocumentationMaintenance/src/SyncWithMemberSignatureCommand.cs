@@ -1,3 +1,4 @@
+using Singletons;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -3,6 +3,7 @@ namespace DocumentationMaintenance
 	#region Using Directives
 
 	// system
+	using Singletons;
 	using System;
 	using System.Collections.Generic;
 	using System.Drawing;

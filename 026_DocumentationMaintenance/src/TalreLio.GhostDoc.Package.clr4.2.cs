@@ -1,3 +1,4 @@
+using Singletons;
 using System.Linq;
 
 namespace DocumentationMaintenance {

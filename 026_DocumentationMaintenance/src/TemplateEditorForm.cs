@@ -11,7 +11,7 @@ using ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt;
 using ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.Implementation;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 using TalreLio.GhostDoc.Gui.Platform;
 using TalreLio.GhostDoc.Platform;
 

@@ -46,7 +46,7 @@ namespace DocumentationMaintenance
             // and the assembly is used without a null check.
             if ((typeParameterType == null))
             {
-                typeParameterType = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.ITypeParameterSymbol");
+                typeParameterType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.ITypeParameterSymbol");
             }
             return typeParameterType;
         }

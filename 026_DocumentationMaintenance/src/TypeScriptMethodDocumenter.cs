@@ -1,6 +1,6 @@
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.CodeObjectModel;
+using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc.Parser;
 
 namespace DocumentationMaintenance {

@@ -16,7 +16,7 @@ namespace DocumentationMaintenance
             // Assembly.GetType returns null when the name is absent; null is not cached, so the
             // lookup repeats on every call.
             if (_type is null)
-                _type = CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly().GetType("Microsoft.CodeAnalysis.ITypeSymbol");
+                _type = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.ITypeSymbol");
             return _type;
         }
 

@@ -51,7 +51,7 @@ namespace DocumentationMaintenance {
         /// </summary>
         public static bool IsWorkspaceAvailable() {
             if(GlyphMarker49.IsNotEqual(LanguageServicesLoader.LanguageServicesAssembly(), null)) {
-                return GlyphMarker49.IsNotEqual(CodeAnalysisAssemblyLoader.get_CodeAnalysisAssembly(), null);
+                return GlyphMarker49.IsNotEqual(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, null);
             }
         
             return false;

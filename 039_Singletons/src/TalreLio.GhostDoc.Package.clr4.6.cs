@@ -21,7 +21,7 @@ namespace Singletons
     internal enum RunState
     {
         Idle = 0,
-        Starting = 1,
+        Paused = 1,
         Running = 2,
         Stopped = 3,
     }

@@ -15,7 +15,7 @@ namespace DocComments
         private const string NoSelectedClassMessage = "To generate XML comment you must select a type.";
         public DocumentTypeCommand()
         {
-            commandFlags = 8208u;
+            commandId = 8208u;
         }
         /// <summary>
         /// Static, so all instances and subclasses share one buffer. The initial capacity is
@@ -26,11 +26,11 @@ namespace DocComments
         /// This is always enabled, even while a solution is loading. Exec is what refuses, with a
         /// warning.
         /// </summary>
-        public override OLECMDF QueryStatus()
+        public override OLECMDF CommandFlags()
         {
             return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
         }
-        public override void Exec(IntPtr ioptDocument, IntPtr ioptDocType)
+        public override void Execute(IntPtr ioptDocument, IntPtr ioptDocType)
         {
             IsRunning = false;
             TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler("DocumentTypeCommandImplementation->Run...");
@@ -68,13 +68,13 @@ namespace DocComments
     {
         public DocumentFileCommand()
         {
-            commandFlags = 8201u;
+            commandId = 8201u;
         }
-        public override OLECMDF QueryStatus()
+        public override OLECMDF CommandFlags()
         {
             return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
         }
-        public override void Exec(IntPtr ioptDocument, IntPtr ioptDocType)
+        public override void Execute(IntPtr ioptDocument, IntPtr ioptDocType)
         {
             IsRunning = false;
             TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler("DocumentFileCommandImplementation->Run...");
@@ -110,16 +110,16 @@ namespace DocComments
     {
         public DocumentNodeCommand()
         {
-            commandFlags = 8192u;
+            commandId = 8192u;
         }
     }
     internal class HelpFileCommand : CursorCodeResolver
     {
         public HelpFileCommand()
         {
-            commandFlags = 8226u;
+            commandId = 8226u;
         }
-        public override OLECMDF QueryStatus()
+        public override OLECMDF CommandFlags()
         {
             if (GetDte() == null)
             {
@@ -133,7 +133,7 @@ namespace DocComments
             }
             return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
         }
-        public override void Exec(IntPtr ioptDocument, IntPtr ioptDocType)
+        public override void Execute(IntPtr ioptDocument, IntPtr ioptDocType)
         {
             GenerateHelpFile(GetDte(), false);
         }
@@ -301,7 +301,7 @@ namespace DocComments
     {
         public DocumentMemberCommand()
         {
-            commandFlags = 8199u;
+            commandId = 8199u;
         }
     }
 }

@@ -12,7 +12,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Win32;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 using TalreLio.Refactoring.Utils;
 
 namespace DocComments

@@ -20,7 +20,7 @@ namespace DocComments
     /// <summary>
     /// Resolves the code elements at the cursor position or in the selection of the active document.
     /// </summary>
-    internal partial class CursorCodeResolver : CommandHandler
+    internal abstract partial class CursorCodeResolver : CommandHandler
     {
         /// <summary>
         /// Error message for invalid selected code element.

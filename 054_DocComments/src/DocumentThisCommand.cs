@@ -42,7 +42,7 @@ namespace DocComments
             // With no flags set, GetCommandProcessor receives false for the Enabled check.
             Options = FeatureFlags.None;
 
-            MaxErrorPopupCount = 8194u;
+            CommandId = 8194u;
         }
 
         #endregion
@@ -94,24 +94,23 @@ namespace DocComments
 
         #region public methods
 
-        public override OLECMDF QueryStatus
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 try
                 {
                     // Every status query runs the full configuration lookup. A missing application
                     // or configuration leaves the command visible but disabled.
-                    if (null == Application || null == LoadConfiguration)
+                    if (null == GetDte() || null == LoadConfiguration)
                         return OLECMDF.OLECMDF_SUPPORTED;
 
-                    if (Application.ActiveWindow.Type != vsWindowType.vsWindowTypeDocument)
+                    if (GetDte().ActiveWindow.Type != vsWindowType.vsWindowTypeDocument)
                         return OLECMDF.OLECMDF_SUPPORTED;
 
                     // Reading ActiveDocument can throw; that case also counts as disabled.
                     try
                     {
-                        if (Application.ActiveDocument == null)
+                        if (GetDte().ActiveDocument == null)
                             return OLECMDF.OLECMDF_SUPPORTED;
                     }
                     catch (Exception)
@@ -195,11 +194,11 @@ namespace DocComments
         /// </summary>
         public bool CanDocument()
         {
-            if (Application == null || (Application.ActiveWindow == null || Application.ActiveWindow.Type != vsWindowType.vsWindowTypeDocument || !IsActiveDocumentSupported(Application)))
+            if (GetDte() == null || (GetDte().ActiveWindow == null || GetDte().ActiveWindow.Type != vsWindowType.vsWindowTypeDocument || !IsActiveDocumentSupported(GetDte())))
                 return false;
 
             CodeLanguage language = CodeLanguage.Unknown;
-            string documentLanguage = Application.ActiveDocument.Language;
+            string documentLanguage = GetDte().ActiveDocument.Language;
             if (documentLanguage != null)
             {
                 if (documentLanguage == CSharpLanguage)
@@ -224,7 +223,7 @@ namespace DocComments
                 return false;
             }
 
-            if (!IsValidSelection(Application, textSelection, 
+            if (!IsValidSelection(GetDte(), textSelection, 
                 language, out selectedObjects, out lastError, true))
                 return false;
 
@@ -235,7 +234,7 @@ namespace DocComments
         /// <summary>
         /// The callback method which will be called when an XML Comment command is used.
         /// </summary>
-        public override void Exec(IntPtr out1, IntPtr in2)
+        public override void Execute(IntPtr out1, IntPtr in2)
         {
             // Set before any check, so summary highlighting in DocumentMember applies to every run
             // started here.
@@ -251,38 +250,38 @@ namespace DocComments
 				return;
 			}
 
-			if (Application == null)
+			if (GetDte() == null)
             {
                 UnhandledExceptionManager.LogHandler("DocumentThisCommandImplementation->Run: Application is null");
                 ((NotificationService)ServiceManager.Services.GetService(typeof(NotificationService))).ShowWarningMessage("Environment Integration error - Application object is not accessible.");
                 return;
             }
-            if (Application.ActiveWindow == null)
+            if (GetDte().ActiveWindow == null)
             {
                 UnhandledExceptionManager.LogHandler("DocumentThisCommandImplementation->Run: Application ActiveWindow is null");
                 ((NotificationService)ServiceManager.Services.GetService(typeof(NotificationService))).ShowWarningMessage("Environment Integration error - ActiveWindow object is not accessible.");
                 return;
             }
 
-            if (Application.ActiveWindow.Type != vsWindowType.vsWindowTypeDocument)
+            if (GetDte().ActiveWindow.Type != vsWindowType.vsWindowTypeDocument)
             {
                 UnhandledExceptionManager.LogHandler("DocumentThisCommandImplementation->Run: Application ActiveWindow type is not a document");
                 ((NotificationService)ServiceManager.Services.GetService(typeof(NotificationService))).ShowWarningMessage("Environment Integration error - ActiveWindow type is not a document.");
                 return;
             }
 
-            if (!IsActiveDocumentSupported(Application))
+            if (!IsActiveDocumentSupported(GetDte()))
                 return;
 
             CodeLanguage language = CodeLanguage.Unknown;
-            string documentLanguage = Application.ActiveDocument.Language;
+            string documentLanguage = GetDte().ActiveDocument.Language;
             if (documentLanguage == CSharpLanguage)
                 language = CodeLanguage.CSharp;
             else if (documentLanguage == CppLanguage)
                 language = CodeLanguage.CPlusPlus;
             else if (documentLanguage == BasicLanguage)
                 language = CodeLanguage.Basic;
-            else if (IsScriptLanguage(Application.ActiveDocument, documentLanguage))
+            else if (IsScriptLanguage(GetDte().ActiveDocument, documentLanguage))
                 language = CodeLanguage.Javascript;
             else
                 return;
@@ -318,7 +317,7 @@ namespace DocComments
                 return;
             }
             string errorMessage;
-            if (!IsValidSelection(Application, textSelection, language, out selectedObjects, out errorMessage, false))
+            if (!IsValidSelection(GetDte(), textSelection, language, out selectedObjects, out errorMessage, false))
             {
                 // IsValidSelection starts errorMessage as an empty string. Empty or null falls
                 // back to the generic selection message.
@@ -339,13 +338,13 @@ namespace DocComments
             // Detects an undo context that a caller already opened. This command then adds its
             // edits to that step and neither opens nor closes it, so an outer action stays one
             // undo unit.
-            bool undoContextAlreadyOpen = (null == Application.UndoContext) ? false : Application.UndoContext.IsOpen;
+            bool undoContextAlreadyOpen = (null == GetDte().UndoContext) ? false : GetDte().UndoContext.IsOpen;
             try
             {
                 if (!undoContextAlreadyOpen)
                 {
-                    if (Application.UndoContext != null)
-                        Application.UndoContext.Open("GhostDoc Action: Document This", false);
+                    if (GetDte().UndoContext != null)
+                        GetDte().UndoContext.Open("GhostDoc Action: Document This", false);
                 }
 
                 // create the documentation and insert it
@@ -405,8 +404,8 @@ namespace DocComments
                 // Every insertion made so far is therefore undone in one step.
                 if (!undoContextAlreadyOpen)
                 {
-                    if (Application.UndoContext != null)
-                        Application.UndoContext.Close();
+                    if (GetDte().UndoContext != null)
+                        GetDte().UndoContext.Close();
                 }
             }
             UnhandledExceptionManager.LogHandler("DocumentThisCommandImplementation->Run finished.");

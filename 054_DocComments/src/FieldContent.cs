@@ -4,7 +4,7 @@ namespace DocComments
     using EnvDTE80;
     using TalreLio.CodeObjectModel.Reflection;
     using TalreLio.GhostDoc;
-    using TalreLio.GhostDoc.Configuration;
+    using TalreLio.LorvoLor;
 
     /// <summary>
     /// Writes the doc comment for a field or constant, built either from a reflected member

@@ -19,7 +19,7 @@ namespace DocComments {
 
 		#endregion
 		[System.Runtime.CompilerServices.SpecialName]
-		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetCommandStatus () =>
+		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags() =>
 			Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED |
 			Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED;
 

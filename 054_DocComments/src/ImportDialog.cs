@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Data;
+using Rule = TalreLio.GhostDoc.Rule;
 using System.Drawing;
 using System.Windows.Forms;
 

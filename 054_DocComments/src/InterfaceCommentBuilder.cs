@@ -2,7 +2,7 @@ using EnvDTE;
 using EnvDTE80;
 using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 
 namespace DocComments
 {

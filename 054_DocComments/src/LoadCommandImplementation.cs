@@ -29,7 +29,7 @@ namespace DocComments {
 		/// off.
 		/// </summary>
 		[System.Runtime.CompilerServices.SpecialName]
-		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetCommandStatus () =>
+		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags() =>
 			Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED |
 			Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED;
 
@@ -38,7 +38,7 @@ namespace DocComments {
 		/// </summary>
 		public override void Execute (System.IntPtr inArgs, System.IntPtr outArgs) {
 			try {
-				if (GetApplication () != null) {
+				if (GetDte() != null) {
 					TalreLio.CodeObjectModel.Reflection.IPropertyService propertyService;
 					TalreLio.CodeObjectModel.Reflection.IPackageService packageService;
 					// When both version checks pass, loading goes through the services and returns
@@ -105,7 +105,7 @@ namespace DocComments {
 						}
 					}
 					EnvDTE.AddIns addIns =
-						SingletonHolder041.CallVirtual (GetApplication ());
+						SingletonHolder041.CallVirtual (GetDte());
 					if (addIns != null) {
 						// attributes[0] assumes the assembly carries at least one
 						// AssemblyProductAttribute; without one, the index throws and the outer

@@ -6,7 +6,7 @@ namespace DocComments
     using EnvDTE80;
     using TalreLio.CodeObjectModel.Reflection;
     using TalreLio.GhostDoc;
-    using TalreLio.GhostDoc.Configuration;
+    using TalreLio.LorvoLor;
 
     /// <summary>
     /// Writes the doc comment for a method, constructor or operator, built either from a reflected

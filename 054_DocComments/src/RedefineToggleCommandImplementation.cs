@@ -1,7 +1,7 @@
 using EnvDTE;
 
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 using TalreLio.GhostDoc.Gui;
 
 
@@ -21,7 +21,7 @@ namespace DocComments {
 
 		#endregion
 		[System.Runtime.CompilerServices.SpecialName]
-		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetCommandStatus () =>
+		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags() =>
 			Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED |
 			Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED;
 

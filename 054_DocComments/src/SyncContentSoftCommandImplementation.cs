@@ -20,25 +20,25 @@ namespace DocComments {
 		/// exception here also counts as disabled.
 		/// </summary>
 		[System.Runtime.CompilerServices.SpecialName]
-		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetCommandStatus () {
-			if (GetApplication () == null)
+		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags() {
+			if (GetDte() == null)
 				return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 			try {
-				if (MantleHolder.CallVirtual (GetApplication ()) ==
+				if (MantleHolder.CallVirtual (GetDte()) ==
 				null)
 					return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 				if (InstanceHolder105
 					.CallVirtual (
 							MantleHolder
 								.CallVirtual (
-										GetApplication ())) ==
+										GetDte())) ==
 				null ||
 				InstanceHolder006
 					.CallVirtual (
 							InstanceHolder105.CallVirtual (
 									MantleHolder
 										.CallVirtual (
-												GetApplication ()))) !=
+												GetDte()))) !=
 				EnvDTE.vsWindowType.vsWindowTypeDocument)
 					return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 			} catch (System.Exception) {
@@ -52,7 +52,7 @@ namespace DocComments {
 			try {
 				ViewGeneratedXmlCommand command = new ViewGeneratedXmlCommand ();
 				command.ViewGeneratedXml (
-						GetApplication (),
+						GetDte(),
 						false,
 						true);
 			} catch (System.Exception ex) {

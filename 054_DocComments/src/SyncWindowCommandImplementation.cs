@@ -16,17 +16,17 @@ namespace DocComments {
 
 		#endregion
 		[System.Runtime.CompilerServices.SpecialName]
-		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetCommandStatus () {
-			if (GetApplication () == null)
+		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags() {
+			if (GetDte() == null)
 				return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 			if (InstanceHolder006
 				.CallVirtual (
 						ConfigHolder101.CallVirtual (
-								GetApplication ())) !=
+								GetDte())) !=
 			EnvDTE.vsWindowType.vsWindowTypeDocument)
 				return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 			try {
-				if (MantleHolder.CallVirtual (GetApplication ()) ==
+				if (MantleHolder.CallVirtual (GetDte()) ==
 				null)
 					return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 			} catch (System.Exception) {

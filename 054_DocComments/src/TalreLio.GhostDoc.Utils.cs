@@ -13,7 +13,7 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.CodeComments;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 using TalreLio.Reflection;
 
 namespace DocComments

@@ -20,13 +20,13 @@ namespace DocComments {
 
 		#endregion
 		[System.Runtime.CompilerServices.SpecialName]
-		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetCommandStatus () =>
+		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags() =>
 			Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED |
 			Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED;
 
 		public override void Execute (System.IntPtr inArgs, System.IntPtr outArgs) {
 			try {
-				if (GetApplication () != null) {
+				if (GetDte() != null) {
 					TalreLio.CodeObjectModel.Reflection.IPropertyService propertyService;
 					TalreLio.CodeObjectModel.Reflection.IPackageService packageService;
 					// Same version gate as LoadCommand. This path returns before the add-in path
@@ -61,7 +61,7 @@ namespace DocComments {
 						}
 					}
 					EnvDTE.AddIns addIns =
-						SingletonHolder041.CallVirtual (GetApplication ());
+						SingletonHolder041.CallVirtual (GetDte());
 					if (addIns != null) {
 						object[] attributes = ConfigHolder056
 							.CallVirtual (

@@ -26,7 +26,7 @@ class ViewGeneratedXmlCommand : CursorCodeResolver {
 	[global::System.Runtime.CompilerServices
 	.SpecialName] public
 	override Microsoft.VisualStudio.OLE.Interop
-	.OLECMDF Status() {
+	.OLECMDF CommandFlags() {
 		if (GetDte() == 
 		null)
 		{

@@ -2,6 +2,7 @@
 namespace DocComments {
 using System;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 using System.Globalization;
 using System.Text;
 using TalreLio.CodeObjectModel.Reflection;

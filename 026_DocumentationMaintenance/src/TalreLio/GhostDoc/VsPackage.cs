@@ -22,7 +22,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 using TalreLio.GhostDoc.Gui;
 using Constants = TalreLio.Core.Constants;
 using OleConstants = Microsoft.VisualStudio.OLE.Interop.Constants;

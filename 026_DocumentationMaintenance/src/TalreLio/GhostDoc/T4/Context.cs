@@ -10,7 +10,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CommentProvider;
 using TalreLio.Configuration;
 using TalreLio.Diagnostics;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 using TalreLio.Html;
 using TalreLio.IO;
 using TalreLio.Packaging.Vsx;

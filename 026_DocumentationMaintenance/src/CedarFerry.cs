@@ -1,0 +1,14 @@
+
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Stands for object.ReferenceEquals.
+    /// </summary>
+    internal static class CedarFerry
+    {
+        public static bool IsReferenceEqual(object objA, object objB)
+        {
+            return ReferenceEquals(objA, objB);
+        }
+    }
+}

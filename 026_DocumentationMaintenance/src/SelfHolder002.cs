@@ -1,0 +1,14 @@
+
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Stands for string.Concat of its arguments.
+    /// </summary>
+    internal static class SelfHolder002
+    {
+        public static string Concat(params object[] values)
+        {
+            return string.Concat(values);
+        }
+    }
+}
