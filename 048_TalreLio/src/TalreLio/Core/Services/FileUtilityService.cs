@@ -1182,7 +1182,7 @@ namespace TalreLio.Core.Services {
                     // Throws InsufficientMemoryException before the buffer is allocated if that
                     // much memory is unlikely to be available, so a huge file fails early instead
                     // of partway through the read.
-                    MemoryFailPoint mfp = new MemoryFailPoint(fileLen);
+                    MemoryFailPoint mfp = MemoryReservation.Reserve(fileLen);
                     try {
                         // bad hack, but encoding detection doesnt' work correctly for multi-file projects
                         byte[] buffer = new byte[fileStream.Length];

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Win32;
+using Moq;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core;
+using TalreLio.Core.Services;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    // The project service opens a solution from its file as the command line does.
+    [Collection("ServiceManager")]
+    public class CoreTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        public CoreTests()
+        {
+            Registry.CurrentUser.CreateSubKey("SOFTWARE").Close();
+            Constants.Version = "17.0";
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void ProjectServiceListsTheProjectAndSourceFilesOfASolution()
+        {
+            // Paths inside the files use "/", which the IDE reads as well (under Mono a "\" path does not resolve).
+            Directory.CreateDirectory(Path.Combine(dir, "App"));
+            File.WriteAllText(Path.Combine(dir, "Sample.sln"), "Microsoft Visual Studio Solution File, Format Version 12.00\r\n# Visual Studio Version 17\r\n"
+                + "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"App\", \"App/App.csproj\", \"{11111111-2222-3333-4444-555555555555}\"\r\nEndProject\r\n");
+            File.WriteAllText(Path.Combine(dir, "App", "App.csproj"), "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">"
+                + "<PropertyGroup><AssemblyName>App</AssemblyName><RootNamespace>App</RootNamespace><OutputType>Library</OutputType></PropertyGroup>"
+                + "<PropertyGroup Condition=\" '$(Configuration)|$(Platform)' == 'Debug|AnyCPU' \"><OutputPath>bin\\Debug\\</OutputPath></PropertyGroup>"
+                + "<ItemGroup><Compile Include=\"Program.cs\" /><Compile Include=\"Util/Helper.cs\" /></ItemGroup></Project>");
+            Directory.CreateDirectory(Path.Combine(dir, "App", "Util"));
+            File.WriteAllText(Path.Combine(dir, "App", "Program.cs"), "class Program { }");
+            File.WriteAllText(Path.Combine(dir, "App", "Util", "Helper.cs"), "class Helper { }");
+
+            ServiceManager.Services.AddService(new PropertyService(Path.Combine(dir, "properties.xml")));
+            ServiceManager.Services.AddService(new HandledExceptionService());
+            ServiceManager.Services.AddService(new ProjectService());
+            // The parser service is not in the build yet; project loading reads only its global namespace.
+            var parser = new Mock<IParserService>();
+            parser.Setup(p => p.GlobalNamespace).Returns(string.Empty);
+            ServiceManager.Services.AddService(parser.As<IService>().Object);
+            ServiceManager.Services.InitializeServices();
+            var projects = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
+            projects.OpenSolutionFromFileName(Path.Combine(dir, "Sample.sln"), "Debug");
+
+            IProject project = Assert.Single(projects.CurrentOpenSolution.Projects.GetArray());
+            Assert.Equal("App", project.Name);
+            Assert.Equal(new[] { "Helper.cs", "Program.cs" }, project.ProjectFiles.GetArray().Select(f => Path.GetFileName(f.FullName)).OrderBy(n => n));
+        }
+    }
+}
