@@ -60,7 +60,7 @@ namespace TalreLio.GhostDoc.Gui
 
       // This must be the first image so that it lands at defaultImageIndex 0; the disabled copy
       // added next is then at index 1, matching disabledImageIndex.
-      int ind = _imlRules.Images.Add(TalreLioImages.Rule, Color.Lime);
+      int ind = _imlRules.Images.Add(Properties.Resources.Rule, Color.Lime);
       // use the default image
       // the image must be added AFTER the default image because
       // the transparent color is resolved when the image is added
@@ -341,7 +341,7 @@ namespace TalreLio.GhostDoc.Gui
         // mark the rule as disabled if the rule is single instanced
         // and an instance for this specific rule type already exists
         if (_existingRules.Contains(cur.Type) &&
-          cur.Multiplicity == Multiplicity.Single)
+          cur.Multiplicity == Multiplicity.SingleInstance)
         {
           // Greyed nodes get no Tag, so they can never yield a rule.
           newImage = stringToDisabledImageIndex(cur.Type.Assembly, cur.Icon, disabledImageIndex);
