@@ -285,8 +285,7 @@ namespace Analysis {
 		}
 
 		private void AnalyzeNamespace(TalreLio.CodeObjectModel.Reflection.INamespace a) {
-			// Only the global namespace is analysed, and only when it holds types. It is skipped
-			// if any of its projects uses this name as its root namespace.
+			// Every namespace but the global one is analysed, and only when it has projects.
 			if(InstanceHolder0664.Compare(a.Name, parserService.GlobalNamespace)) {
 				if(a.Projects != null) {
 					if(a.Projects.Count > 0) {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -29,11 +30,10 @@ namespace Analysis
             messageService = (TalreLio.Core.Services.MessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.Core.Services.MessageService));
         }
 
-        internal TalreLio.Core.Utils.WinWrapper ApplicationWrapper
+        internal TalreLio.Core.Utils.WinWrapper ApplicationWrapper()
         {
             // Created lazily and only when the ambience service has an application object;
             // otherwise null is returned and retried on the next call.
-            get
             {
                 if (winWrapper == null)
                 {
@@ -63,12 +63,9 @@ namespace Analysis
             }
         }
 
-        public uint WindowHandle
+        public uint WindowHandle()
         {
-            get
-            {
-                return windowHandleValue;
-            }
+            return windowHandleValue;
         }
 
         /// <summary>

@@ -1,0 +1,7 @@
+namespace Singletons
+{
+    /// <summary>
+    /// Work without arguments or result, run later or on another thread.
+    /// </summary>
+    internal delegate void VoidCallback();
+}

@@ -1,0 +1,15 @@
+using System.Reflection;
+
+namespace Analysis
+{
+	/// <summary>
+	/// Stands for Assembly.GetExecutingAssembly.
+	/// </summary>
+	internal static class AssemblyAccessor
+	{
+		public static Assembly GetAssembly()
+		{
+			return Assembly.GetExecutingAssembly();
+		}
+	}
+}

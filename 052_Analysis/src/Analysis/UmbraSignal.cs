@@ -1,0 +1,15 @@
+using System.Globalization;
+
+namespace Analysis
+{
+	/// <summary>
+	/// Stands for CultureInfo.InvariantCulture.
+	/// </summary>
+	internal static class UmbraSignal
+	{
+		public static CultureInfo GetCulture()
+		{
+			return CultureInfo.InvariantCulture;
+		}
+	}
+}
