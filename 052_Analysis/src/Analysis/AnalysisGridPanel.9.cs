@@ -6,7 +6,7 @@ namespace Analysis
     using System.Drawing;
     using System.Windows.Forms;
     using Infragistics.Win.UltraWinGrid;
-    using TalreLio.GarvaVel.Sdk.Core.Rules;
+    using TalreLio.CodeItRight.Sdk.Core.Rules;
     using TalreLio.CodeObjectModel.Reflection;
     using Infragistics.Win;
     using TalreLio.Core.Services;
