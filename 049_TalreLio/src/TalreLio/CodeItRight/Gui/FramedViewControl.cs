@@ -6,6 +6,7 @@ namespace TalreLio.CodeItRight.Gui
 	using System.Windows.Forms;
 
 	using TalreLio.Core.Workspace.Controls;
+	using TalreLio.GhostDoc.Gui;
 
 	/// <summary>
 	/// Keeps one child control fitted inside the border, BorderWidth on every side.

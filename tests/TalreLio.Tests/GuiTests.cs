@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using TalreLio.CodeItRight.Gui;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using TalreLio.WinForms.Controls;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    // The analyser's Windows Forms screens, driven under Xvfb.
+    [Collection("ServiceManager")]
+    public class GuiTests : IDisposable
+    {
+        private readonly string propertyFile = Path.GetTempFileName();
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+            File.Delete(propertyFile);
+        }
+
+        private static T Get<T>(object owner, string field)
+        {
+            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        private IPropertyService StartProperties()
+        {
+            Registry.CurrentUser.CreateSubKey("SOFTWARE").Close();
+            ServiceManager.Services.AddService(new PropertyService(propertyFile));
+            ServiceManager.Services.InitializeServices();
+            return (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+        }
+
+        [Fact]
+        public void HyperLabelParsesTheTitleAndLaysOutTheBody()
+        {
+            using (var form = new Form())
+            using (var label = new HyperLabel { UseGdiPlus = true })
+            {
+                // Laid out on a parent without being shown: its paint handler copies the picture with BitBlt, which Mono lacks.
+                form.Controls.Add(label);
+                label.Html = "<html><head><title>About &amp; more</title></head><body><b>Version</b> 1<br><a href='exec::open'>open</a></body></html>";
+                Assert.Equal("About & more", label.DocumentTitle);
+                // Two lines laid out: the text line and the link line below the break.
+                Assert.True(label.LastWrittenY > 2 * label.Font.Height, label.LastWrittenY.ToString());
+            }
+        }
+
+        [Fact]
+        public void OptionsPageSavesItsChangedOptionToThePropertyService()
+        {
+            IPropertyService properties = StartProperties();
+            properties.SetProperty("SendStatistics", "False");
+            Type pageType = typeof(T4DropDownEditorForm).Assembly.GetType("Support.StatisticsPanel");
+            using (var page = (UserControl)Activator.CreateInstance(pageType, true))
+            {
+                CheckBox box = Get<CheckBox>(page, "StatisticsCheckBox");
+                Assert.False(box.Checked);
+                box.Checked = true;
+                pageType.GetMethod("Refresh").Invoke(page, null);
+            }
+            Assert.Equal("True", properties.GetProperty("SendStatistics", "False"));
+        }
+
+        [Fact]
+        public void T4EditorFormReturnsTheSavedTemplate()
+        {
+            using (var form = new T4DropDownEditorForm("<#@ template language=\"C#\" #>", "default"))
+            {
+                form.Show();
+                var editor = Get<T4DropDownEditor>(form, "editor");
+                Assert.Equal(string.Empty, form.GetContent());
+                Get<ActiproSoftware.SyntaxEditor.SyntaxEditor>(editor, "syntaxEditor").Text = "line1\nline2";
+                Get<Infragistics.Win.Misc.UltraButton>(editor, "saveBtn").PerformClick();
+                Assert.False(form.Visible);
+                Assert.Equal("line1" + Environment.NewLine + "line2", form.GetContent());
+            }
+        }
+    }
+}
