@@ -19,7 +19,7 @@ namespace DocComments
 		public ClassDocumentation(CommentContext package, CodeClass2 type, CodeLanguage language, bool isUpdate, bool useParser) 
 			: base(package, type, language, type.Access, type.DocComment, type.FullName, isUpdate, useParser)
 		{
-			activePrjSettingsKey = package.GetActiveProject();
+			activePrjSettingsKey = package.GetProjectFile();
 			// Generic classes get the Generic flag on top of their access modifiers, so the rule
 			// lookup can tell them apart from non-generic classes.
 			if (type.IsGeneric)

@@ -85,7 +85,7 @@ namespace DocComments
             _name                    = member.Name;
             entityName               = member.Name;
             this.member              = member;
-            currentFileContent       = namespaceName.GetCurrentFileContent();
+            currentFileContent       = namespaceName.GetProjectFile();
             ReturnTypeName           = GetReturnTypeContent(member.ReturnType, member);
             var parent = member.Parent;
             TypeParameters = TopicWriter.GetTypeParameterNames(parent as ITypeParameters);
@@ -122,7 +122,7 @@ namespace DocComments
                                  bool isXml, bool reparse)
         {
             namespaceName      = context;
-            currentFileContent = namespaceName.GetCurrentFileContent();
+            currentFileContent = namespaceName.GetProjectFile();
             language           = CodeLanguage.Unknown;
             this.isXml         = isXml;
             this.reparse       = reparse;

@@ -24,7 +24,7 @@ namespace DocComments
 				 cleanOldComment,
 				 ignoreSettings)
 		{
-			template = package.CreateTemplate();
+			template = package.GetProjectFile();
 			typeParameterNames = CodeModelHelper.GetInterfaceTypeParameters(ci, Language);
 		}
 

@@ -25,7 +25,7 @@ namespace DocComments
 				 cleanOldComment,
 				 ignoreSettings)
 		{
-			template = package.CreateTemplate();
+			template = package.GetProjectFile();
 			typeParameterNames = CodeModelHelper.GetStructTypeParameters(ci, Language);
 		}
 

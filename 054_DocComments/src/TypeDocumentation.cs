@@ -27,7 +27,7 @@ namespace DocComments
 			// If the type has no declaration in the active project file, construction stops here.
 			// Name, modifiers and codeObj stay unset, so CreateDefaultComment in derived types
 			// returns null.
-			ICompilationUnit unit = FindCompilationUnit(package.GetActiveProject(), type);
+			ICompilationUnit unit = FindCompilationUnit(package.GetProjectFile(), type);
 			if (unit == null)
 			{
 				return;
@@ -53,8 +53,8 @@ namespace DocComments
 				{
 					existingComment = NormalizeComment(
 						GetExistingComment(unit,
-						package.GetLanguagePreferences(),
-						FindTypeDeclaration(package.GetActiveProject(), type),
+						package.GetUserContent(),
+						FindTypeDeclaration(package.GetProjectFile(), type),
 						out region),
 						language);
 					if (isUpdate)
@@ -80,7 +80,7 @@ namespace DocComments
 			typeName = type.DisplayName;
 			codeObj = type;
 
-			activePrjSettingsKey = package.GetActiveProject();
+			activePrjSettingsKey = package.GetProjectFile();
 			typeParameterNames = TopicWriter.GetTypeParameterNames(type as ITypeParameters);
 		}
 
