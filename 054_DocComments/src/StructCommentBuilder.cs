@@ -3,7 +3,7 @@ using EnvDTE;
 using EnvDTE80;
 using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 
 namespace DocComments
 {
@@ -25,7 +25,7 @@ namespace DocComments
 				 cleanOldComment,
 				 ignoreSettings)
 		{
-			template = package.CreateTemplate();
+			template = package.GetProjectFile();
 			typeParameterNames = CodeModelHelper.GetStructTypeParameters(ci, Language);
 		}
 

@@ -35,9 +35,12 @@ namespace Support
 			LoadProperties();
 		}
 
-		public string Title()
+		public string Title
 		{
-			return PanelTitle;
+			get
+			{
+				return PanelTitle;
+			}
 		}
 		
 		/// <summary>
@@ -90,7 +93,7 @@ namespace Support
 		{	
 			// This writes under the same key that LoadProperties reads, so the saved state is what
 			// the page shows next time.
-			propertyService.SetProperty("SendStatistics", StatisticsCheckBox.Checked);
+			propertyService.SetProperty("SendStatistics", StatisticsCheckBox.Checked.ToString());
 		}
 		
 		void LoadProperties()
