@@ -1,7 +1,8 @@
 using TalreLio.LorvoLor;
 using System;
+using TalreLio.GhostDoc.Win32;
 
-namespace TalreLio.GhostDoc.Win32
+namespace TalreLio.Core.Win32
 {
   /// <summary>
   /// Static helpers only; the private constructor stops instances from being created.

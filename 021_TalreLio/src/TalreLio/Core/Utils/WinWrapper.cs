@@ -29,5 +29,13 @@ namespace TalreLio.Core.Utils
         return IntPtr.Zero;
       }
     }
+
+    /// <summary>
+    /// The IDE main window handle, as Handle gives it.
+    /// </summary>
+    public IntPtr GetHWnd()
+    {
+      return ((IWin32Window)this).Handle;
+    }
   }
 }
