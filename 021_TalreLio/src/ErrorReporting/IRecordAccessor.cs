@@ -4,6 +4,7 @@ namespace ErrorReporting
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.Text;
+    using TalreLio.GhostDoc.CodeObjectModel;
 
     /// <summary>
     /// Member order defines the vtable layout; GUID and order must match the native side.
