@@ -100,5 +100,12 @@ namespace TalreLio.CodeObjectModel.Reflection
 		public const int CdataTag = 19;
     
 		public const int Unknown = 20;
+
+		/// <summary>
+		/// The names the XAML rules give a self-closing (&lt;... /&gt;) and a closing tag.
+		/// </summary>
+		public const int Open_Close = EmptyTag;
+
+		public const int Close = CloseTag;
 	}
 }

@@ -2368,7 +2368,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// the wrapper that is to be checked.</param>
 		/// <returns>(<i>true</i>) the Dispose method is implemented correctly;
 		/// (<i>false</i>), otherwise.</returns>
-		public static bool HasCorrectDisposeMethodImplementation(IMethodInfo disposeMethodInfo)
+		public static bool HasCorrectDisposeMethodImplementation(this IMethodInfo disposeMethodInfo)
 		{
 			IMethod method = CodeElementFactory.GetMethod(disposeMethodInfo);
 			if (method != null && method.Block != null)

@@ -17,6 +17,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
 		Delegate,
 		SystemClass,
 		Module,
-		Annotation
+		Annotation,
+		/// <summary>A type of a referenced assembly (ISystemClass), as the rules name it.</summary>
+		External = SystemClass
 	}
 }
