@@ -507,7 +507,7 @@ namespace CodeParsing
 			counter = reader.ReadUInt32();
 			for (uint i = 0; i < counter; ++i)
 			{
-				TypeParameters.Add(new TypeParameterReader(this, reader));
+				TypeParameters.Add(new TypeParameter(this, reader));
 			}
 
 			// Fields:
@@ -712,7 +712,7 @@ namespace CodeParsing
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((AttributeCollection2) Attributes[i]).WriteToDatabase(writer);
+				((AttributeCollection2) Attributes[i]).Serialize4(writer);
 			}
 
 			// BaseTypes:
@@ -720,7 +720,7 @@ namespace CodeParsing
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((MemberBody) BaseTypeList[i]).WriteToDatabase(writer);
+				((TypeReference2) BaseTypeList[i]).Serialize10(writer);
 			}
 
 			// innerClasses:
@@ -738,7 +738,7 @@ namespace CodeParsing
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((FieldRecord) Fields[i]).WriteTo(writer);
+				((FieldRecord) Fields[i]).Serialize7(writer);
 			}
 
 			// Properties:
@@ -746,7 +746,7 @@ namespace CodeParsing
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((Property) Properties[i]).WriteToDatabase(writer);
+				((PropertyModel) Properties[i]).Serialize2(writer);
 			}
 
 			// Methods:
@@ -754,7 +754,7 @@ namespace CodeParsing
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((MethodAdapter) Methods[i]).Serialize2(writer);
+				((MethodAdapter) Methods[i]).Serialize3(writer);
 			}
 
 			// Events:
@@ -762,7 +762,7 @@ namespace CodeParsing
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((EventRecord) Events[i]).WriteTo(writer);
+				((EventRecord) Events[i]).Serialize6(writer);
 			}
 
 			// Indexers:
@@ -770,7 +770,7 @@ namespace CodeParsing
 			writer.Write((uint) counter);
 			for (int i = 0; i < counter; ++i)
 			{
-				((PropertyRecord) Indexers[i]).WriteTo(writer);
+				((PropertyRecord) Indexers[i]).Serialize5(writer);
 			}
 		}
 

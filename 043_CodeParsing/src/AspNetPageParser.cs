@@ -1316,7 +1316,7 @@ namespace CodeParsing
 				}
 				else
 				{
-					if ((languages & Languages.AspNet) != Languages.AspNet)
+					if ((languages & Languages.Html) != Languages.Html)
 					    break;
 
 					// Only tags that are not content, comments, directives, code, expressions or

@@ -787,14 +787,16 @@ namespace CodeParsing
         }
 
         /// <summary>
-        /// Reads the next piece of the page and returns it as a tag whose Type is a TagType code:
-        /// text, an element, a closing tag, a comment, a directive, a server block or EOF. A code
+        /// Skips text up to the next tag and returns that tag with a TagType code: an element, a
+        /// closing tag, a comment, a directive, a server block or EOF (a lone '&lt;' at the end is
+        /// text). A code
         /// block ("&lt;%" without '@', '=', '#', ':' or '$') is returned as CodeTagOpen with the
         /// reader just past "&lt;%", so the caller can lex the code; a server script element leaves
         /// the reader just past its opening tag.
         /// </summary>
         public TalreLio.CodeObjectModel.Reflection.ITag ReadNextTag()
         {
+            SkipToTagStart();
             int startLine = line, startColumn = column, startOffset = reader.Offset;
             int type;
             string name = string.Empty;
@@ -806,10 +808,9 @@ namespace CodeParsing
             {
                 type = TalreLio.CodeObjectModel.Reflection.TagType.EOF;
             }
-            else if (reader.GetNext() != '<' || reader.Eos())
+            else if (reader.GetNext() == '<' && reader.Eos())
             {
-                reader.UnGet();
-                SkipToTagStart();
+                ++column;
                 type = TalreLio.CodeObjectModel.Reflection.TagType.GeneralText;
             }
             else if (reader.Peek() == '%')
@@ -828,6 +829,24 @@ namespace CodeParsing
                     attributes = ReadAttributes(buffer, ref codeBlocks);
                     ReadUntil(new char[] { '%', '>' });
                     type = TalreLio.CodeObjectModel.Reflection.TagType.DirectiveTag;
+                    // A named directive (Page, Control, Master...) gives the language of the page's
+                    // code; a nameless one is left to the page parser, which knows the file type.
+                    TalreLio.CodeObjectModel.Reflection.ITagAttribute languageAttribute = attributes["language"];
+                    if (name.Length > 0 && languageAttribute != null && languageAttribute.Value != null)
+                    {
+                        switch (languageAttribute.Value.ToLowerInvariant())
+                        {
+                            case "c#":
+                            case "cs":
+                            case "csharp":
+                                language = TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp;
+                                break;
+                            case "vb":
+                            case "visualbasic":
+                                language = TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic;
+                                break;
+                        }
+                    }
                 }
                 else if (ch == '-')
                 {

@@ -1,0 +1,141 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using Moq;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core;
+using TalreLio.Core.Services;
+using TalreLio.Parser.Services;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    // Each language's file goes through ParserService.ParseFile, as the solution loader hands files
+    // to it, and the compilation unit that comes back is checked against the source.
+    [Collection("ServiceManager")]
+    public class ParserTests : System.IDisposable
+    {
+        private readonly ParserService service;
+        private readonly System.Collections.Generic.List<string> logged = new System.Collections.Generic.List<string>();
+
+        public ParserTests()
+        {
+            var log = new Mock<IHandledExceptionService>();
+            log.Setup(l => l.LogExceptionHandler(It.IsAny<string>())).Callback<string>(logged.Add);
+            log.Setup(l => l.LogExceptionHandler(It.IsAny<System.Exception>())).Callback<System.Exception>(e => logged.Add(e.Message));
+            ServiceManager.Services.AddService(log.As<IService>().Object);
+            var projects = new Mock<IProjectService>();
+            projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable { { ".aspx", null } });
+            projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable { { ".js", null } });
+            ServiceManager.Services.AddService(projects.As<IService>().Object);
+            service = new ParserService();
+            ServiceManager.Services.AddService(service);
+            ServiceManager.Services.InitializeServices();
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+        }
+
+        private static IProjectFile File(string name, string text)
+        {
+            var project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
+            project.SetupGet(p => p.Name).Returns("Sample");
+            project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            project.SetupGet(p => p.Language).Returns(ProjectLanguage.CSharp);
+            var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
+            file.SetupAllProperties();
+            file.SetupProperty(f => f.FullName, Path.Combine(Path.GetTempPath(), name));
+            file.SetupGet(f => f.Key).Returns(name);
+            file.SetupGet(f => f.Name).Returns(name);
+            file.SetupProperty(f => f.Project, project.Object);
+            file.Setup(f => f.GetText()).Returns(text);
+            file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(text); });
+            return file.Object;
+        }
+
+        // The model's collections index by position but do not enumerate.
+        private static T[] Items<T>(object collection)
+        {
+            System.Type type = collection.GetType();
+            int count = (int)type.GetProperty("Count").GetValue(collection, null);
+            var item = type.GetProperties().First(p => p.Name == "Item" && p.GetIndexParameters().Single().ParameterType == typeof(int));
+            return Enumerable.Range(0, count).Select(i => (T)item.GetValue(collection, new object[] { i })).ToArray();
+        }
+
+        private static string Data(string name)
+        {
+            return System.IO.File.ReadAllText(Path.Combine("Data", "Parsers", name));
+        }
+
+        [Fact]
+        public void CSharpFileGivesItsTypesAndMembers()
+        {
+            ICompilationUnit unit = service.ParseFile(File("Widget.cs", Data("Widget.cs.txt"))).CompilationUnit;
+
+            var widget = (IClassInterface)Items<IClassBase>(unit.TypesTable).Single(t => t.FullyQualifiedName == "Sample.Widget");
+            Assert.True(widget.IsPublic);
+            Assert.Equal("count", Items<IField>(widget.Fields).Single().Name);
+            Assert.Equal("Name", Items<IProperty>(widget.Properties).Single().Name);
+            IMethod get = Items<IMethod>(widget.Methods).Single();
+            Assert.Equal("Get`1", get.Name);
+            Assert.Equal("T", Items<IClassBase>(get.TypeParameters).Single().Name);
+            Assert.Equal("value", Items<IParameter>(get.Parameters).Single().Name);
+            Assert.Contains(Items<IClassBase>(unit.TypesTable), t => t.FullyQualifiedName == "Sample.Color");
+            Assert.Equal("Fields", Items<IPPRegion>(unit.PPRegions).Single().Name);
+            Assert.NotEqual(0, unit.MiscComments.Count);
+        }
+
+        [Fact]
+        public void VisualBasicFileGivesItsTypesAndMembers()
+        {
+            ICompilationUnit unit = service.ParseFile(File("Gadget.vb", Data("Gadget.vb.txt"))).CompilationUnit;
+
+            var gadget = (IClassInterface)Items<IClassBase>(unit.TypesTable).Single(t => t.FullyQualifiedName == "Sample.Gadget");
+            Assert.Equal("total", Items<IField>(gadget.Fields).Single().Name);
+            Assert.Equal("Label", Items<IProperty>(gadget.Properties).Single().Name);
+            IMethod add = Items<IMethod>(gadget.Methods).Single();
+            Assert.Equal("Add", add.Name);
+            Assert.True(add.IsPublic);
+            Assert.Equal("amount", Items<IParameter>(add.Parameters).Single().Name);
+        }
+
+        [Fact]
+        public void XamlFileGivesItsClassAndNamedElements()
+        {
+            ICompilationUnit unit = service.ParseFile(File("MainWindow.xaml", Data("MainWindow.xaml.txt"))).CompilationUnit;
+
+            var window = Items<IClassBase>(unit.TypesTable).Single(t => t.FullyQualifiedName == "Sample.MainWindow");
+            Assert.True(window.IsPartial);
+            ITag[] tags = Items<ITag>(unit.ServerTags);
+            Assert.Equal(new[] { "Window", "Grid", "Button" }, tags.Where(g => g.Type != TagType.CloseTag).Select(g => g.Name));
+            ITag button = tags.Single(g => g.Name == "Button");
+            Assert.Equal(TagType.EmptyTag, button.Type);
+            Assert.Equal("okButton", button.Attributes["Name"].Value);
+        }
+
+        [Fact]
+        public void AspNetPageGivesItsClassCodeBlockAndControls()
+        {
+            // A C# web project's files are parsed for C# and ASP.NET (markup tags only with Html).
+            ICompilationUnit unit = service.ParseFile(File("Default.aspx", Data("Default.aspx.txt")), Languages.CSharp | Languages.AspNet).CompilationUnit;
+
+            var page = (IClassInterface)Items<IClassBase>(unit.TypesTable).Single(t => t.FullyQualifiedName == "ASP.default");
+            Assert.Equal("greeting", Items<IField>(page.Fields).Single().Name);
+            Assert.Equal("asp:Label", Items<ITag>(unit.ServerTags).Single().Name);
+            IMethod body = Items<IMethod>(page.Methods).Single();
+            IStatement code = Items<IStatement>(((IBlockContent)body.Block).Statements).First();
+            Assert.Equal(StatementType.VariableDeclaration, ((IBlock)code).StatementType);
+        }
+
+        [Fact]
+        public void SyntaxErrorGivesTheParsersErrorNotACrash()
+        {
+            ICompilationUnit unit = service.ParseFile(File("Broken.cs", "namespace Broken { class A { void M( { } }")).CompilationUnit;
+
+            Assert.True((bool)unit.GetType().GetProperty("ErrorsDuringCompile").GetValue(unit, null));
+            Assert.Contains(logged, m => m.StartsWith("error:"));
+        }
+    }
+}
