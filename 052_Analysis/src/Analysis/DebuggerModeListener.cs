@@ -57,14 +57,11 @@ namespace Analysis
         /// <summary>
         /// Gets a value indicating whether we are in debug mode.
         /// </summary>
-        public bool IsDebugging
+        public bool IsDebugging()
         {
-            get
-            {
-                // Any mode other than design, including break and edit-and-continue, counts as
-                // debugging.
-                return this.currentMode != DBGMODE.DBGMODE_Design;
-            }
+            // Any mode other than design, including break and edit-and-continue, counts as
+            // debugging.
+            return this.currentMode != DBGMODE.DBGMODE_Design;
         }
         #endregion
         #endregion
@@ -166,7 +163,7 @@ namespace Analysis
                 // Returning to design mode resumes document monitoring that was paused while
                 // running.
                 case DBGMODE.DBGMODE_Design:
-                    RunningDocumentMonitor.GetInstance().Resume();
+                    RunningDocumentMonitor.GetInstance().EnableTimer();
                     break;
                 // Break, run and edit-and-continue modes all pause monitoring; repeated
                 // transitions between them call Pause again.
@@ -174,7 +171,7 @@ namespace Analysis
                 case DBGMODE.DBGMODE_Run:
                 case DBGMODE.DBGMODE_Enc:
                 case DBGMODE.DBGMODE_EncMask:
-                    RunningDocumentMonitor.GetInstance().Pause();
+                    RunningDocumentMonitor.GetInstance().DisableTimer();
                     break;
                 // Unknown mode values leave the monitor in its current state, though currentMode
                 // is still updated.

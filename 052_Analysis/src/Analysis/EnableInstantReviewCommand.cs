@@ -127,7 +127,7 @@ namespace Analysis
       {
         try
         {
-          RunningDocumentMonitor.GetInstance().RefreshDocuments(false);
+          RunningDocumentMonitor.GetInstance().StartReview(false);
         }
         catch (Exception ex)
         {

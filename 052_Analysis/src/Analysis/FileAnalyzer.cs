@@ -120,7 +120,7 @@ namespace Analysis
 						IProjectFile pf = projectFiles[i];
 
 						if (pf.Project != null && !pf.Project.WasParsed)
-							ParserHostLocator.GetInstance().EnsureContainsParseInfo(pf.Project);
+							ParserHostLocator.GetInstance().AddProjects(pf.Project);
 
 						service.Message = String.Format("InstantReview: Parsing \"{0}\" file", pf.FullName);
 						if (parserService != null)
@@ -269,7 +269,7 @@ namespace Analysis
 			{
 				// Parsing is resumed through an asynchronous delegate in finally, so it happens
 				// even when analysis returns early or throws.
-				UiInvocationDelegate resumeParsing = delegate { ParserHostLocator.GetInstance().ResumeParsing(); };
+				UiInvocationDelegate resumeParsing = delegate { ParserHostLocator.GetInstance().ParseUnparsedProjects(); };
 				IAsyncResult asyncResult = resumeParsing.BeginInvoke(null, null);
 			}
 		}

@@ -271,13 +271,13 @@ namespace Analysis
                         switch (markerIndex)
                         {
                             case 1:
-                                ruleCallback.textMarkerClient = new TextMarkerClient(rule, fileName);
+                                ruleCallback.textMarkerClient = new Singletons.CustomMarker1Client(rule, fileName);
                                 // Unlike the other cases, this client gets its view and line
                                 // marker inside the callback, right after the marker is created.
                                 invoker.InvokeOnUserInterface(new UserInvocationHandler(ruleCallback.ShowFirstStyleMarker));
                                 break;
                             case 2:
-                                ruleCallback.customMarkerClient = new CustomMarker2Client(rule, fileName);
+                                ruleCallback.customMarkerClient = new Singletons.CustomMarker2Client(rule, fileName);
                                 invoker.InvokeOnUserInterface(new UserInvocationHandler(ruleCallback.ShowSecondStyleMarker));
                                 ruleCallback.customMarkerClient.SetTextView(context.textView);
                                 ruleCallback.customMarkerClient.SetLineMarker(holder.markers[0]);
@@ -954,9 +954,9 @@ namespace Analysis
 
             public SpanContext context;
 
-            public TextMarkerClient textMarkerClient;
+            public Singletons.CustomMarker1Client textMarkerClient;
 
-            public CustomMarker2Client customMarkerClient;
+            public Singletons.CustomMarker2Client customMarkerClient;
 
             public RuleMarkerClientTwo ruleMarkerClientTwo;
 

@@ -77,7 +77,7 @@ namespace Analysis {
 								violationViewGridService.SolutionView().RefreshProfiles();
 							}
 						}
-						RunningDocumentMonitor.GetInstance().RefreshMainWindow(true);
+						RunningDocumentMonitor.GetInstance().StartReview(true);
 					}
 				}
 			} catch (System.InsufficientMemoryException) {

@@ -113,7 +113,7 @@ namespace Analysis
 				// The refresh runs after the lock has been released.
 				if (parsed)
 				{
-					RunningDocumentMonitor.GetInstance().Refresh(false);
+					RunningDocumentMonitor.GetInstance().StartReview(false);
 				}
 			}
 		}
