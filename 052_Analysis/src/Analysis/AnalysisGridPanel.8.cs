@@ -52,7 +52,7 @@ namespace Analysis
         {
             AnalyzeService analyzeService = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
 
-            if (analyzeService.get_IsEmptySolution())
+            if (analyzeService.IsEmptySolution)
             {
                 CorrectionHelper.AskToAnalyzeSolution();
                 return;
@@ -281,7 +281,7 @@ namespace Analysis
                     for (int i = 0; i < j; i++)
                         valueList.ValueListItems.Add(i, correctionOptions[i]);
                 }
-                else if (!analyzeService.get_IsEmptySolution())
+                else if (!analyzeService.IsEmptySolution)
                 {
                     valueList.ValueListItems.Add(0, "  ");
                 }

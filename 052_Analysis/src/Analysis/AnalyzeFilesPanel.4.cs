@@ -419,10 +419,10 @@ namespace Analysis
             {
                 // The tab gets the highlighted style if any excluded list has at least one entry.
                 // Otherwise it gets plain text. A null list counts as empty.
-                if ((search.ExcludedRules() != null && search.ExcludedRules().Count > 0) ||
+                if ((search.ExcludedRules != null && search.ExcludedRules.Count > 0) ||
                     (search.RulesList() != null && search.RulesList().Count > 0) ||
-                    (search.Projects() != null && search.Projects().Count > 0) ||
-                    (search.Files() != null && search.Files().Count > 0))
+                    (search.Projects != null && search.Projects.Count > 0) ||
+                    (search.Files != null && search.Files.Count > 0))
                 {
                     ApplyTabStyle(excludedTab);
                     return;

@@ -93,7 +93,7 @@ namespace Analysis
             if (!analyzeSolution)
             {
                 SolutionParserService parser = (SolutionParserService)ServiceManager.Services.GetService(typeof(SolutionParserService));
-                ret = parser.ParseInformationCount();
+                ret = parser.ParseInformationCount;
             }
             else
             {
@@ -157,7 +157,7 @@ namespace Analysis
             if(!analyzeSolution)
             {
                 SolutionParserService parser = (SolutionParserService)ServiceManager.Services.GetService(typeof(SolutionParserService));
-                ret = parser.ParseInformationCount();
+                ret = parser.ParseInformationCount;
             }
             else
             {

@@ -251,8 +251,8 @@ namespace Analysis
 				typeof(ViolationViewGridService));
 			if( gridService != null )
 			{
-				files = gridService.Files() as FileCollection;
-				projects = gridService.Projects() as ProjectCollection;
+				files = gridService.Files as FileCollection;
+				projects = gridService.Projects as ProjectCollection;
 			}
 			
 			// Files and projects come from the grid service when it is available and are null

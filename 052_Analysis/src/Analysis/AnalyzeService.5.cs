@@ -181,8 +181,8 @@ namespace Analysis {
             TalreLio.CodeItRight.Sdk.Core.Collections.ProjectCollection projects = null;
             ViolationViewGridService gridService = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ViolationViewGridService));
             if (gridService != null) {
-                files = gridService.Files() as TalreLio.CodeItRight.Sdk.Core.Collections.FileCollection;
-                projects = gridService.Projects() as TalreLio.CodeItRight.Sdk.Core.Collections.ProjectCollection;
+                files = gridService.Files as TalreLio.CodeItRight.Sdk.Core.Collections.FileCollection;
+                projects = gridService.Projects as TalreLio.CodeItRight.Sdk.Core.Collections.ProjectCollection;
             }
             TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection rules = AnalyzeProject3(project, false, new AnalyzeService.AnalysisOptions((TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection)null, (TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection)null, files, projects, 0, false));
         }

@@ -42,7 +42,7 @@ namespace Analysis
                 AnalyzeService analyzeService =
                   (AnalyzeService)ServiceManager.Services.GetService(
                     typeof(AnalyzeService));
-                if (analyzeService.get_IsEmptySolution())
+                if (analyzeService.IsEmptySolution)
                 {
                     return OLECMDF.OLECMDF_SUPPORTED;
                 }

@@ -461,7 +461,7 @@ pClassID = VersionInfo.ComponentIds.ComGuidHost;
 
 			// The document also counts as dirty while the grid service has refresh suppressed, so
 			// the host offers to save in that state too.
-			if (m_fDirty || (srv != null && srv.IsRefreshSuppressed()))
+			if (m_fDirty || (srv != null && srv.IsRefreshSuppressed))
 			{
 				pfIsDirty = 1;
 			}

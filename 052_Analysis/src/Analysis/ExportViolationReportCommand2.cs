@@ -277,9 +277,9 @@ namespace Analysis
                                             rules.ExportToXml(filePath, currentRuleProfile, severityThreshold, applicationVersion, executionTime,
                                                 new object[] {
                                                     gridService.RulesList(), 
-                                                    gridService.ExcludedRules(), 
-                                                    gridService.Files(), 
-                                                    gridService.Projects()});
+                                                    gridService.ExcludedRules, 
+                                                    gridService.Files, 
+                                                    gridService.Projects});
                                         }
 
                                         catch (System.IO.IOException)

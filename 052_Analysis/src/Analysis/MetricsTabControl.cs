@@ -336,8 +336,8 @@ namespace Analysis
                         = (ViolationViewGridService)ServiceManager.Services.GetService(
                              typeof(ViolationViewGridService));
 
-                    FileCollection fileCollection = (FileCollection)violationViewGridService.Files();
-                    ProjectCollection projectCollection = (ProjectCollection)violationViewGridService.Projects();
+                    FileCollection fileCollection = (FileCollection)violationViewGridService.Files;
+                    ProjectCollection projectCollection = (ProjectCollection)violationViewGridService.Projects;
 
                     AnalyzeService analyzeService
                         = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));

@@ -60,7 +60,7 @@ namespace Analysis
                                     // Refresh is suppressed before the file list is replaced.
                                     queue.IsRefreshSuppressed(true);
 
-                                    FileCollection currentFiles = queue.Files() as FileCollection;
+                                    FileCollection currentFiles = queue.Files as FileCollection;
                                     // With no existing list the selected collection itself becomes
                                     // the list; otherwise the files are appended and the same
                                     // collection is passed back.
@@ -120,7 +120,7 @@ namespace Analysis
 
             ViolationViewGridService queue = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 
-            FileCollection queueFileList = (queue.Files() as FileCollection);
+            FileCollection queueFileList = (queue.Files as FileCollection);
 
             IProjectService service = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
             ProjectFileListDictionary openSolutionFiles = null;

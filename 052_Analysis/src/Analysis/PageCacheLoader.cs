@@ -480,9 +480,9 @@ namespace Analysis {
                     System.Collections.ICollection[] collections = new System.Collections.ICollection[5];
                     collections[0] = gridService.CurrentSolutionRules();
                     collections[1] = gridService.RulesList();
-                    collections[2] = gridService.ExcludedRules();
-                    collections[3] = gridService.Files();
-                    collections[4] = gridService.Projects();
+                    collections[2] = gridService.ExcludedRules;
+                    collections[3] = gridService.Files;
+                    collections[4] = gridService.Projects;
                     this.WriteExcludes(path, collections);
                     gridService.IsRefreshSuppressed(false);
                     gridService.RefreshAllViews();

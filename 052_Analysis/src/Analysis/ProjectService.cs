@@ -514,8 +514,8 @@ namespace Analysis
             ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
             if (gridService != null)
             {
-                fileCollection = gridService.Files() as TalreLio.CodeItRight.Sdk.Core.Collections.FileCollection;
-                projectCollection = gridService.Projects() as TalreLio.CodeItRight.Sdk.Core.Collections.ProjectCollection;
+                fileCollection = gridService.Files as TalreLio.CodeItRight.Sdk.Core.Collections.FileCollection;
+                projectCollection = gridService.Projects as TalreLio.CodeItRight.Sdk.Core.Collections.ProjectCollection;
             }
 
             // Stays 0 when no profile service is registered, and that value is still passed on to

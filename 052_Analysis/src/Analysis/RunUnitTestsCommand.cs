@@ -41,7 +41,7 @@ namespace Analysis
                     // Keeps looping while the solution reads as empty or while Correct All is
                     // enabled and supported; it ends only once no corrections are offered, so a
                     // rule that keeps producing fixes keeps this loop running.
-                    while (analyzeService.get_IsEmptySolution() || correctAllCommand.CommandStatus() == (OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED))
+                    while (analyzeService.IsEmptySolution || correctAllCommand.CommandStatus() == (OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED))
                     {
                         CorrectAll();
 

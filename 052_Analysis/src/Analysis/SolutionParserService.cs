@@ -327,7 +327,7 @@ namespace Analysis
 									// can alter the list; an index past the current end yields
 									// null and the entry is skipped instead of throwing.
 									PendingChange parserInformation = (total1 < m_parserInformations.GetCount()) ? 
-										m_parserInformations.GetItem(total1): null;
+										m_parserInformations[total1]: null;
 									if(parserInformation != null)
 									{
 										if(parserInformation.GetKind() == JobState.Queued)
@@ -386,7 +386,7 @@ namespace Analysis
 								for(int total2 = 0; total2 < total; total2++)
 								{
 									PendingChange parserInformation = (total2 < m_parserInformations.GetCount()) ?
-										m_parserInformations.GetItem(total2) : null;
+										m_parserInformations[total2] : null;
 									if(parserInformation != null && parserInformation.GetKind() != JobState.Queued)
 									{
 										// Progress monitor: Report progress...
@@ -436,7 +436,7 @@ namespace Analysis
 								for(int total1 = 0; total1 < total; total1++)
 								{
 									PendingChange parserInformation = (total1 < m_parserInformations.GetCount()) ?
-										m_parserInformations.GetItem(total1) : null;
+										m_parserInformations[total1] : null;
 
 									// Progress monitor: Report progress...
 									if(monitor != null)
@@ -505,7 +505,7 @@ namespace Analysis
 		{
 			if(m_parserInformations != null)
 			{
-				return m_parserInformations.GetItem(fileName);
+				return m_parserInformations[fileName];
 			}
 
 			return null;

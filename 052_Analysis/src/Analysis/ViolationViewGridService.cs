@@ -60,21 +60,22 @@ namespace Analysis
 
 		#region Public Properties
 
-		internal bool IsDataLoaded
+		internal bool IsDataLoaded()
 		{
-			get
 			{
 				return isDataLoaded;
 			}
-			set
+		}
+
+		internal void SetIsDataLoaded(bool value)
+		{
 			{
 				isDataLoaded=value;
 			}
 		}
 
-		internal RuleGridBase CurrentView
+		internal RuleGridBase CurrentView()
 		{
-			get
 			{
 				switch(currentScope)
 				{
@@ -99,9 +100,8 @@ namespace Analysis
 		/// the solution opens or closes. It stays null, and is tried again on the next read, while
 		/// no solution is open or its directory does not exist.
 		/// </summary>
-		internal string SolutionDataFile
+		internal string SolutionDataFile()
 		{
-			get
 			{
 				if(solutionDataFile == null)
 				{
@@ -125,13 +125,15 @@ namespace Analysis
 			}
 		}
 
-		public AnalysisGridPanel SolutionView
+		public AnalysisGridPanel SolutionView()
 		{
-			get
 			{
 				return solutionView;
 			}
-			set
+		}
+
+		public void SetSolutionView(AnalysisGridPanel value)
+		{
 			{
 				solutionView=value;
 			}
@@ -251,21 +253,22 @@ namespace Analysis
 			projectListView.SetViolations(projects);
 		}
 
-		public bool IsSolutionScope
+		public bool IsSolutionScope()
 		{
-			get
 			{
 				return currentScope == ViewScope.Solution;
 			}
 		}
 
-		public ViewScope CurrentScope
+		public ViewScope CurrentScope()
 		{
-			get
 			{
 				return currentScope;
 			}
-			set
+		}
+
+		public void SetCurrentScope(ViewScope value)
+		{
 			{
 				currentScope=value;
 			}
@@ -275,7 +278,7 @@ namespace Analysis
 		{
 			get
 			{
-				RuleGridBase view = CurrentView;
+				RuleGridBase view = CurrentView();
 				if(view != null)
 				{
 					return view.IsActiveRowSelectable();
@@ -288,7 +291,7 @@ namespace Analysis
 		{
 			get
 			{
-				RuleGridBase view = CurrentView;
+				RuleGridBase view = CurrentView();
 				if(view != null)
 				{
 					return view.HasActiveColumn();
@@ -297,11 +300,10 @@ namespace Analysis
 			}
 		}
 
-		public TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection SolutionRuleCollection
+		public TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection SolutionRuleCollection()
 		{
-			get
 			{
-				RuleGridBase view = SolutionView;
+				RuleGridBase view = SolutionView();
 				if(view != null)
 				{
 					return view.DataSource as TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection;
@@ -314,7 +316,7 @@ namespace Analysis
 		{
 			get
 			{
-				RuleGridBase view = CurrentView;
+				RuleGridBase view = CurrentView();
 				if(view != null)
 				{
 					UltraGridRow row = view.ActiveRow;
@@ -331,12 +333,11 @@ namespace Analysis
 		/// Returns a new list built from the selected rows; a row that is not an IRule adds a null
 		/// entry.
 		/// </summary>
-		public TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection SelectedRules
+		public TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection SelectedRules()
 		{
-			get
 			{
 				TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection selectedRules = new TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection();
-				RuleGridBase view = CurrentView;
+				RuleGridBase view = CurrentView();
 				if(view != null)
 				{
 					Selected selected = view.Selected;
@@ -367,7 +368,7 @@ namespace Analysis
 			get
 			{
 				FileCollection selectedFiles = new FileCollection();
-				RuleGridBase view = CurrentView;
+				RuleGridBase view = CurrentView();
 				if(view != null)
 				{
 					Selected selected = view.Selected;
@@ -398,7 +399,7 @@ namespace Analysis
 			get
 			{
 				ProjectCollection selectedProjects = new ProjectCollection();
-				RuleGridBase view = CurrentView;
+				RuleGridBase view = CurrentView();
 				if(view != null)
 				{
 					Selected selected = view.Selected;
@@ -428,7 +429,7 @@ namespace Analysis
 		{
 			get
 			{
-				RuleGridBase view = CurrentView;
+				RuleGridBase view = CurrentView();
 				if(view != null)
 				{
 					if(view.ActiveRow != null)
@@ -444,7 +445,7 @@ namespace Analysis
 		{
 			get
 			{
-				RuleGridBase view = CurrentView;
+				RuleGridBase view = CurrentView();
 				if(view != null)
 				{
 					return view.IsSingleRowSelected();
@@ -457,7 +458,7 @@ namespace Analysis
 		{
 			get
 			{
-				RuleGridBase view = CurrentView;
+				RuleGridBase view = CurrentView();
 				if(view != null)
 				{
 					return view.IsCellActionable();
@@ -539,9 +540,9 @@ namespace Analysis
 		{
 			if(solutionView != null)
 			{
-				if(SolutionView != null)
+				if(SolutionView() != null)
 				{
-					Selected selected = SolutionView.Selected;
+					Selected selected = SolutionView().Selected;
 					if(selected != null)
 					{
 						return solutionView.HasCorrectableSelection(selected.Rows);
@@ -564,9 +565,9 @@ namespace Analysis
 		{
 			if(solutionView != null)
 			{
-				if(SolutionView != null)
+				if(SolutionView() != null)
 				{
-					Selected selected = SolutionView.Selected;
+					Selected selected = SolutionView().Selected;
 					if(selected != null)
 					{
 						return solutionView.HasFixableSelection(selected.Rows);
@@ -612,7 +613,7 @@ namespace Analysis
 		{
 			RuleCollector collector = new RuleCollector();
 			collector.Results = new TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection();
-			collector.SourceView = SolutionView;
+			collector.SourceView = SolutionView();
 			if (collector.SourceView != null)
 			{
 				if (collector.SourceView.Rows != null)
@@ -918,9 +919,9 @@ namespace Analysis
 
 		public void ClearCurrentView()
 		{
-			if(CurrentView != null)
+			if(CurrentView() != null)
 			{
-				CurrentView.RefreshGrid();
+				CurrentView().RefreshGrid();
 			}
 		}
 
@@ -1282,7 +1283,7 @@ namespace Analysis
 						rule.ExclusionNote = null;
 					}
 					bool restore = true;
-					switch(CurrentScope)
+					switch(CurrentScope())
 					{
 						case ViewScope.Rules:
 							if ( IsInExcludedRuleList(rule) )
@@ -1359,9 +1360,9 @@ namespace Analysis
 							break;
 					}
 				}
-				CurrentView.Rows.Refresh(RefreshRow.ReloadData, false);
-				CurrentView.RefreshGrid();
-				if ( CurrentScope == ViewScope.Rules )
+				CurrentView().Rows.Refresh(RefreshRow.ReloadData, false);
+				CurrentView().RefreshGrid();
+				if ( CurrentScope() == ViewScope.Rules )
 				{
 					rulesView.RefreshRows();
 				}
@@ -1409,14 +1410,14 @@ namespace Analysis
 				for(int i=0; i < count; i++)
 				{
 					object item = items[i];
-					switch(CurrentScope)
+					switch(CurrentScope())
 					{
 						case ViewScope.Projects:
 							ProjectCollection.ProjectItem projectItem = item as ProjectCollection.ProjectItem;
 							if ( projectItem != null )
 							{
 								projectItem.Parse = parse ? "Yes" : "No";
-								CurrentView.Rows.Refresh(RefreshRow.ReloadData, false);
+								CurrentView().Rows.Refresh(RefreshRow.ReloadData, false);
 								if ( solution != null )
 								{
 									IProject project = solution.GetProjectByProjectName(projectItem.Project);
@@ -1452,7 +1453,7 @@ namespace Analysis
 							if ( fileItem != null )
 							{
 								fileItem.Parse = parse ? "Yes" : "No";
-								CurrentView.Rows.Refresh(RefreshRow.ReloadData, false);
+								CurrentView().Rows.Refresh(RefreshRow.ReloadData, false);
 								if ( parserService != null && projectService != null )
 								{
 									IProjectFile itemFile = projectService.GetProjectFileByFileName(fileItem.Project, fileItem.FileName);
@@ -1481,7 +1482,7 @@ namespace Analysis
 
 		public void ExpandAll()
 		{
-			RuleGridBase view = CurrentView;
+			RuleGridBase view = CurrentView();
 			if(view != null)
 			{
 				view.ToggleSeverityFilter();
@@ -1490,7 +1491,7 @@ namespace Analysis
 
 		public void CollapseAll()
 		{
-			RuleGridBase view = CurrentView;
+			RuleGridBase view = CurrentView();
 			if(view != null)
 			{
 				view.SortAscending();
@@ -1499,7 +1500,7 @@ namespace Analysis
 
 		public void SelectAll()
 		{
-			RuleGridBase view = CurrentView;
+			RuleGridBase view = CurrentView();
 			if(view != null)
 			{
 				view.SortDescending();
@@ -1508,7 +1509,7 @@ namespace Analysis
 
 		public void CopySelection()
 		{
-			RuleGridBase view = CurrentView;
+			RuleGridBase view = CurrentView();
 			if(view != null)
 			{
 				view.AttachSeverityColumn();
@@ -1517,7 +1518,7 @@ namespace Analysis
 
 		public void FilterRows(string filter)
 		{
-			RuleGridBase view = CurrentView;
+			RuleGridBase view = CurrentView();
 			if(view != null)
 			{
 				view.ExportToExcel(filter);
@@ -1526,7 +1527,7 @@ namespace Analysis
 
 		public void ClearFilter()
 		{
-			RuleGridBase view = CurrentView;
+			RuleGridBase view = CurrentView();
 			if(view != null)
 			{
 				view.AttachHandleWindow();
@@ -1559,17 +1560,17 @@ namespace Analysis
 
 		public void ClearSolutionRules()
 		{
-			if(SolutionView != null)
+			if(SolutionView() != null)
 			{
-				SolutionView.ResetState();
+				SolutionView().ResetState();
 			}
 		}
 
 		internal void SetSolutionFilter(string fileName)
 		{
-			if(SolutionView != null)
+			if(SolutionView() != null)
 			{
-				SolutionView.SelectRowForFile(fileName);
+				SolutionView().SelectRowForFile(fileName);
 			}
 		}
 
@@ -1652,10 +1653,10 @@ namespace Analysis
 			{
 				return;
 			}
-			if(SolutionView != null)
+			if(SolutionView() != null)
 			{
 				TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection rulesCollection =
-					SolutionView.DataSource as TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection;
+					SolutionView().DataSource as TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection;
 				if(rulesCollection != null)
 				{
 
@@ -1701,9 +1702,9 @@ namespace Analysis
 				}
 				
 				
-				if(SolutionView.Rows!=null)
+				if(SolutionView().Rows!=null)
 				{
-					UltraGridRow[] ugrs=SolutionView.Rows.GetAllNonGroupByRows();
+					UltraGridRow[] ugrs=SolutionView().Rows.GetAllNonGroupByRows();
 					if(ugrs != null)
 					{
 						int count=ugrs.Length;
