@@ -519,7 +519,7 @@ namespace Support
 
 
             // force unload/reload property service to reload settings
-            propertyService.UnloadService();
+            ((IService)propertyService).UnloadService();
             // Unload must come before reload so the property service reads its settings again,
             // including the user folder just written.
             propertyService.ReloadService();

@@ -7,6 +7,7 @@ using System.IO;
 
 using TalreLio.Core;
 using TalreLio.Core.Services;
+using static TalreLio.Core.Constants;
 using TalreLio.Core.Utils;
 
 using TalreLio.CodeObjectModel.Reflection;

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Infragistics.Win.Misc;
 
 using TalreLio.CodeItRight.Gui;
+using static TalreLio.Core.Constants;
 using TalreLio.Core.Utils;
 using DialogResult = System.Windows.Forms.DialogResult;
 
@@ -314,7 +315,7 @@ namespace Support
                 (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService));
             // Runs the update command at once with the current stored settings, not the unsaved
             // choices on this panel.
-            ambienceAddInService.ApplicationObject.Run("CodeIt.Right.UpdateRules", "");
+            ambienceAddInService.ApplicationObject.ExecuteCommand("CodeIt.Right.UpdateRules", "");
         }
 
         #endregion Control Events

@@ -8,7 +8,6 @@ using Infragistics.Win.Misc;
 
 using TalreLio.CodeItRight.Gui;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
-using TalreLio.CodeItRight.RuleDesigner.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using System.Reflection;
 using System.Text;

@@ -2,7 +2,6 @@ namespace TalreLio.CodeItRight.RuleDesigner
 {
     using System.Windows.Forms;
 
-    using TalreLio.CodeItRight.Core;
     using TalreLio.CodeItRight.Gui;
     using TalreLio.CodeItRight.RulesEngine;
 

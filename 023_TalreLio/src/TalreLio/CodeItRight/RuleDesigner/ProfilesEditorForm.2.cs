@@ -10,7 +10,6 @@ namespace TalreLio.CodeItRight.RuleDesigner
     using System.Windows.Forms;
 
     using TalreLio.CodeItRight.Gui;
-    using TalreLio.CodeItRight.References;
     using TalreLio.CodeItRight.Sdk.Core.Rules;
     using TalreLio.CodeObjectModel.Reflection;
     using TalreLio.Core.Services;

@@ -26,10 +26,6 @@ namespace TalreLio.CodeItRight.RuleDesigner
     /// </summary>
     public sealed partial class ProfilesEditorForm : System.Windows.Forms.Form
     {
-        [DllImport("user32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool LockWindowUpdate(IntPtr hWndLock);
-
         #region event handlers
 
         private void OnRuleHelpRequested(object sender, EventArgs e)

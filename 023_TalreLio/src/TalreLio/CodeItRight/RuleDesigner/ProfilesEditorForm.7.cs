@@ -18,9 +18,6 @@ namespace TalreLio.CodeItRight.RuleDesigner
     using Infragistics.Win.UltraWinToolbars;
 
     using TalreLio.CodeItRight.Gui;
-    using TalreLio.CodeItRight.RuleDesigner.CodeDom;
-    using TalreLio.CodeItRight.RuleDesigner.RulesDom;
-    using TalreLio.CodeItRight.RuleDesigner.RulesDom.Utils;
     using TalreLio.CodeItRight.RuleDesigner.Wizards;
     using TalreLio.CodeItRight.RulesEngine;
     using TalreLio.CodeItRight.RulesEngine.Services;

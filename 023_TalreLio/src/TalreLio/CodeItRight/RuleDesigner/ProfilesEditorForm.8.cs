@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using TalreLio.CodeItRight.Options;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.RulesEngine;

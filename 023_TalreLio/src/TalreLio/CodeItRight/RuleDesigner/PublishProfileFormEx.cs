@@ -8,7 +8,7 @@ using Infragistics.Win.Misc;
 using TalreLio.CodeItRight.RulesEngine;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.Gui;
-using TalreLio.Core.Constants;
+using static TalreLio.Core.Constants;
 using TalreLio.Core.Services;
 using System.Text;
 using System.Runtime.InteropServices;

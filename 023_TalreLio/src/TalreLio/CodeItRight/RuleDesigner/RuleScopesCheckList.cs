@@ -4,6 +4,7 @@ namespace TalreLio.CodeItRight.RuleDesigner {
     using System.ComponentModel;
     using System.Windows.Forms;
     using TalreLio.CodeItRight.Sdk.Core.Rules;
+    using CategoryAttribute = System.ComponentModel.CategoryAttribute;
     
     
     /// <summary>

@@ -56,7 +56,7 @@ namespace TalreLio.CodeItRight.Gui
 
 			string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 			labelVersion.Text = String.Concat("Version", version);
-			int dpi = TalreLio.Core.Win32.GuiHelper.GetDPI();
+			int dpi = TalreLio.GhostDoc.Win32.GuiHelper.GetDPI();
 			// Above the standard 96 DPI the client area is enlarged from 460x220 to 515x226.
 			if (dpi > 96)
 			{
@@ -95,7 +95,7 @@ namespace TalreLio.CodeItRight.Gui
 			// 
 			this.buttonPayPal.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
 			this.buttonPayPal.DialogResult = System.Windows.Forms.DialogResult.None;
-            if (TalreLio.Core.Win32.GuiHelper.GetDPI() > 96)
+            if (TalreLio.GhostDoc.Win32.GuiHelper.GetDPI() > 96)
             {
                 this.buttonPayPal.Location = new System.Drawing.Point(269, 167);
             }
@@ -218,7 +218,7 @@ namespace TalreLio.CodeItRight.Gui
             // 
             this.labelActivating.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             this.labelActivating.AutoSize = true;
-            if (TalreLio.Core.Win32.GuiHelper.GetDPI() > 96)
+            if (TalreLio.GhostDoc.Win32.GuiHelper.GetDPI() > 96)
             {
                 this.labelActivating.Location = new System.Drawing.Point(269, 196);
             }
@@ -396,14 +396,14 @@ namespace TalreLio.CodeItRight.Gui
                 // next wait loop ends at once.
                 timer1.Enabled = true;
                 while (!actionComplete)
-                    Utility.DoEvents();
+                    Application.DoEvents();
                 actionComplete = false;
 
                 // timer2 must run after timer1, because ReEvaluate reads the license state that
                 // follows from the values timer1 just wrote.
                 timer2.Enabled = true;
                 while (!actionComplete)
-                    Utility.DoEvents();
+                    Application.DoEvents();
 
                 // Not licensed: the stored values are cleared and the user is warned, and then
                 // messages[4] is also false, so the values read before the attempt are written
@@ -439,7 +439,7 @@ namespace TalreLio.CodeItRight.Gui
 
                 timer3.Enabled = true;
                 while (!actionComplete)
-                    Utility.DoEvents();
+                    Application.DoEvents();
 
                 // Whenever messages[4] is false at this point, the values read before the attempt
                 // are written back.

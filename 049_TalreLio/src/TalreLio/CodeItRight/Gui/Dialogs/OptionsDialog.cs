@@ -40,7 +40,7 @@ namespace TalreLio.CodeItRight.Gui.Dialogs {
             this.controls.Add(new AttributeUsagePanel());
             this.controls.Add(new ExcludeRegionPanel());
             this.controls.Add(new PerformanceOptionsControl());
-            this.controls.Add(new StyleCopOptionsPanel());
+            this.controls.Add(new StyleCopPanel());
             this.controls.Add(new SolutionIgnoreListPanel());
             // The shared-folder and proxy pages exist only for administrators. Without them, the
             // tree has two fewer children.
