@@ -28,7 +28,9 @@ namespace TalreLio.GhostDoc.Gui
                 {
                     FieldInfo gridElementInfo =
                         GetType().BaseType.GetField(
-                        "gridView", BindingFlags.Instance | BindingFlags.NonPublic);
+                        "gridView", BindingFlags.Instance | BindingFlags.NonPublic)
+                        ?? GetType().BaseType.GetField(
+                        "property_grid_view", BindingFlags.Instance | BindingFlags.NonPublic);
                     gridElement = gridElementInfo.GetValue(this);
                 }
                 return gridElement;
@@ -59,13 +61,13 @@ namespace TalreLio.GhostDoc.Gui
         public void SetLabelWidth(int width)
         {
             // Moves the splitter through the private MoveSplitterTo method of the grid view; the
-            // return value is not used.
+            // return value is not used. Mono's grid view has no such method and keeps its splitter.
             MethodInfo m =
                 GridElementType.GetMethod(
                 "MoveSplitterTo",
                 BindingFlags.Instance | BindingFlags.NonPublic);
                 
-            object o =m.Invoke(GridElement, new object[]{width});
+            object o =m?.Invoke(GridElement, new object[]{width});
         }
 
         /// <summary>

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.GhostDoc;
+using TalreLio.GhostDoc.MetaInfo;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.GhostDoc.Gui.Editors;
@@ -34,14 +36,75 @@ namespace TalreLio.Tests
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal);
                 if (form == null) return;
                 timer.Stop();
                 try { action(form); } catch (Exception ex) { failure = ex; }
-                if (form.Visible) form.Close();
+                if (failure != null) form.Close();
             };
             timer.Start();
             return () => failure;
+        }
+
+        private static RuleConfiguration Load()
+        {
+            var file = new RuleConfigurationFile(RuleConfigurationFile.RuleConfigurationFileName);
+            file.Load();
+            return file.Configuration;
+        }
+
+        // As the rules page does on Edit: the dialog edits the rule's name on a copy and commits it on OK.
+        private static DialogResult Edit(Rule rule, RuleMetaInfoManager meta, string name)
+        {
+            var done = WhenShown<EditRuleDialog>(d =>
+            {
+                Get<TextBox>(d, "_txtDisplayText").Text = name;
+                d.DialogResult = DialogResult.OK;
+            });
+            var dialog = new EditRuleDialog { Rule = rule, MetaInfo = meta.GetMetaInfo(rule), SelectDisplayNameOnStartup = true };
+            DialogResult result = dialog.ShowDialog();
+            Assert.Null(done());
+            return result;
+        }
+
+        private static RuleMetaInfoManager Meta()
+        {
+            var meta = new RuleMetaInfoManager();
+            meta.Add(typeof(Rule).Assembly);
+            return meta;
+        }
+
+        [Fact]
+        public void AddRuleDialogCreatesTheChosenRuleAndEditRuleDialogNamesIt()
+        {
+            RuleConfiguration configuration = Load();
+            RuleMetaInfoManager meta = Meta();
+            RuleCollection rules = configuration.GetRules(RuleCategory.Method);
+            var add = new AddRuleDialog { MetaInfo = meta, Category = RuleCategory.Method };
+            foreach (Rule existing in rules) add.ReportExistingRule(existing);
+            RuleMetaInfo chosen = null;
+            var done = WhenShown<AddRuleDialog>(d =>
+            {
+                var tree = Get<TreeView>(d, "_tvwRules");
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Last(n => n.Tag != null);
+                chosen = (RuleMetaInfo)tree.SelectedNode.Tag;
+                d.DialogResult = DialogResult.OK;
+            });
+            Assert.Equal(DialogResult.OK, add.ShowDialog());
+            Assert.Null(done());
+            Assert.IsType(chosen.Type, add.Rule);
+
+            Assert.Equal(DialogResult.OK, Edit(add.Rule, meta, "My method rule"));
+            rules.Add(add.Rule);
+            Assert.Equal("My method rule", configuration.GetRules(RuleCategory.Method).Cast<Rule>().Last().RuleDisplayText);
+        }
+
+        [Fact]
+        public void EditRuleDialogRenamesAnExistingRule()
+        {
+            Rule rule = Load().GetRules(RuleCategory.Property).Cast<Rule>().First();
+            Assert.Equal(DialogResult.OK, Edit(rule, Meta(), "Renamed"));
+            Assert.Equal("Renamed", rule.RuleDisplayText);
         }
 
         [Fact]
