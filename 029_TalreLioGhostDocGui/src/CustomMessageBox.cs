@@ -19,7 +19,7 @@ namespace TalreLio.GhostDoc.Gui {
       WarningLabel2.Text = label2Text;
 
       Text = Platform.GhostDoc.VersionIndependentName;
-      Icon = A.ResourceService.App;
+      Icon = Properties.Resources.App;
 
       // Must run after both texts are set, because the layout is measured from them.
       FixLocations();

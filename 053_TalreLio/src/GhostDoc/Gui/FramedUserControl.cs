@@ -35,7 +35,7 @@ namespace TalreLio.GhostDoc.Gui
         {
             get
             {
-                int dpi = TalreLio.Core.Win32.GuiHelper.GetDPI();
+                int dpi = TalreLio.GhostDoc.Win32.GuiHelper.GetDPI();
                 // Scales the base width to the screen DPI relative to 96; for example, width 1 at
                 // 192 dpi gives 2.
                 return (int)Math.Round((float)(borderWidth * dpi / 96), 0, MidpointRounding.AwayFromZero);
