@@ -27,9 +27,8 @@ namespace DocumentationMaintenance
         /// <summary>
         /// Gets the status of command registered.
         /// </summary>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 // Always enabled, because the about box needs no open document.
                 return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;

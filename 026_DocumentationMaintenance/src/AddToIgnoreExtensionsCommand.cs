@@ -25,9 +25,8 @@ namespace DocumentationMaintenance
         /// Stays enabled whenever the lookup does not throw. After a logged exception it is
         /// supported but disabled.
         /// </summary>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 try
                 {

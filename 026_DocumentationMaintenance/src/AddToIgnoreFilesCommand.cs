@@ -24,9 +24,8 @@ namespace DocumentationMaintenance
         /// Only the file name is shown. For C:\src\Foo.cs the text is "Ignore 'Foo.cs' file". If an
         /// exception occurs, the command stays supported but disabled.
         /// </summary>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 try
                 {

@@ -26,9 +26,8 @@ namespace DocumentationMaintenance
         /// When no word is found the command stays enabled and the menu text is left unchanged.
         /// Only a logged exception disables it, leaving it supported but greyed.
         /// </summary>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 try
                 {

@@ -34,12 +34,11 @@ namespace DocumentationMaintenance
         /// A flag, that describes the output of the command handler
         /// part of a Command.
         /// </returns>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
             // The command is enabled even when no word is found under the mouse. The menu text is
             // changed only when there is a word, so otherwise it keeps its last value. An
             // exception is logged and leaves the command shown but disabled.
-            get
             {
                 try
                 {
@@ -110,7 +109,7 @@ namespace DocumentationMaintenance
 
                 SpellingWorkersPool.GetInstance().ClearCache();
 
-                RunningDocumentTablesEventHandler.Instance().RefreshOpenDocuments(true, true);
+                RunningDocumentTablesEventHandler.Instance.RefreshOpenDocuments(true, true);
             }
             catch (Exception exception)
             {

@@ -153,7 +153,7 @@ namespace DocumentationMaintenance
 
 		public void RequestRefresh()
 		{
-			RunningDocumentTablesEventHandler.Instance().RefreshOpenDocuments(true, false);
+			RunningDocumentTablesEventHandler.Instance.RefreshOpenDocuments(true, false);
 		}
 	}
 
@@ -399,7 +399,7 @@ namespace DocumentationMaintenance
 
 		public void RequestRefresh()
 		{
-			RunningDocumentTablesEventHandler.Instance().RefreshOpenDocuments(true, false);
+			RunningDocumentTablesEventHandler.Instance.RefreshOpenDocuments(true, false);
 		}
 
 		#endregion

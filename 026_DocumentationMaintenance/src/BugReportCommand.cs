@@ -20,9 +20,8 @@ namespace DocumentationMaintenance
             commandId = 8256u;
         }
 
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
             }

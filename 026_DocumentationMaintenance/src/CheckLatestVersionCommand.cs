@@ -28,9 +28,8 @@ namespace DocumentationMaintenance
         /// <summary>
         /// Gets the status of command registered.
         /// </summary>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
             }

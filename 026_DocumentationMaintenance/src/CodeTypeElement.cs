@@ -7,6 +7,7 @@ using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using ManagedVs = TalreLio.CodeObjectModel.Reflection;
 using TalreLio.LorvoLor;
+using TalreLio.GhostDoc;
 using TalreLio.Core.Services;
 
 namespace DocumentationMaintenance

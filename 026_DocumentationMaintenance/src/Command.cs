@@ -20,8 +20,8 @@ namespace DocumentationMaintenance {
 
 		#region Command Members
 
-		public override OLECMDF CommandFlags {
-			get { return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
+		public override OLECMDF CommandFlags() {
+			{ return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
 		}
 
 		public override void HandleCommand(IntPtr pvaIn, IntPtr pvaOut) {
@@ -82,8 +82,8 @@ namespace DocumentationMaintenance {
 
 		#region Command Members
 
-		public override OLECMDF CommandFlags {
-			get { return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
+		public override OLECMDF CommandFlags() {
+			{ return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
 		}
 
 		public override void HandleCommand(IntPtr pvaIn, IntPtr pvaOut) {
@@ -114,8 +114,8 @@ namespace DocumentationMaintenance {
 
 		#region Command Members
 
-		public override OLECMDF CommandFlags {
-			get { return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
+		public override OLECMDF CommandFlags() {
+			{ return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
 		}
 
 		public override void HandleCommand(IntPtr pvaIn, IntPtr pvaOut) {
@@ -144,8 +144,8 @@ namespace DocumentationMaintenance {
 
 		#region Command Members
 
-		public override OLECMDF CommandFlags {
-			get { return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
+		public override OLECMDF CommandFlags() {
+			{ return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
 		}
 
 		public override void HandleCommand(IntPtr pvaIn, IntPtr pvaOut) {
@@ -178,8 +178,8 @@ namespace DocumentationMaintenance {
 		/// LATCHED shows the command as checked while preview is on. With no solution open, the
 		/// command is supported but disabled.
 		/// </summary>
-		public override OLECMDF CommandFlags {
-			get {
+		public override OLECMDF CommandFlags() {
+			{
 				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 				if (projectService != null)
 					if (projectService.CurrentOpenSolution != null) {

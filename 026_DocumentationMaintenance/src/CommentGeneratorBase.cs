@@ -145,10 +145,9 @@ namespace DocumentationMaintenance
 			get { return defaultText; }
 		}
 
-		public string ContentSeparator
+		public string ContentSeparator()
 		{
-			get { return contentSeparator; }
-			set { contentSeparator = value; }
+			return contentSeparator;
 		}
 
 		public int LineIndex

@@ -26,9 +26,9 @@ namespace DocumentationMaintenance
     /// <summary>
     /// Gets the command flags.
     /// </summary>
-    public override OLECMDF CommandFlags
+    public override OLECMDF CommandFlags()
     {
-      get { return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED; }
+      { return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED; }
     }
 
     /// <summary>

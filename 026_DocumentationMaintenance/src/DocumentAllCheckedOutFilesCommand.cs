@@ -17,6 +17,7 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
 using TalreLio.LorvoLor;
+using TalreLio.GhostDoc;
 using TalreLio.LorvoLor.Gui;
 using TalreLio.LorvoLor.Platform;
 using TalreLio.LorvoLor.Utils;
@@ -69,9 +70,8 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
   /// The command is always listed, but it is enabled only when the project service is present and a
   /// solution is open.
   /// </summary>
-  public override OLECMDF CommandFlags
+  public override OLECMDF CommandFlags()
   {
-    get
     {
       IProjectService svc_proj = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
       if (svc_proj != null)

@@ -43,9 +43,8 @@ namespace DocumentationMaintenance
 			commandId = 8201u;
 		}
 
-		public override OLECMDF CommandFlags
+		public override OLECMDF CommandFlags()
 		{
-			get
 			{
 				// The command is enabled only when the application object exists, a document
 				// window is active and its document can be read. A throwing document lookup leaves

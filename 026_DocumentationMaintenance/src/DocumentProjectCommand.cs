@@ -16,6 +16,7 @@ using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
 using TalreLio.GhostDoc.Common;
 using TalreLio.LorvoLor;
+using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.GhostDoc.Parser;
 using TalreLio.GhostDoc.Parser.XmlFormatter;
@@ -50,9 +51,8 @@ namespace DocumentationMaintenance
         /// Enabled only when a solution is open and a current project resolves, and the menu text
         /// then names that project. Otherwise the command is supported but disabled.
         /// </summary>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 

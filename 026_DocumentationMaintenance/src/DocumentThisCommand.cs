@@ -86,9 +86,8 @@ namespace DocumentationMaintenance
         /// looking it up throws. An exception anywhere else is logged and the command is still
         /// reported enabled.
         /// </summary>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 try
                 {

@@ -51,12 +51,11 @@ namespace DocumentationMaintenance
     /// Gets a value that determines if the command is enabled in the
     /// environment.
     /// </summary>
-    public override OLECMDF CommandFlags
+    public override OLECMDF CommandFlags()
     {
       // Reports the command as supported but disabled unless a document window is active, its
       // document is readable and it is not a script language. Any exception while checking also
       // leaves it disabled.
-      get
       {
         if (this.ApplicationObject == null)
         {

@@ -34,12 +34,11 @@ namespace DocumentationMaintenance
         /// <summary>
         /// Gets the status of the command.
         /// </summary>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
             // The command counts as supported but disabled when there is no application, the
             // active window is not a document window, or no active document can be obtained. If
             // these checks themselves throw, the error is logged and the command stays enabled.
-            get
             {
                 try
                 {

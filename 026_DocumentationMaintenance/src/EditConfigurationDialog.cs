@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Media;
 using TalreLio.LorvoLor;
+using TalreLio.GhostDoc;
 using TalreLio.LorvoLor.Gui;
 using Microsoft.VisualStudio.Shell.Interop;
 using TalreLio.LorvoLor.Platform;

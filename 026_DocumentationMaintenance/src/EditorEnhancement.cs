@@ -256,7 +256,7 @@ namespace DocumentationMaintenance
                             this.changedCodeTimer.AutoReset = false;
                             // The interval is read once at attach. Later changes to
                             // codeChangeInterval do not reach this watcher.
-                            this.changedCodeTimer.Interval = RunningDocumentTablesEventHandler.Instance().codeChangeInterval;
+                            this.changedCodeTimer.Interval = RunningDocumentTablesEventHandler.Instance.codeChangeInterval;
                             this.changedCodeTimer.Elapsed += new ElapsedEventHandler(this.ChangedCodeTimer_Elapsed);
                         }
                     }
@@ -494,7 +494,7 @@ namespace DocumentationMaintenance
                         // queued lines are left unprocessed.
                         if (!CodeModelFacade.GetInstance().CanRedo())
                         {
-                            RunningDocumentTablesEventHandler.Instance().ClearTimers();
+                            RunningDocumentTablesEventHandler.Instance.ClearTimers();
                             return;
                         }
                         // Work goes on if spell checking, documentation maintenance or the XML

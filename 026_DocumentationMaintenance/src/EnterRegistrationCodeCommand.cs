@@ -12,9 +12,9 @@ namespace DocumentationMaintenance
       commandId = 8210u;
     }
 
-    public override OLECMDF CommandFlags
+    public override OLECMDF CommandFlags()
     {
-      get { return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
+      { return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED; }
     }
 
     public override void HandleCommand(IntPtr pvaIn, IntPtr pvaOut)

@@ -26,9 +26,8 @@ namespace DocumentationMaintenance
         /// The command is enabled only while a solution is open. Otherwise it stays visible but
         /// disabled. LATCHED marks the checked state.
         /// </summary>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 var projectService =
                     (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
@@ -97,7 +96,7 @@ namespace DocumentationMaintenance
                 // maintenance, resets the worker pool and removes every adornment already drawn.
                 if(propertyService.GetProperty("ShowDocumentationHintsInEditor", true))
                 {
-                    RunningDocumentTablesEventHandler.Instance().RefreshOpenDocuments(true, false);
+                    RunningDocumentTablesEventHandler.Instance.RefreshOpenDocuments(true, false);
                 }
                 else
                 {
@@ -126,9 +125,8 @@ namespace DocumentationMaintenance
             this.commandId = 8244;
         }
 
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
-            get
             {
                 return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
             }

@@ -249,13 +249,13 @@ internal class HelpConfigurationDialog :Form{
 		// Page refreshes run with the running-document-table handler suspended. The finally block
 		// resumes it even when a page throws, so it never stays suspended after OK.
 		SolutionPropertyService solutionPropertyService;try{
-			RunningDocumentTablesEventHandler.Instance().IsSuspended(true);
+			RunningDocumentTablesEventHandler.Instance.IsSuspended(true);
 			foreach(IDescribable page in listeners)
 				page.Refresh();
 			foreach(IDescribable page in listeners2)
 				page.Refresh();
 		} finally {
-			RunningDocumentTablesEventHandler.Instance().IsSuspended(false);
+			RunningDocumentTablesEventHandler.Instance.IsSuspended(false);
 		}
 		solutionPropertyService=(SolutionPropertyService)ServiceManager.Services.GetService(typeof(SolutionPropertyService));
 		if(solutionPropertyService != null)
@@ -264,10 +264,10 @@ internal class HelpConfigurationDialog :Form{
 				// Saving gets its own suspend/resume pair for the same reason. The pages have
 				// already been refreshed at this point, so the solution properties are written
 				// after the pages.
-				RunningDocumentTablesEventHandler.Instance().IsSuspended(true);
+				RunningDocumentTablesEventHandler.Instance.IsSuspended(true);
 				solutionPropertyService.SaveProperties();
 			} finally {
-				RunningDocumentTablesEventHandler.Instance().IsSuspended(false);
+				RunningDocumentTablesEventHandler.Instance.IsSuspended(false);
 			}
 			var propertyService=(IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 			// Spell checking is refreshed only when both settings are on. EnableSpellChecking

@@ -4,6 +4,7 @@ namespace DocumentationMaintenance
 
   using EnvDTE;
   using TalreLio.LorvoLor;
+  using TalreLio.GhostDoc;
   using TalreLio.CodeObjectModel.Reflection;
 
   #endregion

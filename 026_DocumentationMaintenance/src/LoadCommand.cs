@@ -29,9 +29,8 @@ namespace DocumentationMaintenance
 		/// Gets the commands status.
 		/// </summary>
 		/// <returns>The commands status.</returns>
-		public override OLECMDF CommandFlags
+		public override OLECMDF CommandFlags()
 		{
-			get
 			{
 				// The command is always enabled, whatever state the IDE or solution is in.
 				return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;

@@ -383,10 +383,10 @@ namespace DocumentationMaintenance
 
 		public override string GetSummaryTemplate()
 		{
-			// A non-empty ContentSeparator replaces the whole generated summary.
-			if(!string.IsNullOrEmpty(ContentSeparator))
+			// A non-empty ContentSeparator() replaces the whole generated summary.
+			if(!string.IsNullOrEmpty(ContentSeparator()))
 			{
-				return ContentSeparator;
+				return ContentSeparator();
 			}
 
 			// Null means no template, and GetMemberTemplate then inserts nothing.

@@ -287,7 +287,7 @@ namespace DocumentationMaintenance
             {
                 // Document-table events are suspended while each page's Refresh applies its
                 // values. The finally block resumes them even if a page throws.
-                RunningDocumentTablesEventHandler.Instance().IsSuspended(true);
+                RunningDocumentTablesEventHandler.Instance.IsSuspended(true);
                 foreach (IDescribable page in this.pageControls)
                 {
                     page.Refresh();
@@ -300,7 +300,7 @@ namespace DocumentationMaintenance
             }
             finally
             {
-                RunningDocumentTablesEventHandler.Instance().IsSuspended(false);
+                RunningDocumentTablesEventHandler.Instance.IsSuspended(false);
             }
             try
             {
@@ -330,12 +330,12 @@ namespace DocumentationMaintenance
             {
                 try
                 {
-                    RunningDocumentTablesEventHandler.Instance().IsSuspended(true);
+                    RunningDocumentTablesEventHandler.Instance.IsSuspended(true);
                     solutionPropertyService.SaveProperties();
                 }
                 finally
                 {
-                    RunningDocumentTablesEventHandler.Instance().IsSuspended(false);
+                    RunningDocumentTablesEventHandler.Instance.IsSuspended(false);
                 }
                 IPropertyService service = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
                 // This is true only when spell checking is enabled and spell-as-you-type is on.
@@ -360,7 +360,7 @@ namespace DocumentationMaintenance
                 // hints are on. Otherwise the cleared adornments stay cleared.
                 if ((flag ? true : flag1))
                 {
-                    RunningDocumentTablesEventHandler.Instance().RefreshOpenDocuments(true, true);
+                    RunningDocumentTablesEventHandler.Instance.RefreshOpenDocuments(true, true);
                 }
             }
             // Setting DialogResult on a modal form closes it.

@@ -285,9 +285,9 @@ namespace DocumentationMaintenance
 		public override string GetSummaryTemplate()
 		{
 			// A non-empty separator replaces the whole generated comment.
-			if (!string.IsNullOrEmpty(ContentSeparator))
+			if (!string.IsNullOrEmpty(ContentSeparator()))
 			{
-				return ContentSeparator;
+				return ContentSeparator();
 			}
 			// Without source text nothing is generated.
 			if (sourceText == null)

@@ -12,6 +12,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.LorvoLor;
+using TalreLio.GhostDoc;
 using TalreLio.LorvoLor.Gui;
 using TalreLio.Core.Utils;
 

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using TalreLio.CodeObjectModel.Reflection;
 using EnvDTE;
 using TalreLio.LorvoLor;
+using TalreLio.GhostDoc;
 
 namespace DocumentationMaintenance
 {

@@ -51,9 +51,8 @@ namespace DocumentationMaintenance
 		/// The command is enabled only when a document window is active and holds a document.
 		/// Otherwise it stays visible but disabled.
 		/// </summary>
-		public override OLECMDF CommandFlags
+		public override OLECMDF CommandFlags()
 		{
-			get
 			{
 				if (ApplicationObject == null)
 				{

@@ -6,6 +6,7 @@ namespace DocumentationMaintenance {
 	using TalreLio.Core.Services;
 	using TalreLio.CodeObjectModel.Reflection;
 	using TalreLio.LorvoLor;
+	using TalreLio.GhostDoc;
 	using TalreLio.GhostDoc.Gui;
 	using TalreLio.GhostDoc.Package.Services;
 	using TalreLio.GhostDoc.Parser.Interfaces.Implementations;

@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using TalreLio.Core.Utils;
 
 using TalreLio.LorvoLor;
+
+using TalreLio.GhostDoc;
 using TalreLio.LorvoLor.MetaInfo;
 using TalreLio.LorvoLor.Gui;
 

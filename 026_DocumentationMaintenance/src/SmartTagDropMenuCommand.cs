@@ -27,9 +27,8 @@ namespace DocumentationMaintenance
 			commandId = 8222u;
 		}
 
-		public override OLECMDF CommandFlags
+		public override OLECMDF CommandFlags()
 		{
-			get
 			{
 				// Always enabled. When no word is flagged, HandleCommand shows nothing.
 				return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;

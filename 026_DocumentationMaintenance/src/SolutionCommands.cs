@@ -34,13 +34,12 @@ namespace DocumentationMaintenance
         /// A flag, that describes the output of the command handler
         /// part of a Command.
         /// </returns>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
             // The command stays visible but is enabled only when all of these hold: a DTE object
             // exists, the active window is of the Solution Explorer type, an active document can
             // be read, and a solution is open. Any earlier exit returns SUPPORTED alone, which
             // shows the command disabled.
-            get
             {
                 if (this.ApplicationObject() == null)
                 {
@@ -449,11 +448,10 @@ namespace DocumentationMaintenance
         /// A flag, that describes the output of the command handler
         /// part of a Command.
         /// </returns>
-        public override OLECMDF CommandFlags
+        public override OLECMDF CommandFlags()
         {
             // Unlike the open-items command, this ignores the active window. An open solution is
             // the only condition for enabling it.
-            get
             {
                 IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 

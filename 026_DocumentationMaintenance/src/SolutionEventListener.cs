@@ -179,7 +179,7 @@ namespace DocumentationMaintenance
         {
             UnhandledExceptionManager.LogHandler("SEH BackgroundWorker_DoWork: starting...");
 
-            RunningDocumentTablesEventHandler.Instance().RefreshOpenDocuments(true, false);
+            RunningDocumentTablesEventHandler.Instance.RefreshOpenDocuments(true, false);
 
             UnhandledExceptionManager.LogHandler("SEH BackgroundWorker_DoWork: finished.");
         }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.LorvoLor;
+using TalreLio.GhostDoc;
 using TalreLio.LorvoLor.Gui;
 using TalreLio.LorvoLor.Platform;
 using TalreLio.Parser.Services;

@@ -26,12 +26,11 @@ namespace DocumentationMaintenance
 		/// Gets the commands status.
 		/// </summary>
 		/// <returns>The commands status.</returns>
-		public override OLECMDF CommandFlags
+		public override OLECMDF CommandFlags()
 		{
 			// The command is visible but disabled unless DTE exists, the active window is a
 			// document window with an active document, and the project service has an open
 			// solution.
-			get
 			{
 				// get the dte object
 				var application = ApplicationObject;

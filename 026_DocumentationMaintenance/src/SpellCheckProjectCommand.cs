@@ -27,10 +27,9 @@ namespace DocumentationMaintenance
 		/// Gets the commands status.
 		/// </summary>
 		/// <returns>The commands status.</returns>
-		public override OLECMDF CommandFlags
+		public override OLECMDF CommandFlags()
 		{
 			// Enabled only when a solution is open and the document's project is found in it.
-			get
 			{
 				var projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 

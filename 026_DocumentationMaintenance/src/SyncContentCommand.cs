@@ -29,9 +29,8 @@ namespace DocumentationMaintenance
 		/// Enabled only when the active document has a window of document type. In every other case
 		/// the command stays visible but disabled.
 		/// </summary>
-		public override OLECMDF CommandFlags
+		public override OLECMDF CommandFlags()
 		{
-			get
 			{
 				if (ApplicationObject == null)
 				{

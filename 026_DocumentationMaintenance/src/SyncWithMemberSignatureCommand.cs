@@ -59,9 +59,8 @@ namespace DocumentationMaintenance
 		/// Enabled only when the active window is a document window and has an active document. A
 		/// failure while querying the environment leaves the command supported but disabled.
 		/// </summary>
-		public override OLECMDF CommandFlags
+		public override OLECMDF CommandFlags()
 		{
-			get
 			{
 				if (ApplicationObject == null)
 				{

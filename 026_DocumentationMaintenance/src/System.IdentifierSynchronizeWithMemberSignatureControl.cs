@@ -443,7 +443,7 @@ namespace DocumentationMaintenance
 				// The cache is cleared before open documents are refreshed, so the refresh starts
 				// from an empty cache.
 				DocumentationMaintenanceWorkersPool.Instance().ClearCache();
-				RunningDocumentTablesEventHandler.Instance().RefreshOpenDocuments(false, true);
+				RunningDocumentTablesEventHandler.Instance.RefreshOpenDocuments(false, true);
 			}
 			catch (Exception ex)
 			{

@@ -31,8 +31,8 @@ namespace DocumentationMaintenance {
         /// document window and an active document can be read. An exception while reading the
         /// document leaves the command visible but disabled.
         /// </summary>
-        public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags {
-            get {
+        public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags() {
+            {
                 if (ApplicationObject == null) {
                     return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
                 }

@@ -205,7 +205,7 @@ namespace DocumentationMaintenance
 			case DBGMODE.DBGMODE_Run:
 			case DBGMODE.DBGMODE_Enc:
 			case DBGMODE.DBGMODE_EncMask:
-				RunningDocumentTablesEventHandler.Instance().DisposeTimer();
+				RunningDocumentTablesEventHandler.Instance.DisposeTimer();
 				((DocumentationMaintenanceService)ServiceManager.Services.GetService(typeof(DocumentationMaintenanceService))).Cancel();
 				DocumentationMaintenanceWorkersPool.Instance().Reset();
 				AdornmentManager.Instance().ClearAll();
@@ -215,9 +215,9 @@ namespace DocumentationMaintenance
 				// enabled (false if the property is unset), and the handler is then restarted.
 				if (((IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService))).GetProperty("ShowDocumentationHintsInEditor", false))
 				{
-					RunningDocumentTablesEventHandler.Instance().RefreshOpenDocuments(true, false);
+					RunningDocumentTablesEventHandler.Instance.RefreshOpenDocuments(true, false);
 				}
-				RunningDocumentTablesEventHandler.Instance().Start();
+				RunningDocumentTablesEventHandler.Instance.Start();
 				break;
 			}
 			return 0;

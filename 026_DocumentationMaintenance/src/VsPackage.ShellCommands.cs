@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
                     // only rechecked when turning spell checking on with that setting active.
                     if (propertyService.GetProperty("SpellCheckAsYouType", true))
                     {
-                        RunningDocumentTablesEventHandler.Instance().RefreshOpenDocuments(
+                        RunningDocumentTablesEventHandler.Instance.RefreshOpenDocuments(
                             true, false);
                     }
                 }

@@ -7,6 +7,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.LorvoLor;
+using TalreLio.GhostDoc;
 using T4 = TalreLio.LorvoLor.T4;
 
 namespace Singletons

@@ -23,6 +23,7 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
 using TalreLio.LorvoLor;
+using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
 using Constants = TalreLio.Core.Constants;
 using OleConstants = Microsoft.VisualStudio.OLE.Interop.Constants;
