@@ -838,7 +838,7 @@ namespace CodeParsing
 						// A MemoryFailPoint requests 2 MB before a nested namespace is parsed. If
 						// that memory cannot be reserved, an InsufficientMemoryException is
 						// thrown, and the handler below rethrows it.
-						using (MemoryFailPoint memoryFailPoint = MemoryGate.Reserve(2))
+						using (MemoryFailPoint memoryFailPoint = TalreLio.Core.Utils.MemoryReservation.Reserve(2))
 						{
 							bool r = Step(Token2.Keyword72);
 							IdentifierCollection identifierCollection = new IdentifierCollection();

@@ -656,7 +656,7 @@ namespace CodeParsing
 			try {
 				// Reserves about 2 MB before parsing the nested member. If that memory is
 				// unavailable, InsufficientMemoryException is rethrown rather than logged.
-				using (MemoryFailPoint memoryFailPoint = MemoryGate.Reserve(2)) {
+				using (MemoryFailPoint memoryFailPoint = TalreLio.Core.Utils.MemoryReservation.Reserve(2)) {
 					if (currentNamespaceDeclaration != null) {
 						if (this.NextToken.Equals(Token.KeywordCode78)) {
 							this.Step(Token.KeywordCode78);

@@ -1751,7 +1751,7 @@ namespace TalreLio.Parser.Services
                     IProject project = projectFile.Project;
                     // Asks for 10 MB before parsing and throws InsufficientMemoryException up
                     // front when that much can't be had, so a parse doesn't fail halfway through.
-                    using (MemoryFailPoint memoryFailPoint = MemoryGate.Reserve(10))
+                    using (MemoryFailPoint memoryFailPoint = TalreLio.Core.Utils.MemoryReservation.Reserve(10))
                     {
                         try
                         {
