@@ -16,7 +16,7 @@ internal sealed class ActiveDocumentCommand : CommandBase
 
 
         [System.Runtime.CompilerServices.SpecialName]
-        override public Microsoft.VisualStudio.OLE.Interop.OLECMDF QueryStatus()
+        override public Microsoft.VisualStudio.OLE.Interop.OLECMDF GetStatus()
     {
         IPackageService packageService = TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IPackageService)) as IPackageService;
 

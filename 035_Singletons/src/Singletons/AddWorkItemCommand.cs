@@ -9,7 +9,7 @@ namespace Singletons
 
         [global::System.Runtime.CompilerServices.SpecialName]
         public override global::Microsoft.VisualStudio.OLE.Interop.OLECMDF
-            QueryStatus()
+            GetStatus()
         {
             // The command is handled only while the review service can be resolved; with no
             // service it reports 0, so it is neither supported nor enabled.

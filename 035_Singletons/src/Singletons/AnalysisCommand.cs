@@ -38,7 +38,7 @@ namespace Singletons {
             bool unitTesting = ps.GetProperty("RunUnitTesting", false);
             if (unitTesting == true) {
                 UnitTestCommand unitTestCommand = new UnitTestCommand();
-                unitTestCommand.Exec(pvaIn, pvaOut);
+                unitTestCommand.Execute(pvaIn, pvaOut);
                 return;
             }
             ResultsDialog resultsDialog = new ResultsDialog();

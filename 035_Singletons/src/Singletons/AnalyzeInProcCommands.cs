@@ -21,7 +21,7 @@ namespace Singletons
 			CommandId = 8802u;
 		}
 
-		public override OLECMDF QueryStatus()
+		public override OLECMDF GetStatus()
 		{
 			var packageService = (IPackageService)ServiceManager.Services.GetService(typeof(IPackageService));
 			if (packageService != null)
@@ -101,7 +101,7 @@ namespace Singletons
 			return 0;
 		}
 
-		public override void Exec(IntPtr variantIn, IntPtr variantOut)
+		public override void Execute(IntPtr variantIn, IntPtr variantOut)
 		{
 			var addInService = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 			if (addInService != null)
@@ -170,7 +170,7 @@ namespace Singletons
 			}
 		}
 
-		public override OLECMDF QueryStatus()
+		public override OLECMDF GetStatus()
 		{
 			// The command is disabled during its own run, so a second click cannot start a nested
 			// analysis.
@@ -226,7 +226,7 @@ namespace Singletons
 			return 0;
 		}
 
-		public override void Exec(IntPtr variantIn, IntPtr variantOut)
+		public override void Execute(IntPtr variantIn, IntPtr variantOut)
 		{
 			// This check comes before the licence check, so no licence dialog appears while a
 			// solution is still loading.
@@ -313,7 +313,7 @@ namespace Singletons
 						var stopCommand = commandHost.FindCommand(stopCommandId) as CommandHandler;
 						if (stopCommand != null)
 						{
-							stopCommand.Exec(IntPtr.Zero, IntPtr.Zero);
+							stopCommand.Execute(IntPtr.Zero, IntPtr.Zero);
 						}
 					}
 

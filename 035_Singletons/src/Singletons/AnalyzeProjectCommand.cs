@@ -41,21 +41,20 @@ namespace Singletons
         {
             // 8708 identifies this command to the command host. Analysis is started through
             // RunAnalysis with a project index, not through Exec.
-            this.commandId = 8708;
+            this.CommandId = 8708;
         }
 
         /// <summary>
         /// Gets the status option box
         /// </summary>
-        public override OLECMDF QueryStatus
+        public override OLECMDF GetStatus()
         {
-            get
             {
                 return OLECMDF.OLECMDF_SUPPORTED;
             }
         }
 
-        public override void Exec(IntPtr pvaIn, IntPtr pvaOut)
+        public override void Execute(IntPtr pvaIn, IntPtr pvaOut)
         {
             throw StaticHolder111.Invoke();
         }
@@ -160,7 +159,7 @@ namespace Singletons
                             CommandHandler menuCommand8758 = menuService.GetMenuCommand(commandId) as CommandHandler;
                             if (menuCommand8758 != null)
                             {
-                                menuCommand8758.Exec(IntPtr.Zero, IntPtr.Zero);
+                                menuCommand8758.Execute(IntPtr.Zero, IntPtr.Zero);
                             }
                         }
 

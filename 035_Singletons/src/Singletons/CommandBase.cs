@@ -41,7 +41,7 @@ namespace Singletons
         public CommandBase()
         {
             // Identifier that Visual Studio uses to route QueryStatus and Execute to this command.
-            CommandID = 8768u;
+            CommandId = 8768u;
         }
 
         #endregion
@@ -50,13 +50,12 @@ namespace Singletons
 
         // Called by VisualStudio to determine if the command should be shown or
         // hidden, and if the command should be selectable in the menus or not.
-        public override OLECMDF QueryStatus
+        public override OLECMDF GetStatus()
         {
             // Checks run in order: package, loaded solution, files in the solution, projects,
             // add-in service. A missing package or add-in service, or a solution without files or
             // projects, returns no flags. A solution that is not loaded returns supported and
             // invisible.
-            get
             {
                 IPackageService package = (IPackageService)ServiceManager.Services.GetService(typeof(IPackageService));
                 if (package != null)
@@ -258,7 +257,7 @@ namespace Singletons
                         var commandIdAssemblyFilter = commandService.GetItem(8758u) as CommandHandler;
                         if (commandIdAssemblyFilter != null)
                         {
-                            commandIdAssemblyFilter.Exec(IntPtr.Zero, IntPtr.Zero);
+                            commandIdAssemblyFilter.Execute(IntPtr.Zero, IntPtr.Zero);
                         }
                     }
 

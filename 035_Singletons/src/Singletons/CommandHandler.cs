@@ -30,7 +30,7 @@ namespace Singletons
         /// solution is open, when it has no projects, or when the analyzer is dirty; enabled only
         /// when projects are loaded and the analyzer is clean.
         /// </summary>
-        public override OLECMDF QueryStatus()
+        public override OLECMDF GetStatus()
         {
             CommandHostService commandHostService = (CommandHostService)ServiceManager.Services.GetService(typeof(CommandHostService));
             uint analyzeCommandId = 0x2222;
@@ -86,7 +86,7 @@ namespace Singletons
         /// Opens or brings forward the results document; every failure below is logged rather than
         /// thrown, except memory exhaustion, which is rethrown so the host can react.
         /// </summary>
-        public override void Exec(IntPtr vsCommandExecOption, IntPtr vsCommandOutput)
+        public override void Execute(IntPtr vsCommandExecOption, IntPtr vsCommandOutput)
         {
             IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
             try

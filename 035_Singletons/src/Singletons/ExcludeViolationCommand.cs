@@ -35,7 +35,7 @@ namespace Singletons
 		/// <summary>
 		/// Gets the status of this command
 		/// </summary>
-		public override OLECMDF QueryStatus()
+		public override OLECMDF GetStatus()
 		{
 			// A missing service yields 0, so the command is neither supported nor shown.
 			CodeReviewService service = (CodeReviewService)ServiceManager.Services.GetService(typeof(CodeReviewService));
@@ -79,7 +79,7 @@ namespace Singletons
 		/// </summary>
 		/// <param name="inArgument">Command input variant</param>
 		/// <param name="outArgument">Command output variant</param>
-		public override void ExecuteCommand(nint inArgument, nint outArgument)
+		public override void Execute(nint inArgument, nint outArgument)
 		{
 			// Runs before any service lookup, ahead of the try block, so a failure here is not
 			// caught by the handler below.

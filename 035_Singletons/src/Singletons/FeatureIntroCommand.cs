@@ -16,7 +16,7 @@ namespace Singletons
     {
         public FeatureIntroCommand()
         {
-            this.CommandID = 8793u;
+            this.CommandId = 8793u;
         }
 
         #region Implementation of CommandStatusHandler
@@ -24,7 +24,7 @@ namespace Singletons
         /// <summary>
         /// Always returns 0, so the shell gets no enabled or supported flags from this handler.
         /// </summary>
-        public override OLECMDF QueryStatus() {
+        public override OLECMDF GetStatus() {
             return 0;
         }
 

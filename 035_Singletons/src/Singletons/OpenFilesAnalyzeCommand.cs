@@ -39,9 +39,8 @@ namespace Singletons
         /// <summary>
         /// Gets the currently supported tasks
         /// </summary>
-        public override OLECMDF QueryStatus
+        public override OLECMDF GetStatus()
         {
-            get
             {
                 // With no package service the command reports no status flags at all.
                 IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(typeof(IPackageService));
@@ -124,7 +123,7 @@ namespace Singletons
             }
         }
 
-        public override void Exec(IntPtr pvaIn, IntPtr pvaOut)
+        public override void Execute(IntPtr pvaIn, IntPtr pvaOut)
         {
             ExcludeLoader settingsHelper = (ExcludeLoader)ServiceManager.Services.GetService(typeof(ExcludeLoader));
             // These settings limit the next analysis to opened files and turn off the date and
@@ -162,7 +161,7 @@ namespace Singletons
 
             // The base class carries out the analysis after the settings and grid have been
             // prepared.
-            base.Exec(pvaIn, pvaOut);
+            base.Execute(pvaIn, pvaOut);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Singletons
         /// validation is offered only when there is unvalidated work; it is shown disabled while
         /// the command with id 0x2222 is correcting.
         /// </summary>
-        public override OLECMDF QueryStatus()
+        public override OLECMDF GetStatus()
         {
             CommandHostService commandHostService = (CommandHostService)ServiceManager.Services.GetService(typeof(CommandHostService));
             uint analyzeCommandId = 0x2222;
@@ -68,7 +68,7 @@ namespace Singletons
         /// <summary>
         /// Does nothing without the analyzer service; exceptions from it are not caught here.
         /// </summary>
-        public override void Exec(IntPtr vsCommandExecOption, IntPtr vsCommandOutput)
+        public override void Execute(IntPtr vsCommandExecOption, IntPtr vsCommandOutput)
         {
             SolutionAnalyzer solutionAnalyzer = (SolutionAnalyzer)ServiceManager.Services.GetService(typeof(SolutionAnalyzer));
             if (solutionAnalyzer != null)

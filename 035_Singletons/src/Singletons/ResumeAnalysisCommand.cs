@@ -23,7 +23,7 @@ namespace Singletons
         /// Returns 0, so the command reports as not supported and does not appear through this
         /// status path.
         /// </summary>
-        public override OLECMDF QueryStatus()
+        public override OLECMDF GetStatus()
         {
             return 0;
         }
@@ -32,7 +32,7 @@ namespace Singletons
         /// A missing service is ignored; memory exhaustion is rethrown and any other exception goes
         /// to the handled exception service.
         /// </summary>
-        public override void Exec(IntPtr vsCommandExecOption, IntPtr vsCommandOutput)
+        public override void Execute(IntPtr vsCommandExecOption, IntPtr vsCommandOutput)
         {
             try
             {

@@ -18,12 +18,12 @@ namespace Singletons
     {
         public RunInstantReviewCommand()
         {
-            this.CommandID = 8792u;
+            this.CommandId = 8792u;
         }
 
         #region Implementation of CommandStatusHandler
 
-        public override OLECMDF QueryStatus() {
+        public override OLECMDF GetStatus() {
             CommandHostService commandHost = (CommandHostService)ServiceManager.Services.GetService(
                 typeof(CommandHostService));
             uint analyzeCommandId = 8738u;

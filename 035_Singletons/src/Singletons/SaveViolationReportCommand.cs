@@ -49,7 +49,7 @@ namespace Singletons
 		/// <summary>
 		/// Gets the status of this command
 		/// </summary>
-		public override OLECMDF QueryStatus()
+		public override OLECMDF GetStatus()
 		{
 			// get command host service
 			CommandHostService mService = (CommandHostService)ServiceManager
@@ -119,7 +119,7 @@ namespace Singletons
 		/// </summary>
 		/// <param name="inArgument">Command input variant</param>
 		/// <param name="outArgument">Command output variant</param>
-		public override void ExecuteCommand(nint inArgument, nint outArgument)
+		public override void Execute(nint inArgument, nint outArgument)
 		{
 			try
 			{

@@ -20,7 +20,7 @@ public AnalyzeCommand()
             CommandId = 8738;
 }
 [System.Runtime.CompilerServices.SpecialName]
-public override Microsoft.VisualStudio.OLE.Interop.OLECMDF QueryStatus() {
+public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetStatus() {
             IPropertyService property = (IPropertyService) ServiceManager.Services.GetService(typeof(IPropertyService));
             
             // With batch correction disabled by the property, the command is hidden entirely

@@ -22,12 +22,12 @@ namespace Singletons
         /// </summary>
         public ToggleInstantReviewCommand()
         {
-            this.CommandID = 8791u;
+            this.CommandId = 8791u;
         }
 
         #region Implementation of CommandStatusHandler
 
-        public override OLECMDF QueryStatus() {
+        public override OLECMDF GetStatus() {
             // The text is reset on every query so that early returns never leave "Disable"
             // showing.
             ComResultChecker.SetMenuItemText(pCmdText, "Enable Instant Review");

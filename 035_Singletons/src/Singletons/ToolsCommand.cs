@@ -20,13 +20,13 @@ namespace Singletons
 		/// </summary>
 		public ToolsCommand(uint commandId, IntPtr commandText)
 		{
-			this.CommandID = commandId;
+			this.CommandId = commandId;
 			this.pCmdText = commandText;
 		}
 
 		#region Implementation of CommandStatusHandler
 
-		public override OLECMDF QueryStatus() {
+		public override OLECMDF GetStatus() {
 			IProfileService profileService;
 			string[] profiles;
 			uint profileIndex;
@@ -34,13 +34,13 @@ namespace Singletons
 			string currentProfile;
 			OLECMDF status;
 
-			if(this.CommandID >= 16928u) {
+			if(this.CommandId >= 16928u) {
 				OLECMDTEXT commandText = (OLECMDTEXT)Marshal.PtrToStructure(
 					pCmdText, typeof(OLECMDTEXT));
 
 				// Unsigned subtraction, guarded above by the id check, so the index starts at
 				// zero; the ">= 0" test below is always true for a uint.
-				profileIndex = this.CommandID - 16928u;
+				profileIndex = this.CommandId - 16928u;
 				profileService = ServiceManager.Services.GetService(
 					typeof(IProfileService)) as IProfileService;
 				if(profileService != null) {
@@ -78,7 +78,7 @@ namespace Singletons
 			try {
 				// Execute has no id check of its own; an id below 16928 wraps to a huge index and
 				// fails the bounds test, so nothing is selected.
-				uint profileIndex = this.CommandID - 16928u;
+				uint profileIndex = this.CommandId - 16928u;
 				string[] profiles = GetProfiles();
 
 				if(profiles != null) {

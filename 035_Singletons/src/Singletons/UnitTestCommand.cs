@@ -16,13 +16,13 @@ namespace Singletons
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
-        public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandStatus()
+        public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetStatus()
         {
             // Always reported as available, whatever the state of the solution.
             return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED | Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED;
         }
         
-        public override void Exec(System.IntPtr variantIn, System.IntPtr variantOut)
+        public override void Execute(System.IntPtr variantIn, System.IntPtr variantOut)
         {
             try
             {
@@ -43,7 +43,7 @@ namespace Singletons
                     // reporting itself as both supported and enabled; there is no iteration limit,
                     // so the loop ends only by satisfying that condition, by a failed rebuild, or
                     // by an exception.
-                    while ((__Analyzer.HasNoContent() || __AnalyzeCommand.CommandStatus() == (Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED | Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED)))
+                    while ((__Analyzer.HasNoContent() || __AnalyzeCommand.GetStatus() == (Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED | Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED)))
                     {
                         RunAnalysis();
                         if ((RebuildSolution() == false))
@@ -73,7 +73,7 @@ namespace Singletons
             CommandHostService commandHost = ((CommandHostService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(CommandHostService))));
             uint analyzeSolutionCommandId = 8707u;
             AnalyzeSolutionCommand __AnalyzeSolutionCommand = commandHost.FindCommand(analyzeSolutionCommandId) as AnalyzeSolutionCommand;
-            __AnalyzeSolutionCommand.Exec(System.IntPtr.Zero, System.IntPtr.Zero);
+            __AnalyzeSolutionCommand.Execute(System.IntPtr.Zero, System.IntPtr.Zero);
             System.Windows.Forms.Application.DoEvents();
             System.Threading.Thread.Sleep(1000);
         }
@@ -83,7 +83,7 @@ namespace Singletons
             CommandHostService commandHost = ((CommandHostService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(CommandHostService))));
             uint analyzeCommandId = 8738u;
             AnalyzeCommand __AnalyzeCommand = commandHost.FindCommand(analyzeCommandId) as AnalyzeCommand;
-            __AnalyzeCommand.Exec(System.IntPtr.Zero, System.IntPtr.Zero);
+            __AnalyzeCommand.Execute(System.IntPtr.Zero, System.IntPtr.Zero);
             // Exec only starts the analysis; the method waits here until IsAnalyzing turns false,
             // pumping messages each second.
             while (__AnalyzeCommand.IsAnalyzing)

@@ -37,9 +37,8 @@ namespace Singletons
 		/// <returns>
 		/// Always OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED.
 		/// </returns>
-		public override OLECMDF CommandFlags
+		public override OLECMDF GetStatus()
 		{
-			get
 			{
 				// Always enabled, even when no project is open, so Exec has to cope with that
 				// case.
@@ -56,7 +55,7 @@ namespace Singletons
 		/// </summary>
 		/// <param name="inParam">The input param.</param>
 		/// <param name="outParam">The out param.</param>
-		public override void Exec(IntPtr inParam, IntPtr outParam)
+		public override void Execute(IntPtr inParam, IntPtr outParam)
 		{
 			try
 			{

@@ -239,7 +239,7 @@ namespace Analysis
 					ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services
 						.GetService(typeof(ViolationViewGridService));
 					if (gridService != null)
-						gridService.IsRefreshSuppressed(true);
+						gridService.IsRefreshSuppressed = true;
 
 					if (e.Cell != null)
 					{
@@ -334,7 +334,7 @@ namespace Analysis
 			{
 				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(
 					typeof(ViolationViewGridService));
-				gridService.IsRefreshSuppressed(true);
+				gridService.IsRefreshSuppressed = true;
 
 				// Commits the pending edit before CanCorrect is read, so the read sees the value
 				// that was just entered.

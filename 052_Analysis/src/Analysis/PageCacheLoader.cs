@@ -302,7 +302,7 @@ namespace Analysis {
                                     }
                                 }
 
-                                gridService.IsRefreshSuppressed(false);
+                                gridService.IsRefreshSuppressed = false;
                             }
                         } else {
                             RulesCollection emptyViolations = new RulesCollection();
@@ -322,7 +322,7 @@ namespace Analysis {
                             }
 
                             if (gridService != null)
-                                gridService.IsRefreshSuppressed(false);
+                                gridService.IsRefreshSuppressed = false;
                         }
 
                         if (gridService != null)
@@ -437,7 +437,7 @@ namespace Analysis {
                                 }
                             }
 
-                            gridService.IsRefreshSuppressed(false);
+                            gridService.IsRefreshSuppressed = false;
                         }
                     } catch (System.Exception ex) {
                         TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogExceptionHandler("CRDataLoader->LoadViolationReport: ", ex);
@@ -484,7 +484,7 @@ namespace Analysis {
                     collections[3] = gridService.Files;
                     collections[4] = gridService.Projects;
                     this.WriteExcludes(path, collections);
-                    gridService.IsRefreshSuppressed(false);
+                    gridService.IsRefreshSuppressed = false;
                     gridService.RefreshAllViews();
                 }
             }
@@ -525,7 +525,7 @@ namespace Analysis {
 
                 if (gridService != null) {
                     gridService.NotifySolutionChanged();
-                    gridService.IsRefreshSuppressed(false);
+                    gridService.IsRefreshSuppressed = false;
                 }
             } finally {
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;

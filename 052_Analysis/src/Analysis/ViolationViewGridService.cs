@@ -363,9 +363,8 @@ namespace Analysis
 		/// Copies are built from the selected rows, with parse true only when the Parse text is
 		/// exactly "Yes".
 		/// </summary>
-		public FileCollection SelectedFiles
+		public FileCollection SelectedFiles()
 		{
-			get
 			{
 				FileCollection selectedFiles = new FileCollection();
 				RuleGridBase view = CurrentView();
@@ -394,9 +393,8 @@ namespace Analysis
 			}
 		}
 
-		public ProjectCollection SelectedProjects
+		public ProjectCollection SelectedProjects()
 		{
-			get
 			{
 				ProjectCollection selectedProjects = new ProjectCollection();
 				RuleGridBase view = CurrentView();
