@@ -41,7 +41,7 @@ namespace Singletons
 								{
 									var commandHost = (CommandHostService)ServiceManager.Services.GetService(typeof(CommandHostService));
 									uint solutionCommandId = 8707u;
-									var solutionCommand = commandHost.FindCommand(solutionCommandId) as AnalyzeSolutionCommand;
+									var solutionCommand = commandHost.GetItem(solutionCommandId) as AnalyzeSolutionCommand;
 									if (solutionCommand != null)
 									{
 										// While a solution analysis runs, this command stays
@@ -181,7 +181,7 @@ namespace Singletons
 
 			var commandHost = (CommandHostService)ServiceManager.Services.GetService(typeof(CommandHostService));
 			uint persistentCommandId = 8738u;
-			var analyzeCommand = commandHost.FindCommand(persistentCommandId) as AnalyzeCommand;
+			var analyzeCommand = commandHost.GetItem(persistentCommandId) as AnalyzeCommand;
 			if (analyzeCommand != null)
 			{
 				// It is also disabled while the command with id 8738 is analysing.
@@ -310,7 +310,7 @@ namespace Singletons
 					{
 						uint stopCommandId = 8758u;
 						var commandHost = (CommandHostService)ServiceManager.Services.GetService(typeof(CommandHostService));
-						var stopCommand = commandHost.FindCommand(stopCommandId) as CommandHandler;
+						var stopCommand = commandHost.GetItem(stopCommandId) as CommandHandler;
 						if (stopCommand != null)
 						{
 							stopCommand.Execute(IntPtr.Zero, IntPtr.Zero);

@@ -8,7 +8,7 @@ namespace Singletons
     /// GetStatus and runs through Execute; pCmdText is the host's text buffer for commands that
     /// change their menu text.
     /// </summary>
-    internal class CommandStatusHandler
+    internal class CommandStatusHandler : IDisposable
     {
         protected uint CommandId;
 
@@ -28,6 +28,13 @@ namespace Singletons
         }
 
         public virtual void Execute(IntPtr pvaIn, IntPtr pvaOut)
+        {
+        }
+
+        /// <summary>
+        /// The base holds nothing that needs releasing.
+        /// </summary>
+        public void Dispose()
         {
         }
     }

@@ -36,7 +36,7 @@ namespace Singletons
                     CommandHostService commandHost = ((CommandHostService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(CommandHostService))));
                     // A command that is missing or of another type comes back null here, so the
                     // loop condition throws and the error reaches the shared handler.
-                    AnalyzeCommand __AnalyzeCommand = commandHost.FindCommand(analyzeCommandId) as AnalyzeCommand;
+                    AnalyzeCommand __AnalyzeCommand = commandHost.GetItem(analyzeCommandId) as AnalyzeCommand;
                     SolutionAnalyzer __Analyzer = ((SolutionAnalyzer)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(SolutionAnalyzer))));
                     RunSolutionAnalysis();
                     // Repeats until the analyzer holds content and the analyze command has stopped
@@ -72,7 +72,7 @@ namespace Singletons
         {
             CommandHostService commandHost = ((CommandHostService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(CommandHostService))));
             uint analyzeSolutionCommandId = 8707u;
-            AnalyzeSolutionCommand __AnalyzeSolutionCommand = commandHost.FindCommand(analyzeSolutionCommandId) as AnalyzeSolutionCommand;
+            AnalyzeSolutionCommand __AnalyzeSolutionCommand = commandHost.GetItem(analyzeSolutionCommandId) as AnalyzeSolutionCommand;
             __AnalyzeSolutionCommand.Execute(System.IntPtr.Zero, System.IntPtr.Zero);
             System.Windows.Forms.Application.DoEvents();
             System.Threading.Thread.Sleep(1000);
@@ -82,7 +82,7 @@ namespace Singletons
         {
             CommandHostService commandHost = ((CommandHostService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(CommandHostService))));
             uint analyzeCommandId = 8738u;
-            AnalyzeCommand __AnalyzeCommand = commandHost.FindCommand(analyzeCommandId) as AnalyzeCommand;
+            AnalyzeCommand __AnalyzeCommand = commandHost.GetItem(analyzeCommandId) as AnalyzeCommand;
             __AnalyzeCommand.Execute(System.IntPtr.Zero, System.IntPtr.Zero);
             // Exec only starts the analysis; the method waits here until IsAnalyzing turns false,
             // pumping messages each second.

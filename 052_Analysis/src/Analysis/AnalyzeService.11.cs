@@ -21,6 +21,7 @@ using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.Exceptions;
+using Constants = TalreLio.Core.Constants;
 
 namespace Analysis
 {

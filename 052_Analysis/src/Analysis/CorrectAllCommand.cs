@@ -55,7 +55,7 @@ namespace Analysis
                     {
                         return OLECMDF.OLECMDF_SUPPORTED;
                     }
-                    if (violationViewGridService.SolutionHasItems())
+                    if (violationViewGridService.SolutionHasItems)
                     {
                         return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
                     }

@@ -12,6 +12,7 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeObjectModel.Reflection;
+using Constants = TalreLio.Core.Constants;
 
 #endregion
 

@@ -283,7 +283,7 @@ namespace Analysis
 
 						if (analyzeService != null)
 						{
-							if (analyzeService.get_IsAnalyzing())
+							if (analyzeService.IsAnalyzing)
 							{
 								return OLECMDF.OLECMDF_SUPPORTED;
 							}
@@ -399,7 +399,7 @@ namespace Analysis
 							{
 								try
 								{
-									RunningDocumentMonitor.get_Instance().Refresh(false);
+									RunningDocumentMonitor.Instance.Refresh(false);
 								}
 								catch (Exception exception)
 								{
@@ -465,7 +465,7 @@ namespace Analysis
 
 						if (analyzeService != null)
 						{
-							if (analyzeService.get_IsAnalyzing())
+							if (analyzeService.IsAnalyzing)
 							{
 								return OLECMDF.OLECMDF_SUPPORTED;
 							}
@@ -475,7 +475,7 @@ namespace Analysis
 							// queued on top of a running one.
 							if (RunningDocumentMonitor.IsEnabled() &&
 								RunningDocumentMonitor.IsAvailable() &&
-								!InstantReviewWorkersPool.get_Instance().get_IsRunning())
+								!InstantReviewWorkersPool.Instance.IsRunning)
 							{
 								return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
 							}
@@ -522,10 +522,10 @@ namespace Analysis
 											// The file is added to the queue first and
 											// ProcessQueue is then called to start the review
 											// straight away.
-											InstantReviewWorkersPool.get_Instance().AddFile(
+											InstantReviewWorkersPool.Instance.AddFile(
 												app.ActiveDocument.FullName, false, true);
 
-											InstantReviewWorkersPool.get_Instance().ProcessQueue();
+											InstantReviewWorkersPool.Instance.ProcessQueue();
 										}
 										catch (Exception exception)
 										{

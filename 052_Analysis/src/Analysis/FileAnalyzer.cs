@@ -13,6 +13,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Win32;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
 namespace Analysis
 {

@@ -741,7 +741,7 @@ namespace Analysis
                                         // code. After a successful correction they are queued for
                                         // re-analysis under fileInfo.FullName, which assumes
                                         // fileInfo was resolved.
-                                        RegionCollection namingRegions = InstantReviewWorkersPool.get_Instance().GetNamingRegions(this.currentRule);
+                                        RegionCollection namingRegions = InstantReviewWorkersPool.Instance.GetNamingRegions(this.currentRule);
                                         bool success = false;
 
                                         try
@@ -753,7 +753,7 @@ namespace Analysis
 
                                             if (success && namingRegions != null)
                                             {
-                                                InstantReviewWorkersPool.get_Instance().EnqueueRegions(fileInfo.FullName, namingRegions);
+                                                InstantReviewWorkersPool.Instance.EnqueueRegions(fileInfo.FullName, namingRegions);
                                             }
                                         }
                                         catch (CirCorrectException cex)
@@ -864,7 +864,7 @@ namespace Analysis
 
                                                     if (projectFile != null)
                                                     {
-                                                        InstantReviewWorkersPool.get_Instance().ResetFileHash(projectFile);
+                                                        InstantReviewWorkersPool.Instance.ResetFileHash(projectFile);
                                                     }
                                                 }
                                             }
@@ -898,15 +898,15 @@ namespace Analysis
 
                                                         if (projectFile != null)
                                                         {
-                                                            InstantReviewWorkersPool.get_Instance().ResetFileHash(projectFile);
+                                                            InstantReviewWorkersPool.Instance.ResetFileHash(projectFile);
                                                         }
                                                     }
 
                                                     // The region is enqueued under fileInfo.FullName
                                                     // even though fileInfo is only null-checked just
                                                     // above for the hash reset.
-                                                    InstantReviewWorkersPool.get_Instance().EnqueueRegions(fileInfo.FullName, regionInfos);
-                                                    InstantReviewWorkersPool.get_Instance().ProcessQueue();
+                                                    InstantReviewWorkersPool.Instance.EnqueueRegions(fileInfo.FullName, regionInfos);
+                                                    InstantReviewWorkersPool.Instance.ProcessQueue();
                                                 }
                                             }
                                         }
@@ -1012,12 +1012,12 @@ namespace Analysis
                                 {
                                     // The hash is reset so the workers pool treats the file as
                                     // changed and analyses it again.
-                                    InstantReviewWorkersPool.get_Instance().ResetFileHash(files[0]);
+                                    InstantReviewWorkersPool.Instance.ResetFileHash(files[0]);
                                 }
                             }
 
-                            InstantReviewWorkersPool.get_Instance().AddFile(currentViewFilePath, false);
-                            InstantReviewWorkersPool.get_Instance().ProcessQueue();
+                            InstantReviewWorkersPool.Instance.AddFile(currentViewFilePath, false);
+                            InstantReviewWorkersPool.Instance.ProcessQueue();
                         }
                         catch (Exception ex)
                         {

@@ -141,7 +141,7 @@ namespace Analysis
 
             // The final true argument marks this as a mouse-hover request. GetTipText passes
             // false.
-            InstantReviewTooltip.Instance().Show(rule, filePath, textView, textSpans[0], true);
+            InstantReviewTooltip.Instance.Show(rule, filePath, textView, textSpans[0], true);
             
             return VSConstants.S_OK;
         }
@@ -214,7 +214,7 @@ namespace Analysis
 
                 // The tooltip is shown by this call itself. The tip text returned to the editor is
                 // empty or left unchanged.
-                InstantReviewTooltip.Instance().Show(rule, filePath, textView, textSpans[0], false);
+                InstantReviewTooltip.Instance.Show(rule, filePath, textView, textSpans[0], false);
             }
             catch (Exception ex)
             {

@@ -379,7 +379,7 @@ namespace Analysis
                             {
                                 for (int i = sourceFiles.Count, fileCounter = 0; fileCounter < i; fileCounter++)
                                 {
-                                    InstantReviewWorkersPool.get_Instance().RemoveFileHash(sourceFiles[fileCounter]);
+                                    InstantReviewWorkersPool.Instance.RemoveFileHash(sourceFiles[fileCounter]);
                                 }
                             }
                         }
@@ -458,7 +458,7 @@ namespace Analysis
                                     {
                                         try
                                         {
-                                            string docPath = doc.get_FileName();
+                                            string docPath = doc.FileName;
                                             if (docPath != null)
                                             {
                                                 if (dte.ActiveDocument != null)
@@ -594,7 +594,7 @@ namespace Analysis
                     {
                         if (!gridService.IsDataLoaded())
                         {
-                            if (!cacheLoader.get_IsLoading())
+                            if (!cacheLoader.IsLoading)
                             {
                                 // The background worker is started only when the grid has no data
                                 // and no cache load is running yet. OnRunWorkerCompleted then
@@ -764,8 +764,8 @@ namespace Analysis
                     {
                         try
                         {
-                            InstantReviewWorkersPool.get_Instance().AddFile(fileName, false);
-                            InstantReviewWorkersPool.get_Instance().ProcessQueue();
+                            InstantReviewWorkersPool.Instance.AddFile(fileName, false);
+                            InstantReviewWorkersPool.Instance.ProcessQueue();
                         }
                         catch (Exception ex)
                         {
@@ -862,7 +862,7 @@ namespace Analysis
                 markerService.ClearInstantReviewTextMarkers();
             }
 
-            InstantReviewWorkersPool.get_Instance().Shutdown();
+            InstantReviewWorkersPool.Instance.Shutdown();
 
             if (handledExceptionService != null)
             {
@@ -884,7 +884,7 @@ namespace Analysis
                     codeChangeTimer.Stop();
                 }
 
-                InstantReviewWorkersPool.get_Instance().ProcessQueue();
+                InstantReviewWorkersPool.Instance.ProcessQueue();
             }
             catch (Exception ex)
             {
@@ -936,7 +936,7 @@ namespace Analysis
 
                 // This line uses timer without a null check. If sender is not a PathTimer, it
                 // throws here and the catch below logs it.
-                InstantReviewWorkersPool.get_Instance().AddFile(timer.get_FilePath(), true);
+                InstantReviewWorkersPool.Instance.AddFile(timer.FilePath, true);
             }
             catch (Exception ex)
             {
@@ -956,9 +956,9 @@ namespace Analysis
                     {
                         if (timer != null)
                         {
-                            if (fileTimers.ContainsKey(timer.get_FilePath()))
+                            if (fileTimers.ContainsKey(timer.FilePath))
                             {
-                                bool b = fileTimers.Remove(timer.get_FilePath());
+                                bool b = fileTimers.Remove(timer.FilePath);
                             }
                         }
                     }
@@ -1011,7 +1011,7 @@ namespace Analysis
             AnalyzeSolutionCommand debugResult = shellService.FindCommand(debugMode) as AnalyzeSolutionCommand;
             if (debugResult!= null)
             {
-                if (debugResult.get_IsRunning())
+                if (debugResult.IsRunning)
                 {
                     return false;
                 }
@@ -1033,7 +1033,7 @@ namespace Analysis
                 .GetService(typeof(AnalyzeService));
             if (buildService != null)
             {
-                if (buildService.get_IsAnalyzing())
+                if (buildService.IsAnalyzing)
                 {
                     return false;
                 }
