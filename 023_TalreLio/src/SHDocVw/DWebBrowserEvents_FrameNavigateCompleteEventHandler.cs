@@ -1,0 +1,5 @@
+// Interop source for the web browser's DWebBrowserEvents (SHDocVw type library), written from the event provider and sink helper that use it.
+namespace SHDocVw
+{
+    public delegate void DWebBrowserEvents_FrameNavigateCompleteEventHandler(string URL);
+}
