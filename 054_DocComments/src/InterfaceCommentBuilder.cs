@@ -2,7 +2,7 @@ using EnvDTE;
 using EnvDTE80;
 using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.GhostDoc.Configuration;
+using TalreLio.LorvoLor;
 
 namespace DocComments
 {
@@ -24,7 +24,7 @@ namespace DocComments
 				 cleanOldComment,
 				 ignoreSettings)
 		{
-			template = package.CreateTemplate();
+			template = package.GetProjectFile();
 			typeParameterNames = CodeModelHelper.GetInterfaceTypeParameters(ci, Language);
 		}
 
