@@ -10,6 +10,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
+using Constants = TalreLio.Core.Constants;
 namespace Analysis
 {
     internal class CorrectAllCommand : RuleCorrectionCommand

@@ -399,7 +399,7 @@ namespace Analysis
 							{
 								try
 								{
-									RunningDocumentMonitor.Instance.Refresh(false);
+									RunningDocumentMonitor.GetInstance().StartReview(false);
 								}
 								catch (Exception exception)
 								{

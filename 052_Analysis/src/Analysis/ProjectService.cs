@@ -441,6 +441,18 @@ namespace Analysis
 
             return ivsHierarchy;
         }
+
+        /// <summary>
+        /// The reference events change the solution model, which a thread-pool (background
+        /// worker) thread must not do.
+        /// </summary>
+        static void VerifyThreadIsNotBackgroundWorker()
+        {
+            if (System.Threading.Thread.CurrentThread.IsThreadPoolThread)
+            {
+                throw new InvalidOperationException("Reference events must not be handled on a background worker thread.");
+            }
+        }
     }
 
     /// <summary>

@@ -74,7 +74,7 @@ namespace Analysis
                         // Enabled only when rows are selected, some rows have changes, and exactly
                         // one rule is selected; every other case leaves the command visible but
                         // disabled.
-                        if (gridService.HasSelectedRows())
+                        if (gridService.HasSelectedRows)
                         {
                             if (gridService.HasChangedRows() && selectedRules != null)
                             {

@@ -21,7 +21,7 @@ namespace Analysis {
 					// Zero means neither supported nor enabled, so the command is hidden.
 					return 0;
 				} else {
-					object obj = violationViewGridService.SelectedItem();
+					object obj = violationViewGridService.SelectedItem;
 					IRule aru = obj as IRule;
 					if (aru != null) {
 						return OLE.OLECMDF.OLECMDF_ENABLED|OLE.OLECMDF.OLECMDF_SUPPORTED;

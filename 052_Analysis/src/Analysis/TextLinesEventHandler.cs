@@ -131,7 +131,7 @@ namespace Analysis
 							// The timer fires once per quiet period rather than repeatedly; every
 							// edit restarts it through ResetChangedCodeTimer, so a burst of typing
 							// produces a single review pass after the pause.
-							changedCodeTimer.Interval = RunningDocumentMonitor.Instance.codeChangeInterval;
+							changedCodeTimer.Interval = RunningDocumentMonitor.GetInstance().codeChangeInterval;
 							changedCodeTimer.Elapsed += ChangedCodeTimer_Elapsed;
 						}
 					}

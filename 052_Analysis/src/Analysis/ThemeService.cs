@@ -4,6 +4,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
 using TalreLio.Core.Services;
+using Constants = TalreLio.Core.Constants;
 
 namespace Analysis
 {

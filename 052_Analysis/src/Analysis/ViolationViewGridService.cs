@@ -67,7 +67,7 @@ namespace Analysis
 			}
 		}
 
-		internal void SetIsDataLoaded(bool value)
+		internal void IsDataLoaded(bool value)
 		{
 			{
 				isDataLoaded=value;
@@ -132,7 +132,7 @@ namespace Analysis
 			}
 		}
 
-		public void SetSolutionView(AnalysisGridPanel value)
+		public void SolutionView(AnalysisGridPanel value)
 		{
 			{
 				solutionView=value;
@@ -267,7 +267,7 @@ namespace Analysis
 			}
 		}
 
-		public void SetCurrentScope(ViewScope value)
+		public void CurrentScope(ViewScope value)
 		{
 			{
 				currentScope=value;

@@ -335,13 +335,13 @@ namespace TalreLio.CodeItRight.Markers
             // method returns E_FAIL.
             switch ((__tagVSCOLORDATA)item)
             {
-                case __tagVSCOLORDATA.CCD_BACKGROUND:
+                case __tagVSCOLORDATA.CD_BACKGROUND:
                     color = HiBackground;
                     break;
-                case __tagVSCOLORDATA.CCD_FOREGROUND:
+                case __tagVSCOLORDATA.CD_FOREGROUND:
                     color = HiForeground;
                     break;
-                case __tagVSCOLORDATA.CCD_LINECOLOR:
+                case __tagVSCOLORDATA.CD_LINECOLOR:
                     // On these version prefixes the line takes the background colour, so it blends
                     // into the highlight. Otherwise HiLine is used.
                     if (TalreLio.Core.Constants.Version.StartsWith("11.0") ||
