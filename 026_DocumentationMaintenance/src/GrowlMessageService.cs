@@ -5,7 +5,7 @@ namespace DocumentationMaintenance {
 	using TalreLio.CodeObjectModel.Reflection;
 	using TalreLio.GhostDoc.Gui;
 	using TalreLio.GhostDoc.Gui.Growls;
-	using TalreLio.GhostDoc.Package.Services;
+	using TalreLio.GhostDoc.Package;
 	using TalreLio.Core.Services;
 
 	class GrowlMessageService : MessageService {

@@ -8,7 +8,7 @@ namespace DocumentationMaintenance {
 	using TalreLio.LorvoLor;
 	using TalreLio.GhostDoc;
 	using TalreLio.GhostDoc.Gui;
-	using TalreLio.GhostDoc.Package.Services;
+	using TalreLio.GhostDoc.Package;
 	using TalreLio.GhostDoc.Parser.Interfaces.Implementations;
 	using TalreLio.Core.Services;
 

@@ -5,7 +5,8 @@ using Microsoft.VisualStudio.Text.Editor;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.Core.Services;
 
-using TalreLio.Platform.Globals;
+using Word = TalreLio.Spelling.Word;
+using TextSpan = Microsoft.VisualStudio.TextManager.Interop.TextSpan;
 using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.Language.Intellisense;
