@@ -56,6 +56,7 @@ namespace TalreLio.Tests
 
             IProject project = Assert.Single(projects.CurrentOpenSolution.Projects.GetArray());
             Assert.Equal("App", project.Name);
+            Assert.Equal("Debug|AnyCPU", project.ActiveConfiguration.Name + "|" + project.ActiveConfiguration.PlatformName);
             Assert.Equal(new[] { "Helper.cs", "Program.cs" }, project.ProjectFiles.GetArray().Select(f => Path.GetFileName(f.FullName)).OrderBy(n => n));
         }
     }
