@@ -13,6 +13,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Win32;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
 namespace Analysis
 {
@@ -120,7 +121,7 @@ namespace Analysis
 						IProjectFile pf = projectFiles[i];
 
 						if (pf.Project != null && !pf.Project.WasParsed)
-							ParserHostLocator.GetInstance().EnsureContainsParseInfo(pf.Project);
+							ParserHostLocator.GetInstance().AddProjects(pf.Project);
 
 						service.Message = String.Format("InstantReview: Parsing \"{0}\" file", pf.FullName);
 						if (parserService != null)
@@ -269,7 +270,7 @@ namespace Analysis
 			{
 				// Parsing is resumed through an asynchronous delegate in finally, so it happens
 				// even when analysis returns early or throws.
-				UiInvocationDelegate resumeParsing = delegate { ParserHostLocator.GetInstance().ResumeParsing(); };
+				UiInvocationDelegate resumeParsing = delegate { ParserHostLocator.GetInstance().ParseUnparsedProjects(); };
 				IAsyncResult asyncResult = resumeParsing.BeginInvoke(null, null);
 			}
 		}
