@@ -28,8 +28,8 @@ namespace Parsing
         {
             get
             {
-                // The serializer type is looked up once and cached. If the assembly or type is
-                // missing, null is returned and the lookup runs again on the next access.
+                // The serializer is made once and cached. If the assembly or type is missing, null
+                // is returned and the lookup runs again on the next access.
                 if (m_javaScriptSerializerType == null)
                 {
                     var a2 = SharedMethods.Reflection_GetAssembly("System.Web.Extensions, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35");
@@ -37,7 +37,7 @@ namespace Parsing
                     {
                         if (a2.GetType("System.Web.Script.Serialization.JavaScriptSerializer") != null)
                         {
-                            m_javaScriptSerializerType = a2.GetType("System.Web.Script.Serialization.JavaScriptSerializer");
+                            m_javaScriptSerializerType = Activator.CreateInstance(a2.GetType("System.Web.Script.Serialization.JavaScriptSerializer"));
                             // Lifts MaxJsonLength to int.MaxValue so a large syntax tree does not
                             // exceed the serializer's default length limit.
                             ReflectionUtility.SetProperty("MaxJsonLength", m_javaScriptSerializerType, new object[] { int.MaxValue });

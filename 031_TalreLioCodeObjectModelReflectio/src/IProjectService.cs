@@ -13,6 +13,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 
     Hashtable AspNetSupportedExtensions { get; }
     Hashtable JavascriptSupportedExtensions { get; }
+    Hashtable TypeScriptSupportedExtensions { get; }
 
     void Clear();
 

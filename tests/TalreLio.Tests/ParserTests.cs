@@ -27,6 +27,7 @@ namespace TalreLio.Tests
             var projects = new Mock<IProjectService>();
             projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable { { ".aspx", null } });
             projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable { { ".js", null } });
+            projects.SetupGet(p => p.TypeScriptSupportedExtensions).Returns(new System.Collections.Hashtable { { ".ts", null } });
             ServiceManager.Services.AddService(projects.As<IService>().Object);
             service = new ParserService();
             ServiceManager.Services.AddService(service);
@@ -127,6 +128,24 @@ namespace TalreLio.Tests
             IMethod body = Items<IMethod>(page.Methods).Single();
             IStatement code = Items<IStatement>(((IBlockContent)body.Block).Statements).First();
             Assert.Equal(StatementType.VariableDeclaration, ((IBlock)code).StatementType);
+        }
+
+        [Fact]
+        public void TypeScriptFileGivesItsClassAndMembers()
+        {
+            // The syntax tree comes from the node server TypeScriptService runs (see TypeScriptServiceTests).
+            using (Microsoft.Win32.RegistryKey vs = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0"))
+            {
+                vs.SetValue("InstallDir", System.AppDomain.CurrentDomain.BaseDirectory);
+            }
+            ServiceManager.Services.AddService(new TypeScriptService());
+            string source = "class Counter {\n    private count: number;\n    add(step: number): void { }\n}\n";
+
+            var unit = (ITypeScriptCompilationUnit)service.ParseFile(File("Counter.ts", source), Languages.TypeScript).CompilationUnit;
+
+            ITypeScriptType counter = Items<ITypeScriptType>(unit.Types).Single();
+            Assert.Equal("Counter", counter.Name);
+            Assert.Equal(new[] { "count", "add" }, Items<ITypeScriptMember>(counter.Members).Select(m => m.Name));
         }
 
         [Fact]

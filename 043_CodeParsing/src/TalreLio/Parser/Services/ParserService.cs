@@ -139,12 +139,13 @@ namespace TalreLio.Parser.Services
         public override void InitializeService()
         {           
             // The slot order must match the indexes used by GetParser.
-            this.parsers = new IParser[5];
+            this.parsers = new IParser[6];
             this.parsers[0] = new FileParser();
             this.parsers[1] = new CodeParser();
             this.parsers[2] = new AspNetPageParser();
             this.parsers[3] = new XamlFileParser();
             this.parsers[4] = new JavaScriptParser();
+            this.parsers[5] = new global::Parsing.TypeScriptParser();
 
             try
             {
@@ -1915,8 +1916,8 @@ namespace TalreLio.Parser.Services
         }
 
         /// <summary>
-        /// A file name is mapped to a parser slot: 0 for .cs, 1 for .vb, 3 for .xaml, 2 for ASP.NET
-        /// and 4 for JavaScript extensions. Each is chosen only if the requested flags allow it.
+        /// A file name is mapped to a parser slot: 0 for .cs, 1 for .vb, 3 for .xaml, 2 for ASP.NET,
+        /// 4 for JavaScript and 5 for TypeScript extensions. Each is chosen only if the requested flags allow it.
         /// </summary>
         IParser GetParser(string fileName, Languages languages)
         {
@@ -1968,6 +1969,13 @@ namespace TalreLio.Parser.Services
                 if (ps.JavascriptSupportedExtensions.Contains(fileExt))
                 {
                     return this.parsers[4];
+                }
+            }
+            if ((languages & Languages.TypeScript) == Languages.TypeScript)
+            {
+                if (ps.TypeScriptSupportedExtensions.Contains(fileExt))
+                {
+                    return this.parsers[5];
                 }
             }
             return null;
