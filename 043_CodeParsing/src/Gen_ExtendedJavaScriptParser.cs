@@ -191,7 +191,7 @@ namespace CodeParsing
 			// Pulls tags until the parser reports type 17, which ends the loop; that end tag is
 			// never added. Every type skipped below is dropped, and anything that passes all the
 			// checks is kept.
-			while ((17 != (tag = parser.NextTag()).Type))
+			while ((17 != (tag = parser.ReadNextTag()).Type))
 			{
 				if ((6 == tag.Type))
 				{

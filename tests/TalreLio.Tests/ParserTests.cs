@@ -117,7 +117,7 @@ namespace TalreLio.Tests
         }
 
         [Fact]
-        public void AspNetPageGivesItsClassCodeBlockAndControls()
+        public void AspNetPageGivesItsClassCodeScriptAndControls()
         {
             // A C# web project's files are parsed for C# and ASP.NET (markup tags only with Html).
             ICompilationUnit unit = service.ParseFile(File("Default.aspx", Data("Default.aspx.txt")), Languages.CSharp | Languages.AspNet).CompilationUnit;
@@ -125,9 +125,13 @@ namespace TalreLio.Tests
             var page = (IClassInterface)Items<IClassBase>(unit.TypesTable).Single(t => t.FullyQualifiedName == "ASP.default");
             Assert.Equal("greeting", Items<IField>(page.Fields).Single().Name);
             Assert.Equal("asp:Label", Items<ITag>(unit.ServerTags).Single().Name);
-            IMethod body = Items<IMethod>(page.Methods).Single();
+            IMethod[] methods = Items<IMethod>(page.Methods);
+            IMethod title = methods.Single(m => m.Name == "Title");
+            Assert.True(title.IsProtected);
+            IMethod body = methods.Single(m => m != title);
             IStatement code = Items<IStatement>(((IBlockContent)body.Block).Statements).First();
             Assert.Equal(StatementType.VariableDeclaration, ((IBlock)code).StatementType);
+            Assert.Equal(1, unit.AspNetComments.Count);
         }
 
         [Fact]
