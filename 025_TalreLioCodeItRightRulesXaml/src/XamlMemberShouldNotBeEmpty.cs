@@ -318,7 +318,7 @@ namespace TalreLio.CodeItRight.Rules.Xaml
             int tagsCount = tags.Count;
             var tag = tags[index] as IXamlTag;
             // A self-closing object has no children, so only its attributes can hold the member.
-            if (tag.Type == XamlTagType.SelfClosingTag)
+            if (tag.Type == TagType.EmptyTag)
             {
                 return false;
             }
@@ -330,13 +330,13 @@ namespace TalreLio.CodeItRight.Rules.Xaml
             // depth 3 are read and the first tag at depth 2 or 4 stops the loop.
             while (next != null && next.Depth == tagDepth + 1)
             {
-                if (next.Type == XamlTagType.OpenTag && 
+                if (next.Type == TagType.OpenTag && 
                     (IsEqualToMemberTag(next, _xamlObjectName, _xamlMemberName, _xamlObjectNamespaces)))
                 {
                     // An open member tag followed immediately by its own close tag, as in
                     // <Delay.Duration></Delay.Duration>, has no content and is empty.
                     var nextNext = (index + 1) < tagsCount ? tags[index + 1] as IXamlTag : null;
-                    if (nextNext != null && nextNext.Type == XamlTagType.CloseTag &&
+                    if (nextNext != null && nextNext.Type == TagType.CloseTag &&
                         IsEqualToMemberTag(nextNext,  _xamlObjectName, _xamlMemberName, _xamlObjectNamespaces))                      
                     {
                         memberTagInfo = CodeElementInfoFactory.GetXamlTagInfo(next, projectFile);
@@ -347,7 +347,7 @@ namespace TalreLio.CodeItRight.Rules.Xaml
                     // taken from the tag Name here.
                     if (nextNext != null && 
                         nextNext.Depth == next.Depth + 1 && 
-                        nextNext.Type == XamlTagType.Text)
+                        nextNext.Type == TagType.GeneralText)
                     {
                         string nextNextName = nextNext.Name;
                         if (nextNextName == null || nextNextName.Trim().Length == 0)

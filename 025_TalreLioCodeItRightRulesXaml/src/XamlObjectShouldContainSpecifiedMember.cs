@@ -289,7 +289,7 @@ namespace TalreLio.CodeItRight.Rules.Xaml
             var tag = tags[index] as IXamlTag;
             // A self-closing tag has no descendants, so a missing attribute means a missing
             // member.
-            if (tag.Type == XamlTagType.SelfClosingTag)
+            if (tag.Type == TagType.EmptyTag)
             {
                 return false;
             }
@@ -303,7 +303,7 @@ namespace TalreLio.CodeItRight.Rules.Xaml
             {
                 // Close tags are skipped because the matching open tag, seen first, already proves
                 // the member exists.
-                if (next.Type != XamlTagType.CloseTag && 
+                if (next.Type != TagType.CloseTag && 
                     (IsEqualToMemberTag(next, _xamlObjectName, _xamlMemberName, _xamlObjectNamespaces)))
                 {                    
                     return true;

@@ -4,7 +4,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
   /// <summary>
   /// How serious a violation is. A higher value is more severe: the analysis keeps the highest
   /// severity and the severity threshold filters out lower values. Profiles and reports store the
-  /// name; the Element attribute gives the displayed text and colour.
+  /// name; the Element attribute gives the displayed text and colour. The grids index their
+  /// images by value, so other spellings of a level share its value (and its Element).
   /// </summary>
   public enum SeverityLevel {
     [Element("None", "Black")]
@@ -20,6 +21,10 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     [Element("Critical Error", "DarkRed")]
     CriticalError = 5,
     /// <summary>The top level under its short name (the summary counts it as a critical error).</summary>
-    Critical = CriticalError
+    [Element("Critical Error", "DarkRed")]
+    Critical = CriticalError,
+    /// <summary>The lowest level under the name the markers and the default threshold give it.</summary>
+    [Element("Information", "Blue")]
+    Suggestion = Information
   }
 }
