@@ -16,13 +16,13 @@ namespace Singletons
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
-        public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandStatus()
+        public override Microsoft.VisualStudio.OLE.Interop.OLECMDF GetStatus()
         {
             // Always reported as available, whatever the state of the solution.
             return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED | Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED;
         }
         
-        public override void Exec(System.IntPtr variantIn, System.IntPtr variantOut)
+        public override void Execute(System.IntPtr variantIn, System.IntPtr variantOut)
         {
             try
             {
@@ -36,14 +36,14 @@ namespace Singletons
                     CommandHostService commandHost = ((CommandHostService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(CommandHostService))));
                     // A command that is missing or of another type comes back null here, so the
                     // loop condition throws and the error reaches the shared handler.
-                    AnalyzeCommand __AnalyzeCommand = commandHost.FindCommand(analyzeCommandId) as AnalyzeCommand;
+                    AnalyzeCommand __AnalyzeCommand = commandHost.GetItem(analyzeCommandId) as AnalyzeCommand;
                     SolutionAnalyzer __Analyzer = ((SolutionAnalyzer)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(SolutionAnalyzer))));
                     RunSolutionAnalysis();
                     // Repeats until the analyzer holds content and the analyze command has stopped
                     // reporting itself as both supported and enabled; there is no iteration limit,
                     // so the loop ends only by satisfying that condition, by a failed rebuild, or
                     // by an exception.
-                    while ((__Analyzer.HasNoContent() || __AnalyzeCommand.CommandStatus() == (Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED | Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED)))
+                    while ((__Analyzer.HasNoContent() || __AnalyzeCommand.GetStatus() == (Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED | Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED)))
                     {
                         RunAnalysis();
                         if ((RebuildSolution() == false))
@@ -72,8 +72,8 @@ namespace Singletons
         {
             CommandHostService commandHost = ((CommandHostService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(CommandHostService))));
             uint analyzeSolutionCommandId = 8707u;
-            AnalyzeSolutionCommand __AnalyzeSolutionCommand = commandHost.FindCommand(analyzeSolutionCommandId) as AnalyzeSolutionCommand;
-            __AnalyzeSolutionCommand.Exec(System.IntPtr.Zero, System.IntPtr.Zero);
+            AnalyzeSolutionCommand __AnalyzeSolutionCommand = commandHost.GetItem(analyzeSolutionCommandId) as AnalyzeSolutionCommand;
+            __AnalyzeSolutionCommand.Execute(System.IntPtr.Zero, System.IntPtr.Zero);
             System.Windows.Forms.Application.DoEvents();
             System.Threading.Thread.Sleep(1000);
         }
@@ -82,8 +82,8 @@ namespace Singletons
         {
             CommandHostService commandHost = ((CommandHostService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(CommandHostService))));
             uint analyzeCommandId = 8738u;
-            AnalyzeCommand __AnalyzeCommand = commandHost.FindCommand(analyzeCommandId) as AnalyzeCommand;
-            __AnalyzeCommand.Exec(System.IntPtr.Zero, System.IntPtr.Zero);
+            AnalyzeCommand __AnalyzeCommand = commandHost.GetItem(analyzeCommandId) as AnalyzeCommand;
+            __AnalyzeCommand.Execute(System.IntPtr.Zero, System.IntPtr.Zero);
             // Exec only starts the analysis; the method waits here until IsAnalyzing turns false,
             // pumping messages each second.
             while (__AnalyzeCommand.IsAnalyzing)
