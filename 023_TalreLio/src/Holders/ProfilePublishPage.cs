@@ -162,7 +162,7 @@ namespace Holders
 							if(msgService!=null)
 							{
 								bool res = msgService.AskQuestion(
-									this,infoText,Constants.ApplicationShortName,MessageBoxButtons.YesNoCancel);
+									this,infoText,TalreLio.Core.Constants.ApplicationShortName,MessageBoxButtons.YesNoCancel);
 
 								// Reverting NewValue here cancels the tick before ItemChecked
 								// fires.
