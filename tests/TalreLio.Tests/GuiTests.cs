@@ -48,6 +48,12 @@ namespace TalreLio.Tests
                 Assert.Equal("About & more", label.DocumentTitle);
                 // Two lines laid out: the text line and the link line below the break.
                 Assert.True(label.LastWrittenY > 2 * label.Font.Height, label.LastWrittenY.ToString());
+                // A click on the link's line raises HyperlinkClick with the target after "exec::".
+                string clicked = null;
+                label.HyperlinkClick += (s, e) => clicked = e.HRef;
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(Get<PictureBox>(label, "htmlPictureBox"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 6, label.LastWrittenY - 5, 0) });
+                Assert.Equal("open", clicked);
             }
         }
 
