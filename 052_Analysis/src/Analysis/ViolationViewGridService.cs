@@ -67,7 +67,7 @@ namespace Analysis
 			}
 		}
 
-		internal void SetIsDataLoaded(bool value)
+		internal void IsDataLoaded(bool value)
 		{
 			{
 				isDataLoaded=value;
@@ -132,7 +132,7 @@ namespace Analysis
 			}
 		}
 
-		public void SetSolutionView(AnalysisGridPanel value)
+		public void SolutionView(AnalysisGridPanel value)
 		{
 			{
 				solutionView=value;
@@ -267,7 +267,7 @@ namespace Analysis
 			}
 		}
 
-		public void SetCurrentScope(ViewScope value)
+		public void CurrentScope(ViewScope value)
 		{
 			{
 				currentScope=value;
@@ -363,9 +363,8 @@ namespace Analysis
 		/// Copies are built from the selected rows, with parse true only when the Parse text is
 		/// exactly "Yes".
 		/// </summary>
-		public FileCollection SelectedFiles
+		public FileCollection SelectedFiles()
 		{
-			get
 			{
 				FileCollection selectedFiles = new FileCollection();
 				RuleGridBase view = CurrentView();
@@ -394,9 +393,8 @@ namespace Analysis
 			}
 		}
 
-		public ProjectCollection SelectedProjects
+		public ProjectCollection SelectedProjects()
 		{
-			get
 			{
 				ProjectCollection selectedProjects = new ProjectCollection();
 				RuleGridBase view = CurrentView();
