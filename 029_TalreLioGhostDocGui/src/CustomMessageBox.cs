@@ -26,6 +26,13 @@ namespace TalreLio.GhostDoc.Gui {
     } // constructor
 
     /// <summary>
+    /// Shows a message with the given buttons and icon; this box has only OK, so the standard message box shows it.
+    /// </summary>
+    public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) {
+      return MessageBox.Show(owner, text, caption, buttons, icon);
+    }
+
+    /// <summary>
     /// Releases the resources used by the Form.
     /// </summary>
     /// <param name="disposing">true if called from IDispose.Dispose; otherwise false.</param>

@@ -2,11 +2,9 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Platform;
 
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
-using TalreLio.Gui.Win;
 
 namespace TalreLio.GhostDoc.Gui
 {

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
+using TalreLio.Core;
 using TalreLio.Core.Utils;
 
 namespace TalreLio.GhostDoc.Gui

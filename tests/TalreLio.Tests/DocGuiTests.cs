@@ -108,6 +108,22 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void TypeConditionEditorSetsKindAndTextOnOk()
+        {
+            var condition = new MatchCondition();
+            var done = WhenShown<TypeConditionEditorDialog>(d =>
+            {
+                Get<ComboBox>(d, "c_lstConditionKind").SelectedIndex = (int)MatchConditionKind.StartsWith;
+                Get<ComboBox>(d, "c_cmbTypeMatchText").Text = "System.";
+                d.DialogResult = DialogResult.OK;
+            });
+            Assert.Same(condition, new TypeConditionEditor().EditValue(null, null, condition));
+            Assert.Null(done());
+            Assert.Equal(MatchConditionKind.StartsWith, condition.Kind);
+            Assert.Equal("System.", condition.MatchText);
+        }
+
+        [Fact]
         public void StringListEditorAddsAWordToTheList()
         {
             IList words = new ArrayList { "beta" };

@@ -73,7 +73,7 @@ namespace TalreLio.GhostDoc.Gui.Growls
 			}
 			catch (Exception exception)
 			{
-				Platform.Logging.WriteError("LabelX_MarkupLinkClick", exception);
+				Logging.WriteError("LabelX_MarkupLinkClick", exception);
 			}
 		}
 
