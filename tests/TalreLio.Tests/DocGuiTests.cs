@@ -11,6 +11,7 @@ using TalreLio.GhostDoc.MetaInfo;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.GhostDoc.Gui.Editors;
+using TalreLio.GhostDoc.Gui.Growls;
 using Xunit;
 
 namespace TalreLio.Tests
@@ -121,6 +122,20 @@ namespace TalreLio.Tests
             Assert.Null(done());
             Assert.Equal(MatchConditionKind.StartsWith, condition.Kind);
             Assert.Equal("System.", condition.MatchText);
+        }
+
+        [Fact]
+        public void MessageBoxBalloonShowsTheNoticeAndClosesItself()
+        {
+            // As the notification service shows a notice: built with its text and icon, placed, shown.
+            using (var balloon = new MessageBoxBalloon("Comments were added.", MessageBoxIcon.Information))
+            {
+                balloon.Location = new Point(100, 100);
+                balloon.Show();
+                Assert.True(balloon.Visible);
+                Assert.Equal("Comments were added.", Get<Control>(balloon, "_textLabelX").Text);
+                Assert.True(balloon.AutoClose && balloon.AutoCloseTimeOut > 0);
+            }
         }
 
         [Fact]
