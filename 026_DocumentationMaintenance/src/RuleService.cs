@@ -6,8 +6,9 @@ namespace DocumentationMaintenance {
 	using TalreLio.Core.Services;
 	using TalreLio.CodeObjectModel.Reflection;
 	using TalreLio.LorvoLor;
+	using TalreLio.GhostDoc;
 	using TalreLio.GhostDoc.Gui;
-	using TalreLio.GhostDoc.Package.Services;
+	using TalreLio.GhostDoc.Package;
 	using TalreLio.GhostDoc.Parser.Interfaces.Implementations;
 	using TalreLio.Core.Services;
 

@@ -21,7 +21,7 @@ namespace Singletons
 			CommandId = 8802u;
 		}
 
-		public override OLECMDF QueryStatus()
+		public override OLECMDF GetStatus()
 		{
 			var packageService = (IPackageService)ServiceManager.Services.GetService(typeof(IPackageService));
 			if (packageService != null)
@@ -41,7 +41,7 @@ namespace Singletons
 								{
 									var commandHost = (CommandHostService)ServiceManager.Services.GetService(typeof(CommandHostService));
 									uint solutionCommandId = 8707u;
-									var solutionCommand = commandHost.FindCommand(solutionCommandId) as AnalyzeSolutionCommand;
+									var solutionCommand = commandHost.GetItem(solutionCommandId) as AnalyzeSolutionCommand;
 									if (solutionCommand != null)
 									{
 										// While a solution analysis runs, this command stays
@@ -101,7 +101,7 @@ namespace Singletons
 			return 0;
 		}
 
-		public override void Exec(IntPtr variantIn, IntPtr variantOut)
+		public override void Execute(IntPtr variantIn, IntPtr variantOut)
 		{
 			var addInService = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 			if (addInService != null)
@@ -170,7 +170,7 @@ namespace Singletons
 			}
 		}
 
-		public override OLECMDF QueryStatus()
+		public override OLECMDF GetStatus()
 		{
 			// The command is disabled during its own run, so a second click cannot start a nested
 			// analysis.
@@ -181,7 +181,7 @@ namespace Singletons
 
 			var commandHost = (CommandHostService)ServiceManager.Services.GetService(typeof(CommandHostService));
 			uint persistentCommandId = 8738u;
-			var analyzeCommand = commandHost.FindCommand(persistentCommandId) as AnalyzeCommand;
+			var analyzeCommand = commandHost.GetItem(persistentCommandId) as AnalyzeCommand;
 			if (analyzeCommand != null)
 			{
 				// It is also disabled while the command with id 8738 is analysing.
@@ -226,7 +226,7 @@ namespace Singletons
 			return 0;
 		}
 
-		public override void Exec(IntPtr variantIn, IntPtr variantOut)
+		public override void Execute(IntPtr variantIn, IntPtr variantOut)
 		{
 			// This check comes before the licence check, so no licence dialog appears while a
 			// solution is still loading.
@@ -310,10 +310,10 @@ namespace Singletons
 					{
 						uint stopCommandId = 8758u;
 						var commandHost = (CommandHostService)ServiceManager.Services.GetService(typeof(CommandHostService));
-						var stopCommand = commandHost.FindCommand(stopCommandId) as CommandHandler;
+						var stopCommand = commandHost.GetItem(stopCommandId) as CommandHandler;
 						if (stopCommand != null)
 						{
-							stopCommand.Exec(IntPtr.Zero, IntPtr.Zero);
+							stopCommand.Execute(IntPtr.Zero, IntPtr.Zero);
 						}
 					}
 

@@ -21,6 +21,7 @@ using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.Exceptions;
+using Constants = TalreLio.Core.Constants;
 
 namespace Analysis
 {
@@ -93,7 +94,7 @@ namespace Analysis
             if (!analyzeSolution)
             {
                 SolutionParserService parser = (SolutionParserService)ServiceManager.Services.GetService(typeof(SolutionParserService));
-                ret = parser.ParseInformationCount();
+                ret = parser.ParseInformationCount;
             }
             else
             {
@@ -157,7 +158,7 @@ namespace Analysis
             if(!analyzeSolution)
             {
                 SolutionParserService parser = (SolutionParserService)ServiceManager.Services.GetService(typeof(SolutionParserService));
-                ret = parser.ParseInformationCount();
+                ret = parser.ParseInformationCount;
             }
             else
             {

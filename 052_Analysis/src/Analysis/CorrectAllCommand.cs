@@ -10,6 +10,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
+using Constants = TalreLio.Core.Constants;
 namespace Analysis
 {
     internal class CorrectAllCommand : RuleCorrectionCommand
@@ -42,7 +43,7 @@ namespace Analysis
                 AnalyzeService analyzeService =
                   (AnalyzeService)ServiceManager.Services.GetService(
                     typeof(AnalyzeService));
-                if (analyzeService.get_IsEmptySolution())
+                if (analyzeService.IsEmptySolution)
                 {
                     return OLECMDF.OLECMDF_SUPPORTED;
                 }
@@ -55,7 +56,7 @@ namespace Analysis
                     {
                         return OLECMDF.OLECMDF_SUPPORTED;
                     }
-                    if (violationViewGridService.SolutionHasItems())
+                    if (violationViewGridService.SolutionHasItems)
                     {
                         return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
                     }

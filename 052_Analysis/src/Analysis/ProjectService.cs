@@ -441,6 +441,18 @@ namespace Analysis
 
             return ivsHierarchy;
         }
+
+        /// <summary>
+        /// The reference events change the solution model, which a thread-pool (background
+        /// worker) thread must not do.
+        /// </summary>
+        static void VerifyThreadIsNotBackgroundWorker()
+        {
+            if (System.Threading.Thread.CurrentThread.IsThreadPoolThread)
+            {
+                throw new InvalidOperationException("Reference events must not be handled on a background worker thread.");
+            }
+        }
     }
 
     /// <summary>
@@ -514,8 +526,8 @@ namespace Analysis
             ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
             if (gridService != null)
             {
-                fileCollection = gridService.Files() as TalreLio.CodeItRight.Sdk.Core.Collections.FileCollection;
-                projectCollection = gridService.Projects() as TalreLio.CodeItRight.Sdk.Core.Collections.ProjectCollection;
+                fileCollection = gridService.Files as TalreLio.CodeItRight.Sdk.Core.Collections.FileCollection;
+                projectCollection = gridService.Projects as TalreLio.CodeItRight.Sdk.Core.Collections.ProjectCollection;
             }
 
             // Stays 0 when no profile service is registered, and that value is still passed on to
