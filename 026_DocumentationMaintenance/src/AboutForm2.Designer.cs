@@ -12,7 +12,7 @@ namespace DocumentationMaintenance
         public AboutForm2()
         {
             InitializeComponent();
-            c_lblInfo.Text = "TalreLio LorvoLor Pro, Version " + TalreLio.LorvoLor.Platform.LorvoLor.VersionText;
+            c_lblInfo.Text = "TalreLio LorvoLor Pro, Version " + TalreLio.GhostDoc.Platform.GhostDoc.VersionText;
         }
 
         protected override void Dispose(bool disposing)
@@ -189,7 +189,7 @@ namespace DocumentationMaintenance
                 TalreLio.CodeObjectModel.Reflection.IMessageService messageService = (TalreLio.CodeObjectModel.Reflection.IMessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService));
                 if (messageService != null)
                 {
-                    messageService.ShowExclamation(ex.Message, TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName);
+                    messageService.ShowExclamation(ex.Message, TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
                 }
             }
         }

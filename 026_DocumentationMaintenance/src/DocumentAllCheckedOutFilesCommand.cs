@@ -18,9 +18,9 @@ using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc;
-using TalreLio.LorvoLor.Gui;
-using TalreLio.LorvoLor.Platform;
-using TalreLio.LorvoLor.Utils;
+using TalreLio.GhostDoc.Gui;
+using TalreLio.GhostDoc.Platform;
+using TalreLio.GhostDoc.Utils;
 
 namespace DocumentationMaintenance;
 
@@ -132,7 +132,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
     if (
       !theMessageService.AskQuestion(GetWinWrapper(),
         strStartLorvoLorActionQuestionNoActionLabel,
-        TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName))
+        TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
     {
       UnhandledExceptionManager.LogHandler(
         "DocumentAllCheckedOutFilesCommandImplementation->Run: Documenting was cancelled by user.");
@@ -329,7 +329,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
   {
     try
     {
-      theAnalysisProgressForm = new AnalysisProgressForm(TalreLio.LorvoLor.VsPackage.IconResource400);
+      theAnalysisProgressForm = new AnalysisProgressForm(TalreLio.GhostDoc.VsPackage.IconResource400);
       theAnalysisProgressForm.CancelPressed += CancelPressed;
 
       if (owner != null)
@@ -367,7 +367,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
 
     if (
       theMessageService.AskQuestion(theAnalysisProgressForm, ashowMessage,
-        TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName))
+        TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
     {
       if (theAnalysisProgressForm != null)
       {
@@ -1042,7 +1042,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
     // runs. Ticking it writes nothing.
     if (showFinalMessage)
     {
-      var icon = TalreLio.LorvoLor.VsPackage.IconResource400;
+      var icon = TalreLio.GhostDoc.VsPackage.IconResource400;
 
       using (var info = new CustomMessageBoxWithCheckBox(strActionCompleted,
                TalreLio.Core.Constants.ApplicationShortName,

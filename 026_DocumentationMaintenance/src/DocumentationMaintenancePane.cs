@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 
-using TalreLio.LorvoLor.DocumentationMaintenance;
+using TalreLio.GhostDoc.DocumentationMaintenance;
 
 namespace DocumentationMaintenance
 {

@@ -1,11 +1,11 @@
 using System;
 using System.Windows.Forms;
 using System.ComponentModel;
-using TalreLio.LorvoLor.DocumentationMaintenance;
+using TalreLio.GhostDoc.DocumentationMaintenance;
 using Infragistics.Win.UltraWinTabControl;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
-using TalreLio.LorvoLor.Commands;
+using TalreLio.GhostDoc.Commands;
 using TalreLio.Core.Services;
 using System.Drawing;
 using Infragistics.Win;
@@ -15,16 +15,16 @@ using TalreLio.Gui.Theming;
 using Infragistics.Win.UltraWinToolbars;
 using System.Timers;
 using System.Threading;
-using TalreLio.LorvoLor.Configuration.XmlStructure;
+using TalreLio.GhostDoc.Configuration.XmlStructure;
 using TalreLio.CodeObjectModel;
-using TalreLio.LorvoLor.Configuration;
-using TalreLio.LorvoLor.Gui.AutoResizeLayout;
-using TalreLio.LorvoLor.Gui;
+using TalreLio.GhostDoc.Configuration;
+using TalreLio.GhostDoc.Gui.AutoResizeLayout;
+using TalreLio.GhostDoc.Gui;
 using TalreLio.Core.Globalization;
 using Infragistics.Win.UltraWinEditors;
 using TalreLio.Gui;
 using Infragistics.Win.Misc;
-using TalreLio.LorvoLor.UI.Gui;
+using TalreLio.GhostDoc.UI.Gui;
 
 namespace DocumentationMaintenance
 {

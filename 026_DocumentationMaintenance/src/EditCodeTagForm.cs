@@ -312,7 +312,7 @@ namespace DocumentationMaintenance
                 TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService).TypeHandle))));
                 if ((null != e))
                 {
-                    if (e.AskQuestion(this, "Do you want to save the changes?", TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName))
+                    if (e.AskQuestion(this, "Do you want to save the changes?", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
                     {
                         FormCloser.SetDialogResult(this, System.Windows.Forms.DialogResult.OK);
                     }
@@ -340,7 +340,7 @@ namespace DocumentationMaintenance
                 TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService).TypeHandle))));
                 if ((null != e))
                 {
-                    if (e.AskQuestion(this, "Do you want to save the changes?", TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName))
+                    if (e.AskQuestion(this, "Do you want to save the changes?", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
                     {
                         FormCloser.SetDialogResult(this, System.Windows.Forms.DialogResult.OK);
                     }

@@ -32,8 +32,8 @@ namespace DocumentationMaintenance
 			Infragistics.Shared.ResourceCustomizer resCustomizer = Infragistics.Win.UltraWinGrid.Resources.Customizer;
 			resCustomizer.SetCustomizedString("DeleteSingleRowPrompt", "You have selected 1 property for deletion.\nChoose Yes to delete the property or No to exit.");
 			resCustomizer.SetCustomizedString("DataErrorRowUpdateUnableToUpdateRow", "Unable to update the property: {0}");
-			resCustomizer.SetCustomizedString("DataErrorMessageTitle", TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName);
-			resCustomizer.SetCustomizedString("DeleteSingleRowMessageTitle", TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName);
+			resCustomizer.SetCustomizedString("DataErrorMessageTitle", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
+			resCustomizer.SetCustomizedString("DeleteSingleRowMessageTitle", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
 		}
 
 		public string Description2

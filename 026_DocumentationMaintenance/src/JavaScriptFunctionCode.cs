@@ -14,7 +14,7 @@ namespace DocumentationMaintenance
   /// </summary>
   internal class JavaScriptFunctionCode : CodeMemberComment
   {
-    private TalreLio.LorvoLor.ParameterRuleArgs[] func_parameters;
+    private TalreLio.GhostDoc.ParameterRuleArgs[] func_parameters;
 
     #region Constructors
 
@@ -26,7 +26,7 @@ namespace DocumentationMaintenance
 
       // Starts as an empty array so GetParameterRules never returns null, even when the function
       // has no parameter collection.
-      func_parameters = new TalreLio.LorvoLor.ParameterRuleArgs[0];
+      func_parameters = new TalreLio.GhostDoc.ParameterRuleArgs[0];
 
       ScriptParameterCollection parameters = function.Parameters;
 
@@ -34,7 +34,7 @@ namespace DocumentationMaintenance
       {
         int parameter_count = parameters.Count;
 
-        func_parameters = new TalreLio.LorvoLor.ParameterRuleArgs[parameter_count];
+        func_parameters = new TalreLio.GhostDoc.ParameterRuleArgs[parameter_count];
 
         for ( int i = 0; i < parameter_count; i++ )
         {
@@ -42,7 +42,7 @@ namespace DocumentationMaintenance
 
           // Only the name comes from the script parameter; each entry starts with an empty
           // description, a false flag and 0.
-          this.func_parameters[i] = new TalreLio.LorvoLor.ParameterRuleArgs( Rules(), string.Empty, false, parameter.Name, 0, language2 );
+          this.func_parameters[i] = new TalreLio.GhostDoc.ParameterRuleArgs( Rules(), string.Empty, false, parameter.Name, 0, language2 );
         }
       }
     }
@@ -52,7 +52,7 @@ namespace DocumentationMaintenance
     /// <summary>
     /// Gets the rule arguments of the function parameters.
     /// </summary>
-    public TalreLio.LorvoLor.ParameterRuleArgs[] GetParameterRules()
+    public TalreLio.GhostDoc.ParameterRuleArgs[] GetParameterRules()
     {
       return func_parameters;
     }
@@ -75,11 +75,11 @@ namespace DocumentationMaintenance
       }
 
       /* to work correctly with rules, we need to pass a rule args instance */
-      TalreLio.LorvoLor.MethodRuleArgs args = new TalreLio.LorvoLor.MethodRuleArgs( Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, sourceText, null, func_parameters, generatedComment, defaultText, language2, ExtraTags );
+      TalreLio.GhostDoc.MethodRuleArgs args = new TalreLio.GhostDoc.MethodRuleArgs( Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, sourceText, null, func_parameters, generatedComment, defaultText, language2, ExtraTags );
 
       // The lookup runs before the exclude and inheritdoc checks, so a missing default rule throws
       // even for comments that would otherwise return null.
-      TalreLio.LorvoLor.JavaScriptFunctionRule function_rule = Marker017.FindFunctionRule( FunctionRuleSetReader.GetFunctionRules( Rules() ), args );
+      TalreLio.GhostDoc.JavaScriptFunctionRule function_rule = Marker017.FindFunctionRule( FunctionRuleSetReader.GetFunctionRules( Rules() ), args );
 
       if ( function_rule == null )
       {

@@ -45,7 +45,7 @@ namespace DocumentationMaintenance
 
       // The lookup runs before the exclude and inheritdoc checks, so a missing default rule throws
       // even when the result would be null.
-      TalreLio.LorvoLor.JavaScriptVariableRule variable_rule = VariableRuleFinder.FindVariableRule( SelfHolder056.GetVariableRules( Rules() ), args );
+      TalreLio.GhostDoc.JavaScriptVariableRule variable_rule = VariableRuleFinder.FindVariableRule( SelfHolder056.GetVariableRules( Rules() ), args );
 
       if ( variable_rule == null )
       {

@@ -279,7 +279,7 @@ namespace DocumentationMaintenance
 							                                    	{
 							                                    		GetSoftwareKeyPath(),
 							                                    		InstanceHolder052.GetCompanyName(),
-							                                    		TalreLio.LorvoLor.Platform.LorvoLor
+							                                    		TalreLio.GhostDoc.Platform.GhostDoc
 							                                    		.VersionIndependentNameShort
 							                                    	}), false);
 						}
@@ -336,7 +336,7 @@ namespace DocumentationMaintenance
 							                                    	{
 							                                    		GetSoftwareKeyPath(),
 							                                    		InstanceHolder052.GetCompanyName(),
-							                                    		TalreLio.LorvoLor.Platform.LorvoLor
+							                                    		TalreLio.GhostDoc.Platform.GhostDoc
 							                                    		.VersionIndependentNameShort
 							                                    	}), true);
 						}
@@ -364,7 +364,7 @@ namespace DocumentationMaintenance
 							if (key != null)
 							{
 								key = SubKeyOpener.CreateSubKey(key,
-								                                TalreLio.LorvoLor.Platform.
+								                                TalreLio.GhostDoc.Platform.
 								                                	LorvoLor.
 								                                	VersionIndependentNameShort);
 							}
@@ -380,7 +380,7 @@ namespace DocumentationMaintenance
 									key = SubKeyOpener.CreateSubKey(rk,
 									                                InstanceHolder052.GetCompanyName());
 									key = SubKeyOpener.CreateSubKey(key,
-									                                TalreLio.LorvoLor.Platform.
+									                                TalreLio.GhostDoc.Platform.
 									                                	LorvoLor.
 									                                	VersionIndependentNameShort);
 								}
@@ -434,7 +434,7 @@ namespace DocumentationMaintenance
 							                                    	{
 							                                    		GetSoftwareKeyPath(),
 							                                    		InstanceHolder052.GetCompanyName(),
-							                                    		TalreLio.LorvoLor.Platform.LorvoLor
+							                                    		TalreLio.GhostDoc.Platform.GhostDoc
 							                                    		.VersionIndependentNameShort
 							                                    	}), true);
 						}
@@ -459,7 +459,7 @@ namespace DocumentationMaintenance
 							if (key != null)
 							{
 								key = SubKeyOpener.CreateSubKey(key,
-								                                TalreLio.LorvoLor.Platform.
+								                                TalreLio.GhostDoc.Platform.
 								                                	LorvoLor.
 								                                	VersionIndependentNameShort);
 							}
@@ -507,7 +507,7 @@ namespace DocumentationMaintenance
 						                                   	{
 						                                   		GetSoftwareKeyPath(),
 						                                   		InstanceHolder052.GetCompanyName(),
-						                                   		TalreLio.LorvoLor.Platform.
+						                                   		TalreLio.GhostDoc.Platform.
 						                                   		LorvoLor.VersionIndependentNameShort
 						                                   	}), false);
 					}
@@ -529,7 +529,7 @@ namespace DocumentationMaintenance
 							                                   	{
 							                                   		GetSoftwareKeyPath(),
 							                                   		InstanceHolder052.GetCompanyName(),
-							                                   		TalreLio.LorvoLor.Platform.
+							                                   		TalreLio.GhostDoc.Platform.
 							                                   		LorvoLor.VersionIndependentNameShort
 							                                   	}), false);
 						}
@@ -592,7 +592,7 @@ namespace DocumentationMaintenance
 				if (rk2 != null)
 				{
 					if (InstanceHolder1034.OpenSubKey(rk2,
-					                                  TalreLio.LorvoLor.Platform.LorvoLor.
+					                                  TalreLio.GhostDoc.Platform.GhostDoc.
 					                                  	VersionIndependentNameShort, false) != null)
 					{
 						return true;
@@ -625,7 +625,7 @@ namespace DocumentationMaintenance
 						                                   	{
 						                                   		GetSoftwareKeyPath(),
 						                                   		InstanceHolder052.GetCompanyName(),
-						                                   		TalreLio.LorvoLor.Platform.
+						                                   		TalreLio.GhostDoc.Platform.
 						                                   		LorvoLor.VersionIndependentNameShort
 						                                   	}), false);
 					}
@@ -651,7 +651,7 @@ namespace DocumentationMaintenance
 							                                   	{
 							                                   		GetSoftwareKeyPath(),
 							                                   		InstanceHolder052.GetCompanyName(),
-							                                   		TalreLio.LorvoLor.Platform.
+							                                   		TalreLio.GhostDoc.Platform.
 							                                   		LorvoLor.VersionIndependentNameShort
 							                                   	}), false);
 						}

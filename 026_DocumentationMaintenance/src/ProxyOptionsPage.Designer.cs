@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
-using TalreLio.LorvoLor.Gui;
+using TalreLio.GhostDoc.Gui;
 
 namespace DocumentationMaintenance
 {

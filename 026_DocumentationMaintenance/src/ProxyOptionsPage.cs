@@ -13,7 +13,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc;
-using TalreLio.LorvoLor.Gui;
+using TalreLio.GhostDoc.Gui;
 using TalreLio.Core.Utils;
 
 namespace DocumentationMaintenance
@@ -25,13 +25,13 @@ namespace DocumentationMaintenance
 		#region Instance Variables
 
         private System.Windows.Forms.Button c_btnEditCustomText;
-        private TalreLio.LorvoLor.Gui.PlainTextBox c_txtCustomText;
+        private TalreLio.GhostDoc.Gui.PlainTextBox c_txtCustomText;
         private System.Windows.Forms.Label c_lblTrueAsText;
         private System.Windows.Forms.GroupBox c_grpCustomText;
 		/// <summary>
 		/// Holds current options instance for the page.
 		/// </summary>
-		private TalreLio.LorvoLor.Options mOptions = null;
+		private TalreLio.GhostDoc.Options mOptions = null;
 
 		// True if the page is being initialized, false otherwise.
 		private bool mInit;
@@ -72,7 +72,7 @@ namespace DocumentationMaintenance
 		/// <summary>
 		/// Page header text for dialogs used in the page.
 		/// </summary>
-		private static readonly string PageHeaderText = TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName;
+		private static readonly string PageHeaderText = TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName;
 
 		#endregion
 
@@ -174,7 +174,7 @@ namespace DocumentationMaintenance
 			    // is cleared again at the end of this block.
 			    mInit = true;
 
-			    TalreLio.LorvoLor.Options options = this.mOptions;
+			    TalreLio.GhostDoc.Options options = this.mOptions;
 				this.c_cmbTrueAsText.Text = options.TrueAsText;
 				this.c_cmbFalseAsText.Text = options.FalseAsText;
 				this.c_cmbNullAsText.Text = options.NullAsText;
@@ -253,7 +253,7 @@ namespace DocumentationMaintenance
 						// The existing configuration file is copied, overwriting any earlier copy,
 						// before the option and the package point at the new folder. A failure
 						// therefore leaves the old path in force.
-						File.Copy(TalreLio.LorvoLor.Configuration.Static.GetConfigurationFilePath(), Path.Combine(path, "Configuration.gdc"), true);
+						File.Copy(TalreLio.GhostDoc.Configuration.Static.GetConfigurationFilePath(), Path.Combine(path, "Configuration.gdc"), true);
 					}
 					catch( Exception ex )
 					{
@@ -734,7 +734,7 @@ namespace DocumentationMaintenance
 		/// <summary>
 		/// Gets or sets Options to initialize page values.
 		/// </summary>
-		public TalreLio.LorvoLor.Options Options
+		public TalreLio.GhostDoc.Options Options
 		{
 			get { return this.mOptions; }
 			set { this.mOptions = value; }

@@ -7,8 +7,8 @@ using TalreLio.Core.Utils;
 using TalreLio.LorvoLor;
 
 using TalreLio.GhostDoc;
-using TalreLio.LorvoLor.MetaInfo;
-using TalreLio.LorvoLor.Gui;
+using TalreLio.GhostDoc.MetaInfo;
+using TalreLio.GhostDoc.Gui;
 
 namespace DocumentationMaintenance
 {
@@ -69,7 +69,7 @@ namespace DocumentationMaintenance
                 if (metaInfoManager == null)
                 {
                     metaInfoManager = RuleMetaInfoCache.Instance.GetMetaInfoCopy();
-                    metaInfoManager.RequiredRules.Add(typeof(TalreLio.LorvoLor.Rules.ConstructorDefaultRule));
+                    metaInfoManager.RequiredRules.Add(typeof(TalreLio.GhostDoc.Rules.ConstructorDefaultRule));
                 }
                 return metaInfoManager;
             }
@@ -245,7 +245,7 @@ namespace DocumentationMaintenance
         {
             if (MessageBox.Show(this, String.Format(
                 "Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.DisplayName),
-                TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName, MessageBoxButtons.YesNo) != DialogResult.Yes)
+                TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, MessageBoxButtons.YesNo) != DialogResult.Yes)
             {
                 // Any answer other than Yes, including closing the box, cancels the removal.
                 e.Cancel = true;

@@ -11,7 +11,7 @@ namespace DocumentationMaintenance
     using TalreLio.CodeObjectModel.Reflection;
     using TalreLio.Core.Services;
     using TalreLio.Core.Utils;
-    using TalreLio.LorvoLor.Gui;
+    using TalreLio.GhostDoc.Gui;
     using TalreLio.Spelling.State;
 
     /// <summary>

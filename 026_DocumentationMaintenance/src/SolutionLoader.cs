@@ -7,8 +7,8 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc;
-using TalreLio.LorvoLor.Gui;
-using TalreLio.LorvoLor.Platform;
+using TalreLio.GhostDoc.Gui;
+using TalreLio.GhostDoc.Platform;
 using TalreLio.Parser.Services;
 using TalreLio.Spelling.Services;
 

@@ -10,7 +10,7 @@ namespace Singletons {
         /// only by the name-matched and marker branches. SecondFlag is dropped for file adapters
         /// and for every branch from the type-name switch onward.
         /// </summary>
-        public static DocCommentBase CreateCodeElement(DocumentContext context, object element, object parent, TalreLio.LorvoLor.CodeLanguage language, bool firstFlag, bool secondFlag) {
+        public static DocCommentBase CreateCodeElement(DocumentContext context, object element, object parent, TalreLio.GhostDoc.CodeLanguage language, bool firstFlag, bool secondFlag) {
             if (element != null) {
                 if (element is TalreLio.CodeObjectModel.Reflection.ITypeDeclaration) {
                     // A type declaration is swapped for its Parent before any check, so the

@@ -8,7 +8,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc;
-using T4 = TalreLio.LorvoLor.T4;
+using T4 = TalreLio.GhostDoc.T4;
 
 namespace Singletons
 {

@@ -2,7 +2,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Configuration;
 using TalreLio.Core.Services;
 using TalreLio.Core.Win32;
-using TalreLio.LorvoLor.Gui;
+using TalreLio.GhostDoc.Gui;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

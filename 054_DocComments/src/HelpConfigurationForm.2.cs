@@ -6,7 +6,7 @@ using EnvDTE;
 using Microsoft.VisualStudio.Shell.Interop;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
-using TalreLio.LorvoLor.Gui;
+using TalreLio.GhostDoc.Gui;
 using Infragistics.Win.Misc;
 
 namespace DocComments
@@ -288,7 +288,7 @@ namespace DocComments
                 && projectListView.ListView.Items.Count > 0)
             {
                 messageService.ShowExclamation(this, ScopeRequiredMessage,
-                    TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName);
+                    TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
                 includeCheckBox.Focus();
                 return;
             }
@@ -296,7 +296,7 @@ namespace DocComments
             if (!codeLanguageCSharpCheck.Checked && !codeLanguageVisualBasicCheck.Checked && !chmCheckBox.Checked)
             {
                 messageService.ShowExclamation(this, LanguageRequiredMessage,
-                    TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName);
+                    TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
                 codeLanguageCSharpCheck.Focus();
                 return;
             }
@@ -306,7 +306,7 @@ namespace DocComments
                 && projectListView.ListView.Items.Count > 0)
             {
                 messageService.ShowExclamation(this, TagRequiredMessage,
-                    TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName);
+                    TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
                 imageFolderTextBox.TextBox.Focus();
                 return;
             }
@@ -316,7 +316,7 @@ namespace DocComments
                 && projectListView.ListView.Items.Count > 0)
             {
                 messageService.ShowExclamation(this, InvalidImageFolderMessage,
-                    TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName);
+                    TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
                 formatTextBox.TextBox.Focus();
                 return;
             }
@@ -336,7 +336,7 @@ namespace DocComments
                     if (!Directory.Exists(OutputFolder))
                     {
                         messageService.ShowExclamation(this, InvalidOutputFolderMessage,
-                            TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName);
+                            TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
                         helpPathTextBox.TextBox.Focus();
                         return;
                     }
@@ -345,7 +345,7 @@ namespace DocComments
                 {
                     messageService.ShowExclamation(this, "Cannot create directory \"" + OutputFolder
                         + "\"",
-                        TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName);
+                        TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
                     helpPathTextBox.TextBox.Focus();
                     return;
                 }

@@ -5,10 +5,10 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevComponents.DotNetBar;
 using TalreLio.LorvoLor;
-using TalreLio.LorvoLor.Gui;
-using TalreLio.LorvoLor.MetaInfo;
+using TalreLio.GhostDoc.Gui;
+using TalreLio.GhostDoc.MetaInfo;
 using TalreLio.LorvoLor.Rules;
-using TalreLio.LorvoLor.Platform;
+using TalreLio.GhostDoc.Platform;
 using TalreLio.Core.Utils;
 
 namespace DocComments
@@ -107,7 +107,7 @@ namespace DocComments
             this.ruleTreeView.RemovingRule += delegate(object sender, RuleTreeCancelEventArgs e)
             {
                 DialogResult result = MessageBox.Show(this, string.Format("Are you sure you want to remove the rule{0}\"{1}\"?",
-                    Environment.NewLine, e.Rule.DisplayName), TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName, MessageBoxButtons.YesNo);
+                    Environment.NewLine, e.Rule.DisplayName), TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, MessageBoxButtons.YesNo);
                 if (result != DialogResult.Yes)
                     e.Cancel = true;
             };
