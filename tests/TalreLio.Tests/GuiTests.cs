@@ -44,7 +44,7 @@ namespace TalreLio.Tests
             {
                 // Laid out on a parent without being shown: its paint handler copies the picture with BitBlt, which Mono lacks.
                 form.Controls.Add(label);
-                label.Html = "<html><head><title>About &amp; more</title></head><body><b>Version</b> 1<br><a href='exec::open'>open</a></body></html>";
+                label.Html = "<html><head><title>About &amp; more</title></head><body><table><tr><td>a<td>b</tr></table><b>Version</b> 1<br><a href='exec::open'>open</a></body></html>";
                 Assert.Equal("About & more", label.DocumentTitle);
                 // Two lines laid out: the text line and the link line below the break.
                 Assert.True(label.LastWrittenY > 2 * label.Font.Height, label.LastWrittenY.ToString());

@@ -69,7 +69,7 @@ namespace TalreLio.WinForms.Controls
                 {
                     break;
                 }
-                if (level > 1 && ((IsTableEnd(mode) && TableLevel(mode) < level) || (TableLevel(mode) >= 2 && TableLevel(mode) <= level)))
+                if (level > 1 && ((IsTableEnd(mode) && -TableLevel(mode) < level) || (TableLevel(mode) >= 2 && TableLevel(mode) <= level)))
                 {
                     index = checked((short)(index - 1));
                     break;
