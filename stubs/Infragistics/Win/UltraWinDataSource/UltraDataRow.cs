@@ -49,6 +49,11 @@ namespace Infragistics.Win.UltraWinDataSource
             return this[key];
         }
 
+        public void SetCellValue(string key, object value)
+        {
+            this[key] = value;
+        }
+
         /// <summary>The rows of the child band <paramref name="bandKey"/> under this row, or null when the band has no such child band.</summary>
         public UltraDataRowsCollection GetChildRows(string bandKey)
         {

@@ -27,5 +27,11 @@ namespace Infragistics.Win.UltraWinDataSource
         {
             this.Items.Clear();
         }
+
+        /// <summary>Takes <paramref name="row"/> out of the band; the stand-in raises no row events either way.</summary>
+        public void Remove(UltraDataRow row, bool raiseEvents)
+        {
+            this.Items.Remove(row);
+        }
     }
 }

@@ -7,6 +7,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UIElementBorderStyle BorderStyle { get; set; }
 
+        public UIElementBorderStyle ButtonBorderStyle { get; set; }
+
         public Appearance Appearance { get; set; } = new Appearance();
 
         public Appearance PromptAppearance { get; set; } = new Appearance();

@@ -28,9 +28,9 @@ namespace Infragistics.Win.UltraWinGrid
             get { return this.items.Count; }
         }
 
-        public object[] All
+        public UltraGridRow[] All
         {
-            get { return this.items.ToArray<object>(); }
+            get { return this.items.ToArray(); }
         }
 
         public UltraGridRow this[int index]

@@ -22,6 +22,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public GroupByBox GroupByBox { get; } = new GroupByBox();
 
+        public AddNewBox AddNewBox { get; } = new AddNewBox();
+
         public ValueListsCollection ValueLists { get; } = new ValueListsCollection();
 
         public RowScrollRegion ActiveRowScrollRegion { get; private set; }

@@ -126,6 +126,39 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
+        public bool HasNextSibling()
+        {
+            return this.GetSibling(SiblingRow.Next) != null;
+        }
+
+        public bool IsActiveRow
+        {
+            get { return this.Grid != null && this.Grid.ActiveRow == this; }
+        }
+
+        /// <summary>Expands this row and every row below it.</summary>
+        public void ExpandAll()
+        {
+            this.Expanded = true;
+            if (this.HasChild())
+            {
+                this.ChildRows.ExpandAll(true);
+            }
+        }
+
+        /// <summary>Collapses this row and every row below it.</summary>
+        public void CollapseAll()
+        {
+            if (this.HasChild())
+            {
+                foreach (UltraGridRow row in this.ChildRows.All)
+                {
+                    row.CollapseAll();
+                }
+            }
+            this.Expanded = false;
+        }
+
         /// <summary>The value of the cell as shown: its value list's text for it, else the value in the column's format.</summary>
         public string GetCellText(UltraGridColumn column)
         {
