@@ -107,7 +107,7 @@ namespace DocumentationMaintenance
         protected internal virtual bool GetObjectUnderCursor(bool ignoreMemberType, out string invalidDocumentationMessage)
         {
             invalidDocumentationMessage = string.Empty;
-            var activeDocument = DocumentLocator.FindPeekDocument(this.ApplicationObject());
+            var activeDocument = DocumentLocator.FindPeekDocument(this.ApplicationObject);
             // Every path that continues assigns the language again, so this default never survives
             // alone.
             var language = CodeLanguage.CSharp;
@@ -531,7 +531,7 @@ namespace DocumentationMaintenance
                 return false;
             }
 
-            var activeDocument = DocumentLocator.FindPeekDocument(this.ApplicationObject());
+            var activeDocument = DocumentLocator.FindPeekDocument(this.ApplicationObject);
             // A null FileCodeModel returns false before any elements are collected.
             if (activeDocument.ProjectItem.FileCodeModel == null)
             {

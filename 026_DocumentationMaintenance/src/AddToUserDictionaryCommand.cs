@@ -42,7 +42,7 @@ namespace DocumentationMaintenance
             {
                 try
                 {
-                    WordElement word = this.CurrentWordUnderMouse(this.ApplicationObject());
+                    WordElement word = this.CurrentWordUnderMouse(this.ApplicationObject);
 
                     if (word != null)
                     {
@@ -69,7 +69,7 @@ namespace DocumentationMaintenance
         {
             // The word is looked up again at execution time rather than reused from the status
             // query; with no word, nothing happens.
-            WordElement word = this.CurrentWordUnderMouse(this.ApplicationObject());
+            WordElement word = this.CurrentWordUnderMouse(this.ApplicationObject);
 
             if (word != null)
             {

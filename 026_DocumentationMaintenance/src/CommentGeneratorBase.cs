@@ -160,9 +160,8 @@ namespace DocumentationMaintenance
 			get { return language2; }
 		}
 
-		public RuleConfiguration Rules
+		public RuleConfiguration Rules()
 		{
-			get
 			{
 				// The rules are loaded once on first access. If the service, its provider or the
 				// file is missing, this stays null and loading is tried again on the next access.
@@ -185,7 +184,6 @@ namespace DocumentationMaintenance
 
 				return ruleConfiguration;
 			}
-			set { ruleConfiguration = value; }
 		}
 
 		/// <summary>

@@ -27,14 +27,17 @@ namespace DocumentationMaintenance
         (GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService));
     }
 
-    internal EnvDTE80.DTE2 ApplicationObject()
+    internal EnvDTE80.DTE2 ApplicationObject
     {
+      get
+      {
       IAmbienceAddInService aaao = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 
       if (aaao != null)
         return aaao.ApplicationObject;
 
       return null;
+      }
     }
 
     /// <summary>

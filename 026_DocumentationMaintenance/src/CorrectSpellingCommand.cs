@@ -62,7 +62,7 @@ namespace DocumentationMaintenance
 
 					try
 					{
-						GetCurrentWordDetails(ApplicationObject(),
+						GetCurrentWordDetails(ApplicationObject,
 							out word,
 							out we);
 					}
@@ -153,7 +153,7 @@ namespace DocumentationMaintenance
 			{
 				uint commandIndex = cmdId - CorrectSpellingCommandStart;
 
-				EnvDTE80.DTE2 owner = ApplicationObject();
+				EnvDTE80.DTE2 owner = ApplicationObject;
 				Word word;
 				WordElement we;
 
@@ -215,7 +215,7 @@ namespace DocumentationMaintenance
 							return;
 						}
 
-						EnvDTE80.DTE2 owner2 = ApplicationObject();
+						EnvDTE80.DTE2 owner2 = ApplicationObject;
 						string wordText = we.Word;
 						bool camelWord = (we.Flags == ParsedWordFlags.CamelWord);
 						string newWord = OnRenameToDialog(owner2,

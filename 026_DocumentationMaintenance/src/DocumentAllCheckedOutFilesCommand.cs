@@ -101,7 +101,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
       return;
     }
 
-    if (ApplicationObject() == null)
+    if (ApplicationObject == null)
     {
       UnhandledExceptionManager.LogHandler(
         "DocumentAllCheckedOutFilesCommandImplementation->Run: Application is null");
@@ -148,15 +148,15 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
     // generated comments become one undo step and a context opened by someone else is never closed
     // here.
     var theOldDTEUndoContext =
-      DTEWrapper.GetUndoContext((_DTE)ApplicationObject()) != null &&
-      DTEWrapper.GetUndoContext((_DTE)ApplicationObject())!.IsOpen;
+      DTEWrapper.GetUndoContext((_DTE)ApplicationObject) != null &&
+      DTEWrapper.GetUndoContext((_DTE)ApplicationObject)!.IsOpen;
 
     try
     {
       // disable ForegroundLocking to allow updating UI
-      if (ApplicationObject().MainWindow != null)
+      if (ApplicationObject.MainWindow != null)
       {
-        var hWnd = WindowWrapper.GetHWnd(ApplicationObject().MainWindow);
+        var hWnd = WindowWrapper.GetHWnd(ApplicationObject.MainWindow);
         var result = WindowHelper2.AllowSetForegroundWindow(hWnd.ToInt32());
         // This is set whether or not the call succeeded, so the finally block always resets the
         // foreground permission once this branch has run.
@@ -165,9 +165,9 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
 
       if (theOldDTEUndoContext == false)
       {
-        if (DTEWrapper.GetUndoContext((_DTE)ApplicationObject()) != null)
+        if (DTEWrapper.GetUndoContext((_DTE)ApplicationObject) != null)
         {
-          DTEWrapper.GetUndoContext((_DTE)ApplicationObject())!.Open("LorvoLor Action: Document Checked out files",
+          DTEWrapper.GetUndoContext((_DTE)ApplicationObject)!.Open("LorvoLor Action: Document Checked out files",
             false);
         }
       }
@@ -294,9 +294,9 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
       // already open stays open.
       if (theOldDTEUndoContext == false)
       {
-        if (DTEWrapper.GetUndoContext((_DTE)ApplicationObject()) != null)
+        if (DTEWrapper.GetUndoContext((_DTE)ApplicationObject) != null)
         {
-          DTEWrapper.GetUndoContext((_DTE)ApplicationObject())!.Close();
+          DTEWrapper.GetUndoContext((_DTE)ApplicationObject)!.Close();
         }
       }
 

@@ -43,13 +43,13 @@ namespace DocumentationMaintenance
 		/// </summary>
 		public override OLECMDF CommandFlags()
 		{
-			if (ApplicationObject() == null)
+			if (ApplicationObject == null)
 			{
 				return OLECMDF.OLECMDF_SUPPORTED;
 			}
 
 			if (WindowHelper.GetWindowType(
-				DTEWrapper.GetActiveWindow(ApplicationObject())) !=
+				DTEWrapper.GetActiveWindow(ApplicationObject)) !=
 				EnvDTE.vsWindowType.vsWindowTypeDocument)
 			{
 				return OLECMDF.OLECMDF_SUPPORTED;
@@ -57,7 +57,7 @@ namespace DocumentationMaintenance
 
 			try
 			{
-				if (DTEWrapper.GetActiveDocument(ApplicationObject()) == null)
+				if (DTEWrapper.GetActiveDocument(ApplicationObject) == null)
 				{
 					return OLECMDF.OLECMDF_SUPPORTED;
 				}
@@ -70,9 +70,9 @@ namespace DocumentationMaintenance
 			try
 			{
 				if (IsScriptLanguage(
-					DTEWrapper.GetActiveDocument(ApplicationObject()),
+					DTEWrapper.GetActiveDocument(ApplicationObject),
 					DocumentLanguageReader.GetLanguage(
-						DTEWrapper.GetActiveDocument(ApplicationObject()))))
+						DTEWrapper.GetActiveDocument(ApplicationObject))))
 				{
 					return OLECMDF.OLECMDF_SUPPORTED;
 				}
@@ -103,7 +103,7 @@ namespace DocumentationMaintenance
 				return;
 			}
 
-			if (ApplicationObject() == null)
+			if (ApplicationObject == null)
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application is null");
 				((GrowlMessageService)ServiceManager.Services
@@ -113,7 +113,7 @@ namespace DocumentationMaintenance
 				return;
 			}
 
-			if (DTEWrapper.GetActiveWindow(ApplicationObject()) == null)
+			if (DTEWrapper.GetActiveWindow(ApplicationObject) == null)
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application ActiveWindow is null");
 				((GrowlMessageService)ServiceManager.Services
@@ -122,7 +122,7 @@ namespace DocumentationMaintenance
 					.ShowWarningMessage("Environment Integration error - ActiveWindow object is not accessible.");
 				return;
 			}
-			if (WindowHelper.GetWindowType(DTEWrapper.GetActiveWindow(ApplicationObject()))
+			if (WindowHelper.GetWindowType(DTEWrapper.GetActiveWindow(ApplicationObject))
 				!= EnvDTE.vsWindowType.vsWindowTypeDocument)
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application ActiveWindow type is not a document");
@@ -133,7 +133,7 @@ namespace DocumentationMaintenance
 				return;
 			}
 
-			if (!ValidateActiveDocument(ApplicationObject()))
+			if (!ValidateActiveDocument(ApplicationObject))
 			{
 				return;
 			}
@@ -160,7 +160,7 @@ namespace DocumentationMaintenance
 				SingletonHolder1184.LogError(
 					"DocumentHeaderCommand", ex);
 			}
-			document = DocumentLocator.FindPeekDocument(ApplicationObject());
+			document = DocumentLocator.FindPeekDocument(ApplicationObject);
 			codeLanguage = CodeLanguage.Unknown;
 			string languageName = DocumentLanguageReader.GetLanguage(document);
 			// Only C#, C++ and VB are documented. Any other language returns here, and only script
@@ -234,7 +234,7 @@ namespace DocumentationMaintenance
 			string preTransformedOutput;
 			// Messages are suppressed inside TryGetSelection. The returned message is shown here,
 			// and only when it is non-null and non-empty.
-			if (!TryGetSelection(ApplicationObject(),
+			if (!TryGetSelection(ApplicationObject,
 				textSelection, codeLanguage, out scriptReplacements, out preTransformedOutput, false))
 			{
 				if (preTransformedOutput != null)
@@ -251,7 +251,7 @@ namespace DocumentationMaintenance
 			}
 
 			SingletonHolder0452.Activate(
-				DTEWrapper.GetActiveWindow(ApplicationObject()));
+				DTEWrapper.GetActiveWindow(ApplicationObject));
 			SingletonHolder104.GotoLine(textSelection, 1, false);
 			EnvDTE.TextPoint activePoint = Marker087.GetActivePoint(textSelection);
 			PaneShower.TryToShow(
@@ -267,22 +267,22 @@ namespace DocumentationMaintenance
 
 			// If an undo context is already open, this command joins it and neither opens nor
 			// closes it. Otherwise it opens its own, so the whole header edit is one undo step.
-			bool flag = (DTEWrapper.GetUndoContext(ApplicationObject()) != null) &&
-				UndoContextChecker.IsOpen(DTEWrapper.GetUndoContext(ApplicationObject()));
+			bool flag = (DTEWrapper.GetUndoContext(ApplicationObject) != null) &&
+				UndoContextChecker.IsOpen(DTEWrapper.GetUndoContext(ApplicationObject));
 			try
 			{
 				IntPtr mainWindowHandle = WindowWrapper.GetHWnd(
-					WindowHandleProvider.GetMainWindow(ApplicationObject()));
+					WindowHandleProvider.GetMainWindow(ApplicationObject));
 				// Screen updates of the main window are suppressed during the edit. The finally
 				// block always releases the lock, including on the early return below.
 				bool windowLocked =
 					WindowHelper2.LockWindowUpdate(SingletonHolder1405.ToInt32(ref mainWindowHandle));
 				if (!flag)
 				{
-					if (DTEWrapper.GetUndoContext(ApplicationObject()) != null)
+					if (DTEWrapper.GetUndoContext(ApplicationObject) != null)
 					{
 						SelfInstanceHolder027.Open(
-							DTEWrapper.GetUndoContext(ApplicationObject()),
+							DTEWrapper.GetUndoContext(ApplicationObject),
 							"GhostDoc Action: Document File Header", false);
 					}
 				}
@@ -382,10 +382,10 @@ copy changes over the new file by importing the backup, etc.",
 				// outer context that was already open is left to its owner.
 				if (!flag)
 				{
-					if (DTEWrapper.GetUndoContext(ApplicationObject()) != null)
+					if (DTEWrapper.GetUndoContext(ApplicationObject) != null)
 					{
 						SingletonHolder21.Close(
-							DTEWrapper.GetUndoContext(ApplicationObject()));
+							DTEWrapper.GetUndoContext(ApplicationObject));
 					}
 				}
 				bool windowUnlocked =

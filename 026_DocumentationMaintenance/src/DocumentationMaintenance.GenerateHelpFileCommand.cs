@@ -29,7 +29,7 @@ namespace DocumentationMaintenance
         {
             // The command is shown but disabled with no DTE or no open solution. If the project
             // service is absent, it stays enabled.
-            if (ApplicationObject() == null)
+            if (ApplicationObject == null)
             {
                 return OLECMDF.OLECMDF_SUPPORTED;
             }
@@ -51,7 +51,7 @@ namespace DocumentationMaintenance
 
         public override void HandleCommand(IntPtr a, IntPtr d)
         {
-            GenerateHelpFile(ApplicationObject(), false);
+            GenerateHelpFile(ApplicationObject, false);
         }
         public void GenerateHelpFile(_DTE dte, bool directInvokation)
         {

@@ -36,7 +36,7 @@ namespace DocumentationMaintenance
 
         public override void HandleCommand(IntPtr a, IntPtr d)
         {
-            GenerateHelpFileToFolder(ApplicationObject(), false);
+            GenerateHelpFileToFolder(ApplicationObject, false);
         }
         public void GenerateHelpFileToFolder(_DTE dte, bool directInvokation)
         {

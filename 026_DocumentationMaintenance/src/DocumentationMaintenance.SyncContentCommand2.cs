@@ -20,13 +20,13 @@ namespace DocumentationMaintenance
         public override OLECMDF CommandFlags()
         {
             // Enabled only when the active document has an active window of document type.
-            if (ApplicationObject() == null)
+            if (ApplicationObject == null)
             {
                 return OLECMDF.OLECMDF_SUPPORTED;
             }
             try
             {
-                Document activeDocument = DTEWrapper.GetActiveDocument(ApplicationObject());
+                Document activeDocument = DTEWrapper.GetActiveDocument(ApplicationObject);
                 if (activeDocument == null)
                 {
                     return OLECMDF.OLECMDF_SUPPORTED;
@@ -55,7 +55,7 @@ namespace DocumentationMaintenance
             try
             {
                 ViewGeneratedXmlCommand viewCommand = new ViewGeneratedXmlCommand();
-                viewCommand.RunPreview(ApplicationObject(), false, false);
+                viewCommand.RunPreview(ApplicationObject, false, false);
             }
             catch (Exception ex)
             {

@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
             // Checks run in order: application object, active window, document-type window, then
             // active document. Each failure stops the command, and the first three also warn the
             // user.
-            if(this.ApplicationObject() == null)
+            if(this.ApplicationObject == null)
             {
                 UnhandledExceptionManager.LogHandler(
                     "IgnoreThisCommandImplementation->Run: Application is null");
@@ -119,7 +119,7 @@ namespace DocumentationMaintenance
                 return;
             }
 
-            if(DTEWrapper.GetActiveWindow(this.ApplicationObject()) == null)
+            if(DTEWrapper.GetActiveWindow(this.ApplicationObject) == null)
             {
                 UnhandledExceptionManager.LogHandler(
                     "IgnoreThisCommandImplementation->Run: Application ActiveWindow is null");
@@ -131,7 +131,7 @@ namespace DocumentationMaintenance
                     "Environment Integration error - ActiveWindow object is not accessible.");
                 return;
             }
-            else if(DTEWrapper.GetActiveWindow(this.ApplicationObject()).Type !=
+            else if(DTEWrapper.GetActiveWindow(this.ApplicationObject).Type !=
                 EnvDTE.vsWindowType.vsWindowTypeDocument)
             {
                 UnhandledExceptionManager.LogHandler(
@@ -145,7 +145,7 @@ namespace DocumentationMaintenance
                 return;
             }
 
-            if(!ValidateActiveDocument(this.ApplicationObject()))
+            if(!ValidateActiveDocument(this.ApplicationObject))
             {
                 return;
             }
@@ -180,7 +180,7 @@ namespace DocumentationMaintenance
                     "IgnoreThisCommandImplementation", ex);
             }
 
-            Document document = DocumentLocator.FindPeekDocument(this.ApplicationObject());
+            Document document = DocumentLocator.FindPeekDocument(this.ApplicationObject);
             // Only C#, Visual Basic, C++ and script documents go on, and any other language
             // returns silently. Scripts map to Unknown, which DocumentMember accepts only for .js
             // project files.
@@ -256,7 +256,7 @@ namespace DocumentationMaintenance
 
             string errorMessage;
 
-            if(!TryGetSelection(this.ApplicationObject(), textSelection, language,
+            if(!TryGetSelection(this.ApplicationObject, textSelection, language,
                 out selectedMembers, out errorMessage, false))
             {
                 // A non-empty error message is shown as is. A null or empty one falls back to
@@ -284,16 +284,16 @@ namespace DocumentationMaintenance
             // If an undo context is already open, its owner opens and closes it and these edits
             // join it. Otherwise this command opens its own, and the finally block closes it even
             // after an error.
-            bool alreadyInUndoContext = DTEWrapper.GetUndoContext(this.ApplicationObject()) != null
-                ? DTEWrapper.GetUndoContext(this.ApplicationObject()).IsOpen : false;
+            bool alreadyInUndoContext = DTEWrapper.GetUndoContext(this.ApplicationObject) != null
+                ? DTEWrapper.GetUndoContext(this.ApplicationObject).IsOpen : false;
 
             try
             {
                 if(!alreadyInUndoContext)
                 {
-                    if (DTEWrapper.GetUndoContext(this.ApplicationObject()) != null)
+                    if (DTEWrapper.GetUndoContext(this.ApplicationObject) != null)
                     {
-                        DTEWrapper.GetUndoContext(this.ApplicationObject()).Open(
+                        DTEWrapper.GetUndoContext(this.ApplicationObject).Open(
                             "GhostDoc Action: Exclude from Documentation", false);
                     }
                 }
@@ -357,9 +357,9 @@ namespace DocumentationMaintenance
             {
                 if(!alreadyInUndoContext)
                 {
-                    if (DTEWrapper.GetUndoContext(this.ApplicationObject()) != null)
+                    if (DTEWrapper.GetUndoContext(this.ApplicationObject) != null)
                     {
-                        DTEWrapper.GetUndoContext(this.ApplicationObject()).Close();
+                        DTEWrapper.GetUndoContext(this.ApplicationObject).Close();
                     }
                 }
             }

@@ -131,28 +131,28 @@ namespace DocumentationMaintenance
 
             // The checks run in this order because each one dereferences what the previous one
             // proved non-null. Every failure logs, warns the user and ends the command.
-            if (ApplicationObject() == null)
+            if (ApplicationObject == null)
             {
                 UnhandledExceptionManager.LogHandler("MarkEditedCommandImplementation->Run: Application is null");
                 ((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowWarningMessage("Environment Integration error - Application object is not accessible.");
                 return;
             }
 
-            if (DTEWrapper.GetActiveWindow(ApplicationObject()) == null)
+            if (DTEWrapper.GetActiveWindow(ApplicationObject) == null)
             {
                 UnhandledExceptionManager.LogHandler("MarkEditedCommandImplementation->Run: Application ActiveWindow is null");
                 ((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowWarningMessage("Environment Integration error - ActiveWindow object is not accessible.");
                 return;
             }
 
-            if (DTEWrapper.GetActiveWindow(ApplicationObject()).Type != vsWindowType.vsWindowTypeDocument)
+            if (DTEWrapper.GetActiveWindow(ApplicationObject).Type != vsWindowType.vsWindowTypeDocument)
             {
                 UnhandledExceptionManager.LogHandler("MarkEditedCommandImplementation->Run: Application ActiveWindow type is not a document");
                 ((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowWarningMessage("Environment Integration error - ActiveWindow type is not a document.");
                 return;
             }
 
-            if (!ValidateActiveDocument(ApplicationObject()))
+            if (!ValidateActiveDocument(ApplicationObject))
             {
                 return;
             }
@@ -188,7 +188,7 @@ namespace DocumentationMaintenance
 
             // Map the editor's language name to a CodeLanguage. A language that is neither one of
             // the three named ones nor a script ends the command with no message.
-            Document activeDocument = DocumentLocator.FindPeekDocument(ApplicationObject());
+            Document activeDocument = DocumentLocator.FindPeekDocument(ApplicationObject);
             var language = CodeLanguage.Automatic;
 
             string activeDocumentLanguage = activeDocument.Language;
@@ -254,7 +254,7 @@ namespace DocumentationMaintenance
             string messageBoxMessage;
             // On success this fills results with the entities to document. On failure, a non-empty
             // message is shown as given, and a null or empty one falls back to NoSelectionMessage.
-            bool documentationGenerationResult = TryGetSelection(ApplicationObject(), selection, language, out results, out messageBoxMessage, false);
+            bool documentationGenerationResult = TryGetSelection(ApplicationObject, selection, language, out results, out messageBoxMessage, false);
             
             if (!documentationGenerationResult)
             {
@@ -275,15 +275,15 @@ namespace DocumentationMaintenance
             // An undo context that is already open is joined rather than replaced. The flag
             // records that, so the finally block closes only a context opened by this command, and
             // the whole change undoes as one step.
-            bool undoContextIsOpen = (DTEWrapper.GetUndoContext(ApplicationObject()) != null) ? DTEWrapper.GetUndoContext(ApplicationObject()).IsOpen : false;
+            bool undoContextIsOpen = (DTEWrapper.GetUndoContext(ApplicationObject) != null) ? DTEWrapper.GetUndoContext(ApplicationObject).IsOpen : false;
 
             try
             {
                 if (!undoContextIsOpen)
                 {
-                    if (DTEWrapper.GetUndoContext(ApplicationObject()) != null)
+                    if (DTEWrapper.GetUndoContext(ApplicationObject) != null)
                     {
-                        DTEWrapper.GetUndoContext(ApplicationObject()).Open("GhostDoc Action: Mark Documentation as Edited", false);
+                        DTEWrapper.GetUndoContext(ApplicationObject).Open("GhostDoc Action: Mark Documentation as Edited", false);
                     }
                 }
 
@@ -331,9 +331,9 @@ namespace DocumentationMaintenance
                 // left open for its owner to close.
                 if (!undoContextIsOpen)
                 {
-                    if (DTEWrapper.GetUndoContext(ApplicationObject()) != null)
+                    if (DTEWrapper.GetUndoContext(ApplicationObject) != null)
                     {
-                        DTEWrapper.GetUndoContext(ApplicationObject()).Close();
+                        DTEWrapper.GetUndoContext(ApplicationObject).Close();
                     }
                 }
             }

@@ -65,7 +65,7 @@ namespace DocumentationMaintenance
 					}
 
 					_parameters[i] = new ParameterRuleArgs(
-						Rules, GetReturnTypeName(param.ReturnType, method),
+						Rules(), GetReturnTypeName(param.ReturnType, method),
 						nullable, param.Name, (int)param.Modifier, language2);
 				}
 			}
@@ -176,7 +176,7 @@ namespace DocumentationMaintenance
 				var typeFullName = CodeDomHelper.GetTypeName(p.Type);
 				var name = p.Name;
 				_parameters[i] = new ParameterRuleArgs(
-					Rules, typeFullName, CodeDomHelper.IsNullableType(p.Type), name,
+					Rules(), typeFullName, CodeDomHelper.IsNullableType(p.Type), name,
 					CodeDomHelper.GetParameterModifiers(p, commentLanguage),
 					commentLanguage);
 			}
@@ -313,7 +313,7 @@ namespace DocumentationMaintenance
 							}
 
 							_parameters[p++] = new ParameterRuleArgs(
-								Rules, typeFullName,
+								Rules(), typeFullName,
 								topicWriter.IsNullableType(parameterType),
 								name, topicWriter.GetParameterModifiers(param), commentLanguage);
 						}
@@ -406,9 +406,9 @@ namespace DocumentationMaintenance
 			if(_isConstructor)
 			{
 				ConstructorRuleArgs crca = new ConstructorRuleArgs(
-					Rules, ParentKind, ParentFullName, TypeParameters, lineIndex, _parameters,
+					Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, _parameters,
 					generatedComment, defaultText, language2, ExtraTags);
-				ConstructorRule cr = Rules.ConstructorRules.FindMatchingRule(crca);
+				ConstructorRule cr = Rules().ConstructorRules.FindMatchingRule(crca);
 
 				if(cr == null)
 				{
@@ -447,10 +447,10 @@ namespace DocumentationMaintenance
 			else
 			{
 				MethodRuleArgs mrca = new MethodRuleArgs(
-					Rules, ParentKind, ParentFullName, TypeParameters, lineIndex,
+					Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex,
 					ReturnType, IsReturnNullable, sourceText, _genericParameters,
 					_parameters, generatedComment, defaultText, language2, ExtraTags);
-				MethodRule mr = Rules.MethodRules.FindMatchingRule(mrca);
+				MethodRule mr = Rules().MethodRules.FindMatchingRule(mrca);
 				if(mr == null)
 				{
 					throw new Exception("No default rule for methods found.");

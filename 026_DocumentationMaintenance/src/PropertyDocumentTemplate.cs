@@ -88,7 +88,7 @@ namespace DocumentationMaintenance
 						isNullable = parameter.ReturnType.IsNullable;
 					}
 					indexParameters[i] = new ParameterRuleArgs(
-						Rules, GetReturnTypeName(parameter.ReturnType, member),
+						Rules(), GetReturnTypeName(parameter.ReturnType, member),
 						isNullable, parameter.Name,
 						(int)parameter.Modifier, language2);
 				}
@@ -175,7 +175,7 @@ namespace DocumentationMaintenance
 				indexParameters = new ParameterRuleArgs[1];
 
 				indexParameters[0] = new ParameterRuleArgs(
-					Rules, typeName, isNullable, paramName,
+					Rules(), typeName, isNullable, paramName,
 					modifier, language);
 			}
 		}
@@ -236,7 +236,7 @@ namespace DocumentationMaintenance
 								typeName = writer.GetTrimmedName(returnType);
 							}
 							this.indexParameters[number++] = new ParameterRuleArgs(
-								Rules, typeName, writer.IsNullableType(returnType), name,
+								Rules(), typeName, writer.IsNullableType(returnType), name,
 								writer.GetParameterModifiers(detailParameter), language);
 						}
 					}
@@ -303,10 +303,10 @@ namespace DocumentationMaintenance
 			string result = string.Empty;
 			if (isIndexer)
 			{
-				IndexerRuleArgs args = new IndexerRuleArgs(Rules, ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, indexParameters, accessors, generatedComment, defaultText, language2, ExtraTags);
+				IndexerRuleArgs args = new IndexerRuleArgs(Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, indexParameters, accessors, generatedComment, defaultText, language2, ExtraTags);
 				// The rule set must always match; a missing rule throws even for members that
 				// would be skipped below.
-				IndexerRule rule = Rules.Indexers.FindRule(args);
+				IndexerRule rule = Rules().Indexers.FindRule(args);
 				if (rule == null)
 				{
 					throw new InvalidOperationException("No default rule for indexers found.");
@@ -339,8 +339,8 @@ namespace DocumentationMaintenance
 			else
 			{
 				// Unlike the indexer arguments, property arguments also carry the source text.
-				PropertyRuleArgs args = new PropertyRuleArgs(Rules, ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, sourceText, indexParameters, accessors, generatedComment, defaultText, language2, ExtraTags);
-				PropertyRule rule = Rules.Properties.FindRule(args);
+				PropertyRuleArgs args = new PropertyRuleArgs(Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, sourceText, indexParameters, accessors, generatedComment, defaultText, language2, ExtraTags);
+				PropertyRule rule = Rules().Properties.FindRule(args);
 				if (rule == null)
 				{
 					throw new InvalidOperationException("No default rule for properties found.");

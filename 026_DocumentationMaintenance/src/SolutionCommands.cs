@@ -41,12 +41,12 @@ namespace DocumentationMaintenance
             // be read, and a solution is open. Any earlier exit returns SUPPORTED alone, which
             // shows the command disabled.
             {
-                if (this.ApplicationObject() == null)
+                if (this.ApplicationObject == null)
                 {
                     return OLECMDF.OLECMDF_SUPPORTED;
                 }
 
-                if (DTEWrapper.GetActiveWindow((_DTE)this.ApplicationObject())
+                if (DTEWrapper.GetActiveWindow((_DTE)this.ApplicationObject)
                     .Type != vsWindowType.vsWindowTypeSolutionExplorer)
                 {
                     return OLECMDF.OLECMDF_SUPPORTED;
@@ -56,7 +56,7 @@ namespace DocumentationMaintenance
                 // the same as having no document, so this getter never throws from here.
                 try
                 {
-                    if (DTEWrapper.GetActiveDocument((_DTE)this.ApplicationObject()) == null)
+                    if (DTEWrapper.GetActiveDocument((_DTE)this.ApplicationObject) == null)
                     {
                         return OLECMDF.OLECMDF_SUPPORTED;
                     }
@@ -134,7 +134,7 @@ namespace DocumentationMaintenance
                 // A null result means a top-level item was not a ProjectItem. In that case no file
                 // is checked at all, even files that were collected earlier.
                 ICollection<string> filesToProcess =
-                    this.GetAllOpenSolutionFileNames(this.ApplicationObject());
+                    this.GetAllOpenSolutionFileNames(this.ApplicationObject);
 
                 if (filesToProcess != null && spellCheckerService != null)
                 {

@@ -292,9 +292,8 @@ namespace DocumentationMaintenance
     /// <summary>
     /// Gets the spelling error.
     /// </summary>
-    public WordElement Element
+    public WordElement Element()
     {
-      get
       {
         return wordElement;
       }
@@ -303,9 +302,8 @@ namespace DocumentationMaintenance
     /// <summary>
     /// Gets the word.
     /// </summary>
-    public Word Word
+    public Word Word()
     {
-      get
       {
         return word;
       }

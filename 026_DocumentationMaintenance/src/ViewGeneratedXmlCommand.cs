@@ -42,13 +42,13 @@ namespace DocumentationMaintenance {
 		[System.Runtime.CompilerServices.SpecialName]
 		public override OLECMDF CommandFlags() {
 			// check if DTE is present
-			if (this.ApplicationObject() == null) {
+			if (this.ApplicationObject == null) {
 				// no DTE; don't allow to execute
 				return OLECMDF.OLECMDF_SUPPORTED;
 			}
 
 			// check type of active window
-			if (DTEWrapper.GetActiveWindow((EnvDTE._DTE)this.ApplicationObject()).Type != EnvDTE.vsWindowType.vsWindowTypeDocument) {
+			if (DTEWrapper.GetActiveWindow((EnvDTE._DTE)this.ApplicationObject).Type != EnvDTE.vsWindowType.vsWindowTypeDocument) {
 				// no code window active; don't allow to execute
 				return OLECMDF.OLECMDF_SUPPORTED;
 			}
@@ -57,7 +57,7 @@ namespace DocumentationMaintenance {
 			try {
 				// Getting the active document can throw; any exception leaves the command visible
 				// but disabled.
-				if (DTEWrapper.GetActiveDocument((EnvDTE._DTE)this.ApplicationObject()) == null) {
+				if (DTEWrapper.GetActiveDocument((EnvDTE._DTE)this.ApplicationObject) == null) {
 					// disable if the current document is not available
 					return OLECMDF.OLECMDF_SUPPORTED;
 				}
@@ -79,7 +79,7 @@ namespace DocumentationMaintenance {
 		/// </param>
 		public override void HandleCommand(IntPtr @in, IntPtr @out) {
 			// handled is false here, so the namespace warning is shown to the user.
-			this.RunPreview(this.ApplicationObject(), false, true);
+			this.RunPreview(this.ApplicationObject, false, true);
 		}
 
 		/// <summary>
@@ -185,7 +185,7 @@ namespace DocumentationMaintenance {
 
 				try {
 					// generate XML comment
-					EnvDTE.Document activeDocument = DocumentLocator.FindPeekDocument((EnvDTE._DTE)this.ApplicationObject());
+					EnvDTE.Document activeDocument = DocumentLocator.FindPeekDocument((EnvDTE._DTE)this.ApplicationObject);
 					CodeLanguage language = CodeLanguage.CSharp;
 					string documentLanguage = activeDocument.Language;
 					if (documentLanguage == CSharpLanguageName) {

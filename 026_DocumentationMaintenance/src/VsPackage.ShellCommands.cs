@@ -236,7 +236,7 @@ namespace DocumentationMaintenance
         {
             try
             {
-                if (ApplicationObject() != null)
+                if (ApplicationObject != null)
                 {
                     // For other versions the Load setting is cleared and the settings reloaded.
                     // The package is then marked as not loaded, and the add-in collection is never
@@ -257,7 +257,7 @@ namespace DocumentationMaintenance
                         return;
                     }
 
-                    EnvDTE.AddIns addIns = ApplicationObject().AddIns;
+                    EnvDTE.AddIns addIns = ApplicationObject.AddIns;
 
                     if (addIns != null)
                     {

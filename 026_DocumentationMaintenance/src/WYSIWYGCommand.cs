@@ -34,17 +34,17 @@ namespace DocumentationMaintenance
         /// </summary>
         public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags()
         {
-            if (this.ApplicationObject() == null)
+            if (this.ApplicationObject == null)
             {
                 return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
             }
-            if (DTEWrapper.GetActiveWindow(this.ApplicationObject()).Type != vsWindowType.vsWindowTypeDocument)
+            if (DTEWrapper.GetActiveWindow(this.ApplicationObject).Type != vsWindowType.vsWindowTypeDocument)
             {
                 return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
             }
             try
             {
-                if (DTEWrapper.GetActiveDocument(this.ApplicationObject()) == null)
+                if (DTEWrapper.GetActiveDocument(this.ApplicationObject) == null)
                 {
                     return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
                 }
@@ -61,7 +61,7 @@ namespace DocumentationMaintenance
         /// </summary>
         public override void HandleCommand(IntPtr variantIn, IntPtr variantOut)
         {
-            Run(this.ApplicationObject(), false, true, false);
+            Run(this.ApplicationObject, false, true, false);
         }
 
         #endregion
@@ -169,7 +169,7 @@ namespace DocumentationMaintenance
                 builder.ShowWaitDialog(GetWinWrapper());
                 waitDialogShown = true;
                 Singleton103.ProcessMessages();
-                Document document = DocumentLocator.FindPeekDocument(this.ApplicationObject());
+                Document document = DocumentLocator.FindPeekDocument(this.ApplicationObject);
                 CodeLanguage language = CodeLanguage.Unknown;
                 string languageName = document.Language;
                 // The document's language name is matched in this order, and script languages come
