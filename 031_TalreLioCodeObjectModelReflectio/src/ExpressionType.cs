@@ -160,6 +160,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 		Tuple,
 		UncheckedStatement,
 
+		// The names some rules give three of the kinds above.
+		MethodCallWithArguments = Invocation,
+		InvokeConstructor = Creation,
+		MemberReferenceExpression = MemberAccess,
 
 	}
 }

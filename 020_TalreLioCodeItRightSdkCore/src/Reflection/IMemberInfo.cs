@@ -30,7 +30,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
         TalreLio.CodeItRight.Sdk.Core.Reflection.IIdentifierInfo[] GetIdentifiers();
         void SetModifier(MemberInfoModifiers newModifier);
         TalreLio.CodeItRight.Sdk.Core.Reflection.IAttributeSectionInfo[] GetAttributes();
-        void AddAttribute(string attributeName, string[] arguments);
+        void AddAttribute(string attributeName, params string[] arguments);
         void AddAttribute(AttributeTargets targets, string attributeName, string[] arguments);
         void ReplaceCodeBlock(IRegion region, string newCode);
         TalreLio.CodeItRight.Sdk.Core.Reflection.ITypeInfo Parent { get; }

@@ -26,7 +26,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
         bool IsAssignableFrom(string fullTypeName);
         bool IsImplementsInterface(string fullInterfaceName);
         IAttributeSectionInfo[] GetAttributes();
-        void AddAttribute(string attributeName, string[] arguments);
+        void AddAttribute(string attributeName, params string[] arguments);
         void AddAttribute(AttributeTargets targets, string attributeName, string[] arguments);
         ITypeInfo[] GetBaseTypes();
         void Move(string newFileName, string namespaceName);
