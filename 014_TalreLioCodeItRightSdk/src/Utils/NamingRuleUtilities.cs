@@ -12,6 +12,14 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 	/// </summary>
 	public static class NamingRuleUtilities
 	{
+		/// <summary>
+		/// True when the name is a keyword of C# or Visual Basic (the parsers' keyword tables).
+		/// </summary>
+		public static bool IsConflictWithKeywords(string name)
+		{
+			return new CodeParsing.KeywordNames2().IsKeyWord(name) || new CodeParsing.KeywordNames().IsKeyWord(name);
+		}
+
 		public static bool StringCaseSensitiveCompare(string first, string second)
 		{
 			return string.Equals(first, second, StringComparison.Ordinal);
