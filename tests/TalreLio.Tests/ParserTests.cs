@@ -27,6 +27,7 @@ namespace TalreLio.Tests
             var projects = new Mock<IProjectService>();
             projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable { { ".aspx", null } });
             projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable { { ".js", null } });
+            projects.SetupGet(p => p.TypeScriptSupportedExtensions).Returns(new System.Collections.Hashtable { { ".ts", null } });
             ServiceManager.Services.AddService(projects.As<IService>().Object);
             service = new ParserService();
             ServiceManager.Services.AddService(service);
@@ -116,7 +117,7 @@ namespace TalreLio.Tests
         }
 
         [Fact]
-        public void AspNetPageGivesItsClassCodeBlockAndControls()
+        public void AspNetPageGivesItsClassCodeScriptAndControls()
         {
             // A C# web project's files are parsed for C# and ASP.NET (markup tags only with Html).
             ICompilationUnit unit = service.ParseFile(File("Default.aspx", Data("Default.aspx.txt")), Languages.CSharp | Languages.AspNet).CompilationUnit;
@@ -124,9 +125,31 @@ namespace TalreLio.Tests
             var page = (IClassInterface)Items<IClassBase>(unit.TypesTable).Single(t => t.FullyQualifiedName == "ASP.default");
             Assert.Equal("greeting", Items<IField>(page.Fields).Single().Name);
             Assert.Equal("asp:Label", Items<ITag>(unit.ServerTags).Single().Name);
-            IMethod body = Items<IMethod>(page.Methods).Single();
+            IMethod[] methods = Items<IMethod>(page.Methods);
+            IMethod title = methods.Single(m => m.Name == "Title");
+            Assert.True(title.IsProtected);
+            IMethod body = methods.Single(m => m != title);
             IStatement code = Items<IStatement>(((IBlockContent)body.Block).Statements).First();
             Assert.Equal(StatementType.VariableDeclaration, ((IBlock)code).StatementType);
+            Assert.Equal(1, unit.AspNetComments.Count);
+        }
+
+        [Fact]
+        public void TypeScriptFileGivesItsClassAndMembers()
+        {
+            // The syntax tree comes from the node server TypeScriptService runs (see TypeScriptServiceTests).
+            using (Microsoft.Win32.RegistryKey vs = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0"))
+            {
+                vs.SetValue("InstallDir", System.AppDomain.CurrentDomain.BaseDirectory);
+            }
+            ServiceManager.Services.AddService(new TypeScriptService());
+            string source = "class Counter {\n    private count: number;\n    add(step: number): void { }\n}\n";
+
+            var unit = (ITypeScriptCompilationUnit)service.ParseFile(File("Counter.ts", source), Languages.TypeScript).CompilationUnit;
+
+            ITypeScriptType counter = Items<ITypeScriptType>(unit.Types).Single();
+            Assert.Equal("Counter", counter.Name);
+            Assert.Equal(new[] { "count", "add" }, Items<ITypeScriptMember>(counter.Members).Select(m => m.Name));
         }
 
         [Fact]
