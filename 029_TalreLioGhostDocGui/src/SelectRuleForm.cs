@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using TalreLio.CodeItRight.Gui;
 using System.Xml;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
+using TalreLio.CodeItRight.Gui;
 using System.Xml;
 using Infragistics.Win.Misc;
 using TalreLio.CodeObjectModel.Reflection;

@@ -162,7 +162,7 @@ namespace TalreLio.GhostDoc.Gui.Dialogs
 			{
 				using (StringFormat format = new StringFormat())
 				{
-					int dpi = TalreLio.GhostDoc.Win32.GuiHelper.GetDPI();
+					int dpi = GuiHelper.GetDPI();
 
 					// The integer product is divided before the cast, so the fraction is dropped
 					// before rounding: a 30 px bitmap at 120 dpi gives 37, not 38.

@@ -21,6 +21,14 @@ namespace TalreLio.GhostDoc.Gui
             this.AutoScaleMode = AutoScaleMode.None;
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FramedUserControl"/> class with the colour of its frame.
+        /// </summary>
+        public FramedUserControl(Color frameColor) : this()
+        {
+            this.frameColor = frameColor;
+        }
+
         #region fields
 
         private Color frameColor = Color.DarkGray;
@@ -35,7 +43,7 @@ namespace TalreLio.GhostDoc.Gui
         {
             get
             {
-                int dpi = TalreLio.GhostDoc.Win32.GuiHelper.GetDPI();
+                int dpi = TalreLio.Core.Win32.GuiHelper.GetDPI();
                 // Scales the base width to the screen DPI relative to 96; for example, width 1 at
                 // 192 dpi gives 2.
                 return (int)Math.Round((float)(borderWidth * dpi / 96), 0, MidpointRounding.AwayFromZero);
