@@ -18,9 +18,9 @@ using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc;
-using TalreLio.LorvoLor.Gui;
-using TalreLio.LorvoLor.Platform;
-using TalreLio.LorvoLor.Utils;
+using TalreLio.GhostDoc.Gui;
+using TalreLio.GhostDoc.Platform;
+using TalreLio.GhostDoc.Utils;
 
 namespace DocumentationMaintenance;
 
@@ -101,7 +101,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
       return;
     }
 
-    if (ApplicationObject() == null)
+    if (ApplicationObject == null)
     {
       UnhandledExceptionManager.LogHandler(
         "DocumentAllCheckedOutFilesCommandImplementation->Run: Application is null");
@@ -132,7 +132,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
     if (
       !theMessageService.AskQuestion(GetWinWrapper(),
         strStartLorvoLorActionQuestionNoActionLabel,
-        TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName))
+        TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
     {
       UnhandledExceptionManager.LogHandler(
         "DocumentAllCheckedOutFilesCommandImplementation->Run: Documenting was cancelled by user.");
@@ -148,15 +148,15 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
     // generated comments become one undo step and a context opened by someone else is never closed
     // here.
     var theOldDTEUndoContext =
-      DTEWrapper.GetUndoContext((_DTE)ApplicationObject()) != null &&
-      DTEWrapper.GetUndoContext((_DTE)ApplicationObject())!.IsOpen;
+      DTEWrapper.GetUndoContext((_DTE)ApplicationObject) != null &&
+      DTEWrapper.GetUndoContext((_DTE)ApplicationObject)!.IsOpen;
 
     try
     {
       // disable ForegroundLocking to allow updating UI
-      if (ApplicationObject().MainWindow != null)
+      if (ApplicationObject.MainWindow != null)
       {
-        var hWnd = WindowWrapper.GetHWnd(ApplicationObject().MainWindow);
+        var hWnd = WindowWrapper.GetHWnd(ApplicationObject.MainWindow);
         var result = WindowHelper2.AllowSetForegroundWindow(hWnd.ToInt32());
         // This is set whether or not the call succeeded, so the finally block always resets the
         // foreground permission once this branch has run.
@@ -165,9 +165,9 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
 
       if (theOldDTEUndoContext == false)
       {
-        if (DTEWrapper.GetUndoContext((_DTE)ApplicationObject()) != null)
+        if (DTEWrapper.GetUndoContext((_DTE)ApplicationObject) != null)
         {
-          DTEWrapper.GetUndoContext((_DTE)ApplicationObject())!.Open("LorvoLor Action: Document Checked out files",
+          DTEWrapper.GetUndoContext((_DTE)ApplicationObject)!.Open("LorvoLor Action: Document Checked out files",
             false);
         }
       }
@@ -294,9 +294,9 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
       // already open stays open.
       if (theOldDTEUndoContext == false)
       {
-        if (DTEWrapper.GetUndoContext((_DTE)ApplicationObject()) != null)
+        if (DTEWrapper.GetUndoContext((_DTE)ApplicationObject) != null)
         {
-          DTEWrapper.GetUndoContext((_DTE)ApplicationObject())!.Close();
+          DTEWrapper.GetUndoContext((_DTE)ApplicationObject)!.Close();
         }
       }
 
@@ -329,7 +329,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
   {
     try
     {
-      theAnalysisProgressForm = new AnalysisProgressForm(TalreLio.LorvoLor.VsPackage.IconResource400);
+      theAnalysisProgressForm = new AnalysisProgressForm(TalreLio.GhostDoc.VsPackage.IconResource400);
       theAnalysisProgressForm.CancelPressed += CancelPressed;
 
       if (owner != null)
@@ -367,7 +367,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
 
     if (
       theMessageService.AskQuestion(theAnalysisProgressForm, ashowMessage,
-        TalreLio.LorvoLor.Platform.LorvoLor.VersionIndependentName))
+        TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
     {
       if (theAnalysisProgressForm != null)
       {
@@ -1042,7 +1042,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
     // runs. Ticking it writes nothing.
     if (showFinalMessage)
     {
-      var icon = TalreLio.LorvoLor.VsPackage.IconResource400;
+      var icon = TalreLio.GhostDoc.VsPackage.IconResource400;
 
       using (var info = new CustomMessageBoxWithCheckBox(strActionCompleted,
                TalreLio.Core.Constants.ApplicationShortName,
