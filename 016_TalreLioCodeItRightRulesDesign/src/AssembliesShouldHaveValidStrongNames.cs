@@ -105,7 +105,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 						{
 							// An existing key file is offered only when the project file exists on
 							// disk and the project names a key file.
-							if (projectInfo.FileName != null && File.Exists(projectInfo.FileName))
+							if (projectInfo.FileName != null && System.IO.File.Exists(projectInfo.FileName))
 							{
 								string keyFile = projectInfo.AssemblyOriginatorKeyFile;
 								if (keyFile != null && keyFile.Length > 0)
@@ -136,17 +136,17 @@ namespace TalreLio.CodeItRight.Rules.Design
 					var assemblyInfo = projectInfo.AssemblyInfo;
 					if (assemblyInfo != null)
 					{
-						if (projectInfo.FileName != null && File.Exists(projectInfo.FileName))
+						if (projectInfo.FileName != null && System.IO.File.Exists(projectInfo.FileName))
 						{
 							string keyFile = projectInfo.AssemblyOriginatorKeyFile;
 							// A relative key path is first tested against the working directory,
 							// then against the project's folder.
-							if (keyFile != null && keyFile.Length > 0 && !File.Exists(keyFile))
+							if (keyFile != null && keyFile.Length > 0 && !System.IO.File.Exists(keyFile))
 							{
 								// For example project C:\p\a.csproj and key "k.snk" give
 								// C:\p\k.snk.
 								keyFile = Path.Combine(Path.GetDirectoryName(projectInfo.FileName), keyFile);
-								if (keyFile == null || keyFile.Length == 0 || !File.Exists(keyFile))
+								if (keyFile == null || keyFile.Length == 0 || !System.IO.File.Exists(keyFile))
 								{
 									keyFile = null;
 								}
@@ -239,12 +239,12 @@ namespace TalreLio.CodeItRight.Rules.Design
 				if (assemblyInfo != null)
 				{
 					string keyFile = projectInfo.AssemblyOriginatorKeyFile;
-					if (keyFile != null && keyFile.Length > 0 && !File.Exists(keyFile))
+					if (keyFile != null && keyFile.Length > 0 && !System.IO.File.Exists(keyFile))
 					{
 						// Resolves a relative key path in the same way as AutoCorrectionOptions,
 						// so the file used matches the option the user saw.
 						keyFile = Path.Combine(Path.GetDirectoryName(projectInfo.FileName), keyFile);
-						if (keyFile == null || keyFile.Length == 0 || !File.Exists(keyFile))
+						if (keyFile == null || keyFile.Length == 0 || !System.IO.File.Exists(keyFile))
 						{
 							keyFile = null;
 						}

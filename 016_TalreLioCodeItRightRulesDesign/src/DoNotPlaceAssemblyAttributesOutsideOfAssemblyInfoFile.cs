@@ -119,7 +119,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                   {
                      IAttributeSectionInfo attributeSection = attributeSections[n];
                      IProjectFileInfo projectFile = attributeSection.ProjectFile;
-                     if (projectFile != null && File.Exists(projectFile.FullName))
+                     if (projectFile != null && System.IO.File.Exists(projectFile.FullName))
                      {
                         // The comparison ignores the extension and the letter case, so
                         // "AssemblyInfo.vb" and "ASSEMBLYINFO.cs" both match "assemblyinfo".

@@ -40,7 +40,7 @@ namespace TalreLio.CodeItRight.Rules.Design
             if (project != null)
             {
                IAssemblyInfo assemblyInfo = project.AssemblyInfo;
-               if (assemblyInfo != null && project.FileName != null && File.Exists(project.FileName))
+               if (assemblyInfo != null && project.FileName != null && System.IO.File.Exists(project.FileName))
                {
                   return new string[] {string.Format(CultureInfo.InvariantCulture,
                      "Add AssemblyInfo file to the \"{0}\" assembly", assemblyInfo.Name)};
@@ -155,7 +155,7 @@ namespace TalreLio.CodeItRight.Rules.Design
          if (project != null)
          {
             string projectFileName = project.FileName;
-            if (projectFileName == null || !File.Exists(projectFileName))
+            if (projectFileName == null || !System.IO.File.Exists(projectFileName))
             {
                throw new CirCorrectException(string.Format("Internal error - Project \"{0}\" file name not exist.",
                   project.Name));

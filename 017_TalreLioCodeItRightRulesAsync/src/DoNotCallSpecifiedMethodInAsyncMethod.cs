@@ -10,6 +10,7 @@ using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
+using Constants = TalreLio.Core.Constants;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.CodeItRight.Sdk.Core;
 namespace TalreLio.CodeItRight.Rules.Async

@@ -6,6 +6,7 @@ using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
 using System.Globalization;
 using TalreLio.Core;
+using Constants = TalreLio.Core.Constants;
 using TalreLio.CodeItRight.Sdk.Core;
 
 namespace TalreLio.CodeItRight.Rules.Async
