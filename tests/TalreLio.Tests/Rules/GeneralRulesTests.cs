@@ -1,0 +1,31 @@
+using TalreLio.CodeItRight.Sdk;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
+using Xunit;
+
+namespace TalreLio.Tests.Rules
+{
+    // The General rules of TalreLio.CodeItRight.Rules.General.dll on the files of a C# project.
+    [Collection("ServiceManager")]
+    public class GeneralRulesTests
+    {
+        [Fact]
+        public void SourceFileNamesFollowTheConfiguredCase()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.General"))
+            {
+                // [ConfigurableProperty] FileNameCase, set from the profile: Pascal, then camel case.
+                IRule rule = harness.Rule("GE00008");
+                var property = rule.GetType().GetProperty("FileNameCase");
+                property.SetValue(rule, System.Enum.Parse(property.PropertyType, "Pascal"), null);
+                Assert.True(rule.Check(CodeElementInfoFactory.GetProjectFileInfo(RuleHarness.File("myWidget.cs"))));
+                Assert.False(rule.Check(CodeElementInfoFactory.GetProjectFileInfo(RuleHarness.File("MyWidget.cs"))));
+                rule.Element = CodeElementInfoFactory.GetProjectFileInfo(RuleHarness.File("myWidget.cs"));
+                Assert.Contains("pascal", rule.ViolationDescription);
+
+                property.SetValue(rule, System.Enum.Parse(property.PropertyType, "Camel"), null);
+                Assert.False(rule.Check(CodeElementInfoFactory.GetProjectFileInfo(RuleHarness.File("myWidget.cs"))));
+                Assert.True(rule.Check(CodeElementInfoFactory.GetProjectFileInfo(RuleHarness.File("MyWidget.cs"))));
+            }
+        }
+    }
+}
