@@ -9,11 +9,12 @@ namespace TalreLio.Tests.Rules
     [Collection("ServiceManager")]
     public class AsyncRulesTests
     {
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IMethodInfo Method(string name, MemberModifiers modifiers)
+        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IMethodInfo Method(RuleHarness harness, string name, MemberModifiers modifiers)
         {
             var worker = RuleHarness.Type<IClass>("Sample", "Worker");
             var method = RuleHarness.Member<IMethod>(worker.Object, name, modifiers, 4);
             method.SetupGet(m => m.Parameters).Returns(new ParameterCollection());
+            harness.Declare(worker, method.Object);
             return CodeElementInfoFactory.GetMethodInfo(method.Object);
         }
 
@@ -24,11 +25,12 @@ namespace TalreLio.Tests.Rules
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Async"))
             {
                 IRule suffix = harness.Rule("AS00002");
-                Assert.True(suffix.Check(Method("Run", MemberModifiers.Public | MemberModifiers.Async)));
-                Assert.False(suffix.Check(Method("RunAsync", MemberModifiers.Public | MemberModifiers.Async)));
-                Assert.False(suffix.Check(Method("Run", MemberModifiers.Public)));
+                Assert.True(suffix.Check(Method(harness, "Run", MemberModifiers.Public | MemberModifiers.Async)));
+                Assert.False(suffix.Check(Method(harness, "RunAsync", MemberModifiers.Public | MemberModifiers.Async)));
+                Assert.False(suffix.Check(Method(harness, "Run", MemberModifiers.Public)));
 
-                suffix.Element = Method("Run", MemberModifiers.Public | MemberModifiers.Async);
+                suffix.Element = Method(harness, "Run", MemberModifiers.Public | MemberModifiers.Async);
+                Assert.Equal("4", suffix.LineNumber);
                 Assert.Contains("Run", suffix.ViolationDescription);
             }
         }

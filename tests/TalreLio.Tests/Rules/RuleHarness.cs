@@ -94,6 +94,15 @@ namespace TalreLio.Tests.Rules
             return type.Object;
         }
 
+        // The parser service finds the member again in its declaring type.
+        public void Declare(Mock<IClass> type, IMember member)
+        {
+            var members = new MemberCollection();
+            members.Add(member);
+            type.Setup(t => t.SearchMembers(member.Name)).Returns(members);
+            Parser.Setup(p => p.GetClass(It.IsAny<string>(), type.Object.FullyQualifiedName, It.IsAny<bool>())).Returns(type.Object);
+        }
+
         public static Mock<T> Member<T>(IType parent, string name, MemberModifiers modifiers, int line) where T : class, IMember
         {
             var member = Element<T>(parent.FullyQualifiedName, name, modifiers);
@@ -102,6 +111,7 @@ namespace TalreLio.Tests.Rules
             IRegion region = Mock.Of<IRegion>(r => r.StartLine == line && r.EndLine == line);
             member.SetupGet(m => m.Region).Returns(region);
             member.SetupGet(m => m.DeclarationRegion).Returns(region);
+            member.SetupGet(m => m.DeclarationIdentifier).Returns(Mock.Of<IIdentifier>(i => i.Name == name && i.Region == region));
             return member;
         }
     }

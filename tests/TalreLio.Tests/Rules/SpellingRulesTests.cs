@@ -1,0 +1,31 @@
+using TalreLio.CodeItRight.Sdk;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
+using Xunit;
+
+namespace TalreLio.Tests.Rules
+{
+    // The Spelling rules of TalreLio.CodeItRight.Rules.Spelling.dll check names through the spell
+    // engine with the en_US dictionary of the Dic folder beside the program.
+    [Collection("ServiceManager")]
+    public class SpellingRulesTests
+    {
+        [Fact]
+        public void AMisspelledTypeNameIsReported()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Spelling"))
+            {
+                IRule rule = harness.Rule("SP00001");
+                Assert.True(rule.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderRecieve").Object)));
+                Assert.False(rule.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderReceive").Object)));
+                rule.Element = CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderRecieve").Object);
+                Assert.Contains("Recieve", rule.ViolationDescription);
+
+                // [ConfigurableProperty] MinWordLength: shorter words are not checked.
+                rule = harness.Rule("SP00001");
+                rule.GetType().GetProperty("MinWordLength").SetValue(rule, 8, null);
+                Assert.False(rule.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderRecieve").Object)));
+            }
+        }
+    }
+}
