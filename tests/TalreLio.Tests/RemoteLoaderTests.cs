@@ -11,8 +11,8 @@ using Xunit;
 namespace TalreLio.Tests
 {
     // RemoteLoader reads assemblies of this build through the metadata reader (042 joined with 022).
-    // No rule type of the rule assemblies compiles yet, so the rule listing runs on a rule assembly
-    // the test compiles against the built SDK (TalreLio.dll).
+    // The rule listing runs on the built General rule assembly; the update by modification date on
+    // two versions of a rule assembly the test compiles against the built SDK (TalreLio.dll).
     public class RemoteLoaderTests : IDisposable
     {
         private readonly string log = Path.GetTempFileName();
@@ -102,13 +102,12 @@ namespace TalreLio.Tests
         }
 
         [Fact]
-        public void ListsTheRuleTypesWithTheirCategories()
+        public void ListsTheRuleTypesOfABuiltRuleAssemblyWithTheirCategories()
         {
             ArrayList duplicates;
-            Hashtable found = loader.FindUpdateRuleTypes(RuleSdk.Value, Sdk, new ArrayList(), new ArrayList { CompileRules("05/01/2020") }, log, out duplicates);
-            Assert.Equal(2, found.Count);
-            Assert.Equal("Naming", found["Fixture.RuleA"]);
-            Assert.Equal("Other", found["Fixture.RuleB"]);
+            Hashtable found = loader.FindUpdateRuleTypes(Sdk, Sdk, new ArrayList(), new ArrayList { RuleAssembly }, log, out duplicates);
+            Assert.Equal("General", found["TalreLio.CodeItRight.Rules.General.SourceFileNameShouldBePascalCased"]);
+            Assert.DoesNotContain("TalreLio.CodeItRight.Rules.General.TalreLioGeneralRuleBase", found.Keys.Cast<string>());
             Assert.Empty(duplicates);
         }
 
