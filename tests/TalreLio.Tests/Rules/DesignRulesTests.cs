@@ -29,6 +29,12 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Design"))
             {
+                // MarkEnumsWithFlagsAttribute (DE00008) is internal: the engine does not load it.
+                foreach (string id in new[] { "DE00001", "DE00002", "DE00003", "DE00004", "DE00005", "DE00006", "DE00007", "DE00009", "DE00010", "DE00011", "DE00012", "DE00013", "DE00014", "DE00015", "DE00016", "DE00017", "DE00018", "DE00019", "DE00020", "DE00021" })
+                {
+                    Assert.NotNull(harness.Rule(id));
+                }
+
                 IRule storage = harness.Rule("DE00004");
                 Assert.True(storage.Check(CodeElementInfoFactory.GetEnumInfo(Enum(harness, "Small", "System.Byte"))));
                 Assert.False(storage.Check(CodeElementInfoFactory.GetEnumInfo(Enum(harness, "Plain", "System.Int32"))));

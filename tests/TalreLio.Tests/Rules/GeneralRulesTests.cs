@@ -13,6 +13,11 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.General"))
             {
+                foreach (string id in new[] { "GE00001", "GE00002", "GE00003", "GE00004", "GE00005", "GE00006", "GE00007", "GE00008", "GE00009", "GE00010", "GE00011" })
+                {
+                    Assert.NotNull(harness.Rule(id));
+                }
+
                 // [ConfigurableProperty] FileNameCase, set from the profile: Pascal, then camel case.
                 IRule rule = harness.Rule("GE00008");
                 var property = rule.GetType().GetProperty("FileNameCase");

@@ -39,6 +39,11 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Globalization"))
             {
+                foreach (string id in new[] { "GL00001", "GL00002", "GL00004", "GL00005", "GL00006", "GL00007" })
+                {
+                    Assert.NotNull(harness.Rule(id));
+                }
+
                 IRule rule = harness.Rule("GL00005");
                 Assert.True(rule.Check(CodeElementInfoFactory.GetStatementElementInfo(Statement(harness, "Program Files"))));
                 Assert.Equal("Member Folder hard-codes a locale-specific string.", rule.ViolationDescription.Trim());

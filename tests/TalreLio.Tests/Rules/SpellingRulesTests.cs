@@ -15,6 +15,11 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Spelling"))
             {
+                foreach (string id in new[] { "SP00001", "SP00002", "SP00003" })
+                {
+                    Assert.NotNull(harness.Rule(id));
+                }
+
                 IRule rule = harness.Rule("SP00001");
                 Assert.True(rule.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderRecieve").Object)));
                 Assert.False(rule.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderReceive").Object)));
