@@ -11,6 +11,7 @@ using TalreLio.GhostDoc.MetaInfo;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.GhostDoc.Gui.Editors;
+using TalreLio.GhostDoc.Gui.Growls;
 using Xunit;
 
 namespace TalreLio.Tests
@@ -105,6 +106,36 @@ namespace TalreLio.Tests
             Rule rule = Load().GetRules(RuleCategory.Property).Cast<Rule>().First();
             Assert.Equal(DialogResult.OK, Edit(rule, Meta(), "Renamed"));
             Assert.Equal("Renamed", rule.RuleDisplayText);
+        }
+
+        [Fact]
+        public void TypeConditionEditorSetsKindAndTextOnOk()
+        {
+            var condition = new MatchCondition();
+            var done = WhenShown<TypeConditionEditorDialog>(d =>
+            {
+                Get<ComboBox>(d, "c_lstConditionKind").SelectedIndex = (int)MatchConditionKind.StartsWith;
+                Get<ComboBox>(d, "c_cmbTypeMatchText").Text = "System.";
+                d.DialogResult = DialogResult.OK;
+            });
+            Assert.Same(condition, new TypeConditionEditor().EditValue(null, null, condition));
+            Assert.Null(done());
+            Assert.Equal(MatchConditionKind.StartsWith, condition.Kind);
+            Assert.Equal("System.", condition.MatchText);
+        }
+
+        [Fact]
+        public void MessageBoxBalloonShowsTheNoticeAndClosesItself()
+        {
+            // As the notification service shows a notice: built with its text and icon, placed, shown.
+            using (var balloon = new MessageBoxBalloon("Comments were added.", MessageBoxIcon.Information))
+            {
+                balloon.Location = new Point(100, 100);
+                balloon.Show();
+                Assert.True(balloon.Visible);
+                Assert.Equal("Comments were added.", Get<Control>(balloon, "_textLabelX").Text);
+                Assert.True(balloon.AutoClose && balloon.AutoCloseTimeOut > 0);
+            }
         }
 
         [Fact]
