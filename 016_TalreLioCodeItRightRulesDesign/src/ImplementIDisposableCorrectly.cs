@@ -280,7 +280,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 
 						// The body is only checked in unsealed types that have a Dispose(bool) to
 						// delegate to; sealed types may dispose inline.
-						if (!typeInfo.IsSealed && disposeBoolMethodInfo != null && !HasCorrectDisposeMethodImplementation(disposeMethodInfo))
+						if (!typeInfo.IsSealed && disposeBoolMethodInfo != null && !disposeMethodInfo.HasCorrectDisposeMethodImplementation())
                         {
 							_options = CorrectOptions.ChangeDisposeMethodImplementation;
 							_disposeMethodInfo = disposeMethodInfo;
