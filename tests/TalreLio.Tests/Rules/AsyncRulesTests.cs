@@ -9,11 +9,16 @@ namespace TalreLio.Tests.Rules
     [Collection("ServiceManager")]
     public class AsyncRulesTests
     {
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IMethodInfo Method(RuleHarness harness, string name, MemberModifiers modifiers, string returns = "System.Threading.Tasks.Task")
+        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IMethodInfo Method(RuleHarness harness, string name, MemberModifiers modifiers, string returns = "System.Threading.Tasks.Task", ParameterModifier parameter = ParameterModifier.None)
         {
             var worker = RuleHarness.Type<IClass>("Sample", "Worker");
             var method = RuleHarness.Member<IMethod>(worker.Object, name, modifiers, 4);
-            method.SetupGet(m => m.Parameters).Returns(new ParameterCollection());
+            var parameters = new ParameterCollection();
+            if (parameter != ParameterModifier.None)
+            {
+                parameters.Add(Moq.Mock.Of<IParameter>(p => p.Name == "count" && p.Modifier == parameter && p.ReturnType == RuleHarness.ReturnType("System.Int32")));
+            }
+            method.SetupGet(m => m.Parameters).Returns(parameters);
             method.SetupGet(m => m.ReturnType).Returns(RuleHarness.ReturnType(returns));
             harness.Declare(worker, method.Object);
             return CodeElementInfoFactory.GetMethodInfo(method.Object);
@@ -43,6 +48,10 @@ namespace TalreLio.Tests.Rules
                 IRule returnsTask = harness.Rule("AS00003");
                 Assert.True(returnsTask.Check(Method(harness, "FireAsync", Async, "System.Void")));
                 Assert.False(returnsTask.Check(Method(harness, "RunAsync", Async)));
+
+                IRule outRef = harness.Rule("AS00004");
+                Assert.True(outRef.Check(Method(harness, "CountAsync", Async, parameter: ParameterModifier.Out)));
+                Assert.False(outRef.Check(Method(harness, "CountAsync", Async, parameter: ParameterModifier.In)));
             }
         }
     }
