@@ -1,5 +1,8 @@
+using Moq;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
@@ -30,6 +33,28 @@ namespace TalreLio.Tests.Rules
                 property.SetValue(rule, System.Enum.Parse(property.PropertyType, "Camel"), null);
                 Assert.False(rule.Check(CodeElementInfoFactory.GetProjectFileInfo(RuleHarness.File("myWidget.cs"))));
                 Assert.True(rule.Check(CodeElementInfoFactory.GetProjectFileInfo(RuleHarness.File("MyWidget.cs"))));
+            }
+        }
+
+        [Fact]
+        public void ACSharpProjectNeedsWarningLevel4()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.General"))
+            {
+                // The open solution's project, as the project service gives it to the info wrapper.
+                int level = 3;
+                var project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
+                project.SetupGet(p => p.Name).Returns("Sample");
+                project.SetupGet(p => p.Language).Returns(ProjectLanguage.CSharp);
+                project.Setup(p => p.GetProperty("WarningLevel")).Returns(() => level);
+                harness.Projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectFileName(It.IsAny<string>()) == project.Object));
+
+                IRule rule = harness.Rule("GE00010");
+                Assert.True(rule.Check(CodeElementInfoFactory.GetProjectInfo(project.Object)));
+                rule.Element = CodeElementInfoFactory.GetProjectInfo(project.Object);
+                Assert.Equal("Project Sample has a warning level below 4.", rule.ViolationDescription.Trim());
+                level = 4;
+                Assert.False(harness.Rule("GE00010").Check(CodeElementInfoFactory.GetProjectInfo(project.Object)));
             }
         }
     }

@@ -18,6 +18,8 @@ namespace TalreLio.Tests.Rules
         private readonly RuleService rules = new RuleService();
 
         // The info wrappers find their code element again through the parser service.
+        public readonly Mock<IProjectService> Projects = new Mock<IProjectService>();
+
         public readonly Mock<IParserService> Parser = new Mock<IParserService> { DefaultValue = DefaultValue.Mock };
 
         public RuleHarness(string ruleAssembly)
@@ -31,7 +33,7 @@ namespace TalreLio.Tests.Rules
             Directory.CreateDirectory(folder);
             System.IO.File.Copy(Path.Combine(dir, "out", ruleAssembly + ".dll"), Path.Combine(folder, ruleAssembly + ".dll"), true);
             ServiceManager.Services.AddService(new Mock<IHandledExceptionService>().As<IService>().Object);
-            var projects = new Mock<IProjectService>();
+            var projects = Projects;
             projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable());
             projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable());
             ServiceManager.Services.AddService(projects.As<IService>().Object);
