@@ -32,5 +32,18 @@ namespace TalreLio.Tests.Rules
                 Assert.False(rule.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderRecieve").Object)));
             }
         }
+
+        [Fact]
+        public void AMisspelledWordInACommentIsReported()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Spelling"))
+            {
+                IProjectFile file = RuleHarness.File("Orders.cs");
+                IRule rule = harness.Rule("SP00002");
+                Assert.True(rule.Check(CodeElementInfoFactory.GetCommentElementInfo(Moq.Mock.Of<IComment>(c => c.Text == "// Sends the recieved orders."), 0, file)));
+                Assert.Equal("The comment contains the misspelled word \"recieved\".", rule.ViolationDescription.Trim());
+                Assert.False(harness.Rule("SP00002").Check(CodeElementInfoFactory.GetCommentElementInfo(Moq.Mock.Of<IComment>(c => c.Text == "// Sends the received orders."), 0, file)));
+            }
+        }
     }
 }
