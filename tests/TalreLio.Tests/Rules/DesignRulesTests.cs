@@ -43,5 +43,29 @@ namespace TalreLio.Tests.Rules
                 Assert.Contains("Sample.Small", storage.ViolationDescription);
             }
         }
+
+        // sealed class Final { <modifiers> void Reset() { } }
+        private static TalreLio.CodeItRight.Sdk.Core.Reflection.ITypeInfo Sealed(RuleHarness harness, MemberModifiers modifiers)
+        {
+            var type = RuleHarness.Type<IClass>("Sample", "Final");
+            type.SetupGet(t => t.Modifiers).Returns(MemberModifiers.Public | MemberModifiers.Sealed);
+            var method = RuleHarness.Member<IMethod>(type.Object, "Reset", modifiers, 3);
+            method.SetupGet(m => m.Parameters).Returns(new ParameterCollection());
+            var members = new MemberCollection();
+            members.Add(method.Object);
+            type.SetupGet(t => t.InnerMembers).Returns(members);
+            harness.Declare(type, method.Object);
+            return CodeElementInfoFactory.GetClassInfo(type.Object);
+        }
+
+        [Fact]
+        public void AProtectedMemberOfASealedTypeIsReported()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Design"))
+            {
+                Assert.True(harness.Rule("DE00002").Check(Sealed(harness, MemberModifiers.Protected)));
+                Assert.False(harness.Rule("DE00002").Check(Sealed(harness, MemberModifiers.Public)));
+            }
+        }
     }
 }

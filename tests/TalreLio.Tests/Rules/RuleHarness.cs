@@ -113,6 +113,7 @@ namespace TalreLio.Tests.Rules
             IRegion region = Mock.Of<IRegion>(r => r.StartLine == line && r.EndLine == line);
             member.SetupGet(m => m.Region).Returns(region);
             member.SetupGet(m => m.DeclarationRegion).Returns(region);
+            member.SetupGet(m => m.ImplementInterfaceMembers).Returns(new MemberCollection());
             member.SetupGet(m => m.DeclarationIdentifier).Returns(Mock.Of<IIdentifier>(i => i.Name == name && i.Region == region));
             return member;
         }
