@@ -10,6 +10,8 @@ namespace DevComponents.DotNetBar
     {
         private Timer closeTimer;
 
+        private bool withoutActivation;
+
         public Balloon()
         {
             this.FormBorderStyle = FormBorderStyle.None;
@@ -40,6 +42,18 @@ namespace DevComponents.DotNetBar
         public Color BorderColor { get; set; }
 
         public Color BackColor2 { get; set; }
+
+        protected override bool ShowWithoutActivation
+        {
+            get { return this.withoutActivation; }
+        }
+
+        /// <summary>Shows the balloon; without <paramref name="balloonFocus"/> it does not take the focus.</summary>
+        public void Show(bool balloonFocus)
+        {
+            this.withoutActivation = !balloonFocus;
+            this.Show();
+        }
 
         protected override void OnShown(EventArgs e)
         {
