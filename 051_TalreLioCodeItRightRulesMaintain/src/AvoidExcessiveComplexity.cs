@@ -7,8 +7,6 @@ namespace TalreLio.CodeItRight.Rules.Maintainability
     using TalreLio.CodeObjectModel;
     using TalreLio.CodeObjectModel.Reflection;
 
-    using TalreLio.CodeItRight.CodeObjectModel;
-    using TalreLio.CodeItRight.CodeObjectModel.Reflection;
     using TalreLio.CodeItRight.Sdk;
     using TalreLio.CodeItRight.Sdk.Rules;
     using TalreLio.CodeItRight.Sdk.Core.Rules;
