@@ -1,9 +1,7 @@
 #region Using Directives
 
-using TalreLio.Core.Configuration;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Utils;
-using TalreLio.GhostDoc.Configuration;
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -1362,7 +1360,7 @@ namespace TalreLio.GhostDoc.Gui
             Cursor.Current = Cursors.WaitCursor;
             // The wait cursor covers only the library validation. It is reset on both paths before
             // any dialog is shown.
-            if (!SelectRuleForm.ValidateStandardLibrary(fileName))
+            if (!SelectRuleForm.IsValidTemplateLibrary(fileName))
             {
                 Cursor.Current = Cursors.Default;
                 DialogResult result = MessageBox.Show(parent, "The Template Library file \"" + fileName + "\" is invalid.", Platform.GhostDoc.VersionIndependentName, MessageBoxButtons.OK, MessageBoxIcon.Error);

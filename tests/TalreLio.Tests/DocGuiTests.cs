@@ -171,5 +171,27 @@ namespace TalreLio.Tests
                 Assert.True(cancelled);
             }
         }
+
+        [Fact]
+        public void RuleTreeListsTheRulesAndMovesOneUp()
+        {
+            RuleConfiguration configuration = Load();
+            RuleCollection methods = configuration.GetRules(RuleCategory.Method);
+            Rule second = methods[1], first = methods[0];
+            using (var form = new Form())
+            {
+                var tree = new RuleTree { Configuration = configuration };
+                form.Controls.Add(tree);
+                form.Show();
+                TreeView view = Get<TreeView>(tree, "c_tvwRules");
+                TreeNode node = view.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).First(n => n.Tag == second);
+                view.SelectedNode = node;
+                // The button's Click handler, as a click runs it (the button sits outside the small form's view).
+                tree.GetType().GetMethod("OnMoveUpClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { null, EventArgs.Empty });
+                Assert.Same(second, methods[0]);
+                Assert.Same(first, methods[1]);
+                Assert.Equal(0, node.Index);
+            }
+        }
     }
 }

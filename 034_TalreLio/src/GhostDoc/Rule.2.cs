@@ -601,6 +601,11 @@ namespace TalreLio.GhostDoc {
 		private SettingDictionary p_dicSettings;
 
 		/// <summary>
+		/// Gets or sets whether the rule is checked in the rule tree; a new rule is.
+		/// </summary>
+		public bool Enabled { get; set; } = true;
+
+		/// <summary>
 		/// The T4 template set for this rule; null when none was set.
 		/// </summary>
 		protected string m_strT4Template;
