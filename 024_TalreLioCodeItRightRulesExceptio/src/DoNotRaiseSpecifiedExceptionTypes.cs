@@ -577,7 +577,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
                     if (memberInfo != null)
                     {
                         string newExceptionTypeName = String.Empty;
-                        if (GuiManagerUtils.ShowRenameExceptionTypeDialog(memberInfo, _exceptionType, out newExceptionTypeName))
+                        if (GuiManagerUtils.ShowRenameExceptionTypeDialog(memberInfo, _exceptionType, ref newExceptionTypeName))
                         {
                             // An accepted dialog with an empty name still returns true but adds or
                             // changes no option.
@@ -605,14 +605,14 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
             IProjectFile projectFile = CodeElementFactory.GetProjectFile(memberInfo.ProjectFile);
             if (projectFile != null && projectFile.Project != null)
             {
-                ProjectInfoLanguage language = projectFile.Project.Language;
-                if (language.Equals(ProjectInfoLanguage.CSharp))
+                ProjectLanguage language = projectFile.Project.Language;
+                if (language.Equals(ProjectLanguage.CSharp))
                 {
                     // Both forms end with trailing whitespace, and the C# form with a semicolon,
                     // since they replace the whole statement.
                     return "throw new " + option + "(" + arguments + "); ";
                 }
-                else if (language.Equals(ProjectInfoLanguage.VisualBasic))
+                else if (language.Equals(ProjectLanguage.VisualBasic))
                 {
                     return "Throw New " + option + "(" + arguments + ") ";
                 }

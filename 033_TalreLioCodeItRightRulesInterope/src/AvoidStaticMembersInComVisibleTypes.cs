@@ -91,7 +91,7 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
                 if (typeInfo != null && typeInfo.IsPublic && typeInfo.Parent == null)
                 {
                     IProjectInfo projectInfo = typeInfo.Project;
-                    if (projectInfo != null && projectInfo.IsAspProject()) { return false; }
+                    if (projectInfo != null && projectInfo.IsAspProject) { return false; }
                     if (methodInfo.IsMainMethod()) { return false; }
                     if (projectInfo != null && projectInfo.IsComVisibleSetAndEqualToSpecifiedValue(false) && typeInfo.IsComVisibleSetAndEqualToSpecifiedValue(true))
                     {

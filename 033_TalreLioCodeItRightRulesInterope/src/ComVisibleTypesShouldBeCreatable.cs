@@ -54,7 +54,7 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
                 if (typeInfo.Parent == null)
                 {                    
                     IProjectInfo projectInfo = typeInfo.Project;
-                    if (projectInfo != null && projectInfo.IsAspProject()) { return false; }
+                    if (projectInfo != null && projectInfo.IsAspProject) { return false; }
                     // Unlike the ASP check just above, projectInfo is not tested for null here.
                     if (projectInfo.IsComVisibleSetAndEqualToSpecifiedValue(false) && typeInfo.IsComVisibleSetAndEqualToSpecifiedValue(true))
                     {

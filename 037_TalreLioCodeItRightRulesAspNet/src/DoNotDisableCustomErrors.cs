@@ -71,7 +71,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 					if (projectDirectory != null && projectDirectory.Length > 0)
 					{
 						string webConfigFile = Path.Combine(projectDirectory, "web.config");
-						if (File.Exists(webConfigFile))
+						if (System.IO.File.Exists(webConfigFile))
 						{
 							string webConfigFileContent;
 							FileUtilityService.GetContentFromFile(webConfigFile, out webConfigFileContent);
@@ -133,7 +133,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 					if (projectDirectory != null && projectDirectory.Length > 0)
 					{
 						string webConfigFile = Path.Combine(projectDirectory, "web.config");
-						if (File.Exists(webConfigFile))
+						if (System.IO.File.Exists(webConfigFile))
 						{
 							string webConfigFileContent;
 							FileUtilityService.GetContentFromFile(webConfigFile, out webConfigFileContent);
@@ -184,7 +184,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 													// The temporary file is deleted only on success;
 													// after a failure it is left in the temp folder, and
 													// the failure is logged and reported as false.
-													File.Delete(tempFileLocation);
+													System.IO.File.Delete(tempFileLocation);
 													return true;
 												}
 												catch (Exception e)

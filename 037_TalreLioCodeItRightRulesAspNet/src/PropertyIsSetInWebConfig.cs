@@ -446,10 +446,10 @@ namespace TalreLio.CodeItRight.Rules.AspNet
         /// </summary>
         private void DeleteFile(string file)
         {
-            if (File.Exists(file))
+            if (System.IO.File.Exists(file))
                 try
                 {
-                    File.Delete(file);
+                    System.IO.File.Delete(file);
                 }
                 catch (Exception)
                 {
