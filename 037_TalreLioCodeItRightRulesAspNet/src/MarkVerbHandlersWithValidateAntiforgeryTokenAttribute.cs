@@ -87,7 +87,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
         public override bool Check(IElementInfo element)
         {
             var methodInfo = element as IMethodInfo;
-            if (methodInfo != null && methodInfo.IsMVCControllerAction())
+            if (methodInfo != null && RuleUtilities.IsMVCControllerAction(methodInfo))
             {
                 EnabledHttpVerbs verbs;
                 bool antiForgeryTokenDefined;

@@ -30,8 +30,7 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Interoperability"))
             {
-                // IN00004 (AvoidStaticMembersInComVisibleTypes) is not in the build (see the part's excluded list).
-                foreach (string id in new[] { "IN00001", "IN00002", "IN00003", "IN00005" })
+                foreach (string id in new[] { "IN00001", "IN00002", "IN00003", "IN00004", "IN00005" })
                 {
                     Assert.NotNull(harness.Rule(id));
                 }

@@ -26,8 +26,8 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Security"))
             {
-                // SE00009-12, 14, 18, 20: their files are not in the build (see the part's excluded list).
-                foreach (string id in new[] { "SE00001", "SE00002", "SE00003", "SE00004", "SE00005", "SE00006", "SE00007", "SE00008", "SE00013", "SE00015", "SE00016", "SE00017", "SE00019", "SE00021" })
+                // SE00020 (AptcaMethodsShouldOnlyCallAptcaMethods) is not in the build (see the part's excluded list).
+                foreach (string id in new[] { "SE00001", "SE00002", "SE00003", "SE00004", "SE00005", "SE00006", "SE00007", "SE00008", "SE00012", "SE00013", "SE00014", "SE00015", "SE00016", "SE00017", "SE00018", "SE00019", "SE00021" })
                 {
                     Assert.NotNull(harness.Rule(id));
                 }
