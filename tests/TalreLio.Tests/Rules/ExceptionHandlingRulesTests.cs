@@ -10,21 +10,40 @@ namespace TalreLio.Tests.Rules
     [Collection("ServiceManager")]
     public class ExceptionHandlingRulesTests
     {
-        // A statement of kind <type> in Sample.Worker.Run, with no local variable and no expression.
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IElementInfo Statement(StatementType type)
+        // A statement of kind <type> at line 6 of Sample.Worker.Run; a catch declares a local of type <caught>.
+        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IElementInfo Statement(RuleHarness harness, StatementType type, string caught = null)
         {
             var worker = RuleHarness.Type<IClass>("Sample", "Worker");
             var method = RuleHarness.Member<IMethod>(worker.Object, "Run", MemberModifiers.Public, 4);
-            method.SetupGet(m => m.Variables).Returns(new VariableCollection());
+            method.SetupGet(m => m.Parameters).Returns(new ParameterCollection());
+            method.SetupGet(m => m.ReturnType).Returns(RuleHarness.ReturnType("System.Void"));
             var statement = new Mock<IStatement> { DefaultValue = DefaultValue.Mock };
             statement.SetupGet(s => s.StatementType).Returns(type);
             statement.SetupGet(s => s.Member).Returns(method.Object);
+            statement.SetupGet(s => s.Parent).Returns((IStatement)null);
+            statement.SetupGet(s => s.Region).Returns(Mock.Of<IRegion>(r => r.StartLine == 6 && r.EndLine == 6));
             statement.SetupGet(s => s.Expressions).Returns(new ExpressionCollection());
+            var body = new StatementCollection();
+            body.Add(statement.Object);
+            method.SetupGet(m => m.Block).Returns(Mock.Of<IBlock>(b => b.Statements == body));
+            var variables = new VariableCollection();
+            if (caught != null)
+            {
+                var local = new Mock<IVariable> { DefaultValue = DefaultValue.Mock };
+                local.SetupGet(v => v.Statement).Returns(statement.Object);
+                var returnType = new Mock<IReturnType>();
+                returnType.Setup(r => r.FindType(It.IsAny<ITypeDeclaration>(), It.IsAny<IMember>(), It.IsAny<bool>(), It.IsAny<bool>(), It.IsAny<bool>()))
+                    .Returns(RuleHarness.Type<IClass>("System", caught).Object);
+                local.As<IReturnTypeContent>().SetupGet(v => v.ReturnType).Returns(returnType.Object);
+                variables.Add(local.Object);
+            }
+            method.SetupGet(m => m.Variables).Returns(variables);
+            harness.Declare(worker, method.Object);
             return CodeElementInfoFactory.GetStatementElementInfo(statement.Object);
         }
 
         [Fact]
-        public void StatementsThatCatchOrThrowNoListedExceptionAreNotReported()
+        public void CatchingAListedExceptionIsReported()
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.ExceptionHandling"))
             {
@@ -35,10 +54,14 @@ namespace TalreLio.Tests.Rules
 
                 // The listed exception types are the rule's setting.
                 doNotCatch.GetType().GetProperty("Exceptions").SetValue(doNotCatch, "System.Exception; System.SystemException", null);
-                Assert.False(doNotCatch.Check(Statement(StatementType.Catch)));
-                Assert.False(doNotCatch.Check(Statement(StatementType.Throw)));
-                Assert.False(doNotRaise.Check(Statement(StatementType.Throw)));
-                Assert.False(doNotRaise.Check(Statement(StatementType.Catch)));
+                Assert.True(doNotCatch.Check(Statement(harness, StatementType.Catch, "Exception")));
+                Assert.Equal("6", doNotCatch.LineNumber);
+                Assert.Contains("System.Exception", doNotCatch.ViolationDescription);
+                Assert.False(doNotCatch.Check(Statement(harness, StatementType.Catch, "IOException")));
+                Assert.False(doNotCatch.Check(Statement(harness, StatementType.Throw)));
+
+                // A throw that creates no exception (a rethrow) is not reported.
+                Assert.False(doNotRaise.Check(Statement(harness, StatementType.Throw)));
             }
         }
     }
