@@ -25,6 +25,15 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     Critical = CriticalError,
     /// <summary>The lowest level under the name the markers and the default threshold give it.</summary>
     [Element("Information", "Blue")]
-    Suggestion = Information
+    Suggestion = Information,
+    /// <summary>The rules' Low, Medium, High and Attention name the levels by rank.</summary>
+    [Element("Information", "Blue")]
+    Low = Information,
+    [Element("Warning", "Olive")]
+    Medium = Warning,
+    [Element("Error", "Red")]
+    High = Error,
+    [Element("Critical Warning", "DarkOrange")]
+    Attention = CriticalWarning
   }
 }
