@@ -23,6 +23,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 
         void RunProjectFileParseThread(string fileName);
 
+        void RunRemoveProjectFileParseInformationThread(IProjectFile projectFile);
+
         void TerminateAllThreads();
 
         /// <summary>

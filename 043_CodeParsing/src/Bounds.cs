@@ -26,13 +26,13 @@ namespace CodeParsing
     /// Span to its Y and Offset.
     /// </summary>
     internal Bounds(
-      Region start, Region end)
+      Lexicon start, Lexicon end)
     {
-      startX = start.X;
-      startY = start.Y;
-      endX = end.X;
+      startX = start.Line;
+      startY = start.Column;
+      endX = end.Line;
       endY = 
-        end.Y + end.Span();
+        end.Column + end.Span();
       padding = 
         end.Offset + end.Span();
       // Size() reads the size field, which has not been assigned yet at this point, so size stays

@@ -17,7 +17,7 @@ namespace CodeParsing {
 
         private object value;
 
-        private ScriptExpressionOperation operation;
+        private Token3.TokenKind operation;
 
         private string memberName;
         
@@ -87,7 +87,7 @@ namespace CodeParsing {
             }
         }
         
-        public ScriptExpressionOperation Operation {
+        public Token3.TokenKind Operation {
             get {
                 return this.operation;
             }
@@ -280,7 +280,7 @@ namespace CodeParsing {
                 /// </summary>
                 private void SetRegion(Token3 token) {
                     if ((token.Span != null)) {
-                        this.Region = new SimpleRegion(token.Span.GetStartLine(), token.Span.GetStartColumn() + 1, token.Span.GetStartPosition(), token.Span.GetEndLine(), token.Span.GetEndColumn() + 1, token.Span.GetEndPosition());
+                        this.Region = new SimpleRegion(token.Span.StartX(), token.Span.StartY() + 1, token.Span.Padding(), token.Span.EndX(), token.Span.EndY() + 1, token.Span.Size());
                         }
                     }
                     

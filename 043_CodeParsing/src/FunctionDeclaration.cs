@@ -75,7 +75,7 @@ namespace CodeParsing
             {
                 // Columns get one added, so a node column of 4 is stored as 5; line and offset are
                 // kept as the node gives them.
-                this.region = new SimpleRegion(node.Symbol.BeginLine(), node.Symbol.BeginColumn() + 1, node.Symbol.BeginOffset(), node.Symbol.EndLine(), node.Symbol.EndColumn() + 1, node.Symbol.EndOffset());
+                this.region = new SimpleRegion(node.Symbol.StartX(), node.Symbol.StartY() + 1, node.Symbol.Padding(), node.Symbol.EndX(), node.Symbol.EndY() + 1, node.Symbol.Size());
             }
             IRegion declarationRegion = null;
             if (node.Label != null)
@@ -88,7 +88,7 @@ namespace CodeParsing
                     // Columns are measured from depth minus the label start offset. With depth
                     // 120, label offset 100 and name "init", the region runs from column 21 to 25
                     // and from offset 120 to 124.
-                    declarationRegion = new SimpleRegion(node.Label.BeginLine(), node.Depth.Value() - node.Label.BeginOffset() + 1, node.Depth.Value(), node.Label.EndLine(), node.Depth.Value() - node.Label.BeginOffset() + this.name.Length + 1, node.Depth.Value() + this.name.Length);
+                    declarationRegion = new SimpleRegion(node.Label.StartX(), node.Depth.Value() - node.Label.Padding() + 1, node.Depth.Value(), node.Label.EndX(), node.Depth.Value() - node.Label.Padding() + this.name.Length + 1, node.Depth.Value() + this.name.Length);
                 }
             }
             this.DeclarationIdentifier = new MemoryIdentifier(this.name, declarationRegion, this, IdentifierType.Function);
@@ -129,7 +129,7 @@ namespace CodeParsing
             {
                 // The last argument is true only when the function starts and ends on the same
                 // line.
-                visitor.AddDocumentSymbolInfo(node.Symbol.BeginLine(), node.Symbol.EndLine(), this, node.Symbol.BeginLine() == node.Symbol.EndLine());
+                visitor.AddDocumentSymbolInfo(node.Symbol.StartX(), node.Symbol.EndX(), this, node.Symbol.StartX() == node.Symbol.EndX());
             }
         }
     }

@@ -31,15 +31,15 @@ namespace CodeParsing
             if (parameterNode.Context != null)
             {
                 // Region columns get one added; line and offset are copied unchanged.
-                this.Region = new SimpleRegion(parameterNode.Context.BeginLine(), parameterNode.Context.BeginColumn() + 1, parameterNode.Context.BeginOffset(), parameterNode.Context.EndLine(), parameterNode.Context.EndColumn() + 1, parameterNode.Context.EndOffset());
+                this.Region = new SimpleRegion(parameterNode.Context.StartX(), parameterNode.Context.StartY() + 1, parameterNode.Context.Padding(), parameterNode.Context.EndX(), parameterNode.Context.EndY() + 1, parameterNode.Context.Size());
             }
             IRegion declarationRegion = null;
             if (parameterNode.Context != null)
             {
-                this.Region = new SimpleRegion(parameterNode.Context.BeginLine(), parameterNode.Context.BeginColumn() + 1, parameterNode.Context.BeginOffset(), parameterNode.Context.EndLine(), parameterNode.Context.EndColumn() + 1, parameterNode.Context.EndOffset());
+                this.Region = new SimpleRegion(parameterNode.Context.StartX(), parameterNode.Context.StartY() + 1, parameterNode.Context.Padding(), parameterNode.Context.EndX(), parameterNode.Context.EndY() + 1, parameterNode.Context.Size());
                 // The declaration covers only the name on the first line. With column 7, offset 50
                 // and name "count", it runs from column 8 to 13 and from offset 50 to 55.
-                declarationRegion = new SimpleRegion(parameterNode.Context.BeginLine(), parameterNode.Context.BeginColumn() + 1, parameterNode.Context.BeginOffset(), parameterNode.Context.BeginLine(), parameterNode.Context.BeginColumn() + this.name.Length + 1, parameterNode.Context.BeginOffset() + this.name.Length);
+                declarationRegion = new SimpleRegion(parameterNode.Context.StartX(), parameterNode.Context.StartY() + 1, parameterNode.Context.Padding(), parameterNode.Context.StartX(), parameterNode.Context.StartY() + this.name.Length + 1, parameterNode.Context.Padding() + this.name.Length);
             }
             this.DeclarationIdentifier = new MemoryIdentifier(this.name, declarationRegion, this, IdentifierType.Function);
         }

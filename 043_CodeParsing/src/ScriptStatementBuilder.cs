@@ -99,7 +99,7 @@ namespace CodeParsing
 
             // Each item of the owner becomes its own child statement, in item order, with this
             // block as the parent.
-            foreach (Node child in node.Owner.GetItems())
+            foreach (Node child in node.Owner.Enumerate())
             {
                 ScriptStatementBuilder statement = new ScriptStatementBuilder(csharpscript, parentfunction, this);
                 statement.Build(child, context);
@@ -236,9 +236,9 @@ namespace CodeParsing
 
             // Statements from all sections are flattened into one child list, so section
             // boundaries are not kept on this statement.
-            foreach (ChildNode section in node.Items.GetItems())
+            foreach (ChildNode section in node.Items.Enumerate())
             {
-                foreach (Node child in section.Owner.GetItems())
+                foreach (Node child in section.Owner.Enumerate())
                 {
                     ScriptStatementBuilder statement = new ScriptStatementBuilder(csharpscript, parentfunction, this);
                     statement.Build(child, context);
@@ -463,8 +463,8 @@ namespace CodeParsing
                 // Columns are stored one higher than the symbol reports, so a symbol beginning at
                 // column 0 gives a region begin column of 1. Lines and offsets are passed through
                 // unchanged.
-                Region = new SimpleRegion(node.Symbol.GetBeginLine(), node.Symbol.GetBeginColumn() + 1, node.Symbol.GetBeginOffset(), node.Symbol.GetEndLine(),
-                    node.Symbol.GetEndColumn() + 1, node.Symbol.GetEndOffset());
+                Region = new SimpleRegion(node.Symbol.StartX(), node.Symbol.StartY() + 1, node.Symbol.Padding(), node.Symbol.EndX(),
+                    node.Symbol.EndY() + 1, node.Symbol.Size());
             }
         }
 

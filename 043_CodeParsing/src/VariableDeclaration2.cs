@@ -98,10 +98,10 @@ namespace CodeParsing
             IRegion declarationRegion = null;
             if (node.Symbol != null)
             {
-                this.Region = new SimpleRegion(node.Symbol.BeginLine(), node.Symbol.BeginColumn() + 1, node.Symbol.BeginOffset(), node.Symbol.EndLine(), node.Symbol.EndColumn() + 1, node.Symbol.EndOffset());
+                this.Region = new SimpleRegion(node.Symbol.StartX(), node.Symbol.StartY() + 1, node.Symbol.Padding(), node.Symbol.EndX(), node.Symbol.EndY() + 1, node.Symbol.Size());
                 // The declaration spans the name length from the symbol start. Column 3, offset 40
                 // and name "x" give columns 4 to 5 and offsets 40 to 41.
-                declarationRegion = new SimpleRegion(node.Symbol.BeginLine(), node.Symbol.BeginColumn() + 1, node.Symbol.BeginOffset(), node.Symbol.BeginLine(), node.Symbol.BeginColumn() + this.name.Length + 1, node.Symbol.BeginOffset() + this.name.Length);
+                declarationRegion = new SimpleRegion(node.Symbol.StartX(), node.Symbol.StartY() + 1, node.Symbol.Padding(), node.Symbol.StartX(), node.Symbol.StartY() + this.name.Length + 1, node.Symbol.Padding() + this.name.Length);
             }
             // The identifier type comes from the parent function: null gives ClassVariable, any
             // other value gives Variable.
@@ -112,7 +112,7 @@ namespace CodeParsing
                 // always flagged as single-line.
                 if (this.ParentFunction == null)
                 {
-                    visitor.AddDocumentSymbolInfo(node.Symbol.BeginLine(), node.Symbol.EndLine(), this, true);
+                    visitor.AddDocumentSymbolInfo(node.Symbol.StartX(), node.Symbol.EndX(), this, true);
                 }
             }
         }

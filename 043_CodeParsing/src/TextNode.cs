@@ -1,0 +1,12 @@
+namespace CodeParsing {
+    /// <summary>
+    /// A numeric literal as written.
+    /// </summary>
+    internal sealed class TextNode : Token3 {
+        public readonly string Text;
+
+        public TextNode(string text, Bounds span) : base(TokenKind.Kind6, span) {
+            Text = text;
+        }
+    }
+}
