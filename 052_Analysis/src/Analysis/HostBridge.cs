@@ -13,5 +13,10 @@ namespace Analysis
 		{
 			throw new FileNotFoundException("The licence data was not found.");
 		}
+
+		public static bool IsTraceOn()
+		{
+			throw new FileNotFoundException("The licence data was not found.");
+		}
 	}
 }

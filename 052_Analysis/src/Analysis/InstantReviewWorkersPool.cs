@@ -158,7 +158,7 @@ namespace Analysis
 					IProject proj = _projectService.CurrentOpenSolution.GetProjectByProjectName(projectName);
 					if (proj != null)
 					{
-						ProjectFileCollection _allProjectFiles = proj.ProjectFiles;
+						ProjectFileListDictionary _allProjectFiles = proj.ProjectFiles;
 						if (_allProjectFiles != null)
 						{
 							for (int i = 0, n = _allProjectFiles.Count; i < n; i++)

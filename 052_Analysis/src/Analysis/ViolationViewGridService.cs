@@ -142,17 +142,14 @@ namespace Analysis
 		/// <summary>
 		/// Once a grid is attached, the grid's data source is the source of truth, not the field.
 		/// </summary>
-		internal TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection CurrentSolutionRules
+		internal TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection CurrentSolutionRules()
 		{
-			get
+			if(solutionView != null)
 			{
-				if(solutionView != null)
-				{
-					return solutionView.DataSource as TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection;
-				}
-
-				return solutionRules;
+				return solutionView.DataSource as TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection;
 			}
+
+			return solutionRules;
 		}
 
 		public TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection RulesList
@@ -287,17 +284,14 @@ namespace Analysis
 			}
 		}
 
-		public bool HasChangedRows
+		public bool HasChangedRows()
 		{
-			get
+			RuleGridBase view = CurrentView();
+			if(view != null)
 			{
-				RuleGridBase view = CurrentView();
-				if(view != null)
-				{
-					return view.HasActiveColumn();
-				}
-				return false;
+				return view.HasActiveColumn();
 			}
+			return false;
 		}
 
 		public TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection SolutionRuleCollection()
@@ -312,21 +306,18 @@ namespace Analysis
 			}
 		}
 
-		public IRule SelectedRule
+		public IRule SelectedRule()
 		{
-			get
+			RuleGridBase view = CurrentView();
+			if(view != null)
 			{
-				RuleGridBase view = CurrentView();
-				if(view != null)
+				UltraGridRow row = view.ActiveRow;
+				if(row != null)
 				{
-					UltraGridRow row = view.ActiveRow;
-					if(row != null)
-					{
-						return row.ListObject as IRule;
-					}
+					return row.ListObject as IRule;
 				}
-				return null;
 			}
+			return null;
 		}
 
 		/// <summary>
@@ -489,16 +480,13 @@ namespace Analysis
 			}
 		}
 
-		public bool SolutionCanExclude
+		public bool SolutionCanExclude()
 		{
-			get
+			if(solutionView != null)
 			{
-				if(solutionView != null)
-				{
-					return solutionView.IsClearAllEnabled();
-				}
-				return false;
+				return solutionView.IsClearAllEnabled();
 			}
+			return false;
 		}
 
 		public bool IsRefreshSuppressed

@@ -4,7 +4,7 @@ namespace Infragistics.Win
     using System.Drawing;
     using System.Windows.Forms;
 
-    public class Appearance
+    public class Appearance : AppearanceBase
     {
         public Appearance()
         {
@@ -14,12 +14,8 @@ namespace Infragistics.Win
             this.FontData = new FontData();
         }
 
-        public Color BackColor { get; set; }
-
         /// <summary>Second colour of a gradient background.</summary>
         public Color BackColor2 { get; set; }
-
-        public Color ForeColor { get; set; }
 
         public Color ForeColorDisabled { get; set; }
 
@@ -28,6 +24,13 @@ namespace Infragistics.Win
         public object Image { get; set; }
 
         public HAlign TextHAlign { get; set; }
+
+        /// <summary>The text alignment under its name (as the designer writes it).</summary>
+        public string TextHAlignAsString
+        {
+            get { return this.TextHAlign.ToString(); }
+            set { this.TextHAlign = (HAlign)System.Enum.Parse(typeof(HAlign), value); }
+        }
 
         public VAlign TextVAlign { get; set; }
 

@@ -19,5 +19,21 @@ namespace Infragistics.Win.UltraWinDataSource
         public bool AllowAdd { get; set; } = true;
 
         public bool AllowDelete { get; set; } = true;
+
+        public event InitializeDataRowEventHandler InitializeDataRow;
+
+        public event CellDataRequestedEventHandler CellDataRequested;
+
+        public event CellDataUpdatingEventHandler CellDataUpdating;
+
+        public event RowAddingEventHandler RowAdding;
+
+        public event RowDeletingEventHandler RowDeleting;
+
+        public event RowBeginEditEventHandler RowBeginEdit;
+
+        public event RowCancelEditEventHandler RowCancelEdit;
+
+        public event RowEndEditEventHandler RowEndEdit;
     }
 }

@@ -78,6 +78,22 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
+        /// <summary>Refreshes these rows and, when <paramref name="recursive"/>, the rows under them too.</summary>
+        public void Refresh(RefreshRow action, bool recursive)
+        {
+            this.Refresh(action);
+            if (recursive)
+            {
+                foreach (UltraGridRow row in this.GetAllNonGroupByRows())
+                {
+                    if (row.HasChild())
+                    {
+                        row.ChildRows.Refresh(action, true);
+                    }
+                }
+            }
+        }
+
         /// <summary>The data rows under this collection, group-by rows left out; the stand-in filters no rows out.</summary>
         public UltraGridRow[] GetFilteredInNonGroupByRows()
         {

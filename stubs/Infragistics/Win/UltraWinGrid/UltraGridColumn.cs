@@ -37,10 +37,16 @@ namespace Infragistics.Win.UltraWinGrid
             get { return this.Property != null && this.Property.IsReadOnly; }
         }
 
+        /// <summary>The type of the cells' values: the bound property's type unless set.</summary>
         public Type DataType
         {
-            get { return this.Property != null ? this.Property.PropertyType : typeof(object); }
+            get { return this.dataType ?? (this.Property != null ? this.Property.PropertyType : typeof(object)); }
+            set { this.dataType = value; }
         }
+
+        private Type dataType;
+
+        public DefaultableBoolean AllowGroupBy { get; set; }
 
         public Appearance CellAppearance { get; set; } = new Appearance();
 

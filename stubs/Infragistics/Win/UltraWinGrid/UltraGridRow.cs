@@ -50,6 +50,15 @@ namespace Infragistics.Win.UltraWinGrid
 
         public Appearance Appearance { get; set; } = new Appearance();
 
+        /// <summary>How the row's cells look.</summary>
+        public Appearance CellAppearance { get; set; } = new Appearance();
+
+        /// <summary>True once the row is no longer among its collection's rows.</summary>
+        public bool IsDeleted
+        {
+            get { return this.ParentCollection == null || !this.ParentCollection.Contains(this); }
+        }
+
         public bool Hidden { get; set; }
 
         public bool Selected

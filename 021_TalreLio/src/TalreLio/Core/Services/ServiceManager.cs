@@ -155,5 +155,10 @@ namespace TalreLio.Core.Services
 			
 			return null;
 		}
+
+		public T GetService<T>() where T : class
+		{
+			return GetService(typeof(T)) as T;
+		}
 	}
 }

@@ -252,6 +252,14 @@ namespace TalreLio.Core.Services
         }
 
         /// <summary>
+        /// A passing error that needs no answer.
+        /// </summary>
+        public void ShowGrowlError(string message)
+        {
+            MessageBox.Show(Wrapper, message, Constants.ApplicationShortName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
+        /// <summary>
         /// A message box with a "do not show this again" box; showAgain is false when the user
         /// ticked it. A question is answered Yes or No.
         /// </summary>
