@@ -324,8 +324,8 @@ namespace Analysis
                             ? __THEMEDCOLORTYPE.TCT_Background 
                             : __THEMEDCOLORTYPE.TCT_Foreground);
 
-                        uint color = uiShell.GetThemedGDIColor(ref category, colorName, (uint)colorType);
-                        // GetThemedGDIColor returns a COLORREF, which is 0x00BBGGRR with red in
+                        uint color = uiShell.GetThemedColor(ref category, colorName, (uint)colorType);
+                        // GetThemedColor returns a COLORREF, which is 0x00BBGGRR with red in
                         // the low byte. FromOle decodes that order; Color.FromArgb on the raw
                         // value would swap red and blue.
                         return ColorTranslator.FromOle((int)color);

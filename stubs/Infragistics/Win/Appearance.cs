@@ -34,6 +34,13 @@ namespace Infragistics.Win
 
         public VAlign TextVAlign { get; set; }
 
+        /// <summary>The vertical text alignment under its name (as the designer writes it).</summary>
+        public string TextVAlignAsString
+        {
+            get { return this.TextVAlign.ToString(); }
+            set { this.TextVAlign = (VAlign)System.Enum.Parse(typeof(VAlign), value); }
+        }
+
         public HAlign ImageHAlign { get; set; }
 
         public VAlign ImageVAlign { get; set; }
