@@ -4,5 +4,7 @@ namespace Infragistics.Win.UltraWinGrid
     public class AddNewBox
     {
         public bool Hidden { get; set; } = true;
+
+        public Appearance Appearance { get; set; } = new Appearance();
     }
 }

@@ -9,5 +9,11 @@ namespace Infragistics.Win.UltraWinGrid
             : base(parent, rect, context)
         {
         }
+
+        /// <summary>The column of the cell.</summary>
+        public UltraGridColumn Column
+        {
+            get { return ((UltraGridCell)this.GetContext(typeof(UltraGridCell))).Column; }
+        }
     }
 }

@@ -9,6 +9,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UIElementBorderStyle ButtonBorderStyle { get; set; }
 
+        public UIElementBorderStyle BandLabelBorderStyle { get; set; }
+
         public Appearance Appearance { get; set; } = new Appearance();
 
         public Appearance PromptAppearance { get; set; } = new Appearance();

@@ -94,10 +94,10 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        /// <summary>The data rows under this collection, group-by rows left out; the stand-in filters no rows out.</summary>
+        /// <summary>The data rows under this collection that pass their band's column filters, group-by rows left out.</summary>
         public UltraGridRow[] GetFilteredInNonGroupByRows()
         {
-            return this.GetAllNonGroupByRows();
+            return this.GetAllNonGroupByRows().Where(row => row.Band.ColumnFilters.MeetsCriteria(row)).ToArray();
         }
 
         public UltraGridRow[] GetAllNonGroupByRows()

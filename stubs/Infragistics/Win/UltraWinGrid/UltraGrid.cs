@@ -673,7 +673,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             foreach (UltraGridRow row in rows)
             {
-                if (!row.Hidden)
+                if (!row.Hidden && (row.IsGroupByRow || row.Band.ColumnFilters.MeetsCriteria(row)))
                 {
                     shown.Add(row);
                     if (row.Expanded && row.HasChild())

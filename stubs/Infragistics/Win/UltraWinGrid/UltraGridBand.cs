@@ -11,6 +11,7 @@ namespace Infragistics.Win.UltraWinGrid
             this.Index = index;
             this.Columns = new ColumnsCollection(this);
             this.SortedColumns = new SortedColumnsCollection(this);
+            this.ColumnFilters = new ColumnFiltersCollection(this);
         }
 
         public string Key { get; private set; }
@@ -22,6 +23,9 @@ namespace Infragistics.Win.UltraWinGrid
         public ColumnsCollection Columns { get; private set; }
 
         public SortedColumnsCollection SortedColumns { get; private set; }
+
+        /// <summary>The filters of the band's columns; rows whose cells fail them are not shown.</summary>
+        public ColumnFiltersCollection ColumnFilters { get; private set; }
 
         public UltraGridOverride Override { get; } = new UltraGridOverride();
 

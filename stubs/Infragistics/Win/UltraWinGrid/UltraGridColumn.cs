@@ -62,6 +62,9 @@ namespace Infragistics.Win.UltraWinGrid
 
         public int MaxWidth { get; set; }
 
+        /// <summary>Whether the user may not resize the column.</summary>
+        public bool LockedWidth { get; set; }
+
         public ColumnAutoSizeMode AutoSizeMode { get; set; }
 
         public Activation CellActivation { get; set; }

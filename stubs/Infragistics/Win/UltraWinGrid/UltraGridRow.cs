@@ -140,6 +140,11 @@ namespace Infragistics.Win.UltraWinGrid
             return this.GetSibling(SiblingRow.Next) != null;
         }
 
+        public bool HasPrevSibling()
+        {
+            return this.GetSibling(SiblingRow.Previous) != null;
+        }
+
         public bool IsActiveRow
         {
             get { return this.Grid != null && this.Grid.ActiveRow == this; }
