@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using TalreLio.CodeItRight.CodeObjectModel.Extensions;
-using TalreLio.CodeItRight.Rules.Usage.Properties;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;

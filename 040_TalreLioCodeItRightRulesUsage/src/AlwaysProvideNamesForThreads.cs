@@ -1,7 +1,5 @@
 using System;
 using System.Globalization;
-using TalreLio.CodeItRight.CodeObjectModel.Extensions;
-using TalreLio.CodeItRight.Rules.Usage.Properties;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;

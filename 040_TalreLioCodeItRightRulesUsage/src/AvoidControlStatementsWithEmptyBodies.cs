@@ -4,10 +4,8 @@ using System.IO;
 using System.Globalization;
 
 using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Solution;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
-using TalreLio.CodeItRight.Sdk.Core.Visitor;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeObjectModel.Reflection;

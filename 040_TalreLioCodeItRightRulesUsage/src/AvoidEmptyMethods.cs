@@ -4,11 +4,9 @@ using System.IO;
 using System.Globalization;
 
 using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Solution;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
-using TalreLio.CodeItRight.Sdk.Localization;
 using TalreLio.CodeItRight.Sdk.Utils;
 using TalreLio.CodeObjectModel.Reflection;
 

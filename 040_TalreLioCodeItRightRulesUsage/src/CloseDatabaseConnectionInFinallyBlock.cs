@@ -6,7 +6,6 @@ using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
-using TalreLio.CodeObjectModel.Parser;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
 

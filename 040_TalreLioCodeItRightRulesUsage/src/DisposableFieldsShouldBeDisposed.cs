@@ -4,7 +4,6 @@ using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
-using TalreLio.CodeItRight.Sdk.Core.Reflection.DefaultRuleImplementation;
 using System.Globalization;
 using System.Reflection;
 

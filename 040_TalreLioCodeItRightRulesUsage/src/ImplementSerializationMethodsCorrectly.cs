@@ -1,10 +1,8 @@
-using TalreLio.CodeItRight.Sdk.CodeObjectModel;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
-using TalreLio.CodeObjectModel.Enumerations;
 using TalreLio.CodeObjectModel.Reflection;
 
 namespace TalreLio.CodeItRight.Rules.Usage

@@ -5,7 +5,6 @@ using System.Resources;
 using System.Text;
 
 using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.CodeElements;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;

@@ -3,11 +3,9 @@ using System.Linq;
 using System.Globalization;
 
 using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Solution;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
-using TalreLio.CodeItRight.Sdk.Localization;
 using TalreLio.CodeItRight.Sdk.Utils;
 
 namespace TalreLio.CodeItRight.Rules.Usage

@@ -4,7 +4,6 @@ using TalreLio.CodeItRight.Sdk.Core;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
-using TalreLio.CodeItRight.CodeObjectModel;
 using System.ComponentModel;
 using CategoryAttribute = TalreLio.CodeItRight.Sdk.Core.Rules.CategoryAttribute;
 

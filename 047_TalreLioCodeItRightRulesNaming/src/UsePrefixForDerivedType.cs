@@ -4,12 +4,8 @@ using System.Text;
 
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeItRight.Sdk.Dom;
-using TalreLio.CodeItRight.Sdk.Exceptions;
-using TalreLio.CodeItRight.Sdk.Parser;
 using TalreLio.CodeItRight.Sdk.Utils;
 
-using CodeObjectModel;
 
 using DescriptionAttribute = System.ComponentModel.DescriptionAttribute;
 

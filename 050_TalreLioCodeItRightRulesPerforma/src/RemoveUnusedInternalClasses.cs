@@ -2,8 +2,6 @@ namespace TalreLio.CodeItRight.Rules.Performance
 {
     using System;
     using TalreLio.CodeItRight.Sdk.Core.Rules;
-    using TalreLio.CodeItRight.Sdk.Core.Context;
-    using TalreLio.CodeItRight.Sdk.Core.Root;
     using TalreLio.CodeItRight.Sdk.Core.Reflection;
     using TalreLio.CodeObjectModel.Reflection;
     using System.Globalization;

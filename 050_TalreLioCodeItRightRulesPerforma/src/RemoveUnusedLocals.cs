@@ -5,7 +5,6 @@ namespace TalreLio.CodeItRight.Rules.Performance
 	using TalreLio.CodeItRight.Sdk.Core;
 	using TalreLio.CodeItRight.Sdk.Core.Reflection;
 	using TalreLio.CodeItRight.Sdk.Core.Rules;
-	using TalreLio.CodeItRight.Sdk.CorrectionEngine;
 	using TalreLio.CodeItRight.Sdk.Utils;
 	using TalreLio.CodeObjectModel;
 	using TalreLio.CodeObjectModel.Reflection;

@@ -4,13 +4,10 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.CodeObjectModel.Reflection.Implementation;
 using TalreLio.CodeItRight.Sdk.Core;
-using TalreLio.CodeItRight.Sdk.Core.Text;
 using TalreLio.CodeItRight.Sdk.Core.IO;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeItRight.Sdk.Core.Rules.Engine;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeItRight.Sdk.Utils;
 

@@ -51,7 +51,7 @@ namespace TalreLio.Tests.Rules
                 Assert.False(inheritance.Check(Class(harness, "Shallow", 5)));
                 inheritance.Element = Class(harness, "Deep", 6);
                 Assert.True(inheritance.Check(inheritance.Element));
-                Assert.Contains("Sample.Deep", inheritance.ViolationDescription);
+                Assert.Contains("Deep has a depth of inheritance of 6", inheritance.ViolationDescription);
             }
         }
     }
