@@ -113,7 +113,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
 										continue;
 									}
 									
-									string localConstantVariableDeclarationIdentifier = localConstantVariable.DeclarationIdentifier;
+									IIdentifier localConstantVariableDeclarationIdentifier = localConstantVariable.DeclarationIdentifier;
 									ProjectFileSortedRegionsDictionary localConstantVariableUsages = RuleUtilities.FindUsage(localConstantVariable);
 									
 									// If there's only one usage, it will be the declaration.
