@@ -106,7 +106,7 @@ namespace CodeParsing
             }
             // Each body node becomes one statement builder, so statements keep the order of the
             // body.
-            IEnumerator<Node> enumerator = node.Root.Body.Nodes().GetEnumerator();
+            IEnumerator<Node> enumerator = node.Root.Owner.Enumerate().GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
@@ -129,7 +129,7 @@ namespace CodeParsing
             {
                 // The last argument is true only when the function starts and ends on the same
                 // line.
-                visitor.AddDocumentSymbolInfo(node.Symbol.StartX(), node.Symbol.EndX(), this, node.Symbol.StartX() == node.Symbol.EndX());
+                visitor.AssignParent(node.Symbol.StartX(), node.Symbol.EndX(), this, node.Symbol.StartX() == node.Symbol.EndX());
             }
         }
     }

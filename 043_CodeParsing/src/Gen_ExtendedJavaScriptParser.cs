@@ -21,7 +21,7 @@ namespace CodeParsing
 		{
 			string content = null;
 			
-			TalreLio.Core.Services.FileUtilityService.GetProjectItemContent(projectFile, ref content);
+			TalreLio.Core.Services.FileUtilityService.GetProjectItemContent(projectFile, out content);
 			
 			return (this.Parse(projectFile, content));
 		}
@@ -109,15 +109,15 @@ namespace CodeParsing
 			
 			// Comment spans are copied into the script only when the context produced them. A null
 			// result leaves ScriptComments empty rather than failing.
-			if ((context.GetCommentSpans() is object))
+			if ((context.GetSpans() is object))
 			{
-				count = SingletonHolder076.Count(context.GetCommentSpans());
+				count = SingletonHolder076.Count(context.GetSpans());
 				
 				comments = new TalreLio.CodeObjectModel.Reflection.CommentCollection(count);
 				
 				for (index = 0; index < count; index += 1)
 				{
-					TextSpan span = UpdateStamp.ElementAt(context.GetCommentSpans(), index);
+					TextSpan span = UpdateStamp.ElementAt(context.GetSpans(), index);
 					comments.Add(new SpanComment(span));
 				}
 				
@@ -135,7 +135,7 @@ namespace CodeParsing
 				{
 					error = SingletonHolder104.GetCurrent(ref errorEnumerator);
 					
-					TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(SingletonHolder002.Format(MessageEnvelope.GetCulture(), "JS parser error: {0} at ({1},{2}); file: \"{3}\"", new object[] { InstanceAndDefaultHolder01.ToText(error.Message), error.Symbol.GetLine(), error.Symbol.GetColumn(), projectFile.FullName }));
+					TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(SingletonHolder002.Format(MessageEnvelope.Create(), "JS parser error: {0} at ({1},{2}); file: \"{3}\"", new object[] { InstanceAndDefaultHolder01.ToText(error.Message), error.Symbol.Line, error.Symbol.Column, projectFile.FullName }));
 				}
 
 			}

@@ -10,10 +10,17 @@ namespace CodeParsing
         public readonly int Column;
         public readonly int Offset;
         public readonly string Text;
+        public readonly Variable Name;
         private Lexicon next;
 
         public Lexicon(Kind type, string text, int line, int column, int offset)
+            : this(type, text, line, column, offset, null)
         {
+        }
+
+        public Lexicon(Kind type, string text, int line, int column, int offset, Variable name)
+        {
+            Name = name;
             Type = type;
             Text = text;
             Line = line;

@@ -112,7 +112,7 @@ namespace CodeParsing
                 // always flagged as single-line.
                 if (this.ParentFunction == null)
                 {
-                    visitor.AddDocumentSymbolInfo(node.Symbol.StartX(), node.Symbol.EndX(), this, true);
+                    visitor.AssignParent(node.Symbol.StartX(), node.Symbol.EndX(), this, true);
                 }
             }
         }

@@ -135,6 +135,19 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void JavaScriptFileGivesItsFunctionsAndGlobals()
+        {
+            IProjectFile file = File("app.js", "// Counts up.\nvar total = 1;\nfunction add(step, by) {\n    var next = total + step * by;\n    return next;\n}\n");
+            service.ParseFile(file, Languages.JavaScript);
+
+            IScriptFunction add = file.Script.Functions.Single();
+            Assert.Equal("add", add.Name);
+            Assert.Equal(new[] { "step", "by" }, add.Parameters.Select(p => p.Name));
+            Assert.Equal("next", add.Variables.Single().Name);
+            Assert.Equal("total", file.Script.Variables.Single().Name);
+        }
+
+        [Fact]
         public void TypeScriptFileGivesItsClassAndMembers()
         {
             // The syntax tree comes from the node server TypeScriptService runs (see TypeScriptServiceTests).
