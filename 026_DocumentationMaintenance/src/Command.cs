@@ -6,7 +6,6 @@ namespace DocumentationMaintenance {
 	using TalreLio.CodeObjectModel.Reflection;
 	using TalreLio.Core.Services;
 	using TalreLio.GhostDoc;
-	using TalreLio.GhostDoc.Parser;
 
 	#region Additional Command Classes
 	internal class RuleConfigurationCommand : AddinAbstractCommand

@@ -20,7 +20,6 @@ using TalreLio.LorvoLor;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.GhostDoc.Platform;
-using TalreLio.GhostDoc.Utils;
 
 namespace DocumentationMaintenance;
 

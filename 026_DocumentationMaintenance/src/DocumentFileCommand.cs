@@ -7,15 +7,10 @@ using System.Windows.Forms;
 using EnvDTE;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.Core.Diagnostics;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Wrappers;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.Commands;
-using TalreLio.GhostDoc.Commands.Model;
-using TalreLio.GhostDoc.CommentDocumenters;
-using TalreLio.GhostDoc.Presets;
 using Thread = System.Threading.Thread;
 using TalreLio.GhostDoc.Platform;
 using Trace = TalreLio.CodeObjectModel.Utility.Diagnostics.Trace;
@@ -26,7 +21,6 @@ using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Editor;
 using Microsoft.VisualStudio.Text.Tagging;
 using System.Runtime.InteropServices;
-using TalreLio.GhostDoc.Parser;
 
 
 namespace DocumentationMaintenance

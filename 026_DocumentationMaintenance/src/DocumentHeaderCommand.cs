@@ -1,12 +1,10 @@
 using System;
 using System.Text;
-using TalreLio.Core.Deployment;
 using TalreLio.Core.Wrappers;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
 using TalreLio.LorvoLor;
-using TalreLio.GhostDoc.Parser;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.Core.ExceptionHandling;
 

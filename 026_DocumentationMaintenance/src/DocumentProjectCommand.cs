@@ -14,14 +14,9 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
-using TalreLio.GhostDoc.Common;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
-using TalreLio.GhostDoc.Parser;
-using TalreLio.GhostDoc.Parser.XmlFormatter;
-using TalreLio.GhostDoc.Platform.Gui;
-using TalreLio.GhostDoc.Refactoring;
 
 namespace DocumentationMaintenance
 {

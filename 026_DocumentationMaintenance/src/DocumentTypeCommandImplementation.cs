@@ -11,8 +11,6 @@ namespace DocumentationMaintenance
   using TalreLio.Core.Utils;
   using TalreLio.Core.Wrappers;
   using TalreLio.GhostDoc;
-  using TalreLio.GhostDoc.Actions;
-  using TalreLio.GhostDoc.Utils;
   using EnvDTE;
   using EnvDTE80;
   using Microsoft.VisualStudio.OLE.Interop;

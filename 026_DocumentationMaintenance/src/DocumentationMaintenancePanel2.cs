@@ -5,26 +5,18 @@ using TalreLio.GhostDoc.DocumentationMaintenance;
 using Infragistics.Win.UltraWinTabControl;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
-using TalreLio.GhostDoc.Commands;
 using TalreLio.Core.Services;
 using System.Drawing;
 using Infragistics.Win;
 using System.Diagnostics.CodeAnalysis;
 using Infragistics.Win.UltraWinGrid;
-using TalreLio.Gui.Theming;
 using Infragistics.Win.UltraWinToolbars;
 using System.Timers;
 using System.Threading;
-using TalreLio.GhostDoc.Configuration.XmlStructure;
 using TalreLio.CodeObjectModel;
-using TalreLio.GhostDoc.Configuration;
-using TalreLio.GhostDoc.Gui.AutoResizeLayout;
 using TalreLio.GhostDoc.Gui;
-using TalreLio.Core.Globalization;
 using Infragistics.Win.UltraWinEditors;
-using TalreLio.Gui;
 using Infragistics.Win.Misc;
-using TalreLio.GhostDoc.UI.Gui;
 
 namespace DocumentationMaintenance
 {

@@ -11,7 +11,6 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Win32;
-using TalreLio.Spelling.Devenv;
 using TalreLio.Spelling.Services;
 using EnvDTE;
 using TalreLio.GhostDoc.Gui.Dialogs;

@@ -4,7 +4,6 @@ using System.Xml;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
 using EnvDTE;
-using TalreLio.CodeRefactoring;
 using System.Collections.ObjectModel;
 using System.Collections;
 using EnvDTE80;

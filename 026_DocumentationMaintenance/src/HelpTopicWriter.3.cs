@@ -13,8 +13,6 @@ namespace DocumentationMaintenance
     using TalreLio.CodeObjectModel.Reflection;
     using TalreLio.Core.Utils;
     using TalreLio.GhostDoc;
-    using TalreLio.GhostDoc.Gui.Helper;
-    using TalreLio.Nullable;
     using TalreLio.Util;
 
     internal static partial class HelpTopicWriter

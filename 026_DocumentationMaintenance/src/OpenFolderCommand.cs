@@ -1,12 +1,9 @@
-using TalreLio.GhostDoc.Platform.Core.WinForms;
-using  TalreLio.GhostDoc.Platform.Properties;
 using  TalreLio.CodeObjectModel.Reflection;
 using  TalreLio.Core.Services;
 using  TalreLio.GhostDoc.Platform;
 using Microsoft.VisualStudio.OLE.Interop;
 using System;
 using System.Diagnostics;
-using TalreLio.GhostDoc.Platform.IO;
 
 namespace DocumentationMaintenance
 {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
-using TalreLio.Core.Logging;
 using TalreLio.Core.Services;
 
 namespace DocumentationMaintenance

@@ -14,14 +14,8 @@ using TalreLio.CodeObjectModel.Reflection.Implementation;
 using TalreLio.CodeObjectModel.Reflection.Implementation.AssemblyParser;
 using TalreLio.CodeObjectModel.Reflection.Implementation.Shared;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.Core;
-using TalreLio.GhostDoc.Core.Implementation;
-using TalreLio.GhostDoc.Core.Implementation.Comment;
-using TalreLio.GhostDoc.Core.Implementation.Framework;
-using TalreLio.GhostDoc.Core.Implementation.ManagedDocument;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
-using TalreLio.GhostDoc.Gui.Implementation;
 using TalreLio.Core;
 using TalreLio.Core.Wrappers;
 

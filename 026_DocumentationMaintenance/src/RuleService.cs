@@ -9,7 +9,6 @@ namespace DocumentationMaintenance {
 	using TalreLio.GhostDoc;
 	using TalreLio.GhostDoc.Gui;
 	using TalreLio.GhostDoc.Package;
-	using TalreLio.GhostDoc.Parser.Interfaces.Implementations;
 	using TalreLio.Core.Services;
 
 	/// <summary>

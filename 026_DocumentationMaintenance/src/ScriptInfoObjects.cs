@@ -4,7 +4,6 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.LorvoLor;
-using TalreLio.GhostDoc.Logic.RuleManagement;
 
 namespace DocumentationMaintenance
 {

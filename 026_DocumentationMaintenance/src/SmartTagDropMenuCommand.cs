@@ -10,7 +10,6 @@ using TalreLio.Core.Wrappers;
 using TalreLio.Spelling;
 using TalreLio.Util;
 using TalreLio.Core.Services;
-using TalreLio.Core.Extensions;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
 

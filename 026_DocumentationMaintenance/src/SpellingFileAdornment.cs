@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
-using TalreLio.Core.Parsing;
 
 using TalreLio.Spelling;
 using Microsoft.VisualStudio.Shell.Interop;

@@ -5,7 +5,6 @@ using Microsoft.VisualStudio.Language.Intellisense;
 using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Editor;
 using System.Windows.Media;
-using TalreLio.GhostDoc.Gui.Services;
 using TalreLio.Core.Services;
 
 namespace DocumentationMaintenance

@@ -11,9 +11,6 @@ using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using System.Diagnostics.CodeAnalysis;
 using TalreLio.Core.Wrappers;
-using TalreLio.Language;
-using TalreLio.Platform;
-using TalreLio.Core.Configuration;
 
 namespace DocumentationMaintenance
 {

@@ -12,7 +12,6 @@ using ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.Implementa
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
 using TalreLio.LorvoLor;
-using TalreLio.GhostDoc.Gui.Platform;
 using TalreLio.GhostDoc.Platform;
 
 namespace DocumentationMaintenance

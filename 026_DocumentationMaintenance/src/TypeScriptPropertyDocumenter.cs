@@ -1,7 +1,6 @@
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.GhostDoc.Parser;
 
 namespace DocumentationMaintenance {
 	/// <summary>

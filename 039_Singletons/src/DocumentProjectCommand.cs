@@ -17,9 +17,6 @@ using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
 using Window = EnvDTE.Window;
 using TalreLio.Core.Wrappers;
-using TalreLio.Core.Util;
-using TalreLio.Parser.Util;
-using TalreLio.Util.Progress;
 
 namespace Singletons
 {

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Microsoft.VisualStudio.OLE.Interop;
-using TalreLio.GhostDoc.Core;
 using TalreLio.Util;
 
 namespace Singletons

@@ -14,6 +14,12 @@ namespace DocComments {
   internal class CommentPreviewToolWindow : ToolWindowPane {
     private PreviewCommentPanel content;
 
+    /// <summary>The narrowest width the pane asks of the shell.</summary>
+    protected int MinWidth { get; set; }
+
+    /// <summary>The lowest height the pane asks of the shell.</summary>
+    protected int MinHeight { get; set; }
+
     /// <summary>
     /// Passes no service provider to the base pane.
     /// </summary>

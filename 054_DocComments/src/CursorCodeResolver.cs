@@ -134,11 +134,11 @@ namespace DocComments
             // Starts empty so that SetDefaultMessage can fill in a message later.
             file = String.Empty;
 
-            CodeLanguage codeLanguage = CodeLanguage.NotSupported;
+            CodeLanguage codeLanguage = CodeLanguage.Unknown;
             TextSelection selection = null;
             ICompilationUnit compilationUnit = null;
 
-            Document activeDocument = GetApplicationObject().ActiveDocument;
+            Document activeDocument = GetDte().ActiveDocument;
             string language = activeDocument.Language;
             if (language == CSharpLanguage)
             {
@@ -466,7 +466,7 @@ namespace DocComments
             }
 
             // Documents without a file code model are rejected before the elements are walked.
-            if (GetApplicationObject().ActiveDocument.ProjectItem.FileCodeModel == null)
+            if (GetDte().ActiveDocument.ProjectItem.FileCodeModel == null)
             {
                 UnhandledExceptionManager.LogHandler("GetSelectedObjectsUsingCodeDom->FileCodeModel == null");
                 return false;
@@ -475,7 +475,7 @@ namespace DocComments
             List<object> designatedList = new List<object>();
             CodeModelHelper.CollectElementsInRange(
                 projectFile, selection, 
-                GetApplicationObject().ActiveDocument.ProjectItem.FileCodeModel.CodeElements, 
+                GetDte().ActiveDocument.ProjectItem.FileCodeModel.CodeElements, 
                 selection.TopPoint, selection.BottomPoint, 
                 designatedList);
             eNewObjects = designatedList.ToArray();

@@ -4,10 +4,7 @@ using System.Reflection;
 using EnvDTE;
 using EnvDTE80;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.CodeLanguages.CodeObjectModel;
-using TalreLio.GhostDoc.CodeLanguages.VB;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.GhostDoc.CodeLanguages.CSharp;
 using TalreLio.Core.Services;
 using System.Xml;
 

@@ -1,5 +1,4 @@
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.Core.Configuration;
 using TalreLio.Core.Services;
 using TalreLio.Core.Win32;
 using TalreLio.GhostDoc.Gui;

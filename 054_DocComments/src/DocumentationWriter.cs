@@ -6,10 +6,8 @@ using EnvDTE;
 using EnvDTE80;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.Configuration;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
-using TalreLio.Platform;
 
 namespace DocComments
 {

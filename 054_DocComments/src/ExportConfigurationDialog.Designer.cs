@@ -3,7 +3,6 @@ using Infragistics.Win;
 using Infragistics.Win.Misc;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc.Gui.Controls;
-using TalreLio.WinForms.Helpers;
 
 namespace DocComments
 {

@@ -2,7 +2,6 @@ using System;
 using EnvDTE;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.Refactoring;
 
 namespace DocComments {
     /// <summary>

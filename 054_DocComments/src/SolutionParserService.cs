@@ -7,7 +7,6 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
-using TalreLio.GhostDoc.Parser;
 using TalreLio.GhostDoc.Platform;
 using TalreLio.Parser.Services;
 

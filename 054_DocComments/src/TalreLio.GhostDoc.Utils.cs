@@ -8,13 +8,10 @@ using EnvDTE;
 using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
-using TalreLio.Core.Constants;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
-using TalreLio.GhostDoc.CodeComments;
 using TalreLio.LorvoLor;
-using TalreLio.Reflection;
 
 namespace DocComments
 {

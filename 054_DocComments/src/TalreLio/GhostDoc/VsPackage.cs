@@ -19,14 +19,10 @@ namespace TalreLio.GhostDoc
     using EnvDTE80;
     using DocComments;
     using TalreLio.CodeObjectModel.Reflection;
-    using TalreLio.Core.Configuration;
-    using TalreLio.Core.Diagnostics;
-    using TalreLio.Core.AOP;
     using TalreLio.Core.ExceptionHandling;
     using TalreLio.Core.Services;
     using TalreLio.Core.Utils;
     using TalreLio.GhostDoc.Gui;
-    using TalreLio.GhostDoc.Implementation;
 
     /// <summary>
     /// This is the class that implements the package exposed by this assembly.
