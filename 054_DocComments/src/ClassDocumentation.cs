@@ -31,7 +31,7 @@ namespace DocComments
 			typeParameterNames = CodeModelHelper.GetClassTypeParameters(type, language);
 		}
 
-		public override string CreateDefaultComment()
+		public override string BuildComment()
 		{
 			// A non-empty result here is used as the comment itself, and the name check and rule
 			// matching are skipped.
@@ -63,9 +63,9 @@ namespace DocComments
 			return comment;
 		}
 
-		public override string GenerateComment(bool forParentNode)
+		public override string InsertComment(bool forParentNode)
 		{
-			string comment = CreateDefaultComment();
+			string comment = BuildComment();
 			if (comment == null)
 			{
 				return null;
@@ -84,7 +84,7 @@ namespace DocComments
 			return comment;
 		}
 
-		public override string GenerateEmptyComment(bool forParentNode)
+		public override string InsertTemplate(bool forParentNode)
 		{
 			// Inserts the separator text instead of a rule-rendered comment, with the same
 			// existing-comment and region handling.
@@ -103,7 +103,7 @@ namespace DocComments
 			return comment;
 		}
 
-		public override void InsertComment(TextSelection selection)
+		public override void WriteCommentTo(TextSelection selection)
 		{
 			// Parser-model objects keep the current selection. Code-model objects scroll to the
 			// class header start point.

@@ -116,7 +116,7 @@ namespace DocComments
 			return returnTypeIsNullable;
 		}
 
-		public override string CreateDefaultComment()
+		public override string BuildComment()
 		{
 			if (!string.IsNullOrEmpty(GetLanguageSpecificFileName()))
 				return GetLanguageSpecificFileName();
@@ -148,9 +148,9 @@ namespace DocComments
 			return comment;
 		}
 
-		public override string GenerateComment(bool forParentNode)
+		public override string InsertComment(bool forParentNode)
 		{
-			string comment = CreateDefaultComment();
+			string comment = BuildComment();
 			if (comment == null)
 			{
 				return null;
@@ -169,7 +169,7 @@ namespace DocComments
 			return comment;
 		}
 
-		public override string GenerateEmptyComment(bool forParentNode)
+		public override string InsertTemplate(bool forParentNode)
 		{
 			string comment = SeparatorComment;
 			DocCommentInserter.InsertDocComment(package,
@@ -185,7 +185,7 @@ namespace DocComments
 			return comment;
 		}
 
-		public override void InsertComment(TextSelection selection)
+		public override void WriteCommentTo(TextSelection selection)
 		{
 			if (codeObj is IClassContent)
 			{

@@ -24,7 +24,7 @@ namespace DocComments
 		{
 		}
 
-		public override string CreateDefaultComment()
+		public override string BuildComment()
 		{
 			// A non-empty result here is returned as the comment, skipping the name check and rule
 			// matching.
@@ -53,9 +53,9 @@ namespace DocComments
 			return comment;
 		}
 
-		public override string GenerateComment(bool forParentNode)
+		public override string InsertComment(bool forParentNode)
 		{
-			string comment = CreateDefaultComment();
+			string comment = BuildComment();
 			if (comment == null)
 			{
 				return null;
@@ -74,7 +74,7 @@ namespace DocComments
 			return comment;
 		}
 
-		public override string GenerateEmptyComment(bool forParentNode)
+		public override string InsertTemplate(bool forParentNode)
 		{
 			// Inserts the separator text in place of a rendered enum comment.
 			string comment = SeparatorComment;
@@ -92,7 +92,7 @@ namespace DocComments
 			return comment;
 		}
 
-		public override void InsertComment(TextSelection selection)
+		public override void WriteCommentTo(TextSelection selection)
 		{
 			// Parser-model objects keep the current selection. Code-model enums scroll to their
 			// header start point.

@@ -113,7 +113,7 @@ namespace DocComments
 
         public override string InsertTemplate(bool standaloneTag)
         {
-            string template = CodeCommentBase.OnlyComment;
+            string template = CodeCommentBase.Template;
             DocCommentInserter.InsertDocComment(namespaceName, language, member, template, existingComment, currentFileContent, commentStart, isXml, standaloneTag);
             return template;
         }

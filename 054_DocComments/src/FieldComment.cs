@@ -97,7 +97,7 @@ namespace DocComments
         public override string InsertTemplate(bool standaloneTag)
         {
             // Inserts the bare template without consulting any rule.
-            string template = CodeCommentBase.OnlyComment;
+            string template = CodeCommentBase.Template;
             DocCommentInserter.InsertDocComment(namespaceName, language, member, template, existingComment, currentFileContent, commentStart, isXml, standaloneTag);
             return template;
         }

@@ -168,7 +168,7 @@ namespace DocComments
         public override string InsertTemplate(bool cleanupTypes)
 		{
 			// The template is inserted even when BuildComment would return null.
-			string searchSignature = CodeCommentBase.TemplateText;
+			string searchSignature = CodeCommentBase.Template;
 
 			DocCommentInserter.InsertDocComment(
 				context,

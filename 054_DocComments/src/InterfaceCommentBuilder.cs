@@ -28,7 +28,7 @@ namespace DocComments
 			typeParameterNames = CodeModelHelper.GetInterfaceTypeParameters(ci, Language);
 		}
 
-		public override string CreateDefaultComment()
+		public override string BuildComment()
 		{
 			// A validation error message is returned as the comment text, so callers insert it
 			// like a generated comment and no rule lookup happens.
@@ -37,7 +37,7 @@ namespace DocComments
 				return GetValidationError();
 			}
 
-			// Null here makes GenerateComment skip insertion and return null.
+			// Null here makes InsertComment skip insertion and return null.
 			if (member == null)
 			{
 				return null;
@@ -65,9 +65,9 @@ namespace DocComments
 			return comment;
 		}
 
-		public override string GenerateComment(bool performAppendTest)
+		public override string InsertComment(bool performAppendTest)
 		{
-			string text = CreateDefaultComment();
+			string text = BuildComment();
 			if (text == null)
 			{
 				return null;
@@ -78,16 +78,16 @@ namespace DocComments
 			return text;
 		}
 
-		public override string GenerateEmptyComment(bool performAppendTest)
+		public override string InsertTemplate(bool performAppendTest)
 		{
-			string comment = CodeCommentBase.MissingDocumentation;
+			string comment = CodeCommentBase.Template;
 
 			DocCommentInserter.InsertDocComment(context, Language, codeElement, comment, formattingOptions, template, region, cleanOldComment, performAppendTest);
 
 			return comment;
 		}
 
-		public override void InsertComment(TextSelection selection)
+		public override void WriteCommentTo(TextSelection selection)
 		{
 			// IClassContent elements get no explicit start point; anything else is cast to
 			// CodeInterface2, which throws for other types.

@@ -387,7 +387,7 @@ namespace DocComments
 		/// <returns>The inserted template.</returns>
 		public override string InsertTemplate(bool cleanupTypes)
 		{
-			string template = CodeCommentBase.TemplateText;
+			string template = CodeCommentBase.Template;
 
 			DocCommentInserter.InsertDocComment(
 				context,

@@ -29,7 +29,7 @@ namespace DocComments
 			typeParameterNames = CodeModelHelper.GetStructTypeParameters(ci, Language);
 		}
 
-		public override string CreateDefaultComment()
+		public override string BuildComment()
 		{
 			// A validation error message is returned in place of the generated comment, before any
 			// rule lookup.
@@ -38,7 +38,7 @@ namespace DocComments
 				return GetValidationError();
 			}
 
-			// Null here makes GenerateComment insert nothing and return null.
+			// Null here makes InsertComment insert nothing and return null.
 			if (member == null)
 			{
 				return null;
@@ -66,9 +66,9 @@ namespace DocComments
 			return comment;
 		}
 
-		public override string GenerateComment(bool performAppendTest)
+		public override string InsertComment(bool performAppendTest)
 		{
-			String text = CreateDefaultComment();
+			String text = BuildComment();
 			if (text == null)
 			{
 				return null;
@@ -79,17 +79,17 @@ namespace DocComments
 			return text;
 		}
 
-		public override string GenerateEmptyComment(bool performAppendTest)
+		public override string InsertTemplate(bool performAppendTest)
 		{
 			// The placeholder is inserted without validation or rule lookup.
-			string comment = CodeCommentBase.MissingDocumentation;
+			string comment = CodeCommentBase.Template;
 
 			DocCommentInserter.InsertDocComment(context, Language, codeElement, comment, formattingOptions, template, region, cleanOldComment, performAppendTest);
 
 			return comment;
 		}
 
-		public override void InsertComment(TextSelection selection)
+		public override void WriteCommentTo(TextSelection selection)
 		{
 			// IClassContent elements select without a start point; others are cast to CodeStruct2,
 			// which throws for any other type.

@@ -25,7 +25,7 @@ namespace DocComments
 			this.useParser = useParser;
 
 			// If the type has no declaration in the active project file, construction stops here.
-			// Name, modifiers and codeObj stay unset, so CreateDefaultComment in derived types
+			// Name, modifiers and codeObj stay unset, so BuildComment in derived types
 			// returns null.
 			ICompilationUnit unit = FindCompilationUnit(package.GetProjectFile(), type);
 			if (unit == null)
@@ -165,22 +165,22 @@ namespace DocComments
 			return this.typeParameterNames;
 		}
 
-		public override string CreateDefaultComment()
+		public override string BuildComment()
 		{
 			throw new InvalidOperationException();
 		}
 
-		public override string GenerateComment(bool forParentNode)
+		public override string InsertComment(bool forParentNode)
 		{
 			throw new InvalidOperationException();
 		}
 
-		public override string GenerateEmptyComment(bool forParentNode)
+		public override string InsertTemplate(bool forParentNode)
 		{
 			throw new InvalidOperationException();
 		}
 
-		public override void InsertComment(TextSelection selection)
+		public override void WriteCommentTo(TextSelection selection)
 		{
 			throw new InvalidOperationException();
 		}

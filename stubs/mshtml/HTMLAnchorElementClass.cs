@@ -1,0 +1,13 @@
+// Stand-in for mshtml.HTMLAnchorElementClass (an anchor element of the Internet Explorer HTML document, a Windows COM
+// library no registry serves): the link's address, target and text.
+namespace mshtml
+{
+    public class HTMLAnchorElementClass
+    {
+        public string href { get; set; }
+
+        public string target { get; set; }
+
+        public string innerText { get; set; }
+    }
+}
