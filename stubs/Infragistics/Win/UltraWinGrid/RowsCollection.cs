@@ -78,10 +78,26 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        /// <summary>The data rows under this collection, group-by rows left out; the stand-in filters no rows out.</summary>
+        /// <summary>Refreshes these rows and, when <paramref name="recursive"/>, the rows under them too.</summary>
+        public void Refresh(RefreshRow action, bool recursive)
+        {
+            this.Refresh(action);
+            if (recursive)
+            {
+                foreach (UltraGridRow row in this.GetAllNonGroupByRows())
+                {
+                    if (row.HasChild())
+                    {
+                        row.ChildRows.Refresh(action, true);
+                    }
+                }
+            }
+        }
+
+        /// <summary>The data rows under this collection that pass their band's column filters, group-by rows left out.</summary>
         public UltraGridRow[] GetFilteredInNonGroupByRows()
         {
-            return this.GetAllNonGroupByRows();
+            return this.GetAllNonGroupByRows().Where(row => row.Band.ColumnFilters.MeetsCriteria(row)).ToArray();
         }
 
         public UltraGridRow[] GetAllNonGroupByRows()
