@@ -1085,10 +1085,10 @@ namespace DocumentationMaintenance
 			{
 				try
 				{
-					// PropertyKind is preferred. If it throws, or the object is not a
+					// ReadWrite (the property kind) is preferred. If it throws, or the object is not a
 					// CodeProperty2, the accessors are inferred from which of Getter and Setter
 					// are present.
-					switch (property2.PropertyKind)
+					switch (property2.ReadWrite)
 					{
 						case vsCMPropertyKind.vsCMPropertyKindReadOnly:
 							accessors = Accessors.Get;
