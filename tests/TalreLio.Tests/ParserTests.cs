@@ -148,6 +148,15 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void JavaScriptSyntaxErrorKeepsWhatParsedAroundIt()
+        {
+            IProjectFile file = File("broken.js", "var a = 1;\nvar = ;\nvar b = { k: [1, 2] };\n");
+            service.ParseFile(file, Languages.JavaScript);
+
+            Assert.Equal(new[] { "a", "b" }, file.Script.Variables.Select(v => v.Name));
+        }
+
+        [Fact]
         public void TypeScriptFileGivesItsClassAndMembers()
         {
             // The syntax tree comes from the node server TypeScriptService runs (see TypeScriptServiceTests).
