@@ -68,8 +68,8 @@ namespace TalreLio.CodeItRight.Rules.Performance
         {
             get
             {
-                Reflection.IFieldInfo field = Element as Reflection.IFieldInfo;
-                if (field != null)
+                Reflection.IFieldInfo @field = Element as Reflection.IFieldInfo;
+                if (@field != null)
                 {
                     // The single option here is index 0, which Correct dispatches to Correct_0.
                     return new string[] { "Remove the field initialization" };
@@ -309,12 +309,12 @@ namespace TalreLio.CodeItRight.Rules.Performance
             {
                 if(base.Element != null)
                 {
-                    Reflection.IFieldInfo field = base.Element as Reflection.IFieldInfo;
-                    if(field != null)
+                    Reflection.IFieldInfo @field = base.Element as Reflection.IFieldInfo;
+                    if(@field != null)
                     {
                         // The violation message is built from the field name alone.
                         return GetPerformanceRulesViolationDescription(
-                            field.Name
+                            @field.Name
                         );
                     }
                 }
@@ -331,8 +331,8 @@ namespace TalreLio.CodeItRight.Rules.Performance
             {
                 if (base.Element != null)
                 {
-                    Reflection.IFieldInfo field = base.Element as Reflection.IFieldInfo;
-                    if (field != null)
+                    Reflection.IFieldInfo @field = base.Element as Reflection.IFieldInfo;
+                    if (@field != null)
                     {
                         return GetPerformanceRulesFixDescription();
                     }
