@@ -14,8 +14,8 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Naming"))
             {
-                // AcronymsShouldBeCasedCorrectly (NA00001) and TypeNamesShouldNotMatchNamespaces (NA00013) are left out of the build.
-                foreach (string id in new[] { "NA00002", "NA00003", "NA00004", "NA00005", "NA00006", "NA00007", "NA00008", "NA00009", "NA00010", "NA00025", "NA00026" })
+                // TypeNamesShouldNotMatchNamespaces (NA00013) is left out of the build.
+                foreach (string id in new[] { "NA00001", "NA00002", "NA00003", "NA00004", "NA00005", "NA00006", "NA00007", "NA00008", "NA00009", "NA00010", "NA00025", "NA00026" })
                 {
                     Assert.NotNull(harness.Rule(id));
                 }
