@@ -116,7 +116,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
 
 			// Flags any method declared with the 'new' modifier, whether or not a base member with
 			// the same signature actually exists.
-			if (methodInfo != null && (methodInfo.Modifiers & MemberModifier.New) == MemberModifier.New)
+			if (methodInfo != null && (methodInfo.Modifiers & MemberInfoModifiers.New) == MemberInfoModifiers.New)
 			{
 				return true;
 			}
