@@ -17,6 +17,15 @@ namespace TalreLio.CodeObjectModel.Reflection
 		{
 		}
 
+		public System.Collections.Generic.IEnumerator<IVariable> GetEnumerator()
+		{
+			// The variables in order, as foreach over the collection reads them.
+			for (int index = 0; index < count; index++)
+			{
+				yield return array[index];
+			}
+		}
+
 		public VariableCollection(int initialCapacity)
 		{
 			array = new IVariable[initialCapacity];

@@ -622,7 +622,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
 			ITypeMembersInfo typeInfo,
 			IProjectFileInfo projectFileInfo)
 		{
-			MemberInfoModifiers modifier = MemberInfoModifiers.Empty;
+			MemberInfoModifiers modifier = MemberInfoModifiers.None;
 
 			if (typeInfo.IsSealed)
 			{

@@ -132,7 +132,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
                                 fieldInitValue = fieldInitValue.ToLower(CultureInfo.InvariantCulture);
                                 // ckeck default initialized value
                                 if ((language == CodeObjectModel.Reflection.ProjectLanguage.CSharp && fieldInitValue == C_SHARP_NULL_LITERAL) ||
-                                    (language == CodeObjectModel.Reflection.ProjectLanguage.VB && string.Compare(fieldInitValue, VB_NULL_LITERAL, StringComparison.OrdinalIgnoreCase) == 0))
+                                    (language == CodeObjectModel.Reflection.ProjectLanguage.VisualBasic && string.Compare(fieldInitValue, VB_NULL_LITERAL, StringComparison.OrdinalIgnoreCase) == 0))
                                 {
                                     // is not necessary to initialize, because "null" is the default initialized value
                                     return true;
@@ -155,7 +155,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
                                         if (language == CodeObjectModel.Reflection.ProjectLanguage.CSharp && Array.IndexOf(_csharpIntegerDefaultInitValues, fieldInitValue) >= 0)
                                             return true;
                                         // VB
-                                        if (language == CodeObjectModel.Reflection.ProjectLanguage.VB && Array.IndexOf(_vbIntegerDefaultInitValues, fieldInitValue) >= 0)
+                                        if (language == CodeObjectModel.Reflection.ProjectLanguage.VisualBasic && Array.IndexOf(_vbIntegerDefaultInitValues, fieldInitValue) >= 0)
                                             return true;
                                         // error
                                         break;
@@ -166,7 +166,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
                                         if (language == CodeObjectModel.Reflection.ProjectLanguage.CSharp && Array.IndexOf(_csharpRealDefaultInitValues, fieldInitValue) >= 0)
                                             return true;
                                         // VB
-                                        if (language == CodeObjectModel.Reflection.ProjectLanguage.VB && Array.IndexOf(_vbRealDefaultInitValues, fieldInitValue) >= 0)
+                                        if (language == CodeObjectModel.Reflection.ProjectLanguage.VisualBasic && Array.IndexOf(_vbRealDefaultInitValues, fieldInitValue) >= 0)
                                             return true;
                                         // error
                                         break;
@@ -202,7 +202,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
                                         #endregion
 
                                         #region [VB] Char initializations
-                                        if (language == CodeObjectModel.Reflection.ProjectLanguage.VB)
+                                        if (language == CodeObjectModel.Reflection.ProjectLanguage.VisualBasic)
                                         {
                                             if (Array.IndexOf(_vbCharDefaultInitValues, fieldInitValue) >= 0)
                                                 return true;
