@@ -45,5 +45,18 @@ namespace TalreLio.Tests.Rules
                 Assert.False(harness.Rule("SP00002").Check(CodeElementInfoFactory.GetCommentElementInfo(Moq.Mock.Of<IComment>(c => c.Text == "// Sends the received orders."), 0, file)));
             }
         }
+
+        [Fact]
+        public void AMisspelledWordInAnXmlCommentIsReported()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Spelling"))
+            {
+                IProjectFile file = RuleHarness.File("Orders.cs");
+                IRule rule = harness.Rule("SP00003");
+                Assert.True(rule.Check(CodeElementInfoFactory.GetXmlCommentElementInfo(Moq.Mock.Of<IComment>(c => c.Text == "/// <summary>Sends the recieved orders.</summary>"), 0, file)));
+                Assert.Equal("recieved", ((TalreLio.CodeItRight.Sdk.Core.Reflection.IXmlCommentInfo)rule.Element).InvalidWord);
+                Assert.False(harness.Rule("SP00003").Check(CodeElementInfoFactory.GetXmlCommentElementInfo(Moq.Mock.Of<IComment>(c => c.Text == "/// <summary>Sends the received orders.</summary>"), 0, file)));
+            }
+        }
     }
 }
