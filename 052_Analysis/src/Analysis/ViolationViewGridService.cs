@@ -20,7 +20,7 @@ using TalreLio.CodeObjectModel.Reflection;
 
 namespace Analysis
 {
-	internal sealed class ViolationViewGridService: AbstractService, TalreLio.CodeItRight.RulesEngine.Services.IViolationViewGridService
+	internal sealed class ViolationViewGridService: AbstractService, IViolationViewGridService
 	{
 		#region Fields
 

@@ -56,7 +56,7 @@ namespace TalreLio.CodeItRight.Gui
 
 			string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 			labelVersion.Text = String.Concat("Version", version);
-			int dpi = TalreLio.GhostDoc.Win32.GuiHelper.GetDPI();
+			int dpi = TalreLio.Core.Win32.GuiHelper.GetDPI();
 			// Above the standard 96 DPI the client area is enlarged from 460x220 to 515x226.
 			if (dpi > 96)
 			{
@@ -95,7 +95,7 @@ namespace TalreLio.CodeItRight.Gui
 			// 
 			this.buttonPayPal.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
 			this.buttonPayPal.DialogResult = System.Windows.Forms.DialogResult.None;
-            if (TalreLio.GhostDoc.Win32.GuiHelper.GetDPI() > 96)
+            if (TalreLio.Core.Win32.GuiHelper.GetDPI() > 96)
             {
                 this.buttonPayPal.Location = new System.Drawing.Point(269, 167);
             }
@@ -218,7 +218,7 @@ namespace TalreLio.CodeItRight.Gui
             // 
             this.labelActivating.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             this.labelActivating.AutoSize = true;
-            if (TalreLio.GhostDoc.Win32.GuiHelper.GetDPI() > 96)
+            if (TalreLio.Core.Win32.GuiHelper.GetDPI() > 96)
             {
                 this.labelActivating.Location = new System.Drawing.Point(269, 196);
             }

@@ -14,6 +14,7 @@ using App.Services;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeItRight.Sdk.Core.Services;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 
 #pragma warning disable 1591		// Warning CS1591: Missing XML comment for publicly visible
