@@ -193,5 +193,51 @@ namespace TalreLio.Tests
                 Assert.Equal(0, node.Index);
             }
         }
+
+        [Fact]
+        public void RuleTreeExportWritesTheCheckedTemplatesToTheLibrary()
+        {
+            RuleConfiguration configuration = Load();
+            string output = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "export", "{LibraryName}.templates.gdp.xml");
+            ServiceManager.Services.AddService(new PropertyService(System.IO.Path.GetTempFileName()));
+            ServiceManager.Services.InitializeServices();
+            using (var form = new Form())
+            {
+                var tree = new RuleTree { Configuration = configuration };
+                form.Controls.Add(tree);
+                form.Show();
+                var done = WhenShown<SelectRuleForm>(d =>
+                {
+                    Get<TalreLio.CodeItRight.Gui.FlatTextBox>(d, "OutputFileTextBox").TextBox.Text = output;
+                    Get<TalreLio.CodeItRight.Gui.FlatTextBox>(d, "LibraryNameTextBox").TextBox.Text = "Core";
+                    ListView rules = Get<TalreLio.CodeItRight.Gui.FlatListView>(d, "RuleListView").ListView;
+                    foreach (ListViewItem item in rules.Items) item.Checked = item.Index == 1;
+                    d.GetType().GetMethod("OKButton_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { null, EventArgs.Empty });
+                });
+                // The Export button's Click handler, as a click runs it.
+                tree.GetType().GetMethod("OnExportClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { null, EventArgs.Empty });
+                Assert.Null(done());
+            }
+            string library = System.IO.File.ReadAllText(output.Replace("{LibraryName}", "Core"));
+            Assert.Contains("<Name>Core</Name>", library);
+            Assert.Equal("NamespaceDefaultRule", System.Xml.Linq.XDocument.Parse(library).Descendants("Rule").Single().Attribute("Name").Value);
+        }
+
+        [Fact]
+        public void CustomMessageBoxWithCheckBoxReturnsTheAnswerAndTheBoxState()
+        {
+            // As the package asks before moving the user folder (its image list did not ship: no icon under Mono).
+            using (var box = new CustomMessageBoxWithCheckBox("Change it now?", "Docs", MessageBoxIcon.None, SystemIcons.Application, 92, MessageBoxButtons.YesNo))
+            {
+                var done = WhenShown<CustomMessageBoxWithCheckBox>(d =>
+                {
+                    Get<CheckBox>(d, "DoNotShowCheckBox").Checked = true;
+                    Get<Button>(d, "YesButton").PerformClick();
+                });
+                Assert.Equal(DialogResult.Yes, box.ShowDialog());
+                Assert.Null(done());
+                Assert.False(box.ShowDialogAgain);
+            }
+        }
     }
 }

@@ -1,0 +1,28 @@
+/* Stand-in for the Windows screen device-context calls the screens make (user32 GetDC/ReleaseDC,
+   gdi32 GetDeviceCaps), which Mono does not provide off Windows. TalreLio.dll.config maps the
+   imports here. A screen DC reports the logical resolution Windows gives at 100% scaling. */
+#include <stdint.h>
+
+#define LOGPIXELSX 88
+#define LOGPIXELSY 90
+
+static int screen_dc;
+
+void *GetDC(void *hwnd)
+{
+    (void)hwnd;
+    return &screen_dc;
+}
+
+int ReleaseDC(void *hwnd, void *hdc)
+{
+    (void)hwnd;
+    return hdc == &screen_dc;
+}
+
+int GetDeviceCaps(void *hdc, int index)
+{
+    if (hdc != &screen_dc)
+        return 0;
+    return (index == LOGPIXELSX || index == LOGPIXELSY) ? 96 : 0;
+}
