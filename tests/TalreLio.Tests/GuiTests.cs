@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -86,6 +87,58 @@ namespace TalreLio.Tests
                 Assert.False(form.Visible);
                 Assert.Equal("line1" + Environment.NewLine + "line2", form.GetContent());
             }
+        }
+
+        [Fact]
+        public void RenameDialogRejectsAnInvalidIdentifier()
+        {
+            var messages = new Moq.Mock<IMessageService>();
+            string shown = null;
+            messages.Setup(m => m.ShowExclamation(Moq.It.IsAny<IWin32Window>(), Moq.It.IsAny<string>(), Moq.It.IsAny<string>())).Callback<IWin32Window, string, string>((o, text, c) => shown = text);
+            ServiceManager.Services.AddService(messages.As<IService>().Object);
+            ServiceManager.Services.AddService(new AmbienceAddInService());
+            // The field as the parser gives it: class Widget { int count; }
+            var projects = new Moq.Mock<IProjectService> { DefaultValue = Moq.DefaultValue.Mock };
+            projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable());
+            projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable());
+            projects.SetupGet(p => p.TypeScriptSupportedExtensions).Returns(new System.Collections.Hashtable());
+            ServiceManager.Services.AddService(projects.As<IService>().Object);
+            var parser = new TalreLio.Parser.Services.ParserService();
+            ServiceManager.Services.AddService(parser);
+            var project = new Moq.Mock<IProject> { DefaultValue = Moq.DefaultValue.Mock };
+            project.SetupGet(p => p.Name).Returns("Shop");
+            project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            project.SetupGet(p => p.Language).Returns(ProjectLanguage.CSharp);
+            projects.SetupGet(p => p.CurrentOpenSolution.Projects).Returns(new ProjectListDictionary());
+            projects.Setup(p => p.CurrentOpenSolution.GetProjectByProjectName("Shop")).Returns(project.Object);
+            var file = new Moq.Mock<IProjectFile> { DefaultValue = Moq.DefaultValue.Mock };
+            file.SetupGet(f => f.FullName).Returns(Path.Combine(Path.GetTempPath(), "Widget.cs"));
+            file.SetupGet(f => f.Key).Returns("Widget.cs");
+            file.SetupGet(f => f.Project).Returns(project.Object);
+            file.Setup(f => f.GetText(Moq.It.IsAny<System.Text.StringBuilder>())).Callback<System.Text.StringBuilder>(text => text.Append("namespace Shop { class Widget { int count; } }"));
+            ServiceManager.Services.InitializeServices();
+            IField field = ((IClassInterface)parser.ParseFile(file.Object).CompilationUnit.TypesTable[0]).Fields[0];
+            // The analyser's rename correction asks through its dialog service (internal to the package).
+            object service = Activator.CreateInstance(typeof(RenameForm).Assembly.GetType("Analysis.RenameDialogService"));
+            bool? stillOpen = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                RenameForm form = Application.OpenForms.Count > 0 ? Application.OpenForms[Application.OpenForms.Count - 1] as RenameForm : null;
+                if (form == null || !form.Visible) return;
+                timer.Stop();
+                Get<FlatTextBox>(form, "txtNewName").TextBox.Text = "2 items";
+                Get<Button>(form, "btnOK").PerformClick();
+                stillOpen = form.Visible;
+                form.Close();
+            };
+            timer.Start();
+            object[] args = { "count", field, true, "count" };
+            bool renamed = (bool)service.GetType().GetMethod("ShowRenameDialog").Invoke(service, args);
+            Assert.True(stillOpen);
+            Assert.Equal("The name you entered is invalid.", shown);
+            Assert.False(renamed);
+            Assert.Equal("count", args[3]);
         }
     }
 }
