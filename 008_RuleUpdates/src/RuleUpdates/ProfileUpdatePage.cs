@@ -83,9 +83,9 @@ namespace RuleUpdates
         {
             UpdateCheckProgram.LogMessage("ProfileUpdatePage -> PrepareData");
 
-            if (this.Wizard is UpdateWizardWindow)
+            if (this.Window is UpdateWizardWindow)
             {
-                var wizard = (this.Wizard as UpdateWizardWindow);
+                var wizard = (this.Window as UpdateWizardWindow);
 
                 // Init data
                 if (wizard.GetProfileUpdates() == null)
@@ -113,7 +113,7 @@ namespace RuleUpdates
         /// <returns>Always true.</returns>
         public override bool ValidateData()
         {
-            var wizard = (this.Wizard as UpdateWizardWindow);
+            var wizard = (this.Window as UpdateWizardWindow);
 
             return true;
         }

@@ -279,7 +279,7 @@ namespace RuleUpdates
 
         public override void PrepareData()
 		{
-			UpdateWizardWindow dialog = this.Wizard as UpdateWizardWindow;
+			UpdateWizardWindow dialog = this.Window as UpdateWizardWindow;
 
 			if (dialog != null)
 			{
@@ -347,7 +347,7 @@ namespace RuleUpdates
         public override bool ValidateData()
         {
             // The wizard cast has no effect on the result; the page always validates.
-            UpdateWizardWindow dialog = this.Wizard as UpdateWizardWindow;
+            UpdateWizardWindow dialog = this.Window as UpdateWizardWindow;
 
             return true;
         }

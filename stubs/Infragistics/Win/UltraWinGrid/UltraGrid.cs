@@ -67,7 +67,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         public event CancelableCellEventHandler BeforeCellActivate;
 
-        public event EventHandler AfterCellActivate;
+        public event CellEventHandler AfterCellActivate;
 
         public event CancelEventHandler BeforeEnterEditMode;
 
@@ -521,10 +521,10 @@ namespace Infragistics.Win.UltraWinGrid
                 if (before != null && !before.Cancel)
                 {
                     this.ActiveCell = before.Cell;
-                    EventHandler handler = this.AfterCellActivate;
+                    CellEventHandler handler = this.AfterCellActivate;
                     if (handler != null)
                     {
-                        handler(this, EventArgs.Empty);
+                        handler(this, new CellEventArgs(before.Cell));
                     }
 
                     if (column.Style == ColumnStyle.Button)

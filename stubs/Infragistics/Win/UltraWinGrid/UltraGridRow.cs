@@ -70,6 +70,7 @@ namespace Infragistics.Win.UltraWinGrid
         public bool IsExpanded
         {
             get { return this.expanded; }
+            set { this.Expanded = value; }
         }
 
         /// <summary>Expands or collapses the row, raising the grid's Before/After events; a handler may cancel.</summary>

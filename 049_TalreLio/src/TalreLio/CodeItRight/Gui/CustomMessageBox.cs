@@ -110,6 +110,25 @@ namespace TalreLio.CodeItRight.Gui
 
 		#endregion
 
+		/// <summary>
+		/// Shows the box modally with the given message, buttons and icon, and returns the button chosen.
+		/// </summary>
+		public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+		{
+			using (CustomMessageBox box = new CustomMessageBox(text, caption, icon, null, 0, buttons))
+			{
+				return box.ShowDialog(owner);
+			}
+		}
+
+		/// <summary>
+		/// Shows the box modally, without an owner window.
+		/// </summary>
+		public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+		{
+			return Show(null, text, caption, buttons, icon);
+		}
+
 		#region Properties
 
 		public bool ShowDialogAgain

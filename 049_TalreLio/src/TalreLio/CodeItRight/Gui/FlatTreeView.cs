@@ -9,16 +9,16 @@ namespace TalreLio.CodeItRight.Gui
     /// </summary>
     public sealed class FlatTreeView : FramedViewControl
     {
-        private TreeView treeView;
+        private ThreeStateTreeView treeView;
 
         public FlatTreeView()
         {
-            this.treeView = new TreeView();
+            this.treeView = new ThreeStateTreeView();
             this.treeView.BorderStyle = System.Windows.Forms.BorderStyle.None;
             Control = this.treeView;
         }
 
-        public TreeView TreeView
+        public ThreeStateTreeView TreeView
         {
             get
             {
