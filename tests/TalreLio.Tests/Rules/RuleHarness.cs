@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text;
 using Moq;
 using TalreLio.CodeItRight.RulesEngine.Services;
+using TalreLio.CodeItRight.Sdk;
+using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
@@ -22,12 +24,24 @@ namespace TalreLio.Tests.Rules
 
         public readonly Mock<IParserService> Parser = new Mock<IParserService> { DefaultValue = DefaultValue.Mock };
 
-        public RuleHarness(string ruleAssembly)
+        private readonly Parser.Services.ParserService parser;
+
+        public RuleHarness(string ruleAssembly) : this(ruleAssembly, false)
+        {
+        }
+
+        // parse: the real ParserService stands in the services, so Violations parses source files.
+        public RuleHarness(string ruleAssembly, bool parse)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!System.IO.File.Exists(Path.Combine(dir, "out", "TalreLio.dll")))
             {
                 dir = Path.GetDirectoryName(dir);
+            }
+            // RuleService also scans the IDE folder (InstallDir, which a stale run may have left behind).
+            using (Microsoft.Win32.RegistryKey vs = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0"))
+            {
+                vs.SetValue("InstallDir", AppDomain.CurrentDomain.BaseDirectory);
             }
             string folder = Path.Combine(FileUtilityService.InstalledAppPath, "Rules");
             Directory.CreateDirectory(folder);
@@ -37,7 +51,8 @@ namespace TalreLio.Tests.Rules
             projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable());
             projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable());
             ServiceManager.Services.AddService(projects.As<IService>().Object);
-            ServiceManager.Services.AddService(Parser.As<IService>().Object);
+            parser = parse ? new Parser.Services.ParserService() : null;
+            ServiceManager.Services.AddService(parse ? parser : Parser.As<IService>().Object);
             ServiceManager.Services.InitializeServices();
             rules.InitializeService();
         }
@@ -50,6 +65,185 @@ namespace TalreLio.Tests.Rules
         public IRule Rule(string id)
         {
             return rules.FindRuleByRuleID(id);
+        }
+
+        // A reported rule: its id, the element's name and line, as the violation grid shows them.
+        public sealed class Violation
+        {
+            public string Rule, Element, Description;
+            public int Line;
+
+            public override string ToString()
+            {
+                return Rule + " " + Element + " " + Line;
+            }
+        }
+
+        // The source parsed as a file of a project, each element wrapped as the analysis wraps it
+        // (AnalyzeService's walk), and the rule checked on the elements its targets and scopes cover.
+        // Scopes as the engine tests them (IElementInfo.IsInScope); a rule from Rule(id) takes the profile's
+        // settings (Scopes, [ConfigurableProperty]) before it goes to the other overload.
+        public System.Collections.Generic.List<Violation> Violations(string id, string name, string source, ProjectLanguage language = ProjectLanguage.CSharp)
+        {
+            return Violations(Rule(id), name, source, language);
+        }
+
+        public System.Collections.Generic.List<Violation> Violations(IRule rule, string name, string source, ProjectLanguage language = ProjectLanguage.CSharp)
+        {
+            var found = new System.Collections.Generic.List<Violation>();
+            IProjectFile file;
+            ICompilationUnit unit = Parse(name, source, language, out file);
+            foreach (IElementInfo info in Elements(file, unit))
+            {
+                if (info != null && rule.GetTypeTargets().Any(t => t.IsInstanceOfType(info)) && info.IsInScope(rule.Scopes) && rule.Check(info))
+                {
+                    rule.Element = info;
+                    int line;
+                    int.TryParse(rule.LineNumber, out line);
+                    found.Add(new Violation { Rule = rule.ID, Element = rule.ItemName, Line = line, Description = rule.ViolationDescription });
+                    rule.Element = null;
+                }
+            }
+            return found;
+        }
+
+        public ICompilationUnit Parse(string name, string source, ProjectLanguage language, out IProjectFile parsed)
+        {
+            var project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
+            project.SetupGet(p => p.Name).Returns("Sample");
+            project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            project.SetupGet(p => p.Language).Returns(language);
+            var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
+            file.SetupAllProperties();
+            file.SetupProperty(f => f.FullName, Path.Combine(Path.GetTempPath(), name));
+            file.SetupGet(f => f.Key).Returns(name);
+            file.SetupGet(f => f.Name).Returns(name);
+            file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
+            file.SetupProperty(f => f.Project, project.Object);
+            file.Setup(f => f.GetText()).Returns(source);
+            file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(source); });
+            Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;
+            parsed = file.Object;
+            return parser.ParseFile(parsed, languages).CompilationUnit;
+        }
+
+        internal static System.Collections.Generic.IEnumerable<IElementInfo> Elements(IProjectFile file, ICompilationUnit unit)
+        {
+            yield return CodeElementInfoFactory.GetProjectInfo(file.Project);
+            IProjectFileInfo fileInfo = CodeElementInfoFactory.GetProjectFileInfo(file);
+            yield return fileInfo;
+            for (int i = 0; unit.PPRegions != null && i < unit.PPRegions.Count; i++)
+            {
+                yield return CodeElementInfoFactory.GetCodeRegionInfo(unit.PPRegions[i], fileInfo);
+            }
+            for (int i = 0; unit.MiscComments != null && i < unit.MiscComments.Count; i++)
+            {
+                yield return CodeElementInfoFactory.GetCommentElementInfo(unit.MiscComments[i], i, file);
+            }
+            for (int i = 0; unit.XmlComments != null && i < unit.XmlComments.Count; i++)
+            {
+                yield return CodeElementInfoFactory.GetXmlCommentElementInfo(unit.XmlComments[i], i, file);
+            }
+            for (int i = 0; i < unit.TypesTable.Count; i++)
+            {
+                yield return CodeElementInfoFactory.GetTypeInfo(unit.TypesTable[i]);
+            }
+            MemberCollection members = unit.TypeMembersTable.Count > 0 ? unit.TypeMembersTable[0] : new MemberCollection();
+            for (int i = 0; i < members.Count; i++)
+            {
+                foreach (IElementInfo info in MemberElements(members[i]))
+                {
+                    yield return info;
+                }
+            }
+            for (int i = 0; file.Tags != null && i < file.Tags.Count; i++)
+            {
+                yield return CodeElementInfoFactory.GetHtmlTagInfo(file.Tags[i], file.Tags);
+            }
+        }
+
+        // The member, its initializer or bodies, parameters, locals (AnalyzeMember, AnalyzeParameters, AnalyzeRoutine).
+        private static System.Collections.Generic.IEnumerable<IElementInfo> MemberElements(IMember member)
+        {
+            IMemberInfo info = CodeElementInfoFactory.GetMemberInfo(member);
+            yield return info;
+            var parts = new System.Collections.Generic.List<object> { (member as IInitExpression)?.InitExpression };
+            parts.AddRange(new object[] { (member as IMethod)?.Block, (member as IPropertyBase)?.GetBlock, (member as IPropertyBase)?.SetBlock, (member as IEvent)?.AddBlock, (member as IEvent)?.RemoveBlock });
+            for (int i = 0; member.AnonymousMethods != null && i < member.AnonymousMethods.Count; i++)
+            {
+                parts.Add(member.AnonymousMethods[i].Block);
+            }
+            ParameterCollection parameters = member is IParameters ? ((IParameters)member).Parameters : new ParameterCollection();
+            for (int i = 0; i < parameters.Count; i++)
+            {
+                yield return CodeElementInfoFactory.GetParameterInfo(parameters[i], info);
+            }
+            IRoutine routine = member as IRoutine;
+            for (int i = 0; routine != null && i < routine.Variables.Count; i++)
+            {
+                if (routine.Variables[i].Region != null)
+                {
+                    yield return CodeElementInfoFactory.GetVariableInfo(routine.Variables[i]);
+                }
+            }
+            for (int i = 0; routine != null && i < routine.Constants.Count; i++)
+            {
+                yield return CodeElementInfoFactory.GetLocalConstantInfo(routine.Constants[i]);
+            }
+            foreach (object part in parts)
+            {
+                foreach (IElementInfo inner in part is IExpression ? ExpressionElements((IExpression)part) : part is IBlockContent ? StatementElements(((IBlockContent)part).Statements) : new IElementInfo[0])
+                {
+                    yield return inner;
+                }
+            }
+        }
+
+        // AnalyzeStatement: the statement (when it has a member), its expressions, its inner statements.
+        private static System.Collections.Generic.IEnumerable<IElementInfo> StatementElements(StatementCollection statements)
+        {
+            for (int i = 0; statements != null && i < statements.Count; i++)
+            {
+                IStatement statement = statements[i];
+                if (statement.Member != null)
+                {
+                    yield return CodeElementInfoFactory.GetStatementElementInfo(statement);
+                }
+                for (int j = 0; statement.Expressions != null && j < statement.Expressions.Count; j++)
+                {
+                    foreach (IElementInfo info in ExpressionElements(statement.Expressions[j]))
+                    {
+                        yield return info;
+                    }
+                }
+                foreach (IElementInfo info in StatementElements(((IBlockContent)statement).Statements))
+                {
+                    yield return info;
+                }
+            }
+        }
+
+        // AnalyzeExpression: only these expression kinds are checked (those the model declares); inner expressions are walked.
+        private static readonly ExpressionType[] CheckedExpressions = new[] { "AnonymousMethod", "ElementAccess", "ArrayCreation", "MultiDimensionalArray", "Creation", "Parse", "Set" }
+            .Where(n => Enum.IsDefined(typeof(ExpressionType), n)).Select(n => (ExpressionType)Enum.Parse(typeof(ExpressionType), n)).ToArray();
+
+        private static System.Collections.Generic.IEnumerable<IElementInfo> ExpressionElements(IExpression expression)
+        {
+            if (expression == null)
+            {
+                yield break;
+            }
+            if (CheckedExpressions.Contains(expression.ExpressionType))
+            {
+                yield return CodeElementInfoFactory.GetExpressionElementInfo(expression);
+            }
+            for (int i = 0; expression.InnerExpressions != null && i < expression.InnerExpressions.Count; i++)
+            {
+                foreach (IElementInfo info in ExpressionElements(expression.InnerExpressions[i]))
+                {
+                    yield return info;
+                }
+            }
         }
 
         // The parser (ParserService.ParseFile) is not in the build yet: the elements are made as it
