@@ -95,13 +95,17 @@ namespace TalreLio.Tests.Rules
             ICompilationUnit unit = Parse(name, source, language, out file);
             foreach (IElementInfo info in Elements(file, unit))
             {
-                if (info != null && rule.GetTypeTargets().Any(t => t.IsInstanceOfType(info)) && info.IsInScope(rule.Scopes) && rule.Check(info))
+                // Each element meets the configured rule afresh, as RuleService.Validate restores its copy after a hit.
+                var fresh = (IRule)rule.Clone();
+                if (info != null && fresh.GetTypeTargets().Any(t => t.IsInstanceOfType(info)) && info.IsInScope(fresh.Scopes) && fresh.Check(info))
                 {
-                    rule.Element = info;
+                    if (fresh.Element == null)
+                    {
+                        fresh.Element = info;
+                    }
                     int line;
-                    int.TryParse(rule.LineNumber, out line);
-                    found.Add(new Violation { Rule = rule.ID, Element = rule.ItemName, Line = line, Description = rule.ViolationDescription });
-                    rule.Element = null;
+                    int.TryParse(fresh.LineNumber, out line);
+                    found.Add(new Violation { Rule = fresh.ID, Element = fresh.ItemName, Line = line, Description = fresh.ViolationDescription });
                 }
             }
             return found;
@@ -120,6 +124,9 @@ namespace TalreLio.Tests.Rules
             file.SetupGet(f => f.Name).Returns(name);
             file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
             file.SetupProperty(f => f.Project, project.Object);
+            // The info wrappers find their elements again through the open solution's project.
+            Projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectName(It.IsAny<string>()) == project.Object
+                && s.GetProjectByProjectFileName(It.IsAny<string>()) == project.Object));
             file.Setup(f => f.GetText()).Returns(source);
             file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(source); });
             Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;
