@@ -22,6 +22,9 @@ namespace TalreLio.Tests.Rules
         // The info wrappers find their code element again through the parser service.
         public readonly Mock<IProjectService> Projects = new Mock<IProjectService>();
 
+        // The parsed file's project settings (project.GetProperty), as the project file gives them.
+        public readonly System.Collections.Generic.Dictionary<string, object> ProjectProperties = new System.Collections.Generic.Dictionary<string, object>();
+
         public readonly Mock<IParserService> Parser = new Mock<IParserService> { DefaultValue = DefaultValue.Mock };
 
         private readonly Parser.Services.ParserService parser;
@@ -117,20 +120,23 @@ namespace TalreLio.Tests.Rules
             project.SetupGet(p => p.Name).Returns("Sample");
             project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
             project.SetupGet(p => p.Language).Returns(language);
+            project.Setup(p => p.GetProperty(It.IsAny<string>())).Returns<string>(k => ProjectProperties.ContainsKey(k) ? ProjectProperties[k] : null);
             var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
             file.SetupAllProperties();
             file.SetupProperty(f => f.FullName, Path.Combine(Path.GetTempPath(), name));
-            file.SetupGet(f => f.Key).Returns(name);
+            file.SetupGet(f => f.Key).Returns("Sample::" + file.Object.FullName);
             file.SetupGet(f => f.Name).Returns(name);
             file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
             file.SetupProperty(f => f.Project, project.Object);
             // The info wrappers find their elements again through the open solution's project.
             Projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectName(It.IsAny<string>()) == project.Object
                 && s.GetProjectByProjectFileName(It.IsAny<string>()) == project.Object));
+            Projects.Setup(p => p.GetProjectByName(It.IsAny<string>())).Returns(project.Object);
             file.Setup(f => f.GetText()).Returns(source);
             file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(source); });
             Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;
             parsed = file.Object;
+            Projects.Setup(p => p.GetProjectFileByFileName(It.IsAny<string>(), file.Object.FullName)).Returns(file.Object);
             return parser.ParseFile(parsed, languages).CompilationUnit;
         }
 
