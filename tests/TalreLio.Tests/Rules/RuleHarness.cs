@@ -29,6 +29,8 @@ namespace TalreLio.Tests.Rules
 
         private readonly Parser.Services.ParserService parser;
 
+        private readonly string sources = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
+
         public RuleHarness(string ruleAssembly) : this(ruleAssembly, false)
         {
         }
@@ -63,6 +65,10 @@ namespace TalreLio.Tests.Rules
         public void Dispose()
         {
             ServiceManager.Services.UnloadAllServices();
+            if (Directory.Exists(sources))
+            {
+                Directory.Delete(sources, true);
+            }
         }
 
         public IRule Rule(string id)
@@ -123,7 +129,10 @@ namespace TalreLio.Tests.Rules
             project.Setup(p => p.GetProperty(It.IsAny<string>())).Returns<string>(k => ProjectProperties.ContainsKey(k) ? ProjectProperties[k] : null);
             var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
             file.SetupAllProperties();
-            file.SetupProperty(f => f.FullName, Path.Combine(Path.GetTempPath(), name));
+            // Comments and headers read their text from the file on disk.
+            file.SetupProperty(f => f.FullName, Path.Combine(sources, name));
+            Directory.CreateDirectory(sources);
+            System.IO.File.WriteAllText(file.Object.FullName, source);
             file.SetupGet(f => f.Key).Returns("Sample::" + file.Object.FullName);
             file.SetupGet(f => f.Name).Returns(name);
             file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
