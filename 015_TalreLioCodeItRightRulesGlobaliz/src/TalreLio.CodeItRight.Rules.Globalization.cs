@@ -635,7 +635,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 								// set only when a violation is raised.
 								if (found == false && SetElementFromExpression(ei))
 								{
-									_varOrFieldName = field.Name;
+									_varOrFieldName = ((IClassContent)field).Name;
 									_methodName = ei.ParentMember.Name;
 									_typeFullName = _types[init_index];
 									return true;

@@ -268,6 +268,37 @@ namespace TalreLio.Tests.Rules
             }
         }
 
+        // One row of a rule table: a fresh harness (no types left from another row) parses the file and
+        // runs the configured rule on it.
+        public static System.Collections.Generic.List<Violation> Run(string ruleAssembly, string id, string settings, string name, string source)
+        {
+            using (var harness = new RuleHarness(ruleAssembly, true))
+            {
+                return harness.Violations(harness.Rule(id, settings), name, source, name.EndsWith(".vb") ? ProjectLanguage.VisualBasic : ProjectLanguage.CSharp);
+            }
+        }
+
+        // The rule as a profile configures it: "Name=Value" pairs set its properties ([ConfigurableProperty],
+        // Scopes); "project:Name=Value" pairs set the parsed file's project settings.
+        public IRule Rule(string id, string settings)
+        {
+            IRule rule = Rule(id);
+            foreach (string pair in settings.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string name = pair.Substring(0, pair.IndexOf('=')), value = pair.Substring(pair.IndexOf('=') + 1);
+                int number;
+                bool flag;
+                if (name.StartsWith("project:"))
+                {
+                    ProjectProperties[name.Substring(8)] = int.TryParse(value, out number) ? number : bool.TryParse(value, out flag) ? (object)flag : value;
+                    continue;
+                }
+                var property = rule.GetType().GetProperty(name);
+                property.SetValue(rule, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType), null);
+            }
+            return rule;
+        }
+
         // The parser (ParserService.ParseFile) is not in the build yet: the elements are made as it
         // makes them, a member of a type of a C# file of the project, with its modifiers and line.
         public static IProjectFile File(string name)
