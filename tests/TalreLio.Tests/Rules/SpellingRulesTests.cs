@@ -1,62 +1,35 @@
-using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
+using System.Linq;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The Spelling rules of TalreLio.CodeItRight.Rules.Spelling.dll check names through the spell
-    // engine with the en_US dictionary of the Dic folder beside the program.
+    // The Spelling rules of TalreLio.CodeItRight.Rules.Spelling.dll check the names and comments of a
+    // parsed file through the spell engine with the en_US dictionary of the Dic folder beside the program.
     [Collection("ServiceManager")]
     public class SpellingRulesTests
     {
-        [Fact]
-        public void AMisspelledTypeNameIsReported()
+        private const string Names = "namespace Sample\n{\n    public class OrderRecieve { }\n    public class OrderReceive { }\n}\n";
+        private const string Comments = "namespace Sample\n{\n    // Sends the recieved orders.\n    public class Widget { }\n    // Sends the received orders.\n    public class Gadget { }\n}\n";
+
+        // Rule, settings, source, what is reported: each source holds a misspelled and a well spelled case.
+        private static readonly string[][] Cases =
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Spelling"))
-            {
-                foreach (string id in new[] { "SP00001", "SP00002", "SP00003" })
-                {
-                    Assert.NotNull(harness.Rule(id));
-                }
-
-                IRule rule = harness.Rule("SP00001");
-                Assert.True(rule.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderRecieve").Object)));
-                Assert.False(rule.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderReceive").Object)));
-                rule.Element = CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderRecieve").Object);
-                Assert.Contains("Recieve", rule.ViolationDescription);
-
-                // [ConfigurableProperty] MinWordLength: shorter words are not checked.
-                rule = harness.Rule("SP00001");
-                rule.GetType().GetProperty("MinWordLength").SetValue(rule, 8, null);
-                Assert.False(rule.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderRecieve").Object)));
-            }
-        }
+            new[] { "SP00001", "Scopes=All", Names, "SP00001 OrderRecieve 3" },
+            // [ConfigurableProperty] MinWordLength: shorter words are not checked.
+            new[] { "SP00001", "Scopes=All MinWordLength=8", Names, "" },
+            new[] { "SP00002", "", Comments, "SP00002 recieved 3" },
+            new[] { "SP00003", "", Comments.Replace("//", "/// <summary>").Replace(".\n", ".</summary>\n"), "SP00003 recieved 3" },
+        };
 
         [Fact]
-        public void AMisspelledWordInACommentIsReported()
+        public void EachRuleReportsTheMisspelledCaseOnly()
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Spelling"))
+            foreach (string[] c in Cases)
             {
-                IProjectFile file = RuleHarness.File("Orders.cs");
-                IRule rule = harness.Rule("SP00002");
-                Assert.True(rule.Check(CodeElementInfoFactory.GetCommentElementInfo(Moq.Mock.Of<IComment>(c => c.Text == "// Sends the recieved orders."), 0, file)));
-                Assert.Equal("The comment contains the misspelled word \"recieved\".", rule.ViolationDescription.Trim());
-                Assert.False(harness.Rule("SP00002").Check(CodeElementInfoFactory.GetCommentElementInfo(Moq.Mock.Of<IComment>(c => c.Text == "// Sends the received orders."), 0, file)));
+                var found = RuleHarness.Run("TalreLio.CodeItRight.Rules.Spelling", c[0], c[1], "Orders.cs", c[2]);
+                Assert.Equal(c[0] + " " + c[1] + ": " + c[3], c[0] + " " + c[1] + ": " + string.Join(", ", found));
             }
-        }
-
-        [Fact]
-        public void AMisspelledWordInAnXmlCommentIsReported()
-        {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Spelling"))
-            {
-                IProjectFile file = RuleHarness.File("Orders.cs");
-                IRule rule = harness.Rule("SP00003");
-                Assert.True(rule.Check(CodeElementInfoFactory.GetXmlCommentElementInfo(Moq.Mock.Of<IComment>(c => c.Text == "/// <summary>Sends the recieved orders.</summary>"), 0, file)));
-                Assert.Equal("recieved", ((TalreLio.CodeItRight.Sdk.Core.Reflection.IXmlCommentInfo)rule.Element).InvalidWord);
-                Assert.False(harness.Rule("SP00003").Check(CodeElementInfoFactory.GetXmlCommentElementInfo(Moq.Mock.Of<IComment>(c => c.Text == "/// <summary>Sends the received orders.</summary>"), 0, file)));
-            }
+            Assert.Equal("The comment contains the misspelled word \"recieved\".", RuleHarness.Run("TalreLio.CodeItRight.Rules.Spelling", "SP00002", "", "Orders.cs", Comments).Single().Description.Trim());
         }
     }
 }
