@@ -1,70 +1,55 @@
-using Moq;
-using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
+using System.Linq;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The Design rules of TalreLio.CodeItRight.Rules.Design.dll on the enums of a C# file.
+    // The Design rules of TalreLio.CodeItRight.Rules.Design.dll on the types of a parsed C# file of a
+    // project that references the framework types the rules look for.
     [Collection("ServiceManager")]
     public class DesignRulesTests
     {
-        // enum <name> : <storage> { One }, as the parser gives it: each member has the
-        // enum's storage type as its type.
-        private static IEnum Enum(RuleHarness harness, string name, string storage)
+        private static string Code(string types)
         {
-            var type = RuleHarness.Type<IEnum>("Sample", name);
-            var member = RuleHarness.Member<IEnumMember>(type.Object, "One", MemberModifiers.Public, 2);
-            member.SetupGet(m => m.ReturnType).Returns(RuleHarness.ReturnType(storage));
-            var members = new EnumMemberCollection();
-            members.Add(member.Object);
-            type.SetupGet(t => t.Members).Returns(members);
-            harness.Parser.Setup(p => p.GetEnum(It.IsAny<string>(), "Sample." + name, It.IsAny<bool>())).Returns(type.Object);
-            return type.Object;
+            return "using System;\nnamespace Sample\n{\n" + types + "}\n";
         }
 
-        [Fact]
-        public void AnEnumStoredInAnotherTypeThanInt32IsReported()
+        // Rule, settings, source (a breaking and a keeping type), what is reported.
+        // Scopes=All where the rule's own scopes cover no type or member modifier (see RuleScopes).
+        private static readonly string[][] Cases =
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Design"))
+            new[] { "DE00001", "Scopes=All", Code("    public abstract class Shape\n    {\n        public Shape() { }\n    }\n    public abstract class Figure\n    {\n        protected Figure() { }\n    }\n"), "DE00001 Shape 6" },
+            new[] { "DE00002", "Scopes=All", Code("    public sealed class Final\n    {\n        protected void Reset() { }\n    }\n    public sealed class Open\n    {\n        public void Reset() { }\n    }\n"), "DE00002 Final 6" },
+            new[] { "DE00004", "Scopes=All", Code("    public enum Small : byte { One }\n    public enum Plain { One }\n"), "DE00004 Small 4" },
+            new[] { "DE00007", "AttributeToCheck=System.CLSCompliantAttribute", Code("    public class Widget { }\n    public class Gadget { }\n"), "DE00007 Sample 0" },
+            new[] { "DE00007", "AttributeToCheck=System.CLSCompliantAttribute", "[assembly: System.CLSCompliant(true)]\n" + Code("    public class Widget { }\n    public class Gadget { }\n"), "" },
+            new[] { "DE00009", "Scopes=All", Code("    public class Outer\n    {\n        public class Inner { }\n        private class Hidden { }\n    }\n"), "DE00009 Inner 6" },
+            new[] { "DE00010", "Scopes=All", Code("    public class Tools\n    {\n        private Tools() { }\n        public static void Run() { }\n    }\n    public sealed class Helpers\n    {\n        private Helpers() { }\n        public static void Run() { }\n    }\n"), "DE00010 Tools 4" },
+            new[] { "DE00011", "Scopes=All", Code("    public class Tools\n    {\n        public Tools() { }\n        public static void Run() { }\n    }\n    public class Helpers\n    {\n        public Helpers() { }\n        public void Run() { }\n    }\n"), "DE00011 Tools 4" },
+            new[] { "DE00013", "Scopes=All", Code("    public class Owner\n    {\n        private IntPtr handle;\n    }\n    public class Keeper : IDisposable\n    {\n        private IntPtr handle;\n        public void Dispose() { }\n    }\n"), "DE00013 Owner 6" },
+            new[] { "DE00014", "Scopes=All", Code("    public class Widget\n    {\n        public int Count;\n        private int total;\n    }\n"), "DE00014 Count 6" },
+            new[] { "DE00015", "Scopes=All", Code("    public class Shape { }\n    public class Square : Shape { }\n    public class Parent\n    {\n        public void Put(Square value) { }\n    }\n    public class Child : Parent\n    {\n        public void Put(Shape value) { }\n        public void Take(Shape value) { }\n    }\n"), "DE00015 Put 12" },
+            new[] { "DE00016", "", Code("    public class Widget { }\n"), "DE00016 Sample 0" },
+            new[] { "DE00017", "Scopes=All", Code("    public abstract class Shape { }\n    public abstract class Figure { }\n    public class Square : Figure { }\n"), "DE00017 Shape 4" },
+            new[] { "DE00020", "Scopes=All", Code("    public interface IShape { void Draw(); }\n    public class Square : IShape\n    {\n        void IShape.Draw() { }\n    }\n    public sealed class Circle : IShape\n    {\n        void IShape.Draw() { }\n    }\n"), "DE00020 Draw 7" },
+        };
+
+        [Fact]
+        public void EachRuleReportsItsBreakingTypeAndNotItsKeepingOne()
+        {
+            foreach (string[] c in Cases)
             {
-                // MarkEnumsWithFlagsAttribute (DE00008) is internal: the engine does not load it.
-                foreach (string id in new[] { "DE00001", "DE00002", "DE00003", "DE00004", "DE00005", "DE00006", "DE00007", "DE00009", "DE00010", "DE00011", "DE00012", "DE00013", "DE00014", "DE00015", "DE00016", "DE00017", "DE00018", "DE00019", "DE00020", "DE00021" })
-                {
-                    Assert.NotNull(harness.Rule(id));
-                }
-
-                IRule storage = harness.Rule("DE00004");
-                Assert.True(storage.Check(CodeElementInfoFactory.GetEnumInfo(Enum(harness, "Small", "System.Byte"))));
-                Assert.False(storage.Check(CodeElementInfoFactory.GetEnumInfo(Enum(harness, "Plain", "System.Int32"))));
-
-                storage.Element = CodeElementInfoFactory.GetEnumInfo(Enum(harness, "Small", "System.Byte"));
-                Assert.Contains("Sample.Small", storage.ViolationDescription);
+                var found = Run(c[0], c[1], c[2]);
+                Assert.Equal(c[0] + " " + c[1] + ": " + c[3], c[0] + " " + c[1] + ": " + string.Join(", ", found));
             }
+            Assert.Equal("Type Sample.Final is sealed and declares protected members.", Run("DE00002", "Scopes=All", Cases[1][2]).Single().Description.Trim());
         }
 
-        // sealed class Final { <modifiers> void Reset() { } }
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.ITypeInfo Sealed(RuleHarness harness, MemberModifiers modifiers)
+        private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string settings, string source)
         {
-            var type = RuleHarness.Type<IClass>("Sample", "Final");
-            type.SetupGet(t => t.Modifiers).Returns(MemberModifiers.Public | MemberModifiers.Sealed);
-            var method = RuleHarness.Member<IMethod>(type.Object, "Reset", modifiers, 3);
-            method.SetupGet(m => m.Parameters).Returns(new ParameterCollection());
-            var members = new MemberCollection();
-            members.Add(method.Object);
-            type.SetupGet(t => t.InnerMembers).Returns(members);
-            harness.Declare(type, method.Object);
-            return CodeElementInfoFactory.GetClassInfo(type.Object);
-        }
-
-        [Fact]
-        public void AProtectedMemberOfASealedTypeIsReported()
-        {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Design"))
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Design", true))
             {
-                Assert.True(harness.Rule("DE00002").Check(Sealed(harness, MemberModifiers.Protected)));
-                Assert.False(harness.Rule("DE00002").Check(Sealed(harness, MemberModifiers.Public)));
+                harness.Reference(typeof(object), typeof(void), typeof(int), typeof(byte), typeof(string), typeof(System.IDisposable), typeof(System.IntPtr), typeof(System.CLSCompliantAttribute));
+                return harness.Violations(harness.Rule(id, settings), "Sample.cs", source);
             }
         }
     }
