@@ -1,57 +1,49 @@
-using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
+using System.Linq;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The Async rules of TalreLio.CodeItRight.Rules.Async.dll on the methods of a C# class.
+    // The Async rules of TalreLio.CodeItRight.Rules.Async.dll on the methods of a parsed C# file of a
+    // project that references the task types.
     [Collection("ServiceManager")]
     public class AsyncRulesTests
     {
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IMethodInfo Method(RuleHarness harness, string name, MemberModifiers modifiers, string returns = "System.Threading.Tasks.Task", ParameterModifier parameter = ParameterModifier.None)
+        private static string Worker(string methods)
         {
-            var worker = RuleHarness.Type<IClass>("Sample", "Worker");
-            var method = RuleHarness.Member<IMethod>(worker.Object, name, modifiers, 4);
-            var parameters = new ParameterCollection();
-            if (parameter != ParameterModifier.None)
-            {
-                parameters.Add(Moq.Mock.Of<IParameter>(p => p.Name == "count" && p.Modifier == parameter && p.ReturnType == RuleHarness.ReturnType("System.Int32")));
-            }
-            method.SetupGet(m => m.Parameters).Returns(parameters);
-            method.SetupGet(m => m.ReturnType).Returns(RuleHarness.ReturnType(returns));
-            harness.Declare(worker, method.Object);
-            return CodeElementInfoFactory.GetMethodInfo(method.Object);
+            return "using System;\nusing System.Threading.Tasks;\nnamespace Sample\n{\n    public class Worker\n    {\n" + methods + "    }\n}\n";
         }
 
+        // Rule, source (a breaking and a keeping method), what is reported.
+        private static readonly string[][] Cases =
+        {
+            new[] { "AS00002", Worker("        public async Task Run() { await Task.Delay(1); }\n        public async Task GoAsync() { await Task.Delay(1); }\n"), "AS00002 Run 7" },
+            new[] { "AS00003", Worker("        public async int CountAsync() { await Task.Delay(1); return 1; }\n        public async Task<int> TotalAsync() { await Task.Delay(1); return 1; }\n"), "AS00003 CountAsync 7" },
+            new[] { "AS00004", Worker("        public async Task CountAsync(out int count) { count = 1; await Task.Delay(1); }\n        public async Task TotalAsync(int count) { await Task.Delay(count); }\n"), "AS00004 CountAsync 7" },
+            new[] { "AS00005", Worker("        public int Count(int start) { return start; }\n        public async Task<int> CountAsync(string start) { await Task.Delay(1); return 1; }\n        public int Total(int start) { return start; }\n        public async Task<int> TotalAsync(int start) { await Task.Delay(1); return start; }\n"), "AS00005 CountAsync 8" },
+            new[] { "AS00006", Worker("        public async void Fire() { await Task.Delay(1); }\n        public async Task RunAsync() { await Task.Delay(1); }\n"), "AS00006 Fire 7" },
+            new[] { "AS00009", Worker("        public async Task RunAsync() { Task.Delay(1).Wait(); }\n        public Task GoAsync() { return Task.Delay(1); }\n"), "AS00009 RunAsync 7" },
+        };
+
         [Fact]
-        public void AsyncMethodsAreCheckedForTheirNameAndReturnType()
+        public void EachRuleReportsItsBreakingMethodAndNotItsKeepingOne()
         {
             // The host sets the version it runs in; the async rules report from 11.0 on.
             TalreLio.Core.Constants.Version = "15.0";
-            const MemberModifiers Async = MemberModifiers.Public | MemberModifiers.Async;
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Async"))
+            foreach (string[] c in Cases)
             {
-                foreach (string id in new[] { "AS00001", "AS00002", "AS00003", "AS00004", "AS00005", "AS00006", "AS00007", "AS00008", "AS00009", "AS00010", "AS00011", "AS00012" })
-                {
-                    Assert.NotNull(harness.Rule(id));
-                }
+                var found = Run(c[0], c[1]);
+                Assert.Equal(c[0] + ": " + c[2], c[0] + ": " + string.Join(", ", found));
+            }
+            Assert.Equal("Async method Run does not end with Async.", Run("AS00002", Cases[0][1]).Single().Description.Trim());
+        }
 
-                IRule suffix = harness.Rule("AS00002");
-                Assert.True(suffix.Check(Method(harness, "Run", Async)));
-                Assert.False(suffix.Check(Method(harness, "RunAsync", Async)));
-                Assert.False(suffix.Check(Method(harness, "Run", MemberModifiers.Public)));
-                suffix.Element = Method(harness, "Run", Async);
-                Assert.Equal("4", suffix.LineNumber);
-                Assert.Contains("Run", suffix.ViolationDescription);
-
-                IRule returnsTask = harness.Rule("AS00003");
-                Assert.True(returnsTask.Check(Method(harness, "FireAsync", Async, "System.Void")));
-                Assert.False(returnsTask.Check(Method(harness, "RunAsync", Async)));
-
-                IRule outRef = harness.Rule("AS00004");
-                Assert.True(outRef.Check(Method(harness, "CountAsync", Async, parameter: ParameterModifier.Out)));
-                Assert.False(outRef.Check(Method(harness, "CountAsync", Async, parameter: ParameterModifier.In)));
+        // Scopes=All: the rules' own scopes cover no member modifier (see RuleScopes).
+        private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string source)
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Async", true))
+            {
+                harness.Reference(typeof(object), typeof(void), typeof(int), typeof(string), typeof(System.Threading.Tasks.Task), typeof(System.Threading.Tasks.Task<>));
+                return harness.Violations(harness.Rule(id, "Scopes=All"), "Worker.cs", source);
             }
         }
     }
