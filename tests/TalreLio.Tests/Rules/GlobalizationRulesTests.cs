@@ -1,55 +1,41 @@
-using Moq;
-using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
+using System.Linq;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The Globalization rules of TalreLio.CodeItRight.Rules.Globalization.dll on the statements of
-    // a C# method.
+    // The Globalization rules of TalreLio.CodeItRight.Rules.Globalization.dll on the statements and
+    // methods of a parsed C# file of a project that references the interop types.
     [Collection("ServiceManager")]
     public class GlobalizationRulesTests
     {
-        // class Paths { public string Folder() { return "<text>"; } }: the statement on line 4
-        // holds the method's only literal.
-        private static IStatement Statement(RuleHarness harness, string text)
+        // Rule, source (a breaking and a keeping case), what is reported.
+        private static readonly string[][] Cases =
         {
-            var paths = RuleHarness.Type<IClass>("Sample", "Paths");
-            var method = RuleHarness.Member<IMethod>(paths.Object, "Folder", MemberModifiers.Public, 4);
-            method.SetupGet(m => m.Parameters).Returns(new ParameterCollection());
-            harness.Declare(paths, method.Object);
-            var statement = new Mock<IStatement> { DefaultValue = DefaultValue.Mock };
-            statement.SetupGet(s => s.Member).Returns(method.Object);
-            statement.SetupGet(s => s.Parent).Returns((IStatement)null);
-            statement.SetupGet(s => s.Region).Returns(Mock.Of<IRegion>(r => r.StartLine == 4 && r.EndLine == 4));
-            var body = new Mock<IBlock> { DefaultValue = DefaultValue.Mock };
-            body.SetupProperty(b => b.Statements, new StatementCollection());
-            body.Object.Statements.Add(statement.Object);
-            method.SetupGet(m => m.Block).Returns(body.Object);
-            var expression = Mock.Of<IExpression>(e => e.ParentBlock == statement.Object && e.ParentMember == method.Object);
-            var literals = new LiteralCollection();
-            literals.Add(Mock.Of<ILiteral>(l => l.Value == text && l.Expression == expression));
-            method.SetupGet(m => m.Literals).Returns(literals);
-            return statement.Object;
-        }
+            new[] { "GL00005", "namespace Sample\n{\n    public class Paths\n    {\n        public string Folder()\n        {\n            return \"Program Files\";\n        }\n        public string Other()\n        {\n            return \"Reports\";\n        }\n    }\n}\n", "GL00005 Statement 7" },
+            new[] { "GL00007", "using System;\nusing System.Runtime.InteropServices;\nnamespace Sample\n{\n    public class Native\n    {\n        [DllImport(\"user32.dll\", CharSet = CharSet.Ansi)]\n        public static extern int MessageBox(string text);\n        [DllImport(\"user32.dll\", CharSet = CharSet.Unicode)]\n        public static extern int MessageBoxW(string text);\n    }\n}\n", "GL00007 MessageBox 8" },
+        };
 
         [Fact]
-        public void ASystemFolderNameInALiteralIsReported()
+        public void EachRuleReportsItsBreakingCaseAndNotItsKeepingOne()
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Globalization"))
+            foreach (string[] c in Cases)
             {
-                foreach (string id in new[] { "GL00001", "GL00002", "GL00004", "GL00005", "GL00006", "GL00007" })
-                {
-                    Assert.NotNull(harness.Rule(id));
-                }
+                var found = Run(c[0], c[1]);
+                Assert.Equal(c[0] + ": " + c[2], c[0] + ": " + string.Join(", ", found));
+            }
+            Assert.Equal("Member Folder hard-codes a locale-specific string.", Run("GL00005", Cases[0][1]).Single().Description.Trim());
+            Assert.Equal("P/Invoke method MessageBox does not specify marshaling for string parameter text.", Run("GL00007", Cases[1][1]).Single().Description.Trim());
+        }
 
-                IRule rule = harness.Rule("GL00005");
-                Assert.True(rule.Check(CodeElementInfoFactory.GetStatementElementInfo(Statement(harness, "Program Files"))));
-                Assert.Equal("Member Folder hard-codes a locale-specific string.", rule.ViolationDescription.Trim());
-
-                rule = harness.Rule("GL00005");
-                Assert.False(rule.Check(CodeElementInfoFactory.GetStatementElementInfo(Statement(harness, "Reports"))));
+        // Scopes=All: the rules' own scopes cover no member modifier (see RuleScopes).
+        private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string source)
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Globalization", true))
+            {
+                harness.Reference(typeof(object), typeof(int), typeof(string), typeof(System.Runtime.InteropServices.DllImportAttribute), typeof(System.Runtime.InteropServices.CharSet));
+                Assert.NotNull(harness.Rule("GL00003"));
+                Assert.NotNull(harness.Rule("GL00008"));
+                return harness.Violations(harness.Rule(id, "Scopes=All"), "Sample.cs", source);
             }
         }
     }
