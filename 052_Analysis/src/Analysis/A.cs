@@ -643,6 +643,180 @@ namespace Analysis
             public static readonly byte[] Blob113;
             
             public static readonly byte[] Blob114;
+
+            public static readonly byte[] AboutTitlePrefix;
+
+            public static readonly byte[] ActivateButtonText;
+
+            public static readonly byte[] ActivationFailedTitle;
+
+            public static readonly byte[] ActivationServiceError;
+
+            public static readonly byte[] ActivationSucceededMessage;
+
+            public static readonly byte[] AddInUnavailableMessage;
+
+            public static readonly byte[] BlockedSerial1;
+
+            public static readonly byte[] BlockedSerial2;
+
+            public static readonly byte[] BlockedSerial3;
+
+            public static readonly byte[] BlockedSerial4;
+
+            public static readonly byte[] BlockedSerial5;
+
+            public static readonly byte[] BlockedSerial6;
+
+            public static readonly byte[] CheckForUpdatesText;
+
+            public static readonly byte[] CheckForUpdatesUrl;
+
+            public static readonly byte[] CheckName0;
+
+            public static readonly byte[] CheckName1;
+
+            public static readonly byte[] CheckName2;
+
+            public static readonly byte[] CheckName3;
+
+            public static readonly byte[] CheckName4;
+
+            public static readonly byte[] CheckName5;
+
+            public static readonly byte[] CheckingSubscriptionText;
+
+            public static readonly byte[] CloseButtonText;
+
+            public static readonly byte[] CompanyValueName;
+
+            public static readonly byte[] CoreVersionCaption;
+
+            public static readonly byte[] EnterSerialButtonText;
+
+            public static readonly byte[] ExpiredOnFormat;
+
+            public static readonly byte[] ExtendUrlFormat;
+
+            public static readonly byte[] FormTitle;
+
+            public static readonly byte[] HintLabelText;
+
+            public static readonly byte[] KeyBlob;
+
+            public static readonly byte[] KeyLabelText;
+
+            public static readonly byte[] LicenseGroupTitle;
+
+            public static readonly byte[] LicenseHeaderFormat;
+
+            public static readonly byte[] LicenseNotFoundNote;
+
+            public static readonly byte[] LicenseNotFoundText;
+
+            public static readonly byte[] LicensePrompt;
+
+            public static readonly byte[] LicenseType;
+
+            public static readonly byte[] LicenseTypeLabelText;
+
+            public static readonly byte[] LicensedHeader;
+
+            public static readonly byte[] LicensedSerialNumber;
+
+            public static readonly byte[] LicensedToKey;
+
+            public static readonly byte[] LicensedToLabelText;
+
+            public static readonly byte[] LicenseeDefaultText;
+
+            public static readonly byte[] NameLabelText;
+
+            public static readonly byte[] NotActivatedText;
+
+            public static readonly byte[] NotRegisteredText;
+
+            public static readonly byte[] OkButtonText;
+
+            public static readonly byte[] OptionsLinkText;
+
+            public static readonly byte[] ProductBlob;
+
+            public static readonly byte[] ProductId;
+
+            public static readonly byte[] ProtectedValueName;
+
+            public static readonly byte[] PurchaseLinkText;
+
+            public static readonly byte[] PurchaseUrl;
+
+            public static readonly byte[] RegistrationCodeKey;
+
+            public static readonly byte[] RegistrationNameKey;
+
+            public static readonly byte[] RuleStatisticsFormat;
+
+            public static readonly byte[] SdkVersionPrefix;
+
+            public static readonly byte[] SerialCodeDefaultText;
+
+            public static readonly byte[] SerialCodeKey;
+
+            public static readonly byte[] SerialCodeLabelText;
+
+            public static readonly byte[] SerialNumberKey;
+
+            public static readonly byte[] SharedFolderKey;
+
+            public static readonly byte[] StatusLabelText;
+
+            public static readonly byte[] SubscriptionActivePrefix;
+
+            public static readonly byte[] SubscriptionExpiredPrefix;
+
+            public static readonly byte[] SubscriptionHeaderText;
+
+            public static readonly byte[] SubscriptionRenewalHtmlFormat;
+
+            public static readonly byte[] SubscriptionUnknownMessage;
+
+            public static readonly byte[] SuccessStatus;
+
+            public static readonly byte[] SupportAddress;
+
+            public static readonly byte[] SupportLabelText;
+
+            public static readonly byte[] SupportLinkErrorMessage;
+
+            public static readonly byte[] SupportLinkPrefix;
+
+            public static readonly byte[] SupportToolTip;
+
+            public static readonly byte[] TrialDaysLeftFormat;
+
+            public static readonly byte[] TrialGroupPrefix;
+
+            public static readonly byte[] TrialNoticeText;
+
+            public static readonly byte[] UniqueSerial;
+
+            public static readonly byte[] UnlicensedMessage;
+
+            public static readonly byte[] UpdateLocation;
+
+            public static readonly byte[] UserMail;
+
+            public static readonly byte[] UserNameValueName;
+
+            public static readonly byte[] VersionBlob;
+
+            public static readonly byte[] VersionFormat;
+
+            public static readonly byte[] VersionPrefix;
+
+            public static readonly byte[] WebAddress;
+
+            public static readonly byte[] WebLabelText;
         }
     }
     
