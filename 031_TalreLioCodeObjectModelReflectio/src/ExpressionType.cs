@@ -159,11 +159,16 @@ namespace TalreLio.CodeObjectModel.Reflection
 		ThrowStatement,
 		Tuple,
 		UncheckedStatement,
+		MultiDimensionalArray,
+		Parse,
+		Set,
 
 		// The names some rules give three of the kinds above.
 		MethodCallWithArguments = Invocation,
 		InvokeConstructor = Creation,
 		MemberReferenceExpression = MemberAccess,
+		// The analyser's name for a constructor call.
+		Constructor = Creation,
 
 	}
 }

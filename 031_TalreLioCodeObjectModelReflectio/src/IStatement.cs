@@ -17,5 +17,10 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// The innermost expression of this statement that holds the given position, or null.
         /// </summary>
         IExpression FindExpressionByLineColumn(int line, int column);
+
+        /// <summary>
+        /// The number of statements this one counts for (the metrics sum it).
+        /// </summary>
+        int StQuantity { get; }
     }
 }

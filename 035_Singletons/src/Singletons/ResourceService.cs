@@ -5,19 +5,19 @@ namespace Singletons
     #region Class ResourceService
 
     /// <summary>
-    /// Holds the current <see cref="ManagedResource"/> and releases it on unload.
+    /// Holds the current <see cref="Analysis.RuleHelpControl"/> and releases it on unload.
     /// </summary>
     internal sealed class ResourceService : AbstractService
     {
         #region Private Members
 
-        private ManagedResource resource;
+        private Analysis.RuleHelpControl resource;
 
         #endregion
 
         #region Public Interface
 
-        public ManagedResource Resource
+        public Analysis.RuleHelpControl Resource
         {
             get { return resource; }
             // Replacing the value does not release the old one; call ReleaseResource first or it
@@ -26,7 +26,7 @@ namespace Singletons
         }
 
         /// <summary>
-        /// Releases the current <see cref="ManagedResource"/>.
+        /// Releases the current <see cref="Analysis.RuleHelpControl"/>.
         /// </summary>
         public void ReleaseResource()
         {
@@ -34,7 +34,7 @@ namespace Singletons
             {
                 // The field is cleared only after release returns, so a throwing release leaves it
                 // set and a later call retries it.
-                TrellisRing.Release(resource);
+                Analysis.Marker.DisposeControl(resource);
                 resource = null;
             }
         }

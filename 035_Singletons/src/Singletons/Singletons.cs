@@ -9,14 +9,14 @@ namespace Singletons
 {
 	internal sealed class ViewControlHost : FramedViewControl
 	{
-		public ViewControlHost(ManagedResource resource, System.Drawing.Color backColor)
+		public ViewControlHost(Analysis.RuleHelpControl resource, System.Drawing.Color backColor)
 			: base(backColor)
 		{
 			var service = (ResourceService)ServiceManager.Services.GetService(typeof(ResourceService));
 			if ((object)service != null)
 			{
-				ManagedResource control;
-				service.Register(control = resource);
+				Analysis.RuleHelpControl control;
+				service.Resource = control = resource;
 				base.Control = (System.Windows.Forms.Control)control;
 			}
 		}

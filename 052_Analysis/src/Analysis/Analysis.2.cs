@@ -272,7 +272,7 @@ namespace Analysis
                     {
                         return OLECMDF.OLECMDF_SUPPORTED;
                     }
-                    if (gridService.SolutionCanCorrect())
+                    if (gridService.SolutionCanCorrect)
                     {
                         return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
                     }

@@ -343,7 +343,7 @@ using TalreLio.Core.Services;
 			ViolationViewGridService gridService = (ViolationViewGridService) ServiceManager.Services.GetService( typeof( ViolationViewGridService ) );
 			if( gridService != null ) {
 				try {
-					AnalyzeFilesPanel panel = gridService.SolutionView() as AnalyzeFilesPanel;
+					AnalyzeFilesPanel panel = gridService.SolutionView().Parent.Parent.Parent as AnalyzeFilesPanel;
 					if( panel != null ){
 						panel.ConfirmCancelAnalysis(); }
 				}

@@ -510,12 +510,15 @@ namespace Analysis
                 if(task != null)
                 {
                     string document = task.Document;
-                    if(document != null && task.HierarchyItem.Name != null)
+                    object hierarchyName = null;
+                    if(task.HierarchyItem != null)
+                        task.HierarchyItem.GetProperty(Microsoft.VisualStudio.VSConstants.VSITEMID_ROOT, (int)Microsoft.VisualStudio.Shell.Interop.__VSHPROPID.VSHPROPID_Name, out hierarchyName);
+                    if(document != null && hierarchyName != null)
                     {
                         IProjectService serv = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
                         if(serv.CurrentOpenSolution != null)
                         {
-                            IProject project = serv.CurrentOpenSolution.GetProjectByProjectName(task.HierarchyItem.Name);
+                            IProject project = serv.CurrentOpenSolution.GetProjectByProjectName((string)hierarchyName);
                             if(project != null)
                             {
                                 string baseDir = project.BaseDirectory;

@@ -684,7 +684,7 @@ namespace Analysis
 										{
 											// Project exclusion is applied only in batch mode. An
 											// interactive run analyzes every project.
-											if( this.ContainsProject( analyzableProjects[i],
+											if( ContainsProject( analyzableProjects[i],
 												parameters.ExcludeProjects) == true )
 											{
 												// skip project

@@ -8,15 +8,13 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.RulesEngine;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
-using TalreLio.CodeItRight.WinForms.Controls;
 using TalreLio.CodeItRight.Gui;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinToolbars;
 using System.Windows.Forms;
 using TalreLio.CodeItRight.RuleDesigner;
-using TalreLio.CodeItRight.References;
-using TalreLio.CodeItRight.Core;
 using TalreLio.Core.ExceptionHandling;
+using Constants = TalreLio.Core.Constants;
 
 namespace Analysis
 {

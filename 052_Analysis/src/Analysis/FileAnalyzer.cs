@@ -865,9 +865,9 @@ namespace Analysis
 				for (int i = arr.Count, x = 0; x < i; x++)
 				{
 					IRegion reg = arr[x];
-					if (reg1.ComparePositions(reg) > 0)
+					if (reg1.CompareTo(reg) > 0)
 						reg1 = reg;
-					if (reg2.ComparePositions(reg) < 0)
+					if (reg2.CompareTo(reg) < 0)
 						reg2 = reg;
 				}
 

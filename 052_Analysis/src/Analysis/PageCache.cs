@@ -58,7 +58,7 @@ namespace Analysis
                                 {
                                     ViolationViewGridService queue = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
                                     // Refresh is suppressed before the file list is replaced.
-                                    queue.IsRefreshSuppressed(true);
+                                    queue.IsRefreshSuppressed = true;
 
                                     FileCollection currentFiles = queue.Files as FileCollection;
                                     // With no existing list the selected collection itself becomes
@@ -66,13 +66,13 @@ namespace Analysis
                                     // collection is passed back.
                                     if (currentFiles == null)
                                     {
-                                        queue.Files(files);
+                                        queue.Files = files;
                                     }
                                     else
                                     {
                                         currentFiles.AddRange(files);
 
-                                        queue.Files(currentFiles);
+                                        queue.Files = currentFiles;
                                     }
 
                                     // Re-checks visibility so the button hides once every solution

@@ -479,7 +479,7 @@ namespace Analysis {
                 if (gridService.SolutionRuleCollection() != null) {
                     System.Collections.ICollection[] collections = new System.Collections.ICollection[5];
                     collections[0] = gridService.CurrentSolutionRules();
-                    collections[1] = gridService.RulesList();
+                    collections[1] = gridService.RulesList;
                     collections[2] = gridService.ExcludedRules;
                     collections[3] = gridService.Files;
                     collections[4] = gridService.Projects;

@@ -78,7 +78,7 @@ namespace Analysis
 			{
 				if (IsValid())
 				{
-					return new InternalLicense(type);
+					return new TalreLio.CodeItRight.Gui.Licensing.CIRLicense(type);
 				}
 				else
 				{
@@ -119,7 +119,7 @@ namespace Analysis
 					if (registeredNumbers.Length == 35)
 					{
 						string defaultCode = NativeMethods.GenerateUniqueName();
-                        if (!StringExtension.IsNullOrWhitespace(defaultCode))
+                        if (!StringUtility.IsNullOrWhiteSpace(defaultCode))
                         {
                             if (registeredNumbers.StartsWith(defaultCode, StringComparison.CurrentCultureIgnoreCase))
                             {

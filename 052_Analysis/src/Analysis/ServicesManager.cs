@@ -12,6 +12,7 @@ using TalreLio.Core;
 using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Services;
+using Constants = TalreLio.Core.Constants;
 
 namespace Analysis
 {
@@ -187,7 +188,7 @@ namespace Analysis
 
             try
             {
-                service.IsRefreshSuppressed(true);
+                service.IsRefreshSuppressed = true;
                 service.NotifySolutionChanged();                
                 service.RefreshViolations();
             }
@@ -226,7 +227,7 @@ namespace Analysis
                     // unit.
                     if (_rule.Element is ITypeInfo)
                     {
-                        _rule.ResolveElementLocation(ref fileInfo, ref range, false, true);
+                        _rule.ResolveElementLocation(out fileInfo, out range, false, true);
                         if (range != null)
                         {
                             // One region spans the element's resolved start and end line, column
@@ -377,7 +378,7 @@ namespace Analysis
                             }
 
                             string fullName = projectFile.FullName;
-                            if (fullName == null || !FileUtility.IsSupportedFile(fullName))
+                            if (fullName == null || !((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).IsSupportedProjectFile(fullName))
                             {
                                 AskToAnalyzeSolution();
                                 return true;
@@ -462,7 +463,7 @@ namespace Analysis
                     continue;
                 }
 
-                if (rule.Status != ActiveStatus.Success)
+                if (rule.Status != ActiveStatus.Active)
                 {
                     continue;
                 }
@@ -500,7 +501,7 @@ namespace Analysis
                     DialogResult result = messageService.ShowCustomMessageBox("Are you sure you want to correct more than " + limit.ToString() + " violations?", MessageBoxIcon.Question, 35, out checkBoxValue);
                     if (!checkBoxValue)
                     {
-                        _propertyService.SetProperty("ShowCorrectionLimitWarning", false);
+                        _propertyService.SetProperty("ShowCorrectionLimitWarning", false.ToString());
                     }
 
                     // Only Yes confirms; any other answer cancels the batch.

@@ -11,10 +11,12 @@ namespace TalreLio.CodeItRight
     /// services are asked of that site, and menu commands reach QueryStatus/Exec through
     /// IOleCommandTarget.
     /// </summary>
-    public abstract class Package : IVsPackage, IOleCommandTarget, IOleServiceProvider, IDisposable
+    public abstract class Package : IVsPackage, IOleCommandTarget, IOleServiceProvider, IDisposable, System.ComponentModel.Design.IServiceContainer
     {
         private const int NotSupported = -2147221248;
         private IOleServiceProvider site;
+        // The services the package itself offers (AddService); GetService asks them first.
+        private readonly System.ComponentModel.Design.ServiceContainer services = new System.ComponentModel.Design.ServiceContainer();
 
         int IVsPackage.SetSite(IOleServiceProvider psp)
         {
@@ -75,6 +77,41 @@ namespace TalreLio.CodeItRight
             return (this.site == null) ? NotSupported : this.site.QueryService(ref guidService, ref riid, out ppvObject);
         }
 
+        void System.ComponentModel.Design.IServiceContainer.AddService(Type serviceType, object serviceInstance)
+        {
+            this.services.AddService(serviceType, serviceInstance);
+        }
+
+        void System.ComponentModel.Design.IServiceContainer.AddService(Type serviceType, object serviceInstance, bool promote)
+        {
+            this.services.AddService(serviceType, serviceInstance, promote);
+        }
+
+        void System.ComponentModel.Design.IServiceContainer.AddService(Type serviceType, System.ComponentModel.Design.ServiceCreatorCallback callback)
+        {
+            this.services.AddService(serviceType, callback);
+        }
+
+        void System.ComponentModel.Design.IServiceContainer.AddService(Type serviceType, System.ComponentModel.Design.ServiceCreatorCallback callback, bool promote)
+        {
+            this.services.AddService(serviceType, callback, promote);
+        }
+
+        void System.ComponentModel.Design.IServiceContainer.RemoveService(Type serviceType)
+        {
+            this.services.RemoveService(serviceType);
+        }
+
+        void System.ComponentModel.Design.IServiceContainer.RemoveService(Type serviceType, bool promote)
+        {
+            this.services.RemoveService(serviceType, promote);
+        }
+
+        object System.IServiceProvider.GetService(Type serviceType)
+        {
+            return this.GetService(serviceType);
+        }
+
         public void Dispose()
         {
             this.Dispose(true);
@@ -125,6 +162,11 @@ namespace TalreLio.CodeItRight
         /// </summary>
         protected object GetService(Type serviceType)
         {
+            object own = this.services.GetService(serviceType);
+            if (own != null)
+            {
+                return own;
+            }
             if (this.site == null)
             {
                 return null;

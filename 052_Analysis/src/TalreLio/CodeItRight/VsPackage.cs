@@ -22,6 +22,8 @@ namespace TalreLio.CodeItRight
     using System.Threading;
     using System.Windows.Forms;
     using Constants = TalreLio.Core.Constants;
+    using NativeMethods = Analysis.NativeMethods;
+    using MarkerTypeProvider = Singletons.MarkerTypeProvider;
 
     [Guid("485fbbb9-edfa-4775-94f3-79ed9d5ce70e"), LicenseProvider(typeof(CIRLicenseProvider))]
     public sealed class VsPackage : Package, IVsInstalledProduct, IVsShellPropertyEvents
@@ -1296,7 +1298,7 @@ namespace TalreLio.CodeItRight
                         {
                             if (owner.applicationObject.MainWindow.Visible)
                             {
-                                if (owner.applicationObject.MainWindow.HWnd != 0)
+                                if (owner.applicationObject.MainWindow.HWnd != IntPtr.Zero)
                                 {
                                     bool isAccessError = false;
                                     // Access errors get their own message naming the exception;
