@@ -96,9 +96,9 @@ namespace Analysis
 
         public bool IsAllRowsUnchecked()
         {
-            return !JitterMarker.ccb5042269a559d2f82228c68a55c0537(
-                DeltaHolder2.ccb5042269a559d2f82228c68a55c0537(
-                GridAccessor.cb5aa1e1d66d0fe9e5d3b600e571717c8(this)));
+            return !JitterMarker.Invoke(
+                DeltaHolder2.Invoke(
+                GridAccessor.Get(this)));
         }
 
         public bool IsCorrectAllEnabled()
@@ -485,10 +485,10 @@ namespace Analysis
         {
             this.blinkStep = 0;
             this.isActive = false;
-            this.highlightColor = SelfHolder120.ccb5042269a559d2f82228c68a55c0537(
-                InstanceHolder0114.ccb5042269a559d2f82228c68a55c0537(
-                DeltaHolder2.ccb5042269a559d2f82228c68a55c0537(
-                GridAccessor.cb5aa1e1d66d0fe9e5d3b600e571717c8(this))));
+            this.highlightColor = SelfHolder120.Invoke(
+                InstanceHolder0114.Invoke(
+                DeltaHolder2.Invoke(
+                GridAccessor.Get(this))));
             this.debounceTimer.Enabled = true;
         }
 

@@ -395,7 +395,7 @@ namespace Analysis
 		{
 			if (InvokeRequiredChecker.Get(this))
 			{
-				InvokeOnUiThread(new System.Windows.Forms.MethodInvoker(ResetEditorState));
+				InvokeMethod(new System.Windows.Forms.MethodInvoker(ResetEditorState));
 				return;
 			}
 			// Nothing is reset unless the third ancestor up from this panel is an

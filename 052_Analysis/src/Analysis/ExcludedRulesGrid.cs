@@ -217,7 +217,7 @@ namespace Analysis
                                     // Data-changed notifications are held back while the rule
                                     // leaves the bound collection; the finally block resumes them
                                     // even if Remove throws.
-                                    SuspendDataChanged();
+                                    SuspendRowSynchronization();
                                     TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection rc = this.DataSource as TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection;
                                     if (rc != null)
                                     {
@@ -230,7 +230,7 @@ namespace Analysis
                                 }
                                 finally
                                 {
-                                    ResumeDataChanged();
+                                    ResumeRowSynchronization();
                                 }
                                 this.HasChanges = false;
                                 break;

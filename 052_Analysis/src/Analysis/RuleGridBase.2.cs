@@ -221,7 +221,7 @@ namespace Analysis
                     {
                         // Rows are rebuilt by SetViolations, so the old row object is replaced by
                         // the row that now shows the same violation.
-                        UltraGridRow newRow = FindRowByRule(rowRule);
+                        UltraGridRow newRow = FindRow(rowRule);
                         if( newRow != null )
                         {
                             row = newRow;
@@ -370,7 +370,7 @@ namespace Analysis
 
 		internal void ReloadRules()
 		{
-			ProcessRows();
+			SelectAllRows();
 		}
 
 		/// <summary>
@@ -414,7 +414,7 @@ namespace Analysis
 				while (rowSelected != null)
 				{
 					rowSelected = GetPreviousRow(rowSelected);
-					if (TrySelectMatch(rowSelected))
+					if (GoToMatch(rowSelected))
 					{
 						return;
 					}
@@ -425,7 +425,7 @@ namespace Analysis
 				while (rowSelected != null)
 				{
 					rowSelected = GetNextRow(rowSelected);
-					if (TrySelectMatch(rowSelected))
+					if (GoToMatch(rowSelected))
 					{
 						return;
 					}
@@ -438,15 +438,15 @@ namespace Analysis
 				while (rowSelected != null)
 				{
 					rowSelected = GetPreviousRow(rowSelected);
-					if (TrySelectMatch(rowSelected))
+					if (GoToMatch(rowSelected))
 					{
 						return;
 					}
 				}
-				rowSelected = GetSearchStartRow();
+				rowSelected = GetFirstRow();
 				while (rowSelected != null)
 				{
-					if (TrySelectMatch(rowSelected))
+					if (GoToMatch(rowSelected))
 					{
 						return;
 					}

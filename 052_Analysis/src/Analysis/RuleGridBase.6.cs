@@ -184,7 +184,7 @@ namespace Analysis
                         }
 
                         this.ResultsHost.Presenter.ShowRowDetails(row);
-                        OnRowSelected(row);
+                        SelectRow(row);
                     }
                 }
             }
@@ -199,7 +199,7 @@ namespace Analysis
                 }
 
                 this.ResultsHost.Presenter.ShowRowDetails(groupByRow);
-                OnRowSelected(groupByRow);
+                SelectRow(groupByRow);
             }
         }
 

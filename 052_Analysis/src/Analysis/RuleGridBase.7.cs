@@ -245,7 +245,7 @@ namespace Analysis
       SessionService sessionService = (SessionService)ServiceManager.Services.GetService(typeof(SessionService));
       if (sessionService.GetSession() != null)
       {
-        sessionService.GetSession().AddRule(rule);
+        sessionService.GetSession().SetRule(rule);
       }
     }
 
@@ -337,7 +337,7 @@ namespace Analysis
           // only that row is left open when it differs from the first.
           parent.Expanded = false;
 
-          UltraGridRow rowAfterUpdate = GetSearchStartRow();
+          UltraGridRow rowAfterUpdate = GetFirstRow();
           if (rowAfterUpdate != null)
           {
             if (ActiveRow != rowAfterUpdate)

@@ -42,10 +42,10 @@ namespace Analysis
 				}
 				// The grid rebinds each time, so the currency manager is fetched again and moved
 				// to the first item when the list is not empty.
-				this.cb6c3ce0fa5c65f116e1d9d93d4e9aedc = (CurrencyManager)this.BindingContext[this.DataSource];
-				if (this.cb6c3ce0fa5c65f116e1d9d93d4e9aedc.Count > 0 && this.cb6c3ce0fa5c65f116e1d9d93d4e9aedc.Position != 0)
+				this.currencyManager = (CurrencyManager)this.BindingContext[this.DataSource];
+				if (this.currencyManager.Count > 0 && this.currencyManager.Position != 0)
 				{
-					this.cb6c3ce0fa5c65f116e1d9d93d4e9aedc.Position = 0;
+					this.currencyManager.Position = 0;
 				}
 				// Turned off after the position reset so later row activation does not move the
 				// currency manager.
@@ -134,14 +134,14 @@ namespace Analysis
 
 		private void UpdateHitTest(Point point)
 		{
-			this.cb0fad0c0c65022a80ea765732a1d6f76 = null;
-			this.c39eb1ea8dd67876507036b9328fd6f9b = null;
+			this.activeColumn = null;
+			this.contextRow = null;
 			UIElement uIElement = this.DisplayLayout.UIElement.ElementFromPoint(point);
 			if (uIElement == null)
 			{
 				return;
 			}
-			this.c39eb1ea8dd67876507036b9328fd6f9b = (UltraGridRow)uIElement.GetContext(typeof(UltraGridRow));
+			this.contextRow = (UltraGridRow)uIElement.GetContext(typeof(UltraGridRow));
 			UIElement element = this.DisplayLayout.UIElement.ElementFromPoint(point);
 			if (element == null)
 			{
@@ -157,7 +157,7 @@ namespace Analysis
 				return;
 			}
 			CellUIElement cellUIElement = (CellUIElement)element;
-			this.cb0fad0c0c65022a80ea765732a1d6f76 = cellUIElement.Column;
+			this.activeColumn = cellUIElement.Column;
 		}
 
 		/// <summary>
@@ -244,13 +244,13 @@ namespace Analysis
 
 		private bool IsMatch(string findText, string text)
 		{
-			if (!this.c8b9b14d3c839bb23daf4a6166452488f.WrapAround)
+			if (!this.searchOptions.WrapAround)
 			{
 				findText = findText.ToLower();
 				text = text.ToLower();
 			}
 			bool result;
-			if (this.c8b9b14d3c839bb23daf4a6166452488f.SearchContent == SearchContentEnum.Contains)
+			if (this.searchOptions.SearchContent == SearchContentEnum.Contains)
 			{
 				if (findText.Length > text.Length)
 				{
@@ -275,12 +275,12 @@ namespace Analysis
 				result = false;
 				return result;
 			}
-			if (this.c8b9b14d3c839bb23daf4a6166452488f.SearchContent == SearchContentEnum.WholeField)
+			if (this.searchOptions.SearchContent == SearchContentEnum.WholeField)
 			{
 				result = findText == text;
 				return result;
 			}
-			if (this.c8b9b14d3c839bb23daf4a6166452488f.SearchContent == SearchContentEnum.StartOfField)
+			if (this.searchOptions.SearchContent == SearchContentEnum.StartOfField)
 			{
 				if (findText.Length >= text.Length)
 				{
@@ -300,7 +300,7 @@ namespace Analysis
 			{
 				return false;
 			}
-			string text = this.c8b9b14d3c839bb23daf4a6166452488f.ReplaceText;
+			string text = this.searchOptions.ReplaceText;
 			// ReplaceText is used as a column key, and "Violation" maps to the Message column.
 			// When no such column exists, every visible column is searched, and the first match
 			// wins.
@@ -321,10 +321,10 @@ namespace Analysis
 					while (enumerator.MoveNext())
 					{
 						UltraGridColumn ultraGridColumn = enumerator.Current;
-						if (!ultraGridColumn.Hidden && row.Cells != null && row.Cells[ultraGridColumn.Key].Value != null && this.IsMatch(this.c8b9b14d3c839bb23daf4a6166452488f.FindText, row.Cells[ultraGridColumn.Key].Value.ToString()))
+						if (!ultraGridColumn.Hidden && row.Cells != null && row.Cells[ultraGridColumn.Key].Value != null && this.IsMatch(this.searchOptions.FindText, row.Cells[ultraGridColumn.Key].Value.ToString()))
 						{
 							// Records the matching column so GoToMatch can activate that cell.
-							this.cb0fad0c0c65022a80ea765732a1d6f76 = ultraGridColumn;
+							this.activeColumn = ultraGridColumn;
 							bool result = true;
 							return result;
 						}
@@ -342,9 +342,9 @@ namespace Analysis
 			else
 			{
 				UltraGridColumn ultraGridColumn2 = this.DisplayLayout.Bands[0].Columns[text];
-				if (row.Cells[ultraGridColumn2.Key].Value != null && this.IsMatch(this.c8b9b14d3c839bb23daf4a6166452488f.FindText, row.Cells[ultraGridColumn2.Key].Value.ToString()))
+				if (row.Cells[ultraGridColumn2.Key].Value != null && this.IsMatch(this.searchOptions.FindText, row.Cells[ultraGridColumn2.Key].Value.ToString()))
 				{
-					this.cb0fad0c0c65022a80ea765732a1d6f76 = ultraGridColumn2;
+					this.activeColumn = ultraGridColumn2;
 					bool result = true;
 					return result;
 				}
@@ -357,9 +357,9 @@ namespace Analysis
 			if (this.FindInRow(row))
 			{
 				this.ActiveRow = row;
-				if (this.cb0fad0c0c65022a80ea765732a1d6f76 != null)
+				if (this.activeColumn != null)
 				{
-					this.ActiveCell = row.Cells[this.cb0fad0c0c65022a80ea765732a1d6f76.Key];
+					this.ActiveCell = row.Cells[this.activeColumn.Key];
 					try
 					{
 						// An exception while clearing the selection is ignored so the matched row
@@ -429,15 +429,15 @@ namespace Analysis
 			this.SearchState.HideDropDown();
 			if (this.HelpTopic != null && this.HelpTopic.Length > 0)
 			{
-				this.c7cef9f9bd6bbdf36198e389765917490.Stop();
+				this.refreshTimer.Stop();
 			}
-			if (this.cfe471d3b5665bb00fd828e9b3d5870e3 != null)
+			if (this.helpSetup != null)
 			{
 				// Handles are released before disposing, and the field is cleared so a second call
 				// does nothing.
-				this.cfe471d3b5665bb00fd828e9b3d5870e3.ResetHandles();
-				this.cfe471d3b5665bb00fd828e9b3d5870e3.Dispose();
-				this.cfe471d3b5665bb00fd828e9b3d5870e3 = null;
+				this.helpSetup.ResetHandles();
+				this.helpSetup.Dispose();
+				this.helpSetup = null;
 			}
 		}
 

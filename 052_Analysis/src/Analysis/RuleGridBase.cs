@@ -38,6 +38,11 @@ namespace Analysis
         /// Path of the help file.
         /// </summary>
         protected string HelpFile = string.Empty;
+
+        /// <summary>
+        /// Shows the details of the row a click selects.
+        /// </summary>
+        internal readonly GridResultsHost ResultsHost = new GridResultsHost();
         /// <summary>
         /// Topic inside the help file.
         /// </summary>
@@ -196,7 +201,7 @@ namespace Analysis
         {
             // A group-by row can be active while the data source is empty; both checks are needed
             // before the row is treated as holding items.
-            if (currentActiveRow == null || currencyManager.Count == 0)
+            if (contextRow == null || currencyManager.Count == 0)
             {
                 return false;
             }
@@ -213,7 +218,7 @@ namespace Analysis
                 return false;
             }
             // Group-by header rows carry no data item, so they never count as selectable.
-            if (currentActiveRow is UltraGridGroupByRow)
+            if (contextRow is UltraGridGroupByRow)
             {
                 return false;
             }
@@ -279,7 +284,7 @@ namespace Analysis
             {
                 pressedCell = GetCellAtPoint(new System.Drawing.Point(e.X, e.Y));
             }
-            UpdatePointedCell(new Point(e.X, e.Y));
+            UpdateHitTest(new Point(e.X, e.Y));
             // On a right click the row under the pointer becomes the only selection, unless it is
             // already part of the selection, so a context menu acts on a multi-row selection as it
             // stands.
@@ -372,7 +377,7 @@ namespace Analysis
             // Off the UI thread the call is marshalled; on the UI thread it runs directly, so
             // callers may use it from any thread.
             if (InvokeRequired)
-                InvokeOnUiThread(new MethodInvoker(SubscribeToAnalysisCompleted));
+                InvokeMethod(new MethodInvoker(SubscribeToAnalysisCompleted));
             else
                 SubscribeToAnalysisCompleted();
         }
@@ -401,7 +406,7 @@ namespace Analysis
         internal void RefreshLayoutOnUiThread()
         {
             if (InvokeRequired)
-                InvokeOnUiThread(new MethodInvoker(ClearViolations));
+                InvokeMethod(new MethodInvoker(ClearViolations));
             else
                 ClearViolations();
         }
@@ -428,10 +433,10 @@ namespace Analysis
             {
                 // The collection is passed as the one argument of the delegate; the return keeps
                 // BindRules from also running on the calling thread.
-                InvokeOnUiThread(new SetViolationsDelegate(BindRules), new object[] { rules });
+                InvokeMethod(new SetViolationsDelegate(LoadRules), new object[] { rules });
                 return;
             }
-            BindRules(rules);
+            LoadRules(rules);
         }
     }
 }

@@ -1,0 +1,17 @@
+using System;
+using Infragistics.Win;
+using Infragistics.Win.UltraWinGrid;
+
+namespace Analysis
+{
+	/// <summary>
+	/// Stands for the plain call its callers make: column.Hidden = value.
+	/// </summary>
+	internal static class SharedInstanceHolder73
+	{
+		public static void Invoke(UltraGridColumn column, bool value)
+		{
+			column.Hidden = value;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for SHDocVw.WebBrowser (the Internet Explorer browser COM interface, a Windows COM library no registry serves):
+// the one member the rule help pane calls on a browser window.
+namespace SHDocVw
+{
+    public interface WebBrowser
+    {
+        void Navigate(string URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers);
+    }
+}
