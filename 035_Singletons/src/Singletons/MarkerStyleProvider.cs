@@ -4,8 +4,6 @@ using System.Windows.Media;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
-using TalreLio.CodeItRight.Sdk.IO;
-using TalreLio.Core.Collections;
 
 namespace Singletons
 {

@@ -10,10 +10,8 @@ namespace Analysis
 	using Microsoft.VisualStudio.OLE.Interop;
 	using TalreLio.Core.Services;
 	using TalreLio.CodeObjectModel.Reflection;
-	using TalreLio.CodeItRight.Sdk.Core.Presentation;
 	using TalreLio.CodeItRight.Sdk.Core.Collections;
 	using TalreLio.CodeItRight.Sdk.Core.Rules;
-	using TalreLio.CodeItRight.Infrastructure;
 	using TalreLio.Core.Utils;
 	using TalreLio;
 	/// <summary>

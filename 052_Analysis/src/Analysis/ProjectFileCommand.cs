@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
-using TalreLio.GarvaVel.WinForms.Extensions;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using Document = EnvDTE.Document;

@@ -7,7 +7,6 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.CodeItRight.Gui;
-using TalreLio.CodeItRight.Resources;
 
 namespace Analysis
 {

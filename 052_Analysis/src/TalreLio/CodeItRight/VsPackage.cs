@@ -22,6 +22,7 @@ namespace TalreLio.CodeItRight
     using System.Threading;
     using System.Windows.Forms;
     using Constants = TalreLio.Core.Constants;
+    using MarkerTypeProvider = Singletons.MarkerTypeProvider;
 
     [Guid("485fbbb9-edfa-4775-94f3-79ed9d5ce70e"), LicenseProvider(typeof(CIRLicenseProvider))]
     public sealed class VsPackage : Package, IVsInstalledProduct, IVsShellPropertyEvents
