@@ -7,8 +7,6 @@ namespace Singletons
 	using Infragistics.Win.Misc;
 
 	using TalreLio.CodeItRight.Gui;
-	using TalreLio.CodeItRight.Settings;
-	using TalreLio.CodeItRight.SettingsControl;
 	using TalreLio.CodeObjectModel.Reflection;
 	using TalreLio.Core.Services;
 	using TalreLio.Core.Utils;

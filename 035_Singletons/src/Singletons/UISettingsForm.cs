@@ -8,7 +8,6 @@ namespace Singletons
     using Infragistics.Win.UltraWinGrid;
 
     using TalreLio.CodeItRight.Sdk.Core.Rules;
-    using TalreLio.CodeItRight.Gui.StyleLibraries;
     using TalreLio.Core.ExceptionHandling;
 
     sealed partial class UISettingsForm

@@ -13,7 +13,6 @@ using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.References;
 using TalreLio.CodeItRight.WS.LicenseActivation;
 
-using TalreLio.GhostDoc.Configuration;
 
 using Constants = TalreLio.Core.Constants;
 using ServiceManager = TalreLio.Core.Services.ServiceManager;
@@ -32,7 +31,7 @@ using IPropertyService = TalreLio.CodeObjectModel.Reflection.IPropertyService;
 using RefactorDialogUtility =
     TalreLio.CodeItRight.Gui.Utils.RefactorDialogUtility;
 using FlatTextBox = TalreLio.CodeItRight.Gui.FlatTextBox;
-using CustomMessageBox2 = TalreLio.CodeItRight.Gui.CustomMessageBox2;
+using CustomMessageBox2 = TalreLio.GhostDoc.Gui.CustomMessageBox;
 
 namespace Analysis
 {

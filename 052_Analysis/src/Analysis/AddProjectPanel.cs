@@ -7,14 +7,11 @@ namespace Analysis
 	using TalreLio.CodeItRight;
 	using TalreLio.CodeItRight.Gui;
 	using TalreLio.CodeItRight.Sdk.Core;
-    using TalreLio.CodeItRight.Sdk.AddInManagerService;
-	using TalreLio.CodeItRight.Sdk.Core.Configuration;
 	using TalreLio.CodeItRight.Sdk.Core.Collections;
 	using TalreLio.CodeObjectModel.Reflection;
 	using TalreLio.CodeObjectModel.Source.Document;
     using TalreLio.Core.Services;
     using TalreLio.Core.Utils;
-    using TalreLio.Cirpp;    
     using Infragistics.Win.Misc;
 	using Infragistics.Win;
     using TalreLio.CodeItRight.Sdk.Core.Utils;

@@ -30,7 +30,7 @@ namespace Analysis
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void HandleLeftPanelClick(object sender, EventArgs e)
         {
-            pivotPresenter.Toggle();
+            pivotPresenter.RefreshButtonVisibility();
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace Analysis
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void HandleRightPanelClick(object sender, EventArgs e)
         {
-            metricsPresenter.Toggle();
+            metricsPresenter.UpdateAddButtonState();
         }
 
         /// <summary>

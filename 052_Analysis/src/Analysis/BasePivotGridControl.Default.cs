@@ -7,7 +7,6 @@ using System;
 using System.Drawing;
 
 using DevExpress.Data;
-using DevExpress.Skins;
 using DevExpress.Utils;
 using DevExpress.LookAndFeel;
 using DevExpress.XtraPivotGrid;

@@ -8,7 +8,6 @@ using TalreLio.CodeItRight.Gui;
 using TalreLio.Core.Services;
 using TalreLio.CodeItRight.Services;
 using System.Drawing;
-using TalreLio.CodeItRight.WinForms.Controls;
 
 namespace Analysis
 {

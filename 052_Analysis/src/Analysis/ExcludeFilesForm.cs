@@ -16,7 +16,6 @@ using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinGrid.ExcelExport;
 
 using TalreLio.Util;
-using TalreLio.Util.Settings;
 
 using TalreLio.CodeItRight.Gui;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
@@ -24,7 +23,6 @@ using TalreLio.CodeItRight.Sdk.Core.Rules;
 
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
-using TalreLio.Core.DTE;
 using TalreLio.CodeItRight;
 
 #endregion

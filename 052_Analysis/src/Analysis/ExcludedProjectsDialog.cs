@@ -5,13 +5,9 @@ namespace Analysis
 	using System.ComponentModel;
 	using System.Windows.Forms;
 
-	using TalreLio.Cirpp;
 	using TalreLio.CodeItRight;
 	using TalreLio.CodeItRight.Gui;
-	using TalreLio.CodeItRight.Core;
 	using TalreLio.CodeItRight.Sdk.Core;
-    using TalreLio.CodeItRight.Sdk.AddInManagerService;
-	using TalreLio.CodeItRight.Sdk.Core.Configuration;
 	using TalreLio.CodeItRight.Sdk.Core.Collections;
 	using TalreLio.CodeObjectModel.Reflection;
 	using TalreLio.CodeObjectModel.Source.Document;
@@ -19,7 +15,6 @@ namespace Analysis
     using TalreLio.Core.Utils;
     using Infragistics.Win.Misc;
     
-    using TalreLio.CodeItRight.WinForms.Controls;
 
 	/// <summary>
 	/// Dialog that lets the user pick open projects to exclude.

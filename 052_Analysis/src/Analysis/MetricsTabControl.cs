@@ -7,11 +7,8 @@ using System.Windows.Forms;
 using TalreLio.CodeItRight.Controls.Metrics;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.Configuration;
 using TalreLio.Core;
 using TalreLio.Core.Services;
-using TalreLio.Internal.Core;
-using TalreLio.Internal.Core.Services;
 using TalreLio.WinForms.Controls;
 
 namespace Analysis

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
 using DevExpress.Utils;
-using DevExpress.Utils.Menu;
 using DevExpress.XtraPivotGrid;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;

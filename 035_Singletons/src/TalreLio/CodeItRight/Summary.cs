@@ -4,25 +4,15 @@ using DevExpress.Utils;
 using Infragistics.Win.UltraWinGrid.ExcelExport;
 using Singletons;
 using TalreLio.CodeItRight.CodeMetrics;
-using TalreLio.CodeItRight.Properties;
-using TalreLio.CodeItRight.References;
-using TalreLio.CodeItRight.Refactoring;
-using TalreLio.CodeItRight.RuleDesigner.Gui;
-using TalreLio.CodeItRight.RuleDesigner.Properties;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Services;
-using TalreLio.CodeItRight.Sdk.Core.Utility;
-using TalreLio.CodeItRight.SDK.CFR;
-using TalreLio.CodeItRight.WinForms.Controls.Internal;
 using TalreLio.CodeObjectModel.CodeGeneration;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
-using TalreLio.Core.Configuration;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
-using TalreLio.GhostDoc.Configuration;
 
 namespace TalreLio.CodeItRight
 {

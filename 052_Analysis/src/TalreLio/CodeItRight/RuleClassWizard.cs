@@ -50,7 +50,7 @@ namespace TalreLio.CodeItRight
         /// Legacy IDTWizard entry point. It reads the template text itself, fills it, adds the
         /// result to the project through a temporary file and then checks the SDK references.
         /// </summary>
-        public void Execute(object Application, int hwndOwner, 
+        public void Execute(object Application, IntPtr hwndOwner, 
             ref object[] ContextParams, ref object[] CustomParams,
             ref EnvDTE.wizardResult retval)
         {

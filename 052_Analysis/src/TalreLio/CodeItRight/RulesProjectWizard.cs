@@ -20,7 +20,7 @@ namespace TalreLio.CodeItRight
 		}
 
 		#region IDTWizard Members
-		public void Execute(object Application, int hwndOwner, ref object[] ContextParams,
+		public void Execute(object Application, IntPtr hwndOwner, ref object[] ContextParams,
 			ref object[] CustomParams, ref wizardResult retval)
 		{
 			// If the host object is not a DTE, nothing is created, yet the wizard still reports

@@ -24,6 +24,7 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 
 using mshtml;
+using BorderlessWebBrowser = Analysis.BorderlessWebBrowser;
 
 namespace TalreLio.CodeItRight.Controls
 {
@@ -424,7 +425,7 @@ namespace TalreLio.CodeItRight.Controls
             /// <param name="token1">Token1.</param>
             /// <param name="token2">Token2.</param>
             /// <param name="token3">Token3.</param>
-            public virtual void WriteAttribute(string attr, Tuple<string, int> token1, Tuple<string, int> token2, Tuple<Tuple<string, int>, Tuple<object, int>, bool> token3)
+            public virtual void WriteAttribute(string attr, System.Tuple<string, int> token1, System.Tuple<string, int> token2, System.Tuple<System.Tuple<string, int>, System.Tuple<object, int>, bool> token3)
             {
                 object obj = null;
 
@@ -448,7 +449,7 @@ namespace TalreLio.CodeItRight.Controls
             /// <param name="token2">Token2.</param>
             /// <param name="token3">Token3.</param>
             /// <param name="token4">Token4.</param>
-            public virtual void WriteAttribute(string attr, Tuple<string, int> token1, Tuple<string, int> token2, Tuple<Tuple<string, int>, Tuple<object, int>, bool> token3, Tuple<Tuple<string, int>, Tuple<string, int>, bool> token4)
+            public virtual void WriteAttribute(string attr, System.Tuple<string, int> token1, System.Tuple<string, int> token2, System.Tuple<System.Tuple<string, int>, System.Tuple<object, int>, bool> token3, System.Tuple<System.Tuple<string, int>, System.Tuple<string, int>, bool> token4)
             {
                 object item1 = null;
                 object item2 = null;
@@ -496,7 +497,7 @@ namespace TalreLio.CodeItRight.Controls
                 /// </summary>
                 /// <returns>The tuple.</returns>
                 /// <param name="value">Value.</param>
-                public static AttributeValue FromTuple(Tuple<Tuple<string, int>, Tuple<object, int>, bool> value)
+                public static AttributeValue FromTuple(System.Tuple<System.Tuple<string, int>, System.Tuple<object, int>, bool> value)
                 {
                     return (new AttributeValue(value.Item1, value.Item2, value.Item3));
                 }
@@ -505,16 +506,16 @@ namespace TalreLio.CodeItRight.Controls
                 /// </summary>
                 /// <returns>The tuple.</returns>
                 /// <param name="value">Value.</param>
-                public static AttributeValue FromTuple(Tuple<Tuple<string, int>, Tuple<string, int>, bool> value)
+                public static AttributeValue FromTuple(System.Tuple<System.Tuple<string, int>, System.Tuple<string, int>, bool> value)
                 {
                     return (new AttributeValue(value.Item1, new PositionTagged<object>(value.Item2.Item1, value.Item2.Item2), value.Item3));
                 }
-                public static implicit operator AttributeValue(Tuple<Tuple<string, int>, Tuple<object, int>, bool> value)
+                public static implicit operator AttributeValue(System.Tuple<System.Tuple<string, int>, System.Tuple<object, int>, bool> value)
                 {
                     return FromTuple(value);
                 }
 
-                public static implicit operator AttributeValue(Tuple<Tuple<string, int>, Tuple<string, int>, bool> value)
+                public static implicit operator AttributeValue(System.Tuple<System.Tuple<string, int>, System.Tuple<string, int>, bool> value)
                 {
                     return FromTuple(value);
                 }
@@ -684,7 +685,7 @@ namespace TalreLio.CodeItRight.Controls
                 /// Razor's generated code passes Tuple&lt;T, int&gt; pairs, and these conversions
                 /// turn them into tagged values and attribute values.
                 /// </summary>
-                public static implicit operator PositionTagged<T>(Tuple<T, int> value)
+                public static implicit operator PositionTagged<T>(System.Tuple<T, int> value)
                 {
                     return new PositionTagged<T>(value.Item1, value.Item2);
                 }

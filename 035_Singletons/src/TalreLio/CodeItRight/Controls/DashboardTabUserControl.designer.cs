@@ -36,7 +36,7 @@ namespace TalreLio.CodeItRight.Controls
             this.refreshButton = new UltraButton();
             this.saveAsButton = new UltraButton();
             this.showSummaryAfterAnalysesCheckBox = new CheckBox();
-            this.webBrowser = new BorderlessWebBrowser();
+            this.webBrowser = new Analysis.BorderlessWebBrowser();
             ((System.ComponentModel.ISupportInitialize)(this.webBrowser)).BeginInit();
             this.SuspendLayout();
             // 
