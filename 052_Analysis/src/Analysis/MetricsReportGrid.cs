@@ -52,7 +52,7 @@ namespace Analysis
 			this.DoubleClick += new EventHandler(pivot1_DoubleClick);
 			this.FieldAreaChanged += new PivotFieldEventHandler(pivot1_FieldAreaChanged);
 
-			this.imageList = ClassIconService.Images();
+			this.imageList = ClassIconService.Images;
 			this.ValueImages = imageList;
 
 			ThemeService theme = (ThemeService)ServiceManager.Services.GetService(typeof(ThemeService));
@@ -560,7 +560,7 @@ namespace Analysis
 				}
 				else if (e.Field == Fields["namespaceField"])
 				{
-					e.ImageIndex = ClassIconService.ReferenceKind();
+					e.ImageIndex = ClassIconService.ReferenceKind;
 				}
 				else if (e.Field == Fields["typeField"])
 				{

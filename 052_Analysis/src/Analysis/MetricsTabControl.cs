@@ -57,7 +57,7 @@ namespace Analysis
             // A refresh re-parses the solution (LoadMetrics(true)); a report change only reloads
             // from existing data.
             metricsTopPanel.ReportRefreshed += MetricsTopPanelMetricsTypeSelectedIndexChangedForRefreshingNoMetricsInfoLabel;
-            metricsTopPanel.SetRefreshVisible(true);
+            metricsTopPanel.UseListBox = true;
 
             metricsTopPanel.LoadReports(
                 metricsPivotXtraGrid,
@@ -348,7 +348,7 @@ namespace Analysis
                         MetricsService metricsService
                             = (MetricsService)ServiceManager.Services.GetService(typeof(MetricsService));
 
-                        int metricsIndex = metricsTopPanel.SelectedIndex();
+                        int metricsIndex = metricsTopPanel.SelectedIndex;
 
                         // SelectedIndex can fall outside the three loaded reports (Member, Type,
                         // Code, in the order passed to LoadReports), so the grid's own detail
@@ -453,7 +453,7 @@ namespace Analysis
                 metricsTopPanel.Size = new Size(292, topPanelHeight);
                 pivotGridHyperLabel.Location = new Point(pivotGridHyperLabel.Left, topPanelHeight + 10);
 
-                NormalizeLabel.Left = metricsTopPanel.GetControlsRight() - 1;
+                NormalizeLabel.Left = metricsTopPanel.ButtonsRight - 1;
                 NormalizeGroupBox.Left = NormalizeLabel.Left + NormalizeLabel.Width + 10;
                 // Places the group box centre at three quarters of the panel height, below the
                 // header row. Integer division: with a height of 46, 46 / 4 * 3 is 33, not 34.5,
@@ -518,7 +518,7 @@ namespace Analysis
                 TalreLio.Core.Constants.Version == "14.0" ||
                 TalreLio.Core.Constants.Version == "15.0")
             {
-                this.BackColor = themeService.GetThemedSysColor(SafeNativeMethods.ColorWindow);
+                this.BackColor = themeService.GetThemedSysColor(SystemColors.Window);
             }
             // The message HTML is rebuilt so its text color follows the new theme.
             this.pivotGridHyperLabel.Html = GetColorModifiedNoMetricsInfoAvailableText(NoMetricsInfoAvailable);

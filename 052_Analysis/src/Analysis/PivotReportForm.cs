@@ -74,22 +74,22 @@ namespace Analysis
                 PivotGridField fld = fields.GetFieldByName("nameField");
                 if (fld != null)
                 {
-                    CreatePivotFields(fld);
+                    BestFit(fld);
                 }
                 fld = fields.GetFieldByName("violationsField");
                 if (fld != null)
                 {
-                    CreatePivotFields(fld);
+                    BestFit(fld);
                 }
                 fld = fields.GetFieldByName("fixesField");
                 if (fld != null)
                 {
-                    CreatePivotFields(fld);
+                    BestFit(fld);
                 }
                 fld = fields.GetFieldByName("failedField");
                 if (fld != null)
                 {
-                    CreatePivotFields(fld);
+                    BestFit(fld);
                 }
             }
         }
@@ -332,7 +332,7 @@ namespace Analysis
                                 {
                                     // Clears the settings of the previous report before a saved
                                     // layout replaces everything.
-                                    GridReportSettings = null;
+                                    DataSource = null;
                                     // For example, the report "My Report" is read from
                                     // "<reportFolder>\My Report.xml".
                                     string absLayoutFileName = Path.Combine(
@@ -346,7 +346,7 @@ namespace Analysis
                                             // A corrupt or unreadable layout is logged and not
                                             // rethrown, so the refresh goes on with whatever was
                                             // loaded.
-                                            LoadLayoutFromXml(absLayoutFileName, OptionsLayoutBase.FullLayout);
+                                            RestoreLayoutFromXml(absLayoutFileName, OptionsLayoutBase.FullLayout);
                                         }
                                         catch (Exception exc)
                                         {

@@ -166,7 +166,7 @@ namespace Analysis
 		void HandleHyperlinkClick(object sender, HyperlinkClickEventArgs e)
 		{
 			// The link name is compared case-insensitively.
-			if(string.Compare(e.HRef, "RunAnalysis", true, UmbraSignal.Invoke()) == 0)
+			if(string.Compare(e.HRef, "RunAnalysis", true, UmbraSignal.GetCulture()) == 0)
 			{
 				CorrectionHelper.CloseDocumentAndRelease();
 				// Refresh right away so the tab reflects the state after the document is closed.
@@ -327,7 +327,7 @@ namespace Analysis
 			var themeService = (ThemeService)ServiceManager.Services.GetService(typeof(ThemeService));
 			// The theme's text colour fills the {0} placeholder as an HTML colour string. Because
 			// of this, the message has to be formatted again whenever the theme changes.
-			return string.Format(UmbraSignal.Invoke(), template, ColorTranslator.ToHtml(themeService.GetPlainTextForeColor()));
+			return string.Format(UmbraSignal.GetCulture(), template, ColorTranslator.ToHtml(themeService.GetPlainTextForeColor()));
 		}
 	}
 }

@@ -54,7 +54,7 @@ namespace Analysis
 
 			_pivot.ReportChanged += new EventHandler(Pivot_ReportChanged);
 			_pivot.ReportRefreshed += new EventHandler(Pivot_ReportRefreshed);
-			_pivot.SetExportEnabled(true);
+			_pivot.UseFixedFileName = true;
 
 			_pivot.LoadReports(_pivotXtra, new string[] { "Statistics by Rule", "Statistics by Solution" },
 				GetStatisticsDirectory(), "CodeIt.Right.Use.Statistics.xml");
@@ -383,8 +383,8 @@ namespace Analysis
 						this._pivot.Height = size;
 						this._dateLabel.Location = new Point(this._dateLabel.Left, this._pivot.Height / 4 * 3
 							- this._startDateTimePicker.Height / 2 - 2 + 5);
-						this._fromLabel.Location = new Point(this._pivot.GetDateControlsLeft() - this._fromLabel.Width - 2, this._dateLabel.Top);
-						this._startDateTimePicker.Location = new Point(this._pivot.GetDateControlsLeft(), this._pivot.Height / 4 * 3
+						this._fromLabel.Location = new Point(this._pivot.ComboBoxLeft - this._fromLabel.Width - 2, this._dateLabel.Top);
+						this._startDateTimePicker.Location = new Point(this._pivot.ComboBoxLeft, this._pivot.Height / 4 * 3
 							- this._startDateTimePicker.Height / 2 - 2);
 						this._toLabel.Location = new Point(this._startDateTimePicker.Location.X + this._startDateTimePicker.Width + 10,
 							this._fromLabel.Top);
@@ -542,7 +542,7 @@ namespace Analysis
 			public ColoredDatePicker()
 				: base()
 			{
-				this.brush = new SolidBrush(TalreLio.WinForms.Controls.ColorCache.ButtonFace);
+				this.brush = new SolidBrush(System.Drawing.SystemColors.ButtonFace);
 			} // .ctor
 
 			public override System.Drawing.Color BackColor

@@ -22,7 +22,7 @@ namespace DevExpress.XtraPivotGrid
     using DevExpress.Utils;
     using DevExpress.Utils.Drawing;
 
-    public class PivotGridControl : Control
+    public class PivotGridControl : Control, ISupportInitialize
     {
         private const int HeaderHeight = 20;
         private const int RowHeight = 18;
@@ -95,6 +95,16 @@ namespace DevExpress.XtraPivotGrid
 
                 return this.cells;
             }
+        }
+
+        public void BeginInit()
+        {
+            this.BeginUpdate();
+        }
+
+        public void EndInit()
+        {
+            this.EndUpdate();
         }
 
         public void BeginUpdate()
