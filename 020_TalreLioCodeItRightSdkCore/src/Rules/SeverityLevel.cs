@@ -26,6 +26,9 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     /// <summary>The lowest level under the name the markers and the default threshold give it.</summary>
     [Element("Information", "Blue")]
     Suggestion = Information,
+    /// <summary>No severity under the name the editor marker styles give it (their level below Suggestion).</summary>
+    [Element("None", "Black")]
+    Debug = None,
     /// <summary>The rules' Low, Medium, High and Attention name the levels by rank.</summary>
     [Element("Information", "Blue")]
     Low = Information,

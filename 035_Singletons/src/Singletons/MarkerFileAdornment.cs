@@ -323,7 +323,7 @@ namespace Singletons
                     IOleUndoManager undoManager;
                     buffer.GetUndoManager(out undoManager);
                     if (undoManager != null)
-                        undoManager.Add(new CommandFilter(currentRule));
+                        undoManager.Add(new Analysis.RuleFileUndoUnit(currentRule));
                 }
             }
         }

@@ -15,5 +15,9 @@ namespace Singletons
         public ObservableDictionary(int capacity) : base(capacity)
         {
         }
+
+        public ObservableDictionary(int capacity, IEqualityComparer<TKey> comparer) : base(capacity, comparer)
+        {
+        }
     }
 }

@@ -11,5 +11,10 @@ namespace Analysis
 		{
 			return Assembly.GetExecutingAssembly();
 		}
+
+		public static Assembly Invoke()
+		{
+			return Assembly.GetExecutingAssembly();
+		}
 	}
 }

@@ -11,5 +11,10 @@ namespace Analysis
 		{
 			return assembly.GetName();
 		}
+
+		public static AssemblyName Invoke(Assembly assembly)
+		{
+			return assembly.GetName();
+		}
 	}
 }

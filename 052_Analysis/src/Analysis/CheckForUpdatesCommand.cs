@@ -10,6 +10,8 @@ using TalreLio.Core.Utils;
 using TalreLio.CodeItRight.Gui;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.References;
+using Constants = TalreLio.Core.Constants;
+using RemoteLoader = TalreLio.References.RemoteLoader;
 
 namespace Analysis
 {
@@ -60,11 +62,11 @@ namespace Analysis
                     sharedFolder = Constants.AD_SharedFolder;
                 else
                 {
-                    sharedFolder = RegistryAccess.GetStringRegistryValue(Constants.SharedFolderRegKeyName, string.Empty);
+                    sharedFolder = RegistryAccess.GetStringRegistryValue(Constants.Property.SharedFolder, string.Empty);
                     if (sharedFolder == null || sharedFolder.Trim().Length == 0)
                         sharedFolder =
                             RegistryAccess.GetGlobalStringRegistryValue(
-                                Constants.SharedFolderRegKeyName, string.Empty);
+                                Constants.Property.SharedFolder, string.Empty);
                 }
             }
             catch (System.IO.FileNotFoundException)

@@ -46,9 +46,9 @@ namespace Analysis
           {
             if (service5.IsAnalyzing)
               return OLECMDF.OLECMDF_SUPPORTED;
-            if (RunningDocumentMonitor.IsInitialized())
+            if (RunningDocumentMonitor.CanReview())
             {
-              if (RunningDocumentMonitor.IsInstantReviewRunning())
+              if (RunningDocumentMonitor.IsInstantReviewEnabled())
               {
                 NativeMethods.SetCommandText(this.objectHandleValue, "Disable Instant Review");
                 return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_LATCHED;
@@ -75,7 +75,7 @@ namespace Analysis
         // invocation flips it; the default when unset is true.
         string str = (!service1.GetProperty<bool>("InstantReview", true)).ToString();
         UnhandledExceptionManager.LogHandler("EnableInstantReviewCommand->Run");
-        service1.SetProperty<string>("InstantReview", str);
+        service1.SetProperty("InstantReview", str);
       }
       InstantReviewMarkerService service2 = (InstantReviewMarkerService) ServiceManager.Services.GetService(typeof (InstantReviewMarkerService));
       if (service2 != null)
@@ -95,7 +95,7 @@ namespace Analysis
       {
         // When the connection check cannot find its file, the setting is flipped back so the
         // toggle has no lasting effect, and the license dialog is shown instead.
-        service1.SetProperty<string>("InstantReview", (!service1.GetProperty<bool>("InstantReview", true)).ToString());
+        service1.SetProperty("InstantReview", (!service1.GetProperty<bool>("InstantReview", true)).ToString());
         using (LicenseDialog licenseDialog = new LicenseDialog())
           licenseDialog.ShowDialog(this.ApplicationWrapper());
         return;

@@ -145,7 +145,7 @@ namespace Analysis
 									if (!setShowWarning)
 									{
 										// save the current value
-										propsService.SetProperty("ShowExcludeProjectWarning", false);
+										propsService.SetProperty("ShowExcludeProjectWarning", false.ToString());
 									}
 									if (messageResult != DialogResult.Yes)
 									{

@@ -16,6 +16,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.References;
+using RemoteLoader = TalreLio.References.RemoteLoader;
 using IAmbienceAddInService = TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService;
 using IMessageService = TalreLio.CodeObjectModel.Reflection.IMessageService;
 using IProjectService = TalreLio.CodeObjectModel.Reflection.IProjectService;
@@ -276,7 +277,7 @@ namespace Analysis
                                             // ExportToXml expects.
                                             rules.ExportToXml(filePath, currentRuleProfile, severityThreshold, applicationVersion, executionTime,
                                                 new object[] {
-                                                    gridService.RulesList(), 
+                                                    gridService.RulesList, 
                                                     gridService.ExcludedRules, 
                                                     gridService.Files, 
                                                     gridService.Projects});

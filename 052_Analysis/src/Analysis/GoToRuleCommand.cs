@@ -73,7 +73,7 @@ namespace Analysis
 			try
 			{
 				rule.Deserialize();
-				rule.ResolveElementLocation(ref fileInfo, ref regionInfo);
+				rule.ResolveElementLocation(out fileInfo, out regionInfo);
 				if (fileInfo != null)
 				{
 					// A missing region is passed as -1, which sends the caret to the top of the

@@ -12,5 +12,10 @@ namespace Analysis
 		{
 			return name.Version;
 		}
+
+		public static Version Invoke(AssemblyName name)
+		{
+			return name.Version;
+		}
 	}
 }

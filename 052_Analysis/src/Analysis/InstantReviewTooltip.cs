@@ -662,7 +662,7 @@ namespace Analysis
 
                                 // fileInfo and regionInfo are filled by the rule, and either may
                                 // stay null.
-                                this.currentRule.ResolveElementLocation(ref fileInfo, ref regionInfo);
+                                this.currentRule.ResolveElementLocation(out fileInfo, out regionInfo);
 
                                 if (fileInfo != null)
                                 {
@@ -808,7 +808,7 @@ namespace Analysis
                                             
                                             MessageService messageService = (MessageService)ServiceManager.Services.GetService(typeof(MessageService));
 
-                                            if (messageService.ShowCheckoutFailedMessageBox(scex.Message) == DialogResult.Yes)
+                                            if (MessageBoxHelper.ShowCheckoutFailedMessageBox(scex.Message) == DialogResult.Yes)
                                             {
                                                 SessionService sessionService = (SessionService)ServiceManager.Services.
                                                     GetService(typeof(SessionService));

@@ -308,8 +308,8 @@ namespace Analysis
 					{
 						return;
 					}
-					string _fileName = _idFile.FileName();
-					IProjectFile pf = _idFile.ProjectFile();
+					string _fileName = _idFile.FileName;
+					IProjectFile pf = _idFile.ProjectFile;
 					if (pf == null)
 					{
 						RemoveFirstWorker();
@@ -356,7 +356,7 @@ namespace Analysis
 
 						// An entry that is still analyzing stays at the head and the loop keeps
 						// checking it until it finishes.
-						if (!_idFile.IsAnalyzing())
+						if (!_idFile.IsAnalyzing)
 						{
 							RemoveFirstWorker();
 							if (isFileHashChanged)
@@ -503,8 +503,8 @@ namespace Analysis
 					{
 						// Only file entries without regions block a repeat; region entries for the
 						// same path do not.
-						if ((string.Compare(_idFile.FileName(), fileName, StringComparison.CurrentCultureIgnoreCase) == 0) &&
-							(_idFile.Regions() == null))
+						if ((string.Compare(_idFile.FileName, fileName, StringComparison.CurrentCultureIgnoreCase) == 0) &&
+							(_idFile.Regions == null))
 							return true;
 					}
 				}

@@ -161,7 +161,7 @@ namespace Analysis
                         {
                             try
                             {
-                                RunningDocumentMonitor.Instance.InstantReview(false);
+                                RunningDocumentMonitor.GetInstance().StartReview(false);
                             }
                             catch (Exception exc)
                             {

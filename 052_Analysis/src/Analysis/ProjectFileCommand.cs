@@ -96,7 +96,7 @@ namespace Analysis
                 Document doc = null;
                 try
                 {
-                    doc = dte.GetActiveDocument();
+                    doc = dte.ActiveDocument;
                 }
                 catch
                 {
@@ -106,12 +106,12 @@ namespace Analysis
                     ProjectItem projectItem = null;
                     // Only text documents are considered; designers and other non-text windows
                     // yield no file.
-                    TextDocument textDoc = doc.GetObject("TextDocument") as TextDocument;
+                    TextDocument textDoc = doc.Object("TextDocument") as TextDocument;
                     if (textDoc != null)
                     {
                         try
                         {
-                            projectItem = doc.GetProjectItem();
+                            projectItem = doc.ProjectItem;
                         }
                         catch (ArgumentException)
                         {
@@ -121,7 +121,7 @@ namespace Analysis
                             Project project = null;
                             try
                             {
-                                project = projectItem.GetContainingProject();
+                                project = projectItem.ContainingProject;
                             }
                             catch (System.Runtime.InteropServices.COMException)
                             {
@@ -131,13 +131,13 @@ namespace Analysis
                                 IProjectService projService = ServiceManager.Services.GetService(typeof(IProjectService)) as IProjectService;
                                 if (projService.CurrentOpenSolution != null)
                                 {
-                                    // The DTE project is matched to the loaded project by GUID,
-                                    // and the file is then found by the document's full path;
+                                    // The DTE project is matched to the loaded project by its
+                                    // file name, and the file then by the document's full path;
                                     // either lookup may give null.
-                                    IProject p = projService.CurrentOpenSolution.Projects[project.GetGUID()];
+                                    IProject p = projService.CurrentOpenSolution.Projects[project.FullName];
                                     if (p != null)
                                     {
-                                        return p.ProjectFiles[doc.GetFullName()];
+                                        return p.ProjectFiles[doc.FullName];
                                     }
                                 }
                             }

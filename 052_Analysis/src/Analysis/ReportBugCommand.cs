@@ -7,6 +7,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.CodeItRight.Gui;
+using Constants = TalreLio.Core.Constants;
 
 namespace Analysis
 {

@@ -291,7 +291,7 @@ namespace Analysis {
 													TalreLio.CodeItRight.Sdk.Core.Reflection.IProjectFileInfo fileInfo = null;
 													TalreLio.CodeItRight.Sdk.Core.Reflection.IRegionInfo regionInfo = null;
 													
-													rule.ResolveElementLocation(ref fileInfo, ref regionInfo);
+													rule.ResolveElementLocation(out fileInfo, out regionInfo);
 
 													if (fileInfo != null)
 														InstantReviewWorkersPool.Instance.EnqueueRegions(fileInfo.FullName, regs);

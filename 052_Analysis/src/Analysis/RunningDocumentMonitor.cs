@@ -971,6 +971,14 @@ namespace Analysis
         /// Reads the InstantReview setting, which defaults to true. It returns false when no
         /// property service is registered.
         /// </summary>
+        /// <summary>
+        /// True while the background worker loads the solution's exclusions.
+        /// </summary>
+        internal static bool IsDocumentLoading()
+        {
+            return instance.backgroundWorker != null && instance.backgroundWorker.IsBusy;
+        }
+
         internal static bool IsInstantReviewEnabled()
         {
             TalreLio.CodeObjectModel.Reflection.IPropertyService propertyService = 

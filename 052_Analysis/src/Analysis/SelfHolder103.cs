@@ -11,5 +11,15 @@ namespace Analysis
 		{
 			return string.Format(provider, format, args);
 		}
+
+		public static string Invoke(IFormatProvider provider, string format, object[] args)
+		{
+			return string.Format(provider, format, args);
+		}
+
+		public static string Call(IFormatProvider provider, string format, object[] args)
+		{
+			return string.Format(provider, format, args);
+		}
 	}
 }

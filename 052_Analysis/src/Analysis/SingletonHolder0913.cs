@@ -9,5 +9,10 @@ namespace Analysis
 		{
 			return value.Length;
 		}
+
+		public static int Invoke(string value)
+		{
+			return value.Length;
+		}
 	}
 }

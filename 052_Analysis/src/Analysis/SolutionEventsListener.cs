@@ -562,7 +562,7 @@ namespace Analysis
                 UnhandledExceptionManager.LogExceptionHandler("SEH BackgroundWorker_DoWork: ", ex);
             }
 
-            RunningDocumentMonitor.Instance.EnableFilterToggle(true);
+            RunningDocumentMonitor.GetInstance().StartReview(true);
 
             UnhandledExceptionManager.LogHandler("SEH BackgroundWorker_DoWork: finished.");
         }

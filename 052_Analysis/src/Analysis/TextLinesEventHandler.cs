@@ -361,12 +361,12 @@ namespace Analysis
 						{
 							// With the feature switched off, the monitor is told about the change
 							// and no regions are built.
-							RunningDocumentMonitor.Instance.SetInstantReviewChanged(true);
+							RunningDocumentMonitor.GetInstance().StopTimers(true);
 							return;
 						}
 						else
 						{
-							if (!RunningDocumentMonitor.IsInstantReviewMode())
+							if (!RunningDocumentMonitor.CanReview())
 							{
 								return;
 							}

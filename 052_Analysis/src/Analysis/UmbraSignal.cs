@@ -11,5 +11,15 @@ namespace Analysis
 		{
 			return CultureInfo.InvariantCulture;
 		}
+
+		public static CultureInfo Invoke()
+		{
+			return CultureInfo.InvariantCulture;
+		}
+
+		public static CultureInfo Call()
+		{
+			return CultureInfo.InvariantCulture;
+		}
 	}
 }

@@ -112,14 +112,14 @@ namespace TalreLio.CodeItRight.Markers
 
                 // If the marker service is not registered, nothing is drawn, yet S_OK is still
                 // returned.
-                DocumentMarkerService mrkServ = (DocumentMarkerService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(DocumentMarkerService));
+                Analysis.InstantReviewMarkerService mrkServ = (Analysis.InstantReviewMarkerService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(Analysis.InstantReviewMarkerService));
                 if (mrkServ != null)
                 {
                     uint foreColor = 0, backColor = 0;
 
                     // The colour is fetched for custom marker 1's ID, so the bar follows whatever
                     // colour the user has set for this marker in the options.
-                    int hr = pMarkerColors.GetColors(mrkServ.GetCustomTextMarkerID(1), ref foreColor, ref backColor);
+                    int hr = pMarkerColors.GetMarkerColors(mrkServ.GetCustomTextMarkerID(1), out foreColor, out backColor);
 
 
                     

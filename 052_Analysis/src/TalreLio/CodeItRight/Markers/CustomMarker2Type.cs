@@ -159,10 +159,9 @@ namespace TalreLio.CodeItRight.Markers
 				if (mm != null)
 				{
 					var result = 0;
-					// Index 2 picks one color from the editor's marker color set; the bar then
+					// The foreground colour of the editor's marker color set; the bar then
 					// follows the user's configured marker color.
-					result = pMarkerColors.GetColorFromIndex(iMarkerType,
-			(__VSTEXTMARKERCOLORINDEX)2, out iColor, out iMarkerColor);
+					result = pMarkerColors.GetMarkerColors(iMarkerType, out iColor, out iMarkerColor);
 
 					var brush = CreateSolidBrush((int)iColor);
 					var oldbrush = SelectObject(hdc, brush);

@@ -1,0 +1,15 @@
+using System.Collections;
+
+namespace Analysis
+{
+	/// <summary>
+	/// Stands for IEnumerator.Current.
+	/// </summary>
+	internal static class EnumeratorCurrentGetter
+	{
+		public static object Invoke(IEnumerator enumerator)
+		{
+			return enumerator.Current;
+		}
+	}
+}
