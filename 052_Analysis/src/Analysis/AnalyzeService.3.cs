@@ -444,7 +444,7 @@ namespace Analysis
 								SessionService sessionService = (SessionService) ServiceManager.Services.GetService( typeof(SessionService) );
 								if( sessionService.GetSession() != null )
 								{
-									sessionService.GetSession().SetProgressMonitor( null );
+									sessionService.GetSession().SetRule( null );
 								}
 							}
 						}
@@ -807,7 +807,7 @@ namespace Analysis
 									{
 										// The solution view is detached from its current data
 										// before the grid receives the new rules.
-										gridService.SolutionView().SetDataSource( null, false );
+										gridService.SolutionView().UpdateSummary( null, false );
 									}
 								
 									gridService.SetRules( this.violations );

@@ -182,7 +182,7 @@ namespace Analysis
 
                             if (sessionService.GetSession() != null)
                             {
-                                sessionService.GetSession().Reset(null);
+                                sessionService.GetSession().SetRule(null);
                             }
                         }
 
@@ -467,7 +467,7 @@ namespace Analysis
 
                                     if (editorService.SolutionView() != null)
                                     {
-                                        editorService.SolutionView().SelectReportTab(null, false);
+                                        editorService.SolutionView().UpdateSummary(null, false);
                                     }
                                     editorService.SetRules(violations);
                                     editorService.NotifySolutionChanged();

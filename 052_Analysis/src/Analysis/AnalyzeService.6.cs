@@ -157,7 +157,7 @@ namespace Analysis {
                             viewGridService.RefreshSolutionView();
                             SessionService sessionService = (SessionService)ServiceManager.Services.GetService(typeof(SessionService));
                             if (sessionService.GetSession() != null) {
-                                sessionService.GetSession().CheckIfSelectedProjectsAreLoadedRecursive(null);
+                                sessionService.GetSession().SetRule(null);
                             }
                         }
 
@@ -371,7 +371,7 @@ namespace Analysis {
                                     progressMonitor.Worked(message, 1);
 
                                     if (viewGridService.SolutionView() != null) {
-                                        viewGridService.SolutionView().AssignProject(null, false);
+                                        viewGridService.SolutionView().UpdateSummary(null, false);
                                     }
 
                                     viewGridService.SetRules(violations);

@@ -391,7 +391,7 @@ namespace Analysis {
                             gridService.UpdateSolutionView();
 
                             if (gridService.SolutionView() != null)
-                                gridService.SolutionView().SetLoadingMessage("Loading violations report...", true);
+                                gridService.SolutionView().UpdateSummary("Loading violations report...", true);
                         }
 
                         System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
@@ -447,7 +447,7 @@ namespace Analysis {
 
                     if (gridService != null) {
                         if (gridService.SolutionView() != null)
-                            gridService.SolutionView().SetLoadingMessage(null, false);
+                            gridService.SolutionView().UpdateSummary(null, false);
                     }
 
                     statusBar.Message = string.Empty;
@@ -457,7 +457,7 @@ namespace Analysis {
 
             if (gridService != null) {
                 if (gridService.SolutionView() != null) {
-                    gridService.SolutionView().SetLoadingMessage(null, false);
+                    gridService.SolutionView().UpdateSummary(null, false);
 
                     AnalyzeFilesPanel panel =
                         gridService.SolutionView().Parent.Parent.Parent as AnalyzeFilesPanel;
@@ -493,7 +493,7 @@ namespace Analysis {
         private void ResetLoadingMessage() {
             ViolationViewGridService gridService = (ViolationViewGridService) TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ViolationViewGridService));
             if (gridService.SolutionView() != null)
-                gridService.SolutionView().SetLoadingMessage(null, false);
+                gridService.SolutionView().UpdateSummary(null, false);
         }
 
         private bool IsAnalyzeCommandRunning() {
@@ -605,7 +605,7 @@ namespace Analysis {
 
                                             if (gridService != null) {
                                                 if (gridService.SolutionView() != null)
-                                                    gridService.SolutionView().SetLoadingMessage(statusBar.Message, true);
+                                                    gridService.SolutionView().UpdateSummary(statusBar.Message, true);
                                             }
 
                                             System.Windows.Forms.Application.DoEvents();
@@ -621,7 +621,7 @@ namespace Analysis {
 
                                         if (gridService != null) {
                                             if (gridService.SolutionView() != null)
-                                                gridService.SolutionView().SetLoadingMessage(statusBar.Message, true);
+                                                gridService.SolutionView().UpdateSummary(statusBar.Message, true);
                                         }
 
                                         System.Windows.Forms.Application.DoEvents();

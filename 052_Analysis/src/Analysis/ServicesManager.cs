@@ -56,7 +56,7 @@ namespace Analysis
                         view.BeginUpdate();
                         // The internal-update flag is raised around the edits and lowered before
                         // EndUpdate so the panel can tell these changes from user edits.
-                        view.SetInternalUpdate(true);
+                        view.SetEditable(true);
 
                         // A NoEdit row is the corrected state, so an editable row is marked
                         // corrected and a corrected one is restored; doing it again reverses it.
@@ -92,7 +92,7 @@ namespace Analysis
                             _row.Appearance.FontData.Strikeout = DefaultableBoolean.False;
                         }
 
-                        view.SetInternalUpdate(false);
+                        view.SetEditable(false);
                         view.EndUpdate(false);
                     }
                 }
