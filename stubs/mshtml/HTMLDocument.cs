@@ -8,6 +8,10 @@ namespace mshtml
     {
         private readonly StringBuilder markup = new StringBuilder();
 
+        public string fgColor { get; set; }
+
+        public string bgColor { get; set; }
+
         public void write(params object[] psarray)
         {
             foreach (object part in psarray)

@@ -5,5 +5,11 @@ namespace mshtml
     public interface IHTMLDocument2
     {
         void write(params object[] psarray);
+
+        /// <summary>The page's text colour (an HTML colour).</summary>
+        string fgColor { get; set; }
+
+        /// <summary>The page's background colour (an HTML colour).</summary>
+        string bgColor { get; set; }
     }
 }

@@ -155,7 +155,7 @@ namespace Analysis
                     // first.
                     animationTimer.Enabled = false;
 
-                    SearchState.ShowForCell("Action", this, gridCell);
+                    SearchState.Show("Action", this, gridCell);
                 }
             }
             catch (Exception ex)
@@ -242,7 +242,7 @@ namespace Analysis
                     if (count > 0)
                     {
                         if (IsTextTruncated(cell))
-                            SearchState.ShowForCell(HelpFile, this, cell);
+                            SearchState.Show(HelpFile, this, cell);
 
                         return true;
                     }

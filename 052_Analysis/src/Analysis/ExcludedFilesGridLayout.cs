@@ -159,7 +159,7 @@ namespace Analysis
 			// Unlike the constructor, this does not check for null, so the theme service must be
 			// registered before rows load.
 			ThemeService service = (ThemeService)ServiceManager.Services.GetService(typeof(ThemeService));
-			row.Appearance.BackColor = service.GetThemedColor("Warning", TalreLio.Core.Services.ThemedColorType.Background);
+			row.Appearance.BackColor = service.GetThemedColor("Warning", Color.Empty);
 			FileCollection.FileItem fileItem = row.ListObject as FileCollection.FileItem;
 			if (fileItem != null)
 			{

@@ -15,6 +15,11 @@ namespace Analysis
     internal sealed class ExcludedRulesGrid : RuleGridBase
     {
         /// <summary>
+        /// Whether the excluded rules were changed and not yet taken over; removing a rule clears it.
+        /// </summary>
+        internal bool HasChanges { get; set; }
+
+        /// <summary>
         /// Initializes a new instance of the ExcludedRulesGrid class.
         /// </summary>
         public ExcludedRulesGrid()

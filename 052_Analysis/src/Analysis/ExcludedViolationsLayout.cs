@@ -119,7 +119,7 @@ namespace Analysis
 
                     try
                     {
-                        this.BeginRemove();
+                        this.SuspendRowSynchronization();
                         this.BeginUpdate();
 
                         // The count is read once before the loop; rows that are not rules give a
@@ -128,7 +128,7 @@ namespace Analysis
                         {
                             UltraGridRow row = rows[j] as UltraGridRow;
                             IRule rule = row.ListObject as IRule;
-                            RulesCollection rules = this.ParentCollection as RulesCollection;
+                            RulesCollection rules = this.DataSource as RulesCollection;
 
                             if (rules != null)
                             {
@@ -138,7 +138,7 @@ namespace Analysis
                     }
                     finally
                     {
-                        this.EndRemove();
+                        this.ResumeRowSynchronization();
                         this.EndUpdate(false);
                     }
                 }

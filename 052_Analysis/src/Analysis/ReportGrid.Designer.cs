@@ -78,7 +78,7 @@ namespace Analysis
 			this.Font = new System.Drawing.Font("Microsoft Sans Serif", 8F);
 			this.Name = "ultraGrid1";
 			this.Size = new System.Drawing.Size(496, 432);
-			this.UseFlatMode = true;
+			this.UseFlatMode = Infragistics.Win.DefaultableBoolean.True;
 			this.TabIndex = 0;
 			this.InitializeRow += new Infragistics.Win.UltraWinGrid.InitializeRowEventHandler(this.OnInitializeRow);
 			this.InitializeLayout += new Infragistics.Win.UltraWinGrid.InitializeLayoutEventHandler(this.OnInitializeLayout);

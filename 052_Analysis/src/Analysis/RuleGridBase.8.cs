@@ -250,7 +250,7 @@ namespace Analysis
 				text = text.ToLower();
 			}
 			bool result;
-			if (this.searchOptions.SearchContent == SearchContentEnum.Contains)
+			if (this.searchOptions.SearchContent == SearchContentEnum.AnyPartOfField)
 			{
 				if (findText.Length > text.Length)
 				{
@@ -451,7 +451,7 @@ namespace Analysis
 					// All property categories are saved, keyed by the grid caption in
 					// PropertyService. Any failure is ignored and no layout is written.
 					this.DisplayLayout.Save(memoryStream, PropertyCategories.All);
-					string layoutText = this.ReadStreamAsString(memoryStream);
+					string layoutText = ReadStreamAsString(memoryStream);
 					PropertyService propertyService = (PropertyService)ServiceManager.Services.GetService(typeof(PropertyService));
 					propertyService.SetProperty(this.GetCaption(), layoutText);
 				}

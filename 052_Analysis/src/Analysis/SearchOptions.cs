@@ -13,8 +13,7 @@ namespace Analysis
         private SearchDirectionEnum searchDirection;
         private SearchContentEnum searchContent;
         /// <summary>
-        /// When false, a search stops at the last row in the search direction instead of starting
-        /// over.
+        /// The find form's Match case: when false, texts are compared ignoring case.
         /// </summary>
         private bool wrapAround;
 

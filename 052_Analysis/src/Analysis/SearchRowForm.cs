@@ -313,16 +313,16 @@ namespace Analysis
         {
             // All search settings are pushed to the row layout before FindViolation, which runs
             // the search with them.
-            this._ownerGrid.GetRowLayout().SearchText = this.FindWhatComboBox.Text;
+            this._ownerGrid.GetRowLayout().FindText = this.FindWhatComboBox.Text;
             object direction = ( (Array)
 			                   this.SearchDirectionComboBox.DataSource ).GetValue( this.SearchDirectionComboBox.SelectedIndex );
             this._ownerGrid.GetRowLayout().SearchDirection = (SearchDirectionEnum)direction;
             var contentValues = (Array)this.MatchComboBox.DataSource;
             this._ownerGrid.GetRowLayout().SearchContent =
 		    (SearchContentEnum)contentValues.GetValue( this.MatchComboBox.SelectedIndex );
-            this._ownerGrid.GetRowLayout().IsSearchCaseSensitive = this.MatchCaseCheckBox.Checked;
+            this._ownerGrid.GetRowLayout().WrapAround = this.MatchCaseCheckBox.Checked;
 
-            this._ownerGrid.GetRowLayout().SearchColumnName = this.LookInComboBox.Text;
+            this._ownerGrid.GetRowLayout().ReplaceText = this.LookInComboBox.Text;
 
             // The history lists newest first and is capped at 10. Text already in the list is not
             // moved. With 10 entries, inserting at 0 makes 11, and RemoveAt(10) drops the oldest.

@@ -21,6 +21,9 @@ namespace Infragistics.Win
 
         public Color BorderColor { get; set; }
 
+        /// <summary>Base colour of a 3-D border.</summary>
+        public Color BorderColor3DBase { get; set; }
+
         public object Image { get; set; }
 
         public HAlign TextHAlign { get; set; }
@@ -63,6 +66,11 @@ namespace Infragistics.Win
         public void ResetBackColor()
         {
             this.BackColor = Color.Empty;
+        }
+
+        public void ResetBackColor2()
+        {
+            this.BackColor2 = Color.Empty;
         }
 
         /// <summary>Shows these settings on <paramref name="control"/> (called before it paints); settings left empty keep the control's own.</summary>

@@ -29,6 +29,26 @@ namespace Infragistics.Win
 
         internal object Context { get; private set; }
 
+        /// <summary>Whether the whole element lies inside its control's client area.</summary>
+        public bool IsFullyVisible
+        {
+            get { return this.Control != null && this.Control.ClientRectangle.Contains(this.Rect); }
+        }
+
+        /// <summary>The row or cell this element shows (a cell's or row's element), else its parent's; null outside them.</summary>
+        public object SelectableItem
+        {
+            get
+            {
+                if (this.Context is UltraWinGrid.UltraGridRow || this.Context is UltraWinGrid.UltraGridCell)
+                {
+                    return this.Context;
+                }
+
+                return this.Parent != null ? this.Parent.SelectableItem : null;
+            }
+        }
+
         internal List<UIElement> ChildElements { get; } = new List<UIElement>();
 
         /// <summary>The innermost element holding <paramref name="point"/>, or null when it lies outside this one.</summary>

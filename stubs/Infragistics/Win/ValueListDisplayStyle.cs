@@ -5,6 +5,7 @@ namespace Infragistics.Win
     {
         Default,
         DisplayText,
-        Picture
+        Picture,
+        DisplayTextAndPicture
     }
 }

@@ -4,6 +4,7 @@ namespace Infragistics.Win.UltraWinEditors
 {
     using System;
     using System.Windows.Forms;
+    using Appearance = Infragistics.Win.Appearance;
     using Infragistics.Win;
 
     public class UltraComboEditor : ComboBox
@@ -21,6 +22,12 @@ namespace Infragistics.Win.UltraWinEditors
         public EmbeddableElementDisplayStyle DisplayStyle { get; set; }
 
         public bool LimitToList { get; set; }
+
+        /// <summary>How the editor looks.</summary>
+        public Appearance Appearance { get; set; } = new Appearance();
+
+        /// <summary>How the items of the drop-down list look.</summary>
+        public Appearance ItemAppearance { get; set; } = new Appearance();
 
         public object Value
         {

@@ -2,6 +2,7 @@
 namespace Infragistics.Win.UltraWinGrid
 {
     using System.Windows.Forms;
+    using Appearance = Infragistics.Win.Appearance;
 
     public class BandHeader
     {

@@ -53,9 +53,14 @@ namespace Infragistics.Win.UltraWinGrid
             ((ICollection)this.items).CopyTo(array, index);
         }
 
-        public IEnumerator GetEnumerator()
+        public RowEnumerator GetEnumerator()
         {
-            return this.items.GetEnumerator();
+            return new RowEnumerator(this.items);
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
         }
 
         public void ExpandAll(bool recursive)

@@ -95,6 +95,9 @@ namespace Infragistics.Win.UltraWinGrid
 
         public event UIElementEventHandler MouseLeaveElement;
 
+        /// <summary>Raised after a row is added through the add-row box (which the stand-in never shows).</summary>
+        public event RowEventHandler AfterRowInsert;
+
         public UltraGridLayout DisplayLayout { get; private set; }
 
         public RowsCollection Rows { get; private set; }
@@ -169,6 +172,29 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UltraGridCell ActiveCell { get; set; }
 
+        public ColScrollRegion ActiveColScrollRegion
+        {
+            get { return this.DisplayLayout.ActiveColScrollRegion; }
+        }
+
+        /// <summary>The first or last top-level row, or null when there is none.</summary>
+        public UltraGridRow GetRow(ChildRow child)
+        {
+            if (this.Rows.Count == 0)
+            {
+                return null;
+            }
+
+            return child == ChildRow.First ? this.Rows[0] : this.Rows[this.Rows.Count - 1];
+        }
+
+        /// <summary>Puts the layout back to its defaults and sets it up again through InitializeLayout.</summary>
+        public void ResetDisplayLayout()
+        {
+            this.DisplayLayout = new UltraGridLayout(this);
+            this.DataBind();
+        }
+
         void ISupportInitialize.BeginInit()
         {
             this.BeginUpdate();
@@ -183,6 +209,12 @@ namespace Infragistics.Win.UltraWinGrid
         public void BeginUpdate()
         {
             this.updateDepth++;
+        }
+
+        /// <summary>Ends an update; the grid is repainted only when asked (the stand-in repaints on the outermost end either way).</summary>
+        public void EndUpdate(bool invalidate)
+        {
+            this.EndUpdate();
         }
 
         public void EndUpdate()
@@ -648,17 +680,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         private List<UltraGridColumn> ShownColumns()
         {
-            List<UltraGridColumn> columns = new List<UltraGridColumn>();
-            foreach (UltraGridColumn column in this.DisplayLayout.Bands[0].Columns)
-            {
-                if (!column.Hidden)
-                {
-                    columns.Add(column);
-                }
-            }
-
-            columns.Sort((a, b) => a.Header.VisiblePosition.CompareTo(b.Header.VisiblePosition));
-            return columns;
+            return this.DisplayLayout.Bands[0].ShownColumns();
         }
 
         /// <summary>The rows in display order: top rows, and the rows of expanded group-by rows under them.</summary>
@@ -728,7 +750,7 @@ namespace Infragistics.Win.UltraWinGrid
                 return false;
             }
 
-            List<UltraGridColumn> columns = this.ShownColumns().FindAll(c => c.TabStop);
+            List<UltraGridColumn> columns = this.ShownColumns().FindAll(c => c.TabStop != DefaultableBoolean.False);
             int index = this.ActiveCell == null ? (step > 0 ? 0 : columns.Count - 1) : columns.IndexOf(this.ActiveCell.Column) + step;
             if (index < 0 || index >= columns.Count)
             {

@@ -40,5 +40,28 @@ namespace Infragistics.Win.UltraWinGrid
         public bool Hidden { get; set; }
 
         public bool UseRowLayout { get; set; }
+
+        /// <summary>The first shown column in display order, or null (one scroll region: the region is not consulted).</summary>
+        public UltraGridColumn GetFirstVisibleCol(ColScrollRegion region, bool includeRowSelectors)
+        {
+            System.Collections.Generic.List<UltraGridColumn> shown = this.ShownColumns();
+            return shown.Count > 0 ? shown[0] : null;
+        }
+
+        /// <summary>The columns not hidden, in display order.</summary>
+        internal System.Collections.Generic.List<UltraGridColumn> ShownColumns()
+        {
+            System.Collections.Generic.List<UltraGridColumn> columns = new System.Collections.Generic.List<UltraGridColumn>();
+            foreach (UltraGridColumn column in this.Columns)
+            {
+                if (!column.Hidden)
+                {
+                    columns.Add(column);
+                }
+            }
+
+            columns.Sort((a, b) => a.Header.VisiblePosition.CompareTo(b.Header.VisiblePosition));
+            return columns;
+        }
     }
 }

@@ -4,6 +4,7 @@ namespace Infragistics.Win.UltraWinGrid
 {
     using System.Drawing;
     using System.Windows.Forms;
+    using Appearance = Infragistics.Win.Appearance;
 
     public class UltraGridCell
     {

@@ -16,7 +16,7 @@ namespace Infragistics.Win.UltraWinGrid
             this.Width = 100;
         }
 
-        public string Key { get; private set; }
+        public string Key { get; set; }
 
         public UltraGridBand Band { get; private set; }
 
@@ -78,7 +78,7 @@ namespace Infragistics.Win.UltraWinGrid
             set { this.CellActivation = value; }
         }
 
-        public bool TabStop { get; set; } = true;
+        public DefaultableBoolean TabStop { get; set; }
 
         public AutoCompleteMode AutoCompleteMode { get; set; }
 
@@ -98,6 +98,27 @@ namespace Infragistics.Win.UltraWinGrid
         internal PropertyDescriptor Property { get; private set; }
 
         /// <summary>Widens or narrows the column to the longest text of its header and of its cells in the rows the grid lists.</summary>
+        /// <summary>Compares the cells of this column when its rows are sorted by it (null: by value).</summary>
+        public System.Collections.IComparer SortComparer { get; set; }
+
+        /// <summary>The shown column first, last, after or before this one in display order, or null.</summary>
+        public UltraGridColumn GetRelatedVisibleColumn(VisibleRelation relation)
+        {
+            System.Collections.Generic.List<UltraGridColumn> shown = this.Band.ShownColumns();
+            int index = shown.IndexOf(this);
+            switch (relation)
+            {
+                case VisibleRelation.First:
+                    return shown.Count > 0 ? shown[0] : null;
+                case VisibleRelation.Last:
+                    return shown.Count > 0 ? shown[shown.Count - 1] : null;
+                case VisibleRelation.Next:
+                    return index >= 0 && index + 1 < shown.Count ? shown[index + 1] : null;
+                default:
+                    return index > 0 ? shown[index - 1] : null;
+            }
+        }
+
         public void PerformAutoResize(PerformAutoSizeType type)
         {
             int longest = this.Header.Caption.Length;

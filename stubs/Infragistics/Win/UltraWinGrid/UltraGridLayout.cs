@@ -12,6 +12,9 @@ namespace Infragistics.Win.UltraWinGrid
             this.Grid = grid;
             this.Bands = new BandsCollection(this);
             this.ActiveRowScrollRegion = new RowScrollRegion(grid);
+            this.RowScrollRegions = new RowScrollRegionsCollection(this.ActiveRowScrollRegion);
+            this.ActiveColScrollRegion = new ColScrollRegion(grid);
+            this.ColScrollRegions = new ColScrollRegionsCollection(this.ActiveColScrollRegion);
         }
 
         public UltraGrid Grid { get; private set; }
@@ -27,6 +30,12 @@ namespace Infragistics.Win.UltraWinGrid
         public ValueListsCollection ValueLists { get; } = new ValueListsCollection();
 
         public RowScrollRegion ActiveRowScrollRegion { get; private set; }
+
+        public RowScrollRegionsCollection RowScrollRegions { get; private set; }
+
+        public ColScrollRegion ActiveColScrollRegion { get; private set; }
+
+        public ColScrollRegionsCollection ColScrollRegions { get; private set; }
 
         /// <summary>The elements the grid shows now, to hit-test points.</summary>
         public UIElement UIElement
