@@ -74,7 +74,7 @@ namespace Analysis
 
                     actions.Style = ColumnStyle.DropDownList;
                     actions.ButtonDisplayStyle = ButtonDisplayStyle.Always;
-                    actions.TabStop = DefaultableBoolean.False;
+                    actions.TabStop = false;
 
                     actions.Header.VisiblePosition = 14;
                     actions.Header.Appearance.BackColorAlpha = Alpha.Transparent;
@@ -129,7 +129,7 @@ namespace Analysis
 
                 band.Columns["SelectedCorrectionIndex"].Style = ColumnStyle.DropDownList;
                 band.Columns["SelectedCorrectionIndex"].ButtonDisplayStyle = ButtonDisplayStyle.Always;
-                band.Columns["SelectedCorrectionIndex"].TabStop = DefaultableBoolean.False;
+                band.Columns["SelectedCorrectionIndex"].TabStop = false;
 
                 // The button column is unbound and layout can be initialized more than once, so it
                 // is added only if missing to avoid a duplicate key.
@@ -152,7 +152,7 @@ namespace Analysis
                     colCorrectButton.MaxWidth = width;
                     colCorrectButton.CellAppearance.TextHAlign = HAlign.Center;
                     colCorrectButton.CellAppearance.TextVAlign = VAlign.Middle;
-                    colCorrectButton.TabStop = DefaultableBoolean.False;
+                    colCorrectButton.TabStop = false;
                     colCorrectButton.AllowGroupBy = DefaultableBoolean.False;
                     colCorrectButton.AutoSizeMode = ColumnAutoSizeMode.None;
                     colCorrectButton.Header.Fixed = true;

@@ -750,7 +750,7 @@ namespace Infragistics.Win.UltraWinGrid
                 return false;
             }
 
-            List<UltraGridColumn> columns = this.ShownColumns().FindAll(c => c.TabStop != DefaultableBoolean.False);
+            List<UltraGridColumn> columns = this.ShownColumns().FindAll(c => c.TabStop);
             int index = this.ActiveCell == null ? (step > 0 ? 0 : columns.Count - 1) : columns.IndexOf(this.ActiveCell.Column) + step;
             if (index < 0 || index >= columns.Count)
             {

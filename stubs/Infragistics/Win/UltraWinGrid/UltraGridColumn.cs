@@ -78,7 +78,7 @@ namespace Infragistics.Win.UltraWinGrid
             set { this.CellActivation = value; }
         }
 
-        public DefaultableBoolean TabStop { get; set; }
+        public bool TabStop { get; set; } = true;
 
         public AutoCompleteMode AutoCompleteMode { get; set; }
 
