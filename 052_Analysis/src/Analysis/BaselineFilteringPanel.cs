@@ -8,6 +8,7 @@ using TalreLio.CodeItRight.Gui;
 using TalreLio.Core.Services;
 using TalreLio.CodeItRight.Services;
 using System.Drawing;
+using Constants = TalreLio.Core.Constants;
 
 namespace Analysis
 {
