@@ -581,7 +581,7 @@ namespace Analysis
 			}
 
 			iPane = 8738;
-			if (commandRegistry.FindCommand(iPane) is CorrectAllCommand correctAllCommand && correctAllCommand.IsRunning)
+			if (commandRegistry.FindCommand(iPane) is CorrectAllCommand correctAllCommand && correctAllCommand.IsCorrecting())
 				return true;
 
 			AnalyzeService analyzeService = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));

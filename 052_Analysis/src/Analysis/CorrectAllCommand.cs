@@ -123,7 +123,7 @@ namespace Analysis
             ViolationViewGridService violationViewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
             if (violationViewGridService != null)
             {
-                UltraGrid ultraGrid = violationViewGridService.SolutionGrid();
+                UltraGrid ultraGrid = violationViewGridService.SolutionView();
                 return SingletonHolder0602.Invoke(ActiveRowsGetter.Invoke(ultraGrid));
             }
             return null;
@@ -142,7 +142,7 @@ namespace Analysis
             this.correctionForm = null;
             this.BeginBatch();
             ViolationViewGridService violationViewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
-            this.SetCorrectionInProgress(true);
+            this.SetCorrecting(true);
             this.isCheckingOut = true;
             OutputViewService outputViewService =
               (OutputViewService)ServiceManager.Services.GetService(typeof(OutputViewService));
@@ -160,7 +160,7 @@ namespace Analysis
                 // The view is refreshed before rows are read, so the batch works on the grid's
                 // current state.
                 violationViewGridService.RefreshSolutionView();
-                UltraGrid ultraGrid = violationViewGridService.SolutionGrid();
+                UltraGrid ultraGrid = violationViewGridService.SolutionView();
                 AnalysisGridPanel gridPanel =
                   violationViewGridService.SolutionView();
                 if (gridPanel != null)
@@ -311,7 +311,7 @@ namespace Analysis
                                         }
                                         Application.DoEvents();
                                         if (this.correctionForm
-                                          .IsCancelled())
+                                          .IsCancelled)
                                         {
                                             flag2 = true;
                                             // flag3 is set by CorrectRule while a report entry is
@@ -340,7 +340,7 @@ namespace Analysis
                     }
                     finally
                     {
-                        this.SetCorrectionInProgress(false);
+                        this.SetCorrecting(false);
                         // Failures in this step are swallowed so that the rest of the cleanup
                         // (markers, busy state, handler, output flush) still runs.
                         try

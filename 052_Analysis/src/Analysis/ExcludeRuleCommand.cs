@@ -55,7 +55,7 @@ namespace Analysis
                         }
                         else
                         {
-                            NativeMethods.SetCommandText(objectHandleValue, String.Format(CultureInfo.CurrentCulture, "Excl&ude Rule '{0}'", rule.CodeIssueProvider.Name));
+                            NativeMethods.SetCommandText(objectHandleValue, String.Format(CultureInfo.CurrentCulture, "Excl&ude Rule '{0}'", rule.Name));
                         }
 
                         return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;

@@ -34,7 +34,7 @@ namespace Analysis {
 		/// </summary>
 		/// <param name="commandID">The command identifier of the menu command.</param>
 		/// <param name="menuHandle">The handle of the menu.</param>
-		public RuleCorrectionCommand(uint commandID, nint menuHandle) {
+		public RuleCorrectionCommand(uint commandID, System.IntPtr menuHandle) {
 			windowHandleValue = commandID;
 			objectHandleValue = menuHandle;
 		}
@@ -65,7 +65,7 @@ namespace Analysis {
 		/// </summary>
 		/// <param name="inputPtr">The input PTR.</param>
 		/// <param name="outputPtr">The output PTR.</param>
-		public override void ProcessMessage(nint inputPtr, nint outputPtr) {
+		public override void ProcessMessage(System.IntPtr inputPtr, System.IntPtr outputPtr) {
 			// Get suggestion index
 			uint idx = windowHandleValue - 12832u;
 

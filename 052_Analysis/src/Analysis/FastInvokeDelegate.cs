@@ -1,0 +1,7 @@
+namespace Analysis
+{
+	/// <summary>
+	/// Work queued off the calling thread with BeginInvokeFast.
+	/// </summary>
+	internal delegate void FastInvokeDelegate();
+}
