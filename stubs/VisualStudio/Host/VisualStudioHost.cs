@@ -1,0 +1,121 @@
+// Example host standing in for Visual Studio (devenv): creates a package, gives it the IDE's services, runs its
+// initialization, raises the end of the shell's load, opens a solution and a file with the caret where asked,
+// invokes commands by their IDs through the package's IOleCommandTarget, then saves the open files.
+using System;
+using System.ComponentModel.Design;
+using System.Globalization;
+using System.Reflection;
+using EnvDTE;
+using EnvDTE80;
+using Microsoft.VisualStudio.OLE.Interop;
+using Microsoft.VisualStudio.Shell.Interop;
+
+namespace VisualStudio.StandIn.Host
+{
+    public static class VisualStudioHost
+    {
+        private const string Usage =
+            "VisualStudioHost <package.dll> <package type> <solution.sln> [--caret <file>[:<line>[:<column>]]] --group <command group guid> <command id>...";
+
+        public static int Main(string[] args)
+        {
+            if (args.Length < 3)
+            {
+                Console.Error.WriteLine(Usage);
+                return 2;
+            }
+            string caret = null;
+            Guid group = Guid.Empty;
+            var commands = new System.Collections.Generic.List<uint>();
+            for (int i = 3; i < args.Length; i++)
+            {
+                if (args[i] == "--caret")
+                {
+                    caret = args[++i];
+                }
+                else if (args[i] == "--group")
+                {
+                    group = new Guid(args[++i]);
+                }
+                else
+                {
+                    commands.Add(uint.Parse(args[i], CultureInfo.InvariantCulture));
+                }
+            }
+
+            var dte = new StandInDte();
+            var shell = new StandInShell();
+            object package = CreatePackage(args[0], args[1], dte, shell);
+            dte.Solution.Open(args[2]);
+            if (caret != null)
+            {
+                OpenAt(dte, caret);
+            }
+            int result = 0;
+            foreach (uint command in commands)
+            {
+                result |= Invoke((IOleCommandTarget)package, group, command);
+            }
+            ((StandInDocuments)dte.Documents).SaveAll();
+            return result;
+        }
+
+        /// <summary>
+        /// Creates the package and sites it as the IDE does: the IDE's services are offered through the package's
+        /// own service container (the managed package framework's siting needs the IDE's WPF dispatcher, which the
+        /// stand-in has not), its Initialize runs, and the shell then leaves its zombie state.
+        /// </summary>
+        public static object CreatePackage(string assemblyPath, string typeName, StandInDte dte, StandInShell shell)
+        {
+            Type type = Assembly.LoadFrom(assemblyPath).GetType(typeName, true);
+            object package = Activator.CreateInstance(type);
+            var services = (IServiceContainer)package;
+            // The container keys by GUID: SDTE is also _DTE and DTE, SVsShell also IVsShell.
+            services.AddService(typeof(SDTE), dte);
+            services.AddService(typeof(DTE2), dte);
+            services.AddService(typeof(SVsShell), shell);
+            type.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(package, null);
+            shell.EndZombieState();
+            return package;
+        }
+
+        /// <summary>Opens a file given as file[:line[:column]] and puts the caret there.</summary>
+        public static void OpenAt(StandInDte dte, string caret)
+        {
+            string[] parts = caret.Split(':');
+            int line = 1, column = 1, last = parts.Length;
+            if (last > 2 && int.TryParse(parts[last - 1], out column) && int.TryParse(parts[last - 2], out line))
+            {
+                last -= 2;
+            }
+            else if (last > 1 && int.TryParse(parts[last - 1], out line))
+            {
+                column = 1;
+                last -= 1;
+            }
+            else
+            {
+                line = 1;
+                column = 1;
+            }
+            Document document = dte.Documents.Open(string.Join(":", parts, 0, last), "Auto", false);
+            ((TextSelection)document.Selection).MoveToLineAndOffset(line, column, false);
+        }
+
+        /// <summary>Asks the command's status as a menu does and executes it when it is enabled.</summary>
+        public static int Invoke(IOleCommandTarget target, Guid group, uint command)
+        {
+            var status = new[] { new OLECMD { cmdID = command } };
+            int hr = target.QueryStatus(ref group, 1, status, IntPtr.Zero);
+            var flags = (OLECMDF)status[0].cmdf;
+            Console.WriteLine("command {0}: status {1} ({2})", command, flags, hr);
+            if (hr < 0 || (flags & OLECMDF.OLECMDF_ENABLED) == 0)
+            {
+                return 1;
+            }
+            hr = target.Exec(ref group, command, 0, IntPtr.Zero, IntPtr.Zero);
+            Console.WriteLine("command {0}: executed ({1})", command, hr);
+            return hr < 0 ? 1 : 0;
+        }
+    }
+}

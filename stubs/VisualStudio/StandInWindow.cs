@@ -1,0 +1,98 @@
+// Stand-in for a Visual Studio window (EnvDTE.Window, supplied by the IDE): the main window (never shown) or a
+// document's editor window. Only the members the packages call.
+using System;
+using EnvDTE;
+
+namespace VisualStudio.StandIn
+{
+    public class StandInWindow : Window
+    {
+        private readonly StandInDocument document;
+
+        internal StandInWindow(StandInDocument document, vsWindowType type)
+        {
+            this.document = document;
+            Type = type;
+        }
+
+        public vsWindowType Type { get; private set; }
+
+        public Document Document { get { return document; } }
+
+        public object Selection { get { return document == null ? null : document.Selection; } }
+
+        public ProjectItem ProjectItem { get { return document == null ? null : document.ProjectItem; } }
+
+        public Project Project { get { return ProjectItem == null ? null : ProjectItem.ContainingProject; } }
+
+        public object Object { get { return document == null ? null : document.Object(null); } }
+
+        public string Caption { get { return document == null ? "Visual Studio" : document.Name; } set { } }
+
+        public string Kind { get { return document == null ? "Tool" : "Document"; } }
+
+        /// <summary>The stand-in shows no window: it has no handle and is not visible.</summary>
+        public IntPtr HWnd { get { return IntPtr.Zero; } }
+
+        public bool Visible { get { return false; } set { } }
+
+        public int Left { get { return 0; } set { } }
+
+        public int Top { get { return 0; } set { } }
+
+        public int Width { get { return 0; } set { } }
+
+        public int Height { get { return 0; } set { } }
+
+        public void Activate()
+        {
+            if (document != null)
+            {
+                document.Activate();
+            }
+        }
+
+        public void Close(vsSaveChanges SaveChanges)
+        {
+            if (document != null)
+            {
+                document.Close(SaveChanges);
+            }
+        }
+
+        // The interfaces' members: those above forward there, the rest are not called by the packages.
+        EnvDTE.Windows EnvDTE.Window.Collection { get { throw new NotImplementedException(); } }
+        bool EnvDTE.Window.Visible { get { return Visible; } set { Visible = value; } }
+        int EnvDTE.Window.Left { get { return Left; } set { Left = value; } }
+        int EnvDTE.Window.Top { get { return Top; } set { Top = value; } }
+        int EnvDTE.Window.Width { get { return Width; } set { Width = value; } }
+        int EnvDTE.Window.Height { get { return Height; } set { Height = value; } }
+        EnvDTE.vsWindowState EnvDTE.Window.WindowState { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        void EnvDTE.Window.SetFocus() { throw new NotImplementedException(); }
+        EnvDTE.vsWindowType EnvDTE.Window.Type { get { return Type; } }
+        void EnvDTE.Window.SetKind(EnvDTE.vsWindowType eKind) { throw new NotImplementedException(); }
+        EnvDTE.LinkedWindows EnvDTE.Window.LinkedWindows { get { throw new NotImplementedException(); } }
+        EnvDTE.Window EnvDTE.Window.LinkedWindowFrame { get { throw new NotImplementedException(); } }
+        void EnvDTE.Window.Detach() { throw new NotImplementedException(); }
+        void EnvDTE.Window.Attach(System.IntPtr lWindowHandle) { throw new NotImplementedException(); }
+        System.IntPtr EnvDTE.Window.HWnd { get { return HWnd; } }
+        string EnvDTE.Window.Kind { get { return Kind; } }
+        string EnvDTE.Window.ObjectKind { get { throw new NotImplementedException(); } }
+        object EnvDTE.Window.Object { get { return Object; } }
+        object EnvDTE.Window.get_DocumentData(string bstrWhichData) { throw new NotImplementedException(); }
+        EnvDTE.ProjectItem EnvDTE.Window.ProjectItem { get { return ProjectItem; } }
+        EnvDTE.Project EnvDTE.Window.Project { get { return Project; } }
+        EnvDTE.DTE EnvDTE.Window.DTE { get { throw new NotImplementedException(); } }
+        EnvDTE.Document EnvDTE.Window.Document { get { return Document; } }
+        object EnvDTE.Window.Selection { get { return Selection; } }
+        bool EnvDTE.Window.Linkable { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        void EnvDTE.Window.Activate() { Activate(); }
+        void EnvDTE.Window.Close(EnvDTE.vsSaveChanges SaveChanges) { Close(SaveChanges); }
+        string EnvDTE.Window.Caption { get { return Caption; } set { Caption = value; } }
+        void EnvDTE.Window.SetSelectionContainer(ref object[] Objects) { throw new NotImplementedException(); }
+        bool EnvDTE.Window.IsFloating { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        bool EnvDTE.Window.AutoHides { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        void EnvDTE.Window.SetTabPicture(object Picture) { throw new NotImplementedException(); }
+        EnvDTE.ContextAttributes EnvDTE.Window.ContextAttributes { get { throw new NotImplementedException(); } }
+    }
+}
