@@ -37,6 +37,19 @@ namespace TalreLio.GhostDoc.Gui
         #endregion
 
         /// <summary>
+        /// Gets or sets the colour of the frame.
+        /// </summary>
+        public Color BorderColor
+        {
+            get { return frameColor; }
+            set
+            {
+                frameColor = value;
+                Invalidate();
+            }
+        }
+
+        /// <summary>
         /// Gets the border width size.
         /// </summary>
         public int BorderWidth
