@@ -312,7 +312,7 @@ namespace Singletons
 
         public void AddCommandFilter(IRule currentRule)
         {
-            var view = DocumentWindowResolver.GetTextView(m_filePath);
+            var view = Analysis.RunningDocumentMonitor.FindTextView(m_filePath);
 
             if (view != null)
             {

@@ -239,7 +239,7 @@ namespace Analysis
 								// Grid updates are suspended so that violations added during the
 								// run do not redraw the grid row by row. The inner finally resumes
 								// them.
-								violationViewGridService.CurrentView().SuspendUpdates(violationViewGridService.CurrentView().Band);
+								violationViewGridService.CurrentView().BeginUpdate();
 							}
 							catch (Exception ex)
 							{
@@ -273,8 +273,8 @@ namespace Analysis
 					{
 						if (violationViewGridService.SolutionView() != null)
 						{
-							// The solution view gets a null set before the run starts.
-							violationViewGridService.SolutionView().AddViolations(null, false);
+							// The solution view's summary message is hidden before the run starts.
+							violationViewGridService.SolutionView().UpdateSummary(null, false);
 						}
 					}
 
@@ -308,7 +308,7 @@ namespace Analysis
 					{
 						try
 						{
-							violationViewGridService.CurrentView().ResumeUpdates(violationViewGridService.CurrentView().Band);
+							violationViewGridService.CurrentView().EndUpdate();
 						}
 						catch (Exception ex)
 						{

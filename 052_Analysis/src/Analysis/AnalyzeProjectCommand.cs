@@ -149,9 +149,8 @@ namespace Analysis
                     {
                         if (null != vsService.SolutionView())
                         {
-                            // Old violations are removed first so that the grid only shows this
-                            // project's results.
-                            vsService.SolutionView().ClearViolations(null, false);
+                            // The grid's summary message is hidden before the project runs.
+                            vsService.SolutionView().UpdateSummary(null, false);
                         }
                     }
 

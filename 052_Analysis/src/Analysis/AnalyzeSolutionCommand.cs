@@ -203,7 +203,7 @@ internal class AnalyzeSolutionCommand : GridRuleHandlerBase
                 {
                     if (resultsGridService.SolutionView() != null)
                     {
-                        resultsGridService.SolutionView().HideEditorControl(null, false);
+                        resultsGridService.SolutionView().UpdateSummary(null, false);
                     }
                 }
 

@@ -55,11 +55,11 @@ namespace Analysis
                 // checker is started.
                 ConfigurationCache.CanConnect();
 
-                // An expired trial always uses the built-in shared folder; otherwise the user
-                // registry value wins and the global one is read only when the user value is null
-                // or whitespace.
+                // An expired trial always uses the built-in shared folder, licence data this build
+                // does not hold (empty); otherwise the user registry value wins and the global one
+                // is read only when the user value is null or whitespace.
                 if (ConfigurationCache.IsTrialExpired())
-                    sharedFolder = Constants.AD_SharedFolder;
+                    sharedFolder = string.Empty;
                 else
                 {
                     sharedFolder = RegistryAccess.GetStringRegistryValue(Constants.Property.SharedFolder, string.Empty);
@@ -108,13 +108,13 @@ namespace Analysis
                     if (!Constants.Property.IsAdmin())
                     {
                         string vsixSharedFolder =
-                            RegistryAccess.GetStringRegistryValue(Constants.VsixSharedFolderRegKeyName,
+                            RegistryAccess.GetStringRegistryValue(Constants.Property.SharedFolder,
                                                                   string.Empty);
                         if (string.IsNullOrEmpty(vsixSharedFolder) || !System.IO.Directory.Exists(vsixSharedFolder))
                         {
                             vsixSharedFolder =
                                 RegistryAccess.GetGlobalStringRegistryValue(
-                                    Constants.VsixSharedFolderRegKeyName, string.Empty);
+                                    Constants.Property.SharedFolder, string.Empty);
                             if (string.IsNullOrEmpty(vsixSharedFolder) || !System.IO.Directory.Exists(vsixSharedFolder))
                                 using (var form = new SharedFolderForm())
                                 {
@@ -124,7 +124,7 @@ namespace Analysis
                                         form.ShowDialog(
                                             ApplicationWrapper()) ==
                                         System.Windows.Forms.DialogResult.OK)
-                                        RegistryAccess.SetStringRegistryValue(Constants.VsixSharedFolderRegKeyName,
+                                        RegistryAccess.SetStringRegistryValue(Constants.Property.SharedFolder,
                                                                               form.SharedFolder);
                                     else
                                         return;
@@ -144,7 +144,9 @@ namespace Analysis
                      handledExceptionService.LogHandler("CheckLatestVersionCommand: cirVersion is empty!");
                 var cirSdkVersion = rl.GetAssemblyVersion(System.IO.Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.dll"), UnhandledExceptionManager.LogFileName);
                 
-                string checksum = Constants.Checksum;
+                // The licence checksum is licence data, which this build does not hold: it stays
+                // empty, like the other licence values.
+                string checksum = string.Empty;
                 string vsVersion = Constants.Version;
 
                 ProcessStartInfo startInfo = new ProcessStartInfo();

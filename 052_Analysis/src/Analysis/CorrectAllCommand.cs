@@ -356,7 +356,7 @@ namespace Analysis
                         {
                             markerService.SubscribeDocuments();
                         }
-                        gridPanel.SetBusy(false);
+                        gridPanel.SetEditable(false);
                         if (violationViewGridService != null)
                         {
                             violationViewGridService.NotifySolutionChanged();

@@ -11,5 +11,10 @@ namespace Analysis
 		{
 			return control.Visible;
 		}
+
+		public static bool Invoke(Control control)
+		{
+			return control.Visible;
+		}
 	}
 }

@@ -74,7 +74,7 @@ namespace Analysis {
 						ViolationViewGridService violationViewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 						if (violationViewGridService != null) {
 							if (violationViewGridService.SolutionView() != null) {
-								violationViewGridService.SolutionView().RefreshProfiles();
+								violationViewGridService.SolutionView().LoadButtonStates();
 							}
 						}
 						RunningDocumentMonitor.GetInstance().StartReview(true);

@@ -1050,7 +1050,7 @@ namespace Analysis
             return true;
         }
 
-        private static Microsoft.VisualStudio.TextManager.Interop.IVsTextView FindTextView(string path)
+        internal static Microsoft.VisualStudio.TextManager.Interop.IVsTextView FindTextView(string path)
         {
             TalreLio.CodeObjectModel.Reflection.IPackageService packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services.ServiceManager.Services
                 .GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService));

@@ -1,0 +1,13 @@
+namespace Analysis
+{
+	/// <summary>
+	/// Stands for string.IsNullOrEmpty.
+	/// </summary>
+	internal static class StringChecker
+	{
+		public static bool Invoke(string value)
+		{
+			return string.IsNullOrEmpty(value);
+		}
+	}
+}
