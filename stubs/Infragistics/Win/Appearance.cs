@@ -56,6 +56,11 @@ namespace Infragistics.Win
 
         public Alpha ImageBackgroundAlpha { get; set; }
 
+        public Alpha ImageAlpha { get; set; }
+
+        /// <summary>Whether these settings win over the application's style resources.</summary>
+        public bool ForceApplyResources { get; set; }
+
         /// <summary>The mouse pointer over the element, or null for the control's own.</summary>
         public Cursor Cursor { get; set; }
 

@@ -195,14 +195,21 @@ namespace Infragistics.Win.UltraWinGrid
             this.DataBind();
         }
 
-        void ISupportInitialize.BeginInit()
+        public void BeginInit()
         {
             this.BeginUpdate();
         }
 
-        void ISupportInitialize.EndInit()
+        public void EndInit()
         {
             this.EndUpdate();
+        }
+
+        /// <summary>The border around the grid (its layout's).</summary>
+        public UIElementBorderStyle BorderStyle
+        {
+            get { return this.DisplayLayout.BorderStyle; }
+            set { this.DisplayLayout.BorderStyle = value; }
         }
 
         /// <summary>Stops repainting until the matching EndUpdate.</summary>

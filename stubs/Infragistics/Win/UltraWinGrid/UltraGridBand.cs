@@ -41,6 +41,9 @@ namespace Infragistics.Win.UltraWinGrid
 
         public bool UseRowLayout { get; set; }
 
+        /// <summary>Whether the headers of column groups show (the stand-in has no column groups).</summary>
+        public bool GroupHeadersVisible { get; set; }
+
         /// <summary>The first shown column in display order, or null (one scroll region: the region is not consulted).</summary>
         public UltraGridColumn GetFirstVisibleCol(ColScrollRegion region, bool includeRowSelectors)
         {

@@ -47,6 +47,9 @@ namespace Infragistics.Win.UltraWinGrid
 
         public Appearance CaptionAppearance { get; set; } = new Appearance();
 
+        /// <summary>How the bar between horizontal scroll regions looks (the stand-in has one region).</summary>
+        public Appearance SplitterBarHorizontalAppearance { get; set; } = new Appearance();
+
         public DefaultableBoolean CaptionVisible { get; set; }
 
         public DefaultableBoolean UseOptimizedDataResetMode { get; set; }

@@ -61,6 +61,12 @@ namespace Infragistics.Win.UltraWinGrid
 
         public bool Hidden { get; set; }
 
+        /// <summary>Whether the band's column filters leave this row out.</summary>
+        public bool IsFilteredOut
+        {
+            get { return !this.Band.ColumnFilters.MeetsCriteria(this); }
+        }
+
         public bool Selected
         {
             get { return this.Grid.Selected.Rows.Contains(this); }

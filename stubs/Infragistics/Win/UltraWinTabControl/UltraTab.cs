@@ -35,6 +35,12 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public int FixedWidth { get; set; }
 
+        /// <summary>This tab's own settings.</summary>
+        public UltraTabSettings Settings
+        {
+            get { return new UltraTabSettings(this); }
+        }
+
         public int Width
         {
             get { return this.Control != null && this.Index >= 0 ? this.Control.GetTabRect(this.Index).Width : this.FixedWidth; }
