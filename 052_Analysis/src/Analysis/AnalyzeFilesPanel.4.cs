@@ -50,7 +50,7 @@ namespace Analysis
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void HandleBottomPanelClick(object sender, EventArgs e)
         {
-            statisticsPresenter.Toggle();
+            statisticsPresenter.UpdateButtonState();
         }
 
         private void OnFormLoadedOnce(object sender, EventArgs e)
@@ -420,7 +420,7 @@ namespace Analysis
                 // The tab gets the highlighted style if any excluded list has at least one entry.
                 // Otherwise it gets plain text. A null list counts as empty.
                 if ((search.ExcludedRules != null && search.ExcludedRules.Count > 0) ||
-                    (search.RulesList() != null && search.RulesList().Count > 0) ||
+                    (search.RulesList != null && search.RulesList.Count > 0) ||
                     (search.Projects != null && search.Projects.Count > 0) ||
                     (search.Files != null && search.Files.Count > 0))
                 {
@@ -438,9 +438,9 @@ namespace Analysis
         /// <param name="text">The status text.</param>
         public void SetStatusText(string text)
         {
-            excludedPresenter.SetStatusText(text);
-            violationsPresenter.SetStatusText(text);
-            summaryPresenter.SetStatusText(text);
+            excludedPresenter.ShowStatisticsFile(text);
+            violationsPresenter.SetFilterText(text);
+            summaryPresenter.SetPivotLayout(text);
         }
 
         /// <summary>

@@ -331,7 +331,7 @@ namespace Analysis
             // The workspace is assumed to be non-null, and the cast below throws if it is not a
             // FramedUserControl.
             workspace.BackColor = env.GetEnvBackColor();
-            ((FramedUserControl)workspace).BorderColor = env.GetEnvBorderColor();
+            ((TalreLio.GhostDoc.Gui.FramedUserControl)workspace).BorderColor = env.GetEnvBorderColor();
             splitter.BackColor = env.GetEnvBackColor();
         }
     }

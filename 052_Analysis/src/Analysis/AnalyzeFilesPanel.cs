@@ -128,7 +128,7 @@ namespace Analysis
 		/// Indicates whether the analysis is being stopped.
 		/// </summary>
 		private bool isAnalysisStopping = false;
-		private int progressValue;
+		private System.Drawing.Point progressValue;
 		/// <summary>
 		/// Represents the Windows Forms designer container.
 		/// </summary>
@@ -221,7 +221,7 @@ namespace Analysis
 					themeService.ThemeChanged -= new EventHandler(OnRefreshTimerTick);
 				}
 			}
-			InstanceHolder0902.Invoke(this, disposing);
+			base.Dispose(disposing);
 		}
 
 		#endregion

@@ -141,7 +141,7 @@ namespace Analysis
         ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 
       if (vvgs != null)
-        vvgs.IsRefreshSuppressed(true);
+        vvgs.IsRefreshSuppressed = true;
 
       // Result tells the owner that the user chose Update rather than Cancel.
       this.Result = true;

@@ -13,5 +13,10 @@ namespace Analysis
 		{
 			return appearance.FontData;
 		}
+
+		public static FontData ccb5042269a559d2f82228c68a55c0537(Appearance appearance)
+		{
+			return appearance.FontData;
+		}
 	}
 }

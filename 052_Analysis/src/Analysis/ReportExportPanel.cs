@@ -781,7 +781,7 @@ namespace Analysis
 				iWin.applicationObject = ambienceAddInService.ApplicationObject;
 				if (saveViewForm.ShowDialog(iWin) == DialogResult.OK)
 				{
-					return string.Concat(saveViewForm.NewViewName(), ".xml");
+					return string.Concat(saveViewForm.NewViewName, ".xml");
 				}
 			}
 			finally

@@ -13,5 +13,10 @@ namespace Analysis
 		{
 			fontData.Bold = value;
 		}
+
+		public static void ccb5042269a559d2f82228c68a55c0537(FontData fontData, DefaultableBoolean value)
+		{
+			fontData.Bold = value;
+		}
 	}
 }

@@ -14,5 +14,10 @@ namespace Analysis
 		{
 			return value.Length;
 		}
+
+		public static int ccb5042269a559d2f82228c68a55c0537(string value)
+		{
+			return value.Length;
+		}
 	}
 }

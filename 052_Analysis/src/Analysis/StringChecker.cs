@@ -1,0 +1,13 @@
+namespace Analysis
+{
+	/// <summary>
+	/// Stands for string.IsNullOrEmpty(value).
+	/// </summary>
+	internal static class StringChecker
+	{
+		public static bool cb5aa1e1d66d0fe9e5d3b600e571717c8(string value)
+		{
+			return string.IsNullOrEmpty(value);
+		}
+	}
+}
