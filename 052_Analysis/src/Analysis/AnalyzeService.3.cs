@@ -444,7 +444,7 @@ namespace Analysis
 								SessionService sessionService = (SessionService) ServiceManager.Services.GetService( typeof(SessionService) );
 								if( sessionService.GetSession() != null )
 								{
-									sessionService.GetSession().SetProgressMonitor( null );
+									sessionService.GetSession().SetRule( null );
 								}
 							}
 						}
@@ -684,7 +684,7 @@ namespace Analysis
 										{
 											// Project exclusion is applied only in batch mode. An
 											// interactive run analyzes every project.
-											if( this.ContainsProject( analyzableProjects[i],
+											if( ContainsProject( analyzableProjects[i],
 												parameters.ExcludeProjects) == true )
 											{
 												// skip project
@@ -807,7 +807,7 @@ namespace Analysis
 									{
 										// The solution view is detached from its current data
 										// before the grid receives the new rules.
-										gridService.SolutionView().SetDataSource( null, false );
+										gridService.SolutionView().UpdateSummary( null, false );
 									}
 								
 									gridService.SetRules( this.violations );

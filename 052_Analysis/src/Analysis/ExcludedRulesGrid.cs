@@ -15,6 +15,11 @@ namespace Analysis
     internal sealed class ExcludedRulesGrid : RuleGridBase
     {
         /// <summary>
+        /// Whether the excluded rules were changed and not yet taken over; removing a rule clears it.
+        /// </summary>
+        internal bool HasChanges { get; set; }
+
+        /// <summary>
         /// Initializes a new instance of the ExcludedRulesGrid class.
         /// </summary>
         public ExcludedRulesGrid()
@@ -217,7 +222,7 @@ namespace Analysis
                                     // Data-changed notifications are held back while the rule
                                     // leaves the bound collection; the finally block resumes them
                                     // even if Remove throws.
-                                    SuspendDataChanged();
+                                    SuspendRowSynchronization();
                                     TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection rc = this.DataSource as TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection;
                                     if (rc != null)
                                     {
@@ -230,7 +235,7 @@ namespace Analysis
                                 }
                                 finally
                                 {
-                                    ResumeDataChanged();
+                                    ResumeRowSynchronization();
                                 }
                                 this.HasChanges = false;
                                 break;
