@@ -125,8 +125,8 @@ namespace Analysis
 			this.InitializeTabPage(this.metricsTabPage, "MetricsUltraTabPageControl");
 			this.InitializeTabPage(this.statisticsTabPage, "EEStatisticsUltraTabPageControl");
 			// mainTabs
-			activeTabAppearance.FontData.BoldAsString = "True";
-			selectedTabAppearance.FontData.BoldAsString = "True";
+			activeTabAppearance.FontData.Bold = DefaultableBoolean.True;
+			selectedTabAppearance.FontData.Bold = DefaultableBoolean.True;
 			this.mainTabs.Controls.AddRange(new Control[] { this.mainSharedControlsPage, this.violationsTabPage, this.excludedTabPage, this.metricsTabPage, this.statisticsTabPage, this.pivotViewTabPage });
 			this.mainTabs.Dock = DockStyle.Top;
 			this.mainTabs.Name = "ViolationViewUltraTabControl";
