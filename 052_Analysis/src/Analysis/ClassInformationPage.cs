@@ -406,7 +406,7 @@ namespace Analysis
 
         public override void PrepareData()
         {
-            NewRuleWizard data = this.WizardControl.WizardData as NewRuleWizard;
+            NewRuleWizard data = FindForm() as NewRuleWizard;
 
             if (data != null)
             {
@@ -470,7 +470,7 @@ namespace Analysis
 
 		public override void SaveData()
 		{
-			NewRuleWizard data = this.WizardControl.WizardData as NewRuleWizard;
+			NewRuleWizard data = FindForm() as NewRuleWizard;
 
 			if (data != null)
 			{

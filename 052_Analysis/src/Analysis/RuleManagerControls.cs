@@ -197,7 +197,7 @@ namespace Analysis
         public override void PrepareData()
         {
             // A page hosted by any other wizard type neither loads nor saves.
-            NewRuleWizard wizard = Wizard as NewRuleWizard;
+            NewRuleWizard wizard = FindForm() as NewRuleWizard;
             if (wizard == null)
             {
                 return;
@@ -213,7 +213,7 @@ namespace Analysis
 
         public override void SaveData()
         {
-            NewRuleWizard wizard = Wizard as NewRuleWizard;
+            NewRuleWizard wizard = FindForm() as NewRuleWizard;
             if (wizard == null)
             {
                 return;
@@ -264,12 +264,12 @@ namespace Analysis
 
         public override void PrepareData()
         {
-            NewRuleWizard wizard = Wizard as NewRuleWizard;
+            NewRuleWizard wizard = FindForm() as NewRuleWizard;
         }
 
         public override void SaveData()
         {
-            NewRuleWizard wizard = Wizard as NewRuleWizard;
+            NewRuleWizard wizard = FindForm() as NewRuleWizard;
         }
 
         public override bool ValidateData()

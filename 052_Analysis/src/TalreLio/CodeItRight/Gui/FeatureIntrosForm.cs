@@ -113,7 +113,7 @@ namespace TalreLio.CodeItRight.Gui
             this.headerImage.Name = "HeaderImage";
             this.headerImage.Size = new System.Drawing.Size(16, 16);
             this.headerImage.TabIndex = 0;
-            this.headerImage.Image = new Bitmap(IconResources.App);
+            this.headerImage.Image = IconResources.App.ToBitmap();
             // 
             // headerLabel
             // 
@@ -181,7 +181,7 @@ namespace TalreLio.CodeItRight.Gui
             // Only these two exact sources are supplied. Any other source leaves e.Image unset.
             if (e.Source == "cir")
             {
-                e.Image = new Bitmap(IconResources.App);
+                e.Image = IconResources.App.ToBitmap();
             }
             else if (e.Source == "cir_20_ir_1_250.png")
             {
