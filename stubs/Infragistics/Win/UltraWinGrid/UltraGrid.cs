@@ -195,14 +195,21 @@ namespace Infragistics.Win.UltraWinGrid
             this.DataBind();
         }
 
-        void ISupportInitialize.BeginInit()
+        public void BeginInit()
         {
             this.BeginUpdate();
         }
 
-        void ISupportInitialize.EndInit()
+        public void EndInit()
         {
             this.EndUpdate();
+        }
+
+        /// <summary>The border around the grid (its layout's).</summary>
+        public UIElementBorderStyle BorderStyle
+        {
+            get { return this.DisplayLayout.BorderStyle; }
+            set { this.DisplayLayout.BorderStyle = value; }
         }
 
         /// <summary>Stops repainting until the matching EndUpdate.</summary>
@@ -750,7 +757,7 @@ namespace Infragistics.Win.UltraWinGrid
                 return false;
             }
 
-            List<UltraGridColumn> columns = this.ShownColumns().FindAll(c => c.TabStop != DefaultableBoolean.False);
+            List<UltraGridColumn> columns = this.ShownColumns().FindAll(c => c.TabStop);
             int index = this.ActiveCell == null ? (step > 0 ? 0 : columns.Count - 1) : columns.IndexOf(this.ActiveCell.Column) + step;
             if (index < 0 || index >= columns.Count)
             {
