@@ -3,6 +3,7 @@ using EnvDTE;
 using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 
 namespace DocComments
 {
@@ -11,20 +12,20 @@ namespace DocComments
 	/// </summary>
 	internal class ClassDocumentation : TypeDocumentation
 	{
-		public ClassDocumentation(CommentContext package, IClassBase type, bool isUpdate, bool useParser) 
-			: base(package, type, isUpdate, useParser)
+		public ClassDocumentation(CommentContext namespaceName, IClassBase type, bool isXml, bool reparse) 
+			: base(namespaceName, type, isXml, reparse)
 		{
 		}
 
-		public ClassDocumentation(CommentContext package, CodeClass2 type, CodeLanguage language, bool isUpdate, bool useParser) 
-			: base(package, type, language, type.Access, type.DocComment, type.FullName, isUpdate, useParser)
+		public ClassDocumentation(CommentContext namespaceName, CodeClass2 type, CodeLanguage language, bool isXml, bool reparse) 
+			: base(namespaceName, type, language, type.Access, type.DocComment, type.FullName, isXml, reparse)
 		{
-			activePrjSettingsKey = package.GetProjectFile();
+			currentFileContent = namespaceName.GetProjectFile();
 			// Generic classes get the Generic flag on top of their access modifiers, so the rule
 			// lookup can tell them apart from non-generic classes.
 			if (type.IsGeneric)
 			{
-				var newModifiers = GetModifiers(type.Access) | MemberModifiers.Generic;
+				var newModifiers = PrepareMemberModifiers(type.Access) | MemberModifiers.Generic;
 				modifiers = (int) newModifiers;
 			}
 
@@ -33,32 +34,32 @@ namespace DocComments
 
 		public override string BuildComment()
 		{
-			// A non-empty result here is used as the comment itself, and the name check and rule
+			// A non-empty result here is used as the comment itself, and the _name check and rule
 			// matching are skipped.
-			if (!string.IsNullOrEmpty(GetLanguageSpecificFileName()))
-				return GetLanguageSpecificFileName();
+			if (!string.IsNullOrEmpty(GetPresetComment()))
+				return GetPresetComment();
 
-			if (name == null)
+			if (_name == null)
 			{
 				return null;
 			}
 
-			ClassRuleArgs args = ClassRuleArgs.Create(GetLanguagePreferences(),
+			ClassRuleArgs args = new ClassRuleArgs(GetConfiguration(),
 				modifiers,
-				name,
+				_name,
 				typeParameterNames,
 				existingComment,
 				language);
 
-			ClassRule rule = GetLanguagePreferences().ClassRules.GetMatchingRule(args);
+			ClassRule rule = GetConfiguration().ClassRules.FindMatchingRule(args);
 			if (rule == null)
 			{
 				// A missing matching rule is a configuration error and throws, unlike a missing
-				// name, which returns null.
+				// _name, which returns null.
 				throw new InvalidOperationException("No default rule for classes found.");
 			}
 
-			string comment = XmlDocBuilder.Build(activePrjSettingsKey, rule, args);
+			string comment = XmlDocBuilder.BuildForType(currentFileContent, rule, args);
 
 			return comment;
 		}
@@ -71,14 +72,14 @@ namespace DocComments
 				return null;
 			}
 
-			DocCommentInserter.InsertDocComment(package,
+			DocCommentInserter.InsertDocComment(namespaceName,
 				language,
-				codeObj,
+				member,
 				comment,
 				existingComment,
-				activePrjSettingsKey,
-				region,
-				isUpdate,
+				currentFileContent,
+				commentStart,
+				isXml,
 				forParentNode);
 
 			return comment;
@@ -87,17 +88,17 @@ namespace DocComments
 		public override string InsertTemplate(bool forParentNode)
 		{
 			// Inserts the separator text instead of a rule-rendered comment, with the same
-			// existing-comment and region handling.
-			string comment = SeparatorComment;
+			// existing-comment and commentStart handling.
+			string comment = Template;
 
-			DocCommentInserter.InsertDocComment(package,
+			DocCommentInserter.InsertDocComment(namespaceName,
 				language,
-				codeObj,
+				member,
 				comment,
 				existingComment,
-				activePrjSettingsKey,
-				region,
-				isUpdate,
+				currentFileContent,
+				commentStart,
+				isXml,
 				forParentNode);
 
 			return comment;
@@ -107,13 +108,13 @@ namespace DocComments
 		{
 			// Parser-model objects keep the current selection. Code-model objects scroll to the
 			// class header start point.
-			if (codeObj is IClassContent)
+			if (member is IClassContent)
 			{
-				CommentWriter.ScrollToBeginning(selection, false);
+				CommentWriter.SetActivePoint(selection, false);
 			}
 			else
 			{
-				CommentWriter.ScrollToBeginning(selection, false, ((CodeClass2)codeObj).GetStartPoint(
+				CommentWriter.SetActivePoint(selection, false, ((CodeClass2)member).GetStartPoint(
 					vsCMPart.vsCMPartHeader));
 			}
 		}

@@ -86,7 +86,7 @@ namespace DocComments
             entityName               = member.Name;
             this.member              = member;
             currentFileContent       = namespaceName.GetProjectFile();
-            ReturnTypeName           = GetReturnTypeContent(member.ReturnType, member);
+            ReturnTypeName           = GetTypeName(member.ReturnType, member);
             var parent = member.Parent;
             TypeParameters = TopicWriter.GetTypeParameterNames(parent as ITypeParameters);
             // Requires the parent to implement IClassContent; any other parent makes this cast
@@ -190,7 +190,7 @@ namespace DocComments
             {
                 this.existingComment = string.Empty;
             }
-            this.modifiers         = (int) GetMemberModifiers(modifiers);
+            this.modifiers         = (int) PrepareMemberModifiers(modifiers);
             _name                  = name;
             this.member            = cocmEntity;
             ReturnTypeName         = CodeModelHelper.GetTypeName(returnType);

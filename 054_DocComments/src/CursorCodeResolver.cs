@@ -495,7 +495,7 @@ namespace DocComments
             {
                 if (projectFile != null)
                 {
-                    IParseInformation parseInformation = parserService.ParseFile(projectFile, Languages.All);
+                    IParseInformation parseInformation = parserService.ParseFile(projectFile, TalreLio.CodeObjectModel.Reflection.Languages.All);
                 }
             }
         }
@@ -780,6 +780,26 @@ namespace DocComments
         }
 
         /// <summary>
+        /// The selection of the active document; its file is parsed too unless the IDE's code
+        /// model is asked instead (C++ always goes to the code model).
+        /// </summary>
+        /// <returns>true if the selection was found.</returns>
+        bool GetTextSelection(CodeLanguage codeLanguage, out TextSelection selection, out ICompilationUnit compilationUnit, ref string file, bool useCodeModel)
+        {
+            selection = null;
+            compilationUnit = null;
+            TextDocument textDocument;
+            bool found = useCodeModel || codeLanguage == CodeLanguage.CPlusPlus
+                ? GetProjectFile(out textDocument, ref file)
+                : GetTextAndCompilationUnit(out textDocument, out compilationUnit, ref file);
+            if (found)
+            {
+                selection = textDocument.Selection;
+            }
+            return selection != null;
+        }
+
+        /// <summary>
         /// Validates the file to document using parserService.
         /// </summary>
         /// <returns>true if the file was successfully parsed.</returns>
@@ -799,7 +819,7 @@ namespace DocComments
             try
             {
                 // Gets a new IParseInformation or updates current one
-                parseInformation = parserService.ParseFile(projectFile, Languages.All);
+                parseInformation = parserService.ParseFile(projectFile, TalreLio.CodeObjectModel.Reflection.Languages.All);
             }
             catch (Exception exc)
             {

@@ -3,6 +3,7 @@ using EnvDTE;
 using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 using CodeElements = EnvDTE.CodeElements;
 
 namespace DocComments
@@ -23,7 +24,7 @@ namespace DocComments
 		/// parameters and a non-nullable return type, and the type parameter names from the base
 		/// stay in place.
 		/// </summary>
-		public DelegateDocumentation(CommentContext package, IDelegate type, bool isUpdate, bool useParser) : base(package, (IClassBase)type, isUpdate, useParser)
+		public DelegateDocumentation(CommentContext namespaceName, IDelegate type, bool isXml, bool reparse) : base(namespaceName, (IClassBase)type, isXml, reparse)
 		{
 			returnType = GetTypeName(type.ReturnType, type.InvokeMethod);
 
@@ -58,7 +59,7 @@ namespace DocComments
 						}
 
 						parameters[i] = new ParameterRuleArgs(
-							GetLanguagePreferences(),
+							GetConfiguration(),
 							GetTypeName(parameter.ReturnType, type.InvokeMethod),
 							isNullable,
 							parameter.Name,
@@ -68,8 +69,8 @@ namespace DocComments
 				}
 			}
 		}
-		public DelegateDocumentation(CommentContext package, CodeDelegate type, CodeLanguage language, bool isUpdate, bool useParser) 
-			: base(package, type, language, type.Access, type.DocComment, type.FullName, isUpdate, useParser)
+		public DelegateDocumentation(CommentContext namespaceName, CodeDelegate type, CodeLanguage language, bool isXml, bool reparse) 
+			: base(namespaceName, type, language, type.Access, type.DocComment, type.FullName, isXml, reparse)
 		{
 			// read parameters
 			CodeElements elements = type.Children;
@@ -81,13 +82,13 @@ namespace DocComments
 				var element = (CodeParameter) elements.Item(i + 1);
 
 				string type2 = CodeModelHelper.GetTypeName(element.Type);
-				string name = element.Name;
+				string _name = element.Name;
 				var rule = CodeModelHelper.GetParameterModifiers(element, language);
 
-			    parameters[i] = new ParameterRuleArgs(GetLanguagePreferences(),
+			    parameters[i] = new ParameterRuleArgs(GetConfiguration(),
 					type2,
 			        CodeModelHelper.IsNullableType(element.Type),
-					name,
+					_name,
 					rule,
 					language);
 			}
@@ -118,25 +119,25 @@ namespace DocComments
 
 		public override string BuildComment()
 		{
-			if (!string.IsNullOrEmpty(GetLanguageSpecificFileName()))
-				return GetLanguageSpecificFileName();
+			if (!string.IsNullOrEmpty(GetPresetComment()))
+				return GetPresetComment();
 
-			if (name == null)
+			if (_name == null)
 			{
 				return null;
 			}
 
-			var renderArgs = DelegateRuleArgs.Create(GetLanguagePreferences(),
+			var renderArgs = new DelegateRuleArgs(GetConfiguration(),
 				modifiers,
 				returnType,
 				returnTypeIsNullable,
-				name,
+				_name,
 				typeParameterNames,
 				parameters,
 				existingComment,
 				language);
 
-			DelegateRule rule = GetLanguagePreferences().DelegateRules.GetMatchingRule(renderArgs);
+			DelegateRule rule = GetConfiguration().DelegateRules.FindMatchingRule(renderArgs);
 			if (rule == null)
 			{
 				throw new InvalidOperationException("No default rule for delegate found.");
@@ -156,14 +157,14 @@ namespace DocComments
 				return null;
 			}
 
-			DocCommentInserter.InsertDocComment(package,
+			DocCommentInserter.InsertDocComment(namespaceName,
 				language,
-				codeObj,
+				member,
 				comment,
 				existingComment,
-				activePrjSettingsKey,
-				region,
-				isUpdate,
+				currentFileContent,
+				commentStart,
+				isXml,
 				forParentNode);
 
 			return comment;
@@ -171,15 +172,15 @@ namespace DocComments
 
 		public override string InsertTemplate(bool forParentNode)
 		{
-			string comment = SeparatorComment;
-			DocCommentInserter.InsertDocComment(package,
+			string comment = Template;
+			DocCommentInserter.InsertDocComment(namespaceName,
 				language,
-				codeObj,
+				member,
 				comment,
 				existingComment,
-				activePrjSettingsKey,
-				region,
-				isUpdate,
+				currentFileContent,
+				commentStart,
+				isXml,
 				forParentNode);
 
 			return comment;
@@ -187,14 +188,14 @@ namespace DocComments
 
 		public override void WriteCommentTo(TextSelection selection)
 		{
-			if (codeObj is IClassContent)
+			if (member is IClassContent)
 			{
 				// Passes true here, where the class writer passes false.
-				CommentWriter.ScrollToBeginning(selection, true);
+				CommentWriter.SetActivePoint(selection, true);
 			}
 			else
 			{
-				CommentWriter.ScrollToBeginning(selection, true, ((CodeDelegate)codeObj).GetStartPoint(
+				CommentWriter.SetActivePoint(selection, true, ((CodeDelegate)member).GetStartPoint(
 					vsCMPart.vsCMPartHeader));
 			}
 		}

@@ -147,7 +147,7 @@ namespace DocComments
 			if (!string.IsNullOrEmpty(xmlComment))
 			{
 				xmlComment = "<doc>" + Environment.NewLine + xmlComment + Environment.NewLine + "</doc>";
-				XmlDocument doc = XmlHelper.LoadFromString(xmlComment, DocCommentSource.IntelliSense);
+				XmlDocument doc = RuleArgs.LoadDocComment(xmlComment, DocCommentSource.Existing);
 				if (doc != null)
 				{
 					xmlComment = doc.OuterXml;
@@ -213,7 +213,7 @@ namespace DocComments
 
 							if (show)
 							{
-								if (!item.IsOpen("{FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF}"))
+								if (!item.get_IsOpen("{FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF}"))
 								{
 									Window window = item.Open("{00000000-0000-0000-0000-000000000000}");
 								}
@@ -352,7 +352,7 @@ namespace DocComments
 
 					if (show)
 					{
-						if (!item.IsOpen("{FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF}"))
+						if (!item.get_IsOpen("{FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF}"))
 						{
 							Window window = item.Open("{00000000-0000-0000-0000-000000000000}");
 						}

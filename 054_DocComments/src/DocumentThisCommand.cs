@@ -66,7 +66,7 @@ namespace DocComments
                     var configFile = ((VsPackage) packageService.ServiceProvider).RuleConfigurationFile;
                     if (configFile != null)
                     {
-                        var result = configFile.GetCurrentConfiguration();
+                        var result = configFile.Configuration;
                         return result;
                     }
                     else
@@ -243,7 +243,7 @@ namespace DocComments
 			UnhandledExceptionManager.LogHandler("DocumentThisCommandImplementation->Run...");
 
 		    // Documenting while a solution is still loading is refused with a warning.
-		    if (DteAccessor.SolutionHelperInstance.isSolutionStillLoading())
+		    if (DteAccessor.GetInstance().IsSolutionLoading())
 			{
 				UnhandledExceptionManager.LogHandler("DocumentThisCommandImplementation->Run: solution loading...");
 				((NotificationService)ServiceManager.Services.GetService(typeof(NotificationService))).ShowWarningMessage("The action cannot be performed at this time - Visual Studio still loading the project.");
@@ -366,7 +366,7 @@ namespace DocComments
                     "\r\n" +
                     "After that, you can compare the new file and your backup,\r\n" +
                     "copy changes over the new file by importing the backup, etc.",
-                    AssemblyHelper.GetCompanyFolder()));
+                    Path.GetDirectoryName(LoggingService.GetGhostDocConfigurationFolderPath())));
             }
             catch (DocCommentFormatException dcfEx)
             {

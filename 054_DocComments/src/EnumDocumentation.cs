@@ -3,53 +3,54 @@ using EnvDTE;
 using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 
 namespace DocComments
 {
 	/// <summary>
 	/// Enums have no type parameters or parameters, so the rule arguments hold only modifiers,
-	/// name, existing comment and language.
+	/// _name, existing comment and language.
 	/// </summary>
 	internal class EnumDocumentation : TypeDocumentation
 	{
 		/// <summary>
 		/// Parser path. The enum is cast to IClassBase to reuse the shared base constructor.
 		/// </summary>
-		public EnumDocumentation(CommentContext package, IEnum type, bool isUpdate, bool useParser) : base(package, (IClassBase)type, isUpdate, useParser)
+		public EnumDocumentation(CommentContext namespaceName, IEnum type, bool isXml, bool reparse) : base(namespaceName, (IClassBase)type, isXml, reparse)
 		{
 		}
 
-		public EnumDocumentation(CommentContext package, CodeEnum type, CodeLanguage language, bool isUpdate, bool useParser) 
-			: base(package, type, language, type.Access, type.DocComment, type.FullName, isUpdate, useParser)
+		public EnumDocumentation(CommentContext namespaceName, CodeEnum type, CodeLanguage language, bool isXml, bool reparse) 
+			: base(namespaceName, type, language, type.Access, type.DocComment, type.FullName, isXml, reparse)
 		{
 		}
 
 		public override string BuildComment()
 		{
-			// A non-empty result here is returned as the comment, skipping the name check and rule
+			// A non-empty result here is returned as the comment, skipping the _name check and rule
 			// matching.
-			if (!string.IsNullOrEmpty(GetLanguageSpecificFileName()))
-				return GetLanguageSpecificFileName();
+			if (!string.IsNullOrEmpty(GetPresetComment()))
+				return GetPresetComment();
 
-			if (name == null)
+			if (_name == null)
 			{
 				return null;
 			}
 			
-			var renderArgs = EnumRuleArgs.Create(GetLanguagePreferences(),
+			var renderArgs = new EnumRuleArgs(GetConfiguration(),
 				modifiers,
-				name,
+				_name,
 				existingComment,
 				language);
 
-			EnumRule rule = GetLanguagePreferences().EnumRules.GetMatchingRule(renderArgs);
+			EnumRule rule = GetConfiguration().EnumRules.FindMatchingRule(renderArgs);
 			if (rule == null)
 			{
 				// A missing matching enum rule throws rather than returning null.
 				throw new InvalidOperationException("No default rule for enum found.");
 			}
 
-			string comment = XmlDocBuilder.Build(activePrjSettingsKey, rule, renderArgs);
+			string comment = XmlDocBuilder.BuildForType(currentFileContent, rule, renderArgs);
 			return comment;
 		}
 
@@ -61,14 +62,14 @@ namespace DocComments
 				return null;
 			}
 
-			DocCommentInserter.InsertDocComment(package,
+			DocCommentInserter.InsertDocComment(namespaceName,
 				language,
-				codeObj,
+				member,
 				comment,
 				existingComment,
-				activePrjSettingsKey,
-				region,
-				isUpdate,
+				currentFileContent,
+				commentStart,
+				isXml,
 				forParentNode);
 
 			return comment;
@@ -77,16 +78,16 @@ namespace DocComments
 		public override string InsertTemplate(bool forParentNode)
 		{
 			// Inserts the separator text in place of a rendered enum comment.
-			string comment = SeparatorComment;
+			string comment = Template;
 
-			DocCommentInserter.InsertDocComment(package,
+			DocCommentInserter.InsertDocComment(namespaceName,
 				language,
-				codeObj,
+				member,
 				comment,
 				existingComment,
-				activePrjSettingsKey,
-				region,
-				isUpdate,
+				currentFileContent,
+				commentStart,
+				isXml,
 				forParentNode);
 
 			return comment;
@@ -96,13 +97,13 @@ namespace DocComments
 		{
 			// Parser-model objects keep the current selection. Code-model enums scroll to their
 			// header start point.
-			if (codeObj is IClassContent)
+			if (member is IClassContent)
 			{
-				CommentWriter.ScrollToBeginning(selection, true);
+				CommentWriter.SetActivePoint(selection, true);
 			}
 			else
 			{
-				CommentWriter.ScrollToBeginning(selection, true, ((CodeEnum)codeObj).GetStartPoint(
+				CommentWriter.SetActivePoint(selection, true, ((CodeEnum)member).GetStartPoint(
 					vsCMPart.vsCMPartHeader));
 			}
 		}

@@ -4,6 +4,7 @@ using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 
 namespace DocComments
 {
@@ -27,7 +28,7 @@ namespace DocComments
             // Unlike fields, Static is added only when the event is actually shared.
             if (ev.IsShared)
             {
-                MemberModifiers memberModifiers = GetMemberModifiers(ev.Access);
+                MemberModifiers memberModifiers = PrepareMemberModifiers(ev.Access);
                 memberModifiers |= MemberModifiers.Static;
                 modifiers = (int) memberModifiers;
             }
@@ -36,26 +37,26 @@ namespace DocComments
             ReturnNullable = CodeModelHelper.IsNullableType(ev.Type);
         }
 
-        public override string EventSignature
+        public override string Signature
         {
             get
             {
                 // Cached after the first successful load. For member types other than IEvent or
                 // CodeEvent the flag stays false and the stored value is returned unchanged.
-                if (!eventSignatureLoaded)
+                if (!declarationIsSet)
                 {
                     if (member is IEvent)
                     {
-                        eventSignature       = DocCommentHelper.GetInheritedDocComment((IEvent) member, language);
-                        eventSignatureLoaded = true;
+                        detailedSignature       = DocCommentHelper.GetInheritedDocComment((IEvent) member, language);
+                        declarationIsSet = true;
                     }
                     else if (member is CodeEvent)
                     {
-                        eventSignature       = DocCommentHelper.GetDocCommentFromCodeElement((CodeEvent) member, language);
-                        eventSignatureLoaded = true;
+                        detailedSignature       = DocCommentHelper.GetDocCommentFromCodeElement((CodeEvent) member, language);
+                        declarationIsSet = true;
                     }
                 }
-                return eventSignature;
+                return detailedSignature;
             }
         }
 
@@ -75,18 +76,18 @@ namespace DocComments
                 return null;
             }
             // Loads the signature before building the rule arguments, which read the field.
-            eventSignature = EventSignature;
+            detailedSignature = Signature;
             // Attributes are read only from the member model. For code-model events AttributeMap
             // keeps its previous value.
             if (member is IEvent)
             {
-                AttributeMap = EventAttributeReader.GetAttributes((IEvent) member);
+                AttributeMap = Analysis.MemberReferenceCollector.CollectIdentifierUsages((IEvent) member);
             }
             // Same argument order as fields, but carrying the event signature and attribute map.
             EventRuleArgs seca = new EventRuleArgs(GetConfiguration(), ParentKind, ParentFullName, TypeParameters, modifiers, ReturnTypeName, 
-                ReturnNullable, _name, existingComment, eventSignature, language, AttributeMap);
+                ReturnNullable, _name, new ParameterRuleArgs[0], existingComment, detailedSignature, language, AttributeMap);
             var rules = GetConfiguration().EventRules;
-            EventRule currentRule = rules.Evaluate(seca);
+            EventRule currentRule = rules.FindMatchingRule(seca);
             // A configuration with no rule matching an event is treated as invalid configuration.
             if (currentRule == null)
             {
@@ -124,11 +125,11 @@ namespace DocComments
             // must be a CodeEvent, or the cast throws.
             if (member is IClassContent)
             {
-                CommentWriter.ApplyGhostComment(selection, false);
+                CommentWriter.SetActivePoint(selection, false);
             }
             else
             {
-                CommentWriter.ApplyGhostComment(selection, false,
+                CommentWriter.SetActivePoint(selection, false,
                                                 ((CodeEvent) member).GetStartPoint(vsCMPart.vsCMPartHeader));
             }
         }

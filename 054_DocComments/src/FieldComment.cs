@@ -4,6 +4,7 @@ using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 
 namespace DocComments
 {
@@ -33,7 +34,7 @@ namespace DocComments
         {
             // Recomputed from Access so Static can be added. Every variable is reported as static
             // whatever its declaration says.
-            MemberModifiers modifiers = GetMemberModifiers(variable.Access);
+            MemberModifiers modifiers = PrepareMemberModifiers(variable.Access);
             modifiers |= MemberModifiers.Static;
             this.modifiers = (int) modifiers;
         }
@@ -62,7 +63,7 @@ namespace DocComments
                 ReturnNullable, _name, existingComment, string.Empty, language, null);
 
             var rules = GetConfiguration().FieldRules;
-            FieldRule currentRule = rules.Evaluate(cmai);
+            FieldRule currentRule = rules.FindMatchingRule(cmai);
             // A configuration with no rule matching a field is treated as invalid configuration,
             // not as "no comment".
             if (currentRule == null)
@@ -108,11 +109,11 @@ namespace DocComments
             // CodeVariable2, or the cast throws.
             if (member is IClassContent)
             {
-                CommentWriter.ApplyGhostComment(selection, true);
+                CommentWriter.SetActivePoint(selection, true);
             }
             else
             {
-                CommentWriter.ApplyGhostComment(selection, true,
+                CommentWriter.SetActivePoint(selection, true,
                                                 ((CodeVariable2) member).GetStartPoint(vsCMPart.vsCMPartHeader));
             }
         }

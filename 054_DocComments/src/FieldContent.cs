@@ -15,59 +15,59 @@ namespace DocComments
         /// <summary>
         ///		Initializes a new instance of the <see cref="FieldContent"/> class.
         /// </summary>
-		/// <param name="context">The comment context.</param>
+		/// <param name="namespaceName">The comment namespaceName.</param>
 		/// <param name="constant">The constant.</param>
 		public FieldContent(
-			CommentContext context, 
+			CommentContext namespaceName, 
 			IConstant constant, 
             bool addOrIncreaseInheritdoc, 
             bool addParam) : 
-			base(context, constant, addOrIncreaseInheritdoc, addParam)
+			base(namespaceName, constant, addOrIncreaseInheritdoc, addParam)
 		{
             // A constant adds both Static and Const to whatever filter the base set, so rules
             // keyed on either flag can match it.
-            modifierFilter |= (int)MemberModifiers.Static;
-            modifierFilter |= (int)MemberModifiers.Const;
+            modifiers |= (int)MemberModifiers.Static;
+            modifiers |= (int)MemberModifiers.Const;
 		}
 
         /// <summary>
         ///		Initializes a new instance of the <see cref="FieldContent"/> class.
         /// </summary>
-		/// <param name="context">The comment context.</param>
+		/// <param name="namespaceName">The comment namespaceName.</param>
 		/// <param name="constant">The field.</param>
 		public FieldContent(
-			CommentContext context, 
+			CommentContext namespaceName, 
 			IField constant, 
             bool addOrIncreaseInheritdoc, 
             bool addParam) : 
-			base(context, constant, addOrIncreaseInheritdoc, addParam)
+			base(namespaceName, constant, addOrIncreaseInheritdoc, addParam)
 		{
 		}
 
         /// <summary>
         ///		Initializes a new instance of the <see cref="FieldContent"/> class.
         /// </summary>
-		/// <param name="context">The comment context.</param>
+		/// <param name="namespaceName">The comment namespaceName.</param>
 		/// <param name="constant">The code variable.</param>
         /// <param name="language">The language used.</param>
         public FieldContent(
-            CommentContext context, 
+            CommentContext namespaceName, 
             CodeVariable2 constant, 
             CodeLanguage language, 
             bool addOrIncreaseInheritdoc, 
             bool addParam) : 
             base(
-                context, 
+                namespaceName, 
                 constant, 
                 language, 
                 constant.Access, 
+                constant.DocComment, 
                 constant.Name, 
-                constant.FullName, 
                 constant.Type,
 				addOrIncreaseInheritdoc, 
 				addParam)
         {
-            projectFile = context.GetProjectFile();
+            currentFileContent = namespaceName.GetProjectFile();
 
             // The filter is only replaced for shared or constant variables; otherwise the base
             // filter stays. Unlike the IConstant constructor, this assigns rather than ORs.
@@ -83,7 +83,7 @@ namespace DocComments
                     mods |= MemberModifiers.Const;
                 }
 
-                modifierFilter = (int)mods;
+                modifiers = (int)mods;
             }
 
 			ReturnNullable = CodeModelHelper.IsNullableType(constant.Type);
@@ -98,14 +98,14 @@ namespace DocComments
         public override string BuildComment()
         {
             // A predefined comment always wins over rule-generated text.
-            if (!string.IsNullOrEmpty(GetPredefinedComment()))
+            if (!string.IsNullOrEmpty(GetPresetComment()))
             {
-                return GetPredefinedComment();
+                return GetPresetComment();
             }
 
             // With no display name nothing is built, so InsertComment inserts nothing and returns
             // null.
-            if (originalDispName == null)
+            if (_name == null)
             {
                 return null;
             }
@@ -115,16 +115,16 @@ namespace DocComments
                 ParentKind,
                 ParentFullName,
                 TypeParameters,
-                modifierFilter,
+                modifiers,
                 ReturnTypeName,
                 ReturnNullable,
-                originalDispName,
-                docComment,
+                _name,
+                existingComment,
                 string.Empty,
                 language, 
                 null);
 
-            FieldRule rule = DocumentationBuilderFactory.CreateFieldRule(GetConfiguration().Rules, cachedFieldRuleArgs);
+            FieldRule rule = GetConfiguration().FieldRules.FindMatchingRule(cachedFieldRuleArgs);
             // A configuration without a matching field rule is an error rather than a silent null.
             if (rule == null)
             {
@@ -148,14 +148,14 @@ namespace DocComments
 			}
 
 			DocCommentInserter.InsertDocComment(
-				context,
+				namespaceName,
 				language,
 				member,
 				searchSignature,
-				docComment,
-				projectFile,
-				region,
-				isVerbatim,
+				existingComment,
+				currentFileContent,
+				commentStart,
+				isXml,
                 cleanupTypes);
 
 			return searchSignature;
@@ -171,14 +171,14 @@ namespace DocComments
 			string searchSignature = CodeCommentBase.Template;
 
 			DocCommentInserter.InsertDocComment(
-				context,
+				namespaceName,
 				language,
 				member,
 				searchSignature,
-				docComment,
-				projectFile,
-				region,
-				isVerbatim,
+				existingComment,
+				currentFileContent,
+				commentStart,
+				isXml,
                 cleanupTypes);
 
 			return searchSignature;
@@ -194,11 +194,11 @@ namespace DocComments
             // selection. Any other member must be a CodeVariable2 or the cast throws.
             if (member is IClassContent)
             {
-                CommentWriter.Write(selection, false);
+                CommentWriter.SetActivePoint(selection, false);
                 return;
             }
 
-            CommentWriter.Write(selection, false, ((CodeVariable2)member).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader));
+            CommentWriter.SetActivePoint(selection, false, ((CodeVariable2)member).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Configuration;
 using EnvDTE;
 using EnvDTE80;
 using TalreLio.GhostDoc;
@@ -8,50 +9,50 @@ namespace DocComments
 {
 	internal class InterfaceCommentBuilder : TypeDocumentation
 	{
-		public InterfaceCommentBuilder(CommentContext package, IInterface member, bool cleanOldComment, bool ignoreSettings) :
-			base(package, member, cleanOldComment, ignoreSettings)
+		public InterfaceCommentBuilder(CommentContext namespaceName, IInterface _name, bool isXml, bool modifiers) :
+			base(namespaceName, _name, isXml, modifiers)
 		{
 
 		}
 
-		public InterfaceCommentBuilder(CommentContext package, CodeInterface2 ci, CodeLanguage language, bool cleanOldComment, bool ignoreSettings) : 
-			base(package,
+		public InterfaceCommentBuilder(CommentContext namespaceName, CodeInterface2 ci, CodeLanguage language, bool isXml, bool modifiers) : 
+			base(namespaceName,
 				 ci,
 				 language,
-				 XmlDocument.GetCommentString(ci),
-                 IndentChars.GetSpaces(ci),
-			     XmlDocument.GetLineEnding(ci),
-				 cleanOldComment,
-				 ignoreSettings)
+				 ci.Access,
+                 ci.DocComment,
+			     ci.FullName,
+				 isXml,
+				 modifiers)
 		{
-			template = package.GetProjectFile();
-			typeParameterNames = CodeModelHelper.GetInterfaceTypeParameters(ci, Language);
+			currentFileContent = namespaceName.GetProjectFile();
+			typeParameterNames = CodeModelHelper.GetInterfaceTypeParameters(ci, language);
 		}
 
 		public override string BuildComment()
 		{
 			// A validation error message is returned as the comment text, so callers insert it
 			// like a generated comment and no rule lookup happens.
-			if (!string.IsNullOrEmpty(GetValidationError()))
+			if (!string.IsNullOrEmpty(GetPresetComment()))
 			{
-				return GetValidationError();
+				return GetPresetComment();
 			}
 
 			// Null here makes InsertComment skip insertion and return null.
-			if (member == null)
+			if (_name == null)
 			{
 				return null;
 			}
 
 			InterfaceRuleArgs args = new InterfaceRuleArgs(
-				GetSettings(),
-				ignoreSettings,
-				member,
+				GetConfiguration(),
+				modifiers,
+				_name,
 				typeParameterNames,
-				formattingOptions,
-				Language);
+				existingComment,
+				language);
 
-			InterfaceRule rule = GetSettings().InterfaceRules.FindMatchingRule(args);
+			InterfaceRule rule = GetConfiguration().InterfaceRules.FindMatchingRule(args);
 
 			// A configuration with no interface rule matching these arguments fails with an
 			// exception rather than yielding an empty comment.
@@ -60,7 +61,7 @@ namespace DocComments
 				throw new ConfigurationException("No default rule for interface found.");
 			}
 
-			string comment = XmlDocBuilder.BuildForType<InterfaceRuleArgs>(template, rule, args);
+			string comment = XmlDocBuilder.BuildForType<InterfaceRuleArgs>(currentFileContent, rule, args);
 
 			return comment;
 		}
@@ -73,7 +74,7 @@ namespace DocComments
 				return null;
 			}
 
-			DocCommentInserter.InsertDocComment(context, Language, codeElement, text, formattingOptions, template, region, cleanOldComment, performAppendTest);
+			DocCommentInserter.InsertDocComment(namespaceName, language, member, text, existingComment, currentFileContent, commentStart, isXml, performAppendTest);
 
 			return text;
 		}
@@ -82,7 +83,7 @@ namespace DocComments
 		{
 			string comment = CodeCommentBase.Template;
 
-			DocCommentInserter.InsertDocComment(context, Language, codeElement, comment, formattingOptions, template, region, cleanOldComment, performAppendTest);
+			DocCommentInserter.InsertDocComment(namespaceName, language, member, comment, existingComment, currentFileContent, commentStart, isXml, performAppendTest);
 
 			return comment;
 		}
@@ -91,13 +92,13 @@ namespace DocComments
 		{
 			// IClassContent elements get no explicit start point; anything else is cast to
 			// CodeInterface2, which throws for other types.
-			if (codeElement is IClassContent)
+			if (member is IClassContent)
 			{
-				CommentWriter.ActivateOuterCommentSelection(selection, false);
+				CommentWriter.SetActivePoint(selection, false);
 			}
 			else
 			{
-				CommentWriter.ActivateOuterCommentSelection(selection, false, ((CodeInterface2)codeElement).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader));
+				CommentWriter.SetActivePoint(selection, false, ((CodeInterface2)member).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader));
 			}
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using EnvDTE;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 
 namespace DocComments {
     /// <summary>
@@ -57,12 +58,12 @@ namespace DocComments {
                         // ReturnType can be null; nullability then defaults to false.
                         if (param.ReturnType != null)
                             isNullable = param.ReturnType.IsNullable;
-                        ParameterRuleArgs args = new ParameterRuleArgs(GetSettings(),
+                        ParameterRuleArgs args = new ParameterRuleArgs(GetConfiguration(),
                                                                        GetTypeName(param.ReturnType, member),
                                                                        isNullable,
                                                                        param.Name,
                                                                        (int) param.Modifier,
-                                                                       Language);
+                                                                       language);
                         _parameters[i] = args;
                     }
                 }
@@ -77,17 +78,17 @@ namespace DocComments {
             : base(context,
                    member,
                    language,
-                   member.Parent,
-                   member.FullName,
+                   member.Access,
+                   member.DocComment,
                    member.Name,
                    member.Type,
                    excludeIndents,
                    excludeSummaryIndent)
         {
-            // Both get and set flags come from one accessor value; Accessors.Both sets both.
+            // Both get and set flags come from one accessor value; Accessors.GetAndSet sets both.
             _access = CodeModelHelper.GetPropertyAccessors(member);
-            _get = _access == Accessors.Get || _access == Accessors.Both;
-            _set = _access == Accessors.Set || _access == Accessors.Both;
+            _get = _access == Accessors.Get || _access == Accessors.GetAndSet;
+            _set = _access == Accessors.Set || _access == Accessors.GetAndSet;
             ReturnNullable = CodeModelHelper.IsNullableType(member.Type);
 
             // Indexers are recognised by name. In C# that is "this" or an explicit implementation
@@ -150,7 +151,7 @@ namespace DocComments {
                 // This path always produces exactly one parameter rule, however many parameters
                 // the indexer declares.
                 _parameters = new ParameterRuleArgs[1];
-                _parameters[0] = new ParameterRuleArgs(GetSettings(),
+                _parameters[0] = new ParameterRuleArgs(GetConfiguration(),
                     argType,
                     nullable,
                     argName,
@@ -166,22 +167,25 @@ namespace DocComments {
         /// the two recognised member types, so any other member returns the current field and is
         /// retried on each call.
         /// </summary>
-        public override string ResolvedTypeName()
+        public override string Signature
         {
-            if (!_inheritedCommentLoaded)
+            get
             {
-                if (_member is IPropertyBase)
+                if (!declarationIsSet)
                 {
-                    _inheritedComment = DocCommentHelper.GetInheritedDocComment((IPropertyBase) _member, Language);
-                    _inheritedCommentLoaded = true;
+                    if (member is IPropertyBase)
+                    {
+                        detailedSignature = DocCommentHelper.GetInheritedDocComment((IPropertyBase) member, language);
+                        declarationIsSet = true;
+                    }
+                    else if (member is CodeProperty)
+                    {
+                        detailedSignature = DocCommentHelper.GetDocCommentFromCodeElement((CodeProperty) member, language);
+                        declarationIsSet = true;
+                    }
                 }
-                else if (_member is CodeProperty)
-                {
-                    _inheritedComment = DocCommentHelper.GetDocCommentFromCodeElement((CodeProperty) _member, Language);
-                    _inheritedCommentLoaded = true;
-                }
+                return detailedSignature;
             }
-            return _inheritedComment;
         }
 
         public bool CanRead()
@@ -202,39 +206,39 @@ namespace DocComments {
         public override string BuildComment()
         {
             // A pending error message takes precedence and is returned as the documentation text.
-            if (!string.IsNullOrEmpty(GetErrorMessage()))
-                return GetErrorMessage();
+            if (!string.IsNullOrEmpty(GetPresetComment()))
+                return GetPresetComment();
             // Null signals nothing to document; InsertComment then inserts nothing.
-            if (_memberInfo == null)
+            if (_name == null)
                 return null;
 
-            _inheritedComment = ResolvedTypeName();
+            detailedSignature = Signature;
 
             // Attributes are read only for code-object-model members. For a CodeProperty,
             // AttributeMap keeps whatever value it already holds.
-            if (_member is IPropertyBase)
-                AttributeMap = EventAttributeReader.GetAttributes((IPropertyBase) _member);
+            if (member is IPropertyBase)
+                AttributeMap = Analysis.MemberReferenceCollector.CollectIdentifierUsages((IPropertyBase) member);
 
             string documentation = string.Empty;
             if (_indexer)
             {
-                IndexerRuleArgs args = new IndexerRuleArgs(GetSettings(),
+                IndexerRuleArgs args = new IndexerRuleArgs(GetConfiguration(),
                                                            ParentKind,
                                                            ParentFullName,
                                                            TypeParameters,
-                                                           _declaration,
+                                                           modifiers,
                                                            ReturnTypeName,
                                                            ReturnNullable,
                                                            _parameters,
                                                            _access,
-                                                           _name,
-                                                           _inheritedComment,
-                                                           Language,
+                                                           existingComment,
+                                                           detailedSignature,
+                                                           language,
                                                            AttributeMap);
 
                 // Settings are expected to always hold a fallback indexer rule; without a match
                 // this throws instead of returning empty text.
-                IndexerRule rule = GetSettings().IndexerRules.FindMatchingRule(args);
+                IndexerRule rule = GetConfiguration().IndexerRules.FindMatchingRule(args);
                 if (rule == null)
                     throw new ApplicationException("No default rule for indexers found.");
 
@@ -242,23 +246,23 @@ namespace DocComments {
             }
             else
             {
-                // Unlike the indexer branch, this passes _memberInfo rather than the parameter
+                // Unlike the indexer branch, this passes _name rather than the parameter
                 // rules.
-                PropertyRuleArgs args = new PropertyRuleArgs(GetSettings(),
+                PropertyRuleArgs args = new PropertyRuleArgs(GetConfiguration(),
                                                              ParentKind,
                                                              ParentFullName,
                                                              TypeParameters,
-                                                             _declaration,
+                                                             modifiers,
                                                              ReturnTypeName,
                                                              ReturnNullable,
-                                                             _memberInfo,
-                                                             _access,
                                                              _name,
-                                                             _inheritedComment,
-                                                             Language,
+                                                             _access,
+                                                             existingComment,
+                                                             detailedSignature,
+                                                             language,
                                                              AttributeMap);
 
-                PropertyRule rule = GetSettings().PropertyRules.FindMatchingRule(args);
+                PropertyRule rule = GetConfiguration().PropertyRules.FindMatchingRule(args);
                 if (rule == null)
                     throw new ApplicationException("No default rule for properties found.");
 
@@ -276,8 +280,8 @@ namespace DocComments {
             if (documentation == null)
                 return null;
 
-            DocCommentInserter.InsertDocComment(_context, Language, _member, documentation, _name,
-                                                _projectFile, _region, _excludeIndents, update);
+            DocCommentInserter.InsertDocComment(namespaceName, language, member, documentation, existingComment,
+                                                currentFileContent, commentStart, isXml, update);
 
             return documentation;
         }
@@ -285,11 +289,11 @@ namespace DocComments {
         public override string InsertTemplate(bool update)
         {
             // Inserts the fixed template without building or looking up a rule, so it does not
-            // depend on _memberInfo.
+            // depend on _name.
             string documentation = CodeCommentBase.Template;
 
-            DocCommentInserter.InsertDocComment(_context, Language, _member, documentation, _name,
-                                                _projectFile, _region, _excludeIndents, update);
+            DocCommentInserter.InsertDocComment(namespaceName, language, member, documentation, existingComment,
+                                                currentFileContent, commentStart, isXml, update);
 
             return documentation;
         }
@@ -298,13 +302,13 @@ namespace DocComments {
         {
             // Any member that is not IClassContent must be a CodeProperty, or the cast below
             // throws.
-            if (_member is IClassContent)
+            if (member is IClassContent)
             {
                 CommentWriter.SetActivePoint(selection, false);
             }
             else
             {
-                CommentWriter.SetActivePoint(selection, false, ((CodeProperty) _member).GetStartPoint(vsCMPart.vsCMPartHeader));
+                CommentWriter.SetActivePoint(selection, false, ((CodeProperty) member).GetStartPoint(vsCMPart.vsCMPartHeader));
             }
         }
 
@@ -325,27 +329,27 @@ namespace DocComments {
 
         public override string BuildComment()
         {
-            if (!string.IsNullOrEmpty(GetErrorMessage()))
-                return GetErrorMessage();
-            if (_memberInfo == null)
+            if (!string.IsNullOrEmpty(GetPresetComment()))
+                return GetPresetComment();
+            if (_name == null)
                 return null;
 
             // Script variables are given no inherited comment (empty string) and no attribute map
             // (null).
-            FieldRuleArgs args = new FieldRuleArgs(GetSettings(),
+            FieldRuleArgs args = new FieldRuleArgs(GetConfiguration(),
                                                    ParentKind,
                                                    ParentFullName,
                                                    TypeParameters,
-                                                   _declaration,
+                                                   modifiers,
                                                    ReturnTypeName,
                                                    ReturnNullable,
-                                                   _memberInfo,
                                                    _name,
+                                                   existingComment,
                                                    string.Empty,
-                                                   Language,
+                                                   language,
                                                    null);
 
-            JavaScriptVariableRule rule = GetSettings().JavaScriptVarialbeRules.FindMatchingRule(args);
+            JavaScriptVariableRule rule = GetConfiguration().JavaScriptVarialbeRules.FindMatchingRule(args);
             // A missing fallback rule in the settings throws rather than producing no comment.
             if (rule == null)
                 throw new ApplicationException("No default rule for javascript variable found.");
@@ -361,8 +365,8 @@ namespace DocComments {
             if (documentation == null)
                 return null;
 
-            DocCommentInserter.InsertDocComment(_context, Language, _member, documentation, _name,
-                                                _projectFile, _region, _excludeIndents, update);
+            DocCommentInserter.InsertDocComment(namespaceName, language, member, documentation, existingComment,
+                                                currentFileContent, commentStart, isXml, update);
 
             return documentation;
         }
@@ -371,8 +375,8 @@ namespace DocComments {
         {
             string documentation = CodeCommentBase.Template;
 
-            DocCommentInserter.InsertDocComment(_context, Language, _member, documentation, _name,
-                                                _projectFile, _region, _excludeIndents, update);
+            DocCommentInserter.InsertDocComment(namespaceName, language, member, documentation, existingComment,
+                                                currentFileContent, commentStart, isXml, update);
 
             return documentation;
         }
@@ -381,7 +385,7 @@ namespace DocComments {
         {
             // Only script variables move the active point, and they pass true where the other
             // generators pass false.
-            if (_member is IScriptVariable)
+            if (member is IScriptVariable)
             {
                 CommentWriter.SetActivePoint(selection, true);
             }

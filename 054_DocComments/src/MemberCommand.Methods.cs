@@ -1,6 +1,7 @@
 using System;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 using EnvDTE;
 
 namespace DocComments
@@ -21,7 +22,7 @@ namespace DocComments
 		{
 			// Script functions have no inherited comment or attributes, so both are cleared before
 			// any rule sees them.
-			_inheritedComment = null;
+			detailedSignature = null;
 			AttributeMap = null;
 
 			// An empty array means a null parameter collection yields zero rules rather than null.
@@ -37,12 +38,12 @@ namespace DocComments
 					IScriptParameter param = paramCollection[i];
 					// Script parameters are untyped, so the type is always empty, nullable false
 					// and modifier 0.
-					ParameterRuleArgs args = new ParameterRuleArgs(GetSettings(),
+					ParameterRuleArgs args = new ParameterRuleArgs(GetConfiguration(),
 																   string.Empty,
 																   false,
 																   param.Name,
 																   0,
-																   Language);
+																   language);
 					_parameters[i] = args;
 				}
 			}
@@ -57,27 +58,27 @@ namespace DocComments
 
 		public override string BuildComment()
 		{
-			if (!string.IsNullOrEmpty(GetErrorMessage()))
-				return GetErrorMessage();
-			if (null == _memberInfo)
+			if (!string.IsNullOrEmpty(GetPresetComment()))
+				return GetPresetComment();
+			if (null == _name)
 				return null;
 
-			MethodRuleArgs args = new MethodRuleArgs(GetSettings(),
+			MethodRuleArgs args = new MethodRuleArgs(GetConfiguration(),
 													 ParentKind,
 													 ParentFullName,
 													 TypeParameters,
-													 _declaration,
+													 modifiers,
 													 ReturnTypeName,
 													 ReturnNullable,
-													 _functionInfo,
+													 _name,
 													 null,
 													 _parameters,
-													 _name,
-													 _inheritedComment,
-													 Language,
+													 existingComment,
+													 detailedSignature,
+													 language,
 													 AttributeMap);
 
-			JavaScriptFunctionRule rule = GetSettings().JavaScriptFunctionRules.FindMatchingRule(args);
+			JavaScriptFunctionRule rule = GetConfiguration().JavaScriptFunctionRules.FindMatchingRule(args);
 			if (rule == null)
 				throw new ApplicationException("No default rule for javascript function found.");
 
@@ -92,8 +93,8 @@ namespace DocComments
 			if (null == documentation)
 				return null;
 
-			DocCommentInserter.InsertDocComment(_context, Language, _member, documentation, _name,
-												_projectFile, _region, _excludeIndents, update);
+			DocCommentInserter.InsertDocComment(namespaceName, language, member, documentation, existingComment,
+												currentFileContent, commentStart, isXml, update);
 
 			return documentation;
 		}
@@ -102,8 +103,8 @@ namespace DocComments
 		{
 			string documentation = CodeCommentBase.Template;
 
-			DocCommentInserter.InsertDocComment(_context, Language, _member, documentation, _name,
-												_projectFile, _region, _excludeIndents, update);
+			DocCommentInserter.InsertDocComment(namespaceName, language, member, documentation, existingComment,
+												currentFileContent, commentStart, isXml, update);
 
 			return documentation;
 		}
@@ -111,7 +112,7 @@ namespace DocComments
 		public override void WriteCommentTo(TextSelection selection)
 		{
 			// The selection is moved only when the member is a script function.
-			if (_member is IScriptFunction)
+			if (member is IScriptFunction)
 			{
 				CommentWriter.SetActivePoint(selection, false);
 			}

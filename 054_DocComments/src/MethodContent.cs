@@ -23,17 +23,17 @@ namespace DocComments
         /// <summary>
         ///		Initializes a new instance of the <see cref="MethodContent"/> class.
         /// </summary>
-		/// <param name="context">The comment context.</param>
+		/// <param name="namespaceName">The comment namespaceName.</param>
 		/// <param name="method">The method.</param>
 		public MethodContent(
-			CommentContext context, 
+			CommentContext namespaceName, 
 			IMethod method,
             bool addOrIncreaseInheritdoc, 
             bool addParam) : 
-            base(context, method, addOrIncreaseInheritdoc, addParam)
+            base(namespaceName, method, addOrIncreaseInheritdoc, addParam)
 		{
 			isExtension = ((IDecoration)method).IsExtension;
-			dispName = method.DisplayName;
+			entityName = method.DisplayName;
 			typeParameters = TopicWriter.GetTypeParameterNames((ITypeParameters)method);
 
 			// Starts as an empty array so ParameterRules is never null when the member reports no
@@ -69,35 +69,35 @@ namespace DocComments
 			isConstructor = method.IsConstructor && !method.IsDestructor;
 			if (!isConstructor)
 			{
-				originalDispName = method.DisplayName;
+				_name = method.DisplayName;
 				if (method is IOperator)
 				{
 					isOperator = true;
 					if (language == CodeLanguage.CSharp)
 					{
-						// Only C# gets the "operator " prefix on the raw name. dispName is set
+						// Only C# gets the "operator " prefix on the raw name. entityName is set
 						// separately below, e.g. display name "+" gives "operator +".
-						originalDispName = "operator " + originalDispName;
+						_name = "operator " + _name;
 					}
 
 					IOperator baseOperator = method as IOperator;
 					if (baseOperator != null)
 					{
-						// Conversion operators return early because their dispName already carries
+						// Conversion operators return early because their entityName already carries
 						// "explicit" or "implicit".
 						if (baseOperator.Cast == OperatorConversion.Explicit)
 						{
-							dispName = "explicit operator " + baseOperator.DisplayName;
+							entityName = "explicit operator " + baseOperator.DisplayName;
 							return;
 						}
 
 						if (baseOperator.Cast == OperatorConversion.Implicit)
 						{
-							dispName = "implicit operator " + baseOperator.DisplayName;
+							entityName = "implicit operator " + baseOperator.DisplayName;
 							return;
 						}
 
-						dispName = "operator " + baseOperator.DisplayName;
+						entityName = "operator " + baseOperator.DisplayName;
 					}
 				}
 			}
@@ -106,39 +106,39 @@ namespace DocComments
         /// <summary>
         ///		Initializes a new instance of the <see cref="MethodContent"/> class.
         /// </summary>
-		/// <param name="context">The comment context.</param>
+		/// <param name="namespaceName">The comment namespaceName.</param>
 		/// <param name="method">The CodeElement.</param>
         /// <param name="language">The language used.</param>
         public MethodContent(
-            CommentContext context, 
+            CommentContext namespaceName, 
             CodeFunction2 method, 
             CodeLanguage language,
             bool addOrIncreaseInheritdoc, 
             bool addParam) : 
             base(
-                context, 
+                namespaceName, 
                 method, 
                 language, 
                 method.Access, 
+                method.DocComment, 
                 method.Name, 
-                method.FullName, 
                 method.Type,
 				addOrIncreaseInheritdoc, 
 				addParam)
         {
-            projectFile = context.GetProjectFile();
+            currentFileContent = namespaceName.GetProjectFile();
 
 			// In a C++ header without its own comment, the code-model comment is used, but only
 			// when none was found already.
 			if (language == CodeLanguage.CPlusPlus)
 			{
-				if (projectFile != null)
+				if (currentFileContent != null)
 				{
-					if (string.Equals(Path.GetExtension(projectFile.Name).ToLowerInvariant(), ".h") && !hasOwnComment)
+					if (string.Equals(Path.GetExtension(currentFileContent.Name).ToLowerInvariant(), ".h") && string.IsNullOrEmpty(existingComment))
 					{
-						if (string.IsNullOrEmpty(docComment))
+						if (string.IsNullOrEmpty(existingComment))
 						{
-							docComment = CodeModelHelper.GetDocComment(method);
+							existingComment = CodeModelHelper.GetDocComment(method);
 						}
 					}
 				}
@@ -149,7 +149,7 @@ namespace DocComments
 			{
 				MemberModifiers modifiers = CodeCommentBase.PrepareMemberModifiers(method.Access);
 				modifiers |= MemberModifiers.Static;
-				modifierFilter = (int)modifiers;
+				this.modifiers = (int)modifiers;
 			}
 
 			// Reading FunctionKind can throw; isConstructor then stays false and the member is
@@ -201,7 +201,7 @@ namespace DocComments
 						isOperator = true;
 						if (language == CodeLanguage.CSharp)
 						{
-							originalDispName = "operator " + originalDispName;
+							_name = "operator " + _name;
 						}
 					}
 				}
@@ -224,14 +224,14 @@ namespace DocComments
 			}
 
 			DocCommentInserter.InsertDocComment(
-				context,
+				namespaceName,
 				language,
 				member,
 				searchSignature,
-				docComment,
-				projectFile,
-				region,
-				isVerbatim,
+				existingComment,
+				currentFileContent,
+				commentStart,
+				isXml,
                 cleanupTypes);
 
 			return searchSignature;
@@ -243,12 +243,12 @@ namespace DocComments
 		/// <returns>The comment text; otherwise, <c>null</c>.</returns>
 		public override string BuildComment()
 		{
-			if (!string.IsNullOrEmpty(GetPredefinedComment()))
+			if (!string.IsNullOrEmpty(GetPresetComment()))
 			{
-				return GetPredefinedComment();
+				return GetPresetComment();
 			}
 
-			if (originalDispName == null)
+			if (_name == null)
 			{
 				return null;
 			}
@@ -260,7 +260,7 @@ namespace DocComments
 			// AttributeMap already holds.
 			if (member is IMethod)
 			{
-				AttributeMap = EventAttributeReader.ReadAttributes((IMethod)member);
+				AttributeMap = Analysis.MemberReferenceCollector.CollectIdentifierUsages((IMethod)member);
 			}
 
 			string memberDeclaration = string.Empty;
@@ -273,13 +273,13 @@ namespace DocComments
 					ParentKind,
 					ParentFullName,
 					TypeParameters,
-					modifierFilter,
+					modifiers,
 					methodParams,
-					docComment,
+					existingComment,
 					detailedSignature,
 					language,
 					AttributeMap);
-				ConstructorRule rule = DocumentationBuilderFactory.CreateConstructorRule(GetConfiguration().Rules, ruleArgs);
+				ConstructorRule rule = GetConfiguration().ConstructorRules.FindMatchingRule(ruleArgs);
 				if (rule == null)
 				{
 					throw new RuleException("No default rule for constructors found.");
@@ -294,17 +294,17 @@ namespace DocComments
 					ParentKind,
 					ParentFullName,
 					TypeParameters,
-					modifierFilter,
+					modifiers,
 					ReturnTypeName,
 					ReturnNullable,
-					dispName,
+					entityName,
 					typeParameters,
 					methodParams,
-					docComment,
+					existingComment,
 					detailedSignature,
 					language,
 					AttributeMap);
-				MethodRule rule = DocumentationBuilderFactory.CreateMethodRule(GetConfiguration().Rules, ruleArgs);
+				MethodRule rule = GetConfiguration().MethodRules.FindMatchingRule(ruleArgs);
 				if (rule == null)
 				{
 					throw new RuleException("No default rule for methods found.");
@@ -390,14 +390,14 @@ namespace DocComments
 			string template = CodeCommentBase.Template;
 
 			DocCommentInserter.InsertDocComment(
-				context,
+				namespaceName,
 				language,
 				member,
 				template,
-				docComment,
-				projectFile,
-				region,
-				isVerbatim,
+				existingComment,
+				currentFileContent,
+				commentStart,
+				isXml,
 				cleanupTypes);
 
 			return template;
@@ -411,12 +411,12 @@ namespace DocComments
 		{
 			if (member is IClassContent)
 			{
-				CommentWriter.Write(selection, false);
+				CommentWriter.SetActivePoint(selection, false);
 				return;
 			}
 
 			// Any member that is not IClassContent must be a CodeFunction2 or the cast throws.
-			CommentWriter.Write(selection, false, ((CodeFunction2)member).GetStartPoint(vsCMPart.vsCMPartHeader));
+			CommentWriter.SetActivePoint(selection, false, ((CodeFunction2)member).GetStartPoint(vsCMPart.vsCMPartHeader));
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Configuration;
 using System;
 using EnvDTE;
 using EnvDTE80;
@@ -9,50 +10,50 @@ namespace DocComments
 {
 	internal class StructCommentBuilder : TypeDocumentation
 	{
-		public StructCommentBuilder(CommentContext package, IStruct member, bool cleanOldComment, bool ignoreSettings) :
-			base(package, member, cleanOldComment, ignoreSettings)
+		public StructCommentBuilder(CommentContext namespaceName, IStruct _name, bool isXml, bool modifiers) :
+			base(namespaceName, _name, isXml, modifiers)
 		{
 
 		}
 
-		public StructCommentBuilder(CommentContext package, CodeStruct2 ci, CodeLanguage language, bool cleanOldComment, bool ignoreSettings) : 
-			base(package,
+		public StructCommentBuilder(CommentContext namespaceName, CodeStruct2 ci, CodeLanguage language, bool isXml, bool modifiers) : 
+			base(namespaceName,
 				 ci,
 				 language,
-				 XmlDocument.GetCommentString(ci),
-                 IndentChars.GetSpaces(ci),
-			     XmlDocument.GetLineEnding(ci),
-				 cleanOldComment,
-				 ignoreSettings)
+				 ci.Access,
+                 ci.DocComment,
+			     ci.FullName,
+				 isXml,
+				 modifiers)
 		{
-			template = package.GetProjectFile();
-			typeParameterNames = CodeModelHelper.GetStructTypeParameters(ci, Language);
+			currentFileContent = namespaceName.GetProjectFile();
+			typeParameterNames = CodeModelHelper.GetStructTypeParameters(ci, language);
 		}
 
 		public override string BuildComment()
 		{
 			// A validation error message is returned in place of the generated comment, before any
 			// rule lookup.
-			if (!string.IsNullOrEmpty(GetValidationError()))
+			if (!string.IsNullOrEmpty(GetPresetComment()))
 			{
-				return GetValidationError();
+				return GetPresetComment();
 			}
 
 			// Null here makes InsertComment insert nothing and return null.
-			if (member == null)
+			if (_name == null)
 			{
 				return null;
 			}
 
 			StructRuleArgs args = new StructRuleArgs(
-				GetSettings(),
-				ignoreSettings,
-				member,
+				GetConfiguration(),
+				modifiers,
+				_name,
 				typeParameterNames,
-				this.formattingOptions,
-				this.Language);
+				this.existingComment,
+				this.language);
 
-			StructRule rule = GetSettings().StructRules.FindMatchingRule(args);
+			StructRule rule = GetConfiguration().StructRules.FindMatchingRule(args);
 
 			// Settings with no matching struct rule are a configuration fault, reported by
 			// exception instead of an empty comment.
@@ -61,7 +62,7 @@ namespace DocComments
 				throw new ConfigurationException("No default rule for struct found.");
 			}
 
-			string comment = XmlDocBuilder.BuildForType<StructRuleArgs>(template, rule, args);
+			string comment = XmlDocBuilder.BuildForType<StructRuleArgs>(currentFileContent, rule, args);
 
 			return comment;
 		}
@@ -74,7 +75,7 @@ namespace DocComments
 				return null;
 			}
 
-			DocCommentInserter.InsertDocComment(context, Language, codeElement, text, formattingOptions, template, region, cleanOldComment, performAppendTest);
+			DocCommentInserter.InsertDocComment(namespaceName, language, member, text, existingComment, currentFileContent, commentStart, isXml, performAppendTest);
 
 			return text;
 		}
@@ -84,7 +85,7 @@ namespace DocComments
 			// The placeholder is inserted without validation or rule lookup.
 			string comment = CodeCommentBase.Template;
 
-			DocCommentInserter.InsertDocComment(context, Language, codeElement, comment, formattingOptions, template, region, cleanOldComment, performAppendTest);
+			DocCommentInserter.InsertDocComment(namespaceName, language, member, comment, existingComment, currentFileContent, commentStart, isXml, performAppendTest);
 
 			return comment;
 		}
@@ -93,13 +94,13 @@ namespace DocComments
 		{
 			// IClassContent elements select without a start point; others are cast to CodeStruct2,
 			// which throws for any other type.
-			if (codeElement is IClassContent)
+			if (member is IClassContent)
 			{
-				CommentWriter.ActivateOuterCommentSelection(selection, false);
+				CommentWriter.SetActivePoint(selection, false);
 			}
 			else
 			{
-				CommentWriter.ActivateOuterCommentSelection(selection, false, ((CodeStruct2)codeElement).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader));
+				CommentWriter.SetActivePoint(selection, false, ((CodeStruct2)member).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader));
 			}
 		}
 	}

@@ -18,23 +18,23 @@ namespace DocComments
 	{
 		protected string[] typeParameterNames;
 
-		public TypeDocumentation(CommentContext package, IClassBase type, bool isUpdate, bool useParser)
+		public TypeDocumentation(CommentContext namespaceName, IClassBase type, bool isXml, bool reparse)
 		{
-			this.package = package;
-			this.isUpdate = isUpdate;
-			this.useParser = useParser;
+			this.namespaceName = namespaceName;
+			this.isXml = isXml;
+			this.reparse = reparse;
 
 			// If the type has no declaration in the active project file, construction stops here.
-			// Name, modifiers and codeObj stay unset, so BuildComment in derived types
+			// Name, modifiers and member stay unset, so BuildComment in derived types
 			// returns null.
-			ICompilationUnit unit = FindCompilationUnit(package.GetProjectFile(), type);
+			ICompilationUnit unit = FindCompilationUnit(namespaceName.GetProjectFile(), type);
 			if (unit == null)
 			{
 				return;
 			}
 
 			// Any unit language other than C# or Visual Basic maps to None.
-			language = CodeLanguage.None;
+			language = CodeLanguage.Unknown;
 			if (unit.Language == ProjectLanguage.CSharp)
 			{
 				language = CodeLanguage.CSharp;
@@ -48,16 +48,16 @@ namespace DocComments
 			try
 			{
 				// The existing comment is read even when updating because the same call fills
-				// region. Only the text is thrown away afterwards.
-				if (!useParser)
+				// commentStart. Only the text is thrown away afterwards.
+				if (!reparse)
 				{
-					existingComment = NormalizeComment(
+					existingComment = RemoveColor(
 						GetExistingComment(unit,
-						package.GetUserContent(),
-						FindTypeDeclaration(package.GetProjectFile(), type),
-						out region),
+						namespaceName.GetUserContent(),
+						FindTypeDeclaration(namespaceName.GetProjectFile(), type),
+						out commentStart),
 						language);
-					if (isUpdate)
+					if (isXml)
 					{
 						existingComment = String.Empty;
 					}
@@ -71,72 +71,72 @@ namespace DocComments
 			{
 				// On failure the error is only logged, and existingComment keeps whatever value it
 				// already had.
-				Logger.LogError("CodeType #ctor->existing comments: ", ex);
+				LoggingService.LogError("CodeType #ctor->existing comments: ", ex);
 			}
 
 			// set new properties
 			modifiers = (int)type.Modifiers;
-			name = type.FullyQualifiedName;
-			typeName = type.DisplayName;
-			codeObj = type;
+			_name = type.FullyQualifiedName;
+			entityName = type.DisplayName;
+			member = type;
 
-			activePrjSettingsKey = package.GetProjectFile();
+			currentFileContent = namespaceName.GetProjectFile();
 			typeParameterNames = TopicWriter.GetTypeParameterNames(type as ITypeParameters);
 		}
 
 		/// <summary>
-		/// Code-model path. typeName comes from whichever delegate, class, struct, interface or
-		/// enum object is passed. Any other object leaves typeName unset.
+		/// Code-model path. entityName comes from whichever delegate, class, struct, interface or
+		/// enum object is passed. Any other object leaves entityName unset.
 		/// </summary>
-		public TypeDocumentation(CommentContext package, object type, CodeLanguage language, vsCMAccess accessLevel, string docComment, string fullyQualifiedName, bool isUpdate, bool useParser)
+		public TypeDocumentation(CommentContext namespaceName, object type, CodeLanguage language, vsCMAccess accessLevel, string docComment, string fullyQualifiedName, bool isXml, bool reparse)
 		{
-			this.package = package;
+			this.namespaceName = namespaceName;
 			this.language = language;
-			this.isUpdate = isUpdate;
-			this.useParser = useParser;
+			this.isXml = isXml;
+			this.reparse = reparse;
 
 			var codeDelegate = type as CodeDelegate;
 			if (codeDelegate != null)
 			{
-				typeName = codeDelegate.Name;
+				entityName = codeDelegate.Name;
 			}
 
 			var codeClass = type as CodeClass2;
 			if (codeClass != null)
 			{
-				typeName = codeClass.Name;
+				entityName = codeClass.Name;
 			}
 
 			var codeStruct = type as CodeStruct2;
 			if (codeStruct != null)
 			{
-				typeName = codeStruct.Name;
+				entityName = codeStruct.Name;
 			}
 
 			var codeInterface = type as CodeInterface2;
 			if (codeInterface != null)
 			{
-				typeName = codeInterface.Name;
+				entityName = codeInterface.Name;
 			}
 
 			var codeEnum = type as CodeEnum;
 			if (codeEnum != null)
 			{
-				typeName = codeEnum.Name;
+				entityName = codeEnum.Name;
 			}
 
 			// read existing comment
 			try
 			{
-				if (!useParser)
+				if (!reparse)
 				{
-					if (isUpdate)
+					if (isXml)
 					{
 						existingComment = String.Empty;
 					}
 					else
 					{
-						existingComment = NormalizeComment(
+						existingComment = RemoveColor(
 							docComment,
 							language);
 					}
@@ -154,10 +154,10 @@ namespace DocComments
 			}
 
 			// set new properties
-			modifiers = (int)GetModifiers(accessLevel);
-			name = fullyQualifiedName;
+			modifiers = (int)PrepareMemberModifiers(accessLevel);
+			_name = fullyQualifiedName;
 
-			codeObj = type;
+			member = type;
 		}
 
 		public string[] GetTypeParameterNames()
@@ -197,7 +197,7 @@ namespace DocComments
 		}
 
 		/// <summary>
-		/// Looks up the declaration registered under the project file's full name. Returns null
+		/// Looks up the declaration registered under the project file's full _name. Returns null
 		/// when the type is null, has no declaration list, or has none for that file.
 		/// </summary>
 		protected internal ITypeDeclaration FindTypeDeclaration(IProjectFile projectFile, IType typeInfo)

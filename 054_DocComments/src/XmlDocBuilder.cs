@@ -14,13 +14,91 @@ using System.Collections.Generic;
 /// </summary>
 internal static class XmlDocBuilder
 {
+	/// <summary>
+	/// Text longer than this (with its tags) is written on lines of its own under the single-line
+	/// option.
+	/// </summary>
+	private const int MaxLineLength = 100;
+
+	/// <summary>
+	/// The comment of a class, interface, struct or enum: summary, type parameters, the ellipse,
+	/// see-also references of its base types, author, remarks and the tags the rule keeps.
+	/// </summary>
+	public static string BuildForType<TArgs>(IProjectFile projectFile, TypeRule<TArgs> rule, TArgs args)
+		where TArgs : TypeRuleArgs
+	{
+		StringBuilder builder = new StringBuilder();
+		
+		if ( args.CodeLanguage != CodeLanguage.Basic)
+		{
+			builder.Append("<doc>");
+			builder.Append(Environment.NewLine);
+		}
+		
+		AppendTag(
+			"summary",
+			builder,
+			rule.GetSummaryTagText(args),
+			args.Configuration.Options,
+			args.CodeLanguage,
+			true );
+		
+		string[] typeParameters = args.TypeParameters ?? new string[0];
+		for (int index = 0; index < typeParameters.Length; index++)
+		{
+			builder.Append(Environment.NewLine);
+			builder.AppendFormat("<typeparam name=\"{0}\">", typeParameters[index]);
+			builder.Append(rule.GetTypeParamTagText(args, index));
+			builder.Append("</typeparam>");
+		}
+		
+		if ( args.InheritedDocumentation == null && args.Configuration.Options.Ellipse.Length > 0)
+		{
+			builder.Append(Environment.NewLine);
+			builder.Append(args.Configuration.Options.Ellipse);
+		}
+		
+		AppendSeeAlso(builder, projectFile, args);
+		
+		AppendTag(
+			"author",
+			builder,
+			rule.GetAuthorTagText(args),
+			args.Configuration.Options,
+			args.CodeLanguage,
+			false );
+		
+		AppendTag(
+			"remarks",
+			builder,
+			rule.GetRemarksTagText(args),
+			args.Configuration.Options,
+			args.CodeLanguage,
+			false );
+		
+		string additionalTags = rule.GetNonGeneratedTags(args);
+		if ( additionalTags.Length > 0)
+		{
+			builder.Append(Environment.NewLine);
+			builder.Append(additionalTags);
+		}
+		
+		if ( args.CodeLanguage != CodeLanguage.Basic)
+		{
+			builder.Append(Environment.NewLine);
+			builder.Append("</doc>");
+		}
+		
+		return builder.ToString();
+	}
+	
 	public static string BuildForNamespace(NamespaceRule rule, NamespaceRuleArgs args)
 	{
 		StringBuilder builder = new StringBuilder();
 		
 		// Visual Basic output has no doc wrapper. This check must match the one that writes the
 		// closing tag.
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -30,42 +108,42 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"summary",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
 		// The ellipse is appended only when there is no TypeInfo and the option is non-empty. The
 		// option string must not be null.
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
 		AppendTag(
 			"author",
 			builder,
-			rule.GetAuthor(args),
+			rule.GetAuthorTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
 		// GetAdditionalTags must return a string, not null, because its Length is read here.
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{
@@ -73,7 +151,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -86,7 +164,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -95,15 +173,15 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"summary",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
 		// Descriptions are requested by position, so the rule's numbering must follow the order of
 		// args.TypeParameters and args.Parameters.
 		int typeParameterIndex = 0;
-		while( typeParameterIndex < args.TypeParameters.Count)
+		while( typeParameterIndex < args.TypeParameters.Length)
 		{
 			builder.Append(Environment.NewLine);
 			
@@ -112,7 +190,7 @@ internal static class XmlDocBuilder
 				args.TypeParameters[typeParameterIndex] );
 			
 			builder.Append(
-				rule.GetTypeParameterDescription( args, typeParameterIndex ) );
+				rule.GetTypeParamTagText( args, typeParameterIndex ) );
 			
 			builder.Append("</typeparam>");
 			typeParameterIndex++;
@@ -125,10 +203,10 @@ internal static class XmlDocBuilder
 			
 			builder.AppendFormat(
 				"<param name=\"{0}\">",
-				args.Parameters[parameterIndex].Parameter.Name );
+				args.Parameters[parameterIndex].Name.Name );
 			
 			builder.Append(
-				rule.GetParameterDescription(
+				rule.GetParamTagText(
 					args,
 					parameterIndex ) );
 			
@@ -138,47 +216,47 @@ internal static class XmlDocBuilder
 		
 		// Returns is skipped only for void. Otherwise it is written even when the rule gives no
 		// text.
-		if (!args.ReturnType.IsVoid)
+		if (!args.ReturnTypeName.IsVoid)
 		{
 			builder.Append(Environment.NewLine);
 			
 			AppendTag(
 				"returns",
 				builder,
-				rule.GetReturns(args),
+				rule.GetReturnsTagText(args),
 				args.Configuration.Options,
-				args.LanguageAfterFix,
+				args.CodeLanguage,
 				true );
 		}
 		
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
 		AppendTag(
 			"author",
 			builder,
-			rule.GetAuthor(args),
+			rule.GetAuthorTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{
@@ -186,7 +264,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -199,7 +277,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -208,15 +286,15 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"summary",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
 		// This newline is always written after the summary, whether or not a value tag follows.
 		builder.Append(Environment.NewLine);
 		
-		string value = rule.GetValue(args);
+		string value = rule.GetValueTagText(args);
 		// Trimming turns whitespace-only text into an empty string, and the value tag is then left
 		// out. Null skips the trim and the tag.
 		if (!string.IsNullOrEmpty(value))
@@ -233,7 +311,7 @@ internal static class XmlDocBuilder
 					builder,
 					value,
 					args.Configuration.Options,
-					args.LanguageAfterFix,
+					args.CodeLanguage,
 					false );
 			}
 		}
@@ -245,10 +323,10 @@ internal static class XmlDocBuilder
 			
 			builder.AppendFormat(
 				"<param name=\"{0}\">",
-				args.Parameters[parameterIndex].Parameter.Name );
+				args.Parameters[parameterIndex].Name.Name );
 			
 			builder.Append(
-				rule.GetParameterDescription(
+				rule.GetParamTagText(
 					args,
 					parameterIndex ) );
 			
@@ -256,27 +334,27 @@ internal static class XmlDocBuilder
 			parameterIndex++;
 		}
 		
-		if (!args.ReturnType.IsVoid)
+		if (!args.ReturnTypeName.IsVoid)
 		{
 			builder.Append(Environment.NewLine);
 			
 			AppendTag(
 				"returns",
 				builder,
-				rule.GetReturns(args),
+				rule.GetReturnsTagText(args),
 				args.Configuration.Options,
-				args.LanguageAfterFix,
+				args.CodeLanguage,
 				true );
 		}
 		
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
@@ -285,20 +363,20 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"author",
 			builder,
-			rule.GetAuthor(args),
+			rule.GetAuthorTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{
@@ -306,7 +384,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -319,7 +397,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -328,15 +406,15 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"summary",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
 		builder.Append(Environment.NewLine);
 		
 		// Same rule as for indexers: a null, empty or whitespace-only value writes no value tag.
-		string value = rule.GetValue(args);
+		string value = rule.GetValueTagText(args);
 		if (!string.IsNullOrEmpty(value))
 		{
 			value = value.Trim();
@@ -351,19 +429,19 @@ internal static class XmlDocBuilder
 					builder,
 					value,
 					args.Configuration.Options,
-					args.LanguageAfterFix,
+					args.CodeLanguage,
 					false );
 			}
 		}
 		
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
@@ -372,20 +450,20 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"author",
 			builder,
-			rule.GetAuthor(args),
+			rule.GetAuthorTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{
@@ -393,7 +471,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -406,7 +484,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -415,9 +493,9 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"summary",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
 		int parameterIndex = 0;
@@ -427,10 +505,10 @@ internal static class XmlDocBuilder
 			
 			builder.AppendFormat(
 				"<param name=\"{0}\">",
-				args.Parameters[parameterIndex].Parameter.Name );
+				args.Parameters[parameterIndex].Name.Name );
 			
 			builder.Append(
-				rule.GetParameterDescription(
+				rule.GetParamTagText(
 					args,
 					parameterIndex ) );
 			
@@ -438,14 +516,14 @@ internal static class XmlDocBuilder
 			parameterIndex++;
 		}
 		
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
@@ -454,20 +532,20 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"author",
 			builder,
-			rule.GetAuthor(args),
+			rule.GetAuthorTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{
@@ -475,7 +553,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -488,7 +566,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -497,13 +575,13 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"summary",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
 		int typeParameterIndex = 0;
-		while( typeParameterIndex < args.TypeParameters.Count)
+		while( typeParameterIndex < args.TypeParameters.Length)
 		{
 			builder.Append(Environment.NewLine);
 			
@@ -512,7 +590,7 @@ internal static class XmlDocBuilder
 				args.TypeParameters[typeParameterIndex] );
 			
 			builder.Append(
-				rule.GetTypeParameterDescription(
+				rule.GetTypeParamTagText(
 					args,
 					typeParameterIndex ) );
 			
@@ -527,10 +605,10 @@ internal static class XmlDocBuilder
 			
 			builder.AppendFormat(
 				"<param name=\"{0}\">",
-				args.Parameters[parameterIndex].Parameter.Name );
+				args.Parameters[parameterIndex].Name.Name );
 			
 			builder.Append(
-				rule.GetParameterDescription(
+				rule.GetParamTagText(
 					args,
 					parameterIndex ) );
 			
@@ -538,34 +616,34 @@ internal static class XmlDocBuilder
 			parameterIndex++;
 		}
 		
-		if (!args.ReturnType.IsVoid)
+		if (!args.ReturnTypeName.IsVoid)
 		{
 			builder.Append(Environment.NewLine);
 			
 			AppendTag(
 				"returns",
 				builder,
-				rule.GetReturns(args),
+				rule.GetReturnsTagText(args),
 				args.Configuration.Options,
-				args.LanguageAfterFix,
+				args.CodeLanguage,
 				true );
 		}
 		
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
 		AppendExceptions(builder, args );
 		
 		// Only whether the returned string is non-empty matters; its content is never written.
-		string inheritDoc = rule.GetInheritDoc(args);
+		string inheritDoc = rule.GetInheritdocTagText(args);
 		if (inheritDoc != null)
 		{
 			if (inheritDoc.Length > 0)
@@ -579,20 +657,20 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"author",
 			builder,
-			rule.GetAuthor(args),
+			rule.GetAuthorTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{
@@ -600,7 +678,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -613,7 +691,7 @@ internal static class XmlDocBuilder
 	{
 		List<string> references = new List<string>();
 		
-		string[] knownReferences = args.SeeAlsoReferences;
+		string[] knownReferences = args.GetExistingSeeAlsoTags();
 		
 		if (knownReferences != null)
 		{
@@ -622,9 +700,9 @@ internal static class XmlDocBuilder
 		
 		if (args is ClassRuleArgs || args is InterfaceRuleArgs || args is StructRuleArgs)
 		{
-			if (args.DeclaringType != null && projectFile != null)
+			if (args.TypeName != null && projectFile != null)
 			{
-				string[] baseTypeNames = CodeModelHelper.GetBaseTypeFullNames(projectFile.FullName, args.DeclaringType.Name);
+				string[] baseTypeNames = CodeModelHelper.GetBaseTypeFullNames(projectFile.FullName, args.TypeName.FullName);
 				
 				if (baseTypeNames != null && baseTypeNames.Length > 0)
 				{
@@ -652,7 +730,7 @@ internal static class XmlDocBuilder
 	{
 		List<string> references = new List<string>();
 		
-		string[] knownReferences = args.AdditionalExceptions;
+		string[] knownReferences = args.GetExistingExceptionTags();
 		
 		if (knownReferences != null)
 		{
@@ -676,7 +754,7 @@ internal static class XmlDocBuilder
 					references.Remove(exc);
 				}
 
-				string excInheritdoc = args.GetExceptionDescription(exc);
+				string excInheritdoc = args.GetExistingExceptionTagText(exc);
 
 				builder.Append(string.Format(CultureInfo.InvariantCulture, "<exception cref=\"{0}\">", exc));
 				
@@ -739,7 +817,7 @@ internal static class XmlDocBuilder
 				"<exception cref=\"",
 				exc,
 				"\">",
-				args.GetExceptionDescription(exc),
+				args.GetExistingExceptionTagText(exc),
 				"</exception>"}));
 			builder.Append(Environment.NewLine);
 		}
@@ -749,7 +827,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -758,39 +836,39 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"summary",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
 		AppendTag(
 			"author",
 			builder,
-			rule.GetAuthor(args),
+			rule.GetAuthorTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{
@@ -798,7 +876,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -811,7 +889,7 @@ internal static class XmlDocBuilder
 	{
 		StringBuilder builder = new StringBuilder();
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append("<doc>");
 			builder.Append(Environment.NewLine);
@@ -820,19 +898,19 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"summary",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
@@ -841,20 +919,20 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"author",
 			builder,
-			rule.GetAuthor(args),
+			rule.GetAuthorTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{
@@ -862,7 +940,7 @@ internal static class XmlDocBuilder
 			builder.Append(additionalTags);
 		}
 		
-		if ( args.LanguageAfterFix != CodeLanguage.Basic)
+		if ( args.CodeLanguage != CodeLanguage.Basic)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append("</doc>");
@@ -891,7 +969,7 @@ internal static class XmlDocBuilder
 					{
 						multiline = true;
 					}
-					else if (text.Length + string.Concat("<", tagName, ">").Length + string.Concat("</", tagName, ">").Length > options.MaxLineLength)
+					else if (text.Length + string.Concat("<", tagName, ">").Length + string.Concat("</", tagName, ">").Length > MaxLineLength)
 					{
 						multiline = true;
 					}
@@ -981,9 +1059,9 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"summary",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
 		int parameterIndex = 0;
@@ -993,10 +1071,10 @@ internal static class XmlDocBuilder
 			
 			builder.AppendFormat(
 				"<param name=\"{0}\">",
-				args.Parameters[parameterIndex].Parameter.Name );
+				args.Parameters[parameterIndex].Name.Name );
 			
 			builder.Append(
-				rule.GetParameterDescription(
+				rule.GetParamTagText(
 					args,
 					parameterIndex ) );
 			
@@ -1009,31 +1087,31 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"returns",
 			builder,
-			rule.GetReturns(args),
+			rule.GetReturnsTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{
@@ -1066,33 +1144,33 @@ internal static class XmlDocBuilder
 		AppendTag(
 			"var",
 			builder,
-			rule.GetSummary(args),
+			rule.GetSummaryTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			true );
 		
 		args.Configuration.Options.SingleLine = lines; // Restore retrieved lines value
 		
-		if ( args.TypeInfo == null )
+		if ( args.InheritedDocumentation == null )
 		{
 			if ( args.Configuration.Options.Ellipse.Length > 0)
 			{
 				builder.Append(Environment.NewLine);
 				
 				builder.Append(
-					rule.FormatEllipse(args, args.Configuration.Options.Ellipse) );
+					args.Configuration.Options.Ellipse );
 			}
 		}
 		
 		AppendTag(
 			"remarks",
 			builder,
-			rule.GetRemarks(args),
+			rule.GetRemarksTagText(args),
 			args.Configuration.Options,
-			args.LanguageAfterFix,
+			args.CodeLanguage,
 			false );
 		
-		string additionalTags = rule.GetAdditionalTags(args);
+		string additionalTags = rule.GetNonGeneratedTags(args);
 		
 		if ( additionalTags.Length > 0)
 		{

@@ -10,6 +10,7 @@ namespace TalreLio.GhostDoc
   {
     Console,
     EventLog,
-    File
+    File,
+    DebugView
   }
 }

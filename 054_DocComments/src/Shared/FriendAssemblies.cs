@@ -1,0 +1,5 @@
+using System.Runtime.CompilerServices;
+
+// The documentation package builds on the shared library's internal services (the exception
+// collector of the documentation rules, the IDE accessors).
+[assembly: InternalsVisibleTo("DocComments")]
