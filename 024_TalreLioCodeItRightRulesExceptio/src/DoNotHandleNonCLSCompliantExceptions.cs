@@ -543,7 +543,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
             if (GuiManagerUtils.ShowRenameExceptionTypeDialog(
                 memberInfo,
                 string.Empty,
-                out newExceptionType))
+                ref newExceptionType))
             {
               // An empty name leaves the list as it is, yet the dialog still counts as confirmed.
               if (newExceptionType != null && newExceptionType.Length > 0)
@@ -571,14 +571,14 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
       IProjectFile projectFile = CodeElementFactory.GetProjectFile(memberInfo.ProjectFile);
       if (projectFile != null && projectFile.Project != null)
       {
-        ProjectInfoLanguage lang = projectFile.Project.Language;
-        if (lang.Equals(ProjectInfoLanguage.CSharp))
+        ProjectLanguage lang = projectFile.Project.Language;
+        if (lang.Equals(ProjectLanguage.CSharp))
         {
           // C# takes the type in parentheses after "catch", e.g. "(IOException)", with no variable
           // name.
           return "(" + option + ")";
         }
-        if (lang.Equals(ProjectInfoLanguage.VB))
+        if (lang.Equals(ProjectLanguage.VisualBasic))
         {
           // VB needs a variable name, so the inserted text is, e.g., " ex As IOException".
           return " ex As " + option;

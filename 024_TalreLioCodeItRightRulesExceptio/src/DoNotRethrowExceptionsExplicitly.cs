@@ -376,11 +376,11 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
             {
                 // The trailing space in both replacements keeps the next token apart once the code
                 // block is replaced.
-                ProjectInfoLanguage language =
+                ProjectLanguage language =
                     projectFile.Project.Language;
-				if (language.Equals(ProjectInfoLanguage.CSharp))
+				if (language.Equals(ProjectLanguage.CSharp))
 					return "throw; ";
-                else if (language.Equals(ProjectInfoLanguage.VisualBasic))
+                else if (language.Equals(ProjectLanguage.VisualBasic))
                     return "Throw ";
             }			
 

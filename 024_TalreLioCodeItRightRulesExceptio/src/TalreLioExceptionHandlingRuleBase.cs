@@ -22,6 +22,11 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 	[Serializable]
 	public abstract class TalreLioExceptionHandlingRuleBase : TalreLioRuleBase
 	{
+		/// <summary>
+		/// The scopes of the rules that came from the usage rules.
+		/// </summary>
+		protected const RuleScopes UsageScopes = RuleScopes.All;
+
 		// Violation description
 		private const string ExceptionHandlingRulesViolationDescriptionResourcePattern = "TalreLio.CodeItRight.Rules.ExceptionHandling.Descriptions.Violation.{0}.html";
 		/// <summary>

@@ -165,5 +165,17 @@ namespace TalreLio.CodeObjectModel.Reflection
 		InvokeConstructor = Creation,
 		MemberReferenceExpression = MemberAccess,
 
+		// The names the security and ASP.NET rules give kinds above (the ASP.NET page parser's
+		// control attribute assignment is Assignment(Expression(Primary(MemberAccess(...))), ...)).
+		PathIdentifier = SimpleName,
+		StatementExpression = Expression,
+		InvocationLbraceOrLbracket = Expression,
+		InvocationExpression = Primary,
+		AssignExpression = Assignment,
+		UnaryExpression = Unary,
+		ConstantExpression = Literal,
+		GetVariableOrObjectMemberValue = MemberAccess,
+		GetMethod = SimpleName,
+
 	}
 }

@@ -52,6 +52,15 @@ namespace TalreLio.CodeObjectModel.Reflection
 			items = new IStatement[initialCapacity];
 		}
 
+		public System.Collections.Generic.IEnumerator<IStatement> GetEnumerator()
+		{
+			// The statements in order, as foreach over the collection reads them.
+			for (int index = 0; index < count; index++)
+			{
+				yield return items[index];
+			}
+		}
+
 		#endregion
 
 		#region MehtodsPublic

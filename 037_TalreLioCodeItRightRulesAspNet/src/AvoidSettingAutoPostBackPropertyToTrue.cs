@@ -3,7 +3,6 @@ using System;
 using TalreLio.Core.Services;
 
 using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Diagnostics.Unit;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
@@ -11,12 +10,12 @@ using TalreLio.CodeItRight.Sdk.Reflection;
 using TalreLio.CodeItRight.Sdk.Utils;
 
 using TalreLio.CodeObjectModel.Reflection;
-using CodeObjectModel = TalreLio.CodeObjectModel.Reflection;
 
 using TalreLio.CodeItRight.Sdk.Rules;
 
 namespace TalreLio.CodeItRight.Rules.AspNet
 {
+	using CodeObjectModel = TalreLio.CodeObjectModel.Reflection;
 	/// <summary>
 	/// Set the AutoPostBack property to False and call __doPostBack from your method's script
 	/// </summary>
