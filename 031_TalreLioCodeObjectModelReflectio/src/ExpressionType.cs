@@ -160,10 +160,30 @@ namespace TalreLio.CodeObjectModel.Reflection
 		Tuple,
 		UncheckedStatement,
 
+		// Kinds only the Usage rules name.
+		HandlerInvokeExpression,
+		PropertyInvokeExpression,
+		EventReferenceExpression,
+		DelegateCreationExpression,
+
 		// The names some rules give three of the kinds above.
 		MethodCallWithArguments = Invocation,
 		InvokeConstructor = Creation,
 		MemberReferenceExpression = MemberAccess,
 
+		// The names the Usage and Performance rules give kinds the C# parser sets: a call with its
+		// target and argument list, a simple name, the member name of an access, an argument, an
+		// element access, the empty string literal, a literal, == and !=.
+		Method = UncheckedStatement,
+		MethodInvokeExpression = UncheckedStatement,
+		VariableReference = GenericName,
+		NamespaceOrTypeName = LockStatement,
+		BlockArg = Argument,
+		AnonymousArgument = Argument,
+		IndexerExpression = ElementAccess,
+		ObjectInitializer = EmptyStringLiteral,
+		PrimitiveExpression = Literal,
+		Equal = Equality,
+		NotEqual = NotEquality,
 	}
 }

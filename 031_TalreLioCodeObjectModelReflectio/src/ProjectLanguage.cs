@@ -26,6 +26,7 @@ namespace TalreLio.CodeObjectModel.Reflection
         CSharpIndependent,
         Unity,
         VisualBasicForApplications,
-        CBinding
+        CBinding,
+        VB = VisualBasic
     }
 }

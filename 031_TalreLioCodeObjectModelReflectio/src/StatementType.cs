@@ -81,6 +81,9 @@ namespace TalreLio.CodeObjectModel.Reflection
         LocalField,
         ConditionalColon,
         ConditionalQuestion,
-        Scope
+        Scope,
+
+        /// <summary>The if statement, as the coding style rules name it.</summary>
+        IfThen = If
     }
 }

@@ -756,7 +756,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
             // Only non-virtual, non-extern, non-abstract, instance methods that are not
             // destructors or operators are examined. Their signatures are the ones free to change.
             if (methodInfo != null && !methodInfo.IsVirtual
-                && !methodInfo.IsExtern && !methodInfo.IsAbstract && ((methodInfo.Modifiers & MEMBER_MODIFIER.MEMBER_MODIFIER_STATIC) != MEMBER_MODIFIER.MEMBER_MODIFIER_STATIC)
+                && !methodInfo.IsExtern && !methodInfo.IsAbstract && ((methodInfo.Modifiers & MemberInfoModifiers.Static) != MemberInfoModifiers.Static)
                 && !methodInfo.IsDestructor && !(methodInfo is IOperatorInfo))
             {
                 if (methodInfo.Parent != null)

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 
+using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeItRight.Sdk.Utils;
 
@@ -32,6 +33,11 @@ namespace TalreLio.CodeItRight.Rules.Usage
 		/// </summary>
 		private const string UsageRulesFixDescriptionResourceIndexPattern = "TalreLio.CodeItRight.Rules.Usage.Descriptions.Fix.{0}_{1}.html";
 		#endregion
+
+		/// <summary>
+		/// The scopes most Usage rules run in: every modifier.
+		/// </summary>
+		protected const RuleScopes UsageRuleScopes = RuleScopes.All;
 
 		#region Protected Methods
 		/// <summary>

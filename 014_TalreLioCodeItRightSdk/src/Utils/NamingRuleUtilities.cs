@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
@@ -19,6 +20,48 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		{
 			return new CodeParsing.KeywordNames2().IsKeyWord(name) || new CodeParsing.KeywordNames().IsKeyWord(name);
 		}
+
+		/// <summary>
+		/// True when a namespace the parser holds (the solution's and its references') is named
+		/// like the type (its last part, case ignored).
+		/// </summary>
+		public static bool IsTypeConflictsWithNamespace(string name)
+		{
+			TalreLio.CodeObjectModel.Reflection.IParserService parser = (TalreLio.CodeObjectModel.Reflection.IParserService)
+				TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IParserService));
+			TalreLio.CodeObjectModel.Reflection.NamespaceListDictionary namespaces = parser != null ? parser.Namespaces : null;
+			for (int i = 0; name != null && namespaces != null && i < namespaces.Count; i++)
+			{
+				if (namespaces[i] != null && StringCaseInsensitiveCompare(namespaces[i].Name, name))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// True when a namespace of the framework's core assemblies (mscorlib, System) ends with
+		/// the type's name (case ignored).
+		/// </summary>
+		public static bool IsTypeConflictsWithSystemNamespace(string name)
+		{
+			if (systemNamespaces == null)
+			{
+				var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+				foreach (Type type in typeof(object).Assembly.GetExportedTypes().Concat(typeof(Uri).Assembly.GetExportedTypes()))
+				{
+					if (type.Namespace != null)
+					{
+						names.Add(type.Namespace.Substring(type.Namespace.LastIndexOf('.') + 1));
+					}
+				}
+				systemNamespaces = names;
+			}
+			return name != null && systemNamespaces.Contains(name);
+		}
+
+		private static HashSet<string> systemNamespaces;
 
 		public static bool StringCaseSensitiveCompare(string first, string second)
 		{

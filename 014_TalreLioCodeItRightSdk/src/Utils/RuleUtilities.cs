@@ -1362,7 +1362,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		/// }
 		/// }
 		/// </example>
-		public static IType GetTypeFromMemberReturnType(IMemberInfo memberInfo)
+		public static IType GetTypeFromMemberReturnType(this IMemberInfo memberInfo)
 		{
 			IMember member = CodeElementFactory.GetMember(memberInfo);
 			if (member != null)

@@ -18,6 +18,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Reflection
 		SystemClass,
 		Module,
 		Annotation,
+		/// <summary>A collection type; the Usage rules offer it no attribute fix.</summary>
+		IEnumerableContainer,
 		/// <summary>A type of a referenced assembly (ISystemClass), as the rules name it.</summary>
 		External = SystemClass
 	}
