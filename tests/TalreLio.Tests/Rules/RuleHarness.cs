@@ -22,9 +22,14 @@ namespace TalreLio.Tests.Rules
         // The info wrappers find their code element again through the parser service.
         public readonly Mock<IProjectService> Projects = new Mock<IProjectService>();
 
+        // The parsed file's project settings (project.GetProperty), as the project file gives them.
+        public readonly System.Collections.Generic.Dictionary<string, object> ProjectProperties = new System.Collections.Generic.Dictionary<string, object>();
+
         public readonly Mock<IParserService> Parser = new Mock<IParserService> { DefaultValue = DefaultValue.Mock };
 
         private readonly Parser.Services.ParserService parser;
+
+        private readonly string sources = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
 
         public RuleHarness(string ruleAssembly) : this(ruleAssembly, false)
         {
@@ -60,6 +65,10 @@ namespace TalreLio.Tests.Rules
         public void Dispose()
         {
             ServiceManager.Services.UnloadAllServices();
+            if (Directory.Exists(sources))
+            {
+                Directory.Delete(sources, true);
+            }
         }
 
         public IRule Rule(string id)
@@ -117,20 +126,26 @@ namespace TalreLio.Tests.Rules
             project.SetupGet(p => p.Name).Returns("Sample");
             project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
             project.SetupGet(p => p.Language).Returns(language);
+            project.Setup(p => p.GetProperty(It.IsAny<string>())).Returns<string>(k => ProjectProperties.ContainsKey(k) ? ProjectProperties[k] : null);
             var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
             file.SetupAllProperties();
-            file.SetupProperty(f => f.FullName, Path.Combine(Path.GetTempPath(), name));
-            file.SetupGet(f => f.Key).Returns(name);
+            // Comments and headers read their text from the file on disk.
+            file.SetupProperty(f => f.FullName, Path.Combine(sources, name));
+            Directory.CreateDirectory(sources);
+            System.IO.File.WriteAllText(file.Object.FullName, source);
+            file.SetupGet(f => f.Key).Returns("Sample::" + file.Object.FullName);
             file.SetupGet(f => f.Name).Returns(name);
             file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
             file.SetupProperty(f => f.Project, project.Object);
             // The info wrappers find their elements again through the open solution's project.
             Projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectName(It.IsAny<string>()) == project.Object
                 && s.GetProjectByProjectFileName(It.IsAny<string>()) == project.Object));
+            Projects.Setup(p => p.GetProjectByName(It.IsAny<string>())).Returns(project.Object);
             file.Setup(f => f.GetText()).Returns(source);
             file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(source); });
             Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;
             parsed = file.Object;
+            Projects.Setup(p => p.GetProjectFileByFileName(It.IsAny<string>(), file.Object.FullName)).Returns(file.Object);
             return parser.ParseFile(parsed, languages).CompilationUnit;
         }
 
@@ -251,6 +266,37 @@ namespace TalreLio.Tests.Rules
                     yield return info;
                 }
             }
+        }
+
+        // One row of a rule table: a fresh harness (no types left from another row) parses the file and
+        // runs the configured rule on it.
+        public static System.Collections.Generic.List<Violation> Run(string ruleAssembly, string id, string settings, string name, string source)
+        {
+            using (var harness = new RuleHarness(ruleAssembly, true))
+            {
+                return harness.Violations(harness.Rule(id, settings), name, source, name.EndsWith(".vb") ? ProjectLanguage.VisualBasic : ProjectLanguage.CSharp);
+            }
+        }
+
+        // The rule as a profile configures it: "Name=Value" pairs set its properties ([ConfigurableProperty],
+        // Scopes); "project:Name=Value" pairs set the parsed file's project settings.
+        public IRule Rule(string id, string settings)
+        {
+            IRule rule = Rule(id);
+            foreach (string pair in settings.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string name = pair.Substring(0, pair.IndexOf('=')), value = pair.Substring(pair.IndexOf('=') + 1);
+                int number;
+                bool flag;
+                if (name.StartsWith("project:"))
+                {
+                    ProjectProperties[name.Substring(8)] = int.TryParse(value, out number) ? number : bool.TryParse(value, out flag) ? (object)flag : value;
+                    continue;
+                }
+                var property = rule.GetType().GetProperty(name);
+                property.SetValue(rule, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType), null);
+            }
+            return rule;
         }
 
         // The parser (ParserService.ParseFile) is not in the build yet: the elements are made as it
