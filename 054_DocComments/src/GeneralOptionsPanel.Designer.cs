@@ -4,6 +4,7 @@ using System.Collections;
 using System.Windows.Forms;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
+using FlatTextBox = TalreLio.CodeItRight.Gui.FlatTextBox;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 
@@ -70,7 +71,7 @@ namespace DocComments
             HotkeyComboBox = new System.Windows.Forms.ComboBox();
             HotkeyLabel = new System.Windows.Forms.Label();
             ConfigurationPathGroupBox = new System.Windows.Forms.GroupBox();
-            ConfigurationFolderTextBox = new TalreLio.GhostDoc.Gui.FlatTextBox();
+            ConfigurationFolderTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             BrowseButton = new Infragistics.Win.Misc.UltraButton();
             ShowMappedFolderWarningCheckBox = new System.Windows.Forms.CheckBox();
             EnableLoggingCheckBox = new System.Windows.Forms.CheckBox();

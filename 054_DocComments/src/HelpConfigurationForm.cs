@@ -10,6 +10,8 @@ using Infragistics.Win.Misc;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
+using FlatListView = TalreLio.CodeItRight.Gui.FlatListView;
+using FlatTextBox = TalreLio.CodeItRight.Gui.FlatTextBox;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 

@@ -9,6 +9,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc.Gui;
+using FlatListBox = TalreLio.CodeItRight.Gui.FlatListBox;
 
 namespace DocComments {
     /// <summary>
@@ -66,7 +67,7 @@ namespace DocComments {
         private void InitializeComponent() { 
             this.components = new System.ComponentModel.Container();
             this.groupBoxSolutionIgnoreList = new System.Windows.Forms.GroupBox();
-            this.solutionIgnoreListBox = new TalreLio.GhostDoc.Gui.FlatListBox();
+            this.solutionIgnoreListBox = new TalreLio.CodeItRight.Gui.FlatListBox();
             this.buttonAddSolutionIgnoreList = new Infragistics.Win.Misc.UltraButton();
             this.buttonEditSolutionIgnoreList = new Infragistics.Win.Misc.UltraButton();
             this.buttonRemoveSolutionIgnoreList = new Infragistics.Win.Misc.UltraButton();

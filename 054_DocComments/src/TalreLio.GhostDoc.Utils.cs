@@ -91,7 +91,7 @@ namespace DocComments
             {
                 // The full path is built here only to measure its length. The readable name is
                 // kept only while that path stays under the 260-character Windows path limit.
-                string path = RegistryHelper.GetContentFilterPath() +
+                string path = System.IO.Path.GetTempPath() +
                               string.Format("TalreLio.GhostDoc`XX\\html\\{0}.htm",
                                             ReflectionUtility.GetReflectionFileName(fileName));
                 if (path.Length >= 260)
@@ -193,7 +193,7 @@ namespace DocComments
                                 IPropertyService propService =
                                     (IPropertyService) ServiceManager.Services.GetService(typeof (IPropertyService));
 
-                                if (fname.Length > propService.GetProperty("UseHashedMethodNameIfExceeds", Property.HashedMethodNameDefaultLength))
+                                if (fname.Length > propService.GetProperty("UseHashedMethodNameIfExceeds", TalreLio.Core.Constants.Property.HashedMethodNameDefaultLength))
                                     naming = HelpFileNamingMethod.HashedMemberName;
                             }
                         }
@@ -205,7 +205,7 @@ namespace DocComments
                     }
                 }                
 
-                string path = RegistryHelper.GetContentFilterPath() +
+                string path = System.IO.Path.GetTempPath() +
                               string.Format("TalreLio.GhostDoc`XX\\html\\{0}.htm",
                                             ReflectionUtility.GetReflectionFileName(fname));
                 if (path.Length >= 260)

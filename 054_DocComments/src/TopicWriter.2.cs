@@ -66,8 +66,8 @@ namespace DocComments
 			// The file element always gets a name attribute on every path below.
 			xmlWriter.WriteStartElement("file");
 
-			if(namingMethod == HelpFileNamingMethod.BestName) {
-				string topicFile = Path.Combine(Utility.GetDestinationPath(),
+			if(namingMethod == HelpFileNamingMethod.MemberName) {
+				string topicFile = Path.Combine(Path.GetTempPath(),
 					string.Format(CultureInfo.InvariantCulture, @"TalreLio.GhostDoc`XX\html\{0}.htm",
 					ReflectionUtility.GetReflectionFileName(item.FullName)));
 			
@@ -82,7 +82,7 @@ namespace DocComments
 						ReflectionUtility.GetReflectionFileName(item.FullName));
 				}
 			} else {
-				// Every naming method other than BestName always uses the hashed file name,
+				// Every naming method other than MemberName always uses the hashed file name,
 				// whatever the path length.
 				int nameHash = Math.Abs(item.FullName.GetHashCode());
 				xmlWriter.WriteAttributeString("name",
@@ -127,7 +127,7 @@ namespace DocComments
 
 			xmlWriter.WriteStartElement("typedata");
 			xmlWriter.WriteAttributeString("visibility",
-				GetReferenceVisibility(CodeModelHelper.ToMemberModifiers(item.Access)));
+				GetAccessModifier(CodeModelHelper.ToMemberModifiers(item.Access)));
 
 			// A shared (static) class is written as both abstract and sealed, which is how static
 			// classes appear in .NET metadata.
@@ -150,7 +150,7 @@ namespace DocComments
 			WriteAncestors(item.Bases, xmlWriter, project, false);
 			// Members are written under the containing namespace and the project resolved for this
 			// item, which may differ from the project passed in.
-			WriteMembers(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
+			GenerateReflectionFileXML(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
 				xmlWriter, ResolveProject(item, project));
 		}
 
@@ -184,7 +184,7 @@ namespace DocComments
 
 			xmlWriter.WriteStartElement("typedata");
 			xmlWriter.WriteAttributeString("visibility",
-				GetReferenceVisibility(CodeModelHelper.ToMemberModifiers(item.Access)));
+				GetAccessModifier(CodeModelHelper.ToMemberModifiers(item.Access)));
 			// Interfaces are always written as abstract, whatever the code model reports.
 			xmlWriter.WriteAttributeString("abstract", "true");
 			xmlWriter.WriteAttributeString("serializable", "false");
@@ -196,7 +196,7 @@ namespace DocComments
 
 			// The last argument is true only for interfaces. Classes and structures pass false.
 			WriteAncestors(item.Bases, xmlWriter, project, true);
-			WriteMembers(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
+			GenerateReflectionFileXML(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
 				xmlWriter, ResolveProject(item, project));
 		}
 
@@ -230,7 +230,7 @@ namespace DocComments
 
 			xmlWriter.WriteStartElement("typedata");
 			xmlWriter.WriteAttributeString("visibility",
-				GetReferenceVisibility(CodeModelHelper.ToMemberModifiers(item.Access)));
+				GetAccessModifier(CodeModelHelper.ToMemberModifiers(item.Access)));
 			// Structures are always written as sealed. The delegate and enumeration writers do the
 			// same.
 			xmlWriter.WriteAttributeString("sealed", "true");
@@ -242,7 +242,7 @@ namespace DocComments
 			}
 
 			WriteAncestors(item.Bases, xmlWriter, project, false);
-			WriteMembers(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
+			GenerateReflectionFileXML(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
 				xmlWriter, ResolveProject(item, project));
 		}
 
@@ -271,7 +271,7 @@ namespace DocComments
 
 			xmlWriter.WriteStartElement("typedata");
 			xmlWriter.WriteAttributeString("visibility",
-				GetReferenceVisibility(CodeModelHelper.ToMemberModifiers(item.Access)));
+				GetAccessModifier(CodeModelHelper.ToMemberModifiers(item.Access)));
 			xmlWriter.WriteAttributeString("sealed", "true");
 			xmlWriter.WriteAttributeString("serializable", "false");
 			xmlWriter.WriteAttributeString("layout", "auto");
@@ -290,7 +290,7 @@ namespace DocComments
 				}
 			}
 
-			WriteMembers(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
+			GenerateReflectionFileXML(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
 				xmlWriter, ResolveProject(item, project));
 		}
 
@@ -317,7 +317,7 @@ namespace DocComments
 
 			xmlWriter.WriteStartElement("typedata");
 			xmlWriter.WriteAttributeString("visibility",
-				GetReferenceVisibility(CodeModelHelper.ToMemberModifiers(item.Access)));
+				GetAccessModifier(CodeModelHelper.ToMemberModifiers(item.Access)));
 			xmlWriter.WriteAttributeString("sealed", "true");
 			xmlWriter.WriteAttributeString("serializable", "false");
 			xmlWriter.WriteAttributeString("layout", "auto");
@@ -328,7 +328,7 @@ namespace DocComments
 
 			// The enumeration's fields are written as elements before the members block.
 			WriteElements(item.Members, xmlWriter, project, language);
-			WriteMembers(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
+			GenerateReflectionFileXML(namingMethod, CodeModelHelper.GetContainingNamespace(item), docId, item.FullName,
 				xmlWriter, ResolveProject(item, project));
 		}
 

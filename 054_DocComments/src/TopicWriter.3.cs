@@ -82,7 +82,7 @@ namespace DocComments
 
 			writer.WriteStartElement("memberdata");
 			writer.WriteAttributeString("visibility",
-			               GetVisibility(CodeModelHelper.ToMemberModifiers(constructor.Access)));
+			               GetAccessModifier(CodeModelHelper.ToMemberModifiers(constructor.Access)));
 
 			// "static" is written only when true, so a missing attribute means an instance member.
 			if (constructor.IsShared)
@@ -135,7 +135,7 @@ namespace DocComments
 			writer.WriteAttributeString("virtual", (constructor.IsOverloaded || constructor.Parent is CodeInterface2).ToString());
 
 			writer.WriteEndElement();
-			WriteTypeParameters(constructor.Attributes, writer, project);
+			ExtractParameterInfo(constructor.Parameters, writer, project);
 
 			// Writes "returns" for any type except void. Both "System.Void" and "void" are
 			// checked, so either spelling suppresses it.
@@ -152,7 +152,7 @@ namespace DocComments
 				}
 			}
 
-			WriteSeeAlso(documentingSettings, helpFileNaming,
+			GenerateReflectionFileXML(documentingSettings, helpFileNaming,
 			             CodeModelHelper.GetContainingNamespace(constructor.Parent),
 			             constructor,
 			             constructorId,
@@ -189,7 +189,7 @@ namespace DocComments
 
 			writer.WriteStartElement("memberdata");
 			writer.WriteAttributeString("visibility",
-			               GetVisibility(CodeModelHelper.ToMemberModifiers(property.Access)));
+			               GetAccessModifier(CodeModelHelper.ToMemberModifiers(property.Access)));
 			if (property.IsShared)
 			{
 				writer.WriteAttributeString("static", "true");
@@ -249,7 +249,7 @@ namespace DocComments
 			}
 
 			// Properties pass null for the settings and the member, unlike WriteMethodTopic.
-			WriteSeeAlso(null, helpFileNaming, CodeModelHelper.GetContainingNamespace(property.Parent),
+			GenerateReflectionFileXML(null, helpFileNaming, CodeModelHelper.GetContainingNamespace(property.Parent),
 			             null, propertyId, property.Parent, writer, ResolveProject(property, project));
 		}
 
@@ -277,7 +277,7 @@ namespace DocComments
 			writer.WriteEndElement();
 
 			writer.WriteStartElement("memberdata");
-			writer.WriteAttributeString("visibility", GetVisibility(CodeModelHelper.ToMemberModifiers(field.Access)));
+			writer.WriteAttributeString("visibility", GetAccessModifier(CodeModelHelper.ToMemberModifiers(field.Access)));
 			if (field.IsShared)
 			{
 				writer.WriteAttributeString("static", "true");
@@ -308,7 +308,7 @@ namespace DocComments
 				writer.WriteEndElement();
 			}
 
-			WriteSeeAlso(null, helpFileNaming, CodeModelHelper.GetContainingNamespace(field.Parent),
+			GenerateReflectionFileXML(null, helpFileNaming, CodeModelHelper.GetContainingNamespace(field.Parent),
 			             null, fieldId, field.Parent, writer, ResolveProject(field, project));
 		}
 

@@ -98,7 +98,7 @@ namespace DocComments
             }
             // The project is resolved from the first overload, and the table id must match the
             // "Overload:" id written above.
-            WriteOverloadTables(tablUrls, namingMethod, CodeModelHelper.GetContainingNamespace(element), null, "Overload:" + memberId, element, writer, ResolveProject(firstElement, project));
+            GenerateReflectionFileXML(tablUrls, namingMethod, CodeModelHelper.GetContainingNamespace(element), null, "Overload:" + memberId, element, writer, ResolveProject(firstElement, project));
         }
 
         /// <summary>
@@ -428,7 +428,7 @@ namespace DocComments
 
             writer.WriteStartElement("typedata");
             writer.WriteAttributeString("visibility",
-                GetHelpAccessLevel(CodeModelHelper.ToMemberModifiers((vsCMAccess)ReflectionUtility.GetProperty("Access", element))));
+                GetAccessModifier(CodeModelHelper.ToMemberModifiers((vsCMAccess)ReflectionUtility.GetProperty("Access", element))));
 
             // Try to set the abstract attribute
             if (element is CodeClass2) {
@@ -468,7 +468,7 @@ namespace DocComments
 
             // The element's Parent is passed as the table owner, and the table id must match the
             // topic id written above.
-            WriteTables(namingMethod, CodeModelHelper.GetContainingNamespace(element), idPrefix + typeTopicId, ReflectionUtility.GetProperty("Parent", element), writer, ResolveProject(element, project));
+            GenerateReflectionFileXML(namingMethod, CodeModelHelper.GetContainingNamespace(element), idPrefix + typeTopicId, ReflectionUtility.GetProperty("Parent", element), writer, ResolveProject(element, project));
         }
     }
 }

@@ -75,7 +75,7 @@ namespace DocComments
                 for (int count = parameters.Count, index = 0; index < count; index++)
                 {
                     IParameter parameter = parameters[index];
-                    builder.Append(GetReturnTypeName(((IReturnTypeContent)parameter).ReturnType, typeArguments, methodTypeArguments, language));
+                    builder.Append(WriteType(((IReturnTypeContent)parameter).ReturnType, typeArguments, methodTypeArguments, language));
                     // '@' marks a by-reference parameter in a documentation ID.
                     if (parameter.IsOut)
                     {

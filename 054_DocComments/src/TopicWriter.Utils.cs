@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -15,7 +16,6 @@ using TalreLio.GhostDoc;
 using EnvDTE80;
 using TalreLio.Parser;
 using IClass = TalreLio.CodeObjectModel.Reflection.IClass;
-using ILanguageProvider = TalreLio.CodeObjectModel.Reflection.ILanguageProvider;
 
 namespace DocComments
 {
@@ -30,7 +30,7 @@ namespace DocComments
             try
             {
                 StringBuilder parent = new StringBuilder();
-                AppendFullName(parent, function.Parent, language);
+                AppendType(parent, function.Parent, language);
 
                 if (parent.Length > 0)
                 {
@@ -73,7 +73,7 @@ namespace DocComments
             catch (Exception ex)
             {
                 // On failure, the name built so far is returned, possibly empty.
-                Trace.WriteLine("ReflectionNameWithoutParameters error:", ex);
+                Trace.WriteLine("ReflectionNameWithoutParameters error: " + ex);
             }
 
             return sb.ToString();
@@ -82,7 +82,7 @@ namespace DocComments
         public static string GetReflectionName(CodeVariable variable, CodeLanguage language)
         {
             StringBuilder sb = new StringBuilder();
-            var fieldParent = AppendFullName(sb, variable.Parent, language);
+            var fieldParent = AppendType(sb, variable.Parent, language);
             if (sb.Length > 0)
                 sb.Append('.');
             // The prefix is inserted after the parent and dot are in place. Without a parent, the
@@ -97,7 +97,7 @@ namespace DocComments
             StringBuilder sb = new StringBuilder();
 
             if (delegat != null)
-                AppendFullName(sb, delegat, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
+                AppendType(sb, delegat, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
 
             return sb.ToString();
         }
@@ -107,7 +107,7 @@ namespace DocComments
             StringBuilder sb = new StringBuilder();
 
             if (enumeration != null)
-                AppendFullName(sb, enumeration, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
+                AppendType(sb, enumeration, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
 
             return sb.ToString();
         }
@@ -117,7 +117,7 @@ namespace DocComments
             StringBuilder sb = new StringBuilder();
 
             if (cls != null)
-                AppendFullName(sb, cls, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
+                AppendType(sb, cls, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
 
             return sb.ToString();
         }
@@ -127,7 +127,7 @@ namespace DocComments
             StringBuilder sb = new StringBuilder();
 
             if (inter != null)
-                AppendFullName(sb, inter, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
+                AppendType(sb, inter, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
 
             return sb.ToString();
         }
@@ -137,7 +137,7 @@ namespace DocComments
             StringBuilder sb = new StringBuilder();
 
             if (structure != null)
-                AppendFullName(sb, structure, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
+                AppendType(sb, structure, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
 
             return sb.ToString();
         }
@@ -149,7 +149,7 @@ namespace DocComments
             // parent, an empty string is returned.
             IType parent = type.Parent;
             if (parent != null)
-                AppendFullName(sb, parent, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
+                AppendType(sb, parent, language).Insert(0, reflectionPrefixByType[typeof(IType)]);
             return sb.ToString();
         }
 
@@ -157,7 +157,7 @@ namespace DocComments
         {
             StringBuilder sb = new StringBuilder();
 
-            AppendFullName(sb, ((IMember)field).Parent, language).Insert(0, reflectionPrefixByType[typeof(IField)]).Append(
+            AppendType(sb, ((IMember)field).Parent, language).Insert(0, reflectionPrefixByType[typeof(IField)]).Append(
                 '.').Append(((IClassContent)field).Name);
 
             return sb.ToString();
@@ -167,7 +167,7 @@ namespace DocComments
         {
             StringBuilder sb = new StringBuilder();
 
-            AppendFullName(sb, ((IMember)ievent).Parent, language).Insert(0, reflectionPrefixByType[typeof(IEvent)]).Append(
+            AppendType(sb, ((IMember)ievent).Parent, language).Insert(0, reflectionPrefixByType[typeof(IEvent)]).Append(
                 '.').Append(((IClassContent)ievent).Name);
 
             return sb.ToString();
@@ -224,7 +224,7 @@ namespace DocComments
 
             try
             {
-                AppendFullName(sb, ((IMember)method).Parent, language).Insert(0, reflectionPrefixByType[typeof(IMethod)]).Append(
+                AppendType(sb, ((IMember)method).Parent, language).Insert(0, reflectionPrefixByType[typeof(IMethod)]).Append(
                     '.').Append(((IClassContent)method).Name);
 
                 ParameterCollection parameters = ((IParameters)method).Parameters;
@@ -241,7 +241,7 @@ namespace DocComments
             catch (Exception ex)
             {
                 // On error, the partly built name is returned.
-                Trace.WriteLine("GetReflectionName error:", ex);
+                Trace.WriteLine("GetReflectionName error: " + ex);
             }
 
             return sb.ToString();
@@ -291,12 +291,12 @@ namespace DocComments
             writer.WriteEndElement();
 
             writer.WriteStartElement("file");
-            if (namingMethod == HelpFileNamingMethod.Normal)
+            if (namingMethod == HelpFileNamingMethod.MemberName)
             {
                 // When the help path would reach the 260-character Windows path limit, the file
                 // name comes from the absolute hash of the namespace name instead. Any naming
-                // method other than Normal always uses the hashed name.
-                if (Path.Combine(Configuration.Instance.General.HelpFileFolder,
+                // method other than MemberName always uses the hashed name.
+                if (Path.Combine(Path.GetTempPath(),
                     string.Format(@"TalreLio.GhostDoc`XX\html\{0}.htm", ReflectionUtility.GetReflectionFileName(ns.Substring(2)))).Length >= 260)
                     writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(Math.Abs(ns.Substring(2).GetHashCode()).ToString()));
                 else

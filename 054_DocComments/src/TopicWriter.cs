@@ -126,7 +126,7 @@ namespace DocComments {
             StringBuilder builder = new StringBuilder();
             // The prefix is inserted after the qualified type name is built, giving for example
             // "E:NS.Widget.Changed".
-            AppendQualifiedTypeName(builder, element.Parent, language).Insert(0, reflectionPrefixByType[typeof(EnvDTE80.CodeEvent)]).Append('.').Append(element.Name);
+            AppendType(builder, element.Parent, language).Insert(0, reflectionPrefixByType[typeof(EnvDTE80.CodeEvent)]).Append('.').Append(element.Name);
             return builder.ToString();
         }
 
@@ -157,7 +157,7 @@ namespace DocComments {
             {
                 name = "Item";
             }
-            AppendQualifiedTypeName(builder, fullName, language).Insert(0, reflectionPrefixByType[typeof(EnvDTE.CodeProperty)]).Append('.').Append(name);
+            AppendType(builder, fullName, language).Insert(0, reflectionPrefixByType[typeof(EnvDTE.CodeProperty)]).Append('.').Append(name);
             // Only properties named "Item" get a parameter list, and only when their getter takes
             // parameters. The containing type's type arguments are passed along for those
             // parameter types.
@@ -182,7 +182,7 @@ namespace DocComments {
             try
             {
                 StringBuilder builder2 = new StringBuilder();
-                builder2 = AppendQualifiedTypeName(builder2, element.Parent, language);
+                builder2 = AppendType(builder2, element.Parent, language);
                 // With no containing type name, the result starts with a bare "M:" and no dot.
                 if (builder2.Length > 0)
                 {
@@ -253,7 +253,7 @@ namespace DocComments {
                 // Every indexer is named "Item", whatever name it was declared with.
                 str2 = "Item";
             }
-            AppendQualifiedTypeName(builder, fullyQualifiedName, language).Insert(0, reflectionPrefixByType[typeof(IPropertyBase)]).Append('.').Append(str2);
+            AppendType(builder, fullyQualifiedName, language).Insert(0, reflectionPrefixByType[typeof(IPropertyBase)]).Append('.').Append(str2);
             if (str2 == "Item")
             {
                 ParameterCollection parameters = ((IParameters) element).Parameters;
