@@ -1,3 +1,4 @@
+using System;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
@@ -5,21 +6,91 @@ using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The Naming rules of TalreLio.CodeItRight.Rules.Naming.dll on the classes of a C# file.
+    // The Naming rules of TalreLio.CodeItRight.Rules.Naming.dll on C# files the parser parsed.
     [Collection("ServiceManager")]
     public class NamingRulesTests
     {
+        // Types (line 3 on) in namespace Sample; members (line 5 on) of class Reader.
+        private static string N(string types) { return "namespace Sample\n{\n" + types + "}\n"; }
+        private static string C(string members) { return N("    public class Reader\n    {\n" + members + "    }\n"); }
+        private const string Shapes = "    public class Shape { }\n    public class Circle : Shape { }\n";
+
+        // Rule, settings (the profile's; Scopes=All where the rule's own scopes hold no modifier,
+        // Targets where its raw targets cover more than it checks), source, what is reported.
+        private static readonly string[][] Cases =
+        {
+            new[] { "NA00001", "Acronym=LongName", N("    public class XMLReader { }\n"), "NA00001 XMLReader 3" },
+            new[] { "NA00001", "Acronym=LongName", N("    public class XmlReader { }\n"), "" },
+            new[] { "NA00002", "SuffixToCheck=Ex", N("    public class ReaderEx { }\n"), "NA00002 ReaderEx 3" },
+            new[] { "NA00002", "SuffixToCheck=Ex", N("    public class Reader { }\n"), "" },
+            new[] { "NA00003", "", C("        public void Read(int intValue) { }\n"), "NA00003 intValue 5" },
+            new[] { "NA00003", "", C("        public void Read(int count) { }\n"), "" },
+            new[] { "NA00005", "Scopes=All NameToAvoid=Reserved", N("    public enum ReservedColor { Red }\n"), "NA00005 ReservedColor 3" },
+            new[] { "NA00005", "Scopes=All NameToAvoid=Reserved", N("    public enum Color { Red }\n"), "" },
+            new[] { "NA00006", "IdentifierCase=Pascal", N("    public class reader { }\n"), "NA00006 reader 3" },
+            new[] { "NA00006", "IdentifierCase=Pascal", N("    public class Reader { }\n"), "" },
+            new[] { "NA00010", "", N("    public class Reader { public virtual void Read(int count) { } }\n    public class FileReader : Reader\n    {\n        public override void Read(int size) { }\n    }\n"), "NA00010 size 6" },
+            new[] { "NA00010", "", N("    public class Reader { public virtual void Read(int count) { } }\n    public class FileReader : Reader\n    {\n        public override void Read(int count) { }\n    }\n"), "" },
+            new[] { "NA00011", "", C("        public void Count(int count) { }\n"), "NA00011 count 5" },
+            new[] { "NA00011", "", C("        public void Count(int size) { }\n"), "" },
+            new[] { "NA00012", "", C("        public int Size { get { return 0; } }\n        public int GetSize() { return 0; }\n"), "NA00012 Size 5" },
+            new[] { "NA00012", "", C("        public int Size { get { return 0; } }\n        public int GetLength() { return 0; }\n"), "" },
+            new[] { "NA00013", "Scopes=All", N("    public class Collections { }\n"), "NA00013 Collections 3" },
+            new[] { "NA00013", "Scopes=All", N("    public class Reader { }\n"), "" },
+            new[] { "NA00014", "Scopes=All SuffixToCheck=Exception MustImplement=System.Exception", N("    public class ReadFailure : System.Exception { }\n"), "NA00014 ReadFailure 3" },
+            new[] { "NA00014", "Scopes=All SuffixToCheck=Exception MustImplement=System.Exception", N("    public class ReadFailedException : System.Exception { }\n"), "" },
+            new[] { "NA00015", "Scopes=All", N("    public class Readers : System.Collections.CollectionBase { }\n"), "NA00015 Readers 3" },
+            new[] { "NA00015", "Scopes=All", N("    public class ReaderCollection : System.Collections.CollectionBase { }\n"), "" },
+            new[] { "NA00016", "Scopes=All PrefixUsage=Avoid PrefixToCheck=m_ NextCharCapitalizationStyle=Lower", C("        private int m_count;\n"), "NA00016 m_count 5" },
+            new[] { "NA00016", "Scopes=All PrefixUsage=Avoid PrefixToCheck=m_ NextCharCapitalizationStyle=Lower", C("        private int count;\n"), "" },
+            new[] { "NA00017", "SuffixUsage=Avoid SuffixToCheck=Impl", C("        public void ReadImpl() { }\n"), "NA00017 ReadImpl 5" },
+            new[] { "NA00017", "SuffixUsage=Avoid SuffixToCheck=Impl", C("        public void Read() { }\n"), "" },
+            new[] { "NA00018", "CheckFlagEnum=true", N("    [System.Flags]\n    public enum Color { Red = 1 }\n"), "NA00018 Color 4" },
+            new[] { "NA00018", "CheckFlagEnum=true", N("    [System.Flags]\n    public enum Colors { Red = 1 }\n"), "" },
+            new[] { "NA00019", "PrefixToCheck=str PrefixToReplace=s", C("        public string strName;\n"), "NA00019 strName 5" },
+            new[] { "NA00019", "PrefixToCheck=str PrefixToReplace=s", C("        public string name;\n"), "" },
+            new[] { "NA00020", "SuffixToCheck=Impl SuffixToReplace=Core", N("    public class ReaderImpl { }\n"), "NA00020 ReaderImpl 3" },
+            new[] { "NA00020", "SuffixToCheck=Impl SuffixToReplace=Core", N("    public class Reader { }\n"), "" },
+            new[] { "NA00021", "PrefixToCheck=b TypeName=System.Boolean", C("        public System.Boolean open;\n"), "NA00021 open 5" },
+            new[] { "NA00021", "PrefixToCheck=b TypeName=System.Boolean", C("        public System.Boolean bOpen;\n"), "" },
+            new[] { "NA00022", "Scopes=All PrefixToCheck=b TypeName=System.Boolean", C("        public System.Boolean bOpen;\n"), "NA00022 bOpen 5" },
+            new[] { "NA00022", "Scopes=All PrefixToCheck=b TypeName=System.Boolean", C("        public System.Boolean open;\n"), "" },
+            new[] { "NA00023", "PrefixToCheck=sh MustImplement=Sample.Shape", N(Shapes + "    public class Reader { public Circle area; }\n"), "NA00023 area 5" },
+            new[] { "NA00023", "PrefixToCheck=sh MustImplement=Sample.Shape", N(Shapes + "    public class Reader { public Circle shArea; }\n"), "" },
+            new[] { "NA00024", "Scopes=All PrefixToCheck=sh MustImplement=Sample.Shape", N(Shapes + "    public class Reader { public Circle shArea; }\n"), "NA00024 shArea 5" },
+            new[] { "NA00024", "Scopes=All PrefixToCheck=sh MustImplement=Sample.Shape", N(Shapes + "    public class Reader { public Circle area; }\n"), "" },
+            new[] { "NA00026", "Targets=Field", C("        private int Count;\n"), "NA00026 Count 5" },
+            new[] { "NA00026", "Targets=Field", C("        private int count;\n"), "" },
+        };
+
+        private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Naming", true))
+            {
+                harness.Reference(typeof(object), typeof(bool), typeof(FlagsAttribute), typeof(Exception), typeof(System.Collections.CollectionBase), typeof(System.Collections.ICollection), typeof(System.Collections.IList));
+                return harness.Violations(harness.Rule(id, settings), "Sample.cs", source);
+            }
+        }
+
+        [Fact]
+        public void EachRuleReportsItsBreakingFileAndNotItsKeepingOne()
+        {
+            foreach (string[] c in Cases)
+            {
+                Assert.Equal(c[0] + " " + c[1] + ": " + c[3], c[0] + " " + c[1] + ": " + string.Join(", ", Found(c[0], c[1], c[2])));
+            }
+            Assert.Equal("The name XMLReader has the long (with three or more letters) acronym XML, which is not pascal cased.", Found(Cases[0][0], Cases[0][1], Cases[0][2])[0].Description.Trim());
+            // The configured prefix decides: strName keeps once the prefix to check is "m_".
+            Assert.Empty(Found("NA00019", "PrefixToCheck=m_ PrefixToReplace=x", C("        public string strName;\n")));
+        }
+
         [Fact]
         public void NamesWithTheConfiguredCharacterAreReported()
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Naming"))
             {
-                // TypeNamesShouldNotMatchNamespaces (NA00013) is left out of the build.
-                foreach (string id in new[] { "NA00001", "NA00002", "NA00003", "NA00004", "NA00005", "NA00006", "NA00007", "NA00008", "NA00009", "NA00010", "NA00025", "NA00026" })
-                {
-                    Assert.NotNull(harness.Rule(id));
-                }
-
+                // NA00008's targets are languages (RuleTargets.C, VisualBasic ...), which the engine maps to no
+                // element, so it is checked directly on a class here.
                 IRule chars = harness.Rule("NA00008");
                 chars.GetType().GetProperty("ForbiddenChar").SetValue(chars, '_');
                 Assert.True(chars.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "Order_Line").Object)));

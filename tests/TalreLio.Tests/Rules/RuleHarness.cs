@@ -299,6 +299,15 @@ namespace TalreLio.Tests.Rules
             return rule;
         }
 
+        // The framework classes a rule looks up, added to the parser as ReferenceService adds a loaded reference's.
+        public void Reference(params Type[] types)
+        {
+            foreach (Type type in types)
+            {
+                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, parser.SystemClasses));
+            }
+        }
+
         // The parser (ParserService.ParseFile) is not in the build yet: the elements are made as it
         // makes them, a member of a type of a C# file of the project, with its modifiers and line.
         public static IProjectFile File(string name)
