@@ -1087,6 +1087,10 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 
                 // get Expression target
                 ArrayList list = new ArrayList();
+                if ((targets & RuleTargets.IElementInfo) == RuleTargets.IElementInfo)
+                {
+                    list.Add(typeof(IElementInfo));
+                }
                 if ((targets & RuleTargets.Expression) ==
                     RuleTargets.Expression)
                 {

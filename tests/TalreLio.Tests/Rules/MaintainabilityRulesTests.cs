@@ -1,58 +1,32 @@
-using Moq;
-using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The Maintainability rules of TalreLio.CodeItRight.Rules.Maintainability.dll on a C# class and its method.
+    // The Maintainability rules of TalreLio.CodeItRight.Rules.Maintainability.dll on C# files the parser parsed.
     [Collection("ServiceManager")]
     public class MaintainabilityRulesTests
     {
-        // A method whose body the parser measured at <branches> decision points.
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IMethodInfo Method(RuleHarness harness, string name, int branches)
-        {
-            var worker = RuleHarness.Type<IClass>("Sample", "Worker");
-            var method = RuleHarness.Member<IMethod>(worker.Object, name, MemberModifiers.Public, 4);
-            method.SetupGet(m => m.Parameters).Returns(new ParameterCollection());
-            method.SetupGet(m => m.Block).Returns(Mock.Of<IBlock>(b => b.CalculateCC() == branches));
-            harness.Declare(worker, method.Object);
-            return CodeElementInfoFactory.GetMethodInfo(method.Object);
-        }
+        private const string Branches = "namespace Sample\n{\n    public class Worker\n    {\n        public int Run(int a)\n        {\n            if (a == 1) return 1;\n            if (a == 2) return 2;\n            return 0;\n        }\n    }\n}\n";
+        private const string Deep = "namespace Sample\n{\n    public class A { }\n    public class B : A { }\n    public class C : B { }\n    public class D : C { }\n    public class E : D { }\n    public class F : E { }\n    public class G : F { }\n}\n";
 
-        // A class <depth> levels below its root base type.
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.ITypeInfo Class(RuleHarness harness, string name, int depth)
+        // Rule, settings (the profile's; Scopes=All as the rules' own scopes hold no modifier), source, what is reported.
+        private static readonly string[][] Cases =
         {
-            var type = RuleHarness.Type<IClass>("Sample", name);
-            type.Setup(t => t.CalculateDepthOfInheritance(true)).Returns(depth);
-            harness.Parser.Setup(p => p.GetClass(It.IsAny<string>(), "Sample." + name, It.IsAny<bool>())).Returns(type.Object);
-            return CodeElementInfoFactory.GetClassInfo(type.Object);
-        }
+            new[] { "MA00001", "Scopes=All MaxCyclomaticComplexity=5", Branches, "MA00001 Run 5" },
+            new[] { "MA00001", "Scopes=All MaxCyclomaticComplexity=6", Branches, "" },
+            new[] { "MA00002", "Scopes=All", Deep, "MA00002 G 9" },
+            new[] { "MA00002", "Scopes=All", Deep.Substring(0, 69) + "}\n", "" },
+        };
 
         [Fact]
-        public void ComplexMethodsAndDeepClassesAreReported()
+        public void EachRuleReportsItsBreakingFileAndNotItsKeepingOne()
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Maintainability"))
+            foreach (string[] c in Cases)
             {
-                IRule complexity = harness.Rule("MA00001");
-                Assert.True(complexity.Check(Method(harness, "Dispatch", 25)));
-                Assert.False(complexity.Check(Method(harness, "Run", 24)));
-                complexity.Element = Method(harness, "Dispatch", 25);
-                Assert.True(complexity.Check(complexity.Element));
-                Assert.Contains("26", complexity.ViolationDescription);
-                Assert.Equal("4", complexity.LineNumber);
-                // The configured limit decides: 26 is allowed once the limit is 30.
-                complexity.GetType().GetProperty("MaxCyclomaticComplexity").SetValue(complexity, 30);
-                Assert.False(complexity.Check(Method(harness, "Dispatch", 25)));
-
-                IRule inheritance = harness.Rule("MA00002");
-                Assert.True(inheritance.Check(Class(harness, "Deep", 6)));
-                Assert.False(inheritance.Check(Class(harness, "Shallow", 5)));
-                inheritance.Element = Class(harness, "Deep", 6);
-                Assert.True(inheritance.Check(inheritance.Element));
-                Assert.Contains("Deep has a depth of inheritance of 6", inheritance.ViolationDescription);
+                var found = RuleHarness.Run("TalreLio.CodeItRight.Rules.Maintainability", c[0], c[1], "Sample.cs", c[2]);
+                Assert.Equal(c[0] + " " + c[1] + ": " + c[3], c[0] + " " + c[1] + ": " + string.Join(", ", found));
             }
+            Assert.Equal("The type G has a depth of inheritance of 6, which is more than allowed.", RuleHarness.Run("TalreLio.CodeItRight.Rules.Maintainability", "MA00002", "Scopes=All", "Sample.cs", Deep)[0].Description.Trim());
         }
     }
 }

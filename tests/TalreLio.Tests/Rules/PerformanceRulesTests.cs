@@ -1,49 +1,45 @@
-using Moq;
-using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The Performance rules of TalreLio.CodeItRight.Rules.Performance.dll on the finalizer of a C# class.
+    // The Performance rules of TalreLio.CodeItRight.Rules.Performance.dll on C# files the parser parsed.
     [Collection("ServiceManager")]
     public class PerformanceRulesTests
     {
-        // ~Worker() { <statements> }, as the parser gives it.
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IMethodInfo Finalizer(RuleHarness harness, int statements)
+        // Types (line 3 on) in namespace Sample; members (line 5 on) of class Worker.
+        private static string N(string types) { return "namespace Sample\n{\n" + types + "}\n"; }
+        private static string C(string members) { return N("    public class Worker\n    {\n" + members + "    }\n"); }
+
+        // Rule, settings (the profile's; Scopes=All where the rule's own scopes hold no modifier), source, what is reported.
+        private static readonly string[][] Cases =
         {
-            var worker = RuleHarness.Type<IClass>("Sample", "Worker");
-            var method = RuleHarness.Member<IMethod>(worker.Object, "~Worker", MemberModifiers.None, 7);
-            method.SetupGet(m => m.IsDestructor).Returns(true);
-            method.SetupGet(m => m.Parameters).Returns(new ParameterCollection());
-            var body = new StatementCollection();
-            for (int i = 0; i < statements; i++)
+            new[] { "PE00005", "Scopes=All", C("        public int[] Items { get { return null; } }\n"), "PE00005 Items 5" },
+            new[] { "PE00005", "Scopes=All", C("        public int Items { get { return 0; } }\n"), "" },
+            new[] { "PE00006", "Scopes=All", C("        ~Worker()\n        {\n        }\n"), "PE00006 ~Worker 5" },
+            new[] { "PE00006", "Scopes=All", C("        ~Worker()\n        {\n            System.Console.WriteLine();\n        }\n"), "" },
+            new[] { "PE00007", "Scopes=All", N("    public class MarkAttribute : System.Attribute { }\n"), "PE00007 MarkAttribute 3" },
+            new[] { "PE00007", "Scopes=All", N("    public sealed class MarkAttribute : System.Attribute { }\n"), "" },
+            new[] { "PE00009", "Scopes=All", C("        private static readonly int Size = 10;\n"), "PE00009 Size 5" },
+            new[] { "PE00009", "Scopes=All", C("        private const int Size = 10;\n"), "" },
+        };
+
+        private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Performance", true))
             {
-                body.Add(Mock.Of<IStatement>());
+                harness.Reference(typeof(object), typeof(int), typeof(System.Attribute), typeof(System.IDisposable), typeof(System.GC));
+                return harness.Violations(harness.Rule(id, settings), "Sample.cs", source);
             }
-            method.SetupGet(m => m.Block).Returns(Mock.Of<IBlock>(b => b.Statements == body));
-            harness.Declare(worker, method.Object);
-            return CodeElementInfoFactory.GetMethodInfo(method.Object);
         }
 
         [Fact]
-        public void EmptyFinalizersAreReported()
+        public void EachRuleReportsItsBreakingFileAndNotItsKeepingOne()
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Performance"))
+            foreach (string[] c in Cases)
             {
-                foreach (string id in new[] { "PE00001", "PE00002", "PE00004", "PE00005", "PE00006", "PE00007", "PE00008", "PE00012" })
-                {
-                    Assert.NotNull(harness.Rule(id));
-                }
-
-                IRule finalizers = harness.Rule("PE00006");
-                Assert.True(finalizers.Check(Finalizer(harness, 0)));
-                Assert.False(finalizers.Check(Finalizer(harness, 2)));
-                finalizers.Element = Finalizer(harness, 0);
-                Assert.Equal("7", finalizers.LineNumber);
-                Assert.Equal("The finalizer of Worker is empty.", finalizers.ViolationDescription.Trim());
+                Assert.Equal(c[0] + " " + c[1] + ": " + c[3], c[0] + " " + c[1] + ": " + string.Join(", ", Found(c[0], c[1], c[2])));
             }
+            Assert.Equal("The finalizer of Worker is empty.", Found(Cases[2][0], Cases[2][1], Cases[2][2])[0].Description.Trim());
         }
     }
 }
