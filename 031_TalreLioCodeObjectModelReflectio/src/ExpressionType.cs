@@ -159,6 +159,9 @@ namespace TalreLio.CodeObjectModel.Reflection
 		ThrowStatement,
 		Tuple,
 		UncheckedStatement,
+		MultiDimensionalArray,
+		Parse,
+		Set,
 
 		// Kinds only the Usage rules name.
 		HandlerInvokeExpression,
@@ -170,6 +173,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 		MethodCallWithArguments = Invocation,
 		InvokeConstructor = Creation,
 		MemberReferenceExpression = MemberAccess,
+		// The analyser's name for a constructor call.
+		Constructor = Creation,
 
 		// The names the Usage and Performance rules give kinds the C# parser sets: a call with its
 		// target and argument list, a simple name, the member name of an access, an argument, an
