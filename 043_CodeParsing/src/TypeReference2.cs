@@ -30,7 +30,8 @@ namespace CodeParsing
 				}
 				else
 				{
-					FullNameText = TypeNameHelper.Invoke(type);
+					// A type built on a generic parameter (T[], IEnumerable<T>) has no full name; its name stands in.
+					FullNameText = TypeNameHelper.Invoke(type) ?? type.Name;
 					// Trailing array, rank and pointer suffixes are stripped one character at a
 					// time; for example "Int32[,]*" becomes "Int32".
 					while (

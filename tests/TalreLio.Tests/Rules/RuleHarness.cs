@@ -268,16 +268,6 @@ namespace TalreLio.Tests.Rules
             }
         }
 
-        // The framework types the project references, as ReferenceService hands each loaded class to the parser.
-        public void Reference(params Type[] types)
-        {
-            Type record = typeof(Parser.Services.ParserService).Assembly.GetType("CodeParsing.DatabaseRecord", true);
-            foreach (Type type in types)
-            {
-                parser.AddSystemClassToParsings((IClassBase)Activator.CreateInstance(record, type));
-            }
-        }
-
         // One row of a rule table: a fresh harness (no types left from another row) parses the file and
         // runs the configured rule on it.
         public static System.Collections.Generic.List<Violation> Run(string ruleAssembly, string id, string settings, string name, string source)
