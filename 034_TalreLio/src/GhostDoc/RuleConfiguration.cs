@@ -593,6 +593,14 @@ namespace TalreLio.GhostDoc
 		#region public properties
 
 		/// <summary>
+		/// Stamps the configuration with the format version this build writes (as Save does).
+		/// </summary>
+		public void ApplyCurrentFileContentVersion()
+		{
+			m_objFormatVersion = NativeVersion;
+		}
+
+		/// <summary>
 		/// Gets rule configuration format version.
 		/// </summary>
 		public System.Version FormatVersion

@@ -6,6 +6,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
 using TalreLio.Core.Services;
@@ -79,7 +80,7 @@ namespace Analysis
                             }
                             // ToString(1) is passed the index of the second word, so everything
                             // after the first word is appended.
-                            propString = propString + " " + methodWords.ToString(1);
+                            propString = propString + " " + methodWords.From(1);
                         }
                         propString = propString + ".";
                         return propString;
@@ -89,26 +90,26 @@ namespace Analysis
                     case "$(OfTheReorderingToLowerCase)":
                     case "$(OfTheReordering)":
                         string validValue = string.Empty;
-                        Words words = rc.AsWords(codeElementName);
+                        Words words = new Words(rc, codeElementName);
 
-                        // Property args go through ParameterToValidValue with the property type.
+                        // Property args are reordered with the property's access text opening the sentence.
                         // Method args use the method name's words rather than codeElementName. All
                         // other args use the words of codeElementName.
                         PropertyRuleArgs pra = ruleArgs as PropertyRuleArgs;
                         if (pra != null)
                         {
-                            validValue = rc.ParameterToValidValue(words, pra.PropertyType);
+                            validValue = OfTheReordering.GetSentence(rc, words, pra.PropertyAccessText);
                         }
                         else
                         {
                             MethodRuleArgs mtra = ruleArgs as MethodRuleArgs;
                             if (mtra != null)
                             {
-                                validValue = rc.MethodToValidValue(mtra.MethodName.Words);
+                                validValue = OfTheReordering.GetSentence(rc, mtra.MethodName.Words);
                             }
                             else
                             {
-                                validValue = rc.PropertyToValidValue(words);
+                                validValue = OfTheReordering.GetSentence(rc, words);
                             }
                         }
 
@@ -144,17 +145,17 @@ namespace Analysis
 
             RuleArgs ruleArgs = ruleArgsObject as RuleArgs;
 
-            Words words = rc.AsWords(name);
+            Words words = new Words(rc, name);
             switch (macroName)
             {
                 case "$(TheAndAllAsSentence)":
-                    return words.ToSentence();
+                    return words.TheAndAllAsSentence;
 
                 case "$(TheAndAll)":
-                    return words.TheAndAll();
+                    return words.TheAndAll;
 
                 case "$(All)":
-                    return words.ToTypeCaseString();
+                    return words.All;
 
                 // Method args pass on whether DynamicCode marks the name as the name of a method.
                 // When DynamicCode is null, false is used. Method and type args supply their own
@@ -172,7 +173,7 @@ namespace Analysis
                                 methodIsNameOfMethod = mra.DynamicCode.IsMethodNameOfMethod;
                             }
 
-                            TypeName result = rc.AsTypeName(name, methodIsNameOfMethod, mra.TypeParameters, mra.Language);
+                            TypeName result = rc.AsTypeName(name, methodIsNameOfMethod, mra.TypeParameters, mra.CodeLanguage);
 
                             return result.ToString();
                         }
@@ -180,13 +181,13 @@ namespace Analysis
                         TypeRuleArgs ta = ruleArgs as TypeRuleArgs;
                         if (ta != null)
                         {
-                            TypeName result = rc.AsTypeName(name, false, ta.TypeParameters, ta.Language);
+                            TypeName result = new TypeName(rc, name, false, ta.TypeParameters, ta.CodeLanguage);
 
                             return result.ToString();
                         }
                     }
 
-                    TypeName bresult = rc.AsTypeName(name, false, CodeLanguage.CSharp);
+                    TypeName bresult = new TypeName(rc, name, false, CodeLanguage.CSharp);
 
                     return bresult.ToString();
 
@@ -199,11 +200,11 @@ namespace Analysis
                     // one, they are reordered the way a property's are.
                     if (parameter != null)
                     {
-                        validValue = rc.ParameterToValidValue(words, parameter);
+                        validValue = OfTheReordering.GetSentence(rc, words, parameter);
                     }
                     else
                     {
-                        validValue = rc.PropertyToValidValue(words);
+                        validValue = OfTheReordering.GetSentence(rc, words);
                     }
 
                     if (validValue.Length > 0)
@@ -270,7 +271,7 @@ namespace Analysis
                 ClassRuleArgs classRuleArgs = ruleArgs as ClassRuleArgs;
                 if (classRuleArgs != null)
                 {
-                    ClassRule classRule = ruleConfiguration.Current.ClassRule.GetRuleCopy(classRuleArgs);
+                    ClassRule classRule = ruleConfiguration.Configuration.ClassRules.FindMatchingRule(classRuleArgs);
                     if (classRule != null)
                     {
                         return MacroNameCaseInsensitive(classRule.GetTypeParamTagText(classRuleArgs, index));
@@ -282,7 +283,7 @@ namespace Analysis
                 MethodRuleArgs methodRuleArgs = ruleArgs as MethodRuleArgs;
                 if (methodRuleArgs != null)
                 {
-                    MethodRule methodRule = ruleConfiguration.Current.MethodRule.GetRuleCopy(methodRuleArgs);
+                    MethodRule methodRule = ruleConfiguration.Configuration.MethodRules.FindMatchingRule(methodRuleArgs);
                     if (methodRule != null)
                     {
                         return MacroNameCaseInsensitive(methodRule.GetTypeParamTagText(methodRuleArgs, index));
@@ -315,7 +316,7 @@ namespace Analysis
                 IndexerRuleArgs indexerRuleArgs = ruleArgs as IndexerRuleArgs;
                 if (indexerRuleArgs != null)
                 {
-                    IndexerRule indexerRule = ruleConfiguration.Current.IndexerRule.GetRuleCopy(indexerRuleArgs);
+                    IndexerRule indexerRule = ruleConfiguration.Configuration.IndexerRules.FindMatchingRule(indexerRuleArgs);
                     if (indexerRule != null)
                     {
                         string xml = indexerRule.GetValueTagText(indexerRuleArgs);
@@ -328,7 +329,7 @@ namespace Analysis
                 PropertyRuleArgs propertyRuleArgs = ruleArgs as PropertyRuleArgs;
                 if (propertyRuleArgs != null)
                 {
-                    PropertyRule propertyRule = ruleConfiguration.Current.PropertyRule.GetRuleCopy(propertyRuleArgs);
+                    PropertyRule propertyRule = ruleConfiguration.Configuration.PropertyRules.FindMatchingRule(propertyRuleArgs);
                     if (propertyRule != null)
                     {
                         string text = propertyRule.GetValueTagText(propertyRuleArgs);
@@ -362,7 +363,7 @@ namespace Analysis
                 MethodRuleArgs methodRuleArgs = ruleArgs as MethodRuleArgs;
                 if (methodRuleArgs != null)
                 {
-                    MethodRule methodRule = ruleConfiguration.Current.MethodRule.GetRuleCopy(methodRuleArgs);
+                    MethodRule methodRule = ruleConfiguration.Configuration.MethodRules.FindMatchingRule(methodRuleArgs);
                     if (methodRule != null)
                     {
                         return MacroNameCaseInsensitive(methodRule.GetReturnsTagText(methodRuleArgs));
@@ -396,10 +397,10 @@ namespace Analysis
                 ConstructorRuleArgs constructorRuleArgs = ruleArgs as ConstructorRuleArgs;
                 if (constructorRuleArgs != null)
                 {
-                    ConstructorRule constructorRule = ruleConfiguration.Current.ConstructorRule.GetRuleCopy(constructorRuleArgs);
+                    ConstructorRule constructorRule = ruleConfiguration.Configuration.ConstructorRules.FindMatchingRule(constructorRuleArgs);
                     if (constructorRule != null)
                     {
-                        return MacroNameCaseInsensitive(constructorRule.GetParameterTagText(constructorRuleArgs, index));
+                        return MacroNameCaseInsensitive(constructorRule.GetParamTagText(constructorRuleArgs, index));
                     }
                 }
                 #endregion
@@ -408,10 +409,10 @@ namespace Analysis
                 MethodRuleArgs methodRuleArgs = ruleArgs as MethodRuleArgs;
                 if (methodRuleArgs != null)
                 {
-                    MethodRule methodRule = ruleConfiguration.Current.MethodRule.GetRuleCopy(methodRuleArgs);
+                    MethodRule methodRule = ruleConfiguration.Configuration.MethodRules.FindMatchingRule(methodRuleArgs);
                     if (methodRule != null)
                     {
-                        return MacroNameCaseInsensitive(methodRule.GetParameterTagText(methodRuleArgs, index));
+                        return MacroNameCaseInsensitive(methodRule.GetParamTagText(methodRuleArgs, index));
                     }
                 }
                 #endregion
@@ -437,13 +438,13 @@ namespace Analysis
             // Delegate and enum args match none of the branches below and return empty.
             if (ruleArgs != null)
             {
-                RuleConfiguration c = ruleConfiguration.Current;
+                RuleConfiguration c = ruleConfiguration.Configuration;
 
                 #region class rule
                 ClassRuleArgs classRuleArgs = ruleArgs as ClassRuleArgs;
                 if (classRuleArgs != null)
                 {
-                    ClassRule classRule = c.ClassRule.GetRuleCopy(classRuleArgs);
+                    ClassRule classRule = c.ClassRules.FindMatchingRule(classRuleArgs);
                     if (classRule != null)
                     {
                         return MacroNameCaseInsensitive(classRule.GetSummaryTagText(classRuleArgs));
@@ -455,7 +456,7 @@ namespace Analysis
                 InterfaceRuleArgs interfaceRuleArgs = ruleArgs as InterfaceRuleArgs;
                 if (interfaceRuleArgs != null)
                 {
-                    InterfaceRule interfaceRule = c.InterfaceRule.GetRuleCopy(interfaceRuleArgs);
+                    InterfaceRule interfaceRule = c.InterfaceRules.FindMatchingRule(interfaceRuleArgs);
                     if (interfaceRule != null)
                     {
                         return MacroNameCaseInsensitive(interfaceRule.GetSummaryTagText(interfaceRuleArgs));
@@ -467,7 +468,7 @@ namespace Analysis
                 StructRuleArgs structRuleArgs = ruleArgs as StructRuleArgs;
                 if (structRuleArgs != null)
                 {
-                    StructRule structRule = c.StructRule.GetRuleCopy(structRuleArgs);
+                    StructRule structRule = c.StructRules.FindMatchingRule(structRuleArgs);
                     if (structRule != null)
                     {
                         return MacroNameCaseInsensitive(structRule.GetSummaryTagText(structRuleArgs));
@@ -479,7 +480,7 @@ namespace Analysis
                 EventRuleArgs eventRuleArgs = ruleArgs as EventRuleArgs;
                 if (eventRuleArgs != null)
                 {
-                    EventRule eventRule = c.EventRule.GetRuleCopy(eventRuleArgs);
+                    EventRule eventRule = c.EventRules.FindMatchingRule(eventRuleArgs);
                     if (eventRule != null)
                     {
                         return MacroNameCaseInsensitive(eventRule.GetSummaryTagText(eventRuleArgs));
@@ -491,7 +492,7 @@ namespace Analysis
                 ConstructorRuleArgs constructorRuleArgs = ruleArgs as ConstructorRuleArgs;
                 if (constructorRuleArgs != null)
                 {
-                    ConstructorRule constructorRule = c.ConstructorRule.GetRuleCopy(constructorRuleArgs);
+                    ConstructorRule constructorRule = c.ConstructorRules.FindMatchingRule(constructorRuleArgs);
                     if (constructorRule != null)
                     {
                         return MacroNameCaseInsensitive(constructorRule.GetSummaryTagText(constructorRuleArgs));
@@ -503,7 +504,7 @@ namespace Analysis
                 MethodRuleArgs methodRuleArgs = ruleArgs as MethodRuleArgs;
                 if (methodRuleArgs != null)
                 {
-                    MethodRule methodRule = c.MethodRule.GetRuleCopy(methodRuleArgs);
+                    MethodRule methodRule = c.MethodRules.FindMatchingRule(methodRuleArgs);
                     if (methodRule != null)
                     {
                         return MacroNameCaseInsensitive(methodRule.GetSummaryTagText(methodRuleArgs));
@@ -515,7 +516,7 @@ namespace Analysis
                 IndexerRuleArgs indexerRuleArgs = ruleArgs as IndexerRuleArgs;
                 if (indexerRuleArgs != null)
                 {
-                    IndexerRule indexerRule = c.IndexerRule.GetRuleCopy(indexerRuleArgs);
+                    IndexerRule indexerRule = c.IndexerRules.FindMatchingRule(indexerRuleArgs);
                     if (indexerRule != null)
                     {
                         return MacroNameCaseInsensitive(indexerRule.GetSummaryTagText(indexerRuleArgs));
@@ -527,7 +528,7 @@ namespace Analysis
                 PropertyRuleArgs propertyRuleArgs = ruleArgs as PropertyRuleArgs;
                 if (propertyRuleArgs != null)
                 {
-                    PropertyRule propertyRule = c.PropertyRule.GetRuleCopy(propertyRuleArgs);
+                    PropertyRule propertyRule = c.PropertyRules.FindMatchingRule(propertyRuleArgs);
                     if (propertyRule != null)
                     {
                         return MacroNameCaseInsensitive(propertyRule.GetSummaryTagText(propertyRuleArgs));
@@ -539,7 +540,7 @@ namespace Analysis
                 FieldRuleArgs fieldRuleArgs = ruleArgs as FieldRuleArgs;
                 if (fieldRuleArgs != null)
                 {
-                    FieldRule fieldRule = c.FieldRule.GetRuleCopy(fieldRuleArgs);
+                    FieldRule fieldRule = c.FieldRules.FindMatchingRule(fieldRuleArgs);
                     if (fieldRule != null)
                     {
                         return MacroNameCaseInsensitive(fieldRule.GetSummaryTagText(fieldRuleArgs));
@@ -567,7 +568,7 @@ namespace Analysis
                         MemberRuleArgs memberArgs = ruleArgs as MemberRuleArgs;
                         if (memberArgs != null)
                         {
-                            string sugg = MacroNameCaseInsensitive(memberArgs.GetExistingTypeSafeExceptionTagText(exceptionType));
+                            string sugg = MacroNameCaseInsensitive(memberArgs.GetExistingExceptionTagText(exceptionType));
                             if (sugg != null)
                             {
                                 return sugg;
@@ -593,7 +594,7 @@ namespace Analysis
             MemberRuleArgs memberRuleArgs = ruleArgsObject as MemberRuleArgs;
             if (memberRuleArgs != null)
             {
-                exceptionsDictionary = memberRuleArgs.ExceptionsDictionary;
+                exceptionsDictionary = memberRuleArgs.Exceptions;
                 if (exceptionsDictionary != null)
                 {
                     foreach (KeyValuePair<string, ICollection<string>> kvp in exceptionsDictionary)
@@ -629,18 +630,18 @@ namespace Analysis
             {
                 List<string> existingNames = new List<string>();
 
-                string[] exceptionNames = memberRuleArgs.ExceptionNames;
+                string[] exceptionNames = memberRuleArgs.GetExistingExceptionTags();
 
                 if (exceptionNames != null)
                 {
                     existingNames.AddRange(exceptionNames);
                 }
 
-                if (memberRuleArgs.ExceptionsDictionary != null)
+                if (memberRuleArgs.Exceptions != null)
                 {
-                    if (memberRuleArgs.ExceptionsDictionary.Count > 0)
+                    if (memberRuleArgs.Exceptions.Count > 0)
                     {
-                        foreach (KeyValuePair<string, ICollection<string>> kvp in memberRuleArgs.ExceptionsDictionary)
+                        foreach (KeyValuePair<string, ICollection<string>> kvp in memberRuleArgs.Exceptions)
                         {
                             string s = kvp.Key;
 
@@ -664,7 +665,7 @@ namespace Analysis
                     // i is the position in the filtered list, not in the original ExceptionNames.
                     // For example, names A, B, C where B is in the dictionary give A with 0 and C
                     // with 1.
-                    sb.Append("<exception cref=\"" + name + "\">" + MacroNameCaseInsensitive(memberRuleArgs.ExpandGenerateExceptionCommentMacro(name, i)) + "</exception>");
+                    sb.Append("<exception cref=\"" + name + "\">" + MacroNameCaseInsensitive(memberRuleArgs.GetExistingExceptionTagText(name, i)) + "</exception>");
                 }
 
                 return sb.ToString();
@@ -687,7 +688,7 @@ namespace Analysis
             RuleArgs ruleArgs = ruleArgsObject as RuleArgs;
             if (ruleArgs != null)
             {
-                RuleConfiguration c = ruleConfiguration.Current;
+                RuleConfiguration c = ruleConfiguration.Configuration;
 
                 #region type rule
                 // Any type args, not only class args, are handled here. Type args are tested
@@ -695,7 +696,7 @@ namespace Analysis
                 TypeRuleArgs classRuleArgs = ruleArgs as TypeRuleArgs;
                 if (classRuleArgs != null)
                 {
-                    return MacroNameCaseInsensitive(classRuleArgs.GetExistingSummaryTagText());
+                    return MacroNameCaseInsensitive(classRuleArgs.ExistingSummaryTagText);
                 }
                 #endregion Rule
 
@@ -703,7 +704,7 @@ namespace Analysis
                 MemberRuleArgs memberRuleArgs = ruleArgs as MemberRuleArgs;
                 if (memberRuleArgs != null)
                 {
-                    return MacroNameCaseInsensitive(memberRuleArgs.GetExistingSummaryTagText());
+                    return MacroNameCaseInsensitive(memberRuleArgs.ExistingSummaryTagText);
                 }
                 #endregion Rule
             }
@@ -736,7 +737,7 @@ namespace Analysis
                     TypeRuleArgs typeRuleArgs = ruleArgs as TypeRuleArgs;
                     if (typeRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(typeRuleArgs.GetExistingSummaryTagText());
+                        return MacroNameCaseInsensitive(typeRuleArgs.ExistingSummaryTagText);
                     }
                     #endregion
 
@@ -744,7 +745,7 @@ namespace Analysis
                     MemberRuleArgs memberRuleArgs = ruleArgs as MemberRuleArgs;
                     if (memberRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(memberRuleArgs.GetExistingSummaryTagText());
+                        return MacroNameCaseInsensitive(memberRuleArgs.ExistingSummaryTagText);
                     }
                     #endregion
                 }
@@ -800,7 +801,7 @@ namespace Analysis
                     IndexerRuleArgs indexerRuleArgs = ruleArgs as IndexerRuleArgs;
                     if (indexerRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(indexerRuleArgs.GetExistingValueTagText());
+                        return MacroNameCaseInsensitive(indexerRuleArgs.ExistingValueTagText);
                     }
                     #endregion
 
@@ -808,7 +809,7 @@ namespace Analysis
                     PropertyRuleArgs propertyRuleArgs = ruleArgs as PropertyRuleArgs;
                     if (propertyRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(propertyRuleArgs.GetExistingValueTagText());
+                        return MacroNameCaseInsensitive(propertyRuleArgs.ExistingValueTagText);
                     }
                     #endregion
                 }
@@ -818,7 +819,7 @@ namespace Analysis
                     DelegateRuleArgs delegateRuleArgs = ruleArgs as DelegateRuleArgs;
                     if (delegateRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(delegateRuleArgs.GetExistingReturnsTagText());
+                        return MacroNameCaseInsensitive(delegateRuleArgs.ExistingReturnsTagText);
                     }
                     #endregion
 
@@ -828,7 +829,7 @@ namespace Analysis
                     MethodRuleArgs methodRuleArgs = ruleArgs as MethodRuleArgs;
                     if (methodRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(methodRuleArgs.GetExistingReturnsTagText());
+                        return MacroNameCaseInsensitive(methodRuleArgs.ExistingReturnsTagText);
                     }
                     #endregion
 
@@ -836,7 +837,7 @@ namespace Analysis
                     IndexerRuleArgs indexerRuleArgs = ruleArgs as IndexerRuleArgs;
                     if (indexerRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(indexerRuleArgs.GetExistingReturnsTagText());
+                        return MacroNameCaseInsensitive(indexerRuleArgs.ExistingReturnsTagText);
                     }
                     #endregion
                 }
@@ -846,7 +847,7 @@ namespace Analysis
                     TypeRuleArgs typeRuleArgs = ruleArgs as TypeRuleArgs;
                     if (typeRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(typeRuleArgs.GetExistingAuthorTagText());
+                        return MacroNameCaseInsensitive(typeRuleArgs.ExistingAuthorTagText);
                     }
                     #endregion
 
@@ -854,7 +855,7 @@ namespace Analysis
                     MemberRuleArgs memberRuleArgs = ruleArgs as MemberRuleArgs;
                     if (memberRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(memberRuleArgs.GetExistingAuthorTagText());
+                        return MacroNameCaseInsensitive(memberRuleArgs.ExistingAuthorTagText);
                     }
                     #endregion
                 }
@@ -864,7 +865,7 @@ namespace Analysis
                     TypeRuleArgs typeRuleArgs = ruleArgs as TypeRuleArgs;
                     if (typeRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(typeRuleArgs.GetExistingRemarksTagText());
+                        return MacroNameCaseInsensitive(typeRuleArgs.ExistingRemarksTagText);
                     }
                     #endregion
 
@@ -872,7 +873,7 @@ namespace Analysis
                     MemberRuleArgs memberRuleArgs = ruleArgs as MemberRuleArgs;
                     if (memberRuleArgs != null)
                     {
-                        return MacroNameCaseInsensitive(memberRuleArgs.GetExistingRemarksTagText());
+                        return MacroNameCaseInsensitive(memberRuleArgs.ExistingRemarksTagText);
                     }
                     #endregion
                 }
@@ -888,7 +889,7 @@ namespace Analysis
         {
             // Requires an earlier call to have loaded the configuration. This method does not load
             // it itself.
-            return ruleConfiguration.Current;
+            return ruleConfiguration.Configuration;
         }
 
         /// <summary>
@@ -899,13 +900,13 @@ namespace Analysis
         {
             // Same precondition as GetRuleConfiguration: the configuration must already be loaded.
             // An unrecognised args object returns null.
-            RuleConfiguration rc = ruleConfiguration.Current;
+            RuleConfiguration rc = ruleConfiguration.Configuration;
 
             #region class rule
             ClassRuleArgs classRuleArgs = ruleArgs as ClassRuleArgs;
             if (classRuleArgs != null)
             {
-                return rc.ClassRule.GetRuleCopy(classRuleArgs);
+                return rc.ClassRules.FindMatchingRule(classRuleArgs);
             }
             #endregion
 
@@ -913,7 +914,7 @@ namespace Analysis
             InterfaceRuleArgs interfaceRuleArgs = ruleArgs as InterfaceRuleArgs;
             if (interfaceRuleArgs != null)
             {
-                return rc.InterfaceRule.GetRuleCopy(interfaceRuleArgs);
+                return rc.InterfaceRules.FindMatchingRule(interfaceRuleArgs);
             }
             #endregion
 
@@ -921,7 +922,7 @@ namespace Analysis
             StructRuleArgs structRuleArgs = ruleArgs as StructRuleArgs;
             if (structRuleArgs != null)
             {
-                return rc.StructRule.GetRuleCopy(structRuleArgs);
+                return rc.StructRules.FindMatchingRule(structRuleArgs);
             }
             #endregion
 
@@ -929,7 +930,7 @@ namespace Analysis
             DelegateRuleArgs delegateRuleArgs = ruleArgs as DelegateRuleArgs;
             if (delegateRuleArgs != null)
             {
-                return rc.DelegateRule.GetRuleCopy(delegateRuleArgs);
+                return rc.DelegateRules.FindMatchingRule(delegateRuleArgs);
             }
             #endregion
 
@@ -937,7 +938,7 @@ namespace Analysis
             EnumRuleArgs enumRuleArgs = ruleArgs as EnumRuleArgs;
             if (enumRuleArgs != null)
             {
-                return rc.EnumRule.GetRuleCopy(enumRuleArgs);
+                return rc.EnumRules.FindMatchingRule(enumRuleArgs);
             }
             #endregion
 
@@ -945,7 +946,7 @@ namespace Analysis
             EventRuleArgs eventRuleArgs = ruleArgs as EventRuleArgs;
             if (eventRuleArgs != null)
             {
-                return rc.EventRule.GetRuleCopy(eventRuleArgs);
+                return rc.EventRules.FindMatchingRule(eventRuleArgs);
             }
             #endregion
 
@@ -953,7 +954,7 @@ namespace Analysis
             ConstructorRuleArgs constructorRuleArgs = ruleArgs as ConstructorRuleArgs;
             if (constructorRuleArgs != null)
             {
-                return rc.ConstructorRule.GetRuleCopy(constructorRuleArgs);
+                return rc.ConstructorRules.FindMatchingRule(constructorRuleArgs);
             }
             #endregion
 
@@ -961,7 +962,7 @@ namespace Analysis
             MethodRuleArgs methodRuleArgs = ruleArgs as MethodRuleArgs;
             if (methodRuleArgs != null)
             {
-                return rc.MethodRule.GetRuleCopy(methodRuleArgs);
+                return rc.MethodRules.FindMatchingRule(methodRuleArgs);
             }
             #endregion
 
@@ -969,7 +970,7 @@ namespace Analysis
             IndexerRuleArgs indexerRuleArgs = ruleArgs as IndexerRuleArgs;
             if (indexerRuleArgs != null)
             {
-                return rc.IndexerRule.GetRuleCopy(indexerRuleArgs);
+                return rc.IndexerRules.FindMatchingRule(indexerRuleArgs);
             }
             #endregion
 
@@ -977,7 +978,7 @@ namespace Analysis
             PropertyRuleArgs propertyRuleArgs = ruleArgs as PropertyRuleArgs;
             if (propertyRuleArgs != null)
             {
-                return rc.PropertyRule.GetRuleCopy(propertyRuleArgs);
+                return rc.PropertyRules.FindMatchingRule(propertyRuleArgs);
             }
             #endregion
 
@@ -985,7 +986,7 @@ namespace Analysis
             FieldRuleArgs fieldRuleArgs = ruleArgs as FieldRuleArgs;
             if (fieldRuleArgs != null)
             {
-                return rc.FieldRule.GetRuleCopy(fieldRuleArgs);
+                return rc.FieldRules.FindMatchingRule(fieldRuleArgs);
             }
             #endregion
 
@@ -1028,7 +1029,7 @@ namespace Analysis
 
             if (codeObject != null)
             {
-                RuleConfiguration rc = ruleConfiguration.Current;
+                RuleConfiguration rc = ruleConfiguration.Configuration;
 
                 TypeModifiers typeModifier = GetTypeModifiers(codeObject);
                 MemberModifiers memberModifier = GetMemberModifers(codeObject);
@@ -1044,7 +1045,7 @@ namespace Analysis
                 IClass classObject = codeObject as IClass;
                 if (classObject != null)
                 {
-                    return rc.GetClassRuleArgs((int)memberModifier, className, typeParameters, existingDocComment, codeLanguage);
+                    return new ClassRuleArgs(rc, (int)memberModifier, className, typeParameters, existingDocComment, codeLanguage);
                 }
                 #endregion
 
@@ -1052,7 +1053,7 @@ namespace Analysis
                 IInterface interfaceObject = codeObject as IInterface;
                 if (interfaceObject != null)
                 {
-                    return rc.GetInterfaceRuleArgs((int)memberModifier, className, typeParameters, existingDocComment, codeLanguage);
+                    return new InterfaceRuleArgs(rc, (int)memberModifier, className, typeParameters, existingDocComment, codeLanguage);
                 }
                 #endregion
 
@@ -1060,7 +1061,7 @@ namespace Analysis
                 IStruct structObject = codeObject as IStruct;
                 if (structObject != null)
                 {
-                    return rc.GetStructRuleArgs((int)memberModifier, className, typeParameters, existingDocComment, codeLanguage);
+                    return new StructRuleArgs(rc, (int)memberModifier, className, typeParameters, existingDocComment, codeLanguage);
                 }
                 #endregion
 
@@ -1069,8 +1070,7 @@ namespace Analysis
                 if (delegateObject != null)
                 {
                     ParameterRuleArgs[] delParams = GetParameters(delegateObject.InvokeMethod);
-                    return rc.GetDelegateRuleArgs(
-                        (int)memberModifier, GetReturnType(delegateObject.InvokeMethod),
+                    return new DelegateRuleArgs(rc, (int)memberModifier, GetReturnType(delegateObject.InvokeMethod),
                         IsNullableValueType(delegateObject.InvokeMethod.ReturnType),
                         className, typeParameters, delParams, existingDocComment,
                         codeLanguage);
@@ -1081,7 +1081,7 @@ namespace Analysis
                 IEnum enumObject = codeObject as IEnum;
                 if (enumObject != null)
                 {
-                    return rc.GetEnumRuleArgs((int)memberModifier, className, existingDocComment, codeLanguage);
+                    return new EnumRuleArgs(rc, (int)memberModifier, className, existingDocComment, codeLanguage);
                 }
                 #endregion
 
@@ -1089,8 +1089,8 @@ namespace Analysis
                 IEvent eventObject = codeObject as IEvent;
                 if (eventObject != null)
                 {
-                    return rc.GetEventRuleArgs(GetParentType(eventObject.Parent), GetParentsClassName(eventObject.Parent),
-                                               typeParameters, (int)memberModifier, GetReturnType(eventObject), IsNullableValueType(eventObject.ReturnType), className, existingDocComment, string.Empty,
+                    return new EventRuleArgs(rc, GetParentType(eventObject.Parent), GetParentsClassName(eventObject.Parent),
+                                               typeParameters, (int)memberModifier, GetReturnType(eventObject), IsNullableValueType(eventObject.ReturnType), className, new ParameterRuleArgs[0], existingDocComment, string.Empty,
                                                codeLanguage, exc);
                 }
                 #endregion
@@ -1105,12 +1105,12 @@ namespace Analysis
 
                     if (methodObject.IsConstructor)
                     {
-                        return rc.GetConstructorRuleArgs(GetParentType(methodObject.Parent), GetParentsClassName(methodObject.Parent),
+                        return new ConstructorRuleArgs(rc, GetParentType(methodObject.Parent), GetParentsClassName(methodObject.Parent),
                                                          typeParameters, (int)memberModifier, pra, existingDocComment, string.Empty,
                                                          codeLanguage, exc);
                     }
 
-                    return rc.GetMethodRuleArgs(GetParentType(methodObject.Parent), GetParentsClassName(methodObject.Parent),
+                    return new MethodRuleArgs(rc, GetParentType(methodObject.Parent), GetParentsClassName(methodObject.Parent),
                                                 typeParameters, (int)memberModifier, GetReturnType(methodObject), IsNullableValueType(methodObject.ReturnType),
                                                 className, typeParameters, pra, existingDocComment, string.Empty,
                                                 codeLanguage, exc);
@@ -1124,7 +1124,7 @@ namespace Analysis
                     Accessors indexerAccessors = GetAccessors(indexerObject);
                     ParameterRuleArgs[] pRa = GetParameters(indexerObject);
 
-                    return rc.GetIndexerRuleArgs(GetParentType(indexerObject.Parent), GetParentsClassName(indexerObject.Parent),
+                    return new IndexerRuleArgs(rc, GetParentType(indexerObject.Parent), GetParentsClassName(indexerObject.Parent),
                                                  typeParameters, (int)memberModifier, GetReturnType(indexerObject), IsNullableValueType(indexerObject.ReturnType), pRa, indexerAccessors, existingDocComment, string.Empty,
                                                  codeLanguage, exc);
                 }
@@ -1136,7 +1136,7 @@ namespace Analysis
                 {
                     Accessors propertyAccessors = GetAccessors(propertyObject);
 
-                    return rc.GetPropertyRuleArgs(GetParentType(propertyObject.Parent), GetParentsClassName(propertyObject.Parent),
+                    return new PropertyRuleArgs(rc, GetParentType(propertyObject.Parent), GetParentsClassName(propertyObject.Parent),
                                                   typeParameters, (int)memberModifier, GetReturnType(propertyObject), IsNullableValueType(propertyObject.ReturnType), className, propertyAccessors, existingDocComment, string.Empty,
                                                   codeLanguage, exc);
                 }
@@ -1146,7 +1146,7 @@ namespace Analysis
                 IField fieldObject = codeObject as IField;
                 if (fieldObject != null)
                 {
-                    return rc.GetFieldRuleArgs(GetParentType(fieldObject.Parent), GetParentsClassName(fieldObject.Parent),
+                    return new FieldRuleArgs(rc, GetParentType(fieldObject.Parent), GetParentsClassName(fieldObject.Parent),
                                                typeParameters, (int)memberModifier, GetReturnType(fieldObject), IsNullableValueType(fieldObject.ReturnType), className, existingDocComment, string.Empty,
                                                codeLanguage, exc);
                 }
@@ -1157,7 +1157,7 @@ namespace Analysis
                 IEnumMember enumMemberObject = codeObject as IEnumMember;
                 if (enumMemberObject != null)
                 {
-                    return rc.GetFieldRuleArgs(GetParentType(enumMemberObject.Parent), GetParentsClassName(enumMemberObject.Parent),
+                    return new FieldRuleArgs(rc, GetParentType(enumMemberObject.Parent), GetParentsClassName(enumMemberObject.Parent),
                                                typeParameters, (int)memberModifier, GetReturnType(enumMemberObject), IsNullableValueType(enumMemberObject.ReturnType), className, existingDocComment, string.Empty,
                                                codeLanguage, exc);
                 }
@@ -1196,14 +1196,14 @@ namespace Analysis
             RuleConfigurationFile existingFile = null;
             if (ruleConfiguration.Exists)
             {
-                existingFile = new RuleConfigurationFile(ruleConfiguration.FileName);
+                existingFile = new RuleConfigurationFile(ruleConfiguration.FilePath);
             }
 
             if (existingFile == null)
             {
                 // Stamps the defaults with the current content version before they are written out
                 // as the new file.
-                ruleConfiguration.Current.ApplyCurrentFileContentVersion();
+                ruleConfiguration.Configuration.ApplyCurrentFileContentVersion();
                 // A failed save is only logged. The defaults stay in memory, and the Exists check
                 // below then takes the not-found branch.
                 try
@@ -1229,14 +1229,14 @@ namespace Analysis
                     handledException.LogHandler(string.Format("Error loading the configuration file:\r\n{0}\r\n{1}\r\nGhostDoc will use the default configuration.\r\n\r\nThe corrupted file will NOT be overwritten unless you\r\ncommit changes in the configuration dialog.", e.Message, e.StackTrace));
                     // After a failed load, the defaults are stamped with the current version
                     // again. The corrupt file is not saved over here.
-                    ruleConfiguration.Current.ApplyCurrentFileContentVersion();
+                    ruleConfiguration.Configuration.ApplyCurrentFileContentVersion();
                 }
             }
             else
             {
                 IHandledExceptionService handledException = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
                 handledException.LogHandler("The configuration file could not be found. GhostDoc will use the default configuration.");
-                ruleConfiguration.Current.ApplyCurrentFileContentVersion();
+                ruleConfiguration.Configuration.ApplyCurrentFileContentVersion();
                 // This save is not wrapped in a try block, so an exception from it reaches the
                 // caller.
                 ruleConfiguration.Save();
@@ -1279,13 +1279,13 @@ namespace Analysis
         /// </summary>
         private TypeModifiers GetTypeModifiers(object codeObject)
         {
-            TypeModifiers tm = TypeModifiers.NoAccessor;
+            TypeModifiers tm = TypeModifiers.None;
             IDecoration decoration = codeObject as IDecoration;
             if (decoration != null)
             {
                 if (decoration.IsProtectedInternal)
                 {
-                    tm = TypeModifiers.ProtectedInternal;
+                    tm = TypeModifiers.Protected | TypeModifiers.Internal;
                 }
                 if (decoration.IsInternal)
                 {
@@ -1644,7 +1644,7 @@ namespace Analysis
                         }
                     }
 
-                    pra[j] = new ParameterRuleArgs(ruleConfiguration.Current, GetReturnType(p), isNullable, p.Name, (int)p.Modifier, CodeLanguage.CSharp);
+                    pra[j] = new ParameterRuleArgs(ruleConfiguration.Configuration, GetReturnType(p), isNullable, p.Name, (int)p.Modifier, CodeLanguage.CSharp);
                 }
             }
 
@@ -1657,21 +1657,21 @@ namespace Analysis
         /// </summary>
         private Accessors GetAccessors(IPropertyBase propertyObject)
         {
-            Accessors accessors = Accessors.NoAccessor;
+            Accessors accessors = Accessors.None;
             if (propertyObject.CanGet)
             {
                 if (propertyObject.CanSet)
                 {
-                    accessors = Accessors.GetSetAccessor;
+                    accessors = Accessors.GetAndSet;
                 }
                 else
                 {
-                    accessors = Accessors.GetAccessor;
+                    accessors = Accessors.Get;
                 }
             }
             else if (propertyObject.CanSet)
             {
-                accessors = Accessors.SetAccessor;
+                accessors = Accessors.Set;
             }
             return accessors;
         }
