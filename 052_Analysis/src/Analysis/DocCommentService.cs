@@ -127,7 +127,7 @@ namespace Analysis
 
                     // Any other macro name is delegated to the rule, so r must be a Rule here.
                     default:
-                        return r.ExpandMacro(ruleArgs, macroName);
+                        return Rule.GetText(r, ruleArgs, macroName);
                 }
             }
 
@@ -157,8 +157,8 @@ namespace Analysis
                 case "$(All)":
                     return words.All;
 
-                // Method args pass on whether DynamicCode marks the name as the name of a method.
-                // When DynamicCode is null, false is used. Method and type args supply their own
+                // Method args pass on whether their return type is nullable. When there is no
+                // return type, false is used. Method and type args supply their own
                 // type parameters and language. Any other case, including null args, is formatted
                 // as C# with no type parameters.
                 case "$(TypeName.FullNameAsSee)":
@@ -168,12 +168,12 @@ namespace Analysis
                         if (mra != null)
                         {
                             bool methodIsNameOfMethod = false;
-                            if (mra.DynamicCode != null)
+                            if (mra.ReturnTypeName != null)
                             {
-                                methodIsNameOfMethod = mra.DynamicCode.IsMethodNameOfMethod;
+                                methodIsNameOfMethod = mra.ReturnTypeName.IsNullable;
                             }
 
-                            TypeName result = rc.AsTypeName(name, methodIsNameOfMethod, mra.TypeParameters, mra.CodeLanguage);
+                            TypeName result = new TypeName(rc, name, methodIsNameOfMethod, mra.TypeParameters, mra.CodeLanguage);
 
                             return result.ToString();
                         }
