@@ -65,7 +65,7 @@ namespace Analysis
                         {
                             if (gridService.SolutionView() != null)
                             {
-                                gridService.SolutionView().SetDescriptionTreeLayout(propertyService.GetProperty("ShowDescriptionLayout", true));
+                                gridService.SolutionView().SetShowActiveOnly(propertyService.GetProperty("ShowDescriptionLayout", true));
                             }
                         }
 
@@ -73,7 +73,7 @@ namespace Analysis
                         {
                             if (gridService.SolutionView() != null)
                             {
-                                this.SetPanelVisible(gridService.SolutionView().IsDescriptionVisible());
+                                this.SetPanelVisible(gridService.SolutionView().ShowActiveOnly());
 
                                 if (gridService.SolutionView().BottomLeftPanel != null)
                                 {
@@ -130,7 +130,7 @@ namespace Analysis
                                     // pageState. After docking and adding, the size is set again
                                     // at the line below the additions, and the layout is run by
                                     // hand.
-                                    this.footerPanel.Size = new Size(292, this.pageState.GetHeight());
+                                    this.footerPanel.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
                                     this.footerPanel.TabIndex = 0;
 
                                     this.metricsModel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -146,7 +146,7 @@ namespace Analysis
                                     this.excludedViolationsTabPage.Controls.Add(this.footerPanel);
                                     this.excludedViolationsTabPage.Controls.Add(this.metricsModel);
 
-                                    this.footerPanel.Size = new Size(292, this.pageState.GetHeight());
+                                    this.footerPanel.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
 
                                     this.LayoutLeftPanel(this, null);
                                 }
@@ -172,7 +172,7 @@ namespace Analysis
                                 // On a revisit the top panel height is reapplied and the layout
                                 // rerun, so changes in pageState since the last visit are picked
                                 // up.
-                                this.footerPanel.Size = new Size(292, this.pageState.GetHeight());
+                                this.footerPanel.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
                                 this.LayoutLeftPanel(this, null);
 
                                 this.metricsModel.RefreshRows();
@@ -212,7 +212,7 @@ namespace Analysis
                                     this.pivotPresenter.BorderStyle = BorderStyle.None;
                                     this.pivotPresenter.Dock = DockStyle.Top;
                                     this.pivotPresenter.Name = "ExcludedRulesListTopPanel";
-                                    this.pivotPresenter.Size = new Size(292, this.pageState.GetHeight());
+                                    this.pivotPresenter.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
                                     this.pivotPresenter.TabIndex = 0;
 
                                     this.violationsModel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -225,7 +225,7 @@ namespace Analysis
                                     this.excludedRulesTabPage.Layout += new LayoutEventHandler(this.LayoutRightPanel);
                                     this.excludedRulesTabPage.Controls.Add(this.pivotPresenter);
                                     this.excludedRulesTabPage.Controls.Add(this.violationsModel);
-                                    this.pivotPresenter.Size = new Size(292, this.pageState.GetHeight());
+                                    this.pivotPresenter.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
 
                                     this.LayoutRightPanel(this, null);
                                 }
@@ -242,7 +242,7 @@ namespace Analysis
                             }
                             else
                             {
-                                this.pivotPresenter.Size = new Size(292, this.pageState.GetHeight());
+                                this.pivotPresenter.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
                                 this.LayoutRightPanel(this, null);
                                 // On a revisit only the selected rows and the button panel's
                                 // visibility are refreshed.
@@ -282,7 +282,7 @@ namespace Analysis
                                     this.metricsPresenter.BorderStyle = BorderStyle.None;
                                     this.metricsPresenter.Dock = DockStyle.Top;
                                     this.metricsPresenter.Name = "ExcludedProjectsListTopPanel";
-                                    this.metricsPresenter.Size = new Size(292, this.pageState.GetHeight());
+                                    this.metricsPresenter.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
                                     this.metricsPresenter.TabIndex = 0;
 
                                     this.excludedModel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -296,7 +296,7 @@ namespace Analysis
                                     this.excludedProjectsTabPage.Controls.Add(this.metricsPresenter);
                                     this.excludedProjectsTabPage.Controls.Add(this.excludedModel);
 
-                                    this.metricsPresenter.Size = new Size(292, this.pageState.GetHeight());
+                                    this.metricsPresenter.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
 
                                     this.LayoutTopPanel(this, null);
                                 }
@@ -312,7 +312,7 @@ namespace Analysis
                             }
                             else
                             {
-                                this.metricsPresenter.Size = new Size(292, this.pageState.GetHeight());
+                                this.metricsPresenter.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
                                 LayoutTopPanel(this, null);
 
                                 this.excludedModel.RefreshRows();
@@ -355,7 +355,7 @@ namespace Analysis
                                     // This top panel gets the same Name as the excluded rules top
                                     // panel. Lookups by control name can match either one.
                                     this.statisticsPresenter.Name = "ExcludedRulesListTopPanel";
-                                    this.statisticsPresenter.Size = new Size(292, this.pageState.GetHeight());
+                                    this.statisticsPresenter.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
                                     this.statisticsPresenter.TabIndex = 0;
 
                                     this.summaryModel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -369,7 +369,7 @@ namespace Analysis
                                     this.excludedFilesTabPage.Controls.Add(this.statisticsPresenter);
                                     this.excludedFilesTabPage.Controls.Add(this.summaryModel);
 
-                                    this.statisticsPresenter.Size = new Size(292, this.pageState.GetHeight());
+                                    this.statisticsPresenter.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
 
                                     this.LayoutBottomPanel(this, null);
                                 }
@@ -385,7 +385,7 @@ namespace Analysis
                             }
                             else
                             {
-                                this.statisticsPresenter.Size = new Size(292, this.pageState.GetHeight());
+                                this.statisticsPresenter.Size = new Size(292, this.pageState.GetGroupByBoxWidth());
                                 LayoutBottomPanel(this, null);
 
                                 this.summaryModel.RefreshDisplay();

@@ -48,7 +48,7 @@ namespace Analysis
                 mainTabs.DrawFilter = new NullDrawFilter();
 
                 // hot tracked tab
-                mainTabs.HotTrack = true;
+                mainTabs.HotTrack = DefaultableBoolean.True;
                 // In 2010 the hot-tracked text uses the plain-text background colour, drawn on a
                 // grey hover fill.
                 mainTabs.HotTrackAppearance.ForeColor = backColor;
@@ -91,7 +91,7 @@ namespace Analysis
                 secondaryTabs.SpaceBeforeTabs = new DefaultableInteger(0);
 
                 // hot tracked tab
-                secondaryTabs.HotTrack = true;
+                secondaryTabs.HotTrack = DefaultableBoolean.True;
                 secondaryTabs.HotTrackAppearance.ForeColor = backColor;
                 secondaryTabs.HotTrackAppearance.BackColor = Color.FromArgb(104, 113, 118);
 
@@ -133,7 +133,7 @@ namespace Analysis
                 mainTabs.SpaceBeforeTabs = new DefaultableInteger(0);
 
                 // hot tracked tab
-                mainTabs.HotTrack = true;
+                mainTabs.HotTrack = DefaultableBoolean.True;
                 mainTabs.HotTrackAppearance.ForeColor = Color.White;
                 mainTabs.HotTrackAppearance.BackColor = Color.FromArgb(28, 151, 234);
                 mainTabs.HotTrackAppearance.BackColor2 = Color.FromArgb(28, 151, 234);
@@ -163,7 +163,7 @@ namespace Analysis
                 secondaryTabs.SpaceBeforeTabs = new DefaultableInteger(0);
 
                 // hot tracked tab
-                secondaryTabs.HotTrack = true;
+                secondaryTabs.HotTrack = DefaultableBoolean.True;
                 secondaryTabs.HotTrackAppearance.ForeColor = Color.White;
                 secondaryTabs.HotTrackAppearance.BackColor = Color.FromArgb(28, 151, 234);
 

@@ -448,7 +448,7 @@ namespace Analysis
 
                 // The top panel is 24 pixels taller than the solution view header, so both views
                 // share a header line.
-                int topPanelHeight = violationViewGridService.SolutionView().GetHeaderHeight() + 24;
+                int topPanelHeight = violationViewGridService.SolutionView().GetGroupByBoxWidth() + 24;
 
                 metricsTopPanel.Size = new Size(292, topPanelHeight);
                 pivotGridHyperLabel.Location = new Point(pivotGridHyperLabel.Left, topPanelHeight + 10);

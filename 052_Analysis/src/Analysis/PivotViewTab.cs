@@ -253,7 +253,7 @@ namespace Analysis
 				{
 					if (gridService.SolutionView() != null)
 					{
-						var panelHeight = gridService.SolutionView().GetHeaderHeight();
+						var panelHeight = gridService.SolutionView().GetGroupByBoxWidth();
 						statisticsTopPanel.Size = new Size(292, panelHeight);
 						// The message sits 10 pixels below the header height taken from the
 						// solution view.

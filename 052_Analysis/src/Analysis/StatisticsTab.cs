@@ -379,7 +379,7 @@ namespace Analysis
 						// font height of 13 the panel is 35, and 35 / 4 * 3 = 24 in integer
 						// arithmetic. A 20-high picker then sits at 24 - 10 - 2 = 12, and the date
 						// label at 17.
-						int size = gridService.SolutionView().GetFontHeight() + 22;
+						int size = gridService.SolutionView().GetGroupByBoxWidth() + 22;
 						this._pivot.Height = size;
 						this._dateLabel.Location = new Point(this._dateLabel.Left, this._pivot.Height / 4 * 3
 							- this._startDateTimePicker.Height / 2 - 2 + 5);
