@@ -211,18 +211,18 @@ namespace Singletons
         {
             // Listeners hear of changes only when review is possible, instant review is on and the
             // debugger is not running; otherwise the call does nothing.
-            if (!RunningDocumentWatcher.CanReview) { return; }
-            if (!RunningDocumentWatcher.IsInstantReviewEnabled) { return; } 
-            if (DebuggerModeListener.Instance.IsInDebugMode) { return; }
+            if (!Analysis.RunningDocumentMonitor.CanReview()) { return; }
+            if (!Analysis.RunningDocumentMonitor.IsInstantReviewEnabled()) { return; } 
+            if (Analysis.DebuggerModeListener.GetInstance().IsDebugging()) { return; }
 
             OnChanged(EventArgs.Empty);
         }
 
         internal void RegisterCurrentDocumentMarker(string fullyQualifiedFileName)
         {
-            if (!RunningDocumentWatcher.CanReview) { return; }
-            if (!RunningDocumentWatcher.IsInstantReviewEnabled) { return; }
-            if (DebuggerModeListener.Instance.IsInDebugMode) { return; }
+            if (!Analysis.RunningDocumentMonitor.CanReview()) { return; }
+            if (!Analysis.RunningDocumentMonitor.IsInstantReviewEnabled()) { return; }
+            if (Analysis.DebuggerModeListener.GetInstance().IsDebugging()) { return; }
             // This overload passes the file name as the sender, so handlers must accept either a
             // string or this store as sender.
             OnChanged(fullyQualifiedFileName, EventArgs.Empty); 

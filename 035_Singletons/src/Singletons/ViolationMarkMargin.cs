@@ -127,7 +127,7 @@ namespace Singletons
 
             // The margin starts hidden when reviews are off, and UpdateMarkers then shows it only
             // for files that belong to a project.
-            this.Visibility = (RunningDocumentWatcher.CanReview() && RunningDocumentWatcher.IsInstantReviewEnabled())
+            this.Visibility = (Analysis.RunningDocumentMonitor.CanReview() && Analysis.RunningDocumentMonitor.IsInstantReviewEnabled())
                 ? Visibility.Visible
                 : Visibility.Collapsed;
 
@@ -143,7 +143,7 @@ namespace Singletons
             // The timer starts off and is only started by DocumentActivated.
             updateMarkersTimer.Enabled = false;
             // The interval is the pause after an edit before markers are rebuilt.
-            updateMarkersTimer.Interval = RunningDocumentWatcher.GetInstance().CodeChangeIntervalMs;
+            updateMarkersTimer.Interval = Analysis.RunningDocumentMonitor.GetInstance().codeChangeInterval;
             updateMarkersTimer.Elapsed += new ElapsedEventHandler(UpdateMarkersTimer_Elapsed);
 
             // Add events
@@ -159,7 +159,7 @@ namespace Singletons
                     // child 0.
                     if (this.canvas.Children.Count == 0)
                     {
-                        ViolationMarkData totalMark = new ViolationMarkData(this.fileName, null, null, ActivationState.Inactive);
+                        ViolationMarkData totalMark = new ViolationMarkData(this.fileName, (EnvDTE.EditPoint)null, null, ActivationState.Inactive);
                         this.AddMark(totalMark);
                         // Setting the last type to Active means a later Active report is ignored
                         // by UpdateMark until the type differs.
@@ -346,14 +346,14 @@ namespace Singletons
             IVsUIShell shell = (IVsUIShell)ps.GetService(typeof(IVsUIShell));
 
             // Get the mouse position & convert to POINTS
-            ComResultChecker.POINT mouseLoc = default(ComResultChecker.POINT);
-            ComResultChecker.GetCursorPos(ref mouseLoc);
+            Analysis.NativeMethods.Point2 mouseLoc = default(Analysis.NativeMethods.Point2);
+            Analysis.NativeMethods.GetCursorPos(ref mouseLoc);
 
             // ShowContextMenu takes screen coordinates as 16-bit POINTS, so the cursor position is
             // cut to short.
             POINTS[] pts = new POINTS[1];
-            pts[0].x = (short)mouseLoc.x;
-            pts[0].y = (short)mouseLoc.y;
+            pts[0].x = (short)mouseLoc.X;
+            pts[0].y = (short)mouseLoc.Y;
 
 
             Guid idg = ProductIdentity.ClassGuids.ClassGuid02;
@@ -385,7 +385,7 @@ namespace Singletons
                 {
                     if (this.canvas.Children.Count == 0)
                     {
-                        ViolationMarkData totalMark = new ViolationMarkData(this.fileName, null, null, ActivationState.Inactive);
+                        ViolationMarkData totalMark = new ViolationMarkData(this.fileName, (EnvDTE.EditPoint)null, null, ActivationState.Inactive);
                         this.AddMark(totalMark);
                         this.lastMarkType = markType;
                         return;
@@ -467,8 +467,8 @@ namespace Singletons
                 filePath.Length == this.fileName.Length &&
                 string.Compare(filePath, this.fileName, StringComparison.CurrentCultureIgnoreCase) == 0)
             {
-                if (RunningDocumentWatcher.CanReview() && RunningDocumentWatcher.IsInstantReviewEnabled() &&
-                    !DebuggerModeListener.Instance().IsInDebugMode())
+                if (Analysis.RunningDocumentMonitor.CanReview() && Analysis.RunningDocumentMonitor.IsInstantReviewEnabled() &&
+                    !Analysis.DebuggerModeListener.GetInstance().IsDebugging())
                 {
                     // Restarting the timer debounces edits: each change pushes the update back by
                     // a full interval, so markers are redrawn only after edits pause.

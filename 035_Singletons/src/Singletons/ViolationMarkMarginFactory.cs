@@ -73,7 +73,7 @@ namespace Singletons
 
                 	// If textViewHost is null this line throws, and the catch below returns null,
                 	// so the editor gets no margin.
-                	var margin = new ViolationMarkMargin(textViewHost.TextView, MarkerStore.Instance());
+                	var margin = new ViolationMarkMargin(textViewHost.TextView, MarkerStore.Instance);
 					margin.MarginDisposed += margin_MarginDisposed;
 
 					// GetFilePath returns an empty string, never null, so files without a path all
@@ -123,7 +123,7 @@ namespace Singletons
 										if (projectService == null)
 										{
 											UnhandledExceptionManager.LogHandler("ViolationMarkMarginFactory-> Hide margin for file \"" + margin.GetFilePath() + "\"");
-											margin.VisibilityUpdate(Visibility.Collapsed);
+											margin.Visibility = Visibility.Collapsed;
 										}
 										else
 										{
@@ -133,7 +133,7 @@ namespace Singletons
 												if (show)
 												{
 													UnhandledExceptionManager.LogHandler("ViolationMarkMarginFactory-> Show margin for file \"" + margin.GetFilePath() + "\"");
-													margin.VisibilityUpdate(Visibility.Visible);
+													margin.Visibility = Visibility.Visible;
 												}
 												else
 												{
@@ -141,15 +141,15 @@ namespace Singletons
 													// ClearAllMarkers empties the shared store for every
 													// file, not just this margin's file, and runs once
 													// per hidden margin.
-													MarkerStore.Instance().ClearAllMarkers();
-													margin.VisibilityUpdate(Visibility.Collapsed);
+													MarkerStore.Instance.ClearAllMarkers();
+													margin.Visibility = Visibility.Collapsed;
 												}
 											}
 											else
 											{
 												UnhandledExceptionManager.LogHandler("ViolationMarkMarginFactory-> Hide margin for file \"" + margin.GetFilePath() + "\"");
-												MarkerStore.Instance().ClearAllMarkers();
-												margin.VisibilityUpdate(Visibility.Collapsed);
+												MarkerStore.Instance.ClearAllMarkers();
+												margin.Visibility = Visibility.Collapsed;
 											}
 										}
 									}

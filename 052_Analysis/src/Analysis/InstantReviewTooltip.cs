@@ -1095,7 +1095,7 @@ namespace Analysis
 
                     object o = String.Empty;
 
-                    ((SHDocVw.IWebBrowser2)browserControl).Navigate(url, ref urlAsObject, ref o, ref o, ref o);
+                    browserControl.Navigate(url, ref urlAsObject, ref o, ref o, ref o);
                 }
             }
         }
