@@ -163,6 +163,12 @@ namespace TalreLio.CodeObjectModel.Reflection
 		Parse,
 		Set,
 
+		// Kinds only the Usage rules name.
+		HandlerInvokeExpression,
+		PropertyInvokeExpression,
+		EventReferenceExpression,
+		DelegateCreationExpression,
+
 		// The names some rules give three of the kinds above.
 		MethodCallWithArguments = Invocation,
 		InvokeConstructor = Creation,
@@ -170,5 +176,31 @@ namespace TalreLio.CodeObjectModel.Reflection
 		// The analyser's name for a constructor call.
 		Constructor = Creation,
 
+		// The names the security and ASP.NET rules give kinds above (the ASP.NET page parser's
+		// control attribute assignment is Assignment(Expression(Primary(MemberAccess(...))), ...)).
+		PathIdentifier = SimpleName,
+		StatementExpression = Expression,
+		InvocationLbraceOrLbracket = Expression,
+		InvocationExpression = Primary,
+		AssignExpression = Assignment,
+		UnaryExpression = Unary,
+		ConstantExpression = Literal,
+		GetVariableOrObjectMemberValue = MemberAccess,
+		GetMethod = SimpleName,
+
+		// The names the Usage and Performance rules give kinds the C# parser sets: a call with its
+		// target and argument list, a simple name, the member name of an access, an argument, an
+		// element access, the empty string literal, a literal, == and !=.
+		Method = UncheckedStatement,
+		MethodInvokeExpression = UncheckedStatement,
+		VariableReference = GenericName,
+		NamespaceOrTypeName = LockStatement,
+		BlockArg = Argument,
+		AnonymousArgument = Argument,
+		IndexerExpression = ElementAccess,
+		ObjectInitializer = EmptyStringLiteral,
+		PrimitiveExpression = Literal,
+		Equal = Equality,
+		NotEqual = NotEquality,
 	}
 }
