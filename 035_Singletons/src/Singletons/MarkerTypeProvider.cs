@@ -48,35 +48,35 @@ namespace Singletons
 
             // Each product GUID maps to exactly one singleton marker type, so the editor gets the
             // same object every time it asks for that GUID.
-            if (pguidMarker == ProductIdentity.ProductGuid01)
+            if (pguidMarker == Analysis.VersionInfo.GuidCommandSet)
             {
                 ppMarkerType = CustomMarker1Type.Instance;
             }
-            else if (pguidMarker == ProductIdentity.ProductGuid02)
+            else if (pguidMarker == Analysis.VersionInfo.GuidToolWindow)
             {
                 ppMarkerType = CustomMarker2Type.Instance;
             }
-            else if (pguidMarker == ProductIdentity.ProductGuid03)
+            else if (pguidMarker == Analysis.VersionInfo.GuidOptionsPage)
             {
                 ppMarkerType = CriticalErrorMarkerType.Instance;
             }
-            else if (pguidMarker == ProductIdentity.ProductGuid04)
+            else if (pguidMarker == Analysis.VersionInfo.GuidReportPage)
             {
                 ppMarkerType = ErrorMarkerType.Instance;
             }
-            else if (pguidMarker == ProductIdentity.ProductGuid05)
+            else if (pguidMarker == Analysis.VersionInfo.GuidEventSink)
             {
                 ppMarkerType = CriticalWarningMarkerType.Instance;
             }
-            else if (pguidMarker == ProductIdentity.ProductGuid06)
+            else if (pguidMarker == Analysis.VersionInfo.GuidSettingsStore)
             {
                 ppMarkerType = WarningMarkerType.Instance;
             }            
-            else if (pguidMarker == ProductIdentity.ProductGuid07)
+            else if (pguidMarker == Analysis.VersionInfo.GuidResultsGrid)
             {
                 ppMarkerType = InformationMarkerType.Instance;
             }
-            else if (pguidMarker == ProductIdentity.ProductGuid08) 
+            else if (pguidMarker == Analysis.VersionInfo.GuidStatusBar) 
             {
                 // The fully qualified name is used here, while every other branch relies on the
                 // using directive for the same namespace.

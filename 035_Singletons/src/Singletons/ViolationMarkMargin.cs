@@ -356,7 +356,7 @@ namespace Singletons
             pts[0].y = (short)mouseLoc.Y;
 
 
-            Guid idg = ProductIdentity.ClassGuids.ClassGuid02;
+            Guid idg = Analysis.VersionInfo.ComponentIds.ComGuidPackage;
 
             shell.ShowContextMenu((uint)0,
 	            ref idg,

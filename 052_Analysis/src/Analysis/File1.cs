@@ -471,8 +471,8 @@ namespace Analysis
 							// Enabled only when document monitoring is on and available and no
 							// instant-review work is already running, so a second review is not
 							// queued on top of a running one.
-							if (RunningDocumentMonitor.IsEnabled() &&
-								RunningDocumentMonitor.IsAvailable() &&
+							if (RunningDocumentMonitor.IsInstantReviewEnabled() &&
+								RunningDocumentMonitor.CanReview() &&
 								!InstantReviewWorkersPool.Instance.IsRunning)
 							{
 								return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;

@@ -630,7 +630,7 @@ namespace Analysis
 			// This check is repeated at the time each marker is added, because the markers are
 			// added asynchronously on the UI thread and the state may have changed since analysis
 			// started.
-			if (!RunningDocumentMonitor.CanAnalyze() || !RunningDocumentMonitor.CanAnalyzeWithAddin())
+			if (!RunningDocumentMonitor.CanReview() || !RunningDocumentMonitor.IsInstantReviewEnabled())
 				return;
 
 			if (DebuggerModeListener.GetInstance().IsDebugging())
@@ -682,7 +682,7 @@ namespace Analysis
 			CorrectAllCommand correctAllCommand = commandRegistry.FindCommand(commandId) as CorrectAllCommand;
 			if (correctAllCommand != null)
 			{
-				if (correctAllCommand.IsRunning)
+				if (correctAllCommand.IsCorrecting())
 					return false;
 			}
 

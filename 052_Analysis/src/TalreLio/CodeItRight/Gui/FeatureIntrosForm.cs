@@ -274,8 +274,8 @@ namespace TalreLio.CodeItRight.Gui
         
         private void UpdateHtmlContent()
         {
-            var isIrDeactivated = RunningDocumentMonitor.IsGUIStartupForIntegration() &&
-                                  RunningDocumentMonitor.IsCodeHighLightingActive() &&
+            var isIrDeactivated = RunningDocumentMonitor.CanReview() &&
+                                  RunningDocumentMonitor.IsInstantReviewEnabled() &&
                                   !DebuggerModeListener.GetInstance().IsDebugging();
             // The page is used as a composite format string. {0} receives "Off" or "On", and any
             // literal brace in the HTML must be doubled or string.Format throws FormatException.
