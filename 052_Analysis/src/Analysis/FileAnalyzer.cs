@@ -630,11 +630,7 @@ namespace Analysis
 			// This check is repeated at the time each marker is added, because the markers are
 			// added asynchronously on the UI thread and the state may have changed since analysis
 			// started.
-<<<<<<< HEAD
-			if (!RunningDocumentMonitor.IsInstantReviewEnabled() || !RunningDocumentMonitor.CanReview())
-=======
 			if (!RunningDocumentMonitor.CanReview() || !RunningDocumentMonitor.IsInstantReviewEnabled())
->>>>>>> issue21
 				return;
 
 			if (DebuggerModeListener.GetInstance().IsDebugging())
