@@ -60,8 +60,8 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public bool Selected
         {
-            get { return this.Control != null && this.TabPage != null && this.Control.SelectedTab == this.TabPage; }
-            set { if (value && this.Control != null) { this.Control.SelectedTab = this.TabPage; } }
+            get { return this.Control != null && this.TabPage != null && this.Control.ActiveTab == this; }
+            set { if (value && this.Control != null) { this.Control.SelectedTab = this; } }
         }
 
         internal UltraTabControl Control { get; set; }

@@ -25,7 +25,14 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public UltraTab ActiveTab
         {
-            get { return this.TabOf(this.SelectedTab); }
+            get { return this.TabOf(base.SelectedTab); }
+        }
+
+        /// <summary>The tab shown; setting it shows that tab.</summary>
+        public new UltraTab SelectedTab
+        {
+            get { return this.ActiveTab; }
+            set { base.SelectedTab = value != null ? value.TabPage : null; }
         }
 
         public UltraTabSharedControlsPage SharedControlsPage { get; set; }
@@ -115,7 +122,7 @@ namespace Infragistics.Win.UltraWinTabControl
 
             if (active != null && active.Visible)
             {
-                this.SelectedTab = active.TabPage;
+                base.SelectedTab = active.TabPage;
             }
         }
 
