@@ -54,7 +54,7 @@ namespace Analysis
                     CorrectAllCommand correctCommand = commandRegistry.FindCommand(num1) as CorrectAllCommand;
                     if (correctCommand != null)
                     {
-                        if (correctCommand.IsRunning)
+                        if (correctCommand.IsCorrecting())
                         {
                             // Same collapse as during analysis: one progress entry in slot 0, no
                             // project entries.
@@ -196,7 +196,7 @@ namespace Analysis
             CorrectAllCommand correctCommand = commandRegistry.FindCommand(num) as CorrectAllCommand;
             if (correctCommand != null)
             {
-                if (correctCommand.IsRunning)
+                if (correctCommand.IsCorrecting())
                 {
                     return OLECMDF.OLECMDF_SUPPORTED;
                 }
