@@ -1,8 +1,10 @@
 using System;
+using System.Windows.Forms;
 using EnvDTE80;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
+using TalreLio.Core.Utils;
 
 namespace DocComments
 {
@@ -29,6 +31,16 @@ namespace DocComments
         {
             IAmbienceAddInService addInService = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
             return addInService != null ? addInService.ApplicationObject : null;
+        }
+
+        /// <summary>
+        /// The owner of the command's dialogs: the IDE's main window.
+        /// </summary>
+        protected internal IWin32Window GetOwnerWindow()
+        {
+            var owner = new WinWrapper();
+            owner.applicationObject = GetDte();
+            return owner;
         }
 
         public virtual OLECMDF CommandFlags()

@@ -53,19 +53,18 @@ namespace DocComments {
 						RuleConfigurationFile configurationFile = ((VsPackage)packageService.ServiceProvider).RuleConfigurationFile;
 
 						if (configurationFile != null) {
-							configurationFile.EnableWatching = false;
+							configurationFile.AutomaticRefreshEnabled = false;
 
 							// The dialog edits an XML copy. The live configuration changes only on
 							// OK, and cancelling discards the copy.
 							RuleConfiguration configuration = new RuleConfiguration();
-							configuration.FromXml(configurationFile.Configuration.ToXml());
+							configuration.SetXmlText(configurationFile.Configuration.GetXmlText());
 
 							OptionsForm form = new(configurationFile, configuration, optionType);
 
 							try {
 								if (form.ShowDialog(GetOwnerWindow()) == DialogResult.OK) {
-									configurationFile.Encoding = Encoding.UTF8;
-									configurationFile.Configuration.FromXml(configuration.ToXml());
+									configurationFile.Configuration.SetXmlText(configuration.GetXmlText());
 
 									configurationFile.Save();
 								}
@@ -75,7 +74,7 @@ namespace DocComments {
 								}
 							}
 
-							configurationFile.EnableWatching = true;
+							configurationFile.AutomaticRefreshEnabled = true;
 						}
 					}
 				}

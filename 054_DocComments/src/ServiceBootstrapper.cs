@@ -67,7 +67,7 @@ namespace DocComments {
                 packageService.UnloadService();
             }
 
-            TalreLio.GhostDoc.Services.PropertyService propertyService = (TalreLio.GhostDoc.Services.PropertyService)ServiceManager.Services.GetService(typeof(TalreLio.GhostDoc.Services.PropertyService));
+            TalreLio.Core.Services.PropertyService propertyService = (TalreLio.Core.Services.PropertyService)ServiceManager.Services.GetService(typeof(TalreLio.Core.Services.PropertyService));
             if (propertyService != null) {
                 propertyService.UnloadService();
             }
@@ -239,7 +239,7 @@ namespace DocComments {
 
         private static void AddPropertyService() {
             try {
-                ServiceManager.Services.AddService(new TalreLio.GhostDoc.Services.PropertyService());
+                ServiceManager.Services.AddService(new TalreLio.Core.Services.PropertyService());
             } catch (Exception ex) {
                 UnhandledExceptionManager.LogExceptionHandler(ex);
             }

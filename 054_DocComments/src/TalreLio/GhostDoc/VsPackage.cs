@@ -350,7 +350,7 @@ namespace TalreLio.GhostDoc
                     EnvDTE80.DTE2 application = this.GetService(typeof(SDTE)) as EnvDTE80.DTE2;
                     if (application != null)
                     {
-                        Platform.Version = application.Version;
+                        Core.Constants.Version = application.Version;
                     }
 
                     // check configuration directory - if the user has mapped the
@@ -439,7 +439,7 @@ namespace TalreLio.GhostDoc
             {
                 var configurationFilePath = LoggingService.GetGhostDocConfigurationFolderPath();
 
-                this.configuration = RuleConfigurationFile.ReadConfiguration(configurationFilePath);
+                this.configuration = new RuleConfigurationFile(configurationFilePath);
 
                 if (IsJustInstalled())
                 {
@@ -447,7 +447,7 @@ namespace TalreLio.GhostDoc
                     {
                         this.LoadConfiguration();
                         this.configuration.AutomaticRefreshEnabled = false;
-                        this.configuration.Document.Save(configurationFilePath);
+                        this.configuration.Configuration.Save(configurationFilePath);
                         this.configuration.AutomaticRefreshEnabled = true;
                     }
                     else if (!CodePlex1222.ReplaceSharePoint2010Mapping(configurationFilePath))
@@ -468,8 +468,8 @@ namespace TalreLio.GhostDoc
                 // Attach an event handler to the
                 // configuration object so that it can notify the user
                 // if it can't successfully reload
-                this.configuration.RefreshError += new RefreshErrorEventHandler(configuration_RefreshError);
-                this.configuration.Cancelling += new System.ComponentModel.CancelEventHandler(configuration_Cancelling);
+                this.configuration.RefreshErrorOccurred += new RefreshErrorEventHandler(configuration_RefreshError);
+                this.configuration.FileHasChanged += new System.ComponentModel.CancelEventHandler(configuration_Cancelling);
 
                 // Now that we've told it how to reload, make it reload.
                 this.configuration.AutomaticRefreshEnabled = true;
@@ -539,10 +539,10 @@ namespace TalreLio.GhostDoc
             }
 
             TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(
-                string.Format("IsJustInstalled: {0};{1}", result, !this.configuration.FileExists));
+                string.Format("IsJustInstalled: {0};{1}", result, !this.configuration.Exists));
             if (!result)
             {
-                return !this.configuration.FileExists;
+                return !this.configuration.Exists;
             }
 
             return true;
@@ -562,9 +562,9 @@ namespace TalreLio.GhostDoc
             }
 
             RuleConfigurationFile gdc = null;
-            if (this.configuration.FileExists)
+            if (this.configuration.Exists)
             {
-                gdc = RuleConfigurationFile.ReadConfiguration(this.configuration.FilePath);
+                gdc = new RuleConfigurationFile(this.configuration.FilePath);
             }
 
             if (gdc == null)
@@ -589,9 +589,9 @@ namespace TalreLio.GhostDoc
                     }
                     catch (Exception) { }
 
-                    if (this.configuration.FileExists)
+                    if (this.configuration.Exists)
                     {
-                        gdc = RuleConfigurationFile.ReadConfiguration(this.configuration.FilePath);
+                        gdc = new RuleConfigurationFile(this.configuration.FilePath);
                     }
                 }
             }
@@ -620,7 +620,7 @@ namespace TalreLio.GhostDoc
 
         internal void LoadConfiguration()
         {
-            if (this.configuration.FileExists)
+            if (this.configuration.Exists)
             {
                 try
                 {
@@ -633,12 +633,12 @@ namespace TalreLio.GhostDoc
                     notificationService.ShowErrorMessage(string.Format(
                         "Error loading the configuration file:\r\n{0}\r\n\r\nGhostDoc will use the default configuration.\r\n\r\nThe corrupted file will NOT be overwritten unless you\r\ncommit changes in the configuration dialog.",
                         ex.Message));
-                    RuleConfigurationFile.LoadDefaults(this.configuration.Document);
+                    this.configuration.Configuration.Load(Path.Combine(Path.GetDirectoryName(typeof(RuleConfigurationFile).Assembly.Location), RuleConfigurationFile.RuleConfigurationFileName));
                 }
             }
             else
             {
-                RuleConfigurationFile.LoadDefaults(this.configuration.Document);
+                this.configuration.Configuration.Load(Path.Combine(Path.GetDirectoryName(typeof(RuleConfigurationFile).Assembly.Location), RuleConfigurationFile.RuleConfigurationFileName));
                 this.configuration.Save();
             }
         }
@@ -733,7 +733,7 @@ namespace TalreLio.GhostDoc
                     }
 
                     ServiceManager.Services.UnloadAllServices();
-                    if (Platform.CurrentPlatform.VisualStudioVersion <= Platform.VS2008VisualStudioVersion)
+                    if (new Version(Core.Constants.Version) <= new Version(9, 0))
                     {
                         return;
                     }
@@ -743,9 +743,9 @@ namespace TalreLio.GhostDoc
                         if (this.configuration != null)
                         {
                             this.configuration.AutomaticRefreshEnabled = false;
-                            this.configuration.RefreshError -= new
+                            this.configuration.RefreshErrorOccurred -= new
                                 RefreshErrorEventHandler(configuration_RefreshError);
-                            this.configuration.Cancelling -= new
+                            this.configuration.FileHasChanged -= new
                                 System.ComponentModel.CancelEventHandler(configuration_Cancelling);
                         }
                     }
@@ -1052,7 +1052,7 @@ namespace TalreLio.GhostDoc
                     if (owner.applicationObject != null
                         && owner.applicationObject.MainWindow != null
                         && owner.applicationObject.MainWindow.Visible
-                        && owner.applicationObject.MainWindow.HWnd != 0)
+                        && owner.applicationObject.MainWindow.HWnd != IntPtr.Zero)
                     {
                         bool messageShown = false;
                         if (exception is UnauthorizedAccessException)
