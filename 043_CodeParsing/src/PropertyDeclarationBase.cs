@@ -283,7 +283,7 @@ namespace CodeParsing
 
 				if (this.ReturnType != null)
 				{
-					if ((number = this.ReturnType.CompareTo(property, property.ReturnType, this.ProjectFile.Project.CaseSensitive)) != 0)
+					if ((number = this.ReturnType.CompareTo(property, property.ReturnType, this.ProjectFile.Project != null && this.ProjectFile.Project.CaseSensitive)) != 0)
 						return number;
 				}
 

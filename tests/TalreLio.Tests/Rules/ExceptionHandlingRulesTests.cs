@@ -1,3 +1,4 @@
+using System.Linq;
 using Moq;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
@@ -10,8 +11,37 @@ namespace TalreLio.Tests.Rules
     [Collection("ServiceManager")]
     public class ExceptionHandlingRulesTests
     {
-        // A statement of kind <type> at line 6 of Sample.Worker.Run; a catch declares a local of type <caught>.
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IElementInfo Statement(RuleHarness harness, StatementType type, string caught = null)
+        private const string Catches = "using System; using System.IO;\nnamespace Sample {\npublic class Worker {\n    public void Run() {\n        try { Run(); }\n        catch (Exception ex) { }\n        try { Run(); }\n        catch (IOException io) { } } } }";
+
+        private const string General = "using System;\nnamespace Sample {\npublic class Guard {\n    public void Run() {\n        try { Run(); }\n        catch { }\n        try { Run(); }\n        catch { throw; } } } }";
+
+        [Fact]
+        public void ACatchOfAListedOrOfEveryExceptionIsReported()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.ExceptionHandling", true))
+            {
+                foreach (string id in new[] { "EX00001", "EX00002", "EX00003", "EX00004" })
+                {
+                    Assert.NotNull(harness.Rule(id));
+                }
+                harness.Reference(typeof(System.Exception), typeof(System.IO.IOException));
+
+                // The listed exception types are the rule's setting: the catch of System.Exception is reported only while it is listed.
+                IRule doNotCatch = harness.Rule("EX00001");
+                doNotCatch.GetType().GetProperty("Exceptions").SetValue(doNotCatch, "System.SystemException", null);
+                Assert.Empty(harness.Violations(doNotCatch, "Catches.cs", Catches));
+                doNotCatch.GetType().GetProperty("Exceptions").SetValue(doNotCatch, "System.Exception; System.SystemException", null);
+                var found = harness.Violations(doNotCatch, "Catches.cs", Catches);
+                Assert.Equal(new[] { "EX00001 Statement 6" }, found.Select(v => v.ToString()));
+                Assert.Equal("'Run' catches the general exception type 'System.Exception'.", found[0].Description);
+
+                // A try whose general catch does not rethrow (the second one rethrows).
+                Assert.Equal(new[] { "EX00002 Statement 5" }, harness.Violations("EX00002", "General.cs", General).Select(v => v.ToString()));
+            }
+        }
+
+        // A statement of kind <type> at line 6 of Sample.Worker.Run.
+        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IElementInfo Statement(RuleHarness harness, StatementType type)
         {
             var worker = RuleHarness.Type<IClass>("Sample", "Worker");
             var method = RuleHarness.Member<IMethod>(worker.Object, "Run", MemberModifiers.Public, 4);
@@ -20,48 +50,19 @@ namespace TalreLio.Tests.Rules
             var statement = new Mock<IStatement> { DefaultValue = DefaultValue.Mock };
             statement.SetupGet(s => s.StatementType).Returns(type);
             statement.SetupGet(s => s.Member).Returns(method.Object);
-            statement.SetupGet(s => s.Parent).Returns((IStatement)null);
             statement.SetupGet(s => s.Region).Returns(Mock.Of<IRegion>(r => r.StartLine == 6 && r.EndLine == 6));
             statement.SetupGet(s => s.Expressions).Returns(new ExpressionCollection());
-            var body = new StatementCollection();
-            body.Add(statement.Object);
-            method.SetupGet(m => m.Block).Returns(Mock.Of<IBlock>(b => b.Statements == body));
-            var variables = new VariableCollection();
-            if (caught != null)
-            {
-                var local = new Mock<IVariable> { DefaultValue = DefaultValue.Mock };
-                local.SetupGet(v => v.Statement).Returns(statement.Object);
-                var returnType = new Mock<IReturnType>();
-                returnType.Setup(r => r.FindType(It.IsAny<ITypeDeclaration>(), It.IsAny<IMember>(), It.IsAny<bool>(), It.IsAny<bool>(), It.IsAny<bool>()))
-                    .Returns(RuleHarness.Type<IClass>("System", caught).Object);
-                local.As<IReturnTypeContent>().SetupGet(v => v.ReturnType).Returns(returnType.Object);
-                variables.Add(local.Object);
-            }
-            method.SetupGet(m => m.Variables).Returns(variables);
             harness.Declare(worker, method.Object);
             return CodeElementInfoFactory.GetStatementElementInfo(statement.Object);
         }
 
         [Fact]
-        public void CatchingAListedExceptionIsReported()
+        public void ARethrowIsNotARaisedException()
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.ExceptionHandling"))
             {
-                // EX00002 and EX00004 are not in the build (see the part's excluded list).
-                IRule doNotCatch = harness.Rule("EX00001");
-                IRule doNotRaise = harness.Rule("EX00003");
-                Assert.NotNull(doNotRaise);
-
-                // The listed exception types are the rule's setting.
-                doNotCatch.GetType().GetProperty("Exceptions").SetValue(doNotCatch, "System.Exception; System.SystemException", null);
-                Assert.True(doNotCatch.Check(Statement(harness, StatementType.Catch, "Exception")));
-                Assert.Equal("6", doNotCatch.LineNumber);
-                Assert.Contains("System.Exception", doNotCatch.ViolationDescription);
-                Assert.False(doNotCatch.Check(Statement(harness, StatementType.Catch, "IOException")));
-                Assert.False(doNotCatch.Check(Statement(harness, StatementType.Throw)));
-
                 // A throw that creates no exception (a rethrow) is not reported.
-                Assert.False(doNotRaise.Check(Statement(harness, StatementType.Throw)));
+                Assert.False(harness.Rule("EX00003").Check(Statement(harness, StatementType.Throw)));
             }
         }
     }

@@ -26,6 +26,9 @@ namespace TalreLio.Tests.Rules
 
         private readonly Parser.Services.ParserService parser;
 
+        // The open solution's project Sample, which the parsed files belong to (the parser finds their types through it).
+        public readonly Mock<IProject> Project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
+
         public RuleHarness(string ruleAssembly) : this(ruleAssembly, false)
         {
         }
@@ -51,6 +54,12 @@ namespace TalreLio.Tests.Rules
             projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable());
             projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable());
             ServiceManager.Services.AddService(projects.As<IService>().Object);
+            projects.Setup(p => p.CreateProjectFile()).Returns(() => new Mock<IProjectFile>().Object);
+            Project.SetupGet(p => p.Name).Returns("Sample");
+            Project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            Project.SetupGet(p => p.FileName).Returns(Path.Combine(Path.GetTempPath(), "Sample", "Sample.csproj"));
+            projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectName("Sample") == Project.Object && s.GetProjectByProjectFileName(Project.Object.FileName) == Project.Object));
+            projects.Setup(p => p.GetProjectByName("Sample")).Returns(Project.Object);
             parser = parse ? new Parser.Services.ParserService() : null;
             ServiceManager.Services.AddService(parse ? parser : Parser.As<IService>().Object);
             ServiceManager.Services.InitializeServices();
@@ -97,7 +106,10 @@ namespace TalreLio.Tests.Rules
             {
                 if (info != null && rule.GetTypeTargets().Any(t => t.IsInstanceOfType(info)) && info.IsInScope(rule.Scopes) && rule.Check(info))
                 {
-                    rule.Element = info;
+                    if (rule.Element == null)
+                    {
+                        rule.Element = info;
+                    }
                     int line;
                     int.TryParse(rule.LineNumber, out line);
                     found.Add(new Violation { Rule = rule.ID, Element = rule.ItemName, Line = line, Description = rule.ViolationDescription });
@@ -109,14 +121,12 @@ namespace TalreLio.Tests.Rules
 
         public ICompilationUnit Parse(string name, string source, ProjectLanguage language, out IProjectFile parsed)
         {
-            var project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
-            project.SetupGet(p => p.Name).Returns("Sample");
-            project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            var project = Project;
             project.SetupGet(p => p.Language).Returns(language);
             var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
             file.SetupAllProperties();
             file.SetupProperty(f => f.FullName, Path.Combine(Path.GetTempPath(), name));
-            file.SetupGet(f => f.Key).Returns(name);
+            file.SetupGet(f => f.Key).Returns("Sample::" + file.Object.FullName);
             file.SetupGet(f => f.Name).Returns(name);
             file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
             file.SetupProperty(f => f.Project, project.Object);
@@ -124,7 +134,20 @@ namespace TalreLio.Tests.Rules
             file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(source); });
             Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;
             parsed = file.Object;
-            return parser.ParseFile(parsed, languages).CompilationUnit;
+            Projects.Setup(p => p.GetProjectFileByFileName("Sample", file.Object.FullName)).Returns(file.Object);
+            ICompilationUnit unit = parser.ParseFile(parsed, languages).CompilationUnit;
+            // The project gathers its files' assembly attributes (AbstractBaseProject.AssemblyAttributes).
+            project.SetupGet(p => p.AssemblyAttributes).Returns(new System.Collections.Hashtable { { parsed.FullName, unit.AssemblyAttributes } });
+            return unit;
+        }
+
+        // The framework types the source uses, as ReferenceService adds them from the project's references.
+        public void Reference(params Type[] types)
+        {
+            foreach (Type type in types)
+            {
+                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, new ClassListDictionary()));
+            }
         }
 
         internal static System.Collections.Generic.IEnumerable<IElementInfo> Elements(IProjectFile file, ICompilationUnit unit)

@@ -1,46 +1,43 @@
-using TalreLio.CodeItRight.Sdk;
+using System.Linq;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The Security rules of TalreLio.CodeItRight.Rules.Security.dll on the fields of a C# class.
+    // The Security rules of TalreLio.CodeItRight.Rules.Security.dll on parsed C# sources.
     [Collection("ServiceManager")]
     public class SecurityRulesTests
     {
-        // <modifiers> int[] <name>; in class Sample.Holder, at line 3.
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IMemberInfo ArrayField(RuleHarness harness, string name, MemberModifiers modifiers)
+        // Each source holds an element that breaks the rule and one that keeps it: only the first is reported.
+        private static readonly string[][] Cases =
         {
-            var holder = RuleHarness.Type<IClass>("Sample", "Holder");
-            var field = RuleHarness.Member<IField>(holder.Object, name, modifiers, 3);
-            var type = Moq.Mock.Get(RuleHarness.ReturnType("System.Int32"));
-            type.Setup(t => t.GetArrayDimensions()).Returns(new[] { 1 });
-            field.SetupGet(f => f.ReturnType).Returns(type.Object);
-            harness.Declare(holder, field.Object);
-            return CodeElementInfoFactory.GetFieldInfo(field.Object);
-        }
+            new[] { "SE00005", "using System.Runtime.Serialization;\nusing System.Security.Permissions;\nnamespace Sample {\npublic class Open : ISerializable {\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } }\npublic class Closed : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } } }", "SE00005 Open 5" },
+            new[] { "SE00008", "using System.Security;\nnamespace Sample {\n[SuppressUnmanagedCodeSecurity]\npublic class Native { }\npublic class Plain { } }", "SE00008 Native 4" },
+            new[] { "SE00015", "namespace Sample {\npublic class Form {\n    public void OnClick(object sender, System.EventArgs e) { }\n    public virtual void OnLoad(object sender, System.EventArgs e) { } } }", "SE00015 OnClick 3" },
+            new[] { "SE00019", "namespace Sample {\npublic class Holder {\n    public readonly int[] Values;\n    public static readonly int[] Shared; } }", "SE00019 Values 3" },
+        };
 
         [Fact]
-        public void AVisibleReadOnlyArrayFieldIsReported()
+        public void EachRuleReportsTheElementThatBreaksIt()
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Security"))
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Security", true))
             {
-                // SE00020 (AptcaMethodsShouldOnlyCallAptcaMethods) is not in the build (see the part's excluded list).
-                foreach (string id in new[] { "SE00001", "SE00002", "SE00003", "SE00004", "SE00005", "SE00006", "SE00007", "SE00008", "SE00012", "SE00013", "SE00014", "SE00015", "SE00016", "SE00017", "SE00018", "SE00019", "SE00021" })
+                foreach (string id in new[] { "SE00001", "SE00002", "SE00003", "SE00004", "SE00005", "SE00006", "SE00007", "SE00008", "SE00009", "SE00010", "SE00011", "SE00012", "SE00013", "SE00014", "SE00015", "SE00016", "SE00017", "SE00018", "SE00019", "SE00020", "SE00021" })
                 {
                     Assert.NotNull(harness.Rule(id));
                 }
+                harness.Reference(typeof(System.Security.SuppressUnmanagedCodeSecurityAttribute), typeof(System.Runtime.Serialization.ISerializable), typeof(System.Runtime.Serialization.SerializationInfo),
+                    typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs));
 
-                IRule rule = harness.Rule("SE00019");
-                const MemberModifiers ReadOnly = MemberModifiers.Public | MemberModifiers.ReadOnly;
-                Assert.True(rule.Check(ArrayField(harness, "Values", ReadOnly)));
-                Assert.False(rule.Check(ArrayField(harness, "Shared", ReadOnly | MemberModifiers.Static)));
-                Assert.False(rule.Check(ArrayField(harness, "Open", MemberModifiers.Public)));
-
-                rule.Element = ArrayField(harness, "Values", ReadOnly);
-                Assert.Equal("3", rule.LineNumber);
-                Assert.Contains("Values", rule.ViolationDescription);
+                foreach (string[] c in Cases)
+                {
+                    IRule rule = harness.Rule(c[0]);
+                    rule.Scopes = RuleScopes.All; // as a profile that checks every element gives it
+                    var found = harness.Violations(rule, c[0] + ".cs", c[1]);
+                    Assert.Equal(new[] { c[2] }, found.Select(v => v.ToString()));
+                    Assert.NotEqual(string.Empty, found[0].Description);
+                }
+                Assert.Equal("The static type 'Native' is marked with SuppressUnmanagedCodeSecurity.", harness.Violations("SE00008", "Again.cs", Cases[1][1])[0].Description);
             }
         }
     }
