@@ -67,7 +67,7 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Naming", true))
             {
-                harness.Reference(typeof(object), typeof(bool), typeof(FlagsAttribute), typeof(Exception), typeof(System.Collections.CollectionBase), typeof(System.Collections.ICollection), typeof(System.Collections.IList));
+                harness.Reference(typeof(object), typeof(bool), typeof(FlagsAttribute), typeof(Exception), typeof(System.Collections.ICollection), typeof(System.Collections.IList), typeof(System.Collections.IEnumerable), typeof(System.Collections.CollectionBase));
                 return harness.Violations(harness.Rule(id, settings), "Sample.cs", source);
             }
         }

@@ -268,13 +268,13 @@ namespace TalreLio.Tests.Rules
             }
         }
 
-        // The framework types the project references, as ReferenceService hands each loaded class to the parser.
+        // The framework types the project references, as ReferenceService hands each loaded class (its members
+        // and base types reflected, IParserService.CreateSystemClass) to the parser.
         public void Reference(params Type[] types)
         {
-            Type record = typeof(Parser.Services.ParserService).Assembly.GetType("CodeParsing.DatabaseRecord", true);
             foreach (Type type in types)
             {
-                parser.AddSystemClassToParsings((IClassBase)Activator.CreateInstance(record, type));
+                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, parser.SystemClasses));
             }
         }
 
@@ -307,15 +307,6 @@ namespace TalreLio.Tests.Rules
                 property.SetValue(rule, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType), null);
             }
             return rule;
-        }
-
-        // The framework classes a rule looks up, added to the parser as ReferenceService adds a loaded reference's.
-        public void Reference(params Type[] types)
-        {
-            foreach (Type type in types)
-            {
-                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, parser.SystemClasses));
-            }
         }
 
         // The parser (ParserService.ParseFile) is not in the build yet: the elements are made as it
