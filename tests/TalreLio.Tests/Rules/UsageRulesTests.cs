@@ -1,0 +1,68 @@
+using System;
+using System.Runtime.Serialization;
+using Xunit;
+
+namespace TalreLio.Tests.Rules
+{
+    // The Usage rules of TalreLio.CodeItRight.Rules.Usage.dll on C# files the parser parsed.
+    [Collection("ServiceManager")]
+    public class UsageRulesTests
+    {
+        // Class Worker (line 6, its members from line 8) after the types given, in namespace Sample.
+        private static string C(string types, string worker, string members)
+        {
+            return "using System;\nusing System.Runtime.Serialization;\nnamespace Sample\n{\n" + types + worker + "\n    {\n" + members + "    }\n}\n";
+        }
+
+        private const string Plain = "    public class Worker", Serializable = "    [Serializable] public class Worker";
+        private const string Ctor = "        protected Worker(SerializationInfo info, StreamingContext context)";
+        private const string Data = "        public void GetObjectData(SerializationInfo info, StreamingContext context) { }\n";
+        private const string Job = "    [Serializable] public class Job : ISerializable\n    {\n        public Job() { }\n        protected Job(SerializationInfo info, StreamingContext context) { }\n        public virtual void GetObjectData(SerializationInfo info, StreamingContext context) { }\n    }\n";
+
+        // Rule, settings (the profile's; Scopes=All where the rule's own scopes hold no modifier), source, what is reported.
+        private static readonly string[][] Cases =
+        {
+            new[] { "US00001", "", C(Job, Serializable + " : Job", Ctor + " { }\n"), "US00001 Worker 8" },
+            new[] { "US00001", "", C(Job, Serializable + " : Job", Ctor + " : base(info, context) { }\n"), "" },
+            new[] { "US00008", "Scopes=All", C("", Serializable, "        public event EventHandler Done;\n"), "US00008 Worker 7" },
+            new[] { "US00008", "Scopes=All", C("", Serializable, "        public int Count;\n"), "" },
+            new[] { "US00009", "Scopes=All", C("", Serializable + " : ISerializable", Data), "US00009 Worker 5" },
+            new[] { "US00009", "Scopes=All", C("", Serializable + " : ISerializable", Ctor + " { }\n" + Data), "" },
+            new[] { "US00010", "Scopes=All", C("", Serializable, "        [OnDeserialized] public void Restore(StreamingContext context) { }\n"), "US00010 Restore 7" },
+            new[] { "US00010", "Scopes=All", C("", Serializable, "        [OnDeserialized] private void Restore(StreamingContext context) { }\n"), "" },
+            new[] { "US00012", "Scopes=All", C("    public class Job { }\n", Serializable, "        private Job job;\n"), "US00012 job 8" },
+            new[] { "US00012", "Scopes=All", C("    public class Job { }\n", Serializable, "        [NonSerialized] private Job job;\n"), "" },
+            new[] { "US00013", "Scopes=All AttributeToCheck=System.SerializableAttribute MustImplement=System.Exception", C("", Plain + " : Exception", ""), "US00013 Worker 5" },
+            new[] { "US00013", "Scopes=All AttributeToCheck=System.SerializableAttribute MustImplement=System.Exception", C("", Serializable + " : Exception", ""), "" },
+            new[] { "US00020", "Scopes=All", C("", Plain, "        public void Run() { }\n"), "US00020 Run 7" },
+            new[] { "US00020", "Scopes=All", C("", Plain, "        public void Run() { Console.WriteLine(); }\n"), "" },
+            new[] { "US00028", "Scopes=All", C("", Plain, "        public new string ToString() { return null; }\n"), "US00028 ToString 7" },
+            new[] { "US00028", "Scopes=All", C("", Plain, "        public override string ToString() { return null; }\n"), "" },
+        };
+
+        private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Usage", true))
+            {
+                harness.Reference(typeof(object), typeof(int), typeof(Exception), typeof(ISerializable), typeof(SerializableAttribute), typeof(NonSerializedAttribute), typeof(EventHandler),
+                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(Console));
+                return harness.Violations(harness.Rule(id, settings), "Sample.cs", source);
+            }
+        }
+
+        [Fact]
+        public void EachRuleReportsItsBreakingFileAndNotItsKeepingOne()
+        {
+            var bad = new System.Text.StringBuilder();
+            foreach (string[] c in Cases)
+            {
+                string got = string.Join(", ", Found(c[0], c[1], c[2]));
+                if (got != c[3]) bad.AppendLine(c[0] + " exp[" + c[3] + "] got[" + got + "]");
+            }
+            Assert.True(bad.Length == 0, bad.ToString());
+            Assert.Equal("The type Sample.Worker exposes the event Done but does not implement ISerializable.", Found(Cases[2][0], Cases[2][1], Cases[2][2])[0].Description.Trim());
+            // The configured base type decides: a Worker that is no Exception keeps.
+            Assert.Empty(Found("US00013", "Scopes=All AttributeToCheck=System.SerializableAttribute MustImplement=System.ApplicationException", Cases[10][2]));
+        }
+    }
+}
