@@ -188,13 +188,14 @@ namespace TalreLio.CodeObjectModel.Reflection
 		GetVariableOrObjectMemberValue = MemberAccess,
 		GetMethod = SimpleName,
 
-		// The names the Usage and Performance rules give kinds the C# parser sets: a call with its
-		// target and argument list, a simple name, the member name of an access, an argument, an
-		// element access, the empty string literal, a literal, == and !=.
-		Method = UncheckedStatement,
-		MethodInvokeExpression = UncheckedStatement,
-		VariableReference = GenericName,
-		NamespaceOrTypeName = LockStatement,
+		// The names the Usage and Performance rules give kinds the Visual Basic parser and the
+		// expression evaluator use: a call with its target and argument list, a simple name, the
+		// member name of an access, an argument, an element access, the empty string literal, a
+		// literal, == and !=.
+		Method = Invocation,
+		MethodInvokeExpression = Invocation,
+		VariableReference = SimpleName,
+		NamespaceOrTypeName = MemberAccess,
 		BlockArg = Argument,
 		AnonymousArgument = Argument,
 		IndexerExpression = ElementAccess,

@@ -10,6 +10,9 @@ namespace TalreLio.Tests.Rules
         private static string N(string types) { return "namespace Sample\n{\n" + types + "}\n"; }
         private static string C(string members) { return N("    public class Worker\n    {\n" + members + "    }\n"); }
 
+        // Members (line 3 on) of class Worker in a Visual Basic file.
+        private static string Vb(string members) { return "Namespace Sample\n    Public Class Worker\n" + members + "    End Class\nEnd Namespace\n"; }
+
         // Rule, settings (the profile's; Scopes=All where the rule's own scopes hold no modifier), source, what is reported.
         private static readonly string[][] Cases =
         {
@@ -21,6 +24,8 @@ namespace TalreLio.Tests.Rules
             new[] { "PE00007", "Scopes=All", N("    public sealed class MarkAttribute : System.Attribute { }\n"), "" },
             new[] { "PE00009", "Scopes=All", C("        private static readonly int Size = 10;\n"), "PE00009 Size 5" },
             new[] { "PE00009", "Scopes=All", C("        private const int Size = 10;\n"), "" },
+            new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 0\n"), "PE00010 count 3" },
+            new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 1\n"), "" },
         };
 
         private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)
@@ -28,7 +33,8 @@ namespace TalreLio.Tests.Rules
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Performance", true))
             {
                 harness.Reference(typeof(object), typeof(int), typeof(System.Attribute), typeof(System.IDisposable), typeof(System.GC));
-                return harness.Violations(harness.Rule(id, settings), "Sample.cs", source);
+                bool vb = source.StartsWith("Namespace");
+                return harness.Violations(harness.Rule(id, settings), vb ? "Sample.vb" : "Sample.cs", source, vb ? TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic : TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp);
             }
         }
 

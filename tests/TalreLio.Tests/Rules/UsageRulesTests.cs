@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using TalreLio.CodeObjectModel.Reflection;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
@@ -12,6 +13,13 @@ namespace TalreLio.Tests.Rules
         private static string C(string types, string worker, string members)
         {
             return "using System;\nusing System.Runtime.Serialization;\nnamespace Sample\n{\n" + types + worker + "\n    {\n" + members + "    }\n}\n";
+        }
+
+        // The body (line 5 on) of Sub Run of class Worker in a Visual Basic file: the expression rules read
+        // the kinds the Visual Basic parser gives (the C# parser names its calls and names otherwise).
+        private static string Vb(string body)
+        {
+            return "Imports System\nNamespace Sample\n    Public Class Worker\n        Public Sub Run(ByVal path As String)\n" + body + "        End Sub\n    End Class\nEnd Namespace\n";
         }
 
         private const string Plain = "    public class Worker", Serializable = "    [Serializable] public class Worker";
@@ -38,6 +46,10 @@ namespace TalreLio.Tests.Rules
             new[] { "US00020", "Scopes=All", C("", Plain, "        public void Run() { Console.WriteLine(); }\n"), "" },
             new[] { "US00028", "Scopes=All", C("", Plain, "        public new string ToString() { return null; }\n"), "US00028 ToString 7" },
             new[] { "US00028", "Scopes=All", C("", Plain, "        public override string ToString() { return null; }\n"), "" },
+            new[] { "US00022", "", Vb("            GC.Collect()\n"), "US00022 Run 5" },
+            new[] { "US00022", "", Vb("            GC.KeepAlive(path)\n"), "" },
+            new[] { "US00025", "Scopes=All", Vb("            If path Is Nothing Then\n            End If\n"), "US00025 Run 5" },
+            new[] { "US00025", "Scopes=All", Vb("            If path Is Nothing Then\n                Return\n            End If\n"), "" },
         };
 
         private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)
@@ -45,8 +57,9 @@ namespace TalreLio.Tests.Rules
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Usage", true))
             {
                 harness.Reference(typeof(object), typeof(int), typeof(Exception), typeof(ISerializable), typeof(SerializableAttribute), typeof(NonSerializedAttribute), typeof(EventHandler),
-                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(Console));
-                return harness.Violations(harness.Rule(id, settings), "Sample.cs", source);
+                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(Console), typeof(GC));
+                bool vb = source.StartsWith("Imports");
+                return harness.Violations(harness.Rule(id, settings), vb ? "Sample.vb" : "Sample.cs", source, vb ? ProjectLanguage.VisualBasic : ProjectLanguage.CSharp);
             }
         }
 
