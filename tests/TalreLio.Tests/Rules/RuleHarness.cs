@@ -304,6 +304,19 @@ namespace TalreLio.Tests.Rules
             }
         }
 
+<<<<<<< HEAD
+=======
+        // The framework types the project references, as ReferenceService hands each loaded class (its members
+        // and base types reflected, IParserService.CreateSystemClass) to the parser.
+        public void Reference(params Type[] types)
+        {
+            foreach (Type type in types)
+            {
+                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, parser.SystemClasses));
+            }
+        }
+
+>>>>>>> issue11
         // One row of a rule table: a fresh harness (no types left from another row) parses the file and
         // runs the configured rule on it.
         public static System.Collections.Generic.List<Violation> Run(string ruleAssembly, string id, string settings, string name, string source)
@@ -333,15 +346,6 @@ namespace TalreLio.Tests.Rules
                 property.SetValue(rule, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType), null);
             }
             return rule;
-        }
-
-        // The framework classes a rule looks up, added to the parser as ReferenceService adds a loaded reference's.
-        public void Reference(params Type[] types)
-        {
-            foreach (Type type in types)
-            {
-                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, parser.SystemClasses));
-            }
         }
 
         // The parser (ParserService.ParseFile) is not in the build yet: the elements are made as it
