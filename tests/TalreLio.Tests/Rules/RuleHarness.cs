@@ -29,7 +29,12 @@ namespace TalreLio.Tests.Rules
 
         private readonly Parser.Services.ParserService parser;
 
+<<<<<<< HEAD
         private readonly string sources = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
+=======
+        // The open solution's project Sample, which the parsed files belong to (the parser finds their types through it).
+        public readonly Mock<IProject> Project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
+>>>>>>> issue10
 
         public RuleHarness(string ruleAssembly) : this(ruleAssembly, false)
         {
@@ -56,6 +61,12 @@ namespace TalreLio.Tests.Rules
             projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable());
             projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable());
             ServiceManager.Services.AddService(projects.As<IService>().Object);
+            projects.Setup(p => p.CreateProjectFile()).Returns(() => new Mock<IProjectFile>().Object);
+            Project.SetupGet(p => p.Name).Returns("Sample");
+            Project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            Project.SetupGet(p => p.FileName).Returns(Path.Combine(Path.GetTempPath(), "Sample", "Sample.csproj"));
+            projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectName("Sample") == Project.Object && s.GetProjectByProjectFileName(Project.Object.FileName) == Project.Object));
+            projects.Setup(p => p.GetProjectByName("Sample")).Returns(Project.Object);
             parser = parse ? new Parser.Services.ParserService() : null;
             ServiceManager.Services.AddService(parse ? parser : Parser.As<IService>().Object);
             ServiceManager.Services.InitializeServices();
@@ -108,9 +119,15 @@ namespace TalreLio.Tests.Rules
                 var fresh = (IRule)rule.Clone();
                 if (info != null && fresh.GetTypeTargets().Any(t => t.IsInstanceOfType(info)) && info.IsInScope(fresh.Scopes) && fresh.Check(info))
                 {
+<<<<<<< HEAD
                     if (fresh.Element == null)
                     {
                         fresh.Element = info;
+=======
+                    if (rule.Element == null)
+                    {
+                        rule.Element = info;
+>>>>>>> issue10
                     }
                     int line;
                     int.TryParse(fresh.LineNumber, out line);
@@ -122,17 +139,19 @@ namespace TalreLio.Tests.Rules
 
         public ICompilationUnit Parse(string name, string source, ProjectLanguage language, out IProjectFile parsed)
         {
-            var project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
-            project.SetupGet(p => p.Name).Returns("Sample");
-            project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            var project = Project;
             project.SetupGet(p => p.Language).Returns(language);
             project.Setup(p => p.GetProperty(It.IsAny<string>())).Returns<string>(k => ProjectProperties.ContainsKey(k) ? ProjectProperties[k] : null);
             var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
             file.SetupAllProperties();
+<<<<<<< HEAD
             // Comments and headers read their text from the file on disk.
             file.SetupProperty(f => f.FullName, Path.Combine(sources, name));
             Directory.CreateDirectory(sources);
             System.IO.File.WriteAllText(file.Object.FullName, source);
+=======
+            file.SetupProperty(f => f.FullName, Path.Combine(Path.GetTempPath(), name));
+>>>>>>> issue10
             file.SetupGet(f => f.Key).Returns("Sample::" + file.Object.FullName);
             file.SetupGet(f => f.Name).Returns(name);
             file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
@@ -145,8 +164,25 @@ namespace TalreLio.Tests.Rules
             file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(source); });
             Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;
             parsed = file.Object;
+<<<<<<< HEAD
             Projects.Setup(p => p.GetProjectFileByFileName(It.IsAny<string>(), file.Object.FullName)).Returns(file.Object);
             return parser.ParseFile(parsed, languages).CompilationUnit;
+=======
+            Projects.Setup(p => p.GetProjectFileByFileName("Sample", file.Object.FullName)).Returns(file.Object);
+            ICompilationUnit unit = parser.ParseFile(parsed, languages).CompilationUnit;
+            // The project gathers its files' assembly attributes (AbstractBaseProject.AssemblyAttributes).
+            project.SetupGet(p => p.AssemblyAttributes).Returns(new System.Collections.Hashtable { { parsed.FullName, unit.AssemblyAttributes } });
+            return unit;
+        }
+
+        // The framework types the source uses, as ReferenceService adds them from the project's references.
+        public void Reference(params Type[] types)
+        {
+            foreach (Type type in types)
+            {
+                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, new ClassListDictionary()));
+            }
+>>>>>>> issue10
         }
 
         internal static System.Collections.Generic.IEnumerable<IElementInfo> Elements(IProjectFile file, ICompilationUnit unit)
@@ -268,6 +304,19 @@ namespace TalreLio.Tests.Rules
             }
         }
 
+<<<<<<< HEAD
+=======
+        // The framework types the project references, as ReferenceService hands each loaded class (its members
+        // and base types reflected, IParserService.CreateSystemClass) to the parser.
+        public void Reference(params Type[] types)
+        {
+            foreach (Type type in types)
+            {
+                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, parser.SystemClasses));
+            }
+        }
+
+>>>>>>> issue11
         // One row of a rule table: a fresh harness (no types left from another row) parses the file and
         // runs the configured rule on it.
         public static System.Collections.Generic.List<Violation> Run(string ruleAssembly, string id, string settings, string name, string source)
@@ -297,15 +346,6 @@ namespace TalreLio.Tests.Rules
                 property.SetValue(rule, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType), null);
             }
             return rule;
-        }
-
-        // The framework classes a rule looks up, added to the parser as ReferenceService adds a loaded reference's.
-        public void Reference(params Type[] types)
-        {
-            foreach (Type type in types)
-            {
-                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, parser.SystemClasses));
-            }
         }
 
         // The parser (ParserService.ParseFile) is not in the build yet: the elements are made as it
