@@ -30,6 +30,7 @@ namespace TalreLio.Tests.Rules
             new[] { "DE00015", "Scopes=All", Code("    public class Shape { }\n    public class Square : Shape { }\n    public class Parent\n    {\n        public void Put(Square value) { }\n    }\n    public class Child : Parent\n    {\n        public void Put(Shape value) { }\n        public void Take(Shape value) { }\n    }\n"), "DE00015 Put 12" },
             new[] { "DE00016", "", Code("    public class Widget { }\n"), "DE00016 Sample 0" },
             new[] { "DE00017", "Scopes=All", Code("    public abstract class Shape { }\n    public abstract class Figure { }\n    public class Square : Figure { }\n"), "DE00017 Shape 4" },
+            new[] { "DE00021", "", "[assembly: System.CLSCompliant(true)]\n" + Code("    public class Widget { }\n"), "DE00021 Sample 1" },
             new[] { "DE00020", "Scopes=All", Code("    public interface IShape { void Draw(); }\n    public class Square : IShape\n    {\n        void IShape.Draw() { }\n    }\n    public sealed class Circle : IShape\n    {\n        void IShape.Draw() { }\n    }\n"), "DE00020 Draw 7" },
         };
 
@@ -41,15 +42,17 @@ namespace TalreLio.Tests.Rules
                 var found = Run(c[0], c[1], c[2]);
                 Assert.Equal(c[0] + " " + c[1] + ": " + c[3], c[0] + " " + c[1] + ": " + string.Join(", ", found));
             }
+            // The assembly attributes of DE00021 belong in AssemblyInfo.cs: there they are kept.
+            Assert.Empty(Run("DE00021", "", "[assembly: System.CLSCompliant(true)]\n" + Code("    public class Widget { }\n"), "AssemblyInfo.cs"));
             Assert.Equal("Type Sample.Final is sealed and declares protected members.", Run("DE00002", "Scopes=All", Cases[1][2]).Single().Description.Trim());
         }
 
-        private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string settings, string source)
+        private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string settings, string source, string file = "Sample.cs")
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Design", true))
             {
                 harness.Reference(typeof(object), typeof(void), typeof(int), typeof(byte), typeof(string), typeof(System.IDisposable), typeof(System.IntPtr), typeof(System.CLSCompliantAttribute));
-                return harness.Violations(harness.Rule(id, settings), "Sample.cs", source);
+                return harness.Violations(harness.Rule(id, settings), file, source);
             }
         }
     }
