@@ -312,7 +312,7 @@ namespace Singletons
 
         public void AddCommandFilter(IRule currentRule)
         {
-            var view = DocumentWindowResolver.GetTextView(m_filePath);
+            var view = Analysis.RunningDocumentMonitor.FindTextView(m_filePath);
 
             if (view != null)
             {
@@ -323,7 +323,7 @@ namespace Singletons
                     IOleUndoManager undoManager;
                     buffer.GetUndoManager(out undoManager);
                     if (undoManager != null)
-                        undoManager.Add(new CommandFilter(currentRule));
+                        undoManager.Add(new Analysis.RuleFileUndoUnit(currentRule));
                 }
             }
         }

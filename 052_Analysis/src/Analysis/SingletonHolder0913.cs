@@ -9,5 +9,15 @@ namespace Analysis
 		{
 			return value.Length;
 		}
+
+		public static int Invoke(string value)
+		{
+			return value.Length;
+		}
+
+		public static int ccb5042269a559d2f82228c68a55c0537(string value)
+		{
+			return value.Length;
+		}
 	}
 }

@@ -21,6 +21,9 @@ namespace Infragistics.Win
 
         public Color BorderColor { get; set; }
 
+        /// <summary>Base colour of a 3-D border.</summary>
+        public Color BorderColor3DBase { get; set; }
+
         public object Image { get; set; }
 
         public HAlign TextHAlign { get; set; }
@@ -53,6 +56,11 @@ namespace Infragistics.Win
 
         public Alpha ImageBackgroundAlpha { get; set; }
 
+        public Alpha ImageAlpha { get; set; }
+
+        /// <summary>Whether these settings win over the application's style resources.</summary>
+        public bool ForceApplyResources { get; set; }
+
         /// <summary>The mouse pointer over the element, or null for the control's own.</summary>
         public Cursor Cursor { get; set; }
 
@@ -63,6 +71,11 @@ namespace Infragistics.Win
         public void ResetBackColor()
         {
             this.BackColor = Color.Empty;
+        }
+
+        public void ResetBackColor2()
+        {
+            this.BackColor2 = Color.Empty;
         }
 
         /// <summary>Shows these settings on <paramref name="control"/> (called before it paints); settings left empty keep the control's own.</summary>

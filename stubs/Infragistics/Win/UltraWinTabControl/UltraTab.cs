@@ -35,6 +35,12 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public int FixedWidth { get; set; }
 
+        /// <summary>This tab's own settings.</summary>
+        public UltraTabSettings Settings
+        {
+            get { return new UltraTabSettings(this); }
+        }
+
         public int Width
         {
             get { return this.Control != null && this.Index >= 0 ? this.Control.GetTabRect(this.Index).Width : this.FixedWidth; }
@@ -54,8 +60,8 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public bool Selected
         {
-            get { return this.Control != null && this.TabPage != null && this.Control.SelectedTab == this.TabPage; }
-            set { if (value && this.Control != null) { this.Control.SelectedTab = this.TabPage; } }
+            get { return this.Control != null && this.TabPage != null && this.Control.ActiveTab == this; }
+            set { if (value && this.Control != null) { this.Control.SelectedTab = this; } }
         }
 
         internal UltraTabControl Control { get; set; }
