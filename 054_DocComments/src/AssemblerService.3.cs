@@ -59,7 +59,7 @@ namespace DocComments
             // builds.
             if (this.defaultOutputDirectory == null)
             {
-                this.defaultOutputDirectory = this.GetUniqueName();
+                this.defaultOutputDirectory = GetUniqueName();
             }
 
             this.ConfirmStopPreview();
@@ -69,7 +69,7 @@ namespace DocComments
             // and delete links keep working.
             if (reuseExisting && this.defaultOutputDirectory != null && this.defaultOutputDirectory.Length > 0)
             {
-                string existingFile = this.GetHtmlFileName(codeElement, this.defaultOutputDirectory);
+                string existingFile = GetHtmlFileName(codeElement, this.defaultOutputDirectory);
 
                 if (File.Exists(existingFile))
                 {
@@ -283,7 +283,7 @@ namespace DocComments
                     // generated .htm file. With no pages, result stays empty.
                     if (htmlFiles != null && htmlFiles.Length > 0)
                     {
-                        result = this.GetHtmlFileName(codeElement, this.defaultOutputDirectory);
+                        result = GetHtmlFileName(codeElement, this.defaultOutputDirectory);
                         if (result == null || result.Length == 0)
                         {
                             result = htmlFiles[0];

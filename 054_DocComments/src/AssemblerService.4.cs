@@ -426,7 +426,7 @@ namespace DocComments
 						RemoteLoader loader = GetRemoteLoader();
 					    // The order of the argument array must match the parameters of the remote
 					    // method.
-					    loader.Run(mis[1].Name, true, new object[] { previewPath, topicFile, CodeLanguage.None, GetProjectsWithComments(projects), arguments, null, null, disableAggregate, true, true, true });
+					    loader.Run(mis[1].Name, true, new object[] { previewPath, topicFile, CodeLanguage.Unknown, GetProjectsWithComments(projects), arguments, null, null, disableAggregate, true, true, true });
 					}
 					finally {
 						// The loader is unloaded even when Run throws.

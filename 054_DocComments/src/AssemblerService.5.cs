@@ -35,7 +35,7 @@ namespace DocComments {
             // If form has owner.
             if (owner != null) {
                 // Get placement of the active view.
-                PopupPlacement.Bounds bounds = WindowHelper.GetActiveViewHandle();
+                PopupPlacement.Rect bounds = WindowHelper.GetActiveViewHandle();
 
                 // Show wait dialog form.
                 waitDialog.ShowWindow(owner, bounds.Left,
@@ -468,7 +468,7 @@ namespace DocComments {
 
         // This method gets member's html file.
         private static string GetHtmlFileName(object codeObject, XmlDocument reflectionDocument) {
-            string reflectionName = DocComments.TopicWriter.GetReflectionName(codeObject, CodeLanguage.DotNET);
+            string reflectionName = DocComments.TopicWriter.GetReflectionName(codeObject, CodeLanguage.CPlusPlus);
 
             if (reflectionName != null) {
                 if (reflectionName.Length > 0) {

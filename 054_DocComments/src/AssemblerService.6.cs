@@ -21,13 +21,12 @@ namespace DocComments
             XmlDocument doc, string[] commentsIndexFiles, CodeLanguage language,
             string formats, bool isCSharp, bool isVB, bool isCPP)
         {
-            // C# is the default. It stays in effect for All or CSharp when C# is selected, and for
+            // C# is the default. It stays in effect for CSharp when C# is selected, and for
             // every case when no language flag is set.
             string xpathLanguage = "cs";
 
             switch (language)
             {
-                case CodeLanguage.All:
                 case CodeLanguage.CSharp:
                     // When C# is not selected, the fallback order is VB, then C++.
                     if (!(isCSharp))

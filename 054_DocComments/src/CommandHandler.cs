@@ -36,7 +36,7 @@ namespace DocComments
         /// <summary>
         /// The owner of the command's dialogs: the IDE's main window.
         /// </summary>
-        protected internal IWin32Window GetOwnerWindow()
+        protected internal WinWrapper GetOwnerWindow()
         {
             var owner = new WinWrapper();
             owner.applicationObject = GetDte();

@@ -164,8 +164,8 @@ namespace DocComments
                 }
                 // Both values are read inside the using block because the form is disposed when
                 // the block ends.
-                selectedLanguages = form.SelectedLanguages();
-                destDir = form.HelpFilePath();
+                selectedLanguages = form.SelectedLanguages;
+                destDir = form.HelpFilePath;
             }
             projName = solution.DisplayName;
             // Only null stops here. An empty path is passed on unchanged.

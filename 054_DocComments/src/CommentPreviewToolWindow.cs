@@ -26,7 +26,7 @@ namespace DocComments {
     public CommentPreviewToolWindow() : base((IServiceProvider)null) {
       MinWidth = 300;
       MinHeight = 10;
-      ToolBar = new CommandID(GuidList.ToolbarCommandSet, 321);
+      ToolBar = new CommandID(CommandConstants.CommandGroup, 321);
       BitmapIndex = 1;
 
       content = new PreviewCommentPanel();

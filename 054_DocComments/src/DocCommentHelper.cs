@@ -251,7 +251,7 @@ namespace DocComments
 				}
 				catch(Exception ex)
 				{
-					Logger.LogMessage("GetBaseMemberDocComment function", ex);
+					LoggingService.LogError("GetBaseMemberDocComment function", ex);
 					DocCommentLocator docGen = new DocCommentLocator(
 						func.ProjectItem.FileNames[0], loadedXmlDocuments);
 
@@ -272,7 +272,7 @@ namespace DocComments
 				}
 				catch(Exception err)
 				{
-					Logger.LogMessage("GetBaseMemberDocComment event", err);
+					LoggingService.LogError("GetBaseMemberDocComment event", err);
 					DocCommentLocator docGen = new DocCommentLocator(ev.ProjectItem.FileNames[0],
 						loadedXmlDocuments);
 
@@ -292,7 +292,7 @@ namespace DocComments
 				}
 				catch(Exception err)
 				{
-					Logger.LogMessage("GetBaseMemberDocComment property", err);
+					LoggingService.LogError("GetBaseMemberDocComment property", err);
 					DocCommentLocator docGen = new DocCommentLocator(codeProperty.ProjectItem.FileNames[0],
 						loadedXmlDocuments);
 
@@ -428,7 +428,7 @@ namespace DocComments
 			catch(Exception ex)
 			{
 				// Errors are only logged. Whatever baseComment holds at that point is returned.
-				Logger.LogMessage("GetBaseMemberDocComment error: ", ex);
+				LoggingService.LogError("GetBaseMemberDocComment error: ", ex);
 			}
 
 			return baseComment;

@@ -105,7 +105,7 @@ namespace DocComments
 			UnhandledExceptionManager.LogHandler(SingletonHolder0382.Call("ShowGrowlMessageBox: ", message));
 			// Unlike the teaser, this position comes from WindowHelper rather than from an owner
 			// window handle.
-			PopupPlacement.NativePoint caret = WindowHelper.GetActiveViewHandle();
+			PopupPlacement.Rect caret = WindowHelper.GetActiveViewHandle();
 			MessageBoxBalloon balloon = new MessageBoxBalloon(message, icon);
 			InstanceHolder1084.Invoke(balloon, new System.Drawing.Point(caret.X - SingletonHolder0432.Invoke(balloon), caret.Y));
 			SingletonHolder005.Invoke(balloon, false);

@@ -47,8 +47,8 @@ namespace DocComments
             string path, Collection<CodeNamespace> namespaces, IProject project, 
             StringBuilder sb, CodeLanguage language)
         {
-            // namingMethod is always None on this path.
-            HelpFileNamingMethod namingMethod = HelpFileNamingMethod.None;
+            // namingMethod is always MemberName on this path.
+            HelpFileNamingMethod namingMethod = HelpFileNamingMethod.MemberName;
 
             // Disposing the writer flushes the single "api" element into sb.
             using (XmlWriter xmlWriter = XmlWriter.Create(sb, settings))
@@ -77,9 +77,9 @@ namespace DocComments
             IProject project, StringBuilder sb,
             CodeLanguage language)
         {
-            // namingMethod is always None here and is passed unchanged to every topic and
+            // namingMethod is always MemberName here and is passed unchanged to every topic and
             // member-list writer.
-            HelpFileNamingMethod namingMethod = HelpFileNamingMethod.None;
+            HelpFileNamingMethod namingMethod = HelpFileNamingMethod.MemberName;
             // Both flags stay false on this path. BuildClassInfo therefore never gathers inherited
             // members from here, and the inherited collections it passes on stay empty.
             bool includeHierarchy = false;

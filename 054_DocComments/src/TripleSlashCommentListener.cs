@@ -352,7 +352,7 @@ namespace DocComments
                                                 catch (COMException)
                                                 {
                                                 }
-                                                documentThisCommand.Exec(
+                                                documentThisCommand.Execute(
                                                 IntPtr.Zero, IntPtr.Zero);
 
                                                 if (!openUndo)
