@@ -376,7 +376,7 @@ namespace Singletons
 
 				}
 
-				var markerService = (DocumentMarkerService)ServiceManager.Services.GetService(typeof(DocumentMarkerService));
+				var markerService = (Analysis.InstantReviewMarkerService)ServiceManager.Services.GetService(typeof(Analysis.InstantReviewMarkerService));
 				if ((object)markerService != null)
 				{
 					this.InitializeColors(view, markerService.GetSeverityBackground(mark.Violation.Severity));
