@@ -6,10 +6,19 @@ namespace Infragistics.Win
     public struct UIElementDrawParams
     {
         public UIElementDrawParams(Graphics graphics)
+            : this(graphics, null)
+        {
+        }
+
+        public UIElementDrawParams(Graphics graphics, UIElement element)
         {
             this.Graphics = graphics;
+            this.Element = element;
         }
 
         public Graphics Graphics { get; private set; }
+
+        /// <summary>The element being drawn.</summary>
+        public UIElement Element { get; private set; }
     }
 }

@@ -107,6 +107,12 @@ namespace Infragistics.Win.UltraWinTabControl
             this.ResumeLayout();
         }
 
+        /// <summary>Ends an update; the control is laid out again either way.</summary>
+        public void EndUpdate(bool invalidate)
+        {
+            this.EndUpdate();
+        }
+
         /// <summary>Shows the page of every visible tab, in the order of the tabs (pages added as controls, and the shared controls page, are no tabs).</summary>
         internal void ShowTabs()
         {

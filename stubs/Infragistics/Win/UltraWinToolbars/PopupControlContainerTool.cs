@@ -15,5 +15,10 @@ namespace Infragistics.Win.UltraWinToolbars
         public DropDownArrowStyle DropDownArrowStyle { get; set; }
 
         public bool AllowTearaway { get; set; }
+
+        /// <summary>Closes the drop-down showing Control (the stand-in shows the tool as a plain button and never drops it down, so none is open).</summary>
+        public void ClosePopup()
+        {
+        }
     }
 }
