@@ -1,15 +1,15 @@
-using System;
+using System.Windows.Forms;
 
 namespace Analysis
 {
 	/// <summary>
-	/// Stands for GC.Collect.
+	/// Stands for Application.DoEvents.
 	/// </summary>
 	internal static class ComCleanup
 	{
 		public static void Invoke()
 		{
-			GC.Collect();
+			Application.DoEvents();
 		}
 	}
 }

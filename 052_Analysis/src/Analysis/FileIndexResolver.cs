@@ -3,13 +3,13 @@ using EnvDTE;
 namespace Analysis
 {
 	/// <summary>
-	/// Stands for Document.FullName.
+	/// Stands for Window.Caption.
 	/// </summary>
 	internal static class FileIndexResolver
 	{
-		public static string Invoke(Document document)
+		public static string Invoke(Window window)
 		{
-			return document.FullName;
+			return window.Caption;
 		}
 	}
 }

@@ -3,13 +3,13 @@ using EnvDTE;
 namespace Analysis
 {
 	/// <summary>
-	/// Stands for Document.Activate.
+	/// Stands for Window.Activate.
 	/// </summary>
 	internal static class SelfHolder051
 	{
-		public static void Invoke(Document document)
+		public static void Invoke(Window window)
 		{
-			document.Activate();
+			window.Activate();
 		}
 	}
 }

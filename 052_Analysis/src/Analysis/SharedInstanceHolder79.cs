@@ -4,13 +4,13 @@ using EnvDTE80;
 namespace Analysis
 {
 	/// <summary>
-	/// Stands for DTE2.ActiveDocument.
+	/// Stands for DTE2.ActiveWindow.
 	/// </summary>
 	internal static class SharedInstanceHolder79
 	{
-		public static Document Invoke(DTE2 application)
+		public static Window Invoke(DTE2 application)
 		{
-			return application.ActiveDocument;
+			return application.ActiveWindow;
 		}
 	}
 }
