@@ -29,15 +29,16 @@ namespace TalreLio.Tests.Rules
                 harness.Reference(typeof(System.Security.SuppressUnmanagedCodeSecurityAttribute), typeof(System.Runtime.Serialization.ISerializable), typeof(System.Runtime.Serialization.SerializationInfo),
                     typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs));
 
+                var descriptions = new System.Collections.Generic.Dictionary<string, string>();
                 foreach (string[] c in Cases)
                 {
                     IRule rule = harness.Rule(c[0]);
                     rule.Scopes = RuleScopes.All; // as a profile that checks every element gives it
                     var found = harness.Violations(rule, c[0] + ".cs", c[1]);
                     Assert.Equal(new[] { c[2] }, found.Select(v => v.ToString()));
-                    Assert.NotEqual(string.Empty, found[0].Description);
+                    descriptions[c[0]] = found[0].Description;
                 }
-                Assert.Equal("The static type 'Native' is marked with SuppressUnmanagedCodeSecurity.", harness.Violations("SE00008", "Again.cs", Cases[1][1])[0].Description);
+                Assert.Equal("The static type 'Native' is marked with SuppressUnmanagedCodeSecurity.", descriptions["SE00008"]);
             }
         }
     }

@@ -1,49 +1,56 @@
-using Moq;
-using TalreLio.CodeItRight.Sdk;
+using System.Linq;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.Core.Services;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The XAML rules of TalreLio.CodeItRight.Rules.Xaml.dll on the files of a project.
+    // The XAML rules of TalreLio.CodeItRight.Rules.Xaml.dll on parsed .xaml files.
     [Collection("ServiceManager")]
     public class XamlRulesTests
     {
-        // The file as the parser left it: its compilation unit tells whether the XAML had errors.
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IProjectFileInfo File(RuleHarness harness, string name, bool errors)
+        private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+
+        private static string Window(string buttons)
         {
-            IProjectFile file = RuleHarness.File(name);
-            var unit = new Mock<ICompilationUnit> { DefaultValue = DefaultValue.Mock };
-            unit.SetupGet(u => u.ErrorsDuringCompile).Returns(errors);
-            unit.SetupGet(u => u.ServerTags).Returns(new TagCollection());
-            unit.SetupGet(u => u.XamlValidationMessage).Returns("Unexpected end of file.");
-            harness.Parser.Setup(p => p.GetCompilationUnitFromProjectFileName("Sample", file.FullName)).Returns(unit.Object);
-            return CodeElementInfoFactory.GetProjectFileInfo(file);
+            return "<Window x:Class=\"Sample.Window1\" xmlns=\"" + Presentation + "\"\n        xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\">\n    <Grid>\n" + buttons + "    </Grid>\n</Window>";
+        }
+
+        // The object and member the rule looks for are its settings, as a profile gives them.
+        private static IRule Rule(RuleHarness harness, string id, string member)
+        {
+            IRule rule = harness.Rule(id);
+            foreach (var setting in new[] { new[] { "XamlObjectName", "Button" }, new[] { "XamlMemberName", member }, new[] { "XamlObjectNamespaces", Presentation } })
+            {
+                rule.GetType().GetProperty(setting[0]).SetValue(rule, setting[1], null);
+            }
+            return rule;
         }
 
         [Fact]
-        public void AXamlFileThatDoesNotParseIsReported()
+        public void EachRuleReportsTheTagThatBreaksIt()
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Xaml"))
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Xaml", true))
             {
-                foreach (string id in new[] { "XA00001", "XA00002", "XA00003", "XA00005" })
-                {
-                    Assert.NotNull(harness.Rule(id));
-                }
+                // Lines 4 and 5: the first button breaks the rule, the second keeps it.
+                string missing = Window("        <Button x:Name=\"okButton\" />\n        <Button x:Name=\"cancelButton\" Content=\"Cancel\" />\n");
+                string empty = Window("        <Button x:Name=\"okButton\" Content=\"\" />\n        <Button x:Name=\"cancelButton\" Content=\"Cancel\" />\n");
+                string twice = Window("        <Button x:Name=\"okButton\" Content=\"OK\">\n            <Button.Content>Again</Button.Content>\n        </Button>\n        <Button x:Name=\"cancelButton\" Content=\"Cancel\" />\n");
+                string broken = Window("        <Button x:Name=\"okButton\" Content=\"OK\">\n");
 
-                // The project service finds the file's project by its name.
-                var projects = Mock.Get((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService)));
-                projects.Setup(p => p.GetProjectByName("Sample")).Returns(RuleHarness.File("Broken.xaml").Project);
+                var found = harness.Violations(Rule(harness, "XA00001", "Content"), "Missing.xaml", missing);
+                Assert.Equal(new[] { "XA00001 Missing.xaml 4" }, found.Select(v => v.ToString()));
+                Assert.Equal("In file 'Missing.xaml' the object 'Button' does not contain the member 'Content'.", found[0].Description);
+                // Another member setting: both buttons have a name.
+                Assert.Empty(harness.Violations(Rule(harness, "XA00001", "Name"), "Missing.xaml", missing));
+                Assert.Equal(new[] { "XA00002 Empty.xaml 4" }, harness.Violations(Rule(harness, "XA00002", "Content"), "Empty.xaml", empty).Select(v => v.ToString()));
+                Assert.Equal(new[] { "XA00005 Twice.xaml 5" }, harness.Violations("XA00005", "Twice.xaml", twice).Select(v => v.ToString()));
+                Assert.Empty(harness.Violations("XA00005", "Missing.xaml", missing));
 
-                IRule rule = harness.Rule("XA00003");
-                Assert.True(rule.Check(File(harness, "Broken.xaml", true)));
-                Assert.False(rule.Check(File(harness, "Window.xaml", false)));
-                Assert.False(rule.Check(File(harness, "Broken.cs", true)));
-
-                Assert.True(rule.Check(rule.Element = File(harness, "Broken.xaml", true)));
-                Assert.Equal("The XAML in file 'Broken.xaml' is not well-formed: Unexpected end of file.", rule.ViolationDescription);
+                // A file that is not well-formed is reported as the file; a well-formed one is not.
+                found = harness.Violations("XA00003", "Broken.xaml", broken);
+                Assert.Equal(new[] { "XA00003 Broken.xaml 0" }, found.Select(v => v.ToString()));
+                Assert.StartsWith("The XAML in file 'Broken.xaml' is not well-formed: ", found[0].Description);
+                Assert.Empty(harness.Violations("XA00003", "Twice.xaml", twice));
             }
         }
     }
