@@ -159,11 +159,22 @@ namespace TalreLio.CodeObjectModel.Reflection
 		ThrowStatement,
 		Tuple,
 		UncheckedStatement,
+		MultiDimensionalArray,
+		Parse,
+		Set,
+
+		// Kinds only the Usage rules name.
+		HandlerInvokeExpression,
+		PropertyInvokeExpression,
+		EventReferenceExpression,
+		DelegateCreationExpression,
 
 		// The names some rules give three of the kinds above.
 		MethodCallWithArguments = Invocation,
 		InvokeConstructor = Creation,
 		MemberReferenceExpression = MemberAccess,
+		// The analyser's name for a constructor call.
+		Constructor = Creation,
 
 		// The names the security and ASP.NET rules give kinds above (the ASP.NET page parser's
 		// control attribute assignment is Assignment(Expression(Primary(MemberAccess(...))), ...)).
@@ -177,5 +188,20 @@ namespace TalreLio.CodeObjectModel.Reflection
 		GetVariableOrObjectMemberValue = MemberAccess,
 		GetMethod = SimpleName,
 
+		// The names the Usage and Performance rules give kinds the Visual Basic parser and the
+		// expression evaluator use: a call with its target and argument list, a simple name, the
+		// member name of an access, an argument, an element access, the empty string literal, a
+		// literal, == and !=.
+		Method = Invocation,
+		MethodInvokeExpression = Invocation,
+		VariableReference = SimpleName,
+		NamespaceOrTypeName = MemberAccess,
+		BlockArg = Argument,
+		AnonymousArgument = Argument,
+		IndexerExpression = ElementAccess,
+		ObjectInitializer = EmptyStringLiteral,
+		PrimitiveExpression = Literal,
+		Equal = Equality,
+		NotEqual = NotEquality,
 	}
 }

@@ -8,7 +8,7 @@ using TalreLio.CodeItRight.Gui;
 using TalreLio.Core.Services;
 using TalreLio.CodeItRight.Services;
 using System.Drawing;
-using TalreLio.CodeItRight.WinForms.Controls;
+using Constants = TalreLio.Core.Constants;
 
 namespace Analysis
 {
@@ -141,7 +141,7 @@ namespace Analysis
         ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 
       if (vvgs != null)
-        vvgs.IsRefreshSuppressed(true);
+        vvgs.IsRefreshSuppressed = true;
 
       // Result tells the owner that the user chose Update rather than Cancel.
       this.Result = true;

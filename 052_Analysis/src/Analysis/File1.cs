@@ -8,15 +8,13 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.RulesEngine;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
-using TalreLio.CodeItRight.WinForms.Controls;
 using TalreLio.CodeItRight.Gui;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinToolbars;
 using System.Windows.Forms;
 using TalreLio.CodeItRight.RuleDesigner;
-using TalreLio.CodeItRight.References;
-using TalreLio.CodeItRight.Core;
 using TalreLio.Core.ExceptionHandling;
+using Constants = TalreLio.Core.Constants;
 
 namespace Analysis
 {
@@ -473,8 +471,8 @@ namespace Analysis
 							// Enabled only when document monitoring is on and available and no
 							// instant-review work is already running, so a second review is not
 							// queued on top of a running one.
-							if (RunningDocumentMonitor.IsEnabled() &&
-								RunningDocumentMonitor.IsAvailable() &&
+							if (RunningDocumentMonitor.IsInstantReviewEnabled() &&
+								RunningDocumentMonitor.CanReview() &&
 								!InstantReviewWorkersPool.Instance.IsRunning)
 							{
 								return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;

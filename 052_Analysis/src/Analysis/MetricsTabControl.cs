@@ -7,11 +7,8 @@ using System.Windows.Forms;
 using TalreLio.CodeItRight.Controls.Metrics;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.Configuration;
 using TalreLio.Core;
 using TalreLio.Core.Services;
-using TalreLio.Internal.Core;
-using TalreLio.Internal.Core.Services;
 using TalreLio.WinForms.Controls;
 
 namespace Analysis
@@ -60,7 +57,7 @@ namespace Analysis
             // A refresh re-parses the solution (LoadMetrics(true)); a report change only reloads
             // from existing data.
             metricsTopPanel.ReportRefreshed += MetricsTopPanelMetricsTypeSelectedIndexChangedForRefreshingNoMetricsInfoLabel;
-            metricsTopPanel.SetRefreshVisible(true);
+            metricsTopPanel.UseListBox = true;
 
             metricsTopPanel.LoadReports(
                 metricsPivotXtraGrid,
@@ -351,7 +348,7 @@ namespace Analysis
                         MetricsService metricsService
                             = (MetricsService)ServiceManager.Services.GetService(typeof(MetricsService));
 
-                        int metricsIndex = metricsTopPanel.SelectedIndex();
+                        int metricsIndex = metricsTopPanel.SelectedIndex;
 
                         // SelectedIndex can fall outside the three loaded reports (Member, Type,
                         // Code, in the order passed to LoadReports), so the grid's own detail
@@ -451,12 +448,12 @@ namespace Analysis
 
                 // The top panel is 24 pixels taller than the solution view header, so both views
                 // share a header line.
-                int topPanelHeight = violationViewGridService.SolutionView().GetHeaderHeight() + 24;
+                int topPanelHeight = violationViewGridService.SolutionView().GetGroupByBoxWidth() + 24;
 
                 metricsTopPanel.Size = new Size(292, topPanelHeight);
                 pivotGridHyperLabel.Location = new Point(pivotGridHyperLabel.Left, topPanelHeight + 10);
 
-                NormalizeLabel.Left = metricsTopPanel.GetControlsRight() - 1;
+                NormalizeLabel.Left = metricsTopPanel.ButtonsRight - 1;
                 NormalizeGroupBox.Left = NormalizeLabel.Left + NormalizeLabel.Width + 10;
                 // Places the group box centre at three quarters of the panel height, below the
                 // header row. Integer division: with a height of 46, 46 / 4 * 3 is 33, not 34.5,
@@ -521,7 +518,7 @@ namespace Analysis
                 TalreLio.Core.Constants.Version == "14.0" ||
                 TalreLio.Core.Constants.Version == "15.0")
             {
-                this.BackColor = themeService.GetThemedSysColor(SafeNativeMethods.ColorWindow);
+                this.BackColor = themeService.GetThemedSysColor(SystemColors.Window);
             }
             // The message HTML is rebuilt so its text color follows the new theme.
             this.pivotGridHyperLabel.Html = GetColorModifiedNoMetricsInfoAvailableText(NoMetricsInfoAvailable);

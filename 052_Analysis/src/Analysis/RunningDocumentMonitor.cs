@@ -971,6 +971,14 @@ namespace Analysis
         /// Reads the InstantReview setting, which defaults to true. It returns false when no
         /// property service is registered.
         /// </summary>
+        /// <summary>
+        /// True while the background worker loads the solution's exclusions.
+        /// </summary>
+        internal static bool IsDocumentLoading()
+        {
+            return instance.backgroundWorker != null && instance.backgroundWorker.IsBusy;
+        }
+
         internal static bool IsInstantReviewEnabled()
         {
             TalreLio.CodeObjectModel.Reflection.IPropertyService propertyService = 
@@ -1042,7 +1050,7 @@ namespace Analysis
             return true;
         }
 
-        private static Microsoft.VisualStudio.TextManager.Interop.IVsTextView FindTextView(string path)
+        internal static Microsoft.VisualStudio.TextManager.Interop.IVsTextView FindTextView(string path)
         {
             TalreLio.CodeObjectModel.Reflection.IPackageService packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services.ServiceManager.Services
                 .GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService));

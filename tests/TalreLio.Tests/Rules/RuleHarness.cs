@@ -22,12 +22,19 @@ namespace TalreLio.Tests.Rules
         // The info wrappers find their code element again through the parser service.
         public readonly Mock<IProjectService> Projects = new Mock<IProjectService>();
 
+        // The parsed file's project settings (project.GetProperty), as the project file gives them.
+        public readonly System.Collections.Generic.Dictionary<string, object> ProjectProperties = new System.Collections.Generic.Dictionary<string, object>();
+
         public readonly Mock<IParserService> Parser = new Mock<IParserService> { DefaultValue = DefaultValue.Mock };
 
         private readonly Parser.Services.ParserService parser;
 
+<<<<<<< HEAD
+        private readonly string sources = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
+=======
         // The open solution's project Sample, which the parsed files belong to (the parser finds their types through it).
         public readonly Mock<IProject> Project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
+>>>>>>> issue10
 
         public RuleHarness(string ruleAssembly) : this(ruleAssembly, false)
         {
@@ -69,6 +76,10 @@ namespace TalreLio.Tests.Rules
         public void Dispose()
         {
             ServiceManager.Services.UnloadAllServices();
+            if (Directory.Exists(sources))
+            {
+                Directory.Delete(sources, true);
+            }
         }
 
         public IRule Rule(string id)
@@ -104,16 +115,23 @@ namespace TalreLio.Tests.Rules
             ICompilationUnit unit = Parse(name, source, language, out file);
             foreach (IElementInfo info in Elements(file, unit))
             {
-                if (info != null && rule.GetTypeTargets().Any(t => t.IsInstanceOfType(info)) && info.IsInScope(rule.Scopes) && rule.Check(info))
+                // Each element meets the configured rule afresh, as RuleService.Validate restores its copy after a hit.
+                var fresh = (IRule)rule.Clone();
+                if (info != null && fresh.GetTypeTargets().Any(t => t.IsInstanceOfType(info)) && info.IsInScope(fresh.Scopes) && fresh.Check(info))
                 {
+<<<<<<< HEAD
+                    if (fresh.Element == null)
+                    {
+                        fresh.Element = info;
+=======
                     if (rule.Element == null)
                     {
                         rule.Element = info;
+>>>>>>> issue10
                     }
                     int line;
-                    int.TryParse(rule.LineNumber, out line);
-                    found.Add(new Violation { Rule = rule.ID, Element = rule.ItemName, Line = line, Description = rule.ViolationDescription });
-                    rule.Element = null;
+                    int.TryParse(fresh.LineNumber, out line);
+                    found.Add(new Violation { Rule = fresh.ID, Element = fresh.ItemName, Line = line, Description = fresh.ViolationDescription });
                 }
             }
             return found;
@@ -123,17 +141,33 @@ namespace TalreLio.Tests.Rules
         {
             var project = Project;
             project.SetupGet(p => p.Language).Returns(language);
+            project.Setup(p => p.GetProperty(It.IsAny<string>())).Returns<string>(k => ProjectProperties.ContainsKey(k) ? ProjectProperties[k] : null);
             var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
             file.SetupAllProperties();
+<<<<<<< HEAD
+            // Comments and headers read their text from the file on disk.
+            file.SetupProperty(f => f.FullName, Path.Combine(sources, name));
+            Directory.CreateDirectory(sources);
+            System.IO.File.WriteAllText(file.Object.FullName, source);
+=======
             file.SetupProperty(f => f.FullName, Path.Combine(Path.GetTempPath(), name));
+>>>>>>> issue10
             file.SetupGet(f => f.Key).Returns("Sample::" + file.Object.FullName);
             file.SetupGet(f => f.Name).Returns(name);
             file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
             file.SetupProperty(f => f.Project, project.Object);
+            // The info wrappers find their elements again through the open solution's project.
+            Projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectName(It.IsAny<string>()) == project.Object
+                && s.GetProjectByProjectFileName(It.IsAny<string>()) == project.Object));
+            Projects.Setup(p => p.GetProjectByName(It.IsAny<string>())).Returns(project.Object);
             file.Setup(f => f.GetText()).Returns(source);
             file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(source); });
             Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;
             parsed = file.Object;
+<<<<<<< HEAD
+            Projects.Setup(p => p.GetProjectFileByFileName(It.IsAny<string>(), file.Object.FullName)).Returns(file.Object);
+            return parser.ParseFile(parsed, languages).CompilationUnit;
+=======
             Projects.Setup(p => p.GetProjectFileByFileName("Sample", file.Object.FullName)).Returns(file.Object);
             ICompilationUnit unit = parser.ParseFile(parsed, languages).CompilationUnit;
             // The project gathers its files' assembly attributes (AbstractBaseProject.AssemblyAttributes).
@@ -148,6 +182,7 @@ namespace TalreLio.Tests.Rules
             {
                 parser.AddSystemClassToParsings(parser.CreateSystemClass(type, new ClassListDictionary()));
             }
+>>>>>>> issue10
         }
 
         internal static System.Collections.Generic.IEnumerable<IElementInfo> Elements(IProjectFile file, ICompilationUnit unit)
@@ -267,6 +302,50 @@ namespace TalreLio.Tests.Rules
                     yield return info;
                 }
             }
+        }
+
+<<<<<<< HEAD
+=======
+        // The framework types the project references, as ReferenceService hands each loaded class (its members
+        // and base types reflected, IParserService.CreateSystemClass) to the parser.
+        public void Reference(params Type[] types)
+        {
+            foreach (Type type in types)
+            {
+                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, parser.SystemClasses));
+            }
+        }
+
+>>>>>>> issue11
+        // One row of a rule table: a fresh harness (no types left from another row) parses the file and
+        // runs the configured rule on it.
+        public static System.Collections.Generic.List<Violation> Run(string ruleAssembly, string id, string settings, string name, string source)
+        {
+            using (var harness = new RuleHarness(ruleAssembly, true))
+            {
+                return harness.Violations(harness.Rule(id, settings), name, source, name.EndsWith(".vb") ? ProjectLanguage.VisualBasic : ProjectLanguage.CSharp);
+            }
+        }
+
+        // The rule as a profile configures it: "Name=Value" pairs set its properties ([ConfigurableProperty],
+        // Scopes); "project:Name=Value" pairs set the parsed file's project settings.
+        public IRule Rule(string id, string settings)
+        {
+            IRule rule = Rule(id);
+            foreach (string pair in settings.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string name = pair.Substring(0, pair.IndexOf('=')), value = pair.Substring(pair.IndexOf('=') + 1);
+                int number;
+                bool flag;
+                if (name.StartsWith("project:"))
+                {
+                    ProjectProperties[name.Substring(8)] = int.TryParse(value, out number) ? number : bool.TryParse(value, out flag) ? (object)flag : value;
+                    continue;
+                }
+                var property = rule.GetType().GetProperty(name);
+                property.SetValue(rule, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType), null);
+            }
+            return rule;
         }
 
         // The parser (ParserService.ParseFile) is not in the build yet: the elements are made as it
