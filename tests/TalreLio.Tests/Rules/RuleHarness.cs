@@ -29,12 +29,9 @@ namespace TalreLio.Tests.Rules
 
         private readonly Parser.Services.ParserService parser;
 
-<<<<<<< HEAD
         private readonly string sources = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
-=======
         // The open solution's project Sample, which the parsed files belong to (the parser finds their types through it).
         public readonly Mock<IProject> Project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
->>>>>>> issue10
 
         public RuleHarness(string ruleAssembly) : this(ruleAssembly, false)
         {
@@ -119,15 +116,9 @@ namespace TalreLio.Tests.Rules
                 var fresh = (IRule)rule.Clone();
                 if (info != null && fresh.GetTypeTargets().Any(t => t.IsInstanceOfType(info)) && info.IsInScope(fresh.Scopes) && fresh.Check(info))
                 {
-<<<<<<< HEAD
                     if (fresh.Element == null)
                     {
                         fresh.Element = info;
-=======
-                    if (rule.Element == null)
-                    {
-                        rule.Element = info;
->>>>>>> issue10
                     }
                     int line;
                     int.TryParse(fresh.LineNumber, out line);
@@ -144,14 +135,10 @@ namespace TalreLio.Tests.Rules
             project.Setup(p => p.GetProperty(It.IsAny<string>())).Returns<string>(k => ProjectProperties.ContainsKey(k) ? ProjectProperties[k] : null);
             var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
             file.SetupAllProperties();
-<<<<<<< HEAD
             // Comments and headers read their text from the file on disk.
             file.SetupProperty(f => f.FullName, Path.Combine(sources, name));
             Directory.CreateDirectory(sources);
             System.IO.File.WriteAllText(file.Object.FullName, source);
-=======
-            file.SetupProperty(f => f.FullName, Path.Combine(Path.GetTempPath(), name));
->>>>>>> issue10
             file.SetupGet(f => f.Key).Returns("Sample::" + file.Object.FullName);
             file.SetupGet(f => f.Name).Returns(name);
             file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
@@ -164,25 +151,11 @@ namespace TalreLio.Tests.Rules
             file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(source); });
             Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;
             parsed = file.Object;
-<<<<<<< HEAD
             Projects.Setup(p => p.GetProjectFileByFileName(It.IsAny<string>(), file.Object.FullName)).Returns(file.Object);
-            return parser.ParseFile(parsed, languages).CompilationUnit;
-=======
-            Projects.Setup(p => p.GetProjectFileByFileName("Sample", file.Object.FullName)).Returns(file.Object);
             ICompilationUnit unit = parser.ParseFile(parsed, languages).CompilationUnit;
             // The project gathers its files' assembly attributes (AbstractBaseProject.AssemblyAttributes).
             project.SetupGet(p => p.AssemblyAttributes).Returns(new System.Collections.Hashtable { { parsed.FullName, unit.AssemblyAttributes } });
             return unit;
-        }
-
-        // The framework types the source uses, as ReferenceService adds them from the project's references.
-        public void Reference(params Type[] types)
-        {
-            foreach (Type type in types)
-            {
-                parser.AddSystemClassToParsings(parser.CreateSystemClass(type, new ClassListDictionary()));
-            }
->>>>>>> issue10
         }
 
         internal static System.Collections.Generic.IEnumerable<IElementInfo> Elements(IProjectFile file, ICompilationUnit unit)
@@ -304,8 +277,6 @@ namespace TalreLio.Tests.Rules
             }
         }
 
-<<<<<<< HEAD
-=======
         // The framework types the project references, as ReferenceService hands each loaded class (its members
         // and base types reflected, IParserService.CreateSystemClass) to the parser.
         public void Reference(params Type[] types)
@@ -316,7 +287,6 @@ namespace TalreLio.Tests.Rules
             }
         }
 
->>>>>>> issue11
         // One row of a rule table: a fresh harness (no types left from another row) parses the file and
         // runs the configured rule on it.
         public static System.Collections.Generic.List<Violation> Run(string ruleAssembly, string id, string settings, string name, string source)
