@@ -1,63 +1,108 @@
 using System.IO;
-using Moq;
-using TalreLio.CodeItRight.Sdk;
+using System.Linq;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.Core.Services;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
 {
-    // The ASP.NET rules of TalreLio.CodeItRight.Rules.AspNet.dll on a web project and its web.config.
+    // The ASP.NET rules of TalreLio.CodeItRight.Rules.AspNet.dll on a web project's web.config and pages.
     [Collection("ServiceManager")]
     public class AspNetRulesTests
     {
-        // The open solution holds the web project Site, whose folder has this web.config.
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IProjectInfo Site(string webConfig)
+        // A web.config rule, its element path and attribute, the values that keep it, one that breaks it.
+        private static readonly string[][] WebConfig =
         {
-            string dir = Path.Combine(Path.GetTempPath(), "AspNetRulesTests");
-            Directory.CreateDirectory(dir);
-            System.IO.File.WriteAllText(Path.Combine(dir, "web.config"), webConfig);
-            var project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
-            project.SetupGet(p => p.Name).Returns("Site");
-            project.SetupGet(p => p.FileName).Returns(Path.Combine(dir, "Site.csproj"));
-            project.SetupGet(p => p.IsAspProject).Returns(true);
-            var solution = Mock.Of<ISolution>(s => s.GetProjectByProjectName("Site") == project.Object && s.GetProjectByProjectFileName(project.Object.FileName) == project.Object);
-            Mock.Get((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).SetupGet(p => p.CurrentOpenSolution).Returns(solution);
-            return CodeElementInfoFactory.GetProjectInfo(project.Object);
+            new[] { "AN00018", "system.web/compilation", "debug", "false", "true" },
+            new[] { "AN00019", "system.web/customErrors", "mode", "On;RemoteOnly", "Off" },
+            new[] { "AN00020", "system.web/authentication/forms", "protection", "All", "None" },
+            new[] { "AN00021", "system.web/authentication/forms", "enableCrossAppRedirects", "false", "true" },
+            new[] { "AN00022", "system.web/authentication/forms", "requireSSL", "true", "false" },
+            new[] { "AN00023", "system.web/httpCookies", "httpOnlyCookies", "true", "false" },
+            new[] { "AN00024", "system.web/httpCookies", "requireSSL", "true", "false" },
+            new[] { "AN00025", "system.web/trace", "enabled", "false", "true" },
+            new[] { "AN00026", "system.web/roleManager", "cookieProtection", "All", "None" },
+            new[] { "AN00027", "system.web/roleManager", "cookieRequireSSL", "true", "false" },
+            new[] { "AN00028", "system.web/roleManager", "cookieSlidingExpiration", "false", "true" },
+            new[] { "AN00029", "system.web/pages", "enableViewStateMac", "true", "false" },
+            new[] { "AN00030", "system.web/pages", "enableEventValidation", "true", "false" },
+            new[] { "AN00031", "system.web/pages", "validateRequest", "true", "false" },
+            new[] { "AN00032", "system.web/pages", "viewStateEncryptionMode", "Always", "Never" },
+            new[] { "AN00033", "system.web/httpRuntime", "enableHeaderChecking", "true", "false" },
+            new[] { "AN00034", "system.web/authentication/forms", "slidingExpiration", "false", "true" },
+            new[] { "AN00035", "system.web/authentication", "mode", "Windows;Forms", "None" },
+        };
+
+        // A page directive rule, its directive, the value that keeps it, one that breaks it.
+        private static readonly string[][] Directives =
+        {
+            new[] { "AN00013", "EnableEventValidation", "true", "false" },
+            new[] { "AN00014", "ValidateRequest", "true", "false" },
+            new[] { "AN00015", "ViewStateEncryptionMode", "Always", "Never" },
+            new[] { "AN00016", "EnableViewStateMac", "true", "false" },
+            new[] { "AN00017", "EnableViewState", "true", "false" },
+        };
+
+        // The web project's web.config with one element on each line (the path's last one on line <depth + 1>).
+        private static string Config(string path, string attributes)
+        {
+            string[] names = path.Split('/');
+            string open = string.Concat(names.Select((n, i) => new string(' ', i) + "<" + n + (i == names.Length - 1 ? " " + attributes + " />" : ">") + "\n"));
+            return "<configuration>\n" + open + string.Concat(names.Take(names.Length - 1).Reverse().Select(n => "</" + n + ">\n")) + "</configuration>";
         }
 
-        private static string Compilation(string debug)
+        private static System.Collections.Generic.IEnumerable<string> Check(RuleHarness harness, string id, string settings, string webConfig)
         {
-            return "<configuration><system.web><compilation " + debug + " /></system.web></configuration>";
+            string folder = Path.GetDirectoryName(harness.Project.Object.FileName);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "web.config"), webConfig);
+            return harness.Violations(harness.Rule(id, settings), id + ".cs", "namespace Site { }").Select(v => v.ToString());
         }
 
         [Fact]
-        public void DebugCompilationInWebConfigIsReportedAsTheSettingsSay()
+        public void EachRuleReportsTheSettingOrDirectiveThatBreaksIt()
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.AspNet"))
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.AspNet", true))
             {
-                // AN00002, 3, 5 are not in the build (see the part's excluded list); AN00008, 9 are abstract bases.
-                foreach (string id in new[] { "AN00001", "AN00004", "AN00006", "AN00007", "AN00010", "AN00011", "AN00012", "AN00013", "AN00014", "AN00015", "AN00016", "AN00017", "AN00018", "AN00019", "AN00020", "AN00021", "AN00022", "AN00023", "AN00024", "AN00025", "AN00026", "AN00027", "AN00028", "AN00029", "AN00030", "AN00031", "AN00032", "AN00033", "AN00034", "AN00035" })
+                // AN00008 and AN00009 are the abstract bases of the directive and web.config rules.
+                foreach (string id in new[] { "AN00001", "AN00002", "AN00003", "AN00004", "AN00005", "AN00006", "AN00007", "AN00010", "AN00011", "AN00012", "AN0036" }.Concat(WebConfig.Select(r => r[0])).Concat(Directives.Select(r => r[0])))
                 {
                     Assert.NotNull(harness.Rule(id));
                 }
+                harness.Project.SetupGet(p => p.IsAspProject).Returns(true);
+                harness.Projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable { { ".aspx", null } });
 
-                // The rule's settings, as a rule set file gives them.
-                IRule rule = harness.Rule("AN00018");
-                foreach (var setting in new[] { new[] { "AttributeXPath", "/configuration/system.web/compilation" }, new[] { "AttributeToCheck", "debug" }, new[] { "AttributeExpectedValues", "false" }, new[] { "AttributeDefaultValue", "false" } })
+                // The web.config rules take their element, attribute and values from the profile.
+                foreach (string[] r in WebConfig)
                 {
-                    rule.GetType().GetProperty(setting[0]).SetValue(rule, setting[1], null);
+                    string settings = "AttributeXPath=/configuration/" + r[1] + " AttributeToCheck=" + r[2] + " AttributeExpectedValues=" + r[3] + " AttributeDefaultValue=" + r[3].Split(';')[0];
+                    int line = r[1].Split('/').Length + 1;
+                    Assert.Equal(new[] { r[0] + " Sample " + line }, Check(harness, r[0], settings, Config(r[1], r[2] + "=\"" + r[4] + "\"")));
+                    Assert.Empty(Check(harness, r[0], settings, Config(r[1], r[2] + "=\"" + r[3].Split(';').Last() + "\"")));
                 }
+                // With a default that breaks the rule, a web.config that leaves the attribute out is reported too.
+                Assert.Empty(Check(harness, "AN00018", "AttributeXPath=/configuration/system.web/compilation AttributeToCheck=debug AttributeExpectedValues=false AttributeDefaultValue=false", Config("system.web/compilation", "")));
+                Assert.NotEmpty(Check(harness, "AN00018", "AttributeXPath=/configuration/system.web/compilation AttributeToCheck=debug AttributeExpectedValues=false AttributeDefaultValue=true", Config("system.web/compilation", "")));
+                Assert.NotEmpty(Check(harness, "AN00018", "AttributeXPath=/configuration/system.web/compilation AttributeToCheck=debug AttributeExpectedValues=false", Config("system.web/compilation", "debug=\"true\"")));
+                var debug = harness.Violations(harness.Rule("AN00018", "AttributeXPath=/configuration/system.web/compilation AttributeToCheck=debug AttributeExpectedValues=false"), "Debug.cs", "namespace Site { }");
+                Assert.Equal("The setting breaks the rule 'Compilation debug should be disabled in web.config'.", debug.Single().Description);
 
-                Assert.True(rule.Check(Site(Compilation("debug=\"true\""))));
-                Assert.Equal("The setting breaks the rule 'Compilation debug should be disabled in web.config'.", rule.ViolationDescription);
-                Assert.False(rule.Check(Site(Compilation("debug=\"false\""))));
-                Assert.False(rule.Check(Site(Compilation(""))));
+                Assert.Equal(new[] { "AN00007 Sample 0" }, Check(harness, "AN00007", "", Config("system.web/customErrors", "mode=\"Off\"")));
+                Assert.Empty(Check(harness, "AN00007", "", Config("system.web/customErrors", "mode=\"On\"")));
+                const string ErrorPage = "PrimaryXPathCondition=/configuration/system.web/customErrors AttributeXPath=/configuration/system.web/customErrors AttributeToCheck=defaultRedirect";
+                Assert.NotEmpty(Check(harness, "AN00010", ErrorPage, Config("system.web/customErrors", "mode=\"On\"")));
+                Assert.Empty(Check(harness, "AN00010", ErrorPage, Config("system.web/customErrors", "mode=\"On\" defaultRedirect=\"Error.aspx\"")));
+                const string Credentials = "PrimaryXPathCondition=/configuration/system.web/authentication/forms SecondaryXPathCondition=/configuration/system.web/authentication/forms/credentials";
+                Assert.NotEmpty(Check(harness, "AN00011", Credentials, Config("system.web/authentication/forms/credentials", "passwordFormat=\"Clear\"")));
+                Assert.Empty(Check(harness, "AN00011", Credentials, Config("system.web/authentication/forms", "loginUrl=\"Login.aspx\"")));
 
-                // With a default of true, a web.config that leaves debug out is reported too.
-                rule.GetType().GetProperty("AttributeDefaultValue").SetValue(rule, "true", null);
-                Assert.True(rule.Check(Site(Compilation(""))));
+                // The directive rules read the page's @ Page directive, as the profile names it.
+                foreach (string[] r in Directives)
+                {
+                    string settings = "DirectiveToCheck=" + r[1] + " DirectiveExpectedValue=" + r[2];
+                    var found = harness.Violations(harness.Rule(r[0], settings), r[0] + ".aspx", "<%@ Page Language=\"C#\" " + r[1] + "=\"" + r[3] + "\" %>\n<html><body></body></html>");
+                    Assert.Equal(new[] { r[0] + " " + r[0] + ".aspx 1" }, found.Select(v => v.ToString()));
+                    Assert.Empty(harness.Violations(harness.Rule(r[0], settings), r[0] + "b.aspx", "<%@ Page Language=\"C#\" " + r[1] + "=\"" + r[2] + "\" %>\n<html><body></body></html>"));
+                }
             }
         }
     }
