@@ -95,6 +95,12 @@ namespace TalreLio.Tests.Rules
                 Assert.NotEmpty(Check(harness, "AN00011", Credentials, Config("system.web/authentication/forms/credentials", "passwordFormat=\"Clear\"")));
                 Assert.Empty(Check(harness, "AN00011", Credentials, Config("system.web/authentication/forms", "loginUrl=\"Login.aspx\"")));
 
+                // A Global.asax class without an Application_Error handler with a body (all scopes, as a profile that checks every type gives).
+                harness.Reference(typeof(System.Web.HttpApplication), typeof(System.EventArgs));
+                const string Global = "namespace {0} {{\npublic class Global : System.Web.HttpApplication {{\n    protected void Application_{1}(object sender, System.EventArgs e) {{ Start(); }}\n    void Start() {{ }} }} }}";
+                Assert.Equal(new[] { "AN00006 Global 2" }, harness.Violations(harness.Rule("AN00006", "Scopes=All"), "Global.asax.cs", string.Format(Global, "Sample", "Start")).Select(v => v.ToString()));
+                Assert.Empty(harness.Violations(harness.Rule("AN00006", "Scopes=All"), "Global.asax.cs", string.Format(Global, "Site", "Error")));
+
                 // The directive rules read the page's @ Page directive, as the profile names it.
                 foreach (string[] r in Directives)
                 {
