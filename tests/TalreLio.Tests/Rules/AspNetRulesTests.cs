@@ -101,6 +101,14 @@ namespace TalreLio.Tests.Rules
                 Assert.Equal(new[] { "AN00006 Global 2" }, harness.Violations(harness.Rule("AN00006", "Scopes=All"), "Global.asax.cs", string.Format(Global, "Sample", "Start")).Select(v => v.ToString()));
                 Assert.Empty(harness.Violations(harness.Rule("AN00006", "Scopes=All"), "Global.asax.cs", string.Format(Global, "Site", "Error")));
 
+                // An MVC action that accepts POST without the anti-forgery token check (all scopes, as for AN00006).
+                foreach (string name in new[] { "Controller", "ActionResult", "HttpPostAttribute", "ValidateAntiForgeryTokenAttribute" })
+                {
+                    harness.Reference(System.Type.GetType("System.Web.Mvc." + name + ", System.Web.Mvc, Version=3.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+                }
+                string controller = "using System.Web.Mvc;\nnamespace Site {\npublic class AccountController : Controller {\n    [HttpPost] public ActionResult Save() { return null; }\n    [HttpPost] [ValidateAntiForgeryToken] public ActionResult Delete() { return null; } } }";
+                Assert.Equal(new[] { "AN0036 Save 4" }, harness.Violations(harness.Rule("AN0036", "Scopes=All"), "AccountController.cs", controller).Select(v => v.ToString()));
+
                 // The directive rules read the page's @ Page directive, as the profile names it.
                 foreach (string[] r in Directives)
                 {
