@@ -30,6 +30,7 @@ namespace TalreLio.Tests.Rules
         private readonly Parser.Services.ParserService parser;
 
         private readonly string sources = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
+
         // The open solution's project Sample, which the parsed files belong to (the parser finds their types through it).
         public readonly Mock<IProject> Project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
 
