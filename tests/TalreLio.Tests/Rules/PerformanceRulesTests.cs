@@ -10,8 +10,10 @@ namespace TalreLio.Tests.Rules
         private static string N(string types) { return "namespace Sample\n{\n" + types + "}\n"; }
         private static string C(string members) { return N("    public class Worker\n    {\n" + members + "    }\n"); }
 
-        // Members (line 3 on) of class Worker in a Visual Basic file.
-        private static string Vb(string members) { return "Namespace Sample\n    Public Class Worker\n" + members + "    End Class\nEnd Namespace\n"; }
+        // Members (line 3 on) of class Worker in a Visual Basic file, after the types given.
+        private static string Vb(string members, string head = "") { return "Namespace Sample\n" + head + "    Public Class Worker\n" + members + "    End Class\nEnd Namespace\n"; }
+
+        private const string Helper = "    Public Class Helper\n        Private owner As New Worker()\n    End Class\n";
 
         // Rule, settings (the profile's; Scopes=All where the rule's own scopes hold no modifier), source, what is reported.
         private static readonly string[][] Cases =
@@ -26,6 +28,8 @@ namespace TalreLio.Tests.Rules
             new[] { "PE00009", "Scopes=All", C("        private const int Size = 10;\n"), "" },
             new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 0\n"), "PE00010 count 3" },
             new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 1\n"), "" },
+            new[] { "PE00012", "", Vb("", Helper), "PE00012 Helper 2" },
+            new[] { "PE00012", "", Vb("        Private helper As New Helper()\n", Helper), "" },
         };
 
         private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)
@@ -33,7 +37,7 @@ namespace TalreLio.Tests.Rules
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Performance", true))
             {
                 harness.Reference(typeof(object), typeof(int), typeof(System.Attribute), typeof(System.IDisposable), typeof(System.GC));
-                bool vb = source.StartsWith("Namespace");
+                bool vb = !source.StartsWith("namespace");
                 return harness.Violations(harness.Rule(id, settings), vb ? "Sample.vb" : "Sample.cs", source, vb ? TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic : TalreLio.CodeObjectModel.Reflection.ProjectLanguage.CSharp);
             }
         }
