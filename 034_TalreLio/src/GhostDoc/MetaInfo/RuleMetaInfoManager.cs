@@ -34,7 +34,15 @@ namespace TalreLio.GhostDoc.MetaInfo {
 		///		The assembly to scan for rules
 		/// </param>
 		public void Add(Assembly assembly) {
-			foreach(Type curType in assembly.GetTypes()) {
+			// A runtime without the WPF assemblies cannot load the editor-margin types of the
+			// shared library; the types it can load are still searched for rules.
+			Type[] types;
+			try {
+				types = assembly.GetTypes();
+			} catch (ReflectionTypeLoadException ex) {
+				types = Array.FindAll(ex.Types, t => t != null);
+			}
+			foreach(Type curType in types) {
 				// Only the type's own Rule attribute counts here (inherit is false), so a subclass
 				// that merely inherits the attribute is skipped.
 				if(curType.IsSubclassOf(typeof(Rule)) && ((RuleAttribute[])(curType.GetCustomAttributes(typeof(RuleAttribute), false))).Length>0) {
