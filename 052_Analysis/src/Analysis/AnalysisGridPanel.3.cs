@@ -507,6 +507,15 @@ namespace Analysis
         }
 
         /// <summary>
+        /// The severity filter DisableActions hides; the analysis window shows it again when the
+        /// violations tab is selected.
+        /// </summary>
+        internal System.Windows.Forms.Control BottomLeftPanel
+        {
+            get { return this.categoryEditor; }
+        }
+
+        /// <summary>
         /// Shows the environment's context menu at the cursor after selecting the row under the
         /// mouse.
         /// </summary>
