@@ -12,10 +12,11 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.References;
 using TalreLio.WinForms.Controls;
+using RemoteLoader = TalreLio.References.RemoteLoader;
 
 namespace Analysis
 {
-    internal sealed class AboutForm2 : Form
+    internal sealed partial class AboutForm2 : Form
     {
         #region Private fields
 
