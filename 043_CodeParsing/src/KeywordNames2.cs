@@ -18,7 +18,7 @@ namespace CodeParsing
             "else", "if", "switch", "case", "do", "for", "foreach", "in", "while", "break",
             "continue", "default", "goto", "return", "try", "throw", "catch", "finally", "checked", "unchecked",
             "fixed", "unsafe", "bool", "byte", "char", "decimal", "double", "enum", "float", "int",
-            "long", "sbyte", "short", "interface", "uint", "ulong", "ushort", "class", "struct", "delegate",
+            "long", "sbyte", "short", "struct", "uint", "ulong", "ushort", "class", "interface", "delegate",
             "object", "void", "string", "implicit", "explicit", "operator", "params", "ref", "out", "abstract",
             "const", "event", "extern", "sealed", "virtual", "override", "static", "readonly", "private", "protected",
             "internal", "public", "namespace", "using", "lock", "null", "volatile"

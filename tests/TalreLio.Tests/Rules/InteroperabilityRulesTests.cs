@@ -19,6 +19,7 @@ namespace TalreLio.Tests.Rules
         {
             new[] { "IN00001", ComVisible("public class Wide { public void Take(System.Int64 value) { } }", "public class Narrow { public void Take(int value) { } }"), "IN00001 Wide 5" },
             new[] { "IN00002", ComVisible("public class Closed { public Closed(int value) { } }", "public class Open { public Open() { } public Open(int value) { } }"), "IN00002 Closed 5" },
+            new[] { "IN00003", ComVisible("public struct Point {\n    private int x;\n    public int Y; }", "public class Plain { }"), "IN00003 x 6" },
             new[] { "IN00004", ComVisible("public class Tools {\n    public static void Run() { }\n    [ComVisible(false)] public static void Hidden() { } }", "public class Plain { }"), "IN00004 Run 6" },
             new[] { "IN00005", "using System.Runtime.InteropServices;\nnamespace Sample {\npublic class Native {\n    [DllImport(\"user32.dll\")] public static extern void Beep();\n    [DllImport(\"user32.dll\")] private static extern void Hidden(); } }", "IN00005 Beep 4" },
         };

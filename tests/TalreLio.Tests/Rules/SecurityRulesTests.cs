@@ -11,6 +11,7 @@ namespace TalreLio.Tests.Rules
         // Each source holds an element that breaks the rule and one that keeps it: only the first is reported.
         private static readonly string[][] Cases =
         {
+            new[] { "SE00004", "namespace Sample {\ninternal interface IRunner { void Run(); }\npublic class Open : IRunner {\n    public virtual void Run() { } }\npublic sealed class Closed : IRunner {\n    public void Run() { } } }", "SE00004 Open 4" },
             new[] { "SE00005", "using System.Runtime.Serialization;\nusing System.Security.Permissions;\nnamespace Sample {\npublic class Open : ISerializable {\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } }\npublic class Closed : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } } }", "SE00005 Open 5" },
             new[] { "SE00008", "using System.Security;\nnamespace Sample {\n[SuppressUnmanagedCodeSecurity]\npublic class Native { }\npublic class Plain { } }", "SE00008 Native 4" },
             new[] { "SE00015", "namespace Sample {\npublic class Form {\n    public void OnClick(object sender, System.EventArgs e) { }\n    public virtual void OnLoad(object sender, System.EventArgs e) { } } }", "SE00015 OnClick 3" },
