@@ -11,6 +11,7 @@ namespace TalreLio.Tests.Rules
         // Each source holds an element that breaks the rule and one that keeps it: only the first is reported.
         private static readonly string[][] Cases =
         {
+            new[] { "SE00003", "namespace Sample {\npublic class Holder {\n    public readonly System.Collections.ArrayList Items;\n    public readonly string Name; } }", "SE00003 Items 3" },
             new[] { "SE00004", "namespace Sample {\ninternal interface IRunner { void Run(); }\npublic class Open : IRunner {\n    public virtual void Run() { } }\npublic sealed class Closed : IRunner {\n    public void Run() { } } }", "SE00004 Open 4" },
             new[] { "SE00005", "using System.Runtime.Serialization;\nusing System.Security.Permissions;\nnamespace Sample {\npublic class Open : ISerializable {\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } }\npublic class Closed : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } } }", "SE00005 Open 5" },
             new[] { "SE00008", "using System.Security;\nnamespace Sample {\n[SuppressUnmanagedCodeSecurity]\npublic class Native { }\npublic class Plain { } }", "SE00008 Native 4" },
@@ -28,7 +29,7 @@ namespace TalreLio.Tests.Rules
                     Assert.NotNull(harness.Rule(id));
                 }
                 harness.Reference(typeof(System.Security.SuppressUnmanagedCodeSecurityAttribute), typeof(System.Runtime.Serialization.ISerializable), typeof(System.Runtime.Serialization.SerializationInfo),
-                    typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs));
+                    typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs), typeof(System.Collections.ArrayList));
 
                 var descriptions = new System.Collections.Generic.Dictionary<string, string>();
                 foreach (string[] c in Cases)
@@ -39,6 +40,8 @@ namespace TalreLio.Tests.Rules
                     Assert.Equal(new[] { c[2] }, found.Select(v => v.ToString()));
                     descriptions[c[0]] = found[0].Description;
                 }
+                // The ExcludeList setting leaves the listed types out.
+                Assert.Empty(harness.Violations(harness.Rule("SE00003", "Scopes=All ExcludeList=Sample.Holder"), "Excluded.cs", Cases[0][1]));
                 Assert.Equal("The static type 'Native' is marked with SuppressUnmanagedCodeSecurity.", descriptions["SE00008"]);
             }
         }
