@@ -9,8 +9,10 @@ namespace TalreLio.Tests.Rules
     public class SecurityRulesTests
     {
         // Each source holds an element that breaks the rule and one that keeps it: only the first is reported.
+        // (Type names differ from row to row: the parser service keeps the types of every file it parsed.)
         private static readonly string[][] Cases =
         {
+            new[] { "SE00001", "namespace Sample {\npublic class Handles {\n    public System.IntPtr Handle;\n    public readonly System.IntPtr Fixed; } }", "SE00001 Handle 3" },
             new[] { "SE00003", "namespace Sample {\npublic class Holder {\n    public readonly System.Collections.ArrayList Items;\n    public readonly string Name; } }", "SE00003 Items 3" },
             new[] { "SE00004", "namespace Sample {\ninternal interface IRunner { void Run(); }\npublic class Open : IRunner {\n    public virtual void Run() { } }\npublic sealed class Closed : IRunner {\n    public void Run() { } } }", "SE00004 Open 4" },
             new[] { "SE00005", "using System.Runtime.Serialization;\nusing System.Security.Permissions;\nnamespace Sample {\npublic class Open : ISerializable {\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } }\npublic class Closed : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } } }", "SE00005 Open 5" },
@@ -29,7 +31,7 @@ namespace TalreLio.Tests.Rules
                     Assert.NotNull(harness.Rule(id));
                 }
                 harness.Reference(typeof(System.Security.SuppressUnmanagedCodeSecurityAttribute), typeof(System.Runtime.Serialization.ISerializable), typeof(System.Runtime.Serialization.SerializationInfo),
-                    typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs), typeof(System.Collections.ArrayList));
+                    typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs), typeof(System.Collections.ArrayList), typeof(System.IntPtr));
 
                 var descriptions = new System.Collections.Generic.Dictionary<string, string>();
                 foreach (string[] c in Cases)
@@ -41,7 +43,7 @@ namespace TalreLio.Tests.Rules
                     descriptions[c[0]] = found[0].Description;
                 }
                 // The ExcludeList setting leaves the listed types out.
-                Assert.Empty(harness.Violations(harness.Rule("SE00003", "Scopes=All ExcludeList=Sample.Holder"), "Excluded.cs", Cases[0][1]));
+                Assert.Empty(harness.Violations(harness.Rule("SE00003", "Scopes=All ExcludeList=Sample.Holder"), "Excluded.cs", Cases[1][1]));
                 Assert.Equal("The static type 'Native' is marked with SuppressUnmanagedCodeSecurity.", descriptions["SE00008"]);
             }
         }
