@@ -15,12 +15,19 @@ namespace TalreLio.Tests.Rules
             return "using System;\nusing System.Runtime.Serialization;\nnamespace Sample\n{\n" + types + worker + "\n    {\n" + members + "    }\n}\n";
         }
 
-        // The body (line 5 on) of Sub Run of class Worker in a Visual Basic file: the expression rules read
-        // the kinds the Visual Basic parser gives (the C# parser names its calls and names otherwise).
+        // Members (line 4 on) of class Worker in a Visual Basic file; Vb: the body (line 5 on) of its Sub Run.
+        // The expression rules read the kinds the Visual Basic parser gives (the C# parser names calls otherwise).
+        private static string VbClass(string members)
+        {
+            return "Imports System\nNamespace Sample\n    Public Class Worker\n" + members + "    End Class\nEnd Namespace\n";
+        }
+
         private static string Vb(string body)
         {
-            return "Imports System\nNamespace Sample\n    Public Class Worker\n        Public Sub Run(ByVal path As String)\n" + body + "        End Sub\n    End Class\nEnd Namespace\n";
+            return VbClass("        Public Sub Run(ByVal path As String)\n" + body + "        End Sub\n");
         }
+
+        private const string Disposable = "        Implements IDisposable\n        Private handle As IntPtr\n        Public Sub Dispose() Implements IDisposable.Dispose\n        End Sub\n";
 
         private const string Plain = "    public class Worker", Serializable = "    [Serializable] public class Worker";
         private const string Ctor = "        protected Worker(SerializationInfo info, StreamingContext context)";
@@ -46,6 +53,10 @@ namespace TalreLio.Tests.Rules
             new[] { "US00020", "Scopes=All", C("", Plain, "        public void Run() { Console.WriteLine(); }\n"), "" },
             new[] { "US00028", "Scopes=All", C("", Plain, "        public new string ToString() { return null; }\n"), "US00028 ToString 7" },
             new[] { "US00028", "Scopes=All", C("", Plain, "        public override string ToString() { return null; }\n"), "" },
+            new[] { "US00003", "", VbClass(Disposable), "US00003 Worker 3" },
+            new[] { "US00003", "", VbClass(Disposable + "        Protected Overrides Sub Finalize()\n        End Sub\n"), "" },
+            new[] { "US00005", "", VbClass("        Public Overrides Sub Finalize()\n            MyBase.Finalize()\n        End Sub\n"), "US00005 Finalize 4" },
+            new[] { "US00005", "", VbClass("        Protected Overrides Sub Finalize()\n            MyBase.Finalize()\n        End Sub\n"), "" },
             new[] { "US00022", "", Vb("            GC.Collect()\n"), "US00022 Run 5" },
             new[] { "US00022", "", Vb("            GC.KeepAlive(path)\n"), "" },
             new[] { "US00025", "Scopes=All", Vb("            If path Is Nothing Then\n            End If\n"), "US00025 Run 5" },
@@ -57,7 +68,7 @@ namespace TalreLio.Tests.Rules
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Usage", true))
             {
                 harness.Reference(typeof(object), typeof(int), typeof(Exception), typeof(ISerializable), typeof(SerializableAttribute), typeof(NonSerializedAttribute), typeof(EventHandler),
-                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(Console), typeof(GC));
+                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(Console), typeof(GC), typeof(void), typeof(IntPtr), typeof(IDisposable));
                 bool vb = source.StartsWith("Imports");
                 return harness.Violations(harness.Rule(id, settings), vb ? "Sample.vb" : "Sample.cs", source, vb ? ProjectLanguage.VisualBasic : ProjectLanguage.CSharp);
             }
