@@ -31,6 +31,9 @@ namespace TalreLio.Tests.Rules
 
         private readonly string sources = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
 
+        // The open solution's project Sample, which the parsed files belong to (the parser finds their types through it).
+        public readonly Mock<IProject> Project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
+
         public RuleHarness(string ruleAssembly) : this(ruleAssembly, false)
         {
         }
@@ -56,6 +59,12 @@ namespace TalreLio.Tests.Rules
             projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable());
             projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable());
             ServiceManager.Services.AddService(projects.As<IService>().Object);
+            projects.Setup(p => p.CreateProjectFile()).Returns(() => new Mock<IProjectFile>().Object);
+            Project.SetupGet(p => p.Name).Returns("Sample");
+            Project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            Project.SetupGet(p => p.FileName).Returns(Path.Combine(Path.GetTempPath(), "Sample", "Sample.csproj"));
+            projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectName("Sample") == Project.Object && s.GetProjectByProjectFileName(Project.Object.FileName) == Project.Object));
+            projects.Setup(p => p.GetProjectByName("Sample")).Returns(Project.Object);
             parser = parse ? new Parser.Services.ParserService() : null;
             ServiceManager.Services.AddService(parse ? parser : Parser.As<IService>().Object);
             ServiceManager.Services.InitializeServices();
@@ -122,9 +131,7 @@ namespace TalreLio.Tests.Rules
 
         public ICompilationUnit Parse(string name, string source, ProjectLanguage language, out IProjectFile parsed)
         {
-            var project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
-            project.SetupGet(p => p.Name).Returns("Sample");
-            project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            var project = Project;
             project.SetupGet(p => p.Language).Returns(language);
             project.Setup(p => p.GetProperty(It.IsAny<string>())).Returns<string>(k => ProjectProperties.ContainsKey(k) ? ProjectProperties[k] : null);
             var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
@@ -146,7 +153,10 @@ namespace TalreLio.Tests.Rules
             Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;
             parsed = file.Object;
             Projects.Setup(p => p.GetProjectFileByFileName(It.IsAny<string>(), file.Object.FullName)).Returns(file.Object);
-            return parser.ParseFile(parsed, languages).CompilationUnit;
+            ICompilationUnit unit = parser.ParseFile(parsed, languages).CompilationUnit;
+            // The project gathers its files' assembly attributes (AbstractBaseProject.AssemblyAttributes).
+            project.SetupGet(p => p.AssemblyAttributes).Returns(new System.Collections.Hashtable { { parsed.FullName, unit.AssemblyAttributes } });
+            return unit;
         }
 
         internal static System.Collections.Generic.IEnumerable<IElementInfo> Elements(IProjectFile file, ICompilationUnit unit)

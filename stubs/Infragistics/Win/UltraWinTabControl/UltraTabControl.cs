@@ -25,7 +25,14 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public UltraTab ActiveTab
         {
-            get { return this.TabOf(this.SelectedTab); }
+            get { return this.TabOf(base.SelectedTab); }
+        }
+
+        /// <summary>The tab shown; setting it shows that tab.</summary>
+        public new UltraTab SelectedTab
+        {
+            get { return this.ActiveTab; }
+            set { base.SelectedTab = value != null ? value.TabPage : null; }
         }
 
         public UltraTabSharedControlsPage SharedControlsPage { get; set; }
@@ -100,6 +107,12 @@ namespace Infragistics.Win.UltraWinTabControl
             this.ResumeLayout();
         }
 
+        /// <summary>Ends an update; the control is laid out again either way.</summary>
+        public void EndUpdate(bool invalidate)
+        {
+            this.EndUpdate();
+        }
+
         /// <summary>Shows the page of every visible tab, in the order of the tabs (pages added as controls, and the shared controls page, are no tabs).</summary>
         internal void ShowTabs()
         {
@@ -115,7 +128,7 @@ namespace Infragistics.Win.UltraWinTabControl
 
             if (active != null && active.Visible)
             {
-                this.SelectedTab = active.TabPage;
+                base.SelectedTab = active.TabPage;
             }
         }
 
