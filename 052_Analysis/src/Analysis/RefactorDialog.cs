@@ -8,7 +8,7 @@ namespace Analysis
 	/// The About window showing the product's official name, a machine-bound version line and an
 	/// administrator-only link.
 	/// </summary>
-	internal sealed class RefactorDialog : Form {
+	internal sealed partial class RefactorDialog : Form {
 
 		private bool isInitialized;
 		private bool[] stateFlags;
