@@ -18,5 +18,44 @@ namespace Analysis
 		{
 			throw new FileNotFoundException("The licence data was not found.");
 		}
+
+		public static int ReadCachedCount()
+		{
+			throw new FileNotFoundException("The licence data was not found.");
+		}
+
+		public static System.DateTime ReadLastUpdated()
+		{
+			throw new FileNotFoundException("The licence data was not found.");
+		}
+
+		public static string ReadDefaultValue()
+		{
+			throw new FileNotFoundException("The licence data was not found.");
+		}
+
+		/// <summary>
+		/// The state flags of the store, read by the About window to word the unlicensed state: with
+		/// no data the store is neither changed, loaded nor initialized, at index 0.
+		/// </summary>
+		public static bool ReadIsDirty()
+		{
+			return false;
+		}
+
+		public static bool ReadHasLoaded()
+		{
+			return false;
+		}
+
+		public static bool ReadIsInitialized()
+		{
+			return false;
+		}
+
+		public static int ReadCurrentIndex()
+		{
+			return 0;
+		}
 	}
 }
