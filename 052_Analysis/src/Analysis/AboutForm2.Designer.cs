@@ -23,7 +23,7 @@ namespace Analysis
 			{
 				form.components = new System.ComponentModel.Container();
 				form._toolTip = new ToolTip(form.components);
-				form._pbLogo = new PictureBox { Location = new Point(12, 12), Size = new Size(48, 48), SizeMode = PictureBoxSizeMode.Zoom, Image = IconResources.App != null ? IconResources.App.ToBitmap() : null };
+				form._pbLogo = new PictureBox { Location = new Point(12, 12), Size = new Size(48, 48), SizeMode = PictureBoxSizeMode.Zoom, Name = "LogoPictureBox" };
 				form.lbl_product_name = NewLabel(form, 72, 12, "ProductNameLabel");
 				form.lbl_product_name.Font = new Font(form.Font, FontStyle.Bold);
 				form.lbl_version = NewLabel(form, 72, 32, "VersionLabel");
@@ -52,7 +52,7 @@ namespace Analysis
 				form._lblSystemCaption = NewLabel(form, 12, 316, "SystemCaptionLabel");
 				form._lblSystemCaption.Text = "System:";
 				form._lblSystemInfo = NewLabel(form, 72, 316, "SystemInfoLabel");
-				form._hlNews = new HyperLabel { Location = new Point(12, 336), Size = new Size(376, 20), Name = "NewsHyperLabel" };
+				form._hlNews = new HyperLabel { Location = new Point(12, 336), Size = new Size(376, 20), Name = "NewsHyperLabel", Visible = false };
 				form.Controls.Add(form._hlNews);
 				form._btnRegister = NewButton(form, 72, 366, "RegisterButton", "&Register...", form._btnRegister_Click);
 				form._btnPurchase = NewButton(form, 160, 366, "PurchaseButton", "&Purchase", form._btnPurchase_Click);
