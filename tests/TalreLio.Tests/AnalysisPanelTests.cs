@@ -1,9 +1,11 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using DevExpress.XtraPivotGrid;
 using Microsoft.Win32;
+using Moq;
 using TalreLio.CodeItRight.Gui;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
@@ -58,6 +60,57 @@ namespace TalreLio.Tests
                 Assert.Equal("2 1 1", Count(pivot, project, "Core", severity, "Error", category, "Design") + " " + Count(pivot, project, "Core", severity, "Warning", category, "Naming") + " " + Count(pivot, project, "Web", severity, "Error", category, "Design"));
                 Assert.Null(Count(pivot, project, "Web", severity, "Error", category, "Naming"));
             }
+        }
+
+        [Fact]
+        public void MetricsPivotSumsTheMetricsItIsGivenPerMember()
+        {
+            // The member icons come from the package's resources; any blank image serves here.
+            var resources = new Mock<IResourceService>();
+            resources.Setup(r => r.GetBitmap(It.IsAny<string>(), It.IsAny<string>())).Returns(() => new Bitmap(16, 16));
+            ServiceManager.Services.AddService(resources.As<IService>().Object);
+            var metrics = new DataTable();
+            foreach (string column in new[] { "Project", "Namespace", "Type", "Member" })
+            {
+                metrics.Columns.Add(column);
+            }
+
+            foreach (string column in new[] { "CyclomaticComplexity", "LinesOfCode", "StatementsCount", "LocalsCount" })
+            {
+                metrics.Columns.Add(column, typeof(int));
+            }
+
+            metrics.Rows.Add("Core", "Sample", "Widget", "Run", 4, 20, 12, 3);
+            metrics.Rows.Add("Core", "Sample", "Widget", "Stop", 1, 5, 2, 0);
+            metrics.Rows.Add("Core", "Sample", "Gadget", "Run", 2, 9, 6, 1);
+            using (var pivot = (PivotGridControl)Activator.CreateInstance(Type("Analysis.MetricsReportGrid"), Path.GetTempPath()))
+            {
+                pivot.DataSource = metrics;
+                // The default report, "Member Metrics": project, namespace, type and member down, the four metrics summed across.
+                pivot.GetType().GetMethod("RefreshGrid").Invoke(pivot, new object[] { false, false });
+                PivotGridField type = pivot.Fields["typeField"], member = pivot.Fields["memberField"];
+                Assert.Equal("4 20 12 3", Metrics(pivot, type, "Widget", member, "Run"));
+                Assert.Equal("2 9 6 1", Metrics(pivot, type, "Gadget", member, "Run"));
+                Assert.Equal(4, pivot.Cells.RowCount);
+            }
+        }
+
+        private static string Metrics(PivotGridControl pivot, PivotGridField typeField, string type, PivotGridField memberField, string member)
+        {
+            var values = new System.Collections.Generic.List<string>();
+            for (int c = 0; c < pivot.Cells.ColumnCount; c++)
+            {
+                for (int r = 0; r < pivot.Cells.RowCount; r++)
+                {
+                    PivotCellEventArgs cell = pivot.Cells.GetCellInfo(c, r);
+                    if (Equals(cell.GetFieldValue(typeField), type) && Equals(cell.GetFieldValue(memberField), member))
+                    {
+                        values.Add(Convert.ToString(cell.Value));
+                    }
+                }
+            }
+
+            return string.Join(" ", values);
         }
 
         private static string Count(PivotGridControl pivot, PivotGridField rowField, string row, PivotGridField subRowField, string subRow, PivotGridField columnField, string column)
