@@ -54,6 +54,8 @@ namespace TalreLio.Tests.Rules
             string folder = Path.Combine(FileUtilityService.InstalledAppPath, "Rules");
             Directory.CreateDirectory(folder);
             System.IO.File.Copy(Path.Combine(dir, "out", ruleAssembly + ".dll"), Path.Combine(folder, ruleAssembly + ".dll"), true);
+            // The services start empty, as the program starts them (no service or cached lookup left from another test).
+            ServiceManager.Services.UnloadAllServices();
             ServiceManager.Services.AddService(new Mock<IHandledExceptionService>().As<IService>().Object);
             var projects = Projects;
             projects.SetupGet(p => p.AspNetSupportedExtensions).Returns(new System.Collections.Hashtable());
