@@ -96,7 +96,15 @@ namespace CommandLine {
 				// RunCommandLine receives args as its user data, and CleanupCommandLine runs even
 				// if RunCommandLine throws. Anything that escapes both is logged here and the
 				// process still exits with gReturnCode.
-				RuntimeHelpers.ExecuteCodeWithGuaranteedCleanup(new RuntimeHelpers.TryCode(RunCommandLine), new RuntimeHelpers.CleanupCode(CleanupCommandLine), args);
+				// The same try/cleanup pair as RuntimeHelpers.ExecuteCodeWithGuaranteedCleanup, which
+				// Mono implements as a no-op (nothing would run there).
+				bool exceptionThrown = true;
+				try {
+					RunCommandLine(args);
+					exceptionThrown = false;
+				} finally {
+					CleanupCommandLine(args, exceptionThrown);
+				}
 			} catch (Exception ex) {
 				UnhandledExceptionManager.LogExceptionHandler(ex);
 				Console.WriteLine(ex);
