@@ -4,7 +4,7 @@ namespace Infragistics.Win.UltraWinDataSource
 {
     using System.ComponentModel;
 
-    public class UltraDataSource : Component
+    public class UltraDataSource : Component, ISupportInitialize
     {
         public UltraDataSource()
         {
@@ -13,6 +13,15 @@ namespace Infragistics.Win.UltraWinDataSource
         }
 
         public UltraDataBand Band { get; private set; }
+
+        /// <summary>Starts setting up the source in a designer's batch (the stand-in applies each setting at once).</summary>
+        void ISupportInitialize.BeginInit()
+        {
+        }
+
+        void ISupportInitialize.EndInit()
+        {
+        }
 
         public UltraDataRowsCollection Rows { get; private set; }
 
