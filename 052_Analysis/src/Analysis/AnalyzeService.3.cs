@@ -774,7 +774,7 @@ namespace Analysis
 						// Requests 10 MB from the memory gate before the report is built. If that
 						// much memory cannot be reserved, an exception is thrown and handled by
 						// the catch below.
-						using( MemoryFailPoint memPoint	= new MemoryFailPoint( 10 ) )
+						using( MemoryFailPoint memPoint	= MemoryReservation.Reserve( 10 ) )
 						{
 							#region ADD RULES FOR REPORTING
 						

@@ -441,7 +441,7 @@ namespace Analysis
                         // Needs about 10 MB free before the report is built. If the memory cannot
                         // be reserved, the exception is caught below, logged, and no report is
                         // shown.
-                        using (MemoryFailPoint memoryFailPoint = new MemoryFailPoint(10))
+                        using (MemoryFailPoint memoryFailPoint = TalreLio.Core.Utils.MemoryReservation.Reserve(10))
                         {
                             if (violations != null)
                             {

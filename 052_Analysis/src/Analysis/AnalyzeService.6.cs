@@ -353,7 +353,7 @@ namespace Analysis {
                         // MemoryFailPoint reserves 10 MB before the view is filled; if that memory
                         // is not available it throws InsufficientMemoryException, which the
                         // surrounding catch logs, skipping the summary and error-list steps.
-                        using (MemoryFailPoint memoryFailPoint = new MemoryFailPoint(10)) {
+                        using (MemoryFailPoint memoryFailPoint = MemoryReservation.Reserve(10)) {
                             if (violations != null) {
 
                                 if (ShouldShowViolations() && (viewGridService != null) && (progressMonitor != null)) {
