@@ -8,7 +8,7 @@ namespace Analysis
 	{
 		public static string Hash(string key, byte[] data)
 		{
-			return null;
+			return string.Empty;
 		}
 	}
 }

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using Analysis;
+using TalreLio.CodeItRight.RulesEngine.Services;
+using TalreLio.CodeItRight.Sdk.Core.Collections;
+using TalreLio.CodeItRight.Sdk.Core.Reflection;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    // The command line's path behind its gates (RegistryAccess.CheckForFooValue and the licence check):
+    // VsPackage.Initialize's steps, then the batch analysis RunCommandDispatcher starts.
+    [Collection("ServiceManager")]
+    public class EngineTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+        }
+
+        private void Project(string name, string file, string source)
+        {
+            Directory.CreateDirectory(Path.Combine(folder, name));
+            File.WriteAllText(Path.Combine(folder, name, file), source);
+            File.WriteAllText(Path.Combine(folder, name, name + ".csproj"), "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup><OutputType>Library</OutputType><RootNamespace>" + name
+                + "</RootNamespace><AssemblyName>" + name + "</AssemblyName></PropertyGroup><ItemGroup><Compile Include=\"" + file + "\" /></ItemGroup></Project>");
+        }
+
+        [Fact]
+        public void AnalysingASolutionReportsTheViolationsOfItsFiles()
+        {
+            // The rule assemblies and the SDK file as the program's folder holds them.
+            string outDir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(outDir, "out", "TalreLio.dll"))) outDir = Path.GetDirectoryName(outDir);
+            outDir = Path.Combine(outDir, "out");
+            string rules = Path.Combine(FileUtilityService.InstalledAppPath, "Rules");
+            Directory.CreateDirectory(rules);
+            foreach (string dll in Directory.GetFiles(outDir, "TalreLio.CodeItRight.Rules.*.dll"))
+                File.Copy(dll, Path.Combine(rules, Path.GetFileName(dll)), true);
+            File.Copy(Path.Combine(outDir, "TalreLio.CodeItRight.Sdk.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.dll"), true);
+
+            Project("A", "Bad.cs", "namespace A\n{\n    public class Reader\n    {\n    }\n}\n");
+            Project("B", "Clean.cs", "namespace B\n{\n    public class Clean\n    {\n    }\n}\n");
+            string solution = Path.Combine(folder, "Sample.sln");
+            File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\n"
+                + "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"A\", \"A/A.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A01}\"\nEndProject\n"
+                + "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"B\", \"B/B.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A02}\"\nEndProject\n");
+
+            new ServiceRegistrar(true).Initialize(null);
+            IProjectService projects = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
+            projects.OpenSolutionFromFileName(solution, null);
+            ProjectEntryRegistrar.RegisterSolution(projects.CurrentOpenSolution);
+            var profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
+            profiles.SetCurrentProfile(0);
+            AnalyzeService analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
+            RulesCollection result = analysis.RunAnalysis(projects.CurrentOpenSolution, true, new AnalyzeService.AnalysisOptions());
+
+            var violations = result.Cast<IRule>().ToList();
+            // The file whose name is not its public type's is reported, the other file is not.
+            IRule misnamed = violations.Single(r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+            Assert.EndsWith("Bad.cs", ((IProjectFileInfo)misnamed.Element).FullName);
+            // Rules on the parsed types report them with their file.
+            Assert.Contains(violations, r => r.Element is IClassInfo && r.Element.ResolveProjectFile().FullName.EndsWith("Clean.cs"));
+        }
+    }
+}
