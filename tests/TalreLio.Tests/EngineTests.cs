@@ -32,8 +32,8 @@ namespace TalreLio.Tests
                 + "</RootNamespace><AssemblyName>" + name + "</AssemblyName></PropertyGroup><ItemGroup><Compile Include=\"" + file + "\" /></ItemGroup></Project>");
         }
 
-        [Fact]
-        public void AnalysingASolutionReportsTheViolationsOfItsFiles()
+        // A two-project solution opened as VsPackage.Initialize opens it for the command line.
+        private ISolution Open()
         {
             // The rule assemblies and the SDK file as the program's folder holds them.
             string outDir = AppDomain.CurrentDomain.BaseDirectory;
@@ -45,7 +45,7 @@ namespace TalreLio.Tests
                 File.Copy(dll, Path.Combine(rules, Path.GetFileName(dll)), true);
             File.Copy(Path.Combine(outDir, "TalreLio.CodeItRight.Sdk.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.dll"), true);
 
-            Project("A", "Bad.cs", "namespace A\n{\n    public class Reader\n    {\n    }\n}\n");
+            Project("A", "Bad.cs", "namespace A\n{\n    public class Reader\n    {\n        public int Read(int value)\n        {\n            return value + 1;\n        }\n    }\n}\n");
             Project("B", "Clean.cs", "namespace B\n{\n    public class Clean\n    {\n    }\n}\n");
             string solution = Path.Combine(folder, "Sample.sln");
             File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\n"
@@ -58,8 +58,15 @@ namespace TalreLio.Tests
             ProjectEntryRegistrar.RegisterSolution(projects.CurrentOpenSolution);
             var profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
             profiles.SetCurrentProfile(0);
+            return projects.CurrentOpenSolution;
+        }
+
+        [Fact]
+        public void AnalysingASolutionReportsTheViolationsOfItsFiles()
+        {
+            ISolution solution = Open();
             AnalyzeService analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
-            RulesCollection result = analysis.RunAnalysis(projects.CurrentOpenSolution, true, new AnalyzeService.AnalysisOptions());
+            RulesCollection result = analysis.RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions());
 
             var violations = result.Cast<IRule>().ToList();
             // The file whose name is not its public type's is reported, the other file is not.
@@ -67,6 +74,30 @@ namespace TalreLio.Tests
             Assert.EndsWith("Bad.cs", ((IProjectFileInfo)misnamed.Element).FullName);
             // Rules on the parsed types report them with their file.
             Assert.Contains(violations, r => r.Element is IClassInfo && r.Element.ResolveProjectFile().FullName.EndsWith("Clean.cs"));
+
+            // The command line's exclusions and severity threshold, as RunCommandDispatcher passes them.
+            int threshold = violations.Max(r => (int)r.Severity);
+            IRule top = violations.First(r => (int)r.Severity == threshold);
+            var excluded = new RulesCollection();
+            excluded.Add(top);
+            var filtered = analysis.RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions(null, excluded, null, null, threshold, false, false, false, null, false, null)).Cast<IRule>().ToList();
+            Assert.NotEmpty(filtered);
+            Assert.True(filtered.Count < violations.Count);
+            Assert.All(filtered, r => Assert.True((int)r.Severity >= threshold && r.ID != top.ID));
+        }
+
+        [Fact]
+        public void MetricsOfTheMembersAreExportedAsXml()
+        {
+            ISolution solution = Open();
+            // MetricsFromCommandLineCommand.Run behind its evaluation check: parse, collect, export.
+            ((SolutionParserService)ServiceManager.Services.GetService(typeof(SolutionParserService))).ParseSolutionWithProgress(solution, Languages.CSharp, null, true);
+            var metrics = ((MetricsService)ServiceManager.Services.GetService(typeof(MetricsService))).CollectMemberMetrics(null, null);
+            string xml = Path.Combine(folder, "metrics.xml");
+            metrics.ExportToXml(xml, null);
+            var member = System.Xml.Linq.XDocument.Load(xml).Descendants("Member").Single();
+            Assert.Equal("A.Reader", member.Attribute("type").Value);
+            Assert.Equal("Read", member.Attribute("name").Value);
         }
     }
 }
