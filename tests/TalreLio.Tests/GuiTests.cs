@@ -59,17 +59,34 @@ namespace TalreLio.Tests
         }
 
         [Fact]
-        public void OptionsPageSavesItsChangedOptionToThePropertyService()
+        public void OptionsDialogSavesAChangedOptionToThePropertyService()
         {
-            IPropertyService properties = StartProperties();
+            // The services the package registers (its command line's console mode, no IDE).
+            Registry.CurrentUser.CreateSubKey("SOFTWARE").Close();
+            new Analysis.ServiceRegistrar(true).Initialize(propertyFile);
+            IPropertyService properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             properties.SetProperty("SendStatistics", "False");
-            Type pageType = typeof(T4DropDownEditorForm).Assembly.GetType("Support.StatisticsPanel");
-            using (var page = (UserControl)Activator.CreateInstance(pageType, true))
+            // The StyleCop page opens the SDK core by its file name in the program's folder.
+            string outDir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(outDir, "out", "TalreLio.dll"))) outDir = Path.GetDirectoryName(outDir);
+            File.Copy(Path.Combine(outDir, "out", "TalreLio.CodeItRight.Sdk.Core.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.Core.dll"), true);
+            // As the Options command opens it behind the access check (no admin pages, serial valid).
+            using (var dialog = new TalreLio.CodeItRight.Gui.Dialogs.OptionsDialog(System.Drawing.SystemIcons.Application, OptionType.Profiles, false, true, new[] { "Default" }))
             {
-                CheckBox box = Get<CheckBox>(page, "StatisticsCheckBox");
-                Assert.False(box.Checked);
-                box.Checked = true;
-                pageType.GetMethod("Refresh").Invoke(page, null);
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (s, e) =>
+                {
+                    if (!dialog.Visible) return;
+                    timer.Stop();
+                    var pages = Get<System.Collections.IList>(dialog, "controls").Cast<Control>().ToList();
+                    // Mono's ComboBox drops the bound list's selection when given a value it does not hold; the user picks one.
+                    Get<ComboBox>(pages.Single(c => c.GetType().Name == "GeneralOptionsPanel"), "MaxViolationsToReportComboBox").SelectedIndex = 0;
+                    var page = pages.Single(c => c.GetType().Name == "StatisticsPanel");
+                    Get<CheckBox>(page, "StatisticsCheckBox").Checked = true;
+                    Get<Infragistics.Win.Misc.UltraButton>(dialog, "btnOK").PerformClick();
+                };
+                timer.Start();
+                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
             }
             Assert.Equal("True", properties.GetProperty("SendStatistics", "False"));
         }
