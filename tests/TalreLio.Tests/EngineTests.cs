@@ -36,9 +36,7 @@ namespace TalreLio.Tests
         private ISolution Open()
         {
             // The rule assemblies and the SDK file as the program's folder holds them.
-            string outDir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(outDir, "out", "TalreLio.dll"))) outDir = Path.GetDirectoryName(outDir);
-            outDir = Path.Combine(outDir, "out");
+            string outDir = RemoteLoaderTests.Out(string.Empty);
             string rules = Path.Combine(FileUtilityService.InstalledAppPath, "Rules");
             Directory.CreateDirectory(rules);
             foreach (string dll in Directory.GetFiles(outDir, "TalreLio.CodeItRight.Rules.*.dll"))

@@ -67,9 +67,7 @@ namespace TalreLio.Tests
             IPropertyService properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             properties.SetProperty("SendStatistics", "False");
             // The StyleCop page opens the SDK core by its file name in the program's folder.
-            string outDir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(outDir, "out", "TalreLio.dll"))) outDir = Path.GetDirectoryName(outDir);
-            File.Copy(Path.Combine(outDir, "out", "TalreLio.CodeItRight.Sdk.Core.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.Core.dll"), true);
+            File.Copy(RemoteLoaderTests.Out("TalreLio.CodeItRight.Sdk.Core.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.Core.dll"), true);
             // As the Options command opens it behind the access check (no admin pages, serial valid).
             using (var dialog = new TalreLio.CodeItRight.Gui.Dialogs.OptionsDialog(System.Drawing.SystemIcons.Application, OptionType.Profiles, false, true, new[] { "Default" }))
             {

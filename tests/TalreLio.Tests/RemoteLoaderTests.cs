@@ -18,7 +18,7 @@ namespace TalreLio.Tests
         private readonly string log = Path.GetTempFileName();
         private readonly RemoteLoader loader = new RemoteLoader();
 
-        private static string Out(string file)
+        internal static string Out(string file)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "out", "TalreLio.dll")))
