@@ -8,7 +8,7 @@ namespace CodeParsing
     {
         internal void ParseCreation()
         {
-            ExpressionKind = ExpressionType.Cast;
+            ExpressionKind = ExpressionType.Creation;
             if (CompilationUnit.NextToken.Equals(Token2.Keyword4))
             {
                 bool tokenIsLastToken = CompilationUnit.Step(Token2.Keyword4);
@@ -103,7 +103,7 @@ namespace CodeParsing
                 bool tokenIsLastToken = CompilationUnit.Step(Token2.ContextualAsync);
             } 
             
-            ExpressionKind = ExpressionType.Invocation;
+            ExpressionKind = ExpressionType.AnonymousMethod;
             
             IMember mbr = ParentMember;
             
@@ -137,7 +137,7 @@ namespace CodeParsing
 
         internal void ParseUnaryPrefix()
         {
-            ExpressionKind = ExpressionType.Delegate;
+            ExpressionKind = ExpressionType.Throw;
             // The prefix token is consumed without a kind check; the operand is stored as the
             // single inner expression.
             CompilationUnit.Step();
@@ -148,7 +148,7 @@ namespace CodeParsing
 
         internal void ParseCastType()
         {
-            ExpressionKind = ExpressionType.IsTypeof;
+            ExpressionKind = ExpressionType.Sizeof;
             bool tokenIsLastToken18 = CompilationUnit.Step(Token2.Keyword6);
             bool tokenIsLastToken19 = CompilationUnit.Step(Token2.Punctuation2);
             IReturnType returnType3 = new ReturnTypeParser();
@@ -174,7 +174,7 @@ namespace CodeParsing
 
         internal void ParseQualifiedType()
         {
-            ExpressionKind = ExpressionType.DefaultExpression;
+            ExpressionKind = ExpressionType.Nameof;
             // Steps one token without checking its kind, unlike the keyword checks in the sibling
             // methods.
             bool tokenIsLastToken24 = CompilationUnit.Step(1);
@@ -208,7 +208,7 @@ namespace CodeParsing
 
         internal void ParseCheckedExpression()
         {            
-            ExpressionKind = ExpressionType.Sizeof;
+            ExpressionKind = ExpressionType.Checked;
             
             bool tokenIsLastToken32 = CompilationUnit.Step(Token2.Keyword28);
             
@@ -223,7 +223,7 @@ namespace CodeParsing
 
         internal void ParseUncheckedExpression()
         {
-            ExpressionKind = ExpressionType.CheckedExpression;
+            ExpressionKind = ExpressionType.Unchecked;
             bool tokenIsLastToken35 = CompilationUnit.Step(Token2.Keyword29);
             bool tokenIsLastToken36 = CompilationUnit.Step(Token2.Punctuation2);
             ParseBlock();

@@ -12,7 +12,7 @@ namespace CodeParsing
         /// </summary>
         internal void ParseQualifiedName()
         {
-            ExpressionKind = ExpressionType.Expression;
+            ExpressionKind = ExpressionType.Cast;
             CompilationUnit.Step(Token2.Punctuation2);
             // Kept so the fallback branch can rewind to the token right after Punctuation2 and
             // reparse from there as a block.
@@ -139,11 +139,11 @@ namespace CodeParsing
 
         internal void ParseIdentifierAccess()
         {
-            // Const and static kinds are left unwrapped here. Every other kind is first wrapped as
-            // a lock-statement node.
-            if (ExpressionKind != ExpressionType.ConstStatement && ExpressionKind != ExpressionType.StaticStatement)
+            // Simple and compound names are left unwrapped here. Every other kind is first wrapped
+            // as a member-access node.
+            if (ExpressionKind != ExpressionType.SimpleName && ExpressionKind != ExpressionType.CompoundName)
             {
-                WrapExpression(ExpressionType.LockStatement);
+                WrapExpression(ExpressionType.MemberAccess);
             }
             // Looks two tokens ahead: a type-1 token followed by Operator11 marks a generic
             // argument list after the identifier.
@@ -178,13 +178,13 @@ namespace CodeParsing
                 ParseIdentifier(Token2.Operator35, IdentifierType.Undefined);
             }
 
-            WrapExpression(ExpressionType.MemberAccess);
+            WrapExpression(ExpressionType.Primary);
             ParsePostfixChain();
         }
 
         internal void ParseCollectionInitializer()
         {
-            ExpressionKind = ExpressionType.CollectionInitializer;
+            ExpressionKind = ExpressionType.InterpolatedString;
             ((TokenAnalyzerBase)CompilationUnit.Analyzer).PushState();
             CompilationUnit.Step(Token2.DollarChar);
             CompilationUnit.Step();
@@ -229,13 +229,13 @@ namespace CodeParsing
 
         internal void ParseNewExpression()
         {
-            // Const and static kinds are wrapped as member access first, so the unchecked wrapper
-            // always sits on a member-access node.
-            if (ExpressionKind == ExpressionType.ConstStatement || ExpressionKind == ExpressionType.StaticStatement)
+            // Simple and compound names are wrapped as a primary first, so the invocation wrapper
+            // always sits on a primary node.
+            if (ExpressionKind == ExpressionType.SimpleName || ExpressionKind == ExpressionType.CompoundName)
             {
-                WrapExpression(ExpressionType.MemberAccess);
+                WrapExpression(ExpressionType.Primary);
             }
-            WrapExpression(ExpressionType.UncheckedStatement);
+            WrapExpression(ExpressionType.Invocation);
             CompilationUnit.Step(Token2.Punctuation2);
             ExpressionNode3 exp = new ExpressionNode3(CompilationUnit, this);
             exp.ParseDeclarationList();
@@ -243,7 +243,7 @@ namespace CodeParsing
             // The region is closed before the final wrap, so it covers the creation expression and
             // not the postfix chain that follows.
             CompilationUnit.CurrentToken.UpdateEndOfRegion(SourceRegion);
-            WrapExpression(ExpressionType.MemberAccess);
+            WrapExpression(ExpressionType.Primary);
             ParsePostfixChain();
         }
 
@@ -275,7 +275,7 @@ namespace CodeParsing
 
         internal void ParseParenthesized()
         {
-            ExpressionKind = ExpressionType.FixedStatement;
+            ExpressionKind = ExpressionType.Await;
             // A leading ContextualAwait is consumed and not recorded as its own node.
             if (CompilationUnit.NextToken.Equals(Token2.ContextualAwait))
             {
@@ -289,21 +289,20 @@ namespace CodeParsing
 
         internal void ParseElementAccess()
         {
-            if (ExpressionKind == ExpressionType.ConstStatement || ExpressionKind == ExpressionType.StaticStatement)
+            if (ExpressionKind == ExpressionType.SimpleName || ExpressionKind == ExpressionType.CompoundName)
             {
-                WrapExpression(ExpressionType.MemberAccess);
+                WrapExpression(ExpressionType.Primary);
             }
-            // Same ordering as ParseNewExpression: member-access wrap for const and static kinds,
-            // then the element-access wrapper, then another member-access wrap before postfix
-            // parsing.
-            WrapExpression(ExpressionType.ThrowStatement);
+            // Same ordering as ParseNewExpression: primary wrap for simple and compound names,
+            // then the element-access wrapper, then another primary wrap before postfix parsing.
+            WrapExpression(ExpressionType.ElementAccess);
             CompilationUnit.Step(Token2.Punctuation4);
             ExpressionNode3 exp = new ExpressionNode3(CompilationUnit, this);
             exp.ParseSequence();
             base.InnerExpressions.Add(exp);
             // The index sequence must be closed by Punctuation5, or Step fails.
             CompilationUnit.Step(Token2.Punctuation5);
-            WrapExpression(ExpressionType.MemberAccess);
+            WrapExpression(ExpressionType.Primary);
             ParsePostfixChain();
         }
     }

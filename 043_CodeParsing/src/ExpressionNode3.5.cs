@@ -9,7 +9,7 @@ namespace CodeParsing
     {
         internal void ParsePrimary()
         {
-            this.ExpressionKind = ExpressionType.MemberAccess;
+            this.ExpressionKind = ExpressionType.Unary;
             IToken token = this.CompilationUnit.NextToken;
 
             if (IsBinaryOperatorToken(token))
@@ -452,10 +452,10 @@ namespace CodeParsing
                 // why the last entry is read again afterwards: the type operand must be attached
                 // to the wrapper, not to the original operand.
                 IExpression operand = this.InnerExpressions[this.InnerExpressions.Count - 1];
-                this.WrapExpression(operand, ExpressionType.IsExpression);
+                this.WrapExpression(operand, ExpressionType.Equality);
                 operand = this.InnerExpressions[this.InnerExpressions.Count - 1];
                 // The type operand is parented to the wrapper, so its region and nesting sit under
-                // the Is node rather than this node.
+                // the equality node rather than this node.
                 ExpressionNode3 typeExpression = new ExpressionNode3(this.CompilationUnit, operand);
                 typeExpression.ParsePostfixChain2();
                 operand.InnerExpressions.Add(typeExpression);
@@ -470,7 +470,7 @@ namespace CodeParsing
             {
                 bool result = this.CompilationUnit.Step(Token2.Operator21);
                 IExpression operand = this.InnerExpressions[this.InnerExpressions.Count - 1];
-                this.WrapExpression(operand, ExpressionType.AsExpression);
+                this.WrapExpression(operand, ExpressionType.NotEquality);
                 operand = this.InnerExpressions[this.InnerExpressions.Count - 1];
                 ExpressionNode3 typeExpression = new ExpressionNode3(this.CompilationUnit, operand);
                 typeExpression.ParsePostfixChain2();

@@ -362,7 +362,7 @@ internal   void ParseQualified() {
 
 
 
-    ExpressionKind=ExpressionType.GenericName;
+    ExpressionKind=ExpressionType.SimpleName;
 
 
 
@@ -411,7 +411,7 @@ internal   void ParseIdentifierDeclaration() {
 #region ParseConditional
 
 /// <summary>
-/// The node starts as Parenthesized and switches to Tuple once a comma-separated second element is
+/// The node starts as Parenthesized and switches to TupleLiteral once a comma-separated second element is
 /// parsed. A single element therefore stays Parenthesized.
 /// </summary>
 internal   void ParseConditional() {
@@ -435,7 +435,7 @@ internal   void ParseConditional() {
 
         bool skippedComma=CompilationUnit.Step(Token2.Punctuation7 );
 
-        ExpressionKind=ExpressionType.Tuple;
+        ExpressionKind=ExpressionType.TupleLiteral;
 
         ExpressionNode3 nextElement=new ExpressionNode3(CompilationUnit,this);
         nextElement.ParseBlock();
@@ -490,7 +490,7 @@ internal   void ParseConversion() {
 
 
 
-    ExpressionKind=ExpressionType.Typeof;
+    ExpressionKind=ExpressionType.DefaultValueAccess;
 
     bool skippedKeyword=CompilationUnit.Step(Token2.Keyword21 );
 

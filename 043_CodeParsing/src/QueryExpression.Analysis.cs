@@ -396,7 +396,7 @@ namespace CodeParsing
                 // A clause can change the expression kind, for instance a nested "from" that ends
                 // in "into"; once it is no longer a query call the remaining clauses belong to
                 // that continuation and parsing stops here.
-                if (this.ExpressionKind != ExpressionType.QueryCall)
+                if (this.ExpressionKind != ExpressionType.Query)
                 {
                     return;
                 }
@@ -479,7 +479,7 @@ namespace CodeParsing
         {
             // The kind is set before anything is parsed so that ParseQueryContinuation sees
             // QueryCall unless a later clause changes it.
-            this.ExpressionKind = ExpressionType.QueryCall;
+            this.ExpressionKind = ExpressionType.Query;
             // Steps over the "from" keyword itself.
             this.CompilationUnit.Step();
 

@@ -88,6 +88,32 @@ namespace TalreLio.Tests
             Assert.NotEqual(0, unit.MiscComments.Count);
         }
 
+        // The kinds of an expression tree, parent before children.
+        private static System.Collections.Generic.IEnumerable<ExpressionType> Kinds(IExpression e)
+        {
+            return new[] { e.ExpressionType }.Concat(Items<IExpression>(e.InnerExpressions).SelectMany(Kinds));
+        }
+
+        [Fact]
+        public void CSharpExpressionsGetTheKindsTheRulesRead()
+        {
+            string source = "class A\n{\n    async void M(A b, object o)\n    {\n        b.Run(1);\n        var c = new A();\n"
+                + "        bool e = b == c;\n        var t = (A)o;\n        var n = b.All[0] ?? typeof(A);\n        await b.Wait();\n    }\n}\n";
+            ICompilationUnit unit = service.ParseFile(File("A.cs", source)).CompilationUnit;
+
+            IMethod m = Items<IMethod>(Items<IClassInterface>(unit.TypesTable).Single().Methods).Single();
+            var trees = Items<IStatement>(((IBlockContent)m.Block).Statements).Where(s => s.Expressions != null && s.Expressions.Count > 0).Select(s => Kinds(s.Expressions[0]).ToArray()).ToArray();
+            ExpressionType E = ExpressionType.Expression, U = ExpressionType.Unary, P = ExpressionType.Primary, N = ExpressionType.SimpleName;
+            // b.Run(1): the call wraps its target, the member access Run of b, and its argument list.
+            Assert.Equal(new[] { P, ExpressionType.Invocation, P, ExpressionType.MemberAccess, P, N, ExpressionType.ArgumentList, ExpressionType.Argument, E, U, P, ExpressionType.Literal }, trees[0]);
+            Assert.Equal(new[] { E, U, P, ExpressionType.Creation, ExpressionType.ArgumentList }, trees[1]);
+            Assert.Equal(new[] { E, ExpressionType.Equality, U, P, N, ExpressionType.Unknown, U, P, N }, trees[2]);
+            Assert.Equal(new[] { E, U, ExpressionType.Cast, U, P, N }, trees[3]);
+            Assert.Equal(ExpressionType.ElementAccess, trees[4][3]);
+            Assert.Contains(ExpressionType.Typeof, trees[4]);
+            Assert.Equal(new[] { ExpressionType.Await, U, P, ExpressionType.Invocation }, trees[5].Take(4).ToArray());
+        }
+
         [Fact]
         public void VisualBasicFileGivesItsTypesAndMembers()
         {
