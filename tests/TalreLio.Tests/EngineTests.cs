@@ -85,17 +85,55 @@ namespace TalreLio.Tests
         }
 
         [Fact]
-        public void MetricsOfTheMembersAreExportedAsXml()
+        public void ExclusionsReadFromACrDataFileRemoveWhatTheyName()
         {
             ISolution solution = Open();
-            // MetricsFromCommandLineCommand.Run behind its evaluation check: parse, collect, export.
+            AnalyzeService analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
+            IRule misnamed = analysis.RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions()).Cast<IRule>().First(r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+
+            // A data file excluding that rule and project B's file, read as the command line reads its /crData.
+            string crData = Path.Combine(folder, "Sample.crdata");
+            File.WriteAllText(crData, "<CRData version=\"2.0\"><Excluded><Files count=\"1\"><File name=\"Clean.cs\" project=\"B\" parse=\"False\"><Note /></File></Files>"
+                + "<Rules count=\"1\"><Rule typeName=\"" + misnamed.GetType().FullName + "\" assemblyName=\"" + misnamed.GetType().Assembly.FullName + "\" id=\"" + misnamed.ID + "\"><Note /></Rule></Rules></Excluded></CRData>");
+            RulesCollection violations = null, rules = null;
+            FileCollection files = null;
+            ProjectCollection projects = null;
+            string[] includes = null;
+            new TalreLio.CodeItRight.VsPackage().LoadExcludes(crData, ref violations, ref rules, ref files, ref projects, ref includes, true);
+
+            var result = analysis.RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions(violations, rules, files, projects, 0, false, false, false, null, false, null)).Cast<IRule>().ToList();
+            Assert.NotEmpty(result);
+            Assert.DoesNotContain(result, r => r.ID == misnamed.ID);
+            Assert.DoesNotContain(result, r => r.GetFullFileName().EndsWith("Clean.cs"));
+        }
+
+        // MetricsFromCommandLineCommand.Run behind its evaluation check: parse, collect the report /metrics names, export.
+        [Theory]
+        [InlineData("Member", "Member", "Read")]
+        [InlineData("Type", "Type", "A.Reader")]
+        [InlineData("Code", "File", "Bad.cs")]
+        public void MetricsAreExportedAsXml(string report, string element, string first)
+        {
+            ISolution solution = Open();
             ((SolutionParserService)ServiceManager.Services.GetService(typeof(SolutionParserService))).ParseSolutionWithProgress(solution, Languages.CSharp, null, true);
-            var metrics = ((MetricsService)ServiceManager.Services.GetService(typeof(MetricsService))).CollectMemberMetrics(null, null);
+            var service = (MetricsService)ServiceManager.Services.GetService(typeof(MetricsService));
             string xml = Path.Combine(folder, "metrics.xml");
-            metrics.ExportToXml(xml, null);
-            var member = System.Xml.Linq.XDocument.Load(xml).Descendants("Member").Single();
-            Assert.Equal("A.Reader", member.Attribute("type").Value);
-            Assert.Equal("Read", member.Attribute("name").Value);
+            if (report == "Member")
+                service.CollectMemberMetrics(null, null).ExportToXml(xml, null);
+            else if (report == "Type")
+                service.CollectTypeMetrics(null, null).ExportToXml(xml, null);
+            else
+                service.CollectProjectFileMetrics(null, null).ExportToXml(xml, null);
+            Assert.Equal(first, System.Xml.Linq.XDocument.Load(xml).Descendants(element).First().Attribute("name").Value);
+        }
+
+        [Fact]
+        public void ASolutionPathThatDoesNotExistGivesTheCodesOwnError()
+        {
+            string missing = Path.Combine(folder, "Missing.sln");
+            var error = Assert.Throws<FileNotFoundException>(() => new TalreLio.CodeItRight.VsPackage().Initialize(missing, null, null, null));
+            Assert.Equal("The Project or Solution file not found.", error.Message);
+            Assert.Equal(missing, error.FileName);
         }
     }
 }
