@@ -43,7 +43,7 @@ namespace TalreLio.Tests
                 File.Copy(dll, Path.Combine(rules, Path.GetFileName(dll)), true);
             File.Copy(Path.Combine(outDir, "TalreLio.CodeItRight.Sdk.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.dll"), true);
 
-            Project("A", "Bad.cs", "namespace A\n{\n    public class Reader\n    {\n        public int Read(int value)\n        {\n            return value + 1;\n        }\n    }\n}\n");
+            Project("A", "Bad.cs", "namespace A\n{\n    public class Reader\n    {\n        public int Count;\n\n        public int Read(int value)\n        {\n            return value + 1;\n        }\n    }\n}\n");
             Project("B", "Clean.cs", "namespace B\n{\n    public class Clean\n    {\n    }\n}\n");
             string solution = Path.Combine(folder, "Sample.sln");
             File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\n"
@@ -72,6 +72,8 @@ namespace TalreLio.Tests
             Assert.EndsWith("Bad.cs", ((IProjectFileInfo)misnamed.Element).FullName);
             // Rules on the parsed types report them with their file.
             Assert.Contains(violations, r => r.Element is IClassInfo && r.Element.ResolveProjectFile().FullName.EndsWith("Clean.cs"));
+            // A rule whose own scopes name no modifier checks members with the default profile's scopes.
+            Assert.Contains(violations, r => r.ID == "DE00014" && ((IFieldInfo)r.Element).Name == "Count");
 
             // The command line's exclusions and severity threshold, as RunCommandDispatcher passes them.
             int threshold = violations.Max(r => (int)r.Severity);

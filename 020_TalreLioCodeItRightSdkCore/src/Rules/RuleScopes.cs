@@ -8,6 +8,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
   /// nothing in the engine; each keeps one bit above the modifiers, and the scopes one rule combines
   /// have distinct bits. Spellings of one scope (singular/plural, Whole/Entire) share a bit; of the
   /// members sharing a bit the one the rules use most stands first (reports give that name).
+  /// A rule whose scopes hold no modifier scope meets types and members only with the scopes a profile
+  /// gives it: the built-in default profile gives those rules All.
   /// </summary>
   [Flags]
   public enum RuleScopes : long {

@@ -37,7 +37,7 @@ namespace TalreLio.Tests.Rules
             Assert.Equal("Async method Run does not end with Async.", Run("AS00002", Cases[0][1]).Single().Description.Trim());
         }
 
-        // Scopes=All: the rules' own scopes cover no member modifier (see RuleScopes).
+        // Scopes=All: the rules' own scopes cover no member modifier (as the default profile gives them).
         private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string source)
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Async", true))

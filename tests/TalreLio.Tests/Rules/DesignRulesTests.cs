@@ -14,7 +14,7 @@ namespace TalreLio.Tests.Rules
         }
 
         // Rule, settings, source (a breaking and a keeping type), what is reported.
-        // Scopes=All where the rule's own scopes cover no type or member modifier (see RuleScopes).
+        // Scopes=All where the rule's own scopes cover no type or member modifier (as the default profile gives them).
         private static readonly string[][] Cases =
         {
             new[] { "DE00001", "Scopes=All", Code("    public abstract class Shape\n    {\n        public Shape() { }\n    }\n    public abstract class Figure\n    {\n        protected Figure() { }\n    }\n"), "DE00001 Shape 6" },

@@ -13,7 +13,7 @@ namespace TalreLio.Tests.Rules
         private const string Members = "namespace Sample\n{\n    /// <summary>A widget.</summary>\n    public class Widget\n    {\n        public void Run() { }\n        /// <summary>Stops.</summary>\n        public void Stop() { }\n    }\n}\n";
 
         // Rule, settings (the profile's; "project:" ones the project file's), file, source, what is reported.
-        // Scopes=All where the rule's own scopes cover no type or member modifier (see RuleScopes).
+        // Scopes=All where the rule's own scopes cover no type or member modifier (as the default profile gives them).
         private static readonly string[][] Cases =
         {
             new[] { "GE00001", "project:OptionCompare=Text", "Sample.vb", Vb, "GE00001 Sample 0" },

@@ -27,7 +27,7 @@ namespace TalreLio.Tests.Rules
             Assert.Equal("P/Invoke method MessageBox does not specify marshaling for string parameter text.", Run("GL00007", Cases[1][1]).Single().Description.Trim());
         }
 
-        // Scopes=All: the rules' own scopes cover no member modifier (see RuleScopes).
+        // Scopes=All: the rules' own scopes cover no member modifier (as the default profile gives them).
         private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string source)
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Globalization", true))
