@@ -24,9 +24,9 @@ namespace CodeParsing
             "internal", "public", "namespace", "using", "lock", "null", "volatile"
         };
 
-        // The built-in type keywords a declaration may start with; string (52) is read through its
-        // own branch of the type-name parser.
-        private static readonly int[] typeKeywords = { 32, 33, 34, 35, 36, 38, 39, 40, 41, 42, 44, 45, 46, 50, 51 };
+        // The built-in type keywords a declaration may start with (string, 52, among them: an
+        // expression such as string.Format(...) starts with it as with int.Parse(...)).
+        private static readonly int[] typeKeywords = { 32, 33, 34, 35, 36, 38, 39, 40, 41, 42, 44, 45, 46, 50, 51, 52 };
 
         private static readonly string[] typeNames =
         {

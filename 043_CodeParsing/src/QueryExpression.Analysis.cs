@@ -100,11 +100,11 @@ namespace CodeParsing
             else
             {
                 int currentType2 = current.Type;
-                // Token type 2 has its text transformed and joined before it is used as the
-                // identifier name.
+                // Token type 2 (a keyword, whose value is its code) has its text transformed and
+                // joined before it is used as the identifier name.
                 if (DefaultHolder07.Matches(ref currentType2, 2))
                 {
-                    vars = IdentifierFactory.CreateIdentifier(LineTracker.Join(DefaultHolder06.Transform(InstanceAndDefaultHolder01.ToText(current.Value), MessageEnvelope.Create())), current.Region, this, kind);
+                    vars = IdentifierFactory.CreateIdentifier(LineTracker.Join(DefaultHolder06.Transform(current.ToString(), MessageEnvelope.Create())), current.Region, this, kind);
                 }
             }
 
