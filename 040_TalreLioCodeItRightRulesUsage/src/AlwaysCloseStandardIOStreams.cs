@@ -383,7 +383,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
                     memberAccessExpression.Identifiers.Count == 1 &&
                     FindInArray(_factoryMethods, memberAccessExpression.Identifiers[0].Name, methodInfo.CaseSensitive) != -1)
                 {
-                    var variableTypeExpression = methodExpression.FindByType(ExpressionType.Variable);
+                    var variableTypeExpression = methodExpression.FindByType(ExpressionType.SimpleName);
                     if (variableTypeExpression != null)
                     {
                         try
@@ -440,7 +440,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
                         {
                             // find the method call expression
                             var memberAccessExpression = methodExpression.FindByType(ExpressionType.MemberAccess);
-                            var variableTypeExpression = methodExpression.FindByType(ExpressionType.Variable);
+                            var variableTypeExpression = methodExpression.FindByType(ExpressionType.SimpleName);
                             // The call must have two inner expressions: the target and the
                             // argument list. The arguments are read from position 1.
                             if (memberAccessExpression != null && variableTypeExpression != null &&
@@ -452,7 +452,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
                                 int argumentCount = argumentExpression.InnerExpressions.Count;
                                 for (int k = 0; k < argumentCount; k++)
                                 {
-                                    var innerExpression = argumentExpression.InnerExpressions[k].FindByType(ExpressionType.Variable);
+                                    var innerExpression = argumentExpression.InnerExpressions[k].FindByType(ExpressionType.SimpleName);
                                     if (innerExpression != null && innerExpression.Identifiers != null && innerExpression.Identifiers.Count == 1)
                                     {
                                         var variableExpressionName = innerExpression.Identifiers[0].Name;
@@ -493,7 +493,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
                         {
                             // find the method call expression
                             var memberAccessExpression = methodExpression.FindByType(ExpressionType.MemberAccess);
-                            var variableTypeExpression = methodExpression.FindByType(ExpressionType.Variable);
+                            var variableTypeExpression = methodExpression.FindByType(ExpressionType.SimpleName);
                             if (memberAccessExpression != null && variableTypeExpression != null &&
                                 memberAccessExpression.Identifiers != null && memberAccessExpression.Identifiers.Count == 1 &&
                                 methodExpression.InnerExpressions.Count == 2 &&

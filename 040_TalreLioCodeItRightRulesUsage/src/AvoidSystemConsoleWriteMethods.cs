@@ -260,8 +260,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
                 // The type and name are searched from the outer expression, not from the
                 // invocation found above, so they may come from different parts of a compound
                 // expression.
-                IExpression typeExpression = expression.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.Type);
-                IExpression methodNameExpression = expression.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.IdentifierExpression);
+                IExpression typeExpression = expression.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.SimpleName);
+                IExpression methodNameExpression = expression.FindByType(TalreLio.CodeObjectModel.Reflection.ExpressionType.MemberAccess);
                 // Only single-identifier references qualify, so a fully qualified
                 // "System.Console.Write" is not matched here.
                 if (typeExpression != null && methodNameExpression != null && typeExpression.Identifiers != null && methodNameExpression.Identifiers != null && typeExpression.Identifiers.Count == 1 && methodNameExpression.Identifiers.Count == 1)

@@ -21,6 +21,9 @@ namespace TalreLio.Tests.Rules
             new[] { "AS00004", Worker("        public async Task CountAsync(out int count) { count = 1; await Task.Delay(1); }\n        public async Task TotalAsync(int count) { await Task.Delay(count); }\n"), "AS00004 CountAsync 7" },
             new[] { "AS00005", Worker("        public int Count(int start) { return start; }\n        public async Task<int> CountAsync(string start) { await Task.Delay(1); return 1; }\n        public int Total(int start) { return start; }\n        public async Task<int> TotalAsync(int start) { await Task.Delay(1); return start; }\n"), "AS00005 CountAsync 8" },
             new[] { "AS00006", Worker("        public async void Fire() { await Task.Delay(1); }\n        public async Task RunAsync() { await Task.Delay(1); }\n"), "AS00006 Fire 7" },
+            new[] { "AS00001", Worker("        public Task Run() { Task t = new Task(Go); return t; }\n        public Task Keep() { Task t = new Task(Go); t.Start(); return t; }\n        public void Go() { }\n"), "AS00001 Run 7" },
+            new[] { "AS00008", Worker("        public async Task<int> RunAsync() { return await Task.FromResult(1); }\n        public async Task<int> KeepAsync() { await Task.Delay(1); return 1; }\n"), "AS00008 RunAsync 7" },
+            new[] { "AS00010", Worker("        public Task Run() { await Task.Delay(1); }\n        public async Task KeepAsync() { await Task.Delay(1); }\n"), "AS00010 Run 7" },
             new[] { "AS00009", Worker("        public async Task RunAsync() { Task.Delay(1).Wait(); }\n        public Task GoAsync() { return Task.Delay(1); }\n"), "AS00009 RunAsync 7" },
         };
 

@@ -12,11 +12,17 @@ namespace TalreLio.Tests.Rules
         // Class Worker (line 6, its members from line 8) after the types given, in namespace Sample.
         private static string C(string types, string worker, string members)
         {
-            return "using System;\nusing System.Runtime.Serialization;\nnamespace Sample\n{\n" + types + worker + "\n    {\n" + members + "    }\n}\n";
+            return "using System; using System.Data.SqlClient; using System.IO; using System.Threading;\nusing System.Runtime.Serialization;\nnamespace Sample\n{\n" + types + worker + "\n    {\n" + members + "    }\n}\n";
         }
 
         // Members (line 4 on) of class Worker in a Visual Basic file; Vb: the body (line 5 on) of its Sub Run.
         // The expression rules read the kinds the Visual Basic parser gives (the C# parser names calls otherwise).
+        // A method Run that opens a connection c and then runs the given statements.
+        private static string Sql(string statements)
+        {
+            return "        public void Run() { SqlConnection c = new SqlConnection(); " + statements + " }\n";
+        }
+
         private static string VbClass(string members)
         {
             return "Imports System\nNamespace Sample\n    Public Class Worker\n" + members + "    End Class\nEnd Namespace\n";
@@ -53,6 +59,12 @@ namespace TalreLio.Tests.Rules
             new[] { "US00020", "Scopes=All", C("", Plain, "        public void Run() { Console.WriteLine(); }\n"), "" },
             new[] { "US00028", "Scopes=All", C("", Plain, "        public new string ToString() { return null; }\n"), "US00028 ToString 7" },
             new[] { "US00028", "Scopes=All", C("", Plain, "        public override string ToString() { return null; }\n"), "" },
+            new[] { "US00014", "Scopes=All", C("", Serializable, "        [OptionalField] private int count;\n"), "US00014 count 7" },
+            new[] { "US00014", "Scopes=All", C("", Serializable, "        private int count;\n"), "" },
+            new[] { "US00021", "Scopes=All", C("", Plain, "        public void Run() { Console.WriteLine(); }\n        public void Keep() { Console.ReadLine(); }\n"), "US00021 Run 7" },
+            new[] { "US00024", "Scopes=All", C("", Plain, Sql("c.Open(); c.Close();") + Sql("try { c.Open(); } finally { c.Close(); }").Replace("Run", "Keep")), "US00024 Run 7" },
+            new[] { "US00027", "Scopes=All", C("", Plain, "        public void Run() { Thread t = new Thread(Run); t.Start(); }\n        public void Keep() { Thread t = new Thread(Run); t.Name = \"w\"; t.Start(); }\n"), "US00027 Run 7" },
+            new[] { "US00029", "Scopes=All", C("", Plain, "        public void Run() { StreamReader r = new StreamReader(\"a\"); r.ReadLine(); }\n        public void Keep() { StreamReader r = new StreamReader(\"a\"); r.Close(); }\n"), "US00029 Run 7" },
             new[] { "US00003", "", VbClass(Disposable), "US00003 Worker 3" },
             new[] { "US00003", "", VbClass(Disposable + "        Protected Overrides Sub Finalize()\n        End Sub\n"), "" },
             new[] { "US00005", "", VbClass("        Public Overrides Sub Finalize()\n            MyBase.Finalize()\n        End Sub\n"), "US00005 Finalize 4" },
@@ -68,7 +80,8 @@ namespace TalreLio.Tests.Rules
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Usage", true))
             {
                 harness.Reference(typeof(object), typeof(int), typeof(Exception), typeof(ISerializable), typeof(SerializableAttribute), typeof(NonSerializedAttribute), typeof(EventHandler),
-                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(Console), typeof(GC), typeof(void), typeof(IntPtr), typeof(IDisposable));
+                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(Console), typeof(GC), typeof(void), typeof(IntPtr), typeof(IDisposable),
+                    typeof(System.Runtime.Serialization.OptionalFieldAttribute), typeof(System.Threading.Thread), typeof(System.IO.StreamReader), typeof(System.Data.SqlClient.SqlConnection));
                 bool vb = source.StartsWith("Imports");
                 return harness.Violations(harness.Rule(id, settings), vb ? "Sample.vb" : "Sample.cs", source, vb ? ProjectLanguage.VisualBasic : ProjectLanguage.CSharp);
             }
