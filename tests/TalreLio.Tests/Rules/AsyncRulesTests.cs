@@ -24,6 +24,8 @@ namespace TalreLio.Tests.Rules
             new[] { "AS00001", Worker("        public Task Run() { Task t = new Task(Go); return t; }\n        public Task Keep() { Task t = new Task(Go); t.Start(); return t; }\n        public void Go() { }\n"), "AS00001 Run 7" },
             new[] { "AS00008", Worker("        public async Task<int> RunAsync() { return await Task.FromResult(1); }\n        public async Task<int> KeepAsync() { await Task.Delay(1); return 1; }\n"), "AS00008 RunAsync 7" },
             new[] { "AS00010", Worker("        public Task Run() { await Task.Delay(1); }\n        public async Task KeepAsync() { await Task.Delay(1); }\n"), "AS00010 Run 7" },
+            new[] { "AS00011 FullTypeNames=System.Threading.Tasks.Task MethodName=Delay", Worker("        public async Task RunAsync() { await Task.Delay(1); }\n        public async Task KeepAsync() { await Task.Yield(); }\n"), "AS00011 RunAsync 7" },
+            new[] { "AS00012 FullTypeNames=System.Threading.Tasks.Task MethodName=WaitAll", Worker("        public async Task RunAsync() { Task.WaitAll(); await Task.Delay(1); }\n        public async Task KeepAsync() { await Task.Delay(1); }\n"), "AS00012 RunAsync 7" },
             new[] { "AS00009", Worker("        public async Task RunAsync() { Task.Delay(1).Wait(); }\n        public Task GoAsync() { return Task.Delay(1); }\n"), "AS00009 RunAsync 7" },
         };
 
@@ -41,12 +43,14 @@ namespace TalreLio.Tests.Rules
         }
 
         // Scopes=All: the rules' own scopes cover no member modifier (as the default profile gives them).
-        private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string source)
+        // The rule's settings may follow its id.
+        private static System.Collections.Generic.List<RuleHarness.Violation> Run(string rule, string source)
         {
+            string id = rule.Split(' ')[0];
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Async", true))
             {
                 harness.Reference(typeof(object), typeof(void), typeof(int), typeof(string), typeof(System.Threading.Tasks.Task), typeof(System.Threading.Tasks.Task<>));
-                return harness.Violations(harness.Rule(id, "Scopes=All"), "Worker.cs", source);
+                return harness.Violations(harness.Rule(id, "Scopes=All" + rule.Substring(id.Length)), "Worker.cs", source);
             }
         }
     }

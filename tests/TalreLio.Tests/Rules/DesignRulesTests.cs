@@ -25,6 +25,7 @@ namespace TalreLio.Tests.Rules
             new[] { "DE00009", "Scopes=All", Code("    public class Outer\n    {\n        public class Inner { }\n        private class Hidden { }\n    }\n"), "DE00009 Inner 6" },
             new[] { "DE00010", "Scopes=All", Code("    public class Tools\n    {\n        private Tools() { }\n        public static void Run() { }\n    }\n    public sealed class Helpers\n    {\n        private Helpers() { }\n        public static void Run() { }\n    }\n"), "DE00010 Tools 4" },
             new[] { "DE00011", "Scopes=All", Code("    public class Tools\n    {\n        public Tools() { }\n        public static void Run() { }\n    }\n    public class Helpers\n    {\n        public Helpers() { }\n        public void Run() { }\n    }\n"), "DE00011 Tools 4" },
+            new[] { "DE00012", "Scopes=All", Code("    public class Owner\n    {\n        private System.IO.StreamReader reader;\n    }\n    public class Keeper : IDisposable\n    {\n        private System.IO.StreamReader reader;\n        public void Dispose() { }\n    }\n"), "DE00012 Owner 6" },
             new[] { "DE00013", "Scopes=All", Code("    public class Owner\n    {\n        private IntPtr handle;\n    }\n    public class Keeper : IDisposable\n    {\n        private IntPtr handle;\n        public void Dispose() { }\n    }\n"), "DE00013 Owner 6" },
             new[] { "DE00014", "Scopes=All", Code("    public class Widget\n    {\n        public int Count;\n        private int total;\n    }\n"), "DE00014 Count 6" },
             new[] { "DE00015", "Scopes=All", Code("    public class Shape { }\n    public class Square : Shape { }\n    public class Parent\n    {\n        public void Put(Square value) { }\n    }\n    public class Child : Parent\n    {\n        public void Put(Shape value) { }\n        public void Take(Shape value) { }\n    }\n"), "DE00015 Put 12" },
@@ -51,7 +52,7 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Design", true))
             {
-                harness.Reference(typeof(object), typeof(void), typeof(int), typeof(byte), typeof(string), typeof(System.IDisposable), typeof(System.IntPtr), typeof(System.CLSCompliantAttribute));
+                harness.Reference(typeof(object), typeof(void), typeof(int), typeof(byte), typeof(string), typeof(System.IDisposable), typeof(System.IntPtr), typeof(System.CLSCompliantAttribute), typeof(System.IO.StreamReader));
                 return harness.Violations(harness.Rule(id, settings), file, source);
             }
         }
