@@ -798,9 +798,9 @@ namespace CodeParsing
 		/// </summary>
 		internal void ParseStatement()
 		{
-			// A statement whose kind was already set by its parent keeps that kind. Only a fresh
-			// statement becomes Embedded, so the later Block assignment can never apply to it.
-			if (this.statementKind == StatementType.None)
+			// A statement whose kind was already set by its parent keeps that kind. A fresh
+			// statement becomes Embedded, or Block when it is a braced block (below).
+			if (this.statementKind == StatementType.None && !this.unit.NextToken.Equals(Token2.Punctuation0))
 			{
 				this.statementKind = StatementType.Embedded;
 			}

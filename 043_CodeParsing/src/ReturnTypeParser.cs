@@ -250,12 +250,12 @@ namespace CodeParsing
 					this.RefFlag = true;
                     parser.Step(Token2.Keyword57);
                 }
-                // Keyword types are mapped to their type name before resolution; the lower-casing
-                // is culture-invariant so the lookup does not depend on the machine's locale.
+                // A keyword type's full name comes from the keyword itself (int gives System.Int32,
+                // whatever the usings), its short name from the framework type (Int32).
                 if (parser.Analyzer.Keywords.IsType((int)parser.NextToken.Value))
                 {
                     string typeName = KeywordNames2.GetTypeName(parser.NextToken.ToString());
-                    string fullTypeName = parser.GetFullTypeName(typeName);
+                    string fullTypeName = parser.GetFullTypeName(parser.NextToken.ToString());
                     this.FullyQualifiedName = fullTypeName;
                     Identifiers.Add((IIdentifier)TypeIdentifierFactory.Create(fullTypeName, typeName, region, IdentifierType.Type, null));
                     parser.Step(KeywordTokenType);

@@ -26,6 +26,7 @@ namespace TalreLio.Tests.Rules
             new[] { "PE00007", "Scopes=All", N("    public sealed class MarkAttribute : System.Attribute { }\n"), "" },
             new[] { "PE00009", "Scopes=All", C("        private static readonly int Size = 10;\n"), "PE00009 Size 5" },
             new[] { "PE00009", "Scopes=All", C("        private const int Size = 10;\n"), "" },
+            new[] { "PE00010", "Scopes=All", C("        private int count = 0;\n        private int total = 1;\n"), "PE00010 count 5" },
             new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 0\n"), "PE00010 count 3" },
             new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 1\n"), "" },
             new[] { "PE00012", "", Vb("", Helper), "PE00012 Helper 2" },

@@ -16,7 +16,6 @@ namespace TalreLio.Tests.Rules
         }
 
         // Members (line 4 on) of class Worker in a Visual Basic file; Vb: the body (line 5 on) of its Sub Run.
-        // The expression rules read the kinds the Visual Basic parser gives (the C# parser names calls otherwise).
         // A method Run that opens a connection c and then runs the given statements.
         private static string Sql(string statements)
         {
@@ -65,6 +64,8 @@ namespace TalreLio.Tests.Rules
             new[] { "US00024", "Scopes=All", C("", Plain, Sql("c.Open(); c.Close();") + Sql("try { c.Open(); } finally { c.Close(); }").Replace("Run", "Keep")), "US00024 Run 7" },
             new[] { "US00027", "Scopes=All", C("", Plain, "        public void Run() { Thread t = new Thread(Run); t.Start(); }\n        public void Keep() { Thread t = new Thread(Run); t.Name = \"w\"; t.Start(); }\n"), "US00027 Run 7" },
             new[] { "US00029", "Scopes=All", C("", Plain, "        public void Run() { StreamReader r = new StreamReader(\"a\"); r.ReadLine(); }\n        public void Keep() { StreamReader r = new StreamReader(\"a\"); r.Close(); }\n"), "US00029 Run 7" },
+            new[] { "US00022", "", C("", Plain, "        public void Run() { GC.Collect(); }\n        public void Keep(string path) { GC.KeepAlive(path); }\n"), "US00022 Run 7" },
+            new[] { "US00025", "Scopes=All", C("", Plain, "        public void Run(string path) { if (path == null) { } }\n        public void Keep(string path) { if (path == null) { return; } }\n"), "US00025 Run 7" },
             new[] { "US00003", "", VbClass(Disposable), "US00003 Worker 3" },
             new[] { "US00003", "", VbClass(Disposable + "        Protected Overrides Sub Finalize()\n        End Sub\n"), "" },
             new[] { "US00005", "", VbClass("        Public Overrides Sub Finalize()\n            MyBase.Finalize()\n        End Sub\n"), "US00005 Finalize 4" },
