@@ -258,7 +258,7 @@ namespace TalreLio.Refactoring.Commands
 
         ep.MoveToLineAndOffset(line, startCol);
 
-        DTEHelper.StartOfLine(ep);
+        ep.EndOfLine();
 
         ep2.MoveToPoint(ep);
 

@@ -47,6 +47,11 @@ namespace TalreLio.Refactoring.Commands
 		private bool addConstantDeclaration;
 
 		/// <summary>
+		/// The constant's declaration, composed before any occurrence is replaced.
+		/// </summary>
+		private string constantDeclaration;
+
+		/// <summary>
 		/// Used to get the current language's ambience class.
 		/// </summary>
 		private IAmbienceAddInService ambienceAddInService;
@@ -95,6 +100,9 @@ namespace TalreLio.Refactoring.Commands
 			// compares each occurrence region against it. It is only set when destinationType is
 			// an IClassInterface; otherwise it keeps whatever region the constant already had.
 			this.GetInsertionRegion();
+			// The literal's text is read from the document, so the declaration is composed before
+			// the occurrences are replaced.
+			this.constantDeclaration = AmbienceService.CurrentAmbience(constant.ProjectFile).Convert(constant, constant.Literals[0]);
 		}
 		#endregion
 
@@ -664,14 +672,13 @@ namespace TalreLio.Refactoring.Commands
 		private void AddConstantDeclaration(EnvDTE.TextDocument textDocument, ref bool hasBackup)
 		{
 			// add declaration from bottom to the top
-			IAmbience ambience = AmbienceService.CurrentAmbience(constant.ProjectFile);
 			// The declaration starts with a newline at the collapsed insertion point, so it goes
 			// on a line of its own just below the point line. That is why the formatting and the
 			// log below both use StartLine + 1, column 1.
 			SaveDocumentIDEHelperDecorator.InsertTextInRegion(
 				textDocument,
 				Environment.NewLine +
-				ambience.Convert(constant, constant.Literals[0]),
+				constantDeclaration,
 				constant.Region.StartLine,
 				constant.Region.StartColumn,
 				ref hasBackup);

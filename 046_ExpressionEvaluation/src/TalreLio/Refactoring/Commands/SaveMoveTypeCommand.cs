@@ -119,7 +119,6 @@ namespace TalreLio.Refactoring.Commands
 			// RunForPreview.
 			this.currentClass = currentClass;
 			this.currentProjectFileCaseSensitive = projectFile.Project.CaseSensitive;
-			this.fullyQualifiedNamespace = currentClass.Namespace.FullyQualifiedName;
 
 			this.newNamespaceFilePath = namespaceFilePath;
 			
@@ -145,6 +144,7 @@ namespace TalreLio.Refactoring.Commands
 			// newNamespaceToInsert is the opposite form, fully qualified with the root namespace,
 			// because it is written into using directives.
 			this.newNamespaceToInsert = GetFullyQualifiedNamespace(namespaceName, projectFile);
+			this.fullyQualifiedNamespace = this.newNamespaceToInsert;
 
 			// set current class infomation
 			this.currentProjectFile = projectFile;
