@@ -43,7 +43,7 @@ namespace TalreLio.Tests
                 File.Copy(dll, Path.Combine(rules, Path.GetFileName(dll)), true);
             File.Copy(Path.Combine(outDir, "TalreLio.CodeItRight.Sdk.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.dll"), true);
 
-            Project("A", "Bad.cs", "namespace A\n{\n    public class Reader\n    {\n        public int Read(int value)\n        {\n            return value + 1;\n        }\n    }\n}\n");
+            Project("A", "Bad.cs", "namespace A\n{\n    public class Reader\n    {\n        public int Count;\n\n        public int Read(int value)\n        {\n            return value + 1;\n        }\n    }\n}\n");
             Project("B", "Clean.cs", "namespace B\n{\n    public class Clean\n    {\n    }\n}\n");
             string solution = Path.Combine(folder, "Sample.sln");
             File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\n"
@@ -72,6 +72,8 @@ namespace TalreLio.Tests
             Assert.EndsWith("Bad.cs", ((IProjectFileInfo)misnamed.Element).FullName);
             // Rules on the parsed types report them with their file.
             Assert.Contains(violations, r => r.Element is IClassInfo && r.Element.ResolveProjectFile().FullName.EndsWith("Clean.cs"));
+            // A rule whose own scopes name no modifier checks members with the default profile's scopes.
+            Assert.Contains(violations, r => r.ID == "DE00014" && ((IFieldInfo)r.Element).Name == "Count");
 
             // The command line's exclusions and severity threshold, as RunCommandDispatcher passes them.
             int threshold = violations.Max(r => (int)r.Severity);
@@ -85,17 +87,55 @@ namespace TalreLio.Tests
         }
 
         [Fact]
-        public void MetricsOfTheMembersAreExportedAsXml()
+        public void ExclusionsReadFromACrDataFileRemoveWhatTheyName()
         {
             ISolution solution = Open();
-            // MetricsFromCommandLineCommand.Run behind its evaluation check: parse, collect, export.
+            AnalyzeService analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
+            IRule misnamed = analysis.RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions()).Cast<IRule>().First(r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+
+            // A data file excluding that rule and project B's file, read as the command line reads its /crData.
+            string crData = Path.Combine(folder, "Sample.crdata");
+            File.WriteAllText(crData, "<CRData version=\"2.0\"><Excluded><Files count=\"1\"><File name=\"Clean.cs\" project=\"B\" parse=\"False\"><Note /></File></Files>"
+                + "<Rules count=\"1\"><Rule typeName=\"" + misnamed.GetType().FullName + "\" assemblyName=\"" + misnamed.GetType().Assembly.FullName + "\" id=\"" + misnamed.ID + "\"><Note /></Rule></Rules></Excluded></CRData>");
+            RulesCollection violations = null, rules = null;
+            FileCollection files = null;
+            ProjectCollection projects = null;
+            string[] includes = null;
+            new TalreLio.CodeItRight.VsPackage().LoadExcludes(crData, ref violations, ref rules, ref files, ref projects, ref includes, true);
+
+            var result = analysis.RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions(violations, rules, files, projects, 0, false, false, false, null, false, null)).Cast<IRule>().ToList();
+            Assert.NotEmpty(result);
+            Assert.DoesNotContain(result, r => r.ID == misnamed.ID);
+            Assert.DoesNotContain(result, r => r.GetFullFileName().EndsWith("Clean.cs"));
+        }
+
+        // MetricsFromCommandLineCommand.Run behind its evaluation check: parse, collect the report /metrics names, export.
+        [Theory]
+        [InlineData("Member", "Member", "Read")]
+        [InlineData("Type", "Type", "A.Reader")]
+        [InlineData("Code", "File", "Bad.cs")]
+        public void MetricsAreExportedAsXml(string report, string element, string first)
+        {
+            ISolution solution = Open();
             ((SolutionParserService)ServiceManager.Services.GetService(typeof(SolutionParserService))).ParseSolutionWithProgress(solution, Languages.CSharp, null, true);
-            var metrics = ((MetricsService)ServiceManager.Services.GetService(typeof(MetricsService))).CollectMemberMetrics(null, null);
+            var service = (MetricsService)ServiceManager.Services.GetService(typeof(MetricsService));
             string xml = Path.Combine(folder, "metrics.xml");
-            metrics.ExportToXml(xml, null);
-            var member = System.Xml.Linq.XDocument.Load(xml).Descendants("Member").Single();
-            Assert.Equal("A.Reader", member.Attribute("type").Value);
-            Assert.Equal("Read", member.Attribute("name").Value);
+            if (report == "Member")
+                service.CollectMemberMetrics(null, null).ExportToXml(xml, null);
+            else if (report == "Type")
+                service.CollectTypeMetrics(null, null).ExportToXml(xml, null);
+            else
+                service.CollectProjectFileMetrics(null, null).ExportToXml(xml, null);
+            Assert.Equal(first, System.Xml.Linq.XDocument.Load(xml).Descendants(element).First().Attribute("name").Value);
+        }
+
+        [Fact]
+        public void ASolutionPathThatDoesNotExistGivesTheCodesOwnError()
+        {
+            string missing = Path.Combine(folder, "Missing.sln");
+            var error = Assert.Throws<FileNotFoundException>(() => new TalreLio.CodeItRight.VsPackage().Initialize(missing, null, null, null));
+            Assert.Equal("The Project or Solution file not found.", error.Message);
+            Assert.Equal(missing, error.FileName);
         }
     }
 }
