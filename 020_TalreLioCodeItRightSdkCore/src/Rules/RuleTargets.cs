@@ -81,6 +81,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     JavaScript = 1L << 48,
     XmlDoc = 1L << 49,
     AllLanguages = 1L << 50,
+    PreprocessorDirective = 1L << 51,
+    LocalConstant = 1L << 52,
     /// <summary>Every type and member, operators included (rules take some out with &amp; ~).</summary>
     CodeObjects = AllTypes | AllMembers | Operator
   }

@@ -52,7 +52,7 @@ namespace App.Support
                 SingletonHolder104.Convert(ccmComment, Index, ViolationEventArgs.ProjectFile);
 
             return RuleFactory.CreateRule(ViolationEventArgs, commentInfo,
-                IsXml ? Sdk.Core.Rules.RuleTargets.XmlHeaderComment : Sdk.Core.Rules.RuleTargets.Comment);
+                IsXml ? Sdk.Core.Rules.RuleTargets.XmlComment : Sdk.Core.Rules.RuleTargets.Comment);
         }
     }
 
@@ -80,7 +80,7 @@ namespace App.Support
             Sdk.Core.Reflection.IProjectFileInfo projectFileInfo =
                 SingletonHolder052.Convert(ccmProjectFile);
 
-            return RuleFactory.CreateRule(ViolationEventArgs, projectFileInfo, Sdk.Core.Rules.RuleTargets.ProjectFile);
+            return RuleFactory.CreateRule(ViolationEventArgs, projectFileInfo, Sdk.Core.Rules.RuleTargets.ProjectFiles);
         }
     }
 
@@ -232,7 +232,7 @@ namespace App.Support
             Sdk.Core.Reflection.INamespaceDeclarationInfo namespaceDeclarationInfo =
                 Holder111.Convert(ccmNamespaceDeclaration);
 
-            return RuleFactory.CreateRule(ViolationEventArgs, namespaceDeclarationInfo, Sdk.Core.Rules.RuleTargets.NamespaceDeclaration);
+            return RuleFactory.CreateRule(ViolationEventArgs, namespaceDeclarationInfo, Sdk.Core.Rules.RuleTargets.Namespace);
         }
     }
 
@@ -260,7 +260,7 @@ namespace App.Support
             Sdk.Core.Reflection.ITypeInfo typeInfo =
                 Holder110.Convert(ccmEnum);
 
-            return RuleFactory.CreateRule(ViolationEventArgs, typeInfo, Sdk.Core.Rules.RuleTargets.EnumType);
+            return RuleFactory.CreateRule(ViolationEventArgs, typeInfo, Sdk.Core.Rules.RuleTargets.Enumeration);
         }
     }
 

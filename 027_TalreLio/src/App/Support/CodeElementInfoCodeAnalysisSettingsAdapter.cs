@@ -33,7 +33,7 @@ namespace App.Support
                 IEnumMemberInfo enumMemberInfo = ((IEnumMember)
                     element).ToIEnumMemberInfo();
                 return RuleFactory.CreateRule(ViolationEventArgs, enumMemberInfo,
-                    RuleTargets.EnumMember);
+                    RuleTargets.EnumMemberDeclaration);
             }
 
             IMemberInfo constantInfo = element.ToIConstantInfo();

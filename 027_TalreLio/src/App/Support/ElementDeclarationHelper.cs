@@ -385,7 +385,7 @@ namespace App.Support
     {
       obj = null;
 
-      var parserFile = ProjectFileInfo.Convert(projectFile);
+      var parserFile = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(projectFile);
       var parserSvc =
         (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
 

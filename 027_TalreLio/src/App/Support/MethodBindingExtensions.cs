@@ -87,5 +87,9 @@ namespace App.Support {
 			// The argument arrives as object and is cast to argumentType on each call.
 			return Expression.Lambda<Action<object>>(methodCall, object1).Compile();
 		}
+
+		private static bool ReturnsVoid(this MethodInfo method) {
+			return method.ReturnType == typeof(void);
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using TalreLio.CodeItRight.Plugins.StyleCop.Adapters;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
+using TalreLio.CodeItRight.Sdk.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 

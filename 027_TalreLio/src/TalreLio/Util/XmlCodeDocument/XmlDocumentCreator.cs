@@ -16,5 +16,23 @@ namespace TalreLio.Util.XmlCodeDocument
 		{
 			document.InnerXml = xml;
 		}
+
+		public static XmlNode SelectSingleNode(XmlDocument document, string xpath)
+		{
+			return document.SelectSingleNode(xpath);
+		}
+
+		/// <summary>
+		/// Takes the node, its tags and content, out of its parent.
+		/// </summary>
+		public static void RemoveOuterXml(XmlNode node)
+		{
+			node.ParentNode.RemoveChild(node);
+		}
+
+		public static string GetInnerXml(XmlDocument document)
+		{
+			return document.InnerXml;
+		}
 	}
 }

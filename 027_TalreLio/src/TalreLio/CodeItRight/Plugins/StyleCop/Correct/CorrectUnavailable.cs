@@ -104,11 +104,11 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct
 
             if (this.ParentRule != null)
             {
-                this.ParentRule.GetInfo(out projectFileInfo, out regionInfo);
+                this.ParentRule.ResolveElementLocation(out projectFileInfo, out regionInfo);
 
                 if (projectFileInfo != null)
                 {
-                    string itemText = "TODO: Fix - " + this.ParentRule.Description;
+                    string itemText = "TODO: Fix - " + this.ParentRule.Name;
 
                     // Not used afterwards; the comment text is itemText, anchored to the region's
                     // start line.

@@ -10,7 +10,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct
 	{
 		public static void ExtractFileAndRegion(ViolationRule rule, out IProjectFileInfo projectFileInfo, out IRegionInfo regionInfo)
 		{
-			rule.GetInfo(out projectFileInfo, out regionInfo);
+			rule.ResolveElementLocation(out projectFileInfo, out regionInfo);
 		}
 	}
 }

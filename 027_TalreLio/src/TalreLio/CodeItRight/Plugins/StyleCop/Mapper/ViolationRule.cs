@@ -3,8 +3,7 @@ using System.Globalization;
 using TalreLio.CodeItRight.Plugins.StyleCop.Correct;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeItRight.Sdk.Model.Reflection;
-using TalreLio.CodeItRight.Sdk.Model.Rules;
+using TalreLio.CodeItRight.Plugins.StyleCop.Extensions.Reflection;
 using TalreLio.CodeItRight.Sdk.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
@@ -101,6 +100,17 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Mapper
 
         }
 
+        private void AppendTargetsInformation (IElementInfo codeElementInfo)
+        {
+            _targets = _availableTargets;
+            Element = codeElementInfo;
+        }
+
+        private void AppendFilePositionInformation (ILineInfo lineInfo)
+        {
+            SetDisplayedElement (lineInfo);
+        }
+
         /// <summary>
         /// Rules of this kind are built from violations that have already been found, so element
         /// checking through this path always throws.
@@ -166,13 +176,13 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Mapper
             {
                 // The scope set is fixed for every instance, whatever target the rule was built
                 // for.
-                return RuleScopes.Constant | RuleScopes.Constructor |
+                return RuleScopes.Const | RuleScopes.Constructor |
                        RuleScopes.Delegate |
                        RuleScopes.Destructor | RuleScopes.Enum |
                        RuleScopes.Event | RuleScopes.Field |
                        RuleScopes.Indexer | RuleScopes.Method |
                        RuleScopes.Module |
-                       RuleScopes.Property | RuleScopes.ReadFile;
+                       RuleScopes.Property | RuleScopes.File;
             }
         }
 

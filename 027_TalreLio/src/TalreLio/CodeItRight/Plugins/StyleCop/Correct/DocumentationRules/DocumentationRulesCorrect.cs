@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 {
     using System;
+    using TalreLio.Util.XmlCodeDocument;
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 
     /// <summary>
@@ -95,7 +96,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
                             // RemoveCommentChildNode, not just the first.
                             foreach (System.Xml.XmlNode inheritdocNode in inheritdocNodes)
                             {
-                                RemoveCommentChildNode(inheritdocNode);
+                                XmlDocumentCreator.RemoveOuterXml(inheritdocNode);
                             }
 
                             // Also runs when the node list is empty, so the comment is
@@ -259,7 +260,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
                         if (node != null)
                         {
-                            RemoveCommentChildNode(node);
+                            XmlDocumentCreator.RemoveOuterXml(node);
                             // Assigned only after an edit, so a comment with no summary is
                             // returned exactly as it came in.
                             existingXmlComments = document.InnerXml;
@@ -354,7 +355,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
                         if (node != null)
                         {
-                            RemoveCommentChildNode(node);
+                            XmlDocumentCreator.RemoveOuterXml(node);
                             existingXmlComments = document.InnerXml;
                         }
                     }
@@ -548,7 +549,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
                                 if (node != null)
                                 {
-                                    RemoveCommentChildNode(node);
+                                    XmlDocumentCreator.RemoveOuterXml(node);
                                     // The string is replaced only when a node was actually edited.
                                     existingXmlComments = document.InnerXml;
                                 }
@@ -669,7 +670,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
                                 if (node != null)
                                 {
-                                    RemoveCommentChildNode(node);
+                                    XmlDocumentCreator.RemoveOuterXml(node);
                                     // Written back only when a node was changed, so the caller's
                                     // string is replaced only after a successful edit.
                                     existingXmlComments = document.InnerXml;

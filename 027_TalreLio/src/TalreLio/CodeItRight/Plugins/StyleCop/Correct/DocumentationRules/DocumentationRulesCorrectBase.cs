@@ -81,7 +81,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
             if (ParentRule != null)
             {
-                ParentRule.GetInfo(out projectFileInfo, out regionInfo);
+                ParentRule.ResolveElementLocation(out projectFileInfo, out regionInfo);
 
                 if (projectFileInfo != null)
                 {
@@ -202,7 +202,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
             if (typeInfo != null)
             {
-                obj = typeInfo.Type;
+                obj = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetType(typeInfo);
             }
             else
             {
@@ -212,7 +212,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
                 if (memberInfo != null)
                 {
-                    obj = memberInfo.Member;
+                    obj = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetMember(memberInfo);
                 }
             }
 
@@ -487,7 +487,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
         /// </returns>
         private static object GetCodeElementFromCursorPosition(IProjectFileInfo projectFileInfo, IRegionInfo regionInfo, string lineText)
         {
-            IProjectFile projectFile = ReflectionHelper.GetProjectFile(projectFileInfo);
+            IProjectFile projectFile = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(projectFileInfo);
 
             IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
 

@@ -85,15 +85,15 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
                         // This matches a summary at any depth. Only the one node returned is
                         // removed, so other summary tags remain.
-                        var protoTypeNode = XmlCodeDocument.SelectSingleNode(xd, "//summary");
+                        var protoTypeNode = XmlDocumentCreator.SelectSingleNode(xd, "//summary");
 
                         if (protoTypeNode != null)
                         {
-                            XmlCodeDocument.RemoveOuterXml(protoTypeNode);
+                            XmlDocumentCreator.RemoveOuterXml(protoTypeNode);
 
                             // Assigning last means a failure part way through leaves the original
                             // text in place.
-                            existingXmlComments = XmlCodeDocument.GetInnerXml(xd);
+                            existingXmlComments = XmlDocumentCreator.GetInnerXml(xd);
                         }
                     }
                 }

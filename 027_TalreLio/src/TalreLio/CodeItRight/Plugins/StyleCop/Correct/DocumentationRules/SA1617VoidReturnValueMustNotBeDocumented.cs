@@ -83,15 +83,15 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
                         // The pattern matches a returns element at any depth. Only the single node
                         // returned is removed, so any further returns tags stay.
-                        var protoTypeNode = XmlCodeDocument.SelectSingleNode(xd, "//returns");
+                        var protoTypeNode = XmlDocumentCreator.SelectSingleNode(xd, "//returns");
 
                         if (protoTypeNode != null)
                         {
-                            XmlCodeDocument.RemoveOuterXml(protoTypeNode);
+                            XmlDocumentCreator.RemoveOuterXml(protoTypeNode);
 
                             // Assigning last keeps the original text intact if an earlier step
                             // throws.
-                            existingXmlComments = XmlCodeDocument.GetInnerXml(xd);
+                            existingXmlComments = XmlDocumentCreator.GetInnerXml(xd);
                         }
                     }
                 }

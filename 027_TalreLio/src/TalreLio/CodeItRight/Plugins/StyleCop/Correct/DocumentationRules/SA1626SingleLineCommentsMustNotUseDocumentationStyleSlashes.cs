@@ -84,7 +84,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
 			if (ParentRule != null)
 			{
-				ParentRule.GetRegionInfo(out tProjectFile, out tRegion);
+				ParentRule.ResolveElementLocation(out tProjectFile, out tRegion);
 				if (tProjectFile != null)
 				{
 					// The region is cloned, so the parent rule's own location stays unchanged

@@ -108,7 +108,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 						XmlDocument tDoc = new XmlDocument();
 						tDoc.LoadXml(existingXmlComments);
 
-						Match tMatch = _textRegEx.Match(ParentRule.Message);
+						Match tMatch = _textRegEx.Match(ParentRule.Name);
 						if (tMatch != null)
 						{
 							if (tMatch.Success)

@@ -69,7 +69,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             IProjectFileInfo file;
             IRegionInfo region;
 
-            this.GetViolationElement(this.ParentRule, out file, out region);
+            MapperHelper.ExtractFileAndRegion(this.ParentRule, out file, out region);
 
             if (file == null)
             {
@@ -94,7 +94,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             {
                 // The text is passed along with the region it was read from, so the removed block
                 // matches what was checked.
-                ElementDeclarationHelper.RemoveCodeBlock(file, lastLineText, lastLine);
+                ElementDeclarationHelper.RemoveText(file, lastLineText, lastLine);
                 return true;
             }
 
@@ -157,7 +157,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             IProjectFileInfo file;
             IRegionInfo region;
 
-            this.GetViolationElement(this.ParentRule, out file, out region);
+            MapperHelper.ExtractFileAndRegion(this.ParentRule, out file, out region);
 
             if (file == null)
             {
@@ -179,7 +179,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             // file, which is treated as an internal error.
             if (firstLineText != null && firstLineText.Trim().Length == 0)
             {
-                ElementDeclarationHelper.RemoveCodeBlock(file, firstLineText, firstLine);
+                ElementDeclarationHelper.RemoveText(file, firstLineText, firstLine);
                 return true;
             }
 
@@ -241,7 +241,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             IProjectFileInfo file;
             IRegionInfo region;
 
-            this.GetViolationElement(this.ParentRule, out file, out region);
+            MapperHelper.ExtractFileAndRegion(this.ParentRule, out file, out region);
 
             if (file == null)
             {
@@ -283,7 +283,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                 {
                     // The empty block goes in at the widened flagged line, which places it between
                     // the two elements.
-                    ElementDeclarationHelper.InsertCodeBlock(file, lastLine, String.Empty);
+                    ElementDeclarationHelper.RightShiftNextText(file, lastLine, String.Empty);
                     return true;
                 }
             }
@@ -346,7 +346,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             IProjectFileInfo file;
             IRegionInfo region;
 
-            this.GetViolationElement(this.ParentRule, out file, out region);
+            MapperHelper.ExtractFileAndRegion(this.ParentRule, out file, out region);
 
             if (file == null)
             {
@@ -395,7 +395,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                     // above means nothing is left to fix, and the method throws.
                     if (lastLineText != null && lastLineText.Trim().Length > 0)
                     {
-                        ElementDeclarationHelper.InsertCodeBlock(file, lastLine, String.Empty);
+                        ElementDeclarationHelper.RightShiftNextText(file, lastLine, String.Empty);
                         return true;
                     }
 
@@ -461,7 +461,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             IProjectFileInfo file;
             IRegionInfo region;
 
-            this.GetViolationElement(this.ParentRule, out file, out region);
+            MapperHelper.ExtractFileAndRegion(this.ParentRule, out file, out region);
 
             if (file == null)
             {
@@ -505,7 +505,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             // already has its separator, and the method throws.
             if (lastLineText != null && lastLineText.Trim().Length > 0)
             {
-                ElementDeclarationHelper.InsertCodeBlock(file, lastLine, String.Empty);
+                ElementDeclarationHelper.RightShiftNextText(file, lastLine, String.Empty);
                 return true;
             }
 
@@ -567,7 +567,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             IProjectFileInfo file;
             IRegionInfo region;
 
-            this.GetViolationElement(this.ParentRule, out file, out region);
+            MapperHelper.ExtractFileAndRegion(this.ParentRule, out file, out region);
 
             if (file == null)
             {
@@ -624,7 +624,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                     lastLine.EndColumn = lastLineText.Length - 1;
                     // This adds at the end of the brace line rather than inserting at its start,
                     // so the blank line lands after the brace.
-                    ElementDeclarationHelper.AddCodeBlock(file, lastLine, String.Empty);
+                    ElementDeclarationHelper.RightShiftNextText(file, lastLine, String.Empty);
                     return true;
                 }
 
@@ -689,7 +689,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             IProjectFileInfo file;
             IRegionInfo region;
             
-            this.GetViolationElement(ParentRule, out file, out region);
+            MapperHelper.ExtractFileAndRegion(ParentRule, out file, out region);
             
             if (file == null)
             {
@@ -808,7 +808,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             IProjectFileInfo file;
             IRegionInfo region;
             
-            this.GetViolationElement(this.ParentRule, out file, out region);
+            MapperHelper.ExtractFileAndRegion(this.ParentRule, out file, out region);
             
             if (file == null)
             {
@@ -932,7 +932,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             IProjectFileInfo file;
             IRegionInfo region;
             
-            this.GetViolationElement(this.ParentRule, out file, out region);
+            MapperHelper.ExtractFileAndRegion(this.ParentRule, out file, out region);
             
             if (file == null)
             {

@@ -95,8 +95,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
             // replaced using the line's own indentation.
             if(ElementDeclarationHelper.IsEmptyOrWhitespace(textBeforeBracket)) {
                 elementLocation.StartColumn = braceIndex + 1;
-                ElementDeclarationHelper.ReplaceCodeBlock(projectFileInfo, elementLocation,
-                ElementDeclarationHelper.FindCleanSourceLine(sourceLine));
+                ElementDeclarationHelper.LeftShiftPreviousText(projectFileInfo, elementLocation,
+                ElementDeclarationHelper.BeforeLineText(sourceLine));
 
                 return true;
             }
@@ -108,8 +108,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
             if(ElementDeclarationHelper.IsEmptyOrWhitespace(textAfterBrace)) {
                 elementLocation.EndColumn = braceIndex + 2 +
                 ElementDeclarationHelper.GetTrailingWhitestace(textAfterBrace);
-                ElementDeclarationHelper.InsertCodeBlock(projectFileInfo, elementLocation,
-                ElementDeclarationHelper.FindCleanSourceLine(sourceLine));
+                ElementDeclarationHelper.RightShiftNextText(projectFileInfo, elementLocation,
+                ElementDeclarationHelper.BeforeLineText(sourceLine));
 
                 return true;
             }

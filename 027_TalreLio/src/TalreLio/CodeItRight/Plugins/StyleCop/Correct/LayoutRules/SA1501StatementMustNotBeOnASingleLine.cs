@@ -87,7 +87,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
             // The indentation of the source line is reused for the new line breaks, so the
             // expanded lines line up with the original.
             string leadingString =
-            ElementDeclarationHelper.FindCleanSourceLine(sourceLine);
+            ElementDeclarationHelper.BeforeLineText(sourceLine);
 
             if(!ElementDeclarationHelper.IsEmptyOrWhitespace(textBeforeClosingBrace) ||
             !ElementDeclarationHelper.IsEmptyOrWhitespace(textAfterBrace)) {
@@ -100,7 +100,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
             // would shift those columns.
             elementLocation.StartColumn = stopBraceIndex + 1;
 
-            ElementDeclarationHelper.ReplaceCodeBlock(projectFileInfo, elementLocation,
+            ElementDeclarationHelper.LeftShiftPreviousText(projectFileInfo, elementLocation,
             leadingString);
 
             // A line break is inserted after the opening bracket only when there is a statement
@@ -116,15 +116,15 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
                 elementLocation.EndColumn = startBraceIndex + 2 +
                 ElementDeclarationHelper.GetTrailingWhitestace(textAfterBrace);
 
-                ElementDeclarationHelper.InsertCodeBlock(
+                ElementDeclarationHelper.RightShiftNextText(
                 projectFileInfo, elementLocation,
-                leadingString + ElementDeclarationHelper.DefaultIndent);
+                leadingString + ElementDeclarationHelper.Space);
                 elementLocation.StartColumn = startBraceIndex + 1;
 
                 // The opening bracket is put on its own line only when nothing but whitespace
                 // comes before it on the source line.
                 if(ElementDeclarationHelper.IsEmptyOrWhitespace(textBeforeBrace)) {
-                    ElementDeclarationHelper.ReplaceCodeBlock(projectFileInfo, elementLocation,
+                    ElementDeclarationHelper.LeftShiftPreviousText(projectFileInfo, elementLocation,
                     leadingString);
                 }
             }

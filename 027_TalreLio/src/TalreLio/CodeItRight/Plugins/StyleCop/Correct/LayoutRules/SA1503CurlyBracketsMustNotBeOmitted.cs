@@ -51,7 +51,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             {
                 Sdk.Core.Reflection.IProjectFileInfo _projectFile;
                 Sdk.Core.Reflection.IRegionInfo _range;
-                GetRangeFromParentRule(ParentRule, out _projectFile, out _range);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out _projectFile, out _range);
                 if (_projectFile != null)
                 {
                     var _correctRange = (Sdk.Core.Reflection.IRegionInfo)_range.Clone();
@@ -68,25 +68,25 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                             }
                         }
 
-                        var _matchResult = _regExParentStatementType.Match(ParentRule.Text);
+                        var _matchResult = _regExParentStatementType.Match(ParentRule.Name);
                         if (_matchResult != null)
                         {
                             if (_matchResult.Success)
                             {
                                 // Moves the start column just past the line's leading whitespace
                                 // so the parser lookup lands inside the statement on that line.
-                                _correctRange.StartColumn = ElementDeclarationHelper.GetContentTabWidth(_line) + 1 + 1;
+                                _correctRange.StartColumn = ElementDeclarationHelper.BeforeLineTextLength(_line) + 1 + 1;
                                 var _statementRange = GetScopeRegionByColumn(_matchResult.Groups["parentStatementType"].Value, _projectFile, _correctRange);
                                 if (_statementRange != null)
                                 {
-                                    var _file = _projectFile.File;
-                                    var _statementContent = FileUtilityService.GetProjectFileRegionContent(_file, _statementRange.Region);
+                                    var _file = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(_projectFile);
+                                    var _statementContent = FileUtilityService.GetProjectFileRegionContent(_file, TalreLio.CodeItRight.Sdk.CodeElementFactory.GetRegion(_statementRange));
                                     if (_statementContent != null && _statementContent.Length > 0)
                                     {
                                         // The final argument true is passed to ReplaceCodeBlock
                                         // with the wrapped text; its effect is defined by
                                         // ReplaceCodeBlock.
-                                        _projectFile.ReplaceCodeBlock(_statementRange, new string[] { "{", Sdk.Mapper.Data.GetDefaultLineDelimiter(), _statementContent, Sdk.Mapper.Data.GetDefaultLineDelimiter(), "}" }.Join(), true);
+                                        _projectFile.ReplaceCodeBlock(_statementRange, string.Concat(new string[] { "{", Sdk.Mapper.Data.GetDefaultLineDelimiter(), _statementContent, Sdk.Mapper.Data.GetDefaultLineDelimiter(), "}" }), true);
                                         return true;
                                     }
                                     return false;
@@ -111,7 +111,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
         /// </summary>
         private IRegionInfo GetScopeRegionByColumn(string statementType, Sdk.Core.Reflection.IProjectFileInfo projectFile, IRegionInfo region)
         {
-            var _projectFile = projectFile.File;
+            var _projectFile = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(projectFile);
             var _parseService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
             StatementCollection _checkedStatements = new StatementCollection();
             object _parent = _parseService.GetObjectFromCursorPosition(_projectFile, region.StartLine, region.StartColumn);
@@ -188,7 +188,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                     var _statement = GetForStatement(_checkedStatements, _statementType, region.StartLine, region.StartColumn);
                     if (_statement != null)
                     {
-                        return _statement.Region.Clone();
+                        return TalreLio.CodeItRight.Sdk.CodeElementInfoFactory.GetRegionInfo(_statement.Region);
                     }
                 }
             }
@@ -219,7 +219,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                         {
                             // The position must lie outside the parent's own region for the parent
                             // to count as a match.
-                            if (_statement.Region.IsInsideRegion(column, line) == false)
+                            if (_statement.Region.IsInsideRegion(column, line) != 0)
                             {
                                 if (_statement.Statements != null && _statement.Statements.Count >= 1)
                                 {
@@ -253,7 +253,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                     {
                         if (_statement.Region != null)
                         {
-                            if (_statement.Region.IsInsideRegion(column, line) == false)
+                            if (_statement.Region.IsInsideRegion(column, line) != 0)
                             {
                                 return _statement;
                             }

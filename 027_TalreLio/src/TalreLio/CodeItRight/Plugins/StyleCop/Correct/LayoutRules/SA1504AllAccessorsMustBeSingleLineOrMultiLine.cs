@@ -41,7 +41,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             {
                 Sdk.Core.Reflection.IProjectFileInfo _projectFile;
                 Sdk.Core.Reflection.IRegionInfo _range;
-                GetRangeFromParentRule(ParentRule, out _projectFile, out _range);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out _projectFile, out _range);
                 if (_projectFile != null)
                 {
                     var _correctRange = (Sdk.Core.Reflection.IRegionInfo)_range.Clone();
@@ -65,7 +65,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                                 // opening brace and the body.
                                 var _endContent = _line.Substring(0, _closeBracket);
                                 var _restContent = _line.Substring(_openBracket + 1);
-                                var _align = ElementDeclarationHelper.GetContentAlign(_line);
+                                var _align = ElementDeclarationHelper.BeforeLineText(_line);
                                 // Returns false without editing when the text before the closing
                                 // brace or the text after the opening brace holds no content.
                                 if (ElementDeclarationHelper.HasContent(_endContent) && ElementDeclarationHelper.HasContent(_restContent))
@@ -86,8 +86,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                                         // Column numbers are 1-based: _openBracket + 2 is the
                                         // first column after the opening brace, and the body's
                                         // leading whitespace is skipped as well.
-                                        _correctRange.EndColumn = _openBracket + 2 + ElementDeclarationHelper.GetContentTabWidth(_restContent);
-                                        ElementDeclarationHelper.ReplaceRegionContent(_projectFile, _correctRange, _align + ElementDeclarationHelper.TabString);
+                                        _correctRange.EndColumn = _openBracket + 2 + ElementDeclarationHelper.BeforeLineTextLength(_restContent);
+                                        ElementDeclarationHelper.ReplaceRegion(_projectFile, _correctRange, _align + ElementDeclarationHelper.Space);
 
                                         _correctRange.StartColumn = _openBracket + 1;
                                         // A line break goes before the opening brace only when the

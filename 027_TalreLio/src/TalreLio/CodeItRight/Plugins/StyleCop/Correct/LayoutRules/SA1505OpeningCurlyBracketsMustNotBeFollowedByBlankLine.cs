@@ -88,7 +88,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
 
             IRegionInfo lineRegionInfo = (IRegionInfo)elementLocation.Clone();
 
-            string nextLine = ElementDeclarationHelper.BuildTextMovedRegion(projectFileInfo,
+            string nextLine = ElementDeclarationHelper.GetLineAfterText(projectFileInfo,
             lineRegionInfo);
 
             // A line made only of whitespace counts as blank; anything else means the reported
@@ -98,7 +98,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
                 "Internal error - The blank line not found.");
             }
 
-            ElementDeclarationHelper.ReplaceRegion(projectFileInfo, nextLine, lineRegionInfo);
+            ElementDeclarationHelper.RemoveText(projectFileInfo, nextLine, lineRegionInfo);
 
             return true;
         }

@@ -39,7 +39,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             {
                 Sdk.Core.Reflection.IProjectFileInfo _projectFile;
                 Sdk.Core.Reflection.IRegionInfo _range;
-                GetRangeFromParentRule(ParentRule, out _projectFile, out _range);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out _projectFile, out _range);
                 if (_projectFile != null)
                 {
                     var _correctRange = (Sdk.Core.Reflection.IRegionInfo)_range.Clone();

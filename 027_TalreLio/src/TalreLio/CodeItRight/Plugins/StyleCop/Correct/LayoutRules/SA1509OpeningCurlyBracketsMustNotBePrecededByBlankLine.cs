@@ -44,7 +44,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
             {
                 Sdk.Core.Reflection.IProjectFileInfo _projectFile;
                 Sdk.Core.Reflection.IRegionInfo _range;
-                GetRangeFromParentRule(ParentRule, out _projectFile, out _range);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out _projectFile, out _range);
                 if (_projectFile != null)
                 {
                     // Works on a clone so the range held by the parent rule is never changed by

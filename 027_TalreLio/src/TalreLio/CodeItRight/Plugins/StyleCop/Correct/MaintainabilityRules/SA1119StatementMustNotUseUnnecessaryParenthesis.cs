@@ -79,7 +79,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
 
             if (ParentRule != null)
             {
-                GetViolationLocation(out projectInfo, out violationLocation);
+                ParentRule.ResolveElementLocation(out projectInfo, out violationLocation);
 
                 if (projectInfo != null)
                 {

@@ -1,4 +1,5 @@
 using System;
+using App.Support;
 using System.Text.RegularExpressions;
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -90,7 +91,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
 
             if (ParentRule != null)
             {
-                GetViolationLocation(out projectInfo, out violationLocation);
+                ParentRule.ResolveElementLocation(out projectInfo, out violationLocation);
 
                 if (projectInfo != null)
                 {
@@ -108,11 +109,11 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                             // The member is looked up before the message is parsed so a
                             // declaration that cannot be found fails loudly instead of returning
                             // false.
-                            if (!GetCodeMember(projectInfo, violationLocation, lineText, out codeMember))
+                            if (!ElementDeclarationHelper.TryParseAtRegion(projectInfo, violationLocation, lineText, out codeMember))
                                 throw new CirCorrectException("Internal error - The element declaration not found.");
                             
                             // violation message
-                            var m = _violationRegex.Match(ParentRule);
+                            var m = _violationRegex.Match(ParentRule.Name);
                             // Match never returns null; a message that does not fit the pattern
                             // falls through to Success being false and the method returns false.
                             if (m != null)
@@ -196,7 +197,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                                         // Inserts at the first non-blank character so existing
                                         // indentation is kept; the regex does not need the
                                         // declaration to start there.
-                                        int firstIndex = lineText.FirstIndexOfNonEmpty();
+                                        int firstIndex = ElementDeclarationHelper.BeforeLineTextLength(lineText);
                                         tmpViolationLocation.StartColumn = firstIndex + 1; // one based identifier
                                         // StartColumn equal to EndColumn gives an empty range, so
                                         // the replace is a pure insert, e.g. indent 4 gives column

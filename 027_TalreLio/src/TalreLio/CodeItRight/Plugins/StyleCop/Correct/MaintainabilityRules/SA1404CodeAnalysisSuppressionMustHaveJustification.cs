@@ -108,7 +108,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                 // Check if the associated project file has been found
                 IProjectFileInfo inspectedProjectFile;
                 IRegionInfo elementRegion;
-                GetElementInfo(ParentRule, out inspectedProjectFile, out elementRegion);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out inspectedProjectFile, out elementRegion);
                 if (inspectedProjectFile != null)
                 {
                     // Get the region

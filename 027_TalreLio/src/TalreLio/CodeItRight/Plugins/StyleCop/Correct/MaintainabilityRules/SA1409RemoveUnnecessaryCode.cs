@@ -90,7 +90,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                 IRegionInfo elementRegion;
                 // The element region is cloned before editing so that the columns set below do not
                 // alter the region held for the violation.
-                GetElementInfo(ParentRule, out inspectedProjectFile, out elementRegion);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out inspectedProjectFile, out elementRegion);
                 if (inspectedProjectFile != null)
                 {
                     // The element region
@@ -105,7 +105,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                         if (lineText.Length > 0)
                         {
                             // Get the match for the regex expression
-                            Match regexMatch = EMPTY_STATEMENT_REGEX.Match(ParentRule.Description);
+                            Match regexMatch = EMPTY_STATEMENT_REGEX.Match(ParentRule.Name);
                             // Check for match
                             if (regexMatch != null)
                             {
@@ -157,7 +157,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
         private IRegionInfo GetStatementRegion(string statementType, IProjectFileInfo inspectedProjectFile, IRegionInfo elementRegion)
         {
             // Get the type info
-            IProjectFile projectFile = inspectedProjectFile.TypeInfo;
+            IProjectFile projectFile = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(inspectedProjectFile);
             // Get the parser service
             IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
             // Declare an statement collection
@@ -239,7 +239,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                     {
                         // Check 
                         if (statement.Region != null)
-                            return statement.Region.Clone();
+                            return statement.Region.ToRegionInfo();
                     }
                 }
             }

@@ -94,7 +94,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.NamingRules
 
             if (ParentRule != null)
             {
-                GetViolationLocation(out projectInfo, out violationLocation);
+                ParentRule.ResolveElementLocation(out projectInfo, out violationLocation);
 
                 if (projectInfo != null)
                 {
@@ -107,7 +107,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.NamingRules
                         if (lineText.Length > 0)
                         {
                             // violation message
-                            Match m = _violationRegex.Match(ParentRule);
+                            Match m = _violationRegex.Match(ParentRule.Name);
                             if (m != null)
                             {
                                 if (m.Success)
@@ -123,7 +123,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.NamingRules
                                             if (invalidIndex > 0)
                                             {
                                                 // get the language on the fly
-                                                IProjectFile projectFile = GetParentLanguage(projectInfo);
+                                                IProjectFile projectFile = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(projectInfo);
 
                                                 // violation relevant line/column points to the hungarian notation start
                                                 tmpViolationLocation.StartColumn = invalidIndex + 1;
@@ -151,7 +151,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.NamingRules
                                                     {
                                                         // Constants are searched before variables, so a
                                                         // constant wins if both report the same position.
-                                                        codeElement = GetCodeElement(field);
+                                                        codeElement = TalreLio.CodeItRight.Sdk.CodeElementInfoFactory.GetCodeElement(field);
                                                     }
                                                     else
                                                     {
@@ -165,7 +165,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.NamingRules
 
                                                             if (lconst != null)
                                                             {
-                                                                codeElement = GetCodeElement(lconst);
+                                                                codeElement = TalreLio.CodeItRight.Sdk.CodeElementInfoFactory.GetCodeElement(lconst);
                                                             }
                                                             else
                                                             {
@@ -176,7 +176,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.NamingRules
 
                                                                 if (lvariable != null)
                                                                 {
-                                                                    codeElement = GetCodeElement(lvariable);
+                                                                    codeElement = TalreLio.CodeItRight.Sdk.CodeElementInfoFactory.GetCodeElement(lvariable);
                                                                 }
                                                             }
                                                         }
@@ -213,7 +213,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.NamingRules
         private string GetCorrectName(ICodeElementInfo element, string hungarianName)
         {
             // just remove the prefix
-            string[] tmpArr = hungarianName.SplitByCapitals();
+            string[] tmpArr = Regex.Split(hungarianName, "(?<!^)(?=[A-Z])");
 
             if (tmpArr != null)
             {

@@ -116,7 +116,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.OrderingRules
         protected internal bool ReorderUsings(IProjectFileInfo projectFileInfo, IRegionInfo changedRegionInfo)
         {
             // Get project file
-            IProjectFile projectFile = Create.Project.File.FromFile(projectFileInfo);
+            IProjectFile projectFile = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(projectFileInfo);
 
             // Get CodeComletionSupport service object
             IParserService ccService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));

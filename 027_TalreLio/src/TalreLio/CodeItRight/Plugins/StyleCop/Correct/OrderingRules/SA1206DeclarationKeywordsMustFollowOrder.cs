@@ -1,4 +1,5 @@
 using System;
+using App.Support;
 using TalreLio.CodeItRight.Plugins.StyleCop.Correct;
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -58,7 +59,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.OrderingRules
                 // file means the location could not be resolved and is reported as an error below.
                 IProjectFileInfo projectFile;
                 IRegionInfo region;
-                ParentRule.GetCorrectInfo(out projectFile, out region);
+                ParentRule.ResolveElementLocation(out projectFile, out region);
                 if (projectFile != null)
                 {
                     // Works on a copy so the region held by the parent rule is not changed when
@@ -70,10 +71,10 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.OrderingRules
                     {
                         if (line.Length > 0)
                         {
-                            string declarationText;
+                            object declarationText;
                             // The declaration text is not used further; the call only confirms
                             // that the element exists before the line is edited.
-                            if (!GetElementDeclaration(projectFile, region, line, out declarationText))
+                            if (!ElementDeclarationHelper.TryParseAtRegion(projectFile, region, line, out declarationText))
                             {
                                 throw new CirCorrectException("Internal error - The element declaration not found.");
                             }

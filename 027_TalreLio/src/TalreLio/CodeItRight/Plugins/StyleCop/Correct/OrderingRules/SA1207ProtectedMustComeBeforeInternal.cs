@@ -1,4 +1,5 @@
 using System;
+using App.Support;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Plugins.StyleCop.Properties;
@@ -52,7 +53,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.OrderingRules
                 IRegionInfo changedRegionInfo;
 
                 // Retrieve check violation info
-                GetCheckViolationInfo(ParentRule, out projectFileInfo, out changedRegionInfo);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFileInfo, out changedRegionInfo);
 
                 // Check for valid info
                 if (projectFileInfo != null)
@@ -67,7 +68,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.OrderingRules
                         {
                             // The parsed element is not used here; this call only confirms that a
                             // declaration exists at the location.
-                            if (!LoadCCData(projectFileInfo, changedRegionInfo, line, out object o))
+                            if (!ElementDeclarationHelper.TryParseAtRegion(projectFileInfo, changedRegionInfo, line, out object o))
                             {
                                 throw new CirCorrectException("Internal error - The element declaration not found.");
                             }

@@ -54,7 +54,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.OrderingRules
                 IRegionInfo changedRegionInfo;
 
                 // Retrieve check violation info
-                GetCheckViolationInfo(ParentRule, out projectFileInfo, out changedRegionInfo);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFileInfo, out changedRegionInfo);
 
                 // Check for valid info
                 if (projectFileInfo != null)

@@ -58,7 +58,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.OrderingRules
                 IRegionInfo changedRegionInfo;
 
                 // Retrieve check violation info
-                GetCheckViolationInfo(ParentRule, out projectFileInfo, out changedRegionInfo);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFileInfo, out changedRegionInfo);
 
                 // Check for valid info
                 if (projectFileInfo != null)
@@ -71,7 +71,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.OrderingRules
                     if (splitIndexRegionInfo != null)
                     {
                         // Get project file
-                        IProjectFile projectFile = Create.Project.File.FromFile(projectFileInfo);
+                        IProjectFile projectFile = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(projectFileInfo);
 
                         // Get CodeComletionSupport service object
                         IParserService ccService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));

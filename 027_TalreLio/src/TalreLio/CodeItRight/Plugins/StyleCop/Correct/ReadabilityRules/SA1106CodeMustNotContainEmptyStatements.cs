@@ -55,7 +55,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
 
             if (ParentRule != null)
             {
-                GetProjectFileInfoAndRegionInfo(ParentRule, out projectFileInfo
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFileInfo
                     , out errorRegionInfo);
 
                 if (projectFileInfo != null)

@@ -1,4 +1,5 @@
 using System;
+using App.Support;
 using System.Linq;
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
@@ -56,7 +57,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
 
             if (ParentRule != null)
             {
-                GetProjectFileInfoAndRegionInfo(ParentRule, out projectFileInfo
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFileInfo
                     , out errorRegionInfo);
 
                 if (projectFileInfo != null)
@@ -120,7 +121,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                         codeLine = projectFileInfo.GetLineText(compilationUnitRegionInfo);
 
                                         // Indent the comment like the statement line
-                                        comment = GetPreSpaces(codeLine) + comment.Trim() + System.Environment.NewLine;
+                                        comment = ElementDeclarationHelper.BeforeLineText(codeLine) + comment.Trim() + System.Environment.NewLine;
 
                                         // Set the region from start of line
                                         compilationUnitRegionInfo.StartColumn = 1;
@@ -159,7 +160,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
         /// </summary>
         private IComment GetComment(IProjectFileInfo projectFileInfo, IRegionInfo changedRegionInfo)
         {
-            IProjectFile projectFile = projectFileInfo;
+            IProjectFile projectFile = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(projectFileInfo);
             IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
             ICompilationUnit compilationUnit = parserService.GetCompilationUnitFromProjectFile(projectFile);
 
@@ -186,7 +187,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
         /// </summary>
         private IRegionInfo GetCompilationUnitRegionInfo(IProjectFileInfo projectFileInfo, IRegionInfo changedRegionInfo)
         {
-            IProjectFile projectFile = projectFileInfo;
+            IProjectFile projectFile = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetProjectFile(projectFileInfo);
             IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
 
             // The area statement

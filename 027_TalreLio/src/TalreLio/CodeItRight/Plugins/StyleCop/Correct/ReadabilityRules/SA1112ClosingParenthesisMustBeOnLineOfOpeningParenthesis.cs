@@ -1,4 +1,5 @@
 using System;
+using App.Support;
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -53,7 +54,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
 
             if (ParentRule != null)
             {
-                GetProjectFileInfoAndRegionInfo(ParentRule, out projectFileInfo
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFileInfo
                     , out errorRegionInfo);
 
                 if (projectFileInfo != null)
@@ -76,13 +77,13 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                             if (codeLine.Trim().StartsWith(")")
                                 || codeLine.Trim().StartsWith("]"))
                             {
-                                string preBlock = GetPreBlock(projectFileInfo, changedRegionInfo);
+                                string preBlock = ElementDeclarationHelper.GetLineBeforeText(projectFileInfo, changedRegionInfo);
 
                                 // The removal starts at the last character of the text before the
                                 // region and runs to GetLastBreakIndex on the next line. Replacing
                                 // that span with an empty string joins the two lines.
                                 changedRegionInfo.StartColumn = preBlock.Length - 1;
-                                changedRegionInfo.EndColumn = GetLastBreakIndex(codeLine);
+                                changedRegionInfo.EndColumn = ElementDeclarationHelper.BeforeLineTextLength(codeLine) + 1;
                                 // The span always covers exactly two lines: the start line and the
                                 // line that holds the symbol.
                                 changedRegionInfo.EndLine = changedRegionInfo.StartLine + 1;

@@ -65,7 +65,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                 IProjectFileInfo fileInfo;
                 IRegionInfo region;
 
-                ParentRule.GetFileLocation(out fileInfo, out region);
+                ParentRule.ResolveElementLocation(out fileInfo, out region);
 
                 if (fileInfo == null)
                     throw new CirCorrectException("Internal error - The element location not found.");
@@ -90,7 +90,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                         {
                             // The helper receives loc directly, so any change it makes to the
                             // region affects the edit range set next.
-                            string codeBlock = ElementDeclarationHelper.GetPreviousCodeBlock(fileInfo, loc);
+                            string codeBlock = ElementDeclarationHelper.GetLineBeforeText(fileInfo, loc);
 
                             //remove blank line after code block
                             loc.StartColumn = codeBlock.Length - 1;

@@ -66,7 +66,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                 IProjectFileInfo fileInfo;
                 IRegionInfo region;
 
-                ParentRule.GetFileLocation(out fileInfo, out region);
+                ParentRule.ResolveElementLocation(out fileInfo, out region);
 
                 if (fileInfo == null)
                     throw new CirCorrectException("Internal error - The element location not found.");
@@ -87,7 +87,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                     {
                         // The previous block is read before the checks and uses loc itself, not a
                         // copy.
-                        string codeBlock = ElementDeclarationHelper.GetPreviousCodeBlock(fileInfo, loc);
+                        string codeBlock = ElementDeclarationHelper.GetLineBeforeText(fileInfo, loc);
 
                         //remove blank line before parameter list
                         if (lineText.Trim().Length > 0)

@@ -66,7 +66,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                 IProjectFileInfo fileInfo;
                 IRegionInfo region;
 
-                ParentRule.GetFileLocation(out fileInfo, out region);
+                ParentRule.ResolveElementLocation(out fileInfo, out region);
 
                 if (fileInfo == null)
                     throw new CirCorrectException("Internal error - The element location not found.");
@@ -98,7 +98,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                 region2 = (IRegionInfo)loc.Clone();
 
                                 //get blank line
-                                codeBlock = ElementDeclarationHelper.GetCodeBlock(fileInfo, region2);
+                                codeBlock = ElementDeclarationHelper.GetLineAfterText(fileInfo, region2);
 
                                 //replace line
                                 loc.StartColumn = lineText.Length - 1;
@@ -116,7 +116,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
 
                             //remove blank line before code block
                             region2 = (IRegionInfo)loc.Clone();
-                            codeBlock = ElementDeclarationHelper.GetPreviousCodeBlock(fileInfo, region2);
+                            codeBlock = ElementDeclarationHelper.GetLineBeforeText(fileInfo, region2);
 
                             if (codeBlock.Trim().StartsWith(","))
                             {

@@ -66,7 +66,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                 IProjectFileInfo fileInfo;
                 IRegionInfo region;
 
-                ParentRule.GetFileLocation(out fileInfo, out region);
+                ParentRule.ResolveElementLocation(out fileInfo, out region);
 
                 if (fileInfo == null)
                     throw new CirCorrectException("Internal error - The element location not found.");
@@ -104,7 +104,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                 region2 = (IRegionInfo)loc.Clone();
 
                                 //get blank line
-                                codeBlock = ElementDeclarationHelper.GetCodeBlock(fileInfo, region2);
+                                codeBlock = ElementDeclarationHelper.GetLineAfterText(fileInfo, region2);
 
                                 //replace line
                                 loc.StartColumn = lineText.Length - 1;
@@ -124,7 +124,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                             region2 = (IRegionInfo)loc.Clone();
                             // Checked only when the flagged line does not start with one of the
                             // listed characters.
-                            codeBlock = ElementDeclarationHelper.GetPreviousCodeBlock(fileInfo, region2);
+                            codeBlock = ElementDeclarationHelper.GetLineBeforeText(fileInfo, region2);
 
                             if (codeBlock.Trim().StartsWith(","))
                             {
@@ -142,7 +142,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
 
                             //remove blank line after code block
                             region2 = (IRegionInfo)loc.Clone();
-                            codeBlock = ElementDeclarationHelper.GetCodeBlock(fileInfo, region2);
+                            codeBlock = ElementDeclarationHelper.GetLineAfterText(fileInfo, region2);
 
                             // The third attempt runs only after the two earlier checks fail, so
                             // their order decides which join wins.

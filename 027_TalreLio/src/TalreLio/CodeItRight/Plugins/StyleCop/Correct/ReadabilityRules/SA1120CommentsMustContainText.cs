@@ -67,7 +67,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                 IProjectFileInfo fileInfo;
                 IRegionInfo region;
 
-                ParentRule.GetFileLocation(out fileInfo, out region);
+                ParentRule.ResolveElementLocation(out fileInfo, out region);
 
                 // A missing file aborts the correction with an exception, while a missing rule
                 // only returns false.

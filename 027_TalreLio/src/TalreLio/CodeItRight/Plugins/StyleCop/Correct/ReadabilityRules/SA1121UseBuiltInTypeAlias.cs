@@ -83,7 +83,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo region;
-                ParentRule.GetCorrectInfo(out projectFile, out region);
+                ParentRule.ResolveElementLocation(out projectFile, out region);
                 if (projectFile != null)
                 {
                     IRegionInfo reg = (IRegionInfo)region.Clone();
@@ -100,7 +100,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                             // The rule's info text is expected to name the alias between single
                             // quotes; without such a name nothing is replaced and the location
                             // error is thrown.
-                            string typeName = GetBuiltInTypeName(ParentRule.InfoText);
+                            string typeName = GetBuiltInTypeName(ParentRule.Name);
                             if (typeName != null)
                             {
                                 int index = GetBuildInTypeNameIndex(typeName);

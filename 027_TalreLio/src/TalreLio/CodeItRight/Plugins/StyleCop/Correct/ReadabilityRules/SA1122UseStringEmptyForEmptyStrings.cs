@@ -55,7 +55,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo region;
-                ParentRule.GetCorrectInfo(out projectFile, out region);
+                ParentRule.ResolveElementLocation(out projectFile, out region);
                 if (projectFile != null)
                 {
                     IRegionInfo reg = (IRegionInfo)region.Clone();

@@ -1,4 +1,5 @@
 using System;
+using App.Support;
 using TalreLio.CodeItRight.Plugins.StyleCop.Correct;
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -57,7 +58,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo region;
-                ParentRule.GetCorrectInfo(out projectFile, out region);
+                ParentRule.ResolveElementLocation(out projectFile, out region);
                 if (projectFile != null)
                 {
                     IRegionInfo reg = (IRegionInfo)region.Clone();
@@ -86,14 +87,14 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                     {
                                         reg.StartLine = editRegion.Region.EndLine;
 
-                                        projectFile.DeleteCodeBlock(reg);
+                                        ElementDeclarationHelper.RemoveRegionOnly(projectFile, reg);
                                     }
 
                                     // When the region begins and ends on the same line, only this
                                     // deletion takes place.
                                     reg.StartLine = editRegion.Region.StartLine;
 
-                                    projectFile.DeleteCodeBlock(reg);
+                                    ElementDeclarationHelper.RemoveRegionOnly(projectFile, reg);
 
                                     return true;
                                 }

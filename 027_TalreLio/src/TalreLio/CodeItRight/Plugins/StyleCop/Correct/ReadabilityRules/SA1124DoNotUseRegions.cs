@@ -1,4 +1,5 @@
 using System;
+using App.Support;
 using TalreLio.CodeItRight.Plugins.StyleCop.Correct;
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -56,7 +57,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo region;
-                ParentRule.GetCorrectInfo(out projectFile, out region);
+                ParentRule.ResolveElementLocation(out projectFile, out region);
                 if (projectFile != null)
                 {
                     IRegionInfo reg = (IRegionInfo)region.Clone();
@@ -85,14 +86,14 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                     {
                                         reg.StartLine = editRegion.Region.EndLine;
 
-                                        projectFile.DeleteCodeBlock(reg);
+                                        ElementDeclarationHelper.RemoveRegionOnly(projectFile, reg);
                                     }
 
                                     // A region that starts and ends on one line is handled by this
                                     // one deletion.
                                     reg.StartLine = editRegion.Region.StartLine;
 
-                                    projectFile.DeleteCodeBlock(reg);
+                                    ElementDeclarationHelper.RemoveRegionOnly(projectFile, reg);
 
                                     return true;
                                 }

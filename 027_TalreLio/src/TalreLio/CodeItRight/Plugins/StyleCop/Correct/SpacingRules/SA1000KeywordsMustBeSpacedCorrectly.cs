@@ -58,7 +58,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 
             if (ParentRule != null)
             {
-                ParentRule.GetProjectFileAndRegionInfo(out projectFile, out regionInfo);
+                ParentRule.ResolveElementLocation(out projectFile, out regionInfo);
 
                 if (projectFile != null)
                 {

@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
     using System.Text.RegularExpressions;
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk;
@@ -52,12 +53,12 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo file;
                 IRegionInfo r;
-                GetFileAndRegion(ParentRule, out file, out r);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out file, out r);
                 if (file != null)
                 {
-                    IRegionInfo region = r.Snapshot();
+                    IRegionInfo region = r.ToRegionInfo();
                     string text = file.GetLineText(region);
-                    Match m = SymbolMessageRegex.Match(ParentRule.Message);
+                    Match m = SymbolMessageRegex.Match(ParentRule.Name);
                     if (text != null && m != null)
                     {
                         string symbol = m.Groups["symbol"].Value;
@@ -77,14 +78,14 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                     // before a missing space before it.
                                     if (Array.IndexOf(DoubleOperators, symbol) >= 0)
                                     {
-                                        if (text.FollowedBy(end, " ") == false)
+                                        if (ElementDeclarationHelper.IsFollowedBy(text, end, " ") == false)
                                         {
-                                            file.InsertSpaceAfter(region);
+                                            ElementDeclarationHelper.AddSpaceAfter(file, region);
                                             return true;
                                         }
-                                        else if (text.PrecededBy(ind, " ") == false)
+                                        else if (ElementDeclarationHelper.IsPrecededBy(text, ind, " ") == false)
                                         {
-                                            file.InsertSpace(region);
+                                            ElementDeclarationHelper.AddSpaceBefore(file, region);
                                             return true;
                                         }
                                     }
@@ -93,22 +94,22 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                         // Unary case: drops the space before the symbol when the
                                         // character ahead of that space opens a group or is a
                                         // comma or "=".
-                                        if (text.PrecededBy(ind, " "))
+                                        if (ElementDeclarationHelper.IsPrecededBy(text, ind, " "))
                                         {
                                             if (SurroundedBySpace(text, ind, 1))
                                             {
-                                                file.RemoveSpaceBefore(text, region);
+                                                ElementDeclarationHelper.RemoveSpaceBefore(file, text, region);
                                                 return true;
                                             }
                                         }
 
                                         // Drops a space after the symbol unless one of
                                         // AfterSingleOpChars follows it.
-                                        if (text.FollowedBy(end, " "))
+                                        if (ElementDeclarationHelper.IsFollowedBy(text, end, " "))
                                         {
                                             if (IsAfterSpecialChar(text, end - 1, 1) == false)
                                             {
-                                                file.RemoveText(text, region);
+                                                ElementDeclarationHelper.RemoveRegionOnly(file, region);
                                                 return true;
                                             }
                                         }
@@ -117,7 +118,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                         // grouping, comma or "=" character.
                                         if (SurroundedBySpace(text, ind, 0) == false)
                                         {
-                                            file.InsertSpace(region);
+                                            ElementDeclarationHelper.AddSpaceBefore(file, region);
                                             return true;
                                         }
                                     }

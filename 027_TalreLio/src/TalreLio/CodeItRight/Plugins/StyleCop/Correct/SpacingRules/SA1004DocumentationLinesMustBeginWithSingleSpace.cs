@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -42,27 +43,27 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo file;
                 IRegionInfo r;
-                GetFileAndRegion(ParentRule, out file, out r);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out file, out r);
                 if (file != null)
                 {
-                    IRegionInfo region = r.Snapshot();
+                    IRegionInfo region = r.ToRegionInfo();
                     string text = file.GetLineText(region);
                     // Assumes the region starts at the slashes; unlike the comment fix, the
                     // slashes are not checked.
                     int index = region.StartColumn + "///".Length;
                     // Two spaces are tested first so that the excess is trimmed rather than
                     // another added.
-                    if (text.FollowedBy(index, "  "))
+                    if (ElementDeclarationHelper.IsFollowedBy(text, index, "  "))
                     {
                         region.StartColumn = index;
                         region.EndColumn = region.StartColumn + 1;
-                        file.RemoveText(text, region);
+                        ElementDeclarationHelper.RemoveRegionOnly(file, region);
                         return true;
                     }
-                    else if (text.FollowedBy(index, " ") == false)
+                    else if (ElementDeclarationHelper.IsFollowedBy(text, index, " ") == false)
                     {
                         region.StartColumn = index;
-                        file.InsertSpace(region);
+                        ElementDeclarationHelper.AddSpaceBefore(file, region);
                         return true;
                     }
                     else

@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -43,31 +44,31 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo file;
                 IRegionInfo r;
-                GetFileAndRegion(ParentRule, out file, out r);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out file, out r);
                 if (file != null)
                 {
-                    IRegionInfo region = r.Snapshot();
+                    IRegionInfo region = r.ToRegionInfo();
                     string text = file.GetLineText(region);
                     // One-based column just after the slashes; for a comment at column 5 this is
                     // 7.
                     int index = region.StartColumn + CommentBegin.Length;
-                    if (text.Substring(region.StartColumn - 1, CommentBegin.Length).EqualsEx(CommentBegin))
+                    if (text.Substring(region.StartColumn - 1, CommentBegin.Length).Equals(CommentBegin))
                     {
                         // Checked before the single space so that two spaces lose one instead of
                         // gaining another.
-                        if (text.FollowedBy(index, "  "))
+                        if (ElementDeclarationHelper.IsFollowedBy(text, index, "  "))
                         {
                             region.StartColumn = index;
                             // Covers exactly one column, so just one of the extra spaces is
                             // removed.
                             region.EndColumn = region.StartColumn + 1;
-                            file.RemoveText(text, region);
+                            ElementDeclarationHelper.RemoveRegionOnly(file, region);
                             return true;
                         }
-                        else if (text.FollowedBy(index, " ") == false)
+                        else if (ElementDeclarationHelper.IsFollowedBy(text, index, " ") == false)
                         {
                             region.StartColumn = index;
-                            file.InsertSpace(region);
+                            ElementDeclarationHelper.AddSpaceBefore(file, region);
                             return true;
                         }
                         else

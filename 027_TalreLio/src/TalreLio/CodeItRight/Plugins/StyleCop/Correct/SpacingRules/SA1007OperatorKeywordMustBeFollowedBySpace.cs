@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -43,10 +44,10 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo file;
                 IRegionInfo r;
-                GetFileAndRegion(ParentRule, out file, out r);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out file, out r);
                 if (file != null)
                 {
-                    IRegionInfo region = r.Snapshot();
+                    IRegionInfo region = r.ToRegionInfo();
                     // The extra column lets FollowedBy look at the character after the keyword.
                     region.EndColumn += 1;
                     region.EndOffset += 1;
@@ -60,13 +61,13 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                         {
                             // If the flagged text is not "operator", the method falls through and
                             // returns false.
-                            if (text.Substring(start - 1, end - start).EqualsEx(OperatorKeyword))
+                            if (text.Substring(start - 1, end - start).Equals(OperatorKeyword))
                             {
                                 // When a space already follows, the flagged location is treated as
                                 // inconsistent and an exception is thrown.
-                                if (text.FollowedBy(start, " ") == false)
+                                if (ElementDeclarationHelper.IsFollowedBy(text, start, " ") == false)
                                 {
-                                    file.InsertSpaceAfter(region);
+                                    ElementDeclarationHelper.AddSpaceAfter(file, region);
                                     return true;
                                 }
                                 else

@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -42,10 +43,10 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo file;
                 IRegionInfo r;
-                GetFileAndRegion(ParentRule, out file, out r);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out file, out r);
                 if (file != null)
                 {
-                    IRegionInfo region = r.Snapshot();
+                    IRegionInfo region = r.ToRegionInfo();
                     // Widens the span by one column to match the bounds check below.
                     region.EndColumn += 1;
                     region.EndOffset += 1;
@@ -59,12 +60,12 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                         {
                             // Only the first flagged character is tested; if it is not a space
                             // nothing changes and false is returned.
-                            if (text.Substring(start - 1, 1).EqualsEx(" "))
+                            if (text.Substring(start - 1, 1).Equals(" "))
                             {
                                 // Brings the region back to one column so only that space is
                                 // removed.
                                 region.EndColumn -= 1;
-                                file.RemoveText(text, region);
+                                ElementDeclarationHelper.RemoveRegionOnly(file, region);
                                 return true;
                             }
 

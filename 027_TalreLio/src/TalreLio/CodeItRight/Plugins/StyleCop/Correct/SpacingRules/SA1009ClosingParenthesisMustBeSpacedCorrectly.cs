@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -51,12 +52,12 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo file;
                 IRegionInfo r;
-                GetFileAndRegion(ParentRule, out file, out r);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out file, out r);
                 if (file != null)
                 {
                     // Works on a snapshot so the widened region does not alter the rule's own
                     // region.
-                    IRegionInfo region = r.Snapshot();
+                    IRegionInfo region = r.ToRegionInfo();
                     // Widens the flagged span by one column so the character just after it can be
                     // read.
                     region.EndColumn += 1;
@@ -73,75 +74,75 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                         if (text.Length >= end - 1)
                         {
                             // The flagged column holds a space rather than the parenthesis itself.
-                            if (text.Substring(start - 1, end - start).EqualsEx(" "))
+                            if (text.Substring(start - 1, end - start).Equals(" "))
                             {
                                 // A space directly before another closing parenthesis is always
                                 // removed.
-                                if (text.FollowedBy(end, ")"))
+                                if (ElementDeclarationHelper.IsFollowedBy(text, end, ")"))
                                 {
                                     // Shrinks the region back to the single flagged column before
                                     // removing it.
                                     region.EndColumn -= 1;
-                                    file.RemoveText(text, region);
+                                    ElementDeclarationHelper.RemoveRegionOnly(file, region);
                                     return true;
                                 }
 
                                 // After a closing parenthesis, the space is removed only inside a
                                 // statement expression.
-                                if (text.PrecededBy(start, ")"))
+                                if (ElementDeclarationHelper.IsPrecededBy(text, start, ")"))
                                 {
                                     if (IsStatement(region.StartLine, region.StartColumn))
                                     {
                                         region.EndColumn -= 1;
-                                        file.RemoveText(text, region);
+                                        ElementDeclarationHelper.RemoveRegionOnly(file, region);
                                         return true;
                                     }
                                 }
 
-                                if (text.PrecededBy(start, ")"))
+                                if (ElementDeclarationHelper.IsPrecededBy(text, start, ")"))
                                 {
                                     // Also removed when the next character is one of the Before
                                     // tokens, so that ") ." becomes ").".
                                     if (Array.IndexOf(Before, text.Substring(end - 1, 1)) >= 0)
                                     {
                                         region.EndColumn -= 1;
-                                        file.RemoveText(text, region);
+                                        ElementDeclarationHelper.RemoveRegionOnly(file, region);
                                         return true;
                                     }
                                 }
                             }
-                            else if (text.Substring(start - 1, end - start).EqualsEx(")"))
+                            else if (text.Substring(start - 1, end - start).Equals(")"))
                             {
-                                if (text.PrecededBy(start, " "))
+                                if (ElementDeclarationHelper.IsPrecededBy(text, start, " "))
                                 {
-                                    file.RemoveSpaceBefore(text, region);
+                                    ElementDeclarationHelper.RemoveSpaceBefore(file, text, region);
                                     return true;
                                 }
 
-                                if (text.FollowedBy(start, " "))
+                                if (ElementDeclarationHelper.IsFollowedBy(text, start, " "))
                                 {
                                     // A space after the parenthesis is removed only when a Before
                                     // token follows it.
                                     if (Array.IndexOf(Before, text.Substring(end - 1, 1)) >= 0)
                                     {
-                                        file.RemoveText(text, region);
+                                        ElementDeclarationHelper.RemoveRegionOnly(file, region);
                                         return true;
                                     }
                                 }
                             }
                             else
                             {
-                                if (text.PrecededBy(start, ")"))
+                                if (ElementDeclarationHelper.IsPrecededBy(text, start, ")"))
                                 {
-                                    if (text.IsSpaceAt(start - 1) == false)
+                                    if ((text[start - 1] == ' ') == false)
                                     {
-                                        if (text.FollowedBy(start, " ") == false)
+                                        if (ElementDeclarationHelper.IsFollowedBy(text, start, " ") == false)
                                         {
                                             // A missing space is inserted only when the flagged
                                             // text is not itself a Before token.
                                             if (Array.IndexOf(Before, text.Substring(start - 1, end - start)) < 0)
                                             {
-                                                file.InsertSpace(region);
+                                                ElementDeclarationHelper.AddSpaceBefore(file, region);
                                                 return true;
                                             }
                                         }
@@ -158,7 +159,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                             {
                                 if (reg.IsMatch(text.Substring(start - 1, end - start)))
                                 {
-                                    file.RemoveText(region);
+                                    ElementDeclarationHelper.RemoveRegionOnly(file, region);
                                     return true;
                                 }
                             }
@@ -184,7 +185,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 
             if (stInfo != null)
             {
-                IStatement st = stInfo.Linq2CodeObjectModel();
+                IStatement st = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetStatement(stInfo);
                 if (st != null)
                 {
                     IExpression ex = st.FindExpressionByLineColumn(line, column);
@@ -192,11 +193,11 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     {
                         // The expression found at that position may itself be the statement
                         // expression.
-                        if (ex.ExpressionType == ExpressionType.StatementExpress)
+                        if (ex.ExpressionType == ExpressionType.StatementExpression)
                         {
                             return true;
                         }
-                        IExpression exInCal = ex.FindByType(ExpressionType.StatementExpress);
+                        IExpression exInCal = ex.FindByType(ExpressionType.StatementExpression);
                         if (exInCal != null)
                         {
                             if (exInCal.Region != null)
@@ -215,10 +216,10 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             IExpressionInfo exInfo = ParentRule.Element as IExpressionInfo;
             if (exInfo != null)
             {
-                IExpression ex = exInfo.Linq2CodeObjectModel();
+                IExpression ex = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetExpression(exInfo);
                 if (ex != null)
                 {
-                    IExpression exInCal = ex.FindByType(ExpressionType.StatementExpress);
+                    IExpression exInCal = ex.FindByType(ExpressionType.StatementExpression);
                     if (exInCal != null)
                     {
                         if (exInCal.Region != null)

@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using App.Support;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -74,7 +75,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             }
             IProjectFileInfo projectFile;
             IRegionInfo regionInfo;
-            GetProjectFileInfoAndRegionInfo(ParentRule, out projectFile, out regionInfo);
+            MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
             const Int32 offsetIndex = 1;
             if (projectFile != null)
             {
@@ -95,7 +96,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     // which decides which space goes first.
                     if (sourceLine.Substring(startColumn, 1).Equals(" "))
                     {
-                        RemoveWhitespace(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
 
@@ -103,7 +104,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     // 2, this is index 3.
                     if (sourceLine.Substring(endColumn, 1).Equals(" "))
                     {
-                        RemoveWhitespace(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
                 }

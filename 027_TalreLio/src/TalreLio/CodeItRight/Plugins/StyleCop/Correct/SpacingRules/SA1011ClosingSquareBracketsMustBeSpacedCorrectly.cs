@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using App.Support;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -80,7 +81,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             }
             IProjectFileInfo projectFile;
             IRegionInfo regionInfo;
-            GetProjectFileInfoAndRegionInfo(ParentRule, out projectFile, out regionInfo);
+            MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
             const Int32 offsetIndex = 1;
             if (projectFile != null)
             {
@@ -100,18 +101,18 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     // is removed first.
                     if (sourceLine.Substring(startColumn, 1).Equals(" "))
                     {
-                        RemoveWhitespace(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
 
                     // An insertion needs all three conditions: the bracket is not at the end of
                     // the line, the next character is not a space, and the character at endColumn
                     // - 1 is not in symbols.
-                    if (!IsLastCharacterInTheSourceLine(sourceLine, endColumn)
+                    if (!ElementDeclarationHelper.IsEndOfLine(sourceLine, endColumn)
                         && !sourceLine.Substring(endColumn, 1).Equals(" ")
                         && Array.IndexOf(symbols, sourceLine.Substring(endColumn - offsetIndex, 1)) < 0)
                     {
-                        AddWhitespace(projectFile, region);
+                        ElementDeclarationHelper.AddSpaceAfter(projectFile, region);
                         return true;
                     }
 
@@ -122,7 +123,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                         sourceLine.Substring(endColumn, 1 + offsetIndex).Equals(" ,") ||
                         sourceLine.Substring(endColumn, 1 + offsetIndex).Equals(" ;"))
                     {
-                        RemoveWhitespace(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
                 }

@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using App.Support;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -74,7 +75,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             }
             IProjectFileInfo projectFile;
             IRegionInfo regionInfo;
-            GetProjectFileInfoAndRegionInfo(ParentRule, out projectFile, out regionInfo);
+            MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
             const Int32 offsetIndex = 1;
             if (projectFile != null)
             {
@@ -96,7 +97,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     // check is skipped.
                     if (!sourceLine.Substring(startColumn, 1).Equals(" "))
                     {
-                        RemoveWhitespace(projectFile, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
 
@@ -104,7 +105,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     // 15, this is index 16.
                     if (!sourceLine.Substring(endColumn, 1).Equals(" "))
                     {
-                        AddWhitespace(projectFile, region);
+                        ElementDeclarationHelper.AddSpaceAfter(projectFile, region);
                         return true;
                     }
                 }

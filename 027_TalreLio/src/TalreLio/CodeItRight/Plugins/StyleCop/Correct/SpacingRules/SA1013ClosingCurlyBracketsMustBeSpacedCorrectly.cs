@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using App.Support;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -75,7 +76,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             }
             IProjectFileInfo projectFile;
             IRegionInfo regionInfo;
-            GetProjectFileInfoAndRegionInfo(ParentRule, out projectFile, out regionInfo);
+            MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
             const Int32 offsetIndex = 1;
             if (projectFile != null)
             {
@@ -96,7 +97,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     // the character at startColumn is not a space.
                     if (!sourceLine.Substring(startColumn, 1).Equals(" "))
                     {
-                        RemoveWhitespace(projectFile, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
 
@@ -107,16 +108,16 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                          sourceLine.Substring(endColumn, 1 + offsetIndex).Equals(" ,") ||
                          sourceLine.Substring(endColumn, 1 + offsetIndex).Equals(" ;")))
                     {
-                        RemoveWhitespace(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
 
                     // A space is added only when the bracket is not at the end of the line and the
                     // next character is not already a space.
-                    if (!IsLastCharacterInTheSourceLine(sourceLine, endColumn)
+                    if (!ElementDeclarationHelper.IsEndOfLine(sourceLine, endColumn)
                         && !sourceLine.Substring(endColumn, 1).Equals(" "))
                     {
-                        AddWhitespace(projectFile, region);
+                        ElementDeclarationHelper.AddSpaceAfter(projectFile, region);
                         return true;
                     }
                 }

@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using App.Support;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -83,7 +84,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             }
             IProjectFileInfo projectFile;
             IRegionInfo regionInfo;
-            GetProjectFileInfoAndRegionInfo(ParentRule, out projectFile, out regionInfo);
+            MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
             const Int32 offsetIndex = 1;
             if (projectFile != null)
             {
@@ -102,18 +103,18 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     // The first rule: a space right after the bracket column is removed.
                     if (sourceLine.Substring(startColumn, 1).Equals(" "))
                     {
-                        RemoveWhitespace(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
 
                     // A space is added only when the bracket is not the line's last character, the
                     // next character is not already a space, and the character at endColumn - 1 is
                     // not in symbols.
-                    if (!IsLastCharacterInTheSourceLine(sourceLine, endColumn) &&
+                    if (!ElementDeclarationHelper.IsEndOfLine(sourceLine, endColumn) &&
                         !sourceLine.Substring(endColumn, 1).Equals(" ") &&
                         Array.IndexOf(symbols, sourceLine.Substring(endColumn - offsetIndex, 1)) < 0)
                     {
-                        AddWhitespace(projectFile, region);
+                        ElementDeclarationHelper.AddSpaceAfter(projectFile, region);
                         return true;
                     }
 
@@ -121,7 +122,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     if (sourceLine.Substring(endColumn, 1).Equals(" ") &&
                         Array.IndexOf(symbols, sourceLine.Substring(endColumn, 1)) >= 0)
                     {
-                        RemoveWhitespace(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
                 }

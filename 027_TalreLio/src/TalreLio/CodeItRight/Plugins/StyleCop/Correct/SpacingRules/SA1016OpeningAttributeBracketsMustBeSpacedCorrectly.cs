@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using App.Support;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
 using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -75,7 +76,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             }
             IProjectFileInfo projectFile;
             IRegionInfo regionInfo;
-            GetProjectFileInfoAndRegionInfo(ParentRule, out projectFile, out regionInfo);
+            MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
             const Int32 offsetIndex = 1;
             if (projectFile != null)
             {
@@ -96,7 +97,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     // one-character region at column 3, this reads index 4.
                     if (sourceLine.Substring(endColumn, 1).Equals(" "))
                     {
-                        RemoveWhitespace(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
                     }
                 }

@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
 
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -85,7 +86,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo regionInfo;
-                GetProjectFileAndLocation(ParentRule, out projectFile, out regionInfo);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
                 if (projectFile != null)
                 {
                     // The region is cloned before widening so the rule's own location is left
@@ -105,9 +106,9 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                             {
                                 // Only the space before the symbol matters for this rule; the text
                                 // after it is never touched.
-                                if (HasCharacterBefore(lineText, startIndex, new[] { @" " }))
+                                if (ElementDeclarationHelper.IsPrecededBy(lineText, startIndex, new[] { @" " }))
                                 {
-                                    RemoveCharacterBefore(projectFile, lineText, region);
+                                    ElementDeclarationHelper.RemoveSpaceBefore(projectFile, lineText, region);
                                     return true;
                                 }
 

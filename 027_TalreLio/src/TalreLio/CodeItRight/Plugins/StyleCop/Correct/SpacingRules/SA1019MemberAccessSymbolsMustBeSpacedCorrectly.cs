@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
 
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -85,7 +86,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo regionInfo;
-                GetProjectFileAndLocation(ParentRule, out projectFile, out regionInfo);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
                 if (projectFile != null)
                 {
                     // The region is cloned and widened; for the single-character dot, EndColumn
@@ -105,15 +106,15 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                             {
                                 // The space before is removed first; the space after waits for a
                                 // later call, so each call makes one edit.
-                                if (HasCharacterBefore(lineText, startIndex, new[] { @" " }))
+                                if (ElementDeclarationHelper.IsPrecededBy(lineText, startIndex, new[] { @" " }))
                                 {
-                                    RemoveCharacterBefore(projectFile, lineText, region);
+                                    ElementDeclarationHelper.RemoveSpaceBefore(projectFile, lineText, region);
                                     return true;
                                 }
 
-                                if (HasCharacterAfter(lineText, endIndex, new[] { @" " }))
+                                if (ElementDeclarationHelper.IsFollowedBy(lineText, endIndex, new[] { @" " }))
                                 {
-                                    RemoveCharacterAfter(projectFile, lineText, region);
+                                    ElementDeclarationHelper.RemoveSpaceAfter(projectFile, lineText, region);
                                     return true;
                                 }
 

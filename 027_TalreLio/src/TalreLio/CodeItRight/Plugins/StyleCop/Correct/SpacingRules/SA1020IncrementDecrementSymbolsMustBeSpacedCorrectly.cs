@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
 
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -91,7 +92,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo regionInfo;
-                GetProjectFileAndLocation(ParentRule, out projectFile, out regionInfo);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
                 if (projectFile != null)
                 {
                     // The region is cloned and widened by one so EndColumn points just past the
@@ -115,11 +116,11 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                 // lineText[startIndex - 3] is the character before the space; the
                                 // space before is removed only when it is preceded by a
                                 // non-whitespace operand, so indentation is left alone.
-                                if (HasCharacterBefore(lineText, startIndex, new[] { @" " }) && startIndex - 3 >= 0)
+                                if (ElementDeclarationHelper.IsPrecededBy(lineText, startIndex, new[] { @" " }) && startIndex - 3 >= 0)
                                 {
                                     if (!char.IsWhiteSpace(lineText[startIndex - 3]))
                                     {
-                                        RemoveCharacterBefore(projectFile, lineText, region);
+                                        ElementDeclarationHelper.RemoveSpaceBefore(projectFile, lineText, region);
                                         return true;
                                     }
                                 }
@@ -127,9 +128,9 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                 // The space after is removed only when a non-whitespace character
                                 // follows it at lineText[endIndex]; the length check keeps that
                                 // index in range.
-                                if (HasCharacterAfter(lineText, endIndex, new[] { @" " }) && endIndex < lineText.Length && !char.IsWhiteSpace(lineText[endIndex]))
+                                if (ElementDeclarationHelper.IsFollowedBy(lineText, endIndex, new[] { @" " }) && endIndex < lineText.Length && !char.IsWhiteSpace(lineText[endIndex]))
                                 {
-                                    RemoveCharacterAfter(projectFile, lineText, region);
+                                    ElementDeclarationHelper.RemoveSpaceAfter(projectFile, lineText, region);
                                     return true;
                                 }
                             }

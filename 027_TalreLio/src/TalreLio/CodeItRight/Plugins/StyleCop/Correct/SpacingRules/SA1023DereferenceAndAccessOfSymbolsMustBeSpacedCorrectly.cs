@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
 
     using TalreLio.CodeObjectModel.Reflection;
 
@@ -92,7 +93,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo regionInfo;
-                GetProjectFileAndLocation(ParentRule, out projectFile, out regionInfo);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
                 if (projectFile != null)
                 {
                     // The clone keeps the caller's region unchanged while the end is widened by
@@ -115,33 +116,33 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                 // star needing a space before.
                                 if (this.IsDereferenceSymbol())
                                 {
-                                    if (!HasCharacterAfter(lineText, endIndex, new[] { @" " }))
+                                    if (!ElementDeclarationHelper.IsFollowedBy(lineText, endIndex, new[] { @" " }))
                                     {
                                         // lineText[endIndex - 1] is the character right after the
                                         // star; no space is added before a bracket or parenthesis.
                                         if (Array.IndexOf(MatchingParenthesisCharacters, lineText.Substring(endIndex - 1, 1)) < 0)
                                         {
-                                            AddCharacterAfter(projectFile, region);
+                                            ElementDeclarationHelper.AddSpaceAfter(projectFile, region);
                                             return true;
                                         }
                                     }
 
                                     // lineText[endIndex] is the character after the space; a space
                                     // is removed only when a bracket or parenthesis follows it.
-                                    if (HasCharacterAfter(lineText, endIndex, new[] { @" " }))
+                                    if (ElementDeclarationHelper.IsFollowedBy(lineText, endIndex, new[] { @" " }))
                                     {
                                         if (Array.IndexOf(MatchingParenthesisCharacters, lineText.Substring(endIndex, 1)) >= 0)
                                         {
-                                            RemoveCharacterAfter(projectFile, lineText, region);
+                                            ElementDeclarationHelper.RemoveSpaceAfter(projectFile, lineText, region);
                                             return true;
                                         }
                                     }
 
                                     // Removing the space before is the last option, so each call
                                     // makes at most one edit.
-                                    if (HasCharacterBefore(lineText, startIndex, new[] { @" " }))
+                                    if (ElementDeclarationHelper.IsPrecededBy(lineText, startIndex, new[] { @" " }))
                                     {
-                                        RemoveCharacterBefore(projectFile, lineText, region);
+                                        ElementDeclarationHelper.RemoveSpaceBefore(projectFile, lineText, region);
                                         return true;
                                     }
 
@@ -149,33 +150,33 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                 }
                                 else
                                 {
-                                    if (!HasCharacterBefore(lineText, startIndex, new[] { @" " }))
+                                    if (!ElementDeclarationHelper.IsPrecededBy(lineText, startIndex, new[] { @" " }))
                                     {
                                         // lineText[startIndex - 2] is the character just before
                                         // the star; a star at column 1 makes this index negative
                                         // and the substring throws.
                                         if (Array.IndexOf(MatchingParenthesisCharacters, lineText.Substring(startIndex - 2, 1)) < 0)
                                         {
-                                            AddCharacterBefore(projectFile, region);
+                                            ElementDeclarationHelper.AddSpaceBefore(projectFile, region);
                                             return true;
                                         }
                                     }
 
-                                    if (HasCharacterBefore(lineText, startIndex, new[] { @" " }))
+                                    if (ElementDeclarationHelper.IsPrecededBy(lineText, startIndex, new[] { @" " }))
                                     {
                                         // A space before the star is removed only when a bracket
                                         // or parenthesis precedes it.
                                         if (Array.IndexOf(MatchingParenthesisCharacters, lineText.Substring(startIndex - 2, 1)) >= 0)
                                         {
-                                            RemoveCharacterBefore(projectFile, lineText, region);
+                                            ElementDeclarationHelper.RemoveSpaceBefore(projectFile, lineText, region);
                                             return true;
                                         }
                                     }
 
                                     // In this branch any space after the star is removed.
-                                    if (HasCharacterAfter(lineText, endIndex, new[] { @" " }))
+                                    if (ElementDeclarationHelper.IsFollowedBy(lineText, endIndex, new[] { @" " }))
                                     {
-                                        RemoveCharacterAfter(projectFile, lineText, region);
+                                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, lineText, region);
                                         return true;
                                     }
 
@@ -203,7 +204,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
         /// <returns>True if it is a dereference star.</returns>
         private bool IsDereferenceSymbol()
         {
-            IStatementInfo statementInfo = ParentRule as IStatementInfo;
+            IStatementInfo statementInfo = ParentRule.Element as IStatementInfo;
             if (statementInfo != null)
             {
                 if (statementInfo.StatementType == StatementType.Pointer)

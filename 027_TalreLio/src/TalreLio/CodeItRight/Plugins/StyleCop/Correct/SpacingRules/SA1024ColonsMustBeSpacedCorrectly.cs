@@ -1,12 +1,11 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
 
     using TalreLio.CodeObjectModel.Reflection;
 
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
-    using TalreLio.CodeItRight.Plugins.StyleCop.Utilities.CodeObjectModel;
-    using TalreLio.CodeItRight.Plugins.StyleCop.Utilities.Validation;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
     using TalreLio.CodeItRight.Sdk.Core.Reflection;
 
@@ -90,7 +89,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo regionInfo;
-                GetProjectFileAndLocation(ParentRule, out projectFile, out regionInfo);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
                 if (projectFile != null)
                 {
                     // Work on a clone so the original regionInfo can still be passed unmodified to
@@ -119,19 +118,19 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                     // Adding a missing space after is tried first; only when none
                                     // is needed is a space before removed, so each call makes at
                                     // most one edit.
-                                    if (!HasCharacterAfter(lineText, endIndex))
+                                    if (!!ElementDeclarationHelper.IsEndOfLine(lineText, endIndex))
                                     {
                                         if (
-                                            !HasCharacterAfter(lineText, endIndex, new[] { @" " }))
+                                            !ElementDeclarationHelper.IsFollowedBy(lineText, endIndex, new[] { @" " }))
                                         {
-                                            AddCharacterAfter(projectFile, region);
+                                            ElementDeclarationHelper.AddSpaceAfter(projectFile, region);
                                             return true;
                                         }
                                     }
 
-                                    if (HasCharacterBefore(lineText, startIndex, new[] { @" " }))
+                                    if (ElementDeclarationHelper.IsPrecededBy(lineText, startIndex, new[] { @" " }))
                                     {
-                                        RemoveCharacterBefore(projectFile, lineText, region);
+                                        ElementDeclarationHelper.RemoveSpaceBefore(projectFile, lineText, region);
                                         return true;
                                     }
 
@@ -143,24 +142,24 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                 {
                                     // This overload takes only the start column, unlike the other
                                     // checks that also read the line.
-                                    if (!HasCharacterBefore(startIndex))
+                                    if (!!ElementDeclarationHelper.IsLineStart(startIndex))
                                     {
                                         if (
-                                            !HasCharacterBefore(lineText, startIndex, new[] { @" " }))
+                                            !ElementDeclarationHelper.IsPrecededBy(lineText, startIndex, new[] { @" " }))
                                         {
-                                            AddCharacterBefore(projectFile, region);
+                                            ElementDeclarationHelper.AddSpaceBefore(projectFile, region);
                                             return true;
                                         }
                                     }
 
                                     // The space after is checked only once the space before is
                                     // present, so fixing both sides takes two corrections.
-                                    if (!HasCharacterAfter(lineText, endIndex))
+                                    if (!!ElementDeclarationHelper.IsEndOfLine(lineText, endIndex))
                                     {
                                         if (
-                                            !HasCharacterAfter(lineText, endIndex, new[] { @" " }))
+                                            !ElementDeclarationHelper.IsFollowedBy(lineText, endIndex, new[] { @" " }))
                                         {
-                                            AddCharacterAfter(projectFile, region);
+                                            ElementDeclarationHelper.AddSpaceAfter(projectFile, region);
                                             return true;
                                         }
                                     }
@@ -190,7 +189,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
         {
             // Only statement rules carry a statement type; any other rule kind falls to the
             // spaced-on-both-sides branch.
-            IStatementInfo statementInfo = ParentRule as IStatementInfo;
+            IStatementInfo statementInfo = ParentRule.Element as IStatementInfo;
             if (statementInfo != null)
             {
                 switch (statementInfo.StatementType)
@@ -216,16 +215,16 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
         {
             // Only member rules can reach the member's attributes; other rule kinds are never
             // treated as attribute colons.
-            IMemberInfo memberInfo = ParentRule as IMemberInfo;
+            IMemberInfo memberInfo = ParentRule.Element as IMemberInfo;
             if (memberInfo != null)
             {
-                IMember member = memberInfo.GetCodeMember();
+                IMember member = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetMember(memberInfo);
                 if (member != null)
                 {
                     AttributeSectionCollection attributes = member.Attributes;
                     if (attributes != null)
                     {
-                        IRegion regionObject = regionInfo.GetRegionObject();
+                        IRegion regionObject = TalreLio.CodeItRight.Sdk.CodeElementFactory.GetRegion(regionInfo);
                         if (regionObject != null)
                         {
                             // The first attribute section whose region contains the colon decides;

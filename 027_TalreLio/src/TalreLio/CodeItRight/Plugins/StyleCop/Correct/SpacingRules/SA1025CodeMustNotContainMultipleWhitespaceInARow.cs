@@ -43,7 +43,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 
             if (ParentRule != null)
             {
-                ParentRule.GetProjectFileAndRegionInfo(out projectFile, out regionInfo);
+                ParentRule.ResolveElementLocation(out projectFile, out regionInfo);
 
                 if (projectFile != null)
                 {
@@ -68,7 +68,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                 // b" becomes "a b".
                                 reg.StartColumn++;
 
-                                ElementDeclarationHelper.RemoveText(projectFile, reg);
+                                ElementDeclarationHelper.RemoveRegionOnly(projectFile, reg);
 
                                 return true;
                             }

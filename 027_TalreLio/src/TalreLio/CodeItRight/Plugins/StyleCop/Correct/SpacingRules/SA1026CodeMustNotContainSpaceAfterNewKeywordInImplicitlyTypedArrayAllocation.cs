@@ -1,6 +1,7 @@
 namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 {
     using System;
+    using App.Support;
 
     using TalreLio.CodeItRight.Plugins.StyleCop.Mapper;
     using TalreLio.CodeItRight.Sdk.Core.Exceptions;
@@ -87,7 +88,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 IProjectFileInfo projectFile;
                 IRegionInfo regionInfo;
-                GetProjectFileAndLocation(ParentRule, out projectFile, out regionInfo);
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFile, out regionInfo);
                 if (projectFile != null)
                 {
                     // The clone is widened by one so the shared region stays unchanged; after the
@@ -112,7 +113,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                                 // Only the character after the keyword is removed, so one pass
                                 // deletes one whitespace character; several spaces need repeated
                                 // corrections.
-                                RemoveCharacterAfter(projectFile, lineText, region);
+                                ElementDeclarationHelper.RemoveSpaceAfter(projectFile, lineText, region);
                                 return true;
                             }
                         }

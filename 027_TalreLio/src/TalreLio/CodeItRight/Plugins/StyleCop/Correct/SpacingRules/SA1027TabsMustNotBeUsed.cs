@@ -56,7 +56,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 
             if (ParentRule != null)
             {
-                GetProjectFileInfoAndRegionInfo(ParentRule, out projectFileInfo
+                MapperHelper.ExtractFileAndRegion(ParentRule, out projectFileInfo
                     , out regionInfo);
 
                 if (projectFileInfo != null)
