@@ -12,6 +12,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
   [Flags]
   public enum RuleScopes : long {
     None = 0,
+    Unknown = 0,
+    Undefined = 0,
     New = 0x1,
     Public = 0x2,
     Protected = 0x4,
@@ -262,6 +264,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     ProjectItemCSharpForm = 1L << 62,
     AssemblyWindowsForms = 1L << 62,
     DefaultPrivate = 1L << 62,
-    Runtime = 1L << 62
+    Runtime = 1L << 62,
+    /// <summary>Every defined scope (the rule designer's filter when no scope is picked).</summary>
+    AllScopes = long.MaxValue
   }
 }

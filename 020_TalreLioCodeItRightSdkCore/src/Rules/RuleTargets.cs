@@ -82,6 +82,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     XmlDoc = 1L << 49,
     AllLanguages = 1L << 50,
     /// <summary>Every type and member, operators included (rules take some out with &amp; ~).</summary>
-    CodeObjects = AllTypes | AllMembers | Operator
+    CodeObjects = AllTypes | AllMembers | Operator,
+    /// <summary>Every defined target (the rule designer's filter when no target is picked).</summary>
+    AllTargets = (1L << 51) - 1
   }
 }

@@ -391,25 +391,25 @@ namespace Holders
 				{
 					result = lvItem.SubItems[j];
 					NativeMethods.RECT rect = new NativeMethods.RECT();
-					// For LVM_GETSUBITEMRECT, rect.top carries the subitem index and rect.left the
+					// For LVM_GETSUBITEMRECT, rect.Top carries the subitem index and rect.Left the
 					// kind of rectangle wanted; 0 asks for the full bounds. The message writes the
 					// subitem's bounds back into rect.
-					rect.top = j;
-					rect.left = 0;
+					rect.Top = j;
+					rect.Left = 0;
 					int sendResult = 
 						NativeMethods.SendMessage(lv.Handle,LVM_GETSUBITEMRECT,
 						lvItem.Index,ref rect);
 					// A point left of subitem 1 lies in the first column, which holds the item
 					// text and icon.
-					if(point.X < rect.left)
+					if(point.X < rect.Left)
 					{
 						result = lvItem.SubItems[0];
 						activeColumn = 0;
 						break;
 					}
-					if(point.X >= rect.left)
+					if(point.X >= rect.Left)
 					{
-						if(point.X <= rect.right)
+						if(point.X <= rect.Right)
 						{
 							activeColumn = j;
 							break;

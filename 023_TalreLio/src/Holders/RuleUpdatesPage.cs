@@ -492,7 +492,7 @@ namespace Holders
 
 		public override void PrepareData()
 		{
-			PublishWizard wr = this.Wizard as PublishWizard;
+			PublishWizard wr = this.Window as PublishWizard;
 			if (wr != null)
 			{
 				// Loads only when the grid is empty, so going back to this page keeps the user's
@@ -511,7 +511,7 @@ namespace Holders
 
 		public override void SaveData()
 		{
-			PublishWizard wr = this.Wizard as PublishWizard;
+			PublishWizard wr = this.Window as PublishWizard;
 			if (wr != null)
 			{
 				// get existing updates
@@ -618,7 +618,7 @@ namespace Holders
 									true, sdkVersionNode.InnerText,
 									descriptionNode.InnerText,
 									DateTime.ParseExact(dateNode.InnerText, "yyyyMMdd",
-									System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat),
+									System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat).ToShortDateString(),
 									urlNode.InnerText, currentFolder, publish);
 
 								// add to collection

@@ -4,7 +4,7 @@ namespace Infragistics.Win
     using System.Drawing;
     using System.Windows.Forms;
 
-    public class Appearance : AppearanceBase
+    public partial class Appearance : AppearanceBase
     {
         public Appearance()
         {

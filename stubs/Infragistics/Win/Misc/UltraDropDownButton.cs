@@ -4,7 +4,7 @@ namespace Infragistics.Win.Misc
 {
     using System;
 
-    public class UltraDropDownButton : UltraButton
+    public partial class UltraDropDownButton : UltraButton
     {
         public object PopupItem { get; set; }
 

@@ -1,7 +1,7 @@
 // Stand-in for Infragistics.Win.UltraWinToolbars.PopupMenuTool (Infragistics NetAdvantage, not served by any registry): a toolbar button dropping down a menu of tools.
 namespace Infragistics.Win.UltraWinToolbars
 {
-    public class PopupMenuTool : ToolBase
+    public partial class PopupMenuTool : ToolBase
     {
         public PopupMenuTool(string key)
             : base(key)

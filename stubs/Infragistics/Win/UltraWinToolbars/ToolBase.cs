@@ -3,7 +3,7 @@ namespace Infragistics.Win.UltraWinToolbars
 {
     using Infragistics.Win;
 
-    public abstract class ToolBase
+    public abstract partial class ToolBase
     {
         protected ToolBase(string key)
         {

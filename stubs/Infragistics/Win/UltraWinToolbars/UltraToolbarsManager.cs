@@ -8,7 +8,7 @@ namespace Infragistics.Win.UltraWinToolbars
     using Infragistics.Win;
     using Appearance = Infragistics.Win.Appearance;
 
-    public class UltraToolbarsManager : Component
+    public partial class UltraToolbarsManager : Component
     {
         public UltraToolbarsManager()
         {

@@ -67,7 +67,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
             // reference and never disposes it.
             treeImageList = treeImagelist;
             InitializeComponent();
-            CommonGuiUtils.SetFormIcon(this, formIcon);
+            global::Analysis.FormIconHolder.SetCustomThemeColors(this, formIcon);
             fullRules = rules;
             associatedRules = currentRules;
         }

@@ -320,7 +320,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                 
                 // The selected profile was made current above, so it is what the details form and
                 // BaseProfileIndex start from.
-                using (ProfileDetailsForm dlg = new ProfileDetailsForm(null, this.cancelBtn, "My Profile"))
+                using (ProfileDetailsForm dlg = new ProfileDetailsForm(null, this.Icon, "My Profile"))
                 {
                     if (dlg.ShowDialog(this) == DialogResult.OK)
                     {

@@ -71,7 +71,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                     // {"key", "Caption"} sets only the caption. A value of the wrong type makes
                     // its cast throw InvalidCastException.
                     if (item.Length > 2) btMenu.SharedProps.ToolTipText = (string)item[2];
-                    if (item.Length > 3) btMenu.SharedProps.AppearancesSmall.Appearance = (AppearanceBase)item[3];
+                    if (item.Length > 3) btMenu.SharedProps.AppearancesSmall.Appearance = (Infragistics.Win.Appearance)item[3];
                     if (item.Length > 4) btMenu.SharedProps.DisplayStyle = (ToolDisplayStyle)item[4];
                     toolbarsManager.Tools.AddRange(new ToolBase[] { btMenu });
                     mnuRulesToolbar.Tools.AddRange(new ToolBase[] { bt });

@@ -118,7 +118,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                 // SelectFirstRule, reach it and later user selections do not.
                 profileTree.TreeView.AfterSelect += new TreeViewEventHandler(this.TreeViewAfterCheck);
 
-                if (this.get_Rules() != null)
+                if (this.Rules != null)
                 {
                     // The tree is hidden while it is cleared and refilled, and shown again only
                     // after sorting and expanding.
@@ -127,7 +127,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                     categoryNodes.Clear();
 
                     Hashtable categoriesTable = new Hashtable();
-                    string[] categories = RuleCategory.GetCategories(this.get_Rules());
+                    string[] categories = RuleCategory.GetCategories(this.Rules);
                     foreach (string name in categories)
                     {
                         if (!categoriesTable.ContainsKey(name))
@@ -140,10 +140,10 @@ namespace TalreLio.CodeItRight.RuleDesigner
                     // filter do not suppress nodes.
                     ruleByName = new Hashtable();
 
-                    int rulesCount = this.get_Rules().Count;
+                    int rulesCount = this.Rules.Count;
                     for (int i = 0; i < rulesCount; i++)
                     {
-                        IRule rule = this.get_Rules()[i];
+                        IRule rule = this.Rules[i];
 
                         if (rule != null)
                         {
@@ -224,10 +224,10 @@ namespace TalreLio.CodeItRight.RuleDesigner
             int totalFiltered = 0;
 
             // Refresh the status text
-            int rulesCount = this.get_Rules().Count;
+            int rulesCount = this.Rules.Count;
             for (int i = 0; i < rulesCount; i++)
             {
-                IRule rule = this.get_Rules()[i];
+                IRule rule = this.Rules[i];
                 if (rule != null)
                 {
                     // Null entries are not counted. Total counts every non-null rule whatever the

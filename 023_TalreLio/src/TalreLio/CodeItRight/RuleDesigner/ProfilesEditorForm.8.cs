@@ -52,7 +52,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                         rulesCollection.Add(rules[i]);
                     }
                 }
-                using (var form = new AddRuleForm2(profileService.DefaultRuleInstances, rulesCollection, this, imageList2))
+                using (var form = new AddRuleForm2(profileService.DefaultRuleInstances, rulesCollection, this.Icon, imageList2))
                 {
                     if (DialogResult.OK == form.ShowDialog(this))
                     {
@@ -452,7 +452,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                     DialogResult result = MessageBox.Show(this, "User profile is read-only.\n\nDo you want to copy the current profile into a new one and keep the changes?", "User profile {" + profileService.CurrentProfile.Name + "}", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
                     if (result == DialogResult.Yes)
                     {
-                        using (var form = new ProfileDetailsForm(profileService.CurrentProfile, this, DefaultProfileName))
+                        using (var form = new ProfileDetailsForm(profileService.CurrentProfile, this.Icon, DefaultProfileName))
                         {
                             DialogResult detailsResult = form.ShowDialog(this);
                             if (detailsResult == DialogResult.OK)

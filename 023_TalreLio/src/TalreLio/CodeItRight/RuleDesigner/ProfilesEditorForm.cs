@@ -173,7 +173,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 						ruleFilter = RuleFilter.Load();
 			
 						InitializeComponent();
-						WindowSettings.ReadXml(this, Holders.ImageResources.ProfilesEditorForm);
+						global::Analysis.FormIconHolder.SetCustomThemeColors(this, Holders.ImageResources.ProfilesEditorForm);
 						RefreshFilterLabels();
 			
 						helpBrowser.DocumentComplete += new AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler(OnDocumentCompleted);
@@ -214,7 +214,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 			
 						// If the SDK assembly is missing, the load is skipped. A failed load is
 						// logged and does not stop the form from opening.
-						string codeItRightSdkPath = FileUtilityService.Combine(FileUtilityService.IdePath, "TalreLio.CodeItRight.Sdk.dll");
+						string codeItRightSdkPath = Path.Combine(FileUtilityService.IdePath, "TalreLio.CodeItRight.Sdk.dll");
 						if (File.Exists(codeItRightSdkPath))
 						{
 								try

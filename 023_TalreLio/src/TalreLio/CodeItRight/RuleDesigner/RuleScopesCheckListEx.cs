@@ -44,7 +44,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 				{
 					// Repaints are held back while every check box is enabled or disabled in one
 					// pass.
-					this.SuspendUpdate();
+					this.SuspendLayout();
 
 					readOnly = value;
 					for(int i = 0; i < MainPanel.Controls.Count; ++i)
@@ -56,7 +56,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 						}
 					}
 					
-					this.ResumeUpdate(false);
+					this.ResumeLayout(false);
 				}
 			}
 		}
@@ -457,7 +457,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 
 		public void SynchronizeValueWithControls()
 		{
-			this.SuspendUpdate();
+			this.SuspendLayout();
 			
 			for(int i = 0; i < MainPanel.Controls.Count; ++i)
 			{
@@ -480,7 +480,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 				}
 			}
 			
-			this.ResumeUpdate(false);
+			this.ResumeLayout(false);
 		}
 		public void UpdateValue()
 		{
@@ -565,9 +565,9 @@ namespace TalreLio.CodeItRight.RuleDesigner
 		{
 			if(!ignoreEvents)
 			{
-				SuspendUpdate();
+				SuspendLayout();
 				// Set before the linked boxes are changed so their CheckedChanged handlers return
-				// at once instead of re-entering; cleared again before ResumeUpdate.
+				// at once instead of re-entering; cleared again before ResumeLayout.
 				ignoreEvents = true;
 				
 				CheckBox cb = AllCheckBox;
@@ -586,7 +586,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 				conOrLit.Checked = LiteralCheckBox.Checked && StaticCheckBox.Checked;
 			
 				ignoreEvents = false;
-				ResumeUpdate(false);
+				ResumeLayout(false);
 			}
 		}
 
@@ -595,7 +595,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 		{
 			if(!ignoreEvents)
 			{
-				SuspendUpdate();
+				SuspendLayout();
 				ignoreEvents = true;
 			
 				AbstractCheckBox.Checked = AllCheckBox.Checked;
@@ -621,7 +621,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 				conOrLit.Checked = LiteralCheckBox.Checked && StaticCheckBox.Checked;
 			
 				ignoreEvents = false;
-				ResumeUpdate(false);
+				ResumeLayout(false);
 			}
 		}
 
@@ -630,7 +630,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 		{
 			if(!ignoreEvents)
 			{
-				SuspendUpdate();
+				SuspendLayout();
 				ignoreEvents = true;
 			
 				// Ticking Const ticks both Literal and Static; with events ignored here, the Any
@@ -639,7 +639,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 				StaticCheckBox.Checked = ConstCheckBox.Checked;
 			
 				ignoreEvents = false;
-				ResumeUpdate(false);
+				ResumeLayout(false);
 			}
 		}
 		#endregion non public synchronization methods
