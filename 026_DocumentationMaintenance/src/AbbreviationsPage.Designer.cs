@@ -15,9 +15,8 @@ namespace DocumentationMaintenance
 		/// <summary>
 		/// Gets the category name.
 		/// </summary>
-		public string Description2
+		public string Description2()
 		{
-			get
 			{
 				return AbbreviationsPage.CategoryName;
 			}

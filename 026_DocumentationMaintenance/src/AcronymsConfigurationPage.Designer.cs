@@ -5,6 +5,7 @@ namespace DocumentationMaintenance
 
     using TalreLio.GhostDoc;
     using TalreLio.GhostDoc.Gui;
+    using TalreLio.LorvoLor;
 
     internal class AcronymsConfigurationPage : RtfHelpPage
     {

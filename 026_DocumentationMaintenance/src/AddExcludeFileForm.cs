@@ -18,6 +18,7 @@ namespace DocumentationMaintenance
 	using TalreLio.GhostDoc;
 	using TalreLio.GhostDoc.Gui;
 	using TalreLio.GhostDoc.Gui.Dialogs;
+	using TalreLio.CodeItRight.Gui;
 
 	/// <summary>
 	/// This form is used to add files that should be ignored by GhostDoc.

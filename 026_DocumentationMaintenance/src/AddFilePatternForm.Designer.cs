@@ -16,7 +16,7 @@ namespace DocumentationMaintenance {
             this.okButton = new Infragistics.Win.Misc.UltraButton();
             this.cancelButton = new Infragistics.Win.Misc.UltraButton();
             this.infoLabel = new System.Windows.Forms.Label();
-            this.filePatternTextBox = new TalreLio.GhostDoc.Gui.FlatTextBox();
+            this.filePatternTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.SuspendLayout();
             this.okButton.Anchor =  (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
             this.okButton.Location = new System.Drawing.Point(100, 65);
@@ -75,7 +75,7 @@ namespace DocumentationMaintenance {
         private Infragistics.Win.Misc.UltraButton okButton;
         private Infragistics.Win.Misc.UltraButton cancelButton;
         private System.Windows.Forms.Label infoLabel;
-        private TalreLio.GhostDoc.Gui.FlatTextBox filePatternTextBox;
+        private TalreLio.CodeItRight.Gui.FlatTextBox filePatternTextBox;
         public AddFilePatternForm() {
             InitializeComponent();
             this.Icon = TalreLio.GhostDoc.VsPackage.IconResource400;

@@ -9,6 +9,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {

@@ -262,9 +262,9 @@ namespace DocumentationMaintenance {
         }
 
 
-        private static List<Tuple<string, string>> GetNamedDivPairs(HTMLDocument doc, string tagName, string namedLike, string attributeName) {
+        private static List<System.Tuple<string, string>> GetNamedDivPairs(HTMLDocument doc, string tagName, string namedLike, string attributeName) {
            
-            List<Tuple<string, string>> result = new List<Tuple<string, string>>();
+            List<System.Tuple<string, string>> result = new List<System.Tuple<string, string>>();
 
             var divElems = doc.getElementsByTagName(tagName);
             if (divElems != null) {
@@ -273,7 +273,7 @@ namespace DocumentationMaintenance {
                         // Each pair holds the trimmed class name and the attribute value, with an
                         // empty string for a missing value.
                         string attribute = div.getAttribute(attributeName, 0) != null ? div.getAttribute(attributeName, 0).ToString() : string.Empty;
-                        result.Add(new Tuple<string, string>(!string.IsNullOrEmpty(div.className) ? div.className.Trim() : string.Empty, attribute));
+                        result.Add(new System.Tuple<string, string>(!string.IsNullOrEmpty(div.className) ? div.className.Trim() : string.Empty, attribute));
                     }
                 }
             }

@@ -54,6 +54,10 @@ namespace DocumentationMaintenance
 				// drawing for it.
 				return true;
 			}
+			public DrawPhase GetPhasesToFilter(ref UIElementDrawParams drawParams)
+			{
+				return DrawPhase.BeforeDrawElement;
+			}
 
 			#endregion
 		}

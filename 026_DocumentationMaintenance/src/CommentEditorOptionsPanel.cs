@@ -37,9 +37,8 @@ namespace DocumentationMaintenance
     /// <returns>
     /// 	<para>Returns the display name of this component.</para>
     /// </returns>
-    public string Description2
+    public string Description2()
     {
-      get
       {
         return DisplayNameText;
       }

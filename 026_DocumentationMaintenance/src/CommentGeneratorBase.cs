@@ -140,9 +140,9 @@ namespace DocumentationMaintenance
 			set { generatedComment = value; }
 		}
 
-		public virtual string DefaultText
+		public virtual string DefaultText()
 		{
-			get { return defaultText; }
+			{ return defaultText; }
 		}
 
 		public string ContentSeparator()

@@ -17,6 +17,7 @@ using TalreLio.Refactoring.Utils;
 using TalreLio.Spelling;
 using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 using TalreLio.Spelling.Parsers;
+using Word = TalreLio.Spelling.Word;
 
 namespace DocumentationMaintenance
 {

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Text;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 
 namespace DocumentationMaintenance
 {

@@ -53,7 +53,7 @@ namespace DocumentationMaintenance
         /// Namespace overload. Every language except Visual Basic is wrapped in a doc element, and
         /// that includes JavaScript.
         /// </summary>
-        public static string BuildDocComment(ProjectFileContext context, TalreLio.GhostDoc.NamespaceRule rule, TalreLio.GhostDoc.NamespaceRuleArgs arguments, object codeElement)
+        public static string BuildDocComment(ProjectFileContext context, TalreLio.GhostDoc.NamespaceRule rule, TalreLio.LorvoLor.NamespaceRuleArgs arguments, object codeElement)
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
             if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.Basic)
@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
         /// Type overload. Only languages other than Visual Basic and JavaScript get the doc
         /// wrapper. The opening and closing checks must stay in step.
         /// </summary>
-        public static string BuildDocComment<TArgs>(ProjectFileContext context, TalreLio.GhostDoc.TypeRule<TArgs> rule, TArgs arguments, object codeElement) where TArgs : TalreLio.GhostDoc.TypeRuleArgs
+        public static string BuildDocComment<TArgs>(ProjectFileContext context, TalreLio.GhostDoc.TypeRule<TArgs> rule, TArgs arguments, object codeElement) where TArgs : TalreLio.LorvoLor.TypeRuleArgs
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
             if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.Basic)

@@ -73,9 +73,8 @@ namespace DocumentationMaintenance
 		/// <summary>
 		/// Always returns the constant "Maintenance".
 		/// </summary>
-		public string Description2
+		public string Description2()
 		{
-			get
 			{
 				return name;
 			}

@@ -34,6 +34,10 @@ namespace DocumentationMaintenance
                 // Returning true stops the grid from drawing its own border over this one.
                 return true;
             }
+            public DrawPhase GetPhasesToFilter(ref UIElementDrawParams drawParams)
+            {
+                return DrawPhase.BeforeDrawElement;
+            }
         }
 
         /// <summary>

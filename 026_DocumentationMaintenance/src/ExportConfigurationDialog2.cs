@@ -10,6 +10,9 @@ namespace DocumentationMaintenance
     using Acme.GhostDoc;
     using Acme.GhostDoc.Gui;
     using Acme.GhostDoc.Gui.Controls;
+    using TalreLio.GhostDoc;
+    using TalreLio.GhostDoc.Gui;
+    using TalreLio.GhostDoc.Gui.Controls;
 
     /// <summary>
     /// Dialog that shows the rule configuration as a checkable tree and writes the checked items to

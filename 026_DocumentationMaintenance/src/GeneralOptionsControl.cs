@@ -11,9 +11,9 @@ namespace DocumentationMaintenance
 			InitializeSettings();
 		}
 
-		public string Description2
+		public string Description2()
 		{
-			get { return PanelName; }
+			{ return PanelName; }
 		}
 	}
 }

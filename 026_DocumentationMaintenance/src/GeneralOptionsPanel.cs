@@ -10,6 +10,7 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
+using TalreLio.CodeItRight.Gui;
 using Constants = TalreLio.Core.Constants;
 
 namespace DocumentationMaintenance
@@ -78,9 +79,9 @@ namespace DocumentationMaintenance
 		}
 		#region IDescribable Members
 
-		public string Description2
+		public string Description2()
 		{
-			get { return PanelName; }
+			{ return PanelName; }
 		}
 
 		public new void Refresh()

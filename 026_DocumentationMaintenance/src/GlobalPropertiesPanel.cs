@@ -36,9 +36,9 @@ namespace DocumentationMaintenance
 			resCustomizer.SetCustomizedString("DeleteSingleRowMessageTitle", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
 		}
 
-		public string Description2
+		public string Description2()
 		{
-			get { return PanelCaption; }
+			{ return PanelCaption; }
 		}
 		
 		private UltraGrid _grid;

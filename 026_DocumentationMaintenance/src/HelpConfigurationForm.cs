@@ -10,6 +10,7 @@ using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.Spelling.Services;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {
@@ -46,7 +47,7 @@ namespace DocumentationMaintenance
         private UltraButton browseImageButton;
 
         private System.Windows.Forms.Label imageFolderLabel;
-        private TalreLio.GhostDoc.Gui.FlatTextBox nameTextBox;
+        private TalreLio.CodeItRight.Gui.FlatTextBox nameTextBox;
 
         private UltraButton actionButton;
 

@@ -72,7 +72,7 @@ namespace DocumentationMaintenance
                 else
                 {
                     // Only the "Dark" theme name maps to FlatDark; every other name gets FlatGray.
-                    string theme = ((IThemeService)ServiceManager.Services.GetService(typeof(IThemeService))).CurrentThemeName == "Dark" ? "FlatDark" : "FlatGray";
+                    string theme = ((IThemeService)ServiceManager.Services.GetService(typeof(IThemeService))).CurrentTheme == "Dark" ? "FlatDark" : "FlatGray";
 
                     if (!ApplyHtmlHelpTheme(fullUrl, theme))
                         return String.Empty;

@@ -9,7 +9,6 @@ namespace DocumentationMaintenance
     using EnvDTE;
     using EnvDTE80;
     using TalreLio.CodeObjectModel;
-    using TalreLio.CodeObjectModel.Collections;
     using TalreLio.CodeObjectModel.Reflection;
     using TalreLio.Core.Utils;
     using TalreLio.GhostDoc;

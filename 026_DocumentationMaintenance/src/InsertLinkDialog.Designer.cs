@@ -12,9 +12,9 @@ namespace DocumentationMaintenance
         {
             this.OKButton = new Infragistics.Win.Misc.UltraButton();
             this.CancelBtn = new Infragistics.Win.Misc.UltraButton();
-            this.TitleTextBox = new TalreLio.GhostDoc.Gui.FlatTextBox();
+            this.TitleTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.UrlLabel = new System.Windows.Forms.Label();
-            this.UrlTextBox = new TalreLio.GhostDoc.Gui.FlatTextBox();
+            this.UrlTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.TextLabel = new System.Windows.Forms.Label();
             this.OpenInNewWindowCheckBox = new System.Windows.Forms.CheckBox();
             this.SuspendLayout();
@@ -115,9 +115,9 @@ namespace DocumentationMaintenance
         #endregion
 
         private System.Windows.Forms.Label UrlLabel;
-        private TalreLio.GhostDoc.Gui.FlatTextBox UrlTextBox;
+        private TalreLio.CodeItRight.Gui.FlatTextBox UrlTextBox;
         private System.Windows.Forms.Label TextLabel;
-        private TalreLio.GhostDoc.Gui.FlatTextBox TitleTextBox;
+        private TalreLio.CodeItRight.Gui.FlatTextBox TitleTextBox;
         private Infragistics.Win.Misc.UltraButton OKButton;
         private Infragistics.Win.Misc.UltraButton CancelBtn;
         private System.Windows.Forms.CheckBox OpenInNewWindowCheckBox;

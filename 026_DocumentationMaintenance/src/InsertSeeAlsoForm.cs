@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using Infragistics.Win.Misc;
 using TalreLio.GhostDoc.Gui;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {

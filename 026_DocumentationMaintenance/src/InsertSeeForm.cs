@@ -10,11 +10,11 @@ namespace DocumentationMaintenance
     {
         private System.Windows.Forms.Label urlLabel;
 
-        private TalreLio.GhostDoc.Gui.FlatTextBox urlTextBox;
+        private TalreLio.CodeItRight.Gui.FlatTextBox urlTextBox;
 
         private System.Windows.Forms.Label textLabel;
 
-        private TalreLio.GhostDoc.Gui.FlatTextBox titleTextBox;
+        private TalreLio.CodeItRight.Gui.FlatTextBox titleTextBox;
 
         private UltraButton okButton;
         private UltraButton cancelButton;
@@ -74,9 +74,9 @@ namespace DocumentationMaintenance
         {
             this.okButton = new UltraButton();
             this.cancelButton = new UltraButton();
-            this.titleTextBox = new TalreLio.GhostDoc.Gui.FlatTextBox();
+            this.titleTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.urlLabel = new System.Windows.Forms.Label();
-            this.urlTextBox = new TalreLio.GhostDoc.Gui.FlatTextBox();
+            this.urlTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.textLabel = new System.Windows.Forms.Label();
             this.SuspendLayout();
             this.okButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using TalreLio.GhostDoc.Gui;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {

@@ -326,9 +326,8 @@ namespace DocumentationMaintenance
 
 		#region Properties
 
-		public override string DefaultText
+		public override string DefaultText()
 		{
-			get
 			{
 				// shouldTrimSummary also marks the inherited comment as already computed, so the
 				// lookup runs at most once per instance; other owners return the current
@@ -395,7 +394,7 @@ namespace DocumentationMaintenance
 				return null;
 			}
 
-			defaultText = DefaultText;
+			defaultText = DefaultText();
 
 			if(owner2 is IMethod)
 			{

@@ -16,9 +16,9 @@ namespace DocumentationMaintenance
         private DevComponents.DotNetBar.SuperTooltipInfo SuperTooltipInfo;
         private System.ComponentModel.Container components;
 
-        public string Description2
+        public string Description2()
         {
-            get { return name; }
+            { return name; }
         }
 
         protected override void Dispose(bool disposing)
@@ -155,9 +155,9 @@ namespace DocumentationMaintenance
         private System.ComponentModel.Container components;
         private Label InfoLabel;
 
-        public string Description2
+        public string Description2()
         {
-            get { return name; }
+            { return name; }
         }
 
         protected override void Dispose(bool disposing)

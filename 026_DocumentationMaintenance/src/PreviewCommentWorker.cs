@@ -10,9 +10,6 @@ using EnvDTE80;
 using EnvDTE;
 
 using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.CodeObjectModel.Reflection.Implementation;
-using TalreLio.CodeObjectModel.Reflection.Implementation.AssemblyParser;
-using TalreLio.CodeObjectModel.Reflection.Implementation.Shared;
 using TalreLio.GhostDoc;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;

@@ -249,9 +249,8 @@ namespace DocumentationMaintenance
 		/// <summary>
 		/// Gets the inherited default text of the property.
 		/// </summary>
-		public override string DefaultText
+		public override string DefaultText()
 		{
-			get
 			{
 				// shouldTrimSummary doubles as a loaded flag: the inherited text is fetched once
 				// and then reused. For other owner kinds, defaultText keeps whatever a constructor
@@ -294,7 +293,7 @@ namespace DocumentationMaintenance
 			{
 				return null;
 			}
-			defaultText = DefaultText;
+			defaultText = DefaultText();
 			if (owner2 is IPropertyBase)
 			{
 				ExtraTags = TypeReferenceCollector.CollectReferences((IPropertyBase)owner2);

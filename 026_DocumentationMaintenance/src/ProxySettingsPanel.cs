@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Infragistics.Win.Misc;
 using TalreLio.Core;
 using TalreLio.GhostDoc.Gui;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {
@@ -37,9 +38,8 @@ namespace DocumentationMaintenance
         /// <summary>
         /// Gets the panel's configuration group (option node path).
         /// </summary>
-        public string Description2
+        public string Description2()
         {
-            get
             {
                 return ProxySettingsPanel.ConfigGroup;
             }

@@ -7,6 +7,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {

@@ -55,9 +55,9 @@ namespace DocumentationMaintenance
         /// <summary>
         /// <see cref="IDescribable.Description2"/>
         /// </summary>
-        public string Description2
+        public string Description2()
         {
-            get { return pageName; }
+            { return pageName; }
         }
 
         private RuleMetaInfoManager InternalMetaInfo

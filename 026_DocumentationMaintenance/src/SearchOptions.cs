@@ -3,6 +3,7 @@ namespace DocumentationMaintenance
     using System;
 
     using TalreLio.GhostDoc.T4;
+    using TalreLio.CodeItRight;
 
     /// <summary>
     /// One mutable instance is shared: the dialog writes every field on Find Next, and the editor

@@ -13,6 +13,7 @@ namespace DocumentationMaintenance
     using TalreLio.Core.Utils;
     using TalreLio.GhostDoc.Gui;
     using TalreLio.Spelling.State;
+    using TalreLio.CodeItRight.Gui;
 
     /// <summary>
     /// The class represents the options dictionary page.

@@ -11,6 +11,7 @@ using TalreLio.GhostDoc.Platform;
 using TalreLio.Spelling.Services;
 using System.Collections.Generic;
 using System.Data;
+using AttributeCollection = System.ComponentModel.AttributeCollection;
 
 namespace DocumentationMaintenance
 {
@@ -46,9 +47,9 @@ namespace DocumentationMaintenance
 
         #region IDescribable Members
 
-        public string Description2
+        public string Description2()
         {
-            get { return GeneralTitle; }
+            { return GeneralTitle; }
         }
 
         /// <summary>

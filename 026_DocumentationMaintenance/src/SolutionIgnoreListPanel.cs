@@ -9,6 +9,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.Spelling.Services;
 using TalreLio.Core.Utils;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance {
     /// <summary>

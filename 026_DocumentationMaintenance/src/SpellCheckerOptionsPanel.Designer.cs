@@ -8,6 +8,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.Spelling.State;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {

@@ -12,6 +12,7 @@ using TalreLio.GhostDoc.Gui;
 using TalreLio.GhostDoc.Gui.Dialogs;
 using TalreLio.Spelling.Services;
 using TalreLio.Spelling.State;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {

@@ -60,7 +60,7 @@ namespace DocumentationMaintenance
 
         #endregion
 
-        public string Description2 => PageName;
+        public string Description2() => PageName;
 
         /// <summary>
         /// components owns ttHelp, so disposing it also releases the tooltip.

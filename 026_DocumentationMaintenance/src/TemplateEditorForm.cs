@@ -13,6 +13,7 @@ using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc.Platform;
+using ActiproSoftware.SyntaxEditor;
 
 namespace DocumentationMaintenance
 {

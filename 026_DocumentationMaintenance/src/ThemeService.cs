@@ -91,7 +91,7 @@ namespace DocumentationMaintenance
                     return themeName;
                 }
 
-                // An unknown or missing id gives null, and CurrentThemeName then falls back to
+                // An unknown or missing id gives null, and CurrentTheme then falls back to
                 // LightOrDarkTheme.
                 return null;
             }
@@ -317,7 +317,7 @@ namespace DocumentationMaintenance
 
         public event EventHandler ThemeChanged;
 
-        public string CurrentThemeName
+        public string CurrentTheme
 {
             get
             {
@@ -540,9 +540,9 @@ namespace DocumentationMaintenance
         {
             if (ThemeChanged != null)
             {
-                string theme = CurrentThemeName;
+                string theme = CurrentTheme;
 
-                // CurrentThemeName is never empty, so after the first raise the event fires only
+                // CurrentTheme is never empty, so after the first raise the event fires only
                 // when the name differs ordinally.
                 if (String.IsNullOrEmpty(lastThemeName) ||
                     !string.Equals(lastThemeName, theme))

@@ -25,7 +25,7 @@ namespace DocumentationMaintenance
         private static readonly StringBuilder dictionaryBuffer = new StringBuilder(1024 * 1024);
 
         private System.Windows.Forms.GroupBox dictionaryGroupBox;
-        private TalreLio.GhostDoc.Gui.FlatTextBox dictionaryTextBox;
+        private TalreLio.CodeItRight.Gui.FlatTextBox dictionaryTextBox;
         private System.Windows.Forms.PictureBox dictionaryHintPictureBox;
         private DevComponents.DotNetBar.SuperTooltip superTooltip;
         private System.ComponentModel.Container components;
@@ -68,7 +68,7 @@ namespace DocumentationMaintenance
         {
             components = new System.ComponentModel.Container();
             this.dictionaryGroupBox = new System.Windows.Forms.GroupBox();
-            this.dictionaryTextBox = new TalreLio.GhostDoc.Gui.FlatTextBox();
+            this.dictionaryTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.dictionaryHintPictureBox = new System.Windows.Forms.PictureBox();
             this.superTooltip = new DevComponents.DotNetBar.SuperTooltip();
             this.SuspendLayout();

@@ -1,6 +1,7 @@
 using DocumentationMaintenance;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
+using TalreLio.CodeItRight.Gui;
 
 namespace TalreLio.GhostDoc.Gui
 {

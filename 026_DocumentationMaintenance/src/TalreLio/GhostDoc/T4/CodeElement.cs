@@ -2,7 +2,7 @@ namespace TalreLio.GhostDoc.T4
 {
 	using System;
 	using System.Collections.Generic;
-	using DocumentationMaintenance;
+	using global::DocumentationMaintenance;
 	using EnvDTE;
 	using EnvDTE80;
 	using TalreLio.CodeObjectModel.Reflection;

@@ -5,7 +5,7 @@ namespace TalreLio.GhostDoc.Package.Utils
   using TalreLio.Core.Services;
   using TalreLio.CodeObjectModel.Reflection;
   using TalreLio.Core.ExceptionHandling;
-  using DocumentationMaintenance;
+  using global::DocumentationMaintenance;
 
   /// <summary>
   /// A helper class for command line operations.
