@@ -1,6 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using System.Xml;
+using System.Xml.Xsl;
+using System.Reflection;
+using TalreLio.CodeItRight.AddInCommands;
 using Analysis;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
@@ -50,13 +57,8 @@ namespace TalreLio.Tests
                 + "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"A\", \"A/A.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A01}\"\nEndProject\n"
                 + "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"B\", \"B/B.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A02}\"\nEndProject\n");
 
-            new ServiceRegistrar(true).Initialize(null);
-            IProjectService projects = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
-            projects.OpenSolutionFromFileName(solution, null);
-            ProjectEntryRegistrar.RegisterSolution(projects.CurrentOpenSolution);
-            var profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
-            profiles.SetCurrentProfile(0);
-            return projects.CurrentOpenSolution;
+            new TalreLio.CodeItRight.VsPackage().Initialize(solution, null, null, Path.Combine(folder, "Properties.xml"));
+            return ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
         }
 
         [Fact]
@@ -125,6 +127,74 @@ namespace TalreLio.Tests
             else
                 service.CollectProjectFileMetrics(null, null).ExportToXml(xml, null);
             Assert.Equal(first, System.Xml.Linq.XDocument.Load(xml).Descendants(element).First().Attribute("name").Value);
+        }
+
+        // RunCommandLine behind its gates for /solution:Sample.sln /crData:Sample.crdata /useAnalyzeList
+        // /out:{SolutionName}-{ProjectName}-{Date}-{Time}.xml /outHtml:Sample.html /sendto:qa@example.com /mailSubject:{SolutionName}
+        [Fact]
+        public void TheCommandLinesReportPathWritesTheXmlAndHtmlReports()
+        {
+            ISolution solution = Open();
+            string bad = Path.Combine(folder, "A", "Bad.cs");
+            string crData = Path.Combine(folder, "Sample.crdata");
+            File.WriteAllText(crData, "<CRData version=\"2.0\"><AnalyzeList>" + bad + "</AnalyzeList></CRData>");
+            RulesCollection violations = null, rules = null;
+            FileCollection files = null;
+            ProjectCollection projects = null;
+            string[] includes = null;
+            new TalreLio.CodeItRight.VsPackage().LoadExcludes(crData, ref violations, ref rules, ref files, ref projects, ref includes, true);
+            // AnalyzeFromCommandLineCommand.Run behind its licence check: only the files of the AnalyzeList.
+            RulesCollection result = RunCommandDispatcher.Default.Analyze(new AnalyzeFromCommandLineCommand(), null, violations, rules, files, projects, includes, 0, null, null);
+            Assert.NotEmpty(result);
+            Assert.All(result.Cast<IRule>(), r => Assert.Equal(bad, r.GetFullFileName()));
+
+            Type program = Type.GetType("CommandLine.CommandLineProgram, TalreLio.CodeItRight.Cmd", true);
+            string xml = (string)program.GetMethod("GetFullPath", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(string), typeof(string), typeof(bool) }, null)
+                .Invoke(null, new object[] { Path.Combine(folder, "Sample.sln"), Path.Combine(folder, "{SolutionName}-{ProjectName}-{Date}-{Time}.xml"), true });
+            Assert.Matches(@"/Sample\.sln-Sample-\d{4}_\d\d_\d\d-\d\d_\d\d_\d\d\.xml$", xml);
+            result.ExportToXml(xml, null, "Default", "CriticalError", "3.3.18070", string.Empty, new object[] { violations, rules, files, projects }, null);
+
+            // /sendto: the report mailed through the SMTP settings, to a one-mail server on this machine.
+            var smtp = new TcpListener(IPAddress.Loopback, 0);
+            smtp.Start();
+            var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            properties.SetProperty("SmtpServer", "localhost");
+            properties.SetProperty("SmtpPort", ((IPEndPoint)smtp.LocalEndpoint).Port.ToString());
+            Task<string> mail = Task.Run(() => ReceiveOneMail(smtp));
+            program.GetMethod("SendMessage", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { xml, "qa@example.com", "{SolutionName} report", Path.Combine(folder, "Sample.sln") });
+            Assert.Contains("RCPT TO:<qa@example.com>", mail.Result);
+            Assert.Contains("Subject: Sample.sln report", mail.Result);
+            Assert.Contains("name=" + Path.GetFileName(xml), mail.Result);
+
+            // /outHtml without /outXsl: the stylesheet the program ships in <InstalledAppPath>/Xsl.
+            string html = Path.Combine(folder, "Sample.html");
+            var transform = new XslTransform();
+            transform.Load(Path.Combine(Path.Combine(FileUtilityService.InstalledAppPath, "Xsl"), "ViolationsReport.xsl"), new XmlUrlResolver());
+            transform.Transform(xml, html, new XmlUrlResolver());
+            Assert.Contains("<td>" + result[0].ID + "</td>", File.ReadAllText(html));
+        }
+
+        private static string ReceiveOneMail(TcpListener smtp)
+        {
+            using (TcpClient client = smtp.AcceptTcpClient())
+            {
+                var reader = new StreamReader(client.GetStream());
+                var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+                var mail = new System.Text.StringBuilder();
+                bool data = false;
+                writer.WriteLine("220 localhost");
+                for (string line = reader.ReadLine(); line != null && !line.StartsWith("QUIT"); line = reader.ReadLine())
+                {
+                    mail.AppendLine(line);
+                    if (!data || line == ".")
+                    {
+                        data = !data && line == "DATA";
+                        writer.WriteLine(data ? "354 Go on" : "250 OK");
+                    }
+                }
+                smtp.Stop();
+                return mail.ToString();
+            }
         }
 
         [Fact]

@@ -31,7 +31,16 @@ namespace Analysis
 				UnhandledExceptionManager.LogHandler("TalreLio.CodeItRight.Cmd, AnalyzeFromCommandLineCommand: evaluation expired.");
 				throw new LicenseException(typeof(AnalyzeFromCommandLineCommand));
 			}
+			return Analyze(command, projectFileName, excludeViolations, excludeRules, excludeFiles, excludeProjects, includes, severityThresholdValue, analyzeAfter, analyzeAfterRelDate);
+		}
 
+		/// <summary>
+		/// The analysis behind the licence check.
+		/// </summary>
+		internal RulesCollection Analyze(AnalyzeFromCommandLineCommand command, string projectFileName, RulesCollection excludeViolations,
+			RulesCollection excludeRules, FileCollection excludeFiles, ProjectCollection excludeProjects, string[] includes,
+			int severityThresholdValue, DateTime? analyzeAfter, string analyzeAfterRelDate)
+		{
 			IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 			ISolution solution = projectService.CurrentOpenSolution;
 			if (solution == null)
