@@ -28,6 +28,14 @@ namespace ExpressionEvaluation
 						expression.ReturnType = expression.InnerExpressions[0].ReturnType;
                     return;
 
+                // A primary node holds the expression it stands for (a name, a call, an access ...),
+                // which the expression evaluator resolves by its kind.
+                case ExpressionType.Primary :
+                        ExpressionEvaluator.Evaluate(expression.InnerExpressions[0], only_declaration);
+                        expression.Value = expression.InnerExpressions[0].Value;
+                        expression.ReturnType = expression.InnerExpressions[0].ReturnType;
+                    return;
+
                 case ExpressionType.ArrayCreation :
                 case ExpressionType.Creation :
                     CreationExpression.Evaluate(expression, only_declaration);

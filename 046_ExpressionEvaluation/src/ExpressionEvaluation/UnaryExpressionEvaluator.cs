@@ -12,8 +12,11 @@ namespace ExpressionEvaluation
 				// Nothing is evaluated for typeof.
 				case ExpressionType.Typeof:
 					break;
+				// A unary level node holds its operand, a primary expression, and takes its result.
                 case ExpressionType.Unary:
-					ExpressionDispatcher.Evaluate( expression, ignoreCase );
+					ExpressionDispatcher.Evaluate( expression.InnerExpressions[0], ignoreCase );
+					expression.Value = expression.InnerExpressions[0].Value;
+					expression.ReturnType = expression.InnerExpressions[0].ReturnType;
 					break;
 				case ExpressionType.Cast:
 					CastExpressionResolver.ResolveCastType( expression, ignoreCase );

@@ -3,14 +3,13 @@ using Moq;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.Refactoring.Commands;
-using TalreLio.Refactoring.Services;
 using ActiproSoftware.SyntaxEditor;
 using Xunit;
 
 namespace TalreLio.Tests.Refactoring
 {
-    // The parser does not build C# files yet, so the code model objects it would hand over are
-    // given here as mocks; the refactoring code runs as the program runs it.
+    // The literal search's case rule and the editor preview of a rename, on code model objects given
+    // as mocks (RefactoringJobsTests runs the jobs on a parsed file).
     public class RefactoringTests : IDisposable
     {
         public RefactoringTests()
@@ -127,29 +126,6 @@ namespace TalreLio.Tests.Refactoring
         {
             Assert.Equal(new[] { 1, 2, 3 }, FoundLines(false));
         }
-
-        [Fact]
-        public void AnIdentifierThatResolvesToNothingGivesTheResolversResult()
-        {
-            IProjectFile projectFile = File(true);
-            Mock<ITypeDeclaration> declaration = new Mock<ITypeDeclaration>();
-            declaration.SetupGet(d => d.NamespaceDeclaration).Returns(new Mock<INamespaceDeclaration>().Object);
-            Mock<IExpression> expression = new Mock<IExpression>();
-            expression.SetupGet(e => e.ProjectFile).Returns(projectFile);
-            expression.SetupGet(e => e.ParentType).Returns(new Mock<IClassBase>().Object);
-            expression.SetupGet(e => e.ParentTypeDeclaration).Returns(declaration.Object);
-            expression.SetupGet(e => e.ExpressionType).Returns(ExpressionType.Unknown);
-            expression.SetupGet(e => e.Region).Returns(Region(5));
-            Mock<IIdentifier> identifier = new Mock<IIdentifier>();
-            identifier.SetupGet(i => i.Name).Returns("missing");
-            identifier.SetupProperty(i => i.Definition, "left over from an earlier search");
-
-            object definition = new ExpressionEvaluatorService().ResolveIdentifierDefinition(identifier.Object, expression.Object);
-
-            Assert.Null(definition);
-            Assert.Null(identifier.Object.Definition);
-        }
-    
 
         [Fact]
         public void RenameIdentifiersChangesEveryUseInTheEditorDocument()

@@ -298,7 +298,7 @@ namespace TalreLio.Refactoring.Commands
                                 // instead of a call.
                                 if (identifier.Parent is IProperty)
                                 {
-                                    if (identifier.Type == IdentifierType.Declaration)
+                                    if (identifier.Type == IdentifierType.Definition)
                                     {
                                         IProperty identifierCachedProperty = null;
                                         IMethod identifierCachedGetAccessorMethod = null;
@@ -487,7 +487,7 @@ namespace TalreLio.Refactoring.Commands
                             // The declaration region is turned into the accessor methods by
                             // ProcessIdentifier and logged there, so the generic replace and log
                             // below are skipped.
-                            if (identifier.Type == IdentifierType.Declaration)
+                            if (identifier.Type == IdentifierType.Definition)
                             {
                                 IProperty identifierCachedProperty = null;
                                 IMethod identifierCachedGetAccessorMethod = null;

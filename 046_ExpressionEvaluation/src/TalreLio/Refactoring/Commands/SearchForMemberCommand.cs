@@ -136,7 +136,7 @@ namespace TalreLio.Refactoring.Commands
             for (int i = 0; i < identifiers.Count; i++)
             {
                 IIdentifier id = identifiers[i];
-                if (IsSearchedIdentifier(projectFile, type, id))
+                if (IsSearchedIdentifier(projectFile, type, id, null))
                 {
                     AddRegion(id.Parent, id, projectFile);
                 }
@@ -154,7 +154,7 @@ namespace TalreLio.Refactoring.Commands
             for (int i = 0; ids != null && i < ids.Count; i++)
             {
                 IIdentifier id = ids[i];
-                if (IsSearchedIdentifier(expression.ProjectFile, expression.ParentType as IClassBase, id))
+                if (IsSearchedIdentifier(expression.ProjectFile, expression.ParentType as IClassBase, id, expression))
                 {
                     AddRegion(expression, id, expression.ProjectFile);
                 }
@@ -194,7 +194,8 @@ namespace TalreLio.Refactoring.Commands
             _projectFileRegions.Add(projectFile.FullName, new ProjectFileSortedRegions(projectFile, regions));
 
             IExpression expression = parent as IExpression;
-            if (expression != null && _referencedExpressions != null)
+            // A variable's initializer is reached through its statement too; it is listed once.
+            if (expression != null && _referencedExpressions != null && _referencedExpressions.IndexOf(expression) < 0)
             {
                 _referencedExpressions.Add(expression);
             }
@@ -215,7 +216,7 @@ namespace TalreLio.Refactoring.Commands
             }
         }
 
-        private bool IsSearchedIdentifier(IProjectFile projectFile, IClassBase type, IIdentifier id)
+        private bool IsSearchedIdentifier(IProjectFile projectFile, IClassBase type, IIdentifier id, IExpression expression)
         {
             if (type == null || !string.Equals(_sourceName, id.Name,
                 _isCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))
@@ -225,6 +226,11 @@ namespace TalreLio.Refactoring.Commands
 
             MemberIdentifierResolver resolver = new MemberIdentifierResolver(
                 type.TypeDeclarations[projectFile.FullName].NamespaceDeclaration, type, CurrentMember);
+            // An identifier of an expression is resolved there first, as the other searches do.
+            if (expression != null)
+            {
+                resolver.ResolveIdentifierFromExpression(id, expression, true);
+            }
             if (id.Definition != null && resolver.IsSearchedIdentifier(id, CurrentMember))
             {
                 return true;

@@ -131,6 +131,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				// Every child is evaluated, but only the first child's result is kept; with no
 				// children the expression keeps its earlier Value.
 				case ExpressionType.Expression:
+				case ExpressionType.Assignment:
 				{
 					int countArgs = expression.InnerExpressions.Count;
 					for (int i = 0; i < countArgs; i++)
