@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Analysis;
+using App.Support;
+using TalreLio.CodeItRight.Plugins.StyleCop;
+using TalreLio.CodeItRight.Plugins.StyleCop.Adapters;
+using TalreLio.CodeItRight.RulesEngine.Services;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using Xunit;
+
+namespace TalreLio.Tests.StyleCop
+{
+    // The engine with the plug-in in its Plugins folder, over a one-file solution.
+    [Collection("ServiceManager")]
+    public class StyleCopPluginTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "stylecop-" + Guid.NewGuid().ToString("N"));
+
+        // The checker's violations as its ViolationEncountered event gives them to the provider.
+        private sealed class Found : IViolationSource
+        {
+            public List<ViolationEventArgsAdapter> Violations = new List<ViolationEventArgsAdapter>();
+            public bool IsEnabled { get { return true; } }
+            public IEnumerable<ViolationEventArgsAdapter> GetViolations(string sourceFile, string settingsFile, string projectFolder) { return Violations; }
+            public void Execute() { }
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+        }
+
+        private IProjectFile Open(string source)
+        {
+            // The program's folder: a rule assembly, the SDK file and the plug-in in Plugins.
+            foreach (string file in new[] { "TalreLio.CodeItRight.Rules.General.dll", "TalreLio.CodeItRight.Sdk.dll", "Plugins/TalreLio.CodeItRight.Plugins.StyleCop.dll" })
+            {
+                string target = Path.Combine(FileUtilityService.InstalledAppPath, file.StartsWith("TalreLio.CodeItRight.Rules") ? "Rules/" + file : file);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(RemoteLoaderTests.Out(file), target, true);
+            }
+            Directory.CreateDirectory(Path.Combine(folder, "A"));
+            File.WriteAllText(Path.Combine(folder, "A", "Sample.cs"), source);
+            File.WriteAllText(Path.Combine(folder, "A", "A.csproj"), "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup><OutputType>Library</OutputType></PropertyGroup><ItemGroup><Compile Include=\"Sample.cs\" /></ItemGroup></Project>");
+            string solution = Path.Combine(folder, "Sample.sln");
+            File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\nProject(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"A\", \"A/A.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A01}\"\nEndProject\n");
+
+            new ServiceRegistrar(true).Initialize(null);
+            var projects = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
+            projects.OpenSolutionFromFileName(solution, null);
+            ProjectEntryRegistrar.RegisterSolution(projects.CurrentOpenSolution);
+            ((IProfileService)ServiceManager.Services.GetService(typeof(IProfileService))).SetCurrentProfile(0);
+            return projects.CurrentOpenSolution.Projects[0].ProjectFiles[0];
+        }
+
+        // A violation of a rule in a method, at the given line and columns.
+        private static ViolationEventArgsAdapter Violation(string id, int line, int column, int endColumn)
+        {
+            StyleCopViolationProvider.StyleCopTypeLoader.GetInstance();
+            Type method = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "StyleCop.CSharp").GetType("StyleCop.CSharp.Method");
+            IRegion region = ((IParserService)ServiceManager.Services.GetService(typeof(IParserService))).CreateRegion(line, column, -1, line, endColumn, -1);
+            return (ViolationEventArgsAdapter)typeof(ViolationEventArgsAdapter).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0]
+                .Invoke(new object[] { "SpacingRules", id, "Message of " + id, "Description", true, true, 0, line, region, null, null, method });
+        }
+
+        [Fact]
+        public void TheCheckerRunsFromThePluginsFolderDuringABatchAnalysis()
+        {
+            // The served checker holds the C# parser only (its rules package is not served): the
+            // syntax error is the one violation it reports, and it names no element to map to.
+            Open("namespace A\n{\n    public class B\n    {\n        public void M(\n        {\n        }\n    }\n}\n");
+            ((IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService))).SetProperty("RunStyleCopPlugin", true.ToString());
+            var plugins = (TalreLio.CodeItRight.Services.PluginService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.Services.PluginService));
+            plugins.BeforeAnalyze();
+            Assert.True(plugins.IsStyleCopAvailable);
+
+            var analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
+            var rules = analysis.RunAnalysis(((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution, true, new AnalyzeService.AnalysisOptions());
+            Assert.DoesNotContain(rules.Cast<IRule>(), r => r.ID.StartsWith("SA"));
+        }
+
+        [Fact]
+        public void ViolationsBecomeRulesOnTheirFileAndLineAndCorrectTheText()
+        {
+            IProjectFile file = Open("namespace A\n{\n    public class B\n    {\n        public void M()\n        {\n            //missing space\n            int a = 1;\n        }\n    }\n}\n");
+            var found = new Found();
+            found.Violations.Add(Violation("SA1005", 7, 13, 28));
+            found.Violations.Add(Violation("SA1200", 8, 13, 23));
+
+            var rules = new Analyzer(found, null, null).Run(file, -1, -1).Cast<IRule>().ToList();
+
+            // The IDE's part, where corrections edit the open document: its DTE over the solution on disk.
+            var dte = new VisualStudio.StandIn.StandInDte();
+            dte.Solution.Open(Path.Combine(folder, "Sample.sln"));
+            dte.Documents.Open(file.FullName, "Text", false);
+            ServiceManager.Services.AddService(new AmbienceAddInService(dte, null));
+            ServiceManager.Services.AddService(new UndoContextService());
+            var package = new Moq.Mock<IPackageService>();
+            package.Setup(p => p.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))).Returns(new Moq.Mock<Microsoft.VisualStudio.Shell.Interop.IVsRunningDocumentTable>().Object);
+            ServiceManager.Services.AddService(package.As<IService>().Object);
+
+            IRule comment = rules.Single(r => r.ID == "SA1005");
+            Assert.EndsWith("Sample.cs", comment.File);
+            Assert.Equal("7", comment.LineNumber);
+            Assert.True(comment.Correct(0));
+
+            // A rule without a correction of its own leaves a TODO comment on its line.
+            IRule other = rules.Single(r => r.ID == "SA1200");
+            Assert.Equal(new[] { "Create TODO item" }, other.AutoCorrectionOptions);
+            Assert.True(other.Correct(0));
+            dte.Documents.SaveAll();
+            string[] lines = File.ReadAllLines(file.FullName);
+            Assert.Equal("            // missing space", lines[6]);
+            Assert.Contains("TODO: Fix - Message of SA1200", lines[7]);
+        }
+    }
+}
