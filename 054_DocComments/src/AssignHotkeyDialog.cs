@@ -303,7 +303,7 @@ namespace DocComments
 
 					if (cmd == "Edit.DeleteBackwards")
 					{
-						object[] scopes = (object[])currCommand.Scopes;
+						object[] scopes = (object[])currCommand.Bindings;
 
 						if (scopes.Length == 0)
 						{

@@ -55,7 +55,7 @@ namespace DocComments {
                     if (!suppressReset) {
                         IndigoBadgerHolder.Invoke(owner.eventScopeCheckBox, false);
                     }
-                    SingletonHolder0232.Execute();
+                    SingletonHolder0232.Invoke();
                 } catch (Exception ex) {
                     UnhandledExceptionManager.LogExceptionHandler(ex);
                 }
@@ -67,7 +67,7 @@ namespace DocComments {
                     if (!keepSecondaryState) {
                         IndigoBadgerHolder.Invoke(owner.methodScopeCheckBox, false);
                     }
-                    SingletonHolder0232.Execute();
+                    SingletonHolder0232.Invoke();
                 } catch (Exception ex) {
                     UnhandledExceptionManager.LogExceptionHandler(ex);
                 }

@@ -13,8 +13,8 @@ namespace DocComments
             this.configurationBox = new System.Windows.Forms.ComboBox();
             this.labelPrefix = new System.Windows.Forms.Label();
             this.patternComboBox = new System.Windows.Forms.ComboBox();
-            this.browseOutputButton = new System.Windows.Forms.Button();
-            this.browseImageButton = new System.Windows.Forms.Button();
+            this.browseOutputButton = new Infragistics.Win.Misc.UltraButton();
+            this.browseImageButton = new Infragistics.Win.Misc.UltraButton();
             this.helpPathTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.generalGroupBox = new System.Windows.Forms.GroupBox();
             this.chmFormatCheck = new System.Windows.Forms.CheckBox();
@@ -23,9 +23,9 @@ namespace DocComments
             this.eventScopeCheckBox = new System.Windows.Forms.CheckBox();
             this.codeSampleCheckBox = new System.Windows.Forms.CheckBox();
             this.codeSampleIconPictureBox = new System.Windows.Forms.PictureBox();
-            this.openHelpButton = new System.Windows.Forms.Button();
-            this.loadButton = new System.Windows.Forms.Button();
-            this.selectTagsButton = new System.Windows.Forms.Button();
+            this.openHelpButton = new Infragistics.Win.Misc.UltraButton();
+            this.loadButton = new Infragistics.Win.Misc.UltraButton();
+            this.selectTagsButton = new Infragistics.Win.Misc.UltraButton();
             this.tagsHeaderLabel = new System.Windows.Forms.Label();
             this.projectListView = new TalreLio.CodeItRight.Gui.FlatListView();
             this.primaryImageLink = new TalreLio.GhostDoc.Gui.ImageLink();
@@ -49,7 +49,7 @@ namespace DocComments
             this.noticeLabel = new System.Windows.Forms.Label();
             this.formatTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.formatIconPictureBox = new System.Windows.Forms.PictureBox();
-            this.formatButton = new System.Windows.Forms.Button();
+            this.formatButton = new Infragistics.Win.Misc.UltraButton();
             this.superTooltip = new DevComponents.DotNetBar.SuperTooltip();
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
             this.formatLabel = new System.Windows.Forms.Label();

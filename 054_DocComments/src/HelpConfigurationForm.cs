@@ -14,6 +14,7 @@ using FlatListView = TalreLio.CodeItRight.Gui.FlatListView;
 using FlatTextBox = TalreLio.CodeItRight.Gui.FlatTextBox;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
+using Analysis;
 
 namespace DocComments
 {

@@ -258,8 +258,8 @@ namespace DocComments
         private void OptionsForm_FormClosed(object sender, FormClosedEventArgs e)
         {
             IPropertyService service1 = (IPropertyService) ServiceManager.Services.GetService(typeof(IPropertyService));
-            service1.SetProperty("OptionDialogWidth", this.Size.Width);
-            service1.SetProperty("OptionDialogHeight", this.Size.Height);
+            service1.SetProperty("OptionDialogWidth", this.Size.Width.ToString());
+            service1.SetProperty("OptionDialogHeight", this.Size.Height.ToString());
         }
 
         private void OptionsForm_Load(object sender, EventArgs e)
@@ -318,7 +318,7 @@ namespace DocComments
                 file1.Load();
                 using (ConfigurationImportDialog form1 = new ConfigurationImportDialog())
                 {
-                    form1.CurrentConfiguration = file1.RuleConfigurationSection;
+                    form1.CurrentConfiguration = file1.Configuration;
                     form1.DefaultConfiguration = this.ruleConfiguration;
                     // The form's configuration is replaced, and subscribers are notified, only
                     // when the import dialog returns OK.

@@ -9,6 +9,7 @@ using TalreLio.GhostDoc.Gui;
 using TalreLio.GhostDoc.MetaInfo;
 using TalreLio.LorvoLor.Rules;
 using TalreLio.GhostDoc.Platform;
+using TalreLio.GhostDoc;
 using TalreLio.Core.Utils;
 
 namespace DocComments
@@ -31,7 +32,7 @@ namespace DocComments
                 if (metaInfoManager == null)
                 {
                     metaInfoManager = new RuleMetaInfoManager();
-                    metaInfoManager.LoadCategories(typeof(ConstructorDefaultRule));
+                    metaInfoManager.Add(typeof(TalreLio.GhostDoc.Rules.ConstructorDefaultRule).Assembly);
                 }
                 return metaInfoManager;
             }
@@ -107,7 +108,7 @@ namespace DocComments
             this.ruleTreeView.RemovingRule += delegate(object sender, RuleTreeCancelEventArgs e)
             {
                 DialogResult result = MessageBox.Show(this, string.Format("Are you sure you want to remove the rule{0}\"{1}\"?",
-                    Environment.NewLine, e.Rule.DisplayName), TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, MessageBoxButtons.YesNo);
+                    Environment.NewLine, e.Rule.Name), TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, MessageBoxButtons.YesNo);
                 if (result != DialogResult.Yes)
                     e.Cancel = true;
             };
@@ -116,9 +117,9 @@ namespace DocComments
                 AddRuleDialog form = new AddRuleDialog();
                 form.MetaInfo = MetaInfoManager;
                 form.Category = e.Category;
-                RuleCollection category = ruleTreeView.Configuration[e.Category];
+                RuleCollection category = ruleTreeView.Configuration.GetRules(e.Category);
 
-                foreach (Rule rule in category)
+                foreach (TalreLio.GhostDoc.Rule rule in category)
                     form.ReportExistingRule(rule);
 
                 DialogResult result = form.ShowDialog();
@@ -127,7 +128,7 @@ namespace DocComments
                 {
                     EditRuleDialog dialog = new EditRuleDialog();
                     dialog.Rule = e.Rule;
-                    dialog.MetaInfo = MetaInfoManager.Lockup(e.Rule);
+                    dialog.MetaInfo = MetaInfoManager.GetMetaInfo(e.Rule);
                     dialog.SelectDisplayNameOnStartup = true;
                     if (dialog.ShowDialog() != DialogResult.OK)
                         e.Rule = null;
@@ -140,7 +141,7 @@ namespace DocComments
             {
                 EditRuleDialog dialog = new EditRuleDialog();
                 dialog.Rule = e.Rule;
-                dialog.MetaInfo = MetaInfoManager.Lockup(e.Rule);
+                dialog.MetaInfo = MetaInfoManager.GetMetaInfo(e.Rule);
                 dialog.ShowDialog();
             };
             this.Controls.Add(this.ruleTreeView);

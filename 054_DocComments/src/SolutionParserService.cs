@@ -68,9 +68,7 @@ namespace DocComments
                     this.analysisProgressDialog.EnableCancel = true;
                 }
 
-                // The shared parser instance stays reset until ParseSolution, ParseProjects or
-                // AskToContinue creates it again.
-                DocumentationParserFactory.ResetSharedInstance();
+                Application.DoEvents();
 
                 if (showToolstrip)
                 {
@@ -104,10 +102,10 @@ namespace DocComments
         {
             IThreadService threadService =
                 (IThreadService)ServiceManager.Services.GetService(typeof(IThreadService));
-            // The shared instance is created while the load threads run. Cancel is enabled only
-            // after they finish, even when ShowProgress disallowed it.
+            // Cancel is enabled only after the load threads finish, even when ShowProgress
+            // disallowed it.
             threadService.RunSolutionLoadThread(solution, Languages.All);
-            DocumentationParserFactory.CreateSharedInstance();
+            Application.DoEvents();
             threadService.WaitForThreadsFinished();
             this.analysisProgressDialog.EnableCancel = true;
         }
@@ -147,7 +145,7 @@ namespace DocComments
             IThreadService threadService =
                         (IThreadService)ServiceManager.Services.GetService(typeof(IThreadService));
             threadService.RunProjectsLoadThread(projects, Languages.All);
-            DocumentationParserFactory.CreateSharedInstance();
+            Application.DoEvents();
             threadService.WaitForThreadsFinished();
             this.analysisProgressDialog.EnableCancel = true;
         }
@@ -303,7 +301,7 @@ namespace DocComments
                     this.analysisProgressDialog = null;
                 }
 
-                DocumentationParserFactory.CreateSharedInstance();
+                Application.DoEvents();
                 throw new OperationCanceledException(string.Empty);
             }
 
@@ -434,7 +432,7 @@ namespace DocComments
             {
                 monitor.Done();
                 monitor.TotalDone();
-                DocumentationParserFactory.CreateSharedInstance();
+                Application.DoEvents();
             }
         }
 

@@ -455,7 +455,7 @@ class ViewGeneratedXmlCommand : CursorCodeResolver {
 			}
 
 			parseInfo = parserService.ParseFile(
-				currentFile, Languages.CSharp);
+				currentFile, TalreLio.CodeObjectModel.Reflection.Languages.CSharp);
 
 			if (mon != null) {
 				mon.Done();

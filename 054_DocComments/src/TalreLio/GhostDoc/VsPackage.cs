@@ -878,7 +878,7 @@ namespace TalreLio.GhostDoc
 
             try
             {
-                TextManagerListener.GetInstance().AdviseEvents();
+                TripleSlashCommentListener.GetInstance().AdviseEvents();
             }
             catch (Exception ex)
             {
@@ -915,16 +915,6 @@ namespace TalreLio.GhostDoc
                 UnhandledExceptionManager.GenericExceptionHandler(ex);
             }
 
-            // initialize project events
-            try
-            {
-                TripleSlashCommentListener.GetInstance().AdviseEvents();
-            }
-            catch (Exception ex)
-            {
-                UnhandledExceptionManager.GenericExceptionHandler(ex);
-            }
-
             // check last time checked subscription/update
             int delay = 900000; // first time in fifteen minutes
             int period = 86400000; // interval of twenty-four hours
@@ -946,7 +936,7 @@ namespace TalreLio.GhostDoc
 
             try
             {
-                TextManagerListener.GetInstance().UnadviseEvents();
+                TripleSlashCommentListener.GetInstance().UnadviseEvents();
             }
             catch (Exception ex)
             {
@@ -1146,7 +1136,7 @@ namespace TalreLio.GhostDoc
                     }
                 }
 
-                if (TextManagerListener.GetInstance().IsDebugMode())
+                if (DteAccessor.GetInstance().IsInDebugMode())
                 {
                     hes.LogHandler("Unexpected finish of automatic update, because in debug mode.");
                     return;
