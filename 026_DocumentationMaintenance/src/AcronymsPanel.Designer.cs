@@ -1,6 +1,7 @@
 namespace DocumentationMaintenance {
     using TalreLio.GhostDoc;
     using TalreLio.Core.Utils;
+    using TalreLio.LorvoLor;
     internal class AcronymsPanel : System.Windows.Forms.UserControl, IDescribable {
         private System.ComponentModel.IContainer components;
         protected override void Dispose(bool disposing) {

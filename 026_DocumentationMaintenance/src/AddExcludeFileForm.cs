@@ -98,7 +98,7 @@ namespace DocumentationMaintenance
             this.components = new System.ComponentModel.Container();
             this.OKButton = new Infragistics.Win.Misc.UltraButton();
             this.CancelBtn = new Infragistics.Win.Misc.UltraButton();
-            this.FilterTextBox = new TalreLio.GhostDoc.Gui.FlatTextBox();
+            this.FilterTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.parametersUltraGrid = new Infragistics.Win.UltraWinGrid.UltraGrid();
             this.label2 = new System.Windows.Forms.Label();
             this.InfoLabel = new System.Windows.Forms.Label();

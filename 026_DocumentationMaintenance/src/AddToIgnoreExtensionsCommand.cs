@@ -36,10 +36,10 @@ namespace DocumentationMaintenance
                     {
                         // Path.GetExtension keeps the leading dot, so C:\src\Foo.cs shows "Ignore
                         // '.cs' extension". An empty path shows "Ignore '' extension".
-                        windowHandle.Text = string.Format(
+                        WindowHelper2.SetCommandText(windowHandle, string.Format(
                             CultureInfo.CurrentCulture,
                             AddToIgnoreExtensionsMessage,
-                            Path.GetExtension(selectedFile));
+                            Path.GetExtension(selectedFile)));
                     }
                     return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
                 }
@@ -77,7 +77,7 @@ namespace DocumentationMaintenance
                 spellCheckerService.SpellKernel.AddToIgnoreExtension(fileExtension);
 
                 // clear the spelling words of the file
-                SpellingAdornmentManager.Instance.ClearSpellingWordsInFile(fileExtension);
+                SpellingAdornmentManager.Instance().ClearSpellingWordsInFile(fileExtension);
             }
             catch (Exception ex)
             {

@@ -33,10 +33,10 @@ namespace DocumentationMaintenance
 
                     if (selectedFile != null)
                     {
-                        windowHandle.Text = string.Format(
+                        WindowHelper2.SetCommandText(windowHandle, string.Format(
                             CultureInfo.CurrentCulture,
                             AddToIgnoreFilesMessage,
-                            Path.GetFileName(selectedFile));
+                            Path.GetFileName(selectedFile)));
                     }
                     return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;
                 }
@@ -73,7 +73,7 @@ namespace DocumentationMaintenance
                 spellCheckerService.SpellKernel.AddToIgnoreFile(fileName);
 
                 // clear the spelling words of the file
-                SpellingAdornmentManager.Instance.ClearSpellingWordsInFile(fileName);
+                SpellingAdornmentManager.Instance().ClearSpellingWordsInFile(fileName);
             }
             catch (Exception ex)
             {

@@ -86,7 +86,7 @@ namespace DocumentationMaintenance
         {
             try
             {
-                ((SpellCheckerService)ServiceManager.Services.GetService(typeof(SpellCheckerService))).SpellKernel().AddToUserDictionary(element.Word);
+                ((SpellCheckerService)ServiceManager.Services.GetService(typeof(SpellCheckerService))).SpellKernel.AddToUserDictionary(element.Word);
 
                 SpellingAdornmentManager.Instance().ClearSpellingWord(element);
 

@@ -60,9 +60,8 @@ namespace DocumentationMaintenance
         System.Windows.Forms.Timer inactiveFileCheckTimer = new System.Windows.Forms.Timer();
 
         static AdornmentManager instance = new AdornmentManager();
-        public static AdornmentManager Instance
+        public static AdornmentManager Instance()
         {
-            get
             {
                 return instance;
             }

@@ -215,8 +215,8 @@ namespace DocumentationMaintenance
                         // getter and setter elements are written. With neither Getter, Setter nor
                         // Both, none of them are written.
                         Accessors accessors = GetPreferredAccessor(property);
-                        bool hasGetter = accessors == Accessors.Getter || accessors == Accessors.Both;
-                        bool hasSetter = accessors == Accessors.Setter || accessors == Accessors.Both;
+                        bool hasGetter = accessors == Accessors.Get || accessors == Accessors.GetAndSet;
+                        bool hasSetter = accessors == Accessors.Set || accessors == Accessors.GetAndSet;
                         XmlElementStarter.WriteStart(writer, "propertydata");
                         if (hasGetter)
                         {

@@ -416,13 +416,13 @@ namespace DocumentationMaintenance
             bool r = m != null;
             if (r)
             {
-                d |= Accessors.Getter;
+                d |= Accessors.Get;
                 e = GetMemberModifiers(m, (int) SymbolReflection.DeclaredAccessibilityProperty().GetValue(m, null));
             }
             bool s = n != null;
             if (s)
             {
-                d |= Accessors.Setter;
+                d |= Accessors.Set;
                 i = GetMemberModifiers(n, (int) SymbolReflection.DeclaredAccessibilityProperty().GetValue(n, null));
             }
             // The containing type's access, merged with ResolveModifiers, decides whether a
@@ -440,12 +440,12 @@ namespace DocumentationMaintenance
                 if (s && (i & MemberModifiers.Private) == MemberModifiers.Private &&
                     (v & MemberModifiers.Private) != MemberModifiers.Private)
                 {
-                    return Accessors.Getter;
+                    return Accessors.Get;
                 }
                 if (r && (e & MemberModifiers.Private) == MemberModifiers.Private &&
                     (v & MemberModifiers.Private) != MemberModifiers.Private)
                 {
-                    return Accessors.Setter;
+                    return Accessors.Set;
                 }
                 if ((v & MemberModifiers.Public) == MemberModifiers.Public ||
                     (v & (MemberModifiers.Protected | MemberModifiers.Internal)) == (MemberModifiers.Protected | MemberModifiers.Internal) ||
@@ -459,13 +459,13 @@ namespace DocumentationMaintenance
                         (i & (MemberModifiers.Protected | MemberModifiers.Internal)) != (MemberModifiers.Protected | MemberModifiers.Internal) &&
                         (i & MemberModifiers.Protected) != MemberModifiers.Protected && i != MemberModifiers.None)
                     {
-                        return Accessors.Getter;
+                        return Accessors.Get;
                     }
                     if (r && (e & MemberModifiers.Public) != MemberModifiers.Public &&
                         (e & (MemberModifiers.Protected | MemberModifiers.Internal)) != (MemberModifiers.Protected | MemberModifiers.Internal) &&
                         (e & MemberModifiers.Protected) != MemberModifiers.Protected && e != MemberModifiers.None)
                     {
-                        return Accessors.Setter;
+                        return Accessors.Set;
                     }
                 }
                 else
@@ -473,12 +473,12 @@ namespace DocumentationMaintenance
                     if (((v & MemberModifiers.Internal) == MemberModifiers.Internal || (v & (MemberModifiers.Protected | MemberModifiers.Internal)) == (MemberModifiers.Protected | MemberModifiers.Internal) ||
                          (v & MemberModifiers.Public) == MemberModifiers.Protected) && s && (i & MemberModifiers.Private) == MemberModifiers.Private)
                     {
-                        return Accessors.Getter;
+                        return Accessors.Get;
                     }
                     if (((v & MemberModifiers.Internal) == MemberModifiers.Internal || (v & (MemberModifiers.Protected | MemberModifiers.Internal)) == (MemberModifiers.Protected | MemberModifiers.Internal) ||
                          (v & MemberModifiers.Public) == MemberModifiers.Protected) && r && (e & MemberModifiers.Private) == MemberModifiers.Private)
                     {
-                        return Accessors.Setter;
+                        return Accessors.Set;
                     }
                 }
             }

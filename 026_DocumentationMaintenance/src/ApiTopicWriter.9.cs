@@ -566,8 +566,8 @@ namespace DocumentationMaintenance
                 // Get and set flags come only from the preferred accessor result. Missing get or
                 // set elements mean that result did not include that side.
                 var accessors = GetPreferredAccessor(propertySymbol);
-                var hasGetter = accessors == Accessors.EGet || accessors == Accessors.EBoth;
-                var hasSetter = accessors == Accessors.ESet || accessors == Accessors.EBoth;
+                var hasGetter = accessors == Accessors.Get || accessors == Accessors.GetAndSet;
+                var hasSetter = accessors == Accessors.Set || accessors == Accessors.GetAndSet;
                 XmlElementStarter.WriteStart(writer, "propertydata");
 
                 if (hasGetter)

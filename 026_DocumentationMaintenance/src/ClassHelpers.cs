@@ -76,9 +76,8 @@ namespace DocumentationMaintenance
 
         #region Properties
 
-        public static PreviewCommentWorkersPool Instance
+        public static PreviewCommentWorkersPool Instance()
         {
-            get
             {
                 if (_instance == null)
                 {

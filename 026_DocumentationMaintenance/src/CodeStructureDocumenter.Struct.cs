@@ -4,6 +4,7 @@ using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 
 namespace DocumentationMaintenance
 {

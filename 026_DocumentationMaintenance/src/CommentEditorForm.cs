@@ -64,7 +64,7 @@ namespace DocumentationMaintenance
                         {
                             if (urlForm.ShowDialog(this) == DialogResult.OK)
                             {
-                                strInsertHtml = urlForm.LinkHtml();
+                                strInsertHtml = urlForm.LinkHtml;
                             }
                         }
                         finally

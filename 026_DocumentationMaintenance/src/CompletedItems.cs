@@ -153,7 +153,7 @@ namespace DocumentationMaintenance
                 return null;
             }
 
-            TalreLio.GhostDoc.DelegateRuleArgs r = SingletonHolder056.Create(Rules(), lineIndex, this.m_returnType, this.m_returnTypeNullable, sourceText, this.typeParameterNames, this.parameters, generatedComment, language2);
+            TalreLio.LorvoLor.DelegateRuleArgs r = SingletonHolder056.Create(Rules(), lineIndex, this.m_returnType, this.m_returnTypeNullable, sourceText, this.typeParameterNames, this.parameters, generatedComment, language2);
             // The rule lookup comes before the exclude and inheritdoc checks. A missing default
             // rule therefore throws even for elements that would be skipped.
             TalreLio.GhostDoc.DelegateRule rule = Holder118.GetRule(SingletonHolder1262.GetDelegateRules(Rules()), r);
@@ -184,11 +184,11 @@ namespace DocumentationMaintenance
             // than the owner.
             if (IsCommentTarget(this.owner2))
             {
-                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.GhostDoc.DelegateRuleArgs>(this.element, rule, r, (object) this);
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.LorvoLor.DelegateRuleArgs>(this.element, rule, r, (object) this);
             }
             else
             {
-                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.GhostDoc.DelegateRuleArgs>(this.element, rule, r, this.owner2);
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.LorvoLor.DelegateRuleArgs>(this.element, rule, r, this.owner2);
             }
 
             return ruleText;
@@ -282,7 +282,7 @@ namespace DocumentationMaintenance
                 return null;
             }
 
-            TalreLio.GhostDoc.EnumRuleArgs r = DefaultHolder15.Create(Rules(), lineIndex, sourceText, generatedComment, language2);
+            TalreLio.LorvoLor.EnumRuleArgs r = DefaultHolder15.Create(Rules(), lineIndex, sourceText, generatedComment, language2);
             // The rule lookup comes before the exclude and inheritdoc checks, so a missing default
             // rule throws even for skipped enums.
             TalreLio.GhostDoc.EnumRule rule = GlyphMarker37.GetRule(Marker047.GetEnumRules(Rules()), r);
@@ -311,11 +311,11 @@ namespace DocumentationMaintenance
             // than the owner.
             if (IsCommentTarget(this.owner2))
             {
-                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.GhostDoc.EnumRuleArgs>(this.element, rule, r, (object) this);
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.LorvoLor.EnumRuleArgs>(this.element, rule, r, (object) this);
             }
             else
             {
-                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.GhostDoc.EnumRuleArgs>(this.element, rule, r, this.owner2);
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.LorvoLor.EnumRuleArgs>(this.element, rule, r, this.owner2);
             }
 
             return ruleText;

@@ -300,7 +300,7 @@ namespace DocumentationMaintenance
             {
                 // For Visual Basic the parent is a block, so the element is built from its opening
                 // statement (type or enum) rather than the whole block.
-                if (this.Language() == CodeLanguage.Basic)
+                if (this.Language == CodeLanguage.Basic)
                 {
                     Type objA = SingletonHolder0193.GetObjectType(target);
                     if (SingletonHolder082.AreTypesEqual(objA, TypeBlockReflector.SyntaxType()))

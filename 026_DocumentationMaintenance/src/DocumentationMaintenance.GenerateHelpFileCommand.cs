@@ -108,7 +108,7 @@ namespace DocumentationMaintenance
                     return;
                 }
                 array = configurationForm.SelectedLanguages();
-                text = configurationForm.OutputFolderPath();
+                text = configurationForm.OutputFolderPath;
             }
             finally
             {

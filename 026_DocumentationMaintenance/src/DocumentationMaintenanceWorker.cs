@@ -7,6 +7,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc.DocumentationMaintenance;
+using Analysis;
 using GhostDocIdentifier = TalreLio.GhostDoc.DocumentationMaintenance.DocumentationMaintenanceItem;
 
 namespace DocumentationMaintenance
@@ -129,7 +130,7 @@ namespace DocumentationMaintenance
 						IProjectFile pf = _projectFiles[i];
 
 						// Only files that already have adornments are parsed again here.
-						if (AdornmentManager.Instance.AdornmentsByFile.ContainsKey(pf.FullName))
+						if (AdornmentManager.Instance().AdornmentsByFile.ContainsKey(pf.FullName))
 						{
 							sbs.Message = string.Format("Documentation Maintenance: parsing \"{0}\" file", pf.FullName);
 							UnhandledExceptionManager.LogHandler("Documentation Maintenance->Run parsing...");
@@ -291,12 +292,12 @@ namespace DocumentationMaintenance
 				tuples.Add(new Tuple<DocumentationMaintenanceItem, IVsTextLineMarker, DocumentationMarkerInfo>(item, textMarker, x));
 			}
 
-			AdornmentManager.Instance.AddRange(_fileName, tuples);
+			AdornmentManager.Instance().AddRange(_fileName, tuples);
 
 			// Raised after AddRange so listeners see the new adornments.
-			if (AdornmentManager.Instance.AdornmentsByFile.ContainsKey(_fileName))
+			if (AdornmentManager.Instance().AdornmentsByFile.ContainsKey(_fileName))
 			{
-				AdornmentManager.Instance.AdornmentsByFile[_fileName].RaiseChanged();
+				AdornmentManager.Instance().AdornmentsByFile[_fileName].RaiseChanged();
 			}
 		}
 
@@ -307,7 +308,7 @@ namespace DocumentationMaintenance
 			if (tms != null)
 			{
 				tms.ClearMarkersInView(fileName, textView);
-				AdornmentManager.Instance.ClearItemsInFile(fileName);
+				AdornmentManager.Instance().ClearItemsInFile(fileName);
 			}
 		}
 
@@ -435,7 +436,7 @@ namespace DocumentationMaintenance
 					UnhandledExceptionManager.LogHandler(
 						string.Format("ClearTextMarkersInRegions: ({0},{1}) - ({2},{3})", rg.StartLine, rg.StartColumn, rg.EndLine, rg.EndColumn));
 
-					AdornmentManager.Instance.ClearItemsInRegion(fileName, rg);
+					AdornmentManager.Instance().ClearItemsInRegion(fileName, rg);
 				}
 			}
 		}

@@ -3,6 +3,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
 using EnvDTE;
 using EnvDTE80;
+using TalreLio.LorvoLor;
 
 namespace DocumentationMaintenance
 {

@@ -4,6 +4,7 @@ using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
 using EnvDTE;
 using EnvDTE80;
+using TalreLio.LorvoLor;
 
 namespace DocumentationMaintenance
 {

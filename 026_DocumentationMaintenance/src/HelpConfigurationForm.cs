@@ -11,6 +11,7 @@ using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.Spelling.Services;
 using TalreLio.CodeItRight.Gui;
+using Analysis;
 
 namespace DocumentationMaintenance
 {
@@ -224,9 +225,8 @@ namespace DocumentationMaintenance
             }
         }
 
-        public string[] SelectedLanguages
+        public string[] SelectedLanguages()
         {
-            get
             {
                 Dictionary<string, string> languages = new Dictionary<string, string>();
                 foreach (ListViewItem item in projectListView.ListView.Items)

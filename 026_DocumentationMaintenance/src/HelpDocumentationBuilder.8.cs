@@ -41,7 +41,7 @@ namespace DocumentationMaintenance
 
         private static string FindSystemXmlFolder()
         {
-            string[] searchPaths = new FrameworkDocPaths().SearchPaths();
+            string[] searchPaths = new FrameworkDocPaths().SearchPaths;
             if (searchPaths != null)
             {
                 foreach (string searchPath in searchPaths)

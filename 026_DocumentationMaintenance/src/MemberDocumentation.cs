@@ -6,6 +6,7 @@ using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 using IMember = TalreLio.CodeObjectModel.Reflection.IMember;
 using IMethod = TalreLio.CodeObjectModel.Reflection.IMethod;
 using MemberModifiers = TalreLio.CodeObjectModel.Reflection.MemberModifiers;

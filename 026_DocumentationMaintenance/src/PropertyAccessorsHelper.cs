@@ -20,7 +20,7 @@ namespace DocumentationMaintenance
             Accessors result = Accessors.None;
             if (property.CanGet && property.CanSet)
             {
-                result = Accessors.Both;
+                result = Accessors.GetAndSet;
             }
             else if (property.CanGet)
             {
@@ -40,7 +40,7 @@ namespace DocumentationMaintenance
                     // is reported as having both rather than None.
                     if (property.GetModifiers == property.SetModifiers && !property.CanGet && !property.CanSet)
                     {
-                        return Accessors.Both;
+                        return Accessors.GetAndSet;
                     }
                     global::TalreLio.CodeObjectModel.Reflection.MemberModifiers memberModifiers
                          = ((IDecoration)property).Modifiers;

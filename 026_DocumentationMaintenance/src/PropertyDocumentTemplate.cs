@@ -112,8 +112,8 @@ namespace DocumentationMaintenance
 
 			// Both counts as readable and writable; any other accessor value leaves both flags
 			// false.
-			canRead = accessors == Accessors.Get || accessors == Accessors.Both;
-			canWrite = accessors == Accessors.Set || accessors == Accessors.Both;
+			canRead = accessors == Accessors.Get || accessors == Accessors.GetAndSet;
+			canWrite = accessors == Accessors.Set || accessors == Accessors.GetAndSet;
 			IsReturnNullable = CodeDomHelper.IsNullableType(member.Type);
 
 			// A member counts as an indexer only by name: "this" in C# or "Item" in Visual Basic,
@@ -205,8 +205,8 @@ namespace DocumentationMaintenance
 					}
 
 					accessors = writer.GetPreferredAccessor(SourceSymbol);
-					canRead = accessors == Accessors.Get || accessors == Accessors.Both;
-					canWrite = accessors == Accessors.Set || accessors == Accessors.Both;
+					canRead = accessors == Accessors.Get || accessors == Accessors.GetAndSet;
+					canWrite = accessors == Accessors.Set || accessors == Accessors.GetAndSet;
 
 					ExtraTags = writer.GetMemberMappings(member, SymbolReflection.DeclaringSyntaxReferencesProperty().GetValue(SourceSymbol, null) as IEnumerable, language);
 					object propertyType = PropertySymbolAccessor.PropertyTypeProperty().GetValue(SourceSymbol, null);

@@ -253,7 +253,7 @@ namespace DocumentationMaintenance
 						// The existing configuration file is copied, overwriting any earlier copy,
 						// before the option and the package point at the new folder. A failure
 						// therefore leaves the old path in force.
-						File.Copy(TalreLio.GhostDoc.Configuration.Static.GetConfigurationFilePath(), Path.Combine(path, "Configuration.gdc"), true);
+						File.Copy(TalreLio.Core.Project.Configuration.Static.GetConfigurationFilePath(), Path.Combine(path, "Configuration.gdc"), true);
 					}
 					catch( Exception ex )
 					{
@@ -409,7 +409,7 @@ namespace DocumentationMaintenance
             {
                 // Any download error is logged and then reported to the user as the failure
                 // message below.
-                TalreLio.Logging.ErrorLog.Instance.LogErrorInfo("TestButton_Click", ex);
+                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogErrorInfo("TestButton_Click", ex);
             }
             finally
             {
@@ -628,25 +628,25 @@ namespace DocumentationMaintenance
             }
             catch (System.Runtime.InteropServices.COMException e)
             {
-                TalreLio.Logging.ErrorLog.Instance.LogWarning("COM exception thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", e, Environment.NewLine, e.StackTrace);
+                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogWarning("COM exception thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", e, Environment.NewLine, e.StackTrace);
                 ShowHotkeyAssignmentFixMessage();
 				return false;
             }
             catch (System.ArgumentException ex)
             {
-                TalreLio.Logging.ErrorLog.Instance.LogWarning("ArgumentException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", ex, Environment.NewLine, ex.StackTrace);
+                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogWarning("ArgumentException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", ex, Environment.NewLine, ex.StackTrace);
                 HandleException(ex);
 				return false;
             }
             catch (System.ApplicationException exc)
             {
-                TalreLio.Logging.ErrorLog.Instance.LogWarning("ApplicationException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", exc, Environment.NewLine, exc.StackTrace);
+                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogWarning("ApplicationException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", exc, Environment.NewLine, exc.StackTrace);
                 HandleException(exc);
 				return false;
             }
             catch( Exception exc )
             {
-                TalreLio.Logging.ErrorLog.Instance.LogWarning("\"{0}\" exception thrown in AssignHotkeyDialog: {1}{2}Stack trace: {3}",exc.GetType().Name, exc, Environment.NewLine, exc.StackTrace );
+                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogWarning("\"{0}\" exception thrown in AssignHotkeyDialog: {1}{2}Stack trace: {3}",exc.GetType().Name, exc, Environment.NewLine, exc.StackTrace );
 				HandleException( exc );
 				return false;
             }

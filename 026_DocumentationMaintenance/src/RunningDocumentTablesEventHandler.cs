@@ -10,6 +10,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
+using Analysis;
 
 namespace DocumentationMaintenance
 {
@@ -56,10 +57,9 @@ namespace DocumentationMaintenance
 		/// <summary>
 		/// Only RefreshOpenDocuments checks this flag.
 		/// </summary>
-		internal bool IsSuspended
+		internal void IsSuspended(bool value)
 		{
-			get { return suspended; }
-			set { suspended = value; }
+			suspended = value;
 		}
 
 		public void Initialize(IVsRunningDocumentTable runningDocumentTable)

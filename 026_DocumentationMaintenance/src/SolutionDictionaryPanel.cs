@@ -217,13 +217,13 @@ namespace DocumentationMaintenance
 
                     // The saved list replaces the whole solution dictionary rather than merging
                     // with it.
-                    spellingService.SpellKernel().SolutionDictionary = ignoreWords;
+                    spellingService.SpellKernel.SolutionDictionary = ignoreWords;
                     return;
                 }
             }
             else
             {
-                spellingService.SpellKernel().SolutionDictionary = null;
+                spellingService.SpellKernel.SolutionDictionary = null;
             }
         }
 
@@ -245,7 +245,7 @@ namespace DocumentationMaintenance
             // load.
             wordCollection.Length = 0;
 
-            foreach (IgnoreWord solutionWord in ((SpellCheckerService)ServiceManager.Services.GetService(typeof(SpellCheckerService))).SpellKernel().SolutionDictionary)
+            foreach (IgnoreWord solutionWord in ((SpellCheckerService)ServiceManager.Services.GetService(typeof(SpellCheckerService))).SpellKernel.SolutionDictionary)
             {
                 // The newline goes only between words, so the text has no trailing empty line.
                 if (wordCollection.Length > 0)

@@ -10,6 +10,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
+using Analysis;
 using Constants = TalreLio.Core.Constants;
 
 namespace DocumentationMaintenance

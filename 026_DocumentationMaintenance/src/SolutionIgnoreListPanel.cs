@@ -71,7 +71,7 @@ namespace DocumentationMaintenance {
         private void InitializeComponent() {
             this.components = new System.ComponentModel.Container();
             this.solutionIgnoreListGroupBox = new System.Windows.Forms.GroupBox();
-            this.solutionIgnoreListBox = new TalreLio.GhostDoc.Gui.FlatListBox();
+            this.solutionIgnoreListBox = new TalreLio.CodeItRight.Gui.FlatListBox();
             this.addSolutionIgnoreListButton = new Infragistics.Win.Misc.UltraButton();
             this.editSolutionIgnoreListButton = new Infragistics.Win.Misc.UltraButton();
             this.removeSolutionIgnoreListButton = new Infragistics.Win.Misc.UltraButton();

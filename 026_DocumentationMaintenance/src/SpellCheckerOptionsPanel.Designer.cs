@@ -395,12 +395,12 @@ namespace DocumentationMaintenance
 					{
 						newUserDictionary.Add(new IgnoreWord(entry.Trim()));
 					}
-					spellCheckerService.SpellKernel().UserDictionary = newUserDictionary;
+					spellCheckerService.SpellKernel.UserDictionary = newUserDictionary;
 				}
 			}
 			else
 			{
-				spellCheckerService.SpellKernel().UserDictionary = null;
+				spellCheckerService.SpellKernel.UserDictionary = null;
 			}
 		}
 
@@ -448,7 +448,7 @@ namespace DocumentationMaintenance
 			// User dictionary
 			this.dictionaryTextBox.TextBox.Text = string.Empty;
 			dictionaryStringBuilder.Remove(0, dictionaryStringBuilder.Length);
-			foreach(IgnoreWord word in spellCheckerService.SpellKernel().UserDictionary)
+			foreach(IgnoreWord word in spellCheckerService.SpellKernel.UserDictionary)
 			{
 				if(dictionaryStringBuilder.Length > 0)
 				{

@@ -64,9 +64,8 @@ namespace DocumentationMaintenance
         /// instances with their own dictionaries.
         /// </summary>
         private static SpellingAdornmentManager instance = new SpellingAdornmentManager();
-        public static SpellingAdornmentManager Instance
+        public static SpellingAdornmentManager Instance()
         {
-            get
             {
                 return instance;
             }

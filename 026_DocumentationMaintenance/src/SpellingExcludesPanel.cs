@@ -188,7 +188,7 @@ namespace DocumentationMaintenance
                         // CurrentOpenSolution is used without a null check; this relies on
                         // LoadSettings disabling the Add button when no solution is open.
                         string basePath = DirectoryNameGetter.c9495450a44f85fef6ae7cb241984a67a(projectService.CurrentOpenSolution.Location);
-                        FileCollection files = form.SelectedFiles();
+                        FileCollection files = form.SelectedFiles;
                         if (files != null) {
                             if (files.Count > 0) {
                                 for (int index = 0; index < files.Count; index++) {

@@ -15,6 +15,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Spelling;
 using TalreLio.Core.Utils;
+using Analysis;
 
 namespace DocumentationMaintenance
 {
@@ -59,7 +60,7 @@ namespace DocumentationMaintenance
 
 		#region Run
 
-		public bool IsRunning { get { return this._isInProgress; } }
+		public bool IsRunning() { return this._isInProgress; }
 
 		public string FileName { get { return this._fileName; } }
 

@@ -55,8 +55,8 @@ namespace DocumentationMaintenance {
                     nint hWnd, 
                     ref SuggestionDropDown.ScreenPoint point);
 
-        public static SuggestionDropDown Instance {
-            get {
+        public static SuggestionDropDown Instance() {
+            {
                 return SuggestionDropDown.instance;
             }
         }

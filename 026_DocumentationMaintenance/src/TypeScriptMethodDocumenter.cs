@@ -1,6 +1,7 @@
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.LorvoLor;
 
 namespace DocumentationMaintenance {
 	/// <summary>

@@ -88,7 +88,7 @@ namespace DocumentationMaintenance {
 				                                           ReturnType,
 				                                           IsReturnNullable,
 				                                           _parameters,
-				                                           Accessors.Both,
+				                                           Accessors.GetAndSet,
 				                                           generatedComment,
 				                                           defaultText,
 				                                           language2,
@@ -115,7 +115,7 @@ namespace DocumentationMaintenance {
 			}
 			else {
 				// Get takes precedence over set, so a property with both accessors is passed as
-				// Accessors.Get. Indexers always pass Accessors.Both.
+				// Accessors.Get. Indexers always pass Accessors.GetAndSet.
 				PropertyRuleArgs args = new PropertyRuleArgs(Rules(),
 				                                             ParentKind,
 				                                             ParentFullName,

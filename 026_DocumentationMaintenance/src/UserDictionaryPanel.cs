@@ -152,11 +152,11 @@ namespace DocumentationMaintenance
                         userDict.Add(new IgnoreWord(w.Trim()));
 
                     // The new collection replaces the whole dictionary rather than adding to it.
-                    data.SpellKernel().UserDictionary = userDict;
+                    data.SpellKernel.UserDictionary = userDict;
                 }
             }
             else
-                data.SpellKernel().UserDictionary = null;
+                data.SpellKernel.UserDictionary = null;
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace DocumentationMaintenance
             dictionaryBuffer.Length = 0;
 
             foreach (IgnoreWord w in ((SpellCheckerService)ServiceManager.Services
-                .GetService(typeof(SpellCheckerService))).SpellKernel().UserDictionary)
+                .GetService(typeof(SpellCheckerService))).SpellKernel.UserDictionary)
             {
                 // The separator goes only between words, so the text has no trailing newline and
                 // uses the same Environment.NewLine that Refresh splits on.

@@ -6,7 +6,7 @@ namespace DevComponents.DotNetBar
     using System.Drawing;
     using System.Windows.Forms;
 
-    public class SuperTooltip : Component
+    public partial class SuperTooltip : Component
     {
         private readonly ToolTip toolTip = new ToolTip();
 

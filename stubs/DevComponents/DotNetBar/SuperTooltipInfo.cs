@@ -4,7 +4,7 @@ namespace DevComponents.DotNetBar
 {
     using System.Drawing;
 
-    public class SuperTooltipInfo
+    public partial class SuperTooltipInfo
     {
         public string HeaderText { get; set; }
 

@@ -3,7 +3,7 @@ namespace Infragistics.Win
 {
     using System.Drawing;
 
-    public struct UIElementDrawParams
+    public partial struct UIElementDrawParams
     {
         public UIElementDrawParams(Graphics graphics)
             : this(graphics, null)

@@ -892,7 +892,7 @@ namespace TalreLio.GhostDoc
 			try
 			{
 				IVsRunningDocumentTable shellRunningDocumentTable = (IVsRunningDocumentTable)this.GetService(typeof(SVsRunningDocumentTable));
-				RunningDocumentTablesEventHandler.Instance().Initialize(shellRunningDocumentTable);
+				RunningDocumentTablesEventHandler.Instance.Initialize(shellRunningDocumentTable);
 			}
 			catch (Exception exc)
 			{
@@ -1040,7 +1040,7 @@ namespace TalreLio.GhostDoc
 			try
 			{
 				IVsRunningDocumentTable shellRunningDocumentTable = (IVsRunningDocumentTable)this.GetService(typeof(SVsRunningDocumentTable));
-				RunningDocumentTablesEventHandler.Instance().Uninitialize(shellRunningDocumentTable);
+				RunningDocumentTablesEventHandler.Instance.Uninitialize(shellRunningDocumentTable);
 			}
 			catch (Exception exc)
 			{

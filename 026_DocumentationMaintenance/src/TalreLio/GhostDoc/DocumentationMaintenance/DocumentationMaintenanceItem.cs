@@ -106,7 +106,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 					{
 						try
 						{
-							this.snapshotPoint = TextViewUtilities.GetSnapshotPoint(this.createDocumentationMaintenance.ProjectFile(), this.line, this.column);
+							this.snapshotPoint = TextViewUtilities.GetSnapshotPoint(this.createDocumentationMaintenance.ProjectFile, this.line, this.column);
 							this.line = TextViewUtilities.GetLineColumnOffset(this.file, this.snapshotPoint) + 1;
 						}
 						catch (Exception)
@@ -137,7 +137,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 				{
 					try
 					{
-						this.snapshotPoint = TextViewUtilities.GetSnapshotPoint(this.createDocumentationMaintenance.ProjectFile(), this.line + 1, this.column + 1);
+						this.snapshotPoint = TextViewUtilities.GetSnapshotPoint(this.createDocumentationMaintenance.ProjectFile, this.line + 1, this.column + 1);
 						this.column = TextViewUtilities.GetColumnOffsetFromLineStart(this.file, this.snapshotPoint) + 1;
 					}
 					catch (Exception)
@@ -1004,13 +1004,13 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 		{
 			if (codeObject is IScope)
 			{
-				IRegion region = this.createDocumentationMaintenance != null && this.createDocumentationMaintenance.Region() != null ? this.createDocumentationMaintenance.Region().Clone() : null;
+				IRegion region = this.createDocumentationMaintenance != null && this.createDocumentationMaintenance.Region != null ? this.createDocumentationMaintenance.Region.Clone() : null;
 
 				if (region != null)
 				{
 					try
 					{
-						this.span = TextViewUtilities.GetSpanFromRegion(this.createDocumentationMaintenance.ProjectFile(), region);
+						this.span = TextViewUtilities.GetSpanFromRegion(this.createDocumentationMaintenance.ProjectFile, region);
 					}
 					catch (Exception)
 					{
@@ -1075,7 +1075,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 						}
 						else
 						{
-							this.snapshotPoint = TextViewUtilities.GetSnapshotPoint(this.createDocumentationMaintenance.ProjectFile(), region.StartLine, region.StartColumn);
+							this.snapshotPoint = TextViewUtilities.GetSnapshotPoint(this.createDocumentationMaintenance.ProjectFile, region.StartLine, region.StartColumn);
 						}
 					}
 					catch (Exception)

@@ -1321,7 +1321,7 @@ namespace TalreLio.GhostDoc.T4
 				// Uses the accessor kind cached in the constructor.
 				if (codeElementInfo is CodeProperty)
 				{
-					return (propGetSetKind == Accessors.Get) || (propGetSetKind == Accessors.GetSet);
+					return (propGetSetKind == Accessors.Get) || (propGetSetKind == Accessors.GetAndSet);
 				}
 
 				var scriptProperty = codeElementInfo as ITypeScriptProperty;
@@ -1361,7 +1361,7 @@ namespace TalreLio.GhostDoc.T4
 
 				if (codeElementInfo is CodeProperty)
 				{
-					return (propGetSetKind == Accessors.Set) || (propGetSetKind == Accessors.GetSet);
+					return (propGetSetKind == Accessors.Set) || (propGetSetKind == Accessors.GetAndSet);
 				}
 
 				var scriptProperty = codeElementInfo as ITypeScriptProperty;

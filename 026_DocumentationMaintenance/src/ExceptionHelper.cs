@@ -1,0 +1,16 @@
+using System;
+using TalreLio.Core.ExceptionHandling;
+
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// Writes a caught exception with its context to the default log (the core's log).
+    /// </summary>
+    internal static class ExceptionHelper
+    {
+        public static void WriteToDefaultLog(string message, Exception exception)
+        {
+            UnhandledExceptionManager.LogExceptionHandler(message, exception);
+        }
+    }
+}
