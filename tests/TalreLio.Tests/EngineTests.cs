@@ -197,6 +197,39 @@ namespace TalreLio.Tests
             }
         }
 
+        // /profile:<user profile> /projectConfiguration:Release /dateAfter:2001-01-01, as RunCommandLine hands them on.
+        [Fact]
+        public void TheProfileConfigurationAndDateSwitchesReachTheAnalysis()
+        {
+            Open();
+            var profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
+            var header = new RulesCollection();
+            header.Add(profiles.GetProfileRuleInstances(profiles.CurrentProfile.DisplayName).Cast<IRule>().Single(r => r.ID == "GE00011"));
+            string name = "Cmd" + Guid.NewGuid().ToString("N");
+            TalreLio.CodeItRight.RulesEngine.RulesProfile mine = profiles.CreateNewOrUpdateProfile(name, string.Empty, string.Empty, header);
+            ServiceManager.Services.UnloadAllServices();
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "B", "B.csproj"), File.ReadAllText(Path.Combine(folder, "B", "B.csproj")).Replace("<ItemGroup>",
+                    "<PropertyGroup Condition=\" '$(Configuration)|$(Platform)' == 'Debug|AnyCPU' \" /><PropertyGroup Condition=\" '$(Configuration)|$(Platform)' == 'Release|AnyCPU' \" /><ItemGroup>"));
+                File.SetLastWriteTime(Path.Combine(folder, "A", "Bad.cs"), new DateTime(2000, 1, 1));
+                new TalreLio.CodeItRight.VsPackage().Initialize(Path.Combine(folder, "Sample.sln"), name, "Release", Path.Combine(folder, "Properties.xml"));
+                profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
+                Assert.Equal(name, profiles.CurrentProfile.Name);
+                ISolution solution = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
+                Assert.Equal("Release", solution.GetProjectByProjectName("B").ActiveConfiguration.Name);
+
+                // Only the profile's rule, only on the file modified after the date.
+                var result = RunCommandDispatcher.Default.Analyze(new AnalyzeFromCommandLineCommand(), null, null, null, null, null, null, 0, new DateTime(2001, 1, 1), null).Cast<IRule>().ToList();
+                Assert.NotEmpty(result);
+                Assert.All(result, r => Assert.True(r.ID == "GE00011" && r.GetFullFileName().EndsWith("Clean.cs")));
+            }
+            finally
+            {
+                File.Delete(mine.FileName);
+            }
+        }
+
         [Fact]
         public void ASolutionPathThatDoesNotExistGivesTheCodesOwnError()
         {

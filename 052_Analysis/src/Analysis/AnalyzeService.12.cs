@@ -382,9 +382,9 @@ namespace Analysis
 					switch (AnalyzeFileAfterRelDate)
 					{
 						case "Today":
-							if (modifiedDate >= DateTime.Today)
+							if (modifiedDate < DateTime.Today)
 							{
-								// file was modified today
+								// file was not modified today
 								UnhandledExceptionManager.LogHandler("InternalAnalyzeProjectFile->Analyze after " + AnalyzeFileAfterRelDate + " -> skip file: " + filePath);
 								return (true);
 							}
@@ -394,9 +394,9 @@ namespace Analysis
 							// Wednesday this goes back 3 days to Sunday midnight. On a Sunday it
 							// is today's midnight.
 							DateTime thisWeek = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
-							if (modifiedDate >= thisWeek)
+							if (modifiedDate < thisWeek)
 							{
-								// file was modified this week
+								// file was not modified this week
 								UnhandledExceptionManager.LogHandler("InternalAnalyzeProjectFile->Analyze after " + AnalyzeFileAfterRelDate + " -> skip file: " + filePath);
 								return (true);
 							}
@@ -404,9 +404,9 @@ namespace Analysis
 						case "Last 2 weeks":
 							// Counts 14 days back from midnight today, not from the current time.
 							DateTime lastTowWeeks = DateTime.Today.AddDays(-14);
-							if (modifiedDate >= lastTowWeeks)
+							if (modifiedDate < lastTowWeeks)
 							{
-								// file was modified in the last 2 weeks
+								// file was not modified in the last 2 weeks
 								UnhandledExceptionManager.LogHandler("InternalAnalyzeProjectFile->Analyze after " + AnalyzeFileAfterRelDate + " -> skip file: " + filePath);
 								return (true);
 							}
@@ -415,9 +415,9 @@ namespace Analysis
 							// This steps back to midnight on the 1st of the current month. On the
 							// 17th it subtracts 16 days.
 							DateTime thisMonth = DateTime.Today.AddDays(-(DateTime.Today.Day - 1));
-							if (modifiedDate >= thisMonth)
+							if (modifiedDate < thisMonth)
 							{
-								// file was modified this month
+								// file was not modified this month
 								UnhandledExceptionManager.LogHandler("InternalAnalyzeProjectFile->Analyze after " + AnalyzeFileAfterRelDate + " -> skip file: " + filePath);
 								return (true);
 							}
@@ -434,7 +434,7 @@ namespace Analysis
 
 						// This is a lifted comparison on DateTime?. AnalyzeFileAfter is known to
 						// be non-null here, so it behaves like a plain comparison.
-						if (lastModificationDate >= AnalyzeFileAfter)
+						if (lastModificationDate < AnalyzeFileAfter)
 						{
 							UnhandledExceptionManager.LogHandler("InternalAnalyzeProjectFile->Analyze after-> skip file: " + filePath);
 							return (true);
