@@ -17,7 +17,7 @@ namespace TalreLio.Tests
     public class RulesReportTests
     {
         // A violation as the engine holds it once a rule has found one.
-        private sealed class Violation : IRule
+        internal sealed class Violation : IRule
         {
             public string ID { get; set; }
             public string Name { get; set; }
