@@ -84,17 +84,16 @@ namespace TalreLio.Tests.StyleCop
             Assert.DoesNotContain(rules.Cast<IRule>(), r => r.ID.StartsWith("SA"));
         }
 
-        [Fact]
-        public void ViolationsBecomeRulesOnTheirFileAndLineAndCorrectTheText()
+        // The rules the plug-in gives for the violations on line 7 of a class, corrected in the IDE's
+        // open document (its DTE over the solution on disk); the line after the corrections.
+        private string CorrectLine7(string line, params string[] ids)
         {
-            IProjectFile file = Open("namespace A\n{\n    public class B\n    {\n        public void M()\n        {\n            //missing space\n            int a = 1;\n        }\n    }\n}\n");
+            IProjectFile file = Open("namespace A\n{\n    public class B\n    {\n        public int F;\n\n" + line + "\n\n        public void M()\n        {\n        }\n    }\n}\n");
             var found = new Found();
-            found.Violations.Add(Violation("SA1005", 7, 13, 28));
-            found.Violations.Add(Violation("SA1200", 8, 13, 23));
-
+            foreach (string id in ids)
+                found.Violations.Add(Violation(id, 7, line.Length - line.TrimStart().Length + 1, line.Length + 1));
             var rules = new Analyzer(found, null, null).Run(file, -1, -1).Cast<IRule>().ToList();
 
-            // The IDE's part, where corrections edit the open document: its DTE over the solution on disk.
             var dte = new VisualStudio.StandIn.StandInDte();
             dte.Solution.Open(Path.Combine(folder, "Sample.sln"));
             dte.Documents.Open(file.FullName, "Text", false);
@@ -104,19 +103,30 @@ namespace TalreLio.Tests.StyleCop
             package.Setup(p => p.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))).Returns(new Moq.Mock<Microsoft.VisualStudio.Shell.Interop.IVsRunningDocumentTable>().Object);
             ServiceManager.Services.AddService(package.As<IService>().Object);
 
-            IRule comment = rules.Single(r => r.ID == "SA1005");
-            Assert.EndsWith("Sample.cs", comment.File);
-            Assert.Equal("7", comment.LineNumber);
-            Assert.True(comment.Correct(0));
-
-            // A rule without a correction of its own leaves a TODO comment on its line.
-            IRule other = rules.Single(r => r.ID == "SA1200");
-            Assert.Equal(new[] { "Create TODO item" }, other.AutoCorrectionOptions);
-            Assert.True(other.Correct(0));
+            Assert.Equal(ids, rules.Select(r => r.ID));
+            foreach (IRule rule in rules)
+            {
+                Assert.EndsWith("Sample.cs", rule.File);
+                Assert.Equal("7", rule.LineNumber);
+                Assert.True(rule.Correct(0));
+            }
             dte.Documents.SaveAll();
-            string[] lines = File.ReadAllLines(file.FullName);
-            Assert.Equal("            // missing space", lines[6]);
-            Assert.Contains("TODO: Fix - Message of SA1200", lines[7]);
+            return File.ReadAllLines(file.FullName)[6];
+        }
+
+        [Theory]
+        [InlineData("SA1005", "        //missing space", "        // missing space")]
+        [InlineData("SA1122", "        string s = \"\";", "        string s = string.Empty;")]
+        [InlineData("SA1206", "        static public int G;", "        public static int G;")]
+        public void AViolationBecomesARuleOnItsFileAndLineWhoseCorrectionFixesTheText(string id, string line, string corrected)
+        {
+            Assert.Equal(corrected, CorrectLine7(line, id));
+        }
+
+        [Fact]
+        public void AnIdWithoutACorrectionLeavesATodoComment()
+        {
+            Assert.Equal("        public int G; // TODO: Fix - Message of SA1200", CorrectLine7("        public int G;", "SA1200"));
         }
     }
 }

@@ -79,20 +79,20 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.OrderingRules
                                 throw new CirCorrectException("Internal error - The element declaration not found.");
                             }
 
-                            // Leading indentation is dropped here so that the modifiers are
-                            // matched against the declaration text itself.
-                            string shortDeclarationText = line.TrimStart();
+                            // Each moved keyword goes right after the line's indentation.
+                            string indent = ElementDeclarationHelper.BeforeLineText(line);
 
                             // Each call moves one keyword, so the order of these calls decides the
                             // final keyword order; changing it changes the output.
-                            ReplaceModifier(ref line, "static", shortDeclarationText);
-                            ReplaceModifier(ref line, "private", shortDeclarationText);
-                            ReplaceModifier(ref line, "internal", shortDeclarationText);
-                            ReplaceModifier(ref line, "protected", shortDeclarationText);
-                            ReplaceModifier(ref line, "public", shortDeclarationText);
+                            ReplaceModifier(ref line, "static", indent);
+                            ReplaceModifier(ref line, "private", indent);
+                            ReplaceModifier(ref line, "internal", indent);
+                            ReplaceModifier(ref line, "protected", indent);
+                            ReplaceModifier(ref line, "public", indent);
 
                             // The replaced span runs from column 1 of the start line to column 1
                             // of the next line, so the whole line is swapped out.
+                            declarationRegion.StartColumn = 1;
                             declarationRegion.EndLine = declarationRegion.StartLine + 1;
                             declarationRegion.EndColumn = 1;
 
