@@ -58,7 +58,8 @@ namespace TalreLio.Tests.StyleCop
             return projects.CurrentOpenSolution.Projects[0].ProjectFiles[0];
         }
 
-        // A violation of a rule in a method, at the given line and columns.
+        // A violation the checker reports on a member (its element a StyleCop.CSharp.Method), at the
+        // given line and columns (the end column the token's last).
         private static ViolationEventArgsAdapter Violation(string id, int line, int column, int endColumn)
         {
             StyleCopViolationProvider.StyleCopTypeLoader.GetInstance();
@@ -86,12 +87,12 @@ namespace TalreLio.Tests.StyleCop
 
         // The rules the plug-in gives for the violations on line 7 of a class, corrected in the IDE's
         // open document (its DTE over the solution on disk); the line after the corrections.
-        private string CorrectLine7(string line, params string[] ids)
+        private string CorrectLine7(string line, string token, params string[] ids)
         {
             IProjectFile file = Open("namespace A\n{\n    public class B\n    {\n        public int F;\n\n" + line + "\n\n        public void M()\n        {\n        }\n    }\n}\n");
             var found = new Found();
             foreach (string id in ids)
-                found.Violations.Add(Violation(id, 7, line.Length - line.TrimStart().Length + 1, line.Length + 1));
+                found.Violations.Add(Violation(id, 7, line.IndexOf(token) + 1, line.IndexOf(token) + token.Length));
             var rules = new Analyzer(found, null, null).Run(file, -1, -1).Cast<IRule>().ToList();
 
             var dte = new VisualStudio.StandIn.StandInDte();
@@ -115,18 +116,19 @@ namespace TalreLio.Tests.StyleCop
         }
 
         [Theory]
-        [InlineData("SA1005", "        //missing space", "        // missing space")]
-        [InlineData("SA1122", "        string s = \"\";", "        string s = string.Empty;")]
-        [InlineData("SA1206", "        static public int G;", "        public static int G;")]
-        public void AViolationBecomesARuleOnItsFileAndLineWhoseCorrectionFixesTheText(string id, string line, string corrected)
+        [InlineData("SA1005", "        //missing space", "//missing space", "        // missing space")]
+        [InlineData("SA1122", "        string s = \"\";", "\"\"", "        string s = string.Empty;")]
+        [InlineData("SA1206", "        static public int G;", "static public int G;", "        public static int G;")]
+        [InlineData("SA1002", "        int G ;", ";", "        int G;")]
+        public void AViolationBecomesARuleOnItsFileAndLineWhoseCorrectionFixesTheText(string id, string line, string token, string corrected)
         {
-            Assert.Equal(corrected, CorrectLine7(line, id));
+            Assert.Equal(corrected, CorrectLine7(line, token, id));
         }
 
         [Fact]
         public void AnIdWithoutACorrectionLeavesATodoComment()
         {
-            Assert.Equal("        public int G; // TODO: Fix - Message of SA1200", CorrectLine7("        public int G;", "SA1200"));
+            Assert.Equal("        public int G; // TODO: Fix - Message of SA1200", CorrectLine7("        public int G;", "public int G;", "SA1200"));
         }
     }
 }
