@@ -224,8 +224,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Adapters
                 object endPoint = sourceType.GetProperty("EndPoint", members).GetValue(sourceInstance, null);
                 Type endPointType = endPoint.GetType();
 
-                // Each point supplies a line, a column on that line and an absolute Index. All
-                // three are passed on so the host parser can build a full region.
+                // Each point supplies a line, a column on that line and an absolute Index. The
+                // checker counts the column from 0, the host's regions from 1.
                 int startLinenumber = (int)startPointType.GetProperty("LineNumber", members).GetValue(startPoint, null);
                 int startIndexOnLine = (int)startPointType.GetProperty("IndexOnLine", members).GetValue(startPoint, null);
                 int startIndex = (int)startPointType.GetProperty("Index", members).GetValue(startPoint, null);
@@ -238,8 +238,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Adapters
                 // it must be registered before violations are converted.
                 IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
 
-                return parserService.CreateRegion(startLinenumber, startIndexOnLine,
-                    startIndex, endLinenumber, endIndexOnLine, endIndex);
+                return parserService.CreateRegion(startLinenumber, startIndexOnLine + 1,
+                    startIndex, endLinenumber, endIndexOnLine + 1, endIndex);
                 
             }
             else
