@@ -120,6 +120,7 @@ namespace TalreLio.Tests.StyleCop
         [InlineData("SA1122", "        string s = \"\";", "\"\"", "        string s = string.Empty;")]
         [InlineData("SA1206", "        static public int G;", "static public int G;", "        public static int G;")]
         [InlineData("SA1002", "        int G ;", ";", "        int G;")]
+        [InlineData("SA1012", "        int[] G = new int[] {1 };", "{", "        int[] G = new int[] { 1 };")]
         public void AViolationBecomesARuleOnItsFileAndLineWhoseCorrectionFixesTheText(string id, string line, string token, string corrected)
         {
             Assert.Equal(corrected, CorrectLine7(line, token, id));

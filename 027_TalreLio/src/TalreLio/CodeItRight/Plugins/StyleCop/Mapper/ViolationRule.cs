@@ -79,15 +79,14 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Mapper
                                     ") ";
             _category = category;
 
-            // Target information is added only outside unit testing, so descriptions differ
-            // between tests and real runs.
+            // The element and the targets are set only outside unit testing.
             if (!RTShellUtil.ShellSetting.IsUnitTesting)
             {
                 AppendTargetsInformation (codeElementInfo);
             }
 
-            // File position is appended only when both the region and the project file are
-            // present; otherwise the description carries no location.
+            // The displayed line is set only when both the region and the project file are
+            // present; otherwise the location comes from the element.
             if (displayElementRegion != null && projectFile != null)
             {
                 var lineInfo = displayElementRegion.ToILineInfo (projectFile);

@@ -92,12 +92,11 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                 if (sourceLine != null && sourceLine.Length >= endColumn - offsetIndex
                     && sourceLine.Substring(startColumn - offsetIndex, 1).Equals(SYMBOL))
                 {
-                    // The character at startColumn is checked first. When it is not a space, the
-                    // overload of RemoveWhitespace without sourceLine is called and the later
-                    // check is skipped.
+                    // The character at startColumn is checked first. When it is not a space, one
+                    // is added after the bracket and the later check is skipped.
                     if (!sourceLine.Substring(startColumn, 1).Equals(" "))
                     {
-                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.AddSpaceAfter(projectFile, region);
                         return true;
                     }
 

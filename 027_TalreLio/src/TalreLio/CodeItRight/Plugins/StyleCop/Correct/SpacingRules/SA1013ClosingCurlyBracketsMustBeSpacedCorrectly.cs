@@ -93,11 +93,11 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                 if (sourceLine != null && sourceLine.Length >= endColumn - offsetIndex
                     && sourceLine.Substring(startColumn - offsetIndex, 1).Equals(SYMBOL))
                 {
-                    // This branch calls the overload of RemoveWhitespace without sourceLine when
-                    // the character at startColumn is not a space.
+                    // When the character at startColumn is not a space, one is added after the
+                    // bracket.
                     if (!sourceLine.Substring(startColumn, 1).Equals(" "))
                     {
-                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.AddSpaceAfter(projectFile, region);
                         return true;
                     }
 
