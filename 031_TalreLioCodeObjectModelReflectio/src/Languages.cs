@@ -30,6 +30,9 @@ namespace TalreLio.CodeObjectModel.Reflection
         /// <summary>The .NET languages.</summary>
         DotNet = CSharp | VisualBasic,
         /// <summary>Every language.</summary>
-        All = CSharp | VisualBasic | Cpp | FSharp | JavaScript | TypeScript | Xaml | Xml | Html | AspNet | Unity | CSharpWeb | C | Other | Independent
+        All = CSharp | VisualBasic | Cpp | FSharp | JavaScript | TypeScript | Xaml | Xml | Html | AspNet | Unity | CSharpWeb | C | Other | Independent,
+        /// <summary>The rule designer's language list names these so: its "Any" box and Visual Basic.</summary>
+        Any = All,
+        VBNET = VisualBasic
     }
 }

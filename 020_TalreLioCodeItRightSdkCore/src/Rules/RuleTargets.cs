@@ -85,7 +85,11 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
     LocalConstant = 1L << 52,
     /// <summary>Every type and member, operators included (rules take some out with &amp; ~).</summary>
     CodeObjects = AllTypes | AllMembers | Operator,
+    /// <summary>The rule designer's target tree names its nodes so: the member group (its children, operators included), an enum item, a code region.</summary>
+    Member = AllMembers | Operator,
+    EnumerationItem = EnumMemberDeclaration,
+    CodeRegion = CodeRegions,
     /// <summary>Every defined target (the rule designer's filter when no target is picked).</summary>
-    AllTargets = (1L << 51) - 1
+    AllTargets = (1L << 53) - 1
   }
 }

@@ -5,7 +5,7 @@ namespace Holders
     using System.Resources;
 
     /// <summary>
-    /// The rule designer's icons and images, looked up by name in its resources; one that did not ship is null.
+    /// The rule designer's icons and images, looked up by name in its resources; blank placeholders (ImageResources.resx).
     /// </summary>
     internal static class ImageResources
     {
