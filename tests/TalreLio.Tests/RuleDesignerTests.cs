@@ -16,9 +16,16 @@ namespace TalreLio.Tests
     [Collection("ServiceManager")]
     public class RuleDesignerTests : IDisposable
     {
+        private readonly string propertyFile = Path.GetTempFileName();
+
+        // Profile files the tests write (the profiles folder is the user's, and a user profile there hides the built-in default profile).
+        private readonly List<string> profileFiles = new List<string>();
+
         public void Dispose()
         {
             ServiceManager.Services.UnloadAllServices();
+            File.Delete(propertyFile);
+            profileFiles.ForEach(File.Delete);
         }
 
         private static T Get<T>(object owner, string field)
@@ -27,13 +34,13 @@ namespace TalreLio.Tests
         }
 
         // The package's services with the rule assemblies in the program's Rules folder and the default profile current.
-        private static IProfileService Start()
+        private IProfileService Start()
         {
             string rules = Path.Combine(FileUtilityService.InstalledAppPath, "Rules");
             Directory.CreateDirectory(rules);
             foreach (string dll in Directory.GetFiles(RemoteLoaderTests.Out(string.Empty), "TalreLio.CodeItRight.Rules.*.dll"))
                 File.Copy(dll, Path.Combine(rules, Path.GetFileName(dll)), true);
-            new Analysis.ServiceRegistrar(true).Initialize(null);
+            new Analysis.ServiceRegistrar(true).Initialize(propertyFile);
             var profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
             profiles.SetCurrentProfile(0);
             return profiles;
@@ -68,7 +75,6 @@ namespace TalreLio.Tests
         public void EditorShowsTheRulesOfTheCurrentProfile()
         {
             IProfileService profiles = Start();
-            var expected = profiles.GetProfileRuleInstances(profiles.CurrentProfile.DisplayName).Cast<IRule>().Select(r => r.Name).Distinct().OrderBy(n => n).ToList();
             List<string> shown = null;
             OpenEditor(form =>
             {
@@ -76,8 +82,37 @@ namespace TalreLio.Tests
                 TreeView tree = Get<TalreLio.CodeItRight.Gui.FlatTreeView>(form, "profileTree").TreeView;
                 shown = tree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).Select(n => n.Text).Distinct().OrderBy(n => n).ToList();
             });
+            var expected = profiles.GetProfileRuleInstances(profiles.CurrentProfile.DisplayName).Cast<IRule>().Select(r => r.Name).Distinct().OrderBy(n => n).ToList();
             Assert.NotEmpty(expected);
             Assert.Equal(expected, shown);
+        }
+
+        // As a toolbar button runs the editor's command of that key.
+        private static void Tool(ProfilesEditorForm form, string key)
+        {
+            form.GetType().GetMethod("OnToolClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(form, new object[] { null, new Infragistics.Win.UltraWinToolbars.ToolClickEventArgs(new Infragistics.Win.UltraWinToolbars.ButtonTool(key)) });
+        }
+
+        [Fact]
+        public void UncheckingARuleAndSavingWritesItDisabledToTheProfileFile()
+        {
+            IProfileService profiles = Start();
+            // A user profile (the built-in one asks for a copy first), made from the default one and current.
+            var profile = profiles.CreateNewOrUpdateProfile("Team" + Guid.NewGuid().ToString("N"), "mine", "me", 0);
+            profileFiles.Add(profile.FileName);
+            string name = null;
+            OpenEditor(form =>
+            {
+                TreeView tree = Get<TalreLio.CodeItRight.Gui.FlatTreeView>(form, "profileTree").TreeView;
+                TreeNode node = tree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).First(n => n.Checked);
+                name = node.Text;
+                node.Checked = false;
+                Tool(form, "mi_Profile_Save");
+            });
+            IRule saved = profiles.GetProfileRuleInstancesFromFile(profile.FileName).Cast<IRule>().Single(r => r.Name == name);
+            Assert.Equal(ActiveStatus.Disabled, saved.Status);
+            Assert.Contains(profiles.GetProfileRuleInstancesFromFile(profile.FileName).Cast<IRule>(), r => r.Name != name && r.Status == ActiveStatus.Enabled);
         }
     }
 }
