@@ -365,7 +365,7 @@ namespace DocumentationMaintenance
 				IPropertyService ps = (IPropertyService) ServiceManager.Services.GetService(typeof (IPropertyService));
 				if (ps.GetProperty("EnableSpellChecking", false))
 				{
-					ps.SetProperty("EnableSpellChecking", false);
+					ps.SetProperty("EnableSpellChecking", bool.FalseString);
 				}
 			}
 			catch (Exception ex)

@@ -160,7 +160,7 @@ namespace DocumentationMaintenance {
 				.GetService(typeof(IPropertyService));
 
 			bool tempObj = CheckNewVersion.Checked;
-			properties.SetProperty("CheckNewVersion", tempObj);
+			properties.SetProperty("CheckNewVersion", tempObj.ToString());
 			// Stores the item text, not its index, because LoadSettings finds the entry by text.
 			properties.SetProperty("CheckUpdateFrequency",
 				CheckUpdatesComboBox.SelectedItem.ToString());

@@ -212,7 +212,7 @@ namespace DocumentationMaintenance {
 				IPropertyService propService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 				bool realtimePreview = propService.GetProperty(
 						"RealtimePreview", BinaryDataUtility.OptionKeys.SettingsLoaded);
-				propService.SetProperty("RealtimePreview", !realtimePreview);
+				propService.SetProperty("RealtimePreview", (!realtimePreview).ToString());
 				// The setting is read back after the write, and open documents are refreshed only
 				// when preview is now on.
 				if (propService.GetProperty("RealtimePreview", BinaryDataUtility.OptionKeys.SettingsLoaded))

@@ -50,7 +50,7 @@ namespace DocumentationMaintenance {
             IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             string propertyname = "WYSIWYGKeepSingleLine";
             bool propertyValue = KeepSingleLineCheckBox.Checked;
-            propertyService.SetProperty(propertyname, propertyValue);
+            propertyService.SetProperty(propertyname, propertyValue.ToString());
         }
 
         private void OnLineCharsChanged(object sender, EventArgs e) {
@@ -58,21 +58,21 @@ namespace DocumentationMaintenance {
             string propertyname1 = "WYSIWYGKeepSingleLineLineChars";
             // The cast drops any fractional part of the up-down value.
             int propertyValue1 = (int)SingleLineCharsUpDown.Value;
-            propertyService1.SetProperty(propertyname1, propertyValue1);
+            propertyService1.SetProperty(propertyname1, propertyValue1.ToString());
         }
 
         private void OnReplacePWithParaChanged(object sender, EventArgs e) {
             IPropertyService propertyService2 = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             string propertyname2 = "WYSIWYGReplacePwithPara";
             bool propertyValue2 = ReplacePCheckBox.Checked;
-            propertyService2.SetProperty(propertyname2, propertyValue2);
+            propertyService2.SetProperty(propertyname2, propertyValue2.ToString());
         }
 
         private void OnReplaceHardSpacesChanged(object sender, EventArgs e) {
             IPropertyService propertyService2 = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             string propertyname2 = "WYSIWYGReplaceHardSpaces";
             bool propertyValue2 = ReplaceHardSpacesCheckBox.Checked;
-            propertyService2.SetProperty(propertyname2, propertyValue2);
+            propertyService2.SetProperty(propertyname2, propertyValue2.ToString());
         }
         
         private void PrepareDocumentHtml(string sourcePath, string targetPath) {

@@ -274,22 +274,22 @@ namespace DocumentationMaintenance
       // With ThreeState on, Checked is also true in the Indeterminate state, so that state is
       // saved as true.
       propertyService.SetProperty(
-        "UseWYSIWYGForDocumentThis", useWYSIWYGForDocumentThisCheckBox.Checked);
+        "UseWYSIWYGForDocumentThis", useWYSIWYGForDocumentThisCheckBox.Checked.ToString());
       propertyService.SetProperty(
-        "UseAlternativeEditorLoadMethod", useAlternativeEditorLoadMethodCheckBox.Checked);
+        "UseAlternativeEditorLoadMethod", useAlternativeEditorLoadMethodCheckBox.Checked.ToString());
       propertyService.SetProperty(
-        "DontCacheCommentEditor", dontCacheCommentEditorCheckBox.Checked);
+        "DontCacheCommentEditor", dontCacheCommentEditorCheckBox.Checked.ToString());
       propertyService.SetProperty(
-        "WYSIWYGKeepSingleLine", keepSingleLineCheckBox.Checked);
+        "WYSIWYGKeepSingleLine", keepSingleLineCheckBox.Checked.ToString());
       // Value is a decimal, but with no decimal places set it holds only whole numbers, so nothing
       // is lost here.
       propertyService.SetProperty(
         "WYSIWYGKeepSingleLineLineChars",
-        Convert.ToInt32(maxLineCharsNumericUpDown.Value));
+        Convert.ToInt32(maxLineCharsNumericUpDown.Value).ToString());
       propertyService.SetProperty(
-        "WYSIWYGReplacePwithPara", replacePwithParaCheckBox.Checked);
+        "WYSIWYGReplacePwithPara", replacePwithParaCheckBox.Checked.ToString());
       propertyService.SetProperty(
-        "WYSIWYGReplaceHardSpaces", replaceHardSpacesCheckBox.Checked);
+        "WYSIWYGReplaceHardSpaces", replaceHardSpacesCheckBox.Checked.ToString());
     }
 
     // constructors

@@ -198,7 +198,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
         // the early return after a confirmed cancel and on any exception, so the prompt is never
         // left switched off.
         var currentValue = propertyService.GetProperty("ShowExisingFileHeaderWarningMessage", true);
-        propertyService.SetProperty("ShowExisingFileHeaderWarningMessage", false.ToString());
+        propertyService.SetProperty("ShowExisingFileHeaderWarningMessage", bool.FalseString);
 
         try
         {

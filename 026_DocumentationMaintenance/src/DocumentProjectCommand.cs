@@ -183,7 +183,7 @@ namespace DocumentationMaintenance
                     // finally. The old value comes back after a normal finish, a confirmed stop
                     // and an exception alike.
                     bool oldShow = config.GetProperty("ShowExisingFileHeaderWarningMessage", true);
-                    config.SetProperty("ShowExisingFileHeaderWarningMessage", false.ToString());
+                    config.SetProperty("ShowExisingFileHeaderWarningMessage", bool.FalseString);
                     try
                     {
                         foreach (IProjectFile file in allFiles)

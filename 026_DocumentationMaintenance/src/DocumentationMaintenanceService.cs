@@ -408,7 +408,7 @@ namespace DocumentationMaintenance
 				IPropertyService property = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 				if (property.GetProperty("ShowDocumentationHintsInEditor", false) == true)
 				{
-					property.SetProperty("ShowDocumentationHintsInEditor", false);
+					property.SetProperty("ShowDocumentationHintsInEditor", bool.FalseString);
 				}
 			}
 			catch (Exception ex)

@@ -7,7 +7,6 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc.DocumentationMaintenance;
-using Analysis;
 using GhostDocIdentifier = TalreLio.GhostDoc.DocumentationMaintenance.DocumentationMaintenanceItem;
 
 namespace DocumentationMaintenance

@@ -170,7 +170,7 @@ namespace DocumentationMaintenance {
 
 								// The setting is stored only when the user turns the prompt off.
 								if(bShowExisingFileHeaderWarningMessage == false)
-									propertyService.SetProperty("ShowExisingFileHeaderWarningMessage", bShowExisingFileHeaderWarningMessage);
+									propertyService.SetProperty("ShowExisingFileHeaderWarningMessage", bShowExisingFileHeaderWarningMessage.ToString());
 
 								// Any answer other than Yes, including No, Cancel or closing,
 								// returns null and nothing is inserted.

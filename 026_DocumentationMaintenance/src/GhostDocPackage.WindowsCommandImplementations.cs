@@ -90,7 +90,7 @@ namespace DocumentationMaintenance
             {
                 var propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
                 bool tempValue = propertyService.GetProperty("ShowDocumentationHintsInEditor", false);
-                propertyService.SetProperty("ShowDocumentationHintsInEditor", !tempValue);
+                propertyService.SetProperty("ShowDocumentationHintsInEditor", (!tempValue).ToString());
 
                 // Turning hints on refreshes the open documents. Turning them off cancels pending
                 // maintenance, resets the worker pool and removes every adornment already drawn.

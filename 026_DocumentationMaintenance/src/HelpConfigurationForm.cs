@@ -11,7 +11,6 @@ using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.Spelling.Services;
 using TalreLio.CodeItRight.Gui;
-using Analysis;
 
 namespace DocumentationMaintenance
 {

@@ -64,7 +64,7 @@ namespace DocumentationMaintenance
 				{
 					IPropertyService propertyService =
 						(IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
-					propertyService.SetProperty("Load", (object)true);
+					propertyService.SetProperty("Load", Convert.ToString((object)true));
 					propertyService.ReloadService();
 
 					IPackageService packageService =

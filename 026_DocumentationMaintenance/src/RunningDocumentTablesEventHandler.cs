@@ -10,7 +10,6 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.Core.Wrappers;
-using Analysis;
 
 namespace DocumentationMaintenance
 {

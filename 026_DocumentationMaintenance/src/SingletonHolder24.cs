@@ -16,5 +16,10 @@ namespace DocumentationMaintenance
         {
             return File.Exists(path);
         }
+
+        public static bool Evaluate(string path)
+        {
+            return File.Exists(path);
+        }
     }
 }

@@ -378,26 +378,26 @@ namespace DocumentationMaintenance {
         protected override void OnDeactivate() {
             base.OnDeactivate();
             TalreLio.CodeObjectModel.Reflection.IPropertyService propertyService = ((TalreLio.CodeObjectModel.Reflection.IPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPropertyService))));
-            propertyService.SetProperty("SpellCheckAsYouType", this.spellAsYouTypeCheckBox.Checked);
-            propertyService.SetProperty("IgnoreEmailAddresses", this.ignoreEmailsCheckBox.Checked);
-            propertyService.SetProperty("IgnoreNonLetterWordBoundaries", this.ignoreNonLetterWordsCheckBox.Checked);
-            propertyService.SetProperty("IgnoreUrls", this.ignoreUrlsCheckBox.Checked);
-            propertyService.SetProperty("IgnoreWordsWithNumbers", this.ignoreWordWithNumbersCheckBox.Checked);
-            propertyService.SetProperty("CamelCaseAsSeparator", this.treatCamelCaseAsSeparatorCheckBox.Checked);
-            propertyService.SetProperty("CheckSourceComments", this.checkCommentsCheckBox.Checked);
-            propertyService.SetProperty("CheckSourceStringLiterals", this.checkStringLiteralsCheckBox.Checked);
-            propertyService.SetProperty("CheckSourceSymbolNames", this.checkSymbolNamesCheckBox.Checked);
-            propertyService.SetProperty("CheckXmlComments", this.checkXmlCommentsCheckBox.Checked);
-            propertyService.SetProperty("CheckXmlContent", this.checkXmlContentCheckBox.Checked);
-            propertyService.SetProperty("CheckXmlTags", this.checkXmlTagsCheckBox.Checked);
+            propertyService.SetProperty("SpellCheckAsYouType", this.spellAsYouTypeCheckBox.Checked.ToString());
+            propertyService.SetProperty("IgnoreEmailAddresses", this.ignoreEmailsCheckBox.Checked.ToString());
+            propertyService.SetProperty("IgnoreNonLetterWordBoundaries", this.ignoreNonLetterWordsCheckBox.Checked.ToString());
+            propertyService.SetProperty("IgnoreUrls", this.ignoreUrlsCheckBox.Checked.ToString());
+            propertyService.SetProperty("IgnoreWordsWithNumbers", this.ignoreWordWithNumbersCheckBox.Checked.ToString());
+            propertyService.SetProperty("CamelCaseAsSeparator", this.treatCamelCaseAsSeparatorCheckBox.Checked.ToString());
+            propertyService.SetProperty("CheckSourceComments", this.checkCommentsCheckBox.Checked.ToString());
+            propertyService.SetProperty("CheckSourceStringLiterals", this.checkStringLiteralsCheckBox.Checked.ToString());
+            propertyService.SetProperty("CheckSourceSymbolNames", this.checkSymbolNamesCheckBox.Checked.ToString());
+            propertyService.SetProperty("CheckXmlComments", this.checkXmlCommentsCheckBox.Checked.ToString());
+            propertyService.SetProperty("CheckXmlContent", this.checkXmlContentCheckBox.Checked.ToString());
+            propertyService.SetProperty("CheckXmlTags", this.checkXmlTagsCheckBox.Checked.ToString());
             // The spinners show whole numbers, so the cast to int keeps the displayed value.
-            propertyService.SetProperty("MaximumErrorsPerDocument", ((int)(this.maxErrorsPerDocumentNumericUpDown.Value)));
-            propertyService.SetProperty("MaximumNumberOfSuggestions", ((int)(this.maxSuggestionNumberNumericUpDown.Value)));
+            propertyService.SetProperty("MaximumErrorsPerDocument", ((int)(this.maxErrorsPerDocumentNumericUpDown.Value)).ToString());
+            propertyService.SetProperty("MaximumNumberOfSuggestions", ((int)(this.maxSuggestionNumberNumericUpDown.Value)).ToString());
             // The colour is saved in the same ARGB form that OnActivate reads back.
-            propertyService.SetProperty("SpellingErrorColor", this.spellingErrorColorPictureBox.BackColor.ToArgb());
+            propertyService.SetProperty("SpellingErrorColor", this.spellingErrorColorPictureBox.BackColor.ToArgb().ToString());
             // SelectedItem is null when no dictionary is selected.
-            propertyService.SetProperty("CurrentSpellDictionary", this.spellingDictionaryComboBox.SelectedItem);
-            propertyService.SetProperty("MinimumWordLength", ((int)(this.minWordLengthNumericUpDown.Value)));
+            propertyService.SetProperty("CurrentSpellDictionary", Convert.ToString(this.spellingDictionaryComboBox.SelectedItem));
+            propertyService.SetProperty("MinimumWordLength", ((int)(this.minWordLengthNumericUpDown.Value)).ToString());
         }
         
         /// <summary>

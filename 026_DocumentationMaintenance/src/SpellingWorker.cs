@@ -15,7 +15,6 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Spelling;
 using TalreLio.Core.Utils;
-using Analysis;
 
 namespace DocumentationMaintenance
 {

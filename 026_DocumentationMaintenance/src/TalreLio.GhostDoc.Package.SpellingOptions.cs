@@ -148,51 +148,51 @@ namespace DocumentationMaintenance
             // Each key must match the one read in SetValues. Otherwise the setting falls back to
             // its default the next time the page opens.
             propertyService.SetProperty(
-                "SpellCheckAsYouType", this.spellAsYouTypeCheckBox.Checked);
+                "SpellCheckAsYouType", this.spellAsYouTypeCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
-                "IgnoreEmailAddresses", this.ignoreEmailsCheckBox.Checked);
+                "IgnoreEmailAddresses", this.ignoreEmailsCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
                 "IgnoreNonLetterWordBoundaries",
-                this.ignoreNonLetterWordsCheckBox.Checked);
+                this.ignoreNonLetterWordsCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
-                "IgnoreUrls", this.ignoreUrlsCheckBox.Checked);
+                "IgnoreUrls", this.ignoreUrlsCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
                 "IgnoreWordsWithNumbers",
-                this.ignoreWordWithNumbersCheckBox.Checked);
+                this.ignoreWordWithNumbersCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
                 "CamelCaseAsSeparator",
-                this.treatCamelCaseAsSeparatorCheckBox.Checked);
+                this.treatCamelCaseAsSeparatorCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
                 "CheckSourceComments",
-                this.checkCommentsCheckBox.Checked);
+                this.checkCommentsCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
                 "CheckSourceStringLiterals",
-                this.checkCommentsCheckBox2.Checked);
+                this.checkCommentsCheckBox2.Checked.ToString());
 
             propertyService.SetProperty(
                 "CheckSourceSymbolNames",
-                this.checkSymbolNamesCheckBox.Checked);
+                this.checkSymbolNamesCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
-                "CheckXmlComments", this.checkXmlCommentsCheckBox.Checked);
+                "CheckXmlComments", this.checkXmlCommentsCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
-                "CheckXmlContent", this.checkXmlContentCheckBox.Checked);
+                "CheckXmlContent", this.checkXmlContentCheckBox.Checked.ToString());
 
             propertyService.SetProperty(
-                "CheckXmlTags", this.checkXmlTagsCheckBox.Checked);
+                "CheckXmlTags", this.checkXmlTagsCheckBox.Checked.ToString());
 
             // NumericUpDown.Value is a decimal, so a decimal is stored here, not an int.
             propertyService.SetProperty(
                 "MinimumWordLength",
-                this.minWordLengthNumericUpDown.Value);
+                this.minWordLengthNumericUpDown.Value.ToString());
         }
 
         /// <summary>

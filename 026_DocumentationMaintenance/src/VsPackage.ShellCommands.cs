@@ -247,7 +247,7 @@ namespace DocumentationMaintenance
                         IPropertyService propertyService = 
                             (IPropertyService)ServiceManager.Services.GetService(
                                 typeof(IPropertyService));
-                        propertyService.SetProperty("Load", false.ToString());
+                        propertyService.SetProperty("Load", bool.FalseString);
                         propertyService.ReloadService();
 
                         VsPackage package = 

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DocumentationMaintenance;
-using ActiproSoftware.Text;
-using ActiproSoftware.Text.Implementation;
-using ActiproSoftware.Text.Languages.CSharp.Implementation;
-using ActiproSoftware.Text.Languages.DotNet;
-using ActiproSoftware.UI.WinForms.Controls.SyntaxEditor;
 using EnvDTE;
 using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
