@@ -65,7 +65,7 @@ namespace DocComments
 
     private ConfigurationComparer comparer = new ConfigurationComparer();
     /// <summary>
-    /// Read by the importer as OverrideUsageClassic. The "rule order" node can change it while the
+    /// Handed to the importer (PreserveExistingRuleOrder is its opposite). The "rule order" node can change it while the
     /// checked items are collected. AddRuleDifferenceNodes resets it to true when the rule order is
     /// unchanged.
     /// </summary>
@@ -503,7 +503,7 @@ namespace DocComments
         {
           // The backup always holds the current configuration, not the one being imported. A write
           // failure is only reported, and the dialog stays open.
-          this.targetConfig.WriteToFile(saveFileDialog.FileName);
+          this.targetConfig.Save(saveFileDialog.FileName);
         }
         catch (Exception ex)
         {
@@ -612,9 +612,9 @@ namespace DocComments
         this.comparer.Compare(this.targetConfig, this.config);
       }
 
-      // For ChoiceKind.First, FileIdentical decides. Otherwise FileNewer decides. When this test
+      // For ChoiceKind.First, any difference decides. Otherwise newer or modified rules decide. When this test
       // holds, the form is never shown, and a message explains the outcome instead.
-      if ((this.importOld && !this.comparer.FileIdentical) || (!this.importOld && !this.comparer.FileNewer))
+      if ((this.importOld && this.comparer.DifferencesFound) || (!this.importOld && !this.comparer.NewOrModifiedFoundInSource))
       {
         string message = string.Empty;
         switch (this.purpose)
@@ -802,7 +802,7 @@ namespace DocComments
       // abc". The tag carries only the value, with a Replace action.
       TreeNode valueNode = parent.Nodes.Add(oldValue + ": " + newValue);
       valueNode.ForeColor = this.colorChanged;
-      valueNode.Tag = new ImportItem(newValue, type, ImportItemAction.Replace);
+      valueNode.Tag = new ImportItem(newValue, type, ImportItemAction.Update);
       valueNode.Checked = true;
 
       return valueNode;
@@ -899,7 +899,7 @@ namespace DocComments
     /// </returns>
     private TreeNode CreateRuleHeader(TreeNode parent, Rule rule, System.Drawing.Color color)
     {
-      string headerTitle = rule.Scope.ToString() + " rules";
+      string headerTitle = rule.Category.ToString() + " rules";
 
       TreeNode headerNode = null;
       // Rules are grouped by scope under one header per scope, for example "Method rules". The
@@ -936,7 +936,7 @@ namespace DocComments
     private TreeNode CreateRuleNode(TreeNode parent, Rule rule, ImportItemType importItemType, ImportItemAction importItemAction, System.Drawing.Color color)
     {
       TreeNode headerNode = this.CreateRuleHeader(parent, rule, color);
-      TreeNode node = headerNode.Nodes.Add(rule.Trigger);
+      TreeNode node = headerNode.Nodes.Add(rule.Name);
       node.ForeColor = color;
       node.Tag = new ImportItem(rule, importItemType, importItemAction);
       node.Checked = true;
@@ -957,17 +957,17 @@ namespace DocComments
       {
         // In import mode, rules found only on the current side (RulesAddOnlyByScope) do not count
         // as a difference. A changed rule order alone still makes the section appear.
-        if (this.comparer.RulesByScope.Count + this.comparer.RulesNewerByScope.Count + this.comparer.RulesOlderByScope.Count == 0)
+        if (this.comparer.RulesOnlyInSource.Count + this.comparer.NewerSourceRules.Count + this.comparer.OldButModifiedSourceRules.Count == 0)
         {
-          if (!this.comparer.RuleOrderChanged)
+          if (!this.comparer.DifferentOrderFound)
           {
             return;
           }
         }
       }
-      else if (this.comparer.RulesByScope.Count + this.comparer.RulesAddOnlyByScope.Count + this.comparer.RulesNewerByScope.Count + this.comparer.RulesOlderByScope.Count == 0)
+      else if (this.comparer.RulesOnlyInSource.Count + this.comparer.RulesOnlyInTarget.Count + this.comparer.NewerSourceRules.Count + this.comparer.OldButModifiedSourceRules.Count == 0)
       {
-        if (!this.comparer.RuleOrderChanged)
+        if (!this.comparer.DifferentOrderFound)
         {
           return;
         }
@@ -977,7 +977,7 @@ namespace DocComments
       rootRuleNode.Checked = true;
 
       string nodeName = null;
-      if (this.comparer.RuleOrderChanged)
+      if (this.comparer.DifferentOrderFound)
       {
         switch (this.purpose) 
         {
@@ -995,14 +995,14 @@ namespace DocComments
 
         // Checked by default. For ChoiceKind.First a checked node later sets importNewer to false.
         // For ChoiceKind.Second it sets importNewer to true.
-        TreeNode rootNode = this.CreateItemNode(rootRuleNode, nodeName, ImportItemType.OrderRules, true);
+        TreeNode rootNode = this.CreateItemNode(rootRuleNode, nodeName, ImportItemType.PriorityOption, true);
       }
       else
       {
         this.importNewer = true;
       }
 
-      if (this.comparer.RulesByScope.Count > 0)
+      if (this.comparer.RulesOnlyInSource.Count > 0)
       {
         switch (this.purpose) 
         {
@@ -1016,13 +1016,13 @@ namespace DocComments
         }
 
         TreeNode actionNode = this.CreateSubheadlineNode(rootRuleNode, nodeName, this.colorNew);
-        foreach (Rule curRule in this.comparer.RulesByScope)
+        foreach (Rule curRule in this.comparer.RulesOnlyInSource)
         {
-          TreeNode node = this.CreateRuleNode(actionNode, curRule, ImportItemType.Rule, ImportItemAction.Add, this.colorNew);
+          TreeNode node = this.CreateRuleNode(actionNode, curRule, ImportItemType.RuleOnlyInSource, ImportItemAction.Add, this.colorNew);
         }
       }
 
-      if (this.comparer.RulesNewerByScope.Count > 0)
+      if (this.comparer.NewerSourceRules.Count > 0)
       {
         bool checkedNew = true;
 
@@ -1039,10 +1039,10 @@ namespace DocComments
         }
 
         TreeNode actionNode = this.CreateSubheadlineNode(rootRuleNode, nodeName, this.colorChanged);
-        foreach (Rule curRule in this.comparer.RulesNewerByScope)
+        foreach (Rule curRule in this.comparer.NewerSourceRules)
         {
           // Newer rules are tagged ReplaceRule with Add. They are imported only while checked.
-          TreeNode node = this.CreateRuleNode(actionNode, curRule, ImportItemType.ReplaceRule, ImportItemAction.Add, this.colorChanged);
+          TreeNode node = this.CreateRuleNode(actionNode, curRule, ImportItemType.ModifiedSourceRule, ImportItemAction.Add, this.colorChanged);
         }
         // For ChoiceKind.Second, checkedNew is false, so the guard is lowered and unchecking the
         // section cascades to every rule below it. For ChoiceKind.First the rules are already
@@ -1052,7 +1052,7 @@ namespace DocComments
         this.unexpandNode = true;
       }
 
-      if (this.comparer.RulesOlderByScope.Count > 0)
+      if (this.comparer.OldButModifiedSourceRules.Count > 0)
       {
         switch (this.purpose) 
         {
@@ -1066,13 +1066,13 @@ namespace DocComments
         }
 
         TreeNode actionNode = this.CreateSubheadlineNode(rootRuleNode, nodeName, this.colorChanged);
-        foreach (Rule curRule in this.comparer.RulesOlderByScope)
+        foreach (Rule curRule in this.comparer.OldButModifiedSourceRules)
         {
-          TreeNode node = this.CreateRuleNode(actionNode, curRule, ImportItemType.ReplaceRule, ImportItemAction.Add, this.colorChanged);
+          TreeNode node = this.CreateRuleNode(actionNode, curRule, ImportItemType.ModifiedSourceRule, ImportItemAction.Add, this.colorChanged);
         }
       }
 
-      if ((this.comparer.RulesAddOnlyByScope.Count > 0) && (!this.importOld))
+      if ((this.comparer.RulesOnlyInTarget.Count > 0) && (!this.importOld))
       {
         switch (this.purpose) 
         {
@@ -1089,11 +1089,11 @@ namespace DocComments
         }
 
         TreeNode actionNode = this.CreateSubheadlineNode(rootRuleNode, nodeName, this.colorOld);
-        foreach (Rule curRule in this.comparer.RulesAddOnlyByScope)
+        foreach (Rule curRule in this.comparer.RulesOnlyInTarget)
         {
           // These rules are tagged AddRule with Remove. Unchecking one puts it into the import
           // list.
-          TreeNode node = this.CreateRuleNode(actionNode, curRule, ImportItemType.AddRule, ImportItemAction.Remove, this.colorOld);
+          TreeNode node = this.CreateRuleNode(actionNode, curRule, ImportItemType.RuleOnlyInTarget, ImportItemAction.Remove, this.colorOld);
         }
       }
     }
@@ -1105,7 +1105,7 @@ namespace DocComments
     {
       // The whole "Options" section appears only when the comparer reports an indentation
       // difference. Each value node is then added only for its own changed flag.
-      if (!this.comparer.CompleteIndentDifference)
+      if (!this.comparer.OptionsDifferentInSource)
       {
         return;
       }
@@ -1126,26 +1126,26 @@ namespace DocComments
 
       TreeNode differencesNode = this.CreateSubheadlineNode(optionsRoot, caption, this.colorChanged);
 
-      if (this.comparer.NullStringChanged)
+      if (this.comparer.NullAsTextDifferentInSource)
       {
         // The value shown and stored is taken from the current configuration (targetConfig), not
         // from the compared one.
-        this.CreateValueNode(differencesNode, "Null represented as", this.targetConfig.Options.NullIndentString, ImportItemType.NullString);
+        this.CreateValueNode(differencesNode, "Null represented as", this.targetConfig.Options.NullAsText, ImportItemType.OptionNullAsText);
       }
 
-      if (this.comparer.FalseStringChanged)
+      if (this.comparer.FalseAsTextDifferentInSource)
       {
-        this.CreateValueNode(differencesNode, "False represented as", this.targetConfig.Options.FalseIndentString, ImportItemType.FalseString);
+        this.CreateValueNode(differencesNode, "False represented as", this.targetConfig.Options.FalseAsText, ImportItemType.OptionFalseAsText);
       }
 
-      if (this.comparer.TrueStringChanged)
+      if (this.comparer.TrueAsTextDifferentInSource)
       {
-        this.CreateValueNode(differencesNode, "True represented as", this.targetConfig.Options.TrueIndentString, ImportItemType.TrueString);
+        this.CreateValueNode(differencesNode, "True represented as", this.targetConfig.Options.TrueAsText, ImportItemType.OptionTrueAsText);
       }
 
-      if (this.comparer.ToStringStringChanged)
+      if (this.comparer.InitialCommentCustomTextDifferentInSource)
       {
-        this.CreateValueNode(differencesNode, "Custom text", this.targetConfig.Options.ToStringIndentString, ImportItemType.ToStringString);
+        this.CreateValueNode(differencesNode, "Custom text", this.targetConfig.Options.InitialCommentCustomText, ImportItemType.OptionInitialCommentCustomText);
       }
     }
 
@@ -1165,45 +1165,45 @@ namespace DocComments
 
       this.AddDifferenceNodesForCollection(
         "Acronyms", 
-        this.comparer.AcronymsByScope, 
-        this.comparer.AcronymsAddOnlyByScope,
+        this.comparer.AcronymsOnlyInSource, 
+        this.comparer.AcronymsOnlyInTarget,
         ImportItemType.Acronym);
 
       this.AddDifferenceNodesForCollection(
         "Abbreviations", 
-        this.comparer.AbbreviationTriggersByScope, 
-        this.comparer.AbbreviationTriggersAddOnlyByScope,
+        this.comparer.AbbreviationsOnlyInSource, 
+        this.comparer.AbbreviationsOnlyInTarget,
         ImportItemType.Abbreviation);
 
       this.AddDifferenceNodesForCollection(
         "SummaryOverrides",
-        this.comparer.SummaryReplaceOverridesByScope,
-        this.comparer.SummaryReplaceOverridesAddOnlyByScope,
-        ImportItemType.SummaryOverride);
+        this.comparer.SummaryOverridesOnlyInSource,
+        this.comparer.SummaryOverridesOnlyInTarget,
+        ImportItemType.SummaryOverrides);
 
       this.AddDifferenceNodesForCollection(
         "\"Of the\" trigger words", 
-        this.comparer.OfTheTriggersByScope, 
-        this.comparer.OfTheTriggersAddOnlyByScope,
-        ImportItemType.OfTheTriggerWord);
+        this.comparer.OfTheTriggersOnlyInSource, 
+        this.comparer.OfTheTriggersOnlyInTarget,
+        ImportItemType.OfTheTrigger);
 
       this.AddDifferenceNodesForCollection(
         "\"Of the\" prefix words", 
-        this.comparer.OfThePrefixesByScope, 
-        this.comparer.OfThePrefixesAddOnlyByScope,
-        ImportItemType.OfThePrefixWord);
+        this.comparer.OfTheAdjectivesOnlyInSource, 
+        this.comparer.OfTheAdjectivesOnlyInTarget,
+        ImportItemType.OfTheAdjective);
 
       this.AddDifferenceNodesForCollection(
         "\"No the\" words", 
-        this.comparer.TriggersNoTheByScope,
-        this.comparer.TriggersNoTheAddOnlyByScope,
+        this.comparer.NoTheWordsOnlyInSource,
+        this.comparer.NoTheWordsOnlyInTarget,
         ImportItemType.NoTheWord);
 
       this.AddDifferenceNodesForCollection(
         "Non-breaking words",
-        this.comparer.TriggersNonbreakingByScope,
-        this.comparer.TriggersNonbreakingAddOnlyByScope,
-        ImportItemType.NonbreakWord);
+        this.comparer.NonBreakingWordsOnlyInSource,
+        this.comparer.NonBreakingWordsOnlyInTarget,
+        ImportItemType.NonBreakingWord);
 
       this.AddRuleDifferenceNodes("Rules");
 
@@ -1241,10 +1241,10 @@ namespace DocComments
           case ImportItemType.None:
             break;
 
-          case ImportItemType.FalseString:
-          case ImportItemType.TrueString:
-          case ImportItemType.NullString:
-          case ImportItemType.ToStringString:
+          case ImportItemType.OptionFalseAsText:
+          case ImportItemType.OptionTrueAsText:
+          case ImportItemType.OptionNullAsText:
+          case ImportItemType.OptionInitialCommentCustomText:
             // Option values are applied only when checked. Their Action is not consulted.
             if (treeNode.Checked)
             {
@@ -1253,7 +1253,7 @@ namespace DocComments
 
             break;
 
-          case ImportItemType.OrderRules:
+          case ImportItemType.PriorityOption:
             switch (this.purpose)
             {
               case ChoiceKind.First:
@@ -1276,7 +1276,7 @@ namespace DocComments
             switch (curTag.Action)
             {
               case ImportItemAction.Add:
-              case ImportItemAction.Replace:
+              case ImportItemAction.Update:
                 if (treeNode.Checked)
                 {
                   list.Add(curTag);
@@ -1316,12 +1316,12 @@ namespace DocComments
       foreach (TreeNode curRoot in this.DifferencesTreeView.Nodes)
       {
         // This walk can change importNewer through the rule-order node, so it must finish before
-        // OverrideUsageClassic is read below.
+        // the rule order is handed to the importer below.
         this.ItemToEntryList(curRoot, list);
       }
 
       ConfigurationImporter importer = new ConfigurationImporter();
-      importer.OverrideUsageClassic = this.importNewer;
+      importer.PreserveExistingRuleOrder = !this.importNewer;
       // The importer receives the current and compared configurations together with only the
       // collected items. Nothing is applied when the list is empty and importNewer is unchanged.
       importer.Import(this.targetConfig, this.config, list);

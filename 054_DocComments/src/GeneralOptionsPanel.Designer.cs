@@ -462,7 +462,7 @@ namespace DocComments
                     IPackageService package = ServiceManager.Services.GetService(typeof(IPackageService)) as IPackageService;
                     if (package != null && package.ServiceProvider != null)
                     {
-                        ((VsPackage)package.ServiceProvider).RuleConfigurationFile 
+                        ((VsPackage)package.ServiceProvider).RuleConfigurationFile.FilePath
                             = System.IO.Path.Combine(DirPath, "Configuration.gdc");
 
                         ((VsPackage)package.ServiceProvider).LoadConfiguration();
@@ -472,7 +472,7 @@ namespace DocComments
                     svcProperty.SetProperty("ConfigurationFolderPath", ConfigFolderPath);
                 }
 
-                options.KeepSingleLine = KeepSingleLineCheckBox.Checked;
+                options.SingleLine = KeepSingleLineCheckBox.Checked;
                 options.MaxLineChars = Convert.ToInt32(MaxLineCharsNumericUpDown.Value);
             }
         }
@@ -483,7 +483,7 @@ namespace DocComments
             Options commentOptions = rules.Options;
             if (commentOptions != null)
             {
-                this.KeepSingleLineCheckBox.Checked = commentOptions.KeepSingleLine;
+                this.KeepSingleLineCheckBox.Checked = commentOptions.SingleLine;
                 this.MaxLineCharsNumericUpDown.Value = decimal.One * commentOptions.MaxLineChars;
             }
 

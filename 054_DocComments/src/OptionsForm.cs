@@ -363,7 +363,7 @@ namespace DocComments
 
         private void exportButton_Click(object sender, EventArgs e)
         {
-            using (ExportConfigurationDialog dialog1 = new ExportConfigurationDialog())
+            using (ExportConfigurationDialog2 dialog1 = new ExportConfigurationDialog2())
             {
                 // Exports the file passed to the constructor. An import changes ruleConfiguration,
                 // not this field.

@@ -400,10 +400,10 @@ namespace DocComments
          TreeNode newNode = nodes.Add(name);
          newNode.Checked = true;
          // Option nodes carry an OptionItem in Tag instead of a string.
-         AddOption(newNode, "Null represented as: " + options.NullExpression, OptionItem.NullExpression);
-         AddOption(newNode, "False represented as: " + options.FalseExpression, OptionItem.FalseExpression);
-         AddOption(newNode, "True represented as: " + options.TrueExpression, OptionItem.TrueExpression);
-         AddOption(newNode, "Custom text: " + options.CustomDocText, OptionItem.CustomDocText);
+         AddOption(newNode, "Null represented as: " + options.NullAsText, OptionItem.NullAsText);
+         AddOption(newNode, "False represented as: " + options.FalseAsText, OptionItem.FalseAsText);
+         AddOption(newNode, "True represented as: " + options.TrueAsText, OptionItem.TrueAsText);
+         AddOption(newNode, "Custom text: " + options.InitialCommentCustomText, OptionItem.InitialTemplateCustomText);
          return newNode;
       }
 
@@ -415,8 +415,8 @@ namespace DocComments
          c_tvwConfigurationItems.Nodes.Clear();
 
          m_acronyms = CreateTreeNode(c_tvwConfigurationItems.Nodes, "Acronyms", m_settingsFile.Configuration.Acronyms.Keys);
-         m_ofTheTriggerWords = CreateTreeNode(c_tvwConfigurationItems.Nodes, "\"Of the\" trigger words", m_settingsFile.Configuration.OfTheTriggerWords);
-         m_ofTheAdjectives = CreateTreeNode(c_tvwConfigurationItems.Nodes, "\"Of the\" adjectives", m_settingsFile.Configuration.OfTheAdjectives);
+         m_ofTheTriggerWords = CreateTreeNode(c_tvwConfigurationItems.Nodes, "\"Of the\" trigger words", m_settingsFile.Configuration.OfTheWords);
+         m_ofTheAdjectives = CreateTreeNode(c_tvwConfigurationItems.Nodes, "\"Of the\" adjectives", m_settingsFile.Configuration.OfTheWordAdjectives);
          m_noTheWords = CreateTreeNode(c_tvwConfigurationItems.Nodes, "\"No the\" words", m_settingsFile.Configuration.NoTheWords);
          TreeNode rules = c_tvwConfigurationItems.Nodes.Add("Rules");
          rules.Checked = true;
@@ -433,7 +433,7 @@ namespace DocComments
          m_methodRules = CreateTreeNode(rules.Nodes, "Method rules", m_settingsFile.Configuration.MethodRules);
          m_parameterRules = CreateTreeNode(rules.Nodes, "Parameter rules", m_settingsFile.Configuration.ParameterRules);
          m_propertyRules = CreateTreeNode(rules.Nodes, "Property rules", m_settingsFile.Configuration.PropertyRules);
-         m_javaScriptVariableRules = CreateTreeNode(rules.Nodes, "JavaScript Variable rules", m_settingsFile.Configuration.JavaScriptVariableRules);
+         m_javaScriptVariableRules = CreateTreeNode(rules.Nodes, "JavaScript Variable rules", m_settingsFile.Configuration.JavaScriptVarialbeRules);
          m_javaScriptFunctionRules = CreateTreeNode(rules.Nodes, "JavaScript Function rules", m_settingsFile.Configuration.JavaScriptFunctionRules);
 
          m_options = CreateOptionsTreeNode(c_tvwConfigurationItems.Nodes, "Options", m_settingsFile.Configuration.Options);
@@ -471,7 +471,7 @@ namespace DocComments
             }
             // The comparison ignores case, as Windows paths do. The active file is read again at
             // export, so writing to the same path would replace the active configuration.
-            if (String.Compare(m_settingsFile.Filename, chooseDialog.FileName, true) == 0)
+            if (String.Compare(m_settingsFile.FilePath, chooseDialog.FileName, true) == 0)
             {
                MessageBox.Show(this, @"The specified filename is used by the currently active configration file." + Environment.NewLine + @"Please choose another filename and/or location.",
                   s_strMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -496,7 +496,7 @@ namespace DocComments
             RuleConfigurationFile settings = new RuleConfigurationFile(absoluteFilename);
             // The new file starts from the active file's saved contents, and cleared items are
             // then removed from it. Everything the tree does not show is carried over unchanged.
-            settings.LoadFrom(m_settingsFile.Filename);
+            settings.LoadFrom(m_settingsFile.FilePath);
             foreach (TreeNode configNode in m_acronyms.Nodes)
             {
                if (!configNode.Checked)
@@ -504,8 +504,8 @@ namespace DocComments
                   settings.Configuration.Acronyms.Remove((string)configNode.Tag);
                }
             }
-            RemoveUncheckedFromStringList(m_ofTheTriggerWords, settings.Configuration.OfTheTriggerWords);
-            RemoveUncheckedFromStringList(m_ofTheAdjectives, settings.Configuration.OfTheAdjectives);
+            RemoveUncheckedFromStringList(m_ofTheTriggerWords, settings.Configuration.OfTheWords);
+            RemoveUncheckedFromStringList(m_ofTheAdjectives, settings.Configuration.OfTheWordAdjectives);
             RemoveUncheckedFromStringList(m_noTheWords, settings.Configuration.NoTheWords);
             RemoveUncheckedFromRuleCollection(m_namespaceRules, settings.Configuration.NamespaceRules);
             RemoveUncheckedFromRuleCollection(m_classRules, settings.Configuration.ClassRules);
@@ -520,7 +520,7 @@ namespace DocComments
             RemoveUncheckedFromRuleCollection(m_methodRules, settings.Configuration.MethodRules);
             RemoveUncheckedFromRuleCollection(m_parameterRules, settings.Configuration.ParameterRules);
             RemoveUncheckedFromRuleCollection(m_propertyRules, settings.Configuration.PropertyRules);
-            RemoveUncheckedFromRuleCollection(m_javaScriptVariableRules, settings.Configuration.JavaScriptVariableRules);
+            RemoveUncheckedFromRuleCollection(m_javaScriptVariableRules, settings.Configuration.JavaScriptVarialbeRules);
             RemoveUncheckedFromRuleCollection(m_javaScriptFunctionRules, settings.Configuration.JavaScriptFunctionRules);
             AddChildNodesToOptions(m_options, settings.Configuration.Options);
             message = "Writing configuration data failed:";

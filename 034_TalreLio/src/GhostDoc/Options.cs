@@ -7,7 +7,7 @@ namespace TalreLio.GhostDoc
 	/// <summary>
 	/// The text options of the configuration, stored as an "Options" element with one child element per option.
 	/// </summary>
-	public class Options
+	public partial class Options
 	{
 		private const string DefaultTrueAsText = "<c>true</c>";
 		private const string DefaultFalseAsText = "<c>false</c>";

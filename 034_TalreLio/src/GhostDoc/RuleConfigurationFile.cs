@@ -11,7 +11,7 @@ namespace TalreLio.GhostDoc
     /// Owns one rule configuration and the path it is read from and written to, and can watch that
     /// file so edits made outside this process are loaded again.
     /// </summary>
-    public class RuleConfigurationFile
+    public partial class RuleConfigurationFile
     {
         /// <summary>
         /// Raised before an automatic reload; a handler that sets Cancel keeps the configuration in

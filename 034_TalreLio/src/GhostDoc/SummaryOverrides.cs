@@ -15,7 +15,7 @@ namespace TalreLio.GhostDoc
   /// Holds summary texts keyed either by an exact name or by a regex key containing a
   /// "(?&lt;pattern" group, whose captures are filled into the stored text.
   /// </summary>
-  public class SummaryOverrides
+  public partial class SummaryOverrides
   {
     private StorableNameValueCollection m_colIncludedSummaryOverrides =
       new StorableNameValueCollection("SummaryOverrides", "SummaryOverride", true);

@@ -8,7 +8,7 @@ namespace TalreLio.LorvoLor
 	/// <summary>
 	/// A class containing all acronyms supported by LorvoLor.
 	/// </summary>
-	public class Acronyms
+	public partial class Acronyms
 	{
 		/// <summary>
 		/// Removes all included acronyms.

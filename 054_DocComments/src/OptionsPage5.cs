@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
+
+namespace DocComments
+{
+    /// <summary>
+    /// The Acronyms page of the options: one acronym a line.
+    /// </summary>
+    internal class OptionsPage5 : WordListPage
+    {
+        private readonly Acronyms acronyms;
+
+        public OptionsPage5(OptionsForm parent, RuleConfiguration configuration)
+            : base("Acronyms", "One acronym a line", Strings(configuration.Acronyms.Keys))
+        {
+            acronyms = configuration.Acronyms;
+        }
+
+        protected override void Apply(List<string> lines)
+        {
+            acronyms.Clear();
+            acronyms.Include(lines.ToArray());
+        }
+    }
+}

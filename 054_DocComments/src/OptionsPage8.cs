@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using TalreLio.GhostDoc;
+
+namespace DocComments
+{
+    /// <summary>
+    /// The No The Words page of the options: the configuration's NoTheWords, one a line.
+    /// </summary>
+    internal class OptionsPage8 : WordListPage
+    {
+        private readonly StorableStringCollection words;
+
+        public OptionsPage8(OptionsForm parent, RuleConfiguration configuration)
+            : base("No The Words", "One word a line that takes no \"the\"", Strings(configuration.NoTheWords))
+        {
+            words = configuration.NoTheWords;
+        }
+
+        protected override void Apply(List<string> lines)
+        {
+            words.Clear();
+            words.AddRange(lines.ToArray());
+        }
+    }
+}

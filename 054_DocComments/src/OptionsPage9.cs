@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using TalreLio.GhostDoc;
+
+namespace DocComments
+{
+    /// <summary>
+    /// The Non-Breaking Words page of the options: the configuration's NonBreakingWords, one a line.
+    /// </summary>
+    internal class OptionsPage9 : WordListPage
+    {
+        private readonly StorableStringCollection words;
+
+        public OptionsPage9(OptionsForm parent, RuleConfiguration configuration)
+            : base("Non-Breaking Words", "One word a line that is not split", Strings(configuration.NonBreakingWords))
+        {
+            words = configuration.NonBreakingWords;
+        }
+
+        protected override void Apply(List<string> lines)
+        {
+            words.Clear();
+            words.AddRange(lines.ToArray());
+        }
+    }
+}
