@@ -81,7 +81,7 @@ namespace VisualStudio.StandIn
         string EnvDTE.ProjectItem.ExtenderCATID { get { throw new NotImplementedException(); } }
         bool EnvDTE.ProjectItem.Saved { get { return Saved; } set { Saved = value; } }
         EnvDTE.ConfigurationManager EnvDTE.ProjectItem.ConfigurationManager { get { throw new NotImplementedException(); } }
-        EnvDTE.FileCodeModel EnvDTE.ProjectItem.FileCodeModel { get { throw new NotImplementedException(); } }
+        EnvDTE.FileCodeModel EnvDTE.ProjectItem.FileCodeModel { get { return null; } }
         void EnvDTE.ProjectItem.Save(string FileName) { Save(FileName); }
         EnvDTE.Document EnvDTE.ProjectItem.Document { get { return Document; } }
         EnvDTE.Project EnvDTE.ProjectItem.SubProject { get { return SubProject; } }

@@ -74,6 +74,8 @@ namespace VisualStudio.StandIn.Host
             services.AddService(typeof(SDTE), dte);
             services.AddService(typeof(DTE2), dte);
             services.AddService(typeof(SVsShell), shell);
+            services.AddService(typeof(SVsRunningDocumentTable), new StandInRunningDocumentTable());
+            services.AddService(typeof(SVsTrackProjectDocuments), new StandInTrackProjectDocuments());
             type.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(package, null);
             shell.EndZombieState();
             return package;
