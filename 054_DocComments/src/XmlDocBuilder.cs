@@ -52,7 +52,7 @@ internal static class XmlDocBuilder
 			builder.Append("</typeparam>");
 		}
 		
-		if ( args.InheritedDocumentation == null && args.Configuration.Options.Ellipse.Length > 0)
+		if ( args.Configuration.Options.Ellipse.Length > 0)
 		{
 			builder.Append(Environment.NewLine);
 			builder.Append(args.Configuration.Options.Ellipse);

@@ -1,0 +1,126 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.VisualStudio.OLE.Interop;
+using TalreLio.Core.Services;
+using TalreLio.GhostDoc;
+using VisualStudio.StandIn;
+using VisualStudio.StandIn.Host;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    // The documentation package (054) in the Visual Studio stand-in: created, sited and loaded as the example host does,
+    // its commands run by their IDs through its IOleCommandTarget. The free edition has no licence gate on these paths.
+    [Collection("ServiceManager")]
+    public class DocPackageTests : IDisposable
+    {
+        private static readonly Guid Group = new Guid("0c6a1f5e-3b8d-4f5a-9a2e-6d7c1b4e8f20");
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "docpkg" + Guid.NewGuid().ToString("N"));
+
+        public DocPackageTests()
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Demo.csproj"), "<Project Sdk=\"Microsoft.NET.Sdk\"><PropertyGroup><TargetFramework>net48</TargetFramework></PropertyGroup></Project>");
+            File.WriteAllText(Path.Combine(dir, "Demo.sln"), "Microsoft Visual Studio Solution File, Format Version 12.00\nProject(\"{9A19103F-16F7-4668-BE54-9A1E7A4F7556}\") = \"Demo\", \"Demo.csproj\", \"{11111111-2222-3333-4444-555555555555}\"\nEndProject\nGlobal\nEndGlobal\n");
+            File.WriteAllText(Path.Combine(dir, "Calc.cs"), "namespace Demo\n{\n    public class Calc\n    {\n        public int Total { get; set; }\n\n        public int Add(int first, int second)\n        {\n            return first + second;\n        }\n    }\n}\n");
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+            Directory.Delete(dir, true);
+        }
+
+        // Document This (8194) from the host's command line, as the README starts it: the comment generated for the
+        // member under the caret is written above it in the file.
+        [Theory]
+        [InlineData(7, "public int Add", "/// <param name=\"first\">The first.</param>")]
+        [InlineData(5, "public int Total", "/// Gets or sets the total.")]
+        public void DocumentThisWritesTheCommentAboveTheMember(int line, string member, string expected)
+        {
+            string file = Path.Combine(dir, "Calc.cs");
+            string arguments = string.Format("\"{0}\" \"{1}\" TalreLio.GhostDoc.VsPackage \"{2}\" --caret \"{3}:{4}:20\" --group {5} 8194",
+                RemoteLoaderTests.Out("VisualStudioHost.exe"), RemoteLoaderTests.Out("DocComments.dll"), Path.Combine(dir, "Demo.sln"), file, line, Group);
+            using (Process host = Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string output = host.StandardOutput.ReadToEnd();
+                Assert.True(host.WaitForExit(120000));
+                Assert.Contains("command 8194: executed (0)", output);
+            }
+            string[] lines = File.ReadAllLines(file);
+            int at = Array.FindIndex(lines, l => l.Contains(member));
+            Assert.Contains(expected, lines.Take(at).SkipWhile(l => !l.Trim().StartsWith("/// <summary>")).Select(l => l.Trim()));
+            Assert.StartsWith("///", lines[at - 1].Trim());
+        }
+
+        // Creates the package in this process as the host does and returns its configuration file.
+        private static IOleCommandTarget Load(out RuleConfigurationFile configuration)
+        {
+            var dte = new StandInDte();
+            var package = (VsPackage)VisualStudioHost.CreatePackage(typeof(VsPackage).Assembly.Location, typeof(VsPackage).FullName, dte, new StandInShell());
+            configuration = package.RuleConfigurationFile;
+            return package;
+        }
+
+        // Runs the command; once its modal form of the named type shows, the action runs on it (the form is closed if it throws).
+        private static void RunWithDialog(IOleCommandTarget package, uint command, string formType, Action<Form> action)
+        {
+            Exception failure = null;
+            bool shown = false;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && f.GetType().Name == formType);
+                if (form == null) return;
+                timer.Stop();
+                shown = true;
+                try { action(form); } catch (Exception ex) { failure = ex; form.Close(); }
+            };
+            timer.Start();
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, command));
+            Assert.True(shown, formType + " was not shown");
+            Assert.Null(failure);
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        // Configure (8193) opens the options; a macro changed on its Macros page is in the configuration file after OK.
+        [Fact]
+        public void OptionsChangedAndConfirmedAreSavedToTheConfigurationFile()
+        {
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration);
+            RunWithDialog(package, 8193, "OptionsForm", form =>
+            {
+                object macros = Field<ArrayList>(form, "optionPages").Cast<object>().Single(p => p.GetType().Name == "OptionsPage3");
+                Field<TextBox>(macros, "trueTextBox").Text = "<c>yes</c>";
+                Field<Button>(form, "okButton").PerformClick();
+            });
+            var saved = new RuleConfigurationFile(configuration.FilePath);
+            saved.Load();
+            Assert.Equal("<c>yes</c>", saved.Configuration.Options.TrueAsText);
+        }
+
+        // The configuration command (8200) offers to start again from the default configuration; choosing it rewrites the file.
+        [Fact]
+        public void ConfigurationDialogResetsTheFileToTheDefaultConfiguration()
+        {
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration);
+            configuration.Configuration.Options.TrueAsText = "<c>yes</c>";
+            configuration.Save();
+            RunWithDialog(package, 8200, "ConfigurationDialog", form => form.Controls.Cast<Control>().OfType<Button>().Single(b => b.Name == "defaultButton").PerformClick());
+            var saved = new RuleConfigurationFile(configuration.FilePath);
+            saved.Load();
+            Assert.Equal("<c>true</c>", saved.Configuration.Options.TrueAsText);
+        }
+    }
+}
