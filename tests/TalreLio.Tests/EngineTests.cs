@@ -230,6 +230,18 @@ namespace TalreLio.Tests
             }
         }
 
+        // /project:A/A.csproj alone: RunCommandLine opens the project as the solution.
+        [Fact]
+        public void AProjectFileOpensAsTheSolution()
+        {
+            Open();
+            ServiceManager.Services.UnloadAllServices();
+            new TalreLio.CodeItRight.VsPackage().Initialize(Path.Combine(folder, "A", "A.csproj"), null, null, Path.Combine(folder, "Properties.xml"));
+            var result = RunCommandDispatcher.Default.Analyze(new AnalyzeFromCommandLineCommand(), null, null, null, null, null, null, 0, null, null).Cast<IRule>().ToList();
+            Assert.Contains(result, r => r.ID == "GE00007");
+            Assert.DoesNotContain(result, r => r.GetFullFileName().EndsWith("Clean.cs"));
+        }
+
         [Fact]
         public void ASolutionPathThatDoesNotExistGivesTheCodesOwnError()
         {
