@@ -1,7 +1,12 @@
 /* Stand-in for the Windows screen device-context calls the screens make (user32 GetDC/ReleaseDC,
    gdi32 GetDeviceCaps), which Mono does not provide off Windows. TalreLio.dll.config maps the
-   imports here. A screen DC reports the logical resolution Windows gives at 100% scaling. */
+   imports here. A screen DC reports the logical resolution Windows gives at 100% scaling.
+   Also the console calls of the command line's quiet mode (kernel32 GetConsoleWindow/FreeConsole,
+   user32 CloseWindow), mapped by its App.config: a process here has no console window to close, and
+   detaching from the console leaves its standard handles on the null device. */
 #include <stdint.h>
+#include <fcntl.h>
+#include <unistd.h>
 
 #define LOGPIXELSX 88
 #define LOGPIXELSY 90
@@ -25,4 +30,26 @@ int GetDeviceCaps(void *hdc, int index)
     if (hdc != &screen_dc)
         return 0;
     return (index == LOGPIXELSX || index == LOGPIXELSY) ? 96 : 0;
+}
+
+void *GetConsoleWindow(void)
+{
+    return 0;
+}
+
+int FreeConsole(void)
+{
+    int null_device = open("/dev/null", O_RDWR);
+    if (null_device < 0)
+        return 0;
+    dup2(null_device, 0);
+    dup2(null_device, 1);
+    dup2(null_device, 2);
+    close(null_device);
+    return 1;
+}
+
+int CloseWindow(void *hwnd)
+{
+    return hwnd != 0;
 }
