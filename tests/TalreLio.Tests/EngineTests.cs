@@ -3,12 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Xsl;
-using System.Reflection;
-using TalreLio.CodeItRight.AddInCommands;
 using Analysis;
+using TalreLio.CodeItRight.AddInCommands;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
@@ -19,8 +19,8 @@ using Xunit;
 
 namespace TalreLio.Tests
 {
-    // The command line's path behind its gates (RegistryAccess.CheckForFooValue and the licence check):
-    // VsPackage.Initialize's steps, then the batch analysis RunCommandDispatcher starts.
+    // The command line's path behind its gates (RegistryAccess.CheckForFooValue and the licence checks):
+    // VsPackage.Initialize, then the batch analysis RunCommandDispatcher starts, and the reports.
     [Collection("ServiceManager")]
     public class EngineTests : IDisposable
     {
@@ -248,7 +248,7 @@ namespace TalreLio.Tests
         public void ASolutionPathThatDoesNotExistGivesTheCodesOwnError()
         {
             string missing = Path.Combine(folder, "Missing.sln");
-            var error = Assert.Throws<FileNotFoundException>(() => new TalreLio.CodeItRight.VsPackage().Initialize(missing, null, null, null));
+            var error = Assert.Throws<FileNotFoundException>(() => new TalreLio.CodeItRight.VsPackage().Initialize(missing, null, null, Path.Combine(folder, "Properties.xml")));
             Assert.Equal("The Project or Solution file not found.", error.Message);
             Assert.Equal(missing, error.FileName);
         }
