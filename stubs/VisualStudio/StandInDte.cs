@@ -8,7 +8,7 @@ using EnvDTE80;
 
 namespace VisualStudio.StandIn
 {
-    public class StandInDte : DTE2
+    public class StandInDte : DTE2, Microsoft.VisualStudio.Shell.Interop.SDTE
     {
         private readonly StandInSolution solution;
         private readonly StandInDocuments documents;

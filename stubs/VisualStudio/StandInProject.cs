@@ -77,7 +77,7 @@ namespace VisualStudio.StandIn
         EnvDTE.ProjectItems EnvDTE.Project.ProjectItems { get { return ProjectItems; } }
         EnvDTE.Properties EnvDTE.Project.Properties { get { throw new NotImplementedException(); } }
         string EnvDTE.Project.UniqueName { get { return UniqueName; } }
-        object EnvDTE.Project.Object { get { throw new NotImplementedException(); } }
+        object EnvDTE.Project.Object { get { return this; } }
         object EnvDTE.Project.get_Extender(string ExtenderName) { throw new NotImplementedException(); }
         object EnvDTE.Project.ExtenderNames { get { throw new NotImplementedException(); } }
         string EnvDTE.Project.ExtenderCATID { get { throw new NotImplementedException(); } }

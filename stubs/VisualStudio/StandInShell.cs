@@ -7,7 +7,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace VisualStudio.StandIn
 {
-    public class StandInShell : IVsShell
+    public class StandInShell : IVsShell, SVsShell
     {
         private const int VirtualRegistryRoot = -9002;
         private readonly Dictionary<uint, IVsShellPropertyEvents> sinks = new Dictionary<uint, IVsShellPropertyEvents>();

@@ -34,13 +34,12 @@ namespace Analysis
 		}
 
 		/// <summary>
-		/// Returns whether the solution still needs a Save As, i.e. it has never been saved to a
-		/// file.
+		/// Returns whether a solution is open.
 		/// </summary>
 		public static bool GetSolutionBoolProperty(IVsSolution solution)
 		{
 			object objSolutionSaved;
-			int hResult = solution.GetProperty((int)__VSPROPID.VSPROPID_IsSolutionSaveAsRequired, out objSolutionSaved);
+			int hResult = solution.GetProperty((int)__VSPROPID.VSPROPID_IsSolutionOpen, out objSolutionSaved);
 			try
 			{
 				ErrorHandler.ThrowOnFailure(hResult);

@@ -9,6 +9,7 @@ using EnvDTE;
 using EnvDTE80;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace VisualStudio.StandIn.Host
 {
@@ -69,14 +70,26 @@ namespace VisualStudio.StandIn.Host
         {
             Type type = Assembly.LoadFrom(assemblyPath).GetType(typeName, true);
             object package = Activator.CreateInstance(type);
-            var services = (IServiceContainer)package;
-            // The container keys by GUID: SDTE is also _DTE and DTE, SVsShell also IVsShell.
-            services.AddService(typeof(SDTE), dte);
-            services.AddService(typeof(DTE2), dte);
-            services.AddService(typeof(SVsShell), shell);
-            type.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(package, null);
+            OfferServices(package, dte, shell);
+            type.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(package, null);
             shell.EndZombieState();
             return package;
+        }
+
+        /// <summary>The IDE's services in the package's container, under each type the packages ask for.</summary>
+        public static void OfferServices(object package, StandInDte dte, StandInShell shell)
+        {
+            var services = (IServiceContainer)package;
+            var solution = new StandInVsSolution((StandInSolution)dte.Solution);
+            services.AddService(typeof(SDTE), dte);
+            services.AddService(typeof(DTE), dte);
+            services.AddService(typeof(_DTE), dte);
+            services.AddService(typeof(DTE2), dte);
+            services.AddService(typeof(SVsShell), shell);
+            services.AddService(typeof(IVsShell), shell);
+            services.AddService(typeof(SVsSolution), solution);
+            services.AddService(typeof(IVsSolution), solution);
+            services.AddService(typeof(SVsTextManager), new StandInTextManager());
         }
 
         /// <summary>Opens a file given as file[:line[:column]] and puts the caret there.</summary>

@@ -11,7 +11,7 @@ namespace TalreLio.CodeItRight
     /// services are asked of that site, and menu commands reach QueryStatus/Exec through
     /// IOleCommandTarget.
     /// </summary>
-    public abstract class Package : IVsPackage, IOleCommandTarget, IOleServiceProvider, IDisposable, System.ComponentModel.Design.IServiceContainer
+    public abstract class Package : IVsPackage, IOleCommandTarget, IOleServiceProvider, IDisposable, System.ComponentModel.Design.IServiceContainer, TalreLio.CodeObjectModel.Reflection.ICustomServiceProvider
     {
         private const int NotSupported = -2147221248;
         private IOleServiceProvider site;
@@ -108,6 +108,11 @@ namespace TalreLio.CodeItRight
         }
 
         object System.IServiceProvider.GetService(Type serviceType)
+        {
+            return this.GetService(serviceType);
+        }
+
+        object TalreLio.CodeObjectModel.Reflection.ICustomServiceProvider.GetService(Type serviceType)
         {
             return this.GetService(serviceType);
         }

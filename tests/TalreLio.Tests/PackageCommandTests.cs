@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Analysis;
+using Microsoft.VisualStudio.OLE.Interop;
+using Microsoft.Win32;
+using TalreLio.CodeItRight;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using VisualStudio.StandIn;
+using VisualStudio.StandIn.Host;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    // The analysis package (052) on the Visual Studio stand-in, sited as the example host sites it; its commands run by
+    // their ids through its IOleCommandTarget. Its Initialize stops at the licence check (ConfigurationCache), its load at
+    // RegistryAccess.CheckForFooValue and StartPackage at the licence check again: all stay in force, and the run goes on
+    // right behind each.
+    [Collection("ServiceManager")]
+    public class PackageCommandTests : IDisposable
+    {
+        private readonly string directory = Environment.CurrentDirectory;
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "package-" + Guid.NewGuid().ToString("N"));
+        private readonly StandInDte dte = new StandInDte();
+        private readonly VsPackage package = new VsPackage();
+
+        public PackageCommandTests()
+        {
+            Registry.CurrentUser.CreateSubKey("SOFTWARE").Close();
+            Directory.CreateDirectory(Path.Combine(folder, "A"));
+            File.WriteAllText(Path.Combine(folder, "A", "Bad.cs"), "namespace A\n{\n    public class Reader\n    {\n        public int Read(int value)\n        {\n            return value + 1;\n        }\n    }\n}\n");
+            File.WriteAllText(Path.Combine(folder, "A", "A.csproj"), "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup><OutputType>Library</OutputType><RootNamespace>A</RootNamespace><AssemblyName>A</AssemblyName></PropertyGroup><ItemGroup><Compile Include=\"Bad.cs\" /></ItemGroup></Project>");
+            File.WriteAllText(Path.Combine(folder, "S.sln"), "Microsoft Visual Studio Solution File, Format Version 12.00\nProject(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"A\", \"A/A.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A01}\"\nEndProject\n");
+
+            var shell = new StandInShell();
+            VisualStudioHost.OfferServices(package, dte, shell);
+            Gate(() => Call(package, "Initialize"));
+            // The user's choice not to see the error report dialog (saved, as the services reload the file): what the
+            // stand-in lacks is logged.
+            var properties = (PropertyService)ServiceManager.Services.GetService(typeof(PropertyService));
+            properties.SetProperty("ShowExceptionToUI", "False");
+            properties.UnloadService();
+            // The end of the shell's load loads the package, up to RegistryAccess.CheckForFooValue; behind it StartPackage.
+            shell.EndZombieState();
+            Assert.True(package.Loaded);
+            Gate(() => Call(package, "StartPackage", true));
+            // The IDE opens the solution; the package's background-load handler reads it from the DTE.
+            dte.Solution.Open(Path.Combine(folder, "S.sln"));
+            Environment.CurrentDirectory = folder; // the IDE works in the folder of the open solution
+            SolutionEventsListener.GetInstance().OpenSolutionInternal();
+            Assert.NotNull(((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution);
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+            Environment.CurrentDirectory = directory;
+        }
+
+        private static void Gate(Action run)
+        {
+            var refused = Assert.Throws<TargetInvocationException>(run);
+            Assert.True(refused.InnerException is TypeInitializationException, refused.InnerException.ToString());
+            Assert.Equal("Analysis.ConfigurationCache", ((TypeInitializationException)refused.InnerException).TypeName);
+        }
+
+        private static object Call(object target, string method, params object[] arguments)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Array.ConvertAll(arguments, a => a.GetType()), null).Invoke(target, arguments);
+        }
+
+        private OLECMDF Status(uint id)
+        {
+            var status = new[] { new OLECMD { cmdID = id } };
+            Guid group = VersionInfo.ComponentIds.ComGuidPackage;
+            ((IOleCommandTarget)package).QueryStatus(ref group, 1, status, IntPtr.Zero);
+            return (OLECMDF)status[0].cmdf;
+        }
+
+        [Fact]
+        public void UnloadHidesTheCommandsAndLoadShowsThemAgain()
+        {
+            // Unload (8785) unloads the services and the package: only Load (8784) stays enabled.
+            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8785));
+            Assert.False(package.Loaded);
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_INVISIBLE, Status(8707));
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8784));
+            // Load (8784) loads it again, up to RegistryAccess.CheckForFooValue; Load is then hidden.
+            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8784));
+            Assert.True(package.Loaded);
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_INVISIBLE, Status(8784));
+        }
+    }
+}
