@@ -224,9 +224,8 @@ namespace DocumentationMaintenance
             }
         }
 
-        public string[] SelectedLanguages
+        public string[] SelectedLanguages()
         {
-            get
             {
                 Dictionary<string, string> languages = new Dictionary<string, string>();
                 foreach (ListViewItem item in projectListView.ListView.Items)

@@ -56,10 +56,9 @@ namespace DocumentationMaintenance
 		/// <summary>
 		/// Only RefreshOpenDocuments checks this flag.
 		/// </summary>
-		internal bool IsSuspended
+		internal void IsSuspended(bool value)
 		{
-			get { return suspended; }
-			set { suspended = value; }
+			suspended = value;
 		}
 
 		public void Initialize(IVsRunningDocumentTable runningDocumentTable)
