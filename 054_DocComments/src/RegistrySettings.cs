@@ -33,7 +33,7 @@ namespace DocComments
         /// </summary>
         public void EnsureCompanyId()
         {
-            if (SingletonHolder033.Call(ReadLocalMachineValue("CID", string.Empty)) == 0)
+            if (SingletonHolder033.CallVirtual(ReadLocalMachineValue("CID", string.Empty)) == 0)
             {
                 // Goes through WriteLocalMachineValue, so this can silently do nothing when no key
                 // can be opened for writing. A later GetCompanyId then returns the empty default.
@@ -216,7 +216,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.Call(InstanceHolder0312.Invoke()) > 0)
+                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
                 {
 
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
@@ -274,7 +274,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.Call(InstanceHolder0312.Invoke()) > 0)
+                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
                 {
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
 
@@ -365,7 +365,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.Call(InstanceHolder0312.Invoke()) > 0)
+                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
                 {
 
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
@@ -450,7 +450,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.Call(InstanceHolder0312.Invoke()) > 0)
+                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
                 {
 
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
@@ -490,7 +490,7 @@ GetCompanyKeyPath()
                         if (version_number != null)
                         {
 
-                            if (SingletonHolder033.Call(version_number) > 0)
+                            if (SingletonHolder033.CallVirtual(version_number) > 0)
                             {
 
                                 // Requires a result greater than 0 here. When it is 0 or below,
@@ -561,7 +561,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.Call(InstanceHolder0312.Invoke()) > 0)
+                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
                 {
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
 

@@ -28,6 +28,10 @@ namespace TalreLio.Tests
             File.WriteAllText(Path.Combine(dir, "Demo.csproj"), "<Project Sdk=\"Microsoft.NET.Sdk\"><PropertyGroup><TargetFramework>net48</TargetFramework></PropertyGroup></Project>");
             File.WriteAllText(Path.Combine(dir, "Demo.sln"), "Microsoft Visual Studio Solution File, Format Version 12.00\nProject(\"{9A19103F-16F7-4668-BE54-9A1E7A4F7556}\") = \"Demo\", \"Demo.csproj\", \"{11111111-2222-3333-4444-555555555555}\"\nEndProject\nGlobal\nEndGlobal\n");
             File.WriteAllText(Path.Combine(dir, "Calc.cs"), "namespace Demo\n{\n    public class Calc\n    {\n        public int Total { get; set; }\n\n        public int Add(int first, int second)\n        {\n            return first + second;\n        }\n    }\n}\n");
+            Directory.CreateDirectory(Path.Combine(dir, "vb"));
+            File.WriteAllText(Path.Combine(dir, "vb", "Demo.vbproj"), File.ReadAllText(Path.Combine(dir, "Demo.csproj")));
+            File.WriteAllText(Path.Combine(dir, "vb", "Demo.sln"), File.ReadAllText(Path.Combine(dir, "Demo.sln")).Replace("9A19103F-16F7-4668-BE54-9A1E7A4F7556", "F184B08F-C81C-45F6-A57F-5ABD9991F28F").Replace("Demo.csproj", "Demo.vbproj"));
+            File.WriteAllText(Path.Combine(dir, "vb", "Calc.vb"), "Public Class Calc\n    Public Function Add(first As Integer, second As Integer) As Integer\n        Return first + second\n    End Function\nEnd Class\n");
         }
 
         public void Dispose()
@@ -39,13 +43,14 @@ namespace TalreLio.Tests
         // Document This (8194) from the host's command line, as the README starts it: the comment generated for the
         // member under the caret is written above it in the file.
         [Theory]
-        [InlineData(7, "public int Add", "/// <param name=\"first\">The first.</param>")]
-        [InlineData(5, "public int Total", "/// Gets or sets the total.")]
-        public void DocumentThisWritesTheCommentAboveTheMember(int line, string member, string expected)
+        [InlineData("Calc.cs", 7, "public int Add", "/// <param name=\"first\">The first.</param>")]
+        [InlineData("Calc.cs", 5, "public int Total", "/// Gets or sets the total.")]
+        [InlineData("vb/Calc.vb", 2, "Public Function Add", "''' <param name=\"first\">The first.</param>")]
+        public void DocumentThisWritesTheCommentAboveTheMember(string name, int line, string member, string expected)
         {
-            string file = Path.Combine(dir, "Calc.cs");
+            string file = Path.Combine(dir, name);
             string arguments = string.Format("\"{0}\" \"{1}\" TalreLio.GhostDoc.VsPackage \"{2}\" --caret \"{3}:{4}:20\" --group {5} 8194",
-                RemoteLoaderTests.Out("VisualStudioHost.exe"), RemoteLoaderTests.Out("DocComments.dll"), Path.Combine(dir, "Demo.sln"), file, line, Group);
+                RemoteLoaderTests.Out("VisualStudioHost.exe"), RemoteLoaderTests.Out("DocComments.dll"), Path.Combine(Path.GetDirectoryName(file), "Demo.sln"), file, line, Group);
             using (Process host = Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
             {
                 string output = host.StandardOutput.ReadToEnd();
@@ -54,8 +59,9 @@ namespace TalreLio.Tests
             }
             string[] lines = File.ReadAllLines(file);
             int at = Array.FindIndex(lines, l => l.Contains(member));
-            Assert.Contains(expected, lines.Take(at).SkipWhile(l => !l.Trim().StartsWith("/// <summary>")).Select(l => l.Trim()));
-            Assert.StartsWith("///", lines[at - 1].Trim());
+            string prefix = expected.Substring(0, 3);
+            Assert.Contains(expected, lines.Take(at).SkipWhile(l => !l.Trim().StartsWith(prefix + " <summary>")).Select(l => l.Trim()));
+            Assert.StartsWith(prefix, lines[at - 1].Trim());
         }
 
         // Creates the package in this process as the host does and returns its configuration file.
@@ -107,6 +113,8 @@ namespace TalreLio.Tests
             var saved = new RuleConfigurationFile(configuration.FilePath);
             saved.Load();
             Assert.Equal("<c>yes</c>", saved.Configuration.Options.TrueAsText);
+            saved.Configuration.Options.TrueAsText = "<c>true</c>";
+            saved.Save();
         }
 
         // The configuration command (8200) offers to start again from the default configuration; choosing it rewrites the file.
