@@ -67,7 +67,11 @@ namespace TalreLio.Tests
         // Creates the package in this process as the host does and returns its configuration file.
         private static IOleCommandTarget Load(out RuleConfigurationFile configuration)
         {
-            var dte = new StandInDte();
+            return Load(out configuration, new StandInDte());
+        }
+
+        private static IOleCommandTarget Load(out RuleConfigurationFile configuration, StandInDte dte)
+        {
             var package = (VsPackage)VisualStudioHost.CreatePackage(typeof(VsPackage).Assembly.Location, typeof(VsPackage).FullName, dte, new StandInShell());
             configuration = package.RuleConfigurationFile;
             return package;
@@ -96,6 +100,25 @@ namespace TalreLio.Tests
         private static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        // The free edition's Document File (8201) shows the Pro teaser by the caret and leaves the file as it is.
+        [Fact]
+        public void DocumentFileShowsTheProTeaser()
+        {
+            string file = Path.Combine(dir, "Calc.cs");
+            string before = File.ReadAllText(file);
+            var dte = new StandInDte();
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration, dte);
+            dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
+            VisualStudioHost.OpenAt(dte, file + ":7:20");
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8201));
+            Form teaser = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "TeaserBalloon");
+            Assert.True(teaser.Visible);
+            teaser.Close();
+            ((StandInDocuments)dte.Documents).SaveAll();
+            Assert.Equal(before, File.ReadAllText(file));
         }
 
         // Configure (8193) opens the options; a macro changed on its Macros page is in the configuration file after OK.
