@@ -65,14 +65,9 @@ namespace TalreLio.Tests
         }
 
         // Creates the package in this process as the host does and returns its configuration file.
-        private static IOleCommandTarget Load(out RuleConfigurationFile configuration)
+        private static IOleCommandTarget Load(out RuleConfigurationFile configuration, StandInDte dte = null)
         {
-            return Load(out configuration, new StandInDte());
-        }
-
-        private static IOleCommandTarget Load(out RuleConfigurationFile configuration, StandInDte dte)
-        {
-            var package = (VsPackage)VisualStudioHost.CreatePackage(typeof(VsPackage).Assembly.Location, typeof(VsPackage).FullName, dte, new StandInShell());
+            var package = (VsPackage)VisualStudioHost.CreatePackage(typeof(VsPackage).Assembly.Location, typeof(VsPackage).FullName, dte ?? new StandInDte(), new StandInShell());
             configuration = package.RuleConfigurationFile;
             return package;
         }
