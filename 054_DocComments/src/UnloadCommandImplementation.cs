@@ -31,8 +31,8 @@ namespace DocComments {
 					TalreLio.CodeObjectModel.Reflection.IPackageService packageService;
 					// Same version gate as LoadCommand. This path returns before the add-in path
 					// and, unlike loading, does not touch the solution.
-					if (ConfigHolder013.Call (TalreLio.Core.Constants.Version, "8.0")) {
-						if (ConfigHolder013
+					if (!ConfigHolder013.Call (TalreLio.Core.Constants.Version, "8.0")) {
+						if (!ConfigHolder013
 							.Call (TalreLio.Core.Constants.Version, "9.0")) {
 							propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services
 								.ServiceManager

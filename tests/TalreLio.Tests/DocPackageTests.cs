@@ -116,6 +116,25 @@ namespace TalreLio.Tests
             Assert.Equal(before, File.ReadAllText(file));
         }
 
+        // Unload (8197) hides the package's commands; Load (8198) brings them back.
+        [Fact]
+        public void UnloadHidesTheCommandsAndLoadBringsThemBack()
+        {
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration);
+            Func<uint, OLECMDF> status = command =>
+            {
+                var query = new[] { new OLECMD { cmdID = command } };
+                Guid group = Group;
+                package.QueryStatus(ref group, 1, query, IntPtr.Zero);
+                return (OLECMDF)query[0].cmdf;
+            };
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8197));
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_INVISIBLE, status(8194));
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8198));
+            Assert.False(status(8194).HasFlag(OLECMDF.OLECMDF_INVISIBLE));
+        }
+
         // Configure (8193) opens the options; a macro changed on its Macros page is in the configuration file after OK.
         [Fact]
         public void OptionsChangedAndConfirmedAreSavedToTheConfigurationFile()
