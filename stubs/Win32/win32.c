@@ -3,7 +3,8 @@
    imports here. A screen DC reports the logical resolution Windows gives at 100% scaling.
    Also the console calls of the command line's quiet mode (kernel32 GetConsoleWindow/FreeConsole,
    user32 CloseWindow), mapped by its App.config: a process here has no console window to close, and
-   detaching from the console leaves its standard handles on the null device. */
+   detaching from the console leaves its standard handles on the null device. Also user32
+   LockWindowUpdate (below). */
 #include <stdint.h>
 #include <fcntl.h>
 #include <unistd.h>
@@ -52,4 +53,12 @@ int FreeConsole(void)
 int CloseWindow(void *hwnd)
 {
     return hwnd != 0;
+}
+
+/* user32 LockWindowUpdate: the rule designer holds back a window's redraw while it rebuilds a tree.
+   Mono's windows repaint when they are next painted anyway, so nothing is held back; it succeeds. */
+int LockWindowUpdate(void *hwnd)
+{
+    (void)hwnd;
+    return 1;
 }
