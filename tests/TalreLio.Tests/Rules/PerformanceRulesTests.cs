@@ -26,9 +26,11 @@ namespace TalreLio.Tests.Rules
             new[] { "PE00007", "Scopes=All", N("    public sealed class MarkAttribute : System.Attribute { }\n"), "" },
             new[] { "PE00009", "Scopes=All", C("        private static readonly int Size = 10;\n"), "PE00009 Size 5" },
             new[] { "PE00009", "Scopes=All", C("        private const int Size = 10;\n"), "" },
+            new[] { "PE00003", "Scopes=All", C("        public int Run() { int x = 1; return 2; }\n        public int Keep() { int y = 1; return y; }\n"), "PE00003 Run 5" },
             new[] { "PE00010", "Scopes=All", C("        private int count = 0;\n        private int total = 1;\n"), "PE00010 count 5" },
             new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 0\n"), "PE00010 count 3" },
             new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 1\n"), "" },
+            new[] { "PE00012", "", N("    public class Helper\n    {\n        private Worker owner = new Worker();\n    }\n    public class Worker { }\n"), "PE00012 Helper 3" },
             new[] { "PE00012", "", Vb("", Helper), "PE00012 Helper 2" },
             new[] { "PE00012", "", Vb("        Private helper As New Helper()\n", Helper), "" },
         };
