@@ -208,25 +208,24 @@ namespace CodeParsing
 
         internal void ParseCheckedExpression()
         {            
-            ExpressionKind = ExpressionType.Checked;
-            
             bool tokenIsLastToken32 = CompilationUnit.Step(Token2.Keyword28);
             
             bool tokenIsLastToken33 = CompilationUnit.Step(Token2.Punctuation2);
             
             // The inner content is parsed into this node itself, not into a child expression as in
-            // ParseUnaryPrefix.
+            // ParseUnaryPrefix; the kind is set after it, since ParseBlock sets its own.
             ParseBlock();
+            ExpressionKind = ExpressionType.Checked;
             
             bool tokenIsLastToken34 = CompilationUnit.Step(Token2.Punctuation3);
         }
 
         internal void ParseUncheckedExpression()
         {
-            ExpressionKind = ExpressionType.Unchecked;
             bool tokenIsLastToken35 = CompilationUnit.Step(Token2.Keyword29);
             bool tokenIsLastToken36 = CompilationUnit.Step(Token2.Punctuation2);
             ParseBlock();
+            ExpressionKind = ExpressionType.Unchecked;
             bool tokenIsLastToken37 = CompilationUnit.Step(Token2.Punctuation3);
         }
     }

@@ -98,7 +98,7 @@ namespace TalreLio.Tests
         public void CSharpExpressionsGetTheKindsTheRulesRead()
         {
             string source = "class A\n{\n    async void M(A b, object o)\n    {\n        b.Run(1);\n        var c = new A();\n"
-                + "        bool e = b == c;\n        var t = (A)o;\n        var n = b.All[0] ?? typeof(A);\n        await b.Wait();\n    }\n}\n";
+                + "        bool e = b == c;\n        var t = (A)o;\n        var n = b.All[0] ?? typeof(A);\n        var k = checked(1 + 2);\n        await b.Wait();\n    }\n}\n";
             ICompilationUnit unit = service.ParseFile(File("A.cs", source)).CompilationUnit;
 
             IMethod m = Items<IMethod>(Items<IClassInterface>(unit.TypesTable).Single().Methods).Single();
@@ -111,7 +111,8 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { E, U, ExpressionType.Cast, U, P, N }, trees[3]);
             Assert.Equal(ExpressionType.ElementAccess, trees[4][3]);
             Assert.Contains(ExpressionType.Typeof, trees[4]);
-            Assert.Equal(new[] { ExpressionType.Await, U, P, ExpressionType.Invocation }, trees[5].Take(4).ToArray());
+            Assert.Equal(new[] { E, U, P, ExpressionType.Checked, U, P, ExpressionType.Literal, U, P, ExpressionType.Literal }, trees[5]);
+            Assert.Equal(new[] { ExpressionType.Await, U, P, ExpressionType.Invocation }, trees[6].Take(4).ToArray());
         }
 
         [Fact]
