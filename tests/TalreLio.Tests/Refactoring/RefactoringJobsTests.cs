@@ -36,7 +36,8 @@ namespace TalreLio.Tests.Refactoring
         {
             ServiceManager.Services.AddService(new ExpressionEvaluatorService());
             parser = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
-            // The parsed bodies stay in memory (the performance option); the searches free the others.
+            // The performance option that keeps parsed bodies in memory: the searches clean up the types
+            // they walk, and nothing stores a parsed file to read the bodies back.
             parser.Optimization = OptimizeFor.Memory;
             IProjectFile parsed;
             ICompilationUnit unit = harness.Parse("Widget.cs", Source, ProjectLanguage.CSharp, out parsed);
@@ -51,14 +52,9 @@ namespace TalreLio.Tests.Refactoring
             harness.Dispose();
         }
 
-        private static T Member<T>(T[] members, string name) where T : IClassContent
-        {
-            return members.Single(m => m.Name == name);
-        }
-
         private static IMethod Member(MethodCollection methods, string name)
         {
-            return Member(Enumerable.Range(0, methods.Count).Select(i => methods[i]).ToArray(), name);
+            return Enumerable.Range(0, methods.Count).Select(i => methods[i]).Single(m => m.Name == name);
         }
 
         // The identifier of that name on that line, with the expression holding it.
@@ -154,6 +150,89 @@ namespace TalreLio.Tests.Refactoring
             Assert.Equal(new[] { 10, 14, 15, 20, 23 }, Lines(field.ProjectFileSortedRegions));
             Assert.Equal("total", inOut.NewMethodParameters[0].Name);
             Assert.Equal(1, inOut.NewMethodParameters.Count);
+        }
+
+        // The file open in the Visual Studio stand-in, with the services a correction runs with in the IDE.
+        private void OpenInIde()
+        {
+            string dir = Path.GetDirectoryName(file.FullName);
+            System.IO.File.WriteAllText(Path.Combine(dir, "Sample.csproj"), "<Project Sdk=\"Microsoft.NET.Sdk\" />");
+            System.IO.File.WriteAllText(Path.Combine(dir, "Sample.sln"), "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"Sample\", \"Sample.csproj\", \"{3F2504E0-4F89-11D3-9A0C-0305E82C3301}\"\nEndProject\n");
+            dte = new VisualStudio.StandIn.StandInDte();
+            dte.Solution.Open(Path.Combine(dir, "Sample.sln"));
+            dte.Documents.Open(file.FullName, "Text", false);
+            ServiceManager.Services.AddService(new AmbienceAddInService(dte, null));
+            var package = new Mock<ICustomServiceProvider>();
+            package.Setup(p => p.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))).Returns(new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRunningDocumentTable>().Object);
+            ServiceManager.Services.AddService(new PackageService(package.Object));
+            ServiceManager.Services.AddService(new OutputViewService(true));
+            ServiceManager.Services.AddService(new Mock<IBackupService>().As<IService>().Object);
+            ServiceManager.Services.AddService(new UndoContextService());
+            var properties = new PropertyService(Path.Combine(dir, "properties.xml"));
+            ServiceManager.Services.AddService(properties);
+            // As under the program's unit testing: no task list entries.
+            ((IPropertyService)properties).SetProperty("RunUnitTesting", "True");
+        }
+
+        [Theory]
+        [InlineData("rename", "private int amount;|get { return amount; }|amount = total;|!count")]
+        [InlineData("encapsulate field", "return count;|get { return Count; }|Count = total;|!count = total;")]
+        [InlineData("move type", "namespace Sample.Tools|!namespace Sample\n")]
+        [InlineData("property to method", "Int32 GetSize()|void SetSize(Int32 value)|return GetSize();|!int Size")]
+        [InlineData("extract method", "Store(total);|private void Store(Int32 total)\n{\ncount = total;\n}")]
+        [InlineData("introduce constant", "Ten = 10;|step * Ten;|!* 10")]
+        public void SaveCommandChangesTheFile(string refactoring, string expected)
+        {
+            OpenInIde();
+            IField count = widget.Fields[0];
+            IProperty size = widget.Properties[0];
+            bool refOut;
+            Hashtable table;
+            AbstractCommand command = null;
+            switch (refactoring)
+            {
+                case "rename":
+                    var identifiers = new SearchForIdentifiersCommand(file, count, null);
+                    identifiers.Run();
+                    command = new SaveIdentifiersCommand(identifiers.ProjectFileSortedRegions, "amount");
+                    break;
+                case "encapsulate field":
+                    IVirtualProperty property = parser.CreateVirtualProperty(file, widget, MemberModifiers.Public, count.ReturnType, "Count", 4);
+                    command = new SaveEncapsulatedFieldCommand(count, property, true, RefactoringWrapper.RunSearchForMemberCommand(count, null, false, true, true, out refOut));
+                    break;
+                case "move type":
+                    ProjectFileSortedRegionsDictionary types = RefactoringWrapper.RunSearchForTypeCommand(file, helper, null, true, out table, false);
+                    command = new SaveMoveTypeCommand(file, "Sample.Tools", string.Empty, helper, types, table);
+                    break;
+                case "property to method":
+                    var value = new ParameterCollection(1);
+                    value.Add(parser.CreateVirtualParameter(null, size.ReturnType, 0, "value"));
+                    IMethod get = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Public, size.ReturnType, "GetSize", size.DeclarationParameters);
+                    IMethod set = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Public, parser.CreateVirtualReturnType("System.Void", new int[0], 0), "SetSize", value);
+                    command = new SavePropertyToMethodCommand(get, set, size, RefactoringWrapper.RunSearchForMemberCommand(size, out table), table);
+                    break;
+                case "extract method":
+                    IRegion selected = add.Block.Statements[3].Region;
+                    var inOut = new SearchForInOutParameterCommand(add, selected, null);
+                    inOut.Run();
+                    var parameters = new ParameterCollection();
+                    parameters.Add((IParameter)inOut.NewMethodParameters[0]);
+                    IMethod store = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Private, null, "Store", parameters);
+                    command = new SaveExtractMethodCommand(add, store, selected, inOut.NewMethodVariables, inOut.NewParentMemberVariables, null, false, false);
+                    break;
+                case "introduce constant":
+                    var literals = new SearchForLiteralsCommand(file, add.Literals[0], null, true);
+                    literals.Run();
+                    IConstant ten = parser.CreateVirtualConstant(file, MemberModifiers.Private, "Ten", add.Literals[0]);
+                    command = new SaveIntroduceConstantCommand(literals.ProjectFileSortedRegions, ten, widget, file);
+                    break;
+            }
+
+            command.Run();
+            dte.Documents.SaveAll();
+
+            string text = System.IO.File.ReadAllText(file.FullName);
+            Assert.All(expected.Split('|'), part => Assert.True(part.StartsWith("!") ? !text.Contains(part.Substring(1)) : text.Contains(part), part));
         }
     }
 }
