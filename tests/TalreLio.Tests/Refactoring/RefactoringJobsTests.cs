@@ -109,6 +109,7 @@ namespace TalreLio.Tests.Refactoring
             Assert.Same(widget.Fields[0], Resolve("count", 20));
             Assert.Same(Member(widget.Methods, "Twice"), Resolve("Twice", 22));
             Assert.Same(helper, Resolve("Helper", 21));
+            Assert.Same(add.Parameters[0], Resolve("step", 22));
             // A name nothing declares gives the resolver's own result, no definition.
             Assert.Empty(Assert.IsType<ArrayList>(Resolve("missing", 34)));
         }

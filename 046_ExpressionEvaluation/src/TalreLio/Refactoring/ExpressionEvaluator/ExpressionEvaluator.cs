@@ -132,6 +132,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				// children the expression keeps its earlier Value.
 				case ExpressionType.Expression:
 				case ExpressionType.Assignment:
+				case ExpressionType.Argument:
 				{
 					int countArgs = expression.InnerExpressions.Count;
 					for (int i = 0; i < countArgs; i++)

@@ -106,9 +106,12 @@ namespace TalreLio.Refactoring.Resolvers
 					// sits below a Body or Operator node. The whole chain is then evaluated from
 					// its start. In a.b.c, for example, c is resolved in the context of a.b rather
 					// than on its own.
+					// An argument is evaluated on its own: a call evaluates its arguments only
+					// to choose between overloads.
 					while (topParentTwo != null &&
 						(topParentTwo.ExpressionType != ExpressionType.Body &&
-						 topParentTwo.ExpressionType != ExpressionType.Operator))
+						 topParentTwo.ExpressionType != ExpressionType.Operator &&
+						 topParentTwo.ExpressionType != ExpressionType.Argument))
 					{
 						topParent = topParentTwo;
 						topParentTwo = topParent.Parent as IExpression;
