@@ -3,12 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Xsl;
-using System.Reflection;
-using TalreLio.CodeItRight.AddInCommands;
 using Analysis;
+using TalreLio.CodeItRight.AddInCommands;
 using TalreLio.CodeItRight.RulesEngine.Services;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
@@ -19,8 +19,8 @@ using Xunit;
 
 namespace TalreLio.Tests
 {
-    // The command line's path behind its gates (RegistryAccess.CheckForFooValue and the licence check):
-    // VsPackage.Initialize's steps, then the batch analysis RunCommandDispatcher starts.
+    // The command line's path behind its gates (RegistryAccess.CheckForFooValue and the licence checks):
+    // VsPackage.Initialize, then the batch analysis RunCommandDispatcher starts, and the reports.
     [Collection("ServiceManager")]
     public class EngineTests : IDisposable
     {
@@ -199,11 +199,56 @@ namespace TalreLio.Tests
             }
         }
 
+        // /profile:<user profile> /projectConfiguration:Release /dateAfter:2001-01-01, as RunCommandLine hands them on.
+        [Fact]
+        public void TheProfileConfigurationAndDateSwitchesReachTheAnalysis()
+        {
+            Open();
+            var profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
+            var header = new RulesCollection();
+            header.Add(profiles.GetProfileRuleInstances(profiles.CurrentProfile.DisplayName).Cast<IRule>().Single(r => r.ID == "GE00011"));
+            string name = "Cmd" + Guid.NewGuid().ToString("N");
+            TalreLio.CodeItRight.RulesEngine.RulesProfile mine = profiles.CreateNewOrUpdateProfile(name, string.Empty, string.Empty, header);
+            ServiceManager.Services.UnloadAllServices();
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "B", "B.csproj"), File.ReadAllText(Path.Combine(folder, "B", "B.csproj")).Replace("<ItemGroup>",
+                    "<PropertyGroup Condition=\" '$(Configuration)|$(Platform)' == 'Debug|AnyCPU' \" /><PropertyGroup Condition=\" '$(Configuration)|$(Platform)' == 'Release|AnyCPU' \" /><ItemGroup>"));
+                File.SetLastWriteTime(Path.Combine(folder, "A", "Bad.cs"), new DateTime(2000, 1, 1));
+                new TalreLio.CodeItRight.VsPackage().Initialize(Path.Combine(folder, "Sample.sln"), name, "Release", Path.Combine(folder, "Properties.xml"));
+                profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
+                Assert.Equal(name, profiles.CurrentProfile.Name);
+                ISolution solution = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
+                Assert.Equal("Release", solution.GetProjectByProjectName("B").ActiveConfiguration.Name);
+
+                // Only the profile's rule, only on the file modified after the date.
+                var result = RunCommandDispatcher.Default.Analyze(new AnalyzeFromCommandLineCommand(), null, null, null, null, null, null, 0, new DateTime(2001, 1, 1), null).Cast<IRule>().ToList();
+                Assert.NotEmpty(result);
+                Assert.All(result, r => Assert.True(r.ID == "GE00011" && r.GetFullFileName().EndsWith("Clean.cs")));
+            }
+            finally
+            {
+                File.Delete(mine.FileName);
+            }
+        }
+
+        // /project:A/A.csproj alone: RunCommandLine opens the project as the solution.
+        [Fact]
+        public void AProjectFileOpensAsTheSolution()
+        {
+            Open();
+            ServiceManager.Services.UnloadAllServices();
+            new TalreLio.CodeItRight.VsPackage().Initialize(Path.Combine(folder, "A", "A.csproj"), null, null, Path.Combine(folder, "Properties.xml"));
+            var result = RunCommandDispatcher.Default.Analyze(new AnalyzeFromCommandLineCommand(), null, null, null, null, null, null, 0, null, null).Cast<IRule>().ToList();
+            Assert.Contains(result, r => r.ID == "GE00007");
+            Assert.DoesNotContain(result, r => r.GetFullFileName().EndsWith("Clean.cs"));
+        }
+
         [Fact]
         public void ASolutionPathThatDoesNotExistGivesTheCodesOwnError()
         {
             string missing = Path.Combine(folder, "Missing.sln");
-            var error = Assert.Throws<FileNotFoundException>(() => new TalreLio.CodeItRight.VsPackage().Initialize(missing, null, null, null));
+            var error = Assert.Throws<FileNotFoundException>(() => new TalreLio.CodeItRight.VsPackage().Initialize(missing, null, null, Path.Combine(folder, "Properties.xml")));
             Assert.Equal("The Project or Solution file not found.", error.Message);
             Assert.Equal(missing, error.FileName);
         }
