@@ -108,7 +108,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
                                 // both branches below use it.
                                 var docs = GenerateExistingXmlComment();
 
-                                var codeElementInfo = elementObj as ICodeElementInfo;
+                                var codeElementInfo = TalreLio.CodeItRight.Sdk.CodeElementInfoFactory.GetCodeElement(elementObj);
                                 if (codeElementInfo != null)
                                 {
                                     // A member or type gets its XML comment replaced by the
