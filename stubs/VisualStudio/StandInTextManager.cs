@@ -47,7 +47,8 @@ namespace VisualStudio.StandIn
         int IVsTextManager.UnregisterIndependentView(object pUnk, IVsTextBuffer pBuffer) { throw new NotSupportedException(); }
         int IVsTextManager.IgnoreNextFileChange(IVsTextBuffer pBuffer) { throw new NotSupportedException(); }
         int IVsTextManager.AdjustFileChangeIgnoreCount(IVsTextBuffer pBuffer, int fIgnore) { throw new NotSupportedException(); }
-        int IVsTextManager.GetBufferSccStatus2(string pszFileName, out int pbNonEditable, out int piStatusFlags) { throw new NotSupportedException(); }
+        // Files here are under no source control: every buffer is editable.
+        int IVsTextManager.GetBufferSccStatus2(string pszFileName, out int pbNonEditable, out int piStatusFlags) { pbNonEditable = 0; piStatusFlags = 0; return 0; }
         int IVsTextManager.AttemptToCheckOutBufferFromScc2(string pszFileName, out int pfCheckoutSucceeded, out int piStatusFlags) { throw new NotSupportedException(); }
         int IVsTextManager.EnumLanguageServices(out IVsEnumGUID ppEnum) { throw new NotSupportedException(); }
         int IVsTextManager.EnumIndependentViews(IVsTextBuffer pBuffer, out IVsEnumIndependentViews ppEnum) { throw new NotSupportedException(); }

@@ -84,15 +84,25 @@ namespace VisualStudio.StandIn.Host
         {
             var services = (IServiceContainer)package;
             var solution = new StandInVsSolution((StandInSolution)dte.Solution);
-            services.AddService(typeof(SDTE), dte);
-            services.AddService(typeof(DTE), dte);
-            services.AddService(typeof(_DTE), dte);
-            services.AddService(typeof(DTE2), dte);
-            services.AddService(typeof(SVsShell), shell);
-            services.AddService(typeof(IVsShell), shell);
-            services.AddService(typeof(SVsSolution), solution);
-            services.AddService(typeof(IVsSolution), solution);
-            services.AddService(typeof(SVsTextManager), new StandInTextManager());
+            Offer(services, typeof(SDTE), dte);
+            Offer(services, typeof(DTE), dte);
+            Offer(services, typeof(_DTE), dte);
+            Offer(services, typeof(DTE2), dte);
+            Offer(services, typeof(SVsShell), shell);
+            Offer(services, typeof(IVsShell), shell);
+            Offer(services, typeof(SVsSolution), solution);
+            Offer(services, typeof(IVsSolution), solution);
+            Offer(services, typeof(SVsTextManager), new StandInTextManager());
+        }
+
+        /// <summary>A managed-package-framework container keys its services by GUID (SDTE is also _DTE and DTE, SVsShell also
+        /// IVsShell) and refuses a second one under the same GUID; each is offered once.</summary>
+        private static void Offer(IServiceContainer services, Type serviceType, object service)
+        {
+            if (services.GetService(serviceType) == null)
+            {
+                services.AddService(serviceType, service);
+            }
         }
 
         /// <summary>Opens a file given as file[:line[:column]] and puts the caret there.</summary>
