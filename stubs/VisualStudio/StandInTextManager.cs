@@ -1,5 +1,6 @@
 // Stand-in for Visual Studio's text manager (IVsTextManager, SVsTextManager, supplied by the IDE): the ids of the
-// marker types the packages register, one per marker GUID for the session, numbered after the editor's own types.
+// marker types the packages register, one per marker GUID for the session, numbered after the editor's own types;
+// the source-control status of a file (none).
 // Only the members the packages call; the rest throw.
 using System;
 using System.Collections.Generic;
@@ -47,7 +48,13 @@ namespace VisualStudio.StandIn
         int IVsTextManager.UnregisterIndependentView(object pUnk, IVsTextBuffer pBuffer) { throw new NotSupportedException(); }
         int IVsTextManager.IgnoreNextFileChange(IVsTextBuffer pBuffer) { throw new NotSupportedException(); }
         int IVsTextManager.AdjustFileChangeIgnoreCount(IVsTextBuffer pBuffer, int fIgnore) { throw new NotSupportedException(); }
-        int IVsTextManager.GetBufferSccStatus2(string pszFileName, out int pbNonEditable, out int piStatusFlags) { throw new NotSupportedException(); }
+        /// <summary>The stand-in's files are under no source control: editable, no status flags.</summary>
+        int IVsTextManager.GetBufferSccStatus2(string pszFileName, out int pbNonEditable, out int piStatusFlags)
+        {
+            pbNonEditable = 0;
+            piStatusFlags = 0;
+            return 0;
+        }
         int IVsTextManager.AttemptToCheckOutBufferFromScc2(string pszFileName, out int pfCheckoutSucceeded, out int piStatusFlags) { throw new NotSupportedException(); }
         int IVsTextManager.EnumLanguageServices(out IVsEnumGUID ppEnum) { throw new NotSupportedException(); }
         int IVsTextManager.EnumIndependentViews(IVsTextBuffer pBuffer, out IVsEnumIndependentViews ppEnum) { throw new NotSupportedException(); }

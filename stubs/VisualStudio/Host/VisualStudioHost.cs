@@ -79,20 +79,25 @@ namespace VisualStudio.StandIn.Host
             return package;
         }
 
-        /// <summary>The IDE's services in the package's container, under each type the packages ask for.</summary>
+        /// <summary>
+        /// The IDE's services in the package's container, under each type the packages ask for. A type the container
+        /// already serves is skipped: the managed package framework keys its container by GUID (SDTE, DTE and _DTE
+        /// share one) and refuses a second service under the same key.
+        /// </summary>
         public static void OfferServices(object package, StandInDte dte, StandInShell shell)
         {
             var services = (IServiceContainer)package;
             var solution = new StandInVsSolution((StandInSolution)dte.Solution);
-            services.AddService(typeof(SDTE), dte);
-            services.AddService(typeof(DTE), dte);
-            services.AddService(typeof(_DTE), dte);
-            services.AddService(typeof(DTE2), dte);
-            services.AddService(typeof(SVsShell), shell);
-            services.AddService(typeof(IVsShell), shell);
-            services.AddService(typeof(SVsSolution), solution);
-            services.AddService(typeof(IVsSolution), solution);
-            services.AddService(typeof(SVsTextManager), new StandInTextManager());
+            Action<Type, object> offer = (type, service) => { if (services.GetService(type) == null) services.AddService(type, service); };
+            offer(typeof(SDTE), dte);
+            offer(typeof(DTE), dte);
+            offer(typeof(_DTE), dte);
+            offer(typeof(DTE2), dte);
+            offer(typeof(SVsShell), shell);
+            offer(typeof(IVsShell), shell);
+            offer(typeof(SVsSolution), solution);
+            offer(typeof(IVsSolution), solution);
+            offer(typeof(SVsTextManager), new StandInTextManager());
         }
 
         /// <summary>Opens a file given as file[:line[:column]] and puts the caret there.</summary>
