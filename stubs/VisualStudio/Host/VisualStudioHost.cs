@@ -79,25 +79,30 @@ namespace VisualStudio.StandIn.Host
             return package;
         }
 
-        /// <summary>
-        /// The IDE's services in the package's container, under each type the packages ask for. A type the container
-        /// already serves is skipped: the managed package framework keys its container by GUID (SDTE, DTE and _DTE
-        /// share one) and refuses a second service under the same key.
-        /// </summary>
+        /// <summary>The IDE's services in the package's container, under each type the packages ask for.</summary>
         public static void OfferServices(object package, StandInDte dte, StandInShell shell)
         {
             var services = (IServiceContainer)package;
             var solution = new StandInVsSolution((StandInSolution)dte.Solution);
-            Action<Type, object> offer = (type, service) => { if (services.GetService(type) == null) services.AddService(type, service); };
-            offer(typeof(SDTE), dte);
-            offer(typeof(DTE), dte);
-            offer(typeof(_DTE), dte);
-            offer(typeof(DTE2), dte);
-            offer(typeof(SVsShell), shell);
-            offer(typeof(IVsShell), shell);
-            offer(typeof(SVsSolution), solution);
-            offer(typeof(IVsSolution), solution);
-            offer(typeof(SVsTextManager), new StandInTextManager());
+            Offer(services, typeof(SDTE), dte);
+            Offer(services, typeof(DTE), dte);
+            Offer(services, typeof(_DTE), dte);
+            Offer(services, typeof(DTE2), dte);
+            Offer(services, typeof(SVsShell), shell);
+            Offer(services, typeof(IVsShell), shell);
+            Offer(services, typeof(SVsSolution), solution);
+            Offer(services, typeof(IVsSolution), solution);
+            Offer(services, typeof(SVsTextManager), new StandInTextManager());
+        }
+
+        /// <summary>A managed-package-framework container keys its services by GUID (SDTE is also _DTE and DTE, SVsShell also
+        /// IVsShell) and refuses a second one under the same GUID; each is offered once.</summary>
+        private static void Offer(IServiceContainer services, Type serviceType, object service)
+        {
+            if (services.GetService(serviceType) == null)
+            {
+                services.AddService(serviceType, service);
+            }
         }
 
         /// <summary>Opens a file given as file[:line[:column]] and puts the caret there.</summary>
