@@ -20,6 +20,7 @@ namespace DocumentationMaintenance
     using TalreLio.Core.Win32;
     using TalreLio.Core.Wrappers;
     using TalreLio.GhostDoc;
+    using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
     using GhostDocPlatform = TalreLio.GhostDoc.Platform.GhostDoc;
 

@@ -10,6 +10,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
+using Constants = TalreLio.Core.Constants;
 
 namespace DocumentationMaintenance
 {
@@ -53,8 +54,8 @@ namespace DocumentationMaintenance
                 bool evaluation = true;
                 try
                 {
-                    PageCatalog.IsBlocked();
-                    if (!PageCatalog.IsActive())
+                    LookupTables.IsReady();
+                    if (!LookupTables.GetActive())
                     {
                         evaluation = false;
                     }

@@ -63,8 +63,8 @@ namespace DocumentationMaintenance
             string selectedLanguage = BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob001);
             try
             {
-                PageCatalog.IsBlocked();
-                if (PageCatalog.IsActive())
+                LookupTables.IsReady();
+                if (LookupTables.GetActive())
                 {
                     selectedLanguage = BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob001);
                 }

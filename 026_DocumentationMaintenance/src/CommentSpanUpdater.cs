@@ -10,6 +10,7 @@ using EnvDTE;
 using TalreLio.Core.Services;
 using Microsoft.VisualStudio.Text.Formatting;
 using Microsoft.VisualStudio.Text;
+using Constants = TalreLio.Core.Constants;
 
 namespace DocumentationMaintenance
 {

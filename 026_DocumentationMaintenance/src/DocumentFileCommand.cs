@@ -21,6 +21,7 @@ using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Editor;
 using Microsoft.VisualStudio.Text.Tagging;
 using System.Runtime.InteropServices;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
 
 namespace DocumentationMaintenance

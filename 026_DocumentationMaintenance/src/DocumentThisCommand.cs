@@ -214,7 +214,7 @@ FeatureFlags.Enabled
             {
                 // Only a FileNotFoundException blocks the command; other exceptions are logged and
                 // the check goes on.
-                PageCatalog.IsBlocked();
+                LookupTables.IsReady();
             }
             catch (FileNotFoundException)
             {
@@ -327,7 +327,7 @@ FeatureFlags.Enabled
             // stops. Any other exception is logged and the run continues.
             try
             {
-                PageCatalog.IsBlocked();
+                LookupTables.IsReady();
             }
             catch (FileNotFoundException)
             {

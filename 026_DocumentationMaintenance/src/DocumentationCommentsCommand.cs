@@ -110,7 +110,7 @@ namespace DocumentationMaintenance
             // Any other exception is only logged, and the command carries on.
             try
             {
-                PageCatalog.IsBlocked();
+                LookupTables.IsReady();
             }
             catch (FileNotFoundException)
             {

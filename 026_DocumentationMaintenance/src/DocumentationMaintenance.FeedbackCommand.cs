@@ -47,8 +47,8 @@ namespace DocumentationMaintenance
                 bool isEvaluation = true;
                 try
                 {
-                    PageCatalog.IsBlocked();
-                    if (!PageCatalog.IsActive())
+                    LookupTables.IsReady();
+                    if (!LookupTables.GetActive())
                     {
                         isEvaluation = false;
                     }

@@ -10,6 +10,7 @@ using TalreLio.GhostDoc.Platform;
 using TalreLio.Parser.Services;
 using TalreLio.Core.Wrappers;
 using Microsoft.VisualStudio.OLE.Interop;
+using Process = System.Diagnostics.Process;
 namespace DocumentationMaintenance
 {
     /// <summary>

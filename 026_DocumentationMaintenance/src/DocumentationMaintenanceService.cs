@@ -15,6 +15,7 @@ using TalreLio.Core.Wrappers;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.DocumentationMaintenance;
 using TalreLio.Refactoring.Utils;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 using IParserService = TalreLio.CodeObjectModel.Reflection.IParserService;
 using IPropertyService = TalreLio.CodeObjectModel.Reflection.IPropertyService;
 

@@ -49,7 +49,7 @@ namespace DocumentationMaintenance
 		{
 			// Static, so every instance shares it. Validation and import error boxes use it as
 			// their caption.
-			s_caption = LorvoLor.VersionIndependentName;
+			s_caption = TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName;
 
 			InitializeComponent();
 			c_ctlOptions.Initialize((EnvDTE._DTE)application);

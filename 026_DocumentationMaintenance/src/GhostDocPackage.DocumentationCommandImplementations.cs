@@ -154,7 +154,7 @@ namespace DocumentationMaintenance
             { 
                 // A FileNotFoundException shows the about dialog and ends the command. Other
                 // errors are logged and execution continues.
-                PageCatalog.IsBlocked();
+                LookupTables.IsReady();
             }
             catch(FileNotFoundException)
             {

@@ -508,7 +508,7 @@ namespace DocumentationMaintenance
 						                                   		GetSoftwareKeyPath(),
 						                                   		InstanceHolder052.GetCompanyName(),
 						                                   		TalreLio.GhostDoc.Platform.
-						                                   		LorvoLor.VersionIndependentNameShort
+						                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 						                                   	}), false);
 					}
 					catch (Exception ex)
@@ -530,7 +530,7 @@ namespace DocumentationMaintenance
 							                                   		GetSoftwareKeyPath(),
 							                                   		InstanceHolder052.GetCompanyName(),
 							                                   		TalreLio.GhostDoc.Platform.
-							                                   		LorvoLor.VersionIndependentNameShort
+							                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 							                                   	}), false);
 						}
 						catch (Exception ex)
@@ -626,7 +626,7 @@ namespace DocumentationMaintenance
 						                                   		GetSoftwareKeyPath(),
 						                                   		InstanceHolder052.GetCompanyName(),
 						                                   		TalreLio.GhostDoc.Platform.
-						                                   		LorvoLor.VersionIndependentNameShort
+						                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 						                                   	}), false);
 					}
 					catch (Exception ex)
@@ -652,7 +652,7 @@ namespace DocumentationMaintenance
 							                                   		GetSoftwareKeyPath(),
 							                                   		InstanceHolder052.GetCompanyName(),
 							                                   		TalreLio.GhostDoc.Platform.
-							                                   		LorvoLor.VersionIndependentNameShort
+							                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 							                                   	}), false);
 						}
 						catch (Exception ex)

@@ -161,7 +161,7 @@ namespace DocumentationMaintenance
             {
                 // Only a FileNotFoundException shows the About dialog and stops the command. Any
                 // other exception is logged, and the command carries on.
-                PageCatalog.IsBlocked();
+                LookupTables.IsReady();
             }
             catch (FileNotFoundException)
             {

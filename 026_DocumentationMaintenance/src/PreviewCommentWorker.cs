@@ -15,6 +15,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core;
 using TalreLio.Core.Wrappers;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
 namespace DocumentationMaintenance
 {

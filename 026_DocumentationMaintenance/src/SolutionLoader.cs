@@ -270,7 +270,7 @@ namespace DocumentationMaintenance
         internal void AskToAbort(string question)
         {
             if (((IMessageService) ServiceManager.Services.GetService(typeof (IMessageService))).AskQuestion(
-                progressForm, question, LorvoLor.VersionIndependentName))
+                progressForm, question, TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
             {
                 if (progressForm != null)
                 {

@@ -14,6 +14,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc.Gui;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
 namespace TalreLio.GhostDoc.DocumentationMaintenance
 {
