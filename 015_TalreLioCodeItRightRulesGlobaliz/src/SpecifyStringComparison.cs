@@ -33,7 +33,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 		private const string TITLE = @"Specify StringComparison";
 		private const SeverityLevel SEVERITY = SeverityLevel.Error;
 		private const RuleScopes SCOPES = RuleScopes.MethodOperator | RuleScopes.FieldInitializer | RuleScopes.PropertyInitializer | RuleScopes.LocalVariableInitializer | RuleScopes.ForLoop | RuleScopes.ForeachLoop | RuleScopes.WhileLoop | RuleScopes.DoWhileLoop | RuleScopes.IfStatement | RuleScopes.SwitchStatement | RuleScopes.SwitchCaseStatement | RuleScopes.BinaryOperatorStatement | RuleScopes.LockStatement | RuleScopes.UsingStatement | RuleScopes.ReturnStatement | RuleScopes.FieldAssignment | RuleScopes.LocalVariableAssignment;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Statement;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Expression;
 		private IExpressionInfo _expressionInfo = null;
 		private String _overloadName = null;
 

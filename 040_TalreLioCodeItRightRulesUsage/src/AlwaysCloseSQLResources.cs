@@ -31,7 +31,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
         private const string TITLE = "Always close SQL resources";
         private const SeverityLevel SEVERITY = SeverityLevel.Critical;
         private const RuleScopes SCOPES = RuleScopes.Method | RuleScopes.Runtime;
-        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project | RuleTargets.File;
+        private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
         /// <summary>
         /// Type names here are matched against fully qualified names, so a derived or aliased

@@ -139,9 +139,10 @@ namespace CodeParsing
 
         internal void ParseIdentifierAccess()
         {
-            // Simple and compound names are left unwrapped here. Every other kind is first wrapped
-            // as a member-access node.
-            if (ExpressionKind != ExpressionType.SimpleName && ExpressionKind != ExpressionType.CompoundName)
+            // Simple and compound names, this and base (which hold their member's name, as the
+            // Visual Basic parser builds Me and MyBase) are left unwrapped here. Every other kind
+            // is first wrapped as a member-access node.
+            if (ExpressionKind != ExpressionType.SimpleName && ExpressionKind != ExpressionType.CompoundName && ExpressionKind != ExpressionType.ThisAccess && ExpressionKind != ExpressionType.BaseAccess)
             {
                 WrapExpression(ExpressionType.MemberAccess);
             }

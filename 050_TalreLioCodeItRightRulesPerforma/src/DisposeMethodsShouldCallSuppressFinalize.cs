@@ -27,10 +27,9 @@ namespace TalreLio.CodeItRight.Rules.Performance
 
 		private const string TITLE              = "Dispose methods should call SuppressFinalize";
 		private const SeverityLevel SEVERITY    = SeverityLevel.Warning;
-		// The rule is targeted at method definitions, yet Check inspects the containing type's
-		// members.
+		// Check inspects the class's members (its Dispose method and finalizer).
 		private const RuleScopes SCOPES         = RuleScopes.TypeInternals | RuleScopes.Namespaces;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.MethodDefinition;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 
 		#endregion
 

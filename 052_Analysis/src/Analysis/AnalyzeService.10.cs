@@ -21,7 +21,7 @@ using TalreLio.Core.Services;
 			// below.
 			if( expression.ExpressionType == ExpressionType.AnonymousMethod || expression.ExpressionType == ExpressionType.ElementAccess
 				|| expression.ExpressionType == ExpressionType.ArrayCreation || expression.ExpressionType == ExpressionType.MultiDimensionalArray
-				|| expression.ExpressionType == ExpressionType.Creation || expression.ExpressionType == ExpressionType.Parse || expression.ExpressionType == ExpressionType.Set )
+				|| expression.ExpressionType == ExpressionType.Creation || expression.ExpressionType == ExpressionType.Invocation || expression.ExpressionType == ExpressionType.BaseAccess )
 			{
 				LogUnhandledException( "AnalyzeService -> AnalyzeExpression -> expression, type:" + expression.ExpressionType + ", line: " + ( expression.Region ==
 					null ? "-1" : expression.Region.StartLine.ToString() ) );
