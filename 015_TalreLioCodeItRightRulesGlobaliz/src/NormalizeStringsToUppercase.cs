@@ -175,7 +175,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                 // languages ignore case in identifiers.
                 bool caseSensitive = expression.Unit.Project.CaseSensitive;
                 // Retrieve the identifier for the called member
-                IExpression calledMemberIdentifierExpression = expression.FindByType(ExpressionType.Primary);
+                IExpression calledMemberIdentifierExpression = expression.FindByType(ExpressionType.MemberAccess);
                 if (calledMemberIdentifierExpression != null)
                 {
                     IdentifierCollection methodIdentifiers = calledMemberIdentifierExpression.Identifiers;
@@ -244,7 +244,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                                                 argumentsExpression.InnerExpressions.Count == 1)
                                             {
                                                 IExpression argumentExpression = argumentsExpression.InnerExpressions[0];
-                                                IExpression cultureInfoPrimaryExpression = argumentExpression.FindByType(ExpressionType.Primary);
+                                                IExpression cultureInfoPrimaryExpression = argumentExpression.FindByType(ExpressionType.MemberAccess);
                                                 if (cultureInfoPrimaryExpression != null &&
                                                     cultureInfoPrimaryExpression.Identifiers != null &&
                                                     cultureInfoPrimaryExpression.Identifiers.Count > 0)

@@ -119,7 +119,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                 bool caseSensitive = expression.Unit.Project.CaseSensitive;
 
                 TalreLio.CodeObjectModel.Reflection.IExpression expr = expression.FindByType(
-                    TalreLio.CodeObjectModel.Reflection.ExpressionType.SimpleName);
+                    TalreLio.CodeObjectModel.Reflection.ExpressionType.MemberAccess);
 
                 if (expr != null)
                 {
@@ -685,7 +685,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
         private bool IsStringType(TalreLio.CodeObjectModel.Reflection.IExpression expression)
         {
             TalreLio.CodeObjectModel.Reflection.IExpression prmsExpression = expression.FindByType(
-                TalreLio.CodeObjectModel.Reflection.ExpressionType.Type);
+                TalreLio.CodeObjectModel.Reflection.ExpressionType.SimpleName);
 
             if (prmsExpression != null)
             {

@@ -77,7 +77,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 					}
 					bool isCaseSensitive = expression.Unit.Project.CaseSensitive;
 
-					IExpression reference = expression.FindByType(ExpressionType.Primary);
+					IExpression reference = expression.FindByType(ExpressionType.MemberAccess);
 					if (reference != null)
 					{
 						IType locationType = reference.ParentType;

@@ -80,7 +80,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 						return false;
 					}
 
-					var targetExpression = expression.FindByType(ExpressionType.Primary);
+					var targetExpression = expression.FindByType(ExpressionType.MemberAccess);
 					if (targetExpression != null)
 					{
 						var parentType = targetExpression.ParentType;

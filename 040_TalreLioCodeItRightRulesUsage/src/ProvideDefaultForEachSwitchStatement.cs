@@ -324,22 +324,22 @@ namespace TalreLio.CodeItRight.Rules.Usage
 			{
 				IStatement statement			=	statements[i];
 
-				//Only interested in block element
-				if(statement.StatementType == StatementType.Block && statement.Statements != null && statement.Statements.Count > 0)
+				//Only interested in switch statements
+				if(statement.StatementType == StatementType.Switch && statement.Statements != null && statement.Statements.Count > 0)
 				{
 					bool defaultBlockFound		=	false; 
 
 					//For C#, we should assume that the first nested block we'll find should be the SWITCH block
-					if(statement.Statements[0].StatementType == StatementType.Switch && language == ProjectInfoLanguage.CSharp)
+					if(statement.Statements[0].StatementType == StatementType.SwitchBlock && language == ProjectInfoLanguage.CSharp)
 					{
-						// In C# the case sections hang under the switch statement itself. In VB
-						// they are searched at the level of the enclosing block, which is why the
+						// In C# the case sections hang under the switch block. In VB
+						// they hang under the switch statement itself, which is why the
 						// two calls pass different collections.
 						defaultBlockFound		=	FindDefaultBlock(statement.Statements[0].Statements, language);
 
 					}
 					//For VB, we should assume that the first nested block we'll find should be the SELECT block
-					else if (statement.Statements[0].StatementType == StatementType.Switch && language == ProjectInfoLanguage.VisualBasic)
+					else if (statement.Statements[0].StatementType == StatementType.Case && language == ProjectInfoLanguage.VisualBasic)
 					{
 						defaultBlockFound		=	FindDefaultBlock(statement.Statements, language);
 					}
@@ -379,15 +379,15 @@ namespace TalreLio.CodeItRight.Rules.Usage
 				if(statement.Statements != null)
 				{
 					//For VB, we should check CASE ELSE
-					if(language == ProjectInfoLanguage.VisualBasic && statement.StatementType == StatementType.Switch && statement.Expressions.Count == 0)
+					if(language == ProjectInfoLanguage.VisualBasic && statement.StatementType == StatementType.Case && statement.Expressions.Count == 0)
 					{
 						return true;
 					}
-					//For C#, we should check default - StatementType.Default
+					//For C#, we should check default - a SwitchLabel without expression
 					else if(language == ProjectInfoLanguage.CSharp &&
 						statement.Statements != null &&
 						statement.Statements.Count > 0 &&
-						statement.Statements[0].StatementType == StatementType.Default &&
+						statement.Statements[0].StatementType == StatementType.SwitchLabel &&
 						statement.Statements[0].Expressions.Count == 0)
 					{
 						return true;

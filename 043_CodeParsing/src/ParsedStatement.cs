@@ -1263,6 +1263,10 @@ namespace CodeParsing
 					this.unit.SetStartToken(nextToken);
 					ExpressionNode3 target = new ExpressionNode3(this.unit, this);
 					target.ParsePrimary2();
+					// As every other expression statement (and the Visual Basic parser) builds it:
+					// Expression(Unary(Primary(...))).
+					target.WrapExpression(ExpressionType.Unary);
+					target.WrapExpression(ExpressionType.Expression);
 					ExpressionNode3 assignment = new ExpressionNode3(this.unit, this);
 					if (assignment.TryConsumeUnaryOperator())
 					{

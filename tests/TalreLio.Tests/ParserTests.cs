@@ -104,8 +104,9 @@ namespace TalreLio.Tests
             IMethod m = Items<IMethod>(Items<IClassInterface>(unit.TypesTable).Single().Methods).Single();
             var trees = Items<IStatement>(((IBlockContent)m.Block).Statements).Where(s => s.Expressions != null && s.Expressions.Count > 0).Select(s => Kinds(s.Expressions[0]).ToArray()).ToArray();
             ExpressionType E = ExpressionType.Expression, U = ExpressionType.Unary, P = ExpressionType.Primary, N = ExpressionType.SimpleName;
-            // b.Run(1): the call wraps its target, the member access Run of b, and its argument list.
-            Assert.Equal(new[] { P, ExpressionType.Invocation, P, ExpressionType.MemberAccess, P, N, ExpressionType.ArgumentList, ExpressionType.Argument, E, U, P, ExpressionType.Literal }, trees[0]);
+            // b.Run(1): an expression statement as any other (and as Visual Basic builds it); the call wraps
+            // its target, the member access Run of b, and its argument list.
+            Assert.Equal(new[] { E, U, P, ExpressionType.Invocation, P, ExpressionType.MemberAccess, P, N, ExpressionType.ArgumentList, ExpressionType.Argument, E, U, P, ExpressionType.Literal }, trees[0]);
             Assert.Equal(new[] { E, U, P, ExpressionType.Creation, ExpressionType.ArgumentList }, trees[1]);
             Assert.Equal(new[] { E, ExpressionType.Equality, U, P, N, ExpressionType.Unknown, U, P, N }, trees[2]);
             Assert.Equal(new[] { E, U, ExpressionType.Cast, U, P, N }, trees[3]);

@@ -3355,9 +3355,8 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		private static bool IsFieldAssignmentExpression(IExpression expression, IFieldInfo fieldInfo)
 		{
 			IExpression expr = expression;
-			// This matches assignments whose left side has the form base.field, or Me.field or
-			// MyBase.field in VB.NET. The left side may also be wrapped in a typed expression. A
-			// bare field name without a base access does not match.
+			// This matches assignments whose left side is the field's name (Unary, Primary,
+			// SimpleName). The left side may also be wrapped in a typed expression.
 			if (expr.ExpressionType.Equals(ExpressionType.Assignment) && expr.InnerExpressions != null &&
 				expr.InnerExpressions.Count > 0)
 			{
@@ -3371,19 +3370,19 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 					}
 				}
 
-				if (expr.ExpressionType.Equals(ExpressionType.MemberAccess) &&
+				if (expr.ExpressionType.Equals(ExpressionType.Unary) &&
 					expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 				{
 					expr = expr.InnerExpressions[0];
-					if (expr.ExpressionType.Equals(ExpressionType.BaseAccess) &&
+					if (expr.ExpressionType.Equals(ExpressionType.Primary) &&
 						expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 					{
 						expr = expr.InnerExpressions[0];
-						// VB.NET can nest one more base access level, so it is unwrapped once more
+						// VB.NET can nest one more primary level, so it is unwrapped once more
 						// before the identifier is read.
 						if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 						{
-							if (expr.ExpressionType.Equals(ExpressionType.BaseAccess) &&
+							if (expr.ExpressionType.Equals(ExpressionType.Primary) &&
 							expr.InnerExpressions != null && expr.InnerExpressions.Count > 0)
 							{
 								expr = expr.InnerExpressions[0];

@@ -925,7 +925,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				if (method.Block != null)
 				{
 					MethodBoolExpressionInvoker expressionInvoker = new MethodBoolExpressionInvoker(IsBaseTypeMethodInvocationExpression);
-					return FindBaseTypeMethodExpressionInStatements(StatementType.MethodInvoke, (method.Block).Statements, expressionInvoker, methodName);
+					return FindBaseTypeMethodExpressionInStatements(StatementType.Expression, (method.Block).Statements, expressionInvoker, methodName);
 				}
 			}
 			return false;
@@ -958,7 +958,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				if (method.Block != null)
 				{
 					MethodBoolExpressionInvoker expressionInvoker = new MethodBoolExpressionInvoker(IsFieldMethodInvocationExpression);
-					return FindBaseTypeMethodExpressionInStatements(StatementType.MethodInvoke, (method.Block).Statements, expressionInvoker, fieldInfo, methodName);
+					return FindBaseTypeMethodExpressionInStatements(StatementType.Expression, (method.Block).Statements, expressionInvoker, fieldInfo, methodName);
 				}
 			}
 			return false;
@@ -979,7 +979,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				if (method.Block != null)
 				{
 					MethodBoolExpressionInvoker expressionInvoker = new MethodBoolExpressionInvoker(IsMethodInvocationInMemberAccessExpression);
-					return FindBaseTypeMethodExpressionInStatements(StatementType.MethodInvoke, (method.Block).Statements, expressionInvoker, methodName);
+					return FindBaseTypeMethodExpressionInStatements(StatementType.Expression, (method.Block).Statements, expressionInvoker, methodName);
 				}
 			}
 			return false;
@@ -1281,16 +1281,16 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			// The expected shape is Primary, then CompoundName, then SimpleName with
+			// The expected shape is Unary, then Primary, then SimpleName with
 			// at least one identifier. Anything else leaves the out value null.
-			if (exp.ExpressionType.Equals(ExpressionType.Primary))
+			if (exp.ExpressionType.Equals(ExpressionType.Unary))
 			{
 				if (exp.InnerExpressions != null)
 				{
 					if (exp.InnerExpressions.Count > 0)
 					{
 						exp = exp.InnerExpressions[0];
-						if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+						if (exp.ExpressionType.Equals(ExpressionType.Primary))
 						{
 							if (exp.InnerExpressions != null)
 							{
@@ -1340,26 +1340,26 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.Primary))
+			if (exp.ExpressionType.Equals(ExpressionType.Unary))
 			{
 				if (exp.InnerExpressions != null)
 				{
 					if (exp.InnerExpressions.Count > 0)
 					{
 						exp = exp.InnerExpressions[0];
-						if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+						if (exp.ExpressionType.Equals(ExpressionType.Primary))
 						{
 							if (exp.InnerExpressions != null)
 							{
 								if (exp.InnerExpressions.Count > 0)
 								{
 									// A C# parse wraps the member reference in one more
-									// CompoundName level than VB does. For C# that extra level
+									// Primary level than VB does. For C# that extra level
 									// must be there and be non-empty, or the match fails.
 									if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.CSharp))
 									{
 										exp = exp.InnerExpressions[0];
-										if (!exp.ExpressionType.Equals(ExpressionType.CompoundName))
+										if (!exp.ExpressionType.Equals(ExpressionType.Primary))
 										{
 											return false;
 										}
@@ -1369,25 +1369,25 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 										}
 									}
 
-									// For VB this is the first child of the outer CompoundName.
-									// For C# it is the first child of the extra CompoundName
+									// For VB this is the first child of the outer Primary.
+									// For C# it is the first child of the extra Primary
 									// level.
 									exp = exp.InnerExpressions[0];
-									if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
+									if (exp.ExpressionType.Equals(ExpressionType.Invocation))
 									{
 										if (exp.InnerExpressions != null)
 										{
 											if (exp.InnerExpressions.Count > 0)
 											{
 												exp = exp.InnerExpressions[0];
-												if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+												if (exp.ExpressionType.Equals(ExpressionType.Primary))
 												{
 													if (exp.InnerExpressions != null)
 													{
 														if (exp.InnerExpressions.Count > 0)
 														{
 															exp = exp.InnerExpressions[0];
-															if (exp.ExpressionType.Equals(ExpressionType.Invocation))
+															if (exp.ExpressionType.Equals(ExpressionType.BaseAccess))
 															{
 																// A null methodName accepts any invocation of this
 																// shape, whatever the called name.
@@ -1458,7 +1458,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.Primary))
+			if (exp.ExpressionType.Equals(ExpressionType.Unary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1469,14 +1469,14 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
 					if (exp.InnerExpressions.Count > 0)
 					{
 						exp = exp.InnerExpressions[0];
-						if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+						if (exp.ExpressionType.Equals(ExpressionType.Primary))
 						{
 							if (exp.InnerExpressions != null)
 							{
@@ -1487,16 +1487,16 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 							}
 						}
 
-						// When the optional inner CompoundName level was not present, this tests
+						// When the optional inner Primary level was not present, this tests
 						// the node reached after the Primary step directly.
-						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
+						if (exp.ExpressionType.Equals(ExpressionType.Invocation))
 						{
 							if (exp.InnerExpressions != null)
 							{
 								if (exp.InnerExpressions.Count > 0)
 								{
 									exp = exp.InnerExpressions[0];
-									if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+									if (exp.ExpressionType.Equals(ExpressionType.Primary))
 									{
 										if (exp.InnerExpressions != null)
 										{
@@ -1523,14 +1523,14 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 																			// This steps from the method reference to its
 																			// receiver, which must resolve to the given field.
 																			exp = exp.InnerExpressions[0];
-																			if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+																			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 																			{
 																				if (exp.InnerExpressions != null)
 																				{
 																					if (exp.InnerExpressions.Count > 0)
 																					{
 																						exp = exp.InnerExpressions[0];
-																						if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.MemberAccess))
+																						if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.ThisAccess))
 																						{
 																							if (exp.Identifiers != null)
 																							{
@@ -1597,7 +1597,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.Primary))
+			if (exp.ExpressionType.Equals(ExpressionType.Unary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1608,21 +1608,21 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
 					if (exp.InnerExpressions.Count > 0)
 					{
 						exp = exp.InnerExpressions[0];
-						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
+						if (exp.ExpressionType.Equals(ExpressionType.Invocation))
 						{
 							if (exp.InnerExpressions != null)
 							{
 								if (exp.InnerExpressions.Count > 0)
 								{
 									exp = exp.InnerExpressions[0];
-									if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+									if (exp.ExpressionType.Equals(ExpressionType.Primary))
 									{
 										if (exp.InnerExpressions != null)
 										{
@@ -1683,7 +1683,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.Primary))
+			if (exp.ExpressionType.Equals(ExpressionType.Unary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1694,16 +1694,16 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
 					if (exp.InnerExpressions.Count > 0)
 					{
 						exp = exp.InnerExpressions[0];
-						// The extra CompoundName level is optional here, so both the C# and VB
+						// The extra Primary level is optional here, so both the C# and VB
 						// shapes reach the member reference.
-						if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+						if (exp.ExpressionType.Equals(ExpressionType.Primary))
 						{
 							if (exp.InnerExpressions != null)
 							{
@@ -1714,14 +1714,14 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 							}
 						}
 
-						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess))
+						if (exp.ExpressionType.Equals(ExpressionType.Invocation))
 						{
 							if (exp.InnerExpressions != null)
 							{
 								if (exp.InnerExpressions.Count > 0)
 								{
 									exp = exp.InnerExpressions[0];
-									if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+									if (exp.ExpressionType.Equals(ExpressionType.Primary))
 									{
 										if (exp.InnerExpressions != null)
 										{
@@ -1731,7 +1731,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 												// Unlike the member-access form, this compares the
 												// receiver's name (simple or field reference)
 												// against methodName, not the called method's name.
-												if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.MemberAccess))
+												if (exp.ExpressionType.Equals(ExpressionType.SimpleName) || exp.ExpressionType.Equals(ExpressionType.ThisAccess))
 												{
 													if (exp.Identifiers != null)
 													{
@@ -1817,7 +1817,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 											}
 										}
 										
-										if (expression.ExpressionType.Equals(ExpressionType.Primary))
+										if (expression.ExpressionType.Equals(ExpressionType.Unary))
 										{
 											if (expression.InnerExpressions != null)
 											{
@@ -1828,7 +1828,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 											}
 										}
 
-										if (expression.ExpressionType.Equals(ExpressionType.CompoundName))
+										if (expression.ExpressionType.Equals(ExpressionType.Primary))
 										{
 											if (expression.InnerExpressions != null)
 											{
@@ -1899,7 +1899,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				for (int i = 0; i < statements.Count; i++)
 				{
 					IStatement statement = statements[i];
-					if (statement.StatementType == StatementType.MethodInvoke)
+					if (statement.StatementType == StatementType.Expression)
 					{
 						if (FindExpressionInExpressions(statement.Expressions, fieldInfo))
 							return true;
@@ -1969,7 +1969,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.Primary))
+			if (exp.ExpressionType.Equals(ExpressionType.Unary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1980,7 +1980,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				}
 			}
 
-			if (exp.ExpressionType.Equals(ExpressionType.CompoundName))
+			if (exp.ExpressionType.Equals(ExpressionType.Primary))
 			{
 				if (exp.InnerExpressions != null)
 				{
@@ -1990,12 +1990,12 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						// An AddValue call has exactly two parts here: the method reference first
 						// and the argument list second. Any other count is not treated as an
 						// AddValue call.
-						if (exp.ExpressionType.Equals(ExpressionType.MemberAccess) && exp.InnerExpressions != null && (exp.InnerExpressions.Count == 2))
+						if (exp.ExpressionType.Equals(ExpressionType.Invocation) && exp.InnerExpressions != null && (exp.InnerExpressions.Count == 2))
 						{
 							IExpression memberRef_do = exp.InnerExpressions[0];
 							IExpression memberReference2_do = exp.InnerExpressions[1];
 
-							if (memberRef_do.ExpressionType.Equals(ExpressionType.CompoundName))
+							if (memberRef_do.ExpressionType.Equals(ExpressionType.Primary))
 							{
 								if (memberRef_do.InnerExpressions != null)
 								{
@@ -2052,14 +2052,14 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 																						}
 																					}
 
-																					if (memberReference2_do.ExpressionType.Equals(ExpressionType.Primary))
+																					if (memberReference2_do.ExpressionType.Equals(ExpressionType.Unary))
 																					{
 																						if (memberReference2_do.InnerExpressions != null)
 																						{
 																							if (memberReference2_do.InnerExpressions.Count > 0)
 																							{
 																								memberReference2_do = memberReference2_do.InnerExpressions[0];
-																								if (memberReference2_do.ExpressionType.Equals(ExpressionType.CompoundName))
+																								if (memberReference2_do.ExpressionType.Equals(ExpressionType.Primary))
 																								{
 																									if (memberReference2_do.InnerExpressions != null)
 																									{
@@ -2067,12 +2067,12 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 																										{
 																											memberReference2_do = memberReference2_do.InnerExpressions[0];
 
-																											// C# adds one more CompoundName level (as in
+																											// C# adds one more Primary level (as in
 																											// this.count). When that level is absent the node is
 																											// used as it is, so a bare field name also matches.
 																											if (memberReference2_do.ProjectFile.Project.Language.Equals(ProjectLanguage.CSharp))
 																											{
-																												if (memberReference2_do.ExpressionType.Equals(ExpressionType.CompoundName))
+																												if (memberReference2_do.ExpressionType.Equals(ExpressionType.Primary))
 																												{
 																													if (memberReference2_do.InnerExpressions != null)
 																													{
@@ -2086,7 +2086,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
 																											// A simple name or a field reference both count, so
 																											// both count and this.count match the field.
-																											if (memberReference2_do.ExpressionType.Equals(ExpressionType.SimpleName) || memberReference2_do.ExpressionType.Equals(ExpressionType.MemberAccess))
+																											if (memberReference2_do.ExpressionType.Equals(ExpressionType.SimpleName) || memberReference2_do.ExpressionType.Equals(ExpressionType.ThisAccess))
 																											{
 																												if (memberReference2_do.Identifiers != null)
 																												{

@@ -34,6 +34,8 @@ namespace TalreLio.Tests.Rules
 
         private const string Disposable = "        Implements IDisposable\n        Private handle As IntPtr\n        Public Sub Dispose() Implements IDisposable.Dispose\n        End Sub\n";
 
+        private const string Base = "    public class Base : IDisposable\n    {\n        public virtual void Dispose() { }\n    }\n";
+
         private const string Plain = "    public class Worker", Serializable = "    [Serializable] public class Worker";
         private const string Ctor = "        protected Worker(SerializationInfo info, StreamingContext context)";
         private const string Data = "        public void GetObjectData(SerializationInfo info, StreamingContext context) { }\n";
@@ -66,6 +68,11 @@ namespace TalreLio.Tests.Rules
             new[] { "US00029", "Scopes=All", C("", Plain, "        public void Run() { StreamReader r = new StreamReader(\"a\"); r.ReadLine(); }\n        public void Keep() { StreamReader r = new StreamReader(\"a\"); r.Close(); }\n"), "US00029 Run 7" },
             new[] { "US00022", "", C("", Plain, "        public void Run() { GC.Collect(); }\n        public void Keep(string path) { GC.KeepAlive(path); }\n"), "US00022 Run 7" },
             new[] { "US00025", "Scopes=All", C("", Plain, "        public void Run(string path) { if (path == null) { } }\n        public void Keep(string path) { if (path == null) { return; } }\n"), "US00025 Run 7" },
+            new[] { "US00014", "Scopes=All", C("", Serializable, "        [OptionalField] private int count;\n        [OnDeserialized] private void Restore(StreamingContext c) { count = 1; }\n        [OnDeserializing] private void Prepare(StreamingContext c) { }\n"), "" },
+            new[] { "US00004", "Scopes=All", C(Base, Plain + " : Base", "        public override void Dispose() { }\n"), "US00004 Worker 11" },
+            new[] { "US00004", "Scopes=All", C(Base, Plain + " : Base", "        public override void Dispose() { base.Dispose(); }\n"), "" },
+            new[] { "US00026", "Scopes=All", C("", Plain, "        public void Run(int n) { switch (n) { case 1: break; } }\n        public void Keep(int n) { switch (n) { case 1: break; default: break; } }\n"), "US00026 Run 7" },
+            new[] { "US00026", "Scopes=All", Vb("            Select Case path\n                Case \"a\"\n                    path = \"b\"\n            End Select\n"), "US00026 Run 5" },
             new[] { "US00003", "", VbClass(Disposable), "US00003 Worker 3" },
             new[] { "US00003", "", VbClass(Disposable + "        Protected Overrides Sub Finalize()\n        End Sub\n"), "" },
             new[] { "US00005", "", VbClass("        Public Overrides Sub Finalize()\n            MyBase.Finalize()\n        End Sub\n"), "US00005 Finalize 4" },
@@ -81,7 +88,7 @@ namespace TalreLio.Tests.Rules
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Usage", true))
             {
                 harness.Reference(typeof(object), typeof(int), typeof(Exception), typeof(ISerializable), typeof(SerializableAttribute), typeof(NonSerializedAttribute), typeof(EventHandler),
-                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(Console), typeof(GC), typeof(void), typeof(IntPtr), typeof(IDisposable),
+                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(System.Runtime.Serialization.OnDeserializingAttribute), typeof(Console), typeof(GC), typeof(void), typeof(IntPtr), typeof(IDisposable),
                     typeof(System.Runtime.Serialization.OptionalFieldAttribute), typeof(System.Threading.Thread), typeof(System.IO.StreamReader), typeof(System.Data.SqlClient.SqlConnection));
                 bool vb = source.StartsWith("Imports");
                 return harness.Violations(harness.Rule(id, settings), vb ? "Sample.vb" : "Sample.cs", source, vb ? ProjectLanguage.VisualBasic : ProjectLanguage.CSharp);
