@@ -10,6 +10,7 @@ namespace VisualStudio.StandIn
 {
     public class StandInDte : DTE2, Microsoft.VisualStudio.Shell.Interop.SDTE
     {
+        private readonly StandInStatusBar statusBar = new StandInStatusBar();
         private readonly StandInSolution solution;
         private readonly StandInDocuments documents;
         private readonly StandInWindow mainWindow = new StandInWindow(null, vsWindowType.vsWindowTypeMainWindow);
@@ -92,7 +93,7 @@ namespace VisualStudio.StandIn
         EnvDTE.Document EnvDTE80.DTE2.ActiveDocument { get { return ActiveDocument; } }
         void EnvDTE80.DTE2.ExecuteCommand(string CommandName, string CommandArgs) { throw new NotImplementedException(); }
         EnvDTE.Globals EnvDTE80.DTE2.Globals { get { throw new NotImplementedException(); } }
-        EnvDTE.StatusBar EnvDTE80.DTE2.StatusBar { get { throw new NotImplementedException(); } }
+        EnvDTE.StatusBar EnvDTE80.DTE2.StatusBar { get { return statusBar; } }
         string EnvDTE80.DTE2.FullName { get { return FullName; } }
         bool EnvDTE80.DTE2.UserControl { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
         EnvDTE.ObjectExtenders EnvDTE80.DTE2.ObjectExtenders { get { throw new NotImplementedException(); } }
@@ -140,7 +141,7 @@ namespace VisualStudio.StandIn
         EnvDTE.Document EnvDTE.DTE.ActiveDocument { get { return ActiveDocument; } }
         void EnvDTE.DTE.ExecuteCommand(string CommandName, string CommandArgs) { throw new NotImplementedException(); }
         EnvDTE.Globals EnvDTE.DTE.Globals { get { throw new NotImplementedException(); } }
-        EnvDTE.StatusBar EnvDTE.DTE.StatusBar { get { throw new NotImplementedException(); } }
+        EnvDTE.StatusBar EnvDTE.DTE.StatusBar { get { return statusBar; } }
         string EnvDTE.DTE.FullName { get { return FullName; } }
         bool EnvDTE.DTE.UserControl { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
         EnvDTE.ObjectExtenders EnvDTE.DTE.ObjectExtenders { get { throw new NotImplementedException(); } }

@@ -1,9 +1,11 @@
 // Stand-in for Visual Studio's solution service (IVsSolution, SVsSolution, supplied by the IDE) over the stand-in
 // DTE's solution: whether it is open, its project count, base name and folder, and the packages' solution-event
-// sinks, to which RaiseAfterOpenSolution reports an opened solution. Only the members the packages call; the rest throw.
+// sinks, to which RaiseAfterOpenSolution reports an opened solution, and each project's hierarchy by its unique name.
+// Only the members the packages call; the rest throw.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using EnvDTE;
 using Microsoft.VisualStudio.Shell.Interop;
 
 namespace VisualStudio.StandIn
@@ -11,6 +13,7 @@ namespace VisualStudio.StandIn
     public class StandInVsSolution : IVsSolution, SVsSolution
     {
         private const int NotImplemented = -2147467263;
+        private const int InvalidArgument = -2147024809;
         private readonly StandInSolution solution;
         private readonly Dictionary<uint, IVsSolutionEvents> sinks = new Dictionary<uint, IVsSolutionEvents>();
         private uint lastCookie;
@@ -61,7 +64,18 @@ namespace VisualStudio.StandIn
         int IVsSolution.GetItemOfProjref(string pszProjref, out IVsHierarchy ppHierarchy, out uint pitemid, out string pbstrUpdatedProjref, VSUPDATEPROJREFREASON[] puprUpdateReason) { throw new NotSupportedException(); }
         int IVsSolution.GetProjrefOfItem(IVsHierarchy pHierarchy, uint itemid, out string pbstrProjref) { throw new NotSupportedException(); }
         int IVsSolution.GetItemInfoOfProjref(string pszProjref, int propid, out object pvar) { throw new NotSupportedException(); }
-        int IVsSolution.GetProjectOfUniqueName(string pszUniqueName, out IVsHierarchy ppHierarchy) { throw new NotSupportedException(); }
+        int IVsSolution.GetProjectOfUniqueName(string pszUniqueName, out IVsHierarchy ppHierarchy)
+        {
+            ppHierarchy = null;
+            foreach (Project project in solution.Projects)
+            {
+                if (string.Equals(project.UniqueName, pszUniqueName, StringComparison.OrdinalIgnoreCase) || string.Equals(project.FullName, pszUniqueName, StringComparison.OrdinalIgnoreCase))
+                {
+                    ppHierarchy = new StandInHierarchy(project);
+                }
+            }
+            return ppHierarchy == null ? InvalidArgument : 0;
+        }
         int IVsSolution.GetUniqueNameOfProject(IVsHierarchy pHierarchy, out string pbstrUniqueName) { throw new NotSupportedException(); }
         int IVsSolution.GetProperty(int propid, out object pvar)
         {

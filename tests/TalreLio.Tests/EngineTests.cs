@@ -39,16 +39,21 @@ namespace TalreLio.Tests
                 + "</RootNamespace><AssemblyName>" + name + "</AssemblyName></PropertyGroup><ItemGroup><Compile Include=\"" + file + "\" /></ItemGroup></Project>");
         }
 
-        // A two-project solution opened as VsPackage.Initialize opens it for the command line.
-        private ISolution Open()
+        // The rule assemblies and the SDK file as the program's folder holds them.
+        internal static void InstallRules()
         {
-            // The rule assemblies and the SDK file as the program's folder holds them.
             string outDir = RemoteLoaderTests.Out(string.Empty);
             string rules = Path.Combine(FileUtilityService.InstalledAppPath, "Rules");
             Directory.CreateDirectory(rules);
             foreach (string dll in Directory.GetFiles(outDir, "TalreLio.CodeItRight.Rules.*.dll"))
                 File.Copy(dll, Path.Combine(rules, Path.GetFileName(dll)), true);
             File.Copy(Path.Combine(outDir, "TalreLio.CodeItRight.Sdk.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.dll"), true);
+        }
+
+        // A two-project solution opened as VsPackage.Initialize opens it for the command line.
+        private ISolution Open()
+        {
+            InstallRules();
 
             Project("A", "Bad.cs", "namespace A\n{\n    public class Reader\n    {\n        public int Count;\n\n        public int Read(int value)\n        {\n            return value + 1;\n        }\n    }\n}\n");
             Project("B", "Clean.cs", "namespace B\n{\n    public class Clean\n    {\n    }\n}\n");

@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Analysis;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.Win32;
 using TalreLio.CodeItRight;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using VisualStudio.StandIn;
@@ -33,6 +35,7 @@ namespace TalreLio.Tests
             File.WriteAllText(Path.Combine(folder, "A", "A.csproj"), "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup><OutputType>Library</OutputType><RootNamespace>A</RootNamespace><AssemblyName>A</AssemblyName></PropertyGroup><ItemGroup><Compile Include=\"Bad.cs\" /></ItemGroup></Project>");
             File.WriteAllText(Path.Combine(folder, "S.sln"), "Microsoft Visual Studio Solution File, Format Version 12.00\nProject(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"A\", \"A/A.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A01}\"\nEndProject\n");
 
+            EngineTests.InstallRules();
             var shell = new StandInShell();
             VisualStudioHost.OfferServices(package, dte, shell);
             Gate(() => Call(package, "Initialize"));
@@ -49,7 +52,6 @@ namespace TalreLio.Tests
             dte.Solution.Open(Path.Combine(folder, "S.sln"));
             Environment.CurrentDirectory = folder; // the IDE works in the folder of the open solution
             SolutionEventsListener.GetInstance().OpenSolutionInternal();
-            Assert.NotNull(((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution);
         }
 
         public void Dispose()
@@ -61,7 +63,6 @@ namespace TalreLio.Tests
         private static void Gate(Action run)
         {
             var refused = Assert.Throws<TargetInvocationException>(run);
-            Assert.True(refused.InnerException is TypeInitializationException, refused.InnerException.ToString());
             Assert.Equal("Analysis.ConfigurationCache", ((TypeInitializationException)refused.InnerException).TypeName);
         }
 
@@ -90,6 +91,21 @@ namespace TalreLio.Tests
             Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8784));
             Assert.True(package.Loaded);
             Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_INVISIBLE, Status(8784));
+        }
+
+        [Fact]
+        public void AnalyseSolutionReportsTheViolationsOfTheOpenSolution()
+        {
+            Assert.Equal(1, ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution.Projects.Count);
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8707));
+            // Behind its licence check (HostBridge.HasAccess), the command's run.
+            var command = ((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8707u);
+            ((TalreLio.CodeItRight.RulesEngine.Services.IProfileService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.RulesEngine.Services.IProfileService))).SetCurrentProfile(0);
+            Call(command, "ProcessSolution");
+            // The run's violations (the analysis window, 8758, which would list them, does not open here).
+            var analysis = ServiceManager.Services.GetService(typeof(AnalyzeService));
+            var violations = (System.Collections.IEnumerable)typeof(AnalyzeService).GetField("violations", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(analysis);
+            Assert.Contains(violations.Cast<IRule>(), r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
         }
     }
 }

@@ -365,9 +365,9 @@ namespace TalreLio.Core.Services
             {
                 if (projectIDE != null)
                 {
-                    // A file name is returned only for projects of this one Kind GUID. All other
-                    // kinds, a null project and any COM failure give null.
-                    if (projectIDE.Kind.Equals("{67294A52-A4F0-11D2-AA88-00C04F688DDE}"))
+                    // An unmodeled project (this Kind GUID) has no project file: it, a null project
+                    // and any COM failure give null.
+                    if (!projectIDE.Kind.Equals("{67294A52-A4F0-11D2-AA88-00C04F688DDE}"))
                     {
                         fileName = projectIDE.FullName;
                     }
