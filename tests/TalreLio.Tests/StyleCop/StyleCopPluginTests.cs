@@ -70,19 +70,23 @@ namespace TalreLio.Tests.StyleCop
         }
 
         [Fact]
-        public void TheCheckerRunsFromThePluginsFolderDuringABatchAnalysis()
+        public void ACheckedFileGivesSpacingDocumentationAndOrderingRulesOnTheirElementsAndLines()
         {
-            // The served checker holds the C# parser only (its rules package is not served): the
-            // syntax error is the one violation it reports, and it names no element to map to.
-            Open("namespace A\n{\n    public class B\n    {\n        public void M(\n        {\n        }\n    }\n}\n");
+            // The checker's rules come from the stand-in for its rules add-in (StyleCop.Analyzers under it).
+            Open(File.ReadAllText(Path.Combine("Data", "StyleCop", "Violations.cs.txt")));
             ((IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService))).SetProperty("RunStyleCopPlugin", true.ToString());
             var plugins = (TalreLio.CodeItRight.Services.PluginService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.Services.PluginService));
             plugins.BeforeAnalyze();
             Assert.True(plugins.IsStyleCopAvailable);
 
             var analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
-            var rules = analysis.RunAnalysis(((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution, true, new AnalyzeService.AnalysisOptions());
-            Assert.DoesNotContain(rules.Cast<IRule>(), r => r.ID.StartsWith("SA"));
+            var rules = analysis.RunAnalysis(((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution, true, new AnalyzeService.AnalysisOptions())
+                .Cast<IRule>().Where(r => r.IsStyleCopRule).Select(r => r.ID + " " + r.LineNumber + " " + r.ItemType + " " + r.ItemName).ToList();
+            Assert.Contains("SA1210 1 File Sample.cs", rules);
+            Assert.Contains("SA1606 10 Field Count", rules);
+            Assert.Contains("SA1001 12 Method Run", rules);
+            Assert.Contains("SA1003 14 Method Run", rules);
+            Assert.Contains("SA1201 17 Field hidden", rules);
         }
 
         // The rules the plug-in gives for the violations on line 7 of a class, corrected in the IDE's
