@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using TalreLio.CodeItRight.RuleDesigner;
 using TalreLio.CodeItRight.RulesEngine.Services;
+using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.Core.Services;
 using Xunit;
@@ -113,6 +114,38 @@ namespace TalreLio.Tests
             IRule saved = profiles.GetProfileRuleInstancesFromFile(profile.FileName).Cast<IRule>().Single(r => r.Name == name);
             Assert.Equal(ActiveStatus.Disabled, saved.Status);
             Assert.Contains(profiles.GetProfileRuleInstancesFromFile(profile.FileName).Cast<IRule>(), r => r.Name != name && r.Status == ActiveStatus.Enabled);
+        }
+
+        [Fact]
+        public void MergeCopiesEveryRuleOfTheOtherProfileIntoTheSavedOne()
+        {
+            IProfileService profiles = Start();
+            var source = profiles.CreateNewOrUpdateProfile("Src" + Guid.NewGuid().ToString("N"), "", "", 0);
+            var target = profiles.CreateNewOrUpdateProfile("Dst" + Guid.NewGuid().ToString("N"), "", "", new RulesCollection());
+            profileFiles.Add(source.FileName);
+            profileFiles.Add(target.FileName);
+            var names = profiles.GetProfileRuleInstancesFromFile(source.FileName).Cast<IRule>().Select(r => r.Name).Distinct().OrderBy(n => n).ToList();
+            var done = WhenShown<MergeProfilesForm>(form =>
+            {
+                // The current (empty) profile on the left; the user picks the other on the right, whose grid lists its rules with their properties.
+                var right = Get<ComboBox>(form, "_ComboBoxRight");
+                right.SelectedIndex = right.Items.IndexOf(source.DisplayName);
+                var grid = Get<Infragistics.Win.UltraWinGrid.UltraGrid>(form, "_UltraGridRight");
+                // Grouped by category: the rule rows under the category rows.
+                var rows = grid.Rows.Cast<Infragistics.Win.UltraWinGrid.UltraGridGroupByRow>().SelectMany(g => g.Rows.Cast<Infragistics.Win.UltraWinGrid.UltraGridRow>()).ToList();
+                Assert.Equal(names.Count, rows.Count);
+                var row = rows.First();
+                Assert.Contains((string)row.Cells["Name"].Value, names);
+                Assert.NotNull(row.Cells["Severity"].Value);
+                Get<Infragistics.Win.Misc.UltraButton>(form, "_CopyAllToLeft").PerformClick();
+                Get<Infragistics.Win.Misc.UltraButton>(form, "_SaveLeft").PerformClick();
+            });
+            // Closing asks again for the merged rows still marked (the save leaves their marks); the user answers No.
+            var asked = WhenShown<SaveModifiedProfiles>(d => d.DialogResult = DialogResult.No);
+            new Analysis.MergeProfilesCommand().ProcessMessage(IntPtr.Zero, IntPtr.Zero);
+            Assert.Null(done());
+            Assert.Null(asked());
+            Assert.Equal(names, profiles.GetProfileRuleInstancesFromFile(target.FileName).Cast<IRule>().Select(r => r.Name).Distinct().OrderBy(n => n).ToList());
         }
     }
 }

@@ -860,8 +860,7 @@ namespace Holders
                 string[] names = Enum.GetNames(type);
                 Array values = Enum.GetValues(type);
                 int i = 0;
-                // The value is narrowed to int here, so a flag above 32 bits would not be matched.
-                int pAsLong = Convert.ToInt32(p);
+                long pAsLong = Convert.ToInt64(p);
 
                 foreach (object o in values)
                 {

@@ -38,8 +38,9 @@ namespace Infragistics.Win.UltraWinGrid
                 return this.columns.IndexOf(column);
             }
 
-            this.columns.Remove(column);
-            this.GroupByColumns.Remove(column);
+            // By key: a source bound again brings new column objects of the same keys.
+            this.columns.RemoveAll(c => c.Key == column.Key);
+            this.GroupByColumns.RemoveAll(c => c.Key == column.Key);
             column.SortIndicator = descending ? SortIndicator.Descending : SortIndicator.Ascending;
             if (groupBy)
             {

@@ -11,7 +11,7 @@ namespace Infragistics.Win.UltraWinGrid
     using System.Windows.Forms;
     using Infragistics.Win.UltraWinDataSource;
 
-    public class UltraGrid : Control, ISupportInitialize
+    public partial class UltraGrid : Control, ISupportInitialize
     {
         private const int RowHeight = 20;
 
@@ -260,6 +260,8 @@ namespace Infragistics.Win.UltraWinGrid
                 {
                     band.Columns.AddBound(new UltraDataColumnDescriptor(column));
                 }
+
+                this.BindChildBands(ultraData.Band);
             }
             else if (list != null)
             {

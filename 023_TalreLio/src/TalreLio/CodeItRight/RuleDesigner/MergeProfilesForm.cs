@@ -20,7 +20,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
     using TalreLio.CodeItRight.Sdk.Core.Rules;
 
     using Holders;
-    using NativeMethods = Analysis.NativeMethods;
+    using NativeMethods = Holders.NativeMethods;
 
     #endregion
 
