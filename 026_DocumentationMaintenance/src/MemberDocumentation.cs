@@ -6,6 +6,7 @@ using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 using IMember = TalreLio.CodeObjectModel.Reflection.IMember;
 using IMethod = TalreLio.CodeObjectModel.Reflection.IMethod;
 using MemberModifiers = TalreLio.CodeObjectModel.Reflection.MemberModifiers;
@@ -326,9 +327,8 @@ namespace DocumentationMaintenance
 
 		#region Properties
 
-		public override string DefaultText
+		public override string DefaultText()
 		{
-			get
 			{
 				// shouldTrimSummary also marks the inherited comment as already computed, so the
 				// lookup runs at most once per instance; other owners return the current
@@ -395,7 +395,7 @@ namespace DocumentationMaintenance
 				return null;
 			}
 
-			defaultText = DefaultText;
+			defaultText = DefaultText();
 
 			if(owner2 is IMethod)
 			{

@@ -8,6 +8,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.Spelling.State;
+using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {
@@ -394,12 +395,12 @@ namespace DocumentationMaintenance
 					{
 						newUserDictionary.Add(new IgnoreWord(entry.Trim()));
 					}
-					spellCheckerService.SpellKernel().UserDictionary = newUserDictionary;
+					spellCheckerService.SpellKernel.UserDictionary = newUserDictionary;
 				}
 			}
 			else
 			{
-				spellCheckerService.SpellKernel().UserDictionary = null;
+				spellCheckerService.SpellKernel.UserDictionary = null;
 			}
 		}
 
@@ -447,7 +448,7 @@ namespace DocumentationMaintenance
 			// User dictionary
 			this.dictionaryTextBox.TextBox.Text = string.Empty;
 			dictionaryStringBuilder.Remove(0, dictionaryStringBuilder.Length);
-			foreach(IgnoreWord word in spellCheckerService.SpellKernel().UserDictionary)
+			foreach(IgnoreWord word in spellCheckerService.SpellKernel.UserDictionary)
 			{
 				if(dictionaryStringBuilder.Length > 0)
 				{

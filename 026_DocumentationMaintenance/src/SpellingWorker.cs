@@ -59,7 +59,7 @@ namespace DocumentationMaintenance
 
 		#region Run
 
-		public bool IsRunning { get { return this._isInProgress; } }
+		public bool IsRunning() { return this._isInProgress; }
 
 		public string FileName { get { return this._fileName; } }
 

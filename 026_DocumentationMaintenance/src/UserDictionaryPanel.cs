@@ -25,7 +25,7 @@ namespace DocumentationMaintenance
         private static readonly StringBuilder dictionaryBuffer = new StringBuilder(1024 * 1024);
 
         private System.Windows.Forms.GroupBox dictionaryGroupBox;
-        private TalreLio.GhostDoc.Gui.FlatTextBox dictionaryTextBox;
+        private TalreLio.CodeItRight.Gui.FlatTextBox dictionaryTextBox;
         private System.Windows.Forms.PictureBox dictionaryHintPictureBox;
         private DevComponents.DotNetBar.SuperTooltip superTooltip;
         private System.ComponentModel.Container components;
@@ -68,7 +68,7 @@ namespace DocumentationMaintenance
         {
             components = new System.ComponentModel.Container();
             this.dictionaryGroupBox = new System.Windows.Forms.GroupBox();
-            this.dictionaryTextBox = new TalreLio.GhostDoc.Gui.FlatTextBox();
+            this.dictionaryTextBox = new TalreLio.CodeItRight.Gui.FlatTextBox();
             this.dictionaryHintPictureBox = new System.Windows.Forms.PictureBox();
             this.superTooltip = new DevComponents.DotNetBar.SuperTooltip();
             this.SuspendLayout();
@@ -152,11 +152,11 @@ namespace DocumentationMaintenance
                         userDict.Add(new IgnoreWord(w.Trim()));
 
                     // The new collection replaces the whole dictionary rather than adding to it.
-                    data.SpellKernel().UserDictionary = userDict;
+                    data.SpellKernel.UserDictionary = userDict;
                 }
             }
             else
-                data.SpellKernel().UserDictionary = null;
+                data.SpellKernel.UserDictionary = null;
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace DocumentationMaintenance
             dictionaryBuffer.Length = 0;
 
             foreach (IgnoreWord w in ((SpellCheckerService)ServiceManager.Services
-                .GetService(typeof(SpellCheckerService))).SpellKernel().UserDictionary)
+                .GetService(typeof(SpellCheckerService))).SpellKernel.UserDictionary)
             {
                 // The separator goes only between words, so the text has no trailing newline and
                 // uses the same Environment.NewLine that Refresh splits on.

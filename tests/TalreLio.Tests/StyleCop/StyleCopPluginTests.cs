@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Analysis;
+using App.Support;
+using TalreLio.CodeItRight.Plugins.StyleCop;
+using TalreLio.CodeItRight.Plugins.StyleCop.Adapters;
+using TalreLio.CodeItRight.RulesEngine.Services;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using Xunit;
+
+namespace TalreLio.Tests.StyleCop
+{
+    // The engine with the plug-in in its Plugins folder, over a one-file solution.
+    [Collection("ServiceManager")]
+    public class StyleCopPluginTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "stylecop-" + Guid.NewGuid().ToString("N"));
+
+        // The checker's violations as its ViolationEncountered event gives them to the provider.
+        private sealed class Found : IViolationSource
+        {
+            public List<ViolationEventArgsAdapter> Violations = new List<ViolationEventArgsAdapter>();
+            public bool IsEnabled { get { return true; } }
+            public IEnumerable<ViolationEventArgsAdapter> GetViolations(string sourceFile, string settingsFile, string projectFolder) { return Violations; }
+            public void Execute() { }
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+        }
+
+        private IProjectFile Open(string source)
+        {
+            // The program's folder: a rule assembly, the SDK file and the plug-in in Plugins.
+            foreach (string file in new[] { "TalreLio.CodeItRight.Rules.General.dll", "TalreLio.CodeItRight.Sdk.dll", "Plugins/TalreLio.CodeItRight.Plugins.StyleCop.dll" })
+            {
+                string target = Path.Combine(FileUtilityService.InstalledAppPath, file.StartsWith("TalreLio.CodeItRight.Rules") ? "Rules/" + file : file);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(RemoteLoaderTests.Out(file), target, true);
+            }
+            Directory.CreateDirectory(Path.Combine(folder, "A"));
+            File.WriteAllText(Path.Combine(folder, "A", "Sample.cs"), source);
+            File.WriteAllText(Path.Combine(folder, "A", "A.csproj"), "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup><OutputType>Library</OutputType></PropertyGroup><ItemGroup><Compile Include=\"Sample.cs\" /></ItemGroup></Project>");
+            string solution = Path.Combine(folder, "Sample.sln");
+            File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\nProject(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"A\", \"A/A.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A01}\"\nEndProject\n");
+
+            new ServiceRegistrar(true).Initialize(null);
+            var projects = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
+            projects.OpenSolutionFromFileName(solution, null);
+            ProjectEntryRegistrar.RegisterSolution(projects.CurrentOpenSolution);
+            ((IProfileService)ServiceManager.Services.GetService(typeof(IProfileService))).SetCurrentProfile(0);
+            return projects.CurrentOpenSolution.Projects[0].ProjectFiles[0];
+        }
+
+        // A violation the checker reports on a member (its element a StyleCop.CSharp.Method), at the
+        // given line and columns (the end column the token's last).
+        private static ViolationEventArgsAdapter Violation(string id, int line, int column, int endColumn)
+        {
+            StyleCopViolationProvider.StyleCopTypeLoader.GetInstance();
+            Type method = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "StyleCop.CSharp").GetType("StyleCop.CSharp.Method");
+            IRegion region = ((IParserService)ServiceManager.Services.GetService(typeof(IParserService))).CreateRegion(line, column, -1, line, endColumn, -1);
+            return (ViolationEventArgsAdapter)typeof(ViolationEventArgsAdapter).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0]
+                .Invoke(new object[] { "SpacingRules", id, "Message of " + id, "Description", true, true, 0, line, region, null, null, method });
+        }
+
+        [Fact]
+        public void TheCheckerRunsFromThePluginsFolderDuringABatchAnalysis()
+        {
+            // The served checker holds the C# parser only (its rules package is not served): the
+            // syntax error is the one violation it reports, and it names no element to map to.
+            Open("namespace A\n{\n    public class B\n    {\n        public void M(\n        {\n        }\n    }\n}\n");
+            ((IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService))).SetProperty("RunStyleCopPlugin", true.ToString());
+            var plugins = (TalreLio.CodeItRight.Services.PluginService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.Services.PluginService));
+            plugins.BeforeAnalyze();
+            Assert.True(plugins.IsStyleCopAvailable);
+
+            var analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
+            var rules = analysis.RunAnalysis(((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution, true, new AnalyzeService.AnalysisOptions());
+            Assert.DoesNotContain(rules.Cast<IRule>(), r => r.ID.StartsWith("SA"));
+        }
+
+        // The rules the plug-in gives for the violations on line 7 of a class, corrected in the IDE's
+        // open document (its DTE over the solution on disk); the line after the corrections.
+        private string CorrectLine7(string line, string token, params string[] ids)
+        {
+            IProjectFile file = Open("namespace A\n{\n    public class B\n    {\n        public int F;\n\n" + line + "\n\n        public void M()\n        {\n        }\n    }\n}\n");
+            var found = new Found();
+            foreach (string id in ids)
+                found.Violations.Add(Violation(id, 7, line.IndexOf(token) + 1, line.IndexOf(token) + token.Length));
+            var rules = new Analyzer(found, null, null).Run(file, -1, -1).Cast<IRule>().ToList();
+
+            var dte = new VisualStudio.StandIn.StandInDte();
+            dte.Solution.Open(Path.Combine(folder, "Sample.sln"));
+            dte.Documents.Open(file.FullName, "Text", false);
+            ServiceManager.Services.AddService(new AmbienceAddInService(dte, null));
+            ServiceManager.Services.AddService(new UndoContextService());
+            var package = new Moq.Mock<IPackageService>();
+            package.Setup(p => p.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))).Returns(new Moq.Mock<Microsoft.VisualStudio.Shell.Interop.IVsRunningDocumentTable>().Object);
+            ServiceManager.Services.AddService(package.As<IService>().Object);
+
+            Assert.Equal(ids, rules.Select(r => r.ID));
+            foreach (IRule rule in rules)
+            {
+                Assert.EndsWith("Sample.cs", rule.File);
+                Assert.Equal("7", rule.LineNumber);
+                Assert.True(rule.Correct(0));
+            }
+            dte.Documents.SaveAll();
+            return File.ReadAllLines(file.FullName)[6];
+        }
+
+        [Theory]
+        [InlineData("SA1005", "        //missing space", "//missing space", "        // missing space")]
+        [InlineData("SA1122", "        string s = \"\";", "\"\"", "        string s = string.Empty;")]
+        [InlineData("SA1206", "        static public int G;", "static public int G;", "        public static int G;")]
+        [InlineData("SA1002", "        int G ;", ";", "        int G;")]
+        [InlineData("SA1012", "        int[] G = new int[] {1 };", "{", "        int[] G = new int[] { 1 };")]
+        public void AViolationBecomesARuleOnItsFileAndLineWhoseCorrectionFixesTheText(string id, string line, string token, string corrected)
+        {
+            Assert.Equal(corrected, CorrectLine7(line, token, id));
+        }
+
+        [Fact]
+        public void AnIdWithoutACorrectionLeavesATodoComment()
+        {
+            Assert.Equal("        public int G; // TODO: Fix - Message of SA1200", CorrectLine7("        public int G;", "public int G;", "SA1200"));
+        }
+    }
+}
