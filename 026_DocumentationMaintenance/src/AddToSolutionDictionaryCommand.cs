@@ -84,9 +84,9 @@ namespace DocumentationMaintenance
 
                 // The source file is normalised with GetFullPath because the adornment map is
                 // keyed by full path, as with document.FullName below.
-                if (SpellingAdornmentManager.Instance().GetFileAdornments().ContainsKey(Path.GetFullPath(wordElement.SourceLine.SourceFile)))
+                if (SpellingAdornmentManager.Instance().FileAdornments.ContainsKey(Path.GetFullPath(wordElement.SourceLine.SourceFile.FullName)))
                 {
-                    var fileAdornment = SpellingAdornmentManager.Instance().GetFileAdornments()[Path.GetFullPath(wordElement.SourceLine.SourceFile)];
+                    var fileAdornment = SpellingAdornmentManager.Instance().FileAdornments[Path.GetFullPath(wordElement.SourceLine.SourceFile.FullName)];
                     // The active entry is dropped only if it is this same word object, so the menu
                     // does not keep offering a word that is now in the dictionary.
                     if (fileAdornment != null
@@ -134,9 +134,9 @@ namespace DocumentationMaintenance
             if (documentPath != null
                 && documentPath.Length > 0)
             {
-                if (SpellingAdornmentManager.Instance().GetFileAdornments().ContainsKey(documentPath))
+                if (SpellingAdornmentManager.Instance().FileAdornments.ContainsKey(documentPath))
                 {
-                    var fileAdornment = SpellingAdornmentManager.Instance().GetFileAdornments()[documentPath];
+                    var fileAdornment = SpellingAdornmentManager.Instance().FileAdornments[documentPath];
                     if (fileAdornment != null
                         && fileAdornment.GetActiveEntry() != null)
                     {

@@ -90,9 +90,9 @@ namespace DocumentationMaintenance
 
                 SpellingAdornmentManager.Instance().ClearSpellingWord(element);
 
-                if (SpellingAdornmentManager.Instance().GetFileAdornments().ContainsKey(element.SourceLine.SourceFile))
+                if (SpellingAdornmentManager.Instance().FileAdornments.ContainsKey(element.SourceLine.SourceFile.FullName))
                 {
-                    SpellingFileAdornment entry = SpellingAdornmentManager.Instance().GetFileAdornments()[element.SourceLine.SourceFile];
+                    SpellingFileAdornment entry = SpellingAdornmentManager.Instance().FileAdornments[element.SourceLine.SourceFile.FullName];
 
                     if (entry != null)
                     {
@@ -146,9 +146,9 @@ namespace DocumentationMaintenance
                 // An empty path means the peek document could not be found or read.
                 if (sourceFile.Length > 0)
                 {
-                    if (SpellingAdornmentManager.Instance().GetFileAdornments().ContainsKey(sourceFile))
+                    if (SpellingAdornmentManager.Instance().FileAdornments.ContainsKey(sourceFile))
                     {
-                        SpellingFileAdornment entry = SpellingAdornmentManager.Instance().GetFileAdornments()[sourceFile];
+                        SpellingFileAdornment entry = SpellingAdornmentManager.Instance().FileAdornments[sourceFile];
 
                         if (entry != null)
                         {

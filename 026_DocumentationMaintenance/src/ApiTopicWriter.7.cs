@@ -202,7 +202,7 @@ namespace DocumentationMaintenance
             {
                 if (lookupService.GetOpenSolution() != null)
                 {
-                    return this.ResolveTarget(lookupService.GetOpenSolution(), aProjectFile.FullName);
+                    return ResolveTarget(lookupService.GetOpenSolution(), aProjectFile.FullName);
                 }
             }
             return null;

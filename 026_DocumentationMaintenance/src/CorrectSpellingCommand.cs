@@ -416,9 +416,9 @@ namespace DocumentationMaintenance
 						
 						SpellingAdornmentManager.Instance().ClearSpellingWord(we);
 
-						if (SpellingAdornmentManager.Instance().GetFileAdornments().ContainsKey(we.SourceLine.SourceFile.ToString()))
+						if (SpellingAdornmentManager.Instance().FileAdornments.ContainsKey(we.SourceLine.SourceFile.ToString()))
 						{
-							SpellingFileAdornment daa = SpellingAdornmentManager.Instance().GetFileAdornments()[we.SourceLine.SourceFile.ToString()];
+							SpellingFileAdornment daa = SpellingAdornmentManager.Instance().FileAdornments[we.SourceLine.SourceFile.ToString()];
 
 							if (daa != null)
 							{
@@ -674,9 +674,9 @@ namespace DocumentationMaintenance
 
 			if (fileName != null)
 			{
-				if (SpellingAdornmentManager.Instance().GetFileAdornments().ContainsKey(fileName))
+				if (SpellingAdornmentManager.Instance().FileAdornments.ContainsKey(fileName))
 				{
-					SpellingFileAdornment daa = SpellingAdornmentManager.Instance().GetFileAdornments()[fileName];
+					SpellingFileAdornment daa = SpellingAdornmentManager.Instance().FileAdornments[fileName];
 
 					if (daa != null &&
 						daa.GetActiveEntry() != null)
@@ -730,9 +730,9 @@ namespace DocumentationMaintenance
 			/* *** secondly *** */
 			if (fileName != null)
 			{
-				if (SpellingAdornmentManager.Instance().GetFileAdornments().ContainsKey(fileName))
+				if (SpellingAdornmentManager.Instance().FileAdornments.ContainsKey(fileName))
 				{
-					SpellingFileAdornment daa = SpellingAdornmentManager.Instance().GetFileAdornments()[fileName];
+					SpellingFileAdornment daa = SpellingAdornmentManager.Instance().FileAdornments[fileName];
 
 					if (daa != null &&
 						daa.GetActiveEntry() != null)

@@ -7,19 +7,19 @@ namespace DocumentationMaintenance
             var propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPropertyService));
 
             bool value = (findMissingToolbarsManager.Toolbars[0].Tools["Public"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("FindMissingDocumentationPublic", ref value);
+            propertyService.SetProperty("FindMissingDocumentationPublic", value.ToString());
             
             value = (findMissingToolbarsManager.Toolbars[0].Tools["Internal"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("FindMissingDocumentationInternal", ref value);
+            propertyService.SetProperty("FindMissingDocumentationInternal", value.ToString());
 
             value = (findMissingToolbarsManager.Toolbars[0].Tools["Protected"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("FindMissingDocumentationProtected", ref value);
+            propertyService.SetProperty("FindMissingDocumentationProtected", value.ToString());
 
             value = (findMissingToolbarsManager.Toolbars[0].Tools["Private"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("FindMissingDocumentationPrivate", ref value);
+            propertyService.SetProperty("FindMissingDocumentationPrivate", value.ToString());
 
             value = (findMissingToolbarsManager.Toolbars[0].Tools["Inherited"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("FindMissingDocumentationInherited", ref value);
+            propertyService.SetProperty("FindMissingDocumentationInherited", value.ToString());
 
             if (refreshTimer != null)
             {
@@ -38,19 +38,19 @@ namespace DocumentationMaintenance
             var propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPropertyService));
 
             bool value = (dockToolbarsManager.Toolbars[0].Tools["Public"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("SyncWithMemberSignaturePublic", ref value);
+            propertyService.SetProperty("SyncWithMemberSignaturePublic", value.ToString());
 
             value = (dockToolbarsManager.Toolbars[0].Tools["Internal"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("SyncWithMemberSignatureInternal", ref value);
+            propertyService.SetProperty("SyncWithMemberSignatureInternal", value.ToString());
 
             value = (dockToolbarsManager.Toolbars[0].Tools["Protected"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("SyncWithMemberSignatureProtected", ref value);
+            propertyService.SetProperty("SyncWithMemberSignatureProtected", value.ToString());
 
             value = (dockToolbarsManager.Toolbars[0].Tools["Private"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("SyncWithMemberSignaturePrivate", ref value);
+            propertyService.SetProperty("SyncWithMemberSignaturePrivate", value.ToString());
 
             value = (dockToolbarsManager.Toolbars[0].Tools["Inherited"] as Infragistics.Win.UltraWinToolbars.StateButtonTool).Checked;
-            propertyService.SetProperty("SyncWithMemberSignatureInherited", ref value);
+            propertyService.SetProperty("SyncWithMemberSignatureInherited", value.ToString());
 
             if (refreshTimer != null)
             {

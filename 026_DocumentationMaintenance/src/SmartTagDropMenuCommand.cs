@@ -104,9 +104,9 @@ namespace DocumentationMaintenance
 
 				if (filePath != null && filePath.Length > 0)
 				{
-					if (SpellingAdornmentManager.Instance().GetFileAdornments().ContainsKey(filePath))
+					if (SpellingAdornmentManager.Instance().FileAdornments.ContainsKey(filePath))
 					{
-						SpellingFileAdornment adornment = SpellingAdornmentManager.Instance().GetFileAdornments()[filePath];
+						SpellingFileAdornment adornment = SpellingAdornmentManager.Instance().FileAdornments[filePath];
 
                         if (adornment != null)
                         {

@@ -227,7 +227,7 @@ namespace DocumentationMaintenance
                 try
                 {
                     string sourceFilePath =
-                        wordElement.SourceLine.SourceFile.FileName;
+                        wordElement.SourceLine.SourceFile.FullName;
                     // As above, when this lock is busy the entry is left out of the file's list.
                     if (System.Threading.Monitor.TryEnter(this.pendingWords))
                     {
@@ -453,7 +453,7 @@ namespace DocumentationMaintenance
                                         wordElement); // not always in
                 // The path key is taken from the element, so it has to match the path used when
                 // the word was added.
-                string file = wordElement.SourceLine.SourceFile.FileName;
+                string file = wordElement.SourceLine.SourceFile.FullName;
                 // now we have to remove the old element from the fileSpelling list in pendingWords
                 if (this.pendingWords.ContainsKey(file))
                 {

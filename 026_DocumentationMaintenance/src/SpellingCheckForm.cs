@@ -276,10 +276,10 @@ namespace DocumentationMaintenance
     {
       // fileName and ImageKey must be set before AddToView, which reads both. wordElement and word
       // are assigned later, so AddToView must not use them.
-      fileName = System.IO.Path.GetFileName(wordElement.SourceLine.SourceFile);
+      fileName = System.IO.Path.GetFileName(wordElement.SourceLine.SourceFile.FullName);
       // The image key is the extension ("Foo.cs" gives ".cs"), so all files of one type share a
       // single image-list entry.
-      ImageKey = System.IO.Path.GetExtension(wordElement.SourceLine.SourceFile);
+      ImageKey = System.IO.Path.GetExtension(wordElement.SourceLine.SourceFile.FullName);
 
       AddToView(parent);
 

@@ -279,17 +279,17 @@ namespace DocumentationMaintenance
             // Adornments are keyed by full path, so the source path is normalized before the
             // lookup.
             System.String path = System.IO.Path.GetFullPath(
-                path: wordEl.SourceLine.SourceFile
+                path: wordEl.SourceLine.SourceFile.FullName
             );
 
-            if (SpellingAdornmentManager.Instance().GetFileAdornments().ContainsKey(path))
+            if (SpellingAdornmentManager.Instance().FileAdornments.ContainsKey(path))
             {
                 SpellingFileAdornment fileAdornment =
-                    SpellingAdornmentManager.Instance().GetFileAdornments()[path];
+                    SpellingAdornmentManager.Instance().FileAdornments[path];
 
                 if (fileAdornment != null)
                 {
-                    foreach (AdornmentEntry entry in SpellingAdornmentManager.Instance().GetPendingWords()[path])
+                    foreach (AdornmentEntry entry in SpellingAdornmentManager.Instance().PendingWords[path])
                     {
                         if (entry.GetStartLine() == wordEl.StartPosition.Line)
                         {
@@ -495,7 +495,7 @@ namespace DocumentationMaintenance
                         //in the active VS editor using LineNumber and Character Index.
                         GoToText(
                             System.IO.Path.GetFullPath(
-                                path: item.Element().SourceLine.SourceFile
+                                path: item.Element().SourceLine.SourceFile.FullName
                             ), 
                             (System.Int32)(item.Element().StartPosition.Line + 1u), 
                             (System.Int32)item.Element().StartPosition.Column + 1
@@ -828,7 +828,7 @@ namespace DocumentationMaintenance
         /// </summary>
         private static bool IsSameFile(SpellingErrorListItem item, WordGroup group)
         {
-            System.String itemPath = System.IO.Path.GetFullPath(item.Element().SourceLine.SourceFile);
+            System.String itemPath = System.IO.Path.GetFullPath(item.Element().SourceLine.SourceFile.FullName);
             System.String groupPath = group.GetPath();
 
             return itemPath.Length == groupPath.Length
@@ -913,7 +913,7 @@ namespace DocumentationMaintenance
                 {
                     WordElement wordEl = this.wordElements[index: i];
                     System.String fileName = System.IO.Path.GetFileName(
-                        System.IO.Path.GetFullPath(wordEl.SourceLine.SourceFile)
+                        System.IO.Path.GetFullPath(wordEl.SourceLine.SourceFile.FullName)
                     );
 
                     // Groups are keyed by the file name without its folder, so files with the same

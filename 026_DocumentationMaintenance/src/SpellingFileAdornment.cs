@@ -74,8 +74,8 @@ namespace DocumentationMaintenance
 			view.Closed += new EventHandler(TextView_Closed);
 			adornmentManager = manager;
 			// Subscribed last, after the layer and timers exist, because the handlers use both.
-			adornmentManager.AddAdornmentsChanged(new SpellingAdornmentManager.AdornmentsChangedHandler(SpellingAdornmentManager_AdornmentsChanged));
-			adornmentManager.AddWordCleared(new SpellingAdornmentManager.WordClearedHandler(SpellingAdornmentManager_WordRemoved));
+			adornmentManager.AdornmentsChanged += new SpellingAdornmentManager.AdornmentsChangedHandler(SpellingAdornmentManager_AdornmentsChanged);
+			adornmentManager.WordCleared += new SpellingAdornmentManager.WordClearedHandler(SpellingAdornmentManager_WordRemoved);
 		}
 		#endregion
 
@@ -156,8 +156,8 @@ namespace DocumentationMaintenance
 				// by target and method.
 				TextView.LayoutChanged -= new EventHandler<TextViewLayoutChangedEventArgs>(TextView_LayoutChanged);
 				TextView.Closed -= new EventHandler(TextView_Closed);
-				adornmentManager.RemoveAdornmentsChanged(new SpellingAdornmentManager.AdornmentsChangedHandler(SpellingAdornmentManager_AdornmentsChanged));
-				adornmentManager.RemoveWordCleared(new SpellingAdornmentManager.WordClearedHandler(SpellingAdornmentManager_WordRemoved));
+				adornmentManager.AdornmentsChanged -= new SpellingAdornmentManager.AdornmentsChangedHandler(SpellingAdornmentManager_AdornmentsChanged);
+				adornmentManager.WordCleared -= new SpellingAdornmentManager.WordClearedHandler(SpellingAdornmentManager_WordRemoved);
 				// Tags are disposed before RemoveAllAdornments, because afterwards Elements no
 				// longer lists them.
 				foreach (IAdornmentLayerElement element in AdornmentLayer.Elements)
@@ -319,9 +319,9 @@ namespace DocumentationMaintenance
 
 		internal static List<AdornmentEntry> GetEntriesForFile(string path)
 		{
-			if (SpellingAdornmentManager.Instance().GetPendingWords().ContainsKey(path))
+			if (SpellingAdornmentManager.Instance().PendingWords.ContainsKey(path))
 			{
-				return SpellingAdornmentManager.Instance().GetPendingWords()[path];
+				return SpellingAdornmentManager.Instance().PendingWords[path];
 			}
 			// A path with no pending words yields an empty list, so nothing is added.
 			return new List<AdornmentEntry>();

@@ -76,12 +76,12 @@ namespace DocumentationMaintenance {
             this.toolTip = new SpellingToolTip();
             this.toolTip.Location = new System.Drawing.Point(0, 0);
             this.toolTip.Size = new System.Drawing.Size(480, 207);
-            this.toolTip.AddCorrectionChosen(new SpellingToolTip.CorrectionChosenHandler(this.OnCorrectionChosen));
-            this.toolTip.AddRenameRequested(new System.EventHandler(this.OnRenameRequested));
-            this.toolTip.AddUserDictionaryRequested(new System.EventHandler(this.OnUserDictionaryRequested));
-            this.toolTip.AddSolutionDictionaryRequested(new System.EventHandler(this.OnSolutionDictionaryRequested));
-            this.toolTip.AddIgnoreFileRequested(new System.EventHandler(this.OnIgnoreFileRequested));
-            this.toolTip.AddIgnoreExtensionRequested(new System.EventHandler(this.OnIgnoreExtensionRequested));
+            this.toolTip.CorrectionChosen += new SpellingToolTip.CorrectionChosenHandler(this.OnCorrectionChosen);
+            this.toolTip.RenameRequested += new System.EventHandler(this.OnRenameRequested);
+            this.toolTip.UserDictionaryRequested += new System.EventHandler(this.OnUserDictionaryRequested);
+            this.toolTip.SolutionDictionaryRequested += new System.EventHandler(this.OnSolutionDictionaryRequested);
+            this.toolTip.IgnoreFileRequested += new System.EventHandler(this.OnIgnoreFileRequested);
+            this.toolTip.IgnoreExtensionRequested += new System.EventHandler(this.OnIgnoreExtensionRequested);
             this.SetStyle(System.Windows.Forms.ControlStyles.AllPaintingInWmPaint, true);
             this.SetStyle(System.Windows.Forms.ControlStyles.ResizeRedraw, true);
             this.SetStyle(System.Windows.Forms.ControlStyles.OptimizedDoubleBuffer, true);
@@ -199,7 +199,7 @@ namespace DocumentationMaintenance {
             this.closeTimer.Tick += new System.EventHandler(this.CloseTimer_Tick);
             this.closeTimer.Start();
             this.suggestions = word.GetAlternateSpellings(wordElement);
-            string fileName = System.IO.Path.GetFileName(wordElement.SourceLine.SourceFile);
+            string fileName = System.IO.Path.GetFileName(wordElement.SourceLine.SourceFile.FullName);
             this.toolTip.ShowSuggestions(wordElement.Word, fileName, this.suggestions);
             this.toolTip.Noop();
             System.Drawing.Point cursorPosition = System.Windows.Forms.Cursor.Position;
@@ -378,7 +378,7 @@ namespace DocumentationMaintenance {
                     uint commandId = 10243;
                     AddToIgnoreFilesCommand command = (ruleService.FindItem(commandId) as AddToIgnoreFilesCommand);
                     if ((command != null)) {
-                        command.AddFileToIgnoreList(System.IO.Path.GetFileName(this.wordElement.SourceLine.SourceFile));
+                        command.AddFileToIgnoreList(System.IO.Path.GetFileName(this.wordElement.SourceLine.SourceFile.FullName));
                     }
                 }
             }
@@ -396,7 +396,7 @@ namespace DocumentationMaintenance {
                     uint commandId = 10244;
                     AddToIgnoreExtensionsCommand command = (ruleService.FindItem(commandId) as AddToIgnoreExtensionsCommand);
                     if ((command != null)) {
-                        command.AddExtensionToIgnoreList(System.IO.Path.GetFileName(this.wordElement.SourceLine.SourceFile));
+                        command.AddExtensionToIgnoreList(System.IO.Path.GetFileName(this.wordElement.SourceLine.SourceFile.FullName));
                     }
                 }
             }

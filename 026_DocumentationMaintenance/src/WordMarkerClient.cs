@@ -61,7 +61,7 @@ namespace DocumentationMaintenance
 				// The file key is lower-cased with the invariant culture and matched against
 				// LineMarker. Both must match how the entry was stored.
 				SpellingAdornmentManager.Instance().RemoveSpellingWordByMarker(
-					element.SourceLine.SourceFile.ToLowerInvariant(), marker);
+					element.SourceLine.SourceFile.FullName.ToLowerInvariant(), marker);
 			}
 		}
 

@@ -212,9 +212,11 @@ namespace Infragistics.Win.UltraWinGrid
             return this.Grid.BuildElements().GetDescendant(typeof(RowUIElement), this);
         }
 
-        public void Activate()
+        /// <summary>Makes the row the grid's active row; true when it is.</summary>
+        public bool Activate()
         {
             this.Grid.ActiveRow = this;
+            return true;
         }
 
         /// <summary>Commits pending edits; the stand-in writes values at once, so there is nothing left to commit.</summary>
