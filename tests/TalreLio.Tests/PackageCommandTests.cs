@@ -73,10 +73,8 @@ namespace TalreLio.Tests
 
         private OLECMDF Status(uint id)
         {
-            var status = new[] { new OLECMD { cmdID = id } };
-            Guid group = VersionInfo.ComponentIds.ComGuidPackage;
-            ((IOleCommandTarget)package).QueryStatus(ref group, 1, status, IntPtr.Zero);
-            return (OLECMDF)status[0].cmdf;
+            int hr;
+            return VisualStudioHost.QueryStatus(package, VersionInfo.ComponentIds.ComGuidPackage, id, out hr);
         }
 
         [Fact]
@@ -102,10 +100,50 @@ namespace TalreLio.Tests
             var command = ((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8707u);
             ((TalreLio.CodeItRight.RulesEngine.Services.IProfileService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.RulesEngine.Services.IProfileService))).SetCurrentProfile(0);
             Call(command, "ProcessSolution");
-            // The run's violations (the analysis window, 8758, which would list them, does not open here).
+            Assert.Contains(Violations(), r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+        }
+
+        [Fact]
+        public void AnalyseProjectReportsTheViolationsOfTheProject()
+        {
+            // The project menu runs 8708 through RunProjectAnalysis(index); behind its licence check, the project's run.
+            var command = ((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8708u);
+            Assert.Equal("AnalyzeProjectCommand", command.GetType().Name);
+            Call(command, "AnalyzeProjectAtIndex", 0);
+            Assert.Contains(Violations(), r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+        }
+
+        [Fact]
+        public void AnalyseFileReportsTheViolationsOfTheActiveFile()
+        {
+            string file = Path.Combine(folder, "A", "Bad.cs");
+            VisualStudioHost.OpenAt(dte, file + ":3:5");
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8802));
+            // Behind its licence check (CheckRequiredComponents), the run over the active file's project files.
+            var command = ((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8802u);
+            var files = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).GetProjectFilesByFileName(dte.ActiveDocument.FullName).ToArray();
+            command.GetType().BaseType.GetMethod("AsyncRun", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, new object[] { files, false });
+            Assert.Contains(Violations(), r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+        }
+
+        [Fact]
+        public void InstantReviewOfTheActiveFileIsOffWhileInstantReviewIsOff()
+        {
+            var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            VisualStudioHost.OpenAt(dte, Path.Combine(folder, "A", "Bad.cs") + ":3:5");
+            properties.SetProperty("InstantReview", "True");
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8792));
+            properties.SetProperty("InstantReview", "False");
+            OLECMDF off = Status(8792);
+            properties.SetProperty("InstantReview", "True");
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED, off);
+        }
+
+        // The last run's violations (the analysis window, 8758, which would list them, does not open here).
+        private static IRule[] Violations()
+        {
             var analysis = ServiceManager.Services.GetService(typeof(AnalyzeService));
-            var violations = (System.Collections.IEnumerable)typeof(AnalyzeService).GetField("violations", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(analysis);
-            Assert.Contains(violations.Cast<IRule>(), r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+            return ((System.Collections.IEnumerable)typeof(AnalyzeService).GetField("violations", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(analysis)).Cast<IRule>().ToArray();
         }
     }
 }

@@ -5,6 +5,7 @@ using System;
 using System.ComponentModel.Design;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using EnvDTE;
 using EnvDTE80;
 using Microsoft.VisualStudio.OLE.Interop;
@@ -115,12 +116,32 @@ namespace VisualStudio.StandIn.Host
             ((TextSelection)document.Selection).MoveToLineAndOffset(line, column, false);
         }
 
+        /// <summary>
+        /// Asks a command's status as a menu does, with room for the command's text (a menu item whose text changes
+        /// is asked with an OLECMDTEXT buffer).
+        /// </summary>
+        public static OLECMDF QueryStatus(IOleCommandTarget target, Guid group, uint command, out int hr)
+        {
+            const int TextChars = 256;
+            var status = new[] { new OLECMD { cmdID = command } };
+            IntPtr text = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(OLECMDTEXT)) + TextChars * 2);
+            try
+            {
+                Marshal.StructureToPtr(new OLECMDTEXT { cmdtextf = (uint)OLECMDTEXTF.OLECMDTEXTF_NAME, cwBuf = TextChars }, text, false);
+                hr = target.QueryStatus(ref group, 1, status, text);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(text);
+            }
+            return (OLECMDF)status[0].cmdf;
+        }
+
         /// <summary>Asks the command's status as a menu does and executes it when it is enabled.</summary>
         public static int Invoke(IOleCommandTarget target, Guid group, uint command)
         {
-            var status = new[] { new OLECMD { cmdID = command } };
-            int hr = target.QueryStatus(ref group, 1, status, IntPtr.Zero);
-            var flags = (OLECMDF)status[0].cmdf;
+            int hr;
+            OLECMDF flags = QueryStatus(target, group, command, out hr);
             Console.WriteLine("command {0}: status {1} ({2})", command, flags, hr);
             if (hr < 0 || (flags & OLECMDF.OLECMDF_ENABLED) == 0)
             {
