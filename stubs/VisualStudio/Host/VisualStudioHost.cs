@@ -47,7 +47,17 @@ namespace VisualStudio.StandIn.Host
 
             var dte = new StandInDte();
             var shell = new StandInShell();
-            object package = CreatePackage(args[0], args[1], dte, shell);
+            object package;
+            try
+            {
+                package = CreatePackage(args[0], args[1], dte, shell);
+            }
+            catch (TargetInvocationException error)
+            {
+                // As the IDE reports a package that failed to load: its commands stay unavailable.
+                Console.Error.WriteLine("The package did not load: " + error.InnerException);
+                return 3;
+            }
             dte.Solution.Open(args[2]);
             if (caret != null)
             {
