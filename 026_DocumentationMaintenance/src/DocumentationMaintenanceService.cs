@@ -15,6 +15,7 @@ using TalreLio.Core.Wrappers;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.DocumentationMaintenance;
 using TalreLio.Refactoring.Utils;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 using IParserService = TalreLio.CodeObjectModel.Reflection.IParserService;
 using IPropertyService = TalreLio.CodeObjectModel.Reflection.IPropertyService;
 
@@ -408,7 +409,7 @@ namespace DocumentationMaintenance
 				IPropertyService property = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 				if (property.GetProperty("ShowDocumentationHintsInEditor", false) == true)
 				{
-					property.SetProperty("ShowDocumentationHintsInEditor", false);
+					property.SetProperty("ShowDocumentationHintsInEditor", bool.FalseString);
 				}
 			}
 			catch (Exception ex)

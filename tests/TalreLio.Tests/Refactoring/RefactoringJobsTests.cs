@@ -1,0 +1,239 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Moq;
+using TalreLio.CodeItRight.Sdk.Core.Utils;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Commands;
+using TalreLio.Core.Services;
+using TalreLio.Refactoring.Commands;
+using TalreLio.Refactoring.Services;
+using TalreLio.Tests.Rules;
+using Xunit;
+
+namespace TalreLio.Tests.Refactoring
+{
+    // A C# file parsed as a project file (RuleHarness), searched and resolved as the refactorings and the
+    // analyser's corrections do (RefactoringWrapper), and edited in the Visual Studio stand-in (a DTE over files).
+    [Collection("ServiceManager")]
+    public class RefactoringJobsTests : IDisposable
+    {
+        private const string Source = "namespace Sample\n{\n    public class Helper\n    {\n        public int this[int i] { get { return i; } }\n    }\n\n"
+            + "    public class Widget\n    {\n        private int count;\n\n        public int Size\n        {\n            get { return count; }\n            set { count = value; }\n        }\n\n"
+            + "        public int Add(int step)\n        {\n            int total = count + step * 10;\n            Helper helper = new Helper();\n"
+            + "            total = total + Twice(step) + helper[1];\n            count = total;\n            return Size;\n        }\n\n"
+            + "        private int Twice(int x)\n        {\n            return x * 2;\n        }\n\n        private void Broken()\n        {\n            missing = 1;\n        }\n    }\n}\n";
+
+        private readonly RuleHarness harness = new RuleHarness("TalreLio.CodeItRight.Rules.Usage", true);
+        private readonly IParserService parser;
+        private readonly IProjectFile file;
+        private readonly IClassInterface helper, widget;
+        private readonly IMethod add;
+        private VisualStudio.StandIn.StandInDte dte;
+
+        public RefactoringJobsTests()
+        {
+            ServiceManager.Services.AddService(new ExpressionEvaluatorService());
+            parser = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
+            // The performance option that keeps parsed bodies in memory: the searches clean up the types
+            // they walk, and nothing stores a parsed file to read the bodies back.
+            parser.Optimization = OptimizeFor.Memory;
+            IProjectFile parsed;
+            ICompilationUnit unit = harness.Parse("Widget.cs", Source, ProjectLanguage.CSharp, out parsed);
+            file = parsed;
+            helper = (IClassInterface)unit.TypesTable[0];
+            widget = (IClassInterface)unit.TypesTable[1];
+            add = Member(widget.Methods, "Add");
+        }
+
+        public void Dispose()
+        {
+            harness.Dispose();
+        }
+
+        private static IMethod Member(MethodCollection methods, string name)
+        {
+            return Enumerable.Range(0, methods.Count).Select(i => methods[i]).Single(m => m.Name == name);
+        }
+
+        // The identifier of that name on that line, with the expression holding it.
+        private IIdentifier Find(string name, int line, out IExpression holder)
+        {
+            IProperty size = widget.Properties[0];
+            var found = Enumerable.Range(0, widget.Methods.Count).SelectMany(m => Expressions(widget.Methods[m].Block.Statements))
+                .Concat(Expressions(size.GetBlock.Statements)).Concat(Expressions(size.SetBlock.Statements))
+                .SelectMany(e => Enumerable.Range(0, e.Identifiers.Count).Select(i => new { e, id = e.Identifiers[i] }))
+                .First(x => x.id.Name == name && x.id.Region.StartLine == line);
+            holder = found.e;
+            return found.id;
+        }
+
+        private static System.Collections.Generic.IEnumerable<IExpression> Expressions(StatementCollection statements)
+        {
+            for (int i = 0; i < statements.Count; i++)
+            {
+                foreach (IExpression e in Enumerable.Range(0, statements[i].Expressions.Count).SelectMany(j => Tree(statements[i].Expressions[j])).Concat(Expressions(statements[i].Statements)))
+                {
+                    yield return e;
+                }
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<IExpression> Tree(IExpression e)
+        {
+            return new[] { e }.Concat(Enumerable.Range(0, e.InnerExpressions.Count).SelectMany(i => Tree(e.InnerExpressions[i])));
+        }
+
+        private object Resolve(string name, int line)
+        {
+            IExpression holder;
+            IIdentifier identifier = Find(name, line, out holder);
+            return ((IExpressionEvaluatorService)ServiceManager.Services.GetService(typeof(IExpressionEvaluatorService))).ResolveIdentifierDefinition(identifier, holder);
+        }
+
+        private static int[] Lines(ProjectFileSortedRegionsDictionary found)
+        {
+            return Enumerable.Range(0, found.Count).SelectMany(f => Enumerable.Range(0, found[f].SortedRegions.Count).Select(r => found[f].SortedRegions[r].StartLine)).Distinct().OrderBy(l => l).ToArray();
+        }
+
+        private static int[] Lines(ProjectFileMemberRegionsListDictionary found)
+        {
+            return Enumerable.Range(0, found.Count).SelectMany(f => Enumerable.Range(0, found[f].MemberRegions.Count).SelectMany(m => Enumerable.Range(0, found[f].MemberRegions[m].Count).Select(r => found[f].MemberRegions[m][r].StartLine))).Distinct().OrderBy(l => l).ToArray();
+        }
+
+        [Fact]
+        public void ResolveIdentifierDefinitionFindsTheDeclaration()
+        {
+            Assert.Same(((IRoutine)add).Variables[0], Resolve("total", 22));
+            Assert.Same(widget.Fields[0], Resolve("count", 20));
+            Assert.Same(Member(widget.Methods, "Twice"), Resolve("Twice", 22));
+            Assert.Same(helper, Resolve("Helper", 21));
+            Assert.Same(add.Parameters[0], Resolve("step", 22));
+            // A name nothing declares gives the resolver's own result, no definition.
+            Assert.Empty(Assert.IsType<ArrayList>(Resolve("missing", 34)));
+        }
+
+        [Fact]
+        public void FindReferencesListsEachUseOfAFieldAndOfAVariable()
+        {
+            var service = (IExpressionEvaluatorService)ServiceManager.Services.GetService(typeof(IExpressionEvaluatorService));
+            ExpressionCollection fieldUses = service.FindReferences(widget.Fields[0]);
+            ExpressionCollection variableUses = service.FindReferences((IReturnTypeContent)((IRoutine)add).Variables[0]);
+
+            Assert.Equal(new[] { 14, 15, 20, 23 }, Enumerable.Range(0, fieldUses.Count).Select(i => fieldUses[i].Region.StartLine).OrderBy(l => l));
+            // The initializer first, then each use.
+            Assert.Equal(new[] { 20, 22, 22, 23 }, Enumerable.Range(0, variableUses.Count).Select(i => variableUses[i].Region.StartLine));
+        }
+
+        [Fact]
+        public void SearchCommandsReturnWhatTheyName()
+        {
+            IMethod twice = Member(widget.Methods, "Twice");
+            var type = new SearchForTypeCommand(file, helper, null);
+            var method = new SearchForMethodCommand(twice, null);
+            var indexer = new SearchForIndexerCommand(helper.Indexers[0], null);
+            var local = new SearchForLocalVariableCommand((ILocalVariable)((IRoutine)add).Variables[0], null);
+            var literals = new SearchForLiteralsCommand(file, add.Literals[0], null, true);
+            var field = new SearchForIdentifiersCommand(file, widget.Fields[0], null);
+            // Extracting "count = total;" needs total as a parameter.
+            var inOut = new SearchForInOutParameterCommand(add, add.Block.Statements[3].Region, null);
+            foreach (AbstractCommand command in new AbstractCommand[] { type, method, indexer, local, literals, field, inOut })
+            {
+                command.Run();
+            }
+
+            Assert.Equal(new[] { 3, 21 }, Lines(type.ProjectFileRegions));
+            Assert.Equal(new[] { 22, 27 }, Lines(method.ProjectFileMemberRegions));
+            Assert.Equal(new[] { 5 }, Lines(indexer.ProjectFileMemberRegions));
+            Assert.Equal(new[] { 20, 22, 23 }, Lines(local.ProjectFileRegions));
+            Assert.Equal(new[] { 20 }, Lines(literals.ProjectFileSortedRegions));
+            Assert.Equal(new[] { 10, 14, 15, 20, 23 }, Lines(field.ProjectFileSortedRegions));
+            Assert.Equal("total", inOut.NewMethodParameters[0].Name);
+            Assert.Equal(1, inOut.NewMethodParameters.Count);
+        }
+
+        // The file open in the Visual Studio stand-in, with the services a correction runs with in the IDE.
+        private void OpenInIde()
+        {
+            string dir = Path.GetDirectoryName(file.FullName);
+            System.IO.File.WriteAllText(Path.Combine(dir, "Sample.csproj"), "<Project Sdk=\"Microsoft.NET.Sdk\" />");
+            System.IO.File.WriteAllText(Path.Combine(dir, "Sample.sln"), "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"Sample\", \"Sample.csproj\", \"{3F2504E0-4F89-11D3-9A0C-0305E82C3301}\"\nEndProject\n");
+            dte = new VisualStudio.StandIn.StandInDte();
+            dte.Solution.Open(Path.Combine(dir, "Sample.sln"));
+            dte.Documents.Open(file.FullName, "Text", false);
+            ServiceManager.Services.AddService(new AmbienceAddInService(dte, null));
+            var package = new Mock<ICustomServiceProvider>();
+            package.Setup(p => p.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))).Returns(new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRunningDocumentTable>().Object);
+            ServiceManager.Services.AddService(new PackageService(package.Object));
+            ServiceManager.Services.AddService(new OutputViewService(true));
+            ServiceManager.Services.AddService(new Mock<IBackupService>().As<IService>().Object);
+            ServiceManager.Services.AddService(new UndoContextService());
+            var properties = new PropertyService(Path.Combine(dir, "properties.xml"));
+            ServiceManager.Services.AddService(properties);
+            // As under the program's unit testing: no task list entries.
+            ((IPropertyService)properties).SetProperty("RunUnitTesting", "True");
+        }
+
+        [Theory]
+        [InlineData("rename", "private int amount;|get { return amount; }|amount = total;|!count")]
+        [InlineData("encapsulate field", "return count;|get { return Count; }|Count = total;|!count = total;")]
+        [InlineData("move type", "namespace Sample.Tools|!namespace Sample\n")]
+        [InlineData("property to method", "Int32 GetSize()|void SetSize(Int32 value)|return GetSize();|!int Size")]
+        [InlineData("extract method", "Store(total);|private void Store(Int32 total)\n{\ncount = total;\n}")]
+        [InlineData("introduce constant", "Ten = 10;|step * Ten;|!* 10")]
+        public void SaveCommandChangesTheFile(string refactoring, string expected)
+        {
+            OpenInIde();
+            IField count = widget.Fields[0];
+            IProperty size = widget.Properties[0];
+            bool refOut;
+            Hashtable table;
+            AbstractCommand command = null;
+            switch (refactoring)
+            {
+                case "rename":
+                    var identifiers = new SearchForIdentifiersCommand(file, count, null);
+                    identifiers.Run();
+                    command = new SaveIdentifiersCommand(identifiers.ProjectFileSortedRegions, "amount");
+                    break;
+                case "encapsulate field":
+                    IVirtualProperty property = parser.CreateVirtualProperty(file, widget, MemberModifiers.Public, count.ReturnType, "Count", 4);
+                    command = new SaveEncapsulatedFieldCommand(count, property, true, RefactoringWrapper.RunSearchForMemberCommand(count, null, false, true, true, out refOut));
+                    break;
+                case "move type":
+                    ProjectFileSortedRegionsDictionary types = RefactoringWrapper.RunSearchForTypeCommand(file, helper, null, true, out table, false);
+                    command = new SaveMoveTypeCommand(file, "Sample.Tools", string.Empty, helper, types, table);
+                    break;
+                case "property to method":
+                    var value = new ParameterCollection(1);
+                    value.Add(parser.CreateVirtualParameter(null, size.ReturnType, 0, "value"));
+                    IMethod get = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Public, size.ReturnType, "GetSize", size.DeclarationParameters);
+                    IMethod set = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Public, parser.CreateVirtualReturnType("System.Void", new int[0], 0), "SetSize", value);
+                    command = new SavePropertyToMethodCommand(get, set, size, RefactoringWrapper.RunSearchForMemberCommand(size, out table), table);
+                    break;
+                case "extract method":
+                    IRegion selected = add.Block.Statements[3].Region;
+                    var inOut = new SearchForInOutParameterCommand(add, selected, null);
+                    inOut.Run();
+                    var parameters = new ParameterCollection();
+                    parameters.Add((IParameter)inOut.NewMethodParameters[0]);
+                    IMethod store = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Private, null, "Store", parameters);
+                    command = new SaveExtractMethodCommand(add, store, selected, inOut.NewMethodVariables, inOut.NewParentMemberVariables, null, false, false);
+                    break;
+                case "introduce constant":
+                    var literals = new SearchForLiteralsCommand(file, add.Literals[0], null, true);
+                    literals.Run();
+                    IConstant ten = parser.CreateVirtualConstant(file, MemberModifiers.Private, "Ten", add.Literals[0]);
+                    command = new SaveIntroduceConstantCommand(literals.ProjectFileSortedRegions, ten, widget, file);
+                    break;
+            }
+
+            command.Run();
+            dte.Documents.SaveAll();
+
+            string text = System.IO.File.ReadAllText(file.FullName);
+            Assert.All(expected.Split('|'), part => Assert.True(part.StartsWith("!") ? !text.Contains(part.Substring(1)) : text.Contains(part), part));
+        }
+    }
+}
