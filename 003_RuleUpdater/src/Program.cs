@@ -346,10 +346,10 @@ namespace RuleUpdater
 						using(XmlTextWriter xmlTextWriter = new XmlTextWriter(textWriter))
 						{
 							xmlTextWriter.WriteStartElement("CirRuleUpdate");
-							xmlTextWriter.WriteElementString("sdkVersion", updateUrl);
-							xmlTextWriter.WriteElementString("url", newUpdate.UpdateUrl);
-							xmlTextWriter.WriteElementString("description", newUpdate.Description);
-							xmlTextWriter.WriteElementString("date", newUpdate.Date);
+							xmlTextWriter.WriteAttributeString("sdkVersion", updateUrl);
+							xmlTextWriter.WriteAttributeString("url", newUpdate.UpdateUrl);
+							xmlTextWriter.WriteAttributeString("description", newUpdate.Description);
+							xmlTextWriter.WriteAttributeString("date", newUpdate.Date);
 							xmlTextWriter.WriteEndElement();
 						}
 					}

@@ -1,12 +1,21 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Xml.Linq;
+using TalreLio.Update.StandIn;
 using Xunit;
 
 namespace TalreLio.Tests
 {
-    // UpdateInstall.exe (003) run as the update check starts it, under Mono with a registry of its own
-    // (MONO_REGISTRY_PATH): the product folder and the IDE folder of version 9.0 are temp folders.
+    // The update programs under Mono with a registry of their own (MONO_REGISTRY_PATH): the product folder
+    // (an administrator's install: EAdmin) and the IDE folder of version 9.0 are temp folders. UpdateCheck.exe
+    // (008) asks the stand-in of the update service, serving a newer rule assembly and its archive;
+    // UpdateInstall.exe (003) runs as the update check starts it.
     public class UpdateTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -22,8 +31,8 @@ namespace TalreLio.Tests
             Directory.CreateDirectory(Path.Combine(Ide, "PrivateAssemblies"));
             Directory.CreateDirectory(Updates);
             File.WriteAllText(Path.Combine(Ide, "devenv.exe"), string.Empty);
-            Value(@"software\talrelio\codeit.right", App);
-            Value(@"software\microsoft\visualstudio\9.0", Ide + "/");
+            Value(@"software\talrelio\codeit.right", App, "<value name=\"EAdmin\" type=\"string\">PLACEHOLDER</value>");
+            Value(@"software\microsoft\visualstudio\9.0", Ide + "/", "");
         }
 
         public void Dispose()
@@ -31,11 +40,33 @@ namespace TalreLio.Tests
             Directory.Delete(root, true);
         }
 
-        private void Value(string key, string installDir)
+        private void Value(string key, string installDir, string more)
         {
             string dir = Path.Combine(root, "reg", "LocalMachine", key.Replace('\\', '/'));
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "values.xml"), "<values><value name=\"InstallDir\" type=\"string\">" + installDir + "</value></values>");
+            File.WriteAllText(Path.Combine(dir, "values.xml"), "<values><value name=\"InstallDir\" type=\"string\">" + installDir + "</value>" + more + "</values>");
+        }
+
+        // The stand-in serves the rule assembly of this build and an archive holding it.
+        private UpdateServicesServer Serve()
+        {
+            string served = Directory.CreateDirectory(Path.Combine(root, "served")).FullName;
+            File.Copy(Out(RuleDll), Path.Combine(served, RuleDll));
+            using (ZipArchive zip = ZipFile.Open(Path.Combine(served, "rules.zip"), ZipArchiveMode.Create))
+            {
+                zip.CreateEntryFromFile(Out(RuleDll), RuleDll);
+            }
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return new UpdateServicesServer(served, port);
+        }
+
+        private string Log()
+        {
+            string log = Directory.GetFiles(root, "CodeIt.Right.RuleUpdate.log", SearchOption.AllDirectories).FirstOrDefault();
+            return log == null ? string.Empty : File.ReadAllText(log);
         }
 
         private static string Out(string file)
