@@ -1,39 +1,73 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Xml;
+using System.Windows.Forms;
+using TalreLio.Core.Services;
+using TalreLio.Core.Utils;
 using TalreLio.Update;
+using TalreLio.Update.Gui;
 using TalreLio.Update.StandIn;
 using Xunit;
 
 namespace TalreLio.Tests
 {
-    // The product update's service call (044) against the stand-in of the update service, serving this
-    // build's folder (its TalreLio.dll is the offered version); the proxy's vendor address is sent there by
-    // LocalRequestCreator. ProductUpdate.Run goes on to FileUtilityService.GetContentFromFile, whose
-    // MemoryFailPoint Mono does not implement, so the run itself stops there under Mono.
-    public class ProductUpdateTests
+    // The product update (044) against the stand-in of the update service, serving this build's folder (its
+    // TalreLio.dll is the offered version); the proxy's vendor address is sent there by LocalRequestCreator.
+    // The skipped version is the user's registry value SkipVersion, which the test puts back.
+    [Collection("ServiceManager")]
+    public class ProductUpdateTests : IDisposable
     {
+        private readonly string skipped = RegistryAccess.GetStringRegistryValue("SkipVersion", null);
+
+        public void Dispose()
+        {
+            RegistryAccess.SetStringRegistryValue("SkipVersion", skipped ?? string.Empty);
+            ServiceManager.Services.UnloadAllServices();
+        }
+
         [Fact]
-        public void TheServiceOffersTheServedVersionAsNewerThanTheInstalledOne()
+        public void SilentRunShowsTheNewerVersionAndAfterSkipStaysQuiet()
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             string folder = AppDomain.CurrentDomain.BaseDirectory;
-            using (var server = new UpdateServicesServer(folder, port))
+            ServiceManager.Services.AddService(new HandledExceptionService());
+            ServiceManager.Services.InitializeServices();
+            RegistryAccess.SetStringRegistryValue("SkipVersion", string.Empty);
+            int shown = 0;
+            // The update window, once up, is answered with Skip This Version. That button is enabled when the
+            // notes are shown in the window's web browser, which Mono has no engine for: its handler is called.
+            EventHandler skip = (sender, e) =>
             {
-                WebRequest.RegisterPrefix("https://ws.productupdates.example/", new LocalRequestCreator(server.Url));
-                var ws = new TalreLio.Update.WebReferences.ProductUpdate().CheckVersion(Encoding.Unicode.GetBytes("3.3.18000|4.0"));
-                var doc = new XmlDocument();
-                doc.LoadXml(ws.UpdateXml);
-                var update = new NewVersionUpdate(doc.SelectSingleNode("/ProductUpdate"));
-                Assert.Equal(AssemblyName.GetAssemblyName(System.IO.Path.Combine(folder, "TalreLio.dll")).Version.ToString(), update.VersionNumber);
-                Assert.Equal(1, update.CompareVersions("3.3.18000"));
-                Assert.Equal(DateTime.Today, ws.CurrentDate.Date);
+                ProductUpdateForm form = Application.OpenForms.OfType<ProductUpdateForm>().FirstOrDefault();
+                if (form != null && form.Visible)
+                {
+                    shown++;
+                    typeof(ProductUpdateForm).GetMethod("SkipThisVersionButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+                }
+            };
+            Application.Idle += skip;
+            try
+            {
+                using (var server = new UpdateServicesServer(folder, port))
+                {
+                    WebRequest.RegisterPrefix("https://ws.productupdates.example/", new LocalRequestCreator(server.Url));
+                    bool dontCheck = false;
+                    ProductUpdate.Run("3.3.18000|4.0", null, null, true, ref dontCheck);
+                    string offered = AssemblyName.GetAssemblyName(System.IO.Path.Combine(folder, "TalreLio.dll")).Version.ToString();
+                    Assert.Equal(1, shown);
+                    Assert.Equal(offered, RegistryAccess.GetStringRegistryValue("SkipVersion", null));
+                    ProductUpdate.Run("3.3.18000|4.0", null, null, true, ref dontCheck);
+                    Assert.Equal(1, shown);
+                }
+            }
+            finally
+            {
+                Application.Idle -= skip;
             }
         }
     }
