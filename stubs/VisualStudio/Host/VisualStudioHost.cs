@@ -9,6 +9,7 @@ using EnvDTE;
 using EnvDTE80;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace VisualStudio.StandIn.Host
 {
@@ -69,16 +70,39 @@ namespace VisualStudio.StandIn.Host
         {
             Type type = Assembly.LoadFrom(assemblyPath).GetType(typeName, true);
             object package = Activator.CreateInstance(type);
+            OfferServices(package, dte, shell);
             var services = (IServiceContainer)package;
-            // The container keys by GUID: SDTE is also _DTE and DTE, SVsShell also IVsShell.
-            services.AddService(typeof(SDTE), dte);
-            services.AddService(typeof(DTE2), dte);
-            services.AddService(typeof(SVsShell), shell);
             services.AddService(typeof(SVsRunningDocumentTable), new StandInRunningDocumentTable());
             services.AddService(typeof(SVsTrackProjectDocuments), new StandInTrackProjectDocuments());
-            type.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(package, null);
+            type.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(package, null);
             shell.EndZombieState();
             return package;
+        }
+
+        /// <summary>The IDE's services in the package's container, under each type the packages ask for.</summary>
+        public static void OfferServices(object package, StandInDte dte, StandInShell shell)
+        {
+            var services = (IServiceContainer)package;
+            var solution = new StandInVsSolution((StandInSolution)dte.Solution);
+            Offer(services, typeof(SDTE), dte);
+            Offer(services, typeof(DTE), dte);
+            Offer(services, typeof(_DTE), dte);
+            Offer(services, typeof(DTE2), dte);
+            Offer(services, typeof(SVsShell), shell);
+            Offer(services, typeof(IVsShell), shell);
+            Offer(services, typeof(SVsSolution), solution);
+            Offer(services, typeof(IVsSolution), solution);
+            Offer(services, typeof(SVsTextManager), new StandInTextManager());
+        }
+
+        /// <summary>A managed-package-framework container keys its services by GUID (SDTE is also _DTE and DTE, SVsShell also
+        /// IVsShell) and refuses a second one under the same GUID; each is offered once.</summary>
+        private static void Offer(IServiceContainer services, Type serviceType, object service)
+        {
+            if (services.GetService(serviceType) == null)
+            {
+                services.AddService(serviceType, service);
+            }
         }
 
         /// <summary>Opens a file given as file[:line[:column]] and puts the caret there.</summary>
