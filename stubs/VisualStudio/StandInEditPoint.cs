@@ -186,8 +186,31 @@ namespace VisualStudio.StandIn
             }
         }
 
+        /// <summary>The editor's smart format, for what the packages insert: doc-comment lines (/// or ''') from this point's line
+        /// to the point's take the indentation of the code line below them.</summary>
         public void SmartFormat(TextPoint Point)
         {
+            int first = Math.Min(Line, Point.Line), last = Math.Max(Line, Point.Line), code = last + 1;
+            while (code <= document.Lines.Count && (document.Lines[code - 1].Trim().Length == 0 || IsDocComment(document.Lines[code - 1])))
+            {
+                code++;
+            }
+            string indent = code <= document.Lines.Count ? document.Lines[code - 1].Substring(0, document.Lines[code - 1].Length - document.Lines[code - 1].TrimStart().Length) : string.Empty;
+            for (int line = first; line <= last; line++)
+            {
+                string text = document.Lines[line - 1];
+                int blanks = text.Length - text.TrimStart().Length;
+                if (IsDocComment(text) && text.Substring(0, blanks) != indent)
+                {
+                    document.Delete(line, 1, line, blanks + 1);
+                    document.NewPoint(line, 1).Insert(indent);
+                }
+            }
+        }
+
+        private static bool IsDocComment(string text)
+        {
+            return text.TrimStart().StartsWith("///", StringComparison.Ordinal) || text.TrimStart().StartsWith("'''", StringComparison.Ordinal);
         }
 
         public bool ReadOnly(object PointOrCount)

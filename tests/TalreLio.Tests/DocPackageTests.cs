@@ -41,11 +41,12 @@ namespace TalreLio.Tests
         }
 
         // Document This (8194) from the host's command line, as the README starts it: the comment generated for the
-        // member under the caret is written above it in the file.
+        // member or type under the caret is written above it in the file, at its indent, the rule's end marker removed.
         [Theory]
-        [InlineData("Calc.cs", 7, "public int Add", "/// <param name=\"first\">The first.</param>")]
-        [InlineData("Calc.cs", 5, "public int Total", "/// Gets or sets the total.")]
-        [InlineData("vb/Calc.vb", 2, "Public Function Add", "''' <param name=\"first\">The first.</param>")]
+        [InlineData("Calc.cs", 7, "public int Add", "        /// <param name=\"first\">The first.</param>")]
+        [InlineData("Calc.cs", 5, "public int Total", "        /// Gets or sets the total.")]
+        [InlineData("Calc.cs", 3, "public class Calc", "    /// </summary>")]
+        [InlineData("vb/Calc.vb", 2, "Public Function Add", "    ''' <param name=\"first\">The first.</param>")]
         public void DocumentThisWritesTheCommentAboveTheMember(string name, int line, string member, string expected)
         {
             string file = Path.Combine(dir, name);
@@ -59,9 +60,10 @@ namespace TalreLio.Tests
             }
             string[] lines = File.ReadAllLines(file);
             int at = Array.FindIndex(lines, l => l.Contains(member));
-            string prefix = expected.Substring(0, 3);
-            Assert.Contains(expected, lines.Take(at).SkipWhile(l => !l.Trim().StartsWith(prefix + " <summary>")).Select(l => l.Trim()));
+            string prefix = expected.Trim().Substring(0, 3);
+            Assert.Contains(expected, lines.Take(at).SkipWhile(l => !l.Trim().StartsWith(prefix + " <summary>")));
             Assert.StartsWith(prefix, lines[at - 1].Trim());
+            Assert.DoesNotContain("{CC2D43FA", string.Join("\n", lines));
         }
 
         // Creates the package in this process as the host does and returns its configuration file.
