@@ -5,7 +5,7 @@ using EnvDTE;
 
 namespace VisualStudio.StandIn
 {
-    public class StandInWindow : Window
+    public partial class StandInWindow : Window
     {
         private readonly StandInDocument document;
 
@@ -31,8 +31,8 @@ namespace VisualStudio.StandIn
 
         public string Kind { get { return document == null ? "Tool" : "Document"; } }
 
-        /// <summary>The stand-in shows no window: it has no handle and is not visible.</summary>
-        public IntPtr HWnd { get { return IntPtr.Zero; } }
+        /// <summary>The stand-in shows no window: the main window's handle is a hidden form's (owner of the packages' dialogs), an editor window has none.</summary>
+        public IntPtr HWnd { get { return Type == vsWindowType.vsWindowTypeMainWindow ? MainWindowHandle() : IntPtr.Zero; } }
 
         public bool Visible { get { return false; } set { } }
 

@@ -169,5 +169,20 @@ namespace TalreLio.Tests
             saved.Load();
             Assert.Equal("<c>true</c>", saved.Configuration.Options.TrueAsText);
         }
+
+        // View generated XML (8221) shows its wait dialog owned by the IDE's main window (a real window handle in the stand-in).
+        [Fact]
+        public void ViewGeneratedXmlShowsItsWaitDialogOverTheMainWindow()
+        {
+            var dte = new StandInDte();
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration, dte);
+            VisualStudioHost.OpenSolution(package, dte, Path.Combine(dir, "Demo.sln"));
+            VisualStudioHost.OpenAt(dte, Path.Combine(dir, "Calc.cs") + ":7:20");
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8221));
+            Form wait = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "WaitDialogForm");
+            Assert.Equal(dte.MainWindow.HWnd, wait.Owner.Handle);
+            wait.Close();
+        }
     }
 }
