@@ -177,7 +177,7 @@ namespace TalreLio.Tests
             var dte = new StandInDte();
             RuleConfigurationFile configuration;
             IOleCommandTarget package = Load(out configuration, dte);
-            VisualStudioHost.OpenSolution(package, dte, Path.Combine(dir, "Demo.sln"));
+            dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
             VisualStudioHost.OpenAt(dte, Path.Combine(dir, "Calc.cs") + ":7:20");
             Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8221));
             Form wait = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "WaitDialogForm");

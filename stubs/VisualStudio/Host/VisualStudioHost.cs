@@ -47,7 +47,7 @@ namespace VisualStudio.StandIn.Host
             var dte = new StandInDte();
             var shell = new StandInShell();
             object package = CreatePackage(args[0], args[1], dte, shell);
-            OpenSolution(package, dte, args[2]);
+            dte.Solution.Open(args[2]);
             if (caret != null)
             {
                 OpenAt(dte, caret);
@@ -102,17 +102,6 @@ namespace VisualStudio.StandIn.Host
             if (services.GetService(serviceType) == null)
             {
                 services.AddService(serviceType, service);
-            }
-        }
-
-        /// <summary>Opens the solution and tells the package's solution-event sinks, as the IDE does once it has loaded it.</summary>
-        public static void OpenSolution(object package, StandInDte dte, string path)
-        {
-            dte.Solution.Open(path);
-            var solution = ((System.IServiceProvider)package).GetService(typeof(SVsSolution)) as StandInVsSolution;
-            if (solution != null)
-            {
-                solution.RaiseAfterOpenSolution();
             }
         }
 
