@@ -184,5 +184,36 @@ namespace TalreLio.Tests
             Assert.Equal(dte.MainWindow.HWnd, wait.Owner.Handle);
             wait.Close();
         }
-    }
+    
+        // Check for updates (8211) asks the update service's stand-in, serving this build: the version it offers (the shared
+        // library's, 3.3) is not newer than the package's (5.9), and the update window says so.
+        [Fact]
+        public void CheckForUpdatesAsksTheUpdateServiceAndFindsNoNewerVersion()
+        {
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration);
+            using (var server = new TalreLio.Update.StandIn.UpdateServicesServer(AppDomain.CurrentDomain.BaseDirectory, port))
+            {
+                System.Net.WebRequest.RegisterPrefix("https://ws.productupdates.example/", new TalreLio.Update.StandIn.LocalRequestCreator(server.Url));
+                string offered = null;
+                RunWithDialog(package, 8211, "ProductUpdateForm", form =>
+                {
+                    // The window asks the service once shown (on its timer) and shows the version offered.
+                    Label label = Field<Label>(form, "newVersionInfoLabel");
+                    for (int i = 0; i < 200 && label.Text.Length == 0; i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(50);
+                    }
+                    offered = label.Text;
+                    form.Close();
+                });
+                Assert.Equal("There are no updates available.", offered);
+            }
+        }
+}
 }
