@@ -99,9 +99,11 @@ namespace TalreLio.Tests
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
-        // The free edition's Document File (8201) shows the Pro teaser by the caret and leaves the file as it is.
-        [Fact]
-        public void DocumentFileShowsTheProTeaser()
+        // The free edition's Document File (8201) and Document Type (8208) show the Pro teaser by the caret and leave the file as it is.
+        [Theory]
+        [InlineData(8201u)]
+        [InlineData(8208u)]
+        public void DocumentFileAndTypeShowTheProTeaser(uint command)
         {
             string file = Path.Combine(dir, "Calc.cs");
             string before = File.ReadAllText(file);
@@ -110,7 +112,7 @@ namespace TalreLio.Tests
             IOleCommandTarget package = Load(out configuration, dte);
             dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
             VisualStudioHost.OpenAt(dte, file + ":7:20");
-            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8201));
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, command));
             Form teaser = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "TeaserBalloon");
             Assert.True(teaser.Visible);
             teaser.Close();
