@@ -41,11 +41,12 @@ namespace TalreLio.Tests
         }
 
         // Document This (8194) from the host's command line, as the README starts it: the comment generated for the
-        // member under the caret is written above it in the file.
+        // member or type under the caret is written above it in the file, at its indent, the rule's end marker removed.
         [Theory]
-        [InlineData("Calc.cs", 7, "public int Add", "/// <param name=\"first\">The first.</param>")]
-        [InlineData("Calc.cs", 5, "public int Total", "/// Gets or sets the total.")]
-        [InlineData("vb/Calc.vb", 2, "Public Function Add", "''' <param name=\"first\">The first.</param>")]
+        [InlineData("Calc.cs", 7, "public int Add", "        /// <param name=\"first\">The first.</param>")]
+        [InlineData("Calc.cs", 5, "public int Total", "        /// Gets or sets the total.")]
+        [InlineData("Calc.cs", 3, "public class Calc", "    /// </summary>")]
+        [InlineData("vb/Calc.vb", 2, "Public Function Add", "    ''' <param name=\"first\">The first.</param>")]
         public void DocumentThisWritesTheCommentAboveTheMember(string name, int line, string member, string expected)
         {
             string file = Path.Combine(dir, name);
@@ -59,9 +60,10 @@ namespace TalreLio.Tests
             }
             string[] lines = File.ReadAllLines(file);
             int at = Array.FindIndex(lines, l => l.Contains(member));
-            string prefix = expected.Substring(0, 3);
-            Assert.Contains(expected, lines.Take(at).SkipWhile(l => !l.Trim().StartsWith(prefix + " <summary>")).Select(l => l.Trim()));
+            string prefix = expected.Trim().Substring(0, 3);
+            Assert.Contains(expected, lines.Take(at).SkipWhile(l => !l.Trim().StartsWith(prefix + " <summary>")));
             Assert.StartsWith(prefix, lines[at - 1].Trim());
+            Assert.DoesNotContain("{CC2D43FA", string.Join("\n", lines));
         }
 
         // Creates the package in this process as the host does and returns its configuration file.
@@ -97,9 +99,11 @@ namespace TalreLio.Tests
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
-        // The free edition's Document File (8201) shows the Pro teaser by the caret and leaves the file as it is.
-        [Fact]
-        public void DocumentFileShowsTheProTeaser()
+        // The free edition's Document File (8201) and Document Type (8208) show the Pro teaser by the caret and leave the file as it is.
+        [Theory]
+        [InlineData(8201u)]
+        [InlineData(8208u)]
+        public void DocumentFileAndTypeShowTheProTeaser(uint command)
         {
             string file = Path.Combine(dir, "Calc.cs");
             string before = File.ReadAllText(file);
@@ -108,7 +112,7 @@ namespace TalreLio.Tests
             IOleCommandTarget package = Load(out configuration, dte);
             dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
             VisualStudioHost.OpenAt(dte, file + ":7:20");
-            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8201));
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, command));
             Form teaser = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "TeaserBalloon");
             Assert.True(teaser.Visible);
             teaser.Close();
@@ -167,5 +171,51 @@ namespace TalreLio.Tests
             saved.Load();
             Assert.Equal("<c>true</c>", saved.Configuration.Options.TrueAsText);
         }
-    }
+
+        // View generated XML (8221) shows its wait dialog owned by the IDE's main window (a real window handle in the stand-in).
+        [Fact]
+        public void ViewGeneratedXmlShowsItsWaitDialogOverTheMainWindow()
+        {
+            var dte = new StandInDte();
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration, dte);
+            dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
+            VisualStudioHost.OpenAt(dte, Path.Combine(dir, "Calc.cs") + ":7:20");
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8221));
+            Form wait = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "WaitDialogForm");
+            Assert.Equal(dte.MainWindow.HWnd, wait.Owner.Handle);
+            wait.Close();
+        }
+    
+        // Check for updates (8211) asks the update service's stand-in, serving this build: the version it offers (the shared
+        // library's, 3.3) is not newer than the package's (5.9), and the update window says so.
+        [Fact]
+        public void CheckForUpdatesAsksTheUpdateServiceAndFindsNoNewerVersion()
+        {
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration);
+            using (var server = new TalreLio.Update.StandIn.UpdateServicesServer(AppDomain.CurrentDomain.BaseDirectory, port))
+            {
+                System.Net.WebRequest.RegisterPrefix("https://ws.productupdates.example/", new TalreLio.Update.StandIn.LocalRequestCreator(server.Url));
+                string offered = null;
+                RunWithDialog(package, 8211, "ProductUpdateForm", form =>
+                {
+                    // The window asks the service once shown (on its timer) and shows the version offered.
+                    Label label = Field<Label>(form, "newVersionInfoLabel");
+                    for (int i = 0; i < 200 && label.Text.Length == 0; i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(50);
+                    }
+                    offered = label.Text;
+                    form.Close();
+                });
+                Assert.Equal("There are no updates available.", offered);
+            }
+        }
+}
 }
