@@ -62,3 +62,12 @@ int LockWindowUpdate(void *hwnd)
     (void)hwnd;
     return 1;
 }
+
+/* user32 SendMessage (tree scrolling, list-view item rectangles, tool tips): Mono's controls have no
+   native window procedure to receive a message, so none is delivered and the result is 0. Mono's own
+   user32 support aborts the process instead. */
+intptr_t SendMessage(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam)
+{
+    (void)hwnd; (void)msg; (void)wparam; (void)lparam;
+    return 0;
+}

@@ -39,10 +39,11 @@ namespace TalreLio.Tests
             var shell = new StandInShell();
             VisualStudioHost.OfferServices(package, dte, shell);
             Gate(() => Call(package, "Initialize"));
-            // The user's choice not to see the error report dialog (saved, as the services reload the file): what the
+            // The user's choices not to see the error report dialog (saved, as the services reload the file): what the
             // stand-in lacks is logged.
             var properties = (PropertyService)ServiceManager.Services.GetService(typeof(PropertyService));
             properties.SetProperty("ShowExceptionToUI", "False");
+            properties.SetProperty("ShowStyleCopPluginWarning", "False"); // and not to be asked about StyleCop
             properties.UnloadService();
             // The end of the shell's load loads the package, up to RegistryAccess.CheckForFooValue; behind it StartPackage.
             shell.EndZombieState();
