@@ -77,21 +77,41 @@ namespace TalreLio.Tests
         // Runs the command; once its modal form of the named type shows, the action runs on it (the form is closed if it throws).
         private static void RunWithDialog(IOleCommandTarget package, uint command, string formType, Action<Form> action)
         {
-            Exception failure = null;
-            bool shown = false;
+            RunWithDialog(() => Assert.Equal(0, VisualStudioHost.Invoke(package, Group, command)), formType, action);
+        }
+
+        private static void RunWithDialog(Action open, string formType, Action<Form> action)
+        {
+            Func<string> answered = Answer(formType, action);
+            open();
+            string error = answered();
+            Assert.True(error == null, error);
+        }
+
+        // Waits for the next modal form of the named type and runs the action on it (the form is closed if it throws);
+        // the result tells what went wrong (null: the form came and the action ran).
+        private static Func<string> Answer(string formType, Action<Form> action)
+        {
+            string error = formType + " was not shown";
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
                 Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && f.GetType().Name == formType);
                 if (form == null) return;
                 timer.Stop();
-                shown = true;
-                try { action(form); } catch (Exception ex) { failure = ex; form.Close(); }
+                error = null;
+                try { action(form); } catch (Exception ex) { error = ex.ToString(); form.Close(); }
             };
             timer.Start();
-            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, command));
-            Assert.True(shown, formType + " was not shown");
-            Assert.Null(failure);
+            return () => error;
+        }
+
+        // Answers Mono's file dialog (its form's owner is the FileDialog) with the file.
+        private static void ChooseFile(Form dialog, string file)
+        {
+            object owner = dialog.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).Text = file;
+            ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).PerformClick();
         }
 
         private static T Field<T>(object owner, string name)
@@ -216,6 +236,24 @@ namespace TalreLio.Tests
                 });
                 Assert.Equal("There are no updates available.", offered);
             }
+        }
+
+        // The options' Export writes the configuration to the file chosen (Import, which reads one back, hangs in the stand-in: not tested).
+        [Fact]
+        public void ExportWritesTheConfigurationToAFile()
+        {
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration);
+            string file = Path.Combine(dir, "Exported.gdc");
+            RunWithDialog(package, 8193, "OptionsForm", options =>
+            {
+                RunWithDialog(() => Field<Button>(options, "exportButton").PerformClick(), "ExportConfigurationDialog2", export =>
+                    RunWithDialog(() => Field<Button>(export, "c_btnExport").PerformClick(), "DialogForm", chooser => ChooseFile(chooser, file)));
+                options.Close();
+            });
+            var exported = new RuleConfigurationFile(file);
+            exported.Load();
+            Assert.Equal(configuration.Configuration.Options.TrueAsText, exported.Configuration.Options.TrueAsText);
         }
 }
 }
