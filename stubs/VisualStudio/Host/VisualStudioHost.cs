@@ -2,6 +2,7 @@
 // initialization, raises the end of the shell's load, opens a solution and a file with the caret where asked,
 // invokes commands by their IDs through the package's IOleCommandTarget, then saves the open files.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Globalization;
 using System.Reflection;
@@ -84,22 +85,24 @@ namespace VisualStudio.StandIn.Host
         {
             var services = (IServiceContainer)package;
             var solution = new StandInVsSolution((StandInSolution)dte.Solution);
-            Offer(services, typeof(SDTE), dte);
-            Offer(services, typeof(DTE), dte);
-            Offer(services, typeof(_DTE), dte);
-            Offer(services, typeof(DTE2), dte);
-            Offer(services, typeof(SVsShell), shell);
-            Offer(services, typeof(IVsShell), shell);
-            Offer(services, typeof(SVsSolution), solution);
-            Offer(services, typeof(IVsSolution), solution);
-            Offer(services, typeof(SVsTextManager), new StandInTextManager());
+            // Only the managed package framework's container refuses a second service under the same GUID.
+            var offered = package is Microsoft.VisualStudio.Shell.Package ? new HashSet<Guid>() : null;
+            Offer(services, offered, typeof(SDTE), dte);
+            Offer(services, offered, typeof(DTE), dte);
+            Offer(services, offered, typeof(_DTE), dte);
+            Offer(services, offered, typeof(DTE2), dte);
+            Offer(services, offered, typeof(SVsShell), shell);
+            Offer(services, offered, typeof(IVsShell), shell);
+            Offer(services, offered, typeof(SVsSolution), solution);
+            Offer(services, offered, typeof(IVsSolution), solution);
+            Offer(services, offered, typeof(SVsTextManager), new StandInTextManager());
         }
 
         /// <summary>A managed-package-framework container keys its services by GUID (SDTE is also _DTE and DTE, SVsShell also
-        /// IVsShell) and refuses a second one under the same GUID; each is offered once.</summary>
-        private static void Offer(IServiceContainer services, Type serviceType, object service)
+        /// IVsShell) and refuses a second one under the same GUID; there each GUID is offered once.</summary>
+        private static void Offer(IServiceContainer services, ISet<Guid> offered, Type serviceType, object service)
         {
-            if (services.GetService(serviceType) == null)
+            if (offered == null || offered.Add(serviceType.GUID))
             {
                 services.AddService(serviceType, service);
             }
