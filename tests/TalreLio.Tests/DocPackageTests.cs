@@ -212,10 +212,7 @@ namespace TalreLio.Tests
         [Fact]
         public void CheckForUpdatesAsksTheUpdateServiceAndFindsNoNewerVersion()
         {
-            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = ProductUpdateTests.Port;
             RuleConfigurationFile configuration;
             IOleCommandTarget package = Load(out configuration);
             using (var server = new TalreLio.Update.StandIn.UpdateServicesServer(AppDomain.CurrentDomain.BaseDirectory, port))

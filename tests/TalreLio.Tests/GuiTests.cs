@@ -130,7 +130,7 @@ namespace TalreLio.Tests
             file.SetupGet(f => f.FullName).Returns(Path.Combine(Path.GetTempPath(), "Widget.cs"));
             file.SetupGet(f => f.Key).Returns("Widget.cs");
             file.SetupGet(f => f.Project).Returns(project.Object);
-            file.Setup(f => f.GetText(Moq.It.IsAny<System.Text.StringBuilder>())).Callback<System.Text.StringBuilder>(text => text.Append("namespace Shop { class Widget { int count; } }"));
+            file.Setup(f => f.GetText(Moq.It.IsAny<System.Text.StringBuilder>())).Callback<System.Text.StringBuilder>(text => text.Clear().Append("namespace Shop { class Widget { int count; } }")); // the file's text replaces the buffer's
             ServiceManager.Services.InitializeServices();
             IField field = ((IClassInterface)parser.ParseFile(file.Object).CompilationUnit.TypesTable[0]).Fields[0];
             // The analyser's rename correction asks through its dialog service (internal to the package).

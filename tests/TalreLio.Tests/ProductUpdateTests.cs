@@ -27,13 +27,22 @@ namespace TalreLio.Tests
             ServiceManager.Services.UnloadAllServices();
         }
 
-        [Fact]
-        public void SilentRunShowsTheNewerVersionAndAfterSkipStaysQuiet()
+        // One port for every test's stand-in: the address the vendor's prefix is sent to can be registered once a process.
+        internal static readonly int Port = FreePort();
+
+        private static int FreePort()
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void SilentRunShowsTheNewerVersionAndAfterSkipStaysQuiet()
+        {
+            int port = Port;
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             ServiceManager.Services.AddService(new HandledExceptionService());
             ServiceManager.Services.InitializeServices();

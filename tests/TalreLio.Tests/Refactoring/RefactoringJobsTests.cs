@@ -31,6 +31,7 @@ namespace TalreLio.Tests.Refactoring
         private readonly IClassInterface helper, widget;
         private readonly IMethod add;
         private VisualStudio.StandIn.StandInDte dte;
+        private readonly OptimizeFor optimization;
 
         public RefactoringJobsTests()
         {
@@ -38,6 +39,7 @@ namespace TalreLio.Tests.Refactoring
             parser = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
             // The performance option that keeps parsed bodies in memory: the searches clean up the types
             // they walk, and nothing stores a parsed file to read the bodies back.
+            optimization = parser.Optimization;
             parser.Optimization = OptimizeFor.Memory;
             IProjectFile parsed;
             ICompilationUnit unit = harness.Parse("Widget.cs", Source, ProjectLanguage.CSharp, out parsed);
@@ -49,6 +51,7 @@ namespace TalreLio.Tests.Refactoring
 
         public void Dispose()
         {
+            parser.Optimization = optimization; // the option is saved with the user's settings
             harness.Dispose();
         }
 
