@@ -72,37 +72,33 @@ namespace TalreLio.Tests
             }
         }
 
-        // UpdateCheck's /ur path as its Main takes it, in a domain of its own (which reads the registry of this
-        // test): its services, the wizard, its Download & Install button, then Main's start of UpdateInstall.exe
-        // for the downloaded assemblies. Mono raises Move when it creates a form, before Shown gives the wizard
-        // its first page, which WizardWindow's Move handler (it keeps nothing it reads) takes for granted: the
-        // test takes that handler off.
+        // UpdateCheck.exe's Main in a domain of its own (which reads the registry of this test), with the argument
+        // string the update command passes (/s: the command line's /ruleupdate; /ur: the menu command). A timer in
+        // its modal loop clicks as a user would: Download & Install once the wizard lists the rule update, then
+        // Finish; Main then starts UpdateInstall.exe for the downloaded assemblies.
         private static void UpdateCheckDomain()
         {
             AppDomain domain = AppDomain.CurrentDomain;
-            ServiceManager.Services.AddService(new PropertyService());
-            ServiceManager.Services.AddService(new HandledExceptionService());
-            ServiceManager.Services.AddService(new RuleService());
-            ServiceManager.Services.InitializeServices();
-            TalreLio.Core.Constants.Version = "9.0";
-            const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
-            typeof(UpdateCheckProgram).GetField("vsVersion", Private).SetValue(null, "9.0");
-            string update = "1.0.0.0|1.0.0.0|location|serial|signature";
-            using (var wizard = new UpdateWizardWindow(update, false, 'r'))
+            var clicks = new System.Collections.Generic.List<string>();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += delegate
             {
-                wizard.Move -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), wizard, "NewWizard_Move");
-                wizard.Show();
-                for (int i = 0; i < 600 && wizard.PendingRules == null; i++)
+                UpdateWizardWindow wizard = Application.OpenForms.OfType<UpdateWizardWindow>().FirstOrDefault();
+                if (wizard != null && wizard.PendingRules != null)
                 {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(50);
+                    domain.SetData("listed", domain.GetData("listed") ?? string.Join(",", wizard.PendingRules.Cast<RuleAssemblyInformation>().Select(rule => Path.GetFileName(rule.File))));
+                    Button button = Controls(wizard).OfType<Button>().FirstOrDefault(b => b.Visible && b.Enabled && (b.Text == "&Download && Install Now" || b.Text == "&Finish") && !clicks.Contains(b.Text));
+                    if (button != null)
+                    {
+                        clicks.Add(button.Text);
+                        button.PerformClick();
+                    }
                 }
-                domain.SetData("listed", string.Join(",", wizard.PendingRules.Cast<RuleAssemblyInformation>().Select(rule => Path.GetFileName(rule.File))));
-                Button download = Controls(wizard).OfType<Button>().Single(button => button.Text == "&Download && Install Now");
-                download.PerformClick();
-                domain.SetData("downloaded", wizard.PendingRules.Cast<RuleAssemblyInformation>().All(rule => File.Exists(rule.DownloadedTempFile)));
-                domain.SetData("installed", typeof(UpdateCheckProgram).GetMethod("CheckForAssemblies", Private).Invoke(null, new object[] { wizard.Text, wizard.PendingRules, false, update, wizard.NewRuleUpdate }));
-            }
+            };
+            timer.Start();
+            typeof(UpdateCheckProgram).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { (string)domain.GetData("switch"), "1.0.0.0|1.0.0.0|location|serial|signature", "/9.0" } });
+            timer.Dispose();
+            domain.SetData("clicked", string.Join(",", clicks));
         }
 
         private static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
@@ -110,8 +106,10 @@ namespace TalreLio.Tests
             return parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
         }
 
-        [Fact]
-        public void UpdateCheckListsTheSharedFoldersRuleUpdateAndUpdateInstallPutsItInTheIdeFolders()
+        [Theory]
+        [InlineData("/s")]
+        [InlineData("/ur")]
+        public void UpdateCheckListsTheSharedFoldersRuleUpdateAndUpdateInstallPutsItInTheIdeFolders(string flag)
         {
             string published = Directory.CreateDirectory(Path.Combine(root, "shared", "Updates", "1.0.0.0")).FullName;
             File.Copy(Out(RuleDll), Path.Combine(published, RuleDll));
@@ -132,10 +130,10 @@ namespace TalreLio.Tests
             AppDomain domain = AppDomain.CreateDomain("UpdateCheck", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
+                domain.SetData("switch", flag);
                 domain.DoCallBack(UpdateCheckDomain);
                 Assert.Equal(RuleDll, domain.GetData("listed"));
-                Assert.Equal(true, domain.GetData("downloaded"));
-                Assert.Equal(true, domain.GetData("installed"));
+                Assert.Equal("&Download && Install Now,&Finish", domain.GetData("clicked"));
             }
             finally
             {

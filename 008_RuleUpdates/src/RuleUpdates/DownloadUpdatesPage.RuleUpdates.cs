@@ -5,7 +5,6 @@ using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeItRight.Sdk.Core.UpdateCheck;
 using TalreLio.CodeItRight.UpdateCheck;
 using TalreLio.Core.ExceptionHandling;
-using TalreLio.Core.Services;
 using TalreLio.References;
 
 namespace RuleUpdates
@@ -43,7 +42,8 @@ namespace RuleUpdates
                 }
             }
 
-            string sdk = Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.dll");
+            // The rule base classes (TalreLio.CodeItRight.Sdk.Rules) are built into the same assembly as IRule.
+            string sdk = typeof(TalreLio.CodeItRight.Sdk.Rules.TalreLioRuleBase).Assembly.Location;
             string sdkCore = typeof(IRule).Assembly.Location;
             RemoteLoader loader = new RemoteLoader();
             ArrayList duplicates;

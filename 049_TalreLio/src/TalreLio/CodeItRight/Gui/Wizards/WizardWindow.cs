@@ -239,7 +239,8 @@ namespace TalreLio.CodeItRight.Gui.Wizards
 
 		private void NewWizard_Move(object sender, EventArgs e)
 		{
-			bool i = CurrentPage.IsHandleCreated;
+			// Mono moves the form while creating it, before Shown sets the first page.
+			bool i = CurrentPage != null && CurrentPage.IsHandleCreated;
 		}
 
 		private void NewWizard_KeyPress(object sender, KeyEventArgs e)
