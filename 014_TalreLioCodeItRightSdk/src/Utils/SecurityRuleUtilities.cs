@@ -918,6 +918,22 @@ namespace TalreLio.CodeItRight.Sdk.Utils
                 }
             }
 
+            // The parser gives "SecurityAction.X" as the member access X (down the argument's first
+            // inner expressions) whose qualifier is named SecurityAction.
+            IExpression access = expression != null ? expression.FindByType(ExpressionType.MemberAccess) : null;
+            IExpression qualifier = access;
+            while (qualifier != null && qualifier.InnerExpressions != null && qualifier.InnerExpressions.Count > 0)
+            {
+                qualifier = qualifier.InnerExpressions[0];
+                if (qualifier.Identifiers != null && qualifier.Identifiers.Count > 0)
+                {
+                    if (string.Compare(qualifier.Identifiers.LastItem.Name, "SecurityAction", StringComparison.OrdinalIgnoreCase) == 0
+                        && access.Identifiers != null && access.Identifiers.Count > 0)
+                        return access.Identifiers.LastItem.Name;
+                    break;
+                }
+            }
+
             return null;
         }
 

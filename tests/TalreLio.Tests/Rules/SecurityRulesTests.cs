@@ -18,6 +18,15 @@ namespace TalreLio.Tests.Rules
             new[] { "SE00005", "using System.Runtime.Serialization;\nusing System.Security.Permissions;\nnamespace Sample {\npublic class Open : ISerializable {\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } }\npublic class Closed : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } } }", "SE00005 Open 5" },
             new[] { "SE00008", "using System.Security;\nnamespace Sample {\n[SuppressUnmanagedCodeSecurity]\npublic class Native { }\npublic class Plain { } }", "SE00008 Native 4" },
             new[] { "SE00015", "namespace Sample {\npublic class Form {\n    public void OnClick(object sender, System.EventArgs e) { }\n    public virtual void OnLoad(object sender, System.EventArgs e) { } } }", "SE00015 OnClick 3" },
+            new[] { "SE00007", "using System.Security.Permissions;\nnamespace Sample {\npublic class Guarded {\n    [SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\n    public virtual void Save() { }\n    [SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\n    public virtual void Load() { } }\npublic class Derived : Guarded {\n    public override void Save() { }\n    [SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\n    public override void Load() { } } }", "SE00007 Save 9" },
+            new[] { "SE00009", "using System.Security.Permissions;\nnamespace Sample {\npublic class Exposer {\n    [SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\n    public void Native() { }\n    public void Open() { Native(); }\n    [SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\n    public void Inner() { }\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public void Checked() { Inner(); } } }", "SE00009 Native 6" },
+            new[] { "SE00010", "using System.Security.Permissions;\n[assembly: System.Security.SecurityTransparent]\nnamespace Sample {\npublic class Asserter {\n    [SecurityPermission(SecurityAction.Assert, UnmanagedCode = true)]\n    public void Run() { }\n    [System.Security.SecurityCritical]\n    [SecurityPermission(SecurityAction.Assert, UnmanagedCode = true)]\n    public void Trusted() { } } }", "SE00010 Run 6" },
+            new[] { "SE00011", "using System.Security.Permissions;\nnamespace Sample {\npublic class Secure {\n    [SecurityPermission(SecurityAction.Assert, UnmanagedCode = true)]\n    public void Run() { }\n    [SecurityPermission(SecurityAction.Assert, UnmanagedCode = true)]\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public void Checked() { } } }", "SE00011 Run 5" },
+            new[] { "SE00012", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\npublic class Linked {\n    public virtual void Run() { } }\n[SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\npublic sealed class Final {\n    public void Run() { } } }", "SE00012 Linked 5" },
+            new[] { "SE00013", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\npublic class Secured {\n    public int Count;\n    public static int Total; } }", "SE00013 Count 5" },
+            new[] { "SE00014", "using System.Runtime.Serialization;\nusing System.Security.Permissions;\nnamespace Sample {\npublic class Payload : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public Payload() { }\n    protected Payload(SerializationInfo info, StreamingContext context) { }\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } }\npublic class Guard : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public Guard() { }\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    protected Guard(SerializationInfo info, StreamingContext context) { }\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } } }", "SE00014 Payload 7" },
+            new[] { "SE00016", "using System.Security.Permissions;\nnamespace Sample {\npublic class Denier {\n    [SecurityPermission(SecurityAction.Deny, UnmanagedCode = true)]\n    public void Run() { }\n    public void Plain() { } } }", "SE00016 Run 5" },
+            new[] { "SE00017", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\npublic struct Valued {\n    public int X; }\npublic struct Bare {\n    public int X; } }", "SE00017 Valued 4" },
             new[] { "SE00019", "namespace Sample {\npublic class Holder {\n    public readonly int[] Values;\n    public static readonly int[] Shared; } }", "SE00019 Values 3" },
         };
 
@@ -31,7 +40,8 @@ namespace TalreLio.Tests.Rules
                     Assert.NotNull(harness.Rule(id));
                 }
                 harness.Reference(typeof(System.Security.SuppressUnmanagedCodeSecurityAttribute), typeof(System.Runtime.Serialization.ISerializable), typeof(System.Runtime.Serialization.SerializationInfo),
-                    typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs), typeof(System.Collections.ArrayList), typeof(System.IntPtr));
+                    typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs), typeof(System.Collections.ArrayList), typeof(System.IntPtr),
+                    typeof(System.Security.SecurityCriticalAttribute), typeof(System.Security.SecurityTransparentAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute));
 
                 var descriptions = new System.Collections.Generic.Dictionary<string, string>();
                 foreach (string[] c in Cases)
@@ -45,6 +55,7 @@ namespace TalreLio.Tests.Rules
                 // The ExcludeList setting leaves the listed types out.
                 Assert.Empty(harness.Violations(harness.Rule("SE00003", "Scopes=All ExcludeList=Sample.Holder"), "Excluded.cs", Cases[1][1]));
                 Assert.Equal("The static type 'Native' is marked with SuppressUnmanagedCodeSecurity.", descriptions["SE00008"]);
+                Assert.Equal("The Public method 'Save' of 'Derived' lacks the link demand of its base in 'Guarded'.", descriptions["SE00007"]);
             }
         }
     }
