@@ -54,6 +54,12 @@ namespace TalreLio.Tests.Rules
                 }
                 // The ExcludeList setting leaves the listed types out.
                 Assert.Empty(harness.Violations(harness.Rule("SE00003", "Scopes=All ExcludeList=Sample.Holder"), "Excluded.cs", Cases[1][1]));
+                // SE00006 checks the project: an assembly without a security request is reported (by the hosts
+                // up to 8.0, which still honour such requests), one that declares its minimum is not.
+                TalreLio.Core.Constants.Version = "8.0";
+                Assert.Equal(new[] { "SE00006 Sample 0" }, harness.Violations("SE00006", "Bare.cs", "namespace Sample {\npublic class Unasked {\n    public void Run() { } } }").Select(v => v.ToString()));
+                Assert.Empty(harness.Violations("SE00006", "Asked.cs", "using System.Security.Permissions;\n[assembly: SecurityPermission(SecurityAction.RequestMinimum, UnmanagedCode = false)]\nnamespace Sample {\npublic class Asked {\n    public void Run() { } } }"));
+                Assert.All(descriptions, d => Assert.True(d.Value.Length > 0 && !d.Value.Contains("{"), d.Key));
                 Assert.Equal("The static type 'Native' is marked with SuppressUnmanagedCodeSecurity.", descriptions["SE00008"]);
                 Assert.Equal("The Public method 'Save' of 'Derived' lacks the link demand of its base in 'Guarded'.", descriptions["SE00007"]);
             }
