@@ -15,6 +15,10 @@ namespace TalreLio.Tests.Rules
 
         private const string General = "using System;\nnamespace Sample {\npublic class Guard {\n    public void Run() {\n        try { Run(); }\n        catch { }\n        try { Run(); }\n        catch { throw; } } } }";
 
+        private const string Throws = "using System;\nnamespace Sample {\npublic class Thrower {\n    public void Run() {\n        try { Run(); }\n        catch (Exception ex) { throw ex; }\n        try { Run(); }\n        catch (Exception ex) { throw; } } } }";
+
+        private const string Raises = "using System;\nnamespace Sample {\npublic class Raiser {\n    public void Run() {\n        throw new Exception();\n        throw new ArgumentException(); } } }";
+
         [Fact]
         public void ACatchOfAListedOrOfEveryExceptionIsReported()
         {
@@ -24,7 +28,7 @@ namespace TalreLio.Tests.Rules
                 {
                     Assert.NotNull(harness.Rule(id));
                 }
-                harness.Reference(typeof(System.Exception), typeof(System.IO.IOException));
+                harness.Reference(typeof(System.Exception), typeof(System.IO.IOException), typeof(System.ArgumentException));
 
                 // The listed exception types are the rule's setting: the catch of System.Exception is reported only while it is listed.
                 IRule doNotCatch = harness.Rule("EX00001");
@@ -37,6 +41,14 @@ namespace TalreLio.Tests.Rules
 
                 // A try whose general catch does not rethrow (the second one rethrows).
                 Assert.Equal(new[] { "EX00002 Statement 5" }, harness.Violations("EX00002", "General.cs", General).Select(v => v.ToString()));
+
+                // A catch that throws its exception again by name (the second one rethrows).
+                Assert.Equal(new[] { "EX00004 Statement 6" }, harness.Violations("EX00004", "Throws.cs", Throws).Select(v => v.ToString()));
+
+                // The raise of a listed exception type (System.ArgumentException is not listed).
+                IRule doNotRaise = harness.Rule("EX00003");
+                doNotRaise.GetType().GetProperty("Exceptions").SetValue(doNotRaise, "System.Exception", null);
+                Assert.Equal(new[] { "EX00003 Statement 5" }, harness.Violations(doNotRaise, "Raises.cs", Raises).Select(v => v.ToString()));
             }
         }
 
