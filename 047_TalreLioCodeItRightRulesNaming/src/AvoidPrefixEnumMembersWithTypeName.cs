@@ -73,6 +73,18 @@ namespace TalreLio.CodeItRight.Rules.Naming {
         public override bool Check(IElementInfo element) {
             // A member is reported when its name equals the enum's name ignoring case, or starts
             // with the enum's name followed by an uppercase letter.
+            // The rule targets the enum: its members are checked, and the first one reported
+            // becomes the rule's element.
+            IEnumInfo enumInfo = element as IEnumInfo;
+            if (enumInfo != null) {
+                foreach (IMemberInfo member in enumInfo.GetMembers() ?? new IMemberInfo[0]) {
+                    if (member.ToEnumMemberInfo() != null && Check(member)) {
+                        this.Element = member;
+                        return true;
+                    }
+                }
+                return false;
+            }
             if (element != null) {
                 IEnumMemberInfo ei;
                 ei = element.ToEnumMemberInfo();

@@ -19,11 +19,11 @@ namespace TalreLio.CodeItRight.Rules.Naming
 		private const string TITLE = "Code region name should be pascal cased";
 		private const SeverityLevel SEVERITY = (SeverityLevel)2;
 		/// <summary>
-		/// Scope and target values are flag masks passed straight to the base rule; their meaning
-		/// is defined by the rule SDK, not here.
+		/// The scope value is a flag mask passed straight to the base rule; its meaning is defined
+		/// by the rule SDK, not here. The rule checks code regions.
 		/// </summary>
 		private const RuleScopes SCOPES = (RuleScopes)0x15A0FF;
-		private const RuleTargets AVAILABLE_TARGETS = (RuleTargets)0x800000;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.CodeRegions;
 
 		#endregion
 

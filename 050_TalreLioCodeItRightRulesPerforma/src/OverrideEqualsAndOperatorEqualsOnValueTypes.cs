@@ -72,7 +72,8 @@ namespace TalreLio.CodeItRight.Rules.Performance
         {
             if (element != null)
             {
-                ITypeMembersInfo typeInfo = element as ITypeMembersInfo;
+                // The rule's scope is the structure (RuleScopes.Struct), which the engine does not test.
+                ITypeMembersInfo typeInfo = element as IStructInfo;
                 if (typeInfo != null)
                 {
                     ProjectInfoLanguage projectInfoLanguage = typeInfo.Project.Language;

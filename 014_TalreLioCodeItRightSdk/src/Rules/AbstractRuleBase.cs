@@ -1262,6 +1262,11 @@ namespace TalreLio.CodeItRight.Sdk.Rules
                     list.Add(typeof(IVariableInfo));
                 }
                 
+                // Code and language targets: every code element (the rule checks the language where it must)
+                if ((targets & (RuleTargets.Code | RuleTargets.C | RuleTargets.VisualBasic | RuleTargets.VB6 | RuleTargets.AllLanguages)) != 0)
+                {
+                    list.Add(typeof(ICodeElementInfo));
+                }
 
                 // Check Namespace
                 if ((targets & RuleTargets.Namespace) ==

@@ -25,10 +25,14 @@ namespace TalreLio.Tests.Rules
             new[] { "NA00002", "SuffixToCheck=Ex", N("    public class Reader { }\n"), "" },
             new[] { "NA00003", "", C("        public void Read(int intValue) { }\n"), "NA00003 intValue 5" },
             new[] { "NA00003", "", C("        public void Read(int count) { }\n"), "" },
+            new[] { "NA00004", "Scopes=All", N("    public enum Color { ColorRed, Blue }\n"), "NA00004 ColorRed 3" },
             new[] { "NA00005", "Scopes=All NameToAvoid=Reserved", N("    public enum ReservedColor { Red }\n"), "NA00005 ReservedColor 3" },
             new[] { "NA00005", "Scopes=All NameToAvoid=Reserved", N("    public enum Color { Red }\n"), "" },
             new[] { "NA00006", "IdentifierCase=Pascal", N("    public class reader { }\n"), "NA00006 reader 3" },
             new[] { "NA00006", "IdentifierCase=Pascal", N("    public class Reader { }\n"), "" },
+            new[] { "NA00007", "Scopes=All", C("        public int count;\n        public int Count;\n"), "NA00007 Count 6" },
+            new[] { "NA00007", "Scopes=All", C("        public int count;\n        public int size;\n"), "" },
+            new[] { "NA00009", "Scopes=All", C("        public void Select() { }\n        public void Choose() { }\n"), "NA00009 Select 5" },
             new[] { "NA00010", "", N("    public class Reader { public virtual void Read(int count) { } }\n    public class FileReader : Reader\n    {\n        public override void Read(int size) { }\n    }\n"), "NA00010 size 6" },
             new[] { "NA00010", "", N("    public class Reader { public virtual void Read(int count) { } }\n    public class FileReader : Reader\n    {\n        public override void Read(int count) { }\n    }\n"), "" },
             new[] { "NA00011", "", C("        public void Count(int count) { }\n"), "NA00011 count 5" },
@@ -59,6 +63,7 @@ namespace TalreLio.Tests.Rules
             new[] { "NA00023", "PrefixToCheck=sh MustImplement=Sample.Shape", N(Shapes + "    public class Reader { public Circle shArea; }\n"), "" },
             new[] { "NA00024", "Scopes=All PrefixToCheck=sh MustImplement=Sample.Shape", N(Shapes + "    public class Reader { public Circle shArea; }\n"), "NA00024 shArea 5" },
             new[] { "NA00024", "Scopes=All PrefixToCheck=sh MustImplement=Sample.Shape", N(Shapes + "    public class Reader { public Circle area; }\n"), "" },
+            new[] { "NA00025", "", C("        #region read values\n        #endregion\n        #region Write\n        #endregion\n"), "NA00025 Code Region 5" },
             new[] { "NA00026", "Targets=Field", C("        private int Count;\n"), "NA00026 Count 5" },
             new[] { "NA00026", "Targets=Field", C("        private int count;\n"), "" },
         };
@@ -67,6 +72,8 @@ namespace TalreLio.Tests.Rules
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Naming", true))
             {
+                // A C# project tells names apart by case (NA00007 finds count and Count again each by its own name).
+                harness.Project.SetupGet(p => p.CaseSensitive).Returns(true);
                 harness.Reference(typeof(object), typeof(bool), typeof(FlagsAttribute), typeof(Exception), typeof(System.Collections.ICollection), typeof(System.Collections.IList), typeof(System.Collections.IEnumerable), typeof(System.Collections.CollectionBase));
                 return harness.Violations(harness.Rule(id, settings), "Sample.cs", source);
             }
