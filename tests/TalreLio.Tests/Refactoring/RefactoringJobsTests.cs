@@ -148,7 +148,7 @@ namespace TalreLio.Tests.Refactoring
 
             Assert.Equal(new[] { 3, 21 }, Lines(type.ProjectFileRegions));
             Assert.Equal(new[] { 22, 27 }, Lines(method.ProjectFileMemberRegions));
-            Assert.Equal(new[] { 5 }, Lines(indexer.ProjectFileMemberRegions));
+            Assert.Equal(new[] { 5, 22 }, Lines(indexer.ProjectFileMemberRegions));
             Assert.Equal(new[] { 20, 22, 23 }, Lines(local.ProjectFileRegions));
             Assert.Equal(new[] { 20 }, Lines(literals.ProjectFileSortedRegions));
             Assert.Equal(new[] { 10, 14, 15, 20, 23 }, Lines(field.ProjectFileSortedRegions));

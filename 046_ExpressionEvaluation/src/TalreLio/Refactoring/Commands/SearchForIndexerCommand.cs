@@ -58,7 +58,7 @@ namespace TalreLio.Refactoring.Commands
 
             #region ClassBase
             // Walks outward through enclosing types, narrowing the reach one level at a time. For
-            // example, a public indexer in a type marked internal becomes Protected|Internal, and
+            // example, a public indexer in a type marked internal becomes Internal, and
             // an enclosing private type then makes it Private.
             IClassBase clsIter = _currentType;
             while (clsIter.IsNestedType)
@@ -91,10 +91,10 @@ namespace TalreLio.Refactoring.Commands
             // anything.
             using (ClassHelper ch = new ClassHelper())
             {
-                if (mimToSearch == MemberModifiers.Public)
+                if (mimToSearch == MemberModifiers.Protected)
                 {
                     // A sealed type skips the solution-wide gather, because it has no subclasses
-                    // elsewhere. Public reach then scans only the declaring type.
+                    // elsewhere. Protected reach then scans only the declaring type.
                     if (!_currentType.IsSealed)
                         ch.GetClassesFromSolution(sn, pr, _currentType.Parent as IClassBase, allClasses, true);
                 }
@@ -108,7 +108,7 @@ namespace TalreLio.Refactoring.Commands
                         ch.GetClassesFromSolution(sn, pr, _currentType.Parent as IClassBase, allClasses, true);
                     ch.GetClassesFromProject(pr, _currentType, allClasses, false);
                 }
-                else if (mimToSearch == MemberModifiers.Protected)
+                else if (mimToSearch == MemberModifiers.Public)
                 {
                     ch.GetClassesFromSolution(sn, pr, _currentType, allClasses, false);
                 }
@@ -624,77 +624,75 @@ namespace TalreLio.Refactoring.Commands
         }
 
         /// <summary>
-        /// A name match alone is not a use. The identifier must resolve to this indexer from the
-        /// expression's own namespace declaration in its file.
+        /// An element access names no identifier for the indexer it calls (the tree holds its
+        /// target and its argument list): a use is an element access whose target's type gives
+        /// this indexer for the arguments.
         /// </summary>
         private void CheckExpressionForIndexer(string iName, IExpression expr)
         {
-            IType expr_owner = expr.ParentType;
-            IdentifierCollection invocations = expr.Identifiers;
-            for (int i = 0, idsCount = invocations.Count; i < idsCount; i++)
+            if (expr.ExpressionType == ExpressionType.ElementAccess && IsIndexerUse(expr))
             {
-                IIdentifier invocation = invocations[i];
-                if (iName.Equals(invocation.Name))
+                IExpression me = expr;
+                if (me.InnerExpressions.Count > 1)
                 {
-                    ExpressionIdentifierResolver exidr = new ExpressionIdentifierResolver(expr_owner.TypeDeclarations[expr.ProjectFile.FullName].NamespaceDeclaration, _currentType, (IMember)_indexer);
-
-                    bool b = exidr.ResolveIdentifierFromExpression(invocation, expr);
-
-                    if (b)
+                    // The second inner expression holds the arguments. Only a call
+                    // whose argument count equals the indexer's parameter count is
+                    // recorded, so calls to other overloads are left out.
+                    if (me.InnerExpressions[1].InnerExpressions.Count == _parametersCount)
                     {
-                        // Walks up to the nearest enclosing IndexerInitializer. A matched
-                        // identifier with no such ancestor records nothing.
-                        IExpression me = expr.Parent as IExpression;
-                        while (me != null && me.ExpressionType != ExpressionType.MemberInitializer)
+                        // The capacity given here is _parametersCount, and it matches
+                        // the number of argument regions that AddNamedParameterRegions
+                        // writes.
+                        RegionCollection regions = new RegionCollection(_parametersCount);
+                        this.AddNamedParameterRegions(me.InnerExpressions[1], regions);
+                        if (regions.Count > 0)
                         {
-                            me = me.Parent as IExpression;
-                        }
-                        if (me != null)
-                        {
-                            if (me.InnerExpressions.Count > 1)
+                            if (_isSearchForPreview)
                             {
-                                // The second inner expression holds the arguments. Only a call
-                                // whose argument count equals the indexer's parameter count is
-                                // recorded, so calls to other overloads are left out.
-                                if (me.InnerExpressions[1].InnerExpressions.Count == _parametersCount)
+                                try
                                 {
-                                    // The capacity given here is _parametersCount, and it matches
-                                    // the number of argument regions that AddNamedParameterRegions
-                                    // writes.
-                                    RegionCollection regions = new RegionCollection(_parametersCount);
-                                    this.AddNamedParameterRegions(me.InnerExpressions[1], regions);
-                                    if (regions.Count > 0)
-                                    {
-                                        if (_isSearchForPreview)
-                                        {
-                                            try
-                                            {
-                                                // The first argument's region is the key in the
-                                                // preview table. A repeated key throws, and the
-                                                // error goes to the handled-exception service.
-                                                _memberRegionTable.Add(regions[0], expr.ParentMember);  // (region, theMemberBeingSearched        
-                                            }
-                                            catch (System.Exception ex)
-                                            {
-                                                IHandledExceptionService hes = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
-                                                hes.HandledExceptionHandler(ex);
-                                            }
-                                        }
-                                        IProjectFile pf = expr.ProjectFile;
-                                        MemberRegionCollection mrc = new MemberRegionCollection(1);
-                                        mrc.Add(expr, regions);
-                                        ProjectFileMemberRegions pfrc = new ProjectFileMemberRegions(pf, mrc);
-                                        // Each match adds its own entry under the file's full
-                                        // name. One file can therefore receive many entries, one
-                                        // per use found.
-                                        _projectFileMemberRegions.Add(pf.FullName, pfrc);
-                                    }
+                                    // The first argument's region is the key in the
+                                    // preview table. A repeated key throws, and the
+                                    // error goes to the handled-exception service.
+                                    _memberRegionTable.Add(regions[0], expr.ParentMember);  // (region, theMemberBeingSearched        
+                                }
+                                catch (System.Exception ex)
+                                {
+                                    IHandledExceptionService hes = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
+                                    hes.HandledExceptionHandler(ex);
                                 }
                             }
+                            IProjectFile pf = expr.ProjectFile;
+                            MemberRegionCollection mrc = new MemberRegionCollection(1);
+                            mrc.Add(expr, regions);
+                            ProjectFileMemberRegions pfrc = new ProjectFileMemberRegions(pf, mrc);
+                            // Each match adds its own entry under the file's full
+                            // name. One file can therefore receive many entries, one
+                            // per use found.
+                            _projectFileMemberRegions.Add(pf.FullName, pfrc);
                         }
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Evaluates the element access as the resolvers do; an error is logged and gives no use.
+        /// </summary>
+        private bool IsIndexerUse(IExpression expr)
+        {
+            try
+            {
+                TalreLio.Refactoring.ExpressionEvaluator.ExpressionEvaluator.Evaluate(expr, expr.ProjectFile.Project.CaseSensitive);
+                IClassInterface target = expr.InnerExpressions[0].Value as IClassInterface;
+                return target != null && IndexerResolver.FindIndexer(target, expr.InnerExpressions[1], true) == _indexer;
+            }
+            catch (System.Exception ex)
+            {
+                IHandledExceptionService hes = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
+                hes.LogExceptionHandler(ex);
+            }
+            return false;
         }
 
         /// <summary>
@@ -713,22 +711,22 @@ namespace TalreLio.Refactoring.Commands
         }
 
         /// <summary>
-        /// Returns None when neither operand's bits decide the result, for example a public member
+        /// Returns None when neither operand's bits decide the result, for example a protected member
         /// of a type with no access bits, or a member with no access bits. The caller treats None
         /// from an outer type as private, so a None here always narrows the search.
         /// </summary>
         private MemberModifiers EvaluateModifierDependency(MemberModifiers typeModifiers, MemberModifiers memberModifiers)
         {
-            // The checks run in a fixed order: the member's private, then public, then internal,
-            // then protected bits. The first match wins, so a member carrying both protected and
+            // The checks run in a fixed order: the member's private, then protected, then internal,
+            // then public bits. The first match wins, so a member carrying both protected and
             // internal bits is handled by the internal branch and comes out as Internal.
             if ((memberModifiers & MemberModifiers.Private) == MemberModifiers.Private)
             {
                 return MemberModifiers.Private;
             }
-            // A public member takes the narrower reach of its type. A private type gives Private,
-            // an internal type gives Protected|Internal, and a protected type gives Public.
-            if ((memberModifiers & MemberModifiers.Public) == MemberModifiers.Public)
+            // A protected member takes the narrower reach of its type. A private type gives Private,
+            // an internal type gives Protected|Internal, and a public type gives Protected.
+            if ((memberModifiers & MemberModifiers.Protected) == MemberModifiers.Protected)
             {
                 if ((typeModifiers & MemberModifiers.Private) == MemberModifiers.Private)
                 {
@@ -738,13 +736,13 @@ namespace TalreLio.Refactoring.Commands
                 {
                     return MemberModifiers.Protected | MemberModifiers.Internal;
                 }
-                if ((typeModifiers & MemberModifiers.Protected) == MemberModifiers.Protected)
+                if ((typeModifiers & MemberModifiers.Public) == MemberModifiers.Public)
                 {
-                    return MemberModifiers.Public;
+                    return MemberModifiers.Protected;
                 }
                 return MemberModifiers.None;
             }
-            // An internal member stays Internal whether the type is internal or protected. A
+            // An internal member stays Internal whether the type is internal or public. A
             // private type still gives Private.
             if ((memberModifiers & MemberModifiers.Internal) == MemberModifiers.Internal)
             {
@@ -756,15 +754,15 @@ namespace TalreLio.Refactoring.Commands
                 {
                     return MemberModifiers.Internal;
                 }
-                if ((typeModifiers & MemberModifiers.Protected) == MemberModifiers.Protected)
+                if ((typeModifiers & MemberModifiers.Public) == MemberModifiers.Public)
                 {
                     return MemberModifiers.Internal;
                 }
                 return MemberModifiers.None;
             }
-            // A protected member keeps Protected only inside a protected type. An internal type
+            // A public member keeps Public only inside a public type. An internal type
             // gives Internal and a private type gives Private.
-            if ((memberModifiers & MemberModifiers.Protected) == MemberModifiers.Protected)
+            if ((memberModifiers & MemberModifiers.Public) == MemberModifiers.Public)
             {
                 if ((typeModifiers & MemberModifiers.Private) == MemberModifiers.Private)
                 {
@@ -774,9 +772,9 @@ namespace TalreLio.Refactoring.Commands
                 {
                     return MemberModifiers.Internal;
                 }
-                if ((typeModifiers & MemberModifiers.Protected) == MemberModifiers.Protected)
+                if ((typeModifiers & MemberModifiers.Public) == MemberModifiers.Public)
                 {
-                    return MemberModifiers.Protected;
+                    return MemberModifiers.Public;
                 }
                 return MemberModifiers.None;
             }
