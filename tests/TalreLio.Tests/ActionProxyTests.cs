@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 namespace TalreLio.Tests
@@ -51,6 +52,29 @@ namespace TalreLio.Tests
             string log = Run("path=/nonexistent/Package.dll action=install");
             Assert.Contains("Error: TalreLio.GhostDoc.ActionProxy:  System.IO.FileNotFoundException", log);
             Assert.DoesNotContain("run install action", log);
+        }
+
+        [Fact]
+        public void InstallsThePackageAndUninstallsIt()
+        {
+            string package = RemoteLoaderTests.Out("DocumentationMaintenance.dll");
+            string setup = RemoteLoaderTests.Out("GhostDocSetup.xml");
+            const string Key = @"SOFTWARE\TalreLio\CodeIt.Right";
+            Assert.Contains("run install action", Run("path=" + package + " action=install VS2015=1 EnableSpellChecking=1"));
+            Assert.Contains("<VS2015 integration=\"yes\"", File.ReadAllText(setup));
+            Assert.Equal("1", Registry.LocalMachine.OpenSubKey(Key).GetValue("EnableSpellChecking"));
+            Run("path=" + package + " action=Uninstall");
+            Assert.False(File.Exists(setup)); // (Mono's registry keeps what this process read, so the removed value is not read back)
+        }
+
+        [Fact]
+        public void DoesNothingForAnUnknownActionAndFailsWithoutOne()
+        {
+            string package = RemoteLoaderTests.Out("DocumentationMaintenance.dll");
+            string log = Run("path=" + package + " action=repair x=1");
+            Assert.Contains("action=repair x=1", log);
+            Assert.DoesNotContain("Error", log);
+            Assert.Contains("Error: TalreLio.GhostDoc.ActionProxy:  System.NullReferenceException", Run("path=" + package + " x=1 y=2"));
         }
     }
 }

@@ -1,0 +1,22 @@
+using System;
+using System.Collections;
+using System.IO;
+using TalreLio.GhostDoc.Package;
+
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// UpdateInstaller.UpdateCustomConfigurations: the configurations of the configuration folder
+    /// go into a backup folder of their own (named by the time) under the backup base.
+    /// </summary>
+    internal static class GlyphMarker67
+    {
+        public static readonly Action<UpdateInstaller, IDictionary, string, string, string> Primary = (installer, savedState, targetDir, backupDirBase, configurationDir) =>
+        {
+            if (Directory.Exists(configurationDir))
+            {
+                SingletonHolder465.Default(configurationDir, Path.Combine(backupDirBase, DateTime.Now.ToString("yyyyMMddHHmmss")));
+            }
+        };
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using TalreLio.Core.Utils;
+using TalreLio.GhostDoc.Package;
+
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// UpdateInstaller.DisableRemovedPlugins: each plug-in named in the parameters
+    /// ("RemovedPlugins", separated by ';') is switched off in the product's settings.
+    /// </summary>
+    internal static class InstanceHolder0812
+    {
+        public static readonly Action<UpdateInstaller, IDictionary> Shared = (installer, parameters) =>
+        {
+            if (!SingletonHolder0872.DefaultInstance(installer, parameters, "RemovedPlugins"))
+            {
+                return;
+            }
+            foreach (string plugin in ((string)parameters["RemovedPlugins"]).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                RegistryAccess.SetGlobalStringRegistryValue(plugin, "0");
+            }
+        };
+    }
+}

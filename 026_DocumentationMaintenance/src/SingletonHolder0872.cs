@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using TalreLio.GhostDoc.Package;
+
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// UpdateInstaller.CheckSavedState: whether the state holds a value under the name.
+    /// </summary>
+    internal static class SingletonHolder0872
+    {
+        public static readonly Func<UpdateInstaller, IDictionary, string, bool> DefaultInstance = (installer, savedState, name) =>
+            savedState != null && savedState.Contains(name) && !string.IsNullOrEmpty(savedState[name] as string);
+    }
+}

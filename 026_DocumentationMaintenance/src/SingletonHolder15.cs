@@ -1,0 +1,12 @@
+using System;
+
+namespace DocumentationMaintenance
+{
+    /// <summary>
+    /// UpdateInstaller.InitializeStatics: the installer keeps no static state, so there is nothing to set up.
+    /// </summary>
+    internal static class SingletonHolder15
+    {
+        public static readonly Action Default = () => { };
+    }
+}
