@@ -1,7 +1,4 @@
 using System;
-using TalreLio.CodeItRight.Sdk;
-using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
@@ -32,6 +29,7 @@ namespace TalreLio.Tests.Rules
             new[] { "NA00006", "IdentifierCase=Pascal", N("    public class Reader { }\n"), "" },
             new[] { "NA00007", "Scopes=All", C("        public int count;\n        public int Count;\n"), "NA00007 Count 6" },
             new[] { "NA00007", "Scopes=All", C("        public int count;\n        public int size;\n"), "" },
+            new[] { "NA00008", "Scopes=All ForbiddenChar=_", N("    public class Order_Line { }\n    public class OrderLine { }\n"), "NA00008 Order_Line 3" },
             new[] { "NA00009", "Scopes=All", C("        public void Select() { }\n        public void Choose() { }\n"), "NA00009 Select 5" },
             new[] { "NA00010", "", N("    public class Reader { public virtual void Read(int count) { } }\n    public class FileReader : Reader\n    {\n        public override void Read(int size) { }\n    }\n"), "NA00010 size 6" },
             new[] { "NA00010", "", N("    public class Reader { public virtual void Read(int count) { } }\n    public class FileReader : Reader\n    {\n        public override void Read(int count) { }\n    }\n"), "" },
@@ -89,22 +87,6 @@ namespace TalreLio.Tests.Rules
             Assert.Equal("The name XMLReader has the long (with three or more letters) acronym XML, which is not pascal cased.", Found(Cases[0][0], Cases[0][1], Cases[0][2])[0].Description.Trim());
             // The configured prefix decides: strName keeps once the prefix to check is "m_".
             Assert.Empty(Found("NA00019", "PrefixToCheck=m_ PrefixToReplace=x", C("        public string strName;\n")));
-        }
-
-        [Fact]
-        public void NamesWithTheConfiguredCharacterAreReported()
-        {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Naming"))
-            {
-                // NA00008's targets are languages (RuleTargets.C, VisualBasic ...), which the engine maps to no
-                // element, so it is checked directly on a class here.
-                IRule chars = harness.Rule("NA00008");
-                chars.GetType().GetProperty("ForbiddenChar").SetValue(chars, '_');
-                Assert.True(chars.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "Order_Line").Object)));
-                Assert.False(chars.Check(CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "OrderLine").Object)));
-                chars.Element = CodeElementInfoFactory.GetClassInfo(RuleHarness.Type<IClass>("Sample", "Order_Line").Object);
-                Assert.Contains("Order_Line contains the character _", chars.ViolationDescription);
-            }
         }
     }
 }
