@@ -1,8 +1,5 @@
 using System.Linq;
-using Moq;
-using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
-using TalreLio.CodeObjectModel.Reflection;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
@@ -17,7 +14,7 @@ namespace TalreLio.Tests.Rules
 
         private const string Throws = "using System;\nnamespace Sample {\npublic class Thrower {\n    public void Run() {\n        try { Run(); }\n        catch (Exception ex) { throw ex; }\n        try { Run(); }\n        catch (Exception ex) { throw; } } } }";
 
-        private const string Raises = "using System;\nnamespace Sample {\npublic class Raiser {\n    public void Run() {\n        throw new Exception();\n        throw new ArgumentException(); } } }";
+        private const string Raises = "using System;\nnamespace Sample {\npublic class Raiser {\n    public void Run() {\n        throw new Exception();\n        throw new ArgumentException();\n        try { Run(); }\n        catch (Exception) { throw; } } } }";
 
         [Fact]
         public void ACatchOfAListedOrOfEveryExceptionIsReported()
@@ -45,36 +42,10 @@ namespace TalreLio.Tests.Rules
                 // A catch that throws its exception again by name (the second one rethrows).
                 Assert.Equal(new[] { "EX00004 Statement 6" }, harness.Violations("EX00004", "Throws.cs", Throws).Select(v => v.ToString()));
 
-                // The raise of a listed exception type (System.ArgumentException is not listed).
+                // The raise of a listed exception type (System.ArgumentException is not listed; a rethrow raises none).
                 IRule doNotRaise = harness.Rule("EX00003");
                 doNotRaise.GetType().GetProperty("Exceptions").SetValue(doNotRaise, "System.Exception", null);
                 Assert.Equal(new[] { "EX00003 Statement 5" }, harness.Violations(doNotRaise, "Raises.cs", Raises).Select(v => v.ToString()));
-            }
-        }
-
-        // A statement of kind <type> at line 6 of Sample.Worker.Run.
-        private static TalreLio.CodeItRight.Sdk.Core.Reflection.IElementInfo Statement(RuleHarness harness, StatementType type)
-        {
-            var worker = RuleHarness.Type<IClass>("Sample", "Worker");
-            var method = RuleHarness.Member<IMethod>(worker.Object, "Run", MemberModifiers.Public, 4);
-            method.SetupGet(m => m.Parameters).Returns(new ParameterCollection());
-            method.SetupGet(m => m.ReturnType).Returns(RuleHarness.ReturnType("System.Void"));
-            var statement = new Mock<IStatement> { DefaultValue = DefaultValue.Mock };
-            statement.SetupGet(s => s.StatementType).Returns(type);
-            statement.SetupGet(s => s.Member).Returns(method.Object);
-            statement.SetupGet(s => s.Region).Returns(Mock.Of<IRegion>(r => r.StartLine == 6 && r.EndLine == 6));
-            statement.SetupGet(s => s.Expressions).Returns(new ExpressionCollection());
-            harness.Declare(worker, method.Object);
-            return CodeElementInfoFactory.GetStatementElementInfo(statement.Object);
-        }
-
-        [Fact]
-        public void ARethrowIsNotARaisedException()
-        {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.ExceptionHandling"))
-            {
-                // A throw that creates no exception (a rethrow) is not reported.
-                Assert.False(harness.Rule("EX00003").Check(Statement(harness, StatementType.Throw)));
             }
         }
     }
