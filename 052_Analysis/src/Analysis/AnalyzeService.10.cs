@@ -9,6 +9,14 @@ using TalreLio.Core.Services;
     internal sealed partial class AnalyzeService: AbstractService, IAnalyzeService
 {
 	/// <summary>
+	/// The expression kinds the walk checks against the rules (a member access too, so rules
+	/// reading a property such as Response.Expires or this.Member see it).
+	/// </summary>
+	internal static readonly ExpressionType[] CheckedExpressionTypes = { ExpressionType.AnonymousMethod, ExpressionType.ElementAccess,
+		ExpressionType.ArrayCreation, ExpressionType.MultiDimensionalArray, ExpressionType.Creation, ExpressionType.Invocation,
+		ExpressionType.BaseAccess, ExpressionType.MemberAccess };
+
+	/// <summary>
 	/// Runs the active rules on an expression and then on every nested expression beneath it. A
 	/// null expression does nothing.
 	/// </summary>
@@ -19,9 +27,7 @@ using TalreLio.Core.Services;
 			// Only these expression types are checked against the rules. Expressions of any other
 			// type are not checked themselves, but their inner expressions are still visited
 			// below.
-			if( expression.ExpressionType == ExpressionType.AnonymousMethod || expression.ExpressionType == ExpressionType.ElementAccess
-				|| expression.ExpressionType == ExpressionType.ArrayCreation || expression.ExpressionType == ExpressionType.MultiDimensionalArray
-				|| expression.ExpressionType == ExpressionType.Creation || expression.ExpressionType == ExpressionType.Invocation || expression.ExpressionType == ExpressionType.BaseAccess )
+			if( Array.IndexOf( CheckedExpressionTypes, expression.ExpressionType ) >= 0 )
 			{
 				LogUnhandledException( "AnalyzeService -> AnalyzeExpression -> expression, type:" + expression.ExpressionType + ", line: " + ( expression.Region ==
 					null ? "-1" : expression.Region.StartLine.ToString() ) );

@@ -257,9 +257,8 @@ namespace TalreLio.Tests.Rules
             }
         }
 
-        // AnalyzeExpression: only these expression kinds are checked (those the model declares); inner expressions are walked.
-        private static readonly ExpressionType[] CheckedExpressions = new[] { "AnonymousMethod", "ElementAccess", "ArrayCreation", "MultiDimensionalArray", "Creation", "Invocation", "BaseAccess" }
-            .Where(n => Enum.IsDefined(typeof(ExpressionType), n)).Select(n => (ExpressionType)Enum.Parse(typeof(ExpressionType), n)).ToArray();
+        // AnalyzeExpression: only the expression kinds the walk lists are checked; inner expressions are walked.
+        private static readonly ExpressionType[] CheckedExpressions = global::Analysis.AnalyzeService.CheckedExpressionTypes;
 
         private static System.Collections.Generic.IEnumerable<IElementInfo> ExpressionElements(IExpression expression)
         {
