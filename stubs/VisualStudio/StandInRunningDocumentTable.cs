@@ -7,7 +7,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace VisualStudio.StandIn
 {
-    public class StandInRunningDocumentTable : IVsRunningDocumentTable
+    public class StandInRunningDocumentTable : IVsRunningDocumentTable, SVsRunningDocumentTable
     {
         private readonly Dictionary<uint, IVsRunningDocTableEvents> sinks = new Dictionary<uint, IVsRunningDocTableEvents>();
         private uint lastCookie;
@@ -49,9 +49,10 @@ namespace VisualStudio.StandIn
             throw new NotImplementedException();
         }
 
+        /// <summary>No document is registered: no cookie names one (E_INVALIDARG).</summary>
         public int NotifyDocumentChanged(uint dwCookie, uint grfDocChanged)
         {
-            throw new NotImplementedException();
+            return unchecked((int)0x80070057);
         }
 
         public int NotifyOnAfterSave(uint dwCookie)
@@ -90,9 +91,10 @@ namespace VisualStudio.StandIn
             return 0;
         }
 
+        /// <summary>No document is registered: no cookie names one (E_INVALIDARG).</summary>
         public int UnlockDocument(uint grfRDTLockType, uint dwCookie)
         {
-            throw new NotImplementedException();
+            return unchecked((int)0x80070057);
         }
 
         public int UnregisterDocumentLockHolder(uint dwLHCookie)

@@ -71,3 +71,11 @@ intptr_t SendMessage(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lpa
     (void)hwnd; (void)msg; (void)wparam; (void)lparam;
     return 0;
 }
+
+/* user32 SetParent: the analysis window's pane puts its window in the IDE's document frame. The stand-in IDE's frame is
+   a managed form that takes the pane's control itself, so the window is not moved here; no previous parent (0). */
+void *SetParent(void *child, void *parent)
+{
+    (void)child; (void)parent;
+    return 0;
+}

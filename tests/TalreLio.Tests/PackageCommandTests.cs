@@ -140,6 +140,20 @@ namespace TalreLio.Tests
             Assert.Equal(OLECMDF.OLECMDF_SUPPORTED, off);
         }
 
+        [Fact]
+        public void AnalysisWindowOpensTheSolutionsDataFileWithTheViolationsGrid()
+        {
+            // The IDE's running document table, as the example host offers it; the window (8758) opens S.crdata in the
+            // package's editor, whose pane holds the violations grid.
+            ((System.ComponentModel.Design.IServiceContainer)package).AddService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable), new StandInRunningDocumentTable());
+            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8758));
+            var editors = (StandInUIShellOpenDocument)((System.IServiceProvider)package).GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument));
+            Assert.Equal(Path.Combine(folder, "S.crdata"), editors.Frames.Single().Document);
+            Assert.Equal("CrdataEditorPane", editors.Frames[0].Pane.GetType().Name);
+            var grid = ((ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService))).SolutionView();
+            Assert.Same(editors.Frames[0].Pane, grid.Parent.Parent.Parent.Parent);
+        }
+
         // The last run's violations (the analysis window, 8758, which would list them, does not open here).
         private static IRule[] Violations()
         {

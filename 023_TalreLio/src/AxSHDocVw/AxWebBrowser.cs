@@ -1,5 +1,6 @@
 // Interop wrapper source (AxSHDocVw) for the web browser ActiveX control. No ActiveX runs here: this control keeps
-// the page it was sent to as an HTML document (mshtml stand-in) and raises the navigation events the forms handle.
+// the page it was sent to as an HTML document (mshtml stand-in) and raises the navigation events the forms handle,
+// DWebBrowserEvents' BeforeNavigate also to the sinks advised at its browser object (GetOcx).
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -10,6 +11,7 @@ namespace AxSHDocVw
     public class AxWebBrowser : Control, ISupportInitialize
     {
         private readonly AxWebBrowserEventMulticaster eventMulticaster;
+        private readonly SHDocVw.WebBrowserOcx ocx = new SHDocVw.WebBrowserOcx();
         private mshtml.HTMLDocument document;
         private string locationUrl = string.Empty;
 
@@ -32,9 +34,10 @@ namespace AxSHDocVw
             get { return locationUrl; }
         }
 
+        /// <summary>The browser object: its connection points take the DWebBrowserEvents sinks.</summary>
         public object GetOcx()
         {
-            return this;
+            return ocx;
         }
 
         public void BeginInit()
@@ -54,6 +57,13 @@ namespace AxSHDocVw
             object target = url;
             bool cancel = false;
             eventMulticaster.BeforeNavigate2(this, ref target, ref flags, ref targetFrameName, ref postData, ref headers, ref cancel);
+            foreach (SHDocVw.DWebBrowserEvents sink in ocx.Sinks(typeof(SHDocVw.DWebBrowserEvents).GUID))
+            {
+                if (!cancel)
+                {
+                    sink.BeforeNavigate(Convert.ToString(target), Convert.ToInt32(flags), Convert.ToString(targetFrameName), ref postData, Convert.ToString(headers), ref cancel);
+                }
+            }
             if (cancel)
             {
                 return;

@@ -107,6 +107,9 @@ namespace VisualStudio.StandIn.Host
             Offer(services, offered, typeof(SVsSolution), solution);
             Offer(services, offered, typeof(IVsSolution), solution);
             Offer(services, offered, typeof(SVsTextManager), new StandInTextManager());
+            var editors = new StandInUIShellOpenDocument(services);
+            Offer(services, offered, typeof(SVsUIShellOpenDocument), editors);
+            Offer(services, offered, typeof(SVsRegisterEditors), editors);
         }
 
         /// <summary>A managed-package-framework container keys its services by GUID (SDTE is also _DTE and DTE, SVsShell also

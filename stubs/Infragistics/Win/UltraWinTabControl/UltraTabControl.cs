@@ -8,7 +8,7 @@ namespace Infragistics.Win.UltraWinTabControl
     using Infragistics.Win.UltraWinTabs;
     using Appearance = Infragistics.Win.Appearance;
 
-    public class UltraTabControl : TabControl
+    public partial class UltraTabControl : TabControl
     {
         private UltraTab lastTab;
 
