@@ -651,8 +651,8 @@ namespace DocComments
             IProject currentCodeProject = null;
             if (projectService.CurrentOpenSolution != null)
             {
-                // The parsed solution is looked up by the Visual Studio project name.
-                currentCodeProject = projectService.CurrentOpenSolution.Projects[currentProject.Name];
+                // The parsed solution is looked up by the Visual Studio project's file (it keys its projects by file name).
+                currentCodeProject = projectService.CurrentOpenSolution.Projects[currentProject.FullName];
             }
 
             if (currentCodeProject == null)

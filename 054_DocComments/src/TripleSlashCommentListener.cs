@@ -180,11 +180,11 @@ namespace DocComments
 
         }
         /// <summary>
-        /// Reads the first 16 bits at the pointer as a UTF-16 character.
+        /// Reads the typed character from the command's VARIANT argument.
         /// </summary>
         private static char GetCharFromPointer(IntPtr pointer)
         {
-            return (char)Marshal.ReadInt16(pointer);
+            return (char)(ushort)Marshal.GetObjectForNativeVariant(pointer);
         }
         private static bool ProcessKeyStroke(char key)
         {

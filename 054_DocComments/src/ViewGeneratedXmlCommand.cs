@@ -378,8 +378,8 @@ class ViewGeneratedXmlCommand : CursorCodeResolver {
 			.Services.GetService(typeof(IProjectService));
 		IProject project = null;
 		if (projectService.CurrentOpenSolution != null) {
-			// The solution's project is looked up by the DTE project name.
-			project = projectService.CurrentOpenSolution.Projects[aData.Name];
+			// The solution's project is looked up by the DTE project's file (the solution keys its projects by file name).
+			project = projectService.CurrentOpenSolution.Projects[aData.FullName];
 		}
 
 		IProjectFile currentFile = null;

@@ -7,7 +7,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace VisualStudio.StandIn
 {
-    public class StandInTextManager : IVsTextManager, SVsTextManager
+    public partial class StandInTextManager : IVsTextManager, SVsTextManager
     {
         private const int FirstCustomMarkerType = 100;
         private readonly Dictionary<Guid, int> markerTypes = new Dictionary<Guid, int>();

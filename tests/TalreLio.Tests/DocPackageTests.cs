@@ -42,27 +42,31 @@ namespace TalreLio.Tests
 
         // Document This (8194) from the host's command line, as the README starts it: the comment generated for the
         // member or type under the caret is written above it in the file, at its indent, the rule's end marker removed.
+        // Typing /// on the empty line above a method (the package's keystroke filter on the text view) runs it the same.
         [Theory]
-        [InlineData("Calc.cs", 7, "public int Add", "        /// <param name=\"first\">The first.</param>")]
-        [InlineData("Calc.cs", 5, "public int Total", "        /// Gets or sets the total.")]
-        [InlineData("Calc.cs", 3, "public class Calc", "    /// </summary>")]
-        [InlineData("vb/Calc.vb", 2, "Public Function Add", "    ''' <param name=\"first\">The first.</param>")]
-        public void DocumentThisWritesTheCommentAboveTheMember(string name, int line, string member, string expected)
+        [InlineData("Calc.cs", 7, "public int Add", "        /// <param name=\"first\">The first.</param>", null)]
+        [InlineData("Calc.cs", 5, "public int Total", "        /// Gets or sets the total.", null)]
+        [InlineData("Calc.cs", 3, "public class Calc", "    /// </summary>", null)]
+        [InlineData("vb/Calc.vb", 2, "Public Function Add", "    ''' <param name=\"first\">The first.</param>", null)]
+        [InlineData("Calc.cs", 6, "public int Add", "        /// <param name=\"second\">The second.</param>", "///")]
+        public void DocumentThisWritesTheCommentAboveTheMember(string name, int line, string member, string expected, string typed)
         {
             string file = Path.Combine(dir, name);
-            string arguments = string.Format("\"{0}\" \"{1}\" TalreLio.GhostDoc.VsPackage \"{2}\" --caret \"{3}:{4}:20\" --group {5} 8194",
-                RemoteLoaderTests.Out("VisualStudioHost.exe"), RemoteLoaderTests.Out("DocComments.dll"), Path.Combine(Path.GetDirectoryName(file), "Demo.sln"), file, line, Group);
+            string arguments = string.Format("\"{0}\" \"{1}\" TalreLio.GhostDoc.VsPackage \"{2}\" --caret \"{3}:{4}:{6}\" --group {5} {7}",
+                RemoteLoaderTests.Out("VisualStudioHost.exe"), RemoteLoaderTests.Out("DocComments.dll"), Path.Combine(Path.GetDirectoryName(file), "Demo.sln"), file, line, Group,
+                typed == null ? 20 : 1, typed == null ? "8194" : "--type " + typed);
             using (Process host = Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
             {
                 string output = host.StandardOutput.ReadToEnd();
                 Assert.True(host.WaitForExit(120000));
-                Assert.Contains("command 8194: executed (0)", output);
+                Assert.Contains(typed == null ? "command 8194: executed (0)" : "", output);
             }
             string[] lines = File.ReadAllLines(file);
             int at = Array.FindIndex(lines, l => l.Contains(member));
             string prefix = expected.Trim().Substring(0, 3);
             Assert.Contains(expected, lines.Take(at).SkipWhile(l => !l.Trim().StartsWith(prefix + " <summary>")));
             Assert.StartsWith(prefix, lines[at - 1].Trim());
+            Assert.DoesNotContain(typed ?? "-", lines.Select(l => l.Trim()));
             Assert.DoesNotContain("{CC2D43FA", string.Join("\n", lines));
         }
 

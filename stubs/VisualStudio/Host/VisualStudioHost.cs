@@ -1,6 +1,7 @@
 // Example host standing in for Visual Studio (devenv): creates a package, gives it the IDE's services, runs its
-// initialization, raises the end of the shell's load, opens a solution and a file with the caret where asked,
-// invokes commands by their IDs through the package's IOleCommandTarget, then saves the open files.
+// initialization, raises the end of the shell's load, opens a solution (telling the package's solution-event sinks) and
+// a file with the caret where asked, types text there through a text view when asked, invokes commands by their IDs
+// through the package's IOleCommandTarget, then saves the open files.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
@@ -18,7 +19,7 @@ namespace VisualStudio.StandIn.Host
     public static class VisualStudioHost
     {
         private const string Usage =
-            "VisualStudioHost <package.dll> <package type> <solution.sln> [--caret <file>[:<line>[:<column>]]] --group <command group guid> <command id>...";
+            "VisualStudioHost <package.dll> <package type> <solution.sln> [--caret <file>[:<line>[:<column>]] [--type <text>]] --group <command group guid> <command id>...";
 
         public static int Main(string[] args)
         {
@@ -27,7 +28,7 @@ namespace VisualStudio.StandIn.Host
                 Console.Error.WriteLine(Usage);
                 return 2;
             }
-            string caret = null;
+            string caret = null, typed = null;
             Guid group = Guid.Empty;
             var commands = new System.Collections.Generic.List<uint>();
             for (int i = 3; i < args.Length; i++)
@@ -35,6 +36,10 @@ namespace VisualStudio.StandIn.Host
                 if (args[i] == "--caret")
                 {
                     caret = args[++i];
+                }
+                else if (args[i] == "--type")
+                {
+                    typed = args[++i];
                 }
                 else if (args[i] == "--group")
                 {
@@ -60,9 +65,21 @@ namespace VisualStudio.StandIn.Host
                 return 3;
             }
             dte.Solution.Open(args[2]);
+            var vsSolution = ((System.IServiceProvider)package).GetService(typeof(SVsSolution)) as StandInVsSolution;
+            if (vsSolution != null)
+            {
+                vsSolution.RaiseAfterOpenSolution();
+            }
             if (caret != null)
             {
                 OpenAt(dte, caret);
+                if (typed != null)
+                {
+                    // The file's window opens with a text view, which the text manager announces; the text is typed there.
+                    var view = new StandInTextView(dte);
+                    ((StandInTextManager)((System.IServiceProvider)package).GetService(typeof(SVsTextManager))).RegisterView(view);
+                    view.Type(typed);
+                }
             }
             int result = 0;
             foreach (uint command in commands)
