@@ -309,7 +309,7 @@ namespace DocumentationMaintenance
                             new TalreLio.GhostDoc.RuleConfiguration();
 
                         ruleConfiguration.CopyFrom(
-                            ruleConfigurationFile.GetRuleConfiguration());
+                            ruleConfigurationFile.Configuration);
 
                         using (TalreLio.GhostDoc.Gui.SelectTemplateForm selectTemplateForm =
                                     new SelectTemplateForm(ruleConfiguration, removeDefaultCommentsLibraryPath))

@@ -49,7 +49,7 @@ namespace DocumentationMaintenance
 			FieldRuleArgs args = new FieldRuleArgs(Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex,
 				ReturnType, IsReturnNullable, sourceText, generatedComment, String.Empty, language2, null);
 			// Enum members are matched against the default field rules, and throw if none matches.
-			FieldRule rule = Rules().DefaultFieldRules.Match(args);
+			FieldRule rule = Rules().FieldRules.FindMatchingRule(args);
 			if (rule == null)
 			{
 				throw new InvalidOperationException("No default rule for fields found.");

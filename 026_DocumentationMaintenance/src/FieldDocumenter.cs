@@ -84,7 +84,7 @@ namespace DocumentationMaintenance
 				ReturnType, IsReturnNullable, sourceText, generatedComment, String.Empty, language2, null);
 			// Matching runs before the exclude and inheritdoc checks, so a missing default rule
 			// throws even for members that would be skipped.
-			FieldRule rule = Rules().DefaultFieldRules.Match(args);
+			FieldRule rule = Rules().FieldRules.FindMatchingRule(args);
 			if (rule == null)
 			{
 				throw new InvalidOperationException("No default rule for fields found.");

@@ -490,7 +490,7 @@ namespace DocumentationMaintenance
                 try
                 {
                     // The backup writes the configuration to import, not the current one.
-                    _configToImport.BackupDataTo(sfiledlg.FileName);
+                    _configToImport.Save(sfiledlg.FileName);
                 }
                 catch (Exception ex)
                 {

@@ -137,7 +137,7 @@ namespace DocumentationMaintenance
         /// </summary>
         public new void Refresh()
         {
-            StorableStringCollection noTheWords = config.NoTheWordsCollection;
+            StorableStringCollection noTheWords = config.NoTheWords;
             if (noTheWords != null)
             {
                 noTheWords.Clear();
@@ -150,7 +150,7 @@ namespace DocumentationMaintenance
         /// </summary>
         private void LoadConfig(RuleConfiguration config)
         {
-            StorableStringCollection noTheWords = config.NoTheWordsCollection;
+            StorableStringCollection noTheWords = config.NoTheWords;
             if (noTheWords != null)
             {
                 edtNoTheWords.Items.Clear();
