@@ -25,7 +25,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 		private const string TITLE						= "Method security should be a superset of type";
 		private const SeverityLevel SEVERITY		    = SeverityLevel.Information;
 		private const RuleScopes SCOPES				    = RuleScopes.EntireProject;
-		private const RuleTargets AVAILABLE_TARGETS     = RuleTargets.Project;
+		private const RuleTargets AVAILABLE_TARGETS     = RuleTargets.Method;
 		#endregion
 
 		#region Fields

@@ -27,7 +27,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 		private const string TITLE = "Wrap vulnerable finally clauses in outer try";
 		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		private const RuleScopes SCOPES = RuleScopes.Methods | RuleScopes.Constructors;
-		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Project;
+		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		#endregion
 

@@ -27,6 +27,8 @@ namespace TalreLio.Tests.Rules
             new[] { "SE00014", "using System.Runtime.Serialization;\nusing System.Security.Permissions;\nnamespace Sample {\npublic class Payload : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public Payload() { }\n    protected Payload(SerializationInfo info, StreamingContext context) { }\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } }\npublic class Guard : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public Guard() { }\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    protected Guard(SerializationInfo info, StreamingContext context) { }\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } } }", "SE00014 Payload 7" },
             new[] { "SE00016", "using System.Security.Permissions;\nnamespace Sample {\npublic class Denier {\n    [SecurityPermission(SecurityAction.Deny, UnmanagedCode = true)]\n    public void Run() { }\n    public void Plain() { } } }", "SE00016 Run 5" },
             new[] { "SE00017", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\npublic struct Valued {\n    public int X; }\npublic struct Bare {\n    public int X; } }", "SE00017 Valued 4" },
+            new[] { "SE00018", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\npublic class Superset {\n    [SecurityPermission(SecurityAction.Demand, ControlThread = true)]\n    public void Narrow() { }\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public void Same() { } } }", "SE00018 Narrow 6" },
+            new[] { "SE00021", "using System.Security.Principal;\nnamespace Sample {\npublic class Impersonator : WindowsImpersonationContext {\n    public void Open() {\n        try { }\n        finally { Undo(); } }\n    public void Wrapped() {\n        try {\n            try { }\n            finally { Undo(); } }\n        catch { throw; } } } }", "SE00021 Open 6" },
             new[] { "SE00019", "namespace Sample {\npublic class Holder {\n    public readonly int[] Values;\n    public static readonly int[] Shared; } }", "SE00019 Values 3" },
         };
 
@@ -41,7 +43,8 @@ namespace TalreLio.Tests.Rules
                 }
                 harness.Reference(typeof(System.Security.SuppressUnmanagedCodeSecurityAttribute), typeof(System.Runtime.Serialization.ISerializable), typeof(System.Runtime.Serialization.SerializationInfo),
                     typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs), typeof(System.Collections.ArrayList), typeof(System.IntPtr),
-                    typeof(System.Security.SecurityCriticalAttribute), typeof(System.Security.SecurityTransparentAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute));
+                    typeof(System.Security.SecurityCriticalAttribute), typeof(System.Security.SecurityTransparentAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute),
+                    typeof(System.Security.Principal.WindowsImpersonationContext));
 
                 var descriptions = new System.Collections.Generic.Dictionary<string, string>();
                 foreach (string[] c in Cases)
