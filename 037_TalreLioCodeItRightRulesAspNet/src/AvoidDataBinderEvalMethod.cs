@@ -69,10 +69,10 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 
             if (expression != null)
             {
-                // Markup expressions reach this rule as constructor invocations inside the
+                // Markup expressions reach this rule as method invocations inside the
                 // generated page constructor, so only those in files with an ASP extension are
                 // considered.
-                if (expression.ExpressionType == ExpressionType.InvokeConstructor)
+                if (expression.ExpressionType == ExpressionType.Invocation)
                 {
                     IMethod method = expression.ParentMember as IMethod;
                     if (method != null)

@@ -101,8 +101,8 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 					expression = CodeElementFactory.GetExpression(expressionInfo);
 			}
 
-			// If the targeted element is a statement expression, we're going to check its inner expression
-			if (expression != null && expression.ExpressionType == CodeObjectModel.ExpressionType.StatementExpression)
+			// If the targeted element is a call, we're going to check its inner expression (the parser holds a call as Invocation(Primary(target), arguments))
+			if (expression != null && expression.ExpressionType == CodeObjectModel.ExpressionType.Invocation)
 			{
 				// Get the inner expression
 				expression = GetInnerExpression(expression);
@@ -391,7 +391,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 
 			IExpression expression = GetInnerExpression(memberAccessExpression);
 
-			if (expression != null && expression.ExpressionType == CodeObjectModel.ExpressionType.IdentifierExpression)
+			if (expression != null && expression.ExpressionType == CodeObjectModel.ExpressionType.SimpleName)
 			{
 				// Get the last identifier of the expression
 				IdentifierCollection identifierCollection = expression.Identifiers;
@@ -405,8 +405,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
 						if (name != null && name.Length > 0)
 						{
 							// Matches only the literal name, so "this.Page.DataBind()" is not
-							// reported because its inner expression is not an identifier
-							// expression.
+							// reported because its inner expression is not a simple name.
 							if (name.Equals("Page", (isCaseSensitive == true ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase)))
 							{
 								isPageMemberAccess = true;

@@ -91,9 +91,16 @@ namespace TalreLio.CodeItRight.Rules.Usage
 				}
 			}
 
+            // The walk reaches the call, Invocation(Primary(name), arguments): its bare name is the member reference.
+            if ((expression != null) && (expression.ExpressionType == CodeObjectModel_Reflection.ExpressionType.MethodInvokeExpression) && (expression.InnerExpressions != null) && (expression.InnerExpressions.Count > 0)
+                && (expression.InnerExpressions[0].InnerExpressions != null) && (expression.InnerExpressions[0].InnerExpressions.Count > 0))
+            {
+                expression = expression.InnerExpressions[0].InnerExpressions[0];
+            }
+
             // Only member references that have identifiers are examined; any other expression
             // kind, or an element that yields no expression, is never flagged.
-            if ((expression != null) && (expression.ExpressionType == CodeObjectModel_Reflection.ExpressionType.MemberReferenceExpression) && (expression.Identifiers != null))
+            if ((expression != null) && (expression.ExpressionType == CodeObjectModel_Reflection.ExpressionType.SimpleName) && (expression.Identifiers != null))
 			{
                 CodeObjectModel_Reflection.IMember expressionMember = ExpressionCommonProxy.GetExpressionMember(expression);
                 // Static members cannot take the "this." or "Me." prefix, so a call that resolves
@@ -256,11 +263,11 @@ namespace TalreLio.CodeItRight.Rules.Usage
             if (elementInfo != null)
             {
                 IExpressionInfo expressionInfo = elementInfo as IExpressionInfo;
-                if ((expressionInfo != null) && (expressionInfo.ExpressionType == CodeObjectModel_Reflection.ExpressionType.MemberReferenceExpression))
+                if ((expressionInfo != null) && (expressionInfo.ExpressionType == CodeObjectModel_Reflection.ExpressionType.SimpleName))
                 {
                     CodeObjectModel_Reflection.IExpression expression = CodeElementFactory.GetExpression(expressionInfo);
 
-                    if ((expression != null) && (expression.ExpressionType == CodeObjectModel_Reflection.ExpressionType.MemberReferenceExpression) && (expression.Identifiers != null))
+                    if ((expression != null) && (expression.ExpressionType == CodeObjectModel_Reflection.ExpressionType.SimpleName) && (expression.Identifiers != null))
                     {
                         CodeObjectModel_Reflection.IIdentifier identifier = expression.Identifiers.LastItem;
                         // The last identifier must still carry the name recorded by Check, so a
@@ -467,16 +474,16 @@ namespace TalreLio.CodeItRight.Rules.Usage
 
         #region IsCall(CodeObjectModel_Reflection.IExpression expression)
         /// <summary>
-        /// Walks up from the member reference, past one handler invoke, to decide whether the
+        /// Walks up from the member reference, past one primary wrapper, to decide whether the
         /// reference is being invoked, indexed, read as a property or used as an event.
         /// </summary>
         private static bool IsCall(CodeObjectModel_Reflection.IExpression expression)
         {
             //Could be event also like: this.SampleNonStatic2Function3 += delegate { };
-            if ((expression != null) && (expression.ExpressionType == CodeObjectModel_Reflection.ExpressionType.MemberReferenceExpression))
+            if ((expression != null) && (expression.ExpressionType == CodeObjectModel_Reflection.ExpressionType.SimpleName))
             {
                 expression = expression.Parent as CodeObjectModel_Reflection.IExpression;
-                if ((expression != null) && (expression.ExpressionType == CodeObjectModel_Reflection.ExpressionType.HandlerInvokeExpression))
+                if ((expression != null) && (expression.ExpressionType == CodeObjectModel_Reflection.ExpressionType.Primary))
                 {
                     expression = expression.Parent as CodeObjectModel_Reflection.IExpression;
                 }

@@ -267,6 +267,11 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 						return FileUtilityService.GetProjectFileRegionContent(innerExpr.ProjectFile, innerExpr.Region);
 					}
 				}
+				// The parser holds a positional argument as the Argument itself.
+				else if (innerExpr.ExpressionType.Equals(ExpressionType.Argument) && innerExpr.Region != null)
+				{
+					return FileUtilityService.GetProjectFileRegionContent(innerExpr.ProjectFile, innerExpr.Region);
+				}
 			}
 			return String.Empty;
 		}

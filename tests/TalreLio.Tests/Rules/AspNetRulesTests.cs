@@ -42,6 +42,19 @@ namespace TalreLio.Tests.Rules
             new[] { "AN00017", "EnableViewState", "true", "false" },
         };
 
+        // A code rule, its settings, the file, a source with a breaking element (line 3 or 4) and a keeping one, what is reported.
+        private const string Code = "using System.Web; using System.Web.UI;\nnamespace Site {{\npublic class {0} : Page {{\n    public void Run({1}) {{ {2} }}\n    public void Keep({1}) {{ {3} }} }} }}";
+        private const string Markup = "<%@ Page Language=\"C#\" %>\n<html><body><form runat=\"server\">\n{0}\n{1}\n</form></body></html>";
+        private static readonly string[][] CodeRules =
+        {
+            new[] { "AN00001", "", "Cache.cs", string.Format(Code, "Cache", "HttpResponse r", "r.Expires = 5;", "r.BufferOutput = true;"), "AN00001 Expression 4" },
+            new[] { "AN00002", "", "Eval.aspx", string.Format(Markup, "<asp:Label runat=\"server\" Text='<%# DataBinder.Eval(Container.DataItem, \"Name\") %>' />", "<asp:Label runat=\"server\" Text='<%# Container.DataItem %>' />"), "AN00002 Expression 3" },
+            new[] { "AN00003", "", "Bind.cs", string.Format(Code, "Bind", "Control c", "Page.DataBind();", "c.DataBind();"), "AN00003 Expression 4" },
+            new[] { "AN00004", "", "Upload.cs", string.Format(Code, "Upload", "HttpPostedFile f", "f.SaveAs(\"a\");", "f.InputStream.Flush();"), "AN00004 Expression 4" },
+            new[] { "AN00005", "", "Post.aspx", string.Format(Markup, "<asp:CheckBox ID=\"c\" runat=\"server\" AutoPostBack=\"true\" />", "<asp:CheckBox ID=\"d\" runat=\"server\" AutoPostBack=\"false\" />"), "AN00005 Expression 3" },
+            new[] { "AN00012", "Scopes=All", "InputController.cs", "using System.Web.Mvc;\nnamespace Site {\npublic class InputController : Controller {\n    [ValidateInput(false)] public ActionResult Save() { return null; }\n    [ValidateInput(true)] public ActionResult Delete() { return null; } } }", "AN00012 Save 4" },
+        };
+
         // The web project's web.config with one element on each line (the path's last one on line <depth + 1>).
         private static string Config(string path, string attributes)
         {
@@ -102,12 +115,20 @@ namespace TalreLio.Tests.Rules
                 Assert.Empty(harness.Violations(harness.Rule("AN00006", "Scopes=All"), "Global.asax.cs", string.Format(Global, "Site", "Error")));
 
                 // An MVC action that accepts POST without the anti-forgery token check (all scopes, as for AN00006).
-                foreach (string name in new[] { "Controller", "ActionResult", "HttpPostAttribute", "ValidateAntiForgeryTokenAttribute" })
+                foreach (string name in new[] { "Controller", "ActionResult", "HttpPostAttribute", "ValidateAntiForgeryTokenAttribute", "ValidateInputAttribute" })
                 {
                     harness.Reference(System.Type.GetType("System.Web.Mvc." + name + ", System.Web.Mvc, Version=3.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
                 }
                 string controller = "using System.Web.Mvc;\nnamespace Site {\npublic class AccountController : Controller {\n    [HttpPost] public ActionResult Save() { return null; }\n    [HttpPost] [ValidateAntiForgeryToken] public ActionResult Delete() { return null; } } }";
                 Assert.Equal(new[] { "AN0036 Save 4" }, harness.Violations(harness.Rule("AN0036", "Scopes=All"), "AccountController.cs", controller).Select(v => v.ToString()));
+
+                // The rules on expressions and actions of code and pages.
+                harness.Reference(typeof(object), typeof(void), typeof(bool), typeof(int), typeof(string), typeof(System.Web.HttpResponse), typeof(System.Web.HttpPostedFile), typeof(System.IO.Stream), typeof(System.Web.UI.Page), typeof(System.Web.UI.Control), typeof(System.Web.UI.DataBinder));
+                foreach (string[] r in CodeRules)
+                {
+                    Assert.Equal(r[0] + " " + r[4], r[0] + " " + string.Join(", ", harness.Violations(harness.Rule(r[0], r[1]), r[2], r[3])));
+                }
+                Assert.Equal("The deprecated member 'Expires' of the Response object is used.", harness.Violations(harness.Rule("AN00001"), "Cache2.cs", CodeRules[0][3].Replace("Cache", "Cache2")).Single().Description.Trim());
 
                 // The directive rules read the page's @ Page directive, as the profile names it.
                 foreach (string[] r in Directives)

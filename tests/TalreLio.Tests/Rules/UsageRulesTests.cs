@@ -62,6 +62,7 @@ namespace TalreLio.Tests.Rules
             new[] { "US00028", "Scopes=All", C("", Plain, "        public override string ToString() { return null; }\n"), "" },
             new[] { "US00014", "Scopes=All", C("", Serializable, "        [OptionalField] private int count;\n"), "US00014 count 7" },
             new[] { "US00014", "Scopes=All", C("", Serializable, "        private int count;\n"), "" },
+            new[] { "US00016", "Scopes=All", C("", Plain, "        public void Run() { Stop(); }\n        public void Keep() { this.Stop(); }\n        public void Stop() { }\n"), "US00016 Expression 7" },
             new[] { "US00021", "Scopes=All", C("", Plain, "        public void Run() { Console.WriteLine(); }\n        public void Keep() { Console.ReadLine(); }\n"), "US00021 Run 7" },
             new[] { "US00024", "Scopes=All", C("", Plain, Sql("c.Open(); c.Close();") + Sql("try { c.Open(); } finally { c.Close(); }").Replace("Run", "Keep")), "US00024 Run 7" },
             new[] { "US00027", "Scopes=All", C("", Plain, "        public void Run() { Thread t = new Thread(Run); t.Start(); }\n        public void Keep() { Thread t = new Thread(Run); t.Name = \"w\"; t.Start(); }\n"), "US00027 Run 7" },
