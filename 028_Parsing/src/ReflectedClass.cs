@@ -124,7 +124,7 @@ namespace CodeParsing
 				// GetCustomAttributes does not return it and it is added here by hand.
 				if (Attributes.Count == 0) // build a new attribute section
 				{
-					object[] attrsSerializable = new object[] {typeof (SerializableAttribute)};
+					object[] attrsSerializable = new object[] {new SerializableAttribute()};
 					int r = Attributes.Add(new AttributeCollection2(attrsSerializable));
 				}
 				else // add the attribute to the existing list
@@ -626,7 +626,7 @@ namespace CodeParsing
 			{
 				if (Attributes.Count == 0) // build a new attribute section
 				{
-					object[] attrsSerializable = new object[] {typeof (SerializableAttribute)};
+					object[] attrsSerializable = new object[] {new SerializableAttribute()};
 					int r = Attributes.Add(new AttributeCollection2(attrsSerializable));
 				}
 				else // add the attribute to the existing list

@@ -321,15 +321,15 @@ namespace TalreLio.CodeItRight.Rules.Usage
             IExpression callExpression = variable.InitExpression.FindByType(ExpressionType.Invocation);
             if (callExpression != null)
             {
-                IExpression identifierExpression = callExpression.FindByType(ExpressionType.SimpleName);
-                IExpression itemExpression = callExpression.FindByType(ExpressionType.MemberAccess);
+                IExpression identifierExpression = callExpression.FindByType(ExpressionType.MemberAccess);
+                IExpression itemExpression = callExpression.FindByType(ExpressionType.SimpleName);
                 if (itemExpression != null && identifierExpression != null && identifierExpression.Identifiers != null &&
                     identifierExpression.Identifiers.Count == 1 &&
                     FindInArray(_executeReaderMethods, identifierExpression.Identifiers[0].Name, methodInfo.CaseSensitive) != -1)
                 {
                     try
                     {
-                        // Evaluation resolves the member reference; the reader is flagged only
+                        // Evaluation resolves the receiver's name; the reader is flagged only
                         // when the call is on a SqlCommand.
                         ExpressionEvaluatorProxy.Evaluate(itemExpression, methodInfo.CaseSensitive);
                         if (itemExpression.Value is IType)
@@ -435,8 +435,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
                                 IExpression methodCallExpression = expression.FindByType(ExpressionType.Invocation);
                                 if (methodCallExpression != null)
                                 {
-                                    IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
-                                    IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
+                                    IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
+                                    IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
                                     if (identifierExpression != null && memberReferenceExpression != null &&
                                         identifierExpression.Identifiers != null && identifierExpression.Identifiers.Count == 1 &&
                                         methodCallExpression.InnerExpressions.Count == 2 &&
@@ -446,9 +446,9 @@ namespace TalreLio.CodeItRight.Rules.Usage
                                         int innerExpressionLengh = argumentExpression.InnerExpressions.Count;
                                         for (int a = 0; a < innerExpressionLengh; ++a)
                                         {
-                                            // Only a single-identifier member reference in an
+                                            // Only a single-identifier simple name in an
                                             // argument is compared with the variable name.
-                                            IExpression blockArgExpression = argumentExpression.InnerExpressions[a].FindByType(ExpressionType.MemberAccess);
+                                            IExpression blockArgExpression = argumentExpression.InnerExpressions[a].FindByType(ExpressionType.SimpleName);
                                             if (blockArgExpression != null && blockArgExpression.Identifiers != null && blockArgExpression.Identifiers.Count == 1)
                                             {
                                                 string blockArgValue = blockArgExpression.Identifiers[0].Name;
@@ -487,8 +487,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
                         IExpression methodCallExpression = expression.FindByType(ExpressionType.Invocation);
                         if (methodCallExpression != null)
                         {
-                            IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
-                            IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
+                            IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
+                            IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
                             // The call name alone is matched; the receiver is not compared with
                             // variableName, so an Open on any object counts.
                             if (identifierExpression != null && memberReferenceExpression != null &&
@@ -529,8 +529,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
                         IExpression methodCallExpression = expression.FindByType(ExpressionType.Invocation);
                         if (methodCallExpression != null)
                         {
-                            IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
-                            IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
+                            IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
+                            IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
                             // As with Open, any Close or Dispose call counts regardless of which
                             // object it is called on.
                             if (identifierExpression != null && memberReferenceExpression != null &&

@@ -444,11 +444,11 @@ namespace TalreLio.CodeItRight.Rules.Usage
 
             if (expression != null)
             {
-                // The expression itself is used if it is a member reference; otherwise the first
-                // member reference inside it is used. Only a single-identifier name is accepted.
+                // The expression itself is used if it is a simple name; otherwise the first
+                // simple name inside it is used. Only a single-identifier name is accepted.
                 // Anything else yields an empty string, which callers treat as no lock.
-                IExpression nameExpression = expression.ExpressionType == ExpressionType.MemberAccess ? expression : 
-                    expression.FindByType(ExpressionType.MemberAccess);
+                IExpression nameExpression = expression.ExpressionType == ExpressionType.SimpleName ? expression : 
+                    expression.FindByType(ExpressionType.SimpleName);
                 if (nameExpression != null && nameExpression.Identifiers != null && nameExpression.Identifiers.Count == 1)
                 {
                     simpleNameExpression = nameExpression;

@@ -643,13 +643,15 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 								IAttributeSection attributeSection = attributeSections[i];
 								if (attributeSection != null)
 								{
-									if (attributeSection.ProjectFile != null)
+									// A referenced type's sections (read from its assembly) have
+									// no file: their names are full names.
+									bool referenced = attributeSection.ProjectFile == null;
 									{
 										// Each attribute name is resolved in the using context of
 										// the file that holds its section. The same short name can
 										// therefore resolve differently in different partial
 										// files.
-										INamespaceDeclaration namespaceDeclaration =
+										INamespaceDeclaration namespaceDeclaration = referenced ? null :
 											GetNamespaceDeclaration(typeInfo,
 												attributeSection.ProjectFile.Project != null
 													? attributeSection.ProjectFile.Project.Name : null,
@@ -667,7 +669,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 													// The first attribute whose resolved full name
 													// matches is returned. Any later duplicates are
 													// ignored.
-													IType currentAttributeType = ResolveAttributeType(
+													IType currentAttributeType = referenced ? GetTypeByFullName(null, currentAttribute.Name, isCaseSensitive) : ResolveAttributeType(
 														namespaceDeclaration, currentAttribute.Name,
 														isCaseSensitive);
 													if (currentAttributeType != null

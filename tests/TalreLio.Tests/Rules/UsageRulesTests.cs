@@ -1,5 +1,7 @@
 using System;
 using System.Runtime.Serialization;
+using TalreLio.CodeItRight.Sdk.Core.Reflection;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 using Xunit;
 
@@ -81,15 +83,27 @@ namespace TalreLio.Tests.Rules
             new[] { "US00022", "", Vb("            GC.KeepAlive(path)\n"), "" },
             new[] { "US00025", "Scopes=All", Vb("            If path Is Nothing Then\n            End If\n"), "US00025 Run 5" },
             new[] { "US00025", "Scopes=All", Vb("            If path Is Nothing Then\n                Return\n            End If\n"), "" },
+            new[] { "US00002", "Scopes=All", C("", Plain + " : IDisposable", "        private StreamReader reader, kept;\n        public void Dispose() { Dispose(true); }\n        protected virtual void Dispose(bool disposing) { kept.Dispose(); }\n"), "US00002 reader 7" },
+            new[] { "US00011", "Scopes=All", C("", Serializable + " : ISerializable", "        private string name;\n        private string kept;\n" + Ctor + " { kept = info.GetString(\"k\"); }\n" + Data.Replace("{ }", "{ info.AddValue(\"n\", name); info.AddValue(\"k\", kept); }")), "US00011 name 7" },
+            new[] { "US00019", "", C("", Plain, "        public void Run(string path, string name) { Console.WriteLine(path); }\n        public void Keep(string path) { Console.WriteLine(path); }\n"), "US00019 Run 7" },
+            new[] { "US00023", "Scopes=All", C("", Plain, "        private object gate = new object(); private int n;\n        public int Count { get { lock (gate) { return n; } } set { n = value; } }\n        public int Total { get { lock (gate) { return n; } } set { lock (gate) { n = value; } } }\n"), "US00023 Count 8" },
+            new[] { "US00030", "Scopes=All", C("", Plain, Sql("c.Open(); System.Collections.ArrayList l = new System.Collections.ArrayList(); l.Add(c);") + Sql("c.Open(); c.Close();").Replace("Run", "Keep")), "US00030 Run 7" },
+            new[] { "US00030", "Scopes=All AssumeThirdPartyMethodsCouldStoreResourceReferences=True", C("", Plain, Sql("c.Open(); System.Collections.ArrayList l = new System.Collections.ArrayList(); l.Add(c);")), "" },
         };
+
+        private static RuleHarness Harness()
+        {
+            var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Usage", true);
+            harness.Reference(typeof(object), typeof(int), typeof(Exception), typeof(ISerializable), typeof(SerializableAttribute), typeof(NonSerializedAttribute), typeof(EventHandler),
+                typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(System.Runtime.Serialization.OnDeserializingAttribute), typeof(Console), typeof(GC), typeof(void), typeof(IntPtr), typeof(IDisposable),
+                typeof(System.Runtime.Serialization.OptionalFieldAttribute), typeof(System.Threading.Thread), typeof(System.IO.StreamReader), typeof(System.Data.SqlClient.SqlConnection), typeof(string), typeof(bool), typeof(System.Collections.ArrayList));
+            return harness;
+        }
 
         private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)
         {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Usage", true))
+            using (var harness = Harness())
             {
-                harness.Reference(typeof(object), typeof(int), typeof(Exception), typeof(ISerializable), typeof(SerializableAttribute), typeof(NonSerializedAttribute), typeof(EventHandler),
-                    typeof(System.Runtime.Serialization.SerializationInfo), typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Runtime.Serialization.OnDeserializedAttribute), typeof(System.Runtime.Serialization.OnDeserializingAttribute), typeof(Console), typeof(GC), typeof(void), typeof(IntPtr), typeof(IDisposable),
-                    typeof(System.Runtime.Serialization.OptionalFieldAttribute), typeof(System.Threading.Thread), typeof(System.IO.StreamReader), typeof(System.Data.SqlClient.SqlConnection));
                 bool vb = source.StartsWith("Imports");
                 return harness.Violations(harness.Rule(id, settings), vb ? "Sample.vb" : "Sample.cs", source, vb ? ProjectLanguage.VisualBasic : ProjectLanguage.CSharp);
             }
@@ -101,13 +115,44 @@ namespace TalreLio.Tests.Rules
             var bad = new System.Text.StringBuilder();
             foreach (string[] c in Cases)
             {
-                string got = string.Join(", ", Found(c[0], c[1], c[2]));
-                if (got != c[3]) bad.AppendLine(c[0] + " exp[" + c[3] + "] got[" + got + "]");
+                var found = Found(c[0], c[1], c[2]);
+                string got = string.Join(", ", found);
+                if (got != c[3] || found.Exists(v => string.IsNullOrWhiteSpace(v.Description))) bad.AppendLine(c[0] + " exp[" + c[3] + "] got[" + got + "] (each with its description)");
             }
             Assert.True(bad.Length == 0, bad.ToString());
             Assert.Equal("The type Sample.Worker exposes the event Done but does not implement ISerializable.", Found(Cases[2][0], Cases[2][1], Cases[2][2])[0].Description.Trim());
             // The configured base type decides: a Worker that is no Exception keeps.
             Assert.Empty(Found("US00013", "Scopes=All AttributeToCheck=System.SerializableAttribute MustImplement=System.ApplicationException", Cases[10][2]));
+        }
+
+        // US00006 and US00007 target languages (RuleTargets.VisualBasic, AllLanguages), which the engine maps to no
+        // element: each is checked here on every element the walk hands on (scopes All).
+        [Fact]
+        public void LanguageTargetedRulesReportTheirBreakingElementOnly()
+        {
+            string vbFinalize = "Imports System\nNamespace Sample\n    Public Class Base\n        Protected Overrides Sub Finalize()\n            MyBase.Finalize()\n        End Sub\n    End Class\n"
+                + "    Public Class Worker\n        Inherits Base\n        Protected Overrides Sub Finalize()\n        End Sub\n    End Class\nEnd Namespace\n";
+            foreach (string[] c in new[] { new[] { "US00006", vbFinalize, "US00006 Finalize 10: The finalizer of Sample.Worker does not call the base class finalizer." }, new[] { "US00007", C(Job, Serializable + " : ISerializable", Ctor + " { }\n" + Data), "US00007 Worker 14: The GetObjectData method of Sample.Worker is not virtual." } })
+            {
+                using (var harness = Harness())
+                {
+                    IRule rule = harness.Rule(c[0], "Scopes=All");
+                    bool vb = c[1].StartsWith("Imports");
+                    IProjectFile file;
+                    ICompilationUnit unit = harness.Parse(vb ? "Sample.vb" : "Sample.cs", c[1], vb ? ProjectLanguage.VisualBasic : ProjectLanguage.CSharp, out file);
+                    var found = new System.Collections.Generic.List<string>();
+                    foreach (IElementInfo element in RuleHarness.Elements(file, unit))
+                    {
+                        var fresh = (IRule)rule.Clone();
+                        if (element != null && element.IsInScope(fresh.Scopes) && fresh.Check(element))
+                        {
+                            fresh.Element = fresh.Element ?? element;
+                            found.Add(fresh.ID + " " + fresh.ItemName + " " + fresh.LineNumber + ": " + fresh.ViolationDescription.Trim());
+                        }
+                    }
+                    Assert.True(c[2] == string.Join(", ", found), string.Join(", ", found));
+                }
+            }
         }
     }
 }
