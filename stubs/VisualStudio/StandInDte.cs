@@ -8,7 +8,7 @@ using EnvDTE80;
 
 namespace VisualStudio.StandIn
 {
-    public class StandInDte : DTE2, Microsoft.VisualStudio.Shell.Interop.SDTE
+    public partial class StandInDte : DTE2, Microsoft.VisualStudio.Shell.Interop.SDTE
     {
         private readonly StandInStatusBar statusBar = new StandInStatusBar();
         private readonly StandInSolution solution;
@@ -100,7 +100,7 @@ namespace VisualStudio.StandIn
         EnvDTE.Find EnvDTE80.DTE2.Find { get { throw new NotImplementedException(); } }
         EnvDTE.vsIDEMode EnvDTE80.DTE2.Mode { get { throw new NotImplementedException(); } }
         EnvDTE.wizardResult EnvDTE80.DTE2.LaunchWizard(string VSZFile, ref object[] ContextParams) { throw new NotImplementedException(); }
-        EnvDTE.ItemOperations EnvDTE80.DTE2.ItemOperations { get { throw new NotImplementedException(); } }
+        EnvDTE.ItemOperations EnvDTE80.DTE2.ItemOperations { get { return ItemOperations; } }
         EnvDTE.UndoContext EnvDTE80.DTE2.UndoContext { get { return UndoContext; } }
         EnvDTE.Macros EnvDTE80.DTE2.Macros { get { throw new NotImplementedException(); } }
         object EnvDTE80.DTE2.ActiveSolutionProjects { get { throw new NotImplementedException(); } }
@@ -148,7 +148,7 @@ namespace VisualStudio.StandIn
         EnvDTE.Find EnvDTE.DTE.Find { get { throw new NotImplementedException(); } }
         EnvDTE.vsIDEMode EnvDTE.DTE.Mode { get { throw new NotImplementedException(); } }
         EnvDTE.wizardResult EnvDTE.DTE.LaunchWizard(string VSZFile, ref object[] ContextParams) { throw new NotImplementedException(); }
-        EnvDTE.ItemOperations EnvDTE.DTE.ItemOperations { get { throw new NotImplementedException(); } }
+        EnvDTE.ItemOperations EnvDTE.DTE.ItemOperations { get { return ItemOperations; } }
         EnvDTE.UndoContext EnvDTE.DTE.UndoContext { get { return UndoContext; } }
         EnvDTE.Macros EnvDTE.DTE.Macros { get { throw new NotImplementedException(); } }
         object EnvDTE.DTE.ActiveSolutionProjects { get { throw new NotImplementedException(); } }

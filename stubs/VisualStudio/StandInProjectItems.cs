@@ -8,7 +8,7 @@ using EnvDTE;
 
 namespace VisualStudio.StandIn
 {
-    public class StandInProjectItems : ProjectItems
+    public partial class StandInProjectItems : ProjectItems
     {
         private readonly StandInDte dte;
         internal readonly List<StandInProjectItem> Items = new List<StandInProjectItem>();
@@ -51,7 +51,7 @@ namespace VisualStudio.StandIn
         System.Collections.IEnumerator EnvDTE.ProjectItems.GetEnumerator() { return GetEnumerator(); }
         EnvDTE.DTE EnvDTE.ProjectItems.DTE { get { return DTE; } }
         string EnvDTE.ProjectItems.Kind { get { return Kind; } }
-        EnvDTE.ProjectItem EnvDTE.ProjectItems.AddFromFile(string FileName) { throw new NotImplementedException(); }
+        EnvDTE.ProjectItem EnvDTE.ProjectItems.AddFromFile(string FileName) { return AddFromFile(FileName); }
         EnvDTE.ProjectItem EnvDTE.ProjectItems.AddFromTemplate(string FileName, string Name) { throw new NotImplementedException(); }
         EnvDTE.ProjectItem EnvDTE.ProjectItems.AddFromDirectory(string Directory) { throw new NotImplementedException(); }
         EnvDTE.Project EnvDTE.ProjectItems.ContainingProject { get { return ContainingProject; } }

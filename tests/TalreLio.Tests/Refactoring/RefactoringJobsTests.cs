@@ -182,12 +182,14 @@ namespace TalreLio.Tests.Refactoring
         [InlineData("rename", "private int amount;|get { return amount; }|amount = total;|!count")]
         [InlineData("encapsulate field", "return count;|get { return Count; }|Count = total;|!count = total;")]
         [InlineData("move type", "namespace Sample.Tools|!namespace Sample\n")]
+        [InlineData("move type to a new file", "!class Helper|using Sample.Tools;\nnamespace Sample\n|>using Sample;\nnamespace Sample.Tools|>public int this[int i]")]
         [InlineData("property to method", "Int32 GetSize()|void SetSize(Int32 value)|return GetSize();|!int Size")]
         [InlineData("extract method", "Store(total);|private void Store(Int32 total)\n{\ncount = total;\n}")]
         [InlineData("introduce constant", "Ten = 10;|step * Ten;|!* 10")]
         public void SaveCommandChangesTheFile(string refactoring, string expected)
         {
             OpenInIde();
+            string newFile = Path.Combine(Path.GetDirectoryName(file.FullName), "Helper.cs");
             IField count = widget.Fields[0];
             IProperty size = widget.Properties[0];
             bool refOut;
@@ -204,9 +206,21 @@ namespace TalreLio.Tests.Refactoring
                     IVirtualProperty property = parser.CreateVirtualProperty(file, widget, MemberModifiers.Public, count.ReturnType, "Count", 4);
                     command = new SaveEncapsulatedFieldCommand(count, property, true, RefactoringWrapper.RunSearchForMemberCommand(count, null, false, true, true, out refOut));
                     break;
+                case "move type to a new file":
+                    // The project holds the new file once the job has added it.
+                    var added = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
+                    added.SetupGet(f => f.FullName).Returns(newFile);
+                    added.SetupGet(f => f.Key).Returns("Sample::" + newFile);
+                    added.SetupGet(f => f.Project).Returns(file.Project);
+                    added.Setup(f => f.GetText(It.IsAny<System.Text.StringBuilder>())).Callback<System.Text.StringBuilder>(sb => sb.Clear().Append(System.IO.File.ReadAllText(newFile)));
+                    harness.Project.SetupGet(p => p.FileName).Returns(Path.Combine(Path.GetDirectoryName(newFile), "Sample.csproj"));
+                    harness.Project.SetupGet(p => p.Imports).Returns(new CustomStringCollection()); // a C# project imports nothing
+                    harness.Projects.Setup(p => p.AddProjectItemFromFile(file.Project, newFile, true)).Callback(() => harness.Projects.Setup(p => p.GetProjectFileByFileName(It.IsAny<string>(), newFile)).Returns(added.Object))
+                        .Returns(() => new ProjectService().AddProjectItemFromFile(file.Project, newFile, true));
+                    goto case "move type";
                 case "move type":
                     ProjectFileSortedRegionsDictionary types = RefactoringWrapper.RunSearchForTypeCommand(file, helper, null, true, out table, false);
-                    command = new SaveMoveTypeCommand(file, "Sample.Tools", string.Empty, helper, types, table);
+                    command = new SaveMoveTypeCommand(file, "Sample.Tools", refactoring == "move type" ? string.Empty : newFile, helper, types, table);
                     break;
                 case "property to method":
                     var value = new ParameterCollection(1);
@@ -235,8 +249,9 @@ namespace TalreLio.Tests.Refactoring
             command.Run();
             dte.Documents.SaveAll();
 
-            string text = System.IO.File.ReadAllText(file.FullName);
-            Assert.All(expected.Split('|'), part => Assert.True(part.StartsWith("!") ? !text.Contains(part.Substring(1)) : text.Contains(part), part));
+            // Parts marked > are in the new file.
+            string text = System.IO.File.ReadAllText(file.FullName), moved = System.IO.File.Exists(newFile) ? System.IO.File.ReadAllText(newFile) : string.Empty;
+            Assert.All(expected.Split('|'), part => Assert.True(part.StartsWith("!") ? !text.Contains(part.Substring(1)) : part.StartsWith(">") ? moved.Contains(part.Substring(1)) : text.Contains(part), part));
         }
     }
 }

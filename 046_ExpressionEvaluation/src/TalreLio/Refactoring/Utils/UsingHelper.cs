@@ -209,13 +209,13 @@ namespace TalreLio.Refactoring.Utils
             {
                 if (namespaceDeclaration.ProjectFile.Project.Language == ProjectLanguage.CSharp)
                 {
-                    // C# needs the keyword and semicolon; any other language gets the VB "Imports"
-                    // form.
-                    searchedNamespaceName = "using " + searchedNamespaceName + ";";
+                    // With no using block to extend, the text ends its own statement (the ambience
+                    // writes the keyword): C# needs the semicolon, VB does not.
+                    searchedNamespaceName = searchedNamespaceName + ";" + Environment.NewLine;
                 }
                 else
                 {
-                    searchedNamespaceName = "Imports " + searchedNamespaceName;
+                    searchedNamespaceName = searchedNamespaceName + Environment.NewLine;
                 }
             }
 

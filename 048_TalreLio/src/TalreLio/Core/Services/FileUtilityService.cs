@@ -1585,7 +1585,8 @@ namespace TalreLio.Core.Services {
                     else {
                         textDocument = ambienceService.GetOpenedTextDocument(filePath);
                         if((textDocument == null)) {
-                            if(HasAttribute(filePath, FileAttributes.ReadOnly) == true) {
+                            // A new file (not written yet) has no attributes: it is written below.
+                            if(File.Exists(filePath) && HasAttribute(filePath, FileAttributes.ReadOnly) == true) {
                                 EnvDTE.Document doc = ambienceService.OpenFileInActiveDocument(filePath);
                                 textDocument = ambienceService.GetOpenedTextDocument(filePath);
                             }
