@@ -13,6 +13,18 @@ namespace DocumentationMaintenance
 		}
 
 		/// <summary>
+		/// The root the company keys hang under, in both hives.
+		/// </summary>
+		private static string GetSoftwareKeyPath()
+		{
+			if (softwareKeyPath == null)
+			{
+				softwareKeyPath = "SOFTWARE";
+			}
+			return softwareKeyPath;
+		}
+
+		/// <summary>
 		/// One shared instance, created by the static initializer, is what GetInstance returns.
 		/// </summary>
 		private static MachineRegistry instance = new MachineRegistry();
@@ -365,7 +377,7 @@ namespace DocumentationMaintenance
 							{
 								key = SubKeyOpener.CreateSubKey(key,
 								                                TalreLio.GhostDoc.Platform.
-								                                	LorvoLor.
+								                                	GhostDoc.
 								                                	VersionIndependentNameShort);
 							}
 							else
@@ -381,7 +393,7 @@ namespace DocumentationMaintenance
 									                                InstanceHolder052.GetCompanyName());
 									key = SubKeyOpener.CreateSubKey(key,
 									                                TalreLio.GhostDoc.Platform.
-									                                	LorvoLor.
+									                                	GhostDoc.
 									                                	VersionIndependentNameShort);
 								}
 							}
@@ -460,7 +472,7 @@ namespace DocumentationMaintenance
 							{
 								key = SubKeyOpener.CreateSubKey(key,
 								                                TalreLio.GhostDoc.Platform.
-								                                	LorvoLor.
+								                                	GhostDoc.
 								                                	VersionIndependentNameShort);
 							}
 						}
@@ -507,7 +519,6 @@ namespace DocumentationMaintenance
 						                                   	{
 						                                   		GetSoftwareKeyPath(),
 						                                   		InstanceHolder052.GetCompanyName(),
-						                                   		TalreLio.GhostDoc.Platform.
 						                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 						                                   	}), false);
 					}
@@ -529,7 +540,6 @@ namespace DocumentationMaintenance
 							                                   	{
 							                                   		GetSoftwareKeyPath(),
 							                                   		InstanceHolder052.GetCompanyName(),
-							                                   		TalreLio.GhostDoc.Platform.
 							                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 							                                   	}), false);
 						}
@@ -625,7 +635,6 @@ namespace DocumentationMaintenance
 						                                   	{
 						                                   		GetSoftwareKeyPath(),
 						                                   		InstanceHolder052.GetCompanyName(),
-						                                   		TalreLio.GhostDoc.Platform.
 						                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 						                                   	}), false);
 					}
@@ -651,7 +660,6 @@ namespace DocumentationMaintenance
 							                                   	{
 							                                   		GetSoftwareKeyPath(),
 							                                   		InstanceHolder052.GetCompanyName(),
-							                                   		TalreLio.GhostDoc.Platform.
 							                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 							                                   	}), false);
 						}

@@ -200,7 +200,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                 solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
                 if ((solutionService != null))
                 {
-                    if (solutionService.TryGetGeneralProperty(key, ref solutionValue))
+                    if (solutionService.TryGetGeneralProperty(key, out solutionValue))
                     {
                         if (BoolTryParser.TryParse(InstanceHolder0463.ToText(solutionValue), ref boolValue))
                         {
@@ -538,7 +538,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
             if ((solutionService != null))
             {
-                if ((solutionService.TryGetGeneralPropertyAndObject(key, ref solutionValue, ref generalProperty) && ((object)(generalProperty) != null)))
+                if ((solutionService.TryGetGeneralPropertyAndObject(key, out solutionValue, out generalProperty) && ((object)(generalProperty) != null)))
                 {
                     if (OptionGroup35.NotEquals(generalProperty.Value, val))
                     {
@@ -681,7 +681,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             {
                 for (int c = 0; (c < properties.Length); c++)
                 {
-                    if (solutionService.TryGetGeneralProperty(properties[c].Name, ref solutionValue))
+                    if (solutionService.TryGetGeneralProperty(properties[c].Name, out solutionValue))
                     {
                         properties[c].Value = InstanceHolder0463.ToText(solutionValue);
                     }

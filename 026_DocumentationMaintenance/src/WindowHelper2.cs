@@ -59,5 +59,14 @@ namespace DocumentationMaintenance
         {
             return ShortenPath(text, maxChars);
         }
+
+        /// <summary>
+        /// The product prefix of a licence key (the settings strip it from a stored key). It is not
+        /// part of this build, so no key is stripped.
+        /// </summary>
+        public static string GetPrefix()
+        {
+            return string.Empty;
+        }
     }
 }
