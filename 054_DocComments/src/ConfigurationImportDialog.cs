@@ -612,9 +612,9 @@ namespace DocComments
         this.comparer.Compare(this.targetConfig, this.config);
       }
 
-      // For ChoiceKind.First, any difference decides. Otherwise newer or modified rules decide. When this test
+      // For ChoiceKind.First, no difference at all decides. Otherwise no newer or modified rules decide. When this test
       // holds, the form is never shown, and a message explains the outcome instead.
-      if ((this.importOld && this.comparer.DifferencesFound) || (!this.importOld && !this.comparer.NewOrModifiedFoundInSource))
+      if ((this.importOld && !this.comparer.DifferencesFound) || (!this.importOld && !this.comparer.NewOrModifiedFoundInSource))
       {
         string message = string.Empty;
         switch (this.purpose)

@@ -24,6 +24,16 @@ namespace DocComments
             AddRow(table, "Null represented as:", nullTextBox, options.NullAsText);
             AddRow(table, "Custom text:", customTextBox, options.InitialCommentCustomText);
             Controls.Add(table);
+            // An import changes the configuration in place: the boxes show its values again, so OK keeps them.
+            parent.AddConfigurationChanged(changed => ShowOptions());
+        }
+
+        private void ShowOptions()
+        {
+            trueTextBox.Text = options.TrueAsText;
+            falseTextBox.Text = options.FalseAsText;
+            nullTextBox.Text = options.NullAsText;
+            customTextBox.Text = options.InitialCommentCustomText;
         }
 
         private static void AddRow(TableLayoutPanel table, string label, TextBox box, string value)

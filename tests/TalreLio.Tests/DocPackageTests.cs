@@ -239,7 +239,7 @@ namespace TalreLio.Tests
             }
         }
 
-        // The options' Export writes the configuration to the file chosen (Import, which reads one back, hangs in the stand-in: not tested).
+        // The options' Export writes the configuration to the file chosen.
         [Fact]
         public void ExportWritesTheConfigurationToAFile()
         {
@@ -255,6 +255,32 @@ namespace TalreLio.Tests
             var exported = new RuleConfigurationFile(file);
             exported.Load();
             Assert.Equal(configuration.Configuration.Options.TrueAsText, exported.Configuration.Options.TrueAsText);
+        }
+
+        // The options' Import reads an exported file back: the import dialog lists its differences and Import takes them in.
+        [Fact]
+        public void ImportReadsAnExportedConfigurationBack()
+        {
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration);
+            string file = Path.Combine(dir, "Exported.gdc");
+            configuration.Configuration.Options.TrueAsText = "<c>yes</c>";
+            configuration.Save();
+            File.Copy(configuration.FilePath, file);
+            configuration.Configuration.Options.TrueAsText = "<c>true</c>";
+            configuration.Save();
+            RunWithDialog(package, 8193, "OptionsForm", options =>
+            {
+                Func<string> imported = Answer("ConfigurationImportDialog", import => Field<Button>(import, "ImportButton").PerformClick());
+                RunWithDialog(() => Field<Button>(options, "importButton").PerformClick(), "DialogForm", chooser => ChooseFile(chooser, file));
+                Assert.Null(imported());
+                Field<Button>(options, "okButton").PerformClick();
+            });
+            var saved = new RuleConfigurationFile(configuration.FilePath);
+            saved.Load();
+            Assert.Equal("<c>yes</c>", saved.Configuration.Options.TrueAsText);
+            saved.Configuration.Options.TrueAsText = "<c>true</c>";
+            saved.Save();
         }
 }
 }
