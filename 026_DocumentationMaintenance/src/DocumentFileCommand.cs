@@ -67,7 +67,7 @@ namespace DocumentationMaintenance
 			UnhandledExceptionManager.LogHandler("DocumentFileCommandImplementation->Run...");
 			// Refuses to run while the solution is still loading, because the project model is not
 			// yet available.
-			if (SolutionEventListener.GetInstance().IsLoadPending)
+			if (SolutionEventListener.GetInstance().IsLoadPending())
 			{
 				UnhandledExceptionManager.LogHandler("DocumentThisCommandImplementation->Run: solution loading...");
 				((GrowlMessageService) ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowWarningMessage("The action cannot be performed at this time - Visual Studio still loading the project.");
@@ -111,12 +111,12 @@ namespace DocumentationMaintenance
 				document = DocumentLocator.FindPeekDocument(ApplicationObject);
 				TalreLio.GhostDoc.CodeLanguage fileLanguage;
 				string text = document.Language;
-				// C++ maps to CodeLanguage.C. An unrecognised language returns without any
+				// C++ maps to CodeLanguage.CPlusPlus. An unrecognised language returns without any
 				// message.
 				if (text == CSharpLanguageName)
 					fileLanguage = TalreLio.GhostDoc.CodeLanguage.CSharp;
 				else if (text == CppLanguageName)
-					fileLanguage = TalreLio.GhostDoc.CodeLanguage.C;
+					fileLanguage = TalreLio.GhostDoc.CodeLanguage.CPlusPlus;
 				else if (text == BasicLanguageName)
 					fileLanguage = TalreLio.GhostDoc.CodeLanguage.Basic;
 				else if (text == TypeScriptLanguageName)

@@ -184,7 +184,7 @@ namespace DocumentationMaintenance
             // Only C#, Visual Basic, C++ and script documents go on, and any other language
             // returns silently. Scripts map to Unknown, which DocumentMember accepts only for .js
             // project files.
-            CodeLanguage language = CodeLanguage.Default;
+            CodeLanguage language = CodeLanguage.Unknown;
             string languageName = document.Language;
 
             if(string.Equals(languageName,

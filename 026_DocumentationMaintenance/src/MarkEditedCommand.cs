@@ -189,7 +189,7 @@ namespace DocumentationMaintenance
             // Map the editor's language name to a CodeLanguage. A language that is neither one of
             // the three named ones nor a script ends the command with no message.
             Document activeDocument = DocumentLocator.FindPeekDocument(ApplicationObject);
-            var language = CodeLanguage.Automatic;
+            var language = CodeLanguage.Unknown;
 
             string activeDocumentLanguage = activeDocument.Language;
 

@@ -194,14 +194,14 @@ namespace DocumentationMaintenance
 			}
 			else if (IsScriptLanguage(activeDocument, activeDocument.Language))
 			{
-				language = CodeLanguage.Native;
+				language = CodeLanguage.Unknown;
 			}
 			else
 			{
 				return;
 			}
 
-			if (language == CodeLanguage.Native)
+			if (language == CodeLanguage.Unknown)
 			{
 				// The minified check applies only to script documents. If no message service is
 				// registered, the run continues without asking.

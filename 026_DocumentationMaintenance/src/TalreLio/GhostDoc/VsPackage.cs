@@ -193,6 +193,22 @@ namespace TalreLio.GhostDoc
 			LoggingService.Info("The package initialized successfully");
 		}
 
+		/// <summary>
+		/// Loads the package's localized string of the given resource from the shell.
+		/// </summary>
+		private string GetResourceString(string resourceName)
+		{
+			string resourceValue;
+			IVsResourceManager resourceManager = (IVsResourceManager)GetService(typeof(SVsResourceManager));
+			if (resourceManager == null)
+			{
+				throw new InvalidOperationException("Could not get SVsResourceManager service. Make sure the package is Sited before calling this method");
+			}
+			Guid packageGuid = GetType().GUID;
+			resourceManager.LoadResourceString(ref packageGuid, -1, resourceName, out resourceValue);
+			return resourceValue;
+		}
+
 		internal object GetServiceInstance(Type serviceType)
 		{
 			return this.GetService(serviceType);
@@ -225,8 +241,8 @@ namespace TalreLio.GhostDoc
 						{
 							if (_ruleConfigFile != null)
 							{
-								_ruleConfigFile.Watch = false;
-								_ruleConfigFile.RefreshError -= new RefreshErrorEventHandler(OnRefreshError);
+								_ruleConfigFile.AutomaticRefreshEnabled = false;
+								_ruleConfigFile.RefreshErrorOccurred -= new RefreshErrorEventHandler(OnRefreshError);
 								_ruleConfigFile.FileHasChanged -= new CancelEventHandler(OnReloading);
 							}
 						}
@@ -521,7 +537,7 @@ namespace TalreLio.GhostDoc
 					DTE2 dteDTE2 = this.GetService(typeof(SDTE)) as DTE2;
 					if (dteDTE2 != null)
 					{
-						Platform.Version = dteDTE2.Version;
+						Constants.Version = dteDTE2.Version;
 					}
 
 					if (FileUtilityService.IsDirectoryMappedOrNetwork(Constants.ApplicationDirectory))
@@ -601,9 +617,9 @@ namespace TalreLio.GhostDoc
 					if (!File.Exists(configFilePath))
 					{
 						LoadConfiguration();
-						this._ruleConfigFile.Watch = false;
-						FileUpdateHelper.SyncWithMachineConfig(this._ruleConfigFile.FileName, configFilePath);
-						this._ruleConfigFile.Watch = true;
+						this._ruleConfigFile.AutomaticRefreshEnabled = false;
+						FileUpdateHelper.SyncWithMachineConfig(this._ruleConfigFile.FilePath, configFilePath);
+						this._ruleConfigFile.AutomaticRefreshEnabled = true;
 					}
 					else if (!Constants.FileIsInCurrentFormat(configFilePath))
 					{
@@ -649,11 +665,11 @@ namespace TalreLio.GhostDoc
 					LoadConfiguration();
 				}
 
-				_ruleConfigFile.RefreshError += new RefreshErrorEventHandler(OnRefreshError);
+				_ruleConfigFile.RefreshErrorOccurred += new RefreshErrorEventHandler(OnRefreshError);
 				_ruleConfigFile.FileHasChanged += new CancelEventHandler(OnReloading);
 
 				// Start watching for in disk configuration file changes
-				_ruleConfigFile.Watch = true;
+				_ruleConfigFile.AutomaticRefreshEnabled = true;
 
 				IPropertyService properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 				if (properties != null)
@@ -719,8 +735,8 @@ namespace TalreLio.GhostDoc
 				UnhandledExceptionManager.LogExceptionHandler("IsJustInstalled: ", ex);
 			}
 
-			UnhandledExceptionManager.LogHandler(string.Format("IsJustInstalled: {0};{1}", isJustInstalled, !_ruleConfigFile.FileExists));
-			return (isJustInstalled ? true : !_ruleConfigFile.FileExists);
+			UnhandledExceptionManager.LogHandler(string.Format("IsJustInstalled: {0};{1}", isJustInstalled, !_ruleConfigFile.Exists));
+			return (isJustInstalled ? true : !_ruleConfigFile.Exists);
 		}
 
 		/// <summary>
@@ -739,7 +755,7 @@ namespace TalreLio.GhostDoc
 			}
 
 			RuleConfigurationFile configFile = null;
-			if (this._ruleConfigFile.FileExists)
+			if (this._ruleConfigFile.Exists)
 			{
 				configFile = ConfigurationUtilityService.LoadConfigurationFile(_ruleConfigFile.FilePath);
 			}
@@ -768,7 +784,7 @@ namespace TalreLio.GhostDoc
 						// NOP, nothing to do
 					}
 
-					if (this._ruleConfigFile.FileExists)
+					if (this._ruleConfigFile.Exists)
 					{
 						configFile = ConfigurationUtilityService.LoadConfigurationFile(_ruleConfigFile.FilePath);
 					}
@@ -804,7 +820,7 @@ namespace TalreLio.GhostDoc
 		/// </summary>
 		internal void LoadConfiguration()
 		{
-			if (this._ruleConfigFile.FileExists)
+			if (this._ruleConfigFile.Exists)
 			{
 				try
 				{
@@ -814,12 +830,12 @@ namespace TalreLio.GhostDoc
 				{
 					((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowErrorMessage(string.Format("Error loading the configuration file:\r\n{0}\r\n\r\nGhostDoc will use the default configuration.\r\n\r\nThe corrupted file will NOT be overwritten unless you\r\ncommit changes in the configuration dialog.", err.Message));
 					// Backup corrupted configuration file
-					ConfigurationUtilityService.BackupCorruptedConfigFile(this._ruleConfigFile.FileName);
+					ConfigurationUtilityService.BackupCorruptedConfigFile(this._ruleConfigFile.FilePath);
 				}
 			}
 			else
 			{
-				ConfigurationUtilityService.BackupCorruptedConfigFile(this._ruleConfigFile.FileName);
+				ConfigurationUtilityService.BackupCorruptedConfigFile(this._ruleConfigFile.FilePath);
 				this._ruleConfigFile.Save();
 			}
 		}
