@@ -72,9 +72,9 @@ namespace CodeParsing
 		public override void Cleanup()
 		{
 			IParserService parserService = (IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService));
-			// When the parser service optimizes for memory, the whole cleanup is skipped,
-			// including the base cleanup, so the parsed details stay in memory.
-			if (parserService.Optimization == OptimizeFor.Memory)
+			// Only when the parser service optimizes for memory is anything freed; under any
+			// other setting the whole cleanup is skipped, including the base cleanup.
+			if (parserService.Optimization != OptimizeFor.Memory)
 				return;
 			
 			base.Cleanup();

@@ -370,9 +370,9 @@ namespace CodeParsing
 		public override void Cleanup()
 		{
 			IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
-			// When the parser is set to optimise for memory, parsed detail is kept as it is and
-			// never freed here.
-			if (parserService.Optimization == OptimizeFor.Memory) 
+			// Parsed detail is freed only when the parser is set to optimise for memory (Deserialize
+			// parses it again); under any other setting it stays in memory.
+			if (parserService.Optimization != OptimizeFor.Memory) 
 				return;
 			
 			base.Cleanup();
@@ -410,9 +410,9 @@ namespace CodeParsing
 		public override void Deserialize()
 		{
 			IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
-			// Must match the check in Cleanup, or a memory-optimised property would be rebuilt
-			// over detail it never freed.
-			if (parserService.Optimization == OptimizeFor.Memory) 
+			// Must match the check in Cleanup, or a property would be rebuilt over detail it never
+			// freed.
+			if (parserService.Optimization != OptimizeFor.Memory) 
 				return;
 
             // Rebuilding needs both the compilation unit and the stored region. Without them the

@@ -37,10 +37,10 @@ namespace TalreLio.Tests.Refactoring
         {
             ServiceManager.Services.AddService(new ExpressionEvaluatorService());
             parser = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
-            // The performance option that keeps parsed bodies in memory: the searches clean up the types
-            // they walk, and nothing stores a parsed file to read the bodies back.
+            // The default setting (the stored "Performance" is no member, so None): parsed bodies stay in
+            // memory; the searches' cleanup frees them only under the Memory option.
             optimization = parser.Optimization;
-            parser.Optimization = OptimizeFor.Memory;
+            parser.Optimization = OptimizeFor.None;
             IProjectFile parsed;
             ICompilationUnit unit = harness.Parse("Widget.cs", Source, ProjectLanguage.CSharp, out parsed);
             file = parsed;
