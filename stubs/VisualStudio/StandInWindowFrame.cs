@@ -1,6 +1,6 @@
 // Stand-in for a document window of Visual Studio (IVsWindowFrame, supplied by the IDE): a form that holds the window of
-// the editor's pane (IVsWindowPane), sited with the window's services; shown and closed as the IDE's frame is. Only the
-// members the packages call; the rest throw.
+// the editor's pane (IVsWindowPane), sited with the window's services; shown (as the stand-in IDE's main window, never on
+// screen) and closed as the IDE's frame is. Only the members the packages call; the rest throw.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -13,6 +13,7 @@ namespace VisualStudio.StandIn
         private readonly Form form = new Form { Size = new Size(800, 600) };
         private readonly IVsWindowPane pane;
         private readonly object docData;
+        private bool visible;
 
         /// <summary>Sites the pane and has it create its window in the frame.</summary>
         public StandInWindowFrame(string document, IVsWindowPane pane, object docData, Microsoft.VisualStudio.OLE.Interop.IServiceProvider site)
@@ -43,13 +44,13 @@ namespace VisualStudio.StandIn
 
         public int Show()
         {
-            form.Show();
+            visible = true;
             return 0;
         }
 
         public int IsVisible()
         {
-            return form.Visible ? 0 : 1;
+            return visible ? 0 : 1;
         }
 
         /// <summary>Closes the document's data and the pane, and the form.</summary>
@@ -61,7 +62,8 @@ namespace VisualStudio.StandIn
                 data.Close();
             }
             pane.ClosePane();
-            form.Close();
+            visible = false;
+            form.Dispose();
             return 0;
         }
 

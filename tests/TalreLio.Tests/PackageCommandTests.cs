@@ -141,17 +141,30 @@ namespace TalreLio.Tests
         }
 
         [Fact]
-        public void AnalysisWindowOpensTheSolutionsDataFileWithTheViolationsGrid()
+        public void AnalysisWindowListsTheViolationsOfTheRun()
         {
-            // The IDE's running document table, as the example host offers it; the window (8758) opens S.crdata in the
-            // package's editor, whose pane holds the violations grid.
+            // The IDE's running document table, as the example host offers it. The window (8758) opens S.crdata in the
+            // package's editor, whose pane holds the violations grid; then the solution's run, as 8707 goes on behind
+            // its licence check.
             ((System.ComponentModel.Design.IServiceContainer)package).AddService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable), new StandInRunningDocumentTable());
             Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8758));
             var editors = (StandInUIShellOpenDocument)((System.IServiceProvider)package).GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument));
             Assert.Equal(Path.Combine(folder, "S.crdata"), editors.Frames.Single().Document);
-            Assert.Equal("CrdataEditorPane", editors.Frames[0].Pane.GetType().Name);
             var grid = ((ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService))).SolutionView();
             Assert.Same(editors.Frames[0].Pane, grid.Parent.Parent.Parent.Parent);
+            Pump(1500); // the pane's loader reads the (absent) data file on a timer
+            ((TalreLio.CodeItRight.RulesEngine.Services.IProfileService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.RulesEngine.Services.IProfileService))).SetCurrentProfile(0);
+            Call(((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8707u), "ProcessSolution");
+            Assert.Contains(grid.Rows.GetAllNonGroupByRows(), row => row.ListObject.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+        }
+
+        // Lets the window's messages and calls from other threads run for a while.
+        private static void Pump(int milliseconds)
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+            {
+                System.Windows.Forms.Application.DoEvents();
+            }
         }
 
         // The last run's violations (the analysis window, 8758, which would list them, does not open here).
