@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using Microsoft.Win32;
 using Xunit;
 
 namespace TalreLio.Tests
@@ -10,7 +9,7 @@ namespace TalreLio.Tests
     // command-line split runs on the stand-in of stubs/Shell32, its log (trace) goes to stderr.
     public class ActionProxyTests
     {
-        private static string Run(string arguments)
+        private static string Run(string arguments, string registry = null)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "out", "TalreLio.GhostDoc.ActionProxy.exe")))
@@ -24,6 +23,10 @@ namespace TalreLio.Tests
             };
             psi.EnvironmentVariables["MONO_TRACE_LISTENER"] = "Console.Error";
             psi.EnvironmentVariables.Remove("DISPLAY"); // an error's message box then ends the run
+            if (registry != null)
+            {
+                psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry; // a machine registry of its own
+            }
             using (Process proxy = Process.Start(psi))
             {
                 string log = proxy.StandardError.ReadToEnd();
@@ -59,12 +62,15 @@ namespace TalreLio.Tests
         {
             string package = RemoteLoaderTests.Out("DocumentationMaintenance.dll");
             string setup = RemoteLoaderTests.Out("GhostDocSetup.xml");
-            const string Key = @"SOFTWARE\TalreLio\CodeIt.Right";
-            Assert.Contains("run install action", Run("path=" + package + " action=install VS2015=1 EnableSpellChecking=1"));
+            string registry = Path.Combine(Path.GetTempPath(), "proxy-registry");
+            string values = Path.Combine(registry, "LocalMachine", "software", "talrelio", "codeit.right", "values.xml");
+            Assert.Contains("run install action", Run("path=" + package + " action=install VS2015=1 EnableSpellChecking=1", registry));
             Assert.Contains("<VS2015 integration=\"yes\"", File.ReadAllText(setup));
-            Assert.Equal("1", Registry.LocalMachine.OpenSubKey(Key).GetValue("EnableSpellChecking"));
-            Run("path=" + package + " action=Uninstall");
-            Assert.False(File.Exists(setup)); // (Mono's registry keeps what this process read, so the removed value is not read back)
+            Assert.Contains("name=\"EnableSpellChecking\"", File.ReadAllText(values));
+            Run("path=" + package + " action=Uninstall", registry);
+            Assert.False(File.Exists(setup));
+            Assert.DoesNotContain("EnableSpellChecking", File.ReadAllText(values));
+            Directory.Delete(registry, true);
         }
 
         [Fact]
