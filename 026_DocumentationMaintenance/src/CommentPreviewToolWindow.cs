@@ -12,6 +12,12 @@ namespace DocumentationMaintenance
     {
         private PreviewCommentPanel commentPreview;
 
+        /// <summary>The narrowest width the pane asks of the shell.</summary>
+        protected int MinWidth { get; set; }
+
+        /// <summary>The lowest height the pane asks of the shell.</summary>
+        protected int MinHeight { get; set; }
+
         public CommentPreviewToolWindow() : base(null)
         {
             MinWidth = 300;

@@ -32,5 +32,16 @@ namespace DocumentationMaintenance
         /// </summary>
         [DllImport("user32.dll", EntryPoint = "HideCaret")]
         public static extern bool HideCaret(System.IntPtr p0);
+
+        /// <summary>
+        /// 1 when the handle names an existing window (user32 IsWindow), else 0.
+        /// </summary>
+        public static int IsWindow(ref System.IntPtr hWnd)
+        {
+            return IsWindowHandle(hWnd) ? 1 : 0;
+        }
+
+        [DllImport("user32.dll", EntryPoint = "IsWindow")]
+        private static extern bool IsWindowHandle(System.IntPtr hWnd);
     }
 }

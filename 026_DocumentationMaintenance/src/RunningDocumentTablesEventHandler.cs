@@ -340,7 +340,7 @@ namespace DocumentationMaintenance
 						{
 							// Iterates a copy, so markers added by SetTimer during the loop don't
 							// affect the enumeration.
-							foreach (TextLinesWatcher watcher in markerService.GetMarkersByView().ToList())
+							foreach (TextLinesWatcher watcher in markerService.GetMarkersByView().Values.ToList())
 							{
 								try
 								{

@@ -1094,7 +1094,7 @@ namespace TalreLio.GhostDoc
 			SpellingReportWindow spellingReportWindow = this.FindToolWindow(typeof(SpellingReportWindow), 0, false) as SpellingReportWindow;
 			if (spellingReportWindow != null)
 			{
-				spellingReportWindow.RefreshReport();
+				spellingReportWindow.ClearReport();
 			}
 
 			DocumentationMaintenancePane maintenancePane = this.FindToolWindow(typeof(DocumentationMaintenancePane), 0, false) as DocumentationMaintenancePane;
@@ -1189,7 +1189,7 @@ namespace TalreLio.GhostDoc
 							if (mainWindow.applicationObject.MainWindow.Visible)
 							{
 								IntPtr windowHandle = WindowWrapper.GetHWnd(mainWindow.applicationObject.MainWindow);
-								if (NativeMethods.IsWindow(ref windowHandle) != 0)
+								if (global::DocumentationMaintenance.NativeMethods.IsWindow(ref windowHandle) != 0)
 								{
 									bool handled = false;
 									if (exception is UnauthorizedAccessException)
