@@ -1649,7 +1649,7 @@ namespace DocumentationMaintenance
                         // the tag is laid out on several lines.
                         int tagsLength = ("<" + tagName + ">").Length + ("</" + tagName + ">").Length;
 
-                        if (content.Length + tagsLength > options.MaxLineLength)
+                        if (content.Length + tagsLength > options.MaxLineChars)
                         {
                             multiline = true;
                         }

@@ -372,10 +372,10 @@ namespace DocumentationMaintenance
         {
             TreeNode node = parentCollection.Add(nodeText);
             node.Checked = true;
-            this.addNode(node, "Null represented as: " + options.NullValue, OptionItem.NullValue);
-            this.addNode(node, "False represented as: " + options.FalseValue, OptionItem.FalseValue);
-            this.addNode(node, "True represented as: " + options.TrueValue, OptionItem.TrueValue);
-            this.addNode(node, "Custom text: " + options.CustomTextInsertion, OptionItem.CustomTextInsertion);
+            this.addNode(node, "Null represented as: " + options.NullAsText, OptionItem.NullAsText);
+            this.addNode(node, "False represented as: " + options.FalseAsText, OptionItem.FalseAsText);
+            this.addNode(node, "True represented as: " + options.TrueAsText, OptionItem.TrueAsText);
+            this.addNode(node, "Custom text: " + options.InitialCommentCustomText, OptionItem.InitialTemplateCustomText);
             return node;
         }
 
@@ -391,8 +391,8 @@ namespace DocumentationMaintenance
             this.acronymsNode = this.addNode(this.currentTreeView.Nodes, "Acronyms", this.ruleConfiguration.Acronyms);
             this.abbreviationsNode = this.addNode(this.currentTreeView.Nodes, "Abbreviations", this.ruleConfiguration.Abbreviations);
             this.summaryOverridesNode = this.addNode(this.currentTreeView.Nodes, "SummaryOverrides", this.ruleConfiguration.SummaryOverrides);
-            this.ofTheTriggerWordsNode = this.addNode(this.currentTreeView.Nodes, "\"Of the\" trigger words", this.ruleConfiguration.OfTheTriggerWords);
-            this.ofTheAdjectivesNode = this.addNode(this.currentTreeView.Nodes, "\"Of the\" adjectives", this.ruleConfiguration.OfTheAdjectives);
+            this.ofTheTriggerWordsNode = this.addNode(this.currentTreeView.Nodes, "\"Of the\" trigger words", this.ruleConfiguration.OfTheWords);
+            this.ofTheAdjectivesNode = this.addNode(this.currentTreeView.Nodes, "\"Of the\" adjectives", this.ruleConfiguration.OfTheWordAdjectives);
             this.noTheWordsNode = this.addNode(this.currentTreeView.Nodes, "\"No the\" words", this.ruleConfiguration.NoTheWords);
             this.nonBreakingWordsNode = this.addNode(this.currentTreeView.Nodes, "Non-breaking words", this.ruleConfiguration.NonBreakingWords);
             // This grouping node holds no data. Saving reads only the check states of its
@@ -412,17 +412,17 @@ namespace DocumentationMaintenance
             this.indexerRulesNode = this.addNode(parentNode.Nodes, "Indexer rules", this.ruleConfiguration.IndexerRules);
             this.methodRulesNode = this.addNode(parentNode.Nodes, "Method rules", this.ruleConfiguration.MethodRules);
             this.propertyRulesNode = this.addNode(parentNode.Nodes, "Property rules", this.ruleConfiguration.PropertyRules);
-            this.javaScriptVariableRulesNode = this.addNode(parentNode.Nodes, "JavaScript Varialbe rules", this.ruleConfiguration.JavaScriptVariableFileRules);
-            this.javaScriptFunctionRulesNode = this.addNode(parentNode.Nodes, "JavaScript Function rules", this.ruleConfiguration.JavaScriptFunctionFileRules);
-            this.typeScriptClassRulesNode = this.addNode(parentNode.Nodes, "TypeScript Class rules", this.ruleConfiguration.TypeScriptClassFileRules);
-            this.typeScriptInterfaceRulesNode = this.addNode(parentNode.Nodes, "TypeScript Interface rules", this.ruleConfiguration.TypeScriptInterfaceFileRules);
-            this.typeScriptEnumRulesNode = this.addNode(parentNode.Nodes, "TypeScript Enum rules", this.ruleConfiguration.TypeScriptEnumFileRules);
-            this.typeScriptConstructorRulesNode = this.addNode(parentNode.Nodes, "TypeScript Constructor rules", this.ruleConfiguration.TypeScriptConstructorFileRules);
-            this.typeScriptPropertyRulesNode = this.addNode(parentNode.Nodes, "TypeScript Property rules", this.ruleConfiguration.TypeScriptPropertyFileRules);
-            this.typeScriptIndexerRulesNode = this.addNode(parentNode.Nodes, "TypeScript Indexer rules", this.ruleConfiguration.TypeScriptIndexerFileRules);
-            this.typeScriptMethodRulesNode = this.addNode(parentNode.Nodes, "TypeScript Method rules", this.ruleConfiguration.TypeScriptMethodFileRules);
-            this.typeScriptMemberVariableRulesNode = this.addNode(parentNode.Nodes, "TypeScript Member Variable rules", this.ruleConfiguration.TypeScriptMemberVariableFileRules);
-            this.typeScriptVariableRulesNode = this.addNode(parentNode.Nodes, "TypeScript Variable rules", this.ruleConfiguration.TypeScriptVariableFileRules);
+            this.javaScriptVariableRulesNode = this.addNode(parentNode.Nodes, "JavaScript Varialbe rules", this.ruleConfiguration.JavaScriptVarialbeRules);
+            this.javaScriptFunctionRulesNode = this.addNode(parentNode.Nodes, "JavaScript Function rules", this.ruleConfiguration.JavaScriptFunctionRules);
+            this.typeScriptClassRulesNode = this.addNode(parentNode.Nodes, "TypeScript Class rules", this.ruleConfiguration.TypeScriptClassRules);
+            this.typeScriptInterfaceRulesNode = this.addNode(parentNode.Nodes, "TypeScript Interface rules", this.ruleConfiguration.TypeScriptInterfaceRules);
+            this.typeScriptEnumRulesNode = this.addNode(parentNode.Nodes, "TypeScript Enum rules", this.ruleConfiguration.TypeScriptEnumRules);
+            this.typeScriptConstructorRulesNode = this.addNode(parentNode.Nodes, "TypeScript Constructor rules", this.ruleConfiguration.TypeScriptConstructorRules);
+            this.typeScriptPropertyRulesNode = this.addNode(parentNode.Nodes, "TypeScript Property rules", this.ruleConfiguration.TypeScriptPropertyRules);
+            this.typeScriptIndexerRulesNode = this.addNode(parentNode.Nodes, "TypeScript Indexer rules", this.ruleConfiguration.TypeScriptIndexerRules);
+            this.typeScriptMethodRulesNode = this.addNode(parentNode.Nodes, "TypeScript Method rules", this.ruleConfiguration.TypeScriptMethodRules);
+            this.typeScriptMemberVariableRulesNode = this.addNode(parentNode.Nodes, "TypeScript Member Variable rules", this.ruleConfiguration.TypeScriptMemberVariableRules);
+            this.typeScriptVariableRulesNode = this.addNode(parentNode.Nodes, "TypeScript Variable rules", this.ruleConfiguration.TypeScriptVariableRules);
             this.optionsNode = this.addNode(this.currentTreeView.Nodes, "Options", this.ruleConfiguration.Options);
             // Everything is collapsed except Rules, so the rule sections are visible on open.
             this.currentTreeView.CollapseAll();
@@ -458,7 +458,7 @@ namespace DocumentationMaintenance
                 }
                 // The comparison ignores case, because Windows file names do. Saving over the
                 // active file would also make it name itself as its inherited file.
-                if (string.Compare(this.ruleConfigurationFile.Filename, dialog.FileName, true) == 0)
+                if (string.Compare(this.ruleConfigurationFile.FilePath, dialog.FileName, true) == 0)
                 {
                     MessageBox.Show(this, "The specified filename is used by the currently active configration file." + Environment.NewLine + "Please choose another filename and/or location.", GhostDoc.VersionIndependentName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return null;
@@ -515,60 +515,60 @@ namespace DocumentationMaintenance
                     str2 = "Exporting configuration data failed:";
                     RuleConfigurationFile file = new RuleConfigurationFile(exportFilename);
                     // The exported file inherits from the active file.
-                    file.InheritedConfigurationFilename = this.ruleConfigurationFile.Filename;
-                    file.GhostDocConfiguration = this.ruleConfiguration;
+                    file.InheritedConfigurationFilename = this.ruleConfigurationFile.FilePath;
+                    file.Configuration = this.ruleConfiguration;
                     // Only child nodes are read; a section's own check box matters only through
                     // the cascade to its children.
                     foreach (TreeNode node in this.acronymsNode.Nodes)
                     {
                         if (!node.Checked)
                         {
-                            file.GhostDocConfiguration.Acronyms.Remove((string)node.Tag);
+                            file.Configuration.Acronyms.Remove((string)node.Tag);
                         }
                     }
                     foreach (TreeNode node2 in this.abbreviationsNode.Nodes)
                     {
                         if (!node2.Checked)
                         {
-                            file.GhostDocConfiguration.Abbreviations.Remove((string)node2.Tag);
+                            file.Configuration.Abbreviations.Remove((string)node2.Tag);
                         }
                     }
                     foreach (TreeNode node3 in this.summaryOverridesNode.Nodes)
                     {
                         if (!node3.Checked)
                         {
-                            file.GhostDocConfiguration.SummaryOverrides.Remove((string)node3.Tag);
+                            file.Configuration.SummaryOverrides.Remove((string)node3.Tag);
                         }
                     }
-                    this.addRulesToConfiguration(this.ofTheTriggerWordsNode, file.GhostDocConfiguration.OfTheTriggerWords);
-                    this.addRulesToConfiguration(this.ofTheAdjectivesNode, file.GhostDocConfiguration.OfTheAdjectives);
-                    this.addRulesToConfiguration(this.noTheWordsNode, file.GhostDocConfiguration.NoTheWords);
-                    this.addRulesToConfiguration(this.nonBreakingWordsNode, file.GhostDocConfiguration.NonBreakingWords);
-                    this.addRulesToTargetRuleCollection(this.fileRulesNode, file.GhostDocConfiguration.FileRules);
-                    this.addRulesToTargetRuleCollection(this.namespaceRulesNode, file.GhostDocConfiguration.NamespaceRules);
-                    this.addRulesToTargetRuleCollection(this.classRulesNode, file.GhostDocConfiguration.ClassRules);
-                    this.addRulesToTargetRuleCollection(this.interfaceRulesNode, file.GhostDocConfiguration.InterfaceRules);
-                    this.addRulesToTargetRuleCollection(this.structRulesNode, file.GhostDocConfiguration.StructRules);
-                    this.addRulesToTargetRuleCollection(this.enumRulesNode, file.GhostDocConfiguration.EnumRules);
-                    this.addRulesToTargetRuleCollection(this.delegateRulesNode, file.GhostDocConfiguration.DelegateRules);
-                    this.addRulesToTargetRuleCollection(this.constructorRulesNode, file.GhostDocConfiguration.ConstructorRules);
-                    this.addRulesToTargetRuleCollection(this.fieldRulesNode, file.GhostDocConfiguration.FieldRules);
-                    this.addRulesToTargetRuleCollection(this.eventRulesNode, file.GhostDocConfiguration.EventRules);
-                    this.addRulesToTargetRuleCollection(this.indexerRulesNode, file.GhostDocConfiguration.IndexerRules);
-                    this.addRulesToTargetRuleCollection(this.methodRulesNode, file.GhostDocConfiguration.MethodRules);
-                    this.addRulesToTargetRuleCollection(this.propertyRulesNode, file.GhostDocConfiguration.PropertyRules);
-                    this.addRulesToTargetRuleCollection(this.javaScriptVariableRulesNode, file.GhostDocConfiguration.JavaScriptVariableFileRules);
-                    this.addRulesToTargetRuleCollection(this.javaScriptFunctionRulesNode, file.GhostDocConfiguration.JavaScriptFunctionFileRules);
-                    this.addRulesToTargetRuleCollection(this.typeScriptClassRulesNode, file.GhostDocConfiguration.TypeScriptClassFileRules);
-                    this.addRulesToTargetRuleCollection(this.typeScriptInterfaceRulesNode, file.GhostDocConfiguration.TypeScriptInterfaceFileRules);
-                    this.addRulesToTargetRuleCollection(this.typeScriptEnumRulesNode, file.GhostDocConfiguration.TypeScriptEnumFileRules);
-                    this.addRulesToTargetRuleCollection(this.typeScriptConstructorRulesNode, file.GhostDocConfiguration.TypeScriptConstructorFileRules);
-                    this.addRulesToTargetRuleCollection(this.typeScriptPropertyRulesNode, file.GhostDocConfiguration.TypeScriptPropertyFileRules);
-                    this.addRulesToTargetRuleCollection(this.typeScriptIndexerRulesNode, file.GhostDocConfiguration.TypeScriptIndexerFileRules);
-                    this.addRulesToTargetRuleCollection(this.typeScriptMethodRulesNode, file.GhostDocConfiguration.TypeScriptMethodFileRules);
-                    this.addRulesToTargetRuleCollection(this.typeScriptMemberVariableRulesNode, file.GhostDocConfiguration.TypeScriptMemberVariableFileRules);
-                    this.addRulesToTargetRuleCollection(this.typeScriptVariableRulesNode, file.GhostDocConfiguration.TypeScriptVariableFileRules);
-                    this.addOptionsToConfiguration(this.optionsNode, file.GhostDocConfiguration.Options);
+                    this.addRulesToConfiguration(this.ofTheTriggerWordsNode, file.Configuration.OfTheWords);
+                    this.addRulesToConfiguration(this.ofTheAdjectivesNode, file.Configuration.OfTheWordAdjectives);
+                    this.addRulesToConfiguration(this.noTheWordsNode, file.Configuration.NoTheWords);
+                    this.addRulesToConfiguration(this.nonBreakingWordsNode, file.Configuration.NonBreakingWords);
+                    this.addRulesToTargetRuleCollection(this.fileRulesNode, file.Configuration.FileRules);
+                    this.addRulesToTargetRuleCollection(this.namespaceRulesNode, file.Configuration.NamespaceRules);
+                    this.addRulesToTargetRuleCollection(this.classRulesNode, file.Configuration.ClassRules);
+                    this.addRulesToTargetRuleCollection(this.interfaceRulesNode, file.Configuration.InterfaceRules);
+                    this.addRulesToTargetRuleCollection(this.structRulesNode, file.Configuration.StructRules);
+                    this.addRulesToTargetRuleCollection(this.enumRulesNode, file.Configuration.EnumRules);
+                    this.addRulesToTargetRuleCollection(this.delegateRulesNode, file.Configuration.DelegateRules);
+                    this.addRulesToTargetRuleCollection(this.constructorRulesNode, file.Configuration.ConstructorRules);
+                    this.addRulesToTargetRuleCollection(this.fieldRulesNode, file.Configuration.FieldRules);
+                    this.addRulesToTargetRuleCollection(this.eventRulesNode, file.Configuration.EventRules);
+                    this.addRulesToTargetRuleCollection(this.indexerRulesNode, file.Configuration.IndexerRules);
+                    this.addRulesToTargetRuleCollection(this.methodRulesNode, file.Configuration.MethodRules);
+                    this.addRulesToTargetRuleCollection(this.propertyRulesNode, file.Configuration.PropertyRules);
+                    this.addRulesToTargetRuleCollection(this.javaScriptVariableRulesNode, file.Configuration.JavaScriptVarialbeRules);
+                    this.addRulesToTargetRuleCollection(this.javaScriptFunctionRulesNode, file.Configuration.JavaScriptFunctionRules);
+                    this.addRulesToTargetRuleCollection(this.typeScriptClassRulesNode, file.Configuration.TypeScriptClassRules);
+                    this.addRulesToTargetRuleCollection(this.typeScriptInterfaceRulesNode, file.Configuration.TypeScriptInterfaceRules);
+                    this.addRulesToTargetRuleCollection(this.typeScriptEnumRulesNode, file.Configuration.TypeScriptEnumRules);
+                    this.addRulesToTargetRuleCollection(this.typeScriptConstructorRulesNode, file.Configuration.TypeScriptConstructorRules);
+                    this.addRulesToTargetRuleCollection(this.typeScriptPropertyRulesNode, file.Configuration.TypeScriptPropertyRules);
+                    this.addRulesToTargetRuleCollection(this.typeScriptIndexerRulesNode, file.Configuration.TypeScriptIndexerRules);
+                    this.addRulesToTargetRuleCollection(this.typeScriptMethodRulesNode, file.Configuration.TypeScriptMethodRules);
+                    this.addRulesToTargetRuleCollection(this.typeScriptMemberVariableRulesNode, file.Configuration.TypeScriptMemberVariableRules);
+                    this.addRulesToTargetRuleCollection(this.typeScriptVariableRulesNode, file.Configuration.TypeScriptVariableRules);
+                    this.addOptionsToConfiguration(this.optionsNode, file.Configuration.Options);
                     // From here on, any exception is reported as a write failure.
                     str2 = "Writing configuration data failed:";
                     file.Save();

@@ -362,16 +362,16 @@ namespace DocumentationMaintenance
             node.Checked = true;
             this.AddOptionNode(node,
                 "Null represented as: " + options.NullValue,
-                OptionItem.NullValue);
+                OptionItem.NullAsText);
             this.AddOptionNode(node,
                 "False represented as: " + options.BooleanFalse,
-                OptionItem.BooleanFalse);
+                OptionItem.FalseAsText);
             this.AddOptionNode(node,
                 "True represented as: " + options.BooleanTrue,
-                OptionItem.BooleanTrue);
+                OptionItem.TrueAsText);
             this.AddOptionNode(node,
                 "Custom text: " + options.CustomText,
-                OptionItem.CustomText);
+                OptionItem.InitialTemplateCustomText);
             return node;
         }
 

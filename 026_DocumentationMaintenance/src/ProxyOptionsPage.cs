@@ -178,12 +178,12 @@ namespace DocumentationMaintenance
 				this.c_cmbTrueAsText.Text = options.TrueAsText;
 				this.c_cmbFalseAsText.Text = options.FalseAsText;
 				this.c_cmbNullAsText.Text = options.NullAsText;
-			    this.c_txtCustomText.Text = options.CustomText;
+			    this.c_txtCustomText.Text = options.InitialCommentCustomText;
 			    this.c_chkKeepSingleLine.Checked = options.UrlAsLink;
 				// NumericUpDown throws ArgumentOutOfRangeException for a value outside its Minimum
 				// to Maximum range. The designer sets Maximum to 1000 and leaves Minimum at its
 				// default.
-				this.c_numMaxLineChars.Value = options.MaxLineLength;
+				this.c_numMaxLineChars.Value = options.MaxLineChars;
 				this.c_txtConfigurationFolderPath.Text = options.ConfigurationFolderPath;
 				IPropertyService propertySvc = ( IPropertyService ) ServiceManager.Services.GetService( typeof( IPropertyService ) );
 				if( propertySvc.GetProperty("DetectProxy", true) )
@@ -298,9 +298,9 @@ namespace DocumentationMaintenance
 				mOptions.TrueAsText = c_cmbTrueAsText.Text;
 				mOptions.FalseAsText = c_cmbFalseAsText.Text;
 				mOptions.NullAsText = c_cmbNullAsText.Text;
-				mOptions.CustomText = c_txtCustomText.Text;
+				mOptions.InitialCommentCustomText = c_txtCustomText.Text;
 			    mOptions.UrlAsLink = c_chkKeepSingleLine.Checked;
-				mOptions.MaxLineLength = (int) c_numMaxLineChars.Value;
+				mOptions.MaxLineChars = (int) c_numMaxLineChars.Value;
 			}
 			// Proxy and update settings are saved even when no Options object is set.
 			IPropertyService propertySvc = ( IPropertyService ) ServiceManager.Services.GetService( typeof( IPropertyService ) );

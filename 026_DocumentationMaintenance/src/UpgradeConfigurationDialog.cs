@@ -380,7 +380,7 @@ namespace DocumentationMaintenance
         {
             // The name for error messages is worked out before loading, so it is set even when the
             // load throws.
-            string displayName = fileName != null ? fileName : configuration.FileName;
+            string displayName = fileName != null ? fileName : configuration.FilePath;
             bool loaded = true;
             try
             {

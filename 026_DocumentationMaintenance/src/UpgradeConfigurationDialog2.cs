@@ -295,8 +295,8 @@ namespace DocumentationMaintenance
 
         private bool ValidateConfiguration(RuleConfigurationFile x, string path)
         {
-            // When path is null, the file is loaded from the configuration's own FileName.
-            string file = path ?? x.FileName;
+            // When path is null, the file is loaded from the configuration's own FilePath.
+            string file = path ?? x.FilePath;
 
             bool success = true;
 
