@@ -35,6 +35,7 @@ namespace TalreLio.Tests.Rules
             new[] { "PE00012", "", N("    public class Helper\n    {\n        private Worker owner = new Worker();\n    }\n    public class Worker { }\n"), "PE00012 Helper 3" },
             new[] { "PE00012", "", Vb("", Helper), "PE00012 Helper 2" },
             new[] { "PE00012", "", Vb("        Private helper As New Helper()\n", Helper), "" },
+            new[] { "PE00004", "Scopes=Private", C("        private void Unused() { }\n        private void Used() { }\n        public void Run() { Used(); }\n"), "PE00004 Unused 5" },
         };
 
         private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)

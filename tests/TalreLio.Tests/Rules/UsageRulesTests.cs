@@ -81,6 +81,7 @@ namespace TalreLio.Tests.Rules
             new[] { "US00022", "", Vb("            GC.KeepAlive(path)\n"), "" },
             new[] { "US00025", "Scopes=All", Vb("            If path Is Nothing Then\n            End If\n"), "US00025 Run 5" },
             new[] { "US00025", "Scopes=All", Vb("            If path Is Nothing Then\n                Return\n            End If\n"), "" },
+            new[] { "US00017", "", C("    public class Store { public void Save() { } public void Load() { } }\n", Plain + " : Store", "        public void Run() { base.Save(); }\n        public void Keep() { base.Load(); }\n        public new void Load() { }\n"), "US00017 Expression 8" },
         };
 
         private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)

@@ -114,11 +114,12 @@ namespace TalreLio.Refactoring.Commands
         }
 
         /// <summary>
-        /// Records the region of the member's own name.
+        /// Records the region of the member's own name, in a usage search too: a member whose
+        /// search finds that one region only is unused.
         /// </summary>
         protected virtual void PopulateIdentifierRegionsFromDeclaration()
         {
-            if (_findUsageOnly || CurrentMember.DeclarationIdentifier == null)
+            if (CurrentMember.DeclarationIdentifier == null)
             {
                 return;
             }

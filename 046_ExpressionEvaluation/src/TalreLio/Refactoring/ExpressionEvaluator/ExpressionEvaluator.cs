@@ -77,6 +77,16 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					IdentifierResolver2.ResolveIdentifier(expression, null, isCaseSensitive);
 					break;
 
+				// this.name resolves name in the type the expression stands in (a bare this is that
+				// type), base.name in its base class.
+				case ExpressionType.ThisAccess:
+					TypeValueAssigner.AssignTypeValue(expression, isCaseSensitive);
+					break;
+
+				case ExpressionType.BaseAccess:
+					IdentifierResolver2.ResolveIdentifier(expression, null, isCaseSensitive);
+					break;
+
 				case ExpressionType.Creation:
 				case ExpressionType.ArrayCreation:
 					CreationExpression.Evaluate(expression, isCaseSensitive);
