@@ -35,12 +35,9 @@ namespace TalreLio.Tests.Rules
             new[] { "PE00012", "", N("    public class Helper\n    {\n        private Worker owner = new Worker();\n    }\n    public class Worker { }\n"), "PE00012 Helper 3" },
             new[] { "PE00012", "", Vb("", Helper), "PE00012 Helper 2" },
             new[] { "PE00012", "", Vb("        Private helper As New Helper()\n", Helper), "" },
-<<<<<<< HEAD
-            new[] { "PE00004", "Scopes=Private", C("        private void Unused() { }\n        private void Used() { }\n        public void Run() { Used(); }\n"), "PE00004 Unused 5" },
-=======
             new[] { "PE00002", "Scopes=All", N("    public struct Point\n    {\n        public int X;\n    }\n    public class Shape { }\n    public struct Size\n    {\n        public override bool Equals(object o) { return false; }\n        public override int GetHashCode() { return 0; }\n        public static bool operator ==(Size a, Size b) { return true; }\n        public static bool operator !=(Size a, Size b) { return false; }\n    }\n"), "PE00002 Point 3" },
             new[] { "PE00008", "Scopes=Internal", N("    internal class Unused { }\n    internal class Used { }\n    public class Worker\n    {\n        private Used used = new Used();\n    }\n"), "PE00008 Unused 3" },
->>>>>>> s5a
+            new[] { "PE00004", "Scopes=Private", C("        private void Unused() { }\n        private void Used() { }\n        public void Run() { Used(); }\n"), "PE00004 Unused 5" },
         };
 
         private static System.Collections.Generic.List<RuleHarness.Violation> Found(string id, string settings, string source)
