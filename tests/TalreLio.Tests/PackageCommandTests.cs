@@ -143,9 +143,26 @@ namespace TalreLio.Tests
         [Fact]
         public void AnalysisWindowListsTheViolationsOfTheRun()
         {
-            // The IDE's running document table, as the example host offers it. The window (8758) opens S.crdata in the
-            // package's editor, whose pane holds the violations grid; then the solution's run, as 8707 goes on behind
-            // its licence check.
+            Assert.Contains(AnalyseInTheWindow().Rows.GetAllNonGroupByRows(), row => row.ListObject.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+        }
+
+        [Fact]
+        public void ExportWritesTheWindowsViolationsToAnXmlReport()
+        {
+            // Export (8760) is offered with one violation selected and writes the rows the grid shows.
+            var grid = AnalyseInTheWindow();
+            grid.Rows.GetAllNonGroupByRows().First(row => row.ListObject.GetType().Name == "SourceFileNameShouldMatchPublicTypeName").Selected = true;
+            // The save dialog (Mono's DialogForm) offers S_ViolationsReport.xml in the solution's folder: accepted; the
+            // question whether to open it: no.
+            Assert.Equal(new[] { "DialogForm", "MessageBoxForm" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8760))));
+            Assert.Contains("SourceFileNameShouldMatchPublicTypeName", File.ReadAllText(Path.Combine(folder, "S_ViolationsReport.xml")));
+        }
+
+        // The window (8758) opens S.crdata in the package's editor (the IDE's running document table offered as the
+        // example host offers it), whose pane holds the violations grid; then the solution's run, as 8707 goes on
+        // behind its licence check.
+        private Infragistics.Win.UltraWinGrid.UltraGrid AnalyseInTheWindow()
+        {
             ((System.ComponentModel.Design.IServiceContainer)package).AddService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable), new StandInRunningDocumentTable());
             Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8758));
             var editors = (StandInUIShellOpenDocument)((System.IServiceProvider)package).GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument));
@@ -155,7 +172,34 @@ namespace TalreLio.Tests
             Pump(1500); // the pane's loader reads the (absent) data file on a timer
             ((TalreLio.CodeItRight.RulesEngine.Services.IProfileService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.RulesEngine.Services.IProfileService))).SetCurrentProfile(0);
             Call(((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8707u), "ProcessSolution");
-            Assert.Contains(grid.Rows.GetAllNonGroupByRows(), row => row.ListObject.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+            return grid;
+        }
+
+        // Runs a command, accepting each modal dialog it opens and closing each message box; gives their type names.
+        private static string[] Answered(Action run)
+        {
+            var shown = new System.Collections.Generic.List<string>();
+            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                timer.Tick += (o, e) =>
+                {
+                    foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal).ToList())
+                    {
+                        shown.Add(form.GetType().Name);
+                        if (form.AcceptButton != null && form.GetType().Name != "MessageBoxForm")
+                        {
+                            form.AcceptButton.PerformClick();
+                        }
+                        else
+                        {
+                            form.Close();
+                        }
+                    }
+                };
+                timer.Start();
+                run();
+            }
+            return shown.ToArray();
         }
 
         // Lets the window's messages and calls from other threads run for a while.

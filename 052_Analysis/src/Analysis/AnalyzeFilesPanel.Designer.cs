@@ -29,6 +29,7 @@ namespace Analysis
 			UltraTab metricsTab = new UltraTab();
 			UltraTab pivotViewTab = new UltraTab();
 			UltraTab statisticsTab = new UltraTab();
+			UltraTab summaryTab = new UltraTab();
 			this.splitter = new Splitter();
 			this.mainTabs = new UltraTabControl();
 			this.mainSharedControlsPage = new UltraTabSharedControlsPage();
@@ -43,6 +44,7 @@ namespace Analysis
 			this.pivotViewTabPage = new UltraTabPageControl();
 			this.metricsTabPage = new UltraTabPageControl();
 			this.statisticsTabPage = new UltraTabPageControl();
+			this.summaryTabPage = new UltraTabPageControl();
 			this.contentPanel = new Panel();
 			Infragistics.Win.Appearance activeTabAppearance = new Infragistics.Win.Appearance();
 			Infragistics.Win.Appearance selectedTabAppearance = new Infragistics.Win.Appearance();
@@ -124,10 +126,11 @@ namespace Analysis
 			this.InitializeTabPage(this.pivotViewTabPage, "StatisticsUltraTabPageControl");
 			this.InitializeTabPage(this.metricsTabPage, "MetricsUltraTabPageControl");
 			this.InitializeTabPage(this.statisticsTabPage, "EEStatisticsUltraTabPageControl");
+			this.InitializeTabPage(this.summaryTabPage, "DashboardUltraTabPageControl");
 			// mainTabs
 			activeTabAppearance.FontData.Bold = DefaultableBoolean.True;
 			selectedTabAppearance.FontData.Bold = DefaultableBoolean.True;
-			this.mainTabs.Controls.AddRange(new Control[] { this.mainSharedControlsPage, this.violationsTabPage, this.excludedTabPage, this.metricsTabPage, this.statisticsTabPage, this.pivotViewTabPage });
+			this.mainTabs.Controls.AddRange(new Control[] { this.summaryTabPage, this.mainSharedControlsPage, this.violationsTabPage, this.excludedTabPage, this.metricsTabPage, this.statisticsTabPage, this.pivotViewTabPage });
 			this.mainTabs.Dock = DockStyle.Top;
 			this.mainTabs.Name = "ViolationViewUltraTabControl";
 			this.mainTabs.SelectedTabAppearance = selectedTabAppearance;
@@ -146,7 +149,8 @@ namespace Analysis
 			InitializeTab(pivotViewTab, "StatisticsUltraTab", this.pivotViewTabPage, PivotViewTabText, "Pivot View");
 			InitializeTab(metricsTab, "MetricsUltraTab", this.metricsTabPage, MetricsTabText, "Metrics");
 			InitializeTab(statisticsTab, "EEStatisticsUltraTab", this.statisticsTabPage, StatisticsTabText, "Statistics");
-			this.mainTabs.Tabs.AddRange(new UltraTab[] { violationsTab, excludedTab, pivotViewTab, metricsTab, statisticsTab });
+			InitializeTab(summaryTab, "DashboardUltraTab", this.summaryTabPage, SummaryTabText, "Summary");
+			this.mainTabs.Tabs.AddRange(new UltraTab[] { summaryTab, violationsTab, excludedTab, pivotViewTab, metricsTab, statisticsTab });
 			statisticsTab.Visible = TalreLio.Core.Constants.Property.IsAdmin();
 			this.mainTabs.SelectedTabChanged += new SelectedTabChangedEventHandler(this.HandleTabChanged);
 			this.mainSharedControlsPage.Location = new Point(-10000, -10000);

@@ -333,16 +333,16 @@ namespace Analysis
 
         AnalyzeFilesPanel resultsPanel = null;
 
-        // The results panel is the grandparent for AnalysisGridPanel and four levels up otherwise;
-        // each level is checked for null, but the cast throws if that ancestor is not an
-        // AnalyzeFilesPanel.
+        // The results panel is three levels up for AnalysisGridPanel (tab page, tabs, panel) and
+        // four levels up otherwise; each level is checked for null, but the cast throws if that
+        // ancestor is not an AnalyzeFilesPanel.
         if (this is AnalysisGridPanel)
         {
           if (this.Parent != null)
           {
             if (this.Parent.Parent != null)
             {
-              resultsPanel = (AnalyzeFilesPanel)this.Parent.Parent;
+              resultsPanel = (AnalyzeFilesPanel)this.Parent.Parent.Parent;
             }
           }
         }

@@ -66,7 +66,6 @@ namespace Analysis
 		}
 		private void Form_Paint(object sender, PaintEventArgs e)
 		{
-			base.OnPaint(e);
 			try {
 				using (var format = new StringFormat()) {
 					using (var textBrush = new SolidBrush(SystemColors.ControlText)) {
