@@ -656,13 +656,13 @@ namespace CodeParsing {
 		#region Cleanup, Deserialize, Serialize
 		/// <summary>
 		/// Frees the method body, locals and constants to save memory, keeping the body's source
-		/// region in SerializedRegion. Does nothing when the parser service is set to
-		/// OptimizeFor.None, so bodies stay in memory in that mode.
+		/// region in SerializedRegion. Does so only when the parser service is set to
+		/// OptimizeFor.Memory; under any other setting bodies stay in memory.
 		/// </summary>
 		public override void Cleanup()
 		{
 			IParserService ps = (IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService));
-			if(OptimizeFor.None == ps.Optimization)
+			if(OptimizeFor.Memory != ps.Optimization)
 			{
 				return;
 			}
@@ -732,7 +732,7 @@ namespace CodeParsing {
 		public override void Deserialize()
 		{
 			IParserService ps = (IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService));
-			if(OptimizeFor.None == ps.Optimization)
+			if(OptimizeFor.Memory != ps.Optimization)
 			{
 				return;
 			}

@@ -37,10 +37,10 @@ namespace TalreLio.Tests.Refactoring
         {
             ServiceManager.Services.AddService(new ExpressionEvaluatorService());
             parser = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
-            // The default setting (the stored "Performance" is no member, so None): parsed bodies stay in
-            // memory; the searches' cleanup frees them only under the Memory option.
+            // The speed setting (the program's choice for a large solution; the stored default "Performance" is
+            // no member and reads as None): parsed bodies stay in memory, only the Memory option frees them.
             optimization = parser.Optimization;
-            parser.Optimization = OptimizeFor.None;
+            parser.Optimization = OptimizeFor.Speed;
             IProjectFile parsed;
             ICompilationUnit unit = harness.Parse("Widget.cs", Source, ProjectLanguage.CSharp, out parsed);
             file = parsed;
