@@ -210,6 +210,24 @@ namespace TalreLio.Tests
             Assert.Equal(dte.MainWindow.HWnd, wait.Owner.Handle);
             wait.Close();
         }
+
+        // View generated XML from the host, on the solution the IDE has opened: it finds the file's project and unpacks the help
+        // template into a new preview folder (the template's file names after that are hidden: the preview ends there).
+        [Fact]
+        public void ViewGeneratedXmlUnpacksTheHelpTemplate()
+        {
+            string[] before = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*");
+            string arguments = string.Format("\"{0}\" \"{1}\" TalreLio.GhostDoc.VsPackage \"{2}\" --caret \"{3}:7:20\" --group {4} 8221",
+                RemoteLoaderTests.Out("VisualStudioHost.exe"), RemoteLoaderTests.Out("DocComments.dll"), Path.Combine(dir, "Demo.sln"), Path.Combine(dir, "Calc.cs"), Group);
+            using (Process host = Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                Assert.Contains("command 8221: executed (0)", host.StandardOutput.ReadToEnd());
+                Assert.True(host.WaitForExit(120000));
+            }
+            string preview = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*").Except(before).Single();
+            Assert.True(File.Exists(Path.Combine(preview, "Theme", "FlatGray.theme")));
+            Directory.Delete(preview, true);
+        }
     
         // Check for updates (8211) asks the update service's stand-in, serving this build: the version it offers (the shared
         // library's, 3.3) is not newer than the package's (5.9), and the update window says so.
