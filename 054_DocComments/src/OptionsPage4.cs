@@ -13,7 +13,7 @@ namespace DocComments
         private readonly Abbreviations abbreviations;
 
         public OptionsPage4(OptionsForm parent, RuleConfiguration configuration)
-            : base("Abbreviations", "One abbreviation a line: abbreviation=expansion", Lines(configuration.Abbreviations.GetIncluded()))
+            : base(parent, "Abbreviations", "One abbreviation a line: abbreviation=expansion", () => Lines(configuration.Abbreviations.GetIncluded()))
         {
             abbreviations = configuration.Abbreviations;
         }

@@ -12,7 +12,7 @@ namespace DocComments
         private readonly Acronyms acronyms;
 
         public OptionsPage5(OptionsForm parent, RuleConfiguration configuration)
-            : base("Acronyms", "One acronym a line", Strings(configuration.Acronyms.Keys))
+            : base(parent, "Acronyms", "One acronym a line", () => Strings(configuration.Acronyms.Keys))
         {
             acronyms = configuration.Acronyms;
         }

@@ -11,7 +11,7 @@ namespace DocComments
         private readonly SummaryOverrides overrides;
 
         public OptionsPage6(OptionsForm parent, RuleConfiguration configuration)
-            : base("Summary Override", "One override a line: name=summary", Lines(configuration.SummaryOverrides))
+            : base(parent, "Summary Override", "One override a line: name=summary", () => Lines(configuration.SummaryOverrides))
         {
             overrides = configuration.SummaryOverrides;
         }

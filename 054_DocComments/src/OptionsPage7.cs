@@ -11,7 +11,7 @@ namespace DocComments
         private readonly StorableStringCollection words;
 
         public OptionsPage7(OptionsForm parent, RuleConfiguration configuration)
-            : base("Of The Reordering", "One word a line that takes \"of the\" reordering", Strings(configuration.OfTheWords))
+            : base(parent, "Of The Reordering", "One word a line that takes \"of the\" reordering", () => Strings(configuration.OfTheWords))
         {
             words = configuration.OfTheWords;
         }

@@ -11,7 +11,7 @@ namespace DocComments
         private readonly StorableStringCollection words;
 
         public OptionsPage8(OptionsForm parent, RuleConfiguration configuration)
-            : base("No The Words", "One word a line that takes no \"the\"", Strings(configuration.NoTheWords))
+            : base(parent, "No The Words", "One word a line that takes no \"the\"", () => Strings(configuration.NoTheWords))
         {
             words = configuration.NoTheWords;
         }

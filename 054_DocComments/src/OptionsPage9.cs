@@ -11,7 +11,7 @@ namespace DocComments
         private readonly StorableStringCollection words;
 
         public OptionsPage9(OptionsForm parent, RuleConfiguration configuration)
-            : base("Non-Breaking Words", "One word a line that is not split", Strings(configuration.NonBreakingWords))
+            : base(parent, "Non-Breaking Words", "One word a line that is not split", () => Strings(configuration.NonBreakingWords))
         {
             words = configuration.NonBreakingWords;
         }

@@ -14,16 +14,18 @@ namespace DocComments
         private readonly string label;
         private readonly TextBox linesTextBox = new TextBox();
 
-        protected WordListPage(string label, string hint, IEnumerable<string> lines)
+        protected WordListPage(OptionsForm parent, string label, string hint, Func<IEnumerable<string>> lines)
         {
             this.label = label;
             Label hintLabel = new Label { Text = hint, Dock = DockStyle.Top, AutoSize = true };
             linesTextBox.Multiline = true;
             linesTextBox.ScrollBars = ScrollBars.Vertical;
             linesTextBox.Dock = DockStyle.Fill;
-            linesTextBox.Lines = new List<string>(lines).ToArray();
+            linesTextBox.Lines = new List<string>(lines()).ToArray();
             Controls.Add(linesTextBox);
             Controls.Add(hintLabel);
+            // An import changes the configuration in place: the page shows its list again, so OK keeps it.
+            parent.AddConfigurationChanged(changed => linesTextBox.Lines = new List<string>(lines()).ToArray());
         }
 
         public string GetLabel()

@@ -178,7 +178,9 @@ namespace TalreLio.Tests
             var saved = new RuleConfigurationFile(configuration.FilePath);
             saved.Load();
             Assert.Equal("<c>yes</c>", saved.Configuration.Options.TrueAsText);
+            Assert.True(saved.Configuration.Acronyms.IsAcronym("QUAX"));
             saved.Configuration.Options.TrueAsText = "<c>true</c>";
+            saved.Configuration.Acronyms.Remove("QUAX");
             saved.Save();
         }
 
@@ -275,7 +277,8 @@ namespace TalreLio.Tests
             Assert.Equal(configuration.Configuration.Options.TrueAsText, exported.Configuration.Options.TrueAsText);
         }
 
-        // The options' Import reads an exported file back: the import dialog lists its differences and Import takes them in.
+        // The options' Import reads an exported file back: the import dialog lists its differences and Import takes them in
+        // (an option and a word list, which the pages show again so that OK keeps them).
         [Fact]
         public void ImportReadsAnExportedConfigurationBack()
         {
@@ -283,9 +286,11 @@ namespace TalreLio.Tests
             IOleCommandTarget package = Load(out configuration);
             string file = Path.Combine(dir, "Exported.gdc");
             configuration.Configuration.Options.TrueAsText = "<c>yes</c>";
+            configuration.Configuration.Acronyms.Include("QUAX");
             configuration.Save();
             File.Copy(configuration.FilePath, file);
             configuration.Configuration.Options.TrueAsText = "<c>true</c>";
+            configuration.Configuration.Acronyms.Remove("QUAX");
             configuration.Save();
             RunWithDialog(package, 8193, "OptionsForm", options =>
             {
@@ -297,7 +302,9 @@ namespace TalreLio.Tests
             var saved = new RuleConfigurationFile(configuration.FilePath);
             saved.Load();
             Assert.Equal("<c>yes</c>", saved.Configuration.Options.TrueAsText);
+            Assert.True(saved.Configuration.Acronyms.IsAcronym("QUAX"));
             saved.Configuration.Options.TrueAsText = "<c>true</c>";
+            saved.Configuration.Acronyms.Remove("QUAX");
             saved.Save();
         }
 }
