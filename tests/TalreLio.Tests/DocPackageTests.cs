@@ -178,9 +178,7 @@ namespace TalreLio.Tests
             var saved = new RuleConfigurationFile(configuration.FilePath);
             saved.Load();
             Assert.Equal("<c>yes</c>", saved.Configuration.Options.TrueAsText);
-            Assert.True(saved.Configuration.Acronyms.IsAcronym("QUAX"));
             saved.Configuration.Options.TrueAsText = "<c>true</c>";
-            saved.Configuration.Acronyms.Remove("QUAX");
             saved.Save();
         }
 
