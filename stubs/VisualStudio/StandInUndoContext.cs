@@ -1,5 +1,5 @@
 // Stand-in for Visual Studio's undo context (EnvDTE.UndoContext, supplied by the IDE): records whether an undo
-// step is open and its name; the stand-in keeps no undo history. Only the members the packages call.
+// step is open, its name and whether it was aborted; the stand-in keeps no undo history. Only the members the packages call.
 using System;
 using EnvDTE;
 
@@ -12,6 +12,9 @@ namespace VisualStudio.StandIn
         /// <summary>The name of the last undo step opened.</summary>
         public string StepName { get; private set; }
 
+        /// <summary>Whether the last undo step opened was aborted.</summary>
+        public bool IsAborted { get; private set; }
+
         public void Open(string Name, bool Strict)
         {
             if (IsOpen)
@@ -19,6 +22,7 @@ namespace VisualStudio.StandIn
                 throw new InvalidOperationException("An undo context is already open.");
             }
             IsOpen = true;
+            IsAborted = false;
             StepName = Name;
         }
 
@@ -30,6 +34,7 @@ namespace VisualStudio.StandIn
         public void SetAborted()
         {
             IsOpen = false;
+            IsAborted = true;
         }
 
         // The interfaces' members: those above forward there, the rest are not called by the packages.
@@ -39,7 +44,7 @@ namespace VisualStudio.StandIn
         void EnvDTE.UndoContext.Close() { Close(); }
         void EnvDTE.UndoContext.SetAborted() { SetAborted(); }
         bool EnvDTE.UndoContext.IsStrict { get { throw new NotImplementedException(); } }
-        bool EnvDTE.UndoContext.IsAborted { get { throw new NotImplementedException(); } }
+        bool EnvDTE.UndoContext.IsAborted { get { return IsAborted; } }
         bool EnvDTE.UndoContext.IsOpen { get { return IsOpen; } }
     }
 }

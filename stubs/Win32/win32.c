@@ -8,6 +8,7 @@
 #include <stdint.h>
 #include <fcntl.h>
 #include <unistd.h>
+#include <sys/sysinfo.h>
 
 #define LOGPIXELSX 88
 #define LOGPIXELSY 90
@@ -78,4 +79,31 @@ void *SetParent(void *child, void *parent)
 {
     (void)child; (void)parent;
     return 0;
+}
+
+/* kernel32 GlobalMemoryStatus: the core's error log writes the machine's memory with each entry. The figures come from
+   sysinfo; as on Windows, a figure above 4 GB reads 4 GB - 1 (the fields are 32 bits wide). */
+typedef struct { uint32_t length, memory_load, total_physical, available_physical, total_page_file, available_page_file, total_virtual, available_virtual; } memory_status_t;
+
+static uint32_t clip(unsigned long long bytes)
+{
+    return bytes > 0xFFFFFFFFull ? 0xFFFFFFFFu : (uint32_t)bytes;
+}
+
+void GlobalMemoryStatus(memory_status_t *status)
+{
+    struct sysinfo info;
+    unsigned long long unit, total, free;
+    sysinfo(&info);
+    unit = info.mem_unit;
+    total = info.totalram * unit;
+    free = info.freeram * unit;
+    status->length = sizeof(*status);
+    status->memory_load = total ? (uint32_t)(100 - free * 100 / total) : 0;
+    status->total_physical = clip(total);
+    status->available_physical = clip(free);
+    status->total_page_file = clip(total + info.totalswap * unit);
+    status->available_page_file = clip(free + info.freeswap * unit);
+    status->total_virtual = 0x7FFE0000u;
+    status->available_virtual = 0x7FFE0000u;
 }

@@ -158,6 +158,15 @@ namespace TalreLio.Tests
             Assert.Contains("SourceFileNameShouldMatchPublicTypeName", File.ReadAllText(Path.Combine(folder, "S_ViolationsReport.xml")));
         }
 
+        [Fact]
+        public void OptionsOpenTheOptionsDialog()
+        {
+            // Options (8757) opens the options dialog (accepted here); the profiles editor (8706) is listed only in the
+            // administrator mode, which this build never is.
+            Assert.Equal(new[] { "OptionsDialog" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8757))));
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_INVISIBLE, Status(8706));
+        }
+
         // The window (8758) opens S.crdata in the package's editor (the IDE's running document table offered as the
         // example host offers it), whose pane holds the violations grid; then the solution's run, as 8707 goes on
         // behind its licence check.
