@@ -34,6 +34,9 @@ namespace TalreLio.Tests.Rules
         // The open solution's project Sample, which the parsed files belong to (the parser finds their types through it).
         public readonly Mock<IProject> Project = new Mock<IProject> { DefaultValue = DefaultValue.Mock };
 
+        // The solution's projects by name (Sample and those AddProject adds).
+        private readonly System.Collections.Generic.Dictionary<string, Mock<IProject>> solution = new System.Collections.Generic.Dictionary<string, Mock<IProject>>();
+
         public RuleHarness(string ruleAssembly) : this(ruleAssembly, false)
         {
         }
@@ -62,9 +65,7 @@ namespace TalreLio.Tests.Rules
             projects.SetupGet(p => p.JavascriptSupportedExtensions).Returns(new System.Collections.Hashtable());
             ServiceManager.Services.AddService(projects.As<IService>().Object);
             projects.Setup(p => p.CreateProjectFile()).Returns(() => new Mock<IProjectFile>().Object);
-            Project.SetupGet(p => p.Name).Returns("Sample");
-            Project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
-            Project.SetupGet(p => p.FileName).Returns(Path.Combine(Path.GetTempPath(), "Sample", "Sample.csproj"));
+            AddProject(Project, "Sample");
             projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectName("Sample") == Project.Object && s.GetProjectByProjectFileName(Project.Object.FileName) == Project.Object));
             projects.Setup(p => p.GetProjectByName("Sample")).Returns(Project.Object);
             parser = parse ? new Parser.Services.ParserService() : null;
@@ -131,9 +132,27 @@ namespace TalreLio.Tests.Rules
             return found;
         }
 
-        public ICompilationUnit Parse(string name, string source, ProjectLanguage language, out IProjectFile parsed)
+        // Another project of the solution (its own assembly attributes), which Sample references; Parse a file into it.
+        public Mock<IProject> AddProject(string name)
         {
-            var project = Project;
+            var references = new ProjectReferenceDictionary();
+            references.Add(name, Mock.Of<IProjectReference>(r => r.Name == name));
+            Project.SetupGet(p => p.ReferencedProjects).Returns(references);
+            return AddProject(new Mock<IProject> { DefaultValue = DefaultValue.Mock }, name);
+        }
+
+        private Mock<IProject> AddProject(Mock<IProject> project, string name)
+        {
+            project.SetupGet(p => p.Name).Returns(name);
+            project.SetupGet(p => p.RootNamespace).Returns(string.Empty);
+            project.SetupGet(p => p.FileName).Returns(Path.Combine(Path.GetTempPath(), name, name + ".csproj"));
+            solution[name] = project;
+            return project;
+        }
+
+        public ICompilationUnit Parse(string name, string source, ProjectLanguage language, out IProjectFile parsed, Mock<IProject> into = null)
+        {
+            var project = into ?? Project;
             project.SetupGet(p => p.Language).Returns(language);
             project.Setup(p => p.GetProperty(It.IsAny<string>())).Returns<string>(k => ProjectProperties.ContainsKey(k) ? ProjectProperties[k] : null);
             var file = new Mock<IProjectFile> { DefaultValue = DefaultValue.Mock };
@@ -142,14 +161,18 @@ namespace TalreLio.Tests.Rules
             file.SetupProperty(f => f.FullName, Path.Combine(sources, name));
             Directory.CreateDirectory(sources);
             System.IO.File.WriteAllText(file.Object.FullName, source);
-            file.SetupGet(f => f.Key).Returns("Sample::" + file.Object.FullName);
+            file.SetupGet(f => f.Key).Returns(project.Object.Name + "::" + file.Object.FullName);
             file.SetupGet(f => f.Name).Returns(name);
             file.SetupGet(f => f.Lines).Returns(source.Split('\n').Length);
             file.SetupProperty(f => f.Project, project.Object);
             // The info wrappers find their elements again through the open solution's project.
-            Projects.SetupGet(p => p.CurrentOpenSolution).Returns(Mock.Of<ISolution>(s => s.GetProjectByProjectName(It.IsAny<string>()) == project.Object
-                && s.GetProjectByProjectFileName(It.IsAny<string>()) == project.Object));
-            Projects.Setup(p => p.GetProjectByName(It.IsAny<string>())).Returns(project.Object);
+            // Each project by its own name and file name; any other name finds the parsed file's project.
+            Func<string, IProject> byName = n => n != null && solution.ContainsKey(n) ? solution[n].Object : project.Object;
+            var open = new Mock<ISolution> { DefaultValue = DefaultValue.Mock };
+            open.Setup(s => s.GetProjectByProjectName(It.IsAny<string>())).Returns(byName);
+            open.Setup(s => s.GetProjectByProjectFileName(It.IsAny<string>())).Returns<string>(f => solution.Values.Select(p => p.Object).FirstOrDefault(p => p.FileName == f) ?? project.Object);
+            Projects.SetupGet(p => p.CurrentOpenSolution).Returns(open.Object);
+            Projects.Setup(p => p.GetProjectByName(It.IsAny<string>())).Returns(byName);
             file.Setup(f => f.GetText()).Returns(source);
             file.Setup(f => f.GetText(It.IsAny<StringBuilder>())).Callback<StringBuilder>(sb => { sb.Length = 0; sb.Append(source); });
             Languages languages = name.EndsWith(".aspx") ? Languages.CSharp | Languages.AspNet : Languages.All;

@@ -1,5 +1,6 @@
 using System.Linq;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
@@ -44,7 +45,7 @@ namespace TalreLio.Tests.Rules
                 harness.Reference(typeof(System.Security.SuppressUnmanagedCodeSecurityAttribute), typeof(System.Runtime.Serialization.ISerializable), typeof(System.Runtime.Serialization.SerializationInfo),
                     typeof(System.Runtime.Serialization.StreamingContext), typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.EventArgs), typeof(System.Collections.ArrayList), typeof(System.IntPtr),
                     typeof(System.Security.SecurityCriticalAttribute), typeof(System.Security.SecurityTransparentAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute),
-                    typeof(System.Security.Principal.WindowsImpersonationContext));
+                    typeof(System.Security.Principal.WindowsImpersonationContext), typeof(System.Security.AllowPartiallyTrustedCallersAttribute));
 
                 var descriptions = new System.Collections.Generic.Dictionary<string, string>();
                 foreach (string[] c in Cases)
@@ -62,7 +63,21 @@ namespace TalreLio.Tests.Rules
                 TalreLio.Core.Constants.Version = "8.0";
                 Assert.Equal(new[] { "SE00006 Sample 0" }, harness.Violations("SE00006", "Bare.cs", "namespace Sample {\npublic class Unasked {\n    public void Run() { } } }").Select(v => v.ToString()));
                 Assert.Empty(harness.Violations("SE00006", "Asked.cs", "using System.Security.Permissions;\n[assembly: SecurityPermission(SecurityAction.RequestMinimum, UnmanagedCode = false)]\nnamespace Sample {\npublic class Asked {\n    public void Run() { } } }"));
+                // SE00002, SE00020: the base type and the called method are of project Lib, whose assembly lacks APTCA
+                // (reported); once Lib's assembly has it too, nothing is.
+                var lib = harness.AddProject("Lib");
+                IProjectFile parsed;
+                const string derived = "[assembly: System.Security.AllowPartiallyTrustedCallers]\nnamespace Sample {\npublic class Derived@ : Lib.Base# {\n    public void Run() { Call(); } } }";
+                for (int i = 0; i < 2; i++)
+                {
+                    harness.Parse("Lib" + i + ".cs", (i == 0 ? "" : "[assembly: System.Security.AllowPartiallyTrustedCallers]\n") + "namespace Lib {\npublic class Base" + i + " {\n    public static void Call() { } } }", ProjectLanguage.CSharp, out parsed, lib);
+                    var found = harness.Violations(harness.Rule("SE00002", "Scopes=All"), "Derived" + i + ".cs", derived.Replace("@", i.ToString()).Replace("#", i.ToString()));
+                    found.AddRange(harness.Violations(harness.Rule("SE00020", "Scopes=All"), "Caller" + i + ".cs", derived.Replace("@", i + "c").Replace("#", i.ToString())));
+                    Assert.Equal(i == 0 ? new[] { "SE00002 Derived0 3", "SE00020 Run 4" } : new string[0], found.Select(v => v.ToString()));
+                    found.ForEach(v => descriptions[v.Rule] = v.Description);
+                }
                 Assert.All(descriptions, d => Assert.True(d.Value.Length > 0 && !d.Value.Contains("{"), d.Key));
+                Assert.Equal("'Derived0' in the partially trusted assembly 'Sample' extends 'Base0' from 'Lib', which does not allow partially trusted callers.", descriptions["SE00002"]);
                 Assert.Equal("The static type 'Native' is marked with SuppressUnmanagedCodeSecurity.", descriptions["SE00008"]);
                 Assert.Equal("The Public method 'Save' of 'Derived' lacks the link demand of its base in 'Guarded'.", descriptions["SE00007"]);
             }
