@@ -305,5 +305,57 @@ namespace TalreLio.Tests
             saved.Configuration.Acronyms.Remove("QUAX");
             saved.Save();
         }
+
+        // Build help (8226) with HTML Help Workshop (its compiler's stand-in as HHC.EXE under ProgramFiles(x86)) and the
+        // .NET 4 policy key in a registry of its own: the dialog opens, and its OK asks for a code sample language, whose
+        // boxes the free edition disables unchecked, so the build does not start.
+        [Fact]
+        public void BuildHelpAsksForACodeSampleLanguage()
+        {
+            string workshop = Path.Combine(dir, "pf", "\\HTML Help Workshop"), policy = Path.Combine(dir, "reg", "LocalMachine", "software", "microsoft", ".netframework", "policy", "v4.0");
+            Directory.CreateDirectory(workshop);
+            Directory.CreateDirectory(policy);
+            File.Copy(RemoteLoaderTests.Out("Stubs.dll"), Path.Combine(workshop, "HHC.EXE"));
+            File.WriteAllText(Path.Combine(policy, "values.xml"), "<values/>");
+            string programFiles = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
+            Environment.SetEnvironmentVariable("ProgramFiles(x86)", Path.Combine(dir, "pf"));
+            object store = MachineStore(Path.Combine(dir, "reg"));
+            try
+            {
+                var dte = new StandInDte();
+                RuleConfigurationFile configuration;
+                IOleCommandTarget package = Load(out configuration, dte);
+                dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
+                // As the package's solution sink does (one per process, advised by the first package created).
+                ((TalreLio.CodeObjectModel.Reflection.IProjectService)ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService))).OpenSolutionFromDTE(dte);
+                string said = null;
+                RunWithDialog(package, 8226, "HelpConfigurationForm", form =>
+                {
+                    // The form's load timer first applies the tools found to its format boxes.
+                    for (int i = 0; i < 40; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
+                    Func<string> box = Answer("MessageBoxForm", message => { said = Field<string>(message, "msgbox_text"); message.Close(); });
+                    Field<Button>(form, "loadButton").PerformClick();
+                    Assert.Null(box());
+                    form.Close();
+                });
+                Assert.Equal("Must have at least one Code Sample Language selected.", said);
+            }
+            finally
+            {
+                MachineStore(store);
+                Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
+            }
+        }
+
+        // Points Mono's registry at another machine store (as MONO_REGISTRY_PATH would at start) and returns the one it had.
+        private static object MachineStore(object path)
+        {
+            Type handler = typeof(Microsoft.Win32.Registry).Assembly.GetType("Microsoft.Win32.KeyHandler");
+            FieldInfo store = handler.GetField("machine_store", BindingFlags.Static | BindingFlags.NonPublic);
+            object before = handler.GetProperty("MachineStore", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            store.SetValue(null, path);
+            ((Hashtable)handler.GetField("key_to_handler", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Remove(Microsoft.Win32.Registry.LocalMachine);
+            return before;
+        }
 }
 }
