@@ -159,6 +159,28 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void ExcludingAViolationAndAFileMovesThemToTheExcludedTabs()
+        {
+            // Exclude Violation (8745) and Exclude File (8753) on the selected row, without their confirmations.
+            var grid = AnalyseInTheWindow();
+            var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            properties.SetProperty("ShowExcludeViolationWarning", "False");
+            properties.SetProperty("ShowExcludeModuleWarning", "False");
+            var service = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
+            var row = grid.Rows.GetAllNonGroupByRows().First(r => r.ListObject.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+            var violation = (IRule)row.ListObject;
+            row.Selected = true;
+            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8745));
+            Assert.Contains(violation, service.RulesList.Cast<IRule>());
+            Assert.DoesNotContain(grid.Rows.GetAllNonGroupByRows(), r => r.ListObject == violation);
+            string file = Path.Combine(folder, "A", "Bad.cs");
+            grid.ActiveRow = grid.Rows.GetAllNonGroupByRows().First(r => ((IRule)r.ListObject).GetFullFileName() == file);
+            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8753));
+            Assert.True(((TalreLio.CodeItRight.Sdk.Core.Collections.FileCollection)service.Files).ContainsKey(file));
+            Assert.DoesNotContain(grid.Rows.GetAllNonGroupByRows(), r => ((IRule)r.ListObject).GetFullFileName() == file);
+        }
+
+        [Fact]
         public void OptionsOpenTheOptionsDialog()
         {
             // Options (8757) opens the options dialog (accepted here); the profiles editor (8706) is listed only in the

@@ -89,9 +89,9 @@ namespace Analysis
 				{
 					if (violationViewGridService.SolutionView() != null)
 					{
-						// Without a Tag on the solution view there is no active list to exclude
-						// into, so the action does nothing.
-						if (violationViewGridService.SolutionView().Tag != null)
+						// Without a data source on the solution view there is no active list to
+						// exclude from, so the action does nothing.
+						if (violationViewGridService.SolutionView().DataSource != null)
 						{
 							RulesCollection rules = violationViewGridService.SelectedRules();
 							if (rules != null)

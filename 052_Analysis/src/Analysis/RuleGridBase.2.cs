@@ -271,26 +271,20 @@ namespace Analysis
 			            if (rule != null)
 			            {
 			                string fileName = rule.GetFullFileName();
-			                if (fileName != null)
+			                // File names are compared with exact, case-sensitive string equality;
+			                // the violations of other files stay in the list.
+			                if (fileName != file)
 			                {
-			                    // File names are compared with exact, case-sensitive string
-			                    // equality.
-			                    if (fileName == file)
-			                    {
-			                        rulesInCollection.Add(rule);
-			                        continue;
-			                    }
+			                    rulesInCollection.Add(rule);
+			                    continue;
 			                }
-			                // The key checked and added is the kept file, not the violation's own
-			                // file, so at most one entry is added per call.
+			                // At most one entry is added per call.
 			                if (!rules.ContainsKey(file))
 			                {
 			                    RulesCollection collection = new RulesCollection(1);
 			                    collection.Add(rule);
 			                    rules.Add(rule.Project, file, true, n);
 			                }
-			                // This also runs for violations whose file name is null, which passes
-			                // null to AddFile.
 			                InstantReviewWorkersPool.Instance.AddFile(fileName, false, true);
 			            }
 					}

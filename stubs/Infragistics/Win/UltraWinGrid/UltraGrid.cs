@@ -238,10 +238,10 @@ namespace Infragistics.Win.UltraWinGrid
             this.synchronizationDepth++;
         }
 
-        /// <summary>Lists the bound objects again when the list changed while suspended.</summary>
+        /// <summary>Lists the bound objects again when the list changed while suspended (or, unannounced, lost or gained items).</summary>
         public void ResumeRowSynchronization()
         {
-            if (this.synchronizationDepth > 0 && --this.synchronizationDepth == 0 && this.rowsOutOfDate)
+            if (this.synchronizationDepth > 0 && --this.synchronizationDepth == 0 && (this.rowsOutOfDate || (this.boundList != null && this.boundList.Count != this.Rows.GetAllNonGroupByRows().Length)))
             {
                 this.LoadRows();
             }
