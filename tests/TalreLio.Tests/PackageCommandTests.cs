@@ -141,6 +141,19 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void InstantReviewOnTurnsInstantReviewOn()
+        {
+            // Enable Instant Review (8791) while it is off: the setting turns on and the command shows as latched.
+            var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            VisualStudioHost.OpenAt(dte, Path.Combine(folder, "A", "Bad.cs") + ":3:5");
+            properties.SetProperty("InstantReview", "False");
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8791));
+            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8791));
+            Assert.True(properties.GetProperty("InstantReview", false));
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_LATCHED, Status(8791));
+        }
+
+        [Fact]
         public void AnalysisWindowListsTheViolationsOfTheRun()
         {
             Assert.Contains(AnalyseInTheWindow().Rows.GetAllNonGroupByRows(), row => row.ListObject.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
