@@ -128,6 +128,20 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void AnalyseOpenedFilesReportsTheViolationsOfTheOpenedFile()
+        {
+            VisualStudioHost.OpenAt(dte, Path.Combine(folder, "A", "Bad.cs") + ":3:5");
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8801));
+            // 8801 sets the opened-files filter, then stops at the solution run's licence check (its dialog shows).
+            var command = ((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8801u);
+            Assert.Equal(new[] { "LicenseDialog" }, Answered(() => VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8801)));
+            Assert.True(((PageCacheLoader)ServiceManager.Services.GetService(typeof(PageCacheLoader))).GetProperty("OpenedFiles", false));
+            ((TalreLio.CodeItRight.RulesEngine.Services.IProfileService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.RulesEngine.Services.IProfileService))).SetCurrentProfile(0);
+            typeof(AnalyzeSolutionCommand).GetMethod("ProcessSolution", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, null);
+            Assert.Contains(Violations(), r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+        }
+
+        [Fact]
         public void InstantReviewOfTheActiveFileIsOffWhileInstantReviewIsOff()
         {
             var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
