@@ -128,6 +128,20 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void AnalyseOpenedFilesReportsTheViolationsOfTheOpenedFile()
+        {
+            VisualStudioHost.OpenAt(dte, Path.Combine(folder, "A", "Bad.cs") + ":3:5");
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8801));
+            // 8801 sets the opened-files filter, then stops at the solution run's licence check (its dialog shows).
+            var command = ((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8801u);
+            Assert.Equal(new[] { "LicenseDialog" }, Answered(() => VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8801)));
+            Assert.True(((PageCacheLoader)ServiceManager.Services.GetService(typeof(PageCacheLoader))).GetProperty("OpenedFiles", false));
+            ((TalreLio.CodeItRight.RulesEngine.Services.IProfileService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.RulesEngine.Services.IProfileService))).SetCurrentProfile(0);
+            typeof(AnalyzeSolutionCommand).GetMethod("ProcessSolution", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, null);
+            Assert.Contains(Violations(), r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName");
+        }
+
+        [Fact]
         public void InstantReviewOfTheActiveFileIsOffWhileInstantReviewIsOff()
         {
             var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
@@ -138,6 +152,19 @@ namespace TalreLio.Tests
             OLECMDF off = Status(8792);
             properties.SetProperty("InstantReview", "True");
             Assert.Equal(OLECMDF.OLECMDF_SUPPORTED, off);
+        }
+
+        [Fact]
+        public void InstantReviewOnTurnsInstantReviewOn()
+        {
+            // Enable Instant Review (8791) while it is off: the setting turns on and the command shows as latched.
+            var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            VisualStudioHost.OpenAt(dte, Path.Combine(folder, "A", "Bad.cs") + ":3:5");
+            properties.SetProperty("InstantReview", "False");
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8791));
+            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8791));
+            Assert.True(properties.GetProperty("InstantReview", false));
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_LATCHED, Status(8791));
         }
 
         [Fact]
