@@ -211,7 +211,8 @@ namespace TalreLio.Tests
         public void OptionsOpenTheOptionsDialog()
         {
             // Options (8757) opens the options dialog (accepted here); the profiles editor (8706) is listed only in the
-            // administrator mode, which this build never is.
+            // administrator mode, which this build never is. Its StyleCop page opens the SDK core in the program's folder.
+            File.Copy(RemoteLoaderTests.Out("TalreLio.CodeItRight.Sdk.Core.dll"), Path.Combine(TalreLio.Core.Services.FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.Core.dll"), true);
             Assert.Equal(new[] { "OptionsDialog" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8757))));
             Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_INVISIBLE, Status(8706));
         }
