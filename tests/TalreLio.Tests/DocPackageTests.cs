@@ -306,7 +306,7 @@ namespace TalreLio.Tests
             saved.Save();
         }
 
-        // Build help (8226) with HTML Help Workshop (its compiler's stand-in as HHC.EXE under ProgramFiles(x86)) and the
+        // Build help (8226) with HTML Help Workshop (its compiler's stand-in as HHC.EXE where the code looks for it) and the
         // .NET 4 policy key in a registry of its own: the dialog opens, and its OK asks for a code sample language, whose
         // boxes the free edition disables unchecked, so the build does not start.
         [Fact]
@@ -315,7 +315,7 @@ namespace TalreLio.Tests
             string workshop = Path.Combine(dir, "pf", "\\HTML Help Workshop"), policy = Path.Combine(dir, "reg", "LocalMachine", "software", "microsoft", ".netframework", "policy", "v4.0");
             Directory.CreateDirectory(workshop);
             Directory.CreateDirectory(policy);
-            File.Copy(RemoteLoaderTests.Out("Stubs.dll"), Path.Combine(workshop, "HHC.EXE"));
+            File.Copy(RemoteLoaderTests.Out("Stubs.dll"), Path.Combine(workshop, "HHC.EXE"), true);
             File.WriteAllText(Path.Combine(policy, "values.xml"), "<values/>");
             string programFiles = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
             Environment.SetEnvironmentVariable("ProgramFiles(x86)", Path.Combine(dir, "pf"));
@@ -344,6 +344,7 @@ namespace TalreLio.Tests
             {
                 MachineStore(store);
                 Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
+                Directory.Delete(workshop, true); // Mono reads the leading backslash as a root: the folder is /HTML Help Workshop
             }
         }
 
