@@ -11,12 +11,7 @@ namespace TalreLio.Tests
     {
         private static string Run(string arguments, string registry = null)
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "out", "TalreLio.GhostDoc.ActionProxy.exe")))
-            {
-                dir = Path.GetDirectoryName(dir);
-            }
-            var psi = new ProcessStartInfo("mono", Path.Combine(dir, "out", "TalreLio.GhostDoc.ActionProxy.exe") + " " + arguments)
+            var psi = new ProcessStartInfo("mono", RemoteLoaderTests.Out("TalreLio.GhostDoc.ActionProxy.exe") + " " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardError = true,

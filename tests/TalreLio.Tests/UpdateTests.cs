@@ -48,19 +48,9 @@ namespace TalreLio.Tests
             File.WriteAllText(Path.Combine(dir, "values.xml"), "<values><value name=\"InstallDir\" type=\"string\">" + installDir + "</value>" + more + "</values>");
         }
 
-        private static string Out(string file)
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "out", file)))
-            {
-                dir = Path.GetDirectoryName(dir);
-            }
-            return Path.Combine(dir, "out", file);
-        }
-
         private int Run(string arguments)
         {
-            var psi = new ProcessStartInfo("mono", "\"" + Out("TalreLio.CodeItRight.UpdateInstall.exe") + "\" " + arguments) { UseShellExecute = false, RedirectStandardError = true };
+            var psi = new ProcessStartInfo("mono", "\"" + RemoteLoaderTests.Out("TalreLio.CodeItRight.UpdateInstall.exe") + "\" " + arguments) { UseShellExecute = false, RedirectStandardError = true };
             psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "reg");
             psi.EnvironmentVariables["HOME"] = root;
             psi.EnvironmentVariables.Remove("DISPLAY");
@@ -112,15 +102,15 @@ namespace TalreLio.Tests
         public void UpdateCheckListsTheSharedFoldersRuleUpdateAndUpdateInstallPutsItInTheIdeFolders(string flag)
         {
             string published = Directory.CreateDirectory(Path.Combine(root, "shared", "Updates", "1.0.0.0")).FullName;
-            File.Copy(Out(RuleDll), Path.Combine(published, RuleDll));
+            File.Copy(RemoteLoaderTests.Out(RuleDll), Path.Combine(published, RuleDll));
             // UpdateInstall.exe is started by its name in the product folder (its copy there finds the rest of the
             // build through MONO_PATH), with the registry and home of this test.
             foreach (string file in new[] { "TalreLio.CodeItRight.UpdateInstall.exe", "TalreLio.CodeItRight.UpdateInstall.exe.config" })
             {
-                File.Copy(Out(file), Path.Combine(App, file));
+                File.Copy(RemoteLoaderTests.Out(file), Path.Combine(App, file));
             }
             string directory = Environment.CurrentDirectory;
-            string[] names = { "MONO_PATH", "MONO_REGISTRY_PATH", "HOME" }, values = { Path.GetDirectoryName(Out(RuleDll)), Path.Combine(root, "reg"), root };
+            string[] names = { "MONO_PATH", "MONO_REGISTRY_PATH", "HOME" }, values = { Path.GetDirectoryName(RemoteLoaderTests.Out(RuleDll)), Path.Combine(root, "reg"), root };
             string[] saved = names.Select(Environment.GetEnvironmentVariable).ToArray();
             Environment.CurrentDirectory = App;
             for (int i = 0; i < names.Length; i++)
@@ -152,7 +142,7 @@ namespace TalreLio.Tests
         [Fact]
         public void CopyFilesMovesThePendingRuleAssembliesIntoTheIdeAndRulesFolders()
         {
-            File.Copy(Out(RuleDll), Path.Combine(Updates, RuleDll));
+            File.Copy(RemoteLoaderTests.Out(RuleDll), Path.Combine(Updates, RuleDll));
             Assert.Equal(255, Run("/copyfiles /9.0")); // Main's -1: no result for /c (Unix exit codes are 8 bits)
             Assert.True(File.Exists(Path.Combine(Ide, "PrivateAssemblies", RuleDll)));
             Assert.True(File.Exists(Path.Combine(App, "Rules", RuleDll)));
