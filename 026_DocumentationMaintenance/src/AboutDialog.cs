@@ -6,7 +6,7 @@ using TalreLio.Core.Services;
 
 namespace DocumentationMaintenance
 {
-    internal class AboutDialog : Form
+    internal partial class AboutDialog : Form
     {
         private Label productNameLabel;
 

@@ -171,7 +171,7 @@ namespace DocumentationMaintenance
         }
         protected override void OnClosing(CancelEventArgs e)
         {
-            Singleton015.Notify(this, e);
+            base.OnClosing(e);
             // Respects a cancel already set by the base class or other handlers.
             if (InstanceHolder0174.GetCancel(e))
             {

@@ -52,7 +52,7 @@ namespace DocumentationMaintenance
 			s_caption = TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName;
 
 			InitializeComponent();
-			c_ctlOptions.Initialize((EnvDTE._DTE)application);
+			c_ctlOptions.EnvDTE = (EnvDTE._DTE)application;
 
 			// The order of these calls sets the tab index of each page. ApplyChanges and the
 			// selectedTab constructor rely on it: General is 0 and "No the" Words is 5.
@@ -200,7 +200,7 @@ namespace DocumentationMaintenance
 
 			// c_ctlRulesConfiguration
 			c_ctlRulesConfiguration.BackColor = System.Drawing.SystemColors.Window;
-			c_ctlRulesConfiguration.SetConfiguration(null);
+			c_ctlRulesConfiguration.Configuration = null;
 			c_ctlRulesConfiguration.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			c_ctlRulesConfiguration.Location = new System.Drawing.Point(32, 64);
 			c_ctlRulesConfiguration.Name = "c_ctlRulesConfiguration";
@@ -259,7 +259,7 @@ namespace DocumentationMaintenance
 
 			// c_ctlOptions
 			c_ctlOptions.BackColor = System.Drawing.SystemColors.Window;
-			c_ctlOptions.SetOptions(null);
+			c_ctlOptions.Options = null;
 			c_ctlOptions.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			c_ctlOptions.Location = new System.Drawing.Point(528, 208);
 			c_ctlOptions.Name = "c_ctlOptions";
@@ -315,7 +315,7 @@ namespace DocumentationMaintenance
 			if(m_configurationFile != null)
 			{
 				// Pages edit this copy, so Cancel leaves the file's configuration untouched.
-				m_configuration.Clone(m_configurationFile.Configuration);
+				m_configuration.SetXmlText(m_configurationFile.Configuration.GetXmlText());
 				
 				m_isDirty = false;
 
@@ -326,8 +326,8 @@ namespace DocumentationMaintenance
 
 				c_ctlNoTheWordsConfiguration.NoTheWords = m_configuration.NoTheWords;
 
-				c_ctlOptions.SetOptions(m_configuration.Options);
-				c_ctlRulesConfiguration.SetConfiguration(m_configuration);
+				c_ctlOptions.Options = m_configuration.Options;
+				c_ctlRulesConfiguration.Configuration = m_configuration;
 			}
 
 			// Help comes after Cancel in the tab order.
@@ -422,9 +422,8 @@ namespace DocumentationMaintenance
 			{
 				try
 				{
-					RuleConfigurationFile rcf = RuleConfigurationFile.Load(dialog.FileName);
-					rcf.LoadDefaults = false;
-					rcf.ApplyInheritanceToChildren();
+					RuleConfigurationFile rcf = new RuleConfigurationFile(dialog.FileName);
+					rcf.Load();
 
 					using(ImportDialog importDialog = new ImportDialog())
 					{
@@ -536,7 +535,7 @@ namespace DocumentationMaintenance
 			// instance.
 			m_configurationFile.Configuration = new RuleConfiguration();
 
-			m_configurationFile.Configuration.Clone(m_configuration);
+			m_configurationFile.Configuration.SetXmlText(m_configuration.GetXmlText());
 			m_configurationFile.Save();
 
 			m_isDirty = false;
@@ -576,7 +575,7 @@ namespace DocumentationMaintenance
 			TabStrip.AddTab(title, page);
 
 			m_pages.Add(page);
-			page.SubscribeContentChanged(OnPageContentChanged);
+			page.ContentChanged += OnPageContentChanged;
 			page.Dock = DockStyle.Fill;
 		}
 

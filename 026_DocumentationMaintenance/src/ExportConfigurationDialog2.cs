@@ -180,7 +180,7 @@ namespace DocumentationMaintenance
             this.c_imlTreeIcons.ImageStream =
                 (ImageListStreamer) manager.GetObject("c_imlTreeIcons.ImageStream");
             this.c_imlTreeIcons.TransparentColor = Color.Transparent;
-            this.c_pnlTreeBorder.BackColor = InstanceHolder102.c9495450a44f85fef6ae7cb241984a67a();
+            this.c_pnlTreeBorder.BackColor = InstanceHolder102.GetValue();
             this.c_pnlTreeBorder.Controls.Add(this.c_pnlTreePadding);
             this.c_pnlTreeBorder.BorderStyle = BorderStyle.Fixed3D;
             this.c_pnlTreeBorder.Dock = DockStyle.Fill;
@@ -213,7 +213,7 @@ namespace DocumentationMaintenance
             this.c_ctlTreeHelper.ExpandAll += new EventHandler(this.c_ctlTreeHelper_ExpandAll);
             this.c_ctlTreeHelper.UncheckAll += new EventHandler(this.c_ctlTreeHelper_UncheckAll);
             this.AutoScaleBaseSize = new Size(5, 13);
-            this.BackColor = InstanceHolder102.c9495450a44f85fef6ae7cb241984a67a();
+            this.BackColor = InstanceHolder102.GetValue();
             base.CancelButton = this.c_btnCancel;
             this.ClientSize = new Size(0x318, 0x1d4);
             base.ControlBox = false;

@@ -6,7 +6,7 @@ using TalreLio.CodeItRight.Gui;
 
 namespace DocumentationMaintenance
 {
-    internal class LicenseDialog : Form
+    internal partial class LicenseDialog : Form
     {
         /// <summary>
         /// {0} is the old major version; {1} follows a literal "20", so passing "5" and "19" gives

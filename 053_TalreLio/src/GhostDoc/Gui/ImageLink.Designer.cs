@@ -132,5 +132,11 @@ namespace TalreLio.GhostDoc.Gui
             get { return lnkText.Text; }
             set { lnkText.Text = value; }
         }
+
+        /// <summary>
+        /// Gets or sets whether a disabled image is stretched; the control shows its image as it is.
+        /// </summary>
+        [System.ComponentModel.DefaultValue(false)]
+        public bool StretchDisabledImage { get; set; }
     }
 }

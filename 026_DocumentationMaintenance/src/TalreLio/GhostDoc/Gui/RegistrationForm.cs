@@ -5,7 +5,7 @@ using TalreLio.CodeItRight.Gui;
 
 namespace TalreLio.GhostDoc.Gui
 {
-    public class RegistrationForm : System.Windows.Forms.Form
+    public partial class RegistrationForm : System.Windows.Forms.Form
     {
         private bool isBusy;
 
@@ -162,6 +162,7 @@ namespace TalreLio.GhostDoc.Gui
         protected override void Dispose(bool disposing)
         {
             SelfHolder065.Empty.Invoke(this, disposing);
+            base.Dispose(disposing);
         }
 
         private void InitializeComponent()
