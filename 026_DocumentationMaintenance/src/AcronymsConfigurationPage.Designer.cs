@@ -98,7 +98,7 @@ namespace DocumentationMaintenance
 
             if(AcronymList != null)
             {
-                c_ctlAcronymsEditor.Items.SetRange(AcronymList);
+                c_ctlAcronymsEditor.Items.SetRange(AcronymList.GetIncluded());
             }
         }
 
@@ -107,7 +107,7 @@ namespace DocumentationMaintenance
             base.OnDeactivate();
 
             AcronymList.Clear();
-            AcronymList.AddRange(c_ctlAcronymsEditor.Items.GetStrings());
+            AcronymList.Include(c_ctlAcronymsEditor.Items.GetStrings());
         }
         
         private void c_ctlAcronymsEditor_Changed(object sender, System.EventArgs e)
@@ -118,7 +118,7 @@ namespace DocumentationMaintenance
         private void c_ctlAcronymsEditor_AddingItem(
             object sender, StringListEditBoxCancelEventArgs e)
         {
-            e.Item = e.Item.ToUpper(Languages.CurrentCulture);
+            e.Item = e.Item.ToUpper(System.Globalization.CultureInfo.CurrentCulture);
         }
 
         #endregion Methods 

@@ -388,9 +388,9 @@ namespace DocumentationMaintenance
             this.isUpdating = true;
             this.currentTreeView.BeginUpdate();
             this.currentTreeView.Nodes.Clear();
-            this.acronymsNode = this.addNode(this.currentTreeView.Nodes, "Acronyms", this.ruleConfiguration.Acronyms);
-            this.abbreviationsNode = this.addNode(this.currentTreeView.Nodes, "Abbreviations", this.ruleConfiguration.Abbreviations);
-            this.summaryOverridesNode = this.addNode(this.currentTreeView.Nodes, "SummaryOverrides", this.ruleConfiguration.SummaryOverrides);
+            this.acronymsNode = this.addNode(this.currentTreeView.Nodes, "Acronyms", this.ruleConfiguration.Acronyms.GetIncluded());
+            this.abbreviationsNode = this.addNode(this.currentTreeView.Nodes, "Abbreviations", this.ruleConfiguration.Abbreviations.GetIncluded());
+            this.summaryOverridesNode = this.addNode(this.currentTreeView.Nodes, "SummaryOverrides", this.ruleConfiguration.SummaryOverrides.GetIncluded());
             this.ofTheTriggerWordsNode = this.addNode(this.currentTreeView.Nodes, "\"Of the\" trigger words", this.ruleConfiguration.OfTheWords);
             this.ofTheAdjectivesNode = this.addNode(this.currentTreeView.Nodes, "\"Of the\" adjectives", this.ruleConfiguration.OfTheWordAdjectives);
             this.noTheWordsNode = this.addNode(this.currentTreeView.Nodes, "\"No the\" words", this.ruleConfiguration.NoTheWords);
@@ -514,8 +514,6 @@ namespace DocumentationMaintenance
                     // apart from a failure while writing.
                     str2 = "Exporting configuration data failed:";
                     RuleConfigurationFile file = new RuleConfigurationFile(exportFilename);
-                    // The exported file inherits from the active file.
-                    file.InheritedConfigurationFilename = this.ruleConfigurationFile.FilePath;
                     file.Configuration = this.ruleConfiguration;
                     // Only child nodes are read; a section's own check box matters only through
                     // the cascade to its children.

@@ -147,8 +147,8 @@ namespace DocumentationMaintenance
 		{
 			var spService = TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.Spelling.Services.SolutionPropertyService)) as TalreLio.Spelling.Services.SolutionPropertyService;
 			if (spService != null) {
-				spService.SetGeneralProperty("SearchInheritedCommentsOnlyWithinProject", new TalreLio.CodeObjectModel.Reflection.GeneralProperty("SearchInheritedCommentsOnlyWithinProject", SearchInheritedCommentsOnlyWithinProjectCheckBox.Checked, "Search for inherited comments only within current project", "Boolean"));
-				spService.SetGeneralProperty("UseInheritdocTag", new TalreLio.CodeObjectModel.Reflection.GeneralProperty("UseInheritdocTag", UseInheritdocTagCheckBox.Checked, "Use &lt;inheritdoc /&gt; tag for inherited comments  instead of copying the base member documentation", "Boolean"));
+				spService.SetGeneralProperty("SearchInheritedCommentsOnlyWithinProject", new TalreLio.CodeObjectModel.Reflection.GeneralProperty("SearchInheritedCommentsOnlyWithinProject", SearchInheritedCommentsOnlyWithinProjectCheckBox.Checked.ToString(), "Search for inherited comments only within current project", "Boolean"));
+				spService.SetGeneralProperty("UseInheritdocTag", new TalreLio.CodeObjectModel.Reflection.GeneralProperty("UseInheritdocTag", UseInheritdocTagCheckBox.Checked.ToString(), "Use &lt;inheritdoc /&gt; tag for inherited comments  instead of copying the base member documentation", "Boolean"));
 			}
 		}
 

@@ -250,7 +250,7 @@ namespace DocumentationMaintenance
         return;
       }
 
-      importedConfiguration.Rules.ResetToDefaults();
+      ConfigurationInitializer.CreateDefault(importedConfiguration.Configuration);
 
       while (true)
       {
@@ -373,7 +373,7 @@ namespace DocumentationMaintenance
         }
         else
         {
-          configurationToImport.Load(configurationPath);
+          configurationToImport.LoadFrom(configurationPath);
         }
       }
       catch (FileFormatException ex)
@@ -477,12 +477,10 @@ namespace DocumentationMaintenance
         configPath = dialog.FileName;
       }
 
-      RuleConfigurationFile importedConfig = 
-            ConfigurationManager.GetConfigFromFile(configPath);
+      RuleConfigurationFile importedConfig = new RuleConfigurationFile(configPath);
 
-      // The chosen file was already checked by the open dialog. Load reads from the path the
-      // config was created with, because ImportRuleConfiguration passes a null path.
-      importedConfig.ExistenceRequired = false;
+      // Load reads from the path the config was created with, because ImportRuleConfiguration
+      // passes a null path.
       if (!ImportRuleConfiguration(importedConfig))
       {
         return false;
@@ -490,13 +488,13 @@ namespace DocumentationMaintenance
 
       // The bound configuration is reset so the preview compares the imported rules against a
       // defaults baseline. It is saved only after the preview is confirmed.
-      importedConfiguration.Rules.ResetToDefaults();
+      ConfigurationInitializer.CreateDefault(importedConfiguration.Configuration);
 
       // Requires ConfigurationFile to be set before the Import or Create buttons are used.
       using (ImportDialog dialog = new ImportDialog())
       {
-        dialog.CurrentRules = importedConfig.Rules;
-        dialog.DefaultRules = importedConfiguration.Rules;
+        dialog.CurrentRules = importedConfig.Configuration;
+        dialog.DefaultRules = importedConfiguration.Configuration;
         // On cancel the reset rules stay in memory unsaved, and the dialog stays open.
         if (dialog.ShowDialog(this) == DialogResult.Cancel)
         {
@@ -513,7 +511,7 @@ namespace DocumentationMaintenance
     /// <returns><see langword="true"/> when the default configuration was saved successfully; otherwise, <see langword="false"/>.</returns>
     private bool DoImportCreated()
     {
-      importedConfiguration.Rules.ResetToDefaults();
+      ConfigurationInitializer.CreateDefault(importedConfiguration.Configuration);
       return DoSave();
     }
 

@@ -196,9 +196,9 @@ namespace DocumentationMaintenance
 
 		private void OfTheReorderingPanel_Resize(object sender, EventArgs e)
 		{
-			OfTheWordsEditor.TextBoxWidth = Width - OfTheWordsEditor.Left;
-			OfTheWordAdjectivesEditor.TextBoxWidth = Width - OfTheWordAdjectivesEditor.Left;
-			// This depends on TextBoxWidth set just above. It keeps the hint icon flush with the
+			OfTheWordsEditor.Width = Width - OfTheWordsEditor.Left;
+			OfTheWordAdjectivesEditor.Width = Width - OfTheWordAdjectivesEditor.Left;
+			// This depends on the widths set just above. It keeps the hint icon flush with the
 			// editor's right edge, level with the label.
 			OfTheWordsHintPictureBox.Left = OfTheWordsEditor.Left + OfTheWordsEditor.TextBoxWidth - OfTheWordsHintPictureBox.Width;
 			OfTheWordsHintPictureBox.Top = OfTheWordsLabel.Top;

@@ -118,7 +118,7 @@ namespace DocumentationMaintenance
         /// </summary>
         public new void Refresh()
         {
-            StorableStringCollection config = Configuration.GetConfigValue(_configuration) as StorableStringCollection;
+            StorableStringCollection config = _configuration.NonBreakingWords;
 
             // If the setting isn't a StorableStringCollection, nothing is saved. Clearing first
             // lets words removed in the editor drop out of the stored list.
@@ -136,7 +136,7 @@ namespace DocumentationMaintenance
 
         private void LoadSettings(RuleConfiguration dialogPage)
         {
-            StorableStringCollection value = Configuration.GetConfigValue(dialogPage) as StorableStringCollection;
+            StorableStringCollection value = dialogPage.NonBreakingWords;
 
             if (value != null)
             {

@@ -386,13 +386,12 @@ namespace DocumentationMaintenance
             }
             try
             {
-                RuleConfigurationFile ruleConfigurationFile = RuleConfigurationFile.Create(str);
-                // Extension checking is off so a file chosen under "All files" can still be read.
-                ruleConfigurationFile.ValidateFilenameExtension = false;
-                ruleConfigurationFile.Deserialize();
+                RuleConfigurationFile ruleConfigurationFile = new RuleConfigurationFile(str);
+                // Loading does not check the extension, so a file chosen under "All files" can still be read.
+                ruleConfigurationFile.Load();
                 using (ImportDialog importDialog = new ImportDialog())
                 {
-                    importDialog.CurrentRules = ruleConfigurationFile.Rules;
+                    importDialog.CurrentRules = ruleConfigurationFile.Configuration;
                     importDialog.DefaultRules = this.configuration;
                     if (importDialog.ShowDialog(this) == DialogResult.OK)
                     {

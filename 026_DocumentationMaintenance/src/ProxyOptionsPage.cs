@@ -179,7 +179,7 @@ namespace DocumentationMaintenance
 				this.c_cmbFalseAsText.Text = options.FalseAsText;
 				this.c_cmbNullAsText.Text = options.NullAsText;
 			    this.c_txtCustomText.Text = options.InitialCommentCustomText;
-			    this.c_chkKeepSingleLine.Checked = options.UrlAsLink;
+			    this.c_chkKeepSingleLine.Checked = options.SingleLine;
 				// NumericUpDown throws ArgumentOutOfRangeException for a value outside its Minimum
 				// to Maximum range. The designer sets Maximum to 1000 and leaves Minimum at its
 				// default.
@@ -253,7 +253,7 @@ namespace DocumentationMaintenance
 						// The existing configuration file is copied, overwriting any earlier copy,
 						// before the option and the package point at the new folder. A failure
 						// therefore leaves the old path in force.
-						File.Copy(TalreLio.Core.Project.Configuration.Static.GetConfigurationFilePath(), Path.Combine(path, "Configuration.gdc"), true);
+						File.Copy(ConfigurationUtilityService.GetConfigurationFilePath(), Path.Combine(path, "Configuration.gdc"), true);
 					}
 					catch( Exception ex )
 					{
@@ -286,7 +286,7 @@ namespace DocumentationMaintenance
                             {
                                 if (packageService.ServiceProvider != null)
                                 {
-                                    ((VsPackage)packageService.Package).RuleConfigurationFile = Path.Combine(path, "Configuration.gdc");
+                                    ((VsPackage)packageService.Package).RuleConfigurationFile.FilePath = Path.Combine(path, "Configuration.gdc");
                                     fi_package.LoadConfiguration();
                                 }
                             }
@@ -299,7 +299,7 @@ namespace DocumentationMaintenance
 				mOptions.FalseAsText = c_cmbFalseAsText.Text;
 				mOptions.NullAsText = c_cmbNullAsText.Text;
 				mOptions.InitialCommentCustomText = c_txtCustomText.Text;
-			    mOptions.UrlAsLink = c_chkKeepSingleLine.Checked;
+			    mOptions.SingleLine = c_chkKeepSingleLine.Checked;
 				mOptions.MaxLineChars = (int) c_numMaxLineChars.Value;
 			}
 			// Proxy and update settings are saved even when no Options object is set.
@@ -328,9 +328,9 @@ namespace DocumentationMaintenance
             // entered.
             SettingValidationResult result = mCustomTextValidator.Validate(c_txtCustomText.Text);
 			
-			if (!result.IsValid)
+			if (!result.ValidationSuccessful)
 			{
-				return new ValidationResult(false, result.Reason);
+				return new ValidationResult(false, result.Message);
 			}
 				
 			return ValidationResult.Valid;
@@ -409,7 +409,7 @@ namespace DocumentationMaintenance
             {
                 // Any download error is logged and then reported to the user as the failure
                 // message below.
-                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogErrorInfo("TestButton_Click", ex);
+                TalreLio.GhostDoc.Logging.WriteError("TestButton_Click", ex);
             }
             finally
             {
@@ -484,9 +484,9 @@ namespace DocumentationMaintenance
            
 			SettingValidationResult result = mCustomTextValidator.Validate(c_txtCustomText.Text);
 
-            if (!result.IsValid)
+            if (!result.ValidationSuccessful)
             {
-                c_errOptions.SetError(c_txtCustomText, result.Reason);
+                c_errOptions.SetError(c_txtCustomText, result.Message);
             }        
         }
 
@@ -628,25 +628,25 @@ namespace DocumentationMaintenance
             }
             catch (System.Runtime.InteropServices.COMException e)
             {
-                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogWarning("COM exception thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", e, Environment.NewLine, e.StackTrace);
+                TalreLio.GhostDoc.Logging.WriteWarning(string.Format("COM exception thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", e, Environment.NewLine, e.StackTrace));
                 ShowHotkeyAssignmentFixMessage();
 				return false;
             }
             catch (System.ArgumentException ex)
             {
-                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogWarning("ArgumentException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", ex, Environment.NewLine, ex.StackTrace);
+                TalreLio.GhostDoc.Logging.WriteWarning(string.Format("ArgumentException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", ex, Environment.NewLine, ex.StackTrace));
                 HandleException(ex);
 				return false;
             }
             catch (System.ApplicationException exc)
             {
-                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogWarning("ApplicationException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", exc, Environment.NewLine, exc.StackTrace);
+                TalreLio.GhostDoc.Logging.WriteWarning(string.Format("ApplicationException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", exc, Environment.NewLine, exc.StackTrace));
                 HandleException(exc);
 				return false;
             }
             catch( Exception exc )
             {
-                TalreLio.GhostDoc.Logging.ErrorLog.Instance.LogWarning("\"{0}\" exception thrown in AssignHotkeyDialog: {1}{2}Stack trace: {3}",exc.GetType().Name, exc, Environment.NewLine, exc.StackTrace );
+                TalreLio.GhostDoc.Logging.WriteWarning(string.Format("\"{0}\" exception thrown in AssignHotkeyDialog: {1}{2}Stack trace: {3}",exc.GetType().Name, exc, Environment.NewLine, exc.StackTrace ));
 				HandleException( exc );
 				return false;
             }

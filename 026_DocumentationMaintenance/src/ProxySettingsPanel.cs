@@ -4,6 +4,7 @@ using System.Net;
 using System.Windows.Forms;
 using Infragistics.Win.Misc;
 using TalreLio.Core;
+using Utils = TalreLio.Core.Utils;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.CodeItRight.Gui;
 

@@ -68,8 +68,8 @@ namespace DocumentationMaintenance
                 // shares it. The required rule is therefore added only once.
                 if (metaInfoManager == null)
                 {
-                    metaInfoManager = RuleMetaInfoCache.Instance.GetMetaInfoCopy();
-                    metaInfoManager.RequiredRules.Add(typeof(TalreLio.GhostDoc.Rules.ConstructorDefaultRule));
+                    metaInfoManager = new RuleMetaInfoManager();
+                    metaInfoManager.Add(typeof(TalreLio.GhostDoc.Rules.ConstructorDefaultRule).Assembly);
                 }
                 return metaInfoManager;
             }
@@ -186,7 +186,7 @@ namespace DocumentationMaintenance
             dlg.Category = e.Category;
             // The rules already in this category are reported to the add dialog before it is
             // shown.
-            foreach (Rule r in ruleTree.Configuration[e.Category])
+            foreach (Rule r in ruleTree.Configuration.GetRules(e.Category))
             {
                 dlg.ReportExistingRule(r);
             }
@@ -201,7 +201,7 @@ namespace DocumentationMaintenance
                 // Now edit the rule
                 EditRuleDialog editDlg = new EditRuleDialog();
                 editDlg.Rule = e.Rule;
-                editDlg.MetaInfo = UserControlUtils.FilterMetaInfoForRule(InternalMetaInfo, e.Rule);
+                editDlg.MetaInfo = InternalMetaInfo.GetMetaInfo(e.Rule);
                 editDlg.SelectDisplayNameOnStartup = true;
                 DialogResult result2 = editDlg.ShowDialog();
                 // A new rule that is not confirmed in the edit dialog is cleared, so the tree gets
@@ -216,9 +216,9 @@ namespace DocumentationMaintenance
         private void OnEditingRule(object sender, RuleTreeEventArgs e)
         {
             // Template text supplied by the event takes precedence over the rule's stored
-            // template. A read-only rule opens the editor as read-only.
-            TemplateEditorForm dlg = new TemplateEditorForm(e.TemplateText != null ? e.TemplateText : e.Rule.Template,
-                e.Rule.IsReadOnly);
+            // template. The editor also gets the rule's default template.
+            TemplateEditorForm dlg = new TemplateEditorForm(e.TemplateText != null ? e.TemplateText : e.Rule.T4Template,
+                e.Rule.DefaultT4Template);
             try
             {
                 dlg.SetEditedRule(e.Rule);
@@ -229,7 +229,7 @@ namespace DocumentationMaintenance
                     if (dlg.IsAccepted())
                     {
                         string s = dlg.GetTemplateText();
-                        e.Rule.Template = s;
+                        e.Rule.T4Template = s;
                     }
                 }
             }
@@ -244,7 +244,7 @@ namespace DocumentationMaintenance
         private void OnRemovingRule(object sender, RuleTreeCancelEventArgs e)
         {
             if (MessageBox.Show(this, String.Format(
-                "Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.DisplayName),
+                "Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.Name),
                 TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, MessageBoxButtons.YesNo) != DialogResult.Yes)
             {
                 // Any answer other than Yes, including closing the box, cancels the removal.

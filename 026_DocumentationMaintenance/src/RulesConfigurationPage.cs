@@ -46,8 +46,8 @@ namespace DocumentationMaintenance
                 {
                     // Built on first use and then reused for every later add, so the metadata is
                     // loaded at most once per page.
-                    this.metaInfoManager = RuleMetaInfoManager.CreateRuleMetaInfo();
-                    this.metaInfoManager.Load(typeof(ConstructorDefaultRule));
+                    this.metaInfoManager = new RuleMetaInfoManager();
+                    this.metaInfoManager.Add(typeof(ConstructorDefaultRule).Assembly);
                 }
                 return this.metaInfoManager;
             }
@@ -146,7 +146,7 @@ namespace DocumentationMaintenance
             addRuleDlg.Category = e.Category;
             // Each rule already in the category is reported to the dialog before it opens; this
             // reads the tree's configuration, which only activation assigns.
-            foreach (Rule rule in this.ruleTree.Configuration[e.Category])
+            foreach (Rule rule in this.ruleTree.Configuration.GetRules(e.Category))
             {
                 addRuleDlg.ReportExistingRule(rule);
             }
@@ -156,7 +156,7 @@ namespace DocumentationMaintenance
             e.Rule = addRuleDlg.Rule;
             if (e.Rule != null)
             {
-                DialogResult editResult = new EditRuleDialog { Rule = e.Rule, MetaInfo = this.MetaInfo.GetContinuedRuleMetaInfo(e.Rule), SelectDisplayNameOnStartup = true }.ShowDialog();
+                DialogResult editResult = new EditRuleDialog { Rule = e.Rule, MetaInfo = this.MetaInfo.GetMetaInfo(e.Rule), SelectDisplayNameOnStartup = true }.ShowDialog();
                 if (editResult == DialogResult.OK)
                 {
                     this.OnContentChanged(EventArgs.Empty);
@@ -172,7 +172,7 @@ namespace DocumentationMaintenance
 
         private void OnEditingRule(object sender, RuleTreeEventArgs e)
         {
-            using (TemplateEditorForm dlg = new TemplateEditorForm(e.Rule.Template, e.Rule.Category))
+            using (TemplateEditorForm dlg = new TemplateEditorForm(e.Rule.T4Template, e.Rule.DefaultT4Template))
             {
                 dlg.SetEditedRule(e.Rule);
                 if (dlg.ShowDialog(this) == DialogResult.OK)
@@ -182,7 +182,7 @@ namespace DocumentationMaintenance
                     if (dlg.IsAccepted())
                     {
                         string newTemplate = dlg.GetTemplateText();
-                        e.Rule.Template = newTemplate;
+                        e.Rule.T4Template = newTemplate;
                         this.OnContentChanged(EventArgs.Empty);
                     }
                 }
@@ -193,7 +193,7 @@ namespace DocumentationMaintenance
         {
             // Any answer but Yes cancels the removal, and settings are marked changed only after
             // confirmation.
-            if (MessageBox.Show(String.Format("Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.DisplayName), "GhostDoc", MessageBoxButtons.YesNo) != DialogResult.Yes)
+            if (MessageBox.Show(String.Format("Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.Name), "GhostDoc", MessageBoxButtons.YesNo) != DialogResult.Yes)
             {
                 e.Cancel = true;
                 return;

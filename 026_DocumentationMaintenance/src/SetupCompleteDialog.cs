@@ -68,7 +68,7 @@ namespace DocumentationMaintenance
             AcceptButton = finishButton;
             AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             ClientSize = new System.Drawing.Size(524, 372);
-            CloseBox = false;
+            ControlBox = false;
             HeaderText = "Setup Complete.";
             Name = "SetupFinishedDialog";
             StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;

@@ -162,7 +162,7 @@ namespace DocumentationMaintenance
 							((IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IAmbienceAddInService))).OpenFileInActiveDocument(projectFile.FullName);
 						}
 
-						this.OpenFileAtPosition(projectFile.FullName, item.Line, item.Column);
+						OpenFileAtPosition(projectFile.FullName, item.Line, item.Column);
 					}
 				}
 			}
@@ -330,8 +330,9 @@ namespace DocumentationMaintenance
 
 					if (rule != null)
 					{
-						RuleConfiguration tempRule = rule.Load();
-						tempRule.ActiveTemplateLibraryFile = rule.FullName;
+						rule.Load();
+						RuleConfiguration tempRule = rule.Configuration;
+						tempRule.ActiveTemplateLibraryFile = rule.FilePath;
 						SelectTemplateForm templateSelectionForm = new SelectTemplateForm(tempRule, this.statusText);
 
 						try

@@ -10,11 +10,16 @@ namespace TalreLio.GhostDoc
 	[Serializable]
 	public class InvalidTagException : FileFormatException
 	{
-		public InvalidTagException(string foundTagName) : base("Invalid tag \"" + foundTagName + "\".") { }
+		public InvalidTagException(string foundTagName) : base("Invalid tag \"" + foundTagName + "\".") { Tag = foundTagName; }
 
 		public InvalidTagException(string expectedTagName, string foundTagName)
-			: base("Invalid tag \"" + foundTagName + "\", expected \"" + expectedTagName + "\".") { }
+			: base("Invalid tag \"" + foundTagName + "\", expected \"" + expectedTagName + "\".") { Tag = foundTagName; }
 
 		protected InvalidTagException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+
+		/// <summary>
+		/// The tag that was found.
+		/// </summary>
+		public string Tag { get; private set; }
 	}
 }

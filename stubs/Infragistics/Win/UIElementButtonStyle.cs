@@ -12,6 +12,7 @@ namespace Infragistics.Win
         PopupBorderless,
         WindowsVista,
         WindowsVistaButton,
-        Button3D
+        Button3D,
+        Office2007RibbonButton
     }
 }

@@ -2,7 +2,7 @@
 // sort order and settings.
 namespace Infragistics.Win.UltraWinGrid
 {
-    public class UltraGridBand
+    public partial class UltraGridBand
     {
         internal UltraGridBand(UltraGridLayout layout, string key, int index)
         {

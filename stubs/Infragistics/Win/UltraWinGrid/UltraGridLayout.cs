@@ -5,7 +5,7 @@ namespace Infragistics.Win.UltraWinGrid
     using System.Drawing;
     using System.IO;
 
-    public class UltraGridLayout
+    public partial class UltraGridLayout
     {
         internal UltraGridLayout(UltraGrid grid)
         {

@@ -2,7 +2,7 @@
 // what rows, cells and headers allow and how they look.
 namespace Infragistics.Win.UltraWinGrid
 {
-    public class UltraGridOverride
+    public partial class UltraGridOverride
     {
         public DefaultableBoolean AllowRowFiltering { get; set; }
 
