@@ -74,6 +74,7 @@ namespace VisualStudio.StandIn
         internal void Insert(StandInEditPoint at, string text)
         {
             int line = at.Line, offset = at.LineCharOffset;
+            Parent.Saved = false; // an edit leaves the document unsaved until the IDE saves it
             string[] parts = text.Replace("\r\n", "\n").Split('\n');
             string current = Lines[line - 1];
             string after = current.Substring(offset - 1);
@@ -106,6 +107,7 @@ namespace VisualStudio.StandIn
                 Delete(line2, offset2, line1, offset1);
                 return;
             }
+            Parent.Saved = false;
             Lines[line1 - 1] = Lines[line1 - 1].Substring(0, offset1 - 1) + Lines[line2 - 1].Substring(offset2 - 1);
             Lines.RemoveRange(line1, line2 - line1);
             foreach (StandInEditPoint point in points)

@@ -208,6 +208,21 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void CorrectingAViolationInTheWindowEditsTheDocumentAndSavingWritesTheFile()
+        {
+            // Picking IN00005's first correction in the row's correction cell makes the method protected through the
+            // open document's edit points; the row is then locked and the IDE's Save All writes the file.
+            var grid = AnalyseInTheWindow();
+            string file = Path.Combine(folder, "A", "Bad.cs");
+            var row = grid.Rows.GetAllNonGroupByRows().First(r => ((IRule)r.ListObject).ID == "IN00005");
+            row.Cells["SelectedCorrectionIndex"].Value = 0;
+            Assert.Equal(Infragistics.Win.UltraWinGrid.Activation.NoEdit, row.Activation);
+            Assert.False(dte.Documents.Cast<EnvDTE.Document>().Single(d => d.FullName == file).Saved);
+            ((StandInDocuments)dte.Documents).SaveAll();
+            Assert.Contains("        protected int Read(int value)\n", File.ReadAllText(file));
+        }
+
+        [Fact]
         public void OptionsOpenTheOptionsDialog()
         {
             // Options (8757) opens the options dialog (accepted here); the profiles editor (8706) is listed only in the

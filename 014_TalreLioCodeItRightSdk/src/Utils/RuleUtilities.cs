@@ -756,6 +756,10 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			{
 				// Each flag is tested before the XOR, so the XOR only ever clears a bit that is
 				// set. An unconditional XOR would turn a cleared bit on.
+				if ((modifiers & MemberInfoModifiers.Public) == MemberInfoModifiers.Public)
+				{
+					modifiers ^= MemberInfoModifiers.Public;
+				}
 				if ((modifiers & MemberInfoModifiers.Private) == MemberInfoModifiers.Private)
 				{
 					modifiers ^= MemberInfoModifiers.Private;
