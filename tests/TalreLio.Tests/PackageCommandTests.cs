@@ -23,8 +23,8 @@ namespace TalreLio.Tests
     public class PackageCommandTests : IDisposable
     {
         private readonly string directory = Environment.CurrentDirectory;
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "package-" + Guid.NewGuid().ToString("N"));
-        private readonly StandInDte dte = new StandInDte();
+        internal readonly string folder = Path.Combine(Path.GetTempPath(), "package-" + Guid.NewGuid().ToString("N"));
+        internal readonly StandInDte dte = new StandInDte();
         private readonly VsPackage package = new VsPackage();
 
         public PackageCommandTests()
@@ -250,7 +250,7 @@ namespace TalreLio.Tests
         }
 
         // Runs a command, accepting each modal dialog it opens and closing each message box; gives their type names.
-        private static string[] Answered(Action run)
+        internal static string[] Answered(Action run)
         {
             var shown = new System.Collections.Generic.List<string>();
             using (var timer = new System.Windows.Forms.Timer { Interval = 200 })

@@ -323,7 +323,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 
             public FileEnumerator(FileCollection mappings)
             {
-                _temp = mappings;
+                _temp = (IEnumerable)mappings.CopyTo() ?? new FileItem[0];
                 _enumerator = _temp.GetEnumerator();
             }
 
