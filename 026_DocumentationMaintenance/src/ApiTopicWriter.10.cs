@@ -248,13 +248,13 @@ namespace DocumentationMaintenance
                 fieldMembers, extFieldMembers, includeInherited);
 
             // An overload topic is written only for names with two or more members where
-            // KindsAreDistinct returns false. A single member gets no group topic.
+            // SelectIfBearsEqualResponsibilities returns false. A single member gets no group topic.
             foreach (string key in procs.Keys)
             {
                 List<object> procList = procs[key];
                 if (procList.Count > 1)
                 {
-                    if (!KindsAreDistinct(ns, procList))
+                    if (!SelectIfBearsEqualResponsibilities(ns, procList))
                     {
                         XmlWriterSettings settings = new XmlWriterSettings();
                         settings.OmitXmlDeclaration = true;

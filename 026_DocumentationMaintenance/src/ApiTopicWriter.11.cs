@@ -200,7 +200,7 @@ namespace DocumentationMaintenance
       writer.WriteEndElement();
       WriteAttributes(writer, element);
       writer.WriteStartElement("file");
-      if (type == HelpFileNamingMethod.Id)
+      if (type == HelpFileNamingMethod.MemberName)
       {
         // Windows paths are limited to 260 characters. If the help file for this id would reach
         // that length under the install folder, the file name falls back to the hashed id.
@@ -219,7 +219,7 @@ namespace DocumentationMaintenance
       }
       else
       {
-        // Neutral naming always uses the hashed id as the file name, so two different ids can only
+        // HashedMemberName naming always uses the hashed id as the file name, so two different ids can only
         // collide through their hash codes.
         writer.WriteAttributeString("name",
           Math.Abs(helpId.GetHashCode()).ToString());
@@ -305,9 +305,9 @@ namespace DocumentationMaintenance
     {
       string name = BuildFullName(method);
 
-      if (type == HelpFileNamingMethod.Id)
+      if (type == HelpFileNamingMethod.MemberName)
       {
-        // Id naming cuts the name at the parameter list, so overloads share one name and are told
+        // MemberName naming cuts the name at the parameter list, so overloads share one name and are told
         // apart below. A '(' at position 0 is left in place.
         if (name.IndexOf('(') > 0)
         {
@@ -315,34 +315,34 @@ namespace DocumentationMaintenance
         }
       }
 
-      if (MethodSymbolAccessor.MethodSymbolType().IsInstanceOfType(method) && type == HelpFileNamingMethod.Id)
+      if (MethodSymbolAccessor.MethodSymbolType().IsInstanceOfType(method) && type == HelpFileNamingMethod.MemberName)
       {
         if (hashMethodNames != null)
         {
-          // A name already taken gets IncreaseHashName applied until it is unused. The Add below
+          // A name already taken gets EnsurePostFix applied until it is unused. The Add below
           // therefore never meets a duplicate key.
           if (hashMethodNames.ContainsKey(name))
           {
             // do not generate hashed names twice
             while (hashMethodNames.ContainsKey(name))
             {
-              name = IncreaseHashName(name);
+              name = EnsurePostFix(name);
             }
 
             IPropertyService propService = (IPropertyService)ServiceManager.Services.
                     GetService(typeof(IPropertyService));
             // If the derived name grows past the configured length, this member switches to
-            // Neutral naming, which gives it a hashed file name instead.
+            // HashedMemberName naming, which gives it a hashed file name instead.
             if (name.Length > propService.GetProperty(
               "UseHashedMethodNameIfExceeds",
               Constants.Property.HashedMethodNameDefaultLength))
             {
-              type = HelpFileNamingMethod.Neutral;
+              type = HelpFileNamingMethod.HashedMemberName;
             }
           }
         }
 
-        // Every method name written under Id naming is recorded, so the next overload with the
+        // Every method name written under MemberName naming is recorded, so the next overload with the
         // same name goes through the loop above.
         if (hashMethodNames != null)
         {

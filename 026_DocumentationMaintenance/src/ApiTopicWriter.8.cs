@@ -88,7 +88,7 @@ namespace DocumentationMaintenance
 
 			writer.WriteStartElement("file");
 
-			if (fileNamingMethod == HelpFileNamingMethod.Filename)
+			if (fileNamingMethod == HelpFileNamingMethod.MemberName)
 			{
 				// 260 is the Windows path length limit. If this page's path under the temp folder
 				// would reach it, the name falls back to the hash of the file name, written as a
@@ -174,7 +174,7 @@ namespace DocumentationMaintenance
 
 			writer.WriteStartElement("file");
 
-			if (fileNamingMethod == HelpFileNamingMethod.Filename)
+			if (fileNamingMethod == HelpFileNamingMethod.MemberName)
 			{
 				if (Path.Combine(Path.GetTempPath(), string.Format("TalreLio.LorvoLor`XX\\html\\{0}.htm", ReflectionUtility.GetReflectionFileName(htmlFile))).Length >= 260)
 				{

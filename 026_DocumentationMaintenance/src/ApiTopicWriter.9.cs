@@ -55,7 +55,7 @@ namespace DocumentationMaintenance
                 WriteElements(writer, FilterAndSortMembers(namespaceMembers));
                 XmlEndElementWriter.WriteEnd(writer);
                 XmlElementStarter.WriteStart(writer, "file");
-                if (namingMethod == HelpFileNamingMethod.FullyQualifiedName)
+                if (namingMethod == HelpFileNamingMethod.MemberName)
                 {
                     // Topic files normally take their name from the fully qualified id. When root
                     // path plus "TalreLio.GhostDoc`XX\html\<name>.htm" would reach 260 characters,

@@ -224,7 +224,7 @@ namespace DocumentationMaintenance
                     msHelpViewerCheckBox.Checked = helpConfiguration.HtmlFormats.MSHelpViewer;
                     autoStartCheckBox.Checked = helpConfiguration.HtmlFormats.VSIntelliSenseFile;
                     websiteCheckBox.Checked = helpConfiguration.HtmlFormats.Website;
-                    chmCheck.Checked = helpConfiguration.NamingMethod == HelpFileNamingMethod.MultipleFiles;
+                    chmCheck.Checked = helpConfiguration.NamingMethod == HelpFileNamingMethod.MemberName;
                     // Fill settings
                     publicCheckBox.Checked = helpConfiguration.IncludeScopes.Public;
                     internalCheckBox.Checked = helpConfiguration.IncludeScopes.Internal;

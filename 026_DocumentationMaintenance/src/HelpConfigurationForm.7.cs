@@ -23,7 +23,7 @@ namespace DocumentationMaintenance {
                 List<string> list = new List<string>();
                 // This is a process-wide static, so it changes how entry names are decoded for
                 // every later zip read.
-                ZipConstants.DefaultCodePage = 850;
+                ZipStrings.CodePage = 850;
                 ZipInputStream stream2 = new ZipInputStream(themeArchive);
                 try {
                     ZipEntry entry;

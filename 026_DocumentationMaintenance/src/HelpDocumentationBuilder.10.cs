@@ -25,7 +25,7 @@ namespace DocumentationMaintenance
 		{
 			try
 			{
-				BuildProcessRunner.Run(buildArgument);
+				DocComments.TransformHelper.Divide(buildArgument);
 				return true;
 			}
 			catch (Exception e)

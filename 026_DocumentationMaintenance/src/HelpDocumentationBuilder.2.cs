@@ -10,6 +10,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
+using DocComments;
 
 namespace DocumentationMaintenance
 {
@@ -252,37 +253,37 @@ namespace DocumentationMaintenance
                 GC.Collect();
                 // Shared component data is cleared so this run starts without data from an earlier
                 // preview.
-                HelpComponent.GetSharedData().Clear();
-                ComponentContext context = new ComponentContext();
+                DocumentTransform.GetSharedCache().Clear();
+                DocumentContext context = new DocumentContext();
 
                 if (!TryRunBuild(fullUrl))
                     return string.Empty;
 
-                HelpComponent[] components = new HelpComponent[20];
-                components[0] = new SkeletonComponent(context, componentNodes[0]);
-                components[1] = new CopyFromIndexComponent(context, componentNodes[1]);
-                components[2] = new CopyFromIndexComponent(context, componentNodes[2]);
-                components[3] = new ConditionalComponent(context, componentNodes[3]);
-                components[4] = new ConditionalComponent(context, componentNodes[4]);
-                components[5] = new ConditionalComponent(context, componentNodes[5]);
-                components[6] = new ConditionalComponent(context, componentNodes[6]);
-                components[7] = new ConditionalComponent(context, componentNodes[7]);
-                components[8] = new ConditionalComponent(context, componentNodes[8]);
-                components[9] = new ConditionalComponent(context, componentNodes[9]);
-                components[10] = new SyntaxComponent(context, componentNodes[10]);
-                components[11] = new CopyFromIndexComponent(context, componentNodes[11]);
-                components[12] = new ConditionalComponent(context, componentNodes[12]);
-                components[13] = new CopyFromIndexComponent(context, componentNodes[13]);
-                components[14] = new SharedContentComponent(context, componentNodes[14]);
-                components[15] = new ResolveLinksComponent(context, componentNodes[15]);
-                components[16] = new ResolveArtLinksComponent(context, componentNodes[16]);
+                DocumentTransform[] components = new DocumentTransform[20];
+                components[0] = new NamespaceTransform(context, componentNodes[0]);
+                components[1] = new SummaryTransform(context, componentNodes[1]);
+                components[2] = new SummaryTransform(context, componentNodes[2]);
+                components[3] = new MemberTransform(context, componentNodes[3]);
+                components[4] = new MemberTransform(context, componentNodes[4]);
+                components[5] = new MemberTransform(context, componentNodes[5]);
+                components[6] = new MemberTransform(context, componentNodes[6]);
+                components[7] = new MemberTransform(context, componentNodes[7]);
+                components[8] = new MemberTransform(context, componentNodes[8]);
+                components[9] = new MemberTransform(context, componentNodes[9]);
+                components[10] = new ExampleTransform(context, componentNodes[10]);
+                components[11] = new SummaryTransform(context, componentNodes[11]);
+                components[12] = new MemberTransform(context, componentNodes[12]);
+                components[13] = new SummaryTransform(context, componentNodes[13]);
+                components[14] = new RemarksTransform(context, componentNodes[14]);
+                components[15] = new ParameterTransform(context, componentNodes[15]);
+                components[16] = new ReturnsTransform(context, componentNodes[16]);
                 // The contents component is built once per mode and reused by later calls. It
                 // keeps the context and configuration node from its first creation.
                 if (flatMainPage)
                 {
                     if (flatTocComponent == null)
                     {
-                        components[17] = flatTocComponent = new ContentsComponent(context, componentNodes[17]);
+                        components[17] = flatTocComponent = new BuildStateHandler(context, componentNodes[17]);
                     }
                     else
                     {
@@ -291,14 +292,14 @@ namespace DocumentationMaintenance
                 }
                 else if (sandboxDomain == null)
                 {
-                    components[17] = sandboxDomain = new ContentsComponent(context, componentNodes[17]);
+                    components[17] = sandboxDomain = new BuildStateHandler(context, componentNodes[17]);
                 }
                 else
                 {
                     components[17] = sandboxDomain;
                 }
-                components[18] = new TransformComponent(context, componentNodes[18]);
-                components[19] = new SaveComponent(context, componentNodes[19], true);
+                components[18] = new CodeBlockTransform(context, componentNodes[18]);
+                components[19] = new FooterTransform(context, componentNodes[19], true);
 
                 GC.Collect();
 

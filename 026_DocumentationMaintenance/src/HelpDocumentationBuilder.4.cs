@@ -432,7 +432,7 @@ namespace DocumentationMaintenance
 													typeof(IMessageService));
 						if (service != null)
 						{
-							DialogResult r = service.AskExclamation(DeleteOldFilesText,
+							DialogResult r = service.AskExclamation(ParsingErrorsMessage,
 								Platform.GhostDoc.VersionIndependentName + " - Build Help Documentation",
 								MessageBoxButtons.YesNo);
 

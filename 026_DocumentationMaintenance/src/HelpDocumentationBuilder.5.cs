@@ -135,7 +135,7 @@ namespace DocumentationMaintenance
 
             // The result is copied from the bare name "<DisplayName>.chm". A failed copy makes the
             // method return null instead of the output folder.
-            if (!this.SafeFileCopy(String.Concat(
+            if (!SafeFileCopy(String.Concat(
                 solution.DisplayName, ".chm"), Path.Combine(destinationPath,
                 String.Concat(solution.DisplayName, ".chm")), progressMonitor == null))
             {
@@ -195,18 +195,18 @@ namespace DocumentationMaintenance
 
             // The copies run in order and stop at the first failure. Any files after that one are
             // not copied, and null is returned.
-            if (!this.SafeFileCopy(String.Concat(
+            if (!SafeFileCopy(String.Concat(
                 helpName, ".msha"), Path.Combine(destinationPath,
                 String.Concat(helpName, ".msha")), progressMonitor == null)
-                || !this.SafeFileCopy(String.Concat(
+                || !SafeFileCopy(String.Concat(
                 "Install_", helpName, ".bat"),
                 Path.Combine(destinationPath, String.Concat(
                 "Install_", helpName, ".bat")), progressMonitor == null)
-                || !this.SafeFileCopy(String.Concat(
+                || !SafeFileCopy(String.Concat(
                 "Remove_", helpName, ".bat"),
                 Path.Combine(destinationPath, String.Concat(
                 "Remove_", helpName, ".bat")), progressMonitor == null)
-                || !this.SafeFileCopy(
+                || !SafeFileCopy(
                 "HelpLibraryManagerLauncher.exe",
                 Path.Combine(destinationPath,
                 "HelpLibraryManagerLauncher.exe"), progressMonitor == null))
@@ -295,13 +295,13 @@ namespace DocumentationMaintenance
 
             Application.DoEvents();
 
-            if (!this.SafeFileCopy(Path.Combine(outputPath, "WebTOC.xml"),
+            if (!SafeFileCopy(Path.Combine(outputPath, "WebTOC.xml"),
                 Path.Combine(destinationPath, "WebTOC.xml"), progressMonitor == null))
             {
                 outputPath = null;
                 return outputPath;
             }
-            if (!this.SafeFileCopy(Path.Combine(outputPath, "WebKI.xml"),
+            if (!SafeFileCopy(Path.Combine(outputPath, "WebKI.xml"),
                 Path.Combine(destinationPath, "WebKI.xml"), progressMonitor == null))
             {
                 outputPath = null;
@@ -362,7 +362,7 @@ namespace DocumentationMaintenance
                     string newPath = Path.Combine(destinationPath,
                         Path.GetFileName(file));
 
-                    if (!this.SafeFileCopy(Path.GetFileName(file),
+                    if (!SafeFileCopy(Path.GetFileName(file),
                         newPath, progressMonitor == null))
                     {
                         outputPath = null;
@@ -375,7 +375,7 @@ namespace DocumentationMaintenance
                     // Copy the other files over.
                     string newPath = Path.Combine(destinationPath,
                         Path.GetFileName(file));
-                    if (!this.SafeFileCopy(file, newPath,
+                    if (!SafeFileCopy(file, newPath,
                         progressMonitor == null))
                     {
                         outputPath = null;
@@ -422,7 +422,7 @@ namespace DocumentationMaintenance
                 // A single anchor builder is created here and passed to AppendTopicSection for
                 // every page in the loop.
                 StringBuilder anchor = new StringBuilder(4096);
-                Dictionary<string, string> pageIdMap = this.CollectTopicIds(iterator);
+                Dictionary<string, string> pageIdMap = CollectTopicIds(iterator);
 
                 foreach (string file in FileUtilityService.EnumerateFiles(
                     Path.Combine(outputPath, "html"), "*.htm"))
@@ -474,7 +474,7 @@ namespace DocumentationMaintenance
                                 string hereHtml = fileContents.Substring(0, contents_index);
                                 string nextHTML = fileContents.Substring(contents_index_end);
 
-                                this.AppendTopicSection(Path.GetFileName(file), navigator, iterator, ref anchor, pageIdMap);
+                                AppendTopicSection(Path.GetFileName(file), navigator, iterator, ref anchor, pageIdMap);
 
                                 // The page is rebuilt from three parts: the text before the header
                                 // (or before the placeholder if there is no header), the template
@@ -512,13 +512,13 @@ namespace DocumentationMaintenance
             }
 
             // Now copy these required directories
-            if (!this.CopyDirectoryWithRetry(Path.Combine(outputPath, "fti"), Path.Combine(destinationPath, "fti")) ||
-                !this.CopyDirectoryWithRetry(Path.Combine(outputPath, "html"), Path.Combine(destinationPath, "html")) ||
-                !this.CopyDirectoryWithRetry(Path.Combine(outputPath, "icons"), Path.Combine(destinationPath, "icons")) ||
-                !this.CopyDirectoryWithRetry(Path.Combine(outputPath, "scripts"), Path.Combine(destinationPath, "scripts")) ||
-                !this.CopyDirectoryWithRetry(Path.Combine(outputPath, "Images"), Path.Combine(destinationPath, "images")) ||
-                !this.CopyDirectoryWithRetry(Path.Combine(outputPath, "styles"), Path.Combine(destinationPath, "styles")) ||
-                !this.CopyDirectoryWithRetry(Path.Combine(outputPath, "userimages"), Path.Combine(destinationPath, "userimages")))
+            if (!CopyDirectoryWithRetry(Path.Combine(outputPath, "fti"), Path.Combine(destinationPath, "fti")) ||
+                !CopyDirectoryWithRetry(Path.Combine(outputPath, "html"), Path.Combine(destinationPath, "html")) ||
+                !CopyDirectoryWithRetry(Path.Combine(outputPath, "icons"), Path.Combine(destinationPath, "icons")) ||
+                !CopyDirectoryWithRetry(Path.Combine(outputPath, "scripts"), Path.Combine(destinationPath, "scripts")) ||
+                !CopyDirectoryWithRetry(Path.Combine(outputPath, "Images"), Path.Combine(destinationPath, "images")) ||
+                !CopyDirectoryWithRetry(Path.Combine(outputPath, "styles"), Path.Combine(destinationPath, "styles")) ||
+                !CopyDirectoryWithRetry(Path.Combine(outputPath, "userimages"), Path.Combine(destinationPath, "userimages")))
             {
                 outputPath = null;
                 return outputPath;

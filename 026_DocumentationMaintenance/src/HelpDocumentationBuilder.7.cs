@@ -272,7 +272,7 @@ namespace DocumentationMaintenance
         /// </summary>
         private static object FindObjectAtCursor(EditPoint editPoint, IProjectFile currentFile, ICompilationUnit compilationUnit)
         {
-            int row = editPoint.Row;
+            int row = editPoint.Line;
             int num = editPoint.LineCharOffset - 1;
             if (num < 0)
             {

@@ -283,7 +283,7 @@ namespace DocumentationMaintenance
             xmlTextReader.XmlResolver = null;
             try
             {
-                var xmlCopyReader = new XmlCopyReader(xmlTextReader);
+                var xmlCopyReader = new DocComments.ElementAwareXmlTextReader(xmlTextReader);
                 try
                 {
                     var xmlWriter = XmlWriter.Create(tempFile);
@@ -295,17 +295,17 @@ namespace DocumentationMaintenance
                             {
                                 if ("api" == xmlCopyReader.Name)
                                 {
-                                    // Each PushDepth is matched by PopDepth when the api is
-                                    // dropped, or by DiscardPushedDepth when it is kept and
+                                    // Each PushCurrentElement is matched by PopCurrentElement when the api is
+                                    // dropped, or by DiscardCurrentElement when it is kept and
                                     // copied.
-                                    xmlCopyReader.PushDepth("api");
+                                    xmlCopyReader.PushCurrentElement("api");
                                     if (ShouldRemoveApi(xmlCopyReader, removedIds, knownIds))
                                     {
-                                        xmlCopyReader.PopDepth("api");
+                                        xmlCopyReader.PopCurrentElement("api");
                                     }
                                     else
                                     {
-                                        xmlCopyReader.DiscardPushedDepth("api");
+                                        xmlCopyReader.DiscardCurrentElement("api");
                                         CopyXmlNode(xmlCopyReader, xmlWriter);
                                     }
                                 }
@@ -479,7 +479,7 @@ namespace DocumentationMaintenance
             {
                 if (propertyService.HelpConfigurations != null)
                 {
-                    if (propertyService.HelpConfigurations._helpConfigurations[propertyService.HelpConfigurations.ActiveConfiguration].NamingMethod == HelpFileNamingMethod.AutoNumber)
+                    if (propertyService.HelpConfigurations._helpConfigurations[propertyService.HelpConfigurations.ActiveConfiguration].NamingMethod == HelpFileNamingMethod.GUID)
                     {
                         return false;
                     }
@@ -492,7 +492,7 @@ namespace DocumentationMaintenance
             xmlTextReader.XmlResolver = null;
             try
             {
-                var xmlCopyReader = new XmlCopyReader(xmlTextReader);
+                var xmlCopyReader = new DocComments.ElementAwareXmlTextReader(xmlTextReader);
                 try
                 {
                     var xmlWriter = XmlWriter.Create(tempFileName);

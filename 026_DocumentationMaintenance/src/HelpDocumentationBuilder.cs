@@ -38,8 +38,8 @@ namespace DocumentationMaintenance
         bool isBuilding;
         XmlDocument commentsDocument;
         XmlDocument contentDocument;
-        RemoteDomainContext sandboxDomain;
-        RemoteDomainContext flatTocComponent;
+        DocComments.BuildStateHandler sandboxDomain;
+        DocComments.BuildStateHandler flatTocComponent;
 
         public HelpDocumentationBuilder()
         {
@@ -422,11 +422,10 @@ namespace DocumentationMaintenance
             {
                 try
                 {
-                    // The delete is not recursive, so only an empty directory is removed; any
-                    // failure is ignored.
+                    // The current directory is restored; any failure is ignored.
                     if (Directory.Exists(xmlFileTemp))
                     {
-                        Directory.Delete(xmlFileTemp);
+                        Directory.SetCurrentDirectory(xmlFileTemp);
                     }
                 }
                 catch (System.Exception)

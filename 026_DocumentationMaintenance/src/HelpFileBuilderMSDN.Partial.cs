@@ -174,12 +174,12 @@ namespace DocumentationMaintenance
             }
             xml.WriteEndElement();
             xml.WriteStartElement("file");
-            if (namingMethod == HelpFileNamingMethod.Standard)
+            if (namingMethod == HelpFileNamingMethod.MemberName)
             {
                 // Windows paths are limited to 260 characters (MAX_PATH), so the readable file
                 // name is kept only when the assembly path plus the relative html path stays under
                 // that. Otherwise the name is built from the absolute hash of path.
-                if ((Directory.GetCurrentAssemblyPath()).Length + ("TalreLio.GhostDoc`XX\\html\\" + ReflectionUtility.GetReflectionFileName(path) + ".htm").Length < 260)
+                if ((SingletonHolder0483.GetRootPath()).Length + ("TalreLio.GhostDoc`XX\\html\\" + ReflectionUtility.GetReflectionFileName(path) + ".htm").Length < 260)
                 {
                     xml.WriteAttributeString("name",
                             ReflectionUtility.GetReflectionFileName(path));
@@ -199,7 +199,7 @@ namespace DocumentationMaintenance
         }
 
         /// <summary>
-        /// Writes the member's containers and file name. For functions in Standard naming, the
+        /// Writes the member's containers and file name. For functions in MemberName naming, the
         /// overload table is used to give each overload its own file name.
         /// </summary>
         internal static void WriteMemberContainers
@@ -248,7 +248,7 @@ namespace DocumentationMaintenance
             xml.WriteEndElement();
             xml.WriteStartElement("file");
             string fileName;
-            if (namingMethod == HelpFileNamingMethod.Standard)
+            if (namingMethod == HelpFileNamingMethod.MemberName)
             {
                 fileName = path;
                 // Non-function members use path as the file name.
@@ -271,7 +271,7 @@ namespace DocumentationMaintenance
                             if (fileName.Length > pService.GetProperty("UseHashedMethodNameIfExceeds", 
                                 TalreLio.Core.Constants.Property.HashedMethodNameDefaultLength))
                             {
-                                namingMethod = HelpFileNamingMethod.Hashed;
+                                namingMethod = HelpFileNamingMethod.HashedMemberName;
                             }
                         }
                     }
@@ -289,7 +289,7 @@ namespace DocumentationMaintenance
                 // Same 260-character limit as in WriteContainers. The fallback hashes path rather
                 // than fileName, so any overload suffix added above does not appear in a hashed
                 // name.
-                if ((Directory.GetCurrentAssemblyPath()).Length + ("TalreLio.GhostDoc`XX\\html\\" + 
+                if ((SingletonHolder0483.GetRootPath()).Length + ("TalreLio.GhostDoc`XX\\html\\" + 
                     ReflectionUtility.GetReflectionFileName(fileName) + ".htm").Length < 260)
                 {
                     xml.WriteAttributeString("name",

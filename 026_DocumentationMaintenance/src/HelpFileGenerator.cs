@@ -589,7 +589,7 @@ namespace DocumentationMaintenance
                     }
 
                     // Titles are HTML-encoded before they are inserted.
-                    builder.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"TreeNode\">\r\n<img class=\"TreeNodeImg\" onclick=\"javascript: Toggle(this);\" src=\"Collapsed.png\"/><a class=\"UnselectedNode\" onclick=\"javascript: return Expand(this);\" href=\"{0}\"{1}>{2}</a>\r\n<div class=\"Hidden\">\r\n", url, target, HtmlUtilities.HtmlEncode(title));
+                    builder.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"TreeNode\">\r\n<img class=\"TreeNodeImg\" onclick=\"javascript: Toggle(this);\" src=\"Collapsed.png\"/><a class=\"UnselectedNode\" onclick=\"javascript: return Expand(this);\" href=\"{0}\"{1}>{2}</a>\r\n<div class=\"Hidden\">\r\n", url, target, System.Net.WebUtility.HtmlEncode(title));
                     EnumerateTOCNodes(itemNavigator.Select("*"), builder);
                     builder.Append("</div>\r\n</div>\r\n");
                 }
@@ -604,7 +604,7 @@ namespace DocumentationMaintenance
                         url = "about:blank"; // prevent MSHTML/IE to prevent prepending "res://..."
                     }
 
-                    builder.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"TreeItem\">\r\n<img src=\"Item.gif\"/><a class=\"UnselectedNode\" onclick=\"javascript: return SelectNode(this);\" href=\"{0}\" target=\"TopicContent\">{1}</a>\r\n</div>\r\n", url, HtmlUtilities.HtmlEncode(title));
+                    builder.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"TreeItem\">\r\n<img src=\"Item.gif\"/><a class=\"UnselectedNode\" onclick=\"javascript: return SelectNode(this);\" href=\"{0}\" target=\"TopicContent\">{1}</a>\r\n</div>\r\n", url, System.Net.WebUtility.HtmlEncode(title));
                 }
             }
         }

@@ -80,7 +80,7 @@ namespace DocumentationMaintenance
 			catch(Exception e)
 			{
 				// On failure the partly built text is returned, possibly empty.
-				Log4NetManager.LogError("ReflectionNameWithoutParameters error:", e);
+				SingletonHolder1184.LogError("ReflectionNameWithoutParameters error:", e);
 			}
 			return result.ToString();
 		}
@@ -343,7 +343,7 @@ namespace DocumentationMaintenance
 			catch (Exception e)
 			{
                 // On failure the partly built name is returned, which may lack its parameter list.
-                Log4NetManager.LogError("GetReflectionName error:", e);
+                SingletonHolder1184.LogError("GetReflectionName error:", e);
 			}                       			                                                     
 			return result.ToString();    
         }
@@ -384,7 +384,7 @@ namespace DocumentationMaintenance
 
 			writer.WriteFullEndElement();
 			writer.WriteStartElement("file");
-			if (helpFileNaming == HelpFileNamingMethod.Collision)
+			if (helpFileNaming == HelpFileNamingMethod.MemberName)
 			{
 				// The readable file name is used only while the full path under the temp folder
 				// stays below 260 characters, the usual Windows path limit; longer paths fall back

@@ -31,16 +31,16 @@ namespace DocumentationMaintenance
 
             writer.WriteStartElement("apidata");
             // Names using "::" separators are rewritten with '.', so "A::B" becomes "A.B".
-            writer.WriteAttributeString("name", cn.GetFullName().Replace("::", "."));
+            writer.WriteAttributeString("name", cn.FullName.Replace("::", "."));
             writer.WriteAttributeString("group", "namespace");
             writer.WriteEndElement();
 
             writer.WriteStartElement("elements");
-            foreach (CodeElement ce in cn.GetMembers())
+            foreach (CodeElement ce in cn.Members)
             {
                 writer.WriteStartElement("element");
 
-                string name = ce.GetFullName().Replace("::", ".");
+                string name = ce.FullName.Replace("::", ".");
                 if (ce is CodeClass2)
                 {
                     // Class names from the code model can carry a generic argument list; only the
@@ -64,20 +64,20 @@ namespace DocumentationMaintenance
             {
                 // Paths of 260 characters or more exceed the classic Windows path limit, so the
                 // file name then falls back to the hash of the namespace name.
-                if (Path.Combine(Path.GetTempPath(), @"TalreLio.GhostDoc`XX\html\{0}.htm".FormatWith(ReflectionUtility.GetReflectionFileName(cn.GetFullName()))).Length >= 260)
+                if (Path.Combine(Path.GetTempPath(), string.Format(@"TalreLio.GhostDoc`XX\html\{0}.htm", ReflectionUtility.GetReflectionFileName(cn.FullName))).Length >= 260)
                 {
-                    writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(Math.Abs(cn.GetFullName().GetHashCode()).ToString(CultureInfo.InvariantCulture)));
+                    writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(Math.Abs(cn.FullName.GetHashCode()).ToString(CultureInfo.InvariantCulture)));
                 }
                 else
                 {
-                    writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(cn.GetFullName()));
+                    writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(cn.FullName));
                 }
             }
             else
             {
                 // With any naming method other than MemberName, the file name is always the hashed
                 // form of the full namespace name.
-                writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(Math.Abs(cn.GetFullName().GetHashCode()).ToString(CultureInfo.InvariantCulture)));
+                writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(Math.Abs(cn.FullName.GetHashCode()).ToString(CultureInfo.InvariantCulture)));
             }
             writer.WriteEndElement();
         }
@@ -93,11 +93,11 @@ namespace DocumentationMaintenance
 
             writer.WriteStartElement("topicdata");
             writer.WriteAttributeString("group", "api");
-            // The all-members topic link is written only when the base list exists and is not
+            // The all-members topic link is written only when the member list exists and is not
             // empty.
-            if (cc.GetAllBases() != null)
+            if (cc.Members != null)
             {
-                if (cc.GetAllBases().Count > 0)
+                if (cc.Members.Count > 0)
                 {
                     writer.WriteAttributeString("allMembersTopicId", "AllMembers." + id);
                 }
@@ -112,14 +112,14 @@ namespace DocumentationMaintenance
             writer.WriteEndElement();
 
             writer.WriteStartElement("typedata");
-            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(cc.GetAccess())));
+            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(cc.Access)));
             // A static class is reported as abstract here and as sealed below, the way C# emits
             // static classes in metadata.
-            if (cc.GetIsAbstract() || cc.GetIsStatic())
+            if (cc.IsAbstract || cc.IsShared)
             {
                 writer.WriteAttributeString("abstract", "true");
             }
-            if (cc.GetInheritanceKind() == vsCMInheritanceKind.vsCMInheritanceKindSealed || cc.GetIsStatic())
+            if (cc.InheritanceKind == vsCMInheritanceKind.vsCMInheritanceKindSealed || cc.IsShared)
             {
                 writer.WriteAttributeString("sealed", "true");
             }
@@ -130,14 +130,14 @@ namespace DocumentationMaintenance
             writer.WriteAttributeString("format", "ansi");
             writer.WriteEndElement();
 
-            WriteFamilyAndImplements(cc.GetAttributes(), writer, project, false);
+            WriteFamilyAndImplements(cc.Bases, writer, project, false);
 
-            // A failing GetBase leaves baseName null, so WriteContainers still runs and the topic
+            // A failing Parent leaves baseName null, so WriteContainers still runs and the topic
             // still gets its container data.
             object baseName = null;
             try
             {
-                baseName = cc.GetBase();
+                baseName = cc.Parent;
             }
             // ReSharper disable once EmptyGeneralCatchClause
             catch (Exception)
@@ -158,9 +158,9 @@ namespace DocumentationMaintenance
 
             writer.WriteStartElement("topicdata");
             writer.WriteAttributeString("group", "api");
-            if (ci.GetAllBases() != null)
+            if (ci.Members != null)
             {
-                if (ci.GetAllBases().Count > 0)
+                if (ci.Members.Count > 0)
                 {
                     writer.WriteAttributeString("allMembersTopicId", "AllMembers." + id);
                 }
@@ -174,7 +174,7 @@ namespace DocumentationMaintenance
             writer.WriteEndElement();
 
             writer.WriteStartElement("typedata");
-            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(ci.GetAccess())));
+            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(ci.Access)));
             // Interfaces are always reported as abstract.
             writer.WriteAttributeString("abstract", "true");
 
@@ -183,12 +183,12 @@ namespace DocumentationMaintenance
             writer.WriteAttributeString("format", "ansi");
             writer.WriteEndElement();
 
-            WriteFamilyAndImplements(ci.GetAttributes(), writer, project, true);
+            WriteFamilyAndImplements(ci.Bases, writer, project, true);
 
             object baseName = null;
             try
             {
-                baseName = ci.GetBase();
+                baseName = ci.Parent;
             }
             // ReSharper disable once EmptyGeneralCatchClause
             catch (Exception)
@@ -208,9 +208,9 @@ namespace DocumentationMaintenance
 
             writer.WriteStartElement("topicdata");
             writer.WriteAttributeString("group", "api");
-            if (cs.GetAllBases() != null)
+            if (cs.Members != null)
             {
-                if (cs.GetAllBases().Count > 0)
+                if (cs.Members.Count > 0)
                 {
                     writer.WriteAttributeString("allMembersTopicId", "AllMembers." + id);
                 }
@@ -224,19 +224,19 @@ namespace DocumentationMaintenance
             writer.WriteEndElement();
 
             writer.WriteStartElement("typedata");
-            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(cs.GetAccess())));
+            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(cs.Access)));
             writer.WriteAttributeString("sealed", "true");
             writer.WriteAttributeString("serializable", "false");
             writer.WriteAttributeString("layout", "auto");
             writer.WriteAttributeString("format", "ansi");
             writer.WriteEndElement();
 
-            WriteFamilyAndImplements(cs.GetAttributes(), writer, project, false);
+            WriteFamilyAndImplements(cs.Bases, writer, project, false);
 
             object baseName = null;
             try
             {
-                baseName = cs.GetBase();
+                baseName = cs.Parent;
             }
             // ReSharper disable once EmptyGeneralCatchClause
             catch (Exception)
@@ -267,7 +267,7 @@ namespace DocumentationMaintenance
             writer.WriteEndElement();
 
             writer.WriteStartElement("typedata");
-            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(cd.GetAccess())));
+            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(cd.Access)));
             writer.WriteAttributeString("sealed", "true");
             writer.WriteAttributeString("serializable", "false");
             writer.WriteAttributeString("layout", "auto");
@@ -285,7 +285,7 @@ namespace DocumentationMaintenance
             object baseName = null;
             try
             {
-                baseName = cd.GetBase();
+                baseName = cd.Parent;
             }
             // ReSharper disable once EmptyGeneralCatchClause
             catch (Exception)
@@ -316,7 +316,7 @@ namespace DocumentationMaintenance
             writer.WriteEndElement();
 
             writer.WriteStartElement("typedata");
-            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(ce.GetAccess())));
+            writer.WriteAttributeString("visibility", GetVisibilityName(CodeDomHelper.ToMemberModifiers(ce.Access)));
             writer.WriteAttributeString("sealed", "true");
             writer.WriteAttributeString("serializable", "false");
             writer.WriteAttributeString("layout", "auto");
@@ -330,7 +330,7 @@ namespace DocumentationMaintenance
             object baseName = null;
             try
             {
-                baseName = ce.GetBase();
+                baseName = ce.Parent;
             }
             // ReSharper disable once EmptyGeneralCatchClause
             catch (Exception)

@@ -112,27 +112,27 @@ namespace DocumentationMaintenance
         {
           if (codeElement is CodeClass)
           {
-            project = ((CodeClass)codeElement).GetProject();
+            project = ((CodeClass)codeElement).ProjectItem.ContainingProject;
           }
           else if (codeElement is CodeInterface)
           {
-            project = ((CodeInterface)codeElement).GetProject();
+            project = ((CodeInterface)codeElement).ProjectItem.ContainingProject;
           }
           else if (codeElement is CodeStruct)
           {
-            project = ((CodeStruct)codeElement).GetProject();
+            project = ((CodeStruct)codeElement).ProjectItem.ContainingProject;
           }
           else if (codeElement is CodeEnum)
           {
-            project = ((CodeEnum)codeElement).GetProject();
+            project = ((CodeEnum)codeElement).ProjectItem.ContainingProject;
           }
           else if (codeElement is CodeFunction)
           {
-            project = ((CodeFunction)codeElement).GetProject();
+            project = ((CodeFunction)codeElement).ProjectItem.ContainingProject;
           }
           else if (codeElement is CodeVariable)
           {
-            project = ((CodeVariable)codeElement).GetProject();
+            project = ((CodeVariable)codeElement).ProjectItem.ContainingProject;
           }
         }
         catch (Exception)

@@ -86,7 +86,7 @@ namespace DocumentationMaintenance
 					object symbol = ModelExtensionsReflection.GetGetDeclaredSymbol().Invoke(null,
 						new object[] { semModel, element, null });
 					if (symbol != null) {
-						var params1 = NamespaceOrTypeReflection.GetGetMembers().Invoke(symbol, null) as IEnumerable;
+						var params1 = NamespaceOrTypeReflection.GetMembersMethod().Invoke(symbol, null) as IEnumerable;
 						if (params1 != null) {
 							var items = new List<object>();
 							// Members are copied into a list so the writer can index and count
@@ -669,9 +669,9 @@ namespace DocumentationMaintenance
 					var overloadsList = declaredMemberNames[fullyQualifiedMemberName];
 					if (overloadsList.Count > 1) {
 						// Here the same-type check is delegated to
-						// ApiTopicWriter.IsOverloadedHere, which takes the symbol rather than a
+						// ApiTopicWriter.SelectIfBearsEqualResponsibilities, which takes the symbol rather than a
 						// class interface.
-						if (!support.IsOverloadedHere(symbol, overloadsList)) {
+						if (!support.SelectIfBearsEqualResponsibilities(symbol, overloadsList)) {
 							xml.Append(Environment.NewLine);
 							xml.Append("  ");
 							var name = fullyQualifiedMemberName;

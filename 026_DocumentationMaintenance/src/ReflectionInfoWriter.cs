@@ -55,7 +55,7 @@ namespace DocumentationMaintenance
         {
             // These defaults apply when the property service or its help configurations are
             // missing.
-            HelpFileNamingMethod naming = HelpFileNamingMethod.AlwaysLowerCase;
+            HelpFileNamingMethod naming = HelpFileNamingMethod.MemberName;
             SolutionPropertyService service = (SolutionPropertyService)
                 ServiceManager.Services.GetService(typeof(SolutionPropertyService));
 
@@ -111,7 +111,7 @@ namespace DocumentationMaintenance
         {
             // Without a help configuration, naming is lower case and both inherited scopes are
             // included.
-            HelpFileNamingMethod naming = HelpFileNamingMethod.AlwaysLowerCase;
+            HelpFileNamingMethod naming = HelpFileNamingMethod.MemberName;
             bool inherited = true;
             bool references = true;
             SolutionPropertyService service = (SolutionPropertyService)

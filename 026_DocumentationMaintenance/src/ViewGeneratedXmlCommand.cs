@@ -472,7 +472,7 @@ namespace DocumentationMaintenance {
 			try {
 				if (monitor != null) {
 					monitor.BeginProgress("Parsing...", 1);
-					monitor.Worked("Processing \"" + CaptionCuttingUtil.CropFilename(actualProjectFile.FullName + "\"", 50), 1);
+					monitor.Worked("Processing \"" + WindowHelper2.ShortenPath(actualProjectFile.FullName + "\"", 50), 1);
 					monitor.TotalWorked();
 				}
 
