@@ -50,7 +50,7 @@ namespace DocumentationMaintenance
             }
         }
 
-        public DelegateAdapter(ProjectFileContext a, EnvDTE.CodeDelegate cd, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, cd, cl, SingletonHolder1045.GetName(cd), OptionGroup140.GetFullName(cd), Holder138.GetDocComment(cd), preserveWhitespace, conditionalCompilation)
+        public DelegateAdapter(ProjectFileContext a, EnvDTE.CodeDelegate cd, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, cd, cl, SingletonHolder1045.GetAccess(cd), OptionGroup140.GetDocComment(cd), Holder138.GetFullName(cd), preserveWhitespace, conditionalCompilation)
         {
             EnvDTE.CodeElements cpc = PortBinder.GetParameters(cd);
             this.parameters = new TalreLio.GhostDoc.ParameterRuleArgs[SingletonHolder0294.GetCount(cpc)];
@@ -258,7 +258,7 @@ namespace DocumentationMaintenance
         {
         }
 
-        public EnumAdapter(ProjectFileContext a, EnvDTE.CodeEnum ce, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, ce, cl, InstanceHolder69.GetName(ce), InstanceHolder1184.GetFullName(ce), GlyphMarker18.GetDocComment(ce), preserveWhitespace, conditionalCompilation)
+        public EnumAdapter(ProjectFileContext a, EnvDTE.CodeEnum ce, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, ce, cl, InstanceHolder69.GetAccess(ce), InstanceHolder1184.GetDocComment(ce), GlyphMarker18.GetFullName(ce), preserveWhitespace, conditionalCompilation)
         {
         }
 

@@ -91,7 +91,7 @@ namespace DocumentationMaintenance
 
             excludeFileListBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             excludeFileListBox.Location = new Point(8, 20);
-            SingletonHolder0592.c0012a3cfd6f80130a0508007ae497b4b(excludeFileListBox, SingletonHolder132.c9495450a44f85fef6ae7cb241984a67a());
+            SingletonHolder0592.SetBackColor(excludeFileListBox, SingletonHolder132.c9495450a44f85fef6ae7cb241984a67a());
             excludeFileListBox.Name = "ExcludeFileListBox";
             excludeFileListBox.Size = new Size(242, 105);
             excludeFileListBox.TabIndex = 2;
@@ -128,7 +128,7 @@ namespace DocumentationMaintenance
 
             solutionIgnoreListBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             solutionIgnoreListBox.Location = new Point(8, 20);
-            SingletonHolder0592.c0012a3cfd6f80130a0508007ae497b4b(solutionIgnoreListBox, SingletonHolder132.c9495450a44f85fef6ae7cb241984a67a());
+            SingletonHolder0592.SetBackColor(solutionIgnoreListBox, SingletonHolder132.c9495450a44f85fef6ae7cb241984a67a());
             solutionIgnoreListBox.Name = "SolutionIgnoreListBox";
             solutionIgnoreListBox.Size = new Size(242, 105);
             solutionIgnoreListBox.TabIndex = 6;
@@ -221,7 +221,7 @@ namespace DocumentationMaintenance
                         message = "Are you sure want to remove this file?";
                     }
                     GrowlMessageService messageService = (GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService));
-                    if (messageService.AskQuestion(this, message, ReportHeaderWriter.c0012a3cfd6f80130a0508007ae497b4b(this))) {
+                    if (messageService.AskQuestion(this, message, ReportHeaderWriter.GetText(this))) {
                         // Selected items are collected first, because removing items while walking
                         // SelectedIndices shifts the remaining indices.
                         ArrayList selectedItems = new ArrayList();
@@ -289,7 +289,7 @@ namespace DocumentationMaintenance
                         message = "Are you sure want to remove this extension?";
                     }
                     GrowlMessageService messageService = (GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService));
-                    if (messageService.AskQuestion(this, message, ReportHeaderWriter.c0012a3cfd6f80130a0508007ae497b4b(this))) {
+                    if (messageService.AskQuestion(this, message, ReportHeaderWriter.GetText(this))) {
                         ArrayList selectedItems = new ArrayList();
                         foreach (int index in listBox.SelectedIndices) {
                             selectedItems.Add(listBox.Items[index]);
