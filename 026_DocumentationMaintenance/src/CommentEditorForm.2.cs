@@ -229,7 +229,7 @@ namespace DocumentationMaintenance
         {
             HtmlEditor tagEditor = DocumentService.GetTagEditor();
             // With no tag editor document, the tab change is neither checked nor cancelled.
-            if (tagEditor == null || tagEditor.GetDocument() == null)
+            if (tagEditor == null || tagEditor.GetHtmlControl() == null)
             {
                 return;
             }
@@ -261,7 +261,7 @@ namespace DocumentationMaintenance
                 SelectedTabChangedEventArgs e)
         {
             HtmlEditor tagEditor = DocumentService.GetTagEditor();
-            if (tagEditor == null || tagEditor.GetDocument() == null)
+            if (tagEditor == null || tagEditor.GetHtmlControl() == null)
             {
                 return;
             }

@@ -14,14 +14,14 @@ namespace DocumentationMaintenance {
             string testFile = Path.Combine(Path.GetDirectoryName(ProjectDirectory), "WYSIWYG.htm");            
             if (!string.IsNullOrEmpty(testFile)) {
                 if (File.Exists(testFile)) {
-                    DocumentService.GetTagEditor().GetDocument().Navigate(testFile);
+                    DocumentService.GetTagEditor().GetHtmlControl().Navigate(testFile);
                 }                
             }
         }
 
         private void OnOkClicked(object sender, EventArgs e) {
             HtmlEditor tagEditor = DocumentService.GetTagEditor();
-            if (tagEditor == null || tagEditor.GetDocument() == null) {
+            if (tagEditor == null || tagEditor.GetHtmlControl() == null) {
                 // Without a tag editor document the dialog stays open and DialogResult is left
                 // unchanged.
                 return;

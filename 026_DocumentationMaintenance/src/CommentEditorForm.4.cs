@@ -20,10 +20,10 @@ namespace DocumentationMaintenance
         private string BuildDocumentationXml(string source, NoteTagData noteTag)
         {
             HtmlEditor tagEditor = DocumentService.GetTagEditor();
-            if (tagEditor == null || tagEditor.GetBrowser() == null)
+            if (tagEditor == null || tagEditor.GetHtmlControl() == null)
                 return string.Empty;
 
-            mshtml.HTMLDocument htmlDocument = tagEditor.GetBrowser().GetDocument();
+            mshtml.HTMLDocument htmlDocument = tagEditor.GetHtmlControl().HtmlDocument;
             if (htmlDocument != null)
             {
                 UnhandledExceptionManager.LogHandler("GetUpdatedXML htmlDocument != null");

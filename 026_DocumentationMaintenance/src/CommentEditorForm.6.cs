@@ -236,7 +236,7 @@ namespace DocumentationMaintenance
             {
                 var fileName = Path.Combine(Path.GetDirectoryName(temp), "WYSIWYG.htm");
                 this.PrepareDocumentHtml(temp, fileName);
-                DocumentService.GetTagEditor().OpenSpawnedTabWindow().ThirdPartyViewerPath(fileName);
+                DocumentService.GetTagEditor().GetHtmlControl().Navigate(fileName);
             }
         }
 

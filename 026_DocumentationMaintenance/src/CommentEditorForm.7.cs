@@ -120,7 +120,7 @@ namespace DocumentationMaintenance
                     true,
                     "TalreLio");
 
-                AppStyling.SetTheme("TalreLio", themeService.LightOrDarkTheme);
+                ApplicationStyleLibrary.SwitchToTheme("TalreLio", themeService.LightOrDarkTheme);
 
                 this.tabControl.UseHotTracking = DefaultableBoolean.True;
                 this.tabControl.UseOsThemes = DefaultableBoolean.True;
@@ -136,7 +136,7 @@ namespace DocumentationMaintenance
                 {
                     ApplicationStyleLibrary library = new ApplicationStyleLibrary();
                     library.LoadFromStyleManager("TalreLio");
-                    StyleSetSettings setSettings = library.StyleSets.GetStyleSet(
+                    StyleSetSettings setSettings = library.StyleSets.GetStyleSetSettings(
                         themeService.LightOrDarkTheme, false);
 
                     if (setSettings != null)
@@ -145,7 +145,7 @@ namespace DocumentationMaintenance
                         // keep the button border colour from being applied.
                         try
                         {
-                            StyleSettings panelSettings = setSettings.RoleStyles.GetStyle("ToolbarDockAreaTop", false);
+                            StyleSettings panelSettings = setSettings.RoleStyles.GetStyleInfo("ToolbarDockAreaTop", false);
 
                             if (panelSettings != null)
                             {
@@ -159,7 +159,7 @@ namespace DocumentationMaintenance
 
                         try
                         {
-                            StyleSettings buttonSetting = setSettings.RoleStyles.GetStyle("ToolbarItemStateButton", false);
+                            StyleSettings buttonSetting = setSettings.RoleStyles.GetStyleInfo("ToolbarItemStateButton", false);
 
                             if (buttonSetting != null)
                             {

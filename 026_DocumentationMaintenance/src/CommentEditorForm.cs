@@ -55,10 +55,10 @@ namespace DocumentationMaintenance
                 case "Insert.Link":
                     {
                         string strInsertHtml = string.Empty;
-                        selectedHtml = editor.GetHtmlControl().GetSelectedHtml();
+                        selectedHtml = editor.GetHtmlControl().GetSelectedText();
                         // The anchor and selection are read before the modal dialog, which is
                         // seeded with them.
-                        mshtml.HTMLAnchorElementClass anchorElement = editor.GetHtmlControl().GetCurrentAnchorElement();
+                        mshtml.HTMLAnchorElementClass anchorElement = editor.GetHtmlControl().GetSelectedAnchor();
                         InsertLinkDialog urlForm = new InsertLinkDialog(anchorElement, selectedHtml);
                         try
                         {
@@ -83,14 +83,14 @@ namespace DocumentationMaintenance
                         // HTML lands on it.
                         if (anchorElement != null)
                         {
-                            editor.GetHtmlControl().SelectAnchor(anchorElement);
+                            editor.GetHtmlControl().InsertElement(anchorElement);
                         }
                         editor.GetHtmlControl().ExecuteCommand("PasteHTML", strInsertHtml);
                         return;
                     }
                 case "Insert.Table":
                     {
-                        mshtml.HTMLAnchorElementClass anchorElement = editor.GetHtmlControl().GetCurrentAnchorElement();
+                        mshtml.HTMLAnchorElementClass anchorElement = editor.GetHtmlControl().GetSelectedAnchor();
                         EditTableTagForm tableForm = new EditTableTagForm();
                         try
                         {
@@ -282,11 +282,11 @@ namespace DocumentationMaintenance
                     return;
                 case "Remove.Note":
                     {
-                        mshtml.HTMLAnchorElementClass anchorElement = editor.GetHtmlControl().GetCurrentAnchorElement();
+                        mshtml.HTMLAnchorElementClass anchorElement = editor.GetHtmlControl().GetSelectedAnchor();
                         // The current link is selected first so the note command applies to it.
                         if (anchorElement != null)
                         {
-                            editor.GetHtmlControl().SelectAnchor(anchorElement);
+                            editor.GetHtmlControl().InsertElement(anchorElement);
                         }
                         editor.GetHtmlControl().ExecuteCommand("Remove.Note", null);
                         return;
@@ -294,8 +294,8 @@ namespace DocumentationMaintenance
                 case "Insert.Note":
                     {
                         // The note dialog starts from the current selection.
-                        selectedHtml = editor.GetHtmlControl().GetSelectedHtml();
-                        mshtml.HTMLAnchorElementClass anchorElement = editor.GetHtmlControl().GetCurrentAnchorElement();
+                        selectedHtml = editor.GetHtmlControl().GetSelectedText();
+                        mshtml.HTMLAnchorElementClass anchorElement = editor.GetHtmlControl().GetSelectedAnchor();
                         EditNoteTagForm noteForm = new EditNoteTagForm(selectedHtml);
                         try
                         {
@@ -304,7 +304,7 @@ namespace DocumentationMaintenance
                                 html = noteForm.FormattedNote();
                                 if (anchorElement != null)
                                 {
-                                    editor.GetHtmlControl().SelectAnchor(anchorElement);
+                                    editor.GetHtmlControl().InsertElement(anchorElement);
                                 }
                                 editor.GetHtmlControl().ExecuteCommand("PasteHTML", html);
                             }

@@ -12,7 +12,6 @@ using ActiproSoftware.Text.Languages.Xml;
 using ActiproSoftware.Text.Languages.Xml.Implementation;
 using ActiproSoftware.Text;
 using ActiproSoftware.Text.Parsing;
-using ActiproSoftware.SyntaxEditor;
 
 namespace DocumentationMaintenance
 {

@@ -264,12 +264,12 @@ namespace DocumentationMaintenance
 			try
 			{
 				var view = this.DocumentService.GetTagEditor();
-				if (view == null || view.GetCoreViewAdapter() == null)
+				if (view == null || view.GetHtmlControl() == null)
 				{
 					return;
 				}
 
-				HTMLDocument doc = view.GetCoreViewAdapter().GetHTMLDocument();
+				HTMLDocument doc = view.GetHtmlControl().HtmlDocument;
 				if (doc != null)
 				{
 					var dom = doc.getElementById(id);
@@ -374,12 +374,12 @@ namespace DocumentationMaintenance
 			try
 			{
 				var view = this.DocumentService.GetTagEditor();
-				if (view == null || view.GetCoreViewAdapter() == null)
+				if (view == null || view.GetHtmlControl() == null)
 				{
 					return;
 				}
 
-				HTMLDocument doc = view.GetCoreViewAdapter().GetHTMLDocument();
+				HTMLDocument doc = view.GetHtmlControl().HtmlDocument;
 				if (doc != null)
 				{
 					var dom = doc.getElementById(id);

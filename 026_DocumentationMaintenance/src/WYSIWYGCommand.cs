@@ -19,7 +19,7 @@ namespace DocumentationMaintenance
     /// </summary>
     internal class WysiwygCommand : ActiveCodeDocument
     {
-        private IEditorKeyHandler commentEditor;
+        private CommentEditorForm commentEditor;
 
         public WysiwygCommand()
         {
@@ -310,7 +310,7 @@ namespace DocumentationMaintenance
                         // with the same arguments, when caching is allowed.
                         if (commentEditor == null)
                         {
-                            commentEditor = new IEditorKeyHandler(documentation, dte, document, ActiveCodeDocument.ObjectUnderCursor, compilationUnit, isActive, builder.GetPreviewFolder(), editorOption);
+                            commentEditor = new CommentEditorForm(documentation, dte, document, ActiveCodeDocument.ObjectUnderCursor, compilationUnit, isActive, builder.GetPreviewFolder(), editorOption);
                             commentEditor.StartPosition = FormStartPosition.CenterParent;
                             AmbienceAddInService ambienceService = (AmbienceAddInService)ServiceManager.Services.GetService(typeof(AmbienceAddInService));
                             if (ambienceService != null)

@@ -2,12 +2,15 @@
 // library no registry serves): the link's address, target and text.
 namespace mshtml
 {
-    public class HTMLAnchorElementClass
+    public class HTMLAnchorElementClass : HTMLGenericElementClass
     {
+        public HTMLAnchorElementClass()
+            : base("a")
+        {
+        }
+
         public string href { get; set; }
 
         public string target { get; set; }
-
-        public string innerText { get; set; }
     }
 }

@@ -11,5 +11,8 @@ namespace mshtml
 
         /// <summary>The page's background colour (an HTML colour).</summary>
         string bgColor { get; set; }
+
+        /// <summary>The window of the page.</summary>
+        object parentWindow { get; }
     }
 }
