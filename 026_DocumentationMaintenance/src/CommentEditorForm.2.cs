@@ -215,7 +215,7 @@ namespace DocumentationMaintenance
             ((StateButtonTool)(toolbarsManager.Tools["Format.Bold"])).Checked = e.Bold;
             ((StateButtonTool)(toolbarsManager.Tools["Format.Italic"])).Checked = e.Italic;
             ((StateButtonTool)(toolbarsManager.Tools["Format.Underline"])).Checked = e.Underline;
-            ((PopupColorPickerTool)(toolbarsManager.Tools["Format.ForeColor"])).Color = e.ForeColor;
+            ((PopupColorPickerTool)(toolbarsManager.Tools["Format.ForeColor"])).SelectedColor = e.ForeColor;
 
             ((ButtonTool)(toolbarsManager.Tools["Insert.Link"])).SharedProps.Enabled = e.Link;
             ((ButtonTool)(toolbarsManager.Tools["Insert.See"])).SharedProps.Enabled = e.See;
@@ -324,7 +324,7 @@ namespace DocumentationMaintenance
 
             CommentGeneratorBase wellFormattedXml =
               CodeElementFactory.CreateCodeElement(
-              new ProjectFileContext(compilationUnit.ProjectFile, sourceCode),
+              new ProjectFileContext(compilationUnit.ProjectFile, new System.Text.StringBuilder(sourceCode)),
               HostItem, null, language, false, false);
             // Without a code element there is no template, and the editor keeps its current text.
             if (wellFormattedXml == null)
@@ -352,7 +352,7 @@ namespace DocumentationMaintenance
             IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             // The checkbox state is stored under "UseWYSIWYGForDocumentThis" each time this
             // handler runs.
-            propertyService.SetProperty("UseWYSIWYGForDocumentThis", UseWysiwygCheckBox.Checked);
+            propertyService.SetProperty("UseWYSIWYGForDocumentThis", UseWysiwygCheckBox.Checked.ToString());
 
         }
     }

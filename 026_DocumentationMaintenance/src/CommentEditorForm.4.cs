@@ -43,11 +43,11 @@ namespace DocumentationMaintenance
                 AppendWrappedText("<summary>", "</summary>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
                 Holder1042.Append2(sb, SingletonHolder1144.GetNewLine());
                 Singleton027.Clear(text);
-                List<Tuple<string, string>> typeParams = GetNamedDivPairs(htmlDocument, "div", "div_typeparam", "typeparamname");
+                List<System.Tuple<string, string>> typeParams = GetNamedDivPairs(htmlDocument, "div", "div_typeparam", "typeparamname");
                 if (typeParams != null && GlyphMarker30.GetCount(typeParams) > 0)
                 {
 
-                    foreach (Tuple<string, string> typeParam in typeParams)
+                    foreach (System.Tuple<string, string> typeParam in typeParams)
                     {
                         // An empty description still writes the element, leaving it with an empty
                         // body.
@@ -62,10 +62,10 @@ namespace DocumentationMaintenance
                     }
                 }
 
-                List<Tuple<string, string>> parameters = GetNamedDivPairs(htmlDocument, "div", "div_param", "paramname");
+                List<System.Tuple<string, string>> parameters = GetNamedDivPairs(htmlDocument, "div", "div_param", "paramname");
                 if (parameters != null && GlyphMarker30.GetCount(parameters) > 0)
                 {
-                    foreach (Tuple<string, string> parameter in parameters)
+                    foreach (System.Tuple<string, string> parameter in parameters)
                     {
                         if (!InstanceHolder025.IsNullOrEmpty(TupleFirst.Get(parameter)))
                         {

@@ -663,5 +663,36 @@ namespace DocumentationMaintenance
             this.ContentPanel.ResumeLayout(false);
             this.ResumeLayout(false);
         }
+
+        private System.ComponentModel.IContainer Components;
+        private Infragistics.Win.UltraWinTabControl.UltraTabPageControl EditorTabPage;
+        private Infragistics.Win.Misc.UltraPanel EditorPanel;
+        private Infragistics.Win.Misc.UltraPanel TabContentPanel;
+        private Infragistics.Win.Misc.UltraPanel ContentPanel;
+        private WysiwygEditor DocumentService;
+        private Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea TopDockArea;
+        private Infragistics.Win.UltraWinToolbars.UltraToolbarsManager toolbarsManager;
+        private System.Windows.Forms.ImageList IconList;
+        private Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea LeftDockArea;
+        private Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea RightDockArea;
+        private Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea BottomDockArea;
+        private Infragistics.Win.UltraWinTabControl.UltraTabPageControl OptionsTabPage;
+        private Infragistics.Win.Misc.UltraPanel OptionsPanel;
+        private Infragistics.Win.UltraWinTabControl.UltraTabPageControl PreviewTabPage;
+        private Infragistics.Win.Misc.UltraPanel PreviewPanel;
+        private Infragistics.Win.UltraWinTabControl.UltraTabControl tabControl;
+        private Infragistics.Win.UltraWinTabControl.UltraTabSharedControlsPage SharedControlsTabPage;
+        private new Infragistics.Win.Misc.UltraButton HelpButton;
+        private Infragistics.Win.Misc.UltraButton ApplyButton;
+        private Infragistics.Win.Misc.UltraButton OkButton;
+        private new Infragistics.Win.Misc.UltraButton CancelButton;
+        private System.Windows.Forms.CheckBox UseWysiwygCheckBox;
+        private Infragistics.Win.Misc.UltraPanel ButtonBarPanel;
+        private ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor editor;
+        private System.Windows.Forms.CheckBox KeepSingleLineCheckBox;
+        private System.Windows.Forms.CheckBox ReplacePCheckBox;
+        private System.Windows.Forms.CheckBox ReplaceHardSpacesCheckBox;
+        private System.Windows.Forms.Label SingleLineCharsLabel;
+        private System.Windows.Forms.NumericUpDown SingleLineCharsUpDown;
     }
 }

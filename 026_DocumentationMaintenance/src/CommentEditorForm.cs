@@ -9,6 +9,152 @@ namespace DocumentationMaintenance
     internal partial class CommentEditorForm : System.Windows.Forms.Form
     {
         /// <summary>
+        /// The indentation of the section texts in the source view.
+        /// </summary>
+        private const string IndentText = "    ";
+
+        /// <summary>
+        /// The mark of the web put into the WYSIWYG page, so the browser shows the local page in
+        /// the Internet zone without asking.
+        /// </summary>
+        private const string SavedFromComment = "<!-- saved from url=(0014)about:internet -->";
+
+        /// <summary>
+        /// The separator CombinePaths splits on, then the one that marks a path it takes as it is.
+        /// </summary>
+        private static readonly char[] PathSeparators = { '\\', '/' };
+
+        /// <summary>
+        /// The sections a comment may hold more than once.
+        /// </summary>
+        private static readonly string[] ParamTagNames = { "param", "typeparam", "exception", "permission" };
+
+        /// <summary>
+        /// The nodes CleanDocumentXml drops from a comment before it is edited.
+        /// </summary>
+        private static readonly string[] DocTagNames = { "comment()" };
+
+        /// <summary>
+        /// The page's markup turned into comment tags: a pattern with the groups value and value1,
+        /// and the format they are written into.
+        /// </summary>
+        private static readonly string[][] HtmlToXmlRules =
+        {
+            new[] { "<a\\s+[^>]*href=\"(?<value>[^\"]*)\"[^>]*>(?<value1>.*?)</a>", "<see href=\"{0}\">{1}</see>" },
+            new[] { "<strong>(?<value>.*?)</strong>", "<b>{0}</b>" },
+            new[] { "<em>(?<value>.*?)</em>", "<i>{0}</i>" },
+            new[] { "<br\\s*/?>", "<br/>" },
+            new[] { "<img\\s+[^>]*src=\"(?<value>[^\"]*)\"[^>]*>", "<img src=\"{0}\"/>" },
+        };
+
+        /// <summary>
+        /// A colour the page writes as rgb(red, green, blue); ApplyRegexRules writes it as #RRGGBB.
+        /// </summary>
+        private static readonly System.Text.RegularExpressions.Regex RgbColorPattern =
+            new System.Text.RegularExpressions.Regex("rgb\\((\\d+),\\s*(\\d+),\\s*(\\d+)\\)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// Put before each section's text; empty while the comment is written back on OK.
+        /// </summary>
+        internal static string FilterSeparator = IndentText;
+
+        private readonly BorderDrawFilter XmlConverter = new BorderDrawFilter();
+        private readonly HtmlToXmlConverter HtmlConverter = new HtmlToXmlConverter();
+
+        /// <summary>
+        /// True while the toolbar buttons are set from the text state, so their clicks are ignored.
+        /// </summary>
+        private bool IsInitialized;
+
+        private string lastEditorText;
+        private EnvDTE._DTE DteInstance;
+        private EnvDTE.Document ActiveDocument;
+        private object HostItem;
+        private TalreLio.CodeObjectModel.Reflection.ICompilationUnit compilationUnit;
+        private bool UseWysiwygEditor;
+
+        /// <summary>
+        /// The page built for the element; the WYSIWYG page is written beside it.
+        /// </summary>
+        private string ProjectDirectory;
+
+        /// <summary>
+        /// The comment text taken when the dialog closes with OK.
+        /// </summary>
+        private string PreviewTitle;
+
+        /// <summary>
+        /// A source reference written after the sections; none is set.
+        /// </summary>
+        private string SourceFileUrl;
+
+        /// <summary>
+        /// Opens the editor on the page built for the element (documentation) and its comment
+        /// (commentText). The last argument tells that Document This opened it.
+        /// </summary>
+        public CommentEditorForm(string documentation, EnvDTE._DTE dte, EnvDTE.Document document, object hostItem,
+            TalreLio.CodeObjectModel.Reflection.ICompilationUnit compilationUnit, bool useWysiwygEditor, string commentText, bool fromDocumentThis)
+        {
+            BuildLayout();
+            Reinitialize(documentation, dte, document, hostItem, compilationUnit, useWysiwygEditor, commentText, fromDocumentThis);
+        }
+
+        /// <summary>
+        /// Points the editor at another element, as the constructor does.
+        /// </summary>
+        internal void Reinitialize(string documentation, EnvDTE._DTE dte, EnvDTE.Document document, object hostItem,
+            TalreLio.CodeObjectModel.Reflection.ICompilationUnit compilationUnit, bool useWysiwygEditor, string commentText, bool fromDocumentThis)
+        {
+            ProjectDirectory = documentation;
+            DteInstance = dte;
+            ActiveDocument = document;
+            HostItem = hostItem;
+            this.compilationUnit = compilationUnit;
+            UseWysiwygEditor = useWysiwygEditor;
+            PreviewTitle = null;
+            editor.Text = CleanDocumentXml(commentText);
+            lastEditorText = editor.Text;
+        }
+
+        /// <summary>
+        /// The comment text the dialog was closed with (OK), or null.
+        /// </summary>
+        internal string GetCommentText()
+        {
+            return PreviewTitle;
+        }
+
+        /// <summary>
+        /// On load: the stored options, the tag buttons of the element, and the element's page
+        /// made editable and shown.
+        /// </summary>
+        private void OpenWysiwygPage(object sender, EventArgs e)
+        {
+            TalreLio.CodeObjectModel.Reflection.IPropertyService propertyService =
+                (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services.ServiceManager.Services.GetService(
+                    typeof(TalreLio.CodeObjectModel.Reflection.IPropertyService));
+            KeepSingleLineCheckBox.Checked = propertyService.GetProperty("WYSIWYGKeepSingleLine", KeepSingleLineCheckBox.Checked);
+            SingleLineCharsUpDown.Value = propertyService.GetProperty("WYSIWYGKeepSingleLineLineChars", (int)SingleLineCharsUpDown.Value);
+            ReplacePCheckBox.Checked = propertyService.GetProperty("WYSIWYGReplacePwithPara", ReplacePCheckBox.Checked);
+            ReplaceHardSpacesCheckBox.Checked = propertyService.GetProperty("WYSIWYGReplaceHardSpaces", ReplaceHardSpacesCheckBox.Checked);
+            UseWysiwygCheckBox.Checked = propertyService.GetProperty("UseWYSIWYGForDocumentThis", true);
+            ConfigureToolVisibility();
+            if (!string.IsNullOrEmpty(ProjectDirectory) && File.Exists(ProjectDirectory))
+            {
+                PrepareDocumentHtml(ProjectDirectory, Path.Combine(Path.GetDirectoryName(ProjectDirectory), "WYSIWYG.htm"));
+                OpenWysiwygDocument(sender, e);
+            }
+        }
+
+        /// <summary>
+        /// Once shown, the form takes the IDE's theme.
+        /// </summary>
+        private void LayoutControls(object sender, EventArgs e)
+        {
+            ApplyTheme();
+        }
+
+        /// <summary>
         /// Each tool key handled in the switch returns from there. Any other key either removes a
         /// numbered exception or permission tag, or is sent unchanged to the HTML control as a
         /// command.
@@ -301,7 +447,7 @@ namespace DocumentationMaintenance
                         {
                             if (noteForm.ShowDialog(this) == DialogResult.OK)
                             {
-                                html = noteForm.FormattedNote();
+                                html = noteForm.FormattedNote;
                                 if (anchorElement != null)
                                 {
                                     editor.GetHtmlControl().InsertElement(anchorElement);

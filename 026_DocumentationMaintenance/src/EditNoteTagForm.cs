@@ -80,7 +80,7 @@ namespace DocumentationMaintenance
 			myNoteEditor.Document.Language = xmlSyntaxLanguage;
 
             // Removed after the resolver is registered, so the language has no IParser service.
-            xmlSyntaxLanguage.UnregisterService<IParser>();
+            xmlSyntaxLanguage.UnregisterService<ActiproSoftware.Text.Parsing.IParser>();
 			
 			myNoteEditor.Text = content;
 			// Subscribed only after the initial text is loaded, so filling the editor with the

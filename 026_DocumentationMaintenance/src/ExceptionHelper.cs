@@ -12,5 +12,13 @@ namespace DocumentationMaintenance
         {
             UnhandledExceptionManager.LogExceptionHandler(message, exception);
         }
+
+        /// <summary>
+        /// The exception's message, as a dialog shows it.
+        /// </summary>
+        public static string ToMessage(this Exception exception)
+        {
+            return exception.Message;
+        }
     }
 }

@@ -341,6 +341,23 @@ namespace DocumentationMaintenance
         }
 
         /// <summary>
+        /// The link with the id <paramref name="elementId"/> shows its text as its title. Nothing
+        /// happens for a null id, an id the page lacks or an element that is no link.
+        /// </summary>
+        private void ChangeAnchorTitleText(string elementId)
+        {
+            HTMLDocument doc = webBrowser.Document as HTMLDocument;
+            if (doc == null || string.IsNullOrEmpty(elementId))
+                return;
+
+            HTMLAnchorElementClass anchor = doc.getElementById(elementId) as HTMLAnchorElementClass;
+            if (anchor != null)
+            {
+                anchor.title = anchor.innerText;
+            }
+        }
+
+        /// <summary>
         /// This is a one-shot timer, started only from DocumentComplete. With no saved scroll
         /// offset it brings the requested element into view and clears codeElement. Otherwise it
         /// scrolls by the saved offset.

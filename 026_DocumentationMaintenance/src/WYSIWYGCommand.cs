@@ -10,6 +10,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Parser.Services;
 using System.IO;
 using System.Runtime.InteropServices;
+using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
 namespace DocumentationMaintenance
 {
@@ -119,7 +120,7 @@ namespace DocumentationMaintenance
                 // through the code model further down.
                 if (ActiveCodeDocument.ObjectUnderCursor == null)
                 {
-                    if (ActiveCodeDocument.CurrentProjectFile.Project.Language != Languages.Cpp)
+                    if (ActiveCodeDocument.CurrentProjectFile.Project.Language != ProjectLanguage.CPlusPlus)
                     {
                         messageService.ShowWarningMessage("There is no code element under cursor.");
                         SelfInstanceHolder003.Log("WYSIWYGCommand->Execute, _currentObjectUnderCursor is null.");
@@ -151,7 +152,7 @@ namespace DocumentationMaintenance
                 {
                     ActiveCodeDocument.ObjectUnderCursor = GetTypeDeclaration((IClassBase)ActiveCodeDocument.ObjectUnderCursor);
                 }
-                if (ActiveCodeDocument.CurrentProjectFile.Project.Language == Languages.Cpp)
+                if (ActiveCodeDocument.CurrentProjectFile.Project.Language == ProjectLanguage.CPlusPlus)
                 {
                     string codeElementText = string.Empty;
                     if (!GetCodeElementUnderCursor(false, CodeLanguage.CPlusPlus, ref codeElementText))

@@ -4,7 +4,7 @@ namespace Infragistics.Win.Misc
     using System.Windows.Forms;
     using Infragistics.Win;
 
-    public class UltraPanel : Panel
+    public partial class UltraPanel : Panel
     {
         public UltraPanel()
         {

@@ -5,7 +5,7 @@ namespace Infragistics.Win.UltraWinTabControl
     using Infragistics.Win;
     using Appearance = Infragistics.Win.Appearance;
 
-    public class UltraTab
+    public partial class UltraTab
     {
         private string text = string.Empty;
         private string toolTipText = string.Empty;

@@ -3,7 +3,7 @@ namespace Infragistics.Win.UltraWinToolbars
 {
     using System;
 
-    public class ToolClickEventArgs : EventArgs
+    public partial class ToolClickEventArgs : EventArgs
     {
         public ToolClickEventArgs(ToolBase tool)
         {

@@ -3,7 +3,7 @@ namespace Infragistics.Win.UltraWinToolbars
 {
     using System.Collections.ObjectModel;
 
-    public class ToolsCollection : Collection<ToolBase>
+    public partial class ToolsCollection : Collection<ToolBase>
     {
         public ToolBase this[string key]
         {
