@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Win32;
+using TalreLio.Core.Utils;
 namespace Singletons
 {
 	internal partial class RegistrySettings

@@ -549,6 +549,18 @@ namespace TalreLio.Core
             // bytes from Encoding32.
             return DragonFly.GetString(Encoding32.UTF8.GetBytes(), c);
         }
+
+        /// <summary>
+        /// True when the configuration file's root carries the format version this build writes.
+        /// </summary>
+        public static bool FileIsInCurrentFormat(string configFilePath)
+        {
+            using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(configFilePath))
+            {
+                reader.MoveToContent();
+                return reader.GetAttribute("formatVersion") == new TalreLio.GhostDoc.RuleConfiguration().FormatVersion.ToString();
+            }
+        }
         #endregion
 
         #region Inner classes

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Design;
 using System.Text;
 using System.Windows.Forms;
 
@@ -83,6 +84,27 @@ namespace TalreLio.Core.Services
 		public void AddService(IService service)
 		{
 			services.Add(service);
+		}
+
+		/// <summary>
+		/// Proffers a service that is no IService (a tool window, ...) through the package set by
+		/// SetPackage, so the package's GetService finds it; without a package it is not proffered.
+		/// </summary>
+		public void AddService(Type serviceType, ServiceCreatorCallback callback, object owner)
+		{
+			if (package != null) {
+				package.AddService(serviceType, callback);
+			}
+		}
+
+		private static IServiceContainer package;
+
+		/// <summary>
+		/// The package that hosts the add-in; AddService(Type, ...) proffers through it.
+		/// </summary>
+		public static void SetPackage(IServiceContainer hostPackage)
+		{
+			package = hostPackage;
 		}
 
 		public void AddServices(IService[] services)
