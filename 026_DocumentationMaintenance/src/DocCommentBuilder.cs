@@ -27,7 +27,7 @@ namespace DocumentationMaintenance
             // wrapped in a <doc> element, which is opened here and closed at the end.
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -38,17 +38,17 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             // Code-viewable output is added only when there is no XmlFile and the
             // DocumentCodeViewable option is non-empty. The same check is used by every builder.
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -57,19 +57,19 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetAuthorTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
             AppendRegularizedContent(
                 "remarks",
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
             // GetExtensionText is read without a null check, so rules must return an empty string
             // rather than null. Its text is always placed last, before the closing element.
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
 
             if (documentation.Length > 0)
             {
@@ -77,7 +77,7 @@ namespace DocumentationMaintenance
                 builder.Append(documentation);
             }
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
@@ -101,12 +101,12 @@ namespace DocumentationMaintenance
         {
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp && e.Language != CodeLanguage.Javascript)
+            if (e.CodeLanguage != CodeLanguage.CSharp && e.CodeLanguage != CodeLanguage.Javascript)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
             }
-            if (e.Language == CodeLanguage.Javascript)
+            if (e.CodeLanguage == CodeLanguage.Javascript)
             {
                 builder.Append("/**");
                 builder.Append(Environment.NewLine);
@@ -117,14 +117,14 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             // XML type parameters start with a line break. JScript "@typeParam" lines end with
             // one, because block lines must each be complete before the next " * " line.
             for (int i = 0; i < e.TypeParameters.Count; i++)
             {
-                if (e.Language != CodeLanguage.Javascript)
+                if (e.CodeLanguage != CodeLanguage.Javascript)
                 {
                     builder.Append(Environment.NewLine);
                     builder.Append(
@@ -142,31 +142,31 @@ namespace DocumentationMaintenance
 
             // Code-viewable text, see-also links and the author tag are XML-only and are skipped
             // for JScript.
-            if (e.Language != CodeLanguage.Javascript)
+            if (e.CodeLanguage != CodeLanguage.Javascript)
             {
-                if (e.XmlFile == null)
+                if (e.InheritedDocumentation == null)
                 {
                     if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                     {
                         builder.Append(Environment.NewLine);
-                        builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                        builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                     }
                 }
             }
 
-            if (e.Language != CodeLanguage.Javascript)
+            if (e.CodeLanguage != CodeLanguage.Javascript)
             {
                 AppendSeeAlso(builder, file, e);
             }
 
-            if (e.Language != CodeLanguage.Javascript)
+            if (e.CodeLanguage != CodeLanguage.Javascript)
             {
                 AppendRegularizedContent(
                     "author",
                     builder,
                     rule.GetAuthorTagText(e),
                     e.Configuration.Options,
-                    e.Language,
+                    e.CodeLanguage,
                     false);
             }
             AppendRegularizedContent(
@@ -174,27 +174,27 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
             if (documentation.Length > 0)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(documentation);
 
-                if (e.Language == CodeLanguage.Javascript)
+                if (e.CodeLanguage == CodeLanguage.Javascript)
                 {
                     builder.Append(Environment.NewLine);
                 }
             }
 
-            if (e.Language != CodeLanguage.CSharp && e.Language != CodeLanguage.Javascript)
+            if (e.CodeLanguage != CodeLanguage.CSharp && e.CodeLanguage != CodeLanguage.Javascript)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
             }
-            else if (e.Language == CodeLanguage.Javascript)
+            else if (e.CodeLanguage == CodeLanguage.Javascript)
             {
                 builder.Append(" */");
                 // Only the JScript block is unencoded and given " * " line prefixes. The XML forms
@@ -217,7 +217,7 @@ namespace DocumentationMaintenance
         {
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -228,7 +228,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             // Delegates always use XML tags here. There is no JScript branch as in the type
@@ -247,7 +247,7 @@ namespace DocumentationMaintenance
                 builder.Append(Environment.NewLine);
                 builder.Append(
                     "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
-                builder.Append(rule.GetParameterTagText(e, i));
+                builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
 
@@ -261,18 +261,18 @@ namespace DocumentationMaintenance
                 AppendRegularizedContent(
                     "returns",
                     builder,
-                    rule.GetReturnTagText(e),
+                    rule.GetReturnsTagText(e),
                     e.Configuration.Options,
-                    e.Language,
+                    e.CodeLanguage,
                     true);
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -281,24 +281,24 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetAuthorTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
             AppendRegularizedContent(
                 "remarks",
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
             if (documentation.Length > 0)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(documentation);
             }
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
@@ -319,7 +319,7 @@ namespace DocumentationMaintenance
         {
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -330,7 +330,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             // This line break after the summary is unconditional, so it appears even when no value
@@ -355,7 +355,7 @@ namespace DocumentationMaintenance
                         builder,
                         value,
                         e.Configuration.Options,
-                        e.Language,
+                        e.CodeLanguage,
                         false);
                 }
             }
@@ -365,7 +365,7 @@ namespace DocumentationMaintenance
                 builder.Append(Environment.NewLine);
                 builder.Append(
                     "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
-                builder.Append(rule.GetParameterTagText(e, i));
+                builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
 
@@ -377,18 +377,18 @@ namespace DocumentationMaintenance
                 AppendRegularizedContent(
                     "returns",
                     builder,
-                    rule.GetReturnTagText(e),
+                    rule.GetReturnsTagText(e),
                     e.Configuration.Options,
-                    e.Language,
+                    e.CodeLanguage,
                     true);
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -401,24 +401,24 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetAuthorTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
             AppendRegularizedContent(
                 "remarks",
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
             if (documentation.Length > 0)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(documentation);
             }
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
@@ -439,7 +439,7 @@ namespace DocumentationMaintenance
         {
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -450,7 +450,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             builder.Append(Environment.NewLine);
@@ -468,16 +468,16 @@ namespace DocumentationMaintenance
             {
                 if (value.Trim().Length > 0)
                 {
-                    AppendRegularizedContent("value", builder, value, e.Configuration.Options, e.Language, false);
+                    AppendRegularizedContent("value", builder, value, e.Configuration.Options, e.CodeLanguage, false);
                 }
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -489,24 +489,24 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetAuthorTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
             AppendRegularizedContent(
                 "remarks",
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
             if (documentation.Length > 0)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(documentation);
             }
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
@@ -527,7 +527,7 @@ namespace DocumentationMaintenance
         {
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -538,7 +538,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             for (int i = 0; i < e.Parameters.Count; i++)
@@ -546,16 +546,16 @@ namespace DocumentationMaintenance
                 builder.Append(Environment.NewLine);
                 builder.Append(
                     "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
-                builder.Append(rule.GetParameterTagText(e, i));
+                builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -566,24 +566,24 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetAuthorTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
             AppendRegularizedContent(
                 "remarks",
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
             if (documentation.Length > 0)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(documentation);
             }
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
@@ -604,7 +604,7 @@ namespace DocumentationMaintenance
         {
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -615,7 +615,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             for (int i = 0; i < e.TypeParameters.Count; i++)
@@ -632,7 +632,7 @@ namespace DocumentationMaintenance
                 builder.Append(Environment.NewLine);
                 builder.Append(
                     "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
-                builder.Append(rule.GetParameterTagText(e, i));
+                builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
 
@@ -646,18 +646,18 @@ namespace DocumentationMaintenance
                 AppendRegularizedContent(
                     "returns",
                     builder,
-                    rule.GetReturnTagText(e),
+                    rule.GetReturnsTagText(e),
                     e.Configuration.Options,
-                    e.Language,
+                    e.CodeLanguage,
                     true);
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -680,24 +680,24 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetAuthorTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
             AppendRegularizedContent(
                 "remarks",
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
             if (documentation.Length > 0)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(documentation);
             }
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
@@ -720,7 +720,7 @@ namespace DocumentationMaintenance
             // remarks and extension text are written.
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -731,15 +731,15 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -748,24 +748,24 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetAuthorTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
             AppendRegularizedContent(
                 "remarks",
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
             if (documentation.Length > 0)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(documentation);
             }
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
@@ -786,7 +786,7 @@ namespace DocumentationMaintenance
         {
             StringBuilder builder = new StringBuilder();
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -797,7 +797,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             // Event parameters may be null, and then no param tags are written. The other builders
@@ -808,17 +808,17 @@ namespace DocumentationMaintenance
                 {
                     builder.Append(Environment.NewLine);
                     builder.Append("<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
-                    builder.Append(rule.GetParameterTagText(e, i));
+                    builder.Append(rule.GetParamTagText(e, i));
                     builder.Append("</param>");
                 }
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -829,24 +829,24 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetAuthorTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
             AppendRegularizedContent(
                 "remarks",
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
             if (documentation.Length > 0)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(documentation);
             }
 
-            if (e.Language != CodeLanguage.CSharp)
+            if (e.CodeLanguage != CodeLanguage.CSharp)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
@@ -865,7 +865,7 @@ namespace DocumentationMaintenance
         /// </returns>
         public static string BuildJavaScriptFunctionDoc(JavaScriptFunctionRule rule, MethodRuleArgs e)
         {
-            // This always uses the <doc> wrapper, whatever e.Language is. No author tag is
+            // This always uses the <doc> wrapper, whatever e.CodeLanguage is. No author tag is
             // written.
             StringBuilder builder = new StringBuilder();
             builder.Append("<doc>");
@@ -876,14 +876,14 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             for (int i = 0; i < e.Parameters.Count; i++)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append("<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
-                builder.Append(rule.GetParameterTagText(e, i));
+                builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
 
@@ -893,17 +893,17 @@ namespace DocumentationMaintenance
             AppendRegularizedContent(
                 "returns",
                 builder,
-                rule.GetReturnTagText(e),
+                rule.GetReturnsTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -912,10 +912,10 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
 
             if (documentation.Length > 0)
             {
@@ -944,32 +944,32 @@ namespace DocumentationMaintenance
             builder.Append("<doc>");
             builder.Append(Environment.NewLine);
 
-            // The current DisableParserValidations value is saved so it can be restored after the
+            // The current SingleLine value is saved so it can be restored after the
             // var tag. Only the var tag is laid out with validations off, meaning single line
             // unless it exceeds MaxLineLength. The shared Options object is changed in place in
             // between.
-            bool addCustomProvider = e.Configuration.Options.DisableParserValidations;
+            bool addCustomProvider = e.Configuration.Options.SingleLine;
 
-            e.Configuration.Options.DisableParserValidations = true;
+            e.Configuration.Options.SingleLine = true;
 
             AppendRegularizedContent(
                 "var",
                 builder,
                 rule.GetVarTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             // The option is restored before any other tag is appended, so the remarks and
             // extension text use the caller's setting.
-            e.Configuration.Options.DisableParserValidations = addCustomProvider;
+            e.Configuration.Options.SingleLine = addCustomProvider;
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -978,10 +978,10 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
 
             if (documentation.Length > 0)
             {
@@ -1010,26 +1010,26 @@ namespace DocumentationMaintenance
             builder.Append(Environment.NewLine);
             // The flag is saved here and put back right after the summary, so only the summary is
             // laid out under disabled validations.
-            bool addCustomProvider = e.Configuration.Options.DisableParserValidations;
+            bool addCustomProvider = e.Configuration.Options.SingleLine;
 
-            e.Configuration.Options.DisableParserValidations = true;
+            e.Configuration.Options.SingleLine = true;
 
             AppendRegularizedContent(
                 "summary",
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
-            e.Configuration.Options.DisableParserValidations = addCustomProvider;
+            e.Configuration.Options.SingleLine = addCustomProvider;
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -1038,10 +1038,10 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
 
             if (documentation.Length > 0)
             {
@@ -1088,7 +1088,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             for (int i = 0; i < e.Parameters.Count; i++)
@@ -1099,24 +1099,24 @@ namespace DocumentationMaintenance
                 {
                     // The doubled braces produce literal braces around the type. Type "string",
                     // name "id" and text "The id." give " * @param {string} id The id.".
-                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.Name, e.Parameters[i].Name, rule.GetParameterTagText(e, i)));
+                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.Name, e.Parameters[i].Name, rule.GetParamTagText(e, i)));
                 }
                 else
                 {
                     // When the parameter has no type name, the braces are left out, giving " *
                     // @param id The id.".
-                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name, rule.GetParameterTagText(e, i)));
+                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name, rule.GetParamTagText(e, i)));
                 }
 
                 builder.Append(Environment.NewLine);
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -1125,10 +1125,10 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
 
             if (documentation.Length > 0)
             {
@@ -1161,7 +1161,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             // The property value is trimmed when it has visible text. It is passed under the tag
@@ -1177,16 +1177,16 @@ namespace DocumentationMaintenance
             {
                 if (value.Trim().Length > 0)
                 {
-                    AppendRegularizedContent("returns", builder, value, e.Configuration.Options, e.Language, false);
+                    AppendRegularizedContent("returns", builder, value, e.Configuration.Options, e.CodeLanguage, false);
                 }
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -1195,10 +1195,10 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
 
             if (documentation.Length > 0)
             {
@@ -1231,7 +1231,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             for (int i = 0; i < e.Parameters.Count; i++)
@@ -1240,11 +1240,11 @@ namespace DocumentationMaintenance
 
                 if (typeName != null && !typeName.Name.IsEmptyOrWhiteSpace())
                 {
-                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.Name, e.Parameters[i].Name, rule.GetParameterTagText(e, i)));
+                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.Name, e.Parameters[i].Name, rule.GetParamTagText(e, i)));
                 }
                 else
                 {
-                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name, rule.GetParameterTagText(e, i)));
+                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name, rule.GetParamTagText(e, i)));
                 }
 
                 builder.Append(Environment.NewLine);
@@ -1257,9 +1257,9 @@ namespace DocumentationMaintenance
                 AppendRegularizedContent(
                     "returns",
                     builder,
-                    rule.GetReturnTagText(e),
+                    rule.GetReturnsTagText(e),
                     e.Configuration.Options,
-                    e.Language,
+                    e.CodeLanguage,
                     true);
             }
             else if (!String.IsNullOrEmpty(e.ReturnTypeName))
@@ -1269,16 +1269,16 @@ namespace DocumentationMaintenance
                     builder,
                     StringConverter.PartiallyUnencodeHtml(e.ReturnTypeName),
                     e.Configuration.Options,
-                    e.Language,
+                    e.CodeLanguage,
                     true);
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -1287,10 +1287,10 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
 
             if (documentation.Length > 0)
             {
@@ -1323,7 +1323,7 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
             for (int i = 0; i < e.Parameters.Count; i++)
@@ -1332,11 +1332,11 @@ namespace DocumentationMaintenance
 
                 if (typeName != null && !typeName.Name.IsEmptyOrWhiteSpace())
                 {
-                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.Name, e.Parameters[i].Name, rule.GetParameterTagText(e, i)));
+                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.Name, e.Parameters[i].Name, rule.GetParamTagText(e, i)));
                 }
                 else
                 {
-                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name, rule.GetParameterTagText(e, i)));
+                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name, rule.GetParamTagText(e, i)));
                 }
 
                 builder.Append(Environment.NewLine);
@@ -1349,9 +1349,9 @@ namespace DocumentationMaintenance
                 AppendRegularizedContent(
                     "returns",
                     builder,
-                    rule.GetReturnTagText(e),
+                    rule.GetReturnsTagText(e),
                     e.Configuration.Options,
-                    e.Language,
+                    e.CodeLanguage,
                     true);
             }
             else if (!String.IsNullOrEmpty(e.ReturnTypeName))
@@ -1361,16 +1361,16 @@ namespace DocumentationMaintenance
                     builder,
                     StringConverter.PartiallyUnencodeHtml(e.ReturnTypeName),
                     e.Configuration.Options,
-                    e.Language,
+                    e.CodeLanguage,
                     true);
             }
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -1379,10 +1379,10 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
 
             if (documentation.Length > 0)
             {
@@ -1417,15 +1417,15 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetSummaryTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 true);
 
-            if (e.XmlFile == null)
+            if (e.InheritedDocumentation == null)
             {
                 if (e.Configuration.Options.DocumentCodeViewable.Length > 0)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append(CodeRules.ForType(rule, e, e.Configuration.Options.DocumentCodeViewable));
+                    builder.Append(Rule.GetText(rule, e, e.Configuration.Options.DocumentCodeViewable));
                 }
             }
 
@@ -1434,10 +1434,10 @@ namespace DocumentationMaintenance
                 builder,
                 rule.GetRemarksTagText(e),
                 e.Configuration.Options,
-                e.Language,
+                e.CodeLanguage,
                 false);
 
-            string documentation = rule.GetExtensionText(e);
+            string documentation = rule.GetNonGeneratedTags(e);
 
             if (documentation.Length > 0)
             {
@@ -1632,7 +1632,7 @@ namespace DocumentationMaintenance
                 // With parser validations disabled, the layout flips to a single line. Multiline
                 // is used only for the two fixed marker strings or for content too long for one
                 // line.
-                if (options.DisableParserValidations)
+                if (options.SingleLine)
                 {
                     multiline = false;
 

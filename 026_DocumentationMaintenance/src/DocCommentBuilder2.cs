@@ -28,7 +28,7 @@ namespace DocumentationMaintenance
             session.Add("Arguments", arguments);
             // The session is filled before it is handed to the T4 context, and rule.Template is
             // read only after that.
-            TalreLio.GhostDoc.T4.Context.Initialize(null, session, arguments.TargetLanguage);
+            TalreLio.GhostDoc.T4.Context.Initialize(null, session, arguments.CodeLanguage);
             string text = SpellChecker.GetInstance().CheckText(rule.Template);
             // Blank or whitespace-only output yields an empty string rather than a comment that
             // holds only line breaks.
@@ -37,7 +37,7 @@ namespace DocumentationMaintenance
                 return string.Empty;
             }
             builder.Append(text);
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Basic)
+            if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Basic)
             {
                 // Strips every trailing line break, so "text\r\n\r\n" becomes "text". The loop
                 // stops once the builder is two characters or shorter.
@@ -56,7 +56,7 @@ namespace DocumentationMaintenance
         public static string BuildDocComment(ProjectFileContext context, TalreLio.GhostDoc.NamespaceRule rule, TalreLio.LorvoLor.NamespaceRuleArgs arguments, object codeElement)
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.Basic)
+            if (arguments.CodeLanguage != TalreLio.GhostDoc.CodeLanguage.Basic)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -67,7 +67,7 @@ namespace DocumentationMaintenance
             session.Add("CodeElement", codeElement);
             session.Add("Rule", rule);
             session.Add("Arguments", arguments);
-            TalreLio.GhostDoc.T4.Context.Initialize(context, session, arguments.TargetLanguage);
+            TalreLio.GhostDoc.T4.Context.Initialize(context, session, arguments.CodeLanguage);
             string text = SpellChecker.GetInstance().CheckText(rule.Template);
             // Returning here discards the builder, so no "<doc>" is left without its closing tag.
             if (text == null || text.Trim().Length == 0)
@@ -79,7 +79,7 @@ namespace DocumentationMaintenance
             text = text.Replace("/// <", "<");
             text = Unindent(text);
             builder.Append(text);
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Basic)
+            if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Basic)
             {
                 while (builder.Length > 2 && builder.ToString().EndsWith(Environment.NewLine))
                 {
@@ -93,7 +93,7 @@ namespace DocumentationMaintenance
             }
             // Entities are unescaped only after the wrapper and trimming are done, so the
             // replacements cover the whole result.
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
+            if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 builder.Replace("&amp;", "&");
                 builder.Replace("&lt;", "<");
@@ -109,9 +109,9 @@ namespace DocumentationMaintenance
         public static string BuildDocComment<TArgs>(ProjectFileContext context, TalreLio.GhostDoc.TypeRule<TArgs> rule, TArgs arguments, object codeElement) where TArgs : TalreLio.LorvoLor.TypeRuleArgs
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.Basic)
+            if (arguments.CodeLanguage != TalreLio.GhostDoc.CodeLanguage.Basic)
             {
-                if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.Javascript)
+                if (arguments.CodeLanguage != TalreLio.GhostDoc.CodeLanguage.Javascript)
                 {
                     builder.Append("<doc>");
                     builder.Append(Environment.NewLine);
@@ -121,7 +121,7 @@ namespace DocumentationMaintenance
             session.Add("CodeElement", codeElement);
             session.Add("Rule", rule);
             session.Add("Arguments", arguments);
-            TalreLio.GhostDoc.T4.Context.Initialize(context, session, arguments.TargetLanguage);
+            TalreLio.GhostDoc.T4.Context.Initialize(context, session, arguments.CodeLanguage);
             string text = SpellChecker.GetInstance().CheckText(rule.Template);
             if (text == null || text.Trim().Length == 0)
             {
@@ -129,7 +129,7 @@ namespace DocumentationMaintenance
             }
             text = text.Replace("/// <", "<");
             text = Unindent(text);
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
+            if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 if ((text != null))
                 {
@@ -165,7 +165,7 @@ namespace DocumentationMaintenance
             builder.Append(text);
             // Visual Basic and JavaScript get no wrapper, so their trailing breaks are trimmed
             // instead of being followed by "</doc>".
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Basic || arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
+            if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Basic || arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 while (builder.Length > 2 && builder.ToString().EndsWith(Environment.NewLine))
                 {
@@ -177,7 +177,7 @@ namespace DocumentationMaintenance
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
             }
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
+            if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 builder.Replace("&amp;", "&");
                 builder.Replace("&lt;", "<");
@@ -192,7 +192,7 @@ namespace DocumentationMaintenance
         public static string BuildDocComment(ProjectFileContext context, TalreLio.GhostDoc.Rule rule, TalreLio.GhostDoc.MemberRuleArgs arguments, object codeElement)
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.CSharp)
+            if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.CSharp)
             {
                 builder.Append("<doc>");
                 builder.Append(Environment.NewLine);
@@ -201,7 +201,7 @@ namespace DocumentationMaintenance
             session.Add("CodeElement", codeElement);
             session.Add("Rule", rule);
             session.Add("Arguments", arguments);
-            TalreLio.GhostDoc.T4.Context.Initialize(context, session, arguments.TargetLanguage);
+            TalreLio.GhostDoc.T4.Context.Initialize(context, session, arguments.CodeLanguage);
             string text = SpellChecker.GetInstance().CheckText(rule.Template);
             if (text == null || text.Trim().Length == 0)
             {
@@ -209,7 +209,7 @@ namespace DocumentationMaintenance
             }
             text = text.Replace("/// <", "<");
             text = Unindent(text);
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Basic)
+            if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Basic)
             {
                 if ((text != null))
                 {
@@ -225,7 +225,7 @@ namespace DocumentationMaintenance
                     }
                 }
             }
-            else if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
+            else if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 if ((text != null))
                 {
@@ -255,7 +255,7 @@ namespace DocumentationMaintenance
                 }
             }
             builder.Append(text);
-            if (arguments.TargetLanguage != TalreLio.GhostDoc.CodeLanguage.CSharp)
+            if (arguments.CodeLanguage != TalreLio.GhostDoc.CodeLanguage.CSharp)
             {
                 while (builder.Length > 2 && builder.ToString().EndsWith(Environment.NewLine))
                 {
@@ -267,7 +267,7 @@ namespace DocumentationMaintenance
                 builder.Append(Environment.NewLine);
                 builder.Append("</doc>");
             }
-            if (arguments.TargetLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
+            if (arguments.CodeLanguage == TalreLio.GhostDoc.CodeLanguage.Javascript)
             {
                 builder.Replace("&amp;", "&");
                 builder.Replace("&lt;", "<");

@@ -127,10 +127,10 @@ namespace DocumentationMaintenance
 				RegistryAccess.SetStringRegistryValue(Constants.UserFolderPath, newConfigFolder);
 			}
 
-			var cr = ruleConfiguration.Settings;
+			var cr = ruleConfiguration.Options;
 			if(cr != null)
 			{
-				string currentCoreFolder = cr.FolderPath;
+				string currentCoreFolder = cr.ConfigurationFolderPath;
 
 				if(!currentCoreFolder.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
 					currentCoreFolder += System.IO.Path.DirectorySeparatorChar;
@@ -144,7 +144,7 @@ namespace DocumentationMaintenance
 					}
 
 					var path = newConfigFolder;
-					cr.FolderPath = newConfigFolder;
+					cr.ConfigurationFolderPath = newConfigFolder;
 
 					var packageService = ServiceManager.Services.GetService(typeof(IPackageService)) as IPackageService;
 					if(packageService != null)
@@ -160,8 +160,8 @@ namespace DocumentationMaintenance
 				}
 			}
 
-			cr.KeepSingleParamTags = KeepSingleLineCheckBox.Checked;
-			cr.MaxSingleLineTagKeepCharacters = Decimal.ToInt32(MaxLineCharsNumericUpDown.Value);
+			cr.SingleLine = KeepSingleLineCheckBox.Checked;
+			cr.MaxLineChars = Decimal.ToInt32(MaxLineCharsNumericUpDown.Value);
 		}
 
 		bool ConfigureHotKey(EnvDTE._DTE applicationObject)
@@ -662,11 +662,11 @@ namespace DocumentationMaintenance
 
 		private void SetControlState(RuleConfiguration cr)
 		{
-			var cachedSettings = cr.Settings;
+			var cachedSettings = cr.Options;
 			if(cachedSettings != null)
 			{
-				KeepSingleLineCheckBox.Checked = cachedSettings.KeepSingleParamTags;
-				MaxLineCharsNumericUpDown.Value = Convert.ToDecimal(cachedSettings.MaxSingleLineTagKeepCharacters);
+				KeepSingleLineCheckBox.Checked = cachedSettings.SingleLine;
+				MaxLineCharsNumericUpDown.Value = Convert.ToDecimal(cachedSettings.MaxLineChars);
 			}
 
 			IPropertyService propertyService =

@@ -250,7 +250,7 @@ namespace DocumentationMaintenance
         return;
       }
 
-      importedConfiguration.Rules.ResetToDefaults();
+      ConfigurationInitializer.CreateDefault(importedConfiguration.Configuration);
 
       while (true)
       {
@@ -490,13 +490,13 @@ namespace DocumentationMaintenance
 
       // The bound configuration is reset so the preview compares the imported rules against a
       // defaults baseline. It is saved only after the preview is confirmed.
-      importedConfiguration.Rules.ResetToDefaults();
+      ConfigurationInitializer.CreateDefault(importedConfiguration.Configuration);
 
       // Requires ConfigurationFile to be set before the Import or Create buttons are used.
       using (ImportDialog dialog = new ImportDialog())
       {
-        dialog.CurrentRules = importedConfig.Rules;
-        dialog.DefaultRules = importedConfiguration.Rules;
+        dialog.CurrentRules = importedConfig.Configuration;
+        dialog.DefaultRules = importedConfiguration.Configuration;
         // On cancel the reset rules stay in memory unsaved, and the dialog stays open.
         if (dialog.ShowDialog(this) == DialogResult.Cancel)
         {
@@ -513,7 +513,7 @@ namespace DocumentationMaintenance
     /// <returns><see langword="true"/> when the default configuration was saved successfully; otherwise, <see langword="false"/>.</returns>
     private bool DoImportCreated()
     {
-      importedConfiguration.Rules.ResetToDefaults();
+      ConfigurationInitializer.CreateDefault(importedConfiguration.Configuration);
       return DoSave();
     }
 

@@ -577,8 +577,8 @@ namespace DocumentationMaintenance
             }
             // In import mode only items missing from the current configuration count. In upgrade
             // mode any difference in either direction counts.
-            if ((_auto_missing_check && !_compareResult.HasMissingItems)
-                || (!_auto_missing_check && (!_compareResult.HasDifferences)))
+            if ((_auto_missing_check && !_compareResult.NewOrModifiedFoundInSource)
+                || (!_auto_missing_check && (!_compareResult.DifferencesFound)))
             {
                 //there is nothing to import
                 string message = string.Empty;
@@ -870,7 +870,7 @@ namespace DocumentationMaintenance
         {
             // Rules are grouped by type under a header named like "<Type> rules". Matching is on
             // the header text, so a renamed header would get a second group.
-            string m = rule.Type.ToString() + " rules";
+            string m = rule.Category.ToString() + " rules";
 
             //look in nodes below root
             TreeNode node = null;
@@ -917,14 +917,14 @@ namespace DocumentationMaintenance
             {
                 // A difference in rule order alone still creates the Rules node, even when all the
                 // lists are empty.
-                if ((_compareResult.ExternalRules.Count + _compareResult.NewerExternalRules.Count + _compareResult.CustomizedExternalRules.Count == 0) && !_compareResult.HasRulesDifferences)
+                if ((_compareResult.RulesOnlyInSource.Count + _compareResult.NewerSourceRules.Count + _compareResult.OldButModifiedSourceRules.Count == 0) && !_compareResult.DifferentOrderFound)
                 {
                     return;
                 }
             }
             else//upon auto import all items that are not in current node are relevant
             {
-                if ((_compareResult.ExternalRules.Count + _compareResult.CurrentRules.Count + _compareResult.NewerExternalRules.Count + _compareResult.CustomizedExternalRules.Count == 0) && !_compareResult.HasRulesDifferences)
+                if ((_compareResult.RulesOnlyInSource.Count + _compareResult.RulesOnlyInTarget.Count + _compareResult.NewerSourceRules.Count + _compareResult.OldButModifiedSourceRules.Count == 0) && !_compareResult.DifferentOrderFound)
                 {
                     return;
                 }
@@ -936,7 +936,7 @@ namespace DocumentationMaintenance
             string message = null;
             TreeNode node;
 
-            if (_compareResult.HasRulesDifferences)
+            if (_compareResult.DifferentOrderFound)
             {
                 switch (_importConfigMode)
                 {
@@ -961,7 +961,7 @@ namespace DocumentationMaintenance
             }
 
             //append new rules to tree
-            if (_compareResult.ExternalRules.Count > 0)
+            if (_compareResult.RulesOnlyInSource.Count > 0)
             {
                 switch (_importConfigMode)
                 {
@@ -976,15 +976,15 @@ namespace DocumentationMaintenance
                 }
 
                 node = this.AddRedTreeNode(master, message, _COLOR_GREEN);
-                if (_compareResult.ExternalRules.Count > 0)
+                if (_compareResult.RulesOnlyInSource.Count > 0)
                 {
-                    foreach (Rule rule in _compareResult.ExternalRules)
+                    foreach (Rule rule in _compareResult.RulesOnlyInSource)
                     {
                         this.AddRuleNode(node, rule, ImportItemType.RuleNew, ImportItemAction.Add, _COLOR_GREEN);
                     }
                 }
             }
-            if (_compareResult.NewerExternalRules.Count > 0)
+            if (_compareResult.NewerSourceRules.Count > 0)
             {
                 bool @checked = true;
                 switch (_importConfigMode)
@@ -1003,7 +1003,7 @@ namespace DocumentationMaintenance
                 }
                 node = this.AddRedTreeNode(master, message, _COLOR_RED);
 
-                foreach (Rule rule in _compareResult.NewerExternalRules)
+                foreach (Rule rule in _compareResult.NewerSourceRules)
                 {
                     this.AddRuleNode(node, rule, ImportItemType.RuleUpdate, ImportItemAction.Add, _COLOR_RED);
                 }
@@ -1019,7 +1019,7 @@ namespace DocumentationMaintenance
                 // this group don't cascade their check state.
                 _auto_checkall_nodes = true;
             }
-            if (_compareResult.CustomizedExternalRules.Count > 0)
+            if (_compareResult.OldButModifiedSourceRules.Count > 0)
             {
                 switch (_importConfigMode)
                 {
@@ -1034,12 +1034,12 @@ namespace DocumentationMaintenance
                 }
                 node = this.AddRedTreeNode(master, message, _COLOR_RED);
 
-                foreach (Rule rule in _compareResult.CustomizedExternalRules)
+                foreach (Rule rule in _compareResult.OldButModifiedSourceRules)
                 {
                     this.AddRuleNode(node, rule, ImportItemType.RuleUpdate, ImportItemAction.Add, _COLOR_RED);
                 }
             }
-            if ((_compareResult.CurrentRules.Count > 0) && !_auto_missing_check)
+            if ((_compareResult.RulesOnlyInTarget.Count > 0) && !_auto_missing_check)
             {
                 switch (_importConfigMode)
                 {
@@ -1053,9 +1053,9 @@ namespace DocumentationMaintenance
                         throw new NotSupportedException(string.Format("Import purpose {0} not supported", this._importConfigMode));
                 }
                 node = this.AddRedTreeNode(master, message, _COLOR_BLUE);
-                if (_compareResult.CurrentRules.Count > 0)
+                if (_compareResult.RulesOnlyInTarget.Count > 0)
                 {
-                    foreach (Rule rule in _compareResult.CurrentRules)
+                    foreach (Rule rule in _compareResult.RulesOnlyInTarget)
                     {
                         this.AddRuleNode(node, rule, ImportItemType.RuleRemove, ImportItemAction.Delete, _COLOR_BLUE);
                     }
@@ -1068,7 +1068,7 @@ namespace DocumentationMaintenance
         /// </summary>
         private void AddOptionsNode()
         {
-            if (!_compareResult.HasSettingsDifferences) { return; }
+            if (!_compareResult.OptionsDifferentInSource) { return; }
 
             TreeNode options = this.AddTreeNode("Options");
 
@@ -1089,25 +1089,25 @@ namespace DocumentationMaintenance
             TreeNode node = AddRedTreeNode(options, message, _COLOR_RED);
 
             // The value shown and imported is always taken from the configuration to import.
-            if (_compareResult.IsReplaceNullByDifferent)
+            if (_compareResult.NullAsTextDifferentInSource)
             {
                 this.AddTreeNode(node, "Null represented as",
-                    _configToImport.Settings.ReplaceNullBy, ImportItemType.SettingsNullInComment);
+                    _configToImport.Options.NullAsText, ImportItemType.SettingsNullInComment);
             }
-            if (_compareResult.IsReplaceFalseByDifferent)
+            if (_compareResult.FalseAsTextDifferentInSource)
             {
                 this.AddTreeNode(node, "False represented as",
-                    _configToImport.Settings.ReplaceFalseBy, ImportItemType.SettingsFalseInComment);
+                    _configToImport.Options.FalseAsText, ImportItemType.SettingsFalseInComment);
             }
-            if (_compareResult.IsReplaceTrueByDifferent)
+            if (_compareResult.TrueAsTextDifferentInSource)
             {
                 this.AddTreeNode(node, "True represented as",
-                    _configToImport.Settings.ReplaceTrueBy, ImportItemType.SettingsTrueInComment);
+                    _configToImport.Options.TrueAsText, ImportItemType.SettingsTrueInComment);
             }
-            if (_compareResult.IsUserDefinedFieldDifferent)
+            if (_compareResult.InitialCommentCustomTextDifferentInSource)
             {
                 this.AddTreeNode(node, "Custom text",
-                    _configToImport.Settings.UserDefinedField, ImportItemType.SettingsCustomText);
+                    _configToImport.Options.InitialCommentCustomText, ImportItemType.SettingsCustomText);
             }
         }
 
@@ -1122,13 +1122,13 @@ namespace DocumentationMaintenance
             // This also removes the sample nodes defined in InitializeComponent.
             _changesTreeView.Nodes.Clear();
 
-            AddDefaultImportNode("Acronyms", _compareResult.ExternalAcronyms, _compareResult.CurrentAcronyms, ImportItemType.Acronym);
-            AddDefaultImportNode("Abbreviations", _compareResult.ExternalAbbreviations, _compareResult.CurrentAbbreviations, ImportItemType.Abbreviation);
-            AddDefaultImportNode("SummaryOverrides", _compareResult.ExternalSummaryOverrides, _compareResult.CurrentSummaryOverrides, ImportItemType.SummaryOverride);
-            AddDefaultImportNode("\"Of the\" trigger words", _compareResult.ExternalTriggerWords, _compareResult.CurrentTriggerWords, ImportItemType.TriggerWord);
-            AddDefaultImportNode("\"Of the\" prefix words", _compareResult.ExternalPrefixWords, _compareResult.CurrentPrefixWords, ImportItemType.PrefixWord);
-            AddDefaultImportNode("\"No the\" words", _compareResult.ExternalNoTheWords, _compareResult.CurrentNoTheWords, ImportItemType.NoTheWord);
-            AddDefaultImportNode("Non-breaking words", _compareResult.ExternalNonBreakingWords, _compareResult.CurrentNonBreakingWords, ImportItemType.NonBreakingWord);
+            AddDefaultImportNode("Acronyms", _compareResult.AcronymsOnlyInSource, _compareResult.AcronymsOnlyInTarget, ImportItemType.Acronym);
+            AddDefaultImportNode("Abbreviations", _compareResult.AbbreviationsOnlyInSource, _compareResult.AbbreviationsOnlyInTarget, ImportItemType.Abbreviation);
+            AddDefaultImportNode("SummaryOverrides", _compareResult.SummaryOverridesOnlyInSource, _compareResult.SummaryOverridesOnlyInTarget, ImportItemType.SummaryOverride);
+            AddDefaultImportNode("\"Of the\" trigger words", _compareResult.OfTheTriggersOnlyInSource, _compareResult.OfTheTriggersOnlyInTarget, ImportItemType.TriggerWord);
+            AddDefaultImportNode("\"Of the\" prefix words", _compareResult.OfTheAdjectivesOnlyInSource, _compareResult.OfTheAdjectivesOnlyInTarget, ImportItemType.PrefixWord);
+            AddDefaultImportNode("\"No the\" words", _compareResult.NoTheWordsOnlyInSource, _compareResult.NoTheWordsOnlyInTarget, ImportItemType.NoTheWord);
+            AddDefaultImportNode("Non-breaking words", _compareResult.NonBreakingWordsOnlyInSource, _compareResult.NonBreakingWordsOnlyInTarget, ImportItemType.NonBreakingWord);
             AddRulesImportNode("Rules");
 
             AddOptionsNode();
@@ -1249,7 +1249,7 @@ namespace DocumentationMaintenance
             ConfigurationImporter importer = new ConfigurationImporter();
             // This flag is only final after the traversal above, because a RuleOrder node sets it
             // inside CreateImportInformation. Keep this line after the loop.
-            importer.IncludeOnlineTemplates = this._include_missing_online_templates;
+            importer.PreserveExistingRuleOrder = this._include_missing_online_templates;
 
             //the real import from external configuration to current one, is here:
             importer.Import(_configToImport, _currentConfig, list);

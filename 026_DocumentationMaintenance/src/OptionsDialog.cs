@@ -392,7 +392,7 @@ namespace DocumentationMaintenance
                 ruleConfigurationFile.Deserialize();
                 using (ImportDialog importDialog = new ImportDialog())
                 {
-                    importDialog.CurrentRules = ruleConfigurationFile.Rules;
+                    importDialog.CurrentRules = ruleConfigurationFile.Configuration;
                     importDialog.DefaultRules = this.configuration;
                     if (importDialog.ShowDialog(this) == DialogResult.OK)
                     {

@@ -179,7 +179,7 @@ namespace DocumentationMaintenance
 				this.c_cmbFalseAsText.Text = options.FalseAsText;
 				this.c_cmbNullAsText.Text = options.NullAsText;
 			    this.c_txtCustomText.Text = options.InitialCommentCustomText;
-			    this.c_chkKeepSingleLine.Checked = options.UrlAsLink;
+			    this.c_chkKeepSingleLine.Checked = options.SingleLine;
 				// NumericUpDown throws ArgumentOutOfRangeException for a value outside its Minimum
 				// to Maximum range. The designer sets Maximum to 1000 and leaves Minimum at its
 				// default.
@@ -299,7 +299,7 @@ namespace DocumentationMaintenance
 				mOptions.FalseAsText = c_cmbFalseAsText.Text;
 				mOptions.NullAsText = c_cmbNullAsText.Text;
 				mOptions.InitialCommentCustomText = c_txtCustomText.Text;
-			    mOptions.UrlAsLink = c_chkKeepSingleLine.Checked;
+			    mOptions.SingleLine = c_chkKeepSingleLine.Checked;
 				mOptions.MaxLineChars = (int) c_numMaxLineChars.Value;
 			}
 			// Proxy and update settings are saved even when no Options object is set.

@@ -261,7 +261,7 @@ namespace DocumentationMaintenance
             // nothing to upgrade: create the default configuration and save it
             if (sourceConfiguration == null)
             {
-                targetConfiguration.Rules.LoadDefaults();
+                ConfigurationInitializer.CreateDefault(targetConfiguration.Configuration);
 
                 bool retry = true;
                 while (retry)
@@ -455,15 +455,15 @@ namespace DocumentationMaintenance
             // Defaults are loaded into the target so the compare dialog shows the imported rules
             // against the stock rules. The saved result is whatever the compare dialog leaves in
             // the target.
-            targetConfiguration.Rules.LoadDefaults();
+            ConfigurationInitializer.CreateDefault(targetConfiguration.Configuration);
 
             // open a compare dialog
             ImportDialog importDialog = new ImportDialog();
             try
             {
                 Cursor = Cursors.Default;
-                importDialog.CurrentRules = importedConfiguration.Rules;
-                importDialog.DefaultRules = targetConfiguration.Rules;
+                importDialog.CurrentRules = importedConfiguration.Configuration;
+                importDialog.DefaultRules = targetConfiguration.Configuration;
                 // Cancelling the compare returns false, so the caller keeps this dialog open.
                 if (importDialog.ShowDialog(this) == DialogResult.Cancel) return false;
             }
@@ -485,7 +485,7 @@ namespace DocumentationMaintenance
             sourceConfiguration.IsReadOnly = false;
             if (!LoadConfiguration(sourceConfiguration)) return false;
 
-            targetConfiguration.Rules.LoadDefaults();
+            ConfigurationInitializer.CreateDefault(targetConfiguration.Configuration);
 
             // open a compare dialog
             ImportDialog importDialog = new ImportDialog();
@@ -493,8 +493,8 @@ namespace DocumentationMaintenance
             {
                 // Import leaves Purpose at its default; only the upgrade path sets it to On.
                 importDialog.Purpose = ToggleState.On;
-                importDialog.CurrentRules = sourceConfiguration.Rules;
-                importDialog.DefaultRules = targetConfiguration.Rules;
+                importDialog.CurrentRules = sourceConfiguration.Configuration;
+                importDialog.DefaultRules = targetConfiguration.Configuration;
                 Cursor = Cursors.Default;
                 if (importDialog.ShowDialog(this) == DialogResult.Cancel) return false;
             }
@@ -511,7 +511,7 @@ namespace DocumentationMaintenance
         private bool CreateConfiguration()
         {
             // Create skips any compare and saves the stock rules straight away.
-            targetConfiguration.Rules.LoadDefaults();
+            ConfigurationInitializer.CreateDefault(targetConfiguration.Configuration);
             return SaveConfiguration();
         }
 

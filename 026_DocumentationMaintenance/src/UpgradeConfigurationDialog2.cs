@@ -404,7 +404,7 @@ namespace DocumentationMaintenance
 
             // The target's rules are reset to defaults before the review dialog is shown, and the
             // target must already be set.
-            TargetConfiguration.Rules.LoadDefaults();
+            ConfigurationInitializer.CreateDefault(TargetConfiguration.Configuration);
 
             using (ImportDialog importDialog = new ImportDialog())
             {
@@ -412,8 +412,8 @@ namespace DocumentationMaintenance
                 // the user cancels.
                 Cursor = Cursors.Default;
 
-                importDialog.CurrentRules = importConfiguration.Rules;
-                importDialog.DefaultRules = TargetConfiguration.Rules;
+                importDialog.CurrentRules = importConfiguration.Configuration;
+                importDialog.DefaultRules = TargetConfiguration.Configuration;
 
                 if (importDialog.ShowDialog(this) == DialogResult.Cancel)
                 {
@@ -439,13 +439,13 @@ namespace DocumentationMaintenance
                 return false;
             }
 
-            TargetConfiguration.Rules.LoadDefaults();
+            ConfigurationInitializer.CreateDefault(TargetConfiguration.Configuration);
 
             using (ImportDialog dialog = new ImportDialog())
             {
                 dialog.Purpose = ToggleState.On;
-                dialog.CurrentRules = SourceConfiguration.Rules;
-                dialog.DefaultRules = TargetConfiguration.Rules;
+                dialog.CurrentRules = SourceConfiguration.Configuration;
+                dialog.DefaultRules = TargetConfiguration.Configuration;
 
                 Cursor = Cursors.Default;
 
@@ -464,7 +464,7 @@ namespace DocumentationMaintenance
         /// </summary>
         private bool TryCreate()
         {
-            TargetConfiguration.Rules.LoadDefaults();
+            ConfigurationInitializer.CreateDefault(TargetConfiguration.Configuration);
 
             return SaveNewConfig();
         }
