@@ -122,7 +122,7 @@ namespace DocumentationMaintenance
 
             // XML type parameters start with a line break. JScript "@typeParam" lines end with
             // one, because block lines must each be complete before the next " * " line.
-            for (int i = 0; i < e.TypeParameters.Count; i++)
+            for (int i = 0; i < e.TypeParameters.Length; i++)
             {
                 if (e.CodeLanguage != CodeLanguage.Javascript)
                 {
@@ -233,7 +233,7 @@ namespace DocumentationMaintenance
 
             // Delegates always use XML tags here. There is no JScript branch as in the type
             // builder.
-            for (int i = 0; i < e.TypeParameters.Count; i++)
+            for (int i = 0; i < e.TypeParameters.Length; i++)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(
@@ -246,16 +246,16 @@ namespace DocumentationMaintenance
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(
-                    "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
+                    "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name.Name));
                 builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
 
             // A returns tag is written when there is a return type name or a configured "returns"
             // rule with visible text. With neither, the tag is omitted rather than left empty.
-            string returnsText = e.Configuration.GetRule("returns");
+            string returnsText = e.GetExistingTagText("returns");
 
-            if (!String.IsNullOrEmpty(e.ReturnTypeName) || !String.IsNullOrWhiteSpace(returnsText))
+            if (!e.ReturnTypeName.IsVoid || !String.IsNullOrWhiteSpace(returnsText))
             {
                 builder.Append(Environment.NewLine);
                 AppendRegularizedContent(
@@ -364,14 +364,14 @@ namespace DocumentationMaintenance
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(
-                    "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
+                    "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name.Name));
                 builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
 
-            string returns = e.Configuration.GetRule("returns");
+            string returns = e.GetExistingTagText("returns");
 
-            if (!String.IsNullOrEmpty(e.ReturnTypeName) || !String.IsNullOrWhiteSpace(returns))
+            if (!e.ReturnTypeName.IsVoid || !String.IsNullOrWhiteSpace(returns))
             {
                 builder.Append(Environment.NewLine);
                 AppendRegularizedContent(
@@ -545,7 +545,7 @@ namespace DocumentationMaintenance
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(
-                    "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
+                    "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name.Name));
                 builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
@@ -618,7 +618,7 @@ namespace DocumentationMaintenance
                 e.CodeLanguage,
                 true);
 
-            for (int i = 0; i < e.TypeParameters.Count; i++)
+            for (int i = 0; i < e.TypeParameters.Length; i++)
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(
@@ -631,16 +631,16 @@ namespace DocumentationMaintenance
             {
                 builder.Append(Environment.NewLine);
                 builder.Append(
-                    "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
+                    "<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name.Name));
                 builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
 
             // The returns tag is skipped when ReturnTypeName is null or empty and no "returns"
             // rule text is configured.
-            string returns = e.Configuration.GetRule("returns");
+            string returns = e.GetExistingTagText("returns");
 
-            if (!String.IsNullOrEmpty(e.ReturnTypeName) || !String.IsNullOrWhiteSpace(returns))
+            if (!e.ReturnTypeName.IsVoid || !String.IsNullOrWhiteSpace(returns))
             {
                 builder.Append(Environment.NewLine);
                 AppendRegularizedContent(
@@ -664,7 +664,7 @@ namespace DocumentationMaintenance
             AppendExceptions(builder, e);
 
             // use inheritdoc?
-            string accessors = rule.GetAccessorsText(e);
+            string accessors = rule.GetInheritdocTagText(e);
 
             if (accessors != null)
             {
@@ -807,7 +807,7 @@ namespace DocumentationMaintenance
                 for (int i = 0; i < e.Parameters.Count; i++)
                 {
                     builder.Append(Environment.NewLine);
-                    builder.Append("<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
+                    builder.Append("<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name.Name));
                     builder.Append(rule.GetParamTagText(e, i));
                     builder.Append("</param>");
                 }
@@ -882,7 +882,7 @@ namespace DocumentationMaintenance
             for (int i = 0; i < e.Parameters.Count; i++)
             {
                 builder.Append(Environment.NewLine);
-                builder.Append("<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name));
+                builder.Append("<param name=\"{0}\">".InvariantFormat(e.Parameters[i].Name.Name));
                 builder.Append(rule.GetParamTagText(e, i));
                 builder.Append("</param>");
             }
@@ -955,7 +955,7 @@ namespace DocumentationMaintenance
             AppendRegularizedContent(
                 "var",
                 builder,
-                rule.GetVarTagText(e),
+                rule.GetSummaryTagText(e),
                 e.Configuration.Options,
                 e.CodeLanguage,
                 true);
@@ -1093,19 +1093,19 @@ namespace DocumentationMaintenance
 
             for (int i = 0; i < e.Parameters.Count; i++)
             {
-                TypeName typeName = e.Parameters[i].Type;
+                TypeName typeName = e.Parameters[i].TypeName;
 
-                if (typeName != null && !typeName.Name.IsEmptyOrWhiteSpace())
+                if (typeName != null && !typeName.FullName.IsEmptyOrWhiteSpace())
                 {
                     // The doubled braces produce literal braces around the type. Type "string",
                     // name "id" and text "The id." give " * @param {string} id The id.".
-                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.Name, e.Parameters[i].Name, rule.GetParamTagText(e, i)));
+                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.FullName, e.Parameters[i].Name.Name, rule.GetParamTagText(e, i)));
                 }
                 else
                 {
                     // When the parameter has no type name, the braces are left out, giving " *
                     // @param id The id.".
-                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name, rule.GetParamTagText(e, i)));
+                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name.Name, rule.GetParamTagText(e, i)));
                 }
 
                 builder.Append(Environment.NewLine);
@@ -1236,15 +1236,15 @@ namespace DocumentationMaintenance
 
             for (int i = 0; i < e.Parameters.Count; i++)
             {
-                TypeName typeName = e.Parameters[i].Type;
+                TypeName typeName = e.Parameters[i].TypeName;
 
-                if (typeName != null && !typeName.Name.IsEmptyOrWhiteSpace())
+                if (typeName != null && !typeName.FullName.IsEmptyOrWhiteSpace())
                 {
-                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.Name, e.Parameters[i].Name, rule.GetParamTagText(e, i)));
+                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.FullName, e.Parameters[i].Name.Name, rule.GetParamTagText(e, i)));
                 }
                 else
                 {
-                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name, rule.GetParamTagText(e, i)));
+                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name.Name, rule.GetParamTagText(e, i)));
                 }
 
                 builder.Append(Environment.NewLine);
@@ -1252,7 +1252,7 @@ namespace DocumentationMaintenance
 
             // A configured "returns" rule takes precedence. Without one, the unencoded return type
             // name itself becomes the returns text, and with neither no returns line is written.
-            if (!String.IsNullOrWhiteSpace(e.Configuration.GetRule("returns")))
+            if (!String.IsNullOrWhiteSpace(e.GetExistingTagText("returns")))
             {
                 AppendRegularizedContent(
                     "returns",
@@ -1262,12 +1262,12 @@ namespace DocumentationMaintenance
                     e.CodeLanguage,
                     true);
             }
-            else if (!String.IsNullOrEmpty(e.ReturnTypeName))
+            else if (!e.ReturnTypeName.IsVoid)
             {
                 AppendRegularizedContent(
                     "returns",
                     builder,
-                    StringConverter.PartiallyUnencodeHtml(e.ReturnTypeName),
+                    e.ReturnTypeName.RawFullName,
                     e.Configuration.Options,
                     e.CodeLanguage,
                     true);
@@ -1328,15 +1328,15 @@ namespace DocumentationMaintenance
 
             for (int i = 0; i < e.Parameters.Count; i++)
             {
-                TypeName typeName = e.Parameters[i].Type;
+                TypeName typeName = e.Parameters[i].TypeName;
 
-                if (typeName != null && !typeName.Name.IsEmptyOrWhiteSpace())
+                if (typeName != null && !typeName.FullName.IsEmptyOrWhiteSpace())
                 {
-                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.Name, e.Parameters[i].Name, rule.GetParamTagText(e, i)));
+                    builder.Append(" * @param {{{0}}} {1} {2}".InvariantFormat(typeName.FullName, e.Parameters[i].Name.Name, rule.GetParamTagText(e, i)));
                 }
                 else
                 {
-                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name, rule.GetParamTagText(e, i)));
+                    builder.Append(" * @param {0} {1}".InvariantFormat(e.Parameters[i].Name.Name, rule.GetParamTagText(e, i)));
                 }
 
                 builder.Append(Environment.NewLine);
@@ -1344,7 +1344,7 @@ namespace DocumentationMaintenance
 
             // The precedence is the same as for indexers: a configured rule first, then the return
             // type name, otherwise no returns line.
-            if (!String.IsNullOrWhiteSpace(e.Configuration.GetRule("returns")))
+            if (!String.IsNullOrWhiteSpace(e.GetExistingTagText("returns")))
             {
                 AppendRegularizedContent(
                     "returns",
@@ -1354,12 +1354,12 @@ namespace DocumentationMaintenance
                     e.CodeLanguage,
                     true);
             }
-            else if (!String.IsNullOrEmpty(e.ReturnTypeName))
+            else if (!e.ReturnTypeName.IsVoid)
             {
                 AppendRegularizedContent(
                     "returns",
                     builder,
-                    StringConverter.PartiallyUnencodeHtml(e.ReturnTypeName),
+                    e.ReturnTypeName.RawFullName,
                     e.Configuration.Options,
                     e.CodeLanguage,
                     true);
@@ -1463,7 +1463,7 @@ namespace DocumentationMaintenance
             // and removed once, so a second occurrence of the same base type name would still be
             // written.
             List<string> referenced = new List<string>();
-            string[] seeAlso = e.SeeAlso;
+            string[] seeAlso = e.GetExistingSeeAlsoTags();
 
             if (seeAlso != null)
             {
@@ -1481,7 +1481,7 @@ namespace DocumentationMaintenance
                     // back.
                     string[] baseTypes = CodeDomHelper.GetBaseTypeFullNames(
                         file.FullName,
-                        StringConverter.PartiallyUnencodeHtml(e.TypeName));
+                        e.TypeName.RawFullName);
 
                     if (baseTypes != null && baseTypes.Length != 0)
                     {
@@ -1515,14 +1515,14 @@ namespace DocumentationMaintenance
             // occurrence, so a name listed twice in Exceptions still gets a plain tag for the
             // second entry.
             List<string> remaining = new List<string>();
-            string[] exceptions = e.Exceptions;
+            string[] exceptions = e.GetExistingExceptionTags();
 
             if (exceptions != null)
             {
                 remaining.AddRange(exceptions);
             }
 
-            Dictionary<string, ICollection<string>> descriptions = e.ExceptionDescriptions;
+            Dictionary<string, ICollection<string>> descriptions = e.Exceptions;
 
             // The line break before the described block is written once, not per exception.
             if (descriptions != null && descriptions.Count > 0)
@@ -1540,7 +1540,7 @@ namespace DocumentationMaintenance
 
                     // Text from GetExceptionText takes precedence over the collected descriptions.
                     // The descriptions are used only when that text is null or empty.
-                    string text = e.GetExceptionText(exception);
+                    string text = e.GetExistingExceptionTagText(exception);
                     builder.Append(String.Format(CultureInfo.InvariantCulture, "<exception cref=\"{0}\">", exception));
 
                     if (text != null && text.Length > 0)
@@ -1599,7 +1599,7 @@ namespace DocumentationMaintenance
             {
                 // These tags use only GetExceptionText. A null result concatenates as an empty
                 // string and gives an empty tag body.
-                builder.Append("<exception cref=\"" + exception + "\">" + e.GetExceptionText(exception) + "</exception>");
+                builder.Append("<exception cref=\"" + exception + "\">" + e.GetExistingExceptionTagText(exception) + "</exception>");
                 builder.Append(Environment.NewLine);
             }
         }
