@@ -217,11 +217,11 @@ namespace TalreLio.GhostDoc.T4
 			// String.Empty when there is no rule, no overrides or no override for memberName.
 			if (CurrentRule != null)
 			{
-				if (CurrentRule.Overrides != null)
+				if (CurrentArgs != null)
 				{
-					if (CurrentRule.Overrides.Class.Contains(memberName))
+					if (CurrentArgs.Configuration.SummaryOverrides.IsSummaryOverride(memberName))
 					{
-						return CurrentRule.Overrides.Class.GetSummary(memberName);
+						return CurrentArgs.Configuration.SummaryOverrides[memberName];
 					}
 				}
 			}
@@ -274,7 +274,7 @@ namespace TalreLio.GhostDoc.T4
 					FileRuleArgs arg = CurrentArgs as FileRuleArgs;
                     if (arg != null)
                     {
-                        return arg.ExistingCopyright;
+                        return arg.ExistingCopyrightText;
                     }
 				}
                 else if (String.Compare(tag, "summary", StringComparison.CurrentCultureIgnoreCase) == 0)
@@ -285,25 +285,25 @@ namespace TalreLio.GhostDoc.T4
                     FileRuleArgs arg = CurrentArgs as FileRuleArgs;
                     if (arg != null)
                     {
-                        return arg.ExistingSummary;
+                        return arg.ExistingSummaryText;
                     }
 
                     TypeRuleArgs argType = CurrentArgs as TypeRuleArgs;
                     if (argType != null)
                     {
-                        return argType.ExistingSummary;
+                        return argType.ExistingSummaryTagText;
                     }
 
                     NamespaceRuleArgs argNamespace = CurrentArgs as NamespaceRuleArgs;
                     if (argNamespace != null)
                     {
-                        return argNamespace.ExistingSummary;
+                        return argNamespace.ExistingSummaryTagText;
                     }
 
                     MemberRuleArgs argMember = CurrentArgs as MemberRuleArgs;
                     if (argMember != null)
                     {
-                        return argMember.ExistingSummary;
+                        return argMember.ExistingSummaryTagText;
                     }
                 }
                 else if (String.Compare(tag, "typeparam", StringComparison.CurrentCultureIgnoreCase) == 0)
@@ -357,13 +357,13 @@ namespace TalreLio.GhostDoc.T4
                     IndexerRuleArgs argIndexer = CurrentArgs as IndexerRuleArgs;
                     if (argIndexer != null)
                     {
-                        return argIndexer.ExistingValue;
+                        return argIndexer.ExistingValueTagText;
                     }
 
                     PropertyRuleArgs argProp = CurrentArgs as PropertyRuleArgs;
                     if (argProp != null)
                     {
-                        return argProp.ExistingValue;
+                        return argProp.ExistingValueTagText;
                     }
                 }
                 else if (String.Compare(tag, "returns", StringComparison.CurrentCultureIgnoreCase) == 0)
@@ -371,19 +371,19 @@ namespace TalreLio.GhostDoc.T4
                     DelegateRuleArgs argsDel = CurrentArgs as DelegateRuleArgs;
                     if (argsDel != null)
                     {
-                        return argsDel.ExistingReturns;
+                        return argsDel.ExistingReturnsTagText;
                     }
 
                     MethodRuleArgs argsMethod = CurrentArgs as MethodRuleArgs;
                     if (argsMethod != null)
                     {
-                        return argsMethod.ExistingReturns;
+                        return argsMethod.ExistingReturnsTagText;
                     }
 
                     IndexerRuleArgs argIndexer = CurrentArgs as IndexerRuleArgs;
                     if (argIndexer != null)
                     {
-                        return argIndexer.ExistingReturns;
+                        return argIndexer.ExistingReturnsTagText;
                     }
                 }
                 else if (String.Compare(tag, "author", StringComparison.CurrentCultureIgnoreCase) == 0)
@@ -391,19 +391,19 @@ namespace TalreLio.GhostDoc.T4
                     TypeRuleArgs argt = CurrentArgs as TypeRuleArgs;
                     if (argt != null)
                     {
-                        return argt.ExistingAuthor;
+                        return argt.ExistingAuthorTagText;
                     }
 
                     NamespaceRuleArgs argn = CurrentArgs as NamespaceRuleArgs;
                     if (argn != null)
                     {
-                        return argn.ExistingAuthor;
+                        return argn.ExistingAuthorTagText;
                     }
 
                     MemberRuleArgs argm = CurrentArgs as MemberRuleArgs;
                     if (argm != null)
                     {
-                        return argm.ExistingAuthor;
+                        return argm.ExistingAuthorTagText;
                     }
                 }
                 else if (String.Compare(tag, "remarks", StringComparison.CurrentCultureIgnoreCase) == 0)
@@ -411,25 +411,25 @@ namespace TalreLio.GhostDoc.T4
                     FileRuleArgs argf = CurrentArgs as FileRuleArgs;
                     if (argf != null)
                     {
-                        return argf.ExistingRemarks;
+                        return argf.ExistingRemarksText;
                     }
 
                     TypeRuleArgs argt = CurrentArgs as TypeRuleArgs;
                     if (argt != null)
                     {
-                        return argt.ExistingRemarks;
+                        return argt.ExistingRemarksTagText;
                     }
 
                     NamespaceRuleArgs argn = CurrentArgs as NamespaceRuleArgs;
                     if (argn != null)
                     {
-                        return argn.ExistingRemarks;
+                        return argn.ExistingRemarksTagText;
                     }
 
                     MemberRuleArgs argm = CurrentArgs as MemberRuleArgs;
                     if (argm != null)
                     {
-                        return argm.ExistingRemarks;
+                        return argm.ExistingRemarksTagText;
                     }
                 }
                 else
@@ -439,7 +439,7 @@ namespace TalreLio.GhostDoc.T4
                     RuleArgs arg = CurrentArgs;
                     if (arg != null)
                     {
-                        return arg.GetRuleTagText(tag);
+                        return arg.GetExistingTagText(tag);
                     }
                 }
 			}
@@ -485,7 +485,7 @@ namespace TalreLio.GhostDoc.T4
 			{
 				if (CurrentArgs is TypeRuleArgs)
 				{
-					return ((TypeRuleArgs)CurrentArgs).ExistingSeeAlso;
+					return ((TypeRuleArgs)CurrentArgs).GetExistingSeeAlsoTags();
 				}
 			}
 			return null;
@@ -582,7 +582,7 @@ namespace TalreLio.GhostDoc.T4
 					MemberRuleArgs arg = CurrentArgs as MemberRuleArgs;
                     if (arg != null)
                     {
-                        return arg.GetInheritedSummaryTagText();
+                        return arg.InheritedSummaryTagText;
                     }
 				}
 				else if (String.Compare(tag, "typeparam", StringComparison.CurrentCultureIgnoreCase) == 0)
@@ -612,13 +612,13 @@ namespace TalreLio.GhostDoc.T4
                     IndexerRuleArgs arg = CurrentArgs as IndexerRuleArgs;
                     if (arg != null)
                     {
-                        return arg.GetInheritedValue();
+                        return arg.InheritedValueTagText;
                     }
 
                     PropertyRuleArgs arg2 = CurrentArgs as PropertyRuleArgs;
                     if (arg2 != null)
                     {
-                        return arg2.GetInheritedValue();
+                        return arg2.InheritedValueTagText;
                     }
 				}
 				else if (String.Compare(tag, "returns", StringComparison.CurrentCultureIgnoreCase) == 0)
@@ -626,7 +626,7 @@ namespace TalreLio.GhostDoc.T4
                     MethodRuleArgs arg = CurrentArgs as MethodRuleArgs;
                     if (arg != null)
                     {
-                        return arg.GetInheritedReturns();
+                        return arg.InheritedReturnsTagText;
                     }
 				}
 				else if (String.Compare(tag, "remarks", StringComparison.CurrentCultureIgnoreCase) == 0)
@@ -634,7 +634,7 @@ namespace TalreLio.GhostDoc.T4
                     MemberRuleArgs arg = CurrentArgs as MemberRuleArgs;
                     if (arg != null)
                     {
-                        return arg.GetInheritedRemarks();
+                        return arg.InheritedRemarksTagText;
                     }
 				}
 				else
@@ -643,7 +643,7 @@ namespace TalreLio.GhostDoc.T4
                     RuleArgs arg = CurrentArgs;
                     if (arg != null)
                     {
-                        return arg.GetInheritedRuleTagText(tag);
+                        return arg.GetInheritedTagText(tag);
                     }
 				}
 			}
@@ -662,18 +662,18 @@ namespace TalreLio.GhostDoc.T4
             if (memArgs != null)
             {
                 List<String> exceptions = new List<String>();
-                String[] exs = memArgs.ExistingExceptionsTags;
+                String[] exs = memArgs.GetExistingExceptionTags();
 
                 if (exs != null)
                 {
                     exceptions.AddRange(exs);
                 }
 
-                if (memArgs.ExceptionDictionary != null)
+                if (memArgs.Exceptions != null)
                 {
-                    if (memArgs.ExceptionDictionary.Count > 0)
+                    if (memArgs.Exceptions.Count > 0)
                     {
-                        foreach (KeyValuePair<String, ICollection<String>> k in memArgs.ExceptionDictionary)
+                        foreach (KeyValuePair<String, ICollection<String>> k in memArgs.Exceptions)
                         {
                             String x = k.Key;
 
@@ -728,7 +728,7 @@ namespace TalreLio.GhostDoc.T4
 			{
 				if (CurrentArgs != null)
 				{
-					return CurrentRule.NonGeneratedTagsAsString(CurrentArgs);
+					return CurrentRule.GetNonGeneratedTags(CurrentArgs);
 				}
 			}
 			return String.Empty;
@@ -745,7 +745,7 @@ namespace TalreLio.GhostDoc.T4
             {
                 if (name.Length > 0)
                 {
-                    return CurrentRule.Overrides.CreateWords(name);
+                    return new Words(CurrentArgs.Configuration, name);
                 }
             }
             return null;
@@ -769,12 +769,12 @@ namespace TalreLio.GhostDoc.T4
 						// with 0. The name comparison is ordinal and case-sensitive.
 						if (name.Equals(currentCodeElement.Name))
 						{
-							return CurrentRule.Overrides.Contains(((MethodRuleArgs)CurrentArgs).Name.Words, 1);
+							return OfTheReordering.IsPossible(CurrentArgs.Configuration, ((MethodRuleArgs)CurrentArgs).MethodName.Words, 1);
 						}
 					}
 
-					Words words = CurrentRule.Overrides.CreateWords(name);
-					return CurrentRule.Overrides.Contains(words, 0);
+					Words words = new Words(CurrentArgs.Configuration, name);
+					return OfTheReordering.IsPossible(CurrentArgs.Configuration, words, 0);
 				}
 			}
 			return false;
@@ -789,7 +789,7 @@ namespace TalreLio.GhostDoc.T4
 		/// otherwise the UseInheritdocTag setting.</returns>
 		public static object GetSettingValue(String name, Object defaultValue)
 		{
-            IConfigurationManagementService config = (IConfigurationManagementService)ServiceManager.Services.GetService(typeof(IConfigurationManagementService));
+            IPropertyService config = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             // Boolean defaults look up the solution property first and fall back to the configured
             // setting. If the solution property service is unavailable, the default is returned
             // unchanged.
@@ -807,14 +807,14 @@ namespace TalreLio.GhostDoc.T4
                     }
                     else
                     {
-                        return config.GetSetting(name, defaultValue);
+                        return config.GetProperty(name, defaultValue);
                     }
                 }
             }
             else
             {
                 // Any non-Boolean default ignores name and returns the UseInheritdocTag setting.
-                return config.GetSetting("UseInheritdocTag", false);
+                return config.GetProperty("UseInheritdocTag", false);
             }
             return defaultValue;
 		}
@@ -839,7 +839,7 @@ namespace TalreLio.GhostDoc.T4
         {
             // Words are built from name before the switch, so every macro goes through
             // CreateWords, even $(CodeElementName).
-            Words words = CurrentRule.Overrides.CreateWords(name);
+            Words words = new Words(CurrentArgs.Configuration, name);
             String text = String.Empty;
             // Macro names match exactly and case-sensitively. Unknown ones give String.Empty here,
             // whereas the one-argument overload hands them to Rule.ExecMacro.
@@ -855,43 +855,30 @@ namespace TalreLio.GhostDoc.T4
                     }
                 case ("$(TheAndAllAsSentence)"):
                     {
-                        return words.GetTheAndAllAsSentence();
+                        return words.TheAndAllAsSentence;
                     }
                 case ("$(TheAndAll)"):
                     {
-                        return words.GetTheAndAll();
+                        return words.TheAndAll;
                     }
                 case ("$(All)"):
                     {
-                        return words.GetAll();
+                        return words.All;
                     }
                 case ("$(TypeName.FullNameAsSee)"):
                     {
-                        if (CurrentArgs != null)
+                        // The name as a see tag, written for the language of the method or type
+                        // arguments; with neither, for C#.
+                        CodeLanguage language = CodeLanguage.CSharp;
+                        if (CurrentArgs is MethodRuleArgs)
                         {
-                            MethodRuleArgs margs = CurrentArgs as MethodRuleArgs;
-                            if (margs != null)
-                            {
-                                Boolean codeFriendly = false;
-                                // Generic methods request code-friendly text, and a missing
-                                // Generics object counts as not generic.
-                                if (margs.Generics != null)
-                                {
-                                    codeFriendly = margs.Generics.IsGeneric;
-                                }
-                                return CurrentRule.Overrides.GetOriginalText(name,
-                                    codeFriendly, margs.ReturnTypeName, margs.FixedTypeName).ToCommentText();
-                            }
-
-                            TypeRuleArgs targs = CurrentArgs as TypeRuleArgs;
-                            if (targs != null)
-                            {
-                                return CurrentRule.Overrides.GetOriginalText(name,
-                                    false, targs.Name, targs.FixedName).ToCommentText();
-                            }
+                            language = ((MethodRuleArgs)CurrentArgs).CodeLanguage;
                         }
-                        // With neither method nor type arguments, the text is built for C#.
-                        return CurrentRule.Overrides.GetOriginalText(name, false, CodeLanguage.CSharp).ToCommentText();
+                        else if (CurrentArgs is TypeRuleArgs)
+                        {
+                            language = ((TypeRuleArgs)CurrentArgs).CodeLanguage;
+                        }
+                        return new TypeName(CurrentArgs.Configuration, name, false, language).FullNameAsSee;
                     }
                 case ("$(OfTheReordering)"):
                 case ("$(OfTheReorderingToLowerCase)"):
@@ -900,11 +887,11 @@ namespace TalreLio.GhostDoc.T4
 
                         if (parameter != null)
                         {
-                            text = CurrentRule.Overrides.GetReordering(words, parameter);
+                            text = OfTheReordering.GetSentence(CurrentArgs.Configuration, words, parameter);
                         }
                         else
                         {
-                            text = CurrentRule.Overrides.GetReordering(words);
+                            text = OfTheReordering.GetSentence(CurrentArgs.Configuration, words);
                         }
 
                         // Lowering uses the current culture and applies only to non-empty text.
@@ -951,20 +938,20 @@ namespace TalreLio.GhostDoc.T4
                         MethodRuleArgs args = CurrentArgs as MethodRuleArgs;
                         if (args != null)
                         {
-                            if (args.Name.Words.Count > 0)
+                            if (args.MethodName.Words.Count > 0)
                             {
                                 // A single-word name Run gives "Run.". With more words, GetText(1)
                                 // is appended after a space, and " the" is inserted first unless
                                 // the second word is one of the spelling checker's default
                                 // sentence words.
-                                String defaultName = args.Name.Words.GetFirstWord();
-                                if (args.Name.Words.Count > 1)
+                                String defaultName = args.MethodName.Words.First;
+                                if (args.MethodName.Words.Count > 1)
                                 {
-                                    if (!args.SpellingChecker.DefaultSentenceWords.Contains(args.Name.Words[1]))
+                                    if (!args.Configuration.NoTheWords.Contains(args.MethodName.Words[1]))
                                     {
                                         defaultName = String.Concat(defaultName, " the");
                                     }
-                                    defaultName = String.Concat(defaultName, " ", args.Name.Words.GetText(1));
+                                    defaultName = String.Concat(defaultName, " ", args.MethodName.Words.From(1));
                                 }
                                 defaultName = String.Concat(defaultName, ".");
                                 return defaultName;
@@ -977,7 +964,7 @@ namespace TalreLio.GhostDoc.T4
 					case ("$(OfTheReorderingToLowerCase)"):
 					{
 						String text = string.Empty;
-						Words words = CurrentRule.Overrides.CreateWords(currentCodeElement.Name);
+						Words words = new Words(CurrentArgs.Configuration, currentCodeElement.Name);
 
 						// Properties reorder with their Namespace as parameter, methods with their
 						// already parsed name words, and anything else with the words of the code
@@ -985,18 +972,18 @@ namespace TalreLio.GhostDoc.T4
 						PropertyRuleArgs pargs = CurrentArgs as PropertyRuleArgs;
 						if (pargs != null)
 						{
-							text = CurrentRule.Overrides.GetReordering(words, pargs.Namespace);
+							text = OfTheReordering.GetSentence(CurrentArgs.Configuration, words, pargs.PropertyAccessText);
 						}
 						else
 						{
 							MethodRuleArgs margs = CurrentArgs as MethodRuleArgs;
 							if (margs != null)
 							{
-								text = CurrentRule.Overrides.GetReordering(margs.Name.Words);
+								text = OfTheReordering.GetSentence(CurrentArgs.Configuration, margs.MethodName.Words);
 							}
 							else
 							{
-								text = CurrentRule.Overrides.GetReordering(words);
+								text = OfTheReordering.GetSentence(CurrentArgs.Configuration, words);
 							}
 						}
 
@@ -1014,7 +1001,7 @@ namespace TalreLio.GhostDoc.T4
 
 					default:
 					{
-						return Rule.ExecMacro(CurrentRule, CurrentArgs, macroName);
+						return Rule.GetText(CurrentRule, CurrentArgs, macroName);
 					}
 				}
 			}
@@ -1069,7 +1056,7 @@ namespace TalreLio.GhostDoc.T4
 					MemberRuleArgs memargs = argObj as MemberRuleArgs;
                     if (memargs != null)
                     {
-                        CurrentExceptionDictionary = memargs.ExceptionDictionary;
+                        CurrentExceptionDictionary = memargs.Exceptions;
                         // A fresh, possibly empty, dictionary is created for any member arguments,
                         // even when the member has no exception dictionary.
                         ExceptionSummaries = new Dictionary<string, string>();
