@@ -34,7 +34,7 @@ namespace DocumentationMaintenance
         /// <param name="verbose">Specifies whether the documentation should be more verbose.</param>
         /// <param name="anonymous"><b>true</b> to handle the element as anonymous.</param>
         public ClassDocumentation(ProjectFileContext context, CodeClass2 codeClass, CodeLanguage language, bool verbose, bool anonymous)
-            : base(context, codeClass, language, codeClass.Access, codeClass.Name, codeClass.FullName, verbose, anonymous)
+            : base(context, codeClass, language, codeClass.Access, codeClass.DocComment, codeClass.FullName, verbose, anonymous)
         {
 			// The project file is cached here because GetMemberTemplate and GetTypeTemplate pass
 			// it to DocCommentUpdater.InsertDocComment.
@@ -139,7 +139,7 @@ namespace DocumentationMaintenance
             ClassRuleArgs args = new ClassRuleArgs(Rules(), lineIndex, sourceText, typeParameterNames, generatedComment, language2);
             // The rule is looked up before the exclusion checks, so a missing default rule throws
             // even for elements that would have been skipped.
-            ClassRule rule = Rules().ClassRules.GetDefaultRule(args);
+            ClassRule rule = Rules().ClassRules.FindMatchingRule(args);
             if (rule == null)
             {
                 throw new NotSupportedException("No default rule for classes found.");

@@ -34,7 +34,7 @@ namespace DocumentationMaintenance
         /// <param name="verbose">Specifies whether the documentation should be more verbose.</param>
         /// <param name="anonymous"><b>true</b> to handle the element as anonymous.</param>
         public InterfaceDocumentation(ProjectFileContext context, CodeInterface2 codeInterface, CodeLanguage language, bool verbose, bool anonymous)
-            : base(context, codeInterface, language, codeInterface.Access, codeInterface.Name, codeInterface.FullName, verbose, anonymous)
+            : base(context, codeInterface, language, codeInterface.Access, codeInterface.DocComment, codeInterface.FullName, verbose, anonymous)
         {
         	// The project file is cached here because GetMemberTemplate and GetTypeTemplate pass
         	// it to DocCommentUpdater.InsertDocComment.
@@ -96,7 +96,7 @@ namespace DocumentationMaintenance
             InterfaceRuleArgs args = new InterfaceRuleArgs(Rules(), lineIndex, sourceText, typeParameterNames, generatedComment, language2);
             // The rule is looked up before the exclusion checks, so a missing default rule throws
             // even for interfaces that would have been skipped.
-            InterfaceRule rule = Rules().InterfaceRules.GetDefaultRule(args);
+            InterfaceRule rule = Rules().InterfaceRules.FindMatchingRule(args);
             if (rule == null)
             {
                 throw new NotSupportedException("No default rule for interface found.");

@@ -34,7 +34,7 @@ namespace DocumentationMaintenance
         /// <param name="verbose">Specifies whether the documentation should be more verbose.</param>
         /// <param name="anonymous">Specifies whether the element should be handled as anonymous.</param>
         public StructDocumentation(ProjectFileContext context, CodeStruct2 codeStruct, CodeLanguage language, bool verbose, bool anonymous)
-            : base(context, codeStruct, language, codeStruct.Access, codeStruct.Name, codeStruct.FullName, verbose, anonymous)
+            : base(context, codeStruct, language, codeStruct.Access, codeStruct.DocComment, codeStruct.FullName, verbose, anonymous)
         {
         	// The project file is cached here because GetMemberTemplate and GetTypeTemplate pass
         	// it to DocCommentUpdater.InsertDocComment.
@@ -96,7 +96,7 @@ namespace DocumentationMaintenance
             StructRuleArgs args = new StructRuleArgs(Rules(), lineIndex, sourceText, typeParameterNames, generatedComment, language2);
             // The rule is looked up before the exclusion checks, so a missing default rule throws
             // even for structs that would have been skipped.
-            StructRule rule = Rules().StructRules.GetDefaultRule(args);
+            StructRule rule = Rules().StructRules.FindMatchingRule(args);
             if (rule == null)
             {
                 throw new NotSupportedException("No default rule for struct found.");

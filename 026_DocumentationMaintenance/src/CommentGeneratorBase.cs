@@ -547,7 +547,7 @@ namespace DocumentationMaintenance
 				result = result + Environment.NewLine + "</doc>";
 			}
 
-			if (language != CodeLanguage.Xaml)
+			if (language != CodeLanguage.FSharp)
 			{
 				// Every "///" or "'''" and the whitespace after it is removed, inside the text as
 				// well as at the start. Example: "/// <summary>x</summary>" becomes "<doc>",

@@ -22,14 +22,14 @@ namespace DocumentationMaintenance
             session.Add("AssemblyVersion", arguments.AssemblyVersion);
             session.Add("AssemblyCopyright", arguments.AssemblyCopyright);
             session.Add("AssemblyCompany", arguments.AssemblyCompany);
-            session.Add("DestinationFilePath", arguments.DestinationFilePath);
+            session.Add("DestinationFilePath", arguments.FileName);
             session.Add("CodeElement", codeElement);
             session.Add("Rule", rule);
             session.Add("Arguments", arguments);
             // The session is filled before it is handed to the T4 context, and rule.Template is
             // read only after that.
             TalreLio.GhostDoc.T4.Context.Initialize(null, session, arguments.CodeLanguage);
-            string text = SpellChecker.GetInstance().CheckText(rule.Template);
+            string text = SpellChecker.GetInstance().CheckText(rule.T4Template);
             // Blank or whitespace-only output yields an empty string rather than a comment that
             // holds only line breaks.
             if (text == null || text.Trim().Length == 0)
@@ -68,7 +68,7 @@ namespace DocumentationMaintenance
             session.Add("Rule", rule);
             session.Add("Arguments", arguments);
             TalreLio.GhostDoc.T4.Context.Initialize(context, session, arguments.CodeLanguage);
-            string text = SpellChecker.GetInstance().CheckText(rule.Template);
+            string text = SpellChecker.GetInstance().CheckText(rule.T4Template);
             // Returning here discards the builder, so no "<doc>" is left without its closing tag.
             if (text == null || text.Trim().Length == 0)
             {
@@ -122,7 +122,7 @@ namespace DocumentationMaintenance
             session.Add("Rule", rule);
             session.Add("Arguments", arguments);
             TalreLio.GhostDoc.T4.Context.Initialize(context, session, arguments.CodeLanguage);
-            string text = SpellChecker.GetInstance().CheckText(rule.Template);
+            string text = SpellChecker.GetInstance().CheckText(rule.T4Template);
             if (text == null || text.Trim().Length == 0)
             {
                 return string.Empty;
@@ -202,7 +202,7 @@ namespace DocumentationMaintenance
             session.Add("Rule", rule);
             session.Add("Arguments", arguments);
             TalreLio.GhostDoc.T4.Context.Initialize(context, session, arguments.CodeLanguage);
-            string text = SpellChecker.GetInstance().CheckText(rule.Template);
+            string text = SpellChecker.GetInstance().CheckText(rule.T4Template);
             if (text == null || text.Trim().Length == 0)
             {
                 return string.Empty;

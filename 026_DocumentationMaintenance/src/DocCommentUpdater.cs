@@ -181,7 +181,7 @@ namespace DocumentationMaintenance
 				existingComment = String.Concat(
 					"<doc>", Environment.NewLine, existingComment, Environment.NewLine, "</doc>");
 
-				var protectedComment = XmlUtility.CreateXmlDocument(existingComment, DocCommentSource.XmlElement);
+				var protectedComment = XmlUtility.CreateXmlDocument(existingComment, DocCommentSource.OtherSource);
 				if (protectedComment != null)
 				{
 					existingComment = XmlUtility.GetCommentXml(protectedComment);

@@ -481,7 +481,7 @@ namespace DocumentationMaintenance
                     switch (unit.Language)
                     {
                         case ProjectLanguage.CSharp:
-                            language = CodeLanguage.CSharp2;
+                            language = CodeLanguage.CSharp;
                             break;
 
                         case ProjectLanguage.VisualBasic:

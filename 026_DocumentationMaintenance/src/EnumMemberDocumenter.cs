@@ -15,7 +15,7 @@ namespace DocumentationMaintenance
 		}
 
 		public EnumMemberDocumenter(ProjectFileContext context, CodeVariable2 element, CodeLanguage codeLanguage, bool inheritedDocumented, bool isAutoImplemented)
-			: base(context, element, codeLanguage, element.Access, element.Name, element.FullName, element.Type, inheritedDocumented, isAutoImplemented)
+			: base(context, element, codeLanguage, element.Access, element.DocComment, element.Name, element.Type, inheritedDocumented, isAutoImplemented)
 		{
 			MemberModifiers newModifiers = ToMemberModifiers(element.Access);
 			// Enum members are always const but, unlike constant fields, never get the Static
@@ -60,11 +60,11 @@ namespace DocumentationMaintenance
 				return null;
 			}
 
-			// Excluded members are still documented when the rule sets
-			// IgnoreUndocumentedInheritDoc.
+			// Excluded members are still documented when the rule is
+			// enabled.
 			if (IsExcluded())
 			{
-				if (!rule.IgnoreUndocumentedInheritDoc)
+				if (!rule.Enabled)
 				{
 					return null;
 				}

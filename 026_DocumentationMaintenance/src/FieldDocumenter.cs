@@ -25,7 +25,7 @@ namespace DocumentationMaintenance
 		}
 
 		public FieldDocumenter(ProjectFileContext context, CodeVariable2 variable2, CodeLanguage codeLanguage, bool inheritedDocumented, bool isAutoImplemented)
-			: base(context, variable2, codeLanguage, variable2.Access, variable2.Name, variable2.FullName, variable2.Type, inheritedDocumented, isAutoImplemented)
+			: base(context, variable2, codeLanguage, variable2.Access, variable2.DocComment, variable2.Name, variable2.Type, inheritedDocumented, isAutoImplemented)
 		{
 			projectFile = context.GetProjectFile();
 			if (variable2.IsConstant || variable2.IsShared)
@@ -95,11 +95,11 @@ namespace DocumentationMaintenance
 				return null;
 			}
 
-			// Excluded members are still documented when the rule sets
-			// IgnoreUndocumentedInheritDoc.
+			// Excluded members are still documented when the rule is
+			// enabled.
 			if (IsExcluded())
 			{
-				if (!rule.IgnoreUndocumentedInheritDoc)
+				if (!rule.Enabled)
 				{
 					return null;
 				}

@@ -424,11 +424,11 @@ namespace DocumentationMaintenance
 					return null;
 				}
 
-				if(IsExcluded)
+				if(IsExcluded())
 				{
-					// Excluded members are documented only when the matching rule allows
-					// extension.
-					if(!cr.Extend)
+					// Excluded members are documented only when the matching rule is
+					// enabled.
+					if(!cr.Enabled)
 					{
 						return null;
 					}
@@ -461,9 +461,9 @@ namespace DocumentationMaintenance
 					return null;
 				}
 
-				if(IsExcluded)
+				if(IsExcluded())
 				{
-					if(!mr.Extend)
+					if(!mr.Enabled)
 					{
 						return null;
 					}

@@ -319,7 +319,7 @@ namespace DocumentationMaintenance
 				// Excluded members are documented only when the chosen rule opts in.
 				if (IsExcluded)
 				{
-					if (!rule.ApplyToExcluded)
+					if (!rule.Enabled)
 					{
 						return null;
 					}
@@ -350,7 +350,7 @@ namespace DocumentationMaintenance
 				}
 				if (IsExcluded)
 				{
-					if (!rule.ApplyToExcluded)
+					if (!rule.Enabled)
 					{
 						return null;
 					}

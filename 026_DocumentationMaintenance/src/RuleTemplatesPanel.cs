@@ -217,7 +217,7 @@ namespace DocumentationMaintenance
         {
             // Template text supplied by the event takes precedence over the rule's stored
             // template. A read-only rule opens the editor as read-only.
-            TemplateEditorForm dlg = new TemplateEditorForm(e.TemplateText != null ? e.TemplateText : e.Rule.Template,
+            TemplateEditorForm dlg = new TemplateEditorForm(e.TemplateText != null ? e.TemplateText : e.Rule.T4Template,
                 e.Rule.IsReadOnly);
             try
             {
@@ -229,7 +229,7 @@ namespace DocumentationMaintenance
                     if (dlg.IsAccepted())
                     {
                         string s = dlg.GetTemplateText();
-                        e.Rule.Template = s;
+                        e.Rule.T4Template = s;
                     }
                 }
             }
@@ -244,7 +244,7 @@ namespace DocumentationMaintenance
         private void OnRemovingRule(object sender, RuleTreeCancelEventArgs e)
         {
             if (MessageBox.Show(this, String.Format(
-                "Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.DisplayName),
+                "Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.RuleDisplayText),
                 TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, MessageBoxButtons.YesNo) != DialogResult.Yes)
             {
                 // Any answer other than Yes, including closing the box, cancels the removal.

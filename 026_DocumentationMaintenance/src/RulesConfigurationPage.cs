@@ -172,7 +172,7 @@ namespace DocumentationMaintenance
 
         private void OnEditingRule(object sender, RuleTreeEventArgs e)
         {
-            using (TemplateEditorForm dlg = new TemplateEditorForm(e.Rule.Template, e.Rule.Category))
+            using (TemplateEditorForm dlg = new TemplateEditorForm(e.Rule.T4Template, e.Rule.Category))
             {
                 dlg.SetEditedRule(e.Rule);
                 if (dlg.ShowDialog(this) == DialogResult.OK)
@@ -182,7 +182,7 @@ namespace DocumentationMaintenance
                     if (dlg.IsAccepted())
                     {
                         string newTemplate = dlg.GetTemplateText();
-                        e.Rule.Template = newTemplate;
+                        e.Rule.T4Template = newTemplate;
                         this.OnContentChanged(EventArgs.Empty);
                     }
                 }
@@ -193,7 +193,7 @@ namespace DocumentationMaintenance
         {
             // Any answer but Yes cancels the removal, and settings are marked changed only after
             // confirmation.
-            if (MessageBox.Show(String.Format("Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.DisplayName), "GhostDoc", MessageBoxButtons.YesNo) != DialogResult.Yes)
+            if (MessageBox.Show(String.Format("Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.RuleDisplayText), "GhostDoc", MessageBoxButtons.YesNo) != DialogResult.Yes)
             {
                 e.Cancel = true;
                 return;

@@ -37,7 +37,7 @@ namespace DocumentationMaintenance {
 				new FieldRuleArgs(Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, sourceText, generatedComment, string.Empty, language2, null);
 
 			// A missing default rule throws before the exclude and inheritdoc checks run.
-			TypeScriptMemberVariableRule rule = RuleManager.GetRules<TypeScriptMemberVariableRule>(Rules()).GetDefaultRule(args);
+			TypeScriptMemberVariableRule rule = Rules().TypeScriptMemberVariableRules.FindMatchingRule(args);
 
 			if (rule == null) {
 				throw Error.Create("No default rule for fields found.");
@@ -45,10 +45,10 @@ namespace DocumentationMaintenance {
 			if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment)) {
 				return null;
 			}
-			// An excluded member still gets a comment only when RuleHelper.ShouldSkip returns true
-			// for its rule.
+			// An excluded member still gets a comment only when its rule is
+			// enabled.
 			if (IsExcluded()) {
-				if (!RuleHelper.ShouldSkip(rule)) {
+				if (!rule.Enabled) {
 					return null;
 				}
 			}

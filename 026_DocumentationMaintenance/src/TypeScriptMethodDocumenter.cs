@@ -93,7 +93,7 @@ namespace DocumentationMaintenance {
 
 				// The rule is looked up before the exclude and inheritdoc checks, so a missing
 				// default rule throws even for members that would be skipped.
-				TypeScriptConstructorRule rule = RuleManager.GetRules<TypeScriptConstructorRule>(Rules()).GetDefaultRule(rule_args);
+				TypeScriptConstructorRule rule = Rules().TypeScriptConstructorRules.FindMatchingRule(rule_args);
 
 				if (rule == null) {
 					throw Error.Create("No default rule for constructors found.");
@@ -102,10 +102,10 @@ namespace DocumentationMaintenance {
 				if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment)) {
 					return null;
 				}
-				// An excluded member still gets a comment only when RuleHelper.ShouldSkip returns
-				// true for its rule.
+				// An excluded member still gets a comment only when its rule is
+				// enabled.
 				if (IsExcluded()) {
-					if (!RuleHelper.ShouldSkip(rule)) {
+					if (!rule.Enabled) {
 						return null;
 					}
 				}
@@ -127,7 +127,7 @@ namespace DocumentationMaintenance {
 				                                              language2,
 				                                              ExtraTags);
 
-				TypeScriptMethodRule rule = RuleManager.GetRules<TypeScriptMethodRule>(Rules()).GetDefaultRule(rule_args);
+				TypeScriptMethodRule rule = Rules().TypeScriptMethodRules.FindMatchingRule(rule_args);
 
 				if (rule == null) {
 					throw Error.Create("No default rule for methods found.");
@@ -137,7 +137,7 @@ namespace DocumentationMaintenance {
 					return null;
 				}
 				if (IsExcluded()) {
-					if (!RuleHelper.ShouldSkip(rule)) {
+					if (!rule.Enabled) {
 						return null;
 					}
 				}

@@ -96,7 +96,7 @@ namespace DocumentationMaintenance {
 
 				// The rule is looked up before the exclude and inheritdoc checks, so a missing
 				// default rule throws even for members that would be skipped.
-				TypeScriptIndexerRule rule = RuleManager.GetRules<TypeScriptIndexerRule>(Rules()).GetDefaultRule(args);
+				TypeScriptIndexerRule rule = Rules().TypeScriptIndexerRules.FindMatchingRule(args);
 
 				if (rule == null) {
 					throw Error.Create("No default rule for indexers found.");
@@ -104,10 +104,10 @@ namespace DocumentationMaintenance {
 				if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment)) {
 					return null;
 				}
-				// An excluded member still gets a comment only when RuleHelper.ShouldSkip returns
-				// true for its rule.
+				// An excluded member still gets a comment only when its rule is
+				// enabled.
 				if (IsExcluded()) {
-					if (!RuleHelper.ShouldSkip(rule)) {
+					if (!rule.Enabled) {
 						return null;
 					}
 				}
@@ -131,7 +131,7 @@ namespace DocumentationMaintenance {
 				                                             language2,
 				                                             ExtraTags);
 
-				TypeScriptPropertyRule rule = RuleManager.GetRules<TypeScriptPropertyRule>(Rules()).GetDefaultRule(args);
+				TypeScriptPropertyRule rule = Rules().TypeScriptPropertyRules.FindMatchingRule(args);
 
 				if (rule == null) {
 					throw Error.Create("No default rule for properties found.");
@@ -141,7 +141,7 @@ namespace DocumentationMaintenance {
 					return null;
 				}
 				if (IsExcluded()) {
-					if (!RuleHelper.ShouldSkip(rule)) {
+					if (!rule.Enabled) {
 						return null;
 					}
 				}

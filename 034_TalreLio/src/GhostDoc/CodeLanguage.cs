@@ -10,6 +10,9 @@ namespace TalreLio.GhostDoc {
         Basic,
         CPlusPlus,
         Javascript,
-        TypeScript
+        TypeScript,
+        FSharp,
+        CSS,
+        GeneralMarkup
     }
 }

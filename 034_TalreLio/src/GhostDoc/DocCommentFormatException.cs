@@ -31,7 +31,7 @@ namespace TalreLio.GhostDoc
         }
 
         /// <summary>
-        /// Only the Existing and Inherited sources are accepted; any other source throws
+        /// Existing, Inherited and OtherSource are accepted; any other source throws
         /// ArgumentException while the exception is being built.
         /// </summary>
         private static string FormatMessage(string format, DocCommentSource source)
@@ -45,6 +45,9 @@ namespace TalreLio.GhostDoc
                     break;
                 case DocCommentSource.Inherited:
                     sourceName = "inherited";
+                    break;
+                case DocCommentSource.OtherSource:
+                    sourceName = "other";
                     break;
                 default:
                     throw new ArgumentException(

@@ -1632,7 +1632,7 @@ namespace TalreLio.GhostDoc.T4
 			switch (codeLanguage)
 			{
 				case (CodeLanguage.CSharp):
-				case (CodeLanguage.IL):
+				case (CodeLanguage.Basic):
 				{
 					if (getter != null)
 					{
@@ -1978,7 +1978,7 @@ namespace TalreLio.GhostDoc.T4
 		{
 			if(param != null)
 			{
-				if (codeLanguage == CodeLanguage.IL && codeLanguage == CodeLanguage.IL)
+				if (codeLanguage == CodeLanguage.Basic)
 				{
 					if (string.IsNullOrEmpty(param.Name))
 					{

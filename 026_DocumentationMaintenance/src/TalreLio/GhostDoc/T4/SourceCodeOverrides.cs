@@ -262,7 +262,7 @@ namespace TalreLio.GhostDoc.T4
         /// <param name="index">The index of the parameter.</param>
         [CLSCompliant(false)]
         public Parameter(CodeParameter parameterInfo, int index)
-            : this(parameterInfo, index, CodeLanguage.Code)
+            : this(parameterInfo, index, CodeLanguage.Unknown)
         {
         }
 
