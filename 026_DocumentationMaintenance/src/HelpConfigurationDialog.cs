@@ -308,12 +308,12 @@ internal class HelpConfigurationDialog :Form{
 			filePath=open.FileName;
 		}
 		try{
-			var configFile=RuleConfigurationFile.Load(filePath);
-			// The imported file is marked as non-default before its rules are loaded.
-			configFile.IsDefault=false;
-			configFile.LoadConfiguration();
+			var configFile=new RuleConfigurationFile(filePath);
+			// The imported file is checked no further than loading it does.
+			configFile.ThrowIfInvalid=false;
+			configFile.Load();
 			using(var importForm=new ImportDialog()) {
-				importForm.CurrentRules=configFile.Rules;
+				importForm.CurrentRules=configFile.Configuration;
 				importForm.DefaultRules=configuration;
 				// The configuration is replaced, and listeners are notified, only when the import
 				// review is confirmed with OK.

@@ -238,7 +238,7 @@ namespace DocumentationMaintenance
                     {
                         text = xmlElement.GetAttribute("name");
                     }
-                    if (StringExtension.IsNullOrWhiteSpace(text))
+                    if (StringExtensions.IsEmptyOrWhiteSpace(text))
                     {
                         return ReflectionUtility.GetReflectionFileName(item) + ".htm";
                     }
@@ -497,7 +497,7 @@ namespace DocumentationMaintenance
                 if (disableVBC || disableCPP)
                 {
                     FileUtilityService.GetContentFromFile(Path.Combine(workingFolder, "Styles\\lw-code.css"), out string input);
-                    if (!input.IsNullOrWhiteSpace())
+                    if (!input.IsEmptyOrWhiteSpace())
                     {
                         if (disableVBC)
                         {

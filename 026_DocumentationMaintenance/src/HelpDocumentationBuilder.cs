@@ -213,7 +213,7 @@ namespace DocumentationMaintenance
                 }
                 else if (currentCodeElement is EnvDTE80.CodeVariable2)
                 {
-                    cElement = CodeModelHelper.GetCodeElementFromVariable((EnvDTE80.CodeVariable2)currentCodeElement);
+                    cElement = CodeModelHelper.GetParent((EnvDTE80.CodeVariable2)currentCodeElement);
                 }
                 else if (currentCodeElement is EnvDTE80.CodeFunction2)
                 {

@@ -421,7 +421,7 @@ namespace DocumentationMaintenance {
 						// Let's dig this a bit...
 						string fileName = FileUtilityService.GetProjectItemFilePath(projectItem);
 						if (fileName != null) {
-							if (FileUtility.IsValidFileName(fileName)) {
+							if (FileUtilityService.IsValidFileName(fileName)) {
 								// Need the ProjectFile seeing as the current project couldn't get found...
 								ProjectFileCollection projectFilesFromFileName = projectService.GetProjectFilesByFileName(fileName);
 								if (projectFilesFromFileName != null) {

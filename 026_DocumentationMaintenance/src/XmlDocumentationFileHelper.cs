@@ -405,7 +405,7 @@ namespace DocumentationMaintenance
 						else
 						{
 							parentNodeToInheritDocStringFromFound = CodeElementFactory.CreateCodeElement(
-								new ProjectFileContext(unit), o, null, codeLanguage, false, true).GetDocumentationComment();
+								new ProjectFileContext(unit), o, null, codeLanguage, false, true).GeneratedComment;
 						}
 					}
 

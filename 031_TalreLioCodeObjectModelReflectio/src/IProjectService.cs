@@ -38,6 +38,11 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// </summary>
     void OpenSolutionFromFileName(string fileName, string projectConfiguration);
 
+    /// <summary>
+    /// The same, with the MSBuild folder to load projects with and console output of each loaded project.
+    /// </summary>
+    void OpenSolutionFromFileName(string fileName, string projectConfiguration, string msBuildFolder, bool consoleDetailed);
+
     void AfterSolutionLoadComplete();
 
     IProject GetProjectByName(string projectName);
