@@ -48,7 +48,7 @@ namespace DocumentationMaintenance
             {
                 if ( !DocumentationMaintenanceWorkersPool.Instance().IsRunning() )
                 {
-                    return PreviewCommentWorkersPool.Instance().IsWorking();
+                    return PreviewCommentWorkersPool.Instance().IsWorking;
                 }
             }
             return true;
@@ -102,7 +102,7 @@ namespace DocumentationMaintenance
             if ( DocumentationMaintenanceWorkersPool.Instance().Workers().IsRunning() ) {
                 return false;
             }
-            if ( PreviewCommentWorkersPool.Instance().Services().IsBusy ) {
+            if ( PreviewCommentWorkersPool.Instance().Services.IsBusy ) {
                 return false;
             }
             return true;

@@ -30,7 +30,7 @@ namespace DocumentationMaintenance {
 		public void ShowConfigurationDialog(EnvDTE._DTE dte, OptionType option) {
 			// The name is a system-wide mutex, so a second Visual Studio instance finds it already
 			// created and gets false in ownsMutex.
-			this.configurationMutex = new System.Threading.Mutex(true, this.Package.FullName, out this.ownsMutex);
+			this.configurationMutex = new System.Threading.Mutex(true, GetType().FullName, out this.ownsMutex);
 			// Another instance has the dialog open, so only the warning is shown and that instance
 			// keeps the mutex.
 			if (!this.ownsMutex) {

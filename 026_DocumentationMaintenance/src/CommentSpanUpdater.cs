@@ -237,8 +237,8 @@ namespace DocumentationMaintenance
         {
             int tabSize = DefaultTabSize;
             string language = "AllLanguages";
-            string extension = InstanceHolder0394.Invoke(
-                GlyphMarker43.Invoke(_projectFile.FullName), CultureInfoProvider.Invoke());
+            string extension = InstanceHolder0394.ToLower(
+                GlyphMarker43.GetExtension(_projectFile.FullName), CultureInfoProvider.Invoke());
             switch (extension)
             {
                 case ".js":

@@ -253,8 +253,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
                                            "(a new \".gdc\" file will now be created automatically).\r\n\r\n" +
                                            "After that, you can compare the new file and your backup,\r\n" +
                                            "copy changes over the new file by importing the backup, etc.",
-                                           DirectoryLocations
-                                             .CommonApplicationDataDirectory));
+                                           TalreLio.Core.Constants.ApplicationDirectory));
     }
     catch (DocCommentFormatException theException)
     {

@@ -190,7 +190,7 @@ namespace DocumentationMaintenance
 				}
 				catch (CorruptedConfigurationException ex3)
 				{
-					((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowErrorMessage(ex3.Message + string.Format("\r\n\r\nPlease exit all instances of Visual Studio and create a backup\r\ncopy of the file \"Configuration.gdc\" in the directory\r\n\"{0}\".\r\n\r\nThen delete the \".gdc\" file and start Visual Studio again\r\n(a new \".gdc\" file will now be created automatically).\r\n\r\nAfter that, you can compare the new file and your backup,\r\ncopy changes over the new file by importing the backup, etc.", Utility.CreateFolderPath()));
+					((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowErrorMessage(ex3.Message + string.Format("\r\n\r\nPlease exit all instances of Visual Studio and create a backup\r\ncopy of the file \"Configuration.gdc\" in the directory\r\n\"{0}\".\r\n\r\nThen delete the \".gdc\" file and start Visual Studio again\r\n(a new \".gdc\" file will now be created automatically).\r\n\r\nAfter that, you can compare the new file and your backup,\r\ncopy changes over the new file by importing the backup, etc.", TalreLio.Core.Constants.ApplicationDirectory));
 				}
 				catch (DocCommentFormatException ex4)
 				{
@@ -218,11 +218,11 @@ namespace DocumentationMaintenance
 					array[3] = fileName ?? "";
 					string fusionLog = ex5.FusionLog;
 					array[4] = fusionLog ?? "";
-					Connect.DisplayMsg(message, array);
+					UnhandledExceptionManager.LogHandler(string.Format(message, array));
 				}
 				catch (Exception ex6)
 				{
-					Connect.DisplayMsg("Error documenting {0}:\n{1}\n\nStack trace:{2}", "", ex6.Message, ex6.StackTrace);
+					UnhandledExceptionManager.LogHandler(string.Format("Error documenting {0}:\n{1}\n\nStack trace:{2}", "", ex6.Message, ex6.StackTrace));
 				}
 				finally
 				{

@@ -324,7 +324,7 @@ Then delete the "".gdc"" file and start Visual Studio again
 
 After that, you can compare the new file and your backup,
 copy changes over the new file by importing the backup, etc.",
-					ValueHolder31.GetDirectory())));
+					TalreLio.Core.Constants.ApplicationDirectory)));
 			}
 			catch (DocCommentFormatException ex)
 			{

@@ -117,7 +117,7 @@ namespace DocumentationMaintenance
             }
             catch (Exception ex)
             {
-                LogHelper.Log("DocumentProjectCommandImplementation", ex);
+                UnhandledExceptionManager.LogExceptionHandler("DocumentProjectCommandImplementation", ex);
             }
 
             // Declining the confirmation returns before the window lock, the undo context or any
@@ -230,7 +230,7 @@ namespace DocumentationMaintenance
             }
             catch (CorruptedConfigurationException cce)
             {
-                messageService.ShowErrorMessage(cce.Message + string.Format("\r\n\r\nPlease exit all instances of Visual Studio and create a backup\r\ncopy of the file \"Configuration.gdc\" in the directory\r\n\"{0}\".\r\n\r\nThen delete the \".gdc\" file and start Visual Studio again\r\n(a new \".gdc\" file will now be created automatically).\r\n\r\nAfter that, you can compare the new file and your backup,\r\ncopy changes over the new file by importing the backup, etc.", UserMainPath.ConfigDirectory));
+                messageService.ShowErrorMessage(cce.Message + string.Format("\r\n\r\nPlease exit all instances of Visual Studio and create a backup\r\ncopy of the file \"Configuration.gdc\" in the directory\r\n\"{0}\".\r\n\r\nThen delete the \".gdc\" file and start Visual Studio again\r\n(a new \".gdc\" file will now be created automatically).\r\n\r\nAfter that, you can compare the new file and your backup,\r\ncopy changes over the new file by importing the backup, etc.", TalreLio.Core.Constants.ApplicationDirectory));
             }
             catch (DocCommentFormatException ex)
             {
@@ -248,12 +248,12 @@ namespace DocumentationMaintenance
             catch (FileNotFoundException ex)
             {
                 // FileName and FusionLog may be null, and "" is logged in their place.
-                LogHelper.Log("Error documenting {0}:\n{1}\n\nStack trace:{2}\n\nFile Name:{3}\n\nFusionLog:{4}\n"
-                                     , "", ex.Message, ex.StackTrace, ex.FileName ?? "", ex.FusionLog ?? "");
+                UnhandledExceptionManager.LogHandler(string.Format("Error documenting {0}:\n{1}\n\nStack trace:{2}\n\nFile Name:{3}\n\nFusionLog:{4}\n"
+                                     , "", ex.Message, ex.StackTrace, ex.FileName ?? "", ex.FusionLog ?? ""));
             }
             catch (Exception ex)
             {
-                LogHelper.Log("Error documenting {0}:\n{1}\n\nStack trace:{2}", "", ex.Message, ex.StackTrace);
+                UnhandledExceptionManager.LogHandler(string.Format("Error documenting {0}:\n{1}\n\nStack trace:{2}", "", ex.Message, ex.StackTrace));
             }
             finally
             {

@@ -223,7 +223,7 @@ FeatureFlags.Enabled
             }
             catch (Exception e)
             {
-                UnhandledExceptionManager.LogHandler("DocumentThisCommandImplementation", e);
+                UnhandledExceptionManager.LogExceptionHandler("DocumentThisCommandImplementation", e);
       }
  
         
@@ -339,7 +339,7 @@ FeatureFlags.Enabled
             }
             catch (Exception e)
             {
-                UnhandledExceptionManager.LogHandler("DocumentThisCommandImplementation", e);
+                UnhandledExceptionManager.LogExceptionHandler("DocumentThisCommandImplementation", e);
             }
 
          
@@ -546,7 +546,7 @@ Environment.NewLine,
             }
             catch (Exception ex)
             {
-                UnhandledExceptionManager.LogHandler( "Error determining the selection in the active window", ex);
+                UnhandledExceptionManager.LogExceptionHandler( "Error determining the selection in the active window", ex);
                 ((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowWarningMessage(
                     "Environment Integration error - Selection in the active window is empty.");
                 return;
@@ -607,7 +607,7 @@ String.Format("\r\n\r\nPlease exit all instances of Visual Studio and create a b
     "\r\n(a new \".gdc\" file will now be created automatically)." +
     "\r\n\r\nAfter that, you can compare the new file and your backup," +
     "\r\ncopy changes over the new file by importing the backup, etc.",
-CommonPaths.RoamingDataFolderPath)
+TalreLio.Core.Constants.ApplicationDirectory)
 );
             }
             catch (DocCommentFormatException x)
@@ -626,11 +626,11 @@ CommonPaths.RoamingDataFolderPath)
             catch (FileNotFoundException ex)
             {
                 // FileName and FusionLog may be null; they are logged as empty text.
-                UnhandledExceptionManager.LogHandler(
+                UnhandledExceptionManager.LogHandler(string.Format(
 "Error documenting {0}:\n{1}\n\nStack trace:{2}\n\nFile Name:{3}\n\nFusionLog:{4}\n",
 new object[] { "", ex.Message, ex.StackTrace, ex.FileName ?? "", ex.FusionLog ?? "" }
 
-);
+));
 
             }
 
@@ -638,8 +638,8 @@ new object[] { "", ex.Message, ex.StackTrace, ex.FileName ?? "", ex.FusionLog ??
             {
                 // Other failures are only logged. The undo context is still closed by the finally
                 // block.
-                UnhandledExceptionManager.LogHandler("Error documenting {0}:\n{1}\n\nStack trace:{2}",
-                "", ex.Message, ex.StackTrace);
+                UnhandledExceptionManager.LogHandler(string.Format("Error documenting {0}:\n{1}\n\nStack trace:{2}",
+                "", ex.Message, ex.StackTrace));
             }
             finally
             {
@@ -862,7 +862,7 @@ topLine <= 3
             }
             catch (Exception ex)
             {
-                UnhandledExceptionManager.LogHandler( "Error determining the current code element", ex);
+                UnhandledExceptionManager.LogExceptionHandler( "Error determining the current code element", ex);
                 SetMessageIfEmpty(ref errorText, "Environment Integration error - Error occurred when determining selected code element: " + ex.Message);
             }
             return false;

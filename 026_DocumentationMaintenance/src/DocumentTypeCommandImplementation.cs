@@ -185,7 +185,7 @@ namespace DocumentationMaintenance
       catch (Exception ex)
       {
         UnhandledExceptionManager
-          .LogHandler("DocumentThisCommandImplementation", ex);
+          .LogExceptionHandler("DocumentThisCommandImplementation", ex);
       }
 
       // Only C#, C++, Visual Basic and TypeScript are handled. Any other language returns; a
@@ -250,7 +250,7 @@ namespace DocumentationMaintenance
       }
       catch (Exception ex)
       {
-        UnhandledExceptionManager.LogHandler(
+        UnhandledExceptionManager.LogExceptionHandler(
           "Error determining the selection in the active window",
           ex);
 
@@ -421,7 +421,7 @@ namespace DocumentationMaintenance
         ((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService)))
             .ShowErrorMessage(ex.Message + string.Format(
                   "\r\n\r\nPlease exit all instances of Visual Studio and create a backup\r\ncopy of the file \"Configuration.gdc\" in the directory\r\n\"{0}\".\r\n\r\nThen delete the \".gdc\" file and start Visual Studio again\r\n(a new \".gdc\" file will now be created automatically).\r\n\r\nAfter that, you can compare the new file and your backup,\r\ncopy changes over the new file by importing the backup, etc.",
-                  Strings.AppDataPath()));
+                  TalreLio.Core.Constants.ApplicationDirectory));
         return;
       }
       catch (DocCommentFormatException ex)
@@ -441,23 +441,23 @@ namespace DocumentationMaintenance
       catch (System.IO.FileNotFoundException fileNotFoundEx)
       {
         // A null FileName or FusionLog is reported as an empty string.
-        Act.ReportErrorFormat(
+        UnhandledExceptionManager.LogHandler(string.Format(
           "Error documenting {0}:\n{1}\n\nStack trace:{2}\n\nFile Name:{3}\n\nFusionLog:{4}\n",
           string.Empty,
           fileNotFoundEx.Message,
           fileNotFoundEx.StackTrace,
           fileNotFoundEx.FileName == null ? "" : fileNotFoundEx.FileName,
-          fileNotFoundEx.FusionLog == null ? "" : fileNotFoundEx.FusionLog);
+          fileNotFoundEx.FusionLog == null ? "" : fileNotFoundEx.FusionLog));
         return;
       }
       catch (Exception ex)
       {
-        Act.ReportErrorFormat(
+        UnhandledExceptionManager.LogHandler(string.Format(
           "Error documenting {0}:\n{1}\n\nStack trace:{2}",
           string.Empty,
           ex.Message,
           ex.StackTrace
-          );
+          ));
         return;
       }
       finally
@@ -570,12 +570,12 @@ namespace DocumentationMaintenance
         }
 
         // After this message the method still returns false.
-        Utility.ErrorHandler.DisplayMessage("There is no code element selected in active window.");
+        UnhandledExceptionManager.LogHandler("There is no code element selected in active window.");
 
       }
       catch (Exception ex)
       {
-        UnhandledExceptionManager.LogHandler(
+        UnhandledExceptionManager.LogExceptionHandler(
           "Error determining the current code element",
           ex);
         

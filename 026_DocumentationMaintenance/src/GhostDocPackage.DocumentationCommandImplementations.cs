@@ -311,7 +311,7 @@ namespace DocumentationMaintenance
                 statusService.ShowErrorMessage(
                      string.Concat(ccx.Message, string.Format(
                     "\r\n\r\nPlease exit all instances of Visual Studio and create a backup\r\ncopy of the file \"Configuration.gdc\" in the directory\r\n\"{0}\".\r\n\r\nThen delete the \".gdc\" file and start Visual Studio again\r\n(a new \".gdc\" file will now be created automatically).\r\n\r\nAfter that, you can compare the new file and your backup,\r\ncopy changes over the new file by importing the backup, etc.",
-                    ValueHolder31.GetConfigurationDirectory())));
+                    TalreLio.Core.Constants.ApplicationDirectory)));
             }
             catch(DocCommentFormatException dcfx)
             {

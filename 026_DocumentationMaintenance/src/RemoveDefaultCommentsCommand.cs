@@ -280,7 +280,7 @@ namespace DocumentationMaintenance
 			}
             catch (CorruptedConfigurationException ex)
             {
-                var configFolder = configManagerAdapter.GetConfigFolder();
+                var configFolder = TalreLio.Core.Constants.ApplicationDirectory;
                 ((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowErrorMessage(ex.Message +
                     String.Format("\r\n\r\nPlease exit all instances of Visual Studio and create a backup\r\ncopy of the file \"Configuration.gdc\" in the directory\r\n\"{0}\"." +
                     "\r\n\r\nThen delete the \".gdc\" file and start Visual Studio again" +

@@ -291,7 +291,7 @@ namespace DocumentationMaintenance
 				((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowErrorMessage(string.Concat(ex.Message, "\r\n\r\n") +
 					string.Format(
 						"\t\t\t//Please exit all instances of Visual Studio and create a backup\r\n\t\t\t//copy of the file \"Configuration.gdc\" in the directory\r\n\t\t\t//\"{0}\".\r\n\r\n\t\t\t//Then delete the \".gdc\" file and start Visual Studio again\r\n\t\t\t//(a new \".gdc\" file will now be created automatically).\r\n\r\n\t\t\t//After that, you can compare the new file and your backup,\r\n\t\t\t//copy changes over the new file by importing the backup, etc.",
-						ConfigurationHelper.GetConfigurationDirectoryPath()));
+						TalreLio.Core.Constants.ApplicationDirectory));
 			}
 			catch (DocCommentFormatException ex)
 			{
@@ -322,10 +322,10 @@ namespace DocumentationMaintenance
 			}
 			catch (Exception ex)
 			{
-				UnhandledExceptionManager.LogHandler("Error documenting {0}:\n{1}\n\nStack trace:{2}",
+				UnhandledExceptionManager.LogHandler(string.Format("Error documenting {0}:\n{1}\n\nStack trace:{2}",
 					"",
 					ex.Message,
-					ex.StackTrace);
+					ex.StackTrace));
 			}
 
 			// Reached only when the run gets this far. The next plain invocation then goes through

@@ -248,7 +248,7 @@ namespace DocumentationMaintenance {
                     .ShowErrorMessage(StringConcatenator.Concat(
                         SingletonHolder0653.GetMessage(configurationException), SingletonHolder0343.Format(
                             "\r\n\r\n\t\t\t//Please exit all instances of Visual Studio and create a backup\r\n\t\t\t//copy of the file \"Configuration.gdc\" in the directory\r\n\t\t\t//\"{0}\".\r\n\r\n\t\t\t//Then delete the \".gdc\" file and start Visual Studio again\r\n\t\t\t//(a new \".gdc\" file will now be created automatically).\r\n\r\n\t\t\t//After that, you can compare the new file and your backup,\r\n\t\t\t//copy changes over the new file by importing the backup, etc.",
-                            ValueHolder31.GetDirectory())));
+                            TalreLio.Core.Constants.ApplicationDirectory)));
             }
             catch (TalreLio.GhostDoc.DocCommentFormatException formatException) {
                 // When the format error has an inner exception, its message follows after a colon

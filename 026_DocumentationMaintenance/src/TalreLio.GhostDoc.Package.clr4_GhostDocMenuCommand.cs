@@ -187,8 +187,8 @@ namespace DocumentationMaintenance
             {
                 Dictionary<string, List<object>> uniqueNames = new Dictionary<string, List<object>>();
 
-                SaveNames(uniqueNames, pages);
-                SaveNames(uniqueNames, additionalPages);
+                FillDictionary(uniqueNames, pages);
+                FillDictionary(uniqueNames, additionalPages);
 
                 // Members found in this lookup get a full member topic from WriteMemberElement.
                 // All other members are written only as an api reference.

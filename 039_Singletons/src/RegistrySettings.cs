@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Win32;
-using TalreLio.Core.Utils;
 namespace Singletons
 {
 	internal partial class RegistrySettings

@@ -28,14 +28,6 @@ namespace TalreLio.Core.Utils
         {
         }
 
-        /// <summary>
-        /// Opens the subkey at path under key (for writing when writable); null when it is missing.
-        /// </summary>
-        public static RegistryKey Invoke(RegistryKey key, string path, bool writable)
-        {
-            return key.OpenSubKey(path, writable);
-        }
-
         public static string GetStringRegistryValue(string key, string defaultValue)
         {
             if (Constants.CompanyShortName != null)
