@@ -216,7 +216,7 @@ namespace DocumentationMaintenance
                     }
                 }
 
-                ObjectUnderCursor = ((IParserService)ServiceManager.Services.GetService(typeof(IParserService))).GetObjectFromCursorPosition(CurrentProjectFile, CursorLine, CursorColumn, CursorCharOffset, true);
+                ObjectUnderCursor = ((IParserService)ServiceManager.Services.GetService(typeof(IParserService))).GetObjectFromCursorPosition(CurrentProjectFile, CursorLine, CursorColumn, true);
                 if (ignoreMemberType && ObjectUnderCursor != null)
                 {
                     var regionOwner = ObjectUnderCursor as IScope;
@@ -590,6 +590,25 @@ namespace DocumentationMaintenance
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// The selection of the active document; its file is parsed too unless the IDE's code
+        /// model is asked instead (C++ always goes to the code model).
+        /// </summary>
+        protected internal bool GetTextSelection(CodeLanguage language, out TextSelection selection, out ICompilationUnit compilationUnit, ref string invalidDocumentationMessage, bool useCodeModel)
+        {
+            selection = null;
+            compilationUnit = null;
+            TextDocument textDocument;
+            bool found = useCodeModel || language == CodeLanguage.CPlusPlus
+                ? this.GetDocument(out textDocument, ref invalidDocumentationMessage)
+                : this.TryGetCompilationUnit(out textDocument, out compilationUnit, ref invalidDocumentationMessage);
+            if (found && textDocument != null)
+            {
+                selection = textDocument.Selection;
+            }
+            return selection != null;
         }
 
         /// <summary>

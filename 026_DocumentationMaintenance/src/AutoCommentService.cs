@@ -423,7 +423,7 @@ namespace DocumentationMaintenance
 				// the lock is released.
 				FileUtilityService.GetProjectItemContent(projectFile, sourceBuilder);
 
-				TalreLio.Spelling.SourceWordParser parser = new TalreLio.Spelling.SourceWordParser(projectFile.FullName,sourceBuilder, spellCheckStates, GetWordParserFilters());
+				TalreLio.Spelling.SourceWordParser parser = new TalreLio.Spelling.SourceWordParser(new System.IO.FileInfo(projectFile.FullName),sourceBuilder, spellCheckStates, GetWordParserFilters());
 				List<TalreLio.Spelling.Word> errorWords = SpellKernel.FindMispelledWords(parser, globalAppIndex);
 
 				UpdateReportLines(sourceBuilder, errorWords);

@@ -48,13 +48,13 @@ namespace DocumentationMaintenance {
 						if (configFile != null) {
 							// Called with false before the dialog and with true after it. Keep the
 							// two calls paired around the modal dialog.
-							TalreLio.GhostDoc.Timers.Instance.Disable(configFile, false);
+							configFile.AutomaticRefreshEnabled = false;
 
-							RuleConfiguration currentConfig = Globals.GetRuleConfiguration();
+							RuleConfiguration currentConfig = configFile.Configuration;
 							using (SolutionOptionsPage dlg = new SolutionOptionsPage(configFile, currentConfig, option))
 								dlg.ShowDialog(this.GetWinWrapper());
 
-							TalreLio.GhostDoc.Timers.Instance.Disable(configFile, true);
+							configFile.AutomaticRefreshEnabled = true;
 						}
 					}
 			}

@@ -151,7 +151,7 @@ namespace DocumentationMaintenance
 				try
 				{
 					IntPtr hwnd = WindowWrapper.GetHWnd(ApplicationObject.MainWindow);
-					WindowWrapper.SetForegroundWindow(hwnd.ToInt32());
+					WindowHelper2.SetForegroundWindow(hwnd.ToInt32());
 					if (!flag && DTEWrapper.GetUndoContext(ApplicationObject) != null)
 						DTEWrapper.GetUndoContext(ApplicationObject).Open("GhostDoc Action: Document File", false);
 					GetObjectUnderCursor(false, out string _);
@@ -230,7 +230,7 @@ namespace DocumentationMaintenance
 					// ExecuteWithoutCodeDOM, so a context opened here is always closed.
 					if (!flag && DTEWrapper.GetUndoContext(ApplicationObject) != null)
 						DTEWrapper.GetUndoContext(ApplicationObject).Close();
-					WindowWrapper.SetForegroundWindow(0);
+					WindowHelper2.SetForegroundWindow(0);
 				}
 			}
 		}

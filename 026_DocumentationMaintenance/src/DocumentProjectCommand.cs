@@ -59,7 +59,7 @@ namespace DocumentationMaintenance
 
                         if (currentProject != null)
                         {
-                            windowHandle.SetCommandText(String.Format("Document '{0}' Project", currentProject.Name));
+                            WindowHelper2.SetCommandText(windowHandle, String.Format("Document '{0}' Project", currentProject.Name));
                             return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
                         }
                     }
@@ -148,7 +148,7 @@ namespace DocumentationMaintenance
                     // Freezes repainting of the IDE main window during the bulk edits. The
                     // matching LockWindowUpdate(0) in the finally block runs only when
                     // hasParentWindow was set, so a lock is never released that was not taken.
-                    NativeMethods.LockWindowUpdate(h.ToInt32());
+                    WindowHelper2.LockWindowUpdate(h.ToInt32());
                     hasParentWindow = true;
                 }
                 if (hasUndoContext == false)
@@ -278,7 +278,7 @@ namespace DocumentationMaintenance
                 }
                 if (hasParentWindow)
                 {
-                    NativeMethods.LockWindowUpdate(0);
+                    WindowHelper2.LockWindowUpdate(0);
                 }
             }
 
@@ -296,7 +296,7 @@ namespace DocumentationMaintenance
                 {
                     // Sets the owner window through GWL_HWNDPARENT, so the modeless form stays
                     // above the IDE window.
-                    NativeMethods.SetWindowLong(m_progressForm.Handle, (int)NativeMethods.WindowLongFlags.GWL_HWNDPARENT, owner.Handle);
+                    WindowHelper2.SetWindowLong(m_progressForm.Handle, -8, owner.Handle);
                 }
 
                 if (enableCancel)
@@ -310,7 +310,6 @@ namespace DocumentationMaintenance
                 // rethrown.
                 if (center)
                 {
-                    m_progressForm.CenterOnMainWindow();
                     m_progressForm.Show();
                 }
             }
@@ -499,7 +498,7 @@ namespace DocumentationMaintenance
                 }
             }
 
-            string extension = FileUtility.GetExtension(file.FullName);
+            string extension = Path.GetExtension(file.FullName);
 
             if (!String.IsNullOrEmpty(extension))
             {
@@ -690,7 +689,7 @@ namespace DocumentationMaintenance
             // case-insensitively.
             if (language == CodeLanguage.Javascript)
             {
-                if (String.Compare(FileUtility.GetExtension(ghostDoc.GetProjectFile().FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
+                if (String.Compare(Path.GetExtension(ghostDoc.GetProjectFile().FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
                 {
                     return;
                 }
@@ -956,7 +955,7 @@ namespace DocumentationMaintenance
                 // document has a .js extension.
                 if (language == CodeLanguage.Javascript)
                 {
-                    if (String.Compare(FileUtility.GetExtension(ActiveCodeDocument.CurrentProjectFile.FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
+                    if (String.Compare(Path.GetExtension(ActiveCodeDocument.CurrentProjectFile.FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
                     {
                         return;
                     }
@@ -973,7 +972,7 @@ namespace DocumentationMaintenance
                 }
                 // Each member is handled on its own. Its exceptions are logged here, so one
                 // failing member does not stop the file or the run.
-                result.PreviewResult = true;
+                result.UpdateXmlCommentOnly = true;
                 string documentationText = result.GetSummaryTemplate();
                 if (StringUtility.IsNullOrEmpty(documentationText) == false)
                 {
@@ -983,7 +982,7 @@ namespace DocumentationMaintenance
                     documentationText = StringUtility.Replace(documentationText, "{35A90EBF-F421-44A3-BE3A-47C72AFE47FE}", string.Empty);
                     documentationText = StringUtility.Replace(documentationText, "{D255958A-8513-4226-94B9-080D98F904A1}", string.Empty);
                 }
-                result.CommitResult(documentationText);
+                result.SetCommentBlockText(documentationText);
                 string message = result.GetMemberTemplate(false);
             }
             catch (BadImageFormatException exc)

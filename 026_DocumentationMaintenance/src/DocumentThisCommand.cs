@@ -270,7 +270,7 @@ FeatureFlags.Enabled
 
             // The selection check only counts as success when it also left an object under the
             // cursor.
-            return (this.ObjectUnderCursor != null);
+            return (ObjectUnderCursor != null);
         }
  
 

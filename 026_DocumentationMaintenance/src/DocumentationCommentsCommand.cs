@@ -133,15 +133,15 @@ namespace DocumentationMaintenance
             // the checks.
             CodeLanguage documentLanguage = 0;
             string documentLanguageName = document.Language;
-            if (String.Equals(documentLanguageName, this.CSharpLanguageName))
+            if (String.Equals(documentLanguageName, CSharpLanguageName))
             {
                 documentLanguage = CodeLanguage.CSharp;
             }
-            else if (String.Equals(documentLanguageName, this.CppLanguageName))
+            else if (String.Equals(documentLanguageName, CppLanguageName))
             {
                 documentLanguage = CodeLanguage.CPlusPlus;
             }
-            else if (String.Equals(documentLanguageName, this.BasicLanguageName))
+            else if (String.Equals(documentLanguageName, BasicLanguageName))
             {
                 documentLanguage = CodeLanguage.Basic;
             }

@@ -44,7 +44,7 @@ namespace DocumentationMaintenance
 			// The folder is the directory part of the configuration file path, not the file
 			// itself.
 			OpenFolderInExplorer(DirectoryNameGetter.GetDirectoryName(
-				GlyphMarker106.GetFilePath(StaticHolder119.GetConfiguration())));
+				GlyphMarker106.GetFilePath(StaticHolder119.Get())));
 		}
 
 		#endregion

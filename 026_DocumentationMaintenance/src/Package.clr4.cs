@@ -99,8 +99,8 @@ namespace DocumentationMaintenance
                         // names; unchecked selects simple names.
                         configurations._helpConfigurations[
                             formatComboBox.SelectedIndex].NamingMethod = chmCheck.Checked
-                                ? TalreLio.CodeObjectModel.Reflection.HelpFileNamingMethod.FileNameContainsFullQualifiedName
-                                : TalreLio.CodeObjectModel.Reflection.HelpFileNamingMethod.FileNameContainsSimpleName;
+                                ? TalreLio.CodeObjectModel.Reflection.HelpFileNamingMethod.MemberName
+                                : TalreLio.CodeObjectModel.Reflection.HelpFileNamingMethod.GUID;
                     }
                 }
             }
@@ -411,7 +411,7 @@ namespace DocumentationMaintenance
 
         private void HandleHelpRequested(object sender, EventArgs e)
         {
-            InstanceHolder1173.ShowHelp(this);
+            InstanceHolder1173.Close(this);
         }
 
         private void HandleEditConfigurationClick(object sender, EventArgs e)

@@ -192,7 +192,7 @@ namespace DocumentationMaintenance
 
                 // Members found in this lookup get a full member topic from WriteMemberElement.
                 // All other members are written only as an api reference.
-                Dictionary<object, object> additionalPageVisibilityLookup = CreateVisibilityLookup(additionalPages);
+                Dictionary<object, object> additionalPageVisibilityLookup = CreateDictionaryWithAllValues(additionalPages);
 
                 foreach (string name in uniqueNames.Keys)
                 {
@@ -464,7 +464,7 @@ namespace DocumentationMaintenance
 
                         // Members declared on this type get a full topic. Members declared
                         // elsewhere get only an api reference.
-                        if (IsMemberOfType(typeName, item))
+                        if (!DoesNotMatchPrefix(typeName, item))
                         {
                             WriteMemberTopic(project, namingMethod, writer, item);
                         }

@@ -22,6 +22,9 @@ namespace DocumentationMaintenance
         [DllImport("user32.dll")]
         public static extern bool AllowSetForegroundWindow(int dwProcessId);
 
+        [DllImport("user32.dll")]
+        public static extern bool SetForegroundWindow(int hWnd);
+
         /// <summary>
         /// Writes text into the OLECMDTEXT at commandText: at most its buffer size less one
         /// character, then the terminating zero; cwActual counts the terminator.
@@ -65,6 +68,21 @@ namespace DocumentationMaintenance
         /// part of this build, so no key is stripped.
         /// </summary>
         public static string GetPrefix()
+        {
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// The machine fingerprint's encoding (HardwareIds) and the update check's signature
+        /// (CheckLatestVersionCommand) belong to the licence and update servers; they are not part
+        /// of this build, so both give no text.
+        /// </summary>
+        public static string Encode(string text)
+        {
+            return string.Empty;
+        }
+
+        public static string Transform(string text)
         {
             return string.Empty;
         }
