@@ -22,7 +22,7 @@ namespace DocumentationMaintenance
         {
             // One adornment per text buffer. Views sharing the buffer reuse the adornment built
             // for the first view.
-            var gdEditor = textView.TextBuffer.GetOrCreateSingletonProperty(
+            var gdEditor = textView.TextBuffer.Properties.GetOrCreateSingletonProperty(
                 () => new DocumentationAdornment(textView, AdornmentManager.Instance(), this.OutliningManagerService));
 
             return new CodeLineTransformSource(textView, gdEditor);

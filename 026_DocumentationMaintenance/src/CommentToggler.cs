@@ -120,6 +120,7 @@ namespace DocumentationMaintenance
 		/// otherwise, <see langword="false"/>.
 		/// </returns>
 		private static bool IsAtEmptyLine( VSSelection selection ) {
+			TextRanges tags = null;
 			// This value is never changed, so every CharLeft call below extends the selection and
 			// each flag is set by the first match found.
 			bool result = true;
@@ -132,7 +133,7 @@ namespace DocumentationMaintenance
 			while( selection.FindPattern( "{D255958A-8513-4226-94B9-080D98F904A1}",
 				(int)( vsFindOptions.vsFindOptionsMatchInHiddenText
 					| vsFindOptions.vsFindOptionsBackwards
-					| vsFindOptions.vsFindOptionsMatchCase ) ) ) {
+					| vsFindOptions.vsFindOptionsMatchCase ), ref tags ) ) {
 				selection.CharLeft( result );
 				foundFirstPattern |= result;
 				// Stops when a match leaves the active point where the previous pass left it, so a
@@ -149,7 +150,7 @@ namespace DocumentationMaintenance
 				startCol = selection.ActivePoint.DisplayColumn;
 				while( selection.FindPattern( "{D255958A-8513-4226-94B9-080D98F904A1}",
 					(int)( vsFindOptions.vsFindOptionsMatchInHiddenText
-						| vsFindOptions.vsFindOptionsMatchCase ) ) ) {
+						| vsFindOptions.vsFindOptionsMatchCase ), ref tags ) ) {
 					selection.CharLeft( result );
 					foundFirstPattern |= result;
 					if( selection.ActivePoint.Line == startLine
@@ -171,7 +172,7 @@ namespace DocumentationMaintenance
 			while( selection.FindPattern( "{CC2D43FA-BBC4-448A-9D0B-7B57ADF2655C}",
 				(int)( vsFindOptions.vsFindOptionsMatchInHiddenText
 					| vsFindOptions.vsFindOptionsBackwards
-					| vsFindOptions.vsFindOptionsMatchCase ) ) ) {
+					| vsFindOptions.vsFindOptionsMatchCase ), ref tags ) ) {
 				selection.CharLeft( result );
 				foundEmptyLine |= result;
 				if( selection.ActivePoint.Line == startLine
@@ -184,7 +185,7 @@ namespace DocumentationMaintenance
 				startCol = selection.ActivePoint.DisplayColumn;
 				while( selection.FindPattern( "{CC2D43FA-BBC4-448A-9D0B-7B57ADF2655C}",
 					(int)( vsFindOptions.vsFindOptionsMatchInHiddenText
-						| vsFindOptions.vsFindOptionsMatchCase ) ) ) {
+						| vsFindOptions.vsFindOptionsMatchCase ), ref tags ) ) {
 					selection.CharLeft( result );
 					foundEmptyLine |= result;
 					if( selection.ActivePoint.Line == startLine
@@ -203,7 +204,7 @@ namespace DocumentationMaintenance
 				while( selection.FindPattern( "{35A90EBF-F421-44A3-BE3A-47C72AFE47FE}",
 					(int)( vsFindOptions.vsFindOptionsMatchInHiddenText
 						| vsFindOptions.vsFindOptionsBackwards
-						| vsFindOptions.vsFindOptionsMatchCase ) ) ) {
+						| vsFindOptions.vsFindOptionsMatchCase ), ref tags ) ) {
 					selection.CharLeft( result );
 					foundEmptyLine |= result;
 					if( selection.ActivePoint.Line == startLine
@@ -216,7 +217,7 @@ namespace DocumentationMaintenance
 					startCol = selection.ActivePoint.DisplayColumn;
 					while( selection.FindPattern( "{35A90EBF-F421-44A3-BE3A-47C72AFE47FE}",
 						(int)( vsFindOptions.vsFindOptionsMatchInHiddenText
-							| vsFindOptions.vsFindOptionsMatchCase ) ) ) {
+							| vsFindOptions.vsFindOptionsMatchCase ), ref tags ) ) {
 						selection.CharLeft( result );
 						foundEmptyLine |= result;
 						if( selection.ActivePoint.Line == startLine

@@ -315,7 +315,7 @@ namespace DocumentationMaintenance
 			if(m_configurationFile != null)
 			{
 				// Pages edit this copy, so Cancel leaves the file's configuration untouched.
-				m_configuration.Clone(m_configurationFile.Configuration);
+				m_configuration.CopyFrom(m_configurationFile.Configuration);
 				
 				m_isDirty = false;
 
@@ -536,7 +536,7 @@ namespace DocumentationMaintenance
 			// instance.
 			m_configurationFile.Configuration = new RuleConfiguration();
 
-			m_configurationFile.Configuration.Clone(m_configuration);
+			m_configurationFile.Configuration.CopyFrom(m_configuration);
 			m_configurationFile.Save();
 
 			m_isDirty = false;

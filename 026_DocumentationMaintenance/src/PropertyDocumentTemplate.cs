@@ -305,7 +305,7 @@ namespace DocumentationMaintenance
 				IndexerRuleArgs args = new IndexerRuleArgs(Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, indexParameters, accessors, generatedComment, defaultText, language2, ExtraTags);
 				// The rule set must always match; a missing rule throws even for members that
 				// would be skipped below.
-				IndexerRule rule = Rules().Indexers.FindRule(args);
+				IndexerRule rule = Rules().IndexerRules.FindMatchingRule(args);
 				if (rule == null)
 				{
 					throw new InvalidOperationException("No default rule for indexers found.");
@@ -339,7 +339,7 @@ namespace DocumentationMaintenance
 			{
 				// Unlike the indexer arguments, property arguments also carry the source text.
 				PropertyRuleArgs args = new PropertyRuleArgs(Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, sourceText, indexParameters, accessors, generatedComment, defaultText, language2, ExtraTags);
-				PropertyRule rule = Rules().Properties.FindRule(args);
+				PropertyRule rule = Rules().PropertyRules.FindMatchingRule(args);
 				if (rule == null)
 				{
 					throw new InvalidOperationException("No default rule for properties found.");

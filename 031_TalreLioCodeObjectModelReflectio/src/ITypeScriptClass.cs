@@ -5,5 +5,6 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// </summary>
     public interface ITypeScriptClass : ITypeScriptType
     {
+        TypeScriptTypeCollection TypeParameters { get; }
     }
 }

@@ -5,5 +5,6 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// </summary>
     public interface ITypeScriptInterface : ITypeScriptType
     {
+        TypeScriptTypeCollection TypeParameters { get; }
     }
 }

@@ -145,6 +145,14 @@ namespace TalreLio.CodeObjectModel.Reflection
       }
     }
 
+    public System.Collections.Generic.IEnumerator<IIndexer> GetEnumerator()
+    {
+      for (int i = 0; i < _size; i++)
+      {
+        yield return _array[i];
+      }
+    }
+
     /// <summary>
     /// Searches the whole backing array, so it can match a slot past Count; Remove rejects such
     /// indexes.

@@ -128,6 +128,14 @@ namespace TalreLio.CodeObjectModel.Reflection
 				items[index] = value;
 			}
 		}
+
+		public System.Collections.Generic.IEnumerator<IMethod> GetEnumerator()
+		{
+			for (int i = 0; i < count; i++)
+			{
+				yield return items[i];
+			}
+		}
 		
 		/// <summary>
 		/// Searches the whole array, not just the first count slots, so callers must check the

@@ -163,6 +163,12 @@ namespace TalreLio.CodeObjectModel.Reflection {
 				this.items[index] = value;
 			}
 		}
+
+		public System.Collections.Generic.IEnumerator<IProperty> GetEnumerator() {
+			for (int i = 0; i < this.count; i++) {
+				yield return this.items[i];
+			}
+		}
 		
         /// <summary>
 		/// Searches for the specified <see cref="IMember" /> and returns the zero-based

@@ -1011,6 +1011,14 @@ namespace TalreLio.GhostDoc
 		}
 
 		/// <summary>
+		/// Makes this configuration a copy of the given one (through its Xml text).
+		/// </summary>
+		public void CopyFrom(RuleConfiguration source)
+		{
+			SetXmlText(source.GetXmlText());
+		}
+
+		/// <summary>
 		/// Determines if the rule configuration is built into the add-in.
 		/// </summary>
 		/// <param name="fileName">File name.</param>

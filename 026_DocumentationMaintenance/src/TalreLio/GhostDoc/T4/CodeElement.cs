@@ -124,8 +124,8 @@ namespace TalreLio.GhostDoc.T4
 				{
 					// Roslyn elements keep their flags only in this bit mask. The Is* properties
 					// read it instead of the bool fields whenever IsRoslynElement holds.
-					modifiers = roslynContext.LineIndex();
-					roslynName = roslynContext.Identifier();
+					modifiers = roslynContext.LineIndex;
+					roslynName = roslynContext.Identifier;
 
 					CodeMemberComment roslynReturnType = codeElementInfo as CodeMemberComment;
 					if (roslynReturnType != null)
@@ -140,14 +140,14 @@ namespace TalreLio.GhostDoc.T4
 					MemberDocumentation roslynMethod = codeElementInfo as MemberDocumentation;
 					if (roslynMethod != null)
 					{
-						isExtension = roslynMethod.IsExtension();
-						parameters = FillParameters(roslynMethod.ParameterRules());
-						typeParameters = FillTypeParameters(roslynMethod.TypeParameters2());
+						isExtension = roslynMethod.IsExtension;
+						parameters = FillParameters(roslynMethod.ParameterRules);
+						typeParameters = FillTypeParameters(roslynMethod.TypeParameters2);
 					}
 
 					var roslynIndexer = codeElementInfo as PropertyDocumentTemplate;
 					if (roslynIndexer != null)
-						parameters = FillParameters(roslynIndexer.GetParameterRules());
+						parameters = FillParameters(roslynIndexer.GetParameterRules);
 
 					var roslynProperty = codeElementInfo as CodeTypeElement;
 					if (roslynProperty != null)
@@ -1121,7 +1121,7 @@ namespace TalreLio.GhostDoc.T4
 				if (IsRoslynElement)
 				{
 					var member = codeElementInfo as MemberDocumentation;
-					return member != null && member.IsOperator();
+					return member != null && member.IsOperator;
 				}
 
 				var codeFunction = codeElementInfo as CodeFunction;
@@ -1314,7 +1314,7 @@ namespace TalreLio.GhostDoc.T4
 					var roslyn = codeElementInfo as PropertyDocumentTemplate;
 					if (roslyn != null)
 					{
-						return roslyn.IsReadable();
+						return roslyn.IsReadable;
 					}
 				}
 
@@ -1355,7 +1355,7 @@ namespace TalreLio.GhostDoc.T4
 					var roslyn = codeElementInfo as PropertyDocumentTemplate;
 					if (roslyn != null)
 					{
-						return roslyn.IsWritable();
+						return roslyn.IsWritable;
 					}
 				}
 
@@ -1464,7 +1464,7 @@ namespace TalreLio.GhostDoc.T4
 											for (int k = 0; k < attr.PositionalArguments.Count; ++k)
 											{
 												IExpression codeAttrArg = attr.PositionalArguments[k];
-												attribute.Arguments.Add(codeAttrArg.Evaluate());
+												attribute.Arguments.Add(Convert.ToString(codeAttrArg.Value));
 											}
 										}
 									}
@@ -1603,7 +1603,7 @@ namespace TalreLio.GhostDoc.T4
 
 		/// <summary>
 		/// Only getter parameters are collected, which are the index parameters of an indexer. If
-		/// reading Getter throws, the property gets no parameters. Languages other than C#, IL and
+		/// reading Getter throws, the property gets no parameters. Languages other than C#, C++ and
 		/// VB.NET give an empty array.
 		/// </summary>
 		private static Parameter[] FillParameters(CodeProperty prop, CodeLanguage codeLanguage)
@@ -1632,7 +1632,7 @@ namespace TalreLio.GhostDoc.T4
 			switch (codeLanguage)
 			{
 				case (CodeLanguage.CSharp):
-				case (CodeLanguage.Basic):
+				case (CodeLanguage.CPlusPlus):
 				{
 					if (getter != null)
 					{
@@ -1978,7 +1978,7 @@ namespace TalreLio.GhostDoc.T4
 		{
 			if(param != null)
 			{
-				if (codeLanguage == CodeLanguage.Basic)
+				if (codeLanguage == CodeLanguage.CPlusPlus && codeLanguage == CodeLanguage.CPlusPlus)
 				{
 					if (string.IsNullOrEmpty(param.Name))
 					{
@@ -2020,9 +2020,9 @@ namespace TalreLio.GhostDoc.T4
 			{
 				name = type as string;
 				// A cache hit returns the stored names directly and skips the see-also filtering.
-				if (ctx.GetParameterCache().Contains(name))
+				if (ctx.GetParameterCache().ContainsKey(name))
 				{
-					return ctx.GetParameterCache().GetTypesInNamespace(name);
+					return ctx.GetParameterCache()[name];
 				}
 
 				baseTypes = CodeDomHelper.GetBaseTypeFullNames(projectFile.FullName, type as string);
@@ -2030,9 +2030,9 @@ namespace TalreLio.GhostDoc.T4
 			else if (type is IClassInterface)
 			{
 				name = (type as IClassInterface).FullyQualifiedName;
-				if (ctx.GetParameterCache().Contains(name))
+				if (ctx.GetParameterCache().ContainsKey(name))
 				{
-					return ctx.GetParameterCache().GetTypesInNamespace(name);
+					return ctx.GetParameterCache()[name];
 				}
 
 				IParserService ps = (IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService));
@@ -2085,9 +2085,9 @@ namespace TalreLio.GhostDoc.T4
 				else if (type is CodeClass2)
 				{
 					name = (type as CodeClass2).FullName;
-					if (ctx.GetParameterCache().Contains(name))
+					if (ctx.GetParameterCache().ContainsKey(name))
 					{
-						return ctx.GetParameterCache().GetTypesInNamespace(name);
+						return ctx.GetParameterCache()[name];
 					}
 
 					baseTypes = CodeDomHelper.GetBaseTypeFullNames(type as CodeClass2);
@@ -2095,9 +2095,9 @@ namespace TalreLio.GhostDoc.T4
 				else if (type is CodeInterface2)
 				{
 					name = (type as CodeInterface2).FullName;
-					if (ctx.GetParameterCache().Contains(name))
+					if (ctx.GetParameterCache().ContainsKey(name))
 					{
-						return ctx.GetParameterCache().GetTypesInNamespace(name);
+						return ctx.GetParameterCache()[name];
 					}
 
 					baseTypes = CodeDomHelper.GetBaseTypeFullNames(type as CodeInterface2);
@@ -2105,9 +2105,9 @@ namespace TalreLio.GhostDoc.T4
 				else if (type is CodeStruct2)
 				{
 					name = (type as CodeStruct2).FullName;
-					if (ctx.GetParameterCache().Contains(name))
+					if (ctx.GetParameterCache().ContainsKey(name))
 					{
-						return ctx.GetParameterCache().GetTypesInNamespace(name);
+						return ctx.GetParameterCache()[name];
 					}
 
 					baseTypes = CodeDomHelper.GetBaseTypeFullNames(type as CodeStruct2);
@@ -2141,7 +2141,7 @@ namespace TalreLio.GhostDoc.T4
 			if (name != null)
 			{
 				// The result is cached even when it is empty.
-				ctx.GetParameterCache().AddTypesToNamespaceCache(name, ret);
+				ctx.GetParameterCache()[name] = ret;
 			}
 
 			return ret;

@@ -115,36 +115,36 @@ namespace TalreLio.GhostDoc.T4
             // Attributes always returns null for instances built by this constructor.
             if (paramArgs != null)
             {
-                _name = paramArgs.Parameter.Name;
+                _name = paramArgs.Name.Name;
                 _returnType = new ReturnType(
-                    paramArgs.ParameterType.FullName,
-                    paramArgs.ParameterType.IsNullable);
+                    paramArgs.TypeName.FullName,
+                    paramArgs.TypeName.IsNullable);
                 // Unlike the other constructors, kind starts at None and each modifier is OR-ed
                 // in, so several can combine. For example, In and Ref modifiers together yield In
                 // | Ref.
                 _kind = vsCMParameterKind.vsCMParameterKindNone;
                 
-                if ((paramArgs.Modifiers & ParameterModifiers.In) == ParameterModifiers.In)
+                if ((paramArgs.Modifiers & (int)ParameterModifier.In) == (int)ParameterModifier.In)
                 {
                     _kind |= vsCMParameterKind.vsCMParameterKindIn;
                 }
                 
-                if ((paramArgs.Modifiers & ParameterModifiers.Ref) == ParameterModifiers.Ref)
+                if ((paramArgs.Modifiers & (int)ParameterModifier.Ref) == (int)ParameterModifier.Ref)
                 {
                     _kind |= vsCMParameterKind.vsCMParameterKindRef;
                 }
                 
-                if ((paramArgs.Modifiers & ParameterModifiers.Output) == ParameterModifiers.Output)
+                if ((paramArgs.Modifiers & (int)ParameterModifier.Out) == (int)ParameterModifier.Out)
                 {
                     _kind |= vsCMParameterKind.vsCMParameterKindOut;
                 }
                 
-                if ((paramArgs.Modifiers & ParameterModifiers.Optional) == ParameterModifiers.Optional)
+                if ((paramArgs.Modifiers & (int)ParameterModifier.Optional) == (int)ParameterModifier.Optional)
                 {
                     _kind |= vsCMParameterKind.vsCMParameterKindOptional;
                 }
                 
-                if ((paramArgs.Modifiers & ParameterModifiers.Params) == ParameterModifiers.Params)
+                if ((paramArgs.Modifiers & (int)ParameterModifier.Params) == (int)ParameterModifier.Params)
                 {
                     _kind |= vsCMParameterKind.vsCMParameterKindParamArray;
                 }
@@ -201,7 +201,7 @@ namespace TalreLio.GhostDoc.T4
 				}
                 
                 // build return type
-                string fullName = CodeElement.GetTypeName(parameterInfo.ReturnType);
+                string fullName = CodeElement.ResolveFullTypeName(parameterInfo.ReturnType);
                 
                 // When no type name can be resolved, the empty default ReturnType is assigned
                 // below.
@@ -305,7 +305,7 @@ namespace TalreLio.GhostDoc.T4
                 }
                 
                 // build return type
-                string fullName = CodeElement.GetTypeName(parameterInfo.Type);
+                string fullName = CodeElement.ResolveFullTypeName(parameterInfo.Type);
                 
                 if (fullName != null)
                 {
@@ -388,14 +388,14 @@ namespace TalreLio.GhostDoc.T4
                 {
                     if (_codeParameter is IParameter parameter)
                     {
-                        _attributes = CodeElement.GetAttributes(parameter.Attributes);
+                        _attributes = CodeElement.FillAttributes(parameter.Attributes);
                     }
                     
                     // This is checked after IParameter, so its result wins if an object matches
                     // both.
                     if (_codeParameter is CodeParameter codeParameter)
                     {
-                        _attributes = CodeElement.GetAttributes(codeParameter.Attributes);
+                        _attributes = CodeElement.FillAttributes(codeParameter.Attributes);
                     }
                 }
 
