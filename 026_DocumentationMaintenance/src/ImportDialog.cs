@@ -655,7 +655,7 @@ namespace DocumentationMaintenance
             TreeNode node = _changesTreeView.Nodes.Add(text);
 
             //add extra data
-            node.Tag = new ImportItem(text, ImportItemType.Unknown, ImportItemAction.Nothing);
+            node.Tag = new ImportItem(text, ImportItemType.None, ImportItemAction.None);
 
             //update UI
             node.Checked = true;
@@ -684,7 +684,7 @@ namespace DocumentationMaintenance
             root.Nodes.Add(node);
 
             //add extra data
-            node.Tag = new ImportItem(text, ImportItemType.Unknown, ImportItemAction.Nothing);
+            node.Tag = new ImportItem(text, ImportItemType.None, ImportItemAction.None);
 
             //update UI
             node.Checked = true;
@@ -715,7 +715,7 @@ namespace DocumentationMaintenance
             node.Checked = @checked;
 
             //add extra data
-            node.Tag = new ImportItem(text, importItemType, ImportItemAction.Nothing);
+            node.Tag = new ImportItem(text, importItemType, ImportItemAction.None);
 
             return node;
         }
@@ -770,7 +770,7 @@ namespace DocumentationMaintenance
             node.Checked = true;
 
             //add extra data
-            node.Tag = new ImportItem(second, importItemType, ImportItemAction.Replace);
+            node.Tag = new ImportItem(second, importItemType, ImportItemAction.Update);
 
             return node;
         }
@@ -852,7 +852,7 @@ namespace DocumentationMaintenance
                 {
                     // Delete items start checked, which means "keep". They are removed only if the
                     // user unchecks them.
-                    TreeNode child = this.AddTreeNode(node, o.ToString(), importItemType, ImportItemAction.Delete, _COLOR_BLUE);
+                    TreeNode child = this.AddTreeNode(node, o.ToString(), importItemType, ImportItemAction.Remove, _COLOR_BLUE);
                 }
             }
         }
@@ -951,7 +951,7 @@ namespace DocumentationMaintenance
                 }
                 // This node is not passed to the importer as an item. It only sets
                 // _include_missing_online_templates while the tree is collected.
-                node = this.AddBlackTreeNode(master, message, ImportItemType.RuleOrder, true);
+                node = this.AddBlackTreeNode(master, message, ImportItemType.PriorityOption, true);
             }
             else
             {
@@ -980,7 +980,7 @@ namespace DocumentationMaintenance
                 {
                     foreach (Rule rule in _compareResult.RulesOnlyInSource)
                     {
-                        this.AddRuleNode(node, rule, ImportItemType.RuleNew, ImportItemAction.Add, _COLOR_GREEN);
+                        this.AddRuleNode(node, rule, ImportItemType.RuleOnlyInSource, ImportItemAction.Add, _COLOR_GREEN);
                     }
                 }
             }
@@ -1005,7 +1005,7 @@ namespace DocumentationMaintenance
 
                 foreach (Rule rule in _compareResult.NewerSourceRules)
                 {
-                    this.AddRuleNode(node, rule, ImportItemType.RuleUpdate, ImportItemAction.Add, _COLOR_RED);
+                    this.AddRuleNode(node, rule, ImportItemType.ModifiedSourceRule, ImportItemAction.Add, _COLOR_RED);
                 }
 
                 //an unchecked parent passes its state on to the rules below it
@@ -1036,7 +1036,7 @@ namespace DocumentationMaintenance
 
                 foreach (Rule rule in _compareResult.OldButModifiedSourceRules)
                 {
-                    this.AddRuleNode(node, rule, ImportItemType.RuleUpdate, ImportItemAction.Add, _COLOR_RED);
+                    this.AddRuleNode(node, rule, ImportItemType.ModifiedSourceRule, ImportItemAction.Add, _COLOR_RED);
                 }
             }
             if ((_compareResult.RulesOnlyInTarget.Count > 0) && !_auto_missing_check)
@@ -1057,7 +1057,7 @@ namespace DocumentationMaintenance
                 {
                     foreach (Rule rule in _compareResult.RulesOnlyInTarget)
                     {
-                        this.AddRuleNode(node, rule, ImportItemType.RuleRemove, ImportItemAction.Delete, _COLOR_BLUE);
+                        this.AddRuleNode(node, rule, ImportItemType.RuleOnlyInTarget, ImportItemAction.Remove, _COLOR_BLUE);
                     }
                 }
             }
@@ -1092,22 +1092,22 @@ namespace DocumentationMaintenance
             if (_compareResult.NullAsTextDifferentInSource)
             {
                 this.AddTreeNode(node, "Null represented as",
-                    _configToImport.Options.NullAsText, ImportItemType.SettingsNullInComment);
+                    _configToImport.Options.NullAsText, ImportItemType.OptionNullAsText);
             }
             if (_compareResult.FalseAsTextDifferentInSource)
             {
                 this.AddTreeNode(node, "False represented as",
-                    _configToImport.Options.FalseAsText, ImportItemType.SettingsFalseInComment);
+                    _configToImport.Options.FalseAsText, ImportItemType.OptionFalseAsText);
             }
             if (_compareResult.TrueAsTextDifferentInSource)
             {
                 this.AddTreeNode(node, "True represented as",
-                    _configToImport.Options.TrueAsText, ImportItemType.SettingsTrueInComment);
+                    _configToImport.Options.TrueAsText, ImportItemType.OptionTrueAsText);
             }
             if (_compareResult.InitialCommentCustomTextDifferentInSource)
             {
                 this.AddTreeNode(node, "Custom text",
-                    _configToImport.Options.InitialCommentCustomText, ImportItemType.SettingsCustomText);
+                    _configToImport.Options.InitialCommentCustomText, ImportItemType.OptionInitialCommentCustomText);
             }
         }
 
@@ -1124,9 +1124,9 @@ namespace DocumentationMaintenance
 
             AddDefaultImportNode("Acronyms", _compareResult.AcronymsOnlyInSource, _compareResult.AcronymsOnlyInTarget, ImportItemType.Acronym);
             AddDefaultImportNode("Abbreviations", _compareResult.AbbreviationsOnlyInSource, _compareResult.AbbreviationsOnlyInTarget, ImportItemType.Abbreviation);
-            AddDefaultImportNode("SummaryOverrides", _compareResult.SummaryOverridesOnlyInSource, _compareResult.SummaryOverridesOnlyInTarget, ImportItemType.SummaryOverride);
-            AddDefaultImportNode("\"Of the\" trigger words", _compareResult.OfTheTriggersOnlyInSource, _compareResult.OfTheTriggersOnlyInTarget, ImportItemType.TriggerWord);
-            AddDefaultImportNode("\"Of the\" prefix words", _compareResult.OfTheAdjectivesOnlyInSource, _compareResult.OfTheAdjectivesOnlyInTarget, ImportItemType.PrefixWord);
+            AddDefaultImportNode("SummaryOverrides", _compareResult.SummaryOverridesOnlyInSource, _compareResult.SummaryOverridesOnlyInTarget, ImportItemType.SummaryOverrides);
+            AddDefaultImportNode("\"Of the\" trigger words", _compareResult.OfTheTriggersOnlyInSource, _compareResult.OfTheTriggersOnlyInTarget, ImportItemType.OfTheTrigger);
+            AddDefaultImportNode("\"Of the\" prefix words", _compareResult.OfTheAdjectivesOnlyInSource, _compareResult.OfTheAdjectivesOnlyInTarget, ImportItemType.OfTheAdjective);
             AddDefaultImportNode("\"No the\" words", _compareResult.NoTheWordsOnlyInSource, _compareResult.NoTheWordsOnlyInTarget, ImportItemType.NoTheWord);
             AddDefaultImportNode("Non-breaking words", _compareResult.NonBreakingWordsOnlyInSource, _compareResult.NonBreakingWordsOnlyInTarget, ImportItemType.NonBreakingWord);
             AddRulesImportNode("Rules");
@@ -1164,17 +1164,17 @@ namespace DocumentationMaintenance
                 switch (item.Type)
                 {
                     // Group headers and master nodes carry Unknown and add nothing themselves.
-                    case ImportItemType.Unknown:
+                    case ImportItemType.None:
                     {
                         //ignore
                     }
                     break;
 
                     //options node handling
-                    case ImportItemType.SettingsFalseInComment:
-                    case ImportItemType.SettingsTrueInComment:
-                    case ImportItemType.SettingsNullInComment:
-                    case ImportItemType.SettingsCustomText:
+                    case ImportItemType.OptionFalseAsText:
+                    case ImportItemType.OptionTrueAsText:
+                    case ImportItemType.OptionNullAsText:
+                    case ImportItemType.OptionInitialCommentCustomText:
                     {
                         // Option values are replaced only when checked. An unchecked option keeps
                         // the current value.
@@ -1184,7 +1184,7 @@ namespace DocumentationMaintenance
                         }
                     }
                     break;
-                    case ImportItemType.RuleOrder:
+                    case ImportItemType.PriorityOption:
                     {
                         switch (_importConfigMode)
                         {
@@ -1210,13 +1210,13 @@ namespace DocumentationMaintenance
                         switch (item.Action)
                         {
                             case ImportItemAction.Add:
-                            case ImportItemAction.Replace:
+                            case ImportItemAction.Update:
                                 if (node.Checked)
                                 {
                                     list.Add(item);
                                 }
                                 break;
-                            case ImportItemAction.Delete:
+                            case ImportItemAction.Remove:
                                 //unchecked items are removed
                                 if (!node.Checked)
                                 {
