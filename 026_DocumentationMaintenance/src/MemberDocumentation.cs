@@ -213,13 +213,13 @@ namespace DocumentationMaintenance
 		{
 			if(SourceSymbol != null)
 			{
-				if(MethodSymbolAccessor.MethodSymbolType.IsAssignableFrom(SourceSymbol.GetType()))
+				if(MethodSymbolAccessor.MethodSymbolType().IsAssignableFrom(SourceSymbol.GetType()))
 				{
 					defaultText = InheritedDocCommentHelper.GetWithRoslyn(SourceSymbol, semanticModel, commentLanguage);
 					ApiTopicWriter topicWriter = (ApiTopicWriter)ServiceManager.Services.GetService(typeof(ApiTopicWriter));
 
-					object returnType = MethodSymbolAccessor.ReturnTypeProperty.GetValue(SourceSymbol, null);
-					int methodKind = (int)MethodSymbolAccessor.MethodKindProperty.GetValue(SourceSymbol, null);
+					object returnType = MethodSymbolAccessor.ReturnTypeProperty().GetValue(SourceSymbol, null);
+					int methodKind = (int)MethodSymbolAccessor.MethodKindProperty().GetValue(SourceSymbol, null);
 					if(methodKind == MethodKindConstructor)
 					{
 						_isConstructor = true;
@@ -231,15 +231,15 @@ namespace DocumentationMaintenance
 						// returning a type named Money becomes "implicit operator Money".
 						if(identifier == "op_Implicit" && returnType != null)
 						{
-							identifier = "implicit operator " + SymbolReflection.NameProperty.GetValue(returnType, null);
+							identifier = "implicit operator " + SymbolReflection.NameProperty().GetValue(returnType, null);
 						}
 						else if(identifier == "op_Explicit" && returnType != null)
 						{
-							identifier = "explicit operator " + SymbolReflection.NameProperty.GetValue(returnType, null);
+							identifier = "explicit operator " + SymbolReflection.NameProperty().GetValue(returnType, null);
 						}
 						else if(returnType != null)
 						{
-							identifier = "operator " + SymbolReflection.NameProperty.GetValue(returnType, null);
+							identifier = "operator " + SymbolReflection.NameProperty().GetValue(returnType, null);
 						}
 						else
 						{
@@ -249,22 +249,22 @@ namespace DocumentationMaintenance
 					else if(methodKind == MethodKindUserDefinedOperator)
 					{
 						_isOperator = true;
-						identifier = "operator " + (string)SymbolReflection.NameProperty.GetValue(SourceSymbol, null);
+						identifier = "operator " + (string)SymbolReflection.NameProperty().GetValue(SourceSymbol, null);
 					}
 
-					_isExtension = (bool)MethodSymbolAccessor.IsExtensionMethodProperty.GetValue(SourceSymbol, null);
+					_isExtension = (bool)MethodSymbolAccessor.IsExtensionMethodProperty().GetValue(SourceSymbol, null);
 
 					ExtraTags = topicWriter.GetMemberMappings(
 						method,
-						SymbolReflection.DeclaringSyntaxReferencesProperty.GetValue(SourceSymbol, null) as IEnumerable,
+						SymbolReflection.DeclaringSyntaxReferencesProperty().GetValue(SourceSymbol, null) as IEnumerable,
 						commentLanguage);
 
 					_genericParameters = topicWriter.ToStringArray(
-						MethodSymbolAccessor.TypeParametersProperty.GetValue(SourceSymbol, null));
+						MethodSymbolAccessor.TypeParametersProperty().GetValue(SourceSymbol, null));
 
 					// For void methods, or when no return type is available, ReturnType and
 					// IsReturnNullable keep the values set by the base constructor.
-					if(!(bool)MethodSymbolAccessor.ReturnsVoidProperty.GetValue(SourceSymbol, null) && returnType != null)
+					if(!(bool)MethodSymbolAccessor.ReturnsVoidProperty().GetValue(SourceSymbol, null) && returnType != null)
 					{
 						ReturnType = topicWriter.GetTrimmedName(returnType);
 						// Async methods returning Task<T> are documented with T, so Task<Int32>
@@ -272,10 +272,10 @@ namespace DocumentationMaintenance
 						// Task stays "Task".
 						if((lineIndex & (int)MemberModifiers.Async) == (int)MemberModifiers.Async)
 						{
-							if(SymbolReflection.NameProperty.GetValue(returnType, null).ToString() == "Task")
+							if(SymbolReflection.NameProperty().GetValue(returnType, null).ToString() == "Task")
 							{
 								IEnumerable typeArguments =
-									NamedTypeReflection.TypeArgumentsProperty.GetValue(returnType, null) as IEnumerable;
+									NamedTypeReflection.TypeArgumentsProperty().GetValue(returnType, null) as IEnumerable;
 								if(typeArguments != null)
 								{
 									foreach(object typeArgument in typeArguments)
@@ -293,7 +293,7 @@ namespace DocumentationMaintenance
 					}
 
 					IEnumerable parameters =
-						MethodSymbolAccessor.ParametersProperty.GetValue(SourceSymbol, null) as IEnumerable;
+						MethodSymbolAccessor.ParametersProperty().GetValue(SourceSymbol, null) as IEnumerable;
 					if(parameters != null)
 					{
 						// The array is sized from the collection's Length and filled in
@@ -305,7 +305,7 @@ namespace DocumentationMaintenance
 						while(enumerator.MoveNext())
 						{
 							object param = enumerator.Current;
-							string name = (string)SymbolReflection.NameProperty.GetValue(param, null);
+							string name = (string)SymbolReflection.NameProperty().GetValue(param, null);
 							string typeFullName = string.Empty;
 							object parameterType = ParameterSymbolReflection.GetSymbolType().GetValue(param, null);
 							if(parameterType != null)

@@ -93,14 +93,14 @@ namespace DocumentationMaintenance
 		/// <param name="caseSensite">if set to <see langword="true"/>, names are case sensitive.</param>
 		private static void AddExceptionFromExpression( Dictionary<string, ICollection<string>> results, IMember currentMember,
 			IExpression basis, bool caseSensite ) {
-			// Only throws inside a catch block are collected, found either through the direct
-			// parent block or any catch ancestor; other throws are ignored.
+			// Only throws inside a catch block or inside an invocation are collected; other throws
+			// are ignored.
 			if( basis.ExpressionType == ExpressionType.Throw ) {
 				// add exceptions by throw statements
 				if( basis.Identifiers != null ) {
 					if( basis.Identifiers.Count > 0 ) {
 						if( ( basis.ParentBlock != null && basis.ParentBlock.StatementType == StatementType.Catch )
-							|| basis.FindByTypeFromParent( ExpressionType.Catch ) != null ) {
+							|| basis.FindByTypeFromParent( ExpressionType.Invocation ) != null ) {
 							// try to determine the type of the value thrown
 							string exceptionTypeName = GetExceptionTypeNameFromThrowStatement( currentMember, basis );
 							// as last option take the name of the identifier
@@ -238,10 +238,10 @@ namespace DocumentationMaintenance
 					if( ieCol != null ) {
 						for( int count = ieCol.Count, i = 0; i < count; i++ ) {
 							IExpression ie = ieCol[i];
-							if( ie.ExpressionType == ExpressionType.MethodParameter ) {
+							if( ie.ExpressionType == ExpressionType.Argument ) {
 								IExpression oie = ie.FindByType( ExpressionType.MemberInitializer );
 								if( oie != null ) {
-									IExpression uie = ie.FindByType( ExpressionType.UnknownValue );
+									IExpression uie = ie.FindByType( ExpressionType.Unknown );
 									if( uie != null ) {
 										string text = oie != null ? oie.ToString() : uie.ToString();
 										if( text != null ) {
@@ -272,7 +272,7 @@ namespace DocumentationMaintenance
 								// One argument can contribute twice, once through an initializer
 								// and once through a member call, which contributes only the name
 								// of its last identifier.
-								IExpression mc = ie.FindByType( ExpressionType.MemberCallingExpression );
+								IExpression mc = ie.FindByType( ExpressionType.MemberAccess );
 								if( mc != null ) {
 									if( mc.Identifiers != null ) {
 										if( mc.Identifiers.Count > 0 ) {
