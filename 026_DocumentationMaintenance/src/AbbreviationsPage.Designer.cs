@@ -147,7 +147,7 @@ namespace DocumentationMaintenance
                 {
                     foreach (var key in abbreviation.Keys)
                     {
-                        abbreviations.Add(key.ToString(), abbreviation[key.ToString()]);                        
+                        abbreviations.Include(key.ToString(), abbreviation[key.ToString()]);                        
                     }
                 }
             }

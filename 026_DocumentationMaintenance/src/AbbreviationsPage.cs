@@ -77,7 +77,7 @@ namespace DocumentationMaintenance
             // With no abbreviations in the configuration, the grid keeps its previous table.
             if (abbreviations != null)
             {
-                propertiesUlrtaGrid.DataSource = GetPropertiesDataTable(abbreviations.ToNameValueCollection());
+                propertiesUlrtaGrid.DataSource = GetPropertiesDataTable(abbreviations.GetIncluded());
             }
         }
 

@@ -107,7 +107,7 @@ namespace DocumentationMaintenance
             base.OnDeactivate();
 
             AcronymList.Clear();
-            AcronymList.AddRange(c_ctlAcronymsEditor.Items.GetStrings());
+            AcronymList.Include(c_ctlAcronymsEditor.Items.GetStrings());
         }
         
         private void c_ctlAcronymsEditor_Changed(object sender, System.EventArgs e)

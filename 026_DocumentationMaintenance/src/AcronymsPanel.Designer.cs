@@ -95,14 +95,14 @@ namespace DocumentationMaintenance {
             Acronyms acronyms = this.ruleConfiguration.Acronyms;
             if (acronyms != null) {
                 acronyms.Clear();
-                acronyms.Add(acronymsEditor.Items.GetStrings());
+                acronyms.Include(acronymsEditor.Items.GetStrings());
             }
         }
         private void LoadAcronyms(RuleConfiguration ruleConfiguration) {
             Acronyms acronyms = ruleConfiguration.Acronyms;
             if (acronyms != null) {
                 this.acronymsEditor.Items.Clear();
-                this.acronymsEditor.Items.SetRange(acronyms.ToArray());
+                this.acronymsEditor.Items.SetRange(acronyms.GetIncluded());
             }
         }
     }

@@ -96,7 +96,7 @@ namespace DocumentationMaintenance
                             FileFunctions.ClearReadOnlyFile(ruleFile, false);
 
                             RuleConfiguration ruleConfiguration = new RuleConfiguration();
-                            ruleConfiguration.SetNodes(ruleFile.RuleSet.Rules);
+                            ruleConfiguration.CopyFrom(ruleFile.Configuration);
 
                             using (OptionsDialog form = new OptionsDialog(ruleFile, ruleConfiguration, dialogSelection))
                             {
@@ -107,7 +107,7 @@ namespace DocumentationMaintenance
                                     // other result saves nothing.
                                     SelfInstanceHolder009.Apply(ruleFile, ValueHolder31.GetValue());
 
-                                    ruleFile.RuleSet.SetNodes(ruleConfiguration.Rules);
+                                    ruleFile.Configuration.CopyFrom(ruleConfiguration);
 
                                     ruleFile.Save();
                                 }

@@ -386,10 +386,10 @@ namespace DocumentationMaintenance
             }
             try
             {
-                RuleConfigurationFile ruleConfigurationFile = RuleConfigurationFile.Create(str);
+                RuleConfigurationFile ruleConfigurationFile = new RuleConfigurationFile(str);
                 // Extension checking is off so a file chosen under "All files" can still be read.
                 ruleConfigurationFile.ValidateFilenameExtension = false;
-                ruleConfigurationFile.Deserialize();
+                ruleConfigurationFile.Load();
                 using (ImportDialog importDialog = new ImportDialog())
                 {
                     importDialog.CurrentRules = ruleConfigurationFile.Configuration;

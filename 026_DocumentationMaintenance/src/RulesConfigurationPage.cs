@@ -46,8 +46,8 @@ namespace DocumentationMaintenance
                 {
                     // Built on first use and then reused for every later add, so the metadata is
                     // loaded at most once per page.
-                    this.metaInfoManager = RuleMetaInfoManager.CreateRuleMetaInfo();
-                    this.metaInfoManager.Load(typeof(ConstructorDefaultRule));
+                    this.metaInfoManager = new RuleMetaInfoManager();
+                    this.metaInfoManager.Add(typeof(ConstructorDefaultRule).Assembly);
                 }
                 return this.metaInfoManager;
             }
@@ -156,7 +156,7 @@ namespace DocumentationMaintenance
             e.Rule = addRuleDlg.Rule;
             if (e.Rule != null)
             {
-                DialogResult editResult = new EditRuleDialog { Rule = e.Rule, MetaInfo = this.MetaInfo.GetContinuedRuleMetaInfo(e.Rule), SelectDisplayNameOnStartup = true }.ShowDialog();
+                DialogResult editResult = new EditRuleDialog { Rule = e.Rule, MetaInfo = this.MetaInfo.GetMetaInfo(e.Rule), SelectDisplayNameOnStartup = true }.ShowDialog();
                 if (editResult == DialogResult.OK)
                 {
                     this.OnContentChanged(EventArgs.Empty);

@@ -280,7 +280,7 @@ namespace DocumentationMaintenance {
                 if(values != null) {
                     // Names are unique in the table, so each key carries exactly one summary.
                     foreach(string name in values.AllKeys) {
-                        overrides.Add(name, values[name]);
+                        overrides.Include(name, values[name]);
                     }
                 }
             }
@@ -293,7 +293,7 @@ namespace DocumentationMaintenance {
             SummaryOverrides overrides = configuration.SummaryOverrides;
 
             if(overrides != null) {
-                overridesGrid.DataSource = CreateOverridesTable(overrides.Items);
+                overridesGrid.DataSource = CreateOverridesTable(overrides.GetIncluded());
             }
         }
 
