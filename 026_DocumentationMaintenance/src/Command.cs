@@ -30,7 +30,7 @@ namespace DocumentationMaintenance {
 		public void ShowConfigurationDialog(EnvDTE._DTE dte, OptionType option) {
 			// The name is a system-wide mutex, so a second Visual Studio instance finds it already
 			// created and gets false in ownsMutex.
-			this.configurationMutex = new System.Threading.Mutex(true, this.Package.FullName, out this.ownsMutex);
+			this.configurationMutex = new System.Threading.Mutex(true, GetType().FullName, out this.ownsMutex);
 			// Another instance has the dialog open, so only the warning is shown and that instance
 			// keeps the mutex.
 			if (!this.ownsMutex) {
@@ -48,13 +48,13 @@ namespace DocumentationMaintenance {
 						if (configFile != null) {
 							// Called with false before the dialog and with true after it. Keep the
 							// two calls paired around the modal dialog.
-							TalreLio.GhostDoc.Timers.Instance.Disable(configFile, false);
+							configFile.AutomaticRefreshEnabled = false;
 
-							RuleConfiguration currentConfig = Globals.GetRuleConfiguration();
+							RuleConfiguration currentConfig = configFile.Configuration;
 							using (SolutionOptionsPage dlg = new SolutionOptionsPage(configFile, currentConfig, option))
 								dlg.ShowDialog(this.GetWinWrapper());
 
-							TalreLio.GhostDoc.Timers.Instance.Disable(configFile, true);
+							configFile.AutomaticRefreshEnabled = true;
 						}
 					}
 			}

@@ -244,7 +244,7 @@ namespace DocumentationMaintenance
         private void OnRemovingRule(object sender, RuleTreeCancelEventArgs e)
         {
             if (MessageBox.Show(this, String.Format(
-                "Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.Name),
+                "Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.RuleDisplayText),
                 TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, MessageBoxButtons.YesNo) != DialogResult.Yes)
             {
                 // Any answer other than Yes, including closing the box, cancels the removal.

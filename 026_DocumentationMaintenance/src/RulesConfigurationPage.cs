@@ -193,7 +193,7 @@ namespace DocumentationMaintenance
         {
             // Any answer but Yes cancels the removal, and settings are marked changed only after
             // confirmation.
-            if (MessageBox.Show(String.Format("Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.Name), "GhostDoc", MessageBoxButtons.YesNo) != DialogResult.Yes)
+            if (MessageBox.Show(String.Format("Are you sure you want to remove the rule{0}\"{1}\"?", Environment.NewLine, e.Rule.RuleDisplayText), "GhostDoc", MessageBoxButtons.YesNo) != DialogResult.Yes)
             {
                 e.Cancel = true;
                 return;
