@@ -35,10 +35,10 @@ namespace DocumentationMaintenance
 
                     if (selectedWord != null)
                     {
-                        windowHandle.Text = String.Format(
+                        WindowHelper2.UpdateMenuCommandText(windowHandle, String.Format(
                             CultureInfo.CurrentCulture,
                             AddToSolutionDictionaryMessage,
-                            selectedWord.Word);
+                            selectedWord.Word));
                     }
 
                     return OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED;

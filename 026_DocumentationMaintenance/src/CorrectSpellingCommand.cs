@@ -218,7 +218,7 @@ namespace DocumentationMaintenance
 
 						EnvDTE80.DTE2 owner2 = ApplicationObject;
 						string wordText = we.Word;
-						bool camelWord = (we.Flags == ParsedWordFlags.CamelWord);
+						bool camelWord = (we.Flags == ParsedWordFlags.InSourceSymbol);
 						string newWord = OnRenameToDialog(owner2,
 							wordText,
 							camelWord);
@@ -262,7 +262,7 @@ namespace DocumentationMaintenance
 						// ask for new word
 						newWord = OnRenameToDialog(dte,
 							we.Word,
-							we.Flags == ParsedWordFlags.CamelWord);
+							we.Flags == ParsedWordFlags.InSourceSymbol);
 					}
 
 					if (newWord == null)
@@ -322,7 +322,7 @@ namespace DocumentationMaintenance
 
 							// For camel-case words, the old and new words and the region can widen
 							// to the whole identifier and its scope.
-							if (we.Flags == ParsedWordFlags.CamelWord)
+							if (we.Flags == ParsedWordFlags.InSourceSymbol)
 							{
 								GetIdentifiersFromWordWithinScope(we,
 									pf,
@@ -854,7 +854,7 @@ namespace DocumentationMaintenance
 					PrepareForRenameMember(ref im);
 
 					IdentifierHelper.GetIdentifiersFromMember(im,
-						ref ic);
+						out ic);
 
 					member = im;
 				}
@@ -866,7 +866,7 @@ namespace DocumentationMaintenance
 					{
 						IdentifierHelper.GetIdentifiersFromType(pf,
 							icb,
-							ref ic);
+							out ic);
 					}
 					else
 					{
@@ -875,7 +875,7 @@ namespace DocumentationMaintenance
 						if (ins != null)
 						{
 							IdentifierHelper.GetIdentifiersFromNamespace(ins,
-								ref ic);
+								out ic);
 						}
 					}
 				}

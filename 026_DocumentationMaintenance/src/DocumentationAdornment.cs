@@ -573,7 +573,7 @@ namespace DocumentationMaintenance
                 if (anchorLine != null)
                 {
                     view.DisplayTextLineContainingBufferPosition(
-                        anchorLine.Start, anchorLine.TextTop - view.ViewportTop, ViewRelativePosition.TextTop);
+                        anchorLine.Start, anchorLine.TextTop - view.ViewportTop, ViewRelativePosition.Top);
                 }
                 else
                 {

@@ -458,11 +458,9 @@ namespace DocumentationMaintenance
 
 					if(configurationFile != null)
 					{
-						RuleConfiguration configuration = RuleConfiguration.LoadConfiguration();
+						RuleConfiguration configuration = new RuleConfiguration();
 
-						// Relies on RuleFiles holding at least one entry; only the first one is
-						// imported.
-						configuration.ImportRuleFile(configurationFile.RuleFiles[0]);
+						configuration.SetXmlText(configurationFile.Configuration.GetXmlText());
 
 						SelectTemplateForm form = new SelectTemplateForm(configuration, removeDefaultCommentsLibraryFilePath);
 
@@ -535,9 +533,9 @@ namespace DocumentationMaintenance
 
 					if(configurationFile != null)
 					{
-						RuleConfiguration configuration = RuleConfiguration.LoadConfiguration();
+						RuleConfiguration configuration = new RuleConfiguration();
 
-						configuration.ImportRuleFile(configurationFile.RuleFiles[0]);
+						configuration.SetXmlText(configurationFile.Configuration.GetXmlText());
 
 						SelectTemplateForm form = new SelectTemplateForm(configuration, synchronizeMemberCommentsLibraryFilePath);
 

@@ -144,7 +144,7 @@ namespace DocumentationMaintenance
                     {
                         // The combo index is cast directly to RunState, so the combo's item order
                         // must match the RunState values.
-                        command.SetRunState((RunState)classComboEditor.SelectedIndex);
+                        command.Scope = (RunState)classComboEditor.SelectedIndex;
                         command.HandleCommand(IntPtr.Zero, IntPtr.Zero);
                     }
                 }

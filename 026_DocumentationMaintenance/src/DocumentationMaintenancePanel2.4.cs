@@ -308,8 +308,8 @@ namespace DocumentationMaintenance
                         TalreLio.GhostDoc.RuleConfiguration ruleConfiguration =
                             new TalreLio.GhostDoc.RuleConfiguration();
 
-                        ruleConfiguration.CopyFrom(
-                            ruleConfigurationFile.Configuration);
+                        ruleConfiguration.SetXmlText(
+                            ruleConfigurationFile.Configuration.GetXmlText());
 
                         using (TalreLio.GhostDoc.Gui.SelectTemplateForm selectTemplateForm =
                                     new SelectTemplateForm(ruleConfiguration, removeDefaultCommentsLibraryPath))

@@ -1199,7 +1199,7 @@ namespace DocumentationMaintenance
 							generator = CodeElementFactory.CreateCodeElement(context, scope, null, codeLanguage, false, true);
 							// Without the commented-scope table, a scope counts as missing when
 							// the generator produces an empty comment.
-							isMissing = generator != null && string.IsNullOrEmpty(generator.GeneratedComment());
+							isMissing = generator != null && string.IsNullOrEmpty(generator.GeneratedComment);
 						}
 						if (isMissing)
 						{

@@ -170,7 +170,7 @@ namespace DocumentationMaintenance
 
 					if (project != null)
 					{
-						if (project.Language == Languages.Other)
+						if (project.Language == ProjectLanguage.Unknown)
 						{
 							// Returning here leaves items null. The finally block still stops the
 							// animation, and the outer finally clears the running flag.
@@ -296,7 +296,7 @@ namespace DocumentationMaintenance
 			// Raised after AddRange so listeners see the new adornments.
 			if (AdornmentManager.Instance().AdornmentsByFile.ContainsKey(_fileName))
 			{
-				AdornmentManager.Instance().AdornmentsByFile[_fileName].RaiseChanged();
+				AdornmentManager.Instance().AdornmentsByFile[_fileName].ScheduleUpdate();
 			}
 		}
 

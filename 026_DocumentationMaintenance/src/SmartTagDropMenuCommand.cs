@@ -21,6 +21,9 @@ namespace DocumentationMaintenance
     /// </summary>
     internal class SmartTagDropMenuCommand : AddinAbstractCommand
 	{
+		[DllImport("user32.dll")]
+		private static extern int ClientToScreen(IntPtr hWnd, ref POINT point);
+
 		public SmartTagDropMenuCommand()
 		{
 			commandId = 8222u;
@@ -88,7 +91,7 @@ namespace DocumentationMaintenance
 
 				if (doc != null)
 				{
-					filePath = doc.GetPath();
+					filePath = doc.FullName;
 				}
 			}
 			catch (Exception)
@@ -130,14 +133,14 @@ namespace DocumentationMaintenance
 						pointOfView
 					);
 
-					ActiveViewNative.ActiveViewInfo screenPoint = default(ActiveViewNative.ActiveViewInfo);
+					POINT screenPoint = default(POINT);
 
 					screenPoint.x = pointOfView[0].x;
 					screenPoint.y = pointOfView[0].y;
 
 					// GetPointOfLineColumn yields coordinates relative to the view window, and
 					// ShowContextMenu needs screen coordinates.
-					int converted = ActiveViewNative.ClientToScreen(view.GetWindowHandle(), ref screenPoint);
+					int converted = ClientToScreen(view.GetWindowHandle(), ref screenPoint);
 
 					pt.X = screenPoint.x;
 					pt.Y = screenPoint.y;

@@ -32,7 +32,7 @@ namespace DocumentationMaintenance
         /// </summary>
         [Export]
         [Name("SpellingAdornment")]
-        [Order(Before = PredefinedAdornmentLayers.Text, After = PredefinedAdornmentLayers.SelectionAndProvisionHighlight)]
+        [Order(Before = PredefinedAdornmentLayers.Text, After = PredefinedAdornmentLayers.Selection)]
         public AdornmentLayerDefinition SpellingAdornmentLayer;
 
         public void TextViewCreated(IWpfTextView textView)

@@ -310,6 +310,14 @@ namespace DocumentationMaintenance
     }
 
     /// <summary>
+    /// Gets the font the row is drawn and measured with: the item's font, taken once.
+    /// </summary>
+    private Font GetItemFont()
+    {
+      return font ?? (font = Font);
+    }
+
+    /// <summary>
     /// Draws the list item.
     /// </summary>
     /// <param name="e">A <see cref="System.Windows.Forms.DrawListViewSubItemEventArgs"/> object that contains the data needed to draw the item.</param>

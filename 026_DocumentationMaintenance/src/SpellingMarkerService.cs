@@ -202,8 +202,8 @@ namespace DocumentationMaintenance
                                                               }));
           AddMarkerForView(filePath, textView);
           marker = markers[0];
-          client.TextView(textView);
-          client.Marker(marker);
+          client.TextView = textView;
+          client.Marker = marker;
         }
       }
 

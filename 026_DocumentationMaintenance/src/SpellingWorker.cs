@@ -431,6 +431,16 @@ namespace DocumentationMaintenance
 			return false;
 		}
 
+		/// <summary>
+		/// True for a solution or project file itself: such a file is no source file, so it is not
+		/// put into an empty project to be checked.
+		/// </summary>
+		private static bool IsSprl(string fileName)
+		{
+			IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
+			return projectService != null && (projectService.IsSupportedSolution(fileName) || projectService.IsSupportedProject(fileName));
+		}
+
 		private ProjectFileCollection GetProjectFileCollection()
 		{
 			ProjectFileCollection projectFiles = null;

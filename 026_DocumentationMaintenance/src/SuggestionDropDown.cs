@@ -306,7 +306,7 @@ namespace DocumentationMaintenance {
                     if ((this.suggestions.Count > this.selectedSuggestionIndex)) {
                         string replacement = this.suggestions[this.selectedSuggestionIndex];
                         using (CorrectSpellingCommand command = new CorrectSpellingCommand()) {
-                            command.CorrectWord(this.wordElement, replacement);
+                            command.OnCorrectSpelling(this.wordElement, replacement);
                         }
                     }
                 }
@@ -323,7 +323,7 @@ namespace DocumentationMaintenance {
                 using (CorrectSpellingCommand command = new CorrectSpellingCommand()) {
                     // Uses the same command as a correction, with a null replacement in place of a
                     // suggestion.
-                    command.CorrectWord(this.wordElement, null);
+                    command.OnCorrectSpelling(this.wordElement, null);
                 }
             }
             catch  {

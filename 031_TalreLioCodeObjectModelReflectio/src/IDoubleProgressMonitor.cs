@@ -11,5 +11,13 @@ namespace TalreLio.CodeObjectModel.Reflection
         void TotalBeginProgress(int totalProgress);
         void TotalWorked();
         void TotalDone();
+
+        /// <summary>
+        /// Starts progress over totalProgress steps and returns the id that Worked(int, int) and
+        /// Done(int) must pass.
+        /// </summary>
+        int BeginProgress(int totalProgress);
+        void Worked(int callerId, int progress);
+        void Done(int callerId);
     }
 }

@@ -14,12 +14,7 @@ namespace Infragistics.Win
             this.FontData = new FontData();
         }
 
-        /// <summary>Second colour of a gradient background.</summary>
-        public Color BackColor2 { get; set; }
-
         public Color ForeColorDisabled { get; set; }
-
-        public Color BorderColor { get; set; }
 
         /// <summary>Base colour of a 3-D border.</summary>
         public Color BorderColor3DBase { get; set; }
@@ -48,15 +43,15 @@ namespace Infragistics.Win
 
         public VAlign ImageVAlign { get; set; }
 
-        public Alpha BackColorAlpha { get; set; }
-
-        public Alpha BorderAlpha { get; set; }
-
         public Alpha ThemedElementAlpha { get; set; }
 
         public Alpha ImageBackgroundAlpha { get; set; }
 
         public Alpha ImageAlpha { get; set; }
+
+        public TextTrimming TextTrimming { get; set; }
+
+        public GradientAlignment BackGradientAlignment { get; set; }
 
         /// <summary>Whether these settings win over the application's style resources.</summary>
         public bool ForceApplyResources { get; set; }
@@ -71,11 +66,6 @@ namespace Infragistics.Win
         public void ResetBackColor()
         {
             this.BackColor = Color.Empty;
-        }
-
-        public void ResetBackColor2()
-        {
-            this.BackColor2 = Color.Empty;
         }
 
         /// <summary>Shows these settings on <paramref name="control"/> (called before it paints); settings left empty keep the control's own.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Infragistics.Win.AppearanceBase (Infragistics NetAdvantage, not served by any registry): the colours every appearance has.
+// Stand-in for Infragistics.Win.AppearanceBase (Infragistics NetAdvantage, not served by any registry): the colours and alphas every appearance has.
 namespace Infragistics.Win
 {
     using System.Drawing;
@@ -8,5 +8,19 @@ namespace Infragistics.Win
         public Color BackColor { get; set; }
 
         public Color ForeColor { get; set; }
+
+        /// <summary>Second colour of a gradient background.</summary>
+        public Color BackColor2 { get; set; }
+
+        public Color BorderColor { get; set; }
+
+        public Alpha BackColorAlpha { get; set; }
+
+        public Alpha BorderAlpha { get; set; }
+
+        public void ResetBackColor2()
+        {
+            this.BackColor2 = Color.Empty;
+        }
     }
 }

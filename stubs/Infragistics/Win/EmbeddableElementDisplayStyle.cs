@@ -4,6 +4,6 @@ namespace Infragistics.Win
     public enum EmbeddableElementDisplayStyle
     {
         Default,
-        VisualStudio
+        VisualStudio2005
     }
 }

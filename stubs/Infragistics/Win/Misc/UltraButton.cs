@@ -38,6 +38,10 @@ namespace Infragistics.Win.Misc
 
         public DefaultableBoolean UseOsThemes { get; set; }
 
+        public string StyleLibraryName { get; set; }
+
+        public IUIElementDrawFilter DrawFilter { get; set; }
+
         public Size ImageSize { get; set; } = new Size(16, 16);
 
         public Color BackColorInternal

@@ -118,6 +118,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public string StyleLibraryName { get; set; }
 
+        public IUIElementDrawFilter DrawFilter { get; set; }
+
         public string StyleSetName { get; set; }
 
         public bool IsInEditMode { get; private set; }

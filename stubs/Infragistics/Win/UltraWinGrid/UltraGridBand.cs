@@ -41,6 +41,9 @@ namespace Infragistics.Win.UltraWinGrid
 
         public bool UseRowLayout { get; set; }
 
+        /// <summary>The number of lines each row of the band takes.</summary>
+        public int LevelCount { get; set; } = 1;
+
         /// <summary>Whether the headers of column groups show (the stand-in has no column groups).</summary>
         public bool GroupHeadersVisible { get; set; }
 

@@ -58,6 +58,10 @@ namespace Infragistics.Win.UltraWinGrid
 
         public int Width { get; set; }
 
+        public DefaultableBoolean AllowRowFiltering { get; set; }
+
+        public RowLayoutColumnInfo RowLayoutColumnInfo { get; } = new RowLayoutColumnInfo();
+
         public int MinWidth { get; set; }
 
         public int MaxWidth { get; set; }

@@ -25,6 +25,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public GroupByBox GroupByBox { get; } = new GroupByBox();
 
+        public ScrollBounds ScrollBounds { get; set; }
+
         public AddNewBox AddNewBox { get; } = new AddNewBox();
 
         public ValueListsCollection ValueLists { get; } = new ValueListsCollection();

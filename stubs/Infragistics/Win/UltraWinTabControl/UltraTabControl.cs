@@ -73,6 +73,8 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public DefaultableBoolean UseOsThemes { get; set; }
 
+        public DefaultableBoolean UseFlatMode { get; set; }
+
         public string StyleSetName { get; set; }
 
         public string StyleLibraryName { get; set; }

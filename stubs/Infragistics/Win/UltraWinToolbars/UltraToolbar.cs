@@ -17,6 +17,8 @@ namespace Infragistics.Win.UltraWinToolbars
 
         public int DockedRow { get; set; }
 
+        public System.Drawing.Point FloatingLocation { get; set; }
+
         public int DockedColumn { get; set; }
 
         public DockedPosition DockedPosition { get; set; }

@@ -43,6 +43,8 @@ namespace Infragistics.Win.UltraWinToolbars
 
         public IUIElementDrawFilter DrawFilter { get; set; }
 
+        public string StyleLibraryName { get; set; }
+
         public int DesignerFlags { get; set; }
 
         public int ShowFullMenusDelay { get; set; }

@@ -321,11 +321,11 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 
 				if (!match && ruleInherited)
 				{
-					string codeState = this.createDocumentationMaintenance.GeneratedComment();
+					string codeState = this.createDocumentationMaintenance.GeneratedComment;
 
 					try
 					{
-						this.createDocumentationMaintenance.SetCodeState(null);
+						this.createDocumentationMaintenance.GeneratedComment = null;
 
 						this.inheritedXmlDoc = this.createDocumentationMaintenance.DefaultText();
 
@@ -339,7 +339,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 					}
 					finally
 					{
-						this.createDocumentationMaintenance.SetCodeState(codeState);
+						this.createDocumentationMaintenance.GeneratedComment = codeState;
 					}
 				}
 			}
@@ -387,11 +387,11 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 
 						if (!match && ruleInherited)
 						{
-							string codeState = this.createDocumentationMaintenance.GeneratedComment();
+							string codeState = this.createDocumentationMaintenance.GeneratedComment;
 
 							try
 							{
-								this.createDocumentationMaintenance.SetCodeState(null);
+								this.createDocumentationMaintenance.GeneratedComment = null;
 
 								this.inheritedXmlDoc = this.createDocumentationMaintenance.DefaultText();
 
@@ -405,7 +405,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 							}
 							finally
 							{
-								this.createDocumentationMaintenance.SetCodeState(codeState);
+								this.createDocumentationMaintenance.GeneratedComment = codeState;
 							}
 						}
 					}
@@ -435,7 +435,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 		{
 			if (string.IsNullOrWhiteSpace(this.code))
 			{
-				this.code = this.createDocumentationMaintenance != null ? this.createDocumentationMaintenance.GeneratedComment() : null;
+				this.code = this.createDocumentationMaintenance != null ? this.createDocumentationMaintenance.GeneratedComment : null;
 			}
 
 			if (!string.IsNullOrWhiteSpace(this.code))
@@ -466,7 +466,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 				}
 			}
 
-			this.code = this.createDocumentationMaintenance != null ? this.createDocumentationMaintenance.GeneratedComment() : null;
+			this.code = this.createDocumentationMaintenance != null ? this.createDocumentationMaintenance.GeneratedComment : null;
 
 			if (string.IsNullOrWhiteSpace(this.code))
 			{
@@ -520,7 +520,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 
 		public bool MatchSync(object codeObject)
 		{
-			this.code = this.createDocumentationMaintenance.GeneratedComment();
+			this.code = this.createDocumentationMaintenance.GeneratedComment;
 
 			if (string.IsNullOrWhiteSpace(this.code) || this.code.IndexOf(RemoveNonDocsExclude1) >= 0 || this.code.IndexOf(RemoveNonDocsExclude2) >= 0)
 			{
@@ -531,7 +531,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 			{
 				try
 				{
-					this.createDocumentationMaintenance.SetCodeState(null);
+					this.createDocumentationMaintenance.GeneratedComment = null;
 
 					string memberSignatureTemplateLibraryFilePath = ((IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService))).GetProperty("SyncWithMemberSignatureTemplateLibraryFilePath", string.Empty);
 
@@ -565,7 +565,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 				}
 				finally
 				{
-					this.createDocumentationMaintenance.SetCodeState(this.code);
+					this.createDocumentationMaintenance.GeneratedComment = this.code;
 				}
 			}
 
@@ -591,7 +591,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 
 		public bool MatchGenerated()
 		{
-			this.code = this.createDocumentationMaintenance.GeneratedComment();
+			this.code = this.createDocumentationMaintenance.GeneratedComment;
 
 			if (string.IsNullOrWhiteSpace(this.code))
 			{
@@ -661,11 +661,11 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 
 		private bool IsInheritedDocumentation()
 		{
-			string codeState = this.createDocumentationMaintenance.GeneratedComment();
+			string codeState = this.createDocumentationMaintenance.GeneratedComment;
 
 			try
 			{
-				this.createDocumentationMaintenance.SetCodeState(null);
+				this.createDocumentationMaintenance.GeneratedComment = null;
 
 				this.inheritedXmlDoc = this.createDocumentationMaintenance.DefaultText();
 
@@ -701,7 +701,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 			}
 			finally
 			{
-				this.createDocumentationMaintenance.SetCodeState(codeState);
+				this.createDocumentationMaintenance.GeneratedComment = codeState;
 			}
 
 			return false;
@@ -720,11 +720,11 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 				}
 			}
 
-			string codeState = this.createDocumentationMaintenance.GeneratedComment();
+			string codeState = this.createDocumentationMaintenance.GeneratedComment;
 
 			try
 			{
-				this.createDocumentationMaintenance.SetCodeState(null);
+				this.createDocumentationMaintenance.GeneratedComment = null;
 
 				string templateLibraryFilePath = ((IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService))).GetProperty("RemoveDefaultCommentsTemplateLibraryFilePath", string.Empty);
 
@@ -778,7 +778,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 			}
 			finally
 			{
-				this.createDocumentationMaintenance.SetCodeState(codeState);
+				this.createDocumentationMaintenance.GeneratedComment = codeState;
 			}
 
 			return false;
@@ -788,7 +788,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 		{
 			try
 			{
-				XmlDocument document = RoslynHelper.CreateXmlDocument(xml, DocCommentSource.OtherSource);
+				XmlDocument document = XmlUtility.CreateXmlDocument(xml, DocCommentSource.OtherSource);
 
 				if (document != null)
 				{
@@ -1328,7 +1328,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 					if (ruleConfigurationFile != null)
 					{
 						temporaryLibrary = new RuleConfiguration();
-						temporaryLibrary.Merge(ruleConfigurationFile.Get());
+						temporaryLibrary.SetXmlText(ruleConfigurationFile.Configuration.GetXmlText());
 
 						using (SelectTemplateForm selectTemplateForm = new SelectTemplateForm(temporaryLibrary, templateFilePath))
 						{

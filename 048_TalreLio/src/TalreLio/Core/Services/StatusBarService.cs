@@ -54,6 +54,8 @@ namespace TalreLio.Core.Services
         }
 
         private bool isSet = false;
+        private int actionId = 0;
+        private static Random random = new Random();
 
         #region IStatusBarService members
 
@@ -143,6 +145,39 @@ namespace TalreLio.Core.Services
             Message = label;
             this.total = totalProgress;
             OnStartProgress(EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Returns a random id from 1 to 99. Only the matching Worked and Done overloads act on it,
+        /// and a later call replaces the id.
+        /// </summary>
+        public int BeginProgress(int totalProgress)
+        {
+            this.value = 0;
+            SetProgressBar(true, Message, 0, totalProgress);
+            this.total = totalProgress;
+            OnStartProgress(EventArgs.Empty);
+            actionId = random.Next(1, 100);
+            return actionId;
+        }
+
+        /// <summary>
+        /// Calls from any caller other than the latest BeginProgress(int) are ignored.
+        /// </summary>
+        public void Worked(int callerId, int progress)
+        {
+            if (actionId != callerId) {
+                return;
+            }
+            Worked(progress);
+        }
+
+        public void Done(int callerId)
+        {
+            if (actionId != callerId) {
+                return;
+            }
+            Done();
         }
 
         public void Worked(string text, int progress)
