@@ -3,6 +3,7 @@ namespace DocumentationMaintenance
 {
     using Infragistics.Win;
     using Infragistics.Win.AppStyling;
+    using Infragistics.Win.AppStyling.Runtime;
     using Infragistics.Win.UltraWinGrid;
     using TalreLio.Core;
     using TalreLio.Core.Services;

@@ -12,7 +12,6 @@ using ActiproSoftware.Text.Languages.Xml;
 using ActiproSoftware.Text.Languages.Xml.Implementation;
 using ActiproSoftware.Text;
 using ActiproSoftware.Text.Parsing;
-using ActiproSoftware.SyntaxEditor;
 
 namespace DocumentationMaintenance
 {
@@ -81,7 +80,7 @@ namespace DocumentationMaintenance
 			myNoteEditor.Document.Language = xmlSyntaxLanguage;
 
             // Removed after the resolver is registered, so the language has no IParser service.
-            xmlSyntaxLanguage.UnregisterService<IParser>();
+            xmlSyntaxLanguage.UnregisterService<ActiproSoftware.Text.Parsing.IParser>();
 			
 			myNoteEditor.Text = content;
 			// Subscribed only after the initial text is loaded, so filling the editor with the

@@ -238,7 +238,7 @@ namespace DocumentationMaintenance
                     {
                         text = xmlElement.GetAttribute("name");
                     }
-                    if (StringExtension.IsNullOrWhiteSpace(text))
+                    if (StringExtensions.IsEmptyOrWhiteSpace(text))
                     {
                         return ReflectionUtility.GetReflectionFileName(item) + ".htm";
                     }
@@ -272,7 +272,7 @@ namespace DocumentationMaintenance
         /// </summary>
         private static object FindObjectAtCursor(EditPoint editPoint, IProjectFile currentFile, ICompilationUnit compilationUnit)
         {
-            int row = editPoint.Row;
+            int row = editPoint.Line;
             int num = editPoint.LineCharOffset - 1;
             if (num < 0)
             {
@@ -497,7 +497,7 @@ namespace DocumentationMaintenance
                 if (disableVBC || disableCPP)
                 {
                     FileUtilityService.GetContentFromFile(Path.Combine(workingFolder, "Styles\\lw-code.css"), out string input);
-                    if (!input.IsNullOrWhiteSpace())
+                    if (!input.IsEmptyOrWhiteSpace())
                     {
                         if (disableVBC)
                         {
