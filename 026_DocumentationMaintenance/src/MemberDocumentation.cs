@@ -118,7 +118,7 @@ namespace DocumentationMaintenance
 		                           bool comment,
 		                           bool insert) :
 			base(parent, method, commentLanguage,
-			     method.Access, method.Name, method.FullName, method.Type,
+			     method.Access, method.DocComment, method.Name, method.Type,
 			     comment, insert)
 		{
 			projectFile = parent.GetProjectFile();

@@ -8,9 +8,9 @@ using Microsoft.VisualStudio.TextTemplating;
 namespace DocumentationMaintenance
 {
     /// <summary>
-    /// The host the T4 engine runs the rules' templates in: templates see the engine and the
-    /// package (TalreLio.GhostDoc.T4.Context) and run in the current AppDomain, so the context the
-    /// comment builders fill is the one the template reads.
+    /// The host the T4 engine runs the rules' templates in: templates see the T4 engine, the
+    /// rule engine and this package (TalreLio.GhostDoc.T4.Context) and run in the current
+    /// AppDomain, so the context the comment builders fill is the one the template reads.
     /// </summary>
     public class TextTemplatingHost : ITextTemplatingEngineHost
     {
@@ -25,8 +25,9 @@ namespace DocumentationMaintenance
                 return new string[]
                 {
                     typeof(Uri).Assembly.Location,
+                    typeof(TextTransformation).Assembly.Location,
                     typeof(TalreLio.GhostDoc.Rule).Assembly.Location,
-                    typeof(TalreLio.GhostDoc.T4.Context).Assembly.Location,
+                    typeof(TextTemplatingHost).Assembly.Location,
                 };
             }
         }
