@@ -186,6 +186,15 @@ namespace DocumentationMaintenance
 		}
 
 		/// <summary>
+		/// Makes the given template library the rules this generator reads (the maintenance
+		/// window's sync and default-comment checks); null loads the configured rules again.
+		/// </summary>
+		public void AddTemporaryLibraryPath(RuleConfiguration library)
+		{
+			ruleConfiguration = library;
+		}
+
+		/// <summary>
 		/// Gets existing comments completely merged into one string.
 		/// </summary>
 		/// <param name="codeModel">Code model representation.</param>
