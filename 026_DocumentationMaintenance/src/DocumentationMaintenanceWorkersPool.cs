@@ -116,9 +116,12 @@ namespace DocumentationMaintenance
             }
         }
 
+        /// <summary>
+        /// The workers run only while maintenance can run and the editor hints are on.
+        /// </summary>
         private static bool IsEnabled()
         {
-            return DocumentationMaintenanceService.IsEditorHintEnabled();
+            return DocumentationMaintenanceService.CanRunMaintenance() && DocumentationMaintenanceService.IsEditorHintEnabled();
         }
 
         /// <summary>
@@ -221,7 +224,8 @@ namespace DocumentationMaintenance
         /// </summary>
         public void AddFile(string fileName, bool prioritize, bool clearCache)
         {
-            if (!IsEnabled() || _stop || !DocumentLocator.TryOpenDocument(fileName) || IsFileQueued(fileName))
+            // Only the hints setting is checked here, as PreviewCommentWorkersPool.AddFile does.
+            if (!DocumentationMaintenanceService.IsEditorHintEnabled() || _stop || !DocumentLocator.TryOpenDocument(fileName) || IsFileQueued(fileName))
             {
                 return;
             }
