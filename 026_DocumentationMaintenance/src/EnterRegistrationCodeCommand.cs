@@ -30,7 +30,7 @@ namespace DocumentationMaintenance
       }
       catch (Exception ex)
       {
-        VsPackage.Instance.LogException("EnterRegistrationCodeCommandImplementation -> Execute exception", ex);
+        TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogExceptionHandler("EnterRegistrationCodeCommandImplementation -> Execute exception", ex);
       }
     }
   }

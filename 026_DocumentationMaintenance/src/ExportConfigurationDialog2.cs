@@ -7,9 +7,6 @@ namespace DocumentationMaintenance
     using System.Drawing;
     using System.Resources;
     using System.Windows.Forms;
-    using Acme.GhostDoc;
-    using Acme.GhostDoc.Gui;
-    using Acme.GhostDoc.Gui.Controls;
     using TalreLio.GhostDoc;
     using TalreLio.GhostDoc.Gui;
     using TalreLio.GhostDoc.Gui.Controls;

@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
 		public PropertyDocumentTemplate(ProjectFileContext context,
 			CodeProperty member, CodeLanguage language, bool isCSS,
 			bool maskTodo)
-			: base(context, member, language, member.DocComment, member.FullName, member.Name, member.Type, isCSS, maskTodo)
+			: base(context, member, language, member.Access, member.DocComment, member.Name, member.Type, isCSS, maskTodo)
 		{
 			accessors = CodeDomHelper.GetPropertyAccessors(member);
 

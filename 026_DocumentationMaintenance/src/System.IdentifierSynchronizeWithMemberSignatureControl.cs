@@ -330,9 +330,8 @@ namespace DocumentationMaintenance
 
 					if (rule != null)
 					{
-						rule.Load();
-						RuleConfiguration tempRule = rule.Configuration;
-						tempRule.ActiveTemplateLibraryFile = rule.FilePath;
+						RuleConfiguration tempRule = new RuleConfiguration();
+						tempRule.Load(rule.FilePath);
 						SelectTemplateForm templateSelectionForm = new SelectTemplateForm(tempRule, this.statusText);
 
 						try
