@@ -70,11 +70,16 @@ namespace TalreLio.Tests
             Assert.DoesNotContain("{CC2D43FA", string.Join("\n", lines));
         }
 
-        // Creates the package in this process as the host does and returns its configuration file.
-        private static IOleCommandTarget Load(out RuleConfigurationFile configuration, StandInDte dte = null)
+        // Creates the package in this process as the host does and returns its configuration file: a copy of the user's in the
+        // test's folder. The package watches its file; a reload that reads it half-written (other tests and runs write the user's)
+        // shows a message box from the watcher's thread, whose X11 calls then block the test's.
+        private IOleCommandTarget Load(out RuleConfigurationFile configuration, StandInDte dte = null)
         {
             var package = (VsPackage)VisualStudioHost.CreatePackage(typeof(VsPackage).Assembly.Location, typeof(VsPackage).FullName, dte ?? new StandInDte(), new StandInShell());
-            configuration = package.RuleConfigurationFile;
+            package.RuleConfigurationFile.AutomaticRefreshEnabled = false;
+            File.Copy(package.RuleConfigurationFile.FilePath, Path.Combine(dir, "Configuration.gdc"));
+            configuration = package.RuleConfigurationFile = new RuleConfigurationFile(Path.Combine(dir, "Configuration.gdc"));
+            configuration.Load();
             return package;
         }
 
@@ -93,14 +98,23 @@ namespace TalreLio.Tests
         }
 
         // Waits for the next modal form of the named type and runs the action on it (the form is closed if it throws);
-        // the result tells what went wrong (null: the form came and the action ran).
+        // the result tells what went wrong (null: the form came and the action ran). Other modal forms still open after
+        // a minute are named (title, a message box's text) and closed, so that the test fails instead of waiting for ever.
         private static Func<string> Answer(string formType, Action<Form> action)
         {
             string error = formType + " was not shown";
+            DateTime limit = DateTime.Now.AddMinutes(1);
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && f.GetType().Name == formType);
+                Form[] shown = Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToArray();
+                Form form = shown.FirstOrDefault(f => f.GetType().Name == formType);
+                if (form == null && shown.Length > 0 && DateTime.Now > limit)
+                {
+                    timer.Stop();
+                    error += " within a minute; open: " + string.Join("; ", shown.Select(f => f.GetType().Name + " \"" + f.Text + "\" " + f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f)));
+                    foreach (Form open in Enumerable.Reverse(shown)) open.Close();
+                }
                 if (form == null) return;
                 timer.Stop();
                 error = null;
@@ -178,8 +192,6 @@ namespace TalreLio.Tests
             var saved = new RuleConfigurationFile(configuration.FilePath);
             saved.Load();
             Assert.Equal("<c>yes</c>", saved.Configuration.Options.TrueAsText);
-            saved.Configuration.Options.TrueAsText = "<c>true</c>";
-            saved.Save();
         }
 
         // The configuration command (8200) offers to start again from the default configuration; choosing it rewrites the file.
@@ -216,17 +228,17 @@ namespace TalreLio.Tests
         [Fact]
         public void ViewGeneratedXmlUnpacksTheHelpTemplate()
         {
-            string[] before = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*");
             string arguments = string.Format("\"{0}\" \"{1}\" TalreLio.GhostDoc.VsPackage \"{2}\" --caret \"{3}:7:20\" --group {4} 8221",
                 RemoteLoaderTests.Out("VisualStudioHost.exe"), RemoteLoaderTests.Out("DocComments.dll"), Path.Combine(dir, "Demo.sln"), Path.Combine(dir, "Calc.cs"), Group);
-            using (Process host = Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            var start = new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            start.EnvironmentVariables["TMPDIR"] = dir; // the host's temp folder: other runs on the machine make folders of that name too
+            using (Process host = Process.Start(start))
             {
                 Assert.Contains("command 8221: executed (0)", host.StandardOutput.ReadToEnd());
                 Assert.True(host.WaitForExit(120000));
             }
-            string preview = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*").Except(before).Single();
+            string preview = Directory.GetDirectories(dir, "TalreLio.GhostDoc`*").Single();
             Assert.True(File.Exists(Path.Combine(preview, "Theme", "FlatGray.theme")));
-            Directory.Delete(preview, true);
         }
     
         // Check for updates (8211) asks the update service's stand-in, serving this build: the version it offers (the shared
@@ -301,9 +313,6 @@ namespace TalreLio.Tests
             saved.Load();
             Assert.Equal("<c>yes</c>", saved.Configuration.Options.TrueAsText);
             Assert.True(saved.Configuration.Acronyms.IsAcronym("QUAX"));
-            saved.Configuration.Options.TrueAsText = "<c>true</c>";
-            saved.Configuration.Acronyms.Remove("QUAX");
-            saved.Save();
         }
 
         // Build help (8226) with HTML Help Workshop (its compiler's stand-in as HHC.EXE where the code looks for it) and the
