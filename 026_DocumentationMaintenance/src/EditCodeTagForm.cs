@@ -7,7 +7,6 @@ namespace DocumentationMaintenance
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
-    using ActiproSoftware.SyntaxEditor;
     internal class EditCodeTagForm : Form
     {
         

@@ -9,7 +9,7 @@ namespace ActiproSoftware.Text.Implementation
     {
         private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
 
-        protected void RegisterService<T>(T service)
+        internal void RegisterService<T>(T service)
             where T : class
         {
             services[typeof(T)] = service;

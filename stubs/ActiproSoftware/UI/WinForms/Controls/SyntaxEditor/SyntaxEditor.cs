@@ -25,6 +25,8 @@ namespace ActiproSoftware.UI.WinForms.Controls.SyntaxEditor
 
         public bool IsCurrentLineHighlightingEnabled { get; set; }
 
+        public bool IsDelimiterHighlightingEnabled { get; set; }
+
         public bool IsIndicatorMarginVisible { get; set; }
 
         public bool IsLineNumberMarginVisible { get; set; }

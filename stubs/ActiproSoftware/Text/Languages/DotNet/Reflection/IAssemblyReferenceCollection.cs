@@ -1,0 +1,12 @@
+// Stand-in for ActiproSoftware.Text.Languages.DotNet.Reflection.IAssemblyReferenceCollection (a code editor library; not served on NuGet for net48 here):
+// the assemblies a project assembly references, by name.
+namespace ActiproSoftware.Text.Languages.DotNet.Reflection
+{
+    public interface IAssemblyReferenceCollection
+    {
+        /// <summary>Adds the core library (mscorlib).</summary>
+        void AddMsCorLib();
+
+        void Add(string assemblyName);
+    }
+}
