@@ -421,7 +421,7 @@ namespace DocumentationMaintenance {
 						// Let's dig this a bit...
 						string fileName = FileUtilityService.GetProjectItemFilePath(projectItem);
 						if (fileName != null) {
-							if (FileUtility.IsValidFileName(fileName)) {
+							if (FileUtilityService.IsValidFileName(fileName)) {
 								// Need the ProjectFile seeing as the current project couldn't get found...
 								ProjectFileCollection projectFilesFromFileName = projectService.GetProjectFilesByFileName(fileName);
 								if (projectFilesFromFileName != null) {
@@ -472,7 +472,7 @@ namespace DocumentationMaintenance {
 			try {
 				if (monitor != null) {
 					monitor.BeginProgress("Parsing...", 1);
-					monitor.Worked("Processing \"" + CaptionCuttingUtil.CropFilename(actualProjectFile.FullName + "\"", 50), 1);
+					monitor.Worked("Processing \"" + WindowHelper2.ShortenPath(actualProjectFile.FullName + "\"", 50), 1);
 					monitor.TotalWorked();
 				}
 
