@@ -95,7 +95,7 @@ namespace DocumentationMaintenance
             this.cancelButton.TabIndex = 8;
             this.cancelButton.Text = "Cancel";
             this.cancelButton.Click += new System.EventHandler(CancelButton_Click);
-            SingletonHolder0592.Apply(this.titleTextBox, ValueHolder17.Get());
+            SingletonHolder0592.SetBackColor(this.titleTextBox, ValueHolder17.Get());
             this.titleTextBox.Location = new System.Drawing.Point(8, 73);
             this.titleTextBox.Name = "TitleTextBox";
             this.titleTextBox.Size = new System.Drawing.Size(326, 22);
@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
             this.urlLabel.Size = new System.Drawing.Size(76, 13);
             this.urlLabel.TabIndex = 1;
             this.urlLabel.Text = "&cref Attribute:";
-            SingletonHolder0592.Apply(this.urlTextBox, ValueHolder17.Get());
+            SingletonHolder0592.SetBackColor(this.urlTextBox, ValueHolder17.Get());
             this.urlTextBox.Location = new System.Drawing.Point(8, 26);
             this.urlTextBox.Name = "UrlTextBox";
             this.urlTextBox.Size = new System.Drawing.Size(326, 22);
