@@ -32,7 +32,6 @@ namespace DocumentationMaintenance
                 form.websiteLinkLabel = NewLink(form, 90, 110, "WebsiteLinkLabel", "https://vendor.example/", form.OnWebsiteLinkClicked);
                 form.supportLinkLabel = NewLink(form, 90, 128, "SupportLinkLabel", "mailto:support@vendor.example", form.OnSupportLinkClicked);
                 form.licenseGroupBox = new GroupBox { Location = new Point(12, 152), Size = new Size(376, 110), Name = "LicenseGroupBox", Text = "License" };
-                form.licenseGroupBox.Layout += form.OnGroupBoxLayout;
                 form.Controls.Add(form.licenseGroupBox);
                 form.licenseStatusLabel = NewLabel(form.licenseGroupBox, 12, 20, "LicenseStatusLabel", string.Empty);
                 form.licenseDetailsLabel = NewLabel(form.licenseGroupBox, 12, 42, "LicenseDetailsLabel", string.Empty);
@@ -42,6 +41,8 @@ namespace DocumentationMaintenance
                 form.activateLinkLabel = NewLink(form.licenseGroupBox, 12, 84, "ActivateLinkLabel", null, form.OnActivateLinkClicked);
                 form.activateLinkLabel.Text = "Enter license code...";
                 form.activateLinkLabel.Visible = false;
+                // Subscribed once the box holds its labels, which the handler lays out.
+                form.licenseGroupBox.Layout += form.OnGroupBoxLayout;
                 form.systemInfoButton = NewButton(form, 12, 274, "SystemInfoButton", "&System Info...", form.OnSystemInfoButtonClick);
                 form.registerButton = NewButton(form, 232, 274, "RegisterButton", "&Register...", form.OnRegisterButtonClick);
                 form.closeButton = NewButton(form, 313, 274, "CloseButton", "Close", null);
