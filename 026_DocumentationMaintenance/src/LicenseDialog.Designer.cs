@@ -247,14 +247,24 @@ namespace DocumentationMaintenance
             }
         }
 
-        /// <summary>Whether the product is licensed: the package's own licence check decides.</summary>
+        /// <summary>
+        /// Whether the product is licensed: the package's own licence check decides; a missing licence
+        /// component (FileNotFoundException, as the package's other checks treat it) means it is not.
+        /// </summary>
         private sealed class QueryPlanner
         {
             public static readonly QueryPlanner Default = new QueryPlanner();
 
             public bool Invoke(LicenseDialog form)
             {
-                return MachineIdentity.HasLicense();
+                try
+                {
+                    return MachineIdentity.HasLicense();
+                }
+                catch (System.IO.FileNotFoundException)
+                {
+                    return false;
+                }
             }
         }
 
