@@ -148,9 +148,8 @@ namespace DocumentationMaintenance
                 form.isBusy = false;
                 if (activated)
                 {
-                    form.isCompleted = true;
-                    form.statusLabel.Text = "The license was activated.";
-                    form.closeTimer.Start();
+                    // The licence is in force once the package's own check confirms it.
+                    form.pollTimer.Start();
                 }
                 else
                 {
@@ -160,17 +159,18 @@ namespace DocumentationMaintenance
             }
         }
 
-        /// <summary>While the dialog is open, closes it once the product is licensed.</summary>
+        /// <summary>After an activation, waits until the package's check finds the licence, then closes the dialog.</summary>
         private sealed class PollTimerHandler
         {
             public static readonly PollTimerHandler Instance = new PollTimerHandler();
 
             public void Invoke(LicenseDialog form, object sender, EventArgs e)
             {
-                if (!form.isCompleted && !form.isBusy && form.IsActivated())
+                if (!form.isCompleted && form.IsActivated())
                 {
                     form.pollTimer.Stop();
                     form.isCompleted = true;
+                    form.statusLabel.Text = "The license was activated.";
                     form.closeTimer.Start();
                 }
             }
@@ -213,7 +213,7 @@ namespace DocumentationMaintenance
             }
         }
 
-        /// <summary>Shown: focuses the name, or the code once a name is given, and starts polling.</summary>
+        /// <summary>Shown: focuses the name, or the code once a name is given.</summary>
         private sealed class InstanceHolder0843
         {
             public static readonly InstanceHolder0843 Shared = new InstanceHolder0843();
@@ -221,7 +221,6 @@ namespace DocumentationMaintenance
             public void Invoke(LicenseDialog form, object sender, EventArgs e)
             {
                 (form.userNameTextBox.TextBox.Text.Length == 0 ? form.userNameTextBox.TextBox : form.licenseKeyTextBox.TextBox).Focus();
-                form.pollTimer.Start();
             }
         }
 
