@@ -7,7 +7,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace VisualStudio.StandIn
 {
-    public class StandInTrackProjectDocuments : IVsTrackProjectDocuments2
+    public class StandInTrackProjectDocuments : IVsTrackProjectDocuments2, SVsTrackProjectDocuments
     {
         private readonly Dictionary<uint, IVsTrackProjectDocumentsEvents2> sinks = new Dictionary<uint, IVsTrackProjectDocumentsEvents2>();
         private uint lastCookie;
