@@ -21,6 +21,7 @@ namespace TalreLio.Tests
     {
         private static readonly Guid Group = new Guid("0c6a1f5e-3b8d-4f5a-9a2e-6d7c1b4e8f20");
         private readonly string dir = Path.Combine(Path.GetTempPath(), "docpkg" + Guid.NewGuid().ToString("N"));
+        private VsPackage loaded;
 
         public DocPackageTests()
         {
@@ -36,6 +37,7 @@ namespace TalreLio.Tests
 
         public void Dispose()
         {
+            if (loaded != null) loaded.RuleConfigurationFile.AutomaticRefreshEnabled = false; // Load (8198) watches the user's file again
             ServiceManager.Services.UnloadAllServices();
             Directory.Delete(dir, true);
         }
@@ -70,16 +72,15 @@ namespace TalreLio.Tests
             Assert.DoesNotContain("{CC2D43FA", string.Join("\n", lines));
         }
 
-        // Creates the package in this process as the host does and returns its configuration file: a copy of the user's in the
-        // test's folder. The package watches its file; a reload that reads it half-written (other tests and runs write the user's)
-        // shows a message box from the watcher's thread, whose X11 calls then block the test's.
+        // Creates the package in this process as the host does and returns its configuration file: the configuration it loaded,
+        // saved in the test's folder. The package watches its file; a reload that reads it half-written (other tests and runs
+        // write the user's) shows a message box from the watcher's thread, whose X11 calls then block the test's.
         private IOleCommandTarget Load(out RuleConfigurationFile configuration, StandInDte dte = null)
         {
-            var package = (VsPackage)VisualStudioHost.CreatePackage(typeof(VsPackage).Assembly.Location, typeof(VsPackage).FullName, dte ?? new StandInDte(), new StandInShell());
+            var package = loaded = (VsPackage)VisualStudioHost.CreatePackage(typeof(VsPackage).Assembly.Location, typeof(VsPackage).FullName, dte ?? new StandInDte(), new StandInShell());
             package.RuleConfigurationFile.AutomaticRefreshEnabled = false;
-            File.Copy(package.RuleConfigurationFile.FilePath, Path.Combine(dir, "Configuration.gdc"));
-            configuration = package.RuleConfigurationFile = new RuleConfigurationFile(Path.Combine(dir, "Configuration.gdc"));
-            configuration.Load();
+            package.RuleConfigurationFile.Configuration.Save(Path.Combine(dir, "Configuration.gdc"));
+            configuration = package.RuleConfigurationFile = new RuleConfigurationFile(Path.Combine(dir, "Configuration.gdc")) { Configuration = package.RuleConfigurationFile.Configuration };
             return package;
         }
 
