@@ -460,7 +460,7 @@ namespace DocumentationMaintenance
 					{
 						RuleConfiguration configuration = new RuleConfiguration();
 
-						configuration.SetXmlText(configurationFile.Configuration.GetXmlText());
+						configuration.CopyFrom(configurationFile.Configuration);
 
 						SelectTemplateForm form = new SelectTemplateForm(configuration, removeDefaultCommentsLibraryFilePath);
 
@@ -535,7 +535,7 @@ namespace DocumentationMaintenance
 					{
 						RuleConfiguration configuration = new RuleConfiguration();
 
-						configuration.SetXmlText(configurationFile.Configuration.GetXmlText());
+						configuration.CopyFrom(configurationFile.Configuration);
 
 						SelectTemplateForm form = new SelectTemplateForm(configuration, synchronizeMemberCommentsLibraryFilePath);
 

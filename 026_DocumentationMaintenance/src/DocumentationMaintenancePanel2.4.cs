@@ -308,8 +308,8 @@ namespace DocumentationMaintenance
                         TalreLio.GhostDoc.RuleConfiguration ruleConfiguration =
                             new TalreLio.GhostDoc.RuleConfiguration();
 
-                        ruleConfiguration.SetXmlText(
-                            ruleConfigurationFile.Configuration.GetXmlText());
+                        ruleConfiguration.CopyFrom(
+                            ruleConfigurationFile.Configuration);
 
                         using (TalreLio.GhostDoc.Gui.SelectTemplateForm selectTemplateForm =
                                     new SelectTemplateForm(ruleConfiguration, removeDefaultCommentsLibraryPath))

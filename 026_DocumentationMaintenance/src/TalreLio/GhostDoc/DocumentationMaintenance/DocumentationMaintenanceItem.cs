@@ -1328,7 +1328,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 					if (ruleConfigurationFile != null)
 					{
 						temporaryLibrary = new RuleConfiguration();
-						temporaryLibrary.SetXmlText(ruleConfigurationFile.Configuration.GetXmlText());
+						temporaryLibrary.CopyFrom(ruleConfigurationFile.Configuration);
 
 						using (SelectTemplateForm selectTemplateForm = new SelectTemplateForm(temporaryLibrary, templateFilePath))
 						{
