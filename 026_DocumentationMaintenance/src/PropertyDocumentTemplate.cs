@@ -317,7 +317,7 @@ namespace DocumentationMaintenance
 					return null;
 				}
 				// Excluded members are documented only when the chosen rule opts in.
-				if (IsExcluded)
+				if (IsExcluded())
 				{
 					if (!rule.Enabled)
 					{
@@ -348,7 +348,7 @@ namespace DocumentationMaintenance
 				{
 					return null;
 				}
-				if (IsExcluded)
+				if (IsExcluded())
 				{
 					if (!rule.Enabled)
 					{
