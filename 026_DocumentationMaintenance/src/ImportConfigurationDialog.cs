@@ -373,7 +373,7 @@ namespace DocumentationMaintenance
         }
         else
         {
-          configurationToImport.Load(configurationPath);
+          configurationToImport.LoadFrom(configurationPath);
         }
       }
       catch (FileFormatException ex)
@@ -477,12 +477,10 @@ namespace DocumentationMaintenance
         configPath = dialog.FileName;
       }
 
-      RuleConfigurationFile importedConfig = 
-            ConfigurationManager.GetConfigFromFile(configPath);
+      RuleConfigurationFile importedConfig = new RuleConfigurationFile(configPath);
 
-      // The chosen file was already checked by the open dialog. Load reads from the path the
-      // config was created with, because ImportRuleConfiguration passes a null path.
-      importedConfig.ExistenceRequired = false;
+      // Load reads from the path the config was created with, because ImportRuleConfiguration
+      // passes a null path.
       if (!ImportRuleConfiguration(importedConfig))
       {
         return false;

@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
 		public PropertyDocumentTemplate(ProjectFileContext context,
 			CodeProperty member, CodeLanguage language, bool isCSS,
 			bool maskTodo)
-			: base(context, member, language, member.DocComment, member.FullName, member.Name, member.Type, isCSS, maskTodo)
+			: base(context, member, language, member.Access, member.DocComment, member.Name, member.Type, isCSS, maskTodo)
 		{
 			accessors = CodeDomHelper.GetPropertyAccessors(member);
 
@@ -317,7 +317,7 @@ namespace DocumentationMaintenance
 					return null;
 				}
 				// Excluded members are documented only when the chosen rule opts in.
-				if (IsExcluded)
+				if (IsExcluded())
 				{
 					if (!rule.Enabled)
 					{
@@ -348,7 +348,7 @@ namespace DocumentationMaintenance
 				{
 					return null;
 				}
-				if (IsExcluded)
+				if (IsExcluded())
 				{
 					if (!rule.Enabled)
 					{
