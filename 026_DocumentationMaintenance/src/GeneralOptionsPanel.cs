@@ -151,7 +151,7 @@ namespace DocumentationMaintenance
 					{
 						if(packageService.ServiceProvider != null)
 						{
-							((VsPackage)packageService.Package).RuleConfigurationFile = Path.GetFileName(Path.Combine(path, "Configuration.gdc"));
+							((VsPackage)packageService.Package).RuleConfigurationFile.FilePath = Path.Combine(path, "Configuration.gdc");
 							((VsPackage)packageService.Package).LoadConfiguration();
 						}
 					}
@@ -311,6 +311,18 @@ namespace DocumentationMaintenance
 				}
 			}
 			base.Dispose(disposing);
+		}
+
+		/// <summary>
+		/// Shows the message box on the panel's own thread, also when called from another one.
+		/// </summary>
+		private DialogResult ShowCrossThreadMessageBox(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+		{
+			if(this.InvokeRequired)
+			{
+				return (DialogResult)this.Invoke(new Func<DialogResult>(() => MessageBox.Show(this, text, caption, buttons, icon)));
+			}
+			return MessageBox.Show(this, text, caption, buttons, icon);
 		}
 
 		private void InitializeComponent()

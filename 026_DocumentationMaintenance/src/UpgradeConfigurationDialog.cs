@@ -384,7 +384,7 @@ namespace DocumentationMaintenance
             bool loaded = true;
             try
             {
-                if (fileName == null) configuration.Load(); else configuration.Load(fileName);
+                if (fileName == null) configuration.Load(); else configuration.LoadFrom(fileName);
             }
             catch (FileFormatException formatException)
             {
@@ -449,7 +449,6 @@ namespace DocumentationMaintenance
 
 			// check the new configuration file
             RuleConfigurationFile importedConfiguration = new RuleConfigurationFile(openFileDialog.FileName);
-            importedConfiguration.IsReadOnly = false;
             if (!LoadConfiguration(importedConfiguration)) return false;
 
             // Defaults are loaded into the target so the compare dialog shows the imported rules
@@ -481,8 +480,6 @@ namespace DocumentationMaintenance
         {
             Cursor = Cursors.WaitCursor;
 
-            // The source must be writable before loading so the compare dialog can change it.
-            sourceConfiguration.IsReadOnly = false;
             if (!LoadConfiguration(sourceConfiguration)) return false;
 
             ConfigurationInitializer.CreateDefault(targetConfiguration.Configuration);

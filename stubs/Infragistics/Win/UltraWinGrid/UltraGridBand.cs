@@ -2,7 +2,7 @@
 // sort order and settings.
 namespace Infragistics.Win.UltraWinGrid
 {
-    public class UltraGridBand
+    public partial class UltraGridBand
     {
         internal UltraGridBand(UltraGridLayout layout, string key, int index)
         {
@@ -40,6 +40,9 @@ namespace Infragistics.Win.UltraWinGrid
         public bool Hidden { get; set; }
 
         public bool UseRowLayout { get; set; }
+
+        /// <summary>The number of lines each row of the band takes.</summary>
+        public int LevelCount { get; set; } = 1;
 
         /// <summary>Whether the headers of column groups show (the stand-in has no column groups).</summary>
         public bool GroupHeadersVisible { get; set; }
