@@ -1001,8 +1001,9 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
         return;
       }
 
-      // Set before the template is read, so that only the XML comment is updated.
-      doc.UpdateXmlCommentOnly = true;
+      // Set before the template is read: in a batch run a rule that is not enabled leaves the
+      // member out.
+      doc.IsExcluded(true);
       var commentString = doc.GetSummaryTemplate();
 
       // The comment text is written back with these three marker strings removed. A null or empty
@@ -1014,7 +1015,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
         commentString = commentString.Replace("{D255958A-8513-4226-94B9-080D98F904A1}", string.Empty);
       }
 
-      doc.SetCommentBlockText(commentString);
+      doc.ContentSeparator(commentString);
 
       var newText = doc.GetMemberTemplate(false);
     }

@@ -972,7 +972,7 @@ namespace DocumentationMaintenance
                 }
                 // Each member is handled on its own. Its exceptions are logged here, so one
                 // failing member does not stop the file or the run.
-                result.UpdateXmlCommentOnly = true;
+                result.IsExcluded(true);
                 string documentationText = result.GetSummaryTemplate();
                 if (StringUtility.IsNullOrEmpty(documentationText) == false)
                 {
@@ -982,7 +982,7 @@ namespace DocumentationMaintenance
                     documentationText = StringUtility.Replace(documentationText, "{35A90EBF-F421-44A3-BE3A-47C72AFE47FE}", string.Empty);
                     documentationText = StringUtility.Replace(documentationText, "{D255958A-8513-4226-94B9-080D98F904A1}", string.Empty);
                 }
-                result.SetCommentBlockText(documentationText);
+                result.ContentSeparator(documentationText);
                 string message = result.GetMemberTemplate(false);
             }
             catch (BadImageFormatException exc)

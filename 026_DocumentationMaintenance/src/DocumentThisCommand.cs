@@ -154,7 +154,7 @@ FeatureFlags.Enabled
                 if (implementation != null)
                 {
                     // Only the file and type commands pass true here.
-                    implementation.PlaceCommentMarkers(this is DocumentFileCommand || this is DocumentTypeCommandImplementation);
+                    implementation.IsExcluded(this is DocumentFileCommand || this is DocumentTypeCommandImplementation);
                     string userPassedContentInBlockStatement = null;
                     // The finally block makes InsertComment run even when GetMemberTemplate
                     // throws. In that case the summary editor gets a null template, and the

@@ -14,6 +14,7 @@ namespace DocumentationMaintenance
 {
 	internal partial class SaveAddCommentsCommand : IDisposable
 	{
+		private const string XmlCodeTagEnd = "</code>";
 		private object member;
 		private IProjectFile fileEntry;
 		private IRegion insertRegion;
