@@ -96,7 +96,7 @@ namespace DocumentationMaintenance
                             FileFunctions.ClearReadOnlyFile(ruleFile, false);
 
                             RuleConfiguration ruleConfiguration = new RuleConfiguration();
-                            ruleConfiguration.SetNodes(ruleFile.RuleSet.Rules);
+                            ruleConfiguration.CopyFrom(ruleFile.Configuration);
 
                             using (OptionsDialog form = new OptionsDialog(ruleFile, ruleConfiguration, dialogSelection))
                             {
@@ -105,9 +105,9 @@ namespace DocumentationMaintenance
                                 {
                                     // Only OK writes the edited rules back and saves the file; any
                                     // other result saves nothing.
-                                    SelfInstanceHolder009.Apply(ruleFile, ValueHolder31.GetValue());
+                                    SelfInstanceHolder009.Apply(ruleFile, new RuleConfiguration());
 
-                                    ruleFile.RuleSet.SetNodes(ruleConfiguration.Rules);
+                                    ruleFile.Configuration.CopyFrom(ruleConfiguration);
 
                                     ruleFile.Save();
                                 }

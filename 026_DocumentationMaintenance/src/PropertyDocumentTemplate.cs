@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
 		public PropertyDocumentTemplate(ProjectFileContext context,
 			CodeProperty member, CodeLanguage language, bool isCSS,
 			bool maskTodo)
-			: base(context, member, language, member.DocComment, member.FullName, member.Name, member.Type, isCSS, maskTodo)
+			: base(context, member, language, member.Access, member.DocComment, member.Name, member.Type, isCSS, maskTodo)
 		{
 			accessors = CodeDomHelper.GetPropertyAccessors(member);
 
@@ -305,7 +305,7 @@ namespace DocumentationMaintenance
 				IndexerRuleArgs args = new IndexerRuleArgs(Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, indexParameters, accessors, generatedComment, defaultText, language2, ExtraTags);
 				// The rule set must always match; a missing rule throws even for members that
 				// would be skipped below.
-				IndexerRule rule = Rules().Indexers.FindRule(args);
+				IndexerRule rule = Rules().IndexerRules.FindMatchingRule(args);
 				if (rule == null)
 				{
 					throw new InvalidOperationException("No default rule for indexers found.");
@@ -317,9 +317,9 @@ namespace DocumentationMaintenance
 					return null;
 				}
 				// Excluded members are documented only when the chosen rule opts in.
-				if (IsExcluded)
+				if (IsExcluded())
 				{
-					if (!rule.ApplyToExcluded)
+					if (!rule.Enabled)
 					{
 						return null;
 					}
@@ -339,7 +339,7 @@ namespace DocumentationMaintenance
 			{
 				// Unlike the indexer arguments, property arguments also carry the source text.
 				PropertyRuleArgs args = new PropertyRuleArgs(Rules(), ParentKind, ParentFullName, TypeParameters, lineIndex, ReturnType, IsReturnNullable, sourceText, indexParameters, accessors, generatedComment, defaultText, language2, ExtraTags);
-				PropertyRule rule = Rules().Properties.FindRule(args);
+				PropertyRule rule = Rules().PropertyRules.FindMatchingRule(args);
 				if (rule == null)
 				{
 					throw new InvalidOperationException("No default rule for properties found.");
@@ -348,9 +348,9 @@ namespace DocumentationMaintenance
 				{
 					return null;
 				}
-				if (IsExcluded)
+				if (IsExcluded())
 				{
-					if (!rule.ApplyToExcluded)
+					if (!rule.Enabled)
 					{
 						return null;
 					}

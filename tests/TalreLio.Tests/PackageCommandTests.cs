@@ -23,8 +23,8 @@ namespace TalreLio.Tests
     public class PackageCommandTests : IDisposable
     {
         private readonly string directory = Environment.CurrentDirectory;
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "package-" + Guid.NewGuid().ToString("N"));
-        private readonly StandInDte dte = new StandInDte();
+        internal readonly string folder = Path.Combine(Path.GetTempPath(), "package-" + Guid.NewGuid().ToString("N"));
+        internal readonly StandInDte dte = new StandInDte();
         private readonly VsPackage package = new VsPackage();
 
         public PackageCommandTests()
@@ -208,6 +208,21 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void CorrectingAViolationInTheWindowEditsTheDocumentAndSavingWritesTheFile()
+        {
+            // Picking IN00005's first correction in the row's correction cell makes the method protected through the
+            // open document's edit points; the row is then locked and the IDE's Save All writes the file.
+            var grid = AnalyseInTheWindow();
+            string file = Path.Combine(folder, "A", "Bad.cs");
+            var row = grid.Rows.GetAllNonGroupByRows().First(r => ((IRule)r.ListObject).ID == "IN00005");
+            row.Cells["SelectedCorrectionIndex"].Value = 0;
+            Assert.Equal(Infragistics.Win.UltraWinGrid.Activation.NoEdit, row.Activation);
+            Assert.False(dte.Documents.Cast<EnvDTE.Document>().Single(d => d.FullName == file).Saved);
+            ((StandInDocuments)dte.Documents).SaveAll();
+            Assert.Contains("        protected int Read(int value)\n", File.ReadAllText(file));
+        }
+
+        [Fact]
         public void OptionsOpenTheOptionsDialog()
         {
             // Options (8757) opens the options dialog (accepted here); the profiles editor (8706) is listed only in the
@@ -235,7 +250,7 @@ namespace TalreLio.Tests
         }
 
         // Runs a command, accepting each modal dialog it opens and closing each message box; gives their type names.
-        private static string[] Answered(Action run)
+        internal static string[] Answered(Action run)
         {
             var shown = new System.Collections.Generic.List<string>();
             using (var timer = new System.Windows.Forms.Timer { Interval = 200 })

@@ -5,7 +5,7 @@ namespace Infragistics.Win.UltraWinGrid
     using System.Drawing;
     using System.IO;
 
-    public class UltraGridLayout
+    public partial class UltraGridLayout
     {
         internal UltraGridLayout(UltraGrid grid)
         {
@@ -24,6 +24,8 @@ namespace Infragistics.Win.UltraWinGrid
         public UltraGridOverride Override { get; } = new UltraGridOverride();
 
         public GroupByBox GroupByBox { get; } = new GroupByBox();
+
+        public ScrollBounds ScrollBounds { get; set; }
 
         public AddNewBox AddNewBox { get; } = new AddNewBox();
 
