@@ -65,8 +65,8 @@ namespace DocumentationMaintenance
         private ConfigurationComparer _compareResult = new ConfigurationComparer();
 
         /// <summary>
-        /// since the import doesn't insert the online templates, we have to load them, if the import library misses some
-        /// for users with existing configs
+        /// Handed to the importer as PreserveExistingRuleOrder: true keeps the rule order of the
+        /// configuration imported into; the rule-order node of the tree sets it.
         /// </summary>
         private bool _include_missing_online_templates = true;
         /// <summary>
