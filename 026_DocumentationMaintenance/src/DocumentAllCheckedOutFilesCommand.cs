@@ -1002,7 +1002,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
       }
 
       // Set before the template is read, so that only the XML comment is updated.
-      doc.UpdateXmlCommentOnly = true;
+      doc.PlaceCommentMarkers(true);
       var commentString = doc.GetSummaryTemplate();
 
       // The comment text is written back with these three marker strings removed. A null or empty

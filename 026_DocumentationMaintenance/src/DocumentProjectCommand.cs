@@ -972,7 +972,7 @@ namespace DocumentationMaintenance
                 }
                 // Each member is handled on its own. Its exceptions are logged here, so one
                 // failing member does not stop the file or the run.
-                result.UpdateXmlCommentOnly = true;
+                result.PlaceCommentMarkers(true);
                 string documentationText = result.GetSummaryTemplate();
                 if (StringUtility.IsNullOrEmpty(documentationText) == false)
                 {

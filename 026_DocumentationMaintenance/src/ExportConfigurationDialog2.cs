@@ -358,16 +358,16 @@ namespace DocumentationMaintenance
             TreeNode node = nodes.Add(text);
             node.Checked = true;
             this.AddOptionNode(node,
-                "Null represented as: " + options.NullValue,
+                "Null represented as: " + options.NullAsText,
                 OptionItem.NullAsText);
             this.AddOptionNode(node,
-                "False represented as: " + options.BooleanFalse,
+                "False represented as: " + options.FalseAsText,
                 OptionItem.FalseAsText);
             this.AddOptionNode(node,
-                "True represented as: " + options.BooleanTrue,
+                "True represented as: " + options.TrueAsText,
                 OptionItem.TrueAsText);
             this.AddOptionNode(node,
-                "Custom text: " + options.CustomText,
+                "Custom text: " + options.InitialCommentCustomText,
                 OptionItem.InitialTemplateCustomText);
             return node;
         }
@@ -386,10 +386,10 @@ namespace DocumentationMaintenance
                 this.m_configurationFile.Configuration.Acronyms.Keys);
             this.m_ofTheTriggerWordsNode = this.AddStringListNode(
                 this.c_tvwConfigurationItems.Nodes, "\"Of the\" trigger words",
-                this.m_configurationFile.Configuration.OfTheTriggerWords);
+                this.m_configurationFile.Configuration.OfTheWords);
             this.m_ofTheAdjectivesNode = this.AddStringListNode(
                 this.c_tvwConfigurationItems.Nodes, "\"Of the\" adjectives",
-                this.m_configurationFile.Configuration.OfTheAdjectives);
+                this.m_configurationFile.Configuration.OfTheWordAdjectives);
             this.m_noTheWordsNode = this.AddStringListNode(
                 this.c_tvwConfigurationItems.Nodes, "\"No the\" words",
                 this.m_configurationFile.Configuration.NoTheWords);
@@ -436,7 +436,7 @@ namespace DocumentationMaintenance
                 this.m_configurationFile.Configuration.PropertyRules);
             this.m_javaScriptVariableRulesNode = this.AddRuleListNode(
                 rulesNode.Nodes, "JavaScript Variable rules",
-                this.m_configurationFile.Configuration.JavaScriptVariableRules);
+                this.m_configurationFile.Configuration.JavaScriptVarialbeRules);
             this.m_javaScriptFunctionRulesNode = this.AddRuleListNode(
                 rulesNode.Nodes, "JavaScript Function rules",
                 this.m_configurationFile.Configuration.JavaScriptFunctionRules);
@@ -508,7 +508,7 @@ namespace DocumentationMaintenance
                 // file. Exporting over the active file would overwrite it with a reduced copy.
                 if (
                     string.Compare(
-                        this.m_configurationFile.FileName,
+                        this.m_configurationFile.FilePath,
                         dialog.FileName, true) == 0)
                 {
                     MessageBox.Show(this,
@@ -585,8 +585,8 @@ namespace DocumentationMaintenance
                 // Unchecked items are then removed from that copy. The tree was built from the
                 // in-memory Configuration, so the two must hold the same entries in the same
                 // order.
-                RuleConfigurationFile exportFile = RuleConfigurationFile.Create(fileName);
-                exportFile.Load(this.m_configurationFile.FileName);
+                RuleConfigurationFile exportFile = new RuleConfigurationFile(fileName);
+                exportFile.LoadFrom(this.m_configurationFile.FilePath);
                 foreach (TreeNode node in this.m_acronymsNode.Nodes)
                 {
                     if (!node.Checked)
@@ -595,8 +595,8 @@ namespace DocumentationMaintenance
                         exportFile.Configuration.Acronyms.Remove((string) node.Tag);
                     }
                 }
-                this.RemoveUncheckedStrings(this.m_ofTheTriggerWordsNode, exportFile.Configuration.OfTheTriggerWords);
-                this.RemoveUncheckedStrings(this.m_ofTheAdjectivesNode, exportFile.Configuration.OfTheAdjectives);
+                this.RemoveUncheckedStrings(this.m_ofTheTriggerWordsNode, exportFile.Configuration.OfTheWords);
+                this.RemoveUncheckedStrings(this.m_ofTheAdjectivesNode, exportFile.Configuration.OfTheWordAdjectives);
                 this.RemoveUncheckedStrings(this.m_noTheWordsNode, exportFile.Configuration.NoTheWords);
                 this.RemoveUncheckedRules(this.m_namespaceRulesNode, exportFile.Configuration.NamespaceRules);
                 this.RemoveUncheckedRules(this.m_classRulesNode, exportFile.Configuration.ClassRules);
@@ -611,7 +611,7 @@ namespace DocumentationMaintenance
                 this.RemoveUncheckedRules(this.m_methodRulesNode, exportFile.Configuration.MethodRules);
                 this.RemoveUncheckedRules(this.m_parameterRulesNode, exportFile.Configuration.ParameterRules);
                 this.RemoveUncheckedRules(this.m_propertyRulesNode, exportFile.Configuration.PropertyRules);
-                this.RemoveUncheckedRules(this.m_javaScriptVariableRulesNode, exportFile.Configuration.JavaScriptVariableRules);
+                this.RemoveUncheckedRules(this.m_javaScriptVariableRulesNode, exportFile.Configuration.JavaScriptVarialbeRules);
                 this.RemoveUncheckedRules(this.m_javaScriptFunctionRulesNode, exportFile.Configuration.JavaScriptFunctionRules);
                 this.RemoveUncheckedRules(this.m_typeScriptClassRulesNode, exportFile.Configuration.TypeScriptClassRules);
                 this.RemoveUncheckedRules(this.m_typeScriptInterfaceRulesNode, exportFile.Configuration.TypeScriptInterfaceRules);

@@ -308,7 +308,7 @@ namespace DocumentationMaintenance
                 }
                 else
                 {
-                    x.Load(path);
+                    x.LoadFrom(path);
                 }
             }
             catch (FileFormatException ex)

@@ -357,7 +357,7 @@ namespace DocumentationMaintenance
                                         try
                                         {
                                             CommentGeneratorBase generator = CodeElementFactory.CreateCodeElement(new ProjectFileContext(ActiveCodeDocument.CurrentProjectFile), ActiveCodeDocument.ObjectUnderCursor, ActiveCodeDocument.LastSelectionResult, language, true, false);
-                                            generator.ApplyCommentText(commentText);
+                                            generator.SetCommentBlockText(commentText);
                                             string memberTemplate = generator.GetMemberTemplate(true);
                                         }
                                         catch (BadImageFormatException ex)
