@@ -387,8 +387,7 @@ namespace DocumentationMaintenance
             try
             {
                 RuleConfigurationFile ruleConfigurationFile = new RuleConfigurationFile(str);
-                // Extension checking is off so a file chosen under "All files" can still be read.
-                ruleConfigurationFile.ValidateFilenameExtension = false;
+                // Loading does not check the extension, so a file chosen under "All files" can still be read.
                 ruleConfigurationFile.Load();
                 using (ImportDialog importDialog = new ImportDialog())
                 {

@@ -146,7 +146,7 @@ namespace DocumentationMaintenance
             addRuleDlg.Category = e.Category;
             // Each rule already in the category is reported to the dialog before it opens; this
             // reads the tree's configuration, which only activation assigns.
-            foreach (Rule rule in this.ruleTree.Configuration[e.Category])
+            foreach (Rule rule in this.ruleTree.Configuration.GetRules(e.Category))
             {
                 addRuleDlg.ReportExistingRule(rule);
             }
@@ -172,7 +172,7 @@ namespace DocumentationMaintenance
 
         private void OnEditingRule(object sender, RuleTreeEventArgs e)
         {
-            using (TemplateEditorForm dlg = new TemplateEditorForm(e.Rule.T4Template, e.Rule.Category))
+            using (TemplateEditorForm dlg = new TemplateEditorForm(e.Rule.T4Template, e.Rule.DefaultT4Template))
             {
                 dlg.SetEditedRule(e.Rule);
                 if (dlg.ShowDialog(this) == DialogResult.OK)
