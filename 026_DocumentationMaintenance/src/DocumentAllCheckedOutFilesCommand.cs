@@ -1003,7 +1003,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
 
       // Set before the template is read: in a batch run a rule that is not enabled leaves the
       // member out.
-      doc.IsExcluded(true);
+      doc.PlaceCommentMarkers(true);
       var commentString = doc.GetSummaryTemplate();
 
       // The comment text is written back with these three marker strings removed. A null or empty
@@ -1015,7 +1015,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
         commentString = commentString.Replace("{D255958A-8513-4226-94B9-080D98F904A1}", string.Empty);
       }
 
-      doc.ContentSeparator(commentString);
+      doc.SetCommentBlockText(commentString);
 
       var newText = doc.GetMemberTemplate(false);
     }
