@@ -1001,7 +1001,8 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
         return;
       }
 
-      // Set before the template is read, so that only the XML comment is updated.
+      // Set before the template is read: in a batch run a rule that is not enabled leaves the
+      // member out.
       doc.PlaceCommentMarkers(true);
       var commentString = doc.GetSummaryTemplate();
 
