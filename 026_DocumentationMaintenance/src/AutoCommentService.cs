@@ -18,6 +18,7 @@ namespace DocumentationMaintenance
 	{
 		private bool lockService;
 		private string source;
+		private string shownComment;
 
 		#region IGhostDocService Members
 
@@ -56,6 +57,15 @@ namespace DocumentationMaintenance
 		}
 
 		#endregion
+
+		// Accepts a built comment that differs from the one accepted last, so an unchanged preview is not shown again.
+		internal bool AreSame(string text)
+		{
+			if (String.CompareOrdinal(text, shownComment) == 0)
+				return false;
+			shownComment = text;
+			return true;
+		}
 
 		internal void StoreComment(string content, object member, CodeLanguage language)
 		{
