@@ -1001,8 +1001,9 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
         return;
       }
 
-      // Set before the template is read, so that only the XML comment is updated.
-      doc.UpdateXmlCommentOnly = true;
+      // Set before the template is read: in a batch run a rule that is not enabled leaves the
+      // member out.
+      doc.PlaceCommentMarkers(true);
       var commentString = doc.GetSummaryTemplate();
 
       // The comment text is written back with these three marker strings removed. A null or empty
