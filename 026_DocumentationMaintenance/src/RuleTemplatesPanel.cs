@@ -221,7 +221,7 @@ namespace DocumentationMaintenance
                 e.Rule.DefaultT4Template);
             try
             {
-                dlg.SetEditedRule(e.Rule);
+                dlg.EditedRule = e.Rule;
                 if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
                     // The template is overwritten only when the dialog returns OK and the editor

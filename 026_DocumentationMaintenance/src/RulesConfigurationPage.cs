@@ -174,7 +174,7 @@ namespace DocumentationMaintenance
         {
             using (TemplateEditorForm dlg = new TemplateEditorForm(e.Rule.T4Template, e.Rule.DefaultT4Template))
             {
-                dlg.SetEditedRule(e.Rule);
+                dlg.EditedRule = e.Rule;
                 if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
                     // The template is replaced only when the dialog returns OK and also reports

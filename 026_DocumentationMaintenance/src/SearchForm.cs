@@ -6,6 +6,7 @@ namespace DocumentationMaintenance
     using System.Windows.Forms;
 
     using TalreLio.GhostDoc.T4;
+    using TalreLio.CodeItRight;
 
     /// <summary>
     /// Find dialog reused for the editor's lifetime: closing only hides it, so one instance keeps
@@ -234,7 +235,7 @@ namespace DocumentationMaintenance
             var xv = (Array)SearchDirectionComboBox.DataSource;
             _findInfo.SetDirection((SearchDirectionEnum)xv.GetValue(SearchDirectionComboBox.SelectedIndex));
             _findInfo.SetContent(MatchWholeWorkVheckBox.Checked
-                                        ? SearchContentEnum.CompleteField
+                                        ? SearchContentEnum.WholeField
                                         : SearchContentEnum.AnyPartOfField);
 
             _findInfo.SetMatchCase(MatchCaseCheckBox.Checked);

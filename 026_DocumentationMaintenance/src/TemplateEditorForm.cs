@@ -14,6 +14,9 @@ using TalreLio.GhostDoc;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc.Platform;
 using ActiproSoftware.SyntaxEditor;
+using T4Exception = TalreLio.CodeObjectModel.Reflection.T4Exception;
+using MessageBoxManager = TalreLio.GhostDoc.Gui.CustomMessageBox;
+using SyntaxEditor = ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor;
 
 namespace DocumentationMaintenance
 {
@@ -70,7 +73,7 @@ namespace DocumentationMaintenance
             defaultText = default_;
             InitializeComponent();
             Editor.Font = new Font("Consolas", 11F);
-            Editor.Document.Language = new T4SyntaxLanguage();
+            Editor.Document.Language = new ActiproSoftware.Text.Implementation.SyntaxLanguage("T4");
             // The provider is registered on the language object, so the language has to be
             // assigned just before this.
             Editor.Document.Language.RegisterService<ICompletionProvider>(new XmlDocCompletionProvider());
@@ -153,7 +156,7 @@ namespace DocumentationMaintenance
             if (MessageBoxManager.Show(
                 this, 
                 RestoreWarningMessage,
-                AppProductInfo.Title, 
+                GhostDoc.VersionIndependentName, 
                 MessageBoxButtons.YesNoCancel, 
                 MessageBoxIcon.Question) == DialogResult.Yes)
             {
@@ -194,7 +197,7 @@ namespace DocumentationMaintenance
                 MessageBoxManager.Show(
                     this, 
                     CompilationSuccessMessage,
-                    AppProductInfo.Title, 
+                    GhostDoc.VersionIndependentName, 
                     MessageBoxButtons.OK, 
                     MessageBoxIcon.Information);
             }
@@ -279,15 +282,15 @@ namespace DocumentationMaintenance
         }
 
         /// <summary>
-        /// A SpellingException shows its list of errors. Anything else, including the validation
+        /// A T4Exception shows its list of errors. Anything else, including the validation
         /// timeout, shows the exception itself.
         /// </summary>
         private void ShowError(Exception exception)
         {
-            SpellingException spellingException = exception as SpellingException;
+            T4Exception spellingException = exception as T4Exception;
             if (spellingException != null)
             {
-                using (TemplateErrorDialog dialog = new TemplateErrorDialog(spellingException.GetErrors()))
+                using (TemplateErrorDialog dialog = new TemplateErrorDialog(spellingException.T4Errors))
                 {
                     dialog.ShowDialog(this);
                 }
