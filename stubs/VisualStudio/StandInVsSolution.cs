@@ -29,6 +29,7 @@ namespace VisualStudio.StandIn
             foreach (IVsSolutionEvents sink in new List<IVsSolutionEvents>(sinks.Values))
             {
                 sink.OnAfterOpenSolution(null, 0);
+                (sink as IVsSolutionLoadEvents)?.OnAfterBackgroundSolutionLoadComplete(); // as the IDE does once the projects are loaded (2012 on)
             }
         }
 

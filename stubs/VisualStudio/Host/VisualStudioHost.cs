@@ -98,6 +98,11 @@ namespace VisualStudio.StandIn.Host
         public static object CreatePackage(string assemblyPath, string typeName, StandInDte dte, StandInShell shell)
         {
             Type type = Assembly.LoadFrom(assemblyPath).GetType(typeName, true);
+            // The IDE's joinable task context (the framework would ask the IDE's WPF dispatcher for it), as the package's tool windows need.
+            FieldInfo tasks = typeof(Microsoft.VisualStudio.Shell.ThreadHelper).GetField("_joinableTaskContextCache", BindingFlags.Static | BindingFlags.NonPublic);
+#pragma warning disable VSSDK005 // it is that singleton
+            if (tasks.GetValue(null) == null) tasks.SetValue(null, new Microsoft.VisualStudio.Threading.JoinableTaskContext());
+#pragma warning restore VSSDK005
             object package = Activator.CreateInstance(type);
             OfferServices(package, dte, shell);
             var services = (IServiceContainer)package;

@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.VisualStudio.OLE.Interop;
+using Microsoft.VisualStudio.Shell.Interop;
+using TalreLio.Core.Services;
+using TalreLio.GhostDoc;
+using VisualStudio.StandIn;
+using VisualStudio.StandIn.Host;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    // The Pro documentation package (026, out/DocumentationMaintenance.dll) in the Visual Studio stand-in, created by path
+    // (its VsPackage has the full name of the free edition's, which this project references), its commands run by their IDs.
+    [Collection("ServiceManager")]
+    public class ProPackageTests : IDisposable
+    {
+        private static readonly Guid Group = new Guid("5aa8a2fd-a6ca-43ff-ab7b-79c4e55bcb68");
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "propkg" + Guid.NewGuid().ToString("N"));
+
+        public ProPackageTests()
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Demo.csproj"), "<Project Sdk=\"Microsoft.NET.Sdk\"><PropertyGroup><TargetFramework>net48</TargetFramework></PropertyGroup></Project>");
+            File.WriteAllText(Path.Combine(dir, "Demo.sln"), "Microsoft Visual Studio Solution File, Format Version 12.00\nProject(\"{9A19103F-16F7-4668-BE54-9A1E7A4F7556}\") = \"Demo\", \"Demo.csproj\", \"{11111111-2222-3333-4444-555555555555}\"\nEndProject\nGlobal\nEndGlobal\n");
+            File.WriteAllText(Path.Combine(dir, "Calc.cs"), "namespace Demo\n{\n    public class Calc\n    {\n        public int Total { get; set; }\n\n        public int Add(int first, int second)\n        {\n            return first + second;\n        }\n    }\n}\n");
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.Services.UnloadAllServices();
+            Directory.Delete(dir, true);
+        }
+
+        private const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        private Assembly pro;
+        private StandInDte dte;
+
+        // Creates the package as the host does, opens the solution (the IDE then reports its background load done), lets the
+        // package's solution listener build the code model on the UI thread, then opens Calc.cs with the caret at the line.
+        // Every rule gets a template, as one edited in the options' template editor (the rules bring none in this build).
+        private object Load(int line)
+        {
+            dte = new StandInDte();
+            object package = VisualStudioHost.CreatePackage(RemoteLoaderTests.Out("DocumentationMaintenance.dll"), "TalreLio.GhostDoc.VsPackage", dte, new StandInShell());
+            pro = package.GetType().Assembly;
+            dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
+            ((StandInVsSolution)((System.IServiceProvider)package).GetService(typeof(SVsSolution))).RaiseAfterOpenSolution();
+            object listener = Call(null, "SolutionEventListener", "GetInstance");
+            for (int i = 0; i < 600 && (bool)Call(listener, "SolutionEventListener", "IsLoadPending"); i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            VisualStudioHost.OpenAt(dte, Path.Combine(dir, "Calc.cs") + ":" + line + ":20");
+            object file = package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
+            var configuration = (RuleConfiguration)file.GetType().GetProperty("Configuration").GetValue(file);
+            foreach (PropertyInfo rules in typeof(RuleConfiguration).GetProperties().Where(p => typeof(RuleCollection).IsAssignableFrom(p.PropertyType)))
+            {
+                foreach (Rule rule in (IEnumerable)rules.GetValue(configuration)) rule.T4Template = "/// <summary>Documented <#= 1 + 1 #>.</summary>";
+            }
+            return package;
+        }
+
+        // Calls the method of that name (on the object's type and its bases, or static on the named type of the package).
+        private object Call(object target, string type, string name, params object[] arguments)
+        {
+            for (Type t = target?.GetType() ?? pro.GetType("DocumentationMaintenance." + type, true); t != null; t = t.BaseType)
+            {
+                MethodInfo method = t.GetMethods(All).FirstOrDefault(m => m.Name == name && m.DeclaringType == t && m.GetParameters().Length == arguments.Length);
+                if (method != null) return method.Invoke(target, arguments);
+            }
+            throw new MissingMethodException(type, name);
+        }
+
+        private string Saved()
+        {
+            ((StandInDocuments)dte.Documents).SaveAll();
+            return File.ReadAllText(Path.Combine(dir, "Calc.cs"));
+        }
+
+        // The package's command object of the ID, as its Exec finds it.
+        private object Command(uint id)
+        {
+            Type registry = pro.GetType("DocumentationMaintenance.RuleService", true);
+            return registry.GetMethod("FindItem").Invoke(ServiceManager.Services.GetService(registry), new object[] { id });
+        }
+
+        // Document File (8201) behind its licence gate (LookupTables.IsReady): the selection and the member under the caret
+        // are taken as the command does, then the parser path documents every member of the file.
+        [Fact]
+        public void DocumentFileWritesCommentsIntoTheFile()
+        {
+            Load(7);
+            object command = Command(8201);
+            Call(command, null, "LoadMscorlibReferences");
+            object selection = Call(null, "CodeDomHelper", "GetCurrentTextSelection");
+            Assert.True((bool)Call(command, null, "GetObjectUnderCursor", false, null));
+            object member = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("ObjectUnderCursor", All).GetValue(null);
+            Call(command, null, "ExecuteWithoutCodeDOM", selection, member, CodeLanguage.CSharp);
+            string[] lines = Saved().Split('\n');
+            foreach (string declaration in new[] { "public class Calc", "public int Total", "public int Add" })
+            {
+                Assert.Equal("/// <summary>Documented 2.</summary>", lines[Array.FindIndex(lines, l => l.Contains(declaration)) - 1].Trim());
+            }
+        }
+    }
+}
