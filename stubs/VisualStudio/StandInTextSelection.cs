@@ -210,7 +210,7 @@ namespace VisualStudio.StandIn
         bool EnvDTE.TextSelection.IsEmpty { get { return IsEmpty; } }
         bool EnvDTE.TextSelection.IsActiveEndGreater { get { throw new NotImplementedException(); } }
         string EnvDTE.TextSelection.Text { get { return Text; } set { throw new NotImplementedException(); } }
-        int EnvDTE.TextSelection.TopLine { get { throw new NotImplementedException(); } }
+        int EnvDTE.TextSelection.TopLine { get { return TopPoint.Line; } }
         EnvDTE.VirtualPoint EnvDTE.TextSelection.TopPoint { get { return TopPoint; } }
         void EnvDTE.TextSelection.ChangeCase(EnvDTE.vsCaseOptions How) { throw new NotImplementedException(); }
         void EnvDTE.TextSelection.CharLeft(bool Extend, int Count) { CharLeft(Extend, Count); }

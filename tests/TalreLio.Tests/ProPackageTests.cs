@@ -62,6 +62,7 @@ namespace TalreLio.Tests
             {
                 foreach (Rule rule in (IEnumerable)rules.GetValue(configuration)) rule.T4Template = "/// <summary>Documented <#= 1 + 1 #>.</summary>";
             }
+            configuration.FileRules.Cast<Rule>().Single().T4Template = "// File header <#= 1 + 1 #>.";
             return package;
         }
 
@@ -89,23 +90,62 @@ namespace TalreLio.Tests
             return registry.GetMethod("FindItem").Invoke(ServiceManager.Services.GetService(registry), new object[] { id });
         }
 
-        // Document File (8201) behind its licence gate (LookupTables.IsReady): the selection and the member under the caret
-        // are taken as the command does, then the parser path documents every member of the file.
-        [Fact]
-        public void DocumentFileWritesCommentsIntoTheFile()
+        // Behind the command's licence gate (LookupTables.IsReady): the package is loaded, and the command takes the
+        // mscorlib references and the selection in the active window, as it does after the gate.
+        private object BehindGate(uint id, int line, out object selection)
         {
-            Load(7);
-            object command = Command(8201);
+            Load(line);
+            object command = Command(id);
             Call(command, null, "LoadMscorlibReferences");
-            object selection = Call(null, "CodeDomHelper", "GetCurrentTextSelection");
-            Assert.True((bool)Call(command, null, "GetObjectUnderCursor", false, null));
-            object member = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("ObjectUnderCursor", All).GetValue(null);
-            Call(command, null, "ExecuteWithoutCodeDOM", selection, member, CodeLanguage.CSharp);
+            selection = Call(null, "CodeDomHelper", "GetCurrentTextSelection");
+            return command;
+        }
+
+        private object UnderCursor()
+        {
+            return pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("ObjectUnderCursor", All).GetValue(null);
+        }
+
+        // Each declaration has the template's comment on the line above it.
+        private void AssertDocumented(params string[] declarations)
+        {
             string[] lines = Saved().Split('\n');
-            foreach (string declaration in new[] { "public class Calc", "public int Total", "public int Add" })
+            foreach (string declaration in declarations)
             {
                 Assert.Equal("/// <summary>Documented 2.</summary>", lines[Array.FindIndex(lines, l => l.Contains(declaration)) - 1].Trim());
             }
+        }
+
+        // Document File (8201): with the member under the caret taken, the parser path documents every member of the file.
+        [Fact]
+        public void DocumentFileWritesCommentsIntoTheFile()
+        {
+            object selection, command = BehindGate(8201, 7, out selection);
+            Assert.True((bool)Call(command, null, "GetObjectUnderCursor", false, null));
+            Call(command, null, "ExecuteWithoutCodeDOM", selection, UnderCursor(), CodeLanguage.CSharp);
+            AssertDocumented("public class Calc", "public int Total", "public int Add");
+        }
+
+        // Document Type (8208) with the caret in a method: the method's type and its members get comments.
+        [Fact]
+        public void DocumentTypeWritesCommentsForTheTypeAndItsMembers()
+        {
+            object selection, command = BehindGate(8208, 7, out selection);
+            Assert.True((bool)Call(command, null, "TryGetSelection", dte, selection, CodeLanguage.CSharp, null, null, false));
+            Call(command, null, "DocumentModelObject", selection, UnderCursor(), CodeLanguage.CSharp);
+            AssertDocumented("public class Calc", "public int Total", "public int Add");
+        }
+    
+        // File header (8246): the file rule's template is written at the top of the file, above the namespace.
+        [Fact]
+        public void FileHeaderWritesTheFileRulesTextAtTheTop()
+        {
+            object selection, command = BehindGate(8246, 7, out selection);
+            Assert.True((bool)Call(command, null, "TryGetSelection", dte, selection, CodeLanguage.CSharp, null, null, false));
+            object file = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("CurrentProjectFile", All).GetValue(null);
+            object context = Activator.CreateInstance(pro.GetType("DocumentationMaintenance.ProjectFileContext", true), All, null, new[] { file }, null);
+            Call(command, null, "DocumentMember", context, selection, file, CodeLanguage.CSharp, false);
+            Assert.Equal(new[] { "// File header 2.", "namespace Demo" }, Saved().Split('\n').Take(2));
         }
     }
 }
