@@ -147,5 +147,20 @@ namespace TalreLio.Tests
             Call(command, null, "DocumentMember", context, selection, file, CodeLanguage.CSharp, false);
             Assert.Equal(new[] { "// File header 2.", "namespace Demo" }, Saved().Split('\n').Take(2));
         }
+    
+        // Remove default comments (8230) in its file scope: the collection lists the comment that is the rule's text
+        // (a default one), not the one written by hand, for the results window.
+        [Fact]
+        public void RemoveDefaultCommentsFindsTheGeneratedCommentOnly()
+        {
+            File.WriteAllText(Path.Combine(dir, "Calc.cs"), "namespace Demo\n{\n    public class Calc\n    {\n        /// <summary>The total, by hand.</summary>\n        public int Total { get; set; }\n\n        /// <summary>Documented 2.</summary>\n        public int Add(int first, int second)\n        {\n            return first + second;\n        }\n    }\n}\n");
+            object selection, command = BehindGate(8230, 9, out selection);
+            Call(command, null, "GetObjectUnderCursor", false, null);
+            Type service = pro.GetType("DocumentationMaintenance.DocumentationMaintenanceService", true);
+            object file = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("CurrentProjectFile", All).GetValue(null);
+            var items = (IEnumerable)Call(ServiceManager.Services.GetService(service), null, "CollectFromFile", file, null, Enum.ToObject(pro.GetType("DocumentationMaintenance.HolderFlags"), 8 | 16), null);
+            object item = items.Cast<object>().Single();
+            Assert.Equal("Add|Documented 2.", item.GetType().GetProperty("Name").GetValue(item) + "|" + item.GetType().GetProperty("Comment").GetValue(item));
+        }
     }
 }
