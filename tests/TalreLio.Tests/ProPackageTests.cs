@@ -162,5 +162,27 @@ namespace TalreLio.Tests
             object item = items.Cast<object>().Single();
             Assert.Equal("Add|Documented 2.", item.GetType().GetProperty("Name").GetValue(item) + "|" + item.GetType().GetProperty("Comment").GetValue(item));
         }
+    
+        // Configuration (8193), which has no licence gate, opens the options dialog from the package's command target.
+        [Fact]
+        public void ConfigurationOpensTheOptionsDialog()
+        {
+            var package = (IOleCommandTarget)Load(7);
+            string shown = null;
+            DateTime limit = DateTime.Now.AddMinutes(1);
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                System.Windows.Forms.Form form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && f.Modal);
+                if (form == null && DateTime.Now < limit) return;
+                timer.Stop();
+                shown = form?.GetType().Name;
+                form?.Close();
+            };
+            timer.Start();
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8193));
+            timer.Stop();
+            Assert.Equal("OptionsDialog", shown);
+        }
     }
 }
