@@ -31,6 +31,7 @@ namespace TalreLio.Tests
 
         public void Dispose()
         {
+            configurationFile?.GetType().GetProperty("AutomaticRefreshEnabled").SetValue(configurationFile, false);
             ServiceManager.Services.UnloadAllServices();
             Directory.Delete(dir, true);
         }
@@ -38,6 +39,7 @@ namespace TalreLio.Tests
         private const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
         private Assembly pro;
         private StandInDte dte;
+        private object configurationFile;
 
         // Creates the package as the host does, opens the solution (the IDE then reports its background load done), lets the
         // package's solution listener build the code model on the UI thread, then opens Calc.cs with the caret at the line.
@@ -56,7 +58,10 @@ namespace TalreLio.Tests
                 System.Threading.Thread.Sleep(50);
             }
             VisualStudioHost.OpenAt(dte, Path.Combine(dir, "Calc.cs") + ":" + line + ":20");
-            object file = package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
+            // The package watches the user's configuration file, which other tests write: a reload of a half-written file
+            // shows a message box from the watcher's thread (as DocPackageTests says), so the watch is turned off.
+            object file = configurationFile = package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
+            file.GetType().GetProperty("AutomaticRefreshEnabled").SetValue(file, false);
             var configuration = (RuleConfiguration)file.GetType().GetProperty("Configuration").GetValue(file);
             foreach (PropertyInfo rules in typeof(RuleConfiguration).GetProperties().Where(p => typeof(RuleCollection).IsAssignableFrom(p.PropertyType)))
             {
