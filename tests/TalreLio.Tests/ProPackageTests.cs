@@ -33,6 +33,9 @@ namespace TalreLio.Tests
         {
             configurationFile?.GetType().GetProperty("AutomaticRefreshEnabled").SetValue(configurationFile, false);
             ServiceManager.Services.UnloadAllServices();
+            // What the host set up for this package goes with it: the analysis package tested after it runs without them.
+            ServiceManager.SetPackage(null);
+            typeof(Microsoft.VisualStudio.Shell.ThreadHelper).GetField("_joinableTaskContextCache", All).SetValue(null, null);
             Directory.Delete(dir, true);
         }
 
