@@ -1,0 +1,193 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.VisualStudio.OLE.Interop;
+using Microsoft.VisualStudio.Shell.Interop;
+using TalreLio.Core.Services;
+using TalreLio.GhostDoc;
+using VisualStudio.StandIn;
+using VisualStudio.StandIn.Host;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    // The Pro documentation package (026, out/DocumentationMaintenance.dll) in the Visual Studio stand-in, created by path
+    // (its VsPackage has the full name of the free edition's, which this project references), its commands run by their IDs.
+    [Collection("ServiceManager")]
+    public class ProPackageTests : IDisposable
+    {
+        private static readonly Guid Group = new Guid("5aa8a2fd-a6ca-43ff-ab7b-79c4e55bcb68");
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "propkg" + Guid.NewGuid().ToString("N"));
+
+        public ProPackageTests()
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Demo.csproj"), "<Project Sdk=\"Microsoft.NET.Sdk\"><PropertyGroup><TargetFramework>net48</TargetFramework></PropertyGroup></Project>");
+            File.WriteAllText(Path.Combine(dir, "Demo.sln"), "Microsoft Visual Studio Solution File, Format Version 12.00\nProject(\"{9A19103F-16F7-4668-BE54-9A1E7A4F7556}\") = \"Demo\", \"Demo.csproj\", \"{11111111-2222-3333-4444-555555555555}\"\nEndProject\nGlobal\nEndGlobal\n");
+            File.WriteAllText(Path.Combine(dir, "Calc.cs"), "namespace Demo\n{\n    public class Calc\n    {\n        public int Total { get; set; }\n\n        public int Add(int first, int second)\n        {\n            return first + second;\n        }\n    }\n}\n");
+        }
+
+        public void Dispose()
+        {
+            configurationFile?.GetType().GetProperty("AutomaticRefreshEnabled").SetValue(configurationFile, false);
+            ServiceManager.Services.UnloadAllServices();
+            Directory.Delete(dir, true);
+        }
+
+        private const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        private Assembly pro;
+        private StandInDte dte;
+        private object configurationFile;
+
+        // Creates the package as the host does, opens the solution (the IDE then reports its background load done), lets the
+        // package's solution listener build the code model on the UI thread, then opens Calc.cs with the caret at the line.
+        // Every rule gets a template, as one edited in the options' template editor (the rules bring none in this build).
+        private object Load(int line)
+        {
+            dte = new StandInDte();
+            object package = VisualStudioHost.CreatePackage(RemoteLoaderTests.Out("DocumentationMaintenance.dll"), "TalreLio.GhostDoc.VsPackage", dte, new StandInShell());
+            pro = package.GetType().Assembly;
+            dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
+            ((StandInVsSolution)((System.IServiceProvider)package).GetService(typeof(SVsSolution))).RaiseAfterOpenSolution();
+            object listener = Call(null, "SolutionEventListener", "GetInstance");
+            for (int i = 0; i < 600 && (bool)Call(listener, "SolutionEventListener", "IsLoadPending"); i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            VisualStudioHost.OpenAt(dte, Path.Combine(dir, "Calc.cs") + ":" + line + ":20");
+            // The package watches the user's configuration file, which other tests write: a reload of a half-written file
+            // shows a message box from the watcher's thread (as DocPackageTests says), so the watch is turned off.
+            object file = configurationFile = package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
+            file.GetType().GetProperty("AutomaticRefreshEnabled").SetValue(file, false);
+            var configuration = (RuleConfiguration)file.GetType().GetProperty("Configuration").GetValue(file);
+            foreach (PropertyInfo rules in typeof(RuleConfiguration).GetProperties().Where(p => typeof(RuleCollection).IsAssignableFrom(p.PropertyType)))
+            {
+                foreach (Rule rule in (IEnumerable)rules.GetValue(configuration)) rule.T4Template = "/// <summary>Documented <#= 1 + 1 #>.</summary>";
+            }
+            configuration.FileRules.Cast<Rule>().Single().T4Template = "// File header <#= 1 + 1 #>.";
+            return package;
+        }
+
+        // Calls the method of that name (on the object's type and its bases, or static on the named type of the package).
+        private object Call(object target, string type, string name, params object[] arguments)
+        {
+            for (Type t = target?.GetType() ?? pro.GetType("DocumentationMaintenance." + type, true); t != null; t = t.BaseType)
+            {
+                MethodInfo method = t.GetMethods(All).FirstOrDefault(m => m.Name == name && m.DeclaringType == t && m.GetParameters().Length == arguments.Length);
+                if (method != null) return method.Invoke(target, arguments);
+            }
+            throw new MissingMethodException(type, name);
+        }
+
+        private string Saved()
+        {
+            ((StandInDocuments)dte.Documents).SaveAll();
+            return File.ReadAllText(Path.Combine(dir, "Calc.cs"));
+        }
+
+        // The package's command object of the ID, as its Exec finds it.
+        private object Command(uint id)
+        {
+            Type registry = pro.GetType("DocumentationMaintenance.RuleService", true);
+            return registry.GetMethod("FindItem").Invoke(ServiceManager.Services.GetService(registry), new object[] { id });
+        }
+
+        // Behind the command's licence gate (LookupTables.IsReady): the package is loaded, and the command takes the
+        // mscorlib references and the selection in the active window, as it does after the gate.
+        private object BehindGate(uint id, int line, out object selection)
+        {
+            Load(line);
+            object command = Command(id);
+            Call(command, null, "LoadMscorlibReferences");
+            selection = Call(null, "CodeDomHelper", "GetCurrentTextSelection");
+            return command;
+        }
+
+        private object UnderCursor()
+        {
+            return pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("ObjectUnderCursor", All).GetValue(null);
+        }
+
+        // Each declaration has the template's comment on the line above it.
+        private void AssertDocumented(params string[] declarations)
+        {
+            string[] lines = Saved().Split('\n');
+            foreach (string declaration in declarations)
+            {
+                Assert.Equal("/// <summary>Documented 2.</summary>", lines[Array.FindIndex(lines, l => l.Contains(declaration)) - 1].Trim());
+            }
+        }
+
+        // Document File (8201): with the member under the caret taken, the parser path documents every member of the file.
+        [Fact]
+        public void DocumentFileWritesCommentsIntoTheFile()
+        {
+            object selection, command = BehindGate(8201, 7, out selection);
+            Assert.True((bool)Call(command, null, "GetObjectUnderCursor", false, null));
+            Call(command, null, "ExecuteWithoutCodeDOM", selection, UnderCursor(), CodeLanguage.CSharp);
+            AssertDocumented("public class Calc", "public int Total", "public int Add");
+        }
+
+        // Document Type (8208) with the caret in a method: the method's type and its members get comments.
+        [Fact]
+        public void DocumentTypeWritesCommentsForTheTypeAndItsMembers()
+        {
+            object selection, command = BehindGate(8208, 7, out selection);
+            Assert.True((bool)Call(command, null, "TryGetSelection", dte, selection, CodeLanguage.CSharp, null, null, false));
+            Call(command, null, "DocumentModelObject", selection, UnderCursor(), CodeLanguage.CSharp);
+            AssertDocumented("public class Calc", "public int Total", "public int Add");
+        }
+    
+        // File header (8246): the file rule's template is written at the top of the file, above the namespace.
+        [Fact]
+        public void FileHeaderWritesTheFileRulesTextAtTheTop()
+        {
+            object selection, command = BehindGate(8246, 7, out selection);
+            Assert.True((bool)Call(command, null, "TryGetSelection", dte, selection, CodeLanguage.CSharp, null, null, false));
+            object file = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("CurrentProjectFile", All).GetValue(null);
+            object context = Activator.CreateInstance(pro.GetType("DocumentationMaintenance.ProjectFileContext", true), All, null, new[] { file }, null);
+            Call(command, null, "DocumentMember", context, selection, file, CodeLanguage.CSharp, false);
+            Assert.Equal(new[] { "// File header 2.", "namespace Demo" }, Saved().Split('\n').Take(2));
+        }
+    
+        // Remove default comments (8230) in its file scope: the collection lists the comment that is the rule's text
+        // (a default one), not the one written by hand, for the results window.
+        [Fact]
+        public void RemoveDefaultCommentsFindsTheGeneratedCommentOnly()
+        {
+            File.WriteAllText(Path.Combine(dir, "Calc.cs"), "namespace Demo\n{\n    public class Calc\n    {\n        /// <summary>The total, by hand.</summary>\n        public int Total { get; set; }\n\n        /// <summary>Documented 2.</summary>\n        public int Add(int first, int second)\n        {\n            return first + second;\n        }\n    }\n}\n");
+            object selection, command = BehindGate(8230, 9, out selection);
+            Call(command, null, "GetObjectUnderCursor", false, null);
+            Type service = pro.GetType("DocumentationMaintenance.DocumentationMaintenanceService", true);
+            object file = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("CurrentProjectFile", All).GetValue(null);
+            var items = (IEnumerable)Call(ServiceManager.Services.GetService(service), null, "CollectFromFile", file, null, Enum.ToObject(pro.GetType("DocumentationMaintenance.HolderFlags"), 8 | 16), null);
+            object item = items.Cast<object>().Single();
+            Assert.Equal("Add|Documented 2.", item.GetType().GetProperty("Name").GetValue(item) + "|" + item.GetType().GetProperty("Comment").GetValue(item));
+        }
+    
+        // Configuration (8193), which has no licence gate, opens the options dialog from the package's command target.
+        [Fact]
+        public void ConfigurationOpensTheOptionsDialog()
+        {
+            var package = (IOleCommandTarget)Load(7);
+            string shown = null;
+            DateTime limit = DateTime.Now.AddMinutes(1);
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                System.Windows.Forms.Form form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && f.Modal);
+                if (form == null && DateTime.Now < limit) return;
+                timer.Stop();
+                shown = form?.GetType().Name;
+                form?.Close();
+            };
+            timer.Start();
+            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8193));
+            timer.Stop();
+            Assert.Equal("OptionsDialog", shown);
+        }
+    }
+}
