@@ -15,8 +15,9 @@ namespace TalreLio.Tests
 {
     // The Pro documentation package (026, out/DocumentationMaintenance.dll) in the Visual Studio stand-in, created by path
     // (its VsPackage has the full name of the free edition's, which this project references), its commands run by their IDs.
-    [Collection("ServiceManager")]
-    public class ProPackageTests : IDisposable
+    // Its singletons stay in the process after a test (the IDE has one package a process), so it runs after every other class.
+    [Collection("ProPackage")]
+    public partial class ProPackageTests : IDisposable
     {
         private static readonly Guid Group = new Guid("5aa8a2fd-a6ca-43ff-ab7b-79c4e55bcb68");
         private readonly string dir = Path.Combine(Path.GetTempPath(), "propkg" + Guid.NewGuid().ToString("N"));
@@ -31,15 +32,15 @@ namespace TalreLio.Tests
 
         public void Dispose()
         {
-            configurationFile?.GetType().GetProperty("AutomaticRefreshEnabled").SetValue(configurationFile, false);
-            ServiceManager.Services.UnloadAllServices();
+            // The IDE closes the package at its end: its Dispose unloads the services and stops the configuration file's watch.
+            ((IVsPackage)package)?.Close();
             Directory.Delete(dir, true);
         }
 
         private const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
         private Assembly pro;
         private StandInDte dte;
-        private object configurationFile;
+        private object package;
 
         // Creates the package as the host does, opens the solution (the IDE then reports its background load done), lets the
         // package's solution listener build the code model on the UI thread, then opens Calc.cs with the caret at the line.
@@ -47,7 +48,7 @@ namespace TalreLio.Tests
         private object Load(int line)
         {
             dte = new StandInDte();
-            object package = VisualStudioHost.CreatePackage(RemoteLoaderTests.Out("DocumentationMaintenance.dll"), "TalreLio.GhostDoc.VsPackage", dte, new StandInShell());
+            package = VisualStudioHost.CreatePackage(RemoteLoaderTests.Out("DocumentationMaintenance.dll"), "TalreLio.GhostDoc.VsPackage", dte, new StandInShell());
             pro = package.GetType().Assembly;
             dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
             ((StandInVsSolution)((System.IServiceProvider)package).GetService(typeof(SVsSolution))).RaiseAfterOpenSolution();
@@ -60,7 +61,7 @@ namespace TalreLio.Tests
             VisualStudioHost.OpenAt(dte, Path.Combine(dir, "Calc.cs") + ":" + line + ":20");
             // The package watches the user's configuration file, which other tests write: a reload of a half-written file
             // shows a message box from the watcher's thread (as DocPackageTests says), so the watch is turned off.
-            object file = configurationFile = package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
+            object file = package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
             file.GetType().GetProperty("AutomaticRefreshEnabled").SetValue(file, false);
             var configuration = (RuleConfiguration)file.GetType().GetProperty("Configuration").GetValue(file);
             foreach (PropertyInfo rules in typeof(RuleConfiguration).GetProperties().Where(p => typeof(RuleCollection).IsAssignableFrom(p.PropertyType)))
@@ -172,7 +173,7 @@ namespace TalreLio.Tests
         [Fact]
         public void ConfigurationOpensTheOptionsDialog()
         {
-            var package = (IOleCommandTarget)Load(7);
+            var target = (IOleCommandTarget)Load(7);
             string shown = null;
             DateTime limit = DateTime.Now.AddMinutes(1);
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
@@ -185,7 +186,7 @@ namespace TalreLio.Tests
                 form?.Close();
             };
             timer.Start();
-            Assert.Equal(0, VisualStudioHost.Invoke(package, Group, 8193));
+            Assert.Equal(0, VisualStudioHost.Invoke(target, Group, 8193));
             timer.Stop();
             Assert.Equal("OptionsDialog", shown);
         }
