@@ -414,9 +414,9 @@ namespace DocumentationMaintenance
 
                 if (reflection.CurrentOpenSolution != null)
                 {
-                    // Looks up the project in the open solution by the unique name of the
-                    // document's containing project.
-                    return reflection.CurrentOpenSolution.Projects[objProject.UniqueName];
+                    // Looks up the project in the open solution by the file of the document's
+                    // containing project (the solution's projects are keyed by their file).
+                    return reflection.CurrentOpenSolution.Projects[objProject.FullName];
                 }
 
                 return null;

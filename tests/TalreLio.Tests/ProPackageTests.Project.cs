@@ -1,0 +1,84 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Infragistics.Win.UltraWinGrid;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using TalreLio.GhostDoc;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    public partial class ProPackageTests
+    {
+        // Document Project (8247): behind the gate, the project's files (the stand-in lists Calc.cs, the SDK-style
+        // project's one source) are documented with the status bar's progress, as the command's file loop does.
+        [Fact]
+        public void DocumentProjectWritesCommentsIntoTheProjectsFiles()
+        {
+            object selection, command = BehindGate(8247, 7, out selection);
+            object monitor = ((IStatusBarService)ServiceManager.Services.GetService(typeof(IStatusBarService))).ProgressMonitor;
+            foreach (object file in (IEnumerable)Call(command, null, "GetAllProjectFiles")) Call(command, null, "DocumentFile", file, monitor);
+            AssertDocumented("namespace Demo", "public class Calc", "public int Total", "public int Add");
+        }
+
+        // Find missing documentation (8231) in its file scope: the members without comments fill the maintenance
+        // window's list (the pane made as the IDE's FindToolWindow would; the framework's needs WPF, which Mono has not).
+        [Fact]
+        public void FindMissingDocumentationListsTheUndocumentedMembers()
+        {
+            File.WriteAllText(Path.Combine(dir, "Calc.cs"), File.ReadAllText(Path.Combine(dir, "Calc.cs")).Replace("        public int Total", "        /// <summary>By hand.</summary>\n        public int Total"));
+            object selection, command = BehindGate(8231, 8, out selection);
+            object panel = Collected(command, 1 | 2, "AddDocumentationItems");
+            Assert.Equal(new[] { "Add", "Calc" }, Grid(panel, "secondaryGrid").Rows.Cast<UltraGridRow>().Select(r => Name(r.ListObject)).OrderBy(n => n));
+        }
+
+        // Sync with member signature (8232): the stale <param> is found in the file scope and the window's Sync rewrites
+        // the comment from the method rule's template. The item's position comes from the editor's WPF text view, which
+        // Mono has not, so the test gives the item Add's line and column as the view would.
+        [Fact]
+        public void SyncWithMemberSignatureRewritesTheParameters()
+        {
+            File.WriteAllText(Path.Combine(dir, "Calc.cs"), File.ReadAllText(Path.Combine(dir, "Calc.cs")).Replace("        public int Add", "        /// <summary>Adds.</summary>\n        /// <param name=\"a\">The first.</param>\n        public int Add"));
+            object selection, command = BehindGate(8232, 9, out selection);
+            object configurationFile = package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
+            var configuration = (RuleConfiguration)configurationFile.GetType().GetProperty("Configuration").GetValue(configurationFile);
+            foreach (Rule rule in configuration.MethodRules) rule.T4Template = "/// <summary>Documented.</summary>\n<# foreach (var p in Context.CurrentCodeElement.Parameters) { #>/// <param name=\"<#= p.Name #>\">The value.</param>\n<# } #>";
+            object panel = Collected(command, 4, "RemoveDocumentationItems");
+            object item = Grid(panel, "tertiaryGrid").Rows.Cast<UltraGridRow>().Single().ListObject;
+            item.GetType().GetField("line", All).SetValue(item, 9);
+            item.GetType().GetField("column", All).SetValue(item, 20);
+            var items = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(item.GetType()));
+            items.Add(item);
+            Call(panel, null, "SyncWithMemberSignature", items, null);
+            string text = Saved();
+            Assert.Contains("/// <param name=\"first\">The value.</param>\n        /// <param name=\"second\">The value.</param>\n        public int Add", text);
+            Assert.DoesNotContain("name=\"a\"", text);
+        }
+
+        // The command's collection in its file scope (the window's default), handed to the maintenance pane as the command does.
+        private object Collected(object command, int flags, string show)
+        {
+            Call(command, null, "GetObjectUnderCursor", false, null);
+            object file = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("CurrentProjectFile", All).GetValue(null);
+            object service = ServiceManager.Services.GetService(pro.GetType("DocumentationMaintenance.DocumentationMaintenanceService", true));
+            var items = (IEnumerable)Call(service, null, "CollectFromFile", file, null, Enum.ToObject(pro.GetType("DocumentationMaintenance.HolderFlags"), flags), null);
+            var list = (IList)Activator.CreateInstance(typeof(System.ComponentModel.BindingList<>).MakeGenericType(pro.GetType("TalreLio.GhostDoc.DocumentationMaintenance.DocumentationMaintenanceItem", true)));
+            foreach (object item in items) list.Add(item);
+            object pane = Activator.CreateInstance(pro.GetType("DocumentationMaintenance.DocumentationMaintenancePane", true), true);
+            Call(pane, null, show, file, list);
+            return pane.GetType().GetField("control", All).GetValue(pane);
+        }
+
+        private static UltraGrid Grid(object panel, string name)
+        {
+            return (UltraGrid)panel.GetType().GetField(name, All).GetValue(panel);
+        }
+
+        private static string Name(object item)
+        {
+            return (string)item.GetType().GetProperty("Name").GetValue(item);
+        }
+    }
+}
