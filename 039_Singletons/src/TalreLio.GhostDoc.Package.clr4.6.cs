@@ -21,8 +21,8 @@ namespace Singletons
     internal enum RunState
     {
         Idle = 0,
-        Paused = 1,
-        Running = 2,
+        Running = 1,
+        Paused = 2,
         Stopped = 3,
     }
     internal delegate TResult PairFunc<TResult, T1, T2>(T1 t, T2 u);

@@ -31,7 +31,7 @@ namespace TalreLio.Tests
             File.WriteAllText(Path.Combine(dir, "Calc.cs"), File.ReadAllText(Path.Combine(dir, "Calc.cs")).Replace("        public int Total", "        /// <summary>By hand.</summary>\n        public int Total"));
             object selection, command = BehindGate(8231, 8, out selection);
             object panel = Collected(command, 1 | 2, "AddDocumentationItems");
-            Assert.Equal(new[] { "Add", "Calc" }, Grid(panel, "secondaryGrid").Rows.Cast<UltraGridRow>().Select(r => Name(r.ListObject)).OrderBy(n => n));
+            Assert.Equal(new[] { "Add", "Calc" }, ((UltraGrid)Field(panel, "secondaryGrid")).Rows.Cast<UltraGridRow>().Select(r => Name(r.ListObject)).OrderBy(n => n));
         }
 
         // Sync with member signature (8232): the stale <param> is found in the file scope and the window's Sync rewrites
@@ -46,7 +46,7 @@ namespace TalreLio.Tests
             var configuration = (RuleConfiguration)configurationFile.GetType().GetProperty("Configuration").GetValue(configurationFile);
             foreach (Rule rule in configuration.MethodRules) rule.T4Template = "/// <summary>Documented.</summary>\n<# foreach (var p in Context.CurrentCodeElement.Parameters) { #>/// <param name=\"<#= p.Name #>\">The value.</param>\n<# } #>";
             object panel = Collected(command, 4, "RemoveDocumentationItems");
-            object item = Grid(panel, "tertiaryGrid").Rows.Cast<UltraGridRow>().Single().ListObject;
+            object item = ((UltraGrid)Field(panel, "tertiaryGrid")).Rows.Cast<UltraGridRow>().Single().ListObject;
             item.GetType().GetField("line", All).SetValue(item, 9);
             item.GetType().GetField("column", All).SetValue(item, 20);
             var items = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(item.GetType()));
@@ -55,6 +55,20 @@ namespace TalreLio.Tests
             string text = Saved();
             Assert.Contains("/// <param name=\"first\">The value.</param>\n        /// <param name=\"second\">The value.</param>\n        public int Add", text);
             Assert.DoesNotContain("name=\"a\"", text);
+        }
+
+        // The maintenance window's scope box names what the commands collect for each scope: the project (Paused) and
+        // the open documents (Running).
+        [Fact]
+        public void MaintenanceWindowScopesNameTheCommandsCollections()
+        {
+            Load(7);
+            object pane = Activator.CreateInstance(pro.GetType("DocumentationMaintenance.DocumentationMaintenancePane", true), true);
+            var box = (System.Windows.Forms.ComboBox)Field(Field(pane, "control"), "classComboEditor");
+            Call(pane, null, "RunCommand", Enum.Parse(pro.GetType("Singletons.RunState", true), "Paused"));
+            Assert.Equal("Current Project", box.SelectedItem);
+            Call(pane, null, "RunCommand", Enum.Parse(pro.GetType("Singletons.RunState", true), "Running"));
+            Assert.Equal("All Open Documents", box.SelectedItem);
         }
 
         // The command's collection in its file scope (the window's default), handed to the maintenance pane as the command does.
@@ -68,12 +82,12 @@ namespace TalreLio.Tests
             foreach (object item in items) list.Add(item);
             object pane = Activator.CreateInstance(pro.GetType("DocumentationMaintenance.DocumentationMaintenancePane", true), true);
             Call(pane, null, show, file, list);
-            return pane.GetType().GetField("control", All).GetValue(pane);
+            return Field(pane, "control");
         }
 
-        private static UltraGrid Grid(object panel, string name)
+        private static object Field(object target, string name)
         {
-            return (UltraGrid)panel.GetType().GetField(name, All).GetValue(panel);
+            return target.GetType().GetField(name, All).GetValue(target);
         }
 
         private static string Name(object item)
