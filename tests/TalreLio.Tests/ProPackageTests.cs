@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
 using TalreLio.Core.Services;
@@ -44,7 +45,7 @@ namespace TalreLio.Tests
 
         // Creates the package as the host does, opens the solution (the IDE then reports its background load done), lets the
         // package's solution listener build the code model on the UI thread, then opens Calc.cs with the caret at the line.
-        // Every rule gets a template, as one edited in the options' template editor (the rules bring none in this build).
+        // The rules keep their default templates (TalreLio.dll's resources TalreLio.GhostDoc.T4.*.tt).
         private object Load(int line)
         {
             dte = new StandInDte();
@@ -63,12 +64,8 @@ namespace TalreLio.Tests
             // shows a message box from the watcher's thread (as DocPackageTests says), so the watch is turned off.
             object file = package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
             file.GetType().GetProperty("AutomaticRefreshEnabled").SetValue(file, false);
-            var configuration = (RuleConfiguration)file.GetType().GetProperty("Configuration").GetValue(file);
-            foreach (PropertyInfo rules in typeof(RuleConfiguration).GetProperties().Where(p => typeof(RuleCollection).IsAssignableFrom(p.PropertyType)))
-            {
-                foreach (Rule rule in (IEnumerable)rules.GetValue(configuration)) rule.T4Template = "/// <summary>Documented <#= 1 + 1 #>.</summary>";
-            }
-            configuration.FileRules.Cast<Rule>().Single().T4Template = "// File header <#= 1 + 1 #>.";
+            // The rules as shipped (Configuration.gdc beside the package), whatever the user's file holds from other tests.
+            ((RuleConfiguration)file.GetType().GetProperty("Configuration").GetValue(file)).Load(RemoteLoaderTests.Out(RuleConfigurationFile.RuleConfigurationFileName));
             return package;
         }
 
@@ -112,13 +109,20 @@ namespace TalreLio.Tests
             return pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("ObjectUnderCursor", All).GetValue(null);
         }
 
-        // Each declaration has the template's comment on the line above it.
+        // What the shipped method template writes for Calc.Add (the other rules' templates write their summary line alone).
+        private const string AddComment = "        /// <summary>The Add method.</summary>\n        /// <param name=\"first\">The first.</param>\n        /// <param name=\"second\">The second.</param>\n        /// <returns>The result of Add.</returns>\n        public int Add";
+
+        // Each declaration has the default template's comment above it: "The <name> <kind>." as its summary, then its
+        // <param>/<returns> lines where the element has them.
         private void AssertDocumented(params string[] declarations)
         {
             string[] lines = Saved().Split('\n');
             foreach (string declaration in declarations)
             {
-                Assert.Equal("/// <summary>Documented 2.</summary>", lines[Array.FindIndex(lines, l => l.Contains(declaration)) - 1].Trim());
+                int at = Array.FindIndex(lines, l => l.Contains(declaration));
+                while (lines[at - 1].Trim().StartsWith("/// <param") || lines[at - 1].Trim().StartsWith("/// <returns")) at--;
+                string name = Regex.Match(declaration, @"(\w+)\s*(\(|$)").Groups[1].Value;
+                Assert.Matches("^/// <summary>The " + name + @" \w+\.</summary>$", lines[at - 1].Trim());
             }
         }
 
@@ -130,6 +134,7 @@ namespace TalreLio.Tests
             Assert.True((bool)Call(command, null, "GetObjectUnderCursor", false, null));
             Call(command, null, "ExecuteWithoutCodeDOM", selection, UnderCursor(), CodeLanguage.CSharp);
             AssertDocumented("public class Calc", "public int Total", "public int Add");
+            Assert.Contains(AddComment, Saved());
         }
 
         // Document Type (8208) with the caret in a method: the method's type and its members get comments.
@@ -151,7 +156,7 @@ namespace TalreLio.Tests
             object file = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("CurrentProjectFile", All).GetValue(null);
             object context = Activator.CreateInstance(pro.GetType("DocumentationMaintenance.ProjectFileContext", true), All, null, new[] { file }, null);
             Call(command, null, "DocumentMember", context, selection, file, CodeLanguage.CSharp, false);
-            Assert.Equal(new[] { "// File header 2.", "namespace Demo" }, Saved().Split('\n').Take(2));
+            Assert.Equal(new[] { "//-----------------------------------------------------------------------", "// <copyright file=\"Calc.cs\" company=\"\">", "//     Copyright (c). All rights reserved.", "// </copyright>", "//-----------------------------------------------------------------------", "namespace Demo" }, Saved().Split('\n').Take(6));
         }
     
         // Remove default comments (8230) in its file scope: the collection lists the comment that is the rule's text
@@ -159,14 +164,14 @@ namespace TalreLio.Tests
         [Fact]
         public void RemoveDefaultCommentsFindsTheGeneratedCommentOnly()
         {
-            File.WriteAllText(Path.Combine(dir, "Calc.cs"), "namespace Demo\n{\n    public class Calc\n    {\n        /// <summary>The total, by hand.</summary>\n        public int Total { get; set; }\n\n        /// <summary>Documented 2.</summary>\n        public int Add(int first, int second)\n        {\n            return first + second;\n        }\n    }\n}\n");
-            object selection, command = BehindGate(8230, 9, out selection);
+            File.WriteAllText(Path.Combine(dir, "Calc.cs"), "namespace Demo\n{\n    public class Calc\n    {\n        /// <summary>The total, by hand.</summary>\n        public int Total { get; set; }\n\n" + AddComment + "(int first, int second)\n        {\n            return first + second;\n        }\n    }\n}\n");
+            object selection, command = BehindGate(8230, 12, out selection);
             Call(command, null, "GetObjectUnderCursor", false, null);
             Type service = pro.GetType("DocumentationMaintenance.DocumentationMaintenanceService", true);
             object file = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("CurrentProjectFile", All).GetValue(null);
             var items = (IEnumerable)Call(ServiceManager.Services.GetService(service), null, "CollectFromFile", file, null, Enum.ToObject(pro.GetType("DocumentationMaintenance.HolderFlags"), 8 | 16), null);
             object item = items.Cast<object>().Single();
-            Assert.Equal("Add|Documented 2.", item.GetType().GetProperty("Name").GetValue(item) + "|" + item.GetType().GetProperty("Comment").GetValue(item));
+            Assert.Equal("Add|The Add method.", item.GetType().GetProperty("Name").GetValue(item) + "|" + item.GetType().GetProperty("Comment").GetValue(item));
         }
     
         // Configuration (8193), which has no licence gate, opens the options dialog from the package's command target.

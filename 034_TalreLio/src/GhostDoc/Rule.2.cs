@@ -611,11 +611,12 @@ namespace TalreLio.GhostDoc {
 		protected string m_strT4Template;
 
 		/// <summary>
-		/// Gets or sets the T4 template that generates the text of this rule.
+		/// Gets or sets the T4 template that generates the text of this rule; while none was set,
+		/// the rule's default template.
 		/// </summary>
 		public virtual string T4Template {
 			get {
-				return this.m_strT4Template;
+				return this.m_strT4Template ?? this.DefaultT4Template;
 			}
 			set {
 				this.m_strT4Template = value;
@@ -627,7 +628,9 @@ namespace TalreLio.GhostDoc {
 		/// </summary>
 		public virtual string DefaultT4Template {
 			get {
-				return null;
+				// The template shipped for the rule's category, e.g. "TalreLio.GhostDoc.T4.Method.tt";
+				// an empty string when the rule's assembly has none.
+				return GetResourceString(string.Format("TalreLio.GhostDoc.T4.{0}.tt", this.Category));
 			}
 		}
 
