@@ -30,6 +30,19 @@ namespace App
         // Fields
         static System.Text.StringBuilder wordBuffer = new System.Text.StringBuilder();
 
+        /// <summary>
+        /// White space ends a word, as in the file parsers; punctuation is split later by the filters.
+        /// </summary>
+        static CodeWordParser()
+        {
+            Separators = new char[] { ' ', '\t', '\r', '\n', '\f', '\v' };
+            separatorLookup = new System.Collections.Generic.Dictionary<char, char>(Separators.Length);
+            foreach (char separator in Separators)
+            {
+                separatorLookup[separator] = separator;
+            }
+        }
+
 
         #endregion
 
