@@ -703,8 +703,8 @@ namespace DocumentationMaintenance
             IProject pr = null;
             if (projectService.CurrentOpenSolution != null)
             {
-                // Projects are matched by name only, and no match leaves pr null.
-                pr = projectService.CurrentOpenSolution.Projects[containingProject.Name];
+                // Projects are matched by their project file's full path, and no match leaves pr null.
+                pr = projectService.CurrentOpenSolution.Projects[containingProject.FullName];
             }
 
             if (pr == null)

@@ -110,7 +110,7 @@ namespace DocumentationMaintenance
             {
                 // The last selection result is passed as the member source.
                 string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(HelpDocumentationBuilder).TypeHandle))).ShowCommentPreview(dte, null, currentOpenSolution, null, folderPath, null, null, flag, false, new ApiTopicWriter.MemberSource((object)null, ActiveCodeDocument.LastSelectionResult));
-                if (outputPath == null || LumenMarker.GetLength(SingletonHolder005.Trim(outputPath)) == 0)
+                if (outputPath != null && LumenMarker.GetLength(SingletonHolder005.Trim(outputPath)) != 0)
                 {
                     if (service.GetProperty("CleanHelpFileIntermediates", true))
                     {

@@ -454,7 +454,7 @@ namespace DocumentationMaintenance
             IProject codeProject = null;
             if (projectService.CurrentOpenSolution != null)
             {
-                codeProject = projectService.CurrentOpenSolution.Projects[ProjectNameProvider.GetName(project)];
+                codeProject = projectService.CurrentOpenSolution.Projects[project.FullName];
             }
             IProjectFile projectFile = null;
             // Fallback for a project that is not found by name. It applies only to one specific
