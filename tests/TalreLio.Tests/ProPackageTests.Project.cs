@@ -35,16 +35,13 @@ namespace TalreLio.Tests
         }
 
         // Sync with member signature (8232): the stale <param> is found in the file scope and the window's Sync rewrites
-        // the comment from the method rule's template. The item's position comes from the editor's WPF text view, which
+        // the comment from the method rule's template (the shipped one writes each parameter's <param>). The item's position comes from the editor's WPF text view, which
         // Mono has not, so the test gives the item Add's line and column as the view would.
         [Fact]
         public void SyncWithMemberSignatureRewritesTheParameters()
         {
             File.WriteAllText(Path.Combine(dir, "Calc.cs"), File.ReadAllText(Path.Combine(dir, "Calc.cs")).Replace("        public int Add", "        /// <summary>Adds.</summary>\n        /// <param name=\"a\">The first.</param>\n        public int Add"));
             object selection, command = BehindGate(8232, 9, out selection);
-            object configurationFile = package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
-            var configuration = (RuleConfiguration)configurationFile.GetType().GetProperty("Configuration").GetValue(configurationFile);
-            foreach (Rule rule in configuration.MethodRules) rule.T4Template = "/// <summary>Documented.</summary>\n<# foreach (var p in Context.CurrentCodeElement.Parameters) { #>/// <param name=\"<#= p.Name #>\">The value.</param>\n<# } #>";
             object panel = Collected(command, 4, "RemoveDocumentationItems");
             object item = ((UltraGrid)Field(panel, "tertiaryGrid")).Rows.Cast<UltraGridRow>().Single().ListObject;
             item.GetType().GetField("line", All).SetValue(item, 9);
@@ -52,9 +49,8 @@ namespace TalreLio.Tests
             var items = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(item.GetType()));
             items.Add(item);
             Call(panel, null, "SyncWithMemberSignature", items, null);
-            string text = Saved();
-            Assert.Contains("/// <param name=\"first\">The value.</param>\n        /// <param name=\"second\">The value.</param>\n        public int Add", text);
-            Assert.DoesNotContain("name=\"a\"", text);
+            Assert.Contains(AddComment, Saved());
+            Assert.DoesNotContain("name=\"a\"", Saved());
         }
 
         // The maintenance window's scope box names what the commands collect for each scope: the project (Paused) and
