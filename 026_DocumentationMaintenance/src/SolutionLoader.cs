@@ -101,7 +101,10 @@ namespace DocumentationMaintenance
             Application.DoEvents();
             threadService.WaitForThreadsFinished();
             // Cancel is enabled only after loading has completed.
-            progressForm.EnableCancel = true;
+            if (progressForm != null)
+            {
+                progressForm.EnableCancel = true;
+            }
         }
 
         internal void ParseProjects(string[] projectNames)

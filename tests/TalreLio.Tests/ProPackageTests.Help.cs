@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
@@ -10,19 +11,41 @@ namespace TalreLio.Tests
 {
     public partial class ProPackageTests
     {
-        // Build help to a folder (8225) behind its gate, with the solution open: the command parses the whole solution
-        // first, and that parse enables the cancel button of the parse progress window, which this command never opens
-        // (nor could: the window's icon, resource 400, did not ship), so the run stops there, before the help build.
+        // Build help to a folder (8225) behind its gate, the solution open and HTML Help Workshop's compiler (its stand-in as
+        // HHC.EXE) where the code looks: the solution parses, the build unpacks the HTML Help template into its temp folder,
+        // then stops at the reflection file's hidden name (EncodedBlobs.ResourceBlob123: no name, so Path.Combine fails); the
+        // builder logs that for the error report, whose form then fails for its resources, which did not ship.
         [Fact]
-        public void GenerateHelpFileToFolderStopsAtTheParseProgressWindow()
+        public void GenerateHelpFileToFolderStopsAtTheReflectionFilesHiddenName()
         {
-            object selection;
-            BehindGate(8225, 7, out selection);
-            ISolution solution = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
-            object loader = ServiceManager.Services.GetService(typeof(TalreLio.Parser.Services.ParserService));
-            Exception stop = Assert.Throws<TargetInvocationException>(() => Call(loader, null, "ParseSolution", solution)).InnerException;
-            Assert.IsType<NullReferenceException>(stop);
-            Assert.Equal("ParseSolution", stop.TargetSite.Name);
+            string workshop = Path.Combine(dir, "pf", "\\HTML Help Workshop"), programFiles = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
+            Directory.CreateDirectory(workshop);
+            File.Copy(RemoteLoaderTests.Out("Stubs.dll"), Path.Combine(workshop, "HHC.EXE"), true);
+            Environment.SetEnvironmentVariable("ProgramFiles(x86)", Path.Combine(dir, "pf"));
+            string[] before = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*");
+            try
+            {
+                object selection;
+                BehindGate(8225, 7, out selection);
+                ISolution solution = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
+                Call(ServiceManager.Services.GetService(typeof(TalreLio.Parser.Services.ParserService)), null, "ParseSolution", solution);
+                object builder = ServiceManager.Services.GetService(pro.GetType("DocumentationMaintenance.HelpDocumentationBuilder", true));
+                object last = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("LastSelectionResult", All).GetValue(null);
+                object source = Activator.CreateInstance(pro.GetType("DocumentationMaintenance.ApiTopicWriter+MemberSource", true), All, null, new[] { null, last }, null);
+                Exception stop = Assert.Throws<TargetInvocationException>(() => Call(builder, null, "ShowCommentPreview", dte, null, solution, null, dir, null, null, true, false, source)).InnerException;
+                Assert.IsType<System.Resources.MissingManifestResourceException>(stop);
+                Assert.Contains("ErrorReportForm", stop.StackTrace);
+                string logged = (string)typeof(TalreLio.Core.ExceptionHandling.UnhandledExceptionManager).GetField("_exceptionDetails", All).GetValue(null);
+                Assert.Contains("Exception Type: System.ArgumentNullException\nException Message: Value cannot be null.\nParameter name: path2\nException Target Site: Combine", logged.Replace("\r", ""));
+                string help = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*").Except(before).Single();
+                Assert.True(File.Exists(Path.Combine(help, "Theme", "FlatGray.theme")));
+                Directory.Delete(help, true);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
+                Directory.Delete(workshop, true); // Mono reads the leading backslash as a root: the folder is /HTML Help Workshop
+            }
         }
 
         // The WYSIWYG comment editor (8243) behind its gate, the caret in the commented Calc.Add: the member under the caret
