@@ -13,8 +13,8 @@ namespace TalreLio.Tests
     {
         // Build help to a folder (8225) behind its gate, the solution open and HTML Help Workshop's compiler (its stand-in as
         // HHC.EXE) where the code looks: the solution parses, the build unpacks the HTML Help template into its temp folder,
-        // then stops at the reflection file's hidden name (EncodedBlobs.ResourceBlob123: no name, so Path.Combine fails); the
-        // builder logs that for the error report, whose form then fails for its resources, which did not ship.
+        // then stops at the reflection file's hidden name (EncodedBlobs.ResourceBlob123: no name, so Path.Combine fails), which
+        // the builder logs for the error report.
         [Fact]
         public void GenerateHelpFileToFolderStopsAtTheReflectionFilesHiddenName()
         {
@@ -32,9 +32,9 @@ namespace TalreLio.Tests
                 object builder = ServiceManager.Services.GetService(pro.GetType("DocumentationMaintenance.HelpDocumentationBuilder", true));
                 object last = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("LastSelectionResult", All).GetValue(null);
                 object source = Activator.CreateInstance(pro.GetType("DocumentationMaintenance.ApiTopicWriter+MemberSource", true), All, null, new[] { null, last }, null);
-                Exception stop = Assert.Throws<TargetInvocationException>(() => Call(builder, null, "ShowCommentPreview", dte, null, solution, null, dir, null, null, true, false, source)).InnerException;
-                Assert.IsType<System.Resources.MissingManifestResourceException>(stop);
-                Assert.Contains("ErrorReportForm", stop.StackTrace);
+                // The user's choice not to see the error report dialog: the failure is logged.
+                ((PropertyService)ServiceManager.Services.GetService(typeof(PropertyService))).SetProperty("ShowExceptionToUI", "False");
+                Assert.Null(Call(builder, null, "ShowCommentPreview", dte, null, solution, null, dir, null, null, true, false, source));
                 string logged = (string)typeof(TalreLio.Core.ExceptionHandling.UnhandledExceptionManager).GetField("_exceptionDetails", All).GetValue(null);
                 Assert.Contains("Exception Type: System.ArgumentNullException\nException Message: Value cannot be null.\nParameter name: path2\nException Target Site: Combine", logged.Replace("\r", ""));
                 string help = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*").Except(before).Single();
