@@ -359,7 +359,7 @@ namespace TalreLio.Tests
         }
 
         // Points Mono's registry at another machine store (as MONO_REGISTRY_PATH would at start) and returns the one it had.
-        private static object MachineStore(object path)
+        internal static object MachineStore(object path)
         {
             Type handler = typeof(Microsoft.Win32.Registry).Assembly.GetType("Microsoft.Win32.KeyHandler");
             FieldInfo store = handler.GetField("machine_store", BindingFlags.Static | BindingFlags.NonPublic);

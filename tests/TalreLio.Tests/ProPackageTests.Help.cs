@@ -11,15 +11,19 @@ namespace TalreLio.Tests
 {
     public partial class ProPackageTests
     {
-        // Build help to a folder (8225) behind its gate, the solution open and HTML Help Workshop's compiler (its stand-in as
-        // HHC.EXE) where the code looks: the solution parses, the build unpacks the HTML Help template into its temp folder,
-        // then stops at the reflection file's hidden name (EncodedBlobs.ResourceBlob123: no name, so Path.Combine fails), which
-        // the builder logs for the error report.
+        // Build help to a folder (8225) behind its gate, the solution open, HTML Help Workshop's compiler (its stand-in as
+        // HHC.EXE) where the code looks and the .NET 4 policy key in a registry of its own (as DocPackageTests' Build help):
+        // the solution parses, the build unpacks the HTML Help template into its temp folder, then stops at the reflection
+        // file's hidden name (EncodedBlobs.ResourceBlob123: no name, so Path.Combine fails), which the builder logs.
         [Fact]
         public void GenerateHelpFileToFolderStopsAtTheReflectionFilesHiddenName()
         {
             string workshop = Path.Combine(dir, "pf", "\\HTML Help Workshop"), programFiles = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
             Directory.CreateDirectory(workshop);
+            string policy = Path.Combine(dir, "reg", "LocalMachine", "software", "microsoft", ".netframework", "policy", "v4.0");
+            Directory.CreateDirectory(policy);
+            File.WriteAllText(Path.Combine(policy, "values.xml"), "<values/>");
+            object store = DocPackageTests.MachineStore(Path.Combine(dir, "reg"));
             File.Copy(RemoteLoaderTests.Out("Stubs.dll"), Path.Combine(workshop, "HHC.EXE"), true);
             Environment.SetEnvironmentVariable("ProgramFiles(x86)", Path.Combine(dir, "pf"));
             string[] before = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*");
@@ -43,6 +47,7 @@ namespace TalreLio.Tests
             }
             finally
             {
+                DocPackageTests.MachineStore(store);
                 Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
                 Directory.Delete(workshop, true); // Mono reads the leading backslash as a root: the folder is /HTML Help Workshop
             }
