@@ -231,8 +231,8 @@ namespace DocumentationMaintenance
 
 			if (projectService.CurrentOpenSolution != null)
 			{
-				// use the file list item name
-				parentProject = projectService.CurrentOpenSolution.Projects[project.UniqueName];
+				// by the project's file, as the solution keys its projects
+				parentProject = projectService.CurrentOpenSolution.Projects[project.FullName];
 			}
 
 			if (parentProject == null)

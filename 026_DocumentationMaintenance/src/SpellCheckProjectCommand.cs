@@ -204,7 +204,7 @@ namespace DocumentationMaintenance
 
 			if (projectService.CurrentOpenSolution != null)
 			{
-				return projectService.CurrentOpenSolution.Projects[project.UniqueName];
+				return projectService.CurrentOpenSolution.Projects[project.FullName];
 			}
 
 			return null;

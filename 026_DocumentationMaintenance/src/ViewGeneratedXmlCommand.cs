@@ -408,9 +408,9 @@ namespace DocumentationMaintenance {
 
 			IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 			IProject actualProject = null;
-			// The solution's projects are looked up by the DTE project name.
+			// The solution's projects are looked up by the DTE project's file (the solution keys them by it).
 			if (projectService.CurrentOpenSolution != null) {
-				actualProject = projectService.CurrentOpenSolution.Projects[project.Name];
+				actualProject = projectService.CurrentOpenSolution.Projects[project.FullName];
 			}
 
 			IProjectFile actualProjectFile = null;
