@@ -322,14 +322,7 @@ namespace TalreLio.Tests
         [Fact]
         public void BuildHelpAsksForACodeSampleLanguage()
         {
-            string workshop = Path.Combine(dir, "pf", "\\HTML Help Workshop"), policy = Path.Combine(dir, "reg", "LocalMachine", "software", "microsoft", ".netframework", "policy", "v4.0");
-            Directory.CreateDirectory(workshop);
-            Directory.CreateDirectory(policy);
-            File.Copy(RemoteLoaderTests.Out("Stubs.dll"), Path.Combine(workshop, "HHC.EXE"), true);
-            File.WriteAllText(Path.Combine(policy, "values.xml"), "<values/>");
-            string programFiles = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
-            Environment.SetEnvironmentVariable("ProgramFiles(x86)", Path.Combine(dir, "pf"));
-            object store = MachineStore(Path.Combine(dir, "reg"));
+            Action restore = HelpWorkshop(dir);
             try
             {
                 var dte = new StandInDte();
@@ -352,14 +345,32 @@ namespace TalreLio.Tests
             }
             finally
             {
-                MachineStore(store);
-                Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
-                Directory.Delete(workshop, true); // Mono reads the leading backslash as a root: the folder is /HTML Help Workshop
+                restore();
             }
         }
 
+        // HTML Help Workshop's compiler (its stand-in as HHC.EXE) where the code looks for it, and the .NET 4 policy key in a
+        // registry of its own in the folder; what it returns puts both back.
+        internal static Action HelpWorkshop(string dir)
+        {
+            string workshop = Path.Combine(dir, "pf", "\\HTML Help Workshop"), policy = Path.Combine(dir, "reg", "LocalMachine", "software", "microsoft", ".netframework", "policy", "v4.0");
+            Directory.CreateDirectory(workshop);
+            Directory.CreateDirectory(policy);
+            File.Copy(RemoteLoaderTests.Out("Stubs.dll"), Path.Combine(workshop, "HHC.EXE"), true);
+            File.WriteAllText(Path.Combine(policy, "values.xml"), "<values/>");
+            string programFiles = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
+            Environment.SetEnvironmentVariable("ProgramFiles(x86)", Path.Combine(dir, "pf"));
+            object store = MachineStore(Path.Combine(dir, "reg"));
+            return () =>
+            {
+                MachineStore(store);
+                Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
+                Directory.Delete(workshop, true); // Mono reads the leading backslash as a root: the folder is /HTML Help Workshop
+            };
+        }
+
         // Points Mono's registry at another machine store (as MONO_REGISTRY_PATH would at start) and returns the one it had.
-        internal static object MachineStore(object path)
+        private static object MachineStore(object path)
         {
             Type handler = typeof(Microsoft.Win32.Registry).Assembly.GetType("Microsoft.Win32.KeyHandler");
             FieldInfo store = handler.GetField("machine_store", BindingFlags.Static | BindingFlags.NonPublic);

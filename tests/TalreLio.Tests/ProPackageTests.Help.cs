@@ -18,14 +18,7 @@ namespace TalreLio.Tests
         [Fact]
         public void GenerateHelpFileToFolderStopsAtTheReflectionFilesHiddenName()
         {
-            string workshop = Path.Combine(dir, "pf", "\\HTML Help Workshop"), programFiles = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
-            Directory.CreateDirectory(workshop);
-            string policy = Path.Combine(dir, "reg", "LocalMachine", "software", "microsoft", ".netframework", "policy", "v4.0");
-            Directory.CreateDirectory(policy);
-            File.WriteAllText(Path.Combine(policy, "values.xml"), "<values/>");
-            object store = DocPackageTests.MachineStore(Path.Combine(dir, "reg"));
-            File.Copy(RemoteLoaderTests.Out("Stubs.dll"), Path.Combine(workshop, "HHC.EXE"), true);
-            Environment.SetEnvironmentVariable("ProgramFiles(x86)", Path.Combine(dir, "pf"));
+            Action restore = DocPackageTests.HelpWorkshop(dir);
             string[] before = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*");
             try
             {
@@ -47,9 +40,7 @@ namespace TalreLio.Tests
             }
             finally
             {
-                DocPackageTests.MachineStore(store);
-                Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
-                Directory.Delete(workshop, true); // Mono reads the leading backslash as a root: the folder is /HTML Help Workshop
+                restore();
             }
         }
 
