@@ -17,7 +17,7 @@ namespace TalreLio.Tests
     // The documentation package (054) in the Visual Studio stand-in: created, sited and loaded as the example host does,
     // its commands run by their IDs through its IOleCommandTarget. The free edition has no licence gate on these paths.
     [Collection("ServiceManager")]
-    public class DocPackageTests : IDisposable
+    public partial class DocPackageTests : IDisposable
     {
         private static readonly Guid Group = new Guid("0c6a1f5e-3b8d-4f5a-9a2e-6d7c1b4e8f20");
         private readonly string dir = Path.Combine(Path.GetTempPath(), "docpkg" + Guid.NewGuid().ToString("N"));

@@ -22,7 +22,7 @@ namespace TalreLio.Tests
     // The command line's path behind its gates (RegistryAccess.CheckForFooValue and the licence checks):
     // VsPackage.Initialize, then the batch analysis RunCommandDispatcher starts, and the reports.
     [Collection("ServiceManager")]
-    public class EngineTests : IDisposable
+    public partial class EngineTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
 

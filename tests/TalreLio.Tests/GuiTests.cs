@@ -14,7 +14,7 @@ namespace TalreLio.Tests
 {
     // The analyser's Windows Forms screens, driven under Xvfb.
     [Collection("ServiceManager")]
-    public class GuiTests : IDisposable
+    public partial class GuiTests : IDisposable
     {
         private readonly string propertyFile = Path.GetTempFileName();
 

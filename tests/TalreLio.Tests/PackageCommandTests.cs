@@ -20,7 +20,7 @@ namespace TalreLio.Tests
     // RegistryAccess.CheckForFooValue and StartPackage at the licence check again: all stay in force, and the run goes on
     // right behind each.
     [Collection("ServiceManager")]
-    public class PackageCommandTests : IDisposable
+    public partial class PackageCommandTests : IDisposable
     {
         private readonly string directory = Environment.CurrentDirectory;
         internal readonly string folder = Path.Combine(Path.GetTempPath(), "package-" + Guid.NewGuid().ToString("N"));
