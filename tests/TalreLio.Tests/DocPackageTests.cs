@@ -258,11 +258,7 @@ namespace TalreLio.Tests
                 {
                     // The window asks the service once shown (on its timer) and shows the version offered.
                     Label label = Field<Label>(form, "newVersionInfoLabel");
-                    for (int i = 0; i < 200 && label.Text.Length == 0; i++)
-                    {
-                        Application.DoEvents();
-                        System.Threading.Thread.Sleep(50);
-                    }
+                    PackageCommandTests.Until(() => label.Text.Length > 0, "the update window showed no answer");
                     offered = label.Text;
                     form.Close();
                 });
@@ -334,8 +330,6 @@ namespace TalreLio.Tests
                 string said = null;
                 RunWithDialog(package, 8226, "HelpConfigurationForm", form =>
                 {
-                    // The form's load timer first applies the tools found to its format boxes.
-                    for (int i = 0; i < 40; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
                     Func<string> box = Answer("MessageBoxForm", message => { said = Field<string>(message, "msgbox_text"); message.Close(); });
                     Field<Button>(form, "loadButton").PerformClick();
                     Assert.Null(box());

@@ -243,7 +243,15 @@ namespace TalreLio.Tests
             Assert.Equal(Path.Combine(folder, "S.crdata"), editors.Frames.Single().Document);
             var grid = ((ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService))).SolutionView();
             Assert.Same(editors.Frames[0].Pane, grid.Parent.Parent.Parent.Parent);
-            Pump(1500); // the pane's loader reads the (absent) data file on a timer
+            // The pane's loader reads the (absent) data file on a timer, off the UI thread, handing its view updates to it:
+            // the run starts once the loader has returned, which a handler added after the pane's tells. The timer is
+            // armed again once that handler is in (as the pane's reload arms it), so the pass it sees is still to come.
+            var loader = (System.Timers.Timer)editors.Frames[0].Pane.GetType().GetField("m_objCrdataLoaderTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editors.Frames[0].Pane);
+            var loaded = new System.Threading.ManualResetEvent(false);
+            loader.Elapsed += (o, e) => loaded.Set();
+            loader.Stop();
+            loader.Start();
+            Until(() => loaded.WaitOne(0), "the analysis window's loader did not finish");
             ((TalreLio.CodeItRight.RulesEngine.Services.IProfileService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.RulesEngine.Services.IProfileService))).SetCurrentProfile(0);
             Call(((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8707u), "ProcessSolution");
             return grid;
@@ -276,11 +284,12 @@ namespace TalreLio.Tests
             return shown.ToArray();
         }
 
-        // Lets the window's messages and calls from other threads run for a while.
-        private static void Pump(int milliseconds)
+        // Lets the window's messages and calls from other threads run until the state is reached; fails after a minute.
+        internal static void Until(Func<bool> reached, string failure)
         {
-            for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+            for (DateTime limit = DateTime.Now.AddMinutes(1); !reached(); System.Threading.Thread.Sleep(20))
             {
+                Assert.True(DateTime.Now < limit, failure);
                 System.Windows.Forms.Application.DoEvents();
             }
         }

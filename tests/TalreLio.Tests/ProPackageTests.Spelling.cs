@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.OLE.Interop;
@@ -20,17 +21,26 @@ namespace TalreLio.Tests
         private const string Misspelled = "namespace Demo\n{\n    // Teh totl of two numbers.\n    public class Calc\n    {\n    }\n}\n";
 
         // Spell Check (8212) behind its licence gate: the spelling worker checks the active file; its
-        // words are published to the adornment manager (the stand-in has no text views, so no line markers).
+        // words are published to the adornment manager (the stand-in has no text views, so no line markers)
+        // on another thread, which tells the manager's listeners once all are in.
         private List<object> SpellCheck(string file)
         {
             object manager = Call(null, "SpellingAdornmentManager", "Instance");
             var pending = (IDictionary)manager.GetType().GetProperty("PendingWords", All).GetValue(manager);
             pending.Remove(file);
-            Call(Activator.CreateInstance(pro.GetType("DocumentationMaintenance.SpellingWorker", true), All, null, new object[] { file }, null), null, "RunSafely");
-            for (int i = 0; i < 100 && !pending.Contains(file); i++)
+            var published = new System.Threading.ManualResetEvent(false);
+            EventHandler told = (s, e) => published.Set();
+            EventInfo changed = manager.GetType().GetEvent("AdornmentsChanged", All);
+            object[] listener = { Delegate.CreateDelegate(changed.EventHandlerType, told.Target, told.Method) };
+            changed.GetAddMethod(true).Invoke(manager, listener);
+            try
             {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(50);
+                Call(Activator.CreateInstance(pro.GetType("DocumentationMaintenance.SpellingWorker", true), All, null, new object[] { file }, null), null, "RunSafely");
+                PackageCommandTests.Until(() => published.WaitOne(0), "the spelling worker did not publish its words");
+            }
+            finally
+            {
+                changed.GetRemoveMethod(true).Invoke(manager, listener);
             }
             return pending.Contains(file) ? ((IEnumerable)pending[file]).Cast<object>().ToList() : new List<object>();
         }

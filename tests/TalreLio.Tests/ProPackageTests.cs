@@ -53,11 +53,7 @@ namespace TalreLio.Tests
             dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
             ((StandInVsSolution)((System.IServiceProvider)package).GetService(typeof(SVsSolution))).RaiseAfterOpenSolution();
             object listener = Call(null, "SolutionEventListener", "GetInstance");
-            for (int i = 0; i < 600 && (bool)Call(listener, "SolutionEventListener", "IsLoadPending"); i++)
-            {
-                System.Windows.Forms.Application.DoEvents();
-                System.Threading.Thread.Sleep(50);
-            }
+            PackageCommandTests.Until(() => !(bool)Call(listener, "SolutionEventListener", "IsLoadPending"), "the solution's load did not end");
             VisualStudioHost.OpenAt(dte, Path.Combine(dir, "Calc.cs") + ":" + line + ":20");
             // The package watches the user's configuration file, which other tests write: a reload of a half-written file
             // shows a message box from the watcher's thread (as DocPackageTests says), so the watch is turned off.
