@@ -79,7 +79,7 @@ namespace Analysis
 						UnhandledExceptionManager.LogHandler("AnalyzeFromCommandLineCommand->Run-> no project: " + projectFileName);
 						return null;
 					}
-					return analyzeService.AnalyzeProject3(project, false, options);
+					return analyzeService.AnalyzeProject3(project, true, options);
 				}
 				return analyzeService.RunAnalysis(solution, true, options);
 			}
