@@ -667,6 +667,7 @@ namespace TalreLio.CodeItRight.RulesEngine.Services
             }
             else
             {
+                currentProfile = 0;
                 UnhandledExceptionManager.LogHandler(string.Format(CultureInfo.CurrentCulture,
                                                             "Failed to set the '{0}' profile. CodeIt.Right will use built-in profile instead.",
                                                             profileDisplayName));
@@ -993,7 +994,7 @@ namespace TalreLio.CodeItRight.RulesEngine.Services
             //Save the current profile to the settings
             service.SetProperty("ActiveProfileIndex", currentProfile.ToString(CultureInfo.CurrentCulture));
             // Both the index and the display name are stored. On the next start the name is the
-            // one relied on, and the index is only the fallback.
+            // one relied on; a name no longer found selects the built-in profile at index 0.
             service.SetProperty("ActiveProfile", CurrentProfile.DisplayName);
         }
 
