@@ -9,7 +9,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Rules {
   /// have distinct bits. Spellings of one scope (singular/plural, Whole/Entire) share a bit; of the
   /// members sharing a bit the one the rules use most stands first (reports give that name).
   /// A rule whose scopes hold no modifier scope meets types and members only with the scopes a profile
-  /// gives it: the built-in default profile gives those rules All.
+  /// gives it: the built-in default profile gives those rules All, or the modifier scope their check relies on.
   /// </summary>
   [Flags]
   public enum RuleScopes : long {
