@@ -38,5 +38,20 @@ namespace TalreLio.Tests
             // The rules whose check relies on a modifier do not report the clean file.
             Assert.DoesNotContain(violations, r => new[] { "IN00005", "NA00026", "PE00004", "PE00008" }.Contains(r.ID));
         }
+
+        // The Instant Review profile (RulesProfile.InstantReviewResource) among the profiles the profile service loads, under
+        // the name the Instant Review setting gives by default.
+        [Fact]
+        public void TheInstantReviewProfileLoadsWithItsNameAndRules()
+        {
+            Open();
+            var profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
+            RulesProfile review = profiles.Profiles[RulesProfile.BuiltInInstantReviewName];
+            Assert.Equal("TalreLio Instant Review Profile", review.Name);
+            var rules = profiles.GetProfileRuleInstances(review.DisplayName).Cast<IRule>().ToList();
+            Assert.Contains(rules, r => r.ID == "IN00005" && r.Scopes == RuleScopes.Extern);
+            Assert.DoesNotContain(rules, r => r.ID == "AN00018");
+            Assert.True(profiles.GetProfileLanguages(review).HasFlag(Languages.CSharp));
+        }
     }
 }

@@ -681,7 +681,7 @@ namespace TalreLio.CodeItRight.RulesEngine
         private XmlDocument GetProfileDocument()
         {
             // A user profile whose file exists but fails to parse returns null here; one whose
-            // file is missing falls through to the built-in resource.
+            // file is missing falls through and, being no built-in profile, gets none.
             if (_profileFileName != null)
             {
                 if (File.Exists(_profileFileName))
@@ -728,15 +728,14 @@ namespace TalreLio.CodeItRight.RulesEngine
                 RemoteLoader loader = new RemoteLoader();
 
                 string profileStream = null;
-                // Every type other than Default, including None, loads the Instant Review
-                // resource.
+                // A user profile (None) whose file is not written yet has no built-in document.
                 if (_builtInProfileType == BuiltInProfileType.Default)
                 {
                     // The resource is read through RemoteLoader, which returns the resource text
                     // as a string.
                     profileStream = loader.GetManifestResourceStream(resourceAssembly, MicrosoftGuidelinesResource, UnhandledExceptionManager.LogFileName);
                 }
-                else
+                else if (_builtInProfileType == BuiltInProfileType.InstantReview)
                 {
                     profileStream = loader.GetManifestResourceStream(resourceAssembly, InstantReviewResource, UnhandledExceptionManager.LogFileName);
                 }
