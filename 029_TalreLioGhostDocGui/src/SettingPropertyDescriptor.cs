@@ -133,7 +133,9 @@ namespace TalreLio.GhostDoc.Gui
                 return null;
             }
 
-            return editorAssembly.GetType(name) ?? typeof(Rule).Assembly.GetType(name) ?? Type.GetType(name);
+            // TalreLio.LorvoLor is a second name of TalreLio.GhostDoc: a name under it that stands only under GhostDoc is found there.
+            return editorAssembly.GetType(name) ?? typeof(Rule).Assembly.GetType(name) ?? Type.GetType(name)
+                ?? (name.StartsWith("TalreLio.LorvoLor.") ? FindType("TalreLio.GhostDoc." + name.Substring("TalreLio.LorvoLor.".Length)) : null);
         }
 
         /// <summary>
