@@ -1,0 +1,45 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.VisualStudio.OLE.Interop;
+using TalreLio.GhostDoc;
+using VisualStudio.StandIn.Host;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    public partial class ProPackageTests
+    {
+        // Configuration (8200), which has no licence gate: the package's configuration file (here in the test's folder) is
+        // offered for upgrade in the configuration dialog, which shows the package's icon (resource 400, a blank placeholder)
+        // and its text; Cancel leaves the file as it is.
+        [Fact]
+        public void ConfigurationDialogOpensWithThePackagesIcon()
+        {
+            var target = (IOleCommandTarget)Load(7);
+            var current = (RuleConfigurationFile)package.GetType().GetProperty("RuleConfigurationFile").GetValue(package);
+            current.Configuration.Save(Path.Combine(dir, "Configuration.gdc"));
+            var file = new RuleConfigurationFile(Path.Combine(dir, "Configuration.gdc")) { AutomaticRefreshEnabled = false };
+            package.GetType().GetProperty("RuleConfigurationFile").SetValue(package, file);
+            string written = File.ReadAllText(file.FilePath), shown = null;
+            int icon = 0;
+            System.DateTime limit = System.DateTime.Now.AddMinutes(1);
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal);
+                if (form == null && System.DateTime.Now < limit) return;
+                timer.Stop();
+                shown = form?.GetType().Name;
+                icon = form?.Icon.Width ?? 0;
+                if (form != null) ((Button)form.CancelButton).PerformClick();
+            };
+            timer.Start();
+            Assert.Equal(0, VisualStudioHost.Invoke(target, Group, 8200));
+            timer.Stop();
+            Assert.Equal("UpgradeConfigurationDialog", shown);
+            Assert.Equal(16, icon);
+            Assert.Equal(written, File.ReadAllText(file.FilePath));
+        }
+    }
+}
