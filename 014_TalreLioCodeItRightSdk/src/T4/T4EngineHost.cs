@@ -45,8 +45,8 @@ namespace TalreLio.CodeItRight.Sdk.T4
 		}
 
 		/// <summary>
-		/// Every template compiles against these assemblies, which lets it reach Context and the
-		/// core types without an assembly directive.
+		/// Every template compiles against these assemblies, which lets it reach its base class
+		/// (the engine's own assembly), Context and the core types without an assembly directive.
 		/// </summary>
 		IList<string> ITextTemplatingEngineHost.StandardAssemblyReferences
 		{
@@ -54,6 +54,7 @@ namespace TalreLio.CodeItRight.Sdk.T4
 			{
 				return new string[] { 
 									typeof(System.Uri).Assembly.Location,
+									typeof(TextTransformation).Assembly.Location,
 									typeof(Constants).Assembly.Location,
 									typeof(Context).Assembly.Location,
 									};

@@ -30,9 +30,16 @@ namespace TalreLio.Tests.StyleCop
             public void Execute() { }
         }
 
+        // The user folder (GhostDoc/Configuration.gdc, which the documentation service writes) in the test's folder.
+        private static readonly string ProductKey = @"SOFTWARE\" + TalreLio.Core.Constants.CompanyShortName + @"\" + TalreLio.Core.Constants.ApplicationRegistryKey;
+
         public void Dispose()
         {
             ServiceManager.Services.UnloadAllServices();
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(ProductKey))
+            {
+                key.DeleteValue(TalreLio.Core.Constants.UserFolderPath, false);
+            }
         }
 
         private IProjectFile Open(string source)
@@ -90,8 +97,8 @@ namespace TalreLio.Tests.StyleCop
         }
 
         // The rules the plug-in gives for the violations on line 7 of a class, corrected in the IDE's
-        // open document (its DTE over the solution on disk); the line after the corrections.
-        private string CorrectLine7(string line, string token, params string[] ids)
+        // open document (its DTE over the solution on disk); the saved file's lines.
+        private string[] Correct(string line, string token, params string[] ids)
         {
             IProjectFile file = Open("namespace A\n{\n    public class B\n    {\n        public int F;\n\n" + line + "\n\n        public void M()\n        {\n        }\n    }\n}\n");
             var found = new Found();
@@ -107,6 +114,15 @@ namespace TalreLio.Tests.StyleCop
             var package = new Moq.Mock<IPackageService>();
             package.Setup(p => p.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))).Returns(new Moq.Mock<Microsoft.VisualStudio.Shell.Interop.IVsRunningDocumentTable>().Object);
             ServiceManager.Services.AddService(package.As<IService>().Object);
+            // The package's documentation service, which the documentation corrections ask for the comment, with the
+            // documentation rules as shipped in the user folder.
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(ProductKey))
+            {
+                key.SetValue(TalreLio.Core.Constants.UserFolderPath, folder);
+            }
+            Directory.CreateDirectory(Path.Combine(folder, "GhostDoc"));
+            File.Copy(RemoteLoaderTests.Out("Configuration.gdc"), Path.Combine(folder, "GhostDoc", "Configuration.gdc"));
+            ServiceManager.Services.AddService((IService)Activator.CreateInstance(typeof(IGhostDocService).Assembly.GetType("Analysis.DocCommentService", true), true));
 
             Assert.Equal(ids, rules.Select(r => r.ID));
             foreach (IRule rule in rules)
@@ -116,7 +132,13 @@ namespace TalreLio.Tests.StyleCop
                 Assert.True(rule.Correct(0));
             }
             dte.Documents.SaveAll();
-            return File.ReadAllLines(file.FullName)[6];
+            return File.ReadAllLines(file.FullName);
+        }
+
+        // The line after the corrections.
+        private string CorrectLine7(string line, string token, params string[] ids)
+        {
+            return Correct(line, token, ids)[6];
         }
 
         [Theory]
@@ -134,6 +156,13 @@ namespace TalreLio.Tests.StyleCop
         public void AnIdWithoutACorrectionLeavesATodoComment()
         {
             Assert.Equal("        public int G; // TODO: Fix - Message of SA1200", CorrectLine7("        public int G;", "public int G;", "SA1200"));
+        }
+
+        [Fact]
+        public void AnUndocumentedParameterGetsItsParamTagAboveTheMethod()
+        {
+            string[] lines = Correct("        public int Twice(int count) { return count * 2; }", "Twice", "SA1611");
+            Assert.Equal(new[] { "        /// <summary>", "        /// </summary>", "        /// <param name=\"count\">The count.</param>", "        public int Twice(int count) { return count * 2; }" }, lines.Skip(6).Take(4));
         }
     }
 }
