@@ -23,7 +23,8 @@ namespace TalreLio.Tests.Refactoring
             + "    public class Widget\n    {\n        private int count;\n\n        public int Size\n        {\n            get { return count; }\n            set { count = value; }\n        }\n\n"
             + "        public int Add(int step)\n        {\n            int total = count + step * 10;\n            Helper helper = new Helper();\n"
             + "            total = total + Twice(step) + helper[1];\n            count = total;\n            return Size;\n        }\n\n"
-            + "        private int Twice(int x)\n        {\n            return x * 2;\n        }\n\n        private void Broken()\n        {\n            missing = 1;\n        }\n    }\n}\n";
+            + "        private int Twice(int x)\n        {\n            return x * 2;\n        }\n\n        private void Broken()\n        {\n            missing = 1;\n        }\n\n"
+            + "        private int Pair()\n        {\n            return Put(2, 1) + Put(3, 4);\n        }\n\n        private int Put(int a, int b)\n        {\n            return a * b;\n        }\n    }\n}\n";
 
         private readonly RuleHarness harness = new RuleHarness("TalreLio.CodeItRight.Rules.Usage", true);
         private readonly IParserService parser;
@@ -252,6 +253,26 @@ namespace TalreLio.Tests.Refactoring
             // Parts marked > are in the new file.
             string text = System.IO.File.ReadAllText(file.FullName), moved = System.IO.File.Exists(newFile) ? System.IO.File.ReadAllText(newFile) : string.Empty;
             Assert.All(expected.Split('|'), part => Assert.True(part.StartsWith("!") ? !text.Contains(part.Substring(1)) : part.StartsWith(">") ? moved.Contains(part.Substring(1)) : text.Contains(part), part));
+        }
+
+        [Fact]
+        public void MethodToPropertyLeavesAClassThatParsesWithTheProperty()
+        {
+            OpenInIde();
+            IMethod pair = Member(widget.Methods, "Pair");
+            IVirtualProperty both = parser.CreateVirtualProperty(file, widget, MemberModifiers.Private, pair.ReturnType, "Both", 4);
+            Hashtable identifiers;
+            new SaveMethodToPropertyCommand(pair, both, RefactoringWrapper.RunSearchForMemberCommand(pair, out identifiers), new Hashtable(), identifiers).Run();
+            dte.Documents.SaveAll();
+
+            string text = System.IO.File.ReadAllText(file.FullName);
+            IProjectFile saved;
+            ICompilationUnit unit = harness.Parse("Widget.cs", text, ProjectLanguage.CSharp, out saved);
+            var type = (IClassInterface)unit.TypesTable[1];
+            Assert.False(unit.ErrorsDuringCompile, text);
+            Assert.Equal(new[] { "Size", "Both" }, Enumerable.Range(0, type.Properties.Count).Select(i => type.Properties[i].Name));
+            Assert.DoesNotContain("Pair", Enumerable.Range(0, type.Methods.Count).Select(i => type.Methods[i].Name));
+            Assert.Contains("return Put(2, 1) + Put(3, 4);", text);
         }
     }
 }

@@ -57,8 +57,9 @@ namespace TalreLio.Refactoring.Commands
             methodDeclarationRegion = method.DeclarationIdentifier.Region.Clone();
             methodDeclarationRegion.StartColumn = 1;
             // The removal region starts at column 1 of the declaration line and ends at column 1
-            // two lines past the method's last line. So the whole method text goes, plus the line
-            // break after it. For a method on lines 10 to 20, the region runs from 10:1 to 22:1.
+            // two lines past the method's last line. So the whole method text goes, plus the empty
+            // line the property's first line break leaves after it (the property starts on line 22).
+            // For a method on lines 10 to 20, the region runs from 10:1 to 22:1.
             methodDeclarationRegion.EndLine = method.Region.EndLine + 2;
             methodDeclarationRegion.EndColumn = 1;
 
@@ -693,7 +694,9 @@ namespace TalreLio.Refactoring.Commands
         private void SetInsertedPropertyContents(string indentation)
         {
             AmbienceReflectionDecorator ambience = AmbienceService.CurrentAmbience(method.ProjectFile);
-            string propertyContents = ambience.ConvertMethodToProperty(method, property, indentation);
+            // The property goes in at the method's end after two line breaks, so it starts below the
+            // removal region (the method's lines and the line after them) and takes the method's place.
+            string propertyContents = Environment.NewLine + Environment.NewLine + ambience.ConvertMethodToProperty(method, property, indentation);
 
             string methodBlock = string.Empty;
             // Interface methods have no block, so the generated property text is used as it is,
