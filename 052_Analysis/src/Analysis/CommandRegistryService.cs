@@ -92,6 +92,7 @@ namespace Analysis
             commands.Add(new GoToRuleCommand());
             commands.Add(new SingleRuleCommand());
             commands.Add(new LaunchTemplateCommand());
+            commands.Add(new ProjectAnalysisCommand());
             commands.Add(new RunTestsCommand());
             commands.Add(new BatchAnalysisCommand());
             commands.Add(new BatchCorrectionCommand());
@@ -100,6 +101,8 @@ namespace Analysis
             commands.Add(new OpenSupportCommand());
             commands.Add(new ReportErrorCommand());
             commands.Add(new CheckForUpdatesCommand());
+            commands.Add(new ReportBugCommand());
+            commands.Add(new SuggestEditCommand());
             commands.Add(new ExcludeViolationCommand());
             commands.Add(new ExcludeRuleCommand());
             commands.Add(new SelectedItemsCommand());

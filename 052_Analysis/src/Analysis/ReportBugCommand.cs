@@ -43,7 +43,7 @@ namespace Analysis
 			{
 				var handledExceptionService = ServiceManager.Services.GetService<IHandledExceptionService>();
 				handledExceptionService.LogExceptionHandler(ex);
-				DialogResult result = MessageBox.Show(ApplicationWrapper(), GetStringResource(StringListResources.lang_FailedReportIssue), TalreLio.CodeItRight.Gui.Utils.RefactorDialogUtility.GetOfficialName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				DialogResult result = MessageBox.Show(ApplicationWrapper(), Resources.GetResources().GetExceptionMessage(), TalreLio.CodeItRight.Gui.Utils.RefactorDialogUtility.GetOfficialName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			catch (System.InsufficientMemoryException)
 			{
