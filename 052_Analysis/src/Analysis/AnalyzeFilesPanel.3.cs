@@ -562,6 +562,61 @@ namespace Analysis
 
                         return;
                     }
+                    else if (mainTabs.SelectedTab.Key == "DashboardUltraTab")
+                    {
+                        this.SetPanelVisible(false);
+
+                        // The dashboard is built once and, unlike the other tabs, is not refreshed
+                        // on a return visit.
+                        if (this.dashboardControl == null)
+                        {
+                            RulesCollection ruleMetaDatas = gridService.CurrentSolutionRules();
+
+                            Boolean showMessageHasViolations = (ruleMetaDatas != null && ruleMetaDatas.Count > 0);
+
+                            try
+                            {
+                                NativeMethods.LockWindowUpdate(this.Handle);
+
+                                this.SuspendLayout();
+
+                                if (showMessageHasViolations)
+                                {
+                                    this.ShowProgressForm2();
+                                }
+
+                                this.dashboardControl = new TalreLio.CodeItRight.Controls.DashboardTabUserControl();
+
+                                if (showMessageHasViolations)
+                                {
+                                    Application.DoEvents();
+                                }
+
+                                this.dashboardControl.Dock = DockStyle.Fill;
+                                this.dashboardControl.Name = "DashboardPanel";
+
+                                if (showMessageHasViolations)
+                                {
+                                    Application.DoEvents();
+                                }
+
+                                this.summaryTabPage.Controls.Add(this.dashboardControl);
+                            }
+                            finally
+                            {
+                                this.ResumeLayout(false);
+
+                                NativeMethods.LockWindowUpdate(IntPtr.Zero);
+                            }
+
+                            if (showMessageHasViolations)
+                            {
+                                this.StartRefreshTimer();
+                            }
+                        }
+
+                        this.dashboardControl.Focus();
+                    }
                 }
             }
             catch (Exception ex)

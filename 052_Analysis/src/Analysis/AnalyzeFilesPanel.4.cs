@@ -210,6 +210,25 @@ namespace Analysis
 
         #endregion
 
+        internal void LoadDashboard()
+        {
+            // Tab 0 holds the summary. It is made visible before the dashboard is generated, so it
+            // can be selected afterwards.
+            if (!this.mainTabs.Tabs[0].Visible)
+            {
+                this.mainTabs.Tabs[0].Visible = true;
+            }
+            this.dashboardControl.Generate();
+
+            IPropertyService propertyService = ((IPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IPropertyService))));
+
+            // The summary tab is selected by default when the property is unset.
+            if (propertyService.GetProperty("DisplaySummaryReportAfterAnalysis", true))
+            {
+                this.mainTabs.Tabs[0].Selected = true;
+            }
+        }
+
         /// <summary>
         /// Shows or hides the side panel.
         /// </summary>

@@ -98,6 +98,7 @@ namespace Analysis
 		private PivotViewTab summaryPresenter;
 		private MetricsTabControl violationsPresenter;
 		private StatisticsTab excludedPresenter;
+		private TalreLio.CodeItRight.Controls.DashboardTabUserControl dashboardControl;
 		private BaselineFilteringPanel exportHelper;
 		/// <summary>
 		/// Represents a label tool.

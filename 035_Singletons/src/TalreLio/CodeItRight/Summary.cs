@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Analysis;
 using DevExpress.Utils;
 using Infragistics.Win.UltraWinGrid.ExcelExport;
 using Singletons;
@@ -42,22 +43,22 @@ namespace TalreLio.CodeItRight
             // ActiveProfile, not only the excluded items.
             CreateExcludesSummary(violations);
 
-            var analysisEngine = (SolutionAnalyzer) ServiceManager.Services.GetService(typeof (SolutionAnalyzer));
+            var analysisEngine = (AnalyzeService) ServiceManager.Services.GetService(typeof (AnalyzeService));
             if (null != analysisEngine)
             {
-                // The duration is read as ticks and rendered as hours, minutes and seconds. Whole
+                // The duration is read as seconds and rendered as hours, minutes and seconds. Whole
                 // days are dropped: 90,000 seconds (25 hours) shows as 01h:00m:00s. A duration of
                 // zero or less leaves AnalysisDuration null.
                 if (analysisEngine.LastAnalysisDuration > 0)
                 {
-                    var timeSpan = new TimeSpan((long) analysisEngine.LastAnalysisDuration);
+                    var timeSpan = TimeSpan.FromSeconds(analysisEngine.LastAnalysisDuration);
 
                     AnalysisDuration =
                         string.Format("{0:D2}h:{1:D2}m:{2:D2}s", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
                 }
             }
 
-            ProductEdition = CodeItRightProductEdition.Edition.ToString();
+            ProductEdition = SerialLicenseProvider.GetEdition();
             ProductEditionName = Constants.ApplicationRegistryKey;
 
             LoadFileFilters();
@@ -114,18 +115,18 @@ namespace TalreLio.CodeItRight
         private void CreateExcludesSummary(List<IRule> violations)
         {
             var codeReviewService =
-                (CodeReviewService) ServiceManager.Services.GetService(
-                    typeof (CodeReviewService));
+                (ViolationViewGridService) ServiceManager.Services.GetService(
+                    typeof (ViolationViewGridService));
 
-            var excludedViolationsCollection = codeReviewService.GetExcludedViolations();
+            var excludedViolationsCollection = codeReviewService.RulesList;
 
-            var excludedRulesCollection = codeReviewService.GetExcludedRules();
+            var excludedRulesCollection = codeReviewService.ExcludedRules;
 
             // The cast assumes the service returns a FileCollection. The result of GetArray is
             // then used without a null check on the collection itself.
-            var excludedFilesCollection = (FileCollection) codeReviewService.GetExcludedFiles();
+            var excludedFilesCollection = (FileCollection) codeReviewService.Files;
 
-            var excludedProjectsCollection = (ProjectCollection) codeReviewService.GetExcludedProjects();
+            var excludedProjectsCollection = (ProjectCollection) codeReviewService.Projects;
 
             ViolationsReport.Excludes = new Excludes();
             // A null collection from the service becomes an empty list, so report consumers always
@@ -206,10 +207,10 @@ namespace TalreLio.CodeItRight
             Metrics = new Metrics();
 
             var codeMetricsService =
-                (ICodeMetricsService) ServiceManager.Services.GetService(typeof (ICodeMetricsService));
+                (MetricsService) ServiceManager.Services.GetService(typeof (MetricsService));
 
             CodeMetricsCollection codeMetricsCollection =
-                codeMetricsService.GetExtendedProjectFiles(violations);
+                codeMetricsService.CollectRuleFileMetrics(violations);
             if (codeMetricsCollection != null)
             {
                 for (int index = 0, loopTo = codeMetricsCollection.Count; index < loopTo; index++)
@@ -228,7 +229,7 @@ namespace TalreLio.CodeItRight
             List<IProjectFile> childrenList = CreateUniqueProjectFileCollection(violations);
 
             MemberMetricsCollection memberMetricsCollection =
-                codeMetricsService.GetMemberInfo(childrenList);
+                codeMetricsService.CollectMemberMetricsForFiles(childrenList);
             if (memberMetricsCollection != null)
             {
                 int totalCyclop = 0;
@@ -253,7 +254,7 @@ namespace TalreLio.CodeItRight
             }
 
             TypeMetricsCollection typeMetricsCollection =
-                codeMetricsService.GetTypeInfo(childrenList);
+                codeMetricsService.CollectTypeMetricsForFiles(childrenList);
 
             if (typeMetricsCollection != null)
             {
@@ -325,10 +326,7 @@ namespace TalreLio.CodeItRight
                 }
             }
 
-            ProductVersion = string.Format("{0}.{1}.{2}",
-                                           CodeItRightVersion.MajorVersion,
-                                           CodeItRightVersion.MinorVersion,
-                                           CodeItRightVersion.BuildVersion);
+            ProductVersion = VersionInfo.BuildVersionString();
 
             var profileService =
                 (IProfileService) ServiceManager.Services.GetService(typeof (IProfileService));
@@ -348,7 +346,7 @@ namespace TalreLio.CodeItRight
         {
             FileFiltering = new List<string>();
 
-            var propertyService = (ExcludeLoader) ServiceManager.Services.GetService(typeof (ExcludeLoader));
+            var propertyService = (PageCacheLoader) ServiceManager.Services.GetService(typeof (PageCacheLoader));
 
             // Each flag defaults to false when unset. The casts assume the stored values have
             // exactly these types.
@@ -409,10 +407,7 @@ namespace TalreLio.CodeItRight
             Dictionary<IProjectFile, string> projectFileDictionary =
                 new Dictionary<IProjectFile, string>(violations.Count);
 
-            var projectFileDictionaryIndex =
-                new Dictionary<string, string>(AnalysisService.Instance.GetViolatedFiles());
-
-            var projectService = Globals.ProjectService;
+            var projectService = (IProjectService) ServiceManager.Services.GetService(typeof (IProjectService));
 
             ISolution solution = projectService.CurrentOpenSolution;
 
@@ -427,13 +422,6 @@ namespace TalreLio.CodeItRight
                         // Violations with no file name are skipped, so they add nothing to the
                         // file-based metrics.
                         if (string.IsNullOrEmpty(file))
-                        {
-                            continue;
-                        }
-
-                        // Files already known to the analysis service's violated-file index are
-                        // skipped here, so only files outside that index are added to the list.
-                        if (projectFileDictionaryIndex.ContainsKey(file))
                         {
                             continue;
                         }
@@ -466,7 +454,7 @@ namespace TalreLio.CodeItRight
 
             // Only the keys are returned. The string values are always null and serve only to make
             // the dictionary behave as a set.
-            return CollectionHelper<IProjectFile>.ConvertICollectionToReflexionList(projectFileDictionary.Keys);
+            return new List<IProjectFile>(projectFileDictionary.Keys);
         }
 
         /// <summary>
@@ -513,7 +501,7 @@ namespace TalreLio.CodeItRight
             // The compilation-unit service is used here without a null check, so it must be
             // registered.
             var codeParserService =
-                (ICompilationUnitService) ServiceManager.Services.GetService(typeof (ICompilationUnitService));
+                (IParserService) ServiceManager.Services.GetService(typeof (IParserService));
 
             var namespaceDictionary = new Dictionary<string, string>();
 

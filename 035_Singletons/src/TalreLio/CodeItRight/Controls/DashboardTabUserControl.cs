@@ -56,14 +56,14 @@ namespace TalreLio.CodeItRight.Controls
             browserHandle = webBrowser.Handle;
             //////////////////////////////////////////////////////////////////////////
             engine = CreateEngine();
-            AlderSlot.Invoke();
+            Application.DoEvents();
             //////////////////////////////////////////////////////////////////////////
             InitTemplate(LoadTemplate());
             //////////////////////////////////////////////////////////////////////////
             IPropertyService propertyService = ServiceManager.Services.GetService(typeof(IPropertyService)) as IPropertyService;
             showSummaryAfterAnalysesCheckBox.Checked = (bool)propertyService.GetProperty("DisplaySummaryReportAfterAnalysis", true);
             //////////////////////////////////////////////////////////////////////////
-            IThemeService2 service = (IThemeService2)ServiceManager.Services.GetService(typeof(IThemeService2));
+            Analysis.ThemeService service = (Analysis.ThemeService)ServiceManager.Services.GetService(typeof(Analysis.ThemeService));
             if (service != null)
                 service.ThemeChanged += service_ThemeChanged;
             //////////////////////////////////////////////////////////////////////////
@@ -104,7 +104,7 @@ namespace TalreLio.CodeItRight.Controls
                 bool exits = File.Exists(filePath);
                 if(exits)
                 {
-                    FileUtilityService.GetContentFromFile(filePath, ref content);
+                    FileUtilityService.GetContentFromFile(filePath, out content);
                 }
                 else
                 {
@@ -250,7 +250,7 @@ namespace TalreLio.CodeItRight.Controls
         /// </summary>
         private void ApplyThemeColors()
         {
-            IThemeService2 themeService = (IThemeService2)ServiceManager.Services.GetService(typeof(IThemeService2));
+            Analysis.ThemeService themeService = (Analysis.ThemeService)ServiceManager.Services.GetService(typeof(Analysis.ThemeService));
             IHTMLDocument2 document = webBrowser.Document as IHTMLDocument2;
             if (document != null)
             {
@@ -759,18 +759,18 @@ namespace TalreLio.CodeItRight.Controls
         /// <param name="e">Empty event args.</param>
         void button1_Click(object sender, EventArgs e)
         {
-            AnalysisTabView definition = null;
-            CodeReviewService svc = (CodeReviewService)ServiceManager.Services.GetService(typeof(CodeReviewService));
+            Analysis.AnalyzeFilesPanel definition = null;
+            Analysis.ViolationViewGridService svc = (Analysis.ViolationViewGridService)ServiceManager.Services.GetService(typeof(Analysis.ViolationViewGridService));
             if (svc != null)
             {
-                if (svc.GetResultsGrid() != null)
+                if (svc.SolutionView() != null)
                 {
                     try
                     {
                         // The tab view is found by walking three parents up from the results grid;
                         // if the layout nests differently the cast yields null and Refresh does
                         // nothing.
-                        definition = svc.GetResultsGrid().Parent.Parent.Parent as AnalysisTabView;
+                        definition = svc.SolutionView().Parent.Parent.Parent as Analysis.AnalyzeFilesPanel;
                         if (definition != null)
                         {
                             // Clearing the template makes Refresh pick up any edits to
@@ -834,7 +834,7 @@ namespace TalreLio.CodeItRight.Controls
                     string content = this.dataUrl;
                     if (!string.IsNullOrEmpty(this.dataUrl))
                     {
-                        IThemeService2 themeService = (IThemeService2)ServiceManager.Services.GetService(typeof(IThemeService2));
+                        Analysis.ThemeService themeService = (Analysis.ThemeService)ServiceManager.Services.GetService(typeof(Analysis.ThemeService));
 
                         // The saved file gets the same colour substitution as the on-screen page,
                         // so it looks the same outside the IDE; with no generated content, an
@@ -869,7 +869,7 @@ namespace TalreLio.CodeItRight.Controls
                         // template are replaced with the current editor colours as HTML colour
                         // strings, for example "#1E1E1E", before the page is written.
                         string content = dataUrl;
-                        IThemeService2 themeService = (IThemeService2)ServiceManager.Services.GetService(typeof(IThemeService2));
+                        Analysis.ThemeService themeService = (Analysis.ThemeService)ServiceManager.Services.GetService(typeof(Analysis.ThemeService));
                         content = content.Replace("{ForeColor}", ColorTranslator.ToHtml(themeService.GetPlainTextForeColor()));
                         content = content.Replace("{BackColor}", ColorTranslator.ToHtml(themeService.GetPlainTextBackColor()));
 
@@ -931,15 +931,15 @@ namespace TalreLio.CodeItRight.Controls
                 IProjectService projSvc = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
                 IPropertyService properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
                 SeverityLevel level = (SeverityLevel)properties.GetProperty("SeverityThreshold", default(SeverityLevel));
-                CodeReviewService reviewService = (CodeReviewService)ServiceManager.Services.GetService(typeof(CodeReviewService));
+                Analysis.ViolationViewGridService reviewService = (Analysis.ViolationViewGridService)ServiceManager.Services.GetService(typeof(Analysis.ViolationViewGridService));
 
                 RulesCollection collection = null;
                 UltraGridRow[] rows = null;
-                if (reviewService.GetResultsGrid().Rows != null)
+                if (reviewService.SolutionView().Rows != null)
                 {
                     // Non-group-by rows are taken so that grouping in the results grid does not
                     // hide rules behind group header rows.
-                    rows = reviewService.GetResultsGrid().Rows.GetAllNonGroupByRows();
+                    rows = reviewService.SolutionView().Rows.GetAllNonGroupByRows();
                     if (rows != null && rows.Length > 0)
                     {
                         // The row count is only a capacity hint; rows whose ListObject is not an
