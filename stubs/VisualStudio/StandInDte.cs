@@ -1,7 +1,9 @@
 // Stand-in for Visual Studio's automation object (EnvDTE.DTE / EnvDTE80.DTE2, supplied by the IDE): the solution
-// opened from a .sln file on disk, the open documents and the active one, the main window (never shown) and
-// the undo context. Only the members the packages call.
+// opened from a .sln file on disk, the open documents and the active one, the main window (never shown), Solution
+// Explorer and its selection, and the undo context. Only the members the packages call.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using EnvDTE;
 using EnvDTE80;
@@ -15,12 +17,14 @@ namespace VisualStudio.StandIn
         private readonly StandInDocuments documents;
         private readonly StandInWindow mainWindow = new StandInWindow(null, vsWindowType.vsWindowTypeMainWindow);
         private readonly StandInUndoContext undoContext = new StandInUndoContext();
+        private readonly StandInWindow solutionExplorer;
         private StandInDocument activeDocument;
 
         public StandInDte()
         {
             solution = new StandInSolution(this);
             documents = new StandInDocuments(this);
+            solutionExplorer = new StandInWindow(EnvDTE.Constants.vsWindowKindSolutionExplorer, "Solution Explorer", new StandInUIHierarchy(this));
         }
 
         /// <summary>The version the stand-in answers as (Visual Studio 2017).</summary>
@@ -45,6 +49,37 @@ namespace VisualStudio.StandIn
         public Window MainWindow { get { return mainWindow; } }
 
         public UndoContext UndoContext { get { return undoContext; } }
+
+        /// <summary>The main window, Solution Explorer and the open documents' windows.</summary>
+        public Windows Windows
+        {
+            get { return new StandInWindows(this, new Window[] { mainWindow, solutionExplorer }.Concat(documents.Items.Select(d => d.ActiveWindow))); }
+        }
+
+        /// <summary>The projects of the nodes selected in Solution Explorer (a project item's containing project); with none, the active document's project.</summary>
+        public object ActiveSolutionProjects
+        {
+            get
+            {
+                var projects = new List<Project>();
+                foreach (UIHierarchyItem item in (object[])((UIHierarchy)solutionExplorer.Object).SelectedItems)
+                {
+                    Project project = item.Object is ProjectItem ? ((ProjectItem)item.Object).ContainingProject : item.Object as Project;
+                    if (project != null && !projects.Contains(project))
+                    {
+                        projects.Add(project);
+                    }
+                }
+                if (projects.Count == 0 && activeDocument != null && activeDocument.ProjectItem != null)
+                {
+                    projects.Add(activeDocument.ProjectItem.ContainingProject);
+                }
+                return projects.Cast<object>().ToArray();
+            }
+        }
+
+        /// <summary>The edition the stand-in answers as.</summary>
+        public string Edition { get { return "Community"; } }
 
         internal void ActivateDocument(StandInDocument document)
         {
@@ -71,7 +106,7 @@ namespace VisualStudio.StandIn
         string EnvDTE80.DTE2.FileName { get { throw new NotImplementedException(); } }
         string EnvDTE80.DTE2.Version { get { return Version; } }
         object EnvDTE80.DTE2.CommandBars { get { throw new NotImplementedException(); } }
-        EnvDTE.Windows EnvDTE80.DTE2.Windows { get { throw new NotImplementedException(); } }
+        EnvDTE.Windows EnvDTE80.DTE2.Windows { get { return Windows; } }
         EnvDTE.Events EnvDTE80.DTE2.Events { get { throw new NotImplementedException(); } }
         EnvDTE.AddIns EnvDTE80.DTE2.AddIns { get { throw new NotImplementedException(); } }
         EnvDTE.Window EnvDTE80.DTE2.MainWindow { get { return MainWindow; } }
@@ -103,7 +138,7 @@ namespace VisualStudio.StandIn
         EnvDTE.ItemOperations EnvDTE80.DTE2.ItemOperations { get { return ItemOperations; } }
         EnvDTE.UndoContext EnvDTE80.DTE2.UndoContext { get { return UndoContext; } }
         EnvDTE.Macros EnvDTE80.DTE2.Macros { get { throw new NotImplementedException(); } }
-        object EnvDTE80.DTE2.ActiveSolutionProjects { get { throw new NotImplementedException(); } }
+        object EnvDTE80.DTE2.ActiveSolutionProjects { get { return ActiveSolutionProjects; } }
         EnvDTE.DTE EnvDTE80.DTE2.MacrosIDE { get { throw new NotImplementedException(); } }
         string EnvDTE80.DTE2.RegistryRoot { get { throw new NotImplementedException(); } }
         EnvDTE.DTE EnvDTE80.DTE2.Application { get { return Application; } }
@@ -112,14 +147,14 @@ namespace VisualStudio.StandIn
         bool EnvDTE80.DTE2.SuppressUI { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
         EnvDTE.Debugger EnvDTE80.DTE2.Debugger { get { throw new NotImplementedException(); } }
         string EnvDTE80.DTE2.SatelliteDllPath(string Path, string Name) { throw new NotImplementedException(); }
-        string EnvDTE80.DTE2.Edition { get { throw new NotImplementedException(); } }
+        string EnvDTE80.DTE2.Edition { get { return Edition; } }
         EnvDTE80.ToolWindows EnvDTE80.DTE2.ToolWindows { get { throw new NotImplementedException(); } }
         uint EnvDTE80.DTE2.GetThemeColor(EnvDTE80.vsThemeColors Element) { throw new NotImplementedException(); }
         string EnvDTE.DTE.Name { get { return Name; } }
         string EnvDTE.DTE.FileName { get { throw new NotImplementedException(); } }
         string EnvDTE.DTE.Version { get { return Version; } }
         object EnvDTE.DTE.CommandBars { get { throw new NotImplementedException(); } }
-        EnvDTE.Windows EnvDTE.DTE.Windows { get { throw new NotImplementedException(); } }
+        EnvDTE.Windows EnvDTE.DTE.Windows { get { return Windows; } }
         EnvDTE.Events EnvDTE.DTE.Events { get { throw new NotImplementedException(); } }
         EnvDTE.AddIns EnvDTE.DTE.AddIns { get { throw new NotImplementedException(); } }
         EnvDTE.Window EnvDTE.DTE.MainWindow { get { return MainWindow; } }
@@ -151,7 +186,7 @@ namespace VisualStudio.StandIn
         EnvDTE.ItemOperations EnvDTE.DTE.ItemOperations { get { return ItemOperations; } }
         EnvDTE.UndoContext EnvDTE.DTE.UndoContext { get { return UndoContext; } }
         EnvDTE.Macros EnvDTE.DTE.Macros { get { throw new NotImplementedException(); } }
-        object EnvDTE.DTE.ActiveSolutionProjects { get { throw new NotImplementedException(); } }
+        object EnvDTE.DTE.ActiveSolutionProjects { get { return ActiveSolutionProjects; } }
         EnvDTE.DTE EnvDTE.DTE.MacrosIDE { get { throw new NotImplementedException(); } }
         string EnvDTE.DTE.RegistryRoot { get { throw new NotImplementedException(); } }
         EnvDTE.DTE EnvDTE.DTE.Application { get { return Application; } }
@@ -160,6 +195,6 @@ namespace VisualStudio.StandIn
         bool EnvDTE.DTE.SuppressUI { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
         EnvDTE.Debugger EnvDTE.DTE.Debugger { get { throw new NotImplementedException(); } }
         string EnvDTE.DTE.SatelliteDllPath(string Path, string Name) { throw new NotImplementedException(); }
-        string EnvDTE.DTE.Edition { get { throw new NotImplementedException(); } }
+        string EnvDTE.DTE.Edition { get { return Edition; } }
     }
 }

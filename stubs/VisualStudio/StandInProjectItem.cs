@@ -1,6 +1,7 @@
 // Stand-in for a Visual Studio project item (EnvDTE.ProjectItem, supplied by the IDE): one file a stand-in
 // project compiles, opened in the stand-in editor on request. Only the members the packages call.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using EnvDTE;
 
@@ -32,6 +33,15 @@ namespace VisualStudio.StandIn
         public string Kind { get { return "{6BB5F8EE-4483-11D3-8BCF-00C04F8EC28C}"; } }
 
         public short FileCount { get { return 1; } }
+
+        /// <summary>The item's properties: its FullPath.</summary>
+        public Properties Properties
+        {
+            get { return new StandInProperties(dte, this, new Dictionary<string, object> { { "FullPath", FullName } }); }
+        }
+
+        /// <summary>The item's language object (VSLangProj.VSProjectItem).</summary>
+        public object Object { get { return new StandInVSProjectItem(this); } }
 
         public string get_FileNames(short index)
         {
@@ -67,7 +77,7 @@ namespace VisualStudio.StandIn
         short EnvDTE.ProjectItem.FileCount { get { return FileCount; } }
         string EnvDTE.ProjectItem.Name { get { return Name; } set { Name = value; } }
         EnvDTE.ProjectItems EnvDTE.ProjectItem.Collection { get { return Collection; } }
-        EnvDTE.Properties EnvDTE.ProjectItem.Properties { get { throw new NotImplementedException(); } }
+        EnvDTE.Properties EnvDTE.ProjectItem.Properties { get { return Properties; } }
         EnvDTE.DTE EnvDTE.ProjectItem.DTE { get { return DTE; } }
         string EnvDTE.ProjectItem.Kind { get { return Kind; } }
         EnvDTE.ProjectItems EnvDTE.ProjectItem.ProjectItems { get { return ProjectItems; } }
@@ -75,7 +85,7 @@ namespace VisualStudio.StandIn
         EnvDTE.Window EnvDTE.ProjectItem.Open(string ViewKind) { return Open(ViewKind); }
         void EnvDTE.ProjectItem.Remove() { throw new NotImplementedException(); }
         void EnvDTE.ProjectItem.ExpandView() { throw new NotImplementedException(); }
-        object EnvDTE.ProjectItem.Object { get { throw new NotImplementedException(); } }
+        object EnvDTE.ProjectItem.Object { get { return Object; } }
         object EnvDTE.ProjectItem.get_Extender(string ExtenderName) { throw new NotImplementedException(); }
         object EnvDTE.ProjectItem.ExtenderNames { get { throw new NotImplementedException(); } }
         string EnvDTE.ProjectItem.ExtenderCATID { get { throw new NotImplementedException(); } }

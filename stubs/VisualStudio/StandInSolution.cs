@@ -2,6 +2,7 @@
 // its projects the .csproj/.vbproj files the solution lists. Only the members the packages call.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -33,6 +34,12 @@ namespace VisualStudio.StandIn
         public bool IsOpen { get { return FullName.Length > 0; } }
 
         public Projects Projects { get { return projects; } }
+
+        /// <summary>The solution's properties: its Name (the .sln file's base name).</summary>
+        public Properties Properties
+        {
+            get { return new StandInProperties(dte, this, new Dictionary<string, object> { { "Name", Path.GetFileNameWithoutExtension(FullName) } }); }
+        }
 
         public int Count { get { return projects.Count; } }
 
@@ -93,7 +100,7 @@ namespace VisualStudio.StandIn
         EnvDTE.Project EnvDTE._Solution.AddFromFile(string FileName, bool Exclusive) { throw new NotImplementedException(); }
         void EnvDTE._Solution.Open(string FileName) { Open(FileName); }
         void EnvDTE._Solution.Close(bool SaveFirst) { Close(SaveFirst); }
-        EnvDTE.Properties EnvDTE._Solution.Properties { get { throw new NotImplementedException(); } }
+        EnvDTE.Properties EnvDTE._Solution.Properties { get { return Properties; } }
         bool EnvDTE._Solution.IsDirty { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
         void EnvDTE._Solution.Remove(EnvDTE.Project proj) { throw new NotImplementedException(); }
         string EnvDTE._Solution.get_TemplatePath(string ProjectType) { throw new NotImplementedException(); }

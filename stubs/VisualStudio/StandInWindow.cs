@@ -1,5 +1,5 @@
-// Stand-in for a Visual Studio window (EnvDTE.Window, supplied by the IDE): the main window (never shown) or a
-// document's editor window. Only the members the packages call.
+// Stand-in for a Visual Studio window (EnvDTE.Window, supplied by the IDE): the main window (never shown), a
+// document's editor window or a tool window (Solution Explorer, its object the tree). Only the members the packages call.
 using System;
 using EnvDTE;
 
@@ -8,12 +8,25 @@ namespace VisualStudio.StandIn
     public partial class StandInWindow : Window
     {
         private readonly StandInDocument document;
+        private readonly object toolObject;
+        private readonly string toolCaption;
 
         internal StandInWindow(StandInDocument document, vsWindowType type)
         {
             this.document = document;
             Type = type;
         }
+
+        internal StandInWindow(string objectKind, string caption, object toolObject)
+        {
+            Type = vsWindowType.vsWindowTypeToolWindow;
+            ObjectKind = objectKind;
+            toolCaption = caption;
+            this.toolObject = toolObject;
+        }
+
+        /// <summary>A tool window's kind (its GUID, as the IDE's window kind constants give it).</summary>
+        public string ObjectKind { get; private set; }
 
         public vsWindowType Type { get; private set; }
 
@@ -25,9 +38,9 @@ namespace VisualStudio.StandIn
 
         public Project Project { get { return ProjectItem == null ? null : ProjectItem.ContainingProject; } }
 
-        public object Object { get { return document == null ? null : document.Object(null); } }
+        public object Object { get { return document == null ? toolObject : document.Object(null); } }
 
-        public string Caption { get { return document == null ? "Visual Studio" : document.Name; } set { } }
+        public string Caption { get { return document == null ? toolCaption ?? "Visual Studio" : document.Name; } set { } }
 
         public string Kind { get { return document == null ? "Tool" : "Document"; } }
 
@@ -77,7 +90,7 @@ namespace VisualStudio.StandIn
         void EnvDTE.Window.Attach(System.IntPtr lWindowHandle) { throw new NotImplementedException(); }
         System.IntPtr EnvDTE.Window.HWnd { get { return HWnd; } }
         string EnvDTE.Window.Kind { get { return Kind; } }
-        string EnvDTE.Window.ObjectKind { get { throw new NotImplementedException(); } }
+        string EnvDTE.Window.ObjectKind { get { return ObjectKind; } }
         object EnvDTE.Window.Object { get { return Object; } }
         object EnvDTE.Window.get_DocumentData(string bstrWhichData) { throw new NotImplementedException(); }
         EnvDTE.ProjectItem EnvDTE.Window.ProjectItem { get { return ProjectItem; } }

@@ -58,6 +58,41 @@ namespace TalreLio.Tests
             Assert.True(((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).ReportLoaded);
         }
 
+        [Fact]
+        public void AnalyseSelectedFilesReportsTheViolationsOfTheFileSelectedInSolutionExplorer()
+        {
+            // Bad.cs selected in Solution Explorer: 8768 is offered for it, and behind its licence check
+            // (CheckRequiredComponents) the run over the selection's project files.
+            string file = System.IO.Path.Combine(folder, "A", "Bad.cs");
+            ((VisualStudio.StandIn.StandInUIHierarchy)dte.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer).Object).Select(dte.Solution.FindProjectItem(file));
+            Assert.Equal(Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED | Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_ENABLED, Status(8768));
+            var command = ((CommandRegistryService)ServiceManager.Services.GetService(typeof(CommandRegistryService))).FindCommand(8768u);
+            var selection = new object[] { dte, false };
+            var files = (TalreLio.CodeObjectModel.Reflection.IProjectFile[])command.GetType().GetMethod("GetSelectedProjectFiles", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, selection);
+            ((TalreLio.CodeItRight.RulesEngine.Services.IProfileService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.RulesEngine.Services.IProfileService))).SetCurrentProfile(0);
+            Assert.Equal(file, files.Single().FullName);
+            command.GetType().GetMethod("AsyncRun", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, new object[] { files, selection[1] });
+            Assert.Contains(Violations(), r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName" && r.GetFullFileName() == file);
+        }
+
+        [Fact]
+        public void AddRuleWizardIsLaunchedForTheSelectedProject()
+        {
+            // 8726 takes the project selected in Solution Explorer (the DTE's ActiveSolutionProjects) and the solution's
+            // Name property, and hands them to the IDE's wizard launch; for a plain C# project there is no add-rule
+            // wizard (only the rule SDK's project kinds have one), and the stand-in runs no wizard: the launch's failure
+            // is logged.
+            ((VisualStudio.StandIn.StandInUIHierarchy)dte.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer).Object).Select(dte.Solution.Projects.Item(1));
+            Assert.Equal(dte.Solution.Projects.Item(1), ((object[])dte.ActiveSolutionProjects).Single());
+            InUserFolder(() =>
+            {
+                Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8726));
+                string log = System.IO.File.ReadAllText(TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName);
+                Assert.Contains("dteInstance.LaunchWizard, templateFilePath: ", log);
+                Assert.DoesNotContain("ActiveSolutionProjects", log);
+            });
+        }
+
         // Runs with the user folder in the test's folder (the code's own UserFolderPath setting).
         private void InUserFolder(Action run)
         {
