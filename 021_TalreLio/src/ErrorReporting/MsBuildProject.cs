@@ -1050,7 +1050,8 @@ namespace ErrorReporting
         }
 
         /// <summary>
-        /// Adds each non-empty Compile Include that the project service supports, resolved against
+        /// Adds each non-empty Compile, Content, Page or ApplicationDefinition Include (the items the
+        /// build engine path takes) that the project service supports, resolved against
         /// the project folder and stored once by full name. The relative Include is kept as the
         /// file's short name.
         /// </summary>
@@ -1059,7 +1060,7 @@ namespace ErrorReporting
             string xmlNameSpaceName = document.DocumentElement.GetAttribute("xmlns");
             XmlNamespaceManager xmlNameSpaceManger = new XmlNamespaceManager(document.NameTable);
             xmlNameSpaceManger.AddNamespace("ns", xmlNameSpaceName);
-            XmlNodeList compiles = document.DocumentElement.SelectNodes("//ns:Compile[@Include]", xmlNameSpaceManger);
+            XmlNodeList compiles = document.DocumentElement.SelectNodes("//ns:Compile[@Include] | //ns:Content[@Include] | //ns:Page[@Include] | //ns:ApplicationDefinition[@Include]", xmlNameSpaceManger);
             if(compiles != null)
             {
                 int nl = compiles.Count;
