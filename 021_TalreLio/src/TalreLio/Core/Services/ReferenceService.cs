@@ -615,9 +615,9 @@ namespace TalreLio.Core.Services
                 {
                     long ticks = new FileInfo(name).LastWriteTimeUtc.Ticks;
                     // The cache file begins with an Int64 holding the assembly's last write time
-                    // in UTC ticks; any other value means the assembly changed since the cache was
-                    // written.
-                    long cacheTicks = cache.ReadInt64();
+                    // as the loader writes it (DateTime.ToBinary of the local time); any other time
+                    // means the assembly changed since the cache was written.
+                    long cacheTicks = DateTime.FromBinary(cache.ReadInt64()).ToUniversalTime().Ticks;
                     return ticks != cacheTicks;
                 }
             }
