@@ -243,6 +243,13 @@ namespace TalreLio.Tests
             Assert.Equal(Path.Combine(folder, "S.crdata"), editors.Frames.Single().Document);
             var grid = ((ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService))).SolutionView();
             Assert.Same(editors.Frames[0].Pane, grid.Parent.Parent.Parent.Parent);
+            // Its HyperLabels draw through gdi32, which Mono lacks: they draw with GDI+ here (as in AnalysisGridTests). The run's
+            // first layout of the grid sets their text wherever the user's properties hold no saved grid layout (a new user):
+            // through gdi32 that failed and ended the run before its parse.
+            foreach (FieldInfo field in grid.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(TalreLio.WinForms.Controls.HyperLabel)))
+            {
+                ((TalreLio.WinForms.Controls.HyperLabel)field.GetValue(grid)).UseGdiPlus = true;
+            }
             // The pane's loader reads the (absent) data file on a timer, off the UI thread, handing its view updates to it:
             // the run starts once the loader has returned, which a handler added after the pane's tells. The timer is
             // armed again once that handler is in (as the pane's reload arms it), so the pass it sees is still to come.
