@@ -1,11 +1,12 @@
 // Stand-in for Visual Studio's document opening and editor registry (IVsUIShellOpenDocument, SVsUIShellOpenDocument, and
 // IVsRegisterEditors, SVsRegisterEditors, supplied by the IDE): keeps the editor factories the packages register; a
 // document is opened with the first factory that makes a view for it, in a window frame sited with the IDE's services
-// and an undo manager of its own, and its data loaded from the file; an open document's frame is found again. Only the
-// members the packages call; the rest throw.
+// and an undo manager of its own, and its data loaded from the file; an open document's frame is found again, and a
+// document open through the DTE counts as open (without a frame). Only the members the packages call; the rest throw.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -52,7 +53,10 @@ namespace VisualStudio.StandIn
             ppHierOpen = null;
             StandInWindowFrame frame = frames.Find(f => string.Equals(Path.GetFullPath(f.Document), Path.GetFullPath(pszMkDocument), StringComparison.OrdinalIgnoreCase));
             ppWindowFrame = frame;
-            pfOpen = frame != null ? 1 : 0;
+            // A document open through the DTE is open in the IDE too (its text view has no frame of the stand-in's).
+            var dte = ide.GetService(typeof(SDTE)) as EnvDTE._DTE;
+            bool inDte = frame == null && dte != null && dte.Documents.Cast<EnvDTE.Document>().Any(d => string.Equals(Path.GetFullPath(d.FullName), Path.GetFullPath(pszMkDocument), StringComparison.OrdinalIgnoreCase));
+            pfOpen = frame != null || inDte ? 1 : 0;
             return 0;
         }
 

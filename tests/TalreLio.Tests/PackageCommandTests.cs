@@ -211,15 +211,17 @@ namespace TalreLio.Tests
         public void CorrectingAViolationInTheWindowEditsTheDocumentAndSavingWritesTheFile()
         {
             // Picking IN00005's first correction in the row's correction cell makes the method protected through the
-            // open document's edit points; the row is then locked and the IDE's Save All writes the file.
-            var grid = AnalyseInTheWindow();
+            // open document's edit points; the row is then locked and the IDE's Save All writes the file. The file's method is
+            // a visible P/Invoke method (IN00005 checks the extern methods).
             string file = Path.Combine(folder, "A", "Bad.cs");
+            File.WriteAllText(file, "namespace A\n{\n    public class Reader\n    {\n        [System.Runtime.InteropServices.DllImport(\"reader.dll\")]\n        public static extern int Read(int value);\n    }\n}\n");
+            var grid = AnalyseInTheWindow();
             var row = grid.Rows.GetAllNonGroupByRows().First(r => ((IRule)r.ListObject).ID == "IN00005");
             row.Cells["SelectedCorrectionIndex"].Value = 0;
             Assert.Equal(Infragistics.Win.UltraWinGrid.Activation.NoEdit, row.Activation);
             Assert.False(dte.Documents.Cast<EnvDTE.Document>().Single(d => d.FullName == file).Saved);
             ((StandInDocuments)dte.Documents).SaveAll();
-            Assert.Contains("        protected int Read(int value)\n", File.ReadAllText(file));
+            Assert.Contains("        protected static extern int Read(int value);\n", File.ReadAllText(file));
         }
 
         [Fact]

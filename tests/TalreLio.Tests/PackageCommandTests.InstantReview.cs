@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Analysis;
+using Microsoft.VisualStudio.OLE.Interop;
+using TalreLio.CodeItRight.RulesEngine;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using VisualStudio.StandIn.Host;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    public partial class PackageCommandTests
+    {
+        // Instant Review of the active file (8792) with the built-in Instant Review profile: the file open through the
+        // DTE is queued, and its review (handed to the UI thread by the command) reports its violations.
+        [Fact]
+        public void InstantReviewOfTheActiveFileReportsItsViolations()
+        {
+            var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            properties.SetProperty("InstantReview", "True");
+            properties.SetProperty("InstantReviewProfile", RulesProfile.BuiltInInstantReviewName);
+            string file = Path.Combine(folder, "A", "Bad.cs");
+            VisualStudioHost.OpenAt(dte, file + ":3:5");
+            Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8792));
+            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8792));
+            IRule[] reported;
+            for (DateTime end = DateTime.Now.AddSeconds(60); (reported = Reviewed()).Length == 0 && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+            {
+                System.Windows.Forms.Application.DoEvents();
+            }
+            Assert.Contains(reported, r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName" && r.GetFullFileName() == file);
+        }
+
+        // The violations of the instant review's own analysis (the pool's AnalyzeService), which the editor would mark.
+        private static IRule[] Reviewed()
+        {
+            object analysis = typeof(InstantReviewWorkersPool).GetField("_ruleSchedulingSink", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(InstantReviewWorkersPool.Instance);
+            var violations = analysis == null ? null : (System.Collections.IEnumerable)typeof(AnalyzeService).GetField("violations", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(analysis);
+            return violations == null ? new IRule[0] : violations.Cast<IRule>().ToArray();
+        }
+    }
+}
