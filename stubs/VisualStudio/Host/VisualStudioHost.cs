@@ -1,7 +1,8 @@
 // Example host standing in for Visual Studio (devenv): creates a package, gives it the IDE's services, runs its
-// initialization, raises the end of the shell's load, opens a solution (telling the package's solution-event sinks) and
-// a file with the caret where asked, types text there through a text view when asked, invokes commands by their IDs
-// through the package's IOleCommandTarget, then saves the open files.
+// initialization, raises the end of the shell's load, opens a solution (telling the package's solution-event sinks, then
+// pumping messages until the package's background load is done) and a file with the caret where asked, types text there
+// through a text view when asked, invokes commands by their IDs through the package's IOleCommandTarget, then saves the
+// open files.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
@@ -70,6 +71,7 @@ namespace VisualStudio.StandIn.Host
             {
                 vsSolution.RaiseAfterOpenSolution();
             }
+            WaitForLoad(package);
             if (caret != null)
             {
                 OpenAt(dte, caret);
@@ -111,6 +113,27 @@ namespace VisualStudio.StandIn.Host
             type.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(package, null);
             shell.EndZombieState();
             return package;
+        }
+
+        /// <summary>
+        /// The IDE lets a package's background load of the solution finish before a user can click: the UI thread's
+        /// messages are pumped (the Pro documentation package's load hands on to it) while the package's solution listener
+        /// reports its load pending, for at most a minute. A package without that listener goes on at once.
+        /// </summary>
+        public static void WaitForLoad(object package)
+        {
+            Type listener = package.GetType().Assembly.GetType("DocumentationMaintenance.SolutionEventListener");
+            if (listener == null)
+            {
+                return;
+            }
+            object instance = listener.GetMethod("GetInstance").Invoke(null, null);
+            MethodInfo pending = listener.GetMethod("IsLoadPending");
+            for (DateTime limit = DateTime.Now.AddMinutes(1); (bool)pending.Invoke(instance, null) && DateTime.Now < limit;)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
         }
 
         /// <summary>The IDE's services in the package's container, under each type the packages ask for.</summary>
