@@ -16,10 +16,6 @@ using System.Reflection;
 [assembly: AssemblyTrademark("")]
 [assembly: AssemblyCulture("")]
 
-// The assembly version has the format "{Major}.{Minor}.{Build}.{Revision}".        
-// The form "{Major}.{Minor}.*" will automatically update the build and revision, 
-// and "{Major}.{Minor}.{Build}.*" will update just the revision.
-
-[assembly: AssemblyVersion("3.3.*")]
+// The assembly version is the shared library's (023's AssemblyVersion.cs).
 
 #endregion

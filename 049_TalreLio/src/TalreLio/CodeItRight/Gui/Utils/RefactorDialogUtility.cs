@@ -23,8 +23,7 @@ namespace TalreLio.CodeItRight.Gui.Utils
         /// <returns>Add-ins name</returns>
         public static string GetOfficialName()
         {
-            // Reads the first AssemblyProductAttribute on this assembly; if the assembly carries
-            // none, indexing [0] throws.
+            // Reads the first AssemblyProductAttribute on this assembly.
             string officialAddInsName = ((AssemblyProductAttribute)System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(AssemblyProductAttribute), false)[0]).Product;
 
             // The suffix tells the user whether the admin team-configuration module or the
