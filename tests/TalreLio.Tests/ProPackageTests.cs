@@ -48,6 +48,10 @@ namespace TalreLio.Tests
         private object Load(int line)
         {
             dte = new StandInDte();
+            // The user's choice not to see the error report dialog, where the package's settings service reads it first (the
+            // registry): what the stand-in lacks while the package loads (e.g. the shell's broadcast messages) is logged.
+            Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE").Close();
+            TalreLio.Core.Utils.RegistryAccess.SetStringRegistryValue("ShowExceptionToUI", "False");
             package = VisualStudioHost.CreatePackage(RemoteLoaderTests.Out("DocumentationMaintenance.dll"), "TalreLio.GhostDoc.VsPackage", dte, new StandInShell());
             pro = package.GetType().Assembly;
             dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
