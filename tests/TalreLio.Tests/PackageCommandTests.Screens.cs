@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -104,6 +105,7 @@ namespace TalreLio.Tests
         public void Command8718OpensTheSearchFormOverTheWindow()
         {
             // Offered with one changed row selected (a correction picked): binds the search form to the grid's active column.
+            File.WriteAllText(Path.Combine(folder, "A", "Bad.cs"), "namespace A\n{\n    public class Reader\n    {\n        [System.Runtime.InteropServices.DllImport(\"reader.dll\")]\n        public static extern int Read(int value);\n    }\n}\n");
             var grid = AnalyseInTheWindow();
             var row = grid.Rows.GetAllNonGroupByRows().First(r => ((TalreLio.CodeItRight.Sdk.Core.Rules.IRule)r.ListObject).ID == "IN00005");
             row.Cells["SelectedCorrectionIndex"].Value = 0;
