@@ -57,7 +57,9 @@ namespace TalreLio.Tests
             string arguments = string.Format("\"{0}\" \"{1}\" TalreLio.GhostDoc.VsPackage \"{2}\" --caret \"{3}:{4}:{6}\" --group {5} {7}",
                 RemoteLoaderTests.Out("VisualStudioHost.exe"), RemoteLoaderTests.Out("DocComments.dll"), Path.Combine(Path.GetDirectoryName(file), "Demo.sln"), file, line, Group,
                 typed == null ? 20 : 1, typed == null ? "8194" : "--type " + typed);
-            using (Process host = Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            var start = new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            start.EnvironmentVariables["HOME"] = dir; // the host's user folder and registry: the test's own
+            using (Process host = Process.Start(start))
             {
                 string output = host.StandardOutput.ReadToEnd();
                 Assert.True(host.WaitForExit(120000));
@@ -233,6 +235,7 @@ namespace TalreLio.Tests
                 RemoteLoaderTests.Out("VisualStudioHost.exe"), RemoteLoaderTests.Out("DocComments.dll"), Path.Combine(dir, "Demo.sln"), Path.Combine(dir, "Calc.cs"), Group);
             var start = new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
             start.EnvironmentVariables["TMPDIR"] = dir; // the host's temp folder: other runs on the machine make folders of that name too
+            start.EnvironmentVariables["HOME"] = dir; // the host's user folder and registry: the test's own
             using (Process host = Process.Start(start))
             {
                 Assert.Contains("command 8221: executed (0)", host.StandardOutput.ReadToEnd());
