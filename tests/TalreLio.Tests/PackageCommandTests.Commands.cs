@@ -98,6 +98,7 @@ namespace TalreLio.Tests
         {
             using (var product = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\TalreLio\CodeIt.Right"))
             {
+                object userFolder = product.GetValue(TalreLio.Core.Constants.UserFolderPath);
                 product.SetValue(TalreLio.Core.Constants.UserFolderPath, folder);
                 try
                 {
@@ -105,7 +106,8 @@ namespace TalreLio.Tests
                 }
                 finally
                 {
-                    product.DeleteValue(TalreLio.Core.Constants.UserFolderPath);
+                    if (userFolder == null) product.DeleteValue(TalreLio.Core.Constants.UserFolderPath);
+                    else product.SetValue(TalreLio.Core.Constants.UserFolderPath, userFolder);
                 }
             }
         }

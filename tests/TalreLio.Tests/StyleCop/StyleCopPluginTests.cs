@@ -31,6 +31,7 @@ namespace TalreLio.Tests.StyleCop
         }
 
         // The user folder (GhostDoc/Configuration.gdc, which the documentation service writes) in the test's folder.
+        private string userFolder;
         private static readonly string ProductKey = @"SOFTWARE\" + TalreLio.Core.Constants.CompanyShortName + @"\" + TalreLio.Core.Constants.ApplicationRegistryKey;
 
         public void Dispose()
@@ -38,7 +39,8 @@ namespace TalreLio.Tests.StyleCop
             ServiceManager.Services.UnloadAllServices();
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(ProductKey))
             {
-                key.DeleteValue(TalreLio.Core.Constants.UserFolderPath, false);
+                if (userFolder == null) key.DeleteValue(TalreLio.Core.Constants.UserFolderPath, false);
+                else key.SetValue(TalreLio.Core.Constants.UserFolderPath, userFolder);
             }
         }
 
@@ -118,6 +120,7 @@ namespace TalreLio.Tests.StyleCop
             // documentation rules as shipped in the user folder.
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(ProductKey))
             {
+                userFolder = (string)key.GetValue(TalreLio.Core.Constants.UserFolderPath);
                 key.SetValue(TalreLio.Core.Constants.UserFolderPath, folder);
             }
             Directory.CreateDirectory(Path.Combine(folder, "GhostDoc"));
