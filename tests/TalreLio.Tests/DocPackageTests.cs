@@ -81,6 +81,8 @@ namespace TalreLio.Tests
         {
             var package = loaded = (VsPackage)VisualStudioHost.CreatePackage(typeof(VsPackage).Assembly.Location, typeof(VsPackage).FullName, dte ?? new StandInDte(), new StandInShell());
             package.RuleConfigurationFile.AutomaticRefreshEnabled = false;
+            // The user's choice not to see the error report dialog: what the stand-in lacks is logged.
+            ((TalreLio.Core.Services.PropertyService)ServiceManager.Services.GetService(typeof(TalreLio.Core.Services.PropertyService))).SetProperty("ShowExceptionToUI", "False");
             package.RuleConfigurationFile.Configuration.Save(Path.Combine(dir, "Configuration.gdc"));
             configuration = package.RuleConfigurationFile = new RuleConfigurationFile(Path.Combine(dir, "Configuration.gdc")) { Configuration = package.RuleConfigurationFile.Configuration };
             return package;
