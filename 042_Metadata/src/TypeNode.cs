@@ -54,7 +54,7 @@ namespace Metadata
 
                 bw.Write((UInt32)this.flags);
 
-                // The stream layout is fixed: name, full name, flags, kind, then count-prefixed
+                // The stream layout is fixed: namespace, full name, flags, kind, then count-prefixed
                 // lists of attributes, base types, nested types, imports, fields, properties,
                 // methods, events and indexed properties. A reader must consume them in this exact
                 // order, so reordering or inserting a section breaks every index already written.
@@ -541,7 +541,7 @@ namespace Metadata
                     if (this.fullName.IndexOf('+') >= 0)
                         this.fullName = this.fullName.Replace("+", ".");
 
-                    this.name = typeReference.Caption();
+                    this.name = typeReference.Namespace();
 
                     IArchiveGroup invokeMethod = null;
                     if (IsDelegate(typeReference))

@@ -43,7 +43,7 @@ namespace TalreLio.Tests
             File.WriteAllText(Path.Combine(folder, "Web", "Default.aspx"), "<%@ Page Language=\"C#\" %>\n<html><body><form runat=\"server\">\n<asp:CheckBox ID=\"c\" runat=\"server\" AutoPostBack=\"true\" />\n</form></body></html>\n");
             File.WriteAllText(Path.Combine(folder, "Web", "web.config"), "<configuration>\n<system.web>\n<customErrors mode=\"Off\" />\n</system.web>\n</configuration>\n");
             ProjectFile("Lib", "<Reference Include=\"System\" /><Reference Include=\"System.Xml\" /><Compile Include=\"Sweeper.cs\" />");
-            File.WriteAllText(Path.Combine(folder, "Lib", "Sweeper.cs"), "using System;\n\nnamespace Lib\n{\n    public class Sweeper\n    {\n        public void Run()\n        {\n            GC.Collect();\n        }\n    }\n}\n");
+            File.WriteAllText(Path.Combine(folder, "Lib", "Sweeper.cs"), "using System;\n\nnamespace Lib\n{\n    public class Sweeper\n    {\n        public void Run()\n        {\n            GC.Collect();\n        }\n\n        public string Low(string a)\n        {\n            return a.ToLowerInvariant();\n        }\n    }\n}\n");
             string solution = Path.Combine(folder, "Real.sln");
             File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\n"
                 + string.Concat(new[] { "Wpf", "Web", "Lib" }.Select((p, i) => "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"" + p + "\", \"" + p + "/" + p + ".csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0B0" + i + "}\"\nEndProject\n")));
@@ -72,6 +72,9 @@ namespace TalreLio.Tests
             // The framework's metadata reaches the parser through the reference cache.
             Assert.True(File.Exists(Path.Combine(folder, "TalreLio", "Cache", "mscorlib_" + references[0].Version + ".cache")));
             Assert.True(((IParserService)ServiceManager.Services.GetService(typeof(IParserService))).SystemClasses.Contains("System.GC", true));
+            // A library file's calls on framework members: the rules that need the framework's types report.
+            Assert.Contains(violations, r => r.ID == "US00022" && r.GetFullFileName().EndsWith("Sweeper.cs"));
+            Assert.Contains(violations, r => r.ID == "GL00004" && r.GetFullFileName().EndsWith("Sweeper.cs"));
         }
     }
 }

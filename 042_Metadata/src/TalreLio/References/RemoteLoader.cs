@@ -614,9 +614,9 @@ namespace TalreLio.References
 
                             BinaryWriter temp = binaryWriterCache;
 
-                            // The cache starts with the assembly's last-write time, then the class
-                            // count, then per class its name, entry count and one header per entry
-                            // holding that entry's offset in the data file.
+                            // The cache starts with the assembly's last-write time, then the namespace
+                            // count, then per namespace its name, class count and one header per
+                            // class holding that class's offset in the data file.
                             DateTime modDate = File.GetLastWriteTime(m_assemblyFileName);
                             temp.Write(modDate.ToBinary());
 
