@@ -56,14 +56,8 @@ namespace TalreLio.Tests
             Assert.All(Enumerable.Range(0, references.Count).Select(i => references[i]), r => Assert.True(!r.Error && File.Exists(r.ReferencePath), r.Name));
             Assert.Equal("System.Xml.dll", Path.GetFileName(references[2].ReferencePath));
 
-            // The web.config setting rules read their element and attribute from the profile's settings, which the built-in
-            // profile does not give them yet: they are excluded, as the command line's exclusions list rules.
-            var profiles = (IProfileService)ServiceManager.Services.GetService(typeof(IProfileService));
-            var unset = new RulesCollection();
-            foreach (IRule rule in profiles.GetProfileRuleInstances(profiles.CurrentProfile.DisplayName).Cast<IRule>().Where(r => r.GetType().BaseType.Name == "PropertyIsSetInWebConfig"))
-                unset.Add(rule);
             AnalyzeService analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
-            var violations = analysis.RunAnalysis(opened, true, new AnalyzeService.AnalysisOptions(null, unset, null, null, 0, false, false, false, null, false, null)).Cast<IRule>().ToList();
+            var violations = analysis.RunAnalysis(opened, true, new AnalyzeService.AnalysisOptions(null, null, null, null, 0, false, false, false, null, false, null)).Cast<IRule>().ToList();
 
             Assert.Contains(violations, r => r.ID == "XA00005" && r.GetFullFileName().EndsWith("Panel.xaml"));
             Assert.True(opened.GetProjectByProjectName("Web").IsAspProject);
