@@ -98,16 +98,17 @@ namespace TalreLio.Tests
         {
             using (var product = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\TalreLio\CodeIt.Right"))
             {
-                object userFolder = product.GetValue(TalreLio.Core.Constants.UserFolderPath);
-                product.SetValue(TalreLio.Core.Constants.UserFolderPath, folder);
+                string name = TalreLio.Core.Constants.UserFolderPath;
+                object userFolder = product.GetValue(name);
+                product.SetValue(name, folder);
                 try
                 {
                     run();
                 }
                 finally
                 {
-                    if (userFolder == null) product.DeleteValue(TalreLio.Core.Constants.UserFolderPath);
-                    else product.SetValue(TalreLio.Core.Constants.UserFolderPath, userFolder);
+                    if (userFolder == null) product.DeleteValue(name);
+                    else product.SetValue(name, userFolder);
                 }
             }
         }

@@ -31,16 +31,17 @@ namespace TalreLio.Tests.StyleCop
         }
 
         // The user folder (GhostDoc/Configuration.gdc, which the documentation service writes) in the test's folder.
-        private string userFolder;
+        private string userFolder, userFolderName;
         private static readonly string ProductKey = @"SOFTWARE\" + TalreLio.Core.Constants.CompanyShortName + @"\" + TalreLio.Core.Constants.ApplicationRegistryKey;
 
         public void Dispose()
         {
             ServiceManager.Services.UnloadAllServices();
+            if (userFolderName == null) return;
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(ProductKey))
             {
-                if (userFolder == null) key.DeleteValue(TalreLio.Core.Constants.UserFolderPath, false);
-                else key.SetValue(TalreLio.Core.Constants.UserFolderPath, userFolder);
+                if (userFolder == null) key.DeleteValue(userFolderName, false);
+                else key.SetValue(userFolderName, userFolder);
             }
         }
 
@@ -120,8 +121,9 @@ namespace TalreLio.Tests.StyleCop
             // documentation rules as shipped in the user folder.
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(ProductKey))
             {
-                userFolder = (string)key.GetValue(TalreLio.Core.Constants.UserFolderPath);
-                key.SetValue(TalreLio.Core.Constants.UserFolderPath, folder);
+                userFolderName = TalreLio.Core.Constants.UserFolderPath;
+                userFolder = (string)key.GetValue(userFolderName);
+                key.SetValue(userFolderName, folder);
             }
             Directory.CreateDirectory(Path.Combine(folder, "GhostDoc"));
             File.Copy(RemoteLoaderTests.Out("Configuration.gdc"), Path.Combine(folder, "GhostDoc", "Configuration.gdc"));
