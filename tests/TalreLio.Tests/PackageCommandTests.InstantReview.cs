@@ -27,11 +27,8 @@ namespace TalreLio.Tests
             VisualStudioHost.OpenAt(dte, file + ":3:5");
             Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8792));
             Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8792));
-            IRule[] reported;
-            for (DateTime end = DateTime.Now.AddSeconds(60); (reported = Reviewed()).Length == 0 && DateTime.Now < end; System.Threading.Thread.Sleep(20))
-            {
-                System.Windows.Forms.Application.DoEvents();
-            }
+            IRule[] reported = null;
+            Until(() => (reported = Reviewed()).Length > 0, "the instant review reported nothing");
             Assert.Contains(reported, r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName" && r.GetFullFileName() == file);
         }
 

@@ -23,18 +23,12 @@ namespace TalreLio.Tests
             package.GetType().GetProperty("RuleConfigurationFile").SetValue(package, file);
             string written = File.ReadAllText(file.FilePath), shown = null;
             int icon = 0;
-            System.DateTime limit = System.DateTime.Now.AddMinutes(1);
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (sender, e) =>
+            var timer = AnswerModal(form =>
             {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal);
-                if (form == null && System.DateTime.Now < limit) return;
-                timer.Stop();
                 shown = form?.GetType().Name;
                 icon = form?.Icon.Width ?? 0;
                 if (form != null) ((Button)form.CancelButton).PerformClick();
-            };
-            timer.Start();
+            });
             Assert.Equal(0, VisualStudioHost.Invoke(target, Group, 8200));
             timer.Stop();
             Assert.Equal("UpgradeConfigurationDialog", shown);

@@ -176,6 +176,19 @@ namespace TalreLio.Tests
         {
             var target = (IOleCommandTarget)Load(7);
             string shown = null;
+            var timer = AnswerModal(form =>
+            {
+                shown = form?.GetType().Name;
+                form?.Close();
+            });
+            Assert.Equal(0, VisualStudioHost.Invoke(target, Group, 8193));
+            timer.Stop();
+            Assert.Equal("OptionsDialog", shown);
+        }
+
+        // Runs the answer on the next modal form the command shows (on null once a minute has passed without one).
+        private static System.Windows.Forms.Timer AnswerModal(Action<System.Windows.Forms.Form> answer)
+        {
             DateTime limit = DateTime.Now.AddMinutes(1);
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (sender, e) =>
@@ -183,13 +196,10 @@ namespace TalreLio.Tests
                 System.Windows.Forms.Form form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && f.Modal);
                 if (form == null && DateTime.Now < limit) return;
                 timer.Stop();
-                shown = form?.GetType().Name;
-                form?.Close();
+                answer(form);
             };
             timer.Start();
-            Assert.Equal(0, VisualStudioHost.Invoke(target, Group, 8193));
-            timer.Stop();
-            Assert.Equal("OptionsDialog", shown);
+            return timer;
         }
     }
 }
