@@ -1,6 +1,7 @@
 // Stand-in for Visual Studio's shell service (IVsShell, SVsShell, supplied by the IDE): keeps the packages'
 // property-event sinks and raises the shell's property changes (the end of the zombie state on load) to them;
-// answers the properties the packages read. Only the members the packages call.
+// answers the properties the packages read (the install directory: the folder of the running IDE's program). Only the
+// members the packages call.
 using System;
 using System.Collections.Generic;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -37,6 +38,10 @@ namespace VisualStudio.StandIn
             else if (propid == VirtualRegistryRoot)
             {
                 pvar = "Software\\Microsoft\\VisualStudio\\15.0";
+            }
+            else if (propid == (int)__VSSPROPID.VSSPROPID_InstallDirectory)
+            {
+                pvar = AppDomain.CurrentDomain.BaseDirectory;
             }
             return pvar == null ? unchecked((int)0x80004001) : 0;
         }

@@ -171,9 +171,9 @@ namespace Analysis
 				{
 					if (projectsHierarchy != null)
 					{
-						// Returns on the first top-level item that resolves to a project, so with
-						// several roots the earliest one wins.
-						foreach (EnvDTE.UIHierarchyItem item in projectsHierarchy.UIHierarchyItems)
+						// Returns on the first selected item that resolves to a project, so with
+						// several selected the earliest one wins.
+						foreach (EnvDTE.UIHierarchyItem item in (System.Collections.IEnumerable)projectsHierarchy.SelectedItems)
 						{
 							if (item != null)
 							{
