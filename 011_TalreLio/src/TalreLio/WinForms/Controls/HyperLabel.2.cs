@@ -12,7 +12,7 @@ namespace TalreLio.WinForms.Controls
     public sealed partial class HyperLabel : System.Windows.Forms.UserControl
     {
         [DllImport("gdi32.dll")]
-        private static extern int BitBlt(int hDestDC, int x, int y, int nWidth, int nHeight, int hSrcDC, int xSrc, int ySrc, int dwRop);
+        private static extern int BitBlt(IntPtr hDestDC, int x, int y, int nWidth, int nHeight, IntPtr hSrcDC, int xSrc, int ySrc, int dwRop);
 
         private void DrawBackground(object sender, PaintEventArgs e)
         {
@@ -25,12 +25,12 @@ namespace TalreLio.WinForms.Controls
             System.IntPtr hdc2 = gr2.GetHdc();
 
             BitBlt(
-                hdc.ToInt32(),
+                hdc,
                 0,
                 0,
                 ClientRectangle.Width,
                 ClientRectangle.Height,
-                hdc2.ToInt32(),
+                hdc2,
                 0,
                 0,
                 13369376
