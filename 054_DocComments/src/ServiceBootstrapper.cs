@@ -90,7 +90,7 @@ namespace DocComments {
             if (!isDesignMode) {
                 // services needed in runtime only
                 AddStatusBarService();
-                
+                AddThemeService();
 				AddAmbienceService();
 
 
@@ -171,6 +171,14 @@ namespace DocComments {
             }
         }
 
+        /// <summary>Adds the theme service (the host's colours, which the shared progress and message forms read).</summary>
+        private static void AddThemeService() {
+            try {
+                ServiceManager.Services.AddService(new Analysis.ThemeService());
+            } catch (Exception ex) {
+                UnhandledExceptionManager.LogExceptionHandler(ex);
+            }
+        }
         /// <summary>Adds the reference service.</summary>
         private static void AddReferenceService() {
             try {

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.VisualStudio.OLE.Interop;
+using TalreLio.Core.Services;
+using TalreLio.GhostDoc;
+using VisualStudio.StandIn;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    public partial class DocPackageTests
+    {
+        // Build help (8226) behind the free edition's disabled language boxes (the test ticks C#): the parse progress window
+        // is made with the package's icon and the theme's colours, the solution is parsed, and the help build ends at the
+        // reflection file's hidden name (Path.Combine in ShowCommentPreview), which it logs.
+        [Fact]
+        public void BuildHelpWithALanguageParsesTheSolutionAndEndsAtTheHiddenName()
+        {
+            Action restore = HelpWorkshop(dir);
+            try
+            {
+                var dte = new StandInDte();
+                RuleConfigurationFile configuration;
+                IOleCommandTarget package = Load(out configuration, dte);
+                dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
+                ((TalreLio.CodeObjectModel.Reflection.IProjectService)ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService))).OpenSolutionFromDTE(dte);
+                string log = TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName;
+                long before = File.Exists(log) ? new FileInfo(log).Length : 0;
+                RunWithDialog(package, 8226, "HelpConfigurationForm", form =>
+                {
+                    CheckBox language = Field<CheckBox>(form, "codeLanguageCSharpCheck");
+                    language.Enabled = true;
+                    language.Checked = true;
+                    Field<Button>(form, "loadButton").PerformClick();
+                });
+                string logged;
+                using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    reader.BaseStream.Seek(before, SeekOrigin.Begin);
+                    logged = reader.ReadToEnd().Replace("\r", "");
+                }
+                Assert.DoesNotContain("AnalysisProgressForm", logged);
+                Assert.Contains("Parameter name: path2\nException Target Site: Combine", logged);
+                Assert.Contains(" DocComments.AssemblerService.ShowCommentPreview(", logged);
+            }
+            finally
+            {
+                restore();
+            }
+        }
+    }
+}
