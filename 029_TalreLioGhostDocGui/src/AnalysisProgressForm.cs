@@ -441,11 +441,12 @@ namespace TalreLio.GhostDoc.Gui
                 if (this.IsDisposed)
                     return;
 
-                // Progress events may come from the analysis thread; Invoke runs the handler on
-                // the UI thread and blocks the caller until it finishes.
+                // Progress events may come from the analysis thread; BeginInvoke queues the handler
+                // on the UI thread without blocking the caller, as the owner may be waiting on that
+                // thread for the caller to finish.
                 if (this.InvokeRequired)
                 {
-                    this.Invoke(new EventHandler(OnStartProgressHandler), new object[] { sender, e });
+                    this.BeginInvoke(new EventHandler(OnStartProgressHandler), new object[] { sender, e });
                 }
                 else
                 {
@@ -474,7 +475,7 @@ namespace TalreLio.GhostDoc.Gui
                 {
                     // The status service passes the progress text as the event sender; a
                     // non-string sender becomes null and leaves ProgressLabel unchanged.
-                    this.Invoke(new SetTextDelegate(Echo), new object[] { sender as string });
+                    this.BeginInvoke(new SetTextDelegate(Echo), new object[] { sender as string });
                 }
                 else
                 {
@@ -561,7 +562,7 @@ namespace TalreLio.GhostDoc.Gui
 
                 if (this.InvokeRequired)
                 {
-                    this.Invoke(new EventHandler(OnFinishProgressHandler), new object[] { sender, e });
+                    this.BeginInvoke(new EventHandler(OnFinishProgressHandler), new object[] { sender, e });
                 }
                 else
                 {
@@ -581,7 +582,7 @@ namespace TalreLio.GhostDoc.Gui
 
                 if (this.InvokeRequired)
                 {
-                    this.Invoke(new EventHandler(TotalStartProgressHandler), new object[] { sender, e });
+                    this.BeginInvoke(new EventHandler(TotalStartProgressHandler), new object[] { sender, e });
                 }
                 else
                 {
@@ -606,7 +607,7 @@ namespace TalreLio.GhostDoc.Gui
 
                 if (this.InvokeRequired)
                 {
-                    this.Invoke(new EventHandler(OnTotalProgressHandler), new object[] { sender, e });
+                    this.BeginInvoke(new EventHandler(OnTotalProgressHandler), new object[] { sender, e });
                 }
                 else
                 {
@@ -630,7 +631,7 @@ namespace TalreLio.GhostDoc.Gui
 
                 if (this.InvokeRequired)
                 {
-                    this.Invoke(new EventHandler(OnTotalFinishProgressHandler), new object[] { sender, e });
+                    this.BeginInvoke(new EventHandler(OnTotalFinishProgressHandler), new object[] { sender, e });
                 }
                 else
                 {
