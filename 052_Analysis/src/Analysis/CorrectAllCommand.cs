@@ -396,8 +396,8 @@ namespace Analysis
                             }
                         }
                         this.EndBatch();
-                        // The report form is either closed or shown, depending on its state. The
-                        // field stays set so that ReleaseResources can close it later.
+                        // The report form is brought to the front, or shown again where the user
+                        // hid it. The field stays set so that ReleaseResources can close it later.
                         if (this.correctionForm != null && DesignModeChecker.Invoke(this.correctionForm))
                         {
                             InstanceHolder118.Invoke(this.correctionForm);

@@ -86,9 +86,9 @@ namespace Analysis
 
         public bool IsCancelled
         {
-            // Each read opens the form modally. The result is Cancel when the user confirmed Stop
-            // or pressed Close after completion.
-            get { return this.ShowDialog() == DialogResult.Cancel; }
+            // The form is shown modeless while the batch runs; the result is Cancel once the user
+            // confirmed Stop (or the closing question).
+            get { return this.DialogResult == DialogResult.Cancel; }
         }
 
         protected override void Dispose(bool disposing)
