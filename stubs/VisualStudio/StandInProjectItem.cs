@@ -21,7 +21,17 @@ namespace VisualStudio.StandIn
 
         internal string FullName { get; private set; }
 
-        public string Name { get { return Path.GetFileName(FullName); } set { } }
+        /// <summary>The file's name; set, the IDE renames the file (the project file on disk is not changed).</summary>
+        public string Name
+        {
+            get { return Path.GetFileName(FullName); }
+            set
+            {
+                string renamed = Path.Combine(Path.GetDirectoryName(FullName), value);
+                File.Move(FullName, renamed);
+                FullName = renamed;
+            }
+        }
 
         public DTE DTE { get { return dte; } }
 

@@ -15,6 +15,9 @@ namespace Infragistics.Win.UltraWinGrid
     {
         private const int RowHeight = 20;
 
+        /// <summary>The group-by box's height: room for a line of group-by buttons, with a margin.</summary>
+        private const int GroupByBoxHeight = 40;
+
         private object dataSource;
 
         private bool suspendRefresh;
@@ -361,7 +364,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             List<UltraGridRow> shown = this.ShownRows();
             int index = shown.IndexOf(row);
-            int visible = Math.Max(1, (this.ClientSize.Height / RowHeight) - 1);
+            int visible = Math.Max(1, ((this.ClientSize.Height - this.HeadersTop) / RowHeight) - 1);
             if (index >= 0 && (index < this.firstVisibleRow || index >= this.firstVisibleRow + visible))
             {
                 this.firstVisibleRow = Math.Max(0, index - visible + 1);
@@ -370,13 +373,28 @@ namespace Infragistics.Win.UltraWinGrid
             this.Invalidate();
         }
 
-        /// <summary>The elements in view: a row element per shown row with a cell element per shown column (a check box inside for true/false values).</summary>
+        /// <summary>Where the column headers start: under the caption (a band header high) and the group-by box, where they show.</summary>
+        private int HeadersTop
+        {
+            get
+            {
+                int captionHeight = this.DisplayLayout.CaptionVisible == DefaultableBoolean.True ? this.DisplayLayout.Bands[0].Header.Height : 0;
+                return captionHeight + (this.DisplayLayout.GroupByBox.Hidden ? 0 : GroupByBoxHeight);
+            }
+        }
+
+        /// <summary>The elements in view: the group-by box where shown, a row element per shown row with a cell element per shown column (a check box inside for true/false values).</summary>
         internal UIElement BuildElements()
         {
             UIElement root = new UIElement(null, this.ClientRectangle, this) { Control = this };
+            if (!this.DisplayLayout.GroupByBox.Hidden)
+            {
+                new GroupByBoxUIElement(root, new Rectangle(0, this.HeadersTop - GroupByBoxHeight, this.ClientSize.Width, GroupByBoxHeight), this.DisplayLayout.GroupByBox);
+            }
+
             List<UltraGridColumn> columns = this.ShownColumns();
             List<UltraGridRow> rows = this.ShownRows();
-            int y = RowHeight;
+            int y = this.HeadersTop + RowHeight;
             for (int i = this.firstVisibleRow; i < rows.Count && y < this.ClientSize.Height; i++, y += RowHeight)
             {
                 UltraGridRow row = rows[i];
@@ -654,14 +672,14 @@ namespace Infragistics.Win.UltraWinGrid
             int x = 0;
             foreach (UltraGridColumn column in columns)
             {
-                Rectangle cell = new Rectangle(x, 0, column.Width, RowHeight);
+                Rectangle cell = new Rectangle(x, this.HeadersTop, column.Width, RowHeight);
                 ControlPaint.DrawButton(e.Graphics, cell, ButtonState.Flat);
                 TextRenderer.DrawText(e.Graphics, column.Header.Caption, this.Font, cell, this.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
                 x += column.Width;
             }
 
             List<UltraGridRow> rows = this.ShownRows();
-            int y = RowHeight;
+            int y = this.HeadersTop + RowHeight;
             for (int i = this.firstVisibleRow; i < rows.Count && y < this.ClientSize.Height; i++, y += RowHeight)
             {
                 UltraGridRow row = rows[i];
@@ -720,6 +738,7 @@ namespace Infragistics.Win.UltraWinGrid
         private UltraGridRow RowAt(int y)
         {
             List<UltraGridRow> rows = this.ShownRows();
+            y -= this.HeadersTop;
             int index = y < RowHeight ? -1 : this.firstVisibleRow + ((y - RowHeight) / RowHeight);
             return index >= 0 && index < rows.Count ? rows[index] : null;
         }
