@@ -18,15 +18,9 @@ namespace TalreLio.Tests
         public void Command8728OpensTheAboutBoxWithTheProductName()
         {
             // 8728 opens AboutForm2 while unit testing is off (the default); it reads the SDK's version from the IDE's
-            // folder, the shell's install directory. Its product name is read while it is open: the timer runs before
-            // the one that answers the box, as it is started first.
+            // folder, the shell's install directory. Its product name is read while it is open.
             string productName = null;
-            using (var reader = new Timer { Interval = 200 })
-            {
-                reader.Tick += (o, e) => productName = Application.OpenForms.OfType<AboutForm2>().Select(f => Field<Label>(f, "lbl_product_name").Text).FirstOrDefault() ?? productName;
-                reader.Start();
-                Assert.Equal(new[] { "AboutForm2" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8728))));
-            }
+            Assert.Equal(new[] { "AboutForm2" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8728)), form => productName = Field<Label>(form, "lbl_product_name").Text));
             Assert.Equal("Shared Code It Right Package (Analysis Module)", productName);
         }
 

@@ -26,13 +26,8 @@ namespace TalreLio.Tests
             Form window = AnalyseInTheWindow().FindForm();
             window.Show();
             var reports = new List<CorrectionReportForm>();
-            using (var watch = new Timer { Interval = 50 })
-            {
-                watch.Tick += (o, e) => reports.AddRange(Application.OpenForms.OfType<CorrectionReportForm>().Except(reports).ToList());
-                watch.Start();
-                // The question comes while the report is open, so the watch sees it.
-                Assert.Equal(new[] { "MessageBoxForm" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8738))));
-            }
+            // The question comes while the report is open.
+            Assert.Equal(new[] { "MessageBoxForm" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8738)), question => reports.AddRange(Application.OpenForms.OfType<CorrectionReportForm>())));
             window.Hide();
             var items = ((System.Collections.IEnumerable)Field<ReportGrid>(reports.Single(), "ReportDataGrid").DataSource).Cast<ReportItem>();
             Assert.Contains(items, item => item.Rule != null && item.Rule.ID == "GE00007" && item.Status == "Success");

@@ -16,22 +16,10 @@ namespace TalreLio.Tests
         {
             // 8793 leaves its status to the shell (none of its own), which offers it: the IDE runs it through Exec. The form,
             // shown modally, lays out and draws its page with its HyperLabel through gdi32 (the stand-in, stubs/Win32); read
-            // and closed here.
+            // and closed by the answer.
             string page = null;
             Guid group = VersionInfo.ComponentIds.ComGuidPackage;
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (o, e) =>
-                {
-                    foreach (var form in Application.OpenForms.OfType<FeatureIntrosForm>().Where(f => f.Modal).ToList())
-                    {
-                        page = Field<HyperLabel>(form, "introHyperLabel").Html;
-                        form.Close();
-                    }
-                };
-                timer.Start();
-                Assert.Equal(0, ((IOleCommandTarget)package).Exec(ref group, 8793, 0, IntPtr.Zero, IntPtr.Zero));
-            }
+            Assert.Equal(new[] { "FeatureIntrosForm" }, Answered(() => Assert.Equal(0, ((IOleCommandTarget)package).Exec(ref group, 8793, 0, IntPtr.Zero, IntPtr.Zero)), form => page = Field<HyperLabel>(form, "introHyperLabel").Html));
             Assert.Contains("Turn Instant Review", page);
         }
     }

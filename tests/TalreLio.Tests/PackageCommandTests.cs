@@ -266,8 +266,9 @@ namespace TalreLio.Tests
             return grid;
         }
 
-        // Runs a command, accepting each modal dialog it opens and closing each message box; gives their type names.
-        internal static string[] Answered(Action run)
+        // Runs a command, accepting each modal dialog it opens and closing each message box (after handing it to seen, where
+        // given); gives their type names.
+        internal static string[] Answered(Action run, Action<System.Windows.Forms.Form> seen = null)
         {
             var shown = new System.Collections.Generic.List<string>();
             using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
@@ -277,6 +278,7 @@ namespace TalreLio.Tests
                     foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal).ToList())
                     {
                         shown.Add(form.GetType().Name);
+                        seen?.Invoke(form);
                         if (form.AcceptButton != null && form.GetType().Name != "MessageBoxForm")
                         {
                             form.AcceptButton.PerformClick();
