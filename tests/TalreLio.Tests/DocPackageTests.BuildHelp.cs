@@ -34,12 +34,7 @@ namespace TalreLio.Tests
                     language.Checked = true;
                     Field<Button>(form, "loadButton").PerformClick();
                 });
-                string logged;
-                using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                {
-                    reader.BaseStream.Seek(before, SeekOrigin.Begin);
-                    logged = reader.ReadToEnd().Replace("\r", "");
-                }
+                string logged = ProPackageTests.LoggedAfter(before);
                 Assert.DoesNotContain("AnalysisProgressForm", logged);
                 Assert.Contains("Parameter name: path2\nException Target Site: Combine", logged);
                 Assert.Contains(" DocComments.AssemblerService.ShowCommentPreview(", logged);

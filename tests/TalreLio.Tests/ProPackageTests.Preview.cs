@@ -31,14 +31,18 @@ namespace TalreLio.Tests
             preview.Start();
             Assert.True(preview.Join(TimeSpan.FromMinutes(2)), "the preview did not end");
             Assert.Null(xml);
-            string logged;
-            using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            Assert.Contains("Exception Type: System.ArgumentNullException\nException Message: Realtime preivew: Value cannot be null.\nParameter name: path2\nException Target Site: Combine", LoggedAfter(before));
+            foreach (string folder in Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*").Except(folders)) Directory.Delete(folder, true);
+        }
+
+        // What the code logged past the log's length before (the log stays open for writing), with plain line ends.
+        internal static string LoggedAfter(long before)
+        {
+            using (var reader = new StreamReader(new FileStream(TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 reader.BaseStream.Seek(before, SeekOrigin.Begin);
-                logged = reader.ReadToEnd();
+                return reader.ReadToEnd().Replace("\r", "");
             }
-            Assert.Contains("Exception Type: System.ArgumentNullException\nException Message: Realtime preivew: Value cannot be null.\nParameter name: path2\nException Target Site: Combine", logged.Replace("\r", ""));
-            foreach (string folder in Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*").Except(folders)) Directory.Delete(folder, true);
         }
     }
 }
