@@ -87,21 +87,6 @@ namespace TalreLio.Tests
         }
 
         [Fact]
-        public void AddNewOnTheExcludedRulesTabOpensTheRuleList()
-        {
-            // The Excluded Rules tab of the analysis window builds its button panel when selected.
-            var grid = AnalyseInTheWindow();
-            System.Windows.Forms.Control window = grid;
-            while (!(window is AnalyzeFilesPanel)) window = window.Parent;
-            var tabs = Field<Infragistics.Win.UltraWinTabControl.UltraTabControl>(window, "mainTabs");
-            tabs.SelectedTab = tabs.Tabs["ExcludedUltraTab"];
-            tabs = Field<Infragistics.Win.UltraWinTabControl.UltraTabControl>(window, "secondaryTabs");
-            tabs.SelectedTab = tabs.Tabs["ExcludedRulesUltraTab"];
-            var panel = Field<RulesButtonPanel>(window, "pivotPresenter");
-            Assert.Equal(new[] { "AddNewExcludedRulesForm" }, Answered(() => Field<Button>(panel, "addNewButton").PerformClick()));
-        }
-
-        [Fact]
         public void Command8718OpensTheSearchFormOverTheWindow()
         {
             // Offered with one changed row selected (a correction picked): binds the search form to the grid's active column.

@@ -270,7 +270,11 @@ namespace Infragistics.Win.UltraWinGrid
             }
             else if (list != null)
             {
-                foreach (PropertyDescriptor property in ListBindingHelper.GetListItemProperties(list))
+                // The list's typed indexer gives the columns, as .NET's binding does for any list without ITypedList (Mono's
+                // takes the first item's own type, whose browsable properties differ from rule to rule).
+                System.Reflection.PropertyInfo indexer = list is ITypedList ? null : list.GetType().GetProperty("Item", new[] { typeof(int) });
+                bool typed = indexer != null && indexer.PropertyType != typeof(object) && !typeof(ICustomTypeDescriptor).IsAssignableFrom(indexer.PropertyType);
+                foreach (PropertyDescriptor property in typed ? TypeDescriptor.GetProperties(indexer.PropertyType, new Attribute[] { BrowsableAttribute.Yes }) : ListBindingHelper.GetListItemProperties(list))
                 {
                     band.Columns.AddBound(property);
                 }
