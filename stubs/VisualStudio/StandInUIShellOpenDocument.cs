@@ -51,6 +51,14 @@ namespace VisualStudio.StandIn
         public int IsDocumentOpen(IVsUIHierarchy pHierCaller, uint itemidCaller, string pszMkDocument, ref Guid rguidLogicalView, uint grfIDO, out IVsUIHierarchy ppHierOpen, uint[] pitemidOpen, out IVsWindowFrame ppWindowFrame, out int pfOpen)
         {
             ppHierOpen = null;
+            if (string.IsNullOrEmpty(pszMkDocument))
+            {
+                // No document has an empty name: the IDE finds none open.
+                ppWindowFrame = null;
+                pfOpen = 0;
+                return 0;
+            }
+
             StandInWindowFrame frame = frames.Find(f => string.Equals(Path.GetFullPath(f.Document), Path.GetFullPath(pszMkDocument), StringComparison.OrdinalIgnoreCase));
             ppWindowFrame = frame;
             // A document open through the DTE is open in the IDE too (its text view has no frame of the stand-in's).

@@ -39,15 +39,64 @@ namespace TalreLio.Tests
         [Fact]
         public void Command8728OpensTheAboutBoxAfterTheOptionsWereAccepted()
         {
-            // Options (8757) accepted, as OptionsOpenTheOptionsDialog does, then the about box (8728). Under Mono the General
-            // page's Max violations box comes up empty: its InitializePanel sets SelectedItem to a number, which is not among
-            // its items, and Mono's ComboBox then clears the selection where .NET's keeps the first item it selected on binding;
-            // OK would then throw in GeneralOptionsPanel.Refresh (SelectedItem.ToString()). The user picks that first item.
+            // Options (8757) accepted, then the about box (8728). Under Mono the General page's Max violations box comes up
+            // empty: its InitializePanel sets SelectedItem to a number, which is not among its items, and Mono's ComboBox then
+            // clears the selection where .NET's keeps the first item it selected on binding; OK would then throw in
+            // GeneralOptionsPanel.Refresh (SelectedItem.ToString()). The user picks that first item. OK saves every page's
+            // settings and reloads the properties from the user folder: here the test's, with the user's choice not to see
+            // the error report dialog; the run's come back after.
             File.Copy(RemoteLoaderTests.Out("TalreLio.CodeItRight.Sdk.Core.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.Core.dll"), true);
-            Assert.Equal(new[] { "OptionsDialog" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8757)), options => Field<ComboBox>(Field<System.Collections.IList>(options, "controls")[0], "MaxViolationsToReportComboBox").SelectedIndex = 0));
+            var properties = (PropertyService)ServiceManager.Services.GetService(typeof(PropertyService));
             string productName = null;
-            Assert.Equal(new[] { "AboutForm2" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8728)), about => productName = Field<Label>(about, "lbl_product_name").Text));
+            InUserFolder(() =>
+            {
+                properties.UnloadService();
+                properties.ReloadService();
+                properties.SetProperty("ShowExceptionToUI", "False");
+                Assert.Equal(new[] { "OptionsDialog" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8757)), options => Field<ComboBox>(Field<System.Collections.IList>(options, "controls")[0], "MaxViolationsToReportComboBox").SelectedIndex = 0));
+                Assert.Equal(new[] { "AboutForm2" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8728)), about => productName = Field<Label>(about, "lbl_product_name").Text));
+                properties.UnloadService();
+            });
+            properties.ReloadService();
             Assert.Equal("Shared Code It Right Package (Analysis Module)", productName);
+        }
+
+        [Fact]
+        public void ExportViolationReportAndCopyWriteTheViolationsOfRulesOfEveryKind()
+        {
+            // The grid's columns are those of the list's item type (IRule), so every row's cells are read whatever its rule's
+            // class. Export (8719, offered with one violation selected) writes the grid's rows to the Excel report the save
+            // dialog offers, S_ViolationsReport.xls (accepted; the question whether to open it: no); 8769 copies the selected
+            // rows' text.
+            var grid = AnalyseInTheWindow();
+            var rows = grid.Rows.GetAllNonGroupByRows();
+            Assert.True(rows.Select(r => r.ListObject.GetType()).Distinct().Count() > 1);
+            rows.Last().Selected = true;
+            Assert.Equal(new[] { "DialogForm", "MessageBoxForm" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8719))));
+            string report = File.ReadAllText(Path.Combine(folder, "S_ViolationsReport.xls"));
+            Assert.All(rows, r => Assert.Contains(">" + ((IRule)r.ListObject).ID + "<", report));
+            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8769));
+            Assert.StartsWith(((IRule)rows.Last().ListObject).ID + "\t", Clipboard.GetText());
+        }
+
+        [Fact]
+        public void ExcludeViolationMovesAProjectsViolationToTheExcludedTab()
+        {
+            // Exclude Violation (8745), without its confirmation, on a violation of the project (no file of its own): it moves to
+            // the Excluded Violations tab, and the review of its file that follows finds no open document by an empty name.
+            var grid = AnalyseInTheWindow();
+            ((IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService))).SetProperty("ShowExcludeViolationWarning", "False");
+            var row = grid.Rows.GetAllNonGroupByRows().First(r => ((IRule)r.ListObject).GetFullFileName() == string.Empty);
+            var violation = (IRule)row.ListObject;
+            row.Selected = true;
+            InUserFolder(() =>
+            {
+                long before = File.Exists(TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName) ? new FileInfo(TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName).Length : 0;
+                Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8745));
+                Assert.DoesNotContain("The specified path is not of a legal form", ProPackageTests.LoggedAfter(before));
+            });
+            Assert.Contains(violation, ((ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService))).RulesList.Cast<IRule>());
+            Assert.DoesNotContain(grid.Rows.GetAllNonGroupByRows(), r => r.ListObject == violation);
         }
     }
 }
