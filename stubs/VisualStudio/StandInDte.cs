@@ -116,7 +116,7 @@ namespace VisualStudio.StandIn
         EnvDTE.Solution EnvDTE80.DTE2.Solution { get { return Solution; } }
         EnvDTE.Commands EnvDTE80.DTE2.Commands { get { throw new NotImplementedException(); } }
         object EnvDTE80.DTE2.GetObject(string Name) { throw new NotImplementedException(); }
-        EnvDTE.Properties EnvDTE80.DTE2.get_Properties(string Category, string Page) { throw new NotImplementedException(); }
+        EnvDTE.Properties EnvDTE80.DTE2.get_Properties(string Category, string Page) { return get_Properties(Category, Page); }
         EnvDTE.SelectedItems EnvDTE80.DTE2.SelectedItems { get { throw new NotImplementedException(); } }
         string EnvDTE80.DTE2.CommandLineArguments { get { throw new NotImplementedException(); } }
         EnvDTE.Window EnvDTE80.DTE2.OpenFile(string ViewKind, string FileName) { throw new NotImplementedException(); }
@@ -164,7 +164,7 @@ namespace VisualStudio.StandIn
         EnvDTE.Solution EnvDTE.DTE.Solution { get { return Solution; } }
         EnvDTE.Commands EnvDTE.DTE.Commands { get { throw new NotImplementedException(); } }
         object EnvDTE.DTE.GetObject(string Name) { throw new NotImplementedException(); }
-        EnvDTE.Properties EnvDTE.DTE.get_Properties(string Category, string Page) { throw new NotImplementedException(); }
+        EnvDTE.Properties EnvDTE.DTE.get_Properties(string Category, string Page) { return get_Properties(Category, Page); }
         EnvDTE.SelectedItems EnvDTE.DTE.SelectedItems { get { throw new NotImplementedException(); } }
         string EnvDTE.DTE.CommandLineArguments { get { throw new NotImplementedException(); } }
         EnvDTE.Window EnvDTE.DTE.OpenFile(string ViewKind, string FileName) { throw new NotImplementedException(); }

@@ -1,6 +1,6 @@
 // Stand-in for a Visual Studio property collection (EnvDTE.Properties and EnvDTE.Property, supplied by the IDE): an
-// object's named values as the IDE reports them (a solution's Name, a project item's FullPath), read only. Only the
-// members the packages call.
+// object's named values as the IDE reports them (a solution's Name, a project item's FullPath), read only, or an options
+// page's values, which can be set. Only the members the packages call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,8 +15,9 @@ namespace VisualStudio.StandIn
         private readonly object parent;
         private readonly List<StandInProperty> items = new List<StandInProperty>();
 
-        internal StandInProperties(DTE dte, object parent, IDictionary<string, object> values)
+        internal StandInProperties(DTE dte, object parent, IDictionary<string, object> values, bool settable = false)
         {
+            Settable = settable;
             this.dte = dte;
             this.parent = parent;
             foreach (KeyValuePair<string, object> value in values)
@@ -26,6 +27,9 @@ namespace VisualStudio.StandIn
         }
 
         public DTE DTE { get { return dte; } }
+
+        /// <summary>Whether the values can be set (an options page's).</summary>
+        public bool Settable { get; private set; }
 
         public object Parent { get { return parent; } }
 

@@ -1,7 +1,7 @@
 // Stand-in for Visual Studio's shell service (IVsShell, SVsShell, supplied by the IDE): keeps the packages'
 // property-event sinks and raises the shell's property changes (the end of the zombie state on load) to them;
-// answers the properties the packages read (the install directory: the folder of the running IDE's program). Only the
-// members the packages call.
+// answers the properties the packages read (the install directory: the folder of the running IDE's program) and whether a
+// package is loaded (those the host sited; S_FALSE and none for any other). Only the members the packages call.
 using System;
 using System.Collections.Generic;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -14,6 +14,7 @@ namespace VisualStudio.StandIn
         private readonly Dictionary<uint, IVsShellPropertyEvents> sinks = new Dictionary<uint, IVsShellPropertyEvents>();
         private uint lastCookie;
         private bool zombie = true;
+        private readonly List<object> packages = new List<object>();
 
         public int AdviseShellPropertyChanges(IVsShellPropertyEvents pSink, out uint pdwCookie)
         {
@@ -46,6 +47,19 @@ namespace VisualStudio.StandIn
             return pvar == null ? unchecked((int)0x80004001) : 0;
         }
 
+        /// <summary>A package the host has sited.</summary>
+        public void Loaded(object package)
+        {
+            packages.Add(package);
+        }
+
+        public int IsPackageLoaded(ref Guid guidPackage, out IVsPackage ppPackage)
+        {
+            Guid guid = guidPackage;
+            ppPackage = packages.Find(p => p.GetType().GUID == guid) as IVsPackage;
+            return ppPackage == null ? 1 : 0;
+        }
+
         /// <summary>The shell has finished loading: the zombie state ends and every sink hears of it.</summary>
         public void EndZombieState()
         {
@@ -68,6 +82,6 @@ namespace VisualStudio.StandIn
         int Microsoft.VisualStudio.Shell.Interop.IVsShell.LoadPackageString(ref System.Guid guidPackage, uint resid, out string pbstrOut) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsShell.LoadUILibrary(ref System.Guid guidPackage, uint dwExFlags, out System.IntPtr phinstOut) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsShell.IsPackageInstalled(ref System.Guid guidPackage, out int pfInstalled) { throw new NotImplementedException(); }
-        int Microsoft.VisualStudio.Shell.Interop.IVsShell.IsPackageLoaded(ref System.Guid guidPackage, out Microsoft.VisualStudio.Shell.Interop.IVsPackage ppPackage) { throw new NotImplementedException(); }
+        int Microsoft.VisualStudio.Shell.Interop.IVsShell.IsPackageLoaded(ref System.Guid guidPackage, out Microsoft.VisualStudio.Shell.Interop.IVsPackage ppPackage) { return IsPackageLoaded(ref guidPackage, out ppPackage); }
     }
 }

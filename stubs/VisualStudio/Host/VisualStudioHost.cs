@@ -155,6 +155,10 @@ namespace VisualStudio.StandIn.Host
             var editors = new StandInUIShellOpenDocument(services);
             Offer(services, offered, typeof(SVsUIShellOpenDocument), editors);
             Offer(services, offered, typeof(SVsRegisterEditors), editors);
+            object installDirectory;
+            shell.GetProperty((int)__VSSPROPID.VSSPROPID_InstallDirectory, out installDirectory);
+            Offer(services, offered, typeof(Microsoft.VisualStudio.ExtensionManager.SVsExtensionManager), new Microsoft.VisualStudio.ExtensionManager.StandInExtensionManager((string)installDirectory));
+            shell.Loaded(package);
         }
 
         /// <summary>A managed-package-framework container keys its services by GUID (SDTE is also _DTE and DTE, SVsShell also
