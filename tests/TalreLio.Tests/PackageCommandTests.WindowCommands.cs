@@ -71,7 +71,8 @@ namespace TalreLio.Tests
         public void OptionsStyleCopPageShowsTheInstalledStyleCopExtensionsFolder()
         {
             // The StyleCop page shows the folder the IDE's extension manager gives for the StyleCop extension, installed
-            // here in the IDE's folder (the stand-in shell's install directory) with the served StyleCop assemblies.
+            // here in the IDE's folder (the stand-in shell's install directory) with the served StyleCop assemblies. The user
+            // looks at it and cancels.
             File.Copy(RemoteLoaderTests.Out("TalreLio.CodeItRight.Sdk.Core.dll"), Path.Combine(TalreLio.Core.Services.FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.Core.dll"), true);
             string extension = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Extensions", "StyleCop");
             Directory.CreateDirectory(extension);
@@ -87,6 +88,7 @@ namespace TalreLio.Tests
                 {
                     var page = ((System.Collections.IEnumerable)Field(form, "controls")).Cast<object>().Single(c => c.GetType().Name == "StyleCopPanel");
                     shown = ((TalreLio.CodeItRight.Gui.FlatTextBox)Field(page, "StyleCopFolderTextBox")).TextBox.Text;
+                    form.AcceptButton = form.CancelButton; // looked at, then cancelled
                 }));
                 Assert.Equal(extension, shown);
             }
