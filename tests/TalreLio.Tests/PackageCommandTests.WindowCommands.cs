@@ -21,6 +21,7 @@ namespace TalreLio.Tests
             // that decode to nothing, so its type initializer adds the same empty key twice); the refresh of the open
             // documents behind it is not reached.
             var properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            properties.SetProperty("InstantReview", "True");
             AnalyseInTheWindow();
             InUserFolder(() =>
             {
@@ -29,6 +30,9 @@ namespace TalreLio.Tests
                 Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8791));
                 Assert.False(properties.GetProperty("InstantReview", true));
                 Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED, Status(8791));
+                // And on again.
+                Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8791));
+                Assert.True(properties.GetProperty("InstantReview", false));
                 Assert.Contains("Exception Message: An item with the same key has already been added. Key: \nException Target Site: ThrowAddingDuplicateWithKeyArgumentException", ProPackageTests.LoggedAfter(before));
                 Assert.Contains("Exception Message: The type initializer for 'Analysis.ConfigurationCache' threw an exception.", ProPackageTests.LoggedAfter(before));
             });

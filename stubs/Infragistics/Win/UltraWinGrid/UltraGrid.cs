@@ -43,7 +43,7 @@ namespace Infragistics.Win.UltraWinGrid
             this.DisplayLayout = new UltraGridLayout(this);
             this.Rows = new RowsCollection(this, null);
             this.Selected = new Selected(this);
-            this.SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
+            this.SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.Selectable | ControlStyles.SupportsTransparentBackColor, true);
         }
 
         public event InitializeLayoutEventHandler InitializeLayout;
