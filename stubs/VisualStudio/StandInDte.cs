@@ -134,7 +134,7 @@ namespace VisualStudio.StandIn
         EnvDTE.ObjectExtenders EnvDTE80.DTE2.ObjectExtenders { get { throw new NotImplementedException(); } }
         EnvDTE.Find EnvDTE80.DTE2.Find { get { throw new NotImplementedException(); } }
         EnvDTE.vsIDEMode EnvDTE80.DTE2.Mode { get { throw new NotImplementedException(); } }
-        EnvDTE.wizardResult EnvDTE80.DTE2.LaunchWizard(string VSZFile, ref object[] ContextParams) { throw new NotImplementedException(); }
+        EnvDTE.wizardResult EnvDTE80.DTE2.LaunchWizard(string VSZFile, ref object[] ContextParams) { return LaunchWizard(VSZFile, ref ContextParams); }
         EnvDTE.ItemOperations EnvDTE80.DTE2.ItemOperations { get { return ItemOperations; } }
         EnvDTE.UndoContext EnvDTE80.DTE2.UndoContext { get { return UndoContext; } }
         EnvDTE.Macros EnvDTE80.DTE2.Macros { get { throw new NotImplementedException(); } }
@@ -182,7 +182,7 @@ namespace VisualStudio.StandIn
         EnvDTE.ObjectExtenders EnvDTE.DTE.ObjectExtenders { get { throw new NotImplementedException(); } }
         EnvDTE.Find EnvDTE.DTE.Find { get { throw new NotImplementedException(); } }
         EnvDTE.vsIDEMode EnvDTE.DTE.Mode { get { throw new NotImplementedException(); } }
-        EnvDTE.wizardResult EnvDTE.DTE.LaunchWizard(string VSZFile, ref object[] ContextParams) { throw new NotImplementedException(); }
+        EnvDTE.wizardResult EnvDTE.DTE.LaunchWizard(string VSZFile, ref object[] ContextParams) { return LaunchWizard(VSZFile, ref ContextParams); }
         EnvDTE.ItemOperations EnvDTE.DTE.ItemOperations { get { return ItemOperations; } }
         EnvDTE.UndoContext EnvDTE.DTE.UndoContext { get { return UndoContext; } }
         EnvDTE.Macros EnvDTE.DTE.Macros { get { throw new NotImplementedException(); } }

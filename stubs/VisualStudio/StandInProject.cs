@@ -11,6 +11,7 @@ namespace VisualStudio.StandIn
     public class StandInProject : Project
     {
         private readonly StandInDte dte;
+        private StandInVSProject vsProject;
 
         internal StandInProject(StandInDte dte, string name, string fullName, string uniqueName)
         {
@@ -62,6 +63,11 @@ namespace VisualStudio.StandIn
 
         public ProjectItems ProjectItems { get { return Files; } }
 
+        /// <summary>The project's language object (VSLangProj.VSProject).</summary>
+        public object Object { get { return vsProject ?? (vsProject = new StandInVSProject(this)); } }
+
+        public CodeModel CodeModel { get { return new StandInCodeModel(this); } }
+
         public void Save(string FileName)
         {
         }
@@ -77,7 +83,7 @@ namespace VisualStudio.StandIn
         EnvDTE.ProjectItems EnvDTE.Project.ProjectItems { get { return ProjectItems; } }
         EnvDTE.Properties EnvDTE.Project.Properties { get { throw new NotImplementedException(); } }
         string EnvDTE.Project.UniqueName { get { return UniqueName; } }
-        object EnvDTE.Project.Object { get { return this; } }
+        object EnvDTE.Project.Object { get { return Object; } }
         object EnvDTE.Project.get_Extender(string ExtenderName) { throw new NotImplementedException(); }
         object EnvDTE.Project.ExtenderNames { get { throw new NotImplementedException(); } }
         string EnvDTE.Project.ExtenderCATID { get { throw new NotImplementedException(); } }
@@ -87,7 +93,7 @@ namespace VisualStudio.StandIn
         EnvDTE.Globals EnvDTE.Project.Globals { get { throw new NotImplementedException(); } }
         void EnvDTE.Project.Save(string FileName) { Save(FileName); }
         EnvDTE.ProjectItem EnvDTE.Project.ParentProjectItem { get { throw new NotImplementedException(); } }
-        EnvDTE.CodeModel EnvDTE.Project.CodeModel { get { throw new NotImplementedException(); } }
+        EnvDTE.CodeModel EnvDTE.Project.CodeModel { get { return CodeModel; } }
         void EnvDTE.Project.Delete() { throw new NotImplementedException(); }
     }
 }

@@ -52,7 +52,7 @@ namespace VisualStudio.StandIn
         EnvDTE.DTE EnvDTE.ProjectItems.DTE { get { return DTE; } }
         string EnvDTE.ProjectItems.Kind { get { return Kind; } }
         EnvDTE.ProjectItem EnvDTE.ProjectItems.AddFromFile(string FileName) { return AddFromFile(FileName); }
-        EnvDTE.ProjectItem EnvDTE.ProjectItems.AddFromTemplate(string FileName, string Name) { throw new NotImplementedException(); }
+        EnvDTE.ProjectItem EnvDTE.ProjectItems.AddFromTemplate(string FileName, string Name) { return AddFromTemplate(FileName, Name); }
         EnvDTE.ProjectItem EnvDTE.ProjectItems.AddFromDirectory(string Directory) { throw new NotImplementedException(); }
         EnvDTE.Project EnvDTE.ProjectItems.ContainingProject { get { return ContainingProject; } }
         EnvDTE.ProjectItem EnvDTE.ProjectItems.AddFolder(string Name, string Kind) { throw new NotImplementedException(); }

@@ -70,6 +70,28 @@ namespace VisualStudio.StandIn
             }
         }
 
+        /// <summary>
+        /// New Project: the template project file is copied into the destination folder under the project's name, and the
+        /// project is added to the solution (the .sln file on disk is not changed; Exclusive closes the open solution
+        /// first) and selected in Solution Explorer.
+        /// </summary>
+        public Project AddFromTemplate(string FileName, string Destination, string ProjectName, bool Exclusive)
+        {
+            if (Exclusive)
+            {
+                Close(true);
+            }
+            Directory.CreateDirectory(Destination);
+            string path = Path.Combine(Destination, ProjectName + Path.GetExtension(FileName));
+            File.Copy(FileName, path);
+            path = Path.GetFullPath(path);
+            string directory = FullName.Length > 0 ? Path.GetDirectoryName(FullName) + Path.DirectorySeparatorChar : string.Empty;
+            var project = new StandInProject(dte, ProjectName, path, directory.Length > 0 && path.StartsWith(directory) ? path.Substring(directory.Length) : path);
+            projects.Items.Add(project);
+            ((StandInUIHierarchy)dte.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer).Object).Select(project);
+            return project;
+        }
+
         public void Close(bool SaveFirst)
         {
             if (SaveFirst)
@@ -96,7 +118,7 @@ namespace VisualStudio.StandIn
         int EnvDTE._Solution.Count { get { return Count; } }
         string EnvDTE._Solution.FileName { get { return FileName; } }
         void EnvDTE._Solution.SaveAs(string FileName) { throw new NotImplementedException(); }
-        EnvDTE.Project EnvDTE._Solution.AddFromTemplate(string FileName, string Destination, string ProjectName, bool Exclusive) { throw new NotImplementedException(); }
+        EnvDTE.Project EnvDTE._Solution.AddFromTemplate(string FileName, string Destination, string ProjectName, bool Exclusive) { return AddFromTemplate(FileName, Destination, ProjectName, Exclusive); }
         EnvDTE.Project EnvDTE._Solution.AddFromFile(string FileName, bool Exclusive) { throw new NotImplementedException(); }
         void EnvDTE._Solution.Open(string FileName) { Open(FileName); }
         void EnvDTE._Solution.Close(bool SaveFirst) { Close(SaveFirst); }

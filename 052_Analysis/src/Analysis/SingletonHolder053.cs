@@ -3,13 +3,14 @@ using EnvDTE;
 namespace Analysis
 {
 	/// <summary>
-	/// Stands for project.Kind, the project's language GUID.
+	/// Stands for project.CodeModel.Language, the project's code-model language GUID (vsCMLanguageCSharp or
+	/// vsCMLanguageVB, the values its callers switch on).
 	/// </summary>
 	internal static class SingletonHolder053
 	{
 		public static string ccb5042269a559d2f82228c68a55c0537(Project project)
 		{
-			return project.Kind;
+			return project.CodeModel.Language;
 		}
 	}
 }
