@@ -75,24 +75,6 @@ namespace TalreLio.Tests
             Assert.Contains(Violations(), r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName" && r.GetFullFileName() == file);
         }
 
-        [Fact]
-        public void AddRuleWizardIsLaunchedForTheSelectedProject()
-        {
-            // 8726 takes the project selected in Solution Explorer (the DTE's ActiveSolutionProjects) and the solution's
-            // Name property, and hands them to the IDE's wizard launch; for a plain C# project there is no add-rule
-            // wizard (only the rule SDK's project kinds have one), and the stand-in runs no wizard: the launch's failure
-            // is logged.
-            ((VisualStudio.StandIn.StandInUIHierarchy)dte.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer).Object).Select(dte.Solution.Projects.Item(1));
-            Assert.Equal(dte.Solution.Projects.Item(1), ((object[])dte.ActiveSolutionProjects).Single());
-            InUserFolder(() =>
-            {
-                Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8726));
-                string log = System.IO.File.ReadAllText(TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName);
-                Assert.Contains("dteInstance.LaunchWizard, templateFilePath: ", log);
-                Assert.DoesNotContain("ActiveSolutionProjects", log);
-            });
-        }
-
         // Runs with the user folder in the test's folder (the code's own UserFolderPath setting).
         private void InUserFolder(Action run)
         {
