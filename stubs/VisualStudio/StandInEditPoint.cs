@@ -169,11 +169,16 @@ namespace VisualStudio.StandIn
             document.Delete(Line, LineCharOffset, end.Line, end.LineCharOffset);
         }
 
+        /// <summary>Replaces the text up to a point (or over a count); with vsEPReplaceTextAutoformat the new text is formatted as SmartFormat does.</summary>
         public void ReplaceText(object PointOrCount, string Text, int Flags)
         {
             Delete(PointOrCount);
             StandInEditPoint start = (StandInEditPoint)CreateEditPoint();
             start.Insert(Text);
+            if ((Flags & (int)vsEPReplaceTextOptions.vsEPReplaceTextAutoformat) != 0)
+            {
+                SmartFormat(start);
+            }
         }
 
         /// <summary>Indents the lines from this point's line to the point's (or this line, Count levels) by four blanks a level.</summary>
@@ -187,7 +192,8 @@ namespace VisualStudio.StandIn
         }
 
         /// <summary>The editor's smart format, for what the packages insert: doc-comment lines (/// or ''') from this point's line
-        /// to the point's take the indentation of the code line below them.</summary>
+        /// to the point's take the indentation of the code line below them; in a C# file the other lines take four blanks for
+        /// each brace open before them (a line starting with a closing brace one less), as the editor's smart indent gives.</summary>
         public void SmartFormat(TextPoint Point)
         {
             int first = Math.Min(Line, Point.Line), last = Math.Max(Line, Point.Line), code = last + 1;
@@ -200,12 +206,47 @@ namespace VisualStudio.StandIn
             {
                 string text = document.Lines[line - 1];
                 int blanks = text.Length - text.TrimStart().Length;
-                if (IsDocComment(text) && text.Substring(0, blanks) != indent)
+                string wanted = IsDocComment(text) ? indent : document.Language == "CSharp" && text.Trim().Length > 0 ? BraceIndent(line) : null;
+                if (wanted != null && text.Substring(0, blanks) != wanted)
                 {
                     document.Delete(line, 1, line, blanks + 1);
-                    document.NewPoint(line, 1).Insert(indent);
+                    document.NewPoint(line, 1).Insert(wanted);
                 }
             }
+        }
+
+        /// <summary>Four blanks for each brace left open before the line (braces in strings, characters and comments
+        /// do not count), one level less for a line starting with a closing brace; null for a line inside a comment or a
+        /// verbatim string, or a preprocessor line, which the editor leaves as they are.</summary>
+        private string BraceIndent(int line)
+        {
+            int depth = 0;
+            bool block = false, verbatim = false;
+            for (int i = 0; i < line - 1; i++)
+            {
+                string text = document.Lines[i];
+                for (int c = 0; c < text.Length; c++)
+                {
+                    char ch = text[c], next = c + 1 < text.Length ? text[c + 1] : '\0';
+                    if (block) { if (ch == '*' && next == '/') { block = false; c++; } }
+                    else if (verbatim) { if (ch == '"') { if (next == '"') c++; else verbatim = false; } }
+                    else if (ch == '/' && next == '/') break;
+                    else if (ch == '/' && next == '*') { block = true; c++; }
+                    else if (ch == '@' && next == '"') { verbatim = true; c++; }
+                    else if (ch == '"' || ch == '\'')
+                    {
+                        for (c++; c < text.Length && text[c] != ch; c++) { if (text[c] == '\\') c++; }
+                    }
+                    else if (ch == '{') depth++;
+                    else if (ch == '}') depth--;
+                }
+            }
+            string trimmed = document.Lines[line - 1].TrimStart();
+            if (block || verbatim || trimmed.StartsWith("#", StringComparison.Ordinal))
+            {
+                return null;
+            }
+            return new string(' ', 4 * Math.Max(0, trimmed.StartsWith("}", StringComparison.Ordinal) ? depth - 1 : depth));
         }
 
         private static bool IsDocComment(string text)

@@ -17,7 +17,7 @@ namespace TalreLio.Tests.StyleCop
 {
     // The engine with the plug-in in its Plugins folder, over a one-file solution.
     [Collection("ServiceManager")]
-    public class StyleCopPluginTests : IDisposable
+    public partial class StyleCopPluginTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "stylecop-" + Guid.NewGuid().ToString("N"));
 
@@ -99,14 +99,16 @@ namespace TalreLio.Tests.StyleCop
             Assert.Contains("SA1201 17 Field hidden", rules);
         }
 
-        // The rules the plug-in gives for the violations on line 7 of a class, corrected in the IDE's
-        // open document (its DTE over the solution on disk); the saved file's lines.
+        // The rules the plug-in gives for the violations on the token's line of the lines put in at line 7 of a
+        // class, corrected in the IDE's open document (its DTE over the solution on disk); the saved file's lines.
         private string[] Correct(string line, string token, params string[] ids)
         {
             IProjectFile file = Open("namespace A\n{\n    public class B\n    {\n        public int F;\n\n" + line + "\n\n        public void M()\n        {\n        }\n    }\n}\n");
+            int number = 7 + line.Substring(0, line.IndexOf(token)).Count(c => c == '\n');
+            line = line.Split('\n')[number - 7];
             var found = new Found();
             foreach (string id in ids)
-                found.Violations.Add(Violation(id, 7, line.IndexOf(token) + 1, line.IndexOf(token) + token.Length));
+                found.Violations.Add(Violation(id, number, line.IndexOf(token) + 1, line.IndexOf(token) + token.Length));
             var rules = new Analyzer(found, null, null).Run(file, -1, -1).Cast<IRule>().ToList();
 
             var dte = new VisualStudio.StandIn.StandInDte();
@@ -133,7 +135,7 @@ namespace TalreLio.Tests.StyleCop
             foreach (IRule rule in rules)
             {
                 Assert.EndsWith("Sample.cs", rule.File);
-                Assert.Equal("7", rule.LineNumber);
+                Assert.Equal(number.ToString(), rule.LineNumber);
                 Assert.True(rule.Correct(0));
             }
             dte.Documents.SaveAll();

@@ -1,0 +1,39 @@
+using System.Linq;
+using Xunit;
+
+namespace TalreLio.Tests.StyleCop
+{
+    public partial class StyleCopPluginTests
+    {
+        // SA1611 on a documented method: the settings template reads the comment the correction hands it, so the
+        // summary and the returns stay and the missing param tags come in, each line indented as the method.
+        [Fact]
+        public void AnUndocumentedParameterKeepsTheSummaryAndReturnsAndAddsItsParamTags()
+        {
+            string[] lines = Correct("        /// <summary>Receives goods.</summary>\n        /// <returns>The new stock.</returns>\n        public int Receive(int quantity, string supplier) { return quantity; }", "Receive(", "SA1611");
+            Assert.Equal(new[]
+            {
+                "        /// <summary>Receives goods.</summary>",
+                "        /// <param name=\"quantity\">The quantity.</param>",
+                "        /// <param name=\"supplier\">The supplier.</param>",
+                "        /// <returns>The new stock.</returns>",
+                "        public int Receive(int quantity, string supplier) { return quantity; }",
+            }, lines.Skip(6).Take(5));
+        }
+
+        // SA1212 moves the get accessor above the set accessor; the property keeps its indentation.
+        [Fact]
+        public void TheGetAccessorMovedAboveTheSetKeepsThePropertyIndented()
+        {
+            string[] lines = Correct("        public int Stock\n        {\n            set { F = value; }\n            get { return F; }\n        }", "set", "SA1212");
+            Assert.Equal(new[]
+            {
+                "        public int Stock",
+                "        {",
+                "            get { return F; }",
+                "            set { F = value; }",
+                "        }",
+            }, lines.Skip(6).Take(5));
+        }
+    }
+}
