@@ -3,17 +3,16 @@ using System.IO;
 namespace DocComments
 {
     /// <summary>
-    /// The help build's check before each costly stage (AssemblerService.TryCheckFile): the
-    /// working folder must be there.
+    /// The help build's step before each costly stage (AssemblerService.TryCheckFile): the build
+    /// works in its folder, whose theme files it then names relative to it ("Theme\transforms\...");
+    /// its callers keep the current folder before it and set it back at their end. A missing
+    /// folder throws (DirectoryNotFoundException), which the callers log and show.
     /// </summary>
     internal static class TransformHelper
     {
         public static void Divide(string folder)
         {
-            if (!Directory.Exists(folder))
-            {
-                throw new DirectoryNotFoundException("The help build folder does not exist: " + folder);
-            }
+            Directory.SetCurrentDirectory(folder);
         }
     }
 }

@@ -17,6 +17,15 @@ namespace TalreLio.Tests
         [Fact]
         public void BuildHelpWithALanguageParsesTheSolutionAndEndsAtTheHiddenName()
         {
+            string logged = BuildHelpWithCSharp();
+            Assert.DoesNotContain("AnalysisProgressForm", logged);
+            Assert.Contains("Parameter name: path2\nException Target Site: Combine", logged);
+            Assert.Contains(" DocComments.AssemblerService.ShowCommentPreview(", logged);
+        }
+
+        // Runs Build help with C# ticked; what it logged.
+        private string BuildHelpWithCSharp()
+        {
             Action restore = HelpWorkshop(dir);
             try
             {
@@ -34,10 +43,7 @@ namespace TalreLio.Tests
                     language.Checked = true;
                     Field<Button>(form, "loadButton").PerformClick();
                 });
-                string logged = ProPackageTests.LoggedAfter(before);
-                Assert.DoesNotContain("AnalysisProgressForm", logged);
-                Assert.Contains("Parameter name: path2\nException Target Site: Combine", logged);
-                Assert.Contains(" DocComments.AssemblerService.ShowCommentPreview(", logged);
+                return ProPackageTests.LoggedAfter(before);
             }
             finally
             {

@@ -20,6 +20,8 @@ namespace TalreLio.Tests
         {
             Action restore = DocPackageTests.HelpWorkshop(dir);
             string[] before = Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*");
+            // The build works in the template it unpacks and stays there (this builder does not go back), as in the IDE.
+            string current = Directory.GetCurrentDirectory();
             try
             {
                 object selection;
@@ -40,6 +42,7 @@ namespace TalreLio.Tests
             }
             finally
             {
+                Directory.SetCurrentDirectory(current);
                 restore();
             }
         }
