@@ -28,14 +28,6 @@ namespace CodeParsing
         // expression such as string.Format(...) starts with it as with int.Parse(...)).
         private static readonly int[] typeKeywords = { 32, 33, 34, 35, 36, 38, 39, 40, 41, 42, 44, 45, 46, 50, 51, 52 };
 
-        private static readonly string[] typeNames =
-        {
-            "bool", "Boolean", "byte", "Byte", "char", "Char", "decimal", "Decimal", "double", "Double",
-            "float", "Single", "int", "Int32", "long", "Int64", "sbyte", "SByte", "short", "Int16",
-            "uint", "UInt32", "ulong", "UInt64", "ushort", "UInt16", "object", "Object", "void", "Void",
-            "string", "String"
-        };
-
         private static readonly Dictionary<string, int> codes = CreateCodes();
 
         private static Dictionary<string, int> CreateCodes()
@@ -57,18 +49,12 @@ namespace CodeParsing
         }
 
         /// <summary>
-        /// The framework type name a built-in type keyword stands for (int gives Int32); any other
-        /// word is given back unchanged.
+        /// The name a built-in type keyword's type is written with in C#: the keyword itself (int
+        /// stays int, which the parser's GetFullTypeName makes System.Int32 and the code generator
+        /// writes back as int); any other word is given back unchanged.
         /// </summary>
         public static string GetTypeName(string keyword)
         {
-            for (int i = 0; i < typeNames.Length; i += 2)
-            {
-                if (typeNames[i] == keyword)
-                {
-                    return typeNames[i + 1];
-                }
-            }
             return keyword;
         }
 

@@ -250,12 +250,12 @@ namespace CodeParsing
 					this.RefFlag = true;
                     parser.Step(Token2.Keyword57);
                 }
-                // A keyword type's full name comes from the keyword itself (int gives System.Int32,
-                // whatever the usings), its short name from the framework type (Int32).
+                // Keyword types are mapped to their type name before resolution: int stays int, and
+                // its full name is System.Int32 whatever the usings.
                 if (parser.Analyzer.Keywords.IsType((int)parser.NextToken.Value))
                 {
                     string typeName = KeywordNames2.GetTypeName(parser.NextToken.ToString());
-                    string fullTypeName = parser.GetFullTypeName(parser.NextToken.ToString());
+                    string fullTypeName = parser.GetFullTypeName(typeName);
                     this.FullyQualifiedName = fullTypeName;
                     Identifiers.Add((IIdentifier)TypeIdentifierFactory.Create(fullTypeName, typeName, region, IdentifierType.Type, null));
                     parser.Step(KeywordTokenType);

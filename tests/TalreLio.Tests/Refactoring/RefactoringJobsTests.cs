@@ -17,7 +17,7 @@ namespace TalreLio.Tests.Refactoring
     // A C# file parsed as a project file (RuleHarness), searched and resolved as the refactorings and the
     // analyser's corrections do (RefactoringWrapper), and edited in the Visual Studio stand-in (a DTE over files).
     [Collection("ServiceManager")]
-    public class RefactoringJobsTests : IDisposable
+    public partial class RefactoringJobsTests : IDisposable
     {
         private const string Source = "namespace Sample\n{\n    public class Helper\n    {\n        public int this[int i] { get { return i; } }\n    }\n\n"
             + "    public class Widget\n    {\n        private int count;\n\n        public int Size\n        {\n            get { return count; }\n            set { count = value; }\n        }\n\n"
@@ -184,8 +184,8 @@ namespace TalreLio.Tests.Refactoring
         [InlineData("encapsulate field", "return count;|get { return Count; }|Count = total;|!count = total;")]
         [InlineData("move type", "namespace Sample.Tools|!namespace Sample\n")]
         [InlineData("move type to a new file", "!class Helper|using Sample.Tools;\nnamespace Sample\n|>using Sample;\nnamespace Sample.Tools|>public int this[int i]")]
-        [InlineData("property to method", "Int32 GetSize()|void SetSize(Int32 value)|return GetSize();|!int Size")]
-        [InlineData("extract method", "Store(total);|private void Store(Int32 total)\n{\ncount = total;\n}")]
+        [InlineData("property to method", "int GetSize()|void SetSize(int value)|return GetSize();|!int Size")]
+        [InlineData("extract method", "Store(total);|        private void Store(int total)\n        {\n            count = total;\n        }")]
         [InlineData("introduce constant", "Ten = 10;|step * Ten;|!* 10")]
         public void SaveCommandChangesTheFile(string refactoring, string expected)
         {

@@ -1,0 +1,34 @@
+using System.CodeDom.Compiler;
+using System.IO;
+using System.Linq;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Refactoring.Commands;
+using Xunit;
+
+namespace TalreLio.Tests.Refactoring
+{
+    public partial class RefactoringJobsTests
+    {
+        // Extract method in a file without "using System;": the new method's parameter is written with the language's
+        // keyword (int), so the saved file compiles as before (its one error is the source's own undeclared "missing").
+        [Fact]
+        public void ExtractMethodLeavesAFileThatCompilesWithoutUsingSystem()
+        {
+            OpenInIde();
+            IRegion selected = add.Block.Statements[3].Region;
+            var inOut = new SearchForInOutParameterCommand(add, selected, null);
+            inOut.Run();
+            var parameters = new ParameterCollection();
+            parameters.Add((IParameter)inOut.NewMethodParameters[0]);
+            IMethod store = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Private, null, "Store", parameters);
+            new SaveExtractMethodCommand(add, store, selected, inOut.NewMethodVariables, inOut.NewParentMemberVariables, null, false, false).Run();
+            dte.Documents.SaveAll();
+
+            string text = File.ReadAllText(file.FullName);
+            var options = new CompilerParameters(new[] { "System.dll" }, Path.Combine(Path.GetDirectoryName(file.FullName), "Widget.dll"));
+            CompilerResults result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, text);
+            Assert.Contains("private void Store(int total)", text);
+            Assert.Contains("missing", Assert.Single(result.Errors.Cast<CompilerError>().Where(e => !e.IsWarning)).ErrorText);
+        }
+    }
+}
