@@ -233,6 +233,14 @@ namespace DocumentationMaintenance
 			}
 		}
 
+		/// <summary>
+		/// Corrects the word to the given spelling; a null one is asked for in the rename dialog.
+		/// </summary>
+		public void Execute(WordElement we, string newWord)
+		{
+			OnCorrectSpelling(we, newWord);
+		}
+
 		public virtual void OnCorrectSpelling(
 			WordElement we,
 			string newWord)

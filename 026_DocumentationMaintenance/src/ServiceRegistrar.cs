@@ -99,6 +99,7 @@ namespace DocumentationMaintenance
             {
                 InitializeSpellCheckerService();
                 InitializeSpellingMarkerService();
+                InitializeSmartTagStatusService();
             }
             InitializeSolutionPropertyService();
             if (isOutlook)
@@ -401,6 +402,14 @@ namespace DocumentationMaintenance
         private static void InitializeSpellingMarkerService() {
             try {
                 ServiceManager.Services.AddService(new SpellingMarkerService());
+            } catch (Exception ex) {
+                UnhandledExceptionManager.LogExceptionHandler(ex);
+            }
+        }
+
+        private static void InitializeSmartTagStatusService() {
+            try {
+                ServiceManager.Services.AddService(new SmartTagStatusService());
             } catch (Exception ex) {
                 UnhandledExceptionManager.LogExceptionHandler(ex);
             }

@@ -73,7 +73,7 @@ namespace DocumentationMaintenance
             defaultText = default_;
             InitializeComponent();
             Editor.Font = new Font("Consolas", 11F);
-            Editor.Document.Language = new ActiproSoftware.Text.Implementation.SyntaxLanguage("T4");
+            Editor.Document.Language = new T4SyntaxLanguage();
             // The provider is registered on the language object, so the language has to be
             // assigned just before this.
             Editor.Document.Language.RegisterService<ICompletionProvider>(new XmlDocCompletionProvider());

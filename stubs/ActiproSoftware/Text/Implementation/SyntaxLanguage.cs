@@ -33,6 +33,11 @@ namespace ActiproSoftware.Text.Implementation
             return services.Remove(typeof(T));
         }
 
+        public bool UnregisterService(Type serviceType)
+        {
+            return services.Remove(serviceType);
+        }
+
         public IEnumerable<T> GetServices<T>()
             where T : class
         {

@@ -22,10 +22,31 @@ namespace ActiproSoftware.Text.Languages.DotNet.Reflection
 
         private class ReferenceNames : Collection<string>, IAssemblyReferenceCollection
         {
-            public void AddMsCorLib()
+            public IProjectAssemblyReference AddMsCorLib()
             {
-                Add("mscorlib");
+                return ((IAssemblyReferenceCollection)this).Add("mscorlib");
             }
+
+            IProjectAssemblyReference IAssemblyReferenceCollection.Add(string assemblyName)
+            {
+                Add(assemblyName);
+                return new Reference(assemblyName);
+            }
+
+            public IProjectAssemblyReference Add(System.Reflection.Assembly assembly)
+            {
+                return ((IAssemblyReferenceCollection)this).Add(assembly.GetName().Name);
+            }
+        }
+
+        private class Reference : IProjectAssemblyReference
+        {
+            public Reference(string name)
+            {
+                Name = name;
+            }
+
+            public string Name { get; private set; }
         }
     }
 }

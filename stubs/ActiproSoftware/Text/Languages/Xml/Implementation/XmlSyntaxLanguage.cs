@@ -17,8 +17,14 @@ namespace ActiproSoftware.Text.Languages.Xml.Implementation
             RegisterService(resolver);
         }
 
+        // The callers unregister it right after giving a document the language (its empty text is parsed then); the stand-in
+        // has no XML grammar and makes no parse data.
         private class XmlParser : IParser
         {
+            public IParseData Parse(IParseRequest request)
+            {
+                return null;
+            }
         }
     }
 }

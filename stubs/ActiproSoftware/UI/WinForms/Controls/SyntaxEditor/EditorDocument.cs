@@ -1,10 +1,12 @@
 // Stand-in for ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.EditorDocument (a code editor library; not served on NuGet for net48 here).
-// Only the members the project calls: the syntax language of the editor's document, and inserting text into the editor showing it.
+// Only the members the project calls: the syntax language of the editor's document (a code document: its text follows the
+// editor's, and its language's parser parses it on each change), and inserting text into the editor showing it.
 using ActiproSoftware.Text;
+using ActiproSoftware.Text.Implementation;
 
 namespace ActiproSoftware.UI.WinForms.Controls.SyntaxEditor
 {
-    public class EditorDocument
+    public class EditorDocument : CodeDocument
     {
         private readonly SyntaxEditor editor;
 
@@ -16,8 +18,6 @@ namespace ActiproSoftware.UI.WinForms.Controls.SyntaxEditor
         {
             this.editor = editor;
         }
-
-        public ISyntaxLanguage Language { get; set; }
 
         public void InsertText(TextChangeTypes type, int offset, string text)
         {

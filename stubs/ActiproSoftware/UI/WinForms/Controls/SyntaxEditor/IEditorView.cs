@@ -5,6 +5,10 @@ namespace ActiproSoftware.UI.WinForms.Controls.SyntaxEditor
 {
     public interface IEditorView
     {
+        SyntaxEditor SyntaxEditor { get; }
+
+        ITextSnapshot CurrentSnapshot { get; }
+
         IEditorViewSelection Selection { get; }
 
         IEditorViewScroller Scroller { get; }

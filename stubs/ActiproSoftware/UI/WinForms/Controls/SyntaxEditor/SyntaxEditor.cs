@@ -78,6 +78,7 @@ namespace ActiproSoftware.UI.WinForms.Controls.SyntaxEditor
         {
             EditorSnapshotChangedEventArgs args = new EditorSnapshotChangedEventArgs(typedText);
             typedText = null;
+            document.SetText(Text);
             base.OnTextChanged(e);
             if (TextChanged != null)
             {

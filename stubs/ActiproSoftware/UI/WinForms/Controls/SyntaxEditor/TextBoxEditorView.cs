@@ -14,6 +14,21 @@ namespace ActiproSoftware.UI.WinForms.Controls.SyntaxEditor
             this.editor = editor;
         }
 
+        public SyntaxEditor SyntaxEditor
+        {
+            get { return editor; }
+        }
+
+        public ITextSnapshot CurrentSnapshot
+        {
+            get { return editor.Document.CurrentSnapshot; }
+        }
+
+        public TextSnapshotOffset EndSnapshotOffset
+        {
+            get { return new TextSnapshotOffset(CurrentSnapshot, editor.SelectionStart + editor.SelectionLength); }
+        }
+
         public IEditorViewSelection Selection
         {
             get { return this; }
