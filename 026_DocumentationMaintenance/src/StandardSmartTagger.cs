@@ -50,6 +50,22 @@ namespace DocumentationMaintenance
 
 			bool enableSpelling = ((IPropertyService)ServiceManager.Services.GetService(
 				typeof(IPropertyService))).GetProperty("EnableSpellChecking", false);
+			if (!enableSpelling)
+				yield break;
+
+			// Each misspelled word of this view's file, where its line marker has it now.
+			var snapshot = textView.TextSnapshot;
+			foreach (AdornmentEntry entry in SpellingFileAdornment.GetEntriesForFile(GetFilePath(textView)))
+			{
+				var span = new SnapshotSpan(
+					snapshot.GetLineFromLineNumber(entry.GetStartLine()).Start.Add(entry.GetStartIndex()),
+					snapshot.GetLineFromLineNumber(entry.GetEndLine()).Start.Add(entry.GetEndIndex()));
+				if (!spans.IntersectsWith(new NormalizedSnapshotSpanCollection(span)))
+					continue;
+				var actionSets = GetSmartTagActions(span, entry);
+				if (actionSets != null)
+					yield return new TagSpan<SpellingSmartTag>(span, new SpellingSmartTag(actionSets));
+			}
 		}
 
 		private ReadOnlyCollection<SmartTagActionSet> GetSmartTagActions(SnapshotSpan span, AdornmentEntry entry)

@@ -6,6 +6,7 @@ using System.Linq;
 using Microsoft.VisualStudio.Language.Intellisense;
 using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Editor;
+using Microsoft.VisualStudio.Text.Tagging;
 using Microsoft.VisualStudio.Utilities;
 using Moq;
 using TalreLio.Core.Services;
@@ -17,9 +18,10 @@ namespace TalreLio.Tests
     public partial class ProPackageTests
     {
         // The spelling smart tagger as the editor's MEF host creates it (SmartTaggerProvider), on a text buffer and view of
-        // the file that the test supplies (the editor is WPF): the misspelled comment word's smart tag (the tagger's own
-        // action sets; its GetTags yields none) offers the suggestions, then adding the word to the user's or the
-        // solution's dictionary; each action moves the caret to the word and does its job.
+        // the file that the test supplies (the editor is WPF), with spell checking on: GetTags over the misspelled comment
+        // word (its entry from the program's spell check, its line marker as the editor's layer has it) gives one smart tag
+        // on the word, offering the suggestions, then adding the word to the user's or the solution's dictionary; each
+        // action moves the caret to the word and does its job.
         [Fact]
         public void SpellingSmartTagActionsRenameTheWordOrAddItToTheDictionaries()
         {
@@ -32,18 +34,23 @@ namespace TalreLio.Tests
             Type tagType = pro.GetType("DocumentationMaintenance.SpellingSmartTag", true);
             object tagger = provider.GetType().GetMethod("CreateTagger").MakeGenericMethod(tagType).Invoke(provider, new object[] { view, view.TextBuffer });
             int at = Misspelled.IndexOf("totl");
-            object sets = Call(tagger, null, "GetSmartTagActions", new SnapshotSpan(view.TextSnapshot, at, 4), entry);
-            var tag = (SmartTag)Activator.CreateInstance(tagType, All, null, new[] { sets }, null);
-            List<ISmartTagAction> actions = tag.ActionSets.Single().Actions.ToList();
-            Assert.Equal(first, actions[0].DisplayText);
-            Assert.Equal(new[] { "Rename to...", "Add 'totl' to User Dictionary", "Add 'totl' to Solution Dictionary", "Ignore 'Calc.cs' file", "Ignore '.cs' extension" }, actions.Skip(actions.Count - 5).Select(a => a.DisplayText));
+            var word = new SnapshotSpan(view.TextSnapshot, at, 4);
 
             object service = ServiceManager.Services.GetService(pro.GetType("DocumentationMaintenance.SpellCheckerService", true));
             var kernel = (SourceSpellCheckKernel)service.GetType().GetProperty("SpellKernel", All).GetValue(service);
             List<TalreLio.Spelling.State.IgnoreWord> user = kernel.UserDictionary.ToList(), solution = kernel.SolutionDictionary.ToList();
+            var properties = (PropertyService)ServiceManager.Services.GetService(typeof(PropertyService));
+            bool spelling = properties.GetProperty("EnableSpellChecking", false);
             IDictionary layers = (IDictionary)Activate(file, entry);
             try
             {
+                properties.SetProperty("EnableSpellChecking", bool.TrueString);
+                ITagSpan<SmartTag> tagged = ((IEnumerable<ITagSpan<SmartTag>>)Call(tagger, null, "GetTags", new NormalizedSnapshotSpanCollection(word))).Single();
+                Assert.Equal(word, tagged.Span);
+                List<ISmartTagAction> actions = tagged.Tag.ActionSets.Single().Actions.ToList();
+                Assert.Equal(first, actions[0].DisplayText);
+                Assert.Equal(new[] { "Rename to...", "Add 'totl' to User Dictionary", "Add 'totl' to Solution Dictionary", "Ignore 'Calc.cs' file", "Ignore '.cs' extension" }, actions.Skip(actions.Count - 5).Select(a => a.DisplayText));
+
                 actions[0].Invoke();
                 Assert.Equal("    // Teh " + first + " of two numbers.", Saved().Split('\n')[2]);
                 actions[actions.Count - 4].Invoke();
@@ -58,6 +65,7 @@ namespace TalreLio.Tests
             finally
             {
                 layers.Remove(file);
+                properties.SetProperty("EnableSpellChecking", spelling.ToString());
                 // The refresh of the open documents after each change stops at the MachineIdentity gate.
                 Record.Exception(() => kernel.UserDictionary = user);
                 Record.Exception(() => kernel.SolutionDictionary = solution);
@@ -72,6 +80,12 @@ namespace TalreLio.Tests
             var snapshot = new Mock<ITextSnapshot>();
             snapshot.Setup(s => s.Length).Returns(text.Length);
             snapshot.Setup(s => s.TextBuffer).Returns(buffer.Object);
+            snapshot.Setup(s => s.GetLineFromLineNumber(It.IsAny<int>())).Returns<int>(number =>
+            {
+                var line = new Mock<ITextSnapshotLine>();
+                line.Setup(l => l.Start).Returns(new SnapshotPoint(snapshot.Object, text.Split('\n').Take(number).Sum(l => l.Length + 1)));
+                return line.Object;
+            });
             snapshot.Setup(s => s.CreateTrackingSpan(It.IsAny<Span>(), It.IsAny<SpanTrackingMode>())).Returns<Span, SpanTrackingMode>((span, mode) =>
             {
                 var tracking = new Mock<ITrackingSpan>();
