@@ -42,10 +42,11 @@ namespace TalreLio.Tests
         public void ClearRulesResetsTheGridsLayoutInTheIdesEditorColours()
         {
             // 8803 forgets the grid's saved layout and lays it out anew; its rows take the IDE's Plain Text colours from the
-            // text editor's Fonts and Colors (black on white in a new IDE).
+            // text editor's Fonts and Colors (black on white in a new IDE). The new layout's rows set their Correct buttons,
+            // which starts no correction (and shows no message).
             var grid = AnalyseInTheWindow();
             var layout = grid.DisplayLayout;
-            Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8803));
+            Assert.Empty(Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8803))));
             Assert.NotSame(layout, grid.DisplayLayout);
             Assert.Equal(Color.White.ToArgb(), grid.DisplayLayout.Bands[0].Override.RowAppearance.BackColor.ToArgb());
             Assert.Equal(Color.Black.ToArgb(), grid.DisplayLayout.Bands[0].Override.RowAppearance.ForeColor.ToArgb());

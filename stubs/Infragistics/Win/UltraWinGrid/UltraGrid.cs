@@ -38,6 +38,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         private ToolTip cellTip;
 
+        private int initializingRows;
+
         public UltraGrid()
         {
             this.DisplayLayout = new UltraGridLayout(this);
@@ -424,7 +426,7 @@ namespace Infragistics.Win.UltraWinGrid
         internal bool RaiseBeforeCellUpdate(UltraGridCell cell, object newValue)
         {
             BeforeCellUpdateEventArgs e = new BeforeCellUpdateEventArgs(cell, newValue);
-            if (this.BeforeCellUpdate != null)
+            if (this.BeforeCellUpdate != null && this.initializingRows == 0)
             {
                 this.BeforeCellUpdate(this, e);
             }
@@ -434,7 +436,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal void RaiseAfterCellUpdate(UltraGridCell cell)
         {
-            if (this.AfterCellUpdate != null)
+            if (this.AfterCellUpdate != null && this.initializingRows == 0)
             {
                 this.AfterCellUpdate(this, new CellEventArgs(cell));
             }
@@ -459,9 +461,18 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
+        /// <summary>Raises InitializeRow; cell values its handlers set raise no Before/AfterCellUpdate (the grid's event manager keeps them off meanwhile).</summary>
         internal void RaiseInitializeRow(UltraGridRow row, bool reInitialize)
         {
-            this.OnInitializeRow(new InitializeRowEventArgs(row, reInitialize));
+            this.initializingRows++;
+            try
+            {
+                this.OnInitializeRow(new InitializeRowEventArgs(row, reInitialize));
+            }
+            finally
+            {
+                this.initializingRows--;
+            }
         }
 
         internal void RaiseInitializeGroupByRow(UltraGridGroupByRow row)
