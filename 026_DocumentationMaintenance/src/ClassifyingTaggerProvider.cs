@@ -17,7 +17,7 @@ internal class ClassifyingTaggerProvider : TaggerProviderBase<global::Documentat
 
     public global::ActiproSoftware.Text.Tagging.ITagger<T> GetTagger<T>(global::ActiproSoftware.Text.ICodeDocument document) where T : global::ActiproSoftware.Text.Tagging.ITag
     {
-        if (typeof(global::ActiproSoftware.Text.Tagging.ITagger<T>) == typeof(global::DocumentationMaintenance.ClassifyingTokenTagger))
+        if (typeof(global::ActiproSoftware.Text.Tagging.ITagger<T>).IsAssignableFrom(typeof(global::DocumentationMaintenance.ClassifyingTokenTagger)))
         {
             global::DocumentationMaintenance.ClassifyingTaggerProvider.TaggerFactory factory = new global::DocumentationMaintenance.ClassifyingTaggerProvider.TaggerFactory(this, document);
             return (global::ActiproSoftware.Text.Tagging.ITagger<T>)(object)document.Properties.GetOrCreateSingleton<global::DocumentationMaintenance.ClassifyingTokenTagger>(typeof(global::ActiproSoftware.Text.Tagging.ITagger<global::ActiproSoftware.Text.Tagging.ITokenTag>), new global::ActiproSoftware.Text.Utility.PropertyDictionary.Creator<global::DocumentationMaintenance.ClassifyingTokenTagger>(factory.CreateTagger));

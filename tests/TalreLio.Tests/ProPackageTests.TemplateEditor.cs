@@ -12,10 +12,10 @@ namespace TalreLio.Tests
 {
     public partial class ProPackageTests
     {
-        // The configuration's rules page (RulesConfigurationPage) opens a rule's template in the template editor as the user
-        // does (the rule tree's Edit): the editor's document is in the project's T4 language, with its classification types
-        // and services; the rule's shipped template parses without error, and a block never closed gets T4Parser's error at
-        // the start of its code.
+        // The configuration's rules page (RulesConfigurationPage) opens a rule's template in the template editor as the
+        // user does (the rule tree's Edit): the editor's document is in the project's T4 language, with its classification
+        // types and services (its tagger provider gives its classifying token tagger); the rule's shipped template parses
+        // without error, and a block never closed gets T4Parser's error at the start of its code.
         [Fact]
         public void RuleTemplateEditorOpensInTheT4Language()
         {
@@ -25,6 +25,7 @@ namespace TalreLio.Tests
             page.GetType().GetProperty("Configuration").SetValue(page, file.GetType().GetProperty("Configuration").GetValue(file));
             string language = null, shippedErrors = null, unclosedErrors = null;
             string[] services = null;
+            object tagger = null;
             using (var host = new Form())
             {
                 host.Controls.Add(page);
@@ -39,6 +40,8 @@ namespace TalreLio.Tests
                     ISyntaxLanguage t4 = editor.Document.Language;
                     language = t4.GetType().Name;
                     services = t4.GetServices<object>().Select(s => s.GetType().Name).OrderBy(n => n, System.StringComparer.Ordinal).ToArray();
+                    object provider = t4.GetServices<object>().First(s => s.GetType().Name == "ClassifyingTaggerProvider");
+                    tagger = provider.GetType().GetMethod("GetTagger").MakeGenericMethod(typeof(ActiproSoftware.Text.Tagging.ITokenTag)).Invoke(provider, new object[] { editor.Document });
                     shippedErrors = Errors(editor);
                     editor.Text = "<#@ template language=\"C#\" #>\nHello <#= Name #>\n<# int count = 1;\n";
                     unclosedErrors = Errors(editor);
@@ -50,6 +53,7 @@ namespace TalreLio.Tests
 
             Assert.Equal("T4SyntaxLanguage", language);
             Assert.Equal(new[] { "CSharpCompletionContextProvider", "CSharpProjectAssembly", "ClassifyingTaggerProvider", "CodeDocumentTaggerProvider`1", "DynamicLexer", "ParameterInfoContextProvider", "QuickInfoContextProvider", "SquiggleTagQuickInfoProvider", "T4Parser", "XmlDocCompletionProvider" }, services);
+            Assert.Equal("ClassifyingTokenTagger", tagger.GetType().Name);
             Assert.NotNull(AmbientHighlightingStyleRegistry.Instance.GetClassificationType("Keyword"));
             Assert.NotNull(AmbientHighlightingStyleRegistry.Instance.GetClassificationType("TransitionDelimiter"));
             Assert.Equal(string.Empty, shippedErrors);
