@@ -12,6 +12,7 @@ namespace VisualStudio.StandIn
     {
         private readonly StandInDte dte;
         private StandInVSProject vsProject;
+        private StandInProperties properties;
 
         internal StandInProject(StandInDte dte, string name, string fullName, string uniqueName)
         {
@@ -68,6 +69,35 @@ namespace VisualStudio.StandIn
 
         public CodeModel CodeModel { get { return new StandInCodeModel(this); } }
 
+        /// <summary>The project's properties the packages read, as the IDE reports them from the project file (an
+        /// absent AssemblyName or RootNamespace is the project file's name; DefaultNamespace is the root namespace;
+        /// FullPath the project's folder); settable, the value kept in memory (the IDE writes it on save; the file here
+        /// is not changed).</summary>
+        public Properties Properties
+        {
+            get
+            {
+                if (properties == null)
+                {
+                    XDocument file = XDocument.Load(FullName);
+                    Func<string, string, string> value = (name, absent) => file.Descendants()
+                        .Where(e => e.Name.LocalName == name && e.Parent.Name.LocalName == "PropertyGroup")
+                        .Select(e => e.Value.Trim()).FirstOrDefault() ?? absent;
+                    string rootNamespace = value("RootNamespace", Path.GetFileNameWithoutExtension(FullName));
+                    properties = new StandInProperties(dte, this, new System.Collections.Generic.Dictionary<string, object>
+                    {
+                        { "FullPath", Path.GetDirectoryName(FullName) + Path.DirectorySeparatorChar },
+                        { "AssemblyName", value("AssemblyName", Path.GetFileNameWithoutExtension(FullName)) },
+                        { "RootNamespace", rootNamespace },
+                        { "DefaultNamespace", rootNamespace },
+                        { "SignAssembly", string.Equals(value("SignAssembly", "false"), "true", StringComparison.OrdinalIgnoreCase) },
+                        { "AssemblyOriginatorKeyFile", value("AssemblyOriginatorKeyFile", string.Empty) },
+                    }, true);
+                }
+                return properties;
+            }
+        }
+
         public void Save(string FileName)
         {
         }
@@ -81,7 +111,7 @@ namespace VisualStudio.StandIn
         EnvDTE.DTE EnvDTE.Project.DTE { get { return DTE; } }
         string EnvDTE.Project.Kind { get { return Kind; } }
         EnvDTE.ProjectItems EnvDTE.Project.ProjectItems { get { return ProjectItems; } }
-        EnvDTE.Properties EnvDTE.Project.Properties { get { throw new NotImplementedException(); } }
+        EnvDTE.Properties EnvDTE.Project.Properties { get { return Properties; } }
         string EnvDTE.Project.UniqueName { get { return UniqueName; } }
         object EnvDTE.Project.Object { get { return Object; } }
         object EnvDTE.Project.get_Extender(string ExtenderName) { throw new NotImplementedException(); }

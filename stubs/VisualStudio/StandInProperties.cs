@@ -1,6 +1,6 @@
 // Stand-in for a Visual Studio property collection (EnvDTE.Properties and EnvDTE.Property, supplied by the IDE): an
 // object's named values as the IDE reports them (a solution's Name, a project item's FullPath), read only, or an options
-// page's values, which can be set. Only the members the packages call.
+// page's or a project's values, which can be set. Only the members the packages call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,7 +28,7 @@ namespace VisualStudio.StandIn
 
         public DTE DTE { get { return dte; } }
 
-        /// <summary>Whether the values can be set (an options page's).</summary>
+        /// <summary>Whether the values can be set (an options page's, a project's).</summary>
         public bool Settable { get; private set; }
 
         public object Parent { get { return parent; } }

@@ -1,5 +1,5 @@
 // Stand-in for one Visual Studio property (EnvDTE.Property, supplied by the IDE): a name and the value the IDE reports
-// for it, read only except on an options page. Only the members the packages call.
+// for it, read only except on an options page or a project. Only the members the packages call.
 using System;
 using EnvDTE;
 
@@ -19,7 +19,7 @@ namespace VisualStudio.StandIn
 
         public string Name { get; private set; }
 
-        /// <summary>The value; an options page's can be set, as in the IDE.</summary>
+        /// <summary>The value; an options page's or a project's can be set, as in the IDE.</summary>
         public object Value
         {
             get { return value; }

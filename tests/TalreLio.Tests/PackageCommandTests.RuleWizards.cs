@@ -49,7 +49,9 @@ namespace TalreLio.Tests
                 Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, result);
                 EnvDTE.Project rules = dte.Solution.Projects.Item("MyRules");
                 Assert.Equal(Path.Combine(folder, "MyRules", "MyRules.csproj"), rules.FullName);
-                AssertRuleBuilds(rules, "namespace MyRules");
+                // The wizard names the assembly after the project; the rule takes the template's root namespace.
+                Assert.Equal("MyRules", rules.Properties.Item("AssemblyName").Value);
+                AssertRuleBuilds(rules, "namespace CustomRules");
             });
         }
 
