@@ -36,6 +36,8 @@ namespace TalreLio.Tests
         [Fact]
         public void RulesProjectWizardCreatesARulesProjectAndAddsItsFirstRule()
         {
+            // The IDE's version as the package reads it from the stand-in shell (other tests set one of their own).
+            TalreLio.Core.Constants.Version = string.Empty;
             InUserFolder(() =>
             {
                 InstallTemplates();
