@@ -36,6 +36,8 @@ namespace TalreLio.Tests
         [Fact]
         public void RulesProjectWizardCreatesARulesProjectAndAddsItsFirstRule()
         {
+            // The IDE's version as the package reads it from the stand-in shell (other tests set one of their own).
+            TalreLio.Core.Constants.Version = string.Empty;
             InUserFolder(() =>
             {
                 InstallTemplates();
@@ -49,7 +51,9 @@ namespace TalreLio.Tests
                 Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, result);
                 EnvDTE.Project rules = dte.Solution.Projects.Item("MyRules");
                 Assert.Equal(Path.Combine(folder, "MyRules", "MyRules.csproj"), rules.FullName);
-                AssertRuleBuilds(rules, "namespace MyRules");
+                // The wizard names the assembly after the project; the rule takes the template's root namespace.
+                Assert.Equal("MyRules", rules.Properties.Item("AssemblyName").Value);
+                AssertRuleBuilds(rules, "namespace CustomRules");
             });
         }
 
