@@ -23,7 +23,8 @@ namespace VisualStudio.StandIn
             Files = new StandInProjectItems(dte, this);
             string directory = Path.GetDirectoryName(FullName);
             string extension = FullName.EndsWith(".vbproj", StringComparison.OrdinalIgnoreCase) ? "*.vb" : "*.cs";
-            var compiled = XDocument.Load(FullName).Descendants().Where(e => e.Name.LocalName == "Compile")
+            Document = XDocument.Load(FullName);
+            var compiled = Document.Descendants().Where(e => e.Name.LocalName == "Compile")
                 .Select(e => (string)e.Attribute("Include")).Where(i => i != null).ToList();
             if (compiled.Count == 0)
             {
@@ -43,6 +44,9 @@ namespace VisualStudio.StandIn
         public string FullName { get; private set; }
 
         public string FileName { get { return FullName; } }
+
+        /// <summary>The project file as read when the project was opened (the IDE reads it once, on load).</summary>
+        internal XDocument Document { get; private set; }
 
         public string UniqueName { get; private set; }
 
@@ -79,8 +83,7 @@ namespace VisualStudio.StandIn
             {
                 if (properties == null)
                 {
-                    XDocument file = XDocument.Load(FullName);
-                    Func<string, string, string> value = (name, absent) => file.Descendants()
+                    Func<string, string, string> value = (name, absent) => Document.Descendants()
                         .Where(e => e.Name.LocalName == name && e.Parent.Name.LocalName == "PropertyGroup")
                         .Select(e => e.Value.Trim()).FirstOrDefault() ?? absent;
                     string rootNamespace = value("RootNamespace", Path.GetFileNameWithoutExtension(FullName));

@@ -22,7 +22,7 @@ namespace VisualStudio.StandIn
         {
             this.project = project;
             string directory = Path.GetDirectoryName(project.FullName);
-            foreach (XElement reference in XDocument.Load(project.FullName).Descendants().Where(e => e.Name.LocalName == "Reference" && e.Attribute("Include") != null))
+            foreach (XElement reference in project.Document.Descendants().Where(e => e.Name.LocalName == "Reference" && e.Attribute("Include") != null))
             {
                 string hintPath = reference.Elements().Where(e => e.Name.LocalName == "HintPath").Select(e => e.Value).FirstOrDefault();
                 items.Add(new StandInReference(this, new AssemblyName((string)reference.Attribute("Include")),
