@@ -80,8 +80,14 @@ namespace ActiproSoftware.SyntaxEditor
 
         public int ConvertPositionToOffset(Position position)
         {
+            return ConvertPositionToOffset(text, position.Line, position.Character);
+        }
+
+        /// <summary>The offset of a zero-based line and character in <paramref name="text"/>, within its length.</summary>
+        internal static int ConvertPositionToOffset(string text, int line, int character)
+        {
             int offset = 0;
-            for (int line = 0; line < position.Line; line++)
+            for (int i = 0; i < line; i++)
             {
                 int next = text.IndexOf('\n', offset);
                 if (next < 0)
@@ -92,7 +98,7 @@ namespace ActiproSoftware.SyntaxEditor
                 offset = next + 1;
             }
 
-            return Math.Min(offset + position.Character, text.Length);
+            return Math.Min(offset + character, text.Length);
         }
 
         public string GetText(int offset, int length)

@@ -46,19 +46,7 @@ namespace ActiproSoftware.Text.Implementation
 
         private int PositionToOffset(TextPosition position)
         {
-            int lineStart = 0;
-            for (int line = 0; line < position.Line; line++)
-            {
-                int end = Text.IndexOf('\n', lineStart);
-                if (end < 0)
-                {
-                    return Text.Length;
-                }
-
-                lineStart = end + 1;
-            }
-
-            return Math.Min(lineStart + position.Character, Text.Length);
+            return ActiproSoftware.SyntaxEditor.Document.ConvertPositionToOffset(Text, position.Line, position.Character);
         }
     }
 }
