@@ -34,8 +34,7 @@ namespace TalreLio.Tests
                 IOleCommandTarget package = Load(out configuration, dte);
                 dte.Solution.Open(Path.Combine(dir, "Demo.sln"));
                 ((TalreLio.CodeObjectModel.Reflection.IProjectService)ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService))).OpenSolutionFromDTE(dte);
-                string log = TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName;
-                long before = File.Exists(log) ? new FileInfo(log).Length : 0;
+                long before = ProPackageTests.LogLength();
                 RunWithDialog(package, 8226, "HelpConfigurationForm", form =>
                 {
                     CheckBox language = Field<CheckBox>(form, "codeLanguageCSharpCheck");

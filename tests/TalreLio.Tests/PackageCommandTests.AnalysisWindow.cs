@@ -91,7 +91,7 @@ namespace TalreLio.Tests
             row.Selected = true;
             InUserFolder(() =>
             {
-                long before = File.Exists(TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName) ? new FileInfo(TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName).Length : 0;
+                long before = ProPackageTests.LogLength();
                 Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8745));
                 Assert.DoesNotContain("The specified path is not of a legal form", ProPackageTests.LoggedAfter(before));
             });

@@ -25,7 +25,7 @@ namespace TalreLio.Tests
             AnalyseInTheWindow();
             InUserFolder(() =>
             {
-                long before = LogLength();
+                long before = ProPackageTests.LogLength();
                 Assert.Equal(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_LATCHED, Status(8791));
                 Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8791));
                 Assert.False(properties.GetProperty("InstantReview", true));
@@ -62,7 +62,7 @@ namespace TalreLio.Tests
             AnalyseInTheWindow();
             InUserFolder(() =>
             {
-                long before = LogLength();
+                long before = ProPackageTests.LogLength();
                 Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8741));
                 string logged = ProPackageTests.LoggedAfter(before);
                 Assert.Contains("Start CheckLatestVersionCommand...", logged);
@@ -101,13 +101,6 @@ namespace TalreLio.Tests
             {
                 Directory.Delete(Path.GetDirectoryName(extension), true);
             }
-        }
-
-        // The log's length so far (the log of the test's user folder, written from the first entry on).
-        private static long LogLength()
-        {
-            string log = TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName;
-            return File.Exists(log) ? new FileInfo(log).Length : 0;
         }
     }
 }

@@ -35,6 +35,13 @@ namespace TalreLio.Tests
             foreach (string folder in Directory.GetDirectories(Path.GetTempPath(), "TalreLio.GhostDoc`*").Except(folders)) Directory.Delete(folder, true);
         }
 
+        // The log's length so far (the log of the test's user folder, written from the first entry on).
+        internal static long LogLength()
+        {
+            string log = TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogFileName;
+            return File.Exists(log) ? new FileInfo(log).Length : 0;
+        }
+
         // What the code logged past the log's length before (the log stays open for writing), with plain line ends.
         internal static string LoggedAfter(long before)
         {
