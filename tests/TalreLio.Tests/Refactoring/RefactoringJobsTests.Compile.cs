@@ -1,8 +1,6 @@
 using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
-using TalreLio.CodeObjectModel.Reflection;
-using TalreLio.Refactoring.Commands;
 using Xunit;
 
 namespace TalreLio.Tests.Refactoring
@@ -15,13 +13,7 @@ namespace TalreLio.Tests.Refactoring
         public void ExtractMethodLeavesAFileThatCompilesWithoutUsingSystem()
         {
             OpenInIde();
-            IRegion selected = add.Block.Statements[3].Region;
-            var inOut = new SearchForInOutParameterCommand(add, selected, null);
-            inOut.Run();
-            var parameters = new ParameterCollection();
-            parameters.Add((IParameter)inOut.NewMethodParameters[0]);
-            IMethod store = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Private, null, "Store", parameters);
-            new SaveExtractMethodCommand(add, store, selected, inOut.NewMethodVariables, inOut.NewParentMemberVariables, null, false, false).Run();
+            ExtractStore().Run();
             dte.Documents.SaveAll();
 
             string text = File.ReadAllText(file.FullName);

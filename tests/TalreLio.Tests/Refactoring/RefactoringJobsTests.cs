@@ -231,13 +231,7 @@ namespace TalreLio.Tests.Refactoring
                     command = new SavePropertyToMethodCommand(get, set, size, RefactoringWrapper.RunSearchForMemberCommand(size, out table), table);
                     break;
                 case "extract method":
-                    IRegion selected = add.Block.Statements[3].Region;
-                    var inOut = new SearchForInOutParameterCommand(add, selected, null);
-                    inOut.Run();
-                    var parameters = new ParameterCollection();
-                    parameters.Add((IParameter)inOut.NewMethodParameters[0]);
-                    IMethod store = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Private, null, "Store", parameters);
-                    command = new SaveExtractMethodCommand(add, store, selected, inOut.NewMethodVariables, inOut.NewParentMemberVariables, null, false, false);
+                    command = ExtractStore();
                     break;
                 case "introduce constant":
                     var literals = new SearchForLiteralsCommand(file, add.Literals[0], null, true);
@@ -253,6 +247,18 @@ namespace TalreLio.Tests.Refactoring
             // Parts marked > are in the new file.
             string text = System.IO.File.ReadAllText(file.FullName), moved = System.IO.File.Exists(newFile) ? System.IO.File.ReadAllText(newFile) : string.Empty;
             Assert.All(expected.Split('|'), part => Assert.True(part.StartsWith("!") ? !text.Contains(part.Substring(1)) : part.StartsWith(">") ? moved.Contains(part.Substring(1)) : text.Contains(part), part));
+        }
+
+        // Extract method of "count = total;" (Add's fourth statement) into Store(total).
+        private AbstractCommand ExtractStore()
+        {
+            IRegion selected = add.Block.Statements[3].Region;
+            var inOut = new SearchForInOutParameterCommand(add, selected, null);
+            inOut.Run();
+            var parameters = new ParameterCollection();
+            parameters.Add((IParameter)inOut.NewMethodParameters[0]);
+            IMethod store = parser.CreateVirtualMethod(file, null, widget, MemberModifiers.Private, null, "Store", parameters);
+            return new SaveExtractMethodCommand(add, store, selected, inOut.NewMethodVariables, inOut.NewParentMemberVariables, null, false, false);
         }
 
         [Fact]
