@@ -39,12 +39,9 @@ namespace TalreLio.Tests
         [Fact]
         public void Command8728OpensTheAboutBoxAfterTheOptionsWereAccepted()
         {
-            // Options (8757) accepted, then the about box (8728). Under Mono the General page's Max violations box comes up
-            // empty: its InitializePanel sets SelectedItem to a number, which is not among its items, and Mono's ComboBox then
-            // clears the selection where .NET's keeps the first item it selected on binding; OK would then throw in
-            // GeneralOptionsPanel.Refresh (SelectedItem.ToString()). The user picks that first item. OK saves every page's
-            // settings and reloads the properties from the user folder: here the test's, with the user's choice not to see
-            // the error report dialog; the run's come back after.
+            // Options (8757) accepted, then the about box (8728). OK saves every page's settings and reloads the properties
+            // from the user folder: here the test's, with the user's choice not to see the error report dialog; the run's
+            // come back after.
             File.Copy(RemoteLoaderTests.Out("TalreLio.CodeItRight.Sdk.Core.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.Core.dll"), true);
             var properties = (PropertyService)ServiceManager.Services.GetService(typeof(PropertyService));
             string productName = null;
@@ -53,7 +50,7 @@ namespace TalreLio.Tests
                 properties.UnloadService();
                 properties.ReloadService();
                 properties.SetProperty("ShowExceptionToUI", "False");
-                Assert.Equal(new[] { "OptionsDialog" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8757)), options => Field<ComboBox>(Field<System.Collections.IList>(options, "controls")[0], "MaxViolationsToReportComboBox").SelectedIndex = 0));
+                Assert.Equal(new[] { "OptionsDialog" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8757))));
                 Assert.Equal(new[] { "AboutForm2" }, Answered(() => Assert.Equal(0, VisualStudioHost.Invoke(package, VersionInfo.ComponentIds.ComGuidPackage, 8728)), about => productName = Field<Label>(about, "lbl_product_name").Text));
                 properties.UnloadService();
             });

@@ -447,7 +447,7 @@ namespace Support
         public new void Refresh()
         {
             propertyService.SetProperty("ShowDescriptionLayout", ShowViolationDescriptionCheckBox.Checked.ToString());
-            propertyService.SetProperty("MaxViolationsToReport", MaxViolationsToReportComboBox.SelectedItem.ToString());
+            propertyService.SetProperty("MaxViolationsToReport", MaxViolationsToReportComboBox.SelectedValue.ToString());
             // Saved as an index (0, 1 or 2) that follows the order of the designer items.
             // Reordering those items changes what stored values mean.
             propertyService.SetProperty("ShowViolationsAs", ShowViolationsAsComboBox.SelectedIndex.ToString());
@@ -551,8 +551,8 @@ namespace Support
             // Descriptions are shown by default and batch correction is off by default.
             this.ShowViolationDescriptionCheckBox.Checked = this.propertyService.GetProperty("ShowDescriptionLayout", true);
             this.AllowBatchCorrectionActionCheckBox.Checked = this.propertyService.GetProperty("AllowBatchCorrectionAction", false);
-            // The data source replaces the items the designer added. Selection now works with
-            // MaxViolationItem objects, and "Title" and "Value" must match members of that type.
+            // The data source replaces the items the designer added. Items are MaxViolationItem
+            // objects, selected by their Value; "Title" and "Value" must match members of that type.
             this.MaxViolationsToReportComboBox.DataSource = MaxViolationItems;
             this.MaxViolationsToReportComboBox.DisplayMember = "Title";
             this.MaxViolationsToReportComboBox.ValueMember = "Value";
@@ -560,7 +560,7 @@ namespace Support
             // the panel open.
             try
             {
-                this.MaxViolationsToReportComboBox.SelectedItem = this.propertyService.GetProperty("MaxViolationsToReport", -1);
+                this.MaxViolationsToReportComboBox.SelectedValue = this.propertyService.GetProperty("MaxViolationsToReport", -1);
             }
             catch (System.Exception)
             {
@@ -569,7 +569,7 @@ namespace Support
             // tried.
             if (MaxViolationsToReportComboBox.SelectedItem == null)
             {
-                this.MaxViolationsToReportComboBox.SelectedItem = 1000;
+                this.MaxViolationsToReportComboBox.SelectedValue = 1000;
             }
             this.ShowViolationsAsComboBox.SelectedIndex = this.propertyService.GetProperty("ShowViolationsAs", 0);
             this.CacheFolderTextBox.TextBox.Text = this.propertyService.GetProperty("CacheDirectory", System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData));

@@ -376,7 +376,7 @@ namespace Analysis
 				Regex r = null;
 
 				r = new Regex(TitleRegexPattern);
-				if (!r.IsMatch(this.TitleTextBox.Text))
+				if (!r.IsMatch(this.TitleTextBox.TextBox.Text))
 				{
                     this.errorProvider.SetError(this.TitleTextBox, "Title is invalid.");
 				}
