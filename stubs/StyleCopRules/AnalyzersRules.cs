@@ -1,7 +1,8 @@
 // Stand-in for StyleCop.CSharp.Rules, the add-in holding StyleCop's C# rules (its package is made for the old
 // .NET Framework and no registry serves it in a usable form). One add-in of the C# parser hands each document's text
 // to the served Roslyn analyzers of StyleCop.Analyzers and reports each of their diagnostics whose rule
-// AnalyzersRules.xml declares as a violation with the same check id, on the innermost element holding its line.
+// AnalyzersRules.xml declares as a violation with the same check id, on the innermost element holding its line. The
+// rule's context gets the analyzer's message and the text it flags (SA1003's names its symbol in double quotes).
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
@@ -56,7 +57,7 @@ namespace StyleCop.CSharp
                 FileLinePositionSpan lines = diagnostic.Location.GetLineSpan();
                 var location = new CodeLocation(span.Start, Math.Max(span.Start, span.End - 1), lines.StartLinePosition.Character,
                     Math.Max(0, lines.EndLinePosition.Character - 1), lines.StartLinePosition.Line + 1, lines.EndLinePosition.Line + 1);
-                AddViolation(Innermost(root, location.LineNumber), location, name, diagnostic.GetMessage());
+                AddViolation(Innermost(root, location.LineNumber), location, name, diagnostic.GetMessage(), text.Substring(span.Start, span.Length));
             }
         }
 

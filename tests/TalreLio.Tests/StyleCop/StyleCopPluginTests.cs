@@ -79,19 +79,25 @@ namespace TalreLio.Tests.StyleCop
                 .Invoke(new object[] { "SpacingRules", id, "Message of " + id, "Description", true, true, 0, line, region, null, null, method });
         }
 
-        [Fact]
-        public void ACheckedFileGivesSpacingDocumentationAndOrderingRulesOnTheirElementsAndLines()
+        // The StyleCop rules an analysis of the open solution gives, the plug-in on.
+        private List<IRule> Analyze()
         {
-            // The checker's rules come from the stand-in for its rules add-in (StyleCop.Analyzers under it).
-            Open(File.ReadAllText(Path.Combine("Data", "StyleCop", "Violations.cs.txt")));
             ((IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService))).SetProperty("RunStyleCopPlugin", true.ToString());
             var plugins = (TalreLio.CodeItRight.Services.PluginService)ServiceManager.Services.GetService(typeof(TalreLio.CodeItRight.Services.PluginService));
             plugins.BeforeAnalyze();
             Assert.True(plugins.IsStyleCopAvailable);
 
             var analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
-            var rules = analysis.RunAnalysis(((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution, true, new AnalyzeService.AnalysisOptions())
-                .Cast<IRule>().Where(r => r.IsStyleCopRule).Select(r => r.ID + " " + r.LineNumber + " " + r.ItemType + " " + r.ItemName).ToList();
+            return analysis.RunAnalysis(((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution, true, new AnalyzeService.AnalysisOptions())
+                .Cast<IRule>().Where(r => r.IsStyleCopRule).ToList();
+        }
+
+        [Fact]
+        public void ACheckedFileGivesSpacingDocumentationAndOrderingRulesOnTheirElementsAndLines()
+        {
+            // The checker's rules come from the stand-in for its rules add-in (StyleCop.Analyzers under it).
+            Open(File.ReadAllText(Path.Combine("Data", "StyleCop", "Violations.cs.txt")));
+            var rules = Analyze().Select(r => r.ID + " " + r.LineNumber + " " + r.ItemType + " " + r.ItemName).ToList();
             Assert.Contains("SA1210 1 File Sample.cs", rules);
             Assert.Contains("SA1606 10 Field Count", rules);
             Assert.Contains("SA1001 12 Method Run", rules);
@@ -110,7 +116,22 @@ namespace TalreLio.Tests.StyleCop
             foreach (string id in ids)
                 found.Violations.Add(Violation(id, number, line.IndexOf(token) + 1, line.IndexOf(token) + token.Length));
             var rules = new Analyzer(found, null, null).Run(file, -1, -1).Cast<IRule>().ToList();
+            var dte = OpenInIde(file);
 
+            Assert.Equal(ids, rules.Select(r => r.ID));
+            foreach (IRule rule in rules)
+            {
+                Assert.EndsWith("Sample.cs", rule.File);
+                Assert.Equal(number.ToString(), rule.LineNumber);
+                Assert.True(rule.Correct(0));
+            }
+            dte.Documents.SaveAll();
+            return File.ReadAllLines(file.FullName);
+        }
+
+        // The file open in the IDE (its DTE over the solution on disk), with the services the corrections ask for.
+        private VisualStudio.StandIn.StandInDte OpenInIde(IProjectFile file)
+        {
             var dte = new VisualStudio.StandIn.StandInDte();
             dte.Solution.Open(Path.Combine(folder, "Sample.sln"));
             dte.Documents.Open(file.FullName, "Text", false);
@@ -130,16 +151,7 @@ namespace TalreLio.Tests.StyleCop
             Directory.CreateDirectory(Path.Combine(folder, "GhostDoc"));
             File.Copy(RemoteLoaderTests.Out("Configuration.gdc"), Path.Combine(folder, "GhostDoc", "Configuration.gdc"));
             ServiceManager.Services.AddService((IService)Activator.CreateInstance(typeof(IGhostDocService).Assembly.GetType("Analysis.DocCommentService", true), true));
-
-            Assert.Equal(ids, rules.Select(r => r.ID));
-            foreach (IRule rule in rules)
-            {
-                Assert.EndsWith("Sample.cs", rule.File);
-                Assert.Equal(number.ToString(), rule.LineNumber);
-                Assert.True(rule.Correct(0));
-            }
-            dte.Documents.SaveAll();
-            return File.ReadAllLines(file.FullName);
+            return dte;
         }
 
         // The line after the corrections.

@@ -224,8 +224,9 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Adapters
                 object endPoint = sourceType.GetProperty("EndPoint", members).GetValue(sourceInstance, null);
                 Type endPointType = endPoint.GetType();
 
-                // Each point supplies a line, a column on that line and an absolute Index. The
-                // checker counts the column from 0, the host's regions from 1.
+                // Each point supplies a line, a column on that line and an absolute Index. All
+                // three are passed on as they are: the violation's own location already counts
+                // the column from 1 (StyleCop's Violation adds one to the location it is given).
                 int startLinenumber = (int)startPointType.GetProperty("LineNumber", members).GetValue(startPoint, null);
                 int startIndexOnLine = (int)startPointType.GetProperty("IndexOnLine", members).GetValue(startPoint, null);
                 int startIndex = (int)startPointType.GetProperty("Index", members).GetValue(startPoint, null);
@@ -238,8 +239,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Adapters
                 // it must be registered before violations are converted.
                 IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
 
-                return parserService.CreateRegion(startLinenumber, startIndexOnLine + 1,
-                    startIndex, endLinenumber, endIndexOnLine + 1, endIndex);
+                return parserService.CreateRegion(startLinenumber, startIndexOnLine,
+                    startIndex, endLinenumber, endIndexOnLine, endIndex);
                 
             }
             else
