@@ -77,8 +77,6 @@ namespace TalreLio.Tests
                     if (!dialog.Visible) return;
                     timer.Stop();
                     var pages = Get<System.Collections.IList>(dialog, "controls").Cast<Control>().ToList();
-                    // Mono's ComboBox drops the bound list's selection when given a value it does not hold; the user picks one.
-                    Get<ComboBox>(pages.Single(c => c.GetType().Name == "GeneralOptionsPanel"), "MaxViolationsToReportComboBox").SelectedIndex = 0;
                     var page = pages.Single(c => c.GetType().Name == "StatisticsPanel");
                     Get<CheckBox>(page, "StatisticsCheckBox").Checked = true;
                     Get<Infragistics.Win.Misc.UltraButton>(dialog, "btnOK").PerformClick();
