@@ -1068,6 +1068,7 @@ namespace CodeParsing
 				{
 					query.ParseQuery();
 					this.Expressions.Add(query);
+					bool b = this.unit.Step(Token2.Punctuation9);
 					this.unit.CurrentToken.UpdateEndOfRegion(this.sourceRegion);
 					this.statementKind = StatementType.Expression;
 					return;
@@ -1077,6 +1078,7 @@ namespace CodeParsing
 					ExpressionNode3 awaited = new ExpressionNode3(this.unit, this);
 					awaited.ParseParenthesized();
 					this.Expressions.Add(awaited);
+					bool b = this.unit.Step(Token2.Punctuation9);
 					this.unit.CurrentToken.UpdateEndOfRegion(this.sourceRegion);
 					this.statementKind = StatementType.Expression;
 					return;

@@ -1,0 +1,41 @@
+using System.IO;
+using System.Linq;
+using Analysis;
+using TalreLio.CodeItRight.RulesEngine.Services;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.Services;
+using Xunit;
+
+namespace TalreLio.Tests
+{
+    public partial class EngineTests
+    {
+        // A call with an overload taking a CultureInfo, run with the default profile on the framework's metadata.
+        [Fact]
+        public void TheDefaultProfileReportsACallThatPassesNoCultureInfo()
+        {
+            InstallRules();
+            // The reference cache in the test's folder, through the program's own settings file.
+            string properties = Path.Combine(folder, "Properties.xml");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(properties, string.Empty);
+            var settings = new PropertyService(properties);
+            settings.InitializeService();
+            settings.SetProperty("CacheDirectory", folder);
+            settings.UnloadService();
+
+            Project("Texts", "Lower.cs", "namespace Texts\n{\n    public class Lower\n    {\n        public string Low(string s)\n        {\n            return s.ToLower();\n        }\n    }\n}\n");
+            string solution = Path.Combine(folder, "Texts.sln");
+            File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\n"
+                + "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"Texts\", \"Texts/Texts.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A06}\"\nEndProject\n");
+            new TalreLio.CodeItRight.VsPackage().Initialize(solution, null, null, properties);
+            ISolution opened = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
+            var violations = ((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).RunAnalysis(opened, true, new AnalyzeService.AnalysisOptions()).Cast<IRule>().ToList();
+
+            IRule call = violations.Single(r => r.ID == "GL00001");
+            Assert.Equal("7", call.LineNumber);
+            Assert.Equal("Call to System.String.ToLower does not pass a System.Globalization.CultureInfo.", call.ViolationDescription.Trim());
+        }
+    }
+}
