@@ -15,8 +15,18 @@ namespace TalreLio.Tests
         [Fact]
         public void TheDefaultProfileReportsACallThatPassesNoCultureInfo()
         {
+            var violations = AnalyseWithTheFrameworksMetadata("Texts", "Lower.cs", "namespace Texts\n{\n    public class Lower\n    {\n        public string Low(string s)\n        {\n            return s.ToLower();\n        }\n    }\n}\n");
+
+            IRule call = violations.Single(r => r.ID == "GL00001");
+            Assert.Equal("7", call.LineNumber);
+            Assert.Equal("Call to System.String.ToLower does not pass a System.Globalization.CultureInfo.", call.ViolationDescription.Trim());
+        }
+
+        // A one-project solution with the reference cache in the test's folder (through the program's own settings file),
+        // opened and analysed with the default profile.
+        private System.Collections.Generic.List<IRule> AnalyseWithTheFrameworksMetadata(string name, string file, string source)
+        {
             InstallRules();
-            // The reference cache in the test's folder, through the program's own settings file.
             string properties = Path.Combine(folder, "Properties.xml");
             Directory.CreateDirectory(folder);
             File.WriteAllText(properties, string.Empty);
@@ -25,17 +35,13 @@ namespace TalreLio.Tests
             settings.SetProperty("CacheDirectory", folder);
             settings.UnloadService();
 
-            Project("Texts", "Lower.cs", "namespace Texts\n{\n    public class Lower\n    {\n        public string Low(string s)\n        {\n            return s.ToLower();\n        }\n    }\n}\n");
-            string solution = Path.Combine(folder, "Texts.sln");
+            Project(name, file, source);
+            string solution = Path.Combine(folder, name + ".sln");
             File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\n"
-                + "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"Texts\", \"Texts/Texts.csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A06}\"\nEndProject\n");
+                + "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"" + name + "\", \"" + name + "/" + name + ".csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0A06}\"\nEndProject\n");
             new TalreLio.CodeItRight.VsPackage().Initialize(solution, null, null, properties);
             ISolution opened = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
-            var violations = ((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).RunAnalysis(opened, true, new AnalyzeService.AnalysisOptions()).Cast<IRule>().ToList();
-
-            IRule call = violations.Single(r => r.ID == "GL00001");
-            Assert.Equal("7", call.LineNumber);
-            Assert.Equal("Call to System.String.ToLower does not pass a System.Globalization.CultureInfo.", call.ViolationDescription.Trim());
+            return ((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).RunAnalysis(opened, true, new AnalyzeService.AnalysisOptions()).Cast<IRule>().ToList();
         }
     }
 }
