@@ -4,20 +4,21 @@ namespace Metadata {
     
     /// <summary>
     /// The kind of a type in the data file (TypeNode). Joined from the twin's Stage enum, renamed to
-    /// the names TypeNode uses.
+    /// the names TypeNode uses; the numbers are ClassType's, which the cache's readers cast the
+    /// stored kind to (ClassRecord, ReflectedClass).
     /// </summary>
     internal enum TypeKind {
         
         /// <summary>
-        /// Struct2 is 0, so default(TypeKind) and any unassigned field start here.
+        /// Class is 0, so default(TypeKind) and any unassigned field start here.
         /// </summary>
-        Struct2 = 0,
+        Class = 0,
         
-        Interface2 = 1,
+        Enum = 1,
         
-        Class = 2,
+        Interface2 = 2,
         
-        Enum = 3,
+        Struct2 = 3,
         
         Delegate2 = 4,
         

@@ -35,6 +35,9 @@ namespace Metadata
         TypeFlags Flags();
         bool IsNotPublic();
         bool IsPublic();
+        /// <summary>Public and not an interface: the metadata's class semantics, which take in value types and enums.</summary>
+        bool IsPublicClass { get; }
+        bool IsPublicInterface { get; }
         bool IsNestedPublic();
         bool IsNestedPrivate();
         bool IsNestedFamily();

@@ -551,6 +551,14 @@ namespace Metadata
   {
    return (this.attributes & TypeFlags.VisibilityMask) == TypeFlags.Public;
   }
+  public bool IsPublicClass
+  {
+   get { return this.IsPublic() && (this.attributes & TypeFlags.Interface) == 0; }
+  }
+  public bool IsPublicInterface
+  {
+   get { return this.IsPublic() && this.IsInterface(); }
+  }
   [System.Runtime.CompilerServices.SpecialName]
   public bool IsNestedPublic()
   {

@@ -272,6 +272,14 @@ namespace Metadata {
         {
             return (flags & TypeFlags.VisibilityMask) == TypeFlags.Public;
         }
+        public bool IsPublicClass
+        {
+            get { return IsPublic () && IsClass (); }
+        }
+        public bool IsPublicInterface
+        {
+            get { return IsPublic () && IsInterface (); }
+        }
         [System.Runtime.CompilerServices.SpecialName()]
         public bool IsNestedPublic ()
         {

@@ -517,7 +517,7 @@ namespace TalreLio.References
 								ITypeInfo type = types[i];
 								if (type != null)
 								{
-									if (type.IsPublic() && (type.IsClass() || type.IsInterface()))
+									if (type.IsPublicClass || type.IsPublicInterface)
 									{
 										TypeNode sourceClass 
 											= new TypeNode(type
@@ -836,7 +836,7 @@ namespace TalreLio.References
 					{
 						ITypeInfo intf = intfs[i];
 						// Only public, non-abstract classes can be instantiated as rules.
-						if (intf.IsPublic() && intf.IsClass())
+						if (intf.IsPublicClass)
 						{
 							if (!intf.IsAbstract())
 							{
