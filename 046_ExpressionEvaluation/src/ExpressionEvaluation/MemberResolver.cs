@@ -806,10 +806,11 @@ namespace ExpressionEvaluation
 				{
 					if (_type.BaseClasses != null)
 					{
-						if (_type.BaseClasses.Count == 0)
+						if (_type.BaseClasses.Count == 0 && _type.FullyQualifiedName != "System.Object")
 						{
 							IParserService parserService = (IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService));
-							// A class without bases gets System.Object added to its own
+							// A class without bases, System.Object itself aside (HasBaseType would
+							// recurse on it without end), gets System.Object added to its own
 							// BaseClasses list. This changes the shared model object, so later
 							// lookups see the added entry.
 							_type.BaseClasses.Add(parserService.GetSystemClass("System.Object" , isCaseSensitive));
