@@ -26,15 +26,7 @@ namespace TalreLio.Tests
         // opened and analysed with the default profile.
         private System.Collections.Generic.List<IRule> AnalyseWithTheFrameworksMetadata(string name, string file, string source)
         {
-            InstallRules();
-            string properties = Path.Combine(folder, "Properties.xml");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(properties, string.Empty);
-            var settings = new PropertyService(properties);
-            settings.InitializeService();
-            settings.SetProperty("CacheDirectory", folder);
-            settings.UnloadService();
-
+            string properties = CacheInTheTestsFolder();
             Project(name, file, source);
             string solution = Path.Combine(folder, name + ".sln");
             File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\n"

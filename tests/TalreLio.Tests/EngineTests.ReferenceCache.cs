@@ -15,15 +15,7 @@ namespace TalreLio.Tests
         // with the reference cache in the test's folder (a new CacheDirectory each run).
         private ISolution OpenWithCache(string csharp, string vb)
         {
-            InstallRules();
-            string properties = Path.Combine(folder, "Properties.xml");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(properties, string.Empty);
-            var settings = new PropertyService(properties);
-            settings.InitializeService();
-            settings.SetProperty("CacheDirectory", folder);
-            settings.UnloadService();
-
+            string properties = CacheInTheTestsFolder();
             foreach (var project in new[] { new[] { "Cs", "cs", csharp }, new[] { "Vb", "vb", vb } })
             {
                 Directory.CreateDirectory(Path.Combine(folder, project[0]));
@@ -37,6 +29,21 @@ namespace TalreLio.Tests
                 + "Project(\"{F184B08F-C81C-45F6-A57F-5ABD9991F28F}\") = \"Vb\", \"Vb/Vb.vbproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0C02}\"\nEndProject\n");
             new TalreLio.CodeItRight.VsPackage().Initialize(solution, null, null, properties);
             return ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
+        }
+
+        // The rules installed and the program's settings file in the test's folder, with the reference cache there; gives
+        // the file.
+        private string CacheInTheTestsFolder()
+        {
+            InstallRules();
+            string properties = Path.Combine(folder, "Properties.xml");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(properties, string.Empty);
+            var settings = new PropertyService(properties);
+            settings.InitializeService();
+            settings.SetProperty("CacheDirectory", folder);
+            settings.UnloadService();
+            return properties;
         }
 
         // Framework structs reach the reference cache (RemoteLoader's IsPublicClass takes in value types):
