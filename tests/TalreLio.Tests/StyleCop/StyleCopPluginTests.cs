@@ -181,7 +181,7 @@ namespace TalreLio.Tests.StyleCop
         public void AnUndocumentedParameterGetsItsParamTagAboveTheMethod()
         {
             string[] lines = Correct("        public int Twice(int count) { return count * 2; }", "Twice", "SA1611");
-            Assert.Equal(new[] { "        /// <summary>", "        /// </summary>", "        /// <param name=\"count\">The count.</param>", "        public int Twice(int count) { return count * 2; }" }, lines.Skip(6).Take(4));
+            Assert.Equal(new[] { "        /// <summary>Twices the specified count.</summary>", "        /// <param name=\"count\">The count.</param>", "        /// <returns></returns>", "        public int Twice(int count) { return count * 2; }" }, lines.Skip(6).Take(4));
         }
     }
 }
