@@ -56,7 +56,7 @@ namespace CodeParsing
 
 			// A type keyword is read as a declaration; when Punctuation6 follows, an expression is
 			// parsed and added first, and a declaration is still parsed afterwards.
-			if (_unit.NextToken.Type == TokenType.Keyword) {
+			if (_unit.NextToken.Type == TokenKind.Keyword) {
 				if (_unit.Analyzer.Keywords.IsType((int)_unit.NextToken.Value)) {
 					if (_unit.LookUpToken(1).Equals(Token2.Punctuation6)) {
 						ExpressionNode3 expressionParser = new ExpressionNode3(_unit, _method);
@@ -97,7 +97,7 @@ namespace CodeParsing
 				ReturnTypeParser returnTypeParser;	
 				ParsedStatement statementParser;
 
-				if (_unit.NextToken.Type == TokenType.Identifier) {
+				if (_unit.NextToken.Type == TokenKind.Identifier) {
 					IToken nextToken = _unit.LookUpToken(1);
 
 					if (nextToken.Equals(Token2.Punctuation4)) {
@@ -121,7 +121,7 @@ namespace CodeParsing
 							
 							_method.Expressions.Add(expressionParser);
 						}
-					} else if (nextToken.Equals(Token2.Operator11) || nextToken.Type == TokenType.Identifier) {
+					} else if (nextToken.Equals(Token2.Operator11) || nextToken.Type == TokenKind.Identifier) {
 						region = _unit.NextToken.Region;
 						returnTypeParser = new ReturnTypeParser();
 						returnTypeParser.ParseTypeName(_unit);
@@ -138,7 +138,7 @@ namespace CodeParsing
 						// parsing again.
 						string namespaceOrTypeFullName = _unit.ResolveNamespaceOrTypeFullName(identifers, true);
 
-						if (_unit.NextToken.Type == TokenType.Identifier) {
+						if (_unit.NextToken.Type == TokenKind.Identifier) {
 							_unit.SetStartToken(token);
 
 							returnTypeParser = new ReturnTypeParser();

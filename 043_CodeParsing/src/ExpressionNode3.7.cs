@@ -23,7 +23,7 @@ namespace CodeParsing
             // prefix. The window shifts by one so the tests below see the tokens after it.
             if (token.Equals(Token2.Keyword57) ||
                 (token.Equals(Token2.Keyword58) &&
-                 (token2.Type == TokenType.Keyword || token2.Type == TokenType.Identifier)))
+                 (token2.Type == TokenKind.Keyword || token2.Type == TokenKind.Identifier)))
             {
                 end++;
                 token = CompilationUnit.LookUpToken(end);
@@ -39,12 +39,12 @@ namespace CodeParsing
             {
                 flag = true;
             }
-            else if (token.Type == TokenType.Identifier &&
+            else if (token.Type == TokenKind.Identifier &&
                 (token2.Equals(Token2.Punctuation7) || token2.Equals(Token2.Punctuation3)))
             {
                 // Consumes identifier-separator pairs two tokens at a time. The loop only stops on
                 // a token that is not an identifier, so it is bounded by the token stream.
-                while (token.Type == TokenType.Identifier &&
+                while (token.Type == TokenKind.Identifier &&
                     (token2.Equals(Token2.Punctuation7) || token2.Equals(Token2.Punctuation3)))
                 {
                     end += 2;
@@ -81,7 +81,7 @@ namespace CodeParsing
             token3 = CompilationUnit.LookUpToken(3);
             bool isQualifiedName = false;
 
-            bool isTypeKeyword = token.Type == TokenType.Keyword &&
+            bool isTypeKeyword = token.Type == TokenKind.Keyword &&
                 CompilationUnit.Analyzer.Keywords.IsType((int)token.Value);
 
             // A type keyword followed by one of these token patterns is treated as a qualified
@@ -127,7 +127,7 @@ namespace CodeParsing
                     isQualifiedName = true;
                 }
             }
-            else if (token.Type == TokenType.Identifier ||
+            else if (token.Type == TokenKind.Identifier ||
                 (token.Equals(Token2.ContextualGlobal) && token2.Equals(Token2.Operator35)))
             {
                 // Walks the name token by token until it reaches Punctuation3. Each branch either
@@ -141,8 +141,8 @@ namespace CodeParsing
 
                     // Two identifiers in a row followed by Punctuation7 or Punctuation3 take the
                     // nested-operand path and return immediately.
-                    if (token.Type == TokenType.Identifier &&
-                        token2.Type == TokenType.Identifier &&
+                    if (token.Type == TokenKind.Identifier &&
+                        token2.Type == TokenKind.Identifier &&
                         (CompilationUnit.LookUpToken(index + 2).Equals(Token2.Punctuation7) ||
                          CompilationUnit.LookUpToken(index + 2).Equals(Token2.Punctuation3)))
                     {
@@ -155,8 +155,8 @@ namespace CodeParsing
                     // The same rule applies with a leading ContextualAsync, so the pattern is
                     // shifted by one token.
                     if (token.Equals(Token2.ContextualAsync) &&
-                        token2.Type == TokenType.Identifier &&
-                        CompilationUnit.LookUpToken(index + 2).Type == TokenType.Identifier &&
+                        token2.Type == TokenKind.Identifier &&
+                        CompilationUnit.LookUpToken(index + 2).Type == TokenKind.Identifier &&
                         (CompilationUnit.LookUpToken(index + 3).Equals(Token2.Punctuation7) ||
                          CompilationUnit.LookUpToken(index + 3).Equals(Token2.Punctuation3)))
                     {
@@ -166,7 +166,7 @@ namespace CodeParsing
                         return;
                     }
 
-                    if (token.Type == TokenType.Identifier &&
+                    if (token.Type == TokenKind.Identifier &&
                         (token2.Equals(Token2.Punctuation6) || token2.Equals(Token2.Operator35)))
                     {
                         index += 2;
@@ -176,7 +176,7 @@ namespace CodeParsing
                     {
                         index += 2;
                     }
-                    else if (token.Type == TokenType.Identifier &&
+                    else if (token.Type == TokenKind.Identifier &&
                         token2.Equals(Token2.Operator11))
                     {
                         // TryParseTypeArguments advances the copy next only if it succeeds. A
@@ -189,23 +189,23 @@ namespace CodeParsing
                         }
                         index = next;
                     }
-                    else if (token.Type == TokenType.Identifier &&
+                    else if (token.Type == TokenKind.Identifier &&
                         token2.Equals(Token2.Operator13))
                     {
                         index += 2;
                     }
-                    else if (token.Type == TokenType.Identifier &&
+                    else if (token.Type == TokenKind.Identifier &&
                         token2.Equals(Token2.Operator2) &&
                         CompilationUnit.LookUpToken(index + 2).Equals(Token2.Punctuation3))
                     {
                         isQualifiedName = true;
                     }
-                    else if (token.Type == TokenType.Identifier &&
+                    else if (token.Type == TokenKind.Identifier &&
                         token2.Equals(Token2.Operator2))
                     {
                         index += 2;
                     }
-                    else if (token.Type == TokenType.Identifier &&
+                    else if (token.Type == TokenKind.Identifier &&
                         token2.Equals(Token2.Punctuation4))
                     {
                         // Skips Punctuation4 and any Punctuation7 after it, then each Punctuation5
@@ -227,7 +227,7 @@ namespace CodeParsing
                             }
                         }
                     }
-                    else if (token.Type == TokenType.Identifier)
+                    else if (token.Type == TokenKind.Identifier)
                     {
                         index++;
                     }
@@ -268,7 +268,7 @@ namespace CodeParsing
 
                     if (token.Equals(Token2.Punctuation3))
                     {
-                        if (token2.Type == TokenType.Identifier)
+                        if (token2.Type == TokenKind.Identifier)
                         {
                             // In a query expression, an identifier that is a query clause word
                             // after the separator does not count as a member name. The scan then
@@ -297,7 +297,7 @@ namespace CodeParsing
                         {
                             isQualifiedName = true;
                         }
-                        else if (token2.Type == TokenType.Keyword &&
+                        else if (token2.Type == TokenKind.Keyword &&
                             !token2.Equals(Token2.Keyword3) &&
                             !token2.Equals(Token2.Keyword2))
                         {
@@ -324,7 +324,7 @@ namespace CodeParsing
                         // After a parsed type and Punctuation3, a following identifier means a
                         // name unless it is a query clause word inside a query expression.
                         // Punctuation9 means not a name, and any other token means a name.
-                        if (CompilationUnit.LookUpToken(1).Type == TokenType.Identifier)
+                        if (CompilationUnit.LookUpToken(1).Type == TokenKind.Identifier)
                         {
                             string name = CompilationUnit.LookUpToken(1).OriginalValue;
                             if (IsInQueryExpression(this) &&

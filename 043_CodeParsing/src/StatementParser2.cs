@@ -107,7 +107,7 @@ internal void ParseStatement()
 
 private void HandleIterationFor_1(ParsedStatement foo)
 {
-    if(mouse.NextToken.Type == TokenType.Keyword)
+    if(mouse.NextToken.Type == TokenKind.Keyword)
     {
         if(mouse.Analyzer.Keywords.IsType(
             (int)mouse.NextToken.Value))
@@ -149,7 +149,7 @@ private void HandleIterationFor_1(ParsedStatement foo)
     }
     else
     {
-        if(mouse.NextToken.Type == TokenType.Identifier)
+        if(mouse.NextToken.Type == TokenKind.Identifier)
         {
             // This is either a return type followed by an identifier
             // or an identifier whose name we don't know yet.
@@ -175,7 +175,7 @@ private void HandleIterationFor_1(ParsedStatement foo)
                 }
 
             }
-            else if(mouse.LookUpToken(1).Type == TokenType.Identifier)
+            else if(mouse.LookUpToken(1).Type == TokenKind.Identifier)
             {
                 // This is a return type.
 
@@ -202,7 +202,7 @@ private void HandleIterationFor_1(ParsedStatement foo)
 
                 // After the type is parsed, a following identifier means a declaration; any other
                 // token means the first token was part of an expression.
-                if(mouse.NextToken.Type == TokenType.Identifier)
+                if(mouse.NextToken.Type == TokenKind.Identifier)
                 {
                     exprRegion = mouse.NextToken.Region;
                     foo.ParseVariableDeclarators(exprRegion,rtExp);

@@ -22,6 +22,28 @@ namespace TalreLio.Tests
             Assert.Equal("Call to System.String.ToLower does not pass a System.Globalization.CultureInfo.", call.ViolationDescription.Trim());
         }
 
+        // The same call on an untyped lambda's parameter, whose type the evaluator takes from the delegate it is assigned to;
+        // run as the command line runs it, where an exception leaving a rule is logged.
+        [Fact]
+        public void ACallOnALambdasParameterIsReportedWithoutAnError()
+        {
+            bool console = TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.IsConsoleApp;
+            TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.IsConsoleApp = true;
+            try
+            {
+                long before = ProPackageTests.LogLength();
+                var violations = AnalyseWithTheFrameworksMetadata("Lambdas", "Lower.cs", "using System;\n\nnamespace Lambdas\n{\n    public class Lower\n    {\n        public string Low(string item)\n        {\n"
+                    + "            Func<string, string> low = s => s.ToLower();\n            return low(item);\n        }\n    }\n}\n");
+
+                Assert.Equal("9", violations.Single(r => r.ID == "GL00001").LineNumber);
+                Assert.DoesNotContain("NullReferenceException", ProPackageTests.LogLength() > before ? ProPackageTests.LoggedAfter(before) : string.Empty);
+            }
+            finally
+            {
+                TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.IsConsoleApp = console;
+            }
+        }
+
         // A one-project solution with the reference cache in the test's folder (through the program's own settings file),
         // opened and analysed with the default profile.
         private System.Collections.Generic.List<IRule> AnalyseWithTheFrameworksMetadata(string name, string file, string source)

@@ -202,6 +202,21 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "count", "add" }, Items<ITypeScriptMember>(counter.Members).Select(m => m.Name));
         }
 
+        // A for or using header that declares its variable and a lambda of two parameters, each followed by another member.
+        [Fact]
+        public void HeadersThatDeclareTheirVariableAndTwoParameterLambdasKeepTheMembersAfterThem()
+        {
+            string source = "class A\n{\n    int Sum(int n) { int t = 0; for (int i = 0; i < n; i++) { t += i; } return t; }\n    int First;\n"
+                + "    string Read() { using (var r = new System.IO.StringReader(\"a\")) { return r.ReadToEnd(); } }\n    int Second;\n"
+                + "    int Add() { System.Func<int, int, int> g = (a, b) => a + b; return g(1, 2); }\n    int Third;\n}\n";
+            ICompilationUnit unit = service.ParseFile(File("A.cs", source)).CompilationUnit;
+
+            Assert.Empty(logged);
+            var a = Items<IClassInterface>(unit.TypesTable).Single();
+            Assert.Equal(new[] { "First", "Second", "Third" }, Items<IField>(a.Fields).Select(f => f.Name));
+            Assert.Equal(new[] { "Sum", "Read", "Add" }, Items<IMethod>(a.Methods).Select(m => m.Name));
+        }
+
         [Fact]
         public void SyntaxErrorGivesTheParsersErrorNotACrash()
         {

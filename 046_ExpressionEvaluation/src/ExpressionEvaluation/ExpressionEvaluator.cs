@@ -81,10 +81,6 @@ namespace ExpressionEvaluation
             try
             {
                 IExpression exp = expression;
-                // For an anonymous method expression the method object sits on its first inner
-                // expression; for other expressions it is read from the expression itself.
-                if (expression.ExpressionType == ExpressionType.AnonymousMethod)
-                    exp = expression.InnerExpressions[0];
                 IAnonymousMethod anonymousMethod = exp.AnonymousMethod;
                 IExpression invoExpression = GetParentInvocationExpression(expression);
                 if (invoExpression != null)
