@@ -234,8 +234,8 @@ namespace TalreLio.CodeItRight.NAntBuild
             int exitCode = cir.ExitCode;
             if (exitCode < 0)
             {
-                // Only -1 to -8 are mapped. Another negative code raises no error and falls
-                // through to the success message.
+                // Only -1 to -8 have their own messages. Any other negative code is reported as a
+                // generic tool failure.
                 switch (exitCode)
                 {
                     case -1:
@@ -278,6 +278,11 @@ namespace TalreLio.CodeItRight.NAntBuild
                             LogError("CodeIt.Right NAnt Task: unknown exception");
                             break;
                         }
+                    default:
+                        {
+                            LogError("CodeIt.Right NAnt Task: tool failed with exit code " + exitCode.ToString(CultureInfo.InvariantCulture));
+                            break;
+                        }
                 }
             }
             else if (exitCode > 0)
@@ -288,7 +293,7 @@ namespace TalreLio.CodeItRight.NAntBuild
                     ". Please review \"" + _outputXmlFile + "\" file for details.");
             }
 
-            // Reached only when the exit code is zero or an unmapped negative value, because every
+            // Reached only when the exit code is zero, because every
             // LogError call throws.
             Log(Level.Info, "CodeIt.Right NAnt Task: succeeded");
         }
