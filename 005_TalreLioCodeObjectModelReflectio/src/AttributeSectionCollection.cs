@@ -199,10 +199,10 @@ namespace TalreLio.CodeObjectModel.Reflection {
 							{
 								IAttribute attribute = attributes2[index3];
 								string name2 = attribute.Name;
-								// Only the part after the first dot is kept: "System.Obsolete"
-								// becomes "Obsolete", while "A.B.C" becomes "B.C". A leading dot
-								// leaves the name as is.
-								int index4 = name2.IndexOf('.');
+								// Only the part after the last dot is kept: "System.Obsolete"
+								// becomes "Obsolete", and "A.B.C" becomes "C". A name whose only
+								// dot leads is left as is.
+								int index4 = name2.LastIndexOf('.');
 								if (index4 > 0)
 								{
 									if (index4 < name2.Length)
