@@ -34,7 +34,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                 {
                     if (_count == _internalArray.Length)
                     {
-                        return _internalArray;
+                        return (IClassBase[])_internalArray.Clone();
                     }
 
                     IClassBase[] newItems = new IClassBase[_count];

@@ -25,8 +25,8 @@ namespace TalreLio.CodeObjectModel.Reflection
             _internalArray = new ITag[initialCapacity];
         }
         /// <summary>
-        /// Returns the backing array itself when it is exactly full, otherwise a trimmed copy of
-        /// the first Count items.
+        /// Returns a copy of the backing array when it is exactly full, otherwise a trimmed copy of
+        /// the first Count items, so a later change to the list does not clear it.
         /// </summary>
         public ITag[] GetArray()
         {
@@ -34,7 +34,7 @@ namespace TalreLio.CodeObjectModel.Reflection
             {
                 if (_count == _internalArray.Length)
                 {
-                    return _internalArray;
+                    return (ITag[])_internalArray.Clone();
                 }
 
                 ITag[] newItems = new ITag[_count];
