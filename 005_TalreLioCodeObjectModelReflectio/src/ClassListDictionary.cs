@@ -297,6 +297,7 @@ namespace TalreLio.CodeObjectModel.Reflection
             }
             if (index >= 0)
             {
+                string removedKey = _internalArray[index] != null ? _internalArray[index].Key : key;
                 int length = _internalArray.Length;
                 IClassInterface[] newArray = new IClassInterface[length];
                 if (index > 0)
@@ -310,10 +311,9 @@ namespace TalreLio.CodeObjectModel.Reflection
                 FreeArray();
                 _internalArray = newArray;
 
-                // The case-sensitive index is cleared using the given key even when the match came
-                // through the lower-cased index, so a case-insensitive removal with different
-                // casing leaves the original exact key in that index.
-                _hashIndexes.Remove(key);
+                // The case-sensitive index is cleared using the removed item's own key, so a
+                // case-insensitive removal with different casing still drops the exact key.
+                _hashIndexes.Remove(removedKey);
                 _hashIndexesInsensitive.Remove(key.ToLower(System.Globalization.CultureInfo.CurrentCulture));
                 _count--;
 
