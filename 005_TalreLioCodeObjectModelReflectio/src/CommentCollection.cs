@@ -50,6 +50,8 @@ namespace TalreLio.CodeObjectModel.Reflection {
 				IComment[] commentsSource = items.GetInternalArray();
 				if (commentsSource == null)
 					return;
+				if (commentsSource == this.items)
+					commentsSource = (IComment[])commentsSource.Clone();
 
 				// Copies exactly Count entries from the source array, not its full length.
 				if (this.count == 0) {

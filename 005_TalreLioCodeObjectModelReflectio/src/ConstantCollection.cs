@@ -56,6 +56,8 @@ namespace TalreLio.CodeObjectModel.Reflection {
 				IConstant[] itemsSource = items.GetInternalArray();
 				if (itemsSource == null)
 					return;
+				if (itemsSource == this.items)
+					itemsSource = (IConstant[])itemsSource.Clone();
 
 				if (count == 0) {
 					IncreaseCapacity(add);

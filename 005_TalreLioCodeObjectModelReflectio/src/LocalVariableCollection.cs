@@ -53,6 +53,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 			ILocalVariable[] newMembers = items.GetInternalArray();
 			if (newMembers == null)
 				return;
+			if (newMembers == this.variables)
+				newMembers = (ILocalVariable[])newMembers.Clone();
 
 			if (this.count == 0)
 				ResizeArray(newItemCount);

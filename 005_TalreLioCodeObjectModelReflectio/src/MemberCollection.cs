@@ -42,6 +42,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 			IMember[] newMembers = items.GetInternalArray();
 			if (newMembers == null)
 				return;
+			if (newMembers == this.members)
+				newMembers = (IMember[])newMembers.Clone();
 
 			if (this.count == 0)
 				ResizeArray(newItemCount);
