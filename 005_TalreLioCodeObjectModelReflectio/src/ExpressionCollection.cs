@@ -142,6 +142,10 @@ namespace TalreLio.CodeObjectModel.Reflection
                 {
                     return;
                 }
+                if ((newItems == array))
+                {
+                    newItems = ((IExpression[])(newItems.Clone()));
+                }
                 if ((length == 0))
                 {
                     // When this collection is empty, the array is sized exactly to the incoming

@@ -83,6 +83,10 @@ namespace TalreLio.CodeObjectModel.Reflection
                 {
                     return;
                 }
+                if ((newItems == array))
+                {
+                    newItems = ((IStatement[])(newItems.Clone()));
+                }
                 if ((length == 0))
                 {
                     // When this collection is empty, the array is sized exactly to the incoming
