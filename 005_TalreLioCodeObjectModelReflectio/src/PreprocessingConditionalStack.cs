@@ -73,9 +73,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 		/// </summary>
 		public PpConditional Peek()
 		{
-			if (count > 0) {
-				// Once top has gone below zero, Peek sets it back to 0 and returns the first slot
-				// again.
+			if (top >= 0) {
+				// Only reached while top is at least zero, so the reset below does not apply.
 				if ((top == -1) && (array.Length > 0) && (array[0] != null)) {
 					top = 0;
 				}
@@ -105,7 +104,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 		/// </summary>
 		public PpConditional Pop()
 		{
-			if (count > 0) {
+			if (top >= 0) {
 				// The popped slot is not cleared, so the array still holds a reference to the
 				// item.
 				return array[top--];
