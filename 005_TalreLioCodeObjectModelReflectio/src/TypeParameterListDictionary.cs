@@ -236,13 +236,14 @@ namespace TalreLio.CodeObjectModel.Reflection
 			}
 
 			string insSensetiveKey = key.ToUpper(System.Globalization.CultureInfo.CurrentCulture);
-			// A case-insensitive removal still removes by the exact key from the case-sensitive
-			// map, so a key that differs in case leaves a stale case-sensitive entry.
+			// A case-insensitive removal takes the stored item's own key for the case-sensitive
+			// map, so the matching case-sensitive entry is removed as well.
 			int index = isCaseSensitive ? this.caseSenstiveKeys[key] :
 				this.caseInsensitiveKeys[insSensetiveKey];
 
 			if (index >= 0)
 			{
+				string sensitiveKey = (isCaseSensitive || this.items[index] == null) ? key : this.items[index].Key;
 				int i = this.items.Length;
 				ITypeParameter[] newList = new ITypeParameter[i];
 
@@ -264,7 +265,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 
 				if (this.caseSenstiveKeys != null)
 				{
-					this.caseSenstiveKeys.Remove(key);
+					this.caseSenstiveKeys.Remove(sensitiveKey);
 				}
 
 				if (this.caseInsensitiveKeys != null)
