@@ -84,7 +84,7 @@ namespace TalreLio.WinForms.Controls
                 {
                     // The ';' can be anywhere further on. Whatever single character follows the
                     // digits is skipped as the terminator.
-                    if ((Strings.Mid(sText, i, 2) == "&#") & Strings.InStr(i, sText, ";", CompareMethod.Binary) > 0)
+                    if ((Strings.Mid(sText, i, 2) == "&#") & Strings.InStr(i, sText, ";", CompareMethod.Binary) > 0 & Information.IsNumeric(Strings.Mid(sText, i + 2, 1)))
                     {
                         i = checked((short)(i + 2));
                         int s = 0;
