@@ -81,8 +81,9 @@ namespace TalreLio.WinForms.Controls
             // Skip the segments scrolled out of view, keeping their font state
             if (!measure & index < segmentCount)
             {
-                // The loop still applies Font and FontEnd from the hidden segments, so the first
-                // visible segment is painted in the font that was in effect where it starts.
+                // The loop still applies Font, FontEnd, style and heading tags from the hidden
+                // segments, so the first visible segment is painted in the font that was in effect
+                // where it starts.
                 while (segments[index].Bottom < scrollOffset)
                 {
                     switch (segments[index].Kind)
@@ -99,14 +100,50 @@ namespace TalreLio.WinForms.Controls
                             ResetColor();
                             fontSize = defaultFontSize;
                             break;
+                        case ElementKind.Bold:
+                            SetFontStyle(currentFont.Style | FontStyle.Bold);
+                            break;
+                        case ElementKind.BoldEnd:
+                            SetFontStyle(currentFont.Style ^ FontStyle.Bold);
+                            break;
+                        case ElementKind.Italic:
+                            SetFontStyle(currentFont.Style | FontStyle.Italic);
+                            break;
+                        case ElementKind.ItalicEnd:
+                            SetFontStyle(currentFont.Style ^ FontStyle.Italic);
+                            break;
+                        case ElementKind.Underline:
+                            SetFontStyle(currentFont.Style | FontStyle.Underline);
+                            break;
+                        case ElementKind.UnderlineEnd:
+                            SetFontStyle(currentFont.Style ^ FontStyle.Underline);
+                            break;
+                        case ElementKind.Heading1:
+                            ChangeFont(currentFont.Name, segments[index].FontSize);
+                            SetFontStyle(currentFont.Style | FontStyle.Bold);
+                            lineHeight = baseIndent + 4;
+                            indentStep = (int)Math.Round(MeasureText(g, "W") * 2f);
+                            break;
+                        case ElementKind.Heading2:
+                        case ElementKind.Heading3:
+                            ChangeFont(currentFont.Name, segments[index].FontSize);
+                            break;
+                        case ElementKind.Heading1End:
+                        case ElementKind.Heading2End:
+                        case ElementKind.Heading3End:
+                            ChangeFont(currentFont.Name, fontSize);
+                            if (segments[index].Kind == ElementKind.Heading1End)
+                                SetFontStyle(currentFont.Style ^ FontStyle.Bold);
+                            lineHeight = baseIndent + 4;
+                            indentStep = (int)Math.Round(MeasureText(g, "W") * 2f);
+                            break;
                     }
 
                     index++;
-                    // This loop stops only once index has moved past segmentCount, which means the
-                    // reads below can reach one slot beyond the last laid-out segment when every
-                    // segment lies above the scroll offset.
-                    if (index > segmentCount)
-                        break;
+                    // Once index reaches segmentCount every segment lies above the scroll offset,
+                    // so nothing is left to paint.
+                    if (index >= segmentCount)
+                        return;
                 }
 
                 // Painting resumes at the first segment not wholly above the scroll offset, using
@@ -273,7 +310,8 @@ namespace TalreLio.WinForms.Controls
                             if (!measure)
                                 break;
                             lists[listLevel, 0] = 0;
-                            listLevel--;
+                            if (listLevel > 0)
+                                listLevel--;
                             // The indent is clamped at zero so that an extra closing list tag
                             // cannot push text left of the margin.
                             indent = indent - indentStep < 0 ? 0 : indent - indentStep;
@@ -330,7 +368,7 @@ namespace TalreLio.WinForms.Controls
                                 posX = (int)Math.Round(posX + MeasureText(g, Strings.Chr(149) + "  "));
                             }
 
-                            lineIndent = posX;
+                            lineIndent = posX - leftEdge;
                             break;
                         case ElementKind.Table:
                             // The level is clamped at zero because it indexes tables. It rises on
@@ -538,10 +576,11 @@ namespace TalreLio.WinForms.Controls
                             break;
                         case ElementKind.FontEnd:
                             ResetFont();
+                            ResetColor();
                             fontSize = defaultFontSize;
                             // The painting pass uses a different order from the scroll skip above.
-                            // There, Font resets the line height and step, and FontEnd also resets
-                            // the colour. Changing one path without the other can shift lines.
+                            // There, Font resets the line height and step instead of FontEnd.
+                            // Changing one path without the other can shift lines.
                             lineHeight = baseIndent + 4;
                             indentStep = (int)Math.Round(MeasureText(g, "W") * 2f);
                             break;
@@ -606,10 +645,10 @@ namespace TalreLio.WinForms.Controls
 
                             // The heading font is replaced by the size saved from the last Font
                             // tag, or the default. Exclusive-or removes the bold added by Heading
-                            // 1, and for Heading 2 or 3, which never set bold, it adds bold
-                            // instead.
+                            // 1. Heading 2 and 3 never set bold, so their style is left as it is.
                             ChangeFont(currentFont.Name, fontSize);
-                            SetFontStyle(currentFont.Style ^ FontStyle.Bold);
+                            if (segments[index].Kind == ElementKind.Heading1End)
+                                SetFontStyle(currentFont.Style ^ FontStyle.Bold);
                             lineHeight = baseIndent + 4;
                             indentStep = (int)Math.Round(MeasureText(g, "W") * 2f);
                             break;
