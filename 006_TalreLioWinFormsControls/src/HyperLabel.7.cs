@@ -423,10 +423,11 @@ namespace TalreLio.WinForms.Controls
                 // ToHfont makes a GDI font handle that has to be freed with DeleteObject, done in
                 // the finally block together with releasing the device context.
                 IntPtr hFont = defaultFont.ToHfont();
+                IntPtr oldFont = IntPtr.Zero;
 
                 try
                 {
-                    NativeMethods.SelectObject(DC, hFont);
+                    oldFont = NativeMethods.SelectObject(DC, hFont);
                     NativeMethods.SetTextColor(DC, backColorValue);
                     // Mode 1 is TRANSPARENT, so the text does not fill its cell background.
                     NativeMethods.SetBkMode(DC, 1);
@@ -434,6 +435,10 @@ namespace TalreLio.WinForms.Controls
                 }
                 finally
                 {
+                    if (oldFont != IntPtr.Zero)
+                    {
+                        NativeMethods.SelectObject(DC, oldFont);
+                    }
                     NativeMethods.SafeNativeMethods.DeleteObject(hFont);
                     Graphical.ReleaseHdc(DC);
                 }
@@ -460,6 +465,7 @@ namespace TalreLio.WinForms.Controls
             float @return = default;
             IntPtr DC;
             IntPtr hFont;
+            IntPtr oldFont = IntPtr.Zero;
             CharacterRange[] cr;
             StringFormat sv;
             RectangleF R, rc1, rc2;
@@ -472,7 +478,7 @@ namespace TalreLio.WinForms.Controls
                 hFont = defaultFont.ToHfont();
                 try
                 {
-                    NativeMethods.SelectObject(DC, hFont);
+                    oldFont = NativeMethods.SelectObject(DC, hFont);
                     NativeMethods.SetTextColor(DC, backColorValue);
                     NativeMethods.SetBkMode(DC, 1);
                     ss = NativeMethods.GetTextExtentPoint32(DC, Text);
@@ -481,6 +487,10 @@ namespace TalreLio.WinForms.Controls
                 }
                 finally
                 {
+                    if (oldFont != IntPtr.Zero)
+                    {
+                        NativeMethods.SelectObject(DC, oldFont);
+                    }
                     NativeMethods.SafeNativeMethods.DeleteObject(hFont);
                     Graphical.ReleaseHdc(DC);
                 }
