@@ -250,7 +250,7 @@ namespace TalreLio.WinForms.Controls
 						// Every comparison uses Binary mode, so entity names must be lower case;
 						// "&LT;" is not converted.
 						this.caption = Strings.Replace(Strings.Replace(value, "\n", " ", 1, -1, CompareMethod.Binary), "\r", " ", 1, -1, CompareMethod.Binary);
-						this.GetHtmlPictureBox().BackColor = HyperLabel.defaultColor;
+						this.GetHtmlPictureBox().BackColor = base.BackColor;
 						this.dpiX = Information.RGB(0, 0, 0);
 						this.dpiY = Information.RGB(255, 255, 255);
 						this.ApplyFontSettings();
