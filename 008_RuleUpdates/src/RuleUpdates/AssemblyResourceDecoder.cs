@@ -180,7 +180,7 @@ namespace RuleUpdates {
                                 AssemblyResourceDecoder.inflateStream.Write(buffer, 0, count);
                             }
                         }
-                        while ((count >= bufferSize));
+                        while ((count > 0));
                         result = AssemblyResourceDecoder.inflateStream;
                     }
                     catch (Exception) {
