@@ -333,6 +333,7 @@ namespace RuleUpdates
 
                                         wizard.UpdateInfo = versionInfo;
                                         wizard.ForceNextScreen();
+                                        return;
                                     }
 
                                     if (newVersionText.Length == 0)
