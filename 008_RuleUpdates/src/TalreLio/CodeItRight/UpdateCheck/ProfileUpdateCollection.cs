@@ -419,6 +419,8 @@ namespace TalreLio.CodeItRight.UpdateCheck
 		{
              // Searches the whole backing array, including unused null slots beyond _count, so
              // searching for null can match spare capacity.
+             if (_internalArray == null)
+                 return -1;
              return System.Array.IndexOf(_internalArray, rule);
 		}
 
@@ -682,12 +684,12 @@ namespace TalreLio.CodeItRight.UpdateCheck
                 }
             }
             /// <summary>
-            /// ObjectCompare is not restored here, so a deserialized Sorter has a null comparer and
-            /// Compare throws until one is set.
+            /// ObjectCompare is not stored, so a new comparer is created here on load.
             /// </summary>
             protected Sorter(SerializationInfo info, StreamingContext context)
             {
                 this.ColumnToSort = info.GetString("ColumnToSort");
+                this.ObjectCompare = new System.Collections.CaseInsensitiveComparer();
             }
             public void GetObjectData(SerializationInfo info, StreamingContext context)
             {
