@@ -325,7 +325,8 @@ namespace TalreLio.CodeItRight.RulesEngine
         {
             // Fills _ruleInstances from the profile document first, so the key loop below reflects
             // the settings stored in the file or built-in resource.
-            this.RefreshIfBuiltIn();
+            if (!_isBuiltInProfile)
+                this.RefreshIfBuiltIn();
 
             RuleService ruleService = ServiceManager.Services.GetService(typeof(IRuleService)) as RuleService;
 
@@ -662,7 +663,7 @@ namespace TalreLio.CodeItRight.RulesEngine
                 }
 
                 // A read-only target file is left untouched with no error raised.
-                if (!this.IsReadOnly)
+                if (!(File.Exists(path) && (File.GetAttributes(path) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly))
                 {
                     doc.Save(path);
                 }
