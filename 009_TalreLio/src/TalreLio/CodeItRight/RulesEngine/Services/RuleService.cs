@@ -156,11 +156,15 @@ namespace TalreLio.CodeItRight.RulesEngine.Services
 			{
 				IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 				// The property holds the instant-review profile name, and the built-in profile
-				// name is the default. A name missing from Profiles leaves profile null.
+				// name is the default. A name missing from Profiles uses the current profile.
 				string sIRProfileName = propertyService.GetProperty("InstantReviewProfile", "[Built-in] TalreLio Instant Review Profile");
 				if (sIRProfileName != null)
 				{
 					profile = profileService.Profiles[sIRProfileName];
+				}
+				if (profile == null)
+				{
+					profile = profileService.CurrentProfile;
 				}
 			}
 
@@ -738,10 +742,9 @@ namespace TalreLio.CodeItRight.RulesEngine.Services
 			}
 			catch (Exception loadException)
 			{
-				// GetAssemblyName can throw here as well, for example on a file that is not an
-				// assembly. That exception leaves this method.
-				AssemblyName assemblyNameObject = AssemblyName.GetAssemblyName(strAssemblyName);
-				UnhandledExceptionManager.LogHandler("LoadFile->Failed to load assembly:" + assemblyNameObject.FullName + ", path:" + strAssemblyName);
+				// The assembly name is the one read by Load, or null if it could not be read,
+				// for example on a file that is not an assembly.
+				UnhandledExceptionManager.LogHandler("LoadFile->Failed to load assembly:" + sAssemblyFileName + ", path:" + strAssemblyName);
 				IHandledExceptionService loadExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
 				loadExceptionService.LogExceptionHandler(loadException);
 			}
