@@ -844,10 +844,10 @@ namespace App
                         }
                     }
 
-                    // Text without any line break is returned as a single line.
-                    if (lineStart == 0 && length > 0)
+                    // Text after the last line break, or text without any line break, is returned as a line.
+                    if (lineStart < length)
                     {
-                        textLines.Add(regionText);
+                        textLines.Add(regionText.Substring(lineStart));
                     }
                 }
             }
