@@ -322,8 +322,13 @@ namespace App
 	}
 	}
 									}
-									return _FileInfo.FullName;
+									return FullNameOf(_FileInfo);
 							  }
+						}
+
+						private static string FullNameOf(FileInfo file)
+						{
+							  return file == null ? null : file.FullName;
 						}
 #endregion
 #region Object implementation
@@ -335,13 +340,13 @@ namespace App
 									// Paths compare without regard to case, matching the hash
 									// below. Equal entries must hash alike for set and dictionary
 									// lookups.
-									return (string.Compare(withPath._FileInfo.FullName, _FileInfo.FullName, true) == 0);
+									return (string.Compare(FullNameOf(withPath._FileInfo), FullNameOf(_FileInfo), true) == 0);
 							  }
 							  return false;
 						}
 						public override int GetHashCode()
 						{
-							  return StringComparer.CurrentCultureIgnoreCase.GetHashCode(_FileInfo.FullName);
+							  return _FileInfo == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(_FileInfo.FullName);
 						}
 #endregion
 #region ISingleTextLine members
@@ -361,7 +366,7 @@ namespace App
 							  {
 									return 0;
 							  }
-							  return string.Compare(_FileInfo.FullName, list._FileInfo.FullName, true);
+							  return string.Compare(FullNameOf(_FileInfo), FullNameOf(list._FileInfo), true);
 						}
 
 						void ISingleTextLine.Read(System.IO.StreamReader reader)
