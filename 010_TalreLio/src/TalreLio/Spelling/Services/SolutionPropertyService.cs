@@ -725,6 +725,8 @@ namespace TalreLio.Spelling.Services
             {
                 _lookupIgnoredExtensions.Clear();
                 _lookupIgnoredFiles.Clear();
+                _helpConfigurations = null;
+                _ignoreFilePatterns = null;
 
                 if (settingsFile.Exists)
                 {
@@ -1060,7 +1062,7 @@ namespace TalreLio.Spelling.Services
                                     // type "bool" give the line  <Foo description="d"
                                     // type="bool">True</Foo>. Empty description or type attributes
                                     // are left out.
-                                    streamWriter.WriteLine(string.Format("  <{0}{2}>{1}</{0}>", key, _generalProperties[key].Value, sb.ToString()));
+                                    streamWriter.WriteLine(string.Format("  <{0}{2}>{1}</{0}>", key, System.Security.SecurityElement.Escape(_generalProperties[key].Value), sb.ToString()));
                                 }
                             }
                             streamWriter.WriteLine("</GeneralProperties>");
@@ -1139,12 +1141,12 @@ namespace TalreLio.Spelling.Services
                                 catch (Exception ex1)
                                 {
                                     UnhandledExceptionManager.LogExceptionHandler("SolutionPropertyService.GetSolutionSettingsFile: ", ex1);
-                                    directoryName = Path.GetDirectoryName(solutionFile);
+                                    return Path.Combine(Path.GetDirectoryName(solutionFile), tmpfile);
                                 }
                             }
                         }
 
-                        // With the option on, the .vs folder is used even if the move above
+                        // With the option on, the .vs folder is used unless the move above
                         // failed.
                         directoryName = hiddenFolder;
                     }
