@@ -19,7 +19,7 @@ namespace TalreLio.Spelling
     {
       get
       {
-        if (this.End.Line <= this.Start.Line)
+        if (this.End.Line < this.Start.Line)
           return 0U;
         uint num = 0U;
         uint line = this.Start.Line;
