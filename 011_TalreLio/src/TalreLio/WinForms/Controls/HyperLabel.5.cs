@@ -123,21 +123,23 @@ namespace TalreLio.WinForms.Controls
                             break;
                         case ItemState.FontEnd:
                             ApplyFont();
-                            RestoreTextColor();
                             fontSize = defaultFontSize;
                             break;
                     }
                     index++;
-                    if (index > nodeCount)
+                    if (index >= nodeCount)
                     {
                         break;
                     }
                 }
                 // Drawing resumes from the first visible node's stored layout position. Its indent
                 // is recovered from its left edge minus the 4-pixel page margin.
-                x = nodes[index].Left;
-                indent = nodes[index].Left - 4;
-                y = nodes[index].Top - scrollOffset;
+                if (index < nodeCount)
+                {
+                    x = nodes[index].Left;
+                    indent = nodes[index].Left - 4;
+                    y = nodes[index].Top - scrollOffset;
+                }
             }
 
             for (; index < nodeCount; index++)
@@ -697,9 +699,9 @@ namespace TalreLio.WinForms.Controls
                                 // set.
                                 if (defaultFont.Style != FontStyle.Regular)
                                 {
-                                    SetFontStyle(defaultFont.Style ^ FontStyle.Underline);
-                                    underlinePending = false;
+                                    SetFontStyle(defaultFont.Style & ~FontStyle.Underline);
                                 }
+                                underlinePending = false;
                                 RestoreTextColor();
                                 // hyperlinkIndex is -1 after each link closes. The text code
                                 // relies on that to tell whether it is inside a link.
