@@ -117,6 +117,7 @@ namespace TalreLio.WinForms.Controls
             }
             this.DrawLine(graphics, left, top, right, top);
             this.DrawLine(graphics, left, top, left, bottom);
+            this.RestoreTextColor();
             if (highlighted)
             {
                 if (this.GetHtmlPictureBox().BackColor.ToArgb() == Color.Black.ToArgb())
@@ -136,9 +137,9 @@ namespace TalreLio.WinForms.Controls
             // The bottom line runs one pixel past the right edge so that the corner pixel is
             // filled.
             this.DrawLine(graphics, left, bottom, checked(right + 1), bottom);
-            // SetTextColor pushed a colour on every call, so restoring the saved value directly
-            // leaves those pushed entries on the stack.
-            this.SetTextColor(Color.FromArgb(savedColor));
+            // Each SetTextColor call is paired with RestoreTextColor, which returns to the colour
+            // that was current on entry.
+            this.RestoreTextColor();
         }
 
         public void BuildHierarchy()
