@@ -135,8 +135,8 @@ namespace CommandLine {
 			try {
 				int length = args.Length;
 				// This pre-scan runs before anything is printed, so quiet mode can detach the
-				// console before the banner appears. It stops at the first argument that is a
-				// quiet or StyleCop switch, so only that first match sets its flag here.
+				// console before the banner appears. It scans every argument, so both the quiet
+				// and StyleCop switches set their flags here.
 				for (int i = 0; i < length; i++) {
 					string key = args[i].Trim();
 					if ((string.Compare(key, "/q", true, CultureInfo.InvariantCulture) == 0) || (string.Compare(key, "/quiet", true, CultureInfo.InvariantCulture) == 0) || (string.Compare(key, "-q", true, CultureInfo.InvariantCulture) == 0) || (string.Compare(key, "-quiet", true, CultureInfo.InvariantCulture) == 0)) {
@@ -146,7 +146,7 @@ namespace CommandLine {
 						// makes every later Print a no-op.
 						bool flag = CommandLineProgram.FreeConsole();
 						bool flag2 = CommandLineProgram.CloseWindow(consoleWindow);
-						break;
+						continue;
 					} else {
 						if (string.Compare(key, "/l", true, CultureInfo.InvariantCulture) != 0) {
 							if (string.Compare(key, "/runStyleCop", true, CultureInfo.InvariantCulture) != 0) {
@@ -161,7 +161,7 @@ namespace CommandLine {
 						// arguments hit the continue above.
 						gRunStyleCop = true;
 					}
-					break;
+					continue;
 				}
 				Assembly asm = Assembly.GetAssembly(typeof(CommandLineProgram));
 				AssemblyProductAttribute[] products = ((AssemblyProductAttribute[])asm.GetCustomAttributes(typeof(AssemblyProductAttribute), false));
