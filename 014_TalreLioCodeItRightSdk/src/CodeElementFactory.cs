@@ -438,7 +438,8 @@ namespace TalreLio.CodeItRight.Sdk
                 {
                     IScriptFunction parent = GetJavaScriptFunction(functionInfo.ParentFunction);
 
-                    if (parent != null && parent.InnerFunctions != null)
+                    if (parent != null && parent.InnerFunctions != null &&
+                        functionInfo.Index >= 0 && functionInfo.Index < parent.InnerFunctions.Count)
                     {
                         IScriptFunction innerFunc = parent.InnerFunctions[functionInfo.Index];
 
@@ -452,7 +453,8 @@ namespace TalreLio.CodeItRight.Sdk
                 {
                     IProjectFile pf = GetProjectFile(functionInfo.ProjectFile);
 
-                    if (pf != null && pf.Script != null && pf.Script.Functions != null)
+                    if (pf != null && pf.Script != null && pf.Script.Functions != null &&
+                        functionInfo.Index >= 0 && functionInfo.Index < pf.Script.Functions.Count)
                     {
                         IScriptFunction func = pf.Script.Functions[functionInfo.Index];
 
@@ -1486,11 +1488,11 @@ namespace TalreLio.CodeItRight.Sdk
                             IMember item = memberSubCol[i];
 
                             // A candidate passes when exactly one side is an explicit interface
-                            // implementation, or when both are and the interface types match. When
-                            // neither side is explicit, this test is false, so plain overloads
-                            // that are still tied here are never returned.
+                            // implementation, when neither is, or when both are and the interface
+                            // types match.
                             if (item != null && memberInfo != null &&
-                                (((item.ExplicitDeclarationInterfaceType != null) && (memberInfo.ExplicitInterfaceImplementationType == null)) ||
+                                (((item.ExplicitDeclarationInterfaceType == null) && (memberInfo.ExplicitInterfaceImplementationType == null)) ||
+                                 ((item.ExplicitDeclarationInterfaceType != null) && (memberInfo.ExplicitInterfaceImplementationType == null)) ||
                                  ((item.ExplicitDeclarationInterfaceType == null) && (memberInfo.ExplicitInterfaceImplementationType != null)) ||
                                 ((item.ExplicitDeclarationInterfaceType != null) && (memberInfo.ExplicitInterfaceImplementationType != null) &&
                                  (CompareReturnTypes(memberInfo.ExplicitInterfaceImplementationType, item.ExplicitDeclarationInterfaceType, isCaseSensitive)))))
