@@ -209,9 +209,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 									if(language == ProjectLanguage.CSharp)
 									{
 										// Lines already prefixed in the other language have only
-										// the leading marker swapped; the IndexOf-free replace
-										// below matches only within the first marker-length
-										// characters.
+										// the leading marker swapped, after any indentation.
 										if(aSplittedString.Trim().StartsWith("'''"))
 											splitStrings[splitStringIndex] = ReplaceComment(aSplittedString,
 												"'''", "///");
@@ -239,13 +237,15 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 		}
 
 		/// <summary>
-		/// Replaces only within the first oldCommentString.Length characters, so indented lines
-		/// keep the marker unchanged; "  '''x" stays as it is.
+		/// Replaces only the first occurrence of oldCommentString, so indented lines keep their
+		/// indentation.
 		/// </summary>
 		private static string ReplaceComment(string content, string oldCommentString, string newCommentString)
 		{
 			StringBuilder sb = new StringBuilder(content);
-			sb.Replace(oldCommentString, newCommentString, 0, oldCommentString.Length);
+			int markerIndex = content.IndexOf(oldCommentString, StringComparison.Ordinal);
+			if(markerIndex >= 0)
+				sb.Replace(oldCommentString, newCommentString, markerIndex, oldCommentString.Length);
 			return sb.ToString();
 		}
 
