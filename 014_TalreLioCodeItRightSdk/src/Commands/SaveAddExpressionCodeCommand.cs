@@ -68,6 +68,11 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 			bool insertOnNewLine) : this(expression, memberText)
 		{
 			_insertAfter = insertAfter;
+			if(insertAfter)
+			{
+				_regionToInsert.StartLine = _regionToInsert.EndLine = expression.Region.EndLine;
+				_regionToInsert.StartColumn = _regionToInsert.EndColumn = expression.Region.EndColumn;
+			}
 			_insertOnNewLine = insertOnNewLine;
 		}
 		#endregion //Constructors
@@ -91,8 +96,8 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 					EditPoint endPoint = textDocument.StartPoint.CreateEditPoint();
 					endPoint.MoveToLineAndOffset(region.EndLine, region.EndColumn);
 					
-					// Inserting after uses the region's end, but the region was collapsed to the
-					// start in the constructor, so both points stay at the expression start.
+					// Inserting after uses the region's end, which the constructor collapsed to the
+					// expression's end point.
 					if(_insertAfter)
 					{
 						startLine = region.EndLine;
