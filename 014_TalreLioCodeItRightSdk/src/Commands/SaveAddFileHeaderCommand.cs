@@ -163,13 +163,13 @@ namespace TalreLio.CodeItRight.Sdk.Commands
               if (firstComment.Region.EndLine - firstComment.Region.StartLine <= 1)
               {
                 // Create long multiple string header (line by line comments)
-                for (int i = 1; i < commentsCount; i++)
+                for (int i = 0; i < commentsCount; i++)
                 {
                   IComment nextComment = comments[i];
                   // The run ends at the first comment that is not on the line right after the
                   // previous one.
-                  if (nextComment == null || nextComment.Region == null ||
-                      firstCommentEndLine + 1 != nextComment.Region.StartLine)
+                  if (i > 0 && (nextComment == null || nextComment.Region == null ||
+                      firstCommentEndLine + 1 != nextComment.Region.StartLine))
                   {
                     break;
                   }
@@ -338,13 +338,12 @@ namespace TalreLio.CodeItRight.Sdk.Commands
     }
 
     /// <summary>
-    /// Replaces only the first occurrence, and only when it starts at index 0. A marker that
-    /// follows indentation is left unchanged.
+    /// Replaces only the first occurrence, after any indentation, which is kept.
     /// </summary>
     private static string ReplaceComment(string content, string oldCommentString, string newCommentString)
     {
       StringBuilder strBld = new StringBuilder(content);
-      strBld.Replace(oldCommentString, newCommentString, 0, oldCommentString.Length);
+      strBld.Replace(oldCommentString, newCommentString, content.IndexOf(oldCommentString, StringComparison.Ordinal), oldCommentString.Length);
       return strBld.ToString();
     }
     #endregion
