@@ -171,7 +171,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 			// The flags are checked in order: base constructor call, then start, then end, then
 			// before/after statements.
 			IMethod method = this._member as IMethod;
-			ProjectLanguage language = method.ProjectFile.Project.Language;
+			ProjectLanguage language = this._member.ProjectFile.Project.Language;
 			IRegion regionToReplace = null;
 			if(this._addToBaseConstructorCall)
 			{
@@ -330,6 +330,8 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 		private IRegion GetNewCodeBlockRegionAtEnd(IMethod method, ProjectLanguage language)
 		{
 			IRegion regionToReplace = null;
+			if(method == null)
+				return regionToReplace;
 			if(language.Equals(ProjectLanguage.CSharp))
 			{
 				regionToReplace = method.Block.Region.Clone();
