@@ -59,6 +59,8 @@ namespace TalreLio.CodeItRight.Sdk.Commands
     {
       // Needs a return type region, which the constructor sets only when every identifier region
       // was present.
+      if (_returnTypeRegion == null)
+        return;
       int startLine = _returnTypeRegion.StartLine;
       int startColumn = _returnTypeRegion.StartColumn;
       int endLine = _returnTypeRegion.EndLine;
