@@ -130,8 +130,11 @@ namespace TalreLio.CodeItRight.Sdk.Commands
         textDocument = SaveDocumentIDEHelperDecoratorProxy.GetOpenedTextDocument(_projectFile);
         try
         {
-          AddPropertyInIDEDocument(_projectFile, textDocument, ref documentWasChanged);
-          MakeFieldPrivate(_projectFile, textDocument, ref documentWasChanged);
+          if (textDocument != null)
+          {
+            AddPropertyInIDEDocument(_projectFile, textDocument, ref documentWasChanged);
+            MakeFieldPrivate(_projectFile, textDocument, ref documentWasChanged);
+          }
         }
         finally
         {
