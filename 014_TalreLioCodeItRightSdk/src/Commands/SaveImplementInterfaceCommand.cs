@@ -151,9 +151,10 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                MemberModifiers methodModifiers = tmpModifiers;
 
                // Visual Basic only: if the target type already has a member of the same name
-               // marked Overloads, the generated method gets Overloads too. This relies on
-               // classType being non-null, which the code assumes for Visual Basic projects.
-               if (_projectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
+               // marked Overloads, the generated method gets Overloads too. This is checked
+               // only when classType is non-null.
+               if (_projectFile.Project.Language.Equals(ProjectLanguage.VisualBasic) &&
+                   classType != null)
                {
                   MemberCollection members = classType.SearchMembers(method.Name);
 
