@@ -49,7 +49,8 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             // with root "Root" becomes "A.B". Choosing exactly the root leaves _newNamespaceName
             // empty, which means no namespace block is emitted. StartsWith here is
             // culture-sensitive and case-sensitive.
-            if ((rootNamespace.Length > 0) && namespaceName.StartsWith(rootNamespace))
+            if ((rootNamespace.Length > 0) && (namespaceName.Equals(rootNamespace) ||
+                namespaceName.StartsWith(rootNamespace + ".")))
             {
                 if (!namespaceName.Equals(rootNamespace))
                     _newNamespaceName = namespaceName.Substring(rootNamespace.Length + 1);
@@ -386,11 +387,12 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                     // The new name counts as equal if it matches the old full namespace or its
                     // tail. For example, new "Utils" against old "Root.Utils" matches, and the
                     // type is then lifted out of its enclosing class into the same namespace.
-                    // Substring throws if _newNamespaceName is longer than _oldFullNamespaceName.
+                    // The tail is compared only when _newNamespaceName is no longer than _oldFullNamespaceName.
                     if (String.Compare(_newNamespaceName, _oldFullNamespaceName, false,
-                            CultureInfo.InvariantCulture) == 0 || String.Compare(_newNamespaceName,
+                            CultureInfo.InvariantCulture) == 0 ||
+                            (_newNamespaceName.Length <= _oldFullNamespaceName.Length && String.Compare(_newNamespaceName,
                             _oldFullNamespaceName.Substring(_oldFullNamespaceName.Length - _newNamespaceName.Length),
-                            false, CultureInfo.InvariantCulture) == 0)
+                            false, CultureInfo.InvariantCulture) == 0))
                     {
                         IRegion typeRegion = GetTypeRegion();
                         // The two leading newlines separate the moved type from the closing brace
@@ -472,13 +474,13 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                 EnvDTE.ProjectItem newProjectItem = null;
                 try
                 {
-                    // A failure to add the item is ignored here. It is picked up again by the
-                    // polling lookup below.
+                    // A failure to add the item is passed on to the caller.
                     newProjectItem = projectService.AddProjectItemFromFile(
                         _currentProjectFile.Project, _destinationFileName, false) as EnvDTE.ProjectItem;
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 finally { MemoryUtilProxy.ReleaseComObject(ref newProjectItem); }
             }
@@ -490,8 +492,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                 _currentProjectFile.Project != null ? _currentProjectFile.Project.Name : null, _destinationFileName);
             // This loop has no exit except finding the file. It polls every 500 ms while pumping
             // messages, and it waits as long as the project service still returns null for the
-            // destination file, including when the add above threw and the exception was
-            // swallowed.
+            // destination file.
             while (projectFileToProcess == null)
             {
                 System.Threading.Thread.Sleep(500);
