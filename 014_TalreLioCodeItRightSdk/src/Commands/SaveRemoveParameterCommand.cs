@@ -25,8 +25,8 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 		public SaveRemoveParameterCommand (IMethod method, int parameterIndex)
 		  : base ()
 		{
-			// This constructor does not set _projectFileMemberRegionsList, so Run does nothing for
-			// commands built this way.
+			// This constructor does not set _projectFileMemberRegionsList, so Run removes only the
+			// parameter at parameterIndex from the method's declaration for commands built this way.
 			_projectFile = method.ProjectFile;
 
 			_method = method;
@@ -73,6 +73,17 @@ namespace TalreLio.CodeItRight.Sdk.Commands
 							ParseFile (projectFile);
 						}
 					}
+				}
+			}
+			else if (_method != null)
+			{
+				TextDocument textDocument = SaveDocumentIDEHelperDecoratorProxy.GetOpenedTextDocument (_projectFile);
+				if (textDocument != null)
+				{
+					bool documentWasChanged = false;
+					ProcessCommand (textDocument, ref documentWasChanged);
+
+					ParseFile (_projectFile);
 				}
 			}
 		}
