@@ -69,7 +69,7 @@ namespace TalreLio.CodeItRight.Sdk {
     public const string MVCValidateInputAttributeTypeFullName = "System.Web.Mvc.ValidateInputAttribute";
 
     //AspNetHostingPermission
-    public const string AspNetHostingPermissionAttributeTypeFullName = "System.Web.AspNetHostingPermissionAttribute ";
+    public const string AspNetHostingPermissionAttributeTypeFullName = "System.Web.AspNetHostingPermissionAttribute";
 
     //SuppressUnmanagedCodeSecurity
     public const string SuppressUnmanagedCodeSecurityAttributeTypeFullName = "System.Security.SuppressUnmanagedCodeSecurityAttribute";
