@@ -86,6 +86,8 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 			if (solution != null)
 			{
                 IProject project = (IProject)solution.GetProjectByProjectName(_name);
+                if (project == null)
+                    return null;
                 IDictionary assemblyAttributes = project.AssemblyAttributes;
 
                 AttributeSectionCollection items = new AttributeSectionCollection();
@@ -121,6 +123,8 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 			if (solution != null)
 			{
                 IProject project = (IProject)solution.GetProjectByProjectName(_name);
+                if (project == null)
+                    return;
 
 				if (!File.Exists(snkFilePath))
 				{
