@@ -467,8 +467,8 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 		public static void SetModifier(ICodeElementInfo codeElementInfo, MemberInfoModifiers newModifier)
 		{
 			// When the info is neither a member nor a class-like type, decoration stays null and
-			// nothing is saved. A resolved member with a null result from GetMember is not
-			// guarded.
+			// nothing is saved. A member info for which GetMember returns null is skipped the
+			// same way.
 			IDecoration decoration = null;
 			IProjectFile projectFile = null;
 
@@ -479,8 +479,11 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 			if (memberInfo != null)
 			{
 				IMember member = CodeElementFactory.GetMember(memberInfo);
-				projectFile = member.ProjectFile;
-				decoration = member;
+				if (member != null)
+				{
+					projectFile = member.ProjectFile;
+					decoration = member;
+				}
 			}
 
 			#endregion
