@@ -124,11 +124,10 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
             {
                PPRegionCollection ppRegions = compilationUnit.PPRegions;
 
-               // Only a negative index and an empty list are rejected; an index past the end of a
-               // non-empty list is passed to the indexer unchecked.
+               // A negative index, an empty list and an index past the end of the list are rejected.
                if ((ppRegions != null) &&
                    (compilationUnit.PPRegions.Count > 0) &&
-                   (_index >= 0)
+                   (_index >= 0) && (_index < ppRegions.Count)
                   )
                {
                   return (ppRegions[_index]);
