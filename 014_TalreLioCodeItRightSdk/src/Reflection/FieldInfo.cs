@@ -61,9 +61,9 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
                throw (new CirCorrectException("The field has references passed as a ref or out param."));
             }
 
-            // The found references are dropped unless the new property name equals the field's
+            // The found references are dropped when the new property name equals the field's
             // current name. Case is ignored when the member is not case-sensitive.
-            if (String.Compare(Name, propertyName, !((IMemberInfo)this).CaseSensitive, CultureInfo.InvariantCulture) != 0)
+            if (String.Compare(Name, propertyName, !((IMemberInfo)this).CaseSensitive, CultureInfo.InvariantCulture) == 0)
             {
                references = null;
             }
