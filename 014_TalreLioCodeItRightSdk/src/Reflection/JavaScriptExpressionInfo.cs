@@ -181,8 +181,8 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 		}
 
 		/// <summary>
-		/// The index is never compared, so sibling expressions of the same type under the same
-		/// parent compare equal.
+		/// The index is compared, so sibling expressions of the same type under the same
+		/// parent do not compare equal.
 		/// </summary>
 		protected override int CompareTo(IElementInfo elementInfo)
 		{
@@ -205,6 +205,11 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 					{
 						return value;
 					}
+				}
+
+				if(_index != javaScriptExpressionInfo.Index)
+				{
+					return _index.CompareTo(javaScriptExpressionInfo.Index);
 				}
 
 				if(_projectFile != null)
