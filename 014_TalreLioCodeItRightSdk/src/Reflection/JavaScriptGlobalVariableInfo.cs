@@ -28,9 +28,10 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
     public JavaScriptGlobalVariableInfo(IScriptVariable var)
     {
       _name = var.Name;
-      // Reads var.ProjectFileScript before the null check below, so a variable with no script
-      // throws here.
-      _projectFile = CodeElementInfoFactory.GetProjectFileInfo(var.ProjectFileScript.ProjectFile);
+      // A variable with no script keeps a null project file.
+      _projectFile = var.ProjectFileScript != null
+        ? CodeElementInfoFactory.GetProjectFileInfo(var.ProjectFileScript.ProjectFile)
+        : null;
       // Index stays 0 when the script or its variable list is missing, which matches the first
       // variable's index.
       if (var.ProjectFileScript != null && 
