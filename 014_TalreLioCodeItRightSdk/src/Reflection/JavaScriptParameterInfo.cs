@@ -29,9 +29,10 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
     public JavaScriptParameterInfo(IScriptParameter parameter)
     {
       _name = parameter.Name;
-      // Reads parameter.ParentFunction before the null check below, so a parameter without a
-      // parent function throws here.
-      _projectFile = CodeElementInfoFactory.GetProjectFileInfo(parameter.ParentFunction.ProjectFileScript.ProjectFile);
+      // Project file stays null if the parameter has no parent function or script.
+      _projectFile = parameter.ParentFunction != null && parameter.ParentFunction.ProjectFileScript != null
+        ? CodeElementInfoFactory.GetProjectFileInfo(parameter.ParentFunction.ProjectFileScript.ProjectFile)
+        : null;
       _parent = CodeElementInfoFactory.GetJavaScriptFunctionInfo(parameter.ParentFunction);
       // Index stays 0 if the parent or its parameter list is missing.
       if (parameter.ParentFunction != null && 
@@ -47,7 +48,9 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
     public JavaScriptParameterInfo(IScriptParameter parameter, IJavaScriptFunctionInfo parentFunction)
     {
       _name = parameter.Name;
-      _projectFile = CodeElementInfoFactory.GetProjectFileInfo(parameter.ParentFunction.ProjectFileScript.ProjectFile);
+      _projectFile = parameter.ParentFunction != null && parameter.ParentFunction.ProjectFileScript != null
+        ? CodeElementInfoFactory.GetProjectFileInfo(parameter.ParentFunction.ProjectFileScript.ProjectFile)
+        : null;
       _parent = parentFunction;
       if (parameter.ParentFunction != null && 
         parameter.ParentFunction.Parameters != null)
