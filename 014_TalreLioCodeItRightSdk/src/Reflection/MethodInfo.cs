@@ -279,9 +279,20 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
         protected MethodInfo(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
             : base(info, context)
         {
-            // _isConstructor and _isDestructor are neither written nor read here, so after
-            // deserialization both are false.
+            // _isConstructor and _isDestructor stay false when the data does not carry them.
             _parameters = (IParameterInfo[])info.GetValue("_parameters", typeof(IParameterInfo[]));
+
+            foreach (System.Runtime.Serialization.SerializationEntry entry in info)
+            {
+                if (entry.Name == "_isConstructor")
+                {
+                    _isConstructor = Convert.ToBoolean(entry.Value);
+                }
+                else if (entry.Name == "_isDestructor")
+                {
+                    _isDestructor = Convert.ToBoolean(entry.Value);
+                }
+            }
         }
 
         public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
@@ -289,6 +300,8 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
             base.GetObjectData(info, context);
 
             info.AddValue("_parameters", _parameters, typeof(IParameterInfo[]));
+            info.AddValue("_isConstructor", _isConstructor);
+            info.AddValue("_isDestructor", _isDestructor);
         }
 
         #endregion
