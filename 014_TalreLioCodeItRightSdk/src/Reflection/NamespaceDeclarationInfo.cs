@@ -134,14 +134,15 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
           return -1;
         }
 
-        // A null parent here skips the parent check, so a top-level namespace can equal a nested
-        // one with the same name.
+        // A null parent here matches only another top-level namespace with the same name.
         if (_parentNamespaceDeclaration != null) {
           int compare = 
             ((IComparable)_parentNamespaceDeclaration).CompareTo(namespaceInfo2Comp.ParentNamespaceDeclaration);
           if (compare != 0) {
             return compare;
           }
+        } else if (namespaceInfo2Comp.ParentNamespaceDeclaration != null) {
+          return -1;
         }
 
         if (_projectFile != null) {
