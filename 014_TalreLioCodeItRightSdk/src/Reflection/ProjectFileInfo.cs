@@ -276,7 +276,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 					FileUtilityService.GetContentFromFile(clrProjFile.FullName, _builder);
 					int startLinePos = regionInfo.StartLine;
 					int endLinePos = regionInfo.EndLine;
-					int start = -1;
+					int start = startLinePos == 1 ? 0 : -1;
 					int end = -1;
 					int lineCounter = 1;
 					if (_builder.Length > 0) {
@@ -304,9 +304,10 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 									start = i + 1;
 								}
 							}
-							else if (lineCounter == endLinePos) {
+							else if (lineCounter == (endLinePos > startLinePos ? endLinePos : startLinePos + 1)) {
 								// End includes the break character that reaches the end line, so
-								// the last line of the region is left out.
+								// the last line of the region is left out; a one-line region ends
+								// at the break after its line.
 								end = i + 1;
 								break;
 							}
@@ -315,6 +316,8 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 							// A region that runs past the file end is cut at the last character.
 							end = len;
 						}
+						if (start < 0 || end - start < 0)
+							return null;
 						return _builder.ToString(start, end - start);
 					}
 				}
