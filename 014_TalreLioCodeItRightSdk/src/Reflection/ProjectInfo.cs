@@ -27,6 +27,9 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 		[NonSerialized]
 		private String			_fileName		= null;
 
+		// Upper bound on the 500 ms polls that wait for a new file to be registered
+		private const int		MaxProjectFilePollAttempts	= 20;
+
 		/// <summary>
 		/// Initializes an instance of the class from a project
 		/// </summary>
@@ -472,8 +475,9 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 						IProjectFile projectFile = projectService.GetProjectFileByFileName(
 							project.Name, filePath);
 						// Polls every 500 ms, pumping messages, until the parser model picks up
-						// the new file; this never times out if it is never registered.
-						while (projectFile == null)
+						// the new file or the attempt limit is reached.
+						int attempts = 0;
+						while (projectFile == null && attempts++ < MaxProjectFilePollAttempts)
 						{
 							Thread.Sleep(500);
 							Application.DoEvents();
@@ -541,10 +545,10 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 									IProjectFile projectFile = 
 										projectService.GetProjectFileByFileName(dteProject.Name, 
 										assemblyInfoFullPath);
-									// Same unbounded 500 ms poll as AddFile; after it exits
-									// projectFile is never null, so the file is then always
-									// parsed.
-									while (projectFile == null)
+									// Same bounded 500 ms poll as AddFile; projectFile may still
+									// be null after it exits, in which case nothing is parsed.
+									int attempts = 0;
+									while (projectFile == null && attempts++ < MaxProjectFilePollAttempts)
 									{
 										Thread.Sleep(500);
 										Application.DoEvents();
