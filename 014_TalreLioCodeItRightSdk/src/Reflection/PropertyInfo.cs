@@ -60,12 +60,12 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
 
       MemberModifiers memberModifiers;
       IMember founder;
-      // The get method starts from the property's own modifiers; read-only properties toggle
-      // Virtual off by exclusive or.
+      // The get method starts from the property's own modifiers; read-only properties have
+      // ReadOnly cleared, and a virtual property keeps a virtual get method.
       if (((IPropertyBase) property).CanGet == true) {
         memberModifiers = property.Modifiers;
         if (property.IsReadonly == true) {
-          memberModifiers = memberModifiers ^ MemberModifiers.Virtual;
+          memberModifiers = memberModifiers & ~MemberModifiers.ReadOnly;
         }
         
         // For VB.NET a getter may carry its own access modifiers, and when present they replace
