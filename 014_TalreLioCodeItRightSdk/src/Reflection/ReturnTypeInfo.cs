@@ -116,8 +116,11 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
       // or may not be serialized at all (and we cannot resolve it - in the OnDeserialization
       // method call)
       _pointerNestingLevel = (int)info.GetValue("_pointerNestingLevel", typeof(int));
-      // _isNullable is not read back here or written in GetObjectData, so a deserialized instance
-      // reports false.
+      // older serialized data may not contain the nullable flag
+      try {
+        _isNullable = info.GetBoolean("_isNullable");
+      } catch {
+      }
       _arrayDimensions = (int[])info.GetValue("_arrayDimensions", typeof(int[]));      
       _projectFile = (IProjectFileInfo)info.GetValue("_projectFile", typeof(IProjectFileInfo));
       _genericArguments = 
@@ -214,7 +217,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
           unit);
       }
 
-      return _fullyQualifiedName;
+      return FullyQualifiedName;
     }
 
     /// <summary>
@@ -256,6 +259,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
     public void GetObjectData(SerializationInfo info, StreamingContext context) {
       // The type reference is swapped for its changed version before writing, so serialized data
       // follows elements edited since resolution.
+      ResolveType();
       _type = ChangedCodeElementInfoFactory.GetChangedCodeElementInfo(_type) as ITypeInfo;
       info.AddValue("_type", _type, typeof(ITypeInfo));
       info.AddValue("_pointerNestingLevel", _pointerNestingLevel, typeof(int));
@@ -263,6 +267,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
       info.AddValue("_projectFile", _projectFile,  typeof(IProjectFileInfo));
       info.AddValue("_genericArguments", _genericArguments, typeof(IReturnTypeInfo[]));
       info.AddValue("_fullyQualifiedName", _fullyQualifiedName, typeof (string));
+      info.AddValue("_isNullable", _isNullable);
     }
     #endregion
 
@@ -323,10 +328,12 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
           return -1;
         }
 
-        // Once a project file is present its comparison decides the result and generic arguments
-        // are never checked.
+        // Once a project file is present a mismatch in it decides the result.
         if(_projectFile != null) {
-          return ((IComparable)_projectFile).CompareTo(compValue.ProjectFile);
+          int compareProjectFile = ((IComparable)_projectFile).CompareTo(compValue.ProjectFile);
+          if (compareProjectFile != 0) {
+            return compareProjectFile;
+          }
         }
 
 
@@ -456,14 +463,14 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
           }
         }
         
-        // When nothing matches, _type becomes System.Object but _initType is reset so a later call
-        // tries again.
+        // When nothing matches, _type becomes System.Object unless already known, but _initType is
+        // reset so a later call tries again.
         if(type == null) {
           IParserService parserService =
             (IParserService) ServiceManager.Services.GetService(typeof(IParserService));
 
           if(parserService != null) {
-            _type = CodeElementInfoFactory.GetTypeInfo(parserService.GetSystemClass("System.Object", true));        
+            _type = _type ?? CodeElementInfoFactory.GetTypeInfo(parserService.GetSystemClass("System.Object", true));
             _initType = false;
           }
         } else {
