@@ -1279,7 +1279,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
                 if ((targets & RuleTargets.LocalVariable) ==
                         RuleTargets.LocalVariable)
                 {
-                    list.Add(typeof(ILocalConstantInfo));
+                    list.Add(typeof(ILocalVariableInfo));
                 }
 
                 // Check HTML targets
@@ -2140,6 +2140,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 
                                 // case Select..Case Else 
                                 // go from line start to line start + len(Case)
+                                region = statement.Region.Clone();
                                 region.EndColumn = region.StartColumn + 4;
                                 region.EndLine = region.StartLine;
                                 region.EndOffset = region.StartOffset + 4;
