@@ -303,7 +303,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
                     spell.AddWordToShared(_invalidWord);
 				return true;
 			}
-			else if(correctionOptionIndex == _userCorrectOptions.Count + 1)
+			else if(correctionOptionIndex == _userCorrectOptions.Count + (IsAdmin() ? 2 : 1))
 			{
 				// The open-ended entry is selected only for the CanCorrect setter, which opens the
 				// dialog; the previous selection is restored in finally even if the dialog throws.
@@ -311,10 +311,11 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 				SelectedCorrectionIndex = correctionOptionIndex;
 				try
 				{
+					int count = _userCorrectOptions.Count;
 					CanCorrect = true;
 
-					if (correctionOptionIndex + 1 == _userCorrectOptions.Count)
-						return Correct((string)_userCorrectOptions[correctionOptionIndex]);
+					if (_userCorrectOptions.Count == count + 1)
+						return Correct((string)_userCorrectOptions[count]);
 				}
 				finally
 				{
