@@ -101,7 +101,7 @@ namespace TalreLio.CodeItRight.Sdk.T4.Editors
 					}
 
 					// value.ToString() needs a non-null value.
-					Control templateEditor = GuiManagerUtils.GetT4TemplateEditor(edSvc, value.ToString(), defaultText);
+					Control templateEditor = GuiManagerUtils.GetT4TemplateEditor(edSvc, value != null ? value.ToString() : string.Empty, defaultText);
 					
 					try
 					{
