@@ -587,7 +587,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
         /// <summary>
         /// The order of checks decides the result. Critical-with-Everything on the declaring type,
-        /// or SecurityCritical on the member itself, makes the element critical.
+        /// or SecurityCritical on the member or type itself, makes the element critical.
         /// Critical-with-Everything on the assembly also makes it critical. Otherwise, a plain
         /// SecurityCritical or SecurityTransparent attribute on the assembly makes it not critical.
         /// With none of these markings, the result is critical only when explicitlyMarked is false.
@@ -615,21 +615,21 @@ namespace TalreLio.CodeItRight.Sdk.Utils
                     typeInfo = memberInfo.Parent;
                 }
 
-                // For a type, only the case sensitivity and assembly are taken. typeInfo stays
-                // null, so the type's own Everything scope and its own attributes are not checked;
-                // only the assembly rules apply.
+                // For a type, the case sensitivity and assembly are taken, and typeInfo is the type
+                // itself, so its own critical markings are checked before the assembly rules apply.
                 ITypeInfo ti = codeElementInfo as ITypeInfo;
                 if (ti != null && ti.Project != null)
                 {
                     isCaseSensitive = ti.CaseSensitive;
                     assemblyInfo = ti.Project.AssemblyInfo;
+                    typeInfo = ti;
                 }
             }
 
             if (typeInfo != null && IsMarkedSecurityCriticalScopeEverything(typeInfo, isCaseSensitive))
                 return true;
 
-            if (memberInfo != null && RuleUtilities.HasAttribute(memberInfo, "System.Security.SecurityCriticalAttribute",
+            if ((memberInfo != null || codeElementInfo is ITypeInfo) && RuleUtilities.HasAttribute(codeElementInfo, "System.Security.SecurityCriticalAttribute",
                 isCaseSensitive))
             {
                 return true;
@@ -682,11 +682,11 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 
                     if (attributeArguments.Length > 0)
                     {
-                        // The match is ordinal and case-sensitive against lowercase text, so
-                        // "Unrestricted=true" as it is usually written in source does not match.
+                        // The match is ordinal and ignores case, so "Unrestricted=true" as it is
+                        // usually written in source matches.
                         // "unrestricted:=true" covers the named-argument syntax that uses ":=".
-                        if (attributeArguments.IndexOf("unrestricted=true") >= 0
-                            || attributeArguments.IndexOf("unrestricted:=true") >= 0)
+                        if (attributeArguments.IndexOf("unrestricted=true", StringComparison.OrdinalIgnoreCase) >= 0
+                            || attributeArguments.IndexOf("unrestricted:=true", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             return true;
                         }
