@@ -242,7 +242,9 @@ namespace TalreLio.CodeItRight.Rules.Globalization
                                     if (invokeCase == 1) //call of instance method 
                                     {
                                         //check instance (not nullable)
-                                        if (expr.InnerExpressions[0].ReturnType != null && 
+                                        if (expr.InnerExpressions != null && expr.InnerExpressions.Count > 0 &&
+                                            expr.InnerExpressions[0] != null &&
+                                            expr.InnerExpressions[0].ReturnType != null && 
                                             expr.InnerExpressions[0].ReturnType.IsNullable)
                                             return false;
                                     }
