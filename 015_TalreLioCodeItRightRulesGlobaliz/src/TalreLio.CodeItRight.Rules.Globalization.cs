@@ -113,7 +113,7 @@ namespace TalreLio.CodeItRight.Rules.Globalization
 									// as the parameter index, so positions are assumed to line up
 									// with the declared parameters.
 									if (!ShouldBeLocalized(ei, paramIndex, isCaseSensitive, out localizableParameter))
-										return false;
+										continue;
 
 									string literalString = literalStringExpression.ToString();
 									if (!string.IsNullOrEmpty(literalString))
