@@ -85,7 +85,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                     }
 
                     // The options are only as current as the last Check or SetUserOptions call,
-                    // because Check appends without clearing the list.
+                    // because Check refills the list on each call.
                     if (this._userCorrectOptions.Count > 0)
                     {
                         int numberOfOptions = this._userCorrectOptions.Count;
@@ -134,6 +134,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                             // System.Int32 and any unlisted name fall through to the default case
                             // and are not reported.
                             string type = returnTypeInfo.FullyQualifiedName;
+                            this._userCorrectOptions.Clear();
                             switch (type)
                             {
                                 // The options are listed in a fixed order (int, long, short, byte)
