@@ -243,6 +243,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 					if (IsReimplementsInterface(typeInfo, "System.IDisposable", out ITypeInfo implementationType) && typeInfo.CanOverrideDisposeBool())
                     {
 						_options = CorrectOptions.RemoveIDisposableImplementation;
+						_disposeMethodInfo = null;
 
 						return true;
 					}
