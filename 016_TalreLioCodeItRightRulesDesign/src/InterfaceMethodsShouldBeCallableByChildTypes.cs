@@ -511,7 +511,11 @@ namespace TalreLio.CodeItRight.Rules.Design
         // implementation or its body cannot be read.
         private string PrepareNewMemberText(IProjectFileInfo projectFileInfo, ITypeMembersInfo typeInfo, IMemberInfo memberInfo)
         {
-            ProjectInfoLanguage language = projectFileInfo.Project.Language;
+            ProjectInfoLanguage language = ProjectInfoLanguage.CSharp;
+            if (projectFileInfo.Project != null)
+            {
+                language = projectFileInfo.Project.Language;
+            }
             ResourceManager resourceManager = new ResourceManager("TalreLio.CodeItRight.Rules.Design.Resources.Strings", GetType().Assembly);
             StringBuilder propertiesString = new StringBuilder();
             IMember member = CodeElementFactory.GetMember(memberInfo);
@@ -625,7 +629,7 @@ namespace TalreLio.CodeItRight.Rules.Design
         }
 
         // Builds the argument list used to call the new member, for example "(out a, ref b, c)".
-        // Only C# gets out, ref and params keywords. Returns an empty string for a property, so
+        // Only C# gets out and ref keywords. Returns an empty string for a property, so
         // property templates get no parentheses.
         private static string GetParameterText(ProjectInfoLanguage language, IMethod method)
         {
@@ -650,7 +654,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                         }
                         else if (parameter.IsParams)
                         {
-                            resultMethodParameters.Append("params ");
+                            // A params array is passed by name with no keyword at the call site.
                         }
                     }
                     resultMethodParameters.Append(parameter.Name);
