@@ -23,8 +23,8 @@ namespace TalreLio.CodeItRight.Rules.Design
 
         /// <summary>
         /// Which fix the rule offers and describes. Check, IsContainsOnlyStaticMembers and
-        /// Correct_0 overwrite it, so the option list and the texts depend on the last element
-        /// examined.
+        /// Correct_0 overwrite it, so the texts depend on the last element examined; the option
+        /// list recomputes it for the current element.
         /// </summary>
         private enum CorrectOptions : int
         {
@@ -69,6 +69,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                 IClassInfo type = Element as IClassInfo;
                 if (type != null)
                 {
+                    Check(type);
                     IProjectFileInfo[] projectFiles = type.GetProjectFiles();
                     if (projectFiles != null && projectFiles.Length > 0)
                     {
