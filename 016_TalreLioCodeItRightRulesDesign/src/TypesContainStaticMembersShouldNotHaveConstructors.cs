@@ -307,9 +307,9 @@ namespace TalreLio.CodeItRight.Rules.Design
                     IMemberInfo member = members[i];
                     if (member != null)
                     {
-                        // A protected member fails the check before the constructor test runs, so
-                        // a protected constructor never sets the flag below.
-                        if (member.IsProtected)
+                        // A protected instance member other than a constructor fails the check.
+                        if (member.IsProtected && !member.IsStatic
+                            && !(member is IMethodInfo && ((IMethodInfo)member).IsConstructor))
                         {
                             return false;
                         }
