@@ -234,7 +234,7 @@ namespace TalreLio.CodeItRight.Rules.Async
             }
             // Returns null when the walk ends below a non-statement node; Correct_0 then returns
             // false.
-            var iStatement = innerExpression.Parent as IStatement;
+            var iStatement = innerExpression != null ? innerExpression.Parent as IStatement : null;
             if (iStatement != null)
                 return CodeElementInfoFactory.GetStatementInfo(iStatement);
 
