@@ -139,8 +139,8 @@ namespace TalreLio.CodeItRight.Rules.Async
 
 		/// <summary>
 		/// Depth-first search: an await statement ends the search negatively; a return containing
-		/// an await is a hit. Other statements recurse into their children, and awaitFound reflects
-		/// only the last child checked.
+		/// an await is a hit. Other statements recurse into their children, stopping at the first
+		/// child in which an await is found.
 		/// </summary>
 		private bool CheckStatementForAwaitReturn(IStatement statement, out bool awaitFound)
 		{
@@ -166,6 +166,9 @@ namespace TalreLio.CodeItRight.Rules.Async
 				{
 					if (this.CheckStatementForAwaitReturn(statement.Statements[i], out awaitFound))
 						return true;
+
+					if (awaitFound)
+						return false;
 				}
 			}
 
