@@ -322,7 +322,8 @@ namespace TalreLio.CodeItRight.Rules.Security
 			base.Correct(correctionOptionIndex);
 			switch (correctionOptionIndex)
 			{
-				case 0: return this.Correct_0(this.Element);
+				case 0: return (_callerMethod != null && _callerMethod.Parent != null && _callerMethod.Parent.Project != null)
+					? this.Correct_0(this.Element) : this.Correct_1(this.Element);
 				case 1: return this.Correct_1(this.Element);
 			}
 			return false;
