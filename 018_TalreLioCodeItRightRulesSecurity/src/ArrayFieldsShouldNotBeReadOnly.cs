@@ -77,9 +77,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 			IFieldInfo readonlyField = element as IFieldInfo;
 			if (readonlyField != null)
 			{
-				// Only instance readonly fields are reported; static readonly arrays and writable
+				// Only non-private readonly fields are reported; private readonly arrays and writable
 				// array fields pass without a violation.
-				if (readonlyField.IsStatic == false && readonlyField.IsReadonly == true)
+				if ((readonlyField.Modifiers & MemberInfoModifiers.Private) != MemberInfoModifiers.Private && readonlyField.IsReadonly == true)
 				{
 					IReturnTypeInfo fieldReturnType = readonlyField.ReturnType;
 					if (fieldReturnType != null && fieldReturnType.IsArray == true)
@@ -294,7 +294,7 @@ namespace TalreLio.CodeItRight.Rules.Security
 		/// <returns>modifier string for member</returns>
 		private static string GetModifierString(IFieldInfo fieldInfo)
 		{
-			// Anything that is not public or protected internal maps to protected, so the new
+			// Anything that is not public, protected internal or internal maps to protected, so the new
 			// method keeps an accessibility the field had, and private is never used.
 			MemberInfoModifiers modifiers = MemberInfoModifiers.None;
 			if (fieldInfo.IsPublic == true)
@@ -304,6 +304,10 @@ namespace TalreLio.CodeItRight.Rules.Security
 			else if (fieldInfo.IsProtectedInternal == true)
 			{
 				modifiers = MemberInfoModifiers.ProtectedInternal;
+			}
+			else if ((fieldInfo.Modifiers & MemberInfoModifiers.Internal) == MemberInfoModifiers.Internal)
+			{
+				modifiers = MemberInfoModifiers.Internal;
 			}
 			else
 			{
