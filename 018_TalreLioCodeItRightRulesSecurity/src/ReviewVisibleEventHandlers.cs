@@ -28,9 +28,8 @@ namespace TalreLio.CodeItRight.Rules.Security
 
 		private const string TITLE = "Review visible event handlers";
 		private const SeverityLevel SEVERITY = SeverityLevel.Error;
-		// Only internal and private methods are scanned; the scope flags are combined, so a method
-		// matching either one is checked.
-		private const RuleScopes SCOPES = RuleScopes.InternalMember | RuleScopes.PrivateMember;
+		// Visible (public and protected) methods are scanned, as the built-in profile scans them.
+		private const RuleScopes SCOPES = RuleScopes.Public | RuleScopes.Protected;
 		private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Method;
 
 		#endregion
