@@ -127,7 +127,7 @@ namespace TalreLio.CodeItRight.Rules.Security
         #region Correction Functions
 
         // Context: any type with modifiers "internal-overridable-virtual"  + methods with modifiers "implement".
-        // Change: seal type and toggle the new modifier of its virtual members.
+        // Change: seal type and remove the virtual modifier of its virtual members.
         private bool Correct_0(IElementInfo elementInfo)
         {
             ITypeMembersInfo typeInfo = elementInfo as ITypeMembersInfo;
@@ -152,10 +152,9 @@ namespace TalreLio.CodeItRight.Rules.Security
                     {
                         if (memberInfo != null && memberInfo.IsVirtual)
                         {
-                            // XOR toggles "new". It adds the modifier where it is missing and
-                            // removes it where it is present, on every virtual member and not only
-                            // on the flagged one.
-                            memberInfo.SetModifier(memberInfo.Modifiers ^ MemberInfoModifiers.NewKeyword);
+                            // A sealed type cannot declare virtual members, so "virtual" is removed
+                            // from every virtual member and not only from the flagged one.
+                            memberInfo.SetModifier(memberInfo.Modifiers & ~MemberInfoModifiers.Virtual);
                         }
                     }
                 }
@@ -186,13 +185,13 @@ namespace TalreLio.CodeItRight.Rules.Security
         }
 
         // Context: public non virtual type + public virtual method that implements private interface.
-        // Change: toggle the new modifier of the type method.
+        // Change: remove the new and virtual modifiers of the type method.
         private bool Correct_2(IElementInfo elementInfo)
         {
             if (_methodInfo != null)
             {
-                // XOR toggles "new" on the flagged method. A second call undoes the first.
-                _methodInfo.SetModifier(_methodInfo.Modifiers ^ MemberInfoModifiers.NewKeyword);
+                // The flagged method keeps its other modifiers but loses "new" and "virtual".
+                _methodInfo.SetModifier(_methodInfo.Modifiers & ~(MemberInfoModifiers.NewKeyword | MemberInfoModifiers.Virtual));
                 return true;
             }
 
