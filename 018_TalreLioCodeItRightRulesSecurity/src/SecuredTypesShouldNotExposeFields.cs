@@ -93,8 +93,9 @@ namespace TalreLio.CodeItRight.Rules.Security{
             if(element!=null){
                 IFieldInfo field=element.ToFieldInfo();
 
-                // Static fields are not reported; only instance fields of the type count.
-                if(field!=null && !field.IsStatic){
+                // Static and non-public fields are not reported; only public instance fields of
+                // the type count.
+                if(field!=null && !field.IsStatic && field.IsPublic){
                     ITypeInfo type=field.Parent;
                     if(type!=null && type.IsClassInfo){
                         // Only public or protected classes can be reached by outside callers, so
@@ -168,6 +169,10 @@ namespace TalreLio.CodeItRight.Rules.Security{
             if(field!=null){
                 string[] options=DesignRuleUtilities.GetEncapsulateFieldOptions(field.ProjectFile,
                     field);
+
+                if(options==null){
+                    throw new CirCorrectException("The encapsulation options are not available.");
+                }
 
                 // Following the display pattern, options[0] is the property name and options[4]
                 // the new field name. options[1] holds the property's modifiers as an integer, and
