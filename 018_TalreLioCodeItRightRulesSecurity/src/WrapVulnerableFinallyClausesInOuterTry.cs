@@ -253,9 +253,10 @@ namespace TalreLio.CodeItRight.Rules.Security
 				
 				if( statement.StatementType == StatementType.Try )
 				{
-					// The most recent try seen is remembered so the correction can wrap it; on a
+					// The outermost try seen is remembered so the correction can wrap it; on a
 					// hit this is the try whose finally holds the call.
-					_outerTryStatement = statement;
+					if( _tryCounter == 0 )
+						_outerTryStatement = statement;
 					_tryCounter++;
 				}
 				else if( statement.StatementType == StatementType.Finally )
@@ -286,6 +287,9 @@ namespace TalreLio.CodeItRight.Rules.Security
 
 				if( statement.StatementType == StatementType.Try )
 					_tryCounter--;
+
+				if( statement.StatementType == StatementType.Finally && _tryCounter == 1 )
+					_searchForResetSecurityMethodCall = false;
 			}
 
 			return false;
