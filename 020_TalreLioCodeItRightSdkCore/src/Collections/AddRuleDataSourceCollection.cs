@@ -521,9 +521,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
             if (index >= 0)
             {
                 // The array grows by one slot only when it is full; otherwise the length is kept.
-                // This assumes the array already exists, so inserting into a never-filled
-                // collection dereferences null.
-                int arrayLength = _internalArray.Length;
+                // A collection with no array yet counts as having length zero.
+                int arrayLength = (_internalArray != null) ? _internalArray.Length : 0;
                 AddRuleDataSource[] newInternalArray = new
                     AddRuleDataSource[((arrayLength > _count) ?
                     arrayLength : (arrayLength + 1))];
@@ -552,6 +551,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
         {
             // The search covers the whole backing array, so it can find a match in an unused slot
             // at or beyond _count. Remove guards against that; IList.Contains does not.
+            if (_internalArray == null)
+                return -1;
             return Array.IndexOf(_internalArray, rule);
         }
 
@@ -595,6 +596,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 
         public void Sort(IComparer sorter)
         {
+            if (_internalArray == null)
+                return;
             Array.Sort(_internalArray, 0, _count, sorter);
         }
 
