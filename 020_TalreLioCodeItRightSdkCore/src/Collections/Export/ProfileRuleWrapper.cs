@@ -273,7 +273,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections.Export
 
                 if (endIndex > startIndex)
                 {
-                    content = content.Substring(startIndex + startWith.Length, endIndex - startIndex - startWith.Length - endWith.Length);
+                    content = content.Substring(startIndex + startWith.Length, endIndex - startIndex - startWith.Length);
                     content = TrimRuleDescription(content);
                     content = TrimRuleDescription(content);
 
