@@ -328,7 +328,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 
 		void IList.Remove(object value)
 		{
-			Remove((string)value);
+			Remove(KeyOf(value));
 
 			if(DataChanged != null)
 				DataChanged(this, new System.EventArgs());
@@ -336,7 +336,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 
 		bool IList.Contains(object value)
 		{
-			if(IndexOf((string)value) >= 0)
+			if(IndexOf(KeyOf(value)) >= 0)
 				return true;
 			return false;
 		}
@@ -345,6 +345,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 		{
 			ReleaseInternalArray();
 			_count = 0;
+			OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
 
 			if(DataChanged != null)
 				DataChanged(this, new System.EventArgs());
@@ -352,7 +353,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 
 		int IList.IndexOf(object value)
 		{
-			return IndexOf((string)value);
+			return IndexOf(KeyOf(value));
 		}
 
 		int IList.Add(object value)
@@ -467,6 +468,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 
 			_internalArray[_count] = new ProjectItem(value, parse, note);
 			_count++;
+			OnListChanged(new ListChangedEventArgs(ListChangedType.ItemAdded, _count - 1));
 		}
 
 		public void AddRange(ProjectCollection items)
@@ -497,6 +499,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 
 				Array.Copy(constants, 0, _internalArray, _count, itemsCount);
 				_count += itemsCount;
+				OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
 			}
 		}
 
@@ -522,6 +525,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 				ReleaseInternalArray();
 				_internalArray = newConstants;
 				_count++;
+				OnListChanged(new ListChangedEventArgs(ListChangedType.ItemAdded, index));
 			}
 		}
 
@@ -590,6 +594,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 			ReleaseInternalArray();
 			_internalArray = newConstants;
 			_count--;
+			OnListChanged(new ListChangedEventArgs(ListChangedType.ItemDeleted, i));
 		}
 
 		public void Sort()
@@ -599,7 +604,8 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 
 		public void Sort(IComparer sorter)
 		{
-			Array.Sort(_internalArray, 0, _count, sorter);
+			if(_internalArray != null)
+				Array.Sort(_internalArray, 0, _count, sorter);
 		}
 
         #region Clone Member
@@ -626,6 +632,12 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 		}
 
 		#region Private Methods
+
+		private static string KeyOf(object value)
+		{
+			ProjectItem item = value as ProjectItem;
+			return (item != null) ? item.Project : (string)value;
+		}
 
 		private void GrowAndAdd()
 		{
@@ -833,7 +845,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 				// Project element. Any other element that is not Project or Note throws
 				// XmlException. The parse attribute must be "True" or "False" in any letter case,
 				// or bool.Parse throws.
-				bool flag = reader.Read();
+				bool flag = (reader.NodeType == XmlNodeType.Element && string.Compare(reader.Name, "Project", StringComparison.OrdinalIgnoreCase) == 0) || reader.Read();
 				while(flag)
 				{
 					if(reader.Name.ToLower() == "project")
