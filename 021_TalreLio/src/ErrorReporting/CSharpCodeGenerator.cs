@@ -213,7 +213,8 @@ namespace ErrorReporting
                 UsingMemberListDictionary aliasUsingMembers = us.Aliases;
                 count = aliasUsingMembers.Count;
                 // The alias usings are written as "using Key = Name;", with the same semicolon and
-                // newline handling as the plain usings above.
+                // newline handling as the plain usings above. Index 0 is skipped: the parsers keep
+                // the enclosing namespace there under an empty alias.
                 for (var i = 1; i < count; i++)
                 {
                     IUsingMember aliasUsing = aliasUsingMembers[i];
@@ -1401,6 +1402,10 @@ namespace ErrorReporting
             text.Append("interface");
             text.Append(' ');
             if (HasOptionTwo())
+            {
+                text.Append(interfaceName);
+            }
+            else
             {
                 text.Append(interfaceName);
             }
