@@ -418,7 +418,10 @@ internal sealed class ErrorReportForm : XPStyleForm
         IPropertyService propertyService = (IPropertyService) ServiceManager.Services.GetService(typeof(IPropertyService));
         // The trimmed address is stored and read back by the constructor next time, which drops it
         // again if it no longer passes IsEmailValid.
-        propertyService.SetProperty( "SendErrorReportEmailFrom", this.emailTextBox.Text.Trim());
+        if (propertyService != null)
+        {
+            propertyService.SetProperty( "SendErrorReportEmailFrom", this.emailTextBox.Text.Trim());
+        }
 
         // Lets pending paint and input messages run before the form is rearranged for the
         // transfer.
