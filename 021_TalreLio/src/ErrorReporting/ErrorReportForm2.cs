@@ -46,13 +46,16 @@ namespace ErrorReporting
 				// Text is captured on the UI thread before the worker thread reads the field.
 				_clipboardText = _reportDetailsTextBox.Text;
 
+				Exception copyError = null;
 				var thread = new Thread(
-					new ThreadStart(CopyTextToClipboard));
+					new ThreadStart(() => { try { CopyTextToClipboard(); } catch(Exception ex) { copyError = ex; } }));
 				// The clipboard API needs an STA thread, and the caller's thread may not be one.
 				thread.SetApartmentState(ApartmentState.STA);
 				thread.Start();
 				// Blocks the UI until the copy finishes, so the field stays unchanged meanwhile.
 				thread.Join();
+				if(copyError != null)
+					throw copyError;
 			}
 			catch(Exception)
 			{
