@@ -13,7 +13,7 @@ namespace ErrorReporting
 		/// <summary>
 		/// Returns an int status rather than throwing.
 		/// </summary>
-		int ReadAt(long offset, out nint buffer, int count);
+		int ReadAt(long offset, nint buffer, int count);
 
 		int WriteAt(long offset, nint buffer, int count);
 
