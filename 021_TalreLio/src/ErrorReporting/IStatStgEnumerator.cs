@@ -28,8 +28,9 @@ namespace ErrorReporting
         int Reset();
 
         /// <summary>
-        /// Without PreserveSig, a failing HRESULT is thrown as an exception.
+        /// With PreserveSig, a failing HRESULT is returned rather than thrown as an exception.
         /// </summary>
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         int Clone(out IStatStgEnumerator enumerator);
     }
 }
