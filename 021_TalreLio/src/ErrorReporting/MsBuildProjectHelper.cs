@@ -339,6 +339,8 @@ namespace ErrorReporting
                 var fileName = GetProperty("FinalItemSpec", item) as string;
 
                 int index = result.IndexOf(fileName);
+                if (index < 0)
+                  result.Add(fileName);
               }
             }
           }
