@@ -100,7 +100,7 @@ namespace ErrorReporting {
 					result.Append(Environment.NewLine);
 				}
 
-				//Aliases
+				//Aliases (index 0 is the parsers' empty alias for the enclosing namespace)
 				UsingMemberListDictionary aliases = us.Aliases;
 				count = aliases.Count;
 				for (int i = 1; i < count; i++) {
@@ -1129,6 +1129,8 @@ namespace ErrorReporting {
 			result.Append("Interface");
 			result.Append(' ');
 			if (HasOptionTwo()) {
+				result.Append(interfaceName);
+			} else {
 				result.Append(interfaceName);
 			}
 			result.Append(Convert(typeParameters));
