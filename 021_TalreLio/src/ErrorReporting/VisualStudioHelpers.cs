@@ -446,8 +446,10 @@ namespace ErrorReporting
             {
                 // The property is looked up on EnvDTE.Window by name, so the call binds to
                 // whatever Window type the loaded EnvDTE assembly exposes. A null window throws
-                // TargetException because HWnd is an instance property.
-                return (IntPtr)WindowHandleAccessor.GetHWndProperty().GetValue(window, null);
+                // TargetException because HWnd is an instance property. It is an int in older
+                // EnvDTE assemblies and a native int in the current one.
+                object hWnd = WindowHandleAccessor.GetHWndProperty().GetValue(window, null);
+                return hWnd is int ? new IntPtr((int)hWnd) : (IntPtr)hWnd;
             }
         }
 
