@@ -126,10 +126,14 @@ namespace ErrorReporting
                                     case "11":    Constants.Version = "10.0"; break;
                                     case "12": 
                                         {
-                                            // Format 12 is written by two tool versions, so the "
-                                            // Visual Studio 2013" marker in the header tells them
-                                            // apart; a marker at index 0 would not count.
-                                            if (fileContent.IndexOf(" Visual Studio 2013") > 0)
+                                            // Format 12 is written by several tool versions, so the
+                                            // VisualStudioVersion line gives the major version; without
+                                            // it, the " Visual Studio 2013" marker in the header tells
+                                            // them apart; a marker at index 0 would not count.
+                                            Match vsMatch = Regex.Match(fileContent, "VisualStudioVersion\\s*=\\s*(?<Major>\\d+)\\.");
+                                            if (vsMatch.Success)
+                                                Constants.Version = vsMatch.Groups["Major"].Value + ".0";
+                                            else if (fileContent.IndexOf(" Visual Studio 2013") > 0)
                                                 Constants.Version = "12.0";
                                             else
                                                 Constants.Version = "11.0"; break;
