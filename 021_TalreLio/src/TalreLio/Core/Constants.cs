@@ -311,9 +311,9 @@ namespace TalreLio.Core
         {
             get
             {
-                // For 15 and later the setup service supplies a finer version. Its first four
-                // characters are used, so "16.7.30607.155.D16.7" becomes "16.7". This assumes a
-                // two-digit major.
+                // For 15 and later the setup service supplies a finer version. The text before its
+                // second dot is used, so "16.7.30607.155.D16.7" becomes "16.7" and "16.10.x"
+                // becomes "16.10".
                 var v = Version;
                 if (VersionAsInt >= 15)
                 {
@@ -335,7 +335,8 @@ namespace TalreLio.Core
                                     // Version.
                                     if (productVersion.Length > 4)
                                     {
-                                        v = productVersion.Substring(0, 4);
+                                        var dot = productVersion.IndexOf('.', productVersion.IndexOf('.') + 1);
+                                        v = dot > 0 ? productVersion.Substring(0, dot) : productVersion;
                                     }
                                 }
                             }
