@@ -115,7 +115,9 @@ namespace TalreLio.Core.Project
           {
               if (fileName.Length > 0)
               {
-                  if (Path.HasExtension(fileName))
+                  // A web site's file name is its folder, with no extension; any other project
+                  // is decided by its files below.
+                  if (!Path.HasExtension(fileName))
                   {
                       _isAspProjectInit = true;
                       _isAspProject = true;
