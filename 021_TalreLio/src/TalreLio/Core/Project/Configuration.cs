@@ -186,11 +186,14 @@ namespace TalreLio.Core.Project
                 {
                     // Entries are split on ';' without trimming or removing empties, so
                     // "DEBUG;TRACE" adds two keys, while "DEBUG;;TRACE" adds an empty key and a
-                    // duplicate entry makes Add throw.
+                    // duplicate entry is skipped.
                     string[] constants = defConstants.Split(new char[] { ';' });
                     for (int c = 0; c < constants.Length; c++)
                     {
-                        _defineConstants.Add(constants[c], true);
+                        if (!_defineConstants.ContainsKey(constants[c]))
+                        {
+                            _defineConstants.Add(constants[c], true);
+                        }
                     }
                 }
             }
