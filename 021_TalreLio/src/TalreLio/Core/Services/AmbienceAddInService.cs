@@ -260,13 +260,20 @@ namespace TalreLio.Core.Services
                             {
                                 // Files that belong to no project are placed by Visual Studio in a
                                 // project whose name contains "MiscFilesProject_". For those
-                                // files, the active document is used, on the assumption that the
-                                // file has just been opened and is in front.
+                                // files, the open document with the same full path is used.
                                 if (projectFile.Project != null &&
                                     projectFile.Project.Name != null &&
                                     projectFile.Project.Name.IndexOf("MiscFilesProject_") >= 0)
                                 {
-                                    document = DTEWrapper.GetActiveDocument(ApplicationObject);
+                                    foreach (Document openDocument in ApplicationObject.Documents)
+                                    {
+                                        if (string.Equals(openDocument.FullName, projectFile.FullName,
+                                            StringComparison.OrdinalIgnoreCase))
+                                        {
+                                            document = openDocument;
+                                            break;
+                                        }
+                                    }
                                 }
                             }
                             catch { }
