@@ -322,8 +322,8 @@ namespace TalreLio.Core.Services
                 if (restoreFiles)
                     RestoreFiles(element, true);
 
-                // remove the next version
-                backupFileData.RemoveAt(backupFileData.Cursor + 1);
+                // remove the undone version
+                backupFileData.RemoveAt(backupFileData.Cursor);
 
                 // save the backup file
                 SaveBackupFile();
