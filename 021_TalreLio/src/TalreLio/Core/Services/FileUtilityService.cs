@@ -1570,10 +1570,18 @@ namespace TalreLio.Core.Services
                 }
 
                 int endIndex = -1;
-                endIndex = content.IndexOf('\n', startIndex) - 1;
+                endIndex = content.IndexOf('\n', startIndex);
                 if (endIndex == -1)
                 {
-                  endIndex = content.IndexOf('\r', startIndex) - 1;
+                  endIndex = content.IndexOf('\r', startIndex);
+                  if (endIndex == -1)
+                  {
+                    endIndex = content.Length;
+                  }
+                }
+                if (endIndex > startIndex && content[endIndex - 1] == '\r')
+                {
+                  endIndex--;
                 }
 
                 if (startIndex != -1 && endIndex != -1 && (endIndex - startIndex) >= 0)
@@ -1770,7 +1778,7 @@ namespace TalreLio.Core.Services
             aTextDocument = ideFileService.GetOpenedTextDocument(aProjectFile);
             if (aTextDocument == null)
             {
-              if (HasAttribute(filePath, FileAttributes.ReadOnly))
+              if (File.Exists(filePath) && HasAttribute(filePath, FileAttributes.ReadOnly))
               {
                 Document openedDoc = ideFileService.OpenFileInActiveDocument(filePath);
                 aTextDocument = ideFileService.GetOpenedTextDocument(aProjectFile);
@@ -1782,7 +1790,7 @@ namespace TalreLio.Core.Services
             aTextDocument = ideFileService.GetOpenedTextDocument(filePath);
             if (aTextDocument == null)
             {
-              if (HasAttribute(filePath, FileAttributes.ReadOnly))
+              if (File.Exists(filePath) && HasAttribute(filePath, FileAttributes.ReadOnly))
               {
                 Document openedDoc = ideFileService.OpenFileInActiveDocument(filePath);
                 aTextDocument = ideFileService.GetOpenedTextDocument(filePath);
