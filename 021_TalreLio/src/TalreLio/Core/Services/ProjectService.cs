@@ -502,8 +502,12 @@ namespace TalreLio.Core.Services
                     if (addIn != null)
                     {
                         // Paths are matched on a lower-cased prefix, so "C:\Src" also matches
-                        // files under "c:\src". A prefix without a trailing separator would also
-                        // match sibling folders such as "c:\src2".
+                        // files under "c:\src". The old name is given a trailing separator, so
+                        // sibling folders such as "c:\src2" do not match.
+                        if (!oldDirName.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                        {
+                            oldDirName = oldDirName + Path.DirectorySeparatorChar;
+                        }
                         string oldComDirName = oldDirName.ToLowerInvariant();
                         // The new name is given a trailing separator because the remainder cut
                         // from the old path is appended straight onto it.
@@ -520,7 +524,7 @@ namespace TalreLio.Core.Services
                             {
                                 // The remainder is cut by the old name's length, so the old name
                                 // must be exactly the matched prefix. For example "c:\a" to
-                                // "c:\b\" turns "c:\a\x.cs" into "c:\b\\x.cs".
+                                // "c:\b\" turns "c:\a\x.cs" into "c:\b\x.cs".
                                 string sybNewFullName = newDirName + oldFullName.Substring(oldDirName.Length);
                                 try
                                 {
