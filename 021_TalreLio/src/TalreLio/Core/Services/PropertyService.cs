@@ -358,12 +358,22 @@ namespace TalreLio.Core.Services {
 		public virtual string GetGlobalPropertiesAsString()
 		{
 			string val = GetProperty("GlobalProperties", (string)null);
+			TalreLio.CodeObjectModel.Reflection.GlobalProperty[] props = null;
 			if(val != null)
 			{
-				return val;
+				try {
+					props = ToObject(val) as TalreLio.CodeObjectModel.Reflection.GlobalProperty[];
+				} catch (Exception) {
+				}
+				if(props == null)
+				{
+					return val;
+				}
 			}
-			TalreLio.CodeObjectModel.Reflection.GlobalProperty[] props = 
-				GenerateGlobalPropertiesArray();
+			else
+			{
+				props = GenerateGlobalPropertiesArray();
+			}
 			StringBuilder b = new StringBuilder(500);
 			if(props != null)
 			{
