@@ -16,8 +16,8 @@ namespace TalreLio.Core.Services
   {
     #region Private Fields
     /// <summary>
-    /// Shared between caller threads and the status-tick handler, so reads and removals take a lock
-    /// on this list.
+    /// Shared between caller threads and the status-tick handler, so reads, adds and removals take
+    /// a lock on this list.
     /// </summary>
     private ArrayList threads = new ArrayList();
     #endregion
@@ -98,11 +98,11 @@ namespace TalreLio.Core.Services
         new ParseSolutionThread(solution, languages, statusBar.ProgressMonitor));
 
       thread.EventStatusTick += new StatusTickEventHandler(OnThreadController_StatusTick);
+      // The add happens before Start and under the lock, so Ended cannot fire before the
+      // controller is listed.
+      lock (threads)
+      { threads.Add(thread); }
       thread.Start();
-
-      // The add happens after Start and outside the lock, so a fast worker can fire Ended before
-      // it is listed and then stay in the list.
-      threads.Add(thread);
     }
     public void RunProjectsLoadThread(System.Collections.ObjectModel.Collection<IProject> projects, Languages languages)
     {
@@ -116,9 +116,9 @@ namespace TalreLio.Core.Services
         new ProjectsLoadWorker(projects, languages, statusBar.ProgressMonitor));
 
       thread.EventStatusTick += new StatusTickEventHandler(OnThreadController_StatusTick);
+      lock (threads)
+      { threads.Add(thread); }
       thread.Start();
-
-      threads.Add(thread);
     }
     public void RunProjectLoadThread(IProject project, Languages languages)
     {
@@ -130,9 +130,9 @@ namespace TalreLio.Core.Services
         new ParseProjectThread(project, languages, statusBar.ProgressMonitor));
 
       thread.EventStatusTick += new StatusTickEventHandler(OnThreadController_StatusTick);
+      lock (threads)
+      { threads.Add(thread); }
       thread.Start();
-
-      threads.Add(thread);
     }
     public void RunReferenceLoadThread(IProjectReference reference)
     {
@@ -144,9 +144,9 @@ namespace TalreLio.Core.Services
         new ParseReferenceThread(reference, statusBar.ProgressMonitor));
 
       thread.EventStatusTick += new StatusTickEventHandler(OnThreadController_StatusTick);
+      lock (threads)
+      { threads.Add(thread); }
       thread.Start();
-
-      threads.Add(thread);
     }
     /// <summary>
     /// File-level workers start at once without waiting, so they may overlap a running project or
@@ -158,9 +158,9 @@ namespace TalreLio.Core.Services
         new ParseFileWorker(fileName));
 
       thread.EventStatusTick += new StatusTickEventHandler(OnThreadController_StatusTick);
+      lock (threads)
+      { threads.Add(thread); }
       thread.Start();
-
-      threads.Add(thread);
     }
     public void RunRemoveProjectFileParseInformationThread(IProjectFile projectFile)
     {
@@ -168,9 +168,9 @@ namespace TalreLio.Core.Services
         new RemoveProjectFileThread(projectFile));
 
       thread.EventStatusTick += new StatusTickEventHandler(OnThreadController_StatusTick);
+      lock (threads)
+      { threads.Add(thread); }
       thread.Start();
-
-      threads.Add(thread);
     }
     public void RunMarkProjectFileThread(object windowObject)
     {
@@ -178,9 +178,9 @@ namespace TalreLio.Core.Services
         new MarkProjectFileWorker(windowObject as Window));
 
       thread.EventStatusTick += new StatusTickEventHandler(OnThreadController_StatusTick);
+      lock (threads)
+      { threads.Add(thread); }
       thread.Start();
-
-      threads.Add(thread);
     }
     public void RunCollectParseInformationThread()
     { }
