@@ -69,10 +69,10 @@ namespace TalreLio.Core.Utils
             // long as the returned delegate lives.
             var c = Expression.Constant(d);
             var mi = d.GetType().GetMethod("Invoke");
-            // The lambda forwards the event's parameters to Action<T>.Invoke. It only compiles if
-            // the handler has exactly one parameter that can be assigned to T, for example
+            // The lambda forwards the event's last parameter, the event data, to Action<T>.Invoke.
+            // It only compiles if that parameter can be assigned to T, for example
             // Action<EventArgs> for an EventHandler<TEventArgs> handler.
-            var le = Expression.Lambda(Expression.Call(c, mi, parameters), parameters);
+            var le = Expression.Lambda(Expression.Call(c, mi, parameters[parameters.Length - 1]), parameters);
 
             // Binds to the compiled delegate's own Invoke method so the result has the event's
             // exact handler type. Passing false as the last argument makes a binding failure throw
