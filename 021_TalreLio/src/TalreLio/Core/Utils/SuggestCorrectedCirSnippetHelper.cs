@@ -1470,6 +1470,8 @@ namespace TalreLio.Core.Utils
 
         private static void GetSiblingStatementsIncludingOptionalSubStatements(IStatement statementObject, StatementCollection statements)
         {
+            if (statementObject == null)
+                return;
             // Allow an or Else (but not a Case) statement to use the Try Case or the
             // Switch statement because the scope includes all within the Try Case or
             // Select Case statement.
