@@ -156,8 +156,6 @@ namespace TalreLio.Core.Workspace.Wizards {
 
 					if (_firstPage != null) {
 						if (_firstPage.NextPage != null) {
-							SuspendLayout();
-
 							WizardPage temp = _firstPage;
 							_firstPage = _firstPage.NextPage;
 
