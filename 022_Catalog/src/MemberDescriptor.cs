@@ -214,7 +214,7 @@ namespace Catalog {
 		
 		{
 			return	
-				( flags & FeatureFlags.Option16 ) == FeatureFlags.Option16;
+				( flags & FeatureFlags.Option128 ) == FeatureFlags.Option128;
 			
 		}
 		
