@@ -141,11 +141,13 @@ namespace Catalog
                         new EntryCollection(attributes));
                 }
 
-                // If PropertyType throws here, the same call further down is not guarded and will
-                // throw again.
+                // If PropertyType throws here, the type is stored as an empty TypeName and the
+                // type checks further down are skipped.
+                IMetaType codeTypeInfo = null;
                 try
                 {
-                    this.type = new TypeName(paramInfo.PropertyType());
+                    codeTypeInfo = paramInfo.PropertyType();
+                    this.type = new TypeName(codeTypeInfo);
                 }
                 catch (Exception)
                 {
@@ -161,8 +163,7 @@ namespace Catalog
                     this.flags |= EventFlags.Managed;
                 }
 
-                IMetaType codeTypeInfo = paramInfo.PropertyType();
-                if (codeTypeInfo.IsSerializable())
+                if (codeTypeInfo != null && codeTypeInfo.IsSerializable())
                 {
                     if (!codeTypeInfo.Equals(typeof(Array)))
                     {
@@ -186,7 +187,7 @@ namespace Catalog
                         }
                     }
                 }
-                if ((codeTypeInfo.Label()).EndsWith("&", StringComparison.Ordinal))
+                if (codeTypeInfo != null && (codeTypeInfo.Label()).EndsWith("&", StringComparison.Ordinal))
                 {
                     this.flags |= EventFlags.Reserved;
                 }
