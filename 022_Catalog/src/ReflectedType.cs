@@ -842,6 +842,8 @@ namespace Catalog {
 			IMetaType other = obj as IMetaType;
 			if (other == null) {
 				Type type = obj as Type;
+				if (type == null)
+					return false;
 				if (SealedMarker.Invoke(type, null)) {
 					if (DefaultHolder08.Invoke(InstanceHolder43.Call(type), Namespace()))
 						return false;
