@@ -541,9 +541,29 @@ namespace TalreLio.References
                   Logger.LogException(_logFilePath, ex);
                 }
               }
+
+              DeleteTempFile(dataFileNameTemp);
+              DeleteTempFile(cacheFileNameTemp);
             }
           }
         }
+      }
+
+      DeleteTempFile(dataFileNameTemp);
+      DeleteTempFile(cacheFileNameTemp);
+    }
+
+    private static void DeleteTempFile(string path)
+    {
+      try
+      {
+        if (File.Exists(path))
+        {
+          File.Delete(path);
+        }
+      }
+      catch (Exception)
+      {
       }
     }
 
@@ -749,7 +769,7 @@ namespace TalreLio.References
               string dateString = peClasses.Module.StringsProvider.ReadCustomAttributeString(customAttribute.ValuesHeapOffset);
               if (dateString != null)
               {
-                return DateTime.ParseExact(dateString, "MM/dd/yyyy", System.Threading.Thread.CurrentThread.CurrentCulture);
+                return DateTime.ParseExact(dateString, "MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
               }
             }
           }
