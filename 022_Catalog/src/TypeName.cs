@@ -51,7 +51,7 @@ namespace Catalog
 					_name = t.FullName != null ? t.FullName : t.Name;
 					// Strips trailing array and pointer punctuation, so for example
 					// "System.Int32[,]" becomes "System.Int32"; rank is recorded separately.
-					while (_name.EndsWith("[", StringComparison.Ordinal) || _name.EndsWith("]", StringComparison.Ordinal) || _name.EndsWith(",", StringComparison.Ordinal) || _name.EndsWith("*", StringComparison.Ordinal))
+					while (_name.EndsWith("[", StringComparison.Ordinal) || _name.EndsWith("]", StringComparison.Ordinal) || _name.EndsWith(",", StringComparison.Ordinal) || _name.EndsWith("*", StringComparison.Ordinal) || _name.EndsWith("&", StringComparison.Ordinal))
 					{
 						_name = _name.Substring(0, _name.Length - 1);
 					}
@@ -103,7 +103,7 @@ namespace Catalog
 						// The empty-string check in the loop stops indexing when every character
 						// has been stripped.
 						char c = _name[_name.Length - 1];
-						while (c == '[' || c == ']' || c == ',' || c == '*')
+						while (c == '[' || c == ']' || c == ',' || c == '*' || c == '&')
 						{
 							_name = _name.Substring(0, _name.Length - 1);
 							if (_name.Length == 0)
