@@ -285,6 +285,7 @@ namespace Holders
 			}
 			// Subscribed only after LoadProfilesInfo has set the initial ticks, so those ticks do
 			// not raise the overwrite question.
+			this.sdkListView.ListView.ItemCheck -= new ItemCheckEventHandler(this.listView_ItemChecking);
 			this.sdkListView.ListView.ItemCheck += new ItemCheckEventHandler(this.listView_ItemChecking);
 		}
 
