@@ -149,6 +149,8 @@ namespace Holders
             // font size.
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.TopMost = false;
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
         #endregion
 
