@@ -734,7 +734,7 @@ namespace Holders
             UltraGridRow[] rows = null;
             if (this.Rows != null)
             {
-                rows = this.Rows.All;
+                rows = this.Rows.GetAllNonGroupByRows();
             }
             return FindRowInBand(name, "Band 0", rows);
         }
@@ -780,7 +780,7 @@ namespace Holders
             {
                 if (!groupByRows)
                 {
-                    UltraGridRow[] rows = this.Rows.All;
+                    UltraGridRow[] rows = this.Rows.GetAllNonGroupByRows();
                     if (rows != null)
                     {
                         int count = rows.Length;
