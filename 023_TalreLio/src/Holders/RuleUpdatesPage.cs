@@ -234,6 +234,17 @@ namespace Holders
 				this.lastMouseDownCell = selectedCell;
 			}
 
+			if (selectedCell == null)
+			{
+				// look up the cell under the pointer for columns without a checkbox
+				UIElement element = this.RuleUpdateUltraGrid.DisplayLayout.UIElement.ElementFromPoint(
+					new Point(e.X, e.Y));
+				if (element != null)
+				{
+					selectedCell = element.GetContext(typeof(UltraGridCell)) as UltraGridCell;
+				}
+			}
+
 			if (selectedCell != null)
 			{
 				if (selectedCell.Column.Key == "Description")
