@@ -1059,7 +1059,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                 }
 
                 //Update the selected profile...
-                int selectedIndex = Array.IndexOf<string>(profileNames, selectedProfile);
+                int selectedIndex = profileNames != null ? Array.IndexOf<string>(profileNames, selectedProfile) : -1;
 
                 // The combo holds the placeholder at 0, so the matching profile sits one index
                 // higher; setting the index raises SelectionChanging and loads the grids.
@@ -1580,10 +1580,10 @@ namespace TalreLio.CodeItRight.RuleDesigner
         {
             // PreviousIndex rather than SelectedIndex is read because this runs from
             // SelectionChanging, before PreviousIndex moves to the new index; the prompt must name
-            // the profile whose edits are still in the grid. Indexes 0 and 1 give an empty name
+            // the profile whose edits are still in the grid. Indexes 0 to 2 give an empty name
             // and are never offered for saving.
-            string leftName = _ComboBoxLeft.PreviousIndex > 1 ? _ComboBoxLeft.Items[_ComboBoxLeft.PreviousIndex].ToString() : string.Empty;
-            string rightName = _ComboBoxRight.PreviousIndex > 1 ? _ComboBoxRight.Items[_ComboBoxRight.PreviousIndex].ToString() : string.Empty;
+            string leftName = _ComboBoxLeft.PreviousIndex > 2 ? _ComboBoxLeft.Items[_ComboBoxLeft.PreviousIndex].ToString() : string.Empty;
+            string rightName = _ComboBoxRight.PreviousIndex > 2 ? _ComboBoxRight.Items[_ComboBoxRight.PreviousIndex].ToString() : string.Empty;
 
             bool leftModified = _UltraGridLeft.HasHighlightedRow();
             bool rightModified = _UltraGridRight.HasHighlightedRow();
