@@ -113,9 +113,10 @@ namespace TalreLio.CodeItRight.RuleDesigner
                 TreeNode selectedNode = profileTree.TreeView.SelectedNode;
                 profileTree.TreeView.Refresh();
                 profileTree.TreeView.SelectedNode = selectedNode;
-                // If nothing was selected before the refresh, SelectedNode is null here and this
-                // throws; the finally block still releases the window lock.
-                profileTree.TreeView.SelectedNode.EnsureVisible();
+                // If nothing was selected before the refresh, SelectedNode is null here and there
+                // is nothing to scroll into view.
+                if (selectedNode != null)
+                    profileTree.TreeView.SelectedNode.EnsureVisible();
             }
             finally
             {
@@ -194,9 +195,8 @@ namespace TalreLio.CodeItRight.RuleDesigner
             {
                 foreach (TreeNode node in profileTree.TreeView.Nodes)
                 {
-                    // Passing true collapses only the root and leaves each descendant's expanded
-                    // state as it was.
-                    node.Collapse(true);
+                    // Expands the root together with every descendant.
+                    node.ExpandAll();
                 }
             }
             finally
