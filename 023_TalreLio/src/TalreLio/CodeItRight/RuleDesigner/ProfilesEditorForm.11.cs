@@ -260,7 +260,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 
                 pDrawParams.Graphics.FillPath(outerBrush, bounds);
 
-				return true;
+				return false;
 			} // DrawElement
 
 			/// <summary>
