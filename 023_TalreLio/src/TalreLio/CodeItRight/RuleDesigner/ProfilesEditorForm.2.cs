@@ -282,6 +282,11 @@ namespace TalreLio.CodeItRight.RuleDesigner
                 }
             }
 
+            if (ruleFilter == null)
+            {
+                return true;
+            }
+
             // A rule with an empty ID passes the ID filter. Only rules that have an ID are checked
             // for the substring.
             if (!string.IsNullOrEmpty(ruleFilter.Id))
