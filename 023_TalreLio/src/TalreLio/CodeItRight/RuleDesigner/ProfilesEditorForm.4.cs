@@ -109,9 +109,8 @@ namespace TalreLio.CodeItRight.RuleDesigner
             deleteRuleButton.Enabled = Editable && CurrentRule != null;
             cancelButton.Enabled = Editable && CurrentRule != null;
 
-            // This assumes a current profile exists. The null checks above do not protect these
-            // lines.
-            string profileName = profileService.CurrentProfile.DisplayName;
+            // With no current profile, the name is empty and the read-only indicators are hidden.
+            string profileName = (profile != null) ? profile.DisplayName : String.Empty;
 
             // The doubled braces print the profile name inside literal braces, for example
             // "Profile Editor - {Default}".
@@ -120,8 +119,8 @@ namespace TalreLio.CodeItRight.RuleDesigner
             helpLabel.Tag = (profileLabel.Text + profileLabel.AccessibleDescription);
 
             // profile read-only indicator
-            profileLabelTool.SharedProps.Visible = profile.IsBuiltInProfile;
-            ruleLabelTool.SharedProps.Visible = profile.IsReadOnly;
+            profileLabelTool.SharedProps.Visible = (profile != null) && profile.IsBuiltInProfile;
+            ruleLabelTool.SharedProps.Visible = (profile != null) && profile.IsReadOnly;
         }
 
         private void DeleteSelectedRule()
