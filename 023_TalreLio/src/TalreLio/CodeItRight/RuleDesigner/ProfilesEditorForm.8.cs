@@ -278,7 +278,9 @@ namespace TalreLio.CodeItRight.RuleDesigner
 
         private void OnTreeNodeSelected(object sender, EventArgs e)
         {
-            // CurrentRule must be non-null here, because its Name is read before any check.
+            // No rule is current when, for example, a category node is selected.
+            if (CurrentRule == null)
+                return;
             string ruleName = CurrentRule.Name;
             if (ConfirmCopyOfReadOnlyProfile())
             {
