@@ -96,6 +96,7 @@ namespace TalreLio.CodeItRight.RuleDesigner {
 				// Assigning Value sets the boxes without raising ValueChanged.
 				SuspendLayout();
 				m_value = value;
+				bool allChecked = true;
 
 				for (int i = Controls.Count; --i >= 0; ) 
 				{
@@ -105,8 +106,8 @@ namespace TalreLio.CodeItRight.RuleDesigner {
 					{
 						// Each check box's Tag must name a RuleScopes member; matching ignores
 						// case. A Tag that names no member throws here. The "All" box carries the
-						// Abstract tag, so it is set from the Abstract bit along with the Abstract
-						// box.
+						// Abstract tag, but after the loop it is set from the other boxes, Const
+						// excepted.
 						RuleScopes scope = (RuleScopes)Enum.Parse(typeof(RuleScopes), cb.Tag.ToString(), true);
 
 						// A box is checked only when all bits of its scope are set. A scope made
@@ -119,9 +120,12 @@ namespace TalreLio.CodeItRight.RuleDesigner {
 						{
 							cb.Checked = false;
 						}
+
+						if (cb != m_allCheckBox && cb != m_constCheckBox && !cb.Checked) allChecked = false;
 					}
 				}
 
+				m_allCheckBox.Checked = allChecked;
 				ResumeLayout(false);
 			}
 			get 
