@@ -109,10 +109,15 @@ namespace TalreLio.CodeItRight.RuleDesigner
         {
             get
             {
-                // The getter rebuilds the mask from the tree every time and overwrites the stored
-                // field. The result therefore reflects user edits, not the last assigned value.
-                this.value = RuleTargets.None;
+                // Once the tree is filled, the getter rebuilds the mask from the tree every time and
+                // overwrites the stored field. The result therefore reflects user edits, not the last
+                // assigned value.
                 TreeNodeCollection nodes = this.tree.Nodes;
+                if (nodes.Count == 0)
+                {
+                    return this.value;
+                }
+                this.value = RuleTargets.None;
                 int num = nodes.Count;
                 for (int i = 0; i < num; i++)
                 {
@@ -132,7 +137,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                 for (int i = 0; i < num; i++)
                 {
                     // Nodes are only added in Initialize, on Load. Before then the tree is empty,
-                    // so this loop does nothing and the assigned value is not shown.
+                    // so this loop does nothing and Initialize applies the stored value.
                     SetVisibilityByValue(this.value, nodes[i]);
                 }
                 this.updatingFromValue = false;
@@ -260,6 +265,14 @@ namespace TalreLio.CodeItRight.RuleDesigner
             this.tree.SelectedImageIndex = -1;
             // Every group starts expanded, so all targets are visible without clicking.
             this.tree.ExpandAll();
+
+            this.updatingFromValue = true;
+            for (int i = 0; i < nodes.Count; i++)
+            {
+                CheckAvailablityByTargets(this.availableValues, nodes[i]);
+            }
+            this.updatingFromValue = false;
+            Value = this.value;
 
             this.ResumeLayout(false);
 
@@ -499,7 +512,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
             for (int i = 0; i < num; i++)
             {
                  // This node has children that are checkable. This node
-                valid = valid || CheckAvailablityByTargets(value, children[i]);
+                valid = CheckAvailablityByTargets(value, children[i]) || valid;
                 //is valided too.
             }
             
