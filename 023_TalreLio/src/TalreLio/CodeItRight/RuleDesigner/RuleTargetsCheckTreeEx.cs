@@ -360,8 +360,8 @@ namespace TalreLio.CodeItRight.RuleDesigner
 		{
 			TreeNode node = treeTargets.TreeView.SelectedNode;
 			// Only leaf nodes toggle on double-click, and this path bypasses none of the
-			// BeforeCheck rules. It assumes a node is selected.
-			if (node.GetNodeCount(false) == 0)
+			// BeforeCheck rules. Nothing happens when no node is selected.
+			if (node != null && node.GetNodeCount(false) == 0)
 			{
 				node.Checked = !(node.Checked);
 			}
