@@ -143,10 +143,12 @@ out m_connectionPoint);
                     System.Threading.Monitor.Enter(this);
                     try
                     {
-                        // The count drops even when this handler was never added.
+                        // The count drops only when this handler was actually removed.
+                        object previous = m_sinkHelper.Get_FontChangedDelegate();
                         m_sinkHelper.FontChangedDelegate -= value;
                         // decrease the link count
-                        Unadvise();
+                        if (!ReferenceEquals(previous, m_sinkHelper.Get_FontChangedDelegate()))
+                            Unadvise();
                         
                     }
                     catch{}

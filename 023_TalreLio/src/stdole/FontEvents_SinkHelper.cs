@@ -77,6 +77,14 @@ namespace stdole
         }
 
         /// <summary>
+        /// Get events delegate.
+        /// </summary>
+        public FontEvents_FontChangedEventHandler Get_FontChangedDelegate()
+        {
+            return m_FontChangedDelegate;
+        }
+
+        /// <summary>
         /// Check if FontChangedDelegate has been set/initialized.
         /// </summary>
         public bool Is_FontChangedDelegate(FontEvents_FontChangedEventHandler deleg)
