@@ -272,7 +272,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
           statement = CodeElementFactory.GetStatement(statementInfo);
         }
       }
-      if (statement != null && StatementType.Try == statement.StatementType)
+      if (statement != null && StatementType.Catch == statement.StatementType)
       {
         IMethod routine = statement.Member as IMethod;
         if (routine != null)

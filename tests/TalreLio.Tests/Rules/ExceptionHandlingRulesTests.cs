@@ -36,8 +36,8 @@ namespace TalreLio.Tests.Rules
                 Assert.Equal(new[] { "EX00001 Statement 6" }, found.Select(v => v.ToString()));
                 Assert.Equal("'Run' catches the general exception type 'System.Exception'.", found[0].Description);
 
-                // A try whose general catch does not rethrow (the second one rethrows).
-                Assert.Equal(new[] { "EX00002 Statement 5" }, harness.Violations("EX00002", "General.cs", General).Select(v => v.ToString()));
+                // A general catch that does not rethrow (the second one rethrows).
+                Assert.Equal(new[] { "EX00002 Statement 6" }, harness.Violations("EX00002", "General.cs", General).Select(v => v.ToString()));
 
                 // A catch that throws its exception again by name (the second one rethrows).
                 Assert.Equal(new[] { "EX00004 Statement 6" }, harness.Violations("EX00004", "Throws.cs", Throws).Select(v => v.ToString()));
