@@ -124,7 +124,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
             }
 			
 			// Null when the catch declares no variable or its routine is not an IRoutine; the name
-			// filter further down then passes every single-identifier throw.
+			// filter further down then rejects the throw.
 			string variableName = GetCatchVariableName(catchStatement);
             
 			ExpressionCollection expressions = statement.Expressions;
@@ -156,14 +156,14 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 				}
 				// Any throw of a name other than the catch variable, for example a local exception
 				// built earlier, is left alone.
-				if (variableName != null &&
-					simpleNameExpression != null &&
+				if (variableName == null ||
+					(simpleNameExpression != null &&
 					simpleNameExpression.Identifiers != null &&
 					simpleNameExpression.Identifiers.Count == 1 &&
 					simpleNameExpression.Identifiers[0] != null &&
 					String.Compare(simpleNameExpression.Identifiers[0].Name,
 								   variableName,
-								   caseSensitive ? StringComparison.InvariantCulture : StringComparison.InvariantCultureIgnoreCase) != 0)
+								   caseSensitive ? StringComparison.InvariantCulture : StringComparison.InvariantCultureIgnoreCase) != 0))
 				{
 					// Means that rethrow catch variable is not the same as catch variable	
 					return false;
