@@ -76,6 +76,7 @@ namespace DocumentationMaintenance {
         #endregion
         #region Events
         private void OnConfigurationChanged(RuleConfiguration ruleConfiguration) {
+            this.ruleConfiguration = ruleConfiguration;
             LoadAcronyms(ruleConfiguration);
         }
         private void AcronymsPanel_Load(object sender, System.EventArgs e) {
