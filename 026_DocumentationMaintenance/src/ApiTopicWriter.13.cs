@@ -266,13 +266,13 @@ namespace DocumentationMaintenance
                             object method = symbol;
                             string methodName = (string)MemberInvoker.GetValue(SymbolReflection.NameProperty(), method, null);
                             // When HasItems(method) is true and a '.' occurs after the first
-                            // character, the name keeps only the text after that dot. The same
+                            // character, the name keeps only the text after the last dot. The same
                             // condition later sets the eii attribute.
                             if (HasItems(method))
                             {
                                 if (SingletonHolder1163.IndexOfCharacter(methodName, '.') > 0)
                                 {
-                                    methodName = SingletonHolder0873.Tail(methodName, CharIndexFinder.IndexOfChar(methodName, '.') + 1);
+                                    methodName = SingletonHolder0873.Tail(methodName, methodName.LastIndexOf('.') + 1);
                                 }
                             }
                             string apiId = StringConcatenator.Concat("M:", BuildFullName(method));

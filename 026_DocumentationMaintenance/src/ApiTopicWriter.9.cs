@@ -625,13 +625,13 @@ namespace DocumentationMaintenance
                 var methodSymbol = symbol;
                 var methodName = (string)MemberInvoker.GetValue(SymbolReflection.NameProperty(), methodSymbol, null);
 
-                // For symbols that pass HasItems, the name is cut after the first dot, so
-                // "IFoo.Bar" becomes "Bar". The same test writes eiiName and eii="true" below.
+                // For symbols that pass HasItems, the name is cut after the last dot, so
+                // "Ns.IFoo.Bar" becomes "Bar". The same test writes eiiName and eii="true" below.
                 if (HasItems(methodSymbol))
                 {
                     if (SingletonHolder1163.IndexOfCharacter(methodName, '.') > 0)
                     {
-                        methodName = SingletonHolder0873.Tail(methodName, CharIndexFinder.IndexOfChar(methodName, '.') + 1);
+                        methodName = SingletonHolder0873.Tail(methodName, methodName.LastIndexOf('.') + 1);
                     }
                 }
 
