@@ -132,7 +132,14 @@ namespace DocumentationMaintenance
 														if (container != null)
 														{
 															IEnumerable references = SymbolReflection.DeclaringSyntaxReferencesProperty().GetValue(symbol, null) as IEnumerable;
-															CollectTopics(container, references, language, docables, processedChildren);
+															if (references != null)
+															{
+																foreach (object reference in references)
+																{
+																	object declaration = reference.GetType().GetMethod("GetSyntax").Invoke(reference, new object[] { System.Threading.CancellationToken.None });
+																	CollectTopics(container, declaration, language, docables, processedChildren);
+																}
+															}
 														}
 													}
 												}
@@ -207,10 +214,10 @@ namespace DocumentationMaintenance
 																if ((bool)SyntaxTreeAccessor.TryGetRootMethod().Invoke(syntaxTree, rootArguments))
 																{
 																	object root = rootArguments[0];
-																	// All descendants of the file root are passed on, so
-																	// throws anywhere in that file are collected, not
-																	// only those in the called method.
-																	CollectTopics(container, SyntaxNodeAccessor.DescendantNodesMethod().Invoke(root, new object[] { null, false }), language, docables, processedChildren);
+																	// The file root is passed on, so throws anywhere
+																	// in that file are collected, not only those in
+																	// the called method.
+																	CollectTopics(container, new object[] { root }, language, docables, processedChildren);
 																}
 															}
 														}
