@@ -12,8 +12,8 @@ namespace DocumentationMaintenance
     {
         /// <summary>
         /// Turns a numeric declared accessibility in d plus the symbol's own flags into
-        /// MemberModifiers. Only the values 1, 2, 3, 4 and 6 set an access flag; any other value, 0
-        /// and 5 included, leaves the access part empty. Static, sealed, abstract and virtual are
+        /// MemberModifiers. Only the values 1, 3, 4, 5 and 6 set an access flag; any other value, 0
+        /// and 2 included, leaves the access part empty. Static, sealed, abstract and virtual are
         /// read for every kind of symbol a.
         /// </summary>
         public MemberModifiers GetMemberModifiers(object a, int d)
@@ -27,9 +27,9 @@ namespace DocumentationMaintenance
             {
                 e |= MemberModifiers.Private;
             }
-            if (d == 2)
+            if (d == 5)
             {
-                // The value 2 sets both Protected and Internal together, so callers test it as a
+                // The value 5 sets both Protected and Internal together, so callers test it as a
                 // pair, not as either flag alone.
                 e |= MemberModifiers.Protected | MemberModifiers.Internal;
             }
