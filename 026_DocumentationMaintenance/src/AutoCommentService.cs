@@ -542,7 +542,7 @@ namespace DocumentationMaintenance
 							TalreLio.Spelling.WordElement element = word.Positions[j];
 							// Only lines whose content is missing or blank are filled in. The
 							// start line is used as a zero-based line index.
-							if ((element.SourceLine != null && element.SourceLine.LineContent == null) || element.SourceLine.LineContent.Trim().Length == 0)
+							if (element.SourceLine != null && (element.SourceLine.LineContent == null || element.SourceLine.LineContent.Trim().Length == 0))
 							{
 								int lineIndex = (int)element.StartPosition.Line;
 								element.SourceLine.LineContent = WriteSourceCodeLines(source, lineIndex);
