@@ -218,7 +218,7 @@ namespace DocumentationMaintenance
                     {
                         MemberInfo memberInfo = array[i];
                         MethodInfo methodInfo = memberInfo as MethodInfo;
-                        if (CedarFerry.IsReferenceEqual(methodInfo, null))
+                        if (!CedarFerry.IsReferenceEqual(methodInfo, null))
                         {
                             ParameterInfo[] parameters = OptionGroup74.ReadParameters(methodInfo);
                             // Only a two-parameter overload is kept; overloads with any other
