@@ -53,6 +53,8 @@ namespace DocumentationMaintenance
             {
                 HtmlHelpCheckBox.Checked = false;
             }
+
+            UpdateOkButton();
         }
 
         /// <summary>
@@ -167,6 +169,11 @@ namespace DocumentationMaintenance
             BrowseButton.TabIndex = 3;
             BrowseButton.Text = "&Browse...";
             BrowseButton.Click += new EventHandler(BrowseButton_Click);
+            HelpFileTextBox.TextBox.TextChanged += new EventHandler(Options_Changed);
+            HtmlHelpCheckBox.CheckedChanged += new EventHandler(Options_Changed);
+            MSHelp2CheckBox.CheckedChanged += new EventHandler(Options_Changed);
+            HViewerCheckBox.CheckedChanged += new EventHandler(Options_Changed);
+            WebsiteCheckBox.CheckedChanged += new EventHandler(Options_Changed);
 
             OkButton.Anchor = AnchorStyles.None;
             OkButton.Location = new Point(260, 242);
@@ -274,7 +281,7 @@ namespace DocumentationMaintenance
             try
             {
                 // For a solution named "Lib", the suggested file is "Lib.chm".
-                var defaultFileName = solution.Name + ".chm";
+                var defaultFileName = solution != null ? solution.Name + ".chm" : string.Empty;
 
                 sfd.AddExtension = true;
                 sfd.Filter = "Help file(*.chm) | *.chm";
