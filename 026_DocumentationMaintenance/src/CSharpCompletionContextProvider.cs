@@ -15,7 +15,7 @@ internal class CSharpCompletionContextProvider : global::ActiproSoftware.Text.La
         if (view == null) {
             throw new global::System.ArgumentNullException("view");
         }
-        global::DocumentationMaintenance.T4ParseData language = view.SyntaxEditor.Document.Language as global::DocumentationMaintenance.T4ParseData;
+        global::DocumentationMaintenance.T4ParseData language = view.SyntaxEditor.Document.ParseData as global::DocumentationMaintenance.T4ParseData;
         if (language != null)
         {
             // Only the selection end is mapped; no value means that position has no original
@@ -25,7 +25,7 @@ internal class CSharpCompletionContextProvider : global::ActiproSoftware.Text.La
                 return new global::DocumentationMaintenance.TranslatingContextFactory(new global::System.Func<global::ActiproSoftware.Text.TextSnapshotOffset, global::ActiproSoftware.Text.TextSnapshotOffset?>(language.TranslateToOriginalOffset)).CreateContext(view.Selection.EndSnapshotOffset, global::ActiproSoftware.Text.Languages.DotNet.DotNetContextKind.SelfAndSiblings);
             }
         }
-        // Null when the language is not T4ParseData or the caret cannot be mapped.
+        // Null when the parse data is not T4ParseData or the caret cannot be mapped.
         return null;
     }
 }
