@@ -17,7 +17,7 @@ internal class CSharpTokenIdProvider : TokenIdProviderBase
 
     public override int MinId => 1;
 
-    public override int MaxId => 8;
+    public override int MaxId => 10;
 
     public override bool ContainsId(int id) => id >= MinId && id <= MaxId;
 
