@@ -2792,11 +2792,19 @@ namespace DocumentationMaintenance
 
 				if (member is EnvDTE.CodeFunction)
 				{
-					type = VcCodeModelBinder.GetVcFunctionType(member);
+					Type vcType = VcCodeModelBinder.GetVcFunctionType(member);
+					if (vcType != null && vcType.IsInstanceOfType(member))
+					{
+						type = vcType;
+					}
 				}
 				else if (member is EnvDTE.CodeVariable)
 				{
-					type = VcCodeModelBinder.GetVcVariableType(member);
+					Type vcType = VcCodeModelBinder.GetVcVariableType(member);
+					if (vcType != null && vcType.IsInstanceOfType(member))
+					{
+						type = vcType;
+					}
 				}
 
 				VcCodeModelBinder binder = new VcCodeModelBinder();
