@@ -209,6 +209,7 @@ namespace DocumentationMaintenance
 
 			Point colorsControlLocation;
 			var location = this.ContentRectangle.Location;
+			location.Offset(this.Bounds.X, this.Bounds.Y);
 			var x = location.X;
 			var y = location.Y + this.ContentRectangle.Height;
 
