@@ -319,7 +319,7 @@ namespace DocumentationMaintenance
             }
 
             string sourceCode;
-            FileUtilityService.GetContentFromFile(ProjectDirectory,
+            FileUtilityService.GetContentFromFile(activeDocument.FullName,
               out sourceCode);
 
             CommentGeneratorBase wellFormattedXml =
