@@ -145,8 +145,9 @@ namespace DocumentationMaintenance {
 
 
             // Everything between <head> and </head> is replaced by one style block. A style file
-            // that is not found adds nothing, but the block is still written.
-            int posHeadStart = html.IndexOf("<head>") + "<head>".Length;
+            // that is not found adds nothing, but the block is still written. A page without a
+            // head section is left as it is.
+            int posHeadStart = html.IndexOf("<head>") < 0 ? -1 : html.IndexOf("<head>") + "<head>".Length;
             int posHeadEnd = html.IndexOf("</head>");
             
             if (posHeadStart > 0) {
@@ -167,9 +168,10 @@ namespace DocumentationMaintenance {
             }
             headInjection.Append("</style>");
 
-            html = html.Substring(0, posHeadStart) +
-                headInjection.ToString() +
-                html.Substring(posHeadEnd);
+            if (posHeadStart > 0 && posHeadEnd >= posHeadStart)
+                html = html.Substring(0, posHeadStart) +
+                    headInjection.ToString() +
+                    html.Substring(posHeadEnd);
         }
 
         private string ReadStyleFile(string basePath, string fileName) {
