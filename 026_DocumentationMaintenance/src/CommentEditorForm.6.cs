@@ -74,9 +74,9 @@ namespace DocumentationMaintenance
                 s = (parent.getAttribute("codeLanguage", 0) as string);
                 // The title is the text between the last closing span and the edit link. The
                 // second pattern is a fallback for any link whose title starts with "Edit".
-                Match match = new Regex("</span>(?<value>[^<]+)+<a\\s+title=\"[^\"]*\"\\s+class=\"IconEditEncoded\"", RegexOptions.IgnoreCase).Match(parent.innerHTML);
+                Match match = new Regex("</span>(?<value>[^<]+)<a\\s+title=\"[^\"]*\"\\s+class=\"IconEditEncoded\"", RegexOptions.IgnoreCase).Match(parent.innerHTML);
                 if (match == null || !match.Success) {
-                    match = new Regex("</span>(?<value>[^<]+)+<a\\s+title=\"Edit", RegexOptions.IgnoreCase).Match(parent.innerHTML);
+                    match = new Regex("</span>(?<value>[^<]+)<a\\s+title=\"Edit", RegexOptions.IgnoreCase).Match(parent.innerHTML);
                 }
                 if (match != null)
                 {
