@@ -142,7 +142,7 @@ namespace DocumentationMaintenance
       // 
       // superTooltip
       // 
-      superTooltip.Enabled = false;
+      superTooltip.Enabled = true;
       superTooltip.DefaultFont = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
       superTooltip.LicenseKey = "YOUR-DOTNETBAR-LICENSE-KEY";
       // 
