@@ -358,6 +358,7 @@ namespace DocumentationMaintenance
 			if (ShouldSkipComment(mergedComment.ToString(), language2))
 			{
 				this.region = null;
+				region = null;
 				return string.Empty;
 			}
 
@@ -449,6 +450,7 @@ namespace DocumentationMaintenance
 			if (ShouldSkipComment(mergedComment.ToString(), language2))
 			{
 				this.region = null;
+				region = null;
 				return string.Empty;
 			}
 
