@@ -167,8 +167,8 @@ namespace DocumentationMaintenance
 				false );
 			startLine = selection.ActivePoint.Line;
 			startCol = selection.ActivePoint.DisplayColumn;
-			// Unlike the first loop, the reference position is not updated inside this loop, so it
-			// breaks only on returning to the position taken before it.
+			// As in the first loop, the reference position is updated inside this loop, so it
+			// breaks when a match leaves the active point where the previous pass left it.
 			while( selection.FindPattern( "{CC2D43FA-BBC4-448A-9D0B-7B57ADF2655C}",
 				(int)( vsFindOptions.vsFindOptionsMatchInHiddenText
 					| vsFindOptions.vsFindOptionsBackwards
@@ -179,6 +179,8 @@ namespace DocumentationMaintenance
 					&& selection.ActivePoint.DisplayColumn == startCol ) {
 					break;
 				}
+				startLine = selection.ActivePoint.Line;
+				startCol = selection.ActivePoint.DisplayColumn;
 			}
 			if( !foundEmptyLine ) {
 				startLine = selection.ActivePoint.Line;
@@ -192,6 +194,8 @@ namespace DocumentationMaintenance
 						&& selection.ActivePoint.DisplayColumn == startCol ) {
 						break;
 					}
+					startLine = selection.ActivePoint.Line;
+					startCol = selection.ActivePoint.DisplayColumn;
 				}
 			}
 			// As a last resort, the pattern also used by the removal loop counts as an empty line,
@@ -211,6 +215,8 @@ namespace DocumentationMaintenance
 						&& selection.ActivePoint.DisplayColumn == startCol ) {
 						break;
 					}
+					startLine = selection.ActivePoint.Line;
+					startCol = selection.ActivePoint.DisplayColumn;
 				}
 				if( !foundEmptyLine ) {
 					startLine = selection.ActivePoint.Line;
@@ -224,6 +230,8 @@ namespace DocumentationMaintenance
 							&& selection.ActivePoint.DisplayColumn == startCol ) {
 							break;
 						}
+						startLine = selection.ActivePoint.Line;
+						startCol = selection.ActivePoint.DisplayColumn;
 					}
 				}
 			}
