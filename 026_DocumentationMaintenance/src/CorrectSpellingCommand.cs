@@ -344,10 +344,9 @@ namespace DocumentationMaintenance
 									out sortedRegions);
 							}
 
-							// A plain region rename runs only when neither a code object nor scope
-							// regions were found. Otherwise every identifier reference is renamed.
-							if (found == null &&
-								sortedRegions == null)
+							// A plain region rename runs only when no scope regions were found.
+							// Otherwise every identifier reference is renamed.
+							if (sortedRegions == null)
 							{
 								RegionRenamer renamer = new RegionRenamer(pf,
 										oldWord,
