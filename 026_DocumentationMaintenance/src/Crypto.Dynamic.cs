@@ -173,7 +173,7 @@ namespace DocumentationMaintenance
                             {
                                 _decompressedStream.Write(buffer, 0, read);
                             }
-                        } while (read >= bufferSize);
+                        } while (read > 0);
 
                         ms = _decompressedStream;
                     }
