@@ -207,7 +207,7 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
             theDoubleProgressMonitor?.TotalWorked();
 
             // show progress during generate comments
-            theDoubleProgressMonitor!.BeginProgress(
+            theDoubleProgressMonitor?.BeginProgress(
               string.Format("Documenting file \"{0}\"...",
                 WindowHelper2.ShortenPath(theCheckedOutFile.Name, 30)), 1000);
             // CancelPressed only fires while Windows messages are pumped, so without this call the
@@ -311,6 +311,13 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
       {
         // Passing 0 undoes the permission granted at the start of the run.
         var result = WindowHelper2.AllowSetForegroundWindow(0);
+      }
+
+      if (theAnalysisProgressForm != null)
+      {
+        theAnalysisProgressForm.CancelPressed -= CancelPressed;
+        theAnalysisProgressForm.Dispose();
+        theAnalysisProgressForm = null;
       }
     }
 
@@ -564,7 +571,10 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
         // Elements are visited from last to first in the comparer's order.
         for (var i = scopesResult.Count - 1; i >= 0; i--)
         {
-          theStatusBar.Message = showMessage;
+          if (theStatusBar != null)
+          {
+            theStatusBar.Message = showMessage;
+          }
           DocumentMember(documentFile, theCurrentSelection, scopesResult[i], language, false);
           System.Windows.Forms.Application.DoEvents();
 
@@ -620,7 +630,10 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
           for (int j = variables.Count(), i = 0; i < j; i++)
           {
             var variable = variables[i];
-            resultSet.Add(variable, variable); // insert to result
+            if (!resultSet.ContainsKey(variable))
+            {
+              resultSet.Add(variable, variable); // insert to result
+            }
           }
         }
 
@@ -639,7 +652,10 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
 
         for (var i = scopesResult.Count - 1; i >= 0; i--)
         {
-          theStatusBar.Message = showMessage;
+          if (theStatusBar != null)
+          {
+            theStatusBar.Message = showMessage;
+          }
           DocumentMember(documentFile, theCurrentSelection, scopesResult[i], language, false);
           System.Windows.Forms.Application.DoEvents();
 
@@ -721,7 +737,10 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
       for (var i = 0; i < count; i++)
       {
         var theFunction = theColl[i];
-        theScriptFunctions.Add(theFunction, theFunction);
+        if (!theScriptFunctions.ContainsKey(theFunction))
+        {
+          theScriptFunctions.Add(theFunction, theFunction);
+        }
 
         if (theFunction.InnerFunctions != null)
         {
@@ -976,12 +995,12 @@ internal class DocumentAllCheckedOutFilesCommand : DocumentTypeCommandImplementa
   protected internal override void DocumentMember(ProjectFileContext file, TextSelection? selection, object mbr,
     CodeLanguage fileLanguage, bool forceUpdateDescriptionOnly)
   {
-    // This check reads ActiveCodeDocument.CurrentProjectFile, not the file passed in.
+    // This check reads the extension of the project file being documented.
     if (mbr is IProjectFile)
     {
       if (fileLanguage == CodeLanguage.Javascript || fileLanguage == CodeLanguage.TypeScript)
       {
-        if (!string.Equals(Path.GetExtension(ActiveCodeDocument.CurrentProjectFile.FullName), ".js",
+        if (!string.Equals(Path.GetExtension(((IProjectFile)mbr).FullName), ".js",
               StringComparison.InvariantCultureIgnoreCase))
         {
           return;
