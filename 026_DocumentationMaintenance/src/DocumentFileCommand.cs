@@ -46,7 +46,7 @@ namespace DocumentationMaintenance
 				// it visible but disabled.
 				if (ApplicationObject == null)
 					return OLECMDF.OLECMDF_SUPPORTED;
-				if (DTEWrapper.GetActiveWindow(ApplicationObject).Type != vsWindowType.vsWindowTypeDocument)
+				if (DTEWrapper.GetActiveWindow(ApplicationObject) == null || DTEWrapper.GetActiveWindow(ApplicationObject).Type != vsWindowType.vsWindowTypeDocument)
 					return OLECMDF.OLECMDF_SUPPORTED;
 				try
 				{

@@ -46,7 +46,7 @@ namespace DocumentationMaintenance
 				return OLECMDF.OLECMDF_SUPPORTED;
 			}
 
-			if (WindowHelper.GetWindowType(
+			if (DTEWrapper.GetActiveWindow(ApplicationObject) == null || WindowHelper.GetWindowType(
 				DTEWrapper.GetActiveWindow(ApplicationObject)) !=
 				EnvDTE.vsWindowType.vsWindowTypeDocument)
 			{

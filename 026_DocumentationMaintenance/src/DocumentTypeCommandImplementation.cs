@@ -60,7 +60,7 @@ namespace DocumentationMaintenance
           return OLECMDF.OLECMDF_SUPPORTED;
         }
 
-        if (DTEWrapper.GetActiveWindow(this.ApplicationObject).Type != 
+        if (DTEWrapper.GetActiveWindow(this.ApplicationObject) == null || DTEWrapper.GetActiveWindow(this.ApplicationObject).Type != 
           vsWindowType.vsWindowTypeDocument)
         {
           return OLECMDF.OLECMDF_SUPPORTED;

@@ -58,6 +58,10 @@ namespace DocumentationMaintenance
 				{
 					return OLECMDF.OLECMDF_SUPPORTED;
 				}
+				if (DTEWrapper.GetActiveWindow (ApplicationObject) == null)
+				{
+					return OLECMDF.OLECMDF_SUPPORTED;
+				}
 				vsWindowType observedtype = DTEWrapper.GetActiveWindow (ApplicationObject).Type;
 
 				if (observedtype != vsWindowType.vsWindowTypeDocument )

@@ -67,7 +67,7 @@ namespace DocumentationMaintenance
 					return OLECMDF.OLECMDF_SUPPORTED;
 				}
 
-				if (DTEWrapper.GetActiveWindow(ApplicationObject).Type != vsWindowType.vsWindowTypeDocument)
+				if (DTEWrapper.GetActiveWindow(ApplicationObject) == null || DTEWrapper.GetActiveWindow(ApplicationObject).Type != vsWindowType.vsWindowTypeDocument)
 				{
 					return OLECMDF.OLECMDF_SUPPORTED;
 				}
