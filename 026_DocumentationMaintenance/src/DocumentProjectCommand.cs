@@ -191,8 +191,8 @@ namespace DocumentationMaintenance
                             if (progressMonitor != null)
                             {
                                 progressMonitor.TotalWorked();
+                                progressMonitor.BeginProgress(string.Format("Documenting file \"{0}\"...", StringUtility.TrimLeft(file.Name, 30)), 1000);
                             }
-                            progressMonitor.BeginProgress(string.Format("Documenting file \"{0}\"...", StringUtility.TrimLeft(file.Name, 30)), 1000);
                             Application.DoEvents();
                             DocumentFile(file, progressMonitor);
                             // With this setting on, each file is saved as soon as it has been
@@ -257,6 +257,12 @@ namespace DocumentationMaintenance
             }
             finally
             {
+                if (m_progressForm != null)
+                {
+                    m_progressForm.CancelPressed -= RequestCancel;
+                    m_progressForm.Close();
+                    m_progressForm = null;
+                }
                 // Closes the undo context only when this call opened it, so a caller's open
                 // context is left as it was. This runs on every exit path, including the early
                 // return after a confirmed stop.
@@ -572,7 +578,10 @@ namespace DocumentationMaintenance
                     // order that the sorted dictionary gives.
                     for (int i = values.Count - 1; i >= 0; i--)
                     {
-                        statusBarService.Message = detailMessage;
+                        if (statusBarService != null)
+                        {
+                            statusBarService.Message = detailMessage;
+                        }
                         DocumentMember(ghostDoc, selection, values[i], language, false);
                         Application.DoEvents();
 
@@ -616,10 +625,12 @@ namespace DocumentationMaintenance
                         for (int i = scriptVariables.Count, j = 0; j < i; ++j)
                         {
                             IScriptVariable variable = scriptVariables[j];
-                            // SortedDictionary.Add throws ArgumentException if the comparer finds
-                            // an equal entry already present. The exception propagates to
-                            // HandleCommand's catch.
-                            itemsToDocument.Add(variable, variable);
+                            // A variable the comparer finds equal to an entry already present is
+                            // skipped, so it does not abort the run.
+                            if (!itemsToDocument.ContainsKey(variable))
+                            {
+                                itemsToDocument.Add(variable, variable);
+                            }
                         }
                     }
 
@@ -641,7 +652,10 @@ namespace DocumentationMaintenance
                     // counting from where the members left off.
                     for (int i = values.Count - 1; i >= 0; i--)
                     {
-                        statusBarService.Message = detailMessage;
+                        if (statusBarService != null)
+                        {
+                            statusBarService.Message = detailMessage;
+                        }
                         DocumentMember(ghostDoc, selection, values[i], language, false);
                         Application.DoEvents();
 
@@ -711,9 +725,12 @@ namespace DocumentationMaintenance
                 for (int i = 0; i < count; i++)
                 {
                     IScriptFunction function = functions[i];
-                    // Add throws on an entry the comparer treats as already present. Inner
+                    // An entry the comparer treats as already present is skipped. Inner
                     // functions are added by recursion after their parent, at any depth.
-                    itemsToDocument.Add(function, function);
+                    if (!itemsToDocument.ContainsKey(function))
+                    {
+                        itemsToDocument.Add(function, function);
+                    }
                     if (function.InnerFunctions != null)
                     {
                         if (function.InnerFunctions.Count > 0)
@@ -951,11 +968,11 @@ namespace DocumentationMaintenance
         {
             if (obj is IProjectFile)
             {
-                // For a project file in JScript, nothing is generated unless the active code
-                // document has a .js extension.
+                // For a project file in JScript, nothing is generated unless that file has a
+                // .js extension.
                 if (language == CodeLanguage.Javascript)
                 {
-                    if (String.Compare(Path.GetExtension(ActiveCodeDocument.CurrentProjectFile.FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
+                    if (String.Compare(Path.GetExtension(((IProjectFile)obj).FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
                     {
                         return;
                     }
