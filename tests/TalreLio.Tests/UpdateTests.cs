@@ -154,5 +154,12 @@ namespace TalreLio.Tests
         {
             Assert.Equal(255, Run("/copyfiles"));
         }
+
+        [Fact]
+        public void AnEmptyProfileUpdateListFindsNoProfile()
+        {
+            var profiles = new TalreLio.CodeItRight.UpdateCheck.ProfileUpdateCollection();
+            Assert.Equal(-1, profiles.IndexOf(new TalreLio.CodeItRight.UpdateCheck.ProfileUpdate("Profile.xml", "Profile")));
+        }
     }
 }
