@@ -82,6 +82,16 @@ namespace TalreLio.Tests
             Assert.Equal(22u, wrnog.StartPosition.Column);
         }
 
+        // A file ignored by a name no file answers to leaves the other files checked.
+        [Fact]
+        public void AnIgnoredFileThatIsMissingLeavesTheOtherFilesChecked()
+        {
+            SourceSpellCheckKernel kernel = CreateKernel();
+            kernel.AddToIgnoreFile("Missing.cs");
+
+            Assert.Contains("wrnog", Check(kernel).Select(w => w.WordContent));
+        }
+
         [Fact]
         public void ChecksWordsAsShortAsTheMinimumLengthSetting()
         {

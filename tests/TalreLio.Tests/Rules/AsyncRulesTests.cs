@@ -43,6 +43,20 @@ namespace TalreLio.Tests.Rules
             Assert.Equal("Async method Run does not end with Async.", Run("AS00002", Cases[0][1]).Single().Description.Trim());
         }
 
+        // AS00008 in VB, where an await is a statement of its own: an await before the return of an awaited value, in a
+        // nested block, leaves the method alone.
+        [Fact]
+        public void AnAwaitBeforeTheAwaitedReturnInANestedBlockIsNotReported()
+        {
+            TalreLio.Core.Constants.Version = "15.0";
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Async", true))
+            {
+                harness.Reference(typeof(object), typeof(void), typeof(int), typeof(bool), typeof(System.Threading.Tasks.Task), typeof(System.Threading.Tasks.Task<>));
+                string source = "Imports System.Threading.Tasks\nNamespace Sample\n    Public Class Worker\n        Public Async Function KeepAsync(ByVal go As Boolean) As Task(Of Integer)\n            If go Then\n                Await Task.Delay(1)\n                Return Await Task.FromResult(1)\n            End If\n            Return 0\n        End Function\n    End Class\nEnd Namespace\n";
+                Assert.Empty(harness.Violations(harness.Rule("AS00008", "Scopes=All"), "Worker.vb", source, TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic));
+            }
+        }
+
         // Scopes=All: the rules' own scopes cover no member modifier (as the default profile gives them).
         // The rule's settings may follow its id.
         private static System.Collections.Generic.List<RuleHarness.Violation> Run(string rule, string source)

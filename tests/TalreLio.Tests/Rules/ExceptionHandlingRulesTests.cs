@@ -38,9 +38,13 @@ namespace TalreLio.Tests.Rules
 
                 // A general catch that does not rethrow (the second one rethrows).
                 Assert.Equal(new[] { "EX00002 Statement 6" }, harness.Violations("EX00002", "General.cs", General).Select(v => v.ToString()));
+                // A catch that declares its exception is not reported.
+                Assert.Empty(harness.Violations("EX00002", "Catches.cs", Catches));
 
                 // A catch that throws its exception again by name (the second one rethrows).
                 Assert.Equal(new[] { "EX00004 Statement 6" }, harness.Violations("EX00004", "Throws.cs", Throws).Select(v => v.ToString()));
+                // A catch that declares no variable and throws another exception is not reported.
+                Assert.Empty(harness.Violations("EX00004", "Other.cs", "using System;\nnamespace Sample {\npublic class Thrower {\n    public void Run(Exception other) {\n        try { Run(other); }\n        catch { throw other; } } } }"));
 
                 // The raise of a listed exception type (System.ArgumentException is not listed; a rethrow raises none).
                 IRule doNotRaise = harness.Rule("EX00003");
