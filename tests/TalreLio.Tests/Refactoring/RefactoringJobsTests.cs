@@ -249,6 +249,37 @@ namespace TalreLio.Tests.Refactoring
             Assert.All(expected.Split('|'), part => Assert.True(part.StartsWith("!") ? !text.Contains(part.Substring(1)) : part.StartsWith(">") ? moved.Contains(part.Substring(1)) : text.Contains(part), part));
         }
 
+        // The rules' Encapsulate Field (IFieldInfo.EncapsulateField) under a new name: the field's uses call the property.
+        [Fact]
+        public void EncapsulateFieldOfTheRulesRenamesTheUsesToTheProperty()
+        {
+            OpenInIde();
+            harness.Project.SetupGet(p => p.CaseSensitive).Returns(true); // a C# project tells count and Count apart
+            var count = (TalreLio.CodeItRight.Sdk.Core.Reflection.IFieldInfo)TalreLio.CodeItRight.Sdk.CodeElementInfoFactory.GetFieldInfo(widget.Fields[0]);
+            count.EncapsulateField("count", "Count", TalreLio.CodeItRight.Sdk.Core.Reflection.MemberInfoModifiers.Public, false, true);
+            dte.Documents.SaveAll();
+
+            string text = System.IO.File.ReadAllText(file.FullName);
+            Assert.All(new[] { "get { return Count; }", "Count = total;" }, part => Assert.True(text.Contains(part), text));
+            Assert.DoesNotContain("count = total;", text);
+        }
+
+        // The rules' property to methods (IPropertyInfo.ConvertToMethods) on a read-only property (a struct's readonly one,
+        // Widget.cs parsed anew with it): the Get method is neither readonly nor virtual.
+        [Fact]
+        public void ConvertToMethodsOfAReadOnlyPropertyGivesAPlainGetMethod()
+        {
+            IProjectFile shape;
+            ICompilationUnit unit = harness.Parse("Widget.cs", "namespace Sample\n{\n    public struct Shape\n    {\n        public readonly int[] Items { get { return null; } }\n    }\n}\n", ProjectLanguage.CSharp, out shape);
+            OpenInIde();
+            var items = (TalreLio.CodeItRight.Sdk.Core.Reflection.IPropertyInfo)TalreLio.CodeItRight.Sdk.CodeElementInfoFactory.GetPropertyInfo(((IClassInterface)unit.TypesTable[0]).Properties[0]);
+            items.ConvertToMethods();
+            dte.Documents.SaveAll();
+
+            string text = System.IO.File.ReadAllText(shape.FullName);
+            Assert.True(text.Contains("public int[] GetItems()"), text);
+        }
+
         // Extract method of "count = total;" (Add's fourth statement) into Store(total).
         private AbstractCommand ExtractStore()
         {

@@ -88,5 +88,12 @@ namespace TalreLio.Tests.Rules
             // The configured prefix decides: strName keeps once the prefix to check is "m_".
             Assert.Empty(Found("NA00019", "PrefixToCheck=m_ PrefixToReplace=x", C("        public string strName;\n")));
         }
+
+        // A rule whose targets name local variables (NA00017) checks a method's ordinary local variables too.
+        [Fact]
+        public void ALocalVariableIsCheckedByARuleThatTargetsThem()
+        {
+            Assert.Equal("NA00017 countImpl 5", string.Join(", ", Found("NA00017", "SuffixUsage=Avoid SuffixToCheck=Impl", C("        public void Read() { int countImpl = 0; }\n"))));
+        }
     }
 }

@@ -82,5 +82,33 @@ namespace TalreLio.Tests.Rules
                 Assert.Equal("The Public method 'Save' of 'Derived' lacks the link demand of its base in 'Guarded'.", descriptions["SE00007"]);
             }
         }
+
+        // SE00010: a type marked security critical itself (as its correction marks it, or with the Everything scope)
+        // may assert in a transparent assembly; only the unmarked type is reported.
+        [Fact]
+        public void ATypeMarkedCriticalItselfMayAssert()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Security", true))
+            {
+                harness.Reference(typeof(System.Security.SecurityCriticalAttribute), typeof(System.Security.SecurityCriticalScope), typeof(System.Security.SecurityTransparentAttribute),
+                    typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute));
+                var found = harness.Violations(harness.Rule("SE00010", "Scopes=All"), "Types.cs", "using System.Security;\nusing System.Security.Permissions;\n[assembly: SecurityTransparent]\nnamespace Sample {\n[SecurityPermission(SecurityAction.Assert, UnmanagedCode = true)]\npublic class Open { }\n[SecurityCritical]\n[SecurityPermission(SecurityAction.Assert, UnmanagedCode = true)]\npublic class Trusted { }\n[SecurityCritical(SecurityCriticalScope.Everything)]\n[SecurityPermission(SecurityAction.Assert, UnmanagedCode = true)]\npublic class Whole { } }");
+                Assert.Equal(new[] { "SE00010 Open 6" }, found.Select(v => v.ToString()));
+            }
+        }
+
+        // SE00020: a method that demands full trust ("Unrestricted = true", as source writes it) is not checked for its calls.
+        [Fact]
+        public void AnUnrestrictedDemandLeavesTheCallsUnchecked()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Security", true))
+            {
+                harness.Reference(typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute), typeof(System.Security.AllowPartiallyTrustedCallersAttribute));
+                IProjectFile parsed;
+                harness.Parse("Lib.cs", "namespace Lib {\npublic class Base {\n    public static void Call() { } } }", ProjectLanguage.CSharp, out parsed, harness.AddProject("Lib"));
+                var found = harness.Violations(harness.Rule("SE00020", "Scopes=All"), "Caller.cs", "using System.Security.Permissions;\n[assembly: System.Security.AllowPartiallyTrustedCallers]\nnamespace Sample {\npublic class Caller : Lib.Base {\n    public void Run() { Call(); }\n    [SecurityPermission(SecurityAction.Demand, Unrestricted = true)]\n    public void Trusted() { Call(); } } }");
+                Assert.Equal(new[] { "SE00020 Run 5" }, found.Select(v => v.ToString()));
+            }
+        }
     }
 }
