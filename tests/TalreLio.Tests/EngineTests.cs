@@ -116,6 +116,21 @@ namespace TalreLio.Tests
             Assert.DoesNotContain(result, r => r.GetFullFileName().EndsWith("Clean.cs"));
         }
 
+        // Excluded projects as a data file holds them with no whitespace between the items, then bound to a grid:
+        // each keeps its name and parse flag, the binding finds an item it holds, and an empty list sorts.
+        [Fact]
+        public void ExcludedProjectsReadWithoutWhitespaceKeepTheirNamesAndBind()
+        {
+            var reader = new XmlTextReader(new StringReader("<Projects count=\"2\"><Project project=\"A\" parse=\"True\"><Note /></Project><Project project=\"B\" parse=\"False\"><Note /></Project></Projects>"));
+            reader.MoveToContent();
+            var projects = new ProjectCollection();
+            projects.Read(reader);
+            Assert.Equal(new[] { "A Yes", "B No" }, projects.CopyTo().Select(p => p.Project + " " + p.Parse));
+            Assert.Equal(1, ((System.Collections.IList)projects).IndexOf(projects[1]));
+            var sortBy = System.ComponentModel.TypeDescriptor.GetProperties(typeof(ProjectCollection.ProjectItem))["Project"];
+            ((System.ComponentModel.IBindingList)new ProjectCollection()).ApplySort(sortBy, System.ComponentModel.ListSortDirection.Ascending);
+        }
+
         // MetricsFromCommandLineCommand.Run behind its evaluation check: parse, collect the report /metrics names, export.
         [Theory]
         [InlineData("Member", "Member", "Read")]

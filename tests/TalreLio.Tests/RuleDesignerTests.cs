@@ -72,6 +72,18 @@ namespace TalreLio.Tests
             Assert.Null(done());
         }
 
+        // The add-rule grid's list while new or cleared: a column sort, a search and an insert at its head.
+        [Fact]
+        public void AnEmptyAddRuleListSortsSearchesAndTakesAnInsert()
+        {
+            var rules = new AddRuleDataSourceCollection();
+            ((System.ComponentModel.IBindingList)rules).ApplySort(System.ComponentModel.TypeDescriptor.GetProperties(typeof(AddRuleDataSource))[0], System.ComponentModel.ListSortDirection.Ascending);
+            var rule = new AddRuleDataSource();
+            Assert.False(((System.Collections.IList)rules).Contains(rule));
+            rules.Insert(0, rule);
+            Assert.Same(rule, rules[0]);
+        }
+
         [Fact]
         public void EditorShowsTheRulesOfTheCurrentProfile()
         {

@@ -54,6 +54,13 @@ namespace TalreLio.Tests.Rules
             Assert.Equal("Type Sample.Final is sealed and declares protected members.", Run("DE00002", "Scopes=All", Cases[1][2]).Single().Description.Trim());
         }
 
+        // DE00011 also reports a static holder whose constructor is protected, or whose static member is.
+        [Fact]
+        public void StaticHoldersWithProtectedConstructorsOrStaticMembersAreReported()
+        {
+            Assert.Equal("DE00011 Tools 4, DE00011 Helpers 9", string.Join(", ", Run("DE00011", "Scopes=All", Code("    public class Tools\n    {\n        protected Tools() { }\n        public static void Run() { }\n    }\n    public class Helpers\n    {\n        public Helpers() { }\n        protected static void Run() { }\n    }\n"))));
+        }
+
         private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string settings, string source, string file = "Sample.cs")
         {
             using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Design", true))

@@ -30,7 +30,7 @@ namespace TalreLio.Tests.Rules
             new[] { "SE00017", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\npublic struct Valued {\n    public int X; }\npublic struct Bare {\n    public int X; } }", "SE00017 Valued 4" },
             new[] { "SE00018", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\npublic class Superset {\n    [SecurityPermission(SecurityAction.Demand, ControlThread = true)]\n    public void Narrow() { }\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public void Same() { } } }", "SE00018 Narrow 6" },
             new[] { "SE00021", "using System.Security.Principal;\nnamespace Sample {\npublic class Impersonator : WindowsImpersonationContext {\n    public void Open() {\n        try { }\n        finally { Undo(); } }\n    public void Wrapped() {\n        try {\n            try { }\n            finally { Undo(); } }\n        catch { throw; } } } }", "SE00021 Open 6" },
-            new[] { "SE00019", "namespace Sample {\npublic class Holder {\n    public readonly int[] Values;\n    public static readonly int[] Shared; } }", "SE00019 Values 3" },
+            new[] { "SE00019", "namespace Sample {\npublic class Holder {\n    private readonly int[] Values;\n    public static readonly int[] Shared; } }", "SE00019 Shared 4" },
         };
 
         [Fact]
@@ -108,6 +108,18 @@ namespace TalreLio.Tests.Rules
                 harness.Parse("Lib.cs", "namespace Lib {\npublic class Base {\n    public static void Call() { } } }", ProjectLanguage.CSharp, out parsed, harness.AddProject("Lib"));
                 var found = harness.Violations(harness.Rule("SE00020", "Scopes=All"), "Caller.cs", "using System.Security.Permissions;\n[assembly: System.Security.AllowPartiallyTrustedCallers]\nnamespace Sample {\npublic class Caller : Lib.Base {\n    public void Run() { Call(); }\n    [SecurityPermission(SecurityAction.Demand, Unrestricted = true)]\n    public void Trusted() { Call(); } } }");
                 Assert.Equal(new[] { "SE00020 Run 5" }, found.Select(v => v.ToString()));
+            }
+        }
+
+        // SE00021: an Undo call after a try-finally, outside any finally, is not reported.
+        [Fact]
+        public void AnUndoCallAfterTheFinallyIsNotReported()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Security", true))
+            {
+                harness.Reference(typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute),
+                    typeof(System.Security.Principal.WindowsImpersonationContext));
+                Assert.Empty(harness.Violations(harness.Rule("SE00021", "Scopes=All"), "Later.cs", "using System.Security.Principal;\nnamespace Sample {\npublic class Later : WindowsImpersonationContext {\n    public void Open() {\n        try { }\n        finally { }\n        Undo(); } } }"));
             }
         }
     }
