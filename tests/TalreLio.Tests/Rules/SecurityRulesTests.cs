@@ -111,6 +111,17 @@ namespace TalreLio.Tests.Rules
             }
         }
 
+        // SE00013: a private field of a secured type is not exposed, so only the public one is reported.
+        [Fact]
+        public void APrivateFieldOfASecuredTypeIsNotReported()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Security", true))
+            {
+                harness.Reference(typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute));
+                Assert.Equal(new[] { "SE00013 Count 5" }, harness.Violations(harness.Rule("SE00013", "Scopes=All"), "Guarded.cs", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\npublic class Guarded {\n    public int Count;\n    private int total; } }").Select(v => v.ToString()));
+            }
+        }
+
         // SE00021: an Undo call after a try-finally, outside any finally, is not reported.
         [Fact]
         public void AnUndoCallAfterTheFinallyIsNotReported()
