@@ -100,6 +100,18 @@ namespace TalreLio.Tests
             Assert.Equal(expected, shown);
         }
 
+        [Fact]
+        public void RefreshingTheTreeWithNoNodeSelectedDoesNotThrow()
+        {
+            Start();
+            OpenEditor(form =>
+            {
+                // The tree button that refreshes the selected node, with nothing selected.
+                Get<TalreLio.CodeItRight.Gui.FlatTreeView>(form, "profileTree").TreeView.SelectedNode = null;
+                Get<Infragistics.Win.Misc.UltraButton>(form, "cancelButton2").PerformClick();
+            });
+        }
+
         // As a toolbar button runs the editor's command of that key.
         private static void Tool(ProfilesEditorForm form, string key)
         {
@@ -158,6 +170,67 @@ namespace TalreLio.Tests
             Assert.Null(done());
             Assert.Null(asked());
             Assert.Equal(names, profiles.GetProfileRuleInstancesFromFile(target.FileName).Cast<IRule>().Select(r => r.Name).Distinct().OrderBy(n => n).ToList());
+        }
+
+        [Fact]
+        public void RuleGridFindsAndExpandsARuleRowUnderItsCategory()
+        {
+            IProfileService profiles = Start();
+            RulesCollection rules = profiles.GetProfileRuleInstances(profiles.CurrentProfile.DisplayName);
+            string name = rules.Cast<IRule>().First().Name;
+            using (var grid = new Holders.RuleGrid())
+            {
+                // Loading groups the rules by category, as the merge screen shows them.
+                grid.LoadRules(Holders.RuleGrid.BuildFromRules(rules));
+                Infragistics.Win.UltraWinGrid.UltraGridRow row = grid.FindRow(name);
+                Assert.NotNull(row);
+                grid.SetRowsExpanded(name, true, false);
+                Assert.True(row.Expanded);
+            }
+        }
+
+        [Fact]
+        public void ScopesAllBoxStaysClearWhenOnlyAbstractIsAssigned()
+        {
+            using (var list = new RuleScopesCheckList())
+            {
+                list.Value = RuleScopes.Abstract;
+                Assert.True(Get<CheckBox>(list, "m_abstractCheckBox").Checked);
+                Assert.False(Get<CheckBox>(list, "m_allCheckBox").Checked);
+            }
+        }
+
+        [Fact]
+        public void TargetsAssignedBeforeTheTreeIsShownAreCheckedAndReadBack()
+        {
+            // As the new rule wizard's target page does: Value is set before the tree is loaded.
+            var targets = new RuleTargetsCheckTree();
+            targets.Value = RuleTargets.Class | RuleTargets.Method;
+            Assert.Equal(RuleTargets.Class | RuleTargets.Method, targets.Value);
+            using (var form = new Form())
+            {
+                form.Controls.Add(targets);
+                form.Show();
+                TreeNode type = Get<TreeView>(targets, "tree").Nodes[0];
+                Assert.True(type.Nodes[0].Checked);
+                Assert.Equal(RuleTargets.Class | RuleTargets.Method, targets.Value);
+            }
+        }
+
+        [Fact]
+        public void TargetsNotAvailableAfterAnAvailableSiblingAreGreyed()
+        {
+            var targets = new RuleTargetsCheckTree();
+            using (var form = new Form())
+            {
+                form.Controls.Add(targets);
+                form.Show();
+                targets.AvailableValues = RuleTargets.Class;
+                TreeNode type = Get<TreeView>(targets, "tree").Nodes[0];
+                // Class is the group's first child; Interface follows it.
+                Assert.Equal(Get<System.Drawing.Color>(targets, "disabledColor"), type.Nodes[1].ForeColor);
+                Assert.NotEqual(Get<System.Drawing.Color>(targets, "disabledColor"), type.Nodes[0].ForeColor);
+            }
         }
     }
 }
