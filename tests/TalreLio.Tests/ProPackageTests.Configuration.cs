@@ -1,5 +1,8 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.GhostDoc;
@@ -34,6 +37,25 @@ namespace TalreLio.Tests
             Assert.Equal("UpgradeConfigurationDialog", shown);
             Assert.Equal(16, icon);
             Assert.Equal(written, File.ReadAllText(file.FilePath));
+        }
+
+        // The options' Acronyms page after an import replaced the dialog's configuration (its ConfigurationChanged): the
+        // acronyms edited on the page are stored into the imported configuration, not into the one the page opened with.
+        [Fact]
+        public void AcronymsPageStoresItsEditsIntoTheImportedConfiguration()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            object dialog = FormatterServices.GetUninitializedObject(pro.GetType("DocumentationMaintenance.OptionsDialog", true));
+            RuleConfiguration opened = new RuleConfiguration(), imported = new RuleConfiguration();
+            imported.Acronyms.Include("XML");
+            using (var page = (Control)Activator.CreateInstance(pro.GetType("DocumentationMaintenance.AcronymsPanel", true), All, null, new[] { dialog, opened }, null))
+            {
+                ((Delegate)Field(dialog, "ConfigurationChanged")).DynamicInvoke(imported);
+                ((TalreLio.GhostDoc.Gui.StringListEditBox)Field(page, "acronymsEditor")).Items.Add("HTML");
+                Call(page, null, "Refresh");
+            }
+            Assert.Equal(new[] { "HTML", "XML" }, imported.Acronyms.GetIncluded().OrderBy(a => a, StringComparer.Ordinal));
+            Assert.Empty(opened.Acronyms.GetIncluded());
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
@@ -64,6 +65,34 @@ namespace TalreLio.Tests
             Exception stop = Assert.Throws<TargetInvocationException>(() => Call(builder, null, "BuildDocumentation", dte, UnderCursor(), unit, true, false, false, true, null, source)).InnerException;
             Assert.IsType<ArgumentNullException>(stop);
             Assert.Contains("ApplyWysiwygTheme", stop.StackTrace);
+        }
+
+        // The comment editor's page without a head section: there is no place for the editor's style block, and the page is
+        // shown as it is.
+        [Fact]
+        public void CommentEditorKeepsAPageWithoutAHead()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            object editor = FormatterServices.GetUninitializedObject(pro.GetType("DocumentationMaintenance.CommentEditorForm", true));
+            object[] arguments = { dir, "<html><body><div class=\"summary\">Adds the two numbers.</div></body></html>" };
+            Call(editor, null, "InjectStylesheets", arguments);
+            Assert.Equal("<html><body><div class=\"summary\">Adds the two numbers.</div></body></html>", arguments[1]);
+        }
+
+        // A code block in the comment editor whose line runs on after a highlighted keyword to a tag other than the edit link
+        // (a line break): the search for the block's caption ends at once, finding none.
+        [Fact]
+        public void CommentEditorReadsACodeBlockWithoutACaptionAtOnce()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            object editor = FormatterServices.GetUninitializedObject(pro.GetType("DocumentationMaintenance.CommentEditorForm", true));
+            foreach (string box in new[] { "ReplacePCheckBox", "ReplaceHardSpacesCheckBox" }) editor.GetType().GetField(box, All).SetValue(editor, new System.Windows.Forms.CheckBox());
+            var block = new mshtml.HTMLGenericElementClass { innerHTML = "<span class=\"highlight-keyword\">int</span> total = first + second; // the sum of the first and the second number<br>" };
+            var code = new mshtml.HTMLGenericElementClass { innerText = "int total = first + second;" };
+            block.appendChild(code);
+            var read = System.Threading.Tasks.Task.Run(() => Call(editor, null, "ReadCodeSnippet", code, false));
+            Assert.True(read.Wait(TimeSpan.FromSeconds(30)), "the caption search did not end");
+            Assert.Equal("int total = first + second;|", read.Result.GetType().GetProperty("Content").GetValue(read.Result) + "|" + read.Result.GetType().GetProperty("Title").GetValue(read.Result));
         }
     }
 }
