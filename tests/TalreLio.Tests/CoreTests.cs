@@ -59,5 +59,50 @@ namespace TalreLio.Tests
             Assert.Equal("Debug|AnyCPU", project.ActiveConfiguration.Name + "|" + project.ActiveConfiguration.PlatformName);
             Assert.Equal(new[] { "Helper.cs", "Program.cs" }, project.ProjectFiles.GetArray().Select(f => Path.GetFileName(f.FullName)).OrderBy(n => n));
         }
+
+        // The solution App/App.csproj with one Program.cs and the given Debug property group, opened as above.
+        private IProject OpenApp(string solutionHeader, string debugGroup)
+        {
+            Directory.CreateDirectory(Path.Combine(dir, "App"));
+            File.WriteAllText(Path.Combine(dir, "Sample.sln"), solutionHeader
+                + "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"App\", \"App/App.csproj\", \"{11111111-2222-3333-4444-555555555555}\"\r\nEndProject\r\n");
+            File.WriteAllText(Path.Combine(dir, "App", "App.csproj"), "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">"
+                + "<PropertyGroup><AssemblyName>App</AssemblyName><OutputType>Library</OutputType></PropertyGroup>"
+                + "<PropertyGroup Condition=\" '$(Configuration)|$(Platform)' == 'Debug|AnyCPU' \">" + debugGroup + "</PropertyGroup>"
+                + "<ItemGroup><Compile Include=\"Program.cs\" /></ItemGroup></Project>");
+            File.WriteAllText(Path.Combine(dir, "App", "Program.cs"), "class Program { }");
+
+            ServiceManager.Services.AddService(new PropertyService(Path.Combine(dir, "properties.xml")));
+            // No error dialog: an error while loading fails the test at once.
+            ServiceManager.Services.AddService(new Mock<IHandledExceptionService>().As<IService>().Object);
+            ServiceManager.Services.AddService(new ProjectService());
+            var parser = new Mock<IParserService>();
+            parser.Setup(p => p.GlobalNamespace).Returns(string.Empty);
+            ServiceManager.Services.AddService(parser.As<IService>().Object);
+            ServiceManager.Services.InitializeServices();
+            var projects = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
+            projects.OpenSolutionFromFileName(Path.Combine(dir, "Sample.sln"), "Debug");
+            return Assert.Single(projects.CurrentOpenSolution.Projects.GetArray());
+        }
+
+        [Fact]
+        public void AConstantListedTwiceKeepsTheConfiguration()
+        {
+            IProject project = OpenApp("Microsoft Visual Studio Solution File, Format Version 12.00\r\n# Visual Studio Version 17\r\n",
+                "<OutputPath>bin\\Debug\\</OutputPath><DefineConstants>DEBUG;TRACE;Debug</DefineConstants>");
+
+            Assert.Equal("Debug|AnyCPU", project.ActiveConfiguration.Name + "|" + project.ActiveConfiguration.PlatformName);
+            Assert.Equal(new[] { "DEBUG", "TRACE" }, project.ActiveConfiguration.DefineConstants.Keys.Cast<string>().OrderBy(k => k));
+        }
+
+        [Fact]
+        public void AFormatTwelveSolutionGivesTheVersionThatWroteIt()
+        {
+            Constants.Version = string.Empty;
+            OpenApp("Microsoft Visual Studio Solution File, Format Version 12.00\r\n# Visual Studio Version 17\r\nVisualStudioVersion = 17.8.34330.188\r\n"
+                + "MinimumVisualStudioVersion = 10.0.40219.1\r\n", "<OutputPath>bin\\Debug\\</OutputPath>");
+
+            Assert.Equal("17.0", Constants.Version);
+        }
     }
 }
