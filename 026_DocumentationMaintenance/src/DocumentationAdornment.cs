@@ -410,9 +410,8 @@ namespace DocumentationMaintenance
 
         private bool ContainsItem(DocumentationMarkerInfo codeObject)
         {
-            // A result of zero or more means BinarySearch found the marker under
-            // DocumentationMarkerInfo's default ordering.
-            return docObjectsInCurrentView.BinarySearch(codeObject) >= 0;
+            // The list is kept in insertion order, so it is searched linearly.
+            return docObjectsInCurrentView.Contains(codeObject);
         }
 
         #region " Tag Adornments "
