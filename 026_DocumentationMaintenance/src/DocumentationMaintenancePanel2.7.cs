@@ -84,14 +84,16 @@ namespace DocumentationMaintenance
 
                                 // Rebinding a new list replaces the whole row set at once instead
                                 // of removing rows one by one.
+                                object itemToSelect = rowToSelect != null ? rowToSelect.ListObject : null;
                                 BindingList<DocumentationMaintenanceItem> newDataSource = new BindingList<DocumentationMaintenanceItem>(remainingItems);
                                 tertiaryGrid.DataSource = newDataSource;
                                 AutoSizeGridColumns();
                                 // Reselection is attempted only when some rows remain.
-                                if (newDataSource.Count > 0 && rowToSelect != null)
+                                UltraGridRow newRowToSelect = itemToSelect != null ? tertiaryGrid.Rows.Cast<UltraGridRow>().FirstOrDefault(r => r.ListObject == itemToSelect) : null;
+                                if (newDataSource.Count > 0 && newRowToSelect != null)
                                 {
-                                    tertiaryGrid.ActiveRow = rowToSelect;
-                                    rowToSelect.Selected = true;
+                                    tertiaryGrid.ActiveRow = newRowToSelect;
+                                    newRowToSelect.Selected = true;
                                 }
                             }
                         }
