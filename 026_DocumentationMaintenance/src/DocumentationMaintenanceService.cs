@@ -83,6 +83,10 @@ namespace DocumentationMaintenance
 					for (int index = 0; index < projectFiles.Count; index++)
 					{
 						IList<DocumentationMaintenanceItem> fileItems = CollectFromFile(projectFiles[index], null, flags, monitor);
+						if (cancelled)
+						{
+							break;
+						}
 						if (fileItems != null)
 						{
 							items.AddRange(fileItems);
@@ -139,6 +143,10 @@ namespace DocumentationMaintenance
 						if (openDocuments.Contains(projectFile.FullName, StringComparer.OrdinalIgnoreCase))
 						{
 							IList<DocumentationMaintenanceItem> fileItems = CollectFromFile(projectFile, null, flags, monitor);
+							if (cancelled)
+							{
+								break;
+							}
 							if (fileItems != null)
 							{
 								items.AddRange(fileItems);
@@ -166,6 +174,10 @@ namespace DocumentationMaintenance
 				for (int index = 0; index < projectFiles.Count; index++)
 				{
 					IList<DocumentationMaintenanceItem> fileItems = CollectFromFile(projectFiles[index], null, flags, monitor);
+					if (cancelled)
+					{
+						break;
+					}
 					if (fileItems != null)
 					{
 						items.AddRange(fileItems);
@@ -663,7 +675,7 @@ namespace DocumentationMaintenance
 							bool matchSync = false;
 
 							if ((flags & HolderFlags.FirstFlag) == HolderFlags.FirstFlag ||
-								(flags & HolderFlags.FirstFlag) == HolderFlags.SecondFlag)
+								(flags & HolderFlags.SecondFlag) == HolderFlags.SecondFlag)
 							{
 								// A true result here means the scope fails the visibility
 								// settings. It is passed to AddMaintenanceItem as its skip
@@ -856,19 +868,19 @@ namespace DocumentationMaintenance
 						bool matchSync = false;
 
 						if ((flags & HolderFlags.FirstFlag) == HolderFlags.FirstFlag ||
-							(flags & HolderFlags.FirstFlag) == HolderFlags.SecondFlag)
+							(flags & HolderFlags.SecondFlag) == HolderFlags.SecondFlag)
 						{
 							if (!MatchesAccessibility(element, codeLanguage, missingPublic, missingInternal, missingProtected, missingPrivate, missingInherited))
 							{
 								matchMissing = true;
 							}
+						}
 
-							if ((flags & HolderFlags.ThirdFlag) == HolderFlags.ThirdFlag)
+						if ((flags & HolderFlags.ThirdFlag) == HolderFlags.ThirdFlag)
+						{
+							if (!MatchesAccessibility(element, codeLanguage, syncPublic, syncInternal, syncProtected, syncPrivate, syncInherited))
 							{
-								if (!MatchesAccessibility(element, codeLanguage, syncPublic, syncInternal, syncProtected, syncPrivate, syncInherited))
-								{
-									matchSync = true;
-								}
+								matchSync = true;
 							}
 						}
 						AddMaintenanceItem(projectFile, null, null, context, element, codeLanguage, items, flags, missingInherited, matchMissing, matchSync, false, null);
