@@ -34,7 +34,7 @@ namespace DocumentationMaintenance
         /// {0} is the editor text, {1} the selected type name as listed, {2} the display label used
         /// for alt and title, and {3} the icon suffix.
         /// </summary>
-        private const string NoteTypeStringFormat = "<div class=\"alert\" type=\"{1}\"><span class=\"title\" contenteditable=\"false\"><img class=\"note\" alt=\"{2}\" title=\"{2}\" src=\"../icons/alert_{3}.gif\" /></span><span><b>Note</b></span></span><div class=\"body\">{0}</div></div>";
+        private const string NoteTypeStringFormat = "<div class=\"alert\" type=\"{1}\"><span class=\"title\" contenteditable=\"false\"><img class=\"note\" alt=\"{2}\" title=\"{2}\" src=\"../icons/alert_{3}.gif\" /><span><b>Note</b></span></span><div class=\"body\">{0}</div></div>";
 		private bool contentModified = false;
 
 		private System.ComponentModel.IContainer components;
