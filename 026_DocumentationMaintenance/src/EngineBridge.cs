@@ -223,12 +223,15 @@ namespace DocumentationMaintenance
             catch (Exception)
             {
             }
-            try
+            if (textTemplating == (Assembly) null)
             {
-                textTemplating = Assembly.Load("Microsoft.VisualStudio.TextTemplating.15.0, Version=15.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
-            }
-            catch (Exception)
-            {
+                try
+                {
+                    textTemplating = Assembly.Load("Microsoft.VisualStudio.TextTemplating.15.0, Version=15.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
+                }
+                catch (Exception)
+                {
+                }
             }
             if (textTemplating == (Assembly) null)
             {
