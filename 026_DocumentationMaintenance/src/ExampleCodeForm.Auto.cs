@@ -278,7 +278,7 @@ namespace DocumentationMaintenance
 						return;
 					}
 
-					var start = id.LastIndexOf('_') + 1;
+					var start = 0;
 					var gid = id.Substring(start, id.IndexOf('_', start) - start);
 					var row = dom.parentElement.parentElement;
 					var cells = row.parentElement.children as IHTMLElementCollection;
