@@ -341,7 +341,7 @@ namespace DocumentationMaintenance {
 								IRegion region = firstComment.Region.Clone();
 								string lastCommentText = lastComment.Text;
 								if(lastCommentText != null) {
-									region.EndColumn = lastCommentText.Length - 1;
+									region.EndColumn = lastComment.Region.StartColumn + lastCommentText.Length;
 									region.EndLine = lastComment.Region.StartLine;
 									region.EndOffset = lastComment.Region.StartOffset + lastCommentText.Length - 1;
 								} else {
