@@ -206,7 +206,7 @@ namespace DocumentationMaintenance
             {
                 // Files are named by the character code of the first letter, so 'a' goes to
                 // FTI_97.json.
-                using (var writer = File.CreateText(string.Format(CultureInfo.InvariantCulture, "{0}\\FTI_{1}.json", dirPath, (int)chKey)))
+                using (var writer = File.CreateText(Path.Combine(dirPath, string.Format(CultureInfo.InvariantCulture, "FTI_{0}.json", (int)chKey))))
                 {
                     writer.Write(jsSerializer.Serialize(distributedMap[chKey]));
                 }
