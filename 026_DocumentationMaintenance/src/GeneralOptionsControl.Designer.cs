@@ -164,7 +164,7 @@ namespace DocumentationMaintenance
 				SearchInheritedCommentsOnlyWithinProjectCheckBox.Checked = spService.GetGeneralProperty("SearchInheritedCommentsOnlyWithinProject", false);
 
                 var inheritdocTagFlag = spService.GetGeneralProperty("UseInheritdocTag", false);
-                if(!inheritdocTagFlag)
+                if(!inheritdocTagFlag && spService.GetGeneralProperty("UseInheritdocTag", true))
                 {
                     inheritdocTagFlag = (bool)((XmlUserSettingsService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(XmlUserSettingsService))).GetTypedProperty("UseInheritdocTag", false);
                 }
