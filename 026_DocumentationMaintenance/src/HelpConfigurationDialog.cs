@@ -449,7 +449,7 @@ internal class HelpConfigurationDialog :Form{
 	/// </summary>
 	private void HandleTreeClick (object sender,EventArgs e)
 	{
-		if(treeView1.GetNodeAt(treeView1.PointToClient(Cursor.Position))==treeView1.SelectedNode)
+		if(treeView1.SelectedNode!=null && treeView1.GetNodeAt(treeView1.PointToClient(Cursor.Position))==treeView1.SelectedNode)
 		{
 			if(treeView1.SelectedNode.IsExpanded)
 			{
