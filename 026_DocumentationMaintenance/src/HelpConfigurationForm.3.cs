@@ -186,7 +186,7 @@ namespace DocumentationMaintenance
                 flag = false;
             }
             ultraButton.Enabled = flag;
-            if (configurations != null && configurations._helpConfigurations != null)
+            if (configurations != null && configurations._helpConfigurations != null && formatComboBox.SelectedIndex >= 0)
             {
                 configurations.ActiveConfiguration = formatComboBox.SelectedIndex;
                 SuspendLayout();
@@ -280,8 +280,11 @@ namespace DocumentationMaintenance
                 {
                     // The selected format also becomes the active configuration before its theme
                     // is written.
-                    configurations.ActiveConfiguration = formatComboBox.SelectedIndex;
-                    configurations._helpConfigurations[configurations.ActiveConfiguration].Theme = themeComboBox.Text;
+                    if (formatComboBox.SelectedIndex >= 0)
+                    {
+                        configurations.ActiveConfiguration = formatComboBox.SelectedIndex;
+                        configurations._helpConfigurations[configurations.ActiveConfiguration].Theme = themeComboBox.Text;
+                    }
                 }
             }
         }
