@@ -274,7 +274,7 @@ namespace DocumentationMaintenance
                     }
                 }
 
-                string outputFolder = nameTextBox.TextBox.Text;
+                string outputFolder = temp_OutputPath;
                 if (!Directory.Exists(outputFolder))
                 {
                     Directory.CreateDirectory(outputFolder);
