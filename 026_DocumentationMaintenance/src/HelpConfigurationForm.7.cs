@@ -57,7 +57,7 @@ namespace DocumentationMaintenance {
                 if (index < 0) {
                     index = 0;
                 }
-                string str3 = this.configurations._helpConfigurations[this.configurations.ActiveConfiguration].Theme;
+                string str3 = (this.configurations != null) ? this.configurations._helpConfigurations[this.configurations.ActiveConfiguration].Theme : null;
                 if (!string.IsNullOrEmpty(str3)) {
                     // A saved theme that is no longer bundled falls back to the first item, not to
                     // FlatGray.
