@@ -30,9 +30,12 @@ namespace DocumentationMaintenance
                             // "p1", so blocks from one container share a name.
                             e.InnerXml = string.Format("<div id=\"{2}_{0}\" name=\"{2}\">{1}</div>", Guid.NewGuid().ToString("N"),
                                     e.InnerXml, id);
-                            // e leaves its container and takes the container's place, so the
-                            // contenteditable wrapper and any other children it held are dropped.
-                            old.ReplaceChild(e, parent);
+                            // e leaves its container and is placed after it. Once no code or alert
+                            // block remains, the contenteditable wrapper and any other children it
+                            // held are dropped.
+                            old.InsertAfter(e, parent);
+                            if (parent.SelectSingleNode("div[@class='code' or @class='alert']") == null)
+                                old.RemoveChild(parent);
                         }
                     }                    
                 }
@@ -59,14 +62,16 @@ namespace DocumentationMaintenance
 
                             e.InnerXml = string.Format("<div id=\"{0}\" name=\"{2}\">{1}</div>", newId,
                                     e.InnerXml, id);
-                            old.ReplaceChild(e, parent);
+                            old.InsertAfter(e, parent);
+                            if (parent.SelectSingleNode("div[@class='code' or @class='alert']") == null)
+                                old.RemoveChild(parent);
 
                             var icons = doc.CreateDocumentFragment();
                             // &lt;c&gt; stays escaped because InnerXml is parsed as XML. The title
                             // then reads "Edit <c> note".
                             icons.InnerXml =
                                 $" <a class=\"IconEditEncoded\" title=\"Edit &lt;c&gt; note\" href=\"edit:note:{newId}\"></a><a class=\"IconDeleteEncoded\" title=\"Delete &lt;c&gt; note\" href=\"remove:note:{newId}\"></a>";
-                            e.ParentNode.ReplaceChild(icons, e);
+                            e.AppendChild(icons);
                         }
                     }
                 }

@@ -398,7 +398,8 @@ namespace DocComments
 		}
 
 		/// <summary>
-		/// Each code div replaces its editable parent. Its content is wrapped in a div whose id is
+		/// Each code div is placed after its editable parent, which is dropped once it holds no code or
+		/// alert div. Its content is wrapped in a div whose id is
 		/// "parentId_guid" and whose name is the parent id; for example, parent "p1" gives id "p1_"
 		/// plus 32 hex digits. The parent must carry an id attribute.
 		/// </summary>
@@ -430,8 +431,9 @@ namespace DocComments
 
 							wrapper.InnerXml = string.Format(html, Guid.NewGuid().ToString("N"), divCodeNode.InnerXml, id);
 
-							XmlNode divCodeNodeGrandParentReplaceChild = divCodeNodeGrandParent.ReplaceChild(wrapper,
-								divCodeNodeParent);
+							divCodeNodeGrandParent.InsertAfter(wrapper, divCodeNodeParent);
+							if (divCodeNodeParent.SelectSingleNode("div[@class='code' or @class='alert']") == null)
+								divCodeNodeGrandParent.RemoveChild(divCodeNodeParent);
 						}
 					}
 				}
@@ -474,8 +476,9 @@ namespace DocComments
 							wrapper.InnerXml = string.Format("<div id=\"{0}\" name=\"{2}\">{1}</div>", tempNoteId,
 								divNoteNode.InnerXml, id);
 
-							XmlNode divNoteNodeGrandParentReplaceChild = divNoteNodeGrandParent.ReplaceChild(wrapper,
-								divNoteNodeParent);
+							divNoteNodeGrandParent.InsertAfter(wrapper, divNoteNodeParent);
+							if (divNoteNodeParent.SelectSingleNode("div[@class='code' or @class='alert']") == null)
+								divNoteNodeGrandParent.RemoveChild(divNoteNodeParent);
 
 							XmlDocumentFragment editAndDeleteTags = document.CreateDocumentFragment();
 
@@ -484,7 +487,7 @@ namespace DocComments
 								@"<a class=""IconDeleteEncoded"" title=""Delete &lt;c&gt; note"" href=""remove:note:{0}""></a>",
 							              tempNoteId);
 
-							XmlNode noteParentNodeReplaceChild = divNoteNode.ParentNode.ReplaceChild(editAndDeleteTags, divNoteNode);
+							divNoteNode.AppendChild(editAndDeleteTags);
 						}
 					}
 				}
