@@ -689,8 +689,8 @@ namespace DocumentationMaintenance
 			}
 			catch (System.IO.IOException ioEx)
 			{
-				// Only an out-of-space message shows an error and returns null. Any other
-				// IOException ends here and the method returns path.
+				// An out-of-space message shows an error. Any other IOException goes to the
+				// generic handler. Both end the build with null.
 				if (ioEx.Message.IndexOf("not enough space") > 0)
 				{
 					IMessageService messageService =
@@ -712,6 +712,11 @@ namespace DocumentationMaintenance
 						return null;
 					}
 				}
+				else
+				{
+					UnhandledExceptionManager.GenericExceptionHandler(ioEx);
+				}
+				return null;
 			}
 			catch (WarningException)
 			{
