@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
@@ -442,12 +443,17 @@ namespace DocumentationMaintenance
                     XPathNodeIterator xPathNodeIterator = xPathNavigator.Select("/configuration/dduetools/builder/components/component[@type=\"Microsoft.Ddue.Tools.CopyFromIndexComponent\"]/index[@name='comments']/data");
                     if (xPathNodeIterator != null)
                     {
+                        List<XPathNavigator> dataNodes = new List<XPathNavigator>();
                         while (xPathNodeIterator.MoveNext())
                         {
                             if (xPathNodeIterator.Current != null)
                             {
-                                xPathNodeIterator.Current.DeleteSelf();
+                                dataNodes.Add(xPathNodeIterator.Current.Clone());
                             }
+                        }
+                        foreach (XPathNavigator dataNode in dataNodes)
+                        {
+                            dataNode.DeleteSelf();
                         }
                     }
                     XPathNavigator xPathNavigator2 = xPathNavigator.SelectSingleNode("/configuration/dduetools/builder/components/component[@type=\"Microsoft.Ddue.Tools.CopyFromIndexComponent\"]/index[@name='comments']");
@@ -489,12 +495,12 @@ namespace DocumentationMaintenance
             {
                 RemoveElementFromDocument(doc, "/configuration/dduetools/builder/components/component[@type=\"Microsoft.Ddue.Tools.IfThenComponent\"]/then/component[@type=\"Microsoft.Ddue.Tools.SyntaxComponent\"]/generators/generator[@type=\"Microsoft.Ddue.Tools.CPlusPlusDeclarationSyntaxGenerator\"]");
             }
-            // Runs only when disableCSC is false and another flag is true. The C# snippet selector
+            // Runs only when disableCSC is false, another flag is true and workingFolder is set. The C# snippet selector
             // in lw-code.css is renamed to the Visual Basic one if disableVBC is set, otherwise to
             // the C++ one. The file is saved back only when it had content.
             if (!disableCSC)
             {
-                if (disableVBC || disableCPP)
+                if ((disableVBC || disableCPP) && workingFolder != null)
                 {
                     FileUtilityService.GetContentFromFile(Path.Combine(workingFolder, "Styles\\lw-code.css"), out string input);
                     if (!input.IsEmptyOrWhiteSpace())
