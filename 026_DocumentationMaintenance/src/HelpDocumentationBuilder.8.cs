@@ -94,10 +94,9 @@ namespace DocumentationMaintenance
                     {
                         while (!reader.EndOfStream)
                         {
-                            // ReadLine strips line endings and nothing is put back, so the lines
-                            // are joined end to end. Text that spans two lines loses its line
-                            // break.
-                            outputBuilder.Append(reader.ReadLine());
+                            // ReadLine strips line endings, so a line ending is put back after
+                            // each line to keep text that spans lines intact.
+                            outputBuilder.AppendLine(reader.ReadLine());
                         }
                     }
                 }
@@ -351,7 +350,7 @@ namespace DocumentationMaintenance
             {
                 string utilitiesPath = Path.Combine(outputFolder, "Theme\\transforms\\utilities_dduexml.xsl");
                 XmlDocument utilitiesDocument = LoadXmlDocument(utilitiesPath);
-                if (utilitiesDocument == null)
+                if (utilitiesDocument.DocumentElement == null)
                 {
                     return;
                 }
@@ -369,7 +368,7 @@ namespace DocumentationMaintenance
 
             string headerPath = Path.Combine(outputFolder, "Theme\\transforms\\html_body_header.xsl");
             XmlDocument headerDocument = LoadXmlDocument(headerPath);
-            if (headerDocument != null)
+            if (headerDocument.DocumentElement != null)
             {
                 XmlNamespaceManager headerNamespaces = new XmlNamespaceManager(headerDocument.NameTable);
                 headerNamespaces.AddNamespace("xsl", "http://www.w3.org/1999/XSL/Transform");
