@@ -410,8 +410,8 @@ namespace DocumentationMaintenance
                         }
                     }
                 }
-                // When a method type parameter list is given, the type's own list is never
-                // consulted. Indexes are zero-based, so the second method type parameter becomes
+                // The method type parameter list is consulted first, then the type's own list.
+                // Indexes are zero-based, so the second method type parameter becomes
                 // "``1" and the first type parameter becomes "`0".
                 if (typeNameswithParams != null)
                 {
@@ -422,7 +422,7 @@ namespace DocumentationMaintenance
 
                     }
                 }
-                else if (typeNames != null)
+                if (typeNames != null)
                 {
                     int typeArrayIndex = Array.IndexOf(typeNames, codeTypeName);
                     if (typeArrayIndex >= 0)
@@ -430,7 +430,8 @@ namespace DocumentationMaintenance
                         return "`" + typeArrayIndex;
                     }
                 }
-                return ToCrefName(codeTypeRef.AsString,language);
+                return ToCrefName((codeTypeRef.AsString == null || codeTypeRef.AsString.Length <= 0) ?
+                    codeTypeRef.AsFullName : codeTypeRef.AsString,language);
             }
         }
     }
