@@ -156,7 +156,7 @@ namespace DocumentationMaintenance
       }
       xmlWriter.WriteAttributeString(
         "virtual",
-        (property.OverrideKind == vsCMOverrideKind.vsCMOverrideKindOverride || property.Parent is CodeInterface2).ToString());
+        ((property.OverrideKind & (vsCMOverrideKind.vsCMOverrideKindVirtual | vsCMOverrideKind.vsCMOverrideKindOverride)) != 0 || property.Parent is CodeInterface2).ToString());
       xmlWriter.WriteEndElement();
 
       xmlWriter.WriteStartElement("propertydata");
@@ -248,7 +248,7 @@ namespace DocumentationMaintenance
         xmlWriter.WriteAttributeString("literal", "false");
       }
 
-      xmlWriter.WriteAttributeString("initonly", variable.IsConstant.ToString());
+      xmlWriter.WriteAttributeString("initonly", (variable is CodeVariable2 && (((CodeVariable2)variable).ConstKind & vsCMConstKind.vsCMConstKindReadOnly) != 0).ToString());
       xmlWriter.WriteAttributeString("serialized", "true");
       xmlWriter.WriteEndElement();
 
