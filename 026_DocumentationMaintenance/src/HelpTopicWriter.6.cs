@@ -58,10 +58,10 @@ namespace DocumentationMaintenance
             {
                 // Method type parameters are searched before the type's own, so a name present in
                 // both lists resolves to its method position. With methodTypeArguments {"TKey",
-                // "TValue"}, "TValue" becomes "`1".
+                // "TValue"}, "TValue" becomes "``1".
                 if ((position = System.Array.IndexOf(methodTypeArguments, name)) >= 0)
                 {
-                    return "`" + position;
+                    return "``" + position;
                 }
             }
             if (typeArguments != null)
