@@ -69,6 +69,10 @@ namespace DocumentationMaintenance
           i++;
           next = s[i];
         }
+        else if (next != c2)
+        {
+          i++;
+        }
       }
 
       return ++i;
@@ -212,9 +216,9 @@ namespace DocumentationMaintenance
 
                   writer.WriteEndElement();
                 }
-
-                writer.WriteEndElement();
               }
+
+              writer.WriteEndElement();
             }
             else
             {
