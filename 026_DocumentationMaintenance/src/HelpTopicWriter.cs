@@ -309,11 +309,11 @@ namespace DocumentationMaintenance
             string[] parameterNames = GetTypeArguments(function.Parent, codeLanguage);
             string[] typeParameterNames = GetFunctionTypeArguments((function as EnvDTE80.CodeFunction2), codeLanguage);
 
-            // The arity, e.g. "`2", and the parentheses are added only when the method has
+            // The arity, e.g. "``2", and the parentheses are added only when the method has
             // parameters. A parameterless method ends at its name.
             if (typeParameterNames != null && typeParameterNames.Length > 0)
             {
-              fullName.Append("`" + typeParameterNames.Length.ToString());
+              fullName.Append("``" + typeParameterNames.Length.ToString());
             }
             fullName.Append('(');
             AppendElementParameters(fullName, parameters, parameterNames, typeParameterNames, codeLanguage).Append(')');
@@ -346,6 +346,10 @@ namespace DocumentationMaintenance
       StringBuilder fullName = new StringBuilder();
 
       string parentName = ((TalreLio.CodeObjectModel.Reflection.IClassContent)property).FullyQualifiedName;
+      if (parentName != null && parentName.LastIndexOf('.') >= 0)
+      {
+        parentName = parentName.Substring(0, parentName.LastIndexOf('.'));
+      }
       string propertyName = ((TalreLio.CodeObjectModel.Reflection.IClassContent)property).Name;
 
       // Every indexer is named "Item", whatever name the model reports.
