@@ -469,9 +469,8 @@ namespace DocumentationMaintenance
 
         public static string GetWithDom(object member, CodeLanguage language)
         {
-            // member is typed object, so this binds to the object overload, which reads the given
-            // object's own comment and does not search for a base.
-            return GetBaseMemberDocComment(member, language);
+            // The base element of member is looked up in the code model and its comment is read.
+            return GetCodeElementComment(member, language);
         }
 
         /// <summary>
@@ -501,7 +500,7 @@ namespace DocumentationMaintenance
         }
 
         /// <summary>
-        /// Only a result of FindBaseConstructor that is a CodeEvent is used. Anything else, or any
+        /// Only a result of FindBaseMember that is a CodeEvent is used. Anything else, or any
         /// exception, gives an empty string.
         /// </summary>
         public static string GetCodeEventComment(object member, CodeLanguage language)
@@ -509,7 +508,7 @@ namespace DocumentationMaintenance
             string comment = null;
             try
             {
-                var baseEvent = CodeDomHelper.FindBaseConstructor(member, language) as EnvDTE80.CodeEvent;
+                var baseEvent = CodeDomHelper.FindBaseMember(member, language) as EnvDTE80.CodeEvent;
                 if (baseEvent == null)
                 {
                     comment = string.Empty;
