@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -106,7 +107,7 @@ namespace DocumentationMaintenance
                     builder.Append(" target=\"_blank\"");
                 }
 
-                builder.AppendFormat(">{0}</a>", TitleTextBox.TextBox.Text);
+                builder.AppendFormat(">{0}</a>", WebUtility.HtmlEncode(TitleTextBox.TextBox.Text));
 
                 return builder.ToString();
             }
