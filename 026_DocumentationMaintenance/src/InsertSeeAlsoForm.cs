@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Security;
 using System.Text;
 using System.Windows.Forms;
 using Infragistics.Win.Misc;
@@ -72,9 +73,9 @@ namespace DocumentationMaintenance
 
                 StringBuilder sbuilder = new StringBuilder();
 
-                sbuilder.AppendFormat("<a href=\"{0}\" originalTag=\"seealso\">", this.UrlTextBox.TextBox.Text.Trim());
+                sbuilder.AppendFormat("<a href=\"{0}\" originalTag=\"seealso\">", System.Net.WebUtility.HtmlEncode(this.UrlTextBox.TextBox.Text.Trim()));
 
-                sbuilder.AppendFormat("{0}</a>", this.TitleTextBox.TextBox.Text);
+                sbuilder.AppendFormat("{0}</a>", System.Net.WebUtility.HtmlEncode(this.TitleTextBox.TextBox.Text));
 
                 return sbuilder.ToString();
             }
@@ -98,13 +99,13 @@ namespace DocumentationMaintenance
                 if (this.TitleTextBox.TextBox.Text.Trim().Length > 0)
                 {
                     if (String.Compare(this.UrlTextBox.TextBox.Text.Trim(), this.TitleTextBox.TextBox.Text.Trim(), StringComparison.CurrentCultureIgnoreCase) != 0)
-                        sbuilder.AppendFormat("<seealso href=\"{0}\">{1}</seealso>", this.UrlTextBox.TextBox.Text.Trim(),
-                                              this.TitleTextBox.TextBox.Text.Trim());
+                        sbuilder.AppendFormat("<seealso href=\"{0}\">{1}</seealso>", SecurityElement.Escape(this.UrlTextBox.TextBox.Text.Trim()),
+                                              SecurityElement.Escape(this.TitleTextBox.TextBox.Text.Trim()));
                     else
-                        sbuilder.AppendFormat("<seealso href=\"{0}\" />", this.UrlTextBox.TextBox.Text.Trim());
+                        sbuilder.AppendFormat("<seealso href=\"{0}\" />", SecurityElement.Escape(this.UrlTextBox.TextBox.Text.Trim()));
                 }
                 else
-                    sbuilder.AppendFormat("<seealso href=\"{0}\" />", this.UrlTextBox.TextBox.Text.Trim());
+                    sbuilder.AppendFormat("<seealso href=\"{0}\" />", SecurityElement.Escape(this.UrlTextBox.TextBox.Text.Trim()));
 
                 return sbuilder.ToString();
             }
