@@ -51,7 +51,7 @@ namespace DocumentationMaintenance
 
         /// <summary>
         /// Returns null when the normalized target is empty. The href is normalized, but the title
-        /// goes in exactly as typed.
+        /// is not; both are HTML-encoded.
         /// </summary>
         public string BuildSeeTag()
         {
@@ -64,8 +64,8 @@ namespace DocumentationMaintenance
 
             // originalTag marks this anchor as a see tag, and the onclick keeps the editor from
             // following the link.
-            builder.AppendFormat("<a onclick=\"return false;\" href =\"{0}\" originalTag=\"see\">", SingletonHolder005.Normalize(this.urlTextBox.TextBox.Text));
-            builder.AppendFormat("{0}</a>", this.titleTextBox.TextBox.Text);
+            builder.AppendFormat("<a onclick=\"return false;\" href =\"{0}\" originalTag=\"see\">", System.Net.WebUtility.HtmlEncode(SingletonHolder005.Normalize(this.urlTextBox.TextBox.Text)));
+            builder.AppendFormat("{0}</a>", System.Net.WebUtility.HtmlEncode(this.titleTextBox.TextBox.Text));
 
             return builder.ToString();
         }
