@@ -178,9 +178,9 @@ namespace DocumentationMaintenance
 						var member = memberIc[i];
 						// Only members present in callerCache are grouped or counted.
 						if (callerCache.ContainsKey(member)) {
-							// Operators are keyed by OperatorName rather than full name, so every
+							// Operators are keyed by OperatorName rather than name, so every
 							// overload of one operator falls under a single key.
-							string nameKey = ((IClassContent)member).FullyQualifiedName;
+							string nameKey = ((IClassContent)member).Name;
 							if (member is IOperator) {
 								nameKey = ((IOperator)member).OperatorName;
 							}
