@@ -344,7 +344,7 @@ namespace DocumentationMaintenance
 					{
 						if(_isConstructor)
 						{
-							defaultText = InheritedDocCommentHelper.GetCodeEventComment((CodeFunction2)owner2, language2);
+							defaultText = InheritedDocCommentHelper.GetCodeElementComment((CodeFunction2)owner2, language2);
 						}
 						else
 						{
