@@ -127,6 +127,7 @@ namespace DocumentationMaintenance
 
         private void parent_Save(RuleConfiguration config)
         {
+            this.config = config;
             LoadConfig(config);
         }
 
