@@ -159,6 +159,7 @@ namespace DocumentationMaintenance
 
 		private void ProppertyPropertyChanged(RuleConfiguration obj)
 		{
+			ruleConfiguration = obj;
 			LoadConfiguration(obj);
 		}
 

@@ -754,6 +754,7 @@ namespace DocumentationMaintenance
 		}
 		void OnConfigurationChanged(RuleConfiguration configuration)
 		{
+			this.ruleConfiguration = configuration;
 			this.SetControlState(configuration);
 		}
 

@@ -148,6 +148,7 @@ namespace DocumentationMaintenance
 
 		private void Options_ConfigurationChanged(RuleConfiguration ruleCfg)
 		{
+			this.ruleCfg = ruleCfg;
 			Options_GhostDocReordering_PropertyChanged(ruleCfg);
 		}
 

@@ -131,6 +131,7 @@ namespace DocumentationMaintenance
 
         private void dialogPage_ConfigurationSaved(RuleConfiguration dialogPage)
         {
+            _configuration = dialogPage;
             LoadSettings(dialogPage);
         }
 
