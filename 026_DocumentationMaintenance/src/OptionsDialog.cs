@@ -270,7 +270,7 @@ namespace DocumentationMaintenance
                     }
                 case OptionType.Solution:
                     {
-                        this.optionsTreeView.SelectedNode = this.optionsTreeView.Nodes[1].Nodes[2];
+                        this.optionsTreeView.SelectedNode = this.optionsTreeView.Nodes[1].Nodes[0];
                         return;
                     }
                 default:
