@@ -172,7 +172,7 @@ namespace DocumentationMaintenance
                     {
                         methodParameter = methodParameters[parameterIndex];
                         
-                        if (methodParameter.IsOptional && methodParamCount <= parameterIndex)
+                        if (methodParameter.IsOptional && ((parameters != null) ? parameters.Count : 0) <= (method.IsExtension ? parameterIndex - 1 : parameterIndex))
                         {
                             matched = true;
                             continue;
@@ -304,7 +304,7 @@ namespace DocumentationMaintenance
 
         private static bool ParametersMatch(ParameterCollection currentParameters, ParameterCollection parameters, bool usePartialMatch)
         {
-            int totalParameters = parameters.Count;
+            int totalParameters = (parameters != null) ? parameters.Count : 0;
             bool matched = false;
             int currentParameterCount = currentParameters.Count;
 
@@ -313,7 +313,7 @@ namespace DocumentationMaintenance
                 for (int i = 0; i < currentParameterCount; i++)
                 {
                     IParameter currentParameter = currentParameters[i];
-                    IParameter parameter = parameters[i];
+                    IParameter parameter = (i < totalParameters) ? parameters[i] : null;
                     if (currentParameter.IsOptional && (totalParameters <= i))
                     {
                         matched = true;
@@ -326,8 +326,8 @@ namespace DocumentationMaintenance
                     }
                     // A matching out or ref modifier alone marks the property parameter as
                     // matched, and no type comparison is made for it.
-                    if ((currentParameter.IsOut && IsModifierSet(parameter.Modifier, ParameterModifier.Out))
-                    || (currentParameter.IsRef && IsModifierSet(parameter.Modifier, ParameterModifier.Ref)))
+                    if (parameter != null && ((currentParameter.IsOut && IsModifierSet(parameter.Modifier, ParameterModifier.Out))
+                    || (currentParameter.IsRef && IsModifierSet(parameter.Modifier, ParameterModifier.Ref))))
                     {
                         matched = true;
                     }
@@ -381,7 +381,7 @@ namespace DocumentationMaintenance
         {
             IndexerCollection filteredIndexers = new IndexerCollection();
             int cnt = indexers.Count;
-            int paramLen = parameters.Count;
+            int paramLen = (parameters != null) ? parameters.Count : 0;
             for (int i = 0; i < cnt; i++)
             {
                 IIndexer indexer = indexers[i];
@@ -393,9 +393,9 @@ namespace DocumentationMaintenance
                     {
                         IParameter iParam = indexer.Parameters[j];
                         IParameter actualParam = parameters[j];
-                        // An indexer is kept only when some parameter is out or ref with the
-                        // matching modifier, or is params. Parameters without these never set
-                        // matched.
+                        // An out or ref parameter with the matching modifier, or a params
+                        // parameter, is accepted without a type check. Other parameters are
+                        // compared by type.
                         if (iParam.IsOut && IsModifierSet(actualParam.Modifier, ParameterModifier.Out) || iParam.IsRef && IsModifierSet(actualParam.Modifier, ParameterModifier.Ref))
                         {
                             matched = true;
@@ -404,6 +404,11 @@ namespace DocumentationMaintenance
                         {
                             matched = true;
                             break;
+                        }
+                        else
+                        {
+                            matched = ParameterIsMatched(iParam, actualParam, usePartialMatch, true);
+                            if (!matched) break;
                         }
                     }
                 }
@@ -515,7 +520,7 @@ namespace DocumentationMaintenance
             ITypeDeclaration typeDeclaration2 = (parentMember2.Parent as IClassBase).TypeDeclarations[parentMember2.ProjectFile.FullName];
             IClassBase paramType = parameter.ReturnType.FindType(typeDeclaration2, parameter.Parent, ignorePartialParams, true);
 
-            bool classInHierarchy = ClassInHierarchy(currentType1, parentType2 as IClassBase, usePartialParameterMatch);
+            bool classInHierarchy = ClassInHierarchy(currentType1, paramType, usePartialParameterMatch);
 
             if (!classInHierarchy)
             {
