@@ -257,7 +257,7 @@ namespace DocumentationMaintenance
             this.HostTextBox.Enabled = this.PortTextBox.Enabled =
                 !(this.DetectProxyAutomaticallyRadioButton.Checked);
             // The group box is enabled only in manual mode, mirroring the host and port boxes.
-            this.ProxyGroupBox.Enabled = this.PortTextBox.Enabled;
+            this.ProxyGroupBox.Enabled = !(this.DetectProxyAutomaticallyRadioButton.Checked);
             // Must follow the line above: the credential fields take their enabled state from
             // ProxyGroupBox.Enabled, so switching to automatic detection also disables them.
             this.ProxyCheckBox_Changed(this, System.EventArgs.Empty);
