@@ -278,7 +278,7 @@ namespace DocumentationMaintenance
                     foreach (MemberInfo member in members)
                     {
                         MethodInfo method = member as MethodInfo;
-                        if (CedarFerry.IsReferenceEqual(method, null))
+                        if (!CedarFerry.IsReferenceEqual(method, null))
                         {
                             ParameterInfo[] parameters = OptionGroup74.ReadParameters(method);
                             // Only the three-parameter form qualifies, and only if its first
