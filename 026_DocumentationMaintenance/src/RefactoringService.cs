@@ -405,6 +405,10 @@ namespace DocumentationMaintenance
                 // RDT_NoLock looks the document up without adding a lock, so no unlock has to
                 // follow. A nonzero item id below is taken as the sign that it was found.
                 int hr = rdt.FindAndLockDocument((uint)_VSRDTFLAGS.RDT_NoLock, fileName, out hierarchy, out itemId, out unkData, out docCookie);
+                if (unkData != IntPtr.Zero)
+                {
+                    Marshal.Release(unkData);
+                }
 
                 if (itemId > 0)
                 {

@@ -615,6 +615,10 @@ namespace DocumentationMaintenance
 			// RDT_NoLock finds the document without taking a lock, so its lock count is unchanged.
 			// A zero item id is treated as not found.
 			runningDocumentTable.FindAndLockDocument((uint)_VSRDTFLAGS.RDT_NoLock, documentPath, out hierarchy, out itemId, out docData, out cookie);
+			if (docData != IntPtr.Zero)
+			{
+				System.Runtime.InteropServices.Marshal.Release(docData);
+			}
 			if (itemId > 0u)
 			{
 				IVsWindowFrame frame = DocumentLocator.FindWindowFrame(cookie);
