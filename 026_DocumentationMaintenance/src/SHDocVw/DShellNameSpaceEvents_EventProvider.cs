@@ -114,7 +114,9 @@ _sinkHelper.FavoritesSelectionChangeDelegate += value;
 						try
 						{
 							{
+object before = _sinkHelper.Get_FavoritesSelectionChangeDelegate();
 _sinkHelper.FavoritesSelectionChangeDelegate -= value;
+if (!object.ReferenceEquals(before, _sinkHelper.Get_FavoritesSelectionChangeDelegate()))
 CumulativeUnadvise();
 							}
 						}
@@ -158,7 +160,9 @@ _sinkHelper.SelectionChangeDelegate += value;
 						try
 						{
 							{
+object before = _sinkHelper.Get_SelectionChangeDelegate();
 _sinkHelper.SelectionChangeDelegate -= value;
+if (!object.ReferenceEquals(before, _sinkHelper.Get_SelectionChangeDelegate()))
 CumulativeUnadvise();
 							}
 						}
@@ -202,7 +206,9 @@ _sinkHelper.DoubleClickDelegate += value;
 						try
 						{
 							{
+object before = _sinkHelper.Get_DoubleClickDelegate();
 _sinkHelper.DoubleClickDelegate -= value;
+if (!object.ReferenceEquals(before, _sinkHelper.Get_DoubleClickDelegate()))
 CumulativeUnadvise();
 							}
 						}
@@ -246,7 +252,9 @@ _sinkHelper.InitializedDelegate += value;
 						try
 						{
 							{
+object before = _sinkHelper.Get_InitializedDelegate();
 _sinkHelper.InitializedDelegate -= value;
+if (!object.ReferenceEquals(before, _sinkHelper.Get_InitializedDelegate()))
 CumulativeUnadvise();
 							}
 						}

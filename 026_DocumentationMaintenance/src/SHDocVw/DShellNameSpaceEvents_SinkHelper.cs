@@ -70,6 +70,11 @@ namespace SHDocVw
             this.favoritesSelectionChangeHandler = deleg;
         }
 
+        public DShellNameSpaceEvents_FavoritesSelectionChangeEventHandler Get_FavoritesSelectionChangeDelegate()
+        {
+            return this.favoritesSelectionChangeHandler;
+        }
+
         public bool Is_FavoritesSelectionChangeDelegate(DShellNameSpaceEvents_FavoritesSelectionChangeEventHandler deleg)
         {
             // Delegate equality compares invocation lists, so this holds only for a list with the
@@ -133,6 +138,11 @@ namespace SHDocVw
             this.selectionChangeHandler = deleg;
         }
 
+        public DShellNameSpaceEvents_SelectionChangeEventHandler Get_SelectionChangeDelegate()
+        {
+            return this.selectionChangeHandler;
+        }
+
         public bool Is_SelectionChangeDelegate(DShellNameSpaceEvents_SelectionChangeEventHandler deleg)
         {
             // True only when the stored invocation list matches the given one entry for entry.
@@ -191,6 +201,11 @@ namespace SHDocVw
             this.doubleClickHandler = deleg;
         }
 
+        public DShellNameSpaceEvents_DoubleClickEventHandler Get_DoubleClickDelegate()
+        {
+            return this.doubleClickHandler;
+        }
+
         public bool Is_DoubleClickDelegate(DShellNameSpaceEvents_DoubleClickEventHandler deleg)
         {
             // True only for an identical invocation list.
@@ -247,6 +262,11 @@ namespace SHDocVw
         public void Set_InitializedDelegate(DShellNameSpaceEvents_InitializedEventHandler deleg)
         {
             this.initializedHandler = deleg;
+        }
+
+        public DShellNameSpaceEvents_InitializedEventHandler Get_InitializedDelegate()
+        {
+            return this.initializedHandler;
         }
 
         public bool Is_InitializedDelegate(DShellNameSpaceEvents_InitializedEventHandler deleg)
