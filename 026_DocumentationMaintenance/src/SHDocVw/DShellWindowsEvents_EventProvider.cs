@@ -107,8 +107,12 @@ _sinkHelper.WindowRegisteredDelegate += value;
 						try
 						{
 							{
+System.Delegate before = _sinkHelper.Get_WindowRegisteredDelegate();
 _sinkHelper.WindowRegisteredDelegate -= value;
-CumulativeUnadvise();
+if ((object)before != (object)_sinkHelper.Get_WindowRegisteredDelegate())
+{
+	CumulativeUnadvise();
+}
 							}
 						}
 						catch 
@@ -151,8 +155,12 @@ _sinkHelper.WindowRevokedDelegate += value;
 						try
 						{
 							{
+System.Delegate before = _sinkHelper.Get_WindowRevokedDelegate();
 _sinkHelper.WindowRevokedDelegate -= value;
-CumulativeUnadvise();
+if ((object)before != (object)_sinkHelper.Get_WindowRevokedDelegate())
+{
+	CumulativeUnadvise();
+}
 							}
 						}
 						catch 

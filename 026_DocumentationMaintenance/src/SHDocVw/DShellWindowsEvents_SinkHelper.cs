@@ -53,6 +53,11 @@ public void Set_WindowRegisteredDelegate (DShellWindowsEvents_WindowRegisteredEv
 {
 _WindowRegisteredDelegate = deleg;
 }
+
+public DShellWindowsEvents_WindowRegisteredEventHandler Get_WindowRegisteredDelegate ()
+{
+return _WindowRegisteredDelegate;
+}
 /// <summary>
 /// Uses delegate equality, so this is true for an equal invocation list, not only the same
 /// instance.
@@ -108,6 +113,11 @@ remove
 public void Set_WindowRevokedDelegate (DShellWindowsEvents_WindowRevokedEventHandler deleg)
 {
 _WindowRevokedDelegate = deleg;
+}
+
+public DShellWindowsEvents_WindowRevokedEventHandler Get_WindowRevokedDelegate ()
+{
+return _WindowRevokedDelegate;
 }
 public bool Is_WindowRevokedDelegate (DShellWindowsEvents_WindowRevokedEventHandler deleg)
 {
