@@ -101,8 +101,12 @@ namespace SHDocVw
                 Monitor.Enter(this);
                 try
                 {
+                    _SearchAssistantEvents_OnNextMenuSelectEventHandler before = this.sinkHelper.Get_OnNextMenuSelectDelegate();
                     this.sinkHelper.OnNextMenuSelectDelegate -= value;
-                    this.Unadvise();
+                    if (!object.ReferenceEquals(before, this.sinkHelper.Get_OnNextMenuSelectDelegate()))
+                    {
+                        this.Unadvise();
+                    }
                 }
                 catch
                 {
@@ -137,10 +141,14 @@ namespace SHDocVw
                 Monitor.Enter(this);
                 try
                 {
+                    _SearchAssistantEvents_OnNewSearchEventHandler before = this.sinkHelper.Get_OnNewSearchDelegate();
                     this.sinkHelper.OnNewSearchDelegate -= value;
                     // Can end the connection for OnNextMenuSelect subscribers as well, since the
                     // count is shared.
-                    this.Unadvise();
+                    if (!object.ReferenceEquals(before, this.sinkHelper.Get_OnNewSearchDelegate()))
+                    {
+                        this.Unadvise();
+                    }
                 }
                 catch
                 {

@@ -66,6 +66,11 @@ namespace SHDocVw
             this.onNextMenuSelectHandler = deleg;
         }
 
+        public _SearchAssistantEvents_OnNextMenuSelectEventHandler Get_OnNextMenuSelectDelegate()
+        {
+            return this.onNextMenuSelectHandler;
+        }
+
         public bool Is_OnNextMenuSelectDelegate(_SearchAssistantEvents_OnNextMenuSelectEventHandler deleg)
         {
             // Delegate equality compares invocation lists, so this is true only for a list with
@@ -125,6 +130,11 @@ namespace SHDocVw
         public void Set_OnNewSearchDelegate(_SearchAssistantEvents_OnNewSearchEventHandler deleg)
         {
             this.onNewSearchHandler = deleg;
+        }
+
+        public _SearchAssistantEvents_OnNewSearchEventHandler Get_OnNewSearchDelegate()
+        {
+            return this.onNewSearchHandler;
         }
 
         public bool Is_OnNewSearchDelegate(_SearchAssistantEvents_OnNewSearchEventHandler deleg)
