@@ -96,9 +96,11 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                             {
                                 return this.settingsDocument;
                             }
+                            break;
                         }
                     }
-                    // Last read after the waits, done without owning the mutex.
+                    // Last read after the waits or after finding no file; after the waits it is done
+                    // without owning the mutex.
                     if (this.TryLoadSettingsFile(settingsFile))
                     {
                         return this.settingsDocument;
