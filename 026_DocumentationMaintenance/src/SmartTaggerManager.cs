@@ -55,7 +55,8 @@ namespace DocumentationMaintenance
       try
       {
         foreach (StandardSmartTagger standardSmartTagger in this.taggers.Values)
-          standardSmartTagger.RefreshTags();
+          standardSmartTagger.Dispose();
+        this.taggers.Clear();
       }
       finally
       {
