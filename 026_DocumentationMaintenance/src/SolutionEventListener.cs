@@ -121,7 +121,7 @@ namespace DocumentationMaintenance
                 }
                 // Running is set only for a non-empty solution directory. Otherwise threadState
                 // keeps its default, and the next call queries again.
-                if (solutionDirectory.Length > 0) {
+                if (!String.IsNullOrEmpty(solutionDirectory)) {
                     this.threadState = ProcessingStage.Running;
                 }
             }
@@ -742,7 +742,7 @@ namespace DocumentationMaintenance
                                                             UnhandledExceptionManager.LogExceptionHandler(err);
                                                         }
 
-                                                        if (unloadedCSharp8_OR_VisBas8_ProjectInSolution == false) {
+                                                        if ((unloadedCSharp8_OR_VisBas8_ProjectInSolution == false) && (pName != null)) {
                                                             if (Directory.Exists(pName) == true) {
                                                                 unloadedCSharp8_OR_VisBas8_ProjectInSolution = true;
                                                                 break;
