@@ -142,6 +142,8 @@ namespace DocumentationMaintenance
             this.pnlGrid.TabIndex = 1;
             this.pnlGrid.ToolbarVisible = false;
             this.pnlGrid.PropertyValueChanged += new System.Windows.Forms.PropertyValueChangedEventHandler(this.pnlGrid_PropertyValueChanged);
+            this.pnlGrid.PropertyValueChanged += new System.Windows.Forms.PropertyValueChangedEventHandler(this.pnlGrid_GlobalPropertiesValueChanged);
+            this.pnlGrid.SelectedGridItemChanged += new System.Windows.Forms.SelectedGridItemChangedEventHandler(this.pnlGrid_SelectedGridItemChanged);
             // 
             // SolutionGeneralPanel
             // 
