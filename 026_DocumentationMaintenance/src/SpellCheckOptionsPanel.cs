@@ -308,6 +308,25 @@ namespace DocumentationMaintenance {
         
         protected override void OnActivate() {
             base.OnActivate();
+            // Handlers from an earlier activation are detached before the values are loaded again.
+            this.spellAsYouTypeCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.ignoreEmailsCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.ignoreUrlsCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.ignoreNonLetterWordsCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.ignoreWordWithNumbersCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.treatCamelCaseAsSeparatorCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.checkCommentsCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.checkStringLiteralsCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.checkSymbolNamesCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.checkXmlCommentsCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.checkXmlContentCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.checkXmlTagsCheckBox.CheckedChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.maxErrorsPerDocumentNumericUpDown.ValueChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.maxSuggestionNumberNumericUpDown.ValueChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.spellingErrorColorPictureBox.Click -= new System.EventHandler(this.OnSpellingErrorColorClick);
+            this.spellingErrorColorButton.Click -= new System.EventHandler(this.OnSpellingErrorColorClick);
+            this.spellingDictionaryComboBox.SelectedIndexChanged -= new System.EventHandler(this.OnOptionChanged);
+            this.minWordLengthNumericUpDown.ValueChanged -= new System.EventHandler(this.OnOptionChanged);
             // Every property read supplies its own default, so a missing key still yields a value.
             TalreLio.CodeObjectModel.Reflection.IPropertyService propertyService = ((TalreLio.CodeObjectModel.Reflection.IPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPropertyService))));
             this.spellAsYouTypeCheckBox.Checked = propertyService.GetProperty("SpellCheckAsYouType", true);
