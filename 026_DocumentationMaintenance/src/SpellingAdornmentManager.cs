@@ -54,6 +54,10 @@ namespace DocumentationMaintenance
         /// </summary>
         private Timer refreshTimer = new Timer();
         /// <summary>
+        /// The handler currently attached to the refresh timer, if any.
+        /// </summary>
+        private EventHandler refreshTickHandler;
+        /// <summary>
         /// Initializes a new instance of <see cref="SpellingAdornmentManager" />.
         /// </summary>
         public SpellingAdornmentManager()
@@ -128,7 +132,11 @@ namespace DocumentationMaintenance
             // The redraw fires once, about 1000 ms after the view is added: the handler stops the
             // shared timer on the first tick that sees a text buffer.
             this.refreshTimer.Interval = 1000;
-            this.refreshTimer.Tick +=
+            if (this.refreshTickHandler != null)
+            {
+                this.refreshTimer.Tick -= this.refreshTickHandler;
+            }
+            this.refreshTickHandler =
                 delegate(object sender, EventArgs e)
                 {
                     try
@@ -140,6 +148,8 @@ namespace DocumentationMaintenance
                             if (view.TextBuffer != null)
                             {
                                 this.refreshTimer.Stop();
+                                this.refreshTimer.Tick -= this.refreshTickHandler;
+                                this.refreshTickHandler = null;
                                 this.OnAdornmentsChanged(EventArgs.Empty);
                             }
                         }
@@ -149,6 +159,7 @@ namespace DocumentationMaintenance
                         UnhandledExceptionManager.LogExceptionHandler("AddTextView: ", ex);
                     }
                 };
+            this.refreshTimer.Tick += this.refreshTickHandler;
             this.refreshTimer.Start();
         }
         /// <summary>
