@@ -50,6 +50,7 @@ namespace DocumentationMaintenance {
                     // CorrectionChosen with a stale index. Parent is correctionPanel, where each
                     // link was added.
                     oldLink.Parent.Controls.Remove(oldLink);
+                    oldLink.Dispose();
                 }
             }
             // Cleared only after the loop, so the next call does not try to remove these links
