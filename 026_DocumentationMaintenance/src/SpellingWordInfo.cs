@@ -290,7 +290,7 @@ namespace DocumentationMaintenance
                 waveLine.Stroke = GetBrush(penColor);
                 waveLine.StrokeThickness = waveHeight;
                 waveLine.FillRule = FillRule.EvenOdd;
-                waveLine.Width = 500;
+                waveLine.Width = Math.Max(500, end + waveHeight);
 
                 // The wave sits 4 units below the line bottom.
                 DrawWave(waveLine, new Point(start, lineBottom + 4), new Point(end, lineBottom + 4));
