@@ -212,12 +212,12 @@ namespace DocumentationMaintenance
 			SpellingMarkerService markerService = (SpellingMarkerService)ServiceManager.Services.GetService(typeof(SpellingMarkerService));
 			if (markerService != null)
 			{
-				if (nonEmptyRowsArray != null)
+				if (nonEmptyRowsArray != null && nonEmptyRowsArray.Count > 0)
 					markerService.ClearLineMarkers(this._fileName, nonEmptyRowsArray);
 				else
 					markerService.ClearFileSpellingMarkers(this._fileName);
 			}
-			SpellingAdornmentManager.Instance().ClearSpellingWordsInFile(this._fileName, nonEmptyRowsArray);
+			SpellingAdornmentManager.Instance().ClearSpellingWordsInFile(this._fileName, (nonEmptyRowsArray != null && nonEmptyRowsArray.Count > 0) ? nonEmptyRowsArray : null);
 		}
 
 		private void PublishMisspelledWords(List<Word> words, List<uint> nonEmptyRowsArray, uint maximumErrorsPerDocument)
@@ -275,7 +275,7 @@ namespace DocumentationMaintenance
 
 								// When regions were given, only positions on one of the selected
 								// rows get a marker.
-								if(nonEmptyRowsArray != null)
+								if(nonEmptyRowsArray != null && nonEmptyRowsArray.Count > 0)
 									if (nonEmptyRowsArray.IndexOf(((TextPoint)(wordElement.StartPosition)).Line) < 0)
 										continue;
 
