@@ -190,12 +190,15 @@ namespace DocumentationMaintenance {
             }
         }
         /// <summary>
-        /// Requires ThemeService from ServiceManager. All four link colours are set so the visited
-        /// and active states keep the theme colour. Suggestion links are themed in their own
-        /// constructor, not here.
+        /// Without a ThemeService in ServiceManager the colours are left as they are. All four link
+        /// colours are set so the visited and active states keep the theme colour. Suggestion links
+        /// are themed in their own constructor, not here.
         /// </summary>
         internal void ApplyTheme() {
             ThemeService themeService = (ThemeService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ThemeService));
+            if (themeService == null) {
+                return;
+            }
             ForeColor = themeService.GetPlainTextForeColor();
             BackColor = themeService.GetPlainTextBackColor();
             // The RGB value is the fallback handed to the theme service.

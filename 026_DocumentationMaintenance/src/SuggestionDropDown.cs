@@ -501,7 +501,10 @@ namespace DocumentationMaintenance {
             this.toolTip.ApplyTheme();
             // Overwrites the shared static colour. The light grey passed in is the value the
             // service is given as a fallback, and it matches the initial backColor.
-            SuggestionDropDown.backColor = ((ThemeService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ThemeService)))).GetSpellingTooltipBackColor(System.Drawing.Color.FromArgb(239, 239, 242));
+            ThemeService themeService = ((ThemeService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ThemeService))));
+            if ((themeService != null)) {
+                SuggestionDropDown.backColor = themeService.GetSpellingTooltipBackColor(System.Drawing.Color.FromArgb(239, 239, 242));
+            }
             this.BackColor = SuggestionDropDown.backColor;
             this.Items[0].BackColor = SuggestionDropDown.backColor;
         }
