@@ -31,8 +31,7 @@ namespace DocumentationMaintenance {
             this.configuration = configuration;
             InitializeComponent();
             LoadConfiguration(configuration);
-            // A changed configuration only rebinds the grid. Refresh still writes into the
-            // configuration passed to this constructor.
+            // A changed configuration rebinds the grid and becomes the one Refresh writes into.
             optionsDialog.ConfigurationChanged +=
                 new RuleConfigurationAction(
                 OnConfigurationChanged);
@@ -123,6 +122,7 @@ namespace DocumentationMaintenance {
         }
 
         private void OnConfigurationChanged(RuleConfiguration configuration) {
+            this.configuration = configuration;
             LoadConfiguration(configuration);
         }
 
