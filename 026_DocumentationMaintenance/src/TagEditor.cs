@@ -492,10 +492,14 @@ namespace DocumentationMaintenance
                         SafeExecOptional("InsertImage", (string)value);
                         break;
                     case "PasteHTML":
-                        GetTextRange().pasteHTML((string)value);
+                        IHTMLTxtRange pasteRange = GetTextRange();
+                        if (pasteRange != null)
+                            pasteRange.pasteHTML((string)value);
                         break;
                     case "PasteHTMLEx":
                         IHTMLTxtRange range = GetTextRange();
+                        if (range == null)
+                            break;
                         // collapse(false) moves to the end of the selection, so the HTML is
                         // inserted after it rather than replacing it. The range is then selected.
                         range.collapse(false);
@@ -661,7 +665,7 @@ namespace DocumentationMaintenance
                     {
                         if(tableRows.length > 0)
                         {
-                            HTMLTableRowClass firstRow = tableRows.item(null, 0) as HTMLTableRowClass;
+                            HTMLTableRowClass firstRow = tableRows.item(0, Type.Missing) as HTMLTableRowClass;
                             if(firstRow != null)
                             {
                                 if(firstRow.cells != null)
@@ -671,7 +675,7 @@ namespace DocumentationMaintenance
                                     {
                                         if(tableFirstRowCells.length > 0)
                                         {
-                                            HTMLTableCellClass firstRowFirstCell = tableFirstRowCells.item(null, 0) as HTMLTableCellClass;
+                                            HTMLTableCellClass firstRowFirstCell = tableFirstRowCells.item(0, Type.Missing) as HTMLTableCellClass;
                                             if(firstRowFirstCell != null)
                                             {
                                                 (this.webBrowser.Document as HTMLDocument).selection.empty();
@@ -995,7 +999,7 @@ namespace DocumentationMaintenance
             }
             else
             {
-                bool success = SafeExecOptional(name, false);       // allow failure
+                bool success = doc.queryCommandSupported(name) && doc.execCommand(name, false, color);       // allow failure
             }
         }
         /// <summary>
