@@ -141,7 +141,7 @@ namespace DocumentationMaintenance
         {
             var addInService = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
             var dte = addInService.ApplicationObject;
-            selectedItems = selectedItems.OrderBy(p => p.Line).ToList();
+            selectedItems = selectedItems.OrderByDescending(p => p.Line).ToList();
             if (selectedItems != null)
             {
                 var undoWasOpen = DTEWrapper.GetUndoContext(dte) != null ? DTEWrapper.GetUndoContext(dte).IsOpen : false;
