@@ -8,6 +8,7 @@ using TalreLio.Core.Services;
 
 namespace TalreLio.GhostDoc.Gui.Dialogs
 {
+    [Serializable]
     public class FileCollection : IBindingList, IList, ICollection, IEnumerable, ICloneable, ISerializable
     {
         #region Types
@@ -25,6 +26,7 @@ namespace TalreLio.GhostDoc.Gui.Dialogs
             #endregion
         }
 
+        [Serializable]
         public class FileItem : ISerializable
         {
             #region Fields
@@ -204,6 +206,7 @@ namespace TalreLio.GhostDoc.Gui.Dialogs
         }
 
         // internal comparer class.
+        [Serializable]
         private class ColumnComparer : IComparer, ISerializable
         {
             #region Fields
@@ -908,12 +911,12 @@ namespace TalreLio.GhostDoc.Gui.Dialogs
         {
             if (index >= 0)
             {
-                int oldLength = arr.Length;
+                int oldLength = (arr != null) ? arr.Length : 0;
                 FileItem[] newArray = new FileItem[oldLength > count ? oldLength : oldLength + 1];
 
                 if (index <= count - 1)
                 {
-                    Array.Copy(arr, index, newArray, index + 1, oldLength - index - 1);
+                    Array.Copy(arr, index, newArray, index + 1, count - index);
                 }
 
                 if (index > 0)
