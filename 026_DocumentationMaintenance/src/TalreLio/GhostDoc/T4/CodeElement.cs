@@ -1268,7 +1268,7 @@ namespace TalreLio.GhostDoc.T4
 				ITypeScriptMember scriptMember = codeElementInfo as ITypeScriptMember;
 				if (scriptMember != null)
 				{
-					if ((scriptMember.ReturnType != null ? scriptMember.ReturnType.FullName : String.Empty) != null)
+					if (!String.IsNullOrEmpty(scriptMember.ReturnType != null ? scriptMember.ReturnType.FullName : String.Empty))
 					{
 						return true;
 					}
