@@ -347,14 +347,18 @@ namespace TalreLio.GhostDoc.T4
                 _name = string.Empty;
             }
 
-            // Unlike the other constructors, no empty default is assigned here. ReturnType is
-            // therefore null when the type name is missing, empty or whitespace. The kind is never
-            // set and keeps its field default.
+            // When the type name is missing, empty or whitespace, the empty default ReturnType is
+            // assigned below. The kind is never set and keeps its field default.
             var fullName = parameter != null && parameter.ReturnType != null ? parameter.ReturnType.FullName : String.Empty;
             if (!String.IsNullOrWhiteSpace(fullName))
             {
                 // Nullability is not read from these parameters, so it is always false.
                 _returnType = new ReturnType(fullName, false);
+            }
+
+            if (_returnType == null)
+            {
+                _returnType = new ReturnType();
             }
         }
 
