@@ -261,6 +261,7 @@ namespace DocumentationMaintenance
         private void CompileMethod(object objectArgument)
         {
             ExceptionHolder argument = objectArgument as ExceptionHolder;
+            AutoResetEvent signal = resetEvent;
             try
             {
                 string text = GetTemplateText();
@@ -277,7 +278,13 @@ namespace DocumentationMaintenance
             {
                 // Signalled in finally, so the waiting ValidateMethod wakes whether the check
                 // passed or threw.
-                resetEvent.Set();
+                try
+                {
+                    signal.Set();
+                }
+                catch (ObjectDisposedException)
+                {
+                }
             }
         }
 
@@ -602,7 +609,7 @@ namespace DocumentationMaintenance
                     return;
                 }
                 string change = e.TypedText;
-                if (change.Equals("<"))
+                if ("<".Equals(change))
                 {
                     // No list is opened when the document language key is C#.
                     if (!editor.Document.Language.Key.Equals(SyntaxLanguageKey.CSharp))
@@ -611,7 +618,7 @@ namespace DocumentationMaintenance
                     }
                     return;
                 }
-                if (!change.Equals(">"))
+                if (!">".Equals(change))
                 {
                     return;
                 }
