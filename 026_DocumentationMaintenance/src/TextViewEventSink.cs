@@ -171,7 +171,7 @@ namespace DocumentationMaintenance
 		#region Typing support
 		private static char OnCommandFilterChar(IntPtr parameter)
 		{
-			return (char) Marshal.ReadInt16(parameter);
+			return (char) Convert.ToUInt16(Marshal.GetObjectForNativeVariant(parameter));
 		}
 
 		/// <summary>
