@@ -576,12 +576,13 @@ public Color GetVisualStudioColor(Color defaultColor, string category, string it
 
             if (fontsAndColors != null)
             {
-                // The item's Foreground or Background value is cast to int and read as 0xAARRGGBB
-                // by FromArgb.
-                return Color.FromArgb(
+                // The item's Foreground or Background value is cast to int and read as an OLE
+                // colour, with red in the low byte, and made opaque.
+                return FromRedLowBytes(
                             foreground
                                 ? (int)fontsAndColors.Item(itemName).Foreground
-                                : (int)fontsAndColors.Item(itemName).Background);
+                                : (int)fontsAndColors.Item(itemName).Background,
+                            255);
             }
         }
     }
@@ -593,6 +594,11 @@ public Color GetVisualStudioColor(Color defaultColor, string category, string it
     }
 
     return defaultColor;
+}
+
+private static Color FromRedLowBytes(int value, int alpha)
+{
+    return Color.FromArgb(alpha, value & 0xFF, (value >> 8) & 0xFF, (value >> 16) & 0xFF);
 }
 
 private Color GetThemedGdiColor(Guid category, string colorName, bool background, Color defaultColor)
@@ -627,10 +633,11 @@ private Color GetThemedGdiColor(Guid category, string colorName, bool background
                     : __THEMEDCOLORTYPE.TCT_Foreground;
                 // TCT_Background or TCT_Foreground selects which half of the named theme colour is
                 // returned.
-                return Color.FromArgb((int)vsUiShell.GetThemedColor(
+                int themed = (int)vsUiShell.GetThemedColor(
                     ref category,
                     colorName,
-                    (uint)themeColor));
+                    (uint)themeColor);
+                return FromRedLowBytes(themed, (themed >> 24) & 0xFF);
             }
         }
     }
