@@ -521,7 +521,7 @@ namespace DocumentationMaintenance
                 UnhandledExceptionManager.IsLogToOutputWindow = true;
                 // Parse errors are logged and not rethrown; a missing result or missing unit then
                 // yields null.
-                parseInformation = parserService.ParseFile(projectFile, Languages.CSharp);
+                parseInformation = parserService.ParseFile(projectFile, Languages.All);
                 if (progressMonitor != null)
                 {
                     ((IProgressMonitor)progressMonitor).Done();
