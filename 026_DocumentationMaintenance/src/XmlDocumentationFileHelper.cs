@@ -548,11 +548,17 @@ namespace DocumentationMaintenance
 									XmlDocument xmlDocInclude = new XmlDocument();
 									xmlDocInclude.XmlResolver = null;
 									xmlDocInclude.LoadXml(File.ReadAllText(fileName));
-									XmlNode xmlNodeInInclude = xmlDocInclude.SelectSingleNode(attributePath.Value);
+									XmlNodeList xmlNodeInInclude = xmlDocInclude.SelectNodes(attributePath.Value);
 
-									if (xmlNodeInInclude != null)
+									if (xmlNodeInInclude != null && xmlNodeInInclude.Count > 0)
 									{
-										xmlComment = xmlNodeInInclude.InnerXml;
+										foreach (XmlNode includedNode in xmlNodeInInclude)
+										{
+											xmlNodeInclude.ParentNode.InsertBefore(xmlDoc.ImportNode(includedNode, true), xmlNodeInclude);
+										}
+
+										xmlNodeInclude.ParentNode.RemoveChild(xmlNodeInclude);
+										xmlComment = xmlDoc.DocumentElement.InnerXml;
 									}
 									else
 									{
