@@ -215,7 +215,7 @@ namespace DocumentationMaintenance
                     xpathNodes.Insert(0, "..");
                 }
 
-                xpath = string.Concat("/", string.Join("/", xpathNodes.ToArray()));
+                xpath = string.Join("/", xpathNodes.ToArray());
             }
 
             return xpath;
