@@ -67,7 +67,7 @@ namespace stdole
 
         private void Unadvise()
         {
-            // Every remove lowers the count; reaching zero or below disconnects.
+            // Every remove of a subscribed handler lowers the count; reaching zero or below disconnects.
             this.referenceCount--;
             if (this.referenceCount <= 0)
             {
@@ -102,8 +102,12 @@ namespace stdole
                 Monitor.Enter(this);
                 try
                 {
+                    FontEvents_FontChangedEventHandler previous = this.sinkHelper.Get_FontChangedDelegate();
                     this.sinkHelper.FontChangedDelegate -= value;
-                    this.Unadvise();
+                    if (!object.ReferenceEquals(previous, this.sinkHelper.Get_FontChangedDelegate()))
+                    {
+                        this.Unadvise();
+                    }
                 }
                 catch
                 {

@@ -60,6 +60,11 @@ namespace stdole
             this.fontChangedHandler = deleg;
         }
 
+        public FontEvents_FontChangedEventHandler Get_FontChangedDelegate()
+        {
+            return this.fontChangedHandler;
+        }
+
         public bool Is_FontChangedDelegate(FontEvents_FontChangedEventHandler deleg)
         {
             // Delegate equality compares invocation lists, so a multicast list matches only one
