@@ -28,7 +28,7 @@ namespace App.Support {
             
             // Each call defines a new dynamic module in the same assembly, each holding its own
             // ViolationFunctor type.
-            var moduleBuilder = assemblyBuilder.DefineDynamicModule("ViolationFunctorBuilder");
+            var moduleBuilder = assemblyBuilder.DefineDynamicModule("ViolationFunctorBuilder" + Guid.NewGuid().ToString("N"));
             var typeBuilder = moduleBuilder.DefineType("ViolationFunctor", TypeAttributes.Public);
             var violationsField = typeBuilder.DefineField("_violations", violationsType, FieldAttributes.Private);
             
