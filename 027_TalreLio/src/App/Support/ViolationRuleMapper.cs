@@ -342,6 +342,10 @@ namespace App.Support
 
             typesScopes.Sort(new ScopeRegions.DeclarationRangeComparer());
 
+            membersScopes.Sort(new ScopeRegions.DeclarationRangeComparer());
+
+            allCommentsScopes.Sort(new ScopeRegions.DeclarationRangeComparer());
+
             return result;
         }
 
