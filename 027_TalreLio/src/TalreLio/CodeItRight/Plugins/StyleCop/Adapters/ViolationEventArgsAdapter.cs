@@ -99,7 +99,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Adapters
             this.RuleId = ruleId;
             this.Message = message;
             this.Description = description;
-            this.IsWarning = true;
+            this.IsWarning = isWarning;
             this.HasLocation = hasLocation;
             this.OrderTag = orderTag;
             this.Region = region;
