@@ -491,9 +491,9 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
             IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
 
-            // Column is the length of the line without its leading white space, plus one, not the
-            // indent width; this changes the caller's clone.
-            regionInfo.StartColumn = lineText.TrimStart(null).Length + 1;
+            // Column is the width of the line's leading white space, plus one, which is the first
+            // non-blank character; this changes the caller's clone.
+            regionInfo.StartColumn = lineText.Length - lineText.TrimStart(null).Length + 1;
 
             object elementObj = parserService.GetObjectFromCursorPosition(projectFile, regionInfo.StartLine, regionInfo.StartColumn, true);
 
