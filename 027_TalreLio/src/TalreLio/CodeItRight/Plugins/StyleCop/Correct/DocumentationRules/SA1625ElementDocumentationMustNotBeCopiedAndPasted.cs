@@ -75,8 +75,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 		/// <returns>Correction result</returns>
 		public override bool Correct(int correctionOptionIndex)
 		{
-			// The base correction is expected to apply the cleared comments from the override
-			// below.
+			// The base correction is expected to apply the comments the override below keeps.
 			return base.Correct(correctionOptionIndex);
 		}
 
@@ -87,9 +86,35 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 		protected internal override void UpdateExistingXmlComments(
 			ref string existingXmlComments)
 		{
-			// Drops the element's entire documentation and does not try to keep only the unique
-			// sections. It does this even for null or empty input.
-			existingXmlComments = string.Empty;
+			// Keeps the element's existing documentation; only a text that repeats an earlier tag's
+			// text is emptied, so the template writes a new text there.
+			try
+			{
+				if (existingXmlComments != null && existingXmlComments.Length > 0)
+				{
+					var document = new System.Xml.XmlDocument();
+					document.XmlResolver = null;
+					document.LoadXml(existingXmlComments);
+					var texts = new System.Collections.Generic.List<string>();
+					foreach (System.Xml.XmlNode node in document.DocumentElement.ChildNodes)
+					{
+						string text = node.InnerText.Trim();
+						if (node.NodeType != System.Xml.XmlNodeType.Element || text.Length == 0)
+							continue;
+						if (texts.Contains(text))
+							node.InnerXml = string.Empty;
+						else
+							texts.Add(text);
+					}
+					existingXmlComments = document.InnerXml;
+				}
+			}
+			catch (Exception ex)
+			{
+				// A comment that does not load stays as it is.
+				TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogExceptionHandler(
+					"SA1625ElementDocumentationMustNotBeCopiedAndPasted->UpdateExistingXmlComments: ", ex);
+			}
 		}
 
 		#endregion
