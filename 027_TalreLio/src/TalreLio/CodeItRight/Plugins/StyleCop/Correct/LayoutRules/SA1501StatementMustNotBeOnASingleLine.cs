@@ -40,8 +40,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
         }
 
         /// <summary>
-        /// Returns false without editing when text sits before the closing bracket or after the
-        /// opening bracket on the line. It throws when no opening bracket is found or the first
+        /// Returns false without editing when text other than whitespace follows the closing
+        /// bracket on the line. It throws when no opening bracket is found or the first
         /// closing bracket does not come after it.
         /// </summary>
         public override bool Correct(int correctionOptionIndex)  {
@@ -89,8 +89,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
             string leadingString =
             ElementDeclarationHelper.BeforeLineText(sourceLine);
 
-            if(!ElementDeclarationHelper.IsEmptyOrWhitespace(textBeforeClosingBrace) ||
-            !ElementDeclarationHelper.IsEmptyOrWhitespace(textAfterBrace)) {
+            if(!ElementDeclarationHelper.IsEmptyOrWhitespace(
+            sourceLine.Substring(stopBraceIndex + 1))) {
 
                 return false;
             }
