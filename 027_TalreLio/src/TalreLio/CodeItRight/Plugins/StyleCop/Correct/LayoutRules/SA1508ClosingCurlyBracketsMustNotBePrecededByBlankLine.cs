@@ -60,7 +60,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                                 {
                                     _correctRange.StartColumn = 1;
                                     _correctRange.StartLine = _correctRange.StartLine - 1;
-                                    _correctRange.EndLine = _correctRange.StartLine;
+                                    _correctRange.EndLine = _correctRange.StartLine + 1;
                                     _correctRange.EndColumn = 1;
                                     _line = _projectFile.GetLineText(_correctRange);
                                 }
