@@ -176,9 +176,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                                                                                       memberType.Value +
                                                                                       " declaration not found.");
 
-                                                    // A constructor gets protected instead of the
-                                                    // implicit private, which widens its visibility.
-                                                    correctPrefix = "protected";
+                                                    // A constructor gets the implicit private.
+                                                    correctPrefix = "private";
                                                     break;
                                             }
                                         }
