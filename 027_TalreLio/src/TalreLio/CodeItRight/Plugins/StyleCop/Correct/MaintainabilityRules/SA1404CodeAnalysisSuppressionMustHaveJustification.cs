@@ -133,10 +133,13 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                                 // Iterate to the Next attribute
                                 while (match.Success == false)
                                 {
-                                    // The region is never advanced, so each pass reads the same
-                                    // line again. If that line has no end match, the loop runs
-                                    // with no exit.
+                                    // Each pass moves the region to the following line and reads
+                                    // it. Running past the last line stops the correction.
+                                    region.StartLine++;
+                                    region.EndLine = region.StartLine;
                                     lineText = inspectedProjectFile.GetLineText(region);
+                                    if (lineText == null)
+                                        throw new CirCorrectException("Internal error - The SuppressMessage attribute not found.");
                                     match = EndOfSuppressMessageAttribute(lineText);
                                     if (match.Success == false)
                                     {
