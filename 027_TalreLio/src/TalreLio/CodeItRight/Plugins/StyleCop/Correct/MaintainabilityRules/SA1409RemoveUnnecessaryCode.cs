@@ -115,7 +115,9 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.MaintainabilityRules
                                 if (regexMatch.Success)
                                 {
                                     // Set region start column
-                                    region.StartColumn = lineText.IndexOf(";") + 1 + 1;
+                                    int semicolonIndex = lineText.IndexOf(";");
+                                    if (semicolonIndex >= 0)
+                                        region.StartColumn = semicolonIndex + 1 + 1;
 
                                     // Find the statement based on its region and its type
                                     IRegionInfo statementRegion = GetStatementRegion(regexMatch.Groups["statementType"].Value, inspectedProjectFile, region);
