@@ -72,6 +72,12 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                         {
                             // The matched char class
                             Match matchSemicolonClass = ManySemicolonRegex.Match(codeLine);
+                            // Skip matches that end before the reported violation column.
+                            while (matchSemicolonClass.Success
+                                && matchSemicolonClass.Index + matchSemicolonClass.Length < errorRegionInfo.StartColumn)
+                            {
+                                matchSemicolonClass = ManySemicolonRegex.Match(codeLine, matchSemicolonClass.Index + 1);
+                            }
                             if (matchSemicolonClass != null)
                             {
                                 if (matchSemicolonClass.Success)
