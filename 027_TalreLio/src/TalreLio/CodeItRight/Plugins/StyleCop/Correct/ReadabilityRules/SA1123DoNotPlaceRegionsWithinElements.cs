@@ -86,6 +86,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                     if (editRegion.Region.StartLine != editRegion.Region.EndLine)
                                     {
                                         reg.StartLine = editRegion.Region.EndLine;
+                                        reg.EndLine = editRegion.Region.EndLine;
 
                                         ElementDeclarationHelper.RemoveRegionOnly(projectFile, reg);
                                     }
@@ -93,6 +94,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                     // When the region begins and ends on the same line, only this
                                     // deletion takes place.
                                     reg.StartLine = editRegion.Region.StartLine;
+                                    reg.EndLine = editRegion.Region.StartLine;
 
                                     ElementDeclarationHelper.RemoveRegionOnly(projectFile, reg);
 

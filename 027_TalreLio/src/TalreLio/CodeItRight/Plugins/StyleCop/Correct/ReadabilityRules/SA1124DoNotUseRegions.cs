@@ -85,6 +85,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                     if (editRegion.Region.StartLine != editRegion.Region.EndLine)
                                     {
                                         reg.StartLine = editRegion.Region.EndLine;
+                                        reg.EndLine = editRegion.Region.EndLine;
 
                                         ElementDeclarationHelper.RemoveRegionOnly(projectFile, reg);
                                     }
@@ -92,6 +93,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                     // A region that starts and ends on one line is handled by this
                                     // one deletion.
                                     reg.StartLine = editRegion.Region.StartLine;
+                                    reg.EndLine = editRegion.Region.StartLine;
 
                                     ElementDeclarationHelper.RemoveRegionOnly(projectFile, reg);
 
