@@ -152,9 +152,9 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
         {
             int begin = 0;
             begin = text.IndexOf(symbol, begin);
-            char c = text[begin + symbol.Length];
+            char c = begin >= 0 && begin + symbol.Length < text.Length ? text[begin + symbol.Length] : ' ';
             // Skips occurrences such as "&&" or "+(" and keeps searching after them.
-            while (begin + 1 < text.Length && Array.IndexOf(AfterAndOpChars, c) >= 0)
+            while (begin >= 0 && begin + 1 < text.Length && Array.IndexOf(AfterAndOpChars, c) >= 0)
             {
                 // Stops rather than search past the end of the line.
                 if (begin + symbol.Length + 1 >= text.Length)
@@ -162,7 +162,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     break;
                 }
                 begin = text.IndexOf(symbol, begin + symbol.Length + 1);
-                c = text[begin + symbol.Length];
+                c = begin >= 0 && begin + symbol.Length < text.Length ? text[begin + symbol.Length] : ' ';
             }
 
             return begin + 1;
