@@ -100,11 +100,12 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                         return true;
                     }
 
-                    // endColumn is the original EndColumn + 1. For a one-column region at column
-                    // 2, this is index 3.
-                    if (sourceLine.Substring(endColumn, 1).Equals(" "))
+                    // The character before '[' is at index startColumn - 2. For '[' in column 2,
+                    // this is index 0.
+                    if (startColumn > offsetIndex
+                        && sourceLine.Substring(startColumn - offsetIndex - 1, 1).Equals(" "))
                     {
-                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceBefore(projectFile, sourceLine, region);
                         return true;
                     }
                 }
