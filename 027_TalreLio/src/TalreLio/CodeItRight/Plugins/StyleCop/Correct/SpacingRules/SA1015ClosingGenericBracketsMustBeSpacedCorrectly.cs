@@ -100,6 +100,12 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                 if (sourceLine != null && sourceLine.Length >= endColumn - offsetIndex
                     && sourceLine.Substring(startColumn - offsetIndex, 1).Equals(SYMBOL))
                 {
+                    // A bracket that ends the line needs no spacing change.
+                    if (sourceLine.Length <= startColumn)
+                    {
+                        return false;
+                    }
+
                     // The first rule: a space right after the bracket column is removed.
                     if (sourceLine.Substring(startColumn, 1).Equals(" "))
                     {
