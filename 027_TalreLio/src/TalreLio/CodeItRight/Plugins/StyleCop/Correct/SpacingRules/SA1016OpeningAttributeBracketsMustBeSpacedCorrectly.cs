@@ -94,8 +94,8 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                     && sourceLine.Substring(startColumn - offsetIndex, 1).Equals(SYMBOL))
                 {
                     // endColumn is the widened end, that is the original EndColumn + 1. For a
-                    // one-character region at column 3, this reads index 4.
-                    if (sourceLine.Substring(endColumn, 1).Equals(" "))
+                    // one-character region at column 3, this reads index 3.
+                    if (sourceLine.Substring(endColumn - offsetIndex, 1).Equals(" "))
                     {
                         ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
                         return true;
