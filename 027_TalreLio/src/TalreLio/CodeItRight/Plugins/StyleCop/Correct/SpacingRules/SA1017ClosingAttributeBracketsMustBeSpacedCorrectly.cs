@@ -99,11 +99,12 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                 if (sourceLine != null && sourceLine.Length >= endColumn - offsetIndex
                     && sourceLine.Substring(startColumn - offsetIndex, 1).Equals(SYMBOL))
                 {
-                    // Index startColumn is the character right after the bracket, such as index 12
-                    // for a bracket in column 12.
-                    if (sourceLine.Substring(startColumn, 1).Equals(" "))
+                    // Index startColumn - 2 is the character right before the bracket, such as
+                    // index 10 for a bracket in column 12.
+                    if (startColumn > offsetIndex
+                        && sourceLine.Substring(startColumn - offsetIndex - 1, 1).Equals(" "))
                     {
-                        ElementDeclarationHelper.RemoveSpaceAfter(projectFile, sourceLine, region);
+                        ElementDeclarationHelper.RemoveSpaceBefore(projectFile, sourceLine, region);
                         return true;
                     }
                 }
@@ -120,7 +121,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                 throw new CirCorrectException("Internal error - The element location not found.");
             }
 
-            // The character after the bracket is not a space, so no edit is made.
+            // The character before the bracket is not a space, so no edit is made.
             return false;
         }
 
