@@ -81,7 +81,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 
                                 // Adds a space before the sign unless one is already there or the
                                 // character checked is an opening bracket or closing parenthesis.
-                                if (!ElementDeclarationHelper.IsPrecededBy(lineText, endColumn, " ") && Array.IndexOf(AddSpace, lineText.Substring(endColumn - 1, 1)) < 0)
+                                if (startColumn > 1 && !ElementDeclarationHelper.IsPrecededBy(lineText, startColumn, " ") && Array.IndexOf(AddSpace, lineText.Substring(startColumn - 2, 1)) < 0)
                                 {
                                     ElementDeclarationHelper.AddSpaceBefore(projectFile, reg);
 
@@ -90,7 +90,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 
                                 // Any other case needs no change; only a space preceded by a
                                 // listed character is removed.
-                                if (!ElementDeclarationHelper.IsPrecededBy(lineText, endColumn, " ") || Array.IndexOf(AddSpace, lineText.Substring(endColumn - 1, 1)) < 0)
+                                if (!ElementDeclarationHelper.IsPrecededBy(lineText, startColumn, " ") || startColumn < 3 || Array.IndexOf(AddSpace, lineText.Substring(startColumn - 3, 1)) < 0)
                                 {
                                     return false;
                                 }
