@@ -78,7 +78,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 
                                 // Adds a space before the sign unless one is there already or the
                                 // checked character is in the list above.
-                                if (!ElementDeclarationHelper.IsPrecededBy(lineText, endColumn, " ") && Array.IndexOf(AddSpace, lineText.Substring(endColumn - 1, 1)) < 0)
+                                if (startColumn > 1 && !ElementDeclarationHelper.IsPrecededBy(lineText, startColumn, " ") && Array.IndexOf(AddSpace, lineText.Substring(startColumn - 2, 1)) < 0)
                                 {
                                     ElementDeclarationHelper.AddSpaceBefore(projectFile, reg);
                                     return true;
@@ -86,7 +86,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
 
                                 // Any other case needs no change; only a space after a listed
                                 // character is removed.
-                                if (!ElementDeclarationHelper.IsPrecededBy(lineText, endColumn, " ") || Array.IndexOf(AddSpace, lineText.Substring(endColumn - 1, 1)) < 0)
+                                if (startColumn < 3 || !ElementDeclarationHelper.IsPrecededBy(lineText, startColumn, " ") || Array.IndexOf(AddSpace, lineText.Substring(startColumn - 3, 1)) < 0)
                                 {
                                     return false;
                                 }
