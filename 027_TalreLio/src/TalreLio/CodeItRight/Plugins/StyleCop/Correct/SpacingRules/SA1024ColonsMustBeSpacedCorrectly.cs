@@ -109,9 +109,9 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
                             // Is the text selection correct (cannot always remove newlines so check)?
                             if (lineText.Substring(startIndex - 1, endIndex - startIndex).Equals(StrColon))
                             {
-                                // Conditional, goto, foreach and labeled statements and attribute
-                                // colons want no space before and a space after; all other colons
-                                // want spaces on both sides.
+                                // Goto, foreach and labeled statements and attribute colons want
+                                // no space before and a space after; all other colons, such as a
+                                // conditional's, want spaces on both sides.
                                 if (this.UseSpacingAroundTypeAndVariableSymbols() ||
                                     this.IsInAttributeDefinition(regionInfo))
                                 {
@@ -194,8 +194,6 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.SpacingRules
             {
                 switch (statementInfo.StatementType)
                 {
-                    case StatementType.ConditionalColon:
-                    case StatementType.ConditionalQuestion:
                     case StatementType.GoTo:
                     case StatementType.ForEach:
                     case StatementType.Labeled:
