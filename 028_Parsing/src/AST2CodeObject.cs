@@ -382,11 +382,12 @@ namespace Parsing
         private static string JsDocXmlNormalize(
                                                 string s)
         {
-            // Only an ampersand with a space on each side is escaped, so other "&" characters pass
-            // through unchanged. Angle brackets are always escaped. A null argument would throw,
-            // which is why callers substitute string.Empty first.
-            return s.Replace(" & ",
-                             " &amp; ")
+            // Ampersands, double quotes and angle brackets are always escaped. A null argument
+            // would throw, which is why callers substitute string.Empty first.
+            return s.Replace("&",
+                             "&amp;")
+                    .Replace("\"",
+                             "&quot;")
                     .Replace("<",
                              "&lt;")
                     .Replace(">",
