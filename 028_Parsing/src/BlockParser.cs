@@ -86,14 +86,15 @@ namespace Parsing
             {
                 if (compilationUnit.Analyzer.Keywords.IsType((int)compilationUnit.NextToken.Value))
                 {
-                    // When a type keyword is directly followed by a close paren, an expression is
-                    // parsed first, and the type and declarator list are still parsed after it.
+                    // When a type keyword is directly followed by a close paren, only an expression
+                    // is parsed.
                     if (compilationUnit.LookUpToken(1).Equals(TokenKinds.CloseParen))
                     {
                         ExpressionParser expression = new ExpressionParser(compilationUnit, statement);
                         expression.ParseConditionalExpression();
 
                         statement.Expressions.Add(expression);
+                        return;
                     }
 
                     // The region is captured before the type is parsed, because parsing moves
@@ -196,7 +197,7 @@ namespace Parsing
 
                         statement.Statements.Add(variable);
                     }
-                    else if (compilationUnit.NextToken.Equals(TokenKinds.Arrow) && (nextToken2.Equals(TokenKinds.OpenBracket) || nextToken2.Equals(TokenKinds.Dot)))
+                    else if (compilationUnit.NextToken.Equals(TokenKinds.Arrow) && (compilationUnit.LookUpToken(1).Equals(TokenKinds.OpenBracket) || compilationUnit.LookUpToken(1).Equals(TokenKinds.Dot)))
                     {
                         compilationUnit.SetStartToken(nextToken);
                         ParsedReturnType type = new ParsedReturnType();

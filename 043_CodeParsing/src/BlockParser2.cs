@@ -54,14 +54,15 @@ namespace CodeParsing
 		{
 			IToken token = _unit.NextToken;
 
-			// A type keyword is read as a declaration; when Punctuation6 follows, an expression is
-			// parsed and added first, and a declaration is still parsed afterwards.
+			// A type keyword is read as a declaration; when Punctuation6 follows, only an
+			// expression is parsed.
 			if (_unit.NextToken.Type == TokenKind.Keyword) {
 				if (_unit.Analyzer.Keywords.IsType((int)_unit.NextToken.Value)) {
 					if (_unit.LookUpToken(1).Equals(Token2.Punctuation6)) {
 						ExpressionNode3 expressionParser = new ExpressionNode3(_unit, _method);
 						expressionParser.ParseBlock();
 						_method.Expressions.Add(expressionParser);
+						return;
 					}
 
 					IRegion region = _unit.NextToken.Region;
@@ -150,7 +151,7 @@ namespace CodeParsing
 						
 							_method.Statements.Add(statementParser);
 						} else if (_unit.NextToken.Equals(Token2.Punctuation4) && 
-							(nextToken.Equals(Token2.Punctuation7) || nextToken.Equals(Token2.Punctuation5))) {
+							(_unit.LookUpToken(1).Equals(Token2.Punctuation7) || _unit.LookUpToken(1).Equals(Token2.Punctuation5))) {
 							_unit.SetStartToken(token);
 
 							returnTypeParser = new ReturnTypeParser();
