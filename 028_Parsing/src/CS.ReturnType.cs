@@ -61,7 +61,7 @@ namespace Parsing
                 // A parenthesised list is read as a tuple, and each element becomes one generic
                 // argument of System.ValueTuple; for example (a As Integer, b As String) gives two
                 // arguments.
-                fullyQualifiedName = "System.ValueTuple";
+                this.FullyQualifiedName = "System.ValueTuple";
 
                 unit.Step(LexToken.RoundBracketOpen);
 

@@ -219,7 +219,7 @@ namespace CodeParsing
 			#region
             if (parser.NextToken.Equals(Token2.Punctuation2))
             {
-                this.FullNameText = "System.ValueTuple";
+                this.FullyQualifiedName = "System.ValueTuple";
                 parser.Step(Token2.Punctuation2);
                 // Each element is a full type followed by an optional element name and an optional
                 // separator; the End-Of-File check stops the loop on unterminated input, and the
