@@ -930,8 +930,12 @@ namespace Parsing
 							StatementParser2 statementParser = new StatementParser2(methodY, this, null);
 							statementParser.ParseStatementCore();
 						}
-						catch (Exception)
+						catch (Exception exc)
 						{
+							SetErrorFlag();
+							ParserException exp = new ParserException(exc.Message, this);
+							exp.InnerCallStack = exc.StackTrace;
+							GetHandledExceptionService().LogExceptionHandler(Utils.CreateException(exp));
 							// Any failure in top-level statements skips to EOF, so the "EOF
 							// expected" check below passes.
 							StepToTokens(EofTokenType);
