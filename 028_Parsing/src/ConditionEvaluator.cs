@@ -121,9 +121,9 @@ namespace Parsing
 		internal void ParseNegation()
 		{
 			IToken token = CurrentToken;
-			invertResult = PreprocessingExpressionType.NotExpression;
 			if (token.Equals(TokenKinds.Exclamation)) 
 			{
+				invertResult = PreprocessingExpressionType.NotExpression;
 				ExpectToken(TokenKinds.Exclamation);
 				ParseOperand();
 				// After negation, an operand that produced no value counts as true.
