@@ -29,13 +29,13 @@ namespace Parsing
             typeIdentifiers.LastItem.Type |= IdentifierType.CastTarget;
             if (compilationUnit.NextToken.Equals(TokenKinds.Asterisk))
             {
-                Identifiers.AddRange(typeIdentifiers);
                 // A second '*' or a Colon right after the first '*' marks a pointer type, so the
                 // type identifiers stay and a prefix operand is read. Otherwise the '*' is taken
-                // as a binary operator and an expression is parsed from the current position.
+                // as a binary operator and an expression is parsed from the start of the type.
                 if (compilationUnit.LookUpToken(1).Equals(TokenKinds.Asterisk) ||
                     compilationUnit.LookUpToken(1).Equals(TokenKinds.Colon))
                 {
+                    Identifiers.AddRange(typeIdentifiers);
                     // Each '*' adds one level of pointer; all of them are consumed before the
                     // Colon is required.
                     while (compilationUnit.NextToken.Equals(TokenKinds.Asterisk))
@@ -49,6 +49,7 @@ namespace Parsing
                 }
                 else
                 {
+                    compilationUnit.SetStartToken(startToken);
                     ExpressionParser operand = new ExpressionParser(compilationUnit, this);
                     operand.ParseConditionalExpression();
                     InnerExpressions.Add(operand);

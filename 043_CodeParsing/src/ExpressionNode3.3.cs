@@ -14,7 +14,7 @@ namespace CodeParsing
         {
             ExpressionKind = ExpressionType.Cast;
             CompilationUnit.Step(Token2.Punctuation2);
-            // Kept so the fallback branch can rewind to the token right after Punctuation2 and
+            // Kept so the fallback branches can rewind to the token right after Punctuation2 and
             // reparse from there as a block.
             var currentStartToken = CompilationUnit.NextToken;
             var typeParser = new ReturnTypeParser();
@@ -29,12 +29,12 @@ namespace CodeParsing
             identifiers.LastItem.Type |= IdentifierType.Incremented;
             if (CompilationUnit.NextToken.Equals(Token2.Operator2))
             {
-                base.Identifiers.AddRange(identifiers);
                 // A second Operator2 or a Punctuation3 right after the first Operator2 means the
-                // whole run of Operator2 tokens belongs to the type. Any other token sends the
-                // name into a block parse.
+                // whole run of Operator2 tokens belongs to the type. Any other token rewinds to
+                // the start of the name and sends it into a block parse.
                 if (CompilationUnit.LookUpToken(1).Equals(Token2.Operator2) || CompilationUnit.LookUpToken(1).Equals(Token2.Punctuation3))
                 {
+                    base.Identifiers.AddRange(identifiers);
                     while (CompilationUnit.NextToken.Equals(Token2.Operator2))
                     {
                         CompilationUnit.Step(Token2.Operator2);
@@ -46,6 +46,7 @@ namespace CodeParsing
                 }
                 else
                 {
+                    CompilationUnit.SetStartToken(currentStartToken);
                     ExpressionNode3 exp = new ExpressionNode3(CompilationUnit, this);
                     exp.ParseBlock();
                     base.InnerExpressions.Add(exp);
