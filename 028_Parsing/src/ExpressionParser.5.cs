@@ -235,9 +235,14 @@ namespace Parsing
                 if (Logger.IsTokenType(ref tokenType, 1) && unit.LookUpToken(index + 1).Equals(TokenKinds.OpenAngle))
                 {
                     index++;
+                    int openIndex = index;
                     if (!TryParseTypeReference(unit, ref index, out hasGenericArguments))
                     {
                         return false;
+                    }
+                    if (index == openIndex + 1)
+                    {
+                        index = SkipPastCloseAngle(unit, index);
                     }
                 }
                 else
@@ -326,6 +331,24 @@ namespace Parsing
             // Steps over the close angle that ended the loop.
             index++;
             return true;
+        }
+
+        private static int SkipPastCloseAngle(ICompilationUnit unit, int index)
+        {
+            int depth = 1;
+            while (depth > 0 && !unit.LookUpToken(index).Equals(TokenKinds.EndMarker))
+            {
+                if (unit.LookUpToken(index).Equals(TokenKinds.OpenAngle))
+                {
+                    depth++;
+                }
+                else if (unit.LookUpToken(index).Equals(TokenKinds.CloseAngle))
+                {
+                    depth--;
+                }
+                index++;
+            }
+            return index;
         }
 
         /// <summary>
