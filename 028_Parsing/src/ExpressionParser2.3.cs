@@ -61,6 +61,8 @@ namespace Parsing
                     Parser.Step(LexToken.OpenBrace);
                     while (!Parser.NextToken.Equals(LexToken.CloseBrace))
                     {
+                        if (Parser.NextToken.Equals(LexToken.Comma))
+                            Parser.Step(LexToken.Comma);
                         expression = new ExpressionParser2(Parser, this);
                         expression.ParseExpression();
                         InnerExpressions.Add(expression);
@@ -132,8 +134,8 @@ namespace Parsing
             // A line continuation is dropped only when a dot, an open parenthesis or a bang
             // follows it, so the chain can carry on onto the next line.
             if (Parser.NextToken.Equals(LexToken.LineContinuation) &&
-                (Parser.LookUpToken(1).Equals(LexToken.Dot) || Parser.LookUpToken(1).Equals(LexToken.OpenParen)) ||
-                Parser.LookUpToken(1).Equals(LexToken.Bang))
+                (Parser.LookUpToken(1).Equals(LexToken.Dot) || Parser.LookUpToken(1).Equals(LexToken.OpenParen) ||
+                Parser.LookUpToken(1).Equals(LexToken.Bang)))
             {
                 Parser.Step(LexToken.LineContinuation);
             }

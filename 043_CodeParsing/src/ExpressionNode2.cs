@@ -774,12 +774,11 @@ namespace CodeParsing
 
 		internal void ParsePostfixOperators()
 		{
-			// The question-mark token is consumed when a member access or call follows it. The
-			// third test is outside the && group, so a following Token.SeparatorCode9 also
-			// triggers Step, and that Step is done whatever the current token is.
+			// The question-mark token is consumed when a member access, a call or a
+			// Token.SeparatorCode9 follows it.
 			if (CompilationUnit.NextToken.Equals(Token.SeparatorCode12)
-			    && (CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode4) || CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode2))
-			    || CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode9))
+			    && (CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode4) || CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode2)
+			    || CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode9)))
 			{
 				CompilationUnit.Step(Token.SeparatorCode12);
 			}
