@@ -334,6 +334,7 @@ namespace Parsing
                             {                                
                                 if (TokenStream.LookUpToken(1).Equals(LexToken.EmptyTagEnd))
                                 {                                    
+                                    TokenStream.Step(12);
                                     TokenStream.Step(LexToken.EmptyTagEnd);                                    
                                     if (ListCounter.Count(openTags) > 0)
                                     {                                    

@@ -1404,6 +1404,7 @@ namespace CodeParsing
 					}
 					else if (CompilationUnit.NextToken.Type == EndOfLineTokenType && CompilationUnit.LookUpToken(1).Equals(Token.SeparatorCode14))
 					{
+						CompilationUnit.Step(EndOfLineTokenType);
 						CompilationUnit.Step(Token.SeparatorCode14);
 						if (elements.Count > 0)
 						{
