@@ -224,6 +224,8 @@ namespace Parsing
 
 			while (this.Parser2.NextToken.Equals(LexToken.And) && this.Parser2.NextToken.Type != 13)
 			{
+				this.Parser2.Step(LexToken.And);
+
 				((VbCodeParser)this.Parser2).SkipNewLines();
 
 				this.ParseJoinKeyPair();
