@@ -95,7 +95,7 @@ public override object Clone() {
 			new ExpressionParser2(m_CompilationUnit, this);
 			// The clone's parent is this instance, not this instance's parent.
 			clone.ExpressionType = m_ExpressionType;
-			clone.Region = m_Region.Clone();
+			clone.Region = m_Region == null ? null : m_Region.Clone();
 			// Identifiers are cloned, but the inner expressions below are added by reference, so
 			// the clone and the original share them.
 			clone.Identifiers.AddRange((TalreLio.CodeObjectModel.Reflection.IdentifierCollection)Identifiers.Clone());

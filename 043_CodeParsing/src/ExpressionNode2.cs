@@ -130,7 +130,7 @@ namespace CodeParsing
 			// expressions are shared by reference with the original.
 			ExpressionNode2 expressionNode = new ExpressionNode2(CompilationUnit, this);
 			expressionNode.ExpressionType = ExpressionKind;
-			expressionNode.Region = SourceRegion.Clone();
+			expressionNode.Region = SourceRegion == null ? null : SourceRegion.Clone();
 			expressionNode.Identifiers.AddRange((IdentifierCollection)Identifiers.Clone());
 			expressionNode.InnerExpressions.AddRange(InnerExpressions);
 			return expressionNode;
