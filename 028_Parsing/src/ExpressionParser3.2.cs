@@ -238,7 +238,7 @@ namespace Parsing
 
         private BinaryNode CreateNode(BinaryNode start, BinaryNode end)
         {
-            return new BinaryNode(start.GetStartLine(), start.GetStartColumn(), start.GetEndLine(), start.GetEndColumn(), start.GetStartOffset(), end.GetEndOffset());
+            return new BinaryNode(start.GetStartLine(), start.GetStartColumn(), end.GetEndLine(), end.GetEndColumn(), start.GetStartOffset(), end.GetEndOffset());
         }
 
         private BinaryNode CreateNode(Token3 start, BinaryNode end)
