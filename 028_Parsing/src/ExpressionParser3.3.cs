@@ -46,9 +46,9 @@ namespace Parsing
             Token3 startToken = this.CurrentToken();
             this.Expect(Token3.TokenKind.Begin2);
             NodeBuilder<INode, Binding> nodes = new NodeBuilder<INode, Binding>();
-            // A terminator also ends the list, so a missing separator cannot loop forever; Expect
-            // then reports the missing separator.
-            while (this.CurrentTokenKind() != Token3.TokenKind.Separator && this.CurrentTokenKind() != Token3.TokenKind.Terminator)
+            // A terminator or end of text also ends the list, so a missing separator cannot loop
+            // forever; Expect then reports the missing separator.
+            while (this.CurrentTokenKind() != Token3.TokenKind.Separator && this.CurrentTokenKind() != Token3.TokenKind.Terminator && this.CurrentTokenKind() != Token3.TokenKind.EndOfText)
             {
                 INode node = this.ParseExpression(parseContext);
                 // A null node is dropped, so failed expressions leave no gap in the list.
