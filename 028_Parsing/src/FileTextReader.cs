@@ -134,7 +134,7 @@ namespace Parsing
 				region.EndOffset = ++scanIndex;
 				region.EndColumn = 0;
 
-				while ('\n' != text[scanIndex--])
+				while (!Bos() && '\n' != text[scanIndex--])
 				{
 					region.EndColumn++;
 				}

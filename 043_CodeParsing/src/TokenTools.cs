@@ -153,7 +153,7 @@ namespace CodeParsing
 
 				// Counts chars back to the previous '\n', which gives the column of EndOffset on
 				// its line.
-				while (this.content[this.curBackPos--] != '\n')
+				while (!this.Bos() && this.content[this.curBackPos--] != '\n')
 				{
 					region.EndColumn++; 
 				}
