@@ -138,7 +138,7 @@ namespace Parsing
             {
                 return null;
             }
-            IExpression obj = this.Parent as IExpression;
+            IExpression obj = rightSide.Parent as IExpression;
 
             if ((obj != null) && obj.ExpressionType.Equals(ExpressionType.Argument))
             {
