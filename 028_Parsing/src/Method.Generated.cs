@@ -464,10 +464,9 @@ namespace Parsing
                 }
                 if ((this.ReturnType != null))
                 {
-                    // This reads this.ProjectFile.Project directly, so it expects a project
-                    // whenever there is a return type, even though the case-sensitivity lookup
-                    // above allowed it to be missing.
-                    if ((flag = this.ReturnType.CompareTo(method, method.ReturnType, this.ProjectFile.Project.CaseSensitive)) != 0)
+                    // This uses the case sensitivity worked out above, so the project may be
+                    // missing here as well.
+                    if ((flag = this.ReturnType.CompareTo(method, method.ReturnType, caseSensitive)) != 0)
                     {
                         return flag;
                     }
@@ -539,7 +538,7 @@ namespace Parsing
                 }
                 if ((this.ReturnType != null))
                 {
-                    if ((flag = this.ReturnType.CompareTo(method, method.ReturnType, this.ProjectFile.Project.CaseSensitive)) != 0)
+                    if ((flag = this.ReturnType.CompareTo(method, method.ReturnType, caseSensitive)) != 0)
                     {
                         return flag;
                     }

@@ -496,7 +496,7 @@ namespace CodeParsing {
 
 				if(this.ReturnType != null)
 				{
-					if((result = this.ReturnType.CompareTo(method, method.ReturnType, this.ProjectFileStore.Project.CaseSensitive)) != 0)
+					if((result = this.ReturnType.CompareTo(method, method.ReturnType, caseSensitive)) != 0)
 					{
 						return result;
 					}
@@ -568,7 +568,7 @@ namespace CodeParsing {
 
 				if(this.ReturnType != null)
 				{
-					if((result = this.ReturnType.CompareTo(method, method.ReturnType, this.ProjectFileStore.Project.CaseSensitive)) != 0)
+					if((result = this.ReturnType.CompareTo(method, method.ReturnType, caseSensitive)) != 0)
 					{
 						return result;
 					}
