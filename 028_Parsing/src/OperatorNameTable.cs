@@ -20,8 +20,8 @@ namespace Parsing
 			OperatorNames.Add(1, "op_UnaryNegation");
 			OperatorNames.Add(2, "op_Multiply");
 			OperatorNames.Add(3, "op_Division");
-			// Codes 3 and 5 both map to op_Division.
-			OperatorNames.Add(5, "op_Division");
+			// Code 5 maps to op_IntegerDivision, distinct from plain division.
+			OperatorNames.Add(5, "op_IntegerDivision");
 			OperatorNames.Add(33, "op_Concatenate");
 			OperatorNames.Add(31, "op_LeftShift");
 			OperatorNames.Add(32, "op_RightShift");

@@ -318,7 +318,7 @@ namespace CodeParsing
             OperatorNames.Add(1, "op_UnaryNegation");
             OperatorNames.Add(2, "op_Multiply");
             OperatorNames.Add(3, "op_Division");
-            OperatorNames.Add(5, "op_Division");
+            OperatorNames.Add(5, "op_IntegerDivision");
             OperatorNames.Add(33, "op_Concatenate");
             OperatorNames.Add(31, "op_LeftShift");
             OperatorNames.Add(32, "op_RightShift");
