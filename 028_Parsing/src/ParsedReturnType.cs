@@ -420,9 +420,9 @@ namespace Parsing
             }
 
             this.SetArrayDimensions(arrayDimensions);
-            // Overwrites the pointer count collected earlier in Parse with only the asterisks
-            // counted here, so asterisks consumed before this call are not kept.
-            this.numPointers = count;
+            // Adds the asterisks counted here to the pointer count collected earlier in Parse,
+            // so asterisks consumed before this call are kept.
+            this.numPointers += count;
 
             if(resetFlag)
             {

@@ -284,8 +284,7 @@ namespace CodeParsing
 				throw new ParserException("error: type expected", parser);
 			}
 
-			// Counts pointer markers into PointerLevel; ParseArrayRank later overwrites
-			// PointerLevel with its own count.
+			// Counts pointer markers into PointerLevel; ParseArrayRank later adds its own count.
 			while (parser.NextToken.Type != EndOfFileTokenType && parser.NextToken.Equals(Token2.Operator2))
 			{
 				parser.Step(Token2.Operator2);
@@ -359,9 +358,8 @@ namespace CodeParsing
 				dimensions[j] = (int)(dims[j]);
 			}
 			SetArrayDimensions(dimensions);
-			// Replaces any PointerLevel set before this call with the markers counted here, which
-			// is zero when none follow.
-			this.PointerLevel = pointerCount;
+			// Adds the markers counted here to any PointerLevel set before this call.
+			this.PointerLevel += pointerCount;
 		}
 
         /// <summary>
