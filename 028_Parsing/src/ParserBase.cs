@@ -1250,7 +1250,7 @@ namespace Parsing {
             }
 
             /// <summary>
-            /// Orders by start line, then by start column. Equal positions return 1, and when
+            /// Orders by start line, then by start column. Equal positions return 0, and when
             /// either item is not an IScope the result is -1.
             /// </summary>
             int IComparer.Compare(object x, object y) {
@@ -1265,6 +1265,9 @@ namespace Parsing {
                     if (firstRegion.StartLine == secondRegion.StartLine) {
                         if (firstRegion.StartColumn < secondRegion.StartColumn) {
                             return -1;
+                        }
+                        if (firstRegion.StartColumn == secondRegion.StartColumn) {
+                            return 0;
                         }
                         return 1;
                     }

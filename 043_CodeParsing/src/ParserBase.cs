@@ -1264,10 +1264,9 @@ namespace CodeParsing
 					} else if (aRegion.StartLine == bRegion.StartLine) {
 						if (aRegion.StartColumn < bRegion.StartColumn) {
 							return -1;
+						} else if (aRegion.StartColumn == bRegion.StartColumn) {
+							return 0;
 						} else {
-							// Equal positions return 1, never 0. Which of two scopes that start at
-							// the same point comes first therefore depends on how the sort
-							// proceeds.
 							return 1;
 						}
 					}else {
