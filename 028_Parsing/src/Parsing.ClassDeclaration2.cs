@@ -294,6 +294,7 @@ namespace Parsing
                         // a member or throwing.
                         if (Parser2.Analyzer.Keywords.IsType(keyword))
                         {
+                            Parser2.Step();
                             break;
                         }
 

@@ -221,9 +221,10 @@ private void ParseClassMember()
 				field.Parse();
 				return;
 			default:
-				// A keyword that names a type is skipped without consuming a token.
+				// A keyword that names a type is skipped.
 				if(this.Unit.Analyzer.Keywords.IsType(keyword))
 				{
+					this.Unit.Step();
 					return;
 				}
 				throw new ParserException("error: class member expected",this.Unit);

@@ -337,10 +337,12 @@ namespace CodeParsing
 						return;
 
 					default:
-						// A type keyword at member position is skipped without consuming a token,
-						// so the caller loop must advance by some other means.
+						// A type keyword at member position is skipped.
 						if (compilationUnit.Analyzer.Keywords.IsType(keyword))
+						{
+							compilationUnit.Step();
 							return;
+						}
 						throw new ParserException("error: class member expected", compilationUnit);
 				}
 			}

@@ -283,7 +283,10 @@ namespace CodeParsing
                         // Keywords that name a type are consumed without adding a member; any
                         // other keyword is an error.
                         if (Unit.Analyzer.Keywords.IsType(keyword))
+                        {
+                            Unit.Step();
                             return;
+                        }
 
                         throw new ParserException("error: struct member expected", Unit);
                 }
