@@ -795,6 +795,11 @@ namespace Parsing
                             this.column -= this.pendingRetreat + 1;
                             this.pendingRetreat = 0;
                         }
+                        else
+                        {
+                            this.UnGetChar();
+                            this.pendingRetreat = 0;
+                        }
                     }
                 }
             }
@@ -981,7 +986,7 @@ namespace Parsing
             }
 
             // Hexadecimal and octal literals always enter this branch and read one more character.
-            // When that character is not a suffix, it is put back further down for hexadecimal.
+            // When that character is not a suffix, it is put back further down.
             if ((!this.reader.Eos() && "%&USIL".IndexOf(BaseLexer.ToUpper(this.reader.Peek())) != -1) || isHex || isOctal)
             {
                 c = BaseLexer.ToUpper(this.reader.GetNext());
@@ -1032,6 +1037,11 @@ namespace Parsing
                     if (c == '&' || c == 'L')
                     {
                         return new LexToken(TokenKinds.LiteralLong, octalValue, startColumn, startLine, startOffset, this.column, this.line, this.reader.Offset, literalText);
+                    }
+                    if (c != ' ')
+                    {
+                        this.reader.UnGet();
+                        --this.column;
                     }
                     if (octalValue > int.MaxValue || octalValue < int.MinValue)
                     {
@@ -1199,6 +1209,11 @@ namespace Parsing
             // otherwise.
             if (long.TryParse(this.valueBuilder.ToString(), numberStyles, CultureInfo.InvariantCulture, out longValue))
             {
+                if (isBinary)
+                {
+                    longValue = Convert.ToInt64(this.valueBuilder.ToString(), 2);
+                }
+
                 if (longValue > int.MaxValue || longValue < int.MinValue)
                 {
                     return new LexToken(TokenKinds.LiteralLong, longValue, startColumn, startLine, startOffset, this.column, this.line, this.reader.Offset, text);
@@ -1270,8 +1285,10 @@ namespace Parsing
                             {
                                 this.reader.UnGet();
                             }
-
-                            this.valueBuilder.Append(c);
+                            else
+                            {
+                                this.valueBuilder.Append(nextChar);
+                            }
                         }
                     }
                     else if (!plain && c == '{')

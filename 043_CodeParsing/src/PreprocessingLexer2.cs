@@ -746,6 +746,10 @@ namespace CodeParsing
 
                             this.startColumn = 0;
                         }
+                        else
+                        {
+                            this.ResetCurrentToken();
+                        }
                     }
                 }
             }
@@ -860,8 +864,8 @@ namespace CodeParsing
                     {
                         this.line++;
                         this.column = 1;
-                        // A line break inside the string goes into the text; for "\r\n" the '\r'
-                        // is added twice, while the '\n' is dropped.
+                        // A line break inside the string goes into the text; "\r\n" is kept as
+                        // both characters.
                         textBuffer.Append(ch);
                         if (!this.reader.Eos())
                         {
@@ -870,8 +874,10 @@ namespace CodeParsing
                             {
                                 this.reader.UnGet();
                             }
-
-                            textBuffer.Append(ch);
+                            else
+                            {
+                                textBuffer.Append(ch2);
+                            }
                         }
                     }
                     else if (!ignoreInterpolation && ch == '{')
@@ -1088,7 +1094,7 @@ namespace CodeParsing
 
             NumberStyles styles = isHex ? NumberStyles.HexNumber : NumberStyles.Number;
             // Hex and octal always enter this block, and a character is always read here even if
-            // it is not a suffix; the hex path pushes it back further down.
+            // it is not a suffix; the hex and octal paths push it back further down.
             if ((!this.reader.Eos() && "%&USIL".IndexOf(ToUpperChar(this.reader.Peek())) != -1) || isHex || isOctal)
             {
                 ch = ToUpperChar(this.reader.GetNext());
@@ -1138,6 +1144,12 @@ namespace CodeParsing
                     if (ch == '&' || ch == 'L')
                     {
                         return new Token(LongKind, octalValue, startCol, tokenLine, startOffset, this.column, this.line, this.reader.Offset, this.GetLiteralText());
+                    }
+
+                    if (ch != ' ')
+                    {
+                        this.reader.UnGet();
+                        this.column--;
                     }
 
                     // Octal with no suffix becomes Long only if it does not fit in an Integer.
