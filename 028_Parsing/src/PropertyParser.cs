@@ -64,7 +64,7 @@ namespace Parsing
 
 		internal void ParseAccessors()
 		{
-			startRegion = compilationUnit.NextToken.Region;
+			startRegion = compilationUnit.NextToken.Region.Clone();
 			ParseAccessorPrefix(compilationUnit);
 
 			// "+>" right after the accessor prefix means an expression-bodied getter, which is

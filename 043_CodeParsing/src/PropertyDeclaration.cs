@@ -79,7 +79,7 @@ namespace CodeParsing
 		internal void Parse()
 		{
 			//Last token in this region
-			this.SerializedRegion = CompilationUnitStore.NextToken.Region;
+			this.SerializedRegion = CompilationUnitStore.NextToken.Region.Clone();
 
 			SavePreprocessingState(CompilationUnitStore);
 
