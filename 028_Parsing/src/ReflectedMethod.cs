@@ -250,6 +250,10 @@ namespace Parsing
         writer.Write(this.FullyQualifiedName);
         writer.Write((uint)this.Modifiers);
 
+        // No attribute sections and no type parameters are written, so both counts are zero.
+        writer.Write((uint)0);
+        writer.Write((uint)0);
+
         // A missing type is written as an empty body, so a reader always finds a body at this
         // position.
         if (this.type != null)

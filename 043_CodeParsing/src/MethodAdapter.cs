@@ -187,8 +187,6 @@ namespace CodeParsing
                 this.modifiers = (MemberModifiers) reader.ReadUInt32();
                 this.parentType = declaringType;
 
-                // Serialize3 writes no attribute or type parameter counts, so this reader expects
-                // a stream from a writer that includes them.
                 uint count = reader.ReadUInt32();
                 for (uint i = 0; i < count; i++)
                 {
@@ -290,6 +288,10 @@ namespace CodeParsing
                 // back correctly.
                 writer.Write(this.FullyQualifiedName);
                 writer.Write((uint) this.modifiers);
+
+                // No attribute sections and no type parameters are written, so both counts are zero.
+                writer.Write((uint)0);
+                writer.Write((uint)0);
                 
                 if (this.ReturnTypeStore != null)
                 {
