@@ -70,7 +70,7 @@ namespace Parsing
     {
       if (reader != null)
       {
-        this.fullyQualifiedName = reader.ReadString();
+        this.fullyQualifiedName = this.name = reader.ReadString();
         // The modifier is stored as a single byte, so its flag values must fit within 0 to 255.
         this.parameterModifier = (ParameterModifier)reader.ReadByte();
 
@@ -98,6 +98,9 @@ namespace Parsing
       {
         writer.Write(this.name);
         writer.Write((byte)this.parameterModifier);
+
+        // Attribute sections are not written; a zero count keeps the layout the reader expects.
+        writer.Write((uint)0);
 
         if (this.type != null)
         {

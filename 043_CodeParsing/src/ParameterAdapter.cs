@@ -101,10 +101,9 @@ namespace CodeParsing
         {
             if (reader != null)
             {
-                // The order must match Serialize8, which writes the name, the modifier byte and
-                // then the type. This reader also expects an attribute count, which Serialize8
-                // does not write.
-                this.FullyQualifiedNameValue = reader.ReadString();
+                // The order must match Serialize8, which writes the name, the modifier byte, the
+                // attribute count and then the type.
+                this.FullyQualifiedNameValue = this.name = reader.ReadString();
                 // The modifiers are stored in a single byte, so every ParameterModifier flag must
                 // fit in 8 bits.
                 this.ModifierValue = (ParameterModifier) reader.ReadByte();
@@ -138,10 +137,11 @@ namespace CodeParsing
         {
             if (writer != null)
             {
-                // The name is never null after the reflection constructor runs. A parameter built
-                // from a reader keeps this.name unset.
+                // The name is never null after either constructor runs.
                 writer.Write(this.name);
                 writer.Write((byte) this.ModifierValue);
+                // Attribute sections are not written; a zero count keeps the layout the reader expects.
+                writer.Write((uint)0);
                 if (this.ReturnTypeValue != null) 
                 {
                     ((TypeReference2) this.ReturnTypeValue).Serialize10(writer);
