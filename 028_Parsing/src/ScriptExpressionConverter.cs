@@ -280,12 +280,14 @@ namespace Parsing
                 rightExp.Build(exp.RightSideExpression, scope);
                 innerExpressions.Add(rightExp);
             }
+            else
+            {
+                //Note: sets the operation/expression type for any node not handled above
+                expressionType = ScriptExpressionType.Expression;
+                operation = expression.OperatorType;
+            }
 
-            //Note: keep this at the bottom, will override any previous operation/expression type setting
             UpdateRegion(expression);
-
-            expressionType = ScriptExpressionType.Expression;
-            operation = expression.OperatorType;
         }
 
         #endregion
