@@ -126,16 +126,20 @@ namespace Parsing
                     }
 
                     // The single-line Else branch continues on the same line until the terminator.
+                    StatementParser elseStatement = this;
                     if (this.compilationUnit.NextToken.Equals(LexToken.Else))
                     {
+                        elseStatement = new StatementParser(this.member, this.compilationUnit, this);
+                        elseStatement.Type = StatementType.Else;
+                        this.Statements.Add(elseStatement);
                         this.compilationUnit.Step(LexToken.Else);
                     }
 
                     while (!this.compilationUnit.IsStatementTerminator() && !IsTokenKind(this.compilationUnit.LookUpToken(-1).Type, StatementEndKind))
                     {
-                        StatementParser statement = new StatementParser(this.member, this.compilationUnit, this);
+                        StatementParser statement = new StatementParser(this.member, this.compilationUnit, elseStatement);
                         statement.ParseStatement();
-                        this.Statements.Add(statement);
+                        elseStatement.Statements.Add(statement);
                     }
 
                     return;
