@@ -901,6 +901,9 @@ namespace Parsing
 								if (this.compilationUnit.NextToken.Type == 1 && this.IsWord(this.compilationUnit.NextToken.OriginalValue, "not"))
 								{
 									this.compilationUnit.Step();
+									ExpressionParser pattern = new ExpressionParser(this.compilationUnit, this);
+									pattern.ParseConditionalExpression();
+									base.Expressions.Add(pattern);
 								}
 								else
 								{
@@ -1294,9 +1297,10 @@ namespace Parsing
 						this.ParseLocalDeclarationOrFunction(returnType4, region4, region4);
 						return;
 					}
+					IRegion tupleRegion = this.compilationUnit.NextToken.Region;
 					IReturnType returnType5 = new ParsedReturnType();
 					((ParsedReturnType)returnType5).Parse(this.compilationUnit, true, true);
-					this.ParseVariableDeclarator(returnType5);
+					this.ParseLocalDeclarationOrFunction(returnType5, tupleRegion, tupleRegion);
 					return;
 				}
 			}

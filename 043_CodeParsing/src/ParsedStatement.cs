@@ -738,6 +738,10 @@ namespace CodeParsing
 					else
 					{
 						this.unit.SetStartToken(nextToken);
+						if (this.unit.NextToken.Type == 1 && this.IsSameName(this.unit.NextToken.OriginalValue, "not"))
+						{
+							this.unit.Step();
+						}
 						ExpressionNode3 label = new ExpressionNode3(this.unit, this);
 						label.ParseBlock();
 						this.Expressions.Add(label);
@@ -1454,6 +1458,7 @@ namespace CodeParsing
 		/// </summary>
 		private void ParseDeconstruction()
 		{
+			this.statementCount++;
 			this.statementKind = StatementType.VariableDeclaration;
 			bool b = this.unit.Step(Token2.Punctuation2);
 			this.ParseDeconstructionElement();
@@ -1470,6 +1475,11 @@ namespace CodeParsing
 				value.ParseBlock();
 				this.Expressions.Add(value);
 			}
+			if (this.unit.NextToken.Equals(Token2.Punctuation9))
+			{
+				this.unit.NextToken.UpdateEndOfRegion(this.sourceRegion);
+			}
+			bool b5 = this.unit.Step(Token2.Punctuation9);
 		}
 		private void ParseDeconstructionElement()
 		{
