@@ -115,11 +115,11 @@ namespace Parsing
 				region.EndColumn = 0;
 				region.EndLine = curLine;
 
-				while (text[scanIndex] == '\t'
+				while (!Bos()
+					&& (text[scanIndex] == '\t'
 					|| text[scanIndex] == '\n'
 					|| text[scanIndex] == '\r'
-					|| text[scanIndex] == ' '
-					|| Bos())
+					|| text[scanIndex] == ' '))
 				{
 					if (('\n' == text[scanIndex]))
 					{

@@ -70,11 +70,11 @@ namespace Parsing
 				region.EndColumn = 0;
 				region.EndLine = curLine;
 
-				while (text[scanIndex] == '\t'
+				while (!Bos()
+					&& (text[scanIndex] == '\t'
 					|| text[scanIndex] == '\n'
 					|| text[scanIndex] == '\r'
-					|| text[scanIndex] == ' '
-					|| Bos())
+					|| text[scanIndex] == ' '))
 				{
 					if (('\n' == text[scanIndex]))
 					{
@@ -89,7 +89,7 @@ namespace Parsing
 				region.EndOffset = ++scanIndex;
 				region.EndColumn = 0;
 
-				while ('\n' != text[scanIndex--])
+				while (scanIndex >= 0 && '\n' != text[scanIndex--])
 				{
 					region.EndColumn++;
 				}
@@ -130,11 +130,6 @@ namespace Parsing
 		/// </summary>
 		public char PeekPrev(int index)
 		{
-			if (Bos())
-			{
-				throw new ParserException("error: next char is over end of string");
-			}
-
 			// index 1 returns the char just consumed by GetNext().
 			if (position - index >= 0)
 			{

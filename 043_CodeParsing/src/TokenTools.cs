@@ -130,10 +130,10 @@ namespace CodeParsing
 				region.EndColumn = 0; 
 				region.EndLine = curLine;
 
-				while (this.content[this.curBackPos] == '\t' || 
+				while (!this.Bos() && (this.content[this.curBackPos] == '\t' || 
 					   this.content[this.curBackPos] == '\n' || 
 					   this.content[this.curBackPos] == '\r' || 
-					   this.content[this.curBackPos] == ' ' || this.Bos())
+					   this.content[this.curBackPos] == ' '))
 				{ 
 					if (this.content[this.curBackPos] == '\n')
 					{
@@ -336,10 +336,10 @@ namespace CodeParsing
 				region.EndColumn = 0; 
 				region.EndLine = curLine;
 
-				while (this.content[this.curBackPos] == '\t' || 
+				while (!this.Bos() && (this.content[this.curBackPos] == '\t' || 
 					   this.content[this.curBackPos] == '\n' || 
 					   this.content[this.curBackPos] == '\r' || 
-					   this.content[this.curBackPos] == ' ' || this.Bos())
+					   this.content[this.curBackPos] == ' '))
 				{ 
 					if (this.content[this.curBackPos] == '\n')
 					{
@@ -352,7 +352,7 @@ namespace CodeParsing
 				region.EndOffset = ++this.curBackPos;
 				region.EndColumn = 0; 
 
-				while (this.content[this.curBackPos--] != '\n')
+				while (!this.Bos() && this.content[this.curBackPos--] != '\n')
 				{
 					region.EndColumn++; 
 				}
