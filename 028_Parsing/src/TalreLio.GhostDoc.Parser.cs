@@ -210,8 +210,8 @@ namespace Parsing
 			}
 		}
 		/// <summary>
-		/// Writes name, modifiers and member type only. It writes no attribute count or attribute
-		/// sections.
+		/// Writes name, modifiers, a zero attribute count and member type; no attribute sections
+		/// are written.
 		/// </summary>
 		public void WriteTo(BinaryWriter writer)
 		{
@@ -219,6 +219,7 @@ namespace Parsing
 			{
 				SingletonHolder1322.Invoke(writer, this.fullName);
 				SingletonHolder1072.Invoke(writer, (uint)this.modifiers);
+				SingletonHolder1072.Invoke(writer, (uint)0);
 				// Something is always written here, so the reader always finds a member type
 				// block.
 				if (this.memberType != null)
@@ -320,7 +321,7 @@ namespace Parsing
 			}
 		}
 		/// <summary>
-		/// Writes name, modifiers and member type, with no attribute section.
+		/// Writes name, modifiers, a zero attribute count and member type, with no attribute section.
 		/// </summary>
 		public void WriteTo(BinaryWriter writer)
 		{
@@ -328,6 +329,7 @@ namespace Parsing
 			{
 				SingletonHolder1322.Invoke(writer, this.fullName);
 				SingletonHolder1072.Invoke(writer, (uint)this.modifiers);
+				SingletonHolder1072.Invoke(writer, (uint)0);
 				if (this.memberType != null)
 				{
 					((MemberBody)this.memberType).WriteTo(writer);
@@ -493,8 +495,8 @@ namespace Parsing
 			}
 		}
 		/// <summary>
-		/// Writes name, modifiers, member type, then the parameter count and each parameter in list
-		/// order, which the reader relies on.
+		/// Writes name, modifiers, a zero attribute count, member type, then the parameter count and
+		/// each parameter in list order, which the reader relies on.
 		/// </summary>
 		public void WriteTo(BinaryWriter writer)
 		{
@@ -502,6 +504,7 @@ namespace Parsing
 			{
 				SingletonHolder1322.Invoke(writer, this.fullName);
 				SingletonHolder1072.Invoke(writer, (uint)this.modifiers);
+				SingletonHolder1072.Invoke(writer, (uint)0);
 				if (this.memberType != null)
 				{
 					((MemberBody)this.memberType).WriteTo(writer);

@@ -150,8 +150,8 @@ namespace CodeParsing
 		#region IMember Implementation
 
 		/// <summary>
-		/// Writes no attribute count or attributes, while the reading constructor expects them
-		/// after the modifiers.
+		/// Writes a zero attribute count after the modifiers, where the reading constructor expects
+		/// the attributes.
 		/// </summary>
 		public void Serialize6(BinaryWriter writer)
 		{
@@ -159,6 +159,7 @@ namespace CodeParsing
 			{
 				writer.Write(this.FullyQualifiedNameStore);
 				writer.Write((uint)this.modifiers);
+				writer.Write((uint)0);
 
 				if (this.ReturnTypeStore != null)
 				{

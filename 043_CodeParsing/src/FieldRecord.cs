@@ -130,8 +130,8 @@ namespace CodeParsing
 		#endregion
 
 		/// <summary>
-		/// Writes no attribute count or attributes, while the reading constructor reads them after
-		/// the modifiers.
+		/// Writes a zero attribute count after the modifiers, where the reading constructor reads
+		/// the attributes.
 		/// </summary>
 		public void Serialize7(BinaryWriter writer)
 		{
@@ -139,6 +139,7 @@ namespace CodeParsing
 			{
 				writer.Write(this.FullyQualifiedNameStore);
 				writer.Write((uint)this.modifiers);
+				writer.Write((uint)0);
 
 				if (this.ReturnTypeStore != null)
 				{

@@ -199,8 +199,8 @@ namespace CodeParsing
 		#region IMember Implementation
 		
 		/// <summary>
-		/// Writes no attribute count or attributes, although the reading constructor reads them
-		/// between the modifiers and the property type.
+		/// Writes a zero attribute count between the modifiers and the property type, where the
+		/// reading constructor reads the attributes.
 		/// </summary>
 		public void Serialize5(BinaryWriter writer)
 		{
@@ -208,6 +208,7 @@ namespace CodeParsing
 			{
 				writer.Write(this.FullyQualifiedNameStore);
 				writer.Write((uint)this.modifiers);
+				writer.Write((uint)0);
 
 				if (this.ReturnTypeStore != null)
 				{
