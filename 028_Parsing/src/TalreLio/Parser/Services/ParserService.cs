@@ -46,8 +46,6 @@ namespace TalreLio.Parser.Services
 			private GenericArgumentListDictionary genericArguments = new GenericArgumentListDictionary();
 			private ParseInformationListDictionary parseInformationList = new ParseInformationListDictionary();
 
-			private static StringBuilder textBuffer = new StringBuilder(1048576);
-			private static StringBuilder keyBuffer = new StringBuilder(255);
 			private static readonly object parseLock = new object();
 
 		#endregion Private Fields
@@ -2234,6 +2232,7 @@ namespace TalreLio.Parser.Services
 
 						IParseInformation pi = null;
 						IParseInformation newInfo = null;
+						StringBuilder textBuffer = new StringBuilder();
 
 						if (projectFile != null)
 						{
@@ -2255,9 +2254,8 @@ namespace TalreLio.Parser.Services
 							long hashCode = -1;
 							if (pi != null) //check if the current file was already parsed
 							{
-								// The static 1 MB textBuffer is refilled here outside parseLock,
-								// so two threads parsing at once can overwrite each other's text
-								// before the hash or the parse reads it.
+								// The text is read into this call's own buffer, so threads
+								// parsing at once do not overwrite each other's text.
 								projectFile.GetText(textBuffer);
 								if (textBuffer != null)
 								{
@@ -2289,9 +2287,7 @@ namespace TalreLio.Parser.Services
 								hashCode = GetTextHashCode(textBuffer);
 							}
 
-							// Parsing runs one file at a time under this lock, because textBuffer
-							// is a single static buffer that every call fills and then hands to
-							// the parser.
+							// Parsing runs one file at a time under this lock.
 							lock (parseLock)
 							{
 								if (pi != null)
@@ -2705,12 +2701,12 @@ namespace TalreLio.Parser.Services
 								{
 									// When a namespace declaration exists the method returns here,
 									// so the lookup after this block runs only with nd null and
-									// throws NullReferenceException, which callers receive.
+									// searches the project instead.
 									return ResolveTypeByName(nd, typeName);
 								}
 
-								result = nd.SearchNamespaceMember(currentType.TypeDeclarations.FirstDeclaration.Unit.GetFullTypeName(typeName),
-									isCaseSensitive, false);
+								result = ResolveTypeByName(projectFile.Project.Name,
+									currentType.TypeDeclarations.FirstDeclaration.Unit.GetFullTypeName(typeName));
 							}
 						}
 						return result;
@@ -4051,7 +4047,7 @@ namespace TalreLio.Parser.Services
 												{
 													try
 													{
-														GetParseInformation(projectFile, languages);
+														ParseFile(projectFile, languages);
 													}
 													catch (ParserException parserException)
 													{
@@ -4288,8 +4284,9 @@ namespace TalreLio.Parser.Services
 				/// <returns></returns>
 				private static string BuildProjectTypeKey(string projectName, string fullTypeName)
 				{
-					// keyBuffer is a single static buffer shared by all calls, so building keys
-					// from more than one thread at once can mix their contents.
+					// keyBuffer is local to each call, so keys built from more than one
+					// thread at once do not mix.
+					StringBuilder keyBuffer = new StringBuilder(255);
 					keyBuffer.Length = 0;
 					keyBuffer.Append(projectName);
 					keyBuffer.Append(":");

@@ -27,8 +27,6 @@ namespace TalreLio.Parser.Services
 
         IParser[] parsers;
         bool isBusy = false;
-        static readonly StringBuilder stringbuilder = new StringBuilder(1024 * 1024);
-        static readonly StringBuilder stringbuilderWithKeySeparator = new StringBuilder(255);
         static readonly object parseLock = new object();
         IntCollection counters;
         IProjectService ps = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
@@ -1689,6 +1687,7 @@ namespace TalreLio.Parser.Services
 
             IParseInformation parseInfo = null;
             IParseInformation newParseInfo = null;
+            StringBuilder stringbuilder = new StringBuilder();
 
             if (projectFile != null)
             {
@@ -1707,9 +1706,8 @@ namespace TalreLio.Parser.Services
                     parseInfo = this.parseInformation[key];
                 }
 
-                // The shared 1 MB static builder receives the file text. It is turned into a
-                // string for hashing and again for the parser, so its contents must not change
-                // between those steps.
+                // This call's own builder receives the file text, so threads parsing at once do
+                // not overwrite each other's text between hashing and parsing.
                 projectFile.GetText(stringbuilder);
                 if (stringbuilder == null)
                 {
@@ -2054,7 +2052,7 @@ namespace TalreLio.Parser.Services
                     {
                         return ResolveTypeByName(namespaceDeclaration, typeName);
                     }
-                    type = namespaceDeclaration.SearchNamespaceMember(currentType.TypeDeclarations.FirstDeclaration.Unit.GetFullTypeName(typeName), isCaseSensitive, false);
+                    type = ResolveTypeByName(projectFile.Project.Name, currentType.TypeDeclarations.FirstDeclaration.Unit.GetFullTypeName(typeName));
                 }
             }
             return type;
@@ -2973,7 +2971,7 @@ namespace TalreLio.Parser.Services
                                         {
                                             try
                                             {
-                                                GetParseInformation(projectFile, languages);
+                                                ParseFile(projectFile, languages);
                                             }
                                             catch (ParserException ex)
                                             {
@@ -3527,11 +3525,12 @@ namespace TalreLio.Parser.Services
         }
 
         /// <summary>
-        /// Builds type keys with a single colon, such as "App:Ns.Foo". It reuses one static
-        /// builder, so the result is copied out by ToString before the next call.
+        /// Builds type keys with a single colon, such as "App:Ns.Foo", in a builder local to
+        /// each call, so keys built from more than one thread at once do not mix.
         /// </summary>
         static string GetTypeKey(string projectName, string typeName)
         {            
+            StringBuilder stringbuilderWithKeySeparator = new StringBuilder(255);
             stringbuilderWithKeySeparator.Length = 0;
             stringbuilderWithKeySeparator.Append(projectName);
             stringbuilderWithKeySeparator.Append(":");
