@@ -160,6 +160,13 @@ namespace Parsing
             }
 
             IToken token = analyzer.Next();
+
+            if (token == null)
+            {
+                isLimit = true;
+                return false;
+            }
+
             tokens.Add(token);
 
             // Past this point ReadToCurrent returns false, so the token equal to current is the

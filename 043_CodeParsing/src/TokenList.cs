@@ -164,8 +164,13 @@ namespace CodeParsing
 				return false;
 			}
 
-			// Tokens are assumed non-null here, unlike in the constructor.
+			// A null token is treated as end of input, as in the constructor.
 			IToken tok = _analyzer.Next();
+			if (tok == null)
+			{
+				_endOfAnalyzer = true;
+				return false;
+			}
 			_tokens.Add(tok);
 			if (tok.Equals(_currentToken))
 			{
