@@ -538,16 +538,16 @@ namespace Parsing {
             }
             int low = 0;
             int high = lineOffsets.Count - 1;
-            // When the loop ends, low is high + 1 and lineOffsets[high] < offset <=
+            // When the loop ends, low is high + 1 and lineOffsets[high] < offset <
             // lineOffsets[low].
             while (low <= high) {
                 int middle = (high + low) / 2;
-                if (position <= lineOffsets[middle]) {
+                if (position < lineOffsets[middle]) {
                     high = middle - 1;
                 }
                 else {
                     if (position <= lineOffsets[middle]) {
-                        line = middle;
+                        line = middle + 1;
                         column = position - lineOffsets[middle];
                         return;
                     }
