@@ -29,7 +29,7 @@ namespace Parsing
         /// Initializes the specified parser node.
         /// </summary>
         /// <param name="n">The parser node.</param>
-        public void ReadStatement(Statement n)
+        public override void ReadStatement(Statement n)
         {
             // Parameters are read before the base call; each is added in source order and linked
             // back to this method.
