@@ -32,13 +32,13 @@ namespace Parsing
             
             // Shared data is read first; the kind checks only set the accessor flags.
             base.ReadMember(n);
-            // A type literal or get accessor marks the property readable. A node sets at most one
-            // flag per read, so readable and writable come from separate reads.
+            // A type literal or get accessor marks the property readable. A type literal or set
+            // accessor marks it writable, so a type literal sets both flags in one read.
             if (n.kind == SyntaxKind.TypeLiteral|| n.kind == SyntaxKind.GetAccessor)
             {
                 canGet = true;
             }
-            else if (n.kind == SyntaxKind.TypeLiteral || n.kind == SyntaxKind.SetAccessor)
+            if (n.kind == SyntaxKind.TypeLiteral || n.kind == SyntaxKind.SetAccessor)
             {
                 canSet = true;
             }
