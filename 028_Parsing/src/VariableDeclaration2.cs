@@ -38,7 +38,7 @@ namespace Parsing {
                 this.parser.Step();
                 token = this.parser.NextToken;
             }
-            base.region = this.parser.NextToken.Region;
+            base.region = this.parser.NextToken.Region != (object)null ? this.parser.NextToken.Region.Clone() : null;
             this.ParseVariable(this);
             TalreLio.CodeObjectModel.Reflection.VariableCollection variables = new TalreLio.CodeObjectModel.Reflection.VariableCollection();
             variables.Add(this);

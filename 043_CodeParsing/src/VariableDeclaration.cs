@@ -49,7 +49,7 @@ namespace CodeParsing {
             VariableDeclaration variable;
             TalreLio.CodeObjectModel.Reflection.IRoutine routine;
             int count, start, index, pending;
-            SourceRegion = Unit.NextToken.Region;
+            SourceRegion = (object)Unit.NextToken.Region != null ? Unit.NextToken.Region.Clone() : null;
             ParseDeclarator(this);
             variables = new TalreLio.CodeObjectModel.Reflection.VariableCollection();
             variables.Add(this);
