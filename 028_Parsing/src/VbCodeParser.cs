@@ -824,6 +824,7 @@ namespace Parsing
                                 && currentNamespaceDeclaration.FullyQualifiedName != (project != null ? project.RootNamespace : parserService.GlobalNamespace))
                             {
                                 namespaceName = currentNamespaceDeclaration.FullyQualifiedName + "." + namespaceName;
+                                globalValidation = false;
                             }
 
 							if(identifierCollection != null)
