@@ -213,7 +213,6 @@ namespace TalreLio.GhostDoc.Gui
             this.DrawBorder(g);
 
             greenBrush.Dispose();
-            g.Dispose();
         }
 
         #endregion
