@@ -225,6 +225,18 @@ namespace TalreLio.GhostDoc.Gui.Dialogs
 		{
 		}
 
+		/// <summary>
+		/// Stops the animation and releases the resources used by the form.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && m_bitmapWait != null)
+			{
+				ImageAnimator.StopAnimate(m_bitmapWait, new EventHandler(OnFrameChanged));
+			}
+			base.Dispose(disposing);
+		}
+
 		private void OnFrameChanged(object o, EventArgs e)
 		{
 			try
