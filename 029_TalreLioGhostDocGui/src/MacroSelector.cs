@@ -400,7 +400,10 @@ namespace TalreLio.GhostDoc.Gui
             CreateMacroNode("%VarName%", "The value of the environment variable <VarName>.");
 
             // add macros which use the root object
-            AddNodesForType(_rootType);
+            if (_rootType != null)
+            {
+                AddNodesForType(_rootType);
+            }
             // Sort orders every level alphabetically, so the fixed macros and the property nodes
             // end up mixed by name.
             _treeView.Sort();
