@@ -1364,6 +1364,7 @@ namespace TalreLio.GhostDoc.Gui
             {
                 Cursor.Current = Cursors.Default;
                 DialogResult result = MessageBox.Show(parent, "The Template Library file \"" + fileName + "\" is invalid.", Platform.GhostDoc.VersionIndependentName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
             }
 
             Cursor.Current = Cursors.Default;
@@ -1605,6 +1606,7 @@ namespace TalreLio.GhostDoc.Gui
 
                         TVITEM query = new TVITEM();
                         query.hItem = hNode;
+                        query.mask = TVIF_STATE;
                         // TVIS_STATEIMAGEMASK covers the state image bits (0xF000, bits 12 to 15).
                         // The check box is drawn from these bits, so that is the part queried
                         // here.
