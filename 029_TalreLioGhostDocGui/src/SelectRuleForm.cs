@@ -369,6 +369,8 @@ namespace TalreLio.GhostDoc.Gui
 			BrowseButton.Enabled = false;
 			InfoLabel.Text = "&Select templates to import:";
 			Text = Platform.GhostDoc.VersionIndependentName + " - Template Import";
+			RuleListView.ListView.Items.Clear();
+			RuleListView_ItemChecked(this, new ItemCheckedEventArgs(null));
 			XmlDocument xmlDocument = LoadXmlDocument(templateLibraryFilePath);
 			if (xmlDocument == null)
 			{
@@ -935,6 +937,30 @@ namespace TalreLio.GhostDoc.Gui
 				return rule;
 			}
 			if (configuration.TypeScriptEnumRules != null && configuration.TypeScriptEnumRules.Count > 0 && (rule = configuration.TypeScriptEnumRules.FindByName(name)) != null)
+			{
+				return rule;
+			}
+			if (configuration.TypeScriptConstructorRules != null && configuration.TypeScriptConstructorRules.Count > 0 && (rule = configuration.TypeScriptConstructorRules.FindByName(name)) != null)
+			{
+				return rule;
+			}
+			if (configuration.TypeScriptPropertyRules != null && configuration.TypeScriptPropertyRules.Count > 0 && (rule = configuration.TypeScriptPropertyRules.FindByName(name)) != null)
+			{
+				return rule;
+			}
+			if (configuration.TypeScriptIndexerRules != null && configuration.TypeScriptIndexerRules.Count > 0 && (rule = configuration.TypeScriptIndexerRules.FindByName(name)) != null)
+			{
+				return rule;
+			}
+			if (configuration.TypeScriptMethodRules != null && configuration.TypeScriptMethodRules.Count > 0 && (rule = configuration.TypeScriptMethodRules.FindByName(name)) != null)
+			{
+				return rule;
+			}
+			if (configuration.TypeScriptMemberVariableRules != null && configuration.TypeScriptMemberVariableRules.Count > 0 && (rule = configuration.TypeScriptMemberVariableRules.FindByName(name)) != null)
+			{
+				return rule;
+			}
+			if (configuration.TypeScriptVariableRules != null && configuration.TypeScriptVariableRules.Count > 0 && (rule = configuration.TypeScriptVariableRules.FindByName(name)) != null)
 			{
 				return rule;
 			}
