@@ -38,7 +38,7 @@ namespace TalreLio.GhostDoc.Gui
             authorTextBox.Enabled = false;
             companyTextBox.Enabled = false;
             emailTextBox.Enabled = false;
-            // OK starts disabled and is enabled by Browse once a valid library has been read.
+            // OK starts disabled and is enabled once a valid library has been read.
             okButton.Enabled = false;
         }
 
@@ -70,6 +70,9 @@ namespace TalreLio.GhostDoc.Gui
                         authorTextBox.TextBox.Text = xmlDocument.SelectSingleNode("/TemplateLibrary[@product]/Author").InnerText;
                         companyTextBox.TextBox.Text = xmlDocument.SelectSingleNode("/TemplateLibrary[@product]/Company").InnerText;
                         emailTextBox.TextBox.Text = xmlDocument.SelectSingleNode("/TemplateLibrary[@product]/Email").InnerText;
+
+                        okButton.Enabled = true;
+                        FileName = templateLibraryFilePath;
 
                         XmlNodeList nodes = xmlDocument.SelectNodes("/TemplateLibrary[@product]/Rules/Rule[@Name]");
                         if (nodes != null
@@ -640,7 +643,7 @@ namespace TalreLio.GhostDoc.Gui
         private void OkButtonOnClick(object sender, EventArgs e)
         {
             // OK only sets the result. Templates, if any, were applied by the constructor, and
-            // FileName holds the last valid Browse choice.
+            // FileName holds the last valid library chosen.
             DialogResult = DialogResult.OK;
 
             Close();
