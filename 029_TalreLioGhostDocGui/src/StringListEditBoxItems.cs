@@ -253,7 +253,11 @@ namespace TalreLio.GhostDoc.Gui
         /// </summary>
         int IList.Add(object value)
         {
-            return ((IList)this.elements).Add(value);
+            int result = ((IList)this.elements).Add(value);
+
+            this.OnChanged(new EventArgs());
+
+            return result;
         }
 
         /// <summary>
