@@ -263,6 +263,7 @@ namespace TalreLio.GhostDoc.Gui.Wizards
 							PrevButtonEnabled = m_currentPage.PrevPageEnabled;
 							NextButtonEnabled = m_currentPage.NextPageEnabled;
 							FinishButtonEnabled = m_currentPage.FinishPageEnabled;
+							this.ResumeLayout(false);
 							// The page being left saves before the new page prepares, so the new
 							// page can read the saved values.
 							pageCurrent.SaveData();
