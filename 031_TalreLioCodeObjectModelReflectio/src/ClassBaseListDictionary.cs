@@ -52,7 +52,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                 {
                     if (_count == _internalArray.Length)
                     {
-                        return _internalArray;
+                        return (IClassBase[])_internalArray.Clone();
                     }
 
                     IClassBase[] outArray = new IClassBase[_count];
@@ -338,7 +338,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                 {
                     _count = systemClasses.Count;
                     // The new array is sized exactly to the kept items, so GetArray then returns
-                    // the live array.
+                    // a copy of the whole array.
                     IClassBase[] outArray = new IClassBase[systemClasses.Count];
                     systemClasses.CopyTo(outArray);
                     Cleanup();
