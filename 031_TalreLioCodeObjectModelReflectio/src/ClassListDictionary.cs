@@ -357,12 +357,14 @@ namespace TalreLio.CodeObjectModel.Reflection
             else
             {
                 // The case-insensitive path looks up the upper-cased key; the exact index is then
-                // removed by the key as passed, and the rebuild below rewrites every survivor.
+                // removed by the stored item's key, and the rebuild below rewrites every survivor.
                 removeId = _hashIndexesInsensitive[key.ToUpper(System.Globalization.CultureInfo.CurrentCulture)];
             }
 
             if (removeId >= 0)
             {
+                IClassInterface removedItem = _internalArray[removeId];
+                string removedKey = isCaseSensitive || removedItem == null ? key : removedItem.Key;
                 int length = _internalArray.Length;
                 IClassInterface[] newArray = new IClassInterface[length];
                 if (removeId > 0)
@@ -378,7 +380,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                 }
                 Cleanup();
                 _internalArray = newArray;
-                _hashIndexes.Remove(key);
+                _hashIndexes.Remove(removedKey);
                 _hashIndexesInsensitive.Remove(key.ToUpper(System.Globalization.CultureInfo.CurrentCulture));
                 _count--;
 
