@@ -61,11 +61,14 @@ namespace TalreLio.CodeObjectModel.Reflection {
                     return;
                 }
 
-                // Reading the source's array before growing keeps AddRange of this same list
+                // Copying the source's array before growing keeps AddRange of this same list
                 // working, since growing nulls out the old array.
                 IEnumMember[] internalInfos = items.GetArray();
                 if (internalInfos == null) {
                     return;
+                }
+                if (internalInfos == _items) {
+                    internalInfos = (IEnumMember[])internalInfos.Clone();
                 }
 
                 // With _size 2, capacity 2 and count 3, the array is regrown to exactly 5 slots.
