@@ -195,6 +195,7 @@ namespace TalreLio.CodeObjectModel.Reflection {
             int val = isCaseSensitive ? orifIndexDict[key] : lowerIndexDict[s];
             if (val >= 0) {
                 int originalSize = externalArray.Length;
+                string removedKey = isCaseSensitive ? key : externalArray[val].Key;
                 IDelegate[] newArray = new IDelegate[originalSize];
                 if (val > 0) {
                     Array.Copy(externalArray, 0, newArray, 0, val);
@@ -206,7 +207,7 @@ namespace TalreLio.CodeObjectModel.Reflection {
                 }
                 discardAllElements();
                 externalArray = newArray;
-                if (orifIndexDict.Contains(key)) orifIndexDict.Remove(key);
+                if (orifIndexDict.Contains(removedKey)) orifIndexDict.Remove(removedKey);
                 if (lowerIndexDict.Contains(s)) lowerIndexDict.Remove(s);
                 count--;
                 // Every later item moved down one slot, so both indexes are rewritten for all
