@@ -176,6 +176,7 @@ namespace TalreLio.CodeObjectModel.Reflection {
             // Case-insensitive removal picks the item the lower-case index currently maps to.
             int val = isCaseSensitive ? orifIndexDict[key] : lowerIndexDict[s];
             if (val >= 0) {
+                string removedKey = isCaseSensitive ? key : externalArray[val].Key;
                 int originalSize = externalArray.Length;
                 IEnum[] newArray = new IEnum[originalSize];
                 if (val > 0) {
@@ -187,7 +188,7 @@ namespace TalreLio.CodeObjectModel.Reflection {
                 }
                 discardAllElements();
                 externalArray = newArray;
-                if (orifIndexDict.Contains(key)) orifIndexDict.Remove(key);
+                if (orifIndexDict.Contains(removedKey)) orifIndexDict.Remove(removedKey);
                 if (lowerIndexDict.Contains(s)) lowerIndexDict.Remove(s);
                 count--;
                 // Positions of all remaining items shifted, so both indexes are rebuilt from the
