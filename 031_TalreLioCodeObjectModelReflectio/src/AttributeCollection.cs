@@ -53,6 +53,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                 if (itemCount == 0) return;
                 IAttribute[] source = items.GetArray();
                 if (source == null) return;
+                if (source == this.items) source = (IAttribute[])source.Clone();
                 if (count == 0)
                 {
                     // This replaces the backing array with one sized exactly to the incoming

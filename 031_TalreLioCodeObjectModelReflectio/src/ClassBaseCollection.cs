@@ -83,6 +83,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 
 				if(range== null)
 					return;
+				if(range== _internalArray)
+					range = (IClassBase[])range.Clone();
 
 				if(_count== 0)
 				{

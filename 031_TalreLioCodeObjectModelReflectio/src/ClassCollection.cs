@@ -125,6 +125,10 @@ namespace TalreLio.CodeObjectModel.Reflection
             {
                 return;
             }
+            if (temp == this.items)
+            {
+                temp = (IClassInterface[])temp.Clone();
+            }
 
             // An empty collection is sized exactly to the incoming items. Example: empty + 3 gives
             // capacity 3.

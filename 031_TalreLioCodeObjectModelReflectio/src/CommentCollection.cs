@@ -83,6 +83,10 @@ namespace TalreLio.CodeObjectModel.Reflection
                 {
                     return;
                 }
+                if (values == _values)
+                {
+                    values = (IComment[])values.Clone();
+                }
                 if (_count == 0)
                 {
                     // Using the incoming count, an empty collection gets an array of exactly that

@@ -70,6 +70,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (itemsArray == array)
+				{
+					itemsArray = (ICompilationUnit[])itemsArray.Clone();
+				}
 				if (count == 0)
 				{
 					// Sizes the array to exactly the incoming length; units are shared by

@@ -90,6 +90,10 @@ namespace TalreLio.CodeObjectModel.Reflection
                 {
                     return;
                 }
+                if (values == _values)
+                {
+                    values = (IConstant[])values.Clone();
+                }
                 if (_count == 0)
                 {
                     SizeArray(count);

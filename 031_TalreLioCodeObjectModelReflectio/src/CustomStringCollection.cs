@@ -56,6 +56,9 @@ namespace TalreLio.CodeObjectModel.Reflection {
                 if (array == null) {
                     return;
                 }
+                if (array == _internalArray) {
+                    array = (string[])array.Clone();
+                }
 
                 // When empty the array is sized to exactly the incoming count, e.g. 3 items give
                 // length 3.

@@ -89,6 +89,10 @@ namespace TalreLio.CodeObjectModel.Reflection
             {
                 return;
             }
+            if (temp == this.items)
+            {
+                temp = (IDelegate[])temp.Clone();
+            }
 
             // An empty collection is sized exactly to the incoming count. Otherwise it grows to
             // exactly count + http.

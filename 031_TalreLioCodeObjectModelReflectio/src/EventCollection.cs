@@ -59,9 +59,12 @@ namespace TalreLio.CodeObjectModel.Reflection {
                     return;
                 }
 
-                // Reading the source's array before growing keeps AddRange of this same list
+                // Copying this list's own array before growing keeps AddRange of this same list
                 // working, since growing nulls out the old array.
                 IEvent[] internalInfos = items.GetArray();
+                if (internalInfos != null && internalInfos == _items) {
+                    internalInfos = (IEvent[])internalInfos.Clone();
+                }
                 if (internalInfos == null) {
                     return;
                 }

@@ -58,11 +58,14 @@ namespace TalreLio.CodeObjectModel.Reflection {
                     return;
                 }
 
-                // Reading the source's array before growing keeps AddRange of this same list
+                // Copying this list's own array before growing keeps AddRange of this same list
                 // working, since growing nulls out the old array.
                 IField[] internalInfos = items.GetArray();
                 if (internalInfos == null) {
                     return;
+                }
+                if (internalInfos == _items) {
+                    internalInfos = (IField[])internalInfos.Clone();
                 }
 
                 if (_size == 0) {

@@ -108,6 +108,10 @@ namespace TalreLio.CodeObjectModel.Reflection
         {
           return;
         }
+        if (array == _array)
+        {
+          array = (IIndexer[])array.Clone();
+        }
 
         // With this collection empty the new array holds just the incoming count, e.g. 3 items
         // gives length 3.

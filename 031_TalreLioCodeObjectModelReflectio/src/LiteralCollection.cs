@@ -64,6 +64,10 @@ namespace TalreLio.CodeObjectModel.Reflection
       {
         return;
       }
+      if (items == _array)
+      {
+        items = (ILiteral[])items.Clone();
+      }
       if (_size == 0)
       {
         IncreaseArraySize(itemCount);

@@ -86,6 +86,10 @@ namespace TalreLio.CodeObjectModel.Reflection
         {
           return;
         }
+        if (array == _array)
+        {
+          array = (ILocalConstant[])array.Clone();
+        }
 
         if (_size == 0)
         {

@@ -67,6 +67,10 @@ namespace TalreLio.CodeObjectModel.Reflection
             {
                 return;
             }
+            if (targetSourceArray == this.items)
+            {
+                targetSourceArray = (ILocalVariable[])targetSourceArray.Clone();
+            }
             
             if (this.count == 0)
             {

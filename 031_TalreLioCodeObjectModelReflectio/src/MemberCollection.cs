@@ -54,6 +54,10 @@ namespace TalreLio.CodeObjectModel.Reflection
             {
                 return;
             }
+            if (targetSourceArray == this.items)
+            {
+                targetSourceArray = (IMember[])targetSourceArray.Clone();
+            }
             
             if (this.count == 0)
             {

@@ -93,6 +93,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (itemsArray == this.items)
+				{
+					itemsArray = (IMethod[])itemsArray.Clone();
+				}
 				// An empty list may still have a null array, so it is sized to the incoming count
 				// here.
 				if (count == 0)

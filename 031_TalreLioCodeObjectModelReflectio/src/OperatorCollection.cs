@@ -90,6 +90,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (itemsArray == this.items)
+				{
+					itemsArray = (IOperator[])itemsArray.Clone();
+				}
 				if (count == 0)
 				{
 					EnsureCapacity(itemsCount);

@@ -85,6 +85,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (arr == this.items)
+				{
+					arr = (IParameter[])arr.Clone();
+				}
 				
 				if (count == 0)
 				{

@@ -97,6 +97,10 @@ namespace TalreLio.CodeObjectModel.Reflection
                 {
                     return;
                 }
+                if (collection == m_Items)
+                {
+                    collection = (IPreprocessingExpression[])collection.Clone();
+                }
 
                 if (m_Count == 0)
                 {

@@ -124,6 +124,9 @@ namespace TalreLio.CodeObjectModel.Reflection {
                 if (array == null) {
 					return;
 				}
+                if (array == this.items) {
+					array = (IProperty[])array.Clone();
+				}
 				
                 if (this.count == 0) {
 					

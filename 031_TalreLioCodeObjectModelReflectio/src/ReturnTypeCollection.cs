@@ -106,6 +106,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (itemsArray == array)
+				{
+					itemsArray = (IReturnType[])itemsArray.Clone();
+				}
 				if (count == 0)
 				{
 					// Sizes the array to exactly the incoming length, for example 3 items give a

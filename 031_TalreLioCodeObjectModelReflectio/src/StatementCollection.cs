@@ -132,6 +132,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (temp == this.items)
+				{
+					temp = (IStatement[])temp.Clone();
+				}
 
 				if (count == 0)
 				{

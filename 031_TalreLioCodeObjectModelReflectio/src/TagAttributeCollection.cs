@@ -81,6 +81,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 
 				if(range== null)
 					return;
+				if(range== _internalArray)
+					range = (ITagAttribute[])range.Clone();
 
 				// Sizing to exactly _count + itemsLength: adding 3 items to 2 gives an array of
 				// length 5.

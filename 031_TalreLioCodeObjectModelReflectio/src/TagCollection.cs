@@ -62,6 +62,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 
 				if(range== null)
 					return;
+				if(range== _internalArray)
+					range = (ITag[])range.Clone();
 
 				if(_count== 0)
 				{

@@ -88,6 +88,10 @@ namespace TalreLio.CodeObjectModel.Reflection
             {
                 return;
             }
+            if (collection == m_Parameters)
+            {
+                collection = (ITypeParameter[])collection.Clone();
+            }
 
             if (m_Count == 0)
             {

@@ -70,6 +70,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (itemsArray == array)
+				{
+					itemsArray = (IUsing[])itemsArray.Clone();
+				}
 				if (count == 0)
 				{
 					EnsureCapacity(

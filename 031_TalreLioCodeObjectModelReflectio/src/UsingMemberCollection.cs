@@ -70,6 +70,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (itemsArray == array)
+				{
+					itemsArray = (IUsingMember[])itemsArray.Clone();
+				}
 				if (count == 0)
 				{
 					// Sizes the array to exactly the incoming length; the merged items are shared

@@ -92,6 +92,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (itemsArray == array)
+				{
+					itemsArray = (IVariable[])itemsArray.Clone();
+				}
 				if (count == 0)
 				{
 					EnsureCapacity(
