@@ -202,6 +202,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
+				if (temp == this.items)
+				{
+					temp = (IExpression[])temp.Clone();
+				}
 
 				if (count == 0)
 				{
