@@ -44,7 +44,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 			{
 				if (count == this.types.Length)
 				{
-					return this.types;
+					return (IIdentifier[])this.types.Clone();
 				}
 				else
 				{
@@ -382,7 +382,7 @@ namespace TalreLio.CodeObjectModel.Reflection
             
 			for(int i = 0; i < count; i++)
 			{
-					if (types[i].Region.IsInsideRegion(column, line) == 0)
+					if (types[i].Region != null && types[i].Region.IsInsideRegion(column, line) == 0)
 					{
 						newCollection.Add(types[i]);
 					}
