@@ -141,13 +141,6 @@ namespace TalreLio.CodeObjectModel.Reflection
 
       if (_size > 0 && trimCount < _size)
       {
-        // Moves the tail down before copying the head, e.g. Count 5, trimCount 4 moves item 4 to
-        // slot 3, so slot 3 of the result holds the old last item.
-        if (trimCount - (_size - trimCount) >= 0)
-        {
-          Array.Copy(_array, trimCount, _array, trimCount - (_size - trimCount), _size - trimCount);
-        }
-
         var array = new ILiteral[trimCount];
         Array.Copy(_array, 0, array, 0, trimCount);
         DisposeArray();
