@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Xml;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
@@ -94,5 +95,21 @@ namespace TalreLio.Tests
             Assert.True(read.Wait(TimeSpan.FromSeconds(30)), "the caption search did not end");
             Assert.Equal("int total = first + second;|", read.Result.GetType().GetProperty("Content").GetValue(read.Result) + "|" + read.Result.GetType().GetProperty("Title").GetValue(read.Result));
         }
+
+        // The comment preview's page (the Pro package's and the free package's) with two code blocks in one editable block:
+        // both are wrapped with the block's id and stay in the page, in their order.
+        [Theory]
+        [InlineData("DocumentationMaintenance.dll", "DocumentationMaintenance.HelpDocumentationBuilder")]
+        [InlineData("DocComments.dll", "DocComments.AssemblerService")]
+        public void CommentPreviewKeepsEveryCodeBlockOfAnEditableBlock(string assembly, string builderType)
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            object builder = FormatterServices.GetUninitializedObject(Assembly.LoadFrom(RemoteLoaderTests.Out(assembly)).GetType(builderType, true));
+            var page = new XmlDocument();
+            page.LoadXml("<body><div contenteditable=\"true\" id=\"p1\"><div class=\"code\">int first;</div><div class=\"code\">int second;</div></div></body>");
+            Call(builder, null, "WrapCodeBlocks", page);
+            Assert.Equal(new[] { "int first;", "int second;" }, page.SelectNodes("//div[@class='code']/div[@name='p1']").Cast<XmlNode>().Select(n => n.InnerText));
+        }
+
     }
 }
