@@ -111,5 +111,23 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "int first;", "int second;" }, page.SelectNodes("//div[@class='code']/div[@name='p1']").Cast<XmlNode>().Select(n => n.InnerText));
         }
 
+        // The help header cleared in the theme's page header transform: the file's other text keeps its line breaks; an
+        // output folder without the theme's transforms is left as it is.
+        [Fact]
+        public void HelpHeaderKeepsTheTransformsLineBreaks()
+        {
+            Load(7);
+            object builder = ServiceManager.Services.GetService(pro.GetType("DocumentationMaintenance.HelpDocumentationBuilder", true));
+            Call(builder, null, "ApplyHelpFileHeader", null, dir, true);
+            Assert.False(Directory.Exists(Path.Combine(dir, "Theme")));
+            // The transform's path as the builder writes it.
+            Directory.CreateDirectory(Path.Combine(dir, "Theme", "transforms"));
+            string transform = Path.Combine(dir, "Theme\\transforms\\html_body_header.xsl");
+            File.WriteAllText(transform, "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\">\n<xsl:template name=\"bodyHeader\"><div>Old</div></xsl:template>\n<xsl:template name=\"note\"><xsl:text>first line\nsecond line</xsl:text></xsl:template>\n</xsl:stylesheet>\n");
+            Call(builder, null, "ApplyHelpFileHeader", null, dir, true);
+            string written = File.ReadAllText(transform).Replace("\r", "");
+            Assert.DoesNotContain("Old", written);
+            Assert.Contains("first line\nsecond line", written);
+        }
     }
 }
