@@ -67,6 +67,25 @@ namespace TalreLio.Tests
             Assert.Equal("All Open Documents", box.SelectedItem);
         }
 
+        // Find missing documentation over the solution (two files), cancelled while it scans the first file: no other file is
+        // scanned after it; the next run scans them all again.
+        [Fact]
+        public void CancelledSolutionScanStopsAfterTheFileItIsIn()
+        {
+            File.WriteAllText(Path.Combine(dir, "Other.cs"), "namespace Demo\n{\n    public class Other\n    {\n        public int Count { get; set; }\n    }\n}\n");
+            object selection, command = BehindGate(8231, 8, out selection);
+            Call(command, null, "GetObjectUnderCursor", false, null);
+            object service = ServiceManager.Services.GetService(pro.GetType("DocumentationMaintenance.DocumentationMaintenanceService", true));
+            ISolution solution = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
+            object flags = Enum.ToObject(pro.GetType("DocumentationMaintenance.HolderFlags"), 1 | 2);
+            bool cancel = true;
+            var monitor = new Moq.Mock<IDoubleProgressMonitor>();
+            monitor.Setup(m => m.Worked(Moq.It.IsAny<int>(), Moq.It.IsAny<int>())).Callback(() => { if (cancel) Call(service, null, "Cancel"); });
+            Assert.Empty((IEnumerable)Call(service, null, "CollectFromSolution", solution, null, flags, monitor.Object));
+            cancel = false;
+            Assert.Equal(new[] { "Add", "Calc", "Count", "Other", "Total" }, ((IEnumerable)Call(service, null, "CollectFromSolution", solution, null, flags, monitor.Object)).Cast<object>().Select(Name).OrderBy(n => n));
+        }
+
         // The command's collection in its file scope (the window's default), handed to the maintenance pane as the command does.
         private object Collected(object command, int flags, string show)
         {
