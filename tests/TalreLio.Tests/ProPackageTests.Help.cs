@@ -129,5 +129,32 @@ namespace TalreLio.Tests
             Assert.DoesNotContain("Old", written);
             Assert.Contains("first line\nsecond line", written);
         }
+
+        // The help topic writer splits a type's argument list at its top-level commas. A nested list whose argument starts
+        // with neither a letter nor a digit ("_V") is stepped over, and the split ends.
+        [Fact]
+        public void HelpTopicWriterSplitsANestedArgumentThatStartsWithAnUnderscore()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            var split = System.Threading.Tasks.Task.Run(() => (string[])Call(null, "HelpTopicWriter", "SplitArguments", "K, List<_V>", CodeLanguage.CSharp));
+            Assert.True(split.Wait(TimeSpan.FromSeconds(30)), "the split of the argument list did not end");
+            Assert.Equal(new[] { "K", "List<_V>" }, split.Result);
+        }
+
+        // Help identifiers: a method's own type parameter is written with two backquotes ("``1"), a type's with one, and a
+        // property is named once after its declaring type ("P:Demo.Calc.Total").
+        [Fact]
+        public void HelpTopicWriterWritesTheIdentifiersOfTypeParametersAndProperties()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            var type = new Moq.Mock<IReturnType>();
+            type.SetupGet(t => t.Name).Returns("TValue");
+            Assert.Equal("``1", Call(null, "HelpTopicWriter", "GetCrefTypeName", type.Object, new[] { "TValue" }, new[] { "TKey", "TValue" }, CodeLanguage.CSharp));
+            Assert.Equal("`0", Call(null, "HelpTopicWriter", "GetCrefTypeName", type.Object, new[] { "TValue" }, null, CodeLanguage.CSharp));
+            var property = new Moq.Mock<IProperty>();
+            property.As<IClassContent>().SetupGet(p => p.FullyQualifiedName).Returns("Demo.Calc.Total");
+            property.As<IClassContent>().SetupGet(p => p.Name).Returns("Total");
+            Assert.Equal("P:Demo.Calc.Total", Call(null, "HelpTopicWriter", "BuildPropertyBaseName", property.Object, CodeLanguage.CSharp));
+        }
     }
 }
