@@ -57,5 +57,31 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "HTML", "XML" }, imported.Acronyms.GetIncluded().OrderBy(a => a, StringComparer.Ordinal));
             Assert.Empty(opened.Acronyms.GetIncluded());
         }
+
+        // The word-list pages after an import replaced the dialog's configuration (its ConfigurationChanged): each shows the
+        // imported words, and the words edited on it are stored into the imported configuration, not into the opened one.
+        [Theory]
+        [InlineData("NoTheWordsControl", "edtNoTheWords", "NoTheWords")]
+        [InlineData("OfTheReorderingPanel", "OfTheWordsEditor", "OfTheWords")]
+        [InlineData("NonBreakingWordsPanel", "NonBreakingWordsListBox", "NonBreakingWords")]
+        public void WordListPageStoresItsEditsIntoTheImportedConfiguration(string pageType, string editor, string words)
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            object dialog = FormatterServices.GetUninitializedObject(pro.GetType("DocumentationMaintenance.OptionsDialog", true));
+            RuleConfiguration opened = new RuleConfiguration(), imported = new RuleConfiguration();
+            var openedWords = (StorableStringCollection)typeof(RuleConfiguration).GetProperty(words).GetValue(opened);
+            var importedWords = (StorableStringCollection)typeof(RuleConfiguration).GetProperty(words).GetValue(imported);
+            openedWords.Clear();
+            importedWords.Clear();
+            importedWords.Add("value");
+            using (var page = (Control)Activator.CreateInstance(pro.GetType("DocumentationMaintenance." + pageType, true), All, null, new[] { dialog, opened }, null))
+            {
+                ((Delegate)Field(dialog, "ConfigurationChanged")).DynamicInvoke(imported);
+                ((TalreLio.GhostDoc.Gui.StringListEditBox)Field(page, editor)).Items.Add("key");
+                Call(page, null, "Refresh");
+            }
+            Assert.Equal(new[] { "key", "value" }, importedWords.Cast<string>().OrderBy(w => w, StringComparer.Ordinal));
+            Assert.Empty(openedWords);
+        }
     }
 }
