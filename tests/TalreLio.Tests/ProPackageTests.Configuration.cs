@@ -83,5 +83,19 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "key", "value" }, importedWords.Cast<string>().OrderBy(w => w, StringComparer.Ordinal));
             Assert.Empty(openedWords);
         }
+
+        // The proxy options page: switched from automatic detection to manual settings, the proxy's fields can be edited.
+        [Fact]
+        public void ProxyPageLetsTheManualSettingsBeEditedAfterAutomaticDetection()
+        {
+            Load(7);
+            using (var page = (Control)Activator.CreateInstance(pro.GetType("DocumentationMaintenance.ProxySettingsPanel", true), true))
+            {
+                ((RadioButton)Field(page, "DetectProxyAutomaticallyRadioButton")).Checked = true;
+                ((RadioButton)Field(page, "DetectProxyAutomaticallyRadioButton")).Checked = false;
+                Assert.True(((Control)Field(page, "ProxyGroupBox")).Enabled);
+                Assert.True(((Control)Field(page, "HostTextBox")).Enabled);
+            }
+        }
     }
 }
