@@ -156,5 +156,22 @@ namespace TalreLio.Tests
             property.As<IClassContent>().SetupGet(p => p.Name).Returns("Total");
             Assert.Equal("P:Demo.Calc.Total", Call(null, "HelpTopicWriter", "BuildPropertyBaseName", property.Object, CodeLanguage.CSharp));
         }
+
+        // The comment editor's see and see-also dialogs insert their target and title as text: a generic target "List<T>"
+        // and a title "Bob's <list>" keep their brackets and apostrophe, the address its "&".
+        [Fact]
+        public void CommentEditorInsertsSeeTargetsAndTitlesAsText()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            using (var see = (System.Windows.Forms.Form)Activator.CreateInstance(pro.GetType("DocumentationMaintenance.InsertSeeForm", true), All, null, new object[] { null, "List<T>" }, null))
+            {
+                Assert.Equal("<a onclick=\"return false;\" href =\"List&lt;T&gt;\" originalTag=\"see\">List&lt;T&gt;</a>", Call(see, null, "BuildSeeTag"));
+            }
+            using (var seeAlso = (System.Windows.Forms.Form)Activator.CreateInstance(pro.GetType("DocumentationMaintenance.InsertSeeAlsoForm", true), All, null, new object[] { "page.htm?a=1&b=2", "Bob's <list>" }, null))
+            {
+                Assert.Equal("<a href=\"page.htm?a=1&amp;b=2\" originalTag=\"seealso\">Bob&#39;s &lt;list&gt;</a>", seeAlso.GetType().GetProperty("LinkHtml").GetValue(seeAlso));
+                Assert.Equal("<seealso href=\"page.htm?a=1&amp;b=2\">Bob&apos;s &lt;list&gt;</seealso>", seeAlso.GetType().GetProperty("SeeAlsoXml").GetValue(seeAlso));
+            }
+        }
     }
 }
