@@ -146,6 +146,19 @@ namespace TalreLio.Tests
             AssertDocumented("public class Calc", "public int Total", "public int Add");
         }
     
+        // The editor's colours as the IDE's Fonts and Colors give them (OLE colours, red in the low byte): plain text on the
+        // dark theme's background (63, 63, 70) makes the package report the dark theme, and the colour it reads is opaque.
+        [Fact]
+        public void DarkEditorBackgroundIsReportedAsTheDarkTheme()
+        {
+            Load(7);
+            var items = (EnvDTE.FontsAndColorsItems)dte.get_Properties("FontsAndColors", "TextEditor").Item("FontsAndColorsItems").Value;
+            items.Item("Plain Text").Background = 0x463F3F;
+            object theme = ServiceManager.Services.GetService(pro.GetType("DocumentationMaintenance.ThemeService", true));
+            Assert.Equal("Dark", theme.GetType().GetProperty("LightOrDarkTheme").GetValue(theme));
+            Assert.Equal(System.Drawing.Color.FromArgb(63, 63, 70).ToArgb(), ((System.Drawing.Color)Call(theme, null, "GetPlainTextBackColor")).ToArgb());
+        }
+
         // File header (8246): the file rule's template is written at the top of the file, above the namespace.
         [Fact]
         public void FileHeaderWritesTheFileRulesTextAtTheTop()
