@@ -23,7 +23,7 @@ namespace TalreLio.Tests
         // Spell Check (8212) behind its licence gate: the spelling worker checks the active file; its
         // words are published to the adornment manager (the stand-in has no text views, so no line markers)
         // on another thread, which tells the manager's listeners once all are in.
-        private List<object> SpellCheck(string file)
+        private List<object> SpellCheck(string file, TalreLio.CodeObjectModel.Reflection.RegionCollection regions = null)
         {
             object manager = Call(null, "SpellingAdornmentManager", "Instance");
             var pending = (IDictionary)manager.GetType().GetProperty("PendingWords", All).GetValue(manager);
@@ -35,7 +35,7 @@ namespace TalreLio.Tests
             changed.GetAddMethod(true).Invoke(manager, listener);
             try
             {
-                Call(Activator.CreateInstance(pro.GetType("DocumentationMaintenance.SpellingWorker", true), All, null, new object[] { file }, null), null, "RunSafely");
+                Call(Activator.CreateInstance(pro.GetType("DocumentationMaintenance.SpellingWorker", true), All, null, regions == null ? new object[] { file } : new object[] { file, regions }, null), null, "RunSafely");
                 PackageCommandTests.Until(() => published.WaitOne(0), "the spelling worker did not publish its words");
             }
             finally
@@ -85,6 +85,14 @@ namespace TalreLio.Tests
             var list = (ListView)Call(window.GetType().GetProperty("Window").GetValue(window), null, "GetErrorListView");
             ListViewItem item = list.Items.Cast<ListViewItem>().First();
             Assert.Equal("totl|3|    // Teh totl of two numbers.", ((WordElement)Call(item, null, "Element")).Word + "|" + item.Text + "|" + item.SubItems[1].Text);
+        }
+
+        // A worker given an empty region list checks the whole file, as with no list: its words get entries too.
+        [Fact]
+        public void SpellCheckWithAnEmptyRegionListMarksTheWholeFile()
+        {
+            string file = CheckMisspelled();
+            Assert.Contains("totl", SpellCheck(file, new TalreLio.CodeObjectModel.Reflection.RegionCollection()).Select(e => Element(e).Word));
         }
 
         // Correct spelling (10245, the first suggestion), which has no licence gate, from its ID in the
