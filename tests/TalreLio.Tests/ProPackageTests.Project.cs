@@ -53,6 +53,25 @@ namespace TalreLio.Tests
             Assert.DoesNotContain("name=\"a\"", Saved());
         }
 
+        // Add missing documentation for two members of the file at once (Calc and its Add below it): each comment lands
+        // above its own member, though the first one written moves the lines below it. The items' positions come from the
+        // editor's WPF text view, which Mono has not, so the test gives them the members' lines and columns.
+        [Fact]
+        public void AddMissingDocumentationDocumentsEachSelectedMember()
+        {
+            object selection, command = BehindGate(8231, 8, out selection);
+            object panel = Collected(command, 1 | 2, "AddDocumentationItems");
+            var items = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(pro.GetType("TalreLio.GhostDoc.DocumentationMaintenance.DocumentationMaintenanceItem", true)));
+            foreach (object item in ((UltraGrid)Field(panel, "secondaryGrid")).Rows.Cast<UltraGridRow>().Select(r => r.ListObject).OrderBy(Name))
+            {
+                item.GetType().GetField("line", All).SetValue(item, Name(item) == "Add" ? 7 : 3);
+                item.GetType().GetField("column", All).SetValue(item, Name(item) == "Add" ? 20 : 18);
+                items.Add(item);
+            }
+            Call(panel, null, "AddMissingDocs", items, null);
+            AssertDocumented("public class Calc", "public int Add");
+        }
+
         // The maintenance window's scope box names what the commands collect for each scope: the project (Paused) and
         // the open documents (Running).
         [Fact]
