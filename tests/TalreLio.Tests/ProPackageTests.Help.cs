@@ -13,6 +13,19 @@ namespace TalreLio.Tests
 {
     public partial class ProPackageTests
     {
+        // An <include> in a member's comment, as the XML documentation file for help is written: the nodes its path selects
+        // in the included file (the member's remarks and example) take the tag's place, and the comment's summary stays.
+        [Fact]
+        public void IncludeTagIsReplacedByTheNodesItSelects()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            string included = Path.Combine(dir, "Calc.xml");
+            File.WriteAllText(included, "<doc><members><member name=\"Add\"><remarks>Sums.</remarks><example>Add(1, 2)</example></member></members></doc>");
+            object[] arguments = { "Calc.Add", null, CodeLanguage.CSharp, null, "<summary>Adds.</summary><include file=\"" + included + "\" path=\"doc/members/member[@name='Add']/*\" />" };
+            pro.GetType("DocumentationMaintenance.XmlDocumentationFileHelper", true).GetMethod("UpdateIncludes", All).Invoke(null, arguments);
+            Assert.Equal("<summary>Adds.</summary><remarks>Sums.</remarks><example>Add(1, 2)</example>", arguments[4]);
+        }
+
         // Build help to a folder (8225) behind its gate, the solution open, HTML Help Workshop's compiler (its stand-in as
         // HHC.EXE) where the code looks and the .NET 4 policy key in a registry of its own (as DocPackageTests' Build help):
         // the solution parses, the build unpacks the HTML Help template into its temp folder, then stops at the reflection
