@@ -97,5 +97,24 @@ namespace TalreLio.Tests
                 Assert.True(((Control)Field(page, "HostTextBox")).Enabled);
             }
         }
+
+        // The options' Summary Override page after an import replaced the dialog's configuration: the overrides edited on the
+        // page are stored into the imported configuration, not into the one the page opened with.
+        [Fact]
+        public void SummaryOverridePageStoresItsEditsIntoTheImportedConfiguration()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            object dialog = FormatterServices.GetUninitializedObject(pro.GetType("DocumentationMaintenance.OptionsDialog", true));
+            RuleConfiguration opened = new RuleConfiguration(), imported = new RuleConfiguration();
+            imported.SummaryOverrides.Include("MyLogger", "The logger.");
+            using (var page = (Control)Activator.CreateInstance(pro.GetType("DocumentationMaintenance.SummaryOverridePanel", true), All, null, new[] { dialog, opened }, null))
+            {
+                ((Delegate)Field(dialog, "ConfigurationChanged")).DynamicInvoke(imported);
+                ((System.Data.DataTable)((Infragistics.Win.UltraWinGrid.UltraGrid)Field(page, "overridesGrid")).DataSource).Rows.Add("Total", "The total.");
+                Call(page, null, "Refresh");
+            }
+            Assert.Equal("MyLogger=The logger.|Total=The total.", string.Join("|", imported.SummaryOverrides.GetIncluded().AllKeys.OrderBy(k => k, StringComparer.Ordinal).Select(k => k + "=" + imported.SummaryOverrides.GetIncluded()[k])));
+            Assert.Empty(opened.SummaryOverrides.GetIncluded());
+        }
     }
 }
