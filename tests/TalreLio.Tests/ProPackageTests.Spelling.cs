@@ -95,6 +95,24 @@ namespace TalreLio.Tests
             Assert.Contains("totl", SpellCheck(file, new TalreLio.CodeObjectModel.Reflection.RegionCollection()).Select(e => Element(e).Word));
         }
 
+        // The spelling options page shown a second time (the options dialog activates it on each visit): a change of one
+        // option tells the dialog once.
+        [Fact]
+        public void SpellingOptionsPageTellsEachChangeOnceWhenShownAgain()
+        {
+            Load(7);
+            using (var page = (Control)Activator.CreateInstance(pro.GetType("DocumentationMaintenance.SpellCheckOptionsPanel", true), true))
+            {
+                int told = 0;
+                page.GetType().GetEvent("ContentChanged").AddEventHandler(page, new EventHandler((s, e) => told++));
+                Call(page, null, "Activate");
+                Call(page, null, "Activate");
+                var box = (CheckBox)Field(page, "ignoreUrlsCheckBox");
+                box.Checked = !box.Checked;
+                Assert.Equal(1, told);
+            }
+        }
+
         // Correct spelling (10245, the first suggestion), which has no licence gate, from its ID in the
         // package's Exec: the word under the active entry is replaced in the document.
         [Fact]
