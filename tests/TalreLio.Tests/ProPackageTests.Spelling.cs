@@ -113,6 +113,19 @@ namespace TalreLio.Tests
             }
         }
 
+        // The file list of the spelling excludes: a file inserted into the empty list, then at the front of the full list
+        // (five files), keeps every file in order.
+        [Fact]
+        public void ExcludedFileListInsertKeepsEveryFile()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            var files = (IList)Activator.CreateInstance(pro.GetType("TalreLio.GhostDoc.Gui.Dialogs.FileCollection", true));
+            files.Insert(0, "a.cs");
+            foreach (string name in new[] { "b.cs", "c.cs", "d.cs", "e.cs" }) files.Add(name);
+            files.Insert(0, "z.cs");
+            Assert.Equal("z.cs a.cs b.cs c.cs d.cs e.cs", string.Join(" ", files.Cast<object>().Select(f => f.GetType().GetProperty("FileName").GetValue(f))));
+        }
+
         // Correct spelling (10245, the first suggestion), which has no licence gate, from its ID in the
         // package's Exec: the word under the active entry is replaced in the document.
         [Fact]
