@@ -35,5 +35,13 @@ namespace TalreLio.Tests.StyleCop
                 "        }",
             }, lines.Skip(6).Take(5));
         }
+
+        // SA1606 on a short field indented deeper than its text is long: the summary is written above the field.
+        [Fact]
+        public void AnEmptySummaryOfAShortFieldIsFilledAboveTheField()
+        {
+            string[] lines = Correct("        /// <summary>\n        /// </summary>\n        int H;", "int H;", "SA1606");
+            Assert.Equal(new[] { "        /// <summary>The h</summary>", "        int H;" }, lines.Skip(6).Take(2));
+        }
     }
 }
