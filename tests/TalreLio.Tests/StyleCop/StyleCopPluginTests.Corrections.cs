@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 
@@ -42,6 +43,21 @@ namespace TalreLio.Tests.StyleCop
         {
             string[] lines = Correct("        /// <summary>\n        /// </summary>\n        int H;", "int H;", "SA1606");
             Assert.Equal(new[] { "        /// <summary>The h</summary>", "        int H;" }, lines.Skip(6).Take(2));
+        }
+
+        // SA1404 on a SuppressMessage attribute written over two lines: the justification goes before the attribute's
+        // end on its second line (the correction runs with a time limit, as it would go on reading a line forever).
+        [Fact]
+        public void AJustificationIsAddedAtTheEndOfASuppressionOverTwoLines()
+        {
+            var correction = System.Threading.Tasks.Task.Run(() => Correct("        [System.Diagnostics.CodeAnalysis.SuppressMessage(\"Microsoft.Design\",\n            \"CA1000:Rule\")]\n        public void N() { }", "SuppressMessage", "SA1404"));
+            Assert.True(correction.Wait(TimeSpan.FromSeconds(60)));
+            Assert.Equal(new[]
+            {
+                "        [System.Diagnostics.CodeAnalysis.SuppressMessage(\"Microsoft.Design\",",
+                "            \"CA1000:Rule\", Justification = \"<Describe the reason for the suppression here>\")]",
+                "        public void N() { }",
+            }, correction.Result.Skip(6).Take(3));
         }
     }
 }
