@@ -183,5 +183,15 @@ namespace TalreLio.Tests.StyleCop
             string[] lines = Correct("        public int Twice(int count) { return count * 2; }", "Twice", "SA1611");
             Assert.Equal(new[] { "        /// <summary>Twices the specified count.</summary>", "        /// <param name=\"count\">The count.</param>", "        /// <returns></returns>", "        public int Twice(int count) { return count * 2; }" }, lines.Skip(6).Take(4));
         }
+
+        // Comments after the documented members: a violation on a comment is given on that comment, not on the
+        // method holding it.
+        [Fact]
+        public void ViolationsOnCommentsAfterDocumentedMembersAreGivenOnTheComments()
+        {
+            Open("namespace A\n{\n    public class B\n    {\n        /// <summary>One.</summary>\n        public int F1;\n\n        /// <summary>Two.</summary>\n        public int F2;\n\n        /// <summary>Three.</summary>\n        public int F3;\n\n        public void M()\n        {\n            //first\n            //second\n        }\n    }\n}\n");
+            var rules = Analyze().Where(r => r.ID == "SA1005").Select(r => r.LineNumber + " " + r.ItemType + " " + r.ItemName);
+            Assert.Equal(new[] { "16 Comment Comment", "17 Comment Comment" }, rules);
+        }
     }
 }
