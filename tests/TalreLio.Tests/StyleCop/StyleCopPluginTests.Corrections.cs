@@ -59,5 +59,31 @@ namespace TalreLio.Tests.StyleCop
                 "        public void N() { }",
             }, correction.Result.Skip(6).Take(3));
         }
+
+        // SA1501 on an if statement with its block on one line: the statement goes on a line of its own and the closing
+        // bracket below it.
+        [Fact]
+        public void AStatementOnTheLineOfItsBlockIsPutOnALineOfItsOwn()
+        {
+            string[] lines = Correct("        public void N(bool x)\n        {\n            if (x) { return; }\n        }", "{ return", "SA1501");
+            Assert.Equal(new[] { "            if (x) {", "                return;", "            }", "        }" }, lines.Skip(8).Take(4).Select(l => l.TrimEnd()));
+        }
+
+        // SA1625 on a method whose parameters have the same text: the repeated text is written anew, the rest of the
+        // documentation is kept.
+        [Fact]
+        public void ACopiedDocumentationKeepsItsTexts()
+        {
+            string[] lines = Correct("        /// <summary>Adds.</summary>\n        /// <param name=\"a\">The value.</param>\n        /// <param name=\"b\">The value.</param>\n        /// <remarks>Keep me.</remarks>\n        public int Add(int a, int b) { return a + b; }", "Add(", "SA1625");
+            Assert.Equal(new[]
+            {
+                "        /// <summary>Adds.</summary>",
+                "        /// <param name=\"a\">The value.</param>",
+                "        /// <param name=\"b\">The b.</param>",
+                "        /// <returns></returns>",
+                "        /// <remarks>Keep me.</remarks>",
+                "        public int Add(int a, int b) { return a + b; }",
+            }, lines.Skip(6).Take(6));
+        }
     }
 }
