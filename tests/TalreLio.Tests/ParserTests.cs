@@ -130,6 +130,39 @@ namespace TalreLio.Tests
             Assert.Equal("amount", Items<IParameter>(add.Parameters).Single().Name);
         }
 
+        // A Visual Basic initializer: the one expression of the single variable the statement declares.
+        private static IExpression Initializer(IStatement statement)
+        {
+            return ((IInitExpression)Items<object>(statement.Variables).Single()).InitExpression;
+        }
+
+        [Fact]
+        public void VisualBasicBangAfterACallAndXmlEmbeddedExpressionOnItsOwnLineParseWithoutErrors()
+        {
+            string source = "Class B\n    Sub M(rows As Object, i As Integer, x As Integer)\n        Dim v = rows(i)!Name\n"
+                + "        Dim d = <a><%= x\n %></a>\n        Dim k = 1\n    End Sub\nEnd Class\n";
+            ICompilationUnit unit = service.ParseFile(File("B.vb", source)).CompilationUnit;
+
+            Assert.Empty(logged);
+            IMethod m = Items<IMethod>(Items<IClassInterface>(unit.TypesTable).Single().Methods).Single();
+            IStatement[] statements = Items<IStatement>(((IBlockContent)m.Block).Statements);
+            Assert.Equal(3, statements.Length);
+            // rows(i)!Name: the bang's key belongs to the call, not to its argument i.
+            Assert.Equal("Name", Items<IIdentifier>(Initializer(statements[0]).Identifiers).Single(id => id.Type == IdentifierType.DictionaryKey).Name);
+            Assert.Equal(ExpressionType.XmlLiteral, Initializer(statements[1]).InnerExpressions[0].InnerExpressions[0].InnerExpressions[0].ExpressionType);
+        }
+
+        [Fact]
+        public void VisualBasicIntegerDivisionOperatorGetsItsOwnMethodName()
+        {
+            string source = "Class D\n    Public Shared Operator \\(a As D, b As D) As D\n        Return a\n    End Operator\n"
+                + "    Public Shared Operator /(a As D, b As D) As D\n        Return a\n    End Operator\nEnd Class\n";
+            ICompilationUnit unit = service.ParseFile(File("D.vb", source)).CompilationUnit;
+
+            var d = Items<IClassInterface>(unit.TypesTable).Single();
+            Assert.Equal(new[] { "op_IntegerDivision", "op_Division" }, Items<IOperator>(d.Operators).Select(o => o.OperatorName));
+        }
+
         [Fact]
         public void XamlFileGivesItsClassAndNamedElements()
         {
