@@ -235,6 +235,43 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "count", "add" }, Items<ITypeScriptMember>(counter.Members).Select(m => m.Name));
         }
 
+        // A function after a blank line starts on its own line, not on the blank one.
+        [Fact]
+        public void TypeScriptFunctionAfterABlankLineStartsOnItsLine()
+        {
+            using (Microsoft.Win32.RegistryKey vs = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0"))
+            {
+                vs.SetValue("InstallDir", System.AppDomain.CurrentDomain.BaseDirectory);
+            }
+            ServiceManager.Services.AddService(new TypeScriptService());
+            string source = "class Counter {\n    add(step: number): void { }\n}\n\nfunction twice(a: number) { }\n";
+
+            var unit = (ITypeScriptCompilationUnit)service.ParseFile(File("Counter.ts", source), Languages.TypeScript).CompilationUnit;
+
+            Assert.Equal(5, ((IScope)Items<ITypeScriptMember>(unit.Functions).Single()).Region.StartLine);
+        }
+
+        // Pointer stars after a C# type are kept in the type's pointer level.
+        [Fact]
+        public void CSharpPointerFieldsKeepTheirPointerLevel()
+        {
+            ICompilationUnit unit = service.ParseFile(File("P.cs", "unsafe class P\n{\n    int* one;\n    int** two;\n}\n")).CompilationUnit;
+
+            var p = Items<IClassInterface>(unit.TypesTable).Single();
+            Assert.Equal(new[] { 1, 2 }, Items<IField>(p.Fields).Select(f => f.ReturnType.PointerNestingLevel));
+        }
+
+        // The line break after an octal literal or after a "!" type character still ends its line.
+        [Fact]
+        public void VisualBasicLineBreaksAfterOctalLiteralsAndTypeCharactersAreKept()
+        {
+            string source = "Public Class C\n    Private a As Integer = &O17\n    Private b As Single = d!\n    Private e As Integer\nEnd Class\n";
+            ICompilationUnit unit = service.ParseFile(File("C.vb", source)).CompilationUnit;
+
+            var c = Items<IClassInterface>(unit.TypesTable).Single();
+            Assert.Equal(new[] { 2, 3, 4 }, Items<IField>(c.Fields).Select(f => ((IScope)f).Region.StartLine));
+        }
+
         // A for or using header that declares its variable and a lambda of two parameters, each followed by another member.
         [Fact]
         public void HeadersThatDeclareTheirVariableAndTwoParameterLambdasKeepTheMembersAfterThem()
