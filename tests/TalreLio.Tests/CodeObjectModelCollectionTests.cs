@@ -61,5 +61,94 @@ namespace TalreLio.Tests
             Assert.Equal(1, enums.Count);
             Assert.Same(kept, enums[0]);
         }
+
+        [Fact]
+        public void RemovingByNameWithoutCaseForgetsTheStoredName()
+        {
+            var classes = new ClassListDictionary();
+            var enums = new EnumListDictionary();
+            var delegates = new DelegateListDictionary();
+            foreach (string key in new[] { "App.Removed", "App.Kept" })
+            {
+                classes.Add(Element.Of<IClassInterface>(key));
+                enums.Add(Element.Of<IEnum>(key));
+                delegates.Add(Element.Of<IDelegate>(key));
+            }
+
+            classes.Remove("app.removed", false);
+            enums.Remove("app.removed", false);
+            delegates.Remove("app.removed", false);
+
+            Assert.Null(classes["App.Removed"]);
+            Assert.Null(enums["App.Removed"]);
+            Assert.Null(delegates["App.Removed"]);
+            Assert.Equal("App.Kept", classes["App.Kept"].Key);
+        }
+
+        [Fact]
+        public void AddingAListToItselfRepeatsItsItems()
+        {
+            var events = new EventCollection();
+            var expressions = new ExpressionCollection();
+            var members = new EnumMemberCollection();
+            var identifiers = new IdentifierCollection();
+            foreach (string key in new[] { "A", "B" })
+            {
+                events.Add(Element.Of<IEvent>(key));
+                expressions.Add(Element.Of<IExpression>(key));
+                members.Add(Element.Of<IEnumMember>(key));
+                identifiers.Add(Element.Of<IIdentifier>(key));
+            }
+
+            events.AddRange(events);
+            expressions.AddRange(expressions);
+            members.AddRange(members);
+            identifiers.AddRange(identifiers);
+
+            Assert.Same(events[1], events[3]);
+            Assert.Same(expressions[1], expressions[3]);
+            Assert.Same(members[1], members[3]);
+            Assert.Same(identifiers[1], identifiers[3]);
+            Assert.NotNull(events[3]);
+        }
+
+        [Fact]
+        public void TypesTakenFromANamespaceStayWhenMoreAreAdded()
+        {
+            var types = new ClassBaseListDictionary();
+            IClassBase first = Element.Of<IClassBase>("App.First");
+            types.Add("App.First", first);
+
+            IClassBase[] taken = types.GetArray();
+            types.Add("App.Second", Element.Of<IClassBase>("App.Second"));
+
+            Assert.Same(first, taken[0]);
+        }
+
+        [Fact]
+        public void TrimKeepsTheFirstLiterals()
+        {
+            var literals = new LiteralCollection();
+            var added = new List<ILiteral>();
+            for (int i = 0; i < 5; i++)
+            {
+                added.Add(Element.Of<ILiteral>("L" + i));
+                literals.Add(added[i]);
+            }
+
+            literals.Trim(4);
+
+            Assert.Equal(4, literals.Count);
+            Assert.Same(added[3], literals[3]);
+        }
+
+        [Fact]
+        public void IdentifiersWithoutRegionAreLeftOutOfAPositionFilter()
+        {
+            var identifiers = new IdentifierCollection();
+            identifiers.Add(Element.Of<IIdentifier>("name"));
+
+            Assert.Equal(0, identifiers.Filter(1, 1).Count);
+        }
     }
 }
