@@ -223,6 +223,57 @@ namespace TalreLio.Tests
             Assert.Equal("NamespaceDefaultRule", System.Xml.Linq.XDocument.Parse(library).Descendants("Rule").Single().Attribute("Name").Value);
         }
 
+        private static string Library(string ruleName)
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".templates.gdp.xml");
+            System.IO.File.WriteAllText(path, "<TemplateLibrary product=\"p\" format=\"1.0\"><Name>Lib</Name><Company>C</Company><Author>A</Author>"
+                + "<ModificationDate>1/1/2020</ModificationDate><Email>e@x</Email><Version>1</Version>"
+                + "<Rules><Rule Name=\"" + ruleName + "\" Enabled=\"True\">imported</Rule></Rules></TemplateLibrary>");
+            return path;
+        }
+
+        [Fact]
+        public void TemplateImportTakesTypeScriptTemplatesAndListsNothingFromAnUnreadableLibrary()
+        {
+            RuleConfiguration configuration = Load();
+            ServiceManager.Services.AddService(new PropertyService(System.IO.Path.GetTempFileName()));
+            ServiceManager.Services.InitializeServices();
+            Rule rule = configuration.TypeScriptMethodRules[0];
+            using (var form = new SelectRuleForm(configuration, Library(rule.Name)))
+            {
+                Assert.Equal(new[] { rule.Name }, Get<TalreLio.CodeItRight.Gui.FlatListView>(form, "RuleListView").ListView.Items.Cast<ListViewItem>().Select(i => i.Text));
+                form.GetType().GetMethod("OKButton_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+            }
+            Assert.Equal("imported", rule.T4Template);
+
+            using (var form = new SelectRuleForm(configuration, System.IO.Path.Combine(System.IO.Path.GetTempPath(), "missing.templates.gdp.xml")))
+            {
+                Assert.Empty(Get<TalreLio.CodeItRight.Gui.FlatListView>(form, "RuleListView").ListView.Items);
+                form.GetType().GetMethod("OKButton_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+            }
+        }
+
+        [Fact]
+        public void TemplateSelectionAcceptsTheLibraryItOpensWith()
+        {
+            string path = Library("NamespaceDefaultRule");
+            using (var form = new SelectTemplateForm(Load(), path))
+            {
+                Assert.True(Get<Control>(form, "okButton").Enabled);
+                Assert.Equal(path, form.FileName);
+            }
+        }
+
+        [Fact]
+        public void StringListItemsAddedAsAListReportTheChange()
+        {
+            var items = new StringListEditBoxItems();
+            int changes = 0;
+            items.Changed += (s, e) => changes++;
+            ((IList)items).Add("alpha");
+            Assert.Equal(1, changes);
+        }
+
         [Fact]
         public void CustomMessageBoxWithCheckBoxReturnsTheAnswerAndTheBoxState()
         {
