@@ -287,6 +287,36 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "Sum", "Read", "Add" }, Items<IMethod>(a.Methods).Select(m => m.Name));
         }
 
+        // A Visual Basic type whose member line starts with a type keyword: the keyword is stepped
+        // over, so the parse ends with the parser's error instead of looping on that token.
+        [Fact]
+        public void VisualBasicTypeKeywordAtAMemberStartEndsTheParse()
+        {
+            foreach (string kind in new[] { "Module", "Class", "Structure" })
+            {
+                logged.Clear();
+                string source = "Namespace Sample\n    Public " + kind + " Tool\n        Integer\n    End " + kind + "\nEnd Namespace\n";
+                System.Threading.Tasks.Task<ICompilationUnit> parse = System.Threading.Tasks.Task.Run(() => service.ParseFile(File("Tool.vb", source)).CompilationUnit);
+
+                Assert.True(parse.Wait(System.TimeSpan.FromSeconds(30)), kind + ": the parse does not end");
+                Assert.Contains(Items<IClassBase>(parse.Result.TypesTable), t => t.FullyQualifiedName == "Sample.Tool");
+                Assert.Contains(logged, m => m.EndsWith("member expected"));
+            }
+        }
+
+        // A method compared with itself when its file has no project: the case rule is read once,
+        // with or without a project, and the comparison gives 0.
+        [Fact]
+        public void MethodOfAFileWithoutAProjectComparesWithoutACrash()
+        {
+            IProjectFile file = File("A.cs", "class A\n{\n    int M(int a) { return a; }\n}\n");
+            ICompilationUnit unit = service.ParseFile(file).CompilationUnit;
+            IMethod m = Items<IMethod>(Items<IClassInterface>(unit.TypesTable).Single().Methods).Single();
+            file.Project = null;
+
+            Assert.Equal(0, ((System.IComparable)m).CompareTo(m));
+        }
+
         [Fact]
         public void SyntaxErrorGivesTheParsersErrorNotACrash()
         {
