@@ -317,6 +317,22 @@ namespace TalreLio.Tests
             Assert.Equal(0, ((System.IComparable)m).CompareTo(m));
         }
 
+        // A case label with a negated pattern and a deconstruction statement: the pattern's
+        // operand is parsed before the colon, and the deconstruction takes its own semicolon, so
+        // no empty statement follows it.
+        [Fact]
+        public void NegatedCasePatternAndDeconstructionKeepTheirStatements()
+        {
+            string source = "class A\n{\n    int M(object o)\n    {\n        switch (o) { case not null: break; }\n"
+                + "        (int a, string b) = (1, \"b\");\n        int c = a;\n        return c;\n    }\n}\n";
+            ICompilationUnit unit = service.ParseFile(File("A.cs", source)).CompilationUnit;
+
+            Assert.Empty(logged);
+            IMethod m = Items<IMethod>(Items<IClassInterface>(unit.TypesTable).Single().Methods).Single();
+            Assert.Equal(new[] { StatementType.Switch, StatementType.VariableDeclaration, StatementType.VariableDeclaration, StatementType.Return },
+                Items<IStatement>(((IBlockContent)m.Block).Statements).Select(s => s.StatementType).ToArray());
+        }
+
         [Fact]
         public void SyntaxErrorGivesTheParsersErrorNotACrash()
         {
