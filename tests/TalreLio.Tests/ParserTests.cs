@@ -251,6 +251,26 @@ namespace TalreLio.Tests
             Assert.Equal(5, ((IScope)Items<ITypeScriptMember>(unit.Functions).Single()).Region.StartLine);
         }
 
+        // A doc comment whose text holds ampersands and quotes gives well-formed XML, and the text
+        // reads back as written.
+        [Fact]
+        public void TypeScriptDocCommentTextIsWellFormedXml()
+        {
+            using (Microsoft.Win32.RegistryKey vs = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0"))
+            {
+                vs.SetValue("InstallDir", System.AppDomain.CurrentDomain.BaseDirectory);
+            }
+            ServiceManager.Services.AddService(new TypeScriptService());
+            string source = "/**\n * Counts a&b, \"up\".\n * @param step R&D step\n */\nfunction add(step: number): void { }\n";
+
+            var unit = (ITypeScriptCompilationUnit)service.ParseFile(File("Counter.ts", source), Languages.TypeScript).CompilationUnit;
+
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml(Items<IComment>(unit.Comments).Single().Text);
+            Assert.Equal("Counts a&b, \"up\".", doc.SelectSingleNode("/doc/summary").InnerText.Trim());
+            Assert.Equal("R&D step", doc.SelectSingleNode("/doc/param[@name='step']").InnerText.Trim());
+        }
+
         // Pointer stars after a C# type are kept in the type's pointer level.
         [Fact]
         public void CSharpPointerFieldsKeepTheirPointerLevel()
