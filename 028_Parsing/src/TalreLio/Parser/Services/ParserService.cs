@@ -4287,7 +4287,6 @@ namespace TalreLio.Parser.Services
 					// keyBuffer is local to each call, so keys built from more than one
 					// thread at once do not mix.
 					StringBuilder keyBuffer = new StringBuilder(255);
-					keyBuffer.Length = 0;
 					keyBuffer.Append(projectName);
 					keyBuffer.Append(":");
 					keyBuffer.Append(fullTypeName);

@@ -3531,7 +3531,6 @@ namespace TalreLio.Parser.Services
         static string GetTypeKey(string projectName, string typeName)
         {            
             StringBuilder stringbuilderWithKeySeparator = new StringBuilder(255);
-            stringbuilderWithKeySeparator.Length = 0;
             stringbuilderWithKeySeparator.Append(projectName);
             stringbuilderWithKeySeparator.Append(":");
             stringbuilderWithKeySeparator.Append(typeName);
