@@ -58,10 +58,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 		{
 			if (this.members != null)
 			{
-                // When the array is exactly full the internal array itself is returned, not a
-                // copy, so changes to it show in this collection.
+                // When the array is exactly full a copy of the whole internal array is returned,
+                // so later changes to this collection do not affect the result.
                 if (this.count == this.members.Length)
-                    return this.members;
+                    return (IMember[])this.members.Clone();
 
 			    IMember[] result = new IMember[this.count];
 				Array.Copy(this.members, 0, result, 0, this.count);
@@ -260,6 +260,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 		{
 			// Sorts the whole array, not just the first count entries; the comparer puts null
 			// slots last so they stay after the live ones.
+			if (members == null)
+				return;
 			Array.Sort(members, new MemberRegionComparer());
 		}
 

@@ -75,10 +75,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 		public IMember[] GetArray()
 		{
 			if (items != null) {
-				// When the array is exactly full, the live backing array itself is returned, not a
-				// copy. Changes made through the result therefore affect this collection.
+				// When the array is exactly full, a copy of the whole backing array is returned, so
+				// later changes to this collection do not affect the result.
 				if (count == items.Length) {
-					return items;
+					return (IMember[])items.Clone();
 				} else {
 					IMember[] tmpIMembers = new IMember[count];
 					Array.Copy(items, 0, tmpIMembers, 0, count);
@@ -284,6 +284,9 @@ namespace TalreLio.CodeObjectModel.Reflection
 		{
 			// The whole array is sorted, including null slack slots past count. RegionComparer
 			// moves nulls to the end, which keeps the live entries at the front.
+			if (items == null) {
+				return;
+			}
 			Array.Sort(items, new RegionComparer());
 		}
 
