@@ -245,8 +245,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 				for (int i = 0; i < this.count; i++)
 				{
 					IMember member = this.members[i];
-					// Members with no project file are dropped as well as those of the given file.
-					if (member != null && member.ProjectFile != null && !object.ReferenceEquals(member.ProjectFile, projectFile))
+					// Only members of the given file are dropped.
+					if (member != null && !object.ReferenceEquals(member.ProjectFile, projectFile))
 						newMembers[newMembersCount++] = member;
 				}
 			}

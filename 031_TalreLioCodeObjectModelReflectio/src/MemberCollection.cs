@@ -262,14 +262,10 @@ namespace TalreLio.CodeObjectModel.Reflection
                 for (int i = 0; i < count; i++)
                 {
                     IMember mem = items[i];
-                    // Members with no project file are dropped as well, not just the ones that
-                    // match the given file.
-                    if (mem != null && mem.ProjectFile != null)
+                    // Only members whose project file matches the given file are dropped.
+                    if (mem != null && !object.Equals(mem.ProjectFile, projectFile))
                     {
-                        if (!mem.ProjectFile.Equals(projectFile))
-                        {
-                            newItems[newCount++] = mem;
-                        }
+                        newItems[newCount++] = mem;
                     }
                 }                
             }

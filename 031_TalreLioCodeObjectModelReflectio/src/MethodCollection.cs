@@ -202,8 +202,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 				return;
 			}
 			
-			// Methods with a null ProjectFile are dropped along with those matching projectFile,
-			// since only non-null, non-matching entries are copied.
+			// Only methods whose ProjectFile matches projectFile are dropped; all others are copied.
 			IMethod[] newItems = new IMethod[items.Length];
 			int index = 0;
 			for (int i = 0; i < count; i++)
@@ -211,12 +210,9 @@ namespace TalreLio.CodeObjectModel.Reflection
 				IMethod method = items[i];
 				if (method != null)
 				{
-					if (method.ProjectFile != null)
+					if (!object.Equals(method.ProjectFile, projectFile))
 					{
-						if (!method.ProjectFile.Equals(projectFile))
-						{
-							newItems[index++] = method;
-						}
+						newItems[index++] = method;
 					}
 				}
 			}
@@ -273,21 +269,13 @@ namespace TalreLio.CodeObjectModel.Reflection
 		}
 
 		/// <summary>
-		/// Clears every slot before dropping the array, so a shared reference to it, such as one
-		/// handed out by GetArray, is emptied too.
+		/// Drops the array without clearing its slots, so a shared reference to it, such as one
+		/// handed out by GetArray, keeps its contents.
 		/// </summary>
 		void Cleanup()
 		{
 			if (items != null)
 			{
-				int itemsCount = items.Length;
-				if (itemsCount > 0)
-				{
-					for (int i = 0; i < itemsCount; i++)
-					{
-						items[i] = null;
-					}
-				}
 				items = null;
 			}
 		}
