@@ -178,6 +178,7 @@ namespace TalreLio.CodeObjectModel.Reflection {
             int val = isCaseSensitive ? orifIndexDict[key] : lowerIndexDict[s];
             if (val >= 0) {
                 int originalSize = externalArray.Length;
+                string storedKey = isCaseSensitive ? key : externalArray[val].FullyQualifiedName;
                 INamespace[] newArray = new INamespace[originalSize];
                 if (val > 0) {
                     Array.Copy(externalArray, 0, newArray, 0, val);
@@ -188,7 +189,7 @@ namespace TalreLio.CodeObjectModel.Reflection {
                 }
                 discardAllElements();
                 externalArray = newArray;
-                if (orifIndexDict.Contains(key)) orifIndexDict.Remove(key);
+                if (orifIndexDict.Contains(storedKey)) orifIndexDict.Remove(storedKey);
                 if (lowerIndexDict.Contains(s)) lowerIndexDict.Remove(s);
                 count--;
                 // Every survivor's position changed, so both indexes are rewritten from scratch.
