@@ -37,7 +37,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 			{
 				if (count == items.Length)
 				{
-					return items;
+					return (IParameter[])items.Clone();
 				}
 				
 				IParameter[] arr = new IParameter[count];
@@ -78,8 +78,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 			{
 				int paramCount = parameters.Count;
 
-				// When this source is exactly full its live array comes back here, and it is only
-				// read.
+				// GetArray always hands back a separate copy of the source's items, which is only
+				// read here.
 				IParameter[] arr = parameters.GetArray();
 				if (arr == null)
 				{
@@ -223,8 +223,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 		}
 
 		/// <summary>
-		/// Nulls each slot before dropping the array, which also clears arrays shared through
-		/// GetArray.
+		/// Nulls each slot before dropping the internal array; arrays returned by GetArray are
+		/// copies and stay untouched.
 		/// </summary>
 		void Cleanup()
 		{
