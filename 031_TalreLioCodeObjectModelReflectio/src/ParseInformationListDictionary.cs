@@ -101,9 +101,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 		public void RenameKey(string oldKey, string newKey)
 		{
 			oldKey = oldKey.ToUpperInvariant();
-			// Reads innerDictionary without a null check, so renaming before the first Add touches
-			// a null field.
-			if (innerDictionary.Contains(oldKey)) {
+			// Before the first Add there is no dictionary, so nothing is renamed.
+			if (innerDictionary != null && innerDictionary.Contains(oldKey)) {
 				int oldKeyIndex = innerDictionary[oldKey];
 				innerDictionary.Add(newKey.ToUpperInvariant(), oldKeyIndex);
 				innerDictionary.Remove(oldKey);

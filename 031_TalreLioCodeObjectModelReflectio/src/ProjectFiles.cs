@@ -220,7 +220,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 			// here.
 			oldKey = this.Convert(oldKey);
 
-			if (this._hashIndexes.Contains(oldKey) == true)
+			// Before the first Add there is no index, so nothing is renamed.
+			if (this._hashIndexes != null && this._hashIndexes.Contains(oldKey) == true)
 			{
 				int itemPosition = this._hashIndexes[oldKey];
 
