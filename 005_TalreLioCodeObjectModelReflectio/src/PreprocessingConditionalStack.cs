@@ -159,9 +159,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 
 		object ICloneable.Clone()
 		{
-			// Through ICloneable the array is shared with the original, unlike the public Clone,
-			// so pushes on one stack can overwrite slots the other sees.
-			return MemberwiseClone();
+			// Through ICloneable too the clone gets its own array, as with the public Clone.
+			return Clone();
 		}
 	}
 }

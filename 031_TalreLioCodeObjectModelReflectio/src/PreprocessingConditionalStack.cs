@@ -114,7 +114,7 @@ namespace TalreLio.CodeObjectModel.Reflection
     /// </summary>
     public PpConditional Pop()
     {
-      if (_head > 0)
+      if (_head > 0 && _top >= 0)
       {
         return _array[_top--];
       }
@@ -175,7 +175,7 @@ namespace TalreLio.CodeObjectModel.Reflection
     #region ICloneable Methods
     object ICloneable.Clone()
     {
-      return MemberwiseClone();
+      return Clone();
     }
     #endregion
   }
