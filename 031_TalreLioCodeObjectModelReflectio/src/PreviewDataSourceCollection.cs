@@ -27,6 +27,38 @@ namespace TalreLio.CodeObjectModel.Reflection
                 listChanged(this, e);
             }
         }
+
+        /// <summary>
+        /// Raises ListChanged after an item is added or inserted.
+        /// </summary>
+        protected override void OnInsertComplete(int index, object value)
+        {
+            OnListChanged(new ListChangedEventArgs(ListChangedType.ItemAdded, index));
+        }
+
+        /// <summary>
+        /// Raises ListChanged after an item is replaced.
+        /// </summary>
+        protected override void OnSetComplete(int index, object oldValue, object newValue)
+        {
+            OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, index));
+        }
+
+        /// <summary>
+        /// Raises ListChanged after an item is removed.
+        /// </summary>
+        protected override void OnRemoveComplete(int index, object value)
+        {
+            OnListChanged(new ListChangedEventArgs(ListChangedType.ItemDeleted, index));
+        }
+
+        /// <summary>
+        /// Raises ListChanged after the collection is cleared.
+        /// </summary>
+        protected override void OnClearComplete()
+        {
+            OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
+        }
         #endregion
 
         #region Instance Fields
@@ -343,8 +375,8 @@ namespace TalreLio.CodeObjectModel.Reflection
             }
             set
             {
-                // Neither setting nor adding raises ListChanged. Only ApplySort and RemoveSort
-                // notify listeners.
+                // Setting, adding, inserting and removing raise ListChanged through the
+                // CollectionBase completion methods.
                 this.List[index] = value;
             }
         }
