@@ -44,11 +44,11 @@ namespace TalreLio.CodeObjectModel.Reflection
 			// that never held an item.
 			if (this._internalArray != null)
 			{
-				// When the array is exactly full the live array itself is returned, not a copy, so
-				// writes to it change this list.
+				// When the array is exactly full a copy of the whole array is returned, so later
+				// changes to this list do not affect the result.
 				if (this._count == this._internalArray.Length)
 				{
-					return this._internalArray;
+					return (IProjectFile[])this._internalArray.Clone();
 				}
 
 				// Capacity can exceed the count after Remove or a sized constructor, so only the

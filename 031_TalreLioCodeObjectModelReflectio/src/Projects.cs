@@ -41,7 +41,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 			{
 				if (this._count == this._internalArray.Length)
 				{
-					return this._internalArray;
+					return (IProject[])this._internalArray.Clone();
 				}
 
 				IProject[] items = new IProject[this._count];
