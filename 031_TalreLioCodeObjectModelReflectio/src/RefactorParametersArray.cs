@@ -45,7 +45,9 @@ namespace TalreLio.CodeObjectModel.Reflection {
         /// </summary>
         public void Trim() {
             RefactorParameter[] array = new RefactorParameter[_count];
-            System.Array.Copy(_internalArray, 0, array, 0, _count);
+            if (_internalArray != null) {
+                System.Array.Copy(_internalArray, 0, array, 0, _count);
+            }
             InternalReleaseArray();
             _internalArray = array;
         }
