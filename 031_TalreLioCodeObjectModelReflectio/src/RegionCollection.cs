@@ -125,7 +125,7 @@ namespace TalreLio.CodeObjectModel.Reflection {
             // A negative index is silently ignored.
             if (index >= 0)
             {
-                int arrayLength = items.Length;
+                int arrayLength = items == null ? 0 : items.Length;
                 // The array grows by one slot only when it is full.
                 IRegion[] newItems = new IRegion[arrayLength > count ? arrayLength : arrayLength + 1];
 
