@@ -157,7 +157,12 @@ namespace TalreLio.CodeObjectModel.Reflection
 				Dispose();
 				_items = temp;
 				_size++;
-				ResetIndexes();
+				ArrayList keys = new ArrayList(_hash.Keys);
+				foreach (object k in keys)
+				{
+					if (!key.Equals(k) && (int)_hash[k] >= index)
+						_hash[k] = (int)_hash[k] + 1;
+				}
 			}
 		}
 
