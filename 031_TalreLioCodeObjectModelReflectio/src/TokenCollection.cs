@@ -143,18 +143,6 @@ namespace TalreLio.CodeObjectModel.Reflection
 
 					DestroyCollection();
 					m_Tokens = items;
-					if (m_Tokens != null)
-					{
-						int length = m_Tokens.Length;
-						if (length > 0)
-						{ 
-							for (int i = 0; i < length; i++)
-							{ 
-								// OriginalValue is cleared on every token kept after the trim.
-								m_Tokens[i].OriginalValue = null;
-							}
-						}
-					}
 				}
 			}
 		}
