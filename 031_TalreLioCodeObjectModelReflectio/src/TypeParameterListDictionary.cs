@@ -62,8 +62,8 @@ namespace TalreLio.CodeObjectModel.Reflection
 				if (!_hashIndexDictionary.Contains(key))
 				{
 					_hashIndexDictionary.Add(key, _actualCount);
-					// Two keys that differ only in case both pass the case-sensitive check, and
-					// the second write then throws inside the case-insensitive index.
+					// Two keys that differ only in case are both stored; the case-insensitive
+					// index then points to the later one.
 					_hashIndexDictionaryCaseInsensitive.Add(key.ToUpper(System.Globalization.CultureInfo.InvariantCulture), _actualCount);
 		
 					_typeParameters[_actualCount] = value;
