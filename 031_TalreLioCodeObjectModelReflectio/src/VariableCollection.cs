@@ -35,13 +35,13 @@ namespace TalreLio.CodeObjectModel.Reflection
 		IVariable[]
 		GetArray()
 		{
-			// Returns null if nothing was allocated; a full array is returned itself, not copied.
+			// Returns null if nothing was allocated; otherwise a copy of the used elements.
 			if (array != null)
 			{
 				if (count == array.Length)
 				{
 					return
-						array;
+						(IVariable[])array.Clone();
 				}
 				IVariable[] copy =
 					new IVariable[count];
