@@ -90,10 +90,9 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
                             language = parentType.Project.Language;
                         }
 
-                        // Only Visual Basic projects need the explicit DllImport check; any other
-                        // language counts as flagged once the method and its type are visible. A
-                        // missing project is treated as Visual Basic, so the attribute test still
-                        // applies.
+                        // Visual Basic needs the explicit DllImport check before the method
+                        // counts as flagged; any other language needs an extern method. A missing
+                        // project is treated as Visual Basic, so the attribute test still applies.
                         if (language == ProjectInfoLanguage.VBasic)
                         {
                             // The attribute lookup follows the method's own case sensitivity, so
@@ -103,6 +102,10 @@ namespace TalreLio.CodeItRight.Rules.Interoperability
                             {
                                 return false;
                             }
+                        }
+                        else if (!method.IsExtern)
+                        {
+                            return false;
                         }
 
                         return true;
