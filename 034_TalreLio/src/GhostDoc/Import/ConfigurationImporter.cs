@@ -103,9 +103,9 @@ namespace TalreLio.GhostDoc.Import {
 			}
 
 			// When no stopping point was found, including an empty list, the rule goes to the
-			// front, not the end.
+			// end.
 			if(index == targetRules.Count) {
-				targetRules.Insert(0, rule);
+				targetRules.Insert(targetRules.Count, rule);
 			} else {
 				targetRules.Insert(index, rule);
 			}
