@@ -74,7 +74,7 @@ public abstract class ParameterRule : Rule
 
         // Lowercases the first letter unless the text starts with two capitals, keeping acronyms
         // such as "ID" intact; for "The name." the result is "the name".
-        if(strText.Length <= 2 || !char.IsUpper(strText[0]) || !char.IsUpper(strText[1]))
+        if(strText.Length > 0 && (strText.Length <= 2 || !char.IsUpper(strText[0]) || !char.IsUpper(strText[1])))
             strText = strText.Substring(0, 1).ToLower(CultureInfo.InvariantCulture) + strText.Substring(1);
 
         // Remove trailing periods.
