@@ -291,6 +291,10 @@ namespace TalreLio.GhostDoc
 						throw new InvalidTagException("GhostDoc", xmlReader.Name);
 					}
 				}
+				else
+				{
+					throw new InvalidTagException("GhostDoc", xmlReader.Name);
+				}
 			}
 
 			// check format version
