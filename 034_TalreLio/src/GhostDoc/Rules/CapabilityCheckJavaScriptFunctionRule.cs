@@ -186,6 +186,10 @@ namespace TalreLio.GhostDoc.Rules
 			{
 				// The list is refilled in place rather than replaced, so the object that
 				// TriggerWords returns keeps its identity across assignments.
+				if(object.ReferenceEquals(value, m_lstTriggerWords))
+				{
+					return;
+				}
 				m_lstTriggerWords.Clear();
 				// A null value throws here after the list has already been cleared, leaving the
 				// rule with no trigger words.

@@ -400,6 +400,10 @@ namespace TalreLio.GhostDoc.Rules
 			{
 				// The list is cleared and refilled in place, so references already held to it stay
 				// current.
+				if (object.ReferenceEquals(value, m_lstTriggerWords))
+				{
+					return;
+				}
 				m_lstTriggerWords.Clear();
 				// A null value fails here after the list has been cleared, leaving no trigger
 				// words.

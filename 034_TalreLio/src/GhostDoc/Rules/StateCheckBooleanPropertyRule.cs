@@ -220,8 +220,11 @@ namespace TalreLio.GhostDoc.Rules
             {
 
                 // The list is cleared first and then filled, so the setter replaces the words
-                // instead of appending. Passing the list's own instance would clear it before the
-                // copy, leaving it empty.
+                // instead of appending. The list's own instance is left as it is.
+                if (object.ReferenceEquals(value, m_lstTriggerWords))
+                {
+                    return;
+                }
                 m_lstTriggerWords.Clear();
 
                 // A null value throws when enumerated after the clear has already run, which

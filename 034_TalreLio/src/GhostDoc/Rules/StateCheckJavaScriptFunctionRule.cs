@@ -234,6 +234,10 @@ namespace TalreLio.GhostDoc.Rules
 			{
 				// The existing list is cleared and refilled rather than replaced, so any reference
 				// already held to the list keeps seeing the current words.
+				if (object.ReferenceEquals(value, m_lstTriggerWords))
+				{
+					return;
+				}
 				m_lstTriggerWords.Clear();
 				// Passing null here fails after the list has already been cleared, leaving it
 				// empty.

@@ -515,6 +515,10 @@ namespace TalreLio.GhostDoc.Rules
             {
                 // Clearing first means the new list replaces the old words entirely instead of
                 // adding to them.
+                if (object.ReferenceEquals(value, m_lstTriggerWords))
+                {
+                    return;
+                }
                 m_lstTriggerWords.Clear();
                 // A null value throws here, after the list was already cleared, which leaves the
                 // rule with no trigger words.

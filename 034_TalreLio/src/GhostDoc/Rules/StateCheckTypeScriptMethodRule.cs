@@ -238,6 +238,10 @@ namespace TalreLio.GhostDoc.Rules
 			{
 				// The existing list is cleared and refilled element by element instead of being
 				// replaced, so the same list instance stays in use.
+				if (object.ReferenceEquals(value, m_lstTriggerWords))
+				{
+					return;
+				}
 				m_lstTriggerWords.Clear();
 				foreach (object objWord in value)
 				{

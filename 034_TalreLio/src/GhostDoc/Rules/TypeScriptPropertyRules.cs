@@ -677,9 +677,12 @@ namespace TalreLio.GhostDoc.Rules
             get { return m_lstTriggerWords; }
             set
             {
-                // Clearing first and then copying keeps the same list instance. If value is the
-                // list itself, Clear empties it before the copy, so nothing remains. A null value
-                // throws after the list has been cleared.
+                // Clearing first and then copying keeps the same list instance. The list itself
+                // is left as it is. A null value throws after the list has been cleared.
+                if (object.ReferenceEquals(value, m_lstTriggerWords))
+                {
+                    return;
+                }
                 m_lstTriggerWords.Clear();
                 foreach (object objItem in value)
                 {

@@ -227,6 +227,10 @@ namespace TalreLio.LorvoLor.Rules
                 // The list is cleared and refilled instead of being swapped out, so any reference
                 // to the old list sees the new words. A null value throws when the foreach begins,
                 // and by then the list has already been emptied.
+                if (object.ReferenceEquals(value, this.m_lstTriggerWords))
+                {
+                    return;
+                }
                 this.m_lstTriggerWords.Clear();
                 foreach (object wordAsObject in value)
                 {
