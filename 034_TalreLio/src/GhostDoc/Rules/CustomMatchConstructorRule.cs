@@ -223,9 +223,9 @@ namespace TalreLio.GhostDoc.Rules
 			// expands to nothing acts like an unset one.
 			if (strTemplate.Length > 0)
 			{
-				// The already expanded text goes through Rule.GetText a second time, so
-				// placeholders produced by the first expansion are also expanded.
-				return Rule.GetText(this, args, strTemplate);
+				// The expanded text is returned as is, so text that the first expansion produced
+				// is not treated as a template again.
+				return strTemplate;
 			}
 			else
 			{

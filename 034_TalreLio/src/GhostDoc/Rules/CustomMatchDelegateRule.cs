@@ -212,9 +212,9 @@ namespace TalreLio.GhostDoc.Rules
 			// template.
 			if (strTemplate.Length > 0)
 			{
-				// The expanded text is expanded a second time, so placeholders it contains are
-				// also replaced.
-				return Rule.GetText(this, args, strTemplate);
+				// The expanded text is returned as is, so text that the first expansion produced
+				// is not treated as a template again.
+				return strTemplate;
 			}
 			else
 			{

@@ -160,14 +160,14 @@ namespace TalreLio.GhostDoc.Rules
 		/// <inheritdoc />
 		protected override string OnGetParamTagText(MethodRuleArgs args, int index)
 		{
-			// The template is filled once to see whether it yields any text, and that result is
-			// then filled a second time before being returned.
+			// The template is filled once, and that result is returned as is when it yields any
+			// text.
 			string strTemplate = Rule.GetText(this, args, GetParameterTemplate(index));
 			// An empty result, including an unset template or an index above 4, falls back to the
 			// base class parameter text instead of writing an empty tag.
 			if(strTemplate.Length > 0)
 			{
-				return Rule.GetText(this, args, strTemplate);
+				return strTemplate;
 			}
 			else
 			{

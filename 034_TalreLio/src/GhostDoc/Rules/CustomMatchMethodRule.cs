@@ -186,15 +186,15 @@ namespace TalreLio.GhostDoc.Rules
 
 		/// <summary>
 		/// An empty expanded template means the param tag is left to the base rule. Otherwise the
-		/// text is expanded a second time, so template syntax produced by the first pass is also
-		/// resolved.
+		/// expanded text is returned as is, so text produced by the expansion is not treated as a
+		/// template again.
 		/// </summary>
 		protected override string OnGetParamTagText(MethodRuleArgs args, int index)
 		{
 			string strTemplate = Rule.GetText(this, args, GetParameterTemplate(index));
 
 			if (strTemplate.Length > 0)
-				return Rule.GetText(this, args, strTemplate);
+				return strTemplate;
 			return base.OnGetParamTagText(args, index);
 		}
 

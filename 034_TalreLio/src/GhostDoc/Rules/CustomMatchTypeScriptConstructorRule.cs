@@ -184,9 +184,9 @@ namespace TalreLio.GhostDoc.Rules
 			// supplies the parameter text instead.
 			if (strTextForCurrentParameter.Length > 0)
 			{
-				// The expanded text goes through Rule.GetText a second time, so any template
-				// fields that the first pass produced are also replaced.
-				return Rule.GetText(this, args, strTextForCurrentParameter);
+				// The expanded text is returned as is, so text that the first pass produced is
+				// not treated as a template again.
+				return strTextForCurrentParameter;
 			}
 
 			// Reached for an empty template or an index above 4, so those parameters get the text

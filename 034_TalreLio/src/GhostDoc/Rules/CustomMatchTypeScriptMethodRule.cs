@@ -229,7 +229,7 @@ namespace TalreLio.GhostDoc.Rules
 			string template = GetText(this, args, GetParameterTemplate(index));
 			if (template.Length > 0)
 			{
-				return GetText(this, args, template);
+				return template;
 			}
 			else
 			{
