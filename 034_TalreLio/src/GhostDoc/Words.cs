@@ -410,8 +410,8 @@ namespace TalreLio.GhostDoc
 		[System.ComponentModel.Description("All words between the first and the last, divided by space characters.")]
 		public string BetweenFirstAndLast
 		{
-			// With a single word this throws, because the end index -1 is negative.
-			get { return Between(1, Count - 2); }
+			// With fewer than three words there is nothing between the first and the last.
+			get { return Count < 3 ? string.Empty : Between(1, Count - 2); }
 		}
 
 		[Discoverable]

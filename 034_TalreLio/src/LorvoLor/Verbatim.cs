@@ -296,8 +296,11 @@ namespace TalreLio.LorvoLor
 		{
 			get
 			{
-				// With fewer than three words the end falls below the start, so this throws; with
-				// none it gives a negative end index, which also throws.
+				// With fewer than three words there is nothing between the first and the last.
+				if ( this.Count < 3 )
+				{
+					return string.Empty;
+				}
 				return this.Between(1, this.Count - 2);
 			}
 		}
