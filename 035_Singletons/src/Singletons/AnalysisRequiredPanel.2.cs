@@ -131,7 +131,7 @@ public AnalysisRequiredPanel()
     // AnalysisRequiredHtml is a format string whose {0} gets the themed "CriticalError" colour as
     // an HTML colour string, with red as the fallback. InvariantCulture keeps that formatting the
     // same in every locale.
-    runAnalysisLink.Html = String.Format(System.Globalization.CultureInfo.InvariantCulture, AnalysisRequiredHtml, ColorTranslator.ToHtml(themeService.GetThemedColor("CriticalError", Color.Red)));
+    runAnalysisLink.Html = String.Format(System.Globalization.CultureInfo.InvariantCulture, AnalysisRequiredHtml, ColorTranslator.ToHtml(themeService != null ? themeService.GetThemedColor("CriticalError", Color.Red) : Color.Red));
 
     runAnalysisLink.HyperlinkClick += new HyperLabel.HyperlinkClickEventHandler(this.OnAnalysisRequiredHyperLabelHyperlinkClickEvent);
     // Hidden at start; it is meant to appear only when analysis must be run before results exist.
@@ -224,10 +224,9 @@ public AnalysisRequiredPanel()
 
     UltraButton leftButton = dismissButton;
     UltraButton rightButton = cancelButton;
-    // propertyService is used here without the null check made above, so this line needs the
-    // property service to be registered. The default of false hides the batch buttons when the
-    // property was never set.
-    bool state = (bool) propertyService.GetProperty("AllowBatchCorrectionAction", false);
+    // If the property service is missing, the batch buttons are hidden. The default of false
+    // hides the batch buttons when the property was never set.
+    bool state = propertyService != null && (bool) propertyService.GetProperty("AllowBatchCorrectionAction", false);
     // All three batch buttons share one flag: Correct Checked, Check All and Clear All are shown
     // or hidden together.
     runButton.Visible = state;

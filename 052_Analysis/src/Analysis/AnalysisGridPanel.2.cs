@@ -115,7 +115,7 @@ namespace Analysis
             // ColorTranslator.ToHtml turns the themed color into HTML text, such as "#FF0000" for
             // pure red, though known colors can come out as a name. The result is inserted into
             // AnalysisRequiredHtmlFormat using the current culture.
-            this.analysisLabel.Html = string.Format(System.Globalization.CultureInfo.CurrentCulture, AnalysisRequiredHtmlFormat, ColorTranslator.ToHtml(theme.GetThemedColor("CriticalError", SystemColors.ControlLight)));
+            this.analysisLabel.Html = string.Format(System.Globalization.CultureInfo.CurrentCulture, AnalysisRequiredHtmlFormat, ColorTranslator.ToHtml(theme != null ? theme.GetThemedColor("CriticalError", SystemColors.ControlLight) : SystemColors.ControlLight));
             this.analysisLabel.HyperlinkClick += new TalreLio.WinForms.Controls.HyperLabel.HyperlinkClickEventHandler(OnDescriptionLinkClicked);
             // The analysis-required notice starts hidden.
             this.analysisLabel.Visible = false;
@@ -193,8 +193,8 @@ namespace Analysis
             bool AllowBatchCorrectionAction;
             // One property, AllowBatchCorrectionAction, drives all three buttons. The chained
             // assignments give addButton, clearAllButton and applyAllButton the same Visible
-            // value.
-            this.addButton.Visible = AllowBatchCorrectionAction = (bool)properties.GetProperty("AllowBatchCorrectionAction", false);
+            // value; without a property service they are hidden.
+            this.addButton.Visible = AllowBatchCorrectionAction = properties != null && (bool)properties.GetProperty("AllowBatchCorrectionAction", false);
             bool correctButtonsVisible;
             correctAllButton.Visible = correctButtonsVisible = AllowBatchCorrectionAction;
             correctCheckedButton.Visible = correctButtonsVisible;
