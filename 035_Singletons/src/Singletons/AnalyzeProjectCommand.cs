@@ -101,6 +101,8 @@ namespace Singletons
             if (analyzeService == null)
             {
                 handledExceptionService.LogHandler("AnalyzeProjectCommand->Run analyzeService == null");
+                menuCommand.IsAnalyzing = false;
+                return;
             }
 
             try
@@ -223,9 +225,8 @@ namespace Singletons
                 }
                 finally
                 {
-                    // The grid is re-enabled on every path. This dereferences the review service
-                    // without the null check used earlier.
-                    if (violationViewGridService.GetViolationViewGridControl() != null)
+                    // The grid is re-enabled on every path when the review service is available.
+                    if (violationViewGridService != null && violationViewGridService.GetViolationViewGridControl() != null)
                     {
                         try
                         {

@@ -86,6 +86,8 @@ namespace Analysis
             if (null == analyzeService)
             {
                 exceptionService.LogHandler("AnalyzeProjectCommand->Run analyzeService == null");
+                analyzeCommand.IsRunning = false;
+                return;
             }
             try
             {
@@ -181,7 +183,7 @@ namespace Analysis
                 }
                 finally
                 {
-                    if (null != vsService.CurrentView())
+                    if (null != vsService && null != vsService.CurrentView())
                     {
                         try
                         {
