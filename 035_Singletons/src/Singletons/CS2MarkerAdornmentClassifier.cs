@@ -253,7 +253,8 @@ namespace Singletons
                                     // if the span does not belong to the classified snapshot, translate it to that snapshot
                                     SnapshotSpan convertedTrackingViolationSpan = trackingViolationSpan.TranslateTo(snapshot, SpanTrackingMode.EdgeExclusive);
                                     violationHighlightSpans.Add(convertedTrackingViolationSpan);
-                                    markerSpanCollection[codeViolation] = convertedTrackingViolationSpan;
+                                    if (convertedTrackingViolationSpan.Length > 0)
+                                        markerSpanCollection[codeViolation] = convertedTrackingViolationSpan;
                                 }
                                 else
                                 {
