@@ -646,9 +646,9 @@ namespace Singletons
                             span.iStartLine, span.iStartIndex, -1, span.iEndLine, span.iEndIndex, -1);
                         MarkerAdornmentManager.Instance().ClearRegion(fileName, region);
 
-                        // Unlike RefreshRegion, the positions are passed unchanged, with no + 1
-                        // offset.
-                        MarkerStore.Instance().RemoveMarkers(fileName, span.iStartLine, span.iStartIndex);
+                        // As in RefreshRegion, MarkerStore takes 1-based positions, so each is
+                        // offset by + 1.
+                        MarkerStore.Instance().RemoveMarkers(fileName, span.iStartLine + 1, span.iStartIndex + 1);
                         hr = enumLineMarkers.Next(out marker);
                     }
                 }
