@@ -211,8 +211,8 @@ namespace Singletons
                             .Item("FontsAndColorsItems").Object is FontsAndColorsItems items)
                     {
                         // The stored colour is a 32-bit unsigned value. It is cast to int and
-                        // handed to Color.FromArgb(int), which reads it as packed ARGB.
-                        return Color.FromArgb((int)(returnForeColor
+                        // handed to ColorTranslator.FromOle, which reads it as a BGR colour reference.
+                        return ColorTranslator.FromOle((int)(returnForeColor
                             ? items.Item(categoryEntryName).Foreground
                             : items.Item(categoryEntryName).Background));
                     }
