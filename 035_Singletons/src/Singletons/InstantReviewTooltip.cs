@@ -401,8 +401,12 @@ namespace Singletons
                     }
                 }
 
-                // The fields are updated before the mouse check. An early return still leaves them
-                // pointing at the new rule and span.
+                // The fields are updated before the mouse check. An early return puts back the
+                // previous rule, view, file and span.
+                IRule previousRule = this.rule;
+                IVsTextView previousView = this.textView;
+                string previousFileName = this.fileName;
+                TextSpan previousSpan = this.textSpan;
                 this.rule = rule;
                 this.textView = textView;
                 this.fileName = FileName;
@@ -410,6 +414,10 @@ namespace Singletons
 
                 if (!IsXmlDoc && !this.IsMouseOverSpan())
                 {
+                    this.rule = previousRule;
+                    this.textView = previousView;
+                    this.fileName = previousFileName;
+                    this.textSpan = previousSpan;
                     return;
                 }
                 // A new timer is created on every accepted Show(). Only the one in the field is
@@ -577,7 +585,6 @@ namespace Singletons
                 IHandledExceptionService service2 = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
                 int autoCorrectionIndex = this.correctionIndex;
                 OutputViewService outputService = (OutputViewService)ServiceManager.Services.GetService(typeof(OutputViewService));
-                outputService.FreezeOutput = true;
 
                 string methodArgsMessageText = string.Empty;
 
@@ -607,6 +614,7 @@ namespace Singletons
                                 IParseInformation parseInformation = parserService.ParseFile(fileInfo.Project.Name, fileInfo.FullName);
                             }
                             IUndoContextService undoService = (IUndoContextService)ServiceManager.Services.GetService(typeof(IUndoContextService));
+                            outputService.FreezeOutput = true;
                             try
                             {
                                 this.rule.Deserialize();

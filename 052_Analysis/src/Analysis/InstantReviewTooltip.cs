@@ -412,7 +412,12 @@ namespace Analysis
                 }
 
                 // The new rule, view, path and span are stored before the visibility check,
-                // because ShouldBeVisible reads currentTextSpan and iVsTextView.
+                // because ShouldBeVisible reads currentTextSpan and iVsTextView. An early return
+                // puts back the previous ones.
+                var previousRule = this.currentRule;
+                IVsTextView previousView = this.iVsTextView;
+                string previousFilePath = this.currentViewFilePath;
+                TextSpan previousSpan = this.currentTextSpan;
                 this.currentRule = rule;
                 this.iVsTextView = iVsTextView;
                 this.currentViewFilePath = viewFilePath;
@@ -422,6 +427,10 @@ namespace Analysis
                 {
                     if (!ShouldBeVisible())
                     {
+                        this.currentRule = previousRule;
+                        this.iVsTextView = previousView;
+                        this.currentViewFilePath = previousFilePath;
+                        this.currentTextSpan = previousSpan;
                         return;
                     }
                 }
@@ -629,9 +638,6 @@ namespace Analysis
 
 
                 OutputViewService outputViewService = (OutputViewService)ServiceManager.Services.GetService(typeof(OutputViewService));
-                // Output stays frozen until the finally block below. Every path that reaches the
-                // inner try, including the early return for an invalid element, turns it back on.
-                outputViewService.FreezeOutput = true;
 
 
                 string errorText = string.Empty;
@@ -674,6 +680,10 @@ namespace Analysis
 
                                 IUndoContextService undoContextService = (IUndoContextService)ServiceManager.Services.GetService(typeof(IUndoContextService));
 
+                                // Output stays frozen until the finally block below, which turns
+                                // it back on on every path, including the early return for an
+                                // invalid element.
+                                outputViewService.FreezeOutput = true;
                                 try
                                 {
                                     // The element is restored before validation. If the code
