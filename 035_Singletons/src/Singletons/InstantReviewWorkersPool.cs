@@ -370,20 +370,21 @@ namespace Singletons
                     {
                         // A reviewer whose file can no longer be resolved is dropped so it cannot
                         // block the queue.
-                        RemoveFirstWorker();
+                        RemoveWorker(reviewer);
                         continue;
                     }
 
                     long checksum = -1;
-                    // GetText appends to the shared buffer, and this loop never clears it, so the
-                    // checksum here covers everything accumulated by earlier iterations;
-                    // IsFileCurrent clears the buffer before and after its own read.
-                    projectFile.GetText(_fileContent);
+                    // GetText clears the shared buffer before filling it; the lock keeps
+                    // IsFileCurrent from using the buffer at the same time.
+                    lock (_fileContent)
+                    {
+                        projectFile.GetText(_fileContent);
+                        checksum = ComputeChecksum(_fileContent);
+                    }
 
                     if (_fileContent != null)
                     {
-                        checksum = ComputeChecksum(_fileContent);
-
                         bool isChanged = false;
 
                         // A failed TryEnter with no timeout leaves the head worker in place and
@@ -428,7 +429,7 @@ namespace Singletons
                         {
                             // The worker is dequeued whether or not the text changed, so an
                             // unchanged file leaves the queue without being analyzed.
-                            RemoveFirstWorker();
+                            RemoveWorker(reviewer);
 
                             if (isChanged)
                             {
@@ -508,19 +509,22 @@ namespace Singletons
 
                     long checksum = -1;
 
-                    _fileContent.Length = 0;
-                    projectFile.GetText(_fileContent);
-
-                    if (_fileContent != null)
+                    lock (_fileContent)
                     {
-                        checksum = ComputeChecksum(_fileContent);
-                    }
-                    else
-                    {
-                        return true;
-                    }
+                        _fileContent.Length = 0;
+                        projectFile.GetText(_fileContent);
 
-                    _fileContent.Length = 0;
+                        if (_fileContent != null)
+                        {
+                            checksum = ComputeChecksum(_fileContent);
+                        }
+                        else
+                        {
+                            return true;
+                        }
+
+                        _fileContent.Length = 0;
+                    }
 
                     lock (_fileWorkers)
                     {
@@ -605,6 +609,25 @@ namespace Singletons
             else
             {
                 UnhandledExceptionManager.LogHandler("RemoveFirst->_instantReviewWorkers lock failed.");
+            }
+        }
+
+        private void RemoveWorker(FileReviewer reviewer)
+        {
+            if (Monitor.TryEnter(_instantReviewWorkers))
+            {
+                try
+                {
+                    _instantReviewWorkers.Remove(reviewer);
+                }
+                finally
+                {
+                    Monitor.Exit(_instantReviewWorkers);
+                }
+            }
+            else
+            {
+                UnhandledExceptionManager.LogHandler("Remove->_instantReviewWorkers lock failed.");
             }
         }
 

@@ -36,8 +36,7 @@ namespace Analysis
 		#endregion
 
 		/// <summary>
-		/// Shared 1 MB buffer reused for every file's text; it is static and unsynchronized, so
-		/// only one reader should fill it at a time.
+		/// Shared 1 MB buffer reused for every file's text; readers fill it under its lock.
 		/// </summary>
 		private static StringBuilder s_sbSource = new StringBuilder(1048576);
 
@@ -312,16 +311,19 @@ namespace Analysis
 					IProjectFile pf = _idFile.ProjectFile;
 					if (pf == null)
 					{
-						RemoveFirstWorker();
+						RemoveWorker(_idFile);
 						continue;
 					}
 					long newFileHash = -1;
-					// The buffer is not cleared here first, so any text already in it is included
-					// in the hash.
-					pf.GetText(s_sbSource);
+					// GetText clears the shared buffer before filling it; the lock keeps
+					// IsFileUnchanged from using it at the same time.
+					lock (s_sbSource)
+					{
+						pf.GetText(s_sbSource);
+						newFileHash = GetDataBlockHash(s_sbSource);
+					}
 					if (s_sbSource != null)
 					{
-						newFileHash = GetDataBlockHash(s_sbSource);
 						bool isFileHashChanged = false;
 						// TryEnter does not wait; when the hash table is busy the loop retries the
 						// same head entry at once.
@@ -358,7 +360,7 @@ namespace Analysis
 						// checking it until it finishes.
 						if (!_idFile.IsAnalyzing)
 						{
-							RemoveFirstWorker();
+							RemoveWorker(_idFile);
 							if (isFileHashChanged)
 							{
 								// Removed before analysis so a failure inside analysis does not
@@ -416,10 +418,14 @@ namespace Analysis
 				{
 					return true;
 				}
-				s_sbSource.Length = 0;
-				pf.GetText(s_sbSource);
-				long newFileHash = GetDataBlockHash(s_sbSource);
-				s_sbSource.Length = 0;
+				long newFileHash;
+				lock (s_sbSource)
+				{
+					s_sbSource.Length = 0;
+					pf.GetText(s_sbSource);
+					newFileHash = GetDataBlockHash(s_sbSource);
+					s_sbSource.Length = 0;
+				}
 				lock (_fileWorkers)
 				{
 					// A file never checked before counts as unchanged here, while a missing
@@ -465,15 +471,15 @@ namespace Analysis
 			return null;
 		}
 
-		private void RemoveFirstWorker()
+		private void RemoveWorker(FileAnalyzer worker)
 		{
-			// If the queue lock is busy the head is not removed and ProcessQueue will see the same
-			// entry again.
+			// If the queue lock is busy the entry is not removed and ProcessQueue will see it
+			// again.
 			if (Monitor.TryEnter(_instantReviewWorkers))
 			{
 				try
 				{
-					_instantReviewWorkers.RemoveFirst();
+					_instantReviewWorkers.Remove(worker);
 				}
 				finally
 				{
