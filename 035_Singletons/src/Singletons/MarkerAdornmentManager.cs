@@ -95,13 +95,15 @@ namespace Singletons
             this.timer.Interval = 1000;
             // The handler only stops the timer and raises StateChanged once the view has a visual
             // element, so it keeps polling every second until then.
-            this.timer.Tick += delegate(object o, System.EventArgs e)
+            EventHandler tickHandler = null;
+            tickHandler = delegate(object o, System.EventArgs e)
             {
                 try
                 {
                     if (txtView != null && txtView.VisualElement != null)
                     {
                         ((Timer)o).Stop();
+                        this.timer.Tick -= tickHandler;
                         RaiseStateChanged(System.EventArgs.Empty);
                     }
                 }
@@ -110,6 +112,7 @@ namespace Singletons
                     UnhandledExceptionManager.LogExceptionHandler("AddTextView: ", ex);
                 }
             };
+            this.timer.Tick += tickHandler;
             this.timer.Start();
         }
 
