@@ -119,8 +119,10 @@ namespace Singletons
         {
             try
             {
-                // This lookup and the list changes below run without the lock, unlike FindMarker
+                // This lookup and the list changes below run under the lock, like FindMarker
                 // and the clear methods.
+                lock (markerViolationTable)
+                {
                 if (markerViolationTable.ContainsKey(fullyQualifiedFileName))
                 {
                     ViolationMarkData newMarker = new ViolationMarkData(fullyQualifiedFileName, currentLine, rule, ActivationState.Active);
@@ -148,8 +150,8 @@ namespace Singletons
                                                                                         (IRule)null,
                                                                                            ActivationState.Inactive));
                     newMarkersCollection.Add(new ViolationMarkData(fullyQualifiedFileName, currentLine, rule, ActivationState.Active));
-                    // Only the insertion is locked; if another caller adds the file between the
-                    // check above and here, this new list with its violation is dropped.
+                    // The whole lookup is locked, so no other caller can add the file between the
+                    // check above and here.
                     lock (markerViolationTable)
                     {
                         if (!markerViolationTable.ContainsKey(fullyQualifiedFileName))
@@ -157,6 +159,7 @@ namespace Singletons
                             markerViolationTable.Add(fullyQualifiedFileName, newMarkersCollection);
                         }
                     }
+                }
                 }
             }
             catch (Exception ex)
@@ -173,6 +176,8 @@ namespace Singletons
                 // below.
                 ViolationMarkData newMarker = new ViolationMarkData(fullyQualifiedFileName, marker, rule, ActivationState.Active);
 
+                lock (markerViolationTable)
+                {
                 if (markerViolationTable.ContainsKey(fullyQualifiedFileName))
                 {
                     ICollection<ViolationMarkData> markersForFileName = markerViolationTable[fullyQualifiedFileName];
@@ -199,6 +204,7 @@ namespace Singletons
                             markerViolationTable.Add(fullyQualifiedFileName, newMarkersCollection);
                         }
                     }
+                }
                 }
             }
             catch (Exception ex)
@@ -238,6 +244,8 @@ namespace Singletons
         
         internal void CurrentLineMarkerMoved(string fullyQualifiedFileName, int currentLine, int numberOfLinesAdded)
         {
+            lock (markerViolationTable)
+            {
             if (markerViolationTable.ContainsKey(fullyQualifiedFileName))
             {
                 ICollection<ViolationMarkData> markersForFileName = markerViolationTable[fullyQualifiedFileName];
@@ -264,6 +272,7 @@ namespace Singletons
                         }
                     }
                 }
+            }
             }
             // Listeners are told about the file even when no entry exists or nothing was removed.
             OnChanged(fullyQualifiedFileName, EventArgs.Empty);
