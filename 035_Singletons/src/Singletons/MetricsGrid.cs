@@ -225,9 +225,12 @@ namespace Singletons
         {
             UltraGridRow row = e.Row;
             IThemeService2 theme = (IThemeService2)ServiceManager.Services.GetService(typeof(IThemeService2));
-            // Every row gets the theme's Warning colour. Color.Empty is passed as the fallback
-            // colour.
-            row.Appearance.BackColor = theme.GetThemedColor("Warning", Color.Empty);
+            // When a theme service exists, every row gets the theme's Warning colour. Color.Empty
+            // is passed as the fallback colour.
+            if (theme != null)
+            {
+                row.Appearance.BackColor = theme.GetThemedColor("Warning", Color.Empty);
+            }
 
             FileCollection.FileItem file = row.ListObject as FileCollection.FileItem;
             if (file != null)

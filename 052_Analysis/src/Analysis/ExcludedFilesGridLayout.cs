@@ -151,15 +151,19 @@ namespace Analysis
 		}
 
 		/// <summary>
-		/// Every row gets the themed warning background, even when its item has no file name.
+		/// With a theme service, every row gets the themed warning background, even when its item
+		/// has no file name.
 		/// </summary>
 		protected sealed override void OnInitializeRow(object sender, InitializeRowEventArgs e)
 		{
 			UltraGridRow row = e.Row;
-			// Unlike the constructor, this does not check for null, so the theme service must be
-			// registered before rows load.
+			// As in the constructor, the theme colour is applied only when a theme service is
+			// registered.
 			ThemeService service = (ThemeService)ServiceManager.Services.GetService(typeof(ThemeService));
-			row.Appearance.BackColor = service.GetThemedColor("Warning", Color.Empty);
+			if (service != null)
+			{
+				row.Appearance.BackColor = service.GetThemedColor("Warning", Color.Empty);
+			}
 			FileCollection.FileItem fileItem = row.ListObject as FileCollection.FileItem;
 			if (fileItem != null)
 			{
