@@ -711,21 +711,26 @@ namespace Singletons
 
 					// Only these six tags export anything; any other extension falls through, yet
 					// the user is still asked to open the file.
-					switch(extension)
+					try
 					{
-						case "HTML": report.ExportToHtml(filename); break;
-						case "MHT" : report.ExportToMht(filename);  break;
-						case "PDF" : report.ExportToPdf(filename);  break;
-						case "XLS" : report.ExportToXls(filename);  break;
-						case "RTF" : report.ExportToRtf(filename);  break;
-						case "TXT" : report.ExportToText(filename); break;
+						switch(extension)
+						{
+							case "HTML": report.ExportToHtml(filename); break;
+							case "MHT" : report.ExportToMht(filename);  break;
+							case "PDF" : report.ExportToPdf(filename);  break;
+							case "XLS" : report.ExportToXls(filename);  break;
+							case "RTF" : report.ExportToRtf(filename);  break;
+							case "TXT" : report.ExportToText(filename); break;
+						}
 					}
-
-					// Must run after the export whether it wrote a file or not: it sets the flag
-					// that ends the worker loop and joins the thread. If an export method throws,
-					// this line is skipped and the worker keeps polling.
-					CloseProgressDialog();
-					Cursor.Current = currentCursor;
+					finally
+					{
+						// Must run after the export whether it wrote a file or not: it sets the flag
+						// that ends the worker loop and joins the thread. It also runs when an export
+						// method throws.
+						CloseProgressDialog();
+						Cursor.Current = currentCursor;
+					}
 					OfferToOpenSavedFile(filename);
 				}
 			}

@@ -587,32 +587,38 @@ namespace Analysis
 					// export blocks the UI thread.
 					Application.DoEvents();
 					Thread.Sleep(400);
-					switch (format)
+					try
 					{
-						case "HTML":
-							pivotGrid.ExportToHtml(filePath);
-							break;
-						case "MHT":
-							pivotGrid.ExportToMht(filePath);
-							break;
-						case "PDF":
-							pivotGrid.ExportToPdf(filePath);
-							break;
-						case "XLS":
-							pivotGrid.ExportToXls(filePath);
-							break;
-						case "RTF":
-							pivotGrid.ExportToRtf(filePath);
-							break;
-						case "TXT":
-							pivotGrid.ExportToText(filePath);
-							break;
+						switch (format)
+						{
+							case "HTML":
+								pivotGrid.ExportToHtml(filePath);
+								break;
+							case "MHT":
+								pivotGrid.ExportToMht(filePath);
+								break;
+							case "PDF":
+								pivotGrid.ExportToPdf(filePath);
+								break;
+							case "XLS":
+								pivotGrid.ExportToXls(filePath);
+								break;
+							case "RTF":
+								pivotGrid.ExportToRtf(filePath);
+								break;
+							case "TXT":
+								pivotGrid.ExportToText(filePath);
+								break;
+						}
 					}
-					// StopProgress must run before AskToOpenFile: it sets the flag the progress
-					// loop polls and joins that thread, so the wait window closes before the
-					// question box shows.
-					StopProgress();
-					Cursor.Current = current;
+					finally
+					{
+						// StopProgress must run before AskToOpenFile, also when an export throws:
+						// it sets the flag the progress loop polls and joins that thread, so the
+						// wait window closes before the question box shows.
+						StopProgress();
+						Cursor.Current = current;
+					}
 					AskToOpenFile(filePath);
 				}
 			}
