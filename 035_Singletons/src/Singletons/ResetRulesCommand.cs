@@ -43,7 +43,7 @@ namespace Singletons {
                         }
                     } finally {
                         ((ExportableGrid)grid).OnDataSourceChanged(false);
-                        grid.Visible = false;
+                        ((ExportableGrid)grid).EndUpdate();
                         bool unlocked = ComResultChecker.LockWindowUpdate(IntPtr.Zero);
                         Cursor.Current = Cursors.Default;
                     }
