@@ -76,6 +76,7 @@ namespace Singletons
 			uint correctionIndex = rawCorrectionCode - 12832u;
 			BeginProgress();
 			CodeReviewService reviewService = (CodeReviewService)ServiceManager.Services.GetService(typeof(CodeReviewService));
+			bool updateBegun = false;
 			IsCorrecting = true;
 			try
 			{
@@ -87,6 +88,7 @@ namespace Singletons
 					if (reviewService != null)
 					{
 						reviewService.BeginUpdate();
+						updateBegun = true;
 						UltraGrid grid = reviewService.GetResultsGrid();
 						AnalysisRequiredPanel resultsGrid = reviewService.GetResultsGrid();
 						if (resultsGrid != null && resultsGrid.ActiveRow != null)
@@ -173,6 +175,7 @@ namespace Singletons
 						}
 					}
 
+					updateBegun = false;
 					reviewService.EndUpdate();
 					reviewService.RefreshView();
 				}
@@ -194,6 +197,10 @@ namespace Singletons
 			}
 			finally
 			{
+				if (updateBegun)
+				{
+					reviewService.EndUpdate();
+				}
 				IsCorrecting = false;
 				IStatisticsService statisticsService =
 					(IStatisticsService)ServiceManager.Services.GetService(typeof(IStatisticsService));
