@@ -147,7 +147,7 @@ namespace Singletons
 									string saveFileName = pService.CurrentOpenSolution.Name + "_" + service.ActiveView.GetTitle() + ".xls";
 
 									// set save dialog
-									saveDialog.CheckFileExists = true;
+									saveDialog.CheckFileExists = false;
 									// The filter and the suggested name both use .xls, while the
 									// data is written by the CSV export further down.
 									saveDialog.Filter = "Microsoft Office Excel Workbook(*.xls) | *.xls";
