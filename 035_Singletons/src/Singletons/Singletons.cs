@@ -217,8 +217,13 @@ namespace Singletons
 				return spans[0].iStartLine + 1;
 			}
 
-			// Without a text marker the position is 0, so two marks that only have an edit point
-			// compare equal on line and column.
+			// Without a text marker the edit point's one-based line is used; with neither the
+			// position is 0.
+			if ((object)Point != null)
+			{
+				return Point.Line;
+			}
+
 			return 0;
 		}
 
@@ -231,6 +236,11 @@ namespace Singletons
 				int result = DebugBreakpointMarker.Call(TextMarker, spans);
 				// Same one-based shift as the line: a marker starting at index 4 reports column 5.
 				return spans[0].iStartIndex + 1;
+			}
+
+			if ((object)Point != null)
+			{
+				return Point.LineCharOffset;
 			}
 
 			return 0;
@@ -315,8 +325,8 @@ namespace Singletons
 			string lineText = Holder092.Invoke(ref line);
 			int column = GetColumnNumber();
 			// The hash is built from name, file, line and column, the same fields Equals compares;
-			// the file name here keeps its casing while Equals ignores it.
-			return LineMapper.Call(Holder1313.Invoke(name = Violation.Name, file = FileName, lineText, Holder092.Invoke(ref column)));
+			// the file name is hashed ignoring case in the current culture, as Equals compares it.
+			return LineMapper.Call(Holder1313.Invoke(name = Violation.Name, file = (FileName == null ? null : System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(FileName).ToString()), lineText, Holder092.Invoke(ref column)));
 		}
 
 		/// <summary>
