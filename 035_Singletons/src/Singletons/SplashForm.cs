@@ -108,11 +108,18 @@ namespace Singletons
             }
         }
         /// <summary>
-        /// Left empty so the background is not erased before each paint, which keeps redraws from
+        /// Fills the background before each paint; double buffering keeps redraws from
         /// flickering during animation.
         /// </summary>
         protected override void OnPaintBackground(PaintEventArgs e)
         {
+            base.OnPaintBackground(e);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) ImageAnimator.StopAnimate(this.image, this.OnFrameChanged);
+            base.Dispose(disposing);
         }
 
         /// <summary>
@@ -123,6 +130,11 @@ namespace Singletons
         {
             try
             {
+                if (this.InvokeRequired)
+                {
+                    this.BeginInvoke(new EventHandler(this.OnFrameChanged), sender, e);
+                    return;
+                }
                 ImageAnimator.UpdateFrames();
                 this.Refresh();
             }

@@ -89,14 +89,25 @@ namespace Analysis
 			}
 		}
 		/// <summary>
-		/// Left empty so only Form_Paint draws, which avoids flicker under double buffering.
+		/// Fills the background before each paint; double buffering keeps redraws from
+		/// flickering during animation.
 		/// </summary>
 		protected override void OnPaintBackground(PaintEventArgs e)
 		{
+			base.OnPaintBackground(e);
+		}
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing) ImageAnimator.StopAnimate(image, timer_Tick);
+			base.Dispose(disposing);
 		}
 		private void timer_Tick(object sender, EventArgs e)
 		{
 			try {
+				if (InvokeRequired) {
+					BeginInvoke(new EventHandler(timer_Tick), sender, e);
+					return;
+				}
 				ImageAnimator.UpdateFrames();
 				this.Invalidate();
 			} catch (Exception) {
