@@ -470,9 +470,9 @@ namespace Singletons
 
             if (this.markersComboBox.SelectedIndex == this.markersComboBox.Items.Count - 1)
             {
-                // This key is spelled "CorrectBottonOffset". The reader in
+                // This key is spelled "CorrectBottomOffset". The reader in
                 // MarkersComboBox_SelectedIndexChanged uses "CorrectBottomOffset".
-                propertyService.SetProperty("CorrectBottonOffset", this.bottomOffsetNumericUpDown.Value);
+                propertyService.SetProperty("CorrectBottomOffset", this.bottomOffsetNumericUpDown.Value);
             }
             else
             {
