@@ -200,9 +200,9 @@ namespace Singletons
                         Canvas.SetTop(renderedMarker, markerGeometry.Bounds.Top + settings.TopOffset);
                         Canvas.SetBottom(renderedMarker, markerGeometry.Bounds.Bottom + settings.BottomOffset);
 
-                        // Previous children are not cleared when a new rectangle is drawn, so
-                        // repeated renders with visible geometry stack more rectangles on the
-                        // canvas.
+                        // Previous children are cleared before the new rectangle is drawn, so
+                        // repeated renders keep a single rectangle on the canvas.
+                        canvas.Children.Clear();
                         canvas.Children.Add(renderedMarker);
 
                         canvas.Visibility = Visibility.Visible;
