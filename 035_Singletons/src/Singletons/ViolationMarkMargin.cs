@@ -604,7 +604,7 @@ namespace Singletons
                 double yPosition = this.TranslateMarkerPosition(markPosition);
 
                 // Walks down one unit at a time until a free slot is found or the bottom of the
-                // viewport is reached; a mark with no free slot above the bottom is dropped, not
+                // viewport is reached; a mark with no free slot down to the bottom is dropped, not
                 // stacked.
                 while (!this.IsAtViewportBottom(yPosition))
                 {
@@ -617,9 +617,8 @@ namespace Singletons
                     yPosition = this.TranslateMarkerPosition(markPosition);
                 }
 
-                // After the loop the slot may still be taken or at the bottom, so the mark is
-                // skipped then.
-                if (this.IsMarkLocationUsed(yPosition) || this.IsAtViewportBottom(yPosition))
+                // After the loop the slot may still be taken, so the mark is skipped then.
+                if (this.IsMarkLocationUsed(yPosition))
                 {
                     return;
                 }
