@@ -91,10 +91,10 @@ namespace Singletons
 			var ts = new TextSpan[1];
 			this.TextMarker.GetCurrentSpan(ts);
 
-			if (ts[0].iStartLine > startLine || (ts[0].iStartLine == startLine && ts[0].iStartIndex <= startColumn))
+			if (ts[0].iStartLine < startLine || (ts[0].iStartLine == startLine && ts[0].iStartIndex <= startColumn))
 			{
 
-				if (ts[0].iEndLine < endLine || (ts[0].iEndLine == endLine && ts[0].iEndIndex >= endColumn))
+				if (ts[0].iEndLine > endLine || (ts[0].iEndLine == endLine && ts[0].iEndIndex >= endColumn))
 				{
 					return true;
 				}
