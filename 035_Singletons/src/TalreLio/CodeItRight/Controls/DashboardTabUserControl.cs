@@ -302,9 +302,8 @@ namespace TalreLio.CodeItRight.Controls
             /// <param name="value">Value.</param>
             public virtual void Write(object value)
             {
-                // No HTML encoding is done: expression values are written exactly like literal
-                // markup.
-                WriteLiteral(value);
+                // Expression values are HTML encoded before being written, unlike literal markup.
+                WriteLiteral(value == null ? null : System.Net.WebUtility.HtmlEncode(value.ToString()));
             }
             /// <summary>
             /// Writes the literal.
@@ -802,7 +801,7 @@ namespace TalreLio.CodeItRight.Controls
                 IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
                 // The default file name is the solution name followed by "_Summary.html", for
                 // example "MySolution_Summary.html".
-                string defaultFileName = string.Concat(projectService.CurrentOpenSolution.Name, "_Summary.html");
+                string defaultFileName = string.Concat(projectService.CurrentOpenSolution != null ? projectService.CurrentOpenSolution.Name : null, "_Summary.html");
                 saveDlg.AddExtension = true;
                 saveDlg.Filter = "Html Files (*.html) | *.html";
                 saveDlg.RestoreDirectory = false;
