@@ -1058,14 +1058,14 @@ namespace TalreLio.CodeItRight
         }
 
         /// <summary>
-        /// This matches only command 0x2218 with both variant pointers null and exec options whose
+        /// This matches only command 0x2218 with a null input and non-null output variant pointer and exec options whose
         /// low word is 3 and high word is 1, i.e. exactly 0x00010003.
         /// </summary>
         private static bool IsFlagHasSubMenu(uint commandId, IntPtr commandArgIn, IntPtr commandArgOut, uint execOptions)
         {
             if ((commandId == 0x2218) && (commandArgIn == IntPtr.Zero))
             {
-                if (commandArgOut == IntPtr.Zero)
+                if (commandArgOut != IntPtr.Zero)
                 {
                     if (GetFlagMenuIdsCountBit(execOptions) == 3)
                     {
