@@ -53,6 +53,7 @@ namespace TalreLio.CodeItRight.Rules.AspNet
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "This method should be revised and refactored.")]
         public override bool Check(IElementInfo element)
         {
+            _globalErrorHandler = null;
             IClassInfo classInfo = element.ToClassInfo();
             if (classInfo != null)
             {
