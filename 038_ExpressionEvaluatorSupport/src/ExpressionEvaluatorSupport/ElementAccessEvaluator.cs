@@ -173,7 +173,7 @@ namespace ExpressionEvaluatorSupport
 				// argument at the same position.
 				if (indexer.ReturnType.GenericParameterPosition >= 0)
 				{
-					if (typeParameters.Count >= returnType.GenericParameterPosition)
+					if (typeParameters.Count > returnType.GenericParameterPosition)
 					{
 						expression.Value = parentTypeDeclaration.NamespaceDeclaration.SearchNamespaceMember(typeParameters[returnType.GenericParameterPosition].FullyQualifiedName, isCaseSensitive, false);
 
