@@ -162,13 +162,14 @@ namespace ExpressionEvaluatorSupport
 						if (fc != null)
 						{
 							// The loops keep the first member whose project file matches the
-							// calling file; if none matches, definition stays the whole collection
-							// and the IMember branch below is skipped.
+							// calling file; if none matches, the first member that has a project
+							// file is kept.
 							for (int i = fc.Count, j = 0; j < i; j++)
 							{
 								IField field = fc[j];
 								if (field.ProjectFile != null)
 								{
+									if (definition == (object)fc) definition = field;
 									if (field.ProjectFile.FullName.Equals(projectFileName))
 									{
 										definition = field;
@@ -185,6 +186,7 @@ namespace ExpressionEvaluatorSupport
 								IConstant constant = cc[j];
 								if (constant.ProjectFile != null)
 								{
+									if (definition == (object)cc) definition = constant;
 									if (constant.ProjectFile.FullName.Equals(projectFileName))
 									{
 										definition = constant;
@@ -201,6 +203,7 @@ namespace ExpressionEvaluatorSupport
 								IEvent event2 = ec[j];
 								if (event2.ProjectFile != null)
 								{
+									if (definition == (object)ec) definition = event2;
 									if (event2.ProjectFile.FullName.Equals(projectFileName))
 									{
 										definition = event2;
@@ -217,6 +220,7 @@ namespace ExpressionEvaluatorSupport
 								IOperator opr = oc[j];
 								if (opr.ProjectFile != null)
 								{
+									if (definition == (object)oc) definition = opr;
 									if (opr.ProjectFile.FullName.Equals(projectFileName))
 									{
 										definition = opr;
@@ -263,7 +267,7 @@ namespace ExpressionEvaluatorSupport
 
 			// No identifiers means a constructor call on the base, as in "base(...)"; VB takes the
 			// given type as the value as it stands.
-			if (expression.Identifiers.Count == 0)
+			if (expression.Identifiers != null && expression.Identifiers.Count == 0)
 			{
                 if (expression.ProjectFile.Project.Language.Equals(ProjectLanguage.VisualBasic))
 				{
@@ -324,9 +328,8 @@ namespace ExpressionEvaluatorSupport
 					break;
 				}
 			}
-			// When no base is a class, i equals count here; this indexes past the end, or an empty
-			// list, unless the collection itself handles that.
-			return bases[i];
+			// When no base is a class, the last entry is returned.
+			return bases[i < count ? i : count - 1];
 		}
 		#endregion
 	}

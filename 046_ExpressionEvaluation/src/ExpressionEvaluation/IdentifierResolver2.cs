@@ -113,8 +113,8 @@ namespace ExpressionEvaluation
 				}
 
 				// Among same-named fields, constants, events or operators, the one declared in the
-				// current file is preferred. If none matches, the collection is kept and it is not
-				// an IMember below.
+				// current file is preferred. If none matches, the first one that has a project file
+				// is kept.
 				if(member is FieldCollection || member is ConstantCollection ||
 				   member is EventCollection || member is OperatorCollection)
 				{
@@ -127,6 +127,9 @@ namespace ExpressionEvaluation
 						for(int i = 0, count = fields.Count; i < count; ++i)
 						{
 							IField field = fields[i];
+
+							if(field.ProjectFile != null && member == (object)fields)
+								member = field;
 
 							if(field.ProjectFile != null && field.ProjectFile.FullName == fileName)
 							{
@@ -144,6 +147,9 @@ namespace ExpressionEvaluation
 						{
 							IConstant constant = constants[i];
 
+							if(constant.ProjectFile != null && member == (object)constants)
+								member = constant;
+
 							if(constant.ProjectFile != null && constant.ProjectFile.FullName == fileName)
 							{
 								member = constant;
@@ -160,6 +166,9 @@ namespace ExpressionEvaluation
 						{
 							IEvent eventMember = events[i];
 
+							if(eventMember.ProjectFile != null && member == (object)events)
+								member = eventMember;
+
 							if(eventMember.ProjectFile != null && eventMember.ProjectFile.FullName == fileName)
 							{
 								member = eventMember;
@@ -175,6 +184,9 @@ namespace ExpressionEvaluation
 						for(int i = 0, count = operators.Count; i < count; ++i)
 						{
 							IOperator operatorMember = operators[i];
+
+							if(operatorMember.ProjectFile != null && member == (object)operators)
+								member = operatorMember;
 
 							if(operatorMember.ProjectFile != null && operatorMember.ProjectFile.FullName == fileName)
 							{
