@@ -52,15 +52,15 @@ namespace ExpressionEvaluatorSupport
 							INamespaceDeclaration tmpNamespace = type.Unit.NamespaceDeclarations[0];
 							if (IdentifierResolver.TryResolveUsingAlias(tmpNamespace, identifier, reportUnderlines))
 							{
-								// This break ends the whole loop, so no identifier after an alias
-								// match gets resolved in this call.
-								break;
+								// This continue moves on to the next identifier once an alias
+								// match has bound this one.
+								continue;
 							}
 							else if (type.NamespaceDeclaration != null && tmpNamespace != type.NamespaceDeclaration)
 							{
 								if (IdentifierResolver.TryResolveUsingAlias(type.NamespaceDeclaration, identifier, reportUnderlines))
 								{
-									break;
+									continue;
 								}
 							}
 						}
@@ -398,9 +398,9 @@ namespace ExpressionEvaluatorSupport
 							break;
 						}
 
-						// Moves one nesting level outward. The cast fails if the outer parent is
+						// Moves one nesting level outward. The cast fails if the enclosing type is
 						// not an IClassBase.
-						definitionClassLike = (IClassBase)parentType.Parent;
+						definitionClassLike = (IClassBase)parentType;
 					}
 				}
 			}
