@@ -54,10 +54,17 @@ namespace ExpressionEvaluatorSupport
 			}
 
 			enumerator = indexers.GetEnumerator();
-			enumerator.MoveNext();
-			// Returns the first indexer of the first remaining class entry. The order of the
-			// enumeration decides which one is returned when several classes remain.
-			return ((IndexerCollection)((DictionaryEntry)enumerator.Current).Value)[0];
+			// Returns the first indexer of the first remaining class entry that still has
+			// candidates. The order of the enumeration decides which one is returned when several classes remain.
+			while (enumerator.MoveNext())
+			{
+				IndexerCollection found = enumerator.Value as IndexerCollection;
+				if (found != null && found.Count > 0)
+				{
+					return found[0];
+				}
+			}
+			return null;
 
 		}
 
