@@ -51,7 +51,7 @@ namespace ExpressionEvaluatorSupport
 						IParserService parserService = ((IParserService)(ServiceManager.Services.GetService(typeof(IParserService))));
 						// Logical operators always produce System.Boolean, whatever the types of
 						// their operands.
-						expression.Value = parserService.GetSystemClass("System.Boolean", true);
+						inner.Value = parserService.GetSystemClass("System.Boolean", true);
 						break;
 					default:
 						IHandledExceptionService exceptionService = ((IHandledExceptionService)(ServiceManager.Services.GetService(typeof(IHandledExceptionService))));
