@@ -25,12 +25,12 @@ top = s_pendingExpressions.Peek() as TalreLio.CodeObjectModel.Reflection.IExpres
 TalreLio.CodeObjectModel.Reflection.IExpression current = top;
 // The stack top is this expression only when it re-enters itself directly; a deeper copy below the
 // top means a cycle, so resolution stops and leaves Value and ReturnType untouched.
-if (current != null && (object)current == (object)expression)
+if (current != null)
 {
 object[] pending = s_pendingExpressions.ToArray();
 if (pending != null && pending.Length > 1)
 {
-// Index 0 is the top just compared, so the search for an earlier entry starts at 1.
+// Index 0 is the top, so the search for an earlier entry starts at 1.
 for (int index = 1; index < pending.Length; index++)
 {
 TalreLio.CodeObjectModel.Reflection.IExpression other = pending[index] as TalreLio.CodeObjectModel.Reflection.IExpression;
@@ -102,10 +102,12 @@ if (returnType != null)
 returnType = ApplyDelegateSignature(returnType, anonymousMethod, deep);
 }
 TalreLio.CodeObjectModel.Reflection.ITypeDeclaration typeDeclaration = expression.ParentType.TypeDeclarations[expression.ProjectFile.FullName];
-// returnType is used here without a null check, so this line assumes UpdateWithGenericArguments
-// returned a type.
+// Value and ReturnType are set only when UpdateWithGenericArguments returned a type.
+if (returnType != null)
+{
 expression.Value = returnType.FindType(typeDeclaration, (TalreLio.CodeObjectModel.Reflection.IMember) method, deep, false);
 expression.ReturnType = returnType;
+}
 return ;
 }
 }

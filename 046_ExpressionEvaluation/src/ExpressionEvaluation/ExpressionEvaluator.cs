@@ -59,10 +59,10 @@ namespace ExpressionEvaluation
             // end.
             IExpression evaluatedExpression = (evaluatedExpressions != null && evaluatedExpressions.Count > 0) 
                 ? evaluatedExpressions.Peek() as IExpression : null;
-            // Re-entry only returns early when the expression is on top of the stack and also
-            // appears deeper down, so one nested pass for the same expression is allowed and a
-            // second is cut off.
-            if (evaluatedExpression != null && evaluatedExpression == expression)
+            // Re-entry returns early when the expression already appears below the top of the
+            // stack: a direct re-entry gets one nested pass and the next one is cut off, and a
+            // re-entry through another expression is cut off at once.
+            if (evaluatedExpression != null)
             {
                 object[] evaluatedExpressionsList = evaluatedExpressions.ToArray();
                 if (evaluatedExpressionsList != null && evaluatedExpressionsList.Length > 1)
