@@ -65,7 +65,7 @@ namespace ExpressionEvaluatorSupport
             IStatement statement = parent as IStatement;
             if (statement != null)
             {
-                // The statement is cast to a block; a statement that is not a block throws here.
+                // Every statement is also a block (IStatement extends IBlock), so this cast holds.
                 return ((IBlock)statement).Member;
             }
             IMemberChild child = parent as IMemberChild;
