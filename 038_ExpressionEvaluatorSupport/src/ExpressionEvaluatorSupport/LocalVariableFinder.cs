@@ -403,9 +403,8 @@ namespace ExpressionEvaluatorSupport
             }
             else if (statement.Member is IMethod)
             {
-                // Root statements of a method, property or event start at index 0, so every root
-                // statement is scanned, including those before the statement and the statement
-                // itself, which can then be added twice.
+                // Root statements of a method, property or event are scanned from the one after
+                // the statement, as set before the loop below.
                 statements = ((IMethod)statement.Member).Block.Statements;
             }
             else if (statement.Member is IPropertyBase)
@@ -443,6 +442,8 @@ namespace ExpressionEvaluatorSupport
                     statements.AddRange(((IEvent)statement.Member).RaiseEventBlock.Statements);
                 }
             }
+
+            startIndex = statements.IndexOf(statement) + 1;
 
             for (int index = startIndex; index < statements.Count; ++index)
             {

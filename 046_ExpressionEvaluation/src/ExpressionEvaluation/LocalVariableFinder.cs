@@ -367,8 +367,8 @@ namespace ExpressionEvaluation
 			StatementCollection blockStatements = new StatementCollection();
 			int startIndex = 0;
 
-			// With a parent, the walk starts just after statement; at member level it starts at
-			// index zero.
+			// The walk starts just after statement, in its block or in the member's joined
+			// accessor statements (set after the branches below).
 			if(statement.Parent != null)
 			{
 				blockStatements = ((IBlockContent)statement.Parent).Statements;
@@ -411,6 +411,8 @@ namespace ExpressionEvaluation
 				}
 			}
 			#endregion
+
+			startIndex = blockStatements.IndexOf(statement) + 1;
 
 			for(int index = startIndex; index < blockStatements.Count; index++)
 			{
