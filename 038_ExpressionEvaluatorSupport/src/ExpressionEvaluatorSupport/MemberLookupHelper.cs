@@ -886,9 +886,10 @@ namespace ExpressionEvaluatorSupport
             {
                 for (int i = subClasses.Count, j = 0; j < i; j++)
                 {
-                    // Calls the six-argument overload, which passes each base type itself as the
+                    // Calls the eight-argument overload, passing each base type itself as the
                     // erasureType.
                     GetAllMembers(
+                        subClasses[j],
                         subClasses[j],
                         name,
                         lookup,
@@ -1001,7 +1002,8 @@ namespace ExpressionEvaluatorSupport
             ArrayList members = new ArrayList();
             // Each member name is first tested against this hash, and only names with an equal
             // hash are compared as strings.
-            int nameHashCode = name.GetHashCode();
+            StringComparer nameComparer = ignoreCase ? StringComparer.Ordinal : StringComparer.OrdinalIgnoreCase;
+            int nameHashCode = nameComparer.GetHashCode(name);
 
             // With createTypeParameter set, only methods are collected; constants, fields,
             // properties, operators, events and indexers are skipped.
@@ -1012,7 +1014,7 @@ namespace ExpressionEvaluatorSupport
                 // Constants are always collected, even when excludeExtendType is set.
                 foreach (IConstant constant in baseClass.Constants)
                 {
-                    if (constant.Name != null && constant.Name.GetHashCode() == nameHashCode)
+                    if (constant.Name != null && nameComparer.GetHashCode(constant.Name) == nameHashCode)
                     {
                         if (String.Compare(constant.Name, name, 
                             ignoreCase 
@@ -1043,7 +1045,7 @@ namespace ExpressionEvaluatorSupport
                         }
                     }
 
-                    if (field.Name != null && field.Name.GetHashCode() == nameHashCode)
+                    if (field.Name != null && nameComparer.GetHashCode(field.Name) == nameHashCode)
                     {
                         if (String.Compare(field.Name, name, 
                             ignoreCase 
@@ -1076,7 +1078,7 @@ namespace ExpressionEvaluatorSupport
                 // The method name comes from GetMethodName with the project, so the name that is
                 // matched can depend on the project's language.
                 string methodName = method.GetMethodName(localProject);
-                if (methodName != null && methodName.GetHashCode() == nameHashCode)
+                if (methodName != null && nameComparer.GetHashCode(methodName) == nameHashCode)
                 {
                     if(String.Compare(methodName, name,
                                       ignoreCase
@@ -1107,7 +1109,7 @@ namespace ExpressionEvaluatorSupport
                         }
                     }
 
-                    if (property.Name != null && property.Name.GetHashCode() == nameHashCode)
+                    if (property.Name != null && nameComparer.GetHashCode(property.Name) == nameHashCode)
                     {
                         if (String.Compare(property.Name, name, ignoreCase
                             ? StringComparison.Ordinal
@@ -1127,7 +1129,7 @@ namespace ExpressionEvaluatorSupport
 
                 foreach (IOperator operatorObj in baseClass.Operators)
                 {
-                    if (operatorObj.Name != null && operatorObj.Name.GetHashCode() == nameHashCode)
+                    if (operatorObj.Name != null && nameComparer.GetHashCode(operatorObj.Name) == nameHashCode)
                     {
                         if (String.Compare(operatorObj.Name, name,
                             ignoreCase
@@ -1148,7 +1150,7 @@ namespace ExpressionEvaluatorSupport
 
                 foreach (IEvent eventObj in baseClass.Events)
                 {
-                    if (eventObj.Name != null && eventObj.Name.GetHashCode() == nameHashCode)
+                    if (eventObj.Name != null && nameComparer.GetHashCode(eventObj.Name) == nameHashCode)
                     {
                         if (String.Compare(eventObj.Name, name,
                             ignoreCase
