@@ -182,10 +182,10 @@ namespace ExpressionEvaluatorSupport
                             if (foundRT != null)
                             {
                                 // A one-dimensional array argument passed to a non-array parameter
-                                // is only handled when the parameter is IEnumerable<T>,
-                                // ICollection<T> or IList<T>; any other parameter type ends the
-                                // update here.
-                                if (foundRT.ArrayCount == 1)
+                                // that is not a type parameter is only handled when the parameter
+                                // is IEnumerable<T>, ICollection<T> or IList<T>; any other
+                                // parameter type ends the update here.
+                                if (foundRT.ArrayCount == 1 && !(parameterType is ITypeParameter))
                                 {
                                     #region check corespondance with IEnumerable<T>/ICollection<T>/IList<T>
 
@@ -541,7 +541,7 @@ namespace ExpressionEvaluatorSupport
                                         // parameter list, e.g. class A<X> : B<X> maps B's 0 to A's
                                         // X.
                                         string gaName = curClassBaseType.GenericArguments[posInBaseMethodGenericArguments].Name;
-                                        int genericTypeTSc = genericTypeTS.Count;
+                                        int genericTypeTSc = genericTypeTS != null ? genericTypeTS.Count : 0;
                                         for (int o = 0; o < genericTypeTSc; o++)
                                         {
                                             if (string.Compare(gaName, genericTypeTS[o].Name, searchForward ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0)

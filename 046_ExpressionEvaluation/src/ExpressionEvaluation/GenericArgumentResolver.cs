@@ -186,10 +186,10 @@ namespace ExpressionEvaluation
                 }
                 else 
                 {
-                    // A one-dimensional array passed to a non-array parameter is matched against
-                    // IEnumerable<T>, ICollection<T> and IList<T> in that order, and the first
-                    // match wins.
-                    if ( expressionReturnType != null && expressionReturnType.ArrayCount == 1 )
+                    // A one-dimensional array passed to a non-array parameter that is not a type
+                    // parameter is matched against IEnumerable<T>, ICollection<T> and IList<T> in
+                    // that order, and the first match wins.
+                    if ( expressionReturnType != null && expressionReturnType.ArrayCount == 1 && !( parameterType is ITypeParameter ) )
                     {
                         IParserService parserService = (IParserService)ServiceManager.Services.GetService( typeof( IParserService ) );
                         using ( ClassHelper classHelper = new ClassHelper( ) )
