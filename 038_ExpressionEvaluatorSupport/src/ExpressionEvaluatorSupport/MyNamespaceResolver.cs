@@ -174,6 +174,8 @@ namespace ExpressionEvaluatorSupport
                         {
                             if (result != null)
                             {
+                                expression.Value = null;
+                                expression.ReturnType = null;
                                 if (ProcessExpressionResult(
                                     result,
                                     namespaceDeclaration,

@@ -137,6 +137,8 @@ namespace ExpressionEvaluation
             {
               if (result != null)
               {
+                ex.Value = null;
+                ex.ReturnType = null;
                 if (DefaultEvaluation(result, nsd, pdecl, inner, result.Value, result.ReturnType, ex, id, name, caseSensitive))
                 {
                   if (ex.Value != null)
