@@ -270,6 +270,8 @@ namespace ExpressionEvaluatorSupport
 			}
 			// from namespace
 			ITypeDeclaration typeDeclaration = type.TypeDeclarations[expression.ProjectFile.FullName];
+			if (typeDeclaration == null)
+				return;
 			INamespace found_namespace = typeDeclaration.NamespaceDeclaration.SearchNamespace(identifierName, caseSensitive);
 			if (found_namespace != null)
 			{
@@ -603,7 +605,7 @@ namespace ExpressionEvaluatorSupport
 							{
 								// The cast throws InvalidCastException if an enclosing type is not
 								// an IClassBase.
-								iClassBase = (IClassBase)parentType.Parent;
+								iClassBase = (IClassBase)parentType;
 								if (iClassBase == null)
 									break;
 							}
