@@ -911,6 +911,10 @@ namespace TalreLio.Refactoring.Commands
                 {
                     return MemberModifiers.Protected;
                 }
+                if ((parentModifier & MemberModifiers.Protected) == MemberModifiers.Protected)
+                {
+                    return MemberModifiers.Protected;
+                }
                 return MemberModifiers.None;
             }
 
