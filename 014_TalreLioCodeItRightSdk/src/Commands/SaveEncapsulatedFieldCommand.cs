@@ -555,6 +555,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
         {
           _needToReInsertFieldOnNextLine = true;
 
+          _fieldRegionToDelete.StartLine = _field.DeclarationIdentifier.Region.StartLine;
           _fieldRegionToDelete.StartColumn = _field.DeclarationIdentifier.Region.StartColumn;
 
           _fieldRegionToDelete.EndLine = fields[_fieldIndex + 1].DeclarationIdentifier.Region.StartLine;

@@ -614,7 +614,7 @@ namespace TalreLio.Refactoring.Commands
 				int startColumn = this.fieldPropertyRegion.StartColumn;
 				if(i != this.localUpdateFieldIndex)
 				{
-					if(localUpdateFieldList[this.localUpdateFieldIndex].
+					if(localUpdateFieldList[i].
 						Region.EndLine != this.projectField.Region.EndLine)
 					{
 						startLine = localUpdateFieldList[i].Region.EndLine;
@@ -941,6 +941,8 @@ namespace TalreLio.Refactoring.Commands
 						localUpdateFieldList[this.localUpdateFieldIndex + 1]))
 					{
 						this.containsPropertyRegion = true;
+						this.fieldPropertyRegion.StartLine = 
+							this.projectField.DeclarationIdentifier.Region.StartLine;
 
 						this.fieldPropertyRegion.StartColumn = 
 							this.projectField.DeclarationIdentifier.Region.StartColumn;

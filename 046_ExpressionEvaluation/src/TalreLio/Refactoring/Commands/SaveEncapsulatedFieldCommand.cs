@@ -710,7 +710,7 @@ namespace TalreLio.Refactoring.Commands
 
 				if (min != currentFieldIndex)
 				{
-					if (fields[currentFieldIndex].Region.EndLine != field.Region.EndLine)
+					if (fields[min].Region.EndLine != field.Region.EndLine)
 					{
 						line = fields[min].Region.EndLine;
 						column = fields[min].Region.EndColumn;
@@ -949,6 +949,7 @@ namespace TalreLio.Refactoring.Commands
 				{
 					writeFieldEndCommentLine = true;
 
+					fieldDeclarationRegionForLineComment.StartLine = field.DeclarationIdentifier.Region.StartLine;
 					fieldDeclarationRegionForLineComment.StartColumn = field.DeclarationIdentifier.Region.StartColumn;
 					fieldDeclarationRegionForLineComment.EndLine = fields[currentFieldIndex + 1].DeclarationIdentifier.
 						Region.StartLine;
