@@ -391,12 +391,12 @@ namespace TalreLio.Refactoring.Commands
                         string param = this.localVariableInitExpressionString;
                         // Call sites get the initializer text as their argument. It is wrapped in
                         // parentheses for the -2 marker and followed by ", " unless the region has
-                        // the -3 marker.
+                        // the -3 marker or is an empty argument region.
                         if (firstRegion.Length == -2)
                             param = "(" + this.localVariableInitExpressionString + ")";
                         else
                             if (regions.Count >= 1)
-                            if (firstRegion.Length != -3)
+                            if (firstRegion.Length != -3 && !(regions.Count == 1 && firstRegion.StartLine == firstRegion.EndLine && firstRegion.StartColumn == firstRegion.EndColumn))
                                 param = param + ", ";
 
                         // The declaration is commented out or deleted only once per file, and only
@@ -519,7 +519,7 @@ namespace TalreLio.Refactoring.Commands
                                 param = "(" + this.localVariableInitExpressionString + ")";
                             else
                                 if (regions.Count >= 1)
-                                if (firstRegion.Length != -3)
+                                if (firstRegion.Length != -3 && !(regions.Count == 1 && firstRegion.StartLine == firstRegion.EndLine && firstRegion.StartColumn == firstRegion.EndColumn))
                                     param = param + ", ";
 
                             if (isProjectFileFromActiveProject && !declVarCommented)

@@ -660,16 +660,16 @@ namespace TalreLio.Refactoring.Commands
                                     int column = memberRegion.StartColumn;
                                     string argumentStr = this.localVariableInitExpressionString;
                                     // Same argument text rules as the saved promotion: -2 wraps
-                                    // the initializer in parentheses, -3 uses it alone, and any
-                                    // other region gets a trailing separator because the argument
-                                    // is always inserted first.
+                                    // the initializer in parentheses, -3 or an empty argument
+                                    // region uses it alone, and any other region gets a trailing
+                                    // separator because the argument is always inserted first.
                                     if (memberRegion.Length == -2)
                                     {
                                         argumentStr = "(" + this.localVariableInitExpressionString + ")";
                                     }
                                     else if (memberRegions.Count >= 1)
                                     {
-                                        if (memberRegion.Length != -3)
+                                        if (memberRegion.Length != -3 && !(memberRegions.Count == 1 && memberRegion.StartLine == memberRegion.EndLine && memberRegion.StartColumn == memberRegion.EndColumn))
                                         {
                                             argumentStr = argumentStr + ", ";
                                         }
@@ -801,7 +801,7 @@ namespace TalreLio.Refactoring.Commands
                             }
                             else if (memberRegions.Count >= 1)
                             {
-                                if (memberRegion.Length != -3)
+                                if (memberRegion.Length != -3 && !(memberRegions.Count == 1 && memberRegion.StartLine == memberRegion.EndLine && memberRegion.StartColumn == memberRegion.EndColumn))
                                 {
                                     argumentStr = argumentStr + ", ";
                                 }
