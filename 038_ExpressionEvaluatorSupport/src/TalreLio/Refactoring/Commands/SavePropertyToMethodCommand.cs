@@ -704,7 +704,7 @@ namespace TalreLio.Refactoring.Commands
             int addedRows = SaveDocumentSyntaxEditorHelper.CountNewLines(newCode) - 2;
 
             SaveDocumentSyntaxEditorHelper.InsertTextAtPosition(document, newCode,
-                this.property.Region.EndLine, this.property.Region.EndColumn);
+                property.Region.EndLine, property.Region.EndColumn);
 
             IRegion propertyRegion = property.DeclarationIdentifier.Region.Clone();
             propertyRegion.StartColumn = 1;

@@ -819,10 +819,9 @@ namespace TalreLio.Refactoring.Commands
             // with the old declaration below.
             int accessorMethodsCodeLinesCount = SaveDocumentSyntaxEditorHelper.CountLineBreaks(accessorMethodsCode) - 2;
 
-            // Inserts at the end of the commanded property's region, not of
-            // identifierCachedProperty; they coincide only when this is the commanded property.
+            // Inserts at the end of the converted property's region.
             SaveDocumentSyntaxEditorHelper.InsertTextAtLineColumn(document, accessorMethodsCode,
-                cachedProperty.Region.EndLine, cachedProperty.Region.EndColumn);
+                identifierCachedProperty.Region.EndLine, identifierCachedProperty.Region.EndColumn);
 
             IRegion deleteRegion = identifierCachedProperty.DeclarationIdentifier.Region.Clone();
             deleteRegion.StartColumn = 1;
