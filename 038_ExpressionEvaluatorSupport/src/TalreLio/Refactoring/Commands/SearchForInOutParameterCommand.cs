@@ -73,6 +73,7 @@ namespace TalreLio.Refactoring.Commands {
 		/// its definition; identifiers that stay unresolved are ignored.
 		/// </summary>
 		public override void Run() {
+			_hasOnlyStaticMembers = true;
 			int count = _identifiersInSelectedRegion.Count;
 			for (int i = 0; i < count; i++) {
 				IIdentifier identifier = _identifiersInSelectedRegion[i];
@@ -202,9 +203,8 @@ namespace TalreLio.Refactoring.Commands {
 			localVariableStatement.StatementType.Equals(StatementType.While))) {
 				isNotAssignment = false;
 			} else {
-				// The cast assumes the declaring statement is a block whenever it is not a loop; a
-				// null statement also reaches this line.
-				IStatement parent = ((IBlock)localVariableStatement).Parent;
+				// A local with no declaring statement has no enclosing loop to check.
+				IStatement parent = localVariableStatement != null ? localVariableStatement.Parent : null;
 				
 				if (parent != null && (parent.StatementType.Equals(StatementType.For) ||
 				parent.StatementType.Equals(StatementType.ForEach) ||
@@ -338,7 +338,7 @@ namespace TalreLio.Refactoring.Commands {
 		}
 		
 		void UpdateHasOnlyStaticMembers(IIdentifier identifier) {
-			// Only ever clears the flag; the field starts false, so nothing here sets it to true.
+			// Only ever clears the flag; Run sets it to true before the identifiers are checked.
 			if (_hasOnlyStaticMembers) {
 				MethodCollection methods = identifier.Definition as MethodCollection;
 				

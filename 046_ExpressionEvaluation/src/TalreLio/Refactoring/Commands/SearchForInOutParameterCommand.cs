@@ -192,6 +192,7 @@ namespace TalreLio.Refactoring.Commands
 			// Each selected identifier is resolved before its Definition is read, because some
 			// identifiers have no definition until ResolveIdentifier looks at the enclosing
 			// expression; identifiers that stay unresolved are skipped.
+			_hasOnlyStaticMembers = true;
 			for (int i = _selectedIdentifiers.Count, k = 0; k < i; ++k)
 			{
 				IIdentifier identifier = _selectedIdentifiers[k];
@@ -569,8 +570,8 @@ namespace TalreLio.Refactoring.Commands
 		}		
 
 		/// <summary>
-		/// The flag is only ever cleared here, never set to true; once any referenced definition is
-		/// non-static, later identifiers are not examined.
+		/// The flag is only ever cleared here; Run sets it to true first. Once any referenced
+		/// definition is non-static, later identifiers are not examined.
 		/// </summary>
 		private void CheckForStaticDefinition(IIdentifier identifier)
 		{
