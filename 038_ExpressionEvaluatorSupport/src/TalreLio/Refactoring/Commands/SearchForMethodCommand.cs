@@ -740,7 +740,7 @@ namespace TalreLio.Refactoring.Commands
 			}
 			else
 			{
-				regions[0] = argumentsExpression.Region;
+				regions[0] = argumentsExpression.Region.Clone();
 				// A length of -3 marks an empty argument list "()" and keeps it apart from the
 				// zero-width -2 marker.
 				regions[0].Length = -3;

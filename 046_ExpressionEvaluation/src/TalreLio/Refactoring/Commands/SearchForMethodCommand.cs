@@ -728,8 +728,8 @@ namespace TalreLio.Refactoring.Commands
             }
             else
             {
-                // With no arguments, the whole expression region stands in for slot 0.
-                declarationRegion[0] = expression.Region;
+                // With no arguments, a copy of the whole expression region stands in for slot 0.
+                declarationRegion[0] = expression.Region.Clone();
                 // some fake identifier region - the search for all
                 // methods with parameter count = 0.
                 declarationRegion[0].Length = -3; 
