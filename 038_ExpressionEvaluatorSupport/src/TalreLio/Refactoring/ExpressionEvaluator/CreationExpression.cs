@@ -153,6 +153,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					expression.Value = clsInterface.SearchInnerType(identifier, isCaseSensitive);
 					if (expression.Value != null) {
 						expression.Identifiers.LastItem.Definition = expression.Value;
+						ComputeConstructor(expression.Value as IClassInterface, expression.InnerExpressions[expression.InnerExpressions.Count - 1]);
 						return;
 					}
 				}

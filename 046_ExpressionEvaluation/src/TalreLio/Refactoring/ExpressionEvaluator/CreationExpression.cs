@@ -187,8 +187,9 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 							if(expression.Value != null)
 							{
 								expression.Identifiers.LastItem.Definition = expression.Value;
-								// Returning here skips constructor selection for inner types, so
-								// EvaluatedConstructor keeps whatever value it had before.
+								EvaluateApplicableMethod(
+									expression.Value as IClassInterface,
+									expression.InnerExpressions[expression.InnerExpressions.Count - 1]);
 								return;	// inner type found
 							}
 						}
