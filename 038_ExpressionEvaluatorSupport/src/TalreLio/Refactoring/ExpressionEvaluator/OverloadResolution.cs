@@ -139,14 +139,15 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					parameterCount--;
 
 				int requiredParameterCount = 0;
+				int receiverOffset = method.Parameters.Count - parameterCount;
 				// Counts the leading non-optional parameters, stopping at the first optional one.
-				while (requiredParameterCount < parameterCount && !method.Parameters[requiredParameterCount].IsOptional)
+				while (requiredParameterCount < parameterCount && !method.Parameters[requiredParameterCount + receiverOffset].IsOptional)
 					requiredParameterCount++;
 
 				if (argumentCount >= requiredParameterCount && argumentCount <= parameterCount)
 					applicableMethods.Add(method);
 				else if (parameterCount > 0)
-					if (method.Parameters[parameterCount - 1].IsParams && argumentCount >= parameterCount - 1)
+					if (method.Parameters[parameterCount - 1 + receiverOffset].IsParams && argumentCount >= parameterCount - 1)
 						applicableMethods.Add(method);
 			}
 
@@ -333,8 +334,8 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 		}
 
 		/// <summary>
-		/// Matches arguments to parameters by position. arguments[p] is read before the optional
-		/// check, so it needs at least parameterCount arguments.
+		/// Matches arguments to parameters by position. A required parameter with no argument
+		/// fails the match.
 		/// </summary>
 		private static bool ParameterEvaluation(ParameterCollection parameters, ExpressionCollection arguments, bool isCaseSensitive)
 		{
@@ -350,7 +351,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				for (int p = 0; p < parameterCount; p++)
 				{
 					parameter = parameters[p];
-					argument = arguments[p];
+					argument = p < argumentCount ? arguments[p] : null;
 					if (parameter.IsOptional && argumentCount <= p)
 					{
 						hasAppliedParameter = true;
@@ -358,6 +359,11 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					else if (parameter.IsParams && parameterCount - 1 <= argumentCount)
 					{
 						hasAppliedParameter = true;
+						break;
+					}
+					else if (argument == null)
+					{
+						hasAppliedParameter = false;
 						break;
 					}
 					else
@@ -409,8 +415,8 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 		}
 
 		/// <summary>
-		/// An indexer is kept only if an out/ref modifier matches or a params parameter is reached.
-		/// Plain by-value parameters leave it unapplied.
+		/// An indexer is kept if an out/ref modifier matches, a params parameter is reached, or a
+		/// plain by-value parameter is reached.
 		/// </summary>
 		private static IndexerCollection ApplicableFunctionIndexers(IndexerCollection indexers, IExpression argumentListExpression)
 		{
@@ -440,6 +446,10 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 						{
 							appliedIndexer = true;
 							break;
+						}
+						else if (!parameter.IsOut && !parameter.IsRef)
+						{
+							appliedIndexer = true;
 						}
 
 					}					

@@ -118,15 +118,16 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				if(method.IsExtension && paramLength > 0)
 					paramLength--;
 				int minLength = 0;
+				int receiverOffset = method.Parameters.Count - paramLength;
 				// minLength counts the leading required parameters, so a later optional parameter
 				// lowers the minimum; for example (a, b, optional c) accepts 2 or 3 arguments.
-				while(minLength < paramLength && !method.Parameters[minLength].IsOptional)
+				while(minLength < paramLength && !method.Parameters[minLength + receiverOffset].IsOptional)
 					minLength++;
 				
 				if(argumentCount >= minLength && argumentCount <= paramLength)
 					applicableMethods.Add(method);
 				else if(paramLength > 0)
-					if(method.Parameters[paramLength - 1].IsParams && argumentCount >= paramLength - 1)
+					if(method.Parameters[paramLength - 1 + receiverOffset].IsParams && argumentCount >= paramLength - 1)
 						applicableMethods.Add(method);
 			}
 			
@@ -302,9 +303,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 			if(paramCount > 0) {
 				for(int i = 0; i < paramCount; i++) {
 					parameter = parameters[i];
-					// Reading arguments[i] before the optional test requires at least as many
-					// arguments as parameters.
-					argument = arguments[i];
+					argument = i < argumentCount ? arguments[i] : null;
 					
 					//parameter is optional, and no other arguments are specified
 					//then skip it and test next parameter
@@ -317,6 +316,12 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					//then skip it and test next method
 					if(parameter.IsParams && paramCount - 1 <= argumentCount) {
 						wasApplicable = true;
+						break;
+					}
+					
+					//a required parameter with no argument does not match
+					if(argument == null) {
+						wasApplicable = false;
 						break;
 					}
 					
@@ -372,8 +377,8 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 				bool found = false;
 				int paramCount = property.Parameters.Count;
 				
-				// Only a ref or out pair, or a params parameter, marks an indexer as found; plain
-				// type-matching parameters do not.
+				// A ref or out pair, a params parameter, or a plain by-value parameter marks an
+				// indexer as found.
 				if(paramCount > 0) {
 					for(int j = 0; j < paramCount; j++) {
 						IParameter parameter = property.Parameters[j];
@@ -386,6 +391,9 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 						else if(parameter.IsParams && paramCount - 1 <= argumentCount) {
 							found = true;
 							break;
+						}
+						else if(!parameter.IsOut && !parameter.IsRef) {
+							found = true;
 						}
 					}
 				}
