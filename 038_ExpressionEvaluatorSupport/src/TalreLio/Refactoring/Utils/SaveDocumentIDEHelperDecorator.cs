@@ -140,7 +140,7 @@ namespace TalreLio.Refactoring.Utils
 
                 if (format)
                 {
-                    ambience.FormatTextDocumentRegion(textDocument, offset, endPoint.Y);
+                    ambience.FormatTextDocumentRegion(textDocument, offset, editPoint.AbsoluteCharOffset);
                 }
             }
             finally
@@ -294,7 +294,7 @@ namespace TalreLio.Refactoring.Utils
                 {
                     textPoint = textDocument.StartPoint as TextPoint;
                     editPoint = textPoint.CreateEditPoint();
-                    editPoint.MoveToLineAndOffset(endPoint.X, endPoint.Y);
+                    editPoint.MoveToLineAndOffset(endPoint.Y, endPoint.X);
                     editPoint.LineUp(1);
                     editPoint.EndOfLine();
                     endPoint.X = editPoint.LineCharOffset;
@@ -322,7 +322,7 @@ namespace TalreLio.Refactoring.Utils
                 {
                     textPoint = textDocument.StartPoint as TextPoint;
                     editPoint = textPoint.CreateEditPoint();
-                    editPoint.MoveToLineAndOffset(beginPoint.X, beginPoint.Y);
+                    editPoint.MoveToLineAndOffset(beginPoint.Y, beginPoint.X);
                     editPoint.LineDown(1);
                     editPoint.StartOfLine();
                     beginPoint.X = editPoint.LineCharOffset;
