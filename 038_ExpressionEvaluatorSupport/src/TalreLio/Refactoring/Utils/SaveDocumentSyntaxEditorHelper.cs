@@ -187,9 +187,9 @@ namespace TalreLio.Refactoring.Utils
             {
                 int teste = index + 1;
 
-                // The first region looked at is keyed by regions[0], not by index + 1, while later
+                // The first region looked at is keyed by regions[index + 1], while later
                 // steps read regions[teste] directly.
-                IRegion scope = regionList[regions[0]];
+                IRegion scope = regionList[regions[teste]];
 
                 while (line == scope.StartLine)
                 {

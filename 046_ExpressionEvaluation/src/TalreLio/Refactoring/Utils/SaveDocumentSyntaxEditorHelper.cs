@@ -167,9 +167,9 @@ namespace TalreLio.Refactoring.Utils
                 if (regionCollection[index + 1].StartLine == line)
                 {
                     int i = index + 1;
-                    // r2 starts from the region at position 0 of the collection rather than the
-                    // one after index; later steps read the collection from index + 1 onward.
-                    IRegion r2 = regionList[regionCollection[0]];
+                    // r2 starts from the region after index; later steps read the collection from
+                    // there onward.
+                    IRegion r2 = regionList[regionCollection[i]];
                     while (line == r2.StartLine)
                     {
                         r2.EndColumn += offset;
