@@ -99,7 +99,7 @@ namespace TalreLio.Refactoring.Utils
 					{
 						// With compilation options present, the import goes on the line after
 						// them; otherwise it goes on line 1.
-						region.StartLine = compilationOptionRegion.EndLine = compilationOptionRegion.EndLine + 1;
+						region.StartLine = compilationOptionRegion.EndLine + 1;
 					}
 					else
 					{

@@ -128,11 +128,8 @@ namespace TalreLio.Refactoring.Utils
 
                         if (compilationRegion != null)
                         {
-                            // This assignment also moves compilationRegion's own EndLine one line
-                            // down, so the shared region object is changed. Example: options
-                            // ending on line 3 give an insertion start of line 4, and EndLine
-                            // becomes 4.
-                            region.StartLine = compilationRegion.EndLine = (compilationRegion.EndLine + 1);
+                            // Options ending on line 3 give an insertion start of line 4.
+                            region.StartLine = compilationRegion.EndLine + 1;
                         }
                         else
                         {
