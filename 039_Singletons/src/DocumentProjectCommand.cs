@@ -263,6 +263,14 @@ namespace Singletons
 										{
 											FileUtilityService.SaveProjectFile(file);
 										}
+										if (myTaskCanceled)
+										{
+											if (this.CancelDocProject(SG_CancelQuestion))
+											{
+												FinishTask();
+												return;
+											}
+										}
 										// Files handled by the resolver skip the compilation-unit
 										// path below.
 										continue;
@@ -277,8 +285,8 @@ namespace Singletons
 							}
 
 							// A cancel raised inside a file makes the per-file method return
-							// early, skipping that file's header. The question is asked only here,
-							// after the file has been saved. Answering no clears the flag and the
+							// early, skipping that file's header. The question is asked only once
+							// the file has been saved. Answering no clears the flag and the
 							// loop goes on with the next file.
 							if (myTaskCanceled)
 							{
