@@ -531,12 +531,14 @@ namespace TalreLio.CodeItRight.Rules.Usage
                         {
                             IExpression identifierExpression = methodCallExpression.FindByType(ExpressionType.MemberAccess);
                             IExpression memberReferenceExpression = methodCallExpression.FindByType(ExpressionType.SimpleName);
-                            // As with Open, any Close or Dispose call counts regardless of which
-                            // object it is called on.
+                            // Unlike Open, a Close or Dispose call counts only when it is called
+                            // on the variable itself.
                             if (identifierExpression != null && memberReferenceExpression != null &&
                                 identifierExpression.Identifiers != null && identifierExpression.Identifiers.Count == 1 &&
                                 methodCallExpression.InnerExpressions.Count == 2 &&
-                                FindInArray(_closeMethods, identifierExpression.Identifiers[0].Name, caseSensitive) != -1)
+                                FindInArray(_closeMethods, identifierExpression.Identifiers[0].Name, caseSensitive) != -1 &&
+                                memberReferenceExpression.Identifiers != null && memberReferenceExpression.Identifiers.Count == 1 &&
+                                CompareStrings(variableName, memberReferenceExpression.Identifiers[0].Name, caseSensitive))
                             {
                                 return true;
                             }
