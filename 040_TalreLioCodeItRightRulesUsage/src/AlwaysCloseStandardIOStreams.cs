@@ -497,6 +497,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
                             if (memberAccessExpression != null && variableTypeExpression != null &&
                                 memberAccessExpression.Identifiers != null && memberAccessExpression.Identifiers.Count == 1 &&
                                 methodExpression.InnerExpressions.Count == 2 &&
+                                variableTypeExpression.Identifiers != null && variableTypeExpression.Identifiers.Count == 1 &&
+                                CompareStrings(variableName, variableTypeExpression.Identifiers[0].Name, caseSensitive) &&
                                 FindInArray(_closeMethods, memberAccessExpression.Identifiers[0].Name, caseSensitive) != -1)
                             {
                                 return true;
