@@ -359,9 +359,9 @@ namespace TalreLio.CodeItRight.Rules.Usage
 				// An If with an Else carries exactly two children: the then-part at index 0 and
 				// the Else at index 1.
 				bool isIfElse = statement.Statements.Count == 2 && statement.Statements[1].StatementType == StatementType.Else;
-				// If the else-part holds statements, the whole If is left alone even when the
-				// then-part is empty, since the If is still needed to guard the else-part.
-				if (isIfElse && statement.Statements[1].Statements.Count > 0)
+				// If the else-part holds statements and the then-part is not empty, the whole If
+				// is left alone.
+				if (isIfElse && statement.Statements[1].Statements.Count > 0 && !IsEmpty(statement.Statements[0]))
 				{
 					return null;
 				}
