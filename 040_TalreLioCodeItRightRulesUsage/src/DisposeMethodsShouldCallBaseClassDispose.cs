@@ -409,8 +409,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
 		/// </returns>
 		private static Boolean HasBaseClassDisposeBoolMethod(ITypeInfo typeInfo)
 		{
-			// Unlike the Dispose() check, any Dispose(Boolean) in a base class counts here, even
-			// an abstract one.
+			// As in the Dispose() check, an abstract Dispose(Boolean) in a base class is not
+			// counted.
 			ITypeInfo[] baseTypes = typeInfo.GetBaseTypes();
 			if (baseTypes != null)
 			{
@@ -420,7 +420,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
 					if (classInfo != null)
 					{
 						IMethodInfo disposeMethod = UsageRuleUtilities.FindDisposeBoolMethod(classInfo);
-						if (disposeMethod != null)
+						if ((disposeMethod != null) && !disposeMethod.IsAbstract)
 						{
 							return true;
 						}
