@@ -163,6 +163,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
 						&& (serializableFields.Length > 0))
 					{
 						// add "GetObjectData" method and add instance fields into serialization process
+						_getObjectDataMethod = null;
 						_options = CorrectOptions.AddGetObjectDataMethod;
 						
 						return true;
