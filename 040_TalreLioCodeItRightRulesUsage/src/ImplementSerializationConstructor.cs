@@ -81,8 +81,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
 			get
 			{
 				// This state is only set by Check when a constructor exists with the wrong
-				// visibility. It is never reset to null here, so a later check on another type
-				// could still see a value left from an earlier violation.
+				// visibility. Check clears it before each type, so it never holds a value left
+				// from an earlier violation.
 				if (_deserializationConstructor != null)
 				{
 					if (_deserializationConstructor.Parent.IsSealed)
@@ -123,6 +123,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
 		public override bool Check(IElementInfo element)
 		{
 			ITypeMembersInfo type = element as ITypeMembersInfo;
+			_deserializationConstructor = null;
 			
 			// Both conditions use IsAssignableFrom, so the ISerializable test also matches types
 			// that only inherit it from a base class. Exception types are left out of this rule.
