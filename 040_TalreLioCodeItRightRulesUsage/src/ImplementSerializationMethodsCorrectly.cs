@@ -430,6 +430,9 @@ namespace TalreLio.CodeItRight.Rules.Usage
                                 }
                             }
                         }
+                        // GetParameters still holds the old list, and the one parameter left
+                        // is a StreamingContext, so there is no type to fix.
+                        return true;
                     }
 
                     IReturnTypeInfo rti = pis[0].ReturnType;
