@@ -352,8 +352,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
 				}
 
 				// Recursion also covers blocks that passed, so nested switches inside cases are
-				// reached. A statement whose Statements is null would fail on .Count here.
-				IStatement inLoopStatement		=	SerachForSwitchWithoutDefault(statement.Statements, language);
+				// reached. A statement whose Statements is null is skipped here.
+				IStatement inLoopStatement		=	statement.Statements != null ? SerachForSwitchWithoutDefault(statement.Statements, language) : null;
 				if(inLoopStatement != null)
 				{
 					return inLoopStatement;
