@@ -640,7 +640,15 @@ namespace Catalog {
                     return global::MemberFlags.UIntPtrType();
 
                 case ElementType.FnPtr: {
+                        byte callConv = source.ReadByte();
+                        if ((callConv & 16) != 0) {
+                            this.ReadCompressedUInt(source);
+                        }
+                        int paramCount = this.ReadCompressedUInt(source);
                         this.ReadTypeSig(source);
+                        for (int i = 0; i < paramCount; i++) {
+                            this.ReadTypeSig(source);
+                        }
                         return global::MemberFlags.IntPtrType();
                     }
 
@@ -800,6 +808,9 @@ namespace Catalog {
         private bool MethodSignatureMatches(IDescriptor method, byte[] signature) {
             ByteSource source = new ByteSource(signature);
             byte header = source.ReadByte();
+            if ((header & 16) != 0) {
+                this.ReadCompressedUInt(source);
+            }
             int parameterCount = this.ReadCompressedUInt(source);
             int callingFlags = (header & 0xF0);
             int callingKind = (header & 0x0F);
@@ -830,8 +841,8 @@ namespace Catalog {
                 return false;
             }
             IMetaGenericType generic = method as IMetaGenericType;
+            IMetaType returnType = this.ReadTypeSig(source);
             if ((generic != null)) {
-                IMetaType returnType = this.ReadTypeSig(source);
                 if ((EmptyMarker.Call(generic.Definition(), returnType) == false)) {
                     return false;
                 }

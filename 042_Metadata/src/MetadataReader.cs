@@ -764,8 +764,20 @@ namespace Metadata
 			case ElementType.UIntPtr:
 				return AttributeKinds.UIntPtrType();
 			case ElementType.FnPtr:
+			{
+				byte callConv = sig.ReadUInt8();
+				if ((callConv & 16) != 0)
+				{
+					this.ReadCompressedUInt(sig);
+				}
+				int paramCount = this.ReadCompressedUInt(sig);
 				this.ReadTypeSignature(sig);
+				for (int i = 0; i < paramCount; i++)
+				{
+					this.ReadTypeSignature(sig);
+				}
 				return AttributeKinds.IntPtrType();
+			}
 			case ElementType.Object:
 				return AttributeKinds.ObjectType();
 			case ElementType.SzArray:
@@ -951,6 +963,10 @@ namespace Metadata
 		{
 			BufferedByteStream reader = new BufferedByteStream(sig);
 			byte b = reader.ReadUInt8();
+			if ((b & 16) != 0)
+			{
+				this.ReadCompressedUInt(reader);
+			}
 			int num = this.ReadCompressedUInt(reader);
 			int num2 = (int)(b & 240);
 			int num3 = (int)(b & 15);
@@ -981,9 +997,9 @@ namespace Metadata
 				return false;
 			}
 			IArchiveGroup group = (object)expected as IArchiveGroup;
+			ITypeInfo returnType = this.ReadTypeSignature(reader);
 			if (group != null)
 			{
-				ITypeInfo returnType = this.ReadTypeSignature(reader);
 				if (!AttributeUtil.Invoke(group.Root(), returnType))
 				{
 					return false;
@@ -1669,9 +1685,9 @@ namespace Metadata
 			{
 				return string.Empty;
 			}
-			SingletonHolder14.Invoke(this.buffer, value);
-			int count = this.ReadCompressedUInt(this.buffer);
-			string result = StringDecoder.Invoke(NameEncoding.Call(), this.buffer.ReadBytes(count));
+			SingletonHolder14.Invoke(br, value);
+			int count = this.ReadCompressedUInt(br);
+			string result = StringDecoder.Invoke(NameEncoding.Call(), br.ReadBytes(count));
 			SingletonHolder14.Invoke(this.buffer, index);
 			return result;
 		}
