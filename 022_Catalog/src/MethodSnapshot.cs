@@ -324,10 +324,10 @@ namespace Catalog
                     if (infos != null && infos.Length != 0)
                     {
                         int l = infos.Length;
-                        // Each argument is named after this member plus its count; with fullName
-                        // "N.M`2" and labels "T", "U" this gives "N.M`2`2.T" and "N.M`2`2.U".
-                        string baseName = this.fullName + "`" +
-                            l.ToString();
+                        // Each argument is named after this member, whose fullName already ends in
+                        // its count; with fullName "N.M`2" and labels "T", "U" this gives "N.M`2.T"
+                        // and "N.M`2.U".
+                        string baseName = this.fullName;
 
                         for (int i = 0; i < l; i++)
                         {

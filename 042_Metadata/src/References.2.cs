@@ -332,10 +332,10 @@ namespace Metadata
                     if (types != null && types.Length > 0)
                     {
                         int gCount = types.Length;
-                        // The prefix is the full name plus a backtick and the argument count, e.g.
-                        // "N.T.M" with 2 arguments gives "N.T.M`2", and each argument is stored as
+                        // The prefix is the full name, which already ends in a backtick and the
+                        // argument count, e.g. "N.T.M`2", and each argument is stored as
                         // "N.T.M`2.TArg".
-                        string targetAssyName = SingletonHolder89.Apply(fullName, "`", IntFormatter.Apply(ref gCount));
+                        string targetAssyName = fullName;
                         for (int i = 0; i < gCount; i++)
                         {
                             // The add result is not used; only the collection side effect matters.
