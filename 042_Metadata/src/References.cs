@@ -47,6 +47,10 @@ namespace Metadata
 			while (offset != num)
 			{
 				int num2 = stream.Read(this.data, (int)offset, (int)(num - offset));
+				if (num2 == 0)
+				{
+					throw new EndOfStreamException();
+				}
 				offset += (long)num2;
 			}
 		}
@@ -250,6 +254,7 @@ namespace Metadata
 
 					if (b2 == 0)
 					{
+						num++;
 						break;
 					}
 
@@ -260,6 +265,7 @@ namespace Metadata
 
 						if (b3 == 0)
 						{
+							num++;
 							break;
 						}
 
@@ -276,7 +282,7 @@ namespace Metadata
 
 							if (b4 == 0)
 							{
-								num++;
+								num += 2;
 								break;
 							}
 
