@@ -317,6 +317,7 @@ namespace TalreLio.References
 
     private void LoadMetadataMetadataReader()
     {
+      _reflectionClasses = null;
       ByteSource peFileReader = null;
       FileStream fileStream = null;
 

@@ -478,6 +478,7 @@ namespace TalreLio.References
 		/// </summary>
 		private void LoadData()
 		{
+			m_reflectionClasses = null;
 			BufferedByteStream data = null;
 			FileStream fileStream = null;
 
@@ -748,6 +749,16 @@ namespace TalreLio.References
                         }
                     }
                 }
+            }
+
+            try
+            {
+                // A moved file is gone already; a failed delete only leaves a temporary file.
+                File.Delete(tempDataFile);
+                File.Delete(tempCacheFile);
+            }
+            catch (Exception)
+            {
             }
         }
 
