@@ -295,7 +295,7 @@ namespace Metadata
                 ITypeInfo[] genericArguments = Source().GetGenericArguments();
                 if (genericArguments.Length > 0)
                 {
-                    this.resolvedType = new SymbolType(genericArguments[this.resolvedType.Level()], symbol.OriginalName());
+                    this.resolvedType = new SymbolType(genericArguments[this.resolvedType.GetUnderlyingType().Level()], symbol.OriginalName());
                 }
             }
             // Parameters are taken from the setter when there is one, otherwise the getter,
