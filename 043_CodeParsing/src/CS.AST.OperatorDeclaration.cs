@@ -224,7 +224,7 @@ namespace CodeParsing
 					// Skips the first of the two split tokens; the shared Step below consumes the
 					// second.
 					CompilationUnitStore.Step();
-					tempOperationName = ">>";
+					tempOperationName = OperatorIdentifier = ">>";
 				}
 			}
 
@@ -333,6 +333,11 @@ namespace CodeParsing
 									break;
 							}
 						}
+					}
+
+					if (tempOperationName == ">>")
+					{
+						tempOutName = "op_RightShift";
 					}
 
 					OperatorIdentifier = tempOutName;
