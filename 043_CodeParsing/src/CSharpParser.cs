@@ -1166,7 +1166,7 @@ namespace CodeParsing
 						IClassBase tp = tpc[j];
 						// Type parameter names are compared ordinally, with case sensitivity set
 						// by the project.
-						if (String.Compare(tp.Name, TypeParameterName, currentProject.CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0)
+						if (String.Compare(tp.Name, TypeParameterName, (currentProject == null || currentProject.CaseSensitive) ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0)
 							return tp as ITypeParameter;
 					}
 				}
