@@ -325,8 +325,9 @@ namespace Parsing
 		}
 
 		/// <summary>
-		/// Parses members until end of file or until the OpenAngle then Dot token pair, then moves
-		/// the reader back to the start of the stopping token so the caller reads it again.
+		/// Parses members until end of file, a closing token, or the OpenAngle then Dot token pair,
+		/// then moves the reader back to the start of the stopping token so the caller reads it
+		/// again.
 		/// </summary>
 		public static void ParseUntilTypeMember(ICompilationUnit parser, IClassInterface typeDeclaration, INamespaceDeclaration namespaceDeclaration)
 		{
@@ -338,6 +339,10 @@ namespace Parsing
 					break;
 				}
 				else if (parser.NextToken.Equals(TokenKinds.OpenAngle) && parser.LookUpToken(1).Equals(TokenKinds.Dot))
+				{
+					break;
+				}
+				else if (parser.NextToken.Equals(TokenKinds.EndOfStatement))
 				{
 					break;
 				}

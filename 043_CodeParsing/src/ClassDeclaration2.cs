@@ -151,9 +151,10 @@ namespace CodeParsing
                 }
             }
             e = Unit.NextToken.Region;
-            member.GetModifiers = Unit.ParseModifier(e);
+            var dm = Unit.ParseModifier(e);
             if (Unit.NextToken.Equals(Token2.ContextualGet))
             {
+                member.GetModifiers = dm;
                 member.GetterRegion = c.Clone();
                 if ((a == true))
                 {
@@ -305,7 +306,8 @@ namespace CodeParsing
         }
         
         /// <summary>
-        /// Parses members until end of file or until Operator11 is directly followed by Operator3.
+        /// Parses members until end of file, a closing token, or until Operator11 is directly
+        /// followed by Operator3.
         /// It then resets the reader to that token's start, so the caller reads it again from the
         /// beginning. At end of file nothing is reset.
         /// </summary>
@@ -317,6 +319,10 @@ namespace CodeParsing
                         && (!a.NextToken.Equals(Token2.Operator11) 
                         || !a.LookUpToken(1).Equals(Token2.Operator3)))
             {
+                if (a.NextToken.Equals(Token2.Punctuation1))
+                {
+                    break;
+                }
                 ParseTypeMember(a, b, c);
                 e = a.NextToken.Type;
             }
