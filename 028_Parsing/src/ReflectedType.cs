@@ -1070,7 +1070,7 @@ namespace Parsing
             {
                 c.WriteStartElement("type");
                 c.WriteAttributeString("api", this.ReflectionName);
-                c.WriteAttributeString("ref", (!(this is IStruct)).ToString());
+                c.WriteAttributeString("ref", (this is IStruct) ? "false" : "true");
                 c.WriteEndElement();
             }
 

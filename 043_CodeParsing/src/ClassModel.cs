@@ -953,7 +953,7 @@ namespace CodeParsing
 				writer.WriteStartElement("type");
 				writer.WriteAttributeString("api", ReflectionName);
 				bool isReference = !(this is IStruct);
-				writer.WriteAttributeString("ref", isReference.ToString());
+				writer.WriteAttributeString("ref", isReference ? "true" : "false");
 				writer.WriteEndElement();
 			}
 			writer.WriteEndElement();
