@@ -425,6 +425,14 @@ namespace Parsing
 		{
 			if(this.BaseClasses != null)
 			{
+				if(hasBaseTypeVisiting == null)
+				{
+					hasBaseTypeVisiting = new HashSet<IClassInterface>();
+				}
+				if(hasBaseTypeVisiting.Contains(this))
+				{
+					return false;
+				}
 				// Without a compilation unit the comparison is case-sensitive.
 				bool caseSensitive = (this.compilationUnit == null || this.compilationUnit.Project.CaseSensitive);
 				for(int i = this.BaseClasses.Count - 1; i >= 0; i--)
@@ -439,12 +447,25 @@ namespace Parsing
 						}
 					}
 					// Each base is searched recursively, so a match anywhere in the inheritance
-					// chain counts; a cycle among base classes would recurse without end.
-					if(this.BaseClasses[i].HasBaseType(type)) return true;
+					// chain counts; a type already being searched is not searched again.
+					bool isBase;
+					hasBaseTypeVisiting.Add(this);
+					try
+					{
+						isBase = this.BaseClasses[i].HasBaseType(type);
+					}
+					finally
+					{
+						hasBaseTypeVisiting.Remove(this);
+					}
+					if(isBase) return true;
 				}
 			}
 			return false;
 		}
+
+		[ThreadStatic]
+		private static HashSet<IClassInterface> hasBaseTypeVisiting;
 		
 		/// <summary>
 		/// Gets the members inherited by this type that it does not declare itself.
@@ -972,11 +993,11 @@ namespace Parsing
 					if(this.declarations.Count > 0)
 					{
 						bool caseSensitive = false;
-						if(this.declarations[0].ProjectFile.Project != null)
+						if(this.declarations[0].ProjectFile != null && this.declarations[0].ProjectFile.Project != null)
 						{
 							caseSensitive = this.declarations[0].ProjectFile.Project.CaseSensitive;
 						}
-						else if(e.TypeDeclarations[0].ProjectFile.Project != null)
+						else if(e.TypeDeclarations != null && e.TypeDeclarations.Count > 0 && e.TypeDeclarations[0].ProjectFile != null && e.TypeDeclarations[0].ProjectFile.Project != null)
 						{
 							caseSensitive = e.TypeDeclarations[0].ProjectFile.Project.CaseSensitive;
 						}

@@ -498,6 +498,14 @@ namespace CodeParsing
 		{
 			if (this.BaseClasses != null)
 			{
+				if (hasBaseTypeVisiting == null)
+				{
+					hasBaseTypeVisiting = new HashSet<IClassInterface>();
+				}
+				if (hasBaseTypeVisiting.Contains(this))
+				{
+					return false;
+				}
 				// With no Unit the comparison stays case sensitive. A project that is not case
 				// sensitive makes the comparison ignore case.
 				bool isProjectFileExistst = true;
@@ -520,7 +528,17 @@ namespace CodeParsing
 
 					// Recurses into each base, so the result is true for any ancestor, not just a
 					// direct base.
-					if (test.HasBaseType(type))
+					bool isBase;
+					hasBaseTypeVisiting.Add(this);
+					try
+					{
+						isBase = test.HasBaseType(type);
+					}
+					finally
+					{
+						hasBaseTypeVisiting.Remove(this);
+					}
+					if (isBase)
 					{
 						return true;
 					}
@@ -528,6 +546,9 @@ namespace CodeParsing
 			}
 			return false;
 		}
+
+		[ThreadStatic]
+		private static HashSet<IClassInterface> hasBaseTypeVisiting;
 
 		#endregion
 
@@ -1022,11 +1043,11 @@ namespace CodeParsing
 				if (this.Declarations.Count > 0)
 				{
 					bool isCaseSensitive = false;
-					if (this.Declarations[0].ProjectFile.Project != null)
+					if (this.Declarations[0].ProjectFile != null && this.Declarations[0].ProjectFile.Project != null)
 					{
 						isCaseSensitive = this.Declarations[0].ProjectFile.Project.CaseSensitive;
 					}
-					else if(other.TypeDeclarations[0].ProjectFile.Project != null)
+					else if(other.TypeDeclarations != null && other.TypeDeclarations.Count > 0 && other.TypeDeclarations[0].ProjectFile != null && other.TypeDeclarations[0].ProjectFile.Project != null)
 					{
 						isCaseSensitive = other.TypeDeclarations[0].ProjectFile.Project.CaseSensitive;
 					}
