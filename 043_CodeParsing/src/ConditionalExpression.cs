@@ -333,7 +333,7 @@ namespace CodeParsing
                 }
                 if (this.value is bool && inner.Value is bool)
                 {
-                    this.value = this.value == inner.Value;
+                    this.value = (bool)this.value != (bool)inner.Value;
                 }
             }
         }
