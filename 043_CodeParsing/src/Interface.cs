@@ -288,6 +288,7 @@ namespace CodeParsing
                 }
                 else if (Unit.Analyzer.Keywords.IsType(id))
                 {
+                    Unit.Step();
                     return;
                 }
                 else
