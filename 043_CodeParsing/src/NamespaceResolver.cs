@@ -503,7 +503,7 @@ namespace CodeParsing
             // "A.B" and then "A", and returns the first declaration of this compilation unit whose
             // full name matches. The unit's own full name is never tried.
             string ns = FullyQualifiedNameValue;
-            int pos   = ns.IndexOf('.');
+            int pos   = ns.LastIndexOf('.');
 
             while (pos >= 0)
             {
@@ -514,7 +514,7 @@ namespace CodeParsing
                     return result;
                 }
 
-                pos = ns.IndexOf('.');
+                pos = ns.LastIndexOf('.');
             }
 
             // If no shorter name matches, this falls back to the parent declaration. When the
