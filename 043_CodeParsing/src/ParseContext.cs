@@ -36,8 +36,8 @@ namespace CodeParsing
 					// line.
 					bool solid = (parsedItem.ParserLocation.BeginLine != parsedItem.ParserLocation.EndLine) ||
 						(parsedItem.Text == commentTest[parsedItem.ParserLocation.BeginLine - 1].Trim());
-					bool nextSolid = (parsedItem.ParserLocation.BeginLine != parsedItem.ParserLocation.EndLine) ||
-						((nextItem != null) ? (nextItem.Text == commentTest[nextItem.ParserLocation.BeginLine - 1].Trim()) : false);
+					bool nextSolid = (nextItem != null) && ((nextItem.ParserLocation.BeginLine != nextItem.ParserLocation.EndLine) ||
+						(nextItem.Text == commentTest[nextItem.ParserLocation.BeginLine - 1].Trim()));
 					if (nextItem != null) {
 						// collect combined comment blocks
 						if (parsedItem.ParserLocation.EndLine + 1 == nextItem.ParserLocation.BeginLine) {
