@@ -1582,8 +1582,9 @@ namespace Parsing
                             // returned, leaving "<?", "<!", "<%" or "</" for the next token.
                             if ("?!%/".IndexOf(this.NextChar(), 0) == -1)
                             {
+                                this.UnGetChar();
+                                this.pendingRetreat = 0;
                                 this.column += shiftAdvance + 1;
-                                this.column += this.pendingAdvance + 1;
                                 this.pendingAdvance = 0;
                                 return new LexToken(TokenKinds.Operator,
                                     CSharpOperatorIdentifier.ShiftLeft, col, line, from,
@@ -2468,7 +2469,10 @@ namespace Parsing
                     // position reached by the single UnGet.
                     if (restore)
                     {
-                        this.RestoreEntityScan(count);
+                        for (int i = 0; i < count; i++)
+                        {
+                            this.reader.GetNext();
+                        }
                     }
                 }
             }

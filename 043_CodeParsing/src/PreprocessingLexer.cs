@@ -2101,7 +2101,7 @@ namespace CodeParsing
 			this.reader.UnGet();
 			// When the pushed-back char is the ';' that ends an entity, the scan walks left over
 			// the entity body; startColumn gets the entity's length when a leading '&' is found,
-			// otherwise keep puts the walked-over chars back.
+			// otherwise keep reads the walked-over chars again.
 			if (this.atLineStart)
 			{
 				if (this.reader.Peek() == ';')
@@ -2109,8 +2109,7 @@ namespace CodeParsing
 					this.reader.UnGet();
 
 					// numsCount starts at 1 for the ';' already stepped over, so
-					// UnGetChars(numsCount) restores the reader to just after the pushed-back
-					// char.
+					// SkipChars(numsCount) restores the reader to the pushed-back char.
 					int numsCount = 1;
 					char ch = ToLowerChar(this.reader.Peek());
 					bool keep = false;
@@ -2239,7 +2238,7 @@ namespace CodeParsing
 					}
 					if (keep)
 					{
-						this.UnGetChars(numsCount);
+						this.SkipChars(numsCount);
 					}
 				}
 			}

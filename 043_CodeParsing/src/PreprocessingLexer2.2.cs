@@ -179,8 +179,9 @@ namespace CodeParsing
                             // characters are pushed back so a lone '<' comes before a tag.
                             if ("?!%/".IndexOf(this.GetCurrentChar(), 0) == -1)
                             {
+                                this.ResetCurrentToken();
+                                this.startColumn = 0;
                                 this.column = this.column + oldskippedChars + 1;
-                                this.column = this.column + this.startLine + 1;
                                 this.startLine = 0;
                                 return new Token(OperatorKind, 31, tokenColumn, tokenLine, startOffset, this.column, this.line,
                                                  this.reader.Offset);
@@ -378,8 +379,8 @@ namespace CodeParsing
 
         /// <summary>
         /// Consumes "![CDATA[", the content, and "]]&gt;". The content is thrown away and only line
-        /// and column are tracked. If the end marker never comes, the loop keeps reading past the
-        /// end of input.
+        /// and column are tracked. If the end marker never comes, the read past the end of input
+        /// throws a ParserException.
         /// </summary>
         private string ReadCData()
         {
@@ -1190,7 +1191,7 @@ namespace CodeParsing
                     // undone, so only the single ';' character is pushed back.
                     if (specialCase)
                     {
-                        UnGetChars(tokenSkipperCount);
+                        SkipChars(tokenSkipperCount);
                     }
                 }
             }
