@@ -252,13 +252,13 @@ namespace CodeParsing
         }
 
         /// <summary>
-        /// Stops at the first null item, not at the end of the chain. For reference types, a chain
+        /// Stops at the first null item or at the end of the chain. For reference types, a chain
         /// holding A, null, B yields only A.
         /// </summary>
         public IEnumerable<TItem> Enumerate()
         {
             var cursor = new ChainCursor(this);
-            while (cursor.Current != null)
+            while (cursor.HasCurrent && cursor.Current != null)
             {
                 yield return cursor.Current;
                 cursor.Advance();
