@@ -105,10 +105,9 @@ namespace CodeParsing
 		/// </summary>
 		public override void WriteInheritedReflectionInfo(TalreLio.CodeObjectModel.Reflection.HelpFileNamingMethod method, XmlWriter writer)
 		{
-			// This writes a full api element with its own end, but
-			// base.WriteInheritedReflectionInfo runs before that end, so the base part nests
-			// inside this element.
-			writer.WriteStartElement("api", ReflectionName);
+			// Only an attribute is written here, so the caller must already have opened the
+			// element it belongs to; the base part is written inside that element.
+			writer.WriteAttributeString("api", ReflectionName);
 			
 			writer.WriteStartElement("apidata");
 			writer.WriteAttributeString("name", Name);
@@ -168,8 +167,8 @@ namespace CodeParsing
 					writer.WriteEndElement(); //returns
 				}
 
-			// Must run before the closing end element, since the base writes the attributes,
-			// member relationships and related topics inside this api element.
+			// The base writes the attributes, member relationships and related topics inside the
+			// caller's element.
 			base.WriteInheritedReflectionInfo(method, writer); // attributes, member relationships, related topics
 		}
 
