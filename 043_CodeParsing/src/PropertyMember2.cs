@@ -70,7 +70,7 @@ namespace CodeParsing
                 {
                     return accessorState == 1 || accessorState == 4;
                 }
-                return IsReadonly;
+                return !(MemberModifiers.WriteOnly == (modifiers & MemberModifiers.WriteOnly));
             }
         }
 
