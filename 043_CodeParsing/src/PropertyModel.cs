@@ -190,8 +190,9 @@ namespace CodeParsing
 				((BinaryWriter)writer).Write(FullyQualifiedNameStore);
 				// Packs modifiers with bit 29 for a getter and bit 30 for a setter; for example
 				// modifiers 5 with both accessors gives 5 + 536870912 + 1073741824. Attributes are
-				// not written here, so the attribute count is not produced by this method.
+				// not written here, so an attribute count of zero follows the flags.
 				InstanceHolder68.Invoke((BinaryWriter)writer, (uint)((uint)modifiers + (CanGet ? (1U << 29) : (0 * (1U << 29))) + (CanSet ? FLAG_HASSET : 0)));
+				InstanceHolder68.Invoke((BinaryWriter)writer, 0U);
 				if (ReturnTypeStore != null)
 				{
 					((TypeReference2)ReturnTypeStore).Serialize10(writer);
