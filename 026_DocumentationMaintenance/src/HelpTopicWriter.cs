@@ -425,13 +425,13 @@ namespace DocumentationMaintenance
     /// <summary>
     /// Raises a trailing numeric suffix after the last underscore, or adds "_1" when there is none.
     /// For example, "Name_3" becomes "Name_4", "Name" becomes "Name_1" and "Name_x" becomes
-    /// "Name_x_1". A leading underscore ("_3") or a trailing one ("Name_") leaves the tag
-    /// unchanged.
+    /// "Name_x_1". A tag whose only underscore leads ("_3") or whose last one trails ("Name_")
+    /// gets "_1" too.
     /// </summary>
     public static string NormalizeTypeSuffix(string tag)
     {
       int lastIndex = tag.LastIndexOf('_');
-      if (lastIndex > 0)
+      if (lastIndex > 0 && lastIndex < tag.Length - 1)
       {
         if (lastIndex < tag.Length - 1)
         {
@@ -450,8 +450,8 @@ namespace DocumentationMaintenance
         }
       }
 
-      // Only a tag with no underscore reaches this branch, so "_1" is never added twice.
-      if (lastIndex == -1)
+      // Any other tag (no underscore, or a last one that leads or trails) gets "_1".
+      else
       {
         tag += "_1";
       }

@@ -1276,7 +1276,7 @@ namespace CodeParsing
         internal string MakeUniqueFileName(string name)
         {
             int index = name.LastIndexOf('_');
-            if (index > 0)
+            if (index > 0 && index < name.Length - 1)
             {
                 if (index < name.Length - 1)
                 {
@@ -1293,7 +1293,7 @@ namespace CodeParsing
                     }
                 }
             }
-            else if (index == -1)
+            else
             {
                 name = name + "_1";
             }

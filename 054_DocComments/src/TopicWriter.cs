@@ -292,7 +292,7 @@ namespace DocComments {
 
         /// <summary>
         /// Examples: "Item_3" becomes "Item_4", "Item_007" becomes "Item_8", "Item_x" becomes
-        /// "Item_x_1" and "Item" becomes "Item_1". "Item_" and "_5" are returned unchanged.
+        /// "Item_x_1" and "Item" becomes "Item_1"; "Item_" and "_5" get "_1" too.
         /// </summary>
         public static string IncrementNameSuffix(string name)
         {
@@ -311,11 +311,7 @@ namespace DocComments {
                 }
                 return (name + "_1");
             }
-            if (num == -1)
-            {
-                name = name + "_1";
-            }
-            return name;
+            return name + "_1";
         }
     }
 }
