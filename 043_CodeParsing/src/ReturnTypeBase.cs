@@ -263,7 +263,7 @@ namespace CodeParsing
 				// "A.N.List" equals "N.List". A name with no dot is compared on Name only.
 				if (this.FullyQualifiedName.IndexOf('.') > 0)
 				{
-					if (returnType.FullyQualifiedName.Contains("." + this.FullyQualifiedName) || this.FullyQualifiedName.Contains("." + returnType.FullyQualifiedName))
+					if (returnType.FullyQualifiedName != null && (returnType.FullyQualifiedName.Contains("." + this.FullyQualifiedName) || this.FullyQualifiedName.Contains("." + returnType.FullyQualifiedName)))
 					{
 						return 0;
 					}
