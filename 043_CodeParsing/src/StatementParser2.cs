@@ -112,13 +112,15 @@ private void HandleIterationFor_1(ParsedStatement foo)
         if(mouse.Analyzer.Keywords.IsType(
             (int)mouse.NextToken.Value))
         {
-            // When the type keyword is followed by this token, an expression list is parsed first
-            // and then the declaration parse still runs.
+            // When the type keyword is followed by this token, an expression list is parsed
+            // instead of a declaration.
             if(mouse.LookUpToken(1).Equals(
                 Token2.Punctuation6))
             {
                 foo.ParseExpressionList();
             }
+            else
+            {
 
             // The region is captured before the type is parsed, because ParseTypeName advances
             // past the tokens that the region must start at.
@@ -129,6 +131,7 @@ private void HandleIterationFor_1(ParsedStatement foo)
             ((ReturnTypeParser)rtExp).ParseTypeName(mouse);
 
             foo.ParseVariableDeclarators(exprRegion,rtExp);
+            }
         }
         else if(mouse.NextToken.Equals(Token2.Keyword52))
         {
