@@ -184,10 +184,9 @@ namespace CodeParsing
 							// activation is released right away.
 							int iret = Marshal.Release(pv);  
 							
-							string clrVersion = Environment.Version.ToString();
-							// The runtime is requested by major version only. For example,
-							// "4.0.30319.42000" becomes "v4".
-							clrVersion = "v" + clrVersion.Substring(0,clrVersion.IndexOf('.'));
+							// The runtime is requested by its full installed version string, for
+							// example "v4.0.30319".
+							string clrVersion = RuntimeEnvironment.GetSystemVersion();
 							pv = IntPtr.Zero;
 							
 							hResult = metaHost.GetRuntime(clrVersion, ref IID_ICLRRuntimeInfo, out pv);
