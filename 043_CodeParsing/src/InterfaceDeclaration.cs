@@ -100,12 +100,12 @@ namespace CodeParsing
 
 			// Accessors can have modifiers like: [protected] get; (new in C#3.0)
 			ModifierRegion = Unit.NextToken.Region;
-			// This replaces the GetModifiers value read before the setter. The result is whatever
-			// modifier text stands before the third accessor slot, even when no get follows it.
-			member.GetModifiers = Unit.ParseModifier(ModifierRegion);
+			// These replace the GetModifiers value read before the setter only when a get follows.
+			MemberModifiers thirdSlotModifiers = Unit.ParseModifier(ModifierRegion);
 			
 			if (Unit.NextToken.Equals(Token2.ContextualGet))
 			{
+				member.GetModifiers = thirdSlotModifiers;
 				member.GetterRegion = region1.Clone();
 				// GetterRegion has already been overwritten before this throws, so the member
 				// keeps the region of the duplicate get.

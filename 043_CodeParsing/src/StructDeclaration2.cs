@@ -139,10 +139,11 @@ namespace CodeParsing
             }
 
             id = Unit.NextToken.Region;
-            member.GetModifiers = Unit.ParseModifier(id);
+            var thirdSlotModifiers = Unit.ParseModifier(id);
 
             if (Unit.NextToken.Equals(Token2.ContextualGet))
             {
+                member.GetModifiers = thirdSlotModifiers;
                 member.GetterRegion = firstItemRegion.Clone();
 
                 // A getter in the third slot is rejected only when the first slot already held
