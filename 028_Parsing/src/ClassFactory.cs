@@ -238,8 +238,8 @@ namespace Parsing
 		
 		
         /// <summary>
-        /// Unlike the other factories, this one checks only the parser service and not the unit's
-        /// types table before creating a declaration.
+        /// The parser service is consulted first for an existing declaration, then the unit's
+        /// types table.
         /// </summary>
         public static InterfaceDeclaration3 CreateStruct( TalreLio.CodeObjectModel.Reflection.IRegion region, TalreLio.CodeObjectModel.Reflection.INamespaceDeclaration namespaceDeclaration, TalreLio.CodeObjectModel.Reflection.IType parentType, TalreLio.CodeObjectModel.Reflection.ICompilationUnit compilationUnit, TalreLio.CodeObjectModel.Reflection.AttributeSectionCollection attributes, TalreLio.CodeObjectModel.Reflection.MemberModifiers modifiers, TalreLio.CodeObjectModel.Reflection.IRegion bodyRegion )
         {
@@ -255,6 +255,10 @@ namespace Parsing
             }
             
             InterfaceDeclaration3 existing = ( (IParserService)ServiceManager.Services.GetService( typeof( IParserService ) ) ).GetClass( compilationUnit.Project != null ? compilationUnit.Project.Name : null, declaration.FullyQualifiedName, caseSensitive ) as InterfaceDeclaration3;
+            if( existing == null )
+            {
+                existing = compilationUnit.TypesTable.SearchByFullName( declaration.FullyQualifiedName, caseSensitive ) as InterfaceDeclaration3;
+            }
             if( existing != null )
             {
                 existing.AddPartialDeclaration(

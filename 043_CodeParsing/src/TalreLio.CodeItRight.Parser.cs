@@ -129,7 +129,7 @@ namespace CodeParsing
         }
 
         /// <summary>
-        /// Only the parser service is consulted for an existing declaration here, not the unit's
+        /// The parser service is consulted first for an existing declaration, then the unit's
         /// types table.
         /// </summary>
         public static InterfaceDeclaration3 CreateStruct(IRegion region, INamespaceDeclaration namespaceDeclaration, IType parent, ICompilationUnit unit, AttributeSectionCollection attributes, MemberModifiers modifiers, IRegion bodyRegion)
@@ -147,6 +147,10 @@ namespace CodeParsing
             InterfaceDeclaration3 existing = parserService.GetClass(
                 unit.Project != null ? unit.Project.Name : null, declaration.FullyQualifiedName,
                 caseSensitive) as InterfaceDeclaration3;
+
+            if (existing == null)
+                existing = unit.TypesTable.SearchByFullName(
+                    declaration.FullyQualifiedName, caseSensitive) as InterfaceDeclaration3;
 
             if (existing != null)
             {
