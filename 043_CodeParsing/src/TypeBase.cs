@@ -413,7 +413,7 @@ namespace CodeParsing
 
 			if (includeParent)
 			{
-				if (Parent is ClassModelBase parent)
+				if (typeParameters is ClassModelBase parent)
 				{
 					var member = parent.GetTypeParameterIndex(this);
 					if (String.IsNullOrEmpty(member) == false)
