@@ -47,8 +47,8 @@ namespace Parsing
             else
                 this._name = string.Empty;
 
-            // With no region on the current token the region stays unset, and the Clone below
-            // needs one.
+            // With no region on the current token the region stays unset, and the statement
+            // below then keeps its start.
             if (parser.NextToken.Region != null)
                 this._region = parser.NextToken.Region.Clone();
 
@@ -65,9 +65,9 @@ namespace Parsing
                 returnType.DeclarationIdentifiers.Count > 0)
                 endRegion = returnType.DeclarationIdentifiers.FirstItem.Region;
             else
-                endRegion = this._region.Clone();
+                endRegion = this._region != null ? this._region.Clone() : null;
 
-            if (adjustRegion && type != null)
+            if (adjustRegion && type != null && endRegion != null)
             {
                 // For, foreach and declare-variable statements keep their own start; any other
                 // statement is widened to begin at the type.

@@ -56,11 +56,11 @@ namespace CodeParsing
 			if ( this.StatementBody != null && this.TypeReference != null && this.TypeReference.DeclarationIdentifiers != null && this.TypeReference.DeclarationIdentifiers.Count > 0 )
 				statementRegion = this.TypeReference.DeclarationIdentifiers.FirstItem.Region;
 			else
-				statementRegion = SourceRegion.Clone();
+				statementRegion = SourceRegion != null ? SourceRegion.Clone() : null;
         
             // Try, catch and type-declaration statements keep their own start position. Only the
             // start line and column move; the end of the region is left as it is.
-            if ( isAdjustRegion )
+            if ( isAdjustRegion && statementRegion != null )
 			if ( this.StatementBody.StatementType != StatementType.Try &&
 				 this.StatementBody.StatementType != StatementType.Catch &&
 				 this.StatementBody.StatementType != StatementType.TypeDeclaration )
