@@ -389,8 +389,7 @@ namespace Parsing
 							keyName	= ResolveNamespaceOrTypeFullName(identifierCollection, true);
 
 							// Alias form. The left-hand identifiers are marked as an assignment,
-							// and the target name is resolved without collecting its own
-							// identifiers. The collection added below is therefore always empty.
+							// and the target name's identifiers are collected and added below.
 							if(this.NextToken.Equals(LexToken.Equal))
 							{// Imports Alias = NamespaceName.TypeName
 								this.Step(LexToken.Equal);
@@ -398,7 +397,7 @@ namespace Parsing
 								identifierCollection.SetIdentifierType(IdentifierType.Assignment);
 
 								IdentifierCollection assignIdentifierCollection		= new IdentifierCollection();
-								UsingMember assignUsingMember			= new UsingMember(currentUsing, ResolveNamespaceOrTypeFullName(null, true), keyName);
+								UsingMember assignUsingMember			= new UsingMember(currentUsing, ResolveNamespaceOrTypeFullName(assignIdentifierCollection, true), keyName);
 
 								assignIdentifierCollection.SetIdentifierParent(assignUsingMember);
 								assignIdentifierCollection.SetIdentifierType(IdentifierType.Reference);

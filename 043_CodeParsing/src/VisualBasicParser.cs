@@ -323,7 +323,7 @@ namespace CodeParsing
 								// In "Imports A = B" the alias name was parsed first into
 								// usingValue. The target is resolved here and registered under the
 								// alias name.
-								UsingMember aliasMember = new UsingMember(result, ResolveNamespaceOrTypeFullName(null, true), usingValue);
+								UsingMember aliasMember = new UsingMember(result, ResolveNamespaceOrTypeFullName(aliasIdentifiers, true), usingValue);
 								aliasIdentifiers.SetIdentifierParent(aliasMember);
 								aliasIdentifiers.SetIdentifierType(IdentifierType.Namespace);
 								aliasMember.DeclarationIdentifiers.AddRange(aliasIdentifiers);
