@@ -378,18 +378,23 @@ namespace CodeParsing
 			Point[] result = null;
 			if (contentReader != null)
 			{
-				// Each Point holds (line length, start offset). Offsets assume every line ends in
-				// Environment.NewLine, e.g. with "\r\n" lines of length 3 and 5 start at 0 and 5.
+				// Each Point holds (line length, start offset). Offsets follow each line's actual
+				// terminator, e.g. with "\r\n" lines of length 3 and 5 start at 0 and 5.
 				ArrayList arrayList = new ArrayList(10000);
-				string line = string.Empty;
-				int newLineLength = Environment.NewLine.Length;
+				string text = contentReader.ReadToEnd();
+				char[] lineEnds = new char[] { '\r', '\n' };
 				int offset = 0;
-				while ((line = contentReader.ReadLine()) != null)
+				while (offset < text.Length)
 				{
-					int lineLength = line.Length;
+					int end = text.IndexOfAny(lineEnds, offset);
+					int lineLength = ((end < 0) ? text.Length : end) - offset;
 					Point value = new Point(lineLength, offset);
 					arrayList.Add(value);
-					offset += lineLength + newLineLength;
+					if (end < 0)
+					{
+						break;
+					}
+					offset = end + ((text[end] == '\r' && end + 1 < text.Length && text[end + 1] == '\n') ? 2 : 1);
 				}
 				result = new Point[arrayList.Count];
 				arrayList.CopyTo(result);
