@@ -238,7 +238,7 @@ namespace TalreLio.CodeItRight.Rules.CodingStyle
 
 					// find one issue per line
 					if (check && statement.Region != null && statements[index - 1].Region != null &&
-						statement.Region.EndLine == statements[index - 1].Region.StartLine)
+						statement.Region.StartLine == statements[index - 1].Region.EndLine)
 					{
 						return statement;
 					}
