@@ -30,6 +30,9 @@ namespace ExpressionEvaluation
 				ArrayList list = (ArrayList)returnValue;
 				for ( int i = 0; i < list.Count; ++i ) {
 					ExpressionResult result = list[i] as ExpressionResult;
+					if ( result == null ) {
+						continue;
+					}
 					result.Set();
 					try {
 						if ( result != null ) {
