@@ -128,6 +128,8 @@ namespace ExpressionEvaluation
                                         null, parserService.MethodGenericArguments[invoExpression], ignoreAccessibilityRules);
                                     if (returnType != null)
                                         returnType = UpdateLambdaParameters(returnType, anonymousMethod, ignoreAccessibilityRules);
+                                    if (returnType == null)
+                                        return;
                                     IType parentType = expression.ParentType;
                                     ITypeDeclaration decl = parentType.TypeDeclarations[expression.ProjectFile.FullName];
                                     expression.Value = returnType.FindType(decl, method, ignoreAccessibilityRules, false);
