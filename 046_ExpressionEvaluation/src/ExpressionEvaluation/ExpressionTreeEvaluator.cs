@@ -60,7 +60,7 @@ namespace ExpressionEvaluation
 							Evaluate(expression.InnerExpressions[j], memberScope);
 						}
 						IParserService parser = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
-						expression.Value = parser.GetSystemClass("System.Boolean", true);
+						innerExpression.Value = parser.GetSystemClass("System.Boolean", true);
 						break;
 					
 					default:
@@ -71,8 +71,8 @@ namespace ExpressionEvaluation
 						break;
 				}
 			}
-			// This runs after the loop and replaces any value set by a case above, including the
-			// Boolean from a comparison.
+			// This runs after the loop and takes the first inner expression's value and type, so a
+			// comparison's Boolean type carries up to this expression.
 			if (count > 0) {
 				expression.Value = expression.InnerExpressions[0].Value;
 				expression.ReturnType = expression.InnerExpressions[0].ReturnType;
