@@ -553,7 +553,7 @@ namespace ExpressionEvaluation
                                         IReturnType currentReturnType = basc.GenericArguments[ ret ];
 									
                                         string retStr = currentReturnType.Name;
-                                        for ( int ii = types.Count, iii = 0; iii < ii; iii++ )
+                                        for ( int ii = types != null ? types.Count : 0, iii = 0; iii < ii; iii++ )
                                             if ( String.Compare( retStr, types[ iii ].Name, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal ) == 0 )
 							                    return iii;
 							
