@@ -60,7 +60,7 @@ namespace ExpressionEvaluation {
               nsDeclaration = typeDeclaration.Unit.NamespaceDeclarations[0];
               // resolve identifier to a namespace declaration (import)
               if (IdentifierResolver.TryResolveUsingAlias(nsDeclaration, ident, findInCodeOnly)) {
-                break;
+                continue;
               }
               else {
                 if (typeDeclaration.NamespaceDeclaration != null) {
@@ -68,7 +68,7 @@ namespace ExpressionEvaluation {
                   // first one, so the same declaration is not searched twice.
                   if (nsDeclaration != typeDeclaration.NamespaceDeclaration) {
                     if (IdentifierResolver.TryResolveUsingAlias(typeDeclaration.NamespaceDeclaration, ident, findInCodeOnly)) {
-                      break;
+                      continue;
                     }
                   }
                 }
@@ -329,6 +329,9 @@ namespace ExpressionEvaluation {
           if (separator is IPropertyBase) {
             ownerTypeDeclaration = ((IPropertyBase)separator).Parent.TypeDeclarations[member_owner_projectFile.FullName];
           }
+          else if (separator is IField) {
+            ownerTypeDeclaration = ((IField)separator).Parent.TypeDeclarations[member_owner_projectFile.FullName];
+          }
           else {
             ownerTypeDeclaration = ((ILocalVariable)separator).Parent.Parent.TypeDeclarations[member_owner_projectFile.FullName];
           }
@@ -379,7 +382,7 @@ namespace ExpressionEvaluation {
             if (result != null) {
               break;
             }
-            outer_class = (IClassBase)outer_type.Parent;
+            outer_class = outer_type as IClassBase;
           }
         }
       }
