@@ -58,9 +58,8 @@ namespace ExpressionEvaluation
 
 					parserService.UpdateBaseClasses(parentClass, isCaseSensitive);
 
-					// When BaseClasses is null the check passes, and the indexing on the next line
-					// then throws.
-					if(parentClass.BaseClasses != null && parentClass.BaseClasses.Count == 0)
+					// Without any base class there is nothing to search.
+					if(parentClass.BaseClasses == null || parentClass.BaseClasses.Count == 0)
 						return;
 
 					searchType = parentClass.BaseClasses[0];
@@ -237,7 +236,7 @@ namespace ExpressionEvaluation
 
 			// Without identifiers this is a base-constructor reference such as "base(...)" or
 			// "MyBase.New".
-			if(expression.Identifiers.Count == 0)
+			if(expression.Identifiers != null && expression.Identifiers.Count == 0)
 			{
 				if(expression.ProjectFile.Project.Language == ProjectLanguage.VisualBasic)
 				{
@@ -254,7 +253,7 @@ namespace ExpressionEvaluation
 
 						parserService.UpdateBaseClasses(parentClass, isCaseSensitive);
 
-						if(parentClass.BaseClasses != null && parentClass.BaseClasses.Count == 0)
+						if(parentClass.BaseClasses == null || parentClass.BaseClasses.Count == 0)
 							return;
 
 						baseClass = GetBaseClass(parentClass);
@@ -269,6 +268,9 @@ namespace ExpressionEvaluation
 							while(expression.Value == null && baseClass.BaseClasses.Count > 0)
 							{
 								baseClass = GetBaseClass(baseClass);
+
+								if(baseClass == null)
+									break;
 
 								expression.Value = MemberResolver.FindMember(baseClass,
 									baseClass is ISystemClass ? ConstructorName : baseClass.Name, isCaseSensitive);
@@ -289,7 +291,7 @@ namespace ExpressionEvaluation
 		///<param name="classInterface">The class interface.</param>
 		private static IClassInterface GetBaseClass(IClassInterface classInterface)
 		{
-			// If no base is a class, index equals count and the indexer is read one past the end.
+			// If no base is a class, null is returned.
 			ClassCollection baseClasses = classInterface.BaseClasses;
 			int count = baseClasses.Count;
 			int index = 0;
@@ -300,7 +302,7 @@ namespace ExpressionEvaluation
 					break;
 			}
 
-			return baseClasses[index];
+			return index < count ? baseClasses[index] : null;
 		}
 	}
 }
