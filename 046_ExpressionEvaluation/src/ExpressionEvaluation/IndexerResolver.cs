@@ -59,10 +59,13 @@ namespace ExpressionEvaluation {
       }
 
       enumerator = lookup.GetEnumerator();
-      bool hasEntry = enumerator.MoveNext();
-      DictionaryEntry entry = enumerator.Entry;
-      IndexerCollection found = (IndexerCollection)entry.Value;
-      return found[0];
+      while (enumerator.MoveNext()) {
+        IndexerCollection found = enumerator.Value as IndexerCollection;
+        if (found != null && found.Count > 0) {
+          return found[0];
+        }
+      }
+      return null;
     }
     #endregion
 
