@@ -912,7 +912,8 @@ namespace ExpressionEvaluation
 							// The hash of the name is compared first as a cheap filter, and only
 							// names with an equal hash reach the full string comparison. The same
 							// hash-then-compare pattern is used for every member kind in
-							// BaseInternalGetClassMemberInType.
+							// BaseInternalGetClassMemberInType, which skips the hash when case is
+							// ignored.
 							if (iTypename.GetHashCode() == @validateCode)
 							{
 								if (string.Compare(iTypename, typename, CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0)
@@ -999,7 +1000,7 @@ namespace ExpressionEvaluation
 					string tcName = constant.Name;
 					if (tcName != null)
 					{
-						if (tcName.GetHashCode() == name)
+						if (!CaseSensitive || tcName.GetHashCode() == name)
 						{
 							if (string.Compare(tcName, memberName , CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase ) == 0)
 							{
@@ -1027,7 +1028,7 @@ namespace ExpressionEvaluation
 						string fName = field.Name;
 						if (fName != null)
 						{
-							if (fName.GetHashCode() == name)
+							if (!CaseSensitive || fName.GetHashCode() == name)
 							{
 								if (string.Compare(fName, memberName , CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0)
 								{
@@ -1054,7 +1055,7 @@ namespace ExpressionEvaluation
 					string name1 = method.GetMethodName(project);
 					if (name1 != null)
 					{
-						if (name1.GetHashCode() == name)
+						if (!CaseSensitive || name1.GetHashCode() == name)
 						{
 							if (string.Compare(name1, memberName , CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0)
 							{
@@ -1080,7 +1081,7 @@ namespace ExpressionEvaluation
 						string pName = property.Name;
 						if (pName != null)
 						{
-							if (pName.GetHashCode() == name)
+							if (!CaseSensitive || pName.GetHashCode() == name)
 							{
 								if (string.Compare(pName, memberName , CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0)
 								{
@@ -1106,7 +1107,7 @@ namespace ExpressionEvaluation
 					string name1 = op.Name;
 					if (name1 != null)
 					{
-						if (name1.GetHashCode() == name)
+						if (!CaseSensitive || name1.GetHashCode() == name)
 						{
 							if (string.Compare(name1, memberName , CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase ) == 0)
 							{
@@ -1130,7 +1131,7 @@ namespace ExpressionEvaluation
 					string name1 = evt.Name;
 					if (name1 != null)
 					{
-						if (name1.GetHashCode() == name)
+						if (!CaseSensitive || name1.GetHashCode() == name)
 						{
 							if (string.Compare(name1, memberName , CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase ) == 0)
 							{
