@@ -665,7 +665,7 @@ namespace ExpressionEvaluation
         {
           if (em.Parent != null)
           {
-            if (em.Parent.TypeDeclarations != null)
+            if (em.Parent.TypeDeclarations != null && em.ProjectFile != null)
             {
               identifierDeclaration = em.Parent.TypeDeclarations[em.ProjectFile.FullName];
             }
