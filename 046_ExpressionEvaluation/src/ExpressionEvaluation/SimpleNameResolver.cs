@@ -308,6 +308,8 @@ namespace ExpressionEvaluation
             }
 
             ITypeDeclaration ntd = thisType.TypeDeclarations[exp.ProjectFile.FullName];
+            if (ntd == null)
+                return;
             INamespace foundNamespace = ntd.NamespaceDeclaration.SearchNamespace(name, ignoreCase);
             if (foundNamespace != null)
                 expResults.Add(new ExpressionResult(exp, iden, foundNamespace));
@@ -439,7 +441,7 @@ namespace ExpressionEvaluation
                                     IReturnType delegateType = FindDelegateReturnType(localParentTypeDecln, thisMember, parentReturnType, ignoreCase);
                                     if (paramIndex >= 0 && delegateType != null)
                                     {
-                                        if (paramIndex < delegateType.GenericArguments.Count)
+                                        if (delegateType.GenericArguments != null && paramIndex < delegateType.GenericArguments.Count)
                                         {
                                             IReturnType argType = delegateType.GenericArguments[paramIndex];
                                             if (argType != null)
@@ -585,7 +587,7 @@ namespace ExpressionEvaluation
                             if (foundMember != null)
                                 break;
 
-                            cb = (IClassBase)parentType.Parent;
+                            cb = parentType as IClassBase;
                             if (cb == null)
                                 break;
                         }
@@ -998,6 +1000,11 @@ namespace ExpressionEvaluation
 
                                         if (elementReturnType != null)
                                             elementType = elementReturnType.FindType(tDecl, enumeratorMethod, ignoreCase, false);
+                                        else if (currentProperty.ReturnType != null)
+                                        {
+                                            elementReturnType = currentProperty.ReturnType;
+                                            elementType = elementReturnType.FindType(tDecl, currentProperty, ignoreCase, false);
+                                        }
 
                                         ExpressionResult result = new ExpressionResult(exp, exp.Identifiers.LastItem, elementType, elementType, elementReturnType);
                                         results.Add(result);
@@ -1045,7 +1052,7 @@ namespace ExpressionEvaluation
                                     break;
                             }
 
-                            if (foundType != null)
+                            if (foundType != null && foundType == ienum2int)
                             {
                                 // found IEnumerable<>
                                 if (implement.GenericArguments != null)
@@ -1096,7 +1103,7 @@ namespace ExpressionEvaluation
                                 int tempResult = GetCreateQueryArgPosition(method, foundType, ignoreCase);
                                 if (tempResult >= 0)
                                 {
-                                    if (implement.GenericArguments != null)
+                                    if (implement.GenericArguments != null && classParams != null)
                                     {
                                         IReturnType atArg = implement.GenericArguments[tempResult];
                                         string toFind = atArg.Name;
