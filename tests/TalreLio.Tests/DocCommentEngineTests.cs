@@ -115,6 +115,7 @@ namespace TalreLio.Tests
             var c = Load();
             Assert.Throws<InvalidVersionException>(() => c.SetXmlText("<GhostDoc formatVersion=\"2.0\" />"));
             Assert.Throws<InvalidTagException>(() => c.SetXmlText("<GhostDoc formatVersion=\"1.9\"><OfTheWords><Bogus /></OfTheWords></GhostDoc>"));
+            Assert.Throws<InvalidTagException>(() => c.SetXmlText("<Settings />"));
             Assert.Contains("name", c.OfTheWords.Cast<string>());
             Assert.Equal(9, c.MethodRules.Count);
         }
@@ -139,6 +140,11 @@ namespace TalreLio.Tests
             Assert.IsType<MethodDefaultRule>(target.MethodRules[8]);
             var args = Method(target, "ReadCustomerName", "string", new ParameterRuleArgs[0]);
             Assert.Equal("The customer name.", ((MethodRule)target.MethodRules[8]).GetReturnsTagText(args));
+
+            items = new ImportItemList();
+            items.Add(new ImportItem(sourceRule, ImportItemType.ModifiedSourceRule, ImportItemAction.Update));
+            new ConfigurationImporter().Import(source, target, items);
+            Assert.IsType<MethodDefaultRule>(target.MethodRules[8]);
         }
     }
 }
