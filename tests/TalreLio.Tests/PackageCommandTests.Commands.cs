@@ -34,6 +34,21 @@ namespace TalreLio.Tests
             });
         }
 
+        // The summary template's values (a solution name, a rule title) come out HTML encoded; its literal markup does not.
+        [Fact]
+        public void TheSummaryTemplateEncodesTheValuesItWrites()
+        {
+            var page = new SummaryPage();
+            page.WriteLiteral("<h2>");
+            page.Write("A<b>&C");
+            Assert.Equal("<h2>A&lt;b&gt;&amp;C", page.Buffer.ToString());
+        }
+
+        private sealed class SummaryPage : DashboardTabUserControl.TemplateBase
+        {
+            public override void Execute() { }
+        }
+
         [Fact]
         public void ReportBugSuggestEditAndProjectAnalysisAreRegisteredAndRun()
         {
