@@ -119,6 +119,17 @@ namespace TalreLio.Tests.Refactoring
         }
 
         [Fact]
+        public void ANameOfTheOutermostTypeResolvesInATypeNestedTwoDeep()
+        {
+            IProjectFile nest;
+            ICompilationUnit unit = harness.Parse("Nest.cs", "class Outer\n{\n    static int x;\n    class Mid\n    {\n        class Inner\n        {\n            int M() { return x; }\n        }\n    }\n}\n", ProjectLanguage.CSharp, out nest);
+            var types = Enumerable.Range(0, unit.TypesTable.Count).Select(i => (IClassInterface)unit.TypesTable[i]).ToArray();
+            IExpression use = Expressions(types.Single(t => t.Name == "Inner").Methods[0].Block.Statements).First(e => e.Identifiers.Count == 1 && e.Identifiers[0].Name == "x");
+            var service = (IExpressionEvaluatorService)ServiceManager.Services.GetService(typeof(IExpressionEvaluatorService));
+            Assert.Same(types.Single(t => t.Name == "Outer").Fields[0], service.ResolveIdentifierDefinition(use.Identifiers[0], use));
+        }
+
+        [Fact]
         public void FindReferencesListsEachUseOfAFieldAndOfAVariable()
         {
             var service = (IExpressionEvaluatorService)ServiceManager.Services.GetService(typeof(IExpressionEvaluatorService));
