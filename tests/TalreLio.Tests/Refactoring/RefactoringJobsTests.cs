@@ -275,6 +275,24 @@ namespace TalreLio.Tests.Refactoring
             Assert.DoesNotContain("count = total;", text);
         }
 
+        // Encapsulate Field of a middle declarator whose previous one ends on an earlier line: only "count, " goes.
+        [Fact]
+        public void EncapsulateFieldOfAMiddleDeclaratorKeepsItsNeighbours()
+        {
+            IProjectFile row;
+            ICompilationUnit unit = harness.Parse("Widget.cs", "namespace Sample\n{\n    public class Row\n    {\n        public int first,\n            count, last;\n    }\n}\n", ProjectLanguage.CSharp, out row);
+            OpenInIde();
+            var type = (IClassInterface)unit.TypesTable[0];
+            IField count = type.Fields[1];
+            bool refOut;
+            IVirtualProperty property = parser.CreateVirtualProperty(row, type, MemberModifiers.Public, count.ReturnType, "Count", 4);
+            new SaveEncapsulatedFieldCommand(count, property, true, RefactoringWrapper.RunSearchForMemberCommand(count, null, false, true, true, out refOut)).Run();
+            dte.Documents.SaveAll();
+
+            string text = System.IO.File.ReadAllText(row.FullName);
+            Assert.True(text.Contains("public int first,\n            last;"), text);
+        }
+
         // The rules' property to methods (IPropertyInfo.ConvertToMethods) on a read-only property (a struct's readonly one,
         // Widget.cs parsed anew with it): the Get method is neither readonly nor virtual.
         [Fact]
