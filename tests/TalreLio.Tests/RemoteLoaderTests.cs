@@ -149,6 +149,20 @@ namespace TalreLio.Tests
             }
         }
 
+        // The same loader then reads a file that is no assembly: the first one's types are not written for it.
+        [Fact]
+        public void AFileThatFailsToReadAfterAnAssemblyWritesNoFiles()
+        {
+            string data = Path.GetTempFileName(), cache = Path.GetTempFileName(), text = Path.GetTempFileName();
+            File.WriteAllText(text, "no assembly");
+            loader.LoadAssembly(Sdk, data, cache, log);
+            File.Delete(data);
+            File.Delete(cache);
+            loader.LoadAssembly(text, data, cache, log);
+            File.Delete(text);
+            Assert.False(File.Exists(data) || File.Exists(cache));
+        }
+
         [Fact]
         public void AModuleWithoutAManifestGivesTheReadersOwnError()
         {
