@@ -292,6 +292,17 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { 2, 3, 4 }, Items<IField>(c.Fields).Select(f => ((IScope)f).Region.StartLine));
         }
 
+        [Fact]
+        public void VisualBasicShiftWithoutSpacesKeepsItsRightOperand()
+        {
+            string source = "Public Class S\n    Private a As Integer = 1<<2\n    Private b As Integer\nEnd Class\n";
+            ICompilationUnit unit = service.ParseFile(File("S.vb", source)).CompilationUnit;
+
+            Assert.Empty(logged);
+            var s = Items<IClassInterface>(unit.TypesTable).Single();
+            Assert.Equal(new[] { 2, 3 }, Items<IField>(s.Fields).Select(f => ((IScope)f).Region.StartLine));
+        }
+
         // A for or using header that declares its variable and a lambda of two parameters, each followed by another member.
         [Fact]
         public void HeadersThatDeclareTheirVariableAndTwoParameterLambdasKeepTheMembersAfterThem()
