@@ -16,6 +16,7 @@ namespace TalreLio.Tests.Rules
             new[] { "CS00001", M("            int b = 1;\n            int c = 2;\n"), "" },
             new[] { "CS00002", M("            if (a == 1) a = 2;\n"), "CS00002 Statement 7" },
             new[] { "CS00002", M("            if (a == 1)\n            {\n                a = 2;\n            }\n"), "" },
+            new[] { "CS00001", M("            int b = 1 +\n                2; int c = 2;\n"), "CS00001 Statement 8" },
         };
 
         [Fact]

@@ -22,6 +22,7 @@ namespace TalreLio.Tests.Rules
             new[] { "IN00003", ComVisible("public struct Point {\n    private int x;\n    public int Y; }", "public class Plain { }"), "IN00003 x 6" },
             new[] { "IN00004", ComVisible("public class Tools {\n    public static void Run() { }\n    [ComVisible(false)] public static void Hidden() { } }", "public class Plain { }"), "IN00004 Run 6" },
             new[] { "IN00005", "using System.Runtime.InteropServices;\nnamespace Sample {\npublic class Native {\n    [DllImport(\"user32.dll\")] public static extern void Beep();\n    [DllImport(\"user32.dll\")] private static extern void Hidden(); } }", "IN00005 Beep 4" },
+            new[] { "IN00005", "using System.Runtime.InteropServices;\nnamespace Sample {\npublic class Native {\n    [DllImport(\"user32.dll\")] public static extern void Beep();\n    public static void Run() { } } }", "IN00005 Beep 4" },
         };
 
         [Fact]

@@ -90,6 +90,8 @@ namespace TalreLio.Tests.Rules
             new[] { "US00023", "Scopes=All", C("", Plain, "        private object gate = new object(); private int n;\n        public int Count { get { lock (gate) { return n; } } set { n = value; } }\n        public int Total { get { lock (gate) { return n; } } set { lock (gate) { n = value; } } }\n"), "US00023 Count 8" },
             new[] { "US00030", "Scopes=All", C("", Plain, Sql("c.Open(); System.Collections.ArrayList l = new System.Collections.ArrayList(); l.Add(c);") + Sql("c.Open(); c.Close();").Replace("Run", "Keep")), "US00030 Run 7" },
             new[] { "US00030", "Scopes=All AssumeThirdPartyMethodsCouldStoreResourceReferences=True", C("", Plain, Sql("c.Open(); System.Collections.ArrayList l = new System.Collections.ArrayList(); l.Add(c);")), "" },
+            new[] { "US00030", "Scopes=All", C("", Plain, Sql("c.Open(); StreamReader r = new StreamReader(\"a\"); r.Close();")), "US00030 Run 7" },
+            new[] { "US00029", "Scopes=All", C("", Plain, "        public void Run() { StreamReader r = new StreamReader(\"a\"); StreamReader k = new StreamReader(\"b\"); k.Close(); }\n"), "US00029 Run 7" },
             new[] { "US00017", "", C("    public class Store { public void Save() { } public void Load() { } }\n", Plain + " : Store", "        public void Run() { base.Save(); }\n        public void Keep() { base.Load(); }\n        public new void Load() { }\n"), "US00017 Expression 8" },
         };
 
