@@ -163,6 +163,27 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "op_IntegerDivision", "op_Division" }, Items<IOperator>(d.Operators).Select(o => o.OperatorName));
         }
 
+        // The lexer splits ">>" into two tokens; the operator still gets the right-shift name.
+        [Fact]
+        public void CSharpRightShiftOperatorGetsItsOwnMethodName()
+        {
+            string source = "class D\n{\n    public static D operator >>(D a, int n) { return a; }\n    public static bool operator >(D a, D b) { return true; }\n}\n";
+            ICompilationUnit unit = service.ParseFile(File("D.cs", source)).CompilationUnit;
+
+            var d = Items<IClassInterface>(unit.TypesTable).Single();
+            Assert.Equal(new[] { "op_RightShift", "op_GreaterThan" }, Items<IOperator>(d.Operators).Select(o => o.OperatorName));
+        }
+
+        // #if with != keeps the code when the two symbols differ.
+        [Fact]
+        public void PreprocessorInequalityKeepsTheCodeBetweenItsLines()
+        {
+            string source = "#define A\nclass D\n{\n#if A != B\n    int Kept;\n#endif\n}\n";
+            ICompilationUnit unit = service.ParseFile(File("D.cs", source)).CompilationUnit;
+
+            Assert.Equal("Kept", Items<IField>(Items<IClassInterface>(unit.TypesTable).Single().Fields).Single().Name);
+        }
+
         [Fact]
         public void XamlFileGivesItsClassAndNamedElements()
         {
@@ -323,7 +344,7 @@ namespace TalreLio.Tests
         [Fact]
         public void VisualBasicTypeKeywordAtAMemberStartEndsTheParse()
         {
-            foreach (string kind in new[] { "Module", "Class", "Structure" })
+            foreach (string kind in new[] { "Module", "Class", "Structure", "Interface" })
             {
                 logged.Clear();
                 string source = "Namespace Sample\n    Public " + kind + " Tool\n        Integer\n    End " + kind + "\nEnd Namespace\n";
