@@ -216,6 +216,17 @@ namespace TalreLio.Tests
             Assert.Equal(1, unit.AspNetComments.Count);
         }
 
+        // A stray closing brace in a server script ends its members instead of looping on it.
+        [Fact]
+        public void AspNetScriptWithAStrayClosingBraceEndsTheParse()
+        {
+            string page = "<%@ Page Language=\"C#\" %>\n<script runat=\"server\">\n    protected string Title() { return \"Home\"; }\n}\n</script>\n";
+            var parse = System.Threading.Tasks.Task.Run(() => service.ParseFile(File("Stray.aspx", page), Languages.CSharp | Languages.AspNet).CompilationUnit);
+
+            Assert.True(parse.Wait(System.TimeSpan.FromSeconds(30)), "the parse does not end");
+            Assert.Contains(Items<IMethod>(((IClassInterface)Items<IClassBase>(parse.Result.TypesTable).Single(t => t.FullyQualifiedName == "ASP.stray")).Methods), m => m.Name == "Title");
+        }
+
         [Fact]
         public void JavaScriptFileGivesItsFunctionsAndGlobals()
         {
