@@ -198,6 +198,16 @@ namespace TalreLio.Tests
             Assert.Equal("okButton", button.Attributes["Name"].Value);
         }
 
+        // A file with "\r\n" line ends: each tag's offset counts both characters of every line end before it.
+        [Fact]
+        public void XamlOffsetsFollowTheFilesOwnLineEnds()
+        {
+            string text = Data("MainWindow.xaml.txt").Replace("\r\n", "\n");
+            System.Func<string, int> offset = s => Items<ITag>(service.ParseFile(File("W" + s.Length + ".xaml", s)).CompilationUnit.ServerTags).Single(g => g.Name == "Button").Region.StartOffset;
+
+            Assert.Equal(offset(text) + 4, offset(text.Replace("\n", "\r\n")));
+        }
+
         [Fact]
         public void AspNetPageGivesItsClassCodeScriptAndControls()
         {
@@ -365,6 +375,20 @@ namespace TalreLio.Tests
                 Assert.Contains(Items<IClassBase>(parse.Result.TypesTable), t => t.FullyQualifiedName == "Sample.Tool");
                 Assert.Contains(logged, m => m.EndsWith("member expected"));
             }
+        }
+
+        // A MustOverride property is readable unless WriteOnly; the help build's overload file names
+        // always change, also for a name ending in or starting with its only underscore.
+        [Fact]
+        public void VisualBasicMustOverridePropertyReadsAndOverloadFileNamesChange()
+        {
+            string source = "MustInherit Class P\n    Public MustOverride Property A As Integer\n    Public MustOverride WriteOnly Property B As Integer\n"
+                + "    Sub Run_()\n    End Sub\nEnd Class\n";
+            var p = Items<IClassInterface>(service.ParseFile(File("P.vb", source)).CompilationUnit.TypesTable).Single();
+
+            Assert.Equal(new[] { true, false }, Items<IProperty>(p.Properties).Select(q => q.CanGet));
+            var run = (CodeParsing.ReflectionMemberBase)Items<IMethod>(p.Methods).Single();
+            Assert.Equal(new[] { "Run__1", "_2_1", "Run_3" }, new[] { "Run_", "_2", "Run_2" }.Select(run.MakeUniqueFileName));
         }
 
         // A method compared with itself when its file has no project: the case rule is read once,
