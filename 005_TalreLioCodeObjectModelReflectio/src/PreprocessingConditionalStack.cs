@@ -74,10 +74,6 @@ namespace TalreLio.CodeObjectModel.Reflection
 		public PpConditional Peek()
 		{
 			if (top >= 0) {
-				// Only reached while top is at least zero, so the reset below does not apply.
-				if ((top == -1) && (array.Length > 0) && (array[0] != null)) {
-					top = 0;
-				}
 				return array[top];
 			} else {
 				return null;

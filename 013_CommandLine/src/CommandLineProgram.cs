@@ -146,7 +146,6 @@ namespace CommandLine {
 						// makes every later Print a no-op.
 						bool flag = CommandLineProgram.FreeConsole();
 						bool flag2 = CommandLineProgram.CloseWindow(consoleWindow);
-						continue;
 					} else {
 						if (string.Compare(key, "/l", true, CultureInfo.InvariantCulture) != 0) {
 							if (string.Compare(key, "/runStyleCop", true, CultureInfo.InvariantCulture) != 0) {
@@ -161,7 +160,6 @@ namespace CommandLine {
 						// arguments hit the continue above.
 						gRunStyleCop = true;
 					}
-					continue;
 				}
 				Assembly asm = Assembly.GetAssembly(typeof(CommandLineProgram));
 				AssemblyProductAttribute[] products = ((AssemblyProductAttribute[])asm.GetCustomAttributes(typeof(AssemblyProductAttribute), false));

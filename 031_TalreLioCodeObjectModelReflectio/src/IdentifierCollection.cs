@@ -123,9 +123,10 @@ namespace TalreLio.CodeObjectModel.Reflection
 		{
 			if (items != null)
             {
-				if (items.GetArray() != null)
+				IIdentifier[] source = items.GetArray();
+				if (source != null)
 				{
-					AddRange(items.GetArray(), items.Count);
+					AddRange(source, items.Count);
 				}
             }
 		}

@@ -85,10 +85,6 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
-				if (arr == this.items)
-				{
-					arr = (IParameter[])arr.Clone();
-				}
 				
 				if (count == 0)
 				{

@@ -206,13 +206,6 @@ namespace TalreLio.CodeObjectModel.Reflection
 
 		#region Helper Methods
 
-		// Reset the region lookup indexes
-		private void ResetIndexes()
-		{
-			for (int i = 0; i < _size; i++)
-				_hash[_items[i]] = i;
-		}
-
 		private void IncreaseCapacity()
 		{
 			IRegion[] temp = new IRegion[_items.Length + 1];

@@ -92,10 +92,6 @@ namespace TalreLio.CodeObjectModel.Reflection
 				{
 					return;
 				}
-				if (itemsArray == array)
-				{
-					itemsArray = (IVariable[])itemsArray.Clone();
-				}
 				if (count == 0)
 				{
 					EnsureCapacity(

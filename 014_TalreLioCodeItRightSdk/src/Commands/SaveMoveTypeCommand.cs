@@ -478,10 +478,6 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                     newProjectItem = projectService.AddProjectItemFromFile(
                         _currentProjectFile.Project, _destinationFileName, false) as EnvDTE.ProjectItem;
                 }
-                catch (Exception)
-                {
-                    throw;
-                }
                 finally { MemoryUtilProxy.ReleaseComObject(ref newProjectItem); }
             }
 

@@ -1401,14 +1401,7 @@ namespace ErrorReporting
             text.Append(GetAccessModifierText(MemberModifiers.Public));
             text.Append("interface");
             text.Append(' ');
-            if (HasOptionTwo())
-            {
-                text.Append(interfaceName);
-            }
-            else
-            {
-                text.Append(interfaceName);
-            }
+            text.Append(interfaceName);
 
             text.Append(Convert(typeParameters));
             text.Append(Environment.NewLine);

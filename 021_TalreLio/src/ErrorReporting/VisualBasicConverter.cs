@@ -1128,11 +1128,7 @@ namespace ErrorReporting {
 			result.Append(ConvertAccessModifier(MemberModifiers.Public));
 			result.Append("Interface");
 			result.Append(' ');
-			if (HasOptionTwo()) {
-				result.Append(interfaceName);
-			} else {
-				result.Append(interfaceName);
-			}
+			result.Append(interfaceName);
 			result.Append(Convert(typeParameters));
 			result.Append(Environment.NewLine);
 

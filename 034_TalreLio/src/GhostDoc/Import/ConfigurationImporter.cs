@@ -102,13 +102,9 @@ namespace TalreLio.GhostDoc.Import {
 				index++;
 			}
 
-			// When no stopping point was found, including an empty list, the rule goes to the
-			// end.
-			if(index == targetRules.Count) {
-				targetRules.Insert(targetRules.Count, rule);
-			} else {
-				targetRules.Insert(index, rule);
-			}
+			// When no stopping point was found, including an empty list, index is the count and
+			// the rule goes to the end.
+			targetRules.Insert(index, rule);
 		}
 
 		/// <summary>

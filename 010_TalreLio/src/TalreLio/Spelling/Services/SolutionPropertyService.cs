@@ -1141,7 +1141,7 @@ namespace TalreLio.Spelling.Services
                                 catch (Exception ex1)
                                 {
                                     UnhandledExceptionManager.LogExceptionHandler("SolutionPropertyService.GetSolutionSettingsFile: ", ex1);
-                                    return Path.Combine(Path.GetDirectoryName(solutionFile), tmpfile);
+                                    return Path.Combine(directoryName, tmpfile);
                                 }
                             }
                         }

@@ -102,7 +102,6 @@ namespace TalreLio.WinForms.Controls
         /// </summary>
         private void DrawBorder(ref Graphics graphics, ref bool highlighted, ref int left, ref int top, ref int right, ref int bottom)
         {
-            int savedColor = this.backgroundColor.ToArgb();
             if (highlighted)
             {
                 this.SetTextColor(Color.Orange);

@@ -81,7 +81,6 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules {
             // Example: for "{ x(); }" startBraceIndex is 0 and stopBraceIndex is 7, so
             // textBeforeBrace is empty and restTextInLine is " x(); ".
             string textBeforeBrace = sourceLine.Substring(0, startBraceIndex);
-            string textBeforeClosingBrace = sourceLine.Substring(0, stopBraceIndex);
             string textAfterBrace = sourceLine.Substring(startBraceIndex + 1);
 
             // The indentation of the source line is reused for the new line breaks, so the
