@@ -136,7 +136,7 @@ namespace DocumentationMaintenance
 															{
 																foreach (object reference in references)
 																{
-																	object declaration = reference.GetType().GetMethod("GetSyntax").Invoke(reference, new object[] { System.Threading.CancellationToken.None });
+																	object declaration = SyntaxReferenceReflection.GetGetSyntax().Invoke(reference, new object[] { System.Threading.CancellationToken.None });
 																	CollectTopics(container, declaration, language, docables, processedChildren);
 																}
 															}

@@ -147,7 +147,9 @@ namespace DocumentationMaintenance {
             // Everything between <head> and </head> is replaced by one style block. A style file
             // that is not found adds nothing, but the block is still written. A page without a
             // head section is left as it is.
-            int posHeadStart = html.IndexOf("<head>") < 0 ? -1 : html.IndexOf("<head>") + "<head>".Length;
+            int posHeadStart = html.IndexOf("<head>");
+            if (posHeadStart >= 0)
+                posHeadStart += "<head>".Length;
             int posHeadEnd = html.IndexOf("</head>");
             
             if (posHeadStart > 0) {

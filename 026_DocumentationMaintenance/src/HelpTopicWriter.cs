@@ -433,20 +433,17 @@ namespace DocumentationMaintenance
       int lastIndex = tag.LastIndexOf('_');
       if (lastIndex > 0 && lastIndex < tag.Length - 1)
       {
-        if (lastIndex < tag.Length - 1)
+        int lastCharInt;
+        string suffix = tag.Substring(lastIndex + 1);
+        if (Int32.TryParse(suffix, out lastCharInt))
         {
-          int lastCharInt;
-          string suffix = tag.Substring(lastIndex + 1);
-          if (Int32.TryParse(suffix, out lastCharInt))
-          {
-            string prefix = tag.Substring(0, lastIndex + 1);
-            int suffixNumber = ++lastCharInt;
-            tag = prefix + suffixNumber;
-          }
-          else
-          {
-            tag += "_1";
-          }
+          string prefix = tag.Substring(0, lastIndex + 1);
+          int suffixNumber = ++lastCharInt;
+          tag = prefix + suffixNumber;
+        }
+        else
+        {
+          tag += "_1";
         }
       }
 

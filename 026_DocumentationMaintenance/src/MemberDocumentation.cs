@@ -342,14 +342,7 @@ namespace DocumentationMaintenance
 					}
 					else if(owner2 is CodeFunction2)
 					{
-						if(_isConstructor)
-						{
-							defaultText = InheritedDocCommentHelper.GetCodeElementComment((CodeFunction2)owner2, language2);
-						}
-						else
-						{
-							defaultText = InheritedDocCommentHelper.GetCodeElementComment((CodeFunction2)owner2, language2);
-						}
+						defaultText = InheritedDocCommentHelper.GetCodeElementComment((CodeFunction2)owner2, language2);
 						shouldTrimSummary = true;
 					}
 				}

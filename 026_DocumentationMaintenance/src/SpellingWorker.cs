@@ -217,7 +217,7 @@ namespace DocumentationMaintenance
 				else
 					markerService.ClearFileSpellingMarkers(this._fileName);
 			}
-			SpellingAdornmentManager.Instance().ClearSpellingWordsInFile(this._fileName, (nonEmptyRowsArray != null && nonEmptyRowsArray.Count > 0) ? nonEmptyRowsArray : null);
+			SpellingAdornmentManager.Instance().ClearSpellingWordsInFile(this._fileName, nonEmptyRowsArray);
 		}
 
 		private void PublishMisspelledWords(List<Word> words, List<uint> nonEmptyRowsArray, uint maximumErrorsPerDocument)

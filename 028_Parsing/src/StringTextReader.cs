@@ -89,7 +89,7 @@ namespace Parsing
 				region.EndOffset = ++scanIndex;
 				region.EndColumn = 0;
 
-				while (scanIndex >= 0 && '\n' != text[scanIndex--])
+				while (!Bos() && '\n' != text[scanIndex--])
 				{
 					region.EndColumn++;
 				}

@@ -1278,19 +1278,16 @@ namespace CodeParsing
             int index = name.LastIndexOf('_');
             if (index > 0 && index < name.Length - 1)
             {
-                if (index < name.Length - 1)
+                string postFix = name.Substring(index + 1);
+                int indexVal = -1;
+                if (Int32.TryParse(postFix, out indexVal))
                 {
-                    string postFix = name.Substring(index + 1);
-                    int indexVal = -1;
-                    if (Int32.TryParse(postFix, out indexVal))
-                    {
-                        indexVal = indexVal + 1;
-                        name = name.Substring(0, index + 1) + indexVal.ToString();
-                    }
-                    else
-                    {
-                        name += "_1";
-                    }
+                    indexVal = indexVal + 1;
+                    name = name.Substring(0, index + 1) + indexVal.ToString();
+                }
+                else
+                {
+                    name += "_1";
                 }
             }
             else

@@ -4284,13 +4284,7 @@ namespace TalreLio.Parser.Services
 				/// <returns></returns>
 				private static string BuildProjectTypeKey(string projectName, string fullTypeName)
 				{
-					// keyBuffer is local to each call, so keys built from more than one
-					// thread at once do not mix.
-					StringBuilder keyBuffer = new StringBuilder(255);
-					keyBuffer.Append(projectName);
-					keyBuffer.Append(":");
-					keyBuffer.Append(fullTypeName);
-					return keyBuffer.ToString();
+					return string.Concat(projectName, ":", fullTypeName);
 				}
 
 				#region Diagnostics

@@ -3530,11 +3530,7 @@ namespace TalreLio.Parser.Services
         /// </summary>
         static string GetTypeKey(string projectName, string typeName)
         {            
-            StringBuilder stringbuilderWithKeySeparator = new StringBuilder(255);
-            stringbuilderWithKeySeparator.Append(projectName);
-            stringbuilderWithKeySeparator.Append(":");
-            stringbuilderWithKeySeparator.Append(typeName);
-            return stringbuilderWithKeySeparator.ToString();
+            return string.Concat(projectName, ":", typeName);
         }
 
         /// <summary>
