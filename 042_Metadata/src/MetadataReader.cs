@@ -1678,7 +1678,6 @@ namespace Metadata
 
 		internal string ReadMarshalTypeName(BufferedByteStream br)
 		{
-			long index = UIntConverter.Invoke(this.buffer);
 			long value = UIntConverter.Invoke(br);
 			byte b = br.ReadUInt8();
 			if (b == 255)
@@ -1688,7 +1687,6 @@ namespace Metadata
 			SingletonHolder14.Invoke(br, value);
 			int count = this.ReadCompressedUInt(br);
 			string result = StringDecoder.Invoke(NameEncoding.Call(), br.ReadBytes(count));
-			SingletonHolder14.Invoke(this.buffer, index);
 			return result;
 		}
 

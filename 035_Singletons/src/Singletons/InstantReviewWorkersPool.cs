@@ -593,25 +593,6 @@ namespace Singletons
             return null;
         }
 
-        private void RemoveFirstWorker()
-        {
-            if (Monitor.TryEnter(_instantReviewWorkers))
-            {
-                try
-                {
-                    _instantReviewWorkers.RemoveFirst();
-                }
-                finally
-                {
-                    Monitor.Exit(_instantReviewWorkers);
-                }
-            }
-            else
-            {
-                UnhandledExceptionManager.LogHandler("RemoveFirst->_instantReviewWorkers lock failed.");
-            }
-        }
-
         private void RemoveWorker(FileReviewer reviewer)
         {
             if (Monitor.TryEnter(_instantReviewWorkers))

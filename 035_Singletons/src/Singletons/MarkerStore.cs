@@ -152,13 +152,7 @@ namespace Singletons
                     newMarkersCollection.Add(new ViolationMarkData(fullyQualifiedFileName, currentLine, rule, ActivationState.Active));
                     // The whole lookup is locked, so no other caller can add the file between the
                     // check above and here.
-                    lock (markerViolationTable)
-                    {
-                        if (!markerViolationTable.ContainsKey(fullyQualifiedFileName))
-                        {
-                            markerViolationTable.Add(fullyQualifiedFileName, newMarkersCollection);
-                        }
-                    }
+                    markerViolationTable.Add(fullyQualifiedFileName, newMarkersCollection);
                 }
                 }
             }
@@ -197,13 +191,7 @@ namespace Singletons
                                                                                         (IRule)null,
                                                                                            ActivationState.Inactive));
                     newMarkersCollection.Add(newMarker);
-                    lock (markerViolationTable)
-                    {
-                        if (!markerViolationTable.ContainsKey(fullyQualifiedFileName))
-                        {
-                            markerViolationTable.Add(fullyQualifiedFileName, newMarkersCollection);
-                        }
-                    }
+                    markerViolationTable.Add(fullyQualifiedFileName, newMarkersCollection);
                 }
                 }
             }

@@ -107,14 +107,6 @@ namespace Singletons
 
             }
         }
-        /// <summary>
-        /// Fills the background before each paint; double buffering keeps redraws from
-        /// flickering during animation.
-        /// </summary>
-        protected override void OnPaintBackground(PaintEventArgs e)
-        {
-            base.OnPaintBackground(e);
-        }
 
         protected override void Dispose(bool disposing)
         {

@@ -391,15 +391,11 @@ namespace ExpressionEvaluatorSupport
             }
 
             StatementCollection statements = new StatementCollection();
-            int startIndex = 0;
             IPropertyBase property;
 
             if (statement.Parent != null)
             {
                 statements = statement.Parent.Statements;
-                // Only siblings after the statement are collected, so startIndex is its index plus
-                // one.
-                startIndex = statements.IndexOf(statement) + 1;
             }
             else if (statement.Member is IMethod)
             {
@@ -443,7 +439,7 @@ namespace ExpressionEvaluatorSupport
                 }
             }
 
-            startIndex = statements.IndexOf(statement) + 1;
+            int startIndex = statements.IndexOf(statement) + 1;
 
             for (int index = startIndex; index < statements.Count; ++index)
             {

@@ -35,10 +35,8 @@ namespace ExpressionEvaluation
 					}
 					result.Set();
 					try {
-						if ( result != null ) {
-							if ( TryEvaluate( expression, identifierExpression, indexExpression, result.Value, result.ReturnType, memberScope ) ) {
-								return;
-							}
+						if ( TryEvaluate( expression, identifierExpression, indexExpression, result.Value, result.ReturnType, memberScope ) ) {
+							return;
 						}
 					} finally {
 						// Restore runs whether or not TryEvaluate succeeded or threw, so a

@@ -365,14 +365,12 @@ namespace ExpressionEvaluation
 			#region Statement list of block ...
 
 			StatementCollection blockStatements = new StatementCollection();
-			int startIndex = 0;
 
 			// The walk starts just after statement, in its block or in the member's joined
 			// accessor statements (set after the branches below).
 			if(statement.Parent != null)
 			{
 				blockStatements = ((IBlockContent)statement.Parent).Statements;
-				startIndex = blockStatements.IndexOf(statement) + 1;
 			}
 			else if(statement.Member is IMethod)
 			{
@@ -412,7 +410,7 @@ namespace ExpressionEvaluation
 			}
 			#endregion
 
-			startIndex = blockStatements.IndexOf(statement) + 1;
+			int startIndex = blockStatements.IndexOf(statement) + 1;
 
 			for(int index = startIndex; index < blockStatements.Count; index++)
 			{

@@ -88,14 +88,6 @@ namespace Analysis
 			} catch (Exception) {
 			}
 		}
-		/// <summary>
-		/// Fills the background before each paint; double buffering keeps redraws from
-		/// flickering during animation.
-		/// </summary>
-		protected override void OnPaintBackground(PaintEventArgs e)
-		{
-			base.OnPaintBackground(e);
-		}
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing) ImageAnimator.StopAnimate(image, timer_Tick);
