@@ -152,26 +152,17 @@ namespace TalreLio.Tests
             Assert.Equal(ExpressionType.XmlLiteral, Initializer(statements[1]).InnerExpressions[0].InnerExpressions[0].InnerExpressions[0].ExpressionType);
         }
 
-        [Fact]
-        public void VisualBasicIntegerDivisionOperatorGetsItsOwnMethodName()
+        // VB's \ and C#'s >> (which the lexer splits into two tokens) get their own method names.
+        [Theory]
+        [InlineData("D.vb", "Class D\n    Public Shared Operator \\(a As D, b As D) As D\n        Return a\n    End Operator\n"
+            + "    Public Shared Operator /(a As D, b As D) As D\n        Return a\n    End Operator\nEnd Class\n", "op_IntegerDivision", "op_Division")]
+        [InlineData("D.cs", "class D\n{\n    public static D operator >>(D a, int n) { return a; }\n    public static bool operator >(D a, D b) { return true; }\n}\n", "op_RightShift", "op_GreaterThan")]
+        public void OperatorsGetTheirOwnMethodNames(string name, string source, string first, string second)
         {
-            string source = "Class D\n    Public Shared Operator \\(a As D, b As D) As D\n        Return a\n    End Operator\n"
-                + "    Public Shared Operator /(a As D, b As D) As D\n        Return a\n    End Operator\nEnd Class\n";
-            ICompilationUnit unit = service.ParseFile(File("D.vb", source)).CompilationUnit;
+            ICompilationUnit unit = service.ParseFile(File(name, source)).CompilationUnit;
 
             var d = Items<IClassInterface>(unit.TypesTable).Single();
-            Assert.Equal(new[] { "op_IntegerDivision", "op_Division" }, Items<IOperator>(d.Operators).Select(o => o.OperatorName));
-        }
-
-        // The lexer splits ">>" into two tokens; the operator still gets the right-shift name.
-        [Fact]
-        public void CSharpRightShiftOperatorGetsItsOwnMethodName()
-        {
-            string source = "class D\n{\n    public static D operator >>(D a, int n) { return a; }\n    public static bool operator >(D a, D b) { return true; }\n}\n";
-            ICompilationUnit unit = service.ParseFile(File("D.cs", source)).CompilationUnit;
-
-            var d = Items<IClassInterface>(unit.TypesTable).Single();
-            Assert.Equal(new[] { "op_RightShift", "op_GreaterThan" }, Items<IOperator>(d.Operators).Select(o => o.OperatorName));
+            Assert.Equal(new[] { first, second }, Items<IOperator>(d.Operators).Select(o => o.OperatorName));
         }
 
         // #if with != keeps the code when the two symbols differ.
@@ -259,18 +250,24 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "a", "b" }, file.Script.Variables.Select(v => v.Name));
         }
 
-        [Fact]
-        public void TypeScriptFileGivesItsClassAndMembers()
+        // The TypeScript service reads its compiler from the IDE's install folder (here the tests' own folder).
+        private ITypeScriptCompilationUnit ParseTypeScript(string source)
         {
-            // The syntax tree comes from the node server TypeScriptService runs (see TypeScriptServiceTests).
             using (Microsoft.Win32.RegistryKey vs = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0"))
             {
                 vs.SetValue("InstallDir", System.AppDomain.CurrentDomain.BaseDirectory);
             }
             ServiceManager.Services.AddService(new TypeScriptService());
+            return (ITypeScriptCompilationUnit)service.ParseFile(File("Counter.ts", source), Languages.TypeScript).CompilationUnit;
+        }
+
+        [Fact]
+        public void TypeScriptFileGivesItsClassAndMembers()
+        {
+            // The syntax tree comes from the node server TypeScriptService runs (see TypeScriptServiceTests).
             string source = "class Counter {\n    private count: number;\n    add(step: number): void { }\n}\n";
 
-            var unit = (ITypeScriptCompilationUnit)service.ParseFile(File("Counter.ts", source), Languages.TypeScript).CompilationUnit;
+            var unit = ParseTypeScript(source);
 
             ITypeScriptType counter = Items<ITypeScriptType>(unit.Types).Single();
             Assert.Equal("Counter", counter.Name);
@@ -281,14 +278,9 @@ namespace TalreLio.Tests
         [Fact]
         public void TypeScriptFunctionAfterABlankLineStartsOnItsLine()
         {
-            using (Microsoft.Win32.RegistryKey vs = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0"))
-            {
-                vs.SetValue("InstallDir", System.AppDomain.CurrentDomain.BaseDirectory);
-            }
-            ServiceManager.Services.AddService(new TypeScriptService());
             string source = "class Counter {\n    add(step: number): void { }\n}\n\nfunction twice(a: number) { }\n";
 
-            var unit = (ITypeScriptCompilationUnit)service.ParseFile(File("Counter.ts", source), Languages.TypeScript).CompilationUnit;
+            var unit = ParseTypeScript(source);
 
             Assert.Equal(5, ((IScope)Items<ITypeScriptMember>(unit.Functions).Single()).Region.StartLine);
         }
@@ -298,14 +290,9 @@ namespace TalreLio.Tests
         [Fact]
         public void TypeScriptDocCommentTextIsWellFormedXml()
         {
-            using (Microsoft.Win32.RegistryKey vs = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0"))
-            {
-                vs.SetValue("InstallDir", System.AppDomain.CurrentDomain.BaseDirectory);
-            }
-            ServiceManager.Services.AddService(new TypeScriptService());
             string source = "/**\n * Counts a&b, \"up\".\n * @param step R&D step\n */\nfunction add(step: number): void { }\n";
 
-            var unit = (ITypeScriptCompilationUnit)service.ParseFile(File("Counter.ts", source), Languages.TypeScript).CompilationUnit;
+            var unit = ParseTypeScript(source);
 
             var doc = new System.Xml.XmlDocument();
             doc.LoadXml(Items<IComment>(unit.Comments).Single().Text);

@@ -159,25 +159,16 @@ namespace TalreLio.Tests
             Assert.Equal(System.Drawing.Color.FromArgb(63, 63, 70).ToArgb(), ((System.Drawing.Color)Call(theme, null, "GetPlainTextBackColor")).ToArgb());
         }
 
-        // File header (8246): the file rule's template is written at the top of the file, above the namespace.
-        [Fact]
-        public void FileHeaderWritesTheFileRulesTextAtTheTop()
+        // File header (8246): the file rule's template is written at the top of the file, above the namespace; on a file that
+        // has a header of two comment lines, the rule's text takes the old header's place whole (the user's choice not to be
+        // asked first).
+        [Theory]
+        [InlineData("", 7)]
+        [InlineData("// Old header line one.\n// Old header line two.\n", 9)]
+        public void FileHeaderWritesTheFileRulesTextAtTheTop(string oldHeader, int line)
         {
-            object selection, command = BehindGate(8246, 7, out selection);
-            Assert.True((bool)Call(command, null, "TryGetSelection", dte, selection, CodeLanguage.CSharp, null, null, false));
-            object file = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("CurrentProjectFile", All).GetValue(null);
-            object context = Activator.CreateInstance(pro.GetType("DocumentationMaintenance.ProjectFileContext", true), All, null, new[] { file }, null);
-            Call(command, null, "DocumentMember", context, selection, file, CodeLanguage.CSharp, false);
-            Assert.Equal(new[] { "//-----------------------------------------------------------------------", "// <copyright file=\"Calc.cs\" company=\"\">", "//     Copyright (c). All rights reserved.", "// </copyright>", "//-----------------------------------------------------------------------", "namespace Demo" }, Saved().Split('\n').Take(6));
-        }
-    
-        // File header (8246) on a file that has a header of two comment lines: the rule's text takes the old header's place
-        // whole (the user's choice not to be asked first).
-        [Fact]
-        public void FileHeaderReplacesTheOldHeaderWhole()
-        {
-            File.WriteAllText(Path.Combine(dir, "Calc.cs"), "// Old header line one.\n// Old header line two.\n" + File.ReadAllText(Path.Combine(dir, "Calc.cs")));
-            object selection, command = BehindGate(8246, 9, out selection);
+            File.WriteAllText(Path.Combine(dir, "Calc.cs"), oldHeader + File.ReadAllText(Path.Combine(dir, "Calc.cs")));
+            object selection, command = BehindGate(8246, line, out selection);
             ((PropertyService)ServiceManager.Services.GetService(typeof(PropertyService))).SetProperty("ShowExisingFileHeaderWarningMessage", "False");
             Assert.True((bool)Call(command, null, "TryGetSelection", dte, selection, CodeLanguage.CSharp, null, null, false));
             object file = pro.GetType("DocumentationMaintenance.ActiveCodeDocument").GetField("CurrentProjectFile", All).GetValue(null);

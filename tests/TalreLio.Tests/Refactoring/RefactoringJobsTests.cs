@@ -268,9 +268,8 @@ namespace TalreLio.Tests.Refactoring
             harness.Project.SetupGet(p => p.CaseSensitive).Returns(true); // a C# project tells count and Count apart
             var count = (TalreLio.CodeItRight.Sdk.Core.Reflection.IFieldInfo)TalreLio.CodeItRight.Sdk.CodeElementInfoFactory.GetFieldInfo(widget.Fields[0]);
             count.EncapsulateField("count", "Count", TalreLio.CodeItRight.Sdk.Core.Reflection.MemberInfoModifiers.Public, false, true);
-            dte.Documents.SaveAll();
 
-            string text = System.IO.File.ReadAllText(file.FullName);
+            string text = Saved();
             Assert.All(new[] { "get { return Count; }", "Count = total;" }, part => Assert.True(text.Contains(part), text));
             Assert.DoesNotContain("count = total;", text);
         }

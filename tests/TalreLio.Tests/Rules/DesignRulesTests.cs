@@ -28,6 +28,8 @@ namespace TalreLio.Tests.Rules
             new[] { "DE00009", "Scopes=All", Code("    public class Outer\n    {\n        public class Inner { }\n        private class Hidden { }\n    }\n"), "DE00009 Inner 6" },
             new[] { "DE00010", "Scopes=All", Code("    public class Tools\n    {\n        private Tools() { }\n        public static void Run() { }\n    }\n    public sealed class Helpers\n    {\n        private Helpers() { }\n        public static void Run() { }\n    }\n"), "DE00010 Tools 4" },
             new[] { "DE00011", "Scopes=All", Code("    public class Tools\n    {\n        public Tools() { }\n        public static void Run() { }\n    }\n    public class Helpers\n    {\n        public Helpers() { }\n        public void Run() { }\n    }\n"), "DE00011 Tools 4" },
+            // DE00011 also reports a static holder whose constructor is protected, or whose static member is.
+            new[] { "DE00011", "Scopes=All", Code("    public class Tools\n    {\n        protected Tools() { }\n        public static void Run() { }\n    }\n    public class Helpers\n    {\n        public Helpers() { }\n        protected static void Run() { }\n    }\n"), "DE00011 Tools 4, DE00011 Helpers 9" },
             new[] { "DE00012", "Scopes=All", Code("    public class Owner\n    {\n        private System.IO.StreamReader reader;\n    }\n    public class Keeper : IDisposable\n    {\n        private System.IO.StreamReader reader;\n        public void Dispose() { }\n    }\n"), "DE00012 Owner 6" },
             new[] { "DE00013", "Scopes=All", Code("    public class Owner\n    {\n        private IntPtr handle;\n    }\n    public class Keeper : IDisposable\n    {\n        private IntPtr handle;\n        public void Dispose() { }\n    }\n"), "DE00013 Owner 6" },
             new[] { "DE00014", "Scopes=All", Code("    public class Widget\n    {\n        public int Count;\n        private int total;\n    }\n"), "DE00014 Count 6" },
@@ -52,13 +54,6 @@ namespace TalreLio.Tests.Rules
             Assert.Empty(Run("DE00019", "Scopes=All", Code("    public class Widget { }\n"), "AssemblyInfo.cs"));
             Assert.Empty(Run("DE00021", "", "[assembly: System.CLSCompliant(true)]\n" + Code("    public class Widget { }\n"), "AssemblyInfo.cs"));
             Assert.Equal("Type Sample.Final is sealed and declares protected members.", Run("DE00002", "Scopes=All", Cases[1][2]).Single().Description.Trim());
-        }
-
-        // DE00011 also reports a static holder whose constructor is protected, or whose static member is.
-        [Fact]
-        public void StaticHoldersWithProtectedConstructorsOrStaticMembersAreReported()
-        {
-            Assert.Equal("DE00011 Tools 4, DE00011 Helpers 9", string.Join(", ", Run("DE00011", "Scopes=All", Code("    public class Tools\n    {\n        protected Tools() { }\n        public static void Run() { }\n    }\n    public class Helpers\n    {\n        public Helpers() { }\n        protected static void Run() { }\n    }\n"))));
         }
 
         private static System.Collections.Generic.List<RuleHarness.Violation> Run(string id, string settings, string source, string file = "Sample.cs")

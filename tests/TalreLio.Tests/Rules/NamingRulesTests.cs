@@ -47,6 +47,8 @@ namespace TalreLio.Tests.Rules
             new[] { "NA00016", "Scopes=All PrefixUsage=Avoid PrefixToCheck=m_ NextCharCapitalizationStyle=Lower", C("        private int count;\n"), "" },
             new[] { "NA00017", "SuffixUsage=Avoid SuffixToCheck=Impl", C("        public void ReadImpl() { }\n"), "NA00017 ReadImpl 5" },
             new[] { "NA00017", "SuffixUsage=Avoid SuffixToCheck=Impl", C("        public void Read() { }\n"), "" },
+            // A rule whose targets name local variables checks a method's ordinary local variables too.
+            new[] { "NA00017", "SuffixUsage=Avoid SuffixToCheck=Impl", C("        public void Read() { int countImpl = 0; }\n"), "NA00017 countImpl 5" },
             new[] { "NA00018", "CheckFlagEnum=true", N("    [System.Flags]\n    public enum Color { Red = 1 }\n"), "NA00018 Color 4" },
             new[] { "NA00018", "CheckFlagEnum=true", N("    [System.Flags]\n    public enum Colors { Red = 1 }\n"), "" },
             new[] { "NA00019", "PrefixToCheck=str PrefixToReplace=s", C("        public string strName;\n"), "NA00019 strName 5" },
@@ -87,13 +89,6 @@ namespace TalreLio.Tests.Rules
             Assert.Equal("The name XMLReader has the long (with three or more letters) acronym XML, which is not pascal cased.", Found(Cases[0][0], Cases[0][1], Cases[0][2])[0].Description.Trim());
             // The configured prefix decides: strName keeps once the prefix to check is "m_".
             Assert.Empty(Found("NA00019", "PrefixToCheck=m_ PrefixToReplace=x", C("        public string strName;\n")));
-        }
-
-        // A rule whose targets name local variables (NA00017) checks a method's ordinary local variables too.
-        [Fact]
-        public void ALocalVariableIsCheckedByARuleThatTargetsThem()
-        {
-            Assert.Equal("NA00017 countImpl 5", string.Join(", ", Found("NA00017", "SuffixUsage=Avoid SuffixToCheck=Impl", C("        public void Read() { int countImpl = 0; }\n"))));
         }
     }
 }

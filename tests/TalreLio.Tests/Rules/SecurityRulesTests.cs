@@ -25,6 +25,8 @@ namespace TalreLio.Tests.Rules
             new[] { "SE00011", "using System.Security.Permissions;\nnamespace Sample {\npublic class Secure {\n    [SecurityPermission(SecurityAction.Assert, UnmanagedCode = true)]\n    public void Run() { }\n    [SecurityPermission(SecurityAction.Assert, UnmanagedCode = true)]\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public void Checked() { } } }", "SE00011 Run 5" },
             new[] { "SE00012", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\npublic class Linked {\n    public virtual void Run() { } }\n[SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\npublic sealed class Final {\n    public void Run() { } } }", "SE00012 Linked 5" },
             new[] { "SE00013", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\npublic class Secured {\n    public int Count;\n    public static int Total; } }", "SE00013 Count 5" },
+            // A private field of a secured type is not exposed, so only the public one is reported.
+            new[] { "SE00013", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\npublic class Guarded {\n    public int Count;\n    private int total; } }", "SE00013 Count 5" },
             new[] { "SE00014", "using System.Runtime.Serialization;\nusing System.Security.Permissions;\nnamespace Sample {\npublic class Payload : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public Payload() { }\n    protected Payload(SerializationInfo info, StreamingContext context) { }\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } }\npublic class Guard : ISerializable {\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    public Guard() { }\n    [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\n    protected Guard(SerializationInfo info, StreamingContext context) { }\n    public void GetObjectData(SerializationInfo info, StreamingContext context) { } } }", "SE00014 Payload 7" },
             new[] { "SE00016", "using System.Security.Permissions;\nnamespace Sample {\npublic class Denier {\n    [SecurityPermission(SecurityAction.Deny, UnmanagedCode = true)]\n    public void Run() { }\n    public void Plain() { } } }", "SE00016 Run 5" },
             new[] { "SE00017", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]\npublic struct Valued {\n    public int X; }\npublic struct Bare {\n    public int X; } }", "SE00017 Valued 4" },
@@ -56,6 +58,8 @@ namespace TalreLio.Tests.Rules
                     Assert.Equal(new[] { c[2] }, found.Select(v => v.ToString()));
                     descriptions[c[0]] = found[0].Description;
                 }
+                // An Undo call after a try-finally, outside any finally, is not reported.
+                Assert.Empty(harness.Violations(harness.Rule("SE00021", "Scopes=All"), "Later.cs", "using System.Security.Principal;\nnamespace Sample {\npublic class Later : WindowsImpersonationContext {\n    public void Open() {\n        try { }\n        finally { }\n        Undo(); } } }"));
                 // The ExcludeList setting leaves the listed types out.
                 Assert.Empty(harness.Violations(harness.Rule("SE00003", "Scopes=All ExcludeList=Sample.Holder"), "Excluded.cs", Cases[1][1]));
                 // SE00006 checks the project: an assembly without a security request is reported (by the hosts
@@ -108,29 +112,6 @@ namespace TalreLio.Tests.Rules
                 harness.Parse("Lib.cs", "namespace Lib {\npublic class Base {\n    public static void Call() { } } }", ProjectLanguage.CSharp, out parsed, harness.AddProject("Lib"));
                 var found = harness.Violations(harness.Rule("SE00020", "Scopes=All"), "Caller.cs", "using System.Security.Permissions;\n[assembly: System.Security.AllowPartiallyTrustedCallers]\nnamespace Sample {\npublic class Caller : Lib.Base {\n    public void Run() { Call(); }\n    [SecurityPermission(SecurityAction.Demand, Unrestricted = true)]\n    public void Trusted() { Call(); } } }");
                 Assert.Equal(new[] { "SE00020 Run 5" }, found.Select(v => v.ToString()));
-            }
-        }
-
-        // SE00013: a private field of a secured type is not exposed, so only the public one is reported.
-        [Fact]
-        public void APrivateFieldOfASecuredTypeIsNotReported()
-        {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Security", true))
-            {
-                harness.Reference(typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute));
-                Assert.Equal(new[] { "SE00013 Count 5" }, harness.Violations(harness.Rule("SE00013", "Scopes=All"), "Guarded.cs", "using System.Security.Permissions;\nnamespace Sample {\n[SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]\npublic class Guarded {\n    public int Count;\n    private int total; } }").Select(v => v.ToString()));
-            }
-        }
-
-        // SE00021: an Undo call after a try-finally, outside any finally, is not reported.
-        [Fact]
-        public void AnUndoCallAfterTheFinallyIsNotReported()
-        {
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Security", true))
-            {
-                harness.Reference(typeof(System.Security.Permissions.SecurityPermissionAttribute), typeof(System.Security.Permissions.CodeAccessSecurityAttribute), typeof(System.Security.Permissions.SecurityAttribute),
-                    typeof(System.Security.Principal.WindowsImpersonationContext));
-                Assert.Empty(harness.Violations(harness.Rule("SE00021", "Scopes=All"), "Later.cs", "using System.Security.Principal;\nnamespace Sample {\npublic class Later : WindowsImpersonationContext {\n    public void Open() {\n        try { }\n        finally { }\n        Undo(); } } }"));
             }
         }
     }

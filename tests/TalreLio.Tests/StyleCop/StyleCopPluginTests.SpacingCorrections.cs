@@ -37,19 +37,5 @@ namespace TalreLio.Tests.StyleCop
             Assert.Contains("            int[] values = new int[] { x, x };\n            y = values[0] + values[1];\n", text);
             Assert.Empty(Analyze().Where(r => ids.Contains(r.ID)).Select(r => r.ID + " " + r.LineNumber));
         }
-
-        // A space before or after a bracket or sign, or an empty statement after a closing bracket, corrected at the
-        // column the violation gives: only that space or semicolon goes.
-        [Theory]
-        [InlineData("SA1010", "        int G = H [0];", "[", "        int G = H[0];")]
-        [InlineData("SA1016", "        [ Obsolete]", "[", "        [Obsolete]")]
-        [InlineData("SA1017", "        [Obsolete ]", "]", "        [Obsolete]")]
-        [InlineData("SA1021", "        int G = Math.Abs( -1);", "-", "        int G = Math.Abs(-1);")]
-        [InlineData("SA1022", "        int G = Math.Abs( +1);", "+", "        int G = Math.Abs(+1);")]
-        [InlineData("SA1106", "        public void N() { int[] a = new int[] { 1 }; ; }", "; }", "        public void N() { int[] a = new int[] { 1 };  }")]
-        public void ASpaceOrSemicolonAtTheViolationsColumnIsTheOneCorrected(string id, string line, string token, string corrected)
-        {
-            Assert.Equal(corrected, CorrectLine7(line, token, id));
-        }
     }
 }

@@ -166,6 +166,14 @@ namespace TalreLio.Tests.StyleCop
         [InlineData("SA1206", "        static public int G;", "static public int G;", "        public static int G;")]
         [InlineData("SA1002", "        int G ;", ";", "        int G;")]
         [InlineData("SA1012", "        int[] G = new int[] {1 };", "{", "        int[] G = new int[] { 1 };")]
+        // A space before or after a bracket or sign, or an empty statement after a closing bracket, corrected at the
+        // column the violation gives: only that space or semicolon goes.
+        [InlineData("SA1010", "        int G = H [0];", "[", "        int G = H[0];")]
+        [InlineData("SA1016", "        [ Obsolete]", "[", "        [Obsolete]")]
+        [InlineData("SA1017", "        [Obsolete ]", "]", "        [Obsolete]")]
+        [InlineData("SA1021", "        int G = Math.Abs( -1);", "-", "        int G = Math.Abs(-1);")]
+        [InlineData("SA1022", "        int G = Math.Abs( +1);", "+", "        int G = Math.Abs(+1);")]
+        [InlineData("SA1106", "        public void N() { int[] a = new int[] { 1 }; ; }", "; }", "        public void N() { int[] a = new int[] { 1 };  }")]
         public void AViolationBecomesARuleOnItsFileAndLineWhoseCorrectionFixesTheText(string id, string line, string token, string corrected)
         {
             Assert.Equal(corrected, CorrectLine7(line, token, id));
