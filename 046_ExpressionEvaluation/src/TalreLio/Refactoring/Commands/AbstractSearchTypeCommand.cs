@@ -757,6 +757,10 @@ namespace TalreLio.Refactoring.Commands
  				{
   					return TalreLio.CodeObjectModel.Reflection.MemberModifiers.Internal;
  				}
+ 				else if(TalreLio.CodeObjectModel.Reflection.MemberModifiers.Internal == (parentModifier & TalreLio.CodeObjectModel.Reflection.MemberModifiers.Internal))
+ 				{
+  					return TalreLio.CodeObjectModel.Reflection.MemberModifiers.Internal;
+ 				}
 
 				return TalreLio.CodeObjectModel.Reflection.MemberModifiers.Default;
 			}
