@@ -763,24 +763,24 @@ namespace TalreLio.Refactoring.Commands
         private string ReplaceTextWithParameterText(string parameterName, string text)
         {
             StringBuilder buffer = new StringBuilder(text);
-            // The search starts at text.Length, so IndexOf returns -1 straight away. As it stands,
-            // the loop never replaces anything.
+            // The search runs backward from the end, so each replacement leaves the indexes of
+            // the earlier matches valid.
             int nextIndexOf = text.Length;
-            while (nextIndexOf != -1)
+            while (nextIndexOf > 0)
             {
-                nextIndexOf = text.IndexOf(parameterName, nextIndexOf);
+                nextIndexOf = text.LastIndexOf(parameterName, nextIndexOf - 1);
                 if (nextIndexOf != -1)
                 {
                     if (nextIndexOf > 0)
                     {
                         // A match is only counted as the whole identifier when it has no letter,
-                        // digit, underscore or punctuation on either side. This leaves "count"
-                        // inside "account" or "x.count" alone.
+                        // digit or underscore on either side and no dot before it. This leaves
+                        // "count" inside "account" or "x.count" alone.
                         if (Char.IsLetterOrDigit(text[nextIndexOf - 1]))
                         {
                             continue;
                         }
-                        if (Char.IsPunctuation(text[nextIndexOf - 1]))
+                        if (text[nextIndexOf - 1] == '.')
                         {
                             continue;
                         }
@@ -791,10 +791,6 @@ namespace TalreLio.Refactoring.Commands
                     }
                     if ((nextIndexOf + parameterName.Length) < text.Length)
                     {
-                        if (Char.IsPunctuation(text[nextIndexOf + parameterName.Length]))
-                        {
-                            continue;
-                        }
                         if (Char.IsLetterOrDigit(text[nextIndexOf + parameterName.Length]))
                         {
                             continue;
