@@ -42,7 +42,6 @@ namespace TalreLio.CodeItRight.Sdk.Commands
         {
             _currentClass = currentClass;
             _isCaseSensitive = projectFile.Project.CaseSensitive;
-            _namespaceFullName = currentClass.Namespace.FullyQualifiedName;
             _destinationFileName = destinationFileName;
             string rootNamespace = projectFile.Project.RootNamespace;
             // A namespace under the project root namespace is stored relative to it, so "Root.A.B"
@@ -60,6 +59,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             // For C# projects it gets the root namespace prefixed, as worked out in
             // GetFullNamespaceName.
             _newFullNamespaceName = GetFullNamespaceName(namespaceName, projectFile);
+            _namespaceFullName = _newFullNamespaceName;
             _currentProjectFile = projectFile;
             _currentTypeDeclaration = currentClass.TypeDeclarations[projectFile.FullName];
             // A null region means the type sits in the implicit global namespace, so
@@ -320,7 +320,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                     INamespaceDeclaration namespaceDeclaration1 = _currentTypeDeclaration.NamespaceDeclaration;
                     // Imports are also added inside the type's own namespace block when that block
                     // has its own using section.
-                    if (namespaceDeclaration1.Using != null && namespaceDeclaration1.Using.Region != null)
+                    if (namespaceDeclaration1.Using != null && namespaceDeclaration1.Using.Region != null && projectFile.Equals(_currentProjectFile))
                         ProcessUsing(textDocument, compilationUnit, namespaceDeclaration1, projectFile, _newFullNamespaceName);
                 }
 
@@ -818,7 +818,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                                         return true;
                                     }
                                     IClassBase identifierClass = identifierType as IClassBase;
-                                    if (identifierClass != null && identifierClass.Parent != null &&
+                                    if (identifierClass != null && identifierClass.Parent != null && identifierClass != _currentClass &&
                                         identifierClass.Parent == _currentClass.Parent)
                                     {
                                         return true;
@@ -844,7 +844,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                                         for (int k = 0; k < countClasses; k++)
                                         {
                                             identifierClass = identifierClassCollection[k];
-                                            if (identifierClass != null && identifierClass.Parent != null &&
+                                            if (identifierClass != null && identifierClass.Parent != null && identifierClass != _currentClass &&
                                                 identifierClass.Parent == _currentClass.Parent)
                                             {
                                                 return true;
@@ -947,7 +947,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                     {
                         //CheckByType
                         IType typeParent = type.Parent;
-                        if (typeParent != null)
+                        if (typeParent != null && type != _currentClass)
                         {
                             // A type declared inside any of the enclosing types, at any depth of
                             // nesting, blocks the move.

@@ -125,7 +125,6 @@ namespace TalreLio.Refactoring.Commands
     {
       this.currentClass = currentClass;
       this.isCaseSensitive = projectFile.Project.CaseSensitive;
-      this.newNamespaceName = currentClass.Namespace.FullyQualifiedName;
       this.newNamespaceFilePath = namespaceFilePath;
       string rootNamespace = projectFile.Project.RootNamespace;
       if (rootNamespace.Length > 0 && namespaceName.StartsWith(rootNamespace))
@@ -149,6 +148,7 @@ namespace TalreLio.Refactoring.Commands
       // For C# projects the prefix is the fully rooted namespace. It is the name written into the
       // using directives that are inserted later.
       this.newNamespacePrefix = CorrectNamespaceName(namespaceName, projectFile);
+      this.newNamespaceName = this.newNamespacePrefix;
       this.currentProjectFile = projectFile;
       // This throws unless the class has a type declaration in this very file. The constructor
       // needs the file that declares the type being moved.
@@ -658,7 +658,7 @@ namespace TalreLio.Refactoring.Commands
           newNamespaceDeclaration = compilationUnit.NamespaceDeclarations[0];
           bool isTypeAdded = this.AddTypeReferenceToNamespaceInFile(textDocument, compilationUnit, newNamespaceDeclaration, projectFile, this.newNamespacePrefix);
           INamespaceDeclaration currentNamespaceDeclaration = this.currentTypeDeclaration.NamespaceDeclaration;
-          if (currentNamespaceDeclaration.Using != null)
+          if (currentNamespaceDeclaration.Using != null && object.Equals(projectFile, this.currentProjectFile))
           {
             if (currentNamespaceDeclaration.Using.Region != null)
             {
@@ -1188,8 +1188,8 @@ namespace TalreLio.Refactoring.Commands
                     ITypeDeclaration typeDeclaration = this.currentClass.TypeDeclarations[expression.ProjectFile.FullName];
                     if (typeDeclaration != null)
                     {
-                      // The resolver's result is not used, and definition stays null afterwards.
                       bool foundIdentifierResult = new MemberIdentifierResolver(typeDeclaration.NamespaceDeclaration, this.currentClass, null).ResolveIdentifierFromExpression(identifier, expression);
+                      definition = identifier.Definition;
                     }
                   }
                 }
@@ -1208,7 +1208,7 @@ namespace TalreLio.Refactoring.Commands
                   }
 
                   IClassBase idenClass = definition as IClassBase;
-                  if (idenClass != null)
+                  if (idenClass != null && idenClass != this.currentClass)
                   {
                     if (idenClass.Parent == this.currentClass.Parent)
                     {
@@ -1240,7 +1240,7 @@ namespace TalreLio.Refactoring.Commands
                     for (int j = 0; j < idenClassesCount; j++)
                     {
                       idenClass = idenClasses[j];
-                      if (idenClass != null)
+                      if (idenClass != null && idenClass != this.currentClass)
                       {
                         if (idenClass.Parent == this.currentClass.Parent)
                         {
@@ -1361,7 +1361,7 @@ namespace TalreLio.Refactoring.Commands
           }
 
           IType searchParentType = searchType.Parent;
-          if (searchParentType != null)
+          if (searchParentType != null && searchType != this.currentClass)
           {
             // The chain of enclosing types is walked upward. Any match with the found type's
             // parent counts as a reference to the parent.

@@ -573,7 +573,7 @@ namespace TalreLio.Refactoring.Commands
 											string left = this.currentProjectFileCaseSensitive ? theNamespace : theNamespace.ToLower(CultureInfo.CurrentCulture);
 											string right = this.currentProjectFileCaseSensitive ? this.currentClass.FullyQualifiedName : this.currentClass.FullyQualifiedName.ToLower(CultureInfo.CurrentCulture);
 											
-											if (left.StartsWith(right)) {
+											if (left.StartsWith(right + ".")) {
 												this.ReplaceTypeReference(textDocument, projectFile, saveRegion, identifier);
 												isProcessed = true;
 											}
@@ -621,7 +621,7 @@ namespace TalreLio.Refactoring.Commands
 					
 					// check at least if namespace is referenced somewhere
 					INamespaceDeclaration ns = this.currentTypeDeclaration.NamespaceDeclaration;
-					if (ns.Using != null) {
+					if (ns.Using != null && object.ReferenceEquals(projectFile, this.currentProjectFile)) {
 						if (ns.Using.Region != null) {
 							bool newNamespaceAlreadyReferenced = this.InsertNamespaceReference(textDocument, cu, ns, projectFile, this.newNamespaceToInsert);
 						}
@@ -1234,6 +1234,7 @@ namespace TalreLio.Refactoring.Commands
 											INamespaceDeclaration namespaceDeclaration = foundTypeDeclaration.NamespaceDeclaration;
 											MemberIdentifierResolver memberIdentifierResolver = new MemberIdentifierResolver(namespaceDeclaration, currentClass, null);
 											bool resolved = memberIdentifierResolver.ResolveIdentifierFromExpression(currentIdentifier, identifierParentExpression);
+											ids = currentIdentifier.Definition;
 										}
 									}
 								}
@@ -1250,7 +1251,7 @@ namespace TalreLio.Refactoring.Commands
 									}
 
 									IClassBase currentImemberBase = ids as IClassBase;
-									if (currentImemberBase != null) {
+									if (currentImemberBase != null && !object.ReferenceEquals(currentImemberBase, this.currentClass)) {
 										if (object.ReferenceEquals(currentImemberBase.Parent, this.currentClass.Parent)) {
 											return true;
 										}
@@ -1274,7 +1275,7 @@ namespace TalreLio.Refactoring.Commands
 										int icmcount = cbColl.Count;
 										for (int k = 0; k < icmcount; k++) {
 											IClassBase currentCbColl = cbColl[k];
-											if (currentCbColl != null) {
+											if (currentCbColl != null && !object.ReferenceEquals(currentCbColl, this.currentClass)) {
 												if (object.ReferenceEquals(currentCbColl.Parent, this.currentClass.Parent)) {
 													return true;
 												}
@@ -1375,7 +1376,7 @@ namespace TalreLio.Refactoring.Commands
 				
 					IType parenType = foundParentClass.Parent;
 					
-					if (parenType != null) {
+					if (parenType != null && !object.ReferenceEquals(foundParentClass, this.currentClass)) {
 						while (currentType != null) {
 							if (object.ReferenceEquals(currentType, parenType)) {
 								// found parent
