@@ -227,6 +227,10 @@ namespace TalreLio.Refactoring.Utils
                         deleteLinesAbove = false;
                     }
                 }
+                else
+                {
+                    deleteLinesAbove = false;
+                }
                 startPoint.MoveToLineAndOffset(line, column);
                 // The second pass does the same for lines below the given line.
                 startPoint.LineDown(1);
@@ -243,10 +247,10 @@ namespace TalreLio.Refactoring.Utils
                         num4++;
                     }
                     // num4 ends on the first non-blank line below. The region ends at column 1 of
-                    // the line just before it.
+                    // that line.
                     if (num4 != (line + 1))
                     {
-                        stopRegion.EndLine = num4 - 1;
+                        stopRegion.EndLine = startPoint.Line;
                         stopRegion.EndColumn = 1;
                     }
                     else

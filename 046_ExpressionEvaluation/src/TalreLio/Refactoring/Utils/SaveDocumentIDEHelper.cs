@@ -216,6 +216,10 @@ namespace TalreLio.Refactoring.Utils
 						lineBefore = false;
 					}
 				}
+				else
+				{
+					lineBefore = false;
+				}
 
 				editPoint.MoveToLineAndOffset(line, column);
 				editPoint.LineDown(1);
@@ -236,7 +240,7 @@ namespace TalreLio.Refactoring.Utils
 					{
 						// The region ends at column 1 of the first non-blank line below, so that
 						// line stays intact.
-						region2.EndLine = num2 - 1;
+						region2.EndLine = editPoint.Line;
 						region2.EndColumn = 1;
 					}
 					else
