@@ -51,12 +51,12 @@ namespace TalreLio.CodeItRight.Rules.Naming
                     _excludedHash.Clear();
                     // add rules acronyms
                     string[] acronyms = _exceptionList.Split(',', ';');
-                    // Entries are split on commas or semicolons but not trimmed, so "IO, XML"
-                    // stores " XML" with a leading space and that acronym stays unmatched.
+                    // Entries are split on commas or semicolons and trimmed, so "IO, XML"
+                    // stores "XML" without the leading space.
                     if (acronyms != null)
                         for(int i = 0, n = acronyms.Length; i < n; i++)
-                            if (!_excludedHash.ContainsKey(acronyms[i]))
-                                _excludedHash.Add(acronyms[i], null);
+                            if (!_excludedHash.ContainsKey(acronyms[i].Trim()))
+                                _excludedHash.Add(acronyms[i].Trim(), null);
                 }
             }
         }
