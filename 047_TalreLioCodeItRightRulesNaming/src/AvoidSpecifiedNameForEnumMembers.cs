@@ -114,7 +114,7 @@ namespace TalreLio.CodeItRight.Rules.Naming {
                     }
 
                     // now check the name to avoid
-                    if (ei.Name.ToLower(CultureInfo.InvariantCulture).IndexOf(NameToAvoid.ToLower(CultureInfo.InvariantCulture)) >= 0) {
+                    if (!string.IsNullOrEmpty(NameToAvoid) && ei.Name.ToLower(CultureInfo.InvariantCulture).IndexOf(NameToAvoid.ToLower(CultureInfo.InvariantCulture)) >= 0) {
                         return true;
                     }
                 }
