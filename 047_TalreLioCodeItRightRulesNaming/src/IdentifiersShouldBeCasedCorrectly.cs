@@ -132,10 +132,10 @@ namespace TalreLio.CodeItRight.Rules.Naming
 					// "value" parameter as an always, no exceptions certain
 					// naming constant:
 					IParameterInfo parameter = member as IParameterInfo;
-					// The name comparison is exact and case-sensitive, so only a parameter named
-					// exactly "Value" under a property is skipped.
+					// The name comparison ignores case, so a parameter named "value" or "Value"
+					// under a property is skipped.
 					if (parameter != null && parameter.Parent != null &&
-						parameter.Parent is IPropertyInfo && ((ICodeElementInfo)parameter).Name == "Value")
+						parameter.Parent is IPropertyInfo && string.Equals(((ICodeElementInfo)parameter).Name, "value", StringComparison.OrdinalIgnoreCase))
 						return false;
 
 					// Don't correct naming if it is a WebMethod:
