@@ -123,9 +123,8 @@ namespace TalreLio.CodeItRight.Rules.Naming
                         return false;
                     }
 
-                    // elementName is used here without a null check. Only the exclusion test above
-                    // guards against null.
-                    bool different = elementName.IndexOf(ForbiddenChar) >= 0;
+                    // A null elementName is treated as not containing the forbidden character.
+                    bool different = elementName != null && elementName.IndexOf(ForbiddenChar) >= 0;
                     if (different)
                     {
                         if (RuleUtilities.IsEventHandler(codeElement))
