@@ -52,12 +52,14 @@ namespace TalreLio.CodeItRight.Rules.Naming
                     {
                         return false;
                     }
+
+                    return true;
                 }
             }
 
-            // A null element, or one that isn't an ICodeElementInfo, falls through to true and so
-            // counts as a violation.
-            return true;
+            // A null element, or one that isn't an ICodeElementInfo, falls through to false and so
+            // is not counted as a violation.
+            return false;
         }
 
         /// <summary>
