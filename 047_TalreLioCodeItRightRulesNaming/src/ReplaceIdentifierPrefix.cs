@@ -132,10 +132,10 @@ namespace TalreLio.CodeItRight.Rules.Naming
                     
 					if (this.PrefixToCheck != null && this.PrefixToCheck.Length > 0)
 					{
-						// A name no longer than the prefix is reported whether or not it starts
-						// with it; with prefix "m_" and name "m" this returns true.
+						// A name no longer than the prefix is not reported, since no replacement
+						// can be built for it; with prefix "m_" and name "m" this returns false.
 						if (fullName.Length < this.PrefixToCheck.Length + 1)
-							return true;
+							return false;
 
 						if (NamingRuleUtilities.HasPrefix(fullName, this.PrefixToCheck))
 							return true;
