@@ -130,10 +130,11 @@ namespace TalreLio.CodeItRight.Rules.Naming
 
                     if (this.SuffixToCheck != null && this.SuffixToCheck.Length > 0)
 					{
-						// A name no longer than the suffix is reported whether or not it ends with
-						// it; with suffix "Ex" and name "Ex" this returns true.
+						// A name no longer than the suffix is not reported, since removing the
+						// suffix would leave no name; with suffix "Ex" and name "Ex" this returns
+						// false.
 						if (fullName.Length < this.SuffixToCheck.Length + 1)
-							return true;
+							return false;
 
 						if (NamingRuleUtilities.HasSuffix(fullName, this.SuffixToCheck))
 							return true;
