@@ -239,10 +239,15 @@ namespace TalreLio.CodeItRight.Rules.Naming
 				{
 					string name = ci.DisplayName;
 
-					// The suffix is stripped only when the name is strictly longer, so "Handler"
-					// with suffix "Handler" gives an empty base name; "ClickHandler" gives
-					// "Click".
-					if(SuffixToCheck != null && SuffixToCheck.Length > 0 && SuffixToCheck.Length < name.Length)
+					// For Use the suffix is appended. For Avoid the suffix is stripped only when the
+					// name is strictly longer, so "Handler" with suffix "Handler" gives an empty base
+					// name; "ClickHandler" gives "Click".
+					if(SuffixToCheck != null && SuffixToCheck.Length > 0 && SuffixUsage == UsageOption.Use)
+					{
+						correct0Name = name + SuffixToCheck;
+					}
+					else if(SuffixToCheck != null && SuffixToCheck.Length > 0 && SuffixToCheck.Length < name.Length
+						&& NamingRuleUtilities.HasSuffix(name, SuffixToCheck))
 					{
 						correct0Name = name.Substring(0, name.Length - SuffixToCheck.Length);
 					}
