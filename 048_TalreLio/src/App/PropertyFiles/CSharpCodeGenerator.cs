@@ -156,8 +156,8 @@ namespace App.PropertyFiles
                 }
 
                 UsingMemberListDictionary aliases = us.Aliases;
-                // The alias loop starts at index 1, so the alias stored at index 0 is not written
-                // by this method.
+                // The alias loop starts at index 1: the parsers keep the enclosing namespace at
+                // index 0 under an empty alias, which is not a using directive.
                 for (int i = 1, count2 = aliases.Count; i < count2; i++)
                 {
                     IUsingMember member = aliases[i];
@@ -1259,12 +1259,8 @@ namespace App.PropertyFiles
             builder.Append(GetAccessModifierString(MemberModifiers.Public));
             builder.Append("interface");
             builder.Append(' ');
-            // The interface name is written only when full class names are enabled. Otherwise the
-            // text goes straight from "interface " to the type parameters.
-            if (ShowFullClassName())
-            {
-                builder.Append(interfaceName);
-            }
+            // The interface name is always written, followed by the type parameters.
+            builder.Append(interfaceName);
             builder.Append(Convert(typeParameters));
             builder.Append(Environment.NewLine);
             builder.Append("{");
