@@ -101,7 +101,7 @@ namespace App.PropertyFiles
 						.Append(Environment.NewLine);
 				}
 
-				// convert the aliases
+				// convert the aliases (index 0 is the parsers' empty alias for the enclosing namespace)
 				UsingMemberListDictionary dict = us.Aliases;
 				for (int i = 1, len = dict.Count; i < len; i ++) {
 					IUsingMember member = dict[i];
@@ -1476,9 +1476,7 @@ namespace App.PropertyFiles
 			sb.Append(GetAccessModifierText(MemberModifiers.Public));
 			sb.Append("Interface");
 			sb.Append(' ');
-			if (UseFullyQualifiedNames) {
-				sb.Append(interfaceName);
-			}
+			sb.Append(interfaceName);
 			sb.Append(Convert(typeParameters));
 			sb.Append(Environment.NewLine);
 
