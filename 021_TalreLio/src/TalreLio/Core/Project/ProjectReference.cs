@@ -909,8 +909,8 @@ namespace TalreLio.Core.Project
 		}
 
 		/// <summary>
-		/// Returns true if any project in the open solution has a reference with the same name,
-		/// ignoring case. When this instance has a path, the other reference's path must also
+		/// Returns true if any other project in the open solution has a reference with the same
+		/// name, ignoring case. When this instance has a path, the other reference's path must also
 		/// match, ignoring case.
 		/// </summary>
 		public bool UsedInOtherProjects()
@@ -928,7 +928,7 @@ namespace TalreLio.Core.Project
 				{
 					IProject testProject = projects[i];
 
-					if(testProject != null)
+					if(testProject != null && !Object.ReferenceEquals(testProject, _project))
 					{
 						ProjectReferencesArray testReferences = testProject.ReferencedAssemblies;
 				

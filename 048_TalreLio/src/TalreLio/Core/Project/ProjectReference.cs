@@ -783,7 +783,7 @@ namespace TalreLio.Core.Project
                 for (int i = 0; i < n; i++)
                 {
                     IProject project = projects[i];
-                    if (project != null)
+                    if (project != null && !Object.ReferenceEquals(project, _project))
                     {
                         ProjectReferencesArray references = project.ReferencedAssemblies;
                         if (references != null)
