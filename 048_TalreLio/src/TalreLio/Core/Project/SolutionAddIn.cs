@@ -404,11 +404,11 @@ namespace TalreLio.Core.Project
 							} else {
 								string seal = string.Empty;
 								try {
-									// A loaded project is added only when its kind matches this
-									// GUID and its FullName can be read; deferred projects are
-									// added regardless of kind.
+									// A loaded project is added only when its kind is not this
+									// (unmodeled) GUID and its FullName can be read; deferred
+									// projects are added regardless of kind.
 									if (!projectIsInDeferredState) {
-										if ("{67294A52-A4F0-11D2-AA88-00C04F688DDE}".Equals(kind)) {
+										if (!"{67294A52-A4F0-11D2-AA88-00C04F688DDE}".Equals(kind)) {
 											string nameCheck = project.FullName;
 										} else {
 											continue;
