@@ -156,8 +156,8 @@ namespace TalreLio.Core.Services
 			}
 			HistoryEntry item;
 			try {
-				// The position is lowered first so it points at the entry being undone; entries
-				// above it are then dropped, so this undo cannot be redone.
+				// The position is lowered first so it points at the entry being undone; that entry
+				// and those above it are then dropped, so this undo cannot be redone.
 				listOfHistory.CurrentPosition = listOfHistory.CurrentPosition - 1;
 				item = listOfHistory[listOfHistory.CurrentPosition];
 				IUndoContextService undoContextService = (IUndoContextService)ServiceManager.Services.GetService(typeof(IUndoContextService));
@@ -165,7 +165,7 @@ namespace TalreLio.Core.Services
 				if(restoreFiles) {
 					RestoreOperation(item, true);
 				}
-				listOfHistory.RemoveFrom(listOfHistory.CurrentPosition + 1);
+				listOfHistory.RemoveFrom(listOfHistory.CurrentPosition);
 				SaveHistoryFile();
 				if(restoreFiles) {
 					outputViewService.AddRow("\n  ---------------------- Done ----------------------\n  Undo operation was done successfully.\n");
