@@ -567,6 +567,8 @@ namespace TalreLio.Core.Services
             baseDirectoryPath.Split(dirSeparators);
           string[] absDirs = 
             absPath.Split(dirSeparators);
+          // A trailing separator on the base gives an empty last segment, which is not a folder.
+          int baseLength = baseDirs[baseDirs.Length - 1].Length == 0 ? baseDirs.Length - 1 : baseDirs.Length;
 
           int i = 0;
           for (; i < Math.Min(baseDirs.Length, absDirs.Length); i++)
@@ -586,14 +588,14 @@ namespace TalreLio.Core.Services
           StringBuilder result = new StringBuilder();
 
           // appends the trailing ../ for each path segment that wasn't matched
-          if (i == baseDirs.Length)
+          if (i >= baseLength)
           {
             result.Append('.');
             result.Append(Path.DirectorySeparatorChar);
           }
           else
           {
-            for (int j = i; j < baseDirs.Length; j++)
+            for (int j = i; j < baseLength; j++)
             {
               result.Append("..");
               result.Append(Path.DirectorySeparatorChar);
@@ -635,6 +637,8 @@ namespace TalreLio.Core.Services
             baseDirectoryPath.Split(new char[] {dirSeparators[0]});
           string[] relDirs =
             relPath.Split(new char[] {dirSeparators[0]});
+          // A trailing separator on the base gives an empty last segment, which is not a folder.
+          int baseLength = baseDirs[baseDirs.Length - 1].Length == 0 ? baseDirs.Length - 1 : baseDirs.Length;
 
           int i = 0;
           for (; i < relDirs.Length; i++)
@@ -670,7 +674,7 @@ namespace TalreLio.Core.Services
           // Math.Max keeps the count at 0 or above when there are more ".." segments than base
           // segments.
           return String.Join(Path.DirectorySeparatorChar.ToString(), baseDirs, 
-            0, Math.Max(0, baseDirs.Length - i)) + dirSeparators[0] + 
+            0, Math.Max(0, baseLength - i)) + dirSeparators[0] + 
                 String.Join(Path.DirectorySeparatorChar.ToString(), relDirs , i, 
                 relDirs.Length - i);
         }

@@ -509,6 +509,7 @@ namespace TalreLio.Core.Services {
                     // "c:\src" share no prefix.
                     string[] p1 = baseDirectoryPath.Split(pathSeparatorChars);
                     string[] p2 = absPath.Split(pathSeparatorChars);
+                    int p1Len = ((p1[p1.Length - 1].Length == 0) ? (p1.Length - 1) : p1.Length);
                     int i = 0;
                     while ((i < Math.Min(p1.Length, p2.Length))) {
                         if((string.Equals(p1[i], p2[i]) ==
@@ -528,16 +529,16 @@ namespace TalreLio.Core.Services {
                     
                     StringBuilder relPath = new StringBuilder();
                     // A base with a trailing separator splits into a final empty segment. For
-                    // example, "C:\A\" gives ["C","","A",""], so a target in that folder stops one
-                    // short of p1.Length and produces "..\" instead of ".\".
-                    if((i == p1.Length)) {
+                    // example, "C:\A\" gives ["C","","A",""]; p1Len leaves that segment out, so a
+                    // target in that folder produces ".\".
+                    if((i >= p1Len)) {
                         relPath.Append('.');
                         relPath.Append(Path.DirectorySeparatorChar);
                     }
                     else {
                         // Adds one "..\" for each base segment left after the common prefix. In
-                        // the documented example, Src, Foo and the empty tail segment give three.
-                        for (int up = i; (up < p1.Length); up++) {
+                        // the documented example, Src and Foo give two.
+                        for (int up = i; (up < p1Len); up++) {
                             relPath.Append("..");
                             relPath.Append(Path.DirectorySeparatorChar);
                         }
@@ -569,6 +570,7 @@ namespace TalreLio.Core.Services {
                     
                     string[] p1 = baseDirectoryPath.Split(pathSeparatorChars[0]);
                     string[] p2 = relPath.Split(pathSeparatorChars[0]);
+                    int p1Len = ((p1[p1.Length - 1].Length == 0) ? (p1.Length - 1) : p1.Length);
                     int up;
                     for (up = 0; (up < p2.Length); up++) {
                         if((string.Equals(p2[up], "..") ==
@@ -599,9 +601,9 @@ namespace TalreLio.Core.Services {
                     string r;
                     // Removes one trailing base segment per leading "..". Math.Max keeps the count
                     // at 0 or above when there are more ".." segments than base segments, and the
-                    // result then starts with a separator. A trailing separator on the base counts
-                    // as one empty segment.
-                    r = string.Join(Path.DirectorySeparatorChar.ToString(), p1, 0, Math.Max(0, (p1.Length - up)));
+                    // result then starts with a separator. A trailing separator on the base is not
+                    // counted as a segment.
+                    r = string.Join(Path.DirectorySeparatorChar.ToString(), p1, 0, Math.Max(0, (p1Len - up)));
                     r = (r + (pathSeparatorChars[0] + string.Join(Path.DirectorySeparatorChar.ToString(), p2, up, (p2.Length - up))));
                     return r;
                 }
@@ -1371,14 +1373,19 @@ namespace TalreLio.Core.Services {
                                 }
                                 
                                 int endIdx = -1;
-                                // endIdx is the index just before the next '\n'. When the line
-                                // ends in "\r\n" it points at the '\r', and Substring(startIdx,
-                                // endIdx - startIdx) stops before it. With no later '\n', IndexOf
-                                // gives -1 and endIdx becomes -2, so the last line of a file
-                                // yields an empty result.
-                                endIdx = (fileBuffer.IndexOf('\n', startIdx) - 1);
+                                // endIdx is the index of the next '\n', else of the next '\r', or
+                                // the buffer end when there is neither. A '\r' just before it is
+                                // left out, so Substring(startIdx, endIdx - startIdx) returns the
+                                // line without its line ending.
+                                endIdx = fileBuffer.IndexOf('\n', startIdx);
                                 if((endIdx == -1)) {
-                                    endIdx = (fileBuffer.IndexOf('\r', startIdx) - 1);
+                                    endIdx = fileBuffer.IndexOf('\r', startIdx);
+                                    if((endIdx == -1)) {
+                                        endIdx = fileBuffer.Length;
+                                    }
+                                }
+                                if(((endIdx > startIdx) && (fileBuffer[endIdx - 1] == '\r'))) {
+                                    endIdx--;
                                 }
                                 
                                 if((((startIdx != -1) && (endIdx != -1)) 
