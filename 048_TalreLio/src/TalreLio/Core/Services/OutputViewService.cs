@@ -186,8 +186,8 @@ namespace TalreLio.Core.Services
 		}
 
         /// <summary>
-        /// When frozen, the row is stored as seven fields joined by ';' and replayed by
-        /// FlushOutputText(). A ';' inside any field shifts the fields on replay.
+        /// When frozen, the row is stored as seven fields joined by '\0' and replayed by
+        /// FlushOutputText(). A '\0' inside any field shifts the fields on replay.
         /// </summary>
         public void AddRowToTaskList(string taskCategory, string taskSubCategory, string description, vsTaskPriority taskPriority, vsTaskIcon taskIcon, string fileName, int taskListLine)
         {
@@ -197,7 +197,7 @@ namespace TalreLio.Core.Services
                 {
                     // Enums are written by name, so Enum.Parse can read them back when the row is
                     // replayed.
-                    rowsToTaskList.Add(string.Format("{0};{1};{2};{3};{4};{5};{6}", taskCategory, taskSubCategory, description, taskPriority, taskIcon, fileName, taskListLine));
+                    rowsToTaskList.Add(string.Format("{0}\0{1}\0{2}\0{3}\0{4}\0{5}\0{6}", taskCategory, taskSubCategory, description, taskPriority, taskIcon, fileName, taskListLine));
                     return;
                 }
 
@@ -491,7 +491,7 @@ namespace TalreLio.Core.Services
 				{
                     if (builder.Length > 0)
                     {
-                        AddRow(builder.ToString());
+                        AddRow(builder.ToString(0, builder.Length - Environment.NewLine.Length));
                         builder.Length = 0;
                     }
 				}
@@ -501,7 +501,7 @@ namespace TalreLio.Core.Services
 					for (int i = 0; i < len; i++)
 					{
 						string element = rowsToTaskList[i];
-						string[] splittedElement = element.Split(new Char [] {';'});
+						string[] splittedElement = element.Split(new Char [] {'\0'});
 						if(splittedElement != null)
 						{
 							// Expects exactly seven fields in the format written by
@@ -574,9 +574,9 @@ namespace TalreLio.Core.Services
                     }
                     else
                     {
-                        // Writes without a trailing newline, unlike the frozen path, which uses
+                        // Writes with a trailing newline, like the frozen path, which uses
                         // AppendLine.
-                        outputView.OutputString(text);
+                        outputView.OutputString(text + Environment.NewLine);
                     }
 				}
 				catch (Exception ex)
