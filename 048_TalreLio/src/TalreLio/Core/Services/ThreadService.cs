@@ -146,7 +146,10 @@ namespace TalreLio.Core.Services
             threadController.Start();
             // The controller is added after Start, so it becomes visible to Busy and
             // WaitForThreadsFinished only from this point on.
-            _threads.Add(threadController);
+            lock (_threads)
+            {
+                _threads.Add(threadController);
+            }
         }
         #endregion // RunSolutionLoadThread(ISolution solution, Languages languages)
 
@@ -170,7 +173,10 @@ namespace TalreLio.Core.Services
             ThreadController threadController = new ThreadController(thread);
             threadController.EventStatusTick += this.StatusSignal;
             threadController.Start();
-            _threads.Add(threadController);
+            lock (_threads)
+            {
+                _threads.Add(threadController);
+            }
         }
         #endregion // RunProjectsLoadThread(Collection<IProject> projects, Languages languages)
 
@@ -195,7 +201,10 @@ namespace TalreLio.Core.Services
             ThreadController threadController = new ThreadController(thread);
             threadController.EventStatusTick += this.StatusSignal;
             threadController.Start();
-            _threads.Add(threadController);
+            lock (_threads)
+            {
+                _threads.Add(threadController);
+            }
         }
         #endregion // RunProjectLoadThread(IProject project, Languages languages)
 
@@ -218,7 +227,10 @@ namespace TalreLio.Core.Services
             ThreadController threadController = new ThreadController(thread);
             threadController.EventStatusTick += this.StatusSignal;
             threadController.Start();
-            _threads.Add(threadController);
+            lock (_threads)
+            {
+                _threads.Add(threadController);
+            }
         }
         #endregion // RunReferenceLoadThread(IProjectReference reference)
 
@@ -237,7 +249,10 @@ namespace TalreLio.Core.Services
             ThreadController threadController = new ThreadController(thread);
             threadController.EventStatusTick += this.StatusSignal;
             threadController.Start();
-            _threads.Add(threadController);
+            lock (_threads)
+            {
+                _threads.Add(threadController);
+            }
         }
         #endregion // RunProjectFileParseThread(string fileName)
 
@@ -255,7 +270,10 @@ namespace TalreLio.Core.Services
             ThreadController threadController = new ThreadController(thread);
             threadController.EventStatusTick += this.StatusSignal;
             threadController.Start();
-            _threads.Add(threadController);
+            lock (_threads)
+            {
+                _threads.Add(threadController);
+            }
         }
         #endregion // RunRemoveProjectFileParseInformationThread(IProjectFile projectFile)
 
@@ -277,7 +295,10 @@ namespace TalreLio.Core.Services
             ThreadController threadController = new ThreadController(thread);
             threadController.EventStatusTick += this.StatusSignal;
             threadController.Start();
-            _threads.Add(threadController);
+            lock (_threads)
+            {
+                _threads.Add(threadController);
+            }
         }
         #endregion // RunMarkProjectFileThread
 
