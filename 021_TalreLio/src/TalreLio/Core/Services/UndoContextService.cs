@@ -91,6 +91,7 @@ namespace TalreLio.Core.Services
     public void OpenUndoContext(string contextName, bool isStrict)
     {
       IAmbienceAddInService service = (IAmbienceAddInService) ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
+      bool nested = false;
       if(service.ApplicationObject != null)
       {
         // An already open context is left as it is; only one can be open at a time.
@@ -106,9 +107,14 @@ namespace TalreLio.Core.Services
           {
           }            
         }
+        else
+        {
+          nested = true;
+        }
       }
-      // Opening a context starts a new list of files to reparse, even when no context was opened.
-      if (filesToReparse != null)
+      // Opening a context starts a new list of files to reparse, even when no context was opened;
+      // a nested call keeps the outer context's files.
+      if (filesToReparse != null && !nested)
       {
         filesToReparse.Clear();
       }

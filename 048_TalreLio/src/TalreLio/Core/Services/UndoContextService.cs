@@ -49,6 +49,7 @@ namespace TalreLio.Core.Services
 		public void OpenUndoContext(string contextName, bool isStrict)
 		{
 			IAmbienceAddInService ambHost = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
+			bool nested = false;
 			if (ambHost.ApplicationObject != null)
 			{
 				if (!ambHost.ApplicationObject.UndoContext.IsOpen)
@@ -59,10 +60,15 @@ namespace TalreLio.Core.Services
 					}
 					catch (Exception) {}
 				}
+				else
+				{
+					nested = true;
+				}
 			}
 
-			// Starts each context with an empty file list so earlier edits are not reparsed.
-			if (files != null)
+			// Starts each new context with an empty file list so earlier edits are not reparsed;
+			// nested calls keep the outer context's files.
+			if (files != null && !nested)
 			{
 				files.Clear();
 			}
