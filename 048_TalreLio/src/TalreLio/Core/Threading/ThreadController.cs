@@ -113,7 +113,7 @@ namespace TalreLio.Core.Threading
             ThreadBase thread = this.BaseThread;
             if (thread.RequestStop == true)
             {
-                isTerminated = true;
+                isTerminated = thread.SignalStopAcknowledge.WaitOne(timeoutMs, false) || Abort(timeoutMs);
             }
             else
             {
