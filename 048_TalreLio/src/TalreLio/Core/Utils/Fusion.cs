@@ -59,9 +59,9 @@ namespace TalreLio.Core.Utils
                     }
                 }
 
-                // The buffer is returned as is: the path followed by NUL padding, or 1024 NULs
+                // The NUL padding is trimmed: the path is returned, or an empty string
                 // when the cache cannot be created or the query fills nothing.
-                return info.currentAssemblyPath;
+                return info.currentAssemblyPath.TrimEnd('\0');
             }
             catch (Exception exception)
             {
