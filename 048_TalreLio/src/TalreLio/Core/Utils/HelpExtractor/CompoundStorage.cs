@@ -60,6 +60,7 @@ namespace TalreLio.Core.Utils.HelpExtractor
                         // Recurse
                         CompoundStorage compound = new CompoundStorage(statName, storage.OpenStorage(statName, IntPtr.Zero, 16, IntPtr.Zero, 0));
                         String lp = compound.GetPage(pageName);
+                        compound.Dispose();
 
                         // An empty result from a child counts as not found, so the search goes on
                         // with the siblings.
@@ -67,6 +68,7 @@ namespace TalreLio.Core.Utils.HelpExtractor
                         {
                             if (lp.Length > 0)
                             {
+                                Marshal.ReleaseComObject(enumStatStg);
                                 return lp;
                             }
                         }
@@ -77,14 +79,19 @@ namespace TalreLio.Core.Utils.HelpExtractor
                         if (statName.Equals(pageName))
                         {
                             // Load the stream
-                            ComStreamReader stream = new ComStreamReader(statName, storage.OpenStream(statName, IntPtr.Zero, 16, 0));
-                            return stream.ReadText();
+                            var pageStream = storage.OpenStream(statName, IntPtr.Zero, 16, 0);
+                            ComStreamReader stream = new ComStreamReader(statName, pageStream);
+                            string text = stream.ReadText();
+                            Marshal.ReleaseComObject(pageStream);
+                            Marshal.ReleaseComObject(enumStatStg);
+                            return text;
                         }
 
                         break;
                 }
             }
 
+            Marshal.ReleaseComObject(enumStatStg);
             return String.Empty;
         }
 
@@ -106,6 +113,11 @@ namespace TalreLio.Core.Utils.HelpExtractor
 
         public void Dispose()
         {
+            if (this.storage != null)
+            {
+                Marshal.ReleaseComObject(this.storage);
+                this.storage = null;
+            }
         }
     }
 }
