@@ -40,15 +40,19 @@ namespace TalreLio.Core.Utils
         #region Assembly Loading
 
         /// <summary>
-        /// Returns null and logs on any load failure. The combined path is passed as an assembly
-        /// display name, not as a file path.
+        /// Returns null and logs on any load failure. The combined path is loaded as a file when it
+        /// exists; otherwise assemblyName is loaded as an assembly display name.
         /// </summary>
         public static Assembly GetAssembly(string baseDirectory, string assemblyName)
         {
             try
             {
+                string path = Path.Combine(baseDirectory, assemblyName);
+                if (File.Exists(path))
+                    return Assembly.LoadFrom(path);
+
                 AssemblyName name =
-                    new AssemblyName(Path.Combine(baseDirectory, assemblyName));
+                    new AssemblyName(assemblyName);
 
 
                 return Assembly.Load(name);
