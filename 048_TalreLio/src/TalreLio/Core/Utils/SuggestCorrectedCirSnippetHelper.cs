@@ -1722,9 +1722,9 @@ namespace TalreLio.Core.Utils
                         }
                     }
 
-                    // Every non-Basic project, and any local whose statement, member, file or
-                    // project is missing, searches from the variable's own statement.
-                    if (!isBasicProject)
+                    // Every non-Basic project, and any local whose member, file or project is
+                    // missing, searches from the variable's own statement when it has one.
+                    if (!isBasicProject && lvStatement != null)
                     {
                         SuggestCorrectedCirSnippetHelper.GetParentStatement(lvStatement, parentStatement);
                     }
