@@ -114,9 +114,10 @@ namespace DocumentationMaintenance
 
 			if(string.Compare(oldConfigFolder, newConfigFolder, System.StringComparison.CurrentCultureIgnoreCase) != 0)
 			{
+				bool copied = false;
 				try
 				{
-					FileUtilityService.CopyDirectoryFiles(oldConfigFolder, newConfigFolder);
+					copied = FileUtilityService.CopyDirectoryFiles(oldConfigFolder, newConfigFolder);
 				}
 				catch(Exception ex)
 				{
@@ -124,7 +125,8 @@ namespace DocumentationMaintenance
 					throw new OperationCanceledException();
 				}
 
-				RegistryAccess.SetStringRegistryValue(Constants.UserFolderPath, newConfigFolder);
+				if(copied)
+					RegistryAccess.SetStringRegistryValue(Constants.UserFolderPath, newConfigFolder);
 			}
 
 			var cr = ruleConfiguration.Options;

@@ -420,9 +420,10 @@ namespace DocComments
             
             if (string.Compare(UserFolderPath, ConfigFolderPath, StringComparison.CurrentCultureIgnoreCase) != 0)
             {
+                bool copied = false;
                 try
                 {
-                    FileUtilityService.CopyDirectoryFiles(UserFolderPath, ConfigFolderPath);
+                    copied = FileUtilityService.CopyDirectoryFiles(UserFolderPath, ConfigFolderPath);
                 }
                 catch (Exception ex)
                 {
@@ -431,7 +432,8 @@ namespace DocComments
 
                     throw new Exception();
                 }
-                TalreLio.Core.Utils.RegistryAccess.SetStringRegistryValue(TalreLio.Core.Constants.UserFolderPath, ConfigFolderPath);
+                if (copied)
+                    TalreLio.Core.Utils.RegistryAccess.SetStringRegistryValue(TalreLio.Core.Constants.UserFolderPath, ConfigFolderPath);
             }
 
             Options options = ParentPage.Options;

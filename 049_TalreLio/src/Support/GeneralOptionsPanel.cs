@@ -494,11 +494,12 @@ namespace Support
             if ( String.Compare(currentUserPath, newUserPath, true) != 0 )
             {
                 // copy files from old user folder to new one
+                bool success = false;
                 try
                 {
                     // Files are copied before the registry is updated. If the copy throws, the
                     // registry still points to the old folder.
-                    bool success = FileUtilityService.CopyDirectoryFiles( currentUserPath, newUserPath );
+                    success = FileUtilityService.CopyDirectoryFiles( currentUserPath, newUserPath );
                 }
                 catch ( System.Exception ex )
                 {
@@ -512,9 +513,12 @@ namespace Support
                     throw;
                 }
 
-                // Reached only when the copy returned without throwing. The returned flag is not
-                // checked.
-                RegistryAccess.SetStringRegistryValue( TalreLio.Core.Constants.UserFolderPath, newUserPath );
+                // Reached only when the copy returned without throwing. The registry is switched
+                // only when the copy reports success.
+                if (success)
+                {
+                    RegistryAccess.SetStringRegistryValue( TalreLio.Core.Constants.UserFolderPath, newUserPath );
+                }
             }
 
 
