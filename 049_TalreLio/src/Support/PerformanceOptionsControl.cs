@@ -89,7 +89,7 @@ namespace Support
             this.performanceRadioButton.Click += new EventHandler(performanceRadioButton_Click);
 
             // memoryUseRadioButton
-            this.memoryUseRadioButton.Checked = true;
+            this.memoryUseRadioButton.Checked = false;
             this.memoryUseRadioButton.Location = new Point(210, 23);
             this.memoryUseRadioButton.Name = "MemoryUseRadioButton";
             this.memoryUseRadioButton.Size = new Size(140, 22);
@@ -132,9 +132,9 @@ namespace Support
 
         private void PerformancePanel_Resize(object sender, EventArgs e)
         {
-            // With the designer values this is 23 + 22 + 25 = 70, placing the memory button below
+            // With the designer values this is 23, keeping the memory button on the same row as
             // the performance button.
-            int dy = performanceRadioButton.Location.Y + performanceRadioButton.Size.Height + 25;
+            int dy = performanceRadioButton.Location.Y;
 
             memoryUseRadioButton.Location = new Point(memoryUseRadioButton.Location.X, dy);
             // Keeps an 18-pixel right margin. At width 424 the group box becomes 388 wide and the
@@ -179,7 +179,7 @@ namespace Support
                 // Returning here stops the memory branch from overriding the match.
                 return;
             }
-            if(string.Compare(optimize, "MemoryUse", true) == 0)
+            if(string.Compare(optimize, "Memory", true) == 0)
             {
                 memoryUseRadioButton.Checked = true;
             }            
