@@ -68,7 +68,16 @@ namespace Support
                 return;
             int count = owningForm.Controls.Count;
             SuspendLayout();
-            // Labels are added on every visibility change, with no removal of those added before.
+            // Labels added on a previous visibility change are removed before the new set is added.
+            for (int i = Controls.Count - 1; i >= 0; i--)
+            {
+                if (Controls[i] is Label)
+                {
+                    Control oldStep = Controls[i];
+                    Controls.RemoveAt(i);
+                    oldStep.Dispose();
+                }
+            }
             int top = 0, labelHeight = 0;
             ArrayList valueOffsets = new ArrayList();
             int wizardPages = 0;
