@@ -381,12 +381,11 @@ namespace Support
 			IPluginService pluginService = (IPluginService)ServiceManager.Services.GetService(typeof(IPluginService));
 
 			// The plugin's path is the default, so an unset or missing stored folder falls back to
-			// it. This dereferences the plugin service without a null check, so the panel cannot
-			// be built without one.
-			string projectStyleCopELocation = this.propertyService.GetProperty("StyleCopPath", pluginService.StyleCopPath);
+			// it. Without a plugin service there is no default path.
+			string projectStyleCopELocation = this.propertyService.GetProperty("StyleCopPath", pluginService != null ? pluginService.StyleCopPath : String.Empty);
 			
 			if (String.IsNullOrEmpty(projectStyleCopELocation) || !Directory.Exists(projectStyleCopELocation)) {
-				projectStyleCopELocation = pluginService.StyleCopPath;
+				projectStyleCopELocation = pluginService != null ? pluginService.StyleCopPath : String.Empty;
 			}
 
 			this.StyleCopFolderTextBox.TextBox.Text = projectStyleCopELocation;
@@ -401,10 +400,10 @@ namespace Support
 		/// </summary>
         private void UpdateStyleCopState()
 		{
-			// Everything is disabled and the on-demand box is unchecked first. Only the fully
-			// valid path below turns the controls back on, so any early failure leaves the page
-			// inert.
-			this.styleCopFolderGroupBox.Enabled = false;
+			// Everything except the folder group box is disabled and the on-demand box is
+			// unchecked first. Only the fully valid path below turns the controls back on, so any
+			// early failure leaves the page inert apart from folder selection.
+			this.styleCopFolderGroupBox.Enabled = true;
 
 			this.RunStyleCopCheckBox.Enabled = false;
 			this.RunStyleCopCheckBox.Checked = false;
