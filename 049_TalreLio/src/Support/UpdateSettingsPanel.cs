@@ -108,7 +108,7 @@ namespace Support
             // 
             if (!Property.IsAdmin())
             {
-                _gbShared.Location = new System.Drawing.Point(18, 16);
+                _gbShared.Location = new System.Drawing.Point(18, 165);
                 _gbShared.Name     = "PublishGroupBox";
                 _gbShared.Size     = new System.Drawing.Size(360, 55);
                 _gbShared.TabIndex = 5;
@@ -236,6 +236,7 @@ namespace Support
             {
                 _gbShared.Controls.Add(_folderTxt);
                 _gbShared.Controls.Add(_browseBtn);
+                Controls.Add(_gbShared);
             }
             else
             {
