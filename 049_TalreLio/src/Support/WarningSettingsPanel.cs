@@ -217,7 +217,7 @@ namespace Support
       propertyService.SetProperty("ShowExcludeRuleWarning", ShowExcludeRuleCheckBox.Checked.ToString());
       propertyService.SetProperty("ShowExcludeProjectWarning", ShowExcludeProjectCheckBox.Checked.ToString());
       propertyService.SetProperty("ShowExcludeModuleWarning", ShowExcludeModuleCheckBox.Checked.ToString());
-      propertyService.SetProperty("ShowViolationsOpenedInEditorMessage", ShowCorrectionLimitWarningCheckBox.Checked.ToString());
+      propertyService.SetProperty("ShowCorrectionLimitWarning", ShowCorrectionLimitWarningCheckBox.Checked.ToString());
       // The limit is stored as decimal text, while SetupPanel reads it back with an int default.
       propertyService.SetProperty("CorrectionLimit", CorrectionLimitNumericUpDown.Value.ToString());
     }
