@@ -44,6 +44,7 @@ namespace TalreLio.CodeItRight.Gui
             // created.
             this.progressBar1.Maximum = statusBarService.Total;
             this.progressBar1.Value = statusBarService.Value;
+            startTicks = DateTime.Now.Ticks;
             SetProgressStatus(statusBarService.Message);
         }
 
@@ -136,7 +137,7 @@ namespace TalreLio.CodeItRight.Gui
             }
 
             // The elapsed and estimated times are measured from this moment, so they stay relative
-            // to the constructor-time default of zero until StartProgress fires.
+            // to the time the dialog was created until StartProgress fires.
             startTicks = DateTime.Now.Ticks;
 
             progressBar1.Minimum = 0;
