@@ -189,10 +189,9 @@ namespace TalreLio.CodeItRight.Gui.Dialogs {
                     this.tvOptions.SelectedNode = this.tvOptions.Nodes[0].Nodes[0];
                     break;
                 case OptionType.Search:
-                    // The child index follows the order panels are added in the constructor. The
-                    // two admin-only panels shift every later index, so with admin rights the
-                    // later pages sit two places further down than without.
-                    this.tvOptions.SelectedNode = this.tvOptions.Nodes[0].Nodes[11];
+                    // The admin-only panels shift the indexes of the pages added after them, so
+                    // the page is taken as the last child, which it is with or without them.
+                    this.tvOptions.SelectedNode = this.tvOptions.Nodes[0].LastNode;
                     break;
             }
         }
