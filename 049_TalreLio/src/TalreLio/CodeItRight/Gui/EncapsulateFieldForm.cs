@@ -102,7 +102,7 @@ namespace TalreLio.CodeItRight.Gui {
               cbUpdateReferences.Checked = true;
       }
 
-      // If the property name is empty here, OK stays disabled until the user types both names.
+      // If the property name is empty here, OK stays disabled until the user types a property name.
       propertyNameTextBox.TextBox.Text = property.Name;
       
       // The property's accessors are synced with the check box from the start. OK applies them
@@ -499,9 +499,10 @@ namespace TalreLio.CodeItRight.Gui {
     void CalculateButtons()
     {
       UltraButton anyOKButton = okButton;
-      // TrimEnd makes a name of only spaces count as empty, but leading spaces still pass. This is
-      // the only place that enables OK, which starts disabled.
-      anyOKButton.Enabled = ((fieldNameTextBox.TextBox.Text.TrimEnd().Length>0) &&
+      // An empty field name keeps the field's name. TrimEnd makes a name of only spaces count as
+      // missing, but leading spaces still pass. This is the only place that enables OK, which
+      // starts disabled.
+      anyOKButton.Enabled = ((fieldNameTextBox.TextBox.Text.Length == 0 || fieldNameTextBox.TextBox.Text.TrimEnd().Length>0) &&
                              (propertyNameTextBox.TextBox.Text.TrimEnd().Length>0));
     }
   }
