@@ -22,7 +22,7 @@ namespace TalreLio.CodeItRight.Gui.Growls
       // Subtracting the width makes the balloon's right edge land on the given x. For example,
       // right 1000 and width 200 give left 800.
       cmb.Location=new System.Drawing.Point(right-cmb.Width,top);
-      cmb.Visible = false;
+      cmb.Show(false);
     }
   }
 }
