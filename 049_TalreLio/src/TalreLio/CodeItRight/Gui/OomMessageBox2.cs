@@ -61,7 +61,7 @@ namespace TalreLio.CodeItRight.Gui
             // 
             // NoButton
             // 
-            NoButton.DialogResult = DialogResult.Yes;
+            NoButton.DialogResult = DialogResult.No;
             NoButton.Location     = new Point(188, 88);
             NoButton.Name         = "NoButton";
             NoButton.Size         = new Size(74, 25);
