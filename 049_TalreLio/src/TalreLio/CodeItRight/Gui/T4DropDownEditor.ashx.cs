@@ -108,7 +108,10 @@ namespace TalreLio.CodeItRight.Gui
             if (_editorService != null)
                 _editorService.CloseDropDown();
             else
+            {
+                FindForm().DialogResult = DialogResult.OK;
                 FindForm().Close();
+            }
         }
 
         private void restoreBtn_Click(object sender, EventArgs e)
@@ -240,7 +243,7 @@ namespace TalreLio.CodeItRight.Gui
             // 
             this.saveBtn.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             this.saveBtn.BackColorInternal = System.Drawing.SystemColors.Control;
-            this.saveBtn.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.saveBtn.DialogResult = System.Windows.Forms.DialogResult.None;
             this.saveBtn.Location = new System.Drawing.Point(452, 422);
             this.saveBtn.Name = "SaveButton";
             this.saveBtn.Size = new System.Drawing.Size(72, 25);
@@ -275,7 +278,7 @@ namespace TalreLio.CodeItRight.Gui
             // 
             this.validateBtn.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             this.validateBtn.BackColorInternal = System.Drawing.SystemColors.Control;
-            this.validateBtn.DialogResult = System.Windows.Forms.DialogResult.Ignore;
+            this.validateBtn.DialogResult = System.Windows.Forms.DialogResult.None;
             this.validateBtn.Location = new System.Drawing.Point(364, 422);
             this.validateBtn.Name = "ValidateButton";
             this.validateBtn.Size = new System.Drawing.Size(72, 25);
