@@ -156,7 +156,7 @@ namespace TalreLio.CodeItRight.Gui.Utils
             }
 
             // Protected
-            else if (isProtected && !targetProperty.IsProtected)
+            else if (isProtected && (!targetProperty.IsProtected || targetProperty.IsProtectedInternal))
             {
                 if (targetProperty.IsPrivate)
                 {
@@ -179,7 +179,7 @@ namespace TalreLio.CodeItRight.Gui.Utils
 
             }
             // Internal
-            else if (isInternal && !targetProperty.IsInternal)
+            else if (isInternal && (!targetProperty.IsInternal || targetProperty.IsProtectedInternal))
             {
                 if (targetProperty.IsPrivate)
                 {
