@@ -140,11 +140,11 @@ namespace TalreLio.GhostDoc.Gui.Wizards
 
 			Rectangle rect = this.ProgressRectangle;
 
-			if (this._valueOffsets != null)
+			if (this._valueOffsets != null && this._valueOffsets.Length > 0)
 			{
 				// Value indexes the offsets directly, so it must stay within the array given to
 				// SetValueOffsets.
-				int offset = this._valueOffsets[this._value];
+				int offset = this._valueOffsets[Math.Max(0, Math.Min(this._value, this._valueOffsets.Length - 1))];
 				// End the bar half the triangle margin above the step's centre so the arrow
 				// straddles it: offset 40 gives height 37 and a tip at 43.
 				rect.Height = offset - triangleMargin / 2;

@@ -119,11 +119,11 @@ namespace TalreLio.CodeItRight.Gui.Wizards
             Color secondColor = Color.FromArgb(218, 238, 238);
             int offset = 6;
             Rectangle progressRect = ProgressRectangle;
-            if (_valueOffsets != null)
+            if (_valueOffsets != null && _valueOffsets.Length > 0)
             {
                 // Value is an index into the offsets, so it must stay below their length even
                 // though Maximum may equal it.
-                int verticalOffset = _valueOffsets[_value];
+                int verticalOffset = _valueOffsets[Math.Max(0, Math.Min(_value, _valueOffsets.Length - 1))];
                 // Stops the bar half the pointer height above the offset; offset 40 gives a bar 37
                 // pixels tall.
                 progressRect.Height = (verticalOffset - (offset/2));
