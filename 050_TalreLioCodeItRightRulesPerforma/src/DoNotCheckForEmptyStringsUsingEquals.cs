@@ -44,7 +44,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
         // Set as a side effect of IsComparedWithEmptyString during Check. It is read later by
         // AutoCorrectionOptions, CorrectDescription and GetCorrectPattern, so those only reflect
         // the most recent Check on this instance. A "" literal on the right-hand side of == or !=
-        // leaves it at whatever value it held before.
+        // sets it to CheckForNull, as String.Empty does.
         CorrectOptions _options;
         #endregion
 
@@ -429,6 +429,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
                     // check empty string ""
                     if (IsEmptyStringLiteralExpression(rightExpression))
                     {
+                        _options = CorrectOptions.CheckForNull;
                         return true;
                     }
                     // check String.Empty
