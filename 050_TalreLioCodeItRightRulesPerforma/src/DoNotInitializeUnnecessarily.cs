@@ -35,7 +35,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
         // C# Integral Types
         private static readonly string[] _csharpIntegerDefaultInitValues = new string[] { "0", "0u", "0l", "0ul", "0lu", "0x0", "0x0u", "0x0l", "0x0ul", "0x0lu", @"'\0'", @"'\x0'" };
         // C# Real Types
-        private static readonly string[] _csharpRealDefaultInitValues = new string[] { "0", "0f", "0d", "0m", "0x0", "0x0f", "0x0d", "0x0m", "0.0", "0.0f", "0.0d", "0.0m", @"'\0'", @"'\x0'" };
+        private static readonly string[] _csharpRealDefaultInitValues = new string[] { "0", "0f", "0d", "0m", "0x0", "0x0m", "0.0", "0.0f", "0.0d", "0.0m", @"'\0'", @"'\x0'" };
         // VB Integral Types
         private static readonly string[] _vbIntegerDefaultInitValues = new string[] {
             "0", "0s", "0us", "0i", "0ui", "0l", "0ul",
@@ -46,7 +46,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
         // VB Real Types
         private static readonly string[] _vbRealDefaultInitValues = new string[] {
             "0", "0f", "0r", "0d", "0!", "0#", "0@",
-            "&h0", "&h0f", "&h0r", "&h0d", "&h0!", "&h0#", "&h0@",
+            "&h0", "&h0r", "&h0!", "&h0#", "&h0@",
             "&o0", "&o0f", "&o0r", "&o0d", "&o0!", "&o0#", "&o0@",
             "0.0", "0.0f", "0.0r", "0.0d", "0.0!", "0.0#", "0.0@"
         };
