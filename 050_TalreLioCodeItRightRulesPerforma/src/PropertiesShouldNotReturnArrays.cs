@@ -263,7 +263,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
 							IAttributeInfo attributeInfo = attributeInfoArray[j];
 							
 							// namespaceDeclaration stays null when no declaration matches the
-							// file, and GetCurrentAttributeType dereferences it without a check.
+							// file, and GetCurrentAttributeType then returns null.
 							IType attributeCodeElement = GetCurrentAttributeType(namespaceDeclaration, attributeInfo.Name, caseSensitive);
 							if (attributeCodeElement != null) {
 								
@@ -291,6 +291,8 @@ namespace TalreLio.CodeItRight.Rules.Performance
 		/// XmlElementAttribute.
 		/// </summary>
 		private static IType GetCurrentAttributeType(INamespaceDeclaration namespaceDeclaration, string attributeName, bool isCaseSensitive) {
+			
+			if (namespaceDeclaration == null) return null;
 			
 			IType IType = namespaceDeclaration.SearchType(attributeName, true, isCaseSensitive, false);
 			
