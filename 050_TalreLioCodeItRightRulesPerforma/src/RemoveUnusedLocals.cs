@@ -253,10 +253,15 @@ namespace TalreLio.CodeItRight.Rules.Performance
 			
 			if (expression != null) {
 				
+				if ((expression.Identifiers != null) && (expression.Identifiers.Count > 0)) {
+					
+					return false;
+				}
+				
 				ExpressionCollection expressionCollection = expression.InnerExpressions;
 				
-				// The identifiers of the top expression itself are never examined; only its inner
-				// expressions are checked.
+				// The identifiers of the top expression itself are examined above; its inner
+				// expressions are checked here.
 				for (int i = 0, length = expressionCollection.Count; i < length; i++) {
 					
 					IExpression expression2 = expressionCollection[i];
@@ -272,11 +277,6 @@ namespace TalreLio.CodeItRight.Rules.Performance
 						for (int j = 0, length2 = innerExpressionCollection.Count; j < length2; j++) {
 							
 							IExpression expression3 = innerExpressionCollection[j];
-							
-							if ((expression3.Identifiers != null) && (expression3.Identifiers.Count > 0)) {
-								
-								return false;
-							}
 							
 							bool isExpressionSimple = IsVariableInitExpressionIsSimple(expression3);
 							
