@@ -47,16 +47,16 @@ namespace Analysis
                         if (!column.Hidden && (column.Key != "CorrectButton"))
                         {
                             // Only string values are copied; a cell holding null or a non-string
-                            // value adds nothing, not even a tab, so later cells in that row shift
-                            // left.
+                            // value adds an empty field, so later cells in that row keep their
+                            // columns.
                             string str = row.Cells[column.Key].Value as string;
                             if (str != null)
                             {
                                 builder.Append(str);
-                                // Every copied cell is followed by a tab, including the last, so
-                                // each line ends with a tab before the newline.
-                                builder.Append("\t");
                             }
+                            // Every copied cell is followed by a tab, including the last, so
+                            // each line ends with a tab before the newline.
+                            builder.Append("\t");
                         }
                         column = column.GetRelatedVisibleColumn(VisibleRelation.Next);
                     }
@@ -138,7 +138,7 @@ namespace Analysis
 
         /// <summary>
         /// With no ';' in the list, the whole list must equal the id, ignoring case. With a ';',
-        /// any substring match counts and is case-sensitive, so "12" is found in "112;5".
+        /// one of the ';'-separated tokens must equal the id, ignoring case.
         /// </summary>
         private static bool ContainsToken(string originalIdList, string id)
         {
@@ -148,7 +148,14 @@ namespace Analysis
                 {
                     return string.Equals(originalIdList, id, StringComparison.OrdinalIgnoreCase);
                 }
-                return originalIdList.IndexOf(id) >= 0;
+                foreach (string token in originalIdList.Split(';'))
+                {
+                    if (string.Equals(token, id, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return true;
+                    }
+                }
+                return false;
             }
             return false;
         }
