@@ -51,7 +51,7 @@ namespace Analysis
             timer.StartTime();
 
             // Guards against a second analysis starting while one is running; the flag is cleared
-            // only in the outer finally below.
+            // in the catch or the outer finally below.
             if (isAnalyzing)
             {
                 return null;
@@ -66,6 +66,12 @@ namespace Analysis
             isAnalyzing = true;
             reportLoaded = false;
 
+            AnalyzeFilesPanel searchStrategy = null;
+            ViolationViewGridService editorService = null;
+
+            try
+            {
+
             // Shuts down the instant review workers before parsing starts.
             InstantReviewWorkersPool.Instance.Shutdown();
 
@@ -73,9 +79,7 @@ namespace Analysis
 
             PrepareAnalysis(isBatch);
 
-            AnalyzeFilesPanel searchStrategy = null;
-
-            ViolationViewGridService editorService =
+            editorService =
                 (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
             if (ShouldShowViolations())
             {
@@ -124,9 +128,19 @@ namespace Analysis
                 }
             }
 
-            // Rules are reset before the try, so a failure in ResetRules skips both finally blocks
-            // and leaves isAnalyzing set.
+            // Rules are reset before the main try; a failure up to here clears isAnalyzing and is
+            // rethrown.
             ResetRules();
+            }
+            catch
+            {
+                isAnalyzing = false;
+                if (!isBatch && usePanel && searchStrategy != null)
+                {
+                    searchStrategy.ReleaseProgressForm(true);
+                }
+                throw;
+            }
 
             try
             {
