@@ -134,7 +134,9 @@ namespace Analysis {
                             // calls and the parser cleanup happen even after an early return or a
                             // WarningException; an exception here is logged rather than replacing
                             // the result.
-                            violations = gridService.FilterRules(violations);
+                            if (gridService != null) {
+                                violations = gridService.FilterRules(violations);
+                            }
                             if (ruleService != null) {
                                 ruleService.AfterAnalyze(true);
                             }
