@@ -71,10 +71,13 @@ namespace Analysis {
             #endregion
 
             ShowMemoryPrompt = false;
-            // From here on isAnalyzing must be cleared by the outer finally block, which is why
-            // the early returns above come before this line.
+            // From here on isAnalyzing must be cleared by the catch below or the outer finally
+            // block, which is why the early returns above come before this line.
             isAnalyzing = true;
             reportLoaded = false;
+            AnalyzeFilesPanel taskHelper = null;
+            ViolationViewGridService viewGridService = null;
+            try {
 
             // Background instant-review workers are shut down before the full analysis starts, and
             // a pending abort is honoured before any state is reset.
@@ -82,8 +85,7 @@ namespace Analysis {
             InstanceHolder0753.CheckAbort();
             PrepareAnalysis(showDetailsAsTaskList);
 
-            AnalyzeFilesPanel taskHelper = null;
-            ViolationViewGridService viewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
+            viewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
             IHandledExceptionService exceptionService;
 
             if (ShouldShowViolations()) {
@@ -112,6 +114,13 @@ namespace Analysis {
             }
 
             ResetRules();
+            } catch {
+                isAnalyzing = false;
+                if (!showDetailsAsTaskList && (taskHelper != null)) {
+                    taskHelper.ReleaseProgressForm(true);
+                }
+                throw;
+            }
 
             try {
                 UnhandledExceptionManager.DontShowExceptionCheckBoxVisible = true;
