@@ -234,7 +234,7 @@ internal class AnalyzeSolutionCommand : GridRuleHandlerBase
             }
             finally
             {
-                if (resultsGridService.CurrentView() != null)
+                if (resultsGridService != null && resultsGridService.CurrentView() != null)
                 {
                     try
                     {
