@@ -46,6 +46,7 @@ namespace Analysis
             private readonly AsyncCallback _callback;
             private readonly object _asyncState;
             private Exception _exception;
+            private readonly object _syncRoot = new object();
 
             public RunAsyncResult(UiInvocationDelegate asynchronizer, AsyncCallback callback, object asyncState)
             {
@@ -78,8 +79,14 @@ namespace Analysis
                         return _resetEvent;
                     }
 
-                    _waitHandleCreated = 1;
-                    _resetEvent = new ManualResetEvent(_isCompleted == 1);
+                    lock (_syncRoot)
+                    {
+                        if (_waitHandleCreated == 0)
+                        {
+                            _resetEvent = new ManualResetEvent(_isCompleted == 1);
+                            _waitHandleCreated = 1;
+                        }
+                    }
 
                     return _resetEvent;
                 }
@@ -104,13 +111,16 @@ namespace Analysis
                     }
                     finally
                     {
-                        _isCompleted = 1;
-
-                        // Only signal the event if a waiter has asked for it; otherwise no event
-                        // exists.
-                        if (_waitHandleCreated == 1)
+                        lock (_syncRoot)
                         {
-                            _resetEvent.Set();
+                            _isCompleted = 1;
+
+                            // Only signal the event if a waiter has asked for it; otherwise no event
+                            // exists.
+                            if (_waitHandleCreated == 1)
+                            {
+                                _resetEvent.Set();
+                            }
                         }
 
                         // The callback runs on the pool thread after the completion flag is set,
