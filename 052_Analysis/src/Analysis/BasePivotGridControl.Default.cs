@@ -170,7 +170,8 @@ namespace Analysis
 			                             bounds.Y + 1, w + 1, 
 			                             bounds.Height - 1 - 2);
 			
-			cache.FillRectangle(new System.Drawing.Drawing2D.LinearGradientBrush(r2, c1, c2, System.Drawing.Drawing2D.LinearGradientMode.Horizontal), r1);
+			if (w > 0)
+				cache.FillRectangle(new System.Drawing.Drawing2D.LinearGradientBrush(r2, c1, c2, System.Drawing.Drawing2D.LinearGradientMode.Horizontal), r1);
 			// The caption is drawn over the bar, inset 3 pixels on every side.
 			Rectangle r = Rectangle.Inflate(bounds, -3,-3);
 			
