@@ -292,6 +292,9 @@ namespace Analysis
       ThemeService tos = (ThemeService)
         ServiceManager.Services.GetService(typeof(ThemeService));
 
+      if (tos == null)
+        return;
+
       this.ForeColor = tos.GetPlainTextForeColor();
 
       // The themed environment background is applied only for these version strings. Other
