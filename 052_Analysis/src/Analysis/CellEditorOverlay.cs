@@ -87,6 +87,7 @@ namespace Analysis
                     this.browser.Deactivate -= new EventHandler(browser_Deactivate);
                     this.browser.Activated -= new EventHandler(browser_Activated);
                     this.browser.MouseLeave -= new EventHandler(browser_MouseLeave);
+                    this.browser.Dispose();
                 }
                 if (this.cellControl != null) {
                     this.cellControl.MouseLeaveElement -= new UIElementEventHandler(controlOrCell_MouseLeaveElement);
