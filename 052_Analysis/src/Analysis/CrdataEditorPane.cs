@@ -488,12 +488,13 @@ pClassID = VersionInfo.ComponentIds.ComGuidHost;
 			{
 				try
 				{
-					// Save failures are swallowed and the dirty flag is still cleared, and S_OK is
-					// returned whatever happened.
+					// A save failure leaves the dirty flag set and returns the error HRESULT.
 					pmsrv.SaveExcludes(m_strCrdataPathName);
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					SubStartListeningForFileChanges(true);
+					return Marshal.GetHRForException(ex);
 				}
 
 				m_fDirty = false;
@@ -1056,6 +1057,7 @@ pClassID = VersionInfo.ComponentIds.ComGuidHost;
 		private void SubApplyTheme()
 		{
 			ThemeService tsrv = (ThemeService)ServiceManager.Services.GetService(typeof(ThemeService));
+			if (tsrv == null) return;
 			this.BackColor = tsrv.GetEnvBackColor();
 			this.ForeColor = tsrv.GetPlainTextForeColor();
 		}
