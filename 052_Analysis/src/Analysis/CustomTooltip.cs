@@ -207,7 +207,7 @@ namespace Analysis
             // the message. On the first Recreate no window exists yet, so this is sent to an empty
             // handle.
             ControlActivation(0);
-            _toolTipControl.ReleaseHandle();
+            _toolTipControl.DestroyHandle();
         }
 
         private int MakeLParam(int a, int c)
