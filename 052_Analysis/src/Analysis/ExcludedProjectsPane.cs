@@ -150,11 +150,13 @@ namespace Analysis
         {
             UltraGridRow row = e.Row;
 
-            // A theme service is assumed here; unlike the constructor, there is no null check.
+            // The theme service may be absent, as in the constructor; rows then use the fallback colour.
             ThemeService themeService = (ThemeService)ServiceManager.Services.GetService(typeof(ThemeService));
 
             // Every row uses the themed warning colour, with Chocolate when the theme has none.
-            row.CellAppearance.ForeColor = themeService.GetThemedColor("Warning", Color.Chocolate);
+            row.CellAppearance.ForeColor = themeService != null
+                ? themeService.GetThemedColor("Warning", Color.Chocolate)
+                : Color.Chocolate;
         }
 
         public void RefreshRows()
@@ -239,6 +241,8 @@ namespace Analysis
         {
             base.ApplyLayoutTheme(layout);
             ThemeService themeService = (ThemeService)ServiceManager.Services.GetService(typeof(ThemeService));
+            if (themeService == null)
+                return;
 
             layout.Appearance.BackColor = themeService.GetThemedColor("EditorCaptionBackColor", SystemColors.Control);
             layout.GroupByBox.Appearance.BackColor = themeService.GetGroupBoxBackColor();
