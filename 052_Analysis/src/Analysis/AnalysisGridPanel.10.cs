@@ -166,6 +166,10 @@ namespace Analysis
             // The base theme is applied first so that the caption and row colours set below
             // override it.
             base.ApplyLayoutTheme(layout);
+            if (service == null)
+            {
+                return;
+            }
             layout.CaptionAppearance.BackColor = service.GetThemedColor("EditorCaptionBackColor", SystemColors.Control);
             layout.CaptionAppearance.BorderAlpha = Alpha.Transparent;
             layout.Override.RowAppearance.BackColor = service.GetGroupBoxBackColor();

@@ -307,9 +307,12 @@ namespace Analysis
         {
             base.ApplyLayoutTheme(e);
 
-            // Unlike the constructor, this assumes the theme service is registered; a null result
-            // throws here.
+            // As in the constructor, the theme service may be absent; the layout then stays unthemed.
             ThemeService themeService = (ThemeService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ThemeService));
+            if (themeService == null)
+            {
+                return;
+            }
 
             // The named theme colour is used when available, with LightSteelBlue as the fallback.
             e.CaptionAppearance.BackColor = themeService.GetThemedColor("EditorCaptionBackColor", System.Drawing.Color.LightSteelBlue);

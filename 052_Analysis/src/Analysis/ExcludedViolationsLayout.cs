@@ -211,6 +211,12 @@ namespace Analysis
             base.ApplyLayoutTheme(layout);
 
             ThemeService themeService = (ThemeService)ServiceManager.Services.GetService(typeof(ThemeService));
+
+            if (themeService == null)
+            {
+                return;
+            }
+
             // Black is the fallback colour when the theme has no entry for the key.
             layout.CaptionAppearance.BackColor = themeService.GetThemedColor("EditorCaptionBackColor", Color.Black);
             layout.GroupByBox.Appearance.BackColor = themeService.GetGroupBoxBackColor();

@@ -21,6 +21,10 @@ namespace Analysis
         {
             UltraGridBand band = layout.Bands[0];
             ThemeService service = (ThemeService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ThemeService));
+            if (service == null)
+            {
+                return;
+            }
 
             AppearanceBase layoutAppearance = layout.Appearance;
             AppearanceBase cellAppearance = band.Override.CellAppearance;
