@@ -456,6 +456,11 @@ namespace Analysis
                 bool caseSenstive = project.CaseSensitive;
                 Hashtable assemblyAttributes = project.AssemblyAttributes;
 
+                if (assemblyAttributes == null)
+                {
+                    return new FxCopMappingAttribute[0];
+                }
+
                 // Every value in the assembly attribute table is cast to
                 // AttributeSectionCollection. Null values are skipped.
                 foreach (object obj in assemblyAttributes.Values)
@@ -725,7 +730,7 @@ namespace Analysis
         private static bool HasBaseTypeOf(IClassInterface cls, string baseType, bool checkUsingsToExpand)
         {
             // Name comparison defaults to case-sensitive. The project setting of the first type
-            // declaration replaces it when that declaration has a unit.
+            // declaration replaces it when that declaration has a unit and project.
             bool caseSensitive = true;
 
             if (cls != null)
@@ -736,7 +741,7 @@ namespace Analysis
                     {
                         ITypeDeclaration itd = cls.TypeDeclarations.FirstDeclaration;
 
-                        caseSensitive = itd.Unit != null ? itd.Unit.Project.CaseSensitive : true;
+                        caseSensitive = itd.Unit != null && itd.Unit.Project != null ? itd.Unit.Project.CaseSensitive : true;
 
                         if (cls.BaseTypes != null)
                         {
@@ -777,7 +782,7 @@ namespace Analysis
                         // Each resolved base class is checked in turn. A match on baseType returns
                         // true; otherwise, when checkUsingsToExpand is set, the search recurses
                         // into that base's own bases.
-                        for (int i = bc.Count, j = 0; j < i; j++)
+                        for (int i = bc != null ? bc.Count : 0, j = 0; j < i; j++)
                         {
                             IClassInterface ci = bc[j];
 
