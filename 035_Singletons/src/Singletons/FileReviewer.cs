@@ -980,13 +980,13 @@ namespace Singletons
 				char ch = text[textOffset++ - startOffset];
 				columnOffset++;
 
-				// A line break moves to the next line with column 0; a "\r\n" pair is consumed as
-				// one break and ends the walk, and any other break leaves the following character
+				// A line break moves to the next line with column 1; a "\r\n" pair is consumed as
+				// one break and the walk goes on, and any other break leaves the following character
 				// unread.
 				if (ch == '\r' || ch == '\n')
 				{
 					lineOffset++;
-					columnOffset = 0;
+					columnOffset = 1;
 
 					// Stops when the break was the last character inside the range, so the read
 					// below does not go past endOffset.
@@ -996,13 +996,12 @@ namespace Singletons
 					char ch2 = text[textOffset++ - startOffset];
 					if (ch == '\r' && ch2 == '\n')
 					{
-						break;
+						continue;
 					}
 
 					// The character after a lone '\r' or '\n' belongs to the next step, so it is
-					// un-read before returning.
+					// un-read.
 					textOffset--;
-					return;
 				}
 				else
 				{

@@ -824,22 +824,21 @@ namespace Analysis
 				char currentChar = text[textOffset++ - offset];
 				colCount++;
 
-				// A line break resets the column and ends the walk. For "\r\n" both characters are
+				// A line break resets the column and the walk goes on. For "\r\n" both characters are
 				// consumed; for any other break the extra character read is given back by
 				// decrementing textOffset.
 				if (currentChar == '\n' || currentChar == '\r')
 				{
 					lineCount += 1;
-					colCount = 0;
+					colCount = 1;
 					if (textOffset > end)
 						break;
 
 					char checkChar = text[textOffset++ - offset];
 					if (currentChar == '\r' && checkChar == '\n')
-						break;
+						continue;
 
 					textOffset--;
-					break;
 				}
 			}
 		}
