@@ -661,11 +661,8 @@ namespace Singletons
                                         service2.LogHandler("CorrectTimer_Tick: after violation correct: " + valid.ToString());
                                         if (valid)
                                         {
-                                            if (childRegions != null)
+                                            if (childRegions != null && fileInfo != null)
                                             {
-                                                // If Correct succeeds, fileInfo is assumed non-null.
-                                                // A null fileInfo throws here, and the catch below
-                                                // treats the correction as failed.
                                                 InstantReviewWorkersPool.GetInstance().QueueRegion(fileInfo.FullName, childRegions);
                                             }
                                             MarkerAdornmentManager.Instance().OnStateChanged();
@@ -763,13 +760,9 @@ namespace Singletons
                                             IStatisticsService statisticsService = (IStatisticsService)ServiceManager.Services.GetService(typeof(IStatisticsService));
                                             statisticsService.UpdateRuleStatistics(this.rule.ID, 0, 1, 0, solutionName);
                                             parserService.DisposeClassBaseClasses();
-                                            if (fileInfo != null)
+                                            if (fileInfo != null && project != null)
                                             {
                                                 IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
-                                                // project is used without a null check here. A rule
-                                                // with no project throws into the
-                                                // ArgumentOutOfRange/Exception handlers below, which
-                                                // abort the undo context.
                                                 IProjectFile file = projectService.GetProjectFileByFileName(project.Name, fileInfo.FullName);
                                                 if (file != null)
                                                 {
@@ -790,7 +783,7 @@ namespace Singletons
                                                 // again, so its markers reflect the unchanged code.
                                                 RegionCollection regionCollection = new RegionCollection(1);
                                                 regionCollection.Add(parserService.CreateRegion(regionInfo.StartLine, regionInfo.StartColumn, regionInfo.StartOffset, regionInfo.EndLine, regionInfo.EndColumn, regionInfo.EndOffset));
-                                                if (fileInfo != null)
+                                                if (fileInfo != null && project != null)
                                                 {
                                                     IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
                                                     IProjectFile file = projectService.GetProjectFileByFileName(project.Name, fileInfo.FullName);

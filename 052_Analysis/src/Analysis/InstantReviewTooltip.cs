@@ -749,8 +749,8 @@ namespace Analysis
 
                                         // Naming regions are captured before Correct changes the
                                         // code. After a successful correction they are queued for
-                                        // re-analysis under fileInfo.FullName, which assumes
-                                        // fileInfo was resolved.
+                                        // re-analysis under fileInfo.FullName when fileInfo was
+                                        // resolved.
                                         RegionCollection namingRegions = InstantReviewWorkersPool.Instance.GetNamingRegions(this.currentRule);
                                         bool success = false;
 
@@ -761,7 +761,7 @@ namespace Analysis
 
                                             handledExceptionService.LogHandler("CorrectTimer_Tick: after violation correct: " + success.ToString());
 
-                                            if (success && namingRegions != null)
+                                            if (success && namingRegions != null && fileInfo != null)
                                             {
                                                 InstantReviewWorkersPool.Instance.EnqueueRegions(fileInfo.FullName, namingRegions);
                                             }
@@ -864,12 +864,10 @@ namespace Analysis
 
                                                 parserService.DisposeClassBaseClasses();
 
-                                                if (fileInfo != null)
+                                                if (fileInfo != null && currentProject != null)
                                                 {
                                                     IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 
-                                                    // currentProject is used without a null check here,
-                                                    // although projectName above allows it to be null.
                                                     IProjectFile projectFile = projectService.GetProjectFileByFileName(currentProject.Name, fileInfo.FullName);
 
                                                     if (projectFile != null)
@@ -900,7 +898,7 @@ namespace Analysis
                                                     regionInfos.Add(parserService.CreateRegion(regionInfo.StartLine, regionInfo.StartColumn, regionInfo.StartOffset,
                                                         regionInfo.EndLine, regionInfo.EndColumn, regionInfo.EndOffset));
 
-                                                    if (fileInfo != null)
+                                                    if (fileInfo != null && currentProject != null)
                                                     {
                                                         IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 
