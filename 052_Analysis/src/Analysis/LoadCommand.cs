@@ -48,7 +48,7 @@ namespace Analysis
 							((VsPackage)packageService.ServiceProvider).Loaded = true;
 							// From 15.0 on, solution events are subscribed here, and a solution
 							// that is already open when the command runs is opened at once.
-							if (StaticHolder064.Invoke(TalreLio.Core.Constants.Version, "15.0"))
+							if (TalreLio.Core.Constants.VersionAsInt >= 15)
 							{
 								try
 								{
