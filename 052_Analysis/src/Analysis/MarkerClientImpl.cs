@@ -38,10 +38,11 @@ namespace Analysis
         {
             this.rule = rule;
 
-            // Each new client resets the shared timer and adds one more Elapsed handler. All
-            // handlers only disable the timer, so extra handlers do no harm.
+            // Each new client resets the shared timer. The static Elapsed handler is removed
+            // before being added, so the timer holds it once and keeps no client alive.
             timer.Interval = 1000d;
             timer.Enabled = false;
+            timer.Elapsed -= OnTimerElapsed;
             timer.Elapsed += OnTimerElapsed;
         }
 
@@ -228,7 +229,7 @@ namespace Analysis
 
         #region Private Methods
 
-        private void OnTimerElapsed(object sender, ElapsedEventArgs e)
+        private static void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
             try
             {
