@@ -253,7 +253,7 @@ namespace Analysis
                                                             // gets one row with no member and complexity 0, but
                                                             // a class whose members were all filtered out gets
                                                             // none.
-                                                            if (counter == 0)
+                                                            if ((counter == 0) && (nsp != null))
                                                             {
                                                                 this.AddClassDataItem(codeMetricsMembers, prjFile, nsp, typeName, null, 0, typeWrapper, projWrap);
                                                             }
@@ -400,7 +400,7 @@ namespace Analysis
 
                                                         // This tests the raw member count, so only a class
                                                         // with no members at all gets the placeholder row.
-                                                        if (counter == 0)
+                                                        if ((counter == 0) && (nsp != null))
                                                         {
                                                             this.AddClassDataItem(codeMetricsMembers, prjFile, nsp, typeName, null, 0, typeWrapper, projWrap);
                                                         }
@@ -503,12 +503,12 @@ namespace Analysis
                                                         }
                                                     }
 
-                                                    // The namespace declaration is used without a null
-                                                    // check here, unlike in the member walk.
+                                                    // A declaration with no namespace declaration is
+                                                    // reported with an empty namespace name.
                                                     codeMetricsTypes.Add(
                                                         new TypeMetricsItem(
                                                             projWrap,
-                                                            nsp.FullyQualifiedName,
+                                                            (nsp != null) ? nsp.FullyQualifiedName : string.Empty,
                                                             typeWrapper,
                                                             typeClass.CalculateDepthOfInheritance(false)));
 
@@ -607,7 +607,7 @@ namespace Analysis
                                                     codeMetricsTypes.Add(
                                                         new TypeMetricsItem(
                                                             projWrap,
-                                                            nsp.FullyQualifiedName,
+                                                            (nsp != null) ? nsp.FullyQualifiedName : string.Empty,
                                                             typeWrapper,
                                                             typeClass.CalculateDepthOfInheritance(false)));
 
