@@ -250,9 +250,9 @@ namespace Analysis
         {
             if (ParentForm != null)
             {
-                // Sizes from the parent form, not from this control, so the grid fills the form's
+                // Sizes from this control's client area, so the grid fills the control's
                 // width and height below the top panel.
-                LayoutControls(ParentForm.Width, ParentForm.Height, true);
+                LayoutControls(ClientSize.Width, ClientSize.Height, true);
             }
         }
 
