@@ -44,6 +44,7 @@ namespace Analysis {
             get {
                 System.Windows.Forms.Application.DoEvents();
                 if (this.cancelRequested) {
+                    this.cancelRequested = false;
                     this.ResetLoadingMessage();
                     return true;
                 }
