@@ -180,10 +180,11 @@ namespace Analysis
                             newDirName = newDirName + Path.DirectorySeparatorChar;
 
                         ProjectFileListDictionary fileList = project.ProjectFiles;
-                        // The file count is read once, before any entry is replaced.
+                        // The files and their count are read once, before any entry is replaced.
+                        IProjectFile[] files = fileList.GetArray();
                         for (int idx = fileList.Count, i = 0; i < idx; ++i)
                         {
-                            IProjectFile projectFile = fileList[i];
+                            IProjectFile projectFile = files[i];
 
                             string fileName = projectFile.FullName;
                             if (fileName.ToLowerInvariant().StartsWith(oldDirName))

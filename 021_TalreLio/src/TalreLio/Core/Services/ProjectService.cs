@@ -517,9 +517,10 @@ namespace TalreLio.Core.Services
                         }
                         TalreLio.CodeObjectModel.Reflection.ProjectFileListDictionary projFiles = addIn.ProjectFiles;
                         int count = projFiles.Count;
+                        IProjectFile[] files = projFiles.GetArray();
                         for (int i = 0; i < count; i++)
                         {
-                            string oldFullName = projFiles[i].FullName;
+                            string oldFullName = files[i].FullName;
                             if (oldFullName.ToLowerInvariant().StartsWith(oldComDirName))
                             {
                                 // The remainder is cut by the old name's length, so the old name

@@ -471,9 +471,10 @@ namespace TalreLio.Core.Services
 
                         ProjectFileListDictionary projectFiles = abstractProjectAddIn.ProjectFiles;
                         int count = projectFiles.Count;
+                        IProjectFile[] files = projectFiles.GetArray();
                         for (int i = 0; i < count; ++i)
                         {
-                            IProjectFile projectFile = projectFiles[i];
+                            IProjectFile projectFile = files[i];
 
                             string s = projectFile.FullName;
                             // A plain prefix test, so "C:\old" also matches files under
