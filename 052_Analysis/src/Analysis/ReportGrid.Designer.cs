@@ -267,7 +267,7 @@ namespace Analysis
 
     private void OnInitializeRow(object sender, Infragistics.Win.UltraWinGrid.InitializeRowEventArgs e)
     {
-      if (e.ReInitialize)
+      if (e.Row.ListObject != null)
       {
         Infragistics.Win.UltraWinGrid.UltraGridRow row = e.Row;
         ReportItem item = (ReportItem)row.ListObject;
