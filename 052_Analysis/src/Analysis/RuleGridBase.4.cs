@@ -303,7 +303,7 @@ namespace Analysis
 			int num = ArrayLengthHelper.Invoke(array);
 			global::Infragistics.Win.ValueList valueList = null;
 			// The value list is built only when the layout has no "Severity" list yet. Otherwise
-			// valueList stays null, and null is what gets passed to Slag below.
+			// the existing list is taken, and that is what gets passed to Slag below.
 			if (!InstanceHolder0282.Invoke(InstanceHolder053.Invoke(SingletonHolder043.Invoke(e)), 
 				"Severity"))
 			{
@@ -328,6 +328,10 @@ namespace Analysis
 							StaticHolder123.Invoke(array, i)), strToAdd);
 					}
 				}
+			}
+			else
+			{
+				valueList = ultraGridLayout.ValueLists["Severity"];
 			}
 			// This must run after the list is built, so the column receives a filled list on the
 			// first layout.
