@@ -284,7 +284,7 @@ namespace Analysis
 			{
 				if (findText.Length >= text.Length)
 				{
-					result = findText.Substring(0, text.Length) == text;
+					result = findText == text;
 					return result;
 				}
 				result = text.Substring(0, findText.Length) == findText;
