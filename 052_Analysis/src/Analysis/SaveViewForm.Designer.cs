@@ -83,6 +83,7 @@ namespace Analysis
       txtName.TabIndex = 2;
       txtName.TextBox.Text = "";
       txtName.TextBox.Validated += new EventHandler(this.Textbox_Validated);
+      txtName.TextBox.TextChanged += new EventHandler(this.Textbox_Validated);
 	  
 	  // ----- Controls of the form
       this.AcceptButton = btnOk;
