@@ -447,7 +447,7 @@ namespace Analysis
       if (File.Exists(this.filename))
       {
         DirectoryInfo info = Directory.GetParent(
-          Path.GetDirectoryName(this.filename));
+          this.filename);
 
         if (info != null)
         {
