@@ -530,8 +530,8 @@ namespace Analysis
 	    {
 		var ruleService = (IRuleService)ServiceManager.Services.GetService(typeof(IRuleService));
 		// Opens the connection, and may create the database file, before the null check below. A
-		// missing database therefore throws here rather than returning null.
-		var aTransaction = SQLiteConnection.BeginTransaction();
+		// missing database leaves the transaction null, and the method returns null.
+		var aTransaction = SQLiteConnection != null ? SQLiteConnection.BeginTransaction() : null;
 		try
 		{
 		    if (SQLiteConnection != null)
