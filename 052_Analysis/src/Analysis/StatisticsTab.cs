@@ -316,7 +316,7 @@ namespace Analysis
 						// DataView filter expressions read date literals as MM/dd/yyyy whatever
 						// the current culture, so both bounds are written in that format. Both
 						// ends are inclusive.
-						dataview.RowFilter = "Date >= '" + this._startDateTimePicker.Value.ToString("MM/dd/yyyy") + "' AND Date <= '" + this._endDateTimePicker.Value.ToString("MM/dd/yyyy") + "'";
+						dataview.RowFilter = "Date >= '" + this._startDateTimePicker.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + "' AND Date <= '" + this._endDateTimePicker.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + "'";
 						this._pivotXtra.DataSource = dataview;
 					}
 					else
@@ -477,12 +477,12 @@ namespace Analysis
 				this._endDateTimePicker.CalendarTitleForeColor = acss.GetPlainTextForeColor();
 				this._endDateTimePicker.CalendarTitleBackColor = acss.GetPlainTextBackColor();
 			}
-			// Whenever the label holds any text, it is replaced with the no-statistics message in
-			// the new foreground colour.
+			// Whenever the label holds the no-statistics message, it is replaced with the same
+			// message in the new foreground colour.
 			String temp = this._showReportHyperLabel.Html;
 			if (temp != null)
 			{
-				if (temp.Length > 0)
+				if (temp.IndexOf("No statistics available yet.", StringComparison.Ordinal) >= 0)
 				{
 					this._showReportHyperLabel.Html = this.FormatMessage(
 						NO_STATISTICS_MESSAGE);
