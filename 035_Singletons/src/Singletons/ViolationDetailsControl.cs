@@ -244,12 +244,14 @@ namespace Singletons {
                     // Strips the global namespace and its dot only when the name is strictly
                     // longer and starts with that namespace followed by a dot. For a global
                     // namespace of length 6, a name of 6 characters or one without the dot is
-                    // shown whole. When the name is null, the label keeps its previous text.
+                    // shown whole. When the name is null, the label is cleared.
                     if (rule.ItemFullyQualifiedName.Length > globalNamespace.Length && rule.ItemFullyQualifiedName.StartsWith(globalNamespace + ".")) {
                         this.itemFullNameInfoLabel.Text = rule.ItemFullyQualifiedName.Substring((globalNamespace + ".").Length);
                     } else {
                         this.itemFullNameInfoLabel.Text = rule.ItemFullyQualifiedName;
                     }
+                } else {
+                    this.itemFullNameInfoLabel.Text = string.Empty;
                 }
                 this.ruleNameLinkLabel.Text = rule.Name;
                 if (!this.moreButton.Enabled) {

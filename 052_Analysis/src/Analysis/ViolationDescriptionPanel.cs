@@ -322,6 +322,9 @@ namespace Analysis
                             ItemFullyQualifiedNameInfoLabel.Text = violation.ItemFullyQualifiedName;
                         }
                     }
+                    else {
+                        ItemFullyQualifiedNameInfoLabel.Text = string.Empty;
+                    }
                     RuleNameLinkLabel.Text = violation.Name;
 
                     // The button starts disabled and is enabled only once a violation is shown.
