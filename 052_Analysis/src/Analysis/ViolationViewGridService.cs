@@ -1831,6 +1831,12 @@ namespace Analysis
                 files.Clear();
             }
 
+            projects = new ProjectCollection();
+            if (projectListView != null)
+            {
+                projectListView.SetViolations(projects);
+            }
+
             isDataLoaded = false;
             solutionDataFile = null;
 
