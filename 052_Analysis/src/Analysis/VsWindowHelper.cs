@@ -34,14 +34,14 @@ namespace Analysis
 			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 			IVsTextManager txtManager = package.GetService(typeof(SVsTextManager)) as IVsTextManager;
 
-			// Only an S_OK result with zero in the first out value counts as editable; a missing
+			// Only an S_OK result with a nonzero first out value counts as editable; a missing
 			// text manager or any other outcome gives false.
 			if (txtManager != null)
 			{
 				int checkoutSucceeded;
 				int statusFlags;
 				int res = txtManager.AttemptToCheckOutBufferFromScc2(path, out checkoutSucceeded, out statusFlags);
-				if (res == VSConstants.S_OK && checkoutSucceeded == 0)
+				if (res == VSConstants.S_OK && checkoutSucceeded != 0)
 					return true;
 			}
 			return false;
