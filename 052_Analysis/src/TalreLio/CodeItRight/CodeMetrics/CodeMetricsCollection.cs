@@ -458,6 +458,7 @@ namespace TalreLio.CodeItRight.CodeMetrics {
             {
                 CodeMetricsItem itemToRemove = _internalArray[index];
                 Remove(itemToRemove);
+                OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
 
                 if(dataChangedEvent != null)
                 {
@@ -475,6 +476,7 @@ namespace TalreLio.CodeItRight.CodeMetrics {
         void IList.Insert(int index, object value)
         {
             Insert(index, (CodeMetricsItem)value);
+            OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
 
             if(dataChangedEvent != null)
             {
@@ -489,6 +491,7 @@ namespace TalreLio.CodeItRight.CodeMetrics {
         void IList.Remove(object value)
         {
             Remove((CodeMetricsItem)value);
+            OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
 
             if(dataChangedEvent != null)
             {
@@ -512,6 +515,7 @@ namespace TalreLio.CodeItRight.CodeMetrics {
             // DefaultCapacity.
             DerefInternalArray();
             _count = 0;
+            OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
             if(dataChangedEvent != null)
             {
                 dataChangedEvent(this, EventArgs.Empty);
@@ -537,6 +541,7 @@ namespace TalreLio.CodeItRight.CodeMetrics {
         int IList.Add(object value)
         {
             Add((CodeMetricsItem)value);
+            OnListChanged(new ListChangedEventArgs(ListChangedType.ItemAdded, _count - 1));
 
             if(dataChangedEvent != null)
             {
