@@ -581,12 +581,12 @@ namespace TalreLio.CodeItRight.CodeMetrics
 		{
 			if(index >= 0)
 			{
-				int size = _internalArray.Length;
+				int size = (_internalArray != null) ? _internalArray.Length : 0;
 				MemberMetricsItem[] newArray = new MemberMetricsItem[((size > _count) ? size : size + 1)];
 				//copy after the index
 				if(index <= (_count - 1))
 				{
-					Array.Copy(_internalArray, index, newArray, (index + 1), (size - index - 1));
+					Array.Copy(_internalArray, index, newArray, (index + 1), (_count - index));
 				}
 				//copy before the index
 				if(index > 0)
@@ -609,6 +609,10 @@ namespace TalreLio.CodeItRight.CodeMetrics
 		/// </summary>
 		public int IndexOf(MemberMetricsItem rule)
 		{
+			if(this._internalArray == null)
+			{
+				return -1;
+			}
 			return Array.IndexOf(this._internalArray, rule);
 		}
 		
@@ -658,6 +662,10 @@ namespace TalreLio.CodeItRight.CodeMetrics
 		
 		public void Sort(IComparer sorter)
 		{
+			if(this._internalArray == null)
+			{
+				return;
+			}
 			Array.Sort(this._internalArray, 0, this._count, sorter);
 		}
 				
