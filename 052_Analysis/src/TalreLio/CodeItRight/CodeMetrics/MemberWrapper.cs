@@ -164,12 +164,12 @@ namespace TalreLio.CodeItRight.CodeMetrics
       #region IComparable Members
 
       /// <summary>
-      /// The label is compared with obj read as a string, ordinal and case-sensitive, so sorting
-      /// follows character codes rather than culture rules.
+      /// The label is compared with obj's label, or with obj read as a string, ordinal and
+      /// case-sensitive, so sorting follows character codes rather than culture rules.
       /// </summary>
       int IComparable.CompareTo(object obj)
       {
-         string name = obj as string;
+         string name = obj is MemberWrapper ? ((MemberWrapper)obj).m_display : obj as string;
          int    ret  = string.CompareOrdinal(m_display, name);
          return ret;
       }
