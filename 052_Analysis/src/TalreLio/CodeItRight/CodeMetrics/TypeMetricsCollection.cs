@@ -1105,7 +1105,7 @@ namespace TalreLio.CodeItRight.CodeMetrics
 			}
 
 			// Get some stuff we use.
-			int length = _internalArray.Length;
+			int length = _internalArray != null ? _internalArray.Length : 0;
 
 			// This is the brand new rules array to hold our new ones.
 			length = (length > _count) ? length : length + 1;
@@ -1278,7 +1278,7 @@ namespace TalreLio.CodeItRight.CodeMetrics
 		{
 			// This searches the whole backing array, including the unused null slots beyond
 			// _count. The caller in Remove therefore also checks the result against _count.
-			return Array.IndexOf(_internalArray, rule);
+			return _internalArray != null ? Array.IndexOf(_internalArray, rule) : -1;
 		}
 
 		/// <summary>
