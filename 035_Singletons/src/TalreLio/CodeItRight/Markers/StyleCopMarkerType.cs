@@ -52,12 +52,11 @@ namespace TalreLio.CodeItRight.Markers
                 int right = pRect[0].right;
                 int left = pRect[0].left;
                 int bottom = pRect[0].bottom;
-                // The rect bounds are read but unused; the image is drawn at the DC origin.
                 using (Graphics graphics = Graphics.FromHdc(hdc))
                 {
                     // Called on every draw, so it changes the shared bitmap each time.
                     violationImage.MakeTransparent(Color.Empty);
-                    graphics.DrawImage(violationImage, 0, 0);
+                    graphics.DrawImage(violationImage, left, top);
                 }
             }
             catch (Exception)

@@ -59,9 +59,7 @@ namespace TalreLio.CodeItRight.Markers
 					// This alters the shared bitmap on every paint; repeating it is harmless,
 					// since white is already transparent after the first call.
 					glyphBitmap.MakeTransparent(Color.White);
-					// The icon is drawn at the device context origin, not at the rectangle read
-					// above, so the host's DC origin decides where it appears.
-					g.DrawImageUnscaled(glyphBitmap, 0, 0);
+					g.DrawImageUnscaled(glyphBitmap, left, top);
 				}
 				finally
 				{
