@@ -199,7 +199,7 @@ namespace TalreLio.CodeItRight
             else if (ProjLanguage == TalreLio.CodeObjectModel.Reflection.ProjectLanguage.VisualBasic)
             {
                 callSnippet = Environment.NewLine
-                    + "Case[#]" + Environment.NewLine
+                    + "Case [#]" + Environment.NewLine
                     + "    Return Correct_[#](Element)" + Environment.NewLine;
             }
 
