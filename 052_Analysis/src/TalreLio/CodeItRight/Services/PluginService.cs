@@ -419,11 +419,8 @@ namespace TalreLio.CodeItRight.Services
 			}
 			catch (Exception ex)
 			{
-				// If the file is not a managed assembly, GetAssemblyName throws here too, and that
-				// exception leaves the catch block.
-				AssemblyName assemblyName = AssemblyName.GetAssemblyName(path);
-
-				UnhandledExceptionManager.LogHandler("LoadPlugin->Failed to load assembly:" + assemblyName.FullName + ", path:" + path);
+				// pluginName stays null when the file could not be read as a managed assembly.
+				UnhandledExceptionManager.LogHandler("LoadPlugin->Failed to load assembly:" + pluginName + ", path:" + path);
 
 				IHandledExceptionService exceptionHandler = ServiceManager.Services.GetService(typeof(IHandledExceptionService)) as IHandledExceptionService;
 				exceptionHandler.LogExceptionHandler(ex);
