@@ -134,6 +134,8 @@ namespace TalreLio.GhostDoc.Gui
             AutoScaleMode = AutoScaleMode.Font;
             AutoScaleDimensions = new SizeF(6, 13);
             HelpButton = false;
+
+            ResumeLayout();
         }
 
         /// <summary>
