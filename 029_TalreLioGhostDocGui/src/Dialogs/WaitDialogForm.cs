@@ -179,8 +179,8 @@ namespace TalreLio.GhostDoc.Gui.Dialogs
 							format.Trimming = StringTrimming.EllipsisCharacter;
 
 							SizeF szText = e.Graphics.MeasureString(m_szCaption, this.Font);
-							Rectangle rectText = e.ClipRectangle;
-							// The text starts 38 logical pixels right of the clip rectangle's left
+							Rectangle rectText = this.ClientRectangle;
+							// The text starts 38 logical pixels right of the client area's left
 							// edge, e.g. 57 px at 144 dpi.
 							rectText.X += (int)Math.Round((float)(38 * dpi / 96), 0, MidpointRounding.AwayFromZero);
 							rectText.Width = (int)szText.Width + (int)Math.Round((float)(5 * dpi / 96), 0, MidpointRounding.AwayFromZero);

@@ -119,7 +119,7 @@ namespace TalreLio.GhostDoc.Gui.Dialogs
 
               var sz = e.Graphics.MeasureString(_caption, this.Font);
 
-              var phi = e.ClipRectangle;
+              var phi = this.ClientRectangle;
               // The text starts 38 logical pixels to the right, past the spinner, and is centred
               // vertically.
               phi.X += (int)Math.Round((float)(38 * dpi / 96), 0, MidpointRounding.AwayFromZero);
@@ -217,6 +217,16 @@ namespace TalreLio.GhostDoc.Gui.Dialogs
 
     protected override void OnPaintBackground(PaintEventArgs e)
     { }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && _image != null)
+      {
+        ImageAnimator.StopAnimate(_image, this.OnFrameChanged);
+      }
+
+      base.Dispose(disposing);
+    }
 
     private void OnFrameChanged(object sender, EventArgs e)
     {
