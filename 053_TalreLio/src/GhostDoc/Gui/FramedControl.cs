@@ -43,6 +43,7 @@ namespace TalreLio.GhostDoc.Gui
 		{
 			// Repaints the whole control on resize, so no border is left behind at the old edge.
 			this.Invalidate();
+			base.OnResize(e);
 		}
 
 		/// <summary>
@@ -54,6 +55,7 @@ namespace TalreLio.GhostDoc.Gui
 			// The border follows ClientRectangle, so it always sits on the current outer edge;
 			// child controls are not laid out here.
 			ControlPaint.DrawBorder(e.Graphics, ClientRectangle, frameColor, ButtonBorderStyle.Solid);
+			base.OnPaint(e);
 		}
 	}
 }

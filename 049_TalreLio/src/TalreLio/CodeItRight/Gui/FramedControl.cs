@@ -26,10 +26,12 @@ namespace TalreLio.CodeItRight.Gui {
 		protected override void OnResize(EventArgs e) {
 			// Repaints on every resize so the frame follows the new client rectangle.
 			Invalidate();
+			base.OnResize(e);
 		}
 
 		protected override void OnPaint(PaintEventArgs e) {
 			ControlPaint.DrawBorder(e.Graphics, ClientRectangle, borderColor, ButtonBorderStyle.Solid);
+			base.OnPaint(e);
 		}
 	}
 }
