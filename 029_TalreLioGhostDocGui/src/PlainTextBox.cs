@@ -25,6 +25,13 @@ namespace TalreLio.GhostDoc.Gui
         {
         }
 
+        protected override void OnLostFocus(EventArgs e)
+        {
+            _controlKeyPressed = false;
+            _shiftKeyPressed = false;
+            base.OnLostFocus(e);
+        }
+
         #region WndProc
         /// <summary>
         /// Handles raw Windows messages.

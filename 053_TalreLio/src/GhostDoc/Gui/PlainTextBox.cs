@@ -19,6 +19,13 @@ namespace TalreLio.GhostDoc.Gui
 		public PlainTextBox()
 		{}
 
+		protected override void OnLostFocus(EventArgs e)
+		{
+			ctrlPressed = false;
+			shiftPressed = false;
+			base.OnLostFocus(e);
+		}
+
 		protected override void WndProc(ref Message m)
 		{
 			bool overrideAction = false;
