@@ -677,6 +677,11 @@ namespace TalreLio.GhostDoc.Gui
 			// sets c_selectedRule.
 			if(c_selectedRule == null)
 			{
+				if(ruleTreeView.SelectedNode == null)
+				{
+					return;
+				}
+
 				ruleTreeView.SelectedNode = ruleTreeView.SelectedNode.Nodes[0];
 			}
 
