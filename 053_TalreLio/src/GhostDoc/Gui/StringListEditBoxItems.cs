@@ -163,11 +163,13 @@ namespace TalreLio.GhostDoc.Gui
     }
 
     /// <summary>
-    /// Unlike the public Add, adding through IList raises no Changed event.
+    /// Like the public Add, adding through IList raises the Changed event.
     /// </summary>
     int IList.Add(object value)
     {
-      return m_scItems.Add((string)value);
+      int returnValue = m_scItems.Add((string)value);
+      OnChanged(EventArgs.Empty);
+      return returnValue;
     }
 
     public bool IsFixedSize
