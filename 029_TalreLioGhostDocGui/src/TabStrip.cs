@@ -64,6 +64,7 @@ namespace TalreLio.GhostDoc.Gui
 		{
 			//get clicked tab through sender object
 			TabStripTab tab = sender as TabStripTab;
+			selectedIndex = tab.Index;
 			// tabs and controls are parallel lists, so entry i in one pairs with entry i in the
 			// other. After a click exactly one pair is shown.
 			for(int i = 0;i < tabs.Count;i++)

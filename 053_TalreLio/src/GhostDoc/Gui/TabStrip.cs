@@ -55,6 +55,7 @@ namespace TalreLio.GhostDoc.Gui
       TabStripTab TestTab;
       Control TestControl;
       bool TestActive;
+      selectedIndex = Tab.Index;
       for (int i = 0; i < tabs.Count; i++)
       {
         TestTab = (TabStripTab)tabs[i];
