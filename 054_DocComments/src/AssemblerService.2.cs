@@ -96,7 +96,7 @@ namespace DocComments
 
 				if (compilationUnit.ProjectFile != null)
 				{
-					PrepareFooter(compilationUnit.ProjectFile.Project, defaultOutputDirectory, isVsa);
+					PrepareFooter(compilationUnit.ProjectFile.Project, pathBase, isVsa);
 				}
 			}
 
