@@ -141,7 +141,7 @@ namespace DocComments
                     if (progressMonitor != null)
                     {
                         // Five steps in total, matching the Worked indices 1 to 5 used below.
-                        progressMonitor.BeginProgress("Building " + Path.GetFileName(compilationUnit.ProjectFile.FullName) + " file documentation...", 5);
+                        progressMonitor.BeginProgress("Building" + (compilationUnit.ProjectFile != null ? " " + Path.GetFileName(compilationUnit.ProjectFile.FullName) : string.Empty) + " file documentation...", 5);
                         progressMonitor.Worked("Collecting member comments...", 1);
                     }
 
