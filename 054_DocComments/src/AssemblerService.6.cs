@@ -98,6 +98,8 @@ namespace DocComments
                             while (dataNodes.MoveNext())
                             {
                                 if (dataNodes.Current != null) dataNodes.Current.DeleteSelf();
+                                dataNodes = nav.Select(
+                                    "/configuration/dduetools/builder/components/component[@type=\"Microsoft.Ddue.Tools.CopyFromIndexComponent\"]/index[@name='comments']/data");
                             }
                         }
 
@@ -158,7 +160,7 @@ namespace DocComments
             // unchanged.
             if (!(isCSharp))
             {
-                if (isVB || isCPP)
+                if ((isVB || isCPP) && installedPath != null)
                 {
                     string cssContent;
                     FileUtilityService.GetContentFromFile(
