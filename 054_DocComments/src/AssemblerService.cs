@@ -387,8 +387,10 @@ namespace DocComments
                         // The method run in the other domain is picked by its position among the
                         // public instance methods declared on NonExpiringRemoteObject, so adding,
                         // removing or reordering those methods changes which one is invoked.
+                        MethodInfo[] remoteMethods = typeof(NonExpiringRemoteObject).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                        Array.Sort(remoteMethods, delegate(MethodInfo left, MethodInfo right) { return left.MetadataToken.CompareTo(right.MetadataToken); });
                         object result = this.GetRemoteLoader().Run(
-							    typeof(NonExpiringRemoteObject).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)[1].Name,
+							    remoteMethods[1].Name,
 							    arguments);
                     }
 				    finally
