@@ -198,6 +198,7 @@ namespace DocComments
                     end.LineDown(1);
                     end.EndOfLine();
                     movedDown = true;
+                    lineText = start.GetText(end);
                 }
 
                 cursorLine = start.Line;
