@@ -73,12 +73,12 @@ namespace DocComments
 			: base(namespaceName, type, language, type.Access, type.DocComment, type.FullName, isXml, reparse)
 		{
 			// read parameters
-			CodeElements elements = type.Children;
+			CodeElements elements = type.Parameters;
 			parameters = new ParameterRuleArgs[elements.Count];
 			for (int i = 0; i < elements.Count; ++i)
 			{
-				// EnvDTE collections are 1-based, so child i is read at i + 1. For example, the
-				// first of two parameters is Item(1). Every child is cast to CodeParameter.
+				// EnvDTE collections are 1-based, so parameter i is read at i + 1. For example, the
+				// first of two parameters is Item(1). Every parameter is cast to CodeParameter.
 				var element = (CodeParameter) elements.Item(i + 1);
 
 				string type2 = CodeModelHelper.GetTypeName(element.Type);
