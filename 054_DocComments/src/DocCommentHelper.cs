@@ -84,7 +84,7 @@ namespace DocComments
 			string baseComment = null;
 			try
 			{
-				CodeEvent codeEvent = CodeModelHelper.FindBaseConstructor(member, codeLanguage) as CodeEvent;
+				CodeEvent codeEvent = CodeModelHelper.FindBaseMemberOfObject(member, codeLanguage) as CodeEvent;
 				if(codeEvent == null)
 				{
 					return string.Empty;
