@@ -134,7 +134,7 @@ namespace DocComments
 					new string[] { Environment.NewLine, "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
 				if (colonSplit != null)
 				{
-					docText = string.Join(Environment.NewLine, colonSplit);
+					docText = string.Join("\n", colonSplit);
 				}
 			}
 
@@ -260,7 +260,7 @@ namespace DocComments
 					new string[] { Environment.NewLine, "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
 				if (colonSplit != null)
 				{
-					docText = string.Join(Environment.NewLine, colonSplit);
+					docText = string.Join("\n", colonSplit);
 				}
 			}
 
