@@ -293,11 +293,12 @@ namespace DocComments
 								result.Append("  ");
 
 								// The generic arity suffix is cut for the link, so "N.C.Foo`1"
-								// becomes "N.C.Foo". A name with no backtick, or one starting with
-								// it, is kept whole.
-								string overloadName = memberName.IndexOf('`') <= 0
+								// becomes "N.C.Foo"; a backtick in the type's name is kept. A name
+								// with no backtick, or one starting with it, is kept whole.
+								int arityIndex = memberName.IndexOf('`', memberName.LastIndexOf('.') + 1);
+								string overloadName = arityIndex <= 0
 									? memberName
-									: memberName.Substring(0, memberName.IndexOf('`'));
+									: memberName.Substring(0, arityIndex);
 
 								//If the member name is unique...
 								if (IsMemberNameUnique(
@@ -318,16 +319,17 @@ namespace DocComments
 		}
 
 	   	/// <summary>
-	   	/// Returns true only when memberName is an inherited fully qualified name and no member of
-	   	/// the group is declared by parent.
+	   	/// Returns true only when memberName is a fully qualified name within parent that is not
+	   	/// inherited, and a member of the group is declared by parent.
 	   	/// </summary>
 	   	private bool IsMemberNameUnique(IClassInterface parent,
             Dictionary<string, string> leftNameMembers,
             MemberCollection members, string memberName)
 		{
-			if (leftNameMembers.ContainsKey(memberName))
+			if (!leftNameMembers.ContainsKey(memberName) &&
+				memberName.StartsWith(parent.FullyQualifiedName + ".", StringComparison.Ordinal))
 			{
-				if (!ContainsMemberFromClass(parent, members))
+				if (ContainsMemberFromClass(parent, members))
 				{
 					return true;
 				}
