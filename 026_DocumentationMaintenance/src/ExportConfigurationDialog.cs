@@ -210,7 +210,7 @@ namespace DocumentationMaintenance
             this.label1.Name = "ButtonPanelDividerLabel";
             this.label1.Size = new System.Drawing.Size(464, 2);
             this.label1.TabIndex = 3;
-            this.AcceptButton = this.ultraButton2;
+            this.AcceptButton = this.ultraButton1;
             this.ClientSize = new System.Drawing.Size(792, 475);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Sizable;
             this.Icon = ((System.Drawing.Icon)(manager.GetObject("$this.Icon")));

@@ -156,7 +156,7 @@ namespace DocComments
             // 
             // ExportConfigurationDialog
             // 
-            this.AcceptButton = this.CanclButton;
+            this.AcceptButton = this.ExportButton;
             this.MinimumSize = new System.Drawing.Size(792, 475);
             this.FormBorderStyle = FormBorderStyle.Sizable;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
