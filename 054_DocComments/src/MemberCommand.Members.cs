@@ -132,9 +132,9 @@ namespace DocComments {
                             // Takes the first entry that is a CodeParameter, reading its type,
                             // name, modifier and nullability, then stops. If none qualifies, the
                             // ERROR placeholders remain.
-                            for (int i = 1; i <= member.Getter.Parameters.Count; i++)
+                            for (int i = 1; func != null && i <= func.Parameters.Count; i++)
                             {
-                                var param = member.Getter.Parameters.Item(i) as CodeParameter;
+                                var param = func.Parameters.Item(i) as CodeParameter;
                                 if (param != null)
                                 {
                                     argType = CodeModelHelper.GetTypeName(param.Type);
