@@ -591,7 +591,9 @@ namespace DocComments {
             // as strings, e.g. "True" or "False" from bool.ToString.
             TalreLio.CodeObjectModel.Reflection.IPropertyService service = ((TalreLio.CodeObjectModel.Reflection.IPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPropertyService))));
             service.SetProperty("CheckNewVersion", this.c_chkCheckVersion.Checked.ToString());
-            service.SetProperty("CheckUpdateFrequency", this.c_cmbCheckFrequency.SelectedItem.ToString());
+            if ((this.c_cmbCheckFrequency.SelectedItem != null)) {
+                service.SetProperty("CheckUpdateFrequency", this.c_cmbCheckFrequency.SelectedItem.ToString());
+            }
         }
         
         /// <summary>
