@@ -302,9 +302,10 @@ namespace DocumentationMaintenance
                                 // Removes the generic arity suffix so generic and non-generic
                                 // variants share one group; for example "Ns.T.Run`1" becomes
                                 // "Ns.T.Run". A backtick at index 0 leaves the name unchanged.
-                                if (name.IndexOf('`') > 0)
+                                int arityIndex = name.IndexOf('`', name.LastIndexOf('.') + 1);
+                                if (arityIndex > 0)
                                 {
-                                    name = name.Substring(0, name.IndexOf('`'));
+                                    name = name.Substring(0, arityIndex);
                                 }
 
                                 // Operators are grouped by operator name, so all overloads of one

@@ -245,10 +245,12 @@ namespace DocComments
                                 // Drops a generic arity suffix so the members share a key, e.g.
                                 // "N.T.M`1" becomes "N.T.M". A backtick at index 0 is kept, since
                                 // the test is > 0.
-                                if (memberShortName.IndexOf('`') > 0)
+                                int arityIndex = memberShortName.IndexOf('`',
+                                    memberShortName.LastIndexOf('.') + 1);
+                                if (arityIndex > 0)
                                 {
                                     memberShortName = 
-                                        memberShortName.Substring(0, memberShortName.IndexOf('`'));
+                                        memberShortName.Substring(0, arityIndex);
                                 }
 
                                 // Operators are keyed by operator name instead, so all overloads
