@@ -41,7 +41,7 @@ namespace DocumentationMaintenance
             {
                 // Parsing is needed only when the unit's project is not yet parsed and some type
                 // in it has a real base type.
-                if (!HasDerivedTypes(compilationUnit))
+                if (!HasDerivedTypes(compilationUnit) || compilationUnit.Project == null)
                 {
                     return;
                 }

@@ -39,7 +39,7 @@ namespace DocComments
                 // Dependent projects are loaded only when the file's project is not yet parsed and
                 // some class or interface has two or more base types, or one that is not
                 // System.Object.
-                if (!TypesFirstLineEmpty(cu))
+                if (!TypesFirstLineEmpty(cu) || cu.Project == null)
                 {
                     return;
                 }
