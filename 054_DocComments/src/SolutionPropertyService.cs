@@ -224,9 +224,9 @@ namespace DocComments
                                         // dictionary is never cleared between solutions. For a key
                                         // that appears twice in the file, the first occurrence
                                         // wins.
-                                        if (!decentPtes.ContainsKey(nd.Name))
+                                        if (!decentPtes.ContainsKey(XmlConvert.DecodeName(nd.Name)))
                                         {
-                                            decentPtes.Add(nd.Name, nd.InnerText);
+                                            decentPtes.Add(XmlConvert.DecodeName(nd.Name), nd.InnerText);
                                         }
                                     }
                                 }
@@ -316,7 +316,8 @@ namespace DocComments
                                 {
                                     foreach (string key in decentPtes.Keys)
                                     {
-                                        sw.WriteLine("  <" + key + ">" + decentPtes[key] + "</" + key + ">");
+                                        string elementName = XmlConvert.EncodeName(key);
+                                        sw.WriteLine("  <" + elementName + ">" + System.Security.SecurityElement.Escape(decentPtes[key]) + "</" + elementName + ">");
                                     }
                                 }
                                 sw.WriteLine("  </GeneralProperties>");
