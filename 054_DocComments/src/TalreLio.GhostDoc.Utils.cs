@@ -347,7 +347,7 @@ namespace DocComments
 
                 // Method generic parameters become "``n" and type generic parameters become "`n",
                 // with n as the zero-based position. Example: in M<T,U>(U x), U becomes "``1".
-                // Here, types is searched only when methodTypes is null.
+                // Here, types is searched when name is not found in methodTypes.
                 if (methodTypes != null)
                 {
                     int pos = Array.IndexOf(methodTypes, name);
@@ -355,7 +355,8 @@ namespace DocComments
                     if (pos >= 0)
                         return "``" + pos.ToString();
                 }
-                else if (types != null)
+
+                if (types != null)
                 {
                     int pos = Array.IndexOf(types, name);
 
@@ -403,7 +404,7 @@ namespace DocComments
 
                 int pos = -1;
 
-                // Unlike the CodeTypeRef overload, this one searches both lists, with method
+                // Like the CodeTypeRef overload, this one searches both lists, with method
                 // parameters checked first.
                 if (methodTypes != null)
                 {
