@@ -1112,7 +1112,7 @@ namespace TalreLio.GhostDoc
 
 		public string GetVersion()
 		{
-			IVsShell shell = (IVsShell)this.GetService(typeof(IVsShell));
+			IVsShell shell = (IVsShell)this.GetService(typeof(SVsShell));
 			object _fullVsVersion;
 			if (shell != null)
 			{

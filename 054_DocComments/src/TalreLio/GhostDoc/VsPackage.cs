@@ -993,7 +993,7 @@ namespace TalreLio.GhostDoc
 
         public string GetVersion()
         {
-            IVsShell shell = (IVsShell)this.GetService(typeof(IVsShell));
+            IVsShell shell = (IVsShell)this.GetService(typeof(SVsShell));
 
             object propertyValue = null;
             int hr;
