@@ -104,8 +104,8 @@ namespace DocComments {
           for (int i = 0; i < count; i++) {
             IProject p = projects[i];
             // Each project's topic file is the project name, an underscore, and then the merge
-            // path.
-            string projPath = p.Name + "_" + mergePath;
+            // file name, in the same directory.
+            string projPath = Path.Combine(path, p.Name + "_" + Path.GetFileName(mergePath));
             if (File.Exists(projPath)) {
               using (Stream stream = File.Open(
                 projPath, FileMode.Open, FileAccess.Read, FileShare.Read)) {
