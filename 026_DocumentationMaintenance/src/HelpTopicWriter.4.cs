@@ -99,11 +99,9 @@ namespace DocumentationMaintenance
       {
         xmlWriter.WriteAttributeString("abstract", "true");
       }
-      // bool.ToString writes "True" or "False", unlike the lowercase "true" used by the other
-      // flags.
       xmlWriter.WriteAttributeString(
         "virtual",
-        (function.CanOverride || function.Parent is CodeInterface2).ToString());
+        (function.CanOverride || function.Parent is CodeInterface2) ? "true" : "false");
       xmlWriter.WriteEndElement();
 
       WriteParameters(function.Parameters, xmlWriter, project);
@@ -156,7 +154,7 @@ namespace DocumentationMaintenance
       }
       xmlWriter.WriteAttributeString(
         "virtual",
-        ((property.OverrideKind & (vsCMOverrideKind.vsCMOverrideKindVirtual | vsCMOverrideKind.vsCMOverrideKindOverride)) != 0 || property.Parent is CodeInterface2).ToString());
+        ((property.OverrideKind & (vsCMOverrideKind.vsCMOverrideKindVirtual | vsCMOverrideKind.vsCMOverrideKindOverride)) != 0 || property.Parent is CodeInterface2) ? "true" : "false");
       xmlWriter.WriteEndElement();
 
       xmlWriter.WriteStartElement("propertydata");
@@ -248,7 +246,7 @@ namespace DocumentationMaintenance
         xmlWriter.WriteAttributeString("literal", "false");
       }
 
-      xmlWriter.WriteAttributeString("initonly", (variable is CodeVariable2 && (((CodeVariable2)variable).ConstKind & vsCMConstKind.vsCMConstKindReadOnly) != 0).ToString());
+      xmlWriter.WriteAttributeString("initonly", (variable is CodeVariable2 && (((CodeVariable2)variable).ConstKind & vsCMConstKind.vsCMConstKindReadOnly) != 0) ? "true" : "false");
       xmlWriter.WriteAttributeString("serialized", "true");
       xmlWriter.WriteEndElement();
 

@@ -132,7 +132,7 @@ namespace DocComments
 			{
 				writer.WriteAttributeString("abstract", "true");
 			}
-			writer.WriteAttributeString("virtual", (constructor.IsOverloaded || constructor.Parent is CodeInterface2).ToString());
+			writer.WriteAttributeString("virtual", (constructor.CanOverride || constructor.Parent is CodeInterface2) ? "true" : "false");
 
 			writer.WriteEndElement();
 			ExtractParameterInfo(constructor.Parameters, writer, project);
@@ -202,7 +202,7 @@ namespace DocComments
 			{
 				writer.WriteAttributeString("abstract", "true");
 			}
-			writer.WriteAttributeString("virtual", (property.OverrideKind == vsCMOverrideKind.vsCMOverrideKindOverride || property.Parent is CodeInterface2).ToString());
+			writer.WriteAttributeString("virtual", (property.OverrideKind == vsCMOverrideKind.vsCMOverrideKindOverride || property.Parent is CodeInterface2) ? "true" : "false");
 
 			writer.WriteEndElement();
 
@@ -295,7 +295,7 @@ namespace DocComments
 			{
 				writer.WriteAttributeString("literal", "false");
 			}
-			writer.WriteAttributeString("initonly", field.IsConstant.ToString());
+			writer.WriteAttributeString("initonly", (field is CodeVariable2 && (((CodeVariable2) field).ConstKind & vsCMConstKind.vsCMConstKindReadOnly) == vsCMConstKind.vsCMConstKindReadOnly) ? "true" : "false");
 			writer.WriteAttributeString("serialized", "true");
 
 
