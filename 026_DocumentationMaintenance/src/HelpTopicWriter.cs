@@ -217,7 +217,7 @@ namespace DocumentationMaintenance
       // plain property keeps the bare name, e.g. "P:N.C.Count".
       if (String.Equals(propertyName, "Item"))
       {
-        CodeElements parameters = property.Getter.Parameters;
+        CodeElements parameters = (property.Getter != null) ? property.Getter.Parameters : null;
         if (parameters != null)
         {
           if (parameters.Count > 0)
@@ -300,6 +300,13 @@ namespace DocumentationMaintenance
         }
 
         EnvDTE.CodeElements parameters = function.Parameters;
+        // The arity, e.g. "``2", is added for any generic method, and the parentheses only when
+        // the method has parameters. A parameterless method ends at its name or arity.
+        string[] typeParameterNames = GetFunctionTypeArguments((function as EnvDTE80.CodeFunction2), codeLanguage);
+        if (typeParameterNames != null && typeParameterNames.Length > 0)
+        {
+          fullName.Append("``" + typeParameterNames.Length.ToString());
+        }
         if (parameters != null)
         {
           if (parameters.Count > 0)
@@ -307,14 +314,6 @@ namespace DocumentationMaintenance
             // Type arguments of the declaring type and of the method are passed separately, so
             // parameters can refer to either.
             string[] parameterNames = GetTypeArguments(function.Parent, codeLanguage);
-            string[] typeParameterNames = GetFunctionTypeArguments((function as EnvDTE80.CodeFunction2), codeLanguage);
-
-            // The arity, e.g. "``2", and the parentheses are added only when the method has
-            // parameters. A parameterless method ends at its name.
-            if (typeParameterNames != null && typeParameterNames.Length > 0)
-            {
-              fullName.Append("``" + typeParameterNames.Length.ToString());
-            }
             fullName.Append('(');
             AppendElementParameters(fullName, parameters, parameterNames, typeParameterNames, codeLanguage).Append(')');
           }

@@ -163,7 +163,7 @@ namespace DocComments {
             // parameter types.
             if (name == "Item")
             {
-                EnvDTE.CodeElements parameters = element.Getter.Parameters;
+                EnvDTE.CodeElements parameters = (element.Getter != null) ? element.Getter.Parameters : null;
                 if ((parameters != null) && (parameters.Count > 0))
                 {
                     builder.Append('(');
@@ -219,17 +219,18 @@ namespace DocComments {
                     builder.Append(element.Name);
                 }
                 EnvDTE.CodeElements parameters = element.Parameters;
-                // The arity suffix and the parentheses are written only when the method has at
-                // least one parameter. With none, the result looks like "M:NS.Widget.Run".
+                // The arity suffix is written for any generic method, and the parentheses only
+                // when the method has at least one parameter. With neither, the result looks like
+                // "M:NS.Widget.Run".
+                string[] genericArgs = ExtractTypeArguments(element as EnvDTE80.CodeFunction2, language);
+                if ((genericArgs != null) && (genericArgs.Length > 0))
+                {
+                    // Two method type arguments append "``2".
+                    builder.Append("``" + genericArgs.Length.ToString());
+                }
                 if ((parameters != null) && (parameters.Count > 0))
                 {
                     string[] realOrEmptyGenericParameterNames = GetTypeArguments(element.Parent, language);
-                    string[] genericArgs = ExtractTypeArguments(element as EnvDTE80.CodeFunction2, language);
-                    if ((genericArgs != null) && (genericArgs.Length > 0))
-                    {
-                        // Two method type arguments append "`2".
-                        builder.Append("`" + genericArgs.Length.ToString());
-                    }
                     builder.Append('(');
                     AppendParameterList(builder, parameters, realOrEmptyGenericParameterNames, genericArgs, language).Append(')');
                 }
