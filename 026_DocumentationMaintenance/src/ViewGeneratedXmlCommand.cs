@@ -433,7 +433,7 @@ namespace DocumentationMaintenance {
 											actualProjectFile = projectFilesFromFileName[index];
 
 											// Need the correct project so that the type of project is correctly determined when creating the comment XML.
-											actualProject = CurrentProjectFile.Project;
+											actualProject = actualProjectFile.Project;
 											break;
 										}
 									}

@@ -625,9 +625,8 @@ namespace Singletons
                                         {
                                             currentProjectFile = projectFilesByFileName[k];
                                             // In this fallback the project comes from the
-                                            // command's current _projectFile, not from the matched
-                                            // file.
-                                            currentProject = _projectFile.Project;
+                                            // matched file.
+                                            currentProject = currentProjectFile.Project;
                                             break;
                                         }
                                     }

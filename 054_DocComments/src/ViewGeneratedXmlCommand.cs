@@ -408,7 +408,7 @@ class ViewGeneratedXmlCommand : CursorCodeResolver {
 									for (int tmp = 0; tmp < fileCount; ++tmp) {
 										if (resultFiles[tmp] != null) {
 											currentFile = resultFiles[tmp];
-											project = projectFile.Project;
+											project = currentFile.Project;
 											break;
 										}
 									}
