@@ -141,7 +141,7 @@ namespace DocumentationMaintenance
 			StringBuilder newLine2 = builderXmlFile.Append(Environment.NewLine);
 			StringBuilder assembly = builderXmlFile.Append("  <assembly>");
 			StringBuilder newLine3 = builderXmlFile.Append(Environment.NewLine);
-			StringBuilder name = builderXmlFile.Append("    <name>" + assemblyName + "</name>");
+			StringBuilder name = builderXmlFile.Append("    <name>" + System.Security.SecurityElement.Escape(assemblyName) + "</name>");
 			StringBuilder newLine4 = builderXmlFile.Append(Environment.NewLine);
 			StringBuilder assemblyEnd = builderXmlFile.Append("  </assembly>");
 			StringBuilder newLine5 = builderXmlFile.Append(Environment.NewLine);

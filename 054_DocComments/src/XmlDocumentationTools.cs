@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Security;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
@@ -102,7 +103,7 @@ namespace DocComments
 				.AppendLine()
 				.Append("  <assembly>")
 				.AppendLine()
-				.Append("    <name>").Append(projectBasePath).Append("</name>")
+				.Append("    <name>").Append(SecurityElement.Escape(projectBasePath)).Append("</name>")
 				.AppendLine()
 				.Append("  </assembly>")
 				.AppendLine()
@@ -152,7 +153,7 @@ namespace DocComments
 
 			try
 			{
-				using (MemoryStream stream = new MemoryStream(Encoding.Unicode.GetBytes(documentationBuilder.ToString())))
+				using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(documentationBuilder.ToString())))
 				{
 					// The document is built only to check that the written text is well-formed. A
 					// parse failure raises XmlException.
