@@ -17,12 +17,14 @@ namespace DocComments
 				// When the lookup yields null, nothing is written.
 				return;
 			}
+			bool loneReturn = false;
 			if (ConfigHolder013.Call(name, "code") && InstanceHolder0092.Call(text, "\r"))
 			{
 				text = " \r";
+				loneReturn = true;
 			}
 			XmlNode newChild = SharedHolder059.Invoke(node, xmlElement);
-			Match match = InstanceHolder1083.Invoke(XmlTextHelper.trailingNewLinesRegex, text);
+			Match match = loneReturn ? Match.Empty : InstanceHolder1083.Invoke(XmlTextHelper.trailingNewLinesRegex, text);
 			if (SharedHolder100.Invoke(match))
 			{
 				text = ConfigHolder008.Invoke(text, 0, InstanceHolder0243.Invoke(match) + 1);
