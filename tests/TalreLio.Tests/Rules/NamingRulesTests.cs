@@ -25,6 +25,7 @@ namespace TalreLio.Tests.Rules
             new[] { "NA00004", "Scopes=All", N("    public enum Color { ColorRed, Blue }\n"), "NA00004 ColorRed 3" },
             new[] { "NA00005", "Scopes=All NameToAvoid=Reserved", N("    public enum ReservedColor { Red }\n"), "NA00005 ReservedColor 3" },
             new[] { "NA00005", "Scopes=All NameToAvoid=Reserved", N("    public enum Color { Red }\n"), "" },
+            new[] { "NA00005", "Scopes=All", N("    public enum Color { Red }\n"), "" },
             new[] { "NA00006", "IdentifierCase=Pascal", N("    public class reader { }\n"), "NA00006 reader 3" },
             new[] { "NA00006", "IdentifierCase=Pascal", N("    public class Reader { }\n"), "" },
             new[] { "NA00007", "Scopes=All", C("        public int count;\n        public int Count;\n"), "NA00007 Count 6" },
