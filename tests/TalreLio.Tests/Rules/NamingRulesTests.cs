@@ -92,6 +92,13 @@ namespace TalreLio.Tests.Rules
             Assert.Equal("The name XMLReader has the long (with three or more letters) acronym XML, which is not pascal cased.", Found(Cases[0][0], Cases[0][1], Cases[0][2])[0].Description.Trim());
             // The configured prefix decides: strName keeps once the prefix to check is "m_".
             Assert.Empty(Found("NA00019", "PrefixToCheck=m_ PrefixToReplace=x", C("        public string strName;\n")));
+            // An exception list written with a space after each comma excludes every acronym it names.
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Naming", true))
+            {
+                var rule = harness.Rule(Cases[0][0], Cases[0][1]);
+                rule.GetType().GetProperty("ExceptionList").SetValue(rule, "IO, XML", null);
+                Assert.Empty(harness.Violations(rule, "Sample.cs", Cases[0][2]));
+            }
         }
     }
 }
