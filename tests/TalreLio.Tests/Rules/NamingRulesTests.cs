@@ -99,6 +99,11 @@ namespace TalreLio.Tests.Rules
                 rule.GetType().GetProperty("ExceptionList").SetValue(rule, "IO, XML", null);
                 Assert.Empty(harness.Violations(rule, "Sample.cs", Cases[0][2]));
             }
+            // A name that must use a suffix is offered the name with the suffix added.
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Naming", true))
+            {
+                Assert.Equal("Rename Reload to ReloadImpl.", harness.Violations(harness.Rule("NA00017", "SuffixUsage=Use SuffixToCheck=Impl"), "Sample.cs", C("        public void Reload() { }\n"))[0].Found.CorrectDescription.Trim());
+            }
         }
     }
 }

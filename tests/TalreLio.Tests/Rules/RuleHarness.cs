@@ -94,6 +94,9 @@ namespace TalreLio.Tests.Rules
             public string Rule, Element, Description;
             public int Line;
 
+            // The rule instance that reported it, whose corrections the grid offers.
+            public IRule Found;
+
             public override string ToString()
             {
                 return Rule + " " + Element + " " + Line;
@@ -126,7 +129,7 @@ namespace TalreLio.Tests.Rules
                     }
                     int line;
                     int.TryParse(fresh.LineNumber, out line);
-                    found.Add(new Violation { Rule = fresh.ID, Element = fresh.ItemName, Line = line, Description = fresh.ViolationDescription });
+                    found.Add(new Violation { Rule = fresh.ID, Element = fresh.ItemName, Line = line, Description = fresh.ViolationDescription, Found = fresh });
                 }
             }
             return found;
