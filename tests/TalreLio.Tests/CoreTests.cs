@@ -104,5 +104,30 @@ namespace TalreLio.Tests
 
             Assert.Equal("17.0", Constants.Version);
         }
+
+        // The documented examples of the path conversions, with this platform's separator: a base folder ending in one.
+        [Fact]
+        public void APathIsConvertedAgainstABaseFolderEndingInASeparator()
+        {
+            Directory.CreateDirectory(dir);
+            Func<string, string> p = path => path.Replace('\\', Path.DirectorySeparatorChar);
+            Assert.Equal(p(@"..\..\Lib\Bar\Test.cs"), FileUtilityService.AbsoluteToRelativePath(p(@"C:\Documents\Src\Foo\"), p(@"C:\Documents\Lib\Bar\Test.cs")));
+            Assert.Equal(p(@".\Test.cs"), FileUtilityService.AbsoluteToRelativePath(p(@"C:\Documents\Src\Foo\"), p(@"C:\Documents\Src\Foo\Test.cs")));
+            Assert.Equal(p(@"C:\Documents\Lib\Bar\Test.cs"), FileUtilityService.RelativeToAbsolutePath(p(@"C:\Documents\Src\Foo\"), p(@"..\..\Lib\Bar\Test.cs")));
+        }
+
+        // The line at an offset of a file read from disk, with line-feed endings: a middle line and the last one.
+        [Fact]
+        public void TheLineAtAnOffsetIsReadWhole()
+        {
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "Program.cs");
+            File.WriteAllText(file, "class Program\n{\n}");
+            var projectFile = new Mock<IProjectFile>();
+            projectFile.Setup(f => f.FullName).Returns(file);
+
+            Assert.Equal("class Program", FileUtilityService.GetProjectItemLineContent(projectFile.Object, 0));
+            Assert.Equal("}", FileUtilityService.GetProjectItemLineContent(projectFile.Object, 16));
+        }
     }
 }
