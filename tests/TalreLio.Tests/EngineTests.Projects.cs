@@ -55,6 +55,9 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "mscorlib", "System", "System.Xml" }, Enumerable.Range(0, references.Count).Select(i => references[i].Name));
             Assert.All(Enumerable.Range(0, references.Count).Select(i => references[i]), r => Assert.True(!r.Error && File.Exists(r.ReferencePath), r.Name));
             Assert.Equal("System.Xml.dll", Path.GetFileName(references[2].ReferencePath));
+            // mscorlib is referenced by the other projects too, System.Xml by this one alone.
+            Assert.True(references[0].UsedInOtherProjects());
+            Assert.False(references[2].UsedInOtherProjects());
 
             AnalyzeService analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
             var violations = analysis.RunAnalysis(opened, true, new AnalyzeService.AnalysisOptions(null, null, null, null, 0, false, false, false, null, false, null)).Cast<IRule>().ToList();
