@@ -100,5 +100,24 @@ namespace TalreLio.Tests
             Call(service, "SetRules", Violations("CR0002", "CR0001", "CR0003"));
             Assert.Equal(new[] { "CR0001", "CR0002", "CR0003" }, Listed(grid));
         }
+
+        // Copying the selected rows gives each row one tab-ended field per copied column, also for cells holding no text.
+        [Fact]
+        public void CopiedRowsKeepEachCellInItsColumn()
+        {
+            UltraGrid grid = Attach("AnalysisGridPanel", "SolutionView");
+            Call(service, "SetRules", Violations("CR0001", "CR0002"));
+            // The grid's own selection handler shows the rule in the analysis window's panel, which is not built here.
+            grid.AfterSelectChange -= (AfterSelectChangeEventHandler)Delegate.CreateDelegate(typeof(AfterSelectChangeEventHandler), grid, "OnAfterSelectChange");
+            foreach (UltraGridRow row in grid.Rows.GetAllNonGroupByRows())
+            {
+                row.Selected = true;
+            }
+            string text = (string)grid.GetType().GetMethod("BuildCorrectionText", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, null);
+            int columns = grid.DisplayLayout.Bands[0].Columns.Cast<UltraGridColumn>().Count(c => !c.Hidden && c.Key != "CorrectButton");
+            string[] lines = text.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(2, lines.Length);
+            Assert.All(lines, line => Assert.Equal(columns, line.Split('\t').Length - 1));
+        }
     }
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using Analysis;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.CodeItRight.RulesEngine;
+using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
@@ -30,6 +31,18 @@ namespace TalreLio.Tests
             IRule[] reported = null;
             Until(() => (reported = Reviewed()).Length > 0, "the instant review reported nothing");
             Assert.Contains(reported, r => r.GetType().Name == "SourceFileNameShouldMatchPublicTypeName" && r.GetFullFileName() == file);
+        }
+
+        // A misspelled word on a later line of a comment is marked on the word (columns count from 1, as the parser's).
+        [Theory]
+        [InlineData("/* one\r\n   twoo */")]
+        [InlineData("/* one\n   twoo */")]
+        public void AMisspelledWordOnALaterLineOfACommentIsMarkedOnTheWord(string comment)
+        {
+            IRegionInfo region = new TalreLio.CodeItRight.Sdk.Reflection.RegionInfo(3, 5, 4, 10);
+            region.StartOffset = 40;
+            region = (IRegionInfo)typeof(FileAnalyzer).GetMethod("GetRegionOfToken", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new FileAnalyzer(), new object[] { comment, region, "twoo" });
+            Assert.Equal(new[] { 4, 4, 4, 8 }, new[] { region.StartLine, region.StartColumn, region.EndLine, region.EndColumn });
         }
 
         // The violations of the instant review's own analysis (the pool's AnalyzeService), which the editor would mark.
