@@ -95,5 +95,20 @@ namespace TalreLio.Tests
             Assert.Contains(violation, ((ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService))).RulesList.Cast<IRule>());
             Assert.DoesNotContain(grid.Rows.GetAllNonGroupByRows(), r => r.ListObject == violation);
         }
+
+        [Fact]
+        public void SavingTheWindowsDataFileWhereItCannotBeWrittenKeepsTheChanges()
+        {
+            // The window's changes saved while S.crdata cannot be written (a folder stands in its place): Save reports the
+            // failure and the document stays unsaved, so the IDE keeps asking to save it.
+            var grid = AnalyseInTheWindow();
+            var pane = (CrdataEditorPane)grid.Parent.Parent.Parent.Parent;
+            typeof(CrdataEditorPane).GetField("m_fDirty", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pane, true);
+            Directory.CreateDirectory(Path.Combine(folder, "S.crdata"));
+            var file = (Microsoft.VisualStudio.Shell.Interop.IPersistFileFormat)pane;
+            Assert.NotEqual(0, file.Save(null, 1, 0));
+            Assert.Equal(0, file.IsDirty(out int dirty));
+            Assert.Equal(1, dirty);
+        }
     }
 }
