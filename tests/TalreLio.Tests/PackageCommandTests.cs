@@ -115,6 +115,25 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void RenamingAFolderRenamesEachOfItsFiles()
+        {
+            // The project's folder Util with two files, renamed to Lib in the IDE (the document tracker hands the
+            // project's file and the folder's old and new paths to the project service): both files get their new path.
+            var projects = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
+            IProject project = projects.CurrentOpenSolution.Projects[0];
+            string a = Path.Combine(folder, "A") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(a + "Lib");
+            foreach (string name in new[] { "Helper.cs", "Other.cs" })
+            {
+                File.WriteAllText(a + "Lib/" + name, "namespace A\n{\n}\n");
+                project.ProjectFiles.Add(a + "Util/" + name, projects.CreateProjectFile(project, name, a + "Util/" + name), false);
+            }
+
+            projects.RenameDirectoryInProject(project.FileName, a + "Util/", a + "Lib");
+            Assert.Equal(new[] { "Bad.cs", "Lib/Helper.cs", "Lib/Other.cs" }, project.ProjectFiles.GetArray().Select(f => f.FullName.Substring(a.Length)).OrderBy(n => n, StringComparer.Ordinal));
+        }
+
+        [Fact]
         public void AnalyseFileReportsTheViolationsOfTheActiveFile()
         {
             string file = Path.Combine(folder, "A", "Bad.cs");
