@@ -105,6 +105,24 @@ namespace TalreLio.Tests.StyleCop
             Assert.Contains("SA1201 17 Field hidden", rules);
         }
 
+        [Fact]
+        public void AFileInThePluginsFolderThatIsNoAssemblyLeavesThePlugInRunning()
+        {
+            // A native library beside the plug-in (here a file that is no managed assembly): logged, the plug-in still loads.
+            string native = Path.Combine(FileUtilityService.InstalledAppPath, "Plugins", "Native.dll");
+            Directory.CreateDirectory(Path.GetDirectoryName(native));
+            File.WriteAllBytes(native, new byte[] { 0x4D, 0x5A, 0x90, 0x00 });
+            try
+            {
+                Open(File.ReadAllText(Path.Combine("Data", "StyleCop", "Violations.cs.txt")));
+                Assert.Contains(Analyze(), r => r.ID == "SA1210");
+            }
+            finally
+            {
+                File.Delete(native);
+            }
+        }
+
         // The rules the plug-in gives for the violations on the token's line of the lines put in at line 7 of a
         // class, corrected in the IDE's open document (its DTE over the solution on disk); the saved file's lines.
         private string[] Correct(string line, string token, params string[] ids)
