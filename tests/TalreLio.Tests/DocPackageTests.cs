@@ -49,6 +49,7 @@ namespace TalreLio.Tests
         [InlineData("Calc.cs", 7, "public int Add", "        /// <param name=\"first\">The first.</param>", null)]
         [InlineData("Calc.cs", 5, "public int Total", "        /// Gets or sets the total.", null)]
         [InlineData("Calc.cs", 3, "public class Calc", "    /// </summary>", null)]
+        [InlineData("Calc.cs", 6, "public int Add", "        /// <param name=\"first\">The first.</param>", null)]
         [InlineData("vb/Calc.vb", 2, "Public Function Add", "    ''' <param name=\"first\">The first.</param>", null)]
         [InlineData("Calc.cs", 6, "public int Add", "        /// <param name=\"second\">The second.</param>", "///")]
         public void DocumentThisWritesTheCommentAboveTheMember(string name, int line, string member, string expected, string typed)
