@@ -265,6 +265,21 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void TabStripReportsTheClickedTabAsSelected()
+        {
+            using (var form = new Form())
+            {
+                var strip = new TabStrip { Dock = DockStyle.Top };
+                form.Controls.Add(strip);
+                strip.AddTab("General", new Panel());
+                strip.AddTab("Rules", new Panel());
+                form.Show();
+                strip.Controls.OfType<TabStripTab>().Single(t => t.Index == 1).PerformClick();
+                Assert.Equal(1, strip.SelectedIndex);
+            }
+        }
+
+        [Fact]
         public void StringListItemsAddedAsAListReportTheChange()
         {
             var items = new StringListEditBoxItems();
