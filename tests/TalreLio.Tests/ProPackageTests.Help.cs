@@ -154,8 +154,9 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "K", "List<_V>" }, split.Result);
         }
 
-        // Help identifiers: a method's own type parameter is written with two backquotes ("``1"), a type's with one, and a
-        // property is named once after its declaring type ("P:Demo.Calc.Total").
+        // Help identifiers: a method's own type parameter is written with two backquotes ("``1"), a type's with one, a
+        // generic method keeps its arity without parameters ("M:Demo.Calc.Run``1"), and a property is named once after its
+        // declaring type ("P:Demo.Calc.Total").
         [Fact]
         public void HelpTopicWriterWritesTheIdentifiersOfTypeParametersAndProperties()
         {
@@ -164,6 +165,14 @@ namespace TalreLio.Tests
             type.SetupGet(t => t.Name).Returns("TValue");
             Assert.Equal("``1", Call(null, "HelpTopicWriter", "GetCrefTypeName", type.Object, new[] { "TValue" }, new[] { "TKey", "TValue" }, CodeLanguage.CSharp));
             Assert.Equal("`0", Call(null, "HelpTopicWriter", "GetCrefTypeName", type.Object, new[] { "TValue" }, null, CodeLanguage.CSharp));
+            var calc = new Moq.Mock<IType>();
+            calc.SetupGet(t => t.FullyQualifiedName).Returns("Demo.Calc");
+            var run = new Moq.Mock<EnvDTE.CodeFunction>();
+            run.SetupGet(f => f.Name).Returns("Run");
+            run.SetupGet(f => f.Parent).Returns(calc.Object);
+            run.As<EnvDTE80.CodeFunction2>().SetupGet(f => f.IsGeneric).Returns(true);
+            run.As<EnvDTE80.CodeFunction2>().SetupGet(f => f.FullName).Returns("Demo.Calc.Run<T>");
+            Assert.Equal("M:Demo.Calc.Run``1", Call(null, "HelpTopicWriter", "BuildMethodName", run.Object, CodeLanguage.CSharp));
             var property = new Moq.Mock<IProperty>();
             property.As<IClassContent>().SetupGet(p => p.FullyQualifiedName).Returns("Demo.Calc.Total");
             property.As<IClassContent>().SetupGet(p => p.Name).Returns("Total");
