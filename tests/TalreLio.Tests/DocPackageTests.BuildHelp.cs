@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
+using System.Xml;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
@@ -48,6 +52,21 @@ namespace TalreLio.Tests
             {
                 restore();
             }
+        }
+
+        // The XML documentation file that the help build writes for a project's comments is read back as well-formed XML
+        // and names the project, whatever characters its name holds.
+        [Theory]
+        [InlineData("Demo")]
+        [InlineData("R&D Tools")]
+        public void XmlDocumentationFileIsWellFormedAndNamesTheProject(string project)
+        {
+            string file = Path.Combine(dir, "Comments.xml");
+            MethodInfo generate = typeof(VsPackage).Assembly.GetType("DocComments.XmlDocumentationTools", true).GetMethod("GenerateXmlDocumentation", BindingFlags.Static | BindingFlags.NonPublic);
+            Assert.True((bool)generate.Invoke(null, new object[] { file, project, new Dictionary<object, StringBuilder>(), CodeLanguage.CSharp }));
+            var written = new XmlDocument();
+            written.Load(file);
+            Assert.Equal(project, written.SelectSingleNode("/doc/assembly/name").InnerText);
         }
     }
 }
