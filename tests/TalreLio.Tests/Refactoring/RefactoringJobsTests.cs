@@ -339,5 +339,23 @@ namespace TalreLio.Tests.Refactoring
             Assert.DoesNotContain("Pair", Enumerable.Range(0, type.Methods.Count).Select(i => type.Methods[i].Name));
             Assert.Contains("return Put(2, 1) + Put(3, 4);", text);
         }
+
+        // A void method of one parameter becomes a setter: its body reads value for the parameter.
+        [Fact]
+        public void MethodToPropertyWritesValueForTheParameterOfASetter()
+        {
+            IProjectFile box;
+            ICompilationUnit unit = harness.Parse("Widget.cs", "namespace Sample\n{\n    public class Box\n    {\n        private int count;\n\n        public void Store(int total)\n        {\n            count = total;\n        }\n    }\n}\n", ProjectLanguage.CSharp, out box);
+            OpenInIde();
+            var type = (IClassInterface)unit.TypesTable[0];
+            IMethod store = type.Methods[0];
+            IVirtualProperty stored = parser.CreateVirtualProperty(box, type, MemberModifiers.Public, store.Parameters[0].ReturnType, "Stored", 2);
+            Hashtable identifiers;
+            new SaveMethodToPropertyCommand(store, stored, RefactoringWrapper.RunSearchForMemberCommand(store, out identifiers), new Hashtable(), identifiers).Run();
+            dte.Documents.SaveAll();
+
+            string text = System.IO.File.ReadAllText(box.FullName);
+            Assert.True(text.Contains("count = value;"), text);
+        }
     }
 }
