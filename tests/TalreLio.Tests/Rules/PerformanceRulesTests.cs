@@ -30,6 +30,8 @@ namespace TalreLio.Tests.Rules
             new[] { "PE00010", "Scopes=All", C("        private int count = 0;\n        private int total = 1;\n"), "PE00010 count 5" },
             new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 0\n"), "PE00010 count 3" },
             new[] { "PE00010", "Scopes=All", Vb("        Private count As Integer = 1\n"), "" },
+            new[] { "PE00010", "Scopes=All", C("        private double ratio = 0x0f;\n"), "" },
+            new[] { "PE00010", "Scopes=All", Vb("        Private ratio As Double = &H0D\n"), "" },
             new[] { "PE00001", "Scopes=All", N("    public class Worker : System.IDisposable\n    {\n        public void Dispose() { }\n        ~Worker() { }\n    }\n    public class Keep : System.IDisposable\n    {\n        public void Dispose() { System.GC.SuppressFinalize(this); }\n        ~Keep() { }\n    }\n"), "PE00001 Worker 5" },
             new[] { "PE00011", "Scopes=All", C("        public bool Run(string a) { return a.Equals(\"\"); }\n        public bool Keep(string a) { return a.Length == 0; }\n"), "PE00011 Expression 5" },
             new[] { "PE00012", "", N("    public class Helper\n    {\n        private Worker owner = new Worker();\n    }\n    public class Worker { }\n"), "PE00012 Helper 3" },
