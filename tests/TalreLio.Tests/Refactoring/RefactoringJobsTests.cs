@@ -260,6 +260,33 @@ namespace TalreLio.Tests.Refactoring
             Assert.All(expected.Split('|'), part => Assert.True(part.StartsWith("!") ? !text.Contains(part.Substring(1)) : part.StartsWith(">") ? moved.Contains(part.Substring(1)) : text.Contains(part), part));
         }
 
+        // Move type within its file, of the refactoring and of the rules (ITypeInfo.Move): neither the type's own
+        // name where it stands now nor a nested type's member naming the type itself refuses the move.
+        [Theory]
+        [InlineData(false, "Node")]
+        [InlineData(true, "Node")]
+        [InlineData(true, "Outer")]
+        public void MoveTypeInItsFileMovesANestedTypeThatNamesItself(bool rules, string name)
+        {
+            IProjectFile nest;
+            ICompilationUnit unit = harness.Parse("Widget.cs", "namespace Sample\n{\n    public class Outer\n    {\n        public class Node\n        {\n            public Node Next;\n        }\n    }\n}\n", ProjectLanguage.CSharp, out nest);
+            OpenInIde();
+            var type = Enumerable.Range(0, unit.TypesTable.Count).Select(i => (IClassInterface)unit.TypesTable[i]).Single(t => t.Name == name);
+            Hashtable table;
+            if (rules)
+            {
+                TalreLio.CodeItRight.Sdk.CodeElementInfoFactory.GetTypeInfo(type).Move(null, "Sample.Tools");
+            }
+            else
+            {
+                new SaveMoveTypeCommand(nest, "Sample.Tools", string.Empty, type, RefactoringWrapper.RunSearchForTypeCommand(nest, type, null, true, out table, false), table).Run();
+            }
+            dte.Documents.SaveAll();
+
+            string text = System.IO.File.ReadAllText(nest.FullName);
+            Assert.True(text.Contains("namespace Sample.Tools"), text);
+        }
+
         // The rules' Encapsulate Field (IFieldInfo.EncapsulateField) under a new name: the field's uses call the property.
         [Fact]
         public void EncapsulateFieldOfTheRulesRenamesTheUsesToTheProperty()
