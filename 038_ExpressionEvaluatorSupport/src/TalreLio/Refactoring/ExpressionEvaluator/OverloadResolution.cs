@@ -266,7 +266,8 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 								innerExpression = arguments != null ? arguments[j] : null;
 
 							// An out or ref parameter needs the same modifier on the argument.
-							// Otherwise that parameter is skipped without setting appliedMethod.
+							// Otherwise the overload is rejected; a Visual Basic call marks no
+							// ByRef argument, so there that parameter is only skipped.
 							if (innerExpression == null || ((!parameterItem.IsOut || HasFlag(innerExpression.ArgumentModifier, ParameterModifier.Out)) && (!parameterItem.IsRef || HasFlag(innerExpression.ArgumentModifier, ParameterModifier.Ref))))
 							{
 								if (innerExpression != null && innerExpression.Value != null)
@@ -292,6 +293,11 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 										appliedMethod = true;
 									}
 								}
+							}
+							else if (argumentListExpression.ProjectFile.Project.Language != ProjectLanguage.VisualBasic)
+							{
+								appliedMethod = false;
+								break;
 							}
 						}
 					}

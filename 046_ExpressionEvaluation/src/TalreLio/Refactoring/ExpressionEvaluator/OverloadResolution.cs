@@ -238,8 +238,12 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 						//then this method cannot be chosen
 						if((argument != null) && ((parameter.IsOut && !IsSet(argument.ArgumentModifier, ParameterModifier.Out))
 						   || (parameter.IsRef && !IsSet(argument.ArgumentModifier, ParameterModifier.Ref)))) {
-							// A ref or out mismatch skips the type check but does not reject the
-							// overload; wasApplicable keeps its earlier value.
+							// A ref or out mismatch rejects the overload. A Visual Basic call marks
+							// no ByRef argument, so there it only skips the type check.
+							if(argumentListExpression.ProjectFile.Project.Language != ProjectLanguage.VisualBasic) {
+								wasApplicable = false;
+								break;
+							}
 							continue;
 						}
 						
