@@ -129,6 +129,18 @@ namespace TalreLio.Tests.Refactoring
             Assert.Same(types.Single(t => t.Name == "Outer").Fields[0], service.ResolveIdentifierDefinition(use.Identifiers[0], use));
         }
 
+        // A call with a plain argument does not resolve to the overload that takes that argument as out.
+        [Fact]
+        public void ACallResolvesToTheOverloadWithoutOutForAPlainArgument()
+        {
+            IProjectFile calls;
+            ICompilationUnit unit = harness.Parse("Calls.cs", "class Calls\n{\n    int Run(int x) { return M(x, \"s\"); }\n    int M(out int a, string b) { a = 0; return 0; }\n    int M(int a, string b) { return a; }\n}\n", ProjectLanguage.CSharp, out calls);
+            var type = (IClassInterface)unit.TypesTable[0];
+            IExpression use = Expressions(type.Methods[0].Block.Statements).First(e => e.Identifiers.Count == 1 && e.Identifiers[0].Name == "M");
+            var service = (IExpressionEvaluatorService)ServiceManager.Services.GetService(typeof(IExpressionEvaluatorService));
+            Assert.Same(type.Methods[2], service.ResolveIdentifierDefinition(use.Identifiers[0], use));
+        }
+
         [Fact]
         public void FindReferencesListsEachUseOfAFieldAndOfAVariable()
         {
