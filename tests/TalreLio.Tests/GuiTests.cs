@@ -58,8 +58,11 @@ namespace TalreLio.Tests
             }
         }
 
-        [Fact]
-        public void OptionsDialogSavesAChangedOptionToThePropertyService()
+        [Theory]
+        [InlineData(OptionType.Profiles, "StatisticsPanel", "StatisticsCheckBox", "SendStatistics", true)]
+        [InlineData(OptionType.Profiles, "WarningSettingsPanel", "ShowCorrectionLimitWarningCheckBox", "ShowCorrectionLimitWarning", false)]
+        [InlineData(OptionType.Search, "StatisticsPanel", "StatisticsCheckBox", "SendStatistics", true)]
+        public void OptionsDialogSavesAChangedOptionToThePropertyService(OptionType optionType, string pageName, string checkBox, string property, bool value)
         {
             // The services the package registers (its command line's console mode, no IDE).
             Registry.CurrentUser.CreateSubKey("SOFTWARE").Close();
@@ -69,7 +72,7 @@ namespace TalreLio.Tests
             // The StyleCop page opens the SDK core by its file name in the program's folder.
             File.Copy(RemoteLoaderTests.Out("TalreLio.CodeItRight.Sdk.Core.dll"), Path.Combine(FileUtilityService.InstalledAppPath, "TalreLio.CodeItRight.Sdk.Core.dll"), true);
             // As the Options command opens it behind the access check (no admin pages, serial valid).
-            using (var dialog = new TalreLio.CodeItRight.Gui.Dialogs.OptionsDialog(System.Drawing.SystemIcons.Application, OptionType.Profiles, false, true, new[] { "Default" }))
+            using (var dialog = new TalreLio.CodeItRight.Gui.Dialogs.OptionsDialog(System.Drawing.SystemIcons.Application, optionType, false, true, new[] { "Default" }))
             {
                 var timer = new Timer { Interval = 50 };
                 timer.Tick += (s, e) =>
@@ -77,14 +80,14 @@ namespace TalreLio.Tests
                     if (!dialog.Visible) return;
                     timer.Stop();
                     var pages = Get<System.Collections.IList>(dialog, "controls").Cast<Control>().ToList();
-                    var page = pages.Single(c => c.GetType().Name == "StatisticsPanel");
-                    Get<CheckBox>(page, "StatisticsCheckBox").Checked = true;
+                    var page = pages.Single(c => c.GetType().Name == pageName);
+                    Get<CheckBox>(page, checkBox).Checked = value;
                     Get<Infragistics.Win.Misc.UltraButton>(dialog, "btnOK").PerformClick();
                 };
                 timer.Start();
                 Assert.Equal(DialogResult.OK, dialog.ShowDialog());
             }
-            Assert.Equal("True", properties.GetProperty("SendStatistics", "False"));
+            Assert.Equal(value.ToString(), properties.GetProperty(property, (!value).ToString()));
         }
 
         [Fact]
