@@ -91,6 +91,18 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void PerformancePageOpensOnTheStoredMemoryOptimization()
+        {
+            // The parser stores its optimization by name (OptimizeFor.Memory); the options' Performance page shows it checked alone.
+            StartProperties().SetProperty("Optimization", OptimizeFor.Memory.ToString());
+            using (var page = (UserControl)Activator.CreateInstance(typeof(T4DropDownEditorForm).Assembly.GetType("Support.PerformanceOptionsControl"), true))
+            {
+                Assert.True(Get<RadioButton>(page, "memoryUseRadioButton").Checked);
+                Assert.False(Get<RadioButton>(page, "performanceRadioButton").Checked);
+            }
+        }
+
+        [Fact]
         public void T4EditorFormReturnsTheSavedTemplate()
         {
             using (var form = new T4DropDownEditorForm("<#@ template language=\"C#\" #>", "default"))
