@@ -118,6 +118,36 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void T4EditorFormStaysOpenWhileTheTemplateFailsToCompile()
+        {
+            // Modal, as the StyleCop page opens it; the template names an undeclared value. Validate and OK show its errors
+            // (the error box is closed) and leave the editor open; Cancel closes it.
+            ServiceManager.Services.AddService(new TalreLio.CodeItRight.Sdk.T4.T4TransformationService());
+            using (var form = new T4DropDownEditorForm("<#= Undeclared #>", "default"))
+            {
+                var editor = Get<T4DropDownEditor>(form, "editor");
+                var clicks = new System.Collections.Generic.Queue<string>(new[] { "validateBtn", "saveBtn", "cancelBtn" });
+                bool busy = false;
+                var answer = new Timer { Interval = 100 };
+                answer.Tick += (s, e) => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "T4ErrorMessageBox")?.Close();
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    if (busy || !form.Visible || clicks.Count == 0) return;
+                    busy = true;
+                    Get<Infragistics.Win.Misc.UltraButton>(editor, clicks.Dequeue()).PerformClick();
+                    busy = false;
+                };
+                answer.Start();
+                timer.Start();
+                Assert.Equal(DialogResult.Cancel, form.ShowDialog());
+                timer.Stop();
+                answer.Stop();
+                Assert.Empty(clicks);
+            }
+        }
+
+        [Fact]
         public void RenameDialogRejectsAnInvalidIdentifier()
         {
             var messages = new Moq.Mock<IMessageService>();
