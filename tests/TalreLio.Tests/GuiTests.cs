@@ -147,6 +147,24 @@ namespace TalreLio.Tests
             }
         }
 
+        [Theory]
+        [InlineData(true, false, MemberModifiers.Protected)]
+        [InlineData(false, true, MemberModifiers.Internal)]
+        public void EncapsulateFieldAppliesTheAccessPickedForAProtectedInternalProperty(bool isProtected, bool isInternal, MemberModifiers expected)
+        {
+            // The Encapsulate Field dialog's OK on a protected internal property; the flags read the modifiers as the code model's do.
+            var property = new Moq.Mock<IVirtualProperty>();
+            property.SetupProperty(p => p.Modifiers, MemberModifiers.Protected | MemberModifiers.Internal);
+            property.SetupGet(p => p.IsPublic).Returns(() => (property.Object.Modifiers & MemberModifiers.Public) != 0);
+            property.SetupGet(p => p.IsPrivate).Returns(() => (property.Object.Modifiers & MemberModifiers.Private) != 0);
+            property.SetupGet(p => p.IsProtected).Returns(() => (property.Object.Modifiers & MemberModifiers.Protected) != 0);
+            property.SetupGet(p => p.IsInternal).Returns(() => (property.Object.Modifiers & MemberModifiers.Internal) != 0);
+            property.SetupGet(p => p.IsProtectedInternal).Returns(() => (property.Object.Modifiers & MemberModifiers.ProtectedInternal) == MemberModifiers.ProtectedInternal);
+            typeof(TalreLio.CodeItRight.Gui.Utils.RefactorDialogUtility).GetMethod("ApplyAccessModifier", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { false, false, isProtected, isInternal, false, property.Object });
+            Assert.Equal(expected, property.Object.Modifiers);
+        }
+
         [Fact]
         public void RenameDialogRejectsAnInvalidIdentifier()
         {
