@@ -58,11 +58,6 @@ namespace TalreLio.CodeObjectModel.Reflection
 		{
 			if (this.members != null)
 			{
-                // When the array is exactly full a copy of the whole internal array is returned,
-                // so later changes to this collection do not affect the result.
-                if (this.count == this.members.Length)
-                    return (IMember[])this.members.Clone();
-
 			    IMember[] result = new IMember[this.count];
 				Array.Copy(this.members, 0, result, 0, this.count);
                 return result;                

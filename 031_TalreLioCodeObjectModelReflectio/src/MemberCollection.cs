@@ -75,15 +75,9 @@ namespace TalreLio.CodeObjectModel.Reflection
 		public IMember[] GetArray()
 		{
 			if (items != null) {
-				// When the array is exactly full, a copy of the whole backing array is returned, so
-				// later changes to this collection do not affect the result.
-				if (count == items.Length) {
-					return (IMember[])items.Clone();
-				} else {
-					IMember[] tmpIMembers = new IMember[count];
-					Array.Copy(items, 0, tmpIMembers, 0, count);
-					return tmpIMembers;
-				}
+				IMember[] tmpIMembers = new IMember[count];
+				Array.Copy(items, 0, tmpIMembers, 0, count);
+				return tmpIMembers;
 			}
 			return null;
 		}
