@@ -396,8 +396,9 @@ namespace DocumentationMaintenance
             else
             {
                 // Prefers AsString and falls back to AsFullName when AsString is null or empty.
-                string codeTypeName = (codeTypeRef.AsString == null || codeTypeRef.AsString.Length <= 0) ?
+                string typeRefName = (codeTypeRef.AsString == null || codeTypeRef.AsString.Length <= 0) ?
                     codeTypeRef.AsFullName : codeTypeRef.AsString;
+                string codeTypeName = typeRefName;
                 if (codeTypeRef.TypeKind == vsCMTypeRef.vsCMTypeRefArray)
                 {
                     if (codeTypeName.Length > 0)
@@ -430,8 +431,7 @@ namespace DocumentationMaintenance
                         return "`" + typeArrayIndex;
                     }
                 }
-                return ToCrefName((codeTypeRef.AsString == null || codeTypeRef.AsString.Length <= 0) ?
-                    codeTypeRef.AsFullName : codeTypeRef.AsString,language);
+                return ToCrefName(typeRefName,language);
             }
         }
     }
