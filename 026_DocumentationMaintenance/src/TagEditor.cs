@@ -999,7 +999,7 @@ namespace DocumentationMaintenance
             }
             else
             {
-                bool success = doc.queryCommandSupported(name) && doc.execCommand(name, false, color);       // allow failure
+                bool success = SafeExecOptional(name, color);       // allow failure
             }
         }
         /// <summary>
@@ -1059,7 +1059,7 @@ namespace DocumentationMaintenance
             }
         }
 
-        private bool SafeExecOptional(string cmd, string val)
+        private bool SafeExecOptional(string cmd, object val)
         {
             try
             {
