@@ -430,23 +430,15 @@ namespace DocumentationMaintenance
     public static string NormalizeTypeSuffix(string tag)
     {
       int lastIndex = tag.LastIndexOf('_');
-      if (lastIndex > 0 && lastIndex < tag.Length - 1)
+      int lastCharInt;
+      if (lastIndex > 0 && lastIndex < tag.Length - 1 && Int32.TryParse(tag.Substring(lastIndex + 1), out lastCharInt))
       {
-        int lastCharInt;
-        string suffix = tag.Substring(lastIndex + 1);
-        if (Int32.TryParse(suffix, out lastCharInt))
-        {
-          string prefix = tag.Substring(0, lastIndex + 1);
-          int suffixNumber = ++lastCharInt;
-          tag = prefix + suffixNumber;
-        }
-        else
-        {
-          tag += "_1";
-        }
+        string prefix = tag.Substring(0, lastIndex + 1);
+        int suffixNumber = ++lastCharInt;
+        tag = prefix + suffixNumber;
       }
-
-      // Any other tag (no underscore, or a last one that leads or trails) gets "_1".
+      // Any other tag (no underscore, a last one that leads or trails, or no number after it)
+      // gets "_1".
       else
       {
         tag += "_1";
