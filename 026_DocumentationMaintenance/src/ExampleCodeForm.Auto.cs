@@ -278,8 +278,7 @@ namespace DocumentationMaintenance
 						return;
 					}
 
-					var start = 0;
-					var gid = id.Substring(start, id.IndexOf('_', start) - start);
+					var gid = id.Substring(0, id.IndexOf('_'));
 					var row = dom.parentElement.parentElement;
 					var cells = row.parentElement.children as IHTMLElementCollection;
 					if (cells != null)
