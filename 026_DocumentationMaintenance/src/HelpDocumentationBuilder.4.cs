@@ -709,7 +709,6 @@ namespace DocumentationMaintenance
 						messageService.ShowError(wrapper, string.Format("There is not enough space on the disk - \"{0}\"",
 							(path == null ? string.Empty : path)),
 							Platform.GhostDoc.VersionIndependentName + " - Build Help Documentation");
-						return null;
 					}
 				}
 				else
