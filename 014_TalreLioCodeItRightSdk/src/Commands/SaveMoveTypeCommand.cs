@@ -32,7 +32,6 @@ namespace TalreLio.CodeItRight.Sdk.Commands
         private string _newNamespaceName = String.Empty;
         private string _newFullNamespaceName = String.Empty;
         private string _oldFullNamespaceName = String.Empty;
-        private string _namespaceFullName = String.Empty;
         #endregion
 
         #region Constructors
@@ -59,7 +58,6 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             // For C# projects it gets the root namespace prefixed, as worked out in
             // GetFullNamespaceName.
             _newFullNamespaceName = GetFullNamespaceName(namespaceName, projectFile);
-            _namespaceFullName = _newFullNamespaceName;
             _currentProjectFile = projectFile;
             _currentTypeDeclaration = currentClass.TypeDeclarations[projectFile.FullName];
             // A null region means the type sits in the implicit global namespace, so
@@ -92,7 +90,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                 throw new CirCorrectException("File with this name already exists.");
 
             if (!SuggestCorrectedCirSnippetHelperProxy.IsUniqueTypeName(
-                    _currentProjectFile.Project.Name, _namespaceFullName + "." + _currentClass.Name,
+                    _currentProjectFile.Project.Name, _newFullNamespaceName + "." + _currentClass.Name,
                     _currentProjectFile.Project.CaseSensitive))
             {
                 // A name clash blocks the move only when the type stays in its current file,

@@ -76,11 +76,6 @@ namespace TalreLio.Refactoring.Commands
     private Hashtable typeIdentifierTable;
 
     /// <summary>
-    /// Namespace name of the current class.
-    /// </summary>
-    private string newNamespaceName = string.Empty;
-
-    /// <summary>
     /// New namespace postfix.
     /// </summary>
     private string newNamespacePostfix = string.Empty;
@@ -148,7 +143,6 @@ namespace TalreLio.Refactoring.Commands
       // For C# projects the prefix is the fully rooted namespace. It is the name written into the
       // using directives that are inserted later.
       this.newNamespacePrefix = CorrectNamespaceName(namespaceName, projectFile);
-      this.newNamespaceName = this.newNamespacePrefix;
       this.currentProjectFile = projectFile;
       // This throws unless the class has a type declaration in this very file. The constructor
       // needs the file that declares the type being moved.
@@ -183,7 +177,7 @@ namespace TalreLio.Refactoring.Commands
         // The move is rejected when the destination already holds a type or namespace with the
         // same full name. This check runs before any backup or edit, so nothing has to be rolled
         // back.
-        if (!SuggestCorrectedCirSnippetHelper.IsUniqueTypeName(this.currentProjectFile.Project.Name, this.newNamespaceName + "." + this.currentClass.Name, this.currentProjectFile.Project.CaseSensitive))
+        if (!SuggestCorrectedCirSnippetHelper.IsUniqueTypeName(this.currentProjectFile.Project.Name, this.newNamespacePrefix + "." + this.currentClass.Name, this.currentProjectFile.Project.CaseSensitive))
         {
           // Under unit testing the run ends silently here, with no message box. The output view
           // has already been cleared and given the start banner.
@@ -192,7 +186,7 @@ namespace TalreLio.Refactoring.Commands
             return;
           }
 
-          throw new SaveCanceledException("Attempt to move type \"" + this.currentClass.FullyQualifiedName + "\" to a namespace declaration \"" + this.newNamespaceName + "\" failed because type or namespace with such name already exists.");
+          throw new SaveCanceledException("Attempt to move type \"" + this.currentClass.FullyQualifiedName + "\" to a namespace declaration \"" + this.newNamespacePrefix + "\" failed because type or namespace with such name already exists.");
         }
 
         // A type that uses types, type parameters or members of its enclosing class would no
@@ -204,7 +198,7 @@ namespace TalreLio.Refactoring.Commands
             return;
           }
 
-          throw new SaveCanceledException("Attempt to move type \"" + this.currentClass.FullyQualifiedName + "\" to namespace \"" + this.newNamespaceName + "\" has failed because the type references methods or types declared in the parent class.");
+          throw new SaveCanceledException("Attempt to move type \"" + this.currentClass.FullyQualifiedName + "\" to namespace \"" + this.newNamespacePrefix + "\" has failed because the type references methods or types declared in the parent class.");
         }
 
         // A non-empty path means the type goes into a new file, so that path is backed up as well.
