@@ -493,7 +493,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.DocumentationRules
 
             // Column is the width of the line's leading white space, plus one, which is the first
             // non-blank character; this changes the caller's clone.
-            regionInfo.StartColumn = lineText.Length - lineText.TrimStart(null).Length + 1;
+            regionInfo.StartColumn = App.Support.ElementDeclarationHelper.BeforeLineTextLength(lineText) + 1;
 
             object elementObj = parserService.GetObjectFromCursorPosition(projectFile, regionInfo.StartLine, regionInfo.StartColumn, true);
 
