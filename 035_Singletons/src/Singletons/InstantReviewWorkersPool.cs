@@ -513,16 +513,7 @@ namespace Singletons
                     {
                         _fileContent.Length = 0;
                         projectFile.GetText(_fileContent);
-
-                        if (_fileContent != null)
-                        {
-                            checksum = ComputeChecksum(_fileContent);
-                        }
-                        else
-                        {
-                            return true;
-                        }
-
+                        checksum = ComputeChecksum(_fileContent);
                         _fileContent.Length = 0;
                     }
 
