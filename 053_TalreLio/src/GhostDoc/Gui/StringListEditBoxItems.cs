@@ -167,9 +167,7 @@ namespace TalreLio.GhostDoc.Gui
     /// </summary>
     int IList.Add(object value)
     {
-      int returnValue = m_scItems.Add((string)value);
-      OnChanged(EventArgs.Empty);
-      return returnValue;
+      return Add((string)value);
     }
 
     public bool IsFixedSize
