@@ -382,10 +382,11 @@ namespace Support
 
 			// The plugin's path is the default, so an unset or missing stored folder falls back to
 			// it. Without a plugin service there is no default path.
-			string projectStyleCopELocation = this.propertyService.GetProperty("StyleCopPath", pluginService != null ? pluginService.StyleCopPath : String.Empty);
+			string pluginStyleCopLocation = pluginService != null ? pluginService.StyleCopPath : String.Empty;
+			string projectStyleCopELocation = this.propertyService.GetProperty("StyleCopPath", pluginStyleCopLocation);
 			
 			if (String.IsNullOrEmpty(projectStyleCopELocation) || !Directory.Exists(projectStyleCopELocation)) {
-				projectStyleCopELocation = pluginService != null ? pluginService.StyleCopPath : String.Empty;
+				projectStyleCopELocation = pluginStyleCopLocation;
 			}
 
 			this.StyleCopFolderTextBox.TextBox.Text = projectStyleCopELocation;
