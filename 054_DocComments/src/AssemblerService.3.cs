@@ -252,7 +252,7 @@ namespace DocComments
 
                     Type remoteType = typeof(AssemblerService.NonExpiringRemoteObject);
                     MethodInfo[] remoteMethods = remoteType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
-                    Array.Sort(remoteMethods, delegate(MethodInfo left, MethodInfo right) { return left.MetadataToken.CompareTo(right.MetadataToken); });
+                    SortInDeclarationOrder(remoteMethods);
 
                     try
                     {

@@ -418,7 +418,7 @@ namespace DocComments
 					// The method to run is taken by position. A name other than Run is only logged
 					// and is still what the loader is asked to run.
 					MethodInfo[] mis = theType.GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly);
-					Array.Sort(mis, delegate(MethodInfo left, MethodInfo right) { return left.MetadataToken.CompareTo(right.MetadataToken); });
+					SortInDeclarationOrder(mis);
 					CopyFileWithRetry(Path.Combine(previewPath, "Styles\\lightweight_gd.css"), Path.Combine(previewPath, "Styles\\lightweight.css"), monitor == null);
 					try {
 						if (mis[1].Name != "Run") {

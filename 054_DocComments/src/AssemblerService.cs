@@ -63,6 +63,16 @@ namespace DocComments
 			return remoteLoader;
 		}
 
+		/// <summary>
+		/// Puts reflected methods in declaration order, which their metadata tokens follow;
+		/// GetMethods returns them in no particular order, and the remote method is picked by
+		/// position.
+		/// </summary>
+		private static void SortInDeclarationOrder(MethodInfo[] methods)
+		{
+			Array.Sort(methods, delegate(MethodInfo left, MethodInfo right) { return left.MetadataToken.CompareTo(right.MetadataToken); });
+		}
+
 		internal bool GetIsAborted()
 		{
 			return isAborted;
@@ -388,7 +398,7 @@ namespace DocComments
                         // public instance methods declared on NonExpiringRemoteObject, so adding,
                         // removing or reordering those methods changes which one is invoked.
                         MethodInfo[] remoteMethods = typeof(NonExpiringRemoteObject).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                        Array.Sort(remoteMethods, delegate(MethodInfo left, MethodInfo right) { return left.MetadataToken.CompareTo(right.MetadataToken); });
+                        SortInDeclarationOrder(remoteMethods);
                         object result = this.GetRemoteLoader().Run(
 							    remoteMethods[1].Name,
 							    arguments);
