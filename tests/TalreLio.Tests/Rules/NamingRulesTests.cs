@@ -100,10 +100,7 @@ namespace TalreLio.Tests.Rules
                 Assert.Empty(harness.Violations(rule, "Sample.cs", Cases[0][2]));
             }
             // A name that must use a suffix is offered the name with the suffix added.
-            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Naming", true))
-            {
-                Assert.Equal("Rename Reload to ReloadImpl.", harness.Violations(harness.Rule("NA00017", "SuffixUsage=Use SuffixToCheck=Impl"), "Sample.cs", C("        public void Reload() { }\n"))[0].Found.CorrectDescription.Trim());
-            }
+            Assert.Equal("Rename Reload to ReloadImpl.", Found("NA00017", "SuffixUsage=Use SuffixToCheck=Impl", C("        public void Reload() { }\n"))[0].Found.CorrectDescription.Trim());
         }
     }
 }
