@@ -293,9 +293,8 @@ namespace TalreLio.Tests.Refactoring
             {
                 new SaveMoveTypeCommand(nest, "Sample.Tools", string.Empty, type, RefactoringWrapper.RunSearchForTypeCommand(nest, type, null, true, out table, false), table).Run();
             }
-            dte.Documents.SaveAll();
 
-            string text = System.IO.File.ReadAllText(nest.FullName);
+            string text = Saved();
             Assert.True(text.Contains("namespace Sample.Tools"), text);
         }
 
@@ -325,9 +324,8 @@ namespace TalreLio.Tests.Refactoring
             bool refOut;
             IVirtualProperty property = parser.CreateVirtualProperty(row, type, MemberModifiers.Public, count.ReturnType, "Count", 4);
             new SaveEncapsulatedFieldCommand(count, property, true, RefactoringWrapper.RunSearchForMemberCommand(count, null, false, true, true, out refOut)).Run();
-            dte.Documents.SaveAll();
 
-            string text = System.IO.File.ReadAllText(row.FullName);
+            string text = Saved();
             Assert.True(text.Contains("public int first,\n            last;"), text);
         }
 
@@ -391,9 +389,8 @@ namespace TalreLio.Tests.Refactoring
             IVirtualProperty stored = parser.CreateVirtualProperty(box, type, MemberModifiers.Public, store.Parameters[0].ReturnType, "Stored", 2);
             Hashtable identifiers;
             new SaveMethodToPropertyCommand(store, stored, RefactoringWrapper.RunSearchForMemberCommand(store, out identifiers), new Hashtable(), identifiers).Run();
-            dte.Documents.SaveAll();
 
-            string text = System.IO.File.ReadAllText(box.FullName);
+            string text = Saved();
             Assert.True(text.Contains("count = value;"), text);
         }
     }
