@@ -253,11 +253,7 @@ namespace TalreLio.GhostDoc.Gui
         /// </summary>
         int IList.Add(object value)
         {
-            int result = ((IList)this.elements).Add(value);
-
-            this.OnChanged(new EventArgs());
-
-            return result;
+            return this.Add((string)value);
         }
 
         /// <summary>
