@@ -18,11 +18,11 @@ namespace App
             for (int count = rules.GetCount(), index = 0; index < count; index++) {
                 RuleEntry entry = rules.GetItem(index);
                 // This length guard keeps every character read below inside the word.
-                if (Holder070.GetLength(word) >= entry.GetConditionCount()) {
+                if (word.Length >= entry.GetConditionCount()) {
                     int matched = 0;
                     int position = 0;
                     while (position < entry.GetConditionCount()) {
-                        int ch = InstanceHolder26.GetCharAt(word, position);
+                        int ch = word[position];
                         // A character code beyond the table can never match. The first mismatch
                         // ends the scan early.
                         if (ch >= entry.GetConditions().Length || (entry.GetConditions()[ch] & 1 << position) != 1 << position) {
@@ -34,8 +34,8 @@ namespace App
                     if (matched == entry.GetConditionCount()) {
                         // Removes the strip from the front of the word by length only, then puts
                         // the append in its place.
-                        string result = InstanceHolder71.SubstringFrom(word, Holder070.GetLength(entry.GetStrip()));
-                        result = Holder047.Concat(entry.GetAppend(), result);
+                        string result = word.Substring(entry.GetStrip().Length);
+                        result = string.Concat(entry.GetAppend(), result);
                         return result;
                     }
                 }
@@ -50,13 +50,13 @@ namespace App
             RuleCollection rules = spec.GetRules();
             for (int count = rules.GetCount(), index = 0; index < count; index++) {
                 RuleEntry entry = rules.GetItem(index);
-                if (Holder070.GetLength(word) >= entry.GetConditionCount()) {
+                if (word.Length >= entry.GetConditionCount()) {
                     int matched = 0;
                     int position = 0;
                     while (position < entry.GetConditionCount()) {
                         // Position 0 is the first of the last GetConditionCount() characters. For
                         // "fly" with two conditions, positions 0 and 1 read 'l' and 'y'.
-                        int ch = InstanceHolder26.GetCharAt(word, Holder070.GetLength(word) - (entry.GetConditionCount() - position));
+                        int ch = word[word.Length - (entry.GetConditionCount() - position)];
                         if (ch >= entry.GetConditions().Length || (entry.GetConditions()[ch] & 1 << position) != 1 << position) {
                             break;
                         }
@@ -64,8 +64,8 @@ namespace App
                         position = position + 1;
                     }
                     if (matched == entry.GetConditionCount()) {
-                        int keepLength = Holder070.GetLength(word) - Holder070.GetLength(entry.GetStrip());
-                        return Holder047.Concat(InstanceHolder58.Substring(word, 0, keepLength), entry.GetAppend());
+                        int keepLength = word.Length - entry.GetStrip().Length;
+                        return string.Concat(word.Substring(0, keepLength), entry.GetAppend());
                     }
                 }
             }
@@ -87,7 +87,7 @@ namespace App
                 index = index + 1;
             }
             // "." alone means no conditions, so every word matches.
-            if (Holder028.StringEquals(pattern, ".")) {
+            if (string.Equals(pattern, ".")) {
                 entry.SetConditionCount(0);
                 return;
             }
@@ -100,8 +100,8 @@ namespace App
             bracketCount = 0;
             string text = pattern;
             int charIndex = 0;
-            while (charIndex < Holder070.GetLength(text)) {
-                char ch = InstanceHolder26.GetCharAt(text, charIndex);
+            while (charIndex < text.Length) {
+                char ch = text[charIndex];
                 if (ch == '[') {
                     inBracket = true;
                 } else if (ch == '^' && inBracket == true) {
@@ -166,19 +166,19 @@ namespace App
         /// conditions.
         /// </summary>
         public static string ReplaceSuffixRule(string word, RuleEntry entry) {
-            int remaining = Holder070.GetLength(word) - Holder070.GetLength(entry.GetAppend());
+            int remaining = word.Length - entry.GetAppend().Length;
             // The append may not make up the whole word.
             if (remaining > 0) {
                 // The result's length is remaining plus the strip length. This check keeps the
                 // condition reads inside it.
-                if (remaining + Holder070.GetLength(entry.GetStrip()) >= entry.GetConditionCount()) {
-                    if (InstanceHolder162.StartsWith(word, entry.GetAppend()) == true) {
-                        string result = InstanceHolder71.SubstringFrom(word, Holder070.GetLength(entry.GetAppend()));
-                        result = Holder047.Concat(entry.GetStrip(), result);
+                if (remaining + entry.GetStrip().Length >= entry.GetConditionCount()) {
+                    if (word.StartsWith(entry.GetAppend()) == true) {
+                        string result = word.Substring(entry.GetAppend().Length);
+                        result = string.Concat(entry.GetStrip(), result);
                         int matched = 0;
                         int position = 0;
                         while (position < entry.GetConditionCount()) {
-                            int ch = InstanceHolder26.GetCharAt(result, position);
+                            int ch = result[position];
                             if (ch < entry.GetConditions().Length) {
                                 if ((entry.GetConditions()[ch] & 1 << position) == 1 << position) {
                                     matched = matched + 1;
@@ -199,16 +199,16 @@ namespace App
         /// "[^aeiou]y", "flies" becomes "fl" + "y" = "fly", and its last two characters match.
         /// </summary>
         public static string ReplacePrefixRule(string word, RuleEntry entry) {
-            int remaining = Holder070.GetLength(word) - Holder070.GetLength(entry.GetAppend());
+            int remaining = word.Length - entry.GetAppend().Length;
             if (remaining > 0) {
-                if (remaining + Holder070.GetLength(entry.GetStrip()) >= entry.GetConditionCount()) {
+                if (remaining + entry.GetStrip().Length >= entry.GetConditionCount()) {
                     if (word.EndsWith(entry.GetAppend())) {
-                        string result = InstanceHolder58.Substring(word, 0, remaining);
-                        result = Holder047.Concat(result, entry.GetStrip());
+                        string result = word.Substring(0, remaining);
+                        result = string.Concat(result, entry.GetStrip());
                         int matched = 0;
                         int position = 0;
                         while (position < entry.GetConditionCount()) {
-                            int ch = InstanceHolder26.GetCharAt(result, Holder070.GetLength(result) - (entry.GetConditionCount() - position));
+                            int ch = result[result.Length - (entry.GetConditionCount() - position)];
                             if (ch < entry.GetConditions().Length) {
                                 if ((entry.GetConditions()[ch] & 1 << position) == 1 << position) {
                                     matched = matched + 1;
@@ -266,7 +266,7 @@ namespace App
                 } else if (items.Length < count + otherCount) {
                     Grow(count + otherCount);
                 }
-                InstanceHolder42.CopyArray(otherItems, 0, items, count, otherCount);
+                System.Array.Copy(otherItems, 0, items, count, otherCount);
                 count = count + otherCount;
             }
         }
@@ -295,7 +295,7 @@ namespace App
         /// </summary>
         private void Grow() {
             string[] grown = new string[items.Length + 1];
-            InstanceHolder42.CopyArray(items, 0, grown, 0, count);
+            System.Array.Copy(items, 0, grown, 0, count);
             items = grown;
         }
         /// <summary>
@@ -307,7 +307,7 @@ namespace App
             if (items == null) {
                 items = new string[capacity];
             }
-            InstanceHolder42.CopyArray(items, 0, grown, 0, count);
+            System.Array.Copy(items, 0, grown, 0, count);
             items = grown;
         }
     }
@@ -321,10 +321,10 @@ namespace App
             if (text != null) {
                 hash = 2166136261u;
                 int index = 0;
-                while (index < Holder070.GetLength(text)) {
+                while (index < text.Length) {
                     // XOR first, then multiply by the FNV prime. The product wraps modulo 2^32 in
                     // the default unchecked context.
-                    hash = (InstanceHolder26.GetCharAt(text, index) ^ hash) * 16777619u;
+                    hash = (text[index] ^ hash) * 16777619u;
                     index++;
                 }
             }
