@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using App.SingletonHolders;
 using Microsoft.VisualBasic;
 
 namespace TalreLio.WinForms.Controls

@@ -1,7 +1,6 @@
 namespace TalreLio.WinForms.Controls
 {
     using System.Windows.Forms;
-    using App.SingletonHolders;
 
     public sealed partial class HyperLabel : UserControl
     {
@@ -24,7 +23,7 @@ namespace TalreLio.WinForms.Controls
                     {
                         // Array grows by exactly one slot per anchor, so lineBreaks.Length always
                         // equals lineCount after each append.
-                        lineBreaks = (int[]) SingletonHolder045.CopyArray(lineBreaks, new int[checked (lineCount + 1)]);
+                        lineBreaks = (int[]) Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(lineBreaks, new int[checked (lineCount + 1)]);
                         lineBreaks[(int) lineCount] = index;
                         lineCount = checked((short) (lineCount + 1));
                     }

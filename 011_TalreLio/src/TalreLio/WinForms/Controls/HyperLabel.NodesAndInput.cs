@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using App.SingletonHolders;
 
 namespace TalreLio.WinForms.Controls
 {
@@ -44,7 +43,7 @@ namespace TalreLio.WinForms.Controls
 
         private void AddNode(string text)
         {
-            nodes = (HierarchyNode[])SingletonHolder045.CopyArray(nodes, new HierarchyNode[checked(nodeCount + 1)]);
+            nodes = (HierarchyNode[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(nodes, new HierarchyNode[checked(nodeCount + 1)]);
             nodes[nodeCount].TagStr = text;
             nodes[nodeCount].Index = checked((short)nodeCount);
             nodeCount = checked(nodeCount + 1);
@@ -78,7 +77,7 @@ namespace TalreLio.WinForms.Controls
                 nodes[child].Index = child;
                 nodes[child].ParentIndex = parentIndex;
                 nodes[child].IndexInParent = count;
-                parent.ChildIndices = (short[])SingletonHolder045.CopyArray(parent.ChildIndices, new short[checked(count + 1)]);
+                parent.ChildIndices = (short[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(parent.ChildIndices, new short[checked(count + 1)]);
                 parent.ChildIndices[count] = child;
                 count = checked((short)(count + 1));
                 if (TableLevel(mode) > 0)

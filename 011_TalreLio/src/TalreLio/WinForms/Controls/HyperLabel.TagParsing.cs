@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using App.SingletonHolders;
 
 namespace TalreLio.WinForms.Controls
 {

@@ -1,4 +1,3 @@
-using App.SingletonHolders;
 using Microsoft.VisualBasic;
 using System;
 using System.Collections;
