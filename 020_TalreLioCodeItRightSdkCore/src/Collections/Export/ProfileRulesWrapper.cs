@@ -40,10 +40,10 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections.Export
             _ruleInstances . RuleInstances = wrappers;
             _ruleInstances . Profile = profileName;
             RuleInstancesWrapper instances = _ruleInstances;
-            System.DateTime now = Embedded.StaticHolder072.Invoke();
+            System.DateTime now = System.DateTime.Now;
             // The export moment is stored as a preformatted "G" string, not a DateTime, so the
             // text follows the culture passed in here.
-            instances.Date = Embedded.StaticHolder056.Invoke(ref now, "G", Embedded.SingletonHolder34.Invoke());
+            instances.Date = now.ToString("G", System.Globalization.CultureInfo.CurrentCulture);
          }
       }
    }
