@@ -62,7 +62,7 @@ namespace Catalog
                 }
                 else
                 {
-                    if (InstanceHolder04.Invoke(field))
+                    if (field.IsGenericParameter)
                     {
                         this.flags |= FeatureFlags.Option4;
                     }
