@@ -252,7 +252,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 
                 // Passing null as the profile makes the details form start a new profile, seeded
                 // with the default name.
-                using (var detailsForm = new ProfileDetailsForm(null, SharedHolder076.Invoke(this), DefaultProfileName))
+                using (var detailsForm = new ProfileDetailsForm(null, this.Icon, DefaultProfileName))
                 {
                     if (DialogResult.OK == detailsForm.ShowDialog(this))
                     {
@@ -464,7 +464,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                 // The details form is opened on the current profile. Confirming updates that
                 // profile under the entered name with the editor's current rules, and the result
                 // counts as saved.
-                using (var detailsForm = new ProfileDetailsForm(profileService.CurrentProfile, SharedHolder076.Invoke(this)))
+                using (var detailsForm = new ProfileDetailsForm(profileService.CurrentProfile, this.Icon))
                 {
                     if (DialogResult.OK == detailsForm.ShowDialog(this))
                     {

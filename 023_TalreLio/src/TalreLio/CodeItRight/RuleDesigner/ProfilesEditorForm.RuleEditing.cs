@@ -316,7 +316,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
                     ated = false;
                     if (MessageBox.Show(this, "[Built-in] profile is read-only.\n\nDo you want to copy the current profile into a new one and keep the changes?", ("[Built-in] profile {" + profileService.CurrentProfile.Name + "}"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
-                        using (ProfileDetailsForm dlg = new ProfileDetailsForm(profileService.CurrentProfile, Holders.SharedHolder076.Invoke(this), DefaultProfileName))
+                        using (ProfileDetailsForm dlg = new ProfileDetailsForm(profileService.CurrentProfile, this.Icon, DefaultProfileName))
                         {
                             if (dlg.ShowDialog(this) == DialogResult.OK)
                             {
