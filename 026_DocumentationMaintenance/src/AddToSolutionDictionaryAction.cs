@@ -3,6 +3,7 @@ using Microsoft.VisualStudio.Language.Intellisense;
 using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Editor;
 using TalreLio.Spelling;
+using System.Windows.Forms;
 
 namespace DocumentationMaintenance
 {
@@ -70,7 +71,7 @@ namespace DocumentationMaintenance
             SnapshotPoint point = _currentWord.GetStartPoint(_snapshot);
             var caretPosition = _textView.Caret.MoveTo(point);
 
-            Singleton103.HandleCommandResult();
+            Application.DoEvents();
 
             new AddToSolutionDictionaryCommand()
                 .AddWordToSolutionDictionary(_word);

@@ -117,11 +117,11 @@ namespace DocumentationMaintenance
                             // "new" is compared case-sensitively for C#, while "Overloads" and
                             // "Shadows" ignore case as VB does. All three count as hiding and set
                             // the same flag.
-                            if (InstanceHolder0463.ToText(SyntaxTokenAccessor.ValueProperty().GetValue(r, null)) == "new" ||
-                                string.Compare(InstanceHolder0463.ToText(SyntaxTokenAccessor.ValueProperty().GetValue(r, null)),
+                            if (SyntaxTokenAccessor.ValueProperty().GetValue(r, null).ToString() == "new" ||
+                                string.Compare(SyntaxTokenAccessor.ValueProperty().GetValue(r, null).ToString(),
                                     "Overloads",
                                     StringComparison.OrdinalIgnoreCase) == 0 ||
-                                string.Compare(InstanceHolder0463.ToText(SyntaxTokenAccessor.ValueProperty().GetValue(r, null)),
+                                string.Compare(SyntaxTokenAccessor.ValueProperty().GetValue(r, null).ToString(),
                                     "Shadows",
                                     StringComparison.OrdinalIgnoreCase) == 0)
                             {
@@ -169,11 +169,11 @@ namespace DocumentationMaintenance
                         while (n.MoveNext())
                         {
                             var u = n.Current;
-                            if (InstanceHolder0463.ToText(SyntaxTokenAccessor.ValueProperty().GetValue(u, null)) == "new" ||
-                                string.Compare(InstanceHolder0463.ToText(SyntaxTokenAccessor.ValueProperty().GetValue(u, null)),
+                            if (SyntaxTokenAccessor.ValueProperty().GetValue(u, null).ToString() == "new" ||
+                                string.Compare(SyntaxTokenAccessor.ValueProperty().GetValue(u, null).ToString(),
                                     "Overloads",
                                     StringComparison.OrdinalIgnoreCase) == 0 ||
-                                string.Compare(InstanceHolder0463.ToText(SyntaxTokenAccessor.ValueProperty().GetValue(u, null)),
+                                string.Compare(SyntaxTokenAccessor.ValueProperty().GetValue(u, null).ToString(),
                                     "Shadows",
                                     StringComparison.OrdinalIgnoreCase) == 0)
                             {
@@ -232,11 +232,11 @@ namespace DocumentationMaintenance
                         while (n.MoveNext())
                         {
                             var x = n.Current;
-                            if (InstanceHolder0463.ToText(SyntaxTokenAccessor.ValueProperty().GetValue(x, null)) == "new" ||
-                                string.Compare(InstanceHolder0463.ToText(SyntaxTokenAccessor.ValueProperty().GetValue(x, null)),
+                            if (SyntaxTokenAccessor.ValueProperty().GetValue(x, null).ToString() == "new" ||
+                                string.Compare(SyntaxTokenAccessor.ValueProperty().GetValue(x, null).ToString(),
                                     "Overloads",
                                     StringComparison.OrdinalIgnoreCase) == 0 ||
-                                string.Compare(InstanceHolder0463.ToText(SyntaxTokenAccessor.ValueProperty().GetValue(x, null)),
+                                string.Compare(SyntaxTokenAccessor.ValueProperty().GetValue(x, null).ToString(),
                                     "Shadows",
                                     StringComparison.OrdinalIgnoreCase) == 0)
                             {

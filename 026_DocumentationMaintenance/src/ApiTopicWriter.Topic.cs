@@ -1,3 +1,4 @@
+using System.IO;
 namespace DocumentationMaintenance
 {
     using System;
@@ -27,34 +28,34 @@ namespace DocumentationMaintenance
             const sbyte VoidSpecialType = 6;
             const int MaxPathLength = 260;
 
-            var symbolType = SingletonHolder0193.GetRuntimeType(symbol);
-            if (InstanceHolder0763.IsAssignableFrom(NamespaceReflection.NamespaceType(), symbolType))
+            var symbolType = symbol.GetType();
+            if (NamespaceReflection.NamespaceType().IsAssignableFrom(symbolType))
             {
                 var namespaceSymbol = symbol;
                 // The global namespace is shown as "global" rather than its display text. Only the
                 // displayed name changes; namespaceId is built from the symbol, so it is
                 // unaffected.
-                var namespaceName = HarborPulley.Equals2(InstanceHolder0463.ToText(namespaceSymbol), "<global namespace>") ?
-                             "global" : InstanceHolder0463.ToText(namespaceSymbol);
+                var namespaceName = string.Equals(namespaceSymbol.ToString(), "<global namespace>") ?
+                             "global" : namespaceSymbol.ToString();
                 var namespaceId = StringConcatenator.Concat("N:", BuildFullName(namespaceSymbol));
                 // The id attribute goes on the element the caller already has open, so it must be
                 // written before the first WriteStart below. Once a child element is open, the
                 // attribute would land on that child instead.
-                InstanceHolder0252.WriteAttribute(writer, "id", namespaceId);
-                XmlElementStarter.WriteStart(writer, "topicdata");
-                InstanceHolder0252.WriteAttribute(writer, "group", "api");
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "apidata");
+                writer.WriteAttributeString("id", namespaceId);
+                writer.WriteStartElement("topicdata");
+                writer.WriteAttributeString("group", "api");
+                writer.WriteEndElement();
+                writer.WriteStartElement("apidata");
                 // "::" separators in the display name are rewritten as dots, so "A::B" is shown as
                 // "A.B".
-                InstanceHolder0252.WriteAttribute(writer, "name", StringReplacer.Replace(namespaceName, "::", "."));
-                InstanceHolder0252.WriteAttribute(writer, "group", "namespace");
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "elements");
-                var namespaceMembers = SingletonHolder0544.Invoke(NamespaceReflection.GetMembersMethod(), namespaceSymbol, null) as IEnumerable;
+                writer.WriteAttributeString("name", StringReplacer.Replace(namespaceName, "::", "."));
+                writer.WriteAttributeString("group", "namespace");
+                writer.WriteEndElement();
+                writer.WriteStartElement("elements");
+                var namespaceMembers = NamespaceReflection.GetMembersMethod().Invoke(namespaceSymbol, null) as IEnumerable;
                 WriteElements(writer, FilterAndSortMembers(namespaceMembers));
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "file");
+                writer.WriteEndElement();
+                writer.WriteStartElement("file");
                 if (namingMethod == HelpFileNamingMethod.MemberName)
                 {
                     // Topic files normally take their name from the fully qualified id. When root
@@ -63,16 +64,16 @@ namespace DocumentationMaintenance
                     // 200-character root plus a 70-character tail gives 270, so the hashed name is
                     // used.
                     if (LumenMarker.GetLength(PathCombiner.Combine(
-                                SingletonHolder0483.GetRootPath(), SingletonHolder0343.Format
+                                Path.GetDirectoryName(typeof(SingletonHolder0483).Assembly.Location), SingletonHolder0343.Format
                                     ("TalreLio.GhostDoc`XX\\html\\{0}.htm", ReflectionUtility.GetReflectionFileName(namespaceName))))
                                 >= MaxPathLength)
                     {
-                        var nameHash = GlyphMarker102.GetHash(SingletonHolder125.Normalize(namespaceId));
-                        InstanceHolder0252.WriteAttribute(writer, "name", ReflectionUtility.GetReflectionFileName(InstanceHolder0653.ToText(ref nameHash)));
+                        var nameHash = namespaceId.Normalize().GetHashCode();
+                        writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(nameHash.ToString()));
                     }
                     else
                     {
-                        InstanceHolder0252.WriteAttribute(writer, "name", ReflectionUtility.GetReflectionFileName(namespaceId));
+                        writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(namespaceId));
                     }
                 }
                 else
@@ -80,30 +81,29 @@ namespace DocumentationMaintenance
                     // Every other naming method always uses the hashed name, whatever the path
                     // length. Both hashed branches must stay identical so a namespace gets the
                     // same file name either way.
-                    var nameHash = GlyphMarker102.GetHash(SingletonHolder125.Normalize(namespaceId));
-                    InstanceHolder0252.WriteAttribute(writer, "name", ReflectionUtility.GetReflectionFileName(InstanceHolder0653.ToText(ref nameHash)));
+                    var nameHash = namespaceId.Normalize().GetHashCode();
+                    writer.WriteAttributeString("name", ReflectionUtility.GetReflectionFileName(nameHash.ToString()));
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
+                writer.WriteEndElement();
             }
-            else if (InstanceHolder0763.IsAssignableFrom(TypeSymbolAccessor.TypeSymbolType(), symbolType))
+            else if (TypeSymbolAccessor.TypeSymbolType().IsAssignableFrom(symbolType))
             {
                 var typeSymbol = symbol;
                 var typeId = StringConcatenator.Concat("T:", BuildFullName(typeSymbol));
-                InstanceHolder0252.WriteAttribute(writer, "id", typeId);
-                XmlElementStarter.WriteStart(writer, "topicdata");
-                InstanceHolder0252.WriteAttribute(writer, "group", "api");
-                var typeKind = (byte)MemberInvoker.GetValue(TypeSymbolAccessor.TypeKindProperty(), typeSymbol, null);
+                writer.WriteAttributeString("id", typeId);
+                writer.WriteStartElement("topicdata");
+                writer.WriteAttributeString("group", "api");
+                var typeKind = (byte)TypeSymbolAccessor.TypeKindProperty().GetValue(typeSymbol, null);
                 // Enums and delegates never get an allMembersTopicId. Their elements are written
                 // further down, or they have none.
                 if (typeKind != EnumKind && typeKind != DelegateKind)
                 {
                     IEnumerable typeMembers = null;
 
-                    if (InstanceHolder0763.IsAssignableFrom(
-                            NamespaceOrTypeReflection.NamespaceOrTypeType(), SingletonHolder0193.GetRuntimeType(typeSymbol)))
+                    if (NamespaceOrTypeReflection.NamespaceOrTypeType().IsAssignableFrom(typeSymbol.GetType()))
                     {
-                        typeMembers = SingletonHolder0544.Invoke(NamespaceOrTypeReflection.GetMembersMethod(), typeSymbol, null) as IEnumerable;
+                        typeMembers = NamespaceOrTypeReflection.GetMembersMethod().Invoke(typeSymbol, null) as IEnumerable;
                     }
 
                     if (typeMembers != null)
@@ -120,12 +120,12 @@ namespace DocumentationMaintenance
                             // documentedCount is never more than 1.
                             foreach (var member in typeMembers)
                             {
-                                var memberType = SingletonHolder0193.GetRuntimeType(member);
+                                var memberType = member.GetType();
 
-                                if (InstanceHolder0763.IsAssignableFrom(FieldSymbolAccessor.FieldSymbolType(), memberType)
-                                        || InstanceHolder0763.IsAssignableFrom(EventSymbolAccessor.EventSymbolType(), memberType)
-                                        || InstanceHolder0763.IsAssignableFrom(PropertySymbolAccessor.PropertySymbolType(), memberType)
-                                        || InstanceHolder0763.IsAssignableFrom(MethodSymbolAccessor.MethodSymbolType(), memberType))
+                                if (FieldSymbolAccessor.FieldSymbolType().IsAssignableFrom(memberType)
+                                        || EventSymbolAccessor.EventSymbolType().IsAssignableFrom(memberType)
+                                        || PropertySymbolAccessor.PropertySymbolType().IsAssignableFrom(memberType)
+                                        || MethodSymbolAccessor.MethodSymbolType().IsAssignableFrom(memberType))
                                 {
                                     if (HasElements(member))
                                     {
@@ -140,58 +140,57 @@ namespace DocumentationMaintenance
                             // for example "AllMembers.T:Ns.Foo".
                             if (documentedCount > 0)
                             {
-                                InstanceHolder0252.WriteAttribute(writer, "allMembersTopicId",
-                                    StringConcatenator.Concat("AllMembers.", typeId));
+                                writer.WriteAttributeString("allMembersTopicId", StringConcatenator.Concat("AllMembers.", typeId));
                             }
                         }
                     }
                 }
 
-                var typeName = (string)MemberInvoker.GetValue(SymbolReflection.NameProperty(), typeSymbol, null);
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "apidata");
+                var typeName = (string)SymbolReflection.NameProperty().GetValue(typeSymbol, null);
+                writer.WriteEndElement();
+                writer.WriteStartElement("apidata");
                 // The generic arity suffix is dropped from the display name, so "List`1" becomes
                 // "List". A name with no backtick, or one starting with it, is kept whole.
-                InstanceHolder0252.WriteAttribute(writer, "name", SingletonHolder1163.IndexOfCharacter(typeName, '`')
-                        <= 0 ? typeName : StringSlicer.Slice(typeName, 0, SingletonHolder1163.IndexOfCharacter(typeName, '`')));
-                InstanceHolder0252.WriteAttribute(writer, "group", "type");
+                InstanceHolder0252.WriteAttribute(writer, "name", typeName.IndexOf('`')
+                        <= 0 ? typeName : StringSlicer.Slice(typeName, 0, typeName.IndexOf('`')));
+                writer.WriteAttributeString("group", "type");
 
                 if (typeKind == InterfaceKind)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "subgroup", "interface");
+                    writer.WriteAttributeString("subgroup", "interface");
                 }
                 else if (typeKind == StructKind)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "subgroup", "structure");
+                    writer.WriteAttributeString("subgroup", "structure");
                 }
                 else if (typeKind == EnumKind)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "subgroup", "enumeration");
+                    writer.WriteAttributeString("subgroup", "enumeration");
                 }
                 else if (typeKind == DelegateKind)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "subgroup", "delegate");
+                    writer.WriteAttributeString("subgroup", "delegate");
                 }
                 else
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "subgroup", "class");
+                    writer.WriteAttributeString("subgroup", "class");
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
+                writer.WriteEndElement();
 
-                var isStatic = (bool)MemberInvoker.GetValue(SymbolReflection.IsStaticProperty(), typeSymbol, null);
-                var isAbstract = (bool)MemberInvoker.GetValue(SymbolReflection.IsAbstractProperty(), typeSymbol, null);
-                var isSealed = (bool)MemberInvoker.GetValue(SymbolReflection.IsSealedProperty(), typeSymbol, null);
-                XmlElementStarter.WriteStart(writer, "typedata");
+                var isStatic = (bool)SymbolReflection.IsStaticProperty().GetValue(typeSymbol, null);
+                var isAbstract = (bool)SymbolReflection.IsAbstractProperty().GetValue(typeSymbol, null);
+                var isSealed = (bool)SymbolReflection.IsSealedProperty().GetValue(typeSymbol, null);
+                writer.WriteStartElement("typedata");
                 var modifiers = GetMemberModifiers(
-                            typeSymbol, (int)MemberInvoker.GetValue(SymbolReflection.DeclaredAccessibilityProperty(), typeSymbol, null));
-                InstanceHolder0252.WriteAttribute(writer, "visibility", HelpTopicWriter.GetVisibilityName(modifiers));
+                            typeSymbol, (int)SymbolReflection.DeclaredAccessibilityProperty().GetValue(typeSymbol, null));
+                writer.WriteAttributeString("visibility", HelpTopicWriter.GetVisibilityName(modifiers));
 
                 // Interfaces, modules and static types are all reported as abstract. Combined with
                 // the sealed rule below, a static class gets both abstract and sealed.
                 if (typeKind == InterfaceKind || typeKind == ModuleKind || isAbstract || isStatic)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "abstract", "true");
+                    writer.WriteAttributeString("abstract", "true");
                 }
 
                 // Interfaces never get a sealed attribute. Structs, enums, delegates, modules,
@@ -201,7 +200,7 @@ namespace DocumentationMaintenance
                     if (typeKind == StructKind || typeKind == EnumKind || typeKind == DelegateKind || typeKind == ModuleKind
                             || isSealed || isStatic)
                     {
-                        InstanceHolder0252.WriteAttribute(writer, "sealed", "true");
+                        writer.WriteAttributeString("sealed", "true");
                     }
                 }
 
@@ -209,26 +208,26 @@ namespace DocumentationMaintenance
                 // attributes.
                 if (typeKind == InterfaceKind)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "serializable", "false");
+                    writer.WriteAttributeString("serializable", "false");
                 }
                 else
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "serializable", ContainsAttributeValue(typeSymbol, "System.SerializableAttribute"));
+                    writer.WriteAttributeString("serializable", ContainsAttributeValue(typeSymbol, "System.SerializableAttribute"));
                 }
 
                 // Only structs are reported with sequential layout; every other kind gets auto.
                 // The format is always ansi.
                 if (typeKind == StructKind)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "layout", "sequential");
+                    writer.WriteAttributeString("layout", "sequential");
                 }
                 else
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "layout", "auto");
+                    writer.WriteAttributeString("layout", "auto");
                 }
 
-                InstanceHolder0252.WriteAttribute(writer, "format", "ansi");
-                XmlEndElementWriter.WriteEnd(writer); // typedata
+                writer.WriteAttributeString("format", "ansi");
+                writer.WriteEndElement(); // typedata
 
                 // After typedata, each kind writes different children. Enums list their fields,
                 // delegates write templates, parameters and return, and other non-module types
@@ -237,16 +236,16 @@ namespace DocumentationMaintenance
                 {
                     IEnumerable enumMembers = null;
 
-                    if (InstanceHolder0763.IsAssignableFrom(NamespaceOrTypeReflection.NamespaceOrTypeType(), SingletonHolder0193.GetRuntimeType(typeSymbol)))
+                    if (NamespaceOrTypeReflection.NamespaceOrTypeType().IsAssignableFrom(typeSymbol.GetType()))
                     {
-                        enumMembers = SingletonHolder0544.Invoke(NamespaceOrTypeReflection.GetMembersMethod(), typeSymbol, null) as IEnumerable;
+                        enumMembers = NamespaceOrTypeReflection.GetMembersMethod().Invoke(typeSymbol, null) as IEnumerable;
                     }
 
                     if (enumMembers != null)
                     {
                         if ((int)ReflectionUtility.GetProperty("Length", (object)enumMembers) > 0)
                         {
-                            XmlElementStarter.WriteStart(writer, "elements");
+                            writer.WriteStartElement("elements");
 
                             foreach (var enumMember in enumMembers)
                             {
@@ -254,13 +253,13 @@ namespace DocumentationMaintenance
                                 // written with an "F:" id built from the field's full name.
                                 if (HasElements(enumMember))
                                 {
-                                    XmlElementStarter.WriteStart(writer, "element");
-                                    InstanceHolder0252.WriteAttribute(writer, "api", StringConcatenator.Concat("F:", BuildFullName(enumMember)));
-                                    XmlEndElementWriter.WriteEnd(writer);
+                                    writer.WriteStartElement("element");
+                                    writer.WriteAttributeString("api", StringConcatenator.Concat("F:", BuildFullName(enumMember)));
+                                    writer.WriteEndElement();
                                 }
                             }
 
-                            XmlEndElementWriter.WriteEnd(writer);
+                            writer.WriteEndElement();
                         }
                     }
                 }
@@ -268,44 +267,44 @@ namespace DocumentationMaintenance
                 {
                     // Delegate details are read only when the symbol is a named type. Otherwise
                     // the delegate topic ends with its typedata.
-                    if (InstanceHolder0763.IsAssignableFrom(NamedTypeReflection.NamedTypeType(), SingletonHolder0193.GetRuntimeType(typeSymbol)))
+                    if (NamedTypeReflection.NamedTypeType().IsAssignableFrom(typeSymbol.GetType()))
                     {
-                        var delegateTypeParameters = MemberInvoker.GetValue(NamedTypeReflection.TypeParametersProperty(), typeSymbol, null) as IEnumerable;
+                        var delegateTypeParameters = NamedTypeReflection.TypeParametersProperty().GetValue(typeSymbol, null) as IEnumerable;
 
                         if (delegateTypeParameters != null)
                         {
                             if ((int)ReflectionUtility.GetProperty("Length", (object)delegateTypeParameters) > 0)
                             {
-                                XmlElementStarter.WriteStart(writer, "templates");
+                                writer.WriteStartElement("templates");
                                 WriteGenericTemplates(namingMethod, delegateTypeParameters, writer, false);
-                                XmlEndElementWriter.WriteEnd(writer); // templates
+                                writer.WriteEndElement(); // templates
                             }
                         }
 
                         // The delegate's signature comes from its invoke method. A missing invoke
                         // method leaves out parameters and returns.
-                        var invokeMethod = MemberInvoker.GetValue(NamedTypeReflection.DelegateInvokeMethodProperty(), typeSymbol, null);
+                        var invokeMethod = NamedTypeReflection.DelegateInvokeMethodProperty().GetValue(typeSymbol, null);
 
                         if (invokeMethod != null)
                         {
-                            var invokeParameters = MemberInvoker.GetValue(MethodSymbolAccessor.ParametersProperty(), invokeMethod, null) as IEnumerable;
+                            var invokeParameters = MethodSymbolAccessor.ParametersProperty().GetValue(invokeMethod, null) as IEnumerable;
 
                             if (invokeParameters != null)
                             {
                                 WriteParameters(namingMethod, invokeParameters, writer);
                             }
 
-                            var invokeReturnType = MemberInvoker.GetValue(MethodSymbolAccessor.ReturnTypeProperty(), invokeMethod, null);
+                            var invokeReturnType = MethodSymbolAccessor.ReturnTypeProperty().GetValue(invokeMethod, null);
 
                             if (invokeReturnType != null)
                             {
                                 // A void return writes no returns element. The same rule is used
                                 // for properties and methods.
-                                if ((sbyte)MemberInvoker.GetValue(TypeSymbolAccessor.SpecialTypeProperty(), invokeReturnType, null) != VoidSpecialType)
+                                if ((sbyte)TypeSymbolAccessor.SpecialTypeProperty().GetValue(invokeReturnType, null) != VoidSpecialType)
                                 {
-                                    XmlElementStarter.WriteStart(writer, "returns");
+                                    writer.WriteStartElement("returns");
                                     WriteTypeReference(writer, invokeReturnType, true);
-                                    XmlEndElementWriter.WriteEnd(writer); // returns
+                                    writer.WriteEndElement(); // returns
                                 }
                             }
                         }
@@ -315,20 +314,19 @@ namespace DocumentationMaintenance
                 {
                     WriteTypeRelations(writer, typeSymbol, false);
 
-                    if (InstanceHolder0763.IsAssignableFrom(
-                            NamedTypeReflection.NamedTypeType(), SingletonHolder0193.GetRuntimeType(typeSymbol)))
+                    if (NamedTypeReflection.NamedTypeType().IsAssignableFrom(typeSymbol.GetType()))
                     {
-                        var typeParameters = MemberInvoker.GetValue(NamedTypeReflection.TypeParametersProperty(), typeSymbol, null) as IEnumerable;
+                        var typeParameters = NamedTypeReflection.TypeParametersProperty().GetValue(typeSymbol, null) as IEnumerable;
 
                         if (typeParameters != null)
                         {
                             if ((int)ReflectionUtility.GetProperty("Length", (object)typeParameters) > 0)
                             {
-                                XmlElementStarter.WriteStart(writer, "templates");
+                                writer.WriteStartElement("templates");
                                 // Only interfaces pass true for the last template flag; delegates
                                 // and methods always pass false.
                                 WriteGenericTemplates(namingMethod, typeParameters, writer, typeKind == InterfaceKind);
-                                XmlEndElementWriter.WriteEnd(writer); // templates
+                                writer.WriteEndElement(); // templates
                             }
                         }
                     }
@@ -338,160 +336,159 @@ namespace DocumentationMaintenance
                 // same after their own elements.
                 WriteContainers(project, namingMethod, typeSymbol, writer, detailed, typeId);
             }
-            else if (InstanceHolder0763.IsAssignableFrom(FieldSymbolAccessor.FieldSymbolType(), symbolType))
+            else if (FieldSymbolAccessor.FieldSymbolType().IsAssignableFrom(symbolType))
             {
                 var fieldSymbol = symbol;
                 var fieldId = StringConcatenator.Concat("F:", BuildFullName(fieldSymbol));
-                var containingType = MemberInvoker.GetValue(SymbolReflection.ContainingTypeProperty(), fieldSymbol, null);
+                var containingType = SymbolReflection.ContainingTypeProperty().GetValue(fieldSymbol, null);
                 // Enum members are decided by the kind of the containing type, not by the field
                 // itself. They are then written as static and literal, and their return type is
                 // the enum.
-                var isEnumMember = (byte)MemberInvoker.GetValue(TypeSymbolAccessor.TypeKindProperty(), containingType, null) == EnumKind;
-                InstanceHolder0252.WriteAttribute(writer, "id", fieldId);
-                XmlElementStarter.WriteStart(writer, "topicdata");
-                InstanceHolder0252.WriteAttribute(writer, "group", "api");
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "apidata");
-                InstanceHolder0252.WriteAttribute(writer, "name", (string)MemberInvoker.GetValue(SymbolReflection.NameProperty(), fieldSymbol, null));
-                InstanceHolder0252.WriteAttribute(writer, "group", "member");
-                InstanceHolder0252.WriteAttribute(writer, "subgroup", "field");
-                XmlEndElementWriter.WriteEnd(writer);
-                var isStatic = (bool)MemberInvoker.GetValue(SymbolReflection.IsStaticProperty(), fieldSymbol, null);
-                XmlElementStarter.WriteStart(writer, "memberdata");
-                var modifiers = GetMemberModifiers(fieldSymbol, (int)MemberInvoker.GetValue(SymbolReflection.DeclaredAccessibilityProperty(), fieldSymbol, null));
-                InstanceHolder0252.WriteAttribute(writer, "visibility", HelpTopicWriter.GetVisibilityName(modifiers));
+                var isEnumMember = (byte)TypeSymbolAccessor.TypeKindProperty().GetValue(containingType, null) == EnumKind;
+                writer.WriteAttributeString("id", fieldId);
+                writer.WriteStartElement("topicdata");
+                writer.WriteAttributeString("group", "api");
+                writer.WriteEndElement();
+                writer.WriteStartElement("apidata");
+                writer.WriteAttributeString("name", (string)SymbolReflection.NameProperty().GetValue(fieldSymbol, null));
+                writer.WriteAttributeString("group", "member");
+                writer.WriteAttributeString("subgroup", "field");
+                writer.WriteEndElement();
+                var isStatic = (bool)SymbolReflection.IsStaticProperty().GetValue(fieldSymbol, null);
+                writer.WriteStartElement("memberdata");
+                var modifiers = GetMemberModifiers(fieldSymbol, (int)SymbolReflection.DeclaredAccessibilityProperty().GetValue(fieldSymbol, null));
+                writer.WriteAttributeString("visibility", HelpTopicWriter.GetVisibilityName(modifiers));
 
                 // Enum members, constants and static fields all get static="true". An enum member
                 // counts even though it is neither const nor static here.
-                if (isEnumMember || (bool)MemberInvoker.GetValue(FieldSymbolAccessor.IsConstProperty(), fieldSymbol, null)
+                if (isEnumMember || (bool)FieldSymbolAccessor.IsConstProperty().GetValue(fieldSymbol, null)
                         || isStatic)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "static", "true");
+                    writer.WriteAttributeString("static", "true");
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "fielddata");
+                writer.WriteEndElement();
+                writer.WriteStartElement("fielddata");
                 InstanceHolder0252.WriteAttribute(writer, "literal",
-                                                  isEnumMember || (bool)MemberInvoker.GetValue(FieldSymbolAccessor.IsConstProperty(), fieldSymbol, null)
+                                                  isEnumMember || (bool)FieldSymbolAccessor.IsConstProperty().GetValue(fieldSymbol, null)
                                                   ? "true" : "false");
-                var isReadOnly = (bool)MemberInvoker.GetValue(FieldSymbolAccessor.IsReadOnlyProperty(), fieldSymbol, null);
-                InstanceHolder0252.WriteAttribute(writer, "initonly", SingletonHolder0442.ToText(ref isReadOnly));
+                var isReadOnly = (bool)FieldSymbolAccessor.IsReadOnlyProperty().GetValue(fieldSymbol, null);
+                writer.WriteAttributeString("initonly", isReadOnly.ToString());
                 // The serialized value comes from checking that NonSerializedAttribute is absent,
                 // the opposite of the Serializable check used for types.
-                InstanceHolder0252.WriteAttribute(writer, "serialized", MatchesNoAttributeValue(fieldSymbol, "System.NonSerializedAttribute"));
-                XmlEndElementWriter.WriteEnd(writer);
+                writer.WriteAttributeString("serialized", MatchesNoAttributeValue(fieldSymbol, "System.NonSerializedAttribute"));
+                writer.WriteEndElement();
 
                 if (isEnumMember)
                 {
-                    XmlElementStarter.WriteStart(writer, "returns");
-                    XmlElementStarter.WriteStart(writer, "type");
-                    InstanceHolder0252.WriteAttribute(writer, "api", StringConcatenator.Concat("T:", BuildFullName(containingType)));
+                    writer.WriteStartElement("returns");
+                    writer.WriteStartElement("type");
+                    writer.WriteAttributeString("api", StringConcatenator.Concat("T:", BuildFullName(containingType)));
                     // An enum member's return type points back at its own enum with ref="false".
                     // Ordinary fields use WriteTypeReference instead.
-                    InstanceHolder0252.WriteAttribute(writer, "ref", "false");
-                    XmlEndElementWriter.WriteEnd(writer); // type
-                    XmlEndElementWriter.WriteEnd(writer); // returns
+                    writer.WriteAttributeString("ref", "false");
+                    writer.WriteEndElement(); // type
+                    writer.WriteEndElement(); // returns
                 }
                 else
                 {
-                    var fieldType = MemberInvoker.GetValue(FieldSymbolAccessor.FieldTypeProperty(), fieldSymbol, null);
+                    var fieldType = FieldSymbolAccessor.FieldTypeProperty().GetValue(fieldSymbol, null);
 
                     if (fieldType != null)
                     {
-                        XmlElementStarter.WriteStart(writer, "returns");
+                        writer.WriteStartElement("returns");
                         WriteTypeReference(writer, fieldType, true);
-                        XmlEndElementWriter.WriteEnd(writer);
+                        writer.WriteEndElement();
                     }
                 }
 
                 // Enum members get an empty value element; no actual value is written.
                 if (isEnumMember)
                 {
-                    XmlElementStarter.WriteStart(writer, "value");
-                    XmlEndElementWriter.WriteEnd(writer);
+                    writer.WriteStartElement("value");
+                    writer.WriteEndElement();
                 }
 
                 WriteContainers(project, namingMethod, fieldSymbol, writer, detailed, fieldId);
             }
-            else if (InstanceHolder0763.IsAssignableFrom(EventSymbolAccessor.EventSymbolType(), symbolType))
+            else if (EventSymbolAccessor.EventSymbolType().IsAssignableFrom(symbolType))
             {
                 var eventSymbol = symbol;
-                var eventName = (string)MemberInvoker.GetValue(SymbolReflection.NameProperty(), eventSymbol, null);
+                var eventName = (string)SymbolReflection.NameProperty().GetValue(eventSymbol, null);
                 var eventId = StringConcatenator.Concat("E:", BuildFullName(eventSymbol));
-                var containingType = MemberInvoker.GetValue(SymbolReflection.ContainingTypeProperty(), eventSymbol, null);
+                var containingType = SymbolReflection.ContainingTypeProperty().GetValue(eventSymbol, null);
                 // Interface events are reported as abstract and virtual, whatever their own flags
                 // say. Properties and methods follow the same rule.
-                var isInterfaceMember = (byte)MemberInvoker.GetValue(TypeSymbolAccessor.TypeKindProperty(), containingType, null) == InterfaceKind;
-                InstanceHolder0252.WriteAttribute(writer, "id", eventId);
-                XmlElementStarter.WriteStart(writer, "topicdata");
-                InstanceHolder0252.WriteAttribute(writer, "group", "api");
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "apidata");
-                InstanceHolder0252.WriteAttribute(writer, "name", eventName);
-                InstanceHolder0252.WriteAttribute(writer, "group", "member");
-                InstanceHolder0252.WriteAttribute(writer, "subgroup", "event");
-                XmlEndElementWriter.WriteEnd(writer);
+                var isInterfaceMember = (byte)TypeSymbolAccessor.TypeKindProperty().GetValue(containingType, null) == InterfaceKind;
+                writer.WriteAttributeString("id", eventId);
+                writer.WriteStartElement("topicdata");
+                writer.WriteAttributeString("group", "api");
+                writer.WriteEndElement();
+                writer.WriteStartElement("apidata");
+                writer.WriteAttributeString("name", eventName);
+                writer.WriteAttributeString("group", "member");
+                writer.WriteAttributeString("subgroup", "event");
+                writer.WriteEndElement();
 
-                var isStatic = (bool)MemberInvoker.GetValue(SymbolReflection.IsStaticProperty(), eventSymbol, null);
-                var isAbstract = (bool)MemberInvoker.GetValue(SymbolReflection.IsAbstractProperty(), eventSymbol, null);
-                var isVirtual = (bool)MemberInvoker.GetValue(SymbolReflection.IsVirtualProperty(), eventSymbol, null);
-                XmlElementStarter.WriteStart(writer, "memberdata");
+                var isStatic = (bool)SymbolReflection.IsStaticProperty().GetValue(eventSymbol, null);
+                var isAbstract = (bool)SymbolReflection.IsAbstractProperty().GetValue(eventSymbol, null);
+                var isVirtual = (bool)SymbolReflection.IsVirtualProperty().GetValue(eventSymbol, null);
+                writer.WriteStartElement("memberdata");
                 var modifiers = GetMemberModifiers(
                              eventSymbol,
-                             (int)MemberInvoker.GetValue(SymbolReflection.DeclaredAccessibilityProperty(), eventSymbol, null));
-                InstanceHolder0252.WriteAttribute(writer, "visibility", HelpTopicWriter.GetVisibilityName(modifiers));
+                             (int)SymbolReflection.DeclaredAccessibilityProperty().GetValue(eventSymbol, null));
+                writer.WriteAttributeString("visibility", HelpTopicWriter.GetVisibilityName(modifiers));
 
                 if (isStatic)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "static", "true");
+                    writer.WriteAttributeString("static", "true");
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "proceduredata");
+                writer.WriteEndElement();
+                writer.WriteStartElement("proceduredata");
 
                 if (isAbstract || isInterfaceMember)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "abstract", "true");
+                    writer.WriteAttributeString("abstract", "true");
                 }
 
-                InstanceHolder0252.WriteAttribute(writer, "virtual",
-                                                  isVirtual || isInterfaceMember ? "true" : "false");
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "eventdata");
-                var addMethod = MemberInvoker.GetValue(EventSymbolAccessor.AddMethodProperty(), eventSymbol, null);
-                var removeMethod = MemberInvoker.GetValue(EventSymbolAccessor.RemoveMethodProperty(), eventSymbol, null);
+                writer.WriteAttributeString("virtual", isVirtual || isInterfaceMember ? "true" : "false");
+                writer.WriteEndElement();
+                writer.WriteStartElement("eventdata");
+                var addMethod = EventSymbolAccessor.AddMethodProperty().GetValue(eventSymbol, null);
+                var removeMethod = EventSymbolAccessor.RemoveMethodProperty().GetValue(eventSymbol, null);
 
                 // When neither accessor is present, both add and remove are still written as true.
                 // Otherwise each flag is written only when its accessor exists.
                 if (addMethod == null && removeMethod == null)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "add", "true");
-                    InstanceHolder0252.WriteAttribute(writer, "remove", "true");
+                    writer.WriteAttributeString("add", "true");
+                    writer.WriteAttributeString("remove", "true");
                 }
                 else
                 {
                     if (addMethod != null)
                     {
-                        InstanceHolder0252.WriteAttribute(writer, "add", "true");
+                        writer.WriteAttributeString("add", "true");
                     }
 
                     if (removeMethod != null)
                     {
-                        InstanceHolder0252.WriteAttribute(writer, "remove", "true");
+                        writer.WriteAttributeString("remove", "true");
                     }
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "adder");
+                writer.WriteEndElement();
+                writer.WriteStartElement("adder");
                 // Adder and remover names are derived from the event name ("Changed" becomes
                 // "add_Changed" and "remove_Changed"), not read from the accessor symbols.
-                InstanceHolder0252.WriteAttribute(writer, "name", StringConcatenator.Concat("add_", eventName));
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "remover");
-                InstanceHolder0252.WriteAttribute(writer, "name", StringConcatenator.Concat("remove_", eventName));
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "eventhandler");
-                var eventType = MemberInvoker.GetValue(EventSymbolAccessor.EventTypeProperty(), eventSymbol, null);
+                writer.WriteAttributeString("name", StringConcatenator.Concat("add_", eventName));
+                writer.WriteEndElement();
+                writer.WriteStartElement("remover");
+                writer.WriteAttributeString("name", StringConcatenator.Concat("remove_", eventName));
+                writer.WriteEndElement();
+                writer.WriteStartElement("eventhandler");
+                var eventType = EventSymbolAccessor.EventTypeProperty().GetValue(eventSymbol, null);
 
                 if (eventType != null)
                 {
@@ -499,150 +496,148 @@ namespace DocumentationMaintenance
                 }
                 else
                 {
-                    XmlElementStarter.WriteStart(writer, "type");
-                    InstanceHolder0252.WriteAttribute(writer, "api", StringConcatenator.Concat(BuildFullName(eventSymbol), "EventHandler"));
-                    InstanceHolder0252.WriteAttribute(writer, "ref", "true");
-                    XmlEndElementWriter.WriteEnd(writer); // type
+                    writer.WriteStartElement("type");
+                    writer.WriteAttributeString("api", StringConcatenator.Concat(BuildFullName(eventSymbol), "EventHandler"));
+                    writer.WriteAttributeString("ref", "true");
+                    writer.WriteEndElement(); // type
                 }
 
-                XmlEndElementWriter.WriteEnd(writer); // eventhandler
+                writer.WriteEndElement(); // eventhandler
                 WriteContainers(project, namingMethod, eventSymbol, writer, detailed, eventId);
             }
-            else if (InstanceHolder0763.IsAssignableFrom(PropertySymbolAccessor.PropertySymbolType(), symbolType))
+            else if (PropertySymbolAccessor.PropertySymbolType().IsAssignableFrom(symbolType))
             {
                 var propertySymbol = symbol;
-                var propertyName = (string)MemberInvoker.GetValue(SymbolReflection.NameProperty(), propertySymbol, null);
+                var propertyName = (string)SymbolReflection.NameProperty().GetValue(propertySymbol, null);
 
                 // The id comes from the symbol, so renaming indexers to "Item" on the next lines
                 // changes only the displayed and accessor names.
                 var propertyId = StringConcatenator.Concat("P:", BuildFullName(propertySymbol));
-                var isIndexer = (bool)MemberInvoker.GetValue(PropertySymbolAccessor.IsIndexerProperty(), propertySymbol, null);
+                var isIndexer = (bool)PropertySymbolAccessor.IsIndexerProperty().GetValue(propertySymbol, null);
                 // Indexers are always named "Item". Their accessors are therefore "get_Item" and
                 // "set_Item", and they are marked as the default member.
                 propertyName = isIndexer ? "Item" : propertyName;
-                var containingType = MemberInvoker.GetValue(SymbolReflection.ContainingTypeProperty(), propertySymbol, null);
-                var isInterfaceMember = (byte)MemberInvoker.GetValue(TypeSymbolAccessor.TypeKindProperty(), containingType, null) == InterfaceKind;
-                InstanceHolder0252.WriteAttribute(writer, "id", propertyId);
-                XmlElementStarter.WriteStart(writer, "topicdata");
-                InstanceHolder0252.WriteAttribute(writer, "group", "api");
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "apidata");
-                InstanceHolder0252.WriteAttribute(writer, "name", propertyName);
-                InstanceHolder0252.WriteAttribute(writer, "group", "member");
-                InstanceHolder0252.WriteAttribute(writer, "subgroup", "property");
-                XmlEndElementWriter.WriteEnd(writer);
+                var containingType = SymbolReflection.ContainingTypeProperty().GetValue(propertySymbol, null);
+                var isInterfaceMember = (byte)TypeSymbolAccessor.TypeKindProperty().GetValue(containingType, null) == InterfaceKind;
+                writer.WriteAttributeString("id", propertyId);
+                writer.WriteStartElement("topicdata");
+                writer.WriteAttributeString("group", "api");
+                writer.WriteEndElement();
+                writer.WriteStartElement("apidata");
+                writer.WriteAttributeString("name", propertyName);
+                writer.WriteAttributeString("group", "member");
+                writer.WriteAttributeString("subgroup", "property");
+                writer.WriteEndElement();
 
-                var isStatic = (bool)MemberInvoker.GetValue(SymbolReflection.IsStaticProperty(), propertySymbol, null);
-                var isAbstract = (bool)MemberInvoker.GetValue(SymbolReflection.IsAbstractProperty(), propertySymbol, null);
-                var isVirtual = (bool)MemberInvoker.GetValue(SymbolReflection.IsVirtualProperty(), propertySymbol, null);
-                XmlElementStarter.WriteStart(writer, "memberdata");
+                var isStatic = (bool)SymbolReflection.IsStaticProperty().GetValue(propertySymbol, null);
+                var isAbstract = (bool)SymbolReflection.IsAbstractProperty().GetValue(propertySymbol, null);
+                var isVirtual = (bool)SymbolReflection.IsVirtualProperty().GetValue(propertySymbol, null);
+                writer.WriteStartElement("memberdata");
                 var modifiers = GetMemberModifiers(
                              propertySymbol,
-                             (int)MemberInvoker.GetValue(SymbolReflection.DeclaredAccessibilityProperty(), propertySymbol, null));
-                InstanceHolder0252.WriteAttribute(writer, "visibility", HelpTopicWriter.GetVisibilityName(modifiers));
+                             (int)SymbolReflection.DeclaredAccessibilityProperty().GetValue(propertySymbol, null));
+                writer.WriteAttributeString("visibility", HelpTopicWriter.GetVisibilityName(modifiers));
 
                 if (isStatic)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "static", "true");
+                    writer.WriteAttributeString("static", "true");
                 }
 
                 if (isIndexer)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "default", "true");
+                    writer.WriteAttributeString("default", "true");
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "proceduredata");
+                writer.WriteEndElement();
+                writer.WriteStartElement("proceduredata");
 
                 if (isAbstract || isInterfaceMember)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "abstract", "true");
+                    writer.WriteAttributeString("abstract", "true");
                 }
 
-                InstanceHolder0252.WriteAttribute(writer, "virtual",
-                                                  isVirtual || isInterfaceMember ? "true" : "false");
-                XmlEndElementWriter.WriteEnd(writer);
+                writer.WriteAttributeString("virtual", isVirtual || isInterfaceMember ? "true" : "false");
+                writer.WriteEndElement();
 
                 // Get and set flags come only from the preferred accessor result. Missing get or
                 // set elements mean that result did not include that side.
                 var accessors = GetPreferredAccessor(propertySymbol);
                 var hasGetter = accessors == Accessors.Get || accessors == Accessors.GetAndSet;
                 var hasSetter = accessors == Accessors.Set || accessors == Accessors.GetAndSet;
-                XmlElementStarter.WriteStart(writer, "propertydata");
+                writer.WriteStartElement("propertydata");
 
                 if (hasGetter)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "get", "true");
+                    writer.WriteAttributeString("get", "true");
                 }
 
                 if (hasSetter)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "set", "true");
+                    writer.WriteAttributeString("set", "true");
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
+                writer.WriteEndElement();
 
                 if (hasGetter)
                 {
-                    XmlElementStarter.WriteStart(writer, "getter");
-                    InstanceHolder0252.WriteAttribute(writer, "name", StringConcatenator.Concat("get_", propertyName));
-                    XmlEndElementWriter.WriteEnd(writer); // getter
+                    writer.WriteStartElement("getter");
+                    writer.WriteAttributeString("name", StringConcatenator.Concat("get_", propertyName));
+                    writer.WriteEndElement(); // getter
                 }
 
                 if (hasSetter)
                 {
-                    XmlElementStarter.WriteStart(writer, "setter");
-                    InstanceHolder0252.WriteAttribute(writer, "name", StringConcatenator.Concat("set_", propertyName));
-                    XmlEndElementWriter.WriteEnd(writer); // setter
+                    writer.WriteStartElement("setter");
+                    writer.WriteAttributeString("name", StringConcatenator.Concat("set_", propertyName));
+                    writer.WriteEndElement(); // setter
                 }
 
                 // For an ordinary property this parameter list is expected to be empty. Indexers
                 // write their index parameters here.
-                var propertyParameters = MemberInvoker.GetValue(PropertySymbolAccessor.ParametersProperty(), propertySymbol, null) as IEnumerable;
+                var propertyParameters = PropertySymbolAccessor.ParametersProperty().GetValue(propertySymbol, null) as IEnumerable;
 
                 if (propertyParameters != null)
                 {
                     WriteParameters(namingMethod, propertyParameters, writer);
                 }
 
-                var propertyType = MemberInvoker.GetValue(PropertySymbolAccessor.PropertyTypeProperty(), propertySymbol, null);
+                var propertyType = PropertySymbolAccessor.PropertyTypeProperty().GetValue(propertySymbol, null);
 
                 if (propertyType != null)
                 {
-                    if ((sbyte)MemberInvoker.GetValue(TypeSymbolAccessor.SpecialTypeProperty(), propertyType, null) != VoidSpecialType)
+                    if ((sbyte)TypeSymbolAccessor.SpecialTypeProperty().GetValue(propertyType, null) != VoidSpecialType)
                     {
-                        XmlElementStarter.WriteStart(writer, "returns");
+                        writer.WriteStartElement("returns");
                         WriteTypeReference(writer, propertyType, true);
-                        XmlEndElementWriter.WriteEnd(writer); // returns
+                        writer.WriteEndElement(); // returns
                     }
                 }
 
                 WriteContainers(project, namingMethod, propertySymbol, writer, detailed, propertyId);
             }
-            else if (InstanceHolder0763.IsAssignableFrom(MethodSymbolAccessor.MethodSymbolType(),
-                                                         symbolType))
+            else if (MethodSymbolAccessor.MethodSymbolType().IsAssignableFrom(symbolType))
             {
                 var methodSymbol = symbol;
-                var methodName = (string)MemberInvoker.GetValue(SymbolReflection.NameProperty(), methodSymbol, null);
+                var methodName = (string)SymbolReflection.NameProperty().GetValue(methodSymbol, null);
 
                 // For symbols that pass HasItems, the name is cut after the last dot, so
                 // "Ns.IFoo.Bar" becomes "Bar". The same test writes eiiName and eii="true" below.
                 if (HasItems(methodSymbol))
                 {
-                    if (SingletonHolder1163.IndexOfCharacter(methodName, '.') > 0)
+                    if (methodName.IndexOf('.') > 0)
                     {
-                        methodName = SingletonHolder0873.Tail(methodName, methodName.LastIndexOf('.') + 1);
+                        methodName = methodName.Substring(methodName.LastIndexOf('.') + 1);
                     }
                 }
 
                 var methodId = StringConcatenator.Concat("M:", BuildFullName(methodSymbol));
-                var containingType = MemberInvoker.GetValue(SymbolReflection.ContainingTypeProperty(), methodSymbol, null);
-                var containingKind = (byte)MemberInvoker.GetValue(TypeSymbolAccessor.TypeKindProperty(), containingType, null);
+                var containingType = SymbolReflection.ContainingTypeProperty().GetValue(methodSymbol, null);
+                var containingKind = (byte)TypeSymbolAccessor.TypeKindProperty().GetValue(containingType, null);
                 var isInterfaceMember = containingKind == InterfaceKind;
                 var isConstructor = false;
                 var isDestructor = false;
                 var isOperator = false;
-                var methodKind = (int)MemberInvoker.GetValue(MethodSymbolAccessor.MethodKindProperty(), methodSymbol, null);
+                var methodKind = (int)MethodSymbolAccessor.MethodKindProperty().GetValue(methodSymbol, null);
 
                 // The reflected method kind decides the flags: 1 is a constructor, 2 or 9 an
                 // operator, 4 a destructor. Every other kind is an ordinary method.
@@ -659,15 +654,15 @@ namespace DocumentationMaintenance
                         // Operator names lose the "op_" prefix and anything from the first "(" on,
                         // so "op_Addition" becomes "Addition". Names of three characters or fewer,
                         // or without the prefix, are left as they are.
-                        if (LumenMarker.GetLength(methodName) > 2)
+                        if (methodName.Length > 2)
                         {
-                            if (InstanceHolder532.StartsWith(methodName, "op_"))
+                            if (methodName.StartsWith("op_"))
                             {
-                                var operatorName = SingletonHolder0873.Tail(methodName, 3);
+                                var operatorName = methodName.Substring(3);
 
-                                if (SingletonHolder1163.IndexOfCharacter(operatorName, '(') > 0)
+                                if (operatorName.IndexOf('(') > 0)
                                 {
-                                    operatorName = StringSlicer.Slice(operatorName, 0, SingletonHolder1163.IndexOfCharacter(operatorName, '('));
+                                    operatorName = StringSlicer.Slice(operatorName, 0, operatorName.IndexOf('('));
                                 }
 
                                 methodName = operatorName;
@@ -680,77 +675,76 @@ namespace DocumentationMaintenance
                     isDestructor = true;
                 }
 
-                InstanceHolder0252.WriteAttribute(writer, "id", methodId);
-                XmlElementStarter.WriteStart(writer, "topicdata");
-                InstanceHolder0252.WriteAttribute(writer, "group", "api");
+                writer.WriteAttributeString("id", methodId);
+                writer.WriteStartElement("topicdata");
+                writer.WriteAttributeString("group", "api");
 
                 if (HasItems(methodSymbol))
                 {
                     // eiiName is the trimmed method name with a leading dot, for example ".Bar".
-                    InstanceHolder0252.WriteAttribute(writer, "eiiName",
-                                                      StringConcatenator.Concat(".", methodName));
+                    writer.WriteAttributeString("eiiName", StringConcatenator.Concat(".", methodName));
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "apidata");
+                writer.WriteEndElement();
+                writer.WriteStartElement("apidata");
 
                 // Constructors are always named ".ctor" in apidata. Other names lose their generic
                 // arity suffix, so "Map`2" becomes "Map", and a null name is written as is.
                 if (isConstructor && !isDestructor)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "name", ".ctor");
+                    writer.WriteAttributeString("name", ".ctor");
                 }
                 else
                 {
                     InstanceHolder0252.WriteAttribute(writer, "name",
                                                       methodName != null
-                                                      ? (SingletonHolder1163.IndexOfCharacter(methodName, '`') > 0
+                                                      ? (methodName.IndexOf('`') > 0
                                                              ? StringSlicer.Slice(
-                                                                   methodName, 0, SingletonHolder1163.IndexOfCharacter(methodName, '`'))
+                                                                   methodName, 0, methodName.IndexOf('`'))
                                                              : methodName)
                                                       : methodName);
                 }
 
-                InstanceHolder0252.WriteAttribute(writer, "group", "member");
+                writer.WriteAttributeString("group", "member");
 
                 if (isConstructor && !isDestructor)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "subgroup", "constructor");
+                    writer.WriteAttributeString("subgroup", "constructor");
                 }
                 else if (isOperator)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "subgroup", "method");
-                    InstanceHolder0252.WriteAttribute(writer, "subsubgroup", "operator");
+                    writer.WriteAttributeString("subgroup", "method");
+                    writer.WriteAttributeString("subsubgroup", "operator");
                 }
                 else if (isDestructor)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "subgroup", "method");
+                    writer.WriteAttributeString("subgroup", "method");
                 }
                 else
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "subgroup", "method");
+                    writer.WriteAttributeString("subgroup", "method");
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
+                writer.WriteEndElement();
 
-                var isStatic = (bool)MemberInvoker.GetValue(SymbolReflection.IsStaticProperty(), methodSymbol, null);
-                var isAbstract = (bool)MemberInvoker.GetValue(SymbolReflection.IsAbstractProperty(), methodSymbol, null);
-                var isVirtual = (bool)MemberInvoker.GetValue(SymbolReflection.IsVirtualProperty(), methodSymbol, null);
-                XmlElementStarter.WriteStart(writer, "memberdata");
+                var isStatic = (bool)SymbolReflection.IsStaticProperty().GetValue(methodSymbol, null);
+                var isAbstract = (bool)SymbolReflection.IsAbstractProperty().GetValue(methodSymbol, null);
+                var isVirtual = (bool)SymbolReflection.IsVirtualProperty().GetValue(methodSymbol, null);
+                writer.WriteStartElement("memberdata");
                 var modifiers = GetMemberModifiers(
                              methodSymbol,
-                             (int)MemberInvoker.GetValue(SymbolReflection.DeclaredAccessibilityProperty(), methodSymbol, null));
-                InstanceHolder0252.WriteAttribute(writer, "visibility", HelpTopicWriter.GetVisibilityName(modifiers));
+                             (int)SymbolReflection.DeclaredAccessibilityProperty().GetValue(methodSymbol, null));
+                writer.WriteAttributeString("visibility", HelpTopicWriter.GetVisibilityName(modifiers));
 
                 if (isStatic)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "static", "true");
+                    writer.WriteAttributeString("static", "true");
                 }
 
                 // Constructors and operators are marked special. Destructors are not.
                 if (isConstructor || isOperator)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "special", "true");
+                    writer.WriteAttributeString("special", "true");
                 }
 
                 // Overload ids are only produced for members of classes, interfaces, structs and
@@ -760,9 +754,7 @@ namespace DocumentationMaintenance
                 {
                     if (methodKind != 4)
                     {
-                        var sameNamedMembers = SingletonHolder0544.Invoke(
-                                 NamespaceOrTypeReflection.GetMembersByNameMethod(),
-                                 containingType, new object[] { methodName }) as IEnumerable;
+                        var sameNamedMembers = NamespaceOrTypeReflection.GetMembersByNameMethod().Invoke(containingType, new object[] { methodName }) as IEnumerable;
 
                         if (sameNamedMembers != null)
                         {
@@ -774,60 +766,59 @@ namespace DocumentationMaintenance
                                 InstanceHolder0252.WriteAttribute(writer, "overload",
                                                                   Marker053.Concat("Overload:", BuildFullName(containingType), ".",
                                                                                    methodKind != 1
-                                                                                   ? (SingletonHolder1163.IndexOfCharacter(methodName, '`') <= 0
+                                                                                   ? (methodName.IndexOf('`') <= 0
                                                                                           ? methodName
-                                                                                          : StringSlicer.Slice(methodName, 0, SingletonHolder1163.IndexOfCharacter(methodName, '`')))
+                                                                                          : StringSlicer.Slice(methodName, 0, methodName.IndexOf('`')))
                                                                                    : "#ctor"));
                             }
                         }
                     }
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
-                XmlElementStarter.WriteStart(writer, "proceduredata");
+                writer.WriteEndElement();
+                writer.WriteStartElement("proceduredata");
 
                 if (isAbstract || isInterfaceMember)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "abstract", "true");
+                    writer.WriteAttributeString("abstract", "true");
                 }
 
-                InstanceHolder0252.WriteAttribute(writer, "virtual",
-                                                  isVirtual || isInterfaceMember ? "true" : "false");
+                writer.WriteAttributeString("virtual", isVirtual || isInterfaceMember ? "true" : "false");
 
                 if (HasItems(methodSymbol))
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "eii", "true");
+                    writer.WriteAttributeString("eii", "true");
                 }
 
-                XmlEndElementWriter.WriteEnd(writer);
-                var methodTypeParameters = MemberInvoker.GetValue(MethodSymbolAccessor.TypeParametersProperty(), methodSymbol, null) as IEnumerable;
+                writer.WriteEndElement();
+                var methodTypeParameters = MethodSymbolAccessor.TypeParametersProperty().GetValue(methodSymbol, null) as IEnumerable;
 
                 if (methodTypeParameters != null)
                 {
                     if ((int)ReflectionUtility.GetProperty("Length", (object)methodTypeParameters) > 0)
                     {
-                        XmlElementStarter.WriteStart(writer, "templates");
+                        writer.WriteStartElement("templates");
                         WriteGenericTemplates(namingMethod, methodTypeParameters, writer, false);
-                        XmlEndElementWriter.WriteEnd(writer); // templates
+                        writer.WriteEndElement(); // templates
                     }
                 }
 
-                var methodParameters = MemberInvoker.GetValue(MethodSymbolAccessor.ParametersProperty(), methodSymbol, null) as IEnumerable;
+                var methodParameters = MethodSymbolAccessor.ParametersProperty().GetValue(methodSymbol, null) as IEnumerable;
 
                 if (methodParameters != null)
                 {
                     WriteParameters(namingMethod, methodParameters, writer);
                 }
 
-                var returnType = MemberInvoker.GetValue(MethodSymbolAccessor.ReturnTypeProperty(), methodSymbol, null);
+                var returnType = MethodSymbolAccessor.ReturnTypeProperty().GetValue(methodSymbol, null);
 
                 if (returnType != null)
                 {
-                    if ((sbyte)MemberInvoker.GetValue(TypeSymbolAccessor.SpecialTypeProperty(), returnType, null) != VoidSpecialType)
+                    if ((sbyte)TypeSymbolAccessor.SpecialTypeProperty().GetValue(returnType, null) != VoidSpecialType)
                     {
-                        XmlElementStarter.WriteStart(writer, "returns");
+                        writer.WriteStartElement("returns");
                         WriteTypeReference(writer, returnType, true);
-                        XmlEndElementWriter.WriteEnd(writer); // returns
+                        writer.WriteEndElement(); // returns
                     }
                 }
 
@@ -837,28 +828,28 @@ namespace DocumentationMaintenance
                 {
                     if (implementedMembers != null)
                     {
-                        XmlElementStarter.WriteStart(writer, "implements");
+                        writer.WriteStartElement("implements");
 
                         foreach (var implementedMember in implementedMembers)
                         {
-                            XmlElementStarter.WriteStart(writer, "member");
+                            writer.WriteStartElement("member");
                             // Every implemented member is written with an "M:" prefix, and its
                             // containing type, when known, as a referenced "T:" type.
-                            InstanceHolder0252.WriteAttribute(writer, "api", StringConcatenator.Concat("M:", BuildFullName(implementedMember)));
-                            var implementedType = MemberInvoker.GetValue(SymbolReflection.ContainingTypeProperty(), implementedMember, null);
+                            writer.WriteAttributeString("api", StringConcatenator.Concat("M:", BuildFullName(implementedMember)));
+                            var implementedType = SymbolReflection.ContainingTypeProperty().GetValue(implementedMember, null);
 
                             if (implementedType != null)
                             {
-                                XmlElementStarter.WriteStart(writer, "type");
-                                InstanceHolder0252.WriteAttribute(writer, "api", StringConcatenator.Concat("T:", BuildFullName(implementedType)));
-                                InstanceHolder0252.WriteAttribute(writer, "ref", "true");
-                                XmlEndElementWriter.WriteEnd(writer); // type
+                                writer.WriteStartElement("type");
+                                writer.WriteAttributeString("api", StringConcatenator.Concat("T:", BuildFullName(implementedType)));
+                                writer.WriteAttributeString("ref", "true");
+                                writer.WriteEndElement(); // type
                             }
 
-                            XmlEndElementWriter.WriteEnd(writer); // member
+                            writer.WriteEndElement(); // member
                         }
 
-                        XmlEndElementWriter.WriteEnd(writer); // implements
+                        writer.WriteEndElement(); // implements
                     }
                 }
 

@@ -5,6 +5,7 @@ using EnvDTE;
 using TalreLio.Core.Wrappers;
 using TalreLio.GhostDoc.Gui;
 using TalreLio.GhostDoc.Platform;
+using System.Drawing;
 namespace DocumentationMaintenance
 {
     /// <summary>
@@ -33,47 +34,47 @@ namespace DocumentationMaintenance
             captionText = TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName;
             InitializeComponent();
             // Preselects the first entry so Assign always has an item to bind.
-            InstanceHolder1364.SetSelectedIndex(lstHotkeys, 0);
+            lstHotkeys.SelectedIndex = 0;
             // Painting the dividers in the panel colour turns them into plain spacers, replacing
             // the designer's visible colour.
-            SingletonHolder0592.SetBackColor(lblButtonDivider, SingletonHolder1232.GetBackColor(ButtonPanel));
-            SingletonHolder0592.SetBackColor(lblDropdownDivider, SingletonHolder1232.GetBackColor(ButtonPanel));
-            SingletonHolder0592.SetBackColor(lblHotkeyDivider, SingletonHolder1232.GetBackColor(ButtonPanel));
-            SelfHolder001.SetVisible(btnCancel, showCancel);
+            lblButtonDivider.BackColor = SingletonHolder1232.GetBackColor(ButtonPanel);
+            lblDropdownDivider.BackColor = SingletonHolder1232.GetBackColor(ButtonPanel);
+            lblHotkeyDivider.BackColor = SingletonHolder1232.GetBackColor(ButtonPanel);
+            btnCancel.Visible = showCancel;
             // Without a Cancel button, Escape falls back to Skip.
             if (!showCancel)
             {
-                DefaultButtonSetter.SetCancelButton(this, btnSkip);
+                this.CancelButton = btnSkip;
             }
             base.ConnectToHelp("GhostDoc.chm", "Html\\Reference\\HowToAndFaq\\howToAssignAHotkey.htm", true);
         }
         private void InitializeComponent()
         {
-            lstHotkeys = SingletonHolder072.CreateComboBox();
-            btnSkip = Marker076.CreateButton();
-            lblDropdownDivider = ValueHolder09.CreateLabel();
-            btnAssign = Marker076.CreateButton();
-            btnCancel = Marker076.CreateButton();
-            lblButtonDivider = ValueHolder09.CreateLabel();
-            lblHotkey = ValueHolder09.CreateLabel();
-            lblHotkeyDivider = ValueHolder09.CreateLabel();
-            SingletonHolder1145.SuspendControlLayout(ButtonPanel);
-            SingletonHolder1145.SuspendFormLayout(this);
-            InstanceHolder96.Add(SelfHolder016.GetControls(ButtonPanel), lblHotkey);
-            InstanceHolder96.Add(SelfHolder016.GetControls(ButtonPanel), lblHotkeyDivider);
-            InstanceHolder96.Add(SelfHolder016.GetControls(ButtonPanel), lstHotkeys);
-            InstanceHolder96.Add(SelfHolder016.GetControls(ButtonPanel), lblDropdownDivider);
-            InstanceHolder96.Add(SelfHolder016.GetControls(ButtonPanel), btnAssign);
-            InstanceHolder96.Add(SelfHolder016.GetControls(ButtonPanel), btnCancel);
-            InstanceHolder96.Add(SelfHolder016.GetControls(ButtonPanel), lblButtonDivider);
-            InstanceHolder96.Add(SelfHolder016.GetControls(ButtonPanel), btnSkip);
-            Marker010.SetLocation(ButtonPanel, new System.Drawing.Point(0, 337));
-            SingletonHolder048.SetSize(ButtonPanel, new System.Drawing.Size(524, 35));
-            SingletonHolder1375.SetPadding(WorkspacePanel, new Padding(30, 20, 30, 12));
-            SingletonHolder048.SetSize(WorkspacePanel, new System.Drawing.Size(524, 298));
-            InstanceHolder0264.SetDock(lstHotkeys, DockStyle.Right);
-            Singleton137.SetDropDownStyle(lstHotkeys, ComboBoxStyle.DropDownList);
-            SingletonHolder0913.AddRange(ComboBoxItemsAccessor.GetItems(lstHotkeys), new object[]
+            lstHotkeys = new ComboBox();
+            btnSkip = new Button();
+            lblDropdownDivider = new Label();
+            btnAssign = new Button();
+            btnCancel = new Button();
+            lblButtonDivider = new Label();
+            lblHotkey = new Label();
+            lblHotkeyDivider = new Label();
+            ButtonPanel.SuspendLayout();
+            this.SuspendLayout();
+            ButtonPanel.Controls.Add(lblHotkey);
+            ButtonPanel.Controls.Add(lblHotkeyDivider);
+            ButtonPanel.Controls.Add(lstHotkeys);
+            ButtonPanel.Controls.Add(lblDropdownDivider);
+            ButtonPanel.Controls.Add(btnAssign);
+            ButtonPanel.Controls.Add(btnCancel);
+            ButtonPanel.Controls.Add(lblButtonDivider);
+            ButtonPanel.Controls.Add(btnSkip);
+            ButtonPanel.Location = new System.Drawing.Point(0, 337);
+            ButtonPanel.Size = new System.Drawing.Size(524, 35);
+            WorkspacePanel.Padding = new Padding(30, 20, 30, 12);
+            WorkspacePanel.Size = new System.Drawing.Size(524, 298);
+            lstHotkeys.Dock = DockStyle.Right;
+            lstHotkeys.DropDownStyle = ComboBoxStyle.DropDownList;
+            SingletonHolder0913.AddRange(lstHotkeys.Items, new object[]
             {
                 "Ctrl+Shift+D",
                 "Ctrl+Shift+K",
@@ -88,75 +89,75 @@ namespace DocumentationMaintenance
                 "Ctrl+Shift+5",
                 "Ctrl+Shift+6"
             });
-            Marker010.SetLocation(lstHotkeys, new System.Drawing.Point(239, 6));
-            NameSetter.SetName(lstHotkeys, "c_lstHotkeys");
-            SingletonHolder048.SetSize(lstHotkeys, new System.Drawing.Size(121, 21));
-            GlyphMarker85.SetTabIndex(lstHotkeys, 0);
-            SearchIndex.SetDialogResult(btnSkip, DialogResult.Ignore);
-            InstanceHolder0264.SetDock(btnSkip, DockStyle.Right);
-            Marker010.SetLocation(btnSkip, new System.Drawing.Point(443, 6));
-            NameSetter.SetName(btnSkip, "c_btnSkip");
-            SingletonHolder048.SetSize(btnSkip, new System.Drawing.Size(75, 23));
-            GlyphMarker85.SetTabIndex(btnSkip, 2);
-            SingletonHolder095.SetUseVisualStyleBackColor(btnSkip, true);
-            SingletonHolder1453.SetText(btnSkip, "&Skip");
-            SingletonHolder0592.SetBackColor(lblDropdownDivider, ColorFactory.FromRgb(255, 224, 192));
-            InstanceHolder0264.SetDock(lblDropdownDivider, DockStyle.Right);
-            Marker010.SetLocation(lblDropdownDivider, new System.Drawing.Point(360, 6));
-            NameSetter.SetName(lblDropdownDivider, "c_lblDropdownDivider");
-            SingletonHolder048.SetSize(lblDropdownDivider, new System.Drawing.Size(2, 23));
-            GlyphMarker85.SetTabIndex(lblDropdownDivider, 4);
-            SearchIndex.SetDialogResult(btnAssign, DialogResult.OK);
-            InstanceHolder0264.SetDock(btnAssign, DockStyle.Right);
-            Marker010.SetLocation(btnAssign, new System.Drawing.Point(362, 6));
-            NameSetter.SetName(btnAssign, "c_btnAssign");
-            SingletonHolder048.SetSize(btnAssign, new System.Drawing.Size(75, 23));
-            GlyphMarker85.SetTabIndex(btnAssign, 1);
-            SingletonHolder095.SetUseVisualStyleBackColor(btnAssign, true);
-            SingletonHolder1453.SetText(btnAssign, "&Assign");
-            SearchIndex.SetDialogResult(btnCancel, DialogResult.Abort);
-            InstanceHolder0264.SetDock(btnCancel, DockStyle.Left);
-            Marker010.SetLocation(btnCancel, new System.Drawing.Point(6, 6));
-            NameSetter.SetName(btnCancel, "c_btnCancel");
-            SingletonHolder048.SetSize(btnCancel, new System.Drawing.Size(75, 23));
-            GlyphMarker85.SetTabIndex(btnCancel, 1);
-            SingletonHolder095.SetUseVisualStyleBackColor(btnCancel, true);
-            InstanceHolder0643.AddClick(btnCancel, new EventHandler(OnCancelClick));
-            SingletonHolder1453.SetText(btnCancel, "Cancel");
-            SingletonHolder0592.SetBackColor(lblButtonDivider, ColorFactory.FromRgb(255, 224, 192));
-            InstanceHolder0264.SetDock(lblButtonDivider, DockStyle.Right);
-            Marker010.SetLocation(lblButtonDivider, new System.Drawing.Point(437, 6));
-            NameSetter.SetName(lblButtonDivider, "c_lblButtonDivider");
-            SingletonHolder048.SetSize(lblButtonDivider, new System.Drawing.Size(6, 23));
-            GlyphMarker85.SetTabIndex(lblButtonDivider, 7);
-            InstanceHolder0264.SetDock(lblHotkey, DockStyle.Right);
-            Marker010.SetLocation(lblHotkey, new System.Drawing.Point(189, 6));
-            NameSetter.SetName(lblHotkey, "c_lblHotkey");
-            SingletonHolder048.SetSize(lblHotkey, new System.Drawing.Size(48, 23));
-            GlyphMarker85.SetTabIndex(lblHotkey, 8);
-            SingletonHolder1453.SetText(lblHotkey, "Hotkey: ");
-            AlignmentSetter.SetTextAlign(lblHotkey, System.Drawing.ContentAlignment.MiddleRight);
-            SingletonHolder0592.SetBackColor(lblHotkeyDivider, ColorFactory.FromRgb(255, 224, 192));
-            InstanceHolder0264.SetDock(lblHotkeyDivider, DockStyle.Right);
-            Marker010.SetLocation(lblHotkeyDivider, new System.Drawing.Point(237, 6));
-            NameSetter.SetName(lblHotkeyDivider, "c_lblHotkeyDivider");
-            SingletonHolder048.SetSize(lblHotkeyDivider, new System.Drawing.Size(2, 23));
-            GlyphMarker85.SetTabIndex(lblHotkeyDivider, 9);
+            lstHotkeys.Location = new System.Drawing.Point(239, 6);
+            lstHotkeys.Name = "c_lstHotkeys";
+            lstHotkeys.Size = new System.Drawing.Size(121, 21);
+            lstHotkeys.TabIndex = 0;
+            btnSkip.DialogResult = DialogResult.Ignore;
+            btnSkip.Dock = DockStyle.Right;
+            btnSkip.Location = new System.Drawing.Point(443, 6);
+            btnSkip.Name = "c_btnSkip";
+            btnSkip.Size = new System.Drawing.Size(75, 23);
+            btnSkip.TabIndex = 2;
+            btnSkip.UseVisualStyleBackColor = true;
+            btnSkip.Text = "&Skip";
+            lblDropdownDivider.BackColor = Color.FromArgb(255, 224, 192);
+            lblDropdownDivider.Dock = DockStyle.Right;
+            lblDropdownDivider.Location = new System.Drawing.Point(360, 6);
+            lblDropdownDivider.Name = "c_lblDropdownDivider";
+            lblDropdownDivider.Size = new System.Drawing.Size(2, 23);
+            lblDropdownDivider.TabIndex = 4;
+            btnAssign.DialogResult = DialogResult.OK;
+            btnAssign.Dock = DockStyle.Right;
+            btnAssign.Location = new System.Drawing.Point(362, 6);
+            btnAssign.Name = "c_btnAssign";
+            btnAssign.Size = new System.Drawing.Size(75, 23);
+            btnAssign.TabIndex = 1;
+            btnAssign.UseVisualStyleBackColor = true;
+            btnAssign.Text = "&Assign";
+            btnCancel.DialogResult = DialogResult.Abort;
+            btnCancel.Dock = DockStyle.Left;
+            btnCancel.Location = new System.Drawing.Point(6, 6);
+            btnCancel.Name = "c_btnCancel";
+            btnCancel.Size = new System.Drawing.Size(75, 23);
+            btnCancel.TabIndex = 1;
+            btnCancel.UseVisualStyleBackColor = true;
+            btnCancel.Click += new EventHandler(OnCancelClick);
+            btnCancel.Text = "Cancel";
+            lblButtonDivider.BackColor = Color.FromArgb(255, 224, 192);
+            lblButtonDivider.Dock = DockStyle.Right;
+            lblButtonDivider.Location = new System.Drawing.Point(437, 6);
+            lblButtonDivider.Name = "c_lblButtonDivider";
+            lblButtonDivider.Size = new System.Drawing.Size(6, 23);
+            lblButtonDivider.TabIndex = 7;
+            lblHotkey.Dock = DockStyle.Right;
+            lblHotkey.Location = new System.Drawing.Point(189, 6);
+            lblHotkey.Name = "c_lblHotkey";
+            lblHotkey.Size = new System.Drawing.Size(48, 23);
+            lblHotkey.TabIndex = 8;
+            lblHotkey.Text = "Hotkey: ";
+            lblHotkey.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            lblHotkeyDivider.BackColor = Color.FromArgb(255, 224, 192);
+            lblHotkeyDivider.Dock = DockStyle.Right;
+            lblHotkeyDivider.Location = new System.Drawing.Point(237, 6);
+            lblHotkeyDivider.Name = "c_lblHotkeyDivider";
+            lblHotkeyDivider.Size = new System.Drawing.Size(2, 23);
+            lblHotkeyDivider.TabIndex = 9;
             SingletonHolder033.SetAcceptButton(this, btnAssign);
-            DefaultButtonSetter.SetCancelButton(this, btnCancel);
+            this.CancelButton = btnCancel;
             LockManager.SetAutoScaleBaseSize(this, new System.Drawing.Size(5, 13));
-            SingletonHolder0553.SetClientSize(this, new System.Drawing.Size(524, 372));
-            SingletonHolder0704.SetStartPosition(this, FormStartPosition.CenterParent);
-            global::AutoScrollSetter.Set(this, false);
+            this.ClientSize = new System.Drawing.Size(524, 372);
+            this.StartPosition = FormStartPosition.CenterParent;
+            this.AutoScroll = false;
             base.HeaderText = "Completing Setup...";
-            NameSetter.SetFormName(this, "AssignHotkeyDialog");
+            this.Name = "AssignHotkeyDialog";
             base.RtfResourceName = UiResources.AssignHotkeyDialog;
-            AutoScrollSetter.ResumeControlLayout(ButtonPanel, false);
-            AutoScrollSetter.ResumeFormLayout(this, false);
+            ButtonPanel.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
         private void OnCancelClick(object sender, EventArgs e)
         {
-            InstanceHolder1173.Close(this);
+            this.Close();
         }
         protected override void Dispose(bool disposing)
         {
@@ -164,7 +165,7 @@ namespace DocumentationMaintenance
             {
                 if (components != null)
                 {
-                    ObjectDisposer.Dispose(components);
+                    ((IDisposable)components).Dispose();
                 }
             }
             base.Dispose(disposing);
@@ -173,12 +174,12 @@ namespace DocumentationMaintenance
         {
             base.OnClosing(e);
             // Respects a cancel already set by the base class or other handlers.
-            if (InstanceHolder0174.GetCancel(e))
+            if (e.Cancel)
             {
                 return;
             }
             // Only Assign (OK) tries to bind. Skip and Cancel close without binding.
-            if (SelfInstanceHolder076.GetDialogResult(this) == DialogResult.OK)
+            if (this.DialogResult == DialogResult.OK)
             {
                 if (dte != null)
                 {
@@ -195,9 +196,9 @@ namespace DocumentationMaintenance
                 }
                 // Stored only when closing goes ahead, so a failure leaves SelectedHotkey
                 // unchanged.
-                if (!InstanceHolder0174.GetCancel(e))
+                if (!e.Cancel)
                 {
-                    selectedHotkey = InstanceHolder0463.ToText(ComboBoxSelectedItemGetter.GetSelectedItem(lstHotkeys));
+                    selectedHotkey = lstHotkeys.SelectedItem.ToString();
                 }
             }
         }
@@ -205,49 +206,49 @@ namespace DocumentationMaintenance
         {
             base.OnLoad(e);
             // Places the help button right after Skip in tab order.
-            base.SetHelpButtonTabIndex(SingletonHolder0910.GetTabIndex(btnSkip) + 1);
+            base.SetHelpButtonTabIndex(btnSkip.TabIndex + 1);
         }
         private void ShowMissingKeyboardScheme()
         {
-            ValueHolder21.Show(this, Marker053.Concat("The key binding could not be created automatically.", SingletonHolder1144.GetNewLine(), SingletonHolder1144.GetNewLine(), "The following page will guide you on how to continue."), captionText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show(this, Marker053.Concat("The key binding could not be created automatically.", Environment.NewLine, Environment.NewLine, "The following page will guide you on how to continue."), captionText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             // Disabling the list and Assign leaves only Skip or Cancel once the guidance page is
             // shown.
             base.RtfResourceName = UiResources.MissingCustomKeyboardScheme;
-            SingletonHolder51.SetEnabled(lstHotkeys, false);
-            SingletonHolder51.SetEnabled(btnAssign, false);
+            lstHotkeys.Enabled = false;
+            btnAssign.Enabled = false;
         }
         private void ShowUnexpectedError(Exception error)
         {
-            ValueHolder21.Show(this, SelfHolder002.Concat("Unexpected error while creating the key binding:", SingletonHolder1144.GetNewLine(), SingletonHolder0653.GetMessage(error)), captionText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show(this, SelfHolder002.Concat("Unexpected error while creating the key binding:", Environment.NewLine, error.Message), captionText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             base.RtfResourceName = UiResources.UnexpectedError;
-            SingletonHolder51.SetEnabled(lstHotkeys, false);
-            SingletonHolder51.SetEnabled(btnAssign, false);
+            lstHotkeys.Enabled = false;
+            btnAssign.Enabled = false;
         }
         private bool AssignHotkey()
         {
             Command command = null;
             try
             {
-                command = OptionGroup14.Item(DTEWrapper.GetCommands(dte), "Tools.TalreLio.GhostDoc.DocumentThis", -1);
+                command = DTEWrapper.GetCommands(dte).Item("Tools.TalreLio.GhostDoc.DocumentThis", -1);
                 string scope = null;
-                System.Collections.IEnumerator enumerator = SingletonHolder0223.GetEnumerator(DTEWrapper.GetCommands(dte));
+                System.Collections.IEnumerator enumerator = DTEWrapper.GetCommands(dte).GetEnumerator();
                 try
                 {
-                    while (InstanceHolder081.MoveNext(enumerator))
+                    while (enumerator.MoveNext())
                     {
-                        Command candidate = (Command)InstanceHolder482.GetCurrent(enumerator);
+                        Command candidate = (Command)enumerator.Current;
                         // The scope name is localized, so it is read from an existing editor
                         // binding. A binding like "Text Editor::Bkspce" yields the scope "Text
                         // Editor".
-                        if (HarborPulley.Equals2(SingletonHolder0332.GetName(candidate), "Edit.DeleteBackwards"))
+                        if (string.Equals(candidate.Name, "Edit.DeleteBackwards"))
                         {
-                            object[] bindings = (object[])SingletonHolder0944.GetBindings(candidate);
+                            object[] bindings = (object[])candidate.Bindings;
                             if (bindings.Length == 0)
                             {
-                                throw GlyphMarker108.Create(SelfHolder002.Concat("Couldn't determine the localized name for the \"Text Editor\" keyboard scope.", SingletonHolder1144.GetNewLine(), "Please report this message by sending an email to support@docs-vendor.example"));
+                                throw new ApplicationException(SelfHolder002.Concat("Couldn't determine the localized name for the \"Text Editor\" keyboard scope.", Environment.NewLine, "Please report this message by sending an email to support@docs-vendor.example"));
                             }
                             string binding = (string)bindings[0];
-                            scope = StringSlicer.Slice(binding, 0, StringIndexFinder.IndexOf2(binding, "::"));
+                            scope = StringSlicer.Slice(binding, 0, binding.IndexOf("::"));
                             break;
                         }
                     }
@@ -258,16 +259,16 @@ namespace DocumentationMaintenance
                     System.IDisposable disposable = enumerator as System.IDisposable;
                     if (disposable != null)
                     {
-                        ObjectDisposer.Dispose(disposable);
+                        ((IDisposable)disposable).Dispose();
                     }
                 }
                 // When the command or the scope is not found, nothing is bound and the method
                 // still returns true.
                 if ((object)command != null)
                 {
-                    if (!InstanceHolder025.IsNullOrEmpty(scope))
+                    if (!string.IsNullOrEmpty(scope))
                     {
-                        SingletonHolder0403.SetBindings(command, SelfHolder002.Concat(scope, "::", InstanceHolder0463.ToText(ComboBoxSelectedItemGetter.GetSelectedItem(lstHotkeys))));
+                        command.Bindings = SelfHolder002.Concat(scope, "::", lstHotkeys.SelectedItem.ToString());
                     }
                 }
             }
@@ -275,9 +276,9 @@ namespace DocumentationMaintenance
             {
                 ValueHolder07.Write("COM exception thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", new object[]
                 {
-                    SingletonHolder0653.GetMessage(ex),
-                    SingletonHolder1144.GetNewLine(),
-                    SelfInstanceHolder133.GetStackTrace(ex)
+                    ex.Message,
+                    Environment.NewLine,
+                    ex.StackTrace
                 });
                 ShowMissingKeyboardScheme();
                 return false;
@@ -286,9 +287,9 @@ namespace DocumentationMaintenance
             {
                 ValueHolder07.Write("ArgumentException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", new object[]
                 {
-                    SingletonHolder0653.GetMessage(ex),
-                    SingletonHolder1144.GetNewLine(),
-                    SelfInstanceHolder133.GetStackTrace(ex)
+                    ex.Message,
+                    Environment.NewLine,
+                    ex.StackTrace
                 });
                 ShowUnexpectedError(ex);
                 return false;
@@ -297,9 +298,9 @@ namespace DocumentationMaintenance
             {
                 ValueHolder07.Write("ApplicationException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", new object[]
                 {
-                    SingletonHolder0653.GetMessage(ex),
-                    SingletonHolder1144.GetNewLine(),
-                    SelfInstanceHolder133.GetStackTrace(ex)
+                    ex.Message,
+                    Environment.NewLine,
+                    ex.StackTrace
                 });
                 ShowUnexpectedError(ex);
                 return false;
@@ -308,10 +309,10 @@ namespace DocumentationMaintenance
             {
                 ValueHolder07.Write("\"{0}\" exception thrown in AssignHotkeyDialog: {1}{2}Stack trace: {3}", new object[]
                 {
-                    InstanceHolder1382.GetName(SingletonHolder552.GetTypeOf(ex)),
-                    SingletonHolder0653.GetMessage(ex),
-                    SingletonHolder1144.GetNewLine(),
-                    SelfInstanceHolder133.GetStackTrace(ex)
+                    ex.GetType().Name,
+                    ex.Message,
+                    Environment.NewLine,
+                    ex.StackTrace
                 });
                 ShowUnexpectedError(ex);
                 return false;

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
+using System.IO;
 
 namespace DocumentationMaintenance
 {
@@ -20,9 +21,9 @@ namespace DocumentationMaintenance
 
         public static Type SemanticModelType()
         {
-            if (GlyphMarker05.IsReferenceEqual(SemanticModelAccessor.cachedType, null))
+            if (ReferenceEquals(SemanticModelAccessor.cachedType, null))
             {
-                SemanticModelAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SemanticModel");
+                SemanticModelAccessor.cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.SemanticModel");
             }
             return SemanticModelAccessor.cachedType;
         }
@@ -33,29 +34,29 @@ namespace DocumentationMaintenance
         /// </summary>
         public static MethodInfo GetDeclarationDiagnosticsMethod()
         {
-            if (InstanceHolder0443.IsReferenceEqual(SemanticModelAccessor.getDeclarationDiagnosticsMethod, null))
+            if (ReferenceEquals(SemanticModelAccessor.getDeclarationDiagnosticsMethod, null))
             {
                 // Only public instance members are searched, so a static or non-public member of
                 // this name would not be found.
-                SemanticModelAccessor.getDeclarationDiagnosticsMethod = SingletonHolder61.GetMethod(SemanticModelAccessor.SemanticModelType(), "GetDeclarationDiagnostics", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
+                SemanticModelAccessor.getDeclarationDiagnosticsMethod = SemanticModelAccessor.SemanticModelType().GetMethod("GetDeclarationDiagnostics", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
             }
             return SemanticModelAccessor.getDeclarationDiagnosticsMethod;
         }
 
         public static PropertyInfo CompilationProperty()
         {
-            if (IronEasel.IsReferenceEqual(SemanticModelAccessor.compilationProperty, null))
+            if (ReferenceEquals(SemanticModelAccessor.compilationProperty, null))
             {
-                SemanticModelAccessor.compilationProperty = PropertyLookup.GetProperty2(SemanticModelAccessor.SemanticModelType(), "Compilation");
+                SemanticModelAccessor.compilationProperty = SemanticModelAccessor.SemanticModelType().GetProperty("Compilation");
             }
             return SemanticModelAccessor.compilationProperty;
         }
 
         public static PropertyInfo SyntaxTreeProperty()
         {
-            if (IronEasel.IsReferenceEqual(SemanticModelAccessor.syntaxTreeProperty, null))
+            if (ReferenceEquals(SemanticModelAccessor.syntaxTreeProperty, null))
             {
-                SemanticModelAccessor.syntaxTreeProperty = PropertyLookup.GetProperty2(SemanticModelAccessor.SemanticModelType(), "SyntaxTree");
+                SemanticModelAccessor.syntaxTreeProperty = SemanticModelAccessor.SemanticModelType().GetProperty("SyntaxTree");
             }
             return SemanticModelAccessor.syntaxTreeProperty;
         }
@@ -71,18 +72,18 @@ namespace DocumentationMaintenance
 
         public static Type DiagnosticType()
         {
-            if (GlyphMarker05.IsReferenceEqual(DiagnosticAccessor.cachedType, null))
+            if (ReferenceEquals(DiagnosticAccessor.cachedType, null))
             {
-                DiagnosticAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.Diagnostic");
+                DiagnosticAccessor.cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.Diagnostic");
             }
             return DiagnosticAccessor.cachedType;
         }
 
         public static MethodInfo GetMessageMethod()
         {
-            if (InstanceHolder0443.IsReferenceEqual(DiagnosticAccessor.getMessageMethod, null))
+            if (ReferenceEquals(DiagnosticAccessor.getMessageMethod, null))
             {
-                DiagnosticAccessor.getMessageMethod = SingletonHolder61.GetMethod(DiagnosticAccessor.DiagnosticType(), "GetMessage", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
+                DiagnosticAccessor.getMessageMethod = DiagnosticAccessor.DiagnosticType().GetMethod("GetMessage", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
             }
             return DiagnosticAccessor.getMessageMethod;
         }
@@ -99,27 +100,27 @@ namespace DocumentationMaintenance
 
         public static Type SyntaxTokenType()
         {
-            if (GlyphMarker05.IsReferenceEqual(SyntaxTokenAccessor.cachedType, null))
+            if (ReferenceEquals(SyntaxTokenAccessor.cachedType, null))
             {
-                SyntaxTokenAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxToken");
+                SyntaxTokenAccessor.cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.SyntaxToken");
             }
             return SyntaxTokenAccessor.cachedType;
         }
 
         public static PropertyInfo SpanProperty()
         {
-            if (IronEasel.IsReferenceEqual(SyntaxTokenAccessor.spanProperty, null))
+            if (ReferenceEquals(SyntaxTokenAccessor.spanProperty, null))
             {
-                SyntaxTokenAccessor.spanProperty = PropertyLookup.GetProperty2(SyntaxTokenAccessor.SyntaxTokenType(), "Span");
+                SyntaxTokenAccessor.spanProperty = SyntaxTokenAccessor.SyntaxTokenType().GetProperty("Span");
             }
             return SyntaxTokenAccessor.spanProperty;
         }
 
         public static PropertyInfo ValueProperty()
         {
-            if (IronEasel.IsReferenceEqual(SyntaxTokenAccessor.valueProperty, null))
+            if (ReferenceEquals(SyntaxTokenAccessor.valueProperty, null))
             {
-                SyntaxTokenAccessor.valueProperty = PropertyLookup.GetProperty2(SyntaxTokenAccessor.SyntaxTokenType(), "Value");
+                SyntaxTokenAccessor.valueProperty = SyntaxTokenAccessor.SyntaxTokenType().GetProperty("Value");
             }
             return SyntaxTokenAccessor.valueProperty;
         }
@@ -142,70 +143,70 @@ namespace DocumentationMaintenance
 
         public static Type SyntaxNodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(SyntaxNodeAccessor.cachedType, null))
+            if (ReferenceEquals(SyntaxNodeAccessor.cachedType, null))
             {
-                SyntaxNodeAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxNode");
+                SyntaxNodeAccessor.cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.SyntaxNode");
             }
             return SyntaxNodeAccessor.cachedType;
         }
 
         public static PropertyInfo SyntaxTreeProperty()
         {
-            if (IronEasel.IsReferenceEqual(SyntaxNodeAccessor.syntaxTreeProperty, null))
+            if (ReferenceEquals(SyntaxNodeAccessor.syntaxTreeProperty, null))
             {
-                SyntaxNodeAccessor.syntaxTreeProperty = PropertyLookup.GetProperty2(SyntaxNodeAccessor.SyntaxNodeType(), "SyntaxTree");
+                SyntaxNodeAccessor.syntaxTreeProperty = SyntaxNodeAccessor.SyntaxNodeType().GetProperty("SyntaxTree");
             }
             return SyntaxNodeAccessor.syntaxTreeProperty;
         }
 
         public static PropertyInfo SpanProperty()
         {
-            if (IronEasel.IsReferenceEqual(SyntaxNodeAccessor.spanProperty, null))
+            if (ReferenceEquals(SyntaxNodeAccessor.spanProperty, null))
             {
-                SyntaxNodeAccessor.spanProperty = PropertyLookup.GetProperty2(SyntaxNodeAccessor.SyntaxNodeType(), "Span");
+                SyntaxNodeAccessor.spanProperty = SyntaxNodeAccessor.SyntaxNodeType().GetProperty("Span");
             }
             return SyntaxNodeAccessor.spanProperty;
         }
 
         public static PropertyInfo ParentProperty()
         {
-            if (IronEasel.IsReferenceEqual(SyntaxNodeAccessor.parentProperty, null))
+            if (ReferenceEquals(SyntaxNodeAccessor.parentProperty, null))
             {
-                SyntaxNodeAccessor.parentProperty = PropertyLookup.GetProperty2(SyntaxNodeAccessor.SyntaxNodeType(), "Parent");
+                SyntaxNodeAccessor.parentProperty = SyntaxNodeAccessor.SyntaxNodeType().GetProperty("Parent");
             }
             return SyntaxNodeAccessor.parentProperty;
         }
 
         public static PropertyInfo RawKindProperty()
         {
-            if (IronEasel.IsReferenceEqual(SyntaxNodeAccessor.rawKindProperty, null))
+            if (ReferenceEquals(SyntaxNodeAccessor.rawKindProperty, null))
             {
-                SyntaxNodeAccessor.rawKindProperty = PropertyLookup.GetProperty2(SyntaxNodeAccessor.SyntaxNodeType(), "RawKind");
+                SyntaxNodeAccessor.rawKindProperty = SyntaxNodeAccessor.SyntaxNodeType().GetProperty("RawKind");
             }
             return SyntaxNodeAccessor.rawKindProperty;
         }
 
         public static MethodInfo GetLocationMethod()
         {
-            if (InstanceHolder0443.IsReferenceEqual(SyntaxNodeAccessor.getLocationMethod, null))
+            if (ReferenceEquals(SyntaxNodeAccessor.getLocationMethod, null))
             {
-                SyntaxNodeAccessor.getLocationMethod = SingletonHolder61.GetMethod(SyntaxNodeAccessor.SyntaxNodeType(), "GetLocation", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
+                SyntaxNodeAccessor.getLocationMethod = SyntaxNodeAccessor.SyntaxNodeType().GetMethod("GetLocation", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
             }
             return SyntaxNodeAccessor.getLocationMethod;
         }
 
         public static MethodInfo GetLeadingTriviaMethod()
         {
-            if (InstanceHolder0443.IsReferenceEqual(SyntaxNodeAccessor.getLeadingTriviaMethod, null))
+            if (ReferenceEquals(SyntaxNodeAccessor.getLeadingTriviaMethod, null))
             {
-                SyntaxNodeAccessor.getLeadingTriviaMethod = SingletonHolder61.GetMethod(SyntaxNodeAccessor.SyntaxNodeType(), "GetLeadingTrivia", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
+                SyntaxNodeAccessor.getLeadingTriviaMethod = SyntaxNodeAccessor.SyntaxNodeType().GetMethod("GetLeadingTrivia", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
             }
             return SyntaxNodeAccessor.getLeadingTriviaMethod;
         }
 
         public static MethodInfo DescendantNodesMethod()
         {
-            if (InstanceHolder0443.IsReferenceEqual(SyntaxNodeAccessor.descendantNodesMethod, null))
+            if (ReferenceEquals(SyntaxNodeAccessor.descendantNodesMethod, null))
             {
                 // DescendantNodes has several overloads with this name, so every public instance
                 // member is read and only one with exactly two parameters is stored; a single
@@ -218,9 +219,9 @@ namespace DocumentationMaintenance
                     {
                         MemberInfo memberInfo = array[i];
                         MethodInfo methodInfo = memberInfo as MethodInfo;
-                        if (!CedarFerry.IsReferenceEqual(methodInfo, null))
+                        if (!ReferenceEquals(methodInfo, null))
                         {
-                            ParameterInfo[] parameters = OptionGroup74.ReadParameters(methodInfo);
+                            ParameterInfo[] parameters = methodInfo.GetParameters();
                             // Only a two-parameter overload is kept; overloads with any other
                             // parameter count are skipped, and the first match ends the scan.
                             if (parameters != null && parameters.Length == 2)
@@ -250,36 +251,36 @@ namespace DocumentationMaintenance
 
         public static Type SyntaxTriviaType()
         {
-            if (GlyphMarker05.IsReferenceEqual(SyntaxTriviaAccessor.cachedType, null))
+            if (ReferenceEquals(SyntaxTriviaAccessor.cachedType, null))
             {
-                SyntaxTriviaAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxTrivia");
+                SyntaxTriviaAccessor.cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.SyntaxTrivia");
             }
             return SyntaxTriviaAccessor.cachedType;
         }
 
         public static PropertyInfo RawKindProperty()
         {
-            if (IronEasel.IsReferenceEqual(SyntaxTriviaAccessor.rawKindProperty, null))
+            if (ReferenceEquals(SyntaxTriviaAccessor.rawKindProperty, null))
             {
-                SyntaxTriviaAccessor.rawKindProperty = PropertyLookup.GetProperty2(SyntaxTriviaAccessor.SyntaxTriviaType(), "RawKind");
+                SyntaxTriviaAccessor.rawKindProperty = SyntaxTriviaAccessor.SyntaxTriviaType().GetProperty("RawKind");
             }
             return SyntaxTriviaAccessor.rawKindProperty;
         }
 
         public static PropertyInfo SpanProperty()
         {
-            if (IronEasel.IsReferenceEqual(SyntaxTriviaAccessor.spanProperty, null))
+            if (ReferenceEquals(SyntaxTriviaAccessor.spanProperty, null))
             {
-                SyntaxTriviaAccessor.spanProperty = PropertyLookup.GetProperty2(SyntaxTriviaAccessor.SyntaxTriviaType(), "Span");
+                SyntaxTriviaAccessor.spanProperty = SyntaxTriviaAccessor.SyntaxTriviaType().GetProperty("Span");
             }
             return SyntaxTriviaAccessor.spanProperty;
         }
 
         public static MethodInfo ToFullStringMethod()
         {
-            if (InstanceHolder0443.IsReferenceEqual(SyntaxTriviaAccessor.toFullStringMethod, null))
+            if (ReferenceEquals(SyntaxTriviaAccessor.toFullStringMethod, null))
             {
-                SyntaxTriviaAccessor.toFullStringMethod = SingletonHolder61.GetMethod(SyntaxTriviaAccessor.SyntaxTriviaType(), "ToFullString", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
+                SyntaxTriviaAccessor.toFullStringMethod = SyntaxTriviaAccessor.SyntaxTriviaType().GetMethod("ToFullString", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
             }
             return SyntaxTriviaAccessor.toFullStringMethod;
         }
@@ -298,45 +299,45 @@ namespace DocumentationMaintenance
 
         public static Type SyntaxTreeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(SyntaxTreeAccessor.cachedType, null))
+            if (ReferenceEquals(SyntaxTreeAccessor.cachedType, null))
             {
-                SyntaxTreeAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxTree");
+                SyntaxTreeAccessor.cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.SyntaxTree");
             }
             return SyntaxTreeAccessor.cachedType;
         }
 
         public static PropertyInfo FilePathProperty()
         {
-            if (IronEasel.IsReferenceEqual(SyntaxTreeAccessor.filePathProperty, null))
+            if (ReferenceEquals(SyntaxTreeAccessor.filePathProperty, null))
             {
-                SyntaxTreeAccessor.filePathProperty = PropertyLookup.GetProperty2(SyntaxTreeAccessor.SyntaxTreeType(), "FilePath");
+                SyntaxTreeAccessor.filePathProperty = SyntaxTreeAccessor.SyntaxTreeType().GetProperty("FilePath");
             }
             return SyntaxTreeAccessor.filePathProperty;
         }
 
         public static MethodInfo GetLineSpanMethod()
         {
-            if (InstanceHolder0443.IsReferenceEqual(SyntaxTreeAccessor.getLineSpanMethod, null))
+            if (ReferenceEquals(SyntaxTreeAccessor.getLineSpanMethod, null))
             {
-                SyntaxTreeAccessor.getLineSpanMethod = SingletonHolder61.GetMethod(SyntaxTreeAccessor.SyntaxTreeType(), "GetLineSpan", BindingFlags.Public | BindingFlags.Instance);
+                SyntaxTreeAccessor.getLineSpanMethod = SyntaxTreeAccessor.SyntaxTreeType().GetMethod("GetLineSpan", BindingFlags.Public | BindingFlags.Instance);
             }
             return SyntaxTreeAccessor.getLineSpanMethod;
         }
 
         public static MethodInfo GetRootMethod()
         {
-            if (InstanceHolder0443.IsReferenceEqual(SyntaxTreeAccessor.getRootMethod, null))
+            if (ReferenceEquals(SyntaxTreeAccessor.getRootMethod, null))
             {
-                SyntaxTreeAccessor.getRootMethod = SingletonHolder61.GetMethod(SyntaxTreeAccessor.SyntaxTreeType(), "GetRoot", BindingFlags.Public | BindingFlags.Instance);
+                SyntaxTreeAccessor.getRootMethod = SyntaxTreeAccessor.SyntaxTreeType().GetMethod("GetRoot", BindingFlags.Public | BindingFlags.Instance);
             }
             return SyntaxTreeAccessor.getRootMethod;
         }
 
         public static MethodInfo TryGetRootMethod()
         {
-            if (InstanceHolder0443.IsReferenceEqual(SyntaxTreeAccessor.tryGetRootMethod, null))
+            if (ReferenceEquals(SyntaxTreeAccessor.tryGetRootMethod, null))
             {
-                SyntaxTreeAccessor.tryGetRootMethod = SingletonHolder61.GetMethod(SyntaxTreeAccessor.SyntaxTreeType(), "TryGetRoot", BindingFlags.Public | BindingFlags.Instance);
+                SyntaxTreeAccessor.tryGetRootMethod = SyntaxTreeAccessor.SyntaxTreeType().GetMethod("TryGetRoot", BindingFlags.Public | BindingFlags.Instance);
             }
             return SyntaxTreeAccessor.tryGetRootMethod;
         }
@@ -353,27 +354,27 @@ namespace DocumentationMaintenance
 
         public static Type FileLinePositionSpanType()
         {
-            if (GlyphMarker05.IsReferenceEqual(FileLinePositionSpanAccessor.cachedType, null))
+            if (ReferenceEquals(FileLinePositionSpanAccessor.cachedType, null))
             {
-                FileLinePositionSpanAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.FileLinePositionSpan");
+                FileLinePositionSpanAccessor.cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.FileLinePositionSpan");
             }
             return FileLinePositionSpanAccessor.cachedType;
         }
 
         public static PropertyInfo StartLinePositionProperty()
         {
-            if (IronEasel.IsReferenceEqual(FileLinePositionSpanAccessor.startLinePositionProperty, null))
+            if (ReferenceEquals(FileLinePositionSpanAccessor.startLinePositionProperty, null))
             {
-                FileLinePositionSpanAccessor.startLinePositionProperty = PropertyLookup.GetProperty2(FileLinePositionSpanAccessor.FileLinePositionSpanType(), "StartLinePosition");
+                FileLinePositionSpanAccessor.startLinePositionProperty = FileLinePositionSpanAccessor.FileLinePositionSpanType().GetProperty("StartLinePosition");
             }
             return FileLinePositionSpanAccessor.startLinePositionProperty;
         }
 
         public static PropertyInfo EndLinePositionProperty()
         {
-            if (IronEasel.IsReferenceEqual(FileLinePositionSpanAccessor.endLinePositionProperty, null))
+            if (ReferenceEquals(FileLinePositionSpanAccessor.endLinePositionProperty, null))
             {
-                FileLinePositionSpanAccessor.endLinePositionProperty = PropertyLookup.GetProperty2(FileLinePositionSpanAccessor.FileLinePositionSpanType(), "EndLinePosition");
+                FileLinePositionSpanAccessor.endLinePositionProperty = FileLinePositionSpanAccessor.FileLinePositionSpanType().GetProperty("EndLinePosition");
             }
             return FileLinePositionSpanAccessor.endLinePositionProperty;
         }
@@ -390,27 +391,27 @@ namespace DocumentationMaintenance
 
         public static Type LinePositionType()
         {
-            if (GlyphMarker05.IsReferenceEqual(LinePositionAccessor.cachedType, null))
+            if (ReferenceEquals(LinePositionAccessor.cachedType, null))
             {
-                LinePositionAccessor.cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.Text.LinePosition");
+                LinePositionAccessor.cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.Text.LinePosition");
             }
             return LinePositionAccessor.cachedType;
         }
 
         public static PropertyInfo LineProperty()
         {
-            if (IronEasel.IsReferenceEqual(LinePositionAccessor.lineProperty, null))
+            if (ReferenceEquals(LinePositionAccessor.lineProperty, null))
             {
-                LinePositionAccessor.lineProperty = PropertyLookup.GetProperty2(LinePositionAccessor.LinePositionType(), "Line");
+                LinePositionAccessor.lineProperty = LinePositionAccessor.LinePositionType().GetProperty("Line");
             }
             return LinePositionAccessor.lineProperty;
         }
 
         public static PropertyInfo CharacterProperty()
         {
-            if (IronEasel.IsReferenceEqual(LinePositionAccessor.characterProperty, null))
+            if (ReferenceEquals(LinePositionAccessor.characterProperty, null))
             {
-                LinePositionAccessor.characterProperty = PropertyLookup.GetProperty2(LinePositionAccessor.LinePositionType(), "Character");
+                LinePositionAccessor.characterProperty = LinePositionAccessor.LinePositionType().GetProperty("Character");
             }
             return LinePositionAccessor.characterProperty;
         }
@@ -427,14 +428,14 @@ namespace DocumentationMaintenance
         {
             // A missing file leaves the field null, so every later call checks the path again and
             // writes another log entry rather than failing once.
-            if (AssemblyIsNull.IsReferenceEqual(VisualBasicAssemblyLoader.visualBasicAssembly, null))
+            if (ReferenceEquals(VisualBasicAssemblyLoader.visualBasicAssembly, null))
             {
                 // The Visual Basic library is looked for only at this fixed location under the
                 // IDE's install folder; no other folder is searched.
-                string assemblyPath = PathCombiner.Combine(FileUtilityService.IdePath, "CommonExtensions\\Microsoft\\ManagedLanguages\\VBCSharp\\LanguageServices\\Microsoft.CodeAnalysis.VisualBasic.dll");
-                if (SingletonHolder24.FileExists(assemblyPath))
+                string assemblyPath = Path.Combine(FileUtilityService.IdePath, "CommonExtensions\\Microsoft\\ManagedLanguages\\VBCSharp\\LanguageServices\\Microsoft.CodeAnalysis.VisualBasic.dll");
+                if (File.Exists(assemblyPath))
                 {
-                    VisualBasicAssemblyLoader.visualBasicAssembly = SingletonHolder0362.LoadAssembly(ValueHolder19.GetAssemblyName(assemblyPath));
+                    VisualBasicAssemblyLoader.visualBasicAssembly = Assembly.Load(AssemblyName.GetAssemblyName(assemblyPath));
                 }
                 else
                 {
@@ -458,29 +459,29 @@ namespace DocumentationMaintenance
 
         public static Type EnumBlockSyntaxType()
         {
-            if (GlyphMarker05.IsReferenceEqual(EnumBlockSyntaxAccessor.cachedType, null))
+            if (ReferenceEquals(EnumBlockSyntaxAccessor.cachedType, null))
             {
                 // Whatever VisualBasicAssembly returns is passed on unchanged, including null when
                 // the library file is missing.
-                EnumBlockSyntaxAccessor.cachedType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.EnumBlockSyntax");
+                EnumBlockSyntaxAccessor.cachedType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.EnumBlockSyntax");
             }
             return EnumBlockSyntaxAccessor.cachedType;
         }
 
         public static PropertyInfo EnumStatementProperty()
         {
-            if (IronEasel.IsReferenceEqual(EnumBlockSyntaxAccessor.enumStatementProperty, null))
+            if (ReferenceEquals(EnumBlockSyntaxAccessor.enumStatementProperty, null))
             {
-                EnumBlockSyntaxAccessor.enumStatementProperty = PropertyLookup.GetProperty2(EnumBlockSyntaxAccessor.EnumBlockSyntaxType(), "EnumStatement");
+                EnumBlockSyntaxAccessor.enumStatementProperty = EnumBlockSyntaxAccessor.EnumBlockSyntaxType().GetProperty("EnumStatement");
             }
             return EnumBlockSyntaxAccessor.enumStatementProperty;
         }
 
         public static PropertyInfo MembersProperty()
         {
-            if (IronEasel.IsReferenceEqual(EnumBlockSyntaxAccessor.membersProperty, null))
+            if (ReferenceEquals(EnumBlockSyntaxAccessor.membersProperty, null))
             {
-                EnumBlockSyntaxAccessor.membersProperty = PropertyLookup.GetProperty2(EnumBlockSyntaxAccessor.EnumBlockSyntaxType(), "Members");
+                EnumBlockSyntaxAccessor.membersProperty = EnumBlockSyntaxAccessor.EnumBlockSyntaxType().GetProperty("Members");
             }
             return EnumBlockSyntaxAccessor.membersProperty;
         }

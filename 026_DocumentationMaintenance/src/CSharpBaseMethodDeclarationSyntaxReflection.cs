@@ -22,9 +22,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.BaseMethodDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.BaseMethodDeclarationSyntax");
             }
             return nodeType;
         }
@@ -32,11 +32,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo BodyProperty()
         {
-            if (IronEasel.IsReferenceEqual(bodyProperty, null))
+            if (ReferenceEquals(bodyProperty, null))
             {
                 // Body is null for members without a block body, such as abstract, extern or
                 // expression-bodied ones, so callers must test for it.
-                bodyProperty = PropertyLookup.GetProperty2(NodeType(), "Body");
+                bodyProperty = NodeType().GetProperty("Body");
             }
             return bodyProperty;
         }
@@ -44,9 +44,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo AttributeListsProperty()
         {
-            if (IronEasel.IsReferenceEqual(attributeListsProperty, null))
+            if (ReferenceEquals(attributeListsProperty, null))
             {
-                attributeListsProperty = PropertyLookup.GetProperty2(NodeType(), "AttributeLists");
+                attributeListsProperty = NodeType().GetProperty("AttributeLists");
             }
             return attributeListsProperty;
         }
@@ -54,11 +54,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo ModifiersProperty()
         {
-            if (IronEasel.IsReferenceEqual(modifiersProperty, null))
+            if (ReferenceEquals(modifiersProperty, null))
             {
                 // Modifiers is a SyntaxTokenList struct, so reading it through reflection returns
                 // a boxed copy.
-                modifiersProperty = PropertyLookup.GetProperty2(NodeType(), "Modifiers");
+                modifiersProperty = NodeType().GetProperty("Modifiers");
             }
             return modifiersProperty;
         }

@@ -20,9 +20,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.BaseTypeDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.BaseTypeDeclarationSyntax");
             }
             return nodeType;
         }
@@ -30,11 +30,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo OpenBraceTokenProperty()
         {
-            if (IronEasel.IsReferenceEqual(openBraceTokenProperty, null))
+            if (ReferenceEquals(openBraceTokenProperty, null))
             {
                 // In incomplete source the brace can be a missing token of zero width, so its
                 // position is not always a real character.
-                openBraceTokenProperty = PropertyLookup.GetProperty2(NodeType(), "OpenBraceToken");
+                openBraceTokenProperty = NodeType().GetProperty("OpenBraceToken");
             }
             return openBraceTokenProperty;
         }
@@ -42,11 +42,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo AttributeListsProperty()
         {
-            if (IronEasel.IsReferenceEqual(attributeListsProperty, null))
+            if (ReferenceEquals(attributeListsProperty, null))
             {
                 // AttributeLists is a struct list and comes back boxed; an undecorated type gives
                 // an empty list, not null.
-                attributeListsProperty = PropertyLookup.GetProperty2(NodeType(), "AttributeLists");
+                attributeListsProperty = NodeType().GetProperty("AttributeLists");
             }
             return attributeListsProperty;
         }

@@ -18,9 +18,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.EnumDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.EnumDeclarationSyntax");
             }
             return nodeType;
         }
@@ -28,11 +28,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo MembersProperty()
         {
-            if (IronEasel.IsReferenceEqual(membersProperty, null))
+            if (ReferenceEquals(membersProperty, null))
             {
                 // Members is a separated list struct, so reading it through this PropertyInfo
                 // returns a boxed copy.
-                membersProperty = PropertyLookup.GetProperty2(NodeType(), "Members");
+                membersProperty = NodeType().GetProperty("Members");
             }
             return membersProperty;
         }

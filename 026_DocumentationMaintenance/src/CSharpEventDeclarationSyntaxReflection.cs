@@ -18,9 +18,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.EventDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.EventDeclarationSyntax");
             }
             return nodeType;
         }
@@ -28,10 +28,10 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo ModifiersProperty()
         {
-            if (IronEasel.IsReferenceEqual(modifiersProperty, null))
+            if (ReferenceEquals(modifiersProperty, null))
             {
                 // Modifiers is a token list struct and comes back boxed.
-                modifiersProperty = PropertyLookup.GetProperty2(NodeType(), "Modifiers");
+                modifiersProperty = NodeType().GetProperty("Modifiers");
             }
             return modifiersProperty;
         }

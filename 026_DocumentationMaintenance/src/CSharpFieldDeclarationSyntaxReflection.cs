@@ -15,9 +15,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.FieldDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.FieldDeclarationSyntax");
             }
             return nodeType;
         }

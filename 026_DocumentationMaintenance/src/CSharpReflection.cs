@@ -22,11 +22,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
                 // The C# syntax assembly is requested again whenever this branch runs, so the
                 // first call to each cache pays for both the assembly load and the type lookup.
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.AttributeListSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.AttributeListSyntax");
             }
 
             return nodeType;
@@ -35,12 +35,12 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Attributes()
         {
-            if (IronEasel.IsReferenceEqual(attributesProperty, null))
+            if (ReferenceEquals(attributesProperty, null))
             {
                 // NodeType() is called first so the property is always resolved against this
                 // class's own node type. The returned PropertyInfo must only be used with GetValue
                 // on instances of that type or a type derived from it.
-                attributesProperty = PropertyLookup.GetProperty2(NodeType(), "Attributes");
+                attributesProperty = NodeType().GetProperty("Attributes");
             }
 
             return attributesProperty;
@@ -61,9 +61,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.AttributeArgumentListSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.AttributeArgumentListSyntax");
             }
 
             return nodeType;
@@ -72,9 +72,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Arguments()
         {
-            if (IronEasel.IsReferenceEqual(argumentsProperty, null))
+            if (ReferenceEquals(argumentsProperty, null))
             {
-                argumentsProperty = PropertyLookup.GetProperty2(NodeType(), "Arguments");
+                argumentsProperty = NodeType().GetProperty("Arguments");
             }
 
             return argumentsProperty;
@@ -92,9 +92,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.AttributeSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.AttributeSyntax");
             }
 
             return nodeType;
@@ -103,9 +103,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Name()
         {
-            if (IronEasel.IsReferenceEqual(nameProperty, null))
+            if (ReferenceEquals(nameProperty, null))
             {
-                nameProperty = PropertyLookup.GetProperty2(NodeType(), "Name");
+                nameProperty = NodeType().GetProperty("Name");
             }
 
             return nameProperty;
@@ -118,9 +118,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo ArgumentList()
         {
-            if (IronEasel.IsReferenceEqual(argumentListProperty, null))
+            if (ReferenceEquals(argumentListProperty, null))
             {
-                argumentListProperty = PropertyLookup.GetProperty2(NodeType(), "ArgumentList");
+                argumentListProperty = NodeType().GetProperty("ArgumentList");
             }
 
             return argumentListProperty;
@@ -145,9 +145,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.BasePropertyDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.BasePropertyDeclarationSyntax");
             }
 
             return nodeType;
@@ -156,11 +156,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo AccessorList()
         {
-            if (IronEasel.IsReferenceEqual(accessorListProperty, null))
+            if (ReferenceEquals(accessorListProperty, null))
             {
                 // AccessorList is null for expression-bodied properties and indexers, which have
                 // no accessor block.
-                accessorListProperty = PropertyLookup.GetProperty2(NodeType(), "AccessorList");
+                accessorListProperty = NodeType().GetProperty("AccessorList");
             }
 
             return accessorListProperty;
@@ -169,9 +169,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo AttributeLists()
         {
-            if (IronEasel.IsReferenceEqual(attributeListsProperty, null))
+            if (ReferenceEquals(attributeListsProperty, null))
             {
-                attributeListsProperty = PropertyLookup.GetProperty2(NodeType(), "AttributeLists");
+                attributeListsProperty = NodeType().GetProperty("AttributeLists");
             }
 
             return attributeListsProperty;
@@ -180,9 +180,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Modifiers()
         {
-            if (IronEasel.IsReferenceEqual(modifiersProperty, null))
+            if (ReferenceEquals(modifiersProperty, null))
             {
-                modifiersProperty = PropertyLookup.GetProperty2(NodeType(), "Modifiers");
+                modifiersProperty = NodeType().GetProperty("Modifiers");
             }
 
             return modifiersProperty;
@@ -202,9 +202,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.BaseFieldDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.BaseFieldDeclarationSyntax");
             }
 
             return nodeType;
@@ -213,9 +213,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo AttributeLists()
         {
-            if (IronEasel.IsReferenceEqual(attributeListsProperty, null))
+            if (ReferenceEquals(attributeListsProperty, null))
             {
-                attributeListsProperty = PropertyLookup.GetProperty2(NodeType(), "AttributeLists");
+                attributeListsProperty = NodeType().GetProperty("AttributeLists");
             }
 
             return attributeListsProperty;
@@ -231,9 +231,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.DelegateDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.DelegateDeclarationSyntax");
             }
 
             return nodeType;
@@ -242,9 +242,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo AttributeLists()
         {
-            if (IronEasel.IsReferenceEqual(attributeListsProperty, null))
+            if (ReferenceEquals(attributeListsProperty, null))
             {
-                attributeListsProperty = PropertyLookup.GetProperty2(NodeType(), "AttributeLists");
+                attributeListsProperty = NodeType().GetProperty("AttributeLists");
             }
 
             return attributeListsProperty;
@@ -258,9 +258,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.ThrowStatementSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.ThrowStatementSyntax");
             }
 
             return nodeType;
@@ -280,9 +280,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.ArgumentListSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.ArgumentListSyntax");
             }
 
             return nodeType;
@@ -291,9 +291,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Arguments()
         {
-            if (IronEasel.IsReferenceEqual(argumentsProperty, null))
+            if (ReferenceEquals(argumentsProperty, null))
             {
-                argumentsProperty = PropertyLookup.GetProperty2(NodeType(), "Arguments");
+                argumentsProperty = NodeType().GetProperty("Arguments");
             }
 
             return argumentsProperty;
@@ -311,9 +311,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.ObjectCreationExpressionSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.ObjectCreationExpressionSyntax");
             }
 
             return nodeType;
@@ -322,9 +322,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Type()
         {
-            if (IronEasel.IsReferenceEqual(typeProperty, null))
+            if (ReferenceEquals(typeProperty, null))
             {
-                typeProperty = PropertyLookup.GetProperty2(NodeType(), "Type");
+                typeProperty = NodeType().GetProperty("Type");
             }
 
             return typeProperty;
@@ -337,9 +337,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo ArgumentList()
         {
-            if (IronEasel.IsReferenceEqual(argumentListProperty, null))
+            if (ReferenceEquals(argumentListProperty, null))
             {
-                argumentListProperty = PropertyLookup.GetProperty2(NodeType(), "ArgumentList");
+                argumentListProperty = NodeType().GetProperty("ArgumentList");
             }
 
             return argumentListProperty;
@@ -353,9 +353,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.InvocationExpressionSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.InvocationExpressionSyntax");
             }
 
             return nodeType;
@@ -375,9 +375,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.TypeDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.TypeDeclarationSyntax");
             }
 
             return nodeType;
@@ -386,11 +386,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Members()
         {
-            if (IronEasel.IsReferenceEqual(membersProperty, null))
+            if (ReferenceEquals(membersProperty, null))
             {
                 // Members holds the member declarations in source order, including nested type
                 // declarations.
-                membersProperty = PropertyLookup.GetProperty2(NodeType(), "Members");
+                membersProperty = NodeType().GetProperty("Members");
             }
 
             return membersProperty;
@@ -406,9 +406,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.NamespaceDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.NamespaceDeclarationSyntax");
             }
 
             return nodeType;
@@ -417,9 +417,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Name()
         {
-            if (IronEasel.IsReferenceEqual(nameProperty, null))
+            if (ReferenceEquals(nameProperty, null))
             {
-                nameProperty = PropertyLookup.GetProperty2(NodeType(), "Name");
+                nameProperty = NodeType().GetProperty("Name");
             }
 
             return nameProperty;
@@ -439,9 +439,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.AccessorListSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.AccessorListSyntax");
             }
 
             return nodeType;
@@ -450,9 +450,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Accessors()
         {
-            if (IronEasel.IsReferenceEqual(accessorsProperty, null))
+            if (ReferenceEquals(accessorsProperty, null))
             {
-                accessorsProperty = PropertyLookup.GetProperty2(NodeType(), "Accessors");
+                accessorsProperty = NodeType().GetProperty("Accessors");
             }
 
             return accessorsProperty;
@@ -466,9 +466,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.VariableDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.VariableDeclarationSyntax");
             }
 
             return nodeType;
@@ -482,9 +482,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.VariableDeclaratorSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.VariableDeclaratorSyntax");
             }
 
             return nodeType;
@@ -504,9 +504,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.AccessorDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.AccessorDeclarationSyntax");
             }
 
             return nodeType;
@@ -515,9 +515,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Body()
         {
-            if (IronEasel.IsReferenceEqual(bodyProperty, null))
+            if (ReferenceEquals(bodyProperty, null))
             {
-                bodyProperty = PropertyLookup.GetProperty2(NodeType(), "Body");
+                bodyProperty = NodeType().GetProperty("Body");
             }
 
             return bodyProperty;
@@ -531,9 +531,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.MemberDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.MemberDeclarationSyntax");
             }
 
             return nodeType;
@@ -555,9 +555,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(CSharpSyntaxAssemblyLoader.LoadCSharpAssembly(), "Microsoft.CodeAnalysis.CSharp.Syntax.EventFieldDeclarationSyntax");
+                nodeType = CSharpSyntaxAssemblyLoader.LoadCSharpAssembly().GetType("Microsoft.CodeAnalysis.CSharp.Syntax.EventFieldDeclarationSyntax");
             }
 
             return nodeType;
@@ -566,12 +566,12 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Declaration()
         {
-            if (IronEasel.IsReferenceEqual(declarationProperty, null))
+            if (ReferenceEquals(declarationProperty, null))
             {
                 // Declaration is a variable declaration node, so its contents match
                 // VariableDeclarationCache and VariableDeclaratorCache rather than a member
                 // declaration.
-                declarationProperty = PropertyLookup.GetProperty2(NodeType(), "Declaration");
+                declarationProperty = NodeType().GetProperty("Declaration");
             }
 
             return declarationProperty;
@@ -580,9 +580,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static PropertyInfo Modifiers()
         {
-            if (IronEasel.IsReferenceEqual(modifiersProperty, null))
+            if (ReferenceEquals(modifiersProperty, null))
             {
-                modifiersProperty = PropertyLookup.GetProperty2(NodeType(), "Modifiers");
+                modifiersProperty = NodeType().GetProperty("Modifiers");
             }
 
             return modifiersProperty;

@@ -1,3 +1,4 @@
+using System.IO;
 namespace DocumentationMaintenance
 {
     using System.Reflection;
@@ -11,14 +12,14 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Assembly LoadCSharpAssembly()
         {
-            if (AssemblyIsNull.IsReferenceEqual(cSharpAssembly, null))
+            if (ReferenceEquals(cSharpAssembly, null))
             {
                 // Loads the copy shipped inside the environment, so the syntax types match those
                 // the editor itself produces.
-                string assemblyPath = PathCombiner.Combine(TalreLio.Core.Services.FileUtilityService.IdePath, "CommonExtensions\\Microsoft\\ManagedLanguages\\VBCSharp\\LanguageServices\\Microsoft.CodeAnalysis.CSharp.dll");
-                if (SingletonHolder24.Exists(assemblyPath))
+                string assemblyPath = Path.Combine(TalreLio.Core.Services.FileUtilityService.IdePath, "CommonExtensions\\Microsoft\\ManagedLanguages\\VBCSharp\\LanguageServices\\Microsoft.CodeAnalysis.CSharp.dll");
+                if (File.Exists(assemblyPath))
                 {
-                    cSharpAssembly = SingletonHolder0362.LoadAssembly(ValueHolder19.GetAssemblyName(assemblyPath));
+                    cSharpAssembly = Assembly.Load(AssemblyName.GetAssemblyName(assemblyPath));
                 }
                 else
                 {

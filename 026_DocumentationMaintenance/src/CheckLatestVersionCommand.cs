@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 namespace DocumentationMaintenance
 {
     using System;
@@ -52,7 +53,7 @@ namespace DocumentationMaintenance
         /// <param name="saveLastUpdateDate">Whether the date of this check should be stored.</param>
         public void CheckForUpdates(_DTE application, bool saveLastUpdateDate)
         {
-            Singleton103.Invoke();
+            Application.DoEvents();
 
             IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             IHandledExceptionService eventService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));

@@ -9,6 +9,7 @@ using ManagedVs = TalreLio.CodeObjectModel.Reflection;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc;
 using TalreLio.Core.Services;
+using TalreLio.Core.ExceptionHandling;
 
 namespace DocumentationMaintenance
 {
@@ -79,7 +80,7 @@ namespace DocumentationMaintenance
       }
       catch ( Exception ex )
       {
-        SingletonHolder1184.LogError( "CodeType #ctor->existing comments: ", ex );
+        UnhandledExceptionManager.LogExceptionHandler("CodeType #ctor->existing comments: ", ex);
       }
 
       // lineIndex holds the type's modifiers as an int.

@@ -29,20 +29,20 @@ namespace DocumentationMaintenance
                 UnhandledExceptionManager.LogHandler("GetUpdatedXML htmlDocument != null");
 
                 StringBuilder sb = new StringBuilder();
-                IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
+                IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
                 // The wrap settings are read once, so every section is wrapped with the same line
                 // mode and character limit.
                 bool keepSingleLine = InstanceHolder119.GetChecked(KeepSingleLineCheckBox);
-                int singleLineChars = SingletonHolder1192.ToInt32(DecimalReader.GetValue(SingleLineCharsUpDown));
+                int singleLineChars = Convert.ToInt32(SingleLineCharsUpDown.Value);
                 // One builder is reused for every section. Each section has to clear it after
                 // writing, or its text would carry into the next section.
-                StringBuilder text = GlyphMarker94.CreateBuilder(ApplyRegexRules(GetElementText(htmlDocument, "div_summary")) ?? string.Empty);
+                StringBuilder text = new StringBuilder(ApplyRegexRules(GetElementText(htmlDocument, "div_summary")) ?? string.Empty);
                 AppendCodeBlocks(htmlDocument, "div_summary", source, noteTag, text);
                 // The summary element is always written, even when both its text and its code
                 // blocks are empty.
-                AppendWrappedText("<summary>", "</summary>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
-                Holder1042.Append2(sb, SingletonHolder1144.GetNewLine());
-                Singleton027.Clear(text);
+                AppendWrappedText("<summary>", "</summary>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                sb.Append(Environment.NewLine);
+                text.Clear();
                 List<System.Tuple<string, string>> typeParams = GetNamedDivPairs(htmlDocument, "div", "div_typeparam", "typeparamname");
                 if (typeParams != null && GlyphMarker30.GetCount(typeParams) > 0)
                 {
@@ -51,14 +51,14 @@ namespace DocumentationMaintenance
                     {
                         // An empty description still writes the element, leaving it with an empty
                         // body.
-                        if (!InstanceHolder025.IsNullOrEmpty(TupleFirst.Get(typeParam)))
+                        if (!string.IsNullOrEmpty(TupleFirst.Get(typeParam)))
                         {
-                            Holder1042.Append2(text, ApplyRegexRules(TupleFirst.Get(typeParam)));
+                            text.Append(ApplyRegexRules(TupleFirst.Get(typeParam)));
                         }
 
-                        AppendWrappedText(SelfHolder002.Concat("<typeparam name=\"", StaticHolder17.Get(typeParam), "\">"),"</typeparam>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
-                        Holder1042.Append2(sb, SingletonHolder1144.GetNewLine());
-                        Singleton027.Clear(text);
+                        AppendWrappedText(SelfHolder002.Concat("<typeparam name=\"", StaticHolder17.Get(typeParam), "\">"),"</typeparam>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                        sb.Append(Environment.NewLine);
+                        text.Clear();
                     }
                 }
 
@@ -67,36 +67,36 @@ namespace DocumentationMaintenance
                 {
                     foreach (System.Tuple<string, string> parameter in parameters)
                     {
-                        if (!InstanceHolder025.IsNullOrEmpty(TupleFirst.Get(parameter)))
+                        if (!string.IsNullOrEmpty(TupleFirst.Get(parameter)))
                         {
-                            Holder1042.Append2(text, ApplyRegexRules(TupleFirst.Get(parameter)));
+                            text.Append(ApplyRegexRules(TupleFirst.Get(parameter)));
                         }
 
-                        AppendWrappedText(SelfHolder002.Concat("<param name=\"", StaticHolder17.Get(parameter), "\">"),"</param>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
-                        Singleton027.Clear(text);
-                        Holder1042.Append2(sb, SingletonHolder1144.GetNewLine());
+                        AppendWrappedText(SelfHolder002.Concat("<param name=\"", StaticHolder17.Get(parameter), "\">"),"</param>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                        text.Clear();
+                        sb.Append(Environment.NewLine);
                     }
                 }
 
-                Holder1042.Append2(text, ApplyRegexRules(GetElementText(htmlDocument, "div_returns")) ?? string.Empty);
+                text.Append(ApplyRegexRules(GetElementText(htmlDocument, "div_returns")) ?? string.Empty);
                 // Returns, value and remarks are written only when their text is non-empty. Their
                 // code blocks are appended after the check, so code blocks alone never make these
                 // sections appear.
-                if (SingletonHolder0373.GetLength(text) > 0)
+                if (text.Length > 0)
                 {
                     AppendCodeBlocks(htmlDocument, "div_returns", source, noteTag, text);
-                    AppendWrappedText("<returns>","</returns>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
-                    Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
-                    Singleton027.Clear(text);
+                    AppendWrappedText("<returns>","</returns>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                    sb.Append(Environment.NewLine);
+                    text.Clear();
                 }
 
-                Holder1042.Append2(text, ApplyRegexRules(GetElementText(htmlDocument, "div_value")) ?? string.Empty);
-                if (SingletonHolder0373.GetLength(text) > 0)
+                text.Append(ApplyRegexRules(GetElementText(htmlDocument, "div_value")) ?? string.Empty);
+                if (text.Length > 0)
                 {
                     AppendCodeBlocks(htmlDocument, "div_value", source, noteTag, text);
-                    AppendWrappedText("<value>","</value>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
-                    Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
-                    Singleton027.Clear(text);
+                    AppendWrappedText("<value>","</value>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                    sb.Append(Environment.NewLine);
+                    text.Clear();
                 }
 
                 List<string> permissionRefs = GetNamedDivValues(htmlDocument, "div", "div_permission_ref");
@@ -109,12 +109,12 @@ namespace DocumentationMaintenance
                     {
                         string description = InstanceHolder1303.GetAt(permissions, index);
                         string referenceName = InstanceHolder1303.GetAt(permissionRefs, index);
-                        Holder1042.Append2(text, ApplyRegexRules(description) ?? string.Empty);
+                        text.Append(ApplyRegexRules(description) ?? string.Empty);
                         // A missing cref name gives an empty cref attribute rather than skipping
                         // the element.
-                        AppendWrappedText(SelfHolder002.Concat("<permission cref=\"", referenceName ?? string.Empty, "\">"),"</permission>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
-                        Singleton027.Clear(text);
-                        Holder1042.Append2(sb, SingletonHolder1144.GetNewLine());
+                        AppendWrappedText(SelfHolder002.Concat("<permission cref=\"", referenceName ?? string.Empty, "\">"),"</permission>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                        text.Clear();
+                        sb.Append(Environment.NewLine);
                     }
                 }
 
@@ -128,41 +128,41 @@ namespace DocumentationMaintenance
                     {
                         string description = InstanceHolder1303.GetAt(exceptions, index);
                         string referenceName = InstanceHolder1303.GetAt(exceptionRefs, index);
-                        Holder1042.Append2(text, ApplyRegexRules(description) ?? string.Empty);
-                        AppendWrappedText(SelfHolder002.Concat("<exception cref=\"", referenceName ?? string.Empty, "\">"),"</exception>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
-                        Singleton027.Clear(text);
-                        Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
+                        text.Append(ApplyRegexRules(description) ?? string.Empty);
+                        AppendWrappedText(SelfHolder002.Concat("<exception cref=\"", referenceName ?? string.Empty, "\">"),"</exception>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                        text.Clear();
+                        sb.Append(Environment.NewLine);
                     }
                 }
 
-                Holder1042.Append2(text, ApplyRegexRules(GetElementText(htmlDocument, "div_remarks")) ?? string.Empty);
-                if (SingletonHolder0373.GetLength(text) > 0)
+                text.Append(ApplyRegexRules(GetElementText(htmlDocument, "div_remarks")) ?? string.Empty);
+                if (text.Length > 0)
                 {
                     AppendCodeBlocks(htmlDocument, "div_remarks", source, noteTag, text);
-                    AppendWrappedText("<remarks>","</remarks>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
-                    Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
-                    Singleton027.Clear(text);
+                    AppendWrappedText("<remarks>","</remarks>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                    sb.Append(Environment.NewLine);
+                    text.Clear();
                 }
 
-                Holder1042.Append2(text, ApplyRegexRules(GetElementText(htmlDocument, "div_example")) ?? string.Empty);
+                text.Append(ApplyRegexRules(GetElementText(htmlDocument, "div_example")) ?? string.Empty);
                 // Here code blocks are appended before the length check, unlike returns, value and
                 // remarks. An example made only of code blocks is still written.
                 AppendCodeBlocks(htmlDocument, "div_example", source, noteTag, text);
-                if (SingletonHolder0373.GetLength(text) > 0)
+                if (text.Length > 0)
                 {
-                    AppendWrappedText("<example>","</example>", sb, InstanceHolder0463.ToText(text), keepSingleLine, singleLineChars);
-                    Holder1042.Append2(sb,SingletonHolder1144.GetNewLine());
-                    Singleton027.Clear(text);
+                    AppendWrappedText("<example>","</example>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                    sb.Append(Environment.NewLine);
+                    text.Clear();
                 }
 
                 // The source reference comes last, with no newline after it. It is only added when
                 // set to a non-empty value.
-                if (!InstanceHolder025.IsNullOrEmpty(SourceFileUrl))
+                if (!string.IsNullOrEmpty(SourceFileUrl))
                 {
-                    Holder1042.Append2(sb,SourceFileUrl);
+                    sb.Append(SourceFileUrl);
                 }
 
-                return InstanceHolder0463.ToText(sb);
+                return sb.ToString();
             }
             return string.Empty;
         }

@@ -190,7 +190,7 @@ namespace DocumentationMaintenance
 							RuleConfigurationFile configurationFile = ((VsPackage)packageService.Package).RuleConfigurationFile;
 							if (configurationFile != null)
 							{
-								ruleConfiguration = ResponseEnvelopeWrapper.Load(configurationFile);
+								ruleConfiguration = configurationFile.Configuration;
 							}
 						}
 					}

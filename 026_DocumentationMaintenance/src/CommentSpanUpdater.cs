@@ -10,6 +10,8 @@ using EnvDTE;
 using TalreLio.Core.Services;
 using Microsoft.VisualStudio.Text.Formatting;
 using Microsoft.VisualStudio.Text;
+using System.Globalization;
+using System.IO;
 using Constants = TalreLio.Core.Constants;
 
 namespace DocumentationMaintenance
@@ -107,7 +109,7 @@ namespace DocumentationMaintenance
                     _commentSpan
                       = new SnapshotSpan(_commentSpan.Start, TextViewUtilities.GetNextLineStart(_commentSpan.End));
                 }
-                SingletonHolder044.Invoke(PlaylistIndex.Invoke(textView), InstanceHolder0022.Invoke(ref _commentSpan));
+                textView.TextBuffer.Delete(_commentSpan.Span);
             }
         }
 
@@ -119,7 +121,7 @@ namespace DocumentationMaintenance
         {
             IAmbienceAddInService ambienceService
               = (IAmbienceAddInService)
-                ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
+                ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
             if (ambienceService != null)
             {
                 TextDocument textDocument = ambienceService.GetTextDocument(_projectFile);
@@ -130,15 +132,15 @@ namespace DocumentationMaintenance
                     EditPoint referencePoint = null;
                     try
                     {
-                        startPoint = EditPointFactory.Invoke(textDocument, null);
-                        endPoint = EditPointFactory.Invoke(textDocument, null);
-                        referencePoint = EditPointFactory.Invoke(textDocument, null);
-                        GlyphMarker97.Invoke(referencePoint);
-                        InstanceHolder1153.Invoke(startPoint, line, column);
-                        InstanceHolder1153.Invoke(endPoint, line, column);
-                        if (InstanceHolder025.Invoke(SingletonHolder005.Invoke(Marker038.Invoke(startPoint, endPoint))))
+                        startPoint = textDocument.CreateEditPoint(null);
+                        endPoint = textDocument.CreateEditPoint(null);
+                        referencePoint = textDocument.CreateEditPoint(null);
+                        referencePoint.EndOfDocument();
+                        startPoint.MoveToLineAndOffset(line, column);
+                        endPoint.MoveToLineAndOffset(line, column);
+                        if (string.IsNullOrEmpty(SingletonHolder005.Invoke(startPoint.GetText(endPoint))))
                         {
-                            if (SelfHolder105.Invoke(endPoint) < SelfHolder105.Invoke(referencePoint))
+                            if (endPoint.Line < referencePoint.Line)
                             {
                                 // EnvDTE lines and columns are 1-based, so column 1 is the line
                                 // start.
@@ -172,7 +174,7 @@ namespace DocumentationMaintenance
         {
             IAmbienceAddInService ambienceService
               = (IAmbienceAddInService)
-                ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
+                ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
             if (ambienceService != null)
             {
                 TextDocument textDocument = ambienceService.GetTextDocument(_projectFile);
@@ -182,23 +184,23 @@ namespace DocumentationMaintenance
                     EditPoint endPoint = null;
                     try
                     {
-                        startPoint = EditPointFactory.Invoke(textDocument, null);
-                        endPoint = EditPointFactory.Invoke(textDocument, null);
-                        InstanceHolder1153.Invoke(startPoint, region.StartLine, 1);
-                        EditPointMover.Invoke(endPoint, startPoint);
+                        startPoint = textDocument.CreateEditPoint(null);
+                        endPoint = textDocument.CreateEditPoint(null);
+                        startPoint.MoveToLineAndOffset(region.StartLine, 1);
+                        endPoint.MoveToPoint(startPoint);
                         SingletonHolder42.Invoke(endPoint);
-                        string lineText = Marker038.Invoke(startPoint, endPoint);
+                        string lineText = startPoint.GetText(endPoint);
                         // Each tab counts as one character here, not as the tab size. Example:
                         // four spaces give StartColumn 4, and StartOffset is the line start offset
                         // plus 4.
-                        int startColumn = LumenMarker.GetLength(GetLeadingWhitespace(lineText));
+                        int startColumn = GetLeadingWhitespace(lineText).Length;
                         region.StartColumn = startColumn;
-                        region.StartOffset = IronMarker.Invoke(startPoint)
+                        region.StartOffset = startPoint.AbsoluteCharOffset
                           + startColumn;
-                        InstanceHolder1153.Invoke(endPoint, region.EndLine, 1);
+                        endPoint.MoveToLineAndOffset(region.EndLine, 1);
                         SingletonHolder42.Invoke(endPoint);
-                        region.EndColumn = ColumnProvider.Invoke(endPoint);
-                        region.EndOffset = IronMarker.Invoke(endPoint);
+                        region.EndColumn = endPoint.LineCharOffset;
+                        region.EndOffset = endPoint.AbsoluteCharOffset;
                     }
                     catch (Exception exceptionX)
                     {
@@ -221,8 +223,8 @@ namespace DocumentationMaintenance
         private string GetLeadingWhitespace(string text)
         {
             int index = 0;
-            while (index < LumenMarker.GetLength(text) && IsWhitespace(
-                CharAtReader.Invoke(text, index)))
+            while (index < text.Length && IsWhitespace(
+                text[index]))
             {
                 index++;
             }
@@ -237,16 +239,15 @@ namespace DocumentationMaintenance
         {
             int tabSize = DefaultTabSize;
             string language = "AllLanguages";
-            string extension = InstanceHolder0394.ToLower(
-                GlyphMarker43.GetExtension(_projectFile.FullName), CultureInfoProvider.Invoke());
+            string extension = Path.GetExtension(_projectFile.FullName).ToLower(CultureInfo.CurrentCulture);
             switch (extension)
             {
                 case ".js":
-                    if (HarborPulley.Equals2(Constants.Version, "9.0"))
+                    if (string.Equals(Constants.Version, "9.0"))
                     {
                         language = "HTML";
                     }
-                    else if (HarborPulley.Equals2(Constants.Version, "10.0"))
+                    else if (string.Equals(Constants.Version, "10.0"))
                     {
                         language = "JScript";
                     }
@@ -269,7 +270,7 @@ namespace DocumentationMaintenance
             }
             IAmbienceAddInService ambienceService
               = (IAmbienceAddInService)
-                ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
+                ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
             if (ambienceService != null)
             {
                 tabSize = ambienceService.GetTabSize(DefaultTabSize, language);
@@ -302,13 +303,13 @@ namespace DocumentationMaintenance
         {
             try
             {
-                IParserService parserService = (IParserService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IParserService).TypeHandle));
+                IParserService parserService = (IParserService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
                 UnhandledExceptionManager.IsLogToOutputWindow = true;
                 parserService.ParseFile(projectFile);
             }
             catch (ParserException parserException)
             {
-                IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
+                IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
                 handledExceptionService.HandledExceptionHandler(parserException);
             }
         }

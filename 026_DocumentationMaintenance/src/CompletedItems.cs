@@ -1,5 +1,10 @@
 using System.Collections.Generic;
 using TalreLio.CodeObjectModel.Reflection;
+using System;
+using EnvDTE;
+using System.Reflection;
+using TalreLio.GhostDoc;
+using TalreLio.LorvoLor;
 
 namespace DocumentationMaintenance
 {
@@ -50,25 +55,25 @@ namespace DocumentationMaintenance
             }
         }
 
-        public DelegateAdapter(ProjectFileContext a, EnvDTE.CodeDelegate cd, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, cd, cl, SingletonHolder1045.GetAccess(cd), OptionGroup140.GetDocComment(cd), Holder138.GetFullName(cd), preserveWhitespace, conditionalCompilation)
+        public DelegateAdapter(ProjectFileContext a, EnvDTE.CodeDelegate cd, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, cd, cl, cd.Access, cd.DocComment, cd.FullName, preserveWhitespace, conditionalCompilation)
         {
-            EnvDTE.CodeElements cpc = PortBinder.GetParameters(cd);
-            this.parameters = new TalreLio.GhostDoc.ParameterRuleArgs[SingletonHolder0294.GetCount(cpc)];
-            for (int j = 0; j < SingletonHolder0294.GetCount(cpc); ++j)
+            EnvDTE.CodeElements cpc = cd.Parameters;
+            this.parameters = new TalreLio.GhostDoc.ParameterRuleArgs[cpc.Count];
+            for (int j = 0; j < cpc.Count; ++j)
             {
                 // EnvDTE collections are 1-based, so item j + 1 fills array slot j.
-                EnvDTE.CodeParameter cp = (EnvDTE.CodeParameter) SelfHolder022.GetItem(cpc, j + 1);
+                EnvDTE.CodeParameter cp = (EnvDTE.CodeParameter) cpc.Item(j + 1);
 
                 string type = CodeDomHelper.GetTypeName(ParameterNameReader.GetTypeRef(cp));
 
-                string name = Singleton053.GetName(cp);
+                string name = cp.Name;
                 this.parameters[j] = new TalreLio.GhostDoc.ParameterRuleArgs(Rules(), type, CodeDomHelper.IsNullableType(ParameterNameReader.GetTypeRef(cp)), name, CodeDomHelper.GetParameterModifiers(cp, cl), cl);
             }
 
             this.typeParameterNames = CodeDomHelper.GetGenericParameters(cd, cl);
 
-            this.m_returnType = CodeDomHelper.GetTypeName(HarborBeacon.GetTypeRef(cd));
-            this.m_returnTypeNullable = CodeDomHelper.IsNullableType(HarborBeacon.GetTypeRef(cd));
+            this.m_returnType = CodeDomHelper.GetTypeName(cd.Type);
+            this.m_returnTypeNullable = CodeDomHelper.IsNullableType(cd.Type);
         }
 
         public DelegateAdapter(ProjectFileContext a, object obj, object cc, TalreLio.GhostDoc.CodeLanguage tpc, bool isVb) : base(a, obj, cc, tpc, isVb)
@@ -78,21 +83,21 @@ namespace DocumentationMaintenance
                 ApiTopicWriter natToDomConverter = (ApiTopicWriter) TalreLio.Core.Services.ServiceManager.Services.GetService(typeof (ApiTopicWriter));
                 // Only a named type fills the fields. For any other element, GetParameters and
                 // GetReturnType return null, not an empty array.
-                if (InstanceHolder0763.IsTypeOf(NamedTypeReflection.NamedTypeType(), SingletonHolder0193.GetObjectType(codeElement)))
+                if (NamedTypeReflection.NamedTypeType().IsAssignableFrom(codeElement.GetType()))
                 {
-                    this.typeParameterNames = natToDomConverter.ToStringArray(MemberInvoker.GetValue(NamedTypeReflection.TypeParametersProperty(), codeElement, null));
+                    this.typeParameterNames = natToDomConverter.ToStringArray(NamedTypeReflection.TypeParametersProperty().GetValue(codeElement, null));
 
-                    object method = MemberInvoker.GetValue(NamedTypeReflection.DelegateInvokeMethodProperty(), codeElement, null);
+                    object method = NamedTypeReflection.DelegateInvokeMethodProperty().GetValue(codeElement, null);
                     if (method != null)
                     {
-                        object returntype = MemberInvoker.GetValue(MethodSymbolAccessor.ReturnTypeProperty(), method, null);
+                        object returntype = MethodSymbolAccessor.ReturnTypeProperty().GetValue(method, null);
                         if (returntype != null)
                         {
-                            this.m_returnType = InstanceHolder0463.ToText(returntype);
+                            this.m_returnType = returntype.ToString();
                             this.m_returnTypeNullable = natToDomConverter.IsNullableType(returntype);
                         }
 
-                        System.Collections.IEnumerable parameters = MemberInvoker.GetValue(MethodSymbolAccessor.ParametersProperty(), method, null) as System.Collections.IEnumerable;
+                        System.Collections.IEnumerable parameters = MethodSymbolAccessor.ParametersProperty().GetValue(method, null) as System.Collections.IEnumerable;
                         if (parameters != null)
                         {
                             // The array is sized from the reflected Length property, so the
@@ -109,10 +114,10 @@ namespace DocumentationMaintenance
                                 // symbol name goes in as the parameter name and prefix carries the
                                 // trimmed type name. This keeps the argument order of the other
                                 // two constructors.
-                                string parameterType = (string) MemberInvoker.GetValue(SymbolReflection.NameProperty(), param, null);
+                                string parameterType = (string) SymbolReflection.NameProperty().GetValue(param, null);
                                 string prefix = string.Empty;
 
-                                object paramReturnType = MemberInvoker.GetValue(ParameterSymbolReflection.GetSymbolType(), param, null);
+                                object paramReturnType = ParameterSymbolReflection.GetSymbolType().GetValue(param, null);
                                 if (paramReturnType != null)
                                 {
                                     // Stays empty when the parameter symbol has no type.
@@ -143,7 +148,7 @@ namespace DocumentationMaintenance
         {
             // Non-blank separator text takes precedence over every rule, exclusion and existing
             // tag check below.
-            if (!InstanceHolder025.IsBlank(ContentSeparator()))
+            if (!string.IsNullOrEmpty(ContentSeparator()))
             {
                 return ContentSeparator();
             }
@@ -153,13 +158,13 @@ namespace DocumentationMaintenance
                 return null;
             }
 
-            TalreLio.LorvoLor.DelegateRuleArgs r = SingletonHolder056.Create(Rules(), lineIndex, this.m_returnType, this.m_returnTypeNullable, sourceText, this.typeParameterNames, this.parameters, generatedComment, language2);
+            TalreLio.LorvoLor.DelegateRuleArgs r = new DelegateRuleArgs(Rules(), lineIndex, this.m_returnType, this.m_returnTypeNullable, sourceText, this.typeParameterNames, this.parameters, generatedComment, language2);
             // The rule lookup comes before the exclude and inheritdoc checks. A missing default
             // rule therefore throws even for elements that would be skipped.
-            TalreLio.GhostDoc.DelegateRule rule = Holder118.GetRule(SingletonHolder1262.GetDelegateRules(Rules()), r);
+            TalreLio.GhostDoc.DelegateRule rule = Rules().DelegateRules.FindMatchingRule(r);
             if (rule == null)
             {
-                throw Singleton089.Create("No default rule for delegate found.");
+                throw new Exception("No default rule for delegate found.");
             }
 
             // An existing exclude or inheritdoc tag in the generated comment suppresses any new
@@ -173,7 +178,7 @@ namespace DocumentationMaintenance
             // alone.
             if (IsExcluded())
             {
-                if (!InstanceHolder0284.UsesSpecificRuleOnly(rule))
+                if (!rule.Enabled)
                 {
                     return null;
                 }
@@ -233,7 +238,7 @@ namespace DocumentationMaintenance
             {
                 // Here owner2 must be an EnvDTE.CodeDelegate, or the cast throws
                 // InvalidCastException.
-                CommentToggler.ToggleCommentAt(ts, true, OptionGroup80.GetEndPoint((EnvDTE.CodeDelegate) this.owner2, EnvDTE.vsCMPart.vsCMPartHeader));
+                CommentToggler.ToggleCommentAt(ts, true, ((EnvDTE.CodeDelegate) this.owner2).GetEndPoint(EnvDTE.vsCMPart.vsCMPartHeader));
             }
         }
         
@@ -258,7 +263,7 @@ namespace DocumentationMaintenance
         {
         }
 
-        public EnumAdapter(ProjectFileContext a, EnvDTE.CodeEnum ce, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, ce, cl, InstanceHolder69.GetAccess(ce), InstanceHolder1184.GetDocComment(ce), GlyphMarker18.GetFullName(ce), preserveWhitespace, conditionalCompilation)
+        public EnumAdapter(ProjectFileContext a, EnvDTE.CodeEnum ce, TalreLio.GhostDoc.CodeLanguage cl, bool preserveWhitespace, bool conditionalCompilation) : base(a, ce, cl, ce.Access, ce.DocComment, ce.FullName, preserveWhitespace, conditionalCompilation)
         {
         }
 
@@ -272,7 +277,7 @@ namespace DocumentationMaintenance
         {
             // Non-blank separator text takes precedence over every rule, exclusion and existing
             // tag check below.
-            if (!InstanceHolder025.IsBlank(ContentSeparator()))
+            if (!string.IsNullOrEmpty(ContentSeparator()))
             {
                 return ContentSeparator();
             }
@@ -282,13 +287,13 @@ namespace DocumentationMaintenance
                 return null;
             }
 
-            TalreLio.LorvoLor.EnumRuleArgs r = DefaultHolder15.Create(Rules(), lineIndex, sourceText, generatedComment, language2);
+            TalreLio.LorvoLor.EnumRuleArgs r = new EnumRuleArgs(Rules(), lineIndex, sourceText, generatedComment, language2);
             // The rule lookup comes before the exclude and inheritdoc checks, so a missing default
             // rule throws even for skipped enums.
-            TalreLio.GhostDoc.EnumRule rule = GlyphMarker37.GetRule(Marker047.GetEnumRules(Rules()), r);
+            TalreLio.GhostDoc.EnumRule rule = Rules().EnumRules.FindMatchingRule(r);
             if (rule == null)
             {
-                throw Singleton089.Create(@"No default rule for enum found.");
+                throw new Exception(@"No default rule for enum found.");
             }
 
             if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment))
@@ -300,7 +305,7 @@ namespace DocumentationMaintenance
             // alone.
             if (IsExcluded())
             {
-                if (!InstanceHolder0284.UsesSpecificRuleOnly(rule))
+                if (!rule.Enabled)
                 {
                     return null;
                 }
@@ -353,7 +358,7 @@ namespace DocumentationMaintenance
             else
             {
                 // Here owner2 must be an EnvDTE.CodeEnum, or the cast throws InvalidCastException.
-                CommentToggler.ToggleCommentAt(ts, true, SelfHolder008.GetEndPoint((EnvDTE.CodeEnum) this.owner2, EnvDTE.vsCMPart.vsCMPartHeader));
+                CommentToggler.ToggleCommentAt(ts, true, ((EnvDTE.CodeEnum) this.owner2).GetEndPoint(EnvDTE.vsCMPart.vsCMPartHeader));
             }
         }
     }

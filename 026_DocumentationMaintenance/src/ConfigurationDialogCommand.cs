@@ -105,7 +105,7 @@ namespace DocumentationMaintenance
                                 {
                                     // Only OK writes the edited rules back and saves the file; any
                                     // other result saves nothing.
-                                    SelfInstanceHolder009.Apply(ruleFile, new RuleConfiguration());
+                                    ruleFile.Configuration = new RuleConfiguration();
 
                                     ruleFile.Configuration.CopyFrom(ruleConfiguration);
 

@@ -181,10 +181,10 @@ namespace DocumentationMaintenance
 				existingComment = String.Concat(
 					"<doc>", Environment.NewLine, existingComment, Environment.NewLine, "</doc>");
 
-				var protectedComment = XmlUtility.CreateXmlDocument(existingComment, DocCommentSource.OtherSource);
+				var protectedComment = RuleArgs.LoadDocComment(existingComment, DocCommentSource.OtherSource);
 				if (protectedComment != null)
 				{
-					existingComment = XmlUtility.GetCommentXml(protectedComment);
+					existingComment = protectedComment.DocumentElement.InnerXml;
 				}
 			}
 

@@ -7,6 +7,8 @@ using TalreLio.GhostDoc;
 using TalreLio.LorvoLor;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.Core.ExceptionHandling;
+using System.IO;
+using System.Windows.Forms;
 
 namespace DocumentationMaintenance
 {
@@ -27,7 +29,7 @@ namespace DocumentationMaintenance
 		}
 
 		protected internal static StringBuilder LargeStringBuffer =
-			Holder0702.CreateStringBuilder(2097152);
+			new StringBuilder(2097152);
 
 		#endregion
 
@@ -46,8 +48,7 @@ namespace DocumentationMaintenance
 				return OLECMDF.OLECMDF_SUPPORTED;
 			}
 
-			if (DTEWrapper.GetActiveWindow(ApplicationObject) == null || WindowHelper.GetWindowType(
-				DTEWrapper.GetActiveWindow(ApplicationObject)) !=
+			if (DTEWrapper.GetActiveWindow(ApplicationObject) == null || DTEWrapper.GetActiveWindow(ApplicationObject).Type !=
 				EnvDTE.vsWindowType.vsWindowTypeDocument)
 			{
 				return OLECMDF.OLECMDF_SUPPORTED;
@@ -69,8 +70,7 @@ namespace DocumentationMaintenance
 			{
 				if (IsScriptLanguage(
 					DTEWrapper.GetActiveDocument(ApplicationObject),
-					DocumentLanguageReader.GetLanguage(
-						DTEWrapper.GetActiveDocument(ApplicationObject))))
+					DTEWrapper.GetActiveDocument(ApplicationObject).Language))
 				{
 					return OLECMDF.OLECMDF_SUPPORTED;
 				}
@@ -95,8 +95,7 @@ namespace DocumentationMaintenance
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: solution loading...");
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-					typeof(GrowlMessageService).TypeHandle)))
+					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 					.ShowWarningMessage("The action cannot be performed at this time - Visual Studio still loading the project.");
 				return;
 			}
@@ -105,8 +104,7 @@ namespace DocumentationMaintenance
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application is null");
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-					typeof(GrowlMessageService).TypeHandle)))
+					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 					.ShowWarningMessage("Environment Integration error - Application object is not accessible.");
 				return;
 			}
@@ -115,18 +113,16 @@ namespace DocumentationMaintenance
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application ActiveWindow is null");
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-					typeof(GrowlMessageService).TypeHandle)))
+					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 					.ShowWarningMessage("Environment Integration error - ActiveWindow object is not accessible.");
 				return;
 			}
-			if (WindowHelper.GetWindowType(DTEWrapper.GetActiveWindow(ApplicationObject))
+			if (DTEWrapper.GetActiveWindow(ApplicationObject).Type
 				!= EnvDTE.vsWindowType.vsWindowTypeDocument)
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application ActiveWindow type is not a document");
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-					typeof(GrowlMessageService).TypeHandle)))
+					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 					.ShowWarningMessage("Environment Integration error - ActiveWindow type is not a document.");
 				return;
 			}
@@ -148,30 +144,28 @@ namespace DocumentationMaintenance
 			{
 				using (AboutDialog infobox = new AboutDialog())
 				{
-					OptionGroup102.ShowDialog(
-						infobox, GetWinWrapper());
+					infobox.ShowDialog(GetWinWrapper());
 				}
 				return;
 			}
 			catch (Exception ex)
 			{
-				SingletonHolder1184.LogError(
-					"DocumentHeaderCommand", ex);
+				UnhandledExceptionManager.LogExceptionHandler("DocumentHeaderCommand", ex);
 			}
 			document = DocumentLocator.FindPeekDocument(ApplicationObject);
 			codeLanguage = CodeLanguage.Unknown;
-			string languageName = DocumentLanguageReader.GetLanguage(document);
+			string languageName = document.Language;
 			// Only C#, C++ and VB are documented. Any other language returns here, and only script
 			// languages get a warning first.
-			if (HarborPulley.Equals2(languageName, CSharpLanguageName))
+			if (string.Equals(languageName, CSharpLanguageName))
 			{
 				codeLanguage = CodeLanguage.CSharp;
 			}
-			else if (HarborPulley.Equals2(languageName, CppLanguageName))
+			else if (string.Equals(languageName, CppLanguageName))
 			{
 				codeLanguage = CodeLanguage.CPlusPlus;
 			}
-			else if (HarborPulley.Equals2(languageName, BasicLanguageName))
+			else if (string.Equals(languageName, BasicLanguageName))
 			{
 				codeLanguage = CodeLanguage.Basic;
 			}
@@ -179,12 +173,10 @@ namespace DocumentationMaintenance
 			{
 				if (IsScriptLanguage(
 					document,
-					DocumentLanguageReader.GetLanguage(
-						document)))
+					document.Language))
 				{
 					((GrowlMessageService)ServiceManager.Services
-						.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-						typeof(GrowlMessageService).TypeHandle)))
+						.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 						.ShowWarningMessage("Environment Integration error - Document Type not supported in JavaScript.");
 				}
 				return;
@@ -196,8 +188,7 @@ namespace DocumentationMaintenance
 				{
 					GrowlMessageService x =
 						(GrowlMessageService)ServiceManager.Services
-							.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-								typeof(GrowlMessageService).TypeHandle));
+							.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle));
 					if (x != null)
 					{
 						if (!x.AskQuestion(
@@ -220,11 +211,9 @@ namespace DocumentationMaintenance
 			}
 			catch (Exception ex)
 			{
-				SingletonHolder1184.LogError(
-					"Error determining the selection in the active window", ex);
+				UnhandledExceptionManager.LogExceptionHandler("Error determining the selection in the active window", ex);
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-					typeof(GrowlMessageService).TypeHandle)))
+					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 					.ShowWarningMessage("Environment Integration error - Selection in the active window is empty.");
 				return;
 			}
@@ -237,11 +226,10 @@ namespace DocumentationMaintenance
 			{
 				if (preTransformedOutput != null)
 				{
-					if (LumenMarker.GetLength(preTransformedOutput) > 0)
+					if (preTransformedOutput.Length > 0)
 					{
 						((GrowlMessageService)ServiceManager.Services
-							.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-							typeof(GrowlMessageService).TypeHandle)))
+							.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 							.ShowWarningMessage(preTransformedOutput);
 					}
 				}
@@ -251,37 +239,33 @@ namespace DocumentationMaintenance
 			SingletonHolder0452.Activate(
 				DTEWrapper.GetActiveWindow(ApplicationObject));
 			SingletonHolder104.GotoLine(textSelection, 1, false);
-			EnvDTE.TextPoint activePoint = Marker087.GetActivePoint(textSelection);
-			PaneShower.TryToShow(
-				activePoint, EnvDTE.vsPaneShowHow.vsPaneShowTop, null);
-			InstanceHolder50.MoveToPoint(
-				textSelection, activePoint, false);
+			EnvDTE.TextPoint activePoint = textSelection.ActivePoint;
+			activePoint.TryToShow(EnvDTE.vsPaneShowHow.vsPaneShowTop, null);
+			textSelection.MoveToPoint(activePoint, false);
 
 			// Pending window messages from the activation and caret move are processed before and
 			// after a 100 ms pause, so the edit starts on a settled editor.
-			Singleton103.DoEvents();
-			ThreadSleeper.Sleep(100);
-			Singleton103.DoEvents();
+			Application.DoEvents();
+			System.Threading.Thread.Sleep(100);
+			Application.DoEvents();
 
 			// If an undo context is already open, this command joins it and neither opens nor
 			// closes it. Otherwise it opens its own, so the whole header edit is one undo step.
 			bool flag = (DTEWrapper.GetUndoContext(ApplicationObject) != null) &&
-				UndoContextChecker.IsOpen(DTEWrapper.GetUndoContext(ApplicationObject));
+				DTEWrapper.GetUndoContext(ApplicationObject).IsOpen;
 			try
 			{
 				IntPtr mainWindowHandle = WindowWrapper.GetHWnd(
-					WindowHandleProvider.GetMainWindow(ApplicationObject));
+					ApplicationObject.MainWindow);
 				// Screen updates of the main window are suppressed during the edit. The finally
 				// block always releases the lock, including on the early return below.
 				bool windowLocked =
-					WindowHelper2.LockWindowUpdate(SingletonHolder1405.ToInt32(ref mainWindowHandle));
+					WindowHelper2.LockWindowUpdate(mainWindowHandle.ToInt32());
 				if (!flag)
 				{
 					if (DTEWrapper.GetUndoContext(ApplicationObject) != null)
 					{
-						SelfInstanceHolder027.Open(
-							DTEWrapper.GetUndoContext(ApplicationObject),
-							"GhostDoc Action: Document File Header", false);
+						DTEWrapper.GetUndoContext(ApplicationObject).Open("GhostDoc Action: Document File Header", false);
 					}
 				}
 
@@ -291,10 +275,7 @@ namespace DocumentationMaintenance
 					// For JavaScript and TypeScript, only project files with a ".js" extension
 					// (any letter case) are documented. Others return here, and the finally block
 					// still closes the undo context.
-					if (Holder1052.Compare(
-						GlyphMarker43.GetExtension(
-							ActiveCodeDocument.CurrentProjectFile.FullName),
-						".js", StringComparison.InvariantCultureIgnoreCase) != 0)
+					if (string.Compare(Path.GetExtension(ActiveCodeDocument.CurrentProjectFile.FullName), ".js", StringComparison.InvariantCultureIgnoreCase) != 0)
 					{
 						return;
 					}
@@ -309,10 +290,9 @@ namespace DocumentationMaintenance
 			catch (CorruptedConfigurationException ex)
 			{
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-					typeof(GrowlMessageService).TypeHandle)))
+					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 					.ShowErrorMessage(StringConcatenator.Concat(
-					SingletonHolder0653.GetMessage(ex),
+					ex.Message,
 					SingletonHolder0343.Format(@"
 
 Please exit all instances of Visual Studio and create a backup
@@ -330,18 +310,17 @@ copy changes over the new file by importing the backup, etc.",
 			{
 				// The inner exception's message is appended after a colon and a newline, e.g. "Bad
 				// format:" + newline + "Unexpected tag".
-				string text = SingletonHolder0653.GetMessage(ex);
-				if (SelfInstanceHolder127.GetInnerException(ex) != null)
+				string text = ex.Message;
+				if (ex.InnerException != null)
 				{
 					text = StringConcatenator.Concat(text, ":");
-					text = StringConcatenator.Concat(text, SingletonHolder1144.GetNewLine());
+					text = StringConcatenator.Concat(text, Environment.NewLine);
 					text = StringConcatenator.Concat(
-						text, SingletonHolder0653.GetMessage(SelfInstanceHolder127.GetInnerException(ex)));
+						text, ex.InnerException.Message);
 				}
 
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-					typeof(GrowlMessageService).TypeHandle)))
+					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 					.ShowErrorMessage(text);
 			}
 			catch (System.IO.FileNotFoundException ex)
@@ -353,14 +332,14 @@ copy changes over the new file by importing the backup, etc.",
 					new object[]
 					{
 						"", // documentName
-						SingletonHolder0653.GetMessage(ex),
-						SelfInstanceHolder133.GetStackTrace(ex),
-						FusionLogReader.GetFileName(ex) == null ?
+						ex.Message,
+						ex.StackTrace,
+						ex.FileName == null ?
 							"" :
-							FusionLogReader.GetFileName(ex),
-						SingletonHolder015.GetFusionLog(ex) == null ?
+							ex.FileName,
+						ex.FusionLog == null ?
 							"" :
-							SingletonHolder015.GetFusionLog(ex)
+							ex.FusionLog
 					});
 			}
 			catch (Exception ex)
@@ -370,8 +349,8 @@ copy changes over the new file by importing the backup, etc.",
 					new object[]
 					{
 						"",// documentName
-						SingletonHolder0653.GetMessage(ex),
-						SelfInstanceHolder133.GetStackTrace(ex)
+						ex.Message,
+						ex.StackTrace
 					});
 			}
 			finally
@@ -382,8 +361,7 @@ copy changes over the new file by importing the backup, etc.",
 				{
 					if (DTEWrapper.GetUndoContext(ApplicationObject) != null)
 					{
-						SingletonHolder21.Close(
-							DTEWrapper.GetUndoContext(ApplicationObject));
+						DTEWrapper.GetUndoContext(ApplicationObject).Close();
 					}
 				}
 				bool windowUnlocked =
@@ -421,18 +399,16 @@ copy changes over the new file by importing the backup, etc.",
 				{
 					return true;
 				}
-				SelfInstanceHolder003.Trace(
-					"There is no code element selected in active window.", new object[0]);
+				UnhandledExceptionManager.LogHandler(string.Format("There is no code element selected in active window.", new object[0]));
 			}
 			catch (Exception ex)
 			{
-				SingletonHolder1184.LogError(
-					"Error determining the current code element", ex);
+				UnhandledExceptionManager.LogExceptionHandler("Error determining the current code element", ex);
 				// SetMessageIfEmpty keeps any message already set by GetObjectUnderCursor, so the
 				// earlier, more specific reason wins over this generic one.
 				SetMessageIfEmpty(ref message, StringConcatenator.Concat(
 					"Environment Integration error - Error occurred when determining selected code element: ",
-					SingletonHolder0653.GetMessage(ex)));
+					ex.Message));
 			}
 
 			return false;

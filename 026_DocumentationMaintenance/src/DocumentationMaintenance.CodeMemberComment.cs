@@ -72,7 +72,7 @@ namespace DocumentationMaintenance
             {
                 // A read failure is only logged. generatedComment is not reset, and the remaining
                 // fields are still filled.
-                SingletonHolder1184.LogError("CodeMember #ctor->existing comments: ", ex);
+                UnhandledExceptionManager.LogExceptionHandler("CodeMember #ctor->existing comments: ", ex);
             }
             // lineIndex carries the member's modifier flags as an int, not a line number.
             this.lineIndex = (int) member.Modifiers;
@@ -295,21 +295,21 @@ namespace DocumentationMaintenance
         public CodeMemberComment(ProjectFileContext context, object part, object node, object descriptor, CodeLanguage language, bool excludeXmlComment) : base(context, descriptor, language, excludeXmlComment)
         {
             ApiTopicWriter service = (ApiTopicWriter) ServiceManager.Services.GetService(typeof(ApiTopicWriter));
-            object target = MemberInvoker.GetValue(SyntaxNodeAccessor.ParentProperty(), descriptor, null);
+            object target = SyntaxNodeAccessor.ParentProperty().GetValue(descriptor, null);
             if (target != null)
             {
                 // For Visual Basic the parent is a block, so the element is built from its opening
                 // statement (type or enum) rather than the whole block.
                 if (this.Language == CodeLanguage.Basic)
                 {
-                    Type objA = SingletonHolder0193.GetObjectType(target);
+                    Type objA = target.GetType();
                     if (SingletonHolder082.AreTypesEqual(objA, TypeBlockReflector.SyntaxType()))
                     {
-                        target = MemberInvoker.GetValue(TypeBlockReflector.Begin(), target, null);
+                        target = TypeBlockReflector.Begin().GetValue(target, null);
                     }
-                    else if (GlyphMarker05.IsReferenceEqual(objA, EnumBlockSyntaxAccessor.EnumBlockSyntaxType()))
+                    else if (ReferenceEquals(objA, EnumBlockSyntaxAccessor.EnumBlockSyntaxType()))
                     {
-                        target = MemberInvoker.GetValue(EnumBlockSyntaxAccessor.EnumStatementProperty(), target, null);
+                        target = EnumBlockSyntaxAccessor.EnumStatementProperty().GetValue(target, null);
                     }
                 }
             }
@@ -318,11 +318,11 @@ namespace DocumentationMaintenance
             this.SourceSymbol = node;
             if (this.SourceSymbol != null)
             {
-                object obj3 = MemberInvoker.GetValue(SymbolReflection.ContainingTypeProperty(), this.SourceSymbol, null);
-                this.identifier = (string) MemberInvoker.GetValue(SymbolReflection.NameProperty(), this.SourceSymbol, null);
+                object obj3 = SymbolReflection.ContainingTypeProperty().GetValue(this.SourceSymbol, null);
+                this.identifier = (string) SymbolReflection.NameProperty().GetValue(this.SourceSymbol, null);
                 // Example: a containing type shown as "N.C" and a member "Run" give "N.C.Run".
-                this.sourceText = SelfHolder002.Concat(InstanceHolder0463.ToText(obj3), ".", this.identifier);
-                MemberModifiers modifiers = service.GetMemberModifiers(this.SourceSymbol, (int) MemberInvoker.GetValue(SymbolReflection.DeclaredAccessibilityProperty(), this.SourceSymbol, null));
+                this.sourceText = SelfHolder002.Concat(obj3.ToString(), ".", this.identifier);
+                MemberModifiers modifiers = service.GetMemberModifiers(this.SourceSymbol, (int) SymbolReflection.DeclaredAccessibilityProperty().GetValue(this.SourceSymbol, null));
                 // Shadowing modifiers are added on top of the accessibility flags before they are
                 // stored.
                 modifiers = service.AddShadowingModifiers(this.SourceSymbol, descriptor, modifiers);
@@ -332,14 +332,14 @@ namespace DocumentationMaintenance
                 {
                     // Type parameters and parent fields are filled only when the containing type
                     // is a named type; otherwise they keep their defaults.
-                    if (InstanceHolder0763.IsAssignableFrom(NamedTypeReflection.NamedTypeType(), SingletonHolder0193.GetObjectType(obj4)))
+                    if (NamedTypeReflection.NamedTypeType().IsAssignableFrom(obj4.GetType()))
                     {
-                        object p = MemberInvoker.GetValue(NamedTypeReflection.TypeParametersProperty(), obj4, null);
+                        object p = NamedTypeReflection.TypeParametersProperty().GetValue(obj4, null);
                         this.TypeParameters = service.ToStringArray(p);
-                        this.ParentFullName = InstanceHolder0463.ToText(obj4);
+                        this.ParentFullName = obj4.ToString();
                         // Only these four kind values set ParentKind. Any other leaves it null.
                         // Each case ends the constructor.
-                        switch (((byte) MemberInvoker.GetValue(TypeSymbolAccessor.TypeKindProperty(), obj4, null)))
+                        switch (((byte) TypeSymbolAccessor.TypeKindProperty().GetValue(obj4, null)))
                         {
                             case 5:
                                 this.ParentKind = "enum";
@@ -366,17 +366,17 @@ namespace DocumentationMaintenance
                 // Without a symbol, the declaration diagnostics of part are fetched with two null
                 // arguments and each message is logged. Name, modifiers and parent fields then
                 // stay unset.
-                IEnumerable enumerable = SingletonHolder0544.InvokeMethod(SemanticModelAccessor.GetDeclarationDiagnosticsMethod(), part, new object[2]) as IEnumerable;
+                IEnumerable enumerable = SemanticModelAccessor.GetDeclarationDiagnosticsMethod().Invoke(part, new object[2]) as IEnumerable;
                 if (enumerable != null)
                 {
-                    IEnumerator enumerator = InstanceHolder472.GetEnumerator(enumerable);
+                    IEnumerator enumerator = enumerable.GetEnumerator();
                     if (enumerator != null)
                     {
-                        while (InstanceHolder081.MoveNext(enumerator))
+                        while (enumerator.MoveNext())
                         {
-                            object current = InstanceHolder482.GetCurrent(enumerator);
-                            object message = SingletonHolder0544.InvokeMethod(DiagnosticAccessor.GetMessageMethod(), current, new object[1]);
-                            UnhandledExceptionManager.LogHandler("CodeMember symbol error: " + ((message == null) ? null : InstanceHolder0463.ToText(message)));
+                            object current = enumerator.Current;
+                            object message = DiagnosticAccessor.GetMessageMethod().Invoke(current, new object[1]);
+                            UnhandledExceptionManager.LogHandler("CodeMember symbol error: " + ((message == null) ? null : message.ToString()));
                         }
                     }
                 }
@@ -400,22 +400,22 @@ namespace DocumentationMaintenance
 
         public override string GetSummaryTemplate()
         {
-            throw SingletonHolder0164.CreateException();
+            throw new NotImplementedException();
         }
 
         public override string GetMemberTemplate(bool excludeMultilineText)
         {
-            throw SingletonHolder0164.CreateException();
+            throw new NotImplementedException();
         }
 
         public override string GetTypeTemplate(bool preserveExistingEntries)
         {
-            throw SingletonHolder0164.CreateException();
+            throw new NotImplementedException();
         }
 
         public override void InsertComment(TextSelection selection)
         {
-            throw SingletonHolder0164.CreateException();
+            throw new NotImplementedException();
         }
     }
 }

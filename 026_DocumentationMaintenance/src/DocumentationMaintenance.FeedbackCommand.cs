@@ -4,6 +4,8 @@ using TalreLio.Core.ExceptionHandling;
 using System.Security.Cryptography;
 using System.Diagnostics;
 using Microsoft.VisualStudio.OLE.Interop;
+using System.Globalization;
+using System.Reflection;
 namespace DocumentationMaintenance
 {
     /// <summary>
@@ -33,10 +35,10 @@ namespace DocumentationMaintenance
         {
             try
             {
-                string version = InstanceHolder0463.ToText(GroupRegistry.GetVersion(InstanceHolder0110.GetName(StaticHolder119.GetAssembly())));
+                string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                 if (version != null)
                 {
-                    if (LumenMarker.GetLength(version) > 0)
+                    if (version.Length > 0)
                     {
                         // Only the text before the first dot is kept, so "5.2.1" becomes "5".
                         version = StringSlicer.Slice(version, 0, CharIndexFinder.IndexOfChar(version, '.'));
@@ -59,9 +61,9 @@ namespace DocumentationMaintenance
                 catch (Exception)
                 {
                 }
-                TimeSpan offset = UtcOffsetCalculator.GetUtcOffset(TimeZoneProvider.GetCurrent(), Marker133.GetNow());
-                int hours = StaticHolder56.GetHours(ref offset);
-                string timeZoneText = InstanceHolder0653.ToText(ref hours);
+                TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+                int hours = offset.Hours;
+                string timeZoneText = hours.ToString();
                 // Only zero and positive hours get a "+", because negative hours already carry
                 // "-". An offset of 3 gives "GMT+3" and -5 gives "GMT-5". Any minutes in the
                 // offset are dropped.
@@ -69,10 +71,10 @@ namespace DocumentationMaintenance
                 {
                     timeZoneText = StringConcatenator.Concat("+", timeZoneText);
                 }
-                ProcessStartInfo processStartInfo = Marker021.CreateStartInfo();
+                ProcessStartInfo processStartInfo = new ProcessStartInfo();
                 // Shell execute lets the system open the URL in the default browser.
-                ProcessShellExecuteSetter.SetUseShellExecute(processStartInfo, true);
-                SingletonHolder57.SetFileName(processStartInfo, StringFormatter.Format(CultureInfoProvider.GetCulture(), "http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}", new object[]
+                processStartInfo.UseShellExecute = true;
+                SingletonHolder57.SetFileName(processStartInfo, StringFormatter.Format(CultureInfo.CurrentCulture, "http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}", new object[]
 				{
 					BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob050), 
 					version, 
@@ -80,8 +82,8 @@ namespace DocumentationMaintenance
 					timeZoneText
 				}
 				));
-                SingletonHolder0063.SetWindowStyle(processStartInfo, ProcessWindowStyle.Normal);
-                Process p = Marker054.StartProcess(processStartInfo);
+                processStartInfo.WindowStyle = ProcessWindowStyle.Normal;
+                Process p = Process.Start(processStartInfo);
             }
             catch (Exception ex)
             {

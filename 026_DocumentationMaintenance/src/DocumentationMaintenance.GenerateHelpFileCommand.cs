@@ -10,6 +10,8 @@ using TalreLio.GhostDoc.Platform;
 using TalreLio.Parser.Services;
 using TalreLio.Core.Wrappers;
 using Microsoft.VisualStudio.OLE.Interop;
+using System.IO;
+using TalreLio.Core.ExceptionHandling;
 using Process = System.Diagnostics.Process;
 namespace DocumentationMaintenance
 {
@@ -34,7 +36,7 @@ namespace DocumentationMaintenance
             {
                 return OLECMDF.OLECMDF_SUPPORTED;
             }
-            IProjectService service = (IProjectService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IProjectService).TypeHandle));
+            IProjectService service = (IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle));
             if (service != null)
             {
                 if (service.CurrentOpenSolution == null)
@@ -57,9 +59,9 @@ namespace DocumentationMaintenance
         public void GenerateHelpFile(_DTE dte, bool directInvokation)
         {
             // Pumps pending UI messages before any dialog opens.
-            Singleton103.DoEvents();
-            IPropertyService service = (IPropertyService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
-            IHandledExceptionService service2 = (IHandledExceptionService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
+            Application.DoEvents();
+            IPropertyService service = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
+            IHandledExceptionService service2 = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
             bool flag = true;
             try
             {
@@ -73,27 +75,27 @@ namespace DocumentationMaintenance
                 AboutDialog aboutDialog = new AboutDialog();
                 try
                 {
-                    DialogResult dialogResult = OptionGroup102.ShowDialog(aboutDialog, GetWinWrapper());
+                    DialogResult dialogResult = aboutDialog.ShowDialog(GetWinWrapper());
                 }
                 finally
                 {
                     if (aboutDialog != null)
                     {
-                        ObjectDisposer.Dispose(aboutDialog);
+                        ((IDisposable)aboutDialog).Dispose();
                     }
                 }
                 return;
             }
             catch (Exception ex)
             {
-                SingletonHolder1184.LogError("GenerateHelpFileCommand", ex);
+                UnhandledExceptionManager.LogExceptionHandler("GenerateHelpFileCommand", ex);
             }
             // The solution is checked again because the enabled state may be stale by the time the
             // command runs.
-            ISolution currentOpenSolution = ((IProjectService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IProjectService).TypeHandle))).CurrentOpenSolution;
+            ISolution currentOpenSolution = ((IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle))).CurrentOpenSolution;
             if (currentOpenSolution == null)
             {
-                ((GrowlMessageService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle))).ShowErrorMessage("Please open the solution first.");
+                ((GrowlMessageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle))).ShowErrorMessage("Please open the solution first.");
                 return;
             }
             string[] array = null;
@@ -104,7 +106,7 @@ namespace DocumentationMaintenance
             {
                 // Cancel ends the command. Selections are read before the form is disposed in the
                 // finally block.
-                if (OptionGroup102.ShowDialog(configurationForm, GetWinWrapper()) != DialogResult.OK)
+                if (configurationForm.ShowDialog(GetWinWrapper()) != DialogResult.OK)
                 {
                     return;
                 }
@@ -115,7 +117,7 @@ namespace DocumentationMaintenance
             {
                 if (configurationForm != null)
                 {
-                    ObjectDisposer.Dispose(configurationForm);
+                    ((IDisposable)configurationForm).Dispose();
                 }
             }
             translatorName = currentOpenSolution.DisplayName;
@@ -126,8 +128,8 @@ namespace DocumentationMaintenance
             }
             // The progress monitor is optional, and every use below is null-guarded.
             IDoubleProgressMonitor doubleProgressMonitor = null;
-            IStatusBarService statusBarService = (IStatusBarService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IStatusBarService).TypeHandle));
-            SolutionLoader solutionLoader = (SolutionLoader)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(ParserService).TypeHandle));
+            IStatusBarService statusBarService = (IStatusBarService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IStatusBarService).TypeHandle));
+            SolutionLoader solutionLoader = (SolutionLoader)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ParserService).TypeHandle));
             if (statusBarService != null)
             {
                 doubleProgressMonitor = statusBarService.ProgressMonitor;
@@ -143,20 +145,20 @@ namespace DocumentationMaintenance
             if (doubleProgressMonitor != null)
             {
                 doubleProgressMonitor.TotalWorked();
-                Singleton103.DoEvents();
+                Application.DoEvents();
             }
             LoadNewSolutionReferences();
             try
             {
-                string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(HelpDocumentationBuilder).TypeHandle))).ShowCommentPreview(dte, null, currentOpenSolution, array, text, translatorName, doubleProgressMonitor, flag, false, null);
+                string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(HelpDocumentationBuilder).TypeHandle))).ShowCommentPreview(dte, null, currentOpenSolution, array, text, translatorName, doubleProgressMonitor, flag, false, null);
                 // A null or blank path means nothing was produced, so only the progress is closed.
-                if (outputPath == null || LumenMarker.GetLength(SingletonHolder005.Trim(outputPath)) == 0)
+                if (outputPath == null || SingletonHolder005.Trim(outputPath).Length == 0)
                 {
                     if (doubleProgressMonitor != null)
                     {
                         ((IProgressMonitor)doubleProgressMonitor).Done();
                         doubleProgressMonitor.TotalDone();
-                        Singleton103.DoEvents();
+                        Application.DoEvents();
                     }
                 }
                 else
@@ -165,14 +167,14 @@ namespace DocumentationMaintenance
                     {
                         doubleProgressMonitor.TotalWorked();
                         ((IProgressMonitor)doubleProgressMonitor).BeginProgress("Preparing help documentation...", 1);
-                        Singleton103.DoEvents();
+                        Application.DoEvents();
                     }
                     try
                     {
-                        Singleton103.DoEvents();
+                        Application.DoEvents();
                         // A short pause with message pumping keeps the "Preparing" step visible.
                         // Failures here are ignored.
-                        ThreadSleeper.Sleep(500);
+                        System.Threading.Thread.Sleep(500);
                     }
                     catch (Exception)
                     {
@@ -180,9 +182,9 @@ namespace DocumentationMaintenance
                     if (doubleProgressMonitor != null)
                     {
                         ((IProgressMonitor)doubleProgressMonitor).Done();
-                        Singleton103.DoEvents();
+                        Application.DoEvents();
                         doubleProgressMonitor.TotalDone();
-                        Singleton103.DoEvents();
+                        Application.DoEvents();
                     }
                     // The folder chosen in the form is opened. The returned path is treated as
                     // intermediates and deleted when CleanHelpFileIntermediates is on, which it is
@@ -192,7 +194,7 @@ namespace DocumentationMaintenance
                     {
                         try
                         {
-                            StaticHolder134.DeleteDirectory(outputPath, true);
+                            Directory.Delete(outputPath, true);
                         }
                         catch (Exception)
                         {
@@ -218,20 +220,20 @@ namespace DocumentationMaintenance
         {
             try
             {
-                ProcessStartInfo startInfo = Marker021.CreateStartInfo();
-                SingletonHolder57.SetFileName(startInfo, "explorer");
-                GlyphMarker63.SetArguments(startInfo, SingletonHolder0343.Format("/root,\"{0}\"", afile));
-                ProcessShellExecuteSetter.SetUseShellExecute(startInfo, true);
-                Process process = GossipPeerList.CreateProcess();
-                SelfInstanceHolder008.SetStartInfo(process, startInfo);
-                bool begin = SingletonHolder0774.Start(process);
+                ProcessStartInfo startInfo = new ProcessStartInfo();
+                startInfo.FileName = "explorer";
+                startInfo.Arguments = SingletonHolder0343.Format("/root,\"{0}\"", afile);
+                startInfo.UseShellExecute = true;
+                Process process = new Process();
+                process.StartInfo = startInfo;
+                bool begin = process.Start();
             }
             catch (Exception ex)
             {
-                IMessageService messageService = (IMessageService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IMessageService).TypeHandle));
+                IMessageService messageService = (IMessageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IMessageService).TypeHandle));
                 if (messageService != null)
                 {
-                    messageService.ShowExclamation(SingletonHolder0653.GetMessage(ex), GhostDoc.VersionIndependentName);
+                    messageService.ShowExclamation(ex.Message, GhostDoc.VersionIndependentName);
                 }
             }
         }

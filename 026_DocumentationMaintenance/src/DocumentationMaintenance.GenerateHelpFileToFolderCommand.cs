@@ -9,6 +9,8 @@ using TalreLio.GhostDoc.Platform;
 using TalreLio.Parser.Services;
 using TalreLio.Core.Wrappers;
 using Microsoft.VisualStudio.OLE.Interop;
+using System.IO;
+using TalreLio.Core.ExceptionHandling;
 using Process = System.Diagnostics.Process;
 namespace DocumentationMaintenance
 {
@@ -41,9 +43,9 @@ namespace DocumentationMaintenance
         }
         public void GenerateHelpFileToFolder(_DTE dte, bool directInvokation)
         {
-            Singleton103.DoEvents();
-            IPropertyService service = (IPropertyService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
-            IHandledExceptionService service2 = (IHandledExceptionService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
+            Application.DoEvents();
+            IPropertyService service = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
+            IHandledExceptionService service2 = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
             bool flag = true;
             try
             {
@@ -55,40 +57,40 @@ namespace DocumentationMaintenance
                 AboutDialog aboutDialog = new AboutDialog();
                 try
                 {
-                    DialogResult dialogResult = OptionGroup102.ShowDialog(aboutDialog, GetWinWrapper());
+                    DialogResult dialogResult = aboutDialog.ShowDialog(GetWinWrapper());
                 }
                 finally
                 {
                     if (aboutDialog != null)
                     {
-                        ObjectDisposer.Dispose(aboutDialog);
+                        ((IDisposable)aboutDialog).Dispose();
                     }
                 }
                 return;
             }
             catch (Exception ex)
             {
-                SingletonHolder1184.LogError("GenerateHelpFileCommand", ex);
+                UnhandledExceptionManager.LogExceptionHandler("GenerateHelpFileCommand", ex);
             }
-            ISolution currentOpenSolution = ((IProjectService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IProjectService).TypeHandle))).CurrentOpenSolution;
+            ISolution currentOpenSolution = ((IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle))).CurrentOpenSolution;
             if (currentOpenSolution == null)
             {
-                ((GrowlMessageService)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle))).ShowErrorMessage("Please open the solution first.");
+                ((GrowlMessageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle))).ShowErrorMessage("Please open the solution first.");
                 return;
             }
             string folderPath = string.Empty;
-            FolderBrowserDialog folderBrowserDialog = InstanceHolder0714.CreateFolderBrowserDialog();
+            FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
             try
             {
-                StaticHolder100.SetShowNewFolderButton(folderBrowserDialog, true);
+                folderBrowserDialog.ShowNewFolderButton = true;
                 InstanceHolder0853.SetDescription(folderBrowserDialog, "Please select help folder path:");
                 // OK with a folder that does not exist leaves the path empty and continues. Cancel
                 // ends the command.
-                if (DialogPresenter.ShowDialog(folderBrowserDialog) == DialogResult.OK)
+                if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
                 {
-                    if (InstanceHolder0672.DirectoryExists(FolderPathReader.GetSelectedPath(folderBrowserDialog)))
+                    if (Directory.Exists(folderBrowserDialog.SelectedPath))
                     {
-                        folderPath = FolderPathReader.GetSelectedPath(folderBrowserDialog);
+                        folderPath = folderBrowserDialog.SelectedPath;
                     }
                 }
                 else
@@ -100,21 +102,21 @@ namespace DocumentationMaintenance
             {
                 if (folderBrowserDialog != null)
                 {
-                    ObjectDisposer.Dispose(folderBrowserDialog);
+                    ((IDisposable)folderBrowserDialog).Dispose();
                 }
             }
-            ((SolutionLoader)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(ParserService).TypeHandle))).ParseSolution(currentOpenSolution);
+            ((SolutionLoader)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ParserService).TypeHandle))).ParseSolution(currentOpenSolution);
             // Parses the whole solution, not a selection. No progress monitor, selection or
             // translator name is passed to the builder.
             try
             {
                 // The last selection result is passed as the member source.
-                string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(HelpDocumentationBuilder).TypeHandle))).ShowCommentPreview(dte, null, currentOpenSolution, null, folderPath, null, null, flag, false, new ApiTopicWriter.MemberSource((object)null, ActiveCodeDocument.LastSelectionResult));
-                if (outputPath != null && LumenMarker.GetLength(SingletonHolder005.Trim(outputPath)) != 0)
+                string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(HelpDocumentationBuilder).TypeHandle))).ShowCommentPreview(dte, null, currentOpenSolution, null, folderPath, null, null, flag, false, new ApiTopicWriter.MemberSource((object)null, ActiveCodeDocument.LastSelectionResult));
+                if (outputPath != null && SingletonHolder005.Trim(outputPath).Length != 0)
                 {
                     if (service.GetProperty("CleanHelpFileIntermediates", true))
                     {
-                        StaticHolder134.DeleteDirectory(outputPath, true);
+                        Directory.Delete(outputPath, true);
                     }
                     OpenFolderInExplorer(folderPath);
                 }
@@ -130,13 +132,13 @@ namespace DocumentationMaintenance
         /// </summary>
         private void OpenFolderInExplorer(string afile)
         {
-            ProcessStartInfo startInfo = Marker021.CreateStartInfo();
-            SingletonHolder57.SetFileName(startInfo, "explorer");
-            GlyphMarker63.SetArguments(startInfo, SingletonHolder0343.Format("/root,\"{0}\"", afile));
-            ProcessShellExecuteSetter.SetUseShellExecute(startInfo, true);
-            Process process = GossipPeerList.CreateProcess();
-            SelfInstanceHolder008.SetStartInfo(process, startInfo);
-            bool begin = SingletonHolder0774.Start(process);
+            ProcessStartInfo startInfo = new ProcessStartInfo();
+            startInfo.FileName = "explorer";
+            startInfo.Arguments = SingletonHolder0343.Format("/root,\"{0}\"", afile);
+            startInfo.UseShellExecute = true;
+            Process process = new Process();
+            process.StartInfo = startInfo;
+            bool begin = process.Start();
         }
         #endregion
 

@@ -3,6 +3,7 @@ using System;
 using System.Runtime.CompilerServices;
 using TalreLio.Core.Wrappers;
 using Microsoft.VisualStudio.OLE.Interop;
+using TalreLio.Core.ExceptionHandling;
 namespace DocumentationMaintenance
 {
     /// <summary>
@@ -31,7 +32,7 @@ namespace DocumentationMaintenance
                 {
                     return OLECMDF.OLECMDF_SUPPORTED;
                 }
-                if (SelfInstanceHolder067.GetActiveWindow(activeDocument) == null || WindowHelper.GetWindowType(SelfInstanceHolder067.GetActiveWindow(activeDocument)) != vsWindowType.vsWindowTypeDocument)
+                if (activeDocument.ActiveWindow == null || activeDocument.ActiveWindow.Type != vsWindowType.vsWindowTypeDocument)
                 {
                     return OLECMDF.OLECMDF_SUPPORTED;
                 }
@@ -60,7 +61,7 @@ namespace DocumentationMaintenance
             catch (Exception ex)
             {
                 // Preview failures are logged only and never shown to the user.
-                SingletonHolder1184.LogError("SyncContentCommandImplementation -> Execute exception", ex);
+                UnhandledExceptionManager.LogExceptionHandler("SyncContentCommandImplementation -> Execute exception", ex);
             }
         }
         #endregion

@@ -1,3 +1,6 @@
+using ActiproSoftware.Text.Languages.CSharp.Implementation;
+using ActiproSoftware.Text.Languages.DotNet;
+using ActiproSoftware.Text.Languages.VB.Implementation;
 namespace DocumentationMaintenance
 {
     using ActiproSoftware.Text;
@@ -47,12 +50,12 @@ namespace DocumentationMaintenance
             // the search goes on to the next row.
             foreach (string[] n in LanguageTable)
             {
-                if (HarborPulley.Equals2(a.Languagle, n[2]))
+                if (string.Equals(a.Languagle, n[2]))
                 {
-                    int r = InstanceHolder392.FindStringExact(languageComboBox, n[1]);
+                    int r = languageComboBox.FindStringExact(n[1]);
                     if (r >= 0)
                     {
-                        InstanceHolder1364.SetSelectedIndex(languageComboBox, r);
+                        languageComboBox.SelectedIndex = r;
                         e = true;
                         break;
                     }
@@ -62,12 +65,12 @@ namespace DocumentationMaintenance
             {
                 foreach (string[] s in LanguageTable)
                 {
-                    if (HarborPulley.Equals2(a.Languagle, s[0]))
+                    if (string.Equals(a.Languagle, s[0]))
                     {
-                        int t = InstanceHolder392.FindStringExact(languageComboBox, s[1]);
+                        int t = languageComboBox.FindStringExact(s[1]);
                         if (t >= 0)
                         {
-                            InstanceHolder1364.SetSelectedIndex(languageComboBox, t);
+                            languageComboBox.SelectedIndex = t;
                             e = true;
                             break;
                         }
@@ -77,15 +80,15 @@ namespace DocumentationMaintenance
             if (!e)
             {
                 // If neither pass finds a match, the dialog falls back to the first item, C#.
-                InstanceHolder1364.SetSelectedIndex(languageComboBox, 0);
+                languageComboBox.SelectedIndex = 0;
             }
             // The content is stored escaped, so it is unescaped for editing here and escaped again
             // in GetEditorText.
-            SingletonHolder1453.SetText(exampleSyntaxEditor, Holder0882.Unescape(d));
-            SingletonHolder1453.SetText(titleTextBox, a.Title);
+            exampleSyntaxEditor.Text = Holder0882.Unescape(d);
+            titleTextBox.Text = a.Title;
             // The handler is attached only after the initial text is set, and the flag is reset
             // afterwards, so loading the example does not count as an edit.
-            EditorTextChangedSubscriber.Add(exampleSyntaxEditor, new System.EventHandler<EditorSnapshotChangedEventArgs>(OnEditorDocumentTextChanged));
+            exampleSyntaxEditor.TextChanged += new System.EventHandler<EditorSnapshotChangedEventArgs>(OnEditorDocumentTextChanged);
             isModified = false;
         }
         
@@ -165,14 +168,14 @@ namespace DocumentationMaintenance
         {
             // Tabs become four spaces before escaping, so a line starting with one tab is saved
             // with four leading spaces.
-            return DefaultHolder18.Escape(StringReplacer.Replace(ReportHeaderWriter.GetText(exampleSyntaxEditor), "\t", "    "));
+            return DefaultHolder18.Escape(StringReplacer.Replace(exampleSyntaxEditor.Text, "\t", "    "));
         }
         
         public string GetLanguageId()
         {
             foreach (string[] e in LanguageTable)
             {
-                if (HarborPulley.Equals2(InstanceHolder0463.ToText(ComboBoxSelectedItemGetter.GetSelectedItem(languageComboBox)), e[1]))
+                if (string.Equals(languageComboBox.SelectedItem.ToString(), e[1]))
                 {
                     return e[0];
                 }
@@ -183,14 +186,14 @@ namespace DocumentationMaintenance
         
         public string GetTitle()
         {
-            return DefaultHolder18.Escape(ReportHeaderWriter.GetText(titleTextBox));
+            return DefaultHolder18.Escape(titleTextBox.Text);
         }
         
         internal static bool IsSupportedLanguage(string a)
         {
             foreach (string[] i in LanguageTable)
             {
-                if (HarborPulley.Equals2(a, i[2]))
+                if (string.Equals(a, i[2]))
                 {
                     return true;
                 }
@@ -203,13 +206,13 @@ namespace DocumentationMaintenance
         /// </summary>
         internal static bool IsLanguageName(string a)
         {
-            if (HarborPulley.Equals2(a, "VB.NET"))
+            if (string.Equals(a, "VB.NET"))
             {
                 return true;
             }
             foreach (string[] i in LanguageTable)
             {
-                if (HarborPulley.Equals2(a, i[1]))
+                if (string.Equals(a, i[1]))
                 {
                     return true;
                 }
@@ -223,18 +226,18 @@ namespace DocumentationMaintenance
         /// </summary>
         internal static bool MatchesLanguage(string a, string d)
         {
-            if (HarborPulley.Equals2(a, "VisualBasic"))
+            if (string.Equals(a, "VisualBasic"))
             {
-                if (HarborPulley.Equals2(d, "VB.NET"))
+                if (string.Equals(d, "VB.NET"))
                 {
                     return true;
                 }
             }
             foreach (string[] m in LanguageTable)
             {
-                if (HarborPulley.Equals2(a, m[2]))
+                if (string.Equals(a, m[2]))
                 {
-                    if (HarborPulley.Equals2(d, m[1]))
+                    if (string.Equals(d, m[1]))
                     {
                         return true;
                     }
@@ -247,7 +250,7 @@ namespace DocumentationMaintenance
         {
             foreach (string[] i in LanguageTable)
             {
-                if (HarborPulley.Equals2(a, i[2]))
+                if (string.Equals(a, i[2]))
                 {
                     return i[0];
                 }
@@ -261,7 +264,7 @@ namespace DocumentationMaintenance
         {
             // This unescapes whatever the editor holds, whatever the checkbox state, and leaves
             // the checkbox unchanged.
-            SingletonHolder1453.SetText(exampleSyntaxEditor, Holder0882.Unescape(ReportHeaderWriter.GetText(exampleSyntaxEditor)));
+            exampleSyntaxEditor.Text = Holder0882.Unescape(exampleSyntaxEditor.Text);
         }
         
         private void OnLanguageComboBoxSelectedIndexChanged(object a, System.EventArgs d)
@@ -279,13 +282,13 @@ namespace DocumentationMaintenance
             string r;
             if (!InstanceHolder119.GetChecked(exampleEscapedCheckBox))
             {
-                r = Holder0882.Unescape(ReportHeaderWriter.GetText(exampleSyntaxEditor));
+                r = Holder0882.Unescape(exampleSyntaxEditor.Text);
             }
             else
             {
-                r = DefaultHolder18.Escape(ReportHeaderWriter.GetText(exampleSyntaxEditor));
+                r = DefaultHolder18.Escape(exampleSyntaxEditor.Text);
             }
-            SingletonHolder1453.SetText(e, r);
+            e.Text = r;
         }
         
         private void OnEditorDocumentTextChanged(object a, EditorSnapshotChangedEventArgs d)
@@ -298,35 +301,35 @@ namespace DocumentationMaintenance
             // The flag is cleared before Close so that OnFormClosing does not ask about saving
             // after OK.
             isModified = false;
-            FormCloser.SetDialogResult(this, System.Windows.Forms.DialogResult.OK);
-            InstanceHolder1173.Close(this);
+            this.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.Close();
         }
         
         private void OnCancelButtonClick(object a, System.EventArgs d)
         {
             // The result starts as Cancel and becomes OK only if the user agrees to save. If no
             // message service is registered, no question is asked and the result stays Cancel.
-            FormCloser.SetDialogResult(this, System.Windows.Forms.DialogResult.Cancel);
+            this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             if (isModified)
             {
-                TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService).TypeHandle))));
+                TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService).TypeHandle))));
                 if ((null != e))
                 {
                     if (e.AskQuestion(this, "Do you want to save the changes?", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
                     {
-                        FormCloser.SetDialogResult(this, System.Windows.Forms.DialogResult.OK);
+                        this.DialogResult = System.Windows.Forms.DialogResult.OK;
                     }
                 }
             }
             // The flag is cleared so that OnFormClosing does not ask the same question a second
             // time.
             isModified = false;
-            InstanceHolder1173.Close(this);
+            this.Close();
         }
         
         private void OnFormLoaded(object a, System.EventArgs d)
         {
-            BackupSnapshotWriter.Focus(exampleSyntaxEditor);
+            exampleSyntaxEditor.Focus();
         }
         
         /// <summary>
@@ -337,12 +340,12 @@ namespace DocumentationMaintenance
         {
             if (isModified)
             {
-                TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService).TypeHandle))));
+                TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService).TypeHandle))));
                 if ((null != e))
                 {
                     if (e.AskQuestion(this, "Do you want to save the changes?", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
                     {
-                        FormCloser.SetDialogResult(this, System.Windows.Forms.DialogResult.OK);
+                        this.DialogResult = System.Windows.Forms.DialogResult.OK;
                     }
                 }
             }
@@ -354,24 +357,24 @@ namespace DocumentationMaintenance
             // The case numbers follow the combo box item order set in InitializeComponent: 0 is
             // C#, 1 is Visual Basic. Reordering those items breaks this mapping. C++ (index 2)
             // returns early, so the document keeps the language it already had.
-            switch (StaticHolder19.GetSelectedIndex(languageComboBox))
+            switch (languageComboBox.SelectedIndex)
             {
                 case 0:
-                    a = Holder017.Create();
-                    projectAssembly = JuniperMarker.Create("SampleBrowser");
+                    a = new CSharpSyntaxLanguage();
+                    projectAssembly = new CSharpProjectAssembly("SampleBrowser");
                     break;
                 case 1:
-                    a = Singleton128.Create();
-                    projectAssembly = DefaultHolder03.Create("SampleBrowser");
+                    a = new VBSyntaxLanguage();
+                    projectAssembly = new VBProjectAssembly("SampleBrowser");
                     break;
                 default:
                     return;
             }
-            System.ComponentModel.BackgroundWorker u = InstanceHolder0603.Create();
-            InstanceHolder192.AddDoWork(u, new System.ComponentModel.DoWorkEventHandler(OnLoadReferences));
-            FormFieldValidator.Start(u);
-            SelfHolder051.Register(a, projectAssembly);
-            DocumentLanguageSetter.Set(InstanceHolder1282.GetDocument(exampleSyntaxEditor), a);
+            System.ComponentModel.BackgroundWorker u = new BackgroundWorker();
+            u.DoWork += new System.ComponentModel.DoWorkEventHandler(OnLoadReferences);
+            u.RunWorkerAsync();
+            a.RegisterProjectAssembly(projectAssembly);
+            exampleSyntaxEditor.Document.Language = a;
             StaticHolder112.Apply(a);
         }
         
@@ -381,10 +384,10 @@ namespace DocumentationMaintenance
         /// </summary>
         private void OnLoadReferences(object a, System.ComponentModel.DoWorkEventArgs d)
         {
-            InstanceHolder47.AddDefault(Marker141.GetAssemblyReferences(projectAssembly));
-            SystemReferenceFactory.Add(Marker141.GetAssemblyReferences(projectAssembly), "System");
-            SystemReferenceFactory.Add(Marker141.GetAssemblyReferences(projectAssembly), "System.Core");
-            SystemReferenceFactory.Add(Marker141.GetAssemblyReferences(projectAssembly), "System.Xml");
+            InstanceHolder47.AddDefault(projectAssembly.AssemblyReferences);
+            projectAssembly.AssemblyReferences.Add("System");
+            projectAssembly.AssemblyReferences.Add("System.Core");
+            projectAssembly.AssemblyReferences.Add("System.Xml");
         }
         
         protected override void Dispose(bool disposing)
@@ -393,7 +396,7 @@ namespace DocumentationMaintenance
             {
                 if ((null != (components)))
                 {
-                    ObjectDisposer.Dispose(components);
+                    ((IDisposable)components).Dispose();
                 }
             }
             base.Dispose(disposing);
@@ -401,129 +404,129 @@ namespace DocumentationMaintenance
         
         private void InitializeComponent()
         {
-            languageLabel = ValueHolder09.Create();
-            languageComboBox = SingletonHolder072.Create();
+            languageLabel = new Label();
+            languageComboBox = new ComboBox();
             exampleSyntaxEditor = InstanceHolder0592.Create();
-            exampleSymbolSelector = Singleton125.Create();
-            exampleEscapedCheckBox = DeltaPulley.Create();
-            cancelButton = Marker076.Create();
-            okButton = Marker076.Create();
-            unescapeButton = Marker076.Create();
-            titleLabel = ValueHolder09.Create();
-            titleTextBox = InstanceHolder0884.Create();
-            SingletonHolder1145.Suspend(this);
-            InstanceHolder22.SetAutoSize(languageLabel, true);
-            Marker010.SetLocation(languageLabel, new System.Drawing.Point(12, 19));
-            NameSetter.SetName(languageLabel, "LanguageLabel");
-            SingletonHolder048.SetSize(languageLabel, new System.Drawing.Size(58, 13));
-            GlyphMarker85.SetTabIndex(languageLabel, 1);
-            SingletonHolder1453.SetText(languageLabel, "Language:");
-            Singleton137.SetDropDownStyle(languageComboBox, System.Windows.Forms.ComboBoxStyle.DropDownList);
-            InstanceHolder63.Apply(languageComboBox, true);
-            SingletonHolder0913.AddRange(ComboBoxItemsAccessor.GetItems(languageComboBox), new object[] {
+            exampleSymbolSelector = new NavigableSymbolSelector();
+            exampleEscapedCheckBox = new CheckBox();
+            cancelButton = new Button();
+            okButton = new Button();
+            unescapeButton = new Button();
+            titleLabel = new Label();
+            titleTextBox = new TextBox();
+            this.SuspendLayout();
+            languageLabel.AutoSize = true;
+            languageLabel.Location = new System.Drawing.Point(12, 19);
+            languageLabel.Name = "LanguageLabel";
+            languageLabel.Size = new System.Drawing.Size(58, 13);
+            languageLabel.TabIndex = 1;
+            languageLabel.Text = "Language:";
+            languageComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            languageComboBox.FormattingEnabled = true;
+            SingletonHolder0913.AddRange(languageComboBox.Items, new object[] {
                         "C#",
                         "Visual Basic",
                         "C++"});
-            Marker010.SetLocation(languageComboBox, new System.Drawing.Point(90, 16));
-            NameSetter.SetName(languageComboBox, "LanguageComboBox");
-            SingletonHolder048.SetSize(languageComboBox, new System.Drawing.Size(93, 21));
-            GlyphMarker85.SetTabIndex(languageComboBox, 2);
-            Holder0652.AddHandler(languageComboBox, new System.EventHandler(OnLanguageComboBoxSelectedIndexChanged));
+            languageComboBox.Location = new System.Drawing.Point(90, 16);
+            languageComboBox.Name = "LanguageComboBox";
+            languageComboBox.Size = new System.Drawing.Size(93, 21);
+            languageComboBox.TabIndex = 2;
+            languageComboBox.SelectedIndexChanged += new System.EventHandler(OnLanguageComboBoxSelectedIndexChanged);
             SchemaIndex.SetAnchor(exampleSymbolSelector, ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
                             | (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
-            Marker010.SetLocation(exampleSymbolSelector, new System.Drawing.Point(15, 43));
-            NameSetter.SetName(exampleSymbolSelector, "ExampleSymbolSelector");
-            SingletonHolder048.SetSize(exampleSymbolSelector, new System.Drawing.Size(534, 21));
-            StaticHolder82.SetSyntaxEditor(exampleSymbolSelector, exampleSyntaxEditor);
-            GlyphMarker85.SetTabIndex(exampleSymbolSelector, 16);
-            SingletonHolder1453.SetText(exampleSymbolSelector, "ExampleSymbolSelector");
-            SelfHolder001.Apply(exampleSymbolSelector, false);
+            exampleSymbolSelector.Location = new System.Drawing.Point(15, 43);
+            exampleSymbolSelector.Name = "ExampleSymbolSelector";
+            exampleSymbolSelector.Size = new System.Drawing.Size(534, 21);
+            exampleSymbolSelector.SyntaxEditor = exampleSyntaxEditor;
+            exampleSymbolSelector.TabIndex = 16;
+            exampleSymbolSelector.Text = "ExampleSymbolSelector";
+            exampleSymbolSelector.Visible = false;
             SchemaIndex.SetAnchor(exampleSyntaxEditor, ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
                             | (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
-            Marker010.SetLocation(exampleSyntaxEditor, new System.Drawing.Point(15, 43));
-            NameSetter.SetName(exampleSyntaxEditor, "ExampleSyntaxEditor");
-            SingletonHolder048.SetSize(exampleSyntaxEditor, new System.Drawing.Size(534, 403));
-            SelfInstanceHolder075.Apply(exampleSyntaxEditor, true);
-            Marker123.Apply(exampleSyntaxEditor, true);
-            SingletonHolder95.Apply(exampleSyntaxEditor, true);
-            InstanceHolder83.Apply(exampleSyntaxEditor, true);
-            EditorFlagSetter.Apply(exampleSyntaxEditor, false);
-            WordWrapModeSetter.Apply(exampleSyntaxEditor, ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.WordWrapMode.Word);
-            ScrollBarVisibilitySetter.Apply(exampleSyntaxEditor, ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.ScrollBarVisibility.Never);
-            InstanceHolder0754.Apply(exampleSyntaxEditor, ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.ScrollBarVisibility.Never);
-            GlyphMarker85.SetTabIndex(exampleSyntaxEditor, 3);
-            SchemaIndex.SetAnchor(exampleEscapedCheckBox, (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left));
-            InstanceHolder22.SetAutoSize(exampleEscapedCheckBox, true);
-            Holder037.Apply(exampleEscapedCheckBox, true);
-            CheckStateSetter.Apply(exampleEscapedCheckBox, System.Windows.Forms.CheckState.Checked);
-            Marker010.SetLocation(exampleEscapedCheckBox, new System.Drawing.Point(15, 452));
-            NameSetter.SetName(exampleEscapedCheckBox, "ExampleEscapedCheckBox");
-            SingletonHolder048.SetSize(exampleEscapedCheckBox, new System.Drawing.Size(245, 17));
-            GlyphMarker85.SetTabIndex(exampleEscapedCheckBox, 4);
-            SingletonHolder1453.SetText(exampleEscapedCheckBox, "Example is already escaped for XHTML output");
-            SingletonHolder095.Apply(exampleEscapedCheckBox, true);
-            SelfHolder001.Apply(exampleEscapedCheckBox, false);
-            SingletonHolder85.AddHandler(exampleEscapedCheckBox, new System.EventHandler(OnExampleEscapedCheckBoxCheckedChanged));
-            SchemaIndex.SetAnchor(cancelButton, (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
-            Marker010.SetLocation(cancelButton, new System.Drawing.Point(474, 472));
-            NameSetter.SetName(cancelButton, "CancelBtn");
-            SingletonHolder048.SetSize(cancelButton, new System.Drawing.Size(75, 25));
-            GlyphMarker85.SetTabIndex(cancelButton, 6);
-            SingletonHolder1453.SetText(cancelButton, "Cancel");
-            SingletonHolder095.Apply(cancelButton, true);
-            InstanceHolder0643.AddHandler(cancelButton, new System.EventHandler(OnCancelButtonClick));
-            SchemaIndex.SetAnchor(okButton, (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
-            Marker010.SetLocation(okButton, new System.Drawing.Point(393, 472));
-            NameSetter.SetName(okButton, "OKButton");
-            SingletonHolder048.SetSize(okButton, new System.Drawing.Size(75, 25));
-            GlyphMarker85.SetTabIndex(okButton, 5);
-            SingletonHolder1453.SetText(okButton, "OK");
-            SingletonHolder095.Apply(okButton, true);
-            InstanceHolder0643.AddHandler(okButton, new System.EventHandler(OnOkButtonClick));
-            SchemaIndex.SetAnchor(unescapeButton, (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left));
-            Marker010.SetLocation(unescapeButton, new System.Drawing.Point(15, 472));
-            NameSetter.SetName(unescapeButton, "UnescapeButton");
-            SingletonHolder048.SetSize(unescapeButton, new System.Drawing.Size(75, 25));
-            GlyphMarker85.SetTabIndex(unescapeButton, 4);
-            SingletonHolder1453.SetText(unescapeButton, "&Unescape");
-            SingletonHolder095.Apply(unescapeButton, true);
-            InstanceHolder0643.AddHandler(unescapeButton, new System.EventHandler(OnUnescapeButtonClick));
-            InstanceHolder22.SetAutoSize(titleLabel, true);
-            Marker010.SetLocation(titleLabel, new System.Drawing.Point(202, 19));
-            NameSetter.SetName(titleLabel, "TitleLabel");
-            SingletonHolder048.SetSize(titleLabel, new System.Drawing.Size(30, 13));
-            GlyphMarker85.SetTabIndex(titleLabel, 7);
-            SingletonHolder1453.SetText(titleLabel, "Title:");
-            Marker010.SetLocation(titleTextBox, new System.Drawing.Point(238, 17));
-            NameSetter.SetName(titleTextBox, "TitleTextBox");
-            SingletonHolder048.SetSize(titleTextBox, new System.Drawing.Size(189, 20));
-            GlyphMarker85.SetTabIndex(titleTextBox, 8);
+            exampleSyntaxEditor.Location = new System.Drawing.Point(15, 43);
+            exampleSyntaxEditor.Name = "ExampleSyntaxEditor";
+            exampleSyntaxEditor.Size = new System.Drawing.Size(534, 403);
+            exampleSyntaxEditor.IsCurrentLineHighlightingEnabled = true;
+            exampleSyntaxEditor.IsDelimiterHighlightingEnabled = true;
+            exampleSyntaxEditor.IsLineNumberMarginVisible = true;
+            exampleSyntaxEditor.IsOutliningMarginVisible = true;
+            exampleSyntaxEditor.IsSelectionMarginVisible = false;
+            exampleSyntaxEditor.WordWrapMode = ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.WordWrapMode.Word;
+            exampleSyntaxEditor.HorizontalScrollBarVisibility = ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.ScrollBarVisibility.Never;
+            exampleSyntaxEditor.VerticalScrollBarVisibility = ActiproSoftware.UI.WinForms.Controls.SyntaxEditor.ScrollBarVisibility.Never;
+            exampleSyntaxEditor.TabIndex = 3;
+            exampleEscapedCheckBox.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
+            exampleEscapedCheckBox.AutoSize = true;
+            exampleEscapedCheckBox.Checked = true;
+            exampleEscapedCheckBox.CheckState = System.Windows.Forms.CheckState.Checked;
+            exampleEscapedCheckBox.Location = new System.Drawing.Point(15, 452);
+            exampleEscapedCheckBox.Name = "ExampleEscapedCheckBox";
+            exampleEscapedCheckBox.Size = new System.Drawing.Size(245, 17);
+            exampleEscapedCheckBox.TabIndex = 4;
+            exampleEscapedCheckBox.Text = "Example is already escaped for XHTML output";
+            exampleEscapedCheckBox.UseVisualStyleBackColor = true;
+            exampleEscapedCheckBox.Visible = false;
+            exampleEscapedCheckBox.CheckedChanged += new System.EventHandler(OnExampleEscapedCheckBoxCheckedChanged);
+            cancelButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
+            cancelButton.Location = new System.Drawing.Point(474, 472);
+            cancelButton.Name = "CancelBtn";
+            cancelButton.Size = new System.Drawing.Size(75, 25);
+            cancelButton.TabIndex = 6;
+            cancelButton.Text = "Cancel";
+            cancelButton.UseVisualStyleBackColor = true;
+            cancelButton.Click += new System.EventHandler(OnCancelButtonClick);
+            okButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
+            okButton.Location = new System.Drawing.Point(393, 472);
+            okButton.Name = "OKButton";
+            okButton.Size = new System.Drawing.Size(75, 25);
+            okButton.TabIndex = 5;
+            okButton.Text = "OK";
+            okButton.UseVisualStyleBackColor = true;
+            okButton.Click += new System.EventHandler(OnOkButtonClick);
+            unescapeButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
+            unescapeButton.Location = new System.Drawing.Point(15, 472);
+            unescapeButton.Name = "UnescapeButton";
+            unescapeButton.Size = new System.Drawing.Size(75, 25);
+            unescapeButton.TabIndex = 4;
+            unescapeButton.Text = "&Unescape";
+            unescapeButton.UseVisualStyleBackColor = true;
+            unescapeButton.Click += new System.EventHandler(OnUnescapeButtonClick);
+            titleLabel.AutoSize = true;
+            titleLabel.Location = new System.Drawing.Point(202, 19);
+            titleLabel.Name = "TitleLabel";
+            titleLabel.Size = new System.Drawing.Size(30, 13);
+            titleLabel.TabIndex = 7;
+            titleLabel.Text = "Title:";
+            titleTextBox.Location = new System.Drawing.Point(238, 17);
+            titleTextBox.Name = "TitleTextBox";
+            titleTextBox.Size = new System.Drawing.Size(189, 20);
+            titleTextBox.TabIndex = 8;
             SingletonHolder033.Apply(this, okButton);
-            DefaultButtonSetter.Apply(this, cancelButton);
-            SingletonHolder0553.SetClientSize(this, new System.Drawing.Size(561, 509));
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), titleTextBox);
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), titleLabel);
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), unescapeButton);
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), okButton);
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), cancelButton);
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), exampleEscapedCheckBox);
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), exampleSyntaxEditor);
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), exampleSymbolSelector);
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), languageComboBox);
-            InstanceHolder96.Add(SelfHolder016.GetControls(this), languageLabel);
-            CedarPulley.Apply(this, false);
+            this.CancelButton = cancelButton;
+            this.ClientSize = new System.Drawing.Size(561, 509);
+            this.Controls.Add(titleTextBox);
+            this.Controls.Add(titleLabel);
+            this.Controls.Add(unescapeButton);
+            this.Controls.Add(okButton);
+            this.Controls.Add(cancelButton);
+            this.Controls.Add(exampleEscapedCheckBox);
+            this.Controls.Add(exampleSyntaxEditor);
+            this.Controls.Add(exampleSymbolSelector);
+            this.Controls.Add(languageComboBox);
+            this.Controls.Add(languageLabel);
+            this.MaximizeBox = false;
             StaticHolder111.Apply(this, false);
-            NameSetter.SetFormName(this, "EditCodeTagForm");
-            SelfHolder115.Apply(this, false);
-            HarborFerry.Apply(this, false);
-            SingletonHolder0704.SetStartPosition(this, FormStartPosition.CenterParent);
-            SingletonHolder1453.SetText(this, "Example");
-            InstanceHolder0453.AddHandler(this, new System.EventHandler(OnFormLoaded));
-            DocumentRevisionStore.AddHandler(this, new System.Windows.Forms.FormClosingEventHandler(OnFormClosing));
-            InstanceHolder0564.SetAutoScaleMode(this, System.Windows.Forms.AutoScaleMode.Font);
-            OptionGroup29.SetAutoScaleDimensions(this, new System.Drawing.SizeF(6F, 13F));
-            AutoScrollSetter.Apply(this, false);
-            ActionStack.Apply(this);
+            this.Name = "EditCodeTagForm";
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.StartPosition = FormStartPosition.CenterParent;
+            this.Text = "Example";
+            this.Load += new System.EventHandler(OnFormLoaded);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(OnFormClosing);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScroll = false;
+            this.PerformLayout();
         }
     }
 }

@@ -9,6 +9,7 @@ using TalreLio.GhostDoc.Platform;
 using System.ComponentModel;
 using System.Collections;
 using System.Xml.Serialization;
+using System.Drawing;
 
 namespace DocumentationMaintenance
 {
@@ -165,7 +166,7 @@ namespace DocumentationMaintenance
 			c_btnOK.UseVisualStyleBackColor = true;
 
 			// c_lnkExport
-			c_lnkExport.BackColor = InstanceHolder102.GetValue();
+			c_lnkExport.BackColor = SystemColors.Control;
 			c_lnkExport.Dock = System.Windows.Forms.DockStyle.Left;
 			c_lnkExport.Image = UiResources.Export;
 			c_lnkExport.LinkText = "&Export";
@@ -176,7 +177,7 @@ namespace DocumentationMaintenance
 			c_lnkExport.Click += new System.EventHandler(OnExportClick);
 
 			// c_lnkImport
-			c_lnkImport.BackColor = InstanceHolder102.GetValue();
+			c_lnkImport.BackColor = SystemColors.Control;
 			c_lnkImport.Dock = System.Windows.Forms.DockStyle.Left;
 			c_lnkImport.Image = UiResources.Import;
 			c_lnkImport.LinkText = "&Import";
@@ -187,7 +188,7 @@ namespace DocumentationMaintenance
 			c_lnkImport.Click += new System.EventHandler(OnImportClick);
 
 			// c_lnkAbout
-			c_lnkAbout.BackColor = InstanceHolder102.GetValue();
+			c_lnkAbout.BackColor = SystemColors.Control;
 			c_lnkAbout.Dock = System.Windows.Forms.DockStyle.Left;
 			c_lnkAbout.Image = UiResources.About;
 			c_lnkAbout.LinkText = "About...";
@@ -279,7 +280,7 @@ namespace DocumentationMaintenance
 
 			// EditConfigurationDialog
 			AutoScaleDimensions = new System.Drawing.SizeF(5F, 13F);
-			BackColor = InstanceHolder102.GetValue();
+			BackColor = SystemColors.Control;
 			CancelButton = c_btnCancel;
 			ClientSize = new System.Drawing.Size(782, 568);
 			MaximizeBox = false;

@@ -1,3 +1,4 @@
+using System;
 namespace DocumentationMaintenance {
     
     
@@ -32,15 +33,15 @@ namespace DocumentationMaintenance {
         }
 
         public EventRuleTarget(ProjectFileContext context, EnvDTE80.CodeEvent evt, TalreLio.GhostDoc.CodeLanguage codeLanguage, bool includeSecondarySentences, bool isDocuTypeCommand) : 
-                base(context, ((object)(evt)), codeLanguage, OptionGroup06.Invoke(evt), LoginAttemptLimiter.Invoke(evt), SingletonHolder242.Invoke(evt), InstanceHolder029.Invoke(evt), includeSecondarySentences, isDocuTypeCommand) {
-            if (InstanceHolder0074.Invoke(evt)) {
-                TalreLio.CodeObjectModel.Reflection.MemberModifiers oldModifiers = CommentGeneratorBase.ToMemberModifiers(OptionGroup06.Invoke(evt));
+                base(context, ((object)(evt)), codeLanguage, evt.Access, evt.DocComment, evt.Name, evt.Type, includeSecondarySentences, isDocuTypeCommand) {
+            if (evt.IsShared) {
+                TalreLio.CodeObjectModel.Reflection.MemberModifiers oldModifiers = CommentGeneratorBase.ToMemberModifiers(evt.Access);
                 // The modifiers, with DocuLoaded added, are stored as an int in lineIndex, which
                 // GetSummaryTemplate passes to the rule arguments.
                 oldModifiers |= TalreLio.CodeObjectModel.Reflection.MemberModifiers.DocuLoaded;
                 this.lineIndex = ((int)(oldModifiers));
             }
-            this.IsReturnNullable = CodeDomHelper.IsNullableType(InstanceHolder029.Invoke(evt));
+            this.IsReturnNullable = CodeDomHelper.IsNullableType(evt.Type);
         }
 
         /// <summary>
@@ -59,11 +60,11 @@ namespace DocumentationMaintenance {
             // Inherited text, extra tags and the return type are set only for event symbols. For
             // any other symbol the base values stay.
             if ((null != this.SourceSymbol)) {
-                if (InstanceHolder0763.Invoke(EventSymbolAccessor.EventSymbolType(), SingletonHolder0193.Invoke(this.SourceSymbol))) {
+                if (EventSymbolAccessor.EventSymbolType().IsAssignableFrom(this.SourceSymbol.GetType())) {
                     this.defaultText = InheritedDocCommentHelper.GetWithRoslyn(this.SourceSymbol, model, language);
                     ApiTopicWriter writer = ((ApiTopicWriter)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ApiTopicWriter))));
-                    this.ExtraTags = writer.GetMemberMappings(code, MemberInvoker.Invoke(SymbolReflection.DeclaringSyntaxReferencesProperty(), this.SourceSymbol, null) as System.Collections.IEnumerable, language);
-                    object eventType = MemberInvoker.Invoke(EventSymbolAccessor.EventTypeProperty(), this.SourceSymbol, null);
+                    this.ExtraTags = writer.GetMemberMappings(code, SymbolReflection.DeclaringSyntaxReferencesProperty().GetValue(this.SourceSymbol, null) as System.Collections.IEnumerable, language);
+                    object eventType = EventSymbolAccessor.EventTypeProperty().GetValue(this.SourceSymbol, null);
                     // If the event type is null, ReturnType and IsReturnNullable keep their
                     // earlier values.
                     if ((null != eventType)) {
@@ -94,7 +95,7 @@ namespace DocumentationMaintenance {
         }
         
         public override string GetSummaryTemplate() {
-            if (!InstanceHolder025.Invoke(this.ContentSeparator())) {
+            if (!string.IsNullOrEmpty(this.ContentSeparator())) {
                 return this.ContentSeparator();
             }
             if ((null == this.sourceText)) {
@@ -106,11 +107,11 @@ namespace DocumentationMaintenance {
                 this.ExtraTags = TypeReferenceCollector.CollectReferences(((TalreLio.CodeObjectModel.Reflection.IEvent)(this.owner2)));
             }
             TalreLio.LorvoLor.EventRuleArgs args = SelfHolder025.Invoke(this.Rules(), this.ParentKind, this.ParentFullName, this.TypeParameters, this.lineIndex, this.ReturnType, this.IsReturnNullable, this.sourceText, this.parameterRuleArgs, this.generatedComment, this.defaultText, this.language2, this.ExtraTags);
-            TalreLio.GhostDoc.EventRule rule = SingletonHolder1423.Invoke(SingletonHolder0324.Invoke(this.Rules()), args);
+            TalreLio.GhostDoc.EventRule rule = this.Rules().EventRules.FindMatchingRule(args);
             // A missing rule throws instead of returning null, because callers read null as
             // "nothing to insert".
             if ((null == rule)) {
-                throw Singleton089.Invoke("No default rule for events found.");
+                throw new Exception("No default rule for events found.");
             }
             // An existing exclude or inheritdoc comment is kept. This check runs after the rule
             // lookup, so a missing rule still throws for such members.
@@ -118,7 +119,7 @@ namespace DocumentationMaintenance {
                 return null;
             }
             if (this.IsExcluded()) {
-                if (!InstanceHolder0284.Invoke(rule)) {
+                if (!rule.Enabled) {
                     return null;
                 }
             }
@@ -159,7 +160,7 @@ namespace DocumentationMaintenance {
             else {
                 // Any other owner must be a CodeEvent, or the cast throws InvalidCastException.
                 // The comment is toggled at its header.
-                CommentToggler.ToggleCommentAt(selection, false, Singleton134.Invoke(((EnvDTE80.CodeEvent)(this.owner2)), EnvDTE.vsCMPart.vsCMPartHeader));
+                CommentToggler.ToggleCommentAt(selection, false, (((EnvDTE80.CodeEvent)(this.owner2))).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader));
             }
         }
     }

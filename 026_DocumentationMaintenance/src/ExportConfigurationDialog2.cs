@@ -177,7 +177,7 @@ namespace DocumentationMaintenance
             this.c_imlTreeIcons.ImageStream =
                 (ImageListStreamer) manager.GetObject("c_imlTreeIcons.ImageStream");
             this.c_imlTreeIcons.TransparentColor = Color.Transparent;
-            this.c_pnlTreeBorder.BackColor = InstanceHolder102.GetValue();
+            this.c_pnlTreeBorder.BackColor = SystemColors.Control;
             this.c_pnlTreeBorder.Controls.Add(this.c_pnlTreePadding);
             this.c_pnlTreeBorder.BorderStyle = BorderStyle.Fixed3D;
             this.c_pnlTreeBorder.Dock = DockStyle.Fill;
@@ -210,7 +210,7 @@ namespace DocumentationMaintenance
             this.c_ctlTreeHelper.ExpandAll += new EventHandler(this.c_ctlTreeHelper_ExpandAll);
             this.c_ctlTreeHelper.UncheckAll += new EventHandler(this.c_ctlTreeHelper_UncheckAll);
             this.AutoScaleBaseSize = new Size(5, 13);
-            this.BackColor = InstanceHolder102.GetValue();
+            this.BackColor = SystemColors.Control;
             base.CancelButton = this.c_btnCancel;
             this.ClientSize = new Size(0x318, 0x1d4);
             base.ControlBox = false;

@@ -10,6 +10,7 @@ using TalreLio.Core.Utils;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui;
+using TalreLio.Core.ExceptionHandling;
 
 
 
@@ -184,7 +185,7 @@ namespace DocumentationMaintenance {
 					}
 				}
 			} catch(Exception ex) {
-				SingletonHolder1184.LogError("Document FIle Header->existing comments: ", ex);
+				UnhandledExceptionManager.LogExceptionHandler("Document FIle Header->existing comments: ", ex);
 			}
 
 			#endregion Check file header comments configuration
@@ -195,14 +196,14 @@ namespace DocumentationMaintenance {
 				_projectCopyright, _projectCompany, generatedComment, language2);
 
 			// read rules from configuration and find the one for the current file
-			FileRule fileRule = FileRuleResolver.FindRule(SingletonHolder0702.GetFileRules(Rules()), fileRuleArgs);
+			FileRule fileRule = Rules().FileRules.FindMatchingRule(fileRuleArgs);
 
 			if(fileRule == null)
 				throw new ApplicationException("No default rule for file found.");
 
 			#region Ask for replacement of existing file header
 
-			if(IsExcluded() && !InstanceHolder0284.CanReplace(fileRule))
+			if(IsExcluded() && !fileRule.Enabled)
 				return null;
 
 			#endregion

@@ -176,8 +176,7 @@ namespace DocumentationMaintenance
             }
             catch(Exception ex)
             {
-                SingletonHolder1184.LogError(
-                    "IgnoreThisCommandImplementation", ex);
+                UnhandledExceptionManager.LogExceptionHandler("IgnoreThisCommandImplementation", ex);
             }
 
             Document document = DocumentLocator.FindPeekDocument(this.ApplicationObject);
@@ -243,8 +242,7 @@ namespace DocumentationMaintenance
             }
             catch(Exception ex)
             {
-                SingletonHolder1184.LogError(
-                    "Error determining the selection in the active window", ex);
+                UnhandledExceptionManager.LogExceptionHandler("Error determining the selection in the active window", ex);
 
                 var statusService = (GrowlMessageService)ServiceManager.Services.
                     GetService(typeof(GrowlMessageService));

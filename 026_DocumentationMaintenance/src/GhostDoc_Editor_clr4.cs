@@ -1,3 +1,4 @@
+using System.IO;
 namespace DocumentationMaintenance {
     using System;
     using System.Collections.Generic;
@@ -320,11 +321,11 @@ namespace DocumentationMaintenance {
                         if (project != null) {
                             // Names that pass SingletonHolder24.Evaluate are stored in the form
                             // SingletonHolder0963.Convert returns; all others are stored as is.
-                            if (SingletonHolder24.Evaluate(ProjectNameProvider.GetName(project))) {
-                                names.Add(SingletonHolder0963.Convert(ProjectNameProvider.GetName(project)));
+                            if (File.Exists(project.Name)) {
+                                names.Add(Path.GetFileName(project.Name));
                             }
                             else {
-                                names.Add(ProjectNameProvider.GetName(project));
+                                names.Add(project.Name);
                             }
                         }
                     }

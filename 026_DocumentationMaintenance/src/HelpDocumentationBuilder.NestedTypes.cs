@@ -12,6 +12,8 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
+using System.IO;
+using System.Windows.Forms;
 
 namespace DocumentationMaintenance
 {
@@ -32,7 +34,7 @@ namespace DocumentationMaintenance
 			{
 				UnhandledExceptionManager.LogExceptionHandler(e);
 				IMessageService messageService = (IMessageService)ServiceManager.Services.GetService(typeof(IMessageService));
-				messageService.ShowExclamation(SingletonHolder0653.GetMessage(e), TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
+				messageService.ShowExclamation(e.Message, TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
 			}
 			return false;
 		}
@@ -45,13 +47,13 @@ namespace DocumentationMaintenance
 		{
 			if (reader == null)
 			{
-				throw ArgumentExceptionFactory.Create("reader");
+				throw new ArgumentNullException("reader");
 			}
 			if (writer == null)
 			{
-				throw ArgumentExceptionFactory.Create("writer");
+				throw new ArgumentNullException("writer");
 			}
-			XmlNodeType nodeType = FlintNozzle.GetNodeType(reader);
+			XmlNodeType nodeType = reader.NodeType;
 			switch (nodeType)
 			{
 				default:
@@ -60,56 +62,56 @@ namespace DocumentationMaintenance
 				}
 				case XmlNodeType.Element:
 				{
-					StaticHolder127.WriteStartElement(writer, Marker062.GetPrefix(reader), InstanceHolder018.GetLocalName(reader), Holder140.GetNamespaceUri(reader));
-					AttributeCopier.WriteAttributes(writer, reader, true);
+					writer.WriteStartElement(reader.Prefix, reader.LocalName, reader.NamespaceURI);
+					writer.WriteAttributes(reader, true);
 					// A self-closing element produces no separate EndElement node from the reader,
 					// so it is closed here right after its attributes.
-					if (EmptyElementCheck.IsEmptyElement(reader))
+					if (reader.IsEmptyElement)
 					{
-						XmlEndElementWriter.WriteEndElement(writer);
+						writer.WriteEndElement();
 					}
 					break;
 				}
 				case XmlNodeType.Text:
 				{
-					InstanceHolder003.WriteString(writer, Holder003.GetValue(reader));
+					writer.WriteString(reader.Value);
 					break;
 				}
 				case XmlNodeType.Whitespace:
 				case XmlNodeType.SignificantWhitespace:
 				{
-					SelfInstanceHolder125.WriteWhitespace(writer, Holder003.GetValue(reader));
+					writer.WriteWhitespace(reader.Value);
 					break;
 				}
 				case XmlNodeType.CDATA:
 				{
-					InstanceHolder1113.WriteCData(writer, Holder003.GetValue(reader));
+					InstanceHolder1113.WriteCData(writer, reader.Value);
 					break;
 				}
 				case XmlNodeType.EntityReference:
 				{
-					EntityRefWriter.WriteEntityRef(writer, NodeNameReader.GetName(reader));
+					writer.WriteEntityRef(reader.Name);
 					break;
 				}
 				case XmlNodeType.ProcessingInstruction:
 				case XmlNodeType.XmlDeclaration:
 				{
-					Holder101.WriteProcessingInstruction(writer, NodeNameReader.GetName(reader), Holder003.GetValue(reader));
+					writer.WriteProcessingInstruction(reader.Name, reader.Value);
 					break;
 				}
 				case XmlNodeType.DocumentType:
 				{
-					Holder0172.WriteDocType(writer, NodeNameReader.GetName(reader), Holder030.GetAttribute(reader, "PUBLIC"), Holder030.GetAttribute(reader, "SYSTEM"), Holder003.GetValue(reader));
+					writer.WriteDocType(reader.Name, reader.GetAttribute("PUBLIC"), reader.GetAttribute("SYSTEM"), reader.Value);
 					break;
 				}
 				case XmlNodeType.Comment:
 				{
-					RedoStack.WriteComment(writer, Holder003.GetValue(reader));
+					writer.WriteComment(reader.Value);
 					break;
 				}
 				case XmlNodeType.EndElement:
 				{
-					HarborGauge.WriteFullEndElement(writer);
+					writer.WriteFullEndElement();
 					break;
 				}
 			}
@@ -122,36 +124,36 @@ namespace DocumentationMaintenance
 		/// </summary>
 		private static string BuildHelpFormatList(bool htmlHelp1, bool intelliSense, bool helpViewer, bool website)
 		{
-			StringBuilder formats = Holder0702.CreateBuilder(20);
+			StringBuilder formats = new StringBuilder(20);
 			if (htmlHelp1)
 			{
-				StringBuilder htmlHelpResult = Holder1042.Append2(formats, "HtmlHelp1");
+				StringBuilder htmlHelpResult = formats.Append("HtmlHelp1");
 			}
 			if (intelliSense)
 			{
-				if (SingletonHolder0373.GetLength(formats) > 0)
+				if (formats.Length > 0)
 				{
-					StringBuilder firstSeparatorResult = Holder1042.Append2(formats, ",");
+					StringBuilder firstSeparatorResult = formats.Append(",");
 				}
-				StringBuilder intelliSenseResult = Holder1042.Append2(formats, "VSIntelliSenseFile");
+				StringBuilder intelliSenseResult = formats.Append("VSIntelliSenseFile");
 			}
 			if (helpViewer)
 			{
-				if (SingletonHolder0373.GetLength(formats) > 0)
+				if (formats.Length > 0)
 				{
-					StringBuilder secondSeparatorResult = Holder1042.Append2(formats, ",");
+					StringBuilder secondSeparatorResult = formats.Append(",");
 				}
-				StringBuilder helpViewerResult = Holder1042.Append2(formats, "MSHelpViewer");
+				StringBuilder helpViewerResult = formats.Append("MSHelpViewer");
 			}
 			if (website)
 			{
-				if (SingletonHolder0373.GetLength(formats) > 0)
+				if (formats.Length > 0)
 				{
-					StringBuilder thirdSeparatorResult = Holder1042.Append2(formats, ",");
+					StringBuilder thirdSeparatorResult = formats.Append(",");
 				}
-				StringBuilder websiteResult = Holder1042.Append2(formats, "Website");
+				StringBuilder websiteResult = formats.Append("Website");
 			}
-			return InstanceHolder0463.ToText(formats);
+			return formats.ToString();
 		}
 
 		/// <summary>
@@ -160,10 +162,10 @@ namespace DocumentationMaintenance
 		/// </summary>
 		private MethodInfo FindRunMethod()
 		{
-			MethodInfo[] methods = MethodEnumerator.GetMethods(typeof(RemoteLoader2), BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
+			MethodInfo[] methods = typeof(RemoteLoader2).GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
 			foreach (MethodInfo method in methods)
 			{
-				ParameterInfo[] parameters = OptionGroup74.ReadParameters(method);
+				ParameterInfo[] parameters = method.GetParameters();
 				if (parameters != null && parameters.Length > 0)
 				{
 					return method;
@@ -184,8 +186,8 @@ namespace DocumentationMaintenance
 			/// </summary>
 			public int Compare(object x, object y)
 			{
-				int length = LumenMarker.GetLength(InstanceHolder0463.ToText(y));
-				return GlyphMarker68.CompareTo(ref length, LumenMarker.GetLength(InstanceHolder0463.ToText(x)));
+				int length = y.ToString().Length;
+				return length.CompareTo(x.ToString().Length);
 			}
 		}
 
@@ -208,7 +210,7 @@ namespace DocumentationMaintenance
 				Constants.Version = version;
 				try
 				{
-					UnhandledExceptionManager.LogHandler(OptionGroup122.Format("SCRemoteLoader->Run: temp folder \"{0}\", manifestFile \"{1}\", language \"{2}\", projects \"{3}\", helpOutputFormat \"{4}\"", new object[] { tempFolder, manifestFile, ValueHolder16.GetName(typeof(CodeLanguage), language), projects == null ? 0 : projects.Length, helpOutputFormat }));
+					UnhandledExceptionManager.LogHandler(string.Format("SCRemoteLoader->Run: temp folder \"{0}\", manifestFile \"{1}\", language \"{2}\", projects \"{3}\", helpOutputFormat \"{4}\"", new object[] { tempFolder, manifestFile, Enum.GetName(typeof(CodeLanguage), language), projects == null ? 0 : projects.Length, helpOutputFormat }));
 					Assembly builderAssembly = ReflectionUtility.GetAssembly(tempFolder, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob109));
 					// A missing assembly is only logged; the calls below then fail and are caught
 					// by the handler at the end.
@@ -234,18 +236,18 @@ namespace DocumentationMaintenance
 					// A manifest named ConceptualManifest.xml, in any letter case, takes the
 					// conceptual configuration and the preview options; any other name takes the
 					// reference configuration and the three build flags.
-					if (Holder1052.Compare(SingletonHolder0963.GetFileName(manifestFile), "ConceptualManifest.xml", StringComparison.InvariantCultureIgnoreCase) == 0)
+					if (string.Compare(Path.GetFileName(manifestFile), "ConceptualManifest.xml", StringComparison.InvariantCultureIgnoreCase) == 0)
 					{
-						UnhandledExceptionManager.LogHandler(StringConcatenator.Concat("SCRemoteLoader->get ConceptualConfig from: ", PathCombiner.Combine(tempFolder, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob113))));
-						configuration = HelpDocumentationBuilder.LoadXmlDocument(PathCombiner.Combine(tempFolder, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob113)));
+						UnhandledExceptionManager.LogHandler(StringConcatenator.Concat("SCRemoteLoader->get ConceptualConfig from: ", Path.Combine(tempFolder, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob113))));
+						configuration = HelpDocumentationBuilder.LoadXmlDocument(Path.Combine(tempFolder, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob113)));
 						HelpDocumentationBuilder.ApplyPreviewConfiguration(tempFolder, configuration, projects, language, helpOutputFormat, firstPreviewOption, secondPreviewOption);
 					}
 					else
 					{
-						configuration = HelpDocumentationBuilder.LoadXmlDocument(PathCombiner.Combine(tempFolder, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob114)));
+						configuration = HelpDocumentationBuilder.LoadXmlDocument(Path.Combine(tempFolder, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob114)));
 						HelpDocumentationBuilder.ApplyBuildConfiguration(tempFolder, configuration, projects, language, helpOutputFormat, firstBuildFlag, secondBuildFlag, thirdBuildFlag);
 					}
-					XPathNavigator componentsNode = XPathNodeSelector.SelectSingleNode(SingletonHolder0622.CreateNavigator(configuration), BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob115));
+					XPathNavigator componentsNode = configuration.CreateNavigator().SelectSingleNode(BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob115));
 					// The components step is optional and runs only when the configuration has
 					// that node.
 					if (componentsNode != null)
@@ -254,19 +256,19 @@ namespace DocumentationMaintenance
 						object addComponentsResult = ReflectionUtility.RunMethod(BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob116), buildAssembler, new object[1]{
 						componentsNode
 						});
-						Singleton103.Cleanup();
+						Application.DoEvents();
 					}
 					UnhandledExceptionManager.LogHandler("SCRemoteLoader->run Apply");
 					object applyResult = ReflectionUtility.RunMethod(BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob117), buildAssembler, new object[1]{
 						manifestFile
 					});
-					Singleton103.Cleanup();
+					Application.DoEvents();
 					// The final call runs only when an instance was created, though the apply call
 					// above runs either way.
 					if (buildAssembler != null)
 					{
 						object finalResult = ReflectionUtility.RunMethod(BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob118), buildAssembler);
-						Singleton103.Cleanup();
+						Application.DoEvents();
 					}
 				}
 				catch (Exception exception)
@@ -293,11 +295,11 @@ namespace DocumentationMaintenance
 				string secondName = y.FullyQualifiedName;
 				IParserService parserService = (IParserService)(ServiceManager.Services.GetService(typeof(IParserService)));
 				IPropertyService propertyService = (IPropertyService)(ServiceManager.Services.GetService(typeof(IPropertyService)));
-				if (HarborPulley.Equals2(firstName, parserService.GlobalNamespace))
+				if (string.Equals(firstName, parserService.GlobalNamespace))
 				{
 					firstName = propertyService.GetProperty("GlobalNamespaceAlias", "global");
 				}
-				if (HarborPulley.Equals2(secondName, parserService.GlobalNamespace))
+				if (string.Equals(secondName, parserService.GlobalNamespace))
 				{
 					secondName = propertyService.GetProperty("GlobalNamespaceAlias", "global");
 				}

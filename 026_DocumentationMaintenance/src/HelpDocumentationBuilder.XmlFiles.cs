@@ -155,7 +155,7 @@ namespace DocumentationMaintenance
                     {
                         otherNamespaces.Add(apiTopicWriter.ResolveValue(codeObject));
                     }
-                    else if (InstanceHolder0763.IsMatch(NamespaceReflection.NamespaceType(), codeObject.GetType()))
+                    else if (NamespaceReflection.NamespaceType().IsAssignableFrom(codeObject.GetType()))
                     {
                         otherNamespaces.Add(codeObject);
                     }
@@ -217,18 +217,18 @@ namespace DocumentationMaintenance
                             {
                                 if (namingMethod == HelpFileNamingMethod.MemberName)
                                 {
-                                    return string.Concat("html\\", ReflectionUtility.GetReflectionFileName(MentionResolver.GetName(codeNamespace)), ".htm");
+                                    return string.Concat("html\\", ReflectionUtility.GetReflectionFileName(codeNamespace.FullName), ".htm");
                                 }
-                                hash = Math.Abs(MentionResolver.GetName(codeNamespace).GetHashCode());
+                                hash = Math.Abs(codeNamespace.FullName.GetHashCode());
                                 return string.Concat("html\\", ReflectionUtility.GetReflectionFileName(hash.ToString()), ".htm");
                             }
                         }
                     }
                     if (namingMethod == HelpFileNamingMethod.MemberName)
                     {
-                        return string.Concat("html\\", ReflectionUtility.GetReflectionFileName(MentionResolver.GetName(codeNamespaces[0])), ".htm");
+                        return string.Concat("html\\", ReflectionUtility.GetReflectionFileName(codeNamespaces[0].FullName), ".htm");
                     }
-                    hash = Math.Abs(MentionResolver.GetName(codeNamespaces[0]).GetHashCode());
+                    hash = Math.Abs(codeNamespaces[0].FullName.GetHashCode());
                     return string.Concat("html\\", ReflectionUtility.GetReflectionFileName(hash.ToString()), ".htm");
                 }
             }
@@ -361,7 +361,7 @@ namespace DocumentationMaintenance
                 {
                     return;
                 }
-                InstanceHolder312.Assign(titleElement, headerText);
+                titleElement.InnerText = headerText;
                 SaveXmlDocument(utilitiesPath, utilitiesDocument);
                 return;
             }
@@ -375,7 +375,7 @@ namespace DocumentationMaintenance
                 XmlElement bodyHeaderElement = headerDocument.DocumentElement.SelectSingleNode("/xsl:stylesheet/xsl:template[@name='bodyHeader']", headerNamespaces) as XmlElement;
                 if (bodyHeaderElement != null)
                 {
-                    RestoreJournalReader.Assign(bodyHeaderElement, string.Empty);
+                    bodyHeaderElement.InnerXml = string.Empty;
                     SaveXmlDocument(headerPath, headerDocument);
                 }
             }

@@ -10,6 +10,7 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.GhostDoc;
 using TalreLio.GhostDoc.Gui.Dialogs;
+using System.Windows.Forms;
 
 namespace DocumentationMaintenance
 {
@@ -52,8 +53,7 @@ namespace DocumentationMaintenance
                 // unload.
                 if (remoteLoader == null)
                 {
-                    remoteLoader = new RemoteLoader("TalreLio.GhostDoc.Core.Remoting.Dispatcher" + " SC Loading Domain", InstanceHolder0773.Get(StaticHolder119.Get()), Singleton104.Get(
-                                typeof(RemoteLoader2)));
+                    remoteLoader = new RemoteLoader("TalreLio.GhostDoc.Core.Remoting.Dispatcher" + " SC Loading Domain", Assembly.GetExecutingAssembly().Location, typeof(RemoteLoader2).ToString());
                 }
                 return remoteLoader;
             }
@@ -180,7 +180,7 @@ namespace DocumentationMaintenance
                 progressMonitor.TotalWorked();
             }
             ConfirmStopPreview();
-            string xmlFileTemp = InstanceHolder1213.GetXmlFileFullPath();
+            string xmlFileTemp = Directory.GetCurrentDirectory();
             try
             {
                 if (!TryRunBuild(defaultOutputDirectory))
@@ -192,12 +192,12 @@ namespace DocumentationMaintenance
 
                 if (progressMonitor != null)
                 {
-                    progressMonitor.BeginProgress("Building " + SingletonHolder0963.GetName(projectFile.FullName) + " file documentation...", 10);
+                    progressMonitor.BeginProgress("Building " + Path.GetFileName(projectFile.FullName) + " file documentation...", 10);
                     progressMonitor.Worked("Collecting member comments...", 1);
                 }
 
                 // Build the list of source data
-                IDictionary<object, StringBuilder> memberCommentDictionary = GlyphMarker59.BuildCodeElementCommentDictionary();
+                IDictionary<object, StringBuilder> memberCommentDictionary = new Dictionary<object, StringBuilder>();
 
                 // Properties, events, variables and functions are mapped to another code element
                 // before collecting; every other kind is passed on unchanged and must be an
@@ -209,7 +209,7 @@ namespace DocumentationMaintenance
                 }
                 else if (currentCodeElement is EnvDTE80.CodeEvent)
                 {
-                    cElement = SelfHolder093.GetCodeElementFromEvent((EnvDTE80.CodeEvent)currentCodeElement);
+                    cElement = ((EnvDTE80.CodeEvent)currentCodeElement).Parent;
                 }
                 else if (currentCodeElement is EnvDTE80.CodeVariable2)
                 {
@@ -217,7 +217,7 @@ namespace DocumentationMaintenance
                 }
                 else if (currentCodeElement is EnvDTE80.CodeFunction2)
                 {
-                    cElement = InstanceHolder0312.GetCodeElementFromFunction((EnvDTE80.CodeFunction2)currentCodeElement);
+                    cElement = ((EnvDTE80.CodeFunction2)currentCodeElement).Parent;
                 }
 
                 UnhandledExceptionManager.LogHandler("XmlCommentsHelper.BuildCodeElementCommentDictionary");
@@ -232,7 +232,7 @@ namespace DocumentationMaintenance
                 UnhandledExceptionManager.LogHandler("BuildCodeElementCommentDictionary: " + memberCommentDictionary.Count);
 
                 ConfirmStopPreview();
-                Singleton103.Clear();
+                Application.DoEvents();
                 // An empty dictionary means nothing matched the scope. The progress is closed and
                 // the user is told before returning null.
                 if (memberCommentDictionary.Count == 0)
@@ -243,7 +243,7 @@ namespace DocumentationMaintenance
                         progressMonitor.TotalDone();
                     }
 
-                    Singleton103.Clear();
+                    Application.DoEvents();
 
                     (TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(GrowlMessageService)) as GrowlMessageService).ShowInformation(NoElementsFoundMessage,
                             TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
@@ -266,7 +266,7 @@ namespace DocumentationMaintenance
                         progressMonitor.Worked("Building topic file...", 3);
                     }
                     ConfirmStopPreview();
-                    Singleton103.Clear();
+                    Application.DoEvents();
 
                     UnhandledExceptionManager.LogHandler("HtmlTopicFileHelper.Generate");
                     XmlDocumentationFileHelper.CopyUserImageFolder(defaultOutputDirectory);
@@ -284,13 +284,13 @@ namespace DocumentationMaintenance
                         // integer truncation, so 1 member gives total 1 and val 0. Count is never
                         // zero here, because that case returned above.
                         int total = (memberCommentDictionary.Count * 100) / 60;
-                        progressMonitor.BeginProgress("Building " + SingletonHolder0963.GetName(projectFile.FullName) + " file documentation...", total);
+                        progressMonitor.BeginProgress("Building " + Path.GetFileName(projectFile.FullName) + " file documentation...", total);
                         val = (int)(total * 0.4);
                         progressMonitor.Worked("Building reflection file...", val);
-                        Singleton103.Clear();
+                        Application.DoEvents();
                     }
                     ConfirmStopPreview();
-                    Singleton103.Clear();
+                    Application.DoEvents();
 
                     ReflectionXmlWriter reflectionFileHelper = new ReflectionXmlWriter();
                     reflectionFileHelper.WriteAssemblyHeader(Path.Combine(defaultOutputDirectory, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob123)));
@@ -329,7 +329,7 @@ namespace DocumentationMaintenance
                     RemoveTopicsById(Path.Combine(defaultOutputDirectory, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob122)),
                             Path.Combine(defaultOutputDirectory, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob123)));
                     ConfirmStopPreview();
-                    Singleton103.Clear();
+                    Application.DoEvents();
 
                     string topicsFile = Path.Combine(defaultOutputDirectory, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob122));
                     if (progressMonitor != null)
@@ -341,7 +341,7 @@ namespace DocumentationMaintenance
                     MethodInfo runMethod = FindRunMethod();
                     try
                     {
-                        GetRemoteLoader().Run(InstanceHolder1382.Get(runMethod), new object[] { defaultOutputDirectory, topicsFile, codeLanguage, null, null, null, null,
+                        GetRemoteLoader().Run(runMethod.Name, new object[] { defaultOutputDirectory, topicsFile, codeLanguage, null, null, null, null,
                                 false, true, true, true, TalreLio.Core.Constants.Version });
                     }
                     finally
@@ -358,7 +358,7 @@ namespace DocumentationMaintenance
                         progressMonitor.TotalWorked();
                     }
                     ConfirmStopPreview();
-                    Singleton103.Clear();
+                    Application.DoEvents();
 
                     string[] htmlKeys = TalreLio.Core.Services.FileUtilityService.DirectoryGetFiles(Path.Combine(defaultOutputDirectory, "html"), "*.htm");
 

@@ -22,7 +22,7 @@ namespace DocumentationMaintenance
                 // Code-model names always go through the C++ cleanup in ToCrefName, whatever the
                 // caller's language. That cleanup turns "::" into "." and strips '^', '&', '`' and
                 // '\''.
-                return ToCrefName(SelfHolder052.GetFullName(codeClass), CodeLanguage.CPlusPlus);
+                return ToCrefName(codeClass.FullName, CodeLanguage.CPlusPlus);
             }
             else
             {
@@ -36,20 +36,20 @@ namespace DocumentationMaintenance
                     CodeStruct2 codeStruct = returnType as CodeStruct2;
                     if (codeStruct != null)
                     {
-                        return ToCrefName(StaticHolder101.GetFullName(codeStruct), CodeLanguage.CPlusPlus);
+                        return ToCrefName(codeStruct.FullName, CodeLanguage.CPlusPlus);
                     }
                 }
             }
             string name = returnType != null ? returnType.Name : string.Empty;
             if (returnType.ArrayCount > 0)
             {
-                if (LumenMarker.GetLength(name) > 0)
+                if (name.Length > 0)
                 {
-                    if (SingletonHolder1205.EndsWith(name, ArraySuffix))
+                    if (name.EndsWith(ArraySuffix))
                     {
                         // The slice drops exactly two characters, so this relies on ArraySuffix
                         // being two characters long.
-                        name = StringSlicer.Slice(name, 0, LumenMarker.GetLength(name) - (2));
+                        name = StringSlicer.Slice(name, 0, name.Length - (2));
                     }
                 }
             }
@@ -80,7 +80,7 @@ namespace DocumentationMaintenance
             if (type != null)
             {
                 string typeName = ToCrefName(type.FullyQualifiedName, language);
-                return Holder1042.Append2(builder, typeName);
+                return builder.Append(typeName);
             }
             else
             {
@@ -88,39 +88,39 @@ namespace DocumentationMaintenance
                 if (member != null)
                 {
                     string memberName = ToCrefName(member.FullyQualifiedName, language);
-                    return Holder1042.Append2(builder, memberName);
+                    return builder.Append(memberName);
                 }
                 else
                 {
                     CodeEnum codeEnum = target as CodeEnum;
                     if (codeEnum != null)
                     {
-                        string enumName = ToCrefName(GlyphMarker18.GetFullName(codeEnum), CodeLanguage.CPlusPlus);
-                        return Holder1042.Append2(builder, enumName);
+                        string enumName = ToCrefName(codeEnum.FullName, CodeLanguage.CPlusPlus);
+                        return builder.Append(enumName);
                     }
                     else
                     {
                         CodeClass2 codeClass = target as CodeClass2;
                         if (codeClass != null)
                         {
-                            string fullName = SelfHolder052.GetFullName(codeClass);
+                            string fullName = codeClass.FullName;
                             // The class's generic argument list is cut at the first '<', so
                             // "N.List<T>" becomes "N.List". A '<' at index 0 is left alone.
                             // Interfaces and structs below keep their full names.
-                            if (SingletonHolder1163.IndexOfCharacter(fullName, '<') > 0)
+                            if (fullName.IndexOf('<') > 0)
                             {
-                                fullName = StringSlicer.Slice(fullName, 0, SingletonHolder1163.IndexOfCharacter(fullName, '<'));
+                                fullName = StringSlicer.Slice(fullName, 0, fullName.IndexOf('<'));
                             }
                             string className = ToCrefName(fullName, CodeLanguage.CPlusPlus);
-                            return Holder1042.Append2(builder, className);
+                            return builder.Append(className);
                         }
                         else
                         {
                             CodeDelegate2 codeDelegate = target as CodeDelegate2;
                             if (codeDelegate != null)
                             {
-                                string delegateName = ToCrefName(DelegateNameReader.GetFullName(codeDelegate), CodeLanguage.CPlusPlus);
-                                return Holder1042.Append2(builder, delegateName);
+                                string delegateName = ToCrefName(codeDelegate.FullName, CodeLanguage.CPlusPlus);
+                                return builder.Append(delegateName);
                             }
                             else
                             {
@@ -128,15 +128,15 @@ namespace DocumentationMaintenance
                                 if (codeInterface != null)
                                 {
                                     string interfaceName = ToCrefName(Holder011.GetFullName(codeInterface), CodeLanguage.CPlusPlus);
-                                    return Holder1042.Append2(builder, interfaceName);
+                                    return builder.Append(interfaceName);
                                 }
                                 else
                                 {
                                     CodeStruct2 codeStruct = target as CodeStruct2;
                                     if (codeStruct != null)
                                     {
-                                        string structName = ToCrefName(StaticHolder101.GetFullName(codeStruct), CodeLanguage.CPlusPlus);
-                                        return Holder1042.Append2(builder, structName);
+                                        string structName = ToCrefName(codeStruct.FullName, CodeLanguage.CPlusPlus);
+                                        return builder.Append(structName);
                                     }
                                     else
                                     {
@@ -144,7 +144,7 @@ namespace DocumentationMaintenance
                                         if (text != null)
                                         {
                                             string textName = ToCrefName(text, language);
-                                            return Holder1042.Append2(builder, textName);
+                                            return builder.Append(textName);
                                         }
                                     }
                                 }
@@ -160,7 +160,7 @@ namespace DocumentationMaintenance
         static StringBuilder AppendTypeRef(StringBuilder builder, CodeTypeRef typeRef)
         {
             // Nested-type '+' separators in the full name become '.'.
-            return Holder1042.Append2(builder, CharReplacer.Replace(TypeNameProvider.GetFullName(typeRef), '+', '.'));
+            return builder.Append(typeRef.AsFullName.Replace('+', '.'));
         }
 
         static StringBuilder AppendElementParameters(StringBuilder builder, CodeElements parameters, string[] typeArguments, string[] methodTypeArguments, CodeLanguage language)
@@ -168,24 +168,24 @@ namespace DocumentationMaintenance
             IEnumerator enumerator = InstanceHolder0523.GetEnumerator(parameters);
             try
             {
-                while (InstanceHolder081.MoveNext(enumerator))
+                while (enumerator.MoveNext())
                 {
                     // The cast throws if an element is not a CodeParameter2. The finally block
                     // below still disposes the enumerator.
-                    CodeParameter2 parameter = (CodeParameter2)InstanceHolder482.Current(enumerator);
-                    Holder1042.Append2(builder, GetTypeRefName(SingletonHolder019.GetParameterType(parameter), typeArguments, methodTypeArguments, language));
+                    CodeParameter2 parameter = (CodeParameter2)enumerator.Current;
+                    builder.Append(GetTypeRefName(parameter.Type, typeArguments, methodTypeArguments, language));
                     try
                     {
                         // Only parameters whose language matches this GUID get the '@' out marker.
                         // If the code model throws NotImplementedException for the language or
                         // kind query, the marker is skipped and the parameter is still written.
-                        if (OptionGroup35.AreEqual(SingletonHolder0313.GetLanguage(parameter), "{B5E9BD32-6D3E-4B5D-925E-8A43B79820B4}"))
+                        if (parameter.Language == "{B5E9BD32-6D3E-4B5D-925E-8A43B79820B4}")
                         {
-                            switch (SingletonHolder0273.GetParameterKind(parameter))
+                            switch (parameter.ParameterKind)
                             {
                                 case vsCMParameterKind.vsCMParameterKindOut:
                                 {
-                                    LastCharRemover.AppendChar(builder, '@');
+                                    builder.Append('@');
                                     break;
                                 }
                             }
@@ -194,8 +194,8 @@ namespace DocumentationMaintenance
                     catch (NotImplementedException)
                     {
                     }
-                    AppendParameterModifiers(builder, SingletonHolder019.GetParameterType(parameter), SingletonHolder0313.GetLanguage(parameter));
-                    LastCharRemover.AppendChar(builder, ',');
+                    AppendParameterModifiers(builder, parameter.Type, parameter.Language);
+                    builder.Append(',');
                 }
             }
             finally
@@ -203,65 +203,65 @@ namespace DocumentationMaintenance
                 System.IDisposable disposable = enumerator as System.IDisposable;
                 if (disposable != null)
                 {
-                    ObjectDisposer.Dispose(disposable);
+                    ((IDisposable)disposable).Dispose();
                 }
             }
             // Each parameter is followed by a ',' and this drops the last one. The drop is
             // unconditional, so the list is expected to hold at least one parameter; otherwise the
             // character before the list is removed.
-            StaticHolder121.SetLength(builder, SingletonHolder0373.GetLength(builder) - (1));
+            builder.Length = builder.Length - (1);
             return builder;
         }
 
         static void AppendParameterModifiers(StringBuilder builder, CodeTypeRef typeRef, string languageGuid)
         {
-            if (InstanceHolder182.GetTypeKind(typeRef) == vsCMTypeRef.vsCMTypeRefArray)
+            if (typeRef.TypeKind == vsCMTypeRef.vsCMTypeRefArray)
             {
                 try
                 {
                     int rank = InstanceHolder0794.GetRank(typeRef);
                     if (rank == 1)
                     {
-                        InstanceHolder0893.Substring(builder, 0, ArraySuffix);
+                        builder.Insert(0, ArraySuffix);
                     }
                     else
                     {
                         // Rank n writes n - 1 ArrayRankMarker entries between the brackets, so
                         // rank 3 gets two markers.
-                        SingletonHolder10.InsertChar(OptionGroup42.InsertRepeated(InstanceHolder0893.Substring(SingletonHolder10.InsertChar(builder, 0, ']'), 0, ArrayCloseBracket), 0, ArrayRankMarker, rank - (1)), 0, '[');
+                        builder.Insert(0, ']').Insert(0, ArrayCloseBracket).Insert(0, ArrayRankMarker, rank - (1)).Insert(0, '[');
                     }
                 }
                 catch (System.Exception)
                 {
                     // If the rank query throws, the parameter is written as a one-dimensional
                     // array.
-                    InstanceHolder0893.Substring(builder, 0, ArraySuffix);
+                    builder.Insert(0, ArraySuffix);
                 }
             }
-            if (HarborPulley.Equals2(languageGuid, "{B5E9BD32-6D3E-4B5D-925E-8A43B79820B4}"))
+            if (string.Equals(languageGuid, "{B5E9BD32-6D3E-4B5D-925E-8A43B79820B4}"))
             {
-                if (SingletonHolder1252.GetCodeType(typeRef) != null)
+                if (typeRef.CodeType != null)
                 {
                     // The pointer, code-type, other and variant bits must all be set before the
                     // type name is checked for a trailing '&'.
-                    if (((int)(InstanceHolder182.GetTypeKind(typeRef) & (vsCMTypeRef.vsCMTypeRefPointer))) == (int)vsCMTypeRef.vsCMTypeRefPointer)
+                    if (((int)(typeRef.TypeKind & (vsCMTypeRef.vsCMTypeRefPointer))) == (int)vsCMTypeRef.vsCMTypeRefPointer)
                     {
-                        if (((int)(InstanceHolder182.GetTypeKind(typeRef) & (vsCMTypeRef.vsCMTypeRefCodeType))) == (int)vsCMTypeRef.vsCMTypeRefCodeType)
+                        if (((int)(typeRef.TypeKind & (vsCMTypeRef.vsCMTypeRefCodeType))) == (int)vsCMTypeRef.vsCMTypeRefCodeType)
                         {
-                            if (((int)(InstanceHolder182.GetTypeKind(typeRef) & (vsCMTypeRef.vsCMTypeRefOther))) == (int)vsCMTypeRef.vsCMTypeRefOther)
+                            if (((int)(typeRef.TypeKind & (vsCMTypeRef.vsCMTypeRefOther))) == (int)vsCMTypeRef.vsCMTypeRefOther)
                             {
-                                if (((int)(InstanceHolder182.GetTypeKind(typeRef) & (vsCMTypeRef.vsCMTypeRefVariant))) == (int)vsCMTypeRef.vsCMTypeRefVariant)
+                                if (((int)(typeRef.TypeKind & (vsCMTypeRef.vsCMTypeRefVariant))) == (int)vsCMTypeRef.vsCMTypeRefVariant)
                                 {
-                                    string typeName = TypeNameProvider.GetFullName(typeRef);
+                                    string typeName = typeRef.AsFullName;
                                     if (typeName != null)
                                     {
                                         // Requiring more than one character keeps a name that is
                                         // only "&" from getting the modifier.
-                                        if (LumenMarker.GetLength(typeName) > 1)
+                                        if (typeName.Length > 1)
                                         {
-                                            if (SingletonHolder1205.EndsWith(typeName, "&"))
+                                            if (typeName.EndsWith("&"))
                                             {
-                                                Holder1042.Append2(builder, "*!System.Runtime.CompilerServices.IsImplicitlyDereferenced");
+                                                builder.Append("*!System.Runtime.CompilerServices.IsImplicitlyDereferenced");
                                             }
                                         }
                                     }
@@ -280,12 +280,12 @@ namespace DocumentationMaintenance
                 for (int count = parameters.Count, index = 0; index < count; index++)
                 {
                     IParameter parameter = parameters[index];
-                    Holder1042.Append2(builder, GetCrefTypeName(parameter.ReturnType, typeArguments, methodTypeArguments, language));
+                    builder.Append(GetCrefTypeName(parameter.ReturnType, typeArguments, methodTypeArguments, language));
                     if (parameter.IsOut)
                     {
                         // '@' goes right after the type name, before any array or pointer markers
                         // are added.
-                        LastCharRemover.AppendChar(builder, '@');
+                        builder.Append('@');
                     }
                     if (parameter.ReturnType != null)
                     {
@@ -294,25 +294,25 @@ namespace DocumentationMaintenance
                             int arrayCount = parameter.ReturnType.ArrayCount;
                             if (arrayCount == 1)
                             {
-                                InstanceHolder0893.Substring(builder, 0, ArraySuffix);
+                                builder.Insert(0, ArraySuffix);
                             }
                             else
                             {
-                                SingletonHolder10.InsertChar(OptionGroup42.InsertRepeated(InstanceHolder0893.Substring(SingletonHolder10.InsertChar(builder, 0, ']'), 0, ArrayCloseBracket), 0, ArrayRankMarker, arrayCount - 1), 0, '[');
+                                builder.Insert(0, ']').Insert(0, ArrayCloseBracket).Insert(0, ArrayRankMarker, arrayCount - 1).Insert(0, '[');
                             }
                         }
                     }
                     if (parameter.ReturnType.PointerNestingLevel > 0)
                     {
                         // A single '*' is inserted whatever PointerNestingLevel is.
-                        SingletonHolder10.InsertChar(builder, 0, '*');
+                        builder.Insert(0, '*');
                     }
-                    LastCharRemover.AppendChar(builder, ',');
+                    builder.Append(',');
                 }
             }
             // The trailing ',' is dropped here even when parameters is null or empty, so callers
             // are expected to pass a non-empty collection.
-            StaticHolder121.SetLength(builder, SingletonHolder0373.GetLength(builder) - (1));
+            builder.Length = builder.Length - (1);
             return builder;
         }
 
@@ -322,7 +322,7 @@ namespace DocumentationMaintenance
             // parentheses, as in VB's "(Of T)".
             char open = language == CodeLanguage.CSharp ? '<' : '(';
             char close = language == CodeLanguage.CSharp ? '>' : ')';
-            int openIndex = SingletonHolder1163.IndexOfCharacter(text, open);
+            int openIndex = text.IndexOf(open);
             // A name without both an opening and a closing bracket counts as not generic, and null
             // is returned.
             if (openIndex == -1)
@@ -340,13 +340,13 @@ namespace DocumentationMaintenance
                 arguments = SingletonHolder005.Trim(arguments);
                 // "Of" is removed only when whitespace follows it, so an argument such as "Offset"
                 // is kept. "(Of TKey, TValue)" yields "TKey, TValue".
-                if (SingletonHolder0953.StartsWith(arguments, "Of", StringComparison.OrdinalIgnoreCase))
+                if (arguments.StartsWith("Of", StringComparison.OrdinalIgnoreCase))
                 {
-                    if (LumenMarker.GetLength(arguments) > 2)
+                    if (arguments.Length > 2)
                     {
-                        if (WhitespaceTester.IsWhiteSpace(CharAtReader.GetChar(arguments, 2)))
+                        if (char.IsWhiteSpace(arguments[2]))
                         {
-                            arguments = SingletonHolder005.Trim(SingletonHolder0873.Tail(arguments, 2));
+                            arguments = SingletonHolder005.Trim(arguments.Substring(2));
                         }
                     }
                 }
@@ -364,20 +364,20 @@ namespace DocumentationMaintenance
             char open = language == CodeLanguage.CSharp ? '<' : '(';
             char close = language == CodeLanguage.CSharp ? '>' : ')';
             int start = 0;
-            List<string> arguments = StaticHolder94.CreateList();
+            List<string> arguments = new List<string>();
             if (text != null)
             {
-                if (LumenMarker.GetLength(text) > 0)
+                if (text.Length > 0)
                 {
                     int index = 0;
-                    for (; index < LumenMarker.GetLength(text); )
+                    for (; index < text.Length; )
                     {
-                        char current = CharAtReader.GetChar(text, index);
+                        char current = text[index];
                         // Only one whitespace character is skipped here, before the bracket and
                         // comma checks.
-                        if (WhitespaceTester.IsWhiteSpace(current))
+                        if (char.IsWhiteSpace(current))
                         {
-                            current = CharAtReader.GetChar(text, index = index + 1);
+                            current = text[index = index + 1];
                         }
                         if (current == open)
                         {
@@ -388,29 +388,29 @@ namespace DocumentationMaintenance
                             index = SkipDelimitedSection(open, close, text, index, language);
                             // A nested section that runs to the end stops the scan. The text from
                             // start on is still added as the last argument after the loop.
-                            if (index >= LumenMarker.GetLength(text))
+                            if (index >= text.Length)
                             {
                                 break;
                             }
-                            current = CharAtReader.GetChar(text, index);
+                            current = text[index];
                         }
                         if (current == ',')
                         {
-                            SingletonHolder0283.Add(arguments, SingletonHolder005.Trim(StringSlicer.Slice(text, start, index - start)));
-                            current = CharAtReader.GetChar(text, index = index + 1);
+                            arguments.Add(SingletonHolder005.Trim(StringSlicer.Slice(text, start, index - start)));
+                            current = text[index = index + 1];
                             start = index;
                         }
-                        if (SingletonHolder1325.IsLetterOrDigit(current))
+                        if (char.IsLetterOrDigit(current))
                         {
                             index = SkipToDelimiter(text, index, open, close);
-                            if (index >= LumenMarker.GetLength(text))
+                            if (index >= text.Length)
                             {
                                 break;
                             }
-                            current = CharAtReader.GetChar(text, index);
-                            while (WhitespaceTester.IsWhiteSpace(current))
+                            current = text[index];
+                            while (char.IsWhiteSpace(current))
                             {
-                                current = CharAtReader.GetChar(text, index = index + 1);
+                                current = text[index = index + 1];
                             }
                             // A name not followed by an opening bracket leaves index on the
                             // delimiter, so the next pass handles the comma or closing bracket.
@@ -423,7 +423,7 @@ namespace DocumentationMaintenance
                                 index = SkipOptionalOfKeyword(text, index);
                             }
                             index = SkipDelimitedSection(open, close, text, index, language);
-                            if (index < LumenMarker.GetLength(text))
+                            if (index < text.Length)
                             {
                                 continue;
                             }
@@ -431,14 +431,14 @@ namespace DocumentationMaintenance
                         }
                         // Any character that is not a bracket, comma, letter or digit is stepped
                         // over one at a time.
-                        current = CharAtReader.GetChar(text, index = index + 1);
+                        current = text[index = index + 1];
                     }
                     // Adds the argument after the last comma, or the only argument when there is
                     // no comma.
-                    SingletonHolder0283.Add(arguments, SingletonHolder005.Trim(StringSlicer.Slice(text, start, index - start)));
+                    arguments.Add(SingletonHolder005.Trim(StringSlicer.Slice(text, start, index - start)));
                 }
             }
-            return RegionCodeMapper.ToArray(arguments);
+            return arguments.ToArray();
         }
 
         static string[] GetTypeArguments(object element, CodeLanguage language)
@@ -480,7 +480,7 @@ namespace DocumentationMaintenance
         static string[] GetFunctionTypeArguments(CodeFunction2 function, CodeLanguage language)
         {
             // Non-generic functions return null without parsing the full name.
-            if (!SelfInstanceHolder052.IsGeneric(function))
+            if (!function.IsGeneric)
             {
                 return null;
             }
@@ -489,31 +489,31 @@ namespace DocumentationMaintenance
 
         static string[] GetClassTypeArguments(CodeClass2 codeClass, CodeLanguage language)
         {
-            if (!SingletonHolder1110.IsGeneric(codeClass))
+            if (!codeClass.IsGeneric)
             {
                 return null;
             }
             // Parsing starts at the position located from the class's short name within its full
             // name, not at the start of the full name.
-            return ParseTypeArguments(SingletonHolder0873.Tail(SelfHolder052.GetFullName(codeClass), MarkerLocatorAfter.IndexOf(SelfHolder052.GetFullName(codeClass), SingletonHolder1033.GetName(codeClass))), language);
+            return ParseTypeArguments(codeClass.FullName.Substring(codeClass.FullName.IndexOf(codeClass.Name)), language);
         }
 
         static string[] GetInterfaceTypeArguments(CodeInterface2 codeInterface, CodeLanguage language)
         {
-            if (!EmberDial.IsGeneric(codeInterface))
+            if (!codeInterface.IsGeneric)
             {
                 return null;
             }
-            return ParseTypeArguments(SingletonHolder0873.Tail(Holder011.GetFullName(codeInterface), MarkerLocatorAfter.IndexOf(Holder011.GetFullName(codeInterface), Holder0972.GetName(codeInterface))), language);
+            return ParseTypeArguments(Holder011.GetFullName(codeInterface).Substring(Holder011.GetFullName(codeInterface).IndexOf(codeInterface.Name)), language);
         }
 
         static string[] GetStructTypeArguments(CodeStruct2 codeStruct, CodeLanguage language)
         {
-            if (!InstanceHolder088.IsGeneric(codeStruct))
+            if (!codeStruct.IsGeneric)
             {
                 return null;
             }
-            return ParseTypeArguments(SingletonHolder0873.Tail(StaticHolder101.GetFullName(codeStruct), MarkerLocatorAfter.IndexOf(StaticHolder101.GetFullName(codeStruct), StaticHolder140.GetName(codeStruct))), language);
+            return ParseTypeArguments(codeStruct.FullName.Substring(codeStruct.FullName.IndexOf(codeStruct.Name)), language);
         }
 
         static string[] GetMethodTypeArguments(IMethod method, CodeLanguage language)
@@ -528,9 +528,9 @@ namespace DocumentationMaintenance
             // With CodeLanguage.Unknown the name is returned unchanged.
             if (language != CodeLanguage.Unknown)
             {
-                if (LumenMarker.GetLength(name) > 0)
+                if (name.Length > 0)
                 {
-                    if (SingletonHolder1163.IndexOfCharacter(name, '<') > 0)
+                    if (name.IndexOf('<') > 0)
                     {
                         string source = name;
                         // C# and VB names both contain '<' at this point and are parsed with the
@@ -585,7 +585,7 @@ namespace DocumentationMaintenance
         /// </summary>
         static int SkipToDelimiter(string text, int index, char open, char close)
         {
-            while (index < LumenMarker.GetLength(text) && (CharAtReader.GetChar(text, index) != open && (CharAtReader.GetChar(text, index) != close && CharAtReader.GetChar(text, index) != ',')))
+            while (index < text.Length && (text[index] != open && (text[index] != close && text[index] != ',')))
             {
                 index++;
             }

@@ -80,7 +80,7 @@ namespace DocumentationMaintenance
 			catch(Exception e)
 			{
 				// On failure the partly built text is returned, possibly empty.
-				SingletonHolder1184.LogError("ReflectionNameWithoutParameters error:", e);
+				UnhandledExceptionManager.LogExceptionHandler("ReflectionNameWithoutParameters error:", e);
 			}
 			return result.ToString();
 		}
@@ -343,7 +343,7 @@ namespace DocumentationMaintenance
 			catch (Exception e)
 			{
                 // On failure the partly built name is returned, which may lack its parameter list.
-                SingletonHolder1184.LogError("GetReflectionName error:", e);
+                UnhandledExceptionManager.LogExceptionHandler("GetReflectionName error:", e);
 			}                       			                                                     
 			return result.ToString();    
         }

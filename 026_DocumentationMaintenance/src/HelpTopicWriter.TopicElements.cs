@@ -17,17 +17,17 @@ namespace DocumentationMaintenance
         {
             // The first overload alone decides the name, ID, subgroup and operator flag for the
             // whole overload group.
-            CodeElement first = CollectionItemAccessor.GetItem(overloads, 0);
-            string memberName = InstanceHolder030.GetName(first);
+            CodeElement first = overloads[0];
+            string memberName = first.Name;
             string subgroup = "method";
             string overloadId = GetReflectionName(first, language, null);
             if (overloadId != null)
             {
                 // IDs longer than two characters are cut by two before use. A null ID, or one of
                 // two characters or fewer, is kept as it is.
-                if (LumenMarker.GetLength(overloadId) > 2)
+                if (overloadId.Length > 2)
                 {
-                    overloadId = SingletonHolder0873.Tail(overloadId, 2);
+                    overloadId = overloadId.Substring(2);
                 }
             }
             // When this check is true, the group is written under the name ".ctor" with subgroup
@@ -39,69 +39,69 @@ namespace DocumentationMaintenance
             }
             // The id attribute is written before topicdata starts, so it lands on the element the
             // caller already has open.
-            InstanceHolder0252.WriteAttribute(writer, "id", StringConcatenator.Concat("Overload:", overloadId));
-            XmlElementStarter.Start(writer, "topicdata");
-            InstanceHolder0252.WriteAttribute(writer, "name", memberName);
-            InstanceHolder0252.WriteAttribute(writer, "group", "list");
-            InstanceHolder0252.WriteAttribute(writer, "subgroup", "overload");
-            InstanceHolder0252.WriteAttribute(writer, "memberSubgroup", subgroup);
-            InstanceHolder0252.WriteAttribute(writer, "pseudo", "true");
+            writer.WriteAttributeString("id", StringConcatenator.Concat("Overload:", overloadId));
+            writer.WriteStartElement("topicdata");
+            writer.WriteAttributeString("name", memberName);
+            writer.WriteAttributeString("group", "list");
+            writer.WriteAttributeString("subgroup", "overload");
+            writer.WriteAttributeString("memberSubgroup", subgroup);
+            writer.WriteAttributeString("pseudo", "true");
             // Links the overload list to the AllMembers topic of the containing type.
-            InstanceHolder0252.WriteAttribute(writer, "allMembersTopicId", StringConcatenator.Concat("AllMembers.", GetReflectionName(parent, language, null)));
-            XmlEndElementWriter.WriteEnd(writer);
-            XmlElementStarter.Start(writer, "apidata");
-            InstanceHolder0252.WriteAttribute(writer, "name", memberName);
-            InstanceHolder0252.WriteAttribute(writer, "group", "member");
-            InstanceHolder0252.WriteAttribute(writer, "subgroup", subgroup);
+            writer.WriteAttributeString("allMembersTopicId", StringConcatenator.Concat("AllMembers.", GetReflectionName(parent, language, null)));
+            writer.WriteEndElement();
+            writer.WriteStartElement("apidata");
+            writer.WriteAttributeString("name", memberName);
+            writer.WriteAttributeString("group", "member");
+            writer.WriteAttributeString("subgroup", subgroup);
             if (CodeDomHelper.IsSealedFunction(first))
             {
-                InstanceHolder0252.WriteAttribute(writer, "subsubgroup", "operator");
+                writer.WriteAttributeString("subsubgroup", "operator");
             }
-            XmlEndElementWriter.WriteEnd(writer);
+            writer.WriteEndElement();
             if (overloads != null)
             {
                 if (SingletonHolder106.GetCount(overloads) > 0)
                 {
                     if (SingletonHolder106.GetCount(overloads) > 0)
                     {
-                        XmlElementStarter.Start(writer, "elements");
-                        IEnumerator<CodeElement> enumerator = GlyphMarker115.GetEnumerator(overloads);
+                        writer.WriteStartElement("elements");
+                        IEnumerator<CodeElement> enumerator = overloads.GetEnumerator();
                         try
                         {
-                            while (InstanceHolder081.MoveNext(enumerator))
+                            while (enumerator.MoveNext())
                             {
-                                CodeElement element = SelfHolder078.GetCurrent(enumerator);
+                                CodeElement element = enumerator.Current;
                                 // Null entries are skipped. An entry that is none of the four
                                 // kinds below still gets an element, but with no api attribute.
                                 if (element != null)
                                 {
-                                    XmlElementStarter.Start(writer, "element");
+                                    writer.WriteStartElement("element");
                                     if (element is CodeProperty2)
                                     {
-                                        InstanceHolder0252.WriteAttribute(writer, "api", BuildPropertyName((CodeProperty) element, language));
+                                        writer.WriteAttributeString("api", BuildPropertyName((CodeProperty) element, language));
                                     }
                                     else
                                     {
                                         if (element is CodeFunction)
                                         {
-                                            InstanceHolder0252.WriteAttribute(writer, "api", BuildMethodName((CodeFunction) element, language));
+                                            writer.WriteAttributeString("api", BuildMethodName((CodeFunction) element, language));
                                         }
                                         else
                                         {
                                             if (element is CodeVariable2)
                                             {
-                                                InstanceHolder0252.WriteAttribute(writer, "api", GetReflectionName((CodeVariable) element, language));
+                                                writer.WriteAttributeString("api", GetReflectionName((CodeVariable) element, language));
                                             }
                                             else
                                             {
                                                 if (element is CodeEvent)
                                                 {
-                                                    InstanceHolder0252.WriteAttribute(writer, "api", BuildEventName((CodeEvent) element, language));
+                                                    writer.WriteAttributeString("api", BuildEventName((CodeEvent) element, language));
                                                 }
                                             }
                                         }
                                     }
-                                    XmlEndElementWriter.WriteEnd(writer);
+                                    writer.WriteEndElement();
                                 }
                             }
                         }
@@ -109,10 +109,10 @@ namespace DocumentationMaintenance
                         {
                             if (enumerator != null)
                             {
-                                ObjectDisposer.Dispose(enumerator);
+                                ((IDisposable)enumerator).Dispose();
                             }
                         }
-                        XmlEndElementWriter.WriteEnd(writer);
+                        writer.WriteEndElement();
                     }
                 }
             }
@@ -128,10 +128,10 @@ namespace DocumentationMaintenance
         /// </summary>
         private static void WriteTypeReference(XmlWriter writer, CodeTypeRef typeRef)
         {
-            string typeName = TypeNameProvider.GetAsString(typeRef);
-            if (InstanceHolder182.GetTypeKind(typeRef) == vsCMTypeRef.vsCMTypeRefArray)
+            string typeName = typeRef.AsString;
+            if (typeRef.TypeKind == vsCMTypeRef.vsCMTypeRefArray)
             {
-                XmlElementStarter.Start(writer, "arrayOf");
+                writer.WriteStartElement("arrayOf");
                 try
                 {
                     // If reading the rank throws, or gives zero or less, rank "1" is written. An
@@ -139,97 +139,97 @@ namespace DocumentationMaintenance
                     if (InstanceHolder0794.GetRank(typeRef) > 0)
                     {
                         int rank = InstanceHolder0794.GetRank(typeRef);
-                        InstanceHolder0252.WriteAttribute(writer, "rank", InstanceHolder0653.ToText(ref rank));
+                        writer.WriteAttributeString("rank", rank.ToString());
                     }
                     else
                     {
-                        InstanceHolder0252.WriteAttribute(writer, "rank", "1");
+                        writer.WriteAttributeString("rank", "1");
                     }
                 }
                 catch (Exception)
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "rank", "1");
+                    writer.WriteAttributeString("rank", "1");
                 }
-                WriteTypeReference(writer, SingletonHolder1252.GetElementType(typeRef));
-                XmlEndElementWriter.WriteEnd(writer);
+                WriteTypeReference(writer, typeRef.ElementType);
+                writer.WriteEndElement();
             }
             else
             {
-                if (InstanceHolder182.GetTypeKind(typeRef) == vsCMTypeRef.vsCMTypeRefPointer)
+                if (typeRef.TypeKind == vsCMTypeRef.vsCMTypeRefPointer)
                 {
-                    XmlElementStarter.Start(writer, "pointerTo");
-                    WriteTypeReference(writer, SingletonHolder1252.GetElementType(typeRef));
-                    XmlEndElementWriter.WriteEnd(writer);
+                    writer.WriteStartElement("pointerTo");
+                    WriteTypeReference(writer, typeRef.ElementType);
+                    writer.WriteEndElement();
                 }
                 else
                 {
                     // A reference is written only when an element type exists and the type kind
                     // has the 4, 1 and 0x10 bits set. Otherwise control falls through to the
                     // plain-type branch.
-                    if ((((int) InstanceHolder182.GetTypeKind(typeRef)) & 4) == 4 && SingletonHolder1252.GetElementType(typeRef) != null && (((int) InstanceHolder182.GetTypeKind(typeRef)) & 1) == 1 && (((int) InstanceHolder182.GetTypeKind(typeRef)) & 0) == 0 && (((int) InstanceHolder182.GetTypeKind(typeRef)) & 0x10) == 0x10)
+                    if ((((int) typeRef.TypeKind) & 4) == 4 && typeRef.ElementType != null && (((int) typeRef.TypeKind) & 1) == 1 && (((int) typeRef.TypeKind) & 0) == 0 && (((int) typeRef.TypeKind) & 0x10) == 0x10)
                     {
                         // A reference whose name is null, has one character or less, or lacks a
                         // trailing "&" produces no XML at all. The method returns here and the
                         // caller's element stays empty.
-                        if (typeName == null || LumenMarker.GetLength(typeName) <= 1 || !SingletonHolder1205.EndsWith(typeName, "&"))
+                        if (typeName == null || typeName.Length <= 1 || !typeName.EndsWith("&"))
                         {
                             return;
                         }
                         // The referenced type goes inside referenceTo and is followed by an
                         // IsImplicitlyDereferenced modifier. The three WriteEnd calls close type,
                         // optionalModifier and referenceTo in that order.
-                        XmlElementStarter.Start(writer, "referenceTo");
-                        WriteTypeReference(writer, SingletonHolder1252.GetElementType(typeRef));
-                        XmlElementStarter.Start(writer, "optionalModifier");
-                        XmlElementStarter.Start(writer, "type");
-                        InstanceHolder0252.WriteAttribute(writer, "api", "System.Runtime.CompilerServices.IsImplicitlyDereferenced");
-                        InstanceHolder0252.WriteAttribute(writer, "ref", "true");
-                        XmlEndElementWriter.WriteEnd(writer);
-                        XmlEndElementWriter.WriteEnd(writer);
-                        XmlEndElementWriter.WriteEnd(writer);
+                        writer.WriteStartElement("referenceTo");
+                        WriteTypeReference(writer, typeRef.ElementType);
+                        writer.WriteStartElement("optionalModifier");
+                        writer.WriteStartElement("type");
+                        writer.WriteAttributeString("api", "System.Runtime.CompilerServices.IsImplicitlyDereferenced");
+                        writer.WriteAttributeString("ref", "true");
+                        writer.WriteEndElement();
+                        writer.WriteEndElement();
+                        writer.WriteEndElement();
                         return;
                     }
                     if (typeName != null)
                     {
-                        if (LumenMarker.GetLength(typeName) > 0)
+                        if (typeName.Length > 0)
                         {
                             bool isConst = false;
                             // The name must be longer than "const " itself, so cutting the prefix
                             // always leaves at least one character.
-                            if (LumenMarker.GetLength(typeName) > LumenMarker.CountChars("const "))
+                            if (typeName.Length > "const ".Length)
                             {
-                                if (InstanceHolder532.StartsWith(typeName, "const "))
+                                if (typeName.StartsWith("const "))
                                 {
                                     isConst = true;
-                                    typeName = SingletonHolder0873.Tail(typeName, LumenMarker.CountChars("const "));
+                                    typeName = typeName.Substring("const ".Length);
                                 }
                             }
-                            XmlElementStarter.Start(writer, "type");
+                            writer.WriteStartElement("type");
                             // The api value comes from the type reference, not from typeName.
                             // typeName is used only to find the "const " prefix and the "^"
                             // suffix.
-                            InstanceHolder0252.WriteAttribute(writer, "api", CodeDomHelper.GetDocIdTypeName(typeRef));
+                            writer.WriteAttributeString("api", CodeDomHelper.GetDocIdTypeName(typeRef));
                             // A trailing "^" marks the type as a reference type (ref="true"). Any
                             // other ending is written as ref="false".
-                            if (SingletonHolder1205.EndsWith(typeName, "^"))
+                            if (typeName.EndsWith("^"))
                             {
-                                InstanceHolder0252.WriteAttribute(writer, "ref", "true");
+                                writer.WriteAttributeString("ref", "true");
                             }
                             else
                             {
-                                InstanceHolder0252.WriteAttribute(writer, "ref", "false");
+                                writer.WriteAttributeString("ref", "false");
                             }
-                            XmlEndElementWriter.WriteEnd(writer);
+                            writer.WriteEndElement();
                             // The const modifier is written after the type element closes, as its
                             // sibling rather than its child.
                             if (isConst)
                             {
-                                XmlElementStarter.Start(writer, "optionalModifier");
-                                XmlElementStarter.Start(writer, "type");
-                                InstanceHolder0252.WriteAttribute(writer, "api", "System.Runtime.CompilerServices.IsConst");
-                                InstanceHolder0252.WriteAttribute(writer, "ref", "true");
-                                XmlEndElementWriter.WriteEnd(writer);
-                                XmlEndElementWriter.WriteEnd(writer);
+                                writer.WriteStartElement("optionalModifier");
+                                writer.WriteStartElement("type");
+                                writer.WriteAttributeString("api", "System.Runtime.CompilerServices.IsConst");
+                                writer.WriteAttributeString("ref", "true");
+                                writer.WriteEndElement();
+                                writer.WriteEndElement();
                             }
                         }
                     }
@@ -243,22 +243,22 @@ namespace DocumentationMaintenance
         /// </summary>
         private static void WriteFamilyAndImplements(CodeElements bases, XmlWriter writer, IProject project, bool omitAncestors)
         {
-            Collection<CodeElement> ancestors = SingletonHolder1084.Create();
-            Collection<CodeElement> interfaces = SingletonHolder1084.Create();
-            IParserService parserService = (IParserService) ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(IParserService).TypeHandle));
+            Collection<CodeElement> ancestors = new Collection<CodeElement>();
+            Collection<CodeElement> interfaces = new Collection<CodeElement>();
+            IParserService parserService = (IParserService) ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
             IEnumerator enumerator = InstanceHolder0523.GetEnumerator(bases);
             try
             {
-                while (InstanceHolder081.MoveNext(enumerator))
+                while (enumerator.MoveNext())
                 {
-                    CodeElement baseElement = (CodeElement) InstanceHolder482.GetCurrent(enumerator);
+                    CodeElement baseElement = (CodeElement) enumerator.Current;
                     string fullName = string.Empty;
                     try
                     {
                         // "::" becomes "." so that C++ names match the dotted system class names.
                         // If the full name cannot be read, it stays empty and the system lookup is
                         // skipped.
-                        fullName = StringReplacer.Replace(Holder133.GetFullName(baseElement), "::", ".");
+                        fullName = StringReplacer.Replace(baseElement.FullName, "::", ".");
                     }
                     catch (Exception)
                     {
@@ -266,7 +266,7 @@ namespace DocumentationMaintenance
                     IClassInterface systemClass = null;
                     if (fullName != null)
                     {
-                        if (LumenMarker.GetLength(fullName) > 0)
+                        if (fullName.Length > 0)
                         {
                             // A system class found here is sorted by its class type alone:
                             // structures go with interfaces, everything else with ancestors. The
@@ -275,11 +275,11 @@ namespace DocumentationMaintenance
                             {
                                 if (systemClass.ClassType == ClassType.Struct)
                                 {
-                                    GlyphMarker75.Add(interfaces, baseElement);
+                                    interfaces.Add(baseElement);
                                 }
                                 else
                                 {
-                                    GlyphMarker75.Add(ancestors, baseElement);
+                                    ancestors.Add(baseElement);
                                 }
                                 continue;
                             }
@@ -288,7 +288,7 @@ namespace DocumentationMaintenance
                     object codeType = null;
                     try
                     {
-                        codeType = CodeDomHelper.FindCodeTypeByName(DeviceProfileStore.GetProjectItem(baseElement), Holder133.GetFullName(baseElement), false);
+                        codeType = CodeDomHelper.FindCodeTypeByName(baseElement.ProjectItem, baseElement.FullName, false);
                     }
                     catch (Exception)
                     {
@@ -306,13 +306,13 @@ namespace DocumentationMaintenance
                     {
                         if (codeType is CodeInterface)
                         {
-                            GlyphMarker75.Add(interfaces, baseElement);
+                            interfaces.Add(baseElement);
                         }
                         else
                         {
                             if (codeType is CodeClass)
                             {
-                                GlyphMarker75.Add(ancestors, baseElement);
+                                ancestors.Add(baseElement);
                             }
                         }
                     }
@@ -323,7 +323,7 @@ namespace DocumentationMaintenance
                 IDisposable disposable = enumerator as IDisposable;
                 if (disposable != null)
                 {
-                    ObjectDisposer.Dispose(disposable);
+                    ((IDisposable)disposable).Dispose();
                 }
             }
             // omitAncestors suppresses only the family block. Interfaces are still written.
@@ -331,42 +331,42 @@ namespace DocumentationMaintenance
             {
                 if (SingletonHolder106.GetCount(ancestors) > 0)
                 {
-                    XmlElementStarter.Start(writer, "family");
-                    XmlElementStarter.Start(writer, "ancestors");
+                    writer.WriteStartElement("family");
+                    writer.WriteStartElement("ancestors");
                     int ancestorCount = SingletonHolder106.GetCount(ancestors);
                     for (int index = 0; index < ancestorCount; index++)
                     {
-                        CodeElement ancestor = CollectionItemAccessor.GetItem(ancestors, index);
+                        CodeElement ancestor = ancestors[index];
                         if (ancestor != null)
                         {
-                            XmlElementStarter.Start(writer, "type");
+                            writer.WriteStartElement("type");
                             // The api uses the short Name with a "T:" prefix, not the full name
                             // used for the lookup above.
-                            InstanceHolder0252.WriteAttribute(writer, "api", StringConcatenator.Concat("T:", StringReplacer.Replace(InstanceHolder030.GetName(ancestor), "::", ".")));
-                            InstanceHolder0252.WriteAttribute(writer, "ref", "true");
-                            XmlEndElementWriter.WriteEnd(writer);
+                            writer.WriteAttributeString("api", StringConcatenator.Concat("T:", StringReplacer.Replace(ancestor.Name, "::", ".")));
+                            writer.WriteAttributeString("ref", "true");
+                            writer.WriteEndElement();
                         }
                     }
-                    XmlEndElementWriter.WriteEnd(writer);
-                    XmlEndElementWriter.WriteEnd(writer);
+                    writer.WriteEndElement();
+                    writer.WriteEndElement();
                 }
             }
             if (SingletonHolder106.GetCount(interfaces) > 0)
             {
-                XmlElementStarter.Start(writer, "implements");
+                writer.WriteStartElement("implements");
                 int interfaceCount = SingletonHolder106.GetCount(interfaces);
                 for (int index = 0; index < interfaceCount; index++)
                 {
-                    CodeElement implemented = CollectionItemAccessor.GetItem(interfaces, index);
+                    CodeElement implemented = interfaces[index];
                     if (implemented != null)
                     {
-                        XmlElementStarter.Start(writer, "type");
-                        InstanceHolder0252.WriteAttribute(writer, "api", StringConcatenator.Concat("T:", StringReplacer.Replace(InstanceHolder030.GetName(implemented), "::", ".")));
-                        InstanceHolder0252.WriteAttribute(writer, "ref", "true");
-                        XmlEndElementWriter.WriteEnd(writer);
+                        writer.WriteStartElement("type");
+                        writer.WriteAttributeString("api", StringConcatenator.Concat("T:", StringReplacer.Replace(implemented.Name, "::", ".")));
+                        writer.WriteAttributeString("ref", "true");
+                        writer.WriteEndElement();
                     }
                 }
-                XmlEndElementWriter.WriteEnd(writer);
+                writer.WriteEndElement();
             }
         }
 
@@ -376,30 +376,30 @@ namespace DocumentationMaintenance
         /// </summary>
         private static void WriteElements(CodeElements elements, XmlWriter writer, IProject project, CodeLanguage language)
         {
-            if (SingletonHolder0294.GetCount(elements) > 0)
+            if (elements.Count > 0)
             {
-                XmlElementStarter.Start(writer, "elements");
+                writer.WriteStartElement("elements");
                 IEnumerator enumerator = InstanceHolder0523.GetEnumerator(elements);
                 try
                 {
-                    while (InstanceHolder081.MoveNext(enumerator))
+                    while (enumerator.MoveNext())
                     {
-                        CodeElement element = (CodeElement) InstanceHolder482.GetCurrent(enumerator);
+                        CodeElement element = (CodeElement) enumerator.Current;
                         if (element != null)
                         {
-                            XmlElementStarter.Start(writer, "element");
+                            writer.WriteStartElement("element");
                             if (element is CodeFunction)
                             {
-                                InstanceHolder0252.WriteAttribute(writer, "api", BuildMethodName((CodeFunction) element, language));
+                                writer.WriteAttributeString("api", BuildMethodName((CodeFunction) element, language));
                             }
                             else
                             {
                                 if (element is CodeVariable2)
                                 {
-                                    InstanceHolder0252.WriteAttribute(writer, "api", GetReflectionName((CodeVariable) element, language));
+                                    writer.WriteAttributeString("api", GetReflectionName((CodeVariable) element, language));
                                 }
                             }
-                            XmlEndElementWriter.WriteEnd(writer);
+                            writer.WriteEndElement();
                         }
                     }
                 }
@@ -408,10 +408,10 @@ namespace DocumentationMaintenance
                     IDisposable disposable = enumerator as IDisposable;
                     if (disposable != null)
                     {
-                        ObjectDisposer.Dispose(disposable);
+                        ((IDisposable)disposable).Dispose();
                     }
                 }
-                XmlEndElementWriter.WriteEnd(writer);
+                writer.WriteEndElement();
             }
         }
     }

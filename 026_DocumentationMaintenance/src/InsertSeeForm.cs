@@ -40,8 +40,8 @@ namespace DocumentationMaintenance
 
             if (anchor != null)
             {
-                urlTextBox.TextBox.Text = SingletonHolder0812.Trim(SingletonHolder1404.GetHref(anchor));
-                titleTextBox.TextBox.Text = AnchorTextReader.GetText(anchor);
+                urlTextBox.TextBox.Text = anchor.href.Trim();
+                titleTextBox.TextBox.Text = anchor.innerText;
             }
 
             // Called here as well as on text changes, so Insert starts disabled when the target
@@ -95,7 +95,7 @@ namespace DocumentationMaintenance
             this.cancelButton.TabIndex = 8;
             this.cancelButton.Text = "Cancel";
             this.cancelButton.Click += new System.EventHandler(CancelButton_Click);
-            SingletonHolder0592.SetBackColor(this.titleTextBox, ValueHolder17.Get());
+            this.titleTextBox.BackColor = SystemColors.Window;
             this.titleTextBox.Location = new System.Drawing.Point(8, 73);
             this.titleTextBox.Name = "TitleTextBox";
             this.titleTextBox.Size = new System.Drawing.Size(326, 22);
@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
             this.urlLabel.Size = new System.Drawing.Size(76, 13);
             this.urlLabel.TabIndex = 1;
             this.urlLabel.Text = "&cref Attribute:";
-            SingletonHolder0592.SetBackColor(this.urlTextBox, ValueHolder17.Get());
+            this.urlTextBox.BackColor = SystemColors.Window;
             this.urlTextBox.Location = new System.Drawing.Point(8, 26);
             this.urlTextBox.Name = "UrlTextBox";
             this.urlTextBox.Size = new System.Drawing.Size(326, 22);

@@ -1,3 +1,4 @@
+using System;
 namespace DocumentationMaintenance
 {
   #region Using Directives
@@ -79,11 +80,11 @@ namespace DocumentationMaintenance
 
       // The lookup runs before the exclude and inheritdoc checks, so a missing default rule throws
       // even for comments that would otherwise return null.
-      TalreLio.GhostDoc.JavaScriptFunctionRule function_rule = Marker017.FindFunctionRule( FunctionRuleSetReader.GetFunctionRules( Rules() ), args );
+      TalreLio.GhostDoc.JavaScriptFunctionRule function_rule = Rules().JavaScriptFunctionRules.FindMatchingRule(args);
 
       if ( function_rule == null )
       {
-        throw Singleton089.CreateException( "No default rule for javascript function found." );
+        throw new Exception("No default rule for javascript function found.");
       }
 
       if ( IsExcludeTag( generatedComment ) == true || IsInheritDocTag( generatedComment ) == true )
@@ -94,7 +95,7 @@ namespace DocumentationMaintenance
       // An excluded function still gets a comment when its matched rule is enabled.
       if ( IsExcluded() == true )
       {
-        if ( InstanceHolder0284.IsRuleEnabled( function_rule ) == false )
+        if ( function_rule.Enabled == false )
         {
           return null;
         }

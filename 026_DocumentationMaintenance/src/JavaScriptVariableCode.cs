@@ -1,3 +1,4 @@
+using System;
 namespace DocumentationMaintenance
 {
   #region Using Directives
@@ -45,11 +46,11 @@ namespace DocumentationMaintenance
 
       // The lookup runs before the exclude and inheritdoc checks, so a missing default rule throws
       // even when the result would be null.
-      TalreLio.GhostDoc.JavaScriptVariableRule variable_rule = VariableRuleFinder.FindVariableRule( SelfHolder056.GetVariableRules( Rules() ), args );
+      TalreLio.GhostDoc.JavaScriptVariableRule variable_rule = Rules().JavaScriptVarialbeRules.FindMatchingRule(args);
 
       if ( variable_rule == null )
       {
-        throw Singleton089.CreateException( "No default rule for javascript variable found." );
+        throw new Exception("No default rule for javascript variable found.");
       }
 
       if ( IsExcludeTag( generatedComment ) == true || IsInheritDocTag( generatedComment ) == true )
@@ -60,7 +61,7 @@ namespace DocumentationMaintenance
       // An excluded variable still gets a comment when its matched rule is enabled.
       if ( IsExcluded() == true )
       {
-        if ( InstanceHolder0284.IsRuleEnabled( variable_rule ) == false )
+        if ( variable_rule.Enabled == false )
         {
           return null;
         }

@@ -1,3 +1,4 @@
+using System.IO;
 namespace DocumentationMaintenance {
     using System.Reflection;
     using TalreLio.Core.ExceptionHandling;
@@ -11,13 +12,13 @@ namespace DocumentationMaintenance {
         /// each later call checks the path again and logs again.
         /// </summary>
         public static Assembly LanguageServicesAssembly() {
-            if(AssemblyIsNull.IsEqual(languageServicesAssembly, null)) {
+            if(ReferenceEquals(languageServicesAssembly, null)) {
                 // The path is built relative to the IDE folder, so it depends on that folder's
                 // layout.
-                string a = PathCombiner.Combine(FileUtilityService.IdePath, "CommonExtensions\\Microsoft\\ManagedLanguages\\VBCSharp\\LanguageServices\\Microsoft.VisualStudio.LanguageServices.dll"); 
-                if(SingletonHolder24.Exists(a)) {
+                string a = Path.Combine(FileUtilityService.IdePath, "CommonExtensions\\Microsoft\\ManagedLanguages\\VBCSharp\\LanguageServices\\Microsoft.VisualStudio.LanguageServices.dll"); 
+                if(File.Exists(a)) {
                     languageServicesAssembly = 
-                        SingletonHolder0362.Load(ValueHolder19.Read(a));
+                        Assembly.Load(AssemblyName.GetAssemblyName(a));
                 }
                 else {
                     UnhandledExceptionManager.LogHandler(SelfHolder002.Concat("Loading LanguageServicesAssembly. The \"", a, "\" does not exist."));    

@@ -77,10 +77,10 @@ namespace DocumentationMaintenance
         public LicenseDialog()
         {
             InitializeComponent();
-            SingletonHolder1453.SetText(productNameLabel, TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
+            productNameLabel.Text = TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName;
             // The version text is a resource prefix followed by VersionText. AboutDialog builds
             // its version label the same way, so change both together.
-            SingletonHolder1453.SetText(versionLabel, StringConcatenator.Concat(BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob002), TalreLio.GhostDoc.Platform.GhostDoc.VersionText));
+            versionLabel.Text = StringConcatenator.Concat(BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob002), TalreLio.GhostDoc.Platform.GhostDoc.VersionText);
         }
 
         private void InitializeComponent()

@@ -51,7 +51,7 @@ namespace DocumentationMaintenance
 				// if application is Null return
 				if (application == null)
 				{
-					Log.GhostDocInfo("LoadCommandImplementation: application is Null");
+					UnhandledExceptionManager.LogHandler("LoadCommandImplementation: application is Null");
 					return;
 				}
 
@@ -113,7 +113,7 @@ namespace DocumentationMaintenance
 						// attribute is absent, indexing throws and the outer catch logs it. Only
 						// the first matching add-in that is not yet connected is connected; one
 						// that is already connected is left as it is.
-						Log.GhostDocInfo("LoadCommandImplementation: GhostDoc addIn name: \"" + ghostDocAddInName + "\"");
+						UnhandledExceptionManager.LogHandler("LoadCommandImplementation: GhostDoc addIn name: \"" + ghostDocAddInName + "\"");
 
 						// Loop all Addins
 						foreach (AddIn addIn in addIns)
@@ -134,7 +134,7 @@ namespace DocumentationMaintenance
 					}
 					else
 					{
-						Log.GhostDocInfo("LoadCommandImplementation: application.AddIns is Null");
+						UnhandledExceptionManager.LogHandler("LoadCommandImplementation: application.AddIns is Null");
 					}
 				}
 				#endregion
@@ -142,7 +142,7 @@ namespace DocumentationMaintenance
 			catch (Exception exception)
 			{
 				// Every exception is logged here, so none reaches the shell.
-				Log.GhostDocError("LoadCommandImplementation -> Execute exception", exception);
+				UnhandledExceptionManager.LogExceptionHandler("LoadCommandImplementation -> Execute exception", exception);
 			}
 		}
 	}

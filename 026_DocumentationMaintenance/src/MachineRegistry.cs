@@ -1,6 +1,8 @@
 using System;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
+using System.Globalization;
+using TalreLio.Core.ExceptionHandling;
 
 namespace DocumentationMaintenance
 {
@@ -44,9 +46,9 @@ namespace DocumentationMaintenance
 		{
 			// A missing CID and an unreadable one both read back as empty, so either case leads to
 			// a new GUID being written.
-			if (LumenMarker.GetLength(ReadLocalMachineValue("CID", string.Empty)) == 0)
+			if (ReadLocalMachineValue("CID", string.Empty).Length == 0)
 			{
-				SetLocalMachineValue("CID", GuidFactory.NewGuid()
+				SetLocalMachineValue("CID", Guid.NewGuid()
 				                                 .ToString());
 			}
 		}
@@ -62,7 +64,7 @@ namespace DocumentationMaintenance
 			try
 			{
 				key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-				                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+				                                    StringFormatter.Format(CultureInfo.CurrentCulture,
 				                                                           "{0}\\WOW6432node\\{1}",
 				                                                           new object[]
 				                                                           {
@@ -73,14 +75,14 @@ namespace DocumentationMaintenance
 			}
 			catch (Exception ex)
 			{
-				SingletonHolder1184.LogError("GetLocalMachineCompanyValue", ex);
+				UnhandledExceptionManager.LogExceptionHandler("GetLocalMachineCompanyValue", ex);
 			}
 			if (key == null)
 			{
 				try
 				{
 					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-					                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+					                                    StringFormatter.Format(CultureInfo.CurrentCulture,
 					                                                           "{0}\\{1}",
 					                                                           new object[]
 					                                                           {
@@ -91,7 +93,7 @@ namespace DocumentationMaintenance
 				}
 				catch (Exception ex)
 				{
-					SingletonHolder1184.LogError("GetLocalMachineCompanyValue", ex);
+					UnhandledExceptionManager.LogExceptionHandler("GetLocalMachineCompanyValue", ex);
 				}
 			}
 			if (key != null)
@@ -99,7 +101,7 @@ namespace DocumentationMaintenance
 				object value = null;
 				try
 				{
-					value = SingletonHolder0523.GetValue(key, name);
+					value = key.GetValue(name);
 					if (value != null)
 					{
 						// A value stored with another type fails this cast, is logged, and also
@@ -109,7 +111,7 @@ namespace DocumentationMaintenance
 				}
 				catch (Exception ex)
 				{
-					SingletonHolder1184.LogError("GetLocalMachineCompanyValue", ex);
+					UnhandledExceptionManager.LogExceptionHandler("GetLocalMachineCompanyValue", ex);
 				}
 			}
 			return defaultValue;
@@ -127,7 +129,7 @@ namespace DocumentationMaintenance
 			try
 			{
 				key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-				                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+				                                    StringFormatter.Format(CultureInfo.CurrentCulture,
 				                                                           "{0}\\WOW6432node\\{1}",
 				                                                           new object[]
 				                                                           {
@@ -147,15 +149,14 @@ namespace DocumentationMaintenance
 				{
 					text = string.Empty;
 				}
-				SingletonHolder1184.LogError(SingletonHolder118.Format(format,
-				                                                       arg, text), ex);
+				UnhandledExceptionManager.LogExceptionHandler(string.Format(format, arg, text), ex);
 			}
 			if (key == null)
 			{
 				try
 				{
 					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-					                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+					                                    StringFormatter.Format(CultureInfo.CurrentCulture,
 					                                                           "{0}\\{1}",
 					                                                           new object[]
 					                                                           {
@@ -173,9 +174,7 @@ namespace DocumentationMaintenance
 					{
 						text2 = string.Empty;
 					}
-					SingletonHolder1184.LogError(
-					                             SingletonHolder118.Format
-					                             	(arg2, arg3, text2), ex);
+					UnhandledExceptionManager.LogExceptionHandler(string.Format(arg2, arg3, text2), ex);
 				}
 			}
 			// Neither company key could be opened, so it is created here, first beneath
@@ -185,7 +184,7 @@ namespace DocumentationMaintenance
 				try
 				{
 					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-					                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+					                                    StringFormatter.Format(CultureInfo.CurrentCulture,
 					                                                           "{0}\\WOW6432node",
 					                                                           new object[]
 					                                                           {
@@ -194,8 +193,7 @@ namespace DocumentationMaintenance
 					if (key != null)
 					{
 						// The key now refers to the new company key, not to WOW6432node.
-						key = SubKeyOpener.CreateSubKey(key,
-						                                InstanceHolder052.GetCompanyName());
+						key = key.CreateSubKey(InstanceHolder052.GetCompanyName());
 					}
 				}
 				catch (Exception ex)
@@ -207,9 +205,7 @@ namespace DocumentationMaintenance
 					{
 						text3 = string.Empty;
 					}
-					SingletonHolder1184.LogError(
-					                             SingletonHolder118.Format
-					                             	(arg4, arg5, text3), ex);
+					UnhandledExceptionManager.LogExceptionHandler(string.Format(arg4, arg5, text3), ex);
 				}
 			}
 			// Last resort: create the company key directly under the software key.
@@ -218,7 +214,7 @@ namespace DocumentationMaintenance
 				try
 				{
 					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-					                                    StringFormatter.Format(CultureInfoProvider.GetCulture(),
+					                                    StringFormatter.Format(CultureInfo.CurrentCulture,
 					                                                           "{0}",
 					                                                           new object[]
 					                                                           {
@@ -226,8 +222,7 @@ namespace DocumentationMaintenance
 					                                                           }), true);
 					if (key != null)
 					{
-						key = SubKeyOpener.CreateSubKey(key,
-						                                InstanceHolder052.GetCompanyName());
+						key = key.CreateSubKey(InstanceHolder052.GetCompanyName());
 					}
 				}
 				catch (Exception ex)
@@ -239,16 +234,14 @@ namespace DocumentationMaintenance
 					{
 						text4 = string.Empty;
 					}
-					SingletonHolder1184.LogError(
-					                             SingletonHolder118.Format
-					                             	(arg6, arg7, text4), ex);
+					UnhandledExceptionManager.LogExceptionHandler(string.Format(arg6, arg7, text4), ex);
 				}
 			}
 			if (key != null)
 			{
 				try
 				{
-					SingletonHolder1403.SetValue(key, name, value);
+					key.SetValue(name, value);
 				}
 				catch (Exception ex)
 				{
@@ -259,9 +252,7 @@ namespace DocumentationMaintenance
 					{
 						text5 = string.Empty;
 					}
-					SingletonHolder1184.LogError(
-					                             SingletonHolder118.Format
-					                             	(arg8, arg9, text5), ex);
+					UnhandledExceptionManager.LogExceptionHandler(string.Format(arg8, arg9, text5), ex);
 				}
 			}
 		}
@@ -275,8 +266,7 @@ namespace DocumentationMaintenance
 			if (InstanceHolder052.GetCompanyName() != null)
 			{
 				if (
-					LumenMarker.GetLength(
-					                      InstanceHolder052.GetCompanyName()) > 0)
+					InstanceHolder052.GetCompanyName().Length > 0)
 				{
 					RegistryKey key = null;
 					if (key == null)
@@ -285,7 +275,7 @@ namespace DocumentationMaintenance
 						{
 							key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
 							                                    StringFormatter.Format(
-							                                    	CultureInfoProvider.GetCulture(),
+							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}\\{2}",
 							                                    	new object[]
 							                                    	{
@@ -297,8 +287,7 @@ namespace DocumentationMaintenance
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("GetGlobalStringRegistryValue1",
-							                             ex);
+							UnhandledExceptionManager.LogExceptionHandler("GetGlobalStringRegistryValue1", ex);
 						}
 					}
 					if (key != null)
@@ -306,7 +295,7 @@ namespace DocumentationMaintenance
 						object value = null;
 						try
 						{
-							value = SingletonHolder0523.GetValue(key, name);
+							value = key.GetValue(name);
 							if (value != null)
 							{
 								return (string)value;
@@ -314,8 +303,7 @@ namespace DocumentationMaintenance
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("GetGlobalStringRegistryValue2",
-							                             ex);
+							UnhandledExceptionManager.LogExceptionHandler("GetGlobalStringRegistryValue2", ex);
 						}
 					}
 				}
@@ -332,8 +320,7 @@ namespace DocumentationMaintenance
 			if (InstanceHolder052.GetCompanyName() != null)
 			{
 				if (
-					LumenMarker.GetLength(
-					                      InstanceHolder052.GetCompanyName()) > 0)
+					InstanceHolder052.GetCompanyName().Length > 0)
 				{
 					RegistryKey key = null;
 					if (key == null)
@@ -342,7 +329,7 @@ namespace DocumentationMaintenance
 						{
 							key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
 							                                    StringFormatter.Format(
-							                                    	CultureInfoProvider.GetCulture(),
+							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}\\{2}",
 							                                    	new object[]
 							                                    	{
@@ -354,8 +341,7 @@ namespace DocumentationMaintenance
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("SetGlobalStringRegistryValue2",
-							                             ex);
+							UnhandledExceptionManager.LogExceptionHandler("SetGlobalStringRegistryValue2", ex);
 						}
 					}
 					// The full key is missing, so the product key is created under the existing
@@ -366,7 +352,7 @@ namespace DocumentationMaintenance
 						{
 							key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
 							                                    StringFormatter.Format(
-							                                    	CultureInfoProvider.GetCulture(),
+							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}",
 							                                    	new object[]
 							                                    	{
@@ -384,13 +370,10 @@ namespace DocumentationMaintenance
 							{
 								// The company key is missing as well, so it is created under the
 								// software key, and the product key is then created beneath it.
-								RegistryKey rk = InstanceHolder1034.
-								                 	OpenSubKey(Registry.LocalMachine,
-								                 	           GetSoftwareKeyPath(), true);
+								RegistryKey rk = Registry.LocalMachine.OpenSubKey(GetSoftwareKeyPath(), true);
 								if (rk != null)
 								{
-									key = SubKeyOpener.CreateSubKey(rk,
-									                                InstanceHolder052.GetCompanyName());
+									key = rk.CreateSubKey(InstanceHolder052.GetCompanyName());
 									key = SubKeyOpener.CreateSubKey(key,
 									                                TalreLio.GhostDoc.Platform.
 									                                	GhostDoc.
@@ -400,20 +383,18 @@ namespace DocumentationMaintenance
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("SetGlobalStringRegistryValue4",
-							                             ex);
+							UnhandledExceptionManager.LogExceptionHandler("SetGlobalStringRegistryValue4", ex);
 						}
 					}
 					if (key != null)
 					{
 						try
 						{
-							SingletonHolder1403.SetValue(key, name, value);
+							key.SetValue(name, value);
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("SetGlobalStringRegistryValue5",
-							                             ex);
+							UnhandledExceptionManager.LogExceptionHandler("SetGlobalStringRegistryValue5", ex);
 						}
 					}
 				}
@@ -430,8 +411,7 @@ namespace DocumentationMaintenance
 			if (InstanceHolder052.GetCompanyName() != null)
 			{
 				if (
-					LumenMarker.GetLength(
-					                      InstanceHolder052.GetCompanyName()) > 0)
+					InstanceHolder052.GetCompanyName().Length > 0)
 				{
 					RegistryKey key = null;
 					if (key == null)
@@ -440,7 +420,7 @@ namespace DocumentationMaintenance
 						{
 							key = InstanceHolder1034.OpenSubKey(Registry.CurrentUser,
 							                                    StringFormatter.Format(
-							                                    	CultureInfoProvider.GetCulture(),
+							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}\\{2}",
 							                                    	new object[]
 							                                    	{
@@ -452,7 +432,7 @@ namespace DocumentationMaintenance
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("SetStringRegistryValue2", ex);
+							UnhandledExceptionManager.LogExceptionHandler("SetStringRegistryValue2", ex);
 						}
 					}
 					if (key == null)
@@ -461,7 +441,7 @@ namespace DocumentationMaintenance
 						{
 							key = InstanceHolder1034.OpenSubKey(Registry.CurrentUser,
 							                                    StringFormatter.Format(
-							                                    	CultureInfoProvider.GetCulture(),
+							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}",
 							                                    	new object[]
 							                                    	{
@@ -478,18 +458,18 @@ namespace DocumentationMaintenance
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("SetStringRegistryValue4", ex);
+							UnhandledExceptionManager.LogExceptionHandler("SetStringRegistryValue4", ex);
 						}
 					}
 					if (key != null)
 					{
 						try
 						{
-							SingletonHolder1403.SetValue(key, name, value);
+							key.SetValue(name, value);
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("SetStringRegistryValue5", ex);
+							UnhandledExceptionManager.LogExceptionHandler("SetStringRegistryValue5", ex);
 						}
 					}
 				}
@@ -505,15 +485,14 @@ namespace DocumentationMaintenance
 			if (InstanceHolder052.GetCompanyName() != null)
 			{
 				if (
-					LumenMarker.GetLength(
-					                      InstanceHolder052.GetCompanyName()) > 0)
+					InstanceHolder052.GetCompanyName().Length > 0)
 				{
 					RegistryKey rk = null;
 					try
 					{
 						rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
 						                                   StringFormatter.Format(
-						                                   	CultureInfoProvider.GetCulture(),
+						                                   	CultureInfo.CurrentCulture,
 						                                   	"{0}\\WOW6432node\\{1}\\{2}",
 						                                   	new object[]
 						                                   	{
@@ -524,7 +503,7 @@ namespace DocumentationMaintenance
 					}
 					catch (Exception ex)
 					{
-						SingletonHolder1184.LogError("GetVersion", ex);
+						UnhandledExceptionManager.LogExceptionHandler("GetVersion", ex);
 					}
 					// Same order as ReadLocalMachineValue: the 32-bit view first, then the plain
 					// path.
@@ -534,7 +513,7 @@ namespace DocumentationMaintenance
 						{
 							rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
 							                                   StringFormatter.Format(
-							                                   	CultureInfoProvider.GetCulture(),
+							                                   	CultureInfo.CurrentCulture,
 							                                   	"{0}\\{1}\\{2}",
 							                                   	new object[]
 							                                   	{
@@ -545,7 +524,7 @@ namespace DocumentationMaintenance
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("GetVersion", ex);
+							UnhandledExceptionManager.LogExceptionHandler("GetVersion", ex);
 						}
 					}
 					if (rk != null)
@@ -561,18 +540,17 @@ namespace DocumentationMaintenance
 						                                                string.Empty);
 						if (text != null)
 						{
-							if (LumenMarker.GetLength(text) > 0)
+							if (text.Length > 0)
 							{
 								// Only text with a dot after at least one character is parsed, and
 								// only the part before the first dot counts. "12.3.1" gives 12,
 								// while "12" or ".5" give -1.
-								if (SingletonHolder1163.IndexOfCharacter(text, '.') > 0)
+								if (text.IndexOf('.') > 0)
 								{
 									int result;
 									if (KestrelLedger.TryParseInt(
 										StringSlicer.Slice(text, 0,
-										                   SingletonHolder1163
-										                   	.IndexOfCharacter(text, '.')), out result))
+										                   text.IndexOf('.')), out result))
 									{
 										return result;
 									}
@@ -592,13 +570,11 @@ namespace DocumentationMaintenance
 		public bool HasUserRegistryKey()
 		{
 			RegistryKey rk =
-				InstanceHolder1034.OpenSubKey(Registry.CurrentUser,
-				                              GetSoftwareKeyPath(), false);
+				Registry.CurrentUser.OpenSubKey(GetSoftwareKeyPath(), false);
 			if (rk != null)
 			{
 				RegistryKey rk2 =
-					InstanceHolder1034.OpenSubKey(rk,
-					                              InstanceHolder052.GetCompanyName(), false);
+					rk.OpenSubKey(InstanceHolder052.GetCompanyName(), false);
 				if (rk2 != null)
 				{
 					if (InstanceHolder1034.OpenSubKey(rk2,
@@ -621,15 +597,14 @@ namespace DocumentationMaintenance
 			if (InstanceHolder052.GetCompanyName() != null)
 			{
 				if (
-					LumenMarker.GetLength(
-					                      InstanceHolder052.GetCompanyName()) > 0)
+					InstanceHolder052.GetCompanyName().Length > 0)
 				{
 					RegistryKey rk = null;
 					try
 					{
 						rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
 						                                   StringFormatter.Format(
-						                                   	CultureInfoProvider.GetCulture(),
+						                                   	CultureInfo.CurrentCulture,
 						                                   	"{0}\\WOW6432node\\{1}\\{2}",
 						                                   	new object[]
 						                                   	{
@@ -640,7 +615,7 @@ namespace DocumentationMaintenance
 					}
 					catch (Exception ex)
 					{
-						SingletonHolder1184.LogError("IsGlobalRegistryKeyExist", ex);
+						UnhandledExceptionManager.LogExceptionHandler("IsGlobalRegistryKeyExist", ex);
 					}
 					// A hit in the 32-bit view is enough; the plain view is checked only when it
 					// is missing.
@@ -654,7 +629,7 @@ namespace DocumentationMaintenance
 						{
 							rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
 							                                   StringFormatter.Format(
-							                                   	CultureInfoProvider.GetCulture(),
+							                                   	CultureInfo.CurrentCulture,
 							                                   	"{0}\\{1}\\{2}",
 							                                   	new object[]
 							                                   	{
@@ -665,7 +640,7 @@ namespace DocumentationMaintenance
 						}
 						catch (Exception ex)
 						{
-							SingletonHolder1184.LogError("IsGlobalRegistryKeyExist", ex);
+							UnhandledExceptionManager.LogExceptionHandler("IsGlobalRegistryKeyExist", ex);
 						}
 					}
 					if (rk != null)

@@ -1,3 +1,6 @@
+using System.Reflection;
+using TalreLio.Core.ExceptionHandling;
+using TalreLio.LorvoLor;
 namespace DocumentationMaintenance
 {
     #region
@@ -28,7 +31,7 @@ namespace DocumentationMaintenance
         /// </param>
         /// <param name="deleteOldComment">Specifies if the old comment should be deleted.</param>
         /// <param name="removeExternal"></param>
-        public NamespaceCodeElement ( ProjectFileContext context, INamespaceDeclaration namespaceDeclaration, bool deleteOldComment, bool removeExternal ) { element = context; isInline = deleteOldComment; isStatic = removeExternal; if ( namespaceDeclaration == null ) { return; } ICompilationUnit compunit = namespaceDeclaration.Unit; language2 = CodeLanguage.Unknown; if ( compunit.Language == ProjectLanguage.CSharp ) { language2 = CodeLanguage.CSharp; } else if ( compunit.Language == ProjectLanguage.VisualBasic ) { language2 = CodeLanguage.Basic; } try { if ( ! removeExternal ) { generatedComment = NormalizeDocBlock ( ReadCommentText ( compunit, context.GetContentBuilder ( ), namespaceDeclaration, out region ), language2 ); if ( deleteOldComment ) { generatedComment = string.Empty; } } else { generatedComment = string.Empty; } } catch ( Exception e ) { SingletonHolder1184.LogError ( "CodeType #ctor->existing comments: ", e ); } owner2 = namespaceDeclaration; projectFile = context.GetProjectFile ( ); sourceText = namespaceDeclaration.FullyQualifiedName; identifier = namespaceDeclaration.Name; }
+        public NamespaceCodeElement ( ProjectFileContext context, INamespaceDeclaration namespaceDeclaration, bool deleteOldComment, bool removeExternal ) { element = context; isInline = deleteOldComment; isStatic = removeExternal; if ( namespaceDeclaration == null ) { return; } ICompilationUnit compunit = namespaceDeclaration.Unit; language2 = CodeLanguage.Unknown; if ( compunit.Language == ProjectLanguage.CSharp ) { language2 = CodeLanguage.CSharp; } else if ( compunit.Language == ProjectLanguage.VisualBasic ) { language2 = CodeLanguage.Basic; } try { if ( ! removeExternal ) { generatedComment = NormalizeDocBlock ( ReadCommentText ( compunit, context.GetContentBuilder ( ), namespaceDeclaration, out region ), language2 ); if ( deleteOldComment ) { generatedComment = string.Empty; } } else { generatedComment = string.Empty; } } catch ( Exception e ) { UnhandledExceptionManager.LogExceptionHandler("CodeType #ctor->existing comments: ", e); } owner2 = namespaceDeclaration; projectFile = context.GetProjectFile ( ); sourceText = namespaceDeclaration.FullyQualifiedName; identifier = namespaceDeclaration.Name; }
 
         /// <summary>
         ///   Initializes a new instance of the <see cref="NamespaceCodeElement" /> class.
@@ -40,7 +43,7 @@ namespace DocumentationMaintenance
         /// <param name="language">The language of the code.</param>
         /// <param name="deleteOldComment">Specifies if the old comment should be deleted.</param>
         /// <param name="removeExternal"></param>
-        public NamespaceCodeElement ( ProjectFileContext context, CodeNamespace codeNamespace, CodeLanguage language, bool deleteOldComment, bool removeExternal ) { element = context; isInline = deleteOldComment; language2 = language; isStatic = removeExternal; if ( (object)codeNamespace == null ) { return; } try { if ( ! removeExternal ) { generatedComment = NormalizeDocBlock ( SingletonHolder67.GetDocComment ( codeNamespace ), language ); if ( deleteOldComment ) { generatedComment = string.Empty; } } else { generatedComment = string.Empty; } } catch ( Exception ex ) { SingletonHolder1184.LogError ( "CodeNamespace #ctor->existing comments: ", ex ); } owner2 = codeNamespace; sourceText = MentionResolver.GetName ( codeNamespace ); identifier = SingletonHolder1155.GetName ( codeNamespace ); }
+        public NamespaceCodeElement ( ProjectFileContext context, CodeNamespace codeNamespace, CodeLanguage language, bool deleteOldComment, bool removeExternal ) { element = context; isInline = deleteOldComment; language2 = language; isStatic = removeExternal; if ( (object)codeNamespace == null ) { return; } try { if ( ! removeExternal ) { generatedComment = NormalizeDocBlock ( codeNamespace.DocComment, language ); if ( deleteOldComment ) { generatedComment = string.Empty; } } else { generatedComment = string.Empty; } } catch ( Exception ex ) { UnhandledExceptionManager.LogExceptionHandler("CodeNamespace #ctor->existing comments: ", ex); } owner2 = codeNamespace; sourceText = codeNamespace.FullName; identifier = codeNamespace.Name; }
 
         /// <summary>
         ///   Initializes a new instance of the <see cref="NamespaceCodeElement" /> class.
@@ -50,7 +53,7 @@ namespace DocumentationMaintenance
         /// <param name="semanticModel">The semantic model used to resolve the namespace symbol.</param>
         /// <param name="deleteOldComment">Indicates if old comment of the item should be deleted.</param>
         /// <param name="removeExternal"></param>
-        public NamespaceCodeElement ( ProjectFileContext context, object syntaxNode, object semanticModel, bool deleteOldComment, bool removeExternal ) { element = context; isInline = deleteOldComment; isStatic = removeExternal; object _namespace = SingletonHolder0544.Invoke ( ModelExtensionsReflection.GetGetDeclaredSymbol ( ), null, new object[] { semanticModel, syntaxNode, null } ); if ( _namespace == null ) { return; } Type parentType = SingletonHolder0193.GetObjectType ( syntaxNode ); language2 = CodeLanguage.Unknown; if ( GlyphMarker05.IsReferenceEqual ( parentType, NamespaceDeclarationCache.NodeType ( ) ) ) { language2 = CodeLanguage.CSharp; } else if ( GlyphMarker05.IsReferenceEqual ( parentType, NamespaceStatementReflector.SyntaxType ( ) ) || GlyphMarker05.IsReferenceEqual ( parentType, NamespaceBlockReflector.SyntaxType ( ) ) ) { language2 = CodeLanguage.Basic; } try { if ( ! removeExternal ) { ApiTopicWriter codeComments = (ApiTopicWriter)TalreLio.Core.Services.ServiceManager.Services.GetService ( ArchiveStorageGateway.GetTypeFromHandle (typeof (ApiTopicWriter).TypeHandle) ); generatedComment = codeComments.GetCommentText ( syntaxNode, language2, true, out region ); if ( deleteOldComment ) { generatedComment = string.Empty; } } else { generatedComment = string.Empty; } } catch ( Exception e ) { SingletonHolder1184.LogError ( "CodeNamespace #ctor->existing comments: ", e ); } owner2 = syntaxNode; projectFile = context.GetProjectFile ( ); sourceText = InstanceHolder0463.ToText ( _namespace ); identifier = MemberInvoker.GetValue ( SymbolReflection.NameProperty ( ), _namespace, null ) as string; }
+        public NamespaceCodeElement ( ProjectFileContext context, object syntaxNode, object semanticModel, bool deleteOldComment, bool removeExternal ) { element = context; isInline = deleteOldComment; isStatic = removeExternal; object _namespace = (ModelExtensionsReflection.GetGetDeclaredSymbol ( )).Invoke(null, new object[] { semanticModel, syntaxNode, null }); if ( _namespace == null ) { return; } Type parentType = syntaxNode.GetType(); language2 = CodeLanguage.Unknown; if ( ReferenceEquals(parentType, NamespaceDeclarationCache.NodeType ( )) ) { language2 = CodeLanguage.CSharp; } else if ( ReferenceEquals(parentType, NamespaceStatementReflector.SyntaxType ( )) || ReferenceEquals(parentType, NamespaceBlockReflector.SyntaxType ( )) ) { language2 = CodeLanguage.Basic; } try { if ( ! removeExternal ) { ApiTopicWriter codeComments = (ApiTopicWriter)TalreLio.Core.Services.ServiceManager.Services.GetService ( Type.GetTypeFromHandle(typeof (ApiTopicWriter).TypeHandle) ); generatedComment = codeComments.GetCommentText ( syntaxNode, language2, true, out region ); if ( deleteOldComment ) { generatedComment = string.Empty; } } else { generatedComment = string.Empty; } } catch ( Exception e ) { UnhandledExceptionManager.LogExceptionHandler("CodeNamespace #ctor->existing comments: ", e); } owner2 = syntaxNode; projectFile = context.GetProjectFile ( ); sourceText = _namespace.ToString(); identifier = ((SymbolReflection.NameProperty ( )).GetValue(_namespace, null)) as string; }
 
         #endregion
 
@@ -64,22 +67,22 @@ namespace DocumentationMaintenance
         {
             // A non-empty ContentSeparator result is returned as it is. This skips the rule lookup
             // and every exclude check below.
-            if ( ! InstanceHolder025.IsNullOrEmpty ( ContentSeparator ( ) ) )
+            if ( ! string.IsNullOrEmpty(ContentSeparator ( )) )
             {
                 return ContentSeparator ( );
             }
             
             // The rule arguments are built from the fully qualified name, the existing comment and
             // the language that the constructor stored.
-            var args = InstanceHolder111.CreateArgs ( Rules ( ), sourceText, generatedComment, language2 );
+            var args = new NamespaceRuleArgs(Rules ( ), sourceText, generatedComment, language2);
             
-            var r = SingletonHolder1153.FindRule ( RuleCollectionAccessor.GetNamespaceRules ( Rules ( ) ), args );
+            var r = ((Rules ( )).NamespaceRules).FindMatchingRule(args);
             
             // A rule set with no matching namespace rule makes every call throw. This lookup runs
             // before the exclude checks, so an excluded namespace still needs a rule.
             if ( r == null )
             {
-                throw Singleton089.CreateException ( "No default rule for namespace found." );
+                throw new Exception("No default rule for namespace found.");
             }
             
             // An existing exclude or inheritdoc tag leaves the namespace untouched. Null signals
@@ -92,7 +95,7 @@ namespace DocumentationMaintenance
             // An excluded namespace is still documented if the matched rule is enabled.
             if ( IsExcluded() )
             {
-                if ( ! InstanceHolder0284.IsEnabled ( r ) )
+                if ( ! r.Enabled )
                 {
                     return null;
                 }
@@ -168,7 +171,7 @@ namespace DocumentationMaintenance
             }
 
             // The toggle is anchored at the namespace header rather than at the caret.
-            CommentToggler.ToggleCommentAt ( textSelection, false, CodeElementPointHelper.GetStartPoint ( (CodeNamespace)owner2, EnvDTE.vsCMPart.vsCMPartHeader ) );
+            CommentToggler.ToggleCommentAt ( textSelection, false, ((CodeNamespace)owner2).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader) );
         }
 
         #endregion

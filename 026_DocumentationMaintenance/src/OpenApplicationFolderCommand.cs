@@ -56,16 +56,14 @@ namespace DocumentationMaintenance
 			try
 			{
 				ProcessStartInfo processStartInfo =
-					Marker021.Create();
-				SingletonHolder57.SetFileName(
-					processStartInfo, "explorer");
-				GlyphMarker63.SetArguments(
-					processStartInfo, SingletonHolder0343.Format("/root,\"{0}\"", folder));
-				ProcessShellExecuteSetter.Set(processStartInfo, true);
+					new ProcessStartInfo();
+				processStartInfo.FileName = "explorer";
+				processStartInfo.Arguments = SingletonHolder0343.Format("/root,\"{0}\"", folder);
+				processStartInfo.UseShellExecute = true;
 
-				Process process = GossipPeerList.Create();
-				SelfInstanceHolder008.SetStartInfo(process, processStartInfo);
-				bool started = SingletonHolder0774.Start(process);
+				Process process = new Process();
+				process.StartInfo = processStartInfo;
+				bool started = process.Start();
 			}
 			catch (Exception ex)
 			{
@@ -73,12 +71,11 @@ namespace DocumentationMaintenance
 				// Otherwise it is swallowed, so the command never throws.
 				IMessageService messageService =
 					(IMessageService)ServiceManager.Services
-						.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-						typeof(IMessageService).TypeHandle));
+						.GetService(Type.GetTypeFromHandle(typeof(IMessageService).TypeHandle));
 				if (messageService != null)
 				{
 					messageService.ShowExclamation(
-						SingletonHolder0653.GetMessage(ex),
+						ex.Message,
 						GhostDoc.VersionIndependentName);
 				}
 			}

@@ -4,6 +4,8 @@ using  TalreLio.GhostDoc.Platform;
 using Microsoft.VisualStudio.OLE.Interop;
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Reflection;
 
 namespace DocumentationMaintenance
 {
@@ -43,8 +45,7 @@ namespace DocumentationMaintenance
 		{
 			// The folder is the directory part of the configuration file path, not the file
 			// itself.
-			OpenFolderInExplorer(DirectoryNameGetter.GetDirectoryName(
-				GlyphMarker106.GetFilePath(StaticHolder119.Get())));
+			OpenFolderInExplorer(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 		}
 
 		#endregion
@@ -60,16 +61,14 @@ namespace DocumentationMaintenance
 			try
 			{
 				ProcessStartInfo processStartInfo =
-					Marker021.Create();
-				SingletonHolder57.SetFileName(
-					processStartInfo, "explorer");
-				GlyphMarker63.SetArguments(
-					processStartInfo, SingletonHolder0343.Format("/root,\"{0}\"", folder));
-				ProcessShellExecuteSetter.Set(processStartInfo, true);
+					new ProcessStartInfo();
+				processStartInfo.FileName = "explorer";
+				processStartInfo.Arguments = SingletonHolder0343.Format("/root,\"{0}\"", folder);
+				processStartInfo.UseShellExecute = true;
 
-				Process process = GossipPeerList.Create();
-				SelfInstanceHolder008.SetStartInfo(process, processStartInfo);
-				bool started = SingletonHolder0774.Start(process);
+				Process process = new Process();
+				process.StartInfo = processStartInfo;
+				bool started = process.Start();
 			}
 			catch (Exception ex)
 			{
@@ -77,12 +76,11 @@ namespace DocumentationMaintenance
 				// service is registered, the failure is silently dropped.
 				IMessageService messageService =
 					(IMessageService)ServiceManager.Services
-						.GetService(ArchiveStorageGateway.GetTypeFromHandle(
-						typeof(IMessageService).TypeHandle));
+						.GetService(Type.GetTypeFromHandle(typeof(IMessageService).TypeHandle));
 				if (messageService != null)
 				{
 					messageService.ShowExclamation(
-						SingletonHolder0653.GetMessage(ex),
+						ex.Message,
 						GhostDoc.VersionIndependentName);
 				}
 			}

@@ -411,7 +411,7 @@ namespace DocumentationMaintenance
 
         private void HandleHelpRequested(object sender, EventArgs e)
         {
-            InstanceHolder1173.Close(this);
+            this.Close();
         }
 
         private void HandleEditConfigurationClick(object sender, EventArgs e)

@@ -15,6 +15,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.Core;
 using TalreLio.Core.Wrappers;
+using System.Diagnostics;
 using Languages = TalreLio.CodeObjectModel.Reflection.Languages;
 
 namespace DocumentationMaintenance
@@ -172,14 +173,14 @@ namespace DocumentationMaintenance
                 }
                 catch (Exception ex)
                 {
-                    Log.Error("ViewGeneratedXmlCommand", ex);
+                    UnhandledExceptionManager.LogExceptionHandler("ViewGeneratedXmlCommand", ex);
                 }
                 try
                 {
                     object currentObject = GetCurrentObjectUnderCursor();
                     if (currentObject == null)
                     {
-                        DebugHelper.WriteLine("ViewGeneratedXmlCommand->Execute, _currentObjectUnderCursor is null.");
+                        Debug.WriteLine("ViewGeneratedXmlCommand->Execute, _currentObjectUnderCursor is null.");
                     }
 
                     // A class is swapped for its type declaration in this file, which becomes null

@@ -136,7 +136,7 @@ namespace DocumentationMaintenance
             // Possible keys are DestinationFilePath, AssemblyName, AssemblyVersion,
             // AssemblyCopyright and AssemblyCompany. With a null item none are added; without a
             // project only DestinationFilePath is set.
-            var settings = RouteTable.Create ( );
+            var settings = new Hashtable();
 
             if ( projectItem != null )
             {
@@ -156,15 +156,15 @@ namespace DocumentationMaintenance
 
                     // A missing or empty value is stored as an empty string, so templates never
                     // see null for these keys.
-                    SingletonHolder38.SetItem ( settings, "AssemblyVersion", InstanceHolder025.IsNullOrEmpty ( version ) ? string.Empty : version );
+                    SingletonHolder38.SetItem ( settings, "AssemblyVersion", string.IsNullOrEmpty(version) ? string.Empty : version );
 
                     version = projectItem.Project.GetProperty ( "Copyright" ) as string;
 
-                    SingletonHolder38.SetItem ( settings, "AssemblyCopyright", InstanceHolder025.IsNullOrEmpty ( version ) ? string.Empty : version );
+                    SingletonHolder38.SetItem ( settings, "AssemblyCopyright", string.IsNullOrEmpty(version) ? string.Empty : version );
 
                     version = projectItem.Project.GetProperty ( "Company" ) as string;
 
-                    SingletonHolder38.SetItem ( settings, "AssemblyCompany", InstanceHolder025.IsNullOrEmpty ( version ) ? string.Empty : version );
+                    SingletonHolder38.SetItem ( settings, "AssemblyCompany", string.IsNullOrEmpty(version) ? string.Empty : version );
                 }
             }
 

@@ -1,6 +1,7 @@
 using System;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
+using TalreLio.Core.ExceptionHandling;
 
 namespace DocumentationMaintenance
 {
@@ -105,7 +106,7 @@ namespace DocumentationMaintenance
             }
             catch (global::System.Exception exceptionX)
             {
-                SingletonHolder1184.LogError("PropertyAccessorsHelper->Filter exception", exceptionX);
+                UnhandledExceptionManager.LogExceptionHandler("PropertyAccessorsHelper->Filter exception", exceptionX);
             }
             return result;
         }

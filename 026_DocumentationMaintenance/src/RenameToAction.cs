@@ -3,6 +3,7 @@ using Microsoft.VisualStudio.Language.Intellisense;
 using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Editor;
 using TalreLio.Spelling;
+using System.Windows.Forms;
 
 namespace DocumentationMaintenance
 {
@@ -78,7 +79,7 @@ namespace DocumentationMaintenance
             SnapshotPoint point = _currentWord.GetStartPoint(_snapshot);
             var caretPosition = _textView.Caret.MoveTo(point);
 
-            Singleton103.HandleCommandResult();
+            Application.DoEvents();
 
             // Passes null when the text is the default entry. "Rename to..." gives null, while a
             // suggestion such as "receive" is passed through.

@@ -18,12 +18,12 @@ namespace DocumentationMaintenance
         {
             // Null means the type has not been loaded yet. A load that yields null is not
             // remembered, so each later call tries again.
-            if (GlyphMarker05.IsReferenceEqual(cachedType, null))
+            if (ReferenceEquals(cachedType, null))
             {
                 // Solution, Project and Document come from the Workspaces assembly. The other
                 // types here come from the core compiler assembly. A type name paired with the
                 // wrong loader is never found.
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly, "Microsoft.CodeAnalysis.Solution");
+                cachedType = CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly.GetType("Microsoft.CodeAnalysis.Solution");
             }
             return cachedType;
         }
@@ -31,11 +31,11 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetProjectIds()
         {
-            if (IronEasel.IsReferenceEqual(projectIdsProperty, null))
+            if (ReferenceEquals(projectIdsProperty, null))
             {
                 // This goes through GetSolutionType, so reading any member first loads the owning
                 // type.
-                projectIdsProperty = PropertyLookup.GetProperty2(GetSolutionType(), "ProjectIds");
+                projectIdsProperty = GetSolutionType().GetProperty("ProjectIds");
             }
             return projectIdsProperty;
         }
@@ -43,9 +43,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetProjects()
         {
-            if (IronEasel.IsReferenceEqual(projectsProperty, null))
+            if (ReferenceEquals(projectsProperty, null))
             {
-                projectsProperty = PropertyLookup.GetProperty2(GetSolutionType(), "Projects");
+                projectsProperty = GetSolutionType().GetProperty("Projects");
             }
             return projectsProperty;
         }
@@ -62,9 +62,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static Type GetTextSpanType()
         {
-            if (GlyphMarker05.IsReferenceEqual(cachedType, null))
+            if (ReferenceEquals(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.Text.TextSpan");
+                cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.Text.TextSpan");
             }
             return cachedType;
         }
@@ -72,9 +72,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetCompareTo()
         {
-            if (InstanceHolder0443.IsReferenceEqual(compareToMethod, null))
+            if (ReferenceEquals(compareToMethod, null))
             {
-                compareToMethod = SingletonHolder61.GetMethod(GetTextSpanType(), "CompareTo", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
+                compareToMethod = GetTextSpanType().GetMethod("CompareTo", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
             }
             return compareToMethod;
         }
@@ -93,9 +93,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static Type GetProjectType()
         {
-            if (GlyphMarker05.IsReferenceEqual(cachedType, null))
+            if (ReferenceEquals(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly, "Microsoft.CodeAnalysis.Project");
+                cachedType = CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly.GetType("Microsoft.CodeAnalysis.Project");
             }
             return cachedType;
         }
@@ -103,9 +103,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetName()
         {
-            if (IronEasel.IsReferenceEqual(nameProperty, null))
+            if (ReferenceEquals(nameProperty, null))
             {
-                nameProperty = PropertyLookup.GetProperty2(GetProjectType(), "Name");
+                nameProperty = GetProjectType().GetProperty("Name");
             }
             return nameProperty;
         }
@@ -113,9 +113,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetDocuments()
         {
-            if (IronEasel.IsReferenceEqual(documentsProperty, null))
+            if (ReferenceEquals(documentsProperty, null))
             {
-                documentsProperty = PropertyLookup.GetProperty2(GetProjectType(), "Documents");
+                documentsProperty = GetProjectType().GetProperty("Documents");
             }
             return documentsProperty;
         }
@@ -123,12 +123,12 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetTryGetCompilation()
         {
-            if (InstanceHolder0443.IsReferenceEqual(tryGetCompilationMethod, null))
+            if (ReferenceEquals(tryGetCompilationMethod, null))
             {
                 // TryGetCompilation hands the compilation back through an out parameter. With
                 // MethodInfo.Invoke it appears in the argument array afterwards, and the return
                 // value is only the success flag.
-                tryGetCompilationMethod = SingletonHolder61.GetMethod(GetProjectType(), "TryGetCompilation", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
+                tryGetCompilationMethod = GetProjectType().GetMethod("TryGetCompilation", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
             }
             return tryGetCompilationMethod;
         }
@@ -148,9 +148,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static Type GetDocumentType()
         {
-            if (GlyphMarker05.IsReferenceEqual(cachedType, null))
+            if (ReferenceEquals(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly, "Microsoft.CodeAnalysis.Document");
+                cachedType = CodeAnalysisWorkspacesAssemblyLoader.CodeAnalysisWorkspacesAssembly.GetType("Microsoft.CodeAnalysis.Document");
             }
             return cachedType;
         }
@@ -158,9 +158,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetFilePath()
         {
-            if (IronEasel.IsReferenceEqual(filePathProperty, null))
+            if (ReferenceEquals(filePathProperty, null))
             {
-                filePathProperty = PropertyLookup.GetProperty2(GetDocumentType(), "FilePath");
+                filePathProperty = GetDocumentType().GetProperty("FilePath");
             }
             return filePathProperty;
         }
@@ -168,11 +168,11 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetTryGetSyntaxTree()
         {
-            if (InstanceHolder0443.IsReferenceEqual(tryGetSyntaxTreeMethod, null))
+            if (ReferenceEquals(tryGetSyntaxTreeMethod, null))
             {
                 // As with TryGetCompilation, the tree arrives in the argument array's out slot,
                 // not in the return value.
-                tryGetSyntaxTreeMethod = SingletonHolder61.GetMethod(GetDocumentType(), "TryGetSyntaxTree", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
+                tryGetSyntaxTreeMethod = GetDocumentType().GetMethod("TryGetSyntaxTree", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
             }
             return tryGetSyntaxTreeMethod;
         }
@@ -180,9 +180,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetTryGetSemanticModel()
         {
-            if (InstanceHolder0443.IsReferenceEqual(tryGetSemanticModelMethod, null))
+            if (ReferenceEquals(tryGetSemanticModelMethod, null))
             {
-                tryGetSemanticModelMethod = SingletonHolder61.GetMethod(GetDocumentType(), "TryGetSemanticModel", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
+                tryGetSemanticModelMethod = GetDocumentType().GetMethod("TryGetSemanticModel", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
             }
             return tryGetSemanticModelMethod;
         }
@@ -190,10 +190,10 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetGetSemanticModelAsync()
         {
-            if (InstanceHolder0443.IsReferenceEqual(getSemanticModelAsyncMethod, null))
+            if (ReferenceEquals(getSemanticModelAsyncMethod, null))
             {
                 // This method returns a task wrapping the model, not the model itself.
-                getSemanticModelAsyncMethod = SingletonHolder61.GetMethod(GetDocumentType(), "GetSemanticModelAsync", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
+                getSemanticModelAsyncMethod = GetDocumentType().GetMethod("GetSemanticModelAsync", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
             }
             return getSemanticModelAsyncMethod;
         }
@@ -214,9 +214,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static Type GetCompilationType()
         {
-            if (GlyphMarker05.IsReferenceEqual(cachedType, null))
+            if (ReferenceEquals(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.Compilation");
+                cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.Compilation");
             }
             return cachedType;
         }
@@ -224,9 +224,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetAssembly()
         {
-            if (IronEasel.IsReferenceEqual(assemblyProperty, null))
+            if (ReferenceEquals(assemblyProperty, null))
             {
-                assemblyProperty = PropertyLookup.GetProperty2(GetCompilationType(), "Assembly");
+                assemblyProperty = GetCompilationType().GetProperty("Assembly");
             }
             return assemblyProperty;
         }
@@ -234,9 +234,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetGlobalNamespace()
         {
-            if (IronEasel.IsReferenceEqual(globalNamespaceProperty, null))
+            if (ReferenceEquals(globalNamespaceProperty, null))
             {
-                globalNamespaceProperty = PropertyLookup.GetProperty2(GetCompilationType(), "GlobalNamespace");
+                globalNamespaceProperty = GetCompilationType().GetProperty("GlobalNamespace");
             }
             return globalNamespaceProperty;
         }
@@ -244,9 +244,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetGetSemanticModel()
         {
-            if (InstanceHolder0443.IsReferenceEqual(getSemanticModelMethod, null))
+            if (ReferenceEquals(getSemanticModelMethod, null))
             {
-                getSemanticModelMethod = SingletonHolder61.GetMethod(GetCompilationType(), "GetSemanticModel", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
+                getSemanticModelMethod = GetCompilationType().GetMethod("GetSemanticModel", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
             }
             return getSemanticModelMethod;
         }
@@ -254,9 +254,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetGetTypeByMetadataName()
         {
-            if (InstanceHolder0443.IsReferenceEqual(getTypeByMetadataNameMethod, null))
+            if (ReferenceEquals(getTypeByMetadataNameMethod, null))
             {
-                getTypeByMetadataNameMethod = SingletonHolder61.GetMethod(GetCompilationType(), "GetTypeByMetadataName", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
+                getTypeByMetadataNameMethod = GetCompilationType().GetMethod("GetTypeByMetadataName", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
             }
             return getTypeByMetadataNameMethod;
         }
@@ -268,7 +268,7 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetStringOverloadSymbolsWithName()
         {
-            if (InstanceHolder0443.IsReferenceEqual(getSymbolsWithNameMethod, null))
+            if (ReferenceEquals(getSymbolsWithNameMethod, null))
             {
                 // Several GetSymbolsWithName overloads share the name, so all members are fetched
                 // and one is chosen by its parameter shape rather than by name alone.
@@ -278,14 +278,14 @@ namespace DocumentationMaintenance
                     foreach (MemberInfo member in members)
                     {
                         MethodInfo method = member as MethodInfo;
-                        if (!CedarFerry.IsReferenceEqual(method, null))
+                        if (!ReferenceEquals(method, null))
                         {
-                            ParameterInfo[] parameters = OptionGroup74.ReadParameters(method);
+                            ParameterInfo[] parameters = method.GetParameters();
                             // Only the three-parameter form qualifies, and only if its first
                             // parameter is a string. Every other shape is passed over.
                             if (parameters != null && parameters.Length == 3)
                             {
-                                if (GlyphMarker05.IsReferenceEqual(OptionGroup133.GetParameterType(parameters[0]), ArchiveStorageGateway.GetTypeFromHandle(typeof(string).TypeHandle)))
+                                if (ReferenceEquals(parameters[0].ParameterType, Type.GetTypeFromHandle(typeof(string).TypeHandle)))
                                 {
                                     getSymbolsWithNameMethod = method;
                                     // Keeps the first overload that fits the rule. Later members
@@ -314,9 +314,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static Type GetSymbolInfoType()
         {
-            if (GlyphMarker05.IsReferenceEqual(cachedType, null))
+            if (ReferenceEquals(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SymbolInfo");
+                cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.SymbolInfo");
             }
             return cachedType;
         }
@@ -324,9 +324,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetSymbol()
         {
-            if (IronEasel.IsReferenceEqual(symbolProperty, null))
+            if (ReferenceEquals(symbolProperty, null))
             {
-                symbolProperty = PropertyLookup.GetProperty2(GetSymbolInfoType(), "Symbol");
+                symbolProperty = GetSymbolInfoType().GetProperty("Symbol");
             }
             return symbolProperty;
         }
@@ -344,9 +344,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static Type GetModelExtensionsType()
         {
-            if (GlyphMarker05.IsReferenceEqual(cachedType, null))
+            if (ReferenceEquals(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.ModelExtensions");
+                cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.ModelExtensions");
             }
             return cachedType;
         }
@@ -354,12 +354,12 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetGetDeclaredSymbol()
         {
-            if (InstanceHolder0443.IsReferenceEqual(getDeclaredSymbolMethod, null))
+            if (ReferenceEquals(getDeclaredSymbolMethod, null))
             {
                 // Extension methods are static members of a static class, so this lookup uses
                 // Static flags. When invoked, the target is null and the semantic model is passed
                 // as the first argument.
-                getDeclaredSymbolMethod = SingletonHolder61.GetMethod(GetModelExtensionsType(), "GetDeclaredSymbol", BindingFlags.Static | BindingFlags.Public);
+                getDeclaredSymbolMethod = GetModelExtensionsType().GetMethod("GetDeclaredSymbol", BindingFlags.Static | BindingFlags.Public);
             }
             return getDeclaredSymbolMethod;
         }
@@ -367,9 +367,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetGetSymbolInfo()
         {
-            if (InstanceHolder0443.IsReferenceEqual(getSymbolInfoMethod, null))
+            if (ReferenceEquals(getSymbolInfoMethod, null))
             {
-                getSymbolInfoMethod = SingletonHolder61.GetMethod(GetModelExtensionsType(), "GetSymbolInfo", BindingFlags.Static | BindingFlags.Public);
+                getSymbolInfoMethod = GetModelExtensionsType().GetMethod("GetSymbolInfo", BindingFlags.Static | BindingFlags.Public);
             }
             return getSymbolInfoMethod;
         }
@@ -390,9 +390,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static Type GetParameterSymbolType()
         {
-            if (GlyphMarker05.IsReferenceEqual(cachedType, null))
+            if (ReferenceEquals(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.IParameterSymbol");
+                cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.IParameterSymbol");
             }
             return cachedType;
         }
@@ -400,9 +400,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetSymbolType()
         {
-            if (IronEasel.IsReferenceEqual(typeProperty, null))
+            if (ReferenceEquals(typeProperty, null))
             {
-                typeProperty = PropertyLookup.GetProperty2(GetParameterSymbolType(), "Type");
+                typeProperty = GetParameterSymbolType().GetProperty("Type");
             }
             return typeProperty;
         }
@@ -410,9 +410,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetRefKind()
         {
-            if (IronEasel.IsReferenceEqual(refKindProperty, null))
+            if (ReferenceEquals(refKindProperty, null))
             {
-                refKindProperty = PropertyLookup.GetProperty2(GetParameterSymbolType(), "RefKind");
+                refKindProperty = GetParameterSymbolType().GetProperty("RefKind");
             }
             return refKindProperty;
         }
@@ -420,9 +420,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetIsThis()
         {
-            if (IronEasel.IsReferenceEqual(isThisProperty, null))
+            if (ReferenceEquals(isThisProperty, null))
             {
-                isThisProperty = PropertyLookup.GetProperty2(GetParameterSymbolType(), "IsThis");
+                isThisProperty = GetParameterSymbolType().GetProperty("IsThis");
             }
             return isThisProperty;
         }
@@ -430,9 +430,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetIsOptional()
         {
-            if (IronEasel.IsReferenceEqual(isOptionalProperty, null))
+            if (ReferenceEquals(isOptionalProperty, null))
             {
-                isOptionalProperty = PropertyLookup.GetProperty2(GetParameterSymbolType(), "IsOptional");
+                isOptionalProperty = GetParameterSymbolType().GetProperty("IsOptional");
             }
             return isOptionalProperty;
         }
@@ -440,9 +440,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static PropertyInfo GetIsParams()
         {
-            if (IronEasel.IsReferenceEqual(isParamsProperty, null))
+            if (ReferenceEquals(isParamsProperty, null))
             {
-                isParamsProperty = PropertyLookup.GetProperty2(GetParameterSymbolType(), "IsParams");
+                isParamsProperty = GetParameterSymbolType().GetProperty("IsParams");
             }
             return isParamsProperty;
         }
@@ -459,9 +459,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static Type GetSyntaxReferenceType()
         {
-            if (GlyphMarker05.IsReferenceEqual(cachedType, null))
+            if (ReferenceEquals(cachedType, null))
             {
-                cachedType = SelfInstanceHolder107.LoadType(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, "Microsoft.CodeAnalysis.SyntaxReference");
+                cachedType = CodeAnalysisAssemblyLoader.CodeAnalysisAssembly.GetType("Microsoft.CodeAnalysis.SyntaxReference");
             }
             return cachedType;
         }
@@ -469,9 +469,9 @@ namespace DocumentationMaintenance
         [SpecialName]
         public static MethodInfo GetGetSyntax()
         {
-            if (InstanceHolder0443.IsReferenceEqual(getSyntaxMethod, null))
+            if (ReferenceEquals(getSyntaxMethod, null))
             {
-                getSyntaxMethod = SingletonHolder61.GetMethod(GetSyntaxReferenceType(), "GetSyntax", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
+                getSyntaxMethod = GetSyntaxReferenceType().GetMethod("GetSyntax", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
             }
             return getSyntaxMethod;
         }

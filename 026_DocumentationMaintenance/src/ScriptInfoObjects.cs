@@ -61,9 +61,7 @@ namespace DocumentationMaintenance
             ClassRuleArgs args = new ClassRuleArgs(Rules(), lineIndex,
                 sourceText, typeParameterNames, generatedComment, language2);
 
-            TypeScriptClassRule rule = CacheKeyBuilder.Invoke(
-                Marker020.Invoke(Rules()),
-                args);
+            TypeScriptClassRule rule = Rules().TypeScriptClassRules.FindMatchingRule(args);
             if (rule == null)
             {
                 // The rule is checked before the exclusion tests. A missing default rule therefore
@@ -77,7 +75,7 @@ namespace DocumentationMaintenance
                 // regardless of the rule.
                 return null;
             }
-            else if (IsExcluded() && !InstanceHolder0284.Invoke(rule))
+            else if (IsExcluded() && !rule.Enabled)
             {
                 // An item marked as excluded is still documented when InstanceHolder0284 returns
                 // true for its rule.
@@ -187,9 +185,7 @@ namespace DocumentationMaintenance
             InterfaceRuleArgs args = new InterfaceRuleArgs(Rules(), lineIndex,
                 sourceText, typeParameterNames, generatedComment, language2);
 
-            TypeScriptInterfaceRule rule = SelfInstanceHolder082.Invoke(
-                StaticHolder40.Invoke(Rules()),
-                args);
+            TypeScriptInterfaceRule rule = Rules().TypeScriptInterfaceRules.FindMatchingRule(args);
             if (rule == null)
             {
                 // As for classes, a missing interface rule throws before any exclusion or tag test
@@ -200,7 +196,7 @@ namespace DocumentationMaintenance
             {
                 return null;
             }
-            else if (IsExcluded() && !InstanceHolder0284.Invoke(rule))
+            else if (IsExcluded() && !rule.Enabled)
             {
                 return null;
             }
@@ -293,9 +289,7 @@ namespace DocumentationMaintenance
             EnumRuleArgs args = new EnumRuleArgs(Rules(), lineIndex,
                 sourceText, generatedComment, language2);
 
-            TypeScriptEnumRule rule = InstanceHolder095.Invoke(
-                EnumRulesLookup.Invoke(Rules()),
-                args);
+            TypeScriptEnumRule rule = Rules().TypeScriptEnumRules.FindMatchingRule(args);
             if (rule == null)
             {
                 // As for classes, a missing enum rule throws before any exclusion or tag test is
@@ -306,7 +300,7 @@ namespace DocumentationMaintenance
             {
                 return null;
             }
-            else if (IsExcluded() && !InstanceHolder0284.Invoke(rule))
+            else if (IsExcluded() && !rule.Enabled)
             {
                 return null;
             }
@@ -400,9 +394,7 @@ namespace DocumentationMaintenance
                 IsReturnNullable, sourceText, generatedComment, String.Empty,
                 language2, null);
 
-            TypeScriptVariableRule rule = Marker066.Invoke(
-                KestrelDial.Invoke(Rules()),
-                args);
+            TypeScriptVariableRule rule = Rules().TypeScriptVariableRules.FindMatchingRule(args);
             if (rule == null)
             {
                 // As for the type documenters, a missing variable rule throws before any exclusion
@@ -413,7 +405,7 @@ namespace DocumentationMaintenance
             {
                 return null;
             }
-            else if (IsExcluded() && !InstanceHolder0284.Invoke(rule))
+            else if (IsExcluded() && !rule.Enabled)
             {
                 return null;
             }

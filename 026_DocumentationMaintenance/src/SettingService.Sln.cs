@@ -1,3 +1,13 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using EnvDTE80;
+using TalreLio.Core.ExceptionHandling;
 namespace DocumentationMaintenance {
 class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
 {
@@ -30,12 +40,12 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     
     string GetSettingsFolder()
     {
-        string folder = DirectoryNameGetter.GetDirectoryName(KestrelFerry.GetLocation());
+        string folder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         if ((folder != null))
         {
-            if (!InstanceHolder0672.Exists(folder))
+            if (!Directory.Exists(folder))
             {
-                DirectoryCreator.CreateDirectory(folder);
+                Directory.CreateDirectory(folder);
             }
         }
         return folder;
@@ -56,8 +66,8 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         bool createdNew = default(bool);
         while (isLoading)
         {
-            Singleton103.ProcessEvents();
-            ThreadSleeper.Sleep(500);
+            Application.DoEvents();
+            Thread.Sleep(500);
         }
         if ((this.settingsDocument == null))
         {
@@ -66,8 +76,8 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             isLoading = true;
             try
             {
-                System.Xml.XmlDocument document = GeoLocator.CreateDocument();
-                string settingsFile = PathCombiner.Combine(this.GetSettingsFolder(), this.GetSettingsFilePath());
+                System.Xml.XmlDocument document = new XmlDocument();
+                string settingsFile = Path.Combine(this.GetSettingsFolder(), this.GetSettingsFilePath());
                 int attempt = 1;
                 try
                 {
@@ -76,17 +86,17 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                     // otherwise make one of them fail.
                     while ((attempt < 3))
                     {
-                        settingsMutex = SingletonHolder1094.CreateMutex(false, StringConcatenator.Concat("210965DC-D421-4b5d-9AE7-092FEA1BB035_", TalreLio.Core.Constants.ApplicationShortName), ref createdNew);
+                        settingsMutex = new Mutex(false, StringConcatenator.Concat("210965DC-D421-4b5d-9AE7-092FEA1BB035_", TalreLio.Core.Constants.ApplicationShortName), out createdNew);
                         // createdNew is false when another process already holds the name. In that
                         // case it waits a second, closes this handle and tries again. Once attempt
                         // reaches 3 it stops waiting and reads the file anyway.
                         if ((createdNew == false))
                         {
                             attempt++;
-                            ThreadSleeper.Sleep(1000);
+                            Thread.Sleep(1000);
                             if ((settingsMutex != null))
                             {
-                                InstanceHolder97.CloseMutex(settingsMutex);
+                                settingsMutex.Close();
                                 settingsMutex = null;
                             }
                         }
@@ -108,34 +118,34 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                 }
                 catch (System.Exception ex)
                 {
-                    System.DateTime now = Marker133.GetNow();
+                    System.DateTime now = DateTime.Now;
                     // The yyyyMMddHHmmss stamp gives each backup a distinct name down to the
                     // second.
-                    string backupFileName = StringFormatter.Format(GlyphMarker125.GetCulture(), "GhostDoc Pro.settings.{0}.bak", new object[] {
-                                InstanceHolder0814.FormatDate(ref now, "yyyyMMddHHmmss")});
+                    string backupFileName = StringFormatter.Format(CultureInfo.CurrentCulture, "GhostDoc Pro.settings.{0}.bak", new object[] {
+                                now.ToString("yyyyMMddHHmmss")});
                     try
                     {
-                        if (SingletonHolder24.FileExists(settingsFile))
+                        if (File.Exists(settingsFile))
                         {
-                            StaticHolder109.CopyFile(settingsFile, PathCombiner.Combine(this.GetSettingsFolder(), backupFileName));
+                            File.Copy(settingsFile, Path.Combine(this.GetSettingsFolder(), backupFileName));
                         }
-                        if (SingletonHolder24.FileExists(settingsFile))
+                        if (File.Exists(settingsFile))
                         {
-                            InstanceHolder138.DeleteFile(settingsFile);
+                            File.Delete(settingsFile);
                         }
                     }
                     catch (System.Exception )
                     {
                     }
-                    Holder1122.ShowMessage(StringFormatter.Format(GlyphMarker125.GetCulture(), "GhostDoc settings file is corrupted and has been reset.\n\nThe corrupted settings file has been saved as:\n\n{0}\n\nError: {1}", new object[] {
+                    Holder1122.ShowMessage(StringFormatter.Format(CultureInfo.CurrentCulture, "GhostDoc settings file is corrupted and has been reset.\n\nThe corrupted settings file has been saved as:\n\n{0}\n\nError: {1}", new object[] {
                                     backupFileName,
-                                    SingletonHolder0653.GetMessage(ex)}), TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+                                    ex.Message}), TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
                 }
                 finally
                 {
                     if ((settingsMutex != null))
                     {
-                        InstanceHolder97.CloseMutex(settingsMutex);
+                        settingsMutex.Close();
                         settingsMutex = null;
                     }
                 }
@@ -143,9 +153,9 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                 // XPath lookups use the prefix "GhostDocProSettings/", so the root name must stay
                 // equal to that constant.
                 System.Xml.XmlDeclaration declaration = Holder027.CreateDeclaration(document, "1.0", "utf-8", string.Empty);
-                ClipboardHistoryKeeper.AppendChild(document, declaration);
-                System.Xml.XmlNode root = Holder0272.CreateNode(document, System.Xml.XmlNodeType.Element, RootElementName, "");
-                ClipboardHistoryKeeper.AppendChild(document, root);
+                document.AppendChild(declaration);
+                System.Xml.XmlNode root = document.CreateNode(System.Xml.XmlNodeType.Element, RootElementName, "");
+                document.AppendChild(root);
                 this.settingsDocument = document;
             }
             finally
@@ -164,15 +174,15 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     {
         string key = BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036);
         string value = this.GetRegistryValue(key);
-        if (InstanceHolder025.IsNullOrEmpty(value))
+        if (string.IsNullOrEmpty(value))
         {
             value = this.GetPropertyFromUserSettings(key);
         }
-        if (InstanceHolder025.IsNullOrEmpty(value))
+        if (string.IsNullOrEmpty(value))
         {
             value = TalreLio.Core.Utils.RegistryAccess.GetGlobalStringRegistryValue(key, ((string)(null)));
         }
-        if (InstanceHolder025.IsNullOrEmpty(value))
+        if (string.IsNullOrEmpty(value))
         {
             value = string.Empty;
         }
@@ -199,12 +209,12 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         {
             try
             {
-                solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
+                solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
                 if ((solutionService != null))
                 {
                     if (solutionService.TryGetGeneralProperty(key, out solutionValue))
                     {
-                        if (BoolTryParser.TryParse(InstanceHolder0463.ToText(solutionValue), ref boolValue))
+                        if (bool.TryParse(solutionValue.ToString(), out boolValue))
                         {
                             return ((object)(boolValue));
                         }
@@ -221,21 +231,21 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         }
         value = this.GetRegistryValue(key);
         if (((value == null) 
-            || (LumenMarker.GetLength(value) == 0)))
+            || (value.Length == 0)))
         {
             value = this.GetPropertyFromUserSettings(key);
         }
         // For the key written by SaveSerialNumber, a stored value that fails
         // LookupTables.IsNameValid gives way to a non-empty global registry value.
         // SkipGlobalStringRegistryValue turns this off.
-        if (HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)))
+        if (string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)))
         {
-            if ((InstanceHolder025.IsNullOrEmpty(value) == false))
+            if ((string.IsNullOrEmpty(value) == false))
             {
                 if ((this.SkipGlobalStringRegistryValue == false))
                 {
                     string globalValue = TalreLio.Core.Utils.RegistryAccess.GetGlobalStringRegistryValue(key, ((string)(null)));
-                    if ((InstanceHolder025.IsNullOrEmpty(globalValue) == false))
+                    if ((string.IsNullOrEmpty(globalValue) == false))
                     {
                         if ((LookupTables.IsNameValid(value) == false))
                         {
@@ -247,33 +257,33 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         }
         // Only these three keys fall back to the global registry when nothing else holds a value.
         if (((value == null) 
-            || (LumenMarker.GetLength(value) == 0)))
+            || (value.Length == 0)))
         {
-            if ((HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)) 
-                        || ((HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob031)) 
-                        || (HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob049)))))))
+            if ((string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)) 
+                        || ((string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob031)) 
+                        || (string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob049)))))))
             {
                 value = TalreLio.Core.Utils.RegistryAccess.GetGlobalStringRegistryValue(key, ((string)(null)));
             }
         }
-        if (HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)))
+        if (string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)))
         {
             if ((value != null))
             {
                 // Only a value exactly 35 characters long that starts with the current prefix
                 // (compared case-insensitively) is trimmed. A leading '-' left after trimming is
                 // also dropped.
-                if ((LumenMarker.GetLength(value) == 35))
+                if ((value.Length == 35))
                 {
                     string prefix = WindowHelper2.GetPrefix();
-                    if ((InstanceHolder025.IsNullOrEmpty(prefix) == false))
+                    if ((string.IsNullOrEmpty(prefix) == false))
                     {
-                        if (SingletonHolder0953.StartsWith(value, prefix, System.StringComparison.CurrentCultureIgnoreCase))
+                        if (value.StartsWith(prefix, System.StringComparison.CurrentCultureIgnoreCase))
                         {
-                            value = SingletonHolder0873.Tail(value, 5);
-                            if ((CharAtReader.GetChar(value, 0) == '-'))
+                            value = value.Substring(5);
+                            if ((value[0] == '-'))
                             {
-                                value = SingletonHolder0873.Tail(value, 1);
+                                value = value.Substring(1);
                             }
                         }
                     }
@@ -283,11 +293,11 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         // An empty result becomes the default's text form. Without a default, null is returned
         // rather than an empty string.
         if (((value == null) 
-            || (LumenMarker.GetLength(value) == 0)))
+            || (value.Length == 0)))
         {
             if ((defaultValue != null))
             {
-                value = InstanceHolder0463.ToText(defaultValue);
+                value = defaultValue.ToString();
             }
             else
             {
@@ -305,49 +315,49 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     public object GetTypedProperty(string key, object defaultValue)
     {
         string value = this.GetPropertyFromUserSettings(key);
-        if (InstanceHolder025.IsNullOrEmpty(value))
+        if (string.IsNullOrEmpty(value))
         {
             return defaultValue;
         }
         if ((defaultValue is bool))
         {
-            return InstanceHolder0343.ToBoolean(value);
+            return Convert.ToBoolean(value);
         }
         else
         {
             if ((defaultValue is string))
             {
-                return InstanceHolder0463.ToText(value);
+                return value.ToString();
             }
             else
             {
                 if ((defaultValue is int))
                 {
-                    return Singleton118.ToInt32(value);
+                    return Convert.ToInt32(value);
                 }
                 else
                 {
                     if ((defaultValue is long))
                     {
-                        return LongParser.Parse(value);
+                        return long.Parse(value);
                     }
                     else
                     {
                         if ((defaultValue is short))
                         {
-                            return LinkChecker.ToInt16(value);
+                            return Convert.ToInt16(value);
                         }
                         else
                         {
                             if ((defaultValue is byte))
                             {
-                                return Holder041.ToByte(value);
+                                return Convert.ToByte(value);
                             }
                             else
                             {
                                 if ((defaultValue is System.Enum))
                                 {
-                                    return ((System.Enum)(SingletonHolder1112.ParseEnum(SingletonHolder0193.GetObjectType(defaultValue), value)));
+                                    return ((System.Enum)(Enum.Parse(defaultValue.GetType(), value)));
                                 }
                             }
                         }
@@ -365,7 +375,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     public string GetInstanceStringProperty(string key, string defaultValue)
     {
         string instanceKey = this.GetInstancePropertyName(key);
-        if ((InstanceHolder025.IsNullOrEmpty(instanceKey) == false))
+        if ((string.IsNullOrEmpty(instanceKey) == false))
         {
             return this.GetDecryptedProperty(instanceKey, defaultValue);
         }
@@ -378,7 +388,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     public void SetInstanceCryptedProperty(string key, string value)
     {
         string instanceKey = this.GetInstancePropertyName(key);
-        if ((InstanceHolder025.IsNullOrEmpty(instanceKey) == false))
+        if ((string.IsNullOrEmpty(instanceKey) == false))
         {
             this.SetCryptedProperty(instanceKey, value);
         }
@@ -387,7 +397,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     public string GetInstancePropertyValue(string key, string defaultValue)
     {
         string instanceKey = this.GetInstancePropertyName(key);
-        if ((InstanceHolder025.IsNullOrEmpty(instanceKey) == false))
+        if ((string.IsNullOrEmpty(instanceKey) == false))
         {
             return this.GetProperty(instanceKey, defaultValue);
         }
@@ -400,7 +410,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     public void SetInstancePropertyValue(string key, string value)
     {
         string instanceKey = this.GetInstancePropertyName(key);
-        if ((InstanceHolder025.IsNullOrEmpty(instanceKey) == false))
+        if ((string.IsNullOrEmpty(instanceKey) == false))
         {
             this.SetProperty(instanceKey, value);
         }
@@ -419,7 +429,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     {
         try
         {
-            return IntConverter.ToInt32(InstanceHolder0463.ToText(this.GetProperty(key, ((object)(defaultvalue)))), CultureInfoProvider.GetCulture());
+            return Convert.ToInt32(this.GetProperty(key, ((object)(defaultvalue))).ToString(), CultureInfo.CurrentCulture);
         }
         catch (System.Exception )
         {
@@ -431,7 +441,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     {
         try
         {
-            return InstanceHolder0343.ToBoolean(InstanceHolder0463.ToText(this.GetPropertyValue(key, ((object)(defaultValue)), skipSolutionProperties)));
+            return Convert.ToBoolean(this.GetPropertyValue(key, ((object)(defaultValue)), skipSolutionProperties).ToString());
         }
         catch (System.Exception )
         {
@@ -443,7 +453,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     {
         try
         {
-            return InstanceHolder0343.ToBoolean(InstanceHolder0463.ToText(this.GetProperty(key, ((object)(defaultvalue)))));
+            return Convert.ToBoolean(this.GetProperty(key, ((object)(defaultvalue))).ToString());
         }
         catch (System.Exception )
         {
@@ -455,7 +465,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     {
         try
         {
-            return SingletonHolder0983.ToInt16(InstanceHolder0463.ToText(this.GetProperty(key, ((object)(defaultvalue)))), CultureInfoProvider.GetCulture());
+            return Convert.ToInt16(this.GetProperty(key, ((object)(defaultvalue))).ToString(), CultureInfo.CurrentCulture);
         }
         catch (System.Exception )
         {
@@ -467,7 +477,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     {
         try
         {
-            return ByteConverter.ToByte(InstanceHolder0463.ToText(this.GetProperty(key, ((object)(defaultvalue)))), CultureInfoProvider.GetCulture());
+            return Convert.ToByte(this.GetProperty(key, ((object)(defaultvalue))).ToString(), CultureInfo.CurrentCulture);
         }
         catch (System.Exception )
         {
@@ -480,7 +490,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         object value = this.GetProperty(key, ((object)(defaultvalue)));
         if ((value != null))
         {
-            return InstanceHolder0463.ToText(value);
+            return value.ToString();
         }
         // Null only when nothing is stored and defaultvalue is null.
         return default(string);
@@ -496,7 +506,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         {
             try
             {
-                value = ((System.Enum)(SingletonHolder1112.ParseEnum(SingletonHolder0193.GetObjectType(defaultvalue), InstanceHolder0463.ToText(this.GetProperty(key, ((object)(defaultvalue)))))));
+                value = ((System.Enum)(Enum.Parse(defaultvalue.GetType(), this.GetProperty(key, ((object)(defaultvalue))).ToString())));
             }
             catch (System.Exception )
             {
@@ -522,7 +532,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         {
             if ((document != null))
             {
-                element = ((System.Xml.XmlElement)(InstanceHolder82.SelectSingleNode(document, StringConcatenator.Concat("GhostDocProSettings/", key))));
+                element = ((System.Xml.XmlElement)(document.SelectSingleNode(StringConcatenator.Concat("GhostDocProSettings/", key))));
             }
         }
         catch (System.Exception ex)
@@ -537,12 +547,12 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         // the stored solution value differs.
         if ((element != null))
         {
-            solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
+            solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
             if ((solutionService != null))
             {
                 if ((solutionService.TryGetGeneralPropertyAndObject(key, out solutionValue, out generalProperty) && ((object)(generalProperty) != null)))
                 {
-                    if (OptionGroup35.NotEquals(generalProperty.Value, val))
+                    if (generalProperty.Value != val)
                     {
                         generalProperty.Value = val;
                         solutionService.SetGeneralProperty(key, generalProperty);
@@ -552,7 +562,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         }
         if ((element != null))
         {
-            InstanceHolder312.SetInnerText(element, val);
+            element.InnerText = val;
         }
         else
         {
@@ -560,42 +570,42 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             {
                 // key becomes an element name, so it must be a valid XML name.
                 element = SelfHolder125.CreateElement(document, key);
-                InstanceHolder312.SetInnerText(element, InstanceHolder0463.ToText(val));
-                ClipboardHistoryKeeper.AppendChild(InstanceHolder82.SelectSingleNode(document, RootElementName), element);
+                element.InnerText = val.ToString();
+                document.SelectSingleNode(RootElementName).AppendChild(element);
             }
         }
         try
         {
             // The document is serialized to a string before the file is opened, so a failure while
             // saving the XML leaves the existing file untouched.
-            System.IO.StringWriter stringWriter = Singleton083.CreateStringWriter(HealthCheckEndpoint.Create2());
+            System.IO.StringWriter stringWriter = new StringWriter(new StringBuilder());
             try
             {
-                System.Xml.XmlTextWriter xmlWriter = RuleInterpreter.CreateXmlWriter(stringWriter);
+                System.Xml.XmlTextWriter xmlWriter = new XmlTextWriter(stringWriter);
                 try
                 {
                     SingletonHolder087.SetFormatting(xmlWriter, System.Xml.Formatting.Indented);
                     if ((document != null))
                     {
-                        XmlDocumentSaver.Save(document, xmlWriter);
+                        document.Save(xmlWriter);
                     }
                     // Opened with OpenOrCreate; SetLength(0) then truncates it, so shorter new
                     // content leaves no tail of the old file behind.
-                    System.IO.FileStream fileStream = InstanceHolder0933.OpenFile(PathCombiner.Combine(this.GetSettingsFolder(), this.GetSettingsFilePath()), System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.Write);
+                    System.IO.FileStream fileStream = new FileStream(Path.Combine(this.GetSettingsFolder(), this.GetSettingsFilePath()), System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.Write);
                     try
                     {
                         InstanceHolder0753.SetLength(fileStream, ((long)(0)));
-                        System.IO.StreamWriter streamWriter = Holder1332.CreateStreamWriter(fileStream);
+                        System.IO.StreamWriter streamWriter = new StreamWriter(fileStream);
                         try
                         {
-                            StreamTextWriter.Write(streamWriter, InstanceHolder0463.ToText(stringWriter));
-                            InstanceHolder034.Flush(streamWriter);
+                            streamWriter.Write(stringWriter.ToString());
+                            streamWriter.Flush();
                         }
                         finally
                         {
                             if ((streamWriter != null))
                             {
-                                ObjectDisposer.Dispose(streamWriter);
+                                ((IDisposable)streamWriter).Dispose();
                             }
                         }
                     }
@@ -603,7 +613,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                     {
                         if ((fileStream != null))
                         {
-                            ObjectDisposer.Dispose(fileStream);
+                            ((IDisposable)fileStream).Dispose();
                         }
                     }
                 }
@@ -611,7 +621,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                 {
                     if ((xmlWriter != null))
                     {
-                        ObjectDisposer.Dispose(xmlWriter);
+                        ((IDisposable)xmlWriter).Dispose();
                     }
                 }
             }
@@ -619,7 +629,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             {
                 if ((stringWriter != null))
                 {
-                    ObjectDisposer.Dispose(stringWriter);
+                    ((IDisposable)stringWriter).Dispose();
                 }
             }
         }
@@ -629,15 +639,15 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         }
         // These three keys are also mirrored to the per-user registry, but only when that registry
         // key already exists.
-        if ((HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)) == true))
+        if ((string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)) == true))
         {
             if ((MachineRegistry.GetInstance().HasUserRegistryKey() == true))
             {
                 MachineRegistry.GetInstance().SetUserStringValue(key, val);
             }
         }
-        if (((HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob031)) == true) 
-                    || (HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob049)) == true)))
+        if (((string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob031)) == true) 
+                    || (string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob049)) == true)))
         {
             if ((MachineRegistry.GetInstance().HasUserRegistryKey() == true))
             {
@@ -660,11 +670,11 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             // Falls back to the JSON string form. Malformed JSON is logged and leaves properties
             // null before the ensure step.
             serialized = base.GetGlobalPropertiesAsString();
-            if ((InstanceHolder025.IsNullOrEmpty(serialized) == false))
+            if ((string.IsNullOrEmpty(serialized) == false))
             {
                 try
                 {
-                    properties = JsonDeserializer.Deserialize(JsonSerializerFactory.Create(), serialized, ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.GlobalProperty[]).TypeHandle)) as TalreLio.CodeObjectModel.Reflection.GlobalProperty[];
+                    properties = JsonDeserializer.Deserialize(JsonSerializerFactory.Create(), serialized, Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.GlobalProperty[]).TypeHandle)) as TalreLio.CodeObjectModel.Reflection.GlobalProperty[];
                 }
                 catch (System.Exception ex)
                 {
@@ -677,7 +687,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         object solutionValue = default(object);
         try
         {
-            solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
+            solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
             if (((properties != null) 
                         && (((object)(solutionService)) != null)))
             {
@@ -685,7 +695,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                 {
                     if (solutionService.TryGetGeneralProperty(properties[c].Name, out solutionValue))
                     {
-                        properties[c].Value = InstanceHolder0463.ToText(solutionValue);
+                        properties[c].Value = solutionValue.ToString();
                     }
                 }
             }
@@ -731,13 +741,13 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         }
         catch (System.Exception ex)
         {
-            SingletonHolder1184.LogError("SaveApplicationSettingsSerialNumber2", ex);
+            UnhandledExceptionManager.LogExceptionHandler("SaveApplicationSettingsSerialNumber2", ex);
         }
     }
     
     internal void SaveSerialNumberForKey(string key, string value)
     {
-        if ((HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)) == true))
+        if ((string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob036)) == true))
         {
             this.SaveSerialNumber(value);
         }
@@ -748,13 +758,13 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     /// </summary>
     public override void InitializeService()
     {
-        if ((HarborPulley.Equals2(this.GetProperty("Optimization", string.Empty), string.Empty) == true))
+        if ((string.Equals(this.GetProperty("Optimization", string.Empty), string.Empty) == true))
         {
             this.SetProperty("Optimization", "Performance");
         }
         else
         {
-            if ((HarborPulley.Equals2(this.GetProperty("LogDetails", string.Empty), string.Empty) == true))
+            if ((string.Equals(this.GetProperty("LogDetails", string.Empty), string.Empty) == true))
             {
                 this.SetProperty("LogDetails", "basic");
             }
@@ -782,13 +792,13 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         {
             if ((this.GetSettingsDocument() != null))
             {
-                node = InstanceHolder82.SelectSingleNode(this.GetSettingsDocument(), StringConcatenator.Concat("GhostDocProSettings/", key));
+                node = this.GetSettingsDocument().SelectSingleNode(StringConcatenator.Concat("GhostDocProSettings/", key));
                 if ((node != null))
                 {
-                    return Singleton052.GetInnerText(node);
+                    return node.InnerText;
                 }
             }
-            if ((HarborPulley.Equals2(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob031)) == true))
+            if ((string.Equals(key, BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob031)) == true))
             {
                 if ((this.GetSettingsDocument() != null))
                 {
@@ -818,7 +828,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         {
             for (int index = 0; (index < properties.Length); index++)
             {
-                if (HarborPulley.Equals2(properties[index].Name, name))
+                if (string.Equals(properties[index].Name, name))
                 {
                     found = true;
                     break;
@@ -831,7 +841,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             TalreLio.CodeObjectModel.Reflection.GlobalProperty[] result = new TalreLio.CodeObjectModel.Reflection.GlobalProperty[(count + 1)];
             if ((properties != null))
             {
-                Holder0912.CopyArray(properties, result, count);
+                Array.Copy(properties, result, count);
             }
             result[(result.Length - 1)] = new TalreLio.CodeObjectModel.Reflection.GlobalProperty(name, value);
             properties = result;
@@ -846,21 +856,21 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     /// </summary>
     bool TryLoadSettingsFile(string path)
     {
-        if (SingletonHolder24.FileExists(path))
+        if (File.Exists(path))
         {
             string content = string.Empty;
             System.IO.FileStream fileStream;
-            using (fileStream = InstanceHolder0933.OpenFile(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None))
+            using (fileStream = new FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None))
             {
                 System.IO.StreamReader reader;
-                using (reader = CommentThread.CreateStreamReader(fileStream))
+                using (reader = new StreamReader(fileStream))
                 {
-                    content = Singleton003.ReadToEnd(reader);
+                    content = reader.ReadToEnd();
                 }
             }
             System.Xml.XmlDocument document;
-            document = GeoLocator.CreateDocument();
-            InstanceHolder0384.LoadXml(document, content);
+            document = new XmlDocument();
+            document.LoadXml(content);
             this.settingsDocument = document;
             return true;
         }
@@ -876,19 +886,19 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     {
         try
         {
-            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ArchiveStorageGateway.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle))));
+            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle))));
             if (((addInService != null) 
                         && (addInService.ApplicationObject != null)))
             {
-                string fullName = SingletonHolder56.GetFullName(addInService.ApplicationObject);
-                if ((InstanceHolder025.IsNullOrEmpty(fullName) == false))
+                string fullName = addInService.ApplicationObject.FullName;
+                if ((string.IsNullOrEmpty(fullName) == false))
                 {
                     if ((CharIndexFinder.IndexOfChar(fullName, '\\') > 0))
                     {
-                        string name = SelfHolder002.Concat(SingletonHolder0873.Tail(fullName, (CharIndexFinder.IndexOfChar(fullName, '\\') + 1)), "_", key);
-                        if ((InstanceHolder025.IsNullOrEmpty(name) == false))
+                        string name = SelfHolder002.Concat(fullName.Substring((CharIndexFinder.IndexOfChar(fullName, '\\') + 1)), "_", key);
+                        if ((string.IsNullOrEmpty(name) == false))
                         {
-                            if ((InstanceHolder0842.IsDigit(CharAtReader.GetChar(name, 0)) == true))
+                            if ((char.IsDigit(name[0]) == true))
                             {
                                 name = StringConcatenator.Concat("ca_", name);
                             }
@@ -911,7 +921,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         if ((disposing == true))
         {
             this.settingsDocument = null;
-            WorkerPool.Release(this);
+            GC.SuppressFinalize(this);
         }
     }
 }

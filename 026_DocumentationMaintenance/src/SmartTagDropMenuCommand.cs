@@ -12,6 +12,7 @@ using TalreLio.Util;
 using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
+using TalreLio.Core.ExceptionHandling;
 
 namespace DocumentationMaintenance
 {
@@ -69,7 +70,7 @@ namespace DocumentationMaintenance
 			catch(Exception ex)
 			{
 				// Errors are logged and never propagated to the shell.
-				SingletonHolder1184.LogError("SmartTagDropMenuCommandImplementation -> Execute exception", ex);
+				UnhandledExceptionManager.LogExceptionHandler("SmartTagDropMenuCommandImplementation -> Execute exception", ex);
 			}
 		}
 

@@ -12,10 +12,10 @@ namespace DocumentationMaintenance
 	{
 		public SolutionOptionsPage(RuleConfigurationFile ruleConfigurationFile, RuleConfiguration ruleConfiguration, OptionType optionType) : base(ruleConfigurationFile, ruleConfiguration, optionType)
 		{
-			SelfHolder001.Invoke(this.exportButton, false);
-			SelfHolder001.Invoke(this.importButton, false);
-			Marker084.Invoke(this.pageControls);
-			Marker084.Invoke(this.solutionPageControls);
+			this.exportButton.Visible = false;
+			this.importButton.Visible = false;
+			this.pageControls.Clear();
+			this.solutionPageControls.Clear();
 			// Panels are added one per call, in this order: general options, ignore list, spelling
 			// excludes, dictionary, solution general.
 			ControlContainer.Invoke(this.solutionPageControls, new Control[]
@@ -38,7 +38,7 @@ namespace DocumentationMaintenance
 			{
 				new SolutionGeneralPanel()
 			});
-			SingletonHolder1453.Invoke(this, "Solution Options");
+			this.Text = "Solution Options";
 		}
 	}
 }

@@ -13,6 +13,7 @@ using TalreLio.GhostDoc.Gui.Dialogs;
 using TalreLio.Spelling.Services;
 using TalreLio.Spelling.State;
 using TalreLio.CodeItRight.Gui;
+using System.IO;
 
 namespace DocumentationMaintenance
 {
@@ -91,11 +92,11 @@ namespace DocumentationMaintenance
 
             excludeFileListBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             excludeFileListBox.Location = new Point(8, 20);
-            SingletonHolder0592.SetBackColor(excludeFileListBox, SingletonHolder132.c9495450a44f85fef6ae7cb241984a67a());
+            excludeFileListBox.BackColor = SystemColors.Window;
             excludeFileListBox.Name = "ExcludeFileListBox";
             excludeFileListBox.Size = new Size(242, 105);
             excludeFileListBox.TabIndex = 2;
-            Holder016.c0012a3cfd6f80130a0508007ae497b4b(excludeFileListBox.ListBox, true);
+            excludeFileListBox.ListBox.FormattingEnabled = true;
             excludeFileListBox.ListBox.SelectionMode = SelectionMode.MultiExtended;
             excludeFileListBox.ListBox.SelectedIndexChanged += new EventHandler(OnExcludeFileSelectedIndexChanged);
 
@@ -128,11 +129,11 @@ namespace DocumentationMaintenance
 
             solutionIgnoreListBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             solutionIgnoreListBox.Location = new Point(8, 20);
-            SingletonHolder0592.SetBackColor(solutionIgnoreListBox, SingletonHolder132.c9495450a44f85fef6ae7cb241984a67a());
+            solutionIgnoreListBox.BackColor = SystemColors.Window;
             solutionIgnoreListBox.Name = "SolutionIgnoreListBox";
             solutionIgnoreListBox.Size = new Size(242, 105);
             solutionIgnoreListBox.TabIndex = 6;
-            Holder016.c0012a3cfd6f80130a0508007ae497b4b(solutionIgnoreListBox.ListBox, true);
+            solutionIgnoreListBox.ListBox.FormattingEnabled = true;
             solutionIgnoreListBox.ListBox.DoubleClick += new EventHandler(OnExtensionDoubleClick);
             solutionIgnoreListBox.ListBox.SelectionMode = SelectionMode.MultiExtended;
             solutionIgnoreListBox.ListBox.SelectedIndexChanged += new EventHandler(OnExtensionSelectedIndexChanged);
@@ -167,7 +168,7 @@ namespace DocumentationMaintenance
             Font = new Font("Tahoma", 8.25f);
             Name = "SpellingExcludesPanel";
             Size = new Size(424, 280);
-            SingletonHolder070.c9495450a44f85fef6ae7cb241984a67a(this, new EventHandler(OnAdjustLayout));
+            this.Resize += new EventHandler(OnAdjustLayout);
             AutoScaleMode = AutoScaleMode.Font;
             AutoScaleDimensions = new SizeF(6f, 13f);
             excludeFileGroupBox.ResumeLayout(false);
@@ -180,14 +181,14 @@ namespace DocumentationMaintenance
             try {
                 Collection<string> existingFiles = new Collection<string>();
                 foreach (string item in excludeFileListBox.ListBox.Items) {
-                    existingFiles.Add(InstanceHolder0463.ToText(item));
+                    existingFiles.Add(item.ToString());
                 }
                 using (AddExcludeFileForm form = new AddExcludeFileForm(existingFiles)) {
                     if (form.ShowDialog(this) == DialogResult.OK) {
                         IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
                         // CurrentOpenSolution is used without a null check; this relies on
                         // LoadSettings disabling the Add button when no solution is open.
-                        string basePath = DirectoryNameGetter.c9495450a44f85fef6ae7cb241984a67a(projectService.CurrentOpenSolution.Location);
+                        string basePath = Path.GetDirectoryName(projectService.CurrentOpenSolution.Location);
                         FileCollection files = form.SelectedFiles;
                         if (files != null) {
                             if (files.Count > 0) {
@@ -221,7 +222,7 @@ namespace DocumentationMaintenance
                         message = "Are you sure want to remove this file?";
                     }
                     GrowlMessageService messageService = (GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService));
-                    if (messageService.AskQuestion(this, message, ReportHeaderWriter.GetText(this))) {
+                    if (messageService.AskQuestion(this, message, this.Text)) {
                         // Selected items are collected first, because removing items while walking
                         // SelectedIndices shifts the remaining indices.
                         ArrayList selectedItems = new ArrayList();
@@ -289,7 +290,7 @@ namespace DocumentationMaintenance
                         message = "Are you sure want to remove this extension?";
                     }
                     GrowlMessageService messageService = (GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService));
-                    if (messageService.AskQuestion(this, message, ReportHeaderWriter.GetText(this))) {
+                    if (messageService.AskQuestion(this, message, this.Text)) {
                         ArrayList selectedItems = new ArrayList();
                         foreach (int index in listBox.SelectedIndices) {
                             selectedItems.Add(listBox.Items[index]);

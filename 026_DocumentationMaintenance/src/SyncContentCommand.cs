@@ -11,6 +11,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using System.Diagnostics.CodeAnalysis;
 using TalreLio.Core.Wrappers;
+using TalreLio.Core.ExceptionHandling;
 
 namespace DocumentationMaintenance
 {
@@ -74,7 +75,7 @@ namespace DocumentationMaintenance
 			catch (Exception ex)
 			{
 				// Errors are logged so a failed preview never reaches the shell.
-				SingletonHolder1184.LogError("SyncContentCommandImplementation -> Execute exception", ex);
+				UnhandledExceptionManager.LogExceptionHandler("SyncContentCommandImplementation -> Execute exception", ex);
 			}
 		}
     }

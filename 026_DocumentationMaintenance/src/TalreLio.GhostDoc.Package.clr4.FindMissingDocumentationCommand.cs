@@ -1,5 +1,11 @@
 using Singletons;
 using System.Linq;
+using System;
+using System.Windows.Forms;
+using EnvDTE;
+using Microsoft.VisualStudio.Shell;
+using System.IO;
+using TalreLio.Core.ExceptionHandling;
 
 namespace DocumentationMaintenance {
     /// <summary>
@@ -36,7 +42,7 @@ namespace DocumentationMaintenance {
                 if (ApplicationObject == null) {
                     return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
                 }
-                if (WindowHelper.GetWindowType(TalreLio.Core.Wrappers.DTEWrapper.GetActiveWindow((EnvDTE._DTE)ApplicationObject)) !=
+                if (TalreLio.Core.Wrappers.DTEWrapper.GetActiveWindow((EnvDTE._DTE)ApplicationObject).Type !=
                     EnvDTE.vsWindowType.vsWindowTypeDocument) {
                     return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
                 }
@@ -68,16 +74,15 @@ namespace DocumentationMaintenance {
                     TalreLio.CodeObjectModel.Reflection.IPackageService packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services.ServiceManager.Services.GetService(
                             typeof(TalreLio.CodeObjectModel.Reflection.IPackageService));
                     if (packageService != null) {
-                        DocumentationMaintenancePane pane = DualHolder01.FindToolWindow((TalreLio.GhostDoc.VsPackage)packageService.Package,
-                                typeof(DocumentationMaintenancePane), 0, true) as
+                        DocumentationMaintenancePane pane = (((TalreLio.GhostDoc.VsPackage)packageService.Package).FindToolWindow(typeof(DocumentationMaintenancePane), 0, true)) as
                             DocumentationMaintenancePane;
                         if (pane != null) {
                             pane.RunCommand(scope);
                             FeatureToggleRegistry.CheckResult(
                                 Holder0612.Show(
-                                    Holder0422.GetFrame(pane) as
+                                    pane.Frame as
                                     Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame));
-                            Singleton103.Process();
+                            Application.DoEvents();
                         }
                     }
                 }
@@ -91,8 +96,7 @@ namespace DocumentationMaintenance {
                         "Documentation Maintenance actions are performed on an open file and you currently have no files open in the Visual Studio editor.");
                     return;
                 }
-                if (SelfInstanceHolder067.GetActiveWindow(
-                        TalreLio.Core.Wrappers.DTEWrapper.GetActiveDocument((EnvDTE._DTE)ApplicationObject)) == null) {
+                if (TalreLio.Core.Wrappers.DTEWrapper.GetActiveDocument((EnvDTE._DTE)ApplicationObject).ActiveWindow == null) {
                     TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(
                         "FindMissingDocumentationCommand->Run: Application ActiveWindow is null");
                     ((GrowlMessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(
@@ -100,9 +104,7 @@ namespace DocumentationMaintenance {
                         "Environment Integration error - Active Window object is not accessible.");
                     return;
                 }
-                if (WindowHelper.GetWindowType(
-                        SelfInstanceHolder067.GetActiveWindow(
-                            TalreLio.Core.Wrappers.DTEWrapper.GetActiveDocument((EnvDTE._DTE)ApplicationObject))) !=
+                if (TalreLio.Core.Wrappers.DTEWrapper.GetActiveDocument((EnvDTE._DTE)ApplicationObject).ActiveWindow.Type !=
                     EnvDTE.vsWindowType.vsWindowTypeDocument) {
                     TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(
                         "FindMissingDocumentationCommand->Run: Application ActiveWindow type is not a document");
@@ -127,36 +129,36 @@ namespace DocumentationMaintenance {
             catch (System.IO.FileNotFoundException) {
                 AboutDialog aboutDialog = new AboutDialog();
                 try {
-                    OptionGroup102.ShowDialog(aboutDialog, GetWinWrapper());
+                    aboutDialog.ShowDialog(GetWinWrapper());
                 }
                 finally {
                     if (aboutDialog != null) {
-                        ObjectDisposer.Dispose(aboutDialog);
+                        ((IDisposable)aboutDialog).Dispose();
                     }
                 }
                 return;
             }
             catch (System.Exception exception) {
-                SingletonHolder1184.LogError("FindMissingDocumentationCommand: ", exception);
+                UnhandledExceptionManager.LogExceptionHandler("FindMissingDocumentationCommand: ", exception);
             }
             // The wait dialog shown here is closed by CloseWaitDialog at the end of the method.
             helpBuilder.ShowWaitDialog(GetWinWrapper());
-            Singleton103.Process();
+            Application.DoEvents();
             EnvDTE.Document document = DocumentLocator.FindPeekDocument((EnvDTE._DTE)ApplicationObject);
             // Languages are tested in order: C#, C++, Visual Basic, then script. A document that
             // matches none of them ends the command.
             TalreLio.GhostDoc.CodeLanguage language = TalreLio.GhostDoc.CodeLanguage.Unknown;
-            string languageName = DocumentLanguageReader.GetLanguage(document);
-            if (HarborPulley.Equals2(languageName, CSharpLanguageName)) {
+            string languageName = document.Language;
+            if (string.Equals(languageName, CSharpLanguageName)) {
                 language = TalreLio.GhostDoc.CodeLanguage.CSharp;
             }
-            else if (HarborPulley.Equals2(languageName, CppLanguageName)) {
+            else if (string.Equals(languageName, CppLanguageName)) {
                 language = TalreLio.GhostDoc.CodeLanguage.CPlusPlus;
             }
-            else if (HarborPulley.Equals2(languageName, BasicLanguageName)) {
+            else if (string.Equals(languageName, BasicLanguageName)) {
                 language = TalreLio.GhostDoc.CodeLanguage.Basic;
             }
-            else if (IsScriptLanguage(document, DocumentLanguageReader.GetLanguage(document))) {
+            else if (IsScriptLanguage(document, document.Language)) {
                 language = TalreLio.GhostDoc.CodeLanguage.Javascript;
             }
             else {
@@ -246,7 +248,7 @@ namespace DocumentationMaintenance {
             catch (TalreLio.GhostDoc.CorruptedConfigurationException configurationException) {
                 ((GrowlMessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(GrowlMessageService)))
                     .ShowErrorMessage(StringConcatenator.Concat(
-                        SingletonHolder0653.GetMessage(configurationException), SingletonHolder0343.Format(
+                        configurationException.Message, SingletonHolder0343.Format(
                             "\r\n\r\n\t\t\t//Please exit all instances of Visual Studio and create a backup\r\n\t\t\t//copy of the file \"Configuration.gdc\" in the directory\r\n\t\t\t//\"{0}\".\r\n\r\n\t\t\t//Then delete the \".gdc\" file and start Visual Studio again\r\n\t\t\t//(a new \".gdc\" file will now be created automatically).\r\n\r\n\t\t\t//After that, you can compare the new file and your backup,\r\n\t\t\t//copy changes over the new file by importing the backup, etc.",
                             TalreLio.Core.Constants.ApplicationDirectory)));
             }
@@ -254,12 +256,12 @@ namespace DocumentationMaintenance {
                 // When the format error has an inner exception, its message follows after a colon
                 // and a newline. For example, "Bad tag" with inner "Unexpected end" gives "Bad
                 // tag:" then "Unexpected end".
-                string message = SingletonHolder0653.GetMessage(formatException);
-                if (SelfInstanceHolder127.GetInnerException(formatException) != null) {
+                string message = formatException.Message;
+                if (formatException.InnerException != null) {
                     message = StringConcatenator.Concat(message, ":");
-                    message = StringConcatenator.Concat(message, SingletonHolder1144.GetNewLine());
+                    message = StringConcatenator.Concat(message, Environment.NewLine);
                     message = StringConcatenator.Concat(message,
-                        SingletonHolder0653.GetMessage(SelfInstanceHolder127.GetInnerException(formatException)));
+                        formatException.InnerException.Message);
                 }
                 ((GrowlMessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(GrowlMessageService)))
                     .ShowErrorMessage(message);
@@ -271,17 +273,17 @@ namespace DocumentationMaintenance {
                 string format = "Error documenting {0}:\n{1}\n\nStack trace:{2}\n\nFile Name:{3}\n\nFusionLog:{4}\n";
                 object[] arguments = new object[5];
                 arguments[0] = "";
-                arguments[1] = SingletonHolder0653.GetMessage(fileNotFoundException);
-                arguments[2] = SelfInstanceHolder133.GetStackTrace(fileNotFoundException);
-                arguments[3] = FusionLogReader.GetFileName(fileNotFoundException) ?? "";
-                arguments[4] = SingletonHolder015.GetFusionLog(fileNotFoundException) ?? "";
+                arguments[1] = fileNotFoundException.Message;
+                arguments[2] = fileNotFoundException.StackTrace;
+                arguments[3] = fileNotFoundException.FileName ?? "";
+                arguments[4] = fileNotFoundException.FusionLog ?? "";
                 ValueHolder07.Report(format, arguments);
             }
             catch (System.Exception exception) {
                 ValueHolder07.Report("Error documenting {0}:\n{1}\n\nStack trace:{2}",
                     new object[] {
-                "", SingletonHolder0653.GetMessage(exception),
-                SelfInstanceHolder133.GetStackTrace(exception)
+                "", exception.Message,
+                exception.StackTrace
             });
             }
             // Every exception inside the collecting block is caught, so a run that reaches the
@@ -304,12 +306,12 @@ namespace DocumentationMaintenance {
                 if (packageService != null) {
                     TalreLio.GhostDoc.VsPackage package = (TalreLio.GhostDoc.VsPackage)packageService.Package;
                     DocumentationMaintenancePane pane =
-                        DualHolder01.FindToolWindow(package, typeof(DocumentationMaintenancePane), 0, true) as
+                        package.FindToolWindow(typeof(DocumentationMaintenancePane), 0, true) as
                         DocumentationMaintenancePane;
                     if (pane != null) {
                         FeatureToggleRegistry.CheckResult(
                             Holder0612.Show(
-                                Holder0422.GetFrame(pane) as
+                                pane.Frame as
                                 Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame));
                         ((TalreLio.Core.Services.UserInterfaceInvokerService)TalreLio.Core.Services.ServiceManager.Services.GetService(
                                 typeof(TalreLio.Core.Services.UserInterfaceInvokerService)))

@@ -2,6 +2,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.LorvoLor;
+using System;
 
 namespace DocumentationMaintenance {
 	/// <summary>
@@ -40,7 +41,7 @@ namespace DocumentationMaintenance {
 			TypeScriptMemberVariableRule rule = Rules().TypeScriptMemberVariableRules.FindMatchingRule(args);
 
 			if (rule == null) {
-				throw Error.Create("No default rule for fields found.");
+				throw new Exception("No default rule for fields found.");
 			}
 			if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment)) {
 				return null;

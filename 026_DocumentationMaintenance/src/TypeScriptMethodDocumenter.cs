@@ -2,6 +2,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.LorvoLor;
+using System;
 
 namespace DocumentationMaintenance {
 	/// <summary>
@@ -96,7 +97,7 @@ namespace DocumentationMaintenance {
 				TypeScriptConstructorRule rule = Rules().TypeScriptConstructorRules.FindMatchingRule(rule_args);
 
 				if (rule == null) {
-					throw Error.Create("No default rule for constructors found.");
+					throw new Exception("No default rule for constructors found.");
 				}
 
 				if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment)) {
@@ -130,7 +131,7 @@ namespace DocumentationMaintenance {
 				TypeScriptMethodRule rule = Rules().TypeScriptMethodRules.FindMatchingRule(rule_args);
 
 				if (rule == null) {
-					throw Error.Create("No default rule for methods found.");
+					throw new Exception("No default rule for methods found.");
 				}
 
 				if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment)) {

@@ -1,6 +1,7 @@
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.GhostDoc;
 using TalreLio.CodeObjectModel.Reflection;
+using System;
 
 namespace DocumentationMaintenance {
 	/// <summary>
@@ -99,7 +100,7 @@ namespace DocumentationMaintenance {
 				TypeScriptIndexerRule rule = Rules().TypeScriptIndexerRules.FindMatchingRule(args);
 
 				if (rule == null) {
-					throw Error.Create("No default rule for indexers found.");
+					throw new Exception("No default rule for indexers found.");
 				}
 				if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment)) {
 					return null;
@@ -134,7 +135,7 @@ namespace DocumentationMaintenance {
 				TypeScriptPropertyRule rule = Rules().TypeScriptPropertyRules.FindMatchingRule(args);
 
 				if (rule == null) {
-					throw Error.Create("No default rule for properties found.");
+					throw new Exception("No default rule for properties found.");
 				}
 
 				if (CommentGeneratorBase.IsExcludeTag(generatedComment) || CommentGeneratorBase.IsInheritDocTag(generatedComment)) {

@@ -17,9 +17,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.AccessorBlockSyntax");
+                nodeType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.AccessorBlockSyntax");
             }
             return nodeType;
         }
@@ -27,11 +27,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo StatementsProperty()
         {
-            if (IronEasel.IsReferenceEqual(statementsProperty, null))
+            if (ReferenceEquals(statementsProperty, null))
             {
                 // Statements is the accessor body; an empty accessor yields an empty list, not
                 // null.
-                statementsProperty = PropertyLookup.GetProperty2(NodeType(), "Statements");
+                statementsProperty = NodeType().GetProperty("Statements");
             }
             return statementsProperty;
         }

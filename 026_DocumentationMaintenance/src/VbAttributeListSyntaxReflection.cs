@@ -17,9 +17,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.AttributeListSyntax");
+                nodeType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.AttributeListSyntax");
             }
             return nodeType;
         }
@@ -27,11 +27,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo AttributesProperty()
         {
-            if (IronEasel.IsReferenceEqual(attributesProperty, null))
+            if (ReferenceEquals(attributesProperty, null))
             {
                 // Attributes is a separated list, so the commas are kept apart from the attribute
                 // nodes.
-                attributesProperty = PropertyLookup.GetProperty2(NodeType(), "Attributes");
+                attributesProperty = NodeType().GetProperty("Attributes");
             }
             return attributesProperty;
         }

@@ -19,9 +19,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.AttributeSyntax");
+                nodeType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.AttributeSyntax");
             }
             return nodeType;
         }
@@ -29,11 +29,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo NameProperty()
         {
-            if (IronEasel.IsReferenceEqual(nameProperty, null))
+            if (ReferenceEquals(nameProperty, null))
             {
                 // Name may be qualified and may omit the Attribute suffix, so a plain string match
                 // against a type name can miss it.
-                nameProperty = PropertyLookup.GetProperty2(NodeType(), "Name");
+                nameProperty = NodeType().GetProperty("Name");
             }
             return nameProperty;
         }
@@ -41,10 +41,10 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo ArgumentListProperty()
         {
-            if (IronEasel.IsReferenceEqual(argumentListProperty, null))
+            if (ReferenceEquals(argumentListProperty, null))
             {
                 // ArgumentList is null when the attribute is written without parentheses.
-                argumentListProperty = PropertyLookup.GetProperty2(NodeType(), "ArgumentList");
+                argumentListProperty = NodeType().GetProperty("ArgumentList");
             }
             return argumentListProperty;
         }

@@ -17,9 +17,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.ConstructorBlockSyntax");
+                nodeType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.ConstructorBlockSyntax");
             }
             return nodeType;
         }
@@ -27,10 +27,10 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo StatementsProperty()
         {
-            if (IronEasel.IsReferenceEqual(statementsProperty, null))
+            if (ReferenceEquals(statementsProperty, null))
             {
                 // An empty constructor body yields an empty list, not null.
-                statementsProperty = PropertyLookup.GetProperty2(NodeType(), "Statements");
+                statementsProperty = NodeType().GetProperty("Statements");
             }
             return statementsProperty;
         }

@@ -19,9 +19,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.EventStatementSyntax");
+                nodeType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.EventStatementSyntax");
             }
             return nodeType;
         }
@@ -29,9 +29,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo ParentProperty()
         {
-            if (IronEasel.IsReferenceEqual(parentProperty, null))
+            if (ReferenceEquals(parentProperty, null))
             {
-                parentProperty = PropertyLookup.GetProperty2(NodeType(), "Parent");
+                parentProperty = NodeType().GetProperty("Parent");
             }
             return parentProperty;
         }
@@ -39,9 +39,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo ModifiersProperty()
         {
-            if (IronEasel.IsReferenceEqual(modifiersProperty, null))
+            if (ReferenceEquals(modifiersProperty, null))
             {
-                modifiersProperty = PropertyLookup.GetProperty2(NodeType(), "Modifiers");
+                modifiersProperty = NodeType().GetProperty("Modifiers");
             }
             return modifiersProperty;
         }

@@ -20,9 +20,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.MethodBaseSyntax");
+                nodeType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.MethodBaseSyntax");
             }
             return nodeType;
         }
@@ -30,11 +30,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo ParentProperty()
         {
-            if (IronEasel.IsReferenceEqual(parentProperty, null))
+            if (ReferenceEquals(parentProperty, null))
             {
                 // Parent leads from the declaration line to the node enclosing it, which is the
                 // block when the member has a body.
-                parentProperty = PropertyLookup.GetProperty2(NodeType(), "Parent");
+                parentProperty = NodeType().GetProperty("Parent");
             }
             return parentProperty;
         }
@@ -42,10 +42,10 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo AttributeListsProperty()
         {
-            if (IronEasel.IsReferenceEqual(attributeListsProperty, null))
+            if (ReferenceEquals(attributeListsProperty, null))
             {
                 // Attribute lists sit on the declaration line, not on the enclosing block.
-                attributeListsProperty = PropertyLookup.GetProperty2(NodeType(), "AttributeLists");
+                attributeListsProperty = NodeType().GetProperty("AttributeLists");
             }
             return attributeListsProperty;
         }

@@ -20,9 +20,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.MethodBlockSyntax");
+                nodeType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.MethodBlockSyntax");
             }
             return nodeType;
         }
@@ -30,11 +30,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo SubOrFunctionStatementProperty()
         {
-            if (IronEasel.IsReferenceEqual(subOrFunctionStatementProperty, null))
+            if (ReferenceEquals(subOrFunctionStatementProperty, null))
             {
                 // SubOrFunctionStatement is the header line holding the name, modifiers and
                 // attributes.
-                subOrFunctionStatementProperty = PropertyLookup.GetProperty2(NodeType(), "SubOrFunctionStatement");
+                subOrFunctionStatementProperty = NodeType().GetProperty("SubOrFunctionStatement");
             }
             return subOrFunctionStatementProperty;
         }
@@ -42,10 +42,10 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo StatementsProperty()
         {
-            if (IronEasel.IsReferenceEqual(statementsProperty, null))
+            if (ReferenceEquals(statementsProperty, null))
             {
                 // Statements is the method body; it is never null, only empty.
-                statementsProperty = PropertyLookup.GetProperty2(NodeType(), "Statements");
+                statementsProperty = NodeType().GetProperty("Statements");
             }
             return statementsProperty;
         }

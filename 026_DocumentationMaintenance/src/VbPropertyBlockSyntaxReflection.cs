@@ -20,9 +20,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.PropertyBlockSyntax");
+                nodeType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.PropertyBlockSyntax");
             }
             return nodeType;
         }
@@ -30,11 +30,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo AccessorsProperty()
         {
-            if (IronEasel.IsReferenceEqual(accessorsProperty, null))
+            if (ReferenceEquals(accessorsProperty, null))
             {
                 // Accessors is a SyntaxList of accessor blocks, boxed when read through
                 // reflection.
-                accessorsProperty = PropertyLookup.GetProperty2(NodeType(), "Accessors");
+                accessorsProperty = NodeType().GetProperty("Accessors");
             }
             return accessorsProperty;
         }
@@ -42,11 +42,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo PropertyStatementProperty()
         {
-            if (IronEasel.IsReferenceEqual(propertyStatementProperty, null))
+            if (ReferenceEquals(propertyStatementProperty, null))
             {
                 // PropertyStatement is the declaration line, holding the name, modifiers and
                 // attributes.
-                propertyStatementProperty = PropertyLookup.GetProperty2(NodeType(), "PropertyStatement");
+                propertyStatementProperty = NodeType().GetProperty("PropertyStatement");
             }
             return propertyStatementProperty;
         }

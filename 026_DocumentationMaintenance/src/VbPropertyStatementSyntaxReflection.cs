@@ -20,9 +20,9 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static Type NodeType()
         {
-            if (GlyphMarker05.IsReferenceEqual(nodeType, null))
+            if (ReferenceEquals(nodeType, null))
             {
-                nodeType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.PropertyStatementSyntax");
+                nodeType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.PropertyStatementSyntax");
             }
             return nodeType;
         }
@@ -30,11 +30,11 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo ParentProperty()
         {
-            if (IronEasel.IsReferenceEqual(parentProperty, null))
+            if (ReferenceEquals(parentProperty, null))
             {
                 // Parent is the PropertyBlockSyntax when accessors exist, otherwise the enclosing
                 // type block.
-                parentProperty = PropertyLookup.GetProperty2(NodeType(), "Parent");
+                parentProperty = NodeType().GetProperty("Parent");
             }
             return parentProperty;
         }
@@ -42,10 +42,10 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static PropertyInfo ModifiersProperty()
         {
-            if (IronEasel.IsReferenceEqual(modifiersProperty, null))
+            if (ReferenceEquals(modifiersProperty, null))
             {
                 // Modifiers is a token list struct and comes back boxed.
-                modifiersProperty = PropertyLookup.GetProperty2(NodeType(), "Modifiers");
+                modifiersProperty = NodeType().GetProperty("Modifiers");
             }
             return modifiersProperty;
         }

@@ -11,6 +11,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
 using System.Windows.Forms;
+using TalreLio.Core.ExceptionHandling;
 
 namespace DocumentationMaintenance 
 {
@@ -301,8 +302,7 @@ namespace DocumentationMaintenance
             }
             catch(Exception ex)
             {
-                SingletonHolder1184.LogError(
-                    "UnloadCommandImplementation -> Execute exception", ex);
+                UnhandledExceptionManager.LogExceptionHandler("UnloadCommandImplementation -> Execute exception", ex);
             }
         }
     }
@@ -372,8 +372,7 @@ namespace DocumentationMaintenance
             }
             catch (Exception ex)
             {
-                SingletonHolder1184.LogError(
-                    "HelpCommandImplementation -> Execute exception", ex);
+                UnhandledExceptionManager.LogExceptionHandler("HelpCommandImplementation -> Execute exception", ex);
             }
         }
     }

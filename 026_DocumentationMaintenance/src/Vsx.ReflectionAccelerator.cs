@@ -15,8 +15,8 @@ namespace DocumentationMaintenance
         {
             // Null marks "not yet found", so a lookup that yields null is tried again on every
             // call.
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.EventStatementSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.EventStatementSyntax");
             return syntaxType;
         }
 
@@ -24,16 +24,16 @@ namespace DocumentationMaintenance
         public static System.Reflection.PropertyInfo Parent()
         {
             // Goes through SyntaxType(), so the type is always resolved before its property.
-            if (IronEasel.IsReferenceEqual(parentProperty, null))
-                parentProperty = PropertyLookup.GetProperty2(SyntaxType(), "Parent");
+            if (ReferenceEquals(parentProperty, null))
+                parentProperty = SyntaxType().GetProperty("Parent");
             return parentProperty;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Reflection.PropertyInfo Modifiers()
         {
-            if (IronEasel.IsReferenceEqual(modifiersProperty, null))
-                modifiersProperty = PropertyLookup.GetProperty2(SyntaxType(), "Modifiers");
+            if (ReferenceEquals(modifiersProperty, null))
+                modifiersProperty = SyntaxType().GetProperty("Modifiers");
             return modifiersProperty;
         }
     }

@@ -15,16 +15,16 @@ namespace DocumentationMaintenance
         {
             // The type name is a string matched at run time, so it must equal the full name of the
             // compiler library class.
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.EventBlockSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.EventBlockSyntax");
             return syntaxType;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Reflection.PropertyInfo Accessors()
         {
-            if (IronEasel.IsReferenceEqual(accessorsProperty, null))
-                accessorsProperty = PropertyLookup.GetProperty2(SyntaxType(), "Accessors");
+            if (ReferenceEquals(accessorsProperty, null))
+                accessorsProperty = SyntaxType().GetProperty("Accessors");
             return accessorsProperty;
         }
 
@@ -32,8 +32,8 @@ namespace DocumentationMaintenance
         public static System.Reflection.PropertyInfo EventStatement()
         {
             // Each property has its own field, so reading one never looks up the other.
-            if (IronEasel.IsReferenceEqual(eventStatementProperty, null))
-                eventStatementProperty = PropertyLookup.GetProperty2(SyntaxType(), "EventStatement");
+            if (ReferenceEquals(eventStatementProperty, null))
+                eventStatementProperty = SyntaxType().GetProperty("EventStatement");
             return eventStatementProperty;
         }
     }

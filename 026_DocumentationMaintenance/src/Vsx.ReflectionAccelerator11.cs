@@ -11,8 +11,8 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Type SyntaxType()
         {
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.NamespaceBlockSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.NamespaceBlockSyntax");
             return syntaxType;
         }
 
@@ -21,8 +21,8 @@ namespace DocumentationMaintenance
         {
             // This property yields the namespace statement node, whose Name property is cached by
             // NamespaceStatementReflector.
-            if (IronEasel.IsReferenceEqual(namespaceStatementProperty, null))
-                namespaceStatementProperty = PropertyLookup.GetProperty2(SyntaxType(), "NamespaceStatement");
+            if (ReferenceEquals(namespaceStatementProperty, null))
+                namespaceStatementProperty = SyntaxType().GetProperty("NamespaceStatement");
             return namespaceStatementProperty;
         }
     }

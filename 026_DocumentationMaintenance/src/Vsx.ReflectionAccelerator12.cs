@@ -11,8 +11,8 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Type SyntaxType()
         {
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.NamespaceStatementSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.NamespaceStatementSyntax");
             return syntaxType;
         }
 
@@ -21,8 +21,8 @@ namespace DocumentationMaintenance
         {
             // Read from the node returned by NamespaceBlockReflector's NamespaceStatement
             // property.
-            if (IronEasel.IsReferenceEqual(nameProperty, null))
-                nameProperty = PropertyLookup.GetProperty2(SyntaxType(), "Name");
+            if (ReferenceEquals(nameProperty, null))
+                nameProperty = SyntaxType().GetProperty("Name");
             return nameProperty;
         }
     }

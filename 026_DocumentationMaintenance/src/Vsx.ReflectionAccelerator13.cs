@@ -13,8 +13,8 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Type SyntaxType()
         {
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.MethodStatementSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.MethodStatementSyntax");
             return syntaxType;
         }
 
@@ -23,16 +23,16 @@ namespace DocumentationMaintenance
         {
             // Uses its own field because a PropertyInfo from EventStatementSyntax belongs to that
             // type.
-            if (IronEasel.IsReferenceEqual(parentProperty, null))
-                parentProperty = PropertyLookup.GetProperty2(SyntaxType(), "Parent");
+            if (ReferenceEquals(parentProperty, null))
+                parentProperty = SyntaxType().GetProperty("Parent");
             return parentProperty;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Reflection.PropertyInfo Modifiers()
         {
-            if (IronEasel.IsReferenceEqual(modifiersProperty, null))
-                modifiersProperty = PropertyLookup.GetProperty2(SyntaxType(), "Modifiers");
+            if (ReferenceEquals(modifiersProperty, null))
+                modifiersProperty = SyntaxType().GetProperty("Modifiers");
             return modifiersProperty;
         }
     }

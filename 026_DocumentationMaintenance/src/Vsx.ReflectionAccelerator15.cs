@@ -11,8 +11,8 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Type SyntaxType()
         {
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.EnumMemberDeclarationSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.EnumMemberDeclarationSyntax");
             return syntaxType;
         }
 
@@ -21,8 +21,8 @@ namespace DocumentationMaintenance
         {
             // Bound to EnumMemberDeclarationSyntax, not to EnumStatementSyntax, which has its own
             // cache.
-            if (IronEasel.IsReferenceEqual(attributeListsProperty, null))
-                attributeListsProperty = PropertyLookup.GetProperty2(SyntaxType(), "AttributeLists");
+            if (ReferenceEquals(attributeListsProperty, null))
+                attributeListsProperty = SyntaxType().GetProperty("AttributeLists");
             return attributeListsProperty;
         }
     }

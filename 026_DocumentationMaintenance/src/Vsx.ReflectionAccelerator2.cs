@@ -12,8 +12,8 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Type SyntaxType()
         {
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.ArgumentListSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.ArgumentListSyntax");
             return syntaxType;
         }
 
@@ -21,8 +21,8 @@ namespace DocumentationMaintenance
         public static System.Reflection.PropertyInfo Arguments()
         {
             // A null result is stored as null and sought again on the next call.
-            if (IronEasel.IsReferenceEqual(argumentsProperty, null))
-                argumentsProperty = PropertyLookup.GetProperty2(SyntaxType(), "Arguments");
+            if (ReferenceEquals(argumentsProperty, null))
+                argumentsProperty = SyntaxType().GetProperty("Arguments");
             return argumentsProperty;
         }
     }

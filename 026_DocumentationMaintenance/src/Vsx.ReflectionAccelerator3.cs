@@ -12,8 +12,8 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Type SyntaxType()
         {
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.ObjectCreationExpressionSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.ObjectCreationExpressionSyntax");
             return syntaxType;
         }
 
@@ -25,16 +25,16 @@ namespace DocumentationMaintenance
         public static System.Reflection.PropertyInfo Type()
         {
             // The string must equal the member name on the syntax class.
-            if (IronEasel.IsReferenceEqual(typeProperty, null))
-                typeProperty = PropertyLookup.GetProperty2(SyntaxType(), "Type");
+            if (ReferenceEquals(typeProperty, null))
+                typeProperty = SyntaxType().GetProperty("Type");
             return typeProperty;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Reflection.PropertyInfo ArgumentList()
         {
-            if (IronEasel.IsReferenceEqual(argumentListProperty, null))
-                argumentListProperty = PropertyLookup.GetProperty2(SyntaxType(), "ArgumentList");
+            if (ReferenceEquals(argumentListProperty, null))
+                argumentListProperty = SyntaxType().GetProperty("ArgumentList");
             return argumentListProperty;
         }
     }

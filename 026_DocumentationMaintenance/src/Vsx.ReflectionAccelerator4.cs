@@ -11,8 +11,8 @@ namespace DocumentationMaintenance
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Type SyntaxType()
         {
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.CallStatementSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.CallStatementSyntax");
             return syntaxType;
         }
 
@@ -21,8 +21,8 @@ namespace DocumentationMaintenance
         {
             // Looked up on the type from SyntaxType(), so on a first call both caches fill in that
             // order.
-            if (IronEasel.IsReferenceEqual(invocationProperty, null))
-                invocationProperty = PropertyLookup.GetProperty2(SyntaxType(), "Invocation");
+            if (ReferenceEquals(invocationProperty, null))
+                invocationProperty = SyntaxType().GetProperty("Invocation");
             return invocationProperty;
         }
     }

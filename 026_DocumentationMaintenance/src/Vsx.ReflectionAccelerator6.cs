@@ -14,8 +14,8 @@ namespace DocumentationMaintenance
         {
             // The type is loaded at most once while it resolves to non-null; later calls return
             // the stored reference.
-            if (GlyphMarker05.IsReferenceEqual(syntaxType, null))
-                syntaxType = SelfInstanceHolder107.LoadType(VisualBasicAssemblyLoader.VisualBasicAssembly(), "Microsoft.CodeAnalysis.VisualBasic.Syntax.TypeBlockSyntax");
+            if (ReferenceEquals(syntaxType, null))
+                syntaxType = VisualBasicAssemblyLoader.VisualBasicAssembly().GetType("Microsoft.CodeAnalysis.VisualBasic.Syntax.TypeBlockSyntax");
             return syntaxType;
         }
 
@@ -24,16 +24,16 @@ namespace DocumentationMaintenance
         {
             // Begin and Members sit in separate fields, so asking for one does not look up the
             // other.
-            if (IronEasel.IsReferenceEqual(beginProperty, null))
-                beginProperty = PropertyLookup.GetProperty2(SyntaxType(), "Begin");
+            if (ReferenceEquals(beginProperty, null))
+                beginProperty = SyntaxType().GetProperty("Begin");
             return beginProperty;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public static System.Reflection.PropertyInfo Members()
         {
-            if (IronEasel.IsReferenceEqual(membersProperty, null))
-                membersProperty = PropertyLookup.GetProperty2(SyntaxType(), "Members");
+            if (ReferenceEquals(membersProperty, null))
+                membersProperty = SyntaxType().GetProperty("Members");
             return membersProperty;
         }
     }

@@ -106,7 +106,7 @@ namespace DocumentationMaintenance
             }
             catch (Exception ex)
             {
-                SingletonHolder1184.LogError("WYSIWYGCommand", ex);
+                UnhandledExceptionManager.LogExceptionHandler("WYSIWYGCommand", ex);
             }
             // Tracks whether the wait dialog still needs to be closed or handed to the progress
             // timer. Every exit path clears it, so the finally block acts on it at most once.
@@ -123,26 +123,26 @@ namespace DocumentationMaintenance
                     if (ActiveCodeDocument.CurrentProjectFile.Project.Language != ProjectLanguage.CPlusPlus)
                     {
                         messageService.ShowWarningMessage("There is no code element under cursor.");
-                        SelfInstanceHolder003.Log("WYSIWYGCommand->Execute, _currentObjectUnderCursor is null.");
+                        UnhandledExceptionManager.LogHandler("WYSIWYGCommand->Execute, _currentObjectUnderCursor is null.");
                         return;
                     }
                 }
                 if (ActiveCodeDocument.CurrentProjectFile == null)
                 {
                     messageService.ShowWarningMessage("There is no project file available.");
-                    SelfInstanceHolder003.Log("WYSIWYGCommand->Execute, _projectFile is Null");
+                    UnhandledExceptionManager.LogHandler("WYSIWYGCommand->Execute, _projectFile is Null");
                     return;
                 }
                 if (ActiveCodeDocument.CurrentProjectFile.Project == null)
                 {
                     messageService.ShowWarningMessage("There is no project available.");
-                    SelfInstanceHolder003.Log("WYSIWYGCommand->Execute, project is Null");
+                    UnhandledExceptionManager.LogHandler("WYSIWYGCommand->Execute, project is Null");
                     return;
                 }
                 if (ActiveCodeDocument.ObjectUnderCursor is INamespaceDeclaration)
                 {
                     messageService.ShowWarningMessage("Visual Editing is not available for the namespace, please select a member or a type.");
-                    SelfInstanceHolder003.Log("WYSIWYGCommand->Execute, _currentObjectUnderCursor is INamespaceDeclaration.");
+                    UnhandledExceptionManager.LogHandler("WYSIWYGCommand->Execute, _currentObjectUnderCursor is INamespaceDeclaration.");
                     return;
                 }
                 // A class reference is replaced by its declaration in the current file. This may
@@ -157,7 +157,7 @@ namespace DocumentationMaintenance
                     string codeElementText = string.Empty;
                     if (!GetCodeElementUnderCursor(false, CodeLanguage.CPlusPlus, ref codeElementText))
                     {
-                        SelfInstanceHolder003.Log("WYSIWYGCommand->Execute, GetObjectUnderCursorUsingCodeDom is Null");
+                        UnhandledExceptionManager.LogHandler("WYSIWYGCommand->Execute, GetObjectUnderCursorUsingCodeDom is Null");
                         return;
                     }
                 }
@@ -169,7 +169,7 @@ namespace DocumentationMaintenance
                 _ = (SolutionLoader)ServiceManager.Services.GetService(typeof(ParserService));
                 builder.ShowWaitDialog(GetWinWrapper());
                 waitDialogShown = true;
-                Singleton103.ProcessMessages();
+                Application.DoEvents();
                 Document document = DocumentLocator.FindPeekDocument(this.ApplicationObject);
                 CodeLanguage language = CodeLanguage.Unknown;
                 string languageName = document.Language;
@@ -299,7 +299,7 @@ namespace DocumentationMaintenance
                             UnhandledExceptionManager.LogHandler("WYSIWYGCommand.Exeecute->reset the WysiwygForm");
                             try
                             {
-                                InstanceHolder1173.Release(commentEditor);
+                                commentEditor.Dispose();
                             }
                             catch (Exception)
                             {
@@ -318,7 +318,7 @@ namespace DocumentationMaintenance
                             {
                                 if (ambienceService.ApplicationObject != null)
                                 {
-                                    WindowHelper2.SetWindowLong(commentEditor.Handle, -8, WindowWrapper.GetHWnd(WindowHandleProvider.GetMainWindow(ambienceService.ApplicationObject)));
+                                    WindowHelper2.SetWindowLong(commentEditor.Handle, -8, WindowWrapper.GetHWnd(ambienceService.ApplicationObject.MainWindow));
                                 }
                             }
                             UnhandledExceptionManager.LogHandler("WYSIWYGCommand.Exeecute->show the WysiwygForm");
@@ -333,7 +333,7 @@ namespace DocumentationMaintenance
                             {
                                 if (ambienceService.ApplicationObject != null)
                                 {
-                                    WindowHelper2.SetWindowLong(commentEditor.Handle, -8, WindowWrapper.GetHWnd(WindowHandleProvider.GetMainWindow(ambienceService.ApplicationObject)));
+                                    WindowHelper2.SetWindowLong(commentEditor.Handle, -8, WindowWrapper.GetHWnd(ambienceService.ApplicationObject.MainWindow));
                                 }
                             }
                             UnhandledExceptionManager.LogHandler("WYSIWYGCommand.Exeecute->ShowDialog second time");
@@ -344,7 +344,7 @@ namespace DocumentationMaintenance
                         if (editorResult == DialogResult.OK)
                         {
                             string commentText = commentEditor.GetCommentText();
-                            if (!InstanceHolder025.IsEmpty(commentText))
+                            if (!string.IsNullOrEmpty(commentText))
                             {
                                 RuleService ruleService = (RuleService)ServiceManager.Services.GetService(typeof(RuleService));
                                 if (ruleService != null)
@@ -382,7 +382,7 @@ namespace DocumentationMaintenance
                     builder.StartProgressTimer();
                     waitDialogShown = false;
                 }
-                SelfInstanceHolder003.Log("WYSIWYGCommand->Execute, unit is Null.");
+                UnhandledExceptionManager.LogHandler("WYSIWYGCommand->Execute, unit is Null.");
             }
             catch (System.ComponentModel.WarningException)
             {
@@ -500,7 +500,7 @@ namespace DocumentationMaintenance
             if (projectFile == null)
             {
                 // The file is looked up in the project by the document's file name.
-                projectFile = codeProject.ProjectFiles[SingletonHolder001.GetFileName(document)];
+                projectFile = codeProject.ProjectFiles[document.FullName];
                 if (projectFile == null)
                 {
                     return null;

@@ -14,12 +14,10 @@ namespace DocumentationMaintenance {
         /// </summary>
         public static Type WorkspaceType() {
             
-            if(GlyphMarker05.IsReferenceEqual(workspaceType, null))
+            if(ReferenceEquals(workspaceType, null))
             {
-                if(GlyphMarker49.IsNotEqual(
-                    LanguageServicesLoader.LanguageServicesAssembly(), null)) {
-                    workspaceType = SelfInstanceHolder107.LoadType(
-                        LanguageServicesLoader.LanguageServicesAssembly(), "Microsoft.VisualStudio.LanguageServices.VisualStudioWorkspace");
+                if(LanguageServicesLoader.LanguageServicesAssembly() != null) {
+                    workspaceType = LanguageServicesLoader.LanguageServicesAssembly().GetType("Microsoft.VisualStudio.LanguageServices.VisualStudioWorkspace");
                 }
                 else {
                     UnhandledExceptionManager.LogHandler("Cannot load the Microsoft.VisualStudio.LanguageServices assembly.");
@@ -35,11 +33,11 @@ namespace DocumentationMaintenance {
         /// </summary>
         public static PropertyInfo CurrentSolutionProperty() {
             
-            if(IronEasel.IsReferenceEqual(currentSolutionProperty, null)) {
-                Type a = SelfHolder101.Resolve(WorkspaceType());
-                PropertyInfo[] i = GlyphMarker103.GetProperties(a);
+            if(ReferenceEquals(currentSolutionProperty, null)) {
+                Type a = WorkspaceType().UnderlyingSystemType;
+                PropertyInfo[] i = a.GetProperties();
                 currentSolutionProperty = 
-                    MixedHolder02.GetProperty(a, "CurrentSolution", BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty);
+                    a.GetProperty("CurrentSolution", BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty);
             }
             
             return currentSolutionProperty;
@@ -50,8 +48,8 @@ namespace DocumentationMaintenance {
         /// analysis assembly is not touched when the first one fails.
         /// </summary>
         public static bool IsWorkspaceAvailable() {
-            if(GlyphMarker49.IsNotEqual(LanguageServicesLoader.LanguageServicesAssembly(), null)) {
-                return GlyphMarker49.IsNotEqual(CodeAnalysisAssemblyLoader.CodeAnalysisAssembly, null);
+            if(LanguageServicesLoader.LanguageServicesAssembly() != null) {
+                return CodeAnalysisAssemblyLoader.CodeAnalysisAssembly != null;
             }
         
             return false;

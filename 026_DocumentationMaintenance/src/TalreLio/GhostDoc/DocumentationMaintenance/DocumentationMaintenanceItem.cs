@@ -788,7 +788,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 		{
 			try
 			{
-				XmlDocument document = XmlUtility.CreateXmlDocument(xml, DocCommentSource.OtherSource);
+				XmlDocument document = RuleArgs.LoadDocComment(xml, DocCommentSource.OtherSource);
 
 				if (document != null)
 				{

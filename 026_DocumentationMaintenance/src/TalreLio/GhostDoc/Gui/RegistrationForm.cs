@@ -2,6 +2,7 @@ using DocumentationMaintenance;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.CodeItRight.Gui;
+using System;
 
 namespace TalreLio.GhostDoc.Gui
 {
@@ -52,31 +53,31 @@ namespace TalreLio.GhostDoc.Gui
         public RegistrationForm()
             : this((string)null, (string)null)
         {
-            HarborFerry.Apply(this, true);
-            SingletonHolder0704.SetStartPosition(this, System.Windows.Forms.FormStartPosition.CenterScreen);
+            this.ShowInTaskbar = true;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
         }
 
         public RegistrationForm(string userName, string serial)
         {
             // Fetched before InitializeComponent, and used only for the two fallbacks below.
             XmlUserSettingsService settingsService = (XmlUserSettingsService)(object)ServiceManager.Services.GetService(
-                ArchiveStorageGateway.GetTypeFromHandle(typeof(XmlUserSettingsService).TypeHandle));
+                Type.GetTypeFromHandle(typeof(XmlUserSettingsService).TypeHandle));
             InitializeComponent();
             // A non-empty argument wins. A null or empty name falls back to the stored setting,
             // and to an empty string when none is stored.
-            if (userName != null && LumenMarker.GetLength(userName) > 0)
+            if (userName != null && userName.Length > 0)
             {
-                SingletonHolder1453.SetText(userNameTextBox.TextBox, userName);
+                userNameTextBox.TextBox.Text = userName;
             }
             else
             {
                 string property = settingsService.GetProperty(
                     BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob049),
                     string.Empty);
-                SingletonHolder1453.SetText(userNameTextBox.TextBox, property);
+                userNameTextBox.TextBox.Text = property;
             }
             // Same rule as the name: a null or empty serial is replaced by the stored value.
-            if (serial == null || LumenMarker.GetLength(serial) == 0)
+            if (serial == null || serial.Length == 0)
             {
                 serial = settingsService.ReadStoredStringValue();
             }
@@ -100,12 +101,12 @@ namespace TalreLio.GhostDoc.Gui
                                 TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle)))
                     .HandledExceptionHandler(ex);
             }
-            SingletonHolder1453.SetText(serialTextBox.TextBox, serial);
-            SingletonHolder1453.SetText(machineIdTextBox.TextBox, HardwareIds.GetCidFallback());
+            serialTextBox.TextBox.Text = serial;
+            machineIdTextBox.TextBox.Text = HardwareIds.GetCidFallback();
             // The error icon is resized to a 16×16 logical size, with each side passed through
             // ControlScale.DPI.
             SingletonHolder024.SetIcon(errorProvider,
-                ControlScale.ResizeIcon(InstanceHolder35.GetIcon(errorProvider),
+                ControlScale.ResizeIcon(errorProvider.Icon,
                     new System.Drawing.Size(ControlScale.DPI(16), ControlScale.DPI(16))));
         }
 
