@@ -1,6 +1,9 @@
 using System;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Adapters;
+using TalreLio.CodeItRight.Sdk.Core.Reflection;
+using TalreLio.CodeItRight.Sdk.Reflection;
+using TalreLio.CodeObjectModel.Reflection;
 using Sdk = TalreLio.CodeItRight.Sdk;
 
 namespace App.Support
@@ -78,7 +81,7 @@ namespace App.Support
             TalreLio.CodeObjectModel.Reflection.IProjectFile ccmProjectFile)
         {
             Sdk.Core.Reflection.IProjectFileInfo projectFileInfo =
-                SingletonHolder052.Convert(ccmProjectFile);
+                new ProjectFileInfo(ccmProjectFile);
 
             return RuleFactory.CreateRule(ViolationEventArgs, projectFileInfo, Sdk.Core.Rules.RuleTargets.ProjectFiles);
         }
@@ -106,7 +109,7 @@ namespace App.Support
             TalreLio.CodeObjectModel.Reflection.IRegion ccmRegion)
         {
             Sdk.Core.Reflection.ILineInfo lineInfo =
-                Holder040.Convert(ccmRegion, ViolationEventArgs.ProjectFile);
+                new LineInfo(ccmRegion, ViolationEventArgs.ProjectFile);
 
             return RuleFactory.CreateRule(ViolationEventArgs, lineInfo, Sdk.Core.Rules.RuleTargets.PreprocessorDirective);
         }
@@ -158,7 +161,7 @@ namespace App.Support
             TalreLio.CodeObjectModel.Reflection.ILocalConstant ccmLocalConstant)
         {
             Sdk.Core.Reflection.ILocalConstantInfo localConstantInfo =
-                Holder121.Convert(ccmLocalConstant);
+                new LocalConstantInfo(ccmLocalConstant);
 
             return RuleFactory.CreateRule(ViolationEventArgs, localConstantInfo, Sdk.Core.Rules.RuleTargets.LocalConstant);
         }
@@ -182,7 +185,7 @@ namespace App.Support
             TalreLio.CodeObjectModel.Reflection.IVariable ccmVariable)
         {
             Sdk.Core.Reflection.IVariableInfo variableInfo =
-                SingletonHolder117.Convert(ccmVariable);
+                new VariableInfo(ccmVariable);
 
             return RuleFactory.CreateRule(ViolationEventArgs, variableInfo, Sdk.Core.Rules.RuleTargets.Variable);
         }
@@ -206,7 +209,7 @@ namespace App.Support
             TalreLio.CodeObjectModel.Reflection.IParameter ccmParameter)
         {
             Sdk.Core.Reflection.IParameterInfo parameterInfo =
-                Holder021.Convert(ccmParameter);
+                new ParameterInfo(ccmParameter);
 
             return RuleFactory.CreateRule(ViolationEventArgs, parameterInfo, Sdk.Core.Rules.RuleTargets.Parameter);
         }
@@ -230,7 +233,7 @@ namespace App.Support
             TalreLio.CodeObjectModel.Reflection.INamespaceDeclaration ccmNamespaceDeclaration)
         {
             Sdk.Core.Reflection.INamespaceDeclarationInfo namespaceDeclarationInfo =
-                Holder111.Convert(ccmNamespaceDeclaration);
+                new NamespaceDeclarationInfo(ccmNamespaceDeclaration);
 
             return RuleFactory.CreateRule(ViolationEventArgs, namespaceDeclarationInfo, Sdk.Core.Rules.RuleTargets.Namespace);
         }
@@ -258,7 +261,7 @@ namespace App.Support
             TalreLio.CodeObjectModel.Reflection.IEnum ccmEnum)
         {
             Sdk.Core.Reflection.ITypeInfo typeInfo =
-                Holder110.Convert(ccmEnum);
+                new EnumInfo(ccmEnum);
 
             return RuleFactory.CreateRule(ViolationEventArgs, typeInfo, Sdk.Core.Rules.RuleTargets.Enumeration);
         }

@@ -162,7 +162,7 @@ namespace App.Support
                     return 0;
                 }
 
-                return Holder024.CompareRegions(scopeRegionA, scopeRegionB);
+                return scopeRegionA.CompareTo(scopeRegionB);
             }
         }
 
@@ -212,7 +212,7 @@ namespace App.Support
                     return 0;
                 }
 
-                return Holder024.CompareRegions(scopeRegionA, scopeRegionB);
+                return scopeRegionA.CompareTo(scopeRegionB);
             }
         }
 
@@ -258,7 +258,7 @@ namespace App.Support
                 TalreLio.CodeObjectModel.Reflection.IRegion regionB =
                     ScopeRegions.GetRelevantRegion(objectB);
 
-                return Holder024.CompareRegions(regionA, regionB);
+                return regionA.CompareTo(regionB);
             }
         }
     }
