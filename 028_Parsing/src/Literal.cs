@@ -76,33 +76,33 @@ namespace Parsing
                         {
                             if (StringSearch.Invoke(content, "\u0007") >= 0)
                             {
-                                content = SingletonHolder105.Invoke(content, "\u0007", "\\a");
+                                content = content.GetCustomAttributes("\u0007", "\\a");
                             }
                             if (StringSearch.Invoke(content, "\u0008") >= 0)
                             {
-                                content = SingletonHolder105.Invoke(content, "\u0008", "\\b");
+                                content = content.GetCustomAttributes("\u0008", "\\b");
                             }
                             if (StringSearch.Invoke(content, "\u000C") >= 0)
                             {
-                                content = SingletonHolder105.Invoke(content, "\u000C", "\\f");
+                                content = content.GetCustomAttributes("\u000C", "\\f");
                             }
                             // Each replacement runs only when the character is present, and order
                             // does not matter because no replacement adds a control character.
                             if (StringSearch.Invoke(content, "\n") >= 0)
                             {
-                                content = SingletonHolder105.Invoke(content, "\n", "\\n");
+                                content = content.GetCustomAttributes("\n", "\\n");
                             }
                             if (StringSearch.Invoke(content, "\r") >= 0)
                             {
-                                content = SingletonHolder105.Invoke(content, "\r", "\\r");
+                                content = content.GetCustomAttributes("\r", "\\r");
                             }
                             if (StringSearch.Invoke(content, "\t") >= 0)
                             {
-                                content = SingletonHolder105.Invoke(content, "\t", "\\t");
+                                content = content.GetCustomAttributes("\t", "\\t");
                             }
                             if (StringSearch.Invoke(content, "\u000B") >= 0)
                             {
-                                content = SingletonHolder105.Invoke(content, "\u000B", "\\v");
+                                content = content.GetCustomAttributes("\u000B", "\\v");
                             }
                         }
 

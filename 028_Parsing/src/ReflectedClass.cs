@@ -568,7 +568,7 @@ namespace CodeParsing
 			_systemType = type;
 
 			// fullyQualifiedName:
-			FullyQualifiedName = TypeNameHelper.GetTypeName(type);
+			FullyQualifiedName = type.FullName;
 
 			ITypeDeclaration c = new TypeDeclarationModel(null, this);
 			c.NamespaceDeclaration = new TypeResolver(type.Namespace);

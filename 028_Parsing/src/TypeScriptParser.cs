@@ -9,6 +9,7 @@ using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
 using TalreLio.Parser.TypeScript;
 using TalreLio.Parser.TypeScript.TSObjectModel;
+using System.Reflection;
 
 namespace Parsing
 {
@@ -32,7 +33,7 @@ namespace Parsing
                 // is returned and the lookup runs again on the next access.
                 if (m_javaScriptSerializerType == null)
                 {
-                    var a2 = SharedMethods.Reflection_GetAssembly("System.Web.Extensions, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35");
+                    var a2 = Assembly.Load("System.Web.Extensions, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35");
                     if (a2 != null)
                     {
                         if (a2.GetType("System.Web.Script.Serialization.JavaScriptSerializer") != null)
