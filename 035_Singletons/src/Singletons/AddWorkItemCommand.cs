@@ -561,8 +561,7 @@ namespace Singletons
                                 if (SlotHolder024.Call(
                                     assembly) != null)
                                 {
-                                    if (SelfInstanceHolder097.Call(
-                                        "Microsoft.TeamFoundation.Client") ==
+                                    if ("Microsoft.TeamFoundation.Client".Length ==
                                         SelfInstanceHolder097.Call(
                                             SlotHolder024.Call(
                                                 assembly)))
@@ -754,8 +753,7 @@ namespace Singletons
                                 {
                                     // As for the server factory, a matching assembly needs both
                                     // name comparisons to agree.
-                                    if (SelfInstanceHolder097.Call(
-                                        "Microsoft.TeamFoundation.WorkItemTracking.Client") ==
+                                    if ("Microsoft.TeamFoundation.WorkItemTracking.Client".Length ==
                                         SelfInstanceHolder097.Call(
                                             SlotHolder024.Call(
                                                 assembly)))

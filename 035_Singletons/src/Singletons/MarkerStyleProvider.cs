@@ -162,7 +162,7 @@ namespace Singletons
 			int borderThickness = properties.GetProperty(severityMarker + "MarkerBorderThickness", thickness);
 			// The default opacity is passed boxed as a decimal, and the result is converted back
 			// because the stored value's type can vary.
-			decimal borderOpacity_ = ConvertUtility.ObjectToDecimal(properties.GetProperty(severityMarker + "MarkerOpacity", (object)(decimal)borderOpacity));
+			decimal borderOpacity_ = System.Convert.ToDecimal(properties.GetProperty(severityMarker + "MarkerOpacity", (object)(decimal)borderOpacity));
 
 			int topOffset = properties.GetProperty(severityMarker + "TopOffset", 0);
 			int bottomOffset = properties.GetProperty(severityMarker + "BottomOffset", 0);
@@ -200,7 +200,7 @@ namespace Singletons
 			System.Drawing.Color borderColor = System.Drawing.ColorTranslator.FromHtml(properties.GetProperty("CorrectMarkerBorderColor", reportKey_string));
 			int markerRectRadius = properties.GetProperty("CorrectMarkerRectRadius", 6);
 			int borderThickness = properties.GetProperty("CorrectMarkerBorderThickness", 1);
-			decimal borderOpacity = ConvertUtility.ObjectToDecimal(properties.GetProperty("CorrectMarkerOpacity", (object)0.5m));
+			decimal borderOpacity = System.Convert.ToDecimal(properties.GetProperty("CorrectMarkerOpacity", (object)0.5m));
 			int topOffset = properties.GetProperty("CorrectTopOffset", 0);
 			int bottomOffset = properties.GetProperty("CorrectBottomOffset", 0);
 

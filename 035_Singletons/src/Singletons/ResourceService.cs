@@ -34,7 +34,7 @@ namespace Singletons
             {
                 // The field is cleared only after release returns, so a throwing release leaves it
                 // set and a later call retries it.
-                Analysis.Marker.DisposeControl(resource);
+                resource.Dispose();
                 resource = null;
             }
         }

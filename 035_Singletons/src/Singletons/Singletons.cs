@@ -66,18 +66,18 @@ namespace Singletons
 				break;
 			}
 
-			bitmapImage = BitmapImageFactory.Invoke();
-			WizardPageHost.Call(bitmapImage);
+			bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
+			bitmapImage.BeginInit();
 			// The image is decoded at 16 pixels and shown at 16 by 16, so it lines up with the
 			// glyph canvas.
 			ThemeColorMapper.Call(bitmapImage, 16);
 			StaticHolder86.Call(bitmapImage, 16);
-			InstanceHolder0113.Call(bitmapImage, ToImageStream(bitmap));
-			BitmapImageFinisher.Call(bitmapImage);
-			image = Holder076.Invoke();
-			InstanceHolder1105.Call(image, 16d);
-			NimbusBox.Call(image, 16d);
-			SlotHolder113.Call(image, bitmapImage);
+			bitmapImage.StreamSource = ToImageStream(bitmap);
+			bitmapImage.EndInit();
+			image = new System.Windows.Controls.Image();
+			image.Height = 16d;
+			image.Width = 16d;
+			image.Source = bitmapImage;
 			return image;
 		}
 
@@ -101,20 +101,20 @@ namespace Singletons
 		/// </summary>
 		private static System.Windows.Media.Imaging.BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
 		{
-			System.IO.MemoryStream stream = InstanceHolder1194.Invoke();
+			System.IO.MemoryStream stream = new System.IO.MemoryStream();
 			try
 			{
-				InstanceHolder21.Call(bitmap, stream, InstanceHolder0202.Invoke());
+				bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
 				SingletonHolder127.Call(stream, (long)0);
 				var frame = InstanceHolder052.Invoke(stream, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
-				InstanceHolder050.Call(frame);
+				frame.Freeze();
 				return frame;
 			}
 			finally
 			{
 				if (stream != null)
 				{
-					KnollStore.Call(stream);
+					stream.Close();
 				}
 
 			}
@@ -127,8 +127,8 @@ namespace Singletons
 		/// </summary>
 		private static System.IO.Stream ToImageStream(System.Drawing.Bitmap bitmap)
 		{
-			System.IO.MemoryStream stream = InstanceHolder1194.Invoke();
-			InstanceHolder21.Call(bitmap, stream, InstanceHolder0202.Invoke());
+			System.IO.MemoryStream stream = new System.IO.MemoryStream();
+			bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
 			SingletonHolder127.Call(stream, (long)0);
 			return stream;
 		}
@@ -211,7 +211,7 @@ namespace Singletons
 			if ((object)TextMarker != null)
 			{
 				var spans = new Microsoft.VisualStudio.TextManager.Interop.TextSpan[1];
-				int result = DebugBreakpointMarker.Call(TextMarker, spans);
+				int result = TextMarker.GetCurrentSpan(spans);
 				// TextSpan lines and indexes are zero-based, so one is added to give a one-based
 				// line; a marker at the top of the file reports line 1.
 				return spans[0].iStartLine + 1;
@@ -233,7 +233,7 @@ namespace Singletons
 			if ((object)TextMarker != null)
 			{
 				var spans = new Microsoft.VisualStudio.TextManager.Interop.TextSpan[1];
-				int result = DebugBreakpointMarker.Call(TextMarker, spans);
+				int result = TextMarker.GetCurrentSpan(spans);
 				// Same one-based shift as the line: a marker starting at index 4 reports column 5.
 				return spans[0].iStartIndex + 1;
 			}
@@ -284,16 +284,16 @@ namespace Singletons
 						// The cheaper check on the names runs first, then the full string
 						// comparison; both names must be present, so a mark without a violation
 						// never equals anything, not even itself.
-						if (SelfInstanceHolder097.Call(other.Violation.Name) == SelfInstanceHolder097.Call(Violation.Name))
+						if (other.Violation.Name.Length == Violation.Name.Length)
 						{
-							if (StringEqualityChecker.Invoke(other.Violation.Name, Violation.Name))
+							if (string.Equals(other.Violation.Name, Violation.Name))
 							{
-								if (SelfInstanceHolder097.Call(other.FileName) == SelfInstanceHolder097.Call(FileName))
+								if (other.FileName.Length == FileName.Length)
 								{
 									// File names are compared ignoring case in the current
 									// culture, so the same path written with different casing
 									// counts as the same mark.
-									var comparison = InstanceHolder1115.Invoke(other.FileName, FileName, System.StringComparison.CurrentCultureIgnoreCase);
+									var comparison = string.Compare(other.FileName, FileName, System.StringComparison.CurrentCultureIgnoreCase);
 									if (0 == comparison)
 									{
 										if (other.GetLineNumber() == GetLineNumber())
@@ -322,11 +322,11 @@ namespace Singletons
 		{
 			string name, file;
 			int line = GetLineNumber();
-			string lineText = Holder092.Invoke(ref line);
+			string lineText = line.ToString();
 			int column = GetColumnNumber();
 			// The hash is built from name, file, line and column, the same fields Equals compares;
 			// the file name is hashed ignoring case in the current culture, as Equals compares it.
-			return LineMapper.Call(Holder1313.Invoke(name = Violation.Name, file = (FileName == null ? null : System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(FileName).ToString()), lineText, Holder092.Invoke(ref column)));
+			return string.Concat(name = Violation.Name, file = (FileName == null ? null : System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(FileName).ToString()), lineText, column.ToString()).GetHashCode();
 		}
 
 		/// <summary>
@@ -398,41 +398,41 @@ namespace Singletons
 			// at x 0, 2 and 4 and is the only kind that reacts to the mouse.
 			if ((int)mark.MarkType != 0)
 			{
-				InstanceHolder1.Call(TextFormatter.Call(GlyphCanvas));
+				GlyphCanvas.Children.Clear();
 				System.Windows.Shapes.Rectangle firstBar;
-				NimbusBox.Call(firstBar = new System.Windows.Shapes.Rectangle(), 2d);
-				InstanceHolder1105.Call(firstBar, (double)barHeight);
-				InstanceHolder1354.Call(firstBar, GetCachedBrush(SlotHolder084.Invoke(), InstanceHolder0523.Invoke(), InstanceHolder0523.Invoke(), firstBar));
-				SelfInstanceHolder049.Invoke(firstBar, (double)barOffset);
-				InstanceHolder0543.Invoke(firstBar, (double)0);
+				(firstBar = new System.Windows.Shapes.Rectangle()).Width = 2d;
+				firstBar.Height = (double)barHeight;
+				firstBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, InstanceHolder0523.Invoke(), InstanceHolder0523.Invoke(), firstBar);
+				System.Windows.Controls.Canvas.SetTop(firstBar, (double)barOffset);
+				System.Windows.Controls.Canvas.SetLeft(firstBar, (double)0);
 				System.Windows.Shapes.Rectangle secondBar;
-				NimbusBox.Call(secondBar = new System.Windows.Shapes.Rectangle(), 2d);
-				InstanceHolder1105.Call(secondBar, (double)barHeight);
+				(secondBar = new System.Windows.Shapes.Rectangle()).Width = 2d;
+				secondBar.Height = (double)barHeight;
 				// The severity brush from the marker style takes priority; the cached colour brush
 				// is used only when no style brush was set.
 				if ((object)severityBrush != null)
 				{
-					InstanceHolder1354.Call(secondBar, severityBrush);
+					secondBar.Fill = severityBrush;
 				}
 				else
 				{
-					InstanceHolder1354.Call(secondBar, GetCachedBrush(baseColor, baseMediaColor, backgroundColor, secondBar));
+					secondBar.Fill = GetCachedBrush(baseColor, baseMediaColor, backgroundColor, secondBar);
 				}
 
-				SelfInstanceHolder049.Invoke(secondBar, (double)barOffset);
-				InstanceHolder0543.Invoke(secondBar, (double)2);
+				System.Windows.Controls.Canvas.SetTop(secondBar, (double)barOffset);
+				System.Windows.Controls.Canvas.SetLeft(secondBar, (double)2);
 				System.Windows.Shapes.Rectangle thirdBar;
-				NimbusBox.Call(thirdBar = new System.Windows.Shapes.Rectangle(), 2d);
-				InstanceHolder1105.Call(thirdBar, (double)barHeight);
-				InstanceHolder1354.Call(thirdBar, GetCachedBrush(SlotHolder084.Invoke(), InstanceHolder0523.Invoke(), InstanceHolder0523.Invoke(), thirdBar));
-				SelfInstanceHolder049.Invoke(thirdBar, (double)barOffset);
-				InstanceHolder0543.Invoke(thirdBar, (double)4);
-				int firstIndex = StaticHolder126.Call(TextFormatter.Call(this.GlyphCanvas), firstBar);
-				int secondIndex = StaticHolder126.Call(TextFormatter.Call(this.GlyphCanvas), secondBar);
-				int thirdIndex = StaticHolder126.Call(TextFormatter.Call(this.GlyphCanvas), thirdBar);
-				MouseDownHandlerAttacher.Invoke(this, new System.Windows.Input.MouseButtonEventHandler(this.ViolationMarkGlyph_MouseLeftButtonDown));
-				MouseEnterHandlerAttacher.Invoke(this, new System.Windows.Input.MouseEventHandler(this.ViolationMarkGlyph_MouseEnter));
-				Holder008.Invoke(this, new System.Windows.Input.MouseEventHandler(this.ViolationMarkGlyph_MouseLeave));
+				(thirdBar = new System.Windows.Shapes.Rectangle()).Width = 2d;
+				thirdBar.Height = (double)barHeight;
+				thirdBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, InstanceHolder0523.Invoke(), InstanceHolder0523.Invoke(), thirdBar);
+				System.Windows.Controls.Canvas.SetTop(thirdBar, (double)barOffset);
+				System.Windows.Controls.Canvas.SetLeft(thirdBar, (double)4);
+				int firstIndex = this.GlyphCanvas.Children.Add(firstBar);
+				int secondIndex = this.GlyphCanvas.Children.Add(secondBar);
+				int thirdIndex = this.GlyphCanvas.Children.Add(thirdBar);
+				this.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(this.ViolationMarkGlyph_MouseLeftButtonDown);
+				this.MouseEnter += new System.Windows.Input.MouseEventHandler(this.ViolationMarkGlyph_MouseEnter);
+				this.MouseLeave += new System.Windows.Input.MouseEventHandler(this.ViolationMarkGlyph_MouseLeave);
 			}
 			else
 			{
@@ -449,7 +449,7 @@ namespace Singletons
 
 		private static object lockObject = SingletonHolder0232.Invoke();
 
-		private static Dictionary<int, System.Windows.Media.SolidColorBrush> brushCache = SourceMapResolver.Invoke();
+		private static Dictionary<int, System.Windows.Media.SolidColorBrush> brushCache = new System.Collections.Generic.Dictionary<int, System.Windows.Media.SolidColorBrush>();
 
 		public ViolationMarkData ViolationMark
 		{
@@ -468,21 +468,21 @@ namespace Singletons
 		{
 			// If the lock cannot be taken, the image is not updated and only a log entry is
 			// written.
-			if (SlotHolder041.Invoke(lockObject))
+			if (System.Threading.Monitor.TryEnter(lockObject))
 			{
 				try
 				{
-					InstanceHolder1.Call(TextFormatter.Call(GlyphCanvas));
+					GlyphCanvas.Children.Clear();
 					System.Windows.Controls.Image image = GlyphImageCache.GetInstance().CreateGlyphImage(status);
 					// The status image is placed at -1, 3 so the 16 by 16 image fits inside the
 					// 20-unit glyph.
-					SelfInstanceHolder049.Invoke(image, -1d);
-					InstanceHolder0543.Invoke(image, 3d);
-					var index = StaticHolder126.Call(TextFormatter.Call(GlyphCanvas), image);
+					System.Windows.Controls.Canvas.SetTop(image, -1d);
+					System.Windows.Controls.Canvas.SetLeft(image, 3d);
+					var index = GlyphCanvas.Children.Add(image);
 				}
 				finally
 				{
-					Holder0743.Invoke(lockObject);
+					System.Threading.Monitor.Exit(lockObject);
 				}
 			}
 			else
@@ -494,12 +494,12 @@ namespace Singletons
 
 		private void ViolationMarkGlyph_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
 		{
-			SingletonHolder0222.Invoke(this, TemplateRegistry.Invoke());
+			this.Cursor = System.Windows.Input.Cursors.Arrow;
 		}
 
 		private void ViolationMarkGlyph_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
 		{
-			SingletonHolder0222.Invoke(this, RowanHolder.Invoke());
+			this.Cursor = System.Windows.Input.Cursors.Hand;
 		}
 
 		/// <summary>
@@ -528,11 +528,11 @@ namespace Singletons
 		/// </summary>
 		private static System.Windows.Media.Brush GetCachedBrush(System.Drawing.Color color, System.Windows.Media.Color mediaColor, System.Windows.Media.Color focusedColor, System.Windows.Shapes.Rectangle bar)
 		{
-			var key = InstanceHolder0702.Invoke(color);
+			var key = color.ToArgb();
 			System.Windows.Media.SolidColorBrush brush;
 			if (!InstanceHolder1382.Call(brushCache, key, out brush))
 			{
-				brush = SelfInstanceHolder058.Invoke(mediaColor);
+				brush = new System.Windows.Media.SolidColorBrush(mediaColor);
 				IvyHolder.Call(brushCache, key, brush);
 			}
 
@@ -543,11 +543,11 @@ namespace Singletons
 		{
 			// When the view background is not a solid colour brush, the fallback colour chosen
 			// here stays in place.
-			backgroundColor = Holder125.Invoke();
-			var background = ViewBackgroundReader.Call(view) as System.Windows.Media.SolidColorBrush;
+			backgroundColor = System.Windows.Media.Colors.White;
+			var background = view.Background as System.Windows.Media.SolidColorBrush;
 			if ((object)background != null)
 			{
-				backgroundColor = InstanceHolder992.Call(background);
+				backgroundColor = background.Color;
 			}
 
 			// With a violation present the style brush is taken and the method returns early, so
@@ -560,7 +560,7 @@ namespace Singletons
 			}
 
 			baseColor = color;
-			baseMediaColor = LagoonSlot.Invoke(InstanceHolder112.Invoke(ref color), InstanceHolder064.Invoke(ref color), SingletonHolder091.Invoke(ref color), SelfInstanceHolder106.Invoke(ref color));
+			baseMediaColor = System.Windows.Media.Color.FromArgb(InstanceHolder112.Invoke(ref color), color.R, color.G, color.B);
 		}
 
 		public const double GlyphSize = 20d;

@@ -210,10 +210,10 @@ namespace Singletons
             IThemeService themes = (IThemeService)ServiceManager.Services.GetService(typeof(IThemeService));
             if (themes != null)
             {
-                return themes.GetThemedSysColor(InstanceHolder1104.Invoke());
+                return themes.GetThemedSysColor(System.Drawing.SystemColors.ControlText);
             }
 
-            return InstanceHolder1104.Invoke();
+            return System.Drawing.SystemColors.ControlText;
         }
 
         /// <summary>
