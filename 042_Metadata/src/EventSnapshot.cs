@@ -38,12 +38,12 @@ namespace Metadata
             // TypeNameNode in its place.
             if (ina != null)
             {
-                mstrFullName = SingletonHolder89.Concat(SingletonHolder54.Invoke(MemberOwner.Invoke(ina)), ".", ina.Name);
+                mstrFullName = string.Concat(ina.DeclaringType.FullName, ".", ina.Name);
                 // Nested type names use '+' between outer and inner type; rewriting it to '.'
                 // keeps nested and top-level names in the same dotted form for the index.
                 if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
                 {
-                    mstrFullName = TextReplacer.Invoke(mstrFullName, "+", ".");
+                    mstrFullName = mstrFullName.Replace("+", ".");
                 }
 
                 //
@@ -55,7 +55,7 @@ namespace Metadata
                 // the other one.
                 try
                 {
-                    info = PublicEventMethodResolver.Invoke(ina, true);
+                    info = ina.GetAddMethod(true);
                 }
                 catch (Exception)
                 {
@@ -64,7 +64,7 @@ namespace Metadata
                 {
                     try
                     {
-                        info = NonPublicEventMethodResolver.Invoke(ina, true);
+                        info = ina.GetRemoveMethod(true);
                     }
                     catch (Exception)
                     {
@@ -74,31 +74,31 @@ namespace Metadata
                 {
                     // The first two tests add their flags independently, while the chain below
                     // sets at most one further group, because only the first matching branch runs.
-                    if (StaticMethodTest.Invoke(info))
+                    if (info.IsStatic)
                     {
                         mflags |= EntryTraits.Octary;
                     }
-                    if (VirtualMethodTest.Invoke(info))
+                    if (info.IsVirtual)
                     {
                         mflags |= EntryTraits.Quaternary;
                     }
-                    if (AbstractMethodTest.Invoke(info))
+                    if (info.IsAbstract)
                     {
                         mflags |= EntryTraits.Quinary;
                     }
-                    else if (PrivateMethodTest.Invoke(info))
+                    else if (info.IsPrivate)
                     {
                         mflags |= EntryTraits.Tertiary;
                     }
-                    else if (FamilyMethodTest.Invoke(info))
+                    else if (info.IsFamily)
                     {
                         mflags |= EntryTraits.Secondary;
                     }
-                    else if (AssemblyMethodTest.Invoke(info))
+                    else if (info.IsAssembly)
                     {
                         mflags |= EntryTraits.Quindenary;
                     }
-                    else if (SingletonHolder09.Invoke(info))
+                    else if (info.IsFamilyAndAssembly)
                     {
                         // This branch marks a single case with two bits together, Tertiary |
                         // Quaternary, so a reader can only tell it apart from Tertiary alone by
@@ -117,7 +117,7 @@ namespace Metadata
                 //
                 // Copy type info
                 //
-                mType = new TypeNameNode(SingletonHolder20.Invoke(ina));
+                mType = new TypeNameNode(ina.EventHandlerType);
             }
         }
 
@@ -131,10 +131,10 @@ namespace Metadata
             // must stay in step with it so both sources give the same value for the same event.
             if (ina != null)
             {
-                mstrFullName = SingletonHolder89.Concat(ina.Source().FullName(), ".", ina.Caption());
+                mstrFullName = string.Concat(ina.Source().FullName(), ".", ina.Caption());
                 if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
                 {
-                    mstrFullName = TextReplacer.Invoke(mstrFullName, "+", ".");
+                    mstrFullName = mstrFullName.Replace("+", ".");
                 }
 
                 //
@@ -262,12 +262,12 @@ namespace Metadata
             {
                 // The write order is name, flags, attribute count, each attribute, then the type
                 // node; a reader of the index depends on this order.
-                StringWriter.Invoke(writer, mstrFullName);
-                UIntWriter.Invoke(writer, (uint)mflags);
+                writer.Write(mstrFullName);
+                writer.Write((uint)mflags);
                 // The count is written before the items so a reader knows how many attribute
                 // records follow.
                 int count = mAttributes.Count;
-                UIntWriter.Invoke(writer, (uint)count);
+                writer.Write((uint)count);
                 for (int i = 0; i < count; i++)
                 {
                     IBinaryWritable item = mAttributes[i];

@@ -37,18 +37,18 @@ namespace Metadata
             // node.
             if (ina != null)
             {
-                mstrFullName = SingletonHolder89.Concat(SingletonHolder54.Invoke(MemberOwner.Invoke(ina)), ".", ina.Name);
+                mstrFullName = string.Concat(ina.DeclaringType.FullName, ".", ina.Name);
                 // Nested type names use '+' between outer and inner type; rewriting it to '.'
                 // gives the same dotted form as the event records.
                 if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
                 {
-                    mstrFullName = TextReplacer.Invoke(mstrFullName, "+", ".");
+                    mstrFullName = mstrFullName.Replace("+", ".");
                 }
 
                 //
                 // Copy flags
                 //
-                if (SingletonHolder71.Invoke(ina))
+                if (ina.IsInitOnly)
                 {
                     // These first three tests add their bits independently of each other and of
                     // the chain below, where only the first matching branch adds bits.
@@ -58,27 +58,27 @@ namespace Metadata
                 {
                     mflags |= EntryTraits.Octary;
                 }
-                if (FieldAccessTest.Invoke(ina))
+                if (ina.IsLiteral)
                 {
                     mflags |= EntryTraits.Quaternary;
                 }
-                if (PublicFieldTest.Invoke(ina))
+                if (ina.IsPublic)
                 {
                     mflags |= EntryTraits.Quinary;
                 }
-                else if (FamilyFieldTest.Invoke(ina))
+                else if (ina.IsFamily)
                 {
                     mflags |= EntryTraits.Tertiary;
                 }
-                else if (SingletonHolder63.Invoke(ina))
+                else if (ina.IsPrivate)
                 {
                     mflags |= EntryTraits.Secondary;
                 }
-                else if (AssemblyFieldTest.Invoke(ina))
+                else if (ina.IsAssembly)
                 {
                     mflags |= EntryTraits.Quindenary;
                 }
-                else if (FamilyAssemblyFieldTest.Invoke(ina))
+                else if (ina.IsFamilyAndAssembly)
                 {
                     // Tertiary and Quaternary together mark this case; Quaternary may already be
                     // set by the earlier independent test, and OR-ing it again changes nothing.
@@ -99,7 +99,7 @@ namespace Metadata
                 {
                     // A failure reading the field type is swallowed and replaced by an empty type
                     // node, so construction does not fail on an unresolvable type.
-                    mType = new TypeNameNode(SingletonHolder50.Invoke(ina));
+                    mType = new TypeNameNode(ina.FieldType);
                 }
                 catch (Exception)
                 {
@@ -118,10 +118,10 @@ namespace Metadata
             // assignments in step so both sources give the same flags.
             if (ina != null)
             {
-                mstrFullName = SingletonHolder89.Concat(ina.Source().FullName(), ".", ina.Caption());
+                mstrFullName = string.Concat(ina.Source().FullName(), ".", ina.Caption());
                 if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
                 {
-                    mstrFullName = TextReplacer.Invoke(mstrFullName, "+", ".");
+                    mstrFullName = mstrFullName.Replace("+", ".");
                 }
 
                 //
@@ -232,10 +232,10 @@ namespace Metadata
             {
                 // Same layout as event records: name, flags, attribute count, attributes, then the
                 // type node.
-                StringWriter.Invoke(writer, mstrFullName);
-                UIntWriter.Invoke(writer, (uint)mflags);
+                writer.Write(mstrFullName);
+                writer.Write((uint)mflags);
                 int count = mAttributes.Count;
-                UIntWriter.Invoke(writer, (uint)count);
+                writer.Write((uint)count);
                 for (int i = 0; i < count; i++)
                 {
                     IBinaryWritable item = mAttributes[i];

@@ -1,4 +1,8 @@
 using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Text;
 
 namespace Metadata
 {
@@ -111,9 +115,9 @@ namespace Metadata
 
 		public int Load(bool full)
 		{
-			SingletonHolder14.Invoke(this.buffer, 60L);
+			this.buffer.Position = 60L;
 			this.peHeaderOffset = this.buffer.ReadUInt32();
-			SingletonHolder14.Invoke(this.buffer, (long)((ulong)this.peHeaderOffset));
+			this.buffer.Position = (long)((ulong)this.peHeaderOffset);
 			if (this.buffer.ReadUInt32() != 17744u)
 			{
 				return 1;
@@ -124,7 +128,7 @@ namespace Metadata
 				return 2;
 			}
 			FileHeader2 fileHeader = this.peHeaders.Header;
-			SingletonHolder14.Invoke(this.buffer, (long)((ulong)(fileHeader.End + fileHeader.Count)));
+			this.buffer.Position = (long)((ulong)(fileHeader.End + fileHeader.Count));
 			int num = fileHeader.Revision;
 			this.sections = new NamedHeader[num];
 			for (int i = 0; i < num; i++)
@@ -136,14 +140,14 @@ namespace Metadata
 			{
 				return 3;
 			}
-			SingletonHolder14.Invoke(this.buffer, (long)((ulong)cliHeaderOffset));
+			this.buffer.Position = (long)((ulong)cliHeaderOffset);
 			this.cliHeader = new CliHeader(this.buffer);
 			this.metadataOffset = this.RvaToOffset(this.cliHeader.Metadata().VirtualAddress());
 			if (this.metadataOffset == 0u)
 			{
 				return 3;
 			}
-			SingletonHolder14.Invoke(this.buffer, (long)((ulong)this.metadataOffset));
+			this.buffer.Position = (long)((ulong)this.metadataOffset);
 			this.metadataRoot = new HeaderBlock(this.buffer);
 			if (this.metadataRoot.FileSize != 1112167234u)
 			{
@@ -156,17 +160,17 @@ namespace Metadata
 				string streamName = streamHeader.Name;
 				if (streamName != null)
 				{
-					if (StringEquality.Call(streamName, "#-") || StringEquality.Call(streamName, "#~"))
+					if (string.Equals(streamName, "#-") || string.Equals(streamName, "#~"))
 					{
 						if (this.tables != null)
 						{
 							return 5;
 						}
-						SingletonHolder14.Invoke(this.buffer, streamHeader.First + this.metadataOffset);
+						this.buffer.Position = streamHeader.First + this.metadataOffset;
 						this.tables = new MetadataTables(this.buffer);
-						this.uncompressedTables = StringEquality.Call(streamHeader.Name, "#-");
+						this.uncompressedTables = string.Equals(streamHeader.Name, "#-");
 					}
-					else if (StringEquality.Call(streamName, "#Strings"))
+					else if (string.Equals(streamName, "#Strings"))
 					{
 						if (this.stringsHeap != null)
 						{
@@ -174,7 +178,7 @@ namespace Metadata
 						}
 						this.stringsHeap = streamHeader;
 					}
-					else if (StringEquality.Call(streamName, "#US"))
+					else if (string.Equals(streamName, "#US"))
 					{
 						if (this.userStringsHeap != null)
 						{
@@ -182,7 +186,7 @@ namespace Metadata
 						}
 						this.userStringsHeap = streamHeader;
 					}
-					else if (StringEquality.Call(streamName, "#GUID"))
+					else if (string.Equals(streamName, "#GUID"))
 					{
 						if (this.guidHeap != null)
 						{
@@ -190,7 +194,7 @@ namespace Metadata
 						}
 						this.guidHeap = streamHeader;
 					}
-					else if (StringEquality.Call(streamName, "#Blob"))
+					else if (string.Equals(streamName, "#Blob"))
 					{
 						if (this.blobHeap != null)
 						{
@@ -238,7 +242,7 @@ namespace Metadata
 			{
 				throw new MetadataException("ERROR0007");
 			}
-			SingletonHolder14.Invoke(this.buffer, this.metadataOffset + this.stringsHeap.First + index);
+			this.buffer.Position = this.metadataOffset + this.stringsHeap.First + index;
 			return this.buffer.ReadModifiedUtf8String();
 		}
 
@@ -250,13 +254,13 @@ namespace Metadata
 		internal ITypeInfo[] GetGenericParameters(int token, string classAssemblyName, RuntimeTypeInfo declaringType, IArchiveGroup parent, int index)
 		{
 			int num = 0;
-			System.Collections.ArrayList parameters = (System.Collections.ArrayList)HashtableLookup.Invoke(this.tables.GenericParams(), (object)token);
-			if (parameters != null && (num = ListCounter.Invoke(parameters)) > 0)
+			System.Collections.ArrayList parameters = (System.Collections.ArrayList)this.tables.GenericParams()[(object)token];
+			if (parameters != null && (num = parameters.Count) > 0)
 			{
 				ITypeInfo[] array = new ITypeInfo[num];
 				for (int i = 0; i < num; i++)
 				{
-					VersionRecord record = (VersionRecord)ListItemAccessor.Invoke(parameters, i);
+					VersionRecord record = (VersionRecord)parameters[i];
 					string text = this.ReadString(record.Offset);
 					array[(int)record.Major] = new RuntimeTypeInfo(classAssemblyName, text, (uint)record.Minor, (int)record.Major, declaringType, parent, index);
 				}
@@ -304,7 +308,7 @@ namespace Metadata
 			{
 				throw new MetadataException("ERROR0009");
 			}
-			SingletonHolder14.Invoke(this.buffer, this.metadataOffset + this.blobHeap.First + index);
+			this.buffer.Position = this.metadataOffset + this.blobHeap.First + index;
 			int count = this.ReadCompressedUInt(this.buffer);
 			this.EnsureAvailable(this.buffer, count, "ERROR0009");
 			return this.buffer.ReadBytes(count);
@@ -312,7 +316,7 @@ namespace Metadata
 
 		private void EnsureAvailable(BufferedByteStream br, int count, string error)
 		{
-			if (count < 0 || count > StreamLength.Invoke(br) - UIntConverter.Invoke(br))
+			if (count < 0 || count > br.Length - br.Position)
 			{
 				throw new MetadataException(error);
 			}
@@ -374,8 +378,8 @@ namespace Metadata
 				if (array[i].Field == index)
 				{
 					uint num2 = this.RvaToOffset(array[i].Rva);
-					SingletonHolder14.Invoke(this.buffer, (long)((ulong)num2));
-					byte[] array2 = this.buffer.ReadBytes((int)(StreamLength.Invoke(this.buffer) - (long)((ulong)num2)));
+					this.buffer.Position = (long)((ulong)num2);
+					byte[] array2 = this.buffer.ReadBytes((int)(this.buffer.Length - (long)((ulong)num2)));
 					return new BufferedByteStream(array2);
 				}
 			}
@@ -408,9 +412,9 @@ namespace Metadata
 			}
 			int num2 = this.GetRowIndex(coded_index);
 			ManifestRecord record = this.Tables().AssemblyRefs()[num2];
-			System.Globalization.CultureInfo culture = (record.Culture == 0) ? InvariantCulture.Call() : CultureFactory.Call(this.ReadString((int)record.Culture));
+			System.Globalization.CultureInfo culture = (record.Culture == 0) ? CultureInfo.InvariantCulture : (new CultureInfo(this.ReadString((int)record.Culture)));
 			byte[] binSig = (record.PublicKeyOrToken == 0) ? null : this.GetBlob((int)record.PublicKeyOrToken);
-			AssemblyDescriptor result = new AssemblyDescriptor(this.ReadString((int)record.Name), VersionFactory.Call((int)record.MajorVersion, (int)record.MinorVersion, (int)record.BuildNumber, (int)record.RevisionNumber), binSig, culture);
+			AssemblyDescriptor result = new AssemblyDescriptor(this.ReadString((int)record.Name), new Version((int)record.MajorVersion, (int)record.MinorVersion, (int)record.BuildNumber, (int)record.RevisionNumber), binSig, culture);
 			return result;
 		}
 
@@ -451,9 +455,9 @@ namespace Metadata
 					int num3 = this.GetRowIndex(typeRef.ResolutionScope);
 					ResourceDirectory directory = this.Assembly().Owner().GetLinks()[num3];
 					string namespaceFromFullName = this.ReadString((int)typeRef.Namespace);
-					if (StringLength.Invoke(namespaceFromFullName) != 0)
+					if (namespaceFromFullName.Length != 0)
 					{
-						namespaceFromFullName = SingletonHolder75.Call(namespaceFromFullName, (object)MemberNames.NameSeparator);
+						namespaceFromFullName = string.Concat(namespaceFromFullName, (object)MemberNames.NameSeparator);
 					}
 					this.typeRefCache[num] = directory.FindNodeByName(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
 					break;
@@ -480,9 +484,9 @@ namespace Metadata
 				{
 					ResourceDirectory directory = this.ResolveModuleRef(typeRef.ResolutionScope);
 					string namespaceFromFullName = this.ReadString((int)typeRef.Namespace);
-					if (StringLength.Invoke(namespaceFromFullName) != 0)
+					if (namespaceFromFullName.Length != 0)
 					{
-						namespaceFromFullName = SingletonHolder75.Call(namespaceFromFullName, (object)MemberNames.NameSeparator);
+						namespaceFromFullName = string.Concat(namespaceFromFullName, (object)MemberNames.NameSeparator);
 					}
 					this.typeRefCache[num] = directory.FindNodeByName(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
 					break;
@@ -497,9 +501,9 @@ namespace Metadata
 					}
 					else
 					{
-						if (StringLength.Invoke(namespaceFromFullName) != 0)
+						if (namespaceFromFullName.Length != 0)
 						{
-							namespaceFromFullName = SingletonHolder75.Call(namespaceFromFullName, (object)MemberNames.NameSeparator);
+							namespaceFromFullName = string.Concat(namespaceFromFullName, (object)MemberNames.NameSeparator);
 						}
 						this.typeRefCache[num] = assemblyNode.FindChild(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
 					}
@@ -674,7 +678,7 @@ namespace Metadata
 				{
 					lowerBounds[i] = this.ReadCompressedUInt(sig);
 				}
-				System.Text.StringBuilder stringBuilder = BuilderFactory.Call();
+				System.Text.StringBuilder stringBuilder = new StringBuilder();
 				if (rank > 0)
 				{
 					stringBuilder.Append("[");
@@ -697,12 +701,12 @@ namespace Metadata
 						{
 							if (flag2)
 							{
-								stringBuilder.Append(SingletonHolder43.Call((object)lowerBound, "..", (object)(lowerBound + sizes[i] - 1)));
+								stringBuilder.Append(string.Concat((object)lowerBound, "..", (object)(lowerBound + sizes[i] - 1)));
 							}
 						}
 						if (flag && !flag2)
 						{
-							stringBuilder.Append(SingletonHolder75.Call((object)lowerBound, "..."));
+							stringBuilder.Append(string.Concat((object)lowerBound, "..."));
 						}
 						if (!flag)
 						{
@@ -720,9 +724,9 @@ namespace Metadata
 				}
 				if (arrayElementType.Module() != null && arrayElementType.Assembly() != null)
 				{
-					return arrayElementType.Assembly().FindChild(MessageBuilder.Call(arrayElementType.FullName(), VersionFormatter.Invoke(stringBuilder)));
+					return arrayElementType.Assembly().FindChild(MessageBuilder.Call(arrayElementType.FullName(), stringBuilder.ToString()));
 				}
-				return new SymbolType(arrayElementType, VersionFormatter.Invoke(stringBuilder));
+				return new SymbolType(arrayElementType, stringBuilder.ToString());
 			}
 			case ElementType.GenericInst:
 			{
@@ -737,7 +741,7 @@ namespace Metadata
 					for (int i = 0; i < argumentCount; i++)
 					{
 						ITypeInfo argument = this.ReadTypeSignature(sig);
-						if (StringEquality.Call(argument.Caption(), ZeroBoundMarker))
+						if (string.Equals(argument.Caption(), ZeroBoundMarker))
 						{
 							if (i < declaredCount)
 							{
@@ -1118,7 +1122,7 @@ namespace Metadata
 				string str = name;
 				if (klass != null)
 				{
-					str = SingletonHolder43.Call(klass.FullName(), (object)MemberNames.NameSeparator, str);
+					str = string.Concat(klass.FullName(), (object)MemberNames.NameSeparator, str);
 				}
 				throw new MetadataException(MessageBuilder.Call("ERROR0029: ", str));
 			}
@@ -1155,7 +1159,7 @@ namespace Metadata
 				ITypeInfo klass = this.FindDeclaringType(coded_index);
 				string text = this.ReadString((int)fieldRow.NameIndex);
 				string name = this.GetOriginalName(klass.Assembly(), coded_index);
-				if (SingletonHolder88.Call(name, string.Empty))
+				if (string.Equals(name, string.Empty))
 				{
 					text = name;
 				}
@@ -1183,7 +1187,7 @@ namespace Metadata
 				ITypeInfo klass = this.FindDeclaringType(coded_index);
 				string text = this.ReadString((int)methodRow.NameIndex);
 				string name = this.GetOriginalName(klass.Assembly(), coded_index);
-				if (SingletonHolder88.Call(name, string.Empty))
+				if (string.Equals(name, string.Empty))
 				{
 					text = name;
 				}
@@ -1255,7 +1259,7 @@ namespace Metadata
 			case 23:
 				return this.GetProperty(coded_index);
 			default:
-				throw new MetadataException(MessageBuilder.Call("ERROR0034: ", SingletonHolder37.Call(ref coded_index, "X8", InvariantCulture.Call())));
+				throw new MetadataException(MessageBuilder.Call("ERROR0034: ", coded_index.ToString("X8", CultureInfo.InvariantCulture)));
 			}
 		}
 
@@ -1296,7 +1300,7 @@ namespace Metadata
 			case 17:
 				return null;
 			default:
-				throw new MetadataException(MessageBuilder.Call("ERROR0035: ", SingletonHolder37.Call(ref coded_index, "X8", InvariantCulture.Call())));
+				throw new MetadataException(MessageBuilder.Call("ERROR0035: ", coded_index.ToString("X8", CultureInfo.InvariantCulture)));
 			}
 		}
 
@@ -1306,13 +1310,13 @@ namespace Metadata
 			{
 				ITypeInfo type2 = type.GetWrappedType();
 				uint num = br.ReadUInt32();
-				System.Collections.ArrayList arrayList = ArrayListFactory.Call();
+				System.Collections.ArrayList arrayList = new ArrayList();
 				for (uint num2 = 0u; num2 < num; num2 += 1u)
 				{
-					ArrayListAdder.Invoke(arrayList, this.ReadAttributeValue(type2, br));
+					arrayList.Add(this.ReadAttributeValue(type2, br));
 				}
-				System.Type type3 = TypeLookup.Call(type2.Caption());
-				return SingletonHolder35.Invoke(arrayList, type3);
+				System.Type type3 = Type.GetType(type2.Caption());
+				return arrayList.ToArray(type3);
 			}
 			if (AttributeUtil.Invoke(type, AttributeKinds.BooleanType()))
 			{
@@ -1364,13 +1368,13 @@ namespace Metadata
 			}
 			if (AttributeUtil.Invoke(type, AttributeKinds.StringType()))
 			{
-				long position = UIntConverter.Invoke(br);
+				long position = br.Position;
 				byte b = br.ReadUInt8();
 				if (b == 255)
 				{
 					return string.Empty;
 				}
-				SingletonHolder14.Invoke(br, position);
+				br.Position = position;
 				int count = this.ReadCompressedUInt(br);
 				return StringDecoder.Invoke(NameEncoding.Call(), br.ReadBytes(count));
 			}
@@ -1379,7 +1383,7 @@ namespace Metadata
 				if (AttributeUtil.Invoke(type, AttributeKinds.TypeType()))
 				{
 					string text = (string)this.ReadAttributeValue(AttributeKinds.StringType(), br);
-					if (StringEquality.Call(text, string.Empty))
+					if (string.Equals(text, string.Empty))
 					{
 						return null;
 					}
@@ -1390,14 +1394,14 @@ namespace Metadata
 						{
 							','
 						};
-						string typeName = StringSplitter.Invoke(text, separators)[0];
+						string typeName = text.Split(separators)[0];
 						resolvedType = AttributeKinds.FindType(typeName);
 					}
 					return resolvedType;
 				}
-				if (StringEquality.Call(type.FullName(), "System.Object"))
+				if (string.Equals(type.FullName(), "System.Object"))
 				{
-					long value = UIntConverter.Invoke(br);
+					long value = br.Position;
 					ElementType elementType = (ElementType)this.ReadCompressedUInt(br);
 					if (elementType == ElementType.TypeDefOrRef)
 					{
@@ -1411,7 +1415,7 @@ namespace Metadata
 					}
 					else
 					{
-						SingletonHolder14.Invoke(br, value);
+						br.Position = value;
 						type = this.ReadTypeSignature(br);
 					}
 					return this.ReadAttributeValue(type, br);
@@ -1435,12 +1439,12 @@ namespace Metadata
 			ushort num = reader.ReadUInt16();
 			if (num != 1)
 			{
-				throw new MetadataException(MessageBuilder.Call("ERROR0036: ", HexFormatter.Call(ref index, "x8")));
+				throw new MetadataException(MessageBuilder.Call("ERROR0036: ", index.ToString("x8")));
 			}
 			object obj = this.ReadAttributeValue(AttributeKinds.StringType(), reader);
 			if (obj != null)
 			{
-				return VersionFormatter.Invoke(obj);
+				return obj.ToString();
 			}
 			return null;
 		}
@@ -1482,7 +1486,7 @@ namespace Metadata
 
 		private System.Collections.ArrayList GetMethodAttributes(INodeFlags method)
 		{
-			System.Collections.ArrayList arrayList = ArrayListFactory.Call();
+			System.Collections.ArrayList arrayList = new ArrayList();
 			AttributeArguments arguments = new AttributeArguments();
 			int typeRef_idx = (int)method.Level();
 			typeRef_idx = this.MapFromPointerIndex(typeRef_idx);
@@ -1550,14 +1554,14 @@ namespace Metadata
 						{
 							arguments.Add(new AttributeArgument("SetLastError", value));
 						}
-						ArrayListAdder.Invoke(arrayList, new CustomAttribute(AttributeKinds.FindType(TypeHandleResolver.Call(typeof(System.Runtime.InteropServices.DllImportAttribute).TypeHandle)), (object)method, arguments, true));
+						arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.DllImportAttribute).TypeHandle)), (object)method, arguments, true));
 						break;
 					}
 				}
 			}
 			if ((this.tables.Methods()[num].ImplFlags & AccessOptions.Normal) == AccessOptions.Normal)
 			{
-				ArrayListAdder.Invoke(arrayList, new CustomAttribute(AttributeKinds.FindType(TypeHandleResolver.Call(typeof(System.Runtime.InteropServices.PreserveSigAttribute).TypeHandle)), (object)method, new AttributeArguments(), true));
+				arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.PreserveSigAttribute).TypeHandle)), (object)method, new AttributeArguments(), true));
 			}
 			System.Runtime.CompilerServices.MethodImplOptions methodImplOptions = (System.Runtime.CompilerServices.MethodImplOptions)0;
 			if ((this.tables.Methods()[num].ImplFlags & AccessOptions.Hidden) == AccessOptions.Hidden)
@@ -1586,7 +1590,7 @@ namespace Metadata
 				arguments = new AttributeArguments();
 				CustomAttribute value2 = new CustomAttribute(typeClass, (object)method, arguments, true);
 				arguments.Add(new AttributeArgument((object)methodImplOptions));
-				ArrayListAdder.Invoke(arrayList, value2);
+				arrayList.Add(value2);
 			}
 			return arrayList;
 		}
@@ -1672,19 +1676,19 @@ namespace Metadata
 			case NativeType.Unknown:
 				return System.Runtime.InteropServices.UnmanagedType.AsAny;
 			default:
-				throw ArgumentErrorFactory.Call("IType");
+				throw new ArgumentException("IType");
 			}
 		}
 
 		internal string ReadMarshalTypeName(BufferedByteStream br)
 		{
-			long value = UIntConverter.Invoke(br);
+			long value = br.Position;
 			byte b = br.ReadUInt8();
 			if (b == 255)
 			{
 				return string.Empty;
 			}
-			SingletonHolder14.Invoke(br, value);
+			br.Position = value;
 			int count = this.ReadCompressedUInt(br);
 			string result = StringDecoder.Invoke(NameEncoding.Call(), br.ReadBytes(count));
 			return result;
@@ -1695,14 +1699,14 @@ namespace Metadata
 			byte[] bytes = this.GetBlob(marshalAs);
 			BufferedByteStream reader = new BufferedByteStream(bytes);
 			AttributeArguments arguments = new AttributeArguments();
-			CustomAttribute result = new CustomAttribute(AttributeKinds.FindType(TypeHandleResolver.Call(typeof(System.Runtime.InteropServices.MarshalAsAttribute).TypeHandle)), p, arguments, true);
+			CustomAttribute result = new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.MarshalAsAttribute).TypeHandle)), p, arguments, true);
 			NativeType nativeType = (NativeType)reader.ReadUInt8();
 			switch (nativeType)
 			{
 			case NativeType.FixedSysString:
 			{
 				arguments.Add(new AttributeArgument((object)System.Runtime.InteropServices.UnmanagedType.ByValTStr));
-				if (UIntConverter.Invoke(reader) < StreamLength.Invoke(reader))
+				if (reader.Position < reader.Length)
 				{
 					int sizeConst = this.ReadCompressedUInt(reader);
 					arguments.Add(new AttributeArgument("SizeConst", (object)sizeConst));
@@ -1712,7 +1716,7 @@ namespace Metadata
 			case NativeType.SafeArray:
 			{
 				arguments.Add(new AttributeArgument((object)System.Runtime.InteropServices.UnmanagedType.SafeArray));
-				if (UIntConverter.Invoke(reader) < StreamLength.Invoke(reader))
+				if (reader.Position < reader.Length)
 				{
 					System.Runtime.InteropServices.VarEnum varEnum = (System.Runtime.InteropServices.VarEnum)this.ReadCompressedUInt(reader);
 					arguments.Add(new AttributeArgument("SafeArraySubType", (object)varEnum));
@@ -1722,7 +1726,7 @@ namespace Metadata
 			case NativeType.FixedArray:
 			{
 				arguments.Add(new AttributeArgument((object)System.Runtime.InteropServices.UnmanagedType.ByValArray));
-				if (UIntConverter.Invoke(reader) >= StreamLength.Invoke(reader))
+				if (reader.Position >= reader.Length)
 				{
 					break;
 				}
@@ -1731,7 +1735,7 @@ namespace Metadata
 				{
 					arguments.Add(new AttributeArgument("SizeConst", (object)sizeConst));
 				}
-				if (UIntConverter.Invoke(reader) >= StreamLength.Invoke(reader))
+				if (reader.Position >= reader.Length)
 				{
 					break;
 				}
@@ -1747,46 +1751,46 @@ namespace Metadata
 				bool hasTypeName = false;
 				arguments.Add(new AttributeArgument((object)System.Runtime.InteropServices.UnmanagedType.CustomMarshaler));
 				string marshalType = this.ReadMarshalTypeName(reader);
-				if (SingletonHolder88.Call(marshalType, string.Empty))
+				if (string.Equals(marshalType, string.Empty))
 				{
 					hasTypeName = true;
 				}
-				if (UIntConverter.Invoke(reader) < StreamLength.Invoke(reader))
+				if (reader.Position < reader.Length)
 				{
 					if (hasTypeName)
 					{
 						string typePart = this.ReadMarshalTypeName(reader);
-						if (SingletonHolder88.Call(typePart, string.Empty))
+						if (string.Equals(typePart, string.Empty))
 						{
 							marshalType = MessageBuilder.Call(marshalType, typePart);
 						}
 					}
-					if (UIntConverter.Invoke(reader) < StreamLength.Invoke(reader))
+					if (reader.Position < reader.Length)
 					{
 						string managedPart = this.ReadMarshalTypeName(reader);
-						if (SingletonHolder88.Call(managedPart, string.Empty))
+						if (string.Equals(managedPart, string.Empty))
 						{
 							marshalType = MessageBuilder.Call(marshalType, managedPart);
 						}
-						if (UIntConverter.Invoke(reader) < StreamLength.Invoke(reader))
+						if (reader.Position < reader.Length)
 						{
 							string cookie = this.ReadMarshalTypeName(reader);
-							if (SingletonHolder88.Call(cookie, string.Empty))
+							if (string.Equals(cookie, string.Empty))
 							{
-								System.Text.StringBuilder builder = BuilderFactory.Call();
-								int length = StringLength.Invoke(cookie);
+								System.Text.StringBuilder builder = new StringBuilder();
+								int length = cookie.Length;
 								for (int i = 0; i < length; i++)
 								{
-									if (SingletonHolder93.Invoke(cookie, i) == 0)
+									if (cookie[i] == 0)
 									{
 										builder.Append("\\0");
 									}
 									else
 									{
-										builder.Append(SingletonHolder93.Invoke(cookie, i));
+										builder.Append(cookie[i]);
 									}
 								}
-								marshalType = MessageBuilder.Call(marshalType, VersionFormatter.Invoke(builder));
+								marshalType = MessageBuilder.Call(marshalType, builder.ToString());
 								arguments.Add(new AttributeArgument("MarshalType", (object)marshalType));
 								return result;
 							}
@@ -1809,15 +1813,15 @@ namespace Metadata
 				int sizeConst = 0;
 				try
 				{
-					if (StreamLength.Invoke(reader) > UIntConverter.Invoke(reader))
+					if (reader.Length > reader.Position)
 					{
 						sizeParamIndex = this.ReadCompressedUInt(reader);
 					}
-					if (StreamLength.Invoke(reader) > UIntConverter.Invoke(reader))
+					if (reader.Length > reader.Position)
 					{
 						this.ReadCompressedUInt(reader);
 					}
-					if (StreamLength.Invoke(reader) > UIntConverter.Invoke(reader))
+					if (reader.Length > reader.Position)
 					{
 						sizeConst = this.ReadCompressedUInt(reader);
 					}
@@ -1844,7 +1848,7 @@ namespace Metadata
 
 		private System.Collections.ArrayList GetFieldAttributes(IFieldSource field)
 		{
-			System.Collections.ArrayList arrayList = ArrayListFactory.Call();
+			System.Collections.ArrayList arrayList = new ArrayList();
 			AttributeArguments arguments = new AttributeArguments();
 			int typeRef_idx = (int)field.Level();
 			typeRef_idx = this.MapFromPointerIndex(typeRef_idx);
@@ -1857,12 +1861,12 @@ namespace Metadata
 			if ((fieldRow.Flags & ArchiveLevels.FourKilo) == ArchiveLevels.FourKilo)
 			{
 				System.Collections.Hashtable marshalInfo_table = this.tables.FieldMarshals();
-				System.Collections.ArrayList arrayList2 = HashtableLookup.Invoke(marshalInfo_table, (object)typeRef_idx) as System.Collections.ArrayList;
+				System.Collections.ArrayList arrayList2 = marshalInfo_table[(object)typeRef_idx] as System.Collections.ArrayList;
 				if (arrayList2 != null)
 				{
-					FieldMarshalRow marshalRow = (FieldMarshalRow)ListItemAccessor.Invoke(arrayList2, 0);
+					FieldMarshalRow marshalRow = (FieldMarshalRow)arrayList2[0];
 					CustomAttribute value = this.ReadMarshalAs((int)marshalRow.Blob, field);
-					ArrayListAdder.Invoke(arrayList, value);
+					arrayList.Add(value);
 				}
 			}
 			ITypeInfo declaringType = field.Source();
@@ -1882,7 +1886,7 @@ namespace Metadata
 						{
 							arguments = new AttributeArguments();
 							arguments.Add(new AttributeArgument((object)array[i].Offset));
-							ArrayListAdder.Invoke(arrayList, new CustomAttribute(AttributeKinds.FindType(TypeHandleResolver.Call(typeof(System.Runtime.InteropServices.FieldOffsetAttribute).TypeHandle)), (object)field, arguments, true));
+							arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.FieldOffsetAttribute).TypeHandle)), (object)field, arguments, true));
 							break;
 						}
 					}
@@ -1890,14 +1894,14 @@ namespace Metadata
 			}
 			if ((fieldRow.Flags & ArchiveLevels.OneTwentyEight) == ArchiveLevels.OneTwentyEight)
 			{
-				ArrayListAdder.Invoke(arrayList, new CustomAttribute(AttributeKinds.FindType(TypeHandleResolver.Call(typeof(System.NonSerializedAttribute).TypeHandle)), (object)field, new AttributeArguments(), true));
+				arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.NonSerializedAttribute).TypeHandle)), (object)field, new AttributeArguments(), true));
 			}
 			return arrayList;
 		}
 
 		private System.Collections.ArrayList GetParameterAttributes(IParameterInfo param)
 		{
-			System.Collections.ArrayList arrayList = ArrayListFactory.Call();
+			System.Collections.ArrayList arrayList = new ArrayList();
 			int typeRef_idx = (int)param.Index();
 			typeRef_idx = this.MapFromPointerIndex(typeRef_idx);
 			if (typeRef_idx < 0)
@@ -1911,12 +1915,12 @@ namespace Metadata
 				if ((paramRow.Flags & MemberAttributes.HasFieldMarshal) == MemberAttributes.HasFieldMarshal)
 				{
 					System.Collections.Hashtable marshalInfo_table = this.tables.FieldMarshals();
-					System.Collections.ArrayList arrayList2 = HashtableLookup.Invoke(marshalInfo_table, (object)typeRef_idx) as System.Collections.ArrayList;
+					System.Collections.ArrayList arrayList2 = marshalInfo_table[(object)typeRef_idx] as System.Collections.ArrayList;
 					if (arrayList2 != null)
 					{
-						FieldMarshalRow marshalRow = (FieldMarshalRow)ListItemAccessor.Invoke(arrayList2, 0);
+						FieldMarshalRow marshalRow = (FieldMarshalRow)arrayList2[0];
 						CustomAttribute value = this.ReadMarshalAs((int)marshalRow.Blob, param);
-						ArrayListAdder.Invoke(arrayList, value);
+						arrayList.Add(value);
 					}
 				}
 			}
@@ -1925,7 +1929,7 @@ namespace Metadata
 
 		internal CustomAttribute[] GetCustomAttributesFor(object member)
 		{
-			System.Collections.ArrayList arrayList = ArrayListFactory.Call();
+			System.Collections.ArrayList arrayList = new ArrayList();
 			AttributeArguments arguments = new AttributeArguments();
 			if (member is ITypeInfo)
 			{
@@ -1934,11 +1938,11 @@ namespace Metadata
 				NodeTableEntry typeRow = this.tables.TypeDefs()[num];
 				if ((typeRow.Flags & TypeFlags.Import) == TypeFlags.Import)
 				{
-					ArrayListAdder.Invoke(arrayList, new CustomAttribute(AttributeKinds.FindType(TypeHandleResolver.Call(typeof(System.Runtime.InteropServices.ComImportAttribute).TypeHandle)), member, new AttributeArguments(), true));
+					arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.ComImportAttribute).TypeHandle)), member, new AttributeArguments(), true));
 				}
 				if ((typeRow.Flags & TypeFlags.Serializable) == TypeFlags.Serializable)
 				{
-					ArrayListAdder.Invoke(arrayList, new CustomAttribute(AttributeKinds.FindType(TypeHandleResolver.Call(typeof(System.SerializableAttribute).TypeHandle)), member, new AttributeArguments(), true));
+					arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.SerializableAttribute).TypeHandle)), member, new AttributeArguments(), true));
 				}
 				TypeFlags layout = typeRow.Flags & TypeFlags.LayoutMask;
 				if (layout == TypeFlags.SequentialLayout || layout == TypeFlags.ExplicitLayout)
@@ -1967,7 +1971,7 @@ namespace Metadata
 							break;
 						}
 					}
-					ArrayListAdder.Invoke(arrayList, new CustomAttribute(AttributeKinds.FindType(TypeHandleResolver.Call(typeof(System.Runtime.InteropServices.StructLayoutAttribute).TypeHandle)), member, arguments, true));
+					arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.StructLayoutAttribute).TypeHandle)), member, arguments, true));
 				}
 			}
 			else if (member is INodeFlags)
@@ -1983,17 +1987,17 @@ namespace Metadata
 			{
 				arrayList = this.GetParameterAttributes(member as IParameterInfo);
 			}
-			CustomAttribute[] array2 = new CustomAttribute[ListCounter.Invoke(arrayList)];
-			ArrayCopier.Invoke(arrayList, array2, 0);
+			CustomAttribute[] array2 = new CustomAttribute[arrayList.Count];
+			arrayList.CopyTo(array2, 0);
 			return array2;
 		}
 
 		internal System.IO.Stream GetResourceStream(SectionHeader manifestResource)
 		{
 			uint offset = this.RvaToOffset(this.Header().Resources().VirtualAddress());
-			SingletonHolder14.Invoke(this.buffer, (long)((ulong)(offset + manifestResource.Attributes)));
+			this.buffer.Position = (long)((ulong)(offset + manifestResource.Attributes));
 			int num = this.buffer.ReadInt32();
-			System.IO.MemoryStream result = MemoryStreamFactory.Call(this.buffer.ReadBytes(num), 0, num);
+			System.IO.MemoryStream result = new MemoryStream(this.buffer.ReadBytes(num), 0, num);
 			return result;
 		}
 

@@ -32,35 +32,31 @@ namespace Metadata {
                 // A type that cannot be read still yields a record; an empty type name is written
                 // in its place.
                 try {
-                    typeName = new TypeNameNode(ParameterTypeReader.Invoke(parameter));
+                    typeName = new TypeNameNode(parameter.ParameterType);
                 } catch (Exception) {
                     typeName = new TypeNameNode();
                 }
-                if (ParameterOutTest.Invoke(parameter)) {
+                if (parameter.IsOut) {
                     flags |= ParameterFlags.IsOut;
                 }
-                if (ParameterInTest.Invoke(parameter)) {
+                if (parameter.IsIn) {
                     flags |= ParameterFlags.IsIn;
                 }
                 // The parameter type is read again here, outside the try, so a failure at this
                 // point is not caught.
-                Type parameterType = ParameterTypeReader.Invoke(parameter);
-                if (SingletonHolder32.Invoke(parameterType)) {
+                Type parameterType = parameter.ParameterType;
+                if (parameterType.IsArray) {
                     // The exact Array type is left out, so only a concrete array type can carry
                     // the parameter-array flag.
                     if (!ReferenceEquals(parameterType, typeof(Array))) {
-                        if (AttributeDefinedTest.Call(
-                            parameter, typeof(ParamArrayAttribute),
-                            true)) {
+                        if (parameter.IsDefined(typeof(ParamArrayAttribute), true)) {
                             flags |= ParameterFlags.IsParamArray;
                         }
                     }
                 }
                 // By-reference parameters are detected by "&" in the type's name, compared
                 // ordinally.
-                if (SingletonHolder77.Invoke(
-                    parameterType.Name,
-                    "&", StringComparison.Ordinal)) {
+                if (parameterType.Name.EndsWith("&", StringComparison.Ordinal)) {
                     flags |= ParameterFlags.IsByRef;
                 }
             }
@@ -109,7 +105,7 @@ namespace Metadata {
                                 CustomAttribute attribute = customAttributes[index];
                                 if (
                                     TextComparer.Invoke(
-                                        VersionFormatter.Invoke(attribute),
+                                        attribute.ToString(),
                                         "System.ParamArrayAttribute", StringComparison.Ordinal)) {
                                     flags |= ParameterFlags.IsParamArray;
                                     // One matching attribute is enough, so the search stops at the
@@ -120,8 +116,7 @@ namespace Metadata {
                         }
                     }
                 }
-                if (SingletonHolder77.Invoke(parameterType.Caption(),
-                    "&", StringComparison.Ordinal)) {
+                if (parameterType.Caption().EndsWith("&", StringComparison.Ordinal)) {
                     flags |= ParameterFlags.IsByRef;
                 }
             }
@@ -133,11 +128,10 @@ namespace Metadata {
         /// </summary>
         public void WriteTo(BinaryWriter writer) {
             if (writer != null) {
-                StringWriter.Invoke(writer, name);
-                ByteWriter.Invoke(writer,
-                                  (byte) (int) flags);
+                writer.Write(name);
+                writer.Write((byte) (int) flags);
                 int count = attributes.Count;
-                UIntWriter.Invoke(writer, (uint) count);
+                writer.Write((uint) count);
                 for (int index = 0; index < count; index++) {
                     IBinaryWritable item = attributes[index];
                     item.WriteTo(writer);

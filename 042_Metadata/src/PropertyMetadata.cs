@@ -39,61 +39,57 @@ namespace Metadata {
         /// </summary>
         public PropertyMetadata(PropertyInfo property) : this() {
             if (!ReferenceEquals(property, null)) {
-                fullName = SingletonHolder89.Call(
-                    SingletonHolder54.Invoke(
-                        MemberOwner.Invoke(property)), ".",
-                    property.Name);
+                fullName = string.Concat(property.DeclaringType.FullName, ".", property.Name);
                 // Nested type names use "+" between owner and nested type; every "+" is turned
                 // into "." so all names use one separator. For example, Outer+Inner.Prop becomes
                 // Outer.Inner.Prop.
                 if (SingletonHolder42.Invoke(fullName, '+') >=
                     0) {
-                    fullName = TextReplacer.Invoke(
-                        fullName, "+", ".");
+                    fullName = fullName.Replace("+", ".");
                 }
                 try {
                     typeName =
-                        new TypeNameNode(PropertyTypeReader.Invoke(property));
+                        new TypeNameNode(property.PropertyType);
                 } catch (Exception) {
                     typeName = new TypeNameNode();
                 }
                 MethodInfo accessor = null;
                 try {
-                    accessor = GetterReader.Invoke(property, true);
+                    accessor = property.GetGetMethod(true);
                 } catch (Exception) {
                 }
                 // Traits come from the getter when there is one; otherwise the setter is used.
                 if (accessor == null) {
                     try {
-                        accessor = SetterReader.Invoke(property, true);
+                        accessor = property.GetSetMethod(true);
                     } catch (Exception) {
                     }
                 }
                 if (!ReferenceEquals(accessor, null)) {
-                    if (StaticMethodTest.Invoke(accessor)) {
+                    if (accessor.IsStatic) {
                         traits |= EntryTraits.Octary;
                     }
-                    if (VirtualMethodTest.Invoke(accessor)) {
+                    if (accessor.IsVirtual) {
                         traits |= EntryTraits.Quaternary;
                     }
-                    if (AbstractMethodTest.Invoke(accessor)) {
+                    if (accessor.IsAbstract) {
                         // Only the first matching test in this chain adds its traits; the last
                         // test adds two traits.
                         traits |= EntryTraits.Quinary;
-                    } else if (PrivateMethodTest.Invoke(accessor)) {
+                    } else if (accessor.IsPrivate) {
                         traits |= EntryTraits.Tertiary;
-                    } else if (FamilyMethodTest.Invoke(accessor)) {
+                    } else if (accessor.IsFamily) {
                         traits |= EntryTraits.Secondary;
-                    } else if (AssemblyMethodTest.Invoke(accessor)) {
+                    } else if (accessor.IsAssembly) {
                         traits |= EntryTraits.Quindenary;
-                    } else if (SingletonHolder09.Invoke(accessor)) {
+                    } else if (accessor.IsFamilyAndAssembly) {
                         traits |= EntryTraits.Tertiary;
                         traits |= EntryTraits.Quaternary;
                     }
-                    if (SpecialNameTest.Invoke(accessor)) {
+                    if (accessor.IsSpecialName) {
                         traits |= EntryTraits.Denary;
                     }
-                    if (StaticMemberTest.Invoke(accessor)) {
+                    if (accessor.IsStatic) {
                         traits |= EntryTraits.Senary;
                     }
                 } else {
@@ -105,10 +101,10 @@ namespace Metadata {
                 // come from the property itself. So these lines must run after the traits are
                 // final.
                 canRead = !IsStaticFlagSet()
-                              ? ReadableTest.Invoke(property)
+                              ? property.CanRead
                               : IsInitOnlyFlagSet();
                 canWrite = !IsStaticFlagSet()
-                               ? WritableTest.Invoke(property)
+                               ? property.CanWrite
                                : IsVirtualFlagSet();
             }
         }
@@ -119,12 +115,10 @@ namespace Metadata {
         /// </summary>
         public PropertyMetadata(ICustomAttributes property) : this() {
             if (property != null) {
-                fullName = SingletonHolder89.Call(
-                    property.Source().FullName(), ".", property.Caption());
+                fullName = string.Concat(property.Source().FullName(), ".", property.Caption());
                 if (SingletonHolder42.Invoke(fullName, '+') >=
                     0) {
-                    fullName = TextReplacer.Invoke(
-                        fullName, "+", ".");
+                    fullName = fullName.Replace("+", ".");
                 }
                 try {
                     typeName = new TypeNameNode(property.ResolvedType());
@@ -215,7 +209,7 @@ namespace Metadata {
         /// </summary>
         public void WriteTo(BinaryWriter writer) {
             if (writer != null) {
-                StringWriter.Invoke(writer, fullName);
+                writer.Write(fullName);
                 // Traits, read bit and write bit are added rather than OR-ed. This equals OR only
                 // while the traits leave bits 29 and 30 clear; otherwise the sum carries into
                 // other bits. For example, traits 0x5 with both accessors give 0x60000005.
@@ -227,7 +221,7 @@ namespace Metadata {
                                         ? 0x40000000
                                         : 0)));
                 int count = attributes.Count;
-                UIntWriter.Invoke(writer, (uint) count);
+                writer.Write((uint) count);
                 for (int index = 0; index < count; index++) {
                     IBinaryWritable item = attributes[index];
                     item.WriteTo(writer);

@@ -26,35 +26,35 @@ namespace Metadata
             {
                 // The name is owner name, a dot, then member name; nested type separators '+' are
                 // then turned into dots, so "Outer+Inner.Item" becomes "Outer.Inner.Item".
-                fullName = SingletonHolder89.Apply(SingletonHolder54.Invoke(MemberOwner.Invoke(a)), ".", a.Name);
+                fullName = string.Concat(a.DeclaringType.FullName, ".", a.Name);
                 if (SingletonHolder42.Invoke(fullName, '+') >= 0)
                 {
-                    fullName = TextReplacer.Invoke(fullName, "+", ".");
+                    fullName = fullName.Replace("+", ".");
                 }
 
-                returnType = new TypeNameNode(PropertyTypeReader.Invoke(a));
+                returnType = new TypeNameNode(a.PropertyType);
 
                 // Flags
                 System.Reflection.MethodInfo accessor = null;
-                try { accessor = PrimaryAccessorLookup.Invoke(a, true); }
+                try { accessor = a.GetGetMethod(true); }
                 catch (System.Exception) { }
                 // If the primary accessor lookup throws or returns null, the fallback accessor is
                 // tried; either failure is swallowed so a bad accessor never aborts the
                 // descriptor.
-                if (accessor == null) { try { accessor = FallbackAccessorLookup.Invoke(a, true); } catch (System.Exception) { } }
+                if (accessor == null) { try { accessor = a.GetSetMethod(true); } catch (System.Exception) { } }
                 if (accessor != null)
                 {
                     // Static, virtual and abstract flags come from the accessor, because a
                     // property carries no such flags of its own.
-                    if (StaticMethodTest.Invoke(accessor)) { flags |= EntryTraits.Octary; }
-                    if (VirtualMethodTest.Invoke(accessor)) { flags |= EntryTraits.Quaternary; }
+                    if (accessor.IsStatic) { flags |= EntryTraits.Octary; }
+                    if (accessor.IsVirtual) { flags |= EntryTraits.Quaternary; }
                     // Only the first matching access test adds its bits, so at most one access
                     // category is recorded per descriptor.
-                    if (AbstractMethodTest.Invoke(accessor)) { flags |= EntryTraits.Quinary; }
-                    else if (PrivateMethodTest.Invoke(accessor)) { flags |= EntryTraits.Tertiary; }
-                    else if (FamilyMethodTest.Invoke(accessor)) { flags |= EntryTraits.Secondary; }
-                    else if (AssemblyMethodTest.Invoke(accessor)) { flags |= EntryTraits.Quindenary; }
-                    else if (SingletonHolder09.Invoke(accessor)) { flags |= EntryTraits.Tertiary | EntryTraits.Quaternary; }
+                    if (accessor.IsAbstract) { flags |= EntryTraits.Quinary; }
+                    else if (accessor.IsPrivate) { flags |= EntryTraits.Tertiary; }
+                    else if (accessor.IsFamily) { flags |= EntryTraits.Secondary; }
+                    else if (accessor.IsAssembly) { flags |= EntryTraits.Quindenary; }
+                    else if (accessor.IsFamilyAndAssembly) { flags |= EntryTraits.Tertiary | EntryTraits.Quaternary; }
                 }
                 else
                 {
@@ -67,7 +67,7 @@ namespace Metadata
                 System.Reflection.ParameterInfo[] pms = null;
                 // Index parameter lookup failures are swallowed; a non-indexed property yields an
                 // empty list, so nothing is added.
-                try { pms = IndexParameterReader.Invoke(a); }
+                try { pms = a.GetIndexParameters(); }
                 catch (System.Exception) { }
                 if (pms != null && pms.Length > 0)
                 {
@@ -85,10 +85,10 @@ namespace Metadata
         {
             if (a != null)
             {
-                fullName = SingletonHolder89.Apply(a.Source().FullName(), ".", a.Caption());
+                fullName = string.Concat(a.Source().FullName(), ".", a.Caption());
                 if (SingletonHolder42.Invoke(fullName, '+') >= 0)
                 {
-                    fullName = TextReplacer.Invoke(fullName, "+", ".");
+                    fullName = fullName.Replace("+", ".");
                 }
 
                 returnType = new TypeNameNode(a.ResolvedType());
@@ -145,11 +145,11 @@ namespace Metadata
         {
             if (a != null)
             {
-                StringWriter.Invoke(a, fullName);
-                UIntWriter.Invoke(a, (uint)flags);
+                a.Write(fullName);
+                a.Write((uint)flags);
 
                 int atCount = attributes.Count;
-                UIntWriter.Invoke(a, (uint)atCount);
+                a.Write((uint)atCount);
                 int i;
                 IBinaryWritable rf;
                 for (i = 0; i < atCount; i++)
@@ -164,7 +164,7 @@ namespace Metadata
                 else { new TypeNameNode().WriteTo(a); }
 
                 int pcCount = parameters.Count;
-                UIntWriter.Invoke(a, (uint)pcCount);
+                a.Write((uint)pcCount);
                 for (int x = 0; x < pcCount; x++)
                 {
                     // The cast assumes every parameter entry is ParameterMetadata; anything else
@@ -212,31 +212,31 @@ namespace Metadata
                 // name, so all constructors of a type share one full name and differ only by
                 // parameters.
                 if (a is System.Reflection.ConstructorInfo) { itemName = ConstructorName; }   // Constructors all use #ctor for their name
-                fullName = SingletonHolder89.Apply(SingletonHolder54.Invoke(MemberOwner.Invoke(a)), ".", itemName);
+                fullName = string.Concat(a.DeclaringType.FullName, ".", itemName);
                 if (SingletonHolder42.Invoke(fullName, '+') >= 0)
                 {
-                    fullName = TextReplacer.Invoke(fullName, "+", ".");
+                    fullName = fullName.Replace("+", ".");
                 }
 
                 // Flags
-                if (StaticMethodTest.Invoke(a)) { flags |= EntryTraits.Octary; }
-                if (VirtualMethodTest.Invoke(a)) { flags |= EntryTraits.Quaternary; }
+                if (a.IsStatic) { flags |= EntryTraits.Octary; }
+                if (a.IsVirtual) { flags |= EntryTraits.Quaternary; }
 
                 // The access tests form an else-if chain, so only the first match contributes
                 // bits.
-                if (AbstractMethodTest.Invoke(a)) { flags |= EntryTraits.Quinary; }
-                else if (PrivateMethodTest.Invoke(a)) { flags |= EntryTraits.Tertiary; }
-                else if (FamilyMethodTest.Invoke(a)) { flags |= EntryTraits.Secondary; }
-                else if (AssemblyMethodTest.Invoke(a)) { flags |= EntryTraits.Quindenary; }
-                else if (SingletonHolder09.Invoke(a)) { flags |= EntryTraits.Tertiary | EntryTraits.Quaternary; }
+                if (a.IsAbstract) { flags |= EntryTraits.Quinary; }
+                else if (a.IsPrivate) { flags |= EntryTraits.Tertiary; }
+                else if (a.IsFamily) { flags |= EntryTraits.Secondary; }
+                else if (a.IsAssembly) { flags |= EntryTraits.Quindenary; }
+                else if (a.IsFamilyAndAssembly) { flags |= EntryTraits.Tertiary | EntryTraits.Quaternary; }
 
-                if (DenaryMethodTest.Invoke(a)) { flags |= EntryTraits.Denary; }
-                if (SenaryMethodTest.Invoke(a)) { flags |= EntryTraits.Senary; }
+                if (a.IsSpecialName) { flags |= EntryTraits.Denary; }
+                if (a.IsAbstract) { flags |= EntryTraits.Senary; }
 
                 // fParams
                 System.Reflection.ParameterInfo[] likelyLameArgs = null;
                 // Parameter read failures are swallowed and leave the list empty.
-                try { likelyLameArgs = SingletonHolder66.Invoke(a); }
+                try { likelyLameArgs = a.GetParameters(); }
                 catch (System.Exception) { }
                 if (likelyLameArgs != null)
                 {
@@ -256,7 +256,7 @@ namespace Metadata
                 // and WriteTo writes an empty type node instead.
                 if (mi != null)
                 {
-                    try { returnType = new TypeNameNode(ReturnTypeReader.Invoke(mi)); }
+                    try { returnType = new TypeNameNode(mi.ReturnType); }
                     catch (System.Exception) { returnType = new TypeNameNode(); }  // Default normal data item
                 }
             }
@@ -300,7 +300,7 @@ namespace Metadata
                             // Attribute names are compared ignoring case against the extension
                             // attribute's full name; the first hit sets the flag and stops the
                             // scan.
-                            if (TextEquality.Invoke(VersionFormatter.Invoke(atts[index]), ExtensionAttributeName, System.StringComparison.OrdinalIgnoreCase))
+                            if (string.Equals(atts[index].ToString(), ExtensionAttributeName, System.StringComparison.OrdinalIgnoreCase))
                             {
                                 flags |= EntryTraits.Bit8388608;  // fMethd.IsExtensionMethod
                                 break;
@@ -339,7 +339,7 @@ namespace Metadata
                         for (int i = 0; i < gCount; i++)
                         {
                             // The add result is not used; only the collection side effect matters.
-                            int ww = SingletonHolder65.Invoke(genericTypeArguments, SingletonHolder89.Apply(targetAssyName, ".", types[i].Caption()));
+                            int ww = genericTypeArguments.Add(string.Concat(targetAssyName, ".", types[i].Caption()));
                         }
 
                         // Reset names for Generics
@@ -365,16 +365,16 @@ namespace Metadata
                 if (types != null && types.Length > 0)
                 {
                     int gCount = types.Length;
-                    itemName = SingletonHolder89.Apply(itemName, "`", IntFormatter.Apply(ref gCount));
+                    itemName = string.Concat(itemName, "`", IntFormatter.Apply(ref gCount));
                 }
             }
             // This check runs after the generic suffix, so a constructor name is always plain
             // "#ctor", with no suffix.
             if (a.IsConstructor()) { itemName = ConstructorName; }   // Constructors all use #ctor for their name
-            fullName = SingletonHolder89.Apply(a.Source().FullName(), ".", itemName);
+            fullName = string.Concat(a.Source().FullName(), ".", itemName);
             if (SingletonHolder42.Invoke(fullName, '+') >= 0)
             {
-                fullName = TextReplacer.Invoke(fullName, "+", ".");
+                fullName = fullName.Replace("+", ".");
             }
         }
 
@@ -386,11 +386,11 @@ namespace Metadata
         {
             if (a != null)
             {
-                StringWriter.Invoke(a, fullName);
-                UIntWriter.Invoke(a, (uint)flags);
+                a.Write(fullName);
+                a.Write((uint)flags);
 
                 int atCount = attributes.Count;
-                UIntWriter.Invoke(a, (uint)atCount);
+                a.Write((uint)atCount);
                 int i;
                 IBinaryWritable rf;
                 for (i = 0; i < atCount; i++)
@@ -399,11 +399,11 @@ namespace Metadata
                     rf.WriteTo(a);
                 }
 
-                int gCount = SingletonHolder17.Invoke(genericTypeArguments);
-                UIntWriter.Invoke(a, (uint)gCount);
+                int gCount = genericTypeArguments.Count;
+                a.Write((uint)gCount);
                 for (i = 0; i < gCount; i++)
                 {
-                    StringWriter.Invoke(a, SingletonHolder16.Invoke(genericTypeArguments, i));
+                    a.Write(SingletonHolder16.Invoke(genericTypeArguments, i));
                 }
 
                 // Here the return type is written through IBinaryWritable.WriteTo, while the
@@ -414,7 +414,7 @@ namespace Metadata
                 // The count is written from the full list, but non-ParameterMetadata entries are
                 // skipped below, so the count can exceed the items written if such entries ever
                 // get in.
-                UIntWriter.Invoke(a, (uint)parameters.Count);
+                a.Write((uint)parameters.Count);
                 for (int pcCount = parameters.Count, x = 0; x < pcCount; x++)
                 {
                     ParameterMetadata pc = parameters[x] as ParameterMetadata;

@@ -21,10 +21,10 @@ namespace Metadata
                 CustomAttribute attribute = source as CustomAttribute;
                 if (attribute != null)
                 {
-                    value = VersionFormatter.Invoke(attribute);
+                    value = attribute.ToString();
                     return;
                 }
-                value = VersionFormatter.Invoke(source);
+                value = source.ToString();
             }
         }
 

@@ -60,7 +60,7 @@ namespace Metadata
         {
             // Capture the position before reading, so Start..End spans exactly the bytes this
             // record consumed.
-            Start = UIntConverter.Invoke(stream);
+            Start = stream.Position;
             // Field order and widths must match the file layout exactly. Swapping a read or
             // changing a width shifts every later field.
             version = stream.ReadUInt16();
@@ -70,7 +70,7 @@ namespace Metadata
             size = stream.ReadUInt32();
             count = stream.ReadUInt16();
             reserved = stream.ReadUInt16();
-            End = UIntConverter.Invoke(stream);
+            End = stream.Position;
         }
 
         #region Properties
@@ -153,11 +153,11 @@ namespace Metadata
 
         public Container(BufferedByteStream stream)
         {
-            Start = UIntConverter.Invoke(stream);
+            Start = stream.Position;
             header = new FileHeader2(stream);
             // The data offset is the stream position just after the file header plus header.Count.
             // For example, position 20 and Count 8 give 28.
-            dataOffset = UIntConverter.Invoke(stream) + header.Count;
+            dataOffset = stream.Position + header.Count;
             properties = new PropertyRecord(stream);
             extended = new ExtendedHeader(stream);
             // The entry table is read only when Value21 equals 16. In any other case nothing more
@@ -172,7 +172,7 @@ namespace Metadata
                     entries[index] = new ContainerEntry(stream, (EntryKind)index);
                 }
             }
-            End = UIntConverter.Invoke(stream);
+            End = stream.Position;
         }
 
         #region Properties
@@ -255,7 +255,7 @@ namespace Metadata
 
         public ExtendedHeader(BufferedByteStream stream)
         {
-            Start = UIntConverter.Invoke(stream);
+            Start = stream.Position;
             value01 = stream.ReadUInt32();
             value02 = stream.ReadUInt32();
             value03 = stream.ReadUInt32();
@@ -277,7 +277,7 @@ namespace Metadata
             value19 = stream.ReadUInt32();
             value20 = stream.ReadUInt32();
             value21 = stream.ReadUInt32();
-            End = UIntConverter.Invoke(stream);
+            End = stream.Position;
         }
 
         #region Properties
@@ -477,20 +477,20 @@ namespace Metadata
         {
             // Start and End are hidden by the record's own properties below, so the base positions
             // must be set through base.
-            base.Start = UIntConverter.Invoke(stream);
+            base.Start = stream.Position;
             // Only two bytes are read here. The value is widened into a uint, so the upper 16 bits
             // of Flags are always zero.
             flags = stream.ReadUInt16();
             // Kind and Level are one byte each, read in this order.
-            kind = (byte)SingletonHolder01.Invoke(stream);
-            level = (byte)SingletonHolder01.Invoke(stream);
+            kind = (byte)stream.ReadByte();
+            level = (byte)stream.ReadByte();
             start = stream.ReadUInt32();
             middle = stream.ReadUInt32();
             end = stream.ReadUInt32();
             total = stream.ReadUInt32();
             span = stream.ReadUInt32();
             extra = stream.ReadUInt32();
-            base.End = UIntConverter.Invoke(stream);
+            base.End = stream.Position;
         }
 
         #region Properties
@@ -707,14 +707,14 @@ namespace Metadata
 
         public NamedHeader(BufferedByteStream stream)
         {
-            Start = UIntConverter.Invoke(stream);
+            Start = stream.Position;
             // The name field is always exactly 8 bytes, so shorter names are padded inside the
             // field.
             string rawName = StringDecoder.Invoke(new ASCIIEncoding(), stream.ReadBytes(8));
             // A new char[1] holds one '\0' character; that is the character passed on for
             // trimming.
             char[] trimChars = new char[1];
-            name = TextTrimmer.Invoke(rawName, trimChars);
+            name = rawName.Trim(trimChars);
             number1 = stream.ReadUInt32();
             number2 = stream.ReadUInt32();
             number3 = stream.ReadUInt32();
@@ -724,7 +724,7 @@ namespace Metadata
             short1 = stream.ReadUInt16();
             short2 = stream.ReadUInt16();
             number7 = stream.ReadUInt32();
-            End = UIntConverter.Invoke(stream);
+            End = stream.Position;
         }
 
         #region Properties
@@ -826,7 +826,7 @@ namespace Metadata
 
         public StringRecord(BufferedByteStream stream)
         {
-            Start = UIntConverter.Invoke(stream);
+            Start = stream.Position;
             first = stream.ReadUInt32();
             length = stream.ReadUInt32();
             // A name may take at most 64 bytes including its terminating zero byte.
@@ -841,7 +841,7 @@ namespace Metadata
                 {
                     throw new BadImageFormatException();
                 }
-                current = (byte)SingletonHolder01.Invoke(stream);
+                current = (byte)stream.ReadByte();
                 buffer[index++] = current;
             } while (current != 0);
             // Pads the name to a multiple of 4 bytes. "abc" plus its terminator is 4 bytes, so no
@@ -855,8 +855,8 @@ namespace Metadata
             string rawName = StringDecoder.Invoke(new UTF8Encoding(), buffer);
             // A single '\0' character, matching the unused zero bytes left in the buffer.
             char[] trimChars = new char[1];
-            name = TextTrimmer.Invoke(rawName, trimChars);
-            End = UIntConverter.Invoke(stream);
+            name = rawName.Trim(trimChars);
+            End = stream.Position;
         }
 
         #region Properties

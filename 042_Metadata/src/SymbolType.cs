@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 namespace Metadata {
     /// <summary>
     /// Describes an array, pointer or by-ref form of another type. Name and Caption add the suffix
@@ -22,9 +24,9 @@ namespace Metadata {
             // Index 0 of DescriptorChars is the OpenBracket slot named in SymbolTokens. A suffix
             // that starts with it is parsed as an array shape, and it must also end with
             // CloseBracket or the constructor throws.
-            if (SingletonHolder93.Invoke (suffixText, 0) == DescriptorChars[0]) {
+            if (suffixText[0] == DescriptorChars[0]) {
                 dimensions = new System.Collections.ArrayList ();
-                if (SingletonHolder93.Invoke (suffixText, StringLength.Invoke (suffixText) - 1) != DescriptorChars[1]) {
+                if (suffixText[suffixText.Length - 1] != DescriptorChars[1]) {
                     throw new System.ArgumentException ("Suufixes must be exactly array description!");
                 }
                 string text = suffixText;
@@ -35,15 +37,15 @@ namespace Metadata {
                 char[] brackets = new char[2];
                 brackets[0] = DescriptorChars[0];
                 brackets[1] = DescriptorChars[1];
-                string inner = TextTrimmer.Invoke (text, brackets);
+                string inner = text.Trim(brackets);
                 char[] separators = new char[1];
                 separators[0] = DescriptorChars[4];
-                parts = StringSplitter.Invoke (inner, separators);
+                parts = inner.Split(separators);
                 // Each separator-delimited part becomes one dimension, kept in suffix order. An
                 // empty part means that dimension has no size (Unbounded, lower 0, upper -1).
                 foreach (string part in parts) {
                     dimension = null;
-                    if (StringLength.Invoke (part) == 0) {
+                    if (part.Length == 0) {
                         dimension = new ArrayShapeFactory.ArrayDimension (ArrayShapeFactory.DimensionKind.Unbounded, 0, -1);
                     } else {
                         string partText = part;
@@ -52,35 +54,35 @@ namespace Metadata {
                         // Splitting on single dots keeps empty entries between two dots. Only the
                         // first and last entries are read, so "2..7" gives ["2", "", "7"], which
                         // is lower 2 and upper 7.
-                        bounds = StringSplitter.Invoke (partText, dots);
+                        bounds = partText.Split(dots);
                         lower = 0;
                         upper = -1;
                         // A single number is taken as the upper value with lower fixed at 0, so
                         // "5" gives lower 0 and upper 5. Text that NumberParser rejects is not
                         // caught here.
                         if (bounds.Length == 1) {
-                            upper = NumberParser.Call (bounds[0]);
+                            upper = int.Parse(bounds[0], CultureInfo.InvariantCulture);
                         } else {
-                            lower = NumberParser.Call (bounds[0]);
-                            upper = NumberParser.Call (bounds[bounds.Length - 1]);
+                            lower = int.Parse(bounds[0], CultureInfo.InvariantCulture);
+                            upper = int.Parse(bounds[bounds.Length - 1], CultureInfo.InvariantCulture);
                         }
                         dimension = new ArrayShapeFactory.ArrayDimension (ArrayShapeFactory.DimensionKind.Bounded, lower, upper);
                     }
-                    int index = ArrayListAdder.Invoke (dimensions, dimension);
+                    int index = dimensions.Add(dimension);
                 }
                 isArray = true;
                 // The dimensions collected in the ArrayList are turned into a typed ArrayDimension
                 // array in the same order, and that array replaces the default shape created with
                 // the field. A non-array instance keeps the default shape.
-                arrayShape = new ArrayShapeFactory ((ArrayShapeFactory.ArrayDimension[])(object)SingletonHolder35.Invoke (dimensions, TypeResolver.Call (typeof (ArrayShapeFactory.ArrayDimension).TypeHandle)));
+                arrayShape = new ArrayShapeFactory ((ArrayShapeFactory.ArrayDimension[])(object)dimensions.ToArray(Type.GetTypeFromHandle(typeof (ArrayShapeFactory.ArrayDimension).TypeHandle)));
             }
             // The first character is tested again against the ByRefMarker and PointerMarker slots.
             // Because an array suffix must start with OpenBracket, an array instance is never
             // flagged as by-ref or pointer as well.
-            if (SingletonHolder93.Invoke (suffixText, 0) == DescriptorChars[2]) {
+            if (suffixText[0] == DescriptorChars[2]) {
                 isByRef = true;
             }
-            if (SingletonHolder93.Invoke (suffixText, 0) == DescriptorChars[5]) {
+            if (suffixText[0] == DescriptorChars[5]) {
                 isPointer = true;
             }
             // Arrays report the attribute flags of the common array base type. Pointer and by-ref
@@ -345,12 +347,12 @@ namespace Metadata {
             // The ValueType and Enum types themselves are not value types, even though they sit in
             // that hierarchy.
             ITypeInfo self = this;
-            if (StringEquality.Call (self.FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.ValueType).TypeHandle))) || StringEquality.Call (self.FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Enum).TypeHandle)))) {
+            if (string.Equals(self.FullName (), Type.GetTypeFromHandle(typeof (System.ValueType).TypeHandle).FullName) || string.Equals(self.FullName (), Type.GetTypeFromHandle(typeof (System.Enum).TypeHandle).FullName)) {
                 return false;
             }
             // The IsSubclassOf(Type) overload in this class always returns false, so as shown this
             // method returns false for every instance.
-            return ((ITypeInfo)this).IsSubclassOf (TypeResolver.Call (typeof (System.ValueType).TypeHandle));
+            return ((ITypeInfo)this).IsSubclassOf (Type.GetTypeFromHandle(typeof (System.ValueType).TypeHandle));
         }
         [System.Runtime.CompilerServices.SpecialName()]
         public bool IsAbstract ()
@@ -367,10 +369,10 @@ namespace Metadata {
         {
             // Only an exact name match gives true. The subclass test that follows always returns
             // false in this class.
-            if (StringEquality.Call (FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Enum).TypeHandle)))) {
+            if (string.Equals(FullName (), Type.GetTypeFromHandle(typeof (System.Enum).TypeHandle).FullName)) {
                 return true;
             }
-            return ((ITypeInfo)this).IsSubclassOf (TypeResolver.Call (typeof (System.Enum).TypeHandle));
+            return ((ITypeInfo)this).IsSubclassOf (Type.GetTypeFromHandle(typeof (System.Enum).TypeHandle));
         }
         [System.Runtime.CompilerServices.SpecialName()]
         public bool IsImport ()
@@ -394,7 +396,7 @@ namespace Metadata {
             for (ITypeInfo current = GetUnderlyingType (); current != null; current = current.BaseType ()) {
                 // Types are matched by name only, so any type whose Name equals that of Enum or
                 // Delegate also ends the walk with true.
-                if (StringEquality.Call (current.FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Enum).TypeHandle))) || StringEquality.Call (current.FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Delegate).TypeHandle)))) {
+                if (string.Equals(current.FullName (), Type.GetTypeFromHandle(typeof (System.Enum).TypeHandle).FullName) || string.Equals(current.FullName (), Type.GetTypeFromHandle(typeof (System.Delegate).TypeHandle).FullName)) {
                     return true;
                 }
             }
@@ -436,7 +438,7 @@ namespace Metadata {
         {
             // A wrapped type named like System.Array with an empty suffix would count as an array
             // here even though isArray stays false.
-            if (StringEquality.Call (FullName (), SingletonHolder54.Invoke (TypeResolver.Call (typeof (System.Array).TypeHandle)))) {
+            if (string.Equals(FullName (), Type.GetTypeFromHandle(typeof (System.Array).TypeHandle).FullName)) {
                 return true;
             }
             return isArray;

@@ -1,3 +1,4 @@
+using System.Collections;
 namespace Metadata
 {
     internal sealed class MemberBinding : IParameterInfo
@@ -139,7 +140,7 @@ namespace Metadata
         {
             for (int i = 0; i < primitiveNames.Length; i++)
             {
-                if (StringEquality.Invoke(primitiveNames[i], type.FullName()))
+                if (string.Equals(primitiveNames[i], type.FullName()))
                 {
                     return true;
                 }
@@ -268,8 +269,8 @@ namespace Metadata
                 parts[2] = ", ";
                 parts[3] = Caption();
                 parts[4] = ", ";
-                parts[5] = IntToText.Invoke(ref callingConvention);
-                throw new MetadataException(StringConcat.Invoke(parts));
+                parts[5] = callingConvention.ToString();
+                throw new MetadataException(string.Concat(parts));
             }
             // The count read here is the number of index parameters, so zero means an ordinary
             // property and non-zero an indexer.
@@ -281,7 +282,7 @@ namespace Metadata
                 // A type whose caption is "`$+0" is treated as a generic parameter placeholder;
                 // its Level selects the matching argument of the declaring type. When the
                 // declaring type has no generic arguments the placeholder is kept as read.
-                if (StringEquality.Invoke(this.resolvedType.Caption(), "`$+0"))
+                if (string.Equals(this.resolvedType.Caption(), "`$+0"))
                 {
                     ITypeInfo[] genericArguments = Source().GetGenericArguments();
                     if (genericArguments.Length > 0)
@@ -290,7 +291,7 @@ namespace Metadata
                     }
                 }
             }
-            else if (StringEquality.Invoke(this.resolvedType.GetUnderlyingType().Caption(), "`$+0"))
+            else if (string.Equals(this.resolvedType.GetUnderlyingType().Caption(), "`$+0"))
             {
                 ITypeInfo[] genericArguments = Source().GetGenericArguments();
                 if (genericArguments.Length > 0)
@@ -326,13 +327,13 @@ namespace Metadata
             // Semantics entries are keyed by this member's Level; with no entry, accessorsLoaded
             // stays false and getter, setter and accessors stay null, so every later accessor
             // query repeats the lookup.
-            System.Collections.ArrayList entries = HashtableLookup.Invoke(semantics, Level()) as System.Collections.ArrayList;
+            System.Collections.ArrayList entries = semantics[Level()] as System.Collections.ArrayList;
             if (entries != null)
             {
-                System.Collections.ArrayList found = ArrayListFactory.Invoke();
-                for (int count = ListCounter.Invoke(entries), i = 0; i < count; i++)
+                System.Collections.ArrayList found = new ArrayList();
+                for (int count = entries.Count, i = 0; i < count; i++)
                 {
-                    SemanticEntry entry = (SemanticEntry)ListItemAccessor.Invoke(entries, i);
+                    SemanticEntry entry = (SemanticEntry)entries[i];
                     IArchiveGroup method = (IArchiveGroup)Source().GetMemberAt(entry.MethodIndex);
                     // If several entries share a kind, the last one wins for getter or setter, but
                     // every method, whatever its kind, is added to accessors.
@@ -344,10 +345,10 @@ namespace Metadata
                     {
                         this.getter = method;
                     }
-                    ArrayListAdder.Invoke(found, method);
+                    found.Add(method);
                 }
-                this.accessors = new IArchiveGroup[ListCounter.Invoke(found)];
-                ArrayCopier.Invoke(found, this.accessors, 0);
+                this.accessors = new IArchiveGroup[found.Count];
+                found.CopyTo(this.accessors, 0);
                 // The flag is set only after accessors is filled, so a throw part-way leaves the
                 // load to be retried on the next call.
                 this.accessorsLoaded = true;
