@@ -79,7 +79,7 @@ namespace CodeParsing
 
                         // A token of type 15 also ends the loop, and the check that follows then
                         // fails unless the next token is a closing brace.
-                        if (DefaultHolder07.Matches(ref type, 15))
+                        if (type == 15)
                         {
                             break;
                         }

@@ -226,7 +226,7 @@ namespace CodeParsing
 			string name = String.Empty;
 			int tokenType = Unit.NextToken.Type;
 
-			if (DefaultHolder07.Matches(ref tokenType, 1))
+			if (tokenType == 1)
 				name = (string)Unit.NextToken.Value;
 			else
 				name = Unit.NextToken.OriginalValue;

@@ -41,7 +41,7 @@ internal void ParseHeader()
 	int tokenType = this.Unit.NextToken.Type;
 	// Token class 1 yields its name from Value; any other token falls back to its original source
 	// text.
-	if(DefaultHolder07.Matches(ref tokenType,1))
+	if(tokenType == 1)
 	{
 		name = (string)this.Unit.NextToken.Value;
 	}
@@ -65,7 +65,7 @@ internal void ParseBody()
 		if(!this.Unit.NextToken.Equals(Token.KeywordCode41) || !this.Unit.LookUpToken(1).Equals(Token.KeywordCode73))
 		{
 			int tokenType = this.Unit.NextToken.Type;
-			if(!DefaultHolder07.Matches(ref tokenType,13))
+			if(!(tokenType == 13))
 			{
 				this.ParseClassMember();
 				continue;
@@ -128,7 +128,7 @@ private void ParseClassMember()
 		}
 	}
 	int tokenType = this.Unit.NextToken.Type;
-	if(DefaultHolder07.Matches(ref tokenType,2))
+	if(tokenType == 2)
 	{
 		int keyword = (int)this.Unit.NextToken.Value;
 		int selector = keyword;
@@ -244,7 +244,7 @@ private void ParseClassMember()
 	}
 	int nextTokenType = this.Unit.NextToken.Type;
 	// A plain identifier with no leading keyword is read as a field declaration.
-	if(DefaultHolder07.Matches(ref nextTokenType,1))
+	if(nextTokenType == 1)
 	{
 		if(hasNoAccessModifier)
 		{

@@ -27,22 +27,22 @@ namespace CodeParsing {
                     } catch (TalreLio.CodeObjectModel.Reflection.ParserException parserException) {
                         parser.SetErrorFlag();
                         string callStack;
-                        if (CallStackReader.GetInnerException(parserException) == null) {
-                            callStack = ResolverStub.GetCallStack(parserException);
+                        if (parserException.InnerException == null) {
+                            callStack = parserException.StackTrace;
                         }
                         else {
-                            callStack = ResolverStub.GetCallStack(CallStackReader.GetInnerException(parserException));
+                            callStack = parserException.InnerException.StackTrace;
                         }
                         parserException.InnerCallStack = callStack;
-                        TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(ServiceTypeHelper.FromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
-                        service.LogExceptionHandler(InstanceAndDefaultHolder01.AsException(parserException));
+                        TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                        service.LogExceptionHandler(parserException);
                     }
                     catch (System.Exception exception) {
                         parser.SetErrorFlag();
                         TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(SingletonHolder041.GetMessage(exception), (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
-                        wrapped.InnerCallStack = ResolverStub.GetCallStack(exception);
-                        TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(ServiceTypeHelper.FromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
-                        service.LogExceptionHandler(InstanceAndDefaultHolder01.AsException(wrapped));
+                        wrapped.InnerCallStack = exception.StackTrace;
+                        TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                        service.LogExceptionHandler(wrapped);
                     }
                 }
                 finally {
@@ -158,15 +158,15 @@ namespace CodeParsing {
                 catch (TalreLio.CodeObjectModel.Reflection.ParserException parserException) {
                     parser.SetErrorFlag();
                     string callStack;
-                    if (CallStackReader.GetInnerException(parserException) == null) {
-                        callStack = ResolverStub.GetCallStack(parserException);
+                    if (parserException.InnerException == null) {
+                        callStack = parserException.StackTrace;
                     }
                     else {
-                        callStack = ResolverStub.GetCallStack(CallStackReader.GetInnerException(parserException));
+                        callStack = parserException.InnerException.StackTrace;
                     }
                     parserException.InnerCallStack = callStack;
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(ServiceTypeHelper.FromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
-                    service.LogExceptionHandler(InstanceAndDefaultHolder01.AsException(parserException));
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                    service.LogExceptionHandler(parserException);
                 }
                 catch (System.Exception exception) {
                     // The error flag is set before the out-of-memory check, so the parser is
@@ -176,9 +176,9 @@ namespace CodeParsing {
                         throw;
                     }
                     TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(SingletonHolder041.GetMessage(exception), (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
-                    wrapped.InnerCallStack = ResolverStub.GetCallStack(exception);
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(ServiceTypeHelper.FromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
-                    service.LogExceptionHandler(InstanceAndDefaultHolder01.AsException(wrapped));
+                    wrapped.InnerCallStack = exception.StackTrace;
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                    service.LogExceptionHandler(wrapped);
                 }
             }
             finally {

@@ -32,7 +32,7 @@ namespace CodeParsing
             }
             if (attribute != null)
             {
-                if (SingletonHolder139.GetSize(attribute) > 0)
+                if (attribute.Count > 0)
                 {
                     this.attributeSections = attribute;
                     if (this.attributeSections != null)

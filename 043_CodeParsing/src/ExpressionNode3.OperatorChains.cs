@@ -211,7 +211,7 @@ namespace CodeParsing
                 int type = compilationUnit.LookUpToken(index).Type;
                 // A name followed directly by Operator11 opens a nested list. It is scanned
                 // recursively, so any failure inside it fails the whole list.
-                if (DefaultHolder07.Matches(ref type, 1) &&
+                if ((type == 1) &&
                     compilationUnit.LookUpToken(index + 1).Equals(Token2.Operator11))
                 {
                     index++;
@@ -227,8 +227,8 @@ namespace CodeParsing
                     // matches.
                     int nameType = compilationUnit.LookUpToken(index).Type;
                     int keywordType = compilationUnit.LookUpToken(index).Type;
-                    if (!DefaultHolder07.Matches(ref nameType, 1) &&
-                        !DefaultHolder07.Matches(ref keywordType, 2))
+                    if (!(nameType == 1) &&
+                        !(keywordType == 2))
                     {
                         return false;
                     }

@@ -220,7 +220,7 @@ namespace CodeParsing
                 InnerExpressions.Add(expression);
             }
 
-            else if (IsTokenType(token, 2) && KeyChain.Matches(token.Value, 25))
+            else if (IsTokenType(token, 2) && object.Equals(token.Value, 25))
             {
                 ExpressionNode3 expression = new ExpressionNode3(CompilationUnit, this);
                 expression.ParseUnaryPrefix();
@@ -387,7 +387,7 @@ namespace CodeParsing
         private static bool IsTokenType(IToken token, int kind)
         {
             int type = token.Type;
-            return DefaultHolder07.Matches(ref type, kind);
+            return type == kind;
         }
     }
 }

@@ -124,7 +124,7 @@ namespace CodeParsing
 									if (isTypeTest)
 									{
 										int tokenType = nameToken.Type;
-										if (DefaultHolder07.Matches(ref tokenType, 1))
+										if (tokenType == 1)
 										{
 											// Inside a query expression, query keywords such as
 											// "where" or "select" after the type are clauses, not

@@ -59,7 +59,7 @@ internal   void ParseParameter() {
     int firstTokenType=CompilationUnit.NextToken.Type;
     // Named-argument detection needs a two-token lookahead. It fires only when a group-1 token is
     // directly followed by the separator, so a lone identifier still parses as a value.
-    if (DefaultHolder07.Matches(ref firstTokenType, 1))
+    if (firstTokenType == 1)
     {
         if (CompilationUnit.LookUpToken(1).Equals(Token2.Punctuation8))
         {
@@ -103,7 +103,7 @@ internal   void ParseParameter() {
             int nextTokenType=CompilationUnit.NextToken.Type;
             // A type followed by a group-1 token is read as a declaration. A type followed by
             // anything else is treated as an ordinary expression after the rewind.
-            if (DefaultHolder07.Matches(ref nextTokenType, 1))
+            if (nextTokenType == 1)
             {
                 IStatement enclosingStatement=GetEnclosingStatement();
                 IRoutine routine=ParentMember as IRoutine;
@@ -372,7 +372,7 @@ internal   void ParseQualified() {
     int nextTokenType=CompilationUnit.NextToken.Type;
     // Type arguments are attempted only when a group-1 token is directly followed by the opener.
     // Otherwise the node holds just the identifier.
-    if (DefaultHolder07.Matches(ref nextTokenType, 1) && CompilationUnit.LookUpToken(1).Equals(Token2.Operator11))
+    if ((nextTokenType == 1) && CompilationUnit.LookUpToken(1).Equals(Token2.Operator11))
     {
         ParseIdentifier(null,IdentifierType.Undefined);
         int typeArgumentIndex=0;
@@ -431,7 +431,7 @@ internal   void ParseConditional() {
     {
         int nextTokenType=CompilationUnit.NextToken.Type;
         // A comma whose type is in group 15 ends the element loop before that comma is consumed.
-        if (DefaultHolder07.Matches(ref nextTokenType, 15)) break;
+        if (nextTokenType == 15) break;
 
         bool skippedComma=CompilationUnit.Step(Token2.Punctuation7 );
 

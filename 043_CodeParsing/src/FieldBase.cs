@@ -4,7 +4,6 @@ using System.Xml;
 using System.IO;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
-using TalreLio.CodeItRight.PaserHelpers;
 
 namespace CodeParsing
 {
@@ -157,35 +156,35 @@ namespace CodeParsing
 		#region IWriteAble implementation
 		public override void WriteReflectionInfo(System.Collections.Hashtable fileNameHashtable, HelpFileNamingMethod method, XmlWriter writer)
 		{
-			VS2005XmlHelper.WriteXmlAttribute(writer, "id", this.ReflectionName);
-			VS2005XmlHelper.WriteXmlStartElement(writer, "topicdata");
-			VS2005XmlHelper.WriteXmlAttribute(writer, "group", "api");
-			VS2005XmlHelper.WriteXmlEndElement(writer);
+			writer.WriteAttributeString("id", this.ReflectionName);
+			writer.WriteStartElement("topicdata");
+			writer.WriteAttributeString("group", "api");
+			writer.WriteEndElement();
 
-			VS2005XmlHelper.WriteXmlStartElement(writer,"apidata");
-			VS2005XmlHelper.WriteXmlAttribute(writer, "name", this.Name);
-			VS2005XmlHelper.WriteXmlAttribute(writer, "group", "member");
-			VS2005XmlHelper.WriteXmlAttribute(writer, "subgroup", "field");
-			VS2005XmlHelper.WriteXmlEndElement(writer);
+			writer.WriteStartElement("apidata");
+			writer.WriteAttributeString("name", this.Name);
+			writer.WriteAttributeString("group", "member");
+			writer.WriteAttributeString("subgroup", "field");
+			writer.WriteEndElement();
 
-			VS2005XmlHelper.WriteXmlStartElement(writer, "memberdata");
-			VS2005XmlHelper.WriteXmlAttribute(writer, "static", "true");
+			writer.WriteStartElement("memberdata");
+			writer.WriteAttributeString("static", "true");
 			// Visibility is the lowercased access-modifier name.
-			VS2005XmlHelper.WriteXmlAttribute(writer, "visibility", this.modifiers.ToString().ToLower());
-			VS2005XmlHelper.WriteXmlEndElement(writer);
+			writer.WriteAttributeString("visibility", this.modifiers.ToString().ToLower());
+			writer.WriteEndElement();
 
-			VS2005XmlHelper.WriteXmlStartElement(writer, "fielddata");
-			VS2005XmlHelper.WriteXmlAttribute(writer, "literal", "true");
-			VS2005XmlHelper.WriteXmlAttribute(writer, "initonly", this.IsReadonly.ToString());
-			VS2005XmlHelper.WriteXmlAttribute(writer, "serialized", this.GetIsSerialized());
-			VS2005XmlHelper.WriteXmlEndElement(writer);
+			writer.WriteStartElement("fielddata");
+			writer.WriteAttributeString("literal", "true");
+			writer.WriteAttributeString("initonly", this.IsReadonly.ToString());
+			writer.WriteAttributeString("serialized", this.GetIsSerialized());
+			writer.WriteEndElement();
 
 			// return type
 			if(null != this.ReturnType)
 			{
-				VS2005XmlHelper.WriteXmlStartElement(writer, "returns");
+				writer.WriteStartElement("returns");
 				this.ReturnType.WriteReflectionInfo(writer, this, this.parentType as ITypeParameters, true);
-				VS2005XmlHelper.WriteXmlEndElement(writer);
+				writer.WriteEndElement();
 			}
 
 			base.WriteReflectionInfo(fileNameHashtable, method, writer);
@@ -196,7 +195,7 @@ namespace CodeParsing
 			// Serialized is the inverse of having the NonSerialized attribute: "false" from the
 			// lookup gives "true", anything else gives "false".
 			string index = ReflectionMemberBase.HasNamedAttribute(this, "System.NonSerializedAttribute");
-			if(ComparisonHelpers.IsEqual(index, "false"))
+			if(string.Equals(index, "false"))
 			{
 				return "true";
 			}

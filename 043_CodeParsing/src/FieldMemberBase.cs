@@ -110,7 +110,7 @@ namespace CodeParsing
 					caseSensitive = ((TalreLio.CodeObjectModel.Reflection.IMember)field).ProjectFile.Project.CaseSensitive;
 				}
 				StringComparison stringComparison = caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-				num = QuotaBucket.Compare(FullyQualifiedNameStore, ((TalreLio.CodeObjectModel.Reflection.IClassContent)field).FullyQualifiedName, stringComparison);
+				num = string.Compare(FullyQualifiedNameStore, ((TalreLio.CodeObjectModel.Reflection.IClassContent)field).FullyQualifiedName, stringComparison);
 				if (num != 0)
 				{
 					return num;
@@ -137,7 +137,7 @@ namespace CodeParsing
 		/// </summary>
 		public override void Cleanup()
 		{
-			TalreLio.CodeObjectModel.Reflection.IParserService parserService = (TalreLio.CodeObjectModel.Reflection.IParserService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(ServiceTypeHelper.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IParserService).TypeHandle));
+			TalreLio.CodeObjectModel.Reflection.IParserService parserService = (TalreLio.CodeObjectModel.Reflection.IParserService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IParserService).TypeHandle));
 			if (parserService.Optimization == TalreLio.CodeObjectModel.Reflection.OptimizeFor.Speed)
 			{
 				return;
@@ -164,9 +164,9 @@ namespace CodeParsing
 			{
 				if (parentType != null)
 				{
-					return ReferenceIdBuilder.Concat("F:", DocReflectionUtility.EscapeReflectionTypeName(DefaultHolder17.Concat(((TalreLio.CodeObjectModel.Reflection.IClassContent)parentType).FullyQualifiedName, ".", Name)));
+					return string.Concat("F:", DocReflectionUtility.EscapeReflectionTypeName(string.Concat(((TalreLio.CodeObjectModel.Reflection.IClassContent)parentType).FullyQualifiedName, ".", Name)));
 				}
-				return ReferenceIdBuilder.Concat("F:", DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName));
+				return string.Concat("F:", DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName));
 			}
 		}
 
@@ -176,34 +176,34 @@ namespace CodeParsing
 		/// </summary>
 		public override void WriteInheritedReflectionInfo(HelpFileNamingMethod method, System.Xml.XmlWriter writer)
 		{
-			XmlReaderPool.WriteAttribute(writer, "api", ReflectionName);
-			UnitCell.WriteStart(writer, "topicdata");
-			XmlReaderPool.WriteAttribute(writer, "group", "api");
+			writer.WriteAttributeString("api", ReflectionName);
+			writer.WriteStartElement("topicdata");
+			writer.WriteAttributeString("group", "api");
 			SingletonHolder043.WriteEnd(writer);
-			UnitCell.WriteStart(writer, "apidata");
-			XmlReaderPool.WriteAttribute(writer, "name", Name);
-			XmlReaderPool.WriteAttribute(writer, "group", "member");
-			XmlReaderPool.WriteAttribute(writer, "subgroup", "field");
+			writer.WriteStartElement("apidata");
+			writer.WriteAttributeString("name", Name);
+			writer.WriteAttributeString("group", "member");
+			writer.WriteAttributeString("subgroup", "field");
 			SingletonHolder043.WriteEnd(writer);
-			UnitCell.WriteStart(writer, "memberdata");
+			writer.WriteStartElement("memberdata");
 			if (IsStatic)
 			{
-				XmlReaderPool.WriteAttribute(writer, "static", "true");
+				writer.WriteAttributeString("static", "true");
 			}
-			XmlReaderPool.WriteAttribute(writer, "visibility", ClassCore.GetAccessText(modifiers));
+			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(modifiers));
 			SingletonHolder043.WriteEnd(writer);
-			UnitCell.WriteStart(writer, "fielddata");
+			writer.WriteStartElement("fielddata");
 			// Always written as "false", even for const fields.
-			XmlReaderPool.WriteAttribute(writer, "literal", "false");
+			writer.WriteAttributeString("literal", "false");
 			System.Xml.XmlWriter xmlWriter2 = writer;
 			string name = "initonly";
 			bool flag = IsReadonly;
-			XmlReaderPool.WriteAttribute(xmlWriter2, name, DecoderRing.Format(ref flag));
-			XmlReaderPool.WriteAttribute(writer, "serialized", GetSerializedValue());
+			xmlWriter2.WriteAttributeString(name, DecoderRing.Format(ref flag));
+			writer.WriteAttributeString("serialized", GetSerializedValue());
 			SingletonHolder043.WriteEnd(writer);
 			if (ReturnType != null)
 			{
-				UnitCell.WriteStart(writer, "returns");
+				writer.WriteStartElement("returns");
 				ReturnType.WriteReflectionInfo(writer, this, parentType as TalreLio.CodeObjectModel.Reflection.ITypeParameters, true);
 				SingletonHolder043.WriteEnd(writer);
 			}
@@ -212,33 +212,33 @@ namespace CodeParsing
 
 		public override void WriteReflectionInfo(System.Collections.Hashtable fileNameHashtable, HelpFileNamingMethod method, System.Xml.XmlWriter writer)
 		{
-			XmlReaderPool.WriteAttribute(writer, "id", ReflectionName);
-			UnitCell.WriteStart(writer, "topicdata");
-			XmlReaderPool.WriteAttribute(writer, "group", "api");
+			writer.WriteAttributeString("id", ReflectionName);
+			writer.WriteStartElement("topicdata");
+			writer.WriteAttributeString("group", "api");
 			SingletonHolder043.WriteEnd(writer);
-			UnitCell.WriteStart(writer, "apidata");
-			XmlReaderPool.WriteAttribute(writer, "name", Name);
-			XmlReaderPool.WriteAttribute(writer, "group", "member");
-			XmlReaderPool.WriteAttribute(writer, "subgroup", "field");
+			writer.WriteStartElement("apidata");
+			writer.WriteAttributeString("name", Name);
+			writer.WriteAttributeString("group", "member");
+			writer.WriteAttributeString("subgroup", "field");
 			SingletonHolder043.WriteEnd(writer);
-			UnitCell.WriteStart(writer, "memberdata");
+			writer.WriteStartElement("memberdata");
 			if (IsStatic)
 			{
-				XmlReaderPool.WriteAttribute(writer, "static", "true");
+				writer.WriteAttributeString("static", "true");
 			}
-			XmlReaderPool.WriteAttribute(writer, "visibility", ClassCore.GetAccessText(modifiers));
+			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(modifiers));
 			SingletonHolder043.WriteEnd(writer);
-			UnitCell.WriteStart(writer, "fielddata");
-			XmlReaderPool.WriteAttribute(writer, "literal", "false");
+			writer.WriteStartElement("fielddata");
+			writer.WriteAttributeString("literal", "false");
 			System.Xml.XmlWriter xmlWriter2 = writer;
 			string name = "initonly";
 			bool flag = IsReadonly;
-			XmlReaderPool.WriteAttribute(xmlWriter2, name, DecoderRing.Format(ref flag));
-			XmlReaderPool.WriteAttribute(writer, "serialized", GetSerializedValue());
+			xmlWriter2.WriteAttributeString(name, DecoderRing.Format(ref flag));
+			writer.WriteAttributeString("serialized", GetSerializedValue());
 			SingletonHolder043.WriteEnd(writer);
 			if (ReturnType != null)
 			{
-				UnitCell.WriteStart(writer, "returns");
+				writer.WriteStartElement("returns");
 				ReturnType.WriteReflectionInfo(writer, this, parentType as TalreLio.CodeObjectModel.Reflection.ITypeParameters, true);
 				SingletonHolder043.WriteEnd(writer);
 			}

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 
 using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel.Reflection;
+using System.Collections;
 
 
 namespace CodeParsing
@@ -320,7 +321,7 @@ namespace CodeParsing
         {
             // A null other sorts after this one.
             if (other != null)
-                return InstanceHolder56.Compare(region, ((IScope)other).Region);
+                return Comparer.Default.Compare(region, ((IScope)other).Region);
             return -1;
         }
 

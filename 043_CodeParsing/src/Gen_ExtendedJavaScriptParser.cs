@@ -8,6 +8,7 @@ using EnvDTE;
 using EnvDTE80;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
+using System.Globalization;
 
 namespace CodeParsing
 {
@@ -37,7 +38,7 @@ namespace CodeParsing
 			
 			// When preprocessing leaves nothing, no script model is built and the file's previous
 			// script is kept as it was. Tags are still gathered.
-			if ((DefaultHolder16.IsEmpty(fileContent)))
+			if ((string.IsNullOrEmpty(fileContent)))
 			{
 				this.ParseTags(projectFile, languages);
 				return (null);
@@ -50,7 +51,7 @@ namespace CodeParsing
 			System.Collections.Generic.List<ScriptDirective> directives;
 			SymbolTable symbols;
 			
-			directives = NodeCluster.Create();
+			directives = new List<ScriptDirective>();
 			symbols = new SymbolTable();
 			
 			LinkedChain<Node, RootNode> nodes;
@@ -74,10 +75,10 @@ namespace CodeParsing
 			// With StringSplitOptions.None, empty entries stay in the array, so line indexes keep
 			// matching the source.
 			string[] separators = new string[3];
-			separators[0] = SingletonHolder133.GetValue();
+			separators[0] = Environment.NewLine;
 			separators[1] = "\r";
 			separators[2] = "\n";
-			lines = TextSplitter.Split(text, separators, System.StringSplitOptions.None);
+			lines = text.Split(separators, System.StringSplitOptions.None);
 			
 			context = new ParseContext(directives, lines, true);
 			script = new ProjectScript(projectFile);
@@ -103,7 +104,7 @@ namespace CodeParsing
 			{
 				if ((nodeEnumerator is object))
 				{
-					ExportPort.Dispose(nodeEnumerator);
+					nodeEnumerator.Dispose();
 				}
 			}
 			
@@ -135,7 +136,7 @@ namespace CodeParsing
 				{
 					error = SingletonHolder104.GetCurrent(ref errorEnumerator);
 					
-					TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(SingletonHolder002.Format(MessageEnvelope.Create(), "JS parser error: {0} at ({1},{2}); file: \"{3}\"", new object[] { InstanceAndDefaultHolder01.ToText(error.Message), error.Symbol.Line, error.Symbol.Column, projectFile.FullName }));
+					TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(string.Format(CultureInfo.InvariantCulture, "JS parser error: {0} at ({1},{2}); file: \"{3}\"", new object[] { error.Message.ToString(), error.Symbol.Line, error.Symbol.Column, projectFile.FullName }));
 				}
 
 			}
@@ -322,8 +323,8 @@ namespace CodeParsing
 		/// </summary>
 		public void Clear()
 		{
-			ShapeCatalog.Clear(this.Variables);
-			FieldSpec.Clear(this.Functions);
+			this.Variables.Clear();
+			this.Functions.Clear();
 			this.ScriptComments.Clear();
 		}
 		

@@ -52,7 +52,7 @@ namespace CodeParsing
             int identifierTokenType = Unit.NextToken.Type;
             // Token type 1 supplies the identifier through Value. Any other type uses the source
             // text in OriginalValue.
-            if (DefaultHolder07.Matches(ref identifierTokenType, 1))
+            if (identifierTokenType == 1)
             {
                 id = (string)Unit.NextToken.Value;
             }
@@ -87,7 +87,7 @@ namespace CodeParsing
             // Members are parsed until a token of type 13 or until a KeywordCode41 token is
             // directly followed by KeywordCode43; checking both tokens lets a KeywordCode41 that
             // is not followed by KeywordCode43 still be parsed as a member.
-            while (!DefaultHolder07.Matches(ref tokenType, 13) && (!Unit.NextToken.Equals(Token.KeywordCode41) || !Unit.LookUpToken(1).Equals(Token.KeywordCode43)))
+            while (!(tokenType == 13) && (!Unit.NextToken.Equals(Token.KeywordCode41) || !Unit.LookUpToken(1).Equals(Token.KeywordCode43)))
             {
                 ParseClassMemberDeclaration();
                 tokenType = Unit.NextToken.Type;
@@ -162,7 +162,7 @@ namespace CodeParsing
             bool found = Unit.Step(Token.KeywordCode64);
             string id = string.Empty;
             int identifierTokenType = Unit.NextToken.Type;
-            if (DefaultHolder07.Matches(ref identifierTokenType, 1))
+            if (identifierTokenType == 1)
             {
                 id = (string)Unit.NextToken.Value;
             }
@@ -194,7 +194,7 @@ namespace CodeParsing
             while (Unit.NextToken.Equals(Token.KeywordCode62))
             {
                 int inheritsTokenType = Unit.NextToken.Type;
-                if (DefaultHolder07.Matches(ref inheritsTokenType, 13))
+                if (inheritsTokenType == 13)
                     break;
                 ParseInheritance();
                 Unit.MatchStatementTerminator();
@@ -205,7 +205,7 @@ namespace CodeParsing
             int tokenType = Unit.NextToken.Type;
             // The loop ends at a token of type 13 or at KeywordCode41 directly followed by
             // KeywordCode64, so the closing pair is recognised only as a two-token sequence.
-            while (!DefaultHolder07.Matches(ref tokenType, 13) && (!Unit.NextToken.Equals(Token.KeywordCode41) || !Unit.LookUpToken(1).Equals(Token.KeywordCode64)))
+            while (!(tokenType == 13) && (!Unit.NextToken.Equals(Token.KeywordCode41) || !Unit.LookUpToken(1).Equals(Token.KeywordCode64)))
             {
                 ParseClassMemberDeclaration();
                 tokenType = Unit.NextToken.Type;
@@ -243,7 +243,7 @@ namespace CodeParsing
                     return;
             }
             int tokentype = Unit.NextToken.Type;
-            if (DefaultHolder07.Matches(ref tokentype, 2))
+            if (tokentype == 2)
             {
                 int id = (int)Unit.NextToken.Value;
 

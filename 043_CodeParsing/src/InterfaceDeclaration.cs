@@ -144,7 +144,7 @@ namespace CodeParsing
 			{
 				attributes = Unit.ParseAttributes(this);
 				if (attributes != null) {
-					if (SingletonHolder139.GetCount(attributes) > 0)
+					if (attributes.Count > 0)
 						this.Attributes.AddRange(attributes);
 				}
 			}	
@@ -160,7 +160,7 @@ namespace CodeParsing
 			int		type = Unit.NextToken.Type;
 			// An identifier token supplies its value as the name. Any other token falls back to
 			// its original source text.
-			if (DefaultHolder07.Matches(ref type, IdentifierTokenType))
+			if (type == IdentifierTokenType)
 				fullTypeName = (string) Unit.NextToken.Value;
 			else
 				fullTypeName = Unit.NextToken.OriginalValue;
@@ -197,7 +197,7 @@ namespace CodeParsing
 			while (!Unit.NextToken.Equals(Token2.Punctuation1))
 			{
 				int tokenType = Unit.NextToken.Type;
-				if (DefaultHolder07.Matches(ref tokenType, EndOfFileTokenType))
+				if (tokenType == EndOfFileTokenType)
 					break;
 				ParseInterfaceMemberDeclaration();
 			}
@@ -325,7 +325,7 @@ namespace CodeParsing
 				else if (Unit.NextToken.Equals(Token2.Punctuation2) || 
 					Unit.NextToken.Equals(Token2.Operator11))
 				{
-					MethodDeclaration interfaceMethod = new MethodDeclaration(Unit, attributesRegion, this, attributes, modifiers, ModifierRegion, returnType1, InstanceAndDefaultHolder01.ToText(returnTypeName), returnType2, returnType3, methodGenericConstraints);
+					MethodDeclaration interfaceMethod = new MethodDeclaration(Unit, attributesRegion, this, attributes, modifiers, ModifierRegion, returnType1, returnTypeName.ToString(), returnType2, returnType3, methodGenericConstraints);
 					this.Methods.Add(interfaceMethod);
 					innerMemberCollection.Add(interfaceMethod);
 					Unit.TypeMembersTable.Add(interfaceMethod);
@@ -343,7 +343,7 @@ namespace CodeParsing
 						modifiers, 
 						ModifierRegion, 
 						returnType1, 
-						InstanceAndDefaultHolder01.ToText(returnTypeName), 
+						returnTypeName.ToString(), 
 						returnType2, 
 						returnType3);
 					this.Properties.Add(interfaceProperty);
@@ -366,14 +366,14 @@ namespace CodeParsing
 			IdentifierCollection identifiers;
 			
 			int tokenType = Unit.NextToken.Type;
-			if (DefaultHolder07.Matches(ref tokenType, KeywordTokenType))
+			if (tokenType == KeywordTokenType)
 			{
 				// The only keywords accepted as a base are the object and void keywords. Any other
 				// keyword, such as int, is rejected.
 				if ((int) Unit.NextToken.Value != ObjectKeyword 
 				    && (int) Unit.NextToken.Value != VoidKeyword)
 					throw new ParserException("error: interface type expected", Unit);
-				name = InstanceAndDefaultHolder01.ToText(Unit.NextToken.Value);
+				name = Unit.NextToken.Value.ToString();
 				CurrentDeclaration.BaseTypes.Add(new ReturnTypeParser(name));
 				BaseTypeList.Add(new ReturnTypeParser(name));
 				identifiers = new IdentifierCollection();

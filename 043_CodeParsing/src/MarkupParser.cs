@@ -1142,7 +1142,7 @@ namespace CodeParsing
                             if (!compilationUnit.NextToken.Equals(Token2.Operator38))
                             {
                                 int __type = compilationUnit.NextToken.Type;
-                                if (DefaultHolder07.Matches(ref __type, 15))
+                                if (__type == 15)
                                     break;
                             }
                             else
@@ -1172,7 +1172,7 @@ namespace CodeParsing
                             if (!compilationUnit.NextToken.Equals(Token.SeparatorCode14))
                             {
                                 int __type = compilationUnit.NextToken.Type;
-                                if (DefaultHolder07.Matches(ref __type, 13))
+                                if (__type == 13)
                                     break;
                             }
                             else

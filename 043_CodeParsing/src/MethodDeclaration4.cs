@@ -2,7 +2,6 @@ namespace CodeParsing
 {
 	using System;
 	using TalreLio.CodeObjectModel.Reflection;
-	using TalreLio.CodeItRight.PaserHelpers;
 
 	internal sealed class MethodDeclaration4 : ParsedMemberBase
 	{
@@ -56,7 +55,7 @@ namespace CodeParsing
 			int tok = CompilationUnitStore.NextToken.Type;
 			// A modifier word followed by these two operators is read as a single parameter
 			// written without the surrounding punctuation.
-			if(ComparisonHelpers.IsClassModifierReservedWords(ref tok, 1))
+			if(tok == 1)
 			{
 				if(CompilationUnitStore.LookUpToken(1).Equals(Token2.Operator10))
 				{

@@ -85,7 +85,7 @@ namespace CodeParsing
             int tokenType = CompilationUnitStore.NextToken.Type;
             // Token type 12 marks a multi-line body; any other token means a single-statement
             // body.
-            if (DefaultHolder07.Matches(ref tokenType, 12))
+            if (tokenType == 12)
             {
                 CompilationUnitStore.Step(12);
                 block = new BlockParser3(this, CompilationUnitStore);
@@ -93,7 +93,7 @@ namespace CodeParsing
                 int nextType = CompilationUnitStore.NextToken.Type;
                 // Stop at token type 13 or at an End followed by the matching keyword. Checking
                 // only End would stop early at other End statements such as End If.
-                while (!DefaultHolder07.Matches(ref nextType, 13) && (!CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) || (!lookAhead.Equals(Token.KeywordCode116) && !lookAhead.Equals(Token.KeywordCode52))))
+                while (!(nextType == 13) && (!CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) || (!lookAhead.Equals(Token.KeywordCode116) && !lookAhead.Equals(Token.KeywordCode52))))
                 {
                     block.ParseStatements(RegionStore);
                     lookAhead = CompilationUnitStore.LookUpToken(1);

@@ -17,7 +17,7 @@ namespace CodeParsing
             ModifiersRegionStore = modifiersRegion;
             if ((object)(attributes) != null)
             {
-                if (SingletonHolder139.GetCount(attributes) > 0)
+                if (attributes.Count > 0)
                 {
                     this.attributeSections = attributes;
                     if ((object)(this.attributeSections) != null)
@@ -63,7 +63,7 @@ namespace CodeParsing
             int tokenType = CompilationUnitStore.NextToken.Type;
             // Statements are parsed until token type 13 or an End Sub pair. If type 13 ends the
             // loop, the following End Sub steps expect tokens that may not be there.
-            while (!DefaultHolder07.Matches(ref tokenType, 13) && (!CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) || !CompilationUnitStore.LookUpToken(1).Equals(Token.KeywordCode116)))
+            while (!(tokenType == 13) && (!CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) || !CompilationUnitStore.LookUpToken(1).Equals(Token.KeywordCode116)))
             {
                 block.ParseStatements(RegionStore);
                 tokenType = CompilationUnitStore.NextToken.Type;
@@ -84,13 +84,13 @@ namespace CodeParsing
         {
             BlockParser3 block;
             int tokenType = CompilationUnitStore.NextToken.Type;
-            if (DefaultHolder07.Matches(ref tokenType, 12))
+            if (tokenType == 12)
             {
                 CompilationUnitStore.Step(12);
             }
             block = new BlockParser3(this, CompilationUnitStore);
             int nextType = CompilationUnitStore.NextToken.Type;
-            while (!DefaultHolder07.Matches(ref nextType, 13) && (!CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) || !CompilationUnitStore.LookUpToken(1).Equals(Token.KeywordCode116)))
+            while (!(nextType == 13) && (!CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) || !CompilationUnitStore.LookUpToken(1).Equals(Token.KeywordCode116)))
             {
                 // A clone is passed so that parsing statements cannot change this constructor's
                 // own region.

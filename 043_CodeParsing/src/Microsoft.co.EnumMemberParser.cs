@@ -21,7 +21,7 @@ namespace CodeParsing
             this.modifiers = (MemberModifiers)(130);
             if ((object)(attributes) != null)
             {
-                if (SingletonHolder139.GetCount(attributes) > 0)
+                if (attributes.Count > 0)
                 {
                     this.attributeSections = attributes;
                     if ((object)(this.attributeSections) != null)

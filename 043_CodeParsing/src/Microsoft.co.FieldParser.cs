@@ -25,7 +25,7 @@ namespace CodeParsing
             }
             if ((object)(attributes) != null)
             {
-                if (SingletonHolder139.GetCount(attributes) > 0)
+                if (attributes.Count > 0)
                 {
                     this.attributeSections = attributes;
                     if ((object)(this.attributeSections) != null)

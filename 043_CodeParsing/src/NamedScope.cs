@@ -63,7 +63,7 @@ namespace CodeParsing
 		public NamedScope(string name, IRegion nameRegion, IRegion region)
 		{
 			// The name is stored as transformed by InstanceHolder66, not as passed in.
-			nameText = InstanceHolder66.Invoke(name);
+			nameText = name.Trim();
 			this.nameRegion = nameRegion;
 			innerRegion = region;
 		}

@@ -15,7 +15,7 @@ namespace CodeParsing
 			{
 				interfaceContentFlag = true;
 			}
-			if (attributes != null && SingletonHolder139.GetCount(attributes) > 0)
+			if (attributes != null && attributes.Count > 0)
 			{
 				attributeSections = attributes;
 				attributeSections?.SetParent(this);
@@ -64,7 +64,7 @@ namespace CodeParsing
 			{
 				CompilationUnitStore.Step(Token2.Punctuation7);
 				TalreLio.CodeObjectModel.Reflection.IRegion region = CompilationUnitStore.NextToken.Region;
-				string name = InstanceAndDefaultHolder01.ToText((object)CompilationUnitStore.NextToken.Value);
+				string name = ((object)CompilationUnitStore.NextToken.Value).ToString();
 				TalreLio.CodeObjectModel.Reflection.IdentifierCollection identifierCollection = new TalreLio.CodeObjectModel.Reflection.IdentifierCollection();
 				identifierCollection.Add(IdentifierFactory.CreateIdentifier(name, region, this, IdentifierType.Definition));
 				field = new ParsedField(CompilationUnitStore, region.Clone(), parentType, attributeSections, modifiers, ModifiersRegionStore, ReturnTypeStore, name, identifierCollection);

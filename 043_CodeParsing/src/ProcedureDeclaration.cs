@@ -1,5 +1,6 @@
 using System;
 using TalreLio.CodeObjectModel.Reflection;
+using System.Text;
 
 namespace CodeParsing
 {
@@ -41,7 +42,7 @@ namespace CodeParsing
             }
             if ((object)attributeSections != null)
             {
-                if (SingletonHolder139.GetCount(attributeSections) > 0)
+                if (attributeSections.Count > 0)
                 {
                     this.attributeSections = attributeSections;
                     if ((object)this.attributeSections != null)
@@ -103,7 +104,7 @@ namespace CodeParsing
                         // listed keywords. Checking only the one-token look-ahead keeps an inner
                         // "End If" style line inside the body, since its second keyword is not in
                         // this set.
-                        if (DefaultHolder07.Matches(ref tokenType, 13) || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) && (lookAhead.Equals(Token.KeywordCode116) || lookAhead.Equals(Token.KeywordCode52) || lookAhead.Equals(Token.KeywordCode137) || lookAhead.Equals(Token.KeywordCode21) || lookAhead.Equals(Token.KeywordCode115) || lookAhead.Equals(Token.KeywordCode64) || lookAhead.Equals(Token.KeywordCode73))))
+                        if ((tokenType == 13) || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) && (lookAhead.Equals(Token.KeywordCode116) || lookAhead.Equals(Token.KeywordCode52) || lookAhead.Equals(Token.KeywordCode137) || lookAhead.Equals(Token.KeywordCode21) || lookAhead.Equals(Token.KeywordCode115) || lookAhead.Equals(Token.KeywordCode64) || lookAhead.Equals(Token.KeywordCode73))))
                         {
                             break;
                         }
@@ -145,7 +146,7 @@ namespace CodeParsing
                 string charset = charsetToken.Value as string;
                 if (charset != null)
                 {
-                    if (InstanceHolder23.AreEqual(charset, "Ansi", StringComparison.OrdinalIgnoreCase) || InstanceHolder23.AreEqual(charset, "Auto", StringComparison.OrdinalIgnoreCase) || InstanceHolder23.AreEqual(charset, "Unicode", StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(charset, "Ansi", StringComparison.OrdinalIgnoreCase) || string.Equals(charset, "Auto", StringComparison.OrdinalIgnoreCase) || string.Equals(charset, "Unicode", StringComparison.OrdinalIgnoreCase))
                     {
                         CompilationUnitStore.Step();
                     }
@@ -272,7 +273,7 @@ namespace CodeParsing
                 if (32 != ((int)this.modifiers & 32) && !isDeclare)
                 {
                     tokenType = CompilationUnitStore.NextToken.Type;
-                    if (DefaultHolder07.Matches(ref tokenType, 12))
+                    if (tokenType == 12)
                     {
                         CompilationUnitStore.Step(12);
                     }
@@ -281,7 +282,7 @@ namespace CodeParsing
                     while (true)
                     {
                         tokenType = CompilationUnitStore.NextToken.Type;
-                        if (DefaultHolder07.Matches(ref tokenType, 13) || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) && (lookAhead.Equals(Token.KeywordCode116) || lookAhead.Equals(Token.KeywordCode52) || lookAhead.Equals(Token.KeywordCode137) || lookAhead.Equals(Token.KeywordCode21) || lookAhead.Equals(Token.KeywordCode115) || lookAhead.Equals(Token.KeywordCode64) || lookAhead.Equals(Token.KeywordCode73))))
+                        if ((tokenType == 13) || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41) && (lookAhead.Equals(Token.KeywordCode116) || lookAhead.Equals(Token.KeywordCode52) || lookAhead.Equals(Token.KeywordCode137) || lookAhead.Equals(Token.KeywordCode21) || lookAhead.Equals(Token.KeywordCode115) || lookAhead.Equals(Token.KeywordCode64) || lookAhead.Equals(Token.KeywordCode73))))
                         {
                             break;
                         }
@@ -329,19 +330,19 @@ namespace CodeParsing
         private IdentifierCollection ParseHandlesIdentifiers()
         {
             var identifiers = new IdentifierCollection();
-            var nameBuilder = CodecPair.CreateBuilder();
+            var nameBuilder = new StringBuilder();
             int tokenType = CompilationUnitStore.NextToken.Type;
             // Only an identifier token (type 1) seeds the name builder. The first identifier is
             // still created from whatever the builder holds, so with any other token its name is
             // built from an empty builder.
-            if (DefaultHolder07.Matches(ref tokenType, 1))
+            if (tokenType == 1)
             {
                 SingletonHolder012.Append(nameBuilder,
                     InstanceAndDefaultHolder01.ToText(CompilationUnitStore
                         .NextToken.Value));
             }
             identifiers.Add(IdentifierFactory.CreateIdentifier(
-                InstanceAndDefaultHolder01.ToText(nameBuilder),
+                nameBuilder.ToString(),
                 CompilationUnitStore.NextToken.Region, this, PlainIdentifierType));
             CompilationUnitStore.IdentifierOrKeyword();
 
@@ -351,8 +352,8 @@ namespace CodeParsing
                 CompilationUnitStore.Step(Token.SeparatorCode4);
                 // Each part is recorded as its own identifier with its own region, while the
                 // builder keeps a dotted path of all the parts.
-                PathCursor.Append(nameBuilder, '.');
-                string namePart = InstanceAndDefaultHolder01.ToText(CompilationUnitStore.NextToken.Value);
+                nameBuilder.Append('.');
+                string namePart = CompilationUnitStore.NextToken.Value.ToString();
                 SingletonHolder012.Append(nameBuilder, namePart);
                 identifiers.Add(IdentifierFactory.CreateIdentifier(namePart,
                     CompilationUnitStore.NextToken.Region, this, PlainIdentifierType));

@@ -29,7 +29,7 @@ namespace CodeParsing
             {
                 // An empty attribute collection is not stored, so the attribute field stays
                 // null and the parse code below creates it.
-                if (SingletonHolder139.GetCount(attributes) > 0)
+                if (attributes.Count > 0)
                 {
                     this.attributeSections = attributes;
 
@@ -237,7 +237,7 @@ namespace CodeParsing
         {
             int tokenType = CompilationUnitStore.NextToken.Type;
 
-            if (DefaultHolder07.Matches(ref tokenType, 12))
+            if (tokenType == 12)
             {
                 CompilationUnitStore.Step(12);
             }
@@ -388,7 +388,7 @@ namespace CodeParsing
                 while (true)
                 {
                     int tokenType = CompilationUnitStore.NextToken.Type;
-                    if (DefaultHolder07.Matches(ref tokenType, 13)
+                    if ((tokenType == 13)
                         || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41)
                             && CompilationUnitStore.LookUpToken(1).Equals(Token.KeywordCode53)))
                         break;
@@ -484,7 +484,7 @@ namespace CodeParsing
                 {
                     int tokenType = CompilationUnitStore.NextToken.Type;
                     // Stops at token type 13 or End Set.
-                    if (DefaultHolder07.Matches(ref tokenType, 13)
+                    if ((tokenType == 13)
                         || (CompilationUnitStore.NextToken.Equals(Token.KeywordCode41)
                             && CompilationUnitStore.LookUpToken(1).Equals(Token.KeywordCode106)))
                         break;

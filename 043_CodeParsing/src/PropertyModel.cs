@@ -1,3 +1,4 @@
+using System;
 namespace CodeParsing
 {
 	using System.IO;
@@ -19,17 +20,17 @@ namespace CodeParsing
 			{
 				if (property != null)
 				{
-					FullyQualifiedNameStore = DefaultHolder17.Run(TypeNameHelper.Invoke(InstanceHolder59.Invoke((PropertyInfo)property)), ".", SingletonHolder127.Invoke((PropertyInfo)property));
+					FullyQualifiedNameStore = string.Concat((((PropertyInfo)property).DeclaringType).FullName, ".", SingletonHolder127.Invoke((PropertyInfo)property));
 					// Nested type names carry '+', which is rewritten to '.' so the name reads as
 					// dotted source syntax.
 					if (CharIndexFinder.Invoke((string)FullyQualifiedNameStore, (char)'+') >= 0)
 					{
-						FullyQualifiedNameStore = InstanceHolder33.Invoke((string)FullyQualifiedNameStore, "+", ".");
+						FullyQualifiedNameStore = ((string)FullyQualifiedNameStore).Replace("+", ".");
 					}
 					parentType = declaringType;
-					IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(ServiceTypeHelper.Run(typeof(IProjectService).TypeHandle));
+					IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle));
 					ProjectFileStore = projectService.CreateProjectFile();
-					if (IconSet.Invoke((PropertyInfo)property))
+					if (((PropertyInfo)property).CanRead)
 					{
 						// A present getter or setter is marked by a placeholder region; a null
 						// region means the accessor is absent.
@@ -39,7 +40,7 @@ namespace CodeParsing
 					{
 						GetterRegionValue = null;
 					}
-					if (InstanceHolder34.Invoke((PropertyInfo)property))
+					if (((PropertyInfo)property).CanWrite)
 					{
 						SetterRegionValue = RegionFactory.CreateRegion(0, 0, 0, 0, -1, -1);
 					}
@@ -47,14 +48,14 @@ namespace CodeParsing
 					{
 						SetterRegionValue = null;
 					}
-					ReturnTypeStore = new TypeReference2(IndexTable.Invoke((PropertyInfo)property));
+					ReturnTypeStore = new TypeReference2(((PropertyInfo)property).PropertyType);
 					System.Reflection.MethodInfo accessor = null;
 					// Accessor lookup can throw when metadata references an unloadable type or
 					// access is denied; those failures are swallowed so the second lookup can be
 					// tried.
 					try
 					{
-						accessor = InstanceHolder19.Invoke((PropertyInfo)property, true);
+						accessor = ((PropertyInfo)property).GetGetMethod(true);
 					}
 					catch (System.TypeLoadException)
 					{
@@ -66,7 +67,7 @@ namespace CodeParsing
 					{
 						try
 						{
-							accessor = AccessorMethodHelper.Invoke((PropertyInfo)property, true);
+							accessor = ((PropertyInfo)property).GetSetMethod(true);
 						}
 						catch (System.TypeLoadException)
 						{
@@ -79,23 +80,23 @@ namespace CodeParsing
 					// narrowest and only the first match adds a modifier.
 					if (accessor != null)
 					{
-						if (MethodFlagHelper.Invoke(accessor))
+						if (accessor.IsStatic)
 						{
 							modifiers = modifiers | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Const;
 						}
-						if (VectorRing.Invoke(accessor))
+						if (accessor.IsPublic)
 						{
 							modifiers = modifiers | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Public;
 						}
 						else
 						{
-							if (TimerPulse.Invoke(accessor))
+							if (accessor.IsPrivate)
 							{
 								modifiers = modifiers | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Private;
 							}
 							else
 							{
-								if (SingletonHolder092.Invoke(accessor))
+								if (accessor.IsFamilyOrAssembly)
 								{
 									// Protected and internal are both set together for this case.
 									modifiers = modifiers | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Protected;
@@ -103,7 +104,7 @@ namespace CodeParsing
 								}
 								else
 								{
-									if (TicketQueue.Invoke(accessor))
+									if (accessor.IsAssembly)
 									{
 										modifiers = modifiers | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Internal;
 									}
@@ -117,11 +118,11 @@ namespace CodeParsing
 								}
 							}
 						}
-						if (SpanMeter.Invoke(accessor))
+						if (accessor.IsFinal)
 						{
 							modifiers = modifiers | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Sealed;
 						}
-						if (CrateStore.Invoke(accessor))
+						if (accessor.IsStatic)
 						{
 							modifiers = modifiers | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Static;
 						}
@@ -148,11 +149,11 @@ namespace CodeParsing
 		{
 			if (reader != null)
 			{
-				FullyQualifiedNameStore = NoteBook.Invoke((BinaryReader)reader);
+				FullyQualifiedNameStore = ((BinaryReader)reader).ReadString();
 				parentType = declaringType;
-				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(ServiceTypeHelper.Run(typeof(IProjectService).TypeHandle));
+				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle));
 				ProjectFileStore = projectService.CreateProjectFile();
-				uint flags = QuotaLimit.Invoke((BinaryReader)reader);
+				uint flags = ((BinaryReader)reader).ReadUInt32();
 				// 536870911 is 2^29 - 1, masking off the accessor flags so only modifier bits
 				// remain.
 				modifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)(flags & 536870911u);
@@ -168,7 +169,7 @@ namespace CodeParsing
 				}
 				// Fields must be read in the order written: name, flags, attribute count and
 				// attributes, then return type.
-				uint attributeCount = QuotaLimit.Invoke((BinaryReader)reader);
+				uint attributeCount = ((BinaryReader)reader).ReadUInt32();
 				for (uint i = 0U; i < attributeCount; i++)
 				{
 					Attributes.Add((IAttributeSection)new AttributeCollection2(reader));
@@ -191,8 +192,8 @@ namespace CodeParsing
 				// Packs modifiers with bit 29 for a getter and bit 30 for a setter; for example
 				// modifiers 5 with both accessors gives 5 + 536870912 + 1073741824. Attributes are
 				// not written here, so an attribute count of zero follows the flags.
-				InstanceHolder68.Invoke((BinaryWriter)writer, (uint)((uint)modifiers + (CanGet ? (1U << 29) : (0 * (1U << 29))) + (CanSet ? FLAG_HASSET : 0)));
-				InstanceHolder68.Invoke((BinaryWriter)writer, 0U);
+				((BinaryWriter)writer).Write((uint)((uint)modifiers + (CanGet ? (1U << 29) : (0 * (1U << 29))) + (CanSet ? FLAG_HASSET : 0)));
+				((BinaryWriter)writer).Write(0U);
 				if (ReturnTypeStore != null)
 				{
 					((TypeReference2)ReturnTypeStore).Serialize10(writer);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TalreLio.CodeObjectModel;
 using TalreLio.CodeObjectModel.Reflection;
+using System.Globalization;
 
 namespace CodeParsing
 {
@@ -65,7 +66,7 @@ namespace CodeParsing
             int nextType = this.CompilationUnit.NextToken.Type;
             // Punctuation4, or an identifier followed by Operator10, starts a bracketed list
             // instead of a plain block.
-            if (this.CompilationUnit.NextToken.Equals(Token2.Punctuation4) || (DefaultHolder07.Matches(ref nextType, 1) && this.CompilationUnit.LookUpToken(1).Equals(Token2.Operator10)))
+            if (this.CompilationUnit.NextToken.Equals(Token2.Punctuation4) || ((nextType == 1) && this.CompilationUnit.LookUpToken(1).Equals(Token2.Operator10)))
             {
                 ExpressionNode3 expre = new ExpressionNode3(this.CompilationUnit, this);
                 expre.ParseBracketedList();
@@ -93,18 +94,18 @@ namespace CodeParsing
             IIdentifier vars = null;
 
             int currentType = current.Type;
-            if (DefaultHolder07.Matches(ref currentType, 1))
+            if (currentType == 1)
             {
-                vars = IdentifierFactory.CreateIdentifier(InstanceAndDefaultHolder01.ToText(current.Value), current.Region, this, kind);
+                vars = IdentifierFactory.CreateIdentifier(current.Value.ToString(), current.Region, this, kind);
             }
             else
             {
                 int currentType2 = current.Type;
                 // Token type 2 (a keyword, whose value is its code) has its text transformed and
                 // joined before it is used as the identifier name.
-                if (DefaultHolder07.Matches(ref currentType2, 2))
+                if (currentType2 == 2)
                 {
-                    vars = IdentifierFactory.CreateIdentifier(LineTracker.Join(DefaultHolder06.Transform(current.ToString(), MessageEnvelope.Create())), current.Region, this, kind);
+                    vars = IdentifierFactory.CreateIdentifier(string.Intern(current.ToString().ToLower(CultureInfo.InvariantCulture)), current.Region, this, kind);
                 }
             }
 
@@ -194,13 +195,13 @@ namespace CodeParsing
             string currValue = origToken.OriginalValue;
 
             int origType = origToken.Type;
-            if (DefaultHolder07.Matches(ref origType, 1))
+            if (origType == 1)
             {
                 if (this.IsSameName(currValue, "from"))
                 {
                     int firstType = this.CompilationUnit.LookUpToken(1).Type;
                     int firstType2 = this.CompilationUnit.LookUpToken(1).Type;
-                    if (DefaultHolder07.Matches(ref firstType, 1) || (DefaultHolder07.Matches(ref firstType2, 2) && this.CompilationUnit.Analyzer.Keywords.IsType((int)this.CompilationUnit.LookUpToken(1).Value)))
+                    if ((firstType == 1) || ((firstType2 == 2) && this.CompilationUnit.Analyzer.Keywords.IsType((int)this.CompilationUnit.LookUpToken(1).Value)))
                     {
                         // An identifier or type keyword after "from" followed by Punctuation9,
                         // Operator10 or Punctuation7 is read as ordinary code, so this rejection
@@ -214,7 +215,7 @@ namespace CodeParsing
                     // Identifier followed directly by Keyword17 is the untyped range-variable
                     // form.
                     int identifierType = this.CompilationUnit.LookUpToken(1).Type;
-                    if (DefaultHolder07.Matches(ref identifierType, 1))
+                    if (identifierType == 1)
                     {
                         if (this.CompilationUnit.LookUpToken(2).Equals(Token2.Keyword17))
                         {
@@ -225,10 +226,10 @@ namespace CodeParsing
                     // Type keyword, identifier, then Keyword17 is the explicitly typed form with a
                     // predefined type.
                     int keywordType = this.CompilationUnit.LookUpToken(1).Type;
-                    if (DefaultHolder07.Matches(ref keywordType, 2) && this.CompilationUnit.Analyzer.Keywords.IsType((int)this.CompilationUnit.LookUpToken(1).Value))
+                    if ((keywordType == 2) && this.CompilationUnit.Analyzer.Keywords.IsType((int)this.CompilationUnit.LookUpToken(1).Value))
                     {
                         int secondType = this.CompilationUnit.LookUpToken(2).Type;
-                        if (DefaultHolder07.Matches(ref secondType, 1))
+                        if (secondType == 1)
                         {
                             if (this.CompilationUnit.LookUpToken(3).Equals(Token2.Keyword17))
                             {
@@ -240,12 +241,12 @@ namespace CodeParsing
                     // Identifier, Punctuation6, identifier is accepted without looking further, so
                     // a dotted name after "from" counts as a query start.
                     int dottedType = this.CompilationUnit.LookUpToken(1).Type;
-                    if (DefaultHolder07.Matches(ref dottedType, 1))
+                    if (dottedType == 1)
                     {
                         if (this.CompilationUnit.LookUpToken(2).Equals(Token2.Punctuation6))
                         {
                             int thirdType = this.CompilationUnit.LookUpToken(3).Type;
-                            if (DefaultHolder07.Matches(ref thirdType, 1))
+                            if (thirdType == 1)
                             {
                                 return true;
                             }
@@ -255,10 +256,10 @@ namespace CodeParsing
                     // Two identifiers then Keyword17 is the explicitly typed form with a user type
                     // name.
                     int typedType = this.CompilationUnit.LookUpToken(1).Type;
-                    if (DefaultHolder07.Matches(ref typedType, 1))
+                    if (typedType == 1)
                     {
                         int secondType2 = this.CompilationUnit.LookUpToken(2).Type;
-                        if (DefaultHolder07.Matches(ref secondType2, 1))
+                        if (secondType2 == 1)
                         {
                             if (this.CompilationUnit.LookUpToken(3).Equals(Token2.Keyword17))
                             {
@@ -270,7 +271,7 @@ namespace CodeParsing
                     // Any other identifier or predefined type falls back to the trial parse below
                     // instead of a fixed token pattern.
                     int lastType = this.CompilationUnit.LookUpToken(1).Type;
-                    if (DefaultHolder07.Matches(ref lastType, 1) || this.CompilationUnit.IsPredefinedType(this.CompilationUnit.LookUpToken(1)))
+                    if ((lastType == 1) || this.CompilationUnit.IsPredefinedType(this.CompilationUnit.LookUpToken(1)))
                     {
                         // Speculative parse: the cursor is rewound to the "from" token, the clause
                         // is tried as a variable declaration, and the finally block rewinds again,
@@ -313,23 +314,23 @@ namespace CodeParsing
             string tokenValue = current.OriginalValue;
 
             int fromType = current.Type;
-            if (DefaultHolder07.Matches(ref fromType, 1) && this.IsSameName(tokenValue, "from"))
+            if ((fromType == 1) && this.IsSameName(tokenValue, "from"))
             {
                 int firstType = this.CompilationUnit.LookUpToken(1).Type;
                 int firstType2 = this.CompilationUnit.LookUpToken(1).Type;
                 // After "from" or "join" any identifier or type-2 token counts; "let" additionally
                 // needs an identifier followed by Operator10.
-                if (DefaultHolder07.Matches(ref firstType, 1) || DefaultHolder07.Matches(ref firstType2, 2))
+                if ((firstType == 1) || (firstType2 == 2))
                 {
                     return true;
                 }
             }
 
             int letType = current.Type;
-            if (DefaultHolder07.Matches(ref letType, 1) && this.IsSameName(tokenValue, "let"))
+            if ((letType == 1) && this.IsSameName(tokenValue, "let"))
             {
                 int firstType = this.CompilationUnit.LookUpToken(1).Type;
-                if (DefaultHolder07.Matches(ref firstType, 1))
+                if (firstType == 1)
                 {
                     if (this.CompilationUnit.LookUpToken(2).Equals(Token2.Operator10))
                     {
@@ -339,24 +340,24 @@ namespace CodeParsing
             }
 
             int whereType = current.Type;
-            if (DefaultHolder07.Matches(ref whereType, 1) && this.IsSameName(tokenValue, "where"))
+            if ((whereType == 1) && this.IsSameName(tokenValue, "where"))
             {
                 return true;
             }
 
             int joinType = current.Type;
-            if (DefaultHolder07.Matches(ref joinType, 1) && this.IsSameName(tokenValue, "join"))
+            if ((joinType == 1) && this.IsSameName(tokenValue, "join"))
             {
                 int firstType = this.CompilationUnit.LookUpToken(1).Type;
                 int firstType2 = this.CompilationUnit.LookUpToken(1).Type;
-                if (DefaultHolder07.Matches(ref firstType, 1) || DefaultHolder07.Matches(ref firstType2, 2))
+                if ((firstType == 1) || (firstType2 == 2))
                 {
                     return true;
                 }
             }
 
             int orderType = current.Type;
-            if (DefaultHolder07.Matches(ref orderType, 1) && this.IsSameName(tokenValue, "orderby"))
+            if ((orderType == 1) && this.IsSameName(tokenValue, "orderby"))
             {
                 return true;
             }
@@ -387,7 +388,7 @@ namespace CodeParsing
             {
                 int nextType = this.CompilationUnit.NextToken.Type;
                 // Token type 15 ends the clause loop even when IsQueryClauseAhead matched.
-                if (DefaultHolder07.Matches(ref nextType, 15))
+                if (nextType == 15)
                 {
                     break;
                 }
@@ -406,11 +407,11 @@ namespace CodeParsing
             string tokenValue = current.OriginalValue;
             int selectType = current.Type;
             int groupType = current.Type;
-            if (DefaultHolder07.Matches(ref selectType, 1) && this.IsSameName(tokenValue, "select"))
+            if ((selectType == 1) && this.IsSameName(tokenValue, "select"))
             {
                 this.ParseSelectClause2();
             }
-            else if (DefaultHolder07.Matches(ref groupType, 1) && this.IsSameName(tokenValue, "group"))
+            else if ((groupType == 1) && this.IsSameName(tokenValue, "group"))
             {
                 this.ParseGroupClause();
             }
@@ -420,7 +421,7 @@ namespace CodeParsing
             current = this.CompilationUnit.NextToken;
             tokenValue = current.OriginalValue;
             int intoType = current.Type;
-            if (DefaultHolder07.Matches(ref intoType, 1) && this.IsSameName(tokenValue, "into"))
+            if ((intoType == 1) && this.IsSameName(tokenValue, "into"))
             {
                 this.ParseIntoClause();
             }
@@ -485,7 +486,7 @@ namespace CodeParsing
 
             IReturnType fromExpr = null;
             int nextType = this.CompilationUnit.NextToken.Type;
-            if (DefaultHolder07.Matches(ref nextType, 1))
+            if (nextType == 1)
             {
                 // With identifier then Keyword17 there is no explicit type, so an empty
                 // ReturnTypeParser is used and no type name is parsed.
@@ -525,7 +526,7 @@ namespace CodeParsing
 
             IReturnType fromExpr = null;
             int nextType = this.CompilationUnit.NextToken.Type;
-            if (DefaultHolder07.Matches(ref nextType, 1))
+            if (nextType == 1)
             {
                 if (this.CompilationUnit.LookUpToken(1).Equals(Token2.Keyword17))
                 {
@@ -578,7 +579,7 @@ namespace CodeParsing
                     current = this.CompilationUnit.NextToken;
                     tokenValue = current.OriginalValue;
                     int indB = current.Type;
-                    if (DefaultHolder07.Matches(ref indB, 1))
+                    if (indB == 1)
                     {
                         if (this.IsSameName(tokenValue, "into"))
                         {

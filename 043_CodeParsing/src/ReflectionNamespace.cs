@@ -4,6 +4,7 @@ using System.Xml;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.Core.Utils;
+using System.IO;
 
 namespace CodeParsing
 {
@@ -291,8 +292,7 @@ namespace CodeParsing
                 // name, the parser's global namespace and the configured global alias, which falls
                 // back to "global".
                 builder.Append("N:" +
-                    InstanceHolder33.Invoke(FullyQualifiedName, parserService.GlobalNamespace,
-                    propertyService.GetProperty("GlobalNamespaceAlias", "global")));
+                    FullyQualifiedName.Replace(parserService.GlobalNamespace, propertyService.GetProperty("GlobalNamespaceAlias", "global")));
                 return builder.ToString();
             }
         }
@@ -321,8 +321,7 @@ namespace CodeParsing
             var propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
             // Built from the same three inputs as ReflectionName, without the "N:" prefix.
             writer.WriteAttributeString("name",
-                InstanceHolder33.Invoke(FullyQualifiedName, parserService.GlobalNamespace,
-                propertyService.GetProperty("GlobalNamespaceAlias", "global")));
+                FullyQualifiedName.Replace(parserService.GlobalNamespace, propertyService.GetProperty("GlobalNamespaceAlias", "global")));
 
             writer.WriteAttributeString("group", "namespace");
             writer.WriteEndElement();
@@ -355,12 +354,11 @@ namespace CodeParsing
             // hashed reflection name.
             if (method == HelpFileNamingMethod.MemberName)
             {
-                if (SingletonHolder088.Invoke(SingletonHolder061.Invoke(SingletonHolder077.Invoke(),
-                    string.Format("TalreLio.GhostDoc`XX\\html\\{0}.htm", TalreLio.Core.Utils.ReflectionUtility.GetReflectionFileName(ReflectionName)))) >= 260)
+                if (Path.Combine(SingletonHolder077.Invoke(), string.Format("TalreLio.GhostDoc`XX\\html\\{0}.htm", TalreLio.Core.Utils.ReflectionUtility.GetReflectionFileName(ReflectionName))).Length >= 260)
                 {
-                    int hashedName = BrushStyle.Invoke(SingletonHolder011.Invoke(ReflectionName));
+                    int hashedName = Math.Abs(SingletonHolder011.Invoke(ReflectionName));
                     // The hash is passed by reference, so that call may change the local.
-                    writer.WriteAttributeString("name", SingletonHolder100.Invoke(ref hashedName));
+                    writer.WriteAttributeString("name", hashedName.ToString());
                 }
                 else
                 {
@@ -369,8 +367,8 @@ namespace CodeParsing
             }
             else
             {
-                int hashedName = BrushStyle.Invoke(SingletonHolder011.Invoke(ReflectionName));
-                writer.WriteAttributeString("name", SingletonHolder100.Invoke(ref hashedName));
+                int hashedName = Math.Abs(SingletonHolder011.Invoke(ReflectionName));
+                writer.WriteAttributeString("name", hashedName.ToString());
             }
             writer.WriteEndElement();
         }

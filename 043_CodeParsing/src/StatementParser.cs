@@ -91,7 +91,7 @@ namespace CodeParsing
                         // A category-12 token just before this point stops the loop. Without this
                         // check, the loop could go past the line it belongs to.
                         int ltPreviousType = this.compilationUnit.LookUpToken(-1).Type;
-                        if (DefaultHolder07.Matches(ref ltPreviousType, 12))
+                        if (ltPreviousType == 12)
                         {
                             break;
                         }
@@ -109,7 +109,7 @@ namespace CodeParsing
                     while (!this.compilationUnit.IsStatementTerminator())
                     {
                         int ltPreviousType = this.compilationUnit.LookUpToken(-1).Type;
-                        if (DefaultHolder07.Matches(ref ltPreviousType, 12))
+                        if (ltPreviousType == 12)
                         {
                             break;
                         }
@@ -426,14 +426,14 @@ namespace CodeParsing
             this.compilationUnit.Step(Token.KeywordCode50);
             bool ltIsDeclaration;
             int ltType = this.compilationUnit.NextToken.Type;
-            if (DefaultHolder07.Matches(ref ltType, 1) && this.compilationUnit.LookUpToken(1).Equals(Token.KeywordCode5))
+            if ((ltType == 1) && this.compilationUnit.LookUpToken(1).Equals(Token.KeywordCode5))
             {
                 ltIsDeclaration = true;
             }
             else
             {
                 int ltNextType = this.compilationUnit.NextToken.Type;
-                ltIsDeclaration = DefaultHolder07.Matches(ref ltNextType, 1) && this.compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode12) && this.compilationUnit.LookUpToken(2).Equals(Token.KeywordCode5);
+                ltIsDeclaration = (ltNextType == 1) && this.compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode12) && this.compilationUnit.LookUpToken(2).Equals(Token.KeywordCode5);
             }
             if (ltIsDeclaration)
             {
@@ -511,14 +511,14 @@ namespace CodeParsing
             this.compilationUnit.Step(Token.KeywordCode38);
             bool ltIsDeclaration;
             int ltType = this.compilationUnit.NextToken.Type;
-            if (DefaultHolder07.Matches(ref ltType, 1) && this.compilationUnit.LookUpToken(1).Equals(Token.KeywordCode5))
+            if ((ltType == 1) && this.compilationUnit.LookUpToken(1).Equals(Token.KeywordCode5))
             {
                 ltIsDeclaration = true;
             }
             else
             {
                 int ltNextType = this.compilationUnit.NextToken.Type;
-                ltIsDeclaration = DefaultHolder07.Matches(ref ltNextType, 1) && this.compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode12) && this.compilationUnit.LookUpToken(2).Equals(Token.KeywordCode5);
+                ltIsDeclaration = (ltNextType == 1) && this.compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode12) && this.compilationUnit.LookUpToken(2).Equals(Token.KeywordCode5);
             }
             if (ltIsDeclaration)
             {
@@ -574,7 +574,7 @@ namespace CodeParsing
         private bool IsBranchStatement(IToken atoken)
         {
             int ltType = this.compilationUnit.NextToken.Type;
-            if (!DefaultHolder07.Matches(ref ltType, 2))
+            if (!(ltType == 2))
             {
                 return false;
             }
@@ -602,7 +602,7 @@ namespace CodeParsing
         {
             object ltValue;
             int ltType = this.compilationUnit.NextToken.Type;
-            if (!DefaultHolder07.Matches(ref ltType, 2))
+            if (!(ltType == 2))
             {
                 throw new ParserException("error: branch statement expected", this.compilationUnit);
             }
@@ -632,7 +632,7 @@ namespace CodeParsing
             ltValue = this.compilationUnit.NextToken.Value;
             if (ltValue != null)
             {
-                if (KeyChain.Invoke(ltValue, 41) || KeyChain.Invoke(ltValue, 113))
+                if (object.Equals(ltValue, 41) || object.Equals(ltValue, 113))
                 {
                     this.compilationUnit.MatchStatementTerminator();
                 }
@@ -683,7 +683,7 @@ namespace CodeParsing
                 return;
             }
             int ltType = this.compilationUnit.NextToken.Type;
-            if (DefaultHolder07.Matches(ref ltType, 1))
+            if (ltType == 1)
             {
                 ExpressionNode2 ltExpression = new ExpressionNode2(this.compilationUnit, this);
                 ltExpression.ParseExpression();
@@ -699,7 +699,7 @@ namespace CodeParsing
             int ltType = this.compilationUnit.NextToken.Type;
             // A category-12 token after Throw means there is no operand, so a bare Throw has no
             // expression.
-            if (!DefaultHolder07.Matches(ref ltType, 12))
+            if (!(ltType == 12))
             {
                 ExpressionNode2 ltExpression = new ExpressionNode2(this.compilationUnit, this);
                 ltExpression.ParseExpression();
@@ -760,14 +760,14 @@ namespace CodeParsing
             // variable.
             IToken ltNext = this.compilationUnit.NextToken;
             int ltType = ltNext.Type;
-            if (DefaultHolder07.Matches(ref ltType, 1) && this.compilationUnit.LookUpToken(1).Equals(Token.KeywordCode5))
+            if ((ltType == 1) && this.compilationUnit.LookUpToken(1).Equals(Token.KeywordCode5))
             {
                 this.ParseLocalVariable();
             }
             else
             {
                 int ltNextType = ltNext.Type;
-                if (DefaultHolder07.Matches(ref ltNextType, 1))
+                if (ltNextType == 1)
                 {
                     ExpressionNode2 ltVariable = new ExpressionNode2(this.compilationUnit, this);
                     ltVariable.ParseExpression();
@@ -862,7 +862,7 @@ namespace CodeParsing
             int ltType = this.compilationUnit.NextToken.Type;
             // A GoTo target may be a label name or a line-number literal. It is consumed as a
             // token and not stored as an expression.
-            if (DefaultHolder07.Matches(ref ltType, 1) || this.compilationUnit.NextToken.IsLiteral())
+            if ((ltType == 1) || this.compilationUnit.NextToken.IsLiteral())
             {
                 this.compilationUnit.Step();
                 return;
@@ -954,7 +954,7 @@ namespace CodeParsing
             ExpressionNode2 ltExpression = new ExpressionNode2(this.compilationUnit, this);
             ltExpression.ParseExpression();
             this.Expressions.Add(ltExpression);
-            InstanceHolder39.Invoke(this.compilationUnit.WithExpressions, ltExpression);
+            this.compilationUnit.WithExpressions.Push(ltExpression);
             this.compilationUnit.CurrentToken.UpdateEndOfRegion(this.startRegion);
             this.compilationUnit.MatchStatementTerminator();
             BlockParser3 ltBlock = new BlockParser3(this.ownerMember, this.compilationUnit, this);
@@ -965,7 +965,7 @@ namespace CodeParsing
             }
             // It is popped only when the stack is non-empty, so an unbalanced stack does not fail
             // here.
-            if (CollectionCounter.Invoke(this.compilationUnit.WithExpressions) > 0)
+            if (this.compilationUnit.WithExpressions.Count > 0)
             {
                 SingletonHolder129.Invoke(this.compilationUnit.WithExpressions);
             }
@@ -1083,11 +1083,11 @@ namespace CodeParsing
             else
             {
                 int ltType = this.compilationUnit.NextToken.Type;
-                bool ltIsName = DefaultHolder07.Matches(ref ltType, 1);
+                bool ltIsName = ltType == 1;
                 if (!ltIsName)
                 {
                     int ltNextType = this.compilationUnit.NextToken.Type;
-                    ltIsName = DefaultHolder07.Matches(ref ltNextType, 2);
+                    ltIsName = ltNextType == 2;
                 }
                 if (ltIsName && (this.compilationUnit.LookUpToken(1).Equals(Token.KeywordCode5) || this.compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode5) || this.compilationUnit.LookUpToken(1).Equals(Token.OperatorCode7)))
                 {
@@ -1206,7 +1206,7 @@ namespace CodeParsing
             // An identifier or literal followed by SeparatorCode6 is consumed as a label. This is
             // tested before declarations and expressions, otherwise the name would be parsed as an
             // expression.
-            if ((DefaultHolder07.Matches(ref ltType, 1) || this.compilationUnit.NextToken.IsLiteral()) && this.compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode6))
+            if (((ltType == 1) || this.compilationUnit.NextToken.IsLiteral()) && this.compilationUnit.LookUpToken(1).Equals(Token.SeparatorCode6))
             {
                 this.compilationUnit.Step();
                 this.compilationUnit.Step(Token.SeparatorCode6);
@@ -1316,7 +1316,7 @@ namespace CodeParsing
                         ExpressionNode2 ltExpression = new ExpressionNode2(this.compilationUnit, this);
                         ltExpression.ParseExpression();
                         this.Expressions.Add(ltExpression);
-                        if (KeyChain.Invoke(ltExpression.ExpressionType, ExpressionType.Assignment))
+                        if (object.Equals(ltExpression.ExpressionType, ExpressionType.Assignment))
                         {
                             this.statementKind = StatementType.Assignment;
                         }
@@ -1348,7 +1348,7 @@ namespace CodeParsing
         {
             IToken ltNext2 = this.compilationUnit.LookUpToken(1);
             int ltType = this.compilationUnit.NextToken.Type;
-            if (!DefaultHolder07.Matches(ref ltType, 13))
+            if (!(ltType == 13))
             {
                 if (this.compilationUnit.NextToken.Equals(Token.KeywordCode41))
                 {

@@ -43,7 +43,7 @@ namespace CodeParsing
             int tokenType = Unit.NextToken.Type;
             // Identifier tokens give the name through Value; other tokens, such as keywords used
             // as names, give it through OriginalValue.
-            if (DefaultHolder07.Matches(ref tokenType, 1))
+            if (tokenType == 1)
                 fullName = Unit.NextToken.Value as string;
             else
                 fullName = Unit.NextToken.OriginalValue;
@@ -91,7 +91,7 @@ namespace CodeParsing
             // advances or fails.
             while (true) {
                 int token = Unit.NextToken.Type;
-                if (DefaultHolder07.Matches(ref token, 13))
+                if (token == 13)
                     break;
 
                 if (Unit.NextToken.Equals(Token.KeywordCode41) &&
@@ -140,7 +140,7 @@ namespace CodeParsing
             }
 
             int tokenType = Unit.NextToken.Type;
-            if (DefaultHolder07.Matches(ref tokenType, 2))
+            if (tokenType == 2)
             {
                 int keyword = (int)Unit.NextToken.Value;
                 switch (keyword)
@@ -311,7 +311,7 @@ namespace CodeParsing
             //field
             int identifierType = Unit.NextToken.Type;
             // A plain identifier with no keyword before it is parsed as a field.
-            if (DefaultHolder07.Matches(ref identifierType, 1))
+            if (identifierType == 1)
             {
                 FieldDeclaration2 field = new FieldDeclaration2(Unit, r, this, attributes, 
                                                                 modifiers, regio);

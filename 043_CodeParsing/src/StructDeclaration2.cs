@@ -216,7 +216,7 @@ namespace CodeParsing
 
             // The name is taken from Value for this token category and from OriginalValue for any
             // other.
-            if (DefaultHolder07.Matches(ref tempValue, 1)) typeId = (string) Unit.NextToken.Value;
+            if (tempValue == 1) typeId = (string) Unit.NextToken.Value;
             else
                 typeId = Unit.NextToken.OriginalValue;
 
@@ -278,7 +278,7 @@ namespace CodeParsing
             {
                 int tokenType = Unit.NextToken.Type;
 
-                if (DefaultHolder07.Matches(ref tokenType, 15)) break;
+                if (tokenType == 15) break;
 
                 ParseTypeMember();
             }

@@ -42,7 +42,7 @@ ITypeParameters{
   if(attributes!=null){
    // Attribute sections are only kept and reparented when the collection has entries; a null or
    // empty collection leaves the existing sections untouched.
-   if(SingletonHolder139.GetCount(attributes)>0){
+   if(attributes.Count>0){
     this.attributeSections=attributes;
     this.attributeSections.SetParent(this);
    }
@@ -54,30 +54,18 @@ ITypeParameters{
   XmlWriter writer,
   bool documentInheritedMembers
   ){
-   XmlReaderPool.WriteAttribute(writer,
-"id",
-ReflectionName
-   );
-   UnitCell.WriteStartElement(
-writer,"topicdata"
-   );
-   XmlReaderPool.WriteAttribute(writer,
-"group",
-"api"
-   );
+   writer.WriteAttributeString("id", ReflectionName);
+   writer.WriteStartElement("topicdata");
+   writer.WriteAttributeString("group", "api");
    // The all-members topic id is only written when the structure has at least one inner member, so
    // a null or empty member list leaves the attribute out.
    if(InnerMembers!=null){
     if(InnerMembers.Count>0){
-     XmlReaderPool.WriteAttribute(writer,"allMembersTopicId",
-      ReferenceIdBuilder.Concat("AllMembers.",ReflectionName)
-     );
+     writer.WriteAttributeString("allMembersTopicId", string.Concat("AllMembers.", ReflectionName));
     }
    }
    SingletonHolder043.WriteEndElement(writer);
-  UnitCell.WriteStartElement(
-writer,"apidata"
-  );
+  writer.WriteStartElement("apidata");
   // Generic names carry a backtick arity suffix; only the part before the first backtick is
   // written. For example, "Pair`2" is written as "Pair". A name with no backtick, or one starting
   // with a backtick (index 0 or below), is written whole.
@@ -97,32 +85,23 @@ Name,
   ):
   Name
   );
-  XmlReaderPool.WriteAttribute(writer,
-"group",
-"type"
-  );
-  XmlReaderPool.WriteAttribute(writer,
-"subgroup",
-"structure"
-  );
+  writer.WriteAttributeString("group", "type");
+  writer.WriteAttributeString("subgroup", "structure");
   SingletonHolder043.WriteEndElement(writer);
-  UnitCell.WriteStartElement(
-writer,"typedata"
-  );  
+  writer.WriteStartElement("typedata");  
   XmlReaderPool.WriteAttribute(writer,"visibility",
 ClassCore.GetAccessText(
 Modifiers
   ));
   // These typedata values are written as constants for every structure and are not read from the
   // declaration.
-  XmlReaderPool.WriteAttribute(writer,"sealed","true");
-  XmlReaderPool.WriteAttribute(writer,"serializable",
-ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
-  XmlReaderPool.WriteAttribute(writer,"layout","sequential");
-  XmlReaderPool.WriteAttribute(writer,"format","ansi");
+  writer.WriteAttributeString("sealed", "true");
+  writer.WriteAttributeString("serializable", ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
+  writer.WriteAttributeString("layout", "sequential");
+  writer.WriteAttributeString("format", "ansi");
   SingletonHolder043.WriteEndElement(writer);
   bool isDeclaration=this is StructDeclaration2;
-  IParserService parserService=(IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(ServiceTypeHelper.GetTypeFromHandle(typeof(IParserService).TypeHandle));
+  IParserService parserService=(IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
   // Base classes are refreshed before they are written, so the output reflects the parser's
   // current view rather than whatever was cached at construction.
   parserService.UpdateBaseClasses(this,isDeclaration);
@@ -138,9 +117,7 @@ writer,
   // structure gets no empty element.
   if(TypeParameters!=null){
    if(TypeParameters.Count>0){
-    UnitCell.WriteStartElement(
-writer,"templates"
-    );
+    writer.WriteStartElement("templates");
     TypeParameters.WriteReflectionInfo(
 method,
 writer,
@@ -164,13 +141,8 @@ documentInheritedMembers);
   MemberCollection members,
   MemberCollection inheritedMembers,
   bool documentInheritedMembers){
-  XmlReaderPool.WriteAttribute(writer,
-"id",
-ReferenceIdBuilder.Concat(prefix,ReflectionName)
-  );
-  UnitCell.WriteStartElement(
-writer,"topicdata"
-  );
+  writer.WriteAttributeString("id", string.Concat(prefix, ReflectionName));
+  writer.WriteStartElement("topicdata");
   XmlReaderPool.WriteAttribute(writer,
 "name",
   CharIndexFinder.IndexOf(
@@ -187,24 +159,13 @@ Name,
   ):
   Name
   );
-  XmlReaderPool.WriteAttribute(writer,
-"group",
-"list"
-  );
-  XmlReaderPool.WriteAttribute(writer,
-"subgroup",
-subgroup
-  );
+  writer.WriteAttributeString("group", "list");
+  writer.WriteAttributeString("subgroup", subgroup);
   // The list topic points back to the type topic through the same reflection name that the type
   // topic uses as its id.
-  XmlReaderPool.WriteAttribute(writer,
-"typeTopicId",
-ReflectionName
-  );
+  writer.WriteAttributeString("typeTopicId", ReflectionName);
   SingletonHolder043.WriteEndElement(writer);
-  UnitCell.WriteStartElement(
-writer,"apidata"
-  );
+  writer.WriteStartElement("apidata");
   XmlReaderPool.WriteAttribute(writer,
 "name",
   CharIndexFinder.IndexOf(
@@ -221,33 +182,22 @@ Name,
   ):
   Name
   );
-  XmlReaderPool.WriteAttribute(writer,
-"group",
-"type"
-  );
-  XmlReaderPool.WriteAttribute(writer,
-"subgroup",
-"structure"
-  );
+  writer.WriteAttributeString("group", "type");
+  writer.WriteAttributeString("subgroup", "structure");
   SingletonHolder043.WriteEndElement(writer);
-  UnitCell.WriteStartElement(
-writer,"typedata"
-  );  
+  writer.WriteStartElement("typedata");  
   XmlReaderPool.WriteAttribute(writer,"visibility",
 ClassCore.GetAccessText(
 Modifiers
   ));
-  XmlReaderPool.WriteAttribute(writer,"sealed","true");
-  XmlReaderPool.WriteAttribute(writer,"serializable",
-ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
-  XmlReaderPool.WriteAttribute(writer,"layout","sequential");
-  XmlReaderPool.WriteAttribute(writer,"format","ansi");
+  writer.WriteAttributeString("sealed", "true");
+  writer.WriteAttributeString("serializable", ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
+  writer.WriteAttributeString("layout", "sequential");
+  writer.WriteAttributeString("format", "ansi");
   SingletonHolder043.WriteEndElement(writer);
   if(TypeParameters!=null){
    if(TypeParameters.Count>0){
-    UnitCell.WriteStartElement(
-writer,"templates"
-    );
+    writer.WriteStartElement("templates");
     TypeParameters.WriteReflectionInfo(
 method,
 writer,

@@ -50,38 +50,38 @@ namespace CodeParsing
 		/// </summary>
 		public override void WriteReflectionInfo(HelpFileNamingMethod method, XmlWriter writer, Boolean documentInheritedMembers)
 		{
-			XmlReaderPool.Invoke(writer, "id", ReflectionName);
-			UnitCell.Invoke(writer, "topicdata");
-			XmlReaderPool.Invoke(writer, "group", "api");
+			writer.WriteAttributeString("id", ReflectionName);
+			writer.WriteStartElement("topicdata");
+			writer.WriteAttributeString("group", "api");
 			// The all-members topic id is written only when the type has inner members.
 			if ( InnerMembers != null)
 			{
 				if (InnerMembers.Count > 0)
 				{
 				
-					XmlReaderPool.Invoke(writer, "allMembersTopicId", ReferenceIdBuilder.Call("AllMembers.", ReflectionName));
+					writer.WriteAttributeString("allMembersTopicId", string.Concat("AllMembers.", ReflectionName));
 				}
 			}
 			SingletonHolder043.Invoke(writer);
 			
-			UnitCell.Invoke(writer, "apidata");
+			writer.WriteStartElement("apidata");
 			// A generic arity suffix is cut at the backtick, e.g. List`1 becomes List; a name
 			// starting with a backtick is kept whole.
-			XmlReaderPool.Invoke(writer, "name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
-			XmlReaderPool.Invoke(writer, "group", "type");
-			XmlReaderPool.Invoke(writer, "subgroup", "class");
+			writer.WriteAttributeString("name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
+			writer.WriteAttributeString("group", "type");
+			writer.WriteAttributeString("subgroup", "class");
 				
 			SingletonHolder043.Invoke(writer);
 
-			UnitCell.Invoke(writer, "typedata");
-			XmlReaderPool.Invoke(writer, "visibility", ClassCore.GetAccessText(Modifiers));
-			XmlReaderPool.Invoke(writer, "serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
+			writer.WriteStartElement("typedata");
+			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(Modifiers));
+			writer.WriteAttributeString("serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
 			// Abstract and sealed are always written as true for this type kind, regardless of
 			// Modifiers.
-			XmlReaderPool.Invoke(writer, "abstract", "true");
-			XmlReaderPool.Invoke(writer, "sealed", "true");
-			XmlReaderPool.Invoke(writer, "layout", "auto");
-			XmlReaderPool.Invoke(writer, "format", "ansi");
+			writer.WriteAttributeString("abstract", "true");
+			writer.WriteAttributeString("sealed", "true");
+			writer.WriteAttributeString("layout", "auto");
+			writer.WriteAttributeString("format", "ansi");
 			
 			SingletonHolder043.Invoke(writer);
 			base.WriteReflectionInfo(method, writer, documentInheritedMembers);	
@@ -94,28 +94,28 @@ namespace CodeParsing
 		/// </summary>
 		public override void WriteMembersReflectionInfo(HelpFileNamingMethod method, XmlWriter writer, string prefix, string subgroup, MemberCollection members, MemberCollection inheritedMembers, Boolean documentInheritedMembers)
 		{
-			XmlReaderPool.Invoke(writer, "id", ReferenceIdBuilder.Call(prefix, ReflectionName));
-			UnitCell.Invoke(writer, "topicdata");
-			XmlReaderPool.Invoke(writer, "name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
-			XmlReaderPool.Invoke(writer, "group", "list");
-			XmlReaderPool.Invoke(writer, "subgroup", subgroup);
-			XmlReaderPool.Invoke(writer, "typeTopicId", ReflectionName);
+			writer.WriteAttributeString("id", string.Concat(prefix, ReflectionName));
+			writer.WriteStartElement("topicdata");
+			writer.WriteAttributeString("name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
+			writer.WriteAttributeString("group", "list");
+			writer.WriteAttributeString("subgroup", subgroup);
+			writer.WriteAttributeString("typeTopicId", ReflectionName);
 			SingletonHolder043.Invoke(writer);
 			
 			
-			UnitCell.Invoke(writer, "apidata");
-			XmlReaderPool.Invoke(writer, "name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
-			XmlReaderPool.Invoke(writer, "group", "type");
-			XmlReaderPool.Invoke(writer, "subgroup", "class");
+			writer.WriteStartElement("apidata");
+			writer.WriteAttributeString("name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
+			writer.WriteAttributeString("group", "type");
+			writer.WriteAttributeString("subgroup", "class");
 			SingletonHolder043.Invoke(writer);
 			
-			UnitCell.Invoke(writer, "typedata");
-			XmlReaderPool.Invoke(writer, "visibility", ClassCore.GetAccessText(Modifiers));
-			XmlReaderPool.Invoke(writer, "serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
-			XmlReaderPool.Invoke(writer, "abstract", "true");
-			XmlReaderPool.Invoke(writer, "sealed", "true");
-			XmlReaderPool.Invoke(writer, "layout", "auto");
-			XmlReaderPool.Invoke(writer, "format", "ansi");
+			writer.WriteStartElement("typedata");
+			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(Modifiers));
+			writer.WriteAttributeString("serializable", ReflectionMemberBase.HasNamedAttribute(this, "System.SerializableAttribute"));
+			writer.WriteAttributeString("abstract", "true");
+			writer.WriteAttributeString("sealed", "true");
+			writer.WriteAttributeString("layout", "auto");
+			writer.WriteAttributeString("format", "ansi");
 			SingletonHolder043.Invoke(writer);
 			base.WriteMembersReflectionInfo(method, writer, prefix, subgroup, members, inheritedMembers, documentInheritedMembers);
 		}

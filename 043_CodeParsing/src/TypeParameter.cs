@@ -20,7 +20,7 @@ namespace CodeParsing
 			typeParameters = owner;
 			if (reader != null)
 			{
-				qualifiedName = NoteBook.Invoke((BinaryReader)reader);
+				qualifiedName = ((BinaryReader)reader).ReadString();
 			}
 		}
 

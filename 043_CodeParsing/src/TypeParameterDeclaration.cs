@@ -63,7 +63,7 @@ namespace CodeParsing
                 else
                 {
                   int tkType = compilationUnit.LookUpToken(2).Type;
-                  if (DefaultHolder07.Matches(ref tkType, 12))
+                  if (tkType == 12)
                   {
                     if (compilationUnit.LookUpToken(3).Equals(Token.SeparatorCode3))
                     {
@@ -83,7 +83,7 @@ namespace CodeParsing
       // this is more robust if invalid characters are in the generic type keyword
       string typeIdentifierName = string.Empty;
       int nextTokenType = compilationUnit.NextToken.Type;
-      if (DefaultHolder07.Matches(ref nextTokenType, 1))
+      if (nextTokenType == 1)
       {
         // Identifiers keep their value; for any other token the source text is used so an unusual
         // token still yields a name.

@@ -77,7 +77,7 @@ namespace CodeParsing
       // Token category 2 is taken as a keyword; a built-in type keyword is mapped to its C# type
       // name and resolved in one step.
       int currentTokenFirstLetter = compilationUnit.NextToken.Type;
-      if (DefaultHolder07.Matches(ref currentTokenFirstLetter, 2)) 
+      if (currentTokenFirstLetter == 2) 
       {
         if (compilationUnit.Analyzer.Keywords.IsType((int)compilationUnit.NextToken.Value))
         {
@@ -96,7 +96,7 @@ namespace CodeParsing
       else
       {
         int nextTokenType = compilationUnit.NextToken.Type;
-        if (DefaultHolder07.Matches(ref nextTokenType, 1)) 
+        if (nextTokenType == 1) 
         {
           HandleIdentifier(compilationUnit, Identifiers, parseGenericArguments);
         }
@@ -282,7 +282,7 @@ namespace CodeParsing
       string identifier = string.Empty;
 
       int nextTokenType = compilationUnit.NextToken.Type;
-      if (DefaultHolder07.Matches(ref nextTokenType, 2))
+      if (nextTokenType == 2)
       {
         identifier = KeywordNames.GetKeywordText((int)compilationUnit.NextToken.Value);
       }

@@ -1,3 +1,4 @@
+using System;
 namespace CodeParsing
 {
 	using System.IO;
@@ -21,41 +22,41 @@ namespace CodeParsing
 		{
 			if (type != null)
 			{
-				if (InstanceHolder04.Invoke(type))
+				if (type.IsGenericParameter)
 				{
 					// generics support
-					int position = InstanceHolder05.Invoke(type);
+					int position = type.GenericParameterPosition;
 					// Generic parameters are named by a backtick followed by their position.
-					FullNameText = ReferenceIdBuilder.Run("`", SingletonHolder100.Run(ref position));
+					FullNameText = string.Concat("`", position.ToString());
 				}
 				else
 				{
 					// A type built on a generic parameter (T[], IEnumerable<T>) has no full name; its name stands in.
-					FullNameText = TypeNameHelper.Invoke(type) ?? type.Name;
+					FullNameText = type.FullName ?? type.Name;
 					// Trailing array, rank and pointer suffixes are stripped one character at a
 					// time; for example "Int32[,]*" becomes "Int32".
 					while (
-						SingletonHolder069.Invoke(FullNameText, "[", System.StringComparison.Ordinal) ||
-						(SingletonHolder069.Invoke(FullNameText, "]", System.StringComparison.Ordinal) ||
-						(SingletonHolder069.Invoke(FullNameText, ",", System.StringComparison.Ordinal) ||
-						SingletonHolder069.Invoke(FullNameText, "*", System.StringComparison.Ordinal)))
+						FullNameText.EndsWith("[", System.StringComparison.Ordinal) ||
+						(FullNameText.EndsWith("]", System.StringComparison.Ordinal) ||
+						(FullNameText.EndsWith(",", System.StringComparison.Ordinal) ||
+						FullNameText.EndsWith("*", System.StringComparison.Ordinal)))
 					)
 					{
-						FullNameText = StringRangeHelper.Invoke(FullNameText, 0, SingletonHolder088.Invoke(FullNameText) - 1);
+						FullNameText = FullNameText.Substring(0, FullNameText.Length - 1);
 					}
 				}
 
 				// A by-ref suffix is removed once, after the array and pointer suffixes.
-				if (SingletonHolder069.Invoke(FullNameText, "&", System.StringComparison.Ordinal))
+				if (FullNameText.EndsWith("&", System.StringComparison.Ordinal))
 				{
-					FullNameText = StringRangeHelper.Invoke(FullNameText, 0, SingletonHolder088.Invoke(FullNameText) - 1);
+					FullNameText = FullNameText.Substring(0, FullNameText.Length - 1);
 				}
 
 				CountPointerLevel(type);
 				CollectArrayRanks(type);
-				if (WeightTable.Invoke(dimensions) > 0)
+				if (dimensions.Count > 0)
 				{
-					ArrayDimensions = (int[])FlagSet.Invoke((ArrayList)dimensions, ServiceTypeHelper.Run(typeof(int).TypeHandle));
+					ArrayDimensions = (int[])(((ArrayList)dimensions).ToArray(Type.GetTypeFromHandle(typeof(int).TypeHandle)));
 				}
 			}
 		}
@@ -70,9 +71,9 @@ namespace CodeParsing
 			dimensions = new ArrayList();
 			if (reader != null)
 			{
-				FullNameText = NoteBook.Invoke((BinaryReader)reader);
+				FullNameText = ((BinaryReader)reader).ReadString();
 				PointerLevel = InstanceHolder47.Invoke((BinaryReader)reader);
-				uint count = QuotaLimit.Invoke((BinaryReader)reader);
+				uint count = ((BinaryReader)reader).ReadUInt32();
 				if (count > 0)
 				{
 					ArrayDimensions = new int[count];
@@ -81,17 +82,17 @@ namespace CodeParsing
 				{
 					ArrayDimensions[i] = InstanceHolder47.Invoke((BinaryReader)reader);
 				}
-				count = QuotaLimit.Invoke((BinaryReader)reader);
+				count = ((BinaryReader)reader).ReadUInt32();
 				if (count > 0)
 				{
 					ParentType = new TypeReference2(reader);
 				}
-				count = QuotaLimit.Invoke((BinaryReader)reader);
+				count = ((BinaryReader)reader).ReadUInt32();
 				for (uint index = 0; index < count; index++)
 				{
 					GenericArguments.Add((IReturnType)new TypeReference2(reader));
 				}
-				GenericPosition = (int)QuotaLimit.Invoke((BinaryReader)reader);
+				GenericPosition = (int)(((BinaryReader)reader).ReadUInt32());
 			}
 		}
 
@@ -99,13 +100,13 @@ namespace CodeParsing
 		{
 			// Recursion reaches the innermost element first and inserts each rank at the front, so
 			// the outermost array's rank ends up first.
-			if (SingletonHolder067.Invoke(type))
+			if (type.IsArray)
 			{
 				// System.Array itself is excluded so it is not given a rank.
-				if (type != ServiceTypeHelper.Run(typeof(System.Array).TypeHandle))
+				if (type != Type.GetTypeFromHandle(typeof(System.Array).TypeHandle))
 				{
-					CollectArrayRanks(InstanceHolder01.Invoke(type));
-					ListInsertHelper.Invoke((ArrayList)dimensions, 0, (object)ArrayRankHelper.Invoke(type));
+					CollectArrayRanks(type.GetElementType());
+					((ArrayList)dimensions).Insert(0, (object)type.GetArrayRank());
 				}
 			}
 		}
@@ -113,9 +114,9 @@ namespace CodeParsing
 		private void CountPointerLevel(System.Type type)
 		{
 			// Each pointer level adds one, so int** gives 2.
-			if (PointerTypeHelper.Invoke(type))
+			if (type.IsPointer)
 			{
-				CountPointerLevel(InstanceHolder01.Invoke(type));
+				CountPointerLevel(type.GetElementType());
 				PointerLevel++;
 			}
 		}
@@ -123,7 +124,7 @@ namespace CodeParsing
 		public override IClassBase FindType(ITypeDeclaration typeDeclaration, IMember member, bool isCaseSensitive, bool throwException)
 		{
 			IClassBase returnType = null;
-			IParserService parserService = (IParserService)ServiceManager.Services.GetService(ServiceTypeHelper.Run(typeof(IParserService).TypeHandle));
+			IParserService parserService = (IParserService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
 			// Known system classes are tried first; generic parameters are resolved only when that
 			// lookup fails.
 			returnType = parserService.GetSystemClass(FullyQualifiedName, isCaseSensitive);
@@ -131,7 +132,7 @@ namespace CodeParsing
 			{
 				if (FullNameText != null)
 				{
-					if (SingletonHolder088.Invoke((string)FullNameText) > 0)
+					if ((((string)FullNameText).Length) > 0)
 					{
 						if (CharIndexFinder.Invoke((string)FullNameText, '`') > 0)
 						{
@@ -140,10 +141,10 @@ namespace CodeParsing
 							// first dot.
 							if (GenericArguments.Count == 0)
 							{
-								int dotIndex = StringIndexOfHelper.Invoke((string)FullNameText, '.');
+								int dotIndex = ((string)FullNameText).IndexOf('.');
 								if (dotIndex > 0)
 								{
-									string genclass = StringRangeHelper.Invoke(FullNameText, 0, dotIndex);
+									string genclass = FullNameText.Substring(0, dotIndex);
 									returnType = parserService.GetSystemClass(genclass, isCaseSensitive);
 									if (returnType != null)
 									{
@@ -177,20 +178,20 @@ namespace CodeParsing
 			if (writer != null)
 			{
 				((BinaryWriter)writer).Write(FullNameText);
-				SingletonHolder075.Invoke((BinaryWriter)writer, (int)PointerLevel);
+				((BinaryWriter)writer).Write((int)PointerLevel);
 				if (ArrayDimensions == null)
 				{
-					InstanceHolder68.Invoke((BinaryWriter)writer, 0U);
+					((BinaryWriter)writer).Write(0U);
 				}
 				else
 				{
 					int length = ArrayDimensions.Length;
-					InstanceHolder68.Invoke((BinaryWriter)writer, (uint)length);
+					((BinaryWriter)writer).Write((uint)length);
 					// A zero count stands for no array dimensions, which the reader maps back to a
 					// null array.
 					for (uint i = 0; i < length; i++)
 					{
-						SingletonHolder075.Invoke((BinaryWriter)writer, ArrayDimensions[i]);
+						((BinaryWriter)writer).Write(ArrayDimensions[i]);
 					}
 				}
 			}

@@ -39,7 +39,7 @@ namespace CodeParsing {
             TalreLio.CodeObjectModel.Reflection.IToken token = Unit.NextToken;
             int tokenType = token.Type;
             // Skips leading keyword tokens of these two kinds before the first declarator name.
-            while (DefaultHolder07.Matches(ref tokenType, 2) && (token.Equals(Token.KeywordCode111)
+            while ((tokenType == 2) && (token.Equals(Token.KeywordCode111)
                                                                      || token.Equals(Token.KeywordCode34))) {
                 Unit.Step();
                 token = Unit.NextToken;
