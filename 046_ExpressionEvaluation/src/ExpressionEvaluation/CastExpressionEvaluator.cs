@@ -30,7 +30,7 @@ namespace ExpressionEvaluation
                 throw new ExpressionException(expression, "error: invalid cast expression");
             }
 
-            type_name = SharedSlot85.BuildFullNameSequence(expression.Identifiers);
+            type_name = expression.Identifiers.ToString();
 
             IClassBase referenced_type = null;
 

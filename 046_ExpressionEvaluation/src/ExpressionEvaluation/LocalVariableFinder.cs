@@ -182,7 +182,7 @@ namespace ExpressionEvaluation
 					// here.
 					if(statement.Parent != null || currentBlock.Parent != null)
 					{
-						while(statement.Parent != null && !SharedHolder115.ContainsStatementInBlock(statement.Parent, currentBlock))
+						while(statement.Parent != null && !(currentBlock.Statements.IndexOf(statement.Parent) >= 0))
 						{
 							statement = statement.Parent;
 						}
@@ -262,7 +262,7 @@ namespace ExpressionEvaluation
 						{
 							continue;
 						}
-						if(!SharedHolder115.ContainsStatementInBlock(statement.Parent, currentBlock))
+						if(!(currentBlock.Statements.IndexOf(statement.Parent) >= 0))
 						{
 							continue;
 						}
