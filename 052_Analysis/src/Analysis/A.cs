@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Reflection;
 namespace Analysis
 {
     using System;
@@ -74,9 +76,9 @@ namespace Analysis
         /// </summary>
         public static string BuildVersionString()
         {
-            System.Version version = HeaderToken.GetVersion(AssemblyNameHelper.GetName(AssemblyAccessor.GetAssembly()));
+            System.Version version = Assembly.GetExecutingAssembly().GetName().Version;
             string buildText;
-            int build = VersionBuildHelper.GetBuild(version);
+            int build = version.Build;
             // The build number is formatted separately because its text may be padded below. The
             // major and minor parts are used as formatted.
             buildText = IntFormatter.FormatLineCount(ref build);
@@ -88,21 +90,21 @@ namespace Analysis
                     // Only a first character other than '1' triggers the prefix. For example,
                     // version 3.2.5 gives "3.2.05" and 3.2.123 gives "3.2.0123", while 3.2.12
                     // stays "3.2.12".
-                    if ((Hub.GetChar(buildText, 0) != '1'))
+                    if ((buildText[0] != '1'))
                     {
-                        buildText = SingletonHolder0832.Concat("0", buildText);
+                        buildText = string.Concat("0", buildText);
                     }
                 }
             }
-            System.Globalization.CultureInfo culture = UmbraSignal.GetCulture();
+            System.Globalization.CultureInfo culture = CultureInfo.InvariantCulture;
             string s = "{0}.{1}.{2}";
             object[] parts = new object[3];
-            int major = VersionMajorHelper.GetMajor(version);
+            int major = version.Major;
             parts[0] = IntFormatter.FormatLineCount(ref major);
-            int minor = VersionMinorHelper.GetMinor(version);
+            int minor = version.Minor;
             parts[1] = IntFormatter.FormatLineCount(ref minor);
             parts[2] = buildText;
-            return SelfHolder103.Format(culture, s, parts);
+            return string.Format(culture, s, parts);
         }
         
         /// <summary>
@@ -850,7 +852,7 @@ namespace Analysis
             do
             {
                 previous = current;
-                ActionCallback combined = (ActionCallback)InstanceHolder0852.Combine(previous, value);
+                ActionCallback combined = (ActionCallback)Delegate.Combine(previous, value);
                 // CompareExchange returns the value the field held before the call. Equality with
                 // previous means our combined delegate was stored.
                 current = System.Threading.Interlocked.CompareExchange(ref this.callback, combined, previous);
@@ -868,7 +870,7 @@ namespace Analysis
             do
             {
                 previous = current;
-                ActionCallback remaining = (ActionCallback)InstanceHolder101.Remove(previous, value);
+                ActionCallback remaining = (ActionCallback)Delegate.Remove(previous, value);
                 current = System.Threading.Interlocked.CompareExchange(ref this.callback, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
@@ -881,7 +883,7 @@ namespace Analysis
         /// </summary>
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
-            if ((Clamp.GetMsg(ref m) == WmLButtonDown))
+            if ((m.Msg == WmLButtonDown))
             {
                 // A null callback means nobody has subscribed, and the click is ignored.
                 if ((this.callback != null))
@@ -891,7 +893,7 @@ namespace Analysis
             }
             // This runs after the callback, so subscribers see the click before default handling
             // does.
-            GlyphSentinel.CallBaseWndProc(this, ref m);
+            this.DefWndProc(ref m);
         }
     }
 }

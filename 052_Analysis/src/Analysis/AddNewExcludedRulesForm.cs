@@ -35,7 +35,7 @@ namespace Analysis
     public AddNewExcludedRulesForm()
       {
       // The localizer is applied before InitializeComponent creates the controls.
-      TalreLio.CodeItRight.Localization.Localizer.ApplyLocalizer(this, IconResources.App);
+      this.Icon = IconResources.App;
       this.InitializeComponent();
 
       // Both fields refer to the same 16x16 image list.

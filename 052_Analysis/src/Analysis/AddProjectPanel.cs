@@ -107,7 +107,7 @@ namespace Analysis
 		/// </summary>
 		private void AddNewButton_Click(object sender, System.EventArgs e) {
 			try {
-				AddInManager.DisableCodeItRightBackgroundParser();
+				Cursor.Current = Cursors.WaitCursor;
 
                 // Wraps the host application object so it can act as the dialog's owner window.
                 TalreLio.Core.Utils.WinWrapper wrapper = new TalreLio.Core.Utils.WinWrapper();
@@ -146,7 +146,7 @@ namespace Analysis
                     }
                 }
 			} finally {
-				AddInManager.EnableCodeItRightBackgroundParser();
+				Cursor.Current = Cursors.Default;
 			}
 		}
 

@@ -16,22 +16,22 @@ namespace Analysis
 		{
 			if (!isReadOnly)
 			{
-				SingletonHolder0062.Invoke(ActiveRowsGetter.Get(this), true);
-				int projectGroupIndex = Gateway.Invoke(InstanceHolder0593.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "Project", false, true);
-				int fileGroupIndex = Gateway.Invoke(InstanceHolder0593.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "File", false, true);
+				this.Rows.ExpandAll(true);
+				int projectGroupIndex = this.DisplayLayout.Bands[0].SortedColumns.Add("Project", false, true);
+				int fileGroupIndex = this.DisplayLayout.Bands[0].SortedColumns.Add("File", false, true);
 				// Columns are sized to the visible rows only, so rows loaded later can be wider
 				// than the computed width.
-				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "LineNumber"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
-				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "ItemType"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
-				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "Category"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
-				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "CanCorrect"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				this.DisplayLayout.Bands[0].Columns["LineNumber"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				this.DisplayLayout.Bands[0].Columns["ItemType"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				this.DisplayLayout.Bands[0].Columns["Category"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				this.DisplayLayout.Bands[0].Columns["CanCorrect"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
 				// Severity is sized only when GlyphHolder returns false for its column, while
 				// SeverityImage is always sized.
-				if (!GlyphHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "Severity")))
+				if (!GlyphHolder.Invoke(this.DisplayLayout.Bands[0].Columns["Severity"]))
 				{
-					WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "Severity"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+					this.DisplayLayout.Bands[0].Columns["Severity"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
 				}
-				WarrenHolder.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(SingletonHolder093.Invoke(InstanceHolder0123.Invoke(GridAccessor.Get(this)), 0)), "SeverityImage"), Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
+				this.DisplayLayout.Bands[0].Columns["SeverityImage"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
 				isReadOnly = true;
 			}
 			HandleSeverityChanged(this, System.EventArgs.Empty);
@@ -43,7 +43,7 @@ namespace Analysis
 		/// </summary>
 		internal void SetActionVisibility()
 		{
-			InletHolder.Invoke(DeltaHolder2.Invoke(GridAccessor.Get(this)), !JitterMarker.Invoke(DeltaHolder2.Invoke(GridAccessor.Get(this))));
+			InletHolder.Invoke(this.DisplayLayout.GroupByBox, !JitterMarker.Invoke(this.DisplayLayout.GroupByBox));
 		}
 
 		/// <summary>
@@ -58,8 +58,8 @@ namespace Analysis
 			{
 				// This call and the one in the finally block bracket the batch, so the second runs
 				// on every exit path.
-				SelfHolder110.Get(NullUndoState.Get());
-				Infragistics.Win.UltraWinGrid.UltraGridRow[] rows = SingletonHolder0602.Invoke(ActiveRowsGetter.Get(this));
+				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+				Infragistics.Win.UltraWinGrid.UltraGridRow[] rows = this.Rows.GetAllNonGroupByRows();
 				if (rows != null)
 				{
 					for (int i = 0; i < rows.Length; i++)
@@ -68,14 +68,14 @@ namespace Analysis
 					}
 				}
 				// The violation view is refreshed once after all rows change, not once per row.
-				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
 				gridService.RefreshViolations();
 			}
 			finally
 			{
 				IsRefreshing = false;
 				ComputeCorrectionState();
-				SelfHolder110.Get(UnitCellHolder.Get());
+				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 			}
 		}
 
@@ -90,36 +90,36 @@ namespace Analysis
 			IsRefreshing = true;
 			try
 			{
-				SelfHolder110.Get(NullUndoState.Get());
-				Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow = InsetHolder.Get(this) as Infragistics.Win.UltraWinGrid.UltraGridGroupByRow;
+				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+				Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow = this.ActiveRow as Infragistics.Win.UltraWinGrid.UltraGridGroupByRow;
 				Infragistics.Win.UltraWinGrid.Selected selected;
 				if (groupRow != null)
 				{
-					if (StaticHolder064.Get(SingletonHolder018.Invoke(SingletonHolder1212.Invoke(NimbusHolder.Invoke(groupRow))), "File"))
+					if (groupRow.Column.Header.Caption == "File")
 					{
 						MarkGroupRowsCorrectable(groupRow);
 					}
-					else if (StaticHolder064.Get(SingletonHolder018.Invoke(SingletonHolder1212.Invoke(NimbusHolder.Invoke(groupRow))), "Project"))
+					else if (groupRow.Column.Header.Caption == "Project")
 					{
 						MarkGroupChildrenCorrectable(groupRow);
 					}
 				}
 				else
 				{
-					selected = SingletonHolder0482.Get(this);
+					selected = this.Selected;
 					if (selected != null)
 					{
 						MarkSelectedRowCollectionCorrectable(InstanceHolder0794.Invoke(selected));
 					}
 				}
-				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
 				gridService.RefreshViolations();
 			}
 			finally
 			{
 				IsRefreshing = false;
 				ComputeCorrectionState();
-				SelfHolder110.Get(UnitCellHolder.Get());
+				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 			}
 		}
 
@@ -129,7 +129,7 @@ namespace Analysis
 		/// </summary>
 		private void MarkGroupChildrenCorrectable(Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow)
 		{
-			Infragistics.Win.UltraWinGrid.UltraGridRow row = ChildRowAccessor.Invoke(groupRow, Infragistics.Win.UltraWinGrid.ChildRow.First);
+			Infragistics.Win.UltraWinGrid.UltraGridRow row = groupRow.GetChild(Infragistics.Win.UltraWinGrid.ChildRow.First);
 			Infragistics.Win.UltraWinGrid.UltraGridRow nextRow;
 			for (; row != null; row = nextRow)
 			{
@@ -144,18 +144,18 @@ namespace Analysis
 				}
 				// The next sibling is read after the current row is handled and is null after the
 				// last child, which ends the loop.
-				nextRow = SingletonHolder085.Invoke(row, Infragistics.Win.UltraWinGrid.SiblingRow.Next);
+				nextRow = row.GetSibling(Infragistics.Win.UltraWinGrid.SiblingRow.Next);
 			}
 		}
 
 		private void MarkGroupRowsCorrectable(Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow)
 		{
-			Infragistics.Win.UltraWinGrid.UltraGridRow row = ChildRowAccessor.Invoke(groupRow, Infragistics.Win.UltraWinGrid.ChildRow.First);
+			Infragistics.Win.UltraWinGrid.UltraGridRow row = groupRow.GetChild(Infragistics.Win.UltraWinGrid.ChildRow.First);
 			Infragistics.Win.UltraWinGrid.UltraGridRow nextRow;
 			for (; row != null; row = nextRow)
 			{
 				MarkRowCorrectable(row);
-				nextRow = SingletonHolder085.Invoke(row, Infragistics.Win.UltraWinGrid.SiblingRow.Next);
+				nextRow = row.GetSibling(Infragistics.Win.UltraWinGrid.SiblingRow.Next);
 			}
 		}
 
@@ -163,10 +163,10 @@ namespace Analysis
 		{
 			if (rows != null)
 			{
-				int count = SingletonHolder0603.Invoke(rows);
+				int count = rows.Count;
 				for (int i = 0; i < count; i++)
 				{
-					Infragistics.Win.UltraWinGrid.UltraGridRow row = SelectedRowAt.Invoke(rows, i);
+					Infragistics.Win.UltraWinGrid.UltraGridRow row = rows[i];
 					MarkRowCorrectable(row);
 				}
 			}
@@ -181,7 +181,7 @@ namespace Analysis
 		/// </summary>
 		private void MarkRowCorrectable(Infragistics.Win.UltraWinGrid.UltraGridRow row)
 		{
-			TalreLio.CodeItRight.Sdk.Core.Rules.IRule rule = ZoneHolder.Invoke(row) as TalreLio.CodeItRight.Sdk.Core.Rules.IRule;
+			TalreLio.CodeItRight.Sdk.Core.Rules.IRule rule = row.ListObject as TalreLio.CodeItRight.Sdk.Core.Rules.IRule;
 			if (rule != null)
 			{
 				if (RowActivationGetter.Invoke(row) != Infragistics.Win.UltraWinGrid.Activation.NoEdit)
@@ -192,14 +192,14 @@ namespace Analysis
 						{
 							if (!rule.CanCorrect)
 							{
-								if (InstanceHolder0282.Invoke(InstanceHolder0912.Invoke(row), "SelectedCorrectionIndex"))
+								if (InstanceHolder0282.Invoke(row.Cells, "SelectedCorrectionIndex"))
 								{
-									Infragistics.Win.ValueList valueList = SingletonHolder129.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "SelectedCorrectionIndex")) as Infragistics.Win.ValueList;
+									Infragistics.Win.ValueList valueList = SingletonHolder129.Invoke(row.Cells["SelectedCorrectionIndex"]) as Infragistics.Win.ValueList;
 									if (valueList != null)
 									{
-										if (NoticeHolder.Invoke(valueList) != null)
+										if (valueList.ValueListItems != null)
 										{
-											int itemCount = InstanceHolder0774.Invoke(NoticeHolder.Invoke(valueList));
+											int itemCount = InstanceHolder0774.Invoke(valueList.ValueListItems);
 											if (itemCount > 0)
 											{
 												// Rules flagged SkipOnCheckAll are left out of bulk
@@ -214,7 +214,7 @@ namespace Analysis
 													// cell is written, so this programmatic change is
 													// set apart from a user edit.
 													suppressEvents = true;
-													CellValueSetter.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CanCorrect"), true);
+													row.Cells["CanCorrect"].Value = true;
 													suppressEvents = false;
 												}
 											}
@@ -238,8 +238,8 @@ namespace Analysis
 			IsRefreshing = true;
 			try
 			{
-				SelfHolder110.Get(NullUndoState.Get());
-				Infragistics.Win.UltraWinGrid.UltraGridRow[] rows = SingletonHolder0602.Invoke(ActiveRowsGetter.Get(this));
+				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+				Infragistics.Win.UltraWinGrid.UltraGridRow[] rows = this.Rows.GetAllNonGroupByRows();
 				if (rows != null)
 				{
 					for (int i = 0; i < rows.Length; i++)
@@ -247,14 +247,14 @@ namespace Analysis
 						ClearRowCorrectable(rows[i]);
 					}
 				}
-				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
 				gridService.RefreshViolations();
 			}
 			finally
 			{
 				IsRefreshing = false;
 				ComputeCorrectionState();
-				SelfHolder110.Get(UnitCellHolder.Get());
+				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 			}
 		}
 
@@ -268,42 +268,42 @@ namespace Analysis
 			IsRefreshing = true;
 			try
 			{
-				SelfHolder110.Get(NullUndoState.Get());
-				Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow = InsetHolder.Get(this) as Infragistics.Win.UltraWinGrid.UltraGridGroupByRow;
+				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+				Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow = this.ActiveRow as Infragistics.Win.UltraWinGrid.UltraGridGroupByRow;
 				Infragistics.Win.UltraWinGrid.Selected selected;
 				if (groupRow != null)
 				{
-					if (StaticHolder064.Get(SingletonHolder018.Invoke(SingletonHolder1212.Invoke(NimbusHolder.Invoke(groupRow))), "File"))
+					if (groupRow.Column.Header.Caption == "File")
 					{
 						ClearGroupRowsCorrectable(groupRow);
 					}
-					else if (StaticHolder064.Get(SingletonHolder018.Invoke(SingletonHolder1212.Invoke(NimbusHolder.Invoke(groupRow))), "Project"))
+					else if (groupRow.Column.Header.Caption == "Project")
 					{
 						ClearGroupChildrenCorrectable(groupRow);
 					}
 				}
 				else
 				{
-					selected = SingletonHolder0482.Get(this);
+					selected = this.Selected;
 					if (selected != null)
 					{
 						ClearSelectedRowCollectionCorrectable(InstanceHolder0794.Invoke(selected));
 					}
 				}
-				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
 				gridService.RefreshViolations();
 			}
 			finally
 			{
 				IsRefreshing = false;
 				ComputeCorrectionState();
-				SelfHolder110.Get(UnitCellHolder.Get());
+				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 			}
 		}
 
 		private void ClearGroupChildrenCorrectable(Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow)
 		{
-			Infragistics.Win.UltraWinGrid.UltraGridRow row = ChildRowAccessor.Invoke(groupRow, Infragistics.Win.UltraWinGrid.ChildRow.First);
+			Infragistics.Win.UltraWinGrid.UltraGridRow row = groupRow.GetChild(Infragistics.Win.UltraWinGrid.ChildRow.First);
 			Infragistics.Win.UltraWinGrid.UltraGridRow nextRow;
 			for (; row != null; row = nextRow)
 			{
@@ -316,18 +316,18 @@ namespace Analysis
 				{
 					ClearRowCorrectable(row);
 				}
-				nextRow = SingletonHolder085.Invoke(row, Infragistics.Win.UltraWinGrid.SiblingRow.Next);
+				nextRow = row.GetSibling(Infragistics.Win.UltraWinGrid.SiblingRow.Next);
 			}
 		}
 
 		private void ClearGroupRowsCorrectable(Infragistics.Win.UltraWinGrid.UltraGridGroupByRow groupRow)
 		{
-			Infragistics.Win.UltraWinGrid.UltraGridRow row = ChildRowAccessor.Invoke(groupRow, Infragistics.Win.UltraWinGrid.ChildRow.First);
+			Infragistics.Win.UltraWinGrid.UltraGridRow row = groupRow.GetChild(Infragistics.Win.UltraWinGrid.ChildRow.First);
 			Infragistics.Win.UltraWinGrid.UltraGridRow nextRow;
 			for (; row != null; row = nextRow)
 			{
 				ClearRowCorrectable(row);
-				nextRow = SingletonHolder085.Invoke(row, Infragistics.Win.UltraWinGrid.SiblingRow.Next);
+				nextRow = row.GetSibling(Infragistics.Win.UltraWinGrid.SiblingRow.Next);
 			}
 		}
 
@@ -335,10 +335,10 @@ namespace Analysis
 		{
 			if (rows != null)
 			{
-				int count = SingletonHolder0603.Invoke(rows);
+				int count = rows.Count;
 				for (int i = 0; i < count; i++)
 				{
-					Infragistics.Win.UltraWinGrid.UltraGridRow row = SelectedRowAt.Invoke(rows, i);
+					Infragistics.Win.UltraWinGrid.UltraGridRow row = rows[i];
 					ClearRowCorrectable(row);
 				}
 			}
@@ -350,7 +350,7 @@ namespace Analysis
 		/// </summary>
 		private void ClearRowCorrectable(Infragistics.Win.UltraWinGrid.UltraGridRow row)
 		{
-			TalreLio.CodeItRight.Sdk.Core.Rules.IRule rule = ZoneHolder.Invoke(row) as TalreLio.CodeItRight.Sdk.Core.Rules.IRule;
+			TalreLio.CodeItRight.Sdk.Core.Rules.IRule rule = row.ListObject as TalreLio.CodeItRight.Sdk.Core.Rules.IRule;
 			if (rule != null)
 			{
 				if (!RowStateChecker.Invoke(row))
@@ -361,20 +361,20 @@ namespace Analysis
 						{
 							// The cell value is cast to bool directly, so the CanCorrect cell must
 							// hold a boolean here.
-							if ((bool)SingletonHolder0452.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CanCorrect")))
+							if ((bool)row.Cells["CanCorrect"].Value)
 							{
-								if (InstanceHolder0282.Invoke(InstanceHolder0912.Invoke(row), "SelectedCorrectionIndex"))
+								if (InstanceHolder0282.Invoke(row.Cells, "SelectedCorrectionIndex"))
 								{
-									Infragistics.Win.ValueList valueList = SingletonHolder129.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "SelectedCorrectionIndex")) as Infragistics.Win.ValueList;
+									Infragistics.Win.ValueList valueList = SingletonHolder129.Invoke(row.Cells["SelectedCorrectionIndex"]) as Infragistics.Win.ValueList;
 									if (valueList != null)
 									{
-										if (NoticeHolder.Invoke(valueList) != null)
+										if (valueList.ValueListItems != null)
 										{
-											int itemCount = InstanceHolder0774.Invoke(NoticeHolder.Invoke(valueList));
+											int itemCount = InstanceHolder0774.Invoke(valueList.ValueListItems);
 											if (itemCount > 0)
 											{
 												suppressEvents = true;
-												CellValueSetter.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CanCorrect"), false);
+												row.Cells["CanCorrect"].Value = false;
 												suppressEvents = false;
 											}
 										}
@@ -393,29 +393,29 @@ namespace Analysis
 		/// </summary>
 		internal void ResetEditorState()
 		{
-			if (InvokeRequiredChecker.Get(this))
+			if (this.InvokeRequired)
 			{
 				InvokeMethod(new System.Windows.Forms.MethodInvoker(ResetEditorState));
 				return;
 			}
 			// Nothing is reset unless the third ancestor up from this panel is an
 			// AnalyzeFilesPanel.
-			AnalyzeFilesPanel filesPanel = OpalHolder2.Invoke(OpalHolder2.Invoke(OpalHolder2.Get(this))) as AnalyzeFilesPanel;
+			AnalyzeFilesPanel filesPanel = this.Parent.Parent.Parent as AnalyzeFilesPanel;
 			if (filesPanel != null)
 			{
 				// Window updates on the files panel grid are locked while the controls change, so
 				// they redraw once. The finally block always releases the lock by passing
 				// IntPtr.Zero.
-				bool locked = NativeMethods.LockWindowUpdate(GridHandleProvider.Invoke(filesPanel));
+				bool locked = NativeMethods.LockWindowUpdate(filesPanel.Handle);
 				try
 				{
-					InstanceHolder0093.Invoke(clearAllButton, false);
-					InstanceHolder0093.Invoke(addButton, false);
-					InstanceHolder0093.Invoke(applyAllButton, false);
-					InstanceHolder0093.Invoke(categoryEditor, false);
-					ThemeHolder.Invoke(analysisLabel, false);
-					SelfHolder136.Invoke(this, string.Empty);
-					ColumnDefaultableSetter.Invoke(GridAccessor.Get(this), Infragistics.Win.DefaultableBoolean.False);
+					clearAllButton.Enabled = false;
+					addButton.Enabled = false;
+					applyAllButton.Enabled = false;
+					categoryEditor.Enabled = false;
+					analysisLabel.Visible = false;
+					this.Text = string.Empty;
+					this.DisplayLayout.CaptionVisible = Infragistics.Win.DefaultableBoolean.False;
 					// The abort check runs before the analysis state change is raised, so an abort
 					// stops it from being announced.
 					InstanceHolder0753.CheckAbort();

@@ -97,8 +97,7 @@ namespace Analysis
         public bool IsAllRowsUnchecked()
         {
             return !JitterMarker.Invoke(
-                DeltaHolder2.Invoke(
-                GridAccessor.Get(this)));
+                this.DisplayLayout.GroupByBox);
         }
 
         public bool IsCorrectAllEnabled()
@@ -485,10 +484,7 @@ namespace Analysis
         {
             this.blinkStep = 0;
             this.isActive = false;
-            this.highlightColor = SelfHolder120.Invoke(
-                InstanceHolder0114.Invoke(
-                DeltaHolder2.Invoke(
-                GridAccessor.Get(this))));
+            this.highlightColor = this.DisplayLayout.GroupByBox.Appearance.BackColor;
             this.debounceTimer.Enabled = true;
         }
 

@@ -3,6 +3,7 @@ using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
+using System.IO;
 
 namespace Analysis
 {
@@ -72,19 +73,18 @@ namespace Analysis
                                     // throw; a failure in the inner block falls through to the
                                     // disabled result below, and a failure in the outer one
                                     // returns it directly.
-                                    if (null != SharedInstanceHolder79.Invoke(ambienceService.ApplicationObject))
+                                    if (null != ambienceService.ApplicationObject.ActiveWindow)
                                     {
                                         try
                                         {
-                                            string fileName = FileIndexResolver.Invoke(SharedInstanceHolder79.Invoke(ambienceService.ApplicationObject));
-                                            if (!StringChecker.Invoke(fileName))
+                                            string fileName = ambienceService.ApplicationObject.ActiveWindow.Caption;
+                                            if (!string.IsNullOrEmpty(fileName))
                                             {
                                                 if (projectService.IsSupportedProjectFile(fileName))
                                                 {
                                                     // Label example: a file named Foo.cs makes the entry
                                                     // read "Analyze File 'Foo.cs'".
-                                                    NativeMethods.SetCommandText(objectHandleValue, InstanceHolder080.Invoke(
-                                                        "Analyze File '", StringWrapper.Invoke(fileName), "'"));
+                                                    NativeMethods.SetCommandText(objectHandleValue, string.Concat("Analyze File '", Path.GetFileName(fileName), "'"));
                                                     return OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
                                                 }
                                             }
@@ -127,13 +127,13 @@ namespace Analysis
             {
                 try
                 {
-                    if (null != SharedInstanceHolder79.Invoke(ambienceService.ApplicationObject))
+                    if (null != ambienceService.ApplicationObject.ActiveWindow)
                     {
                         try
                         {
                             var projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
-                            string fileName = FileIndexResolver.Invoke(SharedInstanceHolder79.Invoke(ambienceService.ApplicationObject));
-                            if (!StringChecker.Invoke(fileName))
+                            string fileName = ambienceService.ApplicationObject.ActiveWindow.Caption;
+                            if (!string.IsNullOrEmpty(fileName))
                             {
 
                                 if (projectService.IsSupportedProjectFile(fileName))

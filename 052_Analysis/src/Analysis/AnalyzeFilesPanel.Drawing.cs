@@ -1,3 +1,4 @@
+using System.Drawing.Drawing2D;
 namespace Analysis
 {
 	using System;
@@ -14,23 +15,23 @@ namespace Analysis
 		private void ApplyTabStyle(Infragistics.Win.UltraWinTabControl.UltraTab tab)
 		{
 			var theme = (ThemeService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ThemeService));
-			SelfHolder023.ccb5042269a559d2f82228c68a55c0537(FilterAccessor.ccb5042269a559d2f82228c68a55c0537(StaticHolder007.ccb5042269a559d2f82228c68a55c0537(tab)), Infragistics.Win.DefaultableBoolean.False);
-			SelfHolder085.ccb5042269a559d2f82228c68a55c0537(OverlayHolder.ccb5042269a559d2f82228c68a55c0537(tab), theme.GetHyperlinkColor());
+			tab.Appearance.FontData.Bold = Infragistics.Win.DefaultableBoolean.False;
+			tab.SelectedAppearance.ForeColor = theme.GetHyperlinkColor();
 			// On the listed versions "11.0" through "15.0" the tab takes its colour from mainTabs,
 			// so it follows the host theme. Any other version, including "10.0", uses the
 			// hyperlink colour from the theme service instead.
-			if (StaticHolder064.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.Version, "11.0")
-				|| StaticHolder064.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.Version, "12.0")
-				|| StaticHolder064.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.Version, "14.0")
-				|| StaticHolder064.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.Version, "15.0"))
+			if ((TalreLio.Core.Constants.Version == "11.0")
+				|| (TalreLio.Core.Constants.Version == "12.0")
+				|| (TalreLio.Core.Constants.Version == "14.0")
+				|| (TalreLio.Core.Constants.Version == "15.0"))
 			{
-				SelfHolder085.ccb5042269a559d2f82228c68a55c0537(StaticHolder007.ccb5042269a559d2f82228c68a55c0537(tab), SelfHolder073.ccb5042269a559d2f82228c68a55c0537(MenuHolder.ccb5042269a559d2f82228c68a55c0537(mainTabs)));
-				SelfHolder023.ccb5042269a559d2f82228c68a55c0537(FilterAccessor.ccb5042269a559d2f82228c68a55c0537(StaticHolder007.ccb5042269a559d2f82228c68a55c0537(tab)), Infragistics.Win.DefaultableBoolean.True);
+				tab.Appearance.ForeColor = mainTabs.Appearance.ForeColor;
+				tab.Appearance.FontData.Bold = Infragistics.Win.DefaultableBoolean.True;
 			}
 			else
 			{
-				SelfHolder085.ccb5042269a559d2f82228c68a55c0537(StaticHolder007.ccb5042269a559d2f82228c68a55c0537(tab), theme.GetHyperlinkColor());
-				SelfHolder023.ccb5042269a559d2f82228c68a55c0537(FilterAccessor.ccb5042269a559d2f82228c68a55c0537(StaticHolder007.ccb5042269a559d2f82228c68a55c0537(tab)), Infragistics.Win.DefaultableBoolean.True);
+				tab.Appearance.ForeColor = theme.GetHyperlinkColor();
+				tab.Appearance.FontData.Bold = Infragistics.Win.DefaultableBoolean.True;
 			}
 		}
 		/// <summary>
@@ -42,24 +43,24 @@ namespace Analysis
 			if (plainText)
 			{
 				var theme = (ThemeService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ThemeService));
-				SelfHolder085.ccb5042269a559d2f82228c68a55c0537(OverlayHolder.ccb5042269a559d2f82228c68a55c0537(tab), theme.GetPlainTextForeColor());
-				SelfHolder085.ccb5042269a559d2f82228c68a55c0537(StaticHolder007.ccb5042269a559d2f82228c68a55c0537(tab), theme.GetPlainTextForeColor());
-				SelfHolder023.ccb5042269a559d2f82228c68a55c0537(FilterAccessor.ccb5042269a559d2f82228c68a55c0537(StaticHolder007.ccb5042269a559d2f82228c68a55c0537(tab)), Infragistics.Win.DefaultableBoolean.False);
+				tab.SelectedAppearance.ForeColor = theme.GetPlainTextForeColor();
+				tab.Appearance.ForeColor = theme.GetPlainTextForeColor();
+				tab.Appearance.FontData.Bold = Infragistics.Win.DefaultableBoolean.False;
 				// Version "10.0" gets the theme's plain-text back colour as well. Versions not
 				// listed in either branch keep only the fore colours set above.
-				if (StaticHolder064.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.Version, "11.0")
-				|| StaticHolder064.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.Version, "12.0")
-				|| StaticHolder064.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.Version, "14.0")
-				|| StaticHolder064.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.Version, "15.0"))
+				if ((TalreLio.Core.Constants.Version == "11.0")
+				|| (TalreLio.Core.Constants.Version == "12.0")
+				|| (TalreLio.Core.Constants.Version == "14.0")
+				|| (TalreLio.Core.Constants.Version == "15.0"))
 				{
-					SelfHolder085.ccb5042269a559d2f82228c68a55c0537(StaticHolder007.ccb5042269a559d2f82228c68a55c0537(tab), SelfHolder073.ccb5042269a559d2f82228c68a55c0537(MenuHolder.ccb5042269a559d2f82228c68a55c0537(mainTabs)));
+					tab.Appearance.ForeColor = mainTabs.Appearance.ForeColor;
 				}
-				else if (StaticHolder064.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.Version, "10.0"))
+				else if (TalreLio.Core.Constants.Version == "10.0")
 				{
 					Color backColor = theme.GetPlainTextBackColor();
 					Color foreColor = theme.GetPlainTextForeColor();
-					SelfHolder085.ccb5042269a559d2f82228c68a55c0537(OverlayHolder.ccb5042269a559d2f82228c68a55c0537(tab), backColor);
-					SelfHolder085.ccb5042269a559d2f82228c68a55c0537(StaticHolder007.ccb5042269a559d2f82228c68a55c0537(tab), foreColor);
+					tab.SelectedAppearance.ForeColor = backColor;
+					tab.Appearance.ForeColor = foreColor;
 				}
 			}
 		}
@@ -85,14 +86,14 @@ namespace Analysis
 				{
 					// The same caption is set as both the label text and its tooltip, so a
 					// truncated label still shows the full filter.
-					SelfHolder095.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(modifiedSinceRelLabel), SingletonHolder0832.cb5aa1e1d66d0fe9e5d3b600e571717c8("Analyze files modified ", relative));
-					SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(modifiedSinceRelLabel), relative != null && (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(relative) > 0));
-					c8f50e5c109d5dfa128bda41a2511a7a8.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(modifiedSinceRelLabel), SingletonHolder0832.cb5aa1e1d66d0fe9e5d3b600e571717c8("Analyze files modified ", relative));
+					modifiedSinceRelLabel.SharedProps.Caption = string.Concat("Analyze files modified ", relative);
+					modifiedSinceRelLabel.SharedProps.Visible = relative != null && (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(relative) > 0);
+					modifiedSinceRelLabel.SharedProps.ToolTipText = string.Concat("Analyze files modified ", relative);
 				}
 			}
 			else
 			{
-				SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(modifiedSinceRelLabel), false);
+				modifiedSinceRelLabel.SharedProps.Visible = false;
 			}
 
 			bool dateEnabled = settings.GetProperty("EnableAnalyzeFilesAfter", false);
@@ -103,16 +104,16 @@ namespace Analysis
 				DateTime? modifiedSince = (DateTime?)settings.GetProperty("ModifiedSinceDate", (object)null);
 				if (modifiedSince != null)
 				{
-					DateTime captionDate = InstanceHolder0583.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref modifiedSince);
-					SelfHolder095.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(excludedLabel), SingletonHolder0832.cb5aa1e1d66d0fe9e5d3b600e571717c8("Analyze files modified since ", StaticHolder129.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref captionDate)));
-					SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(excludedLabel), modifiedSince != null && modifiedSince.HasValue);
-					DateTime toolTipDate = InstanceHolder0583.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref modifiedSince);
-					c8f50e5c109d5dfa128bda41a2511a7a8.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(excludedLabel), SingletonHolder0832.cb5aa1e1d66d0fe9e5d3b600e571717c8("Analyze files modified since ", StaticHolder129.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref toolTipDate)));
+					DateTime captionDate = modifiedSince.Value;
+					excludedLabel.SharedProps.Caption = string.Concat("Analyze files modified since ", captionDate.ToShortDateString());
+					excludedLabel.SharedProps.Visible = modifiedSince != null && modifiedSince.HasValue;
+					DateTime toolTipDate = modifiedSince.Value;
+					excludedLabel.SharedProps.ToolTipText = string.Concat("Analyze files modified since ", toolTipDate.ToShortDateString());
 				}
 			}
 			else
 			{
-				SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(excludedLabel), false);
+				excludedLabel.SharedProps.Visible = false;
 			}
 
 			// The three file-set filters follow one pattern: a fixed caption, a visible label and
@@ -120,35 +121,35 @@ namespace Analysis
 			// false when missing.
 			if (settings.GetProperty("OpenedFiles", false))
 			{
-				SelfHolder095.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(filesLabel), "Analyze opened files");
-				SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(filesLabel), true);
-				c8f50e5c109d5dfa128bda41a2511a7a8.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(filesLabel), "Analyze opened files");
+				filesLabel.SharedProps.Caption = "Analyze opened files";
+				filesLabel.SharedProps.Visible = true;
+				filesLabel.SharedProps.ToolTipText = "Analyze opened files";
 			}
 			else
 			{
-				SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(filesLabel), false);
+				filesLabel.SharedProps.Visible = false;
 			}
 
 			if (settings.GetProperty("CheckedOutFiles", false))
 			{
-				SelfHolder095.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(checkedOutFilesLabel), "Analyze checked out files");
-				SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(checkedOutFilesLabel), true);
-				c8f50e5c109d5dfa128bda41a2511a7a8.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(checkedOutFilesLabel), "Analyze checked out files");
+				checkedOutFilesLabel.SharedProps.Caption = "Analyze checked out files";
+				checkedOutFilesLabel.SharedProps.Visible = true;
+				checkedOutFilesLabel.SharedProps.ToolTipText = "Analyze checked out files";
 			}
 			else
 			{
-				SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(checkedOutFilesLabel), false);
+				checkedOutFilesLabel.SharedProps.Visible = false;
 			}
 
 			if (settings.GetProperty("SpecifiedFiles", false))
 			{
-				SelfHolder095.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(projectsLabel), "Analyze specified files");
-				SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(projectsLabel), true);
-				c8f50e5c109d5dfa128bda41a2511a7a8.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(projectsLabel), "Analyze specified files");
+				projectsLabel.SharedProps.Caption = "Analyze specified files";
+				projectsLabel.SharedProps.Visible = true;
+				projectsLabel.SharedProps.ToolTipText = "Analyze specified files";
 			}
 			else
 			{
-				SelfHolder027.ccb5042269a559d2f82228c68a55c0537(SingletonHolder0502.ccb5042269a559d2f82228c68a55c0537(projectsLabel), false);
+				projectsLabel.SharedProps.Visible = false;
 			}
 		}
 		#endregion
@@ -201,60 +202,60 @@ namespace Analysis
 				// example the top-right arc spans 89..99, not 90..100.
 				int arcLeft = right - diameter - 1;
 				int arcTop = bottom - diameter - 1;
-				System.Drawing.Drawing2D.GraphicsPath path = SingletonHolder0173.cb5aa1e1d66d0fe9e5d3b600e571717c8();
-				SingletonHolder0122.ccb5042269a559d2f82228c68a55c0537(path);
+				System.Drawing.Drawing2D.GraphicsPath path = new GraphicsPath();
+				path.StartFigure();
 				// Corners are tested in the order top-left, top-right, then the two bottom
 				// corners, matching the order the edges are traced. Reordering these blocks would
 				// break the path's continuity.
 				if ((1 & (int)corners) == 1)
 				{
-					SelfHolder035.ccb5042269a559d2f82228c68a55c0537(path, x, y, diameter, diameter, 180f, 90f);
+					path.AddArc(x, y, diameter, diameter, 180f, 90f);
 				}
 				else
 				{
 					// A square corner is drawn as two lines meeting at the true corner point, so
 					// the straight edges still join at the inset points.
-					InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, x, innerTop, x, y);
-					InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, x, y, innerLeft, y);
+					path.AddLine(x, innerTop, x, y);
+					path.AddLine(x, y, innerLeft, y);
 				}
 
-				InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, innerLeft, y, innerRight, y);
+				path.AddLine(innerLeft, y, innerRight, y);
 				if ((2 & (int)corners) == 2)
 				{
-					SelfHolder035.ccb5042269a559d2f82228c68a55c0537(path, arcLeft, y, diameter, diameter, 270f, 90f);
+					path.AddArc(arcLeft, y, diameter, diameter, 270f, 90f);
 				}
 				else
 				{
-					InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, innerRight, y, right, y);
-					InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, right, y, right, innerTop);
+					path.AddLine(innerRight, y, right, y);
+					path.AddLine(right, y, right, innerTop);
 				}
 
-				InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, right, innerTop, right, innerBottom);
+				path.AddLine(right, innerTop, right, innerBottom);
 				if ((8 & (int)corners) == 8)
 				{
-					SelfHolder035.ccb5042269a559d2f82228c68a55c0537(path, arcLeft, arcTop, diameter, diameter, 0f, 90f);
+					path.AddArc(arcLeft, arcTop, diameter, diameter, 0f, 90f);
 				}
 				else
 				{
-					InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, right, innerBottom, right, bottom);
-					InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, right, bottom, innerRight, bottom);
+					path.AddLine(right, innerBottom, right, bottom);
+					path.AddLine(right, bottom, innerRight, bottom);
 				}
 
-				InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, innerRight, bottom, innerLeft, bottom);
+				path.AddLine(innerRight, bottom, innerLeft, bottom);
 				if ((4 & (int)corners) == 4)
 				{
-					SelfHolder035.ccb5042269a559d2f82228c68a55c0537(path, x, arcTop, diameter, diameter, 90f, 90f);
+					path.AddArc(x, arcTop, diameter, diameter, 90f, 90f);
 				}
 				else
 				{
-					InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, innerLeft, bottom, x, bottom);
-					InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, x, bottom, x, innerBottom);
+					path.AddLine(innerLeft, bottom, x, bottom);
+					path.AddLine(x, bottom, x, innerBottom);
 				}
 
 				// The left edge returns to innerTop, where the first corner began, before the
 				// figure is closed.
-				InstanceHolder0703.ccb5042269a559d2f82228c68a55c0537(path, x, innerBottom, x, innerTop);
-				c3c63ce8530288a610dfd8e8cd342d383.ccb5042269a559d2f82228c68a55c0537(path);
+				path.AddLine(x, innerBottom, x, innerTop);
+				path.CloseFigure();
 				return path;
 			}
 
@@ -264,7 +265,7 @@ namespace Analysis
 			/// </summary>
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect, int radius, RoundedCorners corners)
 			{
-				return CreateRoundedPath(BannerToken.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), RouteHolder.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), InstanceHolder1123.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), radius, corners);
+				return CreateRoundedPath(rect.X, rect.Y, InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), rect.Height, radius, corners);
 			}
 
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(int x, int y, int width, int height, int radius)
@@ -274,7 +275,7 @@ namespace Analysis
 
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect, int radius)
 			{
-				return CreateRoundedPath(BannerToken.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), RouteHolder.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), InstanceHolder1123.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), radius);
+				return CreateRoundedPath(rect.X, rect.Y, InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), rect.Height, radius);
 			}
 
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(int x, int y, int width, int height)
@@ -285,7 +286,7 @@ namespace Analysis
 
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect)
 			{
-				return CreateRoundedPath(BannerToken.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), RouteHolder.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), InstanceHolder1123.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect));
+				return CreateRoundedPath(rect.X, rect.Y, InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), rect.Height);
 			}
 			#endregion
 		}
@@ -315,14 +316,14 @@ namespace Analysis
 			/// </summary>
 			public Infragistics.Win.DrawPhase GetPhasesToFilter(ref Infragistics.Win.UIElementDrawParams pDrawParams)
 			{
-				var labelElement = DefaultHolder084.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref pDrawParams) as Infragistics.Win.UltraWinToolbars.LabelToolUIElement;
+				var labelElement = pDrawParams.Element as Infragistics.Win.UltraWinToolbars.LabelToolUIElement;
 				if (labelElement != null)
 				{
-					if (!StringChecker.cb5aa1e1d66d0fe9e5d3b600e571717c8(InstanceHolder140.ccb5042269a559d2f82228c68a55c0537(InstanceHolder061.ccb5042269a559d2f82228c68a55c0537(labelElement))))
+					if (!string.IsNullOrEmpty(labelElement.Tool.Key))
 					{
-						if (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(InstanceHolder140.ccb5042269a559d2f82228c68a55c0537(InstanceHolder061.ccb5042269a559d2f82228c68a55c0537(labelElement))) > SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537("BaselineFilter"))
+						if (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(labelElement.Tool.Key) > SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537("BaselineFilter"))
 						{
-							if (SingletonHolder0943.ccb5042269a559d2f82228c68a55c0537(InstanceHolder140.ccb5042269a559d2f82228c68a55c0537(InstanceHolder061.ccb5042269a559d2f82228c68a55c0537(labelElement)), "BaselineFilter"))
+							if (labelElement.Tool.Key.StartsWith("BaselineFilter", StringComparison.Ordinal))
 							{
 								return Infragistics.Win.DrawPhase.BeforeDrawImage;
 							}
@@ -335,11 +336,11 @@ namespace Analysis
 
 			public bool DrawElement(Infragistics.Win.DrawPhase drawPhase, ref Infragistics.Win.UIElementDrawParams pDrawParams)
 			{
-				var rect = SingletonHolder047.ccb5042269a559d2f82228c68a55c0537(DefaultHolder084.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref pDrawParams));
+				var rect = pDrawParams.Element.Rect;
 				// Moves the top down by one pixel and shortens the height by two, so the border
 				// sits inside the element's vertical bounds.
-				var path = AnalyzeFilesPanel.RoundedPath.CreateRoundedPath(BannerToken.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), RouteHolder.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect) + 1, InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), InstanceHolder1123.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect) - 2, 5);
-				cd8188e2772b8dc7ced222ea966587f2f.ccb5042269a559d2f82228c68a55c0537(c925d73b32ba541f1b0bd79c3f7a8de43.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref pDrawParams), Coin.cb5aa1e1d66d0fe9e5d3b600e571717c8(), path);
+				var path = AnalyzeFilesPanel.RoundedPath.CreateRoundedPath(rect.X, rect.Y + 1, InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), rect.Height - 2, 5);
+				pDrawParams.Graphics.DrawPath(SystemPens.ControlDark, path);
 				// Returning true tells Infragistics that this phase was handled, so the default
 				// image drawing is skipped for these labels.
 				return true;

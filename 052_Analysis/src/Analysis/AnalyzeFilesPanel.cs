@@ -171,7 +171,7 @@ namespace Analysis
 				// layout changes reach SetPanelVisible. The initial call below is still needed
 				// because attaching a handler does not replay the current state.
 				pageState.AddChangeHandler(new VisibilityChangedHandler(SetPanelVisible));
-				InstanceHolder1313.Invoke(NebulaMarker.Invoke(SharedInstanceHolder36.Invoke(mainTabs), 0), false);
+				mainTabs.Tabs[0].Selected = false;
 
 				IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 				if (propertyService != null)
@@ -208,7 +208,7 @@ namespace Analysis
 				if (components != null) {
 					// The designer container is only released when disposing is true; a finalizer
 					// call must not touch other managed objects.
-					AlderHolder.Invoke(components);
+					components.Dispose();
 				}
 
 				// The service is looked up again here instead of being stored, so if it is no

@@ -39,7 +39,7 @@ namespace Analysis
 
         public override void ProcessMessage(IntPtr a, IntPtr c)
         {
-            throw Pin.Invoke();
+            throw new NotImplementedException();
         }
 
         /// <summary>
@@ -114,8 +114,7 @@ namespace Analysis
                                     // The current view's state is changed before the run and
                                     // restored in the finally block below, even when the run
                                     // fails.
-                                    ContextToken.Invoke(OpalHolder2.Invoke(OpalHolder2.Invoke(
-                                        vsService.CurrentView())), NullUndoState.Invoke());
+                                    vsService.CurrentView().Parent.Parent.Cursor = System.Windows.Forms.Cursors.WaitCursor;
                                 }
                                 catch (Exception e)
                                 {
@@ -187,9 +186,7 @@ namespace Analysis
                     {
                         try
                         {
-                            ContextToken.Invoke(OpalHolder2.Invoke(
-                                OpalHolder2.Invoke(
-                                    vsService.CurrentView())), UnitCellHolder.Invoke());
+                            vsService.CurrentView().Parent.Parent.Cursor = System.Windows.Forms.Cursors.Default;
                         }
                         catch (Exception e3)
                         {
@@ -280,7 +277,7 @@ namespace Analysis
                 {
                     // The dialog result is not used; the method returns false whatever the user
                     // chooses.
-                    System.Windows.Forms.DialogResult result = InstanceHolder0213.Invoke(dlg, ApplicationWrapper());
+                    System.Windows.Forms.DialogResult result = dlg.ShowDialog(ApplicationWrapper());
                 }
                 finally
                 {

@@ -1,3 +1,4 @@
+using System.Collections;
 namespace Analysis {
 #pragma warning disable 1591
 
@@ -12,7 +13,7 @@ namespace Analysis {
 			if(c == null) {
 				return true;
 			}
-			LogUnhandledException(SingletonHolder0832.Concat("AnalyzeService -> InternalAnalyzeProjectFileCodeElements -> Analyzing project file: ", c.FullName));
+			LogUnhandledException(string.Concat("AnalyzeService -> InternalAnalyzeProjectFileCodeElements -> Analyzing project file: ", c.FullName));
 			var l = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 			if(l != null) {
 				// A file already in the violation grid is not analysed a second time.
@@ -44,7 +45,7 @@ namespace Analysis {
 							// regions, comments and elements that lie in them.
 							p = q.FilterByName(i);
 							int r = q.Count;
-							LogUnhandledException(SingletonHolder0832.Concat("AnalyzeService -> InternalAnalyzeProjectFileCodeElements -> Analyze code regions: ", IntFormatter.FormatLineCount(ref r)));
+							LogUnhandledException(string.Concat("AnalyzeService -> InternalAnalyzeProjectFileCodeElements -> Analyze code regions: ", IntFormatter.FormatLineCount(ref r)));
 							bool s = false;
 							for(int t = 0; t < r; t++) {
 								var u = q[t];
@@ -108,7 +109,7 @@ namespace Analysis {
 						// Caches the suppression rules of each type, keyed by the type. Members
 						// look up their parent here, so a member's parent should come before it in
 						// the element array, or it gets null type rules.
-						System.Collections.Hashtable ae = ThetaHolder.CreateTable();
+						System.Collections.Hashtable ae = new Hashtable();
 						if(SuppressExceptionHandler) {
 							if(InstantReviewWorkersPool.Instance.IsStopped) return true;
 						}
@@ -123,7 +124,7 @@ namespace Analysis {
 										if(ai != null) {
 											if(ExclusionFilter.HasExcludedAttribute(ai, h)) continue;
 											if(ExclusionFilter.IsInExcludedRegion(ai, c.FullName, p)) continue;
-											TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] aj = (TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[])SingletonHolder126.GetItem(ae, ai.Parent);
+											TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] aj = (TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[])ae[ai.Parent];
 											TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] ak = null;
 											// Suppression attributes on the member itself, matched
 											// with the project's case sensitivity.
@@ -142,12 +143,12 @@ namespace Analysis {
 											if(((TalreLio.CodeObjectModel.Reflection.IDecoration)al).Attributes != null) {
 												// The suppression rules are read only once per type,
 												// then stored for the members that follow.
-												if(!Temper.Contains(ae, al)) {
+												if(!ae.ContainsKey(al)) {
 													am = ExclusionFilter.GetSuppressMessageRules(((TalreLio.CodeObjectModel.Reflection.IDecoration)al).Attributes, a.CaseSensitive);
 													// Types are cached before the exclusion checks
 													// below, so members of an excluded type still find
 													// their parent's rules.
-													SingletonHolder1352.SetItem(ae, al, am);
+													ae[al] = am;
 												}
 											}
 											if(ExclusionFilter.HasExcludedAttribute(al, h)) continue;
@@ -161,12 +162,12 @@ namespace Analysis {
 						} finally {
 							// Clears the cache even when analysis ends early or throws, so it
 							// never keeps types from an earlier file.
-							Sprocket.Clear(ae);
+							ae.Clear();
 						}
 					} else {
 						// The file has parse information but no compilation unit. This is logged
 						// as a handled exception and not thrown, so the file is skipped.
-						System.Exception an = InstanceHolder0523.CreateException(SelfHolder116.Format(NoParseInfoMessage, c.FullName));
+						System.Exception an = InstanceHolder0523.CreateException(string.Format(NoParseInfoMessage, c.FullName));
 						var ao = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
 						ao.LogExceptionHandler(an);
 					}
@@ -286,18 +287,18 @@ namespace Analysis {
 
 		private void AnalyzeNamespace(TalreLio.CodeObjectModel.Reflection.INamespace a) {
 			// Every namespace but the global one is analysed, and only when it has projects.
-			if(InstanceHolder0664.Compare(a.Name, parserService.GlobalNamespace)) {
+			if(a.Name != parserService.GlobalNamespace) {
 				if(a.Projects != null) {
 					if(a.Projects.Count > 0) {
 						var c = a.Projects;
 						for(int d = c.Count, e = 0; e < d; e++) {
-							if(StaticHolder064.Compare(c[e].RootNamespace, a.Name)) return;
+							if(c[e].RootNamespace == a.Name) return;
 						}
 					}
 				}
 				if(a.InnerTypes != null) {
 					if(a.InnerTypes.Count > 0) {
-						LogUnhandledException(SingletonHolder0832.Concat("AnalyzeService -> AnalyzeNamespace -> namespace: ", a.FullyQualifiedName == null ? "_null" : a.FullyQualifiedName));
+						LogUnhandledException(string.Concat("AnalyzeService -> AnalyzeNamespace -> namespace: ", a.FullyQualifiedName == null ? "_null" : a.FullyQualifiedName));
 						var h = namespaceCache.Invoke(a);
 						TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] i = null;
 						TalreLio.CodeObjectModel.Reflection.IProject j = null;
@@ -307,18 +308,18 @@ namespace Analysis {
 								// Collects the suppression rules of every project that shares the
 								// namespace into one array, in project order. The first project is
 								// used as the context.
-								System.Collections.ArrayList k = JasperHolder.CreateList();
+								System.Collections.ArrayList k = new ArrayList();
 								for(int l = a.Projects.Count, m = 0; m < l; m++) {
 									var n = a.Projects[m];
 									TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] o = ExclusionFilter.GetProjectSuppressRules(n);
 									if(o != null) {
 										for(int p = o.Length, q = 0; q < p; q++) {
-											SingletonHolder1272.Add(k, o[q]);
+											k.Add(o[q]);
 										}
 									}
 								}
-								i = new TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[SingletonHolder120.GetCount(k)];
-								ListCopyHolder.CopyTo(k, i);
+								i = new TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[k.Count];
+								k.CopyTo(i);
 							}
 						}
 						var r = ResolveRules(h, null, j, i, null, null);
@@ -334,7 +335,7 @@ namespace Analysis {
 
 		private void AnalyzeComment(TalreLio.CodeObjectModel.Reflection.IComment a, int c, TalreLio.CodeObjectModel.Reflection.IProjectFile d, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] e) {
 			// A comment without a region is logged with line -1.
-			LogUnhandledException(SingletonHolder0832.Concat("AnalyzeService -> AnalyzeComment -> Comment line: ", ((TalreLio.CodeObjectModel.Reflection.IScope)a).Region == null ? "-1" : $"{((TalreLio.CodeObjectModel.Reflection.IScope)a).Region.StartLine}"));
+			LogUnhandledException(string.Concat("AnalyzeService -> AnalyzeComment -> Comment line: ", ((TalreLio.CodeObjectModel.Reflection.IScope)a).Region == null ? "-1" : $"{((TalreLio.CodeObjectModel.Reflection.IScope)a).Region.StartLine}"));
 			var h = commentCache.Invoke(a, c, d);
 			var i = ResolveRules(h, d, null, e, null, null);
 			if(i != null && i.Length > 0) {
@@ -343,7 +344,7 @@ namespace Analysis {
 		}
 
 		private void AnalyzeXmlComment(TalreLio.CodeObjectModel.Reflection.IComment a, int c, TalreLio.CodeObjectModel.Reflection.IProjectFile d, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] e) {
-			LogUnhandledException(SingletonHolder0832.Concat("AnalyzeService -> AnalyzeXmlComment -> Comment line: ", ((TalreLio.CodeObjectModel.Reflection.IScope)a).Region == null ? "-1" : $"{((TalreLio.CodeObjectModel.Reflection.IScope)a).Region.StartLine}"));
+			LogUnhandledException(string.Concat("AnalyzeService -> AnalyzeXmlComment -> Comment line: ", ((TalreLio.CodeObjectModel.Reflection.IScope)a).Region == null ? "-1" : $"{((TalreLio.CodeObjectModel.Reflection.IScope)a).Region.StartLine}"));
 			var h = xmlCommentCache.Invoke(a, c, d);
 			var i = ResolveRules(h, d, null, e, null, null);
 			if(i != null && i.Length > 0) {
@@ -352,7 +353,7 @@ namespace Analysis {
 		}
 
 		private void AnalyzeModule(TalreLio.CodeObjectModel.Reflection.IModule a, TalreLio.CodeObjectModel.Reflection.IProjectFile c, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] d, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] e) {
-			LogUnhandledException(SingletonHolder0832.Concat("AnalyzeService -> AnalyzeModule -> Module: ", ((TalreLio.CodeObjectModel.Reflection.IClassContent)a).FullyQualifiedName));
+			LogUnhandledException(string.Concat("AnalyzeService -> AnalyzeModule -> Module: ", ((TalreLio.CodeObjectModel.Reflection.IClassContent)a).FullyQualifiedName));
 			var h = moduleCache.Invoke(a);
 			var i = ResolveRules(h, c, null, d, e, null);
 			if(i != null) {
@@ -366,7 +367,7 @@ namespace Analysis {
 		/// The web service flag is accepted here but not used in the body.
 		/// </summary>
 		private void AnalyzeClass(TalreLio.CodeObjectModel.Reflection.IClass a, TalreLio.CodeObjectModel.Reflection.IProjectFile c, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] d, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] e, bool h) {
-			LogUnhandledException(SingletonHolder0832.Concat("AnalyzeService -> AnalyzeClass -> Class: ", ((TalreLio.CodeObjectModel.Reflection.IClassContent)a).FullyQualifiedName));
+			LogUnhandledException(string.Concat("AnalyzeService -> AnalyzeClass -> Class: ", ((TalreLio.CodeObjectModel.Reflection.IClassContent)a).FullyQualifiedName));
 			var i = classCache.Invoke(a);
 			var j = ResolveRules(i, c, null, d, e, null);
 			if(j != null) {

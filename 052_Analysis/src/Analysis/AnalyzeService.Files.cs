@@ -92,7 +92,7 @@ namespace Analysis
                             // The analyze panel is found three parents above the solution view; a
                             // failure here is only logged, and searchStrategy then stays null so
                             // all panel calls below are skipped.
-                            searchStrategy = OpalHolder2.GetParent(OpalHolder2.GetParent(OpalHolder2.GetParent(editorService.SolutionView()))) as AnalyzeFilesPanel;
+                            searchStrategy = editorService.SolutionView().Parent.Parent.Parent as AnalyzeFilesPanel;
                         }
                         catch (Exception ex)
                         {
@@ -168,7 +168,7 @@ namespace Analysis
                 {
                     if (logDetails.Length > 0)
                     {
-                        logDetails = ContextHolder.Normalize(logDetails);
+                        logDetails = logDetails.ToLower();
                     }
                 }
                 //  Sets analyze type.
@@ -594,7 +594,7 @@ namespace Analysis
             {
                 editorService.ClearPendingRules();
                 // The rule dump goes through PiHolder.Invoke with a MethodInvoker.
-                PiHolder.Invoke(new MethodInvoker(editorService.DumpRulesToLog));
+                (new MethodInvoker(editorService.DumpRulesToLog))();
             }
 
             return violations;

@@ -146,10 +146,10 @@ namespace Analysis {
             if (errorListProvider == null) {
                 Com.IPackageService packageService = (Com.IPackageService)ServiceManager.Services.GetService(typeof(Com.IPackageService));
                 if (packageService != null) {
-                    errorListProvider = SelfHolder069.CreateErrorListProvider((IServiceProvider)packageService.ServiceProvider);
+                    errorListProvider = new ErrorListProvider((IServiceProvider)packageService.ServiceProvider);
                     // The category is registered only once, right after creation, so repeated
                     // calls do not register it again.
-                    SelfHolder124.RegisterCategory(errorListProvider, "CodeIt.Right");
+                    errorListProvider.ProviderName = "CodeIt.Right";
                 }
             }
             return errorListProvider;

@@ -107,8 +107,7 @@ namespace Analysis
                     {
                         // The panel is reached by three nested lookups from the solution view; any
                         // other result type is skipped.
-                        var filesPanel = OpalHolder2.Invoke(OpalHolder2.Invoke(
-                            OpalHolder2.Invoke(vsGridService.SolutionView()))) as AnalyzeFilesPanel;
+                        var filesPanel = vsGridService.SolutionView().Parent.Parent.Parent as AnalyzeFilesPanel;
                         if (null != filesPanel)
                         {
                             filesPanel.LoadAnalyzeOptions();

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.ComponentModel;
+using System;
 
 namespace Analysis
 {
@@ -34,7 +35,7 @@ namespace Analysis
 				return false;
 			}
 
-		    return PebbleHolder.Call(indexLookup, key);
+		    return indexLookup.ContainsKey(key);
 		}
 		
 		public void Add(uint key, GridRuleHandlerBase handler)
@@ -43,12 +44,12 @@ namespace Analysis
 			// lookup.
 			if (count == 0) {
 				items = new GridRuleHandlerBase[InitialCapacity];
-				indexLookup = ThetaHolder.Invoke();
+				indexLookup = new Hashtable();
 			} else if (count == items.Length) {
 				Grow();
 			}
 			// The index is recorded before the store; count is the slot about to be filled.
-			SingletonHolder1352.Call(indexLookup, key, count);
+			indexLookup[key] = count;
 			items[count] = handler;
 			count++;
 		}
@@ -70,15 +71,15 @@ namespace Analysis
 					return null;
 				}
 				
-				if (PebbleHolder.Call(indexLookup, key)) {
-					return items[(int) SingletonHolder126.Call(indexLookup, key)];
+				if (indexLookup.ContainsKey(key)) {
+					return items[(int) indexLookup[key]];
 				}
 				return null;
 			}
 			set {
 				// Assumes at least one Add has run, since the lookup is null before that.
-				if (PebbleHolder.Call(indexLookup, key)) {
-					items[(int) SingletonHolder126.Call(indexLookup, key)] = value;
+				if (indexLookup.ContainsKey(key)) {
+					items[(int) indexLookup[key]] = value;
 				} else {
 					// An unknown key is ignored; the handler's own WindowHandle becomes the key.
 					Add(value.WindowHandle(), value);
@@ -103,7 +104,7 @@ namespace Analysis
 		private void Grow()
 		{
 			GridRuleHandlerBase[] grown = new GridRuleHandlerBase[(items.Length * 2)];
-			InstanceHolder072.Invoke(items, 0, grown, 0, count);
+			Array.Copy(items, 0, grown, 0, count);
 			ClearItems();
 			items = grown;
 		}

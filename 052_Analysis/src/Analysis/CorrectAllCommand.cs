@@ -124,7 +124,7 @@ namespace Analysis
             if (violationViewGridService != null)
             {
                 UltraGrid ultraGrid = violationViewGridService.SolutionView();
-                return SingletonHolder0602.Invoke(ActiveRowsGetter.Invoke(ultraGrid));
+                return ultraGrid.Rows.GetAllNonGroupByRows();
             }
             return null;
         }
@@ -345,7 +345,7 @@ namespace Analysis
                         // (markers, busy state, handler, output flush) still runs.
                         try
                         {
-                            Seal.Invoke(InstanceHolder0794.Invoke(SingletonHolder0482.Invoke(gridPanel)));
+                            InstanceHolder0794.Invoke(gridPanel.Selected).Clear();
                         }
                         catch (Exception)
                         {
@@ -391,20 +391,20 @@ namespace Analysis
                                 if (this.isCheckingOut)
                                 {
                                     SelfHolder051.Invoke(
-                                      SharedInstanceHolder79.Invoke(ambienceAddInService.ApplicationObject));
+                                      ambienceAddInService.ApplicationObject.ActiveWindow);
                                 }
                             }
                         }
                         this.EndBatch();
                         // The report form is brought to the front, or shown again where the user
                         // hid it. The field stays set so that ReleaseResources can close it later.
-                        if (this.correctionForm != null && DesignModeChecker.Invoke(this.correctionForm))
+                        if (this.correctionForm != null && this.correctionForm.Visible)
                         {
                             InstanceHolder118.Invoke(this.correctionForm);
                         }
-                        else if (this.correctionForm != null && !FormStateHelper.Invoke(this.correctionForm))
+                        else if (this.correctionForm != null && !this.correctionForm.IsDisposed)
                         {
-                            InstanceHolder1363.Invoke(this.correctionForm);
+                            this.correctionForm.Show();
                         }
                         IStatisticsService statisticsService = (IStatisticsService)ServiceManager.Services.GetService(typeof(IStatisticsService));
                         if (statisticsService != null)
@@ -479,7 +479,7 @@ namespace Analysis
             {
                 if (this.correctionForm != null)
                 {
-                    if (DesignModeChecker.Invoke(this.correctionForm))
+                    if (this.correctionForm.Visible)
                     {
                         this.correctionForm.RequestClose();
                     }

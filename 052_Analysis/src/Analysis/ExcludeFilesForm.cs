@@ -24,6 +24,7 @@ using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.CodeItRight;
+using System.IO;
 
 #endregion
 
@@ -58,7 +59,7 @@ namespace Analysis
 			// Styling is applied before InitForm creates the controls. The grid is then filled
 			// here in the constructor but only bound in the Load handler, so the list is fixed
 			// when the form is built.
-			VisualStylesHelper.ApplyVisualStyles( this, IconResources.App );
+			this.Icon = IconResources.App;
 			InitForm();
 			FillFilteredGridByFiles();
 		}
@@ -350,7 +351,7 @@ namespace Analysis
 						{
 							// If the file cannot be resolved through its project, the row falls
 							// back to the bare file name so the cell is never left blank.
-							row.Cells["File"].Value = AssemblyManager.GetFileName( fileItem.FileName );
+							row.Cells["File"].Value = Path.GetFileName(fileItem.FileName);
 						}
 					}
 				}

@@ -850,9 +850,9 @@ namespace Analysis
 
                     // Name and category must both match before elements are compared, so an entry
                     // excludes the rule only at one specific element.
-                    if (VSCore.StringsAreEqual(rule.Name, exclRule.Name))
+                    if (string.Equals(rule.Name, exclRule.Name))
                     {
-                        if (VSCore.StringsAreEqual(rule.Category, exclRule.Category))
+                        if (string.Equals(rule.Category, exclRule.Category))
                         {
                             IComparable loc1 = rule.Element;
                             IComparable loc2 = exclRule.Element;
@@ -896,7 +896,7 @@ namespace Analysis
                     IRule exclRule = list[j];
 
                     // An ID match alone excludes the rule, whatever its element or category.
-                    if (VSCore.StringsAreEqual(rule.ID, exclRule.ID))
+                    if (string.Equals(rule.ID, exclRule.ID))
                     {
                         return true;
                     }

@@ -4,6 +4,7 @@ using TalreLio.Core.ExceptionHandling;
 using System;
 using System.Diagnostics;
 using System.Globalization;
+using System.Reflection;
 
 namespace Analysis
 {
@@ -25,12 +26,12 @@ namespace Analysis
 			{
 				// Keeps only the text before the first '.' when the string is non-empty, so the
 				// page gets a short version rather than the full one.
-				string text = SelfHolder134.Invoke(HeaderToken.Invoke(AssemblyNameHelper.Invoke(AssemblyAccessor.Invoke())));
+				string text = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 				if (text != null)
 				{
 					if (SingletonHolder0913.Invoke(text) > 0)
 					{
-						text = StringSlicer.Invoke(text, 0, SharedInstanceHolder94.Invoke(text, '.'));
+						text = StringSlicer.Invoke(text, 0, text.IndexOf('.'));
 					}
 				}
 				// Starts as true and is cleared only when access succeeds and tracing is off; any
@@ -51,28 +52,28 @@ namespace Analysis
 				{
 				}
 				TimeZone timeZone = SingletonHolder082.Invoke();
-				TimeSpan utcOffset = InstanceHolder0872.Invoke(timeZone, SingletonHolder004.Invoke());
-				int hours = SharedInstanceHolder99.Invoke(ref utcOffset);
+				TimeSpan utcOffset = timeZone.GetUtcOffset(DateTime.Now);
+				int hours = utcOffset.Hours;
 				string offsetText = IntFormatter.FormatLineCount(ref hours);
 				// Zero and positive hours get an explicit "+", so the zone reads GMT+0 or GMT+2,
 				// while negatives keep their own sign, as in GMT-5.
 				if (hours >= 0)
 				{
-					offsetText = SingletonHolder0832.Invoke("+", offsetText);
+					offsetText = string.Concat("+", offsetText);
 				}
 				string product = VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.ProductBlob);
-				ProcessStartInfo processStartInfo = DuneHolder.Invoke();
+				ProcessStartInfo processStartInfo = new ProcessStartInfo();
 				InstanceHolder119.Invoke(processStartInfo, true);
-				CultureInfo cultureInfo = UmbraSignal.Invoke();
+				CultureInfo cultureInfo = CultureInfo.InvariantCulture;
 				string text2 = "http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}";
 				object[] array = new object[4];
 				array[0] = product;
 				array[1] = text;
 				array[2] = flag;
 				array[3] = offsetText;
-				StaticHolder043.Invoke(processStartInfo, SelfHolder103.Invoke(cultureInfo, text2, array));
-				SingletonHolder1213.Invoke(processStartInfo, ProcessWindowStyle.Normal);
-				Process process = InstanceHolder0764.Invoke(processStartInfo);
+				processStartInfo.FileName = string.Format(cultureInfo, text2, array);
+				processStartInfo.WindowStyle = ProcessWindowStyle.Normal;
+				Process process = Process.Start(processStartInfo);
 			}
 			catch (Exception ex)
 			{

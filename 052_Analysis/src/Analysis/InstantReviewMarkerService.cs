@@ -6,6 +6,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.CodeItRight.Markers;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
+using System.Drawing;
 
 namespace Analysis
 {
@@ -517,7 +518,7 @@ namespace Analysis
                                     && _dotLineMarkerIds.ContainsKey(markerType)))
                             {
                                 InstanceHolder0592.ccb5042269a559d2f82228c68a55c0537(marker);
-                                NodeSentinel.ccb5042269a559d2f82228c68a55c0537(marker);
+                                marker.Invalidate();
                             }
 
                             enumMarkers.Next(out marker);
@@ -571,7 +572,7 @@ namespace Analysis
                             if (_boldMarkerIds.ContainsKey(markerType))
                             {
                                 InstanceHolder0592.ccb5042269a559d2f82228c68a55c0537(marker);
-                                NodeSentinel.ccb5042269a559d2f82228c68a55c0537(marker);
+                                marker.Invalidate();
                             }
 
                             enumMarkers.Next(out marker);
@@ -671,7 +672,7 @@ namespace Analysis
                     while (marker != null)
                     {
                         InstanceHolder0592.ccb5042269a559d2f82228c68a55c0537(marker);
-                        NodeSentinel.ccb5042269a559d2f82228c68a55c0537(marker);
+                        marker.Invalidate();
                         enumMarkers.Next(out marker);
                     }
                 }
@@ -700,7 +701,7 @@ namespace Analysis
                 case SeverityLevel.Warning:
                     return WarningMarkerType.Instance.HiForeground;
                 default:
-                    return PinToken.cb5aa1e1d66d0fe9e5d3b600e571717c8();
+                    return Color.Red;
             }
         }
 
@@ -726,7 +727,7 @@ namespace Analysis
                 case SeverityLevel.Warning:
                     return WarningMarkerType.Instance.HiBackground;
                 default:
-                    return SignatureToken.cb5aa1e1d66d0fe9e5d3b600e571717c8();
+                    return Color.Empty;
             }
         }
 
@@ -837,7 +838,7 @@ namespace Analysis
                             if (_dotLineMarkerIds.ContainsKey(markerType))
                             {
                                 InstanceHolder0592.ccb5042269a559d2f82228c68a55c0537(marker);
-                                NodeSentinel.ccb5042269a559d2f82228c68a55c0537(marker);
+                                marker.Invalidate();
                             }
 
                             enumMarkers.Next(out marker);

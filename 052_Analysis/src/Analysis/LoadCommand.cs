@@ -8,6 +8,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using System;
 using System.Collections;
+using System.Reflection;
 
 namespace Analysis
 {
@@ -29,22 +30,22 @@ namespace Analysis
 		/// </summary>
 		public override void ProcessMessage(IntPtr pvaIn, IntPtr pvaOut)
 		{
-			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(IAmbienceAddInService).TypeHandle));
+			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
 			if (ambienceAddInService != null)
 			{
 				_DTE dTE = ambienceAddInService.ApplicationObject;
 				if (dTE != null)
 				{
-					if (InstanceHolder0664.Invoke(TalreLio.Core.Constants.Version, "8.0"))
+					if (TalreLio.Core.Constants.Version != "8.0")
 					{
-						if (InstanceHolder0664.Invoke(TalreLio.Core.Constants.Version, "9.0"))
+						if (TalreLio.Core.Constants.Version != "9.0")
 						{
-							IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(IPropertyService).TypeHandle));
+							IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
 							bool flag = true;
-							propertyService.SetProperty("Load", SingletonHolder0803.Invoke(ref flag));
+							propertyService.SetProperty("Load", flag.ToString());
 							((IService)propertyService).UnloadService();
 							propertyService.ReloadService();
-							IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(IPackageService).TypeHandle));
+							IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPackageService).TypeHandle));
 							((VsPackage)packageService.ServiceProvider).Loaded = true;
 							// From 15.0 on, solution events are subscribed here, and a solution
 							// that is already open when the command runs is opened at once.
@@ -52,7 +53,7 @@ namespace Analysis
 							{
 								try
 								{
-									IVsSolution vsSolution = (IVsSolution)packageService.GetService(NibHolder.GetTypeFromHandle2(typeof(SVsSolution).TypeHandle));
+									IVsSolution vsSolution = (IVsSolution)packageService.GetService(Type.GetTypeFromHandle(typeof(SVsSolution).TypeHandle));
 									SolutionEventsListener.GetInstance().SubscribeSolutionEvents(vsSolution);
 									if (vsSolution != null)
 									{
@@ -81,34 +82,34 @@ namespace Analysis
 							return;
 						}
 					}
-					AddIns addins = SelfHolder111.Invoke(dTE);
+					AddIns addins = dTE.AddIns;
 					if (addins != null)
 					{
-						object[] array = SingletonHolder105.Invoke(AssemblyAccessor.Invoke(), NibHolder.GetTypeFromHandle2(typeof(System.Reflection.AssemblyProductAttribute).TypeHandle), false);
+						object[] array = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof(System.Reflection.AssemblyProductAttribute).TypeHandle), false);
 						string text = SingletonHolder1232.Invoke((System.Reflection.AssemblyProductAttribute)array[0]);
-						UnhandledExceptionManager.LogHandler(InstanceHolder080.Invoke("LoadCommand: CodeIt.Right addIn name: \"", text, "\""));
-						IEnumerator enumerator = AddInsEnumerator.Invoke(addins);
+						UnhandledExceptionManager.LogHandler(string.Concat("LoadCommand: CodeIt.Right addIn name: \"", text, "\""));
+						IEnumerator enumerator = addins.GetEnumerator();
 						try
 						{
-							while (EnumeratorMoveNext.Invoke(enumerator))
+							while (enumerator.MoveNext())
 							{
-								AddIn addIn = (AddIn)EnumeratorCurrentGetter.Invoke(enumerator);
-								UnhandledExceptionManager.LogHandler(InstanceHolder080.Invoke("LoadCommand: enumerate addIns: \"", AddInNameGetter.Invoke(addIn), "\""));
-								if (StaticHolder064.Invoke(AddInNameGetter.Invoke(addIn), text))
+								AddIn addIn = (AddIn)enumerator.Current;
+								UnhandledExceptionManager.LogHandler(string.Concat("LoadCommand: enumerate addIns: \"", addIn.Name, "\""));
+								if (addIn.Name == text)
 								{
 									// Only a disconnected matching add-in is connected, and the
 									// loop stops there; a match that is already connected falls
 									// through and is logged with its state.
-									if (!AddInConnectionChecker.Invoke(addIn))
+									if (!addIn.Connected)
 									{
 										UnhandledExceptionManager.LogHandler("LoadCommand: connect to CodeIt.Right add-in.");
-										AddInConnectionSetter.Invoke(addIn, true);
+										addIn.Connected = true;
 										break;
 									}
 								}
-								string addInName = AddInNameGetter.Invoke(addIn);
-								bool connected = AddInConnectionChecker.Invoke(addIn);
-								UnhandledExceptionManager.LogHandler(MessageBuilder.BuildMessage("LoadCommand: addIn: \"", addInName, "\", connected: ", SingletonHolder0803.Invoke(ref connected)));
+								string addInName = addIn.Name;
+								bool connected = addIn.Connected;
+								UnhandledExceptionManager.LogHandler(MessageBuilder.BuildMessage("LoadCommand: addIn: \"", addInName, "\", connected: ", connected.ToString()));
 							}
 						}
 						finally
@@ -119,7 +120,7 @@ namespace Analysis
 								SingletonHolder087.Invoke(disposable);
 							}
 						}
-						SingletonHolder0883.Invoke(addins);
+						addins.Update();
 						return;
 					}
 					UnhandledExceptionManager.LogHandler("LoadCommand: dte.AddIns is Null");

@@ -27,8 +27,7 @@ namespace Analysis
             }
             // Releasing twice is harmless: the null check above returns early, and the field is
             // cleared only after the handoff to Marker.
-            Marker.DisposeControl(
-                session);
+            session.Dispose();
             session = null;
         }
         public override void InitializeService()

@@ -8,6 +8,7 @@ using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.WinForms.Controls;
+using System.Globalization;
 
 namespace Analysis
 {
@@ -116,7 +117,7 @@ namespace Analysis
 			// 
 			// NoInformationAvailableHyperLabel
 			// 
-			noInformationAvailableHyperLabel.BackColor = SelfHolder089.Invoke();
+			noInformationAvailableHyperLabel.BackColor = SystemColors.Control;
 			noInformationAvailableHyperLabel.BorderStyle = BorderStyle.None;
 			noInformationAvailableHyperLabel.Location = new Point(15, 15);
 			noInformationAvailableHyperLabel.Name = "NoInformationAvailableHyperLabel";
@@ -166,7 +167,7 @@ namespace Analysis
 		void HandleHyperlinkClick(object sender, HyperlinkClickEventArgs e)
 		{
 			// The link name is compared case-insensitively.
-			if(string.Compare(e.HRef, "RunAnalysis", true, UmbraSignal.GetCulture()) == 0)
+			if(string.Compare(e.HRef, "RunAnalysis", true, CultureInfo.InvariantCulture) == 0)
 			{
 				CorrectionHelper.CloseDocumentAndRelease();
 				// Refresh right away so the tab reflects the state after the document is closed.
@@ -225,7 +226,7 @@ namespace Analysis
 				// ever visible.
 				statisticsPivotXtraGrid.Visible = hasRules;
 
-				if (DesignModeChecker.Apply(statisticsPivotXtraGrid))
+				if (statisticsPivotXtraGrid.Visible)
 				{
 					statisticsPivotXtraGrid.AddDefaultFields();
 				}
@@ -291,11 +292,11 @@ namespace Analysis
 			ForeColor = themeService.GetPlainTextForeColor();
 			BackColor = themeService.GetPlainTextBackColor();
 
-			if (StaticHolder064.Invoke(TalreLio.Core.Constants.Version, "11.0") || StaticHolder064.Invoke(TalreLio.Core.Constants.Version, "12.0") || StaticHolder064.Invoke(TalreLio.Core.Constants.Version, "14.0") || StaticHolder064.Invoke(TalreLio.Core.Constants.Version, "15.0"))
+			if ((TalreLio.Core.Constants.Version == "11.0") || (TalreLio.Core.Constants.Version == "12.0") || (TalreLio.Core.Constants.Version == "14.0") || (TalreLio.Core.Constants.Version == "15.0"))
 			{
 				// For these versions, the themed system colour replaces the plain background set
 				// just above.
-				BackColor = themeService.GetThemedSysColor(SingletonHolder0573.Invoke());
+				BackColor = themeService.GetThemedSysColor(SystemColors.Window);
 			}
 
 			// The label's colour is fixed into its HTML text, so setting ForeColor alone does not
@@ -327,7 +328,7 @@ namespace Analysis
 			var themeService = (ThemeService)ServiceManager.Services.GetService(typeof(ThemeService));
 			// The theme's text colour fills the {0} placeholder as an HTML colour string. Because
 			// of this, the message has to be formatted again whenever the theme changes.
-			return string.Format(UmbraSignal.GetCulture(), template, ColorTranslator.ToHtml(themeService.GetPlainTextForeColor()));
+			return string.Format(CultureInfo.InvariantCulture, template, ColorTranslator.ToHtml(themeService.GetPlainTextForeColor()));
 		}
 	}
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using System.IO;
 namespace Analysis
 {
     /// <summary>
@@ -36,7 +39,7 @@ namespace Analysis
                 // Cleared before advising so a failed Advise leaves the cookie at zero and
                 // StopTracking will not try to unadvise a subscription that never existed.
                 eventsCookie = 0u;
-                int result = DocumentEventsAdviser.Advise(trackProjectDocuments, this, ref eventsCookie);
+                int result = trackProjectDocuments.AdviseTrackProjectDocumentsEvents(this, out eventsCookie);
                 try
                 {
                     // Turns a failing HRESULT into an exception so it goes through the
@@ -45,7 +48,7 @@ namespace Analysis
                 }
                 catch (System.Exception exception)
                 {
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                     exceptionService.LogExceptionHandler(exception);
                 }
             }
@@ -67,7 +70,7 @@ namespace Analysis
                     {
                         // The cookie is cleared right after the call whatever its result, so a
                         // failed unadvise is logged once and not retried on the next stop.
-                        int result = InstanceHolder0393.Unadvise(trackProjectDocuments, eventsCookie);
+                        int result = trackProjectDocuments.UnadviseTrackProjectDocumentsEvents(eventsCookie);
                         eventsCookie = 0u;
                         try
                         {
@@ -75,7 +78,7 @@ namespace Analysis
                         }
                         catch (System.Exception exception)
                         {
-                            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                             exceptionService.LogExceptionHandler(exception);
                         }
                     }
@@ -146,8 +149,8 @@ namespace Analysis
                                 // fetches the project's own file path into projectDocument. The
                                 // returned HRESULT is not checked, so on failure projectDocument
                                 // keeps its previous value, which may be null.
-                                int result = InstanceHolder1362.GetMkDocument(project, 4294967294u, ref projectDocument);
-                                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                                int result = project.GetMkDocument(4294967294u, out projectDocument);
+                                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
                                 if (projectService != null)
                                 {
                                     // Flag bit 32 marks the entry as a directory; directories go
@@ -197,7 +200,7 @@ namespace Analysis
                             {
                                 if (SingletonHolder0913.GetLength(oldName) > 0)
                                 {
-                                    if (StaticHolder064.AreEqual(SingletonHolder0942.ToLowerCase(ContextHolder.GetExtension(oldName)), ".sln"))
+                                    if (Path.GetExtension(oldName).ToLower() == ".sln")
                                     {
                                         RenameSolution(oldName, newName);
                                     }
@@ -209,7 +212,7 @@ namespace Analysis
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                 exceptionService.LogExceptionHandler(exception);
             }
 
@@ -225,7 +228,7 @@ namespace Analysis
                 for (int index = 0; index < cFiles; index++)
                 {
                     string document = rgpszMkDocuments[index];
-                    TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
                     // No null check on the service here, unlike OnAfterRenameFiles; a missing
                     // service throws and is reported through the catch below.
                     if (projectService.IsSupportedProjectFile(document))
@@ -236,7 +239,7 @@ namespace Analysis
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                 exceptionService.HandledExceptionHandler(exception);
             }
 
@@ -255,7 +258,7 @@ namespace Analysis
                 for (int index = 0; index < cFiles; index++)
                 {
                     string document = rgpszMkDocuments[index];
-                    TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
                     if (projectService.IsSupportedProjectFile(document))
                     {
                         AddProjectFile(document);
@@ -264,7 +267,7 @@ namespace Analysis
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                 exceptionService.HandledExceptionHandler(exception);
             }
 
@@ -293,7 +296,7 @@ namespace Analysis
         /// </summary>
         private void RemoveProjectFile(string fileName)
         {
-            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
             TalreLio.CodeObjectModel.Reflection.ProjectFileCollection projectFiles = projectService.GetProjectFilesByFileName(fileName);
             if (projectFiles != null)
             {
@@ -308,7 +311,7 @@ namespace Analysis
                         try
                         {
                             projectService.RemoveProjectFileFromProject(projectFile);
-                            ViolationViewGridService gridService = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+                            ViolationViewGridService gridService = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
                             if (gridService != null)
                             {
                                 gridService.OnFileRenamed(fileName, null, ChoiceKind.Second);
@@ -316,7 +319,7 @@ namespace Analysis
                         }
                         catch (System.Exception exception)
                         {
-                            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                             exceptionService.HandledExceptionHandler(exception);
                         }
                     }
@@ -330,14 +333,14 @@ namespace Analysis
         /// </summary>
         private void AddProjectFile(string fileName)
         {
-            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
-            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle));
             EnvDTE._DTE application = addInService.ApplicationObject;
             EnvDTE.ProjectItem projectItem = null;
-            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
             try
             {
-                projectItem = SlotMarker.FindProjectItem(ProjectItemResolver.GetSolution(application), fileName);
+                projectItem = application.Solution.FindProjectItem(fileName);
             }
             catch (System.Exception exception)
             {
@@ -365,12 +368,12 @@ namespace Analysis
         {
             try
             {
-                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
                 projectService.RenameDirectoryInProject(projectDocument, oldName, newName);
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                 exceptionService.HandledExceptionHandler(exception);
             }
         }
@@ -382,14 +385,14 @@ namespace Analysis
         /// </summary>
         private void RenameProjectFile(string oldFileName, string newFileName)
         {
-            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
-            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle));
             EnvDTE._DTE application = addInService.ApplicationObject;
             EnvDTE.ProjectItem projectItem = null;
-            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
             try
             {
-                projectItem = SlotMarker.FindProjectItem(ProjectItemResolver.GetSolution(application), newFileName);
+                projectItem = application.Solution.FindProjectItem(newFileName);
             }
             catch (System.Exception exception)
             {
@@ -400,7 +403,7 @@ namespace Analysis
             {
                 try
                 {
-                    if (CultureStringComparer.Compare(ProjectItemNames.GetFileName(projectItem), oldFileName, true, UmbraSignal.GetCulture()) != 0)
+                    if (string.Compare(projectItem.get_FileNames(1), oldFileName, true, CultureInfo.InvariantCulture) != 0)
                     {
                         projectService.RenameProjectFileInProject(projectItem, oldFileName);
                     }
@@ -418,7 +421,7 @@ namespace Analysis
         /// </summary>
         private void RenameProject(string oldFileName, string newFileName)
         {
-            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
             EnvDTE.Project project = TalreLio.Core.Services.ProjectService.FindProjectByFileName(newFileName);
             if (project != null)
             {
@@ -432,21 +435,21 @@ namespace Analysis
                         // the project under its old file name.
                         string oldProjectName = oldProject != null ? oldProject.Name : string.Empty;
                         solution.RenameProject(project, oldFileName);
-                        ViolationViewGridService gridService = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(ViolationViewGridService).TypeHandle));
+                        ViolationViewGridService gridService = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
                         // An empty old name means the project was not in the model, so the grid is
                         // not told about a rename it has no rows for.
                         if (gridService != null && oldProjectName != null)
                         {
                             if (SingletonHolder0913.GetLength(oldProjectName) > 0)
                             {
-                                gridService.OnProjectRenamed(oldProjectName, Lock.GetName(project), ChoiceKind.Third);
+                                gridService.OnProjectRenamed(oldProjectName, project.Name, ChoiceKind.Third);
                             }
                         }
                     }
                 }
                 catch (System.Exception exception)
                 {
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                     exceptionService.HandledExceptionHandler(exception);
                 }
             }
@@ -461,7 +464,7 @@ namespace Analysis
         {
             try
             {
-                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
                 TalreLio.CodeObjectModel.Reflection.ISolution solution = projectService.CurrentOpenSolution;
                 if (solution != null)
                 {
@@ -470,8 +473,8 @@ namespace Analysis
                     string oldName = solution.Name;
                     string oldDirectory = GridRuleHandlerBase.GetSolutionDirectory(solution);
                     solution.RenameSolution();
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
-                    TalreLio.CodeObjectModel.Reflection.IPackageService packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IPackageService packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
                     if (packageService != null && exceptionService != null)
                     {
                         string newName = solution.Name;
@@ -480,25 +483,25 @@ namespace Analysis
                         // results file is left as it is.
                         if (newDirectory != null && oldDirectory != null)
                         {
-                            string oldDataFile = ObserverSignal.Combine(oldDirectory, SelfHolder116.Format("{0}.crdata", oldName));
-                            string newDataFile = ObserverSignal.Combine(newDirectory, SelfHolder116.Format("{0}.crdata", newName));
+                            string oldDataFile = Path.Combine(oldDirectory, string.Format("{0}.crdata", oldName));
+                            string newDataFile = Path.Combine(newDirectory, string.Format("{0}.crdata", newName));
                             if (ShowAnalysisWindowCommand.TryOpenAnalysisWindow(oldDataFile))
                             {
-                                TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle));
+                                TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle));
                                 EnvDTE._DTE application = addInService.ApplicationObject;
                                 if (application != null)
                                 {
-                                    if (ProjectItemResolver.GetSolution(application) != null)
+                                    if (application.Solution != null)
                                     {
                                         try
                                         {
                                             // The data file is copied only if it is an item of the
                                             // solution; otherwise the old file stays under its old
                                             // name.
-                                            EnvDTE.ProjectItem dataItem = SlotMarker.FindProjectItem(ProjectItemResolver.GetSolution(application), oldDataFile);
+                                            EnvDTE.ProjectItem dataItem = application.Solution.FindProjectItem(oldDataFile);
                                             if (dataItem != null)
                                             {
-                                                bool saved = InstanceHolder007.SaveAs(dataItem, newDataFile);
+                                                bool saved = dataItem.SaveAs(newDataFile);
                                                 InstanceHolder0753.CheckAbort();
                                             }
                                         }
@@ -515,7 +518,7 @@ namespace Analysis
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                 exceptionService.LogExceptionHandler(exception);
             }
         }

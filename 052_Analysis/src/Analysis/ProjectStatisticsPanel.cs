@@ -24,13 +24,13 @@ namespace Analysis
             // The report name chosen last is restored here and written back in OnSkinNameChanged.
             skinName = propertyService.GetProperty("StatisticsDefaultReportName", "Project Severity by Category");
             showCharts = propertyService.GetProperty("StatisticsShowCharts", true);
-            InstanceHolder0242.Invoke(OptionsView, true);
-            SecondOptionHolder.Invoke(OptionsView, true);
-            StaticHolder001.Invoke(OptionsView, true);
+            OptionsView.ShowColumnGrandTotals = true;
+            OptionsView.ShowRowGrandTotals = true;
+            OptionsView.ShowRowTotals = true;
             SingletonHolder127.Invoke(OptionsView, true);
-            DriftHolder.Invoke(Appearance).Font = new Font("Tahoma", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(1)));
-            TotalAppearanceAccessor.Invoke(Appearance).Font = new Font("Tahoma", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(1)));
-            SingletonHolder1193.Invoke(Appearance).Font = new Font("Tahoma", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(1)));
+            Appearance.FieldValue.Font = new Font("Tahoma", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(1)));
+            Appearance.FieldValueTotal.Font = new Font("Tahoma", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(1)));
+            Appearance.FieldValueGrandTotal.Font = new Font("Tahoma", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(1)));
             CustomAppearance += new PivotCustomAppearanceEventHandler(OnCustomAppearance);
             CustomUnboundFieldData += new CustomFieldDataEventHandler(OnCustomUnboundFieldData);
             CustomDrawCell += new PivotCustomDrawCellEventHandler(OnCustomDrawCell);
@@ -74,10 +74,10 @@ namespace Analysis
                 showTotals = value;
                 IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
                 propertyService.SetProperty("StatisticsShowTotals", showTotals.ToString());
-                InstanceHolder0242.Invoke(OptionsView, showTotals);
-                SecondOptionHolder.Invoke(OptionsView, showTotals);
-                StaticHolder001.Invoke(OptionsView, showTotals);
-                SelfHolder039.Call(this);
+                OptionsView.ShowColumnGrandTotals = showTotals;
+                OptionsView.ShowRowGrandTotals = showTotals;
+                OptionsView.ShowRowTotals = showTotals;
+                this.RefreshData();
             }
         }
 
@@ -92,7 +92,7 @@ namespace Analysis
                 showCharts = value;
                 IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
                 propertyService.SetProperty("StatisticsShowCharts", showCharts.ToString());
-                SelfHolder129.Invoke(this);
+                this.Refresh();
             }
         }
 
@@ -129,7 +129,7 @@ namespace Analysis
             {
                 if (field.Area == PivotArea.RowArea)
                 {
-                    SingletonHolder0882.Call(this, field);
+                    this.BestFit(field);
                 }
 
             }
@@ -139,7 +139,7 @@ namespace Analysis
             {
                 if (field.Area == PivotArea.RowArea)
                 {
-                    SingletonHolder0882.Call(this, field);
+                    this.BestFit(field);
                 }
 
             }
@@ -149,7 +149,7 @@ namespace Analysis
             {
                 if (field.Area == PivotArea.RowArea)
                 {
-                    SingletonHolder0882.Call(this, field);
+                    this.BestFit(field);
                 }
 
             }
@@ -235,7 +235,7 @@ namespace Analysis
                     totalField.AreaIndex = 0;
                     totalField.Caption = "Total";
                     totalField.CellFormat.FormatType = DevExpress.Utils.FormatType.Numeric;
-                    CacheHolder.Invoke(TraceToken.Invoke(totalField), DevExpress.Utils.DefaultBoolean.False);
+                    totalField.Options.AllowSort = DevExpress.Utils.DefaultBoolean.False;
                     totalField.UnboundType = DevExpress.Data.UnboundColumnType.Integer;
                     totalField.Name = "UnboundTotalField";
                     totalField.Width = 130;
@@ -376,7 +376,7 @@ namespace Analysis
                     // parse, falls back to the grid's default drawing because Handled stays false.
                     if (rowMaximum > 0 && rowMaximum >= value)
                     {
-                        DrawGradientHeader(e.GraphicsCache, e.Appearance, e.Bounds, rowMaximum, value, e.DisplayText, SharedInstanceHolder51.Call(), DockHolder.Call());
+                        DrawGradientHeader(e.GraphicsCache, e.Appearance, e.Bounds, rowMaximum, value, e.DisplayText, Color.LightSteelBlue, Color.White);
                         e.Handled = true;
                     }
 
@@ -435,7 +435,7 @@ namespace Analysis
                     // Walks the cells of one row left to right, from column 0, until the lookup
                     // returns null or throws. Either one ends the row, so a row with no more cells
                     // stops the loop instead of running forever.
-                    PivotCellEventArgs cell = Quench.Invoke(CellSourceHolder.Invoke(CellViewHolder.Invoke(SingletonHolder1363.Invoke(e))), rowIndex, columnIndex);
+                    PivotCellEventArgs cell = e.PivotGrid.Cells.GetCellInfo(columnIndex, rowIndex);
                     if (cell == null)
                     {
                         break;

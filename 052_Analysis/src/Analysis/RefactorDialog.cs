@@ -49,7 +49,7 @@ namespace Analysis
 			// The version line combines a value hashed with the machine key from the version data
 			// blob and the build version string, so the same build shows a different version line
 			// on each machine.
-			versionLabel.Text = SingletonHolder0832.Compose(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.VersionBlob), Language);
+			versionLabel.Text = string.Concat(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.VersionBlob), Language);
 
 			// The administrator link stays hidden for users who are not administrators; it is
 			// visible only when IsAdmin returns true.

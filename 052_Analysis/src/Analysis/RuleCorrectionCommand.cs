@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using Infragistics.Win.UltraWinGrid;
 namespace Analysis {
 	/// <summary>
 	/// Applies the selected correction to a rule violation in the analysis grid.
@@ -94,7 +97,7 @@ namespace Analysis {
 					AnalysisGridPanel panel = rulesView.SolutionView();
 					
 					if (panel != null) {
-						if (InsetHolder.Invoke(panel) != null) {
+						if (panel.ActiveRow != null) {
 							var parserService = (SolutionParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(SolutionParserService));
 							
 							if (parserService != null)
@@ -102,16 +105,16 @@ namespace Analysis {
 							
 							var ambience = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService));
 							
-							Infragistics.Win.UltraWinGrid.UltraGridRow correctionRow = InsetHolder.Invoke(panel);
+							Infragistics.Win.UltraWinGrid.UltraGridRow correctionRow = panel.ActiveRow;
 							
 							// An early return here still runs the finally block, which resets
 							// correcting mode, sends statistics and ends the batch.
 							if (correctionRow == null)
 								return;
 							
-							DeltaHolder.Invoke(grid);
+							grid.PerformAction(UltraGridAction.ExitEditMode);
 							
-							var rule = ZoneHolder.Invoke(correctionRow) as TalreLio.CodeItRight.Sdk.Core.Rules.IRule;
+							var rule = correctionRow.ListObject as TalreLio.CodeItRight.Sdk.Core.Rules.IRule;
 							
 							if (rule == null)
 								return;
@@ -134,7 +137,7 @@ namespace Analysis {
 							// topic.
 							if (isCheckingOut) {
 								try {
-									SelfHolder051.Invoke(SharedInstanceHolder79.Invoke(ambience.ApplicationObject));
+									SelfHolder051.Invoke(ambience.ApplicationObject.ActiveWindow);
 								} catch (System.Exception) {
 								}
 							}
@@ -142,21 +145,21 @@ namespace Analysis {
 							// The grid refresh calls below are each wrapped separately, so one
 							// failure does not stop the others or fail the command.
 							try {
-								InstanceHolder0104.Invoke(SingletonHolder1132.Invoke(SingletonHolder0482.Invoke(panel)));
+								panel.Selected.Cells.Clear();
 							} catch (System.Exception) {
 							}
 							
 							try {
-								InstanceHolder1232.Invoke(InstanceHolder0232.Invoke(SingletonHolder0482.Invoke(panel)));
+								panel.Selected.Columns.Clear();
 							} catch (System.Exception) {
 							}
 							
 							try {
-								Seal.Invoke(InstanceHolder0794.Invoke(SingletonHolder0482.Invoke(panel)));
+								InstanceHolder0794.Invoke(panel.Selected).Clear();
 							} catch (System.Exception) {
 							}
 								
-							SingletonHolder1323.Invoke(panel, null);
+							panel.ActiveRow = null;
 						}
 					}
 				}
@@ -206,13 +209,13 @@ namespace Analysis {
 									
 									if (isBatch) {
 										totalCount++;
-										StaticHolder052.Invoke(row, true);
+										row.Selected = true;
 										
-										SingletonHolder1323.Invoke(grid, row);
+										grid.ActiveRow = row;
 										
 										string ruleFile = rule.GetFullFileName();
 										if (ruleFile != null && SingletonHolder0913.Invoke(ruleFile) > 0) {
-											progressBar.UpdateProgress(NativeMethods.CompactPath(InstanceHolder080.Call("Processing \"", ruleFile, "\""), 50));
+											progressBar.UpdateProgress(NativeMethods.CompactPath(string.Concat("Processing \"", ruleFile, "\""), 50));
 										} else {
 											progressBar.UpdateProgress();
 										}
@@ -230,14 +233,14 @@ namespace Analysis {
 												if (!rule.Element.IsValid()) {
 													string errorMessage = "Correction failed: Code element context has changed, please run analysis again.";
 													string statusMessageFormat = "Correction failed for rule ‘{0}’: Code element context has changed, please run analysis again.\n\n";
-													string statusMessage = SelfHolder103.Call(UmbraSignal.Call(), statusMessageFormat, new object[] { rule.Title });
+													string statusMessage = string.Format(CultureInfo.InvariantCulture, statusMessageFormat, new object[] { rule.Title });
 													
 													outputViewService.AddRowToTaskList("User", "User", statusMessage, EnvDTE.vsTaskPriority.vsTaskPriorityHigh, EnvDTE.vsTaskIcon.vsTaskIconCompile, string.Empty, 0);
 													outputViewService.AddRow(statusMessage);
 													
-													if (InstanceHolder0912.Invoke(row) != null) {
+													if (row.Cells != null) {
 														try {
-															SingletonHolder042.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CorrectButton"), Infragistics.Win.UltraWinGrid.Activation.NoEdit);
+															SingletonHolder042.Invoke(row.Cells["CorrectButton"], Infragistics.Win.UltraWinGrid.Activation.NoEdit);
 														} catch (System.Exception) {
 														}
 													}
@@ -267,7 +270,7 @@ namespace Analysis {
 											removed = true;
 											
 											if (progressBar != null)
-												InstanceHolder1363.Invoke(progressBar);
+												progressBar.Show();
 											
 											InstanceHolder0753.CheckAbort();
 										}
@@ -280,7 +283,7 @@ namespace Analysis {
 
 										// Exception may be thrown here if the original code context has changed
 										try {
-											undoContextService.OpenUndoContext(SingletonHolder0832.Call("CodeIt.Right correct for rule: ", rule.Name), true);
+											undoContextService.OpenUndoContext(string.Concat("CodeIt.Right correct for rule: ", rule.Name), true);
 
 											bool isCorrected = false;
 
@@ -299,13 +302,13 @@ namespace Analysis {
 											} catch (TalreLio.CodeItRight.Sdk.Core.Exceptions.CirCorrectException ce) {
 												isCorrected = false;
 
-												statusText = ExceptionMessageGetter.Invoke(ce);
-												string errorMessage = SingletonHolder0832.Call("Correction failed: ", statusText);
-												string statusMessage = SingletonHolder0832.Call(SelfHolder103.Call(UmbraSignal.Call(), "Correction failed for rule ‘{0}’: ", new object[] { rule.Title }), statusText);
+												statusText = ce.Message;
+												string errorMessage = string.Concat("Correction failed: ", statusText);
+												string statusMessage = string.Concat(string.Format(CultureInfo.InvariantCulture, "Correction failed for rule ‘{0}’: ", new object[] { rule.Title }), statusText);
 												
-												if (StaticHolder064.Call(statusText, "Code element context has changed")) {
-													errorMessage = SingletonHolder0832.Call(errorMessage, ", please run analysis again.");
-													statusMessage = SingletonHolder0832.Call(statusMessage, ", please run analysis again.");
+												if (statusText == "Code element context has changed") {
+													errorMessage = string.Concat(errorMessage, ", please run analysis again.");
+													statusMessage = string.Concat(statusMessage, ", please run analysis again.");
 												}
 												
 												// A correction exception aborts the undo context
@@ -324,23 +327,23 @@ namespace Analysis {
 											} catch (TalreLio.Core.Services.SaveCanceledException sce) {
 												isCorrected = false;
 
-												statusText = ExceptionMessageGetter.Invoke(sce);
+												statusText = sce.Message;
 
 												if (!isBatch) {
-													if (MessageBoxHelper.ShowCheckoutFailedMessageBox(ExceptionMessageGetter.Invoke(sce)) == System.Windows.Forms.DialogResult.Yes) {
+													if (MessageBoxHelper.ShowCheckoutFailedMessageBox(sce.Message) == System.Windows.Forms.DialogResult.Yes) {
 														// Clearing this flag tells ProcessMessage to skip
 														// its post-correction call, because the user has
 														// been sent to the checkout help topic instead.
 														isCheckingOut = false;
 
 														var sessionService = (SessionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(SessionService));
-														sessionService.GetSession().ShowHelpTopic(SelfHolder116.Call(CheckoutFailedHelpUrl, TalreLio.Core.Services.FileUtilityService.InstalledAppPath));
+														sessionService.GetSession().ShowHelpTopic(string.Format(CheckoutFailedHelpUrl, TalreLio.Core.Services.FileUtilityService.InstalledAppPath));
 													}
 												}
 											} catch (System.Exception ex) {
 												isCorrected = false;
 
-												statusText = ExceptionMessageGetter.Invoke(ex);
+												statusText = ex.Message;
 											}
 											
 											if (isBatch && progressBar != null) {
@@ -361,22 +364,22 @@ namespace Analysis {
 													// be corrected twice.
 													InstanceHolder1342.Invoke(row, Infragistics.Win.UltraWinGrid.Activation.NoEdit);
 													
-													if (InstanceHolder0912.Invoke(row) != null) {
+													if (row.Cells != null) {
 														try {
-															SingletonHolder042.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CanCorrect"), Infragistics.Win.UltraWinGrid.Activation.NoEdit);
-															CellValueSetter.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CanCorrect"), false);
+															SingletonHolder042.Invoke(row.Cells["CanCorrect"], Infragistics.Win.UltraWinGrid.Activation.NoEdit);
+															row.Cells["CanCorrect"].Value = false;
 														} catch (System.Exception) {
 														}
 													}
 
 													try {
-														DefaultableSetter.Invoke(FilterAccessor.Invoke(SingletonHolder0713.Invoke(row)), Infragistics.Win.DefaultableBoolean.True);
+														row.Appearance.FontData.Strikeout = Infragistics.Win.DefaultableBoolean.True;
 													} catch (System.Exception) {
 													}
 													
-													if (InstanceHolder0912.Invoke(row) != null) {
+													if (row.Cells != null) {
 														try {
-															DefaultableSetter.Invoke(FilterAccessor.Invoke(InstanceHolder1392.Invoke(SingletonHolder116.Invoke(InstanceHolder0912.Invoke(row), "CorrectButton"))), Infragistics.Win.DefaultableBoolean.False);
+															row.Cells["CorrectButton"].Appearance.FontData.Strikeout = Infragistics.Win.DefaultableBoolean.False;
 														} catch (System.Exception) {
 														}
 													}
@@ -389,12 +392,12 @@ namespace Analysis {
 													CrdataEditorPane editorPane = null;
 
 													try {
-														editorPane = (CrdataEditorPane)OpalHolder2.Invoke(OpalHolder2.Invoke(OpalHolder2.Invoke(OpalHolder2.Invoke(grid))));
+														editorPane = (CrdataEditorPane)grid.Parent.Parent.Parent.Parent;
 														// Registers an undo unit for the row's activation
 														// change in the editor's undo manager, so undoing
 														// the correction can restore the row. Any failure
 														// here is swallowed and does not affect the result.
-														UndoUnitAdder.Invoke(editorPane.GetUndoManager(), new CorrectionActivationUndoUnit(row));
+														editorPane.GetUndoManager().Add(new CorrectionActivationUndoUnit(row));
 													} catch (System.Exception) {
 													}
 													
@@ -450,10 +453,10 @@ namespace Analysis {
 												}
 											}
 										} catch (System.ArgumentOutOfRangeException aoe) {
-											statusText = ExceptionMessageGetter.Invoke(aoe);
-											string errorMessage = StringReplacer.Invoke(ExceptionMessageGetter.Invoke(aoe), MarkerHolder.Call(), ", ");
+											statusText = aoe.Message;
+											string errorMessage = StringReplacer.Invoke(aoe.Message, Environment.NewLine, ", ");
 											
-											outputViewService.AddRow(SelfHolder103.Call(UmbraSignal.Call(), "\n  error: {0} : {1}", new object[] { (rule.File == null) ? string.Empty : rule.File, errorMessage }));
+											outputViewService.AddRow(string.Format(CultureInfo.InvariantCulture, "\n  error: {0} : {1}", new object[] { (rule.File == null) ? string.Empty : rule.File, errorMessage }));
 											
 											undoContextService.AbortUndoContext();
 											
@@ -461,7 +464,7 @@ namespace Analysis {
 												errorCount++;
 											}
 										} catch (System.NotImplementedException nie) {
-											statusText = ExceptionMessageGetter.Invoke(nie);
+											statusText = nie.Message;
 											
 											var ms = (TalreLio.CodeObjectModel.Reflection.IMessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService));
 											
@@ -476,13 +479,13 @@ namespace Analysis {
 										} catch (System.OutOfMemoryException) {
 											throw;
 										} catch (System.Exception e) {
-											statusText = ExceptionMessageGetter.Invoke(e);
+											statusText = e.Message;
 											var exceptionservice = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
 											
 											exceptionservice.HandledExceptionHandler(e);
 											
 											if (isBatch) {
-												outputViewService.AddRow(SelfHolder103.Call(UmbraSignal.Call(), "\n  error: {0} : {1}", new object[] { (rule.File == null) ? string.Empty : rule.File, ExceptionMessageGetter.Invoke(e) }));
+												outputViewService.AddRow(string.Format(CultureInfo.InvariantCulture, "\n  error: {0} : {1}", new object[] { (rule.File == null) ? string.Empty : rule.File, e.Message }));
 												errorCount++;
 											}
 											
@@ -514,7 +517,7 @@ namespace Analysis {
 				var ruleFileName = rule.GetFullFileName();
 				
 				if (ruleFileName != null)
-					progressBar.UpdateProgress(NativeMethods.CompactPath(InstanceHolder080.Call("Processing \"", ruleFileName, "\""), 50));
+					progressBar.UpdateProgress(NativeMethods.CompactPath(string.Concat("Processing \"", ruleFileName, "\""), 50));
 				else
 					progressBar.UpdateProgress();
 				

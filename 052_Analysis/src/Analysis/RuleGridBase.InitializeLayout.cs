@@ -18,7 +18,7 @@ namespace Analysis
 			global::Infragistics.Win.UltraWinGrid.UltraGridLayout ultraGridLayout =
 			  SingletonHolder043.Invoke(e);
 			global::Infragistics.Win.UltraWinGrid.UltraGridBand ultraGridBand = 
-				SingletonHolder093.Invoke(InstanceHolder0123.Invoke(ultraGridLayout), 0);
+				ultraGridLayout.Bands[0];
 			// This is the path for calls after a layout has been applied. It only patches Severity
 			// and Languages. Every step is guarded because the layout or band may be incomplete at
 			// this point.
@@ -28,32 +28,28 @@ namespace Analysis
 				{
 					if (ultraGridLayout != null)
 					{
-						if (InstanceHolder0123.Invoke(ultraGridLayout) != null)
+						if (ultraGridLayout.Bands != null)
 						{
-							if (InstanceHolder0774.Invoke(InstanceHolder0123.Invoke(ultraGridLayout)) > 0 &&
+							if (InstanceHolder0774.Invoke(ultraGridLayout.Bands) > 0 &&
 								ultraGridBand != null)
 							{
-								if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+								if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 									"Severity"))
 								{
 									// The Severity column is reset to 80 only when its current
 									// value, read through InstanceHolder0682, is below 5. A
 									// collapsed column from a stored layout is restored, and any
 									// larger user value is kept.
-									if (InstanceHolder0682.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-										"Severity")) < 5)
+									if (ultraGridBand.Columns["Severity"].Width < 5)
 									{
-										Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-											"Severity"), 80);
+										ultraGridBand.Columns["Severity"].Width = 80;
 									}
 								}
-								if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+								if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 									"Languages"))
 								{
-									SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-										"Languages"), true);
-									StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-										"Languages"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+									SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Languages"], true);
+									ultraGridBand.Columns["Languages"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 								}
 							}
 						}
@@ -75,75 +71,63 @@ namespace Analysis
 			// because the stored layout may show them or may have been saved before they existed.
 			if (this.isReadOnly)
 			{
-				MatrixSentinel.Invoke(BandPropertyAccessor.Invoke(ultraGridBand), 
-					SelfHolder077.Invoke(StaticHolder059.Invoke(ultraGridBand)));
-				if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+				ultraGridBand.Header.Appearance = ultraGridBand.Layout.CaptionAppearance;
+				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 					"SkipOnCheckAll"))
 				{
-					SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"SkipOnCheckAll"), true);
-					StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"SkipOnCheckAll"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+					SharedInstanceHolder73.Invoke(ultraGridBand.Columns["SkipOnCheckAll"], true);
+					ultraGridBand.Columns["SkipOnCheckAll"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
 				// A layout that still holds DefaultCorrectionOptionIndex loses that column here.
 				// It is replaced with SelectedCorrectionIndex, typed int and captioned "Action",
 				// so the band matches what the full setup below creates.
-				if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 					"DefaultCorrectionOptionIndex"))
 				{
-					SharedInstanceHolder102.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"DefaultCorrectionOptionIndex");
+					ultraGridBand.Columns.Remove("DefaultCorrectionOptionIndex");
 					global::Infragistics.Win.UltraWinGrid.UltraGridColumn ultraGridColumn = 
-						SingletonHolder011.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+						SingletonHolder011.Invoke(ultraGridBand.Columns, 
 						"SelectedCorrectionIndex", "Action");
-					SingletonHolder1152.Invoke(ultraGridColumn, NibHolder.GetTypeFromHandle2(typeof(int).TypeHandle));
+					ultraGridColumn.DataType = Type.GetTypeFromHandle(typeof(int).TypeHandle);
 					// Convert.ToBoolean(1) is true, so the new column starts out hidden and out of
 					// the column chooser, like the other internal columns.
 					SharedInstanceHolder73.Invoke(ultraGridColumn, global::System.Convert.ToBoolean(1));
-					StaticHolder017.Invoke(ultraGridColumn, global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+					ultraGridColumn.ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
-				if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 					"ExclusionNote"))
 				{
-					SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"ExclusionNote"), true);
-					StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"ExclusionNote"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+					SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ExclusionNote"], true);
+					ultraGridBand.Columns["ExclusionNote"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
 				// The severity image list is filled only if SeverityImage already exists in the
 				// loaded layout. Nothing creates the column on this path.
-				if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 					"SeverityImage"))
 				{
 					PopulateSeverityValueList(ultraGridLayout, 
-						SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"SeverityImage"));
+						ultraGridBand.Columns["SeverityImage"]);
 				}
 				// The custom comparer is not part of what the saved layout restores, so it is
 				// attached again whenever LineNumber is present.
-				if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 					"LineNumber"))
 				{
-					StaticHolder006.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"LineNumber"), new RuleGridBase.CellTextComparer());
+					ultraGridBand.Columns["LineNumber"].SortComparer = new RuleGridBase.CellTextComparer();
 				}
-				if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 					"IsStyleCopRule"))
 				{
-					SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"IsStyleCopRule"), true);
-					StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"IsStyleCopRule"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+					SharedInstanceHolder73.Invoke(ultraGridBand.Columns["IsStyleCopRule"], true);
+					ultraGridBand.Columns["IsStyleCopRule"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
 				// Languages may be absent from the band, so it is looked up before it is touched,
 				// in all three paths.
-				if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 					"Languages"))
 				{
-					SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"Languages"), true);
-					StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-						"Languages"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+					SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Languages"], true);
+					ultraGridBand.Columns["Languages"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
 				// The loaded layout is final apart from the repairs above. The defaults below
 				// would overwrite what the user saved.
@@ -152,170 +136,108 @@ namespace Analysis
 			// From here on no saved layout exists, and the grid gets its default columns, widths,
 			// captions and order.
 			ApplyLayoutTheme(ultraGridLayout);
-			Fixture.Call(this, true);
-			SingletonHolder0982.Invoke(ultraGridLayout, 1);
-			ColumnIntSetter.Invoke(ultraGridLayout, 1);
+			this.SyncWithCurrencyManager = true;
+			ultraGridLayout.MaxColScrollRegions = 1;
+			ultraGridLayout.MaxRowScrollRegions = 1;
 			// Each internal column is given true through SharedInstanceHolder73 and then excluded
 			// from the column chooser. The user then has no way to bring it back. Columns given
 			// false stay visible to the user.
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Name"), true);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Scopes"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Scopes"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Status"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Status"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Element"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Element"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"AutoCorrectionOptions"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"AutoCorrectionOptions"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"AvailableTargets"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"AvailableTargets"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Name"], true);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Scopes"], true);
+			ultraGridBand.Columns["Scopes"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Status"], true);
+			ultraGridBand.Columns["Status"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Element"], true);
+			ultraGridBand.Columns["Element"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["AutoCorrectionOptions"], true);
+			ultraGridBand.Columns["AutoCorrectionOptions"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["AvailableTargets"], true);
+			ultraGridBand.Columns["AvailableTargets"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 				"Languages"))
 			{
-				SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-					"Languages"), true);
-				StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-					"Languages"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+				SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Languages"], true);
+				ultraGridBand.Columns["Languages"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 			}
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Targets"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Targets"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemFullyQualifiedName"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemFullyQualifiedName"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Targets"], true);
+			ultraGridBand.Columns["Targets"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ItemFullyQualifiedName"], true);
+			ultraGridBand.Columns["ItemFullyQualifiedName"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 			// Title, Category, Severity, ItemName, LineNumber, ItemType, File and Project are
 			// passed false. They form the default visible set.
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Title"), false);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"CanCorrect"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"CanCorrect"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"SkipOnCheckAll"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"SkipOnCheckAll"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"SelectedCorrectionIndex"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"SelectedCorrectionIndex"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Category"), false);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity"), false);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemName"), false);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber"), false);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType"), false);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ViolationDescription"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ViolationDescription"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"CorrectDescription"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"CorrectDescription"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Title"], false);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["CanCorrect"], true);
+			ultraGridBand.Columns["CanCorrect"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["SkipOnCheckAll"], true);
+			ultraGridBand.Columns["SkipOnCheckAll"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["SelectedCorrectionIndex"], true);
+			ultraGridBand.Columns["SelectedCorrectionIndex"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Category"], false);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Severity"], false);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ItemName"], false);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["LineNumber"], false);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ItemType"], false);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ViolationDescription"], true);
+			ultraGridBand.Columns["ViolationDescription"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["CorrectDescription"], true);
+			ultraGridBand.Columns["CorrectDescription"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 			// ID, Author, Email and Url are passed true but are not excluded from the chooser, so
 			// the user can still turn them on.
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID"), true);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"File"), false);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Project"), false);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Author"), true);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Email"), true);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Url"), true);
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ExclusionNote"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ExclusionNote"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Title"), "g");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Title")), global::Infragistics.Win.HAlign.Left);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Title")), global::Infragistics.Win.VAlign.Middle);
-			InstanceHolder0853.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Title")), "Violation");
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Title"), 330);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Title"), 50);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity"), 80);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity"), 20);
-			InstanceHolder0853.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity")), "Severity Name");
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity")), true);
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity")), global::Infragistics.Win.HAlign.Left);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity")), global::Infragistics.Win.VAlign.Middle);
-			TicketTag.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity"), global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ID"], true);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["File"], false);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Project"], false);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Author"], true);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Email"], true);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Url"], true);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ExclusionNote"], true);
+			ultraGridBand.Columns["ExclusionNote"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			ultraGridBand.Columns["Title"].Format = "g";
+			ultraGridBand.Columns["Title"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
+			ultraGridBand.Columns["Title"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			InstanceHolder0853.Invoke(ultraGridBand.Columns["Title"].Header, "Violation");
+			ultraGridBand.Columns["Title"].Width = 330;
+			ultraGridBand.Columns["Title"].MinWidth = 50;
+			ultraGridBand.Columns["Severity"].Width = 80;
+			ultraGridBand.Columns["Severity"].MinWidth = 20;
+			InstanceHolder0853.Invoke(ultraGridBand.Columns["Severity"].Header, "Severity Name");
+			ultraGridBand.Columns["Severity"].Header.Enabled = true;
+			ultraGridBand.Columns["Severity"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
+			ultraGridBand.Columns["Severity"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["Severity"].AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
 			// Severity is set to true here and then set through ColumnHiddenSetter with
 			// Convert.ToBoolean(0), which is false. The order of these two calls decides its final
 			// state.
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity"), true);
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Severity"], true);
 			// The Severity column is disabled, so its cells cannot be edited even though it
 			// carries a value list.
-			InstanceHolder0783.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity"), global::Infragistics.Win.UltraWinGrid.Activation.Disabled);
-			ColumnHiddenSetter.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity"), global::System.Convert.ToBoolean(0));
-			SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"IsStyleCopRule"), true);
-			StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"IsStyleCopRule"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
-			if (InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+			InstanceHolder0783.Invoke(ultraGridBand.Columns["Severity"], global::Infragistics.Win.UltraWinGrid.Activation.Disabled);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Severity"], global::System.Convert.ToBoolean(0));
+			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["IsStyleCopRule"], true);
+			ultraGridBand.Columns["IsStyleCopRule"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
+			if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 				"Languages"))
 			{
-				SharedInstanceHolder73.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-					"Languages"), true);
-				StaticHolder017.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-					"Languages"), global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True);
+				SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Languages"], true);
+				ultraGridBand.Columns["Languages"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 			}
 			// Every SeverityLevel enum value is read so the value list covers the whole enum. For
 			// example, five enum members give num = 5 and up to five items.
-			global::System.Array array = SingletonHolder099.Call(NibHolder.GetTypeFromHandle2(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle));
-			int num = ArrayLengthHelper.Invoke(array);
+			global::System.Array array = Enum.GetValues(Type.GetTypeFromHandle(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle));
+			int num = array.Length;
 			global::Infragistics.Win.ValueList valueList = null;
 			// The value list is built only when the layout has no "Severity" list yet. Otherwise
 			// the existing list is taken, and that is what gets passed to Slag below.
-			if (!InstanceHolder0282.Invoke(InstanceHolder053.Invoke(SingletonHolder043.Invoke(e)), 
+			if (!InstanceHolder0282.Invoke(SingletonHolder043.Invoke(e).ValueLists, 
 				"Severity"))
 			{
-				valueList = ThistleHolder.Invoke(InstanceHolder053.Invoke(SingletonHolder043.Invoke(e)), 
-					"Severity");
+				valueList = SingletonHolder043.Invoke(e).ValueLists.Add("Severity");
 				// DisplayTextAndPicture makes each item show its text together with an image.
-				NoticeMarker.Invoke(valueList, global::Infragistics.Win.ValueListDisplayStyle.DisplayTextAndPicture);
+				valueList.DisplayStyle = global::Infragistics.Win.ValueListDisplayStyle.DisplayTextAndPicture;
 				for (int i = 0; i < num; i++)
 				{
 					global::TalreLio.CodeItRight.Sdk.Core.Rules.ElementAttribute elementAttributeByName = 
-						global::TalreLio.CodeItRight.Sdk.Core.Rules.ElementAttribute.GetElementAttributeByName(NibHolder.GetTypeFromHandle2(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle), 
-						SelfHolder134.Invoke(StaticHolder123.Invoke(array, i)));
+						global::TalreLio.CodeItRight.Sdk.Core.Rules.ElementAttribute.GetElementAttributeByName(Type.GetTypeFromHandle(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle), 
+						array.GetValue(i).ToString());
 					// Enum values that lack an ElementAttribute are skipped, so the list can hold
 					// fewer items than the enum has members.
 					if (elementAttributeByName != null)
@@ -323,9 +245,9 @@ namespace Analysis
 						string strToAdd = elementAttributeByName.Text;
 						// Each item's data value is the enum value boxed back into SeverityLevel,
 						// and its display text is the attribute's Text.
-						global::Infragistics.Win.ValueListItem valueListItem = SingletonHolder046.Invoke(NoticeHolder.Invoke(valueList), 
-							global::System.Enum.ToObject(NibHolder.GetTypeFromHandle2(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle), 
-							StaticHolder123.Invoke(array, i)), strToAdd);
+						global::Infragistics.Win.ValueListItem valueListItem = SingletonHolder046.Invoke(valueList.ValueListItems, 
+							global::System.Enum.ToObject(Type.GetTypeFromHandle(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle), 
+							array.GetValue(i)), strToAdd);
 					}
 				}
 			}
@@ -335,163 +257,96 @@ namespace Analysis
 			}
 			// This must run after the list is built, so the column receives a filled list on the
 			// first layout.
-			Slag.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity"), valueList);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Project"), "g");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Project")), global::Infragistics.Win.HAlign.Right);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Project")), global::Infragistics.Win.VAlign.Middle);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Project"), 30);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Project"), 140);
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Project")), true);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"File"), "g");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"File")), global::Infragistics.Win.HAlign.Right);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"File")), global::Infragistics.Win.VAlign.Middle);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"File"), 140);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"File"), 30);
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"File")), true);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Category"), "g");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Category")), global::Infragistics.Win.HAlign.Left);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Category")), global::Infragistics.Win.VAlign.Middle);
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Category")), true);
-			TicketTag.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Category"), global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemName"), "g");
-			InstanceHolder0853.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemName")), "Item");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemName")), global::Infragistics.Win.HAlign.Left);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemName")), global::Infragistics.Win.VAlign.Middle);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemName"), 130);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemName"), 30);
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemName")), true);
+			ultraGridBand.Columns["Severity"].ValueList = valueList;
+			ultraGridBand.Columns["Project"].Format = "g";
+			ultraGridBand.Columns["Project"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Right;
+			ultraGridBand.Columns["Project"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["Project"].Width = 30;
+			ultraGridBand.Columns["Project"].MinWidth = 140;
+			ultraGridBand.Columns["Project"].Header.Enabled = true;
+			ultraGridBand.Columns["File"].Format = "g";
+			ultraGridBand.Columns["File"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Right;
+			ultraGridBand.Columns["File"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["File"].Width = 140;
+			ultraGridBand.Columns["File"].MinWidth = 30;
+			ultraGridBand.Columns["File"].Header.Enabled = true;
+			ultraGridBand.Columns["Category"].Format = "g";
+			ultraGridBand.Columns["Category"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
+			ultraGridBand.Columns["Category"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["Category"].Header.Enabled = true;
+			ultraGridBand.Columns["Category"].AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
+			ultraGridBand.Columns["ItemName"].Format = "g";
+			InstanceHolder0853.Invoke(ultraGridBand.Columns["ItemName"].Header, "Item");
+			ultraGridBand.Columns["ItemName"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
+			ultraGridBand.Columns["ItemName"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["ItemName"].Width = 130;
+			ultraGridBand.Columns["ItemName"].MinWidth = 30;
+			ultraGridBand.Columns["ItemName"].Header.Enabled = true;
 			// LineNumber sorts through CellTextComparer rather than the column's default
 			// comparison.
-			StaticHolder006.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber"), new RuleGridBase.CellTextComparer());
-			InstanceHolder0853.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber")), "Ln #");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber")), global::Infragistics.Win.HAlign.Right);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber")), global::Infragistics.Win.VAlign.Middle);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber"), 80);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber"), 20);
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber")), true);
-			TicketTag.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber"), global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID"), "g");
-			InstanceHolder0853.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID")), "ID");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID")), global::Infragistics.Win.HAlign.Right);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID")), global::Infragistics.Win.VAlign.Middle);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID"), 80);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID"), 20);
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID")), true);
-			TicketTag.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID"), global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType"), "g");
-			InstanceHolder0853.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType")), "Type");
+			ultraGridBand.Columns["LineNumber"].SortComparer = new RuleGridBase.CellTextComparer();
+			InstanceHolder0853.Invoke(ultraGridBand.Columns["LineNumber"].Header, "Ln #");
+			ultraGridBand.Columns["LineNumber"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Right;
+			ultraGridBand.Columns["LineNumber"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["LineNumber"].Width = 80;
+			ultraGridBand.Columns["LineNumber"].MinWidth = 20;
+			ultraGridBand.Columns["LineNumber"].Header.Enabled = true;
+			ultraGridBand.Columns["LineNumber"].AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
+			ultraGridBand.Columns["ID"].Format = "g";
+			InstanceHolder0853.Invoke(ultraGridBand.Columns["ID"].Header, "ID");
+			ultraGridBand.Columns["ID"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Right;
+			ultraGridBand.Columns["ID"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["ID"].Width = 80;
+			ultraGridBand.Columns["ID"].MinWidth = 20;
+			ultraGridBand.Columns["ID"].Header.Enabled = true;
+			ultraGridBand.Columns["ID"].AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
+			ultraGridBand.Columns["ItemType"].Format = "g";
+			InstanceHolder0853.Invoke(ultraGridBand.Columns["ItemType"].Header, "Type");
 			// ItemType gets "Type" both as its caption and through SingletonHolder106.
-			SingletonHolder106.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType"), "Type");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType")), global::Infragistics.Win.HAlign.Left);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType")), global::Infragistics.Win.VAlign.Middle);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType"), 80);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType"), 20);
-			TicketTag.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType"), global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Author"), "g");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Author")), global::Infragistics.Win.HAlign.Right);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Author")), global::Infragistics.Win.VAlign.Middle);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Author"), 120);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Author"), 120);
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Author")), true);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Email"), "g");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Email")), global::Infragistics.Win.HAlign.Right);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Email")), global::Infragistics.Win.VAlign.Middle);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Email"), 100);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Email"), 100);
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Email")), true);
-			SingletonHolder0342.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Url"), "g");
-			SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Url")), global::Infragistics.Win.HAlign.Right);
-			VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Url")), global::Infragistics.Win.VAlign.Middle);
-			Crate.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Url"), 100);
-			OasisSignal.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Url"), 100);
-			SingletonHolder110.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Url")), true);
+			SingletonHolder106.Invoke(ultraGridBand.Columns["ItemType"], "Type");
+			ultraGridBand.Columns["ItemType"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
+			ultraGridBand.Columns["ItemType"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["ItemType"].Width = 80;
+			ultraGridBand.Columns["ItemType"].MinWidth = 20;
+			ultraGridBand.Columns["ItemType"].AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
+			ultraGridBand.Columns["Author"].Format = "g";
+			ultraGridBand.Columns["Author"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Right;
+			ultraGridBand.Columns["Author"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["Author"].Width = 120;
+			ultraGridBand.Columns["Author"].MinWidth = 120;
+			ultraGridBand.Columns["Author"].Header.Enabled = true;
+			ultraGridBand.Columns["Email"].Format = "g";
+			ultraGridBand.Columns["Email"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Right;
+			ultraGridBand.Columns["Email"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["Email"].Width = 100;
+			ultraGridBand.Columns["Email"].MinWidth = 100;
+			ultraGridBand.Columns["Email"].Header.Enabled = true;
+			ultraGridBand.Columns["Url"].Format = "g";
+			ultraGridBand.Columns["Url"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Right;
+			ultraGridBand.Columns["Url"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+			ultraGridBand.Columns["Url"].Width = 100;
+			ultraGridBand.Columns["Url"].MinWidth = 100;
+			ultraGridBand.Columns["Url"].Header.Enabled = true;
 			// SeverityImage is added only if the band lacks it. Adding it a second time on a band
 			// that already has the key would create a duplicate.
-			if (!InstanceHolder0282.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+			if (!InstanceHolder0282.Invoke(ultraGridBand.Columns, 
 				"SeverityImage"))
 			{
 				global::Infragistics.Win.UltraWinGrid.UltraGridColumn ultraGridColumn = 
-					SingletonHolder011.Invoke(StaticHolder065.Invoke(ultraGridBand), 
+					SingletonHolder011.Invoke(ultraGridBand.Columns, 
 					"SeverityImage", "Severity");
 				// The new column is typed string. It is disabled and visible, and is centred on
 				// both axes by two sets of alignment calls.
-				SingletonHolder1152.Invoke(ultraGridColumn, NibHolder.GetTypeFromHandle2(typeof(string).TypeHandle));
+				ultraGridColumn.DataType = Type.GetTypeFromHandle(typeof(string).TypeHandle);
 				InstanceHolder0783.Invoke(ultraGridColumn, global::Infragistics.Win.UltraWinGrid.Activation.Disabled);
 				ColumnHiddenSetter.Invoke(ultraGridColumn, global::System.Convert.ToBoolean(0));
-				SharedInstanceHolder14.Invoke(ColumnAppearance.Invoke(ultraGridColumn), global::Infragistics.Win.HAlign.Center);
-				VerticalAlignSetter.Invoke(ColumnAppearance.Invoke(ultraGridColumn), global::Infragistics.Win.VAlign.Middle);
-				SelfHolder102.Invoke(ColumnAppearance.Invoke(ultraGridColumn), global::Infragistics.Win.HAlign.Center);
-				StampMarker.Invoke(ColumnAppearance.Invoke(ultraGridColumn), global::Infragistics.Win.VAlign.Middle);
-				TicketTag.Invoke(ultraGridColumn, global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand);
-				SingletonHolder110.Invoke(SingletonHolder1212.Invoke(ultraGridColumn), true);
-				InstanceHolder0723.Invoke(ultraGridColumn, global::Infragistics.Win.UltraWinGrid.ColumnStyle.Default);
+				ultraGridColumn.CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Center;
+				ultraGridColumn.CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
+				ultraGridColumn.CellAppearance.ImageHAlign = global::Infragistics.Win.HAlign.Center;
+				ultraGridColumn.CellAppearance.ImageVAlign = global::Infragistics.Win.VAlign.Middle;
+				ultraGridColumn.AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
+				ultraGridColumn.Header.Enabled = true;
+				ultraGridColumn.Style = global::Infragistics.Win.UltraWinGrid.ColumnStyle.Default;
 				// The list is filled after the column's style is set to Default, so the list
 				// settings come last.
 				PopulateSeverityValueList(ultraGridLayout, ultraGridColumn);
@@ -499,100 +354,68 @@ namespace Analysis
 			// The visible order is set through InstanceHolder0882 with gapped numbers: 0, 1, 2, 3,
 			// 4, 6, 8, 10, 18, 20 and so on. The gaps leave room for other columns to slot in
 			// between without renumbering. Only the relative order of these numbers matters.
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemName")), 0);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"LineNumber")), 1);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ItemType")), 2);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ID")), 3);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Title")), 4);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Category")), 6);
+			ultraGridBand.Columns["ItemName"].Header.VisiblePosition = 0;
+			ultraGridBand.Columns["LineNumber"].Header.VisiblePosition = 1;
+			ultraGridBand.Columns["ItemType"].Header.VisiblePosition = 2;
+			ultraGridBand.Columns["ID"].Header.VisiblePosition = 3;
+			ultraGridBand.Columns["Title"].Header.VisiblePosition = 4;
+			ultraGridBand.Columns["Category"].Header.VisiblePosition = 6;
 			// SeverityImage (8) is placed just before Severity (10), so the icon appears beside
 			// the severity text.
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand),
-				"SeverityImage")), 8);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Severity")), 10);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"File")), 18);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Project")), 20);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"ViolationDescription")), 22);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Author")), 24);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Email")), 26);
-			InstanceHolder0882.Invoke(SingletonHolder1212.Invoke(SelfHolder004.Invoke(StaticHolder065.Invoke(ultraGridBand), 
-				"Url")), 28);
+			ultraGridBand.Columns["SeverityImage"].Header.VisiblePosition = 8;
+			ultraGridBand.Columns["Severity"].Header.VisiblePosition = 10;
+			ultraGridBand.Columns["File"].Header.VisiblePosition = 18;
+			ultraGridBand.Columns["Project"].Header.VisiblePosition = 20;
+			ultraGridBand.Columns["ViolationDescription"].Header.VisiblePosition = 22;
+			ultraGridBand.Columns["Author"].Header.VisiblePosition = 24;
+			ultraGridBand.Columns["Email"].Header.VisiblePosition = 26;
+			ultraGridBand.Columns["Url"].Header.VisiblePosition = 28;
 			// MatrixSentinel is called with the same arguments in the loaded-layout path, so both
 			// paths end with this band setting in the same state.
-			SharedInstanceHolder88.Invoke(ultraGridBand, true);
-			MatrixSentinel.Invoke(BandPropertyAccessor.Invoke(ultraGridBand), 
-				SelfHolder077.Invoke(StaticHolder059.Invoke(ultraGridBand)));
-			ViewStyleSetter.Invoke(ultraGridLayout, 
-				global::Infragistics.Win.UltraWinGrid.ViewStyle.SingleBand);
-			InstanceHolder0042.Invoke(ultraGridLayout, 
-				global::Infragistics.Win.UltraWinGrid.ViewStyleBand.OutlookGroupBy);
+			ultraGridBand.ColHeadersVisible = true;
+			ultraGridBand.Header.Appearance = ultraGridBand.Layout.CaptionAppearance;
+			ultraGridLayout.ViewStyle = global::Infragistics.Win.UltraWinGrid.ViewStyle.SingleBand;
+			ultraGridLayout.ViewStyleBand = global::Infragistics.Win.UltraWinGrid.ViewStyleBand.OutlookGroupBy;
 			InstanceHolder1113.Invoke(ultraGridLayout, 
 				global::Infragistics.Win.UltraWinGrid.ScrollStyle.Immediate);
-			MarshHolder.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.DefaultableBoolean.True);
+			SelfHolder019.Invoke(ultraGridLayout).AllowGroupBy = global::Infragistics.Win.DefaultableBoolean.True;
 			// Row, cell and column selection are turned off with None, and only the one set
 			// through Gauge allows Single. Together with RowSelect on cell click, this keeps the
 			// grid to one selection at a time.
-			SingletonHolder0042.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UltraWinGrid.SelectType.None);
-			InstanceHolder0722.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UltraWinGrid.SelectType.None);
-			QuotaSignal.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UltraWinGrid.SelectType.None);
-			Gauge.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UltraWinGrid.SelectType.Single);
+			SelfHolder019.Invoke(ultraGridLayout).SelectTypeCell = global::Infragistics.Win.UltraWinGrid.SelectType.None;
+			SelfHolder019.Invoke(ultraGridLayout).SelectTypeCol = global::Infragistics.Win.UltraWinGrid.SelectType.None;
+			SelfHolder019.Invoke(ultraGridLayout).SelectTypeGroupByRow = global::Infragistics.Win.UltraWinGrid.SelectType.None;
+			SelfHolder019.Invoke(ultraGridLayout).SelectTypeRow = global::Infragistics.Win.UltraWinGrid.SelectType.Single;
 			// A header click sorts by that single column only.
-			SingletonHolder0593.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UltraWinGrid.HeaderClickAction.SortSingle);
+			SelfHolder019.Invoke(ultraGridLayout).HeaderClickAction = global::Infragistics.Win.UltraWinGrid.HeaderClickAction.SortSingle;
 			InstanceHolder0492.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
 				global::Infragistics.Win.UIElementBorderStyle.Dotted);
-			SharedInstanceHolder66.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UIElementBorderStyle.Dotted);
+			SelfHolder019.Invoke(ultraGridLayout).BorderStyleCell = global::Infragistics.Win.UIElementBorderStyle.Dotted;
 			SingletonHolder012.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
 				global::Infragistics.Win.DefaultableBoolean.False);
-			SingletonHolder068.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UltraWinGrid.CellClickAction.RowSelect);
+			SelfHolder019.Invoke(ultraGridLayout).CellClickAction = global::Infragistics.Win.UltraWinGrid.CellClickAction.RowSelect;
 			// Filtering is enabled for the band, and the filter mode covers all rows in the band.
-			SelfHolder023.Invoke(FilterAccessor.Invoke(ErrorSentinel.Invoke(SelfHolder019.Invoke(ultraGridLayout))), 
-				global::Infragistics.Win.DefaultableBoolean.True);
-			InstanceHolder0194.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UltraWinGrid.AllowColSizing.Free);
-			VaultTag.Invoke(ultraGridLayout, 
-				global::Infragistics.Win.UltraWinGrid.RowConnectorStyle.Dotted);
-			InstanceHolder0573.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UltraWinGrid.RowFilterMode.AllRowsInBand);
+			SelfHolder019.Invoke(ultraGridLayout).HeaderAppearance.FontData.Bold = global::Infragistics.Win.DefaultableBoolean.True;
+			SelfHolder019.Invoke(ultraGridLayout).AllowColSizing = global::Infragistics.Win.UltraWinGrid.AllowColSizing.Free;
+			ultraGridLayout.RowConnectorStyle = global::Infragistics.Win.UltraWinGrid.RowConnectorStyle.Dotted;
+			SelfHolder019.Invoke(ultraGridLayout).RowFilterMode = global::Infragistics.Win.UltraWinGrid.RowFilterMode.AllRowsInBand;
 			// The row selector header shows the column chooser button. This is why the internal
 			// columns above are excluded from the chooser.
-			InstanceHolder0793.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UltraWinGrid.RowSelectorHeaderStyle.ColumnChooserButton);
+			SelfHolder019.Invoke(ultraGridLayout).RowSelectorHeaderStyle = global::Infragistics.Win.UltraWinGrid.RowSelectorHeaderStyle.ColumnChooserButton;
 			// This is set on the layout of the grid this method runs on, taken from GridAccessor,
 			// not on the ultraGridLayout from the event.
-			StaticHolder011.Invoke(SelfHolder019.Invoke(GridAccessor.Call(this)), 
-				global::Infragistics.Win.DefaultableBoolean.True);
+			SelfHolder019.Invoke(this.DisplayLayout).RowSelectors = global::Infragistics.Win.DefaultableBoolean.True;
 			global::Infragistics.Win.UltraWinGrid.UltraGridColumn ultraGridColumn2;
 			// This loop has to stay last so that it also covers SeverityImage and
 			// SelectedCorrectionIndex, which are added above. Every column present at this point
 			// gets the Transparent alpha.
 			using (global::Infragistics.Win.UltraWinGrid.ColumnEnumerator enumerator = 
-				SingletonHolder1243.Invoke(StaticHolder065.Invoke(ultraGridBand)))
+				ultraGridBand.Columns.GetEnumerator())
 			{
-				while (StaticHolder122.Invoke(enumerator))
+				while (enumerator.MoveNext())
 				{
-					ultraGridColumn2 = InstanceHolder056.Invoke(enumerator);
-					SingletonHolder122.Invoke(AppearanceAlphaGetter.Invoke(SingletonHolder1212.Invoke(ultraGridColumn2)), 
-						global::Infragistics.Win.Alpha.Transparent);
+					ultraGridColumn2 = enumerator.Current;
+					ultraGridColumn2.Header.Appearance.BackColorAlpha = global::Infragistics.Win.Alpha.Transparent;
 				}
 			}
 		}

@@ -1,6 +1,7 @@
 using System;
 using EnvDTE;
 using VSLangProj;
+using System.IO;
 
 namespace Analysis
 {
@@ -42,12 +43,12 @@ namespace Analysis
             string projName = VBAddRuleWizard;
 
 
-            if (InstanceHolder0014.ccb5042269a559d2f82228c68a55c0537(kind, "CSPROJ") > 0)
+            if (kind.IndexOf("CSPROJ", StringComparison.OrdinalIgnoreCase) > 0)
             {
                 projName = CSharpProjectTemplate;
 
             }
-            else if (InstanceHolder0014.ccb5042269a559d2f82228c68a55c0537(kind, "VBPROJ") > 0)
+            else if (kind.IndexOf("VBPROJ", StringComparison.OrdinalIgnoreCase) > 0)
             {
                 projName = VBProjectTemplate;
 
@@ -61,7 +62,7 @@ namespace Analysis
             // always means no template was found.
             if (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(projName) > 0)
             {
-                return ObserverSignal.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.ApplicationDirectory, projName);
+                return Path.Combine(TalreLio.Core.Constants.ApplicationDirectory, projName);
             }
 
             return string.Empty;
@@ -71,7 +72,7 @@ namespace Analysis
         {
             string template = string.Empty;
 
-            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(SingletonHolder053.ccb5042269a559d2f82228c68a55c0537(thisProject)))
+            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(thisProject.CodeModel.Language))
             {
                 // The same two kind strings pick the language in each method below, so a new
                 // language has to be added to every switch.
@@ -87,7 +88,7 @@ namespace Analysis
 
             if (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(template) > 0)
             {
-                return ObserverSignal.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.ApplicationDirectory, template);
+                return Path.Combine(TalreLio.Core.Constants.ApplicationDirectory, template);
             }
             return string.Empty;
         }
@@ -96,7 +97,7 @@ namespace Analysis
         {
 
             string ext = string.Empty;
-            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(SingletonHolder053.ccb5042269a559d2f82228c68a55c0537(thisProject)))
+            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(thisProject.CodeModel.Language))
             {
                 case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}":
                     //Detect the selected language and add the project items
@@ -115,13 +116,13 @@ namespace Analysis
             {
                 // Builds a name like Templates\AssemblyInfo.cs.template, then roots it under the
                 // application directory.
-                var templateFile = SingletonHolder0832.cb5aa1e1d66d0fe9e5d3b600e571717c8(@"Templates\AssemblyInfo", SingletonHolder0832.cb5aa1e1d66d0fe9e5d3b600e571717c8(ext, ".template"));
-                template = ObserverSignal.cb5aa1e1d66d0fe9e5d3b600e571717c8(TalreLio.Core.Constants.ApplicationDirectory, templateFile);
+                var templateFile = string.Concat(@"Templates\AssemblyInfo", string.Concat(ext, ".template"));
+                template = Path.Combine(TalreLio.Core.Constants.ApplicationDirectory, templateFile);
             }
 
             // When the project is neither C# nor VB, both the template path and the extension stay
             // empty, and the item is still added from that empty template as plain "AssemblyInfo".
-            var assemblyInfoFile = thisProject.ProjectItems.AddFromTemplate(template, SingletonHolder0832.cb5aa1e1d66d0fe9e5d3b600e571717c8("AssemblyInfo", ext));
+            var assemblyInfoFile = thisProject.ProjectItems.AddFromTemplate(template, string.Concat("AssemblyInfo", ext));
 
 
         }
@@ -161,7 +162,7 @@ namespace Analysis
         {
             var vsProject = activeProject.Object as VSProject;
             string ext = string.Empty;
-            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(SingletonHolder053.ccb5042269a559d2f82228c68a55c0537(activeProject)))
+            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(activeProject.CodeModel.Language))
             {
                 case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}":
                     ext = CSharpExtension;
@@ -176,7 +177,7 @@ namespace Analysis
             if (vsProject != null)
             {
                 // For a project of neither language the extension passed here is empty.
-                return InstanceHolder0413.ccb5042269a559d2f82228c68a55c0537(vsProject, activeProject, RuleItemName, ext);
+                return vsProject.GetUniqueFilename(activeProject, RuleItemName, ext);
             }
             return string.Empty;
         }
@@ -188,14 +189,14 @@ namespace Analysis
         internal static string GetAddRuleWizardPath(_DTE dte, Project activeProject)
         {
             string fileapth = TalreLio.Core.Constants.ApplicationDirectory;
-            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(SingletonHolder053.ccb5042269a559d2f82228c68a55c0537(activeProject)))
+            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(activeProject.CodeModel.Language))
             {
                 case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}":
-                    fileapth = ObserverSignal.cb5aa1e1d66d0fe9e5d3b600e571717c8(fileapth, CSharpAddRuleWizard);
+                    fileapth = Path.Combine(fileapth, CSharpAddRuleWizard);
                     break;
 
                 case "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}":
-                    fileapth = ObserverSignal.cb5aa1e1d66d0fe9e5d3b600e571717c8(fileapth, VBAddRuleWizard);
+                    fileapth = Path.Combine(fileapth, VBAddRuleWizard);
                     break;
 
                 // An empty string tells the caller that no wizard matches this project's language.

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Microsoft.VisualStudio.OLE.Interop;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
+using System.Runtime.InteropServices;
 
 namespace Analysis
 {
@@ -28,15 +29,14 @@ namespace Analysis
 		{
 			// Only a non-empty input variant is inspected; without input the command always
 			// proceeds.
-			if (Arbor.Invoke(variantIn, IntPtr.Zero)) {
-				object argument = DefaultHolder131.Invoke(variantIn);
-				if (StaticHolder064.Invoke(SelfHolder134.Call(argument), AnalysisCompletedName)) {
+			if (variantIn != IntPtr.Zero) {
+				object argument = Marshal.GetObjectForNativeVariant(variantIn);
+				if (argument.ToString() == AnalysisCompletedName) {
 					return;
 				}
 			}
 
-		    var propService = (IPropertyService) ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(
-                typeof(IPropertyService).TypeHandle));
+		    var propService = (IPropertyService) ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
 			// Defaults to false when the setting is absent, so the dialog is shown.
 			var runConsoleTool = propService.GetProperty("RunUnitTesting", false);
 			if (runConsoleTool)
@@ -50,7 +50,7 @@ namespace Analysis
 
 			using (var aboutForm = new AboutForm2())
 			{
-				var dialogResult = InstanceHolder0213.Call(aboutForm, ApplicationWrapper());
+				var dialogResult = aboutForm.ShowDialog(ApplicationWrapper());
 			}
 		}
 	}

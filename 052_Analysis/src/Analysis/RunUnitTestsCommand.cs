@@ -28,7 +28,7 @@ namespace Analysis
 
                     // Pauses a second between steps so work started by the previous command can
                     // settle before the next command runs.
-                    ThreadDelay.Invoke(1000);
+                    System.Threading.Thread.Sleep(1000);
 
                     // Same command ID that CorrectAll looks up; both must stay in step.
                     uint correctAllCommandId = 0x2222;
@@ -52,14 +52,14 @@ namespace Analysis
 
                         InstanceHolder0753.CheckAbort();
 
-                        ThreadDelay.Invoke(1000);
+                        System.Threading.Thread.Sleep(1000);
 
                         RunAnalysis();
                     }
 
                     ClearUndoStack();
 
-                    MessageDialogShower.Invoke(ApplicationWrapper(), "Unit Testing completed successfully.", Constants.ApplicationShortName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    MessageBox.Show(ApplicationWrapper(), "Unit Testing completed successfully.", Constants.ApplicationShortName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     var violationViewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
                     violationViewGridService.UpdateSolutionView();
                     InstanceHolder0753.CheckAbort();
@@ -88,7 +88,7 @@ namespace Analysis
 
             InstanceHolder0753.CheckAbort();
 
-            ThreadDelay.Invoke(1000);
+            System.Threading.Thread.Sleep(1000);
         }
 
         private static void CorrectAll()
@@ -110,7 +110,7 @@ namespace Analysis
             while (correctAllCommand.IsCorrecting())
             {
                 InstanceHolder0753.CheckAbort();
-                ThreadDelay.Invoke(1000);
+                System.Threading.Thread.Sleep(1000);
             }
         }
 
@@ -120,38 +120,37 @@ namespace Analysis
                 (IAmbienceAddInService)
                 ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 
-            IndexMarker.Invoke(StaticHolder071.Invoke(ambienceaddinservice.ApplicationObject));
+            ambienceaddinservice.ApplicationObject.Documents.SaveAll();
             InstanceHolder0753.CheckAbort();
 
-            ThreadDelay.Invoke(1000);
+            System.Threading.Thread.Sleep(1000);
 
-            SolutionBuild cmdSolutionBuild = Rim.Invoke(InstanceHolder0752.Invoke(ambienceaddinservice.ApplicationObject));
+            SolutionBuild cmdSolutionBuild = ambienceaddinservice.ApplicationObject.Solution.SolutionBuild;
 
-            InstanceHolder079.Invoke(cmdSolutionBuild, true);
+            cmdSolutionBuild.Clean(true);
             InstanceHolder0753.CheckAbort();
 
-            ThreadDelay.Invoke(1000);
+            System.Threading.Thread.Sleep(1000);
 
-            InstanceHolder1292.Invoke(cmdSolutionBuild, false);
+            cmdSolutionBuild.Build(false);
 
             // Polls the build state once a second until it reads done, because the build request
             // returns without waiting for the build to finish.
-            while (!ObjectComparer.Invoke(SingletonHolder0413.Invoke(cmdSolutionBuild),
-                (object)vsBuildState.vsBuildStateDone))
+            while (!object.Equals(cmdSolutionBuild.BuildState, (object)vsBuildState.vsBuildStateDone))
             {
                 InstanceHolder0753.CheckAbort();
 
-                ThreadDelay.Invoke(1000);
+                System.Threading.Thread.Sleep(1000);
             }
 
             // Any build error makes the result false, and in that case the reference is not
             // dropped and ComCleanup is not called.
-            if (BuildErrorCounter.Invoke(cmdSolutionBuild) > 0)
+            if (cmdSolutionBuild.LastBuildInfo > 0)
                 return false;
 
             cmdSolutionBuild = null;
 
-            ComCleanup.Invoke();
+            Application.DoEvents();
 
             return true;
         }
@@ -162,11 +161,11 @@ namespace Analysis
                 (ViolationViewGridService)
                 ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 
-            var cmdOutputPane = (CrdataEditorPane)OpalHolder2.Invoke(OpalHolder2.Invoke(OpalHolder2.Invoke(OpalHolder2.Invoke(violationViewGridService.SolutionView()))));
+            var cmdOutputPane = (CrdataEditorPane)violationViewGridService.SolutionView().Parent.Parent.Parent.Parent;
 
             // Sets one state before clearing and restores another in the finally block, so the
             // pane is reset even if clearing the undo stack throws.
-            ContextToken.Invoke(cmdOutputPane, NullUndoState.Invoke());
+            cmdOutputPane.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 
             try
             {
@@ -177,7 +176,7 @@ namespace Analysis
                 {
                     try
                     {
-                        UndoStackPopper.Invoke(undoManager, null);
+                        undoManager.UndoTo(null);
                     }
                     catch
                     {
@@ -187,7 +186,7 @@ namespace Analysis
             }
             finally
             {
-                ContextToken.Invoke(cmdOutputPane, UnitCellHolder.Invoke());
+                cmdOutputPane.Cursor = System.Windows.Forms.Cursors.Default;
             }
         }
     }

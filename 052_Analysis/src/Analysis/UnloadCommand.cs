@@ -7,6 +7,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using System;
 using System.Collections;
+using System.Reflection;
 
 namespace Analysis
 {
@@ -28,7 +29,7 @@ namespace Analysis
 		/// </summary>
 		public override void ProcessMessage(IntPtr pvaIn, IntPtr pvaOut)
 		{
-			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(IAmbienceAddInService).TypeHandle));
+			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
 			if (ambienceAddInService != null)
 			{
 				_DTE dTE = ambienceAddInService.ApplicationObject;
@@ -36,45 +37,45 @@ namespace Analysis
 				{
 					// Both checks must pass to reach the package path; failing either falls
 					// through to the add-in enumeration below.
-					if (InstanceHolder0664.Invoke(TalreLio.Core.Constants.Version, "8.0"))
+					if (TalreLio.Core.Constants.Version != "8.0")
 					{
-						if (InstanceHolder0664.Invoke(TalreLio.Core.Constants.Version, "9.0"))
+						if (TalreLio.Core.Constants.Version != "9.0")
 						{
-							IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(IPropertyService).TypeHandle));
+							IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
 							bool flag = false;
 							// The property is written first and the service unloaded and reloaded
 							// before the package flag is cleared, so the reloaded service sees the
 							// new value.
-							propertyService.SetProperty("Load", SingletonHolder0803.Invoke(ref flag));
+							propertyService.SetProperty("Load", flag.ToString());
 							((IService)propertyService).UnloadService();
 							propertyService.ReloadService();
-							IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(NibHolder.GetTypeFromHandle2(typeof(IPackageService).TypeHandle));
+							IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPackageService).TypeHandle));
 							((VsPackage)packageService.ServiceProvider).Loaded = false;
 							return;
 						}
 					}
-					AddIns addins = SelfHolder111.Invoke(dTE);
+					AddIns addins = dTE.AddIns;
 					if (addins != null)
 					{
 						// Assumes the assembly carries an AssemblyProductAttribute; that product
 						// name is what identifies this add-in in the list.
-						object[] array = SingletonHolder105.Invoke(AssemblyAccessor.Invoke(), NibHolder.GetTypeFromHandle2(typeof(System.Reflection.AssemblyProductAttribute).TypeHandle), false);
+						object[] array = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof(System.Reflection.AssemblyProductAttribute).TypeHandle), false);
 						string text = SingletonHolder1232.Invoke((System.Reflection.AssemblyProductAttribute)array[0]);
-						IEnumerator enumerator = AddInsEnumerator.Invoke(addins);
+						IEnumerator enumerator = addins.GetEnumerator();
 						try
 						{
-							while (EnumeratorMoveNext.Invoke(enumerator))
+							while (enumerator.MoveNext())
 							{
-								AddIn addIn = (AddIn)EnumeratorCurrentGetter.Invoke(enumerator);
-								UnhandledExceptionManager.LogHandler(SingletonHolder0832.Invoke("UnloadCommand: enumerate addIns: ", AddInNameGetter.Invoke(addIn)));
-								if (StaticHolder064.Invoke(AddInNameGetter.Invoke(addIn), text))
+								AddIn addIn = (AddIn)enumerator.Current;
+								UnhandledExceptionManager.LogHandler(string.Concat("UnloadCommand: enumerate addIns: ", addIn.Name));
+								if (addIn.Name == text)
 								{
 									// Only a connected matching add-in is disconnected, and the
 									// loop stops at the first one.
-									if (AddInConnectionChecker.Invoke(addIn))
+									if (addIn.Connected)
 									{
 										UnhandledExceptionManager.LogHandler("UnloadCommand: disconnect from CodeIt.Right add-in.");
-										AddInConnectionSetter.Invoke(addIn, false);
+										addIn.Connected = false;
 										break;
 									}
 								}
@@ -89,7 +90,7 @@ namespace Analysis
 								SingletonHolder087.Invoke(disposable);
 							}
 						}
-						SingletonHolder0883.Invoke(addins);
+						addins.Update();
 						return;
 					}
 					UnhandledExceptionManager.LogHandler("UnloadCommand: dte.AddIns is Null");

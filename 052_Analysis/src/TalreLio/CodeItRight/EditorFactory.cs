@@ -88,7 +88,7 @@ namespace TalreLio.CodeItRight
                 // The mutex is named after this type's full name and requested as initially owned,
                 // so only one creation runs at a time; when it already exists, the call returns
                 // S_OK with every output still empty.
-                _editorActiveMutex = MutexHelper.Create(true, this.GetType().FullName, out created);
+                _editorActiveMutex = new Mutex(true, this.GetType().FullName, out created);
                 if (!created)
                 {
                     return VSConstants.S_OK;
@@ -167,8 +167,8 @@ namespace TalreLio.CodeItRight
                 // create the mutex again.
                 if (_editorActiveMutex != null)
                 {
-                    MutexHelper.Free(_editorActiveMutex);
-                    MutexHelper.Close(_editorActiveMutex);
+                    _editorActiveMutex.ReleaseMutex();
+                    _editorActiveMutex.Close();
                     _editorActiveMutex = null;
                 }
             }

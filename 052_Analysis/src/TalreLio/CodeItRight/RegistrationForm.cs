@@ -52,16 +52,16 @@ namespace TalreLio.CodeItRight
 
 			if (userName != null &&
 				SingletonHolder0913.Invoke(userName) > 0) {
-				SelfHolder136.Invoke(txtMail.TextBox, userName);
+				txtMail.TextBox.Text = userName;
 			} else {
 				// User-level setting first. The global setting is read only when the user value is
 				// null or its trimmed form gives zero. Whitespace alone therefore counts as empty
 				// here, though the caller's e-mail above is checked untrimmed.
 				var regValue = RegistryAccess.GetStringRegistryValue(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.UserMail), string.Empty);
 				if (regValue == null || SingletonHolder0913.Invoke(StringTrimmer.Invoke(regValue)) == 0) {
-					SelfHolder136.Invoke(txtMail.TextBox, RegistryAccess.GetGlobalStringRegistryValue(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.UserMail), string.Empty));
+					txtMail.TextBox.Text = RegistryAccess.GetGlobalStringRegistryValue(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.UserMail), string.Empty);
 				} else {
-					SelfHolder136.Invoke(txtMail.TextBox, regValue);
+					txtMail.TextBox.Text = regValue;
 				}
 			}
 
@@ -88,9 +88,9 @@ namespace TalreLio.CodeItRight
 			}
 
 			// Set after the trial check so that a cleared serial is what the user sees.
-			SelfHolder136.Invoke(txtSerial.TextBox, serial);
+			txtSerial.TextBox.Text = serial;
 			// The machine identifier is filled in every time, whatever the caller passed.
-			SelfHolder136.Invoke(txtCode.TextBox, MachineIdentity.GetMachineId());
+			txtCode.TextBox.Text = MachineIdentity.GetMachineId();
 		}
 
 		private void HandleEvent1(object sender, EventArgs e)
@@ -181,9 +181,9 @@ namespace Analysis
 		{
 			InitializeComponent();
 			
-			SelfHolder136.Invoke(txtFirst.TextBox, first);
-			SelfHolder136.Invoke(txtSecond.TextBox, second);
-			SelfHolder136.Invoke(txtThird.TextBox, third);
+			txtFirst.TextBox.Text = first;
+			txtSecond.TextBox.Text = second;
+			txtThird.TextBox.Text = third;
 		}
 
 		private void HandleEvent(object sender, EventArgs e)

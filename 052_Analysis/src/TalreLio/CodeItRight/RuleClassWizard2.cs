@@ -28,7 +28,7 @@ namespace TalreLio.CodeItRight
 
             if (defaultNamespace.Length == 0)
             {
-                defaultNamespace = ProjectCodeSettings.GetDefaultNamespace(proj);
+                defaultNamespace = proj.Name;
             }
 
             return defaultNamespace;
