@@ -4,6 +4,9 @@ using System.Diagnostics;
 using EnvDTE;
 
 using TalreLio.GhostDoc;
+using System.IO;
+using System.Reflection;
+using TalreLio.Core.ExceptionHandling;
 
 
 namespace DocComments {
@@ -28,39 +31,28 @@ namespace DocComments {
 		/// </summary>
 		public override void Execute (System.IntPtr inArgs, System.IntPtr outArgs) {
 			try {
-				System.Diagnostics.ProcessStartInfo info = InstanceHolder0484.Call ();
-				SharedHolder117.CallVirtual (info, true);
+				System.Diagnostics.ProcessStartInfo info = new ProcessStartInfo();
+				info.UseShellExecute = true;
 				string filePath = "";
 				string fileName = "GhostDoc.chm";
-				string compiledPath = BasilHolder.Call (fileName);
+				string compiledPath = Path.GetDirectoryName(fileName);
 				// The first path is used only when it is non-empty and passes the "." check.
 				// Otherwise the path is built from the URI returned for the assembly.
 				if (SingletonHolder033.CallVirtual (compiledPath) != 0 &&
-				!InstanceHolder0092.Call (compiledPath, ".")) {
-					filePath = LilacPandaHolder.Call (fileName);
+				!compiledPath.Contains(".")) {
+					filePath = Path.GetFullPath(fileName);
 				} else {
 					System.Uri
 						assemblyUri =
-							SelfInstanceHolder47.Call (
-									SorrelHolder.CallVirtual (
-											Thistle.Call ()));
-					filePath = InstanceHolder0192.Call (
-							BasilHolder.Call (
-									SelfHolder10.CallVirtual (
-											assemblyUri)), SharedHolder113.Call (fileName));
+							new Uri(Assembly.GetExecutingAssembly().CodeBase);
+					filePath = Path.Combine(Path.GetDirectoryName(assemblyUri.LocalPath), Path.GetFileName(fileName));
 				}
-				QuasarHolder.CallVirtual (info, filePath);
-				InstanceHolder110
-					.CallVirtual (
-							info,
-							System.Diagnostics.ProcessWindowStyle.Normal);
+				info.FileName = filePath;
+				info.WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal;
 				System.Diagnostics.Process process = Holder011.Call (
 						info);
 			} catch (System.Exception ex) {
-				DefaultHolder041
-					.Call (
-							"HelpCommandImplementation -> Execute exception",
-							ex);
+				UnhandledExceptionManager.LogExceptionHandler("HelpCommandImplementation -> Execute exception", ex);
 			}
 		}
 	}

@@ -11,17 +11,17 @@ namespace DocComments {
             // One DPI-scaled square size is shared by the list view images and both link images,
             // so all three stay the same size.
             int imageSize = ControlScale.DPI(16);
-            Holder126.Invoke(InstanceHolder0383.Invoke(projectListView.ListView), new Size(imageSize, imageSize));
+            projectListView.ListView.SmallImageList.ImageSize = new Size(imageSize, imageSize);
             primaryImageLink.Image = (Image) ControlScale.ResizeImage(primaryImageLink.Image, imageSize, imageSize);
             benefitsImageLink.Image = (Image) ControlScale.ResizeImage(benefitsImageLink.Image, imageSize, imageSize);
 
             // Each tooltip has its own base width and height, and each axis is scaled through
             // ControlScale.DPI separately.
-            SharedHolder048.Invoke(scopesTooltipInfo, new Size(ControlScale.DPI(200), ControlScale.DPI(74)));
-            SharedHolder048.Invoke(largeTooltip, new Size(ControlScale.DPI(450), ControlScale.DPI(220)));
-            SharedHolder048.Invoke(formatTooltipInfo, new Size(ControlScale.DPI(280), ControlScale.DPI(170)));
-            SharedHolder048.Invoke(compactTooltip, new Size(ControlScale.DPI(250), ControlScale.DPI(100)));
-            SharedHolder048.Invoke(proTooltipInfo, new Size(ControlScale.DPI(280), ControlScale.DPI(100)));
+            scopesTooltipInfo.CustomSize = new Size(ControlScale.DPI(200), ControlScale.DPI(74));
+            largeTooltip.CustomSize = new Size(ControlScale.DPI(450), ControlScale.DPI(220));
+            formatTooltipInfo.CustomSize = new Size(ControlScale.DPI(280), ControlScale.DPI(170));
+            compactTooltip.CustomSize = new Size(ControlScale.DPI(250), ControlScale.DPI(100));
+            proTooltipInfo.CustomSize = new Size(ControlScale.DPI(280), ControlScale.DPI(100));
         }
 
         /// <summary>
@@ -45,15 +45,15 @@ namespace DocComments {
 
             public void ApplyPrimaryState() {
                 try {
-                    SingletonHolder112.Invoke(owner.chmFormatCheck, true);
-                    SingletonHolder112.Invoke(owner.eventScopeCheckBox, true);
+                    owner.chmFormatCheck.Enabled = true;
+                    owner.eventScopeCheckBox.Enabled = true;
                     // chmFormatCheck gets the false call unless both hasPendingChange and
                     // suppressReset are true. eventScopeCheckBox depends on suppressReset alone.
                     if (!hasPendingChange || !suppressReset) {
-                        IndigoBadgerHolder.Invoke(owner.chmFormatCheck, false);
+                        owner.chmFormatCheck.Checked = false;
                     }
                     if (!suppressReset) {
-                        IndigoBadgerHolder.Invoke(owner.eventScopeCheckBox, false);
+                        owner.eventScopeCheckBox.Checked = false;
                     }
                     SingletonHolder0232.Invoke();
                 } catch (Exception ex) {
@@ -63,9 +63,9 @@ namespace DocComments {
 
             public void ApplySecondaryState() {
                 try {
-                    SingletonHolder112.Invoke(owner.methodScopeCheckBox, true);
+                    owner.methodScopeCheckBox.Enabled = true;
                     if (!keepSecondaryState) {
-                        IndigoBadgerHolder.Invoke(owner.methodScopeCheckBox, false);
+                        owner.methodScopeCheckBox.Checked = false;
                     }
                     SingletonHolder0232.Invoke();
                 } catch (Exception ex) {

@@ -7,6 +7,7 @@ using TalreLio.Core;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
+using System.Reflection;
 
 using Constants=TalreLio.Core.Constants;
 
@@ -43,30 +44,24 @@ namespace DocComments {
 					TalreLio.CodeObjectModel.Reflection.IPackageService packageService;
 					// When both version checks pass, loading goes through the services and returns
 					// early; otherwise the add-in collection path below is used.
-					if (!ConfigHolder013.Call (TalreLio.Core.Constants.Version, "8.0")) {
-						if (!ConfigHolder013
-							.Call (TalreLio.Core.Constants.Version, "9.0")) {
+					if (!(TalreLio.Core.Constants.Version == "8.0")) {
+						if (!(TalreLio.Core.Constants.Version == "9.0")) {
 							propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services
 								.ServiceManager
 								.Services
-								.GetService (ConfigHolder029
-									.Call (
-											typeof (TalreLio.CodeObjectModel.Reflection.IPropertyService).TypeHandle));
+								.GetService (Type.GetTypeFromHandle(typeof (TalreLio.CodeObjectModel.Reflection.IPropertyService).TypeHandle));
 							// Stored as the "Load" property and applied by ReloadService before
 							// the package is flagged as loaded.
 							bool load = true;
 							propertyService
 								.SetProperty (
 										"Load",
-										InstanceHolder094
-											.Call (ref load));
+										load.ToString());
 							propertyService.ReloadService ();
 							packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services
 								.ServiceManager
 								.Services
-								.GetService (ConfigHolder029
-									.Call (
-											typeof (TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
+								.GetService (Type.GetTypeFromHandle(typeof (TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
 							((TalreLio.GhostDoc.VsPackage)packageService.ServiceProvider).Loaded = true;
 							if (InstanceHolder0092.Call (TalreLio.Core.Constants
 								.Version, "15.0")) {
@@ -77,9 +72,7 @@ namespace DocComments {
 										vsSolution =
 											(Microsoft.VisualStudio.Shell.Interop.IVsSolution)packageService
 												.GetService (
-														ConfigHolder029
-															.Call (
-																	typeof (Microsoft.VisualStudio.Shell.Interop.SVsSolution).TypeHandle));
+														Type.GetTypeFromHandle(typeof (Microsoft.VisualStudio.Shell.Interop.SVsSolution).TypeHandle));
 									DteAccessor
 										.GetInstance()
 										.SetVsSolution (vsSolution);
@@ -110,37 +103,21 @@ namespace DocComments {
 						// attributes[0] assumes the assembly carries at least one
 						// AssemblyProductAttribute; without one, the index throws and the outer
 						// handler logs it.
-						object[] attributes = ConfigHolder056
-							.CallVirtual (
-									Thistle.Call (),
-									ConfigHolder029
-										.Call (
-												typeof (System.Reflection.AssemblyProductAttribute).TypeHandle),
-									false);
+						object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof (System.Reflection.AssemblyProductAttribute).TypeHandle), false);
 						string name =
-							SelfHolder07.CallVirtual (
-									(System.Reflection.AssemblyProductAttribute)attributes[0]);
-						FjordHolder.Call (SingletonHolder1022
-									.Call ("LoadCommandImplementation: GhostDoc addIn name: \"", name, "\""),
+							((System.Reflection.AssemblyProductAttribute)attributes[0]).Product;
+						FjordHolder.Call (string.Concat("LoadCommandImplementation: GhostDoc addIn name: \"", name, "\""),
 								new object[] {});
 						// Stops after the first add-in that passes the name check and is not yet
 						// connected, so at most one add-in is switched.
 						System.Collections.IEnumerator enumerator = SingletonHolder087.CallVirtual (addIns);
 						try {
-							while (SelfHolder72
-								.CallVirtual (
-										enumerator)) {
+							while (enumerator.MoveNext()) {
 							EnvDTE.AddIn addIn =
-								(EnvDTE.AddIn)Holder099
-									.CallVirtual (
-											enumerator);
-							if (InstanceHolder0092
-								.Call (
-										InstanceHolder37.CallVirtual (
-												addIn),
-										name))
-							if (!InstanceHolder0144.CallVirtual (addIn)) {
-								SelfInstanceHolder25.CallVirtual (addIn, true);
+								(EnvDTE.AddIn)enumerator.Current;
+							if (addIn.Name.Contains(name))
+							if (!addIn.Connected) {
+								addIn.Connected = true;
 								break;
 							}
 							}
@@ -148,9 +125,9 @@ namespace DocComments {
 							// The enumerator is disposed even when a call inside the loop throws.
 							System.IDisposable disposable = enumerator as System.IDisposable;
 							if (disposable != null)
-								InstanceHolder0634.CallVirtual (disposable);
+								disposable.Dispose();
 						}
-						SelfInstanceHolder128.CallVirtual (addIns);
+						addIns.Update();
 					} else {
 						FjordHolder
 							.Call (
@@ -163,10 +140,7 @@ namespace DocComments {
 								new object[0]);
 				}
 			} catch (System.Exception ex) {
-				DefaultHolder041
-					.Call (
-							"LoadCommandImplementation -> Execute exception",
-							ex);
+				UnhandledExceptionManager.LogExceptionHandler("LoadCommandImplementation -> Execute exception", ex);
 			}
 		}
 	}

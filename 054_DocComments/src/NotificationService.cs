@@ -38,10 +38,10 @@ namespace DocComments
 				// Stays null when no document is active, and that null is passed on to
 				// FindTextView.
 				string text = null;
-				Document activeDocument = MantleHolder.Invoke(dte);
+				Document activeDocument = dte.ActiveDocument;
 				if (activeDocument != null)
 				{
-					text = SingletonHolder1142.Invoke(activeDocument);
+					text = activeDocument.FullName;
 				}
 				ShowProTeaser(text);
 			}
@@ -66,17 +66,17 @@ namespace DocComments
 			// hwnd is first filled from the DTE, then replaced by the text view's handle when one
 			// is found.
 			IntPtr hwnd = IntPtr.Zero;
-			InstanceHolder76.Call(ref hwnd, SelfHolder66.Invoke(JadeLynxHolder.Invoke(dte)));
+			hwnd = new IntPtr(dte.MainWindow.HWnd.ToInt64());
 			IVsTextView textView = WindowHelper.FindTextView(text);
 			if (textView != null)
 			{
-				hwnd = SingletonHolder0722.Invoke(textView);
+				hwnd = textView.GetWindowHandle();
 			}
-			HandleRef hWndOwner = new HandleRef(JadeLynxHolder.Invoke(dte), hwnd);
+			HandleRef hWndOwner = new HandleRef(dte.MainWindow, hwnd);
 			PopupPlacement.NativePoint caret;
 			bool flag = PopupPlacement.GetCaretPosition(hWndOwner, out caret);
 			TeaserBalloon balloon = new TeaserBalloon("<p>This feature is available in the Pro version.</p><p><a href=\"http://vendor.example/fwlink/gd-growl/product\">GhostDoc Pro</a> adds flexible and compliant comment templates, intelligent source code spell checker, effortless generation of help documentation, and improves productivity via batch actions as well as documentation quality and maintenance tools.</p>", "<p><a href=\"http://vendor.example/fwlink/gd-growl/benefits-pro\">Learn more about GhostDoc Pro</a></p>", 135, 0x14);
-			InstanceHolder1084.Invoke(balloon, new System.Drawing.Point(caret.X - SingletonHolder0432.Invoke(balloon), caret.Y));
+			balloon.Location = new System.Drawing.Point(caret.X - balloon.Width, caret.Y);
 			SingletonHolder005.Invoke(balloon, true);
 		}
 
@@ -102,12 +102,12 @@ namespace DocComments
 		{
 			// The message is logged before the balloon is built, so it is recorded even if showing
 			// it fails.
-			UnhandledExceptionManager.LogHandler(SingletonHolder0382.Call("ShowGrowlMessageBox: ", message));
+			UnhandledExceptionManager.LogHandler(string.Concat("ShowGrowlMessageBox: ", message));
 			// Unlike the teaser, this position comes from WindowHelper rather than from an owner
 			// window handle.
 			PopupPlacement.Rect caret = WindowHelper.GetActiveViewHandle();
 			MessageBoxBalloon balloon = new MessageBoxBalloon(message, icon);
-			InstanceHolder1084.Invoke(balloon, new System.Drawing.Point(caret.X - SingletonHolder0432.Invoke(balloon), caret.Y));
+			balloon.Location = new System.Drawing.Point(caret.X - balloon.Width, caret.Y);
 			SingletonHolder005.Invoke(balloon, false);
 		}
 	}

@@ -3,6 +3,7 @@ using EnvDTE;
 using TalreLio.GhostDoc;
 using TalreLio.LorvoLor;
 using TalreLio.GhostDoc.Gui;
+using System;
 
 
 namespace DocComments {
@@ -28,26 +29,16 @@ namespace DocComments {
 		public override void Execute (System.IntPtr inArgs, System.IntPtr outArgs) {
 			// Requested as initially owned; mutexCreated comes back false when a mutex with this
 			// name already exists.
-			configurationMutex = SelfHolder26.Call (
-					true,
-					InstanceHolder1422.CallVirtual (
-							SelfInstanceHolder79.Call (
-									this)),
-					ref mutexCreated);
+			configurationMutex = new System.Threading.Mutex(true, this.GetType().FullName, out mutexCreated);
 			// The handle to the existing mutex is closed without waiting on it, and a warning is
 			// shown instead.
 			if (!mutexCreated) {
-				InstanceHolder118.CallVirtual (configurationMutex);
+				configurationMutex.Close();
 				configurationMutex = null;
 				NotificationService notificationService = (NotificationService)TalreLio.Core.Services.ServiceManager
 					.Services.GetService (typeof (NotificationService));
 				notificationService.ShowWarningMessage (
-						SingletonHolder1022
-							.Call (
-									"The configuration dialog is already open for",
-									IrisHolder
-										.Call (),
-									"a different instance of Visual Studio"));
+						string.Concat("The configuration dialog is already open for", Environment.NewLine, "a different instance of Visual Studio"));
 				return;
 			}
 			try {
@@ -63,10 +54,10 @@ namespace DocComments {
 				// The mutex is released only when this call created it, and its handle is closed
 				// in either case.
 				if (mutexCreated) {
-					Holder087.CallVirtual (configurationMutex);
+					configurationMutex.ReleaseMutex();
 					mutexCreated = false;
 				}
-				InstanceHolder118.CallVirtual (configurationMutex);
+				configurationMutex.Close();
 				configurationMutex = null;
 			}
 		}

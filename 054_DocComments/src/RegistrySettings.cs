@@ -54,7 +54,7 @@ namespace DocComments
             {
                 // A failure here is only logged; productRegistryKey stays null, so the plain-path
                 // attempt below still runs.
-                localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                     "{0}\\WOW6432node\\{1}", new object[] {
                         GetCompanyKeyPath(),
                         InstanceHolder0312.Invoke() }));
@@ -69,7 +69,7 @@ namespace DocComments
             {
                 try
                 {
-                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(), "{0}\\{1}", new object[] { GetCompanyKeyPath(), InstanceHolder0312.Invoke() }));
+                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}", new object[] { GetCompanyKeyPath(), InstanceHolder0312.Invoke() }));
                 }
                 catch (System.Exception e)
                 {
@@ -119,7 +119,7 @@ namespace DocComments
 
             try
             {
-                localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                     "{0}\\WOW6432node\\{1}", new object[] {
                         GetCompanyKeyPath(),
                         InstanceHolder0312.Invoke() }), true);
@@ -135,7 +135,7 @@ namespace DocComments
             {
                 try
                 {
-                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(), "{0}\\{1}", new object[] { GetCompanyKeyPath(), InstanceHolder0312.Invoke() }), true);
+                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}", new object[] { GetCompanyKeyPath(), InstanceHolder0312.Invoke() }), true);
                 }
                 catch (System.Exception e)
                 {
@@ -151,7 +151,7 @@ namespace DocComments
 
 
                     // Reached only when both full product paths failed to open for writing.
-                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(), "{0}\\WOW6432node", new object[] { GetCompanyKeyPath() }), true);
+                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\WOW6432node", new object[] { GetCompanyKeyPath() }), true);
 
                     if (localMachineCompanyKey != null)
                     {
@@ -171,7 +171,7 @@ namespace DocComments
                 {
 
 
-                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(), "{0}", new object[] {
+                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture, "{0}", new object[] {
 GetCompanyKeyPath()
 }), true);
 
@@ -226,7 +226,7 @@ GetCompanyKeyPath()
                         try
                         {
 
-                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                                   "{0}\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                       InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                         }
@@ -283,7 +283,7 @@ GetCompanyKeyPath()
                         try
                         {
 
-                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                                 "{0}\\{1}\\{2}", new object[]
                         {
                            GetCompanyKeyPath(),
@@ -305,7 +305,7 @@ GetCompanyKeyPath()
                     {
                         try
                         {
-                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                                 "{0}\\{1}", new object[]
                         {
                            GetCompanyKeyPath(),
@@ -378,7 +378,7 @@ GetCompanyKeyPath()
                         try
                         {
 
-                            productRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                            productRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                                 "{0}\\{1}\\{2}", new object[]
                         {
                            GetCompanyKeyPath(),
@@ -401,7 +401,7 @@ GetCompanyKeyPath()
                         try
                         {
 
-                            productRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                            productRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                                 "{0}\\{1}", new object[]
                         {
                            GetCompanyKeyPath(),
@@ -457,7 +457,7 @@ GetCompanyKeyPath()
 
                     try
                     {
-                        productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                        productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                             "{0}\\WOW6432node\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                 InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                     }
@@ -470,7 +470,7 @@ GetCompanyKeyPath()
                     {
                         try
                         {
-                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                                 "{0}\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                     InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                         }
@@ -495,7 +495,7 @@ GetCompanyKeyPath()
 
                                 // Requires a result greater than 0 here. When it is 0 or below,
                                 // parsing is skipped and -1 comes back.
-                                if (ConfigHolder034.Call(version_number, '.') > 0)
+                                if (version_number.IndexOf('.') > 0)
                                 {
 
                                     int version;
@@ -503,7 +503,7 @@ GetCompanyKeyPath()
                                     // Only the part cut out by ConfigHolder008 is parsed. If
                                     // InstanceHolder065 rejects it, the method falls through to
                                     // -1.
-                                    if (InstanceHolder065.Invoke(ConfigHolder008.Call(version_number, 0, ConfigHolder034.Call(version_number, '.')), out version))
+                                    if (InstanceHolder065.Invoke(version_number.Substring(0, version_number.IndexOf('.')), out version))
                                     {
                                         return version;
                                     }
@@ -567,7 +567,7 @@ GetCompanyKeyPath()
 
                     try
                     {
-                         productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                         productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                             "{0}\\WOW6432node\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                 InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                     }
@@ -588,7 +588,7 @@ GetCompanyKeyPath()
 
                         try
                         {
-                             productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(Sable.Invoke(),
+                             productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
                                 "{0}\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                     InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                         }

@@ -2,6 +2,9 @@ using System;
 
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.GhostDoc;
+using System.Globalization;
+using System.Reflection;
+using System.Diagnostics;
 
 
 namespace DocComments {
@@ -27,38 +30,29 @@ namespace DocComments {
 		/// </summary>
 		public override void Execute (System.IntPtr inArgs, System.IntPtr outArgs) {
 			try {
-				string versionString = Beacon.CallVirtual (
-						SelfInstanceHolder137.CallVirtual (
-								InstanceHolder142.CallVirtual (
-										Thistle.Call ())));
+				string versionString = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 				// Only a non-null, non-empty version string is shortened at a '.' position.
 				if (versionString != null && SingletonHolder033.CallVirtual (versionString) >
 				0)
-					versionString = ConfigHolder008.CallVirtual (
-							versionString,
-							0,
-							SilverRavenHolder.CallVirtual (versionString, '.'));
+					versionString = versionString.Substring(0, versionString.LastIndexOf('.'));
 				bool trial = true;
-				System.TimeZone localZone = SingletonHolder102.Call ();
+				System.TimeZone localZone = TimeZone.CurrentTimeZone;
 				var span =
-					InstanceHolder078.CallVirtual (
-							localZone, SingletonHolder077.Call ());
-				int diff = InstanceHolder0404.Call (ref span);
-				string strDiff = InstanceHolder73.Call (ref diff);
+					localZone.GetUtcOffset(SingletonHolder077.Call ());
+				int diff = span.Hours;
+				string strDiff = diff.ToString(CultureInfo.InvariantCulture);
 				// Zero and positive offsets get an explicit "+", while negative ones keep their
 				// own minus sign, so the query always reads GMT followed by a sign.
 				if (diff >= 0)
-					strDiff = SingletonHolder0382.Call ("+", strDiff);
+					strDiff = string.Concat("+", strDiff);
 				System.Diagnostics.ProcessStartInfo
-					info = InstanceHolder0484.Call ();
-				SharedHolder117
-					.CallVirtual (info,
-							true);
+					info = new ProcessStartInfo();
+				info.UseShellExecute = true;
 				QuasarHolder
 					.CallVirtual (
 							info,
 							DefaultHolder054.Call (
-									Sable.Call (),
+									CultureInfo.InvariantCulture,
 									"http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}",
 									new object[] {
 										RegistryValueNames
@@ -68,10 +62,7 @@ namespace DocComments {
 										trial,
 										strDiff
 									}));
-				InstanceHolder110
-					.CallVirtual (
-							info,
-							System.Diagnostics.ProcessWindowStyle.Normal);
+				info.WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal;
 				System.Diagnostics.Process process = Holder011.Call (
 						info);
 			} catch (System.Exception ex) {

@@ -1,5 +1,7 @@
 using EnvDTE;
 using Microsoft.VisualStudio.OLE.Interop;
+using System;
+using TalreLio.Core.ExceptionHandling;
 
 
 namespace DocComments {
@@ -25,21 +27,12 @@ namespace DocComments {
 			if (GetDte() == null)
 				return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 			try {
-				if (MantleHolder.CallVirtual (GetDte()) ==
+				if (GetDte().ActiveDocument ==
 				null)
 					return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
-				if (InstanceHolder105
-					.CallVirtual (
-							MantleHolder
-								.CallVirtual (
-										GetDte())) ==
+				if (GetDte().ActiveDocument.ActiveWindow ==
 				null ||
-				InstanceHolder006
-					.CallVirtual (
-							InstanceHolder105.CallVirtual (
-									MantleHolder
-										.CallVirtual (
-												GetDte()))) !=
+				GetDte().ActiveDocument.ActiveWindow.Type !=
 				EnvDTE.vsWindowType.vsWindowTypeDocument)
 					return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 			} catch (System.Exception) {
@@ -57,10 +50,7 @@ namespace DocComments {
 						false,
 						false);
 			} catch (System.Exception ex) {
-				DefaultHolder041
-					.Call (
-							"SyncContentCommandImplementation -> Execute exception",
-							ex);
+				UnhandledExceptionManager.LogExceptionHandler("SyncContentCommandImplementation -> Execute exception", ex);
 			}
 		}
 	}

@@ -19,14 +19,11 @@ namespace DocComments {
 		public override Microsoft.VisualStudio.OLE.Interop.OLECMDF CommandFlags() {
 			if (GetDte() == null)
 				return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
-			if (InstanceHolder006
-				.CallVirtual (
-						ConfigHolder101.CallVirtual (
-								GetDte())) !=
+			if (GetDte().ActiveWindow.Type !=
 			EnvDTE.vsWindowType.vsWindowTypeDocument)
 				return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 			try {
-				if (MantleHolder.CallVirtual (GetDte()) ==
+				if (GetDte().ActiveDocument ==
 				null)
 					return Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED;
 			} catch (System.Exception) {

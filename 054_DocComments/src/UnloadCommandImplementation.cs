@@ -4,6 +4,10 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core;
 using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
+using System;
+using System.Reflection;
+using System.Collections;
+using TalreLio.Core.ExceptionHandling;
 
 
 namespace DocComments {
@@ -31,31 +35,24 @@ namespace DocComments {
 					TalreLio.CodeObjectModel.Reflection.IPackageService packageService;
 					// Same version gate as LoadCommand. This path returns before the add-in path
 					// and, unlike loading, does not touch the solution.
-					if (!ConfigHolder013.Call (TalreLio.Core.Constants.Version, "8.0")) {
-						if (!ConfigHolder013
-							.Call (TalreLio.Core.Constants.Version, "9.0")) {
+					if (!(TalreLio.Core.Constants.Version == "8.0")) {
+						if (!(TalreLio.Core.Constants.Version == "9.0")) {
 							propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services
 								.ServiceManager
 								.Services
-								.GetService (ConfigHolder029
-									.Call (
-											typeof (TalreLio.CodeObjectModel.Reflection.IPropertyService).TypeHandle));
+								.GetService (Type.GetTypeFromHandle(typeof (TalreLio.CodeObjectModel.Reflection.IPropertyService).TypeHandle));
 							// Written as the "Load" property and applied by ReloadService before
 							// the package is marked as not loaded.
 							bool load = false;
 							propertyService
 								.SetProperty (
 										"Load",
-										InstanceHolder094
-											.Call (
-													ref load));
+										load.ToString());
 							propertyService.ReloadService ();
 							packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services
 								.ServiceManager
 								.Services
-								.GetService (ConfigHolder029
-									.Call (
-											typeof (TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
+								.GetService (Type.GetTypeFromHandle(typeof (TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
 							((TalreLio.GhostDoc.VsPackage)packageService.ServiceProvider).Loaded = false;
 							return;
 						}
@@ -63,38 +60,23 @@ namespace DocComments {
 					EnvDTE.AddIns addIns =
 						SingletonHolder041.CallVirtual (GetDte());
 					if (addIns != null) {
-						object[] attributes = ConfigHolder056
-							.CallVirtual (
-									Thistle.Call (),
-									ConfigHolder029
-										.Call (
-												typeof (System.Reflection.AssemblyProductAttribute).TypeHandle),
-									false);
+						object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof (System.Reflection.AssemblyProductAttribute).TypeHandle), false);
 						string name =
-							SelfHolder07.CallVirtual (
-									(System.Reflection.AssemblyProductAttribute)attributes[0]);
+							((System.Reflection.AssemblyProductAttribute)attributes[0]).Product;
 						// Disconnects only the first add-in that passes the name check and is
 						// currently connected, then stops.
 						System.Collections.IEnumerator enumerator = SingletonHolder087.CallVirtual (addIns);
 						try {
-							while (SelfHolder72
-								.CallVirtual (
-										enumerator)) {
+							while (enumerator.MoveNext()) {
 							EnvDTE.AddIn addIn =
-								(EnvDTE.AddIn)Holder099
-									.CallVirtual (
-											enumerator);
-							if (InstanceHolder0092
-								.Call (
-										InstanceHolder37.CallVirtual (
-												addIn),
-										name))
-							if (InstanceHolder0144.CallVirtual (addIn)) {
+								(EnvDTE.AddIn)enumerator.Current;
+							if (addIn.Name.Contains(name))
+							if (addIn.Connected) {
 								FjordHolder
 									.Call (
 											"UnloadCommandImplementation: disconnect from GhostDoc add-in.",
 											new object[0]);
-								SelfInstanceHolder25.CallVirtual (addIn, false);
+								addIn.Connected = false;
 								break;
 							}
 							}
@@ -103,9 +85,9 @@ namespace DocComments {
 							// throws.
 							System.IDisposable disposable = enumerator as System.IDisposable;
 							if (disposable != null)
-								InstanceHolder0634.CallVirtual (disposable);
+								disposable.Dispose();
 						}
-						SelfInstanceHolder128.CallVirtual (addIns);
+						addIns.Update();
 					} else {
 						FjordHolder
 							.Call (
@@ -118,10 +100,7 @@ namespace DocComments {
 								new object[0]);
 				}
 			} catch (System.Exception ex) {
-				DefaultHolder041
-					.Call (
-							"UnloadCommandImplementation -> Execute exception",
-							ex);
+				UnhandledExceptionManager.LogExceptionHandler("UnloadCommandImplementation -> Execute exception", ex);
 			}
 		}
 	}

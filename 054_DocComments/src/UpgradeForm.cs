@@ -27,7 +27,7 @@ namespace DocComments
 			// initializer in this class.
 			InitializeComponent();
 			SelfHolder75.SetText(productNameLabel, TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName);
-			SelfHolder75.SetText(versionLabel, SingletonHolder0382.Format(RegistryValueNames.GetValue(RegistryValueNames.ValueNameKeys.VersionFormat), TalreLio.GhostDoc.Platform.GhostDoc.VersionText));
+			SelfHolder75.SetText(versionLabel, string.Format(CultureInfo.CurrentCulture, RegistryValueNames.GetValue(RegistryValueNames.ValueNameKeys.VersionFormat), TalreLio.GhostDoc.Platform.GhostDoc.VersionText));
 			InstanceHolder82.SetVisible(button4, false);
 			InstanceHolder82.SetVisible(button2, false);
 			InstanceHolder82.SetVisible(label10, false);

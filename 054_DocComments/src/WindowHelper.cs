@@ -13,8 +13,8 @@ namespace DocComments {
 		/// <returns>Window frame of the document.</returns>
 		public static IVsWindowFrame GetWindowFrameByCookie(uint docCookie) {
 			IVsWindowFrame frame = null;
-			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
-			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(ConfigHolder029.InvokeStatic(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
+			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable).TypeHandle))));
 			uint flags;
 			uint readLocks;
 			uint editLocks;
@@ -25,17 +25,17 @@ namespace DocComments {
 			IntPtr docData;
 			// The lookup result code is not checked; path and itemId from this call feed the open
 			// call below.
-			int infoResult = LilacHeronHolder.Invoke(docTable, docCookie, out flags, out readLocks, out editLocks, out path, out hierarchy, out itemId, out docData);
+			int infoResult = docTable.GetDocumentInfo(docCookie, out flags, out readLocks, out editLocks, out path, out hierarchy, out itemId, out docData);
 			int isOpen;
 			string logicalViewId = "{7651A703-06E5-11D1-8EBD-00A0C90F26EA}";
 			// Passed as null on input and overwritten through its out parameter by the same call.
 			IVsUIHierarchy uiHierarchy = null;
 			var logicalView = new System.Guid(logicalViewId);
-			var openDocument = ((IVsUIShellOpenDocument)(packageService.GetService(ConfigHolder029.InvokeStatic(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument).TypeHandle))));
+			var openDocument = ((IVsUIShellOpenDocument)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument).TypeHandle))));
 			try {
-				int openResult = InstanceHolder16.Invoke(openDocument, uiHierarchy, itemId, path, ref logicalView, 2, out uiHierarchy, itemIds, out frame, out isOpen);
+				int openResult = openDocument.IsDocumentOpen(uiHierarchy, itemId, path, ref logicalView, 2, out uiHierarchy, itemIds, out frame, out isOpen);
 			} catch (System.Exception ex) {
-				TalreLio.CodeObjectModel.Reflection.IHandledExceptionService handledExceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle)));
+				TalreLio.CodeObjectModel.Reflection.IHandledExceptionService handledExceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle)));
 				handledExceptionService.LogExceptionHandler(ex);
 			}
 			return frame;
@@ -49,7 +49,7 @@ namespace DocComments {
 			// Uses the "as" cast so a property value of another type gives null instead of
 			// throwing; the call's result code does not decide the outcome.
 			object view;
-			int result = InstanceHolder1065.Invoke(frame, -3001, out view);
+			int result = frame.GetProperty(-3001, out view);
 
 			return view as IVsCodeWindow;
 		}
@@ -63,9 +63,9 @@ namespace DocComments {
 			IVsTextView textView = null;
 			IVsCodeWindow codeWindow = GetCodeWindow(frame);
 			if (codeWindow != null) {
-				int primaryResult = InstanceHolder0873.Invoke(codeWindow, out textView);
+				int primaryResult = codeWindow.GetPrimaryView(out textView);
 				if (textView == null) {
-					int secondaryResult = AmberPandaHolder.Invoke(codeWindow, out textView);
+					int secondaryResult = codeWindow.GetSecondaryView(out textView);
 				}
 			}
 			return textView;
@@ -78,12 +78,12 @@ namespace DocComments {
         internal static TalreLio.CodeObjectModel.Reflection.ProjectFileCollection GetProjectFilesForCookie(uint docCookie, out string path) {
 			// Assigned first so every early return leaves the caller a null path.
 			path = null;
-			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
 			if ((packageService
 						== null)) {
 				return null;
 			}
-			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(ConfigHolder029.InvokeStatic(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable).TypeHandle))));
+			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable).TypeHandle))));
 			if ((docTable
 						== null)) {
 				return null;
@@ -94,8 +94,8 @@ namespace DocComments {
 			IVsHierarchy hierarchy;
 			uint item;
 			IntPtr punkDocData;
-			int returnCode = LilacHeronHolder.Invoke(docTable, docCookie, out num, out num2, out num3, out path, out hierarchy, out item, out punkDocData);
-			TalreLio.CodeObjectModel.Reflection.IProjectService service = ((TalreLio.CodeObjectModel.Reflection.IProjectService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle))));
+			int returnCode = docTable.GetDocumentInfo(docCookie, out num, out num2, out num3, out path, out hierarchy, out item, out punkDocData);
+			TalreLio.CodeObjectModel.Reflection.IProjectService service = ((TalreLio.CodeObjectModel.Reflection.IProjectService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle))));
 			if ((service
 						!= null)) {
 				return service.GetProjectFilesByFileName(path);
@@ -104,8 +104,8 @@ namespace DocComments {
 		}
         
         internal static IVsTextView FindTextView(string path) {
-			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
-			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(ConfigHolder029.InvokeStatic(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
+			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable).TypeHandle))));
 			if ((docTable
 						== null)) {
 				return null;
@@ -116,7 +116,7 @@ namespace DocComments {
 			uint num;
 			// Only a positive item counts as found; num is the document cookie and is passed on to
 			// resolve the frame.
-			int returnCode = InstanceHolder0234.Invoke(docTable, 0, path, out hierarchy, out item, out punkDocData, out num);
+			int returnCode = docTable.FindAndLockDocument(0, path, out hierarchy, out item, out punkDocData, out num);
 			if ((item
 						> 0)) {
 				IVsWindowFrame windowFrame = GetWindowFrameByCookie(num);
@@ -130,7 +130,7 @@ namespace DocComments {
         
         internal static PopupPlacement.Rect GetActiveViewHandle() {
 			EnvDTE80.DTE2 dte = null;
-			TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService ambienceAddInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService ambienceAddInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle))));
 			if ((ambienceAddInService
 						!= null)) {
 				dte = ambienceAddInService.ApplicationObject;
@@ -138,13 +138,13 @@ namespace DocComments {
 			// Seeded before the try so that, when no text view is found or an exception is logged,
 			// the rectangle is measured for this handle instead of a zero one.
 			IntPtr handle = IntPtr.Zero;
-			InstanceHolder76.InvokeStatic(ref handle, SelfHolder66.Invoke(JadeLynxHolder.Invoke(dte)));
+			handle = new IntPtr(dte.MainWindow.HWnd.ToInt64());
 			try {
-				if ((MantleHolder.Invoke(dte) != null)) {
-					IVsTextView textView = FindTextView(SingletonHolder1142.Invoke(MantleHolder.Invoke(dte)));
+				if ((dte.ActiveDocument != null)) {
+					IVsTextView textView = FindTextView(dte.ActiveDocument.FullName);
 					if ((textView
 								!= null)) {
-						handle = SingletonHolder0722.Invoke(textView);
+						handle = textView.GetWindowHandle();
 					}
 				}
 			} catch (System.Exception ex) {
@@ -152,7 +152,7 @@ namespace DocComments {
 			}
 			PopupPlacement.Rect rect;
 			// The success flag is not checked, so rect is returned as the call left it.
-			bool succeeded = PopupPlacement.GetWindowRect(new System.Runtime.InteropServices.HandleRef(JadeLynxHolder.Invoke(dte), handle), out rect);
+			bool succeeded = PopupPlacement.GetWindowRect(new System.Runtime.InteropServices.HandleRef(dte.MainWindow, handle), out rect);
 			return rect;
 		}
         
@@ -162,17 +162,17 @@ namespace DocComments {
         /// </summary>
         internal static IntPtr GetActiveViewPointer() {
 			EnvDTE80.DTE2 dte = null;
-			TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService ambienceAddInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService ambienceAddInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle))));
 			if ((ambienceAddInService != null)) {
 				dte = ambienceAddInService.ApplicationObject;
 			}
-			IntPtr mainWindowHandle = new IntPtr(SelfHolder66.Invoke(JadeLynxHolder.Invoke(dte)));
+			IntPtr mainWindowHandle = new IntPtr(dte.MainWindow.HWnd.ToInt64());
 			try {
-				if ((MantleHolder.Invoke(dte) != null)) {
-					IVsTextView textView = FindTextView(SingletonHolder1142.Invoke(MantleHolder.Invoke(dte)));
+				if ((dte.ActiveDocument != null)) {
+					IVsTextView textView = FindTextView(dte.ActiveDocument.FullName);
 					if ((textView
 								!= null)) {
-						return SingletonHolder0722.Invoke(textView);
+						return textView.GetWindowHandle();
 					}
 				}
 			} catch (System.Exception ex) {
@@ -182,16 +182,16 @@ namespace DocComments {
 		}
         
         public static bool IsDocumentOpen(string filePath) {
-			TalreLio.CodeObjectModel.Reflection.IHandledExceptionService handledExceptionService = ((TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IHandledExceptionService handledExceptionService = ((TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle))));
 			// An empty GUID is handed by reference to the open call, which may overwrite it.
 			Guid projectGuid = Guid.Empty;
-			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
 			Microsoft.VisualStudio.OLE.Interop.IServiceProvider provider = packageService.ServiceProvider;
 			IVsUIHierarchy hierarchy = null;
 			uint itemId;
 			IVsWindowFrame windowFrame = null;
 			int result;
-			IVsUIShellOpenDocument service = ((IVsUIShellOpenDocument)(packageService.GetService(ConfigHolder029.InvokeStatic(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument).TypeHandle))));
+			IVsUIShellOpenDocument service = ((IVsUIShellOpenDocument)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument).TypeHandle))));
 			if ((service == null)) {
 				handledExceptionService.LogHandler("IsDocumentOpen == null");
 			}
@@ -200,11 +200,11 @@ namespace DocComments {
 			result = 0;
 			try {
 				uint[] itemIDs = null;
-				TalreLio.Core.Services.UserInterfaceInvokerService invoker = ((TalreLio.Core.Services.UserInterfaceInvokerService)(TalreLio.Core.Services.ServiceManager.Services.GetService(ConfigHolder029.InvokeStatic(typeof(TalreLio.Core.Services.UserInterfaceInvokerService).TypeHandle))));
+				TalreLio.Core.Services.UserInterfaceInvokerService invoker = ((TalreLio.Core.Services.UserInterfaceInvokerService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.Core.Services.UserInterfaceInvokerService).TypeHandle))));
 				// The delegate writes hierarchy, windowFrame and result through captured locals,
 				// and result is read back once the invoker returns.
 				invoker.InvokeOnUserInterface(delegate  {
-					int num = InstanceHolder16.Invoke(service, hierarchy, itemId, filePath, ref projectGuid, 2, out hierarchy, itemIDs, out windowFrame, out result);
+					int num = service.IsDocumentOpen(hierarchy, itemId, filePath, ref projectGuid, 2, out hierarchy, itemIDs, out windowFrame, out result);
 				});
 			} catch (Exception ex) {
 				handledExceptionService.LogExceptionHandler(ex);

@@ -11,53 +11,53 @@ namespace DocComments
 		/// </summary>
 		internal static void SetNodeText(XmlNode node, string name, string text)
 		{
-			XmlNode xmlElement = SharedHolder050.Invoke(SingletonHolder059.Invoke(node), name);
+			XmlNode xmlElement = node.OwnerDocument.CreateElement(name);
 			if (xmlElement == null)
 			{
 				// When the lookup yields null, nothing is written.
 				return;
 			}
 			bool loneReturn = false;
-			if (ConfigHolder013.Call(name, "code") && InstanceHolder0092.Call(text, "\r"))
+			if ((name == "code") && text.Contains("\r"))
 			{
 				text = " \r";
 				loneReturn = true;
 			}
-			XmlNode newChild = SharedHolder059.Invoke(node, xmlElement);
-			Match match = loneReturn ? Match.Empty : InstanceHolder1083.Invoke(XmlTextHelper.trailingNewLinesRegex, text);
-			if (SharedHolder100.Invoke(match))
+			XmlNode newChild = node.AppendChild(xmlElement);
+			Match match = loneReturn ? Match.Empty : XmlTextHelper.trailingNewLinesRegex.Match(text);
+			if (match.Success)
 			{
-				text = ConfigHolder008.Invoke(text, 0, InstanceHolder0243.Invoke(match) + 1);
+				text = text.Substring(0, match.Index + 1);
 			}
-			XmlNode xmlElement2 = Summit.Invoke(SingletonHolder059.Invoke(node), SingletonHolder057.Call(text));
+			XmlNode xmlElement2 = node.OwnerDocument.CreateTextNode(SingletonHolder057.Call(text));
 			if (xmlElement2 == null)
 			{
 				return;
 			}
-			XmlNode xmlNode = SharedHolder059.Invoke(xmlElement, xmlElement2);
-			if (SharedHolder100.Invoke(match))
+			XmlNode xmlNode = xmlElement.AppendChild(xmlElement2);
+			if (match.Success)
 			{
-				XmlTextHelper.SetNodeText(node, "code", InstanceHolder1235.Invoke(InstanceHolder1162.Invoke(Holder014.Invoke(match), 1)));
+				XmlTextHelper.SetNodeText(node, "code", match.Groups[1].Value);
 			}
 		}
 
 		internal static void SetAttributeValue(XmlNode node, string name, string value)
 		{
-			XmlAttribute xmlAttribute = InstanceHolder0273.Invoke(SharedHolder131.Invoke(node), name);
+			XmlAttribute xmlAttribute = node.Attributes[name];
 			// A missing attribute is created and attached first, so the value is always set on an
 			// attribute that belongs to the node.
 			if (xmlAttribute == null)
 			{
-				xmlAttribute = SingletonHolder0532.Invoke(SingletonHolder059.Invoke(node), null, name, null);
-				InstanceHolder0173.Invoke(SharedHolder131.Invoke(node), xmlAttribute);
+				xmlAttribute = node.OwnerDocument.CreateAttribute(null, name, null);
+				node.Attributes.Append(xmlAttribute);
 			}
-			Fennel.Invoke(xmlAttribute, value);
+			xmlAttribute.Value = value;
 		}
 
 		/// <summary>
 		/// Group 1 captures the CR/LF run ending the text, only if another character precedes it.
 		/// For "a\r\n" it captures "\r\n"; text made only of newlines does not match.
 		/// </summary>
-		private static Regex trailingNewLinesRegex = SelfInstanceHolder19.Call("[^\r\n]([\r\n]+$)");
+		private static Regex trailingNewLinesRegex = new Regex("[^\r\n]([\r\n]+$)");
 	}
 }
