@@ -182,7 +182,7 @@ namespace DocumentationMaintenance
                         writer.WriteStartElement("apidata");
                         // An indexer is always published under the name "Item". Its getter and
                         // setter names below still use the property's own name.
-                        InstanceHolder0252.WriteAttribute(writer, "name", isIndexer
+                        writer.WriteAttributeString("name", isIndexer
                             ? "Item"
                             : propertyName);
                         writer.WriteAttributeString("group", "member");
@@ -337,7 +337,7 @@ namespace DocumentationMaintenance
                                 // A generic arity suffix is removed from the first backtick found
                                 // after the first character. For example, "Map`2" becomes "Map". A
                                 // null name is passed through unchanged.
-                                InstanceHolder0252.WriteAttribute(writer, "name", methodName != null && methodName.IndexOf('`') > 0
+                                writer.WriteAttributeString("name", methodName != null && methodName.IndexOf('`') > 0
                                     ? StringSlicer.Slice(methodName,
                                         0, methodName.IndexOf('`'))
                                     : methodName);

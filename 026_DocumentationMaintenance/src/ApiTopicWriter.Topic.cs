@@ -63,9 +63,8 @@ namespace DocumentationMaintenance
                     // the name becomes a hash of the normalized id instead. For example, a
                     // 200-character root plus a 70-character tail gives 270, so the hashed name is
                     // used.
-                    if (LumenMarker.GetLength(PathCombiner.Combine(
-                                Path.GetDirectoryName(typeof(SingletonHolder0483).Assembly.Location), SingletonHolder0343.Format
-                                    ("TalreLio.GhostDoc`XX\\html\\{0}.htm", ReflectionUtility.GetReflectionFileName(namespaceName))))
+                    if (Path.Combine(Path.GetDirectoryName(typeof(SingletonHolder0483).Assembly.Location), SingletonHolder0343.Format
+                                    ("TalreLio.GhostDoc`XX\\html\\{0}.htm", ReflectionUtility.GetReflectionFileName(namespaceName))).Length
                                 >= MaxPathLength)
                     {
                         var nameHash = namespaceId.Normalize().GetHashCode();
@@ -151,7 +150,7 @@ namespace DocumentationMaintenance
                 writer.WriteStartElement("apidata");
                 // The generic arity suffix is dropped from the display name, so "List`1" becomes
                 // "List". A name with no backtick, or one starting with it, is kept whole.
-                InstanceHolder0252.WriteAttribute(writer, "name", typeName.IndexOf('`')
+                writer.WriteAttributeString("name", typeName.IndexOf('`')
                         <= 0 ? typeName : StringSlicer.Slice(typeName, 0, typeName.IndexOf('`')));
                 writer.WriteAttributeString("group", "type");
 
@@ -369,8 +368,7 @@ namespace DocumentationMaintenance
 
                 writer.WriteEndElement();
                 writer.WriteStartElement("fielddata");
-                InstanceHolder0252.WriteAttribute(writer, "literal",
-                                                  isEnumMember || (bool)FieldSymbolAccessor.IsConstProperty().GetValue(fieldSymbol, null)
+                writer.WriteAttributeString("literal", isEnumMember || (bool)FieldSymbolAccessor.IsConstProperty().GetValue(fieldSymbol, null)
                                                   ? "true" : "false");
                 var isReadOnly = (bool)FieldSymbolAccessor.IsReadOnlyProperty().GetValue(fieldSymbol, null);
                 writer.WriteAttributeString("initonly", isReadOnly.ToString());
@@ -696,8 +694,7 @@ namespace DocumentationMaintenance
                 }
                 else
                 {
-                    InstanceHolder0252.WriteAttribute(writer, "name",
-                                                      methodName != null
+                    writer.WriteAttributeString("name", methodName != null
                                                       ? (methodName.IndexOf('`') > 0
                                                              ? StringSlicer.Slice(
                                                                    methodName, 0, methodName.IndexOf('`'))
@@ -763,8 +760,7 @@ namespace DocumentationMaintenance
                             // name, and a generic arity suffix is trimmed.
                             if ((int)ReflectionUtility.GetProperty("Length", (object)sameNamedMembers) > 1)
                             {
-                                InstanceHolder0252.WriteAttribute(writer, "overload",
-                                                                  Marker053.Concat("Overload:", BuildFullName(containingType), ".",
+                                writer.WriteAttributeString("overload", Marker053.Concat("Overload:", BuildFullName(containingType), ".",
                                                                                    methodKind != 1
                                                                                    ? (methodName.IndexOf('`') <= 0
                                                                                           ? methodName

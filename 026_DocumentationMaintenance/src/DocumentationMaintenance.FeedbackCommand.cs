@@ -74,14 +74,14 @@ namespace DocumentationMaintenance
                 ProcessStartInfo processStartInfo = new ProcessStartInfo();
                 // Shell execute lets the system open the URL in the default browser.
                 processStartInfo.UseShellExecute = true;
-                SingletonHolder57.SetFileName(processStartInfo, StringFormatter.Format(CultureInfo.CurrentCulture, "http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}", new object[]
+                processStartInfo.FileName = StringFormatter.Format(CultureInfo.CurrentCulture, "http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}", new object[]
 				{
 					BinaryDataUtility.ToHexDigest(BinaryDataUtility.EncodedBlobs.ResourceBlob050), 
 					version, 
 					isEvaluation, 
 					timeZoneText
 				}
-				));
+				);
                 processStartInfo.WindowStyle = ProcessWindowStyle.Normal;
                 Process p = Process.Start(processStartInfo);
             }

@@ -432,8 +432,8 @@ namespace DocumentationMaintenance
             languageComboBox.Size = new System.Drawing.Size(93, 21);
             languageComboBox.TabIndex = 2;
             languageComboBox.SelectedIndexChanged += new System.EventHandler(OnLanguageComboBoxSelectedIndexChanged);
-            SchemaIndex.SetAnchor(exampleSymbolSelector, ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
-                            | (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+            exampleSymbolSelector.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+                            | (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right));
             exampleSymbolSelector.Location = new System.Drawing.Point(15, 43);
             exampleSymbolSelector.Name = "ExampleSymbolSelector";
             exampleSymbolSelector.Size = new System.Drawing.Size(534, 21);
@@ -441,8 +441,8 @@ namespace DocumentationMaintenance
             exampleSymbolSelector.TabIndex = 16;
             exampleSymbolSelector.Text = "ExampleSymbolSelector";
             exampleSymbolSelector.Visible = false;
-            SchemaIndex.SetAnchor(exampleSyntaxEditor, ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
-                            | (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+            exampleSyntaxEditor.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+                            | (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right));
             exampleSyntaxEditor.Location = new System.Drawing.Point(15, 43);
             exampleSyntaxEditor.Name = "ExampleSyntaxEditor";
             exampleSyntaxEditor.Size = new System.Drawing.Size(534, 403);

@@ -49,7 +49,7 @@ namespace DocumentationMaintenance {
         /// hands off to the overload below.
         /// </summary>
         public EventRuleTarget(ProjectFileContext context, object code, object codeModel, TalreLio.GhostDoc.CodeLanguage language, bool isDocuTypeCommand) : 
-                this(context, code, SingletonHolder0544.Invoke(ModelExtensionsReflection.GetGetDeclaredSymbol(), null, new object[] {
+                this(context, code, ModelExtensionsReflection.GetGetDeclaredSymbol().Invoke(null, new object[] {
                             code,
                             codeModel,
                             null}), codeModel, language, isDocuTypeCommand) {

@@ -39,8 +39,8 @@ namespace DocumentationMaintenance {
 			
 			// The balloon is aligned to the active view's top right. For example, Right 1200 and a
 			// width of 300 give X 900.
-			Marker086.SetLocation(i, new System.Drawing.Point(e.Right - i.Width,
-				e.Top));
+			i.Location = new System.Drawing.Point(e.Right - i.Width,
+				e.Top);
 
 			i.Show(false);
 		}

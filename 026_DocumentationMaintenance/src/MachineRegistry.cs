@@ -63,15 +63,13 @@ namespace DocumentationMaintenance
 			RegistryKey key = null;
 			try
 			{
-				key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-				                                    StringFormatter.Format(CultureInfo.CurrentCulture,
+				key = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(CultureInfo.CurrentCulture,
 				                                                           "{0}\\WOW6432node\\{1}",
 				                                                           new object[]
 				                                                           {
 				                                                           	GetSoftwareKeyPath(),
 				                                                           	InstanceHolder052.GetCompanyName()
-				                                                           }),
-				                                    false);
+				                                                           }), false);
 			}
 			catch (Exception ex)
 			{
@@ -81,15 +79,13 @@ namespace DocumentationMaintenance
 			{
 				try
 				{
-					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-					                                    StringFormatter.Format(CultureInfo.CurrentCulture,
+					key = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(CultureInfo.CurrentCulture,
 					                                                           "{0}\\{1}",
 					                                                           new object[]
 					                                                           {
 					                                                           	GetSoftwareKeyPath(),
 					                                                           	InstanceHolder052.GetCompanyName()
-					                                                           }),
-					                                    false);
+					                                                           }), false);
 				}
 				catch (Exception ex)
 				{
@@ -128,15 +124,13 @@ namespace DocumentationMaintenance
 			RegistryKey key = null;
 			try
 			{
-				key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-				                                    StringFormatter.Format(CultureInfo.CurrentCulture,
+				key = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(CultureInfo.CurrentCulture,
 				                                                           "{0}\\WOW6432node\\{1}",
 				                                                           new object[]
 				                                                           {
 				                                                           	GetSoftwareKeyPath(),
 				                                                           	InstanceHolder052.GetCompanyName()
-				                                                           }),
-				                                    true);
+				                                                           }), true);
 			}
 			catch (Exception ex)
 			{
@@ -155,15 +149,13 @@ namespace DocumentationMaintenance
 			{
 				try
 				{
-					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-					                                    StringFormatter.Format(CultureInfo.CurrentCulture,
+					key = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(CultureInfo.CurrentCulture,
 					                                                           "{0}\\{1}",
 					                                                           new object[]
 					                                                           {
 					                                                           	GetSoftwareKeyPath(),
 					                                                           	InstanceHolder052.GetCompanyName()
-					                                                           }),
-					                                    true);
+					                                                           }), true);
 				}
 				catch (Exception ex)
 				{
@@ -183,8 +175,7 @@ namespace DocumentationMaintenance
 			{
 				try
 				{
-					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-					                                    StringFormatter.Format(CultureInfo.CurrentCulture,
+					key = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(CultureInfo.CurrentCulture,
 					                                                           "{0}\\WOW6432node",
 					                                                           new object[]
 					                                                           {
@@ -213,8 +204,7 @@ namespace DocumentationMaintenance
 			{
 				try
 				{
-					key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-					                                    StringFormatter.Format(CultureInfo.CurrentCulture,
+					key = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(CultureInfo.CurrentCulture,
 					                                                           "{0}",
 					                                                           new object[]
 					                                                           {
@@ -273,8 +263,7 @@ namespace DocumentationMaintenance
 					{
 						try
 						{
-							key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-							                                    StringFormatter.Format(
+							key = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(
 							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}\\{2}",
 							                                    	new object[]
@@ -327,8 +316,7 @@ namespace DocumentationMaintenance
 					{
 						try
 						{
-							key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-							                                    StringFormatter.Format(
+							key = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(
 							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}\\{2}",
 							                                    	new object[]
@@ -350,8 +338,7 @@ namespace DocumentationMaintenance
 					{
 						try
 						{
-							key = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-							                                    StringFormatter.Format(
+							key = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(
 							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}",
 							                                    	new object[]
@@ -361,8 +348,7 @@ namespace DocumentationMaintenance
 							                                    	}), true);
 							if (key != null)
 							{
-								key = SubKeyOpener.CreateSubKey(key,
-								                                TalreLio.GhostDoc.Platform.
+								key = key.CreateSubKey(TalreLio.GhostDoc.Platform.
 								                                	GhostDoc.
 								                                	VersionIndependentNameShort);
 							}
@@ -374,8 +360,7 @@ namespace DocumentationMaintenance
 								if (rk != null)
 								{
 									key = rk.CreateSubKey(InstanceHolder052.GetCompanyName());
-									key = SubKeyOpener.CreateSubKey(key,
-									                                TalreLio.GhostDoc.Platform.
+									key = key.CreateSubKey(TalreLio.GhostDoc.Platform.
 									                                	GhostDoc.
 									                                	VersionIndependentNameShort);
 								}
@@ -418,8 +403,7 @@ namespace DocumentationMaintenance
 					{
 						try
 						{
-							key = InstanceHolder1034.OpenSubKey(Registry.CurrentUser,
-							                                    StringFormatter.Format(
+							key = Registry.CurrentUser.OpenSubKey(StringFormatter.Format(
 							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}\\{2}",
 							                                    	new object[]
@@ -439,8 +423,7 @@ namespace DocumentationMaintenance
 					{
 						try
 						{
-							key = InstanceHolder1034.OpenSubKey(Registry.CurrentUser,
-							                                    StringFormatter.Format(
+							key = Registry.CurrentUser.OpenSubKey(StringFormatter.Format(
 							                                    	CultureInfo.CurrentCulture,
 							                                    	"{0}\\{1}",
 							                                    	new object[]
@@ -450,8 +433,7 @@ namespace DocumentationMaintenance
 							                                    	}), true);
 							if (key != null)
 							{
-								key = SubKeyOpener.CreateSubKey(key,
-								                                TalreLio.GhostDoc.Platform.
+								key = key.CreateSubKey(TalreLio.GhostDoc.Platform.
 								                                	GhostDoc.
 								                                	VersionIndependentNameShort);
 							}
@@ -490,8 +472,7 @@ namespace DocumentationMaintenance
 					RegistryKey rk = null;
 					try
 					{
-						rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-						                                   StringFormatter.Format(
+						rk = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(
 						                                   	CultureInfo.CurrentCulture,
 						                                   	"{0}\\WOW6432node\\{1}\\{2}",
 						                                   	new object[]
@@ -511,8 +492,7 @@ namespace DocumentationMaintenance
 					{
 						try
 						{
-							rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-							                                   StringFormatter.Format(
+							rk = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(
 							                                   	CultureInfo.CurrentCulture,
 							                                   	"{0}\\{1}\\{2}",
 							                                   	new object[]
@@ -531,13 +511,11 @@ namespace DocumentationMaintenance
 					{
 						// The value name comes from an encoded blob turned into a hex digest. A
 						// missing value yields the empty default, which ends in -1.
-						string text = (string)InstanceHolder17.GetValue(rk,
-						                                                BinaryDataUtility
+						string text = (string)rk.GetValue(BinaryDataUtility
 						                                                	.ToHexDigest(
 						                                                	BinaryDataUtility
 						                                                		.EncodedBlobs
-						                                                		.ResourceBlob063),
-						                                                string.Empty);
+						                                                		.ResourceBlob063), string.Empty);
 						if (text != null)
 						{
 							if (text.Length > 0)
@@ -548,8 +526,7 @@ namespace DocumentationMaintenance
 								if (text.IndexOf('.') > 0)
 								{
 									int result;
-									if (KestrelLedger.TryParseInt(
-										StringSlicer.Slice(text, 0,
+									if (int.TryParse(StringSlicer.Slice(text, 0,
 										                   text.IndexOf('.')), out result))
 									{
 										return result;
@@ -577,8 +554,7 @@ namespace DocumentationMaintenance
 					rk.OpenSubKey(InstanceHolder052.GetCompanyName(), false);
 				if (rk2 != null)
 				{
-					if (InstanceHolder1034.OpenSubKey(rk2,
-					                                  TalreLio.GhostDoc.Platform.GhostDoc.
+					if (rk2.OpenSubKey(TalreLio.GhostDoc.Platform.GhostDoc.
 					                                  	VersionIndependentNameShort, false) != null)
 					{
 						return true;
@@ -602,8 +578,7 @@ namespace DocumentationMaintenance
 					RegistryKey rk = null;
 					try
 					{
-						rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-						                                   StringFormatter.Format(
+						rk = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(
 						                                   	CultureInfo.CurrentCulture,
 						                                   	"{0}\\WOW6432node\\{1}\\{2}",
 						                                   	new object[]
@@ -627,8 +602,7 @@ namespace DocumentationMaintenance
 					{
 						try
 						{
-							rk = InstanceHolder1034.OpenSubKey(Registry.LocalMachine,
-							                                   StringFormatter.Format(
+							rk = Registry.LocalMachine.OpenSubKey(StringFormatter.Format(
 							                                   	CultureInfo.CurrentCulture,
 							                                   	"{0}\\{1}\\{2}",
 							                                   	new object[]

@@ -137,7 +137,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                     catch (System.Exception )
                     {
                     }
-                    Holder1122.ShowMessage(StringFormatter.Format(CultureInfo.CurrentCulture, "GhostDoc settings file is corrupted and has been reset.\n\nThe corrupted settings file has been saved as:\n\n{0}\n\nError: {1}", new object[] {
+                    MessageBox.Show(StringFormatter.Format(CultureInfo.CurrentCulture, "GhostDoc settings file is corrupted and has been reset.\n\nThe corrupted settings file has been saved as:\n\n{0}\n\nError: {1}", new object[] {
                                     backupFileName,
                                     ex.Message}), TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
                 }

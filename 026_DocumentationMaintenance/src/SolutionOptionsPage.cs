@@ -18,23 +18,23 @@ namespace DocumentationMaintenance
 			this.solutionPageControls.Clear();
 			// Panels are added one per call, in this order: general options, ignore list, spelling
 			// excludes, dictionary, solution general.
-			ControlContainer.Invoke(this.solutionPageControls, new Control[]
+			this.solutionPageControls.AddRange(new Control[]
 			{
 				new GeneralOptionsControl()
 			});
-			ControlContainer.Invoke(this.solutionPageControls, new Control[]
+			this.solutionPageControls.AddRange(new Control[]
 			{
 				new SolutionIgnoreListPanel()
 			});
-			ControlContainer.Invoke(this.solutionPageControls, new Control[]
+			this.solutionPageControls.AddRange(new Control[]
 			{
 				new SpellingExcludesPanel()
 			});
-			ControlContainer.Invoke(this.solutionPageControls, new Control[]
+			this.solutionPageControls.AddRange(new Control[]
 			{
 				new SolutionDictionaryPanel()
 			});
-			ControlContainer.Invoke(this.solutionPageControls, new Control[]
+			this.solutionPageControls.AddRange(new Control[]
 			{
 				new SolutionGeneralPanel()
 			});

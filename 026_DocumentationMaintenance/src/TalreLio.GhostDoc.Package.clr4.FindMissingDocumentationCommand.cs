@@ -6,6 +6,8 @@ using EnvDTE;
 using Microsoft.VisualStudio.Shell;
 using System.IO;
 using TalreLio.Core.ExceptionHandling;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell.Interop;
 
 namespace DocumentationMaintenance {
     /// <summary>
@@ -78,10 +80,8 @@ namespace DocumentationMaintenance {
                             DocumentationMaintenancePane;
                         if (pane != null) {
                             pane.RunCommand(scope);
-                            FeatureToggleRegistry.CheckResult(
-                                Holder0612.Show(
-                                    pane.Frame as
-                                    Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame));
+                            ErrorHandler.ThrowOnFailure((pane.Frame as
+                                    Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame).Show());
                             Application.DoEvents();
                         }
                     }
@@ -309,10 +309,8 @@ namespace DocumentationMaintenance {
                         package.FindToolWindow(typeof(DocumentationMaintenancePane), 0, true) as
                         DocumentationMaintenancePane;
                     if (pane != null) {
-                        FeatureToggleRegistry.CheckResult(
-                            Holder0612.Show(
-                                pane.Frame as
-                                Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame));
+                        ErrorHandler.ThrowOnFailure((pane.Frame as
+                                Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame).Show());
                         ((TalreLio.Core.Services.UserInterfaceInvokerService)TalreLio.Core.Services.ServiceManager.Services.GetService(
                                 typeof(TalreLio.Core.Services.UserInterfaceInvokerService)))
                             .InvokeOnUserInterface(new TalreLio.Core.Services.UserInvocationHandler(delegate {

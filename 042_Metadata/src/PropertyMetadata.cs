@@ -213,8 +213,7 @@ namespace Metadata {
                 // Traits, read bit and write bit are added rather than OR-ed. This equals OR only
                 // while the traits leave bits 29 and 30 clear; otherwise the sum carries into
                 // other bits. For example, traits 0x5 with both accessors give 0x60000005.
-                UIntWriter.Invoke(writer,
-                                  (uint)
+                writer.Write((uint)
                                   ((int) traits +
                                    (canRead ? 0x20000000 : 0) +
                                    (canWrite

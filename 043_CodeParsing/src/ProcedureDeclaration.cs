@@ -338,8 +338,8 @@ namespace CodeParsing
             if (tokenType == 1)
             {
                 SingletonHolder012.Append(nameBuilder,
-                    InstanceAndDefaultHolder01.ToText(CompilationUnitStore
-                        .NextToken.Value));
+                    CompilationUnitStore
+                        .NextToken.Value.ToString());
             }
             identifiers.Add(IdentifierFactory.CreateIdentifier(
                 nameBuilder.ToString(),

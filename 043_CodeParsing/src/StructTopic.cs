@@ -69,28 +69,20 @@ ITypeParameters{
   // Generic names carry a backtick arity suffix; only the part before the first backtick is
   // written. For example, "Pair`2" is written as "Pair". A name with no backtick, or one starting
   // with a backtick (index 0 or below), is written whole.
-  XmlReaderPool.WriteAttribute(writer,
-"name",
-  CharIndexFinder.IndexOf(
+  writer.WriteAttributeString("name", CharIndexFinder.IndexOf(
 Name,
 '`'
   )>0 ?
-  StringRangeHelper.Substring(
-Name,
-0,
-  CharIndexFinder.IndexOf(
+  Name.Substring(0, CharIndexFinder.IndexOf(
 Name,
 '`'
-  )
-  ):
-  Name
-  );
+  )):
+  Name);
   writer.WriteAttributeString("group", "type");
   writer.WriteAttributeString("subgroup", "structure");
   SingletonHolder043.WriteEndElement(writer);
   writer.WriteStartElement("typedata");  
-  XmlReaderPool.WriteAttribute(writer,"visibility",
-ClassCore.GetAccessText(
+  writer.WriteAttributeString("visibility", ClassCore.GetAccessText(
 Modifiers
   ));
   // These typedata values are written as constants for every structure and are not read from the
@@ -143,22 +135,15 @@ documentInheritedMembers);
   bool documentInheritedMembers){
   writer.WriteAttributeString("id", string.Concat(prefix, ReflectionName));
   writer.WriteStartElement("topicdata");
-  XmlReaderPool.WriteAttribute(writer,
-"name",
-  CharIndexFinder.IndexOf(
+  writer.WriteAttributeString("name", CharIndexFinder.IndexOf(
 Name,
 '`'
   )>0 ?
-  StringRangeHelper.Substring(
-Name,
-0,
-  CharIndexFinder.IndexOf(
+  Name.Substring(0, CharIndexFinder.IndexOf(
 Name,
 '`'
-  )
-  ):
-  Name
-  );
+  )):
+  Name);
   writer.WriteAttributeString("group", "list");
   writer.WriteAttributeString("subgroup", subgroup);
   // The list topic points back to the type topic through the same reflection name that the type
@@ -166,28 +151,20 @@ Name,
   writer.WriteAttributeString("typeTopicId", ReflectionName);
   SingletonHolder043.WriteEndElement(writer);
   writer.WriteStartElement("apidata");
-  XmlReaderPool.WriteAttribute(writer,
-"name",
-  CharIndexFinder.IndexOf(
+  writer.WriteAttributeString("name", CharIndexFinder.IndexOf(
 Name,
 '`'
   )>0 ?
-  StringRangeHelper.Substring(
-Name,
-0,
-  CharIndexFinder.IndexOf(
+  Name.Substring(0, CharIndexFinder.IndexOf(
 Name,
 '`'
-  )
-  ):
-  Name
-  );
+  )):
+  Name);
   writer.WriteAttributeString("group", "type");
   writer.WriteAttributeString("subgroup", "structure");
   SingletonHolder043.WriteEndElement(writer);
   writer.WriteStartElement("typedata");  
-  XmlReaderPool.WriteAttribute(writer,"visibility",
-ClassCore.GetAccessText(
+  writer.WriteAttributeString("visibility", ClassCore.GetAccessText(
 Modifiers
   ));
   writer.WriteAttributeString("sealed", "true");

@@ -63,8 +63,8 @@ namespace DocComments {
 								.Services
 								.GetService (Type.GetTypeFromHandle(typeof (TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
 							((TalreLio.GhostDoc.VsPackage)packageService.ServiceProvider).Loaded = true;
-							if (InstanceHolder0092.Call (TalreLio.Core.Constants
-								.Version, "15.0")) {
+							if (TalreLio.Core.Constants
+								.Version.Contains("15.0")) {
 								// A failure while refreshing the solution is handled here, so the
 								// package stays marked as loaded.
 								try {

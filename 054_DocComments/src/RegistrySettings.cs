@@ -54,8 +54,7 @@ namespace DocComments
             {
                 // A failure here is only logged; productRegistryKey stays null, so the plain-path
                 // attempt below still runs.
-                localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                    "{0}\\WOW6432node\\{1}", new object[] {
+                localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\WOW6432node\\{1}", new object[] {
                         GetCompanyKeyPath(),
                         InstanceHolder0312.Invoke() }));
 
@@ -119,8 +118,7 @@ namespace DocComments
 
             try
             {
-                localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                    "{0}\\WOW6432node\\{1}", new object[] {
+                localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\WOW6432node\\{1}", new object[] {
                         GetCompanyKeyPath(),
                         InstanceHolder0312.Invoke() }), true);
             }
@@ -171,7 +169,7 @@ namespace DocComments
                 {
 
 
-                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture, "{0}", new object[] {
+                    localMachineCompanyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] {
 GetCompanyKeyPath()
 }), true);
 
@@ -226,8 +224,7 @@ GetCompanyKeyPath()
                         try
                         {
 
-                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                                  "{0}\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
+                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                       InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                         }
                         catch (System.Exception e)
@@ -283,8 +280,7 @@ GetCompanyKeyPath()
                         try
                         {
 
-                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                                "{0}\\{1}\\{2}", new object[]
+                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}", new object[]
                         {
                            GetCompanyKeyPath(),
                             InstanceHolder0312.Invoke(),
@@ -305,8 +301,7 @@ GetCompanyKeyPath()
                     {
                         try
                         {
-                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                                "{0}\\{1}", new object[]
+                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}", new object[]
                         {
                            GetCompanyKeyPath(),
                             InstanceHolder0312.Invoke()
@@ -378,8 +373,7 @@ GetCompanyKeyPath()
                         try
                         {
 
-                            productRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                                "{0}\\{1}\\{2}", new object[]
+                            productRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}", new object[]
                         {
                            GetCompanyKeyPath(),
                             InstanceHolder0312.Invoke(),
@@ -401,8 +395,7 @@ GetCompanyKeyPath()
                         try
                         {
 
-                            productRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                                "{0}\\{1}", new object[]
+                            productRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}", new object[]
                         {
                            GetCompanyKeyPath(),
                             InstanceHolder0312.Invoke()
@@ -457,8 +450,7 @@ GetCompanyKeyPath()
 
                     try
                     {
-                        productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                            "{0}\\WOW6432node\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
+                        productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\WOW6432node\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                 InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                     }
                     catch (System.Exception e)
@@ -470,8 +462,7 @@ GetCompanyKeyPath()
                     {
                         try
                         {
-                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                                "{0}\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
+                            productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                     InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                         }
                         catch (System.Exception e)
@@ -567,8 +558,7 @@ GetCompanyKeyPath()
 
                     try
                     {
-                         productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                            "{0}\\WOW6432node\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
+                         productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\WOW6432node\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                 InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                     }
                     catch (System.Exception e)
@@ -588,8 +578,7 @@ GetCompanyKeyPath()
 
                         try
                         {
-                             productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DefaultHolder054.Invoke(CultureInfo.InvariantCulture,
-                                "{0}\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
+                             productRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}", new object[] {  GetCompanyKeyPath(),
                                     InstanceHolder0312.Invoke(),  GhostDoc.VersionIndependentNameShort }), false);
                         }
                         catch (System.Exception e)

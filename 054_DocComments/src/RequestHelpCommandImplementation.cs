@@ -48,20 +48,14 @@ namespace DocComments {
 				System.Diagnostics.ProcessStartInfo
 					info = new ProcessStartInfo();
 				info.UseShellExecute = true;
-				QuasarHolder
-					.CallVirtual (
-							info,
-							DefaultHolder054.Call (
-									CultureInfo.InvariantCulture,
-									"http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}",
-									new object[] {
+				info.FileName = string.Format(CultureInfo.InvariantCulture, "http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}", new object[] {
 										RegistryValueNames
 											.GetName (
 													RegistryValueNames.ValueNameKeys.ProductName),
 										versionString,
 										trial,
 										strDiff
-									}));
+									});
 				info.WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal;
 				System.Diagnostics.Process process = Holder011.Call (
 						info);

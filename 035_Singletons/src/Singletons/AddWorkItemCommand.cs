@@ -562,9 +562,8 @@ namespace Singletons
                                     assembly) != null)
                                 {
                                     if ("Microsoft.TeamFoundation.Client".Length ==
-                                        SelfInstanceHolder097.Call(
-                                            SlotHolder024.Call(
-                                                assembly)))
+                                        SlotHolder024.Call(
+                                                assembly).Length)
                                     {
                                         if (SingletonHolder1002.Invoke(
                                             "Microsoft.TeamFoundation.Client",
@@ -754,9 +753,8 @@ namespace Singletons
                                     // As for the server factory, a matching assembly needs both
                                     // name comparisons to agree.
                                     if ("Microsoft.TeamFoundation.WorkItemTracking.Client".Length ==
-                                        SelfInstanceHolder097.Call(
-                                            SlotHolder024.Call(
-                                                assembly)))
+                                        SlotHolder024.Call(
+                                                assembly).Length)
                                     {
                                         if (SingletonHolder1002.Invoke(
                                             "Microsoft.TeamFoundation.WorkItemTracking.Client",

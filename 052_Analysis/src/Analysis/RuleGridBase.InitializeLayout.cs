@@ -245,8 +245,7 @@ namespace Analysis
 						string strToAdd = elementAttributeByName.Text;
 						// Each item's data value is the enum value boxed back into SeverityLevel,
 						// and its display text is the attribute's Text.
-						global::Infragistics.Win.ValueListItem valueListItem = SingletonHolder046.Invoke(valueList.ValueListItems, 
-							global::System.Enum.ToObject(Type.GetTypeFromHandle(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle), 
+						global::Infragistics.Win.ValueListItem valueListItem = valueList.ValueListItems.Add(global::System.Enum.ToObject(Type.GetTypeFromHandle(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle), 
 							array.GetValue(i)), strToAdd);
 					}
 				}

@@ -97,7 +97,7 @@ namespace TalreLio.GhostDoc.Gui
             catch (System.Exception ex)
             {
                 ((TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)ServiceManager.Services.GetService(
-                        ArchiveStorageGateway.GetTypeFromHandle(typeof(
+                        Type.GetTypeFromHandle(typeof(
                                 TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle)))
                     .HandledExceptionHandler(ex);
             }
@@ -105,9 +105,8 @@ namespace TalreLio.GhostDoc.Gui
             machineIdTextBox.TextBox.Text = HardwareIds.GetCidFallback();
             // The error icon is resized to a 16×16 logical size, with each side passed through
             // ControlScale.DPI.
-            SingletonHolder024.SetIcon(errorProvider,
-                ControlScale.ResizeIcon(errorProvider.Icon,
-                    new System.Drawing.Size(ControlScale.DPI(16), ControlScale.DPI(16))));
+            errorProvider.Icon = ControlScale.ResizeIcon(errorProvider.Icon,
+                    new System.Drawing.Size(ControlScale.DPI(16), ControlScale.DPI(16)));
         }
 
         private void OnOkButtonClick(object sender, System.EventArgs e)
