@@ -307,7 +307,7 @@ namespace DocumentationMaintenance
                                                 string operatorName = methodName.Substring(3);
                                                 if (operatorName.IndexOf('(') > 0)
                                                 {
-                                                    operatorName = StringSlicer.Slice(operatorName, 0, operatorName.IndexOf('('));
+                                                    operatorName = operatorName.Substring(0, operatorName.IndexOf('('));
                                                 }
                                                 methodName = operatorName;
                                             }
@@ -338,8 +338,7 @@ namespace DocumentationMaintenance
                                 // after the first character. For example, "Map`2" becomes "Map". A
                                 // null name is passed through unchanged.
                                 writer.WriteAttributeString("name", methodName != null && methodName.IndexOf('`') > 0
-                                    ? StringSlicer.Slice(methodName,
-                                        0, methodName.IndexOf('`'))
+                                    ? methodName.Substring(0, methodName.IndexOf('`'))
                                     : methodName);
                             }
                             writer.WriteAttributeString("group", "member");

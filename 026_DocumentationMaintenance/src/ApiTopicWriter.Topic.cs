@@ -48,7 +48,7 @@ namespace DocumentationMaintenance
                 writer.WriteStartElement("apidata");
                 // "::" separators in the display name are rewritten as dots, so "A::B" is shown as
                 // "A.B".
-                writer.WriteAttributeString("name", StringReplacer.Replace(namespaceName, "::", "."));
+                writer.WriteAttributeString("name", namespaceName.Replace("::", "."));
                 writer.WriteAttributeString("group", "namespace");
                 writer.WriteEndElement();
                 writer.WriteStartElement("elements");
@@ -151,7 +151,7 @@ namespace DocumentationMaintenance
                 // The generic arity suffix is dropped from the display name, so "List`1" becomes
                 // "List". A name with no backtick, or one starting with it, is kept whole.
                 writer.WriteAttributeString("name", typeName.IndexOf('`')
-                        <= 0 ? typeName : StringSlicer.Slice(typeName, 0, typeName.IndexOf('`')));
+                        <= 0 ? typeName : typeName.Substring(0, typeName.IndexOf('`')));
                 writer.WriteAttributeString("group", "type");
 
                 if (typeKind == InterfaceKind)
@@ -660,7 +660,7 @@ namespace DocumentationMaintenance
 
                                 if (operatorName.IndexOf('(') > 0)
                                 {
-                                    operatorName = StringSlicer.Slice(operatorName, 0, operatorName.IndexOf('('));
+                                    operatorName = operatorName.Substring(0, operatorName.IndexOf('('));
                                 }
 
                                 methodName = operatorName;
@@ -696,8 +696,7 @@ namespace DocumentationMaintenance
                 {
                     writer.WriteAttributeString("name", methodName != null
                                                       ? (methodName.IndexOf('`') > 0
-                                                             ? StringSlicer.Slice(
-                                                                   methodName, 0, methodName.IndexOf('`'))
+                                                             ? methodName.Substring(0, methodName.IndexOf('`'))
                                                              : methodName)
                                                       : methodName);
                 }
@@ -764,7 +763,7 @@ namespace DocumentationMaintenance
                                                                                    methodKind != 1
                                                                                    ? (methodName.IndexOf('`') <= 0
                                                                                           ? methodName
-                                                                                          : StringSlicer.Slice(methodName, 0, methodName.IndexOf('`')))
+                                                                                          : methodName.Substring(0, methodName.IndexOf('`')))
                                                                                    : "#ctor"));
                             }
                         }

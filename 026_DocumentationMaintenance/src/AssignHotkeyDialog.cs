@@ -37,9 +37,9 @@ namespace DocumentationMaintenance
             lstHotkeys.SelectedIndex = 0;
             // Painting the dividers in the panel colour turns them into plain spacers, replacing
             // the designer's visible colour.
-            lblButtonDivider.BackColor = SingletonHolder1232.GetBackColor(ButtonPanel);
-            lblDropdownDivider.BackColor = SingletonHolder1232.GetBackColor(ButtonPanel);
-            lblHotkeyDivider.BackColor = SingletonHolder1232.GetBackColor(ButtonPanel);
+            lblButtonDivider.BackColor = ButtonPanel.BackColor;
+            lblDropdownDivider.BackColor = ButtonPanel.BackColor;
+            lblHotkeyDivider.BackColor = ButtonPanel.BackColor;
             btnCancel.Visible = showCancel;
             // Without a Cancel button, Escape falls back to Skip.
             if (!showCancel)
@@ -74,7 +74,7 @@ namespace DocumentationMaintenance
             WorkspacePanel.Size = new System.Drawing.Size(524, 298);
             lstHotkeys.Dock = DockStyle.Right;
             lstHotkeys.DropDownStyle = ComboBoxStyle.DropDownList;
-            SingletonHolder0913.AddRange(lstHotkeys.Items, new object[]
+            lstHotkeys.Items.AddRange(new object[]
             {
                 "Ctrl+Shift+D",
                 "Ctrl+Shift+K",
@@ -143,7 +143,7 @@ namespace DocumentationMaintenance
             lblHotkeyDivider.Name = "c_lblHotkeyDivider";
             lblHotkeyDivider.Size = new System.Drawing.Size(2, 23);
             lblHotkeyDivider.TabIndex = 9;
-            SingletonHolder033.SetAcceptButton(this, btnAssign);
+            this.AcceptButton = btnAssign;
             this.CancelButton = btnCancel;
             LockManager.SetAutoScaleBaseSize(this, new System.Drawing.Size(5, 13));
             this.ClientSize = new System.Drawing.Size(524, 372);
@@ -185,14 +185,14 @@ namespace DocumentationMaintenance
                 {
                     // A failed binding keeps the dialog open so the user sees the help page it
                     // switched to.
-                    SingletonHolder0073.SetCancel(e, !AssignHotkey());
+                    e.Cancel = !AssignHotkey();
                 }
                 else
                 {
                     // Without a DTE no binding is possible, so the help page is shown instead of
                     // closing.
                     ShowMissingKeyboardScheme();
-                    SingletonHolder0073.SetCancel(e, true);
+                    e.Cancel = true;
                 }
                 // Stored only when closing goes ahead, so a failure leaves SelectedHotkey
                 // unchanged.
@@ -248,7 +248,7 @@ namespace DocumentationMaintenance
                                 throw new ApplicationException(SelfHolder002.Concat("Couldn't determine the localized name for the \"Text Editor\" keyboard scope.", Environment.NewLine, "Please report this message by sending an email to support@docs-vendor.example"));
                             }
                             string binding = (string)bindings[0];
-                            scope = StringSlicer.Slice(binding, 0, binding.IndexOf("::"));
+                            scope = binding.Substring(0, binding.IndexOf("::"));
                             break;
                         }
                     }

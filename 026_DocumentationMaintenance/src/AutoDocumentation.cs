@@ -211,7 +211,7 @@ namespace DocumentationMaintenance
                 // DescendantNodes has several overloads with this name, so every public instance
                 // member is read and only one with exactly two parameters is stored; a single
                 // lookup by name is not used here.
-                MemberInfo[] members = SingletonHolder029.GetMembers(SyntaxNodeAccessor.SyntaxNodeType(), "DescendantNodes", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
+                MemberInfo[] members = SyntaxNodeAccessor.SyntaxNodeType().GetMember("DescendantNodes", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod);
                 if (members != null)
                 {
                     MemberInfo[] array = members;

@@ -32,7 +32,7 @@ namespace DocumentationMaintenance
                 IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
                 // The wrap settings are read once, so every section is wrapped with the same line
                 // mode and character limit.
-                bool keepSingleLine = InstanceHolder119.GetChecked(KeepSingleLineCheckBox);
+                bool keepSingleLine = KeepSingleLineCheckBox.Checked;
                 int singleLineChars = Convert.ToInt32(SingleLineCharsUpDown.Value);
                 // One builder is reused for every section. Each section has to clear it after
                 // writing, or its text would carry into the next section.

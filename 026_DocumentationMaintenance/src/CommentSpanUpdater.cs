@@ -138,7 +138,7 @@ namespace DocumentationMaintenance
                         referencePoint.EndOfDocument();
                         startPoint.MoveToLineAndOffset(line, column);
                         endPoint.MoveToLineAndOffset(line, column);
-                        if (string.IsNullOrEmpty(SingletonHolder005.Invoke(startPoint.GetText(endPoint))))
+                        if (string.IsNullOrEmpty(startPoint.GetText(endPoint).Trim()))
                         {
                             if (endPoint.Line < referencePoint.Line)
                             {
@@ -188,7 +188,7 @@ namespace DocumentationMaintenance
                         endPoint = textDocument.CreateEditPoint(null);
                         startPoint.MoveToLineAndOffset(region.StartLine, 1);
                         endPoint.MoveToPoint(startPoint);
-                        SingletonHolder42.Invoke(endPoint);
+                        endPoint.EndOfLine();
                         string lineText = startPoint.GetText(endPoint);
                         // Each tab counts as one character here, not as the tab size. Example:
                         // four spaces give StartColumn 4, and StartOffset is the line start offset
@@ -198,7 +198,7 @@ namespace DocumentationMaintenance
                         region.StartOffset = startPoint.AbsoluteCharOffset
                           + startColumn;
                         endPoint.MoveToLineAndOffset(region.EndLine, 1);
-                        SingletonHolder42.Invoke(endPoint);
+                        endPoint.EndOfLine();
                         region.EndColumn = endPoint.LineCharOffset;
                         region.EndOffset = endPoint.AbsoluteCharOffset;
                     }
@@ -228,7 +228,7 @@ namespace DocumentationMaintenance
             {
                 index++;
             }
-            return StringSlicer.Slice(text, 0, index);
+            return text.Substring(0, index);
         }
 
         /// <summary>

@@ -64,10 +64,10 @@ namespace DocumentationMaintenance
                 // EnvDTE collections are 1-based, so item j + 1 fills array slot j.
                 EnvDTE.CodeParameter cp = (EnvDTE.CodeParameter) cpc.Item(j + 1);
 
-                string type = CodeDomHelper.GetTypeName(ParameterNameReader.GetTypeRef(cp));
+                string type = CodeDomHelper.GetTypeName(cp.Type);
 
                 string name = cp.Name;
-                this.parameters[j] = new TalreLio.GhostDoc.ParameterRuleArgs(Rules(), type, CodeDomHelper.IsNullableType(ParameterNameReader.GetTypeRef(cp)), name, CodeDomHelper.GetParameterModifiers(cp, cl), cl);
+                this.parameters[j] = new TalreLio.GhostDoc.ParameterRuleArgs(Rules(), type, CodeDomHelper.IsNullableType(cp.Type), name, CodeDomHelper.GetParameterModifiers(cp, cl), cl);
             }
 
             this.typeParameterNames = CodeDomHelper.GetGenericParameters(cd, cl);

@@ -238,7 +238,7 @@ namespace DocumentationMaintenance
 
 			SingletonHolder0452.Activate(
 				DTEWrapper.GetActiveWindow(ApplicationObject));
-			SingletonHolder104.GotoLine(textSelection, 1, false);
+			textSelection.GotoLine(1, false);
 			EnvDTE.TextPoint activePoint = textSelection.ActivePoint;
 			activePoint.TryToShow(EnvDTE.vsPaneShowHow.vsPaneShowTop, null);
 			textSelection.MoveToPoint(activePoint, false);

@@ -303,7 +303,7 @@ namespace DocumentationMaintenance
                 if (this.Language == CodeLanguage.Basic)
                 {
                     Type objA = target.GetType();
-                    if (SingletonHolder082.AreTypesEqual(objA, TypeBlockReflector.SyntaxType()))
+                    if (objA == TypeBlockReflector.SyntaxType())
                     {
                         target = TypeBlockReflector.Begin().GetValue(target, null);
                     }

@@ -41,7 +41,7 @@ namespace DocumentationMaintenance
                     if (version.Length > 0)
                     {
                         // Only the text before the first dot is kept, so "5.2.1" becomes "5".
-                        version = StringSlicer.Slice(version, 0, CharIndexFinder.IndexOfChar(version, '.'));
+                        version = version.Substring(0, version.IndexOf('.'));
                     }
                 }
                 // This stays true unless the check reports inactive. Any failure, including a

@@ -152,7 +152,7 @@ namespace DocumentationMaintenance
             {
                 string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(HelpDocumentationBuilder).TypeHandle))).ShowCommentPreview(dte, null, currentOpenSolution, array, text, translatorName, doubleProgressMonitor, flag, false, null);
                 // A null or blank path means nothing was produced, so only the progress is closed.
-                if (outputPath == null || SingletonHolder005.Trim(outputPath).Length == 0)
+                if (outputPath == null || outputPath.Trim().Length == 0)
                 {
                     if (doubleProgressMonitor != null)
                     {

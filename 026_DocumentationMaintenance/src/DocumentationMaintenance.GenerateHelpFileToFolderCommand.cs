@@ -83,7 +83,7 @@ namespace DocumentationMaintenance
             try
             {
                 folderBrowserDialog.ShowNewFolderButton = true;
-                InstanceHolder0853.SetDescription(folderBrowserDialog, "Please select help folder path:");
+                folderBrowserDialog.Description = "Please select help folder path:";
                 // OK with a folder that does not exist leaves the path empty and continues. Cancel
                 // ends the command.
                 if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
@@ -112,7 +112,7 @@ namespace DocumentationMaintenance
             {
                 // The last selection result is passed as the member source.
                 string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(HelpDocumentationBuilder).TypeHandle))).ShowCommentPreview(dte, null, currentOpenSolution, null, folderPath, null, null, flag, false, new ApiTopicWriter.MemberSource((object)null, ActiveCodeDocument.LastSelectionResult));
-                if (outputPath != null && SingletonHolder005.Trim(outputPath).Length != 0)
+                if (outputPath != null && outputPath.Trim().Length != 0)
                 {
                     if (service.GetProperty("CleanHelpFileIntermediates", true))
                     {

@@ -168,7 +168,7 @@ namespace DocumentationMaintenance
         {
             // Tabs become four spaces before escaping, so a line starting with one tab is saved
             // with four leading spaces.
-            return DefaultHolder18.Escape(StringReplacer.Replace(exampleSyntaxEditor.Text, "\t", "    "));
+            return DefaultHolder18.Escape(exampleSyntaxEditor.Text.Replace("\t", "    "));
         }
         
         public string GetLanguageId()
@@ -280,7 +280,7 @@ namespace DocumentationMaintenance
         {
             SyntaxEditor e = exampleSyntaxEditor;
             string r;
-            if (!InstanceHolder119.GetChecked(exampleEscapedCheckBox))
+            if (!exampleEscapedCheckBox.Checked)
             {
                 r = Holder0882.Unescape(exampleSyntaxEditor.Text);
             }
@@ -375,7 +375,7 @@ namespace DocumentationMaintenance
             u.RunWorkerAsync();
             a.RegisterProjectAssembly(projectAssembly);
             exampleSyntaxEditor.Document.Language = a;
-            StaticHolder112.Apply(a);
+            a.RegisterDisplayItemClassificationTypeProviders();
         }
         
         /// <summary>
@@ -384,7 +384,7 @@ namespace DocumentationMaintenance
         /// </summary>
         private void OnLoadReferences(object a, System.ComponentModel.DoWorkEventArgs d)
         {
-            InstanceHolder47.AddDefault(projectAssembly.AssemblyReferences);
+            projectAssembly.AssemblyReferences.AddMsCorLib();
             projectAssembly.AssemblyReferences.Add("System");
             projectAssembly.AssemblyReferences.Add("System.Core");
             projectAssembly.AssemblyReferences.Add("System.Xml");
@@ -406,7 +406,7 @@ namespace DocumentationMaintenance
         {
             languageLabel = new Label();
             languageComboBox = new ComboBox();
-            exampleSyntaxEditor = InstanceHolder0592.Create();
+            exampleSyntaxEditor = new SyntaxEditor();
             exampleSymbolSelector = new NavigableSymbolSelector();
             exampleEscapedCheckBox = new CheckBox();
             cancelButton = new Button();
@@ -423,7 +423,7 @@ namespace DocumentationMaintenance
             languageLabel.Text = "Language:";
             languageComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             languageComboBox.FormattingEnabled = true;
-            SingletonHolder0913.AddRange(languageComboBox.Items, new object[] {
+            languageComboBox.Items.AddRange(new object[] {
                         "C#",
                         "Visual Basic",
                         "C++"});
@@ -501,7 +501,7 @@ namespace DocumentationMaintenance
             titleTextBox.Name = "TitleTextBox";
             titleTextBox.Size = new System.Drawing.Size(189, 20);
             titleTextBox.TabIndex = 8;
-            SingletonHolder033.Apply(this, okButton);
+            this.AcceptButton = okButton;
             this.CancelButton = cancelButton;
             this.ClientSize = new System.Drawing.Size(561, 509);
             this.Controls.Add(titleTextBox);
@@ -515,7 +515,7 @@ namespace DocumentationMaintenance
             this.Controls.Add(languageComboBox);
             this.Controls.Add(languageLabel);
             this.MaximizeBox = false;
-            StaticHolder111.Apply(this, false);
+            this.MinimizeBox = false;
             this.Name = "EditCodeTagForm";
             this.ShowIcon = false;
             this.ShowInTaskbar = false;

@@ -120,7 +120,7 @@ namespace DocumentationMaintenance
 			TabPageArea.Size = new System.Drawing.Size(732, 462);
 
 			// ButtonPanel
-			ButtonPanel.BackColor = InstanceHolder1052.GetValue();
+			ButtonPanel.BackColor = Color.Transparent;
 			ButtonPanel.Controls.Add(c_lnkImport);
 			ButtonPanel.Controls.Add(c_lnkExport);
 			ButtonPanel.Controls.Add(c_btnOK);
@@ -155,7 +155,7 @@ namespace DocumentationMaintenance
 			c_lblButtonDivider.TabIndex = 7;
 
 			// c_btnOK
-			c_btnOK.BackColor = InstanceHolder1052.GetValue();
+			c_btnOK.BackColor = Color.Transparent;
 			c_btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			c_btnOK.Dock = System.Windows.Forms.DockStyle.Right;
 			c_btnOK.Location = new System.Drawing.Point(489, 6);

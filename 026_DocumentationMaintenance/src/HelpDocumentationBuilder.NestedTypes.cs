@@ -85,7 +85,7 @@ namespace DocumentationMaintenance
 				}
 				case XmlNodeType.CDATA:
 				{
-					InstanceHolder1113.WriteCData(writer, reader.Value);
+					writer.WriteCData(reader.Value);
 					break;
 				}
 				case XmlNodeType.EntityReference:
@@ -303,7 +303,7 @@ namespace DocumentationMaintenance
 				{
 					secondName = propertyService.GetProperty("GlobalNamespaceAlias", "global");
 				}
-				return TextComparer.Compare(firstName, secondName);
+				return string.Compare(firstName, secondName);
 			}
 		}
 
@@ -317,7 +317,7 @@ namespace DocumentationMaintenance
 			{
 				string firstName = x.FullName;
 				string secondName = y.FullName;
-				return TextComparer.Compare(firstName, secondName);
+				return string.Compare(firstName, secondName);
 			}
 		}
 	}

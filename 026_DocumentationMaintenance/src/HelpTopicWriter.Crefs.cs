@@ -29,7 +29,7 @@ namespace DocumentationMaintenance
                 CodeInterface2 codeInterface = returnType as CodeInterface2;
                 if (codeInterface != null)
                 {
-                    return ToCrefName(Holder011.GetFullName(codeInterface), CodeLanguage.CPlusPlus);
+                    return ToCrefName(codeInterface.FullName, CodeLanguage.CPlusPlus);
                 }
                 else
                 {
@@ -49,7 +49,7 @@ namespace DocumentationMaintenance
                     {
                         // The slice drops exactly two characters, so this relies on ArraySuffix
                         // being two characters long.
-                        name = StringSlicer.Slice(name, 0, name.Length - (2));
+                        name = name.Substring(0, name.Length - (2));
                     }
                 }
             }
@@ -109,7 +109,7 @@ namespace DocumentationMaintenance
                             // Interfaces and structs below keep their full names.
                             if (fullName.IndexOf('<') > 0)
                             {
-                                fullName = StringSlicer.Slice(fullName, 0, fullName.IndexOf('<'));
+                                fullName = fullName.Substring(0, fullName.IndexOf('<'));
                             }
                             string className = ToCrefName(fullName, CodeLanguage.CPlusPlus);
                             return builder.Append(className);
@@ -127,7 +127,7 @@ namespace DocumentationMaintenance
                                 CodeInterface2 codeInterface = target as CodeInterface2;
                                 if (codeInterface != null)
                                 {
-                                    string interfaceName = ToCrefName(Holder011.GetFullName(codeInterface), CodeLanguage.CPlusPlus);
+                                    string interfaceName = ToCrefName(codeInterface.FullName, CodeLanguage.CPlusPlus);
                                     return builder.Append(interfaceName);
                                 }
                                 else
@@ -165,7 +165,7 @@ namespace DocumentationMaintenance
 
         static StringBuilder AppendElementParameters(StringBuilder builder, CodeElements parameters, string[] typeArguments, string[] methodTypeArguments, CodeLanguage language)
         {
-            IEnumerator enumerator = InstanceHolder0523.GetEnumerator(parameters);
+            IEnumerator enumerator = parameters.GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
@@ -219,7 +219,7 @@ namespace DocumentationMaintenance
             {
                 try
                 {
-                    int rank = InstanceHolder0794.GetRank(typeRef);
+                    int rank = typeRef.Rank;
                     if (rank == 1)
                     {
                         builder.Insert(0, ArraySuffix);
@@ -329,15 +329,15 @@ namespace DocumentationMaintenance
             {
                 return null;
             }
-            int closeIndex = CharIndexFinder.IndexOfChar(text, close);
+            int closeIndex = text.IndexOf(close);
             if (closeIndex == -1)
             {
                 return null;
             }
-            string arguments = StringSlicer.Slice(text, openIndex + (1), closeIndex - (openIndex + (1)));
+            string arguments = text.Substring(openIndex + (1), closeIndex - (openIndex + (1)));
             if (language == CodeLanguage.Basic)
             {
-                arguments = SingletonHolder005.Trim(arguments);
+                arguments = arguments.Trim();
                 // "Of" is removed only when whitespace follows it, so an argument such as "Offset"
                 // is kept. "(Of TKey, TValue)" yields "TKey, TValue".
                 if (arguments.StartsWith("Of", StringComparison.OrdinalIgnoreCase))
@@ -346,7 +346,7 @@ namespace DocumentationMaintenance
                     {
                         if (char.IsWhiteSpace(arguments[2]))
                         {
-                            arguments = SingletonHolder005.Trim(arguments.Substring(2));
+                            arguments = arguments.Substring(2).Trim();
                         }
                     }
                 }
@@ -396,7 +396,7 @@ namespace DocumentationMaintenance
                         }
                         if (current == ',')
                         {
-                            arguments.Add(SingletonHolder005.Trim(StringSlicer.Slice(text, start, index - start)));
+                            arguments.Add(text.Substring(start, index - start).Trim());
                             current = text[index = index + 1];
                             start = index;
                         }
@@ -435,7 +435,7 @@ namespace DocumentationMaintenance
                     }
                     // Adds the argument after the last comma, or the only argument when there is
                     // no comma.
-                    arguments.Add(SingletonHolder005.Trim(StringSlicer.Slice(text, start, index - start)));
+                    arguments.Add(text.Substring(start, index - start).Trim());
                 }
             }
             return arguments.ToArray();
@@ -484,7 +484,7 @@ namespace DocumentationMaintenance
             {
                 return null;
             }
-            return ParseTypeArguments(SelfHolder019.GetFullName(function), language);
+            return ParseTypeArguments(function.FullName, language);
         }
 
         static string[] GetClassTypeArguments(CodeClass2 codeClass, CodeLanguage language)
@@ -504,7 +504,7 @@ namespace DocumentationMaintenance
             {
                 return null;
             }
-            return ParseTypeArguments(Holder011.GetFullName(codeInterface).Substring(Holder011.GetFullName(codeInterface).IndexOf(codeInterface.Name)), language);
+            return ParseTypeArguments(codeInterface.FullName.Substring(codeInterface.FullName.IndexOf(codeInterface.Name)), language);
         }
 
         static string[] GetStructTypeArguments(CodeStruct2 codeStruct, CodeLanguage language)
@@ -565,15 +565,15 @@ namespace DocumentationMaintenance
             if (language == CodeLanguage.CPlusPlus)
             {
                 // "System::String^" becomes "System.String".
-                name = StringReplacer.Replace(name, "::", ".");
-                name = SingletonHolder005.Trim(StringReplacer.Replace(name, "^", ""));
-                name = SingletonHolder005.Trim(StringReplacer.Replace(name, "&", ""));
-                name = StringReplacer.Replace(name, "`", string.Empty);
-                name = StringReplacer.Replace(name, "'", string.Empty);
+                name = name.Replace("::", ".");
+                name = name.Replace("^", "").Trim();
+                name = name.Replace("&", "").Trim();
+                name = name.Replace("`", string.Empty);
+                name = name.Replace("'", string.Empty);
                 IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
                 // The service is looked up on every call. "anonymous-namespace.Foo" becomes
                 // "global.Foo" unless the GlobalNamespaceAlias property is set.
-                name = StringReplacer.Replace(name, "anonymous-namespace.", StringConcatenator.Concat(propertyService.GetProperty("GlobalNamespaceAlias", "global"), "."));
+                name = name.Replace("anonymous-namespace.", StringConcatenator.Concat(propertyService.GetProperty("GlobalNamespaceAlias", "global"), "."));
                 return name;
             }
             return name;

@@ -60,9 +60,9 @@ namespace DocumentationMaintenance
             writer.WriteEndElement();
             if (overloads != null)
             {
-                if (SingletonHolder106.GetCount(overloads) > 0)
+                if (overloads.Count > 0)
                 {
-                    if (SingletonHolder106.GetCount(overloads) > 0)
+                    if (overloads.Count > 0)
                     {
                         writer.WriteStartElement("elements");
                         IEnumerator<CodeElement> enumerator = overloads.GetEnumerator();
@@ -136,9 +136,9 @@ namespace DocumentationMaintenance
                 {
                     // If reading the rank throws, or gives zero or less, rank "1" is written. An
                     // array element always carries a rank attribute.
-                    if (InstanceHolder0794.GetRank(typeRef) > 0)
+                    if (typeRef.Rank > 0)
                     {
-                        int rank = InstanceHolder0794.GetRank(typeRef);
+                        int rank = typeRef.Rank;
                         writer.WriteAttributeString("rank", rank.ToString());
                     }
                     else
@@ -246,7 +246,7 @@ namespace DocumentationMaintenance
             Collection<CodeElement> ancestors = new Collection<CodeElement>();
             Collection<CodeElement> interfaces = new Collection<CodeElement>();
             IParserService parserService = (IParserService) ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
-            IEnumerator enumerator = InstanceHolder0523.GetEnumerator(bases);
+            IEnumerator enumerator = bases.GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
@@ -258,7 +258,7 @@ namespace DocumentationMaintenance
                         // "::" becomes "." so that C++ names match the dotted system class names.
                         // If the full name cannot be read, it stays empty and the system lookup is
                         // skipped.
-                        fullName = StringReplacer.Replace(baseElement.FullName, "::", ".");
+                        fullName = baseElement.FullName.Replace("::", ".");
                     }
                     catch (Exception)
                     {
@@ -329,11 +329,11 @@ namespace DocumentationMaintenance
             // omitAncestors suppresses only the family block. Interfaces are still written.
             if (!omitAncestors)
             {
-                if (SingletonHolder106.GetCount(ancestors) > 0)
+                if (ancestors.Count > 0)
                 {
                     writer.WriteStartElement("family");
                     writer.WriteStartElement("ancestors");
-                    int ancestorCount = SingletonHolder106.GetCount(ancestors);
+                    int ancestorCount = ancestors.Count;
                     for (int index = 0; index < ancestorCount; index++)
                     {
                         CodeElement ancestor = ancestors[index];
@@ -342,7 +342,7 @@ namespace DocumentationMaintenance
                             writer.WriteStartElement("type");
                             // The api uses the short Name with a "T:" prefix, not the full name
                             // used for the lookup above.
-                            writer.WriteAttributeString("api", StringConcatenator.Concat("T:", StringReplacer.Replace(ancestor.Name, "::", ".")));
+                            writer.WriteAttributeString("api", StringConcatenator.Concat("T:", ancestor.Name.Replace("::", ".")));
                             writer.WriteAttributeString("ref", "true");
                             writer.WriteEndElement();
                         }
@@ -351,17 +351,17 @@ namespace DocumentationMaintenance
                     writer.WriteEndElement();
                 }
             }
-            if (SingletonHolder106.GetCount(interfaces) > 0)
+            if (interfaces.Count > 0)
             {
                 writer.WriteStartElement("implements");
-                int interfaceCount = SingletonHolder106.GetCount(interfaces);
+                int interfaceCount = interfaces.Count;
                 for (int index = 0; index < interfaceCount; index++)
                 {
                     CodeElement implemented = interfaces[index];
                     if (implemented != null)
                     {
                         writer.WriteStartElement("type");
-                        writer.WriteAttributeString("api", StringConcatenator.Concat("T:", StringReplacer.Replace(implemented.Name, "::", ".")));
+                        writer.WriteAttributeString("api", StringConcatenator.Concat("T:", implemented.Name.Replace("::", ".")));
                         writer.WriteAttributeString("ref", "true");
                         writer.WriteEndElement();
                     }
@@ -379,7 +379,7 @@ namespace DocumentationMaintenance
             if (elements.Count > 0)
             {
                 writer.WriteStartElement("elements");
-                IEnumerator enumerator = InstanceHolder0523.GetEnumerator(elements);
+                IEnumerator enumerator = elements.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())

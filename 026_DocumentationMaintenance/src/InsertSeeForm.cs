@@ -33,10 +33,10 @@ namespace DocumentationMaintenance
 
             if (string.IsNullOrEmpty(cref) == false)
             {
-                urlTextBox.TextBox.Text = SingletonHolder005.Normalize(this.crefValue);
+                urlTextBox.TextBox.Text = this.crefValue.Trim();
             }
 
-            titleTextBox.TextBox.Text = ((this.crefValue != null) ? SingletonHolder005.Normalize(this.crefValue) : string.Empty);
+            titleTextBox.TextBox.Text = ((this.crefValue != null) ? this.crefValue.Trim() : string.Empty);
 
             if (anchor != null)
             {
@@ -55,7 +55,7 @@ namespace DocumentationMaintenance
         /// </summary>
         public string BuildSeeTag()
         {
-            if (string.IsNullOrEmpty(SingletonHolder005.Normalize(this.urlTextBox.TextBox.Text)))
+            if (string.IsNullOrEmpty(this.urlTextBox.TextBox.Text.Trim()))
             {
                 return null;
             }
@@ -64,7 +64,7 @@ namespace DocumentationMaintenance
 
             // originalTag marks this anchor as a see tag, and the onclick keeps the editor from
             // following the link.
-            builder.AppendFormat("<a onclick=\"return false;\" href =\"{0}\" originalTag=\"see\">", System.Net.WebUtility.HtmlEncode(SingletonHolder005.Normalize(this.urlTextBox.TextBox.Text)));
+            builder.AppendFormat("<a onclick=\"return false;\" href =\"{0}\" originalTag=\"see\">", System.Net.WebUtility.HtmlEncode(this.urlTextBox.TextBox.Text.Trim()));
             builder.AppendFormat("{0}</a>", System.Net.WebUtility.HtmlEncode(this.titleTextBox.TextBox.Text));
 
             return builder.ToString();
@@ -147,7 +147,7 @@ namespace DocumentationMaintenance
 
             // A blank title falls back to the raw target text. This is set before Close, so
             // BuildSeeTag run afterwards still has a title.
-            if (string.IsNullOrEmpty(SingletonHolder005.Normalize(this.titleTextBox.TextBox.Text)))
+            if (string.IsNullOrEmpty(this.titleTextBox.TextBox.Text.Trim()))
             {
                 this.titleTextBox.TextBox.Text = url;
             }
@@ -168,7 +168,7 @@ namespace DocumentationMaintenance
 
         private void UpdateButtons()
         {
-            this.okButton.Enabled = SingletonHolder005.Normalize(this.urlTextBox.TextBox.Text).Length > 0;
+            this.okButton.Enabled = this.urlTextBox.TextBox.Text.Trim().Length > 0;
         }
     }
 }

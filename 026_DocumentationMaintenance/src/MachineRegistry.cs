@@ -3,6 +3,7 @@ using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
 using System.Globalization;
 using TalreLio.Core.ExceptionHandling;
+using TalreLio.Core;
 
 namespace DocumentationMaintenance
 {
@@ -68,7 +69,7 @@ namespace DocumentationMaintenance
 				                                                           new object[]
 				                                                           {
 				                                                           	GetSoftwareKeyPath(),
-				                                                           	InstanceHolder052.GetCompanyName()
+				                                                           	Constants.CompanyShortName
 				                                                           }), false);
 			}
 			catch (Exception ex)
@@ -84,7 +85,7 @@ namespace DocumentationMaintenance
 					                                                           new object[]
 					                                                           {
 					                                                           	GetSoftwareKeyPath(),
-					                                                           	InstanceHolder052.GetCompanyName()
+					                                                           	Constants.CompanyShortName
 					                                                           }), false);
 				}
 				catch (Exception ex)
@@ -129,7 +130,7 @@ namespace DocumentationMaintenance
 				                                                           new object[]
 				                                                           {
 				                                                           	GetSoftwareKeyPath(),
-				                                                           	InstanceHolder052.GetCompanyName()
+				                                                           	Constants.CompanyShortName
 				                                                           }), true);
 			}
 			catch (Exception ex)
@@ -154,7 +155,7 @@ namespace DocumentationMaintenance
 					                                                           new object[]
 					                                                           {
 					                                                           	GetSoftwareKeyPath(),
-					                                                           	InstanceHolder052.GetCompanyName()
+					                                                           	Constants.CompanyShortName
 					                                                           }), true);
 				}
 				catch (Exception ex)
@@ -184,7 +185,7 @@ namespace DocumentationMaintenance
 					if (key != null)
 					{
 						// The key now refers to the new company key, not to WOW6432node.
-						key = key.CreateSubKey(InstanceHolder052.GetCompanyName());
+						key = key.CreateSubKey(Constants.CompanyShortName);
 					}
 				}
 				catch (Exception ex)
@@ -212,7 +213,7 @@ namespace DocumentationMaintenance
 					                                                           }), true);
 					if (key != null)
 					{
-						key = key.CreateSubKey(InstanceHolder052.GetCompanyName());
+						key = key.CreateSubKey(Constants.CompanyShortName);
 					}
 				}
 				catch (Exception ex)
@@ -253,10 +254,10 @@ namespace DocumentationMaintenance
 		/// </summary>
 		public static string GetGlobalStringValue(string name, string defaultValue)
 		{
-			if (InstanceHolder052.GetCompanyName() != null)
+			if (Constants.CompanyShortName != null)
 			{
 				if (
-					InstanceHolder052.GetCompanyName().Length > 0)
+					Constants.CompanyShortName.Length > 0)
 				{
 					RegistryKey key = null;
 					if (key == null)
@@ -269,7 +270,7 @@ namespace DocumentationMaintenance
 							                                    	new object[]
 							                                    	{
 							                                    		GetSoftwareKeyPath(),
-							                                    		InstanceHolder052.GetCompanyName(),
+							                                    		Constants.CompanyShortName,
 							                                    		TalreLio.GhostDoc.Platform.GhostDoc
 							                                    		.VersionIndependentNameShort
 							                                    	}), false);
@@ -306,10 +307,10 @@ namespace DocumentationMaintenance
 		/// </summary>
 		public void SetGlobalStringValue(string name, string value)
 		{
-			if (InstanceHolder052.GetCompanyName() != null)
+			if (Constants.CompanyShortName != null)
 			{
 				if (
-					InstanceHolder052.GetCompanyName().Length > 0)
+					Constants.CompanyShortName.Length > 0)
 				{
 					RegistryKey key = null;
 					if (key == null)
@@ -322,7 +323,7 @@ namespace DocumentationMaintenance
 							                                    	new object[]
 							                                    	{
 							                                    		GetSoftwareKeyPath(),
-							                                    		InstanceHolder052.GetCompanyName(),
+							                                    		Constants.CompanyShortName,
 							                                    		TalreLio.GhostDoc.Platform.GhostDoc
 							                                    		.VersionIndependentNameShort
 							                                    	}), true);
@@ -344,7 +345,7 @@ namespace DocumentationMaintenance
 							                                    	new object[]
 							                                    	{
 							                                    		GetSoftwareKeyPath(),
-							                                    		InstanceHolder052.GetCompanyName()
+							                                    		Constants.CompanyShortName
 							                                    	}), true);
 							if (key != null)
 							{
@@ -359,7 +360,7 @@ namespace DocumentationMaintenance
 								RegistryKey rk = Registry.LocalMachine.OpenSubKey(GetSoftwareKeyPath(), true);
 								if (rk != null)
 								{
-									key = rk.CreateSubKey(InstanceHolder052.GetCompanyName());
+									key = rk.CreateSubKey(Constants.CompanyShortName);
 									key = key.CreateSubKey(TalreLio.GhostDoc.Platform.
 									                                	GhostDoc.
 									                                	VersionIndependentNameShort);
@@ -393,10 +394,10 @@ namespace DocumentationMaintenance
 		/// </summary>
 		public void SetUserStringValue(string name, string value)
 		{
-			if (InstanceHolder052.GetCompanyName() != null)
+			if (Constants.CompanyShortName != null)
 			{
 				if (
-					InstanceHolder052.GetCompanyName().Length > 0)
+					Constants.CompanyShortName.Length > 0)
 				{
 					RegistryKey key = null;
 					if (key == null)
@@ -409,7 +410,7 @@ namespace DocumentationMaintenance
 							                                    	new object[]
 							                                    	{
 							                                    		GetSoftwareKeyPath(),
-							                                    		InstanceHolder052.GetCompanyName(),
+							                                    		Constants.CompanyShortName,
 							                                    		TalreLio.GhostDoc.Platform.GhostDoc
 							                                    		.VersionIndependentNameShort
 							                                    	}), true);
@@ -429,7 +430,7 @@ namespace DocumentationMaintenance
 							                                    	new object[]
 							                                    	{
 							                                    		GetSoftwareKeyPath(),
-							                                    		InstanceHolder052.GetCompanyName()
+							                                    		Constants.CompanyShortName
 							                                    	}), true);
 							if (key != null)
 							{
@@ -464,10 +465,10 @@ namespace DocumentationMaintenance
 		/// </summary>
 		internal int GetMajorVersion()
 		{
-			if (InstanceHolder052.GetCompanyName() != null)
+			if (Constants.CompanyShortName != null)
 			{
 				if (
-					InstanceHolder052.GetCompanyName().Length > 0)
+					Constants.CompanyShortName.Length > 0)
 				{
 					RegistryKey rk = null;
 					try
@@ -478,7 +479,7 @@ namespace DocumentationMaintenance
 						                                   	new object[]
 						                                   	{
 						                                   		GetSoftwareKeyPath(),
-						                                   		InstanceHolder052.GetCompanyName(),
+						                                   		Constants.CompanyShortName,
 						                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 						                                   	}), false);
 					}
@@ -498,7 +499,7 @@ namespace DocumentationMaintenance
 							                                   	new object[]
 							                                   	{
 							                                   		GetSoftwareKeyPath(),
-							                                   		InstanceHolder052.GetCompanyName(),
+							                                   		Constants.CompanyShortName,
 							                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 							                                   	}), false);
 						}
@@ -526,8 +527,7 @@ namespace DocumentationMaintenance
 								if (text.IndexOf('.') > 0)
 								{
 									int result;
-									if (int.TryParse(StringSlicer.Slice(text, 0,
-										                   text.IndexOf('.')), out result))
+									if (int.TryParse(text.Substring(0, text.IndexOf('.')), out result))
 									{
 										return result;
 									}
@@ -551,7 +551,7 @@ namespace DocumentationMaintenance
 			if (rk != null)
 			{
 				RegistryKey rk2 =
-					rk.OpenSubKey(InstanceHolder052.GetCompanyName(), false);
+					rk.OpenSubKey(Constants.CompanyShortName, false);
 				if (rk2 != null)
 				{
 					if (rk2.OpenSubKey(TalreLio.GhostDoc.Platform.GhostDoc.
@@ -570,10 +570,10 @@ namespace DocumentationMaintenance
 		/// </summary>
 		public bool HasGlobalRegistryKey()
 		{
-			if (InstanceHolder052.GetCompanyName() != null)
+			if (Constants.CompanyShortName != null)
 			{
 				if (
-					InstanceHolder052.GetCompanyName().Length > 0)
+					Constants.CompanyShortName.Length > 0)
 				{
 					RegistryKey rk = null;
 					try
@@ -584,7 +584,7 @@ namespace DocumentationMaintenance
 						                                   	new object[]
 						                                   	{
 						                                   		GetSoftwareKeyPath(),
-						                                   		InstanceHolder052.GetCompanyName(),
+						                                   		Constants.CompanyShortName,
 						                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 						                                   	}), false);
 					}
@@ -608,7 +608,7 @@ namespace DocumentationMaintenance
 							                                   	new object[]
 							                                   	{
 							                                   		GetSoftwareKeyPath(),
-							                                   		InstanceHolder052.GetCompanyName(),
+							                                   		Constants.CompanyShortName,
 							                                   		TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentNameShort
 							                                   	}), false);
 						}

@@ -140,12 +140,12 @@ namespace DocumentationMaintenance
 
             if ( projectItem != null )
             {
-                SingletonHolder38.SetItem ( settings, "DestinationFilePath", projectItem.FullName );
+                settings["DestinationFilePath"] = projectItem.FullName;
 
                 if ( projectItem.Project != null )
                 {
                     // AssemblyName takes the project's Name, not an assembly property.
-                    SingletonHolder38.SetItem ( settings, "AssemblyName", projectItem.Project.Name );
+                    settings["AssemblyName"] = projectItem.Project.Name;
 
                     var version = projectItem.Project.GetProperty ( "AssemblyVersion" ) as string;
 
@@ -156,15 +156,15 @@ namespace DocumentationMaintenance
 
                     // A missing or empty value is stored as an empty string, so templates never
                     // see null for these keys.
-                    SingletonHolder38.SetItem ( settings, "AssemblyVersion", string.IsNullOrEmpty(version) ? string.Empty : version );
+                    settings["AssemblyVersion"] = string.IsNullOrEmpty(version) ? string.Empty : version;
 
                     version = projectItem.Project.GetProperty ( "Copyright" ) as string;
 
-                    SingletonHolder38.SetItem ( settings, "AssemblyCopyright", string.IsNullOrEmpty(version) ? string.Empty : version );
+                    settings["AssemblyCopyright"] = string.IsNullOrEmpty(version) ? string.Empty : version;
 
                     version = projectItem.Project.GetProperty ( "Company" ) as string;
 
-                    SingletonHolder38.SetItem ( settings, "AssemblyCompany", string.IsNullOrEmpty(version) ? string.Empty : version );
+                    settings["AssemblyCompany"] = string.IsNullOrEmpty(version) ? string.Empty : version;
                 }
             }
 

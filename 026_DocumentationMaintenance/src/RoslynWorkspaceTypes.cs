@@ -272,7 +272,7 @@ namespace DocumentationMaintenance
             {
                 // Several GetSymbolsWithName overloads share the name, so all members are fetched
                 // and one is chosen by its parameter shape rather than by name alone.
-                MemberInfo[] members = SingletonHolder029.GetMembers(GetCompilationType(), "GetSymbolsWithName", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
+                MemberInfo[] members = GetCompilationType().GetMember("GetSymbolsWithName", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance);
                 if (members != null)
                 {
                     foreach (MemberInfo member in members)

@@ -569,7 +569,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             if ((document != null))
             {
                 // key becomes an element name, so it must be a valid XML name.
-                element = SelfHolder125.CreateElement(document, key);
+                element = document.CreateElement(key);
                 element.InnerText = val.ToString();
                 document.SelectSingleNode(RootElementName).AppendChild(element);
             }
@@ -584,7 +584,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                 System.Xml.XmlTextWriter xmlWriter = new XmlTextWriter(stringWriter);
                 try
                 {
-                    SingletonHolder087.SetFormatting(xmlWriter, System.Xml.Formatting.Indented);
+                    xmlWriter.Formatting = System.Xml.Formatting.Indented;
                     if ((document != null))
                     {
                         document.Save(xmlWriter);
@@ -594,7 +594,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                     System.IO.FileStream fileStream = new FileStream(Path.Combine(this.GetSettingsFolder(), this.GetSettingsFilePath()), System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.Write);
                     try
                     {
-                        InstanceHolder0753.SetLength(fileStream, ((long)(0)));
+                        fileStream.SetLength(((long)(0)));
                         System.IO.StreamWriter streamWriter = new StreamWriter(fileStream);
                         try
                         {
@@ -893,9 +893,9 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                 string fullName = addInService.ApplicationObject.FullName;
                 if ((string.IsNullOrEmpty(fullName) == false))
                 {
-                    if ((CharIndexFinder.IndexOfChar(fullName, '\\') > 0))
+                    if ((fullName.IndexOf('\\') > 0))
                     {
-                        string name = SelfHolder002.Concat(fullName.Substring((CharIndexFinder.IndexOfChar(fullName, '\\') + 1)), "_", key);
+                        string name = SelfHolder002.Concat(fullName.Substring((fullName.IndexOf('\\') + 1)), "_", key);
                         if ((string.IsNullOrEmpty(name) == false))
                         {
                             if ((char.IsDigit(name[0]) == true))

@@ -41,7 +41,7 @@ namespace Metadata
                 mstrFullName = string.Concat(ina.DeclaringType.FullName, ".", ina.Name);
                 // Nested type names use '+' between outer and inner type; rewriting it to '.'
                 // keeps nested and top-level names in the same dotted form for the index.
-                if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
+                if (mstrFullName.IndexOf('+') >= 0)
                 {
                     mstrFullName = mstrFullName.Replace("+", ".");
                 }
@@ -132,7 +132,7 @@ namespace Metadata
             if (ina != null)
             {
                 mstrFullName = string.Concat(ina.Source().FullName(), ".", ina.Caption());
-                if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
+                if (mstrFullName.IndexOf('+') >= 0)
                 {
                     mstrFullName = mstrFullName.Replace("+", ".");
                 }

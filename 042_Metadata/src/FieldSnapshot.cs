@@ -40,7 +40,7 @@ namespace Metadata
                 mstrFullName = string.Concat(ina.DeclaringType.FullName, ".", ina.Name);
                 // Nested type names use '+' between outer and inner type; rewriting it to '.'
                 // gives the same dotted form as the event records.
-                if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
+                if (mstrFullName.IndexOf('+') >= 0)
                 {
                     mstrFullName = mstrFullName.Replace("+", ".");
                 }
@@ -54,7 +54,7 @@ namespace Metadata
                     // the chain below, where only the first matching branch adds bits.
                     mflags |= EntryTraits.Nonary;
                 }
-                if (SingletonHolder38.Invoke(ina))
+                if (ina.IsStatic)
                 {
                     mflags |= EntryTraits.Octary;
                 }
@@ -119,7 +119,7 @@ namespace Metadata
             if (ina != null)
             {
                 mstrFullName = string.Concat(ina.Source().FullName(), ".", ina.Caption());
-                if (SingletonHolder42.Invoke(mstrFullName, '+') >= 0)
+                if (mstrFullName.IndexOf('+') >= 0)
                 {
                     mstrFullName = mstrFullName.Replace("+", ".");
                 }

@@ -398,7 +398,7 @@ namespace Metadata
 			ResourceDirectory directory = this.Assembly().Owner().FindLink(text);
 			if (directory == null)
 			{
-				throw new MetadataException(MessageBuilder.Call("ERROR0011: ", text));
+				throw new MetadataException(string.Concat("ERROR0011: ", text));
 			}
 			return directory;
 		}
@@ -459,7 +459,7 @@ namespace Metadata
 					{
 						namespaceFromFullName = string.Concat(namespaceFromFullName, (object)MemberNames.NameSeparator);
 					}
-					this.typeRefCache[num] = directory.FindNodeByName(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
+					this.typeRefCache[num] = directory.FindNodeByName(string.Concat(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
 					break;
 				}
 				case 1:
@@ -488,7 +488,7 @@ namespace Metadata
 					{
 						namespaceFromFullName = string.Concat(namespaceFromFullName, (object)MemberNames.NameSeparator);
 					}
-					this.typeRefCache[num] = directory.FindNodeByName(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
+					this.typeRefCache[num] = directory.FindNodeByName(string.Concat(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
 					break;
 				}
 				case 35:
@@ -505,7 +505,7 @@ namespace Metadata
 						{
 							namespaceFromFullName = string.Concat(namespaceFromFullName, (object)MemberNames.NameSeparator);
 						}
-						this.typeRefCache[num] = assemblyNode.FindChild(MessageBuilder.Call(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
+						this.typeRefCache[num] = assemblyNode.FindChild(string.Concat(namespaceFromFullName, this.ReadString((int)typeRef.Name)));
 					}
 					break;
 				}
@@ -624,7 +624,7 @@ namespace Metadata
 				}
 				if (pointedType.Module() != null && pointedType.Assembly() != null)
 				{
-					return pointedType.Assembly().FindChild(MessageBuilder.Call(pointedType.FullName(), "*"));
+					return pointedType.Assembly().FindChild(string.Concat(pointedType.FullName(), "*"));
 				}
 				return new SymbolType(pointedType, "*");
 			}
@@ -637,7 +637,7 @@ namespace Metadata
 				}
 				if (referencedType.Module() != null && referencedType.Assembly() != null)
 				{
-					return referencedType.Assembly().FindChild(MessageBuilder.Call(referencedType.FullName(), "&"));
+					return referencedType.Assembly().FindChild(string.Concat(referencedType.FullName(), "&"));
 				}
 				return new SymbolType(referencedType, "&");
 			}
@@ -724,7 +724,7 @@ namespace Metadata
 				}
 				if (arrayElementType.Module() != null && arrayElementType.Assembly() != null)
 				{
-					return arrayElementType.Assembly().FindChild(MessageBuilder.Call(arrayElementType.FullName(), stringBuilder.ToString()));
+					return arrayElementType.Assembly().FindChild(string.Concat(arrayElementType.FullName(), stringBuilder.ToString()));
 				}
 				return new SymbolType(arrayElementType, stringBuilder.ToString());
 			}
@@ -793,7 +793,7 @@ namespace Metadata
 				}
 				if (itemType.Module() != null && itemType.Assembly() != null)
 				{
-					return itemType.Assembly().FindChild(MessageBuilder.Call(itemType.FullName(), "[]"));
+					return itemType.Assembly().FindChild(string.Concat(itemType.FullName(), "[]"));
 				}
 				return new SymbolType(itemType, "[]");
 			}
@@ -1124,7 +1124,7 @@ namespace Metadata
 				{
 					str = string.Concat(klass.FullName(), (object)MemberNames.NameSeparator, str);
 				}
-				throw new MetadataException(MessageBuilder.Call("ERROR0029: ", str));
+				throw new MetadataException(string.Concat("ERROR0029: ", str));
 			}
 			return member;
 		}
@@ -1259,7 +1259,7 @@ namespace Metadata
 			case 23:
 				return this.GetProperty(coded_index);
 			default:
-				throw new MetadataException(MessageBuilder.Call("ERROR0034: ", coded_index.ToString("X8", CultureInfo.InvariantCulture)));
+				throw new MetadataException(string.Concat("ERROR0034: ", coded_index.ToString("X8", CultureInfo.InvariantCulture)));
 			}
 		}
 
@@ -1300,7 +1300,7 @@ namespace Metadata
 			case 17:
 				return null;
 			default:
-				throw new MetadataException(MessageBuilder.Call("ERROR0035: ", coded_index.ToString("X8", CultureInfo.InvariantCulture)));
+				throw new MetadataException(string.Concat("ERROR0035: ", coded_index.ToString("X8", CultureInfo.InvariantCulture)));
 			}
 		}
 
@@ -1439,7 +1439,7 @@ namespace Metadata
 			ushort num = reader.ReadUInt16();
 			if (num != 1)
 			{
-				throw new MetadataException(MessageBuilder.Call("ERROR0036: ", index.ToString("x8")));
+				throw new MetadataException(string.Concat("ERROR0036: ", index.ToString("x8")));
 			}
 			object obj = this.ReadAttributeValue(AttributeKinds.StringType(), reader);
 			if (obj != null)
@@ -1762,7 +1762,7 @@ namespace Metadata
 						string typePart = this.ReadMarshalTypeName(reader);
 						if (string.Equals(typePart, string.Empty))
 						{
-							marshalType = MessageBuilder.Call(marshalType, typePart);
+							marshalType = string.Concat(marshalType, typePart);
 						}
 					}
 					if (reader.Position < reader.Length)
@@ -1770,7 +1770,7 @@ namespace Metadata
 						string managedPart = this.ReadMarshalTypeName(reader);
 						if (string.Equals(managedPart, string.Empty))
 						{
-							marshalType = MessageBuilder.Call(marshalType, managedPart);
+							marshalType = string.Concat(marshalType, managedPart);
 						}
 						if (reader.Position < reader.Length)
 						{
@@ -1790,7 +1790,7 @@ namespace Metadata
 										builder.Append(cookie[i]);
 									}
 								}
-								marshalType = MessageBuilder.Call(marshalType, builder.ToString());
+								marshalType = string.Concat(marshalType, builder.ToString());
 								arguments.Add(new AttributeArgument("MarshalType", (object)marshalType));
 								return result;
 							}

@@ -25,7 +25,7 @@ namespace Metadata {
         /// </summary>
         public ParameterMetadata(ParameterInfo parameter) : this() {
             if (parameter != null) {
-                name = ParameterNameReader.Invoke(parameter);
+                name = parameter.Name;
                 if (name == null) {
                     name = string.Empty;
                 }
@@ -104,9 +104,7 @@ namespace Metadata {
                             for (int count = customAttributes.Length, index = 0; index < count; index++) {
                                 CustomAttribute attribute = customAttributes[index];
                                 if (
-                                    TextComparer.Invoke(
-                                        attribute.ToString(),
-                                        "System.ParamArrayAttribute", StringComparison.Ordinal)) {
+                                    string.Equals(attribute.ToString(), "System.ParamArrayAttribute", StringComparison.Ordinal)) {
                                     flags |= ParameterFlags.IsParamArray;
                                     // One matching attribute is enough, so the search stops at the
                                     // first match.

@@ -43,7 +43,7 @@ namespace Metadata {
                 // Nested type names use "+" between owner and nested type; every "+" is turned
                 // into "." so all names use one separator. For example, Outer+Inner.Prop becomes
                 // Outer.Inner.Prop.
-                if (SingletonHolder42.Invoke(fullName, '+') >=
+                if (fullName.IndexOf('+') >=
                     0) {
                     fullName = fullName.Replace("+", ".");
                 }
@@ -116,7 +116,7 @@ namespace Metadata {
         public PropertyMetadata(ICustomAttributes property) : this() {
             if (property != null) {
                 fullName = string.Concat(property.Source().FullName(), ".", property.Caption());
-                if (SingletonHolder42.Invoke(fullName, '+') >=
+                if (fullName.IndexOf('+') >=
                     0) {
                     fullName = fullName.Replace("+", ".");
                 }

@@ -27,7 +27,7 @@ namespace Metadata
                 // The name is owner name, a dot, then member name; nested type separators '+' are
                 // then turned into dots, so "Outer+Inner.Item" becomes "Outer.Inner.Item".
                 fullName = string.Concat(a.DeclaringType.FullName, ".", a.Name);
-                if (SingletonHolder42.Invoke(fullName, '+') >= 0)
+                if (fullName.IndexOf('+') >= 0)
                 {
                     fullName = fullName.Replace("+", ".");
                 }
@@ -86,7 +86,7 @@ namespace Metadata
             if (a != null)
             {
                 fullName = string.Concat(a.Source().FullName(), ".", a.Caption());
-                if (SingletonHolder42.Invoke(fullName, '+') >= 0)
+                if (fullName.IndexOf('+') >= 0)
                 {
                     fullName = fullName.Replace("+", ".");
                 }
@@ -213,7 +213,7 @@ namespace Metadata
                 // parameters.
                 if (a is System.Reflection.ConstructorInfo) { itemName = ConstructorName; }   // Constructors all use #ctor for their name
                 fullName = string.Concat(a.DeclaringType.FullName, ".", itemName);
-                if (SingletonHolder42.Invoke(fullName, '+') >= 0)
+                if (fullName.IndexOf('+') >= 0)
                 {
                     fullName = fullName.Replace("+", ".");
                 }
@@ -365,14 +365,14 @@ namespace Metadata
                 if (types != null && types.Length > 0)
                 {
                     int gCount = types.Length;
-                    itemName = string.Concat(itemName, "`", IntFormatter.Apply(ref gCount));
+                    itemName = string.Concat(itemName, "`", gCount.ToString());
                 }
             }
             // This check runs after the generic suffix, so a constructor name is always plain
             // "#ctor", with no suffix.
             if (a.IsConstructor()) { itemName = ConstructorName; }   // Constructors all use #ctor for their name
             fullName = string.Concat(a.Source().FullName(), ".", itemName);
-            if (SingletonHolder42.Invoke(fullName, '+') >= 0)
+            if (fullName.IndexOf('+') >= 0)
             {
                 fullName = fullName.Replace("+", ".");
             }
@@ -403,7 +403,7 @@ namespace Metadata
                 a.Write((uint)gCount);
                 for (i = 0; i < gCount; i++)
                 {
-                    a.Write(SingletonHolder16.Invoke(genericTypeArguments, i));
+                    a.Write(genericTypeArguments[i]);
                 }
 
                 // Here the return type is written through IBinaryWritable.WriteTo, while the

@@ -109,7 +109,7 @@ namespace Metadata {
         {
             // The suffix is appended to the wrapped type's name, so two forms of the same type
             // differ in Name only by their suffixes.
-            return MessageBuilder.Call (wrappedType.FullName (), suffix);
+            return string.Concat(wrappedType.FullName (), suffix);
         }
         [System.Runtime.CompilerServices.SpecialName()]
         public string Namespace ()
@@ -554,7 +554,7 @@ namespace Metadata {
         [System.Runtime.CompilerServices.SpecialName()]
         public string Caption ()
         {
-            return MessageBuilder.Call (wrappedType.Caption (), suffix);
+            return string.Concat(wrappedType.Caption (), suffix);
         }
         [System.Runtime.CompilerServices.SpecialName()]
         public int Level ()

@@ -39,7 +39,7 @@ namespace CodeParsing {
                     }
                     catch (System.Exception exception) {
                         parser.SetErrorFlag();
-                        TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(SingletonHolder041.GetMessage(exception), (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
+                        TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(exception.Message, (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
                         wrapped.InnerCallStack = exception.StackTrace;
                         TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                         service.LogExceptionHandler(wrapped);
@@ -175,7 +175,7 @@ namespace CodeParsing {
                     if ((object)exception is System.OutOfMemoryException) {
                         throw;
                     }
-                    TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(SingletonHolder041.GetMessage(exception), (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
+                    TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(exception.Message, (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
                     wrapped.InnerCallStack = exception.StackTrace;
                     TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
                     service.LogExceptionHandler(wrapped);

@@ -179,19 +179,19 @@ namespace CodeParsing
 			writer.WriteAttributeString("api", ReflectionName);
 			writer.WriteStartElement("topicdata");
 			writer.WriteAttributeString("group", "api");
-			SingletonHolder043.WriteEnd(writer);
+			writer.WriteEndElement();
 			writer.WriteStartElement("apidata");
 			writer.WriteAttributeString("name", Name);
 			writer.WriteAttributeString("group", "member");
 			writer.WriteAttributeString("subgroup", "field");
-			SingletonHolder043.WriteEnd(writer);
+			writer.WriteEndElement();
 			writer.WriteStartElement("memberdata");
 			if (IsStatic)
 			{
 				writer.WriteAttributeString("static", "true");
 			}
 			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(modifiers));
-			SingletonHolder043.WriteEnd(writer);
+			writer.WriteEndElement();
 			writer.WriteStartElement("fielddata");
 			// Always written as "false", even for const fields.
 			writer.WriteAttributeString("literal", "false");
@@ -200,12 +200,12 @@ namespace CodeParsing
 			bool flag = IsReadonly;
 			xmlWriter2.WriteAttributeString(name, DecoderRing.Format(ref flag));
 			writer.WriteAttributeString("serialized", GetSerializedValue());
-			SingletonHolder043.WriteEnd(writer);
+			writer.WriteEndElement();
 			if (ReturnType != null)
 			{
 				writer.WriteStartElement("returns");
 				ReturnType.WriteReflectionInfo(writer, this, parentType as TalreLio.CodeObjectModel.Reflection.ITypeParameters, true);
-				SingletonHolder043.WriteEnd(writer);
+				writer.WriteEndElement();
 			}
 			base.WriteInheritedReflectionInfo(method, writer);
 		}
@@ -215,19 +215,19 @@ namespace CodeParsing
 			writer.WriteAttributeString("id", ReflectionName);
 			writer.WriteStartElement("topicdata");
 			writer.WriteAttributeString("group", "api");
-			SingletonHolder043.WriteEnd(writer);
+			writer.WriteEndElement();
 			writer.WriteStartElement("apidata");
 			writer.WriteAttributeString("name", Name);
 			writer.WriteAttributeString("group", "member");
 			writer.WriteAttributeString("subgroup", "field");
-			SingletonHolder043.WriteEnd(writer);
+			writer.WriteEndElement();
 			writer.WriteStartElement("memberdata");
 			if (IsStatic)
 			{
 				writer.WriteAttributeString("static", "true");
 			}
 			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(modifiers));
-			SingletonHolder043.WriteEnd(writer);
+			writer.WriteEndElement();
 			writer.WriteStartElement("fielddata");
 			writer.WriteAttributeString("literal", "false");
 			System.Xml.XmlWriter xmlWriter2 = writer;
@@ -235,12 +235,12 @@ namespace CodeParsing
 			bool flag = IsReadonly;
 			xmlWriter2.WriteAttributeString(name, DecoderRing.Format(ref flag));
 			writer.WriteAttributeString("serialized", GetSerializedValue());
-			SingletonHolder043.WriteEnd(writer);
+			writer.WriteEndElement();
 			if (ReturnType != null)
 			{
 				writer.WriteStartElement("returns");
 				ReturnType.WriteReflectionInfo(writer, this, parentType as TalreLio.CodeObjectModel.Reflection.ITypeParameters, true);
-				SingletonHolder043.WriteEnd(writer);
+				writer.WriteEndElement();
 			}
 			base.WriteReflectionInfo(fileNameHashtable, method, writer);
 		}
@@ -252,7 +252,7 @@ namespace CodeParsing
 		private string GetSerializedValue()
 		{
 			string text = ReflectionMemberBase.HasNamedAttribute(this, "System.NonSerializedAttribute");
-			if (SingletonHolder051.AreEqual(text, "false"))
+			if (string.Equals(text, "false"))
 			{
 				return "true";
 			}

@@ -337,8 +337,7 @@ namespace CodeParsing
             // built from an empty builder.
             if (tokenType == 1)
             {
-                SingletonHolder012.Append(nameBuilder,
-                    CompilationUnitStore
+                nameBuilder.Append(CompilationUnitStore
                         .NextToken.Value.ToString());
             }
             identifiers.Add(IdentifierFactory.CreateIdentifier(
@@ -354,7 +353,7 @@ namespace CodeParsing
                 // builder keeps a dotted path of all the parts.
                 nameBuilder.Append('.');
                 string namePart = CompilationUnitStore.NextToken.Value.ToString();
-                SingletonHolder012.Append(nameBuilder, namePart);
+                nameBuilder.Append(namePart);
                 identifiers.Add(IdentifierFactory.CreateIdentifier(namePart,
                     CompilationUnitStore.NextToken.Region, this, PlainIdentifierType));
                 CompilationUnitStore.IdentifierOrKeyword();

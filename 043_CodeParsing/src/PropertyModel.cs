@@ -20,10 +20,10 @@ namespace CodeParsing
 			{
 				if (property != null)
 				{
-					FullyQualifiedNameStore = string.Concat((((PropertyInfo)property).DeclaringType).FullName, ".", SingletonHolder127.Invoke((PropertyInfo)property));
+					FullyQualifiedNameStore = string.Concat((((PropertyInfo)property).DeclaringType).FullName, ".", ((PropertyInfo)property).Name);
 					// Nested type names carry '+', which is rewritten to '.' so the name reads as
 					// dotted source syntax.
-					if (CharIndexFinder.Invoke((string)FullyQualifiedNameStore, (char)'+') >= 0)
+					if ((((string)FullyQualifiedNameStore).IndexOf((char)'+')) >= 0)
 					{
 						FullyQualifiedNameStore = ((string)FullyQualifiedNameStore).Replace("+", ".");
 					}
@@ -110,7 +110,7 @@ namespace CodeParsing
 									}
 									else
 									{
-										if (SingletonHolder029.Invoke(accessor))
+										if (accessor.IsFamily)
 										{
 											modifiers = modifiers | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Protected;
 										}

@@ -177,7 +177,7 @@ namespace CodeParsing
         third, 
         ")"
       };
-      return SingletonHolder038.Concat(args);
+      return string.Concat(args);
     }
 
     public static readonly Rank Zero;

@@ -354,9 +354,9 @@ namespace CodeParsing
             // hashed reflection name.
             if (method == HelpFileNamingMethod.MemberName)
             {
-                if (Path.Combine(SingletonHolder077.Invoke(), string.Format("TalreLio.GhostDoc`XX\\html\\{0}.htm", TalreLio.Core.Utils.ReflectionUtility.GetReflectionFileName(ReflectionName))).Length >= 260)
+                if (Path.Combine(Path.GetTempPath(), string.Format("TalreLio.GhostDoc`XX\\html\\{0}.htm", TalreLio.Core.Utils.ReflectionUtility.GetReflectionFileName(ReflectionName))).Length >= 260)
                 {
-                    int hashedName = Math.Abs(SingletonHolder011.Invoke(ReflectionName));
+                    int hashedName = Math.Abs(ReflectionName.GetHashCode());
                     // The hash is passed by reference, so that call may change the local.
                     writer.WriteAttributeString("name", hashedName.ToString());
                 }
@@ -367,7 +367,7 @@ namespace CodeParsing
             }
             else
             {
-                int hashedName = Math.Abs(SingletonHolder011.Invoke(ReflectionName));
+                int hashedName = Math.Abs(ReflectionName.GetHashCode());
                 writer.WriteAttributeString("name", hashedName.ToString());
             }
             writer.WriteEndElement();

@@ -967,7 +967,7 @@ namespace CodeParsing
             // here.
             if (this.compilationUnit.WithExpressions.Count > 0)
             {
-                SingletonHolder129.Invoke(this.compilationUnit.WithExpressions);
+                this.compilationUnit.WithExpressions.Pop();
             }
             this.endRegion = this.compilationUnit.NextToken.Region;
             this.compilationUnit.Step(Token.KeywordCode41);

@@ -64,23 +64,17 @@ ITypeParameters{
      writer.WriteAttributeString("allMembersTopicId", string.Concat("AllMembers.", ReflectionName));
     }
    }
-   SingletonHolder043.WriteEndElement(writer);
+   writer.WriteEndElement();
   writer.WriteStartElement("apidata");
   // Generic names carry a backtick arity suffix; only the part before the first backtick is
   // written. For example, "Pair`2" is written as "Pair". A name with no backtick, or one starting
   // with a backtick (index 0 or below), is written whole.
-  writer.WriteAttributeString("name", CharIndexFinder.IndexOf(
-Name,
-'`'
-  )>0 ?
-  Name.Substring(0, CharIndexFinder.IndexOf(
-Name,
-'`'
-  )):
+  writer.WriteAttributeString("name", Name.IndexOf('`')>0 ?
+  Name.Substring(0, Name.IndexOf('`')):
   Name);
   writer.WriteAttributeString("group", "type");
   writer.WriteAttributeString("subgroup", "structure");
-  SingletonHolder043.WriteEndElement(writer);
+  writer.WriteEndElement();
   writer.WriteStartElement("typedata");  
   writer.WriteAttributeString("visibility", ClassCore.GetAccessText(
 Modifiers
@@ -91,7 +85,7 @@ Modifiers
   writer.WriteAttributeString("serializable", ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
   writer.WriteAttributeString("layout", "sequential");
   writer.WriteAttributeString("format", "ansi");
-  SingletonHolder043.WriteEndElement(writer);
+  writer.WriteEndElement();
   bool isDeclaration=this is StructDeclaration2;
   IParserService parserService=(IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
   // Base classes are refreshed before they are written, so the output reflects the parser's
@@ -115,7 +109,7 @@ method,
 writer,
 false
     );
-    SingletonHolder043.WriteEndElement(writer);
+    writer.WriteEndElement();
    }
   }
   // The base writer runs last, after the topicdata, apidata, typedata and templates for this
@@ -135,34 +129,22 @@ documentInheritedMembers);
   bool documentInheritedMembers){
   writer.WriteAttributeString("id", string.Concat(prefix, ReflectionName));
   writer.WriteStartElement("topicdata");
-  writer.WriteAttributeString("name", CharIndexFinder.IndexOf(
-Name,
-'`'
-  )>0 ?
-  Name.Substring(0, CharIndexFinder.IndexOf(
-Name,
-'`'
-  )):
+  writer.WriteAttributeString("name", Name.IndexOf('`')>0 ?
+  Name.Substring(0, Name.IndexOf('`')):
   Name);
   writer.WriteAttributeString("group", "list");
   writer.WriteAttributeString("subgroup", subgroup);
   // The list topic points back to the type topic through the same reflection name that the type
   // topic uses as its id.
   writer.WriteAttributeString("typeTopicId", ReflectionName);
-  SingletonHolder043.WriteEndElement(writer);
+  writer.WriteEndElement();
   writer.WriteStartElement("apidata");
-  writer.WriteAttributeString("name", CharIndexFinder.IndexOf(
-Name,
-'`'
-  )>0 ?
-  Name.Substring(0, CharIndexFinder.IndexOf(
-Name,
-'`'
-  )):
+  writer.WriteAttributeString("name", Name.IndexOf('`')>0 ?
+  Name.Substring(0, Name.IndexOf('`')):
   Name);
   writer.WriteAttributeString("group", "type");
   writer.WriteAttributeString("subgroup", "structure");
-  SingletonHolder043.WriteEndElement(writer);
+  writer.WriteEndElement();
   writer.WriteStartElement("typedata");  
   writer.WriteAttributeString("visibility", ClassCore.GetAccessText(
 Modifiers
@@ -171,7 +153,7 @@ Modifiers
   writer.WriteAttributeString("serializable", ReflectionMemberBase.HasNamedAttribute(this,"System.SerializableAttribute"));
   writer.WriteAttributeString("layout", "sequential");
   writer.WriteAttributeString("format", "ansi");
-  SingletonHolder043.WriteEndElement(writer);
+  writer.WriteEndElement();
   if(TypeParameters!=null){
    if(TypeParameters.Count>0){
     writer.WriteStartElement("templates");
@@ -180,7 +162,7 @@ method,
 writer,
 false
     );
-    SingletonHolder043.WriteEndElement(writer);
+    writer.WriteEndElement();
    }
   }
   base.WriteMembersReflectionInfo(

@@ -62,16 +62,16 @@ namespace CodeParsing
 					writer.WriteAttributeString("allMembersTopicId", string.Concat("AllMembers.", ReflectionName));
 				}
 			}
-			SingletonHolder043.Invoke(writer);
+			writer.WriteEndElement();
 			
 			writer.WriteStartElement("apidata");
 			// A generic arity suffix is cut at the backtick, e.g. List`1 becomes List; a name
 			// starting with a backtick is kept whole.
-			writer.WriteAttributeString("name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
+			writer.WriteAttributeString("name", 0 < Name.IndexOf('`') ? Name.Substring(0, Name.IndexOf('`')) : Name);
 			writer.WriteAttributeString("group", "type");
 			writer.WriteAttributeString("subgroup", "class");
 				
-			SingletonHolder043.Invoke(writer);
+			writer.WriteEndElement();
 
 			writer.WriteStartElement("typedata");
 			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(Modifiers));
@@ -83,7 +83,7 @@ namespace CodeParsing
 			writer.WriteAttributeString("layout", "auto");
 			writer.WriteAttributeString("format", "ansi");
 			
-			SingletonHolder043.Invoke(writer);
+			writer.WriteEndElement();
 			base.WriteReflectionInfo(method, writer, documentInheritedMembers);	
 		}
 
@@ -96,18 +96,18 @@ namespace CodeParsing
 		{
 			writer.WriteAttributeString("id", string.Concat(prefix, ReflectionName));
 			writer.WriteStartElement("topicdata");
-			writer.WriteAttributeString("name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
+			writer.WriteAttributeString("name", 0 < Name.IndexOf('`') ? Name.Substring(0, Name.IndexOf('`')) : Name);
 			writer.WriteAttributeString("group", "list");
 			writer.WriteAttributeString("subgroup", subgroup);
 			writer.WriteAttributeString("typeTopicId", ReflectionName);
-			SingletonHolder043.Invoke(writer);
+			writer.WriteEndElement();
 			
 			
 			writer.WriteStartElement("apidata");
-			writer.WriteAttributeString("name", 0 < CharIndexFinder.Invoke(Name, '`') ? Name.Substring(0, CharIndexFinder.Invoke(Name, '`')) : Name);
+			writer.WriteAttributeString("name", 0 < Name.IndexOf('`') ? Name.Substring(0, Name.IndexOf('`')) : Name);
 			writer.WriteAttributeString("group", "type");
 			writer.WriteAttributeString("subgroup", "class");
-			SingletonHolder043.Invoke(writer);
+			writer.WriteEndElement();
 			
 			writer.WriteStartElement("typedata");
 			writer.WriteAttributeString("visibility", ClassCore.GetAccessText(Modifiers));
@@ -116,7 +116,7 @@ namespace CodeParsing
 			writer.WriteAttributeString("sealed", "true");
 			writer.WriteAttributeString("layout", "auto");
 			writer.WriteAttributeString("format", "ansi");
-			SingletonHolder043.Invoke(writer);
+			writer.WriteEndElement();
 			base.WriteMembersReflectionInfo(method, writer, prefix, subgroup, members, inheritedMembers, documentInheritedMembers);
 		}
 

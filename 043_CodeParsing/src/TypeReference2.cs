@@ -72,7 +72,7 @@ namespace CodeParsing
 			if (reader != null)
 			{
 				FullNameText = ((BinaryReader)reader).ReadString();
-				PointerLevel = InstanceHolder47.Invoke((BinaryReader)reader);
+				PointerLevel = ((BinaryReader)reader).ReadInt32();
 				uint count = ((BinaryReader)reader).ReadUInt32();
 				if (count > 0)
 				{
@@ -80,7 +80,7 @@ namespace CodeParsing
 				}
 				for (uint i = 0; i < count; i++)
 				{
-					ArrayDimensions[i] = InstanceHolder47.Invoke((BinaryReader)reader);
+					ArrayDimensions[i] = ((BinaryReader)reader).ReadInt32();
 				}
 				count = ((BinaryReader)reader).ReadUInt32();
 				if (count > 0)
@@ -134,7 +134,7 @@ namespace CodeParsing
 				{
 					if ((((string)FullNameText).Length) > 0)
 					{
-						if (CharIndexFinder.Invoke((string)FullNameText, '`') > 0)
+						if ((((string)FullNameText).IndexOf('`')) > 0)
 						{
 							// A backtick name with no generic arguments is treated as a type
 							// parameter, searched by its owning class or method named before the
@@ -158,7 +158,7 @@ namespace CodeParsing
 									{
 										if (member is IMethod method)
 										{
-											if (SingletonHolder051.Run(genclass, ((IClassContent)method).FullyQualifiedName))
+											if (string.Equals(genclass, ((IClassContent)method).FullyQualifiedName))
 											{
 												return ((ITypeParameters)method).TypeParameters.SearchByFullName(this.FullyQualifiedName, isCaseSensitive);
 											}

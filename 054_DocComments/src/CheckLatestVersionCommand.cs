@@ -36,7 +36,7 @@ namespace DocComments {
 		}
 
 		public void CheckLatestVersion(_DTE dte, bool automaticCheck) {
-			SingletonHolder0232.Initialize();
+			Application.DoEvents();
 
 			IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 			IHandledExceptionService exceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));

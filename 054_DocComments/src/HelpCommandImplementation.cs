@@ -38,7 +38,7 @@ namespace DocComments {
 				string compiledPath = Path.GetDirectoryName(fileName);
 				// The first path is used only when it is non-empty and passes the "." check.
 				// Otherwise the path is built from the URI returned for the assembly.
-				if (SingletonHolder033.CallVirtual (compiledPath) != 0 &&
+				if (compiledPath.Length != 0 &&
 				!compiledPath.Contains(".")) {
 					filePath = Path.GetFullPath(fileName);
 				} else {
@@ -49,8 +49,7 @@ namespace DocComments {
 				}
 				info.FileName = filePath;
 				info.WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal;
-				System.Diagnostics.Process process = Holder011.Call (
-						info);
+				System.Diagnostics.Process process = System.Diagnostics.Process.Start(info);
 			} catch (System.Exception ex) {
 				UnhandledExceptionManager.LogExceptionHandler("HelpCommandImplementation -> Execute exception", ex);
 			}

@@ -55,7 +55,7 @@ namespace DocComments {
                     if (!suppressReset) {
                         owner.eventScopeCheckBox.Checked = false;
                     }
-                    SingletonHolder0232.Invoke();
+                    Application.DoEvents();
                 } catch (Exception ex) {
                     UnhandledExceptionManager.LogExceptionHandler(ex);
                 }
@@ -67,7 +67,7 @@ namespace DocComments {
                     if (!keepSecondaryState) {
                         owner.methodScopeCheckBox.Checked = false;
                     }
-                    SingletonHolder0232.Invoke();
+                    Application.DoEvents();
                 } catch (Exception ex) {
                     UnhandledExceptionManager.LogExceptionHandler(ex);
                 }

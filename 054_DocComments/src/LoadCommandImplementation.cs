@@ -98,7 +98,7 @@ namespace DocComments {
 						}
 					}
 					EnvDTE.AddIns addIns =
-						SingletonHolder041.CallVirtual (GetDte());
+						GetDte().AddIns;
 					if (addIns != null) {
 						// attributes[0] assumes the assembly carries at least one
 						// AssemblyProductAttribute; without one, the index throws and the outer
@@ -110,7 +110,7 @@ namespace DocComments {
 								new object[] {});
 						// Stops after the first add-in that passes the name check and is not yet
 						// connected, so at most one add-in is switched.
-						System.Collections.IEnumerator enumerator = SingletonHolder087.CallVirtual (addIns);
+						System.Collections.IEnumerator enumerator = addIns.GetEnumerator();
 						try {
 							while (enumerator.MoveNext()) {
 							EnvDTE.AddIn addIn =

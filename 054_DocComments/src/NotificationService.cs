@@ -77,7 +77,7 @@ namespace DocComments
 			bool flag = PopupPlacement.GetCaretPosition(hWndOwner, out caret);
 			TeaserBalloon balloon = new TeaserBalloon("<p>This feature is available in the Pro version.</p><p><a href=\"http://vendor.example/fwlink/gd-growl/product\">GhostDoc Pro</a> adds flexible and compliant comment templates, intelligent source code spell checker, effortless generation of help documentation, and improves productivity via batch actions as well as documentation quality and maintenance tools.</p>", "<p><a href=\"http://vendor.example/fwlink/gd-growl/benefits-pro\">Learn more about GhostDoc Pro</a></p>", 135, 0x14);
 			balloon.Location = new System.Drawing.Point(caret.X - balloon.Width, caret.Y);
-			SingletonHolder005.Invoke(balloon, true);
+			balloon.Show(true);
 		}
 
 		/// <summary>
@@ -108,7 +108,7 @@ namespace DocComments
 			PopupPlacement.Rect caret = WindowHelper.GetActiveViewHandle();
 			MessageBoxBalloon balloon = new MessageBoxBalloon(message, icon);
 			balloon.Location = new System.Drawing.Point(caret.X - balloon.Width, caret.Y);
-			SingletonHolder005.Invoke(balloon, false);
+			balloon.Show(false);
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace DocComments
         /// </summary>
         public void EnsureCompanyId()
         {
-            if (SingletonHolder033.CallVirtual(ReadLocalMachineValue("CID", string.Empty)) == 0)
+            if (ReadLocalMachineValue("CID", string.Empty).Length == 0)
             {
                 // Goes through WriteLocalMachineValue, so this can silently do nothing when no key
                 // can be opened for writing. A later GetCompanyId then returns the empty default.
@@ -214,7 +214,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
+                if (InstanceHolder0312.Invoke().Length > 0)
                 {
 
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
@@ -271,7 +271,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
+                if (InstanceHolder0312.Invoke().Length > 0)
                 {
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
 
@@ -360,7 +360,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
+                if (InstanceHolder0312.Invoke().Length > 0)
                 {
 
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
@@ -443,7 +443,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
+                if (InstanceHolder0312.Invoke().Length > 0)
                 {
 
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
@@ -481,7 +481,7 @@ GetCompanyKeyPath()
                         if (version_number != null)
                         {
 
-                            if (SingletonHolder033.CallVirtual(version_number) > 0)
+                            if (version_number.Length > 0)
                             {
 
                                 // Requires a result greater than 0 here. When it is 0 or below,
@@ -552,7 +552,7 @@ GetCompanyKeyPath()
             if (InstanceHolder0312.Invoke() != null)
             {
 
-                if (SingletonHolder033.CallVirtual(InstanceHolder0312.Invoke()) > 0)
+                if (InstanceHolder0312.Invoke().Length > 0)
                 {
                     Microsoft.Win32.RegistryKey productRegistryKey = null;
 

@@ -32,13 +32,13 @@ namespace DocComments {
 			try {
 				string versionString = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 				// Only a non-null, non-empty version string is shortened at a '.' position.
-				if (versionString != null && SingletonHolder033.CallVirtual (versionString) >
+				if (versionString != null && versionString.Length >
 				0)
 					versionString = versionString.Substring(0, versionString.LastIndexOf('.'));
 				bool trial = true;
 				System.TimeZone localZone = TimeZone.CurrentTimeZone;
 				var span =
-					localZone.GetUtcOffset(SingletonHolder077.Call ());
+					localZone.GetUtcOffset(DateTime.Now);
 				int diff = span.Hours;
 				string strDiff = diff.ToString(CultureInfo.InvariantCulture);
 				// Zero and positive offsets get an explicit "+", while negative ones keep their
@@ -57,8 +57,7 @@ namespace DocComments {
 										strDiff
 									});
 				info.WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal;
-				System.Diagnostics.Process process = Holder011.Call (
-						info);
+				System.Diagnostics.Process process = Process.Start(info);
 			} catch (System.Exception ex) {
 				// Failures are only logged; the user sees no message.
 				TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogExceptionHandler (ex);

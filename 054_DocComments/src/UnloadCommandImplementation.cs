@@ -58,14 +58,14 @@ namespace DocComments {
 						}
 					}
 					EnvDTE.AddIns addIns =
-						SingletonHolder041.CallVirtual (GetDte());
+						GetDte().AddIns;
 					if (addIns != null) {
 						object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof (System.Reflection.AssemblyProductAttribute).TypeHandle), false);
 						string name =
 							((System.Reflection.AssemblyProductAttribute)attributes[0]).Product;
 						// Disconnects only the first add-in that passes the name check and is
 						// currently connected, then stops.
-						System.Collections.IEnumerator enumerator = SingletonHolder087.CallVirtual (addIns);
+						System.Collections.IEnumerator enumerator = addIns.GetEnumerator();
 						try {
 							while (enumerator.MoveNext()) {
 							EnvDTE.AddIn addIn =

@@ -182,7 +182,7 @@ class ViewGeneratedXmlCommand : CursorCodeResolver {
 				
 				if (mon != null) {
 					mon.TotalWorked();
-					SingletonHolder0232.Invoke();
+					Application.DoEvents();
 				}
 
 				// The compilation-unit path takes precedence. The JavaScript project path below

@@ -29,7 +29,7 @@ namespace DocComments
 			{
 				text = text.Substring(0, match.Index + 1);
 			}
-			XmlNode xmlElement2 = node.OwnerDocument.CreateTextNode(SingletonHolder057.Call(text));
+			XmlNode xmlElement2 = node.OwnerDocument.CreateTextNode(string.Concat(text));
 			if (xmlElement2 == null)
 			{
 				return;

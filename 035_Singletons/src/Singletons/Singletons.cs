@@ -105,8 +105,8 @@ namespace Singletons
 			try
 			{
 				bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-				SingletonHolder127.Call(stream, (long)0);
-				var frame = InstanceHolder052.Invoke(stream, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
+				stream.Position = (long)0;
+				var frame = System.Windows.Media.Imaging.BitmapFrame.Create(stream, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
 				frame.Freeze();
 				return frame;
 			}
@@ -129,7 +129,7 @@ namespace Singletons
 		{
 			System.IO.MemoryStream stream = new System.IO.MemoryStream();
 			bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-			SingletonHolder127.Call(stream, (long)0);
+			stream.Position = (long)0;
 			return stream;
 		}
 
@@ -402,7 +402,7 @@ namespace Singletons
 				System.Windows.Shapes.Rectangle firstBar;
 				(firstBar = new System.Windows.Shapes.Rectangle()).Width = 2d;
 				firstBar.Height = (double)barHeight;
-				firstBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, InstanceHolder0523.Invoke(), InstanceHolder0523.Invoke(), firstBar);
+				firstBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, System.Windows.Media.Colors.Transparent, System.Windows.Media.Colors.Transparent, firstBar);
 				System.Windows.Controls.Canvas.SetTop(firstBar, (double)barOffset);
 				System.Windows.Controls.Canvas.SetLeft(firstBar, (double)0);
 				System.Windows.Shapes.Rectangle secondBar;
@@ -424,7 +424,7 @@ namespace Singletons
 				System.Windows.Shapes.Rectangle thirdBar;
 				(thirdBar = new System.Windows.Shapes.Rectangle()).Width = 2d;
 				thirdBar.Height = (double)barHeight;
-				thirdBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, InstanceHolder0523.Invoke(), InstanceHolder0523.Invoke(), thirdBar);
+				thirdBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, System.Windows.Media.Colors.Transparent, System.Windows.Media.Colors.Transparent, thirdBar);
 				System.Windows.Controls.Canvas.SetTop(thirdBar, (double)barOffset);
 				System.Windows.Controls.Canvas.SetLeft(thirdBar, (double)4);
 				int firstIndex = this.GlyphCanvas.Children.Add(firstBar);
@@ -447,7 +447,7 @@ namespace Singletons
 			markerStore = store;
 		}
 
-		private static object lockObject = SingletonHolder0232.Invoke();
+		private static object lockObject = new object();
 
 		private static Dictionary<int, System.Windows.Media.SolidColorBrush> brushCache = new System.Collections.Generic.Dictionary<int, System.Windows.Media.SolidColorBrush>();
 
@@ -560,7 +560,7 @@ namespace Singletons
 			}
 
 			baseColor = color;
-			baseMediaColor = System.Windows.Media.Color.FromArgb(InstanceHolder112.Invoke(ref color), color.R, color.G, color.B);
+			baseMediaColor = System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B);
 		}
 
 		public const double GlyphSize = 20d;

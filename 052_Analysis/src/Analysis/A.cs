@@ -81,11 +81,11 @@ namespace Analysis
             int build = version.Build;
             // The build number is formatted separately because its text may be padded below. The
             // major and minor parts are used as formatted.
-            buildText = IntFormatter.FormatLineCount(ref build);
+            buildText = build.ToString();
             // Null or empty build text is left untouched and used as is in the third slot.
             if ((buildText != null))
             {
-                if ((SingletonHolder0913.GetLength(buildText) > 0))
+                if ((buildText.Length > 0))
                 {
                     // Only a first character other than '1' triggers the prefix. For example,
                     // version 3.2.5 gives "3.2.05" and 3.2.123 gives "3.2.0123", while 3.2.12
@@ -100,9 +100,9 @@ namespace Analysis
             string s = "{0}.{1}.{2}";
             object[] parts = new object[3];
             int major = version.Major;
-            parts[0] = IntFormatter.FormatLineCount(ref major);
+            parts[0] = major.ToString();
             int minor = version.Minor;
-            parts[1] = IntFormatter.FormatLineCount(ref minor);
+            parts[1] = minor.ToString();
             parts[2] = buildText;
             return string.Format(culture, s, parts);
         }

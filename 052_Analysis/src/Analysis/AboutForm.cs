@@ -579,7 +579,7 @@ namespace Analysis
     }
     private void  RequestSubscriptionExpirationDate()
     {
-      InstanceHolder0753.CheckAbort();
+      Application.DoEvents();
       string productId = VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.ProductId);
       string text = TalreLio.Core.Utils.RegistryAccess.GetStringRegistryValue(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.SerialCodeKey), string.Empty);
       if (text == null || text.Trim().Length == 0) {

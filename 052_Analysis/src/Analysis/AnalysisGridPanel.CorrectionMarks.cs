@@ -52,7 +52,7 @@ namespace Analysis
 		/// </summary>
 		internal void MarkSelectedRowsCorrectable()
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			IsRefreshing = true;
 			try
 			{
@@ -86,7 +86,7 @@ namespace Analysis
 		/// </summary>
 		internal void MarkSelectedGroupRowsCorrectable()
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			IsRefreshing = true;
 			try
 			{
@@ -109,7 +109,7 @@ namespace Analysis
 					selected = this.Selected;
 					if (selected != null)
 					{
-						MarkSelectedRowCollectionCorrectable(InstanceHolder0794.Invoke(selected));
+						MarkSelectedRowCollectionCorrectable(selected.Rows);
 					}
 				}
 				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
@@ -194,7 +194,7 @@ namespace Analysis
 							{
 								if (InstanceHolder0282.Invoke(row.Cells, "SelectedCorrectionIndex"))
 								{
-									Infragistics.Win.ValueList valueList = SingletonHolder129.Invoke(row.Cells["SelectedCorrectionIndex"]) as Infragistics.Win.ValueList;
+									Infragistics.Win.ValueList valueList = row.Cells["SelectedCorrectionIndex"].ValueList as Infragistics.Win.ValueList;
 									if (valueList != null)
 									{
 										if (valueList.ValueListItems != null)
@@ -234,7 +234,7 @@ namespace Analysis
 		/// </summary>
 		internal void ClearSelectedRowsCorrectable()
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			IsRefreshing = true;
 			try
 			{
@@ -264,7 +264,7 @@ namespace Analysis
 		/// </summary>
 		internal void ClearSelectedGroupRowsCorrectable()
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			IsRefreshing = true;
 			try
 			{
@@ -287,7 +287,7 @@ namespace Analysis
 					selected = this.Selected;
 					if (selected != null)
 					{
-						ClearSelectedRowCollectionCorrectable(InstanceHolder0794.Invoke(selected));
+						ClearSelectedRowCollectionCorrectable(selected.Rows);
 					}
 				}
 				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
@@ -365,7 +365,7 @@ namespace Analysis
 							{
 								if (InstanceHolder0282.Invoke(row.Cells, "SelectedCorrectionIndex"))
 								{
-									Infragistics.Win.ValueList valueList = SingletonHolder129.Invoke(row.Cells["SelectedCorrectionIndex"]) as Infragistics.Win.ValueList;
+									Infragistics.Win.ValueList valueList = row.Cells["SelectedCorrectionIndex"].ValueList as Infragistics.Win.ValueList;
 									if (valueList != null)
 									{
 										if (valueList.ValueListItems != null)
@@ -418,7 +418,7 @@ namespace Analysis
 					this.DisplayLayout.CaptionVisible = Infragistics.Win.DefaultableBoolean.False;
 					// The abort check runs before the analysis state change is raised, so an abort
 					// stops it from being announced.
-					InstanceHolder0753.CheckAbort();
+					Application.DoEvents();
 					OnAnalysisStateChanged(false);
 				}
 				finally

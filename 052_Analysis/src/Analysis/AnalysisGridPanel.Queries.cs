@@ -8,6 +8,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
+using System.Windows.Forms;
 
 namespace Analysis
 {
@@ -473,7 +474,7 @@ namespace Analysis
                 }
             }
             this.messageLabel.Visible = visible;
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 namespace Analysis
 {
 	using System;
@@ -283,7 +284,7 @@ namespace Analysis
 					RunFilesDelegate del = new RunFilesDelegate(this.AsyncRun);
 					del.Invoke(projectFiles, showProgress);
 					this.RunCompleted();
-					InstanceHolder0753.CheckAbort();
+					Application.DoEvents();
 				}
 				catch (InsufficientMemoryException)
 				{

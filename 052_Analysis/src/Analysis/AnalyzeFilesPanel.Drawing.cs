@@ -87,7 +87,7 @@ namespace Analysis
 					// The same caption is set as both the label text and its tooltip, so a
 					// truncated label still shows the full filter.
 					modifiedSinceRelLabel.SharedProps.Caption = string.Concat("Analyze files modified ", relative);
-					modifiedSinceRelLabel.SharedProps.Visible = relative != null && (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(relative) > 0);
+					modifiedSinceRelLabel.SharedProps.Visible = relative != null && (relative.Length > 0);
 					modifiedSinceRelLabel.SharedProps.ToolTipText = string.Concat("Analyze files modified ", relative);
 				}
 			}
@@ -265,7 +265,7 @@ namespace Analysis
 			/// </summary>
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect, int radius, RoundedCorners corners)
 			{
-				return CreateRoundedPath(rect.X, rect.Y, InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), rect.Height, radius, corners);
+				return CreateRoundedPath(rect.X, rect.Y, rect.Width, rect.Height, radius, corners);
 			}
 
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(int x, int y, int width, int height, int radius)
@@ -275,7 +275,7 @@ namespace Analysis
 
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect, int radius)
 			{
-				return CreateRoundedPath(rect.X, rect.Y, InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), rect.Height, radius);
+				return CreateRoundedPath(rect.X, rect.Y, rect.Width, rect.Height, radius);
 			}
 
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(int x, int y, int width, int height)
@@ -286,7 +286,7 @@ namespace Analysis
 
 			public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect)
 			{
-				return CreateRoundedPath(rect.X, rect.Y, InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), rect.Height);
+				return CreateRoundedPath(rect.X, rect.Y, rect.Width, rect.Height);
 			}
 			#endregion
 		}
@@ -321,7 +321,7 @@ namespace Analysis
 				{
 					if (!string.IsNullOrEmpty(labelElement.Tool.Key))
 					{
-						if (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(labelElement.Tool.Key) > SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537("BaselineFilter"))
+						if (labelElement.Tool.Key.Length > "BaselineFilter".Length)
 						{
 							if (labelElement.Tool.Key.StartsWith("BaselineFilter", StringComparison.Ordinal))
 							{
@@ -339,7 +339,7 @@ namespace Analysis
 				var rect = pDrawParams.Element.Rect;
 				// Moves the top down by one pixel and shortens the height by two, so the border
 				// sits inside the element's vertical bounds.
-				var path = AnalyzeFilesPanel.RoundedPath.CreateRoundedPath(rect.X, rect.Y + 1, InstanceHolder112.cb5aa1e1d66d0fe9e5d3b600e571717c8(ref rect), rect.Height - 2, 5);
+				var path = AnalyzeFilesPanel.RoundedPath.CreateRoundedPath(rect.X, rect.Y + 1, rect.Width, rect.Height - 2, 5);
 				pDrawParams.Graphics.DrawPath(SystemPens.ControlDark, path);
 				// Returning true tells Infragistics that this phase was handled, so the default
 				// image drawing is skipped for these labels.

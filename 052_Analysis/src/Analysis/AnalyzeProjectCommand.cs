@@ -4,6 +4,11 @@ using TalreLio.CodeItRight.Services;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
+using ActiproSoftware.Text;
+using ActiproSoftware.Text.Languages.DotNet;
+using System.IO;
+using System.Runtime.Remoting.Messaging;
+using System.Windows.Forms;
 
 namespace Analysis
 {
@@ -163,7 +168,7 @@ namespace Analysis
                     UpdateSolutionView();
                     // Called after the view refresh; any exception it raises goes to the handler
                     // below.
-                    InstanceHolder0753.CheckAbort();
+                    Application.DoEvents();
                 }
                 catch (InsufficientMemoryException)
                 {
@@ -212,7 +217,7 @@ namespace Analysis
             {
                 if (null != a)
                 {
-                    var del = (AnalyzeProjectHandler)StaticHolder112.Invoke(a);
+                    var del = (AnalyzeProjectHandler)(((AsyncResult)a).AsyncDelegate);
                     del.EndInvoke(a);
                     UpdateSolutionView();
                 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System;
 namespace Analysis {
 #pragma warning disable 1591
 
@@ -45,7 +46,7 @@ namespace Analysis {
 							// regions, comments and elements that lie in them.
 							p = q.FilterByName(i);
 							int r = q.Count;
-							LogUnhandledException(string.Concat("AnalyzeService -> InternalAnalyzeProjectFileCodeElements -> Analyze code regions: ", IntFormatter.FormatLineCount(ref r)));
+							LogUnhandledException(string.Concat("AnalyzeService -> InternalAnalyzeProjectFileCodeElements -> Analyze code regions: ", r.ToString()));
 							bool s = false;
 							for(int t = 0; t < r; t++) {
 								var u = q[t];
@@ -167,7 +168,7 @@ namespace Analysis {
 					} else {
 						// The file has parse information but no compilation unit. This is logged
 						// as a handled exception and not thrown, so the file is skipped.
-						System.Exception an = InstanceHolder0523.CreateException(string.Format(NoParseInfoMessage, c.FullName));
+						System.Exception an = new Exception(string.Format(NoParseInfoMessage, c.FullName));
 						var ao = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
 						ao.LogExceptionHandler(an);
 					}

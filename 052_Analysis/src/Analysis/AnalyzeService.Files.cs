@@ -75,7 +75,7 @@ namespace Analysis
             // Shuts down the instant review workers before parsing starts.
             InstantReviewWorkersPool.Instance.Shutdown();
 
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
 
             PrepareAnalysis(isBatch);
 
@@ -230,7 +230,7 @@ namespace Analysis
                                 if (usePanel && searchStrategy != null)
                                 {
                                     searchStrategy.SetProgressFormVisible(true);
-                                    InstanceHolder0753.CheckAbort();
+                                    Application.DoEvents();
                                 }
                             }
 
@@ -245,7 +245,7 @@ namespace Analysis
 
                             CheckStyleCopPrompt(isBatch);
 
-                            InstanceHolder0753.CheckAbort();
+                            Application.DoEvents();
 
                             //  Gets profile languages.
                             Languages profileLanguage = 0;
@@ -266,7 +266,7 @@ namespace Analysis
                                 return null;
                             }
 
-                            InstanceHolder0753.CheckAbort();
+                            Application.DoEvents();
 
                             //  Perform before analyzing.
                             ruleService.BeforeAnalyze(options.ExcludeRules);
@@ -417,7 +417,7 @@ namespace Analysis
                             ((IProgressMonitor)progressMonitor).Done();
                         }
 
-                        InstanceHolder0753.CheckAbort();
+                        Application.DoEvents();
 
                         if (outputView != null)
                         {

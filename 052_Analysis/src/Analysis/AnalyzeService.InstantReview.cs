@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 namespace Analysis {
     internal sealed partial class AnalyzeService : TalreLio.Core.Services.AbstractService, TalreLio.CodeObjectModel.Reflection.IAnalyzeService {
         /// <summary>
@@ -20,7 +21,7 @@ namespace Analysis {
             // below.
             SuppressExceptionHandler = true;
             PrepareAnalysis(true);
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
             // Each CheckAbort/IsStopped pair is a cancellation point between costly steps. A stop
             // returns null, and the outer finally still releases the analysis state.
             if (InstantReviewWorkersPool.Instance.IsStopped) {
@@ -40,7 +41,7 @@ namespace Analysis {
                     // this run.
                     CachedType = null;
                     System.Type factoryType = ResolveFactoryType();
-                    InstanceHolder0753.CheckAbort();
+                    Application.DoEvents();
                     if (InstantReviewWorkersPool.Instance.IsStopped) {
                         return null;
                     }
@@ -52,11 +53,11 @@ namespace Analysis {
                             projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
                             solution = projectService.CurrentOpenSolution;
                             if (solution != null) {
-                                InstanceHolder0753.CheckAbort();
+                                Application.DoEvents();
                                 if (InstantReviewWorkersPool.Instance.IsStopped) {
                                     return null;
                                 }
-                                InstanceHolder0753.CheckAbort();
+                                Application.DoEvents();
                                 if (InstantReviewWorkersPool.Instance.IsStopped) {
                                     return null;
                                 }
@@ -70,7 +71,7 @@ namespace Analysis {
                                 if (propertyService.GetProperty("InstantReviewIncludeStyleCopRules", false) && pluginService != null) {
                                     pluginService.BeforeAnalyze();
                                 }
-                                InstanceHolder0753.CheckAbort();
+                                Application.DoEvents();
                                 if (InstantReviewWorkersPool.Instance.IsStopped) {
                                     return null;
                                 }
@@ -78,7 +79,7 @@ namespace Analysis {
                                 // and shared by both analysis paths.
                                 attributeNames = ExclusionFilter.GetExcludedAttributeNames();
                                 regionNames = ExclusionFilter.GetExcludedRegionNames();
-                                InstanceHolder0753.CheckAbort();
+                                Application.DoEvents();
                                 if (InstantReviewWorkersPool.Instance.IsStopped) {
                                     return null;
                                 }
@@ -90,7 +91,7 @@ namespace Analysis {
                                     fxCopMappings = ExclusionFilter.GetProjectSuppressRules(projectFile.Project);
                                     projectFile.Project.CacheProperties();
                                 }
-                                InstanceHolder0753.CheckAbort();
+                                Application.DoEvents();
                                 if (InstantReviewWorkersPool.Instance.IsStopped) {
                                     return null;
                                 }
@@ -98,12 +99,12 @@ namespace Analysis {
                                 // otherwise only regionElements within the region are analyzed.
                                 if (region == null) {
                                     bool analyzed = AnalyzeProjectFile(projectFile.Project, projectFile, new AnalyzeService.AnalysisOptions(), attributeNames, regionNames, fxCopMappings, language);
-                                    InstanceHolder0753.CheckAbort();
+                                    Application.DoEvents();
                                 } else {
                                     bool analyzed = InternalAnalyzeProjectFileCodeElements(projectFile.Project, projectFile, region, regionElements, attributeNames, regionNames, fxCopMappings, language);
-                                    InstanceHolder0753.CheckAbort();
+                                    Application.DoEvents();
                                 }
-                                InstanceHolder0753.CheckAbort();
+                                Application.DoEvents();
                                 if (InstantReviewWorkersPool.Instance.IsStopped) {
                                     return null;
                                 }
@@ -122,7 +123,7 @@ namespace Analysis {
                                     Violations.Clear();
                                 }
                             }
-                            InstanceHolder0753.CheckAbort();
+                            Application.DoEvents();
                             if (InstantReviewWorkersPool.Instance.IsStopped) {
                                 return null;
                             }
@@ -151,7 +152,7 @@ namespace Analysis {
                             TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogExceptionHandler(ex);
                         }
                     }
-                    InstanceHolder0753.CheckAbort();
+                    Application.DoEvents();
                     if (InstantReviewWorkersPool.Instance.IsStopped) {
                         return null;
                     }
@@ -167,7 +168,7 @@ namespace Analysis {
                 ReleaseAnalysis();
                 if (projectFile != null) {
                     // The line count comes from totalLines, not from the local lineCount.
-                    message = MessageBuilder.BuildMessage("Instant Review project file: ", projectFile.Name, "\", #Lines: ", IntFormatter.FormatLineCount(ref totalLines));
+                    message = string.Concat("Instant Review project file: ", projectFile.Name, "\", #Lines: ", totalLines.ToString());
                     TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(message);
                 }
             }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
 using TalreLio.Core.Services;
+using System.Windows.Forms;
 
 
     internal sealed partial class AnalyzeService: AbstractService, IAnalyzeService
@@ -340,7 +341,7 @@ using TalreLio.Core.Services;
 	{
 		// Any exception from the abort check is swallowed, so the panel update below still runs.
 		try {
-			InstanceHolder0753.CheckAbort(); }
+			Application.DoEvents(); }
 		catch( Exception ) {
 		}
 		// The panel is touched only once a report is loaded. Before that, Refresh does nothing

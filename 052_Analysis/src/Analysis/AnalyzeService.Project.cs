@@ -82,7 +82,7 @@ namespace Analysis {
             // Background instant-review workers are shut down before the full analysis starts, and
             // a pending abort is honoured before any state is reset.
             InstantReviewWorkersPool.Instance.Shutdown();
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
             PrepareAnalysis(showDetailsAsTaskList);
 
             viewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
@@ -199,7 +199,7 @@ namespace Analysis {
 
                         if (!showDetailsAsTaskList && (taskHelper != null)) {
                             taskHelper.SetProgressFormVisible(true);
-                            InstanceHolder0753.CheckAbort();
+                            Application.DoEvents();
                         }
 
                         #endregion
@@ -325,7 +325,7 @@ namespace Analysis {
                         progressMonitor.Done();
                     }
 
-                    InstanceHolder0753.CheckAbort();
+                    Application.DoEvents();
 
                     if (outputView != null) {
                         outputView.AddRow("\n\n  Analysis was cancelled by user\n");

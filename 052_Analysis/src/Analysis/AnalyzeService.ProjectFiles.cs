@@ -9,6 +9,7 @@ using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Exceptions;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
+using System.Windows.Forms;
 
 namespace Analysis
 {
@@ -138,7 +139,7 @@ namespace Analysis
 							// and null entries.
 							statisticsService.UpdateProjectStatistics(project.Solution.Name, num3, num2);
 						}
-						InstanceHolder0753.CheckAbort();
+						Application.DoEvents();
 						// Parse errors from this project are added to the pending total before
 						// ParseErrorCount is reset below.
 						if (ParseErrorCount > 0)

@@ -45,7 +45,7 @@ namespace Analysis
         /// </summary>
         internal void CheckForUpdates(bool silent)
         {
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
             var handledExceptionService = ServiceManager.Services.GetService<IHandledExceptionService>();
             handledExceptionService.LogHandler("Start CheckLatestVersionCommand...");
             string sharedFolder = string.Empty;

@@ -345,7 +345,7 @@ namespace Analysis
                         // (markers, busy state, handler, output flush) still runs.
                         try
                         {
-                            InstanceHolder0794.Invoke(gridPanel.Selected).Clear();
+                            gridPanel.Selected.Rows.Clear();
                         }
                         catch (Exception)
                         {

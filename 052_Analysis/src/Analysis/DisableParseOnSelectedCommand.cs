@@ -4,6 +4,7 @@ using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using System;
+using System.Windows.Forms;
 
 namespace Analysis
 {
@@ -46,7 +47,7 @@ namespace Analysis
     public override void ProcessMessage(IntPtr pvaIn, IntPtr pvaOut)
     {
       // Checked before anything touches the grid.
-      InstanceHolder0753.CheckAbort();
+      Application.DoEvents();
       try
       {
         ViolationViewGridService gridService = (ViolationViewGridService) ServiceManager.Services.GetService(typeof (ViolationViewGridService));

@@ -5,6 +5,7 @@ using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
 using System;
 using System.IO;
+using System.Windows.Forms;
 
 namespace Analysis
 {
@@ -83,7 +84,7 @@ namespace Analysis
         // Markers from the previous state are cleared before any refresh so stale highlights do
         // not survive a toggle.
         service2.ClearInstantReviewTextMarkers();
-        InstanceHolder0753.CheckAbort();
+        Application.DoEvents();
       }
       if (service1 != null)
         service1.GetProperty<bool>("InstantReview", true);

@@ -404,7 +404,7 @@ namespace Analysis
 			if( filesToExclude != null )
 			{
 				filesGrid.DataSource = filesToExclude;
-				InstanceHolder0753.CheckAbort();
+				Application.DoEvents();
 				filesGrid.Rows.ExpandAll( true );
 				// Sorting "Project" with the group-by flag set groups the rows by project. Because
 				// the GroupByBox is hidden, the user cannot undo this grouping.

@@ -117,7 +117,7 @@ namespace Analysis
 		{
 			// Runs before the try block, so anything it throws reaches the caller instead of the
 			// general exception handler below.
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 
 			try
 			{

@@ -72,7 +72,7 @@ namespace Analysis
         {
             // This runs before the try block, so anything it throws bypasses the handled-exception
             // service.
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
 
             try
             {

@@ -29,9 +29,9 @@ namespace Analysis
 				string text = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 				if (text != null)
 				{
-					if (SingletonHolder0913.Invoke(text) > 0)
+					if (text.Length > 0)
 					{
-						text = StringSlicer.Invoke(text, 0, text.IndexOf('.'));
+						text = text.Substring(0, text.IndexOf('.'));
 					}
 				}
 				// Starts as true and is cleared only when access succeeds and tracing is off; any
@@ -51,10 +51,10 @@ namespace Analysis
 				catch (Exception)
 				{
 				}
-				TimeZone timeZone = SingletonHolder082.Invoke();
+				TimeZone timeZone = TimeZone.CurrentTimeZone;
 				TimeSpan utcOffset = timeZone.GetUtcOffset(DateTime.Now);
 				int hours = utcOffset.Hours;
-				string offsetText = IntFormatter.FormatLineCount(ref hours);
+				string offsetText = hours.ToString();
 				// Zero and positive hours get an explicit "+", so the zone reads GMT+0 or GMT+2,
 				// while negatives keep their own sign, as in GMT-5.
 				if (hours >= 0)
@@ -63,7 +63,7 @@ namespace Analysis
 				}
 				string product = VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.ProductBlob);
 				ProcessStartInfo processStartInfo = new ProcessStartInfo();
-				InstanceHolder119.Invoke(processStartInfo, true);
+				processStartInfo.UseShellExecute = true;
 				CultureInfo cultureInfo = CultureInfo.InvariantCulture;
 				string text2 = "http://vendor.example/support/feedback/?product={0}&version={1}&eval={2}&timezone=GMT{3}";
 				object[] array = new object[4];

@@ -66,7 +66,7 @@ namespace Analysis
 		/// <param name="output">The output argument.</param>
 		public override void ProcessMessage(IntPtr input, IntPtr output)
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 
 			try
 			{
@@ -172,7 +172,7 @@ namespace Analysis
 		/// <param name="output">The output argument.</param>
 		public override void ProcessMessage(IntPtr input, IntPtr output)
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 
 			try
 			{
@@ -591,7 +591,7 @@ namespace Analysis
 							// emptying; without the copy the rules would be lost by Clear.
 							var copy = new RulesCollection(rules);
 							rules.Clear();
-							InstanceHolder0753.CheckAbort();
+							Application.DoEvents();
 
 							((RuleGridBase)dataGrid).SetSuppressEvents(true);
 							((RuleGridBase)dataGrid).SetViolations(copy);

@@ -90,7 +90,7 @@ namespace Analysis
         {
             // This runs before the try block, so anything it throws reaches the caller and not the
             // handled-exception service.
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
 
             try
             {

@@ -517,7 +517,7 @@ namespace Analysis
                                 || (clearDotLineMarkers
                                     && _dotLineMarkerIds.ContainsKey(markerType)))
                             {
-                                InstanceHolder0592.ccb5042269a559d2f82228c68a55c0537(marker);
+                                marker.UnadviseClient();
                                 marker.Invalidate();
                             }
 
@@ -571,7 +571,7 @@ namespace Analysis
                             // kept.
                             if (_boldMarkerIds.ContainsKey(markerType))
                             {
-                                InstanceHolder0592.ccb5042269a559d2f82228c68a55c0537(marker);
+                                marker.UnadviseClient();
                                 marker.Invalidate();
                             }
 
@@ -671,7 +671,7 @@ namespace Analysis
                     enumMarkers.Next(out marker);
                     while (marker != null)
                     {
-                        InstanceHolder0592.ccb5042269a559d2f82228c68a55c0537(marker);
+                        marker.UnadviseClient();
                         marker.Invalidate();
                         enumMarkers.Next(out marker);
                     }
@@ -837,7 +837,7 @@ namespace Analysis
                             // Only the dot-line types registered for indexes 1 and 2 are matched.
                             if (_dotLineMarkerIds.ContainsKey(markerType))
                             {
-                                InstanceHolder0592.ccb5042269a559d2f82228c68a55c0537(marker);
+                                marker.UnadviseClient();
                                 marker.Invalidate();
                             }
 

@@ -214,7 +214,7 @@ namespace Analysis
         void tooltipControl_IgnoreLinkClicked(object sender, EventArgs e)
         {
             this.Hide();
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
 
             ViolationViewGridService violationViewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
             if (violationViewGridService != null)
@@ -257,7 +257,7 @@ namespace Analysis
                 rules.Add(currentRule);
 
                 violationViewGridService.AddRules(rules);
-                InstanceHolder0753.CheckAbort();
+                Application.DoEvents();
 
                 InstantReviewMarkerService violationMarkerService = (InstantReviewMarkerService)ServiceManager.Services.GetService(typeof(InstantReviewMarkerService));
 
@@ -269,7 +269,7 @@ namespace Analysis
 
                     violationMarkerService.CollectMarkersForSpan(currentRule.GetFullFileName(), vsTextLines, (int)currentRule.Severity + 2, this.currentTextSpan);
 
-                    InstanceHolder0753.CheckAbort();
+                    Application.DoEvents();
                 }
 
                 if (violationViewGridService.CurrentView() == null)
@@ -556,7 +556,7 @@ namespace Analysis
         private void tooltipControl_CorrectLinkClicked(int e)
         {
             this.Hide();
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
 
             this.currentCorrectionOption = e;
 
@@ -744,7 +744,7 @@ namespace Analysis
                                             violationMarkerService.CollectMarkersForSpan(currentRule.GetFullFileName(), currentTextLines,
                                                     (int)currentRule.Severity + 2, currentTextSpan);
 
-                                            InstanceHolder0753.CheckAbort();
+                                            Application.DoEvents();
                                         }
 
                                         // Naming regions are captured before Correct changes the

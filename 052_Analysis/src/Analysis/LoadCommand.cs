@@ -86,7 +86,7 @@ namespace Analysis
 					if (addins != null)
 					{
 						object[] array = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof(System.Reflection.AssemblyProductAttribute).TypeHandle), false);
-						string text = SingletonHolder1232.Invoke((System.Reflection.AssemblyProductAttribute)array[0]);
+						string text = ((System.Reflection.AssemblyProductAttribute)array[0]).Product;
 						UnhandledExceptionManager.LogHandler(string.Concat("LoadCommand: CodeIt.Right addIn name: \"", text, "\""));
 						IEnumerator enumerator = addins.GetEnumerator();
 						try
@@ -109,7 +109,7 @@ namespace Analysis
 								}
 								string addInName = addIn.Name;
 								bool connected = addIn.Connected;
-								UnhandledExceptionManager.LogHandler(MessageBuilder.BuildMessage("LoadCommand: addIn: \"", addInName, "\", connected: ", connected.ToString()));
+								UnhandledExceptionManager.LogHandler(string.Concat("LoadCommand: addIn: \"", addInName, "\", connected: ", connected.ToString()));
 							}
 						}
 						finally
@@ -117,7 +117,7 @@ namespace Analysis
 							IDisposable disposable = enumerator as IDisposable;
 							if (disposable != null)
 							{
-								SingletonHolder087.Invoke(disposable);
+								disposable.Dispose();
 							}
 						}
 						addins.Update();

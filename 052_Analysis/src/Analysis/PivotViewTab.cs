@@ -144,7 +144,7 @@ namespace Analysis
 			Controls.Add(noInformationAvailableHyperLabel);
 			Name = "PivotViewTabUserControl";
 			Size = new Size(248, 264);
-			SingletonHolder0073.Invoke(this, new EventHandler(HandleSizeChanged));
+			this.SizeChanged += new EventHandler(HandleSizeChanged);
 			AutoScaleMode = AutoScaleMode.Font;
 			AutoScaleDimensions = new SizeF(6F, 13F);
 			((ISupportInitialize)statisticsPivotXtraGrid).EndInit();
@@ -202,7 +202,7 @@ namespace Analysis
 				bool hasRules = rules != null ? (rules.Count > 0) : false;
 				if (hasRules == true)
 				{
-					InstanceHolder1052.Apply(statisticsPivotXtraGrid, rules);
+					statisticsPivotXtraGrid.DataSource = rules;
 				}
 
 				statisticsTopPanel.SetButtonsEnabled(hasRules);

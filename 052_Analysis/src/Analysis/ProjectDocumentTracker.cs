@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Windows.Forms;
 namespace Analysis
 {
     /// <summary>
@@ -198,7 +199,7 @@ namespace Analysis
                             }
                             else if (oldName != null)
                             {
-                                if (SingletonHolder0913.GetLength(oldName) > 0)
+                                if (oldName.Length > 0)
                                 {
                                     if (Path.GetExtension(oldName).ToLower() == ".sln")
                                     {
@@ -302,7 +303,7 @@ namespace Analysis
             {
                 // The count is read once before the loop, so the collection is assumed not to
                 // shrink while entries are removed from projects.
-                for (int count = SelfHolder125.GetCount(projectFiles), index = 0; index < count; index++)
+                for (int count = projectFiles.Count, index = 0; index < count; index++)
                 {
                     TalreLio.CodeObjectModel.Reflection.IProjectFile projectFile = projectFiles[index];
                     if (projectFile != null)
@@ -440,7 +441,7 @@ namespace Analysis
                         // not told about a rename it has no rows for.
                         if (gridService != null && oldProjectName != null)
                         {
-                            if (SingletonHolder0913.GetLength(oldProjectName) > 0)
+                            if (oldProjectName.Length > 0)
                             {
                                 gridService.OnProjectRenamed(oldProjectName, project.Name, ChoiceKind.Third);
                             }
@@ -502,7 +503,7 @@ namespace Analysis
                                             if (dataItem != null)
                                             {
                                                 bool saved = dataItem.SaveAs(newDataFile);
-                                                InstanceHolder0753.CheckAbort();
+                                                Application.DoEvents();
                                             }
                                         }
                                         catch (System.Exception exception)

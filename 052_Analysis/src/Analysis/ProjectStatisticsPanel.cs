@@ -27,7 +27,7 @@ namespace Analysis
             OptionsView.ShowColumnGrandTotals = true;
             OptionsView.ShowRowGrandTotals = true;
             OptionsView.ShowRowTotals = true;
-            SingletonHolder127.Invoke(OptionsView, true);
+            OptionsView.ShowDataHeaders = true;
             Appearance.FieldValue.Font = new Font("Tahoma", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(1)));
             Appearance.FieldValueTotal.Font = new Font("Tahoma", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(1)));
             Appearance.FieldValueGrandTotal.Font = new Font("Tahoma", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(1)));

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Infragistics.Win.UltraWinGrid;
+using System.Windows.Forms;
 namespace Analysis {
 	/// <summary>
 	/// Applies the selected correction to a rule violation in the analysis grid.
@@ -155,7 +156,7 @@ namespace Analysis {
 							}
 							
 							try {
-								InstanceHolder0794.Invoke(panel.Selected).Clear();
+								panel.Selected.Rows.Clear();
 							} catch (System.Exception) {
 							}
 								
@@ -214,7 +215,7 @@ namespace Analysis {
 										grid.ActiveRow = row;
 										
 										string ruleFile = rule.GetFullFileName();
-										if (ruleFile != null && SingletonHolder0913.Invoke(ruleFile) > 0) {
+										if (ruleFile != null && ruleFile.Length > 0) {
 											progressBar.UpdateProgress(NativeMethods.CompactPath(string.Concat("Processing \"", ruleFile, "\""), 50));
 										} else {
 											progressBar.UpdateProgress();
@@ -272,7 +273,7 @@ namespace Analysis {
 											if (progressBar != null)
 												progressBar.Show();
 											
-											InstanceHolder0753.CheckAbort();
+											Application.DoEvents();
 										}
 
 										// The naming regions are taken before the correction runs,
@@ -430,7 +431,7 @@ namespace Analysis {
 												} else {
 													// Guarantees the task list and progress report never
 													// show an empty reason.
-													if (SingletonHolder0913.Invoke(statusText) == 0) {
+													if (statusText.Length == 0) {
 														statusText = "Operation failed";
 													}
 													
@@ -444,7 +445,7 @@ namespace Analysis {
 													statService.UpdateRuleStatistics(rule.ID, 0, 0, 1, solution);
 												}
 											} else {
-												if (statusText == null || SingletonHolder0913.Invoke(statusText) == 0) {
+												if (statusText == null || statusText.Length == 0) {
 													statusText = "Undo context was aborted";
 												}
 												
@@ -454,7 +455,7 @@ namespace Analysis {
 											}
 										} catch (System.ArgumentOutOfRangeException aoe) {
 											statusText = aoe.Message;
-											string errorMessage = StringReplacer.Invoke(aoe.Message, Environment.NewLine, ", ");
+											string errorMessage = aoe.Message.Replace(Environment.NewLine, ", ");
 											
 											outputViewService.AddRow(string.Format(CultureInfo.InvariantCulture, "\n  error: {0} : {1}", new object[] { (rule.File == null) ? string.Empty : rule.File, errorMessage }));
 											
@@ -554,7 +555,7 @@ namespace Analysis {
 			// matches that name.
 			string projectName = rule.Project;
 			
-			if (projectName != null && SingletonHolder0913.Invoke(projectName) > 0) {
+			if (projectName != null && projectName.Length > 0) {
 				var projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
 				var solutionFile = projectService.CurrentOpenSolution;
 			

@@ -16,7 +16,7 @@ namespace Analysis
 		  global::Infragistics.Win.UltraWinGrid.InitializeLayoutEventArgs e)
 		{
 			global::Infragistics.Win.UltraWinGrid.UltraGridLayout ultraGridLayout =
-			  SingletonHolder043.Invoke(e);
+			  e.Layout;
 			global::Infragistics.Win.UltraWinGrid.UltraGridBand ultraGridBand = 
 				ultraGridLayout.Bands[0];
 			// This is the path for calls after a layout has been applied. It only patches Severity
@@ -86,8 +86,7 @@ namespace Analysis
 				{
 					ultraGridBand.Columns.Remove("DefaultCorrectionOptionIndex");
 					global::Infragistics.Win.UltraWinGrid.UltraGridColumn ultraGridColumn = 
-						SingletonHolder011.Invoke(ultraGridBand.Columns, 
-						"SelectedCorrectionIndex", "Action");
+						ultraGridBand.Columns.Add("SelectedCorrectionIndex", "Action");
 					ultraGridColumn.DataType = Type.GetTypeFromHandle(typeof(int).TypeHandle);
 					// Convert.ToBoolean(1) is true, so the new column starts out hidden and out of
 					// the column chooser, like the other internal columns.
@@ -194,12 +193,12 @@ namespace Analysis
 			ultraGridBand.Columns["Title"].Format = "g";
 			ultraGridBand.Columns["Title"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
 			ultraGridBand.Columns["Title"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
-			InstanceHolder0853.Invoke(ultraGridBand.Columns["Title"].Header, "Violation");
+			ultraGridBand.Columns["Title"].Header.Caption = "Violation";
 			ultraGridBand.Columns["Title"].Width = 330;
 			ultraGridBand.Columns["Title"].MinWidth = 50;
 			ultraGridBand.Columns["Severity"].Width = 80;
 			ultraGridBand.Columns["Severity"].MinWidth = 20;
-			InstanceHolder0853.Invoke(ultraGridBand.Columns["Severity"].Header, "Severity Name");
+			ultraGridBand.Columns["Severity"].Header.Caption = "Severity Name";
 			ultraGridBand.Columns["Severity"].Header.Enabled = true;
 			ultraGridBand.Columns["Severity"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
 			ultraGridBand.Columns["Severity"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
@@ -227,10 +226,10 @@ namespace Analysis
 			global::Infragistics.Win.ValueList valueList = null;
 			// The value list is built only when the layout has no "Severity" list yet. Otherwise
 			// the existing list is taken, and that is what gets passed to Slag below.
-			if (!InstanceHolder0282.Invoke(SingletonHolder043.Invoke(e).ValueLists, 
+			if (!InstanceHolder0282.Invoke(e.Layout.ValueLists, 
 				"Severity"))
 			{
-				valueList = SingletonHolder043.Invoke(e).ValueLists.Add("Severity");
+				valueList = e.Layout.ValueLists.Add("Severity");
 				// DisplayTextAndPicture makes each item show its text together with an image.
 				valueList.DisplayStyle = global::Infragistics.Win.ValueListDisplayStyle.DisplayTextAndPicture;
 				for (int i = 0; i < num; i++)
@@ -275,7 +274,7 @@ namespace Analysis
 			ultraGridBand.Columns["Category"].Header.Enabled = true;
 			ultraGridBand.Columns["Category"].AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
 			ultraGridBand.Columns["ItemName"].Format = "g";
-			InstanceHolder0853.Invoke(ultraGridBand.Columns["ItemName"].Header, "Item");
+			ultraGridBand.Columns["ItemName"].Header.Caption = "Item";
 			ultraGridBand.Columns["ItemName"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
 			ultraGridBand.Columns["ItemName"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
 			ultraGridBand.Columns["ItemName"].Width = 130;
@@ -284,7 +283,7 @@ namespace Analysis
 			// LineNumber sorts through CellTextComparer rather than the column's default
 			// comparison.
 			ultraGridBand.Columns["LineNumber"].SortComparer = new RuleGridBase.CellTextComparer();
-			InstanceHolder0853.Invoke(ultraGridBand.Columns["LineNumber"].Header, "Ln #");
+			ultraGridBand.Columns["LineNumber"].Header.Caption = "Ln #";
 			ultraGridBand.Columns["LineNumber"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Right;
 			ultraGridBand.Columns["LineNumber"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
 			ultraGridBand.Columns["LineNumber"].Width = 80;
@@ -292,7 +291,7 @@ namespace Analysis
 			ultraGridBand.Columns["LineNumber"].Header.Enabled = true;
 			ultraGridBand.Columns["LineNumber"].AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
 			ultraGridBand.Columns["ID"].Format = "g";
-			InstanceHolder0853.Invoke(ultraGridBand.Columns["ID"].Header, "ID");
+			ultraGridBand.Columns["ID"].Header.Caption = "ID";
 			ultraGridBand.Columns["ID"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Right;
 			ultraGridBand.Columns["ID"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
 			ultraGridBand.Columns["ID"].Width = 80;
@@ -300,9 +299,9 @@ namespace Analysis
 			ultraGridBand.Columns["ID"].Header.Enabled = true;
 			ultraGridBand.Columns["ID"].AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
 			ultraGridBand.Columns["ItemType"].Format = "g";
-			InstanceHolder0853.Invoke(ultraGridBand.Columns["ItemType"].Header, "Type");
+			ultraGridBand.Columns["ItemType"].Header.Caption = "Type";
 			// ItemType gets "Type" both as its caption and through SingletonHolder106.
-			SingletonHolder106.Invoke(ultraGridBand.Columns["ItemType"], "Type");
+			ultraGridBand.Columns["ItemType"].ColumnChooserCaption = "Type";
 			ultraGridBand.Columns["ItemType"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
 			ultraGridBand.Columns["ItemType"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
 			ultraGridBand.Columns["ItemType"].Width = 80;
@@ -332,8 +331,7 @@ namespace Analysis
 				"SeverityImage"))
 			{
 				global::Infragistics.Win.UltraWinGrid.UltraGridColumn ultraGridColumn = 
-					SingletonHolder011.Invoke(ultraGridBand.Columns, 
-					"SeverityImage", "Severity");
+					ultraGridBand.Columns.Add("SeverityImage", "Severity");
 				// The new column is typed string. It is disabled and visible, and is centred on
 				// both axes by two sets of alignment calls.
 				ultraGridColumn.DataType = Type.GetTypeFromHandle(typeof(string).TypeHandle);
@@ -375,35 +373,32 @@ namespace Analysis
 			ultraGridBand.Header.Appearance = ultraGridBand.Layout.CaptionAppearance;
 			ultraGridLayout.ViewStyle = global::Infragistics.Win.UltraWinGrid.ViewStyle.SingleBand;
 			ultraGridLayout.ViewStyleBand = global::Infragistics.Win.UltraWinGrid.ViewStyleBand.OutlookGroupBy;
-			InstanceHolder1113.Invoke(ultraGridLayout, 
-				global::Infragistics.Win.UltraWinGrid.ScrollStyle.Immediate);
-			SelfHolder019.Invoke(ultraGridLayout).AllowGroupBy = global::Infragistics.Win.DefaultableBoolean.True;
+			ultraGridLayout.ScrollStyle = global::Infragistics.Win.UltraWinGrid.ScrollStyle.Immediate;
+			ultraGridLayout.Override.AllowGroupBy = global::Infragistics.Win.DefaultableBoolean.True;
 			// Row, cell and column selection are turned off with None, and only the one set
 			// through Gauge allows Single. Together with RowSelect on cell click, this keeps the
 			// grid to one selection at a time.
-			SelfHolder019.Invoke(ultraGridLayout).SelectTypeCell = global::Infragistics.Win.UltraWinGrid.SelectType.None;
-			SelfHolder019.Invoke(ultraGridLayout).SelectTypeCol = global::Infragistics.Win.UltraWinGrid.SelectType.None;
-			SelfHolder019.Invoke(ultraGridLayout).SelectTypeGroupByRow = global::Infragistics.Win.UltraWinGrid.SelectType.None;
-			SelfHolder019.Invoke(ultraGridLayout).SelectTypeRow = global::Infragistics.Win.UltraWinGrid.SelectType.Single;
+			ultraGridLayout.Override.SelectTypeCell = global::Infragistics.Win.UltraWinGrid.SelectType.None;
+			ultraGridLayout.Override.SelectTypeCol = global::Infragistics.Win.UltraWinGrid.SelectType.None;
+			ultraGridLayout.Override.SelectTypeGroupByRow = global::Infragistics.Win.UltraWinGrid.SelectType.None;
+			ultraGridLayout.Override.SelectTypeRow = global::Infragistics.Win.UltraWinGrid.SelectType.Single;
 			// A header click sorts by that single column only.
-			SelfHolder019.Invoke(ultraGridLayout).HeaderClickAction = global::Infragistics.Win.UltraWinGrid.HeaderClickAction.SortSingle;
-			InstanceHolder0492.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.UIElementBorderStyle.Dotted);
-			SelfHolder019.Invoke(ultraGridLayout).BorderStyleCell = global::Infragistics.Win.UIElementBorderStyle.Dotted;
-			SingletonHolder012.Invoke(SelfHolder019.Invoke(ultraGridLayout), 
-				global::Infragistics.Win.DefaultableBoolean.False);
-			SelfHolder019.Invoke(ultraGridLayout).CellClickAction = global::Infragistics.Win.UltraWinGrid.CellClickAction.RowSelect;
+			ultraGridLayout.Override.HeaderClickAction = global::Infragistics.Win.UltraWinGrid.HeaderClickAction.SortSingle;
+			ultraGridLayout.Override.BorderStyleRow = global::Infragistics.Win.UIElementBorderStyle.Dotted;
+			ultraGridLayout.Override.BorderStyleCell = global::Infragistics.Win.UIElementBorderStyle.Dotted;
+			ultraGridLayout.Override.AllowDelete = global::Infragistics.Win.DefaultableBoolean.False;
+			ultraGridLayout.Override.CellClickAction = global::Infragistics.Win.UltraWinGrid.CellClickAction.RowSelect;
 			// Filtering is enabled for the band, and the filter mode covers all rows in the band.
-			SelfHolder019.Invoke(ultraGridLayout).HeaderAppearance.FontData.Bold = global::Infragistics.Win.DefaultableBoolean.True;
-			SelfHolder019.Invoke(ultraGridLayout).AllowColSizing = global::Infragistics.Win.UltraWinGrid.AllowColSizing.Free;
+			ultraGridLayout.Override.HeaderAppearance.FontData.Bold = global::Infragistics.Win.DefaultableBoolean.True;
+			ultraGridLayout.Override.AllowColSizing = global::Infragistics.Win.UltraWinGrid.AllowColSizing.Free;
 			ultraGridLayout.RowConnectorStyle = global::Infragistics.Win.UltraWinGrid.RowConnectorStyle.Dotted;
-			SelfHolder019.Invoke(ultraGridLayout).RowFilterMode = global::Infragistics.Win.UltraWinGrid.RowFilterMode.AllRowsInBand;
+			ultraGridLayout.Override.RowFilterMode = global::Infragistics.Win.UltraWinGrid.RowFilterMode.AllRowsInBand;
 			// The row selector header shows the column chooser button. This is why the internal
 			// columns above are excluded from the chooser.
-			SelfHolder019.Invoke(ultraGridLayout).RowSelectorHeaderStyle = global::Infragistics.Win.UltraWinGrid.RowSelectorHeaderStyle.ColumnChooserButton;
+			ultraGridLayout.Override.RowSelectorHeaderStyle = global::Infragistics.Win.UltraWinGrid.RowSelectorHeaderStyle.ColumnChooserButton;
 			// This is set on the layout of the grid this method runs on, taken from GridAccessor,
 			// not on the ultraGridLayout from the event.
-			SelfHolder019.Invoke(this.DisplayLayout).RowSelectors = global::Infragistics.Win.DefaultableBoolean.True;
+			this.DisplayLayout.Override.RowSelectors = global::Infragistics.Win.DefaultableBoolean.True;
 			global::Infragistics.Win.UltraWinGrid.UltraGridColumn ultraGridColumn2;
 			// This loop has to stay last so that it also covers SeverityImage and
 			// SelectedCorrectionIndex, which are added above. Every column present at this point

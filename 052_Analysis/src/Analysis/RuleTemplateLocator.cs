@@ -60,7 +60,7 @@ namespace Analysis
 
             // A template path that is empty or null gives an empty result, so an empty return
             // always means no template was found.
-            if (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(projName) > 0)
+            if (projName.Length > 0)
             {
                 return Path.Combine(TalreLio.Core.Constants.ApplicationDirectory, projName);
             }
@@ -72,7 +72,7 @@ namespace Analysis
         {
             string template = string.Empty;
 
-            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(thisProject.CodeModel.Language))
+            switch (thisProject.CodeModel.Language.ToUpperInvariant())
             {
                 // The same two kind strings pick the language in each method below, so a new
                 // language has to be added to every switch.
@@ -86,7 +86,7 @@ namespace Analysis
                     return string.Empty;
             }
 
-            if (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(template) > 0)
+            if (template.Length > 0)
             {
                 return Path.Combine(TalreLio.Core.Constants.ApplicationDirectory, template);
             }
@@ -97,7 +97,7 @@ namespace Analysis
         {
 
             string ext = string.Empty;
-            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(thisProject.CodeModel.Language))
+            switch (thisProject.CodeModel.Language.ToUpperInvariant())
             {
                 case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}":
                     //Detect the selected language and add the project items
@@ -112,7 +112,7 @@ namespace Analysis
             }
 
             string template = string.Empty;
-            if (SingletonHolder0913.ccb5042269a559d2f82228c68a55c0537(ext) > 0)
+            if (ext.Length > 0)
             {
                 // Builds a name like Templates\AssemblyInfo.cs.template, then roots it under the
                 // application directory.
@@ -162,7 +162,7 @@ namespace Analysis
         {
             var vsProject = activeProject.Object as VSProject;
             string ext = string.Empty;
-            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(activeProject.CodeModel.Language))
+            switch (activeProject.CodeModel.Language.ToUpperInvariant())
             {
                 case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}":
                     ext = CSharpExtension;
@@ -189,7 +189,7 @@ namespace Analysis
         internal static string GetAddRuleWizardPath(_DTE dte, Project activeProject)
         {
             string fileapth = TalreLio.Core.Constants.ApplicationDirectory;
-            switch (StaticHolder111.ccb5042269a559d2f82228c68a55c0537(activeProject.CodeModel.Language))
+            switch (activeProject.CodeModel.Language.ToUpperInvariant())
             {
                 case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}":
                     fileapth = Path.Combine(fileapth, CSharpAddRuleWizard);

@@ -24,7 +24,7 @@ namespace Analysis
             {
                 if (BuildSolution())
                 {
-                    InstanceHolder0753.CheckAbort();
+                    Application.DoEvents();
 
                     // Pauses a second between steps so work started by the previous command can
                     // settle before the next command runs.
@@ -50,7 +50,7 @@ namespace Analysis
                         if (!BuildSolution())
                             return;
 
-                        InstanceHolder0753.CheckAbort();
+                        Application.DoEvents();
 
                         System.Threading.Thread.Sleep(1000);
 
@@ -62,7 +62,7 @@ namespace Analysis
                     MessageBox.Show(ApplicationWrapper(), "Unit Testing completed successfully.", Constants.ApplicationShortName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     var violationViewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
                     violationViewGridService.UpdateSolutionView();
-                    InstanceHolder0753.CheckAbort();
+                    Application.DoEvents();
                 }
             }
             catch (Exception exception)
@@ -86,7 +86,7 @@ namespace Analysis
 
             analyzeCommand.ProcessMessage(IntPtr.Zero, IntPtr.Zero);
 
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
 
             System.Threading.Thread.Sleep(1000);
         }
@@ -109,7 +109,7 @@ namespace Analysis
             // correction is still running.
             while (correctAllCommand.IsCorrecting())
             {
-                InstanceHolder0753.CheckAbort();
+                Application.DoEvents();
                 System.Threading.Thread.Sleep(1000);
             }
         }
@@ -121,14 +121,14 @@ namespace Analysis
                 ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 
             ambienceaddinservice.ApplicationObject.Documents.SaveAll();
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
 
             System.Threading.Thread.Sleep(1000);
 
             SolutionBuild cmdSolutionBuild = ambienceaddinservice.ApplicationObject.Solution.SolutionBuild;
 
             cmdSolutionBuild.Clean(true);
-            InstanceHolder0753.CheckAbort();
+            Application.DoEvents();
 
             System.Threading.Thread.Sleep(1000);
 
@@ -138,7 +138,7 @@ namespace Analysis
             // returns without waiting for the build to finish.
             while (!object.Equals(cmdSolutionBuild.BuildState, (object)vsBuildState.vsBuildStateDone))
             {
-                InstanceHolder0753.CheckAbort();
+                Application.DoEvents();
 
                 System.Threading.Thread.Sleep(1000);
             }

@@ -3,6 +3,7 @@ using TalreLio.Core.Services;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
+using System.Windows.Forms;
 using OLE = Microsoft.VisualStudio.OLE.Interop;
 
 namespace Analysis {
@@ -40,7 +41,7 @@ namespace Analysis {
 			return 0;
 		}
 		public override void ProcessMessage(IntPtr vaIn, IntPtr vaOut) {
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			try {
 				ViolationViewGridService violationViewGridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 				if (violationViewGridService != null) {

@@ -194,7 +194,7 @@ namespace Analysis
 			// occurred.
 			if (aTransaction != null)
 			{
-			    InstanceHolder0753.CheckAbort();
+			    Application.DoEvents();
 			    aTransaction.Commit();
 			}
 		    }

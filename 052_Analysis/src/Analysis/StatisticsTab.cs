@@ -45,12 +45,12 @@ namespace Analysis
 		public StatisticsTab()
 		{
 			InitializeComponent();
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 
 			RecalculateDateRange();
 
 			_pivotXtra.RefreshGrid(false, false);
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 
 			_pivot.ReportChanged += new EventHandler(Pivot_ReportChanged);
 			_pivot.ReportRefreshed += new EventHandler(Pivot_ReportRefreshed);
@@ -59,7 +59,7 @@ namespace Analysis
 			_pivot.LoadReports(_pivotXtra, new string[] { "Statistics by Rule", "Statistics by Solution" },
 				GetStatisticsDirectory(), "CodeIt.Right.Use.Statistics.xml");
 
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 
 			// The grid stays hidden and the export buttons disabled until a report has been shown.
 			_pivot.SetButtonsEnabled(false);
@@ -270,7 +270,7 @@ namespace Analysis
 		/// </summary>
 		private void _showReportHyperLabel_LinkClicked(bool refreshData)
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			SplashForm waitWindow = null;
 			if (refreshData)
 			{
@@ -283,7 +283,7 @@ namespace Analysis
 				waitWindow.Top = p.Y + (this.Parent.Height - waitWindow.Height) / 2;
 				waitWindow.Show();
 			}
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 
 			this.Cursor = Cursors.WaitCursor;
 			try
@@ -330,7 +330,7 @@ namespace Analysis
 					ihes.LogExceptionHandler(ex);
 				}
 
-				InstanceHolder0753.CheckAbort();
+				Application.DoEvents();
 
 				// This also runs after a logged exception. In that case it tests the DataSource
 				// left from the previous report.

@@ -60,7 +60,7 @@ namespace Analysis
 						// Assumes the assembly carries an AssemblyProductAttribute; that product
 						// name is what identifies this add-in in the list.
 						object[] array = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof(System.Reflection.AssemblyProductAttribute).TypeHandle), false);
-						string text = SingletonHolder1232.Invoke((System.Reflection.AssemblyProductAttribute)array[0]);
+						string text = ((System.Reflection.AssemblyProductAttribute)array[0]).Product;
 						IEnumerator enumerator = addins.GetEnumerator();
 						try
 						{
@@ -87,7 +87,7 @@ namespace Analysis
 							IDisposable disposable = enumerator as IDisposable;
 							if (disposable != null)
 							{
-								SingletonHolder087.Invoke(disposable);
+								disposable.Dispose();
 							}
 						}
 						addins.Update();

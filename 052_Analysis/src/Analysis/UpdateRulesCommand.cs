@@ -30,7 +30,7 @@ namespace Analysis {
 		/// update date.
 		/// </summary>
 		internal void Execute(bool showPopup) {
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			IHandledExceptionService exceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
 			exceptionService.LogHandler("Start UpdateRulesCommand...");
 			string serialNumber = string.Empty;
@@ -82,7 +82,7 @@ namespace Analysis {
 								}
 							} else {
 								try {
-									InstanceHolder0753.CheckAbort();
+									Application.DoEvents();
 									IPropertyService propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 									// When the user opted out of this prompt, the update still
 									// runs without a shared folder being set.

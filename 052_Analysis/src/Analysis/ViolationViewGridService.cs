@@ -985,7 +985,7 @@ namespace Analysis
 		/// </summary>
 		public void AddRules(TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection collection)
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			try
 			{
 				SetPanelCursor(Cursors.WaitCursor);
@@ -1016,7 +1016,7 @@ namespace Analysis
 		/// </summary>
 		public void AddExcludedRule(IRule rule)
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			try
 			{
 				SetPanelCursor(Cursors.WaitCursor);
@@ -1173,7 +1173,7 @@ namespace Analysis
 		/// </summary>
 		public void UpdateRuleNote(IRule rule, Note note)
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			try
 			{
 				SetPanelCursor(Cursors.WaitCursor);
@@ -1211,7 +1211,7 @@ namespace Analysis
 		/// </summary>
 		public void ExcludeProjectRule(IRule rule, Note note)
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			try
 			{
 				SetPanelCursor(Cursors.WaitCursor);
@@ -1253,7 +1253,7 @@ namespace Analysis
 		/// </summary>
 		public void RemoveItems(object[] items)
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			try
 			{
 				SetPanelCursor(Cursors.WaitCursor);
@@ -1381,7 +1381,7 @@ namespace Analysis
 		/// </summary>
 		public void SetItemsParse(object[] items, bool parse)
 		{
-			InstanceHolder0753.CheckAbort();
+			Application.DoEvents();
 			try
 			{
 				SetPanelCursor(Cursors.WaitCursor);

@@ -52,7 +52,7 @@ namespace App.Support
             // Position and file context come from the violation's project file, so comments that
             // look the same in different files give different infos.
             Sdk.Core.Reflection.ICommentInfo commentInfo =
-                SingletonHolder104.Convert(ccmComment, Index, ViolationEventArgs.ProjectFile);
+                new CommentInfo(ccmComment, Index, ViolationEventArgs.ProjectFile);
 
             return RuleFactory.CreateRule(ViolationEventArgs, commentInfo,
                 IsXml ? Sdk.Core.Rules.RuleTargets.XmlComment : Sdk.Core.Rules.RuleTargets.Comment);
@@ -294,7 +294,7 @@ namespace App.Support
             TalreLio.CodeObjectModel.Reflection.IStatement ccmStatement)
         {
             Sdk.Core.Reflection.IStatementInfo statementInfo =
-                SingletonHolder038.Convert(ccmStatement);
+                new StatementInfo(ccmStatement);
 
             return RuleFactory.CreateRule(ViolationEventArgs, statementInfo, Sdk.Core.Rules.RuleTargets.Statement);
         }

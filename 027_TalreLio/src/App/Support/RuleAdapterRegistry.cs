@@ -51,11 +51,11 @@ namespace App.Support
             // can still pick the matching factory; the name must be built the same way as here or
             // the lookup misses.
             this.namedAdapters = new Dictionary<TypePairNameKey<Type, Type, string>, Func<object, object>> {
-                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), SingletonHolder057.GetTypeName(typeof(IConstant))), CreateMemberConstantRule },
-                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), SingletonHolder057.GetTypeName(typeof(IEvent))), CreateMemberEventRule },
-                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), SingletonHolder057.GetTypeName(typeof(IField))), CreateMemberFieldRule },
-                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), SingletonHolder057.GetTypeName(typeof(IMethod))), CreateMemberMethodRule },
-                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), SingletonHolder057.GetTypeName(typeof(IPropertyBase))), CreateMemberPropertyRule }
+                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), typeof(IConstant).Name), CreateMemberConstantRule },
+                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), typeof(IEvent).Name), CreateMemberEventRule },
+                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), typeof(IField).Name), CreateMemberFieldRule },
+                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), typeof(IMethod).Name), CreateMemberMethodRule },
+                { new TypePairNameKey<Type, Type, string>(typeof(IMember), typeof(IRule), typeof(IPropertyBase).Name), CreateMemberPropertyRule }
             };
         }
 

@@ -51,14 +51,14 @@ namespace TalreLio.CodeItRight
 			InitializeComponent();
 
 			if (userName != null &&
-				SingletonHolder0913.Invoke(userName) > 0) {
+				userName.Length > 0) {
 				txtMail.TextBox.Text = userName;
 			} else {
 				// User-level setting first. The global setting is read only when the user value is
 				// null or its trimmed form gives zero. Whitespace alone therefore counts as empty
 				// here, though the caller's e-mail above is checked untrimmed.
 				var regValue = RegistryAccess.GetStringRegistryValue(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.UserMail), string.Empty);
-				if (regValue == null || SingletonHolder0913.Invoke(StringTrimmer.Invoke(regValue)) == 0) {
+				if (regValue == null || StringTrimmer.Invoke(regValue).Length == 0) {
 					txtMail.TextBox.Text = RegistryAccess.GetGlobalStringRegistryValue(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.UserMail), string.Empty);
 				} else {
 					txtMail.TextBox.Text = regValue;
@@ -67,9 +67,9 @@ namespace TalreLio.CodeItRight
 
 			// A serial from the caller wins over stored settings. Lookup order is user setting,
 			// then global setting, with the same empty and null test as the e-mail.
-			if (serial == null || SingletonHolder0913.Invoke(serial) == 0) {
+			if (serial == null || serial.Length == 0) {
 				serial = RegistryAccess.GetStringRegistryValue(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.UniqueSerial), string.Empty);
-				if (serial == null || SingletonHolder0913.Invoke(StringTrimmer.Invoke(serial)) == 0) {
+				if (serial == null || StringTrimmer.Invoke(serial).Length == 0) {
 					// The global value is used as-is, even if it is also empty.
 					serial = RegistryAccess.GetGlobalStringRegistryValue(VersionInfo.HashWithMachineKey(VersionInfo.DataBlobs.UniqueSerial), string.Empty);
 				}

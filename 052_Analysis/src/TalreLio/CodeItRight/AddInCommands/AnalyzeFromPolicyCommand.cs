@@ -76,7 +76,7 @@ namespace TalreLio.CodeItRight.AddInCommands
                 service.Activate();
                 // Runs after the output view is cleared and activated, so whatever it does happens
                 // with an empty, visible output pane.
-                InstanceHolder0753.CheckAbort();
+                Application.DoEvents();
                 // A missing solution is only logged here; the analysis window is still shown
                 // below, and the analysis step is skipped.
                 if (projectService.CurrentOpenSolution == null)
