@@ -319,8 +319,8 @@ namespace DocumentationMaintenance {
                         // Hierarchies whose automation object is not an EnvDTE.Project contribute
                         // no name.
                         if (project != null) {
-                            // Names that pass SingletonHolder24.Evaluate are stored in the form
-                            // SingletonHolder0963.Convert returns; all others are stored as is.
+                            // Names that pass File.Exists are stored in the form
+                            // Path.GetFileName returns; all others are stored as is.
                             if (File.Exists(project.Name)) {
                                 names.Add(Path.GetFileName(project.Name));
                             }

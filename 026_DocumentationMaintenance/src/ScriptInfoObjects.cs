@@ -77,7 +77,7 @@ namespace DocumentationMaintenance
             }
             else if (IsExcluded() && !rule.Enabled)
             {
-                // An item marked as excluded is still documented when InstanceHolder0284 returns
+                // An item marked as excluded is still documented when rule.Enabled returns
                 // true for its rule.
                 return null;
             }
