@@ -63,7 +63,7 @@ namespace DocumentationMaintenance
                     // the name becomes a hash of the normalized id instead. For example, a
                     // 200-character root plus a 70-character tail gives 270, so the hashed name is
                     // used.
-                    if (Path.Combine(Path.GetDirectoryName(typeof(SingletonHolder0483).Assembly.Location), SingletonHolder0343.Format
+                    if (Path.Combine(Path.GetDirectoryName(typeof(SingletonHolder0483).Assembly.Location), string.Format
                                     ("TalreLio.GhostDoc`XX\\html\\{0}.htm", ReflectionUtility.GetReflectionFileName(namespaceName))).Length
                                 >= MaxPathLength)
                     {
@@ -759,7 +759,7 @@ namespace DocumentationMaintenance
                             // name, and a generic arity suffix is trimmed.
                             if ((int)ReflectionUtility.GetProperty("Length", (object)sameNamedMembers) > 1)
                             {
-                                writer.WriteAttributeString("overload", Marker053.Concat("Overload:", BuildFullName(containingType), ".",
+                                writer.WriteAttributeString("overload", string.Concat("Overload:", BuildFullName(containingType), ".",
                                                                                    methodKind != 1
                                                                                    ? (methodName.IndexOf('`') <= 0
                                                                                           ? methodName

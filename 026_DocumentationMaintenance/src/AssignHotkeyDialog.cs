@@ -210,7 +210,7 @@ namespace DocumentationMaintenance
         }
         private void ShowMissingKeyboardScheme()
         {
-            MessageBox.Show(this, Marker053.Concat("The key binding could not be created automatically.", Environment.NewLine, Environment.NewLine, "The following page will guide you on how to continue."), captionText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show(this, string.Concat("The key binding could not be created automatically.", Environment.NewLine, Environment.NewLine, "The following page will guide you on how to continue."), captionText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             // Disabling the list and Assign leaves only Skip or Cancel once the guidance page is
             // shown.
             base.RtfResourceName = UiResources.MissingCustomKeyboardScheme;
@@ -219,7 +219,7 @@ namespace DocumentationMaintenance
         }
         private void ShowUnexpectedError(Exception error)
         {
-            MessageBox.Show(this, SelfHolder002.Concat("Unexpected error while creating the key binding:", Environment.NewLine, error.Message), captionText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show(this, string.Concat("Unexpected error while creating the key binding:", Environment.NewLine, error.Message), captionText, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             base.RtfResourceName = UiResources.UnexpectedError;
             lstHotkeys.Enabled = false;
             btnAssign.Enabled = false;
@@ -245,7 +245,7 @@ namespace DocumentationMaintenance
                             object[] bindings = (object[])candidate.Bindings;
                             if (bindings.Length == 0)
                             {
-                                throw new ApplicationException(SelfHolder002.Concat("Couldn't determine the localized name for the \"Text Editor\" keyboard scope.", Environment.NewLine, "Please report this message by sending an email to support@docs-vendor.example"));
+                                throw new ApplicationException(string.Concat("Couldn't determine the localized name for the \"Text Editor\" keyboard scope.", Environment.NewLine, "Please report this message by sending an email to support@docs-vendor.example"));
                             }
                             string binding = (string)bindings[0];
                             scope = binding.Substring(0, binding.IndexOf("::"));
@@ -268,7 +268,7 @@ namespace DocumentationMaintenance
                 {
                     if (!string.IsNullOrEmpty(scope))
                     {
-                        command.Bindings = SelfHolder002.Concat(scope, "::", lstHotkeys.SelectedItem.ToString());
+                        command.Bindings = string.Concat(scope, "::", lstHotkeys.SelectedItem.ToString());
                     }
                 }
             }

@@ -441,7 +441,7 @@ namespace DocumentationMaintenance
                 {
                     // A missing file is logged rather than thrown, so callers get null back and
                     // must handle it.
-                    UnhandledExceptionManager.LogHandler(SelfHolder002.Concat("Loading VisualBasicAssembly. The \"", assemblyPath, "\" does not exist."));
+                    UnhandledExceptionManager.LogHandler(string.Concat("Loading VisualBasicAssembly. The \"", assemblyPath, "\" does not exist."));
                 }
             }
             return VisualBasicAssemblyLoader.visualBasicAssembly;

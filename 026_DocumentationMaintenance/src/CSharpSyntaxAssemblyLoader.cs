@@ -25,7 +25,7 @@ namespace DocumentationMaintenance
                 {
                     // The field stays null here, so each later call checks the file again, logs
                     // again and returns null.
-                    TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(SelfHolder002.Concat("Loading CSharpAssembly. The \"", assemblyPath, "\" does not exist."));
+                    TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(string.Concat("Loading CSharpAssembly. The \"", assemblyPath, "\" does not exist."));
                 }
             }
             return cSharpAssembly;

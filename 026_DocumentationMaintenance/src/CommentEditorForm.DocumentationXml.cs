@@ -44,7 +44,7 @@ namespace DocumentationMaintenance
                 sb.Append(Environment.NewLine);
                 text.Clear();
                 List<System.Tuple<string, string>> typeParams = GetNamedDivPairs(htmlDocument, "div", "div_typeparam", "typeparamname");
-                if (typeParams != null && GlyphMarker30.GetCount(typeParams) > 0)
+                if (typeParams != null && typeParams.Count > 0)
                 {
 
                     foreach (System.Tuple<string, string> typeParam in typeParams)
@@ -56,14 +56,14 @@ namespace DocumentationMaintenance
                             text.Append(ApplyRegexRules(TupleFirst.Get(typeParam)));
                         }
 
-                        AppendWrappedText(SelfHolder002.Concat("<typeparam name=\"", StaticHolder17.Get(typeParam), "\">"),"</typeparam>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                        AppendWrappedText(string.Concat("<typeparam name=\"", typeParam.Item2, "\">"),"</typeparam>", sb, text.ToString(), keepSingleLine, singleLineChars);
                         sb.Append(Environment.NewLine);
                         text.Clear();
                     }
                 }
 
                 List<System.Tuple<string, string>> parameters = GetNamedDivPairs(htmlDocument, "div", "div_param", "paramname");
-                if (parameters != null && GlyphMarker30.GetCount(parameters) > 0)
+                if (parameters != null && parameters.Count > 0)
                 {
                     foreach (System.Tuple<string, string> parameter in parameters)
                     {
@@ -72,7 +72,7 @@ namespace DocumentationMaintenance
                             text.Append(ApplyRegexRules(TupleFirst.Get(parameter)));
                         }
 
-                        AppendWrappedText(SelfHolder002.Concat("<param name=\"", StaticHolder17.Get(parameter), "\">"),"</param>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                        AppendWrappedText(string.Concat("<param name=\"", parameter.Item2, "\">"),"</param>", sb, text.ToString(), keepSingleLine, singleLineChars);
                         text.Clear();
                         sb.Append(Environment.NewLine);
                     }
@@ -103,16 +103,16 @@ namespace DocumentationMaintenance
                 List<string> permissions = GetNamedDivValues(htmlDocument, "div", "div_permission");
                 // Descriptions and cref names are paired by index. If the two lists differ in
                 // count, every permission is dropped, not just the unmatched ones.
-                if (permissions != null && InstanceHolder86.GetCount(permissions) > 0 && permissionRefs != null && InstanceHolder86.GetCount(permissions) == InstanceHolder86.GetCount(permissionRefs))
+                if (permissions != null && permissions.Count > 0 && permissionRefs != null && permissions.Count == permissionRefs.Count)
                 {
-                    for (int index = 0; index < InstanceHolder86.GetCount(permissions); index++)
+                    for (int index = 0; index < permissions.Count; index++)
                     {
-                        string description = InstanceHolder1303.GetAt(permissions, index);
-                        string referenceName = InstanceHolder1303.GetAt(permissionRefs, index);
+                        string description = permissions[index];
+                        string referenceName = permissionRefs[index];
                         text.Append(ApplyRegexRules(description) ?? string.Empty);
                         // A missing cref name gives an empty cref attribute rather than skipping
                         // the element.
-                        AppendWrappedText(SelfHolder002.Concat("<permission cref=\"", referenceName ?? string.Empty, "\">"),"</permission>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                        AppendWrappedText(string.Concat("<permission cref=\"", referenceName ?? string.Empty, "\">"),"</permission>", sb, text.ToString(), keepSingleLine, singleLineChars);
                         text.Clear();
                         sb.Append(Environment.NewLine);
                     }
@@ -122,14 +122,14 @@ namespace DocumentationMaintenance
                 List<string> exceptions = GetNamedDivValues(htmlDocument, "div", "div_exception");
                 // As with permissions, a count mismatch between descriptions and cref names drops
                 // every exception.
-                if (exceptions != null && InstanceHolder86.GetCount(exceptions) > 0 && exceptionRefs != null && InstanceHolder86.GetCount(exceptions) == InstanceHolder86.GetCount(exceptionRefs))
+                if (exceptions != null && exceptions.Count > 0 && exceptionRefs != null && exceptions.Count == exceptionRefs.Count)
                 {
-                    for (int index = 0; index < InstanceHolder86.GetCount(exceptions); index++)
+                    for (int index = 0; index < exceptions.Count; index++)
                     {
-                        string description = InstanceHolder1303.GetAt(exceptions, index);
-                        string referenceName = InstanceHolder1303.GetAt(exceptionRefs, index);
+                        string description = exceptions[index];
+                        string referenceName = exceptionRefs[index];
                         text.Append(ApplyRegexRules(description) ?? string.Empty);
-                        AppendWrappedText(SelfHolder002.Concat("<exception cref=\"", referenceName ?? string.Empty, "\">"),"</exception>", sb, text.ToString(), keepSingleLine, singleLineChars);
+                        AppendWrappedText(string.Concat("<exception cref=\"", referenceName ?? string.Empty, "\">"),"</exception>", sb, text.ToString(), keepSingleLine, singleLineChars);
                         text.Clear();
                         sb.Append(Environment.NewLine);
                     }

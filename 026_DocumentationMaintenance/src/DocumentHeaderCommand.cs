@@ -293,7 +293,7 @@ namespace DocumentationMaintenance
 					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
 					.ShowErrorMessage(StringConcatenator.Concat(
 					ex.Message,
-					SingletonHolder0343.Format(@"
+					string.Format(@"
 
 Please exit all instances of Visual Studio and create a backup
 copy of the file ""Configuration.gdc"" in the directory

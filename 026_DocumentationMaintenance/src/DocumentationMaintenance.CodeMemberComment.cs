@@ -321,7 +321,7 @@ namespace DocumentationMaintenance
                 object obj3 = SymbolReflection.ContainingTypeProperty().GetValue(this.SourceSymbol, null);
                 this.identifier = (string) SymbolReflection.NameProperty().GetValue(this.SourceSymbol, null);
                 // Example: a containing type shown as "N.C" and a member "Run" give "N.C.Run".
-                this.sourceText = SelfHolder002.Concat(obj3.ToString(), ".", this.identifier);
+                this.sourceText = string.Concat(obj3.ToString(), ".", this.identifier);
                 MemberModifiers modifiers = service.GetMemberModifiers(this.SourceSymbol, (int) SymbolReflection.DeclaredAccessibilityProperty().GetValue(this.SourceSymbol, null));
                 // Shadowing modifiers are added on top of the accessibility flags before they are
                 // stored.

@@ -222,7 +222,7 @@ namespace DocumentationMaintenance
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.FileName = "explorer";
-                startInfo.Arguments = SingletonHolder0343.Format("/root,\"{0}\"", afile);
+                startInfo.Arguments = string.Format("/root,\"{0}\"", afile);
                 startInfo.UseShellExecute = true;
                 Process process = new Process();
                 process.StartInfo = startInfo;

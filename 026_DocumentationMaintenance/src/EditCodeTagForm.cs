@@ -84,7 +84,7 @@ namespace DocumentationMaintenance
             }
             // The content is stored escaped, so it is unescaped for editing here and escaped again
             // in GetEditorText.
-            exampleSyntaxEditor.Text = Holder0882.Unescape(d);
+            exampleSyntaxEditor.Text = System.Net.WebUtility.HtmlDecode(d);
             titleTextBox.Text = a.Title;
             // The handler is attached only after the initial text is set, and the flag is reset
             // afterwards, so loading the example does not count as an edit.
@@ -168,7 +168,7 @@ namespace DocumentationMaintenance
         {
             // Tabs become four spaces before escaping, so a line starting with one tab is saved
             // with four leading spaces.
-            return DefaultHolder18.Escape(exampleSyntaxEditor.Text.Replace("\t", "    "));
+            return System.Net.WebUtility.HtmlEncode(exampleSyntaxEditor.Text.Replace("\t", "    "));
         }
         
         public string GetLanguageId()
@@ -186,7 +186,7 @@ namespace DocumentationMaintenance
         
         public string GetTitle()
         {
-            return DefaultHolder18.Escape(titleTextBox.Text);
+            return System.Net.WebUtility.HtmlEncode(titleTextBox.Text);
         }
         
         internal static bool IsSupportedLanguage(string a)
@@ -264,7 +264,7 @@ namespace DocumentationMaintenance
         {
             // This unescapes whatever the editor holds, whatever the checkbox state, and leaves
             // the checkbox unchanged.
-            exampleSyntaxEditor.Text = Holder0882.Unescape(exampleSyntaxEditor.Text);
+            exampleSyntaxEditor.Text = System.Net.WebUtility.HtmlDecode(exampleSyntaxEditor.Text);
         }
         
         private void OnLanguageComboBoxSelectedIndexChanged(object a, System.EventArgs d)
@@ -282,11 +282,11 @@ namespace DocumentationMaintenance
             string r;
             if (!exampleEscapedCheckBox.Checked)
             {
-                r = Holder0882.Unescape(exampleSyntaxEditor.Text);
+                r = System.Net.WebUtility.HtmlDecode(exampleSyntaxEditor.Text);
             }
             else
             {
-                r = DefaultHolder18.Escape(exampleSyntaxEditor.Text);
+                r = System.Net.WebUtility.HtmlEncode(exampleSyntaxEditor.Text);
             }
             e.Text = r;
         }

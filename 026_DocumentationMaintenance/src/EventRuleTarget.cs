@@ -106,7 +106,7 @@ namespace DocumentationMaintenance {
             if ((this.owner2 is TalreLio.CodeObjectModel.Reflection.IEvent)) {
                 this.ExtraTags = TypeReferenceCollector.CollectReferences(((TalreLio.CodeObjectModel.Reflection.IEvent)(this.owner2)));
             }
-            TalreLio.LorvoLor.EventRuleArgs args = SelfHolder025.Invoke(this.Rules(), this.ParentKind, this.ParentFullName, this.TypeParameters, this.lineIndex, this.ReturnType, this.IsReturnNullable, this.sourceText, this.parameterRuleArgs, this.generatedComment, this.defaultText, this.language2, this.ExtraTags);
+            TalreLio.LorvoLor.EventRuleArgs args = new TalreLio.LorvoLor.EventRuleArgs(this.Rules(), this.ParentKind, this.ParentFullName, this.TypeParameters, this.lineIndex, this.ReturnType, this.IsReturnNullable, this.sourceText, this.parameterRuleArgs, this.generatedComment, this.defaultText, this.language2, this.ExtraTags);
             TalreLio.GhostDoc.EventRule rule = this.Rules().EventRules.FindMatchingRule(args);
             // A missing rule throws instead of returning null, because callers read null as
             // "nothing to insert".

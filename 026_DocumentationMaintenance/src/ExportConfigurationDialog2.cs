@@ -118,7 +118,7 @@ namespace DocumentationMaintenance
             ButtonPanel.Location = new Point(0, 433);
             ButtonPanel.Name = "ButtonPanel";
             ButtonPanel.Size = new Size(792, 35);
-            WorkspacePanel.BackColor = ValueHolder17.c9495450a44f85fef6ae7cb241984a67a();
+            WorkspacePanel.BackColor = SystemColors.Window;
             WorkspacePanel.Controls.Add(this.c_pnlTreeBorder);
             WorkspacePanel.Controls.Add(this.c_ctlTreeHelper);
             WorkspacePanel.Controls.Add(this.c_lblHorzDivider);
@@ -157,7 +157,7 @@ namespace DocumentationMaintenance
             this.c_rtfHelp.Size = new Size(0xee, 370);
             this.c_rtfHelp.TabIndex = 0;
             this.c_rtfHelp.Text = "";
-            this.c_tvwConfigurationItems.BackColor = ValueHolder17.c9495450a44f85fef6ae7cb241984a67a();
+            this.c_tvwConfigurationItems.BackColor = SystemColors.Window;
             this.c_tvwConfigurationItems.BorderStyle = BorderStyle.None;
             this.c_tvwConfigurationItems.CheckBoxes = true;
             this.c_tvwConfigurationItems.Dock = DockStyle.Fill;
@@ -185,7 +185,7 @@ namespace DocumentationMaintenance
             this.c_pnlTreeBorder.Name = "c_pnlTreeBorder";
             this.c_pnlTreeBorder.Size = new Size(0x206, 0x162);
             this.c_pnlTreeBorder.TabIndex = 2;
-            this.c_pnlTreePadding.BackColor = ValueHolder17.c9495450a44f85fef6ae7cb241984a67a();
+            this.c_pnlTreePadding.BackColor = SystemColors.Window;
             this.c_pnlTreePadding.Controls.Add(this.c_tvwConfigurationItems);
             this.c_pnlTreePadding.Dock = DockStyle.Fill;
             this.c_pnlTreePadding.DockPadding.All = 4;
@@ -199,7 +199,7 @@ namespace DocumentationMaintenance
             this.c_lblHorzDivider.Name = "c_lblHorzDivider";
             this.c_lblHorzDivider.Size = new Size(12, 370);
             this.c_lblHorzDivider.TabIndex = 3;
-            this.c_ctlTreeHelper.BackColor = ValueHolder17.c9495450a44f85fef6ae7cb241984a67a();
+            this.c_ctlTreeHelper.BackColor = SystemColors.Window;
             this.c_ctlTreeHelper.Dock = DockStyle.Bottom;
             this.c_ctlTreeHelper.Location = new Point(0x106, 0x16e);
             this.c_ctlTreeHelper.Name = "c_ctlTreeHelper";

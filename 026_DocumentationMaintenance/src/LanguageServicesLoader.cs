@@ -21,7 +21,7 @@ namespace DocumentationMaintenance {
                         Assembly.Load(AssemblyName.GetAssemblyName(a));
                 }
                 else {
-                    UnhandledExceptionManager.LogHandler(SelfHolder002.Concat("Loading LanguageServicesAssembly. The \"", a, "\" does not exist."));    
+                    UnhandledExceptionManager.LogHandler(string.Concat("Loading LanguageServicesAssembly. The \"", a, "\" does not exist."));    
                 }
             }
             

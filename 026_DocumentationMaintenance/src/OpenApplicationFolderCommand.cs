@@ -58,7 +58,7 @@ namespace DocumentationMaintenance
 				ProcessStartInfo processStartInfo =
 					new ProcessStartInfo();
 				processStartInfo.FileName = "explorer";
-				processStartInfo.Arguments = SingletonHolder0343.Format("/root,\"{0}\"", folder);
+				processStartInfo.Arguments = string.Format("/root,\"{0}\"", folder);
 				processStartInfo.UseShellExecute = true;
 
 				Process process = new Process();

@@ -152,7 +152,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                 // Fallback document: an XML declaration plus an empty root named RootElementName.
                 // XPath lookups use the prefix "GhostDocProSettings/", so the root name must stay
                 // equal to that constant.
-                System.Xml.XmlDeclaration declaration = Holder027.CreateDeclaration(document, "1.0", "utf-8", string.Empty);
+                System.Xml.XmlDeclaration declaration = document.CreateXmlDeclaration("1.0", "utf-8", string.Empty);
                 document.AppendChild(declaration);
                 System.Xml.XmlNode root = document.CreateNode(System.Xml.XmlNodeType.Element, RootElementName, "");
                 document.AppendChild(root);
@@ -802,11 +802,11 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             {
                 if ((this.GetSettingsDocument() != null))
                 {
-                    TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(SelfHolder002.Concat("GetPropertyFromUserSettings: node == null, key: \"GhostDocProSettings/", key, "\" xml: loaded"));
+                    TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(string.Concat("GetPropertyFromUserSettings: node == null, key: \"GhostDocProSettings/", key, "\" xml: loaded"));
                 }
                 else
                 {
-                    TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(SelfHolder002.Concat("GetPropertyFromUserSettings: node == null, key: \"GhostDocProSettings/", key, "\" xml: NULL/exception"));
+                    TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(string.Concat("GetPropertyFromUserSettings: node == null, key: \"GhostDocProSettings/", key, "\" xml: NULL/exception"));
                 }
             }
         }
@@ -895,7 +895,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
                 {
                     if ((fullName.IndexOf('\\') > 0))
                     {
-                        string name = SelfHolder002.Concat(fullName.Substring((fullName.IndexOf('\\') + 1)), "_", key);
+                        string name = string.Concat(fullName.Substring((fullName.IndexOf('\\') + 1)), "_", key);
                         if ((string.IsNullOrEmpty(name) == false))
                         {
                             if ((char.IsDigit(name[0]) == true))

@@ -240,15 +240,15 @@ namespace DocumentationMaintenance {
                             break;
                     }
                     System.ComponentModel.BindingList<TalreLio.GhostDoc.DocumentationMaintenance.DocumentationMaintenanceItem> bindingList =
-                        SingletonHolder1152.CreateList(sortedItems);
-                    Singleton038.Apply(bindingList, true);
+                        new System.ComponentModel.BindingList<TalreLio.GhostDoc.DocumentationMaintenance.DocumentationMaintenanceItem>(sortedItems);
+                    bindingList.RaiseListChangedEvents = true;
                     ShowMaintenanceItems(bindingList);
                 }
             }
             catch (TalreLio.GhostDoc.CorruptedConfigurationException configurationException) {
                 ((GrowlMessageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(GrowlMessageService)))
                     .ShowErrorMessage(StringConcatenator.Concat(
-                        configurationException.Message, SingletonHolder0343.Format(
+                        configurationException.Message, string.Format(
                             "\r\n\r\n\t\t\t//Please exit all instances of Visual Studio and create a backup\r\n\t\t\t//copy of the file \"Configuration.gdc\" in the directory\r\n\t\t\t//\"{0}\".\r\n\r\n\t\t\t//Then delete the \".gdc\" file and start Visual Studio again\r\n\t\t\t//(a new \".gdc\" file will now be created automatically).\r\n\r\n\t\t\t//After that, you can compare the new file and your backup,\r\n\t\t\t//copy changes over the new file by importing the backup, etc.",
                             TalreLio.Core.Constants.ApplicationDirectory)));
             }

@@ -160,7 +160,7 @@ namespace DocumentationMaintenance {
             // order or a part changes every fingerprint and breaks matches against licenses
             // already issued. An empty part is still joined, so the remaining parts then carry the
             // whole fingerprint.
-            return WindowHelper2.Encode(SelfHolder002.Concat(getCpuId(), getMachineIdClr4(), TalreLio.Core.Utils.RegistryAccess.GetCID()));
+            return WindowHelper2.Encode(string.Concat(getCpuId(), getMachineIdClr4(), TalreLio.Core.Utils.RegistryAccess.GetCID()));
         }
         
         /// <summary>
