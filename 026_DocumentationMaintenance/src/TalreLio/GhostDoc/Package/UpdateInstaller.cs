@@ -27,59 +27,59 @@ namespace TalreLio.GhostDoc.Package
         {
             // The parameters dictionary is the installer's saved state; values stored in it here
             // are persisted and handed back to Uninstall.
-            global::DocumentationMaintenance.SingletonHolder182.Default.Invoke(this, parameters);
+            global::DocumentationMaintenance.InstallStep.Run.Invoke(this, parameters);
         }
 
         public override void Uninstall(IDictionary parameters)
         {
             // Uninstall receives the state saved during Install, so any keys it reads must match
             // those written there.
-            global::DocumentationMaintenance.RoleMatrix.Default.Invoke(this, parameters);
+            global::DocumentationMaintenance.UninstallStep.Run.Invoke(this, parameters);
         }
 
         private void ReconfigureConfigurationDirectory(IDictionary savedState, string targetDir, bool needPrompt)
         {
-            global::DocumentationMaintenance.OptionGroup135.Empty.Invoke(this, savedState, targetDir, needPrompt);
+            global::DocumentationMaintenance.ConfigurationDirectoryReconfigurer.Run.Invoke(this, savedState, targetDir, needPrompt);
         }
 
         private void InitializeConfiguration(IDictionary savedState, string targetDir)
         {
-            global::DocumentationMaintenance.SingletonHolder1235.SharedInstance.Invoke(this, savedState, targetDir);
+            global::DocumentationMaintenance.InstallerConfigurationWriter.Run.Invoke(this, savedState, targetDir);
         }
 
         private static void MoveCustomConfigurations(string customConfigDir, string backupDir)
         {
-            global::DocumentationMaintenance.SingletonHolder465.Default.Invoke(customConfigDir, backupDir);
+            global::DocumentationMaintenance.CustomConfigurationsMover.Run.Invoke(customConfigDir, backupDir);
         }
 
         private void UpdateCustomConfigurations(IDictionary savedState, string targetDir, string backupDirBase, string configurationDir)
         {
-            global::DocumentationMaintenance.GlyphMarker67.Primary.Invoke(this, savedState, targetDir, backupDirBase, configurationDir);
+            global::DocumentationMaintenance.CustomConfigurationsBackup.Run.Invoke(this, savedState, targetDir, backupDirBase, configurationDir);
         }
 
         private void DisableRemovedPlugins(IDictionary parameters)
         {
-            global::DocumentationMaintenance.InstanceHolder0812.Shared.Invoke(this, parameters);
+            global::DocumentationMaintenance.RemovedPluginsDisabler.Run.Invoke(this, parameters);
         }
 
         private bool CheckSavedState(IDictionary savedState, string name)
         {
-            return global::DocumentationMaintenance.SingletonHolder0872.DefaultInstance.Invoke(this, savedState, name);
+            return global::DocumentationMaintenance.SavedStateCheck.HasValue.Invoke(this, savedState, name);
         }
 
         internal static void InitializeStatics()
         {
-            global::DocumentationMaintenance.SingletonHolder15.Default.Invoke();
+            global::DocumentationMaintenance.InstallerStatics.Run.Invoke();
         }
 
         protected override void Dispose(bool disposing)
         {
-            global::DocumentationMaintenance.SingletonHolder41.DefaultValue41.Invoke(this, disposing);
+            global::DocumentationMaintenance.InstallerDisposal.Run.Invoke(this, disposing);
         }
 
         private void InitializeComponent()
         {
-            global::DocumentationMaintenance.Marker127.Fallback.Invoke(this);
+            global::DocumentationMaintenance.InstallerComponentsInitializer.Run.Invoke(this);
         }
     }
 }

@@ -9,12 +9,12 @@ namespace DocumentationMaintenance
     /// UpdateInstaller.Install: the package's folder is the one of the assembly named by path=;
     /// the setup file and the settings are written for it.
     /// </summary>
-    internal static class SingletonHolder182
+    internal static class InstallStep
     {
-        public static readonly Action<UpdateInstaller, IDictionary> Default = (installer, parameters) =>
+        public static readonly Action<UpdateInstaller, IDictionary> Run = (installer, parameters) =>
         {
             string targetDir = Path.GetDirectoryName(Path.GetFullPath((string)parameters["path"]));
-            SingletonHolder1235.SharedInstance(installer, parameters, targetDir);
+            InstallerConfigurationWriter.Run(installer, parameters, targetDir);
         };
     }
 }

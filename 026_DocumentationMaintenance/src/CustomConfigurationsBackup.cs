@@ -9,13 +9,13 @@ namespace DocumentationMaintenance
     /// UpdateInstaller.UpdateCustomConfigurations: the configurations of the configuration folder
     /// go into a backup folder of their own (named by the time) under the backup base.
     /// </summary>
-    internal static class GlyphMarker67
+    internal static class CustomConfigurationsBackup
     {
-        public static readonly Action<UpdateInstaller, IDictionary, string, string, string> Primary = (installer, savedState, targetDir, backupDirBase, configurationDir) =>
+        public static readonly Action<UpdateInstaller, IDictionary, string, string, string> Run = (installer, savedState, targetDir, backupDirBase, configurationDir) =>
         {
             if (Directory.Exists(configurationDir))
             {
-                SingletonHolder465.Default(configurationDir, Path.Combine(backupDirBase, DateTime.Now.ToString("yyyyMMddHHmmss")));
+                CustomConfigurationsMover.Run(configurationDir, Path.Combine(backupDirBase, DateTime.Now.ToString("yyyyMMddHHmmss")));
             }
         };
     }

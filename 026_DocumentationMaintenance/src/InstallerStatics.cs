@@ -5,8 +5,8 @@ namespace DocumentationMaintenance
     /// <summary>
     /// UpdateInstaller.InitializeStatics: the installer keeps no static state, so there is nothing to set up.
     /// </summary>
-    internal static class SingletonHolder15
+    internal static class InstallerStatics
     {
-        public static readonly Action Default = () => { };
+        public static readonly Action Run = () => { };
     }
 }

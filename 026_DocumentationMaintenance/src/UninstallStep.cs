@@ -10,9 +10,9 @@ namespace DocumentationMaintenance
     /// UpdateInstaller.Uninstall: removes what Install wrote (the setup file beside the package,
     /// the product's settings).
     /// </summary>
-    internal static class RoleMatrix
+    internal static class UninstallStep
     {
-        public static readonly Action<UpdateInstaller, IDictionary> Default = (installer, parameters) =>
+        public static readonly Action<UpdateInstaller, IDictionary> Run = (installer, parameters) =>
         {
             string targetDir = Path.GetDirectoryName(Path.GetFullPath((string)parameters["path"]));
             File.Delete(Path.Combine(targetDir, SetupConfigFile.SetupFileName));

@@ -7,9 +7,9 @@ namespace DocumentationMaintenance
     /// UpdateInstaller.MoveCustomConfigurations: moves the files of the custom configuration folder
     /// into the backup folder (created when missing); a file of the same name there is replaced.
     /// </summary>
-    internal static class SingletonHolder465
+    internal static class CustomConfigurationsMover
     {
-        public static readonly Action<string, string> Default = (customConfigDir, backupDir) =>
+        public static readonly Action<string, string> Run = (customConfigDir, backupDir) =>
         {
             Directory.CreateDirectory(backupDir);
             foreach (string file in Directory.GetFiles(customConfigDir))

@@ -12,18 +12,18 @@ namespace DocumentationMaintenance
     /// package reads it on its first start) and the product key with the settings the package
     /// takes over then (EnableSpellChecking, EnableDocumentationHints).
     /// </summary>
-    internal static class SingletonHolder1235
+    internal static class InstallerConfigurationWriter
     {
         private static readonly string[] Settings = { "EnableSpellChecking", "EnableDocumentationHints" };
 
-        public static readonly Action<UpdateInstaller, IDictionary, string> SharedInstance = (installer, savedState, targetDir) =>
+        public static readonly Action<UpdateInstaller, IDictionary, string> Run = (installer, savedState, targetDir) =>
         {
             SetupConfigFile.CreateSetupConfigFile(targetDir, null, null, null, null,
                 (string)savedState["VS2013"], (string)savedState["VS2014"], (string)savedState["VS2015"], (string)savedState["VS2019"]);
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\" + Constants.CompanyShortName + @"\" + Constants.ApplicationRegistryKey).Close();
             foreach (string name in Settings)
             {
-                if (SingletonHolder0872.DefaultInstance(installer, savedState, name))
+                if (SavedStateCheck.HasValue(installer, savedState, name))
                 {
                     RegistryAccess.SetGlobalStringRegistryValue(name, (string)savedState[name]);
                 }

@@ -9,11 +9,11 @@ namespace DocumentationMaintenance
     /// UpdateInstaller.DisableRemovedPlugins: each plug-in named in the parameters
     /// ("RemovedPlugins", separated by ';') is switched off in the product's settings.
     /// </summary>
-    internal static class InstanceHolder0812
+    internal static class RemovedPluginsDisabler
     {
-        public static readonly Action<UpdateInstaller, IDictionary> Shared = (installer, parameters) =>
+        public static readonly Action<UpdateInstaller, IDictionary> Run = (installer, parameters) =>
         {
-            if (!SingletonHolder0872.DefaultInstance(installer, parameters, "RemovedPlugins"))
+            if (!SavedStateCheck.HasValue(installer, parameters, "RemovedPlugins"))
             {
                 return;
             }

@@ -6,8 +6,8 @@ namespace DocumentationMaintenance
     /// <summary>
     /// UpdateInstaller.InitializeComponent: the designer adds no components, so none is created.
     /// </summary>
-    internal static class Marker127
+    internal static class InstallerComponentsInitializer
     {
-        public static readonly Action<UpdateInstaller> Fallback = installer => { };
+        public static readonly Action<UpdateInstaller> Run = installer => { };
     }
 }

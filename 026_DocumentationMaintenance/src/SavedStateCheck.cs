@@ -7,9 +7,9 @@ namespace DocumentationMaintenance
     /// <summary>
     /// UpdateInstaller.CheckSavedState: whether the state holds a value under the name.
     /// </summary>
-    internal static class SingletonHolder0872
+    internal static class SavedStateCheck
     {
-        public static readonly Func<UpdateInstaller, IDictionary, string, bool> DefaultInstance = (installer, savedState, name) =>
+        public static readonly Func<UpdateInstaller, IDictionary, string, bool> HasValue = (installer, savedState, name) =>
             savedState != null && savedState.Contains(name) && !string.IsNullOrEmpty(savedState[name] as string);
     }
 }

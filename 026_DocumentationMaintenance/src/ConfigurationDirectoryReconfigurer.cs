@@ -11,11 +11,11 @@ namespace DocumentationMaintenance
     /// state ("ConfigurationDirectory") has its old configurations backed up (under its Backup
     /// folder), after asking when needPrompt is set.
     /// </summary>
-    internal static class OptionGroup135
+    internal static class ConfigurationDirectoryReconfigurer
     {
-        public static readonly Action<UpdateInstaller, IDictionary, string, bool> Empty = (installer, savedState, targetDir, needPrompt) =>
+        public static readonly Action<UpdateInstaller, IDictionary, string, bool> Run = (installer, savedState, targetDir, needPrompt) =>
         {
-            if (!SingletonHolder0872.DefaultInstance(installer, savedState, "ConfigurationDirectory"))
+            if (!SavedStateCheck.HasValue(installer, savedState, "ConfigurationDirectory"))
             {
                 return;
             }
@@ -24,7 +24,7 @@ namespace DocumentationMaintenance
             {
                 return;
             }
-            GlyphMarker67.Primary(installer, savedState, targetDir, Path.Combine(configurationDir, "Backup"), configurationDir);
+            CustomConfigurationsBackup.Run(installer, savedState, targetDir, Path.Combine(configurationDir, "Backup"), configurationDir);
         };
     }
 }
