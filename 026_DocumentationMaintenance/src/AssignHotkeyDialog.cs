@@ -145,7 +145,7 @@ namespace DocumentationMaintenance
             lblHotkeyDivider.TabIndex = 9;
             this.AcceptButton = btnAssign;
             this.CancelButton = btnCancel;
-            LockManager.SetAutoScaleBaseSize(this, new System.Drawing.Size(5, 13));
+            AutoScaleBaseSizeSetter.SetAutoScaleBaseSize(this, new System.Drawing.Size(5, 13));
             this.ClientSize = new System.Drawing.Size(524, 372);
             this.StartPosition = FormStartPosition.CenterParent;
             this.AutoScroll = false;
@@ -274,7 +274,7 @@ namespace DocumentationMaintenance
             }
             catch (System.Runtime.InteropServices.COMException ex)
             {
-                ValueHolder07.Write("COM exception thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", new object[]
+                ErrorTracer.Write("COM exception thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", new object[]
                 {
                     ex.Message,
                     Environment.NewLine,
@@ -285,7 +285,7 @@ namespace DocumentationMaintenance
             }
             catch (System.ArgumentException ex)
             {
-                ValueHolder07.Write("ArgumentException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", new object[]
+                ErrorTracer.Write("ArgumentException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", new object[]
                 {
                     ex.Message,
                     Environment.NewLine,
@@ -296,7 +296,7 @@ namespace DocumentationMaintenance
             }
             catch (System.ApplicationException ex)
             {
-                ValueHolder07.Write("ApplicationException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", new object[]
+                ErrorTracer.Write("ApplicationException thrown in AssignHotkeyDialog: {0}{1}Stack trace: {2}", new object[]
                 {
                     ex.Message,
                     Environment.NewLine,
@@ -307,7 +307,7 @@ namespace DocumentationMaintenance
             }
             catch (System.Exception ex)
             {
-                ValueHolder07.Write("\"{0}\" exception thrown in AssignHotkeyDialog: {1}{2}Stack trace: {3}", new object[]
+                ErrorTracer.Write("\"{0}\" exception thrown in AssignHotkeyDialog: {1}{2}Stack trace: {3}", new object[]
                 {
                     ex.GetType().Name,
                     ex.Message,

@@ -327,7 +327,7 @@ copy changes over the new file by importing the backup, etc.",
 			{
 				// Null file names and fusion logs become empty strings so the report always
 				// formats. The document name slot is always empty.
-				ValueHolder07.ReportError(
+				ErrorTracer.ReportError(
 					"Error documenting {0}:\n{1}\n\nStack trace:{2}\n\nFile Name:{3}\n\nFusionLog:{4}\n",
 					new object[]
 					{
@@ -344,7 +344,7 @@ copy changes over the new file by importing the backup, etc.",
 			}
 			catch (Exception ex)
 			{
-				ValueHolder07.ReportError(
+				ErrorTracer.ReportError(
 					"Error documenting {0}:\n{1}\n\nStack trace:{2}",
 					new object[]
 					{
@@ -387,7 +387,7 @@ copy changes over the new file by importing the backup, etc.",
 				return false;
 			}
 
-			Singleton102.GetTopLine(selection);
+			TopLineReader.GetTopLine(selection);
 			try
 			{
 				bool found = GetObjectUnderCursor(false, out message);

@@ -335,7 +335,7 @@ namespace DocumentationMaintenance
 
                 // Traced only, not shown to the user. A null file name or fusion log is passed as
                 // an empty string.
-                ValueHolder07.TraceError(message, new object[] {
+                ErrorTracer.TraceError(message, new object[] {
                     "",
                     fnfex.Message,
                     fnfex.StackTrace,
@@ -347,7 +347,7 @@ namespace DocumentationMaintenance
             catch(Exception ex)
             {
                 // Any other failure is traced only, and the user gets no message.
-                ValueHolder07.TraceError(
+                ErrorTracer.TraceError(
                     "Error documenting {0}:\n{1}\n\nStack trace:{2}",
                     new object[] { "", ex.Message, ex.StackTrace });
             }

@@ -277,10 +277,10 @@ namespace DocumentationMaintenance {
                 arguments[2] = fileNotFoundException.StackTrace;
                 arguments[3] = fileNotFoundException.FileName ?? "";
                 arguments[4] = fileNotFoundException.FusionLog ?? "";
-                ValueHolder07.Report(format, arguments);
+                ErrorTracer.Report(format, arguments);
             }
             catch (System.Exception exception) {
-                ValueHolder07.Report("Error documenting {0}:\n{1}\n\nStack trace:{2}",
+                ErrorTracer.Report("Error documenting {0}:\n{1}\n\nStack trace:{2}",
                     new object[] {
                 "", exception.Message,
                 exception.StackTrace

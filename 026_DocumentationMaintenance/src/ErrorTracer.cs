@@ -5,7 +5,7 @@ namespace DocumentationMaintenance
     /// <summary>
     /// Stands for Trace.TraceError(format, args).
     /// </summary>
-    internal static class ValueHolder07
+    internal static class ErrorTracer
     {
         public static void TraceError(string format, params object[] args)
         {

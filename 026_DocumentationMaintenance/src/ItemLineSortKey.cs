@@ -6,9 +6,9 @@ namespace DocumentationMaintenance
     /// Stands for the lambda item => item.Line, the key the tool window's batch actions sort the
     /// selected items by.
     /// </summary>
-    internal sealed class SortKeyCache
+    internal sealed class ItemLineSortKey
     {
-        public static readonly SortKeyCache Instance = new SortKeyCache();
+        public static readonly ItemLineSortKey Instance = new ItemLineSortKey();
 
         public int SelectLineGroup(DocumentationMaintenanceItem item)
         {

@@ -5,7 +5,7 @@ namespace DocumentationMaintenance
     /// <summary>
     /// Stands for selection.TopLine.
     /// </summary>
-    internal static class Singleton102
+    internal static class TopLineReader
     {
         public static int GetTopLine(TextSelection selection)
         {

@@ -6,7 +6,7 @@ namespace DocumentationMaintenance
     /// <summary>
     /// Stands for form.AutoScaleBaseSize = size.
     /// </summary>
-    internal static class LockManager
+    internal static class AutoScaleBaseSizeSetter
     {
         public static void SetAutoScaleBaseSize(Form form, Size size)
         {
