@@ -314,7 +314,7 @@ GetCompanyKeyPath()
                             else
 
                             {
-                                // This branch skips the formatting through DefaultHolder054 and
+                                // This branch skips the formatting through string.Format and
                                 // passes GetCompanyKeyPath directly.
                                 Microsoft.Win32.RegistryKey productRegistryKeyRoot = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(GetCompanyKeyPath(), true);
 
@@ -491,7 +491,7 @@ GetCompanyKeyPath()
 
                                     int version;
 
-                                    // Only the part cut out by ConfigHolder008 is parsed. If
+                                    // Only the part cut out by Substring is parsed. If
                                     // InstanceHolder065 rejects it, the method falls through to
                                     // -1.
                                     if (InstanceHolder065.Invoke(version_number.Substring(0, version_number.IndexOf('.')), out version))
