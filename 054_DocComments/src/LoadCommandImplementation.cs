@@ -106,7 +106,7 @@ namespace DocComments {
 						object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof (System.Reflection.AssemblyProductAttribute).TypeHandle), false);
 						string name =
 							((System.Reflection.AssemblyProductAttribute)attributes[0]).Product;
-						FjordHolder.Call (string.Concat("LoadCommandImplementation: GhostDoc addIn name: \"", name, "\""),
+						LogEntryWriter.Write (string.Concat("LoadCommandImplementation: GhostDoc addIn name: \"", name, "\""),
 								new object[] {});
 						// Stops after the first add-in that passes the name check and is not yet
 						// connected, so at most one add-in is switched.
@@ -129,14 +129,14 @@ namespace DocComments {
 						}
 						addIns.Update();
 					} else {
-						FjordHolder
-							.Call (
+						LogEntryWriter
+							.Write (
 									"LoadCommandImplementation: application.AddIns is Null",
 									new object[0]);
 					}
 				} else {
-					FjordHolder
-						.Call ("LoadCommandImplementation: application is Null",
+					LogEntryWriter
+						.Write ("LoadCommandImplementation: application is Null",
 								new object[0]);
 				}
 			} catch (System.Exception ex) {

@@ -61,7 +61,7 @@ namespace DocComments
             }
             catch (System.Exception e)
             {
-                DefaultHolder041.Invoke("GetLocalMachineCompanyValue", e);
+                ExceptionLogger.Log("GetLocalMachineCompanyValue", e);
             }
 
             if (localMachineCompanyKey == null)
@@ -72,7 +72,7 @@ namespace DocComments
                 }
                 catch (System.Exception e)
                 {
-                    DefaultHolder041.Invoke("GetLocalMachineCompanyValue", e);
+                    ExceptionLogger.Log("GetLocalMachineCompanyValue", e);
                 }
             }
 
@@ -98,7 +98,7 @@ namespace DocComments
                 }
                 catch (System.Exception e)
                 {
-                    DefaultHolder041.Invoke("GetLocalMachineCompanyValue", e);
+                    ExceptionLogger.Log("GetLocalMachineCompanyValue", e);
 
                 }
             }
@@ -126,7 +126,7 @@ namespace DocComments
             {
                 // Each attempt logs under its own tag, numbered 1 to 5, so a log entry shows which
                 // step failed.
-                DefaultHolder041.Invoke("SetLocalMachineCompanyValue1", e);
+                ExceptionLogger.Log("SetLocalMachineCompanyValue1", e);
             }
 
             if (localMachineCompanyKey == null)
@@ -137,7 +137,7 @@ namespace DocComments
                 }
                 catch (System.Exception e)
                 {
-                    DefaultHolder041.Invoke("SetLocalMachineCompanyValue2", e);
+                    ExceptionLogger.Log("SetLocalMachineCompanyValue2", e);
                 }
             }
 
@@ -158,7 +158,7 @@ namespace DocComments
                 }
                 catch (System.Exception e)
                 {
-                    DefaultHolder041.Invoke("SetLocalMachineCompanyValue3", e);
+                    ExceptionLogger.Log("SetLocalMachineCompanyValue3", e);
                 }
             }
 
@@ -182,7 +182,7 @@ GetCompanyKeyPath()
                 }
                 catch (System.Exception e)
                 {
-                    DefaultHolder041.Invoke("SetLocalMachineCompanyValue4", e);
+                    ExceptionLogger.Log("SetLocalMachineCompanyValue4", e);
 
                 }
             }
@@ -198,7 +198,7 @@ GetCompanyKeyPath()
                 }
                 catch (System.Exception e)
                 {
-                    DefaultHolder041.Invoke("SetLocalMachineCompanyValue5", e);
+                    ExceptionLogger.Log("SetLocalMachineCompanyValue5", e);
                 }
             }
         }
@@ -229,7 +229,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("GetGlobalStringRegistryValue1", e);
+                            ExceptionLogger.Log("GetGlobalStringRegistryValue1", e);
                         }
                     }
 
@@ -249,7 +249,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("GetGlobalStringRegistryValue2", e);
+                            ExceptionLogger.Log("GetGlobalStringRegistryValue2", e);
                         }
                     }
                 }
@@ -292,7 +292,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("SetGlobalStringRegistryValue2", e);
+                            ExceptionLogger.Log("SetGlobalStringRegistryValue2", e);
                         }
                     }
 
@@ -329,7 +329,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("SetGlobalStringRegistryValue4", e);
+                            ExceptionLogger.Log("SetGlobalStringRegistryValue4", e);
                         }
                     }
 
@@ -342,7 +342,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("SetGlobalStringRegistryValue5", e);
+                            ExceptionLogger.Log("SetGlobalStringRegistryValue5", e);
                         }
                     }
                 }
@@ -384,7 +384,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("SetStringRegistryValue2", e);
+                            ExceptionLogger.Log("SetStringRegistryValue2", e);
                         }
                     }
 
@@ -409,7 +409,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("SetStringRegistryValue4", e);
+                            ExceptionLogger.Log("SetStringRegistryValue4", e);
                         }
                     }
 
@@ -422,7 +422,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("SetStringRegistryValue5", e);
+                            ExceptionLogger.Log("SetStringRegistryValue5", e);
                         }
                     }
                 }
@@ -455,7 +455,7 @@ GetCompanyKeyPath()
                     }
                     catch (System.Exception e)
                     {
-                        DefaultHolder041.Invoke("GetVersion", e);
+                        ExceptionLogger.Log("GetVersion", e);
                     }
 
                     if (productRegistryKey == null)
@@ -467,7 +467,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("GetVersion", e);
+                            ExceptionLogger.Log("GetVersion", e);
                         }
                     }
 
@@ -563,7 +563,7 @@ GetCompanyKeyPath()
                     }
                     catch (System.Exception e)
                     {
-                        DefaultHolder041.Invoke("IsGlobalRegistryKeyExist", e);
+                        ExceptionLogger.Log("IsGlobalRegistryKeyExist", e);
                     }
 
                     // Returns right away on the first branch found, so the plain path is opened
@@ -583,7 +583,7 @@ GetCompanyKeyPath()
                         }
                         catch (System.Exception e)
                         {
-                            DefaultHolder041.Invoke("IsGlobalRegistryKeyExist", e);
+                            ExceptionLogger.Log("IsGlobalRegistryKeyExist", e);
                         }
                     }
 

@@ -72,8 +72,8 @@ namespace DocComments {
 								(EnvDTE.AddIn)enumerator.Current;
 							if (addIn.Name.Contains(name))
 							if (addIn.Connected) {
-								FjordHolder
-									.Call (
+								LogEntryWriter
+									.Write (
 											"UnloadCommandImplementation: disconnect from GhostDoc add-in.",
 											new object[0]);
 								addIn.Connected = false;
@@ -89,14 +89,14 @@ namespace DocComments {
 						}
 						addIns.Update();
 					} else {
-						FjordHolder
-							.Call (
+						LogEntryWriter
+							.Write (
 									"UnloadCommandImplementation: application.AddIns is Null",
 									new object[0]);
 					}
 				} else {
-					FjordHolder
-						.Call ("UnloadCommandImplementation: application is Null",
+					LogEntryWriter
+						.Write ("UnloadCommandImplementation: application is Null",
 								new object[0]);
 				}
 			} catch (System.Exception ex) {

@@ -89,16 +89,16 @@ class ViewGeneratedXmlCommand : CursorCodeResolver {
 			// A null object is only logged and does not stop the command. Later,
 			// SelectTypeAtCursor can choose a type from the parsed unit.
 			if (currentObjectUnderCursor == null) {
-				FjordHolder.Log("ViewGeneratedXmlCommand->Execute, _currentObjectUnderCursor is null.", new object[0]);
+				LogEntryWriter.Write("ViewGeneratedXmlCommand->Execute, _currentObjectUnderCursor is null.", new object[0]);
 			}
 
 			if (projectFile == null) {
-				FjordHolder.Log("ViewGeneratedXmlCommand->Execute, _projectFile is Null", new object[0]);
+				LogEntryWriter.Write("ViewGeneratedXmlCommand->Execute, _projectFile is Null", new object[0]);
 				return;
 			}
 
 			if (projectFile.Project == null) {
-				FjordHolder.Log("ViewGeneratedXmlCommand->Execute, project is Null", new object[0]);
+				LogEntryWriter.Write("ViewGeneratedXmlCommand->Execute, project is Null", new object[0]);
 				return;
 			}
 
@@ -112,7 +112,7 @@ class ViewGeneratedXmlCommand : CursorCodeResolver {
 			if(projectFile.Project.Language == ProjectLanguage.JavaScript) {
 				result = string.Empty;
 				if (!TryGetCodeModelObject(false, CodeLanguage.CPlusPlus, ref result)) {
-					FjordHolder.Log("ViewGeneratedXmlCommand->Execute, GetObjectUnderCursorUsingCodeDom is Null", new object[0]);
+					LogEntryWriter.Write("ViewGeneratedXmlCommand->Execute, GetObjectUnderCursorUsingCodeDom is Null", new object[0]);
 					return;
 				}
 			}
@@ -308,7 +308,7 @@ class ViewGeneratedXmlCommand : CursorCodeResolver {
 
 
 				// This is reached only when neither path produced a preview.
-				FjordHolder.Log("ViewGeneratedXmlCommand->Execute, unit is Null.", new object[0]);
+				LogEntryWriter.Write("ViewGeneratedXmlCommand->Execute, unit is Null.", new object[0]);
 			} finally {
 				// This runs after every return inside the try, including the early ones.
 				if (setMonitor) {

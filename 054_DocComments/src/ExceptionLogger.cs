@@ -6,9 +6,9 @@ namespace DocComments
     /// <summary>
     /// Stands for UnhandledExceptionManager.LogExceptionHandler(message, exception).
     /// </summary>
-    internal static class DefaultHolder041
+    internal static class ExceptionLogger
     {
-        public static void Call(string message, Exception exception)
+        public static void Log(string message, Exception exception)
         {
             UnhandledExceptionManager.LogExceptionHandler(message, exception);
         }

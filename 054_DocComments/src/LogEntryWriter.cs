@@ -5,14 +5,9 @@ namespace DocComments
     /// <summary>
     /// Stands for a log entry of the package (the format filled with its arguments).
     /// </summary>
-    internal static class FjordHolder
+    internal static class LogEntryWriter
     {
-        public static void Call(string format, object[] args)
-        {
-            UnhandledExceptionManager.LogHandler(args == null || args.Length == 0 ? format : string.Format(format, args));
-        }
-
-        public static void Log(string format, object[] args)
+        public static void Write(string format, object[] args)
         {
             UnhandledExceptionManager.LogHandler(args == null || args.Length == 0 ? format : string.Format(format, args));
         }
