@@ -4,7 +4,7 @@ namespace DocComments
 {
 	internal class CommentRuleService : AbstractService
 	{
-		private RuleCollection2 rules;
+		private CommandHandlerCollection rules;
 
 		public CommentRuleService()
 		{
@@ -64,7 +64,7 @@ namespace DocComments
 		/// </summary>
 		public override void InitializeService()
 		{
-			rules = new RuleCollection2();
+			rules = new CommandHandlerCollection();
 			rules.Add(new DocumentNodeCommand());
 			rules.Add(new DocumentThisCommand());
 			rules.Add(new ToolbarButtonCommand());

@@ -450,7 +450,7 @@ namespace TalreLio.GhostDoc
                         this.configuration.Configuration.Save(configurationFilePath);
                         this.configuration.AutomaticRefreshEnabled = true;
                     }
-                    else if (!CodePlex1222.ReplaceSharePoint2010Mapping(configurationFilePath))
+                    else if (!SharePointMappingUpgrade.ReplaceSharePoint2010Mapping(configurationFilePath))
                     {
                         this.ShowConfigurationDialog(false);
                         this.LoadConfiguration();

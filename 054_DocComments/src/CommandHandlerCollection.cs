@@ -5,7 +5,7 @@ namespace DocComments
     /// <summary>
     /// The package's command handlers by command id (CommentRuleService).
     /// </summary>
-    internal class RuleCollection2
+    internal class CommandHandlerCollection
     {
         private readonly Dictionary<uint, CommandHandler> handlers = new Dictionary<uint, CommandHandler>();
 

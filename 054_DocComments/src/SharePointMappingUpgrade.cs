@@ -4,7 +4,7 @@ namespace DocComments
     /// The configuration fix of an upgrade (issue 1222): the SharePoint 2010 mapping of an earlier
     /// configuration file.
     /// </summary>
-    internal static class CodePlex1222
+    internal static class SharePointMappingUpgrade
     {
         /// <summary>
         /// True when the configuration file can be kept as it is; the configurations of this build
