@@ -6,11 +6,11 @@ namespace DocComments
     /// <summary>
     /// The No The Words page of the options: the configuration's NoTheWords, one a line.
     /// </summary>
-    internal class OptionsPage8 : WordListPage
+    internal class NoTheWordsOptionsPage : WordListPage
     {
         private readonly StorableStringCollection words;
 
-        public OptionsPage8(OptionsForm parent, RuleConfiguration configuration)
+        public NoTheWordsOptionsPage(OptionsForm parent, RuleConfiguration configuration)
             : base(parent, "No The Words", "One word a line that takes no \"the\"", () => Strings(configuration.NoTheWords))
         {
             words = configuration.NoTheWords;

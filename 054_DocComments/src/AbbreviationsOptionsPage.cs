@@ -8,11 +8,11 @@ namespace DocComments
     /// <summary>
     /// The Abbreviations page of the options: one "abbreviation=expansion" a line.
     /// </summary>
-    internal class OptionsPage4 : WordListPage
+    internal class AbbreviationsOptionsPage : WordListPage
     {
         private readonly Abbreviations abbreviations;
 
-        public OptionsPage4(OptionsForm parent, RuleConfiguration configuration)
+        public AbbreviationsOptionsPage(OptionsForm parent, RuleConfiguration configuration)
             : base(parent, "Abbreviations", "One abbreviation a line: abbreviation=expansion", () => Lines(configuration.Abbreviations.GetIncluded()))
         {
             abbreviations = configuration.Abbreviations;

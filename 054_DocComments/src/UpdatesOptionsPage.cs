@@ -8,12 +8,12 @@ namespace DocComments
     /// The Updates page of the options: whether and how often the package checks for a new
     /// version (the CheckNewVersion and CheckUpdateFrequency properties the update check reads).
     /// </summary>
-    internal class OptionsPage10 : UserControl, ILabeled
+    internal class UpdatesOptionsPage : UserControl, ILabeled
     {
         private readonly CheckBox checkVersionCheckBox = new CheckBox { Text = "Check for a new version", AutoSize = true, Dock = DockStyle.Top };
         private readonly ComboBox frequencyComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
 
-        public OptionsPage10()
+        public UpdatesOptionsPage()
         {
             frequencyComboBox.Items.AddRange(new object[] { "Every Day", "Every Week", "Every Month" });
             Controls.Add(frequencyComboBox);

@@ -6,11 +6,11 @@ namespace DocComments
     /// <summary>
     /// The Summary Override page of the options: one "name=summary" a line.
     /// </summary>
-    internal class OptionsPage6 : WordListPage
+    internal class SummaryOverridesOptionsPage : WordListPage
     {
         private readonly SummaryOverrides overrides;
 
-        public OptionsPage6(OptionsForm parent, RuleConfiguration configuration)
+        public SummaryOverridesOptionsPage(OptionsForm parent, RuleConfiguration configuration)
             : base(parent, "Summary Override", "One override a line: name=summary", () => Lines(configuration.SummaryOverrides))
         {
             overrides = configuration.SummaryOverrides;

@@ -6,11 +6,11 @@ namespace DocComments
     /// <summary>
     /// The Non-Breaking Words page of the options: the configuration's NonBreakingWords, one a line.
     /// </summary>
-    internal class OptionsPage9 : WordListPage
+    internal class NonBreakingWordsOptionsPage : WordListPage
     {
         private readonly StorableStringCollection words;
 
-        public OptionsPage9(OptionsForm parent, RuleConfiguration configuration)
+        public NonBreakingWordsOptionsPage(OptionsForm parent, RuleConfiguration configuration)
             : base(parent, "Non-Breaking Words", "One word a line that is not split", () => Strings(configuration.NonBreakingWords))
         {
             words = configuration.NonBreakingWords;

@@ -6,11 +6,11 @@ namespace DocComments
     /// <summary>
     /// The Of The Reordering page of the options: the configuration's OfTheWords, one a line.
     /// </summary>
-    internal class OptionsPage7 : WordListPage
+    internal class OfTheWordsOptionsPage : WordListPage
     {
         private readonly StorableStringCollection words;
 
-        public OptionsPage7(OptionsForm parent, RuleConfiguration configuration)
+        public OfTheWordsOptionsPage(OptionsForm parent, RuleConfiguration configuration)
             : base(parent, "Of The Reordering", "One word a line that takes \"of the\" reordering", () => Strings(configuration.OfTheWords))
         {
             words = configuration.OfTheWords;

@@ -7,11 +7,11 @@ namespace DocComments
     /// <summary>
     /// The Acronyms page of the options: one acronym a line.
     /// </summary>
-    internal class OptionsPage5 : WordListPage
+    internal class AcronymsOptionsPage : WordListPage
     {
         private readonly Acronyms acronyms;
 
-        public OptionsPage5(OptionsForm parent, RuleConfiguration configuration)
+        public AcronymsOptionsPage(OptionsForm parent, RuleConfiguration configuration)
             : base(parent, "Acronyms", "One acronym a line", () => Strings(configuration.Acronyms.Keys))
         {
             acronyms = configuration.Acronyms;
