@@ -71,7 +71,7 @@ namespace Singletons
 			// The image is decoded at 16 pixels and shown at 16 by 16, so it lines up with the
 			// glyph canvas.
 			ThemeColorMapper.Call(bitmapImage, 16);
-			StaticHolder86.Call(bitmapImage, 16);
+			bitmapImage.DecodePixelHeight = 16;
 			bitmapImage.StreamSource = ToImageStream(bitmap);
 			bitmapImage.EndInit();
 			image = new System.Windows.Controls.Image();
@@ -530,10 +530,10 @@ namespace Singletons
 		{
 			var key = color.ToArgb();
 			System.Windows.Media.SolidColorBrush brush;
-			if (!InstanceHolder1382.Call(brushCache, key, out brush))
+			if (!brushCache.TryGetValue(key, out brush))
 			{
 				brush = new System.Windows.Media.SolidColorBrush(mediaColor);
-				IvyHolder.Call(brushCache, key, brush);
+				brushCache.Add(key, brush);
 			}
 
 			return brush;
