@@ -25,9 +25,9 @@ namespace Analysis
 				this.DisplayLayout.Bands[0].Columns["ItemType"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
 				this.DisplayLayout.Bands[0].Columns["Category"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
 				this.DisplayLayout.Bands[0].Columns["CanCorrect"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
-				// Severity is sized only when GlyphHolder returns false for its column, while
+				// Severity is sized only when its column is not hidden, while
 				// SeverityImage is always sized.
-				if (!GlyphHolder.Invoke(this.DisplayLayout.Bands[0].Columns["Severity"]))
+				if (!this.DisplayLayout.Bands[0].Columns["Severity"].Hidden)
 				{
 					this.DisplayLayout.Bands[0].Columns["Severity"].PerformAutoResize(Infragistics.Win.UltraWinGrid.PerformAutoSizeType.VisibleRows);
 				}
@@ -38,12 +38,12 @@ namespace Analysis
 		}
 
 		/// <summary>
-		/// This sets the value to the opposite of what JitterMarker currently reports, so each call
+		/// This sets the value to the opposite of what the group-by box's Hidden currently reports, so each call
 		/// flips it.
 		/// </summary>
 		internal void SetActionVisibility()
 		{
-			InletHolder.Invoke(this.DisplayLayout.GroupByBox, !JitterMarker.Invoke(this.DisplayLayout.GroupByBox));
+			this.DisplayLayout.GroupByBox.Hidden = !this.DisplayLayout.GroupByBox.Hidden;
 		}
 
 		/// <summary>
@@ -192,14 +192,14 @@ namespace Analysis
 						{
 							if (!rule.CanCorrect)
 							{
-								if (InstanceHolder0282.Invoke(row.Cells, "SelectedCorrectionIndex"))
+								if (GridKeyChecker.Invoke(row.Cells, "SelectedCorrectionIndex"))
 								{
 									Infragistics.Win.ValueList valueList = row.Cells["SelectedCorrectionIndex"].ValueList as Infragistics.Win.ValueList;
 									if (valueList != null)
 									{
 										if (valueList.ValueListItems != null)
 										{
-											int itemCount = InstanceHolder0774.Invoke(valueList.ValueListItems);
+											int itemCount = valueList.ValueListItems.Count;
 											if (itemCount > 0)
 											{
 												// Rules flagged SkipOnCheckAll are left out of bulk
@@ -363,14 +363,14 @@ namespace Analysis
 							// hold a boolean here.
 							if ((bool)row.Cells["CanCorrect"].Value)
 							{
-								if (InstanceHolder0282.Invoke(row.Cells, "SelectedCorrectionIndex"))
+								if (GridKeyChecker.Invoke(row.Cells, "SelectedCorrectionIndex"))
 								{
 									Infragistics.Win.ValueList valueList = row.Cells["SelectedCorrectionIndex"].ValueList as Infragistics.Win.ValueList;
 									if (valueList != null)
 									{
 										if (valueList.ValueListItems != null)
 										{
-											int itemCount = InstanceHolder0774.Invoke(valueList.ValueListItems);
+											int itemCount = valueList.ValueListItems.Count;
 											if (itemCount > 0)
 											{
 												suppressEvents = true;

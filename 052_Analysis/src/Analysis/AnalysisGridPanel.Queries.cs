@@ -97,8 +97,7 @@ namespace Analysis
 
         public bool IsAllRowsUnchecked()
         {
-            return !JitterMarker.Invoke(
-                this.DisplayLayout.GroupByBox);
+            return !this.DisplayLayout.GroupByBox.Hidden;
         }
 
         public bool IsCorrectAllEnabled()

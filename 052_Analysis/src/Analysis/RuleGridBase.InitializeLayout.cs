@@ -30,10 +30,10 @@ namespace Analysis
 					{
 						if (ultraGridLayout.Bands != null)
 						{
-							if (InstanceHolder0774.Invoke(ultraGridLayout.Bands) > 0 &&
+							if (ultraGridLayout.Bands.Count > 0 &&
 								ultraGridBand != null)
 							{
-								if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+								if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 									"Severity"))
 								{
 									// The Severity column is reset to 80 only when its current
@@ -45,10 +45,10 @@ namespace Analysis
 										ultraGridBand.Columns["Severity"].Width = 80;
 									}
 								}
-								if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+								if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 									"Languages"))
 								{
-									SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Languages"], true);
+									ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Languages"], true);
 									ultraGridBand.Columns["Languages"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 								}
 							}
@@ -72,16 +72,16 @@ namespace Analysis
 			if (this.isReadOnly)
 			{
 				ultraGridBand.Header.Appearance = ultraGridBand.Layout.CaptionAppearance;
-				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+				if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 					"SkipOnCheckAll"))
 				{
-					SharedInstanceHolder73.Invoke(ultraGridBand.Columns["SkipOnCheckAll"], true);
+					ColumnHiddenSetter.Invoke(ultraGridBand.Columns["SkipOnCheckAll"], true);
 					ultraGridBand.Columns["SkipOnCheckAll"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
 				// A layout that still holds DefaultCorrectionOptionIndex loses that column here.
 				// It is replaced with SelectedCorrectionIndex, typed int and captioned "Action",
 				// so the band matches what the full setup below creates.
-				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+				if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 					"DefaultCorrectionOptionIndex"))
 				{
 					ultraGridBand.Columns.Remove("DefaultCorrectionOptionIndex");
@@ -90,18 +90,18 @@ namespace Analysis
 					ultraGridColumn.DataType = Type.GetTypeFromHandle(typeof(int).TypeHandle);
 					// Convert.ToBoolean(1) is true, so the new column starts out hidden and out of
 					// the column chooser, like the other internal columns.
-					SharedInstanceHolder73.Invoke(ultraGridColumn, global::System.Convert.ToBoolean(1));
+					ColumnHiddenSetter.Invoke(ultraGridColumn, global::System.Convert.ToBoolean(1));
 					ultraGridColumn.ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
-				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+				if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 					"ExclusionNote"))
 				{
-					SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ExclusionNote"], true);
+					ColumnHiddenSetter.Invoke(ultraGridBand.Columns["ExclusionNote"], true);
 					ultraGridBand.Columns["ExclusionNote"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
 				// The severity image list is filled only if SeverityImage already exists in the
 				// loaded layout. Nothing creates the column on this path.
-				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+				if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 					"SeverityImage"))
 				{
 					PopulateSeverityValueList(ultraGridLayout, 
@@ -109,23 +109,23 @@ namespace Analysis
 				}
 				// The custom comparer is not part of what the saved layout restores, so it is
 				// attached again whenever LineNumber is present.
-				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+				if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 					"LineNumber"))
 				{
 					ultraGridBand.Columns["LineNumber"].SortComparer = new RuleGridBase.CellTextComparer();
 				}
-				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+				if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 					"IsStyleCopRule"))
 				{
-					SharedInstanceHolder73.Invoke(ultraGridBand.Columns["IsStyleCopRule"], true);
+					ColumnHiddenSetter.Invoke(ultraGridBand.Columns["IsStyleCopRule"], true);
 					ultraGridBand.Columns["IsStyleCopRule"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
 				// Languages may be absent from the band, so it is looked up before it is touched,
 				// in all three paths.
-				if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+				if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 					"Languages"))
 				{
-					SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Languages"], true);
+					ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Languages"], true);
 					ultraGridBand.Columns["Languages"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 				}
 				// The loaded layout is final apart from the repairs above. The defaults below
@@ -138,57 +138,57 @@ namespace Analysis
 			this.SyncWithCurrencyManager = true;
 			ultraGridLayout.MaxColScrollRegions = 1;
 			ultraGridLayout.MaxRowScrollRegions = 1;
-			// Each internal column is given true through SharedInstanceHolder73 and then excluded
+			// Each internal column is given true through ColumnHiddenSetter and then excluded
 			// from the column chooser. The user then has no way to bring it back. Columns given
 			// false stay visible to the user.
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Name"], true);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Scopes"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Name"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Scopes"], true);
 			ultraGridBand.Columns["Scopes"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Status"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Status"], true);
 			ultraGridBand.Columns["Status"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Element"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Element"], true);
 			ultraGridBand.Columns["Element"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["AutoCorrectionOptions"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["AutoCorrectionOptions"], true);
 			ultraGridBand.Columns["AutoCorrectionOptions"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["AvailableTargets"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["AvailableTargets"], true);
 			ultraGridBand.Columns["AvailableTargets"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+			if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 				"Languages"))
 			{
-				SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Languages"], true);
+				ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Languages"], true);
 				ultraGridBand.Columns["Languages"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 			}
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Targets"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Targets"], true);
 			ultraGridBand.Columns["Targets"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ItemFullyQualifiedName"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["ItemFullyQualifiedName"], true);
 			ultraGridBand.Columns["ItemFullyQualifiedName"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 			// Title, Category, Severity, ItemName, LineNumber, ItemType, File and Project are
 			// passed false. They form the default visible set.
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Title"], false);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["CanCorrect"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Title"], false);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["CanCorrect"], true);
 			ultraGridBand.Columns["CanCorrect"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["SkipOnCheckAll"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["SkipOnCheckAll"], true);
 			ultraGridBand.Columns["SkipOnCheckAll"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["SelectedCorrectionIndex"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["SelectedCorrectionIndex"], true);
 			ultraGridBand.Columns["SelectedCorrectionIndex"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Category"], false);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Severity"], false);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ItemName"], false);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["LineNumber"], false);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ItemType"], false);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ViolationDescription"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Category"], false);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Severity"], false);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["ItemName"], false);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["LineNumber"], false);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["ItemType"], false);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["ViolationDescription"], true);
 			ultraGridBand.Columns["ViolationDescription"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["CorrectDescription"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["CorrectDescription"], true);
 			ultraGridBand.Columns["CorrectDescription"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 			// ID, Author, Email and Url are passed true but are not excluded from the chooser, so
 			// the user can still turn them on.
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ID"], true);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["File"], false);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Project"], false);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Author"], true);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Email"], true);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Url"], true);
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["ExclusionNote"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["ID"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["File"], false);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Project"], false);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Author"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Email"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Url"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["ExclusionNote"], true);
 			ultraGridBand.Columns["ExclusionNote"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 			ultraGridBand.Columns["Title"].Format = "g";
 			ultraGridBand.Columns["Title"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
@@ -206,17 +206,17 @@ namespace Analysis
 			// Severity is set to true here and then set through ColumnHiddenSetter with
 			// Convert.ToBoolean(0), which is false. The order of these two calls decides its final
 			// state.
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Severity"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Severity"], true);
 			// The Severity column is disabled, so its cells cannot be edited even though it
 			// carries a value list.
 			InstanceHolder0783.Invoke(ultraGridBand.Columns["Severity"], global::Infragistics.Win.UltraWinGrid.Activation.Disabled);
 			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Severity"], global::System.Convert.ToBoolean(0));
-			SharedInstanceHolder73.Invoke(ultraGridBand.Columns["IsStyleCopRule"], true);
+			ColumnHiddenSetter.Invoke(ultraGridBand.Columns["IsStyleCopRule"], true);
 			ultraGridBand.Columns["IsStyleCopRule"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
-			if (InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+			if (GridKeyChecker.Invoke(ultraGridBand.Columns, 
 				"Languages"))
 			{
-				SharedInstanceHolder73.Invoke(ultraGridBand.Columns["Languages"], true);
+				ColumnHiddenSetter.Invoke(ultraGridBand.Columns["Languages"], true);
 				ultraGridBand.Columns["Languages"].ExcludeFromColumnChooser = global::Infragistics.Win.UltraWinGrid.ExcludeFromColumnChooser.True;
 			}
 			// Every SeverityLevel enum value is read so the value list covers the whole enum. For
@@ -226,7 +226,7 @@ namespace Analysis
 			global::Infragistics.Win.ValueList valueList = null;
 			// The value list is built only when the layout has no "Severity" list yet. Otherwise
 			// the existing list is taken, and that is what gets passed to Slag below.
-			if (!InstanceHolder0282.Invoke(e.Layout.ValueLists, 
+			if (!GridKeyChecker.Invoke(e.Layout.ValueLists, 
 				"Severity"))
 			{
 				valueList = e.Layout.ValueLists.Add("Severity");
@@ -327,7 +327,7 @@ namespace Analysis
 			ultraGridBand.Columns["Url"].Header.Enabled = true;
 			// SeverityImage is added only if the band lacks it. Adding it a second time on a band
 			// that already has the key would create a duplicate.
-			if (!InstanceHolder0282.Invoke(ultraGridBand.Columns, 
+			if (!GridKeyChecker.Invoke(ultraGridBand.Columns, 
 				"SeverityImage"))
 			{
 				global::Infragistics.Win.UltraWinGrid.UltraGridColumn ultraGridColumn = 

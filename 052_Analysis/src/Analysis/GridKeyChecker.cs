@@ -7,7 +7,7 @@ namespace Analysis
 	/// <summary>
 	/// Stands for the plain call its callers make: Exists(key) on a grid collection.
 	/// </summary>
-	internal static class InstanceHolder0282
+	internal static class GridKeyChecker
 	{
 		public static bool Invoke(ColumnsCollection columns, string key)
 		{
