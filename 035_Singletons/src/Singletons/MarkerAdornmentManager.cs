@@ -27,7 +27,7 @@ namespace Singletons
         /// </summary>
         private Dictionary<ViolationLocation, ViolationMarker> violationsByLocation = new Dictionary<ViolationLocation, ViolationMarker>(1000);
         /// <summary>
-        /// The three path-keyed maps share the comparer returned by SingletonHolder0512, so a path
+        /// The three path-keyed maps share StringComparer.OrdinalIgnoreCase, so a path
         /// must match under that comparer for add, clear and close to find the same entry.
         /// </summary>
         private Dictionary<string, MarkerFileAdornment> adornments = new Dictionary<string, MarkerFileAdornment>(10, (IEqualityComparer<string>)StringComparer.OrdinalIgnoreCase);

@@ -71,7 +71,7 @@ namespace Analysis
         }
 
         /// <summary>
-        /// Builds "major.minor.build" from the assembly version using the culture from UmbraSignal.
+        /// Builds "major.minor.build" from the assembly version using the invariant culture.
         /// The build part gets a leading "0" unless its text starts with '1'.
         /// </summary>
         public static string BuildVersionString()

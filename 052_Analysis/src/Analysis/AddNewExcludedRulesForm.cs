@@ -176,7 +176,7 @@ namespace Analysis
       // 
       // c_rulesFilterBox
       // 
-      this.c_rulesFilterBox.DefaultToolTip(null);
+      new System.Windows.Forms.ToolTip().SetToolTip(this.c_rulesFilterBox.TextBox, null);
       this.c_rulesFilterBox.Location = new Point(10, 56);
       this.c_rulesFilterBox.Name = "FilterTextBox";
       this.c_rulesFilterBox.Size = new Size(614, 22);

@@ -593,7 +593,7 @@ namespace Analysis
             if (!isBatch)
             {
                 editorService.ClearPendingRules();
-                // The rule dump goes through PiHolder.Invoke with a MethodInvoker.
+                // The rule dump goes through a MethodInvoker that is called at once.
                 (new MethodInvoker(editorService.DumpRulesToLog))();
             }
 

@@ -37,7 +37,7 @@ namespace Analysis
 									"Severity"))
 								{
 									// The Severity column is reset to 80 only when its current
-									// value, read through InstanceHolder0682, is below 5. A
+									// value, read through its Width, is below 5. A
 									// collapsed column from a stored layout is restored, and any
 									// larger user value is kept.
 									if (ultraGridBand.Columns["Severity"].Width < 5)
@@ -225,7 +225,7 @@ namespace Analysis
 			int num = array.Length;
 			global::Infragistics.Win.ValueList valueList = null;
 			// The value list is built only when the layout has no "Severity" list yet. Otherwise
-			// the existing list is taken, and that is what gets passed to Slag below.
+			// the existing list is taken, and that is what gets set as the column's ValueList below.
 			if (!GridKeyChecker.Invoke(e.Layout.ValueLists, 
 				"Severity"))
 			{
@@ -348,7 +348,7 @@ namespace Analysis
 				// settings come last.
 				PopulateSeverityValueList(ultraGridLayout, ultraGridColumn);
 			}
-			// The visible order is set through InstanceHolder0882 with gapped numbers: 0, 1, 2, 3,
+			// The visible order is set through Header.VisiblePosition with gapped numbers: 0, 1, 2, 3,
 			// 4, 6, 8, 10, 18, 20 and so on. The gaps leave room for other columns to slot in
 			// between without renumbering. Only the relative order of these numbers matters.
 			ultraGridBand.Columns["ItemName"].Header.VisiblePosition = 0;
@@ -367,7 +367,7 @@ namespace Analysis
 			ultraGridBand.Columns["Author"].Header.VisiblePosition = 24;
 			ultraGridBand.Columns["Email"].Header.VisiblePosition = 26;
 			ultraGridBand.Columns["Url"].Header.VisiblePosition = 28;
-			// MatrixSentinel is called with the same arguments in the loaded-layout path, so both
+			// The band header appearance is set the same way in the loaded-layout path, so both
 			// paths end with this band setting in the same state.
 			ultraGridBand.ColHeadersVisible = true;
 			ultraGridBand.Header.Appearance = ultraGridBand.Layout.CaptionAppearance;
@@ -376,7 +376,7 @@ namespace Analysis
 			ultraGridLayout.ScrollStyle = global::Infragistics.Win.UltraWinGrid.ScrollStyle.Immediate;
 			ultraGridLayout.Override.AllowGroupBy = global::Infragistics.Win.DefaultableBoolean.True;
 			// Row, cell and column selection are turned off with None, and only the one set
-			// through Gauge allows Single. Together with RowSelect on cell click, this keeps the
+			// through SelectTypeRow allows Single. Together with RowSelect on cell click, this keeps the
 			// grid to one selection at a time.
 			ultraGridLayout.Override.SelectTypeCell = global::Infragistics.Win.UltraWinGrid.SelectType.None;
 			ultraGridLayout.Override.SelectTypeCol = global::Infragistics.Win.UltraWinGrid.SelectType.None;
