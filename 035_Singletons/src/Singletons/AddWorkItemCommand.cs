@@ -547,7 +547,7 @@ namespace Singletons
                     if (assemblies != null)
                     {
                         // An assembly is used only when its name matches
-                        // "Microsoft.TeamFoundation.Client" both through SelfInstanceHolder097 and
+                        // "Microsoft.TeamFoundation.Client" both through its length and
                         // through the case-insensitive SingletonHolder1002 comparison.
                         for (int count =
                             assemblies.Length, index = 0

@@ -67,12 +67,12 @@ namespace Singletons
 			// The third number is turned into text first so it can get a leading zero before
 			// formatting.
 			int thirdNumber = SlotHolder120.InvokeVirtual(version);
-			string thirdPart = Holder092.InvokeStatic(ref thirdNumber);
+			string thirdPart = thirdNumber.ToString();
 
 			// A zero is added in front only when the text is non-null, non-empty and does not
 			// start with '1'. So 5 becomes 05 and 12 stays 12, but 21 becomes 021.
 			if (thirdPart != null
-				&& SelfInstanceHolder097.InvokeVirtual(thirdPart) > 0
+				&& thirdPart.Length > 0
 				&& SingletonHolder013.InvokeVirtual(thirdPart, 0) != '1')
 			{
 				thirdPart = OasisSlot.InvokeStatic("0", thirdPart);
@@ -86,10 +86,10 @@ namespace Singletons
 			object[] args = new object[3];
 
 			int firstNumber = SharedSeal3.InvokeVirtual(version);
-			args[0] = Holder092.InvokeStatic(ref firstNumber);
+			args[0] = firstNumber.ToString();
 
 			int secondNumber = Holder0122.InvokeVirtual(version);
-			args[1] = Holder092.InvokeStatic(ref secondNumber);
+			args[1] = secondNumber.ToString();
 
 			// The third slot holds the possibly padded text, not the raw number.
 			args[2] = thirdPart;

@@ -186,7 +186,7 @@ namespace Singletons
 						{
 							// With no project the entry is treated as a solution only when the old
 							// name is non-empty and its extension compares equal to ".sln".
-							if (SelfInstanceHolder097.Invoke(text) > 0 && StringEqualityChecker.Call(StaticHolder59.Call(text.GetAllNonGroupByRows()), ".sln"))
+							if (text.Length > 0 && StringEqualityChecker.Call(StaticHolder59.Call(text.GetAllNonGroupByRows()), ".sln"))
 							{
 								RenameSolution(text, text2);
 							}
@@ -483,7 +483,7 @@ namespace Singletons
                         {
                             // Projects missing from the model yield an empty name and send no
                             // notification.
-                            if (SelfInstanceHolder097.Invoke(projectName) > 0)
+                            if (projectName.Length > 0)
                             {
                                 SolutionService.NotifyProjectChanged(projectName, Holder0253.Invoke(project), ProjectChangeKinds.Renamed);
                             }
