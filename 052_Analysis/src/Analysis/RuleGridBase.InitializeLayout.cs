@@ -300,7 +300,7 @@ namespace Analysis
 			ultraGridBand.Columns["ID"].AutoSizeMode = global::Infragistics.Win.UltraWinGrid.ColumnAutoSizeMode.AllRowsInBand;
 			ultraGridBand.Columns["ItemType"].Format = "g";
 			ultraGridBand.Columns["ItemType"].Header.Caption = "Type";
-			// ItemType gets "Type" both as its caption and through SingletonHolder106.
+			// ItemType gets "Type" both as its caption and as its ColumnChooserCaption.
 			ultraGridBand.Columns["ItemType"].ColumnChooserCaption = "Type";
 			ultraGridBand.Columns["ItemType"].CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Left;
 			ultraGridBand.Columns["ItemType"].CellAppearance.TextVAlign = global::Infragistics.Win.VAlign.Middle;
