@@ -41,7 +41,7 @@ namespace Analysis
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
-            this.SetCustomThemeColors(IconResources.App);
+            this.Icon = IconResources.App;
 			PopulateProjectList();
 			ProjectsListBox_SelectedIndexChanged(this, System.EventArgs.Empty);
 		}

@@ -778,14 +778,14 @@ namespace Analysis
             // Indexes 1 and 2 are the dot-line types and 3 to 8 are the bold types, one of which
             // is the StyleCop type 8. The Clear methods look marker types up in these
             // dictionaries, so this must run before any clearing; before it runs, nothing matches.
-            SharedInstanceHolder50.ccb5042269a559d2f82228c68a55c0537(_dotLineMarkerIds, GetCustomTextMarkerID(1), null);
-            SharedInstanceHolder50.ccb5042269a559d2f82228c68a55c0537(_dotLineMarkerIds, GetCustomTextMarkerID(2), null);
-            SharedInstanceHolder50.ccb5042269a559d2f82228c68a55c0537(_boldMarkerIds, GetCustomTextMarkerID(3), null);
-            SharedInstanceHolder50.ccb5042269a559d2f82228c68a55c0537(_boldMarkerIds, GetCustomTextMarkerID(4), null);
-            SharedInstanceHolder50.ccb5042269a559d2f82228c68a55c0537(_boldMarkerIds, GetCustomTextMarkerID(5), null);
-            SharedInstanceHolder50.ccb5042269a559d2f82228c68a55c0537(_boldMarkerIds, GetCustomTextMarkerID(6), null);
-            SharedInstanceHolder50.ccb5042269a559d2f82228c68a55c0537(_boldMarkerIds, GetCustomTextMarkerID(7), null);
-            SharedInstanceHolder50.ccb5042269a559d2f82228c68a55c0537(_boldMarkerIds, GetCustomTextMarkerID(8), null);
+            _dotLineMarkerIds[GetCustomTextMarkerID(1)] = null;
+            _dotLineMarkerIds[GetCustomTextMarkerID(2)] = null;
+            _boldMarkerIds[GetCustomTextMarkerID(3)] = null;
+            _boldMarkerIds[GetCustomTextMarkerID(4)] = null;
+            _boldMarkerIds[GetCustomTextMarkerID(5)] = null;
+            _boldMarkerIds[GetCustomTextMarkerID(6)] = null;
+            _boldMarkerIds[GetCustomTextMarkerID(7)] = null;
+            _boldMarkerIds[GetCustomTextMarkerID(8)] = null;
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace Analysis {
         /// </summary>
         /// <param name="className">Class name.</param>
         public NewRuleWizard(string className) {
-            this._className = DefaultHolder060.cb5aa1e1d66d0fe9e5d3b600e571717c8(className);
+            this._className = System.IO.Path.GetFileNameWithoutExtension(className);
             this._ruleName = this._className;
             this._message = string.Empty;
             this._severity =

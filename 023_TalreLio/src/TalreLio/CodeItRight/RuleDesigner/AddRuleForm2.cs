@@ -67,7 +67,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
             // reference and never disposes it.
             treeImageList = treeImagelist;
             InitializeComponent();
-            global::Analysis.FormIconHolder.SetCustomThemeColors(this, formIcon);
+            this.Icon = formIcon;
             fullRules = rules;
             associatedRules = currentRules;
         }

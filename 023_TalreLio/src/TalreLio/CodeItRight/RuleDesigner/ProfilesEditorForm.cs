@@ -173,7 +173,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 						ruleFilter = RuleFilter.Load();
 			
 						InitializeComponent();
-						global::Analysis.FormIconHolder.SetCustomThemeColors(this, Holders.ImageResources.ProfilesEditorForm);
+						this.Icon = Holders.ImageResources.ProfilesEditorForm;
 						RefreshFilterLabels();
 			
 						helpBrowser.DocumentComplete += new AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler(OnDocumentCompleted);

@@ -37,7 +37,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 
             this.InitializeComponent();
 
-            global::Analysis.FormIconHolder.SetCustomThemeColors(this, formIcon);
+            this.Icon = formIcon;
 
             // The list must be filled before SetSelectedProfile runs, because that method indexes
             // into the list items by position.

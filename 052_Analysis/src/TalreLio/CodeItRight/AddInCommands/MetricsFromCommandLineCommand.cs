@@ -18,43 +18,43 @@ namespace TalreLio.CodeItRight.AddInCommands
 		/// </summary>
 		public object Run(string metricsReport, FileCollection excludeFiles, ProjectCollection excludeProjects)
 		{
-			IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(Analysis.NibHolder.GetTypeFromHandle2(typeof(IHandledExceptionService).TypeHandle));
+			IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
 			if (!this.CheckEvaluation())
 			{
 				UnhandledExceptionManager.LogHandler("TalreLio.CodeItRight.Cmd, MetricsFromCommandLineCommand: evaluation expired.");
 				Analysis.StaticHolder034.Invoke("Evaluation period has expired.");
 				return null;
 			}
-			Analysis.MetricsService metricsService = (Analysis.MetricsService)ServiceManager.Services.GetService(Analysis.NibHolder.GetTypeFromHandle2(typeof(Analysis.MetricsService).TypeHandle));
+			Analysis.MetricsService metricsService = (Analysis.MetricsService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(Analysis.MetricsService).TypeHandle));
 			try
 			{
-				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(Analysis.NibHolder.GetTypeFromHandle2(typeof(IProjectService).TypeHandle));
+				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle));
 				// A missing solution is only logged; parsing still runs, and the null check below
 				// is what stops the metrics.
 				if (projectService.CurrentOpenSolution == null)
 				{
 					handledExceptionService.LogHandler("MetricsFromCommandLineCommand->RunCmd-> projectService.CurrentOpenSolution == null");
 				}
-				Analysis.SolutionParserService solutionParserService = (Analysis.SolutionParserService)ServiceManager.Services.GetService(Analysis.NibHolder.GetTypeFromHandle2(typeof(Analysis.SolutionParserService).TypeHandle));
+				Analysis.SolutionParserService solutionParserService = (Analysis.SolutionParserService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(Analysis.SolutionParserService).TypeHandle));
 				// The parse result is not checked; metrics are gathered whatever it returns.
 				bool projects = solutionParserService.ParseSolutionWithProgress(projectService.CurrentOpenSolution, Languages.CSharp, null, true);
 				if (projectService.CurrentOpenSolution != null)
 				{
-					handledExceptionService.LogHandler(Analysis.SingletonHolder0832.Invoke("MetricsFromCommandLineCommand->Run-> Get metrics: ", projectService.CurrentOpenSolution.Name));
+					handledExceptionService.LogHandler(string.Concat("MetricsFromCommandLineCommand->Run-> Get metrics: ", projectService.CurrentOpenSolution.Name));
 					string text;
 					if ((text = metricsReport) != null)
 					{
 						// Only the exact names "Member", "Type" and "Code" pick a report; anything
 						// else returns null.
-						if (Analysis.StaticHolder064.Invoke(text, "Member"))
+						if (text == "Member")
 						{
 							return metricsService.CollectMemberMetrics(excludeFiles, excludeProjects);
 						}
-						if (Analysis.StaticHolder064.Invoke(text, "Type"))
+						if (text == "Type")
 						{
 							return metricsService.CollectTypeMetrics(excludeFiles, excludeProjects);
 						}
-						if (Analysis.StaticHolder064.Invoke(text, "Code"))
+						if (text == "Code")
 						{
 							return metricsService.CollectProjectFileMetrics(excludeFiles, excludeProjects);
 						}
@@ -93,7 +93,7 @@ namespace TalreLio.CodeItRight.AddInCommands
 			}
 			catch (Exception ex)
 			{
-				IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(Analysis.NibHolder.GetTypeFromHandle2(typeof(IHandledExceptionService).TypeHandle));
+				IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
 				handledExceptionService.HandledExceptionHandler(ex);
 			}
 			return false;
