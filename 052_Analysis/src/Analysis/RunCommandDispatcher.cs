@@ -66,7 +66,7 @@ namespace Analysis
 					ProjectFileListDictionary allFiles = solution.GetAllProjectFiles();
 					for (int i = 0; i < allFiles.Count; i++)
 					{
-						if (InstanceHolder1262.Default.Invoke(command, allFiles[i].FullName, includes))
+						if (IncludeListFilter.Default.Invoke(command, allFiles[i].FullName, includes))
 							files.Add(allFiles[i]);
 					}
 					return analyzeService.Analyze(files.ToArray(), false, true, options);

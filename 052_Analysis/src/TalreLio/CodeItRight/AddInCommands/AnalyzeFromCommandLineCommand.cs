@@ -37,7 +37,7 @@ namespace TalreLio.CodeItRight.AddInCommands
 
         private bool OpenAndAnalyzeOrSolution(string fileName, string[] includes)
         {
-            return InstanceHolder1262.Default.Invoke(this, fileName, includes);
+            return IncludeListFilter.Default.Invoke(this, fileName, includes);
         }
     }
 }

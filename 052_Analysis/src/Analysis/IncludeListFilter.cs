@@ -7,9 +7,9 @@ namespace Analysis
 	/// Whether a file takes part in a command-line analysis: every file does when there is no
 	/// include list (the AnalyzeList of the .crdata file); otherwise only the files it names.
 	/// </summary>
-	internal sealed class InstanceHolder1262
+	internal sealed class IncludeListFilter
 	{
-		public static readonly InstanceHolder1262 Default = new InstanceHolder1262();
+		public static readonly IncludeListFilter Default = new IncludeListFilter();
 
 		public bool Invoke(AnalyzeFromCommandLineCommand command, string fileName, string[] includes)
 		{
