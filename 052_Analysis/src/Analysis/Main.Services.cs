@@ -26,7 +26,7 @@ namespace Analysis
                 return;
             }
             // Releasing twice is harmless: the null check above returns early, and the field is
-            // cleared only after the handoff to Marker.
+            // cleared only after the control is disposed.
             session.Dispose();
             session = null;
         }
