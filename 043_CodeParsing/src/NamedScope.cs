@@ -62,7 +62,7 @@ namespace CodeParsing
 
 		public NamedScope(string name, IRegion nameRegion, IRegion region)
 		{
-			// The name is stored as transformed by InstanceHolder66, not as passed in.
+			// The name is stored without surrounding blanks, not as passed in.
 			nameText = name.Trim();
 			this.nameRegion = nameRegion;
 			innerRegion = region;

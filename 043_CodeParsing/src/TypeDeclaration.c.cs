@@ -46,7 +46,7 @@ namespace CodeParsing
 
 		/// <summary>
 		/// Writes the topicdata, apidata and typedata sections in that order, each closed by
-		/// SingletonHolder043 before the next opens, then appends the base class output.
+		/// WriteEndElement before the next opens, then appends the base class output.
 		/// </summary>
 		public override void WriteReflectionInfo(HelpFileNamingMethod method, XmlWriter writer, Boolean documentInheritedMembers)
 		{
