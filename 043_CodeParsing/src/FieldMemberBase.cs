@@ -198,7 +198,7 @@ namespace CodeParsing
 			System.Xml.XmlWriter xmlWriter2 = writer;
 			string name = "initonly";
 			bool flag = IsReadonly;
-			xmlWriter2.WriteAttributeString(name, DecoderRing.Format(ref flag));
+			xmlWriter2.WriteAttributeString(name, System.Xml.XmlConvert.ToString(flag));
 			writer.WriteAttributeString("serialized", GetSerializedValue());
 			writer.WriteEndElement();
 			if (ReturnType != null)
@@ -233,7 +233,7 @@ namespace CodeParsing
 			System.Xml.XmlWriter xmlWriter2 = writer;
 			string name = "initonly";
 			bool flag = IsReadonly;
-			xmlWriter2.WriteAttributeString(name, DecoderRing.Format(ref flag));
+			xmlWriter2.WriteAttributeString(name, System.Xml.XmlConvert.ToString(flag));
 			writer.WriteAttributeString("serialized", GetSerializedValue());
 			writer.WriteEndElement();
 			if (ReturnType != null)

@@ -88,7 +88,7 @@ namespace CodeParsing
 			nodeEnumerator = EnumeratorProvider.GetEnumerator2(nodes.Enumerate());
 			try
 			{
-				while ((SingletonHolder106.MoveNext(nodeEnumerator)))
+				while ((nodeEnumerator.MoveNext()))
 				{
 					node = EnumeratorCurrent.GetCurrent(nodeEnumerator);
 					
@@ -112,13 +112,13 @@ namespace CodeParsing
 			// result leaves ScriptComments empty rather than failing.
 			if ((context.GetSpans() is object))
 			{
-				count = SingletonHolder076.Count(context.GetSpans());
+				count = context.GetSpans().Count;
 				
 				comments = new TalreLio.CodeObjectModel.Reflection.CommentCollection(count);
 				
 				for (index = 0; index < count; index += 1)
 				{
-					TextSpan span = UpdateStamp.ElementAt(context.GetSpans(), index);
+					TextSpan span = context.GetSpans()[index];
 					comments.Add(new SpanComment(span));
 				}
 				
@@ -129,12 +129,12 @@ namespace CodeParsing
 			
 			// Syntax errors are logged but do not stop parsing. The partial model is still
 			// attached to the file.
-			errorEnumerator = NotifierHub.GetEnumerator(cursor.GetErrors());
+			errorEnumerator = cursor.GetErrors().GetEnumerator();
 			try
 			{
-				for (;SingletonHolder136.MoveNext(ref errorEnumerator);)
+				for (;errorEnumerator.MoveNext();)
 				{
-					error = SingletonHolder104.GetCurrent(ref errorEnumerator);
+					error = errorEnumerator.Current;
 					
 					TalreLio.Core.ExceptionHandling.UnhandledExceptionManager.LogHandler(string.Format(CultureInfo.InvariantCulture, "JS parser error: {0} at ({1},{2}); file: \"{3}\"", new object[] { error.Message.ToString(), error.Symbol.Line, error.Symbol.Column, projectFile.FullName }));
 				}
