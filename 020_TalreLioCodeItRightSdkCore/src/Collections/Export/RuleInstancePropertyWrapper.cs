@@ -20,7 +20,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections.Export
          Name = name;
          if (value != null)
          {
-            Value = Embedded.SingletonHolder16.InvokeVirtual(value);
+            Value = value.ToString();
             return;
          }
          Value = string.Empty;
