@@ -55,7 +55,7 @@ namespace ExpressionEvaluation
 
 			// A name hash comparison rejects most candidates before the full ordinal string
 			// compare runs.
-			int nameHash = SharedSlot13.GetNameHash(name);
+			int nameHash = NameHash.GetNameHash(name);
 
 			int count = memberVariables.Count;
 			for(int variableIndex = 0; variableIndex < count; variableIndex++)
@@ -67,7 +67,7 @@ namespace ExpressionEvaluation
 				{
 					continue;
 				}
-				if(SharedSlot13.GetNameHash(variableName) != nameHash)
+				if(NameHash.GetNameHash(variableName) != nameHash)
 				{
 					continue;
 				}
@@ -92,7 +92,7 @@ namespace ExpressionEvaluation
 				{
 					continue;
 				}
-				if(SharedSlot13.GetNameHash(constantName) != nameHash)
+				if(NameHash.GetNameHash(constantName) != nameHash)
 				{
 					continue;
 				}
@@ -155,7 +155,7 @@ namespace ExpressionEvaluation
 					// A for or foreach variable is visible only inside the loop statement itself.
 					if(statement.StatementType == StatementType.For)
 					{
-						if(SharedHolder115.ContainsStatementInBlock(statement, currentBlock))
+						if(BlockStatementTest.ContainsStatementInBlock(statement, currentBlock))
 						{
 							return candidate;
 						}
@@ -167,7 +167,7 @@ namespace ExpressionEvaluation
 
 					if(statement.StatementType == StatementType.ForEach)
 					{
-						if(SharedHolder115.ContainsStatementInBlock(statement, currentBlock))
+						if(BlockStatementTest.ContainsStatementInBlock(statement, currentBlock))
 						{
 							return candidate;
 						}

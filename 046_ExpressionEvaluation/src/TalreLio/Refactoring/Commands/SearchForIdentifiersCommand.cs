@@ -81,7 +81,7 @@ namespace TalreLio.Refactoring.Commands
 				}
 				finally
 				{
-					SharedHolder090.Dispose(parameterDeclaration);
+					CommandDisposer.Dispose(parameterDeclaration);
 				}
 			}
 			else if (_memberDeclaration is IVariable || _memberDeclaration is ILocalConstant)
@@ -104,7 +104,7 @@ namespace TalreLio.Refactoring.Commands
 				}
 				finally
 				{
-					SharedHolder090.Dispose(sfLocalVariableCmd);
+					CommandDisposer.Dispose(sfLocalVariableCmd);
 				}
 			}
 			else if (_memberDeclaration is IField || _memberDeclaration is IConstant
@@ -129,7 +129,7 @@ namespace TalreLio.Refactoring.Commands
 				}
 				finally
 				{
-					SharedHolder090.Dispose(sfMemberCmd);
+					CommandDisposer.Dispose(sfMemberCmd);
 				}
 			}
 			else if (_memberDeclaration is IClass || _memberDeclaration is IStruct
@@ -152,7 +152,7 @@ namespace TalreLio.Refactoring.Commands
 				}
 				finally
 				{
-					SharedHolder090.Dispose(sfTypeCmd);
+					CommandDisposer.Dispose(sfTypeCmd);
 				}
 			}
 			else if (_memberDeclaration is INamespaceDeclaration || _memberDeclaration is INamespace)
@@ -173,7 +173,7 @@ namespace TalreLio.Refactoring.Commands
 				}
 				finally
 				{
-					SharedHolder090.Dispose(namespaceDeclaration);
+					CommandDisposer.Dispose(namespaceDeclaration);
 				}
 			}
 		}

@@ -5,7 +5,7 @@ namespace ExpressionEvaluation
 	/// <summary>
 	/// Holder for the test whether a statement stands directly in a block.
 	/// </summary>
-	internal static class SharedHolder115
+	internal static class BlockStatementTest
 	{
 		public static bool ContainsStatementInBlock(IStatement statement, IBlock block)
 		{

@@ -5,7 +5,7 @@ namespace ExpressionEvaluation
 	/// <summary>
 	/// Holder for the name hash used to skip names quickly; equal names in any case give equal hashes.
 	/// </summary>
-	internal static class SharedSlot13
+	internal static class NameHash
 	{
 		public static int GetNameHash(string name)
 		{

@@ -5,7 +5,7 @@ namespace TalreLio.Refactoring.Commands
 	/// <summary>
 	/// Holder for disposing a command that may not have been created.
 	/// </summary>
-	internal static class SharedHolder090
+	internal static class CommandDisposer
 	{
 		public static void Dispose(IDisposable disposable)
 		{
