@@ -55,7 +55,7 @@ namespace TalreLio.Update.WebReferences
         {
             get
             {
-                global::App.Singletons.FernHolder.Invoke(this);
+                global::App.Singletons.AsyncCompletionCheck.RaiseExceptionIfNecessary(this);
                 return ((TalreLio.Update.WebReferences.Update)(this.results[0]));
             }
         }
