@@ -70,7 +70,7 @@ namespace Singletons
 			bitmapImage.BeginInit();
 			// The image is decoded at 16 pixels and shown at 16 by 16, so it lines up with the
 			// glyph canvas.
-			ThemeColorMapper.Call(bitmapImage, 16);
+			bitmapImage.DecodePixelWidth = 16;
 			bitmapImage.DecodePixelHeight = 16;
 			bitmapImage.StreamSource = ToImageStream(bitmap);
 			bitmapImage.EndInit();

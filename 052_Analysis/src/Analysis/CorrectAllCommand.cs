@@ -470,7 +470,7 @@ namespace Analysis
         }
 
         /// <summary>
-        /// The report form is asked to close only when the DesignModeChecker condition holds. The
+        /// The report form is asked to close only while it is visible. The
         /// reference is cleared in both cases, so a second dispose does nothing.
         /// </summary>
         protected override void ReleaseResources(bool disposing)

@@ -144,7 +144,7 @@ namespace Analysis
             }
 
             // Any build error makes the result false, and in that case the reference is not
-            // dropped and ComCleanup is not called.
+            // dropped and Application.DoEvents is not called.
             if (cmdSolutionBuild.LastBuildInfo > 0)
                 return false;
 
