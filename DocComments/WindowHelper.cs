@@ -13,8 +13,8 @@ namespace DocComments {
 		/// <returns>Window frame of the document.</returns>
 		public static IVsWindowFrame GetWindowFrameByCookie(uint docCookie) {
 			IVsWindowFrame frame = null;
-			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
-			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService))));
+			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))));
 			uint flags;
 			uint readLocks;
 			uint editLocks;
@@ -31,11 +31,11 @@ namespace DocComments {
 			// Passed as null on input and overwritten through its out parameter by the same call.
 			IVsUIHierarchy uiHierarchy = null;
 			var logicalView = new System.Guid(logicalViewId);
-			var openDocument = ((IVsUIShellOpenDocument)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument).TypeHandle))));
+			var openDocument = ((IVsUIShellOpenDocument)(packageService.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument))));
 			try {
 				int openResult = openDocument.IsDocumentOpen(uiHierarchy, itemId, path, ref logicalView, 2, out uiHierarchy, itemIds, out frame, out isOpen);
 			} catch (System.Exception ex) {
-				TalreLio.CodeObjectModel.Reflection.IHandledExceptionService handledExceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle)));
+				TalreLio.CodeObjectModel.Reflection.IHandledExceptionService handledExceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)));
 				handledExceptionService.LogExceptionHandler(ex);
 			}
 			return frame;
@@ -78,12 +78,12 @@ namespace DocComments {
         internal static TalreLio.CodeObjectModel.Reflection.ProjectFileCollection GetProjectFilesForCookie(uint docCookie, out string path) {
 			// Assigned first so every early return leaves the caller a null path.
 			path = null;
-			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService))));
 			if ((packageService
 						== null)) {
 				return null;
 			}
-			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable).TypeHandle))));
+			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))));
 			if ((docTable
 						== null)) {
 				return null;
@@ -95,7 +95,7 @@ namespace DocComments {
 			uint item;
 			IntPtr punkDocData;
 			int returnCode = docTable.GetDocumentInfo(docCookie, out num, out num2, out num3, out path, out hierarchy, out item, out punkDocData);
-			TalreLio.CodeObjectModel.Reflection.IProjectService service = ((TalreLio.CodeObjectModel.Reflection.IProjectService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IProjectService service = ((TalreLio.CodeObjectModel.Reflection.IProjectService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService))));
 			if ((service
 						!= null)) {
 				return service.GetProjectFilesByFileName(path);
@@ -104,8 +104,8 @@ namespace DocComments {
 		}
         
         internal static IVsTextView FindTextView(string path) {
-			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
-			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService))));
+			IVsRunningDocumentTable docTable = ((IVsRunningDocumentTable)(packageService.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))));
 			if ((docTable
 						== null)) {
 				return null;
@@ -130,7 +130,7 @@ namespace DocComments {
         
         internal static PopupPlacement.Rect GetActiveViewHandle() {
 			EnvDTE80.DTE2 dte = null;
-			TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService ambienceAddInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService ambienceAddInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService))));
 			if ((ambienceAddInService
 						!= null)) {
 				dte = ambienceAddInService.ApplicationObject;
@@ -162,7 +162,7 @@ namespace DocComments {
         /// </summary>
         internal static IntPtr GetActiveViewPointer() {
 			EnvDTE80.DTE2 dte = null;
-			TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService ambienceAddInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService ambienceAddInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService))));
 			if ((ambienceAddInService != null)) {
 				dte = ambienceAddInService.ApplicationObject;
 			}
@@ -182,16 +182,16 @@ namespace DocComments {
 		}
         
         public static bool IsDocumentOpen(string filePath) {
-			TalreLio.CodeObjectModel.Reflection.IHandledExceptionService handledExceptionService = ((TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IHandledExceptionService handledExceptionService = ((TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService))));
 			// An empty GUID is handed by reference to the open call, which may overwrite it.
 			Guid projectGuid = Guid.Empty;
-			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle))));
+			TalreLio.CodeObjectModel.Reflection.IPackageService packageService = ((TalreLio.CodeObjectModel.Reflection.IPackageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService))));
 			Microsoft.VisualStudio.OLE.Interop.IServiceProvider provider = packageService.ServiceProvider;
 			IVsUIHierarchy hierarchy = null;
 			uint itemId;
 			IVsWindowFrame windowFrame = null;
 			int result;
-			IVsUIShellOpenDocument service = ((IVsUIShellOpenDocument)(packageService.GetService(Type.GetTypeFromHandle(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument).TypeHandle))));
+			IVsUIShellOpenDocument service = ((IVsUIShellOpenDocument)(packageService.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShellOpenDocument))));
 			if ((service == null)) {
 				handledExceptionService.LogHandler("IsDocumentOpen == null");
 			}
@@ -200,7 +200,7 @@ namespace DocComments {
 			result = 0;
 			try {
 				uint[] itemIDs = null;
-				TalreLio.Core.Services.UserInterfaceInvokerService invoker = ((TalreLio.Core.Services.UserInterfaceInvokerService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.Core.Services.UserInterfaceInvokerService).TypeHandle))));
+				TalreLio.Core.Services.UserInterfaceInvokerService invoker = ((TalreLio.Core.Services.UserInterfaceInvokerService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.Core.Services.UserInterfaceInvokerService))));
 				// The delegate writes hierarchy, windowFrame and result through captured locals,
 				// and result is read back once the invoker returns.
 				invoker.InvokeOnUserInterface(delegate  {

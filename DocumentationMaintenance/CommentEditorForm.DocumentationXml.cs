@@ -29,7 +29,7 @@ namespace DocumentationMaintenance
                 UnhandledExceptionManager.LogHandler("GetUpdatedXML htmlDocument != null");
 
                 StringBuilder sb = new StringBuilder();
-                IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
+                IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
                 // The wrap settings are read once, so every section is wrapped with the same line
                 // mode and character limit.
                 bool keepSingleLine = KeepSingleLineCheckBox.Checked;

@@ -121,7 +121,7 @@ namespace DocumentationMaintenance
         {
             IAmbienceAddInService ambienceService
               = (IAmbienceAddInService)
-                ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
+                ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
             if (ambienceService != null)
             {
                 TextDocument textDocument = ambienceService.GetTextDocument(_projectFile);
@@ -174,7 +174,7 @@ namespace DocumentationMaintenance
         {
             IAmbienceAddInService ambienceService
               = (IAmbienceAddInService)
-                ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
+                ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
             if (ambienceService != null)
             {
                 TextDocument textDocument = ambienceService.GetTextDocument(_projectFile);
@@ -270,7 +270,7 @@ namespace DocumentationMaintenance
             }
             IAmbienceAddInService ambienceService
               = (IAmbienceAddInService)
-                ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
+                ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
             if (ambienceService != null)
             {
                 tabSize = ambienceService.GetTabSize(DefaultTabSize, language);
@@ -303,13 +303,13 @@ namespace DocumentationMaintenance
         {
             try
             {
-                IParserService parserService = (IParserService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
+                IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
                 UnhandledExceptionManager.IsLogToOutputWindow = true;
                 parserService.ParseFile(projectFile);
             }
             catch (ParserException parserException)
             {
-                IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
+                IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
                 handledExceptionService.HandledExceptionHandler(parserException);
             }
         }

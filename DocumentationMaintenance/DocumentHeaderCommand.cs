@@ -95,7 +95,7 @@ namespace DocumentationMaintenance
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: solution loading...");
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
+					.GetService(typeof(GrowlMessageService)))
 					.ShowWarningMessage("The action cannot be performed at this time - Visual Studio still loading the project.");
 				return;
 			}
@@ -104,7 +104,7 @@ namespace DocumentationMaintenance
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application is null");
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
+					.GetService(typeof(GrowlMessageService)))
 					.ShowWarningMessage("Environment Integration error - Application object is not accessible.");
 				return;
 			}
@@ -113,7 +113,7 @@ namespace DocumentationMaintenance
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application ActiveWindow is null");
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
+					.GetService(typeof(GrowlMessageService)))
 					.ShowWarningMessage("Environment Integration error - ActiveWindow object is not accessible.");
 				return;
 			}
@@ -122,7 +122,7 @@ namespace DocumentationMaintenance
 			{
 				UnhandledExceptionManager.LogHandler("DocumentHeaderCommand->Run: Application ActiveWindow type is not a document");
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
+					.GetService(typeof(GrowlMessageService)))
 					.ShowWarningMessage("Environment Integration error - ActiveWindow type is not a document.");
 				return;
 			}
@@ -176,7 +176,7 @@ namespace DocumentationMaintenance
 					document.Language))
 				{
 					((GrowlMessageService)ServiceManager.Services
-						.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
+						.GetService(typeof(GrowlMessageService)))
 						.ShowWarningMessage("Environment Integration error - Document Type not supported in JavaScript.");
 				}
 				return;
@@ -188,7 +188,7 @@ namespace DocumentationMaintenance
 				{
 					GrowlMessageService x =
 						(GrowlMessageService)ServiceManager.Services
-							.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle));
+							.GetService(typeof(GrowlMessageService));
 					if (x != null)
 					{
 						if (!x.AskQuestion(
@@ -213,7 +213,7 @@ namespace DocumentationMaintenance
 			{
 				UnhandledExceptionManager.LogExceptionHandler("Error determining the selection in the active window", ex);
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
+					.GetService(typeof(GrowlMessageService)))
 					.ShowWarningMessage("Environment Integration error - Selection in the active window is empty.");
 				return;
 			}
@@ -229,7 +229,7 @@ namespace DocumentationMaintenance
 					if (preTransformedOutput.Length > 0)
 					{
 						((GrowlMessageService)ServiceManager.Services
-							.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
+							.GetService(typeof(GrowlMessageService)))
 							.ShowWarningMessage(preTransformedOutput);
 					}
 				}
@@ -290,7 +290,7 @@ namespace DocumentationMaintenance
 			catch (CorruptedConfigurationException ex)
 			{
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
+					.GetService(typeof(GrowlMessageService)))
 					.ShowErrorMessage(StringConcatenator.Concat(
 					ex.Message,
 					string.Format(@"
@@ -320,7 +320,7 @@ copy changes over the new file by importing the backup, etc.",
 				}
 
 				((GrowlMessageService)ServiceManager.Services
-					.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle)))
+					.GetService(typeof(GrowlMessageService)))
 					.ShowErrorMessage(text);
 			}
 			catch (System.IO.FileNotFoundException ex)

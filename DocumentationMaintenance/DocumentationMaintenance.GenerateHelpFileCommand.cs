@@ -36,7 +36,7 @@ namespace DocumentationMaintenance
             {
                 return OLECMDF.OLECMDF_SUPPORTED;
             }
-            IProjectService service = (IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle));
+            IProjectService service = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
             if (service != null)
             {
                 if (service.CurrentOpenSolution == null)
@@ -60,8 +60,8 @@ namespace DocumentationMaintenance
         {
             // Pumps pending UI messages before any dialog opens.
             Application.DoEvents();
-            IPropertyService service = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
-            IHandledExceptionService service2 = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
+            IPropertyService service = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            IHandledExceptionService service2 = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
             bool flag = true;
             try
             {
@@ -92,10 +92,10 @@ namespace DocumentationMaintenance
             }
             // The solution is checked again because the enabled state may be stale by the time the
             // command runs.
-            ISolution currentOpenSolution = ((IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle))).CurrentOpenSolution;
+            ISolution currentOpenSolution = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
             if (currentOpenSolution == null)
             {
-                ((GrowlMessageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle))).ShowErrorMessage("Please open the solution first.");
+                ((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowErrorMessage("Please open the solution first.");
                 return;
             }
             string[] array = null;
@@ -128,8 +128,8 @@ namespace DocumentationMaintenance
             }
             // The progress monitor is optional, and every use below is null-guarded.
             IDoubleProgressMonitor doubleProgressMonitor = null;
-            IStatusBarService statusBarService = (IStatusBarService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IStatusBarService).TypeHandle));
-            SolutionLoader solutionLoader = (SolutionLoader)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ParserService).TypeHandle));
+            IStatusBarService statusBarService = (IStatusBarService)ServiceManager.Services.GetService(typeof(IStatusBarService));
+            SolutionLoader solutionLoader = (SolutionLoader)ServiceManager.Services.GetService(typeof(ParserService));
             if (statusBarService != null)
             {
                 doubleProgressMonitor = statusBarService.ProgressMonitor;
@@ -150,7 +150,7 @@ namespace DocumentationMaintenance
             LoadNewSolutionReferences();
             try
             {
-                string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(HelpDocumentationBuilder).TypeHandle))).ShowCommentPreview(dte, null, currentOpenSolution, array, text, translatorName, doubleProgressMonitor, flag, false, null);
+                string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(typeof(HelpDocumentationBuilder))).ShowCommentPreview(dte, null, currentOpenSolution, array, text, translatorName, doubleProgressMonitor, flag, false, null);
                 // A null or blank path means nothing was produced, so only the progress is closed.
                 if (outputPath == null || outputPath.Trim().Length == 0)
                 {
@@ -230,7 +230,7 @@ namespace DocumentationMaintenance
             }
             catch (Exception ex)
             {
-                IMessageService messageService = (IMessageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IMessageService).TypeHandle));
+                IMessageService messageService = (IMessageService)ServiceManager.Services.GetService(typeof(IMessageService));
                 if (messageService != null)
                 {
                     messageService.ShowExclamation(ex.Message, GhostDoc.VersionIndependentName);

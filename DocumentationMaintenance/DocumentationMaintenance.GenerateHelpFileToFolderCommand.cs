@@ -44,8 +44,8 @@ namespace DocumentationMaintenance
         public void GenerateHelpFileToFolder(_DTE dte, bool directInvokation)
         {
             Application.DoEvents();
-            IPropertyService service = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
-            IHandledExceptionService service2 = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
+            IPropertyService service = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
+            IHandledExceptionService service2 = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
             bool flag = true;
             try
             {
@@ -72,10 +72,10 @@ namespace DocumentationMaintenance
             {
                 UnhandledExceptionManager.LogExceptionHandler("GenerateHelpFileCommand", ex);
             }
-            ISolution currentOpenSolution = ((IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle))).CurrentOpenSolution;
+            ISolution currentOpenSolution = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
             if (currentOpenSolution == null)
             {
-                ((GrowlMessageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(GrowlMessageService).TypeHandle))).ShowErrorMessage("Please open the solution first.");
+                ((GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService))).ShowErrorMessage("Please open the solution first.");
                 return;
             }
             string folderPath = string.Empty;
@@ -105,13 +105,13 @@ namespace DocumentationMaintenance
                     ((IDisposable)folderBrowserDialog).Dispose();
                 }
             }
-            ((SolutionLoader)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ParserService).TypeHandle))).ParseSolution(currentOpenSolution);
+            ((SolutionLoader)ServiceManager.Services.GetService(typeof(ParserService))).ParseSolution(currentOpenSolution);
             // Parses the whole solution, not a selection. No progress monitor, selection or
             // translator name is passed to the builder.
             try
             {
                 // The last selection result is passed as the member source.
-                string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(HelpDocumentationBuilder).TypeHandle))).ShowCommentPreview(dte, null, currentOpenSolution, null, folderPath, null, null, flag, false, new ApiTopicWriter.MemberSource((object)null, ActiveCodeDocument.LastSelectionResult));
+                string outputPath = ((HelpDocumentationBuilder)ServiceManager.Services.GetService(typeof(HelpDocumentationBuilder))).ShowCommentPreview(dte, null, currentOpenSolution, null, folderPath, null, null, flag, false, new ApiTopicWriter.MemberSource((object)null, ActiveCodeDocument.LastSelectionResult));
                 if (outputPath != null && outputPath.Trim().Length != 0)
                 {
                     if (service.GetProperty("CleanHelpFileIntermediates", true))

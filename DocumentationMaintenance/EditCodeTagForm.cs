@@ -312,7 +312,7 @@ namespace DocumentationMaintenance
             this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             if (isModified)
             {
-                TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService).TypeHandle))));
+                TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService))));
                 if ((null != e))
                 {
                     if (e.AskQuestion(this, "Do you want to save the changes?", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))
@@ -340,7 +340,7 @@ namespace DocumentationMaintenance
         {
             if (isModified)
             {
-                TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService).TypeHandle))));
+                TalreLio.CodeObjectModel.Reflection.IMessageService e = ((TalreLio.CodeObjectModel.Reflection.IMessageService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IMessageService))));
                 if ((null != e))
                 {
                     if (e.AskQuestion(this, "Do you want to save the changes?", TalreLio.GhostDoc.Platform.GhostDoc.VersionIndependentName))

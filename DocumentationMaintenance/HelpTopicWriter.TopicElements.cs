@@ -245,7 +245,7 @@ namespace DocumentationMaintenance
         {
             Collection<CodeElement> ancestors = new Collection<CodeElement>();
             Collection<CodeElement> interfaces = new Collection<CodeElement>();
-            IParserService parserService = (IParserService) ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
+            IParserService parserService = (IParserService) ServiceManager.Services.GetService(typeof(IParserService));
             IEnumerator enumerator = bases.GetEnumerator();
             try
             {

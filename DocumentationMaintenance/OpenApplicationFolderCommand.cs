@@ -71,7 +71,7 @@ namespace DocumentationMaintenance
 				// Otherwise it is swallowed, so the command never throws.
 				IMessageService messageService =
 					(IMessageService)ServiceManager.Services
-						.GetService(Type.GetTypeFromHandle(typeof(IMessageService).TypeHandle));
+						.GetService(typeof(IMessageService));
 				if (messageService != null)
 				{
 					messageService.ShowExclamation(

@@ -76,7 +76,7 @@ namespace DocumentationMaintenance
 				// service is registered, the failure is silently dropped.
 				IMessageService messageService =
 					(IMessageService)ServiceManager.Services
-						.GetService(Type.GetTypeFromHandle(typeof(IMessageService).TypeHandle));
+						.GetService(typeof(IMessageService));
 				if (messageService != null)
 				{
 					messageService.ShowExclamation(

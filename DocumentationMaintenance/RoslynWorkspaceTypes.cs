@@ -285,7 +285,7 @@ namespace DocumentationMaintenance
                             // parameter is a string. Every other shape is passed over.
                             if (parameters != null && parameters.Length == 3)
                             {
-                                if (ReferenceEquals(parameters[0].ParameterType, Type.GetTypeFromHandle(typeof(string).TypeHandle)))
+                                if (ReferenceEquals(parameters[0].ParameterType, typeof(string)))
                                 {
                                     getSymbolsWithNameMethod = method;
                                     // Keeps the first overload that fits the rule. Later members

@@ -209,7 +209,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         {
             try
             {
-                solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
+                solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.Spelling.Services.SolutionPropertyService))));
                 if ((solutionService != null))
                 {
                     if (solutionService.TryGetGeneralProperty(key, out solutionValue))
@@ -547,7 +547,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         // the stored solution value differs.
         if ((element != null))
         {
-            solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
+            solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.Spelling.Services.SolutionPropertyService))));
             if ((solutionService != null))
             {
                 if ((solutionService.TryGetGeneralPropertyAndObject(key, out solutionValue, out generalProperty) && ((object)(generalProperty) != null)))
@@ -687,7 +687,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
         object solutionValue = default(object);
         try
         {
-            solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.Spelling.Services.SolutionPropertyService).TypeHandle))));
+            solutionService = ((TalreLio.Spelling.Services.SolutionPropertyService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.Spelling.Services.SolutionPropertyService))));
             if (((properties != null) 
                         && (((object)(solutionService)) != null)))
             {
@@ -886,7 +886,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
     {
         try
         {
-            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle))));
+            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = ((TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)(TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService))));
             if (((addInService != null) 
                         && (addInService.ApplicationObject != null)))
             {

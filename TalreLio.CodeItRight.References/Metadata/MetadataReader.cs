@@ -1554,14 +1554,14 @@ namespace Metadata
 						{
 							arguments.Add(new AttributeArgument("SetLastError", value));
 						}
-						arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.DllImportAttribute).TypeHandle)), (object)method, arguments, true));
+						arrayList.Add(new CustomAttribute(AttributeKinds.FindType(typeof(System.Runtime.InteropServices.DllImportAttribute)), (object)method, arguments, true));
 						break;
 					}
 				}
 			}
 			if ((this.tables.Methods()[num].ImplFlags & AccessOptions.Normal) == AccessOptions.Normal)
 			{
-				arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.PreserveSigAttribute).TypeHandle)), (object)method, new AttributeArguments(), true));
+				arrayList.Add(new CustomAttribute(AttributeKinds.FindType(typeof(System.Runtime.InteropServices.PreserveSigAttribute)), (object)method, new AttributeArguments(), true));
 			}
 			System.Runtime.CompilerServices.MethodImplOptions methodImplOptions = (System.Runtime.CompilerServices.MethodImplOptions)0;
 			if ((this.tables.Methods()[num].ImplFlags & AccessOptions.Hidden) == AccessOptions.Hidden)
@@ -1699,7 +1699,7 @@ namespace Metadata
 			byte[] bytes = this.GetBlob(marshalAs);
 			BufferedByteStream reader = new BufferedByteStream(bytes);
 			AttributeArguments arguments = new AttributeArguments();
-			CustomAttribute result = new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.MarshalAsAttribute).TypeHandle)), p, arguments, true);
+			CustomAttribute result = new CustomAttribute(AttributeKinds.FindType(typeof(System.Runtime.InteropServices.MarshalAsAttribute)), p, arguments, true);
 			NativeType nativeType = (NativeType)reader.ReadUInt8();
 			switch (nativeType)
 			{
@@ -1886,7 +1886,7 @@ namespace Metadata
 						{
 							arguments = new AttributeArguments();
 							arguments.Add(new AttributeArgument((object)array[i].Offset));
-							arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.FieldOffsetAttribute).TypeHandle)), (object)field, arguments, true));
+							arrayList.Add(new CustomAttribute(AttributeKinds.FindType(typeof(System.Runtime.InteropServices.FieldOffsetAttribute)), (object)field, arguments, true));
 							break;
 						}
 					}
@@ -1938,7 +1938,7 @@ namespace Metadata
 				NodeTableEntry typeRow = this.tables.TypeDefs()[num];
 				if ((typeRow.Flags & TypeFlags.Import) == TypeFlags.Import)
 				{
-					arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.ComImportAttribute).TypeHandle)), member, new AttributeArguments(), true));
+					arrayList.Add(new CustomAttribute(AttributeKinds.FindType(typeof(System.Runtime.InteropServices.ComImportAttribute)), member, new AttributeArguments(), true));
 				}
 				if ((typeRow.Flags & TypeFlags.Serializable) == TypeFlags.Serializable)
 				{
@@ -1971,7 +1971,7 @@ namespace Metadata
 							break;
 						}
 					}
-					arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.Runtime.InteropServices.StructLayoutAttribute).TypeHandle)), member, arguments, true));
+					arrayList.Add(new CustomAttribute(AttributeKinds.FindType(typeof(System.Runtime.InteropServices.StructLayoutAttribute)), member, arguments, true));
 				}
 			}
 			else if (member is INodeFlags)

@@ -68,7 +68,7 @@ namespace Analysis
 					}
 				}
 				// The violation view is refreshed once after all rows change, not once per row.
-				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 				gridService.RefreshViolations();
 			}
 			finally
@@ -112,7 +112,7 @@ namespace Analysis
 						MarkSelectedRowCollectionCorrectable(selected.Rows);
 					}
 				}
-				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 				gridService.RefreshViolations();
 			}
 			finally
@@ -247,7 +247,7 @@ namespace Analysis
 						ClearRowCorrectable(rows[i]);
 					}
 				}
-				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 				gridService.RefreshViolations();
 			}
 			finally
@@ -290,7 +290,7 @@ namespace Analysis
 						ClearSelectedRowCollectionCorrectable(selected.Rows);
 					}
 				}
-				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
+				ViolationViewGridService gridService = (ViolationViewGridService)ServiceManager.Services.GetService(typeof(ViolationViewGridService));
 				gridService.RefreshViolations();
 			}
 			finally

@@ -30,7 +30,7 @@ namespace Analysis
 		/// </summary>
 		public override void ProcessMessage(IntPtr pvaIn, IntPtr pvaOut)
 		{
-			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
+			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 			if (ambienceAddInService != null)
 			{
 				_DTE dTE = ambienceAddInService.ApplicationObject;
@@ -40,12 +40,12 @@ namespace Analysis
 					{
 						if (TalreLio.Core.Constants.Version != "9.0")
 						{
-							IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
+							IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 							bool flag = true;
 							propertyService.SetProperty("Load", flag.ToString());
 							((IService)propertyService).UnloadService();
 							propertyService.ReloadService();
-							IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPackageService).TypeHandle));
+							IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(typeof(IPackageService));
 							((VsPackage)packageService.ServiceProvider).Loaded = true;
 							// From 15.0 on, solution events are subscribed here, and a solution
 							// that is already open when the command runs is opened at once.
@@ -53,7 +53,7 @@ namespace Analysis
 							{
 								try
 								{
-									IVsSolution vsSolution = (IVsSolution)packageService.GetService(Type.GetTypeFromHandle(typeof(SVsSolution).TypeHandle));
+									IVsSolution vsSolution = (IVsSolution)packageService.GetService(typeof(SVsSolution));
 									SolutionEventsListener.GetInstance().SubscribeSolutionEvents(vsSolution);
 									if (vsSolution != null)
 									{
@@ -85,7 +85,7 @@ namespace Analysis
 					AddIns addins = dTE.AddIns;
 					if (addins != null)
 					{
-						object[] array = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof(System.Reflection.AssemblyProductAttribute).TypeHandle), false);
+						object[] array = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(System.Reflection.AssemblyProductAttribute), false);
 						string text = ((System.Reflection.AssemblyProductAttribute)array[0]).Product;
 						UnhandledExceptionManager.LogHandler(string.Concat("LoadCommand: CodeIt.Right addIn name: \"", text, "\""));
 						IEnumerator enumerator = addins.GetEnumerator();

@@ -49,7 +49,7 @@ namespace Analysis
                 }
                 catch (System.Exception exception)
                 {
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                     exceptionService.LogExceptionHandler(exception);
                 }
             }
@@ -79,7 +79,7 @@ namespace Analysis
                         }
                         catch (System.Exception exception)
                         {
-                            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                             exceptionService.LogExceptionHandler(exception);
                         }
                     }
@@ -151,7 +151,7 @@ namespace Analysis
                                 // returned HRESULT is not checked, so on failure projectDocument
                                 // keeps its previous value, which may be null.
                                 int result = project.GetMkDocument(4294967294u, out projectDocument);
-                                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
                                 if (projectService != null)
                                 {
                                     // Flag bit 32 marks the entry as a directory; directories go
@@ -213,7 +213,7 @@ namespace Analysis
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                 exceptionService.LogExceptionHandler(exception);
             }
 
@@ -229,7 +229,7 @@ namespace Analysis
                 for (int index = 0; index < cFiles; index++)
                 {
                     string document = rgpszMkDocuments[index];
-                    TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
                     // No null check on the service here, unlike OnAfterRenameFiles; a missing
                     // service throws and is reported through the catch below.
                     if (projectService.IsSupportedProjectFile(document))
@@ -240,7 +240,7 @@ namespace Analysis
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                 exceptionService.HandledExceptionHandler(exception);
             }
 
@@ -259,7 +259,7 @@ namespace Analysis
                 for (int index = 0; index < cFiles; index++)
                 {
                     string document = rgpszMkDocuments[index];
-                    TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
                     if (projectService.IsSupportedProjectFile(document))
                     {
                         AddProjectFile(document);
@@ -268,7 +268,7 @@ namespace Analysis
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                 exceptionService.HandledExceptionHandler(exception);
             }
 
@@ -297,7 +297,7 @@ namespace Analysis
         /// </summary>
         private void RemoveProjectFile(string fileName)
         {
-            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
             TalreLio.CodeObjectModel.Reflection.ProjectFileCollection projectFiles = projectService.GetProjectFilesByFileName(fileName);
             if (projectFiles != null)
             {
@@ -312,7 +312,7 @@ namespace Analysis
                         try
                         {
                             projectService.RemoveProjectFileFromProject(projectFile);
-                            ViolationViewGridService gridService = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
+                            ViolationViewGridService gridService = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ViolationViewGridService));
                             if (gridService != null)
                             {
                                 gridService.OnFileRenamed(fileName, null, ChoiceKind.Second);
@@ -320,7 +320,7 @@ namespace Analysis
                         }
                         catch (System.Exception exception)
                         {
-                            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                             exceptionService.HandledExceptionHandler(exception);
                         }
                     }
@@ -334,11 +334,11 @@ namespace Analysis
         /// </summary>
         private void AddProjectFile(string fileName)
         {
-            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
-            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
+            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService));
             EnvDTE._DTE application = addInService.ApplicationObject;
             EnvDTE.ProjectItem projectItem = null;
-            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
             try
             {
                 projectItem = application.Solution.FindProjectItem(fileName);
@@ -369,12 +369,12 @@ namespace Analysis
         {
             try
             {
-                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
                 projectService.RenameDirectoryInProject(projectDocument, oldName, newName);
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                 exceptionService.HandledExceptionHandler(exception);
             }
         }
@@ -386,11 +386,11 @@ namespace Analysis
         /// </summary>
         private void RenameProjectFile(string oldFileName, string newFileName)
         {
-            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
-            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
+            TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService));
             EnvDTE._DTE application = addInService.ApplicationObject;
             EnvDTE.ProjectItem projectItem = null;
-            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
             try
             {
                 projectItem = application.Solution.FindProjectItem(newFileName);
@@ -422,7 +422,7 @@ namespace Analysis
         /// </summary>
         private void RenameProject(string oldFileName, string newFileName)
         {
-            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+            TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
             EnvDTE.Project project = TalreLio.Core.Services.ProjectService.FindProjectByFileName(newFileName);
             if (project != null)
             {
@@ -436,7 +436,7 @@ namespace Analysis
                         // the project under its old file name.
                         string oldProjectName = oldProject != null ? oldProject.Name : string.Empty;
                         solution.RenameProject(project, oldFileName);
-                        ViolationViewGridService gridService = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(ViolationViewGridService).TypeHandle));
+                        ViolationViewGridService gridService = (ViolationViewGridService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(ViolationViewGridService));
                         // An empty old name means the project was not in the model, so the grid is
                         // not told about a rename it has no rows for.
                         if (gridService != null && oldProjectName != null)
@@ -450,7 +450,7 @@ namespace Analysis
                 }
                 catch (System.Exception exception)
                 {
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                     exceptionService.HandledExceptionHandler(exception);
                 }
             }
@@ -465,7 +465,7 @@ namespace Analysis
         {
             try
             {
-                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService));
                 TalreLio.CodeObjectModel.Reflection.ISolution solution = projectService.CurrentOpenSolution;
                 if (solution != null)
                 {
@@ -474,8 +474,8 @@ namespace Analysis
                     string oldName = solution.Name;
                     string oldDirectory = GridRuleHandlerBase.GetSolutionDirectory(solution);
                     solution.RenameSolution();
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
-                    TalreLio.CodeObjectModel.Reflection.IPackageService packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
+                    TalreLio.CodeObjectModel.Reflection.IPackageService packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IPackageService));
                     if (packageService != null && exceptionService != null)
                     {
                         string newName = solution.Name;
@@ -488,7 +488,7 @@ namespace Analysis
                             string newDataFile = Path.Combine(newDirectory, string.Format("{0}.crdata", newName));
                             if (ShowAnalysisWindowCommand.TryOpenAnalysisWindow(oldDataFile))
                             {
-                                TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService).TypeHandle));
+                                TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService addInService = (TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IAmbienceAddInService));
                                 EnvDTE._DTE application = addInService.ApplicationObject;
                                 if (application != null)
                                 {
@@ -519,7 +519,7 @@ namespace Analysis
             }
             catch (System.Exception exception)
             {
-                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                TalreLio.CodeObjectModel.Reflection.IHandledExceptionService exceptionService = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                 exceptionService.LogExceptionHandler(exception);
             }
         }

@@ -87,7 +87,7 @@ namespace Analysis
 					ultraGridBand.Columns.Remove("DefaultCorrectionOptionIndex");
 					global::Infragistics.Win.UltraWinGrid.UltraGridColumn ultraGridColumn = 
 						ultraGridBand.Columns.Add("SelectedCorrectionIndex", "Action");
-					ultraGridColumn.DataType = Type.GetTypeFromHandle(typeof(int).TypeHandle);
+					ultraGridColumn.DataType = typeof(int);
 					// Convert.ToBoolean(1) is true, so the new column starts out hidden and out of
 					// the column chooser, like the other internal columns.
 					ColumnHiddenSetter.Invoke(ultraGridColumn, global::System.Convert.ToBoolean(1));
@@ -221,7 +221,7 @@ namespace Analysis
 			}
 			// Every SeverityLevel enum value is read so the value list covers the whole enum. For
 			// example, five enum members give num = 5 and up to five items.
-			global::System.Array array = Enum.GetValues(Type.GetTypeFromHandle(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle));
+			global::System.Array array = Enum.GetValues(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel));
 			int num = array.Length;
 			global::Infragistics.Win.ValueList valueList = null;
 			// The value list is built only when the layout has no "Severity" list yet. Otherwise
@@ -235,7 +235,7 @@ namespace Analysis
 				for (int i = 0; i < num; i++)
 				{
 					global::TalreLio.CodeItRight.Sdk.Core.Rules.ElementAttribute elementAttributeByName = 
-						global::TalreLio.CodeItRight.Sdk.Core.Rules.ElementAttribute.GetElementAttributeByName(Type.GetTypeFromHandle(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle), 
+						global::TalreLio.CodeItRight.Sdk.Core.Rules.ElementAttribute.GetElementAttributeByName(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel), 
 						array.GetValue(i).ToString());
 					// Enum values that lack an ElementAttribute are skipped, so the list can hold
 					// fewer items than the enum has members.
@@ -244,7 +244,7 @@ namespace Analysis
 						string strToAdd = elementAttributeByName.Text;
 						// Each item's data value is the enum value boxed back into SeverityLevel,
 						// and its display text is the attribute's Text.
-						global::Infragistics.Win.ValueListItem valueListItem = valueList.ValueListItems.Add(global::System.Enum.ToObject(Type.GetTypeFromHandle(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel).TypeHandle), 
+						global::Infragistics.Win.ValueListItem valueListItem = valueList.ValueListItems.Add(global::System.Enum.ToObject(typeof(global::TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel), 
 							array.GetValue(i)), strToAdd);
 					}
 				}
@@ -334,7 +334,7 @@ namespace Analysis
 					ultraGridBand.Columns.Add("SeverityImage", "Severity");
 				// The new column is typed string. It is disabled and visible, and is centred on
 				// both axes by two sets of alignment calls.
-				ultraGridColumn.DataType = Type.GetTypeFromHandle(typeof(string).TypeHandle);
+				ultraGridColumn.DataType = typeof(string);
 				InstanceHolder0783.Invoke(ultraGridColumn, global::Infragistics.Win.UltraWinGrid.Activation.Disabled);
 				ColumnHiddenSetter.Invoke(ultraGridColumn, global::System.Convert.ToBoolean(0));
 				ultraGridColumn.CellAppearance.TextHAlign = global::Infragistics.Win.HAlign.Center;

@@ -36,7 +36,7 @@ namespace Analysis
 				}
 			}
 
-		    var propService = (IPropertyService) ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
+		    var propService = (IPropertyService) ServiceManager.Services.GetService(typeof(IPropertyService));
 			// Defaults to false when the setting is absent, so the dialog is shown.
 			var runConsoleTool = propService.GetProperty("RunUnitTesting", false);
 			if (runConsoleTool)

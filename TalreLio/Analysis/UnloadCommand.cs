@@ -29,7 +29,7 @@ namespace Analysis
 		/// </summary>
 		public override void ProcessMessage(IntPtr pvaIn, IntPtr pvaOut)
 		{
-			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IAmbienceAddInService).TypeHandle));
+			IAmbienceAddInService ambienceAddInService = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 			if (ambienceAddInService != null)
 			{
 				_DTE dTE = ambienceAddInService.ApplicationObject;
@@ -41,7 +41,7 @@ namespace Analysis
 					{
 						if (TalreLio.Core.Constants.Version != "9.0")
 						{
-							IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPropertyService).TypeHandle));
+							IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
 							bool flag = false;
 							// The property is written first and the service unloaded and reloaded
 							// before the package flag is cleared, so the reloaded service sees the
@@ -49,7 +49,7 @@ namespace Analysis
 							propertyService.SetProperty("Load", flag.ToString());
 							((IService)propertyService).UnloadService();
 							propertyService.ReloadService();
-							IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IPackageService).TypeHandle));
+							IPackageService packageService = (IPackageService)ServiceManager.Services.GetService(typeof(IPackageService));
 							((VsPackage)packageService.ServiceProvider).Loaded = false;
 							return;
 						}
@@ -59,7 +59,7 @@ namespace Analysis
 					{
 						// Assumes the assembly carries an AssemblyProductAttribute; that product
 						// name is what identifies this add-in in the list.
-						object[] array = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof(System.Reflection.AssemblyProductAttribute).TypeHandle), false);
+						object[] array = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(System.Reflection.AssemblyProductAttribute), false);
 						string text = ((System.Reflection.AssemblyProductAttribute)array[0]).Product;
 						IEnumerator enumerator = addins.GetEnumerator();
 						try

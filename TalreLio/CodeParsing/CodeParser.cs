@@ -34,14 +34,14 @@ namespace CodeParsing {
                             callStack = parserException.InnerException.StackTrace;
                         }
                         parserException.InnerCallStack = callStack;
-                        TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                        TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                         service.LogExceptionHandler(parserException);
                     }
                     catch (System.Exception exception) {
                         parser.SetErrorFlag();
                         TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(exception.Message, (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
                         wrapped.InnerCallStack = exception.StackTrace;
-                        TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                        TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                         service.LogExceptionHandler(wrapped);
                     }
                 }
@@ -165,7 +165,7 @@ namespace CodeParsing {
                         callStack = parserException.InnerException.StackTrace;
                     }
                     parserException.InnerCallStack = callStack;
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                     service.LogExceptionHandler(parserException);
                 }
                 catch (System.Exception exception) {
@@ -177,7 +177,7 @@ namespace CodeParsing {
                     }
                     TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(exception.Message, (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
                     wrapped.InnerCallStack = exception.StackTrace;
-                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService).TypeHandle));
+                    TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                     service.LogExceptionHandler(wrapped);
                 }
             }

@@ -137,7 +137,7 @@ namespace CodeParsing
 		/// </summary>
 		public override void Cleanup()
 		{
-			TalreLio.CodeObjectModel.Reflection.IParserService parserService = (TalreLio.CodeObjectModel.Reflection.IParserService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.IParserService).TypeHandle));
+			TalreLio.CodeObjectModel.Reflection.IParserService parserService = (TalreLio.CodeObjectModel.Reflection.IParserService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IParserService));
 			if (parserService.Optimization == TalreLio.CodeObjectModel.Reflection.OptimizeFor.Speed)
 			{
 				return;

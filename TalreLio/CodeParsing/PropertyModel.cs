@@ -28,7 +28,7 @@ namespace CodeParsing
 						FullyQualifiedNameStore = ((string)FullyQualifiedNameStore).Replace("+", ".");
 					}
 					parentType = declaringType;
-					IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle));
+					IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 					ProjectFileStore = projectService.CreateProjectFile();
 					if (((PropertyInfo)property).CanRead)
 					{
@@ -151,7 +151,7 @@ namespace CodeParsing
 			{
 				FullyQualifiedNameStore = ((BinaryReader)reader).ReadString();
 				parentType = declaringType;
-				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle));
+				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 				ProjectFileStore = projectService.CreateProjectFile();
 				uint flags = ((BinaryReader)reader).ReadUInt32();
 				// 536870911 is 2^29 - 1, masking off the accessor flags so only modifier bits

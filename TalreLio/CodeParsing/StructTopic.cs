@@ -87,7 +87,7 @@ Modifiers
   writer.WriteAttributeString("format", "ansi");
   writer.WriteEndElement();
   bool isDeclaration=this is StructDeclaration2;
-  IParserService parserService=(IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
+  IParserService parserService=(IParserService)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(IParserService));
   // Base classes are refreshed before they are written, so the output reflects the parser's
   // current view rather than whatever was cached at construction.
   parserService.UpdateBaseClasses(this,isDeclaration);

@@ -56,7 +56,7 @@ namespace CodeParsing
 				CollectArrayRanks(type);
 				if (dimensions.Count > 0)
 				{
-					ArrayDimensions = (int[])(((ArrayList)dimensions).ToArray(Type.GetTypeFromHandle(typeof(int).TypeHandle)));
+					ArrayDimensions = (int[])(((ArrayList)dimensions).ToArray(typeof(int)));
 				}
 			}
 		}
@@ -103,7 +103,7 @@ namespace CodeParsing
 			if (type.IsArray)
 			{
 				// System.Array itself is excluded so it is not given a rank.
-				if (type != Type.GetTypeFromHandle(typeof(System.Array).TypeHandle))
+				if (type != typeof(System.Array))
 				{
 					CollectArrayRanks(type.GetElementType());
 					((ArrayList)dimensions).Insert(0, (object)type.GetArrayRank());
@@ -124,7 +124,7 @@ namespace CodeParsing
 		public override IClassBase FindType(ITypeDeclaration typeDeclaration, IMember member, bool isCaseSensitive, bool throwException)
 		{
 			IClassBase returnType = null;
-			IParserService parserService = (IParserService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IParserService).TypeHandle));
+			IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
 			// Known system classes are tried first; generic parameters are resolved only when that
 			// lookup fails.
 			returnType = parserService.GetSystemClass(FullyQualifiedName, isCaseSensitive);

@@ -18,24 +18,24 @@ namespace TalreLio.CodeItRight.AddInCommands
 		/// </summary>
 		public object Run(string metricsReport, FileCollection excludeFiles, ProjectCollection excludeProjects)
 		{
-			IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
+			IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
 			if (!this.CheckEvaluation())
 			{
 				UnhandledExceptionManager.LogHandler("TalreLio.CodeItRight.Cmd, MetricsFromCommandLineCommand: evaluation expired.");
 				Analysis.StaticHolder034.Invoke("Evaluation period has expired.");
 				return null;
 			}
-			Analysis.MetricsService metricsService = (Analysis.MetricsService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(Analysis.MetricsService).TypeHandle));
+			Analysis.MetricsService metricsService = (Analysis.MetricsService)ServiceManager.Services.GetService(typeof(Analysis.MetricsService));
 			try
 			{
-				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IProjectService).TypeHandle));
+				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 				// A missing solution is only logged; parsing still runs, and the null check below
 				// is what stops the metrics.
 				if (projectService.CurrentOpenSolution == null)
 				{
 					handledExceptionService.LogHandler("MetricsFromCommandLineCommand->RunCmd-> projectService.CurrentOpenSolution == null");
 				}
-				Analysis.SolutionParserService solutionParserService = (Analysis.SolutionParserService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(Analysis.SolutionParserService).TypeHandle));
+				Analysis.SolutionParserService solutionParserService = (Analysis.SolutionParserService)ServiceManager.Services.GetService(typeof(Analysis.SolutionParserService));
 				// The parse result is not checked; metrics are gathered whatever it returns.
 				bool projects = solutionParserService.ParseSolutionWithProgress(projectService.CurrentOpenSolution, Languages.CSharp, null, true);
 				if (projectService.CurrentOpenSolution != null)
@@ -93,7 +93,7 @@ namespace TalreLio.CodeItRight.AddInCommands
 			}
 			catch (Exception ex)
 			{
-				IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(Type.GetTypeFromHandle(typeof(IHandledExceptionService).TypeHandle));
+				IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
 				handledExceptionService.HandledExceptionHandler(ex);
 			}
 			return false;
