@@ -17,7 +17,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
 		#region Constants
 
 		private const string TITLE = "Code region name should be pascal cased";
-		private const SeverityLevel SEVERITY = (SeverityLevel)2;
+		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		/// <summary>
 		/// The scope value is a flag mask passed straight to the base rule; its meaning is defined
 		/// by the rule SDK, not here. The rule checks code regions.

@@ -19,7 +19,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
 		#region Constants
 
 		private const string TITLE = "Identifiers should be cased correctly";
-		private const SeverityLevel SEVERITY = (SeverityLevel)2;
+		private const SeverityLevel SEVERITY = SeverityLevel.Warning;
 		private const RuleScopes SCOPES = (RuleScopes)0x15A0FF;
 		private const RuleTargets AVAILABLE_TARGETS = (RuleTargets)0x3FFFF0;
 

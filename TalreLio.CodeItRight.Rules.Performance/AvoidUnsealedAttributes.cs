@@ -25,7 +25,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
         /// Scope is given as a raw flag value rather than a named member, so it must be kept in
         /// step with the SDK's RuleScopes values.
         /// </summary>
-        private const RuleScopes SCOPES = (RuleScopes)2;
+        private const RuleScopes SCOPES = RuleScopes.Public;
         private const string CATEGORY = "Performance";
         private const RuleTargets AVAILABLE_TARGETS = RuleTargets.Class;
 

@@ -979,11 +979,11 @@ namespace Metadata
 				throw new MetadataException("ERROR0028");
 			}
 			ArchiveSeverity callingFlags = expected.Flags();
-			if (num2 == 64 && (callingFlags & ArchiveSeverity.Lenient) == (ArchiveSeverity)0)
+			if (num2 == 64 && (callingFlags & ArchiveSeverity.Lenient) == ArchiveSeverity.None)
 			{
 				return false;
 			}
-			if (num2 == 32 && (callingFlags & ArchiveSeverity.Relaxed) == (ArchiveSeverity)0)
+			if (num2 == 32 && (callingFlags & ArchiveSeverity.Relaxed) == ArchiveSeverity.None)
 			{
 				return false;
 			}

@@ -720,7 +720,7 @@ namespace CodeParsing
 		{
 			// A start value of zero means that only the modifiers read from the token stream are
 			// collected.
-			MemberModifiers modifiers = (MemberModifiers)0;
+			MemberModifiers modifiers = MemberModifiers.None;
 			return ParseModifier(ref modifiers, modifiersRegion);
 		}
 
@@ -732,7 +732,7 @@ namespace CodeParsing
 		/// <returns></returns>
 		public MemberModifiers ParseModifier(ref MemberModifiers trueModifiers, IRegion modifiersRegion)
 		{
-			MemberModifiers modifiers = (MemberModifiers)0;
+			MemberModifiers modifiers = MemberModifiers.None;
 			MemberModifiers implicitModifiers = this.IsModifier(this.NextToken);
 			
 			trueModifiers |= implicitModifiers;
@@ -740,7 +740,7 @@ namespace CodeParsing
 			// Reads modifier tokens in sequence until IsModifier returns zero. trueModifiers
 			// gathers every modifier that was seen, while the value returned has Override swapped
 			// for Private once Partial follows Override.
-			while (implicitModifiers != (MemberModifiers)0) {
+			while (implicitModifiers != MemberModifiers.None) {
 				// for partial methods we automatically add the Private modifier
 				if (implicitModifiers == MemberModifiers.Partial 
 				    && (modifiers & MemberModifiers.Override) == MemberModifiers.Override) {

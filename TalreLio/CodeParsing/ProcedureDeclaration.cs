@@ -17,7 +17,7 @@ namespace CodeParsing
         /// Modifier bit set on both the method and its containing module when an Extension
         /// attribute is found.
         /// </summary>
-        private const MemberModifiers ExtensionModifier = (MemberModifiers)8388608;
+        private const MemberModifiers ExtensionModifier = MemberModifiers.Extension;
 
         private const IdentifierType PlainIdentifierType = (IdentifierType)0;
 
