@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using TalreLio.CodeObjectModel.Reflection;
 using System;
-using EnvDTE;
-using System.Reflection;
-using TalreLio.GhostDoc;
 using TalreLio.LorvoLor;
 
 namespace DocumentationMaintenance

@@ -1,4 +1,3 @@
-using System.Reflection;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.LorvoLor;
 namespace DocumentationMaintenance
