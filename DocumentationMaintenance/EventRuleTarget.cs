@@ -160,7 +160,7 @@ namespace DocumentationMaintenance {
             else {
                 // Any other owner must be a CodeEvent, or the cast throws InvalidCastException.
                 // The comment is toggled at its header.
-                CommentToggler.ToggleCommentAt(selection, false, (((EnvDTE80.CodeEvent)(this.owner2))).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader));
+                CommentToggler.ToggleCommentAt(selection, false, ((EnvDTE80.CodeEvent)(this.owner2)).GetStartPoint(EnvDTE.vsCMPart.vsCMPartHeader));
             }
         }
     }
