@@ -399,7 +399,7 @@ copy changes over the new file by importing the backup, etc.",
 				{
 					return true;
 				}
-				UnhandledExceptionManager.LogHandler(string.Format("There is no code element selected in active window.", new object[0]));
+				UnhandledExceptionManager.LogHandler("There is no code element selected in active window.");
 			}
 			catch (Exception ex)
 			{
