@@ -125,18 +125,18 @@ namespace DocumentationMaintenance {
 					// C++ projects resolve the object through the code model further down, so a
 					// null object is traced only for other languages.
 					if (CurrentProjectFile != null && CurrentProjectFile.Project != null && CurrentProjectFile.Project.Language != ProjectLanguage.CPlusPlus)
-						UnhandledExceptionManager.LogHandler(string.Format("ViewGeneratedXmlCommand->Execute, _currentObjectUnderCursor is null.", new object[0]));
+						UnhandledExceptionManager.LogHandler("ViewGeneratedXmlCommand->Execute, _currentObjectUnderCursor is null.");
 				}
 
 				// _projectFile is only set within GetObjectUnderCursor
 				if (CurrentProjectFile == null) {
-					UnhandledExceptionManager.LogHandler(string.Format("ViewGeneratedXmlCommand->Execute, _projectFile is Null", new object[0]));
+					UnhandledExceptionManager.LogHandler("ViewGeneratedXmlCommand->Execute, _projectFile is Null");
 					return;
 				}
 
 				// also not sure how this can happen
 				if (CurrentProjectFile.Project == null) {
-					UnhandledExceptionManager.LogHandler(string.Format("ViewGeneratedXmlCommand->Execute, project is Null", new object[0]));
+					UnhandledExceptionManager.LogHandler("ViewGeneratedXmlCommand->Execute, project is Null");
 					return;
 				}
 
@@ -148,7 +148,7 @@ namespace DocumentationMaintenance {
 								(GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService));
 						messageService.ShowWarningMessage("Comment Preview is not available for the namespace, please select a member or a type.");
 					}
-					UnhandledExceptionManager.LogHandler(string.Format("ViewGeneratedXmlCommand->Execute, _currentObjectUnderCursor is INamespaceDeclaration.", new object[0]));
+					UnhandledExceptionManager.LogHandler("ViewGeneratedXmlCommand->Execute, _currentObjectUnderCursor is INamespaceDeclaration.");
 					return;
 				}
 
@@ -164,7 +164,7 @@ namespace DocumentationMaintenance {
 					// C++ needs a second lookup through the code model; if it fails, nothing is
 					// previewed.
 					if (!this.GetCodeElementUnderCursor(false, CodeLanguage.CPlusPlus, ref currentClass)) {
-						UnhandledExceptionManager.LogHandler(string.Format("ViewGeneratedXmlCommand->Execute, GetObjectUnderCursorUsingCodeDom is Null", new object[0]));
+						UnhandledExceptionManager.LogHandler("ViewGeneratedXmlCommand->Execute, GetObjectUnderCursorUsingCodeDom is Null");
 						return;
 					}
 				}
@@ -351,7 +351,7 @@ namespace DocumentationMaintenance {
 
 					// Reached only when neither a compilation unit with a project nor a C++
 					// project was available.
-					UnhandledExceptionManager.LogHandler(string.Format("ViewGeneratedXmlCommand->Execute, unit is Null.", new object[0]));
+					UnhandledExceptionManager.LogHandler("ViewGeneratedXmlCommand->Execute, unit is Null.");
 				} finally {
 					if (waitDialogShown) {
 						documentationBuilder.StartProgressTimer();
