@@ -168,7 +168,7 @@ namespace DocumentationMaintenance
             Font = new Font("Tahoma", 8.25f);
             Name = "SpellingExcludesPanel";
             Size = new Size(424, 280);
-            this.Resize += new EventHandler(OnAdjustLayout);
+            Resize += new EventHandler(OnAdjustLayout);
             AutoScaleMode = AutoScaleMode.Font;
             AutoScaleDimensions = new SizeF(6f, 13f);
             excludeFileGroupBox.ResumeLayout(false);
@@ -222,7 +222,7 @@ namespace DocumentationMaintenance
                         message = "Are you sure want to remove this file?";
                     }
                     GrowlMessageService messageService = (GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService));
-                    if (messageService.AskQuestion(this, message, this.Text)) {
+                    if (messageService.AskQuestion(this, message, Text)) {
                         // Selected items are collected first, because removing items while walking
                         // SelectedIndices shifts the remaining indices.
                         ArrayList selectedItems = new ArrayList();
@@ -290,7 +290,7 @@ namespace DocumentationMaintenance
                         message = "Are you sure want to remove this extension?";
                     }
                     GrowlMessageService messageService = (GrowlMessageService)ServiceManager.Services.GetService(typeof(GrowlMessageService));
-                    if (messageService.AskQuestion(this, message, this.Text)) {
+                    if (messageService.AskQuestion(this, message, Text)) {
                         ArrayList selectedItems = new ArrayList();
                         foreach (int index in listBox.SelectedIndices) {
                             selectedItems.Add(listBox.Items[index]);
