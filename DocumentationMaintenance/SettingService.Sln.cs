@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using EnvDTE80;
 using TalreLio.Core.ExceptionHandling;
 namespace DocumentationMaintenance {
 class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
