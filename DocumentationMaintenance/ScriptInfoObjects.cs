@@ -77,8 +77,7 @@ namespace DocumentationMaintenance
             }
             else if (IsExcluded() && !rule.Enabled)
             {
-                // An item marked as excluded is still documented when rule.Enabled returns
-                // true for its rule.
+                // An item marked as excluded is still documented when its rule is enabled.
                 return null;
             }
 
