@@ -34,7 +34,7 @@ namespace Analysis
 
     public AddNewExcludedRulesForm()
       {
-      // The localizer is applied before InitializeComponent creates the controls.
+      // The icon is set before InitializeComponent creates the controls.
       this.Icon = IconResources.App;
       this.InitializeComponent();
 

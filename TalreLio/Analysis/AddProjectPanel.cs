@@ -102,7 +102,7 @@ namespace Analysis
 		}
 
 		/// <summary>
-		/// The background parser is turned off while the dialog is open. It is turned back on in
+		/// The wait cursor is shown while the dialog is open. The default cursor is put back in
 		/// the outer finally, even if creating the owner window or the dialog throws.
 		/// </summary>
 		private void AddNewButton_Click(object sender, System.EventArgs e) {

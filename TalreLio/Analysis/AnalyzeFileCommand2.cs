@@ -280,7 +280,7 @@ namespace Analysis
 					}
 
 					// Invoke runs AsyncRun synchronously on this thread, so RunCompleted and
-					// CheckAbort only run after the analysis has returned.
+					// Application.DoEvents only run after the analysis has returned.
 					RunFilesDelegate del = new RunFilesDelegate(this.AsyncRun);
 					del.Invoke(projectFiles, showProgress);
 					this.RunCompleted();

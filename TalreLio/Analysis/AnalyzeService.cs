@@ -147,8 +147,8 @@ namespace Analysis {
                 Com.IPackageService packageService = (Com.IPackageService)ServiceManager.Services.GetService(typeof(Com.IPackageService));
                 if (packageService != null) {
                     errorListProvider = new ErrorListProvider((IServiceProvider)packageService.ServiceProvider);
-                    // The category is registered only once, right after creation, so repeated
-                    // calls do not register it again.
+                    // The provider name is set only once, right after creation, so repeated
+                    // calls do not set it again.
                     errorListProvider.ProviderName = "CodeIt.Right";
                 }
             }

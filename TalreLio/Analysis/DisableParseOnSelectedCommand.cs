@@ -46,7 +46,7 @@ namespace Analysis
 
     public override void ProcessMessage(IntPtr pvaIn, IntPtr pvaOut)
     {
-      // Checked before anything touches the grid.
+      // Pending messages are handled before anything touches the grid.
       Application.DoEvents();
       try
       {

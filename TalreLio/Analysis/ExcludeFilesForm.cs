@@ -56,7 +56,7 @@ namespace Analysis
 		/// </summary>
 		public ExcludeFilesForm()
 		{
-			// Styling is applied before InitForm creates the controls. The grid is then filled
+			// The icon is set before InitForm creates the controls. The grid is then filled
 			// here in the constructor but only bound in the Load handler, so the list is fixed
 			// when the form is built.
 			this.Icon = IconResources.App;

@@ -105,7 +105,7 @@ namespace Analysis
             correctAllCommand.ProcessMessage(IntPtr.Zero, IntPtr.Zero);
 
             // The correction pass does not finish before ProcessMessage returns, so this polls
-            // each second until IsCorrecting turns false; CheckAbort is the only way out while a
+            // each second until IsCorrecting turns false, letting pending messages run while a
             // correction is still running.
             while (correctAllCommand.IsCorrecting())
             {
