@@ -4,9 +4,6 @@ using TalreLio.CodeItRight.Services;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
-using ActiproSoftware.Text;
-using ActiproSoftware.Text.Languages.DotNet;
-using System.IO;
 using System.Runtime.Remoting.Messaging;
 using System.Windows.Forms;
 
