@@ -1,8 +1,8 @@
-using System.Globalization;
-using System.Reflection;
 namespace Analysis
 {
     using System;
+    using System.Globalization;
+    using System.Reflection;
     using System.Windows.Forms;
     
     /// <summary>

@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 namespace Analysis
 {
 	using System;
@@ -12,6 +11,7 @@ namespace Analysis
 	using TalreLio.CodeItRight.Sdk.Core.Collections;
 	using Infragistics.Win.UltraWinGrid;
 	using System.Runtime.CompilerServices;
+	using System.Windows.Forms;
 
 	/// <summary>
 	/// Runs the selected file(s) through the CodeItRight engine.
