@@ -399,14 +399,14 @@ namespace Singletons
 			if ((int)mark.MarkType != 0)
 			{
 				GlyphCanvas.Children.Clear();
-				System.Windows.Shapes.Rectangle firstBar;
-				(firstBar = new System.Windows.Shapes.Rectangle()).Width = 2d;
+				System.Windows.Shapes.Rectangle firstBar = new System.Windows.Shapes.Rectangle();
+				firstBar.Width = 2d;
 				firstBar.Height = (double)barHeight;
 				firstBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, System.Windows.Media.Colors.Transparent, System.Windows.Media.Colors.Transparent, firstBar);
 				System.Windows.Controls.Canvas.SetTop(firstBar, (double)barOffset);
 				System.Windows.Controls.Canvas.SetLeft(firstBar, (double)0);
-				System.Windows.Shapes.Rectangle secondBar;
-				(secondBar = new System.Windows.Shapes.Rectangle()).Width = 2d;
+				System.Windows.Shapes.Rectangle secondBar = new System.Windows.Shapes.Rectangle();
+				secondBar.Width = 2d;
 				secondBar.Height = (double)barHeight;
 				// The severity brush from the marker style takes priority; the cached colour brush
 				// is used only when no style brush was set.
@@ -421,8 +421,8 @@ namespace Singletons
 
 				System.Windows.Controls.Canvas.SetTop(secondBar, (double)barOffset);
 				System.Windows.Controls.Canvas.SetLeft(secondBar, (double)2);
-				System.Windows.Shapes.Rectangle thirdBar;
-				(thirdBar = new System.Windows.Shapes.Rectangle()).Width = 2d;
+				System.Windows.Shapes.Rectangle thirdBar = new System.Windows.Shapes.Rectangle();
+				thirdBar.Width = 2d;
 				thirdBar.Height = (double)barHeight;
 				thirdBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, System.Windows.Media.Colors.Transparent, System.Windows.Media.Colors.Transparent, thirdBar);
 				System.Windows.Controls.Canvas.SetTop(thirdBar, (double)barOffset);

@@ -562,8 +562,7 @@ namespace Singletons
                                     assembly) != null)
                                 {
                                     if ("Microsoft.TeamFoundation.Client".Length ==
-                                        SlotHolder024.Call(
-                                                assembly).Length)
+                                        SlotHolder024.Call(assembly).Length)
                                     {
                                         if (SingletonHolder1002.Invoke(
                                             "Microsoft.TeamFoundation.Client",
@@ -753,8 +752,7 @@ namespace Singletons
                                     // As for the server factory, a matching assembly needs both
                                     // name comparisons to agree.
                                     if ("Microsoft.TeamFoundation.WorkItemTracking.Client".Length ==
-                                        SlotHolder024.Call(
-                                                assembly).Length)
+                                        SlotHolder024.Call(assembly).Length)
                                     {
                                         if (SingletonHolder1002.Invoke(
                                             "Microsoft.TeamFoundation.WorkItemTracking.Client",
