@@ -1,6 +1,5 @@
 using EnvDTE;
 using Microsoft.VisualStudio.OLE.Interop;
-using System;
 using TalreLio.Core.ExceptionHandling;
 
 

@@ -6,7 +6,6 @@ using TalreLio.Core.Services;
 using TalreLio.GhostDoc;
 using System;
 using System.Reflection;
-using System.Collections;
 using TalreLio.Core.ExceptionHandling;
 
 

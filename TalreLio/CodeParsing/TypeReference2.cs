@@ -1,4 +1,3 @@
-using System;
 namespace CodeParsing
 {
 	using System.IO;

@@ -1,9 +1,7 @@
 using System;
 
 using TalreLio.CodeItRight.Plugins.StyleCop.Adapters;
-using TalreLio.CodeItRight.Sdk.Core.Reflection;
 using TalreLio.CodeItRight.Sdk.Reflection;
-using TalreLio.CodeObjectModel.Reflection;
 using Sdk = TalreLio.CodeItRight.Sdk;
 
 namespace App.Support
