@@ -182,7 +182,7 @@ namespace ExpressionEvaluation
 					// here.
 					if(statement.Parent != null || currentBlock.Parent != null)
 					{
-						while(statement.Parent != null && !(currentBlock.Statements.IndexOf(statement.Parent) >= 0))
+						while(statement.Parent != null && !BlockStatementTest.ContainsStatementInBlock(statement.Parent, currentBlock))
 						{
 							statement = statement.Parent;
 						}
@@ -262,7 +262,7 @@ namespace ExpressionEvaluation
 						{
 							continue;
 						}
-						if(!(currentBlock.Statements.IndexOf(statement.Parent) >= 0))
+						if(!BlockStatementTest.ContainsStatementInBlock(statement.Parent, currentBlock))
 						{
 							continue;
 						}
