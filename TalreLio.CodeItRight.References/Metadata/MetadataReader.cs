@@ -412,7 +412,7 @@ namespace Metadata
 			}
 			int num2 = this.GetRowIndex(coded_index);
 			ManifestRecord record = this.Tables().AssemblyRefs()[num2];
-			System.Globalization.CultureInfo culture = (record.Culture == 0) ? CultureInfo.InvariantCulture : (new CultureInfo(this.ReadString((int)record.Culture)));
+			System.Globalization.CultureInfo culture = (record.Culture == 0) ? CultureInfo.InvariantCulture : new CultureInfo(this.ReadString((int)record.Culture));
 			byte[] binSig = (record.PublicKeyOrToken == 0) ? null : this.GetBlob((int)record.PublicKeyOrToken);
 			AssemblyDescriptor result = new AssemblyDescriptor(this.ReadString((int)record.Name), new Version((int)record.MajorVersion, (int)record.MinorVersion, (int)record.BuildNumber, (int)record.RevisionNumber), binSig, culture);
 			return result;

@@ -19,10 +19,10 @@ namespace CodeParsing
 			{
 				if (property != null)
 				{
-					FullyQualifiedNameStore = string.Concat((((PropertyInfo)property).DeclaringType).FullName, ".", ((PropertyInfo)property).Name);
+					FullyQualifiedNameStore = string.Concat(((PropertyInfo)property).DeclaringType.FullName, ".", ((PropertyInfo)property).Name);
 					// Nested type names carry '+', which is rewritten to '.' so the name reads as
 					// dotted source syntax.
-					if ((((string)FullyQualifiedNameStore).IndexOf((char)'+')) >= 0)
+					if (((string)FullyQualifiedNameStore).IndexOf((char)'+') >= 0)
 					{
 						FullyQualifiedNameStore = ((string)FullyQualifiedNameStore).Replace("+", ".");
 					}

@@ -55,7 +55,7 @@ namespace CodeParsing
 				CollectArrayRanks(type);
 				if (dimensions.Count > 0)
 				{
-					ArrayDimensions = (int[])(((ArrayList)dimensions).ToArray(typeof(int)));
+					ArrayDimensions = (int[])((ArrayList)dimensions).ToArray(typeof(int));
 				}
 			}
 		}
@@ -91,7 +91,7 @@ namespace CodeParsing
 				{
 					GenericArguments.Add((IReturnType)new TypeReference2(reader));
 				}
-				GenericPosition = (int)(((BinaryReader)reader).ReadUInt32());
+				GenericPosition = (int)((BinaryReader)reader).ReadUInt32();
 			}
 		}
 
@@ -131,9 +131,9 @@ namespace CodeParsing
 			{
 				if (FullNameText != null)
 				{
-					if ((((string)FullNameText).Length) > 0)
+					if (((string)FullNameText).Length > 0)
 					{
-						if ((((string)FullNameText).IndexOf('`')) > 0)
+						if (((string)FullNameText).IndexOf('`') > 0)
 						{
 							// A backtick name with no generic arguments is treated as a type
 							// parameter, searched by its owning class or method named before the
