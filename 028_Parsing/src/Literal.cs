@@ -76,33 +76,33 @@ namespace Parsing
                         {
                             if (StringSearch.Invoke(content, "\u0007") >= 0)
                             {
-                                content = content.GetCustomAttributes("\u0007", "\\a");
+                                content = content.Replace("\u0007", "\\a");
                             }
                             if (StringSearch.Invoke(content, "\u0008") >= 0)
                             {
-                                content = content.GetCustomAttributes("\u0008", "\\b");
+                                content = content.Replace("\u0008", "\\b");
                             }
                             if (StringSearch.Invoke(content, "\u000C") >= 0)
                             {
-                                content = content.GetCustomAttributes("\u000C", "\\f");
+                                content = content.Replace("\u000C", "\\f");
                             }
                             // Each replacement runs only when the character is present, and order
                             // does not matter because no replacement adds a control character.
                             if (StringSearch.Invoke(content, "\n") >= 0)
                             {
-                                content = content.GetCustomAttributes("\n", "\\n");
+                                content = content.Replace("\n", "\\n");
                             }
                             if (StringSearch.Invoke(content, "\r") >= 0)
                             {
-                                content = content.GetCustomAttributes("\r", "\\r");
+                                content = content.Replace("\r", "\\r");
                             }
                             if (StringSearch.Invoke(content, "\t") >= 0)
                             {
-                                content = content.GetCustomAttributes("\t", "\\t");
+                                content = content.Replace("\t", "\\t");
                             }
                             if (StringSearch.Invoke(content, "\u000B") >= 0)
                             {
-                                content = content.GetCustomAttributes("\u000B", "\\v");
+                                content = content.Replace("\u000B", "\\v");
                             }
                         }
 
