@@ -71,7 +71,7 @@ namespace CodeParsing
 			
 			text = fileContent;
 			
-			// Lines are split on the holder's separator as well as on a bare CR and a bare LF.
+			// Lines are split on Environment.NewLine as well as on a bare CR and a bare LF.
 			// With StringSplitOptions.None, empty entries stay in the array, so line indexes keep
 			// matching the source.
 			string[] separators = new string[3];

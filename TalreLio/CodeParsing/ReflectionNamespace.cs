@@ -357,7 +357,6 @@ namespace CodeParsing
                 if (Path.Combine(Path.GetTempPath(), string.Format("TalreLio.GhostDoc`XX\\html\\{0}.htm", TalreLio.Core.Utils.ReflectionUtility.GetReflectionFileName(ReflectionName))).Length >= 260)
                 {
                     int hashedName = Math.Abs(ReflectionName.GetHashCode());
-                    // The hash is passed by reference, so that call may change the local.
                     writer.WriteAttributeString("name", hashedName.ToString());
                 }
                 else
