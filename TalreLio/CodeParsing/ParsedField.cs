@@ -64,7 +64,7 @@ namespace CodeParsing
 			{
 				CompilationUnitStore.Step(Token2.Punctuation7);
 				TalreLio.CodeObjectModel.Reflection.IRegion region = CompilationUnitStore.NextToken.Region;
-				string name = ((object)CompilationUnitStore.NextToken.Value).ToString();
+				string name = CompilationUnitStore.NextToken.Value.ToString();
 				TalreLio.CodeObjectModel.Reflection.IdentifierCollection identifierCollection = new TalreLio.CodeObjectModel.Reflection.IdentifierCollection();
 				identifierCollection.Add(IdentifierFactory.CreateIdentifier(name, region, this, IdentifierType.Definition));
 				field = new ParsedField(CompilationUnitStore, region.Clone(), parentType, attributeSections, modifiers, ModifiersRegionStore, ReturnTypeStore, name, identifierCollection);
