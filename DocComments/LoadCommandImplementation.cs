@@ -44,8 +44,8 @@ namespace DocComments {
 					TalreLio.CodeObjectModel.Reflection.IPackageService packageService;
 					// When both version checks pass, loading goes through the services and returns
 					// early; otherwise the add-in collection path below is used.
-					if (!(TalreLio.Core.Constants.Version == "8.0")) {
-						if (!(TalreLio.Core.Constants.Version == "9.0")) {
+					if (TalreLio.Core.Constants.Version != "8.0") {
+						if (TalreLio.Core.Constants.Version != "9.0") {
 							propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services
 								.ServiceManager
 								.Services

@@ -34,8 +34,8 @@ namespace DocComments {
 					TalreLio.CodeObjectModel.Reflection.IPackageService packageService;
 					// Same version gate as LoadCommand. This path returns before the add-in path
 					// and, unlike loading, does not touch the solution.
-					if (!(TalreLio.Core.Constants.Version == "8.0")) {
-						if (!(TalreLio.Core.Constants.Version == "9.0")) {
+					if (TalreLio.Core.Constants.Version != "8.0") {
+						if (TalreLio.Core.Constants.Version != "9.0") {
 							propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services
 								.ServiceManager
 								.Services

@@ -65,7 +65,7 @@ internal void ParseBody()
 		if(!this.Unit.NextToken.Equals(Token.KeywordCode41) || !this.Unit.LookUpToken(1).Equals(Token.KeywordCode73))
 		{
 			int tokenType = this.Unit.NextToken.Type;
-			if(!(tokenType == 13))
+			if(tokenType != 13)
 			{
 				this.ParseClassMember();
 				continue;

@@ -87,7 +87,7 @@ namespace CodeParsing
             // Members are parsed until a token of type 13 or until a KeywordCode41 token is
             // directly followed by KeywordCode43; checking both tokens lets a KeywordCode41 that
             // is not followed by KeywordCode43 still be parsed as a member.
-            while (!(tokenType == 13) && (!Unit.NextToken.Equals(Token.KeywordCode41) || !Unit.LookUpToken(1).Equals(Token.KeywordCode43)))
+            while (tokenType != 13 && (!Unit.NextToken.Equals(Token.KeywordCode41) || !Unit.LookUpToken(1).Equals(Token.KeywordCode43)))
             {
                 ParseClassMemberDeclaration();
                 tokenType = Unit.NextToken.Type;
@@ -205,7 +205,7 @@ namespace CodeParsing
             int tokenType = Unit.NextToken.Type;
             // The loop ends at a token of type 13 or at KeywordCode41 directly followed by
             // KeywordCode64, so the closing pair is recognised only as a two-token sequence.
-            while (!(tokenType == 13) && (!Unit.NextToken.Equals(Token.KeywordCode41) || !Unit.LookUpToken(1).Equals(Token.KeywordCode64)))
+            while (tokenType != 13 && (!Unit.NextToken.Equals(Token.KeywordCode41) || !Unit.LookUpToken(1).Equals(Token.KeywordCode64)))
             {
                 ParseClassMemberDeclaration();
                 tokenType = Unit.NextToken.Type;

@@ -167,7 +167,7 @@ namespace CodeParsing
                         // Statements are read until token type 13 is met or the end keyword is
                         // followed by this accessor's keyword. The two-token lookahead keeps an
                         // end of a nested block from ending the accessor early.
-                        while (!(tokenType == 13) && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode0)))
+                        while (tokenType != 13 && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode0)))
                         {
                             // The member region is passed in, so statements are parsed against the
                             // whole event's span rather than the accessor's.
@@ -222,7 +222,7 @@ namespace CodeParsing
 
                         // Same stop rule as the add block, paired with the remove keyword.
                         int tokenType = CompilationUnitStore.NextToken.Type;
-                        while (!(tokenType == 13) && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode102)))
+                        while (tokenType != 13 && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode102)))
                         {
                             removeBlock.ParseStatements(RegionStore);
                             tokenType = CompilationUnitStore.NextToken.Type;
@@ -270,7 +270,7 @@ namespace CodeParsing
 
                         // Same stop rule as the add block, paired with the raise keyword.
                         int tokenType = CompilationUnitStore.NextToken.Type;
-                        while (!(tokenType == 13) && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode99)))
+                        while (tokenType != 13 && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode99)))
                         {
                             raiseBlock.ParseStatements(RegionStore);
                             tokenType = CompilationUnitStore.NextToken.Type;
@@ -346,7 +346,7 @@ namespace CodeParsing
                         BlockParser3 addBlock = new BlockParser3((IMember)this, CompilationUnitStore);
 
                         int tokenType = CompilationUnitStore.NextToken.Type;
-                        while (!(tokenType == 13) && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode0)))
+                        while (tokenType != 13 && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode0)))
                         {
                             // A clone of the member region is passed, so anything ParseStatements
                             // writes to it does not change RegionStore in this pass, unlike
@@ -381,7 +381,7 @@ namespace CodeParsing
                         BlockParser3 removeBlock = new BlockParser3((IMember)this, CompilationUnitStore);
 
                         int tokenType = CompilationUnitStore.NextToken.Type;
-                        while (!(tokenType == 13) && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode102)))
+                        while (tokenType != 13 && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode102)))
                         {
                             removeBlock.ParseStatements(RegionStore.Clone());
                             tokenType = CompilationUnitStore.NextToken.Type;
@@ -413,7 +413,7 @@ namespace CodeParsing
                         BlockParser3 raiseBlock = new BlockParser3((IMember)this, CompilationUnitStore);
 
                         int tokenType = CompilationUnitStore.NextToken.Type;
-                        while (!(tokenType == 13) && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode99)))
+                        while (tokenType != 13 && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode99)))
                         {
                             raiseBlock.ParseStatements(RegionStore.Clone());
                             tokenType = CompilationUnitStore.NextToken.Type;

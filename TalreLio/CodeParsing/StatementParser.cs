@@ -574,7 +574,7 @@ namespace CodeParsing
         private bool IsBranchStatement(IToken atoken)
         {
             int ltType = this.compilationUnit.NextToken.Type;
-            if (!(ltType == 2))
+            if (ltType != 2)
             {
                 return false;
             }
@@ -602,7 +602,7 @@ namespace CodeParsing
         {
             object ltValue;
             int ltType = this.compilationUnit.NextToken.Type;
-            if (!(ltType == 2))
+            if (ltType != 2)
             {
                 throw new ParserException("error: branch statement expected", this.compilationUnit);
             }
@@ -699,7 +699,7 @@ namespace CodeParsing
             int ltType = this.compilationUnit.NextToken.Type;
             // A category-12 token after Throw means there is no operand, so a bare Throw has no
             // expression.
-            if (!(ltType == 12))
+            if (ltType != 12)
             {
                 ExpressionNode2 ltExpression = new ExpressionNode2(this.compilationUnit, this);
                 ltExpression.ParseExpression();
@@ -1348,7 +1348,7 @@ namespace CodeParsing
         {
             IToken ltNext2 = this.compilationUnit.LookUpToken(1);
             int ltType = this.compilationUnit.NextToken.Type;
-            if (!(ltType == 13))
+            if (ltType != 13)
             {
                 if (this.compilationUnit.NextToken.Equals(Token.KeywordCode41))
                 {
