@@ -315,7 +315,7 @@ namespace Catalog {
                 rules = ValueHolder32.Create(count);
                 for (int i = 0; i < count; i++) {
                     ColorRecord record = new ColorRecord(this);
-                    System.Collections.ArrayList list = (System.Collections.ArrayList) rules[record.Red];
+                    System.Collections.ArrayList list = (System.Collections.ArrayList) InstanceHolder39.Invoke(rules, record.Red);
                     if (list != null) {
                         SharedHolder18.Invoke(list, record);
                     } else {
@@ -427,7 +427,7 @@ namespace Catalog {
                 aliases = ValueHolder32.Create(count);
                 for (int i = 0; i < count; i++) {
                     LevelRecord record = new LevelRecord(this);
-                    System.Collections.ArrayList list = aliases[record.Level] as System.Collections.ArrayList;
+                    System.Collections.ArrayList list = InstanceHolder39.Invoke(aliases, record.Level) as System.Collections.ArrayList;
                     if (list != null) {
                         SharedHolder18.Invoke(list, record);
                     } else {
@@ -526,7 +526,7 @@ namespace Catalog {
                 variants = ValueHolder32.Create(count);
                 for (int i = 0; i < count; i++) {
                     CodeRecord record = new CodeRecord(this);
-                    System.Collections.ArrayList list = variants[record.Count] as System.Collections.ArrayList;
+                    System.Collections.ArrayList list = InstanceHolder39.Invoke(variants, record.Count) as System.Collections.ArrayList;
                     if (list != null) {
                         SharedHolder18.Invoke(list, record);
                     } else {
@@ -560,7 +560,7 @@ namespace Catalog {
                 sequences = ValueHolder32.Create(count);
                 for (int i = 0; i < count; i++) {
                     CompactRecord record = new CompactRecord(this);
-                    System.Collections.ArrayList list = (System.Collections.ArrayList) sequences[record.Extent];
+                    System.Collections.ArrayList list = (System.Collections.ArrayList) InstanceHolder39.Invoke(sequences, record.Extent);
                     if (list != null) {
                         SharedHolder18.Invoke(list, record);
                     } else {

@@ -116,7 +116,7 @@ internal class TreeNode:IResource
          Hashtable d=this.archive.TildeStream().GetCustomAttributeTable();
          CustomAttribute[] e;
          if(SharedHolder15.Invoke(d,b)){
-            ArrayList f=d[b] as ArrayList;
+            ArrayList f=InstanceHolder39.Invoke(d,b) as ArrayList;
             if(f!=null){
                int g=SharedHolder33.Invoke(f);
                for(int h=0;h<g;h++){
@@ -126,7 +126,7 @@ internal class TreeNode:IResource
                         c=SingletonHolder22.Create();
                         InstanceHolder31.Invoke(this.attributeCache,a,c);
                      }
-                     c=(ArrayList)this.attributeCache[a];
+                     c=(ArrayList)InstanceHolder39.Invoke(this.attributeCache,a);
                      int y=this.archive.GetTableId(i.Green);
                      CustomAttribute j=null;
                      IMetaType k=this.archive.ResolveMemberRefType(i.Green);
@@ -155,15 +155,15 @@ internal class TreeNode:IResource
                c=SingletonHolder22.Create();
                InstanceHolder31.Invoke(this.attributeCache,a,c);
             }
-            c=(ArrayList)this.attributeCache[a];
+            c=(ArrayList)InstanceHolder39.Invoke(this.attributeCache,a);
             BeaconHolder.Invoke(c,e);
          }
       }
       if(SharedHolder15.Invoke(this.attributeCache,a)){
-         if(this.attributeCache[a]==null){
+         if(InstanceHolder39.Invoke(this.attributeCache,a)==null){
             return new CustomAttribute[0];
          }
-         c=(ArrayList)this.attributeCache[a];
+         c=(ArrayList)InstanceHolder39.Invoke(this.attributeCache,a);
          CustomAttribute[] l=new CustomAttribute[SharedHolder33.Invoke(c)];
          ValueHolder71.Invoke(c,l,0);
          return l;

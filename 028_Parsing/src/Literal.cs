@@ -76,33 +76,33 @@ namespace Parsing
                         {
                             if (StringSearch.Invoke(content, "\u0007") >= 0)
                             {
-                                content = content.Replace("\u0007", "\\a");
+                                content = SingletonHolder105.Invoke(content, "\u0007", "\\a");
                             }
                             if (StringSearch.Invoke(content, "\u0008") >= 0)
                             {
-                                content = content.Replace("\u0008", "\\b");
+                                content = SingletonHolder105.Invoke(content, "\u0008", "\\b");
                             }
                             if (StringSearch.Invoke(content, "\u000C") >= 0)
                             {
-                                content = content.Replace("\u000C", "\\f");
+                                content = SingletonHolder105.Invoke(content, "\u000C", "\\f");
                             }
                             // Each replacement runs only when the character is present, and order
                             // does not matter because no replacement adds a control character.
                             if (StringSearch.Invoke(content, "\n") >= 0)
                             {
-                                content = content.Replace("\n", "\\n");
+                                content = SingletonHolder105.Invoke(content, "\n", "\\n");
                             }
                             if (StringSearch.Invoke(content, "\r") >= 0)
                             {
-                                content = content.Replace("\r", "\\r");
+                                content = SingletonHolder105.Invoke(content, "\r", "\\r");
                             }
                             if (StringSearch.Invoke(content, "\t") >= 0)
                             {
-                                content = content.Replace("\t", "\\t");
+                                content = SingletonHolder105.Invoke(content, "\t", "\\t");
                             }
                             if (StringSearch.Invoke(content, "\u000B") >= 0)
                             {
-                                content = content.Replace("\u000B", "\\v");
+                                content = SingletonHolder105.Invoke(content, "\u000B", "\\v");
                             }
                         }
 

@@ -103,10 +103,10 @@ namespace Parsing
 			{
 				// Nested types produce a '+' in the name. For example, "Outer+Inner.Changed"
 				// becomes "Outer.Inner.Changed" so it matches source-style names.
-				this.fullName = StringJoiner.Call(SingletonHolder097.Invoke(DeclaringTypeGetter.Invoke(eventInfo)), ".", eventInfo.Name);
+				this.fullName = StringJoiner.Call(SingletonHolder097.Invoke(DeclaringTypeGetter.Invoke(eventInfo)), ".", TypeNameHelper.Invoke(eventInfo));
 				if (SingletonHolder0742.Invoke(this.fullName, '+') >= 0)
 				{
-					this.fullName = this.fullName.Replace("+", ".");
+					this.fullName = SingletonHolder105.Invoke(this.fullName, "+", ".");
 				}
 				this.parentType = parent;
 				TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(SingletonHolder093.Call(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
@@ -238,10 +238,10 @@ namespace Parsing
 			if (Segment.Call(fieldInfo, null))
 			{
 				// Nested type separators '+' are turned into '.', as for events.
-				this.fullName = StringJoiner.Call(SingletonHolder097.Invoke(DeclaringTypeGetter.Invoke(fieldInfo)), ".", fieldInfo.Name);
+				this.fullName = StringJoiner.Call(SingletonHolder097.Invoke(DeclaringTypeGetter.Invoke(fieldInfo)), ".", TypeNameHelper.Invoke(fieldInfo));
 				if (SingletonHolder0742.Invoke(this.fullName, '+') >= 0)
 				{
-					this.fullName = this.fullName.Replace("+", ".");
+					this.fullName = SingletonHolder105.Invoke(this.fullName, "+", ".");
 				}
 				this.parentType = parent;
 				TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(SingletonHolder093.Call(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));
@@ -348,10 +348,10 @@ namespace Parsing
 		{
 			if (SingletonHolder0112.Call(propertyInfo, null))
 			{
-				this.fullName = StringJoiner.Call(SingletonHolder097.Invoke(DeclaringTypeGetter.Invoke(propertyInfo)), ".", propertyInfo.Name);
+				this.fullName = StringJoiner.Call(SingletonHolder097.Invoke(DeclaringTypeGetter.Invoke(propertyInfo)), ".", TypeNameHelper.Invoke(propertyInfo));
 				if (SingletonHolder0742.Invoke(this.fullName, '+') >= 0)
 				{
-					this.fullName = this.fullName.Replace("+", ".");
+					this.fullName = SingletonHolder105.Invoke(this.fullName, "+", ".");
 				}
 				this.parentType = parent;
 				TalreLio.CodeObjectModel.Reflection.IProjectService projectService = (TalreLio.CodeObjectModel.Reflection.IProjectService)TalreLio.Core.Services.ServiceManager.Services.GetService(SingletonHolder093.Call(typeof(TalreLio.CodeObjectModel.Reflection.IProjectService).TypeHandle));

@@ -186,7 +186,7 @@ namespace Singletons
 						{
 							// With no project the entry is treated as a solution only when the old
 							// name is non-empty and its extension compares equal to ".sln".
-							if (text.Length > 0 && StringEqualityChecker.Call(StaticHolder59.Call(System.IO.Path.GetExtension(text)), ".sln"))
+							if (text.Length > 0 && StringEqualityChecker.Call(StaticHolder59.Call(SingletonHolder0602.Invoke(text)), ".sln"))
 							{
 								RenameSolution(text, text2);
 							}
