@@ -49,7 +49,7 @@ namespace DocComments {
 							propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services
 								.ServiceManager
 								.Services
-								.GetService (Type.GetTypeFromHandle(typeof (TalreLio.CodeObjectModel.Reflection.IPropertyService).TypeHandle));
+								.GetService (typeof (TalreLio.CodeObjectModel.Reflection.IPropertyService));
 							// Stored as the "Load" property and applied by ReloadService before
 							// the package is flagged as loaded.
 							bool load = true;
@@ -61,7 +61,7 @@ namespace DocComments {
 							packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services
 								.ServiceManager
 								.Services
-								.GetService (Type.GetTypeFromHandle(typeof (TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
+								.GetService (typeof (TalreLio.CodeObjectModel.Reflection.IPackageService));
 							((TalreLio.GhostDoc.VsPackage)packageService.ServiceProvider).Loaded = true;
 							if (TalreLio.Core.Constants
 								.Version.Contains("15.0")) {
@@ -72,7 +72,7 @@ namespace DocComments {
 										vsSolution =
 											(Microsoft.VisualStudio.Shell.Interop.IVsSolution)packageService
 												.GetService (
-														Type.GetTypeFromHandle(typeof (Microsoft.VisualStudio.Shell.Interop.SVsSolution).TypeHandle));
+														typeof (Microsoft.VisualStudio.Shell.Interop.SVsSolution));
 									DteAccessor
 										.GetInstance()
 										.SetVsSolution (vsSolution);
@@ -103,7 +103,7 @@ namespace DocComments {
 						// attributes[0] assumes the assembly carries at least one
 						// AssemblyProductAttribute; without one, the index throws and the outer
 						// handler logs it.
-						object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof (System.Reflection.AssemblyProductAttribute).TypeHandle), false);
+						object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof (System.Reflection.AssemblyProductAttribute), false);
 						string name =
 							((System.Reflection.AssemblyProductAttribute)attributes[0]).Product;
 						LogEntryWriter.Write (string.Concat("LoadCommandImplementation: GhostDoc addIn name: \"", name, "\""),

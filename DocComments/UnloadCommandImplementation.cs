@@ -39,7 +39,7 @@ namespace DocComments {
 							propertyService = (TalreLio.CodeObjectModel.Reflection.IPropertyService)TalreLio.Core.Services
 								.ServiceManager
 								.Services
-								.GetService (Type.GetTypeFromHandle(typeof (TalreLio.CodeObjectModel.Reflection.IPropertyService).TypeHandle));
+								.GetService (typeof (TalreLio.CodeObjectModel.Reflection.IPropertyService));
 							// Written as the "Load" property and applied by ReloadService before
 							// the package is marked as not loaded.
 							bool load = false;
@@ -51,7 +51,7 @@ namespace DocComments {
 							packageService = (TalreLio.CodeObjectModel.Reflection.IPackageService)TalreLio.Core.Services
 								.ServiceManager
 								.Services
-								.GetService (Type.GetTypeFromHandle(typeof (TalreLio.CodeObjectModel.Reflection.IPackageService).TypeHandle));
+								.GetService (typeof (TalreLio.CodeObjectModel.Reflection.IPackageService));
 							((TalreLio.GhostDoc.VsPackage)packageService.ServiceProvider).Loaded = false;
 							return;
 						}
@@ -59,7 +59,7 @@ namespace DocComments {
 					EnvDTE.AddIns addIns =
 						GetDte().AddIns;
 					if (addIns != null) {
-						object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(Type.GetTypeFromHandle(typeof (System.Reflection.AssemblyProductAttribute).TypeHandle), false);
+						object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof (System.Reflection.AssemblyProductAttribute), false);
 						string name =
 							((System.Reflection.AssemblyProductAttribute)attributes[0]).Product;
 						// Disconnects only the first add-in that passes the name check and is

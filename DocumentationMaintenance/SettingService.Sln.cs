@@ -673,7 +673,7 @@ class XmlUserSettingsService : TalreLio.Core.Services.PropertyService
             {
                 try
                 {
-                    properties = JsonDeserializer.Deserialize(JsonSerializerFactory.Create(), serialized, Type.GetTypeFromHandle(typeof(TalreLio.CodeObjectModel.Reflection.GlobalProperty[]).TypeHandle)) as TalreLio.CodeObjectModel.Reflection.GlobalProperty[];
+                    properties = JsonDeserializer.Deserialize(JsonSerializerFactory.Create(), serialized, typeof(TalreLio.CodeObjectModel.Reflection.GlobalProperty[])) as TalreLio.CodeObjectModel.Reflection.GlobalProperty[];
                 }
                 catch (System.Exception ex)
                 {

@@ -1894,7 +1894,7 @@ namespace Metadata
 			}
 			if ((fieldRow.Flags & ArchiveLevels.OneTwentyEight) == ArchiveLevels.OneTwentyEight)
 			{
-				arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.NonSerializedAttribute).TypeHandle)), (object)field, new AttributeArguments(), true));
+				arrayList.Add(new CustomAttribute(AttributeKinds.FindType(typeof(System.NonSerializedAttribute)), (object)field, new AttributeArguments(), true));
 			}
 			return arrayList;
 		}
@@ -1942,7 +1942,7 @@ namespace Metadata
 				}
 				if ((typeRow.Flags & TypeFlags.Serializable) == TypeFlags.Serializable)
 				{
-					arrayList.Add(new CustomAttribute(AttributeKinds.FindType(Type.GetTypeFromHandle(typeof(System.SerializableAttribute).TypeHandle)), member, new AttributeArguments(), true));
+					arrayList.Add(new CustomAttribute(AttributeKinds.FindType(typeof(System.SerializableAttribute)), member, new AttributeArguments(), true));
 				}
 				TypeFlags layout = typeRow.Flags & TypeFlags.LayoutMask;
 				if (layout == TypeFlags.SequentialLayout || layout == TypeFlags.ExplicitLayout)

@@ -74,7 +74,7 @@ namespace Metadata {
                 // The dimensions collected in the ArrayList are turned into a typed ArrayDimension
                 // array in the same order, and that array replaces the default shape created with
                 // the field. A non-array instance keeps the default shape.
-                arrayShape = new ArrayShapeFactory ((ArrayShapeFactory.ArrayDimension[])(object)dimensions.ToArray(Type.GetTypeFromHandle(typeof (ArrayShapeFactory.ArrayDimension).TypeHandle)));
+                arrayShape = new ArrayShapeFactory ((ArrayShapeFactory.ArrayDimension[])(object)dimensions.ToArray(typeof (ArrayShapeFactory.ArrayDimension)));
             }
             // The first character is tested again against the ByRefMarker and PointerMarker slots.
             // Because an array suffix must start with OpenBracket, an array instance is never
@@ -347,12 +347,12 @@ namespace Metadata {
             // The ValueType and Enum types themselves are not value types, even though they sit in
             // that hierarchy.
             ITypeInfo self = this;
-            if (string.Equals(self.FullName (), Type.GetTypeFromHandle(typeof (System.ValueType).TypeHandle).FullName) || string.Equals(self.FullName (), Type.GetTypeFromHandle(typeof (System.Enum).TypeHandle).FullName)) {
+            if (string.Equals(self.FullName (), typeof (System.ValueType).FullName) || string.Equals(self.FullName (), typeof (System.Enum).FullName)) {
                 return false;
             }
             // The IsSubclassOf(Type) overload in this class always returns false, so as shown this
             // method returns false for every instance.
-            return ((ITypeInfo)this).IsSubclassOf (Type.GetTypeFromHandle(typeof (System.ValueType).TypeHandle));
+            return ((ITypeInfo)this).IsSubclassOf (typeof (System.ValueType));
         }
         [System.Runtime.CompilerServices.SpecialName()]
         public bool IsAbstract ()
@@ -369,10 +369,10 @@ namespace Metadata {
         {
             // Only an exact name match gives true. The subclass test that follows always returns
             // false in this class.
-            if (string.Equals(FullName (), Type.GetTypeFromHandle(typeof (System.Enum).TypeHandle).FullName)) {
+            if (string.Equals(FullName (), typeof (System.Enum).FullName)) {
                 return true;
             }
-            return ((ITypeInfo)this).IsSubclassOf (Type.GetTypeFromHandle(typeof (System.Enum).TypeHandle));
+            return ((ITypeInfo)this).IsSubclassOf (typeof (System.Enum));
         }
         [System.Runtime.CompilerServices.SpecialName()]
         public bool IsImport ()
@@ -396,7 +396,7 @@ namespace Metadata {
             for (ITypeInfo current = GetUnderlyingType (); current != null; current = current.BaseType ()) {
                 // Types are matched by name only, so any type whose Name equals that of Enum or
                 // Delegate also ends the walk with true.
-                if (string.Equals(current.FullName (), Type.GetTypeFromHandle(typeof (System.Enum).TypeHandle).FullName) || string.Equals(current.FullName (), Type.GetTypeFromHandle(typeof (System.Delegate).TypeHandle).FullName)) {
+                if (string.Equals(current.FullName (), typeof (System.Enum).FullName) || string.Equals(current.FullName (), typeof (System.Delegate).FullName)) {
                     return true;
                 }
             }
@@ -438,7 +438,7 @@ namespace Metadata {
         {
             // A wrapped type named like System.Array with an empty suffix would count as an array
             // here even though isArray stays false.
-            if (string.Equals(FullName (), Type.GetTypeFromHandle(typeof (System.Array).TypeHandle).FullName)) {
+            if (string.Equals(FullName (), typeof (System.Array).FullName)) {
                 return true;
             }
             return isArray;
