@@ -9,7 +9,7 @@ namespace CodeParsing
     internal sealed partial class TokenCursor
     {
         // The lexeme under the cursor.
-        private Lexicon cd345dab5ad0f9a32e7d26162f2bd2215;
+        private Lexicon current;
         private Lexicon previous;
         private readonly bool recover;
         private readonly List<ScriptParseError> errors = new List<ScriptParseError>();
@@ -20,7 +20,7 @@ namespace CodeParsing
         /// </summary>
         public TokenCursor(Lexicon stream, bool recover)
         {
-            cd345dab5ad0f9a32e7d26162f2bd2215 = stream;
+            current = stream;
             this.recover = recover;
         }
 
@@ -36,7 +36,7 @@ namespace CodeParsing
         public LinkedChain<Node, RootNode> ParseProgram(ref List<ScriptDirective> directives, ref SymbolTable symbols)
         {
             Lexicon head = null, tail = null;
-            for (Lexicon lexeme = cd345dab5ad0f9a32e7d26162f2bd2215; lexeme != null; lexeme = lexeme.Next())
+            for (Lexicon lexeme = current; lexeme != null; lexeme = lexeme.Next())
             {
                 if (lexeme.Type == Lexicon.Kind.Kind67 || lexeme.Type == Lexicon.Kind.Kind68)
                 {
@@ -46,22 +46,22 @@ namespace CodeParsing
                 if (head == null) head = lexeme; else tail.SetNext(lexeme);
                 tail = lexeme;
             }
-            cd345dab5ad0f9a32e7d26162f2bd2215 = head;
+            current = head;
             this.symbols = symbols;
             Lexicon first = head;
             LinkedChain<Node, RootNode> chain = ParseStatements(Lexicon.Kind.Kind66);
-            new RootNode(chain, Span(first, cd345dab5ad0f9a32e7d26162f2bd2215));
+            new RootNode(chain, Span(first, current));
             return chain;
         }
 
         private Lexicon.Kind Type
         {
-            get { return cd345dab5ad0f9a32e7d26162f2bd2215.Type; }
+            get { return current.Type; }
         }
 
         private Lexicon PeekStart()
         {
-            return cd345dab5ad0f9a32e7d26162f2bd2215;
+            return current;
         }
 
         private Lexicon NextOf(Lexicon lexeme)
@@ -71,7 +71,7 @@ namespace CodeParsing
 
         private Lexicon Take()
         {
-            previous = cd345dab5ad0f9a32e7d26162f2bd2215;
+            previous = current;
             if (previous.Type != Lexicon.Kind.Kind66)
                 Advance();
             return previous;
@@ -85,7 +85,7 @@ namespace CodeParsing
 
         private void Error(string message)
         {
-            errors.Add(new ScriptParseError(message, cd345dab5ad0f9a32e7d26162f2bd2215));
+            errors.Add(new ScriptParseError(message, current));
         }
 
         private bool Stopped
@@ -103,10 +103,10 @@ namespace CodeParsing
             LinkedChain<Node, RootNode> chain = new LinkedChain<Node, RootNode>();
             while (Type != end && !Stopped)
             {
-                Lexicon before = cd345dab5ad0f9a32e7d26162f2bd2215;
+                Lexicon before = current;
                 Node node = ParseStatement();
                 if (node != null) chain.Append(node);
-                if (cd345dab5ad0f9a32e7d26162f2bd2215 == before)
+                if (current == before)
                 {
                     Error("Unexpected '" + before.Text + "'");
                     Take();
@@ -117,7 +117,7 @@ namespace CodeParsing
 
         private RootNode ParseBlock()
         {
-            Lexicon open = cd345dab5ad0f9a32e7d26162f2bd2215;
+            Lexicon open = current;
             Expect(Lexicon.Kind.Kind6, "'{'");
             LinkedChain<Node, RootNode> chain = ParseStatements(Lexicon.Kind.Kind7);
             Expect(Lexicon.Kind.Kind7, "'}'");
@@ -131,12 +131,12 @@ namespace CodeParsing
 
         private bool IsLet()
         {
-            return Type == Lexicon.Kind.Identifier && cd345dab5ad0f9a32e7d26162f2bd2215.Text == "let" && NextOf(cd345dab5ad0f9a32e7d26162f2bd2215).Type == Lexicon.Kind.Identifier;
+            return Type == Lexicon.Kind.Identifier && current.Text == "let" && NextOf(current).Type == Lexicon.Kind.Identifier;
         }
 
         private Node ParseStatement()
         {
-            Lexicon start = cd345dab5ad0f9a32e7d26162f2bd2215;
+            Lexicon start = current;
             switch (Type)
             {
                 case Lexicon.Kind.Kind6:
@@ -258,7 +258,7 @@ namespace CodeParsing
         /// </summary>
         private bool IsStatementEnd(Lexicon keyword)
         {
-            return Type == Lexicon.Kind.Kind12 || Type == Lexicon.Kind.Kind7 || Type == Lexicon.Kind.Kind66 || cd345dab5ad0f9a32e7d26162f2bd2215.Line != keyword.Line;
+            return Type == Lexicon.Kind.Kind12 || Type == Lexicon.Kind.Kind7 || Type == Lexicon.Kind.Kind66 || current.Line != keyword.Line;
         }
 
         private Token3 ParseCondition()
@@ -279,7 +279,7 @@ namespace CodeParsing
                 entries = ParseDeclarations(true);
             else if (Type != Lexicon.Kind.Kind12)
                 init = ParseBinary(4);
-            if (Type == Lexicon.Kind.In || (Type == Lexicon.Kind.Identifier && cd345dab5ad0f9a32e7d26162f2bd2215.Text == "of"))
+            if (Type == Lexicon.Kind.In || (Type == Lexicon.Kind.Identifier && current.Text == "of"))
             {
                 Take();
                 Token3 value = ParseExpression();
@@ -319,10 +319,10 @@ namespace CodeParsing
                 LinkedChain<Node, ChildNode> statements = new LinkedChain<Node, ChildNode>();
                 while (Type != Lexicon.Kind.Case && Type != Lexicon.Kind.Default && Type != Lexicon.Kind.Kind7 && !Stopped)
                 {
-                    Lexicon before = cd345dab5ad0f9a32e7d26162f2bd2215;
+                    Lexicon before = current;
                     Node node = ParseStatement();
                     if (node != null) statements.Append(node);
-                    if (cd345dab5ad0f9a32e7d26162f2bd2215 == before) { Error("Unexpected '" + before.Text + "'"); Take(); }
+                    if (current == before) { Error("Unexpected '" + before.Text + "'"); Take(); }
                 }
                 sections.Append(new OwnedChildNode(statements, Span(label, previous), Span(label), At(label)));
             }
@@ -464,7 +464,7 @@ namespace CodeParsing
                     return new UnaryNode(operand, Token3.TokenKind.Kind14, Span(op, previous));
             }
             Token3 value = ParseCallOrMember();
-            if (value != null && (Type == Lexicon.Kind.Kind72 || Type == Lexicon.Kind.Kind73) && cd345dab5ad0f9a32e7d26162f2bd2215.Line == previous.Line)
+            if (value != null && (Type == Lexicon.Kind.Kind72 || Type == Lexicon.Kind.Kind73) && current.Line == previous.Line)
             {
                 Take();
                 return new UnaryNode(value, Token3.TokenKind.Kind14, Span(value.Span, previous));
@@ -501,7 +501,7 @@ namespace CodeParsing
                     List<ValueSlot> items = new List<ValueSlot>();
                     while (Type != close && !Stopped)
                     {
-                        Lexicon at = cd345dab5ad0f9a32e7d26162f2bd2215;
+                        Lexicon at = current;
                         items.Add(new ValueSlot(ParseAssignment(), At(at)));
                         if (Type != Lexicon.Kind.Kind29) break;
                         Take();
@@ -519,7 +519,7 @@ namespace CodeParsing
 
         private Token3 ParsePrimary()
         {
-            Lexicon start = cd345dab5ad0f9a32e7d26162f2bd2215;
+            Lexicon start = current;
             switch (Type)
             {
                 case Lexicon.Kind.Identifier:
@@ -551,7 +551,7 @@ namespace CodeParsing
                         List<ValueSlot> items = new List<ValueSlot>();
                         while (Type != Lexicon.Kind.Kind11 && !Stopped)
                         {
-                            Lexicon at = cd345dab5ad0f9a32e7d26162f2bd2215;
+                            Lexicon at = current;
                             items.Add(new ValueSlot(Type == Lexicon.Kind.Kind29 ? null : ParseAssignment(), At(at)));
                             if (Type != Lexicon.Kind.Kind29) break;
                             Take();

@@ -6,13 +6,13 @@ namespace CodeParsing
         {
             // && binds tighter than ||, so a Kind67 or Kind68 cursor advances even when HasNext()
             // is false, while any other kind needs HasNext() and must not be Kind66.
-            if (cd345dab5ad0f9a32e7d26162f2bd2215.HasNext() && cd345dab5ad0f9a32e7d26162f2bd2215.Type != Lexicon.Kind.Kind66 || (cd345dab5ad0f9a32e7d26162f2bd2215.Type == Lexicon.Kind.Kind67 || cd345dab5ad0f9a32e7d26162f2bd2215.Type == Lexicon.Kind.Kind68))
+            if (current.HasNext() && current.Type != Lexicon.Kind.Kind66 || (current.Type == Lexicon.Kind.Kind67 || current.Type == Lexicon.Kind.Kind68))
                 Advance();
         }
 
         private void Advance()
         {
-            cd345dab5ad0f9a32e7d26162f2bd2215 = cd345dab5ad0f9a32e7d26162f2bd2215.Next();
+            current = current.Next();
         }
 
         /// <summary>
