@@ -6,7 +6,7 @@ namespace CodeParsing {
         public readonly Token3 Target;
         public readonly Variable Mode;
 
-        public BindingNode(Token3 target, Variable mode, Bounds span) : base(TokenKind.Kind9, span) {
+        public BindingNode(Token3 target, Variable mode, Bounds span) : base(TokenKind.MemberAccess, span) {
             Target = target;
             Mode = mode;
         }

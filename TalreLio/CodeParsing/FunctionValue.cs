@@ -5,7 +5,7 @@ namespace CodeParsing {
     internal sealed class FunctionValue : Token3 {
         public readonly FunctionDefinition Definition;
 
-        public FunctionValue(FunctionDefinition definition) : base(TokenKind.Kind17, definition.Symbol) {
+        public FunctionValue(FunctionDefinition definition) : base(TokenKind.Function, definition.Symbol) {
             Definition = definition;
         }
     }

@@ -5,7 +5,7 @@ namespace CodeParsing {
     internal sealed class KeyValueNode : Token3 {
         public readonly string Key;
 
-        public KeyValueNode(string key, Bounds span) : base(TokenKind.Kind5, span) {
+        public KeyValueNode(string key, Bounds span) : base(TokenKind.StringLiteral, span) {
             Key = key;
         }
     }

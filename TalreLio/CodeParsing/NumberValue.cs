@@ -3,9 +3,9 @@ namespace CodeParsing {
         public readonly double Number;
 
         /// <summary>
-        /// Stores the number as a double; the token kind is always Kind6.
+        /// Stores the number as a double; the token kind is always NumberLiteral.
         /// </summary>
-        public NumberValue(double number, Bounds span) : base(TokenKind.Kind6, span) {
+        public NumberValue(double number, Bounds span) : base(TokenKind.NumberLiteral, span) {
             Number = number;
         }
     }

@@ -3,9 +3,9 @@ namespace CodeParsing {
         public readonly Variable Variable;
 
         /// <summary>
-        /// The token kind is always Kind4.
+        /// The token kind is always Identifier.
         /// </summary>
-        public ReferenceValue(Variable variable, Bounds span) : base(TokenKind.Kind4, span) {
+        public ReferenceValue(Variable variable, Bounds span) : base(TokenKind.Identifier, span) {
             Variable = variable;
         }
     }

@@ -5,7 +5,7 @@ namespace CodeParsing
     /// <summary>
     /// Splits a script's text into a chain of lexemes: names and keywords (through the keyword
     /// table), numbers, strings, regular expressions, punctuators and comments. The chain ends
-    /// with one end lexeme (Kind66).
+    /// with one end lexeme (EndOfInput).
     /// </summary>
     internal static class ScriptStreamFactory
     {
@@ -14,19 +14,19 @@ namespace CodeParsing
 
         private static readonly Dictionary<string, Lexicon.Kind> PunctuatorKinds = new Dictionary<string, Lexicon.Kind>
         {
-            { ",", Lexicon.Kind.Kind29 }, { "=", Lexicon.Kind.Kind30 }, { "*=", Lexicon.Kind.Kind31 }, { "/=", Lexicon.Kind.Kind32 },
-            { "%=", Lexicon.Kind.Kind33 }, { "+=", Lexicon.Kind.Kind34 }, { "-=", Lexicon.Kind.Kind35 }, { "<<=", Lexicon.Kind.Kind36 },
-            { ">>=", Lexicon.Kind.Kind37 }, { ">>>=", Lexicon.Kind.Kind38 }, { "&=", Lexicon.Kind.Kind39 }, { "^=", Lexicon.Kind.Kind40 },
-            { "|=", Lexicon.Kind.Kind41 }, { "||", Lexicon.Kind.Kind42 }, { "&&", Lexicon.Kind.Kind43 }, { "|", Lexicon.Kind.Kind44 },
-            { "^", Lexicon.Kind.Kind45 }, { "&", Lexicon.Kind.Kind46 }, { "==", Lexicon.Kind.Kind47 }, { "!=", Lexicon.Kind.Kind48 },
-            { "===", Lexicon.Kind.Kind49 }, { "!==", Lexicon.Kind.Kind50 }, { "<", Lexicon.Kind.Kind51 }, { ">", Lexicon.Kind.Kind52 },
-            { "<=", Lexicon.Kind.Kind53 }, { ">=", Lexicon.Kind.Kind54 }, { "<<", Lexicon.Kind.Kind57 }, { ">>", Lexicon.Kind.Kind58 },
-            { ">>>", Lexicon.Kind.Kind59 }, { "+", Lexicon.Kind.Kind60 }, { "-", Lexicon.Kind.Kind61 }, { "*", Lexicon.Kind.Kind62 },
-            { "/", Lexicon.Kind.Kind63 }, { "%", Lexicon.Kind.Kind64 }, { "?", Lexicon.Kind.Kind65 }, { ".", Lexicon.Kind.Kind4 },
-            { "{", Lexicon.Kind.Kind6 }, { "}", Lexicon.Kind.Kind7 }, { "(", Lexicon.Kind.Kind8 }, { ")", Lexicon.Kind.Kind9 },
-            { "[", Lexicon.Kind.Kind10 }, { "]", Lexicon.Kind.Kind11 }, { ";", Lexicon.Kind.Kind12 }, { ":", Lexicon.Kind.Kind13 },
-            { "!", Lexicon.Kind.Kind70 }, { "~", Lexicon.Kind.Kind71 }, { "++", Lexicon.Kind.Kind72 }, { "--", Lexicon.Kind.Kind73 },
-            { "=>", Lexicon.Kind.Kind74 },
+            { ",", Lexicon.Kind.Comma }, { "=", Lexicon.Kind.Assign }, { "*=", Lexicon.Kind.MultiplyAssign }, { "/=", Lexicon.Kind.DivideAssign },
+            { "%=", Lexicon.Kind.ModuloAssign }, { "+=", Lexicon.Kind.AddAssign }, { "-=", Lexicon.Kind.SubtractAssign }, { "<<=", Lexicon.Kind.ShiftLeftAssign },
+            { ">>=", Lexicon.Kind.ShiftRightAssign }, { ">>>=", Lexicon.Kind.UnsignedShiftRightAssign }, { "&=", Lexicon.Kind.BitwiseAndAssign }, { "^=", Lexicon.Kind.BitwiseXorAssign },
+            { "|=", Lexicon.Kind.BitwiseOrAssign }, { "||", Lexicon.Kind.LogicalOr }, { "&&", Lexicon.Kind.LogicalAnd }, { "|", Lexicon.Kind.BitwiseOr },
+            { "^", Lexicon.Kind.BitwiseXor }, { "&", Lexicon.Kind.BitwiseAnd }, { "==", Lexicon.Kind.Equal }, { "!=", Lexicon.Kind.NotEqual },
+            { "===", Lexicon.Kind.StrictEqual }, { "!==", Lexicon.Kind.StrictNotEqual }, { "<", Lexicon.Kind.LessThan }, { ">", Lexicon.Kind.GreaterThan },
+            { "<=", Lexicon.Kind.LessThanOrEqual }, { ">=", Lexicon.Kind.GreaterThanOrEqual }, { "<<", Lexicon.Kind.ShiftLeft }, { ">>", Lexicon.Kind.ShiftRight },
+            { ">>>", Lexicon.Kind.UnsignedShiftRight }, { "+", Lexicon.Kind.Plus }, { "-", Lexicon.Kind.Minus }, { "*", Lexicon.Kind.Multiply },
+            { "/", Lexicon.Kind.Divide }, { "%", Lexicon.Kind.Modulo }, { "?", Lexicon.Kind.Question }, { ".", Lexicon.Kind.Dot },
+            { "{", Lexicon.Kind.OpenBrace }, { "}", Lexicon.Kind.CloseBrace }, { "(", Lexicon.Kind.OpenParen }, { ")", Lexicon.Kind.CloseParen },
+            { "[", Lexicon.Kind.OpenBracket }, { "]", Lexicon.Kind.CloseBracket }, { ";", Lexicon.Kind.Semicolon }, { ":", Lexicon.Kind.Colon },
+            { "!", Lexicon.Kind.Not }, { "~", Lexicon.Kind.BitwiseNot }, { "++", Lexicon.Kind.Increment }, { "--", Lexicon.Kind.Decrement },
+            { "=>", Lexicon.Kind.Arrow },
         };
 
         public static Lexicon Create(string text)
@@ -47,7 +47,7 @@ namespace CodeParsing
                 int start = pos, startLine = line, column = pos - lineStart;
                 if (pos >= text.Length)
                 {
-                    lexeme = new Lexicon(Lexicon.Kind.Kind66, string.Empty, line, column, pos);
+                    lexeme = new Lexicon(Lexicon.Kind.EndOfInput, string.Empty, line, column, pos);
                 }
                 else
                 {
@@ -61,7 +61,7 @@ namespace CodeParsing
                         pos = end < 0 ? text.Length : (block ? end + 2 : end);
                         for (int i = start; i < pos; i++)
                             if (text[i] == '\n') { line++; lineStart = i + 1; }
-                        kind = block ? Lexicon.Kind.Kind68 : Lexicon.Kind.Kind67;
+                        kind = block ? Lexicon.Kind.BlockComment : Lexicon.Kind.LineComment;
                     }
                     else if (char.IsLetter(c) || c == '_' || c == '$')
                     {
@@ -74,7 +74,7 @@ namespace CodeParsing
                     {
                         while (pos < text.Length && (char.IsLetterOrDigit(text[pos]) || text[pos] == '.'))
                             pos++;
-                        kind = Lexicon.Kind.Kind0;
+                        kind = Lexicon.Kind.NumberLiteral;
                     }
                     else if (c == '"' || c == '\'' || c == '`' || (c == '/' && !operandBefore))
                     {
@@ -90,25 +90,25 @@ namespace CodeParsing
                         pos = System.Math.Min(pos + 1, text.Length);
                         if (c == '/')
                             while (pos < text.Length && char.IsLetter(text[pos])) pos++;
-                        kind = c == '/' ? Lexicon.Kind.Kind2 : Lexicon.Kind.Kind1;
+                        kind = c == '/' ? Lexicon.Kind.RegExpLiteral : Lexicon.Kind.StringLiteral;
                     }
                     else
                     {
                         string punctuator = null;
                         foreach (string candidate in Punctuators)
                             if (string.CompareOrdinal(text, pos, candidate, 0, candidate.Length) == 0) { punctuator = candidate; break; }
-                        // An unknown character stands alone as Kind3, which no rule accepts.
+                        // An unknown character stands alone as UnknownCharacter, which no rule accepts.
                         pos += punctuator == null ? 1 : punctuator.Length;
-                        kind = punctuator == null ? Lexicon.Kind.Kind3 : PunctuatorKinds[punctuator];
+                        kind = punctuator == null ? Lexicon.Kind.UnknownCharacter : PunctuatorKinds[punctuator];
                     }
                     lexeme = new Lexicon(kind, text.Substring(start, pos - start), startLine, column, start, name);
-                    if (kind != Lexicon.Kind.Kind67 && kind != Lexicon.Kind.Kind68)
-                        operandBefore = kind == Lexicon.Kind.Identifier || kind == Lexicon.Kind.Kind0 || kind == Lexicon.Kind.Kind1 || kind == Lexicon.Kind.Kind2
-                            || kind == Lexicon.Kind.Kind9 || kind == Lexicon.Kind.Kind11 || kind == Lexicon.Kind.Kind7 || kind == Lexicon.Kind.This;
+                    if (kind != Lexicon.Kind.LineComment && kind != Lexicon.Kind.BlockComment)
+                        operandBefore = kind == Lexicon.Kind.Identifier || kind == Lexicon.Kind.NumberLiteral || kind == Lexicon.Kind.StringLiteral || kind == Lexicon.Kind.RegExpLiteral
+                            || kind == Lexicon.Kind.CloseParen || kind == Lexicon.Kind.CloseBracket || kind == Lexicon.Kind.CloseBrace || kind == Lexicon.Kind.This;
                 }
                 if (first == null) first = lexeme; else last.SetNext(lexeme);
                 last = lexeme;
-                if (lexeme.Type == Lexicon.Kind.Kind66)
+                if (lexeme.Type == Lexicon.Kind.EndOfInput)
                     return first;
             }
         }

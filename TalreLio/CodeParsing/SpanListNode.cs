@@ -7,7 +7,7 @@ namespace CodeParsing {
     internal sealed class SpanListNode : Token3 {
         public readonly List<Span> Spans;
 
-        public SpanListNode(List<Span> spans, Bounds span) : base(TokenKind.Kind15, span) {
+        public SpanListNode(List<Span> spans, Bounds span) : base(TokenKind.ObjectLiteral, span) {
             Spans = spans;
         }
     }

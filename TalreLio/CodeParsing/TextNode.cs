@@ -5,7 +5,7 @@ namespace CodeParsing {
     internal sealed class TextNode : Token3 {
         public readonly string Text;
 
-        public TextNode(string text, Bounds span) : base(TokenKind.Kind6, span) {
+        public TextNode(string text, Bounds span) : base(TokenKind.NumberLiteral, span) {
             Text = text;
         }
     }

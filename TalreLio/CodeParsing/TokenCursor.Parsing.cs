@@ -38,7 +38,7 @@ namespace CodeParsing
             Lexicon head = null, tail = null;
             for (Lexicon lexeme = current; lexeme != null; lexeme = lexeme.Next())
             {
-                if (lexeme.Type == Lexicon.Kind.Kind67 || lexeme.Type == Lexicon.Kind.Kind68)
+                if (lexeme.Type == Lexicon.Kind.LineComment || lexeme.Type == Lexicon.Kind.BlockComment)
                 {
                     directives.Add(new ScriptDirective(lexeme.Text, lexeme.Line, lexeme.Line + lexeme.Text.Split('\n').Length - 1));
                     continue;
@@ -49,7 +49,7 @@ namespace CodeParsing
             current = head;
             this.symbols = symbols;
             Lexicon first = head;
-            LinkedChain<Node, RootNode> chain = ParseStatements(Lexicon.Kind.Kind66);
+            LinkedChain<Node, RootNode> chain = ParseStatements(Lexicon.Kind.EndOfInput);
             new RootNode(chain, Span(first, current));
             return chain;
         }
@@ -72,7 +72,7 @@ namespace CodeParsing
         private Lexicon Take()
         {
             previous = current;
-            if (previous.Type != Lexicon.Kind.Kind66)
+            if (previous.Type != Lexicon.Kind.EndOfInput)
                 Advance();
             return previous;
         }
@@ -90,7 +90,7 @@ namespace CodeParsing
 
         private bool Stopped
         {
-            get { return Type == Lexicon.Kind.Kind66 || (!recover && errors.Count > 0); }
+            get { return Type == Lexicon.Kind.EndOfInput || (!recover && errors.Count > 0); }
         }
 
         private static Handle At(Lexicon lexeme)
@@ -118,15 +118,15 @@ namespace CodeParsing
         private RootNode ParseBlock()
         {
             Lexicon open = current;
-            Expect(Lexicon.Kind.Kind6, "'{'");
-            LinkedChain<Node, RootNode> chain = ParseStatements(Lexicon.Kind.Kind7);
-            Expect(Lexicon.Kind.Kind7, "'}'");
+            Expect(Lexicon.Kind.OpenBrace, "'{'");
+            LinkedChain<Node, RootNode> chain = ParseStatements(Lexicon.Kind.CloseBrace);
+            Expect(Lexicon.Kind.CloseBrace, "'}'");
             return new RootNode(chain, Span(open, previous));
         }
 
         private void Semicolon()
         {
-            if (Type == Lexicon.Kind.Kind12) Take();
+            if (Type == Lexicon.Kind.Semicolon) Take();
         }
 
         private bool IsLet()
@@ -139,9 +139,9 @@ namespace CodeParsing
             Lexicon start = current;
             switch (Type)
             {
-                case Lexicon.Kind.Kind6:
+                case Lexicon.Kind.OpenBrace:
                     return ParseBlock();
-                case Lexicon.Kind.Kind12:
+                case Lexicon.Kind.Semicolon:
                     Take();
                     return null;
                 case Lexicon.Kind.Function:
@@ -210,11 +210,11 @@ namespace CodeParsing
                         if (Type == Lexicon.Kind.Catch)
                         {
                             Take();
-                            if (Type == Lexicon.Kind.Kind8)
+                            if (Type == Lexicon.Kind.OpenParen)
                             {
                                 Take();
                                 if (Type == Lexicon.Kind.Identifier) Take();
-                                Expect(Lexicon.Kind.Kind9, "')'");
+                                Expect(Lexicon.Kind.CloseParen, "')'");
                             }
                             handler = ParseBlock();
                         }
@@ -237,7 +237,7 @@ namespace CodeParsing
                     }
                 case Lexicon.Kind.Identifier:
                     if (IsLet()) goto case Lexicon.Kind.Var;
-                    if (NextOf(start).Type == Lexicon.Kind.Kind13)
+                    if (NextOf(start).Type == Lexicon.Kind.Colon)
                     {
                         Take();
                         Take();
@@ -258,32 +258,32 @@ namespace CodeParsing
         /// </summary>
         private bool IsStatementEnd(Lexicon keyword)
         {
-            return Type == Lexicon.Kind.Kind12 || Type == Lexicon.Kind.Kind7 || Type == Lexicon.Kind.Kind66 || current.Line != keyword.Line;
+            return Type == Lexicon.Kind.Semicolon || Type == Lexicon.Kind.CloseBrace || Type == Lexicon.Kind.EndOfInput || current.Line != keyword.Line;
         }
 
         private Token3 ParseCondition()
         {
-            Expect(Lexicon.Kind.Kind8, "'('");
+            Expect(Lexicon.Kind.OpenParen, "'('");
             Token3 condition = ParseExpression();
-            Expect(Lexicon.Kind.Kind9, "')'");
+            Expect(Lexicon.Kind.CloseParen, "')'");
             return condition;
         }
 
         private Node ParseFor(Lexicon start)
         {
             Take();
-            Expect(Lexicon.Kind.Kind8, "'('");
+            Expect(Lexicon.Kind.OpenParen, "'('");
             List<ArgumentEntry> entries = null;
             Token3 init = null;
             if (Type == Lexicon.Kind.Var || Type == Lexicon.Kind.Const || IsLet())
                 entries = ParseDeclarations(true);
-            else if (Type != Lexicon.Kind.Kind12)
+            else if (Type != Lexicon.Kind.Semicolon)
                 init = ParseBinary(4);
             if (Type == Lexicon.Kind.In || (Type == Lexicon.Kind.Identifier && current.Text == "of"))
             {
                 Take();
                 Token3 value = ParseExpression();
-                Expect(Lexicon.Kind.Kind9, "')'");
+                Expect(Lexicon.Kind.CloseParen, "')'");
                 Node loopBody = ParseStatement();
                 if (entries != null && entries.Count > 0)
                     return new NamedNode(entries[0].Argument, value, loopBody, Span(start, previous), Span(start), At(start), At(start), At(previous));
@@ -294,11 +294,11 @@ namespace CodeParsing
                 Take();
                 init = new BinaryNode2(init, ParseAssignment(), Token3.TokenKind.Kind12, Span(init.Span, previous));
             }
-            Expect(Lexicon.Kind.Kind12, "';'");
-            Token3 test = Type == Lexicon.Kind.Kind12 ? null : ParseExpression();
-            Expect(Lexicon.Kind.Kind12, "';'");
-            Token3 update = Type == Lexicon.Kind.Kind9 ? null : ParseExpression();
-            Expect(Lexicon.Kind.Kind9, "')'");
+            Expect(Lexicon.Kind.Semicolon, "';'");
+            Token3 test = Type == Lexicon.Kind.Semicolon ? null : ParseExpression();
+            Expect(Lexicon.Kind.Semicolon, "';'");
+            Token3 update = Type == Lexicon.Kind.CloseParen ? null : ParseExpression();
+            Expect(Lexicon.Kind.CloseParen, "')'");
             Node body = ParseStatement();
             if (entries != null)
                 return new BlockNode(entries, test, update, body, Span(start, previous), Span(start), At(start), At(start), At(start), At(previous));
@@ -309,15 +309,15 @@ namespace CodeParsing
         {
             Take();
             Token3 value = ParseCondition();
-            Expect(Lexicon.Kind.Kind6, "'{'");
+            Expect(Lexicon.Kind.OpenBrace, "'{'");
             LinkedChain<ChildNode, ContainerNode> sections = new LinkedChain<ChildNode, ContainerNode>();
             while ((Type == Lexicon.Kind.Case || Type == Lexicon.Kind.Default) && !Stopped)
             {
                 Lexicon label = Take();
                 if (label.Type == Lexicon.Kind.Case) ParseExpression();
-                Expect(Lexicon.Kind.Kind13, "':'");
+                Expect(Lexicon.Kind.Colon, "':'");
                 LinkedChain<Node, ChildNode> statements = new LinkedChain<Node, ChildNode>();
-                while (Type != Lexicon.Kind.Case && Type != Lexicon.Kind.Default && Type != Lexicon.Kind.Kind7 && !Stopped)
+                while (Type != Lexicon.Kind.Case && Type != Lexicon.Kind.Default && Type != Lexicon.Kind.CloseBrace && !Stopped)
                 {
                     Lexicon before = current;
                     Node node = ParseStatement();
@@ -326,7 +326,7 @@ namespace CodeParsing
                 }
                 sections.Append(new OwnedChildNode(statements, Span(label, previous), Span(label), At(label)));
             }
-            Expect(Lexicon.Kind.Kind7, "'}'");
+            Expect(Lexicon.Kind.CloseBrace, "'}'");
             return new ContainerNode(value, sections, Span(start, previous));
         }
 
@@ -344,7 +344,7 @@ namespace CodeParsing
                 }
                 Lexicon name = Take();
                 NamedItem item;
-                if (Type == Lexicon.Kind.Kind30)
+                if (Type == Lexicon.Kind.Assign)
                 {
                     Take();
                     item = new TypedItem(name.Name, inHead ? ParseBinary(4) : ParseAssignment(), Span(name), At(name));
@@ -355,7 +355,7 @@ namespace CodeParsing
                 }
                 symbols.Items.Add(item);
                 entries.Add(new ArgumentEntry(item));
-            } while (Type == Lexicon.Kind.Kind29);
+            } while (Type == Lexicon.Kind.Comma);
             return entries;
         }
 
@@ -364,16 +364,16 @@ namespace CodeParsing
             Lexicon start = Take();
             Lexicon name = Type == Lexicon.Kind.Identifier ? Take() : null;
             List<ScopeContext> parameters = new List<ScopeContext>();
-            Expect(Lexicon.Kind.Kind8, "'('");
+            Expect(Lexicon.Kind.OpenParen, "'('");
             while (Type == Lexicon.Kind.Identifier)
             {
                 Lexicon parameter = Take();
                 parameters.Add(new ScopeContext(parameter.Name, Span(parameter)));
-                if (Type == Lexicon.Kind.Kind30) { Take(); ParseAssignment(); }
-                if (Type != Lexicon.Kind.Kind29) break;
+                if (Type == Lexicon.Kind.Assign) { Take(); ParseAssignment(); }
+                if (Type != Lexicon.Kind.Comma) break;
                 Take();
             }
-            Expect(Lexicon.Kind.Kind9, "')'");
+            Expect(Lexicon.Kind.CloseParen, "')'");
             SymbolTable outer = symbols;
             SymbolTable table = new SymbolTable();
             symbols = table;
@@ -389,11 +389,11 @@ namespace CodeParsing
         private Token3 ParseExpression()
         {
             Token3 left = ParseAssignment();
-            while (Type == Lexicon.Kind.Kind29 && left != null)
+            while (Type == Lexicon.Kind.Comma && left != null)
             {
                 Lexicon comma = Take();
                 Token3 right = ParseAssignment();
-                left = new BinaryToken(left, right, Token3.TokenKind.Kind11, Span(left.Span, previous), At(comma));
+                left = new BinaryToken(left, right, Token3.TokenKind.BinaryOperator, Span(left.Span, previous), At(comma));
             }
             return left;
         }
@@ -418,11 +418,11 @@ namespace CodeParsing
         private Token3 ParseConditional()
         {
             Token3 test = ParseBinary(4);
-            if (test == null || Type != Lexicon.Kind.Kind65)
+            if (test == null || Type != Lexicon.Kind.Question)
                 return test;
             Take();
             Token3 whenTrue = ParseAssignment();
-            Expect(Lexicon.Kind.Kind13, "':'");
+            Expect(Lexicon.Kind.Colon, "':'");
             Token3 whenFalse = ParseAssignment();
             return new TernaryNode(test, whenTrue, whenFalse, Span(test.Span, previous));
         }
@@ -441,7 +441,7 @@ namespace CodeParsing
                     break;
                 Lexicon op = Take();
                 Token3 right = ParseBinary(rank + 1);
-                left = new BinaryToken(left, right, Token3.TokenKind.Kind11, Span(left.Span, previous), At(op));
+                left = new BinaryToken(left, right, Token3.TokenKind.BinaryOperator, Span(left.Span, previous), At(op));
             }
             return left;
         }
@@ -450,24 +450,24 @@ namespace CodeParsing
         {
             switch (Type)
             {
-                case Lexicon.Kind.Kind70:
-                case Lexicon.Kind.Kind71:
-                case Lexicon.Kind.Kind60:
-                case Lexicon.Kind.Kind61:
-                case Lexicon.Kind.Kind72:
-                case Lexicon.Kind.Kind73:
+                case Lexicon.Kind.Not:
+                case Lexicon.Kind.BitwiseNot:
+                case Lexicon.Kind.Plus:
+                case Lexicon.Kind.Minus:
+                case Lexicon.Kind.Increment:
+                case Lexicon.Kind.Decrement:
                 case Lexicon.Kind.TypeOf:
                 case Lexicon.Kind.Void:
                 case Lexicon.Kind.Delete:
                     Lexicon op = Take();
                     Token3 operand = ParseUnary();
-                    return new UnaryNode(operand, Token3.TokenKind.Kind14, Span(op, previous));
+                    return new UnaryNode(operand, Token3.TokenKind.UnaryOperator, Span(op, previous));
             }
             Token3 value = ParseCallOrMember();
-            if (value != null && (Type == Lexicon.Kind.Kind72 || Type == Lexicon.Kind.Kind73) && current.Line == previous.Line)
+            if (value != null && (Type == Lexicon.Kind.Increment || Type == Lexicon.Kind.Decrement) && current.Line == previous.Line)
             {
                 Take();
-                return new UnaryNode(value, Token3.TokenKind.Kind14, Span(value.Span, previous));
+                return new UnaryNode(value, Token3.TokenKind.UnaryOperator, Span(value.Span, previous));
             }
             return value;
         }
@@ -479,7 +479,7 @@ namespace CodeParsing
             {
                 Lexicon start = Take();
                 Token3 created = ParseCallOrMember();
-                value = new UnaryNode(created, Token3.TokenKind.Kind16, Span(start, previous));
+                value = new UnaryNode(created, Token3.TokenKind.New, Span(start, previous));
             }
             else
             {
@@ -487,23 +487,23 @@ namespace CodeParsing
             }
             while (value != null)
             {
-                if (Type == Lexicon.Kind.Kind4)
+                if (Type == Lexicon.Kind.Dot)
                 {
                     Take();
                     Lexicon member = Take();
                     value = new BindingNode(value, member.Name, Span(value.Span, previous));
                 }
-                else if (Type == Lexicon.Kind.Kind10 || Type == Lexicon.Kind.Kind8)
+                else if (Type == Lexicon.Kind.OpenBracket || Type == Lexicon.Kind.OpenParen)
                 {
                     Lexicon open = Take();
-                    bool call = open.Type == Lexicon.Kind.Kind8;
-                    Lexicon.Kind close = call ? Lexicon.Kind.Kind9 : Lexicon.Kind.Kind11;
+                    bool call = open.Type == Lexicon.Kind.OpenParen;
+                    Lexicon.Kind close = call ? Lexicon.Kind.CloseParen : Lexicon.Kind.CloseBracket;
                     List<ValueSlot> items = new List<ValueSlot>();
                     while (Type != close && !Stopped)
                     {
                         Lexicon at = current;
                         items.Add(new ValueSlot(ParseAssignment(), At(at)));
-                        if (Type != Lexicon.Kind.Kind29) break;
+                        if (Type != Lexicon.Kind.Comma) break;
                         Take();
                     }
                     Expect(close, call ? "')'" : "']'");
@@ -529,55 +529,55 @@ namespace CodeParsing
                 case Lexicon.Kind.False:
                     Take();
                     return new ReferenceValue(start.Name, Span(start));
-                case Lexicon.Kind.Kind0:
+                case Lexicon.Kind.NumberLiteral:
                     Take();
                     return new TextNode(start.Text, Span(start));
-                case Lexicon.Kind.Kind1:
-                case Lexicon.Kind.Kind2:
+                case Lexicon.Kind.StringLiteral:
+                case Lexicon.Kind.RegExpLiteral:
                     Take();
                     return new KeyValueNode(start.Text, Span(start));
                 case Lexicon.Kind.Function:
                     return new FunctionValue(ParseFunction());
-                case Lexicon.Kind.Kind8:
+                case Lexicon.Kind.OpenParen:
                     {
                         Take();
                         Token3 inner = ParseExpression();
-                        Expect(Lexicon.Kind.Kind9, "')'");
+                        Expect(Lexicon.Kind.CloseParen, "')'");
                         return inner;
                     }
-                case Lexicon.Kind.Kind10:
+                case Lexicon.Kind.OpenBracket:
                     {
                         Take();
                         List<ValueSlot> items = new List<ValueSlot>();
-                        while (Type != Lexicon.Kind.Kind11 && !Stopped)
+                        while (Type != Lexicon.Kind.CloseBracket && !Stopped)
                         {
                             Lexicon at = current;
-                            items.Add(new ValueSlot(Type == Lexicon.Kind.Kind29 ? null : ParseAssignment(), At(at)));
-                            if (Type != Lexicon.Kind.Kind29) break;
+                            items.Add(new ValueSlot(Type == Lexicon.Kind.Comma ? null : ParseAssignment(), At(at)));
+                            if (Type != Lexicon.Kind.Comma) break;
                             Take();
                         }
-                        Expect(Lexicon.Kind.Kind11, "']'");
+                        Expect(Lexicon.Kind.CloseBracket, "']'");
                         return new SequenceToken(items, Span(start, previous));
                     }
-                case Lexicon.Kind.Kind6:
+                case Lexicon.Kind.OpenBrace:
                     {
                         Take();
                         List<Span> properties = new List<Span>();
-                        while (Type != Lexicon.Kind.Kind7 && !Stopped)
+                        while (Type != Lexicon.Kind.CloseBrace && !Stopped)
                         {
                             Lexicon key = Take();
                             Token3 name = new KeyValueNode(key.Text, Span(key));
                             Token3 value = name;
-                            if (Type == Lexicon.Kind.Kind13)
+                            if (Type == Lexicon.Kind.Colon)
                             {
                                 Take();
                                 value = ParseAssignment();
                             }
                             properties.Add(new Span(name, value));
-                            if (Type != Lexicon.Kind.Kind29) break;
+                            if (Type != Lexicon.Kind.Comma) break;
                             Take();
                         }
-                        Expect(Lexicon.Kind.Kind7, "'}'");
+                        Expect(Lexicon.Kind.CloseBrace, "'}'");
                         return new SpanListNode(properties, Span(start, previous));
                     }
             }

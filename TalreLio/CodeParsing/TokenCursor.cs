@@ -4,9 +4,9 @@ namespace CodeParsing
     {
         private void TryAdvance()
         {
-            // && binds tighter than ||, so a Kind67 or Kind68 cursor advances even when HasNext()
-            // is false, while any other kind needs HasNext() and must not be Kind66.
-            if (current.HasNext() && current.Type != Lexicon.Kind.Kind66 || (current.Type == Lexicon.Kind.Kind67 || current.Type == Lexicon.Kind.Kind68))
+            // && binds tighter than ||, so a LineComment or BlockComment cursor advances even when HasNext()
+            // is false, while any other kind needs HasNext() and must not be EndOfInput.
+            if (current.HasNext() && current.Type != Lexicon.Kind.EndOfInput || (current.Type == Lexicon.Kind.LineComment || current.Type == Lexicon.Kind.BlockComment))
                 Advance();
         }
 
@@ -16,27 +16,27 @@ namespace CodeParsing
         }
 
         /// <summary>
-        /// Only the twelve kinds listed here count as primary. Kind63 and every other kind return
+        /// Only the twelve kinds listed here count as primary. Divide and every other kind return
         /// false.
         /// </summary>
         private bool IsPrimary(Lexicon.Kind kind)
         {
             switch (kind)
             {
-                case Lexicon.Kind.Kind30:
-                case Lexicon.Kind.Kind34:
-                case Lexicon.Kind.Kind35:
-                case Lexicon.Kind.Kind31:
-                case Lexicon.Kind.Kind33:
-                case Lexicon.Kind.Kind36:
-                case Lexicon.Kind.Kind37:
-                case Lexicon.Kind.Kind38:
-                case Lexicon.Kind.Kind39:
-                case Lexicon.Kind.Kind41:
-                case Lexicon.Kind.Kind40:
-                case Lexicon.Kind.Kind32:
+                case Lexicon.Kind.Assign:
+                case Lexicon.Kind.AddAssign:
+                case Lexicon.Kind.SubtractAssign:
+                case Lexicon.Kind.MultiplyAssign:
+                case Lexicon.Kind.ModuloAssign:
+                case Lexicon.Kind.ShiftLeftAssign:
+                case Lexicon.Kind.ShiftRightAssign:
+                case Lexicon.Kind.UnsignedShiftRightAssign:
+                case Lexicon.Kind.BitwiseAndAssign:
+                case Lexicon.Kind.BitwiseOrAssign:
+                case Lexicon.Kind.BitwiseXorAssign:
+                case Lexicon.Kind.DivideAssign:
                     return true;
-                case Lexicon.Kind.Kind63:
+                case Lexicon.Kind.Divide:
                     return false;
                 default:
                     return false;
@@ -51,39 +51,39 @@ namespace CodeParsing
         {
             switch (kind)
             {
-                case Lexicon.Kind.Kind29:
-                case Lexicon.Kind.Kind51:
-                case Lexicon.Kind.Kind52:
-                case Lexicon.Kind.Kind53:
-                case Lexicon.Kind.Kind54:
-                case Lexicon.Kind.Kind47:
-                case Lexicon.Kind.Kind48:
-                case Lexicon.Kind.Kind49:
-                case Lexicon.Kind.Kind50:
-                case Lexicon.Kind.Kind60:
-                case Lexicon.Kind.Kind61:
-                case Lexicon.Kind.Kind62:
-                case Lexicon.Kind.Kind64:
-                case Lexicon.Kind.Kind46:
-                case Lexicon.Kind.Kind44:
-                case Lexicon.Kind.Kind45:
-                case Lexicon.Kind.Kind43:
-                case Lexicon.Kind.Kind42:
-                case Lexicon.Kind.Kind65:
-                case Lexicon.Kind.Kind63:
+                case Lexicon.Kind.Comma:
+                case Lexicon.Kind.LessThan:
+                case Lexicon.Kind.GreaterThan:
+                case Lexicon.Kind.LessThanOrEqual:
+                case Lexicon.Kind.GreaterThanOrEqual:
+                case Lexicon.Kind.Equal:
+                case Lexicon.Kind.NotEqual:
+                case Lexicon.Kind.StrictEqual:
+                case Lexicon.Kind.StrictNotEqual:
+                case Lexicon.Kind.Plus:
+                case Lexicon.Kind.Minus:
+                case Lexicon.Kind.Multiply:
+                case Lexicon.Kind.Modulo:
+                case Lexicon.Kind.BitwiseAnd:
+                case Lexicon.Kind.BitwiseOr:
+                case Lexicon.Kind.BitwiseXor:
+                case Lexicon.Kind.LogicalAnd:
+                case Lexicon.Kind.LogicalOr:
+                case Lexicon.Kind.Question:
+                case Lexicon.Kind.Divide:
                 case Lexicon.Kind.Kind69:
                 case Lexicon.Kind.Kind55:
                     return true;
-                case Lexicon.Kind.Kind70:
-                case Lexicon.Kind.Kind71:
-                case Lexicon.Kind.Kind57:
-                case Lexicon.Kind.Kind58:
-                case Lexicon.Kind.Kind59:
+                case Lexicon.Kind.Not:
+                case Lexicon.Kind.BitwiseNot:
+                case Lexicon.Kind.ShiftLeft:
+                case Lexicon.Kind.ShiftRight:
+                case Lexicon.Kind.UnsignedShiftRight:
                 case Lexicon.Kind.Kind26:
                 case Lexicon.Kind.Kind25:
-                case Lexicon.Kind.Kind72:
-                case Lexicon.Kind.Kind73:
-                case Lexicon.Kind.Kind74:
+                case Lexicon.Kind.Increment:
+                case Lexicon.Kind.Decrement:
+                case Lexicon.Kind.Arrow:
                 case Lexicon.Kind.Kind75:
                 case Lexicon.Kind.Kind76:
                 case Lexicon.Kind.Kind77:
@@ -95,18 +95,18 @@ namespace CodeParsing
                 case Lexicon.Kind.Kind82:
                 case Lexicon.Kind.Kind83:
                     return true;
-                case Lexicon.Kind.Kind30:
-                case Lexicon.Kind.Kind34:
-                case Lexicon.Kind.Kind35:
-                case Lexicon.Kind.Kind31:
-                case Lexicon.Kind.Kind33:
-                case Lexicon.Kind.Kind36:
-                case Lexicon.Kind.Kind37:
-                case Lexicon.Kind.Kind38:
-                case Lexicon.Kind.Kind39:
-                case Lexicon.Kind.Kind41:
-                case Lexicon.Kind.Kind40:
-                case Lexicon.Kind.Kind32:
+                case Lexicon.Kind.Assign:
+                case Lexicon.Kind.AddAssign:
+                case Lexicon.Kind.SubtractAssign:
+                case Lexicon.Kind.MultiplyAssign:
+                case Lexicon.Kind.ModuloAssign:
+                case Lexicon.Kind.ShiftLeftAssign:
+                case Lexicon.Kind.ShiftRightAssign:
+                case Lexicon.Kind.UnsignedShiftRightAssign:
+                case Lexicon.Kind.BitwiseAndAssign:
+                case Lexicon.Kind.BitwiseOrAssign:
+                case Lexicon.Kind.BitwiseXorAssign:
+                case Lexicon.Kind.DivideAssign:
                     return false;
                 default:
                     return true;
@@ -115,7 +115,7 @@ namespace CodeParsing
 
 
         /// <summary>
-        /// The accepted kinds are listed explicitly. Kind6, Kind7, Kind8 and any unlisted kind are
+        /// The accepted kinds are listed explicitly. NumberLiteral, Kind7, Kind8 and any unlisted kind are
         /// rejected.
         /// </summary>
         private bool IsSupportedToken(Token3 token )
@@ -126,19 +126,19 @@ namespace CodeParsing
                 case Token3.TokenKind.Kind1:
                 case Token3.TokenKind.Kind2:
                 case Token3.TokenKind.Kind3:
-                case Token3.TokenKind.Kind4:
-                case Token3.TokenKind.Kind5:
-                case Token3.TokenKind.Kind9:
+                case Token3.TokenKind.Identifier:
+                case Token3.TokenKind.StringLiteral:
+                case Token3.TokenKind.MemberAccess:
                 case Token3.TokenKind.Sequence:
-                case Token3.TokenKind.Kind11:
+                case Token3.TokenKind.BinaryOperator:
                 case Token3.TokenKind.Kind12:
                 case Token3.TokenKind.Kind13:
-                case Token3.TokenKind.Kind14:
-                case Token3.TokenKind.Kind15:
-                case Token3.TokenKind.Kind16:
-                case Token3.TokenKind.Kind17:
+                case Token3.TokenKind.UnaryOperator:
+                case Token3.TokenKind.ObjectLiteral:
+                case Token3.TokenKind.New:
+                case Token3.TokenKind.Function:
                     return true;
-                case Token3.TokenKind.Kind6:
+                case Token3.TokenKind.NumberLiteral:
                 case Token3.TokenKind.Kind7:
                 case Token3.TokenKind.Kind8:
                     return false;
@@ -149,8 +149,8 @@ namespace CodeParsing
 
         /// <summary>
         /// Decides whether a declaration pattern starts at the lookahead position, walking a local
-        /// lexeme copy with NextOf. The result is true only when the walk ends on a Kind30 directly
-        /// followed by a Kind52.
+        /// lexeme copy with NextOf. The result is true only when the walk ends on an Assign directly
+        /// followed by a GreaterThan.
         /// </summary>
         private bool IsDeclarationAhead()
         {
@@ -164,27 +164,27 @@ namespace CodeParsing
                 hasPrefix = true;
             }
 
-            // Each pass consumes one Kind4 plus whatever follows it. The loop ends at the first
-            // lexeme that is not Kind4.
-            while (lexeme.Type == Lexicon.Kind.Kind4)
+            // Each pass consumes one Dot plus whatever follows it. The loop ends at the first
+            // lexeme that is not Dot.
+            while (lexeme.Type == Lexicon.Kind.Dot)
             {
                 lexeme = NextOf(lexeme);
 
-                // With the prefix, a Kind30 not followed by a Kind52 is stepped over together with
-                // the lexeme after it, two lexemes in total. A Kind30 that is followed by a Kind52
+                // With the prefix, an Assign not followed by a GreaterThan is stepped over together with
+                // the lexeme after it, two lexemes in total. An Assign that is followed by a GreaterThan
                 // is left in place for the final test.
-                if (hasPrefix && lexeme.Type == Lexicon.Kind.Kind30)
+                if (hasPrefix && lexeme.Type == Lexicon.Kind.Assign)
                 {
-                    if (NextOf(lexeme).Type != Lexicon.Kind.Kind52)
+                    if (NextOf(lexeme).Type != Lexicon.Kind.GreaterThan)
                     {
                         lexeme = NextOf(lexeme);
                         lexeme = NextOf(lexeme);
                     }
                 }
 
-                // Kind29 is consumed here. Without the prefix its appearance rules out a
+                // Comma is consumed here. Without the prefix its appearance rules out a
                 // declaration at once.
-                if (lexeme.Type == Lexicon.Kind.Kind29)
+                if (lexeme.Type == Lexicon.Kind.Comma)
                 {
                     lexeme = NextOf(lexeme);
 
@@ -196,9 +196,9 @@ namespace CodeParsing
             if (hasPrefix && lexeme.Type == Lexicon.Kind.Kind85)
                 lexeme = NextOf(lexeme);
 
-            if (lexeme.Type == Lexicon.Kind.Kind30)
+            if (lexeme.Type == Lexicon.Kind.Assign)
             {
-                if (NextOf(lexeme).Type == Lexicon.Kind.Kind52)
+                if (NextOf(lexeme).Type == Lexicon.Kind.GreaterThan)
                     return true;
             }
 
@@ -248,50 +248,50 @@ namespace CodeParsing
         }
 
         /// <summary>
-        /// Ranks range from 1 to 13 (0xd), plus -1. The twelve primary kinds share rank 2, Kind29
+        /// Ranks range from 1 to 13 (0xd), plus -1. The twelve primary kinds share rank 2, Comma
         /// has the lowest positive rank of 1, and unlisted kinds fall through to -1.
         /// </summary>
         private int Precedence(Lexicon.Kind kind)
         {
             switch (kind)
             {
-                case Lexicon.Kind.Kind29:
+                case Lexicon.Kind.Comma:
                     return 1;
 
-                case Lexicon.Kind.Kind51:
-                case Lexicon.Kind.Kind52:
-                case Lexicon.Kind.Kind53:
-                case Lexicon.Kind.Kind54:
+                case Lexicon.Kind.LessThan:
+                case Lexicon.Kind.GreaterThan:
+                case Lexicon.Kind.LessThanOrEqual:
+                case Lexicon.Kind.GreaterThanOrEqual:
                 case Lexicon.Kind.Kind69:
                 case Lexicon.Kind.Kind55:
                     return 0xa;
 
-                case Lexicon.Kind.Kind47:
-                case Lexicon.Kind.Kind48:
-                case Lexicon.Kind.Kind49:
-                case Lexicon.Kind.Kind50:
+                case Lexicon.Kind.Equal:
+                case Lexicon.Kind.NotEqual:
+                case Lexicon.Kind.StrictEqual:
+                case Lexicon.Kind.StrictNotEqual:
                     return 0x9;
 
-                case Lexicon.Kind.Kind60:
-                case Lexicon.Kind.Kind61:
+                case Lexicon.Kind.Plus:
+                case Lexicon.Kind.Minus:
                     return 0xc;
 
-                case Lexicon.Kind.Kind62:
-                case Lexicon.Kind.Kind64:
-                // Kind63 shares rank 13 with Kind62 and Kind64, even though IsPrimary treats it
+                case Lexicon.Kind.Multiply:
+                case Lexicon.Kind.Modulo:
+                // Divide shares rank 13 with Multiply and Modulo, even though IsPrimary treats it
                 // separately.
-                case Lexicon.Kind.Kind63:
+                case Lexicon.Kind.Divide:
                     return 0xd;
 
                 // These kinds, like the default, get -1, so they share the value used for unranked
                 // kinds.
-                case Lexicon.Kind.Kind70:
-                case Lexicon.Kind.Kind71:
+                case Lexicon.Kind.Not:
+                case Lexicon.Kind.BitwiseNot:
                 case Lexicon.Kind.Kind26:
                 case Lexicon.Kind.Kind25:
-                case Lexicon.Kind.Kind72:
-                case Lexicon.Kind.Kind73:
-                case Lexicon.Kind.Kind74:
+                case Lexicon.Kind.Increment:
+                case Lexicon.Kind.Decrement:
+                case Lexicon.Kind.Arrow:
                 case Lexicon.Kind.Kind75:
                 case Lexicon.Kind.Kind76:
                 case Lexicon.Kind.Kind77:
@@ -304,43 +304,43 @@ namespace CodeParsing
                 case Lexicon.Kind.Kind83:
                     return -1;
 
-                case Lexicon.Kind.Kind57:
-                case Lexicon.Kind.Kind58:
-                case Lexicon.Kind.Kind59:
+                case Lexicon.Kind.ShiftLeft:
+                case Lexicon.Kind.ShiftRight:
+                case Lexicon.Kind.UnsignedShiftRight:
                     return 0xb;
 
-                // Kind42 through Kind46 each have a distinct rank from 4 to 8. Kind45 (7) ranks
-                // above Kind44 (6) despite its position in the switch.
-                case Lexicon.Kind.Kind46:
+                // LogicalOr through BitwiseAnd each have a distinct rank from 4 to 8. BitwiseXor (7) ranks
+                // above BitwiseOr (6) despite its position in the switch.
+                case Lexicon.Kind.BitwiseAnd:
                     return 0x8;
 
-                case Lexicon.Kind.Kind44:
+                case Lexicon.Kind.BitwiseOr:
                     return 0x6;
 
-                case Lexicon.Kind.Kind45:
+                case Lexicon.Kind.BitwiseXor:
                     return 0x7;
 
-                case Lexicon.Kind.Kind43:
+                case Lexicon.Kind.LogicalAnd:
                     return 0x5;
 
-                case Lexicon.Kind.Kind42:
+                case Lexicon.Kind.LogicalOr:
                     return 0x4;
 
-                case Lexicon.Kind.Kind65:
+                case Lexicon.Kind.Question:
                     return 0x3;
 
-                case Lexicon.Kind.Kind30:
-                case Lexicon.Kind.Kind34:
-                case Lexicon.Kind.Kind35:
-                case Lexicon.Kind.Kind31:
-                case Lexicon.Kind.Kind33:
-                case Lexicon.Kind.Kind36:
-                case Lexicon.Kind.Kind37:
-                case Lexicon.Kind.Kind38:
-                case Lexicon.Kind.Kind39:
-                case Lexicon.Kind.Kind41:
-                case Lexicon.Kind.Kind40:
-                case Lexicon.Kind.Kind32:
+                case Lexicon.Kind.Assign:
+                case Lexicon.Kind.AddAssign:
+                case Lexicon.Kind.SubtractAssign:
+                case Lexicon.Kind.MultiplyAssign:
+                case Lexicon.Kind.ModuloAssign:
+                case Lexicon.Kind.ShiftLeftAssign:
+                case Lexicon.Kind.ShiftRightAssign:
+                case Lexicon.Kind.UnsignedShiftRightAssign:
+                case Lexicon.Kind.BitwiseAndAssign:
+                case Lexicon.Kind.BitwiseOrAssign:
+                case Lexicon.Kind.BitwiseXorAssign:
+                case Lexicon.Kind.DivideAssign:
                     return 0x2;
 
                 default:
