@@ -91,7 +91,7 @@ namespace DocComments
             TypeParameters = TopicWriter.GetTypeParameterNames(parent as ITypeParameters);
             // Requires the parent to implement IClassContent; any other parent makes this cast
             // throw.
-            ParentFullName       = ((IClassContent) parent).FullyQualifiedName;
+            ParentFullName       = parent.FullyQualifiedName;
             // Without a return type ReturnNullable stays false.
             if (member.ReturnType != null)
             {

@@ -279,7 +279,7 @@ namespace DocComments
 
         internal static CodeElement FindBaseConstructor(object func, CodeLanguage language)
         {
-            return FindBaseConstructor((CodeFunction) func, (CodeElement) null, language);
+            return FindBaseConstructor((CodeFunction) func, null, language);
         }
 
         /// <summary>
@@ -1421,7 +1421,7 @@ namespace DocComments
 
         internal static CodeElement FindBaseMemberOfObject(object member, CodeLanguage language)
         {
-            return FindBaseMember((CodeElement) member, (CodeElement) null, language);
+            return FindBaseMember((CodeElement) member, null, language);
         }
 
         /// <summary>

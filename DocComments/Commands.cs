@@ -206,7 +206,7 @@ namespace DocComments
                 {
                     if (totalMonitor != null)
                     {
-                        ((TalreLio.CodeObjectModel.Reflection.IProgressMonitor)totalMonitor).Done();
+                        totalMonitor.Done();
                         totalMonitor.TotalDone();
                         Application.DoEvents();
                     }
@@ -216,7 +216,7 @@ namespace DocComments
                 if (totalMonitor != null)
                 {
                     totalMonitor.TotalWorked();
-                    ((TalreLio.CodeObjectModel.Reflection.IProgressMonitor)totalMonitor).BeginProgress("Preparing help documentation...", 1);
+                    totalMonitor.BeginProgress("Preparing help documentation...", 1);
                     Application.DoEvents();
                 }
                 try
@@ -233,7 +233,7 @@ namespace DocComments
                 // that both changes are drawn.
                 if (totalMonitor != null)
                 {
-                    ((TalreLio.CodeObjectModel.Reflection.IProgressMonitor)totalMonitor).Done();
+                    totalMonitor.Done();
                     Application.DoEvents();
                     totalMonitor.TotalDone();
                     Application.DoEvents();

@@ -23,7 +23,7 @@ namespace DocComments {
     /// <summary>
     /// Passes no service provider to the base pane.
     /// </summary>
-    public CommentPreviewToolWindow() : base((IServiceProvider)null) {
+    public CommentPreviewToolWindow() : base(null) {
       MinWidth = 300;
       MinHeight = 10;
       ToolBar = new CommandID(CommandConstants.CommandGroup, 321);

@@ -100,7 +100,7 @@ namespace DocComments
     /// Gets or sets the current configuration.
     /// </summary>
     /// <value>Determines the current configuration.</value>
-    [DefaultValue((string)null)]
+    [DefaultValue(null)]
     [Browsable(false)]
     public RuleConfiguration CurrentConfiguration
     {
@@ -112,7 +112,7 @@ namespace DocComments
     /// Gets or sets the configuration to compare with.
     /// </summary>
     /// <value>Determines the configuration to compare with.</value>
-    [DefaultValue((string)null)]
+    [DefaultValue(null)]
     [Browsable(false)]
     public RuleConfiguration DefaultConfiguration
     {
@@ -125,7 +125,7 @@ namespace DocComments
     /// </summary>
     /// <value>The name of the RTF file to use for the view mode.</value>
     [Description("Filename (including extension) of the embedded RTF file.")]
-    [DefaultValue((string)null)]
+    [DefaultValue(null)]
     public string RtfFileName
     {
       get { return this.rtfFileName; }
@@ -514,7 +514,7 @@ namespace DocComments
       {
         if (saveFileDialog != null)
         {
-          ((IDisposable)saveFileDialog).Dispose();
+          saveFileDialog.Dispose();
         }
       }
     }
@@ -593,7 +593,7 @@ namespace DocComments
     {
       // These methods hide Form.ShowDialog rather than override it. A call made through a
       // Form-typed reference skips the comparison and the "nothing to import" message.
-      return this.ShowDialog((IWin32Window)null);
+      return this.ShowDialog(null);
     }
 
     /// <summary>

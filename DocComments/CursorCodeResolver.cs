@@ -263,9 +263,9 @@ namespace DocComments
                                 if ((currentObjectUnderCursor as IType).TypeDeclarations.Contains(projectFile.FullName))
                                 {
                                     ITypeDeclaration tempTypeDeclaration = (currentObjectUnderCursor as IType).TypeDeclarations[projectFile.FullName];
-                                    if (((IScope)tempTypeDeclaration).Region != null)
+                                    if (tempTypeDeclaration.Region != null)
                                     {
-                                        if (cursorLine > ((IScope)tempTypeDeclaration).Region.StartLine)
+                                        if (cursorLine > tempTypeDeclaration.Region.StartLine)
                                         {
                                             currentObjectUnderCursor = null;
                                             return false;

@@ -24,13 +24,13 @@ namespace DocComments
 		/// parameters and a non-nullable return type, and the type parameter names from the base
 		/// stay in place.
 		/// </summary>
-		public DelegateDocumentation(CommentContext namespaceName, IDelegate type, bool isXml, bool reparse) : base(namespaceName, (IClassBase)type, isXml, reparse)
+		public DelegateDocumentation(CommentContext namespaceName, IDelegate type, bool isXml, bool reparse) : base(namespaceName, type, isXml, reparse)
 		{
 			returnType = GetTypeName(type.ReturnType, type.InvokeMethod);
 
 			if (type.InvokeMethod != null)
 			{
-				typeParameterNames = TopicWriter.GetTypeParameterNames((ITypeParameters)type.InvokeMethod);
+				typeParameterNames = TopicWriter.GetTypeParameterNames(type.InvokeMethod);
 				
 				if (type.InvokeMethod.ReturnType != null)
 				{

@@ -65,7 +65,7 @@ namespace DocComments
 				if(codeMember == null) return string.Empty;
 
 				string xmlComment = GetBaseMemberDocComment(
-					(object)codeMember, codeLanguage);
+					codeMember, codeLanguage);
 				
 				// NormalizeDocComment gives null for an empty comment, so a base member without
 				// documentation yields null here, not an empty string.
@@ -91,7 +91,7 @@ namespace DocComments
 				}
 
 				string xmlComment = GetBaseMemberDocComment(
-					(object)codeEvent, codeLanguage);
+					codeEvent, codeLanguage);
 
 				baseComment = NormalizeDocComment(xmlComment, codeLanguage);
 			}
@@ -327,12 +327,12 @@ namespace DocComments
 			if(codeMember == null) return baseComment;
 
 			CodeElement baseMember = CodeModelHelper.FindBaseMember(codeMember,
-				(CodeElement)null, codeLanguage);
+				null, codeLanguage);
 			if(baseMember == null) return baseComment;
 
 			try
 			{
-				string xmlComment = GetBaseMemberDocComment((object)baseMember, codeLanguage);
+				string xmlComment = GetBaseMemberDocComment(baseMember, codeLanguage);
 				if(!string.IsNullOrEmpty(xmlComment))
 				{
 					IMethod method = member as IMethod;
@@ -408,7 +408,7 @@ namespace DocComments
 
 						if(baseMember != null)
 						{
-							xmlComment = GetBaseMemberDocComment((object)baseMember, codeLanguage);
+							xmlComment = GetBaseMemberDocComment(baseMember, codeLanguage);
 							if(!string.IsNullOrEmpty(xmlComment))
 							{
 								IMethod method = member as IMethod;

@@ -16,7 +16,7 @@ namespace DocComments
 		/// <summary>
 		/// Parser path. The enum is cast to IClassBase to reuse the shared base constructor.
 		/// </summary>
-		public EnumDocumentation(CommentContext namespaceName, IEnum type, bool isXml, bool reparse) : base(namespaceName, (IClassBase)type, isXml, reparse)
+		public EnumDocumentation(CommentContext namespaceName, IEnum type, bool isXml, bool reparse) : base(namespaceName, type, isXml, reparse)
 		{
 		}
 

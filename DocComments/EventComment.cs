@@ -16,7 +16,7 @@ namespace DocComments
     {
         public EventComment(CommentContext context, IEvent ev, bool isXml,
             bool reparse):
-            base(context, (IMember) ev, isXml, reparse)
+            base(context, ev, isXml, reparse)
         {
         }
 

@@ -19,7 +19,7 @@ namespace DocComments
         /// </summary>
         public FieldComment(CommentContext context,
             IEnumMember enumMember, bool isXml, bool reparse):
-            base(context, (IMember) enumMember, isXml, reparse)
+            base(context, enumMember, isXml, reparse)
         {
         }
 

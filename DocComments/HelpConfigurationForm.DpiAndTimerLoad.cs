@@ -12,8 +12,8 @@ namespace DocComments {
             // so all three stay the same size.
             int imageSize = ControlScale.DPI(16);
             projectListView.ListView.SmallImageList.ImageSize = new Size(imageSize, imageSize);
-            primaryImageLink.Image = (Image) ControlScale.ResizeImage(primaryImageLink.Image, imageSize, imageSize);
-            benefitsImageLink.Image = (Image) ControlScale.ResizeImage(benefitsImageLink.Image, imageSize, imageSize);
+            primaryImageLink.Image = ControlScale.ResizeImage(primaryImageLink.Image, imageSize, imageSize);
+            benefitsImageLink.Image = ControlScale.ResizeImage(benefitsImageLink.Image, imageSize, imageSize);
 
             // Each tooltip has its own base width and height, and each axis is scaled through
             // ControlScale.DPI separately.

@@ -32,14 +32,14 @@ namespace DocComments
             bool addParam) : 
             base(namespaceName, method, addOrIncreaseInheritdoc, addParam)
 		{
-			isExtension = ((IDecoration)method).IsExtension;
+			isExtension = method.IsExtension;
 			entityName = method.DisplayName;
-			typeParameters = TopicWriter.GetTypeParameterNames((ITypeParameters)method);
+			typeParameters = TopicWriter.GetTypeParameterNames(method);
 
 			// Starts as an empty array so ParameterRules is never null when the member reports no
 			// parameter collection.
 			methodParams = new ParameterRuleArgs[0];
-			ParameterCollection methodParameters = ((IParameters)method).Parameters;
+			ParameterCollection methodParameters = method.Parameters;
 			if (methodParameters != null)
 			{
 				int count = methodParameters.Count;
@@ -176,7 +176,7 @@ namespace DocComments
 			for (int i = 0; i < parameters.Count; i++)
 			{
 				// CodeElements.Item is 1-based: index 0 of methodParams maps to Item(1).
-				CodeParameter2 parameter = (CodeParameter2)parameters.Item((object)(i + 1));
+				CodeParameter2 parameter = (CodeParameter2)parameters.Item((i + 1));
 				string parameterType = CodeModelHelper.GetTypeName(parameter.Type);
 				string parameterName = parameter.Name;
 

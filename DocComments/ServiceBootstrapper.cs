@@ -153,7 +153,7 @@ namespace DocComments {
         /// <summary>Adds the package service.</summary>
         private void AddPackageService() {
             try {
-                PackageService packageService = new PackageService((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)(package as VsPackage));
+                PackageService packageService = new PackageService((package as VsPackage));
                 ServiceManager.Services.AddService(packageService);
             } catch (Exception ex) {
                 UnhandledExceptionManager.LogExceptionHandler(ex);

@@ -172,7 +172,7 @@ namespace DocComments
 			IProject project,
 			CodeLanguage language)
 		{
-			var propertyId = BuildPropertyReflectionName((CodeProperty) property, language);
+			var propertyId = BuildPropertyReflectionName(property, language);
 			writer.WriteAttributeString("id", propertyId);
 
 			writer.WriteStartElement("topicdata");
@@ -331,7 +331,7 @@ namespace DocComments
 					var names = new string[count];
 					for (var i = 0; i < count; i++)
 					{
-						names[i] = ((IClassContent) parameters[i]).Name;
+						names[i] = parameters[i].Name;
 					}
 					return names;
 				}

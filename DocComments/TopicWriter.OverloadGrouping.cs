@@ -100,7 +100,7 @@ namespace DocComments
 
         private static string GetParentFullName(CodeElement codeElement)
         {
-            object parent = ReflectionUtility.GetProperty("Parent", (object)codeElement);
+            object parent = ReflectionUtility.GetProperty("Parent", codeElement);
 
             if (parent != null)
             {

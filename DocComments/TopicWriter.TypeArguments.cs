@@ -75,17 +75,17 @@ namespace DocComments
                 for (int count = parameters.Count, index = 0; index < count; index++)
                 {
                     IParameter parameter = parameters[index];
-                    builder.Append(WriteType(((IReturnTypeContent)parameter).ReturnType, typeArguments, methodTypeArguments, language));
+                    builder.Append(WriteType(parameter.ReturnType, typeArguments, methodTypeArguments, language));
                     // '@' marks a by-reference parameter in a documentation ID.
                     if (parameter.IsOut)
                     {
                         builder.Append('@');
                     }
-                    if (((IReturnTypeContent)parameter).ReturnType != null)
+                    if (parameter.ReturnType != null)
                     {
-                        if (((IReturnTypeContent)parameter).ReturnType.ArrayCount > 0)
+                        if (parameter.ReturnType.ArrayCount > 0)
                         {
-                            int rank = ((IReturnTypeContent)parameter).ReturnType.ArrayCount;
+                            int rank = parameter.ReturnType.ArrayCount;
                             if (rank == 1)
                             {
                                 builder.Insert(0, ArraySuffix);
@@ -96,7 +96,7 @@ namespace DocComments
                             }
                         }
                     }
-                    if (((IReturnTypeContent)parameter).ReturnType.PointerNestingLevel > 0)
+                    if (parameter.ReturnType.PointerNestingLevel > 0)
                     {
                         builder.Insert(0, '*');
                     }
@@ -298,7 +298,7 @@ namespace DocComments
 
         private static string[] ExtractTypeArguments(IMethod method, CodeLanguage language)
         {
-            return GetTypeParameterNames((ITypeParameters)method);
+            return GetTypeParameterNames(method);
         }
 
         private static string NormalizeTypeName(string typeName, CodeLanguage language)
@@ -327,7 +327,7 @@ namespace DocComments
                         IReturnType returnType = ParseReturnType(typeName, projectLanguage);
                         if (returnType != null)
                         {
-                            return ((IClassContent)returnType).FullyQualifiedName;
+                            return returnType.FullyQualifiedName;
                         }
                         // If parsing yields nothing, the name is returned unchanged.
                         return typeName;

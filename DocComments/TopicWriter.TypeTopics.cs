@@ -253,7 +253,7 @@ namespace DocComments
 		internal static void WriteDelegateTopic(HelpFileNamingMethod namingMethod, CodeDelegate2 item, XmlWriter xmlWriter,
 			IProject project, CodeLanguage language) {
 			// The cast to CodeDelegate selects the GetReflectionName overload used for delegates.
-			string docId = GetReflectionName((CodeDelegate)item, language);
+			string docId = GetReflectionName(item, language);
 
 			xmlWriter.WriteAttributeString("id", docId);
 

@@ -227,13 +227,13 @@ namespace DocComments
                 AppendType(sb, ((IMember)method).Parent, language).Insert(0, reflectionPrefixByType[typeof(IMethod)]).Append(
                     '.').Append(((IClassContent)method).Name);
 
-                ParameterCollection parameters = ((IParameters)method).Parameters;
+                ParameterCollection parameters = method.Parameters;
                 if (parameters != null)
                 {
                     // Parentheses are written only for at least one parameter, so a parameterless
                     // method gets none.
                     if (parameters.Count > 0)
-                        AppendParameterList(sb.Append('('), parameters, GetTypeArguments(((IMember)method).Parent, language),
+                        AppendParameterList(sb.Append('('), parameters, GetTypeArguments(method.Parent, language),
                              ExtractTypeArguments(method, language), language).
                             Append(')');
                 }

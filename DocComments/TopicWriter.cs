@@ -87,11 +87,11 @@ namespace DocComments {
                 }
                 if (element is EnvDTE80.CodeFunction2)
                 {
-                    return BuildFunctionReflectionName((EnvDTE.CodeFunction) ((EnvDTE80.CodeFunction2) element), CodeLanguage.CPlusPlus);
+                    return BuildFunctionReflectionName(((EnvDTE80.CodeFunction2) element), CodeLanguage.CPlusPlus);
                 }
                 if (element is EnvDTE80.CodeVariable2)
                 {
-                    return GetReflectionName((EnvDTE.CodeVariable) ((EnvDTE80.CodeVariable2) element), CodeLanguage.CPlusPlus);
+                    return GetReflectionName(((EnvDTE80.CodeVariable2) element), CodeLanguage.CPlusPlus);
                 }
                 if (element is EnvDTE80.CodeEvent)
                 {
@@ -247,8 +247,8 @@ namespace DocComments {
             StringBuilder builder = new StringBuilder();
             // The element must also be an IClassContent, and for "Item" an IParameters, or these
             // casts throw.
-            string fullyQualifiedName = ((IClassContent) element).FullyQualifiedName;
-            string str2 = ((IClassContent) element).Name;
+            string fullyQualifiedName = element.FullyQualifiedName;
+            string str2 = element.Name;
             if (element is IIndexer)
             {
                 // Every indexer is named "Item", whatever name it was declared with.
@@ -257,7 +257,7 @@ namespace DocComments {
             AppendType(builder, fullyQualifiedName, language).Insert(0, reflectionPrefixByType[typeof(IPropertyBase)]).Append('.').Append(str2);
             if (str2 == "Item")
             {
-                ParameterCollection parameters = ((IParameters) element).Parameters;
+                ParameterCollection parameters = element.Parameters;
                 if ((parameters != null) && (parameters.Count > 0))
                 {
                     builder.Append('(');
