@@ -328,7 +328,7 @@ namespace DocumentationMaintenance
         public void ClearItemsInFile(string filename)
         {
             // A null line list means every item in the file is cleared.
-            ClearItemsInFile(filename, (List<uint>)null);
+            ClearItemsInFile(filename, null);
         }
 
         /// <summary>

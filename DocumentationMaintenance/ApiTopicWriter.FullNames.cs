@@ -80,7 +80,7 @@ namespace DocumentationMaintenance
                     {
                         // The collection is read through its Length property, so it must expose an
                         // int Length.
-                        var count = (int)ReflectionUtility.GetProperty("Length", (object)typeParameters);
+                        var count = (int)ReflectionUtility.GetProperty("Length", typeParameters);
                         if (count > 0)
                         {
                             sb.Append("`" + count.ToString());
@@ -202,7 +202,7 @@ namespace DocumentationMaintenance
                 var typeParameters = MethodSymbolAccessor.TypeParametersProperty().GetValue(symbol, null) as IEnumerable;
                 if (typeParameters != null)
                 {
-                    var length = (int)ReflectionUtility.GetProperty("Length", (object)typeParameters);
+                    var length = (int)ReflectionUtility.GetProperty("Length", typeParameters);
                     if (length > 0)
                     {
                         // Method type parameters use a double backtick, unlike the single backtick
@@ -304,7 +304,7 @@ namespace DocumentationMaintenance
                         var typeArguments = NamedTypeReflection.TypeArgumentsProperty().GetValue(symbol, null) as IEnumerable;
                         if (typeArguments != null)
                         {
-                            if ((int)ReflectionUtility.GetProperty("Length", (object)typeArguments) > 0)
+                            if ((int)ReflectionUtility.GetProperty("Length", typeArguments) > 0)
                             {
                                 // The setting is read each time a generic type is written and
                                 // defaults to true. Braces give

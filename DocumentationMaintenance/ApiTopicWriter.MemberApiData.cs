@@ -450,7 +450,7 @@ namespace DocumentationMaintenance
                                 {
                                     if (enumerator is IDisposable disposable)
                                     {
-                                        ((IDisposable)disposable).Dispose();
+                                        disposable.Dispose();
                                     }
                                 }
                                 // This closes the implements element, after the loop has closed

@@ -110,7 +110,7 @@ namespace DocumentationMaintenance
                         // Member lists are sized through a reflected "Length" property, so
                         // GetMembers is expected to return an array. An empty array writes
                         // nothing.
-                        if ((int)ReflectionUtility.GetProperty("Length", (object)typeMembers) > 0)
+                        if ((int)ReflectionUtility.GetProperty("Length", typeMembers) > 0)
                         {
                             var documentedCount = 0;
 
@@ -242,7 +242,7 @@ namespace DocumentationMaintenance
 
                     if (enumMembers != null)
                     {
-                        if ((int)ReflectionUtility.GetProperty("Length", (object)enumMembers) > 0)
+                        if ((int)ReflectionUtility.GetProperty("Length", enumMembers) > 0)
                         {
                             writer.WriteStartElement("elements");
 
@@ -272,7 +272,7 @@ namespace DocumentationMaintenance
 
                         if (delegateTypeParameters != null)
                         {
-                            if ((int)ReflectionUtility.GetProperty("Length", (object)delegateTypeParameters) > 0)
+                            if ((int)ReflectionUtility.GetProperty("Length", delegateTypeParameters) > 0)
                             {
                                 writer.WriteStartElement("templates");
                                 WriteGenericTemplates(namingMethod, delegateTypeParameters, writer, false);
@@ -319,7 +319,7 @@ namespace DocumentationMaintenance
 
                         if (typeParameters != null)
                         {
-                            if ((int)ReflectionUtility.GetProperty("Length", (object)typeParameters) > 0)
+                            if ((int)ReflectionUtility.GetProperty("Length", typeParameters) > 0)
                             {
                                 writer.WriteStartElement("templates");
                                 // Only interfaces pass true for the last template flag; delegates
@@ -757,7 +757,7 @@ namespace DocumentationMaintenance
                             // Two or more members with the same name give an overload id like
                             // "Overload:Ns.Foo.Bar". Constructors use "#ctor" in place of the
                             // name, and a generic arity suffix is trimmed.
-                            if ((int)ReflectionUtility.GetProperty("Length", (object)sameNamedMembers) > 1)
+                            if ((int)ReflectionUtility.GetProperty("Length", sameNamedMembers) > 1)
                             {
                                 writer.WriteAttributeString("overload", string.Concat("Overload:", BuildFullName(containingType), ".",
                                                                                    methodKind != 1
@@ -790,7 +790,7 @@ namespace DocumentationMaintenance
 
                 if (methodTypeParameters != null)
                 {
-                    if ((int)ReflectionUtility.GetProperty("Length", (object)methodTypeParameters) > 0)
+                    if ((int)ReflectionUtility.GetProperty("Length", methodTypeParameters) > 0)
                     {
                         writer.WriteStartElement("templates");
                         WriteGenericTemplates(namingMethod, methodTypeParameters, writer, false);

@@ -202,7 +202,7 @@ namespace DocumentationMaintenance
 				// Length is read by name through reflection, so the references value must expose
 				// an int Length property. This returns the first reference, or null when there are
 				// none.
-				if ((int)ReflectionUtility.GetProperty("Length", (object)references) > 0)
+				if ((int)ReflectionUtility.GetProperty("Length", references) > 0)
 				{
 					foreach (object item in references)
 					{

@@ -165,7 +165,7 @@ namespace DocumentationMaintenance
             {
                 if (components != null)
                 {
-                    ((IDisposable)components).Dispose();
+                    components.Dispose();
                 }
             }
             base.Dispose(disposing);
@@ -259,7 +259,7 @@ namespace DocumentationMaintenance
                     System.IDisposable disposable = enumerator as System.IDisposable;
                     if (disposable != null)
                     {
-                        ((IDisposable)disposable).Dispose();
+                        disposable.Dispose();
                     }
                 }
                 // When the command or the scope is not found, nothing is bound and the method

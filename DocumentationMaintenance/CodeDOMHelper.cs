@@ -2142,7 +2142,7 @@ namespace DocumentationMaintenance
 
 				if (returnType != null)
 				{
-					if (((IClassContent) returnType).FullyQualifiedName == typeName)
+					if (returnType.FullyQualifiedName == typeName)
 					{
 						return true;
 					}
@@ -2953,7 +2953,7 @@ namespace DocumentationMaintenance
 
 					if (returnType != null)
 					{
-						string qualifiedName = ((IClassContent) returnType).FullyQualifiedName;
+						string qualifiedName = returnType.FullyQualifiedName;
 
 						if (qualifiedName.Length == typeFullName.Length)
 						{
@@ -3351,7 +3351,7 @@ namespace DocumentationMaintenance
 					// rather than from StartPoint.
 					if (System.IO.Path.GetExtension(projectFile.Name).ToLower() == ".h" && (codeElement is EnvDTE.CodeFunction))
 					{
-						return GetStartPointOf((object) codeElement);
+						return GetStartPointOf(codeElement);
 					}			
 				}
 				

@@ -84,9 +84,9 @@ namespace DocumentationMaintenance
       }
 
       // lineIndex holds the type's modifiers as an int.
-      lineIndex = (int)( ( IDecoration )mtype ).Modifiers;
-      sourceText = ( ( IClassContent )mtype ).FullyQualifiedName;
-      identifier = ( ( IType )mtype ).DisplayName;
+      lineIndex = (int)( mtype ).Modifiers;
+      sourceText = ( mtype ).FullyQualifiedName;
+      identifier = ( mtype ).DisplayName;
       owner2 = mtype;
       projectFile = context.GetProjectFile();
       typeParameterNames = HelpTopicWriter.GetTypeParameterNames( mtype as ITypeParameters );
@@ -193,7 +193,7 @@ namespace DocumentationMaintenance
                 // several, region and generatedComment are left unset.
                 if ( comments.Count == 1 )
                 {
-                  region = ( ( IScope )comments[0] ).Region;
+                  region = ( comments[0] ).Region;
                   generatedComment = comments[0].Text;
                 }
               }

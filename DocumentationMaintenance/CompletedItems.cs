@@ -186,7 +186,7 @@ namespace DocumentationMaintenance
             // than the owner.
             if (IsCommentTarget(this.owner2))
             {
-                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.LorvoLor.DelegateRuleArgs>(this.element, rule, r, (object) this);
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.LorvoLor.DelegateRuleArgs>(this.element, rule, r, this);
             }
             else
             {
@@ -313,7 +313,7 @@ namespace DocumentationMaintenance
             // than the owner.
             if (IsCommentTarget(this.owner2))
             {
-                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.LorvoLor.EnumRuleArgs>(this.element, rule, r, (object) this);
+                ruleText = DocCommentBuilder2.BuildDocComment<TalreLio.LorvoLor.EnumRuleArgs>(this.element, rule, r, this);
             }
             else
             {

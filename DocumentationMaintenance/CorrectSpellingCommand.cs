@@ -514,7 +514,7 @@ namespace DocumentationMaintenance
 				return;
 			}
 
-			IScope scope = (IScope)identifier;
+			IScope scope = identifier;
 
 			if (scope.Region != null)
 			{
@@ -597,7 +597,7 @@ namespace DocumentationMaintenance
 					}
 					finally
 					{
-						((IDisposable)sfic).Dispose();
+						sfic.Dispose();
 					}
 				}
 			}

@@ -63,7 +63,7 @@ namespace DocumentationMaintenance
         /// </summary>
         public string GetDocComment(IClassInterface classItem, CodeLanguage language)
         {
-            return this.reader.ReadMember(((IClassBase)classItem).ReflectionName);
+            return this.reader.ReadMember(classItem.ReflectionName);
         }
 
         public string GetDocComment(IMember memberItem, CodeLanguage language)

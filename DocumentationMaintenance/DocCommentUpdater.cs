@@ -245,7 +245,7 @@ namespace DocumentationMaintenance
 							var ambience = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 							if (ambience != null)
 							{
-								if (DTEWrapper.GetActiveDocument((_DTE)ambience.ApplicationObject).ProjectItem == item)
+								if (DTEWrapper.GetActiveDocument(ambience.ApplicationObject).ProjectItem == item)
 								{
 									activateDoc = false;
 								}
@@ -435,7 +435,7 @@ namespace DocumentationMaintenance
 					var ambience = (IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
 					if (ambience != null)
 					{
-						if (DTEWrapper.GetActiveDocument((_DTE)ambience.ApplicationObject).ProjectItem == item)
+						if (DTEWrapper.GetActiveDocument(ambience.ApplicationObject).ProjectItem == item)
 						{
 							activateDoc = false;
 						}

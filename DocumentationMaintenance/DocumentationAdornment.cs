@@ -273,7 +273,7 @@ namespace DocumentationMaintenance
                 // Their start lines are collected, sorted, and replace lastPaintedTags.
                 for (int index = 0; index < this.AdornmentLayer.Elements.Count; index++)
                 {
-                    var element = (IAdornmentLayerElement)this.AdornmentLayer.Elements[index];
+                    var element = this.AdornmentLayer.Elements[index];
 
                     var wrapper = element.Tag as MisspellingAdornment;
 

@@ -142,7 +142,7 @@ namespace DocumentationMaintenance
                                 // generatedComment and region unchanged.
                                 if ((commentCollection != null) && (commentCollection.Count == 1))
                                 {
-                                    this.region = ((IScope) commentCollection[0]).Region;
+                                    this.region = commentCollection[0].Region;
                                     this.generatedComment = commentCollection[0].Text;
                                 }
                             }

@@ -396,7 +396,7 @@ namespace DocumentationMaintenance
             {
                 if ((null != (components)))
                 {
-                    ((IDisposable)components).Dispose();
+                    components.Dispose();
                 }
             }
             base.Dispose(disposing);

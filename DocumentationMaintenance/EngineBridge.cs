@@ -78,11 +78,11 @@ namespace DocumentationMaintenance
             EngineBridge.engine = Activator.CreateInstance(type1);
             // The host is swapped inside GetTextTemplatingAssembly before this line runs, so the
             // lookup uses the current hostType.
-            EngineBridge.processTemplateMethod = type1.GetMethod("ProcessTemplate", BindingFlags.Instance | BindingFlags.Public, (Binder) null, new Type[2]
+            EngineBridge.processTemplateMethod = type1.GetMethod("ProcessTemplate", BindingFlags.Instance | BindingFlags.Public, null, new Type[2]
             {
         typeof (string),
         EngineBridge.hostType
-            }, (ParameterModifier[]) null);
+            }, null);
             List<Type> list = Enumerable.ToList<Type>(Enumerable.Select<ParameterInfo, Type>((IEnumerable<ParameterInfo>) EngineBridge.processTemplateMethod.GetParameters(), (Func<ParameterInfo, Type>) (p => p.ParameterType)));
             list.Add(EngineBridge.processTemplateMethod.ReturnType);
             // The delegate type can only be built at run time because hostType is. Parameters plus
@@ -107,9 +107,9 @@ namespace DocumentationMaintenance
         {
             // DynamicInvoke is needed because the delegate type is unknown at compile time. The
             // 'as' cast returns null if the engine's result is not a string.
-            return EngineBridge.processTemplateDelegate.DynamicInvoke((object[]) new object[2]
+            return EngineBridge.processTemplateDelegate.DynamicInvoke(new object[2]
             {
-        (object) text,
+        text,
         EngineBridge.host
             }) as string;
         }
@@ -121,7 +121,7 @@ namespace DocumentationMaintenance
 
         private static Assembly LoadTextTemplatingInterfaces()
         {
-            Assembly textTemplating = (Assembly) null;
+            Assembly textTemplating = null;
             try
             {
                 // A failed load is swallowed. The fallback below uses the assembly this add-in was
@@ -131,9 +131,9 @@ namespace DocumentationMaintenance
             catch (Exception)
             {
             }
-            if (textTemplating == (Assembly) null)
+            if (textTemplating == null)
                 textTemplating = typeof (TextTransformation).Assembly;
-            UnhandledExceptionManager.LogHandler("Loaded: " + (textTemplating != null ? textTemplating.ToString() : (string) null));
+            UnhandledExceptionManager.LogHandler("Loaded: " + (textTemplating != null ? textTemplating.ToString() : null));
             return textTemplating;
         }
 
@@ -145,7 +145,7 @@ namespace DocumentationMaintenance
         internal static Assembly GetTextTemplatingAssembly(string version)
         {
             UnhandledExceptionManager.LogHandler("GetTextTemplating: " + version);
-            Assembly assembly = (Assembly) null;
+            Assembly assembly = null;
             if (version == "16.0")
             {
                 try
@@ -156,7 +156,7 @@ namespace DocumentationMaintenance
                 {
                     UnhandledExceptionManager.LogHandler("Cannot load Microsoft.VisualStudio.TextTemplating, Version=17.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
                 }
-                if (assembly == (Assembly) null)
+                if (assembly == null)
                 {
                     try
                     {
@@ -208,14 +208,14 @@ namespace DocumentationMaintenance
                 }
             }
             // Any failed load or unknown version falls back to a search from newest to oldest.
-            if (assembly == (Assembly) null)
+            if (assembly == null)
                 assembly = EngineBridge.FindTextTemplatingAssembly();
             return assembly;
         }
 
         private static Assembly FindTextTemplatingAssembly()
         {
-            Assembly textTemplating = (Assembly) null;
+            Assembly textTemplating = null;
             try
             {
                 textTemplating = Assembly.Load("Microsoft.VisualStudio.TextTemplating, Version=17.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
@@ -223,7 +223,7 @@ namespace DocumentationMaintenance
             catch (Exception)
             {
             }
-            if (textTemplating == (Assembly) null)
+            if (textTemplating == null)
             {
                 try
                 {
@@ -233,7 +233,7 @@ namespace DocumentationMaintenance
                 {
                 }
             }
-            if (textTemplating == (Assembly) null)
+            if (textTemplating == null)
             {
                 try
                 {
@@ -243,7 +243,7 @@ namespace DocumentationMaintenance
                 {
                 }
             }
-            if (textTemplating == (Assembly) null)
+            if (textTemplating == null)
             {
                 try
                 {
@@ -253,7 +253,7 @@ namespace DocumentationMaintenance
                 {
                 }
             }
-            if (textTemplating == (Assembly) null)
+            if (textTemplating == null)
             {
                 try
                 {
@@ -263,12 +263,12 @@ namespace DocumentationMaintenance
                 {
                 }
             }
-            if (textTemplating == (Assembly) null)
+            if (textTemplating == null)
             {
                 // This assembly can belong to a different engine version than the current host was
                 // built for, so the host is rebuilt from it.
                 textTemplating = typeof (TextTransformation).Assembly;
-                if (textTemplating != (Assembly) null)
+                if (textTemplating != null)
                 {
                     EngineBridge.LoadHostFromAssembly(textTemplating);
                     // The new host starts without a template file, so the path stored by
@@ -276,7 +276,7 @@ namespace DocumentationMaintenance
                     EngineBridge.SetTemplateFile(EngineBridge.templateFile);
                 }
             }
-            UnhandledExceptionManager.LogHandler("Loaded: " + (textTemplating != null ? textTemplating.ToString() : (string) null));
+            UnhandledExceptionManager.LogHandler("Loaded: " + (textTemplating != null ? textTemplating.ToString() : null));
             return textTemplating;
         }
     }

@@ -16,7 +16,7 @@ namespace DocumentationMaintenance {
             // Starts as an empty array so the rule arguments never get a null parameter list when
             // the event has no parameters.
             parameterRuleArgs = new TalreLio.GhostDoc.ParameterRuleArgs[0];
-            TalreLio.CodeObjectModel.Reflection.ParameterCollection parameters = ((TalreLio.CodeObjectModel.Reflection.IParameters)(evt)).Parameters;
+            TalreLio.CodeObjectModel.Reflection.ParameterCollection parameters = evt.Parameters;
             if ((null != parameters)) {
                 int count = parameters.Count;
                 parameterRuleArgs = new TalreLio.GhostDoc.ParameterRuleArgs[count];
@@ -24,8 +24,8 @@ namespace DocumentationMaintenance {
                     TalreLio.CodeObjectModel.Reflection.IParameter param = parameters[i];
                     bool nullable = false;
                     // A parameter without a return type counts as not nullable.
-                    if ((null != ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)(param)).ReturnType)) {
-                        nullable = ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)(param)).ReturnType.IsNullable;
+                    if ((null != param.ReturnType)) {
+                        nullable = param.ReturnType.IsNullable;
                     }
                     this.parameterRuleArgs[i] = new TalreLio.GhostDoc.ParameterRuleArgs(this.Rules(), this.GetReturnTypeName(((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)(param)).ReturnType, evt), nullable, ((TalreLio.CodeObjectModel.Reflection.IClassContent)(param)).Name, ((int)(param.Modifier)), this.language2);
                 }
@@ -33,7 +33,7 @@ namespace DocumentationMaintenance {
         }
 
         public EventRuleTarget(ProjectFileContext context, EnvDTE80.CodeEvent evt, TalreLio.GhostDoc.CodeLanguage codeLanguage, bool includeSecondarySentences, bool isDocuTypeCommand) : 
-                base(context, ((object)(evt)), codeLanguage, evt.Access, evt.DocComment, evt.Name, evt.Type, includeSecondarySentences, isDocuTypeCommand) {
+                base(context, evt, codeLanguage, evt.Access, evt.DocComment, evt.Name, evt.Type, includeSecondarySentences, isDocuTypeCommand) {
             if (evt.IsShared) {
                 TalreLio.CodeObjectModel.Reflection.MemberModifiers oldModifiers = CommentGeneratorBase.ToMemberModifiers(evt.Access);
                 // The modifiers, with DocuLoaded added, are stored as an int in lineIndex, which

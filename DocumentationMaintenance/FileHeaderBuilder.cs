@@ -87,7 +87,7 @@ namespace DocumentationMaintenance {
 		/// The chained call returns early because the unit is null, so this body sets every field
 		/// itself.
 		/// </summary>
-		public FileHeaderBuilder(ProjectFileContext context, CodeLanguage codeLanguage, bool replaceExisting) : this(context, (ICompilationUnit)null, replaceExisting) {
+		public FileHeaderBuilder(ProjectFileContext context, CodeLanguage codeLanguage, bool replaceExisting) : this(context, null, replaceExisting) {
 			language2   = codeLanguage;
 
 			owner2 = context.GetProjectFile();

@@ -165,7 +165,7 @@ namespace DocumentationMaintenance
                         }
                         // Document index in the upper bits, count in the low 16: document 3 with 5
                         // hits gives (3 << 16) + 5 = 196613. A count of 65537 is stored as 1.
-                        invertedList[key].Add(((long)(_documents.Count - 1) << 16) + (int)(localWordList[key] & 0x0000FFFF));
+                        invertedList[key].Add(((long)(_documents.Count - 1) << 16) + (localWordList[key] & 0x0000FFFF));
                     }
                 }
             }

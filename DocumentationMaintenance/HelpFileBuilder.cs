@@ -129,7 +129,7 @@ namespace DocumentationMaintenance
 						if (!documentation.ContainsKey(enumType.Members[index]))
 						{
 							string memberText = string.Empty;
-							CommentCollection memberComments = unit.GetXmlComment((object)enumType.Members[index]);
+							CommentCollection memberComments = unit.GetXmlComment(enumType.Members[index]);
 							if (memberComments != null)
 							{
 								memberText = StripCommentPrefixes(memberComments.GetText(), language);
@@ -801,7 +801,7 @@ namespace DocumentationMaintenance
 		{
 			if (content != null)
 			{
-				IRegion region = ((IScope)comment).Region;
+				IRegion region = comment.Region;
 				if (region != null)
 				{
 					if (region.StartOffset >= 0)
@@ -868,7 +868,7 @@ namespace DocumentationMaintenance
 						INamespace ns = declaration.GetNamespace(language != CodeLanguage.Basic);
 						if (ns != null)
 						{
-							string name = ((IClassContent)declaration).FullyQualifiedName;
+							string name = declaration.FullyQualifiedName;
 							// The ASP namespace, and an empty global namespace, are never
 							// registered.
 							if (name.Length == "ASP".Length)
@@ -914,7 +914,7 @@ namespace DocumentationMaintenance
 					{
 						continue;
 					}
-					IType type = (IType)classBase;
+					IType type = classBase;
 					if (type.TypeDeclarations != null)
 					{
 						if (type.TypeDeclarations.Count > 0)
@@ -938,7 +938,7 @@ namespace DocumentationMaintenance
 										}
 										// Effective modifiers fold in every enclosing type's
 										// modifiers, from the innermost outward.
-										MemberModifiers modifiers = ((IDecoration)classBase).Modifiers;
+										MemberModifiers modifiers = classBase.Modifiers;
 										for (IType parent = type.Parent; parent != null; parent = parent.Parent)
 										{
 											modifiers = AbstractSearchTypeCommand.ResolveModifier(
@@ -1052,7 +1052,7 @@ namespace DocumentationMaintenance
 								{
 									if (!documentation.ContainsKey(declaration.Parent))
 									{
-										if (!((IDecoration)(IClassBase)declaration.Parent).IsPartial)
+										if (!((IClassBase)declaration.Parent).IsPartial)
 										{
 											continue;
 										}
@@ -1070,7 +1070,7 @@ namespace DocumentationMaintenance
 									continue;
 								}
 							}
-							MemberModifiers modifiers = ((IDecoration)member).Modifiers;
+							MemberModifiers modifiers = member.Modifiers;
 							for (IType parent = member.Parent; parent != null; parent = parent.Parent)
 							{
 								modifiers = AbstractSearchTypeCommand.ResolveModifier(
@@ -1128,11 +1128,11 @@ namespace DocumentationMaintenance
 							IField field = member as IField;
 							if (field != null)
 							{
-								if (((IClassContent)field).Name != null)
+								if (field.Name != null)
 								{
-									if (((IClassContent)field).Name.Length == 4)
+									if (field.Name.Length == 4)
 									{
-										if (((IClassContent)field).Name.Equals(" _%@"))
+										if (field.Name.Equals(" _%@"))
 										{
 											continue;
 										}

@@ -203,7 +203,7 @@ namespace DocumentationMaintenance
                 System.IDisposable disposable = enumerator as System.IDisposable;
                 if (disposable != null)
                 {
-                    ((IDisposable)disposable).Dispose();
+                    disposable.Dispose();
                 }
             }
             // Each parameter is followed by a ',' and this drops the last one. The drop is
@@ -248,7 +248,7 @@ namespace DocumentationMaintenance
                     {
                         if (((int)(typeRef.TypeKind & (vsCMTypeRef.vsCMTypeRefCodeType))) == (int)vsCMTypeRef.vsCMTypeRefCodeType)
                         {
-                            if (((int)(typeRef.TypeKind & (vsCMTypeRef.vsCMTypeRefOther))) == (int)vsCMTypeRef.vsCMTypeRefOther)
+                            if (((typeRef.TypeKind & (vsCMTypeRef.vsCMTypeRefOther))) == (int)vsCMTypeRef.vsCMTypeRefOther)
                             {
                                 if (((int)(typeRef.TypeKind & (vsCMTypeRef.vsCMTypeRefVariant))) == (int)vsCMTypeRef.vsCMTypeRefVariant)
                                 {
@@ -520,7 +520,7 @@ namespace DocumentationMaintenance
         {
             // The direct cast throws InvalidCastException if the method does not implement
             // ITypeParameters.
-            return GetTypeParameterNames((ITypeParameters)method);
+            return GetTypeParameterNames(method);
         }
 
         static string ToCrefName(string name, CodeLanguage language)

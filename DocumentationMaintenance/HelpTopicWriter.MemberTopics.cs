@@ -284,7 +284,7 @@ namespace DocumentationMaintenance
           string[] result = new string[count];
           for (int i = 0; i < count; i++)
           {
-            result[i] = ((IClassContent)typeParams[i]).Name;
+            result[i] = typeParams[i].Name;
           }
           return result;
         }

@@ -109,7 +109,7 @@ namespace DocumentationMaintenance
                         {
                             if (enumerator != null)
                             {
-                                ((IDisposable)enumerator).Dispose();
+                                enumerator.Dispose();
                             }
                         }
                         writer.WriteEndElement();
@@ -323,7 +323,7 @@ namespace DocumentationMaintenance
                 IDisposable disposable = enumerator as IDisposable;
                 if (disposable != null)
                 {
-                    ((IDisposable)disposable).Dispose();
+                    disposable.Dispose();
                 }
             }
             // omitAncestors suppresses only the family block. Interfaces are still written.
@@ -408,7 +408,7 @@ namespace DocumentationMaintenance
                     IDisposable disposable = enumerator as IDisposable;
                     if (disposable != null)
                     {
-                        ((IDisposable)disposable).Dispose();
+                        disposable.Dispose();
                     }
                 }
                 writer.WriteEndElement();

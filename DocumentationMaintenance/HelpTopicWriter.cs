@@ -98,11 +98,11 @@ namespace DocumentationMaintenance
       }
       else if (element is EnvDTE80.CodeFunction2)
       {
-        return BuildMethodName((EnvDTE.CodeFunction)(EnvDTE80.CodeFunction2)element, CodeLanguage.CPlusPlus);
+        return BuildMethodName((EnvDTE80.CodeFunction2)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE80.CodeVariable2)
       {
-        return GetReflectionName((EnvDTE.CodeVariable)(EnvDTE80.CodeVariable2)element, CodeLanguage.CPlusPlus);
+        return GetReflectionName((EnvDTE80.CodeVariable2)element, CodeLanguage.CPlusPlus);
       }
       else if (element is EnvDTE80.CodeEvent)
       {
@@ -344,12 +344,12 @@ namespace DocumentationMaintenance
     {
       StringBuilder fullName = new StringBuilder();
 
-      string parentName = ((TalreLio.CodeObjectModel.Reflection.IClassContent)property).FullyQualifiedName;
+      string parentName = property.FullyQualifiedName;
       if (parentName != null && parentName.LastIndexOf('.') >= 0)
       {
         parentName = parentName.Substring(0, parentName.LastIndexOf('.'));
       }
-      string propertyName = ((TalreLio.CodeObjectModel.Reflection.IClassContent)property).Name;
+      string propertyName = property.Name;
 
       // Every indexer is named "Item", whatever name the model reports.
       if (property is TalreLio.CodeObjectModel.Reflection.IIndexer)
@@ -360,7 +360,7 @@ namespace DocumentationMaintenance
       AppendCrefTarget(fullName, parentName, codeLanguage).Insert(0, HelpTopicWriter.PrefixByType[typeof(TalreLio.CodeObjectModel.Reflection.IPropertyBase)]).Append('.').Append(propertyName);
       if (String.Equals(propertyName, "Item"))
       {
-        TalreLio.CodeObjectModel.Reflection.ParameterCollection parameters = ((TalreLio.CodeObjectModel.Reflection.IParameters)property).Parameters;
+        TalreLio.CodeObjectModel.Reflection.ParameterCollection parameters = property.Parameters;
         if (parameters != null)
         {
           if (parameters.Count > 0)

@@ -103,7 +103,7 @@ namespace DocumentationMaintenance
         {
             // This runs before the try block, so an exception here is not logged by the catch
             // below.
-            DTE2 app = (DTE2)((IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService))).ApplicationObject;
+            DTE2 app = ((IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService))).ApplicationObject;
             // Recorded before anything is opened so that only an undo context this method opened
             // gets closed. If a caller already holds one open, the action joins that outer undo
             // step instead of nesting its own.
@@ -166,7 +166,7 @@ namespace DocumentationMaintenance
 
         private void IgnoreButton_Click(object sender, RoutedEventArgs e)
         {
-            DTE2 app = (DTE2)((IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService))).ApplicationObject;
+            DTE2 app = ((IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService))).ApplicationObject;
             bool undoContextOpen = DTEWrapper.GetUndoContext(app) != null ? DTEWrapper.GetUndoContext(app).IsOpen : false;
             try
             {
@@ -214,7 +214,7 @@ namespace DocumentationMaintenance
         }
         private void AddXmlCommentButton_Click(object sender, RoutedEventArgs e)
         {
-            DTE2 app = (DTE2)((IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService))).ApplicationObject;
+            DTE2 app = ((IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService))).ApplicationObject;
             bool undoContextOpen = DTEWrapper.GetUndoContext(app) != null ? DTEWrapper.GetUndoContext(app).IsOpen : false;
             try
             {
@@ -263,7 +263,7 @@ namespace DocumentationMaintenance
 
         private void RemoveDefaultCommentButton_Click(object sender, RoutedEventArgs e)
         {
-            DTE2 app = (DTE2)((IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService))).ApplicationObject;
+            DTE2 app = ((IAmbienceAddInService)ServiceManager.Services.GetService(typeof(IAmbienceAddInService))).ApplicationObject;
             bool undoContextOpen = DTEWrapper.GetUndoContext(app) != null ? DTEWrapper.GetUndoContext(app).IsOpen : false;
             try
             {

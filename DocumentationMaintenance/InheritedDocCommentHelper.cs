@@ -489,7 +489,7 @@ namespace DocumentationMaintenance
                 }
                 else
                 {
-                    comment = NormalizeDocComment(GetBaseMemberDocComment((object)baseElement, language), language);
+                    comment = NormalizeDocComment(GetBaseMemberDocComment(baseElement, language), language);
                 }
             }
             catch
@@ -515,7 +515,7 @@ namespace DocumentationMaintenance
                 }
                 else
                 {
-                    comment = NormalizeDocComment(GetBaseMemberDocComment((object)baseEvent, language), language);
+                    comment = NormalizeDocComment(GetBaseMemberDocComment(baseEvent, language), language);
                 }
             }
             catch
@@ -654,7 +654,7 @@ namespace DocumentationMaintenance
                                     // The cast selects the object overload, so the comment of the
                                     // element GetAllMemberElements returned is read directly
                                     // rather than searched again for a base.
-                                    var parentComment = GetBaseTypeDocComment((object)parentElement, unit, language);
+                                    var parentComment = GetBaseTypeDocComment(parentElement, unit, language);
                                     if (!string.IsNullOrEmpty(parentComment))
                                     {
                                         comment = NormalizeDocComment(parentComment, language);
@@ -826,14 +826,14 @@ namespace DocumentationMaintenance
                 var element = GetCodeElementForRegion(member.ProjectFile, region);
                 if (element != null)
                 {
-                    var baseElement = CodeDomHelper.FindBaseMember(element, (EnvDTE.CodeElement)null, language);
+                    var baseElement = CodeDomHelper.FindBaseMember(element, null, language);
                     if (baseElement != null)
                     {
                         try
                         {
                             // The cast selects the object overload, which reads baseElement's own
                             // comment instead of starting another base lookup.
-                            string baseComment = GetBaseMemberDocComment((object)baseElement, language);
+                            string baseComment = GetBaseMemberDocComment(baseElement, language);
                             if (!string.IsNullOrEmpty(baseComment))
                             {
                                 // For constructors of exception classes, type crefs in the summary
@@ -841,7 +841,7 @@ namespace DocumentationMaintenance
                                 // T:System.Exception then names the class being documented.
                                 if (member is IMethod && ((IMethod)member).IsConstructor)
                                 {
-                                    if (IsExceptionBased(((IMember)member).Parent))
+                                    if (IsExceptionBased(member.Parent))
                                     {
                                         UpdateCrefTypeForConstructor(
                                             ref baseComment, ((IClassContent)((IMember)member).Parent).Name);
@@ -903,12 +903,12 @@ namespace DocumentationMaintenance
                                         member.ProjectFile.Project.Language);
                                     if (baseElement != null)
                                     {
-                                        baseComment = GetBaseMemberDocComment((object)baseElement, language);
+                                        baseComment = GetBaseMemberDocComment(baseElement, language);
                                         if (!string.IsNullOrEmpty(baseComment))
                                         {
                                             if (member is IMethod && ((IMethod)member).IsConstructor)
                                             {
-                                                if (IsExceptionBased(((IMember)member).Parent))
+                                                if (IsExceptionBased(member.Parent))
                                                 {
                                                     UpdateCrefTypeForConstructor(
                                                         ref baseComment, ((IClassContent)((IMember)member).Parent).Name);

@@ -180,7 +180,7 @@ namespace DocumentationMaintenance
 						if (callerCache.ContainsKey(member)) {
 							// Operators are keyed by OperatorName rather than name, so every
 							// overload of one operator falls under a single key.
-							string nameKey = ((IClassContent)member).Name;
+							string nameKey = member.Name;
 							if (member is IOperator) {
 								nameKey = ((IOperator)member).OperatorName;
 							}
@@ -242,7 +242,7 @@ namespace DocumentationMaintenance
 							count = inheritedMembers.Count;
 							for (int i = 0; i < count; i++) {
 								var member = inheritedMembers[i];
-								string nameKey = ((IClassContent)member).Name;
+								string nameKey = member.Name;
 								if (member is IOperator) {
 									nameKey = ((IOperator)member).OperatorName;
 								}
@@ -325,7 +325,7 @@ namespace DocumentationMaintenance
 									if (index > 0) {
 										name = fullyQualifiedMemberName.Substring(0, index);
 									}
-									topicWriter.WriteTopic("Overload:" + ((IClassContent)ici).FullyQualifiedName + "." +
+									topicWriter.WriteTopic("Overload:" + ici.FullyQualifiedName + "." +
 										name, xml);
 								}
 							}
@@ -753,7 +753,7 @@ namespace DocumentationMaintenance
 					int count = declaredMembers.Count;
 					for (int i = 0; i < count; i++) {
 						var member = declaredMembers[i];
-						if (!methodsOnly.ContainsKey(((IClassContent)member).FullyQualifiedName)) {
+						if (!methodsOnly.ContainsKey(member.FullyQualifiedName)) {
 							methodsOnly.Add(((IClassContent)member).FullyQualifiedName,
 								((IClassContent)member).FullyQualifiedName);
 						}

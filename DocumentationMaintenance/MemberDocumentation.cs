@@ -40,11 +40,11 @@ namespace DocumentationMaintenance
 		#region Initialization
 
 		public MemberDocumentation(ProjectFileContext parent, IMethod method, bool comment, bool insert) :
-			base(parent, (IMember)method, comment, insert)
+			base(parent, method, comment, insert)
 		{
 			_isExtension = method.IsExtension;
 			identifier = method.DisplayName;
-			_genericParameters = HelpTopicWriter.GetTypeParameterNames((ITypeParameters)method);
+			_genericParameters = HelpTopicWriter.GetTypeParameterNames(method);
 
 			IParameters ip = method as IParameters;
 			// Starts empty so ParameterRules is an empty array, not null, when the method reports
@@ -97,15 +97,15 @@ namespace DocumentationMaintenance
 						// display name "Money" with Explicit becomes "explicit operator Money".
 						if(op.Cast == OperatorConversion.Explicit)
 						{
-							identifier = "explicit operator " + ((IMethod)op).DisplayName;
+							identifier = "explicit operator " + op.DisplayName;
 						}
 						else if(op.Cast == OperatorConversion.Implicit)
 						{
-							identifier = "implicit operator " + ((IMethod)op).DisplayName;
+							identifier = "implicit operator " + op.DisplayName;
 						}
 						else
 						{
-							identifier = "operator " + ((IMethod)op).DisplayName;
+							identifier = "operator " + op.DisplayName;
 						}
 					}
 				}

@@ -44,7 +44,7 @@ namespace DocumentationMaintenance
                         return Accessors.GetAndSet;
                     }
                     global::TalreLio.CodeObjectModel.Reflection.MemberModifiers memberModifiers
-                         = ((IDecoration)property).Modifiers;
+                         = property.Modifiers;
                     // If the parent is not a class, GetTypeModifiers gets null and returns None.
                     global::TalreLio.CodeObjectModel.Reflection.MemberModifiers typeModifiers
                          = GetTypeModifiers(property.Parent as IClassBase);
@@ -194,7 +194,7 @@ namespace DocumentationMaintenance
             if (type != null)
             {
                 global::TalreLio.CodeObjectModel.Reflection.MemberModifiers modifiers
-                     = ((IDecoration)type).Modifiers;
+                     = type.Modifiers;
                 // Recursion stops at the first parent that is not a class, such as a namespace.
                 if (type.Parent != null)
                 {

@@ -147,7 +147,7 @@ namespace DocumentationMaintenance
 
         if (progressMonitor != null)
         {
-          ((IProgressMonitor)progressMonitor).Worked(workStep++);
+          progressMonitor.Worked(workStep++);
           // Lets the form repaint and show progress during a long loop.
           Application.DoEvents();
         }

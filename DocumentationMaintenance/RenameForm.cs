@@ -206,7 +206,7 @@ namespace DocumentationMaintenance
 			if (member != null)
 			{
 				// A member reports its containing type's name, not its own.
-				fullName = ((IClassContent)member.Parent).FullyQualifiedName;
+				fullName = member.Parent.FullyQualifiedName;
 			}
 			else if (codeObject is IClassBase || codeObject is INamespaceDeclaration)
 			{

@@ -23,7 +23,7 @@ namespace DocumentationMaintenance
     public ITagger<T> CreateViewTagger<T>(ITextView viewPortFactory, ITextBuffer buffer) where T : ITag
     {
       string forTextView = SmartTaggerManager.GetDocumentPath(viewPortFactory);
-      UnhandledExceptionManager.LogHandler(string.Format("StandardSmartTaggerManager->AddTextView for '{0}'", (object) forTextView));
+      UnhandledExceptionManager.LogHandler(string.Format("StandardSmartTaggerManager->AddTextView for '{0}'", forTextView));
       StandardSmartTagger standardSmartTagger = new StandardSmartTagger(viewPortFactory, buffer);
       // TryEnter does not wait. If the lock is busy, the new tagger is still returned but is not
       // registered.
@@ -38,7 +38,7 @@ namespace DocumentationMaintenance
             ((StandardSmartTagger) this.taggers[forTextView]).Dispose();
             this.taggers.Remove(forTextView);
           }
-          this.taggers[forTextView] = (object) standardSmartTagger;
+          this.taggers[forTextView] = standardSmartTagger;
         }
         finally
         {
@@ -117,7 +117,7 @@ namespace DocumentationMaintenance
     internal static string GetDocumentPath(ITextView viewPortFactory)
     {
       ITextDocument property;
-      if (viewPortFactory == null || viewPortFactory.TextBuffer == null || (viewPortFactory.TextBuffer.Properties == null || !viewPortFactory.TextBuffer.Properties.TryGetProperty<ITextDocument>((object) typeof (ITextDocument), out property)))
+      if (viewPortFactory == null || viewPortFactory.TextBuffer == null || (viewPortFactory.TextBuffer.Properties == null || !viewPortFactory.TextBuffer.Properties.TryGetProperty<ITextDocument>(typeof (ITextDocument), out property)))
         return string.Empty;
       if (property == null || property.FilePath == null)
         return string.Empty;

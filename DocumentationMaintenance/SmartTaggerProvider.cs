@@ -26,7 +26,7 @@ namespace DocumentationMaintenance
         // Only the view's own top buffer gets a tagger, and any other buffer of the view gets
         // none.
         if (buffer == null || textView == null || buffer != textView.TextBuffer)
-          return (ITagger<T>) null;
+          return null;
         return SmartTaggerManager.Instance.CreateViewTagger<T>(textView, buffer);
       }
       catch (Exception ex)
@@ -34,7 +34,7 @@ namespace DocumentationMaintenance
         // A failure is logged and null is returned, so the editor carries on without markers.
         UnhandledExceptionManager.LogExceptionHandler("StandardSmartTaggerProvider->CreateTagger", ex);
       }
-      return (ITagger<T>) null;
+      return null;
     }
   }
 }

@@ -616,7 +616,7 @@ namespace DocumentationMaintenance
                     typeof(IAmbienceAddInService));
                 if (ambService == null)
                     return VSConstants.S_OK;
-                EnvDTE.Solution dteSolution = DTEWrapper.GetSolution((EnvDTE._DTE)ambService.ApplicationObject);
+                EnvDTE.Solution dteSolution = DTEWrapper.GetSolution(ambService.ApplicationObject);
 
                 if (dteSolution != null) {
                     if (dteSolution.Projects != null) {

@@ -1070,7 +1070,7 @@ namespace DocumentationMaintenance
             {
                 // Failures while locating the document are swallowed and leave doc null, which
                 // skips all caret movement.
-                doc = DocumentLocator.FindPeekDocument((EnvDTE._DTE)addInService.ApplicationObject);
+                doc = DocumentLocator.FindPeekDocument(addInService.ApplicationObject);
             }
             catch { }
 

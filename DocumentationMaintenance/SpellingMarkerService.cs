@@ -132,13 +132,13 @@ namespace DocumentationMaintenance
                                                                 // Spelling spans go to the buffer unchanged, so they
                                                                 // must already be 0-based, unlike documentation
                                                                 // items.
-                                                                TalreLio.Spelling.TextSpan text_span = ((SourceElement)spellingError).OnSpan;
+                                                                TalreLio.Spelling.TextSpan text_span = spellingError.OnSpan;
                                                                 uint start_line = text_span.Start.Line;
-                                                                text_span = ((SourceElement)spellingError).OnSpan;
+                                                                text_span = spellingError.OnSpan;
                                                                 uint start_column = text_span.Start.Column;
-                                                                text_span = ((SourceElement)spellingError).OnSpan;
+                                                                text_span = spellingError.OnSpan;
                                                                 uint end_line = text_span.End.Line;
-                                                                text_span = ((SourceElement)spellingError).OnSpan;
+                                                                text_span = spellingError.OnSpan;
                                                                 int returnValue = vsTextLines.CreateLineMarker(markerType, (int)start_line,
                                                                   (int)start_column, (int)end_line, (int)text_span.End.Column, client, markers);
                                                               }));

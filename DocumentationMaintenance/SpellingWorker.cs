@@ -276,7 +276,7 @@ namespace DocumentationMaintenance
 								// When regions were given, only positions on one of the selected
 								// rows get a marker.
 								if(nonEmptyRowsArray != null && nonEmptyRowsArray.Count > 0)
-									if (nonEmptyRowsArray.IndexOf(((TextPoint)(wordElement.StartPosition)).Line) < 0)
+									if (nonEmptyRowsArray.IndexOf(wordElement.StartPosition.Line) < 0)
 										continue;
 
 								if (markerService != null)

@@ -507,7 +507,7 @@ namespace DocumentationMaintenance
                         range.select();
                         break;
                     case "Unlink":
-                        SafeExecOptional("Unlink", (string)null);
+                        SafeExecOptional("Unlink", null);
                         break;
                 }
             }
@@ -989,7 +989,7 @@ namespace DocumentationMaintenance
 
             if (!SafeExecOptional(name))                // must test for support
             {
-                IHTMLSelectionObject htmlSelection = ((HTMLDocument)doc).selection;
+                IHTMLSelectionObject htmlSelection = doc.selection;
             }
 
             IHTMLTxtRange tmpTxtRge = GetTextRange();

@@ -205,58 +205,58 @@ namespace DocumentationMaintenance
 
             // Every flag defaults to true when nothing is stored. The cast throws
             // InvalidCastException if the stored value is not a bool.
-            this.spellAsYouTypeCheckBox.Checked = (bool)
+            this.spellAsYouTypeCheckBox.Checked = 
                                                   propertyService.GetProperty(
                                                       "SpellCheckAsYouType",
                                                       true);
 
-            this.ignoreEmailsCheckBox.Checked = (bool)
+            this.ignoreEmailsCheckBox.Checked = 
                                                 propertyService.GetProperty(
                                                     "IgnoreEmailAddresses",
                                                     true);
 
-            this.ignoreNonLetterWordsCheckBox.Checked = (bool)
+            this.ignoreNonLetterWordsCheckBox.Checked = 
                                                         propertyService.GetProperty(
                                                             "IgnoreNonLetterWordBoundaries",
                                                             true);
 
-            this.ignoreUrlsCheckBox.Checked = (bool)
+            this.ignoreUrlsCheckBox.Checked = 
                                               propertyService.GetProperty(
                                                   "IgnoreUrls", true);
 
-            this.ignoreWordWithNumbersCheckBox.Checked = (bool)
+            this.ignoreWordWithNumbersCheckBox.Checked = 
                                                          propertyService.GetProperty(
                                                              "IgnoreWordsWithNumbers",
                                                              true);
 
-            this.treatCamelCaseAsSeparatorCheckBox.Checked = (bool)
+            this.treatCamelCaseAsSeparatorCheckBox.Checked = 
                                                              propertyService.GetProperty(
                                                                  "CamelCaseAsSeparator",
                                                                  true);
 
-            this.checkCommentsCheckBox.Checked = (bool)
+            this.checkCommentsCheckBox.Checked = 
                                                  propertyService.GetProperty(
                                                      "CheckSourceComments",
                                                      true);
-            this.checkCommentsCheckBox2.Checked = (bool)
+            this.checkCommentsCheckBox2.Checked = 
                                                   propertyService.GetProperty(
                                                       "CheckSourceStringLiterals",
                                                       true);
 
-            this.checkSymbolNamesCheckBox.Checked = (bool)
+            this.checkSymbolNamesCheckBox.Checked = 
                                                     propertyService.GetProperty(
                                                         "CheckSourceSymbolNames",
                                                         true);
 
-            this.checkXmlCommentsCheckBox.Checked = (bool)
+            this.checkXmlCommentsCheckBox.Checked = 
                                                     propertyService.GetProperty(
                                                         "CheckXmlComments", true);
 
-            this.checkXmlContentCheckBox.Checked = (bool)
+            this.checkXmlContentCheckBox.Checked = 
                                                    propertyService.GetProperty(
                                                        "CheckXmlContent", true);
 
-            this.checkXmlTagsCheckBox.Checked = (bool)
+            this.checkXmlTagsCheckBox.Checked = 
                                                 propertyService.GetProperty(
                                                     "CheckXmlTags", true);
 

@@ -52,7 +52,7 @@ namespace DocumentationMaintenance
         object ITextTemplatingEngineHost.GetHostOption(string optionName)
         {
             // Compiled templates stay loaded in the current AppDomain.
-            return optionName == "CacheAssemblies" ? (object)true : null;
+            return optionName == "CacheAssemblies" ? true : null;
         }
 
         string ITextTemplatingEngineHost.ResolveAssemblyReference(string assemblyReference)

@@ -129,7 +129,7 @@ namespace DocumentationMaintenance
 						}
 					}
 					
-					idleCookie = (uint)UNADVISED;
+					idleCookie = UNADVISED;
 				}
 			}
 			catch(Exception ex)

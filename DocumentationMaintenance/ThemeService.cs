@@ -567,7 +567,7 @@ public Color GetVisualStudioColor(Color defaultColor, string category, string it
 
         if (vsService != null)
         {
-            _DTE dte = (_DTE)vsService.ApplicationObject;
+            _DTE dte = vsService.ApplicationObject;
 
             var fontsAndColors =
                             DTEWrapper.GetProperties(

@@ -682,11 +682,11 @@ namespace DocumentationMaintenance
 													IClassBase cb = crefReturnType.FindType(currentTypeDeclaration, member, isCaseSensitive, false);
  													if (cb != null)
 													{
-														newCRefValueStr = String.Format(FullyQualifiedNameFormat, ((IClassContent)cb).FullyQualifiedName);
+														newCRefValueStr = String.Format(FullyQualifiedNameFormat, cb.FullyQualifiedName);
 													}
  													else if (currentTypeDeclaration != null)
 													{
-														crefReturnType = parserService.ParseReturnType(((IClassContent)(currentTypeDeclaration.NamespaceDeclaration)).FullyQualifiedName + "." +
+														crefReturnType = parserService.ParseReturnType(currentTypeDeclaration.NamespaceDeclaration.FullyQualifiedName + "." +
 															firstString + " ", projectLanguage);
 
 														newCRefValueStr = firstString;
@@ -696,7 +696,7 @@ namespace DocumentationMaintenance
 
 														if (cb != null)
 														{
-															newCRefValueStr = String.Format(FullyQualifiedNameFormat, ((IClassContent)cb).FullyQualifiedName);
+															newCRefValueStr = String.Format(FullyQualifiedNameFormat, cb.FullyQualifiedName);
 														}
 													}
 
@@ -756,17 +756,17 @@ namespace DocumentationMaintenance
 																}
 																else if (lookup is MethodCollection && ((MethodCollection)lookup).Count > 0)
 																{
-																	newCRefValueStr = ((IMember)((MethodCollection)lookup)[0]).ReflectionName;
+																	newCRefValueStr = (((MethodCollection)lookup)[0]).ReflectionName;
 																} 
 																else if (lookup is PropertyCollection && ((PropertyCollection)lookup).Count > 0)
 																{
-																	newCRefValueStr = ((IMember)((PropertyCollection)lookup)[0]).ReflectionName;
+																	newCRefValueStr = (((PropertyCollection)lookup)[0]).ReflectionName;
 																} 
 																else if (lookup is EventCollection)
 																{
 																	if (((EventCollection)lookup).Count > 0)
 																	{
-																		newCRefValueStr = ((IMember)((EventCollection)lookup)[0]).ReflectionName;
+																		newCRefValueStr = (((EventCollection)lookup)[0]).ReflectionName;
 																	}
 																}
 															}
@@ -793,7 +793,7 @@ namespace DocumentationMaintenance
 															{
 																if (explicitCb is IEnum || (explicitCb is ISystemClass && explicitCb.ClassType == ClassType.Enum))
 																{
-																	newCRefValueStr = String.Format(FullyQualifiedNameFormat, ((IClassContent)explicitCb).FullyQualifiedName);
+																	newCRefValueStr = String.Format(FullyQualifiedNameFormat, explicitCb.FullyQualifiedName);
 																}
 															}
 														}

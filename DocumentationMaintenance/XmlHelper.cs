@@ -245,7 +245,7 @@ namespace DocumentationMaintenance
         /// <returns>The value associated with the prefix.</returns>
         public string GetVariableValue(string prefix)
         {
-            return Convert.ToString(((IXsltContextVariable)mVariables[prefix]).Evaluate(this));
+            return Convert.ToString(mVariables[prefix].Evaluate(this));
         }
 
         /// <summary>

@@ -79,7 +79,7 @@ namespace SHDocVw
         {
             // Delegate equality compares invocation lists, so this holds only for a list with the
             // same targets and methods in the same order.
-            return this.favoritesSelectionChangeHandler != null && ((Delegate)this.favoritesSelectionChangeHandler).Equals(deleg);
+            return this.favoritesSelectionChangeHandler != null && this.favoritesSelectionChangeHandler.Equals(deleg);
         }
 
         public void Clear_FavoritesSelectionChangeDelegate()
@@ -146,7 +146,7 @@ namespace SHDocVw
         public bool Is_SelectionChangeDelegate(DShellNameSpaceEvents_SelectionChangeEventHandler deleg)
         {
             // True only when the stored invocation list matches the given one entry for entry.
-            return this.selectionChangeHandler != null && ((Delegate)this.selectionChangeHandler).Equals(deleg);
+            return this.selectionChangeHandler != null && this.selectionChangeHandler.Equals(deleg);
         }
 
         public void Clear_SelectionChangeDelegate()
@@ -209,7 +209,7 @@ namespace SHDocVw
         public bool Is_DoubleClickDelegate(DShellNameSpaceEvents_DoubleClickEventHandler deleg)
         {
             // True only for an identical invocation list.
-            return this.doubleClickHandler != null && ((Delegate)this.doubleClickHandler).Equals(deleg);
+            return this.doubleClickHandler != null && this.doubleClickHandler.Equals(deleg);
         }
 
         public void Clear_DoubleClickDelegate()
@@ -272,7 +272,7 @@ namespace SHDocVw
         public bool Is_InitializedDelegate(DShellNameSpaceEvents_InitializedEventHandler deleg)
         {
             // True only for an identical invocation list.
-            return this.initializedHandler != null && ((Delegate)this.initializedHandler).Equals(deleg);
+            return this.initializedHandler != null && this.initializedHandler.Equals(deleg);
         }
 
         public void Clear_InitializedDelegate()

@@ -75,7 +75,7 @@ namespace SHDocVw
         {
             // Delegate equality compares invocation lists, so this is true only for a list with
             // the same targets and methods in the same order.
-            return this.onNextMenuSelectHandler != null && ((Delegate)this.onNextMenuSelectHandler).Equals(deleg);
+            return this.onNextMenuSelectHandler != null && this.onNextMenuSelectHandler.Equals(deleg);
         }
 
         public void Clear_OnNextMenuSelectDelegate()
@@ -140,7 +140,7 @@ namespace SHDocVw
         public bool Is_OnNewSearchDelegate(_SearchAssistantEvents_OnNewSearchEventHandler deleg)
         {
             // True only when the stored invocation list matches the given one entry for entry.
-            return this.onNewSearchHandler != null && ((Delegate)this.onNewSearchHandler).Equals(deleg);
+            return this.onNewSearchHandler != null && this.onNewSearchHandler.Equals(deleg);
         }
 
         public void Clear_OnNewSearchDelegate()

@@ -69,7 +69,7 @@ namespace stdole
         {
             // Delegate equality compares invocation lists, so a multicast list matches only one
             // with the same entries in the same order.
-            return ((Delegate)this.fontChangedHandler).Equals(deleg);
+            return (this.fontChangedHandler).Equals(deleg);
         }
 
         public void Clear_FontChangedDelegate()

@@ -244,7 +244,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 				{
 					if (((IDeclarationIdentifier)codeElement).DeclarationIdentifier != null)
 					{
-						return ((IScope)((IDeclarationIdentifier)codeElement).DeclarationIdentifier).Region.Clone();
+						return (((IDeclarationIdentifier)codeElement).DeclarationIdentifier).Region.Clone();
 					}
 				}
 			}
@@ -1020,9 +1020,9 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 
 				region = ((IScope)codeObject).Region;
 
-				if (codeObject is IDeclarationIdentifier && ((IDeclarationIdentifier)codeObject).DeclarationIdentifier != null && ((IScope)((IDeclarationIdentifier)codeObject).DeclarationIdentifier).Region != null)
+				if (codeObject is IDeclarationIdentifier && ((IDeclarationIdentifier)codeObject).DeclarationIdentifier != null && (((IDeclarationIdentifier)codeObject).DeclarationIdentifier).Region != null)
 				{
-					region = ((IScope)((IDeclarationIdentifier)codeObject).DeclarationIdentifier).Region;
+					region = (((IDeclarationIdentifier)codeObject).DeclarationIdentifier).Region;
 				}
 				else if (codeObject is IMember)
 				{
@@ -1030,7 +1030,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 				}
 				else if (codeObject is ITypeDeclaration)
 				{
-					if (((IDeclarationIdentifier)(ITypeDeclaration)codeObject).DeclarationIdentifier != null)
+					if (((ITypeDeclaration)codeObject).DeclarationIdentifier != null)
 					{
 						region = ((IScope)((IDeclarationIdentifier)(ITypeDeclaration)codeObject).DeclarationIdentifier).Region;
 					}
@@ -1045,7 +1045,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 
 							if (typeDeclaration != null)
 							{
-								if (((IDeclarationIdentifier)typeDeclaration).DeclarationIdentifier != null)
+								if (typeDeclaration.DeclarationIdentifier != null)
 								{
 									region = ((IScope)((IDeclarationIdentifier)typeDeclaration).DeclarationIdentifier).Region;
 								}
@@ -1061,7 +1061,7 @@ namespace TalreLio.GhostDoc.DocumentationMaintenance
 					{
 						if (identifiers.Count > 0)
 						{
-							region = ((IScope)identifiers[0]).Region;
+							region = identifiers[0].Region;
 						}
 					}
 				}

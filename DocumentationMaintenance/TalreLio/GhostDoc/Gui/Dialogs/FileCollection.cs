@@ -576,7 +576,7 @@ namespace TalreLio.GhostDoc.Gui.Dialogs
         {
             if (count > 0)
             {
-                Array.Copy((Array)arr, 0, array, index, count);
+                Array.Copy(arr, 0, array, index, count);
             }
         }
 
