@@ -41,7 +41,7 @@ namespace Analysis {
 		}
 		
 		public void Initialize() {
-			Initialize((string) null);
+			Initialize(null);
 		}
 		
 		public void Initialize(string configPath) {
@@ -79,14 +79,14 @@ namespace Analysis {
 				ServiceManager.Services.GetService(typeof(AmbienceAddInService));
 			if (ambienceAddInService != null)
 			{
-				((AbstractService) ambienceAddInService).UnloadService();
+				ambienceAddInService.UnloadService();
 			}
 			
 			PackageService packageService = (PackageService) 
 				ServiceManager.Services.GetService(typeof(PackageService));
 			if (packageService != null)
 			{
-				((AbstractService) packageService).UnloadService();
+				packageService.UnloadService();
 			}
 			
 			PropertyService propertyService = (PropertyService) 
@@ -329,7 +329,7 @@ namespace Analysis {
 			try
 			{
 				PackageService packageService = 
-					new PackageService((Microsoft.VisualStudio.OLE.Interop.IServiceProvider) package);
+					new PackageService(package);
 				ServiceManager.Services.AddService(packageService);
 			}
 			catch (Exception ex)

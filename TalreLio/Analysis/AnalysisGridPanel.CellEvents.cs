@@ -28,7 +28,7 @@ namespace Analysis
 			{
 				if (e.Row != null)
 				{
-					UltraGridRow row = (UltraGridRow)e.Row;
+					UltraGridRow row = e.Row;
 					ColumnsCollection columns = row.Band.Columns;
 					IRule rule = row.ListObject as IRule;
 
@@ -328,7 +328,7 @@ namespace Analysis
 		/// <param name="e"></param>
 		protected override void OnCellValueChanged(object sender, CellEventArgs e)
 		{
-			UltraGridCell cellAfter = (UltraGridCell)e.Cell;
+			UltraGridCell cellAfter = e.Cell;
 
 			if (cellAfter.Column.IsBound)
 			{
@@ -339,7 +339,7 @@ namespace Analysis
 				// Commits the pending edit before CanCorrect is read, so the read sees the value
 				// that was just entered.
 				Update();
-				UltraGridRow row = (UltraGridRow)cellAfter.Row;
+				UltraGridRow row = cellAfter.Row;
 				// Unlike OnCellActivate, this casts without a null check and has no catch, so a
 				// null CanCorrect value throws to the caller.
 				if ((bool)row.Cells["CanCorrect"].Value == false)

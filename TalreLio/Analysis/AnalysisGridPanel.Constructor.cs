@@ -124,7 +124,7 @@ namespace Analysis
             {
                 // The saved state is restored before CheckedChanged is hooked below, so restoring
                 // it does not run OnShowDescriptionCheckedChanged.
-                this.batchCorrectionCheckBox.Checked = (bool)properties.GetProperty("ShowDescriptionLayout", true);
+                this.batchCorrectionCheckBox.Checked = properties.GetProperty("ShowDescriptionLayout", true);
             }
             this.batchCorrectionCheckBox.Text = "&Show Description";
             this.batchCorrectionCheckBox.CheckedChanged += new EventHandler(OnShowDescriptionCheckedChanged);
@@ -194,7 +194,7 @@ namespace Analysis
             // One property, AllowBatchCorrectionAction, drives all three buttons. The chained
             // assignments give addButton, clearAllButton and applyAllButton the same Visible
             // value; without a property service they are hidden.
-            this.addButton.Visible = AllowBatchCorrectionAction = properties != null && (bool)properties.GetProperty("AllowBatchCorrectionAction", false);
+            this.addButton.Visible = AllowBatchCorrectionAction = properties != null && properties.GetProperty("AllowBatchCorrectionAction", false);
             bool correctButtonsVisible;
             correctAllButton.Visible = correctButtonsVisible = AllowBatchCorrectionAction;
             correctCheckedButton.Visible = correctButtonsVisible;

@@ -81,7 +81,7 @@ namespace Analysis
 			// zero below, so an enabled setting with an empty value hides the label.
 			if (relDateEnabled)
 			{
-				relative = (string)settings.GetProperty("ModifiedSinceRel", (object)null);
+				relative = (string)settings.GetProperty("ModifiedSinceRel", null);
 				if (relative != null)
 				{
 					// The same caption is set as both the label text and its tooltip, so a
@@ -101,7 +101,7 @@ namespace Analysis
 			{
 				// A null date skips every update below, so the label keeps its earlier text and
 				// visibility.
-				DateTime? modifiedSince = (DateTime?)settings.GetProperty("ModifiedSinceDate", (object)null);
+				DateTime? modifiedSince = (DateTime?)settings.GetProperty("ModifiedSinceDate", null);
 				if (modifiedSince != null)
 				{
 					DateTime captionDate = modifiedSince.Value;

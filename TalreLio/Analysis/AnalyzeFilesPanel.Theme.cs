@@ -331,7 +331,7 @@ namespace Analysis
             // The workspace is assumed to be non-null, and the cast below throws if it is not a
             // FramedUserControl.
             workspace.BackColor = env.GetEnvBackColor();
-            ((TalreLio.GhostDoc.Gui.FramedUserControl)workspace).BorderColor = env.GetEnvBorderColor();
+            workspace.BorderColor = env.GetEnvBorderColor();
             splitter.BackColor = env.GetEnvBackColor();
         }
     }

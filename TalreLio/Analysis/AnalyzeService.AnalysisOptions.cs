@@ -70,9 +70,9 @@ namespace Analysis
 						{
 							// Each level of the DTE chain can be null, so every step is checked
 							// before Activate.
-							if (((DTE2)ambience.ApplicationObject).ToolWindows != null)
+							if (ambience.ApplicationObject.ToolWindows != null)
 							{
-								if (((DTE2)ambience.ApplicationObject).ToolWindows.ErrorList != null)
+								if (ambience.ApplicationObject.ToolWindows.ErrorList != null)
 								{
 									if (((DTE2)ambience.ApplicationObject).ToolWindows.ErrorList.Parent != null)
 										((DTE2)ambience.ApplicationObject).ToolWindows.ErrorList.Parent.Activate();

@@ -71,8 +71,8 @@ namespace Analysis {
 							for(int x = v.Count, y = 0; y < x; y++) {
 								var z = v[y];
 								if(ExclusionFilter.IsInExcludedRegion(z, c.FullName, p)) continue;
-								if(((TalreLio.CodeObjectModel.Reflection.IScope)z).Region != null) {
-									if(d.IsInsideRegion(((TalreLio.CodeObjectModel.Reflection.IScope)z).Region)) {
+								if(z.Region != null) {
+									if(d.IsInsideRegion(z.Region)) {
 										w = true;
 										AnalyzeComment(z, y, c, j);
 										// The stop flag is only checked here when
@@ -95,8 +95,8 @@ namespace Analysis {
 							for(int ab = v.Count, ac = 0; ac < ab; ac++) {
 								var ad = v[ac];
 								if(ExclusionFilter.IsInExcludedRegion(ad, c.FullName, p)) continue;
-								if(((TalreLio.CodeObjectModel.Reflection.IScope)ad).Region != null) {
-									if(d.IsInsideRegion(((TalreLio.CodeObjectModel.Reflection.IScope)ad).Region)) {
+								if(ad.Region != null) {
+									if(d.IsInsideRegion(ad.Region)) {
 										aa = true;
 										AnalyzeXmlComment(ad, ac, c, j);
 										if(!SuppressExceptionHandler) continue;
@@ -141,11 +141,11 @@ namespace Analysis {
 										var al = ah as TalreLio.CodeObjectModel.Reflection.IClassBase;
 										if(al != null) {
 											TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] am = null;
-											if(((TalreLio.CodeObjectModel.Reflection.IDecoration)al).Attributes != null) {
+											if(al.Attributes != null) {
 												// The suppression rules are read only once per type,
 												// then stored for the members that follow.
 												if(!ae.ContainsKey(al)) {
-													am = ExclusionFilter.GetSuppressMessageRules(((TalreLio.CodeObjectModel.Reflection.IDecoration)al).Attributes, a.CaseSensitive);
+													am = ExclusionFilter.GetSuppressMessageRules(al.Attributes, a.CaseSensitive);
 													// Types are cached before the exclusion checks
 													// below, so members of an excluded type still find
 													// their parent's rules.
@@ -354,7 +354,7 @@ namespace Analysis {
 		}
 
 		private void AnalyzeModule(TalreLio.CodeObjectModel.Reflection.IModule a, TalreLio.CodeObjectModel.Reflection.IProjectFile c, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] d, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] e) {
-			LogUnhandledException(string.Concat("AnalyzeService -> AnalyzeModule -> Module: ", ((TalreLio.CodeObjectModel.Reflection.IClassContent)a).FullyQualifiedName));
+			LogUnhandledException(string.Concat("AnalyzeService -> AnalyzeModule -> Module: ", a.FullyQualifiedName));
 			var h = moduleCache.Invoke(a);
 			var i = ResolveRules(h, c, null, d, e, null);
 			if(i != null) {
@@ -368,7 +368,7 @@ namespace Analysis {
 		/// The web service flag is accepted here but not used in the body.
 		/// </summary>
 		private void AnalyzeClass(TalreLio.CodeObjectModel.Reflection.IClass a, TalreLio.CodeObjectModel.Reflection.IProjectFile c, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] d, TalreLio.CodeItRight.Sdk.Core.Rules.FxCopMappingAttribute[] e, bool h) {
-			LogUnhandledException(string.Concat("AnalyzeService -> AnalyzeClass -> Class: ", ((TalreLio.CodeObjectModel.Reflection.IClassContent)a).FullyQualifiedName));
+			LogUnhandledException(string.Concat("AnalyzeService -> AnalyzeClass -> Class: ", a.FullyQualifiedName));
 			var i = classCache.Invoke(a);
 			var j = ResolveRules(i, c, null, d, e, null);
 			if(j != null) {

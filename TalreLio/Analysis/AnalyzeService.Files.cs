@@ -300,7 +300,7 @@ namespace Analysis
                             if (progressMonitor != null)
                             {
                                 //  Presets the monitor progressbar.
-                                ((IProgressMonitor)progressMonitor).BeginProgress("Analyzing files...", fileCount);
+                                progressMonitor.BeginProgress("Analyzing files...", fileCount);
                             }
 
                             int codeLines = 0;
@@ -342,7 +342,7 @@ namespace Analysis
 
                                 if (progressMonitor != null)
                                 {
-                                    ((IProgressMonitor)progressMonitor).Worked(NativeMethods.CompactPath("Processing \"" + projectFile.FullName +
+                                    progressMonitor.Worked(NativeMethods.CompactPath("Processing \"" + projectFile.FullName +
                                                                     "\"", 50), kk++);
                                 }
 
@@ -414,7 +414,7 @@ namespace Analysis
                     {
                         if (progressMonitor != null)
                         {
-                            ((IProgressMonitor)progressMonitor).Done();
+                            progressMonitor.Done();
                         }
 
                         Application.DoEvents();
@@ -442,7 +442,7 @@ namespace Analysis
                             progressMonitor.TotalWorked();
 
                             //  Presets the task monitor progressbar.
-                            ((IProgressMonitor)progressMonitor).BeginProgress("Preparing report...", 1);
+                            progressMonitor.BeginProgress("Preparing report...", 1);
                         }
 
                         propertyService.SetProperty("PlaceMessagesToOutputWindow", false.ToString());
@@ -477,7 +477,7 @@ namespace Analysis
                                     {
                                         message = "Loading Report of 1 violation...";
                                     }
-                                    ((IProgressMonitor)progressMonitor).Worked(message, 1);
+                                    progressMonitor.Worked(message, 1);
 
                                     if (editorService.SolutionView() != null)
                                     {
@@ -551,7 +551,7 @@ namespace Analysis
 
                     if (progressMonitor != null)
                     {
-                        ((IProgressMonitor)progressMonitor).Done();
+                        progressMonitor.Done();
                     }
 
                     if (progressMonitor != null)

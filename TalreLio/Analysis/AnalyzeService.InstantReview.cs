@@ -66,7 +66,7 @@ namespace Analysis {
                                 // InstantReviewIncludeStyleCopRules property is true, and the same
                                 // check is repeated there.
                                 if (ruleService != null) {
-                                    ruleService.BeforeAnalyze((TalreLio.CodeItRight.Sdk.Core.Collections.RulesCollection)null, SuppressExceptionHandler);
+                                    ruleService.BeforeAnalyze(null, SuppressExceptionHandler);
                                 }
                                 if (propertyService.GetProperty("InstantReviewIncludeStyleCopRules", false) && pluginService != null) {
                                     pluginService.BeforeAnalyze();

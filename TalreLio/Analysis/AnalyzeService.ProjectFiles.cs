@@ -314,16 +314,16 @@ namespace Analysis
 								FxCopMappingAttribute[] array = null;
 								// A type already present in the table is not added again, because
 								// Hashtable.Add throws on a duplicate key.
-								if (((IDecoration)classBase).Attributes != null && !hashtable.Contains(classBase))
+								if (classBase.Attributes != null && !hashtable.Contains(classBase))
 								{
-									array = ExclusionFilter.GetSuppressMessageRules(((IDecoration)classBase).Attributes, project.CaseSensitive);
+									array = ExclusionFilter.GetSuppressMessageRules(classBase.Attributes, project.CaseSensitive);
 									hashtable.Add(classBase, array);
 								}
 								IClassInterface iClassInterface = classBase as IClassInterface;
 								// Types already in ClassCache were analyzed from an earlier file
 								// and are skipped; this stops partial classes from being reported
 								// twice.
-								if (iClassInterface != null && this.ClassCache.Contains(((IType)iClassInterface).Key, caseSensitive))
+								if (iClassInterface != null && this.ClassCache.Contains(iClassInterface.Key, caseSensitive))
 								{
 									continue;
 								}
@@ -354,9 +354,9 @@ namespace Analysis
 										// entered in the table.
 										FxCopMappingAttribute[] array2 = (FxCopMappingAttribute[])hashtable[member.Parent];
 										FxCopMappingAttribute[] array3 = null;
-										if (((IDecoration)member).Attributes != null)
+										if (member.Attributes != null)
 										{
-											array3 = ExclusionFilter.GetSuppressMessageRules(((IDecoration)member).Attributes, project.CaseSensitive);
+											array3 = ExclusionFilter.GetSuppressMessageRules(member.Attributes, project.CaseSensitive);
 										}
 										this.AnalyzeMember(member, projectFile, suppressRules, array2, array3, flag);
 										if (this.SuppressExceptionHandler && InstantReviewWorkersPool.Instance.IsStopped)
@@ -387,7 +387,7 @@ namespace Analysis
 								IClassInterface iClassInterface2 = typesTable[num3] as IClassInterface;
 								// Types from this file are cached after analysis, even when it
 								// stopped early, so later files skip them at the check above.
-								if (iClassInterface2 != null && !this.ClassCache.Contains(((IType)iClassInterface2).Key, caseSensitive))
+								if (iClassInterface2 != null && !this.ClassCache.Contains(iClassInterface2.Key, caseSensitive))
 								{
 									this.ClassCache.Add(iClassInterface2);
 								}

@@ -428,7 +428,7 @@ namespace Analysis
                 // Other variables in the same declaration are not analyzed here.
                 if (a.StatementType == StatementType.VariableDeclaration)
                 {
-                    IRoutine routine = (IRoutine)a;
+                    IRoutine routine = a;
                     VariableCollection variables = routine.Variables;
                     if (variables != null)
                     {

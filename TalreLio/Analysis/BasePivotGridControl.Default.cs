@@ -158,7 +158,7 @@ namespace Analysis
 			// e.g. bounds 120 wide, text 40 wide, gives availWidth 80, minus 4 is 76, and value 25
 			// of max 100 draws a 19 pixel bar. A max of zero throws DivideByZeroException, and
 			// value above max draws past the space for the caption.
-			int w = ((int)value * availWidth)/max;
+			int w = (value * availWidth)/max;
 			// The bar is inset one pixel from the top and left, and its height is cut by 3 in all,
 			// so the cell edge stays visible around it.
 			Rectangle r1 = new Rectangle(bounds.X + 1, 

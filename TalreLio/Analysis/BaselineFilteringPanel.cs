@@ -263,23 +263,23 @@ namespace Analysis
       // checking the absolute box afterwards clears the relative box, so only the absolute filter
       // stays on.
       this.analyzeAfterRelDateCheckBox.Checked =
-        (bool) ps.GetProperty("EnableAnalyzeFilesAfterRelDate", false);
+        ps.GetProperty("EnableAnalyzeFilesAfterRelDate", false);
 
       // The default of one day back matches what Reset puts in the picker.
       this.startDateTimePicker.Value =
         (DateTime) ps.GetProperty("ModifiedSinceDate", DateTime.Now.AddDays(-1));
 
       this.analyzeAfterCheckBox.Checked =
-        (bool) ps.GetProperty("EnableAnalyzeFilesAfter", false);
+        ps.GetProperty("EnableAnalyzeFilesAfter", false);
 
       this.analyzeOpenedFilesCheckBox.Checked = 
-        (bool) ps.GetProperty("OpenedFiles", false);
+        ps.GetProperty("OpenedFiles", false);
 
       this.analyzeCheckedOutFilesCheckBox.Checked =
-        (bool) ps.GetProperty("CheckedOutFiles", false);
+        ps.GetProperty("CheckedOutFiles", false);
 
       this.analyzeOnlySpecifiedFilesCheckBox.Checked =
-        (bool) ps.GetProperty("SpecifiedFiles", false);
+        ps.GetProperty("SpecifiedFiles", false);
     }
 
     private void ThemeService_ThemeChanged(object sender, EventArgs e)

@@ -194,7 +194,7 @@ namespace Analysis
 			{
 				// The result is the base index plus the access offset, for example a public method
 				// gives 49 + 0 = 49.
-				return _method16x16 + (int)((GetMemberAction(method.Modifiers)));
+				return _method16x16 + ((GetMemberAction(method.Modifiers)));
 			}
 			else
 				return _method16x16;
@@ -203,7 +203,7 @@ namespace Analysis
 		{
 			if (property != null)
 			{
-				return _property16x16 + (int)((GetMemberAction(property.Modifiers)));
+				return _property16x16 + ((GetMemberAction(property.Modifiers)));
 			}
 			else
 				return _property16x16;
@@ -212,7 +212,7 @@ namespace Analysis
 		{
 			if (indexer != null)
 			{
-				return _property16x16 + (int)(GetMemberAction(indexer.Modifiers));
+				return _property16x16 + GetMemberAction(indexer.Modifiers);
 			}
 			else
 				return _property16x16;
@@ -221,7 +221,7 @@ namespace Analysis
 		{
 			if (eventinfo != null)
 			{
-				return _event16x16 + (int)(GetMemberAction(eventinfo.Modifiers));
+				return _event16x16 + GetMemberAction(eventinfo.Modifiers);
 			}
 			else
 				return _event16x16;

@@ -414,7 +414,7 @@ namespace Analysis
                 this.ClassNameTextBox.TextBox.Text = data.RuleName();
                 //Rule Description
                 this.RuleNameTextBox.TextBox.Text = data.DisplayName();
-                string[] rulecategories = RuleCategory.GetCategories((RulesCollection)null);
+                string[] rulecategories = RuleCategory.GetCategories(null);
                 // One extra slot is reserved so the placeholder sits at index 0, ahead of the
                 // copied categories.
                 string[] categories = new string[rulecategories.Length + 1];

@@ -216,7 +216,7 @@ namespace Analysis
 						// the current path.
 						if (res == DialogResult.Yes)
 						{
-                    ((IVsPersistDocData2)this).ReloadDocData(0);
+                    this.ReloadDocData(0);
 						}
 					}
 					finally
@@ -634,13 +634,13 @@ pClassID = VersionInfo.ComponentIds.ComGuidHost;
 							break;
 						case tagVSQuerySaveResult.QSR_SaveOK:
 							IVsUIShell uiShell = (IVsUIShell)GetService(typeof(SVsUIShell));
-							hr = uiShell.SaveDocDataToFile(dwSave, (IPersistFileFormat)this, m_strCrdataPathName, out pbstrMkDocumentNew, out pfSaveCanceled);
+							hr = uiShell.SaveDocDataToFile(dwSave, this, m_strCrdataPathName, out pbstrMkDocumentNew, out pfSaveCanceled);
 							break;
 						case tagVSQuerySaveResult.QSR_ForceSaveAs:
 							// do not display save changes dialog since user has already been through it (perhaps through the QueryEditQuerySave interface)
 							IVsUIShell uiShell2 = (IVsUIShell)GetService(typeof(SVsUIShell));
 							// A forced Save As is used even though a plain Save was requested.
-							hr = uiShell2.SaveDocDataToFile(VSSAVEFLAGS.VSSAVE_SaveAs, (IPersistFileFormat)this, m_strCrdataPathName, out pbstrMkDocumentNew, out pfSaveCanceled);
+							hr = uiShell2.SaveDocDataToFile(VSSAVEFLAGS.VSSAVE_SaveAs, this, m_strCrdataPathName, out pbstrMkDocumentNew, out pfSaveCanceled);
 							break;
 						default:
 							return Microsoft.VisualStudio.VSConstants.E_UNEXPECTED;
@@ -655,7 +655,7 @@ pClassID = VersionInfo.ComponentIds.ComGuidHost;
 					}
 
 					IVsUIShell uiShell3 = (IVsUIShell)GetService(typeof(SVsUIShell));
-					hr = uiShell3.SaveDocDataToFile(dwSave, (IPersistFileFormat)this, m_strCrdataPathName, out pbstrMkDocumentNew, out pfSaveCanceled);
+					hr = uiShell3.SaveDocDataToFile(dwSave, this, m_strCrdataPathName, out pbstrMkDocumentNew, out pfSaveCanceled);
 					break;
 
 				default:

@@ -140,7 +140,7 @@ namespace Analysis
                      typeof(IAmbienceAddInService));
             WinWrapper win = new WinWrapper();
             win.applicationObject = svc.ApplicationObject;
-            hwnd = (IntPtr)win.GetHWnd();
+            hwnd = win.GetHWnd();
         }
 
         private void CleanupAmbienceInteropWrapper()

@@ -515,7 +515,7 @@ namespace Analysis
 				{
 					for( int i = oList.Count, j = 0; j < i; j++ )
 					{
-						projFile = (IProjectFile)oList[j];
+						projFile = oList[j];
 						// A file with no owning project is stored with a null project name and
 						// shows up in its own group.
 						oAllFiles.Add( projFile.Project == null ? null : projFile.Project.Name, projFile.FullName, 

@@ -61,7 +61,7 @@ namespace Analysis
 	                    {
 							string item = selectedCol[j] as string;
 							if(item != null) {
-								results.Add(item, true, (TalreLio.CodeItRight.Sdk.Core.Rules.Note)null);
+								results.Add(item, true, null);
 							}
 						}
 					}

@@ -248,7 +248,7 @@ namespace Analysis
                                             IPropertyService propertyService = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
                                             if (propertyService != null)
                                             {
-                                                severityThreshold = Enum.GetName(typeof(TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel), (TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel)propertyService.GetProperty("SeverityThreshold", TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel.Suggestion));
+                                                severityThreshold = Enum.GetName(typeof(TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel), propertyService.GetProperty("SeverityThreshold", TalreLio.CodeItRight.Sdk.Core.Rules.SeverityLevel.Suggestion));
                                             }
 
                                             RemoteLoader remoteLoader = new RemoteLoader();

@@ -328,7 +328,7 @@ namespace Analysis
 
 				if (element != null)
 				{
-					switch (((IBlockInfo)element).StatementType)
+					switch (element.StatementType)
 					{
 						case StatementType.TypeDeclaration:
 						case StatementType.DelegateDeclaration:

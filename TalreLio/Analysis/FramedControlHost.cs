@@ -17,7 +17,7 @@ namespace Analysis
         RuleHelpControl control;
         // The session is set before the control is placed in the frame.
         sessionService.SetSession(control = ruleHelpControl);
-        this.Control = (Control)control;
+        this.Control = control;
       }
     }
   }

@@ -882,7 +882,7 @@ namespace Analysis
 				if (member != null)
 				{
 					IProjectFile projectFile = member.ProjectFile;
-					IRegion region = ((IScope)member).Region;
+					IRegion region = member.Region;
 
 					if (projectFile != null)
 					{
@@ -899,17 +899,17 @@ namespace Analysis
 				
 				if (type != null)
 				{
-					if (((IType)type).TypeDeclarations != null)
+					if (type.TypeDeclarations != null)
 					{
-						if (((IType)type).TypeDeclarations.Count > 0)
+						if (type.TypeDeclarations.Count > 0)
 						{
 							// For a type declared in several places, the first declaration is
 							// opened.
-							ITypeDeclaration declaration = ((IType)type).TypeDeclarations.FirstDeclaration;
+							ITypeDeclaration declaration = type.TypeDeclarations.FirstDeclaration;
 							if (declaration != null)
 							{
 								IProjectFile projectFile = declaration.ProjectFile;
-								IRegion region = ((IScope)declaration).Region;
+								IRegion region = declaration.Region;
 
 								if (projectFile != null)
 								{

@@ -150,7 +150,7 @@ namespace Analysis
                         {
                             typeClass.Deserialize();
 
-                            TypeDeclarationListDictionary typeDeclarationList = ((IType)typeClass).TypeDeclarations;
+                            TypeDeclarationListDictionary typeDeclarationList = typeClass.TypeDeclarations;
                             if (typeDeclarationList != null)
                             {
                                 // A partial type has one declaration per part. The break below
@@ -272,7 +272,7 @@ namespace Analysis
                         }
                         finally
                         {
-                            ((IType)typeClass).Cleanup();
+                            typeClass.Cleanup();
                         }
                     }
                 }
@@ -311,7 +311,7 @@ namespace Analysis
                         {
                             typeClass.Deserialize();
 
-                            TypeDeclarationListDictionary typeDeclarationList = ((IType)typeClass).TypeDeclarations;
+                            TypeDeclarationListDictionary typeDeclarationList = typeClass.TypeDeclarations;
 
                             if (typeDeclarationList != null)
                             {
@@ -418,7 +418,7 @@ namespace Analysis
                         }
                         finally
                         {
-                            ((IType)typeClass).Cleanup();
+                            typeClass.Cleanup();
                         }
                     }
                 }
@@ -457,7 +457,7 @@ namespace Analysis
                 {
                     if (ExclusionFilter.HasExcludedAttribute(typeClass, excludedAttributes) == false)
                     {
-                        TypeDeclarationListDictionary typeDeclarationList = ((IType)typeClass).TypeDeclarations;
+                        TypeDeclarationListDictionary typeDeclarationList = typeClass.TypeDeclarations;
                         if (typeDeclarationList != null)
                         {
                             for (int j = 0, count2 = typeDeclarationList.Count; j < count2; ++j)
@@ -558,7 +558,7 @@ namespace Analysis
                 {
                     if (ExclusionFilter.HasExcludedAttribute(typeClass, excludedAttributes) == false)
                     {
-                        TypeDeclarationListDictionary typeDeclarationList = ((IType)typeClass).TypeDeclarations;
+                        TypeDeclarationListDictionary typeDeclarationList = typeClass.TypeDeclarations;
                         if (typeDeclarationList != null)
                         {
                             for (int j = 0, count2 = typeDeclarationList.Count; j < count2; ++j)

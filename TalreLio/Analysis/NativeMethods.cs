@@ -900,7 +900,7 @@ namespace Analysis
 
 					// A short write counts as a failure and is not retried, so callers never see a
 					// partial write as success.
-					if ((long)bytesWritten != count)
+					if (bytesWritten != count)
 					{
 						throw (new System.Exception("Didn't write enough bytes to IStream!"));
 					}

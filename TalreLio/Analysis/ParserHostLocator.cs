@@ -92,7 +92,7 @@ namespace Analysis
 							if (!project.WasParsed)
 							{
 								parsed = true;
-								parserService.ParseProject(project, languages, (IProgressMonitor)progressMonitor, placeMessagesToOutput);
+								parserService.ParseProject(project, languages, progressMonitor, placeMessagesToOutput);
 							}
 						}
 					}
@@ -104,7 +104,7 @@ namespace Analysis
 						if (progressMonitor != null)
 						{
 							progressMonitor.TotalDone();
-							((IProgressMonitor)progressMonitor).Done();
+							progressMonitor.Done();
 						}
 						statusBarService.Message = "Ready";
 						projectsToParse.Clear();

@@ -151,7 +151,7 @@ namespace Analysis
                 {
                     Type type = typeof(FileDescriptor);
                     int size = Marshal.SizeOf(type);
-                    long ptr = (long)msg.Files;
+                    long ptr = msg.Files;
                     for (int j = 0; j < msg.FileCount; j++)
                     {
                         Marshal.DestroyStructure((IntPtr)ptr, type);

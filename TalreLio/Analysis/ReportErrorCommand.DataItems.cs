@@ -129,7 +129,7 @@ namespace Analysis
                     long ptr = (long)pointer;
                     // The IEnumerable cast uses the base enumerator, since the typed GetEnumerator
                     // here would build another unmanaged block.
-                    foreach (DataItem item in (IEnumerable)collection)
+                    foreach (DataItem item in collection)
                     {
                         ClipboardFileExporter.NativeFormats.FormatEtc format = item.ToFormatEtc();
                         // false because the fresh block holds no earlier structures to free.

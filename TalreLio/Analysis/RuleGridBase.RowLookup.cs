@@ -473,7 +473,7 @@ namespace Analysis
 				// A stored property named after the severity plus "Color" overrides the attribute
 				// colour. The result is then adapted to the active theme.
 				Color adjustedColor = iTheme.GetThemedSysColor(
-					(Color)properties.GetProperty(String.Format("{0}Color", rule.Severity), color));
+					properties.GetProperty(String.Format("{0}Color", rule.Severity), color));
 
 				Graphics g = Graphics.FromImage(icon);
 
@@ -493,7 +493,7 @@ namespace Analysis
 					if (g != null)
 					{
 // ReSharper disable RedundantCast
-						((IDisposable) g).Dispose();
+						g.Dispose();
 // ReSharper restore RedundantCast
 					}
 				}

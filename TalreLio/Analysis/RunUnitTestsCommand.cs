@@ -136,7 +136,7 @@ namespace Analysis
 
             // Polls the build state once a second until it reads done, because the build request
             // returns without waiting for the build to finish.
-            while (!object.Equals(cmdSolutionBuild.BuildState, (object)vsBuildState.vsBuildStateDone))
+            while (!object.Equals(cmdSolutionBuild.BuildState, vsBuildState.vsBuildStateDone))
             {
                 Application.DoEvents();
 

@@ -370,7 +370,7 @@ namespace Analysis
                         ICodeElementInfo elementInfo = (rule.Element as ICodeElementInfo);
                         if (elementInfo != null)
                         {
-                            IProjectFileInfo projectFile = ((IElementInfo)elementInfo).ResolveProjectFile();
+                            IProjectFileInfo projectFile = elementInfo.ResolveProjectFile();
                             if (projectFile == null)
                             {
                                 AskToAnalyzeSolution();
@@ -385,7 +385,7 @@ namespace Analysis
                             }
 
                             IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
-            				IProjectFile file = projectService.GetProjectFileByFileName(projectFile.Project == null ? (string)null : projectFile.Project.Name, fullName);
+            				IProjectFile file = projectService.GetProjectFileByFileName(projectFile.Project == null ? null : projectFile.Project.Name, fullName);
 
                             if (file == null)
                             {
@@ -405,7 +405,7 @@ namespace Analysis
                                     {
                                         change.ApplyChange(false);
                                         rule.Deserialize();
-                                        if (!((IElementInfo)elementInfo).IsValid())
+                                        if (!elementInfo.IsValid())
                                         {
                                             AskToAnalyzeSolution();
                                             return true;

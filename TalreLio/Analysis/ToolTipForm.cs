@@ -169,7 +169,7 @@ namespace Analysis {
                         link.LinkColor = SystemColors.InfoText;
                         link.ActiveLinkColor = SystemColors.InfoText;
                         link.Text = options[index];
-                        link.Tag = (object)index;
+                        link.Tag = index;
                         link.AutoSize = true;
                         link.LinkClicked += new LinkLabelLinkClickedEventHandler(OnOptionLinkClicked);
                         optionLinks[index] = link;
@@ -320,7 +320,7 @@ namespace Analysis {
                     link.LinkColor = SystemColors.InfoText;
                     link.ActiveLinkColor = SystemColors.InfoText;
                     link.Text = options[index];
-                    link.Tag = (object)index;
+                    link.Tag = index;
                     link.AutoSize = true;
                     link.LinkClicked += new LinkLabelLinkClickedEventHandler(OnOptionLinkClicked);
                     optionLinks[index] = link;

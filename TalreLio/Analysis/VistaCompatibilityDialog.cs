@@ -42,7 +42,7 @@ namespace Analysis
 
         private void InitializeComponent()
         {
-            this.components = (System.ComponentModel.IContainer)new System.ComponentModel.Container();
+            this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = (new System.ComponentModel.ComponentResourceManager(typeof(VistaCompatibilityDialog)));
             this.OKButton = new Infragistics.Win.Misc.UltraButton();
             this.CancelBtn = new Infragistics.Win.Misc.UltraButton();

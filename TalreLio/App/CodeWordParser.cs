@@ -130,7 +130,7 @@ namespace App
                                 for (int index = 0; index < comments.Count; index++)
                                 {
                                     IComment comment = comments[index];
-                                    ParseText(unit, null, text, ((IScope) comment).Region, null, words, minimumWordLength, ParsedWordFlags.InComment, unit.Language);
+                                    ParseText(unit, null, text, comment.Region, null, words, minimumWordLength, ParsedWordFlags.InComment, unit.Language);
                                 }
                             }
 
@@ -140,7 +140,7 @@ namespace App
                                 for (int index = 0; index < comments.Count; index++)
                                 {
                                     IComment comment = comments[index];
-                                    ParseText(unit, null, text, ((IScope) comment).Region, null, words, minimumWordLength, ParsedWordFlags.InXmlComment, unit.Language);
+                                    ParseText(unit, null, text, comment.Region, null, words, minimumWordLength, ParsedWordFlags.InXmlComment, unit.Language);
                                 }
                             }
                         }
@@ -241,7 +241,7 @@ namespace App
                             IClassBase type = element as IClassBase;
                             if (type != null)
                             {
-                                ((IType) type).Deserialize();
+                                type.Deserialize();
                                 ParseType(unit, text, type, region, words, minimumWordLength, caseSensitive);
                             }
 
@@ -263,7 +263,7 @@ namespace App
                 {
                     for (int x = 0; x < comments.Count; x++)
                     {
-                        ParseText(unit, null, text, ((IScope) comments[x]).Region, region, words, minimumWordLength, ParsedWordFlags.InComment, unit.Language);
+                        ParseText(unit, null, text, comments[x].Region, region, words, minimumWordLength, ParsedWordFlags.InComment, unit.Language);
                     }
                 }
             }
@@ -274,7 +274,7 @@ namespace App
                 {
                     for (int x = 0; x < comments.Count; x++)
                     {
-                        ParseText(unit, null, text, ((IScope) comments[x]).Region, region, words, minimumWordLength, ParsedWordFlags.InXmlComment, unit.Language);
+                        ParseText(unit, null, text, comments[x].Region, region, words, minimumWordLength, ParsedWordFlags.InXmlComment, unit.Language);
                     }
                 }
             }
@@ -288,7 +288,7 @@ namespace App
         private void ParseMember (ICompilationUnit unit, System.Text.StringBuilder text, IMember member, IRegion region, WordStream words, int minimumWordLength)
         {
             bool parseName = true;
-            string name = ((IClassContent) member).Name;
+            string name = member.Name;
             IMethod method = member as IMethod;
             if (method != null)
             {
@@ -370,15 +370,15 @@ namespace App
         {
             if (variable != null)
             {
-                if (((IScope) variable).Region != null)
+                if (variable.Region != null)
                 {
-                    if (((IClassContent) variable).FullyQualifiedName != null)
+                    if (variable.FullyQualifiedName != null)
                     {
-                        if (((IClassContent) variable).FullyQualifiedName.Length > 0)
+                        if (variable.FullyQualifiedName.Length > 0)
                         {
-                            if (((IClassContent) variable).FullyQualifiedName[0] != '*')
+                            if (variable.FullyQualifiedName[0] != '*')
                             {
-                                AddIdentifierWord(((IClassContent) variable).Name, text, GetDeclarationRegion(variable, unit.ProjectFile), region, words, minimumWordLength);
+                                AddIdentifierWord(variable.Name, text, GetDeclarationRegion(variable, unit.ProjectFile), region, words, minimumWordLength);
                             }
                         }
                     }
@@ -391,13 +391,13 @@ namespace App
         /// </summary>
         private void ParseParameter (ICompilationUnit unit, System.Text.StringBuilder text, IParameter parameter, IRegion region, WordStream words, int minimumWordLength)
         {
-            if (((IClassContent) parameter).FullyQualifiedName != null)
+            if (parameter.FullyQualifiedName != null)
             {
-                if (((IClassContent) parameter).FullyQualifiedName.Length > 0)
+                if (parameter.FullyQualifiedName.Length > 0)
                 {
-                    if (((IClassContent) parameter).FullyQualifiedName[0] != '*')
+                    if (parameter.FullyQualifiedName[0] != '*')
                     {
-                        AddIdentifierWord(((IClassContent) parameter).Name, text, GetDeclarationRegion(parameter, unit.ProjectFile), region, words, minimumWordLength);
+                        AddIdentifierWord(parameter.Name, text, GetDeclarationRegion(parameter, unit.ProjectFile), region, words, minimumWordLength);
                     }
                 }
             }
@@ -409,7 +409,7 @@ namespace App
             // can apply the literal-specific filters.
             if (literal.Type == LiteralType.String)
             {
-                ParseText(unit, literal, text, ((IScope) literal).Region, region, words, minimumWordLength, ParsedWordFlags.InStringLiteral, unit.Language);
+                ParseText(unit, literal, text, literal.Region, region, words, minimumWordLength, ParsedWordFlags.InStringLiteral, unit.Language);
             }
         }
 
@@ -418,17 +418,17 @@ namespace App
             if (type != null)
             {
                 // Type parameters and types without a namespace are never reported.
-                if (((IType) type).Namespace != null && !(type is ITypeParameter))
+                if (type.Namespace != null && !(type is ITypeParameter))
                 {
                     // note: System.resources contains in its fully qualified name
                     // Resources.Resources leading us not to parse System.resources
                     // need to handle it too
-                    if (!IsExcludedNamespace(((IType) type).Namespace.FullyQualifiedName, caseSensitive))
+                    if (!IsExcludedNamespace(type.Namespace.FullyQualifiedName, caseSensitive))
                     {
                         IRegion declarationRegion = GetDeclarationRegion(type, unit.ProjectFile);
                         if (declarationRegion != null)
                         {
-                            AddIdentifierWord(((IType) type).DisplayName, text, declarationRegion, region, words, minimumWordLength);
+                            AddIdentifierWord(type.DisplayName, text, declarationRegion, region, words, minimumWordLength);
                         }
                     }
                 }
@@ -441,14 +441,14 @@ namespace App
             {
                 // A declaration named like the parser service's global namespace is never
                 // reported.
-                if (!IsGlobalNamespace(((IClassContent) namespaceDeclaration).Name, parserService.GlobalNamespace))
+                if (!IsGlobalNamespace(namespaceDeclaration.Name, parserService.GlobalNamespace))
                 {
-                    if (!IsExcludedNamespace(((IClassContent) namespaceDeclaration).FullyQualifiedName, caseSensitive))
+                    if (!IsExcludedNamespace(namespaceDeclaration.FullyQualifiedName, caseSensitive))
                     {
                         IRegion declarationRegion = GetDeclarationRegion(namespaceDeclaration, unit.ProjectFile);
                         if (declarationRegion != null)
                         {
-                            AddIdentifierWord(((IClassContent) namespaceDeclaration).Name, text, declarationRegion, region, words, minimumWordLength);
+                            AddIdentifierWord(namespaceDeclaration.Name, text, declarationRegion, region, words, minimumWordLength);
                         }
                     }
                 }
@@ -732,7 +732,7 @@ namespace App
                 // and implemented interfaces, we can avoid loading additional
                 // classes depending on the case sensitive type of the project
                 // causing loading some system classes which are not needed
-                types.Deserialize((ClassListDictionary) null, caseSensitive);
+                types.Deserialize(null, caseSensitive);
             }
         }
 
@@ -743,7 +743,7 @@ namespace App
         {
             if (types != null)
             {
-                types.Cleanup((ClassListDictionary) null, caseSensitive);
+                types.Cleanup(null, caseSensitive);
             }
         }
 
@@ -761,10 +761,10 @@ namespace App
                 {
                     if (((IType) type).TypeDeclarations != null && ((IType) type).TypeDeclarations.Count > 0)
                     {
-                        ITypeDeclaration typeDeclaration = ((IType) type).TypeDeclarations[projectFile.FullName];
+                        ITypeDeclaration typeDeclaration = type.TypeDeclarations[projectFile.FullName];
                         if (typeDeclaration != null)
                         {
-                            if (((IDeclarationIdentifier) typeDeclaration).DeclarationIdentifier != null)
+                            if (typeDeclaration.DeclarationIdentifier != null)
                             {
                                 return ((IScope) ((IDeclarationIdentifier) typeDeclaration).DeclarationIdentifier).Region;
                             }
@@ -789,7 +789,7 @@ namespace App
             else if (element is IMember)
             {
                 IMember member = element as IMember;
-                if (((IDeclarationIdentifier) member).DeclarationIdentifier != null)
+                if (member.DeclarationIdentifier != null)
                 {
                     return ((IScope) ((IDeclarationIdentifier) member).DeclarationIdentifier).Region;
                 }
@@ -797,7 +797,7 @@ namespace App
             else if (element is IParameter)
             {
                 IParameter parameter = element as IParameter;
-                if (((IDeclarationIdentifier) parameter).DeclarationIdentifier != null)
+                if (parameter.DeclarationIdentifier != null)
                 {
                     return ((IScope) ((IDeclarationIdentifier) parameter).DeclarationIdentifier).Region;
                 }
@@ -805,7 +805,7 @@ namespace App
             else if (element is ILocalVariable)
             {
                 ILocalVariable variable = element as ILocalVariable;
-                if (((IDeclarationIdentifier) variable).DeclarationIdentifier != null)
+                if (variable.DeclarationIdentifier != null)
                 {
                     return ((IScope) ((IDeclarationIdentifier) variable).DeclarationIdentifier).Region;
                 }
@@ -892,7 +892,7 @@ namespace App
         {
             if (member != null)
             {
-                if (((IDecoration) member).IsOverride)
+                if (member.IsOverride)
                 {
                     return true;
                 }
@@ -900,33 +900,33 @@ namespace App
                 IMethod method = member as IMethod;
                 if (method != null)
                 {
-                    IClassInterface parent = ((IMember) method).Parent as IClassInterface;
+                    IClassInterface parent = method.Parent as IClassInterface;
                     if (parent != null)
                     {
                         // When no implementations are recorded yet, the base types and members of
                         // the containing class or interface are refreshed, so the count read below
                         // reflects the refresh.
-                        if (((IMember) method).ImplementInterfaceMembers.Count == 0)
+                        if (method.ImplementInterfaceMembers.Count == 0)
                         {
-                            if (((IMember) method).ProjectFile != null)
+                            if (method.ProjectFile != null)
                             {
-                                if (((IMember) method).ProjectFile.Project != null)
+                                if (method.ProjectFile.Project != null)
                                 {
-                                    bool caseSensitive = ((IMember) method).ProjectFile.Project.CaseSensitive;
+                                    bool caseSensitive = method.ProjectFile.Project.CaseSensitive;
                                     ((IParserService) ServiceManager.Services.GetService(typeof(IParserService))).UpdateClassInterfaceBaseTypesAndMembers(parent, caseSensitive, true);
                                 }
                             }
                         }
                     }
 
-                    if (((IMember) method).ImplementInterfaceMembers.Count > 0)
+                    if (method.ImplementInterfaceMembers.Count > 0)
                     {
                         return true;
                     }
 
-                    if (((IImplementsIdentifiers) method).ImplementsIdentifiers != null)
+                    if (method.ImplementsIdentifiers != null)
                     {
-                        if (((IImplementsIdentifiers) method).ImplementsIdentifiers.Count > 0)
+                        if (method.ImplementsIdentifiers.Count > 0)
                         {
                             return true;
                         }
@@ -1020,9 +1020,9 @@ namespace App
             IMember member = element as IMember;
             if (member != null)
             {
-                if (((IScope) member).Region != null)
+                if (member.Region != null)
                 {
-                    region.StartLine = ((IScope) member).Region.StartLine - 1;
+                    region.StartLine = member.Region.StartLine - 1;
                 }
             }
 
@@ -1031,7 +1031,7 @@ namespace App
             {
                 if (((IType) type).TypeDeclarations != null && ((IType) type).TypeDeclarations.Count > 0)
                 {
-                    if (((IType) type).TypeDeclarations.Contains(fileName))
+                    if (type.TypeDeclarations.Contains(fileName))
                     {
                         region.StartLine = ((IScope) ((IType) type).TypeDeclarations[fileName]).Region.StartLine - 1;
                     }
@@ -1044,10 +1044,10 @@ namespace App
             member = element as IMember;
             if (member != null)
             {
-                if (((IScope) member).Region != null)
+                if (member.Region != null)
                 {
-                    region.EndLine = ((IScope) member).Region.EndLine - 1;
-                    region.EndColumn = ((IScope) member).Region.EndColumn;
+                    region.EndLine = member.Region.EndLine - 1;
+                    region.EndColumn = member.Region.EndColumn;
                 }
             }
 
@@ -1056,7 +1056,7 @@ namespace App
             {
                 if (((IType) type).TypeDeclarations != null && ((IType) type).TypeDeclarations.Count > 0)
                 {
-                    if (((IType) type).TypeDeclarations.Contains(fileName))
+                    if (type.TypeDeclarations.Contains(fileName))
                     {
                         region.EndLine = ((IScope) ((IType) type).TypeDeclarations[fileName]).Region.EndLine - 1;
                         region.EndColumn = ((IScope) ((IType) type).TypeDeclarations[fileName]).Region.EndColumn;
@@ -1069,7 +1069,7 @@ namespace App
                             {
                                 if (innerMembers.Count > 0)
                                 {
-                                    region.EndLine = ((IScope) innerMembers[0]).Region.StartLine - 1;
+                                    region.EndLine = innerMembers[0].Region.StartLine - 1;
                                     region.EndColumn = 0;
                                 }
                             }

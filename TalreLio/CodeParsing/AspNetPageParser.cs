@@ -483,7 +483,7 @@ namespace CodeParsing
 			unit.NamespaceDeclarations.Add(namespaceDeclaration);
 			
 			IUsing declaration = new UsingDirective(null, unit, namespaceDeclaration);
-			IUsingMember anotherTempMember = new UsingMember(declaration, ((IClassContent)namespaceDeclaration).FullyQualifiedName);
+			IUsingMember anotherTempMember = new UsingMember(declaration, namespaceDeclaration.FullyQualifiedName);
 			// The empty alias maps the namespace to itself, so names used without qualification
 			// resolve against it.
 			declaration.Aliases.Add(String.Empty, anotherTempMember);
@@ -499,7 +499,7 @@ namespace CodeParsing
 						// Code after the directive then falls inside the scope.
 						if (types[0].Region != null)
 						{
-							IScope usingScope = (IScope)declaration;
+							IScope usingScope = declaration;
 							usingScope.Region = types[0].Region.Clone();
 							usingScope.Region.StartLine = usingScope.Region.EndLine;
 							usingScope.Region.StartColumn = usingScope.Region.EndColumn;
@@ -574,9 +574,9 @@ namespace CodeParsing
 
 			if (aspNetClass != null)
 			{
-				((IClassContent)aspNetClass).FullyQualifiedName = typeName;
-				ITypeDeclaration aspNetClassTypeDeclaration = ((IClassBase)aspNetClass).CurrentTypeDeclaration;
-				((IType)aspNetClass).TypeDeclarations.Add(aspNetClassTypeDeclaration);
+				aspNetClass.FullyQualifiedName = typeName;
+				ITypeDeclaration aspNetClassTypeDeclaration = aspNetClass.CurrentTypeDeclaration;
+				aspNetClass.TypeDeclarations.Add(aspNetClassTypeDeclaration);
 				compilationUnit.NamespaceDeclarations.Add(namespaceDeclaration);
 				// A class tied to a code file takes its declaration identifiers from the parsed
 				// Inherits value and gets no standard base type. Otherwise the directive's
@@ -600,10 +600,10 @@ namespace CodeParsing
 								{
 									for (int i = 0, finalCount = ids.Count; i < finalCount; i++)
 									{
-										((IDeclarationIdentifiers)namespaceDeclaration).DeclarationIdentifiers.AddRange(ids[i]);
+										namespaceDeclaration.DeclarationIdentifiers.AddRange(ids[i]);
 									}
 
-									((IDeclarationIdentifier)aspNetClassTypeDeclaration).DeclarationIdentifier = ids.LastItem.LastItem;
+									aspNetClassTypeDeclaration.DeclarationIdentifier = ids.LastItem.LastItem;
 								}
 							}
 						}
@@ -626,7 +626,7 @@ namespace CodeParsing
 				ClassModel tempClass = (ClassModel)service.GetClass(projectName, typeName, isIgnoreCase);
 				if (tempClass != null)
 				{
-					if (String.Compare(tempClass.Key, ((IType)aspNetClass).Key, isIgnoreCase ? StringComparison.InvariantCultureIgnoreCase : StringComparison.InvariantCulture) == 0)
+					if (String.Compare(tempClass.Key, aspNetClass.Key, isIgnoreCase ? StringComparison.InvariantCultureIgnoreCase : StringComparison.InvariantCulture) == 0)
 					{
 						tempClass.AddDeclaration(aspNetClassTypeDeclaration, ((IDecoration)aspNetClass).Attributes, ((IType)aspNetClass).Parent, compilationUnit);
 						tempClass.TypeDeclarations.Add(aspNetClassTypeDeclaration);
@@ -634,7 +634,7 @@ namespace CodeParsing
 					}
 				}
 				
-				compilationUnit.TypesTable.Add((IClassBase)aspNetClass);
+				compilationUnit.TypesTable.Add(aspNetClass);
 			}
 
 			return aspNetClass;
@@ -1027,7 +1027,7 @@ namespace CodeParsing
 							{
 								codeStatement = new ParsedStatement(m_method, compilationUnit, null);
 								((ParsedStatement)codeStatement).ParseDeclaration();
-								((IBlockContent)m_method.Block).Statements.Add(codeStatement);
+								m_method.Block.Statements.Add(codeStatement);
 							}
 
 							((PreprocessingLexer)nextAnalyzer).AspDirectiveMode = false;
@@ -1051,7 +1051,7 @@ namespace CodeParsing
 							{
 								codeStatement = new StatementParser(m_method, compilationUnit, null);
 								((StatementParser)codeStatement).ParseStatement();
-								((IBlockContent)m_method.Block).Statements.Add(codeStatement);
+								m_method.Block.Statements.Add(codeStatement);
 							}
 
 							((PreprocessingLexer2)nextAnalyzer).AspMode = false;
@@ -1100,7 +1100,7 @@ namespace CodeParsing
 
 						if (tagNameName.Length == 0)
 						{
-							tagNameName = ((IIdentifier)aspNetTag.ReturnTypeDeclarationIdentifier).Name;
+							tagNameName = aspNetTag.ReturnTypeDeclarationIdentifier.Name;
 						}
 						
 						if (aspNetTag.TagPrefix != null && aspNetTag.TagPrefix.Length > 0)
@@ -1205,7 +1205,7 @@ namespace CodeParsing
 								}
 
 								nextAnalyzer.SetReaderPoint(nextLine, nextColumn, nextReader.Offset);
-								ITypeDeclaration classInterface = ((IClassBase)aspClass).CurrentTypeDeclaration;
+								ITypeDeclaration classInterface = aspClass.CurrentTypeDeclaration;
 								INamespaceDeclaration namespaceDeclaration = classInterface.NamespaceDeclaration;
 
 								// While a code block is open, the current analyzer's directive
@@ -1488,7 +1488,7 @@ namespace CodeParsing
 			IUsing namespaceDeclarationUsing = new UsingDirective(null, compilationUnit, namespaceDeclaration);
 			namespaceDeclaration.Using = namespaceDeclarationUsing;
 
-			namespaceDeclarationUsing.Aliases.Add(String.Empty, new UsingMember(namespaceDeclarationUsing, ((IClassContent)namespaceDeclaration).FullyQualifiedName));
+			namespaceDeclarationUsing.Aliases.Add(String.Empty, new UsingMember(namespaceDeclarationUsing, namespaceDeclaration.FullyQualifiedName));
 
 			// Import namespaces come first and registered control namespaces second. Both become
 			// usings of the page namespace.
@@ -1504,7 +1504,7 @@ namespace CodeParsing
 					IUsingMember tempObject3 = new UsingMember(namespaceDeclarationUsing, importName);
 
 					IdentifierCollection ids = GetIdentifierCollectionFromUsingDeclarations(tempObject3, importName, tempObject2.ValueRegion);
-					((IDeclarationIdentifiers)tempObject3).DeclarationIdentifiers.AddRange(ids);
+					tempObject3.DeclarationIdentifiers.AddRange(ids);
 
 					namespaceDeclarationUsing.Usings.Add(tempObject3);
 				}
@@ -1525,7 +1525,7 @@ namespace CodeParsing
 								tempRegion.EndLine = tagNameRegisters[tagNameRegisters.Count - 1].Region.EndLine;
 								tempRegion.EndColumn = tagNameRegisters[tagNameRegisters.Count - 1].Region.EndColumn;
 								tempRegion.EndOffset = tagNameRegisters[tagNameRegisters.Count - 1].Region.EndOffset;
-								((IScope)namespaceDeclarationUsing).Region = tempRegion;
+								namespaceDeclarationUsing.Region = tempRegion;
 							}
 						}
 					}
@@ -1542,7 +1542,7 @@ namespace CodeParsing
 					IUsingMember tempObject9 = new UsingMember(namespaceDeclarationUsing, tempObject8);
 
 					IdentifierCollection tempObject10 = GetIdentifierCollectionFromUsingDeclarations(tempObject9, tempObject8, tempObject7.ValueRegion);
-					((IDeclarationIdentifiers)tempObject9).DeclarationIdentifiers.AddRange(tempObject10);
+					tempObject9.DeclarationIdentifiers.AddRange(tempObject10);
 
 					namespaceDeclarationUsing.Usings.Add(tempObject9);
 				}
@@ -1574,7 +1574,7 @@ namespace CodeParsing
 
 						previousNamespace = previousNamespace.Length == 0 ? word : previousNamespace + "." + word;
 						ITypeIdentifier tempNamespaceIdentifier = TypeIdentifierFactory.Create(previousNamespace, word, tempRegion, IdentifierType.Namespace, usingMember);
-						importIdentifiers.Add((IIdentifier)tempNamespaceIdentifier);
+						importIdentifiers.Add(tempNamespaceIdentifier);
 					}
 				}
 			}
@@ -1631,7 +1631,7 @@ namespace CodeParsing
 			
 			IdentifierCollection fieldDeclarationIdentifiers = new IdentifierCollection();
 			
-			fieldDeclarationIdentifiers.Add((IIdentifier)tempObject.ReturnTypeDeclarationIdentifier);
+			fieldDeclarationIdentifiers.Add(tempObject.ReturnTypeDeclarationIdentifier);
 			
 			if (projectLanguage == ProjectLanguage.CSharp)
 			{
@@ -1641,7 +1641,7 @@ namespace CodeParsing
 				{
 					fieldDeclarationIdentifiers.SetIdentifierParent(rt);
 					fieldDeclarationIdentifiers.SetIdentifierType(IdentifierType.Type);
-					((IDeclarationIdentifiers)rt).DeclarationIdentifiers.AddRange(fieldDeclarationIdentifiers);
+					rt.DeclarationIdentifiers.AddRange(fieldDeclarationIdentifiers);
 				}
 
 				IdentifierCollection fieldIds = new IdentifierCollection();
@@ -1652,9 +1652,9 @@ namespace CodeParsing
 				if (instanceTypeName.ToLower() != "asp:contentplaceholder")
 				{
 					field = new ParsedField(compilationUnit, tempIdRegion, aspNetClass, null, MemberModifiers.Protected | MemberModifiers.WithEvents, null, rt, instancePointer, fieldIds);
-					((IClassInterface)aspNetClass).Fields.Add(field);
+					aspNetClass.Fields.Add(field);
 					((IClassInterface)aspNetClass).InnerMembers.Add((IMember)field);
-					compilationUnit.TypeMembersTable.Add((IMember)field);
+					compilationUnit.TypeMembersTable.Add(field);
 					return;
 				}
 			}
@@ -1666,7 +1666,7 @@ namespace CodeParsing
 				{
 					fieldDeclarationIdentifiers.SetIdentifierParent(rt);
 					fieldDeclarationIdentifiers.SetIdentifierType(IdentifierType.Type);
-					((IDeclarationIdentifiers)rt).DeclarationIdentifiers.AddRange(fieldDeclarationIdentifiers);
+					rt.DeclarationIdentifiers.AddRange(fieldDeclarationIdentifiers);
 				}
 
 				IdentifierCollection fieldIds = new IdentifierCollection();
@@ -1675,9 +1675,9 @@ namespace CodeParsing
 				if (instanceTypeName.ToLower() != "asp:contentplaceholder")
 				{
 					field = new FieldDeclaration2(compilationUnit, tempIdRegion, (IType)aspNetClass, (AttributeSectionCollection)null, MemberModifiers.Protected | MemberModifiers.WithEvents, (IRegion)null, rt, instancePointer, fieldIds);
-					((IClassInterface)aspNetClass).Fields.Add(field);
+					aspNetClass.Fields.Add(field);
 					((IClassInterface)aspNetClass).InnerMembers.Add((IMember)field);
-					compilationUnit.TypeMembersTable.Add((IMember)field);
+					compilationUnit.TypeMembersTable.Add(field);
 				}
 			}
 		}
@@ -1729,7 +1729,7 @@ namespace CodeParsing
 					if (ids.Count > 0)
 					{
 						typeDeclaration.BaseIdentifiers.AddRange(ids);
-						((IDeclarationIdentifiers)baseType).DeclarationIdentifiers = ids.LastItem;
+						baseType.DeclarationIdentifiers = ids.LastItem;
 					}
 				}
 			}
@@ -1789,20 +1789,20 @@ namespace CodeParsing
 				// The constructor has a region of all -1 because it has no source text. It gathers
 				// the statements built from code blocks and control attributes.
 				aspClassInitMethodImplementation = new ConstructorDeclaration(RegionFactory.CreateRegion(-1, -1, -1, -1, -1, -1), aspNetClass, compilationUnit, null, MemberModifiers.Partial, null);
-				codeBlock = new BlockParser((IMember)aspClassInitMethodImplementation, compilationUnit);
+				codeBlock = new BlockParser(aspClassInitMethodImplementation, compilationUnit);
 			}
 			else if (projectLanguage == ProjectLanguage.VisualBasic)
 			{
 				aspClassInitMethodImplementation = new ConstructorParser(RegionFactory.CreateRegion(-1, -1, -1, -1, -1, -1), aspNetClass, compilationUnit, null, MemberModifiers.Partial, null);
-				codeBlock = new BlockParser3((IMember)aspClassInitMethodImplementation, compilationUnit);
+				codeBlock = new BlockParser3(aspClassInitMethodImplementation, compilationUnit);
 			}
 			
 			if (aspClassInitMethodImplementation != null)
 			{
 				aspClassInitMethodImplementation.Block = codeBlock;
 				aspNetClass.Methods.Add(aspClassInitMethodImplementation);
-				aspNetClass.InnerMembers.Add((IMember)aspClassInitMethodImplementation);
-				compilationUnit.TypeMembersTable.Add((IMember)aspClassInitMethodImplementation);
+				aspNetClass.InnerMembers.Add(aspClassInitMethodImplementation);
+				compilationUnit.TypeMembersTable.Add(aspClassInitMethodImplementation);
 			}
 			
 			return aspClassInitMethodImplementation;
@@ -1875,14 +1875,14 @@ namespace CodeParsing
 				{
 					if (attribute.NameRegion != null)
 					{
-						identifierExpression = (IExpression)((ICloneable)expression).Clone();
+						identifierExpression = (IExpression)expression.Clone();
 						identifierExpression.ExpressionType = ExpressionType.IdentifierExpression;
 						// The control identifier gets a region of all -1 because only the
 						// attribute name has a real position in the file.
 						identifier = IdentifierFactory.CreateIdentifier(instancePointer, RegionFactory.CreateRegion(-1, -1, -1, -1, -1, -1), identifierExpression, IdentifierType.Undefined);
 						identifierExpression.Identifiers.Add(identifier);
 
-						memberExpression = (IExpression)((ICloneable)expression).Clone();
+						memberExpression = (IExpression)expression.Clone();
 						memberExpression.ExpressionType = ExpressionType.MemberAccess;
 						identifier = IdentifierFactory.CreateIdentifier(attribute.Name, attribute.NameRegion, memberExpression, IdentifierType.Undefined);
 						memberExpression.Identifiers.Add(identifier);
@@ -1892,12 +1892,12 @@ namespace CodeParsing
 						identifierExpression.Parent = memberExpression;
 						memberExpression.InnerExpressions.Add(identifierExpression);
 
-						primaryExpression = (IExpression)((ICloneable)expression).Clone();
+						primaryExpression = (IExpression)expression.Clone();
 						primaryExpression.ExpressionType = ExpressionType.Primary;
 						memberExpression.Parent = primaryExpression;
 						primaryExpression.InnerExpressions.Add(memberExpression);
 
-						resultExpression = (IExpression)((ICloneable)expression).Clone();
+						resultExpression = (IExpression)expression.Clone();
 						resultExpression.ExpressionType = ExpressionType.Expression;
 						primaryExpression.Parent = resultExpression;
 						resultExpression.InnerExpressions.Add(primaryExpression);
@@ -1936,8 +1936,8 @@ namespace CodeParsing
 
 			if (statement != null && statementExpression != null)
 			{
-				((IBlock)statement).StatementType = StatementType.Control;
-				((IScope)statementExpression).Region = attribute.NameRegion;
+				statement.StatementType = StatementType.Control;
+				statementExpression.Region = attribute.NameRegion;
 
 				IExpression expression = CreateFullIdentifierExpressionFromString(statementExpression, instancePointer, attribute, method);
 
@@ -1947,7 +1947,7 @@ namespace CodeParsing
 					statement.Expressions.Add(expression);
 				}
 
-				((IBlockContent)method.Block).Statements.Add(statement);
+				method.Block.Statements.Add(statement);
 			}
 		}
 
@@ -1972,10 +1972,10 @@ namespace CodeParsing
 						// The base expression is cloned first, so that setting the value region
 						// does not change the caller's expression, which also serves as the
 						// template for the name side.
-						expression = (IExpression)((ICloneable)expression).Clone();
-						((IScope)expression).Region = attribute.ValueRegion;
+						expression = (IExpression)expression.Clone();
+						expression.Region = attribute.ValueRegion;
 						
-						toCreateAssignAttributeValueToIndentifierExpression = (IExpression)((ICloneable)expression).Clone();
+						toCreateAssignAttributeValueToIndentifierExpression = (IExpression)expression.Clone();
 						toCreateAssignAttributeValueToIndentifierExpression.ExpressionType = ExpressionType.IdentifierExpression;
 						
 						identifier = IdentifierFactory.CreateIdentifier(attribute.Value, attribute.ValueRegion, 
@@ -1983,7 +1983,7 @@ namespace CodeParsing
 						
 						toCreateAssignAttributeValueToIndentifierExpression.Identifiers.Add(identifier);
 						
-						toCreateAssignAttributeValueToLiteralExpression = (IExpression)((ICloneable)expression).Clone();
+						toCreateAssignAttributeValueToLiteralExpression = (IExpression)expression.Clone();
 						toCreateAssignAttributeValueToLiteralExpression.ExpressionType = ExpressionType.Primary;
 						
 						toCreateAssignAttributeValueToIndentifierExpression.Parent = 
@@ -1992,7 +1992,7 @@ namespace CodeParsing
 						toCreateAssignAttributeValueToLiteralExpression.InnerExpressions.Add(
 							toCreateAssignAttributeValueToIndentifierExpression);
 
-						toCreateAssignAttributeValueExpression = (IExpression)((ICloneable)expression).Clone();
+						toCreateAssignAttributeValueExpression = (IExpression)expression.Clone();
 						toCreateAssignAttributeValueExpression.ExpressionType = ExpressionType.Expression;
 						
 						toCreateAssignAttributeValueToLiteralExpression.Parent = 
@@ -2032,9 +2032,9 @@ namespace CodeParsing
 				
 			if (methodInvocationStatement != null && methodInvocationStatementExpression != null)
 			{
-				((IBlock)methodInvocationStatement).StatementType = StatementType.Expression;
+				methodInvocationStatement.StatementType = StatementType.Expression;
 
-				((IScope)methodInvocationStatementExpression).Region = attribute.NameRegion;
+				methodInvocationStatementExpression.Region = attribute.NameRegion;
 				
 				IExpression toCreateAssignAttributeValueExpression = CreateFullIdentifierExpressionFromString(methodInvocationStatementExpression, instancePointer, attribute, method);
 				
@@ -2046,7 +2046,7 @@ namespace CodeParsing
 
 					if (toCreateAssignAttributeValueToLiteralExpressionForIClass != null)
 					{
-						IExpression assignExpressionToTarget = (IExpression)((ICloneable)methodInvocationStatementExpression).Clone();
+						IExpression assignExpressionToTarget = (IExpression)methodInvocationStatementExpression.Clone();
 
 						assignExpressionToTarget.ExpressionType = ExpressionType.Assignment;
 						
@@ -2061,7 +2061,7 @@ namespace CodeParsing
 					}
 				}
 
-				((IBlockContent)method.Block).Statements.Add(methodInvocationStatement);
+				method.Block.Statements.Add(methodInvocationStatement);
 			}
 		}
 

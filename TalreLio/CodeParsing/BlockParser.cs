@@ -60,7 +60,7 @@ namespace CodeParsing
                         // this block's, so this block's own list stays empty.
                         if (parentStatement != null)
                         {
-                            ((IBlockContent)parentStatement).Statements.Add(statement);
+                            parentStatement.Statements.Add(statement);
                         }
                         else
                         {
@@ -127,7 +127,7 @@ namespace CodeParsing
                 {
                     if (parentStatement != null)
                     {
-                        ((IBlockContent)parentStatement).Statements.Add(statement);
+                        parentStatement.Statements.Add(statement);
                     }
                     else
                     {

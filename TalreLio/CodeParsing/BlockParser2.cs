@@ -20,7 +20,7 @@ namespace CodeParsing
 		internal void ParseBody() 
 		{
 			// StartRegion is cloned so later end updates to Region do not move the recorded start.
-			_method.StartRegion = (IRegion) _method.Region.Clone();
+			_method.StartRegion = _method.Region.Clone();
 
 			bool hasNext  = _unit.Step(Token2.Keyword73);
 			bool hasNext2 = _unit.Step(Token2.Punctuation2);

@@ -165,7 +165,7 @@ namespace CodeParsing
 
             // A conversion operator is identified by its target type name, not by an operator
             // symbol.
-            DeclarationIdentifierStore = IdentifierFactory.CreateIdentifier(((IClassContent)ReturnTypeStore).Name, tempRegion, this, IdentifierType.Type);
+            DeclarationIdentifierStore = IdentifierFactory.CreateIdentifier(ReturnTypeStore.Name, tempRegion, this, IdentifierType.Type);
 
             // Get the full name of the operator.
             FullyQualifiedNameStore = string.Format(System.Globalization.CultureInfo.InvariantCulture, TypeNameQualifierPattern, ((IClassContent)parentType).FullyQualifiedName, ((IClassContent)ReturnTypeStore).FullyQualifiedName);
@@ -232,7 +232,7 @@ namespace CodeParsing
             DeclarationIdentifierStore = IdentifierFactory.CreateIdentifier(tempOperationName, tempRegion, this, IdentifierType.Type);
 
             // Get the full name of the operator.
-            FullyQualifiedNameStore = string.Format(System.Globalization.CultureInfo.InvariantCulture, TypeNameQualifierPattern, ((IClassContent)parentType).FullyQualifiedName, tempOperationName);
+            FullyQualifiedNameStore = string.Format(System.Globalization.CultureInfo.InvariantCulture, TypeNameQualifierPattern, parentType.FullyQualifiedName, tempOperationName);
 
 
 			object tempToken = null;

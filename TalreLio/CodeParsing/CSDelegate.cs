@@ -39,7 +39,7 @@ namespace CodeParsing
 
             CurrentDeclaration = new TypeDeclarationModel(compilationUnit, this);
 
-            ((IScope)CurrentDeclaration).Region = region;
+            CurrentDeclaration.Region = region;
             CurrentDeclaration.NamespaceDeclaration = namespaceDeclaration;
             CurrentDeclaration.Modifiers = modifiers;   
             CurrentDeclaration.ModifiersRegion = modifiersRegion;  
@@ -235,7 +235,7 @@ namespace CodeParsing
 			// ReturnType shares the Invoke method's return type object instead of parsing it a
 			// second time.
 			invokeReturnType = invokeDeclaration.ReturnType;
-			((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name, region, this, IdentifierType.Type);
+			CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name, region, this, IdentifierType.Type);
 
 			Unit.Step();
 
@@ -285,7 +285,7 @@ namespace CodeParsing
 
 			// The region end is updated from the closing token before stepping past it; after Step
 			// the next token is a different one.
-			Unit.NextToken.UpdateEndOfRegion(((IScope)CurrentDeclaration).Region);
+			Unit.NextToken.UpdateEndOfRegion(CurrentDeclaration.Region);
 
 			Unit.Step(Token2.Punctuation9);
 		}

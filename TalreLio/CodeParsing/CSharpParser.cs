@@ -211,7 +211,7 @@ namespace CodeParsing
 			try
 			{
 				((ReturnTypeParser)parentElement).ParseTypeName(this, false, false);
-				identifiers.AddRange(((IDeclarationIdentifiers)parentElement).DeclarationIdentifiers);
+				identifiers.AddRange(parentElement.DeclarationIdentifiers);
 				string fullyQualifiedName = parentElement.FullyQualifiedName;
     
 				if (parentElement.GenericArguments != null)
@@ -787,7 +787,7 @@ namespace CodeParsing
 				{
 					// When there is no parent, the attribute entry itself becomes the owner of its
 					// argument expressions.
-					ExpressionNode3 e = new ExpressionNode3(this, parent == null ? (object)expressionAttribute : parent);
+					ExpressionNode3 e = new ExpressionNode3(this, parent == null ? expressionAttribute : parent);
 					e.ParseParameter();
 					expressionAttribute.PositionalArguments.Add(e);
 					// Each argument after the first must be preceded by a comma. A missing comma
@@ -795,7 +795,7 @@ namespace CodeParsing
 					while (!NextToken.Equals(Token2.Punctuation3))
 					{
 						bool r1 = Step(Token2.Punctuation7);
-						ExpressionNode3 expr = new ExpressionNode3(this, parent == null ? (object)expressionAttribute : parent);
+						ExpressionNode3 expr = new ExpressionNode3(this, parent == null ? expressionAttribute : parent);
 						expr.ParseParameter();
 						expressionAttribute.PositionalArguments.Add(expr);
 					}

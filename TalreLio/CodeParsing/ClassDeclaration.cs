@@ -18,9 +18,9 @@ public ClassDeclaration(IRegion region, INamespaceDeclaration namespaceDeclarati
 internal void ParseHeader()
 {
 	// A region that is already set is kept; otherwise it starts at the first header token.
-	if(((IScope)this.CurrentDeclaration).Region == null)
+	if(this.CurrentDeclaration.Region == null)
 	{
-		((IScope)this.CurrentDeclaration).Region = this.Unit.NextToken.Region;
+		this.CurrentDeclaration.Region = this.Unit.NextToken.Region;
 	}
 	if(this.Unit.NextToken.Equals(Token.OperatorCode18))
 	{
@@ -50,7 +50,7 @@ internal void ParseHeader()
 		name = this.Unit.NextToken.OriginalValue;
 	}
 	this.FullyQualifiedName = this.Unit.PrepareTypeFullName(this,name);
-	((IDeclarationIdentifier)this.CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name,this.Unit.NextToken.Region,this,IdentifierType.Class);
+	this.CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name,this.Unit.NextToken.Region,this,IdentifierType.Class);
 	this.Unit.Step();
 	this.Unit.MatchStatementTerminator();
 }
@@ -77,7 +77,7 @@ internal void ParseBody()
 	this.Unit.Step(Token.KeywordCode41);
 	this.Unit.Step(Token.KeywordCode73);
 	// Extends the declaration's region to the closing keyword so the scope covers the whole body.
-	this.Unit.CurrentToken.UpdateEndOfRegion(((IScope)this.CurrentDeclaration).Region);
+	this.Unit.CurrentToken.UpdateEndOfRegion(this.CurrentDeclaration.Region);
 	this.Unit.MatchStatementTerminator();
 }
 private void ParseClassMember()

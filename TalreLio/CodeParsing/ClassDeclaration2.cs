@@ -128,7 +128,7 @@ namespace CodeParsing
                         // The property type is cloned so the value variable's type can change
                         // without touching the member's return type. A property with no return
                         // type yields a variable with no type.
-                        TalreLio.CodeObjectModel.Reflection.IReturnType i = (member.ReturnType != null) ? (TalreLio.CodeObjectModel.Reflection.IReturnType)((System.ICloneable)member.ReturnType).Clone() : null;
+                        TalreLio.CodeObjectModel.Reflection.IReturnType i = (member.ReturnType != null) ? (TalreLio.CodeObjectModel.Reflection.IReturnType)(member.ReturnType).Clone() : null;
                         VariableDeclaration3 j = new VariableDeclaration3(Unit, member, i, h.Statements[0], false);
                         j.FullyQualifiedName = "value";
                         j.DeclarationIdentifier.Name = "value";

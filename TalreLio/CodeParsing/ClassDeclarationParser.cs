@@ -77,7 +77,7 @@ namespace CodeParsing
 			// the name token before Step moves past it. A keyword used as a name falls back to its
 			// original source text.
 			FullyQualifiedName = Unit.PrepareTypeFullName(this, name);
-			((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name, Unit.NextToken.Region, this, IdentifierType.Class);
+			CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name, Unit.NextToken.Region, this, IdentifierType.Class);
 
 			Unit.Step();
 
@@ -139,7 +139,7 @@ namespace CodeParsing
 			bool isClassStep = Unit.Step(Token.KeywordCode21);
 
 			// The class region is extended to the last token of the end statement.
-			Unit.CurrentToken.UpdateEndOfRegion(((IScope)CurrentDeclaration).Region);
+			Unit.CurrentToken.UpdateEndOfRegion(CurrentDeclaration.Region);
 			Unit.MatchStatementTerminator();
 		}
 

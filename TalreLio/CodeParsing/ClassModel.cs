@@ -319,7 +319,7 @@ namespace CodeParsing
 			if (declaration.Parent != null)
 			{
 				currentName = FullyQualifiedName;
-				parentName = ((IClassContent)declaration.Parent).FullyQualifiedName;
+				parentName = declaration.Parent.FullyQualifiedName;
 				// Same-length names that differ only by case take the parent's spelling. For
 				// example, "ns.Foo" becomes "NS.Foo" when the parent says "NS.Foo". This keeps
 				// names consistent in case-insensitive projects.

@@ -54,12 +54,12 @@ namespace CodeParsing
 			// With a null interface no declaration is added, so TypeDeclarations stays empty.
 			if (iInterface != null)
 			{
-				declaration.NamespaceDeclaration = new TypeResolver(((IType)iInterface).TypeDeclarations.FirstDeclaration.NamespaceDeclaration.FullyQualifiedName);
+				declaration.NamespaceDeclaration = new TypeResolver(iInterface.TypeDeclarations.FirstDeclaration.NamespaceDeclaration.FullyQualifiedName);
 				this.TypeDeclarations.Add(declaration);
 
 				this.FullyQualifiedName = iInterface.FullyQualifiedName;
-				this.modifiers = ((IDecoration)iInterface).Modifiers;
-				this.TypeKind = ((IClassBase)iInterface).ClassType;
+				this.modifiers = iInterface.Modifiers;
+				this.TypeKind = iInterface.ClassType;
 			}
 		}
 		

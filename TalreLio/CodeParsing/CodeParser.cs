@@ -39,7 +39,7 @@ namespace CodeParsing {
                     }
                     catch (System.Exception exception) {
                         parser.SetErrorFlag();
-                        TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(exception.Message, (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
+                        TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(exception.Message, parser);
                         wrapped.InnerCallStack = exception.StackTrace;
                         TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                         service.LogExceptionHandler(wrapped);
@@ -172,10 +172,10 @@ namespace CodeParsing {
                     // The error flag is set before the out-of-memory check, so the parser is
                     // flagged even when the exception is rethrown.
                     parser.SetErrorFlag();
-                    if ((object)exception is System.OutOfMemoryException) {
+                    if (exception is System.OutOfMemoryException) {
                         throw;
                     }
-                    TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(exception.Message, (TalreLio.CodeObjectModel.Reflection.ICompilationUnit)parser);
+                    TalreLio.CodeObjectModel.Reflection.ParserException wrapped = new TalreLio.CodeObjectModel.Reflection.ParserException(exception.Message, parser);
                     wrapped.InnerCallStack = exception.StackTrace;
                     TalreLio.CodeObjectModel.Reflection.IHandledExceptionService service = (TalreLio.CodeObjectModel.Reflection.IHandledExceptionService)(object)TalreLio.Core.Services.ServiceManager.Services.GetService(typeof(TalreLio.CodeObjectModel.Reflection.IHandledExceptionService));
                     service.LogExceptionHandler(wrapped);

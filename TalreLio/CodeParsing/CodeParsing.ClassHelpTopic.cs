@@ -40,7 +40,7 @@ namespace CodeParsing
             CurrentDeclaration = new TypeDeclarationModel(compilationUnit, this);
 
             // Set the region.
-            ((TalreLio.CodeObjectModel.Reflection.IScope)CurrentDeclaration).Region
+            CurrentDeclaration.Region
 			= region;
             
             CurrentDeclaration.NamespaceDeclaration

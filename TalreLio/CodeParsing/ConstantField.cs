@@ -9,11 +9,11 @@ namespace CodeParsing
 		public ConstantField(IProjectFile projectFile, IType declaringType, MemberModifiers memberModifiers, IReturnType returnType, string name, TalreLio.CodeObjectModel.Reflection.ILiteral literal)
 		{
 			parentType = declaringType;
-			if (((IType)declaringType) != null)
+			if (declaringType != null)
 			{
 				// The declaring type must hold a declaration for the project file's full name;
 				// with a null declaring type no compilation unit is set.
-				CompilationUnitStore = ((IType)declaringType).TypeDeclarations[projectFile.FullName].Unit;
+				CompilationUnitStore = declaringType.TypeDeclarations[projectFile.FullName].Unit;
 			}
 			modifiers = memberModifiers | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Const | TalreLio.CodeObjectModel.Reflection.MemberModifiers.Enum;
 			ReturnTypeStore = returnType;

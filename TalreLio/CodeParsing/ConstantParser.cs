@@ -69,8 +69,8 @@ namespace CodeParsing
             {
                 DeclarationRegionStore = bodyRegion.Clone();
             }
-            DeclarationRegionStore.EndLine = ((IScope)DeclarationIdentifierStore).Region.EndLine;
-            DeclarationRegionStore.EndColumn = ((IScope)DeclarationIdentifierStore).Region.EndColumn;
+            DeclarationRegionStore.EndLine = DeclarationIdentifierStore.Region.EndLine;
+            DeclarationRegionStore.EndColumn = DeclarationIdentifierStore.Region.EndColumn;
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace CodeParsing
             
             // Array bounds written after the name are read into a scratch type first, because the
             // real type is only known once the type clause is parsed.
-            IReturnType tempReturnType = (IReturnType)new TypeReference();
+            IReturnType tempReturnType = new TypeReference();
             ((TypeReference)tempReturnType).ParseArrayDimensions(CompilationUnitStore);
             
             if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode5))
@@ -187,7 +187,7 @@ namespace CodeParsing
                 }
                 else
                 {
-                    IReturnType inlineReturnType = (IReturnType)new TypeReference();
+                    IReturnType inlineReturnType = new TypeReference();
                     ((TypeReference)inlineReturnType).Parse(CompilationUnitStore);
                     memberVariable.ReturnType = inlineReturnType;
                 }
@@ -300,7 +300,7 @@ namespace CodeParsing
         /// </summary>
         internal void Parse()
         {
-            ((IScope)StatementBody).Region = Unit.NextToken.Region;
+            StatementBody.Region = Unit.NextToken.Region;
             bool ret = Unit.Step(Token.KeywordCode24);
             SourceRegion = Unit.NextToken.Region;
             ParseLocalConstant(this);
@@ -336,10 +336,10 @@ namespace CodeParsing
                     {
                         routineOwner.Constants.Add(constList[index]);
                     }
-                    ((IRoutine)StatementBody).Constants.Add(constList[index]);
+                    StatementBody.Constants.Add(constList[index]);
                 }
             }
-            Unit.CurrentToken.UpdateEndOfRegion(((IScope)StatementBody).Region);
+            Unit.CurrentToken.UpdateEndOfRegion(StatementBody.Region);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace CodeParsing
 			CurrentDeclaration.Modifiers |= parseModifiers;
 
 			bool isStep = Unit.Step(Token.KeywordCode33);
-			invokeDeclaration = new ProcedureDeclaration(Unit, ((IScope)CurrentDeclaration).Region, this, attributes,
+			invokeDeclaration = new ProcedureDeclaration(Unit, CurrentDeclaration.Region, this, attributes,
                 modifiers, CurrentDeclaration.ModifiersRegion);
 
 			// The delegate's name and type parameters come from the procedure header, so the
@@ -59,14 +59,14 @@ namespace CodeParsing
 
 			FullyQualifiedName = Unit.PrepareTypeFullName(this, name);
 
-			invokeReturnType = ((IReturnTypeContent)invokeDeclaration).ReturnType;
+			invokeReturnType = invokeDeclaration.ReturnType;
 
             if (genericTypeParameters > 0)
 			{
 				// Generic delegates get the arity suffix; for example, two type parameters turn
 				// Foo into Foo`2.
 				FullyQualifiedName = string.Concat(FullyQualifiedName, "`", genericTypeParameters.ToString());
-                ClassBaseCollection typeParameters = ((ITypeParameters)invokeDeclaration).TypeParameters;
+                ClassBaseCollection typeParameters = invokeDeclaration.TypeParameters;
 
 				for (int index = typeParameters.Count, i = 0; i < index; i++)
 				{
@@ -82,11 +82,11 @@ namespace CodeParsing
             {
                 // The name region is cloned, so the delegate identifier does not share one region
                 // object with the Invoke identifier.
-                IRegion delegateNameRegion = ((IDeclarationIdentifier)invokeDeclaration).DeclarationIdentifier.Region.Clone();
-                ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name, delegateNameRegion, this, IdentifierType.NewInstance);
+                IRegion delegateNameRegion = invokeDeclaration.DeclarationIdentifier.Region.Clone();
+                CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(name, delegateNameRegion, this, IdentifierType.NewInstance);
             }
 
-			Unit.CurrentToken.UpdateEndOfRegion(((IScope)CurrentDeclaration).Region);
+			Unit.CurrentToken.UpdateEndOfRegion(CurrentDeclaration.Region);
             Unit.MatchStatementTerminator();
 		}
 

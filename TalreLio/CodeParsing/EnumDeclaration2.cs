@@ -136,7 +136,7 @@ internal sealed class EnumDeclaration2 : EnumDeclaration3
         // The full name must exist before ParseBody, because every member's name is built from it.
         this.FullyQualifiedName = Unit.PrepareTypeFullName(this, name);
 
-        ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(
+        CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(
            name, start, this, IdentifierType.Type);
        
         Unit.Step(); //Parses identifier, but does not set the identifier
@@ -170,7 +170,7 @@ internal sealed class EnumDeclaration2 : EnumDeclaration3
         ParseMembersDeclarations();
 
         // The enum's region end is set from the closing brace before that brace is consumed.
-        Unit.NextToken.UpdateEndOfRegion(((IScope)CurrentDeclaration).Region);
+        Unit.NextToken.UpdateEndOfRegion(CurrentDeclaration.Region);
 
         Unit.Step(Token2.Punctuation1); //Parses the closing brace of the enum body.
 
@@ -209,7 +209,7 @@ internal sealed class EnumDeclaration2 : EnumDeclaration3
                 this.FullyQualifiedName + "." + name,
                   this.returnType);
 
-            ((IDeclarationIdentifier)enumMember).DeclarationIdentifier =
+            enumMember.DeclarationIdentifier =
                 IdentifierFactory.CreateIdentifier(
                     name, region.Clone(), enumMember, IdentifierType.Type);
 
@@ -226,11 +226,11 @@ internal sealed class EnumDeclaration2 : EnumDeclaration3
                 ExpressionNode3 exp = new ExpressionNode3(Unit, enumMember);
                 exp.ParseBlock();
 
-                ((IInitExpression)enumMember).InitExpression = exp;
+                enumMember.InitExpression = exp;
             }
 
             //Updates the end of the enum member's region.
-            Unit.CurrentToken.UpdateEndOfRegion(((IScope)enumMember).Region);
+            Unit.CurrentToken.UpdateEndOfRegion(enumMember.Region);
 
             // A comma is optional, which also accepts a trailing comma before the closing brace.
             if (Unit.NextToken.Equals(Token2.Punctuation7))

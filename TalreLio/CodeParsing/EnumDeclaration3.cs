@@ -43,7 +43,7 @@ namespace CodeParsing
 
             CurrentDeclaration = new TypeDeclarationModel(compilationUnit, this);
             
-			((IScope)CurrentDeclaration).Region = region;
+			CurrentDeclaration.Region = region;
 			CurrentDeclaration.NamespaceDeclaration = namespaceDeclaration;
 			CurrentDeclaration.Modifiers = modifiers;			
 			CurrentDeclaration.ModifiersRegion = modifiersRegion;

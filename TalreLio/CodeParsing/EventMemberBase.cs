@@ -206,12 +206,12 @@ namespace CodeParsing {
                 // "IFoo.Changed.X", the deeper name starts with the shallower one.
                 if (FullyQualifiedNameStore.IndexOf('.') > 0) {
                     int i1 = FullyQualifiedNameStore.LastIndexOf('.');
-                    int i2 = ((IClassContent)ev).FullyQualifiedName.LastIndexOf('.');
+                    int i2 = ev.FullyQualifiedName.LastIndexOf('.');
                     bool csharp = false;
                     if (ProjectFileStore.Project != null) {
                         csharp = ProjectFileStore.Project.CaseSensitive;
-                    } else if (((IMember)ev).ProjectFile.Project != null) {
-                        csharp = ((IMember)ev).ProjectFile.Project.CaseSensitive;
+                    } else if (ev.ProjectFile.Project != null) {
+                        csharp = ev.ProjectFile.Project.CaseSensitive;
                     }
                     // The case rule comes from this member's project when it has one, otherwise
                     // from the other event's project, and defaults to case-insensitive when
@@ -220,23 +220,23 @@ namespace CodeParsing {
                         // The prefix test runs only in the direction where the other name has its
                         // last dot further right, so the shorter name is always the prefix tried.
                         if (i2 > i1) {
-                            if (((IClassContent)ev).FullyQualifiedName.StartsWith(FullyQualifiedNameStore)) {
+                            if (ev.FullyQualifiedName.StartsWith(FullyQualifiedNameStore)) {
                                 return 0;
                             }
                         }
                         if (i1 > i2) {
-                            if (FullyQualifiedNameStore.StartsWith(((IClassContent)ev).FullyQualifiedName)) {
+                            if (FullyQualifiedNameStore.StartsWith(ev.FullyQualifiedName)) {
                                 return 0;
                             }
                         }
                     } else {
                         if (i2 > i1) {
-                            if (((IClassContent)ev).FullyQualifiedName.StartsWith(FullyQualifiedNameStore, System.StringComparison.CurrentCultureIgnoreCase)) {
+                            if (ev.FullyQualifiedName.StartsWith(FullyQualifiedNameStore, System.StringComparison.CurrentCultureIgnoreCase)) {
                                 return 0;
                             }
                         }
                         if (i1 > i2) {
-                            if (FullyQualifiedNameStore.StartsWith(((IClassContent)ev).FullyQualifiedName, System.StringComparison.CurrentCultureIgnoreCase)) {
+                            if (FullyQualifiedNameStore.StartsWith(ev.FullyQualifiedName, System.StringComparison.CurrentCultureIgnoreCase)) {
                                 return 0;
                             }
                         }
@@ -244,7 +244,7 @@ namespace CodeParsing {
                     // When neither prefix test matches, names are ordered ordinally so the result
                     // does not depend on the current culture. The prefix tests above still use the
                     // current culture when ignoring case.
-                    returnValue = string.Compare(this.FullyQualifiedName, ((IClassContent)ev).FullyQualifiedName, csharp ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase);
+                    returnValue = string.Compare(this.FullyQualifiedName, ev.FullyQualifiedName, csharp ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase);
                     if (returnValue != 0) {
                         return returnValue;
                     }
@@ -255,12 +255,12 @@ namespace CodeParsing {
                     if (ProjectFileStore.Project != null) {
                         csharp = ProjectFileStore.Project.CaseSensitive;
                     } else if (ev != null) {
-                        if (((IMember)ev).ProjectFile.Project != null) {
-                            csharp = ((IMember)ev).ProjectFile.Project.CaseSensitive;
+                        if (ev.ProjectFile.Project != null) {
+                            csharp = ev.ProjectFile.Project.CaseSensitive;
                         }
                     }
                     if (ev != null) {
-                        returnValue = string.Compare(Name, ((IClassContent)ev).Name, csharp ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase);
+                        returnValue = string.Compare(Name, ev.Name, csharp ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase);
                         if (returnValue != 0) {
                             return returnValue;
                         }
@@ -293,10 +293,10 @@ namespace CodeParsing {
                 bool csharp = false;
                 if (ProjectFileStore.Project != null) {
                     csharp = ProjectFileStore.Project.CaseSensitive;
-                } else if (((IMember)a).ProjectFile.Project != null) {
-                    csharp = ((IMember)a).ProjectFile.Project.CaseSensitive;
+                } else if (a.ProjectFile.Project != null) {
+                    csharp = a.ProjectFile.Project.CaseSensitive;
                 }
-                returnValue = string.Compare(FullyQualifiedNameStore, ((IClassContent)a).FullyQualifiedName, csharp ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase);
+                returnValue = string.Compare(FullyQualifiedNameStore, a.FullyQualifiedName, csharp ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase);
                 if (returnValue != 0) {
                     return returnValue;
                 }
@@ -381,7 +381,7 @@ namespace CodeParsing {
                 // plus Name, such as "E:" + "NS.Widget.Changed". Otherwise the event's own
                 // qualified name is used.
                 if (parentType != null) {
-                    return "E:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType).FullyQualifiedName + '.' + Name);
+                    return "E:" + DocReflectionUtility.EscapeReflectionTypeName(parentType.FullyQualifiedName + '.' + Name);
                 }
                 return "E:" + DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName);
             }

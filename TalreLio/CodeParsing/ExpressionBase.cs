@@ -189,9 +189,9 @@ namespace CodeParsing
                 while (parent != null && parent.Parent != null)
                 {
                     if (parent.Parent is IStatement)
-                        return ((IBlock)(IStatement)parent.Parent).Member;
+                        return ((IStatement)parent.Parent).Member;
                     else if (parent.Parent is ILocalVariable)
-                        return ((IMemberChild)(ILocalVariable)parent.Parent).Parent;
+                        return ((ILocalVariable)parent.Parent).Parent;
                     else if (parent.Parent is IMember)
                         return (IMember)parent.Parent;
 
@@ -453,7 +453,7 @@ namespace CodeParsing
         {
             // We copy this expr here so we can set the type on the current
             // expr and move the copy into its own InnerExpressions
-            ExpressionBase be = (ExpressionBase)((ICloneable)expr).Clone();
+            ExpressionBase be = (ExpressionBase)expr.Clone();
 
             // Change the parent to the copied expr
             int count = be.InnerExpressions.Count;
@@ -512,13 +512,13 @@ namespace CodeParsing
             IMember m = this.ParentMember;
             IStatement parentStatement = this.GetEnclosingStatement();
             IStatement st = ElementFactory.CreateStatement(m, CompilationUnit, parentStatement);
-            ((IBlock)st).StatementType = StatementType.AnonymousMethod;
+            st.StatementType = StatementType.AnonymousMethod;
             if (parentStatement != null)
             {
                 if (st == null)
                     st = parentStatement;
                 else
-                    ((IBlockContent)parentStatement).Statements.Add(st);
+                    parentStatement.Statements.Add(st);
             }
 
             variable = ElementFactory.CreateVariable(CompilationUnit, m, returnType, st);
@@ -668,12 +668,12 @@ namespace CodeParsing
             // Create the left and right hand side
             IExpression lhs = ElementFactory.CreateExpression(CompilationUnit, invocationExpr);
             lhs.ExpressionType = ExpressionType.Expression;
-            lhs.Identifiers.Add(((IDeclarationIdentifier)astLocalVariable).DeclarationIdentifier);
+            lhs.Identifiers.Add(astLocalVariable.DeclarationIdentifier);
             invocationExpr.InnerExpressions.Add(lhs);
 
             IExpression rhs = ElementFactory.CreateExpression(CompilationUnit, invocationExpr);
             rhs.ExpressionType = ExpressionType.Expression;
-            rhs.Identifiers.Add(((IDeclarationIdentifier)localVariable).DeclarationIdentifier);
+            rhs.Identifiers.Add(localVariable.DeclarationIdentifier);
             if (((IInitExpression)localVariable).InitExpression != null)
                 rhs.InnerExpressions.Add(((IInitExpression)localVariable).InitExpression);
             invocationExpr.InnerExpressions.Add(rhs);
@@ -691,13 +691,13 @@ namespace CodeParsing
                         ElementFactory.CreateReturnType(CompilationUnit),
                         ((ILocalVariable)variable).Statement);
 
-            ((IClassContent)result).FullyQualifiedName = "*" + UniqueNameCounter;
+            result.FullyQualifiedName = "*" + UniqueNameCounter;
             UniqueNameCounter++;
 
             // The temporary becomes this expression's value, and its return type becomes the
             // expression's type.
             ValueObject = result;
-            ReturnTypeRef = ((IReturnTypeContent)result).ReturnType;
+            ReturnTypeRef = result.ReturnType;
 
             return result;
         }
@@ -715,7 +715,7 @@ namespace CodeParsing
             IParameter p1 = ElementFactory.CreateParameter(CompilationUnit, expression.AnonymousMethod);
             ((IDeclarationIdentifier)p1).DeclarationIdentifier = ((IDeclarationIdentifier)variable).DeclarationIdentifier;
             ((IClassContent)p1).FullyQualifiedName = ((IClassContent)variable).FullyQualifiedName;
-            ((IReturnTypeContent)p1).ReturnType = ElementFactory.CreateReturnType(CompilationUnit);
+            p1.ReturnType = ElementFactory.CreateReturnType(CompilationUnit);
             p1.GeneratedFrom = variable;
             parameters.Add(p1);
 
@@ -732,14 +732,14 @@ namespace CodeParsing
             IParameter p1 = ElementFactory.CreateParameter(CompilationUnit, expression.AnonymousMethod);
             ((IDeclarationIdentifier)p1).DeclarationIdentifier = ((IDeclarationIdentifier)variable1).DeclarationIdentifier;
             ((IClassContent)p1).FullyQualifiedName = ((IClassContent)variable1).FullyQualifiedName;
-            ((IReturnTypeContent)p1).ReturnType = ElementFactory.CreateReturnType(CompilationUnit);
+            p1.ReturnType = ElementFactory.CreateReturnType(CompilationUnit);
             p1.GeneratedFrom = variable1;
             parameters.Add(p1);
 
             IParameter p2 = ElementFactory.CreateParameter(CompilationUnit, expression.AnonymousMethod);
             ((IDeclarationIdentifier)p2).DeclarationIdentifier = ((IDeclarationIdentifier)variable2).DeclarationIdentifier;
             ((IClassContent)p2).FullyQualifiedName = ((IClassContent)variable2).FullyQualifiedName;
-            ((IReturnTypeContent)p2).ReturnType = ElementFactory.CreateReturnType(CompilationUnit);
+            p2.ReturnType = ElementFactory.CreateReturnType(CompilationUnit);
             p2.GeneratedFrom = variable2;
             parameters.Add(p2);
 
@@ -801,7 +801,7 @@ namespace CodeParsing
                 parent = ((IExpression)parent).Parent;
 
             if (parent is IStatement)
-                return ((IBlock)(IStatement)parent).Member;
+                return ((IStatement)parent).Member;
             else if (parent is IMemberChild)
                 return ((IMemberChild)parent).Parent;
             else if (parent is INamespaceDeclaration)
@@ -827,16 +827,16 @@ namespace CodeParsing
                 // Index is the position in the member's list, assigned just before the add, so
                 // indices run 0, 1, 2 in creation order.
                 expression.AnonymousMethod.Index = lookupParentMember.AnonymousMethods.Count;
-                lookupParentMember.AnonymousMethods.Add((IMethod)expression.AnonymousMethod);
+                lookupParentMember.AnonymousMethods.Add(expression.AnonymousMethod);
             }
         }
 
         private void addAnonymousMethodCallMethodContent(IExpression expression, ParameterCollection parameters, IExpression contentExpression)
         {
-            ((IParameters)expression.AnonymousMethod).Parameters = parameters;
+            expression.AnonymousMethod.Parameters = parameters;
             ((IMethod)expression.AnonymousMethod).Block = (IBlock)ElementFactory.CreateStatement(expression.AnonymousMethod, CompilationUnit, this.GetEnclosingStatement());
 
-            IStatement st = ElementFactory.CreateStatement(expression.AnonymousMethod, CompilationUnit, ((IMethod)expression.AnonymousMethod).Block as IStatement);
+            IStatement st = ElementFactory.CreateStatement(expression.AnonymousMethod, CompilationUnit, expression.AnonymousMethod.Block as IStatement);
 
             // Add statement with lamda content
             st.Expressions.Add(contentExpression);

@@ -318,7 +318,7 @@ namespace CodeParsing
 
 			IReturnType returnType = new TypeReference();
 			((TypeReference)returnType).Parse(CompilationUnit);
-			((IDeclarationIdentifiers)returnType).DeclarationIdentifiers.SetIdentifierParent(this);
+			returnType.DeclarationIdentifiers.SetIdentifierParent(this);
 			Identifiers.AddRange(returnType.GetAllIdentifiers());
 		}
 
@@ -405,7 +405,7 @@ namespace CodeParsing
 				returnType = new TypeReference();
 				((TypeReference)returnType).Parse(CompilationUnit, false, true);
 				ReturnTypeRef = returnType;
-				((IDeclarationIdentifiers)returnType).DeclarationIdentifiers.SetIdentifierParent(this);
+				returnType.DeclarationIdentifiers.SetIdentifierParent(this);
 				Identifiers.AddRange(returnType.GetAllIdentifiers());
 			}
 
@@ -560,7 +560,7 @@ namespace CodeParsing
 
 				IReturnType returnType = new TypeReference();
 				((TypeReference)returnType).Parse(CompilationUnit);
-				((IDeclarationIdentifiers)returnType).DeclarationIdentifiers.SetIdentifierParent(this);
+				returnType.DeclarationIdentifiers.SetIdentifierParent(this);
 				Identifiers.AddRange(returnType.GetAllIdentifiers());
 			}
 		}
@@ -573,7 +573,7 @@ namespace CodeParsing
 
 			IReturnType returnType = new TypeReference();
 			((TypeReference)returnType).Parse(CompilationUnit);
-			((IDeclarationIdentifiers)returnType).DeclarationIdentifiers.SetIdentifierParent(this);
+			returnType.DeclarationIdentifiers.SetIdentifierParent(this);
 			Identifiers.AddRange(returnType.GetAllIdentifiers());
 
 			SkipEndOfLines();
@@ -588,7 +588,7 @@ namespace CodeParsing
 
 			IReturnType returnType = new TypeReference();
 			((TypeReference)returnType).Parse(CompilationUnit);
-			((IDeclarationIdentifiers)returnType).DeclarationIdentifiers.SetIdentifierParent(this);
+			returnType.DeclarationIdentifiers.SetIdentifierParent(this);
 			Identifiers.AddRange(returnType.GetAllIdentifiers());
 
 			SkipEndOfLines();
@@ -617,8 +617,8 @@ namespace CodeParsing
 				IReturnType targetType = new TypeReference();
 				((TypeReference)targetType).Parse(CompilationUnit);
 				ReturnTypeRef = targetType;
-				ValueObject = ((IDeclarationIdentifiers)targetType).DeclarationIdentifiers.ToString();
-				((IDeclarationIdentifiers)targetType).DeclarationIdentifiers.SetIdentifierParent(this);
+				ValueObject = targetType.DeclarationIdentifiers.ToString();
+				targetType.DeclarationIdentifiers.SetIdentifierParent(this);
 				Identifiers.AddRange(targetType.GetAllIdentifiers());
 
 				SkipEndOfLines();
@@ -1066,7 +1066,7 @@ namespace CodeParsing
 				IStatement statement = GetEnclosingStatement();
 				if (statement != null)
 				{
-					StatementType statementType = ((IBlock)statement).StatementType;
+					StatementType statementType = statement.StatementType;
 					if (statementType == StatementType.If
 					    || statementType == StatementType.ElseIf
 					    || statementType == StatementType.While
@@ -1175,7 +1175,7 @@ namespace CodeParsing
 					ExpressionNode2 right = new ExpressionNode2(CompilationUnit, left);
 					right.ParseBinaryExpression();
 					left.InnerExpressions.Add(right);
-					CompilationUnit.CurrentToken.UpdateEndOfRegion(((IScope)left).Region);
+					CompilationUnit.CurrentToken.UpdateEndOfRegion(left.Region);
 				}
 				else if (CompilationUnit.NextToken.Equals(Token.OperatorCode16))
 				{
@@ -1189,7 +1189,7 @@ namespace CodeParsing
 					ExpressionNode2 right = new ExpressionNode2(CompilationUnit, left);
 					right.ParseBinaryExpression();
 					left.InnerExpressions.Add(right);
-					CompilationUnit.CurrentToken.UpdateEndOfRegion(((IScope)left).Region);
+					CompilationUnit.CurrentToken.UpdateEndOfRegion(left.Region);
 				}
 				else
 				{
@@ -1280,7 +1280,7 @@ namespace CodeParsing
 				// Index is the position the method takes in the list of the owning member. For
 				// example, it is 2 when two anonymous methods were registered before it.
 				AnonymousMethodRef.Index = member.AnonymousMethods.Count;
-				member.AnonymousMethods.Add((IMethod)AnonymousMethodRef);
+				member.AnonymousMethods.Add(AnonymousMethodRef);
 			}
 		}
 
@@ -1481,7 +1481,7 @@ namespace CodeParsing
 
 			IReturnType returnType = new TypeReference();
 			((TypeReference)returnType).Parse(CompilationUnit);
-			((IDeclarationIdentifiers)returnType).DeclarationIdentifiers.SetIdentifierParent(this);
+			returnType.DeclarationIdentifiers.SetIdentifierParent(this);
 			Identifiers.AddRange(returnType.GetAllIdentifiers());
 
 			SkipEndOfLines();
@@ -1816,7 +1816,7 @@ namespace CodeParsing
 			CreateVariableBlock(out variable);
 			// The declared variable is kept in ValueObject and its type in ReturnTypeRef.
 			ValueObject = variable;
-			ReturnTypeRef = ((IReturnTypeContent)variable).ReturnType;
+			ReturnTypeRef = variable.ReturnType;
 		}
 
 		internal void ParseAggregateClause()

@@ -461,7 +461,7 @@ namespace CodeParsing
                 operand.InnerExpressions.Add(typeExpression);
                 // Extends the wrapper's region to the current token, so it covers the type that
                 // was just parsed.
-                this.CompilationUnit.CurrentToken.UpdateEndOfRegion(((IScope)operand).Region);
+                this.CompilationUnit.CurrentToken.UpdateEndOfRegion(operand.Region);
                 // Only one Operator20 or Operator21 is handled per call. An Operator21 that
                 // follows is not consumed here.
                 return;
@@ -475,7 +475,7 @@ namespace CodeParsing
                 ExpressionNode3 typeExpression = new ExpressionNode3(this.CompilationUnit, operand);
                 typeExpression.ParsePostfixChain2();
                 operand.InnerExpressions.Add(typeExpression);
-                this.CompilationUnit.CurrentToken.UpdateEndOfRegion(((IScope)operand).Region);
+                this.CompilationUnit.CurrentToken.UpdateEndOfRegion(operand.Region);
             }
         }
 

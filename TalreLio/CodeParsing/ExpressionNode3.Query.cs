@@ -135,7 +135,7 @@ namespace CodeParsing
 				{
 					CompilationUnit.Step();
 					IStatement groupstatement = CreateVariableBlock(new ReturnTypeParser(), out querygroupvar);
-					((IInitExpression)querygroupvar).InitExpression = joinvar.QueryExpression;
+					querygroupvar.InitExpression = joinvar.QueryExpression;
 				}
 			}
 
@@ -344,8 +344,8 @@ namespace CodeParsing
 			// clearing the list stops it being emitted again as an inner expression.
 			letvar.QueryExpression = InnerExpressions[0];
 			InnerExpressions.Clear();
-			ValueObject = (IVariable)letvar;
-			ReturnTypeRef = ((IReturnTypeContent)letvar).ReturnType;
+			ValueObject = letvar;
+			ReturnTypeRef = letvar.ReturnType;
 			ParseQueryContinuation();
 		}
 

@@ -140,7 +140,7 @@ namespace CodeParsing
 												// neither, it is parsed but recorded nowhere.
 												if (enclosingStatement != null)
 												{
-													((IRoutine)enclosingStatement).Variables.Add(variable);
+													enclosingStatement.Variables.Add(variable);
 												}
 												else
 												{
@@ -161,7 +161,7 @@ namespace CodeParsing
 									// to its identifiers.
 									if (!variableDeclared)
 									{
-										((IDeclarationIdentifiers)returnType).DeclarationIdentifiers.SetIdentifierParent(leftExpression);
+										returnType.DeclarationIdentifiers.SetIdentifierParent(leftExpression);
 										IdentifierCollection identifiers = returnType.GetAllIdentifiers();
 										leftExpression.Identifiers.AddRange(identifiers);
 									}

@@ -115,7 +115,7 @@ internal   void ParseParameter() {
                 // to the routine. When neither exists it is parsed but attached to neither.
                 if (enclosingStatement !=null)
                 {
-                    ((IRoutine)enclosingStatement).Variables.Add(declaration);
+                    enclosingStatement.Variables.Add(declaration);
                 }
                 else if (routine !=null)
                 {
@@ -400,7 +400,7 @@ internal   void ParseIdentifierDeclaration() {
 
 
 
-    ((IDeclarationIdentifiers)returnType).DeclarationIdentifiers.SetIdentifierParent(this);
+    returnType.DeclarationIdentifiers.SetIdentifierParent(this);
 
 
     IdentifierCollection identifiers=returnType.GetAllIdentifiers();
@@ -497,7 +497,7 @@ internal   void ParseConversion() {
     bool skippedOpen=CompilationUnit.Step(Token2.Punctuation2 );
     IReturnType returnType=new ReturnTypeParser();
     ((ReturnTypeParser) returnType).ParseTypeName(CompilationUnit);
-    ((IDeclarationIdentifiers)returnType).DeclarationIdentifiers.SetIdentifierParent(this);
+    returnType.DeclarationIdentifiers.SetIdentifierParent(this);
 
     IdentifierCollection identifiers=returnType.GetAllIdentifiers();
     Identifiers.AddRange(identifiers);

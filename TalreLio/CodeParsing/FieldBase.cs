@@ -146,7 +146,7 @@ namespace CodeParsing
 				{
 					// With a parent type the ID is built from its full name plus this name, e.g.
 					// "F:" followed by the reflection string of "Ns.Type.Field".
-					return "F:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType).FullyQualifiedName + "." + Name);
+					return "F:" + DocReflectionUtility.EscapeReflectionTypeName(parentType.FullyQualifiedName + "." + Name);
 				}
 				return "F:" + DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName);
 			}

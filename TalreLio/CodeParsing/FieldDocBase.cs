@@ -28,7 +28,7 @@ namespace CodeParsing
 				// With a parent, the identifier is built from the parent's fully qualified name
 				// plus this member's Name, so nested members get the full path.
 				if (parentType != null)
-					return "F:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType).FullyQualifiedName + "." + Name);
+					return "F:" + DocReflectionUtility.EscapeReflectionTypeName(parentType.FullyQualifiedName + "." + Name);
 				// Without a parent, the stored fully qualified name is used on its own.
 				return "F:" + DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName);
 			}

@@ -105,12 +105,12 @@ namespace CodeParsing
 				{
 					caseSensitive = ProjectFileStore.Project.CaseSensitive;
 				}
-				else if (((TalreLio.CodeObjectModel.Reflection.IMember)field).ProjectFile.Project != null)
+				else if (field.ProjectFile.Project != null)
 				{
-					caseSensitive = ((TalreLio.CodeObjectModel.Reflection.IMember)field).ProjectFile.Project.CaseSensitive;
+					caseSensitive = field.ProjectFile.Project.CaseSensitive;
 				}
 				StringComparison stringComparison = caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-				num = string.Compare(FullyQualifiedNameStore, ((TalreLio.CodeObjectModel.Reflection.IClassContent)field).FullyQualifiedName, stringComparison);
+				num = string.Compare(FullyQualifiedNameStore, field.FullyQualifiedName, stringComparison);
 				if (num != 0)
 				{
 					return num;
@@ -164,7 +164,7 @@ namespace CodeParsing
 			{
 				if (parentType != null)
 				{
-					return string.Concat("F:", DocReflectionUtility.EscapeReflectionTypeName(string.Concat(((TalreLio.CodeObjectModel.Reflection.IClassContent)parentType).FullyQualifiedName, ".", Name)));
+					return string.Concat("F:", DocReflectionUtility.EscapeReflectionTypeName(string.Concat(parentType.FullyQualifiedName, ".", Name)));
 				}
 				return string.Concat("F:", DocReflectionUtility.EscapeReflectionTypeName(FullyQualifiedName));
 			}

@@ -34,7 +34,7 @@ namespace CodeParsing
 				}
 				catch ( ParserException parserException )
 				{
-					((ICompilationUnit)compilationUnit).SetErrorFlag();
+					compilationUnit.SetErrorFlag();
 					// Keeps the innermost available stack trace, so the log shows where the
 					// failure arose and not just where it was rewrapped.
 					parserException.InnerCallStack = ( parserException.InnerException == null ) ? parserException.StackTrace : parserException.InnerException.StackTrace;
@@ -45,7 +45,7 @@ namespace CodeParsing
 				}
 				catch ( Exception exception )
 				{
-					((ICompilationUnit)compilationUnit).SetErrorFlag();
+					compilationUnit.SetErrorFlag();
 					ParserException handledException = new ParserException( exception.Message, compilationUnit );
 					handledException.InnerCallStack = exception.StackTrace;
 

@@ -321,7 +321,7 @@ namespace CodeParsing
         {
             // A null other sorts after this one.
             if (other != null)
-                return Comparer.Default.Compare(region, ((IScope)other).Region);
+                return Comparer.Default.Compare(region, other.Region);
             return -1;
         }
 

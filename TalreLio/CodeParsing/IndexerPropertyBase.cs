@@ -29,7 +29,7 @@ namespace CodeParsing
         {
           // The fully qualified name goes through EscapeReflectionTypeName before use, so the id uses
           // its output rather than the raw source name.
-          sb.Append("P:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType).FullyQualifiedName) + ".Item");
+          sb.Append("P:" + DocReflectionUtility.EscapeReflectionTypeName(parentType.FullyQualifiedName) + ".Item");
         }
         else
         {
@@ -131,7 +131,7 @@ namespace CodeParsing
       if (ReturnType != null)
       {
         // A void return type produces no returns element.
-        if (!((IClassContent)ReturnType).FullyQualifiedName.Equals("System.Void"))
+        if (!ReturnType.FullyQualifiedName.Equals("System.Void"))
         {
           writer.WriteStartElement("returns");
           ReturnType.WriteReflectionInfo(writer, this, parentType as ITypeParameters, true);
@@ -211,7 +211,7 @@ namespace CodeParsing
 
       if (ReturnType != null)
       {
-        if (!((IClassContent)ReturnType).FullyQualifiedName.Equals("System.Void"))
+        if (!ReturnType.FullyQualifiedName.Equals("System.Void"))
         {
           writer.WriteStartElement("returns");
           ReturnType.WriteReflectionInfo(writer, this, parentType as ITypeParameters, true);

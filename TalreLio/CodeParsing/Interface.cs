@@ -62,7 +62,7 @@ namespace CodeParsing
             }
             FullyQualifiedName = Unit.PrepareTypeFullName(this, id);
 
-            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
+            CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
             // Consumes the identifier token whose region was just given to the declaration
             // identifier.
             Unit.Step();
@@ -97,7 +97,7 @@ namespace CodeParsing
 
             // The type's region is closed at the token just consumed, before the statement
             // terminator.
-            Unit.CurrentToken.UpdateEndOfRegion(((IScope)CurrentDeclaration).Region);
+            Unit.CurrentToken.UpdateEndOfRegion(CurrentDeclaration.Region);
             Unit.MatchStatementTerminator();
         }
 
@@ -114,7 +114,7 @@ namespace CodeParsing
             IEnumMember member = new EnumMemberParser(Unit, enumMemberRegion, this, attributes,
                 FullyQualifiedName + "." + name, name, underlyingType);
             memberList.Add(member);
-            Unit.TypeMembersTable.Add((IMember)member);
+            Unit.TypeMembersTable.Add(member);
             // The name token is consumed only after the member is built and registered, because
             // the region and name were read from that token.
             Unit.IdentifierOrKeyword();
@@ -124,11 +124,11 @@ namespace CodeParsing
                 ((VisualBasicParser)Unit).SkipEndOfLines();
                 ExpressionNode2 initExpr = new ExpressionNode2(Unit, member);
                 initExpr.ParseExpression();
-                ((IInitExpression)member).InitExpression = initExpr;
+                member.InitExpression = initExpr;
             }
             // The member region runs from its name to the last token of the name or initializer,
             // before the statement terminator.
-            Unit.CurrentToken.UpdateEndOfRegion(((IScope)member).Region);
+            Unit.CurrentToken.UpdateEndOfRegion(member.Region);
             Unit.MatchStatementTerminator();
         }
     }
@@ -172,7 +172,7 @@ namespace CodeParsing
             }
             FullyQualifiedName = Unit.PrepareTypeFullName(this, id);
 
-            ((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
+            CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(id, Unit.NextToken.Region, this, IdentifierType.DeclarationExpression);
             Unit.Step();
             // Type parameters are parsed only when SeparatorCode2 is directly followed by
             // KeywordCode136. Any other SeparatorCode2 is left for MatchStatementTerminator.
@@ -213,7 +213,7 @@ namespace CodeParsing
             bool geuet = Unit.Step(Token.KeywordCode41);
             bool bwfe = Unit.Step(Token.KeywordCode64);
 
-            Unit.CurrentToken.UpdateEndOfRegion(((IScope)CurrentDeclaration).Region);
+            Unit.CurrentToken.UpdateEndOfRegion(CurrentDeclaration.Region);
             Unit.MatchStatementTerminator();
         }
 

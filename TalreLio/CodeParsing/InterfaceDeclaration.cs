@@ -49,7 +49,7 @@ namespace CodeParsing
 			{
 				attributes = Unit.ParseAttributes(this);
 				if (!parseOnly)
-						((IDecoration)member).Attributes.AddRange(attributes);
+						member.Attributes.AddRange(attributes);
 			}
 
 			// Accessors can have modifiers like: [protected] get; (new in C#3.0)
@@ -73,7 +73,7 @@ namespace CodeParsing
 			{
 				attributes = Unit.ParseAttributes(this);
 				if (!parseOnly)
-						((IDecoration)member).Attributes.AddRange(attributes);
+						member.Attributes.AddRange(attributes);
 			}
 
 			// Accessors can have modifiers like: [protected] set; (new in C#3.0)
@@ -95,7 +95,7 @@ namespace CodeParsing
 			{
 				attributes = Unit.ParseAttributes(this);
 				if (!parseOnly)
-						((IDecoration)member).Attributes.AddRange(attributes);
+						member.Attributes.AddRange(attributes);
 			}
 
 			// Accessors can have modifiers like: [protected] get; (new in C#3.0)
@@ -152,7 +152,7 @@ namespace CodeParsing
 			if (CurrentDeclaration.ModifiersRegion == null)
 				CurrentDeclaration.ModifiersRegion = Unit.NextToken.Region;
 			this.modifiers    |= Unit.ParseModifier(ref	classModifiers, CurrentDeclaration.ModifiersRegion);
-			((ITypeDeclaration)CurrentDeclaration).Modifiers |= classModifiers;
+			CurrentDeclaration.Modifiers |= classModifiers;
 			
 			Unit.Step(Token2.Keyword48);			
 			IRegion		region = Unit.NextToken.Region;
@@ -166,7 +166,7 @@ namespace CodeParsing
 				fullTypeName = Unit.NextToken.OriginalValue;
 			
 			this.FullyQualifiedName = Unit.PrepareTypeFullName(this, fullTypeName);
-			((IDeclarationIdentifier)CurrentDeclaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(fullTypeName, region, this, IdentifierType.Declaration);
+			CurrentDeclaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(fullTypeName, region, this, IdentifierType.Declaration);
 			
 			// This consumes the name token before the optional '<' type parameter list is checked.
 			Unit.Step();
@@ -204,7 +204,7 @@ namespace CodeParsing
 
 			// The declaration's region is extended to the closing brace before that brace is
 			// consumed.
-			Unit.NextToken.UpdateEndOfRegion(((IScope)CurrentDeclaration).Region);
+			Unit.NextToken.UpdateEndOfRegion(CurrentDeclaration.Region);
 
 			Unit.Step(Token2.Punctuation1);
 			

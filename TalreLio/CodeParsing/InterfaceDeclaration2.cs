@@ -58,7 +58,7 @@ internal class InterfaceDeclaration2 : ClassModelBase, IInterface, IClassInterfa
         }
 
         CurrentDeclaration = new TypeDeclarationModel(compilationUnit, this);
-        ((IScope)CurrentDeclaration).Region = region;
+        CurrentDeclaration.Region = region;
         CurrentDeclaration.NamespaceDeclaration = nameSpaceDeclaration;
         CurrentDeclaration.Modifiers = modifiers;
         CurrentDeclaration.ModifiersRegion = modifiersRegion;

@@ -48,7 +48,7 @@ namespace CodeParsing
             ((ExpressionNode3)Initializer).ParseBlock();
             // After the expression, the current token closes both the initializer's region and the
             // whole declaration's region.
-            Unit.CurrentToken.UpdateEndOfRegion(((IScope)Initializer).Region);
+            Unit.CurrentToken.UpdateEndOfRegion(Initializer.Region);
             Unit.CurrentToken.UpdateEndOfRegion(SourceRegion);
         }
     }

@@ -1029,7 +1029,7 @@ namespace CodeParsing
                         if (currentExpressionBlock == null)
                         {
                             currentExpressionBlock = new ParsedStatement(currentMethod, compilationUnit, null);
-                            ((TalreLio.CodeObjectModel.Reflection.IBlock)currentExpressionBlock).StatementType = TalreLio.CodeObjectModel.Reflection.StatementType.Block;
+                            currentExpressionBlock.StatementType = TalreLio.CodeObjectModel.Reflection.StatementType.Block;
                         }
                         currentExpression = new ExpressionNode3(compilationUnit, currentExpressionBlock);
                         analyzerXhtml = new PreprocessingLexer(reader);
@@ -1066,7 +1066,7 @@ namespace CodeParsing
                         if (currentExpressionBlock == null)
                         {
                             currentExpressionBlock = new StatementParser(currentMethod, compilationUnit, null);
-                            ((TalreLio.CodeObjectModel.Reflection.IBlock)currentExpressionBlock).StatementType = TalreLio.CodeObjectModel.Reflection.StatementType.Block;
+                            currentExpressionBlock.StatementType = TalreLio.CodeObjectModel.Reflection.StatementType.Block;
                         }
                         currentExpression = new ExpressionNode2(compilationUnit, currentExpressionBlock);
                         analyzerXhtml = new PreprocessingLexer2(reader);
@@ -1096,7 +1096,7 @@ namespace CodeParsing
                     // The block goes into the method body only when it was created above. An
                     // existing current statement is assumed to be there already.
                     if (currentStatement == null)
-                        ((TalreLio.CodeObjectModel.Reflection.IBlockContent)currentMethod.Block).Statements.Add(currentExpressionBlock);
+                        (currentMethod.Block).Statements.Add(currentExpressionBlock);
 
                     // The lexer has read past the expression on the shared reader, so line and
                     // column are taken back from its ReaderPoint. The next steps then move back
@@ -1152,7 +1152,7 @@ namespace CodeParsing
 
                             currentExpressionBlock = new ParsedStatement(currentMethod, compilationUnit, null);
                             ((ParsedStatement)currentExpressionBlock).ParseDeclaration();
-                            ((TalreLio.CodeObjectModel.Reflection.IBlockContent)currentMethod.Block).Statements.Add(currentExpressionBlock);
+                            currentMethod.Block.Statements.Add(currentExpressionBlock);
                         }
 
                         ((PreprocessingLexer)analyzerXhtml).AspDirectiveMode = collectRelController;
@@ -1182,7 +1182,7 @@ namespace CodeParsing
 
                             currentExpressionBlock = new StatementParser(currentMethod, compilationUnit, null);
                             ((StatementParser)currentExpressionBlock).ParseStatement();
-                            ((TalreLio.CodeObjectModel.Reflection.IBlockContent)currentMethod.Block).Statements.Add(currentExpressionBlock);
+                            currentMethod.Block.Statements.Add(currentExpressionBlock);
                         }
 
                         ((PreprocessingLexer2)analyzerXhtml).AspMode = collectRelController;

@@ -205,7 +205,7 @@ namespace CodeParsing
                 this.ReturnTypeStore = new TypeReference2(reader);
                 // An empty reference, with a null Name, is how a missing return type is stored, so
                 // it is turned back into null.
-                if (((IClassContent) this.ReturnTypeStore).Name == null)
+                if (this.ReturnTypeStore.Name == null)
                 {
                     this.ReturnTypeStore = null;
                 }

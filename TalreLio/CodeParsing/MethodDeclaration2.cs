@@ -1152,7 +1152,7 @@ namespace CodeParsing {
 			{
 				if(this.HasOverloads())
 				{
-					writer.WriteAttributeString("overload", "Overload:" + ((IClassContent)this.parentType).FullyQualifiedName + "." + (this.Name.IndexOf('`') <= 0 ? this.Name : this.Name.Substring(0, this.Name.IndexOf('`'))));
+					writer.WriteAttributeString("overload", "Overload:" + this.parentType.FullyQualifiedName + "." + (this.Name.IndexOf('`') <= 0 ? this.Name : this.Name.Substring(0, this.Name.IndexOf('`'))));
 				}
 			}
 

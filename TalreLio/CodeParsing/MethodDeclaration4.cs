@@ -89,7 +89,7 @@ namespace CodeParsing
 				ExpressionNode3 exps = new ExpressionNode3(CompilationUnitStore, stats);
 				exps.ParseBlock();
 				stats.Expressions.Add(exps);
-				((IBlockContent)statementBlock).Statements.Add(stats);
+				statementBlock.Statements.Add(stats);
 			}
 
 			// Extends the region to the last consumed token, so this must run after the body is

@@ -10,10 +10,10 @@ namespace CodeParsing
 		{
 			RegionStore = region;
 			parentType = declaringType;
-			if (((IType)declaringType) != null)
+			if (declaringType != null)
 			{
 				// The compilation unit is looked up by the project file's full name.
-				CompilationUnitStore = ((IType)declaringType).TypeDeclarations[projectFile.FullName].Unit;
+				CompilationUnitStore = declaringType.TypeDeclarations[projectFile.FullName].Unit;
 			}
 			modifiers = memberModifiers;
 			ReturnTypeStore = returnType;

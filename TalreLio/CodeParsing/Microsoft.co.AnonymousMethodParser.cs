@@ -117,7 +117,7 @@ namespace CodeParsing
                 statementBlock = new StatementParser(this, CompilationUnitStore, containingStatement);
                 statement = new StatementParser(this, CompilationUnitStore, (statementBlock as IStatement));
                 statement.ParseStatement();
-                ((IBlockContent)statementBlock).Statements.Add(statement);
+                statementBlock.Statements.Add(statement);
             }
             CompilationUnitStore.CurrentToken.UpdateEndOfRegion(RegionStore);
         }

@@ -183,7 +183,7 @@ namespace CodeParsing
             // Without a compilation unit the lookup runs with no project; the search itself is
             // left to the parser service.
             return parserService.GetNamespace(FullyQualifiedNameValue,
-                CompilationUnitRef == null ? (IProject)null : CompilationUnitRef.Project, isCaseSensitive);
+                CompilationUnitRef == null ? null : CompilationUnitRef.Project, isCaseSensitive);
         }
 
         /// <summary>

@@ -131,7 +131,7 @@ namespace CodeParsing
             string text = OperatorIdentifier = CompilationUnitStore.NextToken.OriginalValue;
             DeclarationIdentifierStore = IdentifierFactory.CreateIdentifier(text, RegionStore, this, IdentifierType.Operator);
             string nameFormat = NameFormat;
-            object[] objArray = new object[2] { ((IClassContent)parentType).FullyQualifiedName, text };
+            object[] objArray = new object[2] { parentType.FullyQualifiedName, text };
             // An operator's full name is the declaring type's name, a dot, then the symbol text,
             // for example "Money.+" for a Money type.
             FullyQualifiedNameStore = string.Format(CultureInfo.InvariantCulture, nameFormat, objArray);

@@ -65,13 +65,13 @@ namespace CodeParsing
 			// for them omits parameters; both branches yield "M:" plus the type name, a dot and
 			// the operator identifier.
 			if ((this.Cast == OperatorConversion.Implicit) || (this.Cast == OperatorConversion.Explicit)) {
-				string fnnop = String.Format(CultureInfo.InvariantCulture, RefOperatorNonDisambiguated, ((IClassContent)parentType).FullyQualifiedName, OperatorIdentifier);
+				string fnnop = String.Format(CultureInfo.InvariantCulture, RefOperatorNonDisambiguated, parentType.FullyQualifiedName, OperatorIdentifier);
 				return DocReflectionUtility.EscapeReflectionTypeName(fnnop);
 			}else{
 				StringBuilder converter = new StringBuilder(50);
 				
 				converter.Append("M:");
-				converter.Append(((IClassContent)parentType).FullyQualifiedName);
+				converter.Append(parentType.FullyQualifiedName);
 				converter.Append(".");
 				converter.Append(OperatorIdentifier);
 				
@@ -101,7 +101,7 @@ namespace CodeParsing
 								{
 									if(parameter.ReturnType != null)
 									{
-										parameters.Append(((IClassContent)parameter.ReturnType).FullyQualifiedName);
+										parameters.Append(parameter.ReturnType.FullyQualifiedName);
 										// The comma is written only between entries; a parameter
 										// skipped for being null or typeless at the end can leave
 										// a trailing comma.
@@ -121,7 +121,7 @@ namespace CodeParsing
 				StringBuilder builder = new StringBuilder();
 					
 				builder.Append("M:");
-				builder.Append(((IClassContent)parentType).FullyQualifiedName);
+				builder.Append(parentType.FullyQualifiedName);
 				builder.Append(".");
 				builder.Append(OperatorIdentifier);
 				
@@ -243,7 +243,7 @@ namespace CodeParsing
 			if(this.ReturnType != null)
 			{
 				// No returns element is written for operators returning System.Void.
-				if(((IClassContent)this.ReturnType).FullyQualifiedName != "System.Void")
+				if(this.ReturnType.FullyQualifiedName != "System.Void")
 				{
 					writer.WriteStartElement("returns");
 					this.ReturnType.WriteReflectionInfo(writer, this, parentType as ITypeParameters, true);
@@ -284,7 +284,7 @@ namespace CodeParsing
 							// write <namespace parameter
 							writer.WriteStartElement("namespace");
 							
-							writer.WriteAttributeString("api", "N:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType.TypeDeclarations[0].NamespaceDeclaration).FullyQualifiedName));
+							writer.WriteAttributeString("api", "N:" + DocReflectionUtility.EscapeReflectionTypeName(parentType.TypeDeclarations[0].NamespaceDeclaration.FullyQualifiedName));
 							
 							writer.WriteEndElement();
 						}
@@ -297,7 +297,7 @@ namespace CodeParsing
 			
 			if(this.Parent != null)
 			{
-				writer.WriteAttributeString("api", "T:" + ((IClassContent)this.Parent).FullyQualifiedName);
+				writer.WriteAttributeString("api", "T:" + this.Parent.FullyQualifiedName);
 			}
 			
 			// Any parent that is not a struct, including a null parent, is written as a reference
@@ -405,7 +405,7 @@ namespace CodeParsing
 					{
 						// Any part from the first backtick on is cut from the overload identifier,
 						// so a generic-arity suffix does not appear in it.
-						writer.WriteAttributeString("overload", "Overload:" + ((IClassContent)parentType).FullyQualifiedName + "." + (this.OperatorIdentifier.IndexOf('`') > 0 ? this.OperatorIdentifier.Substring(0, this.OperatorIdentifier.IndexOf('`')) : this.OperatorIdentifier));
+						writer.WriteAttributeString("overload", "Overload:" + parentType.FullyQualifiedName + "." + (this.OperatorIdentifier.IndexOf('`') > 0 ? this.OperatorIdentifier.Substring(0, this.OperatorIdentifier.IndexOf('`')) : this.OperatorIdentifier));
 					}
 				}
 			}
@@ -444,7 +444,7 @@ namespace CodeParsing
 			
 			if(this.ReturnType != null)
 			{
-				if(((IClassContent)this.ReturnType).FullyQualifiedName != "System.Void")
+				if(this.ReturnType.FullyQualifiedName != "System.Void")
 				{
 					writer.WriteStartElement("returns");
 					this.ReturnType.WriteReflectionInfo(writer, this, parentType as ITypeParameters, true);
@@ -485,7 +485,7 @@ namespace CodeParsing
 							// write <namespace parameter
 							writer.WriteStartElement("namespace");
 							
-							writer.WriteAttributeString("api", "N:" + DocReflectionUtility.EscapeReflectionTypeName(((IClassContent)parentType.TypeDeclarations[0].NamespaceDeclaration).FullyQualifiedName));
+							writer.WriteAttributeString("api", "N:" + DocReflectionUtility.EscapeReflectionTypeName(parentType.TypeDeclarations[0].NamespaceDeclaration.FullyQualifiedName));
 							
 							writer.WriteEndElement();
 						}
@@ -498,7 +498,7 @@ namespace CodeParsing
 			
 			if(this.Parent != null)
 			{
-				writer.WriteAttributeString("api", "T:" + ((IClassContent)this.Parent).FullyQualifiedName);
+				writer.WriteAttributeString("api", "T:" + this.Parent.FullyQualifiedName);
 			}
 			
 			writer.WriteAttributeString("ref", this.Parent is IStruct ? "false" : "true");

@@ -19,122 +19,122 @@ namespace CodeParsing
             // over the codes declared below.
             switch (type)
             {
-                case (int)OperatorTokens.Plus:
+                case OperatorTokens.Plus:
                     return "+";
 
-                case (int)OperatorTokens.Minus:
+                case OperatorTokens.Minus:
                     return "-";
 
-                case (int)OperatorTokens.Star:
+                case OperatorTokens.Star:
                     return "*";
 
-                case (int)OperatorTokens.Slash:
+                case OperatorTokens.Slash:
                     return "/";
 
-                case (int)OperatorTokens.Percent:
+                case OperatorTokens.Percent:
                     return "%";
 
-                case (int)OperatorTokens.Ampersand:
+                case OperatorTokens.Ampersand:
                     return "&";
 
-                case (int)OperatorTokens.Pipe:
+                case OperatorTokens.Pipe:
                     return "|";
 
-                case (int)OperatorTokens.Caret:
+                case OperatorTokens.Caret:
                     return "^";
 
-                case (int)OperatorTokens.Bang:
+                case OperatorTokens.Bang:
                     return "!";
 
-                case (int)OperatorTokens.Tilde:
+                case OperatorTokens.Tilde:
                     return "~";
 
-                case (int)OperatorTokens.Assign:
+                case OperatorTokens.Assign:
                     return "=";
 
-                case (int)OperatorTokens.LessThan:
+                case OperatorTokens.LessThan:
                     return "<";
 
-                case (int)OperatorTokens.GreaterThan:
+                case OperatorTokens.GreaterThan:
                     return ">";
 
-                case (int)OperatorTokens.Question:
+                case OperatorTokens.Question:
                     return "?";
 
-                case (int)OperatorTokens.Increment:
+                case OperatorTokens.Increment:
                     return "++";
 
-                case (int)OperatorTokens.Decrement:
+                case OperatorTokens.Decrement:
                     return "--";
 
-                case (int)OperatorTokens.LogicalAnd:
+                case OperatorTokens.LogicalAnd:
                     return "&&";
 
-                case (int)OperatorTokens.LogicalOr:
+                case OperatorTokens.LogicalOr:
                     return "||";
 
-                case (int)OperatorTokens.ShiftLeft:
+                case OperatorTokens.ShiftLeft:
                     return "<<";
 
-                case (int)OperatorTokens.ShiftRight:
+                case OperatorTokens.ShiftRight:
                     return ">>";
 
-                case (int)OperatorTokens.Equal:
+                case OperatorTokens.Equal:
                     return "==";
 
-                case (int)OperatorTokens.NotEqual:
+                case OperatorTokens.NotEqual:
                     return "!=";
 
-                case (int)OperatorTokens.LessOrEqual:
+                case OperatorTokens.LessOrEqual:
                     return "<=";
 
-                case (int)OperatorTokens.GreaterOrEqual:
+                case OperatorTokens.GreaterOrEqual:
                     return ">=";
 
                 // The lexer gives codes 24 and 25 to "+=" and "-=".
-                case (int)OperatorTokens.PlusGreater:
+                case OperatorTokens.PlusGreater:
                     return "+=";
 
-                case (int)OperatorTokens.MinusLess:
+                case OperatorTokens.MinusLess:
                     return "-=";
 
-                case (int)OperatorTokens.StarAssign:
+                case OperatorTokens.StarAssign:
                     return "*=";
 
-                case (int)OperatorTokens.SlashAssign:
+                case OperatorTokens.SlashAssign:
                     return "/=";
 
-                case (int)OperatorTokens.PercentAssign:
+                case OperatorTokens.PercentAssign:
                     return "%=";
 
-                case (int)OperatorTokens.AmpersandAssign:
+                case OperatorTokens.AmpersandAssign:
                     return "&=";
 
-                case (int)OperatorTokens.PipeAssign:
+                case OperatorTokens.PipeAssign:
                     return "|=";
 
-                case (int)OperatorTokens.CaretAssign:
+                case OperatorTokens.CaretAssign:
                     return "^=";
 
-                case (int)OperatorTokens.ShiftLeftAssign:
+                case OperatorTokens.ShiftLeftAssign:
                     return "<<=";
 
-                case (int)OperatorTokens.ShiftRightAssign:
+                case OperatorTokens.ShiftRightAssign:
                     return ">>=";
 
-                case (int)OperatorTokens.Arrow:
+                case OperatorTokens.Arrow:
                     return "->";
 
-                case (int)OperatorTokens.DoubleColon:
+                case OperatorTokens.DoubleColon:
                     return "::";
 
-                case (int)OperatorTokens.NullCoalesce:
+                case OperatorTokens.NullCoalesce:
                     return "??";
 
                 // Code 37 and any code without a case, such as 38 or a negative value, all fall
                 // through to "unknown", so a caller cannot tell an unassigned code from an
                 // unmapped one by the returned text.
-                case (int)OperatorTokens.Unassigned37:
+                case OperatorTokens.Unassigned37:
                     return "unknown";
             }
 

@@ -117,7 +117,7 @@ namespace CodeParsing
                 this.ReturnTypeValue = new TypeReference2(reader);
                 // An empty reference, with a null Name, stands for a missing parameter type, so it
                 // is turned back into null.
-                if (((IClassContent) this.ReturnTypeValue).Name == null)
+                if (this.ReturnTypeValue.Name == null)
                 {
                     this.ReturnTypeValue = null;
                 }

@@ -532,7 +532,7 @@ namespace CodeParsing
 			this.Expressions.Add(variable.InitExpression);
 			if (this.unit.CurrentToken != null)
 			{
-				this.unit.CurrentToken.UpdateEndOfRegion(((IScope)variable.InitExpression).Region);
+				this.unit.CurrentToken.UpdateEndOfRegion(variable.InitExpression.Region);
 			}
 			this.unit.NextToken.UpdateEndOfRegion(variable.Region);
 			while (this.unit.NextToken.Equals(Token2.Punctuation7))
@@ -555,7 +555,7 @@ namespace CodeParsing
 				this.Expressions.Add(variable.InitExpression);
 				if (this.unit.CurrentToken != null)
 				{
-					this.unit.CurrentToken.UpdateEndOfRegion(((IScope)variable.InitExpression).Region);
+					this.unit.CurrentToken.UpdateEndOfRegion(variable.InitExpression.Region);
 				}
 				this.unit.NextToken.UpdateEndOfRegion(variable.Region);
 			}

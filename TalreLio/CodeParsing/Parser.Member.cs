@@ -134,7 +134,7 @@ namespace CodeParsing
 			this.initExpression = expression;
 			expression.ParseBlock();
 			// The declaration's region is extended to the end of its initializer expression.
-			CompilationUnitStore.CurrentToken.UpdateEndOfRegion(((IScope)this.initExpression).Region);
+			CompilationUnitStore.CurrentToken.UpdateEndOfRegion(this.initExpression.Region);
 		}
 	}
 

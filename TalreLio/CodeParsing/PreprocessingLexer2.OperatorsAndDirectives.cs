@@ -652,9 +652,9 @@ namespace CodeParsing
                             // The region's index is its place in the unit's region list, so
                             // regions are listed in the order they close.
                             ppRegion.Index = this.compilationUnit.PPRegions.Count - 1;
-                            ((IScope)ppRegion).Region.EndLine = this.line;
-                            ((IScope)ppRegion).Region.EndColumn = this.column - "#end region".Length;
-                            ((IScope)ppRegion).Region.EndOffset = this.reader.Offset - "#end region".Length;
+                            ppRegion.Region.EndLine = this.line;
+                            ppRegion.Region.EndColumn = this.column - "#end region".Length;
+                            ppRegion.Region.EndOffset = this.reader.Offset - "#end region".Length;
                         }
                     }
 

@@ -578,7 +578,7 @@ namespace CodeParsing
 
                             // Braces inside a string are only treated as holes when in an
                             // interpolation context and the previous token was the '$' marker.
-                            bool tmpBool = this.stateStack.Count <= 0 || this.lastToken == null || !this.lastToken.Equals((IToken)Token.DollarChar);
+                            bool tmpBool = this.stateStack.Count <= 0 || this.lastToken == null || !this.lastToken.Equals(Token.DollarChar);
                             string stringValue = this.ReadStringLiteral(tmpBool, false);
                             // The column moves by one for the closing quote, which
                             // ReadStringLiteral read but did not count.

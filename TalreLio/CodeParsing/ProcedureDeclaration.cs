@@ -19,7 +19,7 @@ namespace CodeParsing
         /// </summary>
         private const MemberModifiers ExtensionModifier = MemberModifiers.Extension;
 
-        private const IdentifierType PlainIdentifierType = (IdentifierType)0;
+        private const IdentifierType PlainIdentifierType = 0;
 
         private const IdentifierType TypeNameIdentifierType = (IdentifierType)1;
 
@@ -35,7 +35,7 @@ namespace CodeParsing
             ProjectFileStore = unit.ProjectFile;
             if ((object)declaringType != null)
             {
-                if ((object)declaringType is InterfaceDeclaration3)
+                if (declaringType is InterfaceDeclaration3)
                 {
                     interfaceContentFlag = true;
                 }

@@ -177,7 +177,7 @@ namespace CodeParsing
 					if (this.initExpression != null)
 					{
 						//Fake like we reached the end
-						CompilationUnitStore.CurrentToken.UpdateEndOfRegion(((IScope)this.initExpression).Region);
+						CompilationUnitStore.CurrentToken.UpdateEndOfRegion(this.initExpression.Region);
 					}
 
 					//Partial update like earlier

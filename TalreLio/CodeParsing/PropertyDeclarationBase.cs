@@ -211,7 +211,7 @@ namespace CodeParsing
                 {
                     // first try with fully qualified name
                     int firstLength = this.FullyQualifiedName.Length;
-                    int secondLength = ((IClassContent)property).FullyQualifiedName.Length;
+                    int secondLength = property.FullyQualifiedName.Length;
                     // Case rules come from the current project, or else from the other property's
                     // project. With neither, the comparison ignores case.
                     bool caseSensitive = false;
@@ -224,12 +224,12 @@ namespace CodeParsing
                     {
                         if (secondLength > firstLength)
                         {
-                            if (((IClassContent)property).FullyQualifiedName.EndsWith(this.FullyQualifiedName))
+                            if (property.FullyQualifiedName.EndsWith(this.FullyQualifiedName))
                                 return 0;
                         }
                         if (firstLength > secondLength)
                         {
-                            if (this.FullyQualifiedName.EndsWith(((IClassContent)property).FullyQualifiedName))
+                            if (this.FullyQualifiedName.EndsWith(property.FullyQualifiedName))
                                 return 0;
                         }
                     }
@@ -237,12 +237,12 @@ namespace CodeParsing
                     {
                         if (secondLength > firstLength )
                         {
-                            if (((IClassContent)property).FullyQualifiedName.EndsWith(this.FullyQualifiedName, StringComparison.CurrentCultureIgnoreCase))
+                            if (property.FullyQualifiedName.EndsWith(this.FullyQualifiedName, StringComparison.CurrentCultureIgnoreCase))
                                 return 0;
                         }
                         if (firstLength > secondLength)
                         {
-                            if (this.FullyQualifiedName.EndsWith(((IClassContent)property).FullyQualifiedName, StringComparison.CurrentCultureIgnoreCase))
+                            if (this.FullyQualifiedName.EndsWith(property.FullyQualifiedName, StringComparison.CurrentCultureIgnoreCase))
                                 return 0;
                         }
                     }
@@ -250,7 +250,7 @@ namespace CodeParsing
                     // Lengths 7 and 11 give -4 whatever the characters are.
                     number = firstLength - secondLength;
                     if (number == 0)
-                        number = string.Compare(this.FullyQualifiedName, ((IClassContent)property).FullyQualifiedName, (caseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase));
+                        number = string.Compare(this.FullyQualifiedName, property.FullyQualifiedName, (caseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase));
 
                     if (number != 0)
                         return number;
@@ -265,7 +265,7 @@ namespace CodeParsing
                         caseSensitive = property.ProjectFile.Project.CaseSensitive;
 
                     string firstString = this.Name;
-                    string secondString = ((IClassContent)property).Name;
+                    string secondString = property.Name;
 
                     // Unqualified names use the same length-first order on the short names.
                     number = firstString.Length - secondString.Length;

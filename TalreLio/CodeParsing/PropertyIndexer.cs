@@ -28,7 +28,7 @@ namespace CodeParsing
       }
       // Casts parentType without a null check, so a null parent throws here even though the check
       // above allows for it.
-      FullyQualifiedNameStore = ((IClassContent)parentType).FullyQualifiedName + ".this";
+      FullyQualifiedNameStore = parentType.FullyQualifiedName + ".this";
       this.modifiers = modifiers;
       ModifiersRegionStore = methodStart;
       this.attributeSections = attributes;
@@ -60,7 +60,7 @@ namespace CodeParsing
           interfaceContentFlag = true;
         }
       }
-      FullyQualifiedNameStore = ((IClassContent)parentType).FullyQualifiedName + ".this";
+      FullyQualifiedNameStore = parentType.FullyQualifiedName + ".this";
       this.modifiers = modifiers;
       ModifiersRegionStore = methodStart;
       this.attributeSections = attributes;

@@ -16,9 +16,9 @@ namespace CodeParsing
 		public PropertyMember(IProjectFile projectFile, IType declaringType, MemberModifiers memberModifiers, IReturnType returnType, string name, int hasGetOrSet)
 		{
 			parentType = declaringType;
-			if (((IType)declaringType) != null)
+			if (declaringType != null)
 			{
-				CompilationUnitStore = ((IType)declaringType).TypeDeclarations[projectFile.FullName].Unit;
+				CompilationUnitStore = declaringType.TypeDeclarations[projectFile.FullName].Unit;
 			}
 			modifiers = memberModifiers;
 			ReturnTypeStore = returnType;

@@ -62,24 +62,24 @@ namespace CodeParsing
         /// </summary>
         internal void ParseMember()
         {
-            CompilationUnitStore.Step((IToken)Token.KeywordCode46);
+            CompilationUnitStore.Step(Token.KeywordCode46);
             
             ResolveMemberFullName(this);
 
-            if (CompilationUnitStore.NextToken.Equals((IToken)Token.SeparatorCode2))
+            if (CompilationUnitStore.NextToken.Equals(Token.SeparatorCode2))
             {
-                Parameters = CompilationUnitStore.ParameterList((IMember)this);
+                Parameters = CompilationUnitStore.ParameterList(this);
             }
 
-            if (CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode5))
+            if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode5))
             {
-                CompilationUnitStore.Step((IToken)Token.KeywordCode5);
+                CompilationUnitStore.Step(Token.KeywordCode5);
                 TypeReference returnType = new TypeReference();
                 ReturnTypeStore = returnType;
                 returnType.Parse(CompilationUnitStore);
             }
 
-            CompilationUnitStore.ParseImplements((IMember)this);
+            CompilationUnitStore.ParseImplements(this);
 
             // Both the declaration region and the whole-member region end at the last token of the
             // header here; the member region is widened again after the accessor blocks are read.
@@ -112,12 +112,12 @@ namespace CodeParsing
                     AttributeSectionCollection accessorAttributes = null;
                     // Attributes are read before the keyword is known, because they may precede
                     // any of the three accessors.
-                    if (CompilationUnitStore.NextToken.Equals((IToken)Token.OperatorCode18))
+                    if (CompilationUnitStore.NextToken.Equals(Token.OperatorCode18))
                     {
                         accessorAttributes = CompilationUnitStore.ParseAttributes(this);
                     }
 
-                    if (CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode0))
+                    if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode0))
                     {
                         // SerializedRegion was assigned just above, so this branch only runs if
                         // Clone returns null.
@@ -126,7 +126,7 @@ namespace CodeParsing
                             SerializedRegion = CompilationUnitStore.NextToken.Region;
                         }
 
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode0);
+                        CompilationUnitStore.Step(Token.KeywordCode0);
 
                         if (accessorAttributes != null)
                         {
@@ -150,18 +150,18 @@ namespace CodeParsing
                         // its end is copied from the parsed block below.
                         AddRegionSlot = accessorRegion.Clone();
 
-                        if (CompilationUnitStore.NextToken.Equals((IToken)Token.SeparatorCode2))
+                        if (CompilationUnitStore.NextToken.Equals(Token.SeparatorCode2))
                         {
                             // Accessor parameters are appended to the member's own Parameters, so
                             // after parsing the list holds the header parameters followed by those
                             // of each accessor in source order. This assumes Parameters is
                             // non-null at this point.
-                            Parameters.AddRange(CompilationUnitStore.ParameterList((IMember)this));
+                            Parameters.AddRange(CompilationUnitStore.ParameterList(this));
                         }
 
                         CompilationUnitStore.Step(12);
 
-                        BlockParser3 addBlock = new BlockParser3((IMember)this, CompilationUnitStore);
+                        BlockParser3 addBlock = new BlockParser3(this, CompilationUnitStore);
 
                         int tokenType = CompilationUnitStore.NextToken.Type;
                         // Statements are read until token type 13 is met or the end keyword is
@@ -180,8 +180,8 @@ namespace CodeParsing
                         // Both tokens of the accessor's end statement are consumed before the
                         // region end is copied, so the end comes from the block and not from the
                         // end statement.
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode41);
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode0);
+                        CompilationUnitStore.Step(Token.KeywordCode41);
+                        CompilationUnitStore.Step(Token.KeywordCode0);
 
                         // Only end coordinates are copied; the start stays at the token captured
                         // in accessorRegion.
@@ -191,9 +191,9 @@ namespace CodeParsing
 
                         CompilationUnitStore.MatchStatementTerminator();
                     }
-                    else if (CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode102))
+                    else if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode102))
                     {
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode102);
+                        CompilationUnitStore.Step(Token.KeywordCode102);
 
                         if (accessorAttributes != null)
                         {
@@ -211,14 +211,14 @@ namespace CodeParsing
 
                         RemoveRegionSlot = accessorRegion.Clone();
 
-                        if (CompilationUnitStore.NextToken.Equals((IToken)Token.SeparatorCode2))
+                        if (CompilationUnitStore.NextToken.Equals(Token.SeparatorCode2))
                         {
-                            Parameters.AddRange(CompilationUnitStore.ParameterList((IMember)this));
+                            Parameters.AddRange(CompilationUnitStore.ParameterList(this));
                         }
 
                         CompilationUnitStore.Step(12);
 
-                        BlockParser3 removeBlock = new BlockParser3((IMember)this, CompilationUnitStore);
+                        BlockParser3 removeBlock = new BlockParser3(this, CompilationUnitStore);
 
                         // Same stop rule as the add block, paired with the remove keyword.
                         int tokenType = CompilationUnitStore.NextToken.Type;
@@ -230,8 +230,8 @@ namespace CodeParsing
 
                         RemoveBlockSlot = removeBlock;
 
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode41);
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode102);
+                        CompilationUnitStore.Step(Token.KeywordCode41);
+                        CompilationUnitStore.Step(Token.KeywordCode102);
 
                         RemoveRegionSlot.EndLine = removeBlock.Region.EndLine;
                         RemoveRegionSlot.EndColumn = removeBlock.Region.EndColumn;
@@ -239,9 +239,9 @@ namespace CodeParsing
 
                         CompilationUnitStore.MatchStatementTerminator();
                     }
-                    else if (CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode99))
+                    else if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode99))
                     {
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode99);
+                        CompilationUnitStore.Step(Token.KeywordCode99);
 
                         if (accessorAttributes != null)
                         {
@@ -259,14 +259,14 @@ namespace CodeParsing
 
                         RaiseEventRegionSlot = accessorRegion.Clone();
 
-                        if (CompilationUnitStore.NextToken.Equals((IToken)Token.SeparatorCode2))
+                        if (CompilationUnitStore.NextToken.Equals(Token.SeparatorCode2))
                         {
-                            Parameters.AddRange(CompilationUnitStore.ParameterList((IMember)this));
+                            Parameters.AddRange(CompilationUnitStore.ParameterList(this));
                         }
 
                         CompilationUnitStore.Step(12);
 
-                        BlockParser3 raiseBlock = new BlockParser3((IMember)this, CompilationUnitStore);
+                        BlockParser3 raiseBlock = new BlockParser3(this, CompilationUnitStore);
 
                         // Same stop rule as the add block, paired with the raise keyword.
                         int tokenType = CompilationUnitStore.NextToken.Type;
@@ -278,8 +278,8 @@ namespace CodeParsing
 
                         RaiseEventBlockSlot = raiseBlock;
 
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode41);
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode99);
+                        CompilationUnitStore.Step(Token.KeywordCode41);
+                        CompilationUnitStore.Step(Token.KeywordCode99);
 
                         RaiseEventRegionSlot.EndLine = raiseBlock.Region.EndLine;
                         RaiseEventRegionSlot.EndColumn = raiseBlock.Region.EndColumn;
@@ -291,8 +291,8 @@ namespace CodeParsing
 
                 // Closes the whole member with the end keyword and event keyword, then stretches
                 // the member region to that last token.
-                CompilationUnitStore.Step((IToken)Token.KeywordCode41);
-                CompilationUnitStore.Step((IToken)Token.KeywordCode46);
+                CompilationUnitStore.Step(Token.KeywordCode41);
+                CompilationUnitStore.Step(Token.KeywordCode46);
 
                 CompilationUnitStore.CurrentToken.UpdateEndOfRegion(RegionStore);
 
@@ -322,28 +322,28 @@ namespace CodeParsing
                 {
                     IRegion accessorRegion = CompilationUnitStore.NextToken.Region;
 
-                    if (CompilationUnitStore.NextToken.Equals((IToken)Token.OperatorCode18))
+                    if (CompilationUnitStore.NextToken.Equals(Token.OperatorCode18))
                     {
                         // Attributes are parsed only to move past them. Any effect ParseAttributes
                         // has on this member depends on that method.
                         CompilationUnitStore.ParseAttributes(this);
                     }
 
-                    if (CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode0))
+                    if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode0))
                     {
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode0);
+                        CompilationUnitStore.Step(Token.KeywordCode0);
                         AddRegionSlot = accessorRegion.Clone();
 
-                        if (CompilationUnitStore.NextToken.Equals((IToken)Token.SeparatorCode2))
+                        if (CompilationUnitStore.NextToken.Equals(Token.SeparatorCode2))
                         {
                             // The parameter list is consumed without being stored; storing it
                             // again would duplicate entries added in ParseMember.
-                            CompilationUnitStore.ParameterList((IMember)this);
+                            CompilationUnitStore.ParameterList(this);
                         }
 
                         CompilationUnitStore.Step(12);
 
-                        BlockParser3 addBlock = new BlockParser3((IMember)this, CompilationUnitStore);
+                        BlockParser3 addBlock = new BlockParser3(this, CompilationUnitStore);
 
                         int tokenType = CompilationUnitStore.NextToken.Type;
                         while (tokenType != 13 && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode0)))
@@ -357,8 +357,8 @@ namespace CodeParsing
 
                         AddBlockSlot = addBlock;
 
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode41);
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode0);
+                        CompilationUnitStore.Step(Token.KeywordCode41);
+                        CompilationUnitStore.Step(Token.KeywordCode0);
 
                         AddRegionSlot.EndLine = addBlock.Region.EndLine;
                         AddRegionSlot.EndColumn = addBlock.Region.EndColumn;
@@ -366,19 +366,19 @@ namespace CodeParsing
 
                         CompilationUnitStore.MatchStatementTerminator();
                     }
-                    else if (CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode102))
+                    else if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode102))
                     {
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode102);
+                        CompilationUnitStore.Step(Token.KeywordCode102);
                         RemoveRegionSlot = accessorRegion.Clone();
 
-                        if (CompilationUnitStore.NextToken.Equals((IToken)Token.SeparatorCode2))
+                        if (CompilationUnitStore.NextToken.Equals(Token.SeparatorCode2))
                         {
-                            CompilationUnitStore.ParameterList((IMember)this);
+                            CompilationUnitStore.ParameterList(this);
                         }
 
                         CompilationUnitStore.Step(12);
 
-                        BlockParser3 removeBlock = new BlockParser3((IMember)this, CompilationUnitStore);
+                        BlockParser3 removeBlock = new BlockParser3(this, CompilationUnitStore);
 
                         int tokenType = CompilationUnitStore.NextToken.Type;
                         while (tokenType != 13 && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode102)))
@@ -389,8 +389,8 @@ namespace CodeParsing
 
                         RemoveBlockSlot = removeBlock;
 
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode41);
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode102);
+                        CompilationUnitStore.Step(Token.KeywordCode41);
+                        CompilationUnitStore.Step(Token.KeywordCode102);
 
                         RemoveRegionSlot.EndLine = removeBlock.Region.EndLine;
                         RemoveRegionSlot.EndColumn = removeBlock.Region.EndColumn;
@@ -398,19 +398,19 @@ namespace CodeParsing
 
                         CompilationUnitStore.MatchStatementTerminator();
                     }
-                    else if (CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode99))
+                    else if (CompilationUnitStore.NextToken.Equals(Token.KeywordCode99))
                     {
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode99);
+                        CompilationUnitStore.Step(Token.KeywordCode99);
                         RaiseEventRegionSlot = accessorRegion.Clone();
 
-                        if (CompilationUnitStore.NextToken.Equals((IToken)Token.SeparatorCode2))
+                        if (CompilationUnitStore.NextToken.Equals(Token.SeparatorCode2))
                         {
-                            CompilationUnitStore.ParameterList((IMember)this);
+                            CompilationUnitStore.ParameterList(this);
                         }
 
                         CompilationUnitStore.Step(12);
 
-                        BlockParser3 raiseBlock = new BlockParser3((IMember)this, CompilationUnitStore);
+                        BlockParser3 raiseBlock = new BlockParser3(this, CompilationUnitStore);
 
                         int tokenType = CompilationUnitStore.NextToken.Type;
                         while (tokenType != 13 && !(CompilationUnitStore.NextToken.Equals((IToken)Token.KeywordCode41) && CompilationUnitStore.LookUpToken(1).Equals((IToken)Token.KeywordCode99)))
@@ -421,8 +421,8 @@ namespace CodeParsing
 
                         RaiseEventBlockSlot = raiseBlock;
 
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode41);
-                        CompilationUnitStore.Step((IToken)Token.KeywordCode99);
+                        CompilationUnitStore.Step(Token.KeywordCode41);
+                        CompilationUnitStore.Step(Token.KeywordCode99);
 
                         RaiseEventRegionSlot.EndLine = raiseBlock.Region.EndLine;
                         RaiseEventRegionSlot.EndColumn = raiseBlock.Region.EndColumn;

@@ -15,7 +15,7 @@ namespace CodeParsing
 		/// </summary>
 		public PropertyModel(IType declaringType, PropertyInfo property)
 		{
-			if (((IType)declaringType) != null)
+			if (declaringType != null)
 			{
 				if (property != null)
 				{
@@ -24,12 +24,12 @@ namespace CodeParsing
 					// dotted source syntax.
 					if (((string)FullyQualifiedNameStore).IndexOf((char)'+') >= 0)
 					{
-						FullyQualifiedNameStore = ((string)FullyQualifiedNameStore).Replace("+", ".");
+						FullyQualifiedNameStore = FullyQualifiedNameStore.Replace("+", ".");
 					}
 					parentType = declaringType;
 					IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 					ProjectFileStore = projectService.CreateProjectFile();
-					if (((PropertyInfo)property).CanRead)
+					if (property.CanRead)
 					{
 						// A present getter or setter is marked by a placeholder region; a null
 						// region means the accessor is absent.
@@ -39,7 +39,7 @@ namespace CodeParsing
 					{
 						GetterRegionValue = null;
 					}
-					if (((PropertyInfo)property).CanWrite)
+					if (property.CanWrite)
 					{
 						SetterRegionValue = RegionFactory.CreateRegion(0, 0, 0, 0, -1, -1);
 					}
@@ -47,14 +47,14 @@ namespace CodeParsing
 					{
 						SetterRegionValue = null;
 					}
-					ReturnTypeStore = new TypeReference2(((PropertyInfo)property).PropertyType);
+					ReturnTypeStore = new TypeReference2(property.PropertyType);
 					System.Reflection.MethodInfo accessor = null;
 					// Accessor lookup can throw when metadata references an unloadable type or
 					// access is denied; those failures are swallowed so the second lookup can be
 					// tried.
 					try
 					{
-						accessor = ((PropertyInfo)property).GetGetMethod(true);
+						accessor = property.GetGetMethod(true);
 					}
 					catch (System.TypeLoadException)
 					{
@@ -66,7 +66,7 @@ namespace CodeParsing
 					{
 						try
 						{
-							accessor = ((PropertyInfo)property).GetSetMethod(true);
+							accessor = property.GetSetMethod(true);
 						}
 						catch (System.TypeLoadException)
 						{
@@ -148,11 +148,11 @@ namespace CodeParsing
 		{
 			if (reader != null)
 			{
-				FullyQualifiedNameStore = ((BinaryReader)reader).ReadString();
+				FullyQualifiedNameStore = reader.ReadString();
 				parentType = declaringType;
 				IProjectService projectService = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
 				ProjectFileStore = projectService.CreateProjectFile();
-				uint flags = ((BinaryReader)reader).ReadUInt32();
+				uint flags = reader.ReadUInt32();
 				// 536870911 is 2^29 - 1, masking off the accessor flags so only modifier bits
 				// remain.
 				modifiers = (TalreLio.CodeObjectModel.Reflection.MemberModifiers)(int)(flags & 536870911u);
@@ -168,15 +168,15 @@ namespace CodeParsing
 				}
 				// Fields must be read in the order written: name, flags, attribute count and
 				// attributes, then return type.
-				uint attributeCount = ((BinaryReader)reader).ReadUInt32();
+				uint attributeCount = reader.ReadUInt32();
 				for (uint i = 0U; i < attributeCount; i++)
 				{
-					Attributes.Add((IAttributeSection)new AttributeCollection2(reader));
+					Attributes.Add(new AttributeCollection2(reader));
 				}
 				ReturnTypeStore = new TypeReference2(reader);
 				// An empty placeholder return type written by Serialize2 comes back with a null
 				// name and is dropped.
-				if (((IClassContent)ReturnTypeStore).Name == null)
+				if (ReturnTypeStore.Name == null)
 				{
 					ReturnTypeStore = null;
 				}
@@ -187,12 +187,12 @@ namespace CodeParsing
 		{
 			if (writer != null)
 			{
-				((BinaryWriter)writer).Write(FullyQualifiedNameStore);
+				writer.Write(FullyQualifiedNameStore);
 				// Packs modifiers with bit 29 for a getter and bit 30 for a setter; for example
 				// modifiers 5 with both accessors gives 5 + 536870912 + 1073741824. Attributes are
 				// not written here, so an attribute count of zero follows the flags.
 				((BinaryWriter)writer).Write((uint)((uint)modifiers + (CanGet ? (1U << 29) : (0 * (1U << 29))) + (CanSet ? FLAG_HASSET : 0)));
-				((BinaryWriter)writer).Write(0U);
+				writer.Write(0U);
 				if (ReturnTypeStore != null)
 				{
 					((TypeReference2)ReturnTypeStore).Serialize10(writer);

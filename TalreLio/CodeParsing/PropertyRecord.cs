@@ -28,7 +28,7 @@ namespace CodeParsing
 					+ "." + propertyInfo.Name;
 
 				// for internal classes
-				if (this.FullyQualifiedNameStore.IndexOf((char)'+') >= 0)
+				if (this.FullyQualifiedNameStore.IndexOf('+') >= 0)
 				{
 					this.FullyQualifiedNameStore =
 						this.FullyQualifiedNameStore.Replace("+", ".");

@@ -17,38 +17,38 @@ namespace CodeParsing
         {
             switch (type)
             {
-                case (int)PunctuatorTokens.LeftBrace:
+                case PunctuatorTokens.LeftBrace:
                     return "{";
 
-                case (int)PunctuatorTokens.RightBrace:
+                case PunctuatorTokens.RightBrace:
                     return "}";
 
-                case (int)PunctuatorTokens.LeftParen:
+                case PunctuatorTokens.LeftParen:
                     return "(";
 
-                case (int)PunctuatorTokens.RightParen:
+                case PunctuatorTokens.RightParen:
                     return ")";
 
-                case (int)PunctuatorTokens.LeftBracket:
+                case PunctuatorTokens.LeftBracket:
                     return "[";
 
-                case (int)PunctuatorTokens.RightBracket:
+                case PunctuatorTokens.RightBracket:
                     return "]";
 
-                case (int)PunctuatorTokens.Dot:
+                case PunctuatorTokens.Dot:
                     return ".";
 
-                case (int)PunctuatorTokens.Comma:
+                case PunctuatorTokens.Comma:
                     return ",";
 
-                case (int)PunctuatorTokens.Colon:
+                case PunctuatorTokens.Colon:
                     return ":";
 
-                case (int)PunctuatorTokens.Semicolon:
+                case PunctuatorTokens.Semicolon:
                     return ";";
 
                 // Code 12 and any code without a case, including 10 and 11, yield "unknown".
-                case (int)PunctuatorTokens.Unassigned12:
+                case PunctuatorTokens.Unassigned12:
                     return "unknown";
             }
 

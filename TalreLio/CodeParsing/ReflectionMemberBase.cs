@@ -276,7 +276,7 @@ namespace CodeParsing
                     int count = AnonymousMethodStore.Count;
                     for (int i = 0; i < count; i++)
                     {
-                        ((IMember)AnonymousMethodStore[i]).Cleanup();
+                        AnonymousMethodStore[i].Cleanup();
                     }
                 }
                 // we can't remove this information but we can remove the
@@ -323,7 +323,7 @@ namespace CodeParsing
                 for (int i = 0; i < count; i++)
                 {
                     // Serializes anonymous methods
-                    ((IMember)AnonymousMethodStore[i]).Serialize();
+                    (AnonymousMethodStore[i]).Serialize();
                     AnonymousMethodStore[i] = null;
                 }
 

@@ -27,7 +27,7 @@ namespace CodeParsing
 			{
 				for (int i = clonedResult.GenericArguments.Count, j = 0; j < i; j++)
 				{
-					IReturnType rt = (IReturnType)clonedResult.GenericArguments[j];
+					IReturnType rt = clonedResult.GenericArguments[j];
 					DeepUpdateWithGenericArguments(rt, currentTypeDeclaration, member, isCaseSensitive);
 				}
 			}

@@ -182,7 +182,7 @@ namespace CodeParsing
 
 						for (int i = this.genericArguments.Count, j = 0; j < i; j++)
 						{
-							IReturnType rt = (IReturnType)this.genericArguments[j];
+							IReturnType rt = this.genericArguments[j];
 							if (rt != null)
 							{
 								rt.WriteReflectionInfo(writer, returnTypeOwner, parentTypeParameters, includeTypeParameters);
@@ -284,7 +284,7 @@ namespace CodeParsing
 								
 								for (int i = this.genericArguments.Count, j = 0; j < i; j++)
 								{
-									IReturnType rt = (IReturnType)this.genericArguments[j];
+									IReturnType rt = this.genericArguments[j];
 									if (rt != null)
 									{
 										refName.Append(((ReturnTypeBase)rt).BuildParameterReflectionName(parameter));
@@ -415,7 +415,7 @@ namespace CodeParsing
 													
 							for (int i = this.genericArguments.Count, j = 0; j < i; j++)
 							{
-								IReturnType rt = (IReturnType)this.genericArguments[j];
+								IReturnType rt = this.genericArguments[j];
 								if (rt != null)
 								{
 									refName.Append(rt.GetFullReflectionName(parentMember));

@@ -641,11 +641,11 @@ namespace CodeParsing
 							// overwritten.
 							if (!typeDeclaration.ReturnTypesCache.ContainsKey(name))
 							{
-								typeDeclaration.ReturnTypesCache.Add(name, ((IClassContent)type).FullyQualifiedName);
+								typeDeclaration.ReturnTypesCache.Add(name, type.FullyQualifiedName);
 							}
 							else
 							{
-								typeDeclaration.ReturnTypesCache[name] = ((IClassContent)type).FullyQualifiedName;
+								typeDeclaration.ReturnTypesCache[name] = type.FullyQualifiedName;
 							}
 						}
 					}
@@ -1064,7 +1064,7 @@ namespace CodeParsing
 						{
 							if (parentInterface.BaseClasses.Count > 0)
 							{
-								string mappedTypeFQN =	((IClassContent)parentInterface.BaseClasses[0]).FullyQualifiedName + "." + typeName;
+								string mappedTypeFQN =	parentInterface.BaseClasses[0].FullyQualifiedName + "." + typeName;
 
 								mappedType = typeDeclaration.NamespaceDeclaration.SearchNamespaceMember(mappedTypeFQN, isCaseSensitive, false);
 							}

@@ -257,7 +257,7 @@ namespace CodeParsing
                     string typeName = KeywordNames2.GetTypeName(parser.NextToken.ToString());
                     string fullTypeName = parser.GetFullTypeName(typeName);
                     this.FullyQualifiedName = fullTypeName;
-                    Identifiers.Add((IIdentifier)TypeIdentifierFactory.Create(fullTypeName, typeName, region, IdentifierType.Type, null));
+                    Identifiers.Add(TypeIdentifierFactory.Create(fullTypeName, typeName, region, IdentifierType.Type, null));
                     parser.Step(KeywordTokenType);
                 }
                 else if (object.Equals(parser.NextToken.Value, ArrayKeyword))
@@ -268,7 +268,7 @@ namespace CodeParsing
                     string typeName = char.ToUpper(valueText[0], CultureInfo.InvariantCulture) + valueText.Substring(1);
                     string fullTypeName = parser.GetFullTypeName(typeName);
                     this.FullyQualifiedName = fullTypeName;
-                    Identifiers.Add((IIdentifier)TypeIdentifierFactory.Create(fullTypeName, typeName, region, IdentifierType.Type, null));
+                    Identifiers.Add(TypeIdentifierFactory.Create(fullTypeName, typeName, region, IdentifierType.Type, null));
                     parser.Step(KeywordTokenType);
                 }
 				#endregion
@@ -379,7 +379,7 @@ namespace CodeParsing
                 {
                     if (parser.LookUpToken(1).Equals(Token2.Operator35))
                     {
-                        identifiers.Add((IIdentifier)TypeIdentifierFactory.Create(string.Empty, string.Empty, parser.NextToken.Region, IdentifierType.Extern, null));
+                        identifiers.Add(TypeIdentifierFactory.Create(string.Empty, string.Empty, parser.NextToken.Region, IdentifierType.Extern, null));
                         parser.Step(Token2.ContextualGlobal);
                         parser.Step(Token2.Operator35);
                     }
@@ -434,7 +434,7 @@ namespace CodeParsing
             // resolved local namespace; a dot is added only if a prefix exists.
             if (parentType != null)
             {
-                typeNameBuilder.Append(((IClassContent)parentType).FullyQualifiedName);
+                typeNameBuilder.Append(parentType.FullyQualifiedName);
             }
             else if (localNamespace != null)
             {
@@ -462,7 +462,7 @@ namespace CodeParsing
             ITypeIdentifier typePart = null;
             typeNameBuilder.Append(typeName);
             typePart = TypeIdentifierFactory.Create(typeNameBuilder.ToString(), typeName, parser.NextToken.Region, IdentifierType.TypeReference, null);
-            Identifiers.Add((IIdentifier)typePart);
+            Identifiers.Add(typePart);
 
             // Must run after the identifier is created so that NextToken still refers to this
             // part's token.
@@ -499,7 +499,7 @@ namespace CodeParsing
                     if (typePart != null)
                     {
                         typePart.FullyQualifiedName = typeNameBuilder.ToString();
-                        ((IIdentifier)typePart).Type = IdentifierType.GenericType;
+                        typePart.Type = IdentifierType.GenericType;
                     }
                 }
             }

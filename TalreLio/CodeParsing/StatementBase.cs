@@ -143,7 +143,7 @@ namespace CodeParsing
                 // own expressions wins over one in a nested statement.
                 for(int i = 0, exprCount = expressions.Count; i < exprCount; i ++)
                 {
-                    IExpression expression = (IExpression)expressions[i];
+                    IExpression expression = expressions[i];
 
                     foundExpression = expression.SearchForExpression(this, 
                         expressionEnumerator);
@@ -165,7 +165,7 @@ namespace CodeParsing
 					{
                         // Every child statement is cast to IRoutine; a child that does not
                         // implement it makes this cast throw.
-                        foundExpression = ((IRoutine)statementList[i]).
+                        foundExpression = statementList[i].
                             SearchForExpression(expressionEnumerator);
 
                         if(foundExpression != null)
@@ -258,7 +258,7 @@ namespace CodeParsing
                 {
                     // The Expressions and Statements properties are used here, so a lookup can
                     // create empty collections as a side effect.
-                    expr = (IExpression)
+                    expr = 
                         FindExpression(line, col, this.Expressions);
 
                     if(expr != null)
@@ -266,7 +266,7 @@ namespace CodeParsing
                         return expr;
                     }
 
-                    expr = (IExpression)
+                    expr = 
                         FindStatement(line, col, this.Statements);
 
                     if(expr != null)
@@ -287,7 +287,7 @@ namespace CodeParsing
             {
                 for(int i = 0, exprCount = expressions.Count; i < exprCount; i ++)
                 {
-                    IExpression expression = (IExpression)expressions[i];
+                    IExpression expression = expressions[i];
 
                     if(expression.Region != null)
                     {
@@ -323,7 +323,7 @@ namespace CodeParsing
             {
                 for(int i = 0, stmtCount = statements.Count; i < stmtCount; i ++)
                 {
-                    IStatement statement = (IStatement)statements[i];
+                    IStatement statement = statements[i];
 
                     if(statement.Region != null)
                     {

@@ -62,7 +62,7 @@ namespace CodeParsing
                 {
                     IStatement statement = statementList[j];
 
-                    switch (((IBlock)statement).StatementType)
+                    switch (statement.StatementType)
                     {
                         case StatementType.If:
                         case StatementType.Switch:
@@ -102,11 +102,11 @@ namespace CodeParsing
 
                     // Nested statements are counted by recursion, so the total covers every level
                     // of nesting.
-                    if (((IBlockContent)statement).Statements != null)
+                    if (statement.Statements != null)
                     {
-                        if (((IBlockContent)statement).Statements.Count > 0)
+                        if (statement.Statements.Count > 0)
                         {
-                            value += ((IBlock)statement).CalculateCC();
+                            value += statement.CalculateCC();
                         }
                     }
                 }
@@ -131,11 +131,11 @@ namespace CodeParsing
 
                         if (method.Block!=null)
                         {
-                            if (((IScope)method.Block).Region!=null)
+                            if (method.Block.Region!=null)
                             {
                                 // Only anonymous methods whose block region lies within this
                                 // block's region are counted.
-                                if (sourceRegion.IsInsideRegion(((IScope)method.Block).Region))
+                                if (sourceRegion.IsInsideRegion(method.Block.Region))
                                 {
                                     cc += method.Block.CalculateCC();
                                 }

@@ -50,7 +50,7 @@ namespace CodeParsing
 
             FullyQualifiedName = Unit.PrepareTypeFullName(this, fullName);
 
-            ((IDeclarationIdentifier) CurrentDeclaration).DeclarationIdentifier =
+            CurrentDeclaration.DeclarationIdentifier =
                 IdentifierFactory.CreateIdentifier (fullName, Unit.NextToken.Region, this, IdentifierType.Type);
 
             Unit.Step();
@@ -106,7 +106,7 @@ namespace CodeParsing
             Unit.Step(Token.KeywordCode41);
             Unit.Step(Token.KeywordCode115);
 
-            Unit.CurrentToken.UpdateEndOfRegion (((IScope)CurrentDeclaration).Region);
+            Unit.CurrentToken.UpdateEndOfRegion (CurrentDeclaration.Region);
             Unit.MatchStatementTerminator();
         }
 

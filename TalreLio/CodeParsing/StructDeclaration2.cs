@@ -206,7 +206,7 @@ namespace CodeParsing
 
             this.modifiers |= Unit.ParseModifier(ref modifiers, CurrentDeclaration.ModifiersRegion);
 
-            ((ITypeDeclaration) CurrentDeclaration).Modifiers |= modifiers;
+            CurrentDeclaration.Modifiers |= modifiers;
 
             Unit.Step(Token2.Keyword43);
 
@@ -224,7 +224,7 @@ namespace CodeParsing
             // consumed.
             FullyQualifiedName = Unit.PrepareTypeFullName(this, typeId);
 
-            ((IDeclarationIdentifier) CurrentDeclaration).DeclarationIdentifier =
+            CurrentDeclaration.DeclarationIdentifier =
                 IdentifierFactory.CreateIdentifier(typeId, typeIdRegion, this, IdentifierType.Declaration);
             Unit.Step();
 

@@ -29,7 +29,7 @@ ITypeParameters{
    DatabaseId=SqlService.CreateTypeRecord(string.Empty);
   }
   CurrentDeclaration=new TypeDeclarationModel(compilationUnit,this);
-  ((IScope)CurrentDeclaration).Region=region;
+  CurrentDeclaration.Region=region;
   CurrentDeclaration.NamespaceDeclaration=namespaceDeclaration;
   CurrentDeclaration.Modifiers=modifiers;
   CurrentDeclaration.ModifiersRegion=modifiersRegion;

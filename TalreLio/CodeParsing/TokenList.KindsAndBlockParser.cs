@@ -249,7 +249,7 @@ namespace CodeParsing
                         {
                             if (parentStatement != null)
                             {
-                                ((IBlockContent) parentStatement).Statements.Add(statement);
+                                parentStatement.Statements.Add(statement);
                             }
                             else
                             {
@@ -278,7 +278,7 @@ namespace CodeParsing
 
                     if (parentStatement != null)
                     {
-                        ((IBlockContent) parentStatement).Statements.Add(statement);
+                        parentStatement.Statements.Add(statement);
                     }
                     else
                     {
@@ -303,7 +303,7 @@ namespace CodeParsing
                 // region are present.
                 if (parentStatement != null && endOfRegion != null)
                 {
-                    CompilationUnit.UpdateEndOfRegion(endOfRegion, ((IScope) parentStatement).Region);
+                    CompilationUnit.UpdateEndOfRegion(endOfRegion, parentStatement.Region);
                 }
 
                 // The statement terminator is matched last, after every region has been widened.
@@ -317,7 +317,7 @@ namespace CodeParsing
                 // exception simply propagates.
                 if (ownerMember != null)
                 {
-                    CompilationUnit.CurrentToken.UpdateEndOfRegion(((IScope) ownerMember).Region);
+                    CompilationUnit.CurrentToken.UpdateEndOfRegion(ownerMember.Region);
                     IType type = ownerMember.Parent;
                     while (type != null)
                     {
@@ -334,7 +334,7 @@ namespace CodeParsing
                                 if (type.TypeDeclarations.Contains(ownerMember.ProjectFile.FullName))
                                 {
                                     typedecl = type.TypeDeclarations[ownerMember.ProjectFile.FullName];
-                                    CompilationUnit.CurrentToken.UpdateEndOfRegion(((IScope) typedecl).Region);
+                                    CompilationUnit.CurrentToken.UpdateEndOfRegion(typedecl.Region);
                                 }
                             }
                         }

@@ -59,7 +59,7 @@ namespace CodeParsing
 					var method = typeParameters as IMethod;
 					if (method != null)
 					{
-						return ((IMember) method).Parent.Project;
+						return method.Parent.Project;
 					}
 				}
 

@@ -21,7 +21,7 @@ namespace CodeParsing
 			// The declaration model is built before the type fields so the region, namespace and
 			// modifiers attach to it.
 			CurrentDeclaration = (new TypeDeclarationModel(compilationUnit, this));
-			((IScope)CurrentDeclaration).Region = region;
+			CurrentDeclaration.Region = region;
 			CurrentDeclaration.NamespaceDeclaration = namespaceDeclaration;
 			CurrentDeclaration.Modifiers = modifiers;
 			CurrentDeclaration.ModifiersRegion = modifiersRegion;

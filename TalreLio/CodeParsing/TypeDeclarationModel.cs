@@ -296,7 +296,7 @@ namespace CodeParsing
 				}
 				// Reached with equal files and parents, or when a step was skipped; RegionSpan
 				// must be set before sorting.
-				return RegionSpan.CompareTo(((IScope)type).Region);
+				return RegionSpan.CompareTo(type.Region);
 			}
 			return -1;
 		}

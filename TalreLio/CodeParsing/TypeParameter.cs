@@ -20,7 +20,7 @@ namespace CodeParsing
 			typeParameters = owner;
 			if (reader != null)
 			{
-				qualifiedName = ((BinaryReader)reader).ReadString();
+				qualifiedName = reader.ReadString();
 			}
 		}
 
@@ -28,7 +28,7 @@ namespace CodeParsing
 		{
 			if (writer != null)
 			{
-				((BinaryWriter)writer).Write(qualifiedName);
+				writer.Write(qualifiedName);
 			}
 		}
 	}

@@ -78,7 +78,7 @@ namespace CodeParsing
       }
 
       IRegion identifierRegion = compilationUnit.NextToken.Region;
-      ((IScope)declaration).Region = identifierRegion;
+      declaration.Region = identifierRegion;
 
       // this is more robust if invalid characters are in the generic type keyword
       string typeIdentifierName = string.Empty;
@@ -108,7 +108,7 @@ namespace CodeParsing
       else
         qualifiedName = parentClass.FullyQualifiedName + "." + typeIdentifierName;
 
-      ((IDeclarationIdentifier)declaration).DeclarationIdentifier = IdentifierFactory.CreateIdentifier(typeIdentifierName, identifierRegion, this, IdentifierType.PolymorphicOrGeneric);
+      declaration.DeclarationIdentifier = IdentifierFactory.CreateIdentifier(typeIdentifierName, identifierRegion, this, IdentifierType.PolymorphicOrGeneric);
       compilationUnit.Step();
       // the polymorphic contract
       if (compilationUnit.NextToken.Equals(Token.KeywordCode5))

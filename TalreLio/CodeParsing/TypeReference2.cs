@@ -55,7 +55,7 @@ namespace CodeParsing
 				CollectArrayRanks(type);
 				if (dimensions.Count > 0)
 				{
-					ArrayDimensions = (int[])((ArrayList)dimensions).ToArray(typeof(int));
+					ArrayDimensions = (int[])dimensions.ToArray(typeof(int));
 				}
 			}
 		}
@@ -70,28 +70,28 @@ namespace CodeParsing
 			dimensions = new ArrayList();
 			if (reader != null)
 			{
-				FullNameText = ((BinaryReader)reader).ReadString();
-				PointerLevel = ((BinaryReader)reader).ReadInt32();
-				uint count = ((BinaryReader)reader).ReadUInt32();
+				FullNameText = reader.ReadString();
+				PointerLevel = reader.ReadInt32();
+				uint count = reader.ReadUInt32();
 				if (count > 0)
 				{
 					ArrayDimensions = new int[count];
 				}
 				for (uint i = 0; i < count; i++)
 				{
-					ArrayDimensions[i] = ((BinaryReader)reader).ReadInt32();
+					ArrayDimensions[i] = reader.ReadInt32();
 				}
-				count = ((BinaryReader)reader).ReadUInt32();
+				count = reader.ReadUInt32();
 				if (count > 0)
 				{
 					ParentType = new TypeReference2(reader);
 				}
-				count = ((BinaryReader)reader).ReadUInt32();
+				count = reader.ReadUInt32();
 				for (uint index = 0; index < count; index++)
 				{
-					GenericArguments.Add((IReturnType)new TypeReference2(reader));
+					GenericArguments.Add(new TypeReference2(reader));
 				}
-				GenericPosition = (int)((BinaryReader)reader).ReadUInt32();
+				GenericPosition = (int)reader.ReadUInt32();
 			}
 		}
 
@@ -131,35 +131,35 @@ namespace CodeParsing
 			{
 				if (FullNameText != null)
 				{
-					if (((string)FullNameText).Length > 0)
+					if (FullNameText.Length > 0)
 					{
-						if (((string)FullNameText).IndexOf('`') > 0)
+						if (FullNameText.IndexOf('`') > 0)
 						{
 							// A backtick name with no generic arguments is treated as a type
 							// parameter, searched by its owning class or method named before the
 							// first dot.
 							if (GenericArguments.Count == 0)
 							{
-								int dotIndex = ((string)FullNameText).IndexOf('.');
+								int dotIndex = FullNameText.IndexOf('.');
 								if (dotIndex > 0)
 								{
 									string genclass = FullNameText.Substring(0, dotIndex);
 									returnType = parserService.GetSystemClass(genclass, isCaseSensitive);
 									if (returnType != null)
 									{
-										if (((IClassBase)returnType) is IClassInterface)
+										if (returnType is IClassInterface)
 										{
 											IClassInterface classInterface = (IClassInterface)returnType;
-											return ((ITypeParameters)classInterface).TypeParameters.SearchByFullName(this.FullyQualifiedName, isCaseSensitive);
+											return classInterface.TypeParameters.SearchByFullName(this.FullyQualifiedName, isCaseSensitive);
 										}
 									}
 									else
 									{
 										if (member is IMethod method)
 										{
-											if (string.Equals(genclass, ((IClassContent)method).FullyQualifiedName))
+											if (string.Equals(genclass, method.FullyQualifiedName))
 											{
-												return ((ITypeParameters)method).TypeParameters.SearchByFullName(this.FullyQualifiedName, isCaseSensitive);
+												return method.TypeParameters.SearchByFullName(this.FullyQualifiedName, isCaseSensitive);
 											}
 										}
 									}
@@ -176,21 +176,21 @@ namespace CodeParsing
 		{
 			if (writer != null)
 			{
-				((BinaryWriter)writer).Write(FullNameText);
+				writer.Write(FullNameText);
 				((BinaryWriter)writer).Write((int)PointerLevel);
 				if (ArrayDimensions == null)
 				{
-					((BinaryWriter)writer).Write(0U);
+					writer.Write(0U);
 				}
 				else
 				{
 					int length = ArrayDimensions.Length;
-					((BinaryWriter)writer).Write((uint)length);
+					writer.Write((uint)length);
 					// A zero count stands for no array dimensions, which the reader maps back to a
 					// null array.
 					for (uint i = 0; i < length; i++)
 					{
-						((BinaryWriter)writer).Write(ArrayDimensions[i]);
+						writer.Write(ArrayDimensions[i]);
 					}
 				}
 			}

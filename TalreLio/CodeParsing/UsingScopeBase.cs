@@ -257,7 +257,7 @@ namespace CodeParsing
 					if (namespaceDeclaration.ParentNamespaceDeclaration != null) {
 						string[] namespaces;
 						// The declaration must also implement IClassContent, or the cast throws.
-						string complexNamespace = ((CodeObjectModel::IClassContent)namespaceDeclaration).FullyQualifiedName;
+						string complexNamespace = namespaceDeclaration.FullyQualifiedName;
                         // '+' is split as well, so a nested-type separator becomes one more level,
                         // and the prefixes below are joined with dots only.
                         namespaces = complexNamespace.Split(new char[] { '.', '+' });

@@ -84,11 +84,11 @@ namespace CodeParsing {
                     if ((object)routine != null) {
                         routine.Variables.Add(variables[index]);
                     }
-                    ((TalreLio.CodeObjectModel.Reflection.IRoutine)StatementBody).Variables.Add(variables[index]);
+                    StatementBody.Variables.Add(variables[index]);
                 }
             }
             // Widens the statement's region to end at the last token consumed.
-            Unit.CurrentToken.UpdateEndOfRegion(((TalreLio.CodeObjectModel.Reflection.IScope)StatementBody).Region);
+            Unit.CurrentToken.UpdateEndOfRegion(StatementBody.Region);
         }
         /// <summary>
         /// Reads one declarator: its name, an optional nullable marker, array bounds, an optional
@@ -118,14 +118,14 @@ namespace CodeParsing {
                 bool isObjectCreation = false;
                 if (Unit.NextToken.Equals(Token.KeywordCode79)) {
                     ExpressionNode2 creation = new ExpressionNode2(Unit, variable);
-                    ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType = creation.ParseObjectCreation();
-                    ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType.ArgumentListExpression = creation;
+                    variable.ReturnType = creation.ParseObjectCreation();
+                    variable.ReturnType.ArgumentListExpression = creation;
                     // Records that this type came from a creation expression, so it can be cleared
                     // of dimensions when there are no name bounds.
                     isObjectCreation = true;
                 } else {
-                    ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType = new TypeReference();
-                    ((TypeReference)(object)((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType).Parse(Unit);
+                    variable.ReturnType = new TypeReference();
+                    ((TypeReference)(object)variable.ReturnType).Parse(Unit);
                 }
                 if ((object)((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType != null) {
                     if ((object)arrayType != null) {
@@ -133,23 +133,23 @@ namespace CodeParsing {
                         // Name bounds go onto the declared type; its own argument list stays and
                         // the name bounds' list is used only when the type has none.
                         if (dimensions != null) {
-                            ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType.SetArrayDimensions(dimensions);
+                            variable.ReturnType.SetArrayDimensions(dimensions);
                         }
                         if ((object)((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType.ArgumentListExpression == null) {
-                            ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType.ArgumentListExpression = arrayType.ArgumentListExpression;
+                            variable.ReturnType.ArgumentListExpression = arrayType.ArgumentListExpression;
                         }
                     } else if (isObjectCreation) {
-                        ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType.SetArrayDimensions(null);
+                        variable.ReturnType.SetArrayDimensions(null);
                     }
                     ((TalreLio.CodeObjectModel.Reflection.ICreationExpression)variable).CreationExpression = ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType.ArgumentListExpression;
                     // The creation expression is re-parented to the variable so the expression
                     // tree leads back to this declaration.
                     if ((object)((TalreLio.CodeObjectModel.Reflection.ICreationExpression)variable).CreationExpression != null) {
-                        ((TalreLio.CodeObjectModel.Reflection.ICreationExpression)variable).CreationExpression.Parent = variable;
+                        variable.CreationExpression.Parent = variable;
                     }
                 }
             } else {
-                ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType = new TypeReference();
+                variable.ReturnType = new TypeReference();
             }
             ((VisualBasicParser)(object)Unit).SkipEndOfLines();
             // Line breaks are skipped before and after this operator, so an initialiser can
@@ -160,20 +160,20 @@ namespace CodeParsing {
                 // For this separator kind, a declaration with name bounds but no named type passes
                 // those bounds on to the initialiser's type.
                 if (Unit.NextToken.Equals(Token.SeparatorCode0)) {
-                    ((TalreLio.CodeObjectModel.Reflection.IInitExpression)variable).InitExpression = new ExpressionNode2(Unit, variable);
-                    ((ExpressionNode2)(object)((TalreLio.CodeObjectModel.Reflection.IInitExpression)variable).InitExpression).ParseExpression();
+                    variable.InitExpression = new ExpressionNode2(Unit, variable);
+                    ((ExpressionNode2)(object)variable.InitExpression).ParseExpression();
                     if ((object)((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType != null) {
                         if (((TalreLio.CodeObjectModel.Reflection.IClassContent)((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType).FullyQualifiedName == null && (object)arrayType != null) {
                             if (arrayType.ArrayCount > 0) {
                                 if ((object)((TalreLio.CodeObjectModel.Reflection.IInitExpression)variable).InitExpression.ReturnType != null) {
-                                    ((TalreLio.CodeObjectModel.Reflection.IInitExpression)variable).InitExpression.ReturnType.SetArrayDimensions(arrayType.GetArrayDimensions());
+                                    variable.InitExpression.ReturnType.SetArrayDimensions(arrayType.GetArrayDimensions());
                                 }
                             }
                         }
                     }
                 } else {
-                    ((TalreLio.CodeObjectModel.Reflection.IInitExpression)variable).InitExpression = new ExpressionNode2(Unit, variable);
-                    ((ExpressionNode2)(object)((TalreLio.CodeObjectModel.Reflection.IInitExpression)variable).InitExpression).ParseExpression();
+                    variable.InitExpression = new ExpressionNode2(Unit, variable);
+                    ((ExpressionNode2)(object)variable.InitExpression).ParseExpression();
                 }
                 // Extends the current token's end to cover the initialiser expression.
                 Unit.CurrentToken.UpdateEndOfRegion(((TalreLio.CodeObjectModel.Reflection.IScope)((TalreLio.CodeObjectModel.Reflection.IInitExpression)variable).InitExpression).Region);
@@ -184,17 +184,17 @@ namespace CodeParsing {
                 ((VisualBasicParser)(object)Unit).SkipEndOfLines();
                 variable.QueryExpression = new ExpressionNode2(Unit, variable);
                 ((ExpressionNode2)(object)variable.QueryExpression).ParseExpression();
-                Unit.CurrentToken.UpdateEndOfRegion(((TalreLio.CodeObjectModel.Reflection.IScope)variable.QueryExpression).Region);
+                Unit.CurrentToken.UpdateEndOfRegion(variable.QueryExpression.Region);
             }
             // Nullability is set only if a return type was built; with no type clause it goes on
             // the empty TypeReference created above.
             if (isNullable) {
                 if ((object)((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType != null) {
-                    ((TalreLio.CodeObjectModel.Reflection.IReturnTypeContent)variable).ReturnType.IsNullable = true;
+                    variable.ReturnType.IsNullable = true;
                 }
             }
             // Extends the current token's end to cover the whole variable region.
-            Unit.CurrentToken.UpdateEndOfRegion(((TalreLio.CodeObjectModel.Reflection.IScope)variable).Region);
+            Unit.CurrentToken.UpdateEndOfRegion(variable.Region);
         }
     }
 }

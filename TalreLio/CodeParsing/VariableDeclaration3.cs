@@ -85,7 +85,7 @@ namespace CodeParsing
 
 			if (((IToken)Unit.NextToken).Equals( (IToken)Token2.Operator10))
 			{
-				result = Unit.Step((IToken)Token2.Operator10);
+				result = Unit.Step(Token2.Operator10);
 				if ( ((IToken)Unit.NextToken).Equals( (IToken)Token2.Punctuation0 ))
 				{
 					// The initializer is owned by the enclosing member here and in the Keyword9
@@ -93,20 +93,20 @@ namespace CodeParsing
 					Initializer = new ExpressionNode3( Unit, this.Owner );
 					Unit.ArrayInitializer( Initializer, this);
 				}
-				else if ( Unit.NextToken.Equals( (IToken)Token2.Keyword9 ) )
+				else if ( Unit.NextToken.Equals( Token2.Keyword9 ) )
 				{
-					result = Unit.Step( (IToken)Token2.Keyword9 );
+					result = Unit.Step( Token2.Keyword9 );
 
 					// The parsed type name is not stored. It is read only so that the cursor moves
 					// past it before the Punctuation4 delimiter.
 					IReturnType rt = new ReturnTypeParser();		
 					((ReturnTypeParser)rt).ParseTypeName( Unit, false, true );
 
-					result = Unit.Step( (IToken)Token2.Punctuation4 );
+					result = Unit.Step( Token2.Punctuation4 );
 
 					Initializer = new ExpressionNode3( Unit, this.Owner );
 					((ExpressionNode3)Initializer).ParseBlock();
-					result = Unit.Step( (IToken)Token2.Punctuation5 );
+					result = Unit.Step( Token2.Punctuation5 );
 				}
 				else
 				{
@@ -115,18 +115,18 @@ namespace CodeParsing
 				}
 
 				if ( Initializer != null )
-					Unit.CurrentToken.UpdateEndOfRegion( ((IScope)Initializer).Region );					
+					Unit.CurrentToken.UpdateEndOfRegion( Initializer.Region );					
 				
 				Unit.CurrentToken.UpdateEndOfRegion( SourceRegion );
 			}
 			else if (((IToken)Unit.NextToken).Equals( (IToken)Token2.Keyword17 )) 
 			{
-				result = Unit.Step( (IToken)Token2.Keyword17 );
+				result = Unit.Step( Token2.Keyword17 );
               
                 queryExpression = new ExpressionNode3( Unit, this );
                 ((ExpressionNode3)queryExpression).ParseBlock();
                 
-                Unit.CurrentToken.UpdateEndOfRegion( ((IScope)queryExpression).Region );
+                Unit.CurrentToken.UpdateEndOfRegion( queryExpression.Region );
                 Unit.CurrentToken.UpdateEndOfRegion( SourceRegion );
 			}
 		}

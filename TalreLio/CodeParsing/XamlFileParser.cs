@@ -149,7 +149,7 @@ namespace CodeParsing
 				// otherwise this exception's own.
 				ex.InnerCallStack = ((ex.InnerException != null) ? ex.InnerException.StackTrace : ex.StackTrace);
 				IHandledExceptionService handledExceptionService = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
-				handledExceptionService.LogExceptionHandler((Exception)ex);
+				handledExceptionService.LogExceptionHandler(ex);
 			}
 			catch (Exception exception)
 			{
@@ -164,7 +164,7 @@ namespace CodeParsing
 				ParserException ex2 = new ParserException(exception.Message, result);
 				ex2.InnerCallStack = exception.StackTrace;
 				IHandledExceptionService handledExceptionService2 = (IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService));
-				handledExceptionService2.LogExceptionHandler((Exception)ex2);
+				handledExceptionService2.LogExceptionHandler(ex2);
 			}
 			finally
 			{

@@ -799,7 +799,7 @@ namespace ErrorReporting
                                             // fully qualified.
                                             if (null != unit.TypesTable && unit.TypesTable.Count > 0 && null != unit.ProjectFile)
                                             {
-                                                IType resolvedType = parserService.ResolveTypeByName((IType)unit.TypesTable[0], unit.ProjectFile, s);
+                                                IType resolvedType = parserService.ResolveTypeByName(unit.TypesTable[0], unit.ProjectFile, s);
                                                 if (null != resolvedType)
                                                 {
                                                     s = resolvedType.ShortName;
@@ -863,7 +863,7 @@ namespace ErrorReporting
                         {
                             if (null != unit.TypesTable && unit.TypesTable.Count > 0 && null != unit.ProjectFile)
                             {
-                                IType resolvedType = parserService.ResolveTypeByName((IType)unit.TypesTable[0], unit.ProjectFile, returnTypeName);
+                                IType resolvedType = parserService.ResolveTypeByName(unit.TypesTable[0], unit.ProjectFile, returnTypeName);
                                 if (null != resolvedType)
                                 {
                                     returnTypeName = resolvedType.ShortName;

@@ -226,7 +226,7 @@ namespace ErrorReporting
             // TargetFrameworkVersion is at least 3 characters long and starts with "v4". For
             // example, "v4.0" and "v4.7.2" give 0x00040000, while "v3.5" and "4.0" keep
             // 0x00020000.
-            uint version = (uint)(0x00020000);
+            uint version = 0x00020000;
             string NetTargetVersion = loader.GetFinalPropertyValue("TargetFrameworkVersion");
             if (NetTargetVersion != null)
             {
@@ -236,7 +236,7 @@ namespace ErrorReporting
                     {
                         if (NetTargetVersion[1] == '4')
                         {
-                            version = (uint)(0x00040000);
+                            version = 0x00040000;
                         }
                     }
                 }
@@ -261,7 +261,7 @@ namespace ErrorReporting
         private void SetupReferenceAssembliesListsUsingMsBuild2015(MsBuildProjectHelper loader)
         {
             _referencedAssemblies = new ProjectReferencesArray();
-            uint version = (uint)(0x00020000);
+            uint version = 0x00020000;
             string NetTargetVersion = loader.GetCachedPropertyValue("TargetFrameworkVersion");
             if (NetTargetVersion != null)
             {
@@ -271,7 +271,7 @@ namespace ErrorReporting
                     {
                         if (NetTargetVersion[1] == '4')
                         {
-                            version = (uint)(0x00040000);
+                            version = 0x00040000;
                         }
                     }
                 }
@@ -427,7 +427,7 @@ namespace ErrorReporting
             xmlNameSpaceManger.AddNamespace("ns", xmlNameSpaceName);
             // Uses the same "v4" prefix rule as the engine paths. For example, "v4.5" gives
             // 0x00040000.
-            uint version = (uint)(0x00020000);
+            uint version = 0x00020000;
             XmlNode node = document.DocumentElement.SelectSingleNode("ns:PropertyGroup/ns:TargetFrameworkVersion", xmlNameSpaceManger);
             if (node != null)
             {
@@ -440,7 +440,7 @@ namespace ErrorReporting
                         {
                             if (TargetFrameworkVersion[1] == '4')
                             {
-                                version = (uint)(0x00040000);
+                                version = 0x00040000;
                             }
                         }
                     }
@@ -683,25 +683,25 @@ namespace ErrorReporting
         private void LoadWebSiteReferencesVS2005(XmlDocument document)
         {
             this._referencedAssemblies = new ProjectReferencesArray();
-            this._referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MscorlibAssemblyName, (uint)(0x00020000)));
+            this._referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MscorlibAssemblyName, 0x00020000));
             if (this.Language.Equals(ProjectLanguage.VisualBasic))
             {
-                this._referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MsVBAssemblyName, (uint)(0x00020000)));
+                this._referencedAssemblies.Add(new ProjectReference(AbstractBaseProject.MsVBAssemblyName, 0x00020000));
             }
-                this._referencedAssemblies.Add(new ProjectReference("System", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.Configuration", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.Data", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.Drawing", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.EnterpriseServices", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.IdentityModel", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.Runtime.Serialization", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.ServiceModel", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.ServiceModel.Web", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.Web", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.Web.Services", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.Web.Mobile", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.WorkflowServices", (uint)(0x00020000)));
-                this._referencedAssemblies.Add(new ProjectReference("System.Xml", (uint)(0x00020000)));
+                this._referencedAssemblies.Add(new ProjectReference("System", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.Configuration", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.Data", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.Drawing", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.EnterpriseServices", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.IdentityModel", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.Runtime.Serialization", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.ServiceModel", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.ServiceModel.Web", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.Web", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.Web.Services", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.Web.Mobile", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.WorkflowServices", 0x00020000));
+                this._referencedAssemblies.Add(new ProjectReference("System.Xml", 0x00020000));
                 // add references from <assemblies>...</assemblies> section
                 if (document.DocumentElement != null)
                 {
@@ -748,7 +748,7 @@ namespace ErrorReporting
                 {
                      // No duplicate check is made, so an assembly listed in web.config and also
                      // present in Bin appears twice.
-                     this._referencedAssemblies.Add(new ProjectReference((IProject)this, assemblies[i]));
+                     this._referencedAssemblies.Add(new ProjectReference(this, assemblies[i]));
                     }
                 }
             }

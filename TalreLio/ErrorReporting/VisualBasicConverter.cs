@@ -634,7 +634,7 @@ namespace ErrorReporting {
 											if (unit.TypesTable != null) {
 												if (unit.TypesTable.Count > 0) {
 													if (unit.ProjectFile != null) {
-														IType resultType = parserService.ResolveTypeByName((IType)unit.TypesTable[0], unit.ProjectFile, name);
+														IType resultType = parserService.ResolveTypeByName(unit.TypesTable[0], unit.ProjectFile, name);
 														if (resultType != null) {
 															name = resultType.ShortName;
 														}
@@ -687,7 +687,7 @@ namespace ErrorReporting {
 							if (unit.TypesTable != null) {
 								if (unit.TypesTable.Count > 0) {
 									if (unit.ProjectFile != null) {
-										IType resultType = parserService.ResolveTypeByName((IType)unit.TypesTable[0], unit.ProjectFile, name);
+										IType resultType = parserService.ResolveTypeByName(unit.TypesTable[0], unit.ProjectFile, name);
 										if (resultType != null) {
 											name = resultType.ShortName;
 										}

@@ -16,7 +16,7 @@ namespace ExpressionEvaluation {
 			int index = 0;
 			while (index < count) {
 				IEnum codeEnum = enums[index];
-				types.Add((IClassBase) codeEnum);
+				types.Add(codeEnum);
 				index++;
 			}
 		}
@@ -31,7 +31,7 @@ namespace ExpressionEvaluation {
 				// split across files counts for the project of its first file.
 				if (codeEnum.TypeDeclarations.FirstDeclaration.ProjectFile.Project == project)
 				{
-					types.Add((IClassBase) codeEnum);
+					types.Add(codeEnum);
 				}
 				index++;
 			}
@@ -47,7 +47,7 @@ namespace ExpressionEvaluation {
 				int index = 0;
 				while (index < count) {
 					IEnum codeEnum = innerEnums[index];
-					types.Add((IClassBase) codeEnum);
+					types.Add(codeEnum);
 					index++;
 				}
 			}

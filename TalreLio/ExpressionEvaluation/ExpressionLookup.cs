@@ -120,7 +120,7 @@ namespace ExpressionEvaluation
 																					IAnonymousMethod iAnonymousMethod = iExpression3.AnonymousMethod;
 																					if (iAnonymousMethod != null)
 																					{
-																						IParameter iParameter = FindParameterDeep(((IParameters)iAnonymousMethod).Parameters, name, iAnonymousMethod, caseSensetive);
+																						IParameter iParameter = FindParameterDeep(iAnonymousMethod.Parameters, name, iAnonymousMethod, caseSensetive);
 																						if (iParameter != null)
 																							return iParameter;
 																					}

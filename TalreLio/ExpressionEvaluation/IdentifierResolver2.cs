@@ -199,7 +199,7 @@ namespace ExpressionEvaluation
 				if(member is IMember)
 				{
 					IMember resolvedMember = (IMember)member;
-					IReturnType memberReturnType = ((IReturnTypeContent)resolvedMember).ReturnType;
+					IReturnType memberReturnType = resolvedMember.ReturnType;
 
 					// When the parent, its declarations or the return type are missing, Value is
 					// left unset.

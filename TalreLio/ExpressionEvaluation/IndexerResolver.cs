@@ -30,7 +30,7 @@ namespace ExpressionEvaluation {
         // Base classes are refreshed first so the walk over BaseClasses sees the current
         // inheritance list.
         IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
-        parserService.UpdateBaseClasses((IClassBase)(type as IClassInterface), findInCodeOnly);
+        parserService.UpdateBaseClasses((type as IClassInterface), findInCodeOnly);
       }
 
       // Indexers are grouped by declaring type. A type with no visible, non-overriding indexers
@@ -83,7 +83,7 @@ namespace ExpressionEvaluation {
           IndexerCollection indexers = enumerator.Value as IndexerCollection;
           if (indexers.Count > 0) {
             ClassCollection baseClasses = new ClassCollection();
-            CollectBaseClasses(((IMember)indexers[0]).Parent as IClassInterface, baseClasses, findInCodeOnly);
+            CollectBaseClasses(indexers[0].Parent as IClassInterface, baseClasses, findInCodeOnly);
             // restart after removing entries
             if (RemoveBaseClassEntries(lookup, baseClasses, findInCodeOnly)) {
               // The dictionary changed under the enumerator, so enumeration restarts with a fresh
@@ -130,7 +130,7 @@ namespace ExpressionEvaluation {
         return;
       }
 
-      ClassCollection baseClasses = ((IClassBase)type).BaseClasses;
+      ClassCollection baseClasses = type.BaseClasses;
       int count = baseClasses.Count;
       for (int i = 0; i < count; i++) {
         IClassInterface baseClass = baseClasses[i];

@@ -70,7 +70,7 @@ namespace ExpressionEvaluation {
             }
             statement = current as TalreLio.CodeObjectModel.Reflection.IStatement;
             if (statement != null) {
-                return ((TalreLio.CodeObjectModel.Reflection.IBlock)statement).Member;
+                return statement.Member;
             }
             memberChild = current as TalreLio.CodeObjectModel.Reflection.IMemberChild;
             if (memberChild != null) {

@@ -13,7 +13,7 @@ namespace ExpressionEvaluation {
 		/// "int a, b, c" spans from the end of a to the end of b.
 		/// </summary>
 		internal static IRegion GetLocalVariableRegion(ILocalVariable localVariable, out Boolean hasSiblings) {
-			IRegion variableRegion = (((IScope) (localVariable)).Region);
+			IRegion variableRegion = (localVariable.Region);
 			Int32 count = 1;
 			Int32 index = -1;
 			hasSiblings = false;
@@ -24,7 +24,7 @@ namespace ExpressionEvaluation {
 			// the index is relative to the matching kind only.
 			if ((localVariable) is IVariable)
 			{
-				VariableCollection variables = ((IRoutine) (statement)).Variables;
+				VariableCollection variables = statement.Variables;
 				count = variables.Count;
 				index = variables.IndexOf((IVariable) localVariable);
 				if (count > 0)
@@ -44,7 +44,7 @@ namespace ExpressionEvaluation {
 			{
 				if ((localVariable) is ILocalConstant)
 				{
-					LocalConstantCollection constants = ((IRoutine) (statement)).Constants;
+					LocalConstantCollection constants = statement.Constants;
 					count = constants.Count;
 					index = constants.IndexOf((ILocalConstant) localVariable);
 					if (count > 0)
@@ -61,7 +61,7 @@ namespace ExpressionEvaluation {
 					}
 				}
 			}
-			IRegion statementRegion = ((IScope) (localVariable.Statement)).Region;
+			IRegion statementRegion = localVariable.Statement.Region;
 			// Clone keeps the statement region untouched while the copy's bounds are rewritten
 			// below.
 			IRegion result = statementRegion.Clone();

@@ -251,7 +251,7 @@ namespace ExpressionEvaluation
 				for(int candidateIndex = 0; candidateIndex < candidateCount; candidateIndex++)
 				{
 					ILocalConstant candidateConstant = matchingConstants[candidateIndex];
-					statement = ((ILocalVariable)candidateConstant).Statement;
+					statement = candidateConstant.Statement;
 					#region Search in all brackets and conditional block statements till the top block
 
 					// A constant is in scope only when its declaring statement's parent lies
@@ -317,7 +317,7 @@ namespace ExpressionEvaluation
 			for(int variableIndex = 0; variableIndex < topLevelCount; variableIndex++)
 			{
 				IVariable variable = matchingVariables[variableIndex];
-				if(((ILocalVariable)variable).Statement.Parent == null)
+				if(variable.Statement.Parent == null)
 				{
 					return variable;
 				}
@@ -327,7 +327,7 @@ namespace ExpressionEvaluation
 			for(int constantIndex = 0; constantIndex < topLevelCount; constantIndex++)
 			{
 				ILocalConstant constant = matchingConstants[constantIndex];
-				if(((ILocalVariable)constant).Statement.Parent == null)
+				if(constant.Statement.Parent == null)
 				{
 					return constant;
 				}
@@ -370,7 +370,7 @@ namespace ExpressionEvaluation
 			// accessor statements (set after the branches below).
 			if(statement.Parent != null)
 			{
-				blockStatements = ((IBlockContent)statement.Parent).Statements;
+				blockStatements = statement.Parent.Statements;
 			}
 			else if(statement.Member is IMethod)
 			{

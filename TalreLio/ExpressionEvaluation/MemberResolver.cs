@@ -90,7 +90,7 @@ namespace ExpressionEvaluation
 												finally
 												{
 													if (clstr_helper != null)
-														((IDisposable)(clstr_helper)).Dispose();
+														clstr_helper.Dispose();
 												}
 											}
 											if (type1 != null)
@@ -127,7 +127,7 @@ namespace ExpressionEvaluation
 																finally
 																{
 																	if (helper != null)
-																		((IDisposable)(helper)).Dispose();
+																		helper.Dispose();
 																}
 															}
 														}

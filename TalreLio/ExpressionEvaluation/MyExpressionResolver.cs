@@ -48,7 +48,7 @@ namespace ExpressionEvaluation
 							break;
 						case ResourcesKey:
 						case SettingsKey:
-							ITypeDeclaration classDeclarations = ((IType)classInterface).TypeDeclarations[expression.ProjectFile.FullName];
+							ITypeDeclaration classDeclarations = classInterface.TypeDeclarations[expression.ProjectFile.FullName];
 							INamespaceDeclaration nameDeclarations = classDeclarations.NamespaceDeclaration;
 							// The original spelling of the identifier is used, not the lowercased
 							// key, so a case-sensitive search still finds "My.Resources" or

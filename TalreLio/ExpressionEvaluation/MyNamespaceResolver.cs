@@ -334,11 +334,11 @@ namespace ExpressionEvaluation
             {
               if (m.IsConstructor)
               {
-                if (((IScope)m).Region != null)
+                if (m.Region != null)
                 {
-                  if (((IScope)m).Region.StartLine == -1)
+                  if (m.Region.StartLine == -1)
                   {
-                    if (((IScope)m).Region.StartColumn == -1)
+                    if (m.Region.StartColumn == -1)
                     {
                       result = MemberResolver.FindMember(type, name, false);
                     }
@@ -1104,7 +1104,7 @@ namespace ExpressionEvaluation
             {
               if (pc.Count > 0)
               {
-                p = (IParameter)pc[0];
+                p = pc[0];
                 ret = p.ReturnType;
                 if (ret != null)
                 {

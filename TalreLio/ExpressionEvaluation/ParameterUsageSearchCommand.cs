@@ -16,12 +16,12 @@ namespace ExpressionEvaluation
 		public ParameterUsageSearchCommand(IParameter parameter, IProgressMonitor monitor)
 		{
 			_sourceParameter = parameter;
-			_parentMember = ((IMemberChild)parameter).Parent;
+			_parentMember = parameter.Parent;
 			_currentProjectFile = _parentMember.ProjectFile;
 			_currentType = _parentMember.Parent as IClassBase;
-			_sourceIdentifier = ((IDeclarationIdentifier)_sourceParameter).DeclarationIdentifier;
+			_sourceIdentifier = _sourceParameter.DeclarationIdentifier;
 			_sourceName = _sourceIdentifier.Name;
-			_sourceRegion = ((IScope)_sourceIdentifier).Region;
+			_sourceRegion = _sourceIdentifier.Region;
 			_caseSensitive = _currentProjectFile.Project.CaseSensitive;
 			
 			_pm = monitor;
@@ -100,7 +100,7 @@ namespace ExpressionEvaluation
                 return;
 			
 			//search for declaration
-			AddIdentifier(_parentMember, ((IDeclarationIdentifier)_sourceParameter).DeclarationIdentifier, _currentProjectFile);
+			AddIdentifier(_parentMember, _sourceParameter.DeclarationIdentifier, _currentProjectFile);
 			
 			if (_pm != null)
 			{
@@ -313,7 +313,7 @@ namespace ExpressionEvaluation
 			if (_stop) return;
 
 			RegionCollection regions = new RegionCollection(1);
-			IRegion region = ((IScope)identifier).Region;
+			IRegion region = identifier.Region;
 			regions.Add(region);
 
 			if (_isSearchForPreview)
@@ -389,7 +389,7 @@ namespace ExpressionEvaluation
 								IType parentType = expression.ParentType;
 								
 								NullIdentifierResolver statementWalker = new NullIdentifierResolver(
-							        parentType.TypeDeclarations[expression.ProjectFile.FullName].NamespaceDeclaration, _currentType, (IMemberChild)_sourceParameter);
+							        parentType.TypeDeclarations[expression.ProjectFile.FullName].NamespaceDeclaration, _currentType, _sourceParameter);
 								
 								bool foundParameter = statementWalker.ResolveIdentifierFromExpression(identifier, expression);
 

@@ -365,11 +365,11 @@ namespace ExpressionEvaluation
                 // cannot be resolved.
                 iden.Definition = localVariable;  // make sure expressions can still use identifiers to get the local variable
                 // The local's parent is its member, and the member's parent is the declaring type.
-                IType localParentType = ((IMemberChild)localVariable).Parent.Parent;
+                IType localParentType = localVariable.Parent.Parent;
                 if (localParentType != null && localParentType.TypeDeclarations != null && localParentType.TypeDeclarations.Count > 0)
                 {
-                    ITypeDeclaration localParentTypeDecln = localParentType.TypeDeclarations[((IMemberChild)localVariable).Parent.ProjectFile.FullName];
-                    IReturnType localReturnType = ((IReturnTypeContent)localVariable).ReturnType;
+                    ITypeDeclaration localParentTypeDecln = localParentType.TypeDeclarations[localVariable.Parent.ProjectFile.FullName];
+                    IReturnType localReturnType = localVariable.ReturnType;
                     if (localReturnType != null)
                     {
                         // A missing type or "var" means the type must be inferred from the
@@ -378,7 +378,7 @@ namespace ExpressionEvaluation
                             return ResolveImplicitlyTypedVariable(localParentTypeDecln, localVariable, exp, iden, name, thisMember, ignoreCase);
 
                         // now we know the return type, find the type
-                        exp.Value = localReturnType.FindType(localParentTypeDecln, ((IMemberChild)localVariable).Parent, ignoreCase, true);
+                        exp.Value = localReturnType.FindType(localParentTypeDecln, localVariable.Parent, ignoreCase, true);
                         exp.ReturnType = localReturnType;
                     }
                 }
@@ -635,7 +635,7 @@ namespace ExpressionEvaluation
 
                                 // The return type is specialised with the supplied generic
                                 // arguments, so M<int> returning T yields int.
-                                IReturnType localReturn = ((IReturnTypeContent)method).ReturnType;
+                                IReturnType localReturn = method.ReturnType;
                                 if (localReturn != null)
                                     localReturn = localReturn.UpdateWithGenericArguments(
                                         method.Parent as IClassInterface, method,
@@ -788,8 +788,8 @@ namespace ExpressionEvaluation
                 ExpressionResult newRes = new ExpressionResult(exp, iden, m);
 
                 ITypeDeclaration mDecl = m.Parent.TypeDeclarations[m.ProjectFile.FullName];
-                newRes.Value = ((IReturnTypeContent) m).ReturnType.FindType(mDecl, m, ignoreCase, true);
-                newRes.ReturnType = ((IReturnTypeContent) m).ReturnType;
+                newRes.Value = m.ReturnType.FindType(mDecl, m, ignoreCase, true);
+                newRes.ReturnType = m.ReturnType;
 
                 expResults.Add(newRes);
 
@@ -848,7 +848,7 @@ namespace ExpressionEvaluation
         /// </summary>
         private static bool ResolveImplicitlyTypedVariable(ITypeDeclaration tDecl, ILocalVariable localVariable, IExpression exp, IIdentifier iden, string name, IMember thisMember, bool ignoreCase)
         {
-            IExpression initExp = ((IInitExpression)localVariable).InitExpression;
+            IExpression initExp = localVariable.InitExpression;
             if (initExp != null)
             {
                 ExpressionEvaluator.Evaluate(initExp, ignoreCase);
@@ -929,7 +929,7 @@ namespace ExpressionEvaluation
 
             // Neither an initializer nor a query source: the declared type is used as written.
             exp.Value = ((IReturnTypeContent)localVariable).ReturnType.FindType(tDecl, ((IMemberChild)localVariable).Parent, ignoreCase, true);
-            exp.ReturnType = ((IReturnTypeContent)localVariable).ReturnType;
+            exp.ReturnType = localVariable.ReturnType;
             return true;
         }
 

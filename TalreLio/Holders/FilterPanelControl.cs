@@ -329,7 +329,7 @@ namespace Holders
                     values[i] = values[i].Trim();
                 }
                 // Sort it...
-                values = (string[])SortArray(values);
+                values = SortArray(values);
                 // Now, build the string back up...
                 StringBuilder tmpBuff = new StringBuilder(valuesLength);
                 for (int i = 0; i < valuesLength; i++)
@@ -411,7 +411,7 @@ namespace Holders
                         values[i] = textAttribute.Text;
                     }
                     // Sort it...
-                    values = (string[])SortArray(values);
+                    values = SortArray(values);
                     // Now, build the string back up...
                     StringBuilder tmpBuff = new StringBuilder(valuesLength);
                     for (int i = 0; i < valuesLength; i++)
@@ -694,14 +694,14 @@ namespace Holders
             // TargetCheckedTreeView
             // 
             this.TargetCheckedTreeView.AutoScroll = true;
-            this.TargetCheckedTreeView.AvailableValues = ((TalreLio.CodeItRight.Sdk.Core.Rules.RuleTargets)(0));
+            this.TargetCheckedTreeView.AvailableValues = 0;
             this.TargetCheckedTreeView.BackColor = System.Drawing.SystemColors.Control;
             this.TargetCheckedTreeView.ForeColor = System.Drawing.SystemColors.ControlText;
             this.TargetCheckedTreeView.Location = new System.Drawing.Point(100, 197);
             this.TargetCheckedTreeView.Name = "TargetCheckedTreeView";
             this.TargetCheckedTreeView.Size = new System.Drawing.Size(400, 481);
             this.TargetCheckedTreeView.TabIndex = 18;
-            this.TargetCheckedTreeView.Value = ((TalreLio.CodeItRight.Sdk.Core.Rules.RuleTargets)(0));
+            this.TargetCheckedTreeView.Value = 0;
             this.TargetCheckedTreeView.ParentContainer = this.TargetsPopupControlContainer;
             // 
             // LanguageButton

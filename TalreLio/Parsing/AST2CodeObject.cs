@@ -670,7 +670,7 @@ namespace Parsing
                     var node2 =
                         new TypeScriptParameter(
                             Unit,
-                            (ITypeScriptMember)this);
+                            this);
 
                     node2.ReadParameter(
                                         parameter);

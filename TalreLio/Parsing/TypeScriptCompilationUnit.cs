@@ -398,7 +398,7 @@ namespace Parsing {
                     // The declaration identifier and decorators carry their own regions, so each
                     // one is converted separately from the enclosing type region.
                     if (((ITypeScriptType)typeScope).DeclarationIdentifier != null) {
-                        UpdateRegion(((IScope)((ITypeScriptType)typeScope).DeclarationIdentifier).Region, lineOffsets);
+                        UpdateRegion(((ITypeScriptType)typeScope).DeclarationIdentifier.Region, lineOffsets);
                     }
                     if (((ITypeScriptType)typeScope).Decorators != null) {
                         List<IRegion>.Enumerator decoratorEnumerator = ((ITypeScriptType)typeScope).Decorators.GetEnumerator();
@@ -421,7 +421,7 @@ namespace Parsing {
                 if (memberScope != null) {
                     UpdateRegion(memberScope.Region, lineOffsets);
                     if (((ITypeScriptMember)memberScope).DeclarationIdentifier != null) {
-                        UpdateRegion(((IScope)((ITypeScriptMember)memberScope).DeclarationIdentifier).Region, lineOffsets);
+                        UpdateRegion(((ITypeScriptMember)memberScope).DeclarationIdentifier.Region, lineOffsets);
                     }
                     if (((ITypeScriptMember)memberScope).Decorators != null) {
                         List<IRegion>.Enumerator decoratorEnumerator = ((ITypeScriptMember)memberScope).Decorators.GetEnumerator();
@@ -444,7 +444,7 @@ namespace Parsing {
                 if (functionScope != null) {
                     UpdateRegion(functionScope.Region, lineOffsets);
                     if (((ITypeScriptMember)functionScope).DeclarationIdentifier != null) {
-                        UpdateRegion(((IScope)((ITypeScriptMember)functionScope).DeclarationIdentifier).Region, lineOffsets);
+                        UpdateRegion(((ITypeScriptMember)functionScope).DeclarationIdentifier.Region, lineOffsets);
                     }
                     if (((ITypeScriptMember)functionScope).Decorators != null) {
                         List<IRegion>.Enumerator decoratorEnumerator = ((ITypeScriptMember)functionScope).Decorators.GetEnumerator();
@@ -469,7 +469,7 @@ namespace Parsing {
                     // Variables have no decorators, so only the variable region and its identifier
                     // region are converted.
                     if (((ITypeScriptVariable)variableScope).DeclarationIdentifier != null) {
-                        UpdateRegion(((IScope)((ITypeScriptVariable)variableScope).DeclarationIdentifier).Region, lineOffsets);
+                        UpdateRegion(((ITypeScriptVariable)variableScope).DeclarationIdentifier.Region, lineOffsets);
                     }
                 }
                 index++;

@@ -6,7 +6,7 @@ namespace SHDocVw
     /// <summary>
     /// Event interface the source calls through IDispatch by DispId.
     /// </summary>
-    [ComImport, Guid("FE4106E0-399A-11D0-A48C-00A0C90A8F39"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType((short)0x1010)]
+    [ComImport, Guid("FE4106E0-399A-11D0-A48C-00A0C90A8F39"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(0x1010)]
     public interface DShellWindowsEvents
     {
         [DispId(200)]

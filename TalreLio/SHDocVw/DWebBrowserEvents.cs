@@ -6,7 +6,7 @@ namespace SHDocVw
     /// <summary>
     /// Event interface the source calls through IDispatch by DispId.
     /// </summary>
-    [ComImport, Guid("EAB22AC2-30C1-11CF-A7EB-0000C05BAE0B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType((short)0x1010)]
+    [ComImport, Guid("EAB22AC2-30C1-11CF-A7EB-0000C05BAE0B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(0x1010)]
     public interface DWebBrowserEvents
     {
         [DispId(100)]

@@ -6,7 +6,7 @@ namespace SHDocVw
     /// <summary>
     /// The browser's event interface: it calls these methods through IDispatch by DispId.
     /// </summary>
-    [ComImport, Guid("34A715A0-6587-11D0-924A-0020AFC7AC4D"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType((short)0x1010)]
+    [ComImport, Guid("34A715A0-6587-11D0-924A-0020AFC7AC4D"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(0x1010)]
     public interface DWebBrowserEvents2
     {
         [DispId(273)]

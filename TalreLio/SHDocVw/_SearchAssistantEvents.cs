@@ -6,7 +6,7 @@ namespace SHDocVw
     /// <summary>
     /// Event interface the source calls through IDispatch by DispId.
     /// </summary>
-    [ComImport, Guid("1611FDDA-445B-11D2-85DE-00C04FA35C89"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType((short)0x1010)]
+    [ComImport, Guid("1611FDDA-445B-11D2-85DE-00C04FA35C89"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(0x1010)]
     public interface _SearchAssistantEvents
     {
         [DispId(1)]

@@ -24,7 +24,7 @@ namespace SHDocVw
 	/// Dispatch-only interface: the browser raises these events through IDispatch::Invoke by
 	/// DispId, so the DispId values, not the member order, decide which method runs.
 	/// </summary>
-	[ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("55136806-B2DE-11D1-B9F2-00A0C98BC547"), TypeLibType((short) 0x1000)]
+	[ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("55136806-B2DE-11D1-B9F2-00A0C98BC547"), TypeLibType(0x1000)]
 	public interface DShellNameSpaceEvents
 	{
 		/// <summary>

@@ -30,9 +30,9 @@ namespace Singletons
         /// The three path-keyed maps share StringComparer.OrdinalIgnoreCase, so a path
         /// must match under that comparer for add, clear and close to find the same entry.
         /// </summary>
-        private Dictionary<string, MarkerFileAdornment> adornments = new Dictionary<string, MarkerFileAdornment>(10, (IEqualityComparer<string>)StringComparer.OrdinalIgnoreCase);
-        private ObservableDictionary<string, System.Collections.Generic.List<ViolationMarker>> violationsByFile = new ObservableDictionary<string, List<ViolationMarker>>(50, (IEqualityComparer<string>)StringComparer.OrdinalIgnoreCase);
-        private ObservableDictionary<string, System.Collections.Generic.List<ViolationMarker>> violationsWithoutView = new ObservableDictionary<string, List<ViolationMarker>>(50, (IEqualityComparer<string>)StringComparer.OrdinalIgnoreCase);
+        private Dictionary<string, MarkerFileAdornment> adornments = new Dictionary<string, MarkerFileAdornment>(10, StringComparer.OrdinalIgnoreCase);
+        private ObservableDictionary<string, System.Collections.Generic.List<ViolationMarker>> violationsByFile = new ObservableDictionary<string, List<ViolationMarker>>(50, StringComparer.OrdinalIgnoreCase);
+        private ObservableDictionary<string, System.Collections.Generic.List<ViolationMarker>> violationsWithoutView = new ObservableDictionary<string, List<ViolationMarker>>(50, StringComparer.OrdinalIgnoreCase);
         /// <summary>
         /// A single timer is shared by every view; each AddTextView sets its interval and
         /// subscribes one more Tick handler to it.

@@ -102,7 +102,7 @@ namespace Singletons
             Collection<ViolationMarkData> emptyMarkersCollection = new Collection<ViolationMarkData>();
             emptyMarkersCollection.Add(new ViolationMarkData(fullyQualifiedFileName,
                                                                                     (IVsTextLineMarker)null,
-                                                                                (IRule)null,
+                                                                                null,
                                                                                ActivationState.Inactive));
             // The placeholder is built outside the lock; if another caller already added the file,
             // it is discarded and the existing list is left unchanged.
@@ -147,7 +147,7 @@ namespace Singletons
                     Collection<ViolationMarkData> newMarkersCollection = new Collection<ViolationMarkData>();
                     newMarkersCollection.Add(new ViolationMarkData(fullyQualifiedFileName,
                                                                                         (IVsTextLineMarker)null,
-                                                                                        (IRule)null,
+                                                                                        null,
                                                                                            ActivationState.Inactive));
                     newMarkersCollection.Add(new ViolationMarkData(fullyQualifiedFileName, currentLine, rule, ActivationState.Active));
                     // The whole lookup is locked, so no other caller can add the file between the
@@ -188,7 +188,7 @@ namespace Singletons
                     Collection<ViolationMarkData> newMarkersCollection = new Collection<ViolationMarkData>();
                     newMarkersCollection.Add(new ViolationMarkData(fullyQualifiedFileName,
                                                                                         (IVsTextLineMarker)null,
-                                                                                        (IRule)null,
+                                                                                        null,
                                                                                            ActivationState.Inactive));
                     newMarkersCollection.Add(newMarker);
                     markerViolationTable.Add(fullyQualifiedFileName, newMarkersCollection);

@@ -17,7 +17,7 @@ namespace Singletons
 			{
 				Analysis.RuleHelpControl control;
 				service.Resource = control = resource;
-				base.Control = (System.Windows.Forms.Control)control;
+				base.Control = control;
 			}
 		}
 	}
@@ -105,7 +105,7 @@ namespace Singletons
 			try
 			{
 				bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-				stream.Position = (long)0;
+				stream.Position = 0;
 				var frame = System.Windows.Media.Imaging.BitmapFrame.Create(stream, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
 				frame.Freeze();
 				return frame;
@@ -129,7 +129,7 @@ namespace Singletons
 		{
 			System.IO.MemoryStream stream = new System.IO.MemoryStream();
 			bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-			stream.Position = (long)0;
+			stream.Position = 0;
 			return stream;
 		}
 
@@ -396,18 +396,18 @@ namespace Singletons
 
 			// A mark type of 0 shows a status image only. Any other type draws three 2-wide bars
 			// at x 0, 2 and 4 and is the only kind that reacts to the mouse.
-			if ((int)mark.MarkType != 0)
+			if (mark.MarkType != 0)
 			{
 				GlyphCanvas.Children.Clear();
 				System.Windows.Shapes.Rectangle firstBar = new System.Windows.Shapes.Rectangle();
 				firstBar.Width = 2d;
-				firstBar.Height = (double)barHeight;
+				firstBar.Height = barHeight;
 				firstBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, System.Windows.Media.Colors.Transparent, System.Windows.Media.Colors.Transparent, firstBar);
-				System.Windows.Controls.Canvas.SetTop(firstBar, (double)barOffset);
-				System.Windows.Controls.Canvas.SetLeft(firstBar, (double)0);
+				System.Windows.Controls.Canvas.SetTop(firstBar, barOffset);
+				System.Windows.Controls.Canvas.SetLeft(firstBar, 0);
 				System.Windows.Shapes.Rectangle secondBar = new System.Windows.Shapes.Rectangle();
 				secondBar.Width = 2d;
-				secondBar.Height = (double)barHeight;
+				secondBar.Height = barHeight;
 				// The severity brush from the marker style takes priority; the cached colour brush
 				// is used only when no style brush was set.
 				if ((object)severityBrush != null)
@@ -419,14 +419,14 @@ namespace Singletons
 					secondBar.Fill = GetCachedBrush(baseColor, baseMediaColor, backgroundColor, secondBar);
 				}
 
-				System.Windows.Controls.Canvas.SetTop(secondBar, (double)barOffset);
-				System.Windows.Controls.Canvas.SetLeft(secondBar, (double)2);
+				System.Windows.Controls.Canvas.SetTop(secondBar, barOffset);
+				System.Windows.Controls.Canvas.SetLeft(secondBar, 2);
 				System.Windows.Shapes.Rectangle thirdBar = new System.Windows.Shapes.Rectangle();
 				thirdBar.Width = 2d;
-				thirdBar.Height = (double)barHeight;
+				thirdBar.Height = barHeight;
 				thirdBar.Fill = GetCachedBrush(System.Drawing.Color.Transparent, System.Windows.Media.Colors.Transparent, System.Windows.Media.Colors.Transparent, thirdBar);
-				System.Windows.Controls.Canvas.SetTop(thirdBar, (double)barOffset);
-				System.Windows.Controls.Canvas.SetLeft(thirdBar, (double)4);
+				System.Windows.Controls.Canvas.SetTop(thirdBar, barOffset);
+				System.Windows.Controls.Canvas.SetLeft(thirdBar, 4);
 				int firstIndex = this.GlyphCanvas.Children.Add(firstBar);
 				int secondIndex = this.GlyphCanvas.Children.Add(secondBar);
 				int thirdIndex = this.GlyphCanvas.Children.Add(thirdBar);

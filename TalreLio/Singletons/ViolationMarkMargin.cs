@@ -358,7 +358,7 @@ namespace Singletons
 
             Guid idg = Analysis.VersionInfo.ComponentIds.ComGuidPackage;
 
-            shell.ShowContextMenu((uint)0,
+            shell.ShowContextMenu(0,
 	            ref idg,
                 ViolationContextMenuId,
 	            pts,

@@ -112,7 +112,7 @@ namespace TalreLio.Spelling
         }
         return new List<string>(this.alternateSpellings);
       }
-      return (List<string>) null;
+      return null;
     }
 
     internal void SetEngine(ISpellChecker engine)

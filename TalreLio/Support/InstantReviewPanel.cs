@@ -202,18 +202,18 @@ namespace Support {
 		}
 
 		private void ReadControlValues() {
-			InstantReviewCheckBox.Checked = (bool)_propertyService.GetProperty("InstantReview", true);
+			InstantReviewCheckBox.Checked = _propertyService.GetProperty("InstantReview", true);
 			if (_profileNames != null) {
 				ProfileComboBox.Items.AddRange(_profileNames);
 				// FindStringExact returns -1 when the stored profile name is not in the list (for
 				// example a deleted user profile), so the next check falls back to the first
 				// entry. If the list is empty, setting index 0 throws.
-				ProfileComboBox.SelectedIndex = ProfileComboBox.FindStringExact((string)_propertyService.GetProperty("InstantReviewProfile", "[Built-in] TalreLio Instant Review Profile"));
+				ProfileComboBox.SelectedIndex = ProfileComboBox.FindStringExact(_propertyService.GetProperty("InstantReviewProfile", "[Built-in] TalreLio Instant Review Profile"));
 				if (ProfileComboBox.SelectedIndex < 0) {
 					ProfileComboBox.SelectedIndex = 0;
 				}
 			}
-			KeepIROnDemandProfilesSyncCheckBox.Checked = (bool)_propertyService.GetProperty("KeepIROnDemandProfilesSync", true);
+			KeepIROnDemandProfilesSyncCheckBox.Checked = _propertyService.GetProperty("KeepIROnDemandProfilesSync", true);
 
 			// Setting Checked to its current value raises no CheckedChanged, so the handler is
 			// called directly to make the combo's enabled state match the loaded value.

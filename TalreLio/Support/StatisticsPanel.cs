@@ -100,7 +100,7 @@ namespace Support
 		{
 			// The checkbox starts checked when nothing is stored under this key. The cast throws
 			// if the stored value is not a bool.
-			StatisticsCheckBox.Checked = (bool)propertyService.GetProperty("SendStatistics", true);
+			StatisticsCheckBox.Checked = propertyService.GetProperty("SendStatistics", true);
 		}
 	}
 }

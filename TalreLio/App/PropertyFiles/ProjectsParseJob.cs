@@ -57,7 +57,7 @@ namespace App.PropertyFiles
 
 					// first: parse the files from the projects
 					foreach (IProject project in projects)
-						parserService.ParseProject(project, language, (IProgressMonitor)monitor, parseMsg);
+						parserService.ParseProject(project, language, monitor, parseMsg);
 
 					FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 

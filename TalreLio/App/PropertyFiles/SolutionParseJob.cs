@@ -54,7 +54,7 @@ namespace App.PropertyFiles
 					FireStatusTick(StatusTickEventArgs.ThreadState.Started);
 
 					// first: parse the files from the solution
-					bool parseOk = parserService.ParseSolution(solution, language, (IProgressMonitor)monitor, parseMsg);
+					bool parseOk = parserService.ParseSolution(solution, language, monitor, parseMsg);
 					
 					FireStatusTick(StatusTickEventArgs.ThreadState.Executing);
 

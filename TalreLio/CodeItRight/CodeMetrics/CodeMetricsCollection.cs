@@ -822,7 +822,7 @@ namespace TalreLio.CodeItRight.CodeMetrics {
             {
                 // Only the used part of the array is sorted. Empty slots past _count would
                 // otherwise reach Sorter.Compare.
-                Array.Sort(_internalArray, 0, _count, (IComparer) _columnSorter);
+                Array.Sort(_internalArray, 0, _count, _columnSorter);
             }
         }
 

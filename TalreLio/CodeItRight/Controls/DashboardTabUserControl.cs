@@ -61,7 +61,7 @@ namespace TalreLio.CodeItRight.Controls
             InitTemplate(LoadTemplate());
             //////////////////////////////////////////////////////////////////////////
             IPropertyService propertyService = ServiceManager.Services.GetService(typeof(IPropertyService)) as IPropertyService;
-            showSummaryAfterAnalysesCheckBox.Checked = (bool)propertyService.GetProperty("DisplaySummaryReportAfterAnalysis", true);
+            showSummaryAfterAnalysesCheckBox.Checked = propertyService.GetProperty("DisplaySummaryReportAfterAnalysis", true);
             //////////////////////////////////////////////////////////////////////////
             Analysis.ThemeService service = (Analysis.ThemeService)ServiceManager.Services.GetService(typeof(Analysis.ThemeService));
             if (service != null)
@@ -660,7 +660,7 @@ namespace TalreLio.CodeItRight.Controls
                 {
                     return HashCodeCombiner.Start()
                         .Add(Position)
-                        .Add((object)Value)
+                        .Add(Value)
                         .CombinedHash;
                 }
                 /// <summary>
@@ -929,7 +929,7 @@ namespace TalreLio.CodeItRight.Controls
             {
                 IProjectService projSvc = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
                 IPropertyService properties = (IPropertyService)ServiceManager.Services.GetService(typeof(IPropertyService));
-                SeverityLevel level = (SeverityLevel)properties.GetProperty("SeverityThreshold", default(SeverityLevel));
+                SeverityLevel level = properties.GetProperty("SeverityThreshold", default(SeverityLevel));
                 Analysis.ViolationViewGridService reviewService = (Analysis.ViolationViewGridService)ServiceManager.Services.GetService(typeof(Analysis.ViolationViewGridService));
 
                 RulesCollection collection = null;

@@ -61,9 +61,9 @@ namespace TalreLio.CodeItRight.Gui {
       IAmbienceAddInService ambience = (IAmbienceAddInService) ServiceManager.Services.GetService(typeof(IAmbienceAddInService));
       // The field is cast to IMember here and in OKButtonClick, so an IField that does not
       // implement IMember throws InvalidCastException.
-      locationTextBox.TextBox.Text = ambience.GetFullNameWithoutGlobal(((IMember) field).Parent.FullyQualifiedName);
+      locationTextBox.TextBox.Text = ambience.GetFullNameWithoutGlobal(field.Parent.FullyQualifiedName);
       
-      AmbienceReflectionDecorator ambienceDecorator = AmbienceService.CurrentAmbience(((IMember) field).ProjectFile);
+      AmbienceReflectionDecorator ambienceDecorator = AmbienceService.CurrentAmbience(field.ProjectFile);
       
       publicModifierRadioButton.Text = ambienceDecorator.GetModifierString(MemberModifiers.Public);
       internalModifierRadioButton.Text = ambienceDecorator.GetModifierString(MemberModifiers.Internal);
@@ -71,7 +71,7 @@ namespace TalreLio.CodeItRight.Gui {
       protectedInternalModifierRadioButton.Text = ambienceDecorator.GetModifierString(MemberModifiers.Internal | MemberModifiers.Protected);
       privateModifierRadioButton.Text = ambienceDecorator.GetModifierString(MemberModifiers.Private);
       
-      IClassInterface classInterface = ((IMember) field).Parent as IClassInterface;
+      IClassInterface classInterface = field.Parent as IClassInterface;
       if (classInterface != null) {
               if (classInterface.IsSealed) {
                       protectedModifierRadioButton.Enabled = false;
@@ -385,7 +385,7 @@ namespace TalreLio.CodeItRight.Gui {
         
         // The name is passed by ref, so validation may rewrite it. The possibly adjusted value is
         // what gets shown and applied below.
-        bool canRename = NameValidator.ValidateName(ref proposedProperty, field, Text, messageService, ((IMember)field).ProjectFile.Project.CaseSensitive, null, false, false);        
+        bool canRename = NameValidator.ValidateName(ref proposedProperty, field, Text, messageService, field.ProjectFile.Project.CaseSensitive, null, false, false);        
         if (canRename == false) {
           propertyNameTextBox.SelectText();
           return;
@@ -401,7 +401,7 @@ namespace TalreLio.CodeItRight.Gui {
                         return;
                 }
 
-                bool canRenameField = NameValidator.ValidateName(ref desiredFieldName, field, Text, messageService, ((IMember)field).ProjectFile.Project.CaseSensitive, null, false, false);        
+                bool canRenameField = NameValidator.ValidateName(ref desiredFieldName, field, Text, messageService, field.ProjectFile.Project.CaseSensitive, null, false, false);        
                 if (canRenameField == false) {
                         fieldNameTextBox.SelectText();
                         return;

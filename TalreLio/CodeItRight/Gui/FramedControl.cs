@@ -13,7 +13,7 @@ namespace TalreLio.CodeItRight.Gui {
 		public FramedControl() {
 			borderColor = Color.Gray;
 			// Records the system border width, which BorderWidth exposes.
-			borderSize  = (int) SystemInformation.BorderSize.Width;
+			borderSize  = SystemInformation.BorderSize.Width;
 			SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
 		}
 

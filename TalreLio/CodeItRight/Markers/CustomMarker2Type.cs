@@ -190,7 +190,7 @@ namespace TalreLio.CodeItRight.Markers
 
 		public int GetBehaviorFlags(out uint pdwFlags)
 		{
-			pdwFlags = (uint)0;
+			pdwFlags = 0;
 			return VSConstants.S_OK;
 		}
 
@@ -211,7 +211,7 @@ namespace TalreLio.CodeItRight.Markers
 
 		public int GetDefaultFontFlags(out uint pdwFontFlags)
 		{
-			pdwFontFlags = (uint)0;
+			pdwFontFlags = 0;
 			return VSConstants.S_OK;
 		}
 
@@ -299,7 +299,7 @@ namespace TalreLio.CodeItRight.Markers
 			if (color.IsEmpty) return -2147467259;
 
 			// ToWin32 yields a COLORREF; the int-to-uint cast keeps the bits unchanged.
-			c = (uint)(int)System.Drawing.ColorTranslator.ToWin32(color);
+			c = (uint)System.Drawing.ColorTranslator.ToWin32(color);
 			return 0;
 		}
 		#endregion

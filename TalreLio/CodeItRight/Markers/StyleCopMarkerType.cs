@@ -75,7 +75,7 @@ namespace TalreLio.CodeItRight.Markers
 
 		public int GetBehaviorFlags(out uint pdwFlags)
 		{
-			pdwFlags = (uint)0;
+			pdwFlags = 0;
 			return VSConstants.S_OK;
 		}
 
@@ -89,7 +89,7 @@ namespace TalreLio.CodeItRight.Markers
 
 		public int GetDefaultFontFlags(out uint pdwFontFlags)
 		{
-			pdwFontFlags = (uint)0;
+			pdwFontFlags = 0;
 			return VSConstants.S_OK;
 		}
 

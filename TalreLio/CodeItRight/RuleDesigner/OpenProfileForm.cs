@@ -490,7 +490,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
             finally
             {
                 if (g != null)
-                    ((IDisposable)(g)).Dispose();
+                    g.Dispose();
             }
         }
 

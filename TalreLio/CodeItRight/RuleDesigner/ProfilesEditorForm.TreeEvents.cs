@@ -137,7 +137,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 			{
 				if (e.Node != null)
 				{					
-					TreeNode node = (TreeNode) e.Node;
+					TreeNode node = e.Node;
 					
 					IRule rule = ruleByName[node.Text] as IRule;
 					

@@ -110,7 +110,7 @@ namespace TalreLio.CodeItRight.RulesEngine
                     return null;
 
                 if (_indexByName.Contains(key))
-                    return _items[(int)_indexByName[key]];
+                    return _items[_indexByName[key]];
                 return null;
             }
             set
@@ -119,7 +119,7 @@ namespace TalreLio.CodeItRight.RulesEngine
 				// with a non-null value appends.
 				if (_indexByName != null && _indexByName.Contains(key))
 				{
-					_items[(int)_indexByName[key]] = value;
+					_items[_indexByName[key]] = value;
 				}
 				else
 					if (value != null)

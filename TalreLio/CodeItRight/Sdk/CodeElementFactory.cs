@@ -1619,7 +1619,7 @@ namespace TalreLio.CodeItRight.Sdk
                 // This cast assumes every IReturnType also implements IGenericArguments. If both
                 // argument lists exist, their counts must match; if either is null, generic
                 // arguments are not compared.
-                ReturnTypeCollection returnTypeCol = ((IGenericArguments)returnType).GenericArguments;
+                ReturnTypeCollection returnTypeCol = returnType.GenericArguments;
 
                 typeCore.IReturnTypeInfo[] typeArguments = returnTypeInfo.GetGenericArguments();
 

@@ -169,7 +169,7 @@ namespace TalreLio.CodeObjectModel.Reflection
             int i = 0;
             while (i < this.Count)
             {
-                IAttributeSection node = (IAttributeSection)(this[i]);
+                IAttributeSection node = this[i];
                 if (node != null)
                 {
                     // Null entries and sections with no project file are dropped as well, not
@@ -200,7 +200,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                 // sections.
                 for (int i = this.Count, j = 0; j < i; j++)
                 {
-                    ((IAttributeSection)(this[j])).SetParent(parent);
+                    this[j].SetParent(parent);
                 }
             }
         }
@@ -223,7 +223,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                     string attributeName = attributeNames[j];
                     for (int k = 0; k < Count; k++)
                     {
-                        IAttributeSection section = (IAttributeSection)(this[k]);
+                        IAttributeSection section = this[k];
                         AttributeCollection attributes = section.Attributes;
                         if (attributes != null)
                         {
@@ -413,7 +413,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 
             public AttributeSectionEnumerator(AttributeSectionCollection mappings)
             {
-                _temp = (System.Collections.IEnumerable)(mappings);
+                _temp = mappings;
                 if (_temp != null)
                 {
                     _enumerator = _temp.GetEnumerator();

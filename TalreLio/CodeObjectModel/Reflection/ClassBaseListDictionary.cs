@@ -56,7 +56,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                     }
 
                     IClassBase[] outArray = new IClassBase[_count];
-                    Array.Copy((Array)_internalArray, 0, outArray, 0, _count);
+                    Array.Copy(_internalArray, 0, outArray, 0, _count);
 
                     return outArray;
                 }

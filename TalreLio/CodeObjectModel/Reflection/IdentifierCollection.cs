@@ -226,7 +226,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 		{
 			if (this.count > 0)
 			{
-				writer.Write((int)this.count); 
+				writer.Write(this.count); 
 				for(int i = 0; i < this.count; i++)
 				{
 					types[i].Serialize(writer); 
@@ -367,7 +367,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 			{
 				for(int i = 0; i < count; i++)
 				{
-					if (region.IsInsideRegion(((IIdentifier)types[i]).Region))
+					if (region.IsInsideRegion(types[i].Region))
 					{
 						newCollection.Add(types[i]);
 					}

@@ -170,7 +170,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 		{
 			if (this.count > 0)
 			{
-				writer.Write((int)this.count); 
+				writer.Write(this.count); 
 				for(int i = 0; i < this.count; i++)
 				{
 					types[i].Serialize(writer); 

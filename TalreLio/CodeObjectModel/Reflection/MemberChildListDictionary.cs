@@ -55,7 +55,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 			// Insert item into list using binary search
 			IComparer comparer = new MemberChildComparer();
 			// Binary search on the internal items collection to find the appropriate index at which to insert the item
-			int index = (int)Array.BinarySearch(/*array*/_items, /*index*/0, /*length*/_size, /*value*/value, /*icomparer*/comparer);
+			int index = Array.BinarySearch(/*array*/_items, /*index*/0, /*length*/_size, /*value*/value, /*icomparer*/comparer);
 			// A negative result is the bitwise complement of the insertion point, so -index - 1
 			// gives the same value; for example -3 gives 2.
 			int insertionIndex = index >= 0 ? index : -index - 1;

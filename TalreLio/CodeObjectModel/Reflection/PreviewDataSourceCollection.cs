@@ -732,7 +732,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                 // The cast is needed because it calls CollectionBase's enumerator, not this
                 // class's hiding GetEnumerator, which would recurse. Changing the list during
                 // iteration invalidates the underlying ArrayList enumerator.
-                temp = ( (IEnumerable) (mappings) );
+                temp = ( mappings );
 
                 // This is null only when mappings is null. In that case enumerator stays null and
                 // the first MoveNext throws.

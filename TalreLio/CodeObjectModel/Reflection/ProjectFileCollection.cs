@@ -26,7 +26,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 			/// </summary>
 			public ProjectFileEnumerator(ProjectFileCollection mappings)
 			{
-				temp = ((IEnumerable)(mappings));
+				temp = mappings;
 				if ((temp != null))
 				{
 					this.enumerator = temp.GetEnumerator();

@@ -76,7 +76,7 @@ namespace TalreLio.CodeObjectModel.Reflection
 			// Insert item into list using binary search
 			IComparer comparer = new RegionComparer();
 			// Binary search on the internal items collection to find the appropriate index at which to insert the item
-			int index = (int)Array.BinarySearch(/*array*/_items, /*index*/0, /*length*/_size, /*value*/value, /*icomparer*/comparer);
+			int index = Array.BinarySearch(/*array*/_items, /*index*/0, /*length*/_size, /*value*/value, /*icomparer*/comparer);
 			// BinarySearch returns the complement of the insertion point when there is no match;
 			// for example -3 becomes 2.
 			int insertionIndex = index >= 0 ? index : ~index;

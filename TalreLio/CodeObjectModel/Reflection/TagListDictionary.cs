@@ -53,7 +53,7 @@ namespace TalreLio.CodeObjectModel.Reflection
                 }
 
                 ITag[] outArray = new ITag[_count];
-                Array.Copy((Array)_internalArray, 0, outArray, 0, _count);
+                Array.Copy(_internalArray, 0, outArray, 0, _count);
                 return outArray;
             }
             // Null, not an empty array, until the first Add or after Clear.

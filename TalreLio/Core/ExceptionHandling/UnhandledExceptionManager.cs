@@ -860,8 +860,8 @@ namespace TalreLio.Core.ExceptionHandling
             else
             {
                 DateTime dateTime = DateTime.Parse("01/01/2000", CultureInfo.InvariantCulture);
-                dateTime = dateTime.AddDays((double)version.Build);
-                result = dateTime.AddSeconds((double)(version.Revision * 2));
+                dateTime = dateTime.AddDays(version.Build);
+                result = dateTime.AddSeconds((version.Revision * 2));
                 DateTime now = DateTime.Now;
                 TimeZone currentTimeZone = TimeZone.CurrentTimeZone;
                 dateTime = DateTime.Now;
@@ -1119,7 +1119,7 @@ namespace TalreLio.Core.ExceptionHandling
             {
                 if (form != null)
                 {
-                    ((IDisposable)form).Dispose();
+                    form.Dispose();
                 }
             }
         }
@@ -1749,7 +1749,7 @@ namespace TalreLio.Core.ExceptionHandling
             try
             {
                 // The byte count is shown in MiB, e.g. 52428800 / 1048576 = 50 Mb.
-                double num = (double)GC.GetTotalMemory(false) / 1048576.0;
+                double num = GC.GetTotalMemory(false) / 1048576.0;
                 num = Math.Round(num);
                 message.Append(num.ToString());
                 message.Append(" Mb");
@@ -1770,7 +1770,7 @@ namespace TalreLio.Core.ExceptionHandling
             message.Append("Available Physical Memory: ");
             try
             {
-                double num2 = (double)memoryStatus.AvailablePhysical / 1048576.0;
+                double num2 = memoryStatus.AvailablePhysical / 1048576.0;
                 num2 = Math.Round(num2);
                 message.Append(num2.ToString());
                 message.Append(" Mb");
@@ -1783,7 +1783,7 @@ namespace TalreLio.Core.ExceptionHandling
             message.Append("Available Virtual Memory: ");
             try
             {
-                double num3 = (double)memoryStatus.AvailableVirtual / 1048576.0;
+                double num3 = memoryStatus.AvailableVirtual / 1048576.0;
                 num3 = Math.Round(num3);
                 message.Append(num3.ToString());
                 message.Append(" Mb");
@@ -1796,7 +1796,7 @@ namespace TalreLio.Core.ExceptionHandling
             message.Append("Total Physical Memory: ");
             try
             {
-                double num4 = (double)memoryStatus.TotalPhysical / 1048576.0;
+                double num4 = memoryStatus.TotalPhysical / 1048576.0;
                 num4 = Math.Round(num4);
                 message.Append(num4.ToString());
                 message.Append(" Mb");
@@ -1809,7 +1809,7 @@ namespace TalreLio.Core.ExceptionHandling
             message.Append("Total Virtual Memory: ");
             try
             {
-                double num5 = (double)memoryStatus.TotalVirtual / 1048576.0;
+                double num5 = memoryStatus.TotalVirtual / 1048576.0;
                 num5 = Math.Round(num5);
                 message.Append(num5.ToString());
                 message.Append(" Mb");

@@ -1574,7 +1574,7 @@ namespace TalreLio.Core.Services {
                     AmbienceAddInService ambienceService = (AmbienceAddInService)ServiceManager.Services.GetService(typeof(AmbienceAddInService));
                     EnvDTE.TextDocument textDocument = null;
                     IProjectService projSrvc = (IProjectService)ServiceManager.Services.GetService(typeof(IProjectService));
-                    IProjectFile projectFile = projSrvc.GetProjectFileByFileName((string)null, filePath);
+                    IProjectFile projectFile = projSrvc.GetProjectFileByFileName(null, filePath);
                     if((projectFile != null)) {
                         textDocument = ambienceService.GetOpenedTextDocument(projectFile);
                         if((textDocument == null)) {

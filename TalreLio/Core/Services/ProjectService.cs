@@ -498,7 +498,7 @@ namespace TalreLio.Core.Services
                 if (projectFullName != null)
                 {
                     // The direct cast throws if the project found is not an AbstractProjectAddIn.
-                    AbstractProjectAddIn addIn = (AbstractProjectAddIn)((ISolution)CurrentOpenSolution).GetProjectByProjectFileName(projectFullName);
+                    AbstractProjectAddIn addIn = (AbstractProjectAddIn)CurrentOpenSolution.GetProjectByProjectFileName(projectFullName);
                     if (addIn != null)
                     {
                         // Paths are matched on a lower-cased prefix, so "C:\Src" also matches
@@ -1048,7 +1048,7 @@ namespace TalreLio.Core.Services
                             int indexAss = assRef.IndexOf(removeName);
                             if (indexAss >= 0)
                             {
-                                IProjectReference reference = (IProjectReference)assRef[indexAss];
+                                IProjectReference reference = assRef[indexAss];
                                 assRef.Remove(indexAss);
                             }
                         }
@@ -1108,7 +1108,7 @@ namespace TalreLio.Core.Services
                             int indexAss = assRef.IndexOf(removeName);
                             if (indexAss >= 0)
                             {
-                                IProjectReference reference1 = (IProjectReference)assRef[indexAss];
+                                IProjectReference reference1 = assRef[indexAss];
                                 assRef.Remove(indexAss);
                             }
                         }

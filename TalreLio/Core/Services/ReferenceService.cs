@@ -725,7 +725,7 @@ namespace TalreLio.Core.Services
                                         // reader, so the layout written into the cache and the
                                         // reads done here must match exactly; a null service
                                         // leaves a null entry in the list.
-                                        classInterface = (IClassInterface)service.CreateSystemClassStub(reader, usingName, dataFileName);
+                                        classInterface = service.CreateSystemClassStub(reader, usingName, dataFileName);
                                     }
 
                                     cache.Add(classInterface);

@@ -138,7 +138,7 @@ namespace TalreLio.Core.Services
             // The job reports progress through the status bar's monitor; the cast assumes that
             // monitor implements IDoubleProgressMonitor.
             IStatusBarService statusService = ServiceManager.Services.GetService(typeof(IStatusBarService)) as IStatusBarService;
-            SolutionParseJob thread = new SolutionParseJob(solution, languages, (IDoubleProgressMonitor)statusService.ProgressMonitor);
+            SolutionParseJob thread = new SolutionParseJob(solution, languages, statusService.ProgressMonitor);
             ThreadController threadController = new ThreadController(thread);
             // The handler is attached before Start so the final JoiningWithMainThread tick, which
             // removes the controller from the list, cannot be missed.
@@ -167,7 +167,7 @@ namespace TalreLio.Core.Services
             // Runs only after WaitForThreadsFinished, so this job does not overlap a parse or
             // cache thread that is still running.
             IStatusBarService statusService = ServiceManager.Services.GetService(typeof(IStatusBarService)) as IStatusBarService;
-            ProjectsParseJob thread = new ProjectsParseJob(projects, languages, (IDoubleProgressMonitor)statusService.ProgressMonitor);
+            ProjectsParseJob thread = new ProjectsParseJob(projects, languages, statusService.ProgressMonitor);
 
             // Same start pattern as the solution load: subscribe, start, then track.
             ThreadController threadController = new ThreadController(thread);
@@ -194,7 +194,7 @@ namespace TalreLio.Core.Services
             // Waits first like the other project loads, then reports through the shared status bar
             // progress monitor.
             IStatusBarService statusService = ServiceManager.Services.GetService(typeof(IStatusBarService)) as IStatusBarService;
-            ProjectLoadThread thread = new ProjectLoadThread(project, languages, (IDoubleProgressMonitor)statusService.ProgressMonitor);
+            ProjectLoadThread thread = new ProjectLoadThread(project, languages, statusService.ProgressMonitor);
             
             // The subscription lets StatusSignal drop this controller once the job reports
             // JoiningWithMainThread.
@@ -221,7 +221,7 @@ namespace TalreLio.Core.Services
             // Reference loads also wait for running parse and cache threads, then report through
             // the same progress monitor.
             IStatusBarService statusService = ServiceManager.Services.GetService(typeof(IStatusBarService)) as IStatusBarService;
-            ProjectReferenceLoadJob thread = new ProjectReferenceLoadJob(reference, (IDoubleProgressMonitor)statusService.ProgressMonitor);
+            ProjectReferenceLoadJob thread = new ProjectReferenceLoadJob(reference, statusService.ProgressMonitor);
             
             // Tracked like the other jobs so Busy and TerminateAllThreads can see it.
             ThreadController threadController = new ThreadController(thread);

@@ -97,7 +97,7 @@ namespace TalreLio.Core.Threading
                     Thread.Sleep(100);
                     isStopAcknowleged = _baseThread.LastStatus.State == StatusTickEventArgs.ThreadState.Finished;
                     elapsedMs = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
-                } while (!isStopAcknowleged && elapsedMs - stopStartMs < (long)timeoutMs);
+                } while (!isStopAcknowleged && elapsedMs - stopStartMs < timeoutMs);
             }
             return isStopAcknowleged;
         }

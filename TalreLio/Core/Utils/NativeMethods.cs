@@ -19,13 +19,13 @@ namespace TalreLio.Core.Utils
         /// <summary>
         /// -1 reinterpreted as uint, i.e. 0xFFFFFFFF; marks "no item" in hierarchy calls.
         /// </summary>
-        public const uint VSITEMID_NIL = unchecked((uint)(int)-1);
+        public const uint VSITEMID_NIL = unchecked((uint)-1);
         public const int S_OK = 0;
         public const uint VSCOOKIE_NIL = 0;
         /// <summary>
         /// -2 reinterpreted as uint, i.e. 0xFFFFFFFE; the item ID of the hierarchy's root node.
         /// </summary>
-        public const uint VSITEMID_ROOT = unchecked((uint)(int)-2);
+        public const uint VSITEMID_ROOT = unchecked((uint)-2);
  
         private NativeMethods()
         {

@@ -599,7 +599,7 @@ namespace TalreLio.Core.Utils
         {
             object conflicted = null;
 
-            return SuggestCorrectedCirSnippetHelper.IsUniqueParameterName(baseName, member, (IMemberChild)null, isCaseSensitive, ref conflicted);
+            return SuggestCorrectedCirSnippetHelper.IsUniqueParameterName(baseName, member, null, isCaseSensitive, ref conflicted);
         }
 
         /// <summary>

@@ -1035,7 +1035,7 @@ namespace TalreLio.Core.Utils
                     // Recurses through the whole base class chain with the same declaration, so
                     // inherited member names count as taken. Each base is cast to IClassInterface.
                     if (!SearchMemberNameInClass(baseName,
-                        td, (IClassInterface)baseClasses[i], isCaseSensitive))
+                        td, baseClasses[i], isCaseSensitive))
                     {
                         return false;
                     }
@@ -1543,7 +1543,7 @@ namespace TalreLio.Core.Utils
                 {
                     // Each type parameter entry is cast to IClassBase so that its Name can be
                     // compared.
-                    IClassBase parameter = (IClassBase)typeParameters[i];
+                    IClassBase parameter = typeParameters[i];
                     if (String.Compare(parameter.Name, baseName, isCaseSensitive ?
                         StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0)
                     {

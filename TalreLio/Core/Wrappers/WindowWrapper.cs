@@ -16,7 +16,7 @@ namespace TalreLio.Core.Wrappers
 
         public static IntPtr GetHWnd(Window window)
         {
-            return (IntPtr)window.HWnd;
+            return window.HWnd;
         }
     }
 }

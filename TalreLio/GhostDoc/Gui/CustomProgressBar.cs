@@ -203,11 +203,11 @@ namespace TalreLio.GhostDoc.Gui
             Rectangle rect = this.ClientRectangle;
 
             // Fill our complete client area with grey.
-            g.FillRectangle((Brush)greyBrush, rect);
+            g.FillRectangle(greyBrush, rect);
 
             // Draw our green progress.
             rect.Width = (int)(rect.Width * percentage);
-            g.FillRectangle((Brush)greenBrush, rect);
+            g.FillRectangle(greenBrush, rect);
 
             // The border is drawn last so the fill never covers it.
             this.DrawBorder(g);

@@ -183,7 +183,7 @@ namespace TalreLio.GhostDoc.Gui
         /// <summary>
         ///   Gets or sets the configuration whose rules are displayed.
         /// </summary>
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         [Browsable(false)]
         public RuleConfiguration Configuration
         {

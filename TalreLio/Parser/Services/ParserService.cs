@@ -597,7 +597,7 @@ namespace TalreLio.Parser.Services
                     rt.FullyQualifiedName = currentType.Name;
                     while (currentType.Parent != null)
                     {
-                        rt.FullyQualifiedName = ((IClassContent)currentType.Parent).Name + "." + rt.FullyQualifiedName;
+                        rt.FullyQualifiedName = currentType.Parent.Name + "." + rt.FullyQualifiedName;
                         currentType = currentType.Parent as IClassBase;
                     }
                     usingNamespace = currentType.TypeDeclarations.FirstDeclaration.NamespaceDeclaration.FullyQualifiedName;
@@ -613,7 +613,7 @@ namespace TalreLio.Parser.Services
                     {
                         if (usings.Contains(isCaseSensitive ? usingNamespace : usingKey) == false)
                         {
-                            IUsingMember usingMember = new UsingMember((IUsing)null, usingNamespace);
+                            IUsingMember usingMember = new UsingMember(null, usingNamespace);
                             usings.Add(isCaseSensitive ? usingNamespace : usingKey, usingMember);
                         }
                     }
@@ -1051,7 +1051,7 @@ namespace TalreLio.Parser.Services
                     IScriptVariable variable = vars[j];
                     if (variable.Region != null)
                     {
-                        if (region.IsInsideRegion(((IScope)variable).Region))
+                        if (region.IsInsideRegion(variable.Region))
                         {
                             list.Add(variable);
                         }
@@ -1071,7 +1071,7 @@ namespace TalreLio.Parser.Services
                     {
                         // Only functions that are inside the region are searched for nested
                         // functions.
-                        if (region.IsInsideRegion(((IScope)function).Region))
+                        if (region.IsInsideRegion(function.Region))
                         {
                             list.Add(function);
                             if (function.InnerFunctions != null)
@@ -2131,7 +2131,7 @@ namespace TalreLio.Parser.Services
                     {
                         reader = new BinaryReader(new BufferedStream(new FileStream(stub.DatabaseFileName, FileMode.Open, FileAccess.Read, FileShare.Read)));
                         reader.BaseStream.Seek(stub.Offset, SeekOrigin.Begin);
-                        loadedClass = new DatabaseRecord((IType)null, reader);
+                        loadedClass = new DatabaseRecord(null, reader);
                     }
                 }
             }
@@ -2219,7 +2219,7 @@ namespace TalreLio.Parser.Services
                         {
                             return this.systemClasses[index];
                         }
-                        return GetSystemClass((ISystemClass)stub, isCaseSensitive);
+                        return GetSystemClass(stub, isCaseSensitive);
                     }
                 }
             }

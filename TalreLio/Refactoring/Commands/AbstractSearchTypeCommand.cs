@@ -127,7 +127,7 @@ namespace TalreLio.Refactoring.Commands
 
             			if(null != webServerControl)
             			{
-            		  		PopulateIdentifiers(typeDeclaration.ProjectFile, (TalreLio.CodeObjectModel.Reflection.IClassBase)classInterface, webServerControl);
+            		  		PopulateIdentifiers(typeDeclaration.ProjectFile, classInterface, webServerControl);
 
             			}
 

@@ -880,7 +880,7 @@ namespace TalreLio.Refactoring.Commands
 		{
 			// replace a field member identifier with a new property member identifier
 			AmbienceReflectionDecorator ambience =
-				(AmbienceReflectionDecorator) AmbienceService.CurrentAmbience(field.ProjectFile);
+				AmbienceService.CurrentAmbience(field.ProjectFile);
 			// The two leading line breaks leave a blank line between the preceding code and the
 			// property.
 			fieldNewTextText = Environment.NewLine + Environment.NewLine +

@@ -701,7 +701,7 @@ namespace TalreLio.Refactoring.Commands
         return;
 
       bool isLastItem = false;
-      IRoutine routine = (IRoutine)statement;
+      IRoutine routine = statement;
       IVariable localVariable = variable as IVariable;
       if (localVariable != null)
       {

@@ -134,7 +134,7 @@ namespace TalreLio.Refactoring.Commands
                     catch(ParserException ex)
                     {
                         IHandledExceptionService iService = (IHandledExceptionService) ServiceManager.Services.GetService(typeof(IHandledExceptionService));
-                        iService.LogExceptionHandler((Exception) ex);
+                        iService.LogExceptionHandler(ex);
                     }
                 }
 				
@@ -184,7 +184,7 @@ namespace TalreLio.Refactoring.Commands
             // get the required using members used by the interface
             this.parserService.PopulateUsingFromInterfaceMembersSignature(currentClass, members, requiredUsingMembers);
 
-            string interfaceDeclarationText = currentAmbience.ConvertToInterface(this.currentTypeDeclaration.NamespaceDeclaration, requiredUsingMembers, members, this.GetInterfaceName(), ((ITypeParameters) this.currentClass).TypeParameters);
+            string interfaceDeclarationText = currentAmbience.ConvertToInterface(this.currentTypeDeclaration.NamespaceDeclaration, requiredUsingMembers, members, this.GetInterfaceName(), this.currentClass.TypeParameters);
 
             // CreateNew makes this throw if the file already exists, so an existing file is never
             // overwritten; the exception reaches Run and triggers the rollback.
@@ -213,7 +213,7 @@ namespace TalreLio.Refactoring.Commands
             string interfaceName = this.GetInterfaceName();
 
             // update normal methods - add the interface keyword
-            string updatedClassText = currentAmbience.ConvertTypeImplements(this.currentClass.TypeDeclarations[projectFile.FullName], currentClass, interfaceName, ((ITypeParameters) currentClass).TypeParameters);
+            string updatedClassText = currentAmbience.ConvertTypeImplements(this.currentClass.TypeDeclarations[projectFile.FullName], currentClass, interfaceName, currentClass.TypeParameters);
 			// When the inserted base-list text contains a line break, member lines reported to the
 			// output are shifted down by one to match their position after the class header edit,
 			// which happens later.
@@ -238,7 +238,7 @@ namespace TalreLio.Refactoring.Commands
                 {
                     textDoc = SaveDocumentIDEHelperDecorator.GetOpenedTextDocument(pFile);
                     startPoint = textDoc.StartPoint;
-                    sp = (EditPoint) startPoint.CreateEditPoint();
+                    sp = startPoint.CreateEditPoint();
                     string classMemberText = currentAmbience.ConvertMethodImplements(classMember, interfaceName);
                     // An empty conversion result means this member needs no change, so it is
                     // neither edited nor logged.
@@ -325,7 +325,7 @@ namespace TalreLio.Refactoring.Commands
             {
                 textDoc = this.ambienceAddInService.GetTextDocument(projectFile);
                 startPoint = textDoc.StartPoint;
-                sp = (EditPoint) startPoint.CreateEditPoint();
+                sp = startPoint.CreateEditPoint();
                 
                 sp.MoveToLineAndOffset(classDeclaration.StartLine, classDeclaration.StartColumn);
 
@@ -334,7 +334,7 @@ namespace TalreLio.Refactoring.Commands
                 // rewrites that line, but the shown code only proves the move.
                 if (isTypeParameter)
                 {
-                    EditPoint ep = (EditPoint) textDoc.StartPoint.CreateEditPoint();
+                    EditPoint ep = textDoc.StartPoint.CreateEditPoint();
                     ep.MoveToLineAndOffset(sp.Line, sp.DisplayColumn);
                     ep.MoveToLineAndOffset(ep.Line, 1);
                     if (ep.Line == sp.Line)

@@ -54,12 +54,12 @@ namespace TalreLio.Refactoring.Commands
             this.localVariable = localVariable;
             // The declaration region is kept so that uses can later be told apart from the
             // declaration.
-            currentRegion = ((IScope)localVariable).Region;
-            projectFile = ((IMemberChild)localVariable).Parent.ProjectFile;
+            currentRegion = localVariable.Region;
+            projectFile = localVariable.Parent.ProjectFile;
             this.commentVariableDeclaration = commentVariableDeclaration;
             // The init expression region is read but not used further; the replacement text comes
             // from localVariableInitExpressionString.
-            if (((IInitExpression)localVariable).InitExpression != null)
+            if (localVariable.InitExpression != null)
             {
                 IRegion initExpressionRegion = ((IScope)((IInitExpression)localVariable).InitExpression).Region;
             }
@@ -232,7 +232,7 @@ namespace TalreLio.Refactoring.Commands
                         for (int i = projectFileRegion.Count - 1; i >= 0; i--)
                         {
                             IRegion region = projectFileRegion[i];
-                            if (!((IScope)localVariable).Region.IsInsideRegion(region))
+                            if (!localVariable.Region.IsInsideRegion(region))
                             {
                                 string initExprText = localVariableInitExpressionString;
                                 // Only the space rule applies here; the Visual Basic parenthesis
@@ -293,7 +293,7 @@ namespace TalreLio.Refactoring.Commands
                 IRegion region = identifierRegions[i];
                 // A region that lies inside the variable's own declaration region is skipped, so
                 // the identifier in the declaration itself is never replaced by its initializer.
-                if (!((IScope)localVariable).Region.IsInsideRegion(region))
+                if (!localVariable.Region.IsInsideRegion(region))
                 {
                     string initExprText = localVariableInitExpressionString;
                     // Any expression that contains a space is wrapped in parentheses, so that for

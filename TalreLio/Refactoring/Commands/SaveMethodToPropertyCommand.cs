@@ -309,13 +309,13 @@ namespace TalreLio.Refactoring.Commands
                                     if (invocation != null)
                                     {
                                         // get the region of the method invocation
-                                        IRegion invocationRegion = ((IScope)invocation).Region.Clone();
+                                        IRegion invocationRegion = invocation.Region.Clone();
                                         // set the start of the invocation as the end of the target
-                                        invocationRegion.StartLine = ((IScope)invocation.InnerExpressions[0]).Region.EndLine;
-                                        invocationRegion.StartColumn = ((IScope)invocation.InnerExpressions[0]).Region.EndColumn;
+                                        invocationRegion.StartLine = invocation.InnerExpressions[0].Region.EndLine;
+                                        invocationRegion.StartColumn = invocation.InnerExpressions[0].Region.EndColumn;
 
                                         // get the invocation arguments, to pass them to the property
-                                        string invocationArguments = FileUtilityService.GetProjectItemIDERegionContent(projectFile, ((IScope)invocation.InnerExpressions[1]).Region);
+                                        string invocationArguments = FileUtilityService.GetProjectItemIDERegionContent(projectFile, invocation.InnerExpressions[1].Region);
 
                                         // remove the method invocation
                                         SaveDocumentSyntaxEditorHelper.DeleteTextInRegion(document, invocationRegion.StartLine, invocationRegion.StartColumn, invocationRegion.EndLine, invocationRegion.EndColumn);
@@ -488,10 +488,10 @@ namespace TalreLio.Refactoring.Commands
                                 if (invocation != null)
                                 {
                                     // get the region of the method invocation
-                                    IRegion invocationRegion = ((IScope)invocation).Region.Clone();
+                                    IRegion invocationRegion = invocation.Region.Clone();
                                     // set the start of the invocation as the end of the target
-                                    invocationRegion.StartLine = ((IScope)invocation.InnerExpressions[0]).Region.EndLine;
-                                    invocationRegion.StartColumn = ((IScope)invocation.InnerExpressions[0]).Region.EndColumn;
+                                    invocationRegion.StartLine = invocation.InnerExpressions[0].Region.EndLine;
+                                    invocationRegion.StartColumn = invocation.InnerExpressions[0].Region.EndColumn;
 
                                     // if this isn't the invocation that should be changed to property access, then break,
                                     // because the region list is sorted
@@ -501,7 +501,7 @@ namespace TalreLio.Refactoring.Commands
                                     }
 
                                     // get the invocation arguments, to pass them to the property
-                                    string invocationArguments = FileUtilityService.GetProjectItemIDERegionContent(projectFile, ((IScope)invocation.InnerExpressions[1]).Region);
+                                    string invocationArguments = FileUtilityService.GetProjectItemIDERegionContent(projectFile, invocation.InnerExpressions[1].Region);
 
                                     // remove the method invocation
                                     editPoint1.MoveToLineAndOffset(invocationRegion.StartLine, invocationRegion.StartColumn);

@@ -156,7 +156,7 @@ namespace TalreLio.Refactoring.Commands
 			// main namespace.
 			if (currentTypeDeclaration.NamespaceDeclaration.Region != null)
 			{
-				this.currentNamespaceName = ((IClassContent)currentTypeDeclaration.NamespaceDeclaration).FullyQualifiedName;
+				this.currentNamespaceName = currentTypeDeclaration.NamespaceDeclaration.FullyQualifiedName;
 			}
 			
 			this.projectFileRegions = projectFileRegions;

@@ -74,7 +74,7 @@ namespace TalreLio.Refactoring.Commands
         {
             this.localVariable = localVariable;
             this.localVariableRegion = localVariable.Region;
-            this.localVariableProjectFile = ((IMemberChild)localVariable).Parent.ProjectFile;
+            this.localVariableProjectFile = localVariable.Parent.ProjectFile;
             this.commentVariableDeclaration = commentVariableDeclaration;
             this.isOptional = isOptional;
             
@@ -112,8 +112,8 @@ namespace TalreLio.Refactoring.Commands
             this.newParameter = newParameter;
             this.newParameterDefaultValue = newParameterDefaultValue;
             this.newParameterIndex = newParameterIndex;
-            IMethod method = (IMethod)((IMemberChild)this.newParameter).Parent;
-            this.localVariableProjectFile = ((IMember)method).ProjectFile;
+            IMethod method = (IMethod)(this.newParameter).Parent;
+            this.localVariableProjectFile = method.ProjectFile;
             this.projectFileMemberRegions = projectFileMemberRegions;
             this.historyOperation = operation;
         }
@@ -344,7 +344,7 @@ namespace TalreLio.Refactoring.Commands
             MemberRegionCollection projectFileRegions,
             ref bool saveDocument)
         {
-            IMethod method = (IMethod)((IMemberChild)this.newParameter).Parent;
+            IMethod method = (IMethod)(this.newParameter).Parent;
             bool sameProjectFile = projectFile.Equals(localVariableProjectFile);
 
             TextPoint documentStartPoint = null;
@@ -422,7 +422,7 @@ namespace TalreLio.Refactoring.Commands
         {
             try
             {
-                IMethod method = (IMethod)((IMemberChild)this.newParameter).Parent;
+                IMethod method = (IMethod)(this.newParameter).Parent;
                 bool sameProjectFile = projectFile.Equals(localVariableProjectFile);
                 
                 MemberRegionCollection projectFileRegions = GetMemberRegionCollection(projectFile);
@@ -569,20 +569,20 @@ namespace TalreLio.Refactoring.Commands
             // resolved against the first declaration of the type that declares the method.
             if (this.localVariable == null)
             {
-                declaringType = ((IMemberChild)this.newParameter).Parent.Parent;
+                declaringType = this.newParameter.Parent.Parent;
                 firstTypeDeclaration = declaringType.TypeDeclarations.FirstDeclaration;
                 resolvedInitializer = this.newParameter.ReturnType.FindType(firstTypeDeclaration,
-                    ((IMemberChild)this.newParameter).Parent,
+                    this.newParameter.Parent,
                     localVariableProjectFile.Project.CaseSensitive,
                     true);
 
             }
             else
             {
-                declaringType = ((IMemberChild)this.localVariable).Parent.Parent;
+                declaringType = this.localVariable.Parent.Parent;
                 firstTypeDeclaration = declaringType.TypeDeclarations.FirstDeclaration;
                 resolvedInitializer = this.localVariable.ReturnType.FindType(firstTypeDeclaration,
-                    ((IMemberChild)this.localVariable).Parent,
+                    this.localVariable.Parent,
                     localVariableProjectFile.Project.CaseSensitive,
                     true);
             }
@@ -596,7 +596,7 @@ namespace TalreLio.Refactoring.Commands
             if (firstTypeDeclaration != null && resolvedInitializer != null)
             {
                 if (!UsingHelper.IsNamespaceExistInProjectFile(namespaceDecl,
-                    ((IType)resolvedInitializer).Namespace.FullyQualifiedName,
+                    resolvedInitializer.Namespace.FullyQualifiedName,
                     firstTypeDeclaration,
                     projectFile,
                     ref usingDirectiveRegion,
@@ -1325,7 +1325,7 @@ namespace TalreLio.Refactoring.Commands
             // A method with no parameters inserts into its parameter region. Otherwise an optional
             // parameter goes after the last parameter, since optional parameters must follow
             // required ones, and a required one goes before the first.
-            if ((((IParameters)member).Parameters.Count == 0))
+            if ((member.Parameters.Count == 0))
             {
                 return member.ParameterRegion;
             }
@@ -1335,7 +1335,7 @@ namespace TalreLio.Refactoring.Commands
                 {
                     return ((IParameters)member).Parameters[((IParameters)member).Parameters.Count - 1].Region;
                 }
-                return ((IParameters)member).Parameters[0].Region;
+                return member.Parameters[0].Region;
             }
         }
 

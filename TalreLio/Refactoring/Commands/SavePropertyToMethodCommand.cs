@@ -1370,7 +1370,7 @@ namespace TalreLio.Refactoring.Commands
                                     // The expression must be the left side of the assignment
                                     if (object.Equals(upperExpression.InnerExpressions[0], expression))
                                     {
-                                        return (IExpression)upperExpression;
+                                        return upperExpression;
                                     }
                                 }
                             }

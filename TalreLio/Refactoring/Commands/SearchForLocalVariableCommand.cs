@@ -249,7 +249,7 @@ namespace TalreLio.Refactoring.Commands
 								// A matching name alone is not enough; the resolver must confirm
 								// that the identifier binds to this variable, so shadowing names
 								// and members with the same name are left out.
-								NullIdentifierResolver visitor = new NullIdentifierResolver(((IType)currentTypeClone).TypeDeclarations[expression.ProjectFile.FullName].NamespaceDeclaration, _currentType, _currentVariable);
+								NullIdentifierResolver visitor = new NullIdentifierResolver(currentTypeClone.TypeDeclarations[expression.ProjectFile.FullName].NamespaceDeclaration, _currentType, _currentVariable);
 
 								if (visitor.ResolveIdentifierFromExpression(identifier, expression, true))
 								{

@@ -102,7 +102,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 								
 								if(field != null)
 									anonymousTypeClass.Properties.Add(
-										(IProperty)parserService.CreateAnonymousTypeProperty(field));
+										parserService.CreateAnonymousTypeProperty(field));
 							}
 							else
 								if(ExpressionLookup.FindExpressionOfType(innerExpr, ExpressionType.Variable) != null)
@@ -111,7 +111,7 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 								
 								if(variable != null)
 									anonymousTypeClass.Properties.Add(
-										(IProperty)parserService.CreateAnonymousTypeProperty(variable));
+										parserService.CreateAnonymousTypeProperty(variable));
 							}
 						}
 					}

@@ -556,8 +556,8 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 					// without bases.
 					if (currClassOrInterface.Indexers.Count == 0) {
 						for ( ; 
-							((IClassBase)currClassOrInterface).BaseClasses.Count > 0 && currClassOrInterface.Indexers.Count == 0; 
-						      currClassOrInterface = ((IClassBase)currClassOrInterface).BaseClasses[0]);
+							currClassOrInterface.BaseClasses.Count > 0 && currClassOrInterface.Indexers.Count == 0; 
+						      currClassOrInterface = currClassOrInterface.BaseClasses[0]);
 					}
 
 

@@ -497,14 +497,14 @@ namespace TalreLio.Refactoring.ExpressionEvaluator
 		
 		private static bool ArgumentResolvesToParameter(IParameter parameter, IExpression argument, bool caseSense, bool evaluate)
 		{
-			IMember parentMember = ((IMemberChild)parameter).Parent;
+			IMember parentMember = parameter.Parent;
 			IClassBase parameterReturnType = parentMember.Parent as IClassBase;
 			IType argumentType = null;
 			ITypeDeclaration typeDeclarations = parameterReturnType.TypeDeclarations[parentMember.ProjectFile.FullName];
 			
 			// The parameter type is resolved in the declaring member's file, so type names follow
 			// that file's imports.
-			parameterReturnType = parameter.ReturnType.FindType(typeDeclarations, ((IMemberChild)parameter).Parent, caseSense, true);
+			parameterReturnType = parameter.ReturnType.FindType(typeDeclarations, parameter.Parent, caseSense, true);
 			
 			MethodCollection methods = argument.Value as MethodCollection;
 			if(methods != null) {

@@ -1193,7 +1193,7 @@ namespace TalreLio.Spelling.Services
 
             // OnSolutionClosed never reads the event's solution, so a null solution is acceptable
             // here.
-            OnSolutionClosed(this, new SolutionEventArgs((ISolution)null));
+            OnSolutionClosed(this, new SolutionEventArgs(null));
         }
     }
 }

@@ -157,7 +157,7 @@ namespace TalreLio.WinForms.Controls
             // parent.
             if (node.ParentIndex > 0)
             {
-                parent = this.nodes[(int)node.ParentIndex];
+                parent = this.nodes[node.ParentIndex];
                 found = true;
             }
             else
@@ -172,7 +172,7 @@ namespace TalreLio.WinForms.Controls
             bool found;
             if (node.ChildCount > 0)
             {
-                child = this.nodes[(int)node.ChildIndices[0]];
+                child = this.nodes[node.ChildIndices[0]];
                 found = true;
             }
             else
@@ -191,7 +191,7 @@ namespace TalreLio.WinForms.Controls
                 // The next sibling is the following entry in the parent's child list.
                 if (checked(node.IndexInParent + 1) < parent.ChildCount)
                 {
-                    sibling = this.nodes[(int)parent.ChildIndices[checked(node.IndexInParent + 1)]];
+                    sibling = this.nodes[parent.ChildIndices[checked(node.IndexInParent + 1)]];
                     found = true;
                 }
                 else
@@ -347,7 +347,7 @@ namespace TalreLio.WinForms.Controls
             // the available width.
             if (totalWidth > 1f & table.WidthPercent > 1f & totalWidth > table.Width)
             {
-                this.nodes[(int)table.Index].Width = checked((int)Math.Round(totalWidth));
+                this.nodes[table.Index].Width = checked((int)Math.Round(totalWidth));
             }
             else if (totalWidth < table.Width)
             {
@@ -379,7 +379,7 @@ namespace TalreLio.WinForms.Controls
                                     // spacing between those columns. Example: span 3 with padding
                                     // 2 and spacing 1 starts from 2 * 5 = 10 before the column
                                     // widths are added.
-                                    this.nodes[(int)cells[0].Index].CellWidth = checked((short)((span - 1) * (table.CellPadding * 2 + table.CellSpacing)));
+                                    this.nodes[cells[0].Index].CellWidth = checked((short)((span - 1) * (table.CellPadding * 2 + table.CellSpacing)));
                                     for (; span > 0; span = checked((short)(span - 1)))
                                     {
                                         this.nodes[(int)cells[0].Index].CellWidth = checked((short)Math.Round(this.nodes[(int)cells[0].Index].CellWidth + columnWidths[column]));

@@ -18,13 +18,13 @@ namespace TalreLio.WinForms.Controls
                 index = (short) start;
                 while (index <= last)
                 {
-                    ParseTag(ref nodes[(int) index]);
-                    if (enableAnchors && (nodes[(int) index].Mode == ItemState.AnchorStart))
+                    ParseTag(ref nodes[index]);
+                    if (enableAnchors && (nodes[index].Mode == ItemState.AnchorStart))
                     {
                         // Array grows by exactly one slot per anchor, so lineBreaks.Length always
                         // equals lineCount after each append.
                         lineBreaks = (int[]) Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(lineBreaks, new int[checked (lineCount + 1)]);
-                        lineBreaks[(int) lineCount] = index;
+                        lineBreaks[lineCount] = index;
                         lineCount = checked((short) (lineCount + 1));
                     }
                     index = checked((short) unchecked(index + 1));

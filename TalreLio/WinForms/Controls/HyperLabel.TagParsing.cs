@@ -391,7 +391,7 @@ namespace TalreLio.WinForms.Controls
 
                         // BIG and SMALL move one point from the default, not from the size
                         // currently in effect.
-                        node.FontSize = (float)(defaultFontSize + 1.0F);
+                        node.FontSize = (defaultFontSize + 1.0F);
 
                         // ■Tag_BIG
                     } else if (TagName == "/BIG") {
@@ -401,7 +401,7 @@ namespace TalreLio.WinForms.Controls
                     } else if (TagName == "SMALL") {
                         node.Mode = ItemState.MinorHeadingStart;
 
-                        node.FontSize = (float)(defaultFontSize - 1.0F);
+                        node.FontSize = (defaultFontSize - 1.0F);
 
                         // ■Tag_SMALL
                     } else if (TagName == "/SMALL") {

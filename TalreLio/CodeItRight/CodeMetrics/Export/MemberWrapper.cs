@@ -46,11 +46,11 @@ namespace TalreLio.CodeItRight.CodeMetrics.Export
 		/// </summary>
 		public MemberWrapper(MemberMetricsItem item)
 		{
-			Name = ((IClassContent)item.Member.Member).Name;
+			Name = item.Member.Member.Name;
 			Project = item.Member.Member.ProjectFile.Project.Name;
 			// The member's parent and the parent's namespace must not be null.
 			Namespace = item.Member.Member.Parent.Namespace.FullyQualifiedName;
-			Type = ((IClassContent)item.Member.Member.Parent).FullyQualifiedName;
+			Type = item.Member.Member.Parent.FullyQualifiedName;
 			CyclomaticComplexity = item.CyclomaticComplexity;
 			LinesOfCode = item.LinesOfCode;
 			StatementsCount = item.StatementsCount;

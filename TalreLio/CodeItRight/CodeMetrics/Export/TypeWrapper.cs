@@ -59,7 +59,7 @@ namespace TalreLio.CodeItRight.CodeMetrics.Export
 			PropertiesCount = item.PropertiesCount;
 			// The name is the fully qualified name, not the display name of the wrapper, so it has
 			// no ambience-formatted type parameters.
-			Name = ((IClassContent)item.Type.Type).FullyQualifiedName;
+			Name = item.Type.Type.FullyQualifiedName;
 		}
 	}
 }

@@ -50,7 +50,7 @@ namespace TalreLio.CodeItRight.Gui.Utils
 
             if (element is IMember)
             {
-                fullyQualifiedName = ((IClassContent)((IMember)element).Parent).FullyQualifiedName;
+                fullyQualifiedName = (((IMember)element).Parent).FullyQualifiedName;
             }
             else if (element is IClassBase ||
                      element is INamespaceDeclaration)

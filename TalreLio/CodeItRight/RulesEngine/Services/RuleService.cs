@@ -1028,7 +1028,7 @@ namespace TalreLio.CodeItRight.RulesEngine.Services
 			int iCount = rulesEngine.Count;
 			for (int i = 0; i < iCount; i++)
 			{
-				IRule rule = (IRule)rulesEngine[i];
+				IRule rule = rulesEngine[i];
 				Type[] typeTargets = rule.GetTypeTargets();
 				int iTypeTargetsCount = typeTargets.Length;
 				for (int j = 0; j < iTypeTargetsCount; j++)

@@ -484,7 +484,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
                 IMember member = codeElement as IMember;
                 if (member != null && member.Unit != null)
                 {
-                    return member.Unit.GetXmlComment((object)member);
+                    return member.Unit.GetXmlComment(member);
                 }
             }
             return null;

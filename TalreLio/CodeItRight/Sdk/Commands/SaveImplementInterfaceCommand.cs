@@ -223,7 +223,7 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             String tmp = ambience.ConvertTypeImplements(typeDeclaration,
                                                         _type as IClassInterface,
                                                         explicitInterfaceInheritanceType,
-                                                        (ClassBaseCollection)null);
+                                                        null);
 
             // The implements text goes at the start of the returned region, which points just past
             // the type name, its type parameters or its existing base list.

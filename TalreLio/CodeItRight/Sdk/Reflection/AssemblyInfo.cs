@@ -85,7 +85,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 
 			if (solution != null)
 			{
-                IProject project = (IProject)solution.GetProjectByProjectName(_name);
+                IProject project = solution.GetProjectByProjectName(_name);
                 if (project == null)
                     return null;
                 IDictionary assemblyAttributes = project.AssemblyAttributes;
@@ -122,7 +122,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 
 			if (solution != null)
 			{
-                IProject project = (IProject)solution.GetProjectByProjectName(_name);
+                IProject project = solution.GetProjectByProjectName(_name);
                 if (project == null)
                     return;
 
@@ -242,7 +242,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 								typeDeclaration.ProjectFile.Project != null &&
 								typeDeclaration.ProjectFile.Project.Name == _name)
 							{
-								items.Add((IClassBase)currentEnum);
+								items.Add(currentEnum);
 								break;
 							}
 						}
@@ -274,7 +274,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 								typeDeclaration.ProjectFile.Project != null &&
 								typeDeclaration.ProjectFile.Project.Name == _name)
 							{
-								items.Add((IClassBase)currentDelegate);
+								items.Add(currentDelegate);
 								break;
 							}
 						}

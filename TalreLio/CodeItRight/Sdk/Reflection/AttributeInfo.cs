@@ -61,7 +61,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 			// attribute is not found by reference in the section's array.
 			if (attribute.ParentAttributeSection != null && attribute.ParentAttributeSection.Attributes != null)
 			{
-				IAttribute[] attributes = (IAttribute[])attribute.ParentAttributeSection.Attributes.GetArray();
+				IAttribute[] attributes = attribute.ParentAttributeSection.Attributes.GetArray();
 				if (attributes != null)
 				{
 					_index = Array.IndexOf(attributes, attribute);

@@ -168,7 +168,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
             if (type != null)
             {
                 // get the ProjectFile
-                ITypeDeclaration td = ((IType)type).TypeDeclarations.FirstDeclaration;
+                ITypeDeclaration td = type.TypeDeclarations.FirstDeclaration;
                 if (td != null)
                 {
                     pf = td.ProjectFile;
@@ -200,7 +200,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
             {
                 // The interface is resolved the same way as in ImplementInterface. Nothing is
                 // removed when either lookup fails.
-                ITypeDeclaration td = ((IType)type).TypeDeclarations.FirstDeclaration;
+                ITypeDeclaration td = type.TypeDeclarations.FirstDeclaration;
                 if (td != null)
                 {
                     INamespaceDeclaration nd = td.NamespaceDeclaration;
@@ -232,7 +232,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
                 }
                 else
                 {
-                    projectFile = ((IType)type).TypeDeclarations.FirstDeclaration.ProjectFile;
+                    projectFile = type.TypeDeclarations.FirstDeclaration.ProjectFile;
                 }
             }
 
@@ -259,7 +259,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
                 }
                 else
                 {
-                    projectFile = ((IType)type).TypeDeclarations.FirstDeclaration.ProjectFile;
+                    projectFile = type.TypeDeclarations.FirstDeclaration.ProjectFile;
                 }
             }
 
@@ -281,7 +281,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
         private static void PopulateTypeMembers(MemberCollection members, IClassInterface type, bool includeBaseTypeMembers)
         {
             // The type's own members always go in first, whether or not base members are wanted.
-            members.AddRange(((IClassInterface)type).InnerMembers);
+            members.AddRange(type.InnerMembers);
 
             if (includeBaseTypeMembers)
             {
@@ -299,7 +299,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
                         ((IType)type).TypeDeclarations[0].ProjectFile != null &&
                         ((IType)type).TypeDeclarations[0].ProjectFile.Project != null)
                     {
-                        cs = ((IType)type).TypeDeclarations[0].ProjectFile.Project.CaseSensitive;
+                        cs = type.TypeDeclarations[0].ProjectFile.Project.CaseSensitive;
                     }
 
                     // Resolve base types
@@ -308,7 +308,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
                 }
 
                 // Recurse into base types
-                ClassCollection bcs = ((IClassBase)type).BaseClasses;
+                ClassCollection bcs = type.BaseClasses;
                 int numOfClasses = bcs.Count;
 
                 for (int i = 0; i < numOfClasses; i++)
@@ -395,7 +395,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
             IEnum type = CodeElementFactory.GetType(this) as IEnum;
             if (type != null)
             {                
-                return CodeElementInfoFactory.GetMemberInfoArray(((IEnum)type).Members.GetArray());
+                return CodeElementInfoFactory.GetMemberInfoArray(type.Members.GetArray());
             }
             return null;
         }
@@ -409,7 +409,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
             {
                 // The new integral type is written into the file of the enum's first declaration.
                 // Nothing happens when this is not an enum.
-                projectFile = ((IType)enumType).TypeDeclarations.FirstDeclaration.ProjectFile;
+                projectFile = enumType.TypeDeclarations.FirstDeclaration.ProjectFile;
             }
 
             if (projectFile != null)
@@ -589,7 +589,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
                 if (_name != compValue.Name) return -1;
                 if (_namespace != compValue.Namespace) return -1;
                 // Attributes with the same name are told apart by the tag they sit on.
-                if (((IComparable)_parent).CompareTo(compValue.Parent) != 0) return -1;
+                if (_parent.CompareTo(compValue.Parent) != 0) return -1;
 
                 return 0;
             }
@@ -615,7 +615,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
         /// </summary>
         public XamlTagInfo(IXamlTag tag, IProjectFileInfo projectFileInfo, int index)
         {
-            _name = ((ITag)tag).Name;
+            _name = tag.Name;
             _namespace = tag.Namespace;
             _index = index;
             _projectFileInfo = projectFileInfo;
@@ -675,7 +675,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
             {
                 if (_name != compValue.Name) return -1;
                 if (_namespace != compValue.Namespace) return -1;
-                if (((IComparable)_projectFileInfo).CompareTo(compValue.ProjectFile) != 0) return -1;
+                if (_projectFileInfo.CompareTo(compValue.ProjectFile) != 0) return -1;
                 // The index tells apart tags with the same name and namespace in the same file.
                 if (_index != compValue.Index) return -1;
 

@@ -29,7 +29,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
       // if here we don't have a ns - forget about it, we need it and the
       // valid parse process must take care about this issue
       _projectFile = 
-        (IProjectFileInfo) CodeElementInfoFactory.GetProjectFileInfo(ns.ProjectFile);
+        CodeElementInfoFactory.GetProjectFileInfo(ns.ProjectFile);
 
       if(ns.ParentNamespaceDeclaration != null) {
         _parentNamespaceDeclaration = 
@@ -137,7 +137,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
         // A null parent here matches only another top-level namespace with the same name.
         if (_parentNamespaceDeclaration != null) {
           int compare = 
-            ((IComparable)_parentNamespaceDeclaration).CompareTo(namespaceInfo2Comp.ParentNamespaceDeclaration);
+            _parentNamespaceDeclaration.CompareTo(namespaceInfo2Comp.ParentNamespaceDeclaration);
           if (compare != 0) {
             return compare;
           }
@@ -146,7 +146,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
         }
 
         if (_projectFile != null) {
-          return ((IComparable)_projectFile).CompareTo(namespaceInfo2Comp.ProjectFile);
+          return _projectFile.CompareTo(namespaceInfo2Comp.ProjectFile);
         }
 
         return 0;

@@ -53,7 +53,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
 
       IMethod getMethod = null;
       IMethod setMethod = null;
-      IClassInterface parent = ((IMember) property).Parent as IClassInterface;
+      IClassInterface parent = property.Parent as IClassInterface;
       if (parent == null) {
         throw new CirCorrectException("Internal error - Property \"" + Name + "\" parent type not found in the given context.");
       }
@@ -62,7 +62,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
       IMember founder;
       // The get method starts from the property's own modifiers; read-only properties have
       // ReadOnly cleared, and a virtual property keeps a virtual get method.
-      if (((IPropertyBase) property).CanGet == true) {
+      if (property.CanGet == true) {
         memberModifiers = property.Modifiers;
         if (property.IsReadonly == true) {
           memberModifiers = memberModifiers & ~MemberModifiers.ReadOnly;
@@ -70,13 +70,13 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
         
         // For VB.NET a getter may carry its own access modifiers, and when present they replace
         // the property's modifiers outright.
-        if (((IMember) property)
+        if (property
           .ProjectFile
           .Project
           .Language.Equals(ProjectLanguage.VisualBasic) == true && 
-          ((IPropertyBase)property).GetModifiers != MemberModifiers.None) {
+          property.GetModifiers != MemberModifiers.None) {
         
-          memberModifiers = ((IPropertyBase) property).GetModifiers;
+          memberModifiers = property.GetModifiers;
         }
 
         // Name clashes with an existing member abort the whole conversion, so nothing is written
@@ -97,12 +97,12 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
             property.DeclarationParameters);
       }
 
-      if (((IPropertyBase) property).CanSet == true) {
+      if (property.CanSet == true) {
         IParameter parameter = null;
         // An explicit setter parameter keeps its type, modifier and name; otherwise a parameter
         // named "value" of the property's type is synthesized.
-        if (((IParameters)property).Parameters.Count > 0) {
-          IParameter param = ((IParameters)property).Parameters[0];
+        if (property.Parameters.Count > 0) {
+          IParameter param = property.Parameters[0];
           parameter = pService.CreateVirtualParameter(null, param.ReturnType, param.Modifier, param.FullyQualifiedName);
         } else {          
           parameter = pService.CreateVirtualParameter(null, property.ReturnType, 0, "value");
@@ -119,13 +119,13 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
           memberModifiers = memberModifiers ^ MemberModifiers.ReadOnly;
         }
 
-        if (((IMember)property)
+        if (property
           .ProjectFile
           .Project
           .Language.Equals(ProjectLanguage.VisualBasic) == true && 
-          ((IPropertyBase)property).SetModifiers != MemberModifiers.None) {
+          property.SetModifiers != MemberModifiers.None) {
         
-          memberModifiers = ((IPropertyBase) property).SetModifiers;
+          memberModifiers = property.SetModifiers;
         }
 
         founder = parent.SearchMember("Set" + property.Name);

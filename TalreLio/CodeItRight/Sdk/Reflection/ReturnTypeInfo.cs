@@ -59,7 +59,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
       if (returnType != null) {
         // Clones the return type so later changes to the parser's object do not alter what this
         // instance resolves.
-        _returnType = (IReturnType)((ICloneable)returnType).Clone();
+        _returnType = (IReturnType)returnType.Clone();
       }
       _parentTypeInfo = parentTypeInfo;
       _parentMemberInfo = memberInfo;
@@ -320,7 +320,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
         // The resolved type is compared only if it was already resolved; otherwise the fully
         // qualified names are compared, which triggers resolution.
         if (_type != null) {
-          compare = ((IComparable)_type).CompareTo(compValue.GetType());
+          compare = _type.CompareTo(compValue.GetType());
           if (compare != 0) {
             return compare;
           }
@@ -330,7 +330,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
 
         // Once a project file is present a mismatch in it decides the result.
         if(_projectFile != null) {
-          int compareProjectFile = ((IComparable)_projectFile).CompareTo(compValue.ProjectFile);
+          int compareProjectFile = _projectFile.CompareTo(compValue.ProjectFile);
           if (compareProjectFile != 0) {
             return compareProjectFile;
           }
@@ -348,7 +348,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection {
           int length = _genericArguments.Length;
 
           for(int i=0;i<length;i++) {
-            int compareCurGenerics = ((IComparable)_genericArguments[i]).CompareTo(genericArguments[i]);
+            int compareCurGenerics = _genericArguments[i].CompareTo(genericArguments[i]);
             if (compareCurGenerics != 0) {
               return compareCurGenerics;
             }

@@ -102,7 +102,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 					string[] autoCorrectionOptions = new string[N + 1];
 					for (int i = 0; i < N; i++)
 					{
-						autoCorrectionOptions[i] = GetDisplayedCorrectName(CorrectOptionPattern, (string)_userCorrectOptions[i]);
+						autoCorrectionOptions[i] = GetDisplayedCorrectName(CorrectOptionPattern, _userCorrectOptions[i]);
 					}
 					autoCorrectionOptions[autoCorrectionOptions.Length - 1] = GetDisplayedCorrectName(CorrectOptionPattern, string.Empty);
 					return autoCorrectionOptions;
@@ -223,7 +223,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 
 			if(correctionOptionIndex < _userCorrectOptions.Count)
 			{
-				return Correct((string)_userCorrectOptions[correctionOptionIndex]);
+				return Correct(_userCorrectOptions[correctionOptionIndex]);
 			}
 			else if(correctionOptionIndex == _userCorrectOptions.Count)
 			{
@@ -234,7 +234,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 					CanCorrect = true;
 
 					if (correctionOptionIndex + 1 == _userCorrectOptions.Count)
-						return Correct((string)_userCorrectOptions[correctionOptionIndex]);
+						return Correct(_userCorrectOptions[correctionOptionIndex]);
 				}
 				finally
 				{
@@ -259,7 +259,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 			}
 			else if (_userCorrectOptions != null && _userCorrectOptions.Count > 0)
 			{
-				newName = (string)_userCorrectOptions[SelectedCorrectionIndex];
+				newName = _userCorrectOptions[SelectedCorrectionIndex];
 				found = SelectedCorrectionIndex;
 				show = true;
 

@@ -136,7 +136,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 					string[] autoCorrectionOptions = new string[N + reserved];
 					for (int i = 0; i < N; i++)
 					{
-						autoCorrectionOptions[i] = GetDisplayedCorrectName(CorrectOptionPattern, (string)_userCorrectOptions[i]);
+						autoCorrectionOptions[i] = GetDisplayedCorrectName(CorrectOptionPattern, _userCorrectOptions[i]);
 					}
 
 					autoCorrectionOptions[autoCorrectionOptions.Length - reserved] = string.Format(AddToDictionary, _invalidWord);
@@ -283,7 +283,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 
 			if(correctionOptionIndex < _userCorrectOptions.Count)
 			{
-				return Correct((string)_userCorrectOptions[correctionOptionIndex]);
+				return Correct(_userCorrectOptions[correctionOptionIndex]);
 			}
 			else if(correctionOptionIndex == _userCorrectOptions.Count)
 			{
@@ -315,7 +315,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 					CanCorrect = true;
 
 					if (_userCorrectOptions.Count == count + 1)
-						return Correct((string)_userCorrectOptions[count]);
+						return Correct(_userCorrectOptions[count]);
 				}
 				finally
 				{
@@ -356,7 +356,7 @@ namespace TalreLio.CodeItRight.Sdk.Rules
 			}
 			else if (_userCorrectOptions != null && _userCorrectOptions.Count > 0)
 			{
-				newName = (string)_userCorrectOptions[SelectedCorrectionIndex];
+				newName = _userCorrectOptions[SelectedCorrectionIndex];
 				found = SelectedCorrectionIndex;
 				show = true;
 

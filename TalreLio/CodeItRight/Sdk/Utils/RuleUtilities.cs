@@ -231,7 +231,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 						// parameter is not checked.
 						if (parameterCount == 2)
 						{
-							bool isCaseSensitive = ((IMemberInfo)methodInfo).CaseSensitive;
+							bool isCaseSensitive = methodInfo.CaseSensitive;
 
 							IParameterInfo parameterInfo = parametersInfo[1];
 							IReturnTypeInfo returnTypeInfo = parameterInfo.ReturnType;
@@ -1563,9 +1563,9 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 		{
 			if (typeInfo != null)
 			{
-				if (((ITypeInfo)typeInfo).Project != null)
+				if (typeInfo.Project != null)
 				{
-					if (((ITypeInfo)typeInfo).Project.Language.Equals(ProjectInfoLanguage.VBNet))
+					if (typeInfo.Project.Language.Equals(ProjectInfoLanguage.VBNet))
 					{
 						IMemberInfo[] membersInfo = typeInfo.SearchMember(memberName);
 						if (membersInfo != null)
@@ -1590,7 +1590,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			// The recursion climbs base types. It assumes typeInfo also implements ITypeInfo and
 			// is not null at this point; the VB.NET Overloads check only applies to VB.NET
 			// projects.
-			ITypeInfo[] baseTypesInfo = ((ITypeInfo)typeInfo).GetBaseTypes();
+			ITypeInfo[] baseTypesInfo = typeInfo.GetBaseTypes();
 			if (baseTypesInfo != null)
 			{
 				int baseTypesInfoCount = baseTypesInfo.Length;
@@ -3481,18 +3481,18 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 			{
 				if (language.Equals(ProjectInfoLanguage.CSharp))
 				{
-					statements = ((IBlockContent)firstStatement).Statements;
+					statements = firstStatement.Statements;
 					firstStatement = statements[0];
 					if (firstStatement.StatementType.Equals(StatementType.Try) &&
 						((IBlockContent)firstStatement).Statements != null
 						&& ((IBlockContent)firstStatement).Statements.Count > 0)
 					{
-						return ((IBlockContent)firstStatement).Statements[0];
+						return firstStatement.Statements[0];
 					}
 				}
 				else if (language.Equals(ProjectInfoLanguage.VBNet))
 				{
-					statements = ((IBlockContent)firstStatement).Statements;
+					statements = firstStatement.Statements;
 					firstStatement = statements[0];
 					if (firstStatement.StatementType.Equals(StatementType.Expression))
 					{
@@ -3510,12 +3510,12 @@ namespace TalreLio.CodeItRight.Sdk.Utils
 				((IBlockContent)firstStatement).Statements != null
 				&& ((IBlockContent)firstStatement).Statements.Count > 0)
 			{
-				statements = ((IBlockContent)firstStatement).Statements;
+				statements = firstStatement.Statements;
 				// This takes the last statement of the outer block and reads its inner statements.
 				// In VB.NET this is the Finally part of the Try that wraps a Finalize body, so its
 				// first expression statement counts as the second valid statement. The cast
 				// assumes the last statement is a block.
-				statements = ((IBlockContent)statements[statements.Count - 1]).Statements;
+				statements = statements[statements.Count - 1].Statements;
 				if (statements != null && statements.Count > 0)
 				{
 					if (statements[0].StatementType.Equals(StatementType.Expression))

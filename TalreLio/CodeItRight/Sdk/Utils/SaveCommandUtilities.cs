@@ -147,7 +147,7 @@ namespace TalreLio.CodeItRight.Sdk.Utils
                             // Only the first type in the compilation unit is consulted, and its
                             // declaration for this file's full name is used; if none is found,
                             // typeDeclaration stays null and is passed on as null.
-                            TypeDeclarationListDictionary typeDeclarations = ((IType)currentCompilationUnit.TypesTable[0]).TypeDeclarations;
+                            TypeDeclarationListDictionary typeDeclarations = currentCompilationUnit.TypesTable[0].TypeDeclarations;
                             if (typeDeclarations != null && typeDeclarations.Count > 0)
                             {
                                 typeDeclaration = typeDeclarations[currentProjectFile.FullName];
@@ -278,9 +278,9 @@ namespace TalreLio.CodeItRight.Sdk.Utils
             IParserService parserService = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
             IClassBase resolvedType = parserService.ResolveTypeByName(type, projectFile, typeFullName);
             // Returns null when the name does not resolve or the resolved type has no namespace.
-            if (resolvedType != null && ((IType)resolvedType).Namespace != null)
+            if (resolvedType != null && resolvedType.Namespace != null)
             {
-                return ((IType)resolvedType).Namespace.FullyQualifiedName;
+                return resolvedType.Namespace.FullyQualifiedName;
             }     
             return null;
         }
@@ -297,9 +297,9 @@ namespace TalreLio.CodeItRight.Sdk.Utils
             IClassBase resolvedType = parserService.ResolveTypeByName(nd, typeFullName);
             // Same as the overload above, but the name is resolved from a namespace declaration
             // instead of a type and project file.
-            if (resolvedType != null && ((IType)resolvedType).Namespace != null)
+            if (resolvedType != null && resolvedType.Namespace != null)
             {
-                return ((IType)resolvedType).Namespace.FullyQualifiedName;
+                return resolvedType.Namespace.FullyQualifiedName;
             }
             return null;
         }

@@ -724,7 +724,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
         {
             if (_count > 0)
             {
-                FileItem fileItem1 = (FileItem)_internalArray[index];
+                FileItem fileItem1 = _internalArray[index];
                 this.Remove(fileItem1.FileName);
                 if (_dataChanged != null)
                 {
@@ -893,7 +893,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
             {
                 if (_internalArray != null)
                 {
-                    return (FileItem)_internalArray[index];
+                    return _internalArray[index];
                 }
                 return null;
             }

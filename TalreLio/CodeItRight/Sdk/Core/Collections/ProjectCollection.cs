@@ -444,7 +444,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
 			get
 			{
 				if(_internalArray != null)
-					return (ProjectItem)_internalArray[index];
+					return _internalArray[index];
 				return null;
 			}
 			set

@@ -47,7 +47,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Utils
             IGuiService currentGuiService = (IGuiService)ServiceManager.Services.GetService(typeof(IGuiService));
             
             // Cast to Control because the service returns the editor as a plain object.
-            return (Control)currentGuiService.ShowT4DropDownEditorDialog(service, templateText, defaultTemplate);
+            return currentGuiService.ShowT4DropDownEditorDialog(service, templateText, defaultTemplate);
         }
     }
 }

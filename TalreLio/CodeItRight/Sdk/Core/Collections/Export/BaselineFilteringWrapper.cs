@@ -34,7 +34,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections.Export
                     DateTime defaultValue = DateTime.Today;
                     // The default is yesterday, so an unset property never matches Today and is
                     // still written as yesterday's date.
-                    DateTime property = (DateTime)dataService.GetProperty("AnalyzeFilesAfter", (object)defaultValue.AddDays(-1d));
+                    DateTime property = (DateTime)dataService.GetProperty("AnalyzeFilesAfter", defaultValue.AddDays(-1d));
 
                     // A stored date equal to today leaves AnalyzeFilesAfter null, so the element
                     // is omitted.
