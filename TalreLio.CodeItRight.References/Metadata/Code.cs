@@ -186,7 +186,7 @@ namespace Metadata
         private IArchiveGroup m_OtherMethod;//lazy init
 
         public PropertyReference(RuntimeTypeInfo pydCsClassElement, PropertyDefinition pElement, int iParserIndex)
-            : base((ITypeInfo)pydCsClassElement, iParserIndex, pElement.NameIndex, pydCsClassElement.GetModule())
+            : base(pydCsClassElement, iParserIndex, pElement.NameIndex, pydCsClassElement.GetModule())
         {
             m_Element = pElement;
         }
@@ -275,7 +275,7 @@ namespace Metadata
         private byte[] m_data;
 
         public FieldReference(RuntimeTypeInfo pParent, FieldDefinition pyFld, int iParserIndex)
-            : base((ITypeInfo)pParent, iParserIndex, pyFld.NameIndex, pParent.GetModule())
+            : base(pParent, iParserIndex, pyFld.NameIndex, pParent.GetModule())
         {
             m_Element = pyFld;
             m_bValueRead = false;

@@ -277,7 +277,7 @@ namespace Metadata
                 // with the same kind of entry.
                 if (mType != null)
                 {
-                    ((IBinaryWritable)mType).WriteTo(writer);
+                    mType.WriteTo(writer);
                     return;
                 }
                 new TypeNameNode().WriteTo(writer);

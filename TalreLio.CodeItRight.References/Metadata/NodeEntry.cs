@@ -12,7 +12,7 @@ private ITypeInfo returnType;
 private ArchiveSeverity signatureFlags;
 private byte[] signature;
 private bool childrenLoaded;
-public NodeEntry(RuntimeTypeInfo declaringType, NodeDescriptor row, int token) : base((ITypeInfo)declaringType, token, row.NameIndex, declaringType.GetModule())
+public NodeEntry(RuntimeTypeInfo declaringType, NodeDescriptor row, int token) : base(declaringType, token, row.NameIndex, declaringType.GetModule())
 {
 descriptor = row;
 MetadataReader reader = GetModule().Provider();
@@ -33,7 +33,7 @@ public IArchiveGroup Clone()
 NodeKind kind = descriptor.Attributes & NodeKind.KindMask;
 if (kind == 0)
 {
-IArchiveGroup overridden = ReflectionHelper.ResolveOverride((IArchiveGroup)this);
+IArchiveGroup overridden = ReflectionHelper.ResolveOverride(this);
 if (overridden != null)
 {
 return overridden;

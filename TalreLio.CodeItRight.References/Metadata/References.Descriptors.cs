@@ -408,7 +408,7 @@ namespace Metadata
 
                 // Here the return type is written through IBinaryWritable.WriteTo, while the
                 // null case uses WriteTo on an empty node.
-                if (returnType != null) { ((IBinaryWritable)returnType).WriteTo(a); }
+                if (returnType != null) { returnType.WriteTo(a); }
                 else { new TypeNameNode().WriteTo(a); }
 
                 // The count is written from the full list, but non-ParameterMetadata entries are

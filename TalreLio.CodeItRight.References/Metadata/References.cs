@@ -51,7 +51,7 @@ namespace Metadata
 				{
 					throw new EndOfStreamException();
 				}
-				offset += (long)num2;
+				offset += num2;
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace Metadata
 		{
 			get
 			{
-				return (long)this.data.Length;
+				return this.data.Length;
 			}
 		}
 
@@ -181,9 +181,9 @@ namespace Metadata
 			byte[] array2 = this.data;
 			int num = (int)b | (int)array2[this.position++] << 8;
 			byte[] array3 = this.data;
-			int num2 = num | (int)array3[this.position++] << 16;
+			int num2 = num | array3[this.position++] << 16;
 			byte[] array4 = this.data;
-			return num2 | (int)array4[this.position++] << 24;
+			return num2 | array4[this.position++] << 24;
 		}
 
 		public uint ReadUInt32()
@@ -193,7 +193,7 @@ namespace Metadata
 			byte[] array2 = this.data;
 			int num = (int)b | (int)array2[this.position++] << 8;
 			byte[] array3 = this.data;
-			int num2 = num | (int)array3[this.position++] << 16;
+			int num2 = num | array3[this.position++] << 16;
 			byte[] array4 = this.data;
 			return (uint)num2 | (uint)array4[this.position++] << 24;
 		}
@@ -206,8 +206,8 @@ namespace Metadata
 		public ulong ReadUInt64()
 		{
 			// The low 32 bits come first, then the high 32 bits.
-			ulong num = (ulong)this.ReadUInt32();
-			ulong num2 = (ulong)this.ReadUInt32();
+			ulong num = this.ReadUInt32();
+			ulong num2 = this.ReadUInt32();
 			return num | num2 << 32;
 		}
 
@@ -215,7 +215,7 @@ namespace Metadata
 		{
 			byte[] array = new byte[count];
 			Array.Copy(this.data, (int)this.position, array, 0, count);
-			this.position += (long)count;
+			this.position += count;
 			return array;
 		}
 
@@ -379,7 +379,7 @@ namespace Metadata
 							// gives 0x3D, so the high surrogate is 0xD83D. The low ten bits,
 							// 0x200, give a low surrogate of 0xDE00.
 							array5[num3++] = (char)((num5 - 65536u) >> 10 | 55296u);
-							num4 = (uint)((ushort)(num5 & 1023u | 56320u));
+							num4 = ((ushort)(num5 & 1023u | 56320u));
 						}
 					}
 
@@ -408,19 +408,19 @@ namespace Metadata
 		public override int Read(byte[] buffer, int offset, int count)
 		{
 			// Clamps count to the bytes that remain, so a read at the end returns 0.
-			if (this.position + (long)count > this.Length)
+			if (this.position + count > this.Length)
 			{
 				count = (int)(this.Length - position);
 			}
 
 			Array.Copy(this.data, (int)this.position, buffer, offset, count);
-			this.position += (long)count;
+			this.position += count;
 			return count;
 		}
 
 		public override int ReadByte()
 		{
-			return (int)this.ReadUInt8();
+			return this.ReadUInt8();
 		}
 
 		public override void Write(byte[] buffer, int offset, int count)

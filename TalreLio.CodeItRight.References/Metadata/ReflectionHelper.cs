@@ -129,7 +129,7 @@ namespace Metadata
             baseTypes.Sort();
             foreach (ITypeInfo type in baseTypes)
             {
-                IArchiveGroup found = type.GetMethod(member.Caption(), parameterTypes, (BitSet[])null);
+                IArchiveGroup found = type.GetMethod(member.Caption(), parameterTypes, null);
                 if (found != null)
                 {
                     return found;
@@ -137,7 +137,7 @@ namespace Metadata
             }
             foreach (ITypeInfo type in member.Source().GetInterfaces())
             {
-                IArchiveGroup found = type.GetMethod(member.Caption(), parameterTypes, (BitSet[])null);
+                IArchiveGroup found = type.GetMethod(member.Caption(), parameterTypes, null);
                 if (found != null)
                 {
                     return found;

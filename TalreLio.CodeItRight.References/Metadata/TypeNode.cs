@@ -265,7 +265,7 @@ namespace Metadata
                         }
                         else
                         {
-                            SerializableValue serializableValue = new SerializableValue((Object)typeof(SerializableAttribute));
+                            SerializableValue serializableValue = new SerializableValue(typeof(SerializableAttribute));
                             SerializableList lastList = (SerializableList)this.attributes[this.attributes.Count - 1];
                             lastList.Items.Add(serializableValue);
                         }
@@ -609,7 +609,7 @@ namespace Metadata
                         }
                         else
                         {
-                            SerializableValue serializableValue = new SerializableValue((Object)typeof(SerializableAttribute));
+                            SerializableValue serializableValue = new SerializableValue(typeof(SerializableAttribute));
                             SerializableList lastList = (SerializableList)this.attributes[this.attributes.Count - 1];
                             lastList.Items.Add(serializableValue);
                         }

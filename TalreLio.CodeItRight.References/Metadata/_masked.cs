@@ -163,7 +163,7 @@ namespace Metadata
         IParameterInfo[] parameters = null;
 
         public LazyMemberInfo(RuntimeTypeInfo declaringType, PropertyRow row, int index)
-            : base((ITypeInfo)declaringType, index, row.NameIndex, declaringType.GetModule())
+            : base(declaringType, index, row.NameIndex, declaringType.GetModule())
         {
             this.row = row;
         }
