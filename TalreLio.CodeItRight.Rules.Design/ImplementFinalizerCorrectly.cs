@@ -79,14 +79,14 @@ namespace TalreLio.CodeItRight.Rules.Design
 
                 ProjectInfoLanguage language = classInfo.Project.Language;
 
-                IMethodInfo finalizer = UsageRuleUtilities.GetFinalizer((ITypeMembersInfo)classInfo);
+                IMethodInfo finalizer = UsageRuleUtilities.GetFinalizer(classInfo);
                 if (finalizer == null)
                 {
                     return false;
                 }
 
                 // Check entire inheritance hierarchy is IDisposable, and type should not implement IDisposable
-                if (!classInfo.IsImplementsInterface("System.IDisposable") && UsageRuleUtilities.CanOverrideDisposeBool((ITypeMembersInfo)classInfo))
+                if (!classInfo.IsImplementsInterface("System.IDisposable") && UsageRuleUtilities.CanOverrideDisposeBool(classInfo))
                 {
                     if (language.Equals(ProjectInfoLanguage.CSharp))
                     {
@@ -119,7 +119,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                 // to call.
                 if (!classInfo.IsSealed && !RuleUtilities.HasCorrectFinalizeImplementation(finalizer))
                 {
-                    IMethodInfo disposeBool = UsageRuleUtilities.FindDisposeBoolMethod((ITypeMembersInfo)classInfo);
+                    IMethodInfo disposeBool = UsageRuleUtilities.FindDisposeBoolMethod(classInfo);
                     if (disposeBool != null)
                     {
                         // For languages other than C# and VB, _options keeps its previous value
@@ -155,7 +155,7 @@ namespace TalreLio.CodeItRight.Rules.Design
             {
                 // A Dispose(bool) method is generated only when the class does not already have
                 // one, so an existing override is kept.
-                IMethodInfo disposeBoolMethodInfo = UsageRuleUtilities.FindDisposeBoolMethod((ITypeMembersInfo)typeInfo);
+                IMethodInfo disposeBoolMethodInfo = UsageRuleUtilities.FindDisposeBoolMethod(typeInfo);
                 if (disposeBoolMethodInfo == null)
                 {
                     bool isSealed = typeInfo.IsSealed;
@@ -174,7 +174,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                     }
                 }
 
-                IMethodInfo finalizer = UsageRuleUtilities.GetFinalizer((ITypeMembersInfo)typeInfo);
+                IMethodInfo finalizer = UsageRuleUtilities.GetFinalizer(typeInfo);
                 if (finalizer != null)
                 {
                     // The finalizer is commented out, not deleted, so its code is still there for
@@ -188,7 +188,7 @@ namespace TalreLio.CodeItRight.Rules.Design
             if (this._options.Equals(CorrectOptions.ModifyFinalizerCallDispose)
                 || this._options.Equals(CorrectOptions.ModifyFinalizerCallDisposeAndBaseFinalize))
             {
-                IMethodInfo finalizer = UsageRuleUtilities.GetFinalizer((ITypeMembersInfo)typeInfo);
+                IMethodInfo finalizer = UsageRuleUtilities.GetFinalizer(typeInfo);
                 
                 if (finalizer != null)
                 {

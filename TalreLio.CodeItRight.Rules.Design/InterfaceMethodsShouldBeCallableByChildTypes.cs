@@ -707,7 +707,7 @@ namespace TalreLio.CodeItRight.Rules.Design
                         }
                         else if (firstBaseClass.BaseClasses != null 
                             && firstBaseClass.BaseClasses.Count > 0 
-                            && ContainsBaseClassPublicMember((IType)firstBaseClass.BaseClasses[0], member, isCaseSensitive))
+                            && ContainsBaseClassPublicMember(firstBaseClass.BaseClasses[0], member, isCaseSensitive))
                         {
                             return true;
                         }

@@ -226,7 +226,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 
 				if (disposingIfStatement != null)
 				{
-					IStatementInfo[] ifStatements = ((IBlockInfo)disposingIfStatement).GetStatements();
+					IStatementInfo[] ifStatements = disposingIfStatement.GetStatements();
 
 					if (ifStatements != null && ifStatements.Length > 0)
 					{
