@@ -352,7 +352,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 
                             // get return type information to the declared type
                             IReturnTypeInfo typeInfo = CodeElementInfoFactory.GetReturnTypeInfo(
-                                ((IReturnTypeContent)local).ReturnType,
+                                local.ReturnType,
                                 memberInfo.ProjectFile,
                                 memberInfo.Parent,
                                 memberInfo);
@@ -458,9 +458,9 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 
                         // A catch variable is identified by its owning statement being this catch
                         // block.
-                        if (((ILocalVariable)variable).Statement == statement)
+                        if (variable.Statement == statement)
                         {
-                            IReturnType returnType = ((IReturnTypeContent)variable).ReturnType;
+                            IReturnType returnType = variable.ReturnType;
                             if (returnType != null)
                             {
                                 // get current file
@@ -477,7 +477,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
                                 if (check != null)
                                 {
                                     // get type and fullName
-                                    string fullyQualifiedName = ((IClassContent)check).FullyQualifiedName;
+                                    string fullyQualifiedName = check.FullyQualifiedName;
 
                                     if (fullyQualifiedName != null &&
                                         fullyQualifiedName.Length > 0 &&

@@ -435,7 +435,7 @@ namespace TalreLio.CodeItRight.Rules.ExceptionHandling
 								// The cast assumes every routine variable is an ILocalVariable; a
 								// parameter of another type would make this throw
 								// InvalidCastException.
-								if (((ILocalVariable)variable).Statement == catchStatement)
+								if (variable.Statement == catchStatement)
 								{
 									// The first variable bound to this catch is used.
 									return (variable).Name;
