@@ -272,10 +272,10 @@ namespace TalreLio.CodeItRight.Rules.General
 					switch (_fileNameCase)
 					{
 						case CaseOption.Camel:
-							concreteName = NamingRuleUtilities.GetCamelCased((ICodeElementInfo)null, fileName);
+							concreteName = NamingRuleUtilities.GetCamelCased(null, fileName);
 							break;
 						case CaseOption.Pascal:
-							concreteName = NamingRuleUtilities.GetPascalCased((IElementInfo)null, fileName);
+							concreteName = NamingRuleUtilities.GetPascalCased(null, fileName);
 							break;
 						case CaseOption.Upper:
 							// Invariant culture keeps the upper-cased name independent of the
