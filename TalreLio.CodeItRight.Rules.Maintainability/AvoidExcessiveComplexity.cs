@@ -33,7 +33,7 @@ namespace TalreLio.CodeItRight.Rules.Maintainability
         /// <summary>
         /// The scopes in which tags can occur.
         /// </summary>
-        private const RuleScopes SCOPES = (RuleScopes)(
+        private const RuleScopes SCOPES = (
             RuleScopes.FunctionScope | RuleScopes.ClassScope | RuleScopes.MemberScope | 
             RuleScopes.WebFormScope | RuleScopes.XFormsScope | RuleScopes.SilverlightXamlScope | 
             RuleScopes.WpfXamlScope | RuleScopes.WebServiceScope | RuleScopes.WindowsServiceScope | 
