@@ -158,7 +158,7 @@ namespace TalreLio.CodeItRight.Rules.Naming {
                     if (vi != null) {
                         if (vi.Name != null) {
                             if (vi.Name == "value") {
-                                ILocalVariableInfo lvi = (ILocalVariableInfo)vi;
+                                ILocalVariableInfo lvi = vi;
                                 if (lvi.Parent is IPropertyBaseInfo) {
                                     return false;
                                 }

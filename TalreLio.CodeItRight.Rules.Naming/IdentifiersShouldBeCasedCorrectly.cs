@@ -135,12 +135,12 @@ namespace TalreLio.CodeItRight.Rules.Naming
 					// The name comparison ignores case, so a parameter named "value" or "Value"
 					// under a property is skipped.
 					if (parameter != null && parameter.Parent != null &&
-						parameter.Parent is IPropertyInfo && string.Equals(((ICodeElementInfo)parameter).Name, "value", StringComparison.OrdinalIgnoreCase))
+						parameter.Parent is IPropertyInfo && string.Equals(parameter.Name, "value", StringComparison.OrdinalIgnoreCase))
 						return false;
 
 					// Don't correct naming if it is a WebMethod:
 					if (parameter != null && parameter.Parent != null &&
-						RuleUtilities.HasAttribute((IElementInfo)parameter.Parent, "System.Web.Services.WebMethodAttribute", true) == true)
+						RuleUtilities.HasAttribute(parameter.Parent, "System.Web.Services.WebMethodAttribute", true) == true)
 						return false;
 
 					// Verify the conditions of the rule:

@@ -180,8 +180,8 @@ namespace TalreLio.CodeItRight.Rules.Naming
                     ITypeInfo type2 = _conflictedElement2 as ITypeInfo;
                     if (type1 != null && type2 != null)
                     {
-                        name1 = ((ICodeElementInfo)type1).FullyQualifiedName;
-                        name2 = ((ICodeElementInfo)type2).FullyQualifiedName;
+                        name1 = type1.FullyQualifiedName;
+                        name2 = type2.FullyQualifiedName;
                         itemType = "types";
                     }
 
@@ -192,8 +192,8 @@ namespace TalreLio.CodeItRight.Rules.Naming
                     IMemberInfo member2 = _conflictedElement2.ToMemberInfo();
                     if (member1 != null && member2 != null)
                     {
-                        name1 = ((ICodeElementInfo)member1).FullyQualifiedName;
-                        name2 = ((ICodeElementInfo)member2).FullyQualifiedName;
+                        name1 = member1.FullyQualifiedName;
+                        name2 = member2.FullyQualifiedName;
                         itemType = "members";
                     }
 
@@ -201,8 +201,8 @@ namespace TalreLio.CodeItRight.Rules.Naming
                     IParameterInfo parameter2 = _conflictedElement2.ToParameterInfo();
                     if (parameter1 != null && parameter2 != null)
                     {
-                        name1 = ((ICodeElementInfo)parameter1).FullyQualifiedName;
-                        name2 = ((ICodeElementInfo)parameter2).FullyQualifiedName;
+                        name1 = parameter1.FullyQualifiedName;
+                        name2 = parameter2.FullyQualifiedName;
                         itemType = "parameters";
                     }
 
@@ -228,14 +228,14 @@ namespace TalreLio.CodeItRight.Rules.Naming
                     ITypeInfo type1 = _conflictedElement1 as ITypeInfo;
                     if (type1 != null)
                     {
-                        name = ((ICodeElementInfo)type1).DisplayName;
+                        name = type1.DisplayName;
                         itemType = "type";
                     }
 
                     IMemberInfo member1 = _conflictedElement1.ToMemberInfo();
                     if (member1 != null)
                     {
-                        name = ((ICodeElementInfo)member1).DisplayName;
+                        name = member1.DisplayName;
                         itemType = "member";
                     }
 
@@ -244,7 +244,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
                     {
                         // A parameter is named by its fully qualified name, unlike a type or
                         // member, which use DisplayName.
-                        name = ((ICodeElementInfo)parameter1).FullyQualifiedName;
+                        name = parameter1.FullyQualifiedName;
                         itemType = "parameter";
                     }
 
@@ -299,7 +299,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
                 for (int i = 0; i < length; i++)
                 {
                     ITypeInfo type = types[i];
-                    string name = ((ICodeElementInfo)type).Name;
+                    string name = type.Name;
                     if (data[name] == null)
                     {
                         data[name] = new ArrayList();
@@ -374,7 +374,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
                     IMemberInfo member = members[i];
                     if (!member.IsPrivate && !member.IsInternal)
                     {
-                        string name = ((ICodeElementInfo)member).Name;
+                        string name = member.Name;
                         if (data[name] == null)
                         {
                             data[name] = new Hashtable();
@@ -442,7 +442,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
                 for (int i = 0; i < length; i++)
                 {
                     IParameterInfo member = parameters[i];
-                    string name = ((ICodeElementInfo)member).Name;
+                    string name = member.Name;
                     if (data[name] == null)
                     {
                         data[name] = new ArrayList();

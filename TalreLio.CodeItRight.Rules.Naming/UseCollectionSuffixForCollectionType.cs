@@ -98,7 +98,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
 				ITypeInfo el = element.ToTypeInfo();
 				if(el != null)
 				{
-					string itemName = ((ICodeElementInfo)el).DisplayName;
+					string itemName = el.DisplayName;
 					
 					if( itemName!= null && IsExcludedWord(element, itemName) )
 						return false;
@@ -115,7 +115,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
                              (!el.IsAssignableFrom(QueueBaseClass)) &&
                              (!el.IsAssignableFrom(DataSetBaseClass)) &&
                              (!el.IsAssignableFrom(DataTableBaseClass)) &&
-                             (!((ICodeElementInfo)el).DisplayName.EndsWith(CollectionSuffix))))
+                             (!el.DisplayName.EndsWith(CollectionSuffix))))
                         {
                             return true;
                         }
@@ -130,7 +130,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
                         if ((el.IsAssignableFrom(GenericCollectionInterface) &&
                               (!el.IsAssignableFrom(GenericStackBaseClass)) &&
                               (!el.IsAssignableFrom(GenericQueueBaseClass)) &&
-                              (!((ICodeElementInfo)el).DisplayName.EndsWith(CollectionSuffix))))
+                              (!el.DisplayName.EndsWith(CollectionSuffix))))
                         {
                             return true;
                         }
@@ -240,7 +240,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
 
 		private static string GetCorrectTypeName(ITypeInfo typeElement)
 		{
-			return ((ICodeElementInfo)typeElement).DisplayName + CollectionSuffix;
+			return typeElement.DisplayName + CollectionSuffix;
 		}
 	}
 }

@@ -85,7 +85,7 @@ namespace TalreLio.CodeItRight.Rules.Naming
 						return false;
 
 					// Does the enum have the FlagsAttribute attribute?
-					bool caseSensitive = ((ITypeInfo)ei).CaseSensitive;
+					bool caseSensitive = ei.CaseSensitive;
 					bool hasAttribute = RuleUtilities.HasAttribute(ei, FlagsAttributeName, caseSensitive);
 
 					if(CheckFlagEnum)
