@@ -139,7 +139,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
                         // expression. The round trip below confirms that this info resolves back
                         // to the same expression instance. If it does not, the violation is
                         // dropped, so Correct never rewrites a different node.
-                        base.Element = (Reflection.IElementInfo)Sdk.CodeElementInfoFactory.GetExpressionInfo(expression);
+                        base.Element = Sdk.CodeElementInfoFactory.GetExpressionInfo(expression);
 
                         CodeObjectModel.Reflection.IExpression expression2 = null;
                         // Any exception from the lookup is swallowed. The null result then counts

@@ -139,7 +139,7 @@ namespace TalreLio.CodeItRight.Rules.Performance
 				// holding exactly one region, which is taken to be the method's own declaration. A
 				// null result, several files or several regions all count as the method being
 				// used.
-				ProjectFileSortedRegionsDictionary usageList = RuleUtilities.FindUsage(mi, (ITypeInfo[])null, true);
+				ProjectFileSortedRegionsDictionary usageList = RuleUtilities.FindUsage(mi, null, true);
 				if(usageList != null && usageList.Count == 1 && 
 				   usageList[0].SortedRegions != null && usageList[0].SortedRegions.Count == 1)
 				{
