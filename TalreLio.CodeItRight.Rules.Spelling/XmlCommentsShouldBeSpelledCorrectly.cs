@@ -361,12 +361,12 @@ namespace TalreLio.CodeItRight.Rules.Spelling
 						if( NamingRuleUtilities.IsPascalCased( word ) && !NamingRuleUtilities.IsPascalCased( suggestion ) )
 						{
 							//pascal case the word
-							final.Add( NamingRuleUtilities.GetPascalCased( (IElementInfo)null, suggestion ) );
+							final.Add( NamingRuleUtilities.GetPascalCased( null, suggestion ) );
 						}
 						else if( NamingRuleUtilities.IsCamelCased( word ) && !NamingRuleUtilities.IsCamelCased( suggestion ) )
 						{
 							//camel case the word
-							final.Add( NamingRuleUtilities.GetCamelCased( (ICodeElementInfo)null, suggestion ) );
+							final.Add( NamingRuleUtilities.GetCamelCased( null, suggestion ) );
 						}
 						else
 						{
