@@ -239,7 +239,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
                             if (type.FullyQualifiedName.Length == threadClass.Length &&
                                 string.Compare(type.FullyQualifiedName, threadClass, !methodInfo.CaseSensitive) == 0)
                             {
-                                return ((ILocalVariable)variable).Statement;
+                                return variable.Statement;
                             }
                         }
                     }

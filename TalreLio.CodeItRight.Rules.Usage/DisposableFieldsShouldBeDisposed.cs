@@ -121,8 +121,8 @@ namespace TalreLio.CodeItRight.Rules.Usage
 				if ((fieldInfo != null) && (fieldInfo.ReturnType != null))
 				{
 					// The casts assume the parent and field implement ICodeElementInfo.
-					string parentFullyQualifiedName = ((ICodeElementInfo)fieldInfo.Parent).FullyQualifiedName;
-					string name = ((ICodeElementInfo)fieldInfo).Name;
+					string parentFullyQualifiedName = fieldInfo.Parent.FullyQualifiedName;
+					string name = fieldInfo.Name;
 					return GetUsageRulesViolationDescription(parentFullyQualifiedName, name, fieldInfo.ReturnType.FullyQualifiedName);
 				}
 				return string.Empty;
@@ -140,7 +140,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
 				IFieldInfo fieldInfo = this.Element as IFieldInfo;
 				if (fieldInfo != null)
 				{
-					string name = ((ICodeElementInfo)fieldInfo).Name;
+					string name = fieldInfo.Name;
 					return GetUsageRulesFixDescription(name);
 				}
 				return string.Empty;

@@ -219,7 +219,7 @@ namespace TalreLio.CodeItRight.Rules.Usage
                             // Index 0 selects the accessibility message. Its arguments are the
                             // declaring type's full name, the method name and the private keyword.
                             return GetUsageRulesViolationDescription(
-                                0, ((ICodeElementInfo)mi.Parent).FullyQualifiedName,
+                                0, mi.Parent.FullyQualifiedName,
                                 mi.Name, AmbienceProxy.ConvertModifiers(
                                     mi.ProjectFile, MemberInfoModifiers.Private).Trim());
                         }
@@ -232,14 +232,14 @@ namespace TalreLio.CodeItRight.Rules.Usage
                                 // Index 1 selects the parameter-count message. Here the method
                                 // name comes before the type name, unlike the index 0 message.
                                 return GetUsageRulesViolationDescription(
-                                    1, mi.Name, ((ICodeElementInfo)mi.Parent).FullyQualifiedName);
+                                    1, mi.Name, mi.Parent.FullyQualifiedName);
                             }
 
                             if (pis != null && !UsageRuleUtilities.IsReturnTypeEqualsSpecifiedType(
                                 pis[0].ReturnType, "System.Runtime.Serialization.StreamingContext", mi.CaseSensitive))
                             {
                                 return GetUsageRulesViolationDescription(
-                                    2, mi.Name, ((ICodeElementInfo)mi.Parent).FullyQualifiedName);
+                                    2, mi.Name, mi.Parent.FullyQualifiedName);
                             }
                         }
                     }
