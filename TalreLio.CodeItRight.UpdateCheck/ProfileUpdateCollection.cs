@@ -141,7 +141,7 @@ namespace TalreLio.CodeItRight.UpdateCheck
             {
                 // CopyTo returns null when empty, so an empty array keeps MoveNext working and
                 // simply returning false.
-                _temp = ( (IEnumerable)(mappings.CopyTo() ?? new ProfileUpdate[0]));
+                _temp = ( (mappings.CopyTo() ?? new ProfileUpdate[0]));
                 _enumerator = _temp.GetEnumerator();
             }
 
