@@ -511,7 +511,7 @@ namespace CodeParsing {
 				{
 					if(implParams[i].ReturnType != null)
 					{
-						if((result = implParams[i].ReturnType.CompareTo(clsParams[i], clsParams[i].ReturnType, (implParams[i]).Parent.ProjectFile.Project.CaseSensitive)) != 0)
+						if((result = implParams[i].ReturnType.CompareTo(clsParams[i], clsParams[i].ReturnType, implParams[i].Parent.ProjectFile.Project.CaseSensitive)) != 0)
 						{
 							return result;
 						}

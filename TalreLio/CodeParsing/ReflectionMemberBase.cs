@@ -323,7 +323,7 @@ namespace CodeParsing
                 for (int i = 0; i < count; i++)
                 {
                     // Serializes anonymous methods
-                    (AnonymousMethodStore[i]).Serialize();
+                    AnonymousMethodStore[i].Serialize();
                     AnonymousMethodStore[i] = null;
                 }
 
