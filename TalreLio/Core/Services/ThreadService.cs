@@ -135,21 +135,10 @@ namespace TalreLio.Core.Services
             // the list is cleared first, instead of waiting as the project and reference loads do.
             TerminateAllThreads();
 
-            // The job reports progress through the status bar's monitor; the cast assumes that
-            // monitor implements IDoubleProgressMonitor.
+            // The job reports progress through the status bar's monitor.
             IStatusBarService statusService = ServiceManager.Services.GetService(typeof(IStatusBarService)) as IStatusBarService;
             SolutionParseJob thread = new SolutionParseJob(solution, languages, statusService.ProgressMonitor);
-            ThreadController threadController = new ThreadController(thread);
-            // The handler is attached before Start so the final JoiningWithMainThread tick, which
-            // removes the controller from the list, cannot be missed.
-            threadController.EventStatusTick += this.StatusSignal;
-            threadController.Start();
-            // The controller is added after Start, so it becomes visible to Busy and
-            // WaitForThreadsFinished only from this point on.
-            lock (_threads)
-            {
-                _threads.Add(threadController);
-            }
+            StartTracked(thread);
         }
         #endregion // RunSolutionLoadThread(ISolution solution, Languages languages)
 
@@ -170,13 +159,7 @@ namespace TalreLio.Core.Services
             ProjectsParseJob thread = new ProjectsParseJob(projects, languages, statusService.ProgressMonitor);
 
             // Same start pattern as the solution load: subscribe, start, then track.
-            ThreadController threadController = new ThreadController(thread);
-            threadController.EventStatusTick += this.StatusSignal;
-            threadController.Start();
-            lock (_threads)
-            {
-                _threads.Add(threadController);
-            }
+            StartTracked(thread);
         }
         #endregion // RunProjectsLoadThread(Collection<IProject> projects, Languages languages)
 
@@ -198,13 +181,7 @@ namespace TalreLio.Core.Services
             
             // The subscription lets StatusSignal drop this controller once the job reports
             // JoiningWithMainThread.
-            ThreadController threadController = new ThreadController(thread);
-            threadController.EventStatusTick += this.StatusSignal;
-            threadController.Start();
-            lock (_threads)
-            {
-                _threads.Add(threadController);
-            }
+            StartTracked(thread);
         }
         #endregion // RunProjectLoadThread(IProject project, Languages languages)
 
@@ -224,13 +201,7 @@ namespace TalreLio.Core.Services
             ProjectReferenceLoadJob thread = new ProjectReferenceLoadJob(reference, statusService.ProgressMonitor);
             
             // Tracked like the other jobs so Busy and TerminateAllThreads can see it.
-            ThreadController threadController = new ThreadController(thread);
-            threadController.EventStatusTick += this.StatusSignal;
-            threadController.Start();
-            lock (_threads)
-            {
-                _threads.Add(threadController);
-            }
+            StartTracked(thread);
         }
         #endregion // RunReferenceLoadThread(IProjectReference reference)
 
@@ -246,13 +217,7 @@ namespace TalreLio.Core.Services
             ParseFileThread thread = new ParseFileThread(fileName);
             
             // Subscribe before Start so the final tick reaches StatusSignal.
-            ThreadController threadController = new ThreadController(thread);
-            threadController.EventStatusTick += this.StatusSignal;
-            threadController.Start();
-            lock (_threads)
-            {
-                _threads.Add(threadController);
-            }
+            StartTracked(thread);
         }
         #endregion // RunProjectFileParseThread(string fileName)
 
@@ -267,13 +232,7 @@ namespace TalreLio.Core.Services
             ProjectFileRemoveJob thread = new ProjectFileRemoveJob(projectFile);
 
             // Tracked and untracked through StatusSignal in the same way as the parse jobs.
-            ThreadController threadController = new ThreadController(thread);
-            threadController.EventStatusTick += this.StatusSignal;
-            threadController.Start();
-            lock (_threads)
-            {
-                _threads.Add(threadController);
-            }
+            StartTracked(thread);
         }
         #endregion // RunRemoveProjectFileParseInformationThread(IProjectFile projectFile)
 
@@ -292,13 +251,7 @@ namespace TalreLio.Core.Services
             MarkProjectFileThread thread = new MarkProjectFileThread(window);
 
             // Started without waiting, like the single file parse.
-            ThreadController threadController = new ThreadController(thread);
-            threadController.EventStatusTick += this.StatusSignal;
-            threadController.Start();
-            lock (_threads)
-            {
-                _threads.Add(threadController);
-            }
+            StartTracked(thread);
         }
         #endregion // RunMarkProjectFileThread
 
@@ -310,6 +263,27 @@ namespace TalreLio.Core.Services
         {
         }
         #endregion // RunCollectParseInformationThread()
+
+        #region StartTracked(ThreadBase job)
+        /// <summary>
+        /// Runs a job on its own controller and tracks it until it reports JoiningWithMainThread.
+        /// </summary>
+        /// <param name="job">The job to run</param>
+        private void StartTracked(ThreadBase job)
+        {
+            ThreadController threadController = new ThreadController(job);
+            // The handler is attached before Start so the final JoiningWithMainThread tick, which
+            // removes the controller from the list, cannot be missed.
+            threadController.EventStatusTick += this.StatusSignal;
+            threadController.Start();
+            // The controller is added after Start, so it becomes visible to Busy and
+            // WaitForThreadsFinished only from this point on.
+            lock (_threads)
+            {
+                _threads.Add(threadController);
+            }
+        }
+        #endregion // StartTracked(ThreadBase job)
 
         #region StatusSignal(object sender, StatusTickEventArgs e)
         /// <summary>
