@@ -658,22 +658,8 @@ namespace TalreLio.Refactoring.Commands
                                     IRegion memberRegion = memberRegions[0];
                                     int line = memberRegion.StartLine;
                                     int column = memberRegion.StartColumn;
-                                    string argumentStr = this.localVariableInitExpressionString;
-                                    // Same argument text rules as the saved promotion: -2 wraps
-                                    // the initializer in parentheses, -3 or an empty argument
-                                    // region uses it alone, and any other region gets a trailing
-                                    // separator because the argument is always inserted first.
-                                    if (memberRegion.Length == -2)
-                                    {
-                                        argumentStr = "(" + this.localVariableInitExpressionString + ")";
-                                    }
-                                    else if (memberRegions.Count >= 1)
-                                    {
-                                        if (memberRegion.Length != -3 && !(memberRegions.Count == 1 && memberRegion.StartLine == memberRegion.EndLine && memberRegion.StartColumn == memberRegion.EndColumn))
-                                        {
-                                            argumentStr = argumentStr + ", ";
-                                        }
-                                    }
+                                    // Same argument text rules as the saved promotion.
+                                    string argumentStr = this.GetArgumentText(memberRegions);
 
                                     // The local variable declaration is edited at most once per
                                     // file, and only in the file that declares it. In
@@ -766,6 +752,25 @@ namespace TalreLio.Refactoring.Commands
             }
         }
 
+        /// <summary>
+        /// The argument text inserted at a call's first region: -2 wraps the initializer in
+        /// parentheses, -3 or an empty sole argument region uses it alone, and any other region
+        /// gets a trailing separator because the argument is always inserted first.
+        /// </summary>
+        private string GetArgumentText(RegionCollection memberRegions)
+        {
+            IRegion memberRegion = memberRegions[0];
+            if (memberRegion.Length == -2)
+            {
+                return "(" + this.localVariableInitExpressionString + ")";
+            }
+            if (memberRegion.Length != -3 && !(memberRegions.Count == 1 && memberRegion.StartLine == memberRegion.EndLine && memberRegion.StartColumn == memberRegion.EndColumn))
+            {
+                return this.localVariableInitExpressionString + ", ";
+            }
+            return this.localVariableInitExpressionString;
+        }
+
         private void PromoteLocalVariableToParameterRun(IProjectFile projectFile,
             TextDocument document,
             MemberRegionCollection projectFileRegions,
@@ -792,20 +797,7 @@ namespace TalreLio.Refactoring.Commands
                             IRegion memberRegion = memberRegions[0];
                             int line = memberRegion.StartLine;
                             int column = memberRegion.StartColumn;
-                            string argumentStr = this.localVariableInitExpressionString;
-
-                            if (memberRegion.Length == -2)
-                            {
-                                // ()
-                                argumentStr = "(" + this.localVariableInitExpressionString + ")";
-                            }
-                            else if (memberRegions.Count >= 1)
-                            {
-                                if (memberRegion.Length != -3 && !(memberRegions.Count == 1 && memberRegion.StartLine == memberRegion.EndLine && memberRegion.StartColumn == memberRegion.EndColumn))
-                                {
-                                    argumentStr = argumentStr + ", ";
-                                }
-                            }
+                            string argumentStr = this.GetArgumentText(memberRegions);
 
                             // As in the preview, the declaration is commented or deleted only
                             // once, only in its own file, and only once the processed region is
