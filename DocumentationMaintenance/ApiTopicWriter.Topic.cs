@@ -63,7 +63,7 @@ namespace DocumentationMaintenance
                     // the name becomes a hash of the normalized id instead. For example, a
                     // 200-character root plus a 70-character tail gives 270, so the hashed name is
                     // used.
-                    if (Path.Combine(Path.GetDirectoryName(typeof(ProgramFolder).Assembly.Location), string.Format
+                    if (Path.Combine(ProgramFolder.GetRootPath(), string.Format
                                     ("TalreLio.GhostDoc`XX\\html\\{0}.htm", ReflectionUtility.GetReflectionFileName(namespaceName))).Length
                                 >= MaxPathLength)
                     {

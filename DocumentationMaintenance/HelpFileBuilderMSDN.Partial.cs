@@ -9,7 +9,6 @@ using System.Collections;
 using EnvDTE80;
 using TalreLio.Core.ExceptionHandling;
 using TalreLio.Core.Services;
-using System.IO;
 
 namespace DocumentationMaintenance
 {
@@ -180,7 +179,7 @@ namespace DocumentationMaintenance
                 // Windows paths are limited to 260 characters (MAX_PATH), so the readable file
                 // name is kept only when the assembly path plus the relative html path stays under
                 // that. Otherwise the name is built from the absolute hash of path.
-                if ((Path.GetDirectoryName(typeof(ProgramFolder).Assembly.Location)).Length + ("TalreLio.GhostDoc`XX\\html\\" + ReflectionUtility.GetReflectionFileName(path) + ".htm").Length < 260)
+                if (ProgramFolder.GetRootPath().Length + ("TalreLio.GhostDoc`XX\\html\\" + ReflectionUtility.GetReflectionFileName(path) + ".htm").Length < 260)
                 {
                     xml.WriteAttributeString("name",
                             ReflectionUtility.GetReflectionFileName(path));
@@ -290,7 +289,7 @@ namespace DocumentationMaintenance
                 // Same 260-character limit as in WriteContainers. The fallback hashes path rather
                 // than fileName, so any overload suffix added above does not appear in a hashed
                 // name.
-                if ((Path.GetDirectoryName(typeof(ProgramFolder).Assembly.Location)).Length + ("TalreLio.GhostDoc`XX\\html\\" + 
+                if (ProgramFolder.GetRootPath().Length + ("TalreLio.GhostDoc`XX\\html\\" + 
                     ReflectionUtility.GetReflectionFileName(fileName) + ".htm").Length < 260)
                 {
                     xml.WriteAttributeString("name",
