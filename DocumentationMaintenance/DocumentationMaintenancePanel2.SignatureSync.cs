@@ -24,7 +24,7 @@ namespace DocumentationMaintenance
             DTE2 dte = ambienceService.ApplicationObject;
             // Members are processed in line-group order rather than in the order they were
             // selected in the grid.
-            items = items.OrderBy(new Func<DocumentationMaintenanceItem, int>(ItemLineSortKey.Instance.SelectLineGroup)).ToList();
+            items = items.OrderBy(item => item.Line).ToList();
             if (items != null)
             {
                 // An undo context already open belongs to the caller. In that case the sync joins
