@@ -51,9 +51,9 @@ namespace DocumentationMaintenance
                     {
                         // An empty description still writes the element, leaving it with an empty
                         // body.
-                        if (!string.IsNullOrEmpty(TupleFirst.Get(typeParam)))
+                        if (!string.IsNullOrEmpty(typeParam.Item1))
                         {
-                            text.Append(ApplyRegexRules(TupleFirst.Get(typeParam)));
+                            text.Append(ApplyRegexRules(typeParam.Item1));
                         }
 
                         AppendWrappedText(string.Concat("<typeparam name=\"", typeParam.Item2, "\">"),"</typeparam>", sb, text.ToString(), keepSingleLine, singleLineChars);
@@ -67,9 +67,9 @@ namespace DocumentationMaintenance
                 {
                     foreach (System.Tuple<string, string> parameter in parameters)
                     {
-                        if (!string.IsNullOrEmpty(TupleFirst.Get(parameter)))
+                        if (!string.IsNullOrEmpty(parameter.Item1))
                         {
-                            text.Append(ApplyRegexRules(TupleFirst.Get(parameter)));
+                            text.Append(ApplyRegexRules(parameter.Item1));
                         }
 
                         AppendWrappedText(string.Concat("<param name=\"", parameter.Item2, "\">"),"</param>", sb, text.ToString(), keepSingleLine, singleLineChars);
