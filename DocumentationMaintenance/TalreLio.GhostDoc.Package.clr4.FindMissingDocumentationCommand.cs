@@ -4,7 +4,6 @@ using System;
 using System.Windows.Forms;
 using EnvDTE;
 using Microsoft.VisualStudio.Shell;
-using System.IO;
 using TalreLio.Core.ExceptionHandling;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
