@@ -250,9 +250,7 @@ namespace DocComments
 
                     bool styleCopied = CopyFileWithRetry(Path.Combine(this.defaultOutputDirectory, "Styles\\lightweight_gd.css"),  Path.Combine(this.defaultOutputDirectory, "Styles\\lightweight.css"), progressMonitor == null);
 
-                    Type remoteType = typeof(AssemblerService.NonExpiringRemoteObject);
-                    MethodInfo[] remoteMethods = remoteType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
-                    SortInDeclarationOrder(remoteMethods);
+                    MethodInfo[] remoteMethods = GetRemoteMethodsInDeclarationOrder();
 
                     try
                     {

@@ -414,11 +414,9 @@ namespace DocComments
 					UnhandledExceptionManager.LogHandler("Folder: " + previewPath);
 					string arguments = BuildOutputFormats(generateHelpFile, false, false, false);
 
-					Type theType = typeof(NonExpiringRemoteObject);
 					// The method to run is taken by position. A name other than Run is only logged
 					// and is still what the loader is asked to run.
-					MethodInfo[] mis = theType.GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly);
-					SortInDeclarationOrder(mis);
+					MethodInfo[] mis = GetRemoteMethodsInDeclarationOrder();
 					CopyFileWithRetry(Path.Combine(previewPath, "Styles\\lightweight_gd.css"), Path.Combine(previewPath, "Styles\\lightweight.css"), monitor == null);
 					try {
 						if (mis[1].Name != "Run") {

@@ -64,13 +64,15 @@ namespace DocComments
 		}
 
 		/// <summary>
-		/// Puts reflected methods in declaration order, which their metadata tokens follow;
-		/// GetMethods returns them in no particular order, and the remote method is picked by
-		/// position.
+		/// The public instance methods declared on NonExpiringRemoteObject, in declaration order,
+		/// which their metadata tokens follow; GetMethods returns them in no particular order, and
+		/// the remote method is picked by position.
 		/// </summary>
-		private static void SortInDeclarationOrder(MethodInfo[] methods)
+		private static MethodInfo[] GetRemoteMethodsInDeclarationOrder()
 		{
+			MethodInfo[] methods = typeof(NonExpiringRemoteObject).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 			Array.Sort(methods, delegate(MethodInfo left, MethodInfo right) { return left.MetadataToken.CompareTo(right.MetadataToken); });
+			return methods;
 		}
 
 		internal bool GetIsAborted()
@@ -397,8 +399,7 @@ namespace DocComments
                         // The method run in the other domain is picked by its position among the
                         // public instance methods declared on NonExpiringRemoteObject, so adding,
                         // removing or reordering those methods changes which one is invoked.
-                        MethodInfo[] remoteMethods = typeof(NonExpiringRemoteObject).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                        SortInDeclarationOrder(remoteMethods);
+                        MethodInfo[] remoteMethods = GetRemoteMethodsInDeclarationOrder();
                         object result = this.GetRemoteLoader().Run(
 							    remoteMethods[1].Name,
 							    arguments);
