@@ -260,31 +260,13 @@ namespace TalreLio.CodeItRight.Rules.Performance
 				
 				ExpressionCollection expressionCollection = expression.InnerExpressions;
 				
-				// The identifiers of the top expression itself are examined above; its inner
-				// expressions are checked here.
+				// The identifiers of the top expression itself are examined above; each inner
+				// expression is checked the same way, at any depth.
 				for (int i = 0, length = expressionCollection.Count; i < length; i++) {
 					
-					IExpression expression2 = expressionCollection[i];
-					
-					if ((expression2.Identifiers != null) && (expression2.Identifiers.Count > 0)) {
+					if (IsVariableInitExpressionIsSimple(expressionCollection[i]) == false) {
 						
 						return false;
-					}
-					if ((expression2.InnerExpressions != null) && (expression2.InnerExpressions.Count > 0)) {
-						
-						ExpressionCollection innerExpressionCollection = expression2.InnerExpressions;
-						
-						for (int j = 0, length2 = innerExpressionCollection.Count; j < length2; j++) {
-							
-							IExpression expression3 = innerExpressionCollection[j];
-							
-							bool isExpressionSimple = IsVariableInitExpressionIsSimple(expression3);
-							
-							if (isExpressionSimple == false) {
-								
-								return false;
-							}
-						}
 					}
 				}
 			}
