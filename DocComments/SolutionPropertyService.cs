@@ -224,9 +224,10 @@ namespace DocComments
                                         // dictionary is never cleared between solutions. For a key
                                         // that appears twice in the file, the first occurrence
                                         // wins.
-                                        if (!decentPtes.ContainsKey(XmlConvert.DecodeName(nd.Name)))
+                                        string key = XmlConvert.DecodeName(nd.Name);
+                                        if (!decentPtes.ContainsKey(key))
                                         {
-                                            decentPtes.Add(XmlConvert.DecodeName(nd.Name), nd.InnerText);
+                                            decentPtes.Add(key, nd.InnerText);
                                         }
                                     }
                                 }
