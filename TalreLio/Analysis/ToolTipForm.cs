@@ -471,16 +471,13 @@ namespace Analysis {
                 }
                 // The width is taken from the widest right edge plus a 5-pixel margin. The comment
                 // box is compared against whichever of the body and the title is wider.
-                if (bodyBlock.Location.X + bodyBlock.Size.Width > titleBlock.Location.X + titleBlock.Size.Width) {
-                    if (commentTextBox.Text != null && commentTextBox.Text.Length > 0 && commentTextBox.Location.X + commentTextBox.Width > bodyBlock.Location.X + bodyBlock.Size.Width) {
-                        formWidth = commentTextBox.Location.X + commentTextBox.Width + 5;
-                    } else {
-                        formWidth = (int)(bodyBlock.Size.Width + bodyBlock.Location.X + 5f);
-                    }
-                } else if (commentTextBox.Text != null && commentTextBox.Text.Length > 0 && commentTextBox.Location.X + commentTextBox.Width > titleBlock.Location.X + titleBlock.Size.Width) {
+                float bodyRight = bodyBlock.Location.X + bodyBlock.Size.Width;
+                float titleRight = titleBlock.Location.X + titleBlock.Size.Width;
+                float textRight = bodyRight > titleRight ? bodyRight : titleRight;
+                if (commentTextBox.Text != null && commentTextBox.Text.Length > 0 && commentTextBox.Location.X + commentTextBox.Width > textRight) {
                     formWidth = commentTextBox.Location.X + commentTextBox.Width + 5;
                 } else {
-                    formWidth = (int)(titleBlock.Size.Width + titleBlock.Location.X + 5f);
+                    formWidth = (int)(textRight + 5f);
                 }
             } catch {
             }
