@@ -320,13 +320,12 @@ namespace Singletons
 		/// </summary>
 		public override int GetHashCode()
 		{
-			string name, file;
 			int line = GetLineNumber();
 			string lineText = line.ToString();
 			int column = GetColumnNumber();
 			// The hash is built from name, file, line and column, the same fields Equals compares;
 			// the file name is hashed ignoring case in the current culture, as Equals compares it.
-			return string.Concat(name = Violation.Name, file = (FileName == null ? null : System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(FileName).ToString()), lineText, column.ToString()).GetHashCode();
+			return string.Concat(Violation.Name, (FileName == null ? null : System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(FileName).ToString()), lineText, column.ToString()).GetHashCode();
 		}
 
 		/// <summary>
