@@ -23,7 +23,7 @@ namespace Analysis
         /// The timer is static, so all marker clients share it. One client's hover shows the
         /// tooltip and suppresses hover tooltips from every client for about one second.
         /// </summary>
-        private static Timer timer = new Timer();
+        private static Timer timer = CreateTimer();
         private IRule rule;
 
         #endregion
@@ -38,12 +38,17 @@ namespace Analysis
         {
             this.rule = rule;
 
-            // Each new client resets the shared timer. The static Elapsed handler is removed
-            // before being added, so the timer holds it once and keeps no client alive.
+            // Each new client resets the shared timer. Its static Elapsed handler is added once,
+            // where the timer is created, so it keeps no client alive.
             timer.Interval = 1000d;
             timer.Enabled = false;
-            timer.Elapsed -= OnTimerElapsed;
-            timer.Elapsed += OnTimerElapsed;
+        }
+
+        private static Timer CreateTimer()
+        {
+            Timer sharedTimer = new Timer();
+            sharedTimer.Elapsed += OnTimerElapsed;
+            return sharedTimer;
         }
 
         #endregion
