@@ -593,8 +593,7 @@ namespace Analysis
             if (!isBatch)
             {
                 editorService.ClearPendingRules();
-                // The rule dump goes through a MethodInvoker that is called at once.
-                (new MethodInvoker(editorService.DumpRulesToLog))();
+                editorService.DumpRulesToLog();
             }
 
             return violations;

@@ -480,7 +480,7 @@ namespace Analysis {
                 // null early.
                 viewGridService.ClearPendingRules();
 
-                new MethodInvoker(viewGridService.DumpRulesToLog).Invoke();
+                viewGridService.DumpRulesToLog();
             }
 
             return violations;

@@ -924,7 +924,7 @@ namespace Analysis
 			{
 				gridService.ClearPendingRules();
 				
-				new System.Windows.Forms.MethodInvoker(gridService.DumpRulesToLog).Invoke();
+				gridService.DumpRulesToLog();
 			}
 			
 			// This returns the filtered set in batch mode and the full set in interactive mode. A
