@@ -221,6 +221,7 @@ namespace RuleUpdater
 				 	SafeFileHandle fileHandle = FileUtilityService.GetFileHandle(xmlFile, FileMode.Open, FileAccess.Read, FileShare.Read);
 				 	input = new FileStream(fileHandle, FileAccess.Read, 4096, false);
 					IFormatter formatter = new BinaryFormatter();
+					formatter.Binder = new InstallDataBinder();
 					InstallAssembliesData data = formatter.Deserialize(input) as InstallAssembliesData;
 					if (data != null)
 						return UpdateRuleAssemblies(data.Caption, data.Assemblies, data.IsHelpFilesOnly, data.WSParameters, data.NewRuleUpdate);
@@ -665,5 +666,19 @@ namespace RuleUpdater
             catch (Exception){}
 			UnhandledExceptionManager.LogHandler(summaryItem, logPath);
         }
+
+		/// <summary>
+		/// Lets through only the types the update data file holds; any other type ends the read.
+		/// </summary>
+		private sealed class InstallDataBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				foreach (Type type in new Type[] { typeof(InstallAssembliesData), typeof(ArrayList), typeof(RuleAssemblyInformation), typeof(NewRuleUpdate) })
+					if (type.FullName == typeName && type.Assembly.GetName().Name == new AssemblyName(assemblyName).Name)
+						return type;
+				throw new SerializationException("Type is not allowed in the update data: " + typeName);
+			}
+		}
 	}
 }
