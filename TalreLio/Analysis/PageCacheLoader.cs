@@ -943,6 +943,7 @@ namespace Analysis {
 
                 stream = new System.IO.FileStream(handle, System.IO.FileAccess.Read, 4096, false);
                 System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                formatter.Binder = new RulesCollection.ViolationTypeBinder();
                 collections = (System.Collections.ICollection[]) formatter.Deserialize(stream);
             } catch (System.Reflection.TargetInvocationException) {
                 //ignore

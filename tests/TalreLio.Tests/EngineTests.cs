@@ -1,9 +1,11 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Xsl;
@@ -114,6 +116,37 @@ namespace TalreLio.Tests
             Assert.NotEmpty(result);
             Assert.DoesNotContain(result, r => r.ID == misnamed.ID);
             Assert.DoesNotContain(result, r => r.GetFullFileName().EndsWith("Clean.cs"));
+        }
+
+        // What a data file holds serialized (the whole file in the old binary format, a violation's element) is read
+        // back only while it is what such a file holds: rule collections, rules and their elements; a file or an
+        // element holding anything else is not read.
+        [Fact]
+        public void SerializedCrDataContentIsReadOnlyWhenItHoldsRulesAndTheirElements()
+        {
+            ISolution solution = Open();
+            AnalyzeService analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
+            RulesCollection found = analysis.RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions());
+            Func<object, byte[]> serialize = graph => { var stream = new MemoryStream(); new BinaryFormatter().Serialize(stream, graph); return stream.ToArray(); };
+            foreach (ICollection first in new ICollection[] { new RulesCollection(), new Stack() })
+            {
+                string crData = Path.Combine(folder, first.GetType().Name + ".crdata");
+                File.WriteAllBytes(crData, serialize(new ICollection[] { first, new RulesCollection(), found, new FileCollection(), new ProjectCollection() }));
+                RulesCollection violations = null, rules = null;
+                FileCollection files = null;
+                ProjectCollection projects = null;
+                string[] includes = null;
+                new TalreLio.CodeItRight.VsPackage().LoadExcludes(crData, ref violations, ref rules, ref files, ref projects, ref includes, true);
+                Assert.Equal(first is Stack ? 0 : found.Count, rules == null ? 0 : rules.Count);
+            }
+
+            MethodInfo getObject = typeof(RulesCollection).GetMethod("GetObject", BindingFlags.NonPublic | BindingFlags.Static);
+            foreach (object element in new object[] { found.Cast<IRule>().First(r => r.Element != null).Element, new Stack() })
+            {
+                object[] arguments = { Convert.ToBase64String(serialize(element)), null };
+                getObject.Invoke(null, arguments);
+                Assert.Equal(element is IElementInfo, arguments[1] != null);
+            }
         }
 
         // Excluded projects as a data file holds them with no whitespace between the items, then bound to a grid:

@@ -1296,6 +1296,29 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
             }
         }
 
+        /// <summary>
+        /// Lets through only the types violation data holds: those of this assembly and of the rule
+        /// assemblies built on it, enums, and the collections, comparers and culture data the rules
+        /// and elements keep. Any other type ends the read with a SerializationException.
+        /// </summary>
+        internal sealed class ViolationTypeBinder : SerializationBinder
+        {
+            private static readonly Type[] FrameworkTypes= {typeof (ArrayList), typeof (Hashtable), typeof (ICollection), typeof (System.Collections.Specialized.StringCollection),
+                                                            typeof (System.Globalization.CompareInfo), typeof (System.Globalization.SortVersion), typeof (Guid)};
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type= Type.GetType(typeName + ", " + assemblyName, true);
+                string sdkName= typeof (IRule).Assembly.GetName().Name;
+                if (type.IsEnum || Array.IndexOf(FrameworkTypes, type) >= 0 || typeof (StringComparer).IsAssignableFrom(type) || type.Assembly==typeof (IRule).Assembly
+                    || Array.Exists(type.Assembly.GetReferencedAssemblies(), name => name.Name==sdkName))
+                {
+                    return type;
+                }
+                throw new SerializationException("Type is not allowed in violation data: " + typeName);
+            }
+        }
+
         #endregion
 
         #region Helper and private methods
@@ -1422,6 +1445,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
                 using (var ms = new MemoryStream(b))
                 {
                     IFormatter sf= new BinaryFormatter();
+                    sf.Binder= new ViolationTypeBinder();
                     result= sf.Deserialize(ms);
                 }
             }
