@@ -875,7 +875,7 @@ namespace Analysis {
                     writer.WriteAttributeString("count", collections[0].Count.ToString());
                     byte[] data = SerializeToBytes(collections[0]);
                     if (data != null && data.Length > 0)
-                        writer.WriteBinHex(data, 0, data.Length);
+                        writer.WriteBase64(data, 0, data.Length);
 
                     writer.WriteEndElement();
 

@@ -149,6 +149,26 @@ namespace TalreLio.Tests
             }
         }
 
+        // The active violations a data file is saved with (its ViolationsReport) are read back as the data file's
+        // reader reads them when it is opened.
+        [Fact]
+        public void TheActiveViolationsSavedInADataFileAreReadBack()
+        {
+            ISolution solution = Open();
+            AnalyzeService analysis = (AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService));
+            RulesCollection found = analysis.RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions());
+            string crData = Path.Combine(folder, "Saved.crdata");
+            typeof(PageCacheLoader).GetMethod("WriteExcludes", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new PageCacheLoader(), new object[] { crData, new ICollection[] { found, new RulesCollection(), new RulesCollection(), new FileCollection(), new ProjectCollection() } });
+            using (var reader = new XmlTextReader(crData))
+            {
+                while (reader.Read() && reader.Name != "ViolationsReport")
+                {
+                }
+                Assert.Equal(found.Count, RulesCollection.ReadViolationReport(reader).Count);
+            }
+        }
+
         // Excluded projects as a data file holds them with no whitespace between the items, then bound to a grid:
         // each keeps its name and parse flag, the binding finds an item it holds, and an empty list sorts.
         [Fact]
