@@ -1133,6 +1133,7 @@ namespace TalreLio.Core.Project
 						hr = hierarchy.GetProperty(childId, (int)__VSHPROPID.VSHPROPID_NextSibling, out value);
 					} catch (System.Exception ex) {
 						UnhandledExceptionManager.LogExceptionHandler("EnumReferenceItems 2: ", ex);
+						return;
 					}
 					if (hr == 0) {
 						childId = NativeMethods.ToItemId(value);
