@@ -113,6 +113,10 @@ namespace Catalog
                 {
                     this.flags |= FeatureFlags.Option8;
                 }
+                if (memberInfo.IsAbstract)
+                {
+                    this.flags |= FeatureFlags.Option64;
+                }
 
                 // Access levels are exclusive, so only the first match adds its bits;
                 // family-or-assembly sets two bits at once.
@@ -358,9 +362,9 @@ namespace Catalog
         {
             get
             {
-                // Reads the same bit as the private and hidden cases set in the constructors.
-                return (this.flags & FeatureFlags.Option16) ==
-                    FeatureFlags.Option16;
+                // Reads the bit the reflection constructor sets for abstract members.
+                return (this.flags & FeatureFlags.Option64) ==
+                    FeatureFlags.Option64;
             }
         }
 
