@@ -150,10 +150,6 @@ namespace TalreLio.CodeItRight.Rules.Design
             {
                 if (classInfo.IsSealed)
                 {
-                    // The sealed flag is also removed here, before member access is changed, so
-                    // this option unseals the class as well.
-                    classInfo.SetModifier(classInfo.Modifiers ^ MemberInfoModifiers.Sealed);
-
                     MemberInfoModifiers newModifier = MemberInfoModifiers.Private;
 
                     switch (optionIndex)
@@ -213,7 +209,7 @@ namespace TalreLio.CodeItRight.Rules.Design
 
                         // Returns true even when no member was protected, as long as the member
                         // list was obtained. A null list falls through to the "not sealed"
-                        // exception, even though the class was just unsealed.
+                        // exception, even though the class is sealed.
                         return true;
                     }
                 }

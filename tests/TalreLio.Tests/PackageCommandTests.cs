@@ -244,6 +244,19 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void ChangingTheAccessOfASealedTypesProtectedMembersKeepsTheTypeSealed()
+        {
+            // DE00002's second correction makes the protected members private; the type stays sealed.
+            string file = Path.Combine(folder, "A", "Bad.cs");
+            File.WriteAllText(file, "namespace A\n{\n    public sealed class Reader\n    {\n        protected void Reset()\n        {\n        }\n    }\n}\n");
+            var grid = AnalyseInTheWindow();
+            grid.Rows.GetAllNonGroupByRows().First(r => ((IRule)r.ListObject).ID == "DE00002").Cells["SelectedCorrectionIndex"].Value = 1;
+            ((StandInDocuments)dte.Documents).SaveAll();
+            Assert.Contains("    public sealed class Reader\n", File.ReadAllText(file));
+            Assert.Contains("        private void Reset()\n", File.ReadAllText(file));
+        }
+
+        [Fact]
         public void OptionsOpenTheOptionsDialog()
         {
             // Options (8757) opens the options dialog (accepted here); the profiles editor (8706) is listed only in the
