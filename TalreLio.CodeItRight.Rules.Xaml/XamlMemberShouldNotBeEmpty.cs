@@ -325,12 +325,13 @@ namespace TalreLio.CodeItRight.Rules.Xaml
 
             int tagDepth = tag.Depth;
             var next = (++index) < tagsCount ? tags[index] as IXamlTag : null;
-            // Only direct children (depth + 1) are examined; deeper descendants and later siblings
-            // end the walk at the first tag at another depth. For an object at depth 2, tags at
-            // depth 3 are read and the first tag at depth 2 or 4 stops the loop.
-            while (next != null && next.Depth == tagDepth + 1)
+            // Only direct children (depth + 1) are examined; deeper descendants are passed over,
+            // and the first tag back at the object's depth or shallower ends the walk. For an
+            // object at depth 2, tags at depth 3 are read, those at depth 4 are skipped, and the
+            // first tag at depth 2 stops the loop.
+            while (next != null && next.Depth > tagDepth)
             {
-                if (next.Type == TagType.OpenTag && 
+                if (next.Depth == tagDepth + 1 && next.Type == TagType.OpenTag && 
                     (IsEqualToMemberTag(next, _xamlObjectName, _xamlMemberName, _xamlObjectNamespaces)))
                 {
                     // An open member tag followed immediately by its own close tag, as in
@@ -360,7 +361,7 @@ namespace TalreLio.CodeItRight.Rules.Xaml
 
                 // Also reports a child carrying "Object.Member" as an attribute with an empty
                 // value, matching the dotted form used for property elements.
-                if (HasAttribute(next.Attributes, _xamlObjectName + "." + memberName, out attributeFound))
+                if (next.Depth == tagDepth + 1 && HasAttribute(next.Attributes, _xamlObjectName + "." + memberName, out attributeFound))
                 {
                     string attributeFoundValue = attributeFound.Value;
                     if (attributeFoundValue == null || attributeFoundValue.Trim().Length == 0)

@@ -43,6 +43,9 @@ namespace TalreLio.Tests.Rules
                 // Another member setting: both buttons have a name.
                 Assert.Empty(harness.Violations(Rule(harness, "XA00001", "Name"), "Missing.xaml", missing));
                 Assert.Equal(new[] { "XA00002 Empty.xaml 4" }, harness.Violations(Rule(harness, "XA00002", "Content"), "Empty.xaml", empty).Select(v => v.ToString()));
+                // An empty member element after a member whose content is nested is found too.
+                string nested = Window("        <Button x:Name=\"okButton\">\n            <Button.Content>\n                <TextBlock Text=\"OK\" />\n            </Button.Content>\n            <Button.ToolTip></Button.ToolTip>\n        </Button>\n");
+                Assert.Equal(new[] { "XA00002 Nested.xaml 8" }, harness.Violations(Rule(harness, "XA00002", "ToolTip"), "Nested.xaml", nested).Select(v => v.ToString()));
                 Assert.Equal(new[] { "XA00005 Twice.xaml 5" }, harness.Violations("XA00005", "Twice.xaml", twice).Select(v => v.ToString()));
                 Assert.Empty(harness.Violations("XA00005", "Missing.xaml", missing));
 
