@@ -141,6 +141,40 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void AnsweringNoToSavingTheEditsOfASavedRuleKeepsTheRule()
+        {
+            IProfileService profiles = Start();
+            var profile = profiles.CreateNewOrUpdateProfile("Team" + Guid.NewGuid().ToString("N"), "mine", "me", 0);
+            profileFiles.Add(profile.FileName);
+            // Each question is answered No.
+            int asked = 0;
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name == "MessageBoxForm");
+                    if (box == null) return;
+                    asked++;
+                    box.DialogResult = DialogResult.No;
+                };
+                timer.Start();
+                OpenEditor(form =>
+                {
+                    TreeView tree = Get<TalreLio.CodeItRight.Gui.FlatTreeView>(form, "profileTree").TreeView;
+                    List<TreeNode> nodes = tree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).ToList();
+                    string edited = nodes[0].Text;
+                    // The user edits the rule's title, selects another rule and answers No to saving the edits.
+                    tree.SelectedNode = nodes[0];
+                    Get<Infragistics.Win.Misc.UltraButton>(form, "addRuleButton").PerformClick();
+                    Get<TalreLio.CodeItRight.Gui.FlatTextBox>(form, "profileDescriptionTextBox").TextBox.Text += " changed";
+                    tree.SelectedNode = nodes.First(n => n.Text != edited);
+                    Assert.Equal(1, asked);
+                    Assert.Contains(tree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()), n => n.Text == edited);
+                });
+            }
+        }
+
+        [Fact]
         public void MergeCopiesEveryRuleOfTheOtherProfileIntoTheSavedOne()
         {
             IProfileService profiles = Start();

@@ -75,7 +75,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 											// NewRuleLabel is the text of a node that has not been
 											// saved yet. Discarding from any other node redisplays
 											// the stored rule instead of deleting it.
-											if (profileTree.TreeView.SelectedNode.Text == NewRuleLabel)
+											if (profileTree.TreeView.SelectedNode.Text != NewRuleLabel)
 											{
 												ShowRule(CurrentRule);
 											}
