@@ -235,6 +235,23 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void ScopesPopupShowsItsOkAndCancelButtons()
+        {
+            using (var form = new Form())
+            {
+                var list = new RuleScopesCheckListEx();
+                form.Controls.Add(list);
+                form.Show();
+                foreach (string name in new[] { "OkButton", "CncelButton" })
+                {
+                    var button = Get<Infragistics.Win.Misc.UltraButton>(list, name);
+                    Assert.True(list.Contains(button), name);
+                    Assert.True(list.ClientRectangle.Contains(list.RectangleToClient(button.RectangleToScreen(button.ClientRectangle))), name);
+                }
+            }
+        }
+
+        [Fact]
         public void TargetsAssignedBeforeTheTreeIsShownAreCheckedAndReadBack()
         {
             // As the new rule wizard's target page does: Value is set before the tree is loaded.

@@ -424,6 +424,8 @@ namespace TalreLio.CodeItRight.RuleDesigner
 			this.MainPanel.Controls.Add(WriteonlyCheckBox);
 			this.MainPanel.Controls.Add(VirtualCheckBox);
 			this.MainPanel.Controls.Add(VolatileCheckBox);
+			this.MainPanel.Controls.Add(OkButton);
+			this.MainPanel.Controls.Add(CncelButton);
 			this.MainPanel.Name = "MainPanel";
 			this.MainPanel.Size = new Size(394, 126);
 			this.MainPanel.Location = new Point(1, 1);
