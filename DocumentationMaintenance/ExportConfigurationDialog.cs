@@ -514,7 +514,7 @@ namespace DocumentationMaintenance
                     // apart from a failure while writing.
                     str2 = "Exporting configuration data failed:";
                     RuleConfigurationFile file = new RuleConfigurationFile(exportFilename);
-                    file.Configuration = this.ruleConfiguration;
+                    file.Configuration.CopyFrom(this.ruleConfiguration);
                     // Only child nodes are read; a section's own check box matters only through
                     // the cascade to its children.
                     foreach (TreeNode node in this.acronymsNode.Nodes)

@@ -116,5 +116,36 @@ namespace TalreLio.Tests
             Assert.Equal("MyLogger=The logger.|Total=The total.", string.Join("|", imported.SummaryOverrides.GetIncluded().AllKeys.OrderBy(k => k, StringComparer.Ordinal).Select(k => k + "=" + imported.SummaryOverrides.GetIncluded()[k])));
             Assert.Empty(opened.SummaryOverrides.GetIncluded());
         }
+
+        // The options' Export with an acronym unchecked: the exported file leaves it out, and the configuration the dialog
+        // exported from keeps it.
+        [Fact]
+        public void ExportLeavesUncheckedEntriesInTheActiveConfiguration()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            RuleConfiguration active = new RuleConfiguration();
+            active.Acronyms.Include("XML");
+            string file = Path.Combine(dir, "Exported.gdc");
+            using (var export = (Form)Activator.CreateInstance(pro.GetType("DocumentationMaintenance.ExportConfigurationDialog", true)))
+            {
+                export.GetType().GetProperty("ConfigurationFile").SetValue(export, new RuleConfigurationFile(Path.Combine(dir, "Configuration.gdc")));
+                export.GetType().GetProperty("Configuration").SetValue(export, active);
+                Call(export, null, "updateConfiguration");
+                ((TreeNode)Field(export, "acronymsNode")).Nodes[0].Checked = false;
+                // Mono's save dialog (its form's owner is the FileDialog) is answered with the file.
+                var timer = AnswerModal(chooser =>
+                {
+                    object owner = Field(chooser, "owner");
+                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", All).GetValue(owner)).Text = file;
+                    ((Button)typeof(FileDialog).GetField("openSaveButton", All).GetValue(owner)).PerformClick();
+                });
+                Call(export, null, "saveConfiguration");
+                timer.Stop();
+            }
+            var exported = new RuleConfigurationFile(file);
+            exported.Load();
+            Assert.Empty(exported.Configuration.Acronyms.GetIncluded());
+            Assert.Equal(new[] { "XML" }, active.Acronyms.GetIncluded());
+        }
     }
 }
