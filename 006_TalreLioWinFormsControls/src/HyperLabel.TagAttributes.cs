@@ -95,9 +95,9 @@ namespace TalreLio.WinForms.Controls
                             i = checked((short)(i + 1));
                         }
 
-                        // Only codes below 4096 (a hex form shorter than four digits) are emitted,
-                        // and larger codes are dropped silently. For example, &#65; becomes A.
-                        if (Strings.Len(Conversion.Hex(s)) < 4)
+                        // Codes up to FFFF (a hex form of at most four digits) are emitted, and
+                        // larger codes, beyond ChrW, are dropped. For example, &#65; becomes A.
+                        if (Strings.Len(Conversion.Hex(s)) <= 4)
                         {
                             decodedText += Strings.ChrW(Conversions.ToInteger("&H" + Conversion.Hex(s)));
                         }

@@ -58,6 +58,19 @@ namespace TalreLio.Tests
             }
         }
 
+        // Numeric entities of any character up to FFFF are decoded, a currency sign and a non-Latin letter among them.
+        [Fact]
+        public void HyperLabelDecodesNumericEntitiesOfHighCharacters()
+        {
+            using (var form = new Form())
+            using (var label = new HyperLabel { UseGdiPlus = true })
+            {
+                form.Controls.Add(label);
+                label.Html = "<html><head><title>&#65;&#8364;&#20013;</title></head><body>a</body></html>";
+                Assert.Equal("A\u20ac\u4e2d", label.DocumentTitle);
+            }
+        }
+
         [Theory]
         [InlineData(OptionType.Profiles, "StatisticsPanel", "StatisticsCheckBox", "SendStatistics", true)]
         [InlineData(OptionType.Profiles, "WarningSettingsPanel", "ShowCorrectionLimitWarningCheckBox", "ShowCorrectionLimitWarning", false)]

@@ -292,13 +292,13 @@ namespace TalreLio.WinForms.Controls
 					if (Operators.CompareString(Strings.Mid(value, value2, 2), "&#", false) == 0 & Strings.InStr(value2, value, ";", CompareMethod.Binary) > 0)
 					{
 						value2 = checked((short)(value2 + 2));
-						short num2 = 0;
+						int num2 = 0;
 						while (Information.IsNumeric(Strings.Mid(value, value2, 1)))
 						{
-							num2 = checked((short)(checked(num2 * 10) + Conversions.ToShort(Strings.Mid(value, value2, 1))));
+							num2 = checked(num2 * 10 + Conversions.ToShort(Strings.Mid(value, value2, 1)));
 							value2 = checked((short)(value2 + 1));
 						}
-						if (Strings.Len(Conversions.ToString(num2)) < 4)
+						if (Strings.Len(Conversion.Hex(num2)) <= 4)
 						{
 							text = text + Conversions.ToString(Strings.ChrW(num2));
 						}
