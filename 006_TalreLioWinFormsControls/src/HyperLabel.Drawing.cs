@@ -376,7 +376,9 @@ namespace TalreLio.WinForms.Controls
             LoadImageEventHandler LoadImageEvent = loadImageHandler;
             if (LoadImageEvent != null)
             {
-                LoadImageEvent(this, new LoadImageEventArgs(currentLink, image));
+                LoadImageEventArgs args = new LoadImageEventArgs(currentLink, image);
+                LoadImageEvent(this, args);
+                image = args.Image;
             }
 
             if (image != null)

@@ -71,6 +71,26 @@ namespace TalreLio.Tests
             }
         }
 
+        // The body's background image, which the LoadImage handler supplies, is tiled over the label.
+        [Fact]
+        public void HyperLabelTilesTheBackgroundImageItsHandlerSupplies()
+        {
+            using (var form = new Form())
+            using (var label = new HyperLabel { UseGdiPlus = true, Size = new System.Drawing.Size(100, 100) })
+            using (var tile = new System.Drawing.Bitmap(8, 8))
+            using (var picture = new System.Drawing.Bitmap(100, 100))
+            using (var graphics = System.Drawing.Graphics.FromImage(picture))
+            {
+                form.Controls.Add(label);
+                using (var paint = System.Drawing.Graphics.FromImage(tile)) paint.Clear(System.Drawing.Color.Red);
+                label.LoadImage += (s, e) => e.Image = tile;
+                label.Html = "<html><body background='tile.png'>a</body></html>";
+                object[] arguments = { false, graphics };
+                typeof(HyperLabel).GetMethod("RenderContent", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(label, arguments);
+                Assert.Equal(System.Drawing.Color.Red.ToArgb(), picture.GetPixel(90, 90).ToArgb());
+            }
+        }
+
         [Theory]
         [InlineData(OptionType.Profiles, "StatisticsPanel", "StatisticsCheckBox", "SendStatistics", true)]
         [InlineData(OptionType.Profiles, "WarningSettingsPanel", "ShowCorrectionLimitWarningCheckBox", "ShowCorrectionLimitWarning", false)]

@@ -403,10 +403,10 @@ namespace TalreLio.WinForms.Controls
             LoadImageEventHandler handler = this.loadImageHandler;
             if (handler != null)
             {
-                // The handler is expected to supply the image. Because the argument is passed by
-                // value, the local image only changes here if the handler's arguments write it
-                // back.
-                handler.Invoke(this, new LoadImageEventArgs(this.htmlSource, image));
+                // The handler supplies the image through the arguments' Image, read back here.
+                LoadImageEventArgs args = new LoadImageEventArgs(this.htmlSource, image);
+                handler.Invoke(this, args);
+                image = args.Image;
             }
             if (image != null)
             {
