@@ -17,7 +17,7 @@ namespace App
 #region IgnoreEntry Members
 						/// <summary>
 						/// Stores the extension in lower case, such as "Main.CS" giving ".cs".
-						/// Equals and MatchesFile here compare with case.
+						/// Equals compares with case; MatchesFile lower-cases the file's extension.
 						/// </summary>
 						public IgnoreEntry(FileInfo fromFile)
 						{
@@ -60,7 +60,7 @@ namespace App
 						}
 						public bool MatchesFile(FileInfo check)
 						{
-							  return check.Extension.Equals(_Extension);
+							  return check.Extension.ToLower().Equals(_Extension);
 						}
 
 						/// <summary>
