@@ -26,6 +26,17 @@ namespace TalreLio.Tests
             Assert.Equal("<summary>Adds.</summary><remarks>Sums.</remarks><example>Add(1, 2)</example>", arguments[4]);
         }
 
+        // The default help configuration of the open solution stores its output folder (the solution's Help) relative to the
+        // solution's folder, and the help build resolves it back against that folder, not the working directory.
+        [Fact]
+        public void HelpOutputPathIsResolvedAgainstTheSolutionFolder()
+        {
+            Load(7);
+            ISolution solution = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
+            var configurations = TalreLio.Spelling.Services.HelpConfigurations.CreateDefault();
+            Assert.Equal(Path.GetDirectoryName(solution.Location) + "\\Help", configurations.GetAbsolutePath(configurations._helpConfigurations[0].OutputPath));
+        }
+
         // Build help to a folder (8225) behind its gate, the solution open, HTML Help Workshop's compiler (its stand-in as
         // HHC.EXE) where the code looks and the .NET 4 policy key in a registry of its own (as DocPackageTests' Build help):
         // the solution parses, the build unpacks the HTML Help template into its temp folder, then stops at the reflection

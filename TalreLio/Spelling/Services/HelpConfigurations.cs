@@ -216,12 +216,12 @@ namespace TalreLio.Spelling.Services
         {
             if(!string.IsNullOrEmpty(path))
             {
-                // Any path longer than two characters that contains a backslash is returned
-                // unchanged and is not resolved against the solution folder. Shorter paths, and
-                // paths without a backslash, go through the solution lookup below.
+                // A rooted path longer than two characters is returned unchanged and is not
+                // resolved against the solution folder. Shorter paths, and relative paths, go
+                // through the solution lookup below.
                 if(path.Length > 2)
                 {
-                    if(path.Contains("\\"))
+                    if(Path.IsPathRooted(path))
                     {
                         return path;
                     }
