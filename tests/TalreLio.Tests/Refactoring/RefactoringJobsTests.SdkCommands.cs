@@ -1,5 +1,6 @@
 using System.Collections;
 using System.IO;
+using Moq;
 using TalreLio.CodeItRight.Sdk;
 using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeObjectModel.Reflection;
@@ -106,6 +107,26 @@ namespace TalreLio.Tests.Refactoring
             string text = Saved();
             Assert.Contains("namespace Sample.Tools", text);
             Assert.DoesNotContain("namespace ple.Tools", text);
+        }
+
+        // Moved to a new file that the project never lists (adding it gives no item): the job stops waiting for the file,
+        // which holds the type. Past 30 lookups of the file the lookup throws, so a job that waits on ends the test.
+        [Fact]
+        public void MoveTypeToANewFileStopsWaitingForAFileTheProjectNeverLists()
+        {
+            OpenInIde();
+            string newFile = Path.Combine(Path.GetDirectoryName(file.FullName), "Helper.cs");
+            harness.Project.SetupGet(p => p.Imports).Returns(new CustomStringCollection()); // a C# project imports nothing
+            int lookups = 0;
+            harness.Projects.Setup(p => p.GetProjectFileByFileName(It.IsAny<string>(), newFile)).Returns(() => ++lookups <= 30 ? null : throw new System.TimeoutException("still waiting for the new file"));
+            Hashtable table;
+            ProjectFileSortedRegionsDictionary types = RefactoringWrapper.RunSearchForTypeCommand(file, helper, null, true, out table, false);
+            using (var command = new Sdk.SaveMoveTypeCommand(file, "Sample.Tools", newFile, helper, types, table))
+            {
+                command.Run();
+            }
+
+            Assert.Contains("class Helper", File.ReadAllText(newFile));
         }
     }
 }

@@ -484,10 +484,10 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             Application.DoEvents();
             projectFileToProcess = projectService.GetProjectFileByFileName(
                 _currentProjectFile.Project != null ? _currentProjectFile.Project.Name : null, _destinationFileName);
-            // This loop has no exit except finding the file. It polls every 500 ms while pumping
-            // messages, and it waits as long as the project service still returns null for the
-            // destination file.
-            while (projectFileToProcess == null)
+            // Polls every 500 ms while pumping messages, as long as the project service still
+            // returns null for the destination file, up to 20 times (about 10 s).
+            int attempts = 0;
+            while (projectFileToProcess == null && attempts++ < 20)
             {
                 System.Threading.Thread.Sleep(500);
                 Application.DoEvents();
