@@ -485,9 +485,9 @@ namespace TalreLio.CodeItRight.Sdk.Commands
             projectFileToProcess = projectService.GetProjectFileByFileName(
                 _currentProjectFile.Project != null ? _currentProjectFile.Project.Name : null, _destinationFileName);
             // Polls every 500 ms while pumping messages, as long as the project service still
-            // returns null for the destination file, up to 20 times (about 10 s).
+            // returns null for the destination file, as many times as ProjectInfo polls for an added file.
             int attempts = 0;
-            while (projectFileToProcess == null && attempts++ < 20)
+            while (projectFileToProcess == null && attempts++ < Reflection.ProjectInfo.MaxProjectFilePollAttempts)
             {
                 System.Threading.Thread.Sleep(500);
                 Application.DoEvents();

@@ -28,7 +28,7 @@ namespace TalreLio.CodeItRight.Sdk.Reflection
 		private String			_fileName		= null;
 
 		// Upper bound on the 500 ms polls that wait for a new file to be registered
-		private const int		MaxProjectFilePollAttempts	= 20;
+		internal const int		MaxProjectFilePollAttempts	= 20;
 
 		/// <summary>
 		/// Initializes an instance of the class from a project
