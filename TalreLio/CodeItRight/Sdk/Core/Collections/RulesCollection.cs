@@ -1305,13 +1305,13 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
         {
             private static readonly Type[] FrameworkTypes= {typeof (ArrayList), typeof (Hashtable), typeof (ICollection), typeof (System.Collections.Specialized.StringCollection),
                                                             typeof (System.Globalization.CompareInfo), typeof (System.Globalization.SortVersion), typeof (Guid)};
+            private static readonly string SdkName= typeof (IRule).Assembly.GetName().Name;
 
             public override Type BindToType(string assemblyName, string typeName)
             {
                 Type type= Type.GetType(typeName + ", " + assemblyName, true);
-                string sdkName= typeof (IRule).Assembly.GetName().Name;
                 if (type.IsEnum || Array.IndexOf(FrameworkTypes, type) >= 0 || typeof (StringComparer).IsAssignableFrom(type) || type.Assembly==typeof (IRule).Assembly
-                    || Array.Exists(type.Assembly.GetReferencedAssemblies(), name => name.Name==sdkName))
+                    || Array.Exists(type.Assembly.GetReferencedAssemblies(), name => name.Name==SdkName))
                 {
                     return type;
                 }
