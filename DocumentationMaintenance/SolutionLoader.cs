@@ -67,6 +67,7 @@ namespace DocumentationMaintenance
                 {
                     progressForm.EnableCancel = true;
                 }
+                progressForm.Show();
                 // Pumps pending messages so the new form is created and painted before it is
                 // activated.
                 Application.DoEvents();

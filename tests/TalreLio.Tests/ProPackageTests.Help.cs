@@ -37,6 +37,25 @@ namespace TalreLio.Tests
             Assert.Equal(Path.GetDirectoryName(solution.Location) + "\\Help", configurations.GetAbsolutePath(configurations._helpConfigurations[0].OutputPath));
         }
 
+        // The help build's progress form, as the build opens it before parsing the solution's projects: it is on the screen,
+        // and opening it does not wait for it to close.
+        [Fact]
+        public void HelpBuildShowsItsProgressForm()
+        {
+            Load(7);
+            object loader = ServiceManager.Services.GetService(typeof(TalreLio.Parser.Services.ParserService));
+            Call(loader, null, "ShowProgressForm", null, true, false);
+            var form = (System.Windows.Forms.Form)Field(loader, "progressForm");
+            try
+            {
+                Assert.True(form.Visible);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         // Build help to a folder (8225) behind its gate, the solution open, HTML Help Workshop's compiler (its stand-in as
         // HHC.EXE) where the code looks and the .NET 4 policy key in a registry of its own (as DocPackageTests' Build help):
         // the solution parses, the build unpacks the HTML Help template into its temp folder, then stops at the reflection
