@@ -330,6 +330,8 @@ namespace DocumentationMaintenance
 			AutoScaleMode = AutoScaleMode.Font;
 			AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			AutoScroll = false;
+			spellingAppearanceGroupBox.ResumeLayout(false);
+			ResumeLayout(false);
 		}
 		#endregion
 

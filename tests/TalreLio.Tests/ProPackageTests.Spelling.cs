@@ -171,5 +171,17 @@ namespace TalreLio.Tests
                 Record.Exception(() => kernel.UserDictionary = before);
             }
         }
+
+        // The spell checker's options page lays itself out at its font: the designed positions (for a 6 x 13 font) are scaled
+        // by the font it is shown with, so the fields' column starts at 210 scaled by the font's width.
+        [Fact]
+        public void SpellCheckerOptionsPageScalesItsLayoutToItsFont()
+        {
+            Load(7);
+            using (var page = (ContainerControl)Activator.CreateInstance(pro.GetType("DocumentationMaintenance.SpellCheckerOptionsPanel", true), true))
+            {
+                Assert.Equal((int)Math.Round(210 * page.CurrentAutoScaleDimensions.Width / 6F), ((Control)Field(page, "maxErrorsPerDocumentNumericUpDown")).Left);
+            }
+        }
     }
 }
