@@ -240,15 +240,15 @@ namespace DocumentationMaintenance
 							IExpression ie = ieCol[i];
 							if( ie.ExpressionType == ExpressionType.Argument ) {
 								IExpression oie = ie.FindByType( ExpressionType.MemberInitializer );
-								if( oie != null ) {
-									IExpression uie = ie.FindByType( ExpressionType.Unknown );
+								IExpression uie = ie.FindByType( ExpressionType.Unknown );
+								if( oie != null || uie != null ) {
 									if( uie != null ) {
 										string text = oie != null ? oie.ToString() : uie.ToString();
 										if( text != null ) {
 											if( text.Length > 0 ) {
-												// The initializer's text only decides whether
-												// anything is added; the whole argument text is
-												// appended.
+												// The initializer's or value's text only decides
+												// whether anything is added; the whole argument
+												// text is appended.
 												text = ie.ToString();
 												if( result.Length > 0 ) {
 													result.Append( VALUE_SEPARATOR );
