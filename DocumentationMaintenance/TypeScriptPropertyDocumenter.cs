@@ -115,8 +115,8 @@ namespace DocumentationMaintenance {
 				result = DocCommentBuilder2.BuildDocComment(element, rule, args, owner2);
 			}
 			else {
-				// Get takes precedence over set, so a property with both accessors is passed as
-				// Accessors.Get. Indexers always pass Accessors.GetAndSet.
+				// A property with both accessors is passed as Accessors.GetAndSet. Indexers always
+				// pass Accessors.GetAndSet.
 				PropertyRuleArgs args = new PropertyRuleArgs(Rules(),
 				                                             ParentKind,
 				                                             ParentFullName,
@@ -126,7 +126,7 @@ namespace DocumentationMaintenance {
 				                                             IsReturnNullable,
 				                                             sourceText,
 				                                             _parameters,
-				                                             _canGet ? Accessors.Get : _canSet ? Accessors.Set : Accessors.None,
+				                                             _canGet && _canSet ? Accessors.GetAndSet : _canGet ? Accessors.Get : _canSet ? Accessors.Set : Accessors.None,
 				                                             generatedComment,
 				                                             defaultText,
 				                                             language2,
