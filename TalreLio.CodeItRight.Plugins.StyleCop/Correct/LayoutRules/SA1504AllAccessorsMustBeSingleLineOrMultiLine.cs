@@ -74,7 +74,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                                     // computed from the original line stay valid for the edits
                                     // still to come.
                                     _correctRange.StartColumn = _closeBracket + 1;
-                                    ElementDeclarationHelper.ReplaceRegion(_projectFile, _correctRange, _align);
+                                    ElementDeclarationHelper.LeftShiftPreviousText(_projectFile, _correctRange, _align);
 
                                     // For "get { x; }" with the opening brace at 4 and the closing
                                     // brace at 9, this takes the text between them, " x; ".
@@ -87,14 +87,14 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.LayoutRules
                                         // first column after the opening brace, and the body's
                                         // leading whitespace is skipped as well.
                                         _correctRange.EndColumn = _openBracket + 2 + ElementDeclarationHelper.BeforeLineTextLength(_restContent);
-                                        ElementDeclarationHelper.ReplaceRegion(_projectFile, _correctRange, _align + ElementDeclarationHelper.Space);
+                                        ElementDeclarationHelper.RightShiftNextText(_projectFile, _correctRange, _align + ElementDeclarationHelper.Space);
 
                                         _correctRange.StartColumn = _openBracket + 1;
                                         // A line break goes before the opening brace only when the
                                         // line has content ahead of it.
                                         if (ElementDeclarationHelper.HasContent(_beginContent))
                                         {
-                                            ElementDeclarationHelper.ReplaceRegion(_projectFile, _correctRange, _align);
+                                            ElementDeclarationHelper.LeftShiftPreviousText(_projectFile, _correctRange, _align);
                                         }
                                     }
                                     return true;

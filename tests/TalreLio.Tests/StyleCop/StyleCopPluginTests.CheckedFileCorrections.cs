@@ -1,0 +1,33 @@
+using System.IO;
+using System.Linq;
+using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
+using Xunit;
+
+namespace TalreLio.Tests.StyleCop
+{
+    public partial class StyleCopPluginTests
+    {
+        // The one violation of the rule a checked file gives, corrected in the IDE's open document; the saved file's lines.
+        private string[] CorrectChecked(string source, string id)
+        {
+            IProjectFile file = Open(source);
+            IRule rule = Analyze().Single(r => r.ID == id);
+            var dte = OpenInIde(file);
+            Assert.True(rule.Correct(0), id);
+            dte.Documents.SaveAll();
+            return File.ReadAllLines(file.FullName);
+        }
+
+        // SA1504 on a one-line get accessor beside a multi-line set accessor: the get accessor's brackets and body
+        // each go on a line of their own, and a second analysis no longer reports it.
+        [Fact]
+        public void AOneLineAccessorIsExpandedOverLinesOfItsOwn()
+        {
+            string[] lines = CorrectChecked("namespace A\n{\n    public class B\n    {\n        private int f;\n\n        public int F\n        {\n"
+                + "            get { return f; }\n            set\n            {\n                f = value;\n            }\n        }\n    }\n}\n", "SA1504");
+            Assert.Equal(new[] { "            get", "            {", "                return f;", "            }", "            set" }, lines.Skip(8).Take(5).Select(l => l.TrimEnd()));
+            Assert.DoesNotContain(Analyze(), r => r.ID == "SA1504");
+        }
+    }
+}
