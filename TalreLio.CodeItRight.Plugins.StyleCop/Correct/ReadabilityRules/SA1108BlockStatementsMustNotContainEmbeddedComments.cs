@@ -107,16 +107,16 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                                             + comment.TrimEnd().Length;
                                     }
 
-                                    // Remove the "//" comment
-                                    projectFileInfo.ReplaceCodeBlock(changedRegionInfo, String.Empty);
-
                                     // Insert the "//" comment to above
                                     IRegionInfo compilationUnitRegionInfo = GetCompilationUnitRegionInfo(projectFileInfo, changedRegionInfo);
 
-                                    // The statement is looked up after the first edit, so its
-                                    // region reflects the text without the comment.
+                                    // The statement is looked up before the comment is removed, so
+                                    // a comment whose statement is not found stays in the file.
                                     if (compilationUnitRegionInfo != null)
                                     {
+                                        // Remove the "//" comment
+                                        projectFileInfo.ReplaceCodeBlock(changedRegionInfo, String.Empty);
+
                                         // Get correct and real line
                                         codeLine = projectFileInfo.GetLineText(compilationUnitRegionInfo);
 

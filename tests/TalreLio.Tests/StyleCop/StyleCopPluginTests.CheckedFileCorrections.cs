@@ -29,5 +29,20 @@ namespace TalreLio.Tests.StyleCop
             Assert.Equal(new[] { "            get", "            {", "                return f;", "            }", "            set" }, lines.Skip(8).Take(5).Select(l => l.TrimEnd()));
             Assert.DoesNotContain(Analyze(), r => r.ID == "SA1504");
         }
+
+        // SA1108 on a comment in a set accessor beside a get accessor, whose statement the correction does not find:
+        // the correction fails and the comment stays where it was.
+        [Fact]
+        public void AnEmbeddedCommentWhoseStatementIsNotFoundStaysInTheFile()
+        {
+            IProjectFile file = Open("namespace A\n{\n    public class B\n    {\n        private int f;\n\n        public int F\n        {\n"
+                + "            get\n            {\n                return f;\n            }\n\n            set\n            {\n"
+                + "                if (value > 0) // positive\n                {\n                    f = value;\n                }\n            }\n        }\n    }\n}\n");
+            IRule rule = Analyze().Single(r => r.ID == "SA1108");
+            var dte = OpenInIde(file);
+            Assert.Throws<TalreLio.CodeItRight.Sdk.Core.Exceptions.CirCorrectException>(() => rule.Correct(0));
+            dte.Documents.SaveAll();
+            Assert.Equal("                if (value > 0) // positive", File.ReadAllLines(file.FullName)[15]);
+        }
     }
 }
