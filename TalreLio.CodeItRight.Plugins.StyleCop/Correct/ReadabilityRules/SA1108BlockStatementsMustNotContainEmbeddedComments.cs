@@ -290,7 +290,7 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
                     {
                         // Cloned so that later region edits by the caller do not change the
                         // parser's statement.
-                        return (IRegionInfo)tempStatement.Region.Clone();
+                        return tempStatement.Region.ToRegionInfo();
                     }
                 }
             }

@@ -44,5 +44,15 @@ namespace TalreLio.Tests.StyleCop
             dte.Documents.SaveAll();
             Assert.Equal("                if (value > 0) // positive", File.ReadAllLines(file.FullName)[15]);
         }
+
+        // SA1108 on a comment after an if statement's condition: the comment goes on a line of its own above the
+        // statement, indented as it is.
+        [Fact]
+        public void AnEmbeddedCommentIsMovedAboveItsStatement()
+        {
+            string[] lines = CorrectChecked("namespace A\n{\n    public class B\n    {\n        public void M(bool x)\n        {\n"
+                + "            if (x) // why\n            {\n                M(x);\n            }\n        }\n    }\n}\n", "SA1108");
+            Assert.Equal(new[] { "            // why", "            if (x)", "            {" }, lines.Skip(6).Take(3).Select(l => l.TrimEnd()));
+        }
     }
 }
