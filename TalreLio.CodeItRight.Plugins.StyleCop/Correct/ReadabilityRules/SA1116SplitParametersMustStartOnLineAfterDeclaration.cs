@@ -130,11 +130,17 @@ namespace TalreLio.CodeItRight.Plugins.StyleCop.Correct.ReadabilityRules
 
                                 return true;
                             }
+
+                            // The first parameter starts where the violation does: a line break
+                            // and the line's indentation one level deeper go before it.
+                            loc.EndColumn = loc.StartColumn;
+                            fileInfo.ReplaceCodeBlock(loc, System.Environment.NewLine + ElementDeclarationHelper.BeforeLineText(lineText) + new string(' ', 4));
+
+                            return true;
                         }
                         else
                         {
-                            // Only a whitespace-only line reaches this exception; unmatched lines
-                            // fall through to the location exception.
+                            // Only a whitespace-only line reaches this exception.
                             throw new CirCorrectException("Internal error - The comma symbol not found.");
                         }
                     }

@@ -54,5 +54,15 @@ namespace TalreLio.Tests.StyleCop
                 + "            if (x) // why\n            {\n                M(x);\n            }\n        }\n    }\n}\n", "SA1108");
             Assert.Equal(new[] { "            // why", "            if (x)", "            {" }, lines.Skip(6).Take(3).Select(l => l.TrimEnd()));
         }
+
+        // SA1116 on a declaration whose first parameter is on the line of its opening parenthesis: the parameter goes
+        // on the next line, a level deeper than the declaration, and a second analysis no longer reports it.
+        [Fact]
+        public void TheFirstOfSplitParametersIsMovedToTheLineAfterTheDeclaration()
+        {
+            string[] lines = CorrectChecked("namespace A\n{\n    public class B\n    {\n        public void M(int a,\n            int b)\n        {\n        }\n    }\n}\n", "SA1116");
+            Assert.Equal(new[] { "        public void M(", "            int a,", "            int b)", "        {" }, lines.Skip(4).Take(4));
+            Assert.DoesNotContain(Analyze(), r => r.ID == "SA1116");
+        }
     }
 }
