@@ -262,12 +262,15 @@ namespace Parsing
             // The whole declaration range uses the same +1 shift on pos and end, stored in the
             // third and sixth SimpleRegion slots. The other slots are -1.
             regionValue = new SimpleRegion(-1, -1, ctx.pos + 1, -1, -1, ctx.end + 1);
-            // The identifier range comes from ctx.name with the same +1 shift, so ctx.name must be
-            // non-null here.
-            DeclarationIdentifier = new MemoryIdentifier(declaredName,
-                                                   new SimpleRegion(-1, -1, ctx.name.pos + 1, -1, -1, ctx.name.end + 1),
-                                                   this,
-                                                   IdentifierType.Declaration);
+            // The identifier range comes from ctx.name with the same +1 shift; a declaration
+            // without a name has no identifier.
+            if (ctx.name != null)
+            {
+                DeclarationIdentifier = new MemoryIdentifier(declaredName,
+                                                       new SimpleRegion(-1, -1, ctx.name.pos + 1, -1, -1, ctx.name.end + 1),
+                                                       this,
+                                                       IdentifierType.Declaration);
+            }
 
             if (ctx.heritageClauses != null)
             {
