@@ -320,9 +320,13 @@ namespace Parsing
 		{
 			name = declarator.name != null ? (declarator.name.escapedText ?? declarator.name.text) : null;
 			// Both the start and end parser offsets are shifted by one in the same way. The
-			// declaration identifier's region on the next line follows the same rule.
+			// declaration identifier's region below follows the same rule; a declarator without a
+			// name has no identifier.
 			region = new SimpleRegion(-1, -1, declarator.pos + 1, -1, -1, declarator.end + 1);
-			DeclarationIdentifier = new MemoryIdentifier(name, new SimpleRegion(-1, -1, declarator.name.pos + 1, -1, -1, declarator.name.end + 1), this, IdentifierType.Variable);
+			if (declarator.name != null)
+			{
+				DeclarationIdentifier = new MemoryIdentifier(name, new SimpleRegion(-1, -1, declarator.name.pos + 1, -1, -1, declarator.name.end + 1), this, IdentifierType.Variable);
+			}
 			if (declarator.type != null)
 			{
 				returnType = new ReturnTypeInfo(declarator.type);
