@@ -733,6 +733,14 @@ namespace CodeParsing
 				((DatabaseRecord) InnerClasses[i]).WriteToDatabase(writer);
 			}
 
+			// TypeParameters:
+			counter = TypeParameters.Count;
+			writer.Write((uint) counter);
+			for (int i = 0; i < counter; ++i)
+			{
+				((TypeParameter) TypeParameters[i]).Serialize(writer);
+			}
+
 			// Fields:
 			counter = Fields.Count;
 			writer.Write((uint) counter);

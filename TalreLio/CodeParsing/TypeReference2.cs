@@ -62,8 +62,7 @@ namespace CodeParsing
 
 		/// <summary>
 		/// Reads in this order: name, pointer level, ranks, optional parent type, generic arguments
-		/// and generic position. Serialize10 writes only the first three, so a record from it alone
-		/// does not contain the later fields.
+		/// and generic position, as Serialize10 writes them.
 		/// </summary>
 		public TypeReference2(BinaryReader reader)
 		{
@@ -193,6 +192,22 @@ namespace CodeParsing
 						writer.Write(ArrayDimensions[i]);
 					}
 				}
+				if (ParentType == null)
+				{
+					writer.Write(0U);
+				}
+				else
+				{
+					writer.Write(1U);
+					((TypeReference2)ParentType).Serialize10(writer);
+				}
+				int count = GenericArguments.Count;
+				writer.Write((uint)count);
+				for (int index = 0; index < count; index++)
+				{
+					((TypeReference2)GenericArguments[index]).Serialize10(writer);
+				}
+				writer.Write((uint)GenericPosition);
 			}
 		}
 	}

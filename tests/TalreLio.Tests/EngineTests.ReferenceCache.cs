@@ -64,5 +64,26 @@ namespace TalreLio.Tests
             Assert.Contains(violations, r => r.ID == "AS00006" && ((IMethodInfo)r.Element).Name == "Run");
             Assert.DoesNotContain(violations, r => r.ID == "AS00003" && ((IMethodInfo)r.Element).Name == "Run");
         }
+
+        // A framework class as the reference cache gives it after an analysis, written with WriteToDatabase, reads back with
+        // the same members.
+        [Fact]
+        public void AClassFromTheReferenceCacheReadsBackAsWritten()
+        {
+            ISolution solution = OpenWithCache("namespace Cs\n{\n    public class Handle\n    {\n        public System.IntPtr Pointer;\n    }\n}\n",
+                "Namespace Vb\n    Public Class Handle\n    End Class\nEnd Namespace\n");
+            ((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions());
+            var parser = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
+            var cached = (CodeParsing.DatabaseRecord)parser.GetSystemClass("System.IntPtr", true);
+
+            var stream = new MemoryStream();
+            cached.WriteToDatabase(new BinaryWriter(stream));
+            stream.Position = 0;
+            var read = new CodeParsing.DatabaseRecord(null, new BinaryReader(stream));
+
+            Assert.NotEqual(0, cached.Fields.Count);
+            Assert.Equal(Enumerable.Range(0, cached.Fields.Count).Select(i => cached.Fields[i].Name), Enumerable.Range(0, read.Fields.Count).Select(i => read.Fields[i].Name));
+            Assert.Equal(Enumerable.Range(0, cached.Methods.Count).Select(i => cached.Methods[i].Name), Enumerable.Range(0, read.Methods.Count).Select(i => read.Methods[i].Name));
+        }
     }
 }
