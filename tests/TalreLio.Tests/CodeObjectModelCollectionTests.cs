@@ -126,6 +126,25 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void ArraysTakenFromFullCollectionsStayWhenMoreAreAdded()
+        {
+            var fields = new FieldCollection();
+            var classes = new ClassCollection();
+            IField field = Element.Of<IField>("First");
+            IClassInterface type = Element.Of<IClassInterface>("App.First");
+            fields.Add(field);
+            classes.Add(type);
+
+            IField[] takenFields = fields.GetArray();
+            IClassInterface[] takenClasses = classes.GetArray();
+            fields.Add(Element.Of<IField>("Second"));
+            classes.Add(Element.Of<IClassInterface>("App.Second"));
+
+            Assert.Same(field, takenFields[0]);
+            Assert.Same(type, takenClasses[0]);
+        }
+
+        [Fact]
         public void TrimKeepsTheFirstLiterals()
         {
             var literals = new LiteralCollection();

@@ -33,9 +33,10 @@ namespace TalreLio.CodeObjectModel.Reflection
         #endregion
 
         /// <summary>
-        /// Returns the internal array itself when it is exactly full, otherwise a copy trimmed to
-        /// count. Example: capacity 4 with 3 items gives a new 3-element array. It returns null if
-        /// no array has been allocated yet.
+        /// Returns a copy of the internal array when it is exactly full, otherwise a copy trimmed
+        /// to count, so a later change to the collection does not clear it. Example: capacity 4
+        /// with 3 items gives a new 3-element array. It returns null if no array has been
+        /// allocated yet.
         /// </summary>
         public IClassInterface[] GetArray()
         {
@@ -43,7 +44,7 @@ namespace TalreLio.CodeObjectModel.Reflection
             {
                 if (count == items.Length)
                 {
-                    return items;
+                    return (IClassInterface[])items.Clone();
                 }
                 else
                 {

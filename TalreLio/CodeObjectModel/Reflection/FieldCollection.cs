@@ -16,13 +16,13 @@ namespace TalreLio.CodeObjectModel.Reflection {
         }
 
         /// <summary>
-        /// Returns the live backing array when it is exactly full, otherwise a trimmed copy, so
-        /// callers may share storage with this list.
+        /// Returns a copy of the backing array when it is exactly full, otherwise a trimmed copy,
+        /// so a later change to the list does not clear it.
         /// </summary>
         public IField[] GetArray() {
             if (_items != null) {
                 if (_size == _items.Length) {
-                    return _items;
+                    return (IField[])_items.Clone();
                 } else {
                     IField[] dest = new IField[_size];
                     Array.Copy(_items, 0, dest, 0, _size);
@@ -187,8 +187,7 @@ namespace TalreLio.CodeObjectModel.Reflection {
         }
 
         /// <summary>
-        /// Clears every slot before dropping the array, because GetArray may have handed that same
-        /// array to a caller.
+        /// Clears every slot before dropping the array.
         /// </summary>
         private void RemoveItems() {
             if (_items != null) {
