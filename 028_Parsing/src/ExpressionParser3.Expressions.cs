@@ -245,9 +245,8 @@ namespace Parsing
                     // line-sensitive mode ends this expression instead of applying to it.
                     if (CurrentToken().IsAfterLineBreak() & lineSensitive)
                     {
-                        // The token is skipped before returning, so the ++ or -- after the line
-                        // break is not seen again by the caller.
-                        SkipToken();
+                        // The token is left for the caller, so the ++ or -- after the line
+                        // break starts the next expression as its prefix operator.
                         return result;
                     }
                     result = new ExpressionWrapper(result, Checkpoint.NodeType.PostIncrement,
@@ -258,7 +257,6 @@ namespace Parsing
                 case Token3.TokenKind.Decrement:
                     if (CurrentToken().IsAfterLineBreak() & lineSensitive)
                     {
-                        SkipToken();
                         return result;
                     }
                     result = new ExpressionWrapper(result, Checkpoint.NodeType.PostDecrement,
