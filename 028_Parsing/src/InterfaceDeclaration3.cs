@@ -13,8 +13,8 @@ namespace Parsing
         public InterfaceDeclaration3(IRegion region, INamespaceDeclaration namespaceDeclaration, IType parent, ICompilationUnit compilationUnit, AttributeSectionCollection attributes, MemberModifiers modifiers, IRegion modifiersRegion)
             : base(region, namespaceDeclaration, parent, compilationUnit, attributes, modifiers, modifiersRegion)
         {
-            // The constructor gives every interface an object base entry, and
-            // ParseInterfaceDeclaration adds one again.
+            // The constructor gives every interface its one object base entry, ahead of the
+            // declared bases that ParseInterfaceDeclaration adds.
             TypeDeclaration.BaseTypes.Add(new ParsedReturnType("System.Object"));
             Interfaces.Add(new ParsedReturnType("System.Object"));
         }
@@ -330,10 +330,6 @@ namespace Parsing
             {
                 ParseBaseInterfaces();
             }
-
-            // These entries are added after the declared bases, so they follow them in the lists.
-            TypeDeclaration.BaseTypes.Add(new ParsedReturnType("System.Object"));
-            Interfaces.Add(new ParsedReturnType("System.Object"));
 
             if (Parser2.NextToken.Equals(TokenKinds.Where) == true)
             {

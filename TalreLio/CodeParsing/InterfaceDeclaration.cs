@@ -184,10 +184,6 @@ namespace CodeParsing
 			if (Unit.NextToken.Equals(Token2.Punctuation8))
 				this.ParseBaseTypes();
 
-			// We always add System.Object
-			CurrentDeclaration.BaseTypes.Add(new ReturnTypeParser("System.Object"));
-			BaseTypeList.Add(new ReturnTypeParser("System.Object"));
-			
 			if (Unit.NextToken.Equals(Token2.ContextualWhere))
 				Unit.ParseGenericConstraints(this);
 			

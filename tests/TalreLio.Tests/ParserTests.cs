@@ -165,6 +165,17 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { first, second }, Items<IOperator>(d.Operators).Select(o => o.OperatorName));
         }
 
+        // An interface holds System.Object once among its base types, ahead of the bases it declares.
+        [Fact]
+        public void CSharpInterfaceHoldsObjectOnceAmongItsBaseTypes()
+        {
+            ICompilationUnit unit = service.ParseFile(File("I.cs", "interface I\n{\n}\ninterface J : I\n{\n}\n")).CompilationUnit;
+
+            IClassInterface[] types = Items<IClassInterface>(unit.TypesTable);
+            Assert.Equal(new[] { "System.Object" }, Items<IReturnType>(types.Single(t => t.Name == "I").BaseTypes).Select(b => b.FullyQualifiedName));
+            Assert.Equal(2, types.Single(t => t.Name == "J").BaseTypes.Count);
+        }
+
         // #if with != keeps the code when the two symbols differ.
         [Fact]
         public void PreprocessorInequalityKeepsTheCodeBetweenItsLines()
