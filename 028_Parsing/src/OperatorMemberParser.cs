@@ -31,7 +31,7 @@ namespace Parsing
             this.projectFile = compilationUnit.ProjectFile;
 			if (declaringType != null)
 			{
-				if (declaringType is ClassBuilder)
+				if (declaringType is InterfaceDeclaration3)
 					isDeclaredInInterface = true;
 			}
 			if (attributes != null)
