@@ -38,6 +38,12 @@ namespace Parsing
         /// <summary>Contains a compilation unit.</summary>
         private ICompilationUnit compilationUnit;
 
+        /// <summary>
+        /// Set on a For loop whose Next an inner For's Next line read along with its own, as in
+        /// "Next j, i": the region of that shared Next.
+        /// </summary>
+        private IRegion sharedNextRegion;
+
         /// <summary>Initializes a new instance of the <see cref="StatementParser" /> class.</summary>
         /// <param name="member">A member.</param>
         /// <param name="compilationUnit">A compilation unit.</param>
@@ -532,10 +538,17 @@ namespace Parsing
             VbMethodBlock block = new VbMethodBlock(this.member, this.compilationUnit, this);
             IToken token = this.compilationUnit.NextToken;
 
-            while (!token.Equals(LexToken.Next) && !this.IsBlockEnd())
+            while (!token.Equals(LexToken.Next) && this.sharedNextRegion == null && !this.IsBlockEnd())
             {
                 block.ParseStatement(this.StartRegion);
                 token = this.compilationUnit.NextToken;
+            }
+
+            // An inner loop's Next that also named this loop's counter has closed this loop.
+            if (this.sharedNextRegion != null)
+            {
+                this.EndRegion = this.sharedNextRegion.Clone();
+                return;
             }
 
             this.EndRegion = this.compilationUnit.NextToken.Region;
@@ -551,19 +564,26 @@ namespace Parsing
             }
 
             // Next may name counters, possibly several, as in "Next j, i". Each one becomes
-            // another expression.
+            // another expression, and each one after the first closes the next enclosing For.
             if (!this.compilationUnit.IsStatementTerminator())
             {
                 ExpressionParser2 nextCounter = new ExpressionParser2(this.compilationUnit, this);
                 nextCounter.Parse();
                 this.Expressions.Add(nextCounter);
 
+                StatementParser outerLoop = this;
                 while (this.compilationUnit.NextToken.Equals(LexToken.Comma))
                 {
                     this.compilationUnit.Step(LexToken.Comma);
                     ExpressionParser2 otherCounter = new ExpressionParser2(this.compilationUnit, this);
                     otherCounter.Parse();
                     this.Expressions.Add(otherCounter);
+
+                    outerLoop = outerLoop.parentStatement as StatementParser;
+                    if (outerLoop != null)
+                    {
+                        outerLoop.sharedNextRegion = this.EndRegion;
+                    }
                 }
             }
 

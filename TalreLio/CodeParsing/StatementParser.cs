@@ -12,6 +12,12 @@ namespace CodeParsing
         private ICompilationUnit compilationUnit;
 
         /// <summary>
+        /// Set on a For loop whose Next an inner For's Next line read along with its own, as in
+        /// "Next j, i": the region of that shared Next.
+        /// </summary>
+        private IRegion sharedNextRegion;
+
+        /// <summary>
         /// The node's region starts at the next unread token; when the stream is exhausted the
         /// region is null, and any later Parse call that clones sourceRegion depends on a token
         /// having been present.
@@ -465,10 +471,16 @@ namespace CodeParsing
             this.compilationUnit.MatchStatementTerminator();
             BlockParser3 ltBlock = new BlockParser3(this.ownerMember, this.compilationUnit, this);
             IToken ltNext = this.compilationUnit.NextToken;
-            while (!ltNext.Equals(Token.KeywordCode80) && !this.IsBlockEnd())
+            while (!ltNext.Equals(Token.KeywordCode80) && this.sharedNextRegion == null && !this.IsBlockEnd())
             {
                 ltBlock.ParseStatements(this.sourceRegion);
                 ltNext = this.compilationUnit.NextToken;
+            }
+            // An inner loop's Next that also named this loop's variable has closed this loop.
+            if (this.sharedNextRegion != null)
+            {
+                this.endRegion = this.sharedNextRegion.Clone();
+                return;
             }
             this.endRegion = this.compilationUnit.NextToken.Region;
             if (ltNext.Equals(Token.KeywordCode41))
@@ -481,18 +493,23 @@ namespace CodeParsing
                 this.compilationUnit.Step(Token.KeywordCode80);
             }
             // Next may list several variables, separated by commas, as nested loops that share one
-            // Next. All of them are appended to this For node's expressions.
+            // Next. All of them are appended to this For node's expressions, and each one after the
+            // first closes the next enclosing For.
             if (!this.compilationUnit.IsStatementTerminator())
             {
                 ExpressionNode2 ltNextVariable = new ExpressionNode2(this.compilationUnit, this);
                 ltNextVariable.ParseExpression();
                 this.Expressions.Add(ltNextVariable);
+                StatementParser ltOuterLoop = this;
                 while (this.compilationUnit.NextToken.Equals(Token.SeparatorCode5))
                 {
                     this.compilationUnit.Step(Token.SeparatorCode5);
                     ExpressionNode2 ltOtherVariable = new ExpressionNode2(this.compilationUnit, this);
                     ltOtherVariable.ParseExpression();
                     this.Expressions.Add(ltOtherVariable);
+                    ltOuterLoop = ltOuterLoop.parentStatement as StatementParser;
+                    if (ltOuterLoop != null)
+                        ltOuterLoop.sharedNextRegion = this.endRegion;
                 }
             }
             this.compilationUnit.CurrentToken.UpdateEndOfRegion(this.endRegion);

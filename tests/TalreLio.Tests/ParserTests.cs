@@ -332,6 +332,23 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { 2, 3, 4 }, Items<IField>(c.Fields).Select(f => ((IScope)f).Region.StartLine));
         }
 
+        // A Next that names the counters of two nested For loops closes both, so the statement after
+        // it belongs to the method again.
+        [Fact]
+        public void VisualBasicNextNamingTwoCountersClosesBothLoops()
+        {
+            string source = "Class C\n    Function M() As Integer\n        Dim t As Integer = 0\n        For i As Integer = 1 To 2\n"
+                + "            For j As Integer = 1 To 2\n                t += j\n            Next j, i\n        Return t\n    End Function\nEnd Class\n";
+            ICompilationUnit unit = service.ParseFile(File("C.vb", source)).CompilationUnit;
+
+            Assert.Empty(logged);
+            IMethod m = Items<IMethod>(Items<IClassInterface>(unit.TypesTable).Single().Methods).Single();
+            IStatement[] statements = Items<IStatement>(((IBlockContent)m.Block).Statements);
+            Assert.Equal(new[] { StatementType.VariableDeclaration, StatementType.For, StatementType.Return }, statements.Select(s => s.StatementType).ToArray());
+            Assert.Equal(StatementType.For, Items<IStatement>(statements[1].Statements).Last().StatementType);
+            Assert.Equal(7, statements[1].EndRegion.StartLine);
+        }
+
         [Fact]
         public void VisualBasicShiftWithoutSpacesKeepsItsRightOperand()
         {
