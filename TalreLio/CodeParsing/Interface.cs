@@ -199,8 +199,6 @@ namespace CodeParsing
                 ParseInheritance();
                 Unit.MatchStatementTerminator();
             }
-            CurrentDeclaration.BaseTypes.Add(new TypeReference("System.Object"));
-            BaseTypeList.Add(new TypeReference("System.Object"));
 
             int tokenType = Unit.NextToken.Type;
             // The loop ends at a token of type 13 or at KeywordCode41 directly followed by

@@ -167,13 +167,14 @@ namespace TalreLio.Tests
 
         // An interface holds System.Object once among its base types, ahead of the bases it declares.
         [Fact]
-        public void CSharpInterfaceHoldsObjectOnceAmongItsBaseTypes()
+        public void InterfaceHoldsObjectOnceAmongItsBaseTypes()
         {
-            ICompilationUnit unit = service.ParseFile(File("I.cs", "interface I\n{\n}\ninterface J : I\n{\n}\n")).CompilationUnit;
-
-            IClassInterface[] types = Items<IClassInterface>(unit.TypesTable);
-            Assert.Equal(new[] { "System.Object" }, Items<IReturnType>(types.Single(t => t.Name == "I").BaseTypes).Select(b => b.FullyQualifiedName));
-            Assert.Equal(2, types.Single(t => t.Name == "J").BaseTypes.Count);
+            foreach (var file in new[] { File("I.cs", "interface I\n{\n}\ninterface J : I\n{\n}\n"), File("I.vb", "Interface I\nEnd Interface\nInterface J\n    Inherits I\nEnd Interface\n") })
+            {
+                IClassInterface[] types = Items<IClassInterface>(service.ParseFile(file).CompilationUnit.TypesTable);
+                Assert.Equal(new[] { "System.Object" }, Items<IReturnType>(types.Single(t => t.Name == "I").BaseTypes).Select(b => b.FullyQualifiedName));
+                Assert.Equal(2, types.Single(t => t.Name == "J").BaseTypes.Count);
+            }
         }
 
         // #if with != keeps the code when the two symbols differ.
