@@ -662,10 +662,11 @@ namespace Analysis
                 {
                     string name = existingNames[i];
 
-                    // i is the position in the filtered list, not in the original ExceptionNames.
-                    // For example, names A, B, C where B is in the dictionary give A with 0 and C
-                    // with 1.
-                    sb.Append("<exception cref=\"" + name + "\">" + MacroNameCaseInsensitive(memberRuleArgs.GetExistingExceptionTagText(name, i)) + "</exception>");
+                    // The text is taken from the tag's place among the existing tags of its name.
+                    // The names removed above were the first of their name, so the names left are
+                    // the last ones: names A, A where A is in the dictionary give the second A.
+                    int index = Array.FindAll(exceptionNames, n => n == name).Length - existingNames.GetRange(i, count - i).FindAll(n => n == name).Count;
+                    sb.Append("<exception cref=\"" + name + "\">" + MacroNameCaseInsensitive(memberRuleArgs.GetExistingExceptionTagText(name, index)) + "</exception>");
                 }
 
                 return sb.ToString();

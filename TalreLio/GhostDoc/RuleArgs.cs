@@ -105,13 +105,19 @@ namespace TalreLio.GhostDoc
 			{
 				return null;
 			}
+			string strTag;
 			if (attributeName != null)
 			{
-				string.Format(CultureInfo.InvariantCulture, "{0}[@{1} = '{2}']", tagName, attributeName, attributeValue);
+				strTag =
+					string.Format(CultureInfo.InvariantCulture, "{0}[@{1} = '{2}']", tagName, attributeName, attributeValue);
 			}
-			// Selects by tag name only and picks the index-th match, so repeated tags such as
-			// several param elements can be read one by one.
-			XmlNodeList xmlTags = xmlDocument.DocumentElement.SelectNodes(tagName);
+			else
+			{
+				strTag = tagName;
+			}
+			// Picks the index-th of the tags that match, so repeated tags with the same attribute
+			// value, such as two exception tags for one type, can be read one by one.
+			XmlNodeList xmlTags = xmlDocument.DocumentElement.SelectNodes(strTag);
 			// An index at or past the match count returns null instead of throwing; for example, 2
 			// matches and index 2 gives null.
 			if (xmlTags == null || xmlTags.Count == 0 || xmlTags.Count <= index)

@@ -109,6 +109,20 @@ namespace TalreLio.Tests
             Assert.Equal("The ID.", rule.GetParamTagText(args, 0));
         }
 
+        // The exception tags a member's existing comment has beyond those its code throws (the templates'
+        // GetNonGeneratedExceptionTags): each keeps its own text, found by its type.
+        [Fact]
+        public void ExistingExceptionTagsNotThrownKeepTheirOwnText()
+        {
+            var c = Load();
+            var thrown = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.ICollection<string>> { { "FormatException", new string[0] } };
+            var args = new MethodRuleArgs(c, "class", "Customer", null, 0, "string", false, "GetCustomerName", null, new ParameterRuleArgs[0],
+                "<doc><summary>Reads it.</summary><exception cref=\"ArgumentException\">Bad key.</exception><exception cref=\"FormatException\">Bad text.</exception>"
+                + "<exception cref=\"IOException\">No store.</exception></doc>", null, CodeLanguage.CSharp, thrown);
+            Assert.Equal("<exception cref=\"ArgumentException\">Bad key.</exception><exception cref=\"IOException\">No store.</exception>",
+                new Analysis.DocCommentService().GetNonGeneratedExceptionTags(args));
+        }
+
         [Fact]
         public void BadVersionOrBrokenTagGivesTheEngineExceptionAndKeepsTheConfiguration()
         {

@@ -705,12 +705,13 @@ namespace TalreLio.GhostDoc.T4
                 }
 
                 StringBuilder sbExceps = new StringBuilder();
-                // i is the position in the filtered list, and that is the index handed to
-                // GetExistingExceptionTagText.
+                // The text is taken from the tag's place among the existing tags of its name, which
+                // is the count of the same name before it: every tag of a removed name was removed.
                 for (Int32 i = 0, iSize = exceptions.Count; i < iSize; ++i)
                 {
                     string exception = exceptions[i];
-                    sbExceps.Append("<exception cref=\"" + exception + "\">" + memArgs.GetExistingExceptionTagText(exception, i) + "</exception>");
+                    Int32 index = exceptions.GetRange(0, i).FindAll(e => e == exception).Count;
+                    sbExceps.Append("<exception cref=\"" + exception + "\">" + memArgs.GetExistingExceptionTagText(exception, index) + "</exception>");
                     sbExceps.Append(Environment.NewLine);
                 }
                 return sbExceps.ToString();
