@@ -258,9 +258,10 @@ namespace TalreLio.GhostDoc
                         Path.GetFileName(m_strConfigurationFilePath));
                     m_objFileSystemWatcher.NotifyFilter = NotifyFilters.LastWrite;
                     m_objFileSystemWatcher.Changed += HandleFileChange;
-                    m_bAutomaticRefreshEnabledInternally = true;
                 }
             }
+
+            m_bAutomaticRefreshEnabledInternally = true;
         }
 
         /// <summary>

@@ -123,6 +123,39 @@ namespace TalreLio.Tests
                 new Analysis.DocCommentService().GetNonGeneratedExceptionTags(args));
         }
 
+        // A configuration file loaded again while it is watched still tells of a later edit made outside the program
+        // (FileHasChanged, before it reloads; here the reload is declined). The edit is repeated until it is told, as
+        // edits within a few seconds of switching the watching on are let go.
+        [Fact]
+        public void AFileLoadedWhileWatchedStillTellsOfALaterEdit()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gdc" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(dir);
+            string path = System.IO.Path.Combine(dir, RuleConfigurationFile.RuleConfigurationFileName);
+            Load().Save(path);
+            var file = new RuleConfigurationFile(path);
+            var told = new System.Threading.ManualResetEventSlim();
+            file.FileHasChanged += (s, e) => { e.Cancel = true; told.Set(); };
+            try
+            {
+                file.AutomaticRefreshEnabled = true;
+                file.Load();
+                byte[] content = System.IO.File.ReadAllBytes(path);
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (!told.IsSet && clock.Elapsed < TimeSpan.FromSeconds(30))
+                {
+                    System.IO.File.WriteAllBytes(path, content);
+                    told.Wait(500);
+                }
+                Assert.True(told.IsSet);
+            }
+            finally
+            {
+                file.AutomaticRefreshEnabled = false;
+                System.IO.Directory.Delete(dir, true);
+            }
+        }
+
         [Fact]
         public void BadVersionOrBrokenTagGivesTheEngineExceptionAndKeepsTheConfiguration()
         {
