@@ -156,8 +156,8 @@ namespace Analysis
 						if (!projects.ContainsKey(name))
 						{
 							projects.Add(name, referencedProject);
+							CollectReferencedProjects(projects, referencedProject.ReferencedProjects, solution);
 						}
-						CollectReferencedProjects(projects, referencedProject.ReferencedProjects, solution);
 					}
 				}
 			}

@@ -21,6 +21,30 @@ namespace TalreLio.Tests
                 + "</AssemblyName></PropertyGroup><ItemGroup>" + items + "</ItemGroup></Project>");
         }
 
+        // Two projects of a solution that reference each other, neither parsed yet: the file analysis queues the
+        // project of its file with the unparsed projects it references (ParserHostLocator), then parses them.
+        [Fact]
+        public void ProjectsThatReferenceEachOtherAreQueuedAndParsedTogether()
+        {
+            InstallRules();
+            ProjectFile("A", "<Compile Include=\"One.cs\" /><ProjectReference Include=\"..\\B\\B.csproj\"><Project>{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0C01}</Project><Name>B</Name></ProjectReference>");
+            File.WriteAllText(Path.Combine(folder, "A", "One.cs"), "namespace A\n{\n    public class One\n    {\n    }\n}\n");
+            ProjectFile("B", "<Compile Include=\"Two.cs\" /><ProjectReference Include=\"..\\A\\A.csproj\"><Project>{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0C00}</Project><Name>A</Name></ProjectReference>");
+            File.WriteAllText(Path.Combine(folder, "B", "Two.cs"), "namespace B\n{\n    public class Two\n    {\n    }\n}\n");
+            string solution = Path.Combine(folder, "Pair.sln");
+            File.WriteAllText(solution, "Microsoft Visual Studio Solution File, Format Version 12.00\n"
+                + string.Concat(new[] { "A", "B" }.Select((p, i) => "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"" + p + "\", \"" + p + "/" + p + ".csproj\", \"{6D1F1E51-0B8A-4C47-9B51-2E1D7A0B0C0" + i + "}\"\nEndProject\n")));
+            new TalreLio.CodeItRight.VsPackage().Initialize(solution, null, null, Path.Combine(folder, "Properties.xml"));
+            ISolution opened = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
+            IProject a = opened.GetProjectByProjectName("A"), b = opened.GetProjectByProjectName("B");
+            Assert.Equal(new[] { false, false }, new[] { a.WasParsed, b.WasParsed });
+            ServiceManager.Services.AddService(new StatusBarService()); // the IDE package's, which the parse reports to
+
+            ParserHostLocator.GetInstance().AddProjects(a);
+            ParserHostLocator.GetInstance().ParseUnparsedProjects();
+            Assert.Equal(new[] { true, true }, new[] { a.WasParsed, b.WasParsed });
+        }
+
         // A WPF project's page, a web project's page and web.config, and a library's framework references
         // without HintPath, opened from their project files as the command line opens the solution.
         [Fact]

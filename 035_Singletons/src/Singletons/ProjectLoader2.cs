@@ -160,8 +160,8 @@ namespace Singletons
                         if (!list.ContainsKey(refProjectName))
                         {
                             list.Add(refProjectName, referencedProject);
+                            GetReferencedParsedProjects(list, referencedProject.ReferencedProjects, solution);
                         }
-                        GetReferencedParsedProjects(list, referencedProject.ReferencedProjects, solution);
                     }
 
                 }
