@@ -77,13 +77,10 @@ namespace TalreLio.GhostDoc.Gui
         {
             get
             {
-                if(gridItems == null)
-                {
-                    // The private "allGridEntries" collection is read once and cached on first
-                    // access.
-                    FieldInfo fieldInfo = GridElementType.GetField("allGridEntries", BindingFlags.Instance | BindingFlags.NonPublic);
-                    gridItems = (GridItemCollection)fieldInfo.GetValue(GridElement);
-                }
+                // The private "allGridEntries" collection is read on every access, as the grid
+                // replaces it when its selected object changes or it refreshes.
+                FieldInfo fieldInfo = GridElementType.GetField("allGridEntries", BindingFlags.Instance | BindingFlags.NonPublic);
+                gridItems = (GridItemCollection)fieldInfo.GetValue(GridElement);
                 return gridItems;
             }
         }
