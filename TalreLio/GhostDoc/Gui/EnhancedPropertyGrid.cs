@@ -12,7 +12,6 @@ namespace TalreLio.GhostDoc.Gui
     public sealed class EnhancedPropertyGrid : PropertyGrid
     {
         private Type gridElementType;
-        private GridItemCollection gridItems;
         private object gridElement;
             
         /// <summary>
@@ -80,8 +79,7 @@ namespace TalreLio.GhostDoc.Gui
                 // The private "allGridEntries" collection is read on every access, as the grid
                 // replaces it when its selected object changes or it refreshes.
                 FieldInfo fieldInfo = GridElementType.GetField("allGridEntries", BindingFlags.Instance | BindingFlags.NonPublic);
-                gridItems = (GridItemCollection)fieldInfo.GetValue(GridElement);
-                return gridItems;
+                return (GridItemCollection)fieldInfo.GetValue(GridElement);
             }
         }
 
