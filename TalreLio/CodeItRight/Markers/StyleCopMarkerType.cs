@@ -31,10 +31,7 @@ namespace TalreLio.CodeItRight.Markers
 
 		public static StyleCopMarkerType Instance => provider;
 
-		/// <summary>
-		/// Shares ID 4 with WarningMarkerType; code that maps IDs to types must allow for both.
-		/// </summary>
-		public int MarkerID => 4;
+		public int MarkerID => 8;
 
 		public int DrawGlyphWithColors(
 			IntPtr hdc,

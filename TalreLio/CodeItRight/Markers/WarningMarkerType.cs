@@ -58,8 +58,6 @@ namespace TalreLio.CodeItRight.Markers
 		{
 			get
 			{
-				// Same ID as StyleCopMarkerType, so an ID alone does not tell these two types
-				// apart.
 				return 4;
 			}
 		}

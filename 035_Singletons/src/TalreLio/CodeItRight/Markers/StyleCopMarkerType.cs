@@ -32,9 +32,7 @@ namespace TalreLio.CodeItRight.Markers
 
         public int MarkerID
         {
-            // Same ID as WarningMarkerType; anything mapping IDs to markers cannot tell the two
-            // apart.
-            get { return 4; }
+            get { return 8; }
         }
 
         /// <summary>

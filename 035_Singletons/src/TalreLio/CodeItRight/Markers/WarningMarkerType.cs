@@ -47,9 +47,6 @@ namespace TalreLio.CodeItRight.Markers
         }
 
 
-        /// <summary>
-        /// Shares ID 4 with StyleCopMarkerType.
-        /// </summary>
         public override int MarkerID
         {
             get { return 4; }
