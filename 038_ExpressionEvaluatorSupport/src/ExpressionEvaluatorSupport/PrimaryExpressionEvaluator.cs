@@ -50,7 +50,7 @@ namespace ExpressionEvaluatorSupport
                 case ExpressionType.Literal:
                 case ExpressionType.Literal:
                     {
-                        ParenthesizedExpressionEvaluator.Evaluate(expression, label);
+                        LiteralResolver.ResolveLiteral(expression, label);
                         break;
                     }
                 case ExpressionType.Unknown:
