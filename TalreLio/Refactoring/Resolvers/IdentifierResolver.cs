@@ -890,10 +890,10 @@ namespace TalreLio.Refactoring.Resolvers
 							// When any candidate is the current type or one of its enclosing
 							// types, the list collapses to that single class, so an enclosing type
 							// wins over other candidates.
-							IType rootClass = type;
 							for (int i = 0, count = classes.Count; i < count; i++)
 							{
 								IClassBase tmp = classes[i];
+								IType rootClass = type;
 								while (rootClass != null)
 								{
 									if (Object.ReferenceEquals(tmp, rootClass))

@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using Moq;
+using TalreLio.CodeItRight.Sdk.Core.Utils;
 using TalreLio.CodeObjectModel.Reflection;
 using TalreLio.Core.Services;
 using TalreLio.Refactoring.Commands;
@@ -146,6 +148,24 @@ namespace TalreLio.Tests.Refactoring
             new SaveIdentifiersCommand(found, "total").RunForPreview(editor.Document, projectFile, highlighted);
 
             Assert.Equal("total = total + 1;", editor.Document.Text);
+        }
+
+        // Inside B.X.N (derived from B) the name X.N is that class itself, which the search finds through the base B after
+        // the namespace's X.N: the current type then stands alone as the definition.
+        [Fact]
+        public void ATypeNameOfTheCurrentTypeResolvesToItAloneAfterOtherCandidates()
+        {
+            using (var harness = new TalreLio.Tests.Rules.RuleHarness("TalreLio.CodeItRight.Rules.Usage", true))
+            {
+                IProjectFile parsed;
+                ICompilationUnit unit = harness.Parse("Nested.cs", "namespace X\n{\n    class N\n    {\n    }\n}\n\nnamespace Sample\n{\n    class B\n    {\n        class X\n        {\n            class N : B\n            {\n                X.N next;\n            }\n        }\n    }\n}\n", ProjectLanguage.CSharp, out parsed);
+                IClassInterface nested = Enumerable.Range(0, unit.TypesTable.Count).Select(i => (IClassInterface)unit.TypesTable[i]).Single(t => t.Name == "B").InnerClasses[0].InnerClasses[0];
+                IIdentifier name = nested.Fields[0].ReturnType.DeclarationIdentifiers[1];
+                RefactoringWrapper.ResolveTypeIdentifier(name, nested.TypeDeclarations[parsed.FullName].NamespaceDeclaration, nested, nested);
+                ClassBaseCollection found = (ClassBaseCollection)name.Definition;
+                Assert.Equal(1, found.Count);
+                Assert.Same(nested, found[0]);
+            }
         }
     }
 }
