@@ -79,5 +79,43 @@ namespace TalreLio.Tests
                 Application.Idle -= skip;
             }
         }
+
+        // The window's own check (the menu's, not silent) when the service cannot be reached: nothing listens on the
+        // stand-in's port, the call ends in an error, and the window leaves its wait to say there are no updates. A timer
+        // closes it then, or cancels it after half a minute.
+        [Fact]
+        public void ACheckThatCannotReachTheServiceEndsItsWait()
+        {
+            ServiceManager.Services.AddService(new HandledExceptionService());
+            ServiceManager.Services.InitializeServices();
+            WebRequest.RegisterPrefix("https://ws.productupdates.example/", new LocalRequestCreator("http://127.0.0.1:" + Port + "/"));
+            string answer = null;
+            DateTime limit = DateTime.Now.AddSeconds(30);
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += delegate
+                {
+                    ProductUpdateForm form = Application.OpenForms.OfType<ProductUpdateForm>().FirstOrDefault();
+                    if (form == null)
+                    {
+                        return;
+                    }
+                    Label label = (Label)typeof(ProductUpdateForm).GetField("newVersionInfoLabel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    if (label.Visible && label.Text.Length > 0)
+                    {
+                        answer = label.Text;
+                        form.Close();
+                    }
+                    else if (DateTime.Now > limit)
+                    {
+                        form.DialogResult = DialogResult.Cancel;
+                    }
+                };
+                timer.Start();
+                bool dontCheck = false;
+                ProductUpdate.Run("3.3.18000|4.0", null, null, false, ref dontCheck);
+            }
+            Assert.Equal("There are no updates available.", answer);
+        }
     }
 }

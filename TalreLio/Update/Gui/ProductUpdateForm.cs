@@ -608,11 +608,11 @@ namespace TalreLio.Update.Gui
 							{
 								((IHandledExceptionService)ServiceManager.Services.GetService(typeof(IHandledExceptionService))).LogExceptionHandler(ex);
 							}
-
-							updateCheckFinished = true;
 						}
 					}
 				}
+
+				updateCheckFinished = true;
             }
 			catch (Exception ex)
 			{
