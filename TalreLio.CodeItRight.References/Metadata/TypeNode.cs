@@ -217,7 +217,7 @@ namespace Metadata
                     }
                     else if (type.IsInterface)
                         this.type = TypeKind.Interface2;
-                    else if (type.IsValueType)
+                    else if (type.IsValueType && !type.IsEnum)
                         this.type = TypeKind.Struct2;
                     else if (type.IsEnum)
                         this.type = TypeKind.Enum;
@@ -555,7 +555,7 @@ namespace Metadata
                     }
                     else if (typeReference.IsInterface())
                         this.type = TypeKind.Interface2;
-                    else if (typeReference.IsValueType())
+                    else if (typeReference.IsValueType() && !typeReference.IsEnum())
                         this.type = TypeKind.Struct2;
                     else if (typeReference.IsEnum())
                         this.type = TypeKind.Enum;

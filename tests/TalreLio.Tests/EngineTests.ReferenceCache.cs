@@ -65,6 +65,19 @@ namespace TalreLio.Tests
             Assert.DoesNotContain(violations, r => r.ID == "AS00003" && ((IMethodInfo)r.Element).Name == "Run");
         }
 
+        // A framework enum comes out of the reference cache as an enum, a framework struct as a struct.
+        [Fact]
+        public void AFrameworkEnumReachesTheReferenceCacheAsAnEnum()
+        {
+            ISolution solution = OpenWithCache("namespace Cs\n{\n    public class Handle\n    {\n        public System.DayOfWeek Day;\n    }\n}\n",
+                "Namespace Vb\n    Public Class Handle\n    End Class\nEnd Namespace\n");
+            ((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions());
+            var parser = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
+
+            Assert.Equal(ClassType.Enum, parser.GetSystemClass("System.DayOfWeek", true).ClassType);
+            Assert.Equal(ClassType.Struct, parser.GetSystemClass("System.IntPtr", true).ClassType);
+        }
+
         // A framework class as the reference cache gives it after an analysis, written with WriteToDatabase, reads back with
         // the same members.
         [Fact]
