@@ -35,7 +35,7 @@ namespace Metadata
                 {
                     foreach (ITypeInfo member in type.BaseType().GetInterfaces())
                     {
-                        if (members.Contains(member))
+                        if (!members.Contains(member))
                         {
                             members.Add(member);
                         }
@@ -45,7 +45,7 @@ namespace Metadata
                 {
                     foreach (ITypeInfo inner in member.GetInterfaces())
                     {
-                        if (members.Contains(inner))
+                        if (!members.Contains(inner))
                         {
                             members.Add(inner);
                         }
