@@ -676,7 +676,7 @@ namespace Metadata
 
         public IArchiveGroup Siblings()
         {
-            return member.Setter();
+            return member.Getter();
         }
 
         public IParameterInfo[] Attributes()
