@@ -121,9 +121,8 @@ namespace CodeParsing
 
 				IRegion startLocation = CompilationUnitStore.NextToken.Region;
 				
-				// One collection is shared by both accessors, so attributes read before the first
-				// accessor also end up in the second accessor's collection and are merged into the
-				// event's attributes again.
+				// Attributes read before an accessor are collected here; once an accessor takes them a
+				// new collection is started, so they are not merged into the event's attributes again.
 				AttributeSectionCollection subAttributes = new AttributeSectionCollection();
 				
 				if (CompilationUnitStore.NextToken.Equals(Token2.Punctuation4)) 
@@ -137,6 +136,7 @@ namespace CodeParsing
 					CompilationUnitStore.Step(Token2.ContextualAdd);
 
 					addAttributes = subAttributes;
+					subAttributes = new AttributeSectionCollection();
 
 					// Accessor attributes are merged into the event's own attributes, and the
 					// merged set is re-parented so every section points at this member.
@@ -179,6 +179,7 @@ namespace CodeParsing
 					CompilationUnitStore.Step(Token2.ContextualRemove);
 
 					removeAttributes = subAttributes;
+					subAttributes = new AttributeSectionCollection();
 
 					if (removeAttributes != null)
 					{
@@ -207,8 +208,7 @@ namespace CodeParsing
 				}
 
 				// The accessor blocks may appear in either order: this third probe catches an add
-				// that follows remove. Attributes read before remove stay in subAttributes, so the
-				// add found here also receives them.
+				// that follows remove.
 				startLocation = CompilationUnitStore.NextToken.Region;
 
 				if (CompilationUnitStore.NextToken.Equals(Token2.Punctuation4)) 

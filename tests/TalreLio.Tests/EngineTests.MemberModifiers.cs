@@ -41,5 +41,22 @@ namespace TalreLio.Tests
             IEnum color = Enumerable.Range(0, types.Count).Select(i => types[i]).OfType<IEnum>().Single();
             Assert.Equal(MemberModifiers.Public | MemberModifiers.Static, color.Members[0].Modifiers);
         }
+
+        // Attributes on an event's add and remove accessors are taken into the event's attributes once each.
+        [Fact]
+        public void EventAccessorAttributesAreTakenOnce()
+        {
+            ISolution solution = OpenWithCache("namespace Cs\n{\n    public class Source\n    {\n"
+                + "        public event System.EventHandler Changed { [System.Diagnostics.DebuggerHidden] add { } remove { } }\n"
+                + "        [System.Obsolete] public event System.EventHandler Moved { [System.Diagnostics.DebuggerHidden] add { } [System.Diagnostics.DebuggerStepThrough] remove { } }\n    }\n}\n",
+                "Namespace Vb\n    Public Class Plain\n    End Class\nEnd Namespace\n");
+            ((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions());
+            IClassInterface source = ((IParserService)ServiceManager.Services.GetService(typeof(IParserService))).GetClass("Cs", "Cs.Source", false);
+            IEvent[] events = Enumerable.Range(0, source.Events.Count).Select(i => source.Events[i]).ToArray();
+
+            Assert.Equal(1, events.Single(e => e.Name == "Changed").Attributes.Count);
+            Assert.Equal(3, events.Single(e => e.Name == "Moved").Attributes.Count);
+        }
+
     }
 }
