@@ -353,8 +353,7 @@ namespace Parsing
                 TalreLio.CodeObjectModel.Reflection.ParameterCollection thisParameters = this.Parameters;
                 TalreLio.CodeObjectModel.Reflection.ParameterCollection methodParameters = method.Parameters;
                 // A signature matches only if the name, the parameter count and each parameter's
-                // modifier match in order. Parameter types and the return type are not compared
-                // here.
+                // modifier and type match in order. The return type is not compared here.
                 if ((thisParameters.Count != methodParameters.Count))
                 {
                     return false;
@@ -364,6 +363,12 @@ namespace Parsing
                 {
                     TalreLio.CodeObjectModel.Reflection.ParameterModifier parameterModifier = thisParameters[i].Modifier;
                     if ((parameterModifier.Equals(methodParameters[i].Modifier) == false))
+                    {
+                        return false;
+                    }
+                    if (((thisParameters[i].ReturnType != null) 
+                                && (thisParameters[i].ReturnType.CompareTo(methodParameters[i], methodParameters[i].ReturnType, ((this.ProjectFile.Project != null) 
+                                && this.ProjectFile.Project.CaseSensitive)) != 0)))
                     {
                         return false;
                     }

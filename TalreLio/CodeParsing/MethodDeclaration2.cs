@@ -390,6 +390,11 @@ namespace CodeParsing {
 					{
 						return false;
 					}
+
+					if(implParams[i].ReturnType != null && implParams[i].ReturnType.CompareTo(clsParams[i], clsParams[i].ReturnType, this.ProjectFileStore.Project != null && this.ProjectFileStore.Project.CaseSensitive) != 0)
+					{
+						return false;
+					}
 				}
 
 				return true;

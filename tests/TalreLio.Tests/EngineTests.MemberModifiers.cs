@@ -58,5 +58,22 @@ namespace TalreLio.Tests
             Assert.Equal(3, events.Single(e => e.Name == "Moved").Attributes.Count);
         }
 
+        // Methods of one name and parameter count whose parameter types differ have different signatures.
+        [Fact]
+        public void OverloadsWithOtherParameterTypesHaveOtherSignatures()
+        {
+            ISolution solution = OpenWithCache("namespace Cs\n{\n    public class Source\n    {\n        public void Take(int value) { }\n\n        public void Take(string value) { }\n    }\n\n"
+                + "    public class Derived : Source\n    {\n        public new void Take(int value) { }\n    }\n}\n",
+                "Namespace Vb\n    Public Class Plain\n    End Class\nEnd Namespace\n");
+            ((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions());
+            var parser = (IParserService)ServiceManager.Services.GetService(typeof(IParserService));
+            IClassInterface source = parser.GetClass("Cs", "Cs.Source", false);
+            IMethod derived = parser.GetClass("Cs", "Cs.Derived", false).Methods[0];
+
+            Assert.False(source.Methods[0].CompareSignature(source.Methods[1]));
+            Assert.True(derived.CompareSignature(source.Methods[0]));
+            Assert.False(derived.CompareSignature(source.Methods[1]));
+        }
+
     }
 }
