@@ -135,12 +135,12 @@ namespace CodeParsing
 		{
 			get 
 			{
-				// Abstract properties have no accessor regions, so the readonly flag decides which
-				// accessors they have.
+				// Abstract properties have no accessor regions, so the ReadOnly and WriteOnly flags
+				// decide which accessors they have.
 				if (!IsAbstract)
 					return GetterRegion != null;
 				else
-					return IsReadonly;
+					return !(MemberModifiers.WriteOnly == (modifiers & MemberModifiers.WriteOnly));
 			}
 		}
 

@@ -75,5 +75,17 @@ namespace TalreLio.Tests
             Assert.False(derived.CompareSignature(source.Methods[1]));
         }
 
+        // An abstract indexer with get and set can be read.
+        [Fact]
+        public void AnAbstractReadWriteIndexerCanBeRead()
+        {
+            ISolution solution = OpenWithCache("namespace Cs\n{\n    public abstract class Source\n    {\n        public abstract int this[int index] { get; set; }\n    }\n}\n",
+                "Namespace Vb\n    Public Class Plain\n    End Class\nEnd Namespace\n");
+            ((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions());
+            IIndexer indexer = ((IParserService)ServiceManager.Services.GetService(typeof(IParserService))).GetClass("Cs", "Cs.Source", false).Indexers[0];
+
+            Assert.True(indexer.IsAbstract);
+            Assert.True(indexer.CanGet && indexer.CanSet);
+        }
     }
 }
