@@ -390,6 +390,12 @@ namespace CodeParsing
 					int lineLength = ((end < 0) ? text.Length : end) - offset;
 					Point value = new Point(lineLength, offset);
 					arrayList.Add(value);
+					// The same pass counts the lines for the project file; a line of only white
+					// space counts as empty.
+					if (text.Substring(offset, lineLength).Trim().Length == 0)
+					{
+						this.emptyLinesOffset++;
+					}
 					if (end < 0)
 					{
 						break;
@@ -398,6 +404,7 @@ namespace CodeParsing
 				}
 				result = new Point[arrayList.Count];
 				arrayList.CopyTo(result);
+				this.lineOffset = result.Length;
 			}
 			return result;
 		}

@@ -1,5 +1,7 @@
 using System.Linq;
+using Moq;
 using TalreLio.CodeItRight.Sdk.Core.Rules;
+using TalreLio.CodeObjectModel.Reflection;
 using Xunit;
 
 namespace TalreLio.Tests.Rules
@@ -54,6 +56,20 @@ namespace TalreLio.Tests.Rules
                 Assert.Equal(new[] { "XA00003 Broken.xaml 0" }, found.Select(v => v.ToString()));
                 Assert.StartsWith("The XAML in file 'Broken.xaml' is not well-formed: ", found[0].Description);
                 Assert.Empty(harness.Violations("XA00003", "Twice.xaml", twice));
+            }
+        }
+
+        // Parsing gives the file its line count and, among those lines, the empty ones (line 4 here).
+        [Fact]
+        public void ParsingCountsTheLinesOfTheFile()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Xaml", true))
+            {
+                IProjectFile file;
+                harness.Parse("Counted.xaml", Window("\n        <Button x:Name=\"okButton\" />\n"), ProjectLanguage.CSharp, out file);
+
+                Mock.Get(file).VerifySet(f => f.Lines = 7);
+                Mock.Get(file).VerifySet(f => f.EmptyLines = 1);
             }
         }
     }
