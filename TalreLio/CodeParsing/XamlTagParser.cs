@@ -161,8 +161,8 @@ namespace CodeParsing
                     IRegion region = null, subRegion = null;
 
                     // Each attribute gets a region for its name. For example, "Width" at column 10
-                    // spans columns 10 to 14. A separate sub-region is built for its value, both
-                    // measured from the reader's current attribute position.
+                    // spans columns 10 to 14. A separate sub-region is built for its value, measured
+                    // from the value's own position inside the quotes.
                     while (reader.MoveToNextAttribute())
                     {
                         name = reader.Name;
@@ -171,6 +171,7 @@ namespace CodeParsing
                             reader.ColumnNumber + name.Length - 1);
 
                         value = reader.Value;
+                        reader.ReadAttributeValue();
 
                         subRegion = ConvertRegion(reader.LineNumber,
                             reader.ColumnNumber, reader.LineNumber,

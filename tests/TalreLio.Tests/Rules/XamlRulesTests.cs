@@ -72,5 +72,19 @@ namespace TalreLio.Tests.Rules
                 Mock.Get(file).VerifySet(f => f.EmptyLines = 1);
             }
         }
+
+        // An attribute's value region covers the value between its quotes: on line 1,
+        // <Window x:Class="Sample.Window1" has the value at columns 18 to 31.
+        [Fact]
+        public void AnAttributeValueRegionCoversTheValue()
+        {
+            using (var harness = new RuleHarness("TalreLio.CodeItRight.Rules.Xaml", true))
+            {
+                IProjectFile file;
+                IRegion region = harness.Parse("Window1.xaml", Window(string.Empty), ProjectLanguage.CSharp, out file).ServerTags[0].Attributes[0].ValueRegion;
+
+                Assert.Equal(new[] { 1, 18, 1, 31 }, new[] { region.StartLine, region.StartColumn, region.EndLine, region.EndColumn });
+            }
+        }
     }
 }
