@@ -203,21 +203,21 @@ namespace CodeParsing
 
             expressions.Add(expression);
 
-            // The else branch is added before the then branch. With both present, index 0 is the
-            // else branch and index 1 is the then branch. With only one present, that branch is at
-            // index 0.
-            if (node.ElseBranch != null)
-            {
-                ScriptStatementBuilder statement = new ScriptStatementBuilder(csharpscript, parentfunction, this);
-                statement.Build(node.ElseBranch, context);
-
-                statements.Add(statement);
-            }
-
+            // The then branch is added before the else branch, in source order. With both present,
+            // index 0 is the then branch and index 1 is the else branch. With only one present,
+            // that branch is at index 0.
             if (node.ThenBranch != null)
             {
                 ScriptStatementBuilder statement = new ScriptStatementBuilder(csharpscript, parentfunction, this);
                 statement.Build(node.ThenBranch, context);
+
+                statements.Add(statement);
+            }
+
+            if (node.ElseBranch != null)
+            {
+                ScriptStatementBuilder statement = new ScriptStatementBuilder(csharpscript, parentfunction, this);
+                statement.Build(node.ElseBranch, context);
 
                 statements.Add(statement);
             }
