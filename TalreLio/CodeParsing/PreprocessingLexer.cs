@@ -1083,10 +1083,10 @@ namespace CodeParsing
 			if (this.reader.Eos())
 				throw new ParserException("error: EOF is not expected", this.compilationUnit);
 
-			c = this.reader.GetNext();
+			char close = this.reader.GetNext();
 			// In a skipped section a malformed char literal is tolerated, since that text is not
 			// compiled.
-			if (c != '\'' && !this.isInPreprocessor)
+			if (close != '\'' && !this.isInPreprocessor)
 			{
 				throw new ParserException("error: \"'\" expected", this.compilationUnit);
 			}

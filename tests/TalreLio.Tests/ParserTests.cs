@@ -436,6 +436,15 @@ namespace TalreLio.Tests
                 Items<IStatement>(((IBlockContent)m.Block).Statements).Select(s => s.StatementType).ToArray());
         }
 
+        // The C# lexer gives a char literal's token its character, plain or escaped, not the closing quote.
+        [Fact]
+        public void CSharpCharLiteralTokensHoldTheirCharacter()
+        {
+            var lexer = new CodeParsing.PreprocessingLexer(new CodeParsing.StringTextReader("'x' '\\n'"));
+
+            Assert.Equal(new object[] { 'x', '\n' }, new[] { lexer.Next().Value, lexer.Next().Value });
+        }
+
         [Fact]
         public void SyntaxErrorGivesTheParsersErrorNotACrash()
         {
