@@ -337,13 +337,14 @@ namespace CodeParsing
 				expression.ParseOr();
 				this.InnerExpressions.Add( expression );
 				
-				// The result is combined only when both sides are bool. Otherwise this.Value keeps
-				// whatever Reset left, because the left value now lives in the cloned child.
-				if( this.Value != null && this.Value is bool )
+				// The result is combined when each side is bool or undefined (null), which counts
+				// as false, as under Not. Otherwise this.Value keeps the left value, which Reset
+				// leaves in place.
+				if( this.Value == null || this.Value is bool )
 				{
-					if( expression.Value != null && expression.Value is bool )
+					if( expression.Value == null || expression.Value is bool )
 					{
-						this.Value = ( ( bool )this.Value || ( bool )expression.Value );
+						this.Value = ( ( bool )( this.Value ?? false ) || ( bool )( expression.Value ?? false ) );
 					}
 				}
 			}
@@ -360,11 +361,11 @@ namespace CodeParsing
 				expression.ParseAnd();
 				this.InnerExpressions.Add( expression );
 
-				if( this.Value != null && this.Value is bool )
+				if( this.Value == null || this.Value is bool )
 				{
-					if( expression.Value != null && expression.Value is bool )
+					if( expression.Value == null || expression.Value is bool )
 					{
-						this.Value = ( ( bool )this.Value && ( bool )expression.Value );
+						this.Value = ( ( bool )( this.Value ?? false ) && ( bool )( expression.Value ?? false ) );
 					}
 				}
 			}
