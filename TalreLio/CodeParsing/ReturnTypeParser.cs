@@ -226,7 +226,9 @@ namespace CodeParsing
                 // Step on Punctuation3 then reports the missing close.
                 while (!parser.NextToken.Equals(Token2.Punctuation3) && parser.NextToken.Type != EndOfFileTokenType)
                 {
-                    ParseTypeName(parser);
+                    ReturnTypeParser element = new ReturnTypeParser();
+                    element.ParseTypeName(parser);
+                    GenericArguments.Add(element);
                     if (parser.NextToken.Type == IdentifierTokenType)
                     {
                         parser.Step(IdentifierTokenType);

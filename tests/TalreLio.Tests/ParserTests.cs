@@ -458,6 +458,17 @@ namespace TalreLio.Tests
             Assert.Equal(new[] { "Kept1", "Kept2" }, Items<IField>(Items<IClassInterface>(unit.TypesTable).Single().Fields).Select(f => f.Name));
         }
 
+        // A tuple type is System.ValueTuple with one generic argument per element.
+        [Fact]
+        public void CSharpTupleTypeKeepsItsElementsAsArguments()
+        {
+            ICompilationUnit unit = service.ParseFile(File("T.cs", "class T\n{\n    (int, string name) pair;\n}\n")).CompilationUnit;
+
+            IReturnType type = Items<IField>(Items<IClassInterface>(unit.TypesTable).Single().Fields).Single().ReturnType;
+            Assert.Equal("System.ValueTuple", type.FullyQualifiedName);
+            Assert.Equal(new[] { "System.Int32", "System.String" }, Items<IReturnType>(type.GenericArguments).Select(a => a.FullyQualifiedName));
+        }
+
         [Fact]
         public void SyntaxErrorGivesTheParsersErrorNotACrash()
         {
