@@ -1184,9 +1184,9 @@ namespace CodeParsing
 				}
 			}
 			
-			// Unlike the type variant above, this uses the namespace's own region object and not a
-			// clone. The end of the declaration's stored region is collapsed to its start.
-			region = namespaceDeclaration.Region;
+			// As in the type variant above, the region is cloned before it is shrunk to a single
+			// point, so the stored extent of the declaration is left unchanged.
+			region = namespaceDeclaration.Region.Clone();
 			region.EndLine = region.StartLine;
 			region.EndColumn = region.StartColumn;
 			return region;
