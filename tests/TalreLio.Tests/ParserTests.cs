@@ -445,14 +445,14 @@ namespace TalreLio.Tests
             Assert.Equal(new object[] { 'x', '\n' }, new[] { lexer.Next().Value, lexer.Next().Value });
         }
 
-        // #if with Or keeps the code when either side is true, also when the other side is an
+        // #If with Or keeps the code when either side is true, also when the other side is an
         // undefined symbol; And drops it when either side is false or undefined.
         [Fact]
         public void VisualBasicPreprocessorOrAndAndCountUndefinedSymbolsAsFalse()
         {
-            string source = "#const A = True\n#const F = False\nClass D\n#if U Or A Then\n    Private Kept1 As Integer\n#end if\n"
-                + "#if F Or A Then\n    Private Kept2 As Integer\n#end if\n#if A And U Then\n    Private Dropped1 As Integer\n#end if\n"
-                + "#if A And F Then\n    Private Dropped2 As Integer\n#end if\nEnd Class\n";
+            string source = "#Const A = True\n#Const F = False\nClass D\n#If U Or A Then\n    Private Kept1 As Integer\n#End If\n"
+                + "#If F Or A Then\n    Private Kept2 As Integer\n#End If\n#If A And U Then\n    Private Dropped1 As Integer\n#End If\n"
+                + "#If A And F Then\n    Private Dropped2 As Integer\n#End If\nEnd Class\n";
             ICompilationUnit unit = service.ParseFile(File("D.vb", source)).CompilationUnit;
 
             Assert.Equal(new[] { "Kept1", "Kept2" }, Items<IField>(Items<IClassInterface>(unit.TypesTable).Single().Fields).Select(f => f.Name));
