@@ -253,6 +253,18 @@ namespace TalreLio.Tests
             Assert.Equal("total", file.Script.Variables.Single().Name);
         }
 
+        // An if statement holds its then branch first and its else branch second, as the C# parser gives them.
+        [Fact]
+        public void JavaScriptIfStatementKeepsItsThenBranchBeforeItsElse()
+        {
+            IProjectFile file = File("branch.js", "function f(a) {\n    if (a)\n        a = 1;\n    else\n        a = 2;\n}\n");
+            service.ParseFile(file, Languages.JavaScript);
+
+            IScriptStatement test = file.Script.Functions.Single().Statements[0];
+            Assert.Equal(ScriptStatementType.If, test.StatementType);
+            Assert.Equal(new[] { 3, 5 }, test.Statements.Select(s => s.Region.StartLine));
+        }
+
         [Fact]
         public void JavaScriptSyntaxErrorKeepsWhatParsedAroundIt()
         {
