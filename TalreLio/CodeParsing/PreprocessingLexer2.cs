@@ -814,7 +814,7 @@ namespace CodeParsing
             // The whitespace that ended the name is pushed back, so the caller can still see the
             // line break.
             this.reader.UnGet();
-            return textBuffer.ToString().Trim().ToLower();
+            return textBuffer.ToString().Trim().ToLower(CultureInfo.InvariantCulture);
         }
 
         /// <summary>
