@@ -169,10 +169,10 @@ namespace Analysis
 					{
 						break;
 					}
-
-					// else continue
-					nextRow = nextRow.GetSibling(SiblingRow.Next);
 				}
+
+				// else continue
+				nextRow = nextRow.GetSibling(SiblingRow.Next);
 			}
 
 			// if there is no such row after the active row, try to find one before it
@@ -199,10 +199,10 @@ namespace Analysis
 						{
 							break;
 						}
-
-						// else continue
-						nextRow = nextRow.GetSibling(SiblingRow.Previous);
 					}
+
+					// else continue
+					nextRow = nextRow.GetSibling(SiblingRow.Previous);
 				}
 			}
 
