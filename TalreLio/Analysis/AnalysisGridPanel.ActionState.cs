@@ -300,10 +300,8 @@ namespace Analysis
             UltraGridRow row = GetRow(ChildRow.First);
             while (row != null)
             {
-                // Navigation advances through FindNavigationRow before testing, so the loop ends
-                // when it returns null or a matching group is found.
-                row = FindNavigationRow(row);
-
+                // Each row is tested before navigation advances through FindNavigationRow, so the
+                // loop ends when it returns null or a matching group is found.
                 UltraGridGroupByRow group = row as UltraGridGroupByRow;
                 if (group != null)
                 {
@@ -342,6 +340,8 @@ namespace Analysis
                         }
                     }
                 }
+
+                row = FindNavigationRow(row);
             }
         }
 

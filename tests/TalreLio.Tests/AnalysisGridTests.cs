@@ -119,5 +119,19 @@ namespace TalreLio.Tests
             Assert.Equal(2, lines.Length);
             Assert.All(lines, line => Assert.Equal(columns, line.Split('\t').Length - 1));
         }
+
+        // With the violations grouped by file alone, choosing the file of the first group activates that group.
+        [Fact]
+        public void ChoosingAFileActivatesItsGroupAlsoWhenItIsTheFirstRow()
+        {
+            UltraGrid grid = Attach("AnalysisGridPanel", "SolutionView");
+            Call(service, "SetRules", Violations("CR0001", "CR0002"));
+            grid.DisplayLayout.Bands[0].SortedColumns.Clear();
+            grid.DisplayLayout.Bands[0].SortedColumns.Add("File", false, true);
+            grid.ActiveRow = grid.Rows[1];
+            Call(service, "SetSolutionFilter", "CR0001.cs");
+            Assert.Same(grid.Rows[0], grid.ActiveRow);
+        }
+
     }
 }
