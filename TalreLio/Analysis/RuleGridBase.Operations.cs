@@ -246,8 +246,8 @@ namespace Analysis
 		}
 
 		/// <summary>
-		/// This keeps only the violations in the given file, and every other file is queued for
-		/// re-review and entered in the given FileCollection.
+		/// This removes the violations of the given file from the grid, enters that file once in
+		/// the given FileCollection and queues it for re-review; the other files' violations stay.
 		/// </summary>
 		internal void CollectRulesForFile(string file,
                                                 FileCollection rules,
