@@ -401,20 +401,9 @@ namespace Analysis
                 rowSelected = GetRow(ChildRow.First);
             }
 
-			// The Down option walks through previous rows and the Up option walks through next
+			// The Down option walks through next rows and the Up option walks through previous
 			// rows.
 			if( searchOptions.SearchDirection == SearchDirectionEnum.Down )
-			{
-				while (rowSelected != null)
-				{
-					rowSelected = GetPreviousRow(rowSelected);
-					if (GoToMatch(rowSelected))
-					{
-						return;
-					}
-				}
-			}
-			else if (searchOptions.SearchDirection == SearchDirectionEnum.Up)
 			{
 				while (rowSelected != null)
 				{
@@ -425,10 +414,21 @@ namespace Analysis
 					}
 				}
 			}
+			else if (searchOptions.SearchDirection == SearchDirectionEnum.Up)
+			{
+				while (rowSelected != null)
+				{
+					rowSelected = GetPreviousRow(rowSelected);
+					if (GoToMatch(rowSelected))
+					{
+						return;
+					}
+				}
+			}
 			else if (searchOptions.SearchDirection == SearchDirectionEnum.All)
 			{
 				// The All option searches backward from the current row, then starts again from
-				// the search start row and continues backward.
+				// the first row and continues forward.
 				while (rowSelected != null)
 				{
 					rowSelected = GetPreviousRow(rowSelected);
@@ -444,7 +444,7 @@ namespace Analysis
 					{
 						return;
 					}
-					UltraGridRow nextRow = GetPreviousRow(rowSelected);
+					UltraGridRow nextRow = GetNextRow(rowSelected);
 					rowSelected = nextRow;
 				}
 			}

@@ -133,5 +133,20 @@ namespace TalreLio.Tests
             Assert.Same(grid.Rows[0], grid.ActiveRow);
         }
 
+        // Searching down from the first violation of the ungrouped list finds the one listed below it.
+        [Fact]
+        public void SearchingDownFindsTheViolationBelow()
+        {
+            UltraGrid grid = Attach("AnalysisGridPanel", "SolutionView");
+            Call(service, "SetRules", Violations("CR0001", "CR0002"));
+            grid.DisplayLayout.Bands[0].SortedColumns.Clear();
+            grid.AfterSelectChange -= (AfterSelectChangeEventHandler)Delegate.CreateDelegate(typeof(AfterSelectChangeEventHandler), grid, "OnAfterSelectChange");
+            UltraGridRow[] rows = grid.Rows.GetAllNonGroupByRows();
+            grid.ActiveRow = rows[0];
+            object options = grid.GetType().GetMethod("GetRowLayout").Invoke(grid, null);
+            options.GetType().GetProperty("FindText").SetValue(options, ((IRule)rows[1].ListObject).ID);
+            grid.GetType().GetMethod("FindViolation", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, null);
+            Assert.Same(rows[1], grid.ActiveRow);
+        }
     }
 }
