@@ -231,7 +231,7 @@ namespace Analysis
 				}
 
 				path.AddLine(right, innerTop, right, innerBottom);
-				if ((8 & (int)corners) == 8)
+				if ((4 & (int)corners) == 4)
 				{
 					path.AddArc(arcLeft, arcTop, diameter, diameter, 0f, 90f);
 				}
@@ -242,7 +242,7 @@ namespace Analysis
 				}
 
 				path.AddLine(innerRight, bottom, innerLeft, bottom);
-				if ((4 & (int)corners) == 4)
+				if ((8 & (int)corners) == 8)
 				{
 					path.AddArc(x, arcTop, diameter, diameter, 90f, 90f);
 				}
