@@ -47,17 +47,12 @@ namespace Analysis {
 							p = q.FilterByName(i);
 							int r = q.Count;
 							LogUnhandledException(string.Concat("AnalyzeService -> InternalAnalyzeProjectFileCodeElements -> Analyze code regions: ", r.ToString()));
-							bool s = false;
 							for(int t = 0; t < r; t++) {
 								var u = q[t];
 								if(ExclusionFilter.IsInExcludedRegion(u, c.FullName, p)) continue;
 								if(u.NameRegion != null) {
 									if(!u.NameRegion.IsInsideRegion(d)) continue;
 								}
-								// Only the first region that passes the filters is analysed; the
-								// loop stops at the next one that passes.
-								if(s) break;
-								s = true;
 								AnalyzePPRegion(u, c, j);
 								if(InstantReviewWorkersPool.Instance.IsStopped) return true;
 							}
