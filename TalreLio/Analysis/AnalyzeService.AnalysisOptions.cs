@@ -477,14 +477,20 @@ namespace Analysis
 				{
 					if (FilePatterns != null)
 					{
+						// A file that matches any pattern is analysed; one that matches none is
+						// skipped. The patterns use VB Like syntax (*, ?, #, [ ]). If the split
+						// produced no patterns, nothing is skipped here.
+						bool found = FilePatterns.Length == 0;
 						foreach (string pattern in FilePatterns)
 						{
-							// Every pattern must match, so a single non-matching pattern skips the
-							// file. The patterns use VB Like syntax (*, ?, #, [ ]). If the split
-							// produced no patterns, nothing is skipped here.
-							if (!LikeOperator.LikeString(filePath, pattern, CompareMethod.Text))
-								return (true);
+							if (LikeOperator.LikeString(filePath, pattern, CompareMethod.Text))
+							{
+								found = true;
+								break;
+							}
 						}
+						if (!found)
+							return (true);
 					}
 				}
 
