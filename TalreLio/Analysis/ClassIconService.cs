@@ -230,7 +230,7 @@ namespace Analysis
 		/// <summary>
 		/// Returns the offset added to a member's base index. Public is tested first, so a value
 		/// that combines Public with another flag always yields 0; a value with none of the three
-		/// flags yields 3.
+		/// flags yields 1 (Internal).
 		/// </summary>
 		private static int GetMemberAction(MemberModifiers ma)
 		{
@@ -244,9 +244,9 @@ namespace Analysis
 			}
 			if ((ma & MemberModifiers.Private) == MemberModifiers.Private)
 			{
-				return 1;
+				return 3;
 			}
-			return 3;
+			return 1;
 		}
 
 		/// <summary>

@@ -21,5 +21,22 @@ namespace TalreLio.Tests
 
             Assert.Equal(new[] { "Clean.cs" }, files);
         }
+
+        // A member's icon index is its kind's block plus the offset of its access, in the image list's order.
+        [Fact]
+        public void MemberIconsFollowTheirAccess()
+        {
+            ISolution solution = OpenWithCache("namespace Cs\n{\n    public class Shapes\n    {\n        private void Hidden() { }\n\n        internal void Shared() { }\n\n        void Plain() { }\n\n"
+                + "        private int Size { get; set; }\n\n        internal event System.EventHandler Changed;\n    }\n}\n", "Namespace Vb\n    Public Class Plain\n    End Class\nEnd Namespace\n");
+            ((AnalyzeService)ServiceManager.Services.GetService(typeof(AnalyzeService))).RunAnalysis(solution, true, new AnalyzeService.AnalysisOptions());
+            IClassInterface shapes = ((IParserService)ServiceManager.Services.GetService(typeof(IParserService))).GetClass("Cs", "Cs.Shapes", false);
+            IMethod[] methods = Enumerable.Range(0, shapes.Methods.Count).Select(i => shapes.Methods[i]).ToArray();
+
+            Assert.Equal(ClassIconService.MethodKind + ClassIconService.PrivateKind, ClassIconService.GetKind(methods.Single(m => m.Name == "Hidden")));
+            Assert.Equal(ClassIconService.MethodKind + ClassIconService.InternalKind, ClassIconService.GetKind(methods.Single(m => m.Name == "Shared")));
+            Assert.Equal(ClassIconService.MethodKind + ClassIconService.PrivateKind, ClassIconService.GetKind(methods.Single(m => m.Name == "Plain")));
+            Assert.Equal(ClassIconService.PropertyKind + ClassIconService.PrivateKind, ClassIconService.GetKind(shapes.Properties[0]));
+            Assert.Equal(ClassIconService.EventKind + ClassIconService.InternalKind, ClassIconService.GetKind(shapes.Events[0]));
+        }
     }
 }
