@@ -33,6 +33,9 @@ internal sealed class ResourceService : AbstractService, IResourceService
 
     private ResourceDictionary resourceManagers = new ResourceDictionary();
 
+    [System.Runtime.InteropServices.DllImport("User32.dll")]
+    private static extern int DestroyIcon(IntPtr hIcon);
+
     public ResourceService()
     {
     }
@@ -102,9 +105,15 @@ internal sealed class ResourceService : AbstractService, IResourceService
                 return result;
             }
             // Non-icon resources are assumed to be bitmaps; any other type throws
-            // InvalidCastException. The icon owns a GDI handle from GetHicon that Icon.FromHandle
-            // does not free.
-            return Icon.FromHandle(((Bitmap)resource).GetHicon());
+            // InvalidCastException. Icon.FromHandle does not own the handle from GetHicon, so the
+            // icon is cloned into a copy of its own before the handle is destroyed.
+            using (Bitmap bitmap = (Bitmap)resource)
+            {
+                IntPtr handle = bitmap.GetHicon();
+                Icon icon = (Icon)Icon.FromHandle(handle).Clone();
+                DestroyIcon(handle);
+                return icon;
+            }
         }
         return null;
     }
