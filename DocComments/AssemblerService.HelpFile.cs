@@ -182,7 +182,7 @@ namespace DocComments
 
 											SolutionParserService solutionParserService = (SolutionParserService) ServiceManager.Services.GetService(typeof(SolutionParserService));
 
-											IParseInformation parseInformation = solutionParserService.ParseFile(projectFile, Languages.CSharp);
+											IParseInformation parseInformation = solutionParserService.ParseFile(projectFile, codeLanguage == CodeLanguage.Basic ? Languages.VisualBasic : Languages.CSharp);
 
 											if ((parseInformation != null)) {
 												ICompilationUnit compilationUnit = parseInformation.CompilationUnit;
