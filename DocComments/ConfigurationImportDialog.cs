@@ -612,9 +612,10 @@ namespace DocComments
         this.comparer.Compare(this.targetConfig, this.config);
       }
 
-      // For ChoiceKind.First, no difference at all decides. Otherwise no newer or modified rules decide. When this test
-      // holds, the form is never shown, and a message explains the outcome instead.
-      if ((this.importOld && !this.comparer.DifferencesFound) || (!this.importOld && !this.comparer.NewOrModifiedFoundInSource))
+      // For ChoiceKind.First, which lists only what the compared configuration adds or changes, no newer or modified
+      // items decide. Otherwise no difference at all decides. When this test holds, the form is never shown, and a
+      // message explains the outcome instead.
+      if ((this.importOld && !this.comparer.NewOrModifiedFoundInSource) || (!this.importOld && !this.comparer.DifferencesFound))
       {
         string message = string.Empty;
         switch (this.purpose)

@@ -318,6 +318,28 @@ namespace TalreLio.Tests
             Assert.True(saved.Configuration.Acronyms.IsAcronym("QUAX"));
         }
 
+        // Importing a file that lacks only what the user has added since: nothing is there to import, and the options'
+        // Import says so instead of opening the import dialog with an empty list.
+        [Fact]
+        public void ImportOfAFileWithNothingNewSaysThereIsNothingToImport()
+        {
+            RuleConfigurationFile configuration;
+            IOleCommandTarget package = Load(out configuration);
+            string file = Path.Combine(dir, "Exported.gdc");
+            File.Copy(configuration.FilePath, file);
+            configuration.Configuration.Acronyms.Include("ZORB");
+            configuration.Save();
+            string said = null;
+            RunWithDialog(package, 8193, "OptionsForm", options =>
+            {
+                Func<string> told = Answer("MessageBoxForm", message => { said = Field<string>(message, "msgbox_text"); message.Close(); });
+                RunWithDialog(() => Field<Button>(options, "importButton").PerformClick(), "DialogForm", chooser => ChooseFile(chooser, file));
+                Assert.Null(told());
+                options.Close();
+            });
+            Assert.Equal("Nothing significant found to import.", said);
+        }
+
         // Build help (8226) with HTML Help Workshop (its compiler's stand-in as HHC.EXE where the code looks for it) and the
         // .NET 4 policy key in a registry of its own: the dialog opens, and its OK asks for a code sample language, whose
         // boxes the free edition disables unchecked, so the build does not start.
