@@ -76,8 +76,8 @@ namespace DocComments
             // grows by the same amount.
             if (num6 <= base.Height)
             {
-                base.Size = new Size(num5, this.Height + num7);
                 this.MaximumSize = new Size(this.MaximumSize.Width, this.MaximumSize.Height + num7);
+                base.Size = new Size(num5, this.Height + num7);
             }
             else
             {
@@ -86,8 +86,8 @@ namespace DocComments
                 // maximum of max(538, 357 + extra + 38). A stored width above the maximum width is
                 // clamped by Windows Forms.
                 int num8 = this.MaximumSize.Height - this.Height;
-                base.Size = new Size(num5, num6);
                 this.MaximumSize = new Size(this.MaximumSize.Width, Math.Max(num6 + num8, this.Height + num7 + num8));
+                base.Size = new Size(num5, num6);
             }
         }
 
