@@ -74,8 +74,12 @@ namespace DocumentationMaintenance
 
         public bool ContainsRange(int startLine, int startIndex, int endLine, int endIndex)
         {
+            // Without a marker the span is all 0, as in the accessors above.
             TextSpan[] spans = new TextSpan[1];
-            int hr = TextMarker.GetCurrentSpan(spans);
+            if(TextMarker != null)
+            {
+                int hr = TextMarker.GetCurrentSpan(spans);
+            }
             bool startsInside = spans[0].iStartLine > startLine
                 || (spans[0].iStartLine == startLine && spans[0].iStartIndex >= startIndex);
             bool endsInside = spans[0].iEndLine < endLine
