@@ -252,6 +252,21 @@ namespace TalreLio.Tests
         }
 
         [Fact]
+        public void ScopesPopupOkAfterUntickingConstUnderAnyLeavesConstAndStaticOut()
+        {
+            using (var form = new Form())
+            {
+                var list = new RuleScopesCheckListEx { ParentContainer = new Infragistics.Win.Misc.UltraPopupControlContainer() };
+                form.Controls.Add(list);
+                form.Show();
+                Get<CheckBox>(list, "AllCheckBox").Checked = true;
+                Get<CheckBox>(list, "ConstCheckBox").Checked = false;
+                Get<Infragistics.Win.Misc.UltraButton>(list, "OkButton").PerformClick();
+                Assert.Equal(RuleScopes.None, list.Value & (RuleScopes.Const | RuleScopes.Static));
+            }
+        }
+
+        [Fact]
         public void TargetsAssignedBeforeTheTreeIsShownAreCheckedAndReadBack()
         {
             // As the new rule wizard's target page does: Value is set before the tree is loaded.

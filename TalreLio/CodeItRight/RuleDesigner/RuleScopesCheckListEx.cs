@@ -636,11 +636,12 @@ namespace TalreLio.CodeItRight.RuleDesigner
 				ignoreEvents = true;
 			
 				// Ticking Const ticks both Literal and Static; with events ignored here, the Any
-				// box is not recomputed.
+				// box is recomputed once they are set.
 				LiteralCheckBox.Checked = ConstCheckBox.Checked;
 				StaticCheckBox.Checked = ConstCheckBox.Checked;
 			
 				ignoreEvents = false;
+				null_CheckedChanged(sender, e);
 				ResumeLayout(false);
 			}
 		}
