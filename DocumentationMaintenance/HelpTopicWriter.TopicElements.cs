@@ -269,11 +269,11 @@ namespace DocumentationMaintenance
                         if (fullName.Length > 0)
                         {
                             // A system class found here is sorted by its class type alone:
-                            // structures go with interfaces, everything else with ancestors. The
+                            // interfaces go with interfaces, everything else with ancestors. The
                             // code-model lookup below is then skipped.
                             if ((systemClass = parserService.GetSystemClass(fullName, true)) != null)
                             {
-                                if (systemClass.ClassType == ClassType.Struct)
+                                if (systemClass.ClassType == ClassType.Interface)
                                 {
                                     interfaces.Add(baseElement);
                                 }

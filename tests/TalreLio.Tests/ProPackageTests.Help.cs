@@ -209,6 +209,41 @@ namespace TalreLio.Tests
             Assert.Equal("P:Demo.Calc.Total", Call(null, "HelpTopicWriter", "BuildPropertyBaseName", property.Object, CodeLanguage.CSharp));
         }
 
+        // A type's base named as a framework interface (System.IDisposable, in the parser from the reference cache once the
+        // solution is analysed) is written in the type's help topic under implements, not as an ancestor in family.
+        [Fact]
+        public void HelpTopicWriterWritesAFrameworkInterfaceBaseUnderImplements()
+        {
+            pro = Assembly.LoadFrom(RemoteLoaderTests.Out("DocumentationMaintenance.dll"));
+            string properties = Path.Combine(dir, "Properties.xml");
+            File.WriteAllText(properties, string.Empty);
+            var settings = new PropertyService(properties);
+            settings.InitializeService();
+            settings.SetProperty("CacheDirectory", dir);
+            settings.UnloadService();
+            File.WriteAllText(Path.Combine(dir, "Demo.csproj"), "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup><OutputType>Library</OutputType><TargetFrameworkVersion>v4.8</TargetFrameworkVersion><AssemblyName>Demo</AssemblyName></PropertyGroup><ItemGroup><Reference Include=\"System\" /><Compile Include=\"Calc.cs\" /></ItemGroup></Project>");
+            EngineTests.InstallRules();
+            try
+            {
+                new TalreLio.CodeItRight.VsPackage().Initialize(Path.Combine(dir, "Demo.csproj"), null, null, properties);
+                ISolution solution = ((IProjectService)ServiceManager.Services.GetService(typeof(IProjectService))).CurrentOpenSolution;
+                ((Analysis.AnalyzeService)ServiceManager.Services.GetService(typeof(Analysis.AnalyzeService))).RunAnalysis(solution, true, new Analysis.AnalyzeService.AnalysisOptions());
+                var disposable = new Moq.Mock<EnvDTE.CodeElement>();
+                disposable.SetupGet(e => e.FullName).Returns("System.IDisposable");
+                disposable.SetupGet(e => e.Name).Returns("IDisposable");
+                var bases = new Moq.Mock<EnvDTE.CodeElements>();
+                bases.Setup(b => b.GetEnumerator()).Returns(() => new[] { disposable.Object }.GetEnumerator());
+                var text = new StringWriter();
+                using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+                    Call(null, "HelpTopicWriter", "WriteFamilyAndImplements", bases.Object, writer, null, false);
+                Assert.Equal("<implements><type api=\"T:IDisposable\" ref=\"true\" /></implements>", text.ToString());
+            }
+            finally
+            {
+                ServiceManager.Services.UnloadAllServices();
+            }
+        }
+
         // The comment editor's see and see-also dialogs insert their target and title as text: a generic target "List<T>"
         // and a title "Bob's <list>" keep their brackets and apostrophe, the address its "&".
         [Fact]
