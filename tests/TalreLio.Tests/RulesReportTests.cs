@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using TalreLio.CodeItRight.Sdk.Core.Collections;
 using TalreLio.CodeItRight.Sdk.Core.Reflection;
@@ -121,6 +122,22 @@ namespace TalreLio.Tests
             Assert.Equal("Enum Colors has no flags.", first["ViolationDescription"].InnerText);
             Assert.Equal("1", first.SelectSingleNode("CorrectDescriptions/@index").Value);
             Assert.Equal("Error", violations[1]["Severity"].InnerText);
+        }
+
+        // Violations as a data file holds them with no whitespace between the nodes are read back
+        // each with its name and exclusion note.
+        [Fact]
+        public void ViolationsReadWithoutWhitespaceKeepEachViolationAndItsNote()
+        {
+            string violation = "<Violation typeName=\"" + typeof(Violation).FullName + "\" assemblyName=\"" + typeof(Violation).Assembly.FullName
+                               + "\" name=\"{0}\" category=\"Design\"><Element>AA==</Element>{1}</Violation>";
+            var reader = new XmlTextReader(new StringReader("<Violations count=\"2\">" + string.Format(violation, "First", "")
+                                                            + string.Format(violation, "Second", "<Note user=\"u\" text=\"Meant\" date=\"2020-01-02.03.04.05.000\" />") + "</Violations>"));
+            reader.MoveToContent();
+            var violations = new RulesCollection();
+            violations.ReadViolations(reader);
+            Assert.Equal(new[] { "First", "Second" }, violations.CopyTo().Select(r => r == null ? null : r.Name));
+            Assert.Equal("Meant", violations[1].ExclusionNote.Text);
         }
     }
 }

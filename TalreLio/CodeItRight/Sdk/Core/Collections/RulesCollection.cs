@@ -914,13 +914,13 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
                     if (string.Equals(reader.LocalName, "Element",
                                       StringComparison.OrdinalIgnoreCase))
                     {
-                        reader.Read();
+                        string value= reader.ReadString();
 
                         if (item != null && type != null)
                         {
                             object result;
 
-                            GetObject(reader.Value, out result);
+                            GetObject(value, out result);
 
                             if (result != null)
                             {
