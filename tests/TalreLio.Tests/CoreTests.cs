@@ -129,5 +129,47 @@ namespace TalreLio.Tests
             Assert.Equal("class Program", FileUtilityService.GetProjectItemLineContent(projectFile.Object, 0));
             Assert.Equal("}", FileUtilityService.GetProjectItemLineContent(projectFile.Object, 16));
         }
+
+        private static IProjectReference Reference(System.Reflection.Assembly assembly)
+        {
+            var reference = new Mock<IProjectReference>();
+            reference.Setup(r => r.Name).Returns(assembly.GetName().Name);
+            reference.Setup(r => r.Version).Returns(assembly.GetName().Version.ToString());
+            reference.Setup(r => r.ReferencePath).Returns(assembly.Location);
+            return reference.Object;
+        }
+
+        // A solution whose references all come from the cache, then one reference loaded on its own: it is read and
+        // cached with no loading domain left behind.
+        [Fact]
+        public void AReferenceLoadedAfterACachedSolutionLeavesNoLoadingDomain()
+        {
+            Directory.CreateDirectory(dir);
+            var settings = new PropertyService(Path.Combine(dir, "properties.xml"));
+            settings.InitializeService();
+            settings.SetProperty("CacheDirectory", dir);
+            settings.UnloadService();
+            ServiceManager.Services.AddService(new PropertyService(Path.Combine(dir, "properties.xml")));
+            ServiceManager.Services.AddService(new Mock<IHandledExceptionService>().As<IService>().Object);
+            ServiceManager.Services.AddService(new Mock<IParserService>().As<IService>().Object);
+            var service = new ReferenceService();
+            ServiceManager.Services.AddService(service);
+            ServiceManager.Services.InitializeServices();
+            IProjectReference cached = Reference(typeof(FactAttribute).Assembly), single = Reference(typeof(Assert).Assembly);
+            service.LoadReference(cached, null, null);
+            var project = new Mock<IProject>();
+            project.Setup(p => p.FileName).Returns("App.csproj");
+            project.Setup(p => p.ReferencedAssemblies).Returns(new ProjectReferencesArray());
+            project.Object.ReferencedAssemblies.Add(cached);
+            var solution = new Mock<ISolution>();
+            solution.Setup(s => s.Projects).Returns(new ProjectListDictionary());
+            solution.Object.Projects.Add(project.Object);
+
+            service.LoadSolutionReferences(solution.Object, null, null);
+            service.LoadReference(single, null, null);
+
+            Assert.Single(Directory.GetFiles(dir, single.Name + "_*.cache", SearchOption.AllDirectories));
+            Assert.Null(typeof(ReferenceService).GetField("_remoteReferenceLoader", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(service));
+        }
     }
 }

@@ -228,8 +228,8 @@ namespace TalreLio.Core.Services
                         {
                             this._remoteReferenceLoader.Unload();
                             this._remoteReferenceLoader = null;
-                            this._loadFromAnotherDomain = false;
                         }
+                        this._loadFromAnotherDomain = false;
                     }
                 }
                 finally
@@ -345,8 +345,8 @@ namespace TalreLio.Core.Services
                         {
                             this._remoteReferenceLoader.Unload();
                             this._remoteReferenceLoader = null;
-                            this._loadFromAnotherDomain = false;
                         }
+                        this._loadFromAnotherDomain = false;
                     }
                 }
                 finally

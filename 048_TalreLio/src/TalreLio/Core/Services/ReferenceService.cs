@@ -189,8 +189,8 @@ private static readonly DateTime _wpiMachinaSinsDate = new DateTime(2007, 3, 28)
                                 // The loader is cleared so the next batch builds a fresh domain
                                 // through RemoteReferenceLoaderProcessor.
                                 this._remoteReferenceLoader = null;
-                                this._loadFromAnotherDomain = false;
                             }
+                            this._loadFromAnotherDomain = false;
                         }
                     }
                 }
@@ -308,8 +308,8 @@ private static readonly DateTime _wpiMachinaSinsDate = new DateTime(2007, 3, 28)
                             {
                                 this._remoteReferenceLoader.Unload();
                                 this._remoteReferenceLoader = null;
-                                this._loadFromAnotherDomain = false;
                             }
+                            this._loadFromAnotherDomain = false;
                         }
                     }
                 }
