@@ -139,10 +139,8 @@ namespace TalreLio.Tests
             return reference.Object;
         }
 
-        // A solution whose references all come from the cache, then one reference loaded on its own: it is read and
-        // cached with no loading domain left behind.
-        [Fact]
-        public void AReferenceLoadedAfterACachedSolutionLeavesNoLoadingDomain()
+        // The reference service with its cache in the test's folder.
+        private ReferenceService StartReferences()
         {
             Directory.CreateDirectory(dir);
             var settings = new PropertyService(Path.Combine(dir, "properties.xml"));
@@ -155,21 +153,53 @@ namespace TalreLio.Tests
             var service = new ReferenceService();
             ServiceManager.Services.AddService(service);
             ServiceManager.Services.InitializeServices();
-            IProjectReference cached = Reference(typeof(FactAttribute).Assembly), single = Reference(typeof(Assert).Assembly);
-            service.LoadReference(cached, null, null);
+            return service;
+        }
+
+        // A solution of one project with the given reference.
+        private static ISolution Referencing(IProjectReference reference)
+        {
             var project = new Mock<IProject>();
             project.Setup(p => p.FileName).Returns("App.csproj");
             project.Setup(p => p.ReferencedAssemblies).Returns(new ProjectReferencesArray());
-            project.Object.ReferencedAssemblies.Add(cached);
+            project.Object.ReferencedAssemblies.Add(reference);
             var solution = new Mock<ISolution>();
             solution.Setup(s => s.Projects).Returns(new ProjectListDictionary());
             solution.Object.Projects.Add(project.Object);
+            return solution.Object;
+        }
 
-            service.LoadSolutionReferences(solution.Object, null, null);
+        private string[] CacheFiles(IProjectReference reference)
+        {
+            return Directory.GetFiles(dir, reference.Name + "_*.cache", SearchOption.AllDirectories);
+        }
+
+        // A solution whose references all come from the cache, then one reference loaded on its own: it is read and
+        // cached with no loading domain left behind.
+        [Fact]
+        public void AReferenceLoadedAfterACachedSolutionLeavesNoLoadingDomain()
+        {
+            ReferenceService service = StartReferences();
+            IProjectReference cached = Reference(typeof(FactAttribute).Assembly), single = Reference(typeof(Assert).Assembly);
+            service.LoadReference(cached, null, null);
+
+            service.LoadSolutionReferences(Referencing(cached), null, null);
             service.LoadReference(single, null, null);
 
-            Assert.Single(Directory.GetFiles(dir, single.Name + "_*.cache", SearchOption.AllDirectories));
+            Assert.Single(CacheFiles(single));
             Assert.Null(typeof(ReferenceService).GetField("_remoteReferenceLoader", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(service));
+        }
+
+        // A solution's reference not yet in the cache is read in the loading domain and cached.
+        [Fact]
+        public void ASolutionsReferenceIsReadIntoTheCache()
+        {
+            ReferenceService service = StartReferences();
+            IProjectReference reference = Reference(typeof(Assert).Assembly);
+
+            service.LoadSolutionReferences(Referencing(reference), null, null);
+
+            Assert.Single(CacheFiles(reference));
         }
     }
 }

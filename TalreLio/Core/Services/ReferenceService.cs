@@ -63,7 +63,7 @@ namespace TalreLio.Core.Services
                 if (_remoteReferenceLoader == null)
                 {
                     _remoteReferenceLoader = new RemoteLoader(Constants.ApplicationName + " Reference Loading Domain",
-                        "TalreLio.GhostDoc.References", "TalreLio.References.RemoteLoader");
+                        "TalreLio.CodeItRight.References", "TalreLio.References.RemoteLoader");
                 }
                 return _remoteReferenceLoader;
             }
