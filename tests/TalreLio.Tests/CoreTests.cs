@@ -130,6 +130,32 @@ namespace TalreLio.Tests
             Assert.Equal("}", FileUtilityService.GetProjectItemLineContent(projectFile.Object, 16));
         }
 
+        // A project the IDE reports with its output type code (the IDE's WinExe 0, Exe 1, Library 2).
+        [Theory]
+        [InlineData(0, ProjectOutputType.WinExe)]
+        [InlineData(1, ProjectOutputType.Exe)]
+        [InlineData(2, ProjectOutputType.Library)]
+        public void AProjectFromTheIdeTakesItsOutputType(int code, ProjectOutputType expected)
+        {
+            Directory.CreateDirectory(dir);
+            ServiceManager.Services.AddService(new Mock<IHandledExceptionService>().As<IService>().Object);
+            ServiceManager.Services.AddService(new Mock<IPackageService>().As<IService>().Object);
+            var outputType = new Mock<EnvDTE.Property>();
+            outputType.Setup(p => p.Name).Returns("OutputType");
+            outputType.Setup(p => p.Value).Returns(code);
+            var properties = new Mock<EnvDTE.Properties>();
+            properties.Setup(p => p.Count).Returns(1);
+            properties.Setup(p => p.Item(1)).Returns(outputType.Object);
+            var ideProject = new Mock<EnvDTE.Project>();
+            ideProject.Setup(p => p.UniqueName).Returns("App.csproj");
+            ideProject.Setup(p => p.Properties).Returns(properties.Object);
+            var project = new TalreLio.Core.LanguageBinding.CSharpAddInProject(null, "App");
+
+            project.LoadProject(ideProject.Object);
+
+            Assert.Equal(expected, project.OutputType);
+        }
+
         private static IProjectReference Reference(System.Reflection.Assembly assembly)
         {
             var reference = new Mock<IProjectReference>();

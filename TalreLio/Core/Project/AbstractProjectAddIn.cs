@@ -198,17 +198,17 @@ namespace TalreLio.Core.Project
 			// without a hierarchy still get an output type.
 			object outputType = GetPropertyFromProjectDTE(project, "OutputType");
 			if (outputType != null && (outputType is int)) {
-				// DTE codes map 0 to Library, 1 to AspNet and 2 to Exe. Any other int leaves
+				// DTE codes map 0 to WinExe, 1 to Exe and 2 to Library. Any other int leaves
 				// _outputType unchanged.
 				switch ((int)outputType) {
 					case 1:
-						_outputType = ProjectOutputType.AspNet;
-						break;
-					case 2:
 						_outputType = ProjectOutputType.Exe;
 						break;
-					case 0:
+					case 2:
 						_outputType = ProjectOutputType.Library;
+						break;
+					case 0:
+						_outputType = ProjectOutputType.WinExe;
 						break;
 				}
 			} else {
