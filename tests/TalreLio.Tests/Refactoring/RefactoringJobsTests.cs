@@ -141,6 +141,20 @@ namespace TalreLio.Tests.Refactoring
             Assert.Same(type.Methods[2], service.ResolveIdentifierDefinition(use.Identifiers[0], use));
         }
 
+        // A member search asked to take in the overloads finds the call of the other overload as well.
+        [Fact]
+        public void AMemberSearchWithOverloadsFindsTheCallOfTheOtherOverload()
+        {
+            IProjectFile calls;
+            ICompilationUnit unit = harness.Parse("Calls.cs", "class Calls\n{\n    int Run(int x) { return M(x, \"s\"); }\n    int M(out int a, string b) { a = 0; return 0; }\n    int M(int a, string b) { return a; }\n}\n", ProjectLanguage.CSharp, out calls);
+            var type = (IClassInterface)unit.TypesTable[0];
+            bool refOut;
+
+            ProjectFileSortedRegionsDictionary found = RefactoringWrapper.RunSearchForMemberCommand(type.Methods[1], null, true, true, false, out refOut);
+
+            Assert.Equal(new[] { 3, 4 }, Lines(found));
+        }
+
         [Fact]
         public void FindReferencesListsEachUseOfAFieldAndOfAVariable()
         {

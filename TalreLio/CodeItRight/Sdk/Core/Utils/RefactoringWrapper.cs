@@ -45,7 +45,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Utils
         {
             // The progress monitor is passed straight to the command; the other overload passes
             // null, so a null monitor is an accepted input to the constructor.
-            SearchForMemberCommand command = new SearchForMemberCommand(memberObject, pm);
+            SearchForMemberCommand command = new SearchForMemberCommand(memberObject, pm, isRenameOverloads);
             try
             {
                 // Options must be set before Run, because Run reads them; setting them afterwards
@@ -55,8 +55,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Utils
                 command.Run();
 
                 // The out value is assigned only after Run succeeds. If Run throws, the exception
-                // propagates and no result is returned. The isRenameOverloads argument is not
-                // forwarded to the command here.
+                // propagates and no result is returned.
                 usedInRefOutArguments = command.UsedInRefOutArguments;
 
                 // The regions object is returned after Dispose has run in the finally block, so
