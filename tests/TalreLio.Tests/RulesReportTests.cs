@@ -124,20 +124,43 @@ namespace TalreLio.Tests
             Assert.Equal("Error", violations[1]["Severity"].InnerText);
         }
 
+        // The violations of a data file, read back through the rules collection: each written as a Violation of the
+        // given type and name with its Element, and the given note, with no whitespace between the nodes.
+        private static RulesCollection ReadViolations(params string[] typeNameAndNote)
+        {
+            string violation = "<Violation typeName=\"{0}\" assemblyName=\"" + typeof(Violation).Assembly.FullName
+                               + "\" name=\"{1}\" category=\"Design\"><Element>AA==</Element>{2}</Violation>";
+            var xml = new System.Text.StringBuilder("<Violations count=\"" + typeNameAndNote.Length / 3 + "\">");
+            for (int i = 0; i < typeNameAndNote.Length; i += 3)
+            {
+                xml.AppendFormat(violation, typeNameAndNote[i], typeNameAndNote[i + 1], typeNameAndNote[i + 2]);
+            }
+            var reader = new XmlTextReader(new StringReader(xml.Append("</Violations>").ToString()));
+            reader.MoveToContent();
+            var violations = new RulesCollection();
+            violations.ReadViolations(reader);
+            return violations;
+        }
+
         // Violations as a data file holds them with no whitespace between the nodes are read back
         // each with its name and exclusion note.
         [Fact]
         public void ViolationsReadWithoutWhitespaceKeepEachViolationAndItsNote()
         {
-            string violation = "<Violation typeName=\"" + typeof(Violation).FullName + "\" assemblyName=\"" + typeof(Violation).Assembly.FullName
-                               + "\" name=\"{0}\" category=\"Design\"><Element>AA==</Element>{1}</Violation>";
-            var reader = new XmlTextReader(new StringReader("<Violations count=\"2\">" + string.Format(violation, "First", "")
-                                                            + string.Format(violation, "Second", "<Note user=\"u\" text=\"Meant\" date=\"2020-01-02.03.04.05.000\" />") + "</Violations>"));
-            reader.MoveToContent();
-            var violations = new RulesCollection();
-            violations.ReadViolations(reader);
+            RulesCollection violations = ReadViolations(typeof(Violation).FullName, "First", "",
+                typeof(Violation).FullName, "Second", "<Note user=\"u\" text=\"Meant\" date=\"2020-01-02.03.04.05.000\" />");
             Assert.Equal(new[] { "First", "Second" }, violations.CopyTo().Select(r => r == null ? null : r.Name));
             Assert.Equal("Meant", violations[1].ExclusionNote.Text);
+        }
+
+        // A violation of a rule type that is no longer there, with its (empty) note, between two others: the others
+        // are read.
+        [Fact]
+        public void AViolationOfAMissingRuleLeavesTheOthersRead()
+        {
+            RulesCollection violations = ReadViolations(typeof(Violation).FullName, "First", "<Note />",
+                "Sample.Missing", "Missing", "<Note />", typeof(Violation).FullName, "Third", "<Note />");
+            Assert.Equal(new[] { "First", null, "Third" }, violations.CopyTo().Select(r => r == null ? null : r.Name));
         }
     }
 }

@@ -976,7 +976,7 @@ namespace TalreLio.CodeItRight.Sdk.Core.Collections
                                         text,
                                         dt);
 
-                                if (type !=null)
+                                if (item !=null)
                                 {
                                     // Set note on the rule
                                     PropertyInfo pi =
