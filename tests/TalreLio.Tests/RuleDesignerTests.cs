@@ -266,6 +266,21 @@ namespace TalreLio.Tests
             }
         }
 
+        // A rule's scopes with Const, shown in the popup and taken back with OK unchanged.
+        [Fact]
+        public void ScopesPopupOkKeepsTheScopesItWasOpenedWith()
+        {
+            using (var form = new Form())
+            {
+                var list = new RuleScopesCheckListEx { ParentContainer = new Infragistics.Win.Misc.UltraPopupControlContainer() };
+                form.Controls.Add(list);
+                form.Show();
+                list.Value = RuleScopes.Public | RuleScopes.Const;
+                Get<Infragistics.Win.Misc.UltraButton>(list, "OkButton").PerformClick();
+                Assert.Equal(RuleScopes.Public | RuleScopes.Const, list.Value);
+            }
+        }
+
         [Fact]
         public void TargetsAssignedBeforeTheTreeIsShownAreCheckedAndReadBack()
         {

@@ -460,6 +460,8 @@ namespace TalreLio.CodeItRight.RuleDesigner
 		public void SynchronizeValueWithControls()
 		{
 			this.SuspendLayout();
+			// The boxes show the value as it is: their linking handlers wait until it is set.
+			ignoreEvents = true;
 			
 			for(int i = 0; i < MainPanel.Controls.Count; ++i)
 			{
@@ -482,6 +484,7 @@ namespace TalreLio.CodeItRight.RuleDesigner
 				}
 			}
 			
+			ignoreEvents = false;
 			this.ResumeLayout(false);
 		}
 		public void UpdateValue()
