@@ -82,12 +82,13 @@ void *SetParent(void *child, void *parent)
 }
 
 /* kernel32 GlobalMemoryStatus: the core's error log writes the machine's memory with each entry. The figures come from
-   sysinfo; as on Windows, a figure above 4 GB reads 4 GB - 1 (the fields are 32 bits wide). */
-typedef struct { uint32_t length, memory_load, total_physical, available_physical, total_page_file, available_page_file, total_virtual, available_virtual; } memory_status_t;
+   sysinfo; as on Windows, the six figures after the load are pointer-sized, and in a 32-bit process a figure above
+   4 GB reads 4 GB - 1. */
+typedef struct { uint32_t length, memory_load; size_t total_physical, available_physical, total_page_file, available_page_file, total_virtual, available_virtual; } memory_status_t;
 
-static uint32_t clip(unsigned long long bytes)
+static size_t clip(unsigned long long bytes)
 {
-    return bytes > 0xFFFFFFFFull ? 0xFFFFFFFFu : (uint32_t)bytes;
+    return bytes > (size_t)-1 ? (size_t)-1 : (size_t)bytes;
 }
 
 void GlobalMemoryStatus(memory_status_t *status)
@@ -104,6 +105,6 @@ void GlobalMemoryStatus(memory_status_t *status)
     status->available_physical = clip(free);
     status->total_page_file = clip(total + info.totalswap * unit);
     status->available_page_file = clip(free + info.freeswap * unit);
-    status->total_virtual = 0x7FFE0000u;
-    status->available_virtual = 0x7FFE0000u;
+    status->total_virtual = sizeof(size_t) > 4 ? (size_t)0x7FFFFFFE0000ull : 0x7FFE0000u;
+    status->available_virtual = status->total_virtual;
 }

@@ -1770,7 +1770,7 @@ namespace TalreLio.Core.ExceptionHandling
             message.Append("Available Physical Memory: ");
             try
             {
-                double num2 = memoryStatus.AvailablePhysical / 1048576.0;
+                double num2 = memoryStatus.AvailablePhysical.ToUInt64() / 1048576.0;
                 num2 = Math.Round(num2);
                 message.Append(num2.ToString());
                 message.Append(" Mb");
@@ -1783,7 +1783,7 @@ namespace TalreLio.Core.ExceptionHandling
             message.Append("Available Virtual Memory: ");
             try
             {
-                double num3 = memoryStatus.AvailableVirtual / 1048576.0;
+                double num3 = memoryStatus.AvailableVirtual.ToUInt64() / 1048576.0;
                 num3 = Math.Round(num3);
                 message.Append(num3.ToString());
                 message.Append(" Mb");
@@ -1796,7 +1796,7 @@ namespace TalreLio.Core.ExceptionHandling
             message.Append("Total Physical Memory: ");
             try
             {
-                double num4 = memoryStatus.TotalPhysical / 1048576.0;
+                double num4 = memoryStatus.TotalPhysical.ToUInt64() / 1048576.0;
                 num4 = Math.Round(num4);
                 message.Append(num4.ToString());
                 message.Append(" Mb");
@@ -1809,7 +1809,7 @@ namespace TalreLio.Core.ExceptionHandling
             message.Append("Total Virtual Memory: ");
             try
             {
-                double num5 = memoryStatus.TotalVirtual / 1048576.0;
+                double num5 = memoryStatus.TotalVirtual.ToUInt64() / 1048576.0;
                 num5 = Math.Round(num5);
                 message.Append(num5.ToString());
                 message.Append(" Mb");

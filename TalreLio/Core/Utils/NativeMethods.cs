@@ -217,20 +217,21 @@ namespace TalreLio.Core.Utils
  
         /// <summary>
         /// The field order and sequential layout must match the native MEMORYSTATUS structure:
-        /// eight 32-bit fields, 32 bytes in all. Reordering or resizing any field corrupts the
-        /// values returned by the call below.
+        /// two 32-bit fields, then six pointer-sized ones (32 bytes in a 32-bit process, 56 in a
+        /// 64-bit one). Reordering or resizing any field corrupts the values returned by the call
+        /// below.
         /// </summary>
         [StructLayout(LayoutKind.Sequential)]
         internal struct MemoryStatus
         {
             public uint Length;
             public uint MemoryLoad;
-            public uint TotalPhysical;
-            public uint AvailablePhysical;
-            public uint TotalPageFile;
-            public uint AvailablePageFile;
-            public uint TotalVirtual;
-            public uint AvailableVirtual;
+            public UIntPtr TotalPhysical;
+            public UIntPtr AvailablePhysical;
+            public UIntPtr TotalPageFile;
+            public UIntPtr AvailablePageFile;
+            public UIntPtr TotalVirtual;
+            public UIntPtr AvailableVirtual;
         }
  
         [DllImport("kernel32", EntryPoint = "GlobalMemoryStatus")]

@@ -1830,7 +1830,7 @@ namespace TalreLio.Core.ExceptionHandling
             builder.Append("Available Physical Memory: ");
             try
             {
-                double available = memoryStatus.AvailablePhysical / 1048576.0;
+                double available = memoryStatus.AvailablePhysical.ToUInt64() / 1048576.0;
                 available = Math.Round(available);
                 builder.Append(available.ToString());
                 builder.Append(" Mb");
@@ -1844,7 +1844,7 @@ namespace TalreLio.Core.ExceptionHandling
             builder.Append("Available Virtual Memory: ");
             try
             {
-                double available = memoryStatus.AvailableVirtual / 1048576.0;
+                double available = memoryStatus.AvailableVirtual.ToUInt64() / 1048576.0;
                 available = Math.Round(available);
                 builder.Append(available.ToString());
                 builder.Append(" Mb");
@@ -1858,7 +1858,7 @@ namespace TalreLio.Core.ExceptionHandling
             builder.Append("Total Physical Memory: ");
             try
             {
-                double available = memoryStatus.TotalPhysical / 1048576.0;
+                double available = memoryStatus.TotalPhysical.ToUInt64() / 1048576.0;
                 available = Math.Round(available);
                 builder.Append(available.ToString());
                 builder.Append(" Mb");
@@ -1872,7 +1872,7 @@ namespace TalreLio.Core.ExceptionHandling
             builder.Append("Total Virtual Memory: ");
             try
             {
-                double available = memoryStatus.TotalVirtual / 1048576.0;
+                double available = memoryStatus.TotalVirtual.ToUInt64() / 1048576.0;
                 available = Math.Round(available);
                 builder.Append(available.ToString());
                 builder.Append(" Mb");

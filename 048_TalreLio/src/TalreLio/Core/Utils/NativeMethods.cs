@@ -220,12 +220,12 @@ namespace TalreLio.Core.Utils
         {
             public uint Length;
             public uint MemoryLoad;
-            public uint TotalPhysical;
-            public uint AvailablePhysical;
-            public uint TotalPageFile;
-            public uint AvailablePageFile;
-            public uint TotalVirtual;
-            public uint AvailableVirtual;
+            public UIntPtr TotalPhysical;
+            public UIntPtr AvailablePhysical;
+            public UIntPtr TotalPageFile;
+            public UIntPtr AvailablePageFile;
+            public UIntPtr TotalVirtual;
+            public UIntPtr AvailableVirtual;
         }
         [DllImport("kernel32", EntryPoint = "GlobalMemoryStatus")]
         internal static extern void GlobalMemoryStatus(ref MemoryStatus lpBuffer);
