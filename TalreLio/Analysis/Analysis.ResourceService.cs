@@ -33,9 +33,6 @@ internal sealed class ResourceService : AbstractService, IResourceService
 
     private ResourceDictionary resourceManagers = new ResourceDictionary();
 
-    [System.Runtime.InteropServices.DllImport("User32.dll")]
-    private static extern int DestroyIcon(IntPtr hIcon);
-
     public ResourceService()
     {
     }
@@ -111,7 +108,7 @@ internal sealed class ResourceService : AbstractService, IResourceService
             {
                 IntPtr handle = bitmap.GetHicon();
                 Icon icon = (Icon)Icon.FromHandle(handle).Clone();
-                DestroyIcon(handle);
+                NativeMethods.DestroyIcon(handle);
                 return icon;
             }
         }

@@ -444,6 +444,9 @@ namespace Analysis
 		[global::System.Runtime.InteropServices.DllImport("Kernel32", EntryPoint = "GetFileAttributes", CharSet = global::System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
 		public static extern int GetFileAttributes(string fileName);
 
+		[global::System.Runtime.InteropServices.DllImport("User32", EntryPoint = "DestroyIcon")]
+		public static extern bool DestroyIcon(nint hIcon);
+
 		[global::System.Runtime.InteropServices.DllImport("User32", EntryPoint = "GetWindowLong", CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]
 		public static extern nint GetWindowLong(nint hWnd, int index);
 
